@@ -132,9 +132,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The margins are re-applied under the suspension counter so the assignment does
                 // not itself trigger an update. The returned value is the one to restore later.
                 threadMargins = viewBase.Margins;
-                ++this.m_iUpdateSuspension;
+                ++this.m_iBeginEndUpdateCount;
                 viewBase.Margins = threadMargins;
-                --this.m_iUpdateSuspension;
+                --this.m_iBeginEndUpdateCount;
             }
 
             if (m_chartType == ElvaRo.WPF.ChartingMVVM.ActiveView.ViewXY)
@@ -438,13 +438,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Suspension is raised only around the preparation step; the resized render happens
             // after it is lowered.
-            this.m_iUpdateSuspension++;
+            this.m_iBeginEndUpdateCount++;
             ChartUpdateTypes updateType = ChartUpdateTypes.Sync;
             
             bool AllowScreenModification = bOutputFrameForVectorOutput;
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, fileName, streamFormat, out useGDIRendering, out updateType, out AllowScreenModification);
 
-            this.m_iUpdateSuspension--;
+            this.m_iBeginEndUpdateCount--;
 
             saveSucceeded = false;
             this.m_strFileNameOnSave = fileName;
@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             bool bUseGDIRenderTarget = false;
 
-            this.m_iUpdateSuspension++;
+            this.m_iBeginEndUpdateCount++;
             ChartUpdateTypes updateType = ChartUpdateTypes.Sync;
 
             // Captured before saveToAltDimensions forces Sync, so the final restore returns to the
@@ -826,7 +826,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool AllowViewPortAdjust = this.bOutputFrameForVectorOutput;
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, null, format, out bUseGDIRenderTarget, out updateType, out AllowViewPortAdjust);
 
-            this.m_iUpdateSuspension--;
+            this.m_iBeginEndUpdateCount--;
 
             saveSucceeded = false;
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (isInTreeOrInInitialization() && m_rd != null)
             {
                 PixelFormat tempFormat;
-                byte[] bytes = m_rd.drawToByteArray(out width, out height, out tempFormat);
+                byte[] bytes = m_rd.CaptureToByteArray(out width, out height, out tempFormat);
 
                 format = tempFormat;
                 return bytes;
@@ -1126,10 +1126,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             lock (this.m_lockObjectOperation)
             {
-                int tempSuspend = m_iUpdateSuspension;
+                int tempSuspend = m_iBeginEndUpdateCount;
                 this.setViewSize(width, height, true);
                 this.fixEngine();
-                m_iUpdateSuspension = tempSuspend;
+                m_iBeginEndUpdateCount = tempSuspend;
             }
         }
 

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The fill is inset 3 px on each side. With iconX 10 and iconWidth 20 it
 						// covers x 13 to 27, 14 wide. Y comes from the fitted rectangle, truncated
 						// to whole pixels.
-						DrawFill(new RectangleRD((float)(iconX + 3), (float)(int)rectanglePointIcon.Y, (float)(iconWidth - 6), (float)iconHeight), sector.m_fillLegendIcon, true, rectanglePointIcon);
+						amxwp(new RectangleRD((float)(iconX + 3), (float)(int)rectanglePointIcon.Y, (float)(iconWidth - 6), (float)iconHeight), sector.m_fillLegendIcon, true, rectanglePointIcon);
 					}
 				}
 			}
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// The clip rectangle is reset to empty before the annotation is drawn.
 			m_rd.SetClipRect(RectangleRD.Empty);
-			Impl_DrawAnnotation(anno, localItemLinkColl);
+			DrawAnnotation(anno, localItemLinkColl);
 		}
 
 		private void m_imagingThread_DoEventsRound()
@@ -365,20 +365,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The original rectangle is saved here and restored after the series, grid and
 				// image layers, which may change it.
 				RectangleRD circleTemp = m_viewSmith.GetOriginalRect();
-				Impl_DrawImgSeries(m_viewSmith);
+				RenderRoundGraphArea(m_viewSmith);
 				// --- Grid Draw ---
 				Implim_DrawGridRound(true);
-				Impl_DrawImg1();
-				Impl_DrawImg2();
+				renderSmithSeries();
+				renderSmithAxis();
 				Implim_DrawGridRound(false);
-				Impl_DrawImg3(m_viewSmith);
+				RenderZoom(m_viewSmith);
 				Impl_DrawImg();
-				Impl_DrawImg4();
+				renderSmithEventMarkers();
 				m_viewSmith.SetOriginalRect(circleTemp);
 				// For Smith datacursor:
 				m_viewSmith.AssignXYValues();
 				Impl_DrawUserGraphics();
-				Impl_FinishImgBuffers(circleMeasureBuffer1);
+				renderSmithLegendBox(circleMeasureBuffer1);
 
 				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
 				{
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					axis.m_title.m_rectTextMeasured = amxcp(axis.m_title.m_strTitleText, axis.m_title.m_font);
 				}
 
-				BatchTextDrawItem itemTitle = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				BatchTextDrawItem itemTitle = RenderSingleAxisTitle(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
 				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
 
 				PointFloat pointStored = GetAlignedTextCenter(itemTitle, amxcp);
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					axis.m_units.m_rectTextMeasured = amxcp(axis.m_units.m_strTitleText, axis.m_units.m_font);
 				}
 
-				BatchTextDrawItem itemUnits = Impl_DrawColour_LegendBoxRound(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
+				BatchTextDrawItem itemUnits = RenderSingleAxisTitle(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
 				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
 
 				PointFloat pointStoredUnits = GetAlignedTextCenter(itemUnits, amxcp);

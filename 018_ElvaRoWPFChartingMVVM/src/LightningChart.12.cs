@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (this._featureNumbers[8] > 0)
                 {//Data grids
-                    amxzp();
+                    RenderLegendBoxes();
                 }
 
                 this.m_viewXY.m_drawRoundGraphRect = this.m_viewXY.anabg();
@@ -398,8 +398,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             this.m_viewXY.m_map.m_bRefreshDrawData |= this.amxvn();
                             this.m_viewXY.m_map.andvp();
-                            amxvv();
-                            amxvw();
+                            UpdateMapData();
+                            UpdateMapRenderingData();
                         }
 
                         this.m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (layeredAxesLayout == true)
                 {
-                    amxvg(countX);
+                    AdjustTransform(countX);
                 }
 
                 amxwz(false, true);  //AxisY Rings
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (this.m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
-                    amxvg(countX);
+                    AdjustTransform(countX);
 
                     amxwz(false, true);  //AxisY Rings
                 }
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     amxws();
 
-                    amxwv(anyScrollModeSet);
+                    UpdateSeriesTitleAutoPlacement(anyScrollModeSet);
                 }
 
                 //Rendering the zoom rectangle
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (this._featureNumbers[8] > 0)
                 {//Data grids
-                    amxzp();
+                    RenderLegendBoxes();
                 }
             }
 
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 //Render it back ...
                 this.m_viewXY.m_dataCursor.SetSubNodeOwners(this.m_viewXY);
-                this.amxrd(this.m_viewXY.m_dataCursor, lol, true);
+                this.UpdateDataCursor(this.m_viewXY.m_dataCursor, lol, true);
             }
 
             // Only a full pass clears the resizing flag. Every early return above leaves it set.

@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         bool isInverted = axisX.anfiy(0);
                         ProcessLineSeriesList(others_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, isInverted);
-                        amxyc(others_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
+                        RenderPointLineSeries(others_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
                     }
                 }
             }

@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                          GeometryForCallback firstSectionPlotMatrixGeometry = amyce(oBand, dMin, dMax, segmentTop, segmentHeight);
+                          GeometryForCallback firstSectionPlotMatrixGeometry = CreateClipAreaGeometry(oBand, dMin, dMax, segmentTop, segmentHeight);
 
                           m_rdGDI.ResetClipPaths();
                           m_rdGDI.AddClipRegion(m_ddFillChartStencilGDI);
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
 
-                          GeometryForCallback listGeometriesForCallback0 = amyce(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
+                          GeometryForCallback listGeometriesForCallback0 = CreateClipAreaGeometry(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rdGDI.ResetClipPaths();
                           m_rdGDI.AddClipRegion(m_ddFillChartStencilGDI);

@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         amxna(annotation, ref rgnArea, 50d);
                     }
                     m_rd.SetClipRect(areaXGraphMargins);
-                    amxmz(annotation, ref rgnBorder, auxiliaryLineArrows, 50d);
+                    DrawHandlesDragHighlight(annotation, ref rgnBorder, auxiliaryLineArrows, 50d);
                     if (auxiliaryCricleMarker != null) amxnb(annotation, ref auxiliaryCricleMarker, 50d);
                     if (bDirectAntiAliasingSwitch) {
                         m_rd.DisableStencil();

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int iSectionBottom = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int iSectionTop = PrepareValuePositionsOfStackSpace(axisY, iIndexOfSectionWithZeroValue, listSectionsForBreak, iSectionBottom);
 
-                ApplyValueStackSegments(axisX, axisY, iIndexOfSectionWithZeroValue, fValueOfXZero, listSectionsForBreak, iSectionTop, yAxesSpace);
+                setSeriesStackedHorizAxis(axisX, axisY, iIndexOfSectionWithZeroValue, fValueOfXZero, listSectionsForBreak, iSectionTop, yAxesSpace);
 
                 // These fields are reset for every Y axis, so after the loop they hold the first
                 // and last sections of the last Y axis. They stay null when it has no sections.

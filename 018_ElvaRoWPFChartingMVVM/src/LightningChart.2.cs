@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal void _DrawImmediatelyFromLicensingThread()
         {
-            this._DrawImpl();
+            this.RenderFrame();
         }
         /// <summary>
         /// Choose error message show in chart.
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This means that we aren't in the middle of resizing anymore
             this.m_bWaitingForRefresh = false;
 
-            this._DrawImpl();
+            this.RenderFrame();
         }
 
         private void _AskRenderFrameAsync()
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The delegate is cached so repeated requests do not allocate a new one.
 			if(m_ActionDrawChart == null)
 			{
-				m_ActionDrawChart = _DrawImpl;
+				m_ActionDrawChart = RenderFrame;
 			}
 
             Dispatcher.BeginInvoke(m_ActionDrawChart, m_priorityTimer);            
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.ZoomRectEnabled = false;
             if (this.m_chartOptions.m_bShowDebugData)
             {
-                this._DrawDebugData();
+                this.RenderDebugData();
             }
 
             // A null amxdj counts as not academic.
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        this._DrawMessageNoErrors();
+                        this.RenderLogo();
 
                         var trialMinutes = GetTickCount();
                         // Remaining days are fetched again only when amxap is 0 or more than
@@ -581,20 +581,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // either way.
                         if(this.m_iLastRemainingUsageDaysForEvalLicense <= 5)
                         {
-                            this._DrawMessageTrialVersion1($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", true);
+                            this.RenderWatermark($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", true);
                         }
                         else
                         {
-                            this._DrawMessageTrialVersion1($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", false);
+                            this.RenderWatermark($"Note:, only {this.m_iLastRemainingUsageDaysForEvalLicense} days of test usage remains.", false);
                         }
                     }
                     break;
                 default:
-                    this._DrawMessageNoErrors();
+                    this.RenderLogo();
                     break;
             }
 
-            this._RunBrendAnalyticsCode();
+            this.RenderHintText();
         }
 
     }

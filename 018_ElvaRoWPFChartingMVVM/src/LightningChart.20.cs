@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Measurements must be refreshed first, because every position and size below is read
 			// from m_internalOldLayoutPart.
-			AltUpdateLegendBoxMeasurements(lb);
+			amxla(lb);
 
 			int iX = lb.m_internalOldLayoutPart.iX;
 			int iY = lb.m_internalOldLayoutPart.iY;
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									DrawFillAreaForSeriesTitle_Old(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
+									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
 										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
 										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
 								}
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									DrawFillAreaForSeriesTitle_Old(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
+									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
 										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
 										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
 								}

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// Single-line series never produce a digital result, so an empty one
 							// is passed to satisfy the shared helper.
 							DigitalLineSeriesCoordinateSolveResult digitalCoordinateResult = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-							DrawCursorHighlightPointFromSingleLineSeries(
+							amyac(
 								axisX,
 								viewStart, viewEnd,
 								cur,
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// nCoordXTemp is a local copy, so changes the helper makes never reach the caller's
 			// nCoordX.
-			DrawCursorHighlightPointFromSingleLineSeries(
+			amyac(
 				axisX,
 				viewStart, viewEnd,
 				cur,

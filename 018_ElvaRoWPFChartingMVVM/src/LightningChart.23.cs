@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // top and height.
                                 if (series.m_aClipAreas != null)
                                 {
-                                    maskGeometry = amyce(series, minX, maxX, segmentTop, segmentHeight);
+                                    maskGeometry = CreateClipAreaGeometry(series, minX, maxX, segmentTop, segmentHeight);
                                 }
                                 showErrorBars = false;
                                 freeformSeries = null;
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     object maskObject;
                                     if (series.m_aClipAreas != null)
                                     {
-                                        maskGeometry = amyce(series, minX, maxX, top, height);
+                                        maskGeometry = CreateClipAreaGeometry(series, minX, maxX, top, height);
                                         // In per-series mode the mask is pushed at once, and the
                                         // mask object is then passed to global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull by reference.
                                         if (renderPerSeries)

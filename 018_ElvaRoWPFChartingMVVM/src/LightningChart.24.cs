@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderPrimitive mask = null;
                 if (series.m_aClipAreas != null)
                 {
-                    mask = amyce(series, minimum, maximum, segmentTop, segmentHeight);
+                    mask = CreateClipAreaGeometry(series, minimum, maximum, segmentTop, segmentHeight);
                 }
                 // When limitFill is set, each fill group is first collected into a mask between
                 // amwbi and amwbj, together with the series mask if there is one, and only then
@@ -359,11 +359,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // reverse=true swaps them back, so a reversed axis with reverse=true uses m_fill.
                 if (series.m_axisY.m_bReversed ^ reverse)
                 {
-                    amycu(limitRect, series.m_fillReverse, false);
+                    FillRectangle(limitRect, series.m_fillReverse, false);
                 }
                 else
                 {
-                    amycu(limitRect, series.m_fill, false);
+                    FillRectangle(limitRect, series.m_fill, false);
                 }
                 // The highlight colour is laid over all of analx, not just the band.
                 if (highlighted)
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     highlightFill.m_color = highlightColor;
                     highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
                     highlightFill.m_enumGradientFillType = GradientFill.Solid;
-                    amycu(m_viewXY.m_drawRoundGraphRect, highlightFill, false);
+                    FillRectangle(m_viewXY.m_drawRoundGraphRect, highlightFill, false);
                     highlightFill.Dispose();
                 }
                 if (series.m_axisY.m_bReversed)
@@ -393,10 +393,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.RectangleRD areaRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, right - left, bottom - top);
             if (series.m_axisY.m_bReversed ^ reverse)
             {
-                amycu(areaRect, series.m_fillReverse, false);
+                FillRectangle(areaRect, series.m_fillReverse, false);
                 return;
             }
-            amycu(areaRect, series.m_fill, false);
+            FillRectangle(areaRect, series.m_fill, false);
         }
 
         /// <summary>

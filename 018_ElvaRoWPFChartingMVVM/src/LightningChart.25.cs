@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RenderPrimitive clipMask = null;
                     if (series.m_aClipAreas != null)
                     {
-                        clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+                        clipMask = CreateClipAreaGeometry(series, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
                     }
 
                     if (series.m_shadow.m_bVisible)
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RenderPrimitive clipMask = null;
                     if (series.m_aClipAreas != null)
                     {
-                        clipMask = amyce(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
+                        clipMask = CreateClipAreaGeometry(series, xAxis.m_dMinimum, xAxis.m_dMaximum, seriesSegmentTop, segmentHeight);
                     }
 
                     RectangleRD savedClip = m_rdGDI.GetClipRect();
@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
 
                                     m_rdGDI.SetClipRect(backgroundClip);
-                                    amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                                    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                                 }
 
                                 // Shadow items are added to the list before the label itself.
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         m_rdGDI.SetClipRect(backgroundClip);
-                        amyco(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
+                        DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), series.m_labelStyle.m_fill, !series.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, series.m_labelStyle.m_dAngle, series.m_labelStyle.m_border.m_style, (float)series.m_labelStyle.m_border.m_dWidth, series.m_labelStyle.m_border.m_color1, series.m_labelStyle.m_border.m_color2);
                         RectangleRD textClip;
                         if (series.m_bLimitYToStackSegment && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                         {

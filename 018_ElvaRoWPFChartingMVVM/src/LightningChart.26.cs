@@ -90,8 +90,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // reset to null first, so an axis with no groups keeps nothing from an earlier
                 // render.
                 yAxis.anfmy = groups;
-                int groupLayout = amxqg(axisX, groupCount, groups, range);
-                amxqf(axisX, segmentTop, segmentHeight, yAxis, groupLayout, groupCount, zeroCoord, groups);
+                int groupLayout = CalculateBarGroupCenters(axisX, groupCount, groups, range);
+                CalculateBarRectangles(axisX, segmentTop, segmentHeight, yAxis, groupLayout, groupCount, zeroCoord, groups);
                 yAxis.m_barGroupDataFirst = null;
                 yAxis.m_barGroupDataLast = null;
                 if (groupCount > 0)
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RenderPrimitive seriesClip = (RenderPrimitive)null;
                     bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
-                        seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                        seriesClip = CreateClipAreaGeometry(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     if (barSeries.m_shadow.m_bVisible)
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RenderPrimitive seriesClip = (RenderPrimitive)null;
                     bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
-                        seriesClip = amyce(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                        seriesClip = CreateClipAreaGeometry(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                     int barCount = barSeries.m_barRenderingData.amzoh.Count;
                     ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                     if (0 < barCount)
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else
                                         m_rdGDI.SetClipRect(labelRect);
-                                    amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+                                    DrawRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool hasClip = labelSeries.m_aClipAreas != null;
                         if (hasClip)
                         {
-                            seriesClip = amyce(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
+                            seriesClip = CreateClipAreaGeometry(labelSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
                             m_rdGDI.ResetClipPaths();
                             m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
                             m_rdGDI.AddExcludedRegion(seriesClip);
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                             m_rdGDI.SetClipRect(labelRect);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
-                        amyco(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
+                        DrawRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 ElvaRo.RenderingDefinitions.RectangleRD rect = rects[index];
                 Fill fill = fills[index];
-                amyco(rect, center, fill, inside, clipRect, angle, BorderType.Inner, borderWidth, borderColor, borderColor);
+                DrawRectangle(rect, center, fill, inside, clipRect, angle, BorderType.Inner, borderWidth, borderColor, borderColor);
             }
         }
     }

@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (line.m_aClipAreas != null) {
 										m_rdGDI.ResetClipPaths();
 										m_rdGDI.SetClipRegion(lineRect);
-										RenderPrimitive mask = amyce(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
+										RenderPrimitive mask = CreateClipAreaGeometry(line, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
 										m_rdGDI.AddExcludedRegion(mask);
 										m_rdGDI.ApplyClipPaths();
 										global::ElvaRo.RenderingEngine.DrawData.Dispose(mask);
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.m_aClipAreas != null;
 										if (hasMask) {
-											RenderPrimitive mask = amyce(band, minimum, maximum, segmentTop, segmentHeight);
+											RenderPrimitive mask = CreateClipAreaGeometry(band, minimum, maximum, segmentTop, segmentHeight);
 											// The mask area covers the whole control, from (0,0)
 											// to amwza by amwyz.
 											RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										}
 										bool hasMask = band.m_aClipAreas != null;
 										if (hasMask) {
-											RenderPrimitive mask = amyce(band, minimum, maximum, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
+											RenderPrimitive mask = CreateClipAreaGeometry(band, minimum, maximum, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 											RenderPrimitive maskArea = m_rdGDI.CreateRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, m_iClientSizeW, m_iClientSizeH), 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d);
 											m_rdGDI.ResetClipPaths();
 											m_rdGDI.AddClipRegion(maskArea);
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					Fill shadowFill = new Fill(null);
 					shadowFill.m_color = annotation.m_shadow.m_color;
 					shadowFill.m_enumGradientFillType = GradientFill.Solid;
-					amyco(shadowRect, annotation.m_pnRenderFillAnchor, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					DrawRectangle(shadowRect, annotation.m_pnRenderFillAnchor, shadowFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 					shadowFill.Dispose();
 				}
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
-					amyco(fillRect, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+					DrawRectangle(fillRect, annotation.m_pnRenderFillAnchor, annotation.m_fill, false, clipRect, annotation.m_dAngle, BorderType.None, 0f, ElvaRo.RenderingDefinitions.ColorRD.Transparent, ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 					m_rdGDI.RestoreClipRect();
 				}
 				if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow) {
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					borderRect = annotation.m_rectBorder1;
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
-				amyco(borderRect, 
+				DrawRectangle(borderRect, 
 					new ElvaRo.RenderingDefinitions.PointFloat (0.5f, 0.5f), 
 					annotation.m_fillBorder, 
 					false, 

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // then nothing is drawn.
                 if (0 < rect.Width)
                 {
-                    this.amycu(rect, breakRange.m_fill, true);
+                    this.FillRectangle(rect, breakRange.m_fill, true);
                 }
             }
             else if (breakRange.m_style == AxisRangeGapStyle.DiagonalLineDown ||
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (title.m_bDraggedByUser)
             {
                 // A cached alignment replaces both the computed point and both alignments.
-                titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
+                titlePt = this.CalculateTitlePosition(title, ref titleVAlign, ref titleHAlign);
             }
 
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleGeom = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, titlePt.RDConv(),
@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Check for cached v-h-align values.
                             if (title.m_bDraggedByUser)
                             {
-                                titlePt = this.amycl(title, ref titleVAlign, ref titleHAlign);
+                                titlePt = this.CalculateTitlePosition(title, ref titleVAlign, ref titleHAlign);
                             }
 
                             // Auto font size not supported.
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingDefinitions.SharedFont autofitFont = title.anbyu;
 
             // Draw a border box for polygon title if such exists.
-            this.amyco(
+            this.DrawRectangle(
                 rectColor,
                 new PointFloat(0.5f, 0.5f),
                 title.m_fill, false,

@@ -35,7 +35,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_spinLockAllowRendering.Exit();
                     if (m_deviceState == DeviceState.DeviceAvailableOccluded)
                     {
-                        amxmf();
+                        BeginDataRecovery();
                     }
                 }
                 return;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     HandleChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, "", strTrace_DispObjAct, false);
                     break;
                 }
-                amxjy();
+                RCandCN_CallEndOrBeginUpdate();
                 if (m_bConstructorRunning)
                 {
                     break;
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_activeView.SetSubNodeOwners(this);
                         }
 
-                        if (m_bResizePending && amxot(m_iResizeWidth, m_iResizeHeight) == false)
+                        if (m_bResizePending && ResetToB0(m_iResizeWidth, m_iResizeHeight) == false)
                         {
                             break;
                         }
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             try
                             {
-                                amyaf(m_dcGDI);
+                                DoRenderingJobs(m_dcGDI);
                             }
                             catch (Exception ex)
                             {
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (m_reGDI == null)
                             {
                                 m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, m_strDestinationGDIFilename);
-                                global::tasjn rendererDevice = amxqy();
+                                global::tasjn rendererDevice = UpdateRenderParametersForThisFrame();
                                 m_reGDI.amwbd(this, rendererDevice);
                                 // Inside this branch amwya is always a ViewRoundBase, so this
                                 // assignment is always false.
@@ -373,7 +373,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (m_timerRenderDeviceRecreater == null)
                         {
-                            amxiv(ref m_timerRenderDeviceRecreater, new global::taspk(amxpo), 500, true);
+                            CreateTimer(ref m_timerRenderDeviceRecreater, new EventHandler(timeFire_ResizeEnd), 500, true);
                         }
                         if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                         {
@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if (frameWaitMethod == ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer)
                                 {
                                     m_bWaitingForRefresh = true;
-                                    amxiv(ref m_tDrawTimer, new global::taspk(amxkj), iTimeToWaitBeforeNextFrameStart, false);
+                                    CreateTimer(ref m_tDrawTimer, new EventHandler(ResizeTimerTimeout), iTimeToWaitBeforeNextFrameStart, false);
                                     m_tDrawTimer.Start();
                                     ShowEngineErrorIfNeeded();
                                     break;
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (m_rd == null || false == m_rd.IsValidDevice())
                     {
-                        amxmf(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
+                        BeginDataRecovery(); // must continue rendering to ensure that device loosing will be detected, if renderer not created fully.
                         lock (m_renderingStateLock)
                         {
                             m_renderingState = RenderingState.DrawingEnabled;
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         break;
                     }
 
-                    if (m_bResizePending && amxot(m_iResizeWidth, m_iResizeHeight) == false)
+                    if (m_bResizePending && ResetToB0(m_iResizeWidth, m_iResizeHeight) == false)
                     {
                         lock (m_renderingStateLock)
                         {
@@ -537,8 +537,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         if (m_viewXY.m_map.m_mapType == global::tasno.None)
                                         {
-                                            amxvv();
-                                            amxvw();
+                                            UpdateMapData();
+                                            UpdateMapRenderingData();
                                             m_viewXY.m_map.m_bRefreshDrawData |= amxvn();
 
                                             // *** Map fetcher scans the map content: ***
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (features[13] > 0)
                                 {
-                                    amxtr();
+                                    DrawPie();
                                 }
                                 else
                                 {
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (features[FeatureNumberViewSmith] > 0)
                                 {
-                                    amxuj();
+                                    m_imagingThread_DoEventsRound();
                                 }
                                 else
                                 {
@@ -775,7 +775,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (features[FeatureNumberViewPie3D] > 0)
                                 {
                                     m_activeView3D = m_viewPie3D;
-                                    amxtn();
+                                    RenderViewPie3D();
                                 }
                                 else
                                 {
@@ -834,20 +834,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (eReturn == global::tasib.amtbr)  //There is no device-- should stop rendering  
                     {
                         m_deviceState = DeviceState.DeviceNotAvailableDrawError;
-                        amxmf();
+                        BeginDataRecovery();
                     }
                     else if (eReturn == global::tasib.amvfk)  //Device created object are lost, should be recreated and continue rendering
                     {
-                        amxmf(); // continue rendering
+                        BeginDataRecovery(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfn)  //Device transition state, task not done, no problem but should continue rendering
                     {
-                        amxmf(); // continue rendering
+                        BeginDataRecovery(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfj) //DRIVER REMOVAL -- try to reinitialize the engines
                     {
                         m_deviceState = DeviceState.DeviceNotCreated;
-                        amxmf(); // continue rendering
+                        BeginDataRecovery(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfl) //Device lost, Continue rendering
                     {
@@ -858,9 +858,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // amxbn is set to amygi again after amxor, so the state ends as amygi
                         // whatever amxor assigns.
                         m_deviceState = DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
-                        amxor(base.ActualWidth, base.ActualHeight, true);
+                        OnResizeInternal(base.ActualWidth, base.ActualHeight, true);
                         m_deviceState = DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
-                        amxmf(); // continue rendering
+                        BeginDataRecovery(); // continue rendering
                     }
                     else if (eReturn == global::tasib.amvfo)     //Device lost, Continue rendering
                     {
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             m_deviceState = DeviceState.DeviceNotAvailableDrawError;
                         }
-                        amxmf(); // continue rendering
+                        BeginDataRecovery(); // continue rendering
                     }
                     else if (eReturn != global::tasib.amtbr)
                     {
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (m_rd != null && false == m_rd.IsValidDevice())
                         {
-                            amxmf();
+                            BeginDataRecovery();
                         }
                         else
                         {
@@ -928,12 +928,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
                         }
-                        amxmf();
+                        BeginDataRecovery();
                     }
                     else if (ex is global::tasoq)
                     {
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
-                        amxmf();
+                        BeginDataRecovery();
                     }
                     else
                     {
@@ -951,13 +951,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (ex is SharpDX.SharpDXException)
                         {
-                            amxmf();
+                            BeginDataRecovery();
                         }
                         else
                         {
                             if (m_deviceState != DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
                             {
-                                amxmf();
+                                BeginDataRecovery();
                             }
                         }
                     }
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_bTimeredErrorPending = false;
                     // A pending timed error is passed to amxpm through amxaa after 1000 ms.
-                    amxiv(ref m_timerErrorPending, new global::taspk(amxpm), 1000, false);
+                    CreateTimer(ref m_timerErrorPending, new EventHandler(fireScreenSaverPreventionTimer), 1000, false);
                     m_timerErrorPending.Start();
                 }
 
@@ -1045,7 +1045,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (m_streamOutput != null)
                 {
-                    amxqu();
+                    writeStreamOutput();
                 }
                 // amxbi is released before AfterRendering is raised, so a render started from a
                 // handler is not turned away by the guard check at the top.
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // bFileFound then reports whether the file exists.
                             if (m_destinationGDI == ElvaRo.Common.InternalEnums.Destination.FileEMF)
                             {
-                                amxnm(m_changedSizeCaptureRestoreValues.amygu);
+                                ApplyPixelSizeMetadata(m_changedSizeCaptureRestoreValues.amygu);
                             }
                         }
                         bFileFound = System.IO.File.Exists(m_changedSizeCaptureRestoreValues.amygu);
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
                     string savedFileNameForEventRaisal = m_changedSizeCaptureRestoreValues.amygu;
-                    amxnc(m_changedSizeCaptureRestoreValues.amuts, m_changedSizeCaptureRestoreValues.amutt, m_changedSizeCaptureRestoreValues.amygp, m_changedSizeCaptureRestoreValues.amygq, m_changedSizeCaptureRestoreValues.amygr);
+                    RestoreAfterExport(m_changedSizeCaptureRestoreValues.amuts, m_changedSizeCaptureRestoreValues.amutt, m_changedSizeCaptureRestoreValues.amygp, m_changedSizeCaptureRestoreValues.amygq, m_changedSizeCaptureRestoreValues.amygr);
                     if (amxey != null)
                     {
                         amxey(this, new CaptureEventArgs(bRenderDone && bFileFound, savedFileNameForEventRaisal, (bRenderDone ? null : "Chart render pass failed during export concluding.")));

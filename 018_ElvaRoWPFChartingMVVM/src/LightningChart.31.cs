@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 shadowFill.m_color = shadow.m_color;
                 shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
-                amycu(
+                FillRectangle(
                     new RectangleRD( x + shadow.m_offset.m_iX, y + shadow.m_offset.m_iY, width, height ),
                     shadowFill,
                     true
@@ -450,9 +450,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             PointFloat styleScaling = new PointFloat( 0.5f, 0.5f );
             RectangleRD surface = new RectangleRD( x, y, width, height );
-            amyco(
+            DrawRectangle(
                 surface, styleScaling, fill,
-                bDrawBorder: true, RectangleRD.Empty,
+                useClip: true, RectangleRD.Empty,
                 0.0, BorderType.Inner, borderWidth, borderColor, borderColor
             );
             // The earlier area is restored before returning, so the widened area never outlives

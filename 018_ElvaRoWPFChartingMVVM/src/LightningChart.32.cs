@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // and is restored afterwards.
                     RectangleRD oldViewRect = m_viewXY.m_drawRoundGraphRectInside;
                     m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
-                    amycu(bandRect, fill, true);
+                    FillRectangle(bandRect, fill, true);
                     m_viewXY.m_drawRoundGraphRectInside = oldViewRect;
                 }
                 if (reversed)
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         RectangleRD stepOldViewRect = m_viewXY.m_drawRoundGraphRectInside;
                         m_viewXY.m_drawRoundGraphRectInside = new RectangleRD((float)(int)clipRect.X, (float)(int)clipRect.Y, (float)(int)clipRect.Width, (float)(int)clipRect.Height);
-                        amycu(bandRect, fill, true);
+                        FillRectangle(bandRect, fill, true);
                         m_viewXY.m_drawRoundGraphRectInside = stepOldViewRect;
                     }
                 }
@@ -800,13 +800,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD segmentRect = new RectangleRD(segmentX, rect.Y, segmentWidth, rect.Height);
                     fill.m_color = ColorSpectrumArray[i];
                     fill.m_colorGradient = ColorSpectrumArray[i + 1];
-                    amycu(segmentRect, fill, drawBehind: true);
+                    FillRectangle(segmentRect, fill, clipToGraph: true);
                     segmentX += segmentWidth;
                 }
             }
             else
             {
-                amycu(rect, fill, drawBehind: true);
+                FillRectangle(rect, fill, clipToGraph: true);
             }
         }
         #endregion

@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (msg == WM_DISPLAYCHANGE)
             {
                 m_bDeviceCreatePending = true;
-                amxqt();
+                requestUpdate();
             }
             return IntPtr.Zero;
         }
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// FileMode.Create overwrites an existing file. The method returns true whenever it
         /// finishes without throwing.
         /// </summary>
-        private bool SaveToFile(string fileName, BitmapAntialiasOptions aaOptions)
+        private bool SaveBmpToFile(string fileName, BitmapAntialiasOptions aaOptions)
         {
             BitmapFrame frame = CaptureToBitmap(aaOptions);
             BitmapEncoder encoder;

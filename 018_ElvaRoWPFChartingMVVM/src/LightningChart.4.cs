@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            amxkr();
+            ShowEngineErrorIfNeeded();
 
             // Go into data recovery mode.
             if (m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
@@ -1055,9 +1055,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // view are restored, and only then amxnr applies the original size to that layout.
             m_changedSizeCaptureRestoreValues = null;
             m_bUpdateAutomaticMargins = true;
-            amxjz();
+            InvalidateTitleLayout();
             BeginUpdateInternal();
-            amxno(updateType);
+            restoreRenderOptions(updateType);
             switch (m_chartType)
             {
                 case ActiveView.ViewXY:

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal Double2 m_d2LastUserInteractiveObjectMovePos;
         internal Double2 m_d2UserInteractiveDeviceDownEventCoord;
         internal Double2 m_d2UserInteractiveDeviceEventCoord;
-        internal DeviceContext m_dcGDI;
+        internal ChartItemBinding m_dcGDI;
         internal ElvaRo.RenderingEngine.DrawData m_ddBGRoundStencil;
         internal ElvaRo.RenderingEngine.DrawData m_ddDrawTestPattern;
         internal ElvaRo.RenderingEngine.DrawData m_ddFillChartStencil = null;

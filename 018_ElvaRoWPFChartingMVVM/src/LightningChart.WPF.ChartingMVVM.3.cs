@@ -39,7 +39,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		{
 			m_bMapDataDirty = true;
 			mapsRefreshed = true;
-			amxvw();
+			UpdateMapRenderingData();
 		}
 		if (map.m_aLayers == null)
 		{
@@ -59,7 +59,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		if (!mapsRefreshed)
 		{
 			m_bMapDataDirty = true;
-			amxvw();
+			UpdateMapRenderingData();
 		}
 		int m_iRenderIntensitySeriesBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
 		bool renderMap = map.m_mapType != ElvaRo.WPF.ChartingMVVM.Maps.Map.MapType.Off && map.m_aLayers != null;
@@ -68,7 +68,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			// Map layers below the intensity-series index are drawn before the axes and series.
 			// Line 159 draws the rest afterwards.
-			amyas(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
+			WriteMapLayers(map, 0, m_iRenderIntensitySeriesBeforeLayerIndex - 1);
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			// The amxvw call may change amwza and amwyz. They are saved here and restored
 			// afterwards, and analx and analv are recomputed from the restored size.
@@ -79,7 +79,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			m_viewXY.m_drawRoundGraphRect = m_viewXY.anabg();
 			m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 			m_bMapDataDirty = true;
-			amxvw();
+			UpdateMapRenderingData();
 			m_iClientSizeW = savedWidth;
 			m_iClientSizeH = savedHeight;
 			m_iResizeWidth = m_iClientSizeW;
@@ -165,8 +165,8 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		{
 			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 			m_bMapDataDirty = true;
-			amxvw();
-			amyas(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.m_aLayers.Length - 1);
+			UpdateMapRenderingData();
+			WriteMapLayers(map, m_iRenderIntensitySeriesBeforeLayerIndex, map.m_aLayers.Length - 1);
 		}
 	}
 
@@ -197,7 +197,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			tasqb nextPlacement = new tasqb();
 			if (m_titlePosition == null)
 			{
-				m_titlePosition = amydu(view);
+				m_titlePosition = CalculateTitlePosition(view);
 			}
 			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(m_titlePosition.amwkk.X, m_titlePosition.amwkk.Y);
 			nextPlacement.amzkf = m_titlePosition.amzkf;
@@ -211,7 +211,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = GetLabelPosition(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
-			amyco(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, bFillBackgroundEnabled: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
+			DrawRectangle(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, useClip: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
 			textItems.AddRange(m_title.m_shadow.CreateShadowTexts(titleText));
 			textItems.Add(titleText);
 			m_rdGDI.DrawTexts(textItems);

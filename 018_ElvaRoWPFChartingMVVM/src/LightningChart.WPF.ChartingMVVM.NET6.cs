@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// unchanged.
 			if (fillStyle != SurfaceFillStyle.FromSurfacePoints)
 			{
-				this.amycu(rect, fill, true);
+				this.FillRectangle(rect, fill, true);
 				return;
 			}
 			// Each band is drawn as a gradient between adjacent spectrum entries, top to bottom.
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RectangleRD bandRect = new RectangleRD(rect.X, bandY, rect.Width, bandHeight);
 				fill.m_color = LightningChart.ColorSpectrumArray[i + 1];
 				fill.m_colorGradient = LightningChart.ColorSpectrumArray[i];
-				this.amycu(bandRect, fill, true);
+				this.FillRectangle(bandRect, fill, true);
 				bandY += bandHeight;
 			}
 		}

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // started with the incremented value. For example, with the counter at 3, the instance
             // stores 3 and the engine gets 4.
             m_iLicenseServerId = s_iLicenseServerId;
-            EngineStartNr(++s_iLicenseServerId, false);
+            SetTotalChartCount(++s_iLicenseServerId, false);
 
             s_iChartInstanceCount++;
 
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             SetDefaultProperties6();
 
             m_deviceActionHandler = new LightningChart.DeviceActionHandler(HandleDeviceAction);
-            m_renderActionHandler = new LightningChart.RenderActionHandler(HandleRenderAction);
+            m_renderActionHandler = new LightningChart.RenderActionHandler(OnResizeInternal);
 
             // Both styles are forced to solid, whether they were created here or existed already.
             if (m_fillSolidStyle == null)
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_deviceState = DisplayState.DisplayStarted;
                     // The engine is resumed before the chart restarts its own rendering.
                     m_rd?.ResumeRendering(0);
-                    RestartRendering();
+                    BeginDataRecovery();
                 }
             }
         }
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             BeginUpdateChange();
             try
             {
-                PeripheryPhaseV();
+                OnLostFocus();
                 switch (m_chartType)
                 {
                     case ActiveView.View3D:

@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int validDataIndex = amxqk(barSeries, iMaxValueCountInSeries, ref tickPositionsForBars, dXMin, dXMax);
                 currentAxisY.anfmy = tickPositionsForBars;
                 //calculate x positions, widths, and shift -values (optional)
-                int overlappingOffset = amxqg(axisX, validDataIndex, tickPositionsForBars, stackedBarsGroup);
+                int overlappingOffset = CalculateBarGroupCenters(axisX, validDataIndex, tickPositionsForBars, stackedBarsGroup);
                 amxqf(axisX, yGraphTop, yGraphHeight, currentAxisY, overlappingOffset, validDataIndex, yZeroPosition, tickPositionsForBars);
 
                 currentAxisY.m_barGroupDataFirst = null;

@@ -51,6 +51,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             X = x;
             Y = y;
         }
+
+        /// <summary>Initializes a new instance of the PointInt structure, rounding each coordinate (joined from 016 PointTypes.cs).</summary>
+        public PointInt(float x, float y)
+        {
+            X = (int)System.Math.Round(x, System.MidpointRounding.AwayFromZero);
+            Y = (int)System.Math.Round(y, System.MidpointRounding.AwayFromZero);
+        }
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			// Label height is measured on fixed sample text so the reserved axis size does not
 			// depend on the actual label values.
-			m_sampleTextRect = m_Chart.lmtgt("Sample", m_amplitudeLabelFont);
+			m_rectLabelMeasure = m_Chart.lmtgt("Sample", m_labelsFont);
 
 			InternalDefineScaleNib(m_rectLabelMeasure.Height);
 
@@ -338,14 +338,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 							valueAsString = e.ValueAsString;
 						}
 
-						var font = m_amplitudeLabelFont;
-						var label = m_Chart.m_defineTextSize(valueAsString, font);
+						var font = m_labelsFont;
+						var label = m_Chart.lmtgt(valueAsString, font);
 						// Label center: half the tick length to the tick midpoint, then the gap,
 						// half the label height and half the tick length again, on the side set by
 						// tickSignMultiple.
 						var pos = new PointFloat(x, (float)(y + tickLength / 2d + (m_dLabelTickGap + label.Height / 2d + tickLength / 2d) * tickSignMultiple));
 						AxisRoundBase.RotatePoint(m_drawCenter, ref pos, axisAngleRad);
-						label = label.LocatedAt(pos);
+						label = ElvaRo.Common.InternalExtensions.InternalExtensions.Centered(label, pos);
 						
 						//And finally, rotate the label as it need.
 						var angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(axisAngleRad) + m_dAmplitudeLabelsAngle;
@@ -360,7 +360,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							* It takes rotated corner and move it closer to the rotation center (screenCenter for the axis) to stretch rectangle a bit.*/
 							var shrinkRect = new RectangleRD(currVR.X + label.Width / 2, currVR.Y + label.Height / 2, currVR.Width - label.Width, currVR.Height - label.Height);
 							double r = Math.Abs(x - m_drawCenter.X);
-							var otherPoint = pos.ShrinkForRotation(shrinkRect, m_drawCenter, r);
+							var otherPoint = ElvaRo.Common.InternalExtensions.InternalExtensions.Closest(ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(shrinkRect, m_drawCenter, r), pos);
 							pos = otherPoint;
 							angle = ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg((otherPoint - m_drawCenter).Angle * -1) + this.AmplitudeLabelsAngle;
 						}
@@ -375,8 +375,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 							angle = angle % 360;
 						}
 						var fColor = this.m_majorGrid.m_colLabelColor;
-						var title = new Title(m_majorTickStyle, null, valueAsString, pos, label.Width, fColor, TickMarkAlignment.Center, TickMarkAlignment.Center, angle);
-						labelsList.Add(title);
+						var title = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_majorTickStyle, null, valueAsString, pos, font, fColor, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref label);
+						m_textList.Add(title);
 					}
 					itick++;
 					amplitudeFrom += dSweepInDegreesAE;
@@ -419,8 +419,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 
 
-			// The new geometry has not yet been pushed to the renderer state.
-			this.m_isConsistent = false;
+			// The axis draw data is up to date now.
+			m_bIsAxisDrawDataDirty = false;
 		}
 
 		/// <summary>

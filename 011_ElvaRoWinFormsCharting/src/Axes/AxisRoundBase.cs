@@ -150,6 +150,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal RectangleRD m_rectAmplitudeTitle;
 
 		internal double m_dAngleScaleNib;
+		// 016 AxisRoundBase m_rectScaleNibMin/m_rectScaleNibMax under the names AxisPolar.CreateAngularAxis sets: the two scale-nib rectangles.
+		[NonSerialized] internal RectangleRD m_scaleNibMinRect;
+		[NonSerialized] internal RectangleRD m_scaleNibMaxRect;
 		/// <remarks>Internal.</remarks>
 		internal PointFloatRD Center
 		{

@@ -42,6 +42,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         [NonSerialized]
         internal int m_iMouseFromItemCenterY;
 
+        //Label that the automatic title placement (AutoLabelLocator) moves for this title (joined from 016 BorderedFilledTitle.cs)
+        [NonSerialized]
+        internal AutoLabelItem m_autoLabelItem;
+
         //Drawing start position
         [NonSerialized]
         internal PointDouble2D m_drawStartPositionRD = new PointDouble2D(double.NaN, double.NaN);

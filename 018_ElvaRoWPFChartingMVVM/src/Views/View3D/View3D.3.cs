@@ -713,53 +713,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
         }
 
-        /// <summary>
-        /// Forces surfaces to include transparency to render mode.
-        /// </summary>
-        internal void SurfacesIncludeTransparencyToRenderMode()
-        {
-            // SurfaceMesh.
-            if (m_listSurfaceMeshSeries3D != null)
-            {
-                foreach (SurfaceMeshSeries3D surface in m_listSurfaceMeshSeries3D)
-                {
-                    // The flag is recomputed from each series' current transparency render mode,
-                    // so it is set to false as well as true. Calling this repeatedly is harmless.
-                    surface.PelletPhaseAlgorithmToBeAppliedWithTriangles =
-                        surface.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
-                }
-            }
-
-            // SurfaceGrid.
-            if (m_listSurfaceGridSeries3D != null)
-            {
-                foreach (SurfaceGridSeries3D surface in m_listSurfaceGridSeries3D)
-                {
-                    surface.PelletPhaseAlgorithmToBeAppliedWithTriangles =
-                        surface.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
-                }
-            }
-
-            // Waterfall.
-            if (m_listWaterfallSeries3D != null)
-            {
-                foreach (WaterfallSeries3D waterfall in m_listWaterfallSeries3D)
-                {
-                    waterfall.PelletPhaseAlgorithmToBeAppliedWithTriangles =
-                        waterfall.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
-                }
-            }
-
-            // PointLineSeries 3Ds.
-            if (m_listPointLineSeries3D != null)
-            {
-                foreach (PointLineSeries3D pointLine in m_listPointLineSeries3D)
-                {
-                    pointLine.PelletPhaseAlgorithmToBeAppliedWithTriangles =
-                        pointLine.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
-                }
-            }
-        }
 
         /// <summary>
         /// Updates colors.

@@ -761,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (objectAt is WallBase)
                 {
-                    (objectAt as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    (objectAt as WallBase).ScreenPositionOverTest(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is SeriesBase3D)
                 {
@@ -773,7 +773,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (objectAt is VolumeModel)
                 {
-                    (objectAt as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    (objectAt as VolumeModel).MoveModel(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (objectAt is Rectangle3D)
                 {
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (foundObject is WallBase)
                 {
-                    bIsInteractive = (foundObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    bIsInteractive = (foundObject as WallBase).ScreenPositionOverTest(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is SeriesBase3D)
                 {
@@ -1019,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 else if (foundObject is VolumeModel)
                 {
-                    bIsInteractive = (foundObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
+                    bIsInteractive = (foundObject as VolumeModel).MoveModel(eventArguments, eventType, m_pickRay, PositionOverStatus.IsOver);
                 }
                 else if (foundObject is Rectangle3D)
                 {

@@ -62,5 +62,133 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_frameBoxObject.Add(renderingEngine);
             m_chart.UploadData(false);
         }
-	}
+	
+        /// <summary>
+        /// Despite the name, this frees cached bitmaps so they can be rebuilt. Axis title and
+        /// annotation fills have their bitmap disposed and their gradient converted to a bitmap
+        /// again. Rectangle and surface fills are only disposed.
+        /// </summary>
+        internal void SetAxisTitlesToBitmaps()
+        {
+            List<Axis3DBase> listAxes = new List<Axis3DBase>();
+            listAxes.Add(m_XAxisPrimary3D);
+            listAxes.Add(m_XAxisSecondary3D);
+            listAxes.Add(m_YAxisPrimary3D);
+            listAxes.Add(m_YAxisSecondary3D);
+            listAxes.Add(m_ZAxisPrimary3D);
+            listAxes.Add(m_ZAxisSecondary3D);
+            // The secondary axes may be null, and those entries are skipped.
+            foreach (Axis3DBase axis3D in listAxes)
+            {
+                /// If using gradient fill, disable it
+                if (axis3D != null && axis3D.m_title != null && axis3D.m_title.m_fill != null)
+                {
+                    if (axis3D.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        axis3D.m_title.m_fill.m_bitmapFill.DisposeBitmap();
+                    }
+
+                    axis3D.m_title.m_fill.Dispose();
+                }
+            }
+
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotation3D annoX3D in m_listAnnotations)
+                {
+                    /// If using gradient fill, disable it
+                    if (annoX3D.m_fill != null)
+                    {
+                        if (annoX3D.m_fill.m_bitmapFill != null)
+                        {
+                            annoX3D.m_drawData.m_bitmapFill.DisposeBitmap();
+                        }
+
+                        annoX3D.m_fill.Dispose();
+                    }
+                }
+            }
+
+            if (m_listRectangles != null)
+            {
+                foreach (Rectangle3D rect3D in m_listRectangles)
+                {
+                    if (rect3D.m_rectangleFill != null)
+                    {
+                        rect3D.m_rectangleFill.DisposeTexture();
+                    }
+                }
+            }
+
+            if (m_listSurfaceGridSeries3D != null)
+            {
+                foreach (SurfaceGridSeries3D grid3D in m_listSurfaceGridSeries3D)
+                {
+                    if (grid3D.m_bitmapFill != null)
+                    {
+                        grid3D.m_bitmapFill.DisposeBitmap();
+                    }
+                }
+            }
+
+            if (m_listSurfaceMeshSeries3D != null)
+            {
+                foreach (SurfaceMeshSeries3D mesh3D in m_listSurfaceMeshSeries3D)
+                {
+                    if (mesh3D.m_bitmapFill != null)
+                    {
+                        mesh3D.m_bitmapFill.DisposeBitmap();
+                    }
+                }
+            }
+
+            // Mesh model textures are only released when the license check passes.
+            if (LicenseManager.IsValidLicense(m_chart, false))
+            {
+                if (m_listMeshModels != null)
+                {
+                    foreach (MeshModel mm in m_listMeshModels)
+                    {
+                        if (mm.m_mesh != null)
+                        {
+                            mm.m_mesh.DrawData.DisposeTextures();
+                        }
+                    }
+                }
+            }
+        }
+        internal IRenderableObject AddMultiLine3DRD(ArrangeData3D arrangeData, int argb)
+        {
+            ElvaRo.RenderingDefinitions.ColorRD fogColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(argb);
+            ElvaRo.RenderingDefinitions.PointFloat3D[] pointArray = arrangeData.PositionsArray3D;
+            SharpDX.Vector3[] vectors = new SharpDX.Vector3[8];
+            // Only as many points as the array holds are copied, and the slots past its length
+            // stay at the origin. A longer array throws, because only eight slots exist.
+            for (int i = 0; i < pointArray.Length; i++)
+            {
+                ElvaRo.RenderingDefinitions.PointFloat3D point = pointArray[i];
+                vectors[i] = new SharpDX.Vector3(point.X, point.Y, point.Z);
+            }
+
+            // Twelve edges given as pairs of endpoints. Points 0-3 form one face ring, 4-7 the
+            // opposite ring, and the last four pairs join matching corners, so corner i links to
+            // corner i+4.
+            SharpDX.Vector3[] points2 = { vectors[0], vectors[1],
+            vectors[1],vectors[2],
+            vectors[2],vectors[3],
+            vectors[3],vectors[0],
+
+            vectors[4],vectors[5],
+            vectors[5],vectors[6],
+            vectors[6],vectors[7],
+            vectors[7],vectors[4],
+
+            vectors[0],vectors[4],
+            vectors[1],vectors[5],
+            vectors[2],vectors[6],
+            vectors[3],vectors[7]};
+
+            return m_chart.m_rd.AddLine3DRD(points2, true, 1f, ElvaRo.RenderingDefinitions.EffectRD.Flat, ElvaRo.RenderingDefinitions.PatternType.Solid, 1, ElvaRo.RenderingDefinitions.AntiAliasing.Multisampling, fogColor, ElvaRo.RenderingDefinitions.TextureRD.TextureOff);
+        }
+}
 }

@@ -1239,17 +1239,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal int m_width;
         internal int m_height;
         internal int m_amountOfSlices;
-        /// <summary>
-        /// This runs only when the chart passes ChartCheck and has a render engine.
-        /// </summary>
-        internal void ProcessChartResize()
-        {
-            if (ChartTools.IsValidRef(m_chart, false) && m_chart.m_rd != null)
-            {
-                // Dispose volume, so that array is recreated on new size
-                DisposeVolume();
-            }
-        }
 
         [NonSerialized]
         private SharpDX.Ray m_mousePositionToPerform;
@@ -1488,12 +1477,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Check if ray from UserInteractiveDeviceEventArgs, passed from UserInput, intersects with model. If yes, move model to another position. 
         /// </summary>
         /// <param name="e">UserInteractiveDeviceEventArgs containing ray, cursor position, mouse/keyboard data</param>
-        internal bool MoveModel(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, SharpDX.Ray mousePositionToPerform, InputEventSource source)
+        internal bool MoveModel(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, SharpDX.Ray mousePositionToPerform, global::ElvaRo.Common.InternalEnums.PositionOverStatus source)
         {
             // The ray is kept for IsPositionOver, which the base input processing can call with
             // only screen coordinates.
             this.m_mousePositionToPerform = mousePositionToPerform;
-            return ChartPartInputEventProcessing(e, type, source, true, false, false);
+            return InteractiveDeviceStateChanged(e, type, source, true, false, false);
         }
 
         /// <summary>

@@ -119,5 +119,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             LegendLayoutRoutines.Calculate2DLegendLayoutMeasures(lanneRen, m_legendBox3DPie, legendBoxWFH3DLegendItemProcessingArgs.m_iRow_AmountOfItemsInRow, legendBoxWFH3DLegendItemProcessingArgs.m_iRow_Width, legendBoxWFH3DLegendItemProcessingArgs.m_iRow_AmountOfRows, legendBoxWFH3DLegendItemProcessingArgs.m_Col_ItemHeight, out legendBoxWFH3DLegendItemProcessingArgs.m_sizePointRectangle, out legendBoxWFH3DLegendItemProcessingArgs.m_ptTextPos, out legendBoxWFH3DLegendItemProcessingArgs.m_iRowItemHeightReal, out legendBoxWFH3DLegendItemProcessingArgs.m_iRowsAndColsAmount, legendBoxWFH3DLegendItemProcessingArgs.m_iLegendItemWidth);
             return legendBoxWFH3DLegendItemProcessingArgs;
         }
-	}
+	
+        internal void ValidatePieAnnotationBitmaps()
+        {
+            if (m_listAnnotations != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie item in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
+                {
+                    if (item.m_drawData != null && item.m_drawData.m_bitmapFill != null)
+                    {
+                        item.m_drawData.m_bitmapFill.HandleResourceItemList();
+                    }
+                }
+            }
+        }
+}
 }

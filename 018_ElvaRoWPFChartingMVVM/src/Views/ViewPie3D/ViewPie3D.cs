@@ -1364,19 +1364,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         }
 
 
-        internal void ValidatePieAnnotationBitmaps()
-        {
-            if (m_listAnnotations != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie item in (IList<ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie>)m_listAnnotations ?? new ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie[ 0 ])
-                {
-                    if (item.m_drawData != null && item.m_drawData.m_bitmapFill != null)
-                    {
-                        item.m_drawData.m_bitmapFill.HandleResourceItemList();
-                    }
-                }
-            }
-        }
 
 
         /// <summary>

@@ -170,5 +170,288 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             return retVal;
         }
-	}
+	
+        /// <summary>
+        /// Calculates the zoom rectangle from the user interactive location, following zoom mode, zoom origin and aspect ratio.
+        /// </summary>
+        /// <param name="startX">Rectangle start X coordinate</param>
+        /// <param name="startY">Rectangle start Y coordinate</param>
+        /// <param name="stopX">Rectangle stop X coordinate</param>
+        /// <param name="stopY">Rectangle stop Y coordinate</param>
+        private void getAxisMinMaxValues(int startX, int startY, int stopX, int stopY)
+        {
+            RectangleZoomMode rectangleZoomMode = RectangleZoomMode.HorizontalAndVertical;
+            ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
+            bool bRectangleZoomLimitInsideGraph = false;
+            if (m_zoomPanOptions != null)
+            {
+                rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
+                if (m_zoomPanOptions.m_aspectRatio != null)
+                {
+                    aspectRatio = m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+                }
+                bRectangleZoomLimitInsideGraph = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
+            }
+
+            int minX;
+            int minY;
+            int maxX;
+            int maxY;
+
+            // The axis lookup runs once per drag. Setting m_bMouseDownAxesFound records the
+            // mouse-down point and the chosen axes, and later calls in the same drag reuse them
+            // even if the pointer moves into another Y segment.
+            if (m_listXAxes != null && m_listYAxes != null && !analn.anary)
+            {
+                analn.anasa();
+                analn.anary = true;
+                AxisY foundYAxis = null;
+                for (int i = 0; i < m_listYAxes.Count; i++)
+                {
+                    if (m_listYAxes[i].m_bZoomingEnabled)
+                    {
+                        foundYAxis = m_listYAxes[i];
+                        // In a layered layout all Y axes share the whole graph, so the first
+                        // zooming-enabled axis is taken without a position test. Otherwise the
+                        // axis must own the segment that contains stopY, with both edges
+                        // inclusive.
+                        if (m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Layered) break;
+                        float top, height;
+                        foundYAxis.GetGraphSegmentTopAndHeight(out top, out height);
+                        if (top <= stopY && stopY <= top + height)
+                        {
+                            break;
+                        }
+                        // Cleared so that if no segment contains stopY, foundYAxis stays null and
+                        // the mode check below clears the rectangle.
+                        foundYAxis = null;
+                    }
+                }
+                AxisX xAxis = GetFirstValidXAxisFromUserInteractiveWork();
+                analn.anaru.X = startX;
+                analn.anaru.Y = startY;
+                analn.amysn = xAxis;
+                analn.anarw = foundYAxis;
+            }
+            analn.anarz();
+
+            if (rectangleZoomMode == RectangleZoomMode.AboutXYZoomOrigin && analn.amysn != null)
+            {
+                // A zero-size drag has no side, so the choice stays undetermined.
+                if (startX == stopX && startY == stopY)
+                {
+                    analn.anarx = luxvq.amwmd;
+                }
+                else
+                {
+                    AxisX xAxis1 = analn.amysn;
+                    float zeroCoord = xAxis1.mtyav(xAxis1.m_dZoomOrigin, false); // relative to the graph
+                    bool bDownIsBeforeOrigin = analn.anaru.X < zeroCoord;
+                    // m_ZoomMouseUpLocation is overwritten with stopX further down, so here it
+                    // still holds the stop point from the previous call. The rectangle is marked
+                    // right only when that point and the mouse-down point lie on opposite sides of
+                    // the X zoom origin's coordinate.
+                    bool bUpIsBeforeOrigin = analn.anarv.X < zeroCoord;
+                    analn.anarx = bDownIsBeforeOrigin != bUpIsBeforeOrigin ? luxvq.anarr : luxvq.anarq;
+                }
+            }
+            else if (rectangleZoomMode == RectangleZoomMode.Vertical)
+            {
+                if (startY < stopY)
+                {
+                    analn.anarx = luxvq.anarq;
+                }
+                else if (stopY < startY)
+                {
+                    analn.anarx = luxvq.anarr;
+                }
+                else
+                {
+                    analn.anarx = luxvq.amwmd;
+                }
+            }
+            else if (rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
+            {
+                if (startX == stopX && startY == stopY)
+                {
+                    analn.anarx = luxvq.amwmd;
+                }
+                else
+                {
+                    int zeroCoord = startY;
+                    AxisY yAxis = analn.anarw;
+                    if (yAxis != null) zeroCoord = (int)yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin);
+                    // The rectangle is marked right only for a leftward drag whose stop point lies
+                    // past the Y zoom origin's coordinate. Without a Y axis, startY is used as the
+                    // origin.
+                    analn.anarx = (stopX < startX && zeroCoord < stopY) ? luxvq.anarr : luxvq.anarq;
+                }
+            }
+            else if (startX < stopX)
+            {
+                analn.anarx = luxvq.anarq;
+            }
+            else if (stopX < startX)
+            {
+                analn.anarx = luxvq.anarr;
+            }
+            else
+            {
+                analn.anarx = luxvq.amwmd;
+            }
+            // Sorting makes start <= stop in both axes whatever the drag direction. Example: start
+            // 300 and stop 120 give 120..300.
+            ChartTools.SortPair(startX, stopX, out analn.amzjq, out analn.amzjr);
+            ChartTools.SortPair(startY, stopY, out analn.anars, out analn.anart);
+
+            minX = analn.amzjq;
+            maxX = analn.amzjr;
+            minY = analn.anars;
+            maxY = analn.anart;
+
+            analn.anarv.X = stopX;
+            analn.anarv.Y = stopY;
+
+            // Each mode needs the axes it zooms. Returning early here lets the code below use
+            // analn.amysn and analn.anarw without null checks, for example inside
+            // LimitVerticalZoomRange.
+            switch (rectangleZoomMode)
+            {
+                case RectangleZoomMode.HorizontalAndVertical:
+                case RectangleZoomMode.AboutXAxisZoomOrigin:
+                case RectangleZoomMode.AboutYAxisZoomOrigin:
+                case RectangleZoomMode.AboutXYZoomOrigin:
+                    if (analn.amysn == null || analn.anarw == null)
+                    {
+                        anarp();
+                        return;
+                    }
+                    break;
+                case RectangleZoomMode.Horizontal:
+                    if (analn.amysn == null)
+                    {
+                        anarp();
+                        return;
+                    }
+                    break;
+                case RectangleZoomMode.Vertical:
+                    if (analn.anarw == null)
+                    {
+                        anarp();
+                        return;
+                    }
+                    break;
+                default:
+                    anarp();
+                    return;
+            }
+
+            if (aspectRatio == ViewAspectRatio.Off)
+            {
+                switch (rectangleZoomMode)
+                {
+                    case RectangleZoomMode.AboutXYZoomOrigin:
+                        // Short-circuit: the Y origin is computed only when the X origin
+                        // succeeded, and failure of either clears the rectangle.
+                        if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX)
+                            || !CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
+                        {
+                            anarp();
+                            return;
+                        }
+                        break;
+                    case RectangleZoomMode.AboutXAxisZoomOrigin:
+                        if (!CalculateStartAndStopCoordinatesDependingOnZoomOrigin(stopX, bRectangleZoomLimitInsideGraph, out minX, out maxX))
+                        {
+                            anarp();
+                            return;
+                        }
+                        LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
+                        break;
+                    case RectangleZoomMode.AboutYAxisZoomOrigin:
+                        if (!CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(stopY, bRectangleZoomLimitInsideGraph, out minY, out maxY))
+                        {
+                            anarp();
+                            return;
+                        }
+                        if (bRectangleZoomLimitInsideGraph)
+                        {
+                            // When the limit flag is set, X is confined between the left margin -
+                            // 1 and the panel width - right margin - 1.
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
+                        }
+                        break;
+                    case RectangleZoomMode.Horizontal:
+                        // Horizontal zoom always spans the full graph height, so only X comes from
+                        // the drag.
+                        minY = m_iMarginTop + 1;
+                        maxY = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
+                        if (bRectangleZoomLimitInsideGraph)
+                        {
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
+                        }
+                        break;
+                    case RectangleZoomMode.Vertical:
+                        // Vertical zoom always spans the full graph width, so only Y comes from
+                        // the drag.
+                        minX = m_iMarginLeft - 1;
+                        maxX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
+                        LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
+                        break;
+                    case RectangleZoomMode.HorizontalAndVertical:
+                        if (bRectangleZoomLimitInsideGraph)
+                        {
+                            if (stopY < startY)
+                            {
+                                int diff = maxY - minY;
+                                maxY = startY;
+                                minY = maxY - diff;
+                            }
+                            ChartTools.NarrowRange(m_iMarginLeft - 1, m_chart.m_iClientSizeW - m_iMarginRight - 1, ref minX, ref maxX);
+                        }
+                        LimitVerticalZoomRange(bRectangleZoomLimitInsideGraph, ref minY, ref maxY);
+                        break;
+                    default:
+                        anarp();
+                        return;
+                }
+            }
+            else if (m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex < (m_listXAxes != null ? m_listXAxes.Count : 0) && m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex >= 0)
+            {
+                if (m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex < (m_listYAxes != null ? m_listYAxes.Count : 0) && m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex >= 0)
+                {
+                    double minYOnSecondYAxis, maxYOnSecondYAxis, minXOnSecondXAxis, maxXOnSecondXAxis;
+                    AxisX mainAxisScaleX = null;
+                    AxisY mainAxisScaleY = null;
+                    GetMinMaxValuesForAllAxes(minX, minY, maxX, maxY, out minXOnSecondXAxis, out minYOnSecondYAxis, out maxYOnSecondYAxis, out maxXOnSecondXAxis, false, out mainAxisScaleX, out mainAxisScaleY);
+
+                    // These defaults cover the inner graph area and are replaced by the main Y
+                    // axis's segment when there is one. Example: PixelHeight 400 and margins 20
+                    // and 30 give top 21 and height 348.
+                    float graphTop = m_iMarginTop + 1;
+                    float graphHeight = m_chart.m_iClientSizeH - m_iMarginBottom - m_iMarginTop - 2;
+                    if (mainAxisScaleY != null)
+                    {
+                        mainAxisScaleY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
+                    }
+
+                    // Opposite corners: the first pairs the X minimum with the Y maximum value,
+                    // and the second pairs the X maximum with the Y minimum value.
+                    PointFloat p2 = calcActualAspectRatio(maxYOnSecondYAxis, minXOnSecondXAxis, graphTop, graphHeight, mainAxisScaleX, mainAxisScaleY);
+                    PointFloat p4 = calcActualAspectRatio(maxXOnSecondXAxis, minYOnSecondYAxis, graphTop, graphHeight, mainAxisScaleX, mainAxisScaleY);
+
+                    minX = (int)p2.X;
+                    minY = (int)p2.Y;
+                    maxX = (int)p4.X;
+                    maxY = (int)p4.Y;
+                }
+            }
+
+            // The result is stored on analn, and callers read the rectangle from those fields.
+            analn.amzjq = minX;
+            analn.anars = minY;
+            analn.amzjr = maxX;
+            analn.anart = maxY;
+        }
+}
 }

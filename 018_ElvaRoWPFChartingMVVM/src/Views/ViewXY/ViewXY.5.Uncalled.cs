@@ -211,5 +211,113 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             return false;
         }
-	}
+	
+        /// <summary>
+        /// Calls MouseMove on X axes and figures out if mouse is over them.
+        /// If MouseMove of any of the axes requested redraw, returns true.
+        /// </summary>
+        private bool HandleXAxesMouseInteraction(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool interactionEnabled)
+        {
+            if (m_chart == null)
+            {
+                return false;
+            }
+            bool redraw = false;
+            bool dropAllowed = false;
+            bool dropDenied = false;
+            // Primary and secondary X axes.
+            IList<AxisX> xAxes = m_listXAxes;
+            foreach (AxisX axisX in xAxes ?? Array.Empty<AxisX>())
+            {
+                if (anabz != axisX || axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                {
+                    axisX.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, interactionEnabled, false);
+                    // Dragging series around.
+                    if (m_mousedObject.Item is SeriesBaseXY)
+                    {
+                        SeriesBaseXY series = m_mousedObject.Item as SeriesBaseXY;
+                        if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            // While a series is dragged, each processed axis counts either as a
+                            // target or as a refusal. One accepting axis is enough for the Hand
+                            // cursor, whatever the others say. The series' own amzcp is never a
+                            // target.
+                            if (axisX.m_bAllowSeriesDragDrop && axisX.anfle == AxisXYBase.jvupx.anfmp && axisX != series.m_axisX)
+                            {
+                                dropAllowed = true;
+                            }
+                            else
+                            {
+                                dropDenied = true;
+                            }
+                        }
+                    }
+                    if (axisX.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                    {
+                        // This replaces anaby.amuyx, possibly after a series was examined above.
+                        // Later iterations and the cursor choice below then see the axis.
+                        m_mousedObject.Item = axisX;
+                        redraw = true;
+                        if (axisX.m_enumMouseActionState != AxisBase.MouseOverPart.None || axisX.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            // Map needs redraw.
+                            if (m_map != null)
+                            {
+                                m_map.m_bRefreshDrawData = true;
+                            }
+                        }
+                    }
+                }
+            }
+            if (dropAllowed)
+            {
+                SetChartCursor(MouseCursors.Hand);
+                redraw = true;
+            }
+            else if (dropDenied)
+            {
+                // dropDenied only comes from a dragged series, but anaby.amuyx may have been
+                // replaced by an axis in the loop. The cursor is therefore chosen by what it holds
+                // now. Nothing here sets redraw.
+                Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
+                int x = (int)position.X;
+                int y = (int)position.Y;
+                if (m_mousedObject.Item is ConstantLine)
+                {
+                    if (m_chart.IsPositionOver(x, y))
+                    {
+                        SetChartCursor(MouseCursors.HSplit);
+                    }
+                }
+                else if (m_mousedObject.Item is Band)
+                {
+                    if (m_chart.IsPositionOver(x, y))
+                    {
+                        ((m_mousedObject.Item as Band)).SetProperCursor();
+                    }
+                }
+                else
+                {
+                    UserInteractiveObject interactiveObject = m_mousedObject.Item as UserInteractiveObject;
+                    if (interactiveObject != null && interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                    {
+                        // A dragged series shows the No cursor only when its dragging is disabled.
+                        // Any other dragged object always shows it.
+                        if (interactiveObject is SeriesBaseXY)
+                        {
+                            if ((interactiveObject as SeriesBaseXY).m_bDisableDragging)
+                            {
+                                SetChartCursor(MouseCursors.No);
+                            }
+                        }
+                        else
+                        {
+                            SetChartCursor(MouseCursors.No);
+                        }
+                    }
+                }
+            }
+            return redraw;
+        }
+}
 }

@@ -56,5 +56,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
-	}
+	
+        internal void ClearHighlights()
+        {
+            if (m_listXAxes != null)
+            {
+                foreach (AxisX axX in m_listXAxes)
+                {
+                    if (axX.m_triggering != null)
+                    {
+                        // Both highlight resources are released before the fields are set to null,
+                        // so the next highlight creates new ones.
+                        SafeRelease(axX.m_triggering.m_rectHighlightHooker);
+                        SafeRelease(axX.m_triggering.m_lineHighlightHooker);
+                        axX.m_triggering.m_rectHighlightHooker = null;
+                        axX.m_triggering.m_lineHighlightHooker = null;
+                    }
+                }
+            }
+        }
+}
 }

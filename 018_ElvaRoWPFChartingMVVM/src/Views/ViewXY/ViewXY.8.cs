@@ -369,24 +369,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return null;
         }
 
-        internal void ClearHighlights()
-        {
-            if (m_listXAxes != null)
-            {
-                foreach (AxisX axX in m_listXAxes)
-                {
-                    if (axX.m_triggering != null)
-                    {
-                        // Both highlight resources are released before the fields are set to null,
-                        // so the next highlight creates new ones.
-                        SafeRelease(axX.m_triggering.m_rectHighlightHooker);
-                        SafeRelease(axX.m_triggering.m_lineHighlightHooker);
-                        axX.m_triggering.m_rectHighlightHooker = null;
-                        axX.m_triggering.m_lineHighlightHooker = null;
-                    }
-                }
-            }
-        }
 
         public List<PersistentSeriesRenderingLayerBase> GetPersistentSeriesRenderingLayers()
         {

@@ -723,27 +723,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		/// <summary>
-		/// Each buffer list is disposed before it is replaced, so old items are not left
-		/// undisposed.
-		/// </summary>
-		internal void anapv()
-		{
-			if (m_listBandTitles is object) m_listBandTitles.DisposeAllAndClear();
-			m_listBandTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-
-			if (analq is object) analq.DisposeAllAndClear();
-			analq = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-
-			if (analp is object) analp.DisposeAllAndClear();
-			analp = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-
-			if (m_listPolygonSeriesTitles is object) m_listPolygonSeriesTitles.DisposeAllAndClear();
-			m_listPolygonSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-
-			if (m_listSeriesTitles is object) m_listSeriesTitles.DisposeAllAndClear();
-			m_listSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-		}
 
 		/// <summary>
 		/// Cancels the ongoing rectangle zooming.

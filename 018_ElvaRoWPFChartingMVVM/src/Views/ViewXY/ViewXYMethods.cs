@@ -279,44 +279,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return iFirstUnmatched;
         }
 
-        /// <summary>
-        /// Update the current <see cref="ViewXY.m_listAnnotations"/>'s <see cref="AxisY"/> instances based on 
-        /// current <see cref="ViewXY.m_listYAxes"/>.
-        /// This ensures that annotation instance's assigned Y axis index in
-        /// <see cref="AnnotationXY"/> instances corresponds the same marked axis within 
-        /// <see cref="ViewXY.m_listYAxes"/>. This functionality comes in handy when some Axis 
-        /// instances are added or removed from <see cref="ViewXY.m_listYAxes"/>. 
-        /// </summary>
-        internal void UpdateAnnotationsAxisYValues()
-        {
-            IList<AxisY> listY = this.m_listYAxes;
-            if (listY != null)
-            {
-                if (listY.Count > 0)
-                {
-                    // An annotation axis is resolved purely by its stored index, so adding or
-                    // removing Y axes moves the annotation onto whichever axis now holds that
-                    // position.
-                    foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
-                    {
-                        int iIndex = annotation.m_iAssignYAxisIndex;
-                        if (0 <= iIndex && iIndex < listY.Count)
-                            annotation.m_axisY = listY[iIndex];
-                        else
-                            annotation.m_axisY = null; // force require re-acquire
-                    }
-                }
-                // otherwise: view has been modified 
-                // to not to have _any_ axes
-                else
-
-                    foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
-                        annotation.m_axisY = null; // force require re-acquire
-            }
-            else
-                foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
-                    annotation.m_axisY = null; // force require re-acquire
-        }
 
 
         /// <summary>
@@ -548,44 +510,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             m_rectSize.Width = _iWidth;
             m_rectSize.Height = _iHeight;
-        }
-        internal void CalculateXAxesWidths(int iWidth, LightningChart.RenderDevice comp)
-        {
-            m_fTotalXAxisHeight = 0;
-            if (m_listXAxes != null && 0 < m_listXAxes.Count)
-            {
-                for (int index = 0; index < m_listXAxes.Count; index++)
-                {
-                    AxisX axis = m_listXAxes[index];
-                    if (axis.m_bVisible)
-                    {
-                        // Both values are reset before the computation. Hidden axes add nothing to
-                        // m_fAllXAxesHeight, and their previous values are left unchanged.
-                        axis.m_internalWidthCalculated = -1;
-                        axis.m_fValueLabelMaxSize = -1;
-                        axis.m_internalWidthCalculated = axis.ComputeXAxisTotalHeight(
-                            m_axisLayout, index, axis.m_dMinimum, axis.m_dMaximum,
-                            comp, iWidth, false);
-                        m_fTotalXAxisHeight += axis.m_internalWidthCalculated;
-                    }
-                }
-            }
-        }
-        internal void CalculateYAxesWidths(int iWidth, LightningChart.RenderDevice comp)
-        {
-            if (m_listYAxes != null && 0 < m_listYAxes.Count)
-            {
-                for (int index = 0; index < m_listYAxes.Count; index++)
-                {
-                    AxisY axis = m_listYAxes[index];
-                    if (axis.m_bVisible)
-                    {
-                        double dMaxPixelWidth = 0;
-                        axis.m_fAxisWidth = axis.ComputeYAxisTotalWidth(
-                            m_axisLayout, comp, out dMaxPixelWidth);
-                    }
-                }
-            }
         }
         protected override Thickness GetZoomPadding()
         {

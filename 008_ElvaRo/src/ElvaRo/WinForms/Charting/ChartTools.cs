@@ -2683,6 +2683,21 @@ namespace ElvaRo.WinForms.Charting
 
 
 
+        // Joined from 016 ChartTools.DeleteFile (016 LightningChart.4 calls it at the same SaveToFile/EMF sites).
+        internal static void DeleteFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch
+                {
+                }
+            }
+        }
+
         internal delegate bool CsvLineReader(string line);
     }
 }

@@ -943,7 +943,7 @@ namespace ElvaRo.WinForms.Charting {
 					}
 
 					//Update metrics of grid items if needed.
-					axisPolar.tytuh(false);
+					axisPolar.PosAngularTicks(false);
 
 					m_rd.EnableAntiAlias(axisPolar.m_bAntialiasing);
 

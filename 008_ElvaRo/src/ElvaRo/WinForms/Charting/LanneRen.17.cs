@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
 					// enabled.
 					if (axPolar.m_bIsAxisDrawDataDirty || axPolar.m_bAllowMouseScaling || axPolar.navaq)
 					{
-						axPolar.hfkmr();
+						axPolar.CreateAngularAxis();
 					}
 					if (axPolar.m_bDiamAxisLineVisible)
 					{
@@ -145,8 +145,8 @@ namespace ElvaRo.WinForms.Charting
 						{
 							// Scale nib for angle range
 							origin = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
-							location = new PointFloat(axPolar.navai.Left, axPolar.navai.Top);
-							size = new SizeFloat(axPolar.navai.Size.Width, axPolar.navai.Size.Height);
+							location = new ElvaRo.RenderingDefinitions.PointFloat(axPolar.m_scaleNibMinRect.Left, axPolar.m_scaleNibMinRect.Top);
+							size = new ElvaRo.RenderingDefinitions.SizeFloat(axPolar.m_scaleNibMinRect.Size.Width, axPolar.m_scaleNibMinRect.Size.Height);
 
 							// Each nib is highlighted while it is hovered, or while it is under
 							// the mouse in the Idle state.
@@ -165,7 +165,7 @@ namespace ElvaRo.WinForms.Charting
 							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 
 							// Scale nib for radial range
-							location = new PointFloat(axPolar.navaj.Left, axPolar.navaj.Top);
+							location = new ElvaRo.RenderingDefinitions.PointFloat(axPolar.m_scaleNibMaxRect.Left, axPolar.m_scaleNibMaxRect.Top);
 							if (axPolar.m_bUserInteraction &&
 								(
 								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragScaleMax ||
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 							}
 
-							size = new SizeFloat(axPolar.navaj.Size.Width, axPolar.navaj.Size.Height);
+							size = new ElvaRo.RenderingDefinitions.SizeFloat(axPolar.m_scaleNibMaxRect.Size.Width, axPolar.m_scaleNibMaxRect.Size.Height);
 							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 						}
 					}

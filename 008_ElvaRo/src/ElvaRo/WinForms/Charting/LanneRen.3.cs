@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting
                                         if ((e as ChartException).ExceptionInfo.ChartMessageInfo.MessageType == MessageType.CancelSVGRendering)
                                         {
                                             ExecPropertyChanged(this, this, 0u, "");
-                                            ChartTools.whynr(lmtdp);
+                                            ChartTools.DeleteFile(lmtdp);
 
                                             object lockRendering = m_renderingStateLock;
                                             bool lockTakenRendering = false;

@@ -853,7 +853,7 @@ namespace ElvaRo.WinForms.Charting
 			// The path in lmtdp is handed to whynr and then cleared, so it is handled only once.
 			if (!string.IsNullOrEmpty(lmtdp))
 			{
-				ChartTools.whynr(lmtdp);
+				ChartTools.DeleteFile(lmtdp);
 				lmtdp = null;
 			}
 

@@ -810,20 +810,20 @@ namespace ElvaRo.WinForms.Charting
             }
             // A live target that qodoa reports as not matching lmtct x lmtcs is passed to
             // ChartExtensions.ReleaseRendererObject before the creation check below.
-            if (layer.natpr >= 0 && !m_rd.IsTextureDisposed(layer.natpr) && !m_rd.qodoa(layer.natpr, this.lmtct, this.lmtcs))
+            if (layer.m_iPixelBufferIndexInternal >= 0 && !m_rd.IsTextureDisposed(layer.m_iPixelBufferIndexInternal) && !m_rd.qodoa(layer.m_iPixelBufferIndexInternal, this.lmtct, this.lmtcs))
             {
-                ChartExtensions.ReleaseRendererObject(this, ref layer.natpr);
+                ChartExtensions.ReleaseRendererObject(this, ref layer.m_iPixelBufferIndexInternal);
             }
-            if (layer.natpr == -1 || m_rd.IsTextureDisposed(layer.natpr))
+            if (layer.m_iPixelBufferIndexInternal == -1 || m_rd.IsTextureDisposed(layer.m_iPixelBufferIndexInternal))
             {
                 // A missing target is created at lmtct x lmtcs.
-                layer.natpr = m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
+                layer.m_iPixelBufferIndexInternal = m_rd.CreateNewRenderTarget(this.lmtct, this.lmtcs);
             }
             if (layer.natpx == -1 || m_rd.IsTextureDisposed(layer.natpx))
             {
                 layer.natpx = m_rd.GetRenderTarget();
             }
-            m_rd.SetRenderTarget(0, ref layer.natpr, false);
+            m_rd.SetRenderTarget(0, ref layer.m_iPixelBufferIndexInternal, false);
             // Stored on the layer so later drawing can tell whether lmtgo was 9 at begin time.
             layer.m_bUseBeginSceneEndScene = (m_iRenderEngine == 9);
             if (layer.m_bUseBeginSceneEndScene)

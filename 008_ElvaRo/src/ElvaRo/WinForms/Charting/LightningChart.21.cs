@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting
 
               this.lmtcu = this.lmtct;
                 this.lmtcv = this.lmtcs;
-              this.m_viewXY.natrb = this.m_viewXY.kdayu();
+              this.m_viewXY.natrb = this.m_viewXY.anabg();
               this.m_viewXY.natqy = this.m_viewXY.GetGraphSegmentInfo();
 
               this.lmtjv = true;
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
               this.lmtcs = jpre;
               this.lmtcu = this.lmtct;
               this.lmtcv = this.lmtcs;
-              this.m_viewXY.natrb = this.m_viewXY.kdayu();
+              this.m_viewXY.natrb = this.m_viewXY.anabg();
               this.m_viewXY.natqy = this.m_viewXY.GetGraphSegmentInfo();
             }
             if (this.m_viewXY.m_listXAxes != null)

@@ -71,7 +71,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (!m_viewXY.BarSeriesHasValidYAxis(barSeries))
 							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Tex.GetString(89298), false);
-						if (barSeries.YAxis == yAxis)
+						if (barSeries.yAxis == yAxis)
 						{
 							barSeries.GetGroupColored(ref isGroupColored);
 							if (!isGroupColored)
@@ -156,8 +156,8 @@ namespace ElvaRo.WinForms.Charting
 								newRects[i].Width = 0;
 							}
 						}
-						ClipAreaGraphics bmpClipShad = lmtlq.CreateClipAreaForPolygon(newRects, barSeries.m_shadow.m_color,
-							barSeries.m_shadow.m_color, LinePatternRD.Solid, 0, barSeries.m_shadow.m_color);
+						ClipAreaGraphics bmpClipShad = lmtlq.CreateClipAreaForPolygon(newRects, barSeries.m_shadow.color,
+							barSeries.m_shadow.color, LinePatternRD.Solid, 0, barSeries.m_shadow.color);
 						RectangleRD shadowClipRect = fRect;
 						// With stacked or segmented Y axes, the clip is reduced to this axis
 						// segment band, combined with fRect.
@@ -238,8 +238,8 @@ namespace ElvaRo.WinForms.Charting
 						int colorListCountXX = barSeries.m_drawHelper.m_listBarFills.Count;
 
 						ColorRD fillColor = barSeries.m_fill.m_color;
-						ColorRD fillColor2 = barSeries.m_fill.m_color2;
-						ColorRD fillColor3 = barSeries.m_fill.m_bitmapFill.m_color;
+						ColorRD fillColor2 = barSeries.m_fill.m_colorGradient;
+						ColorRD fillColor3 = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
 						double fillDir = barSeries.m_fill.m_dGradientDirection;
 						GradientFill grdFillType = barSeries.m_fill.m_enumGradientFillType;
 						// Highlight tints are written into the per-bar fills only for this draw.
@@ -253,8 +253,8 @@ namespace ElvaRo.WinForms.Charting
 								for (int indxx = 0; indxx < colorListCountXX; indxx++)
 								{
 									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(lmtby, 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2.Highlight(lmtby, 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3.Highlight(lmtby, 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2.Highlight(lmtby, 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3.Highlight(lmtby, 50);
 									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
 								}
 							}
@@ -263,8 +263,8 @@ namespace ElvaRo.WinForms.Charting
 								for (int indxx = 0; indxx < colorListCountXX; indxx++)
 								{
 									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
 									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
 								}
 							}
@@ -335,13 +335,13 @@ namespace ElvaRo.WinForms.Charting
 						if (isHighlighted)
 						{
 							barSeries.m_fill.m_color = fillColor;
-							barSeries.m_fill.m_color2 = fillColor2;
+							barSeries.m_fill.m_colorGradient = fillColor2;
 
 							for (int indxx = 0; indxx < colorListCountXX; indxx++)
 							{
 								barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor;
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_color2 = fillColor2;
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_color = fillColor3;
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2;
+								barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3;
 							}
 						}
 					}
@@ -409,15 +409,15 @@ namespace ElvaRo.WinForms.Charting
                                     // with value -3 on a non-reversed axis gives isTop false, so
                                     // the label goes to the bar's lower pixel edge, which is its
                                     // far end. Other stacking modes ignore the sign.
-                                    isTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.YAxis.m_bReversed && value >= 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.YAxis.m_bReversed && value < 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.YAxis.m_bReversed && value >= 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.YAxis.m_bReversed && value < 0);
+                                    isTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.yAxis.m_bReversed && value >= 0) ||
+                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.yAxis.m_bReversed && value < 0) ||
+                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.yAxis.m_bReversed && value >= 0) ||
+                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.yAxis.m_bReversed && value < 0);
                                 }
                                 else
                                 {
-                                    isTop = ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.YAxis.m_bReversed) ||
-                                        (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.YAxis.m_bReversed));
+                                    isTop = ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.yAxis.m_bReversed) ||
+                                        (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.yAxis.m_bReversed));
                                 }
 								// When stacking is on, labels placed at BarTop or BarBottom are
 								// deferred and drawn after all series on this axis. This keeps
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting
 									{
 										lmtlq.AddClipRect(titleRect);
 									}
-									this.DrawRectPolygon(titleRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_rectGraphArea, barSeries.m_labelStyle.m_dAngle,
+									this.DrawRectPolygon(titleRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.natrc, barSeries.m_labelStyle.m_dAngle,
 										ConversionHelpers.ToBorderStyle(barSeries.m_labelStyle.m_border.m_style), (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1,
 										barSeries.m_labelStyle.m_border.m_color2);
 								}
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
 							lmtlq.AddClipRect(matchedTitleRect);
 						}
 						ObjectUtils.SafeDispose(clipArea);
-						this.DrawRectPolygon(matchedTitleRect, new PointFloat(0.5f, 0.5f), matchedBarSeries.m_labelStyle.m_fill, !matchedBarSeries.m_labelStyle.m_bOutside, m_viewXY.m_rectGraphArea, matchedBarSeries.m_labelStyle.m_dAngle,
+						this.DrawRectPolygon(matchedTitleRect, new PointFloat(0.5f, 0.5f), matchedBarSeries.m_labelStyle.m_fill, !matchedBarSeries.m_labelStyle.m_bOutside, m_viewXY.natrc, matchedBarSeries.m_labelStyle.m_dAngle,
 						ConversionHelpers.ToBorderStyle(matchedBarSeries.m_labelStyle.m_border.m_style), (float)matchedBarSeries.m_labelStyle.m_border.m_dWidth, matchedBarSeries.m_labelStyle.m_border.m_color1,
 						matchedBarSeries.m_labelStyle.m_border.m_color2);
 						if (matchedBarSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))

@@ -1,5 +1,5 @@
 // Uncalled members of LightningChart.5.cs, moved here verbatim (kept out of the build): nothing in any part calls
-// ChartSupport_LinesForTicksY2D, CalcBarBounds, ChartSupport_RecalcCursorValue or DescriptionAsString under any name, and each runs on
+// ChartSupport_LinesForTicksY2D, CalcBarBounds, ChartSupport_RecalcCursorValue or DescriptionAsString (and the ViewWidth/HeightDecreasedMarginsInPixels properties, m_iSize_X/m_iInset…) under any name, and each runs on
 // names no part declares (YAxisRenderInfo, AxisY.m_minorTickmarks, ...).
 using System;
 using System.ComponentModel;
@@ -298,6 +298,28 @@ namespace ElvaRo.WinForms.Charting
 				+ (m_sliceRotation != null ? m_sliceRotation.m_textBox.m_strText.ToString() : String.Empty)
 				+ (m_sliceTilt != null ? m_sliceTilt.m_textBox.m_strText.ToString() : String.Empty)
 				+ (m_sliceStartingAngle != null ? m_sliceStartingAngle.m_textBox.m_strText.ToString() : String.Empty);
+		}
+    		/// <summary>
+		/// Gets width of view area with decreased margins
+		/// </summary>
+		internal float ViewWidthDecreasedMarginsInPixels
+		{
+			get
+			{
+				// Integer pixel arithmetic; it gives a negative width when the insets are larger
+				// than the control.
+				return m_iSize_X - m_iInsetLeft - m_iInsetRight;
+			}
+		}
+		/// <summary>
+		/// Gets height of view area with decreased margins
+		/// </summary>
+		internal float ViewHeightDecreasedMarginsInPixels
+		{
+			get
+			{
+				return m_iSize_Y - m_iInsetTop - m_iInsetBottom;
+			}
 		}
     }
 }

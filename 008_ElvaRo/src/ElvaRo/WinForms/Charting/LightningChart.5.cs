@@ -46,16 +46,16 @@ namespace ElvaRo.WinForms.Charting
 				foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
 				{
 					// Check that annotations have axes assigned to them
-					if (annotation.AxisX == null)
+					if (annotation.natkp == null)
 					{
 						// An annotation whose axis reference is null is bound again by its stored
 						// index before any visibility test, because the sweeping test below reads
 						// AxisX.
-						annotation.AssignXAxis(annotation.m_iAssignXAxisIndex);
+						annotation.ancwu(annotation.m_iAssignXAxisIndex);
 					}
-					if (annotation.AxisY == null)
+					if (annotation.natkq == null)
 					{
-						annotation.AssignYAxis(annotation.m_iAssignYAxisIndex);
+						annotation.ancwt(annotation.m_iAssignYAxisIndex);
 					}
 					
 					// Invisible annotations are left out of every list, whatever their axis
@@ -111,9 +111,9 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// In sweeping mode the X axis shows two segments, so visibility is tested for each
 			// segment against each region.
-			if (annotation.AxisX != null && annotation.AxisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
+			if (annotation.natkp != null && annotation.natkp.m_enumScrollMode == XAxisScrollMode.Sweeping)
 			{
-				Axes.AxisX axisX = annotation.AxisX;
+				Axes.AxisX axisX = annotation.natkp;
 				double axisWidth = axisX.m_dMaximum - axisX.m_dMinimum;
 				// The gap is a percentage of the axis span. For example, with minimum 0, maximum
 				// 100 and 10 percent, the gap is 10 axis units.
@@ -126,27 +126,27 @@ namespace ElvaRo.WinForms.Charting
 				{
 					testSeg = 2;
 				}
-				for (int i0 = 0; i0 < axisX.Parent.m_listRegions1.Count; i0++)
+				for (int i0 = 0; i0 < axisX.navbq.vumsz.Count; i0++)
 				{
-					AxisRegion region = axisX.Parent.m_listRegions1[i0];
-					if (annotation.Visible(0, testSeg, region))
+					Lcal region = axisX.navbq.vumsz[i0];
+					if (annotation.anfxm(0, testSeg, region))
 					{
 						return true;
 					}
 				}
 				// Regions of the second list are tested only when testSeg is 2; otherwise this
 				// loop does not run.
-				for (int i0 = 0; testSeg > 1 && i0 < axisX.Parent.m_listRegions2.Count; i0++)
+				for (int i0 = 0; testSeg > 1 && i0 < axisX.navbq.vumta.Count; i0++)
 				{
-					AxisRegion region = axisX.Parent.m_listRegions2[i0];
-					if (annotation.Visible(1, testSeg, region))
+					Lcal region = axisX.navbq.vumta[i0];
+					if (annotation.anfxm(1, testSeg, region))
 					{
 						return true;
 					}
 				}
 			}
 			//General handling works even with no axes: (-1, -1, null) are dummy arguments for them:
-			else if (annotation.Visible(-1, -1, null))
+			else if (annotation.anfxm(-1, -1, null))
 			{
 				return true;
 			}
@@ -174,28 +174,6 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 
-		/// <summary>
-		/// Gets width of view area with decreased margins
-		/// </summary>
-		internal float ViewWidthDecreasedMarginsInPixels
-		{
-			get
-			{
-				// Integer pixel arithmetic; it gives a negative width when the insets are larger
-				// than the control.
-				return m_iSize_X - m_iInsetLeft - m_iInsetRight;
-			}
-		}
-		/// <summary>
-		/// Gets height of view area with decreased margins
-		/// </summary>
-		internal float ViewHeightDecreasedMarginsInPixels
-		{
-			get
-			{
-				return m_iSize_Y - m_iInsetTop - m_iInsetBottom;
-			}
-		}
 		#endregion
 
 		/// <summary>

@@ -253,5 +253,12 @@ namespace ElvaRo.WinForms.Charting
 		internal Nags.LicensingNag _licensingNag;
 		internal Nags.TrialTimeAllmostOverNag _trialTimeAllmostOverNag;
 		internal Nags.SubscriptionEndedNag _subscriptionExpiredNag;
+		// RefreshAnnotations' three per-render lists (011 LightningChart.10 qbtyo's oapjb/oapjg/oapji; declared in no part):
+		// the back list, the behind-axis list, the front list.
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBack = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsBehindAxis = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsFront = new System.Collections.Generic.List<Annotations.AnnotationXY>();
+		// ThemeChanged's backing field (LightningChart.5; declared in no part).
+		internal ColorTheme _ThemeChanged;
 	}
 }

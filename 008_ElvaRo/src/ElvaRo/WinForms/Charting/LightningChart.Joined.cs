@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting
 			//Fill
 			if(fill.m_enumStyle != RectFillStyle.None)
 			{
-				this.DrawColoredFillGDI(rect, anchor.ToChartType(), (int)angle, fill, true);
+				this.DrawColoredFillGDI(rect, anchor, (int)angle, fill, true);
 			}
 				
 			//Border
@@ -759,15 +759,15 @@ namespace ElvaRo.WinForms.Charting
                     m_viewXY.m_iLastYAxisLabelWidthMax = m_viewXY.m_iLastYAxisLabelWidth;
             }
             
-            if (cursor == null || !cursor.IsVisible())
+            if (cursor == null || !cursor.isVisible())
                 return;
             // A cursor with no owner is adopted by this chart before its sub-nodes take the same
             // owner.
             if (cursor.m_Parent == null)
                 cursor.m_Parent = this;
             cursor.ChangeParentChartNode(cursor.m_Parent);
-            cursor.UpdateRenderingData(m_rd, refLocation);
-            cursor.Render(m_rd);
+            cursor.UpdateShowState(m_rd, refLocation);
+            cursor.DrawCursor(m_rd);
         }
 
         // from 016 LanneRen.3.cs (FinishDrawChartMain)
@@ -2375,22 +2375,22 @@ namespace ElvaRo.WinForms.Charting
         internal System.Windows.Forms.Timer m_timerResizeUpdate;
 
         // from 016 LightningChart.42.cs (DrawColoredFillGDI)
-		private void DrawColoredFillGDI(RectangleRD rect, PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)
+		private void DrawColoredFillGDI(RectangleRD rect, RenderingDefinitions.PointFloat anchor, double objectAngle, Fill fill, bool bRectangle)
 		{
 			RenderingDefinitions.PointFloat pointRectCenter = new RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
 			float width = rect.Width;
 			float height = rect.Height;
 
 			// Pointoffset from the rectangle's center
-			PointFloat pointFAnchorCenterOffset = anchor;
+			RenderingDefinitions.PointFloat pointFAnchorCenterOffset = anchor;
 			// Example: anchor (0.5,0.5) gives offset (0,0). Anchor (0,1) on a 100x40 rect gives
 			// (50,20), with X measured rightwards and Y upwards, which is why Y is subtracted
 			// below.
-			PointFloat pointFFillOffset = new PointFloat(( 0.50f - anchor.X)*width, (anchor.Y - 0.50f)*height);
+			RenderingDefinitions.PointFloat pointFFillOffset = new RenderingDefinitions.PointFloat(( 0.50f - anchor.X)*width, (anchor.Y - 0.50f)*height);
 			// The offset of the anchor from the centre is rotated by the object angle, so a
 			// non-centre anchor still moves the fill along the rotated axes. The casts below
 			// truncate it to whole pixels.
-			PointFloat pointFTrueFillOffset = MathRoutines.Rotate(new PointFloat(pointFFillOffset.X, pointFFillOffset.Y), -MathRoutines.DegreesAsRadians(-objectAngle));
+			RenderingDefinitions.PointFloat pointFTrueFillOffset = MathRoutines.Rotate(new RenderingDefinitions.PointFloat(pointFFillOffset.X, pointFFillOffset.Y), -MathRoutines.DegreesAsRadians(-objectAngle));
 			pointRectCenter.X += (int)pointFTrueFillOffset.X;
 			pointRectCenter.Y -= (int)pointFTrueFillOffset.Y;
 

@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else if (targetFormat == TargetImageFormat.Emf)
 					{
-						ChartTools.whynr(fileName);
+						ChartTools.DeleteFile(fileName);
 
 						Export(global::ElvaRo.Common.InternalEnums.Destination.FileEMF, fileName);	//Emf
 
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 						if (!lmtfj && !ibijm(TargetImageFormat.Svg))
 							return false;
 
-						ChartTools.whynr(fileName);
+						ChartTools.DeleteFile(fileName);
 
 						Export(global::ElvaRo.Common.InternalEnums.Destination.FileSVG, fileName);	//Svg
 
@@ -207,11 +207,11 @@ namespace ElvaRo.WinForms.Charting
 			global::gtawa.agtyd(this.Handle, metafile);
 
 			// Image.FromFile keeps the file open until the image is disposed, so the dispose has
-			// to come before the file is passed to ChartTools.whynr.
+			// to come before the file is passed to ChartTools.DeleteFile.
 			metafile.Dispose();
 			metafile = null;
 
-			ChartTools.whynr(fileName);
+			ChartTools.DeleteFile(fileName);
 
 			return true;
 		}
@@ -539,7 +539,7 @@ namespace ElvaRo.WinForms.Charting
 
 							readStream.Dispose();
 
-							ChartTools.whynr(tempFile);
+							ChartTools.DeleteFile(tempFile);
 
 							ibijl(previousUpdateType);
 							return true;

@@ -27,13 +27,13 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// cancel out.
 		if (axisY.m_bReversed ^ (band.m_dValueEnd < band.m_dValueBegin))
 		{
-			bandTop = axisY.faoza(band.m_dValueBegin, top, height);
-			bandBottom = axisY.faoza(band.m_dValueEnd, top, height);
+			bandTop = axisY.GetValueToCoordinatesConversionResult(band.m_dValueBegin, top, height);
+			bandBottom = axisY.GetValueToCoordinatesConversionResult(band.m_dValueEnd, top, height);
 		}
 		else
 		{
-			bandTop = axisY.faoza(band.m_dValueEnd, top, height);
-			bandBottom = axisY.faoza(band.m_dValueBegin, top, height);
+			bandTop = axisY.GetValueToCoordinatesConversionResult(band.m_dValueEnd, top, height);
+			bandBottom = axisY.GetValueToCoordinatesConversionResult(band.m_dValueBegin, top, height);
 		}
 		// Snapping happens before clamping, so the limits below compare snapped pixel values.
 		bandTop = MathRoutines.RoundToInt(bandTop);

@@ -2410,7 +2410,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
         /// <summary> Calculates the new range of a two-point zoom. </summary>
-        internal void UpdateTouchZoom(PointFloat startPoint1, PointFloat startPoint2, PointFloat point1, PointFloat point2)
+        internal void UpdateTouchZoom(RenderingDefinitions.PointFloat startPoint1, RenderingDefinitions.PointFloat startPoint2, RenderingDefinitions.PointFloat point1, RenderingDefinitions.PointFloat point2)
         {
             if (m_bZoomingEnabled)
             {

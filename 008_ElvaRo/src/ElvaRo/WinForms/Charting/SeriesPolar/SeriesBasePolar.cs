@@ -149,299 +149,229 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         /// Converts the points to screen coordinates and rebuilds the area, line and point
         /// graphics. It also fills m_PreCalculatedPF, which the data cursor reads.
         /// </summary>
+        // Body: 016's RebuildDrawData (SeriesBasePolar.cs, same parameter and call shape), made to 008's declared members; the
+        // first-commit body (a rewrite on members declared nowhere) is kept verbatim in SeriesBasePolar.Uncalled.cs.
         internal override void OnRangeChanged(double zoomLevel)
         {
-            // Without an axis or styles nothing can be drawn. In that case the previous graphics
-            // and m_PreCalculatedPF are left untouched.
-            if(m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
-            {
+            if (m_axisPolar == null || m_lineStyle == null || m_pointStyle == null || m_title == null)
                 return;
-            }
-
-            if(m_iPointCount < 1)
-            {
+            // With zero points the previous draw data is kept and the redraw flag is left set,
+            // because this return happens before the dispose calls.
+            if (m_iPointCount < 1)
                 return;
-            }
 
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_areaData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineData);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsData);
 
-            // Release previously generated graphics
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aSeriesSurfaceGraphics);
-            // Old native graphics are released before new ones are generated, so repeated redraws
-            // do not accumulate them.
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aLineSurfaceGraphicsTransposed);
-            SeriesGraphics.CleanUpSeriesPointGraphics(ref m_aPointGraphicsTransposed);
+            int iRealPointCount = m_iPointCount;
+            RenderingDefinitions.PointFloat[] pf;
+            double dValueToCoordDiscarded, dAmpToCoordScaler;
+            m_axisPolar.GetValueToCoordConversionValues(out dValueToCoordDiscarded, out dAmpToCoordScaler);
 
-
-            // A closed line gets one extra slot that repeats the first point. For example, 4
-            // points become 5 vertices, with vertex 4 equal to vertex 0.
-            int iPointCountLocal = m_iPointCount;
-
-
-            RenderingDefinitions.PointFloat[] tempPolarPointsF = null;
-
-
-            m_axisPolar.GetChartCalculationInfo(out double dXScreenCalcMult, out double dYScreenCalcMult);
-
-
-            // Check if the line is closed or the series is an area
-            bool isClosedLine = false;
+            bool bLineClosed = false;
             bool isArea = false;
-
-            // An area series is always treated as closed, so its surface polygon returns to the
-            // start.
-            if(this is PointLineSeriesPolar) isClosedLine = (this as PointLineSeriesPolar).m_bClosedLine;
-            else if(this is AreaSeriesPolar)
+            if (this is PointLineSeriesPolar)
+            {
+                bLineClosed = (this as PointLineSeriesPolar).m_bClosedLine;
+            }
+            else if (this is AreaSeriesPolar)
             {
                 isArea = true;
-                isClosedLine = true;
+                bLineClosed = true;
             }
+            // A closed line or an area needs one extra slot so that the first point can be
+            // repeated at the end. For example, 5 data points give 6 coordinates.
+            if (bLineClosed)
+                iRealPointCount++;
 
+            PolarColorStyle enumPlotStyle = this.ColorStyle;
+            // Paletted coloring needs at least one palette step; with no palette, or an empty one,
+            // the series falls back to the plain line style.
+            if (m_palette == null || m_palette.Steps.Count == 0)
+                enumPlotStyle = PolarColorStyle.LineStyle;
 
-            if(isClosedLine)
-            {
-                iPointCountLocal++;
-            }
+            pf = new RenderingDefinitions.PointFloat[iRealPointCount];
 
+            float[] indicesForPalettedColoring = null;
+            if (enumPlotStyle != PolarColorStyle.LineStyle)
+                indicesForPalettedColoring = new float[iRealPointCount];
 
-            PolarColorStyle colorStyle = this.ColorStyle;
-            // Paletted colouring needs at least one palette step. With none, drawing falls back to
-            // the plain line style.
-            if(m_palette == null || m_palette.Steps.Count == 0)
-            {
-                colorStyle = PolarColorStyle.LineStyle;
-            }
-
-
-            // Allocate memory according to the amount of points
-            tempPolarPointsF = new RenderingDefinitions.PointFloat[iPointCountLocal];
-            float[] colorMappingInfo = null;
-            if(colorStyle != PolarColorStyle.LineStyle)
-            {
-                colorMappingInfo = new float[iPointCountLocal];
-            }
-
-
-            // Convert polar coordinates to screen coordinates
             int i = 0;
-            float fSumX = 0;
-            float fSumY = 0;
 
-            // This array is reallocated only when the point count changes. It holds m_iPointCount
-            // entries, without the closing duplicate.
-            if(m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
-            {
+            float fX = 0;
+            float fY = 0;
+
+            // The cache is reallocated only when the point count changes, so its length always
+            // equals m_iPointCount after this point, which the cursor code relies on.
+            if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
                 m_PreCalculatedPF = new RenderingDefinitions.PointFloat[m_iPointCount];
-            }
-
-            while(i < m_iPointCount)
+            for (i = 0; i < m_iPointCount; i++)
             {
-                PolarSeriesPoint currentPoint = m_aPoints[i];
-                float x, y;
+                PolarSeriesPoint pt = m_aPoints[i];
+                float fX0, fY0;
 
-                // Center clipping when amplitude is not reversed. Amplitudes below the max
-                // amplitude offset by half the plot margin (converted to data units through the
-                // screen multiplier) are drawn at that boundary amplitude instead.
-                if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && !m_axisPolar.AmplitudeReversed && (currentPoint.Amplitude < (m_axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude)))
+                // When clipping is on and the axis is not reversed, amplitudes below the amplitude
+                // that maps to half the grid diameter are drawn at that limit amplitude instead,
+                // so the line never crosses the center. Such clipped points are not written into
+                // m_PreCalculatedPF, so that slot keeps whatever value it held before.
+                if (CenterClipping != CenterClipping.None && !m_axisPolar.AmplitudeReversed && pt.Amplitude < m_axisPolar.m_dGridDiameterMax / 2 / -dAmpToCoordScaler + m_axisPolar.m_dMaxAmplitude)
                 {
-                    // The clipped position goes only into the drawing buffer. m_PreCalculatedPF[i]
-                    // keeps its earlier value for clipped points, so the cursor does not track
-                    // them at the clipped spot.
-                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dGridDiameterMax / 2.0 / -dYScreenCalcMult + m_axisPolar.m_dMaxAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    m_axisPolar.ValueToCoord(pt.Angle, m_axisPolar.m_dGridDiameterMax / 2 / -dAmpToCoordScaler + m_axisPolar.m_dMaxAmplitude, dValueToCoordDiscarded, dAmpToCoordScaler, out fX0, out fY0, false);
                 }
-                else if(m_centerClipping != ElvaRo.WinForms.Charting.CenterClipping.Off && m_axisPolar.AmplitudeReversed && currentPoint.Amplitude > (m_axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude))
+                else if (CenterClipping != CenterClipping.None && m_axisPolar.AmplitudeReversed && pt.Amplitude > m_axisPolar.m_dGridDiameterMax / 2 / dAmpToCoordScaler + m_axisPolar.m_dMinAmplitude)
                 {
-                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, m_axisPolar.m_dGridDiameterMax / 2.0 / dYScreenCalcMult + m_axisPolar.m_dMinAmplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
+                    // Mirror of the clip above for a reversed amplitude axis.
+                    m_axisPolar.ValueToCoord(pt.Angle, m_axisPolar.m_dGridDiameterMax / 2 / dAmpToCoordScaler + m_axisPolar.m_dMinAmplitude, dValueToCoordDiscarded, dAmpToCoordScaler, out fX0, out fY0, false);
                 }
                 else
                 {
-                    m_axisPolar.GetAngleAmplitudeInScreenCoordinates(currentPoint.Angle, currentPoint.Amplitude, dXScreenCalcMult, dYScreenCalcMult, out x, out y, false);
-                    m_PreCalculatedPF[i].X = x;
-                    m_PreCalculatedPF[i].Y = y;
+                    m_axisPolar.ValueToCoord(pt.Angle, pt.Amplitude, dValueToCoordDiscarded, dAmpToCoordScaler, out fX0, out fY0, false);
+                    // Only unclipped points refresh the cached coordinates used by cursor hit
+                    // testing.
+                    m_PreCalculatedPF[i].X = fX0;
+                    m_PreCalculatedPF[i].Y = fY0;
                 }
-                // The sum uses the drawn (possibly clipped) positions and feeds the title's centre
-                // of gravity.
-                fSumX = fSumX + x;
-                fSumY = fSumY + y;
-                tempPolarPointsF[i].X = x;
-                tempPolarPointsF[i].Y = y;
 
-                // colorMappingInfo is non-null only in the paletted styles, which matches the
-                // allocation above.
-                if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByAmplitude)
-                    colorMappingInfo[i] = (float)currentPoint.Amplitude;
-                else if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByAngle)
-                    colorMappingInfo[i] = (float)currentPoint.Angle;
-                else if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.PalettedByValue)
-                    colorMappingInfo[i] = (float)currentPoint.Value;
+                // The sums place the title at the centroid of the drawn points.
+                fX += fX0; fY += fY0;
 
-                i++;
+                pf[i].X = fX0; pf[i].Y = fY0;
+
+                if (enumPlotStyle == PolarColorStyle.PalettedByAmplitude)
+                    indicesForPalettedColoring[i] = (float)pt.Amplitude;
+                else if (enumPlotStyle == PolarColorStyle.PalettedByAngle)
+                    indicesForPalettedColoring[i] = (float)pt.Angle;
+                else if (enumPlotStyle == PolarColorStyle.PalettedByValue)
+                    indicesForPalettedColoring[i] = (float)pt.Value;
             }
 
+            m_bStateFlag = true;
 
-            m_bPreCalculatedPF = true;
+            // m_iPointCount is at least 1 here, so this division cannot be by zero.
+            if (m_title.m_bVisible)
+                m_pointValueAverage = new PointFloat(fX / m_iPointCount, fY / m_iPointCount);
 
+            // After the loop i equals m_iPointCount, which is the extra slot reserved above
+            // for a closed line.
+            if (bLineClosed)
+                pf[i] = pf[0];
 
-            // Store the "center of gravity": needed by title position
-            if(m_title.m_bVisible)
+            if (isArea)
             {
-                // The divisor is m_iPointCount, not iPointCountLocal, so the closing duplicate
-                // does not skew the centre. The early return guarantees the count is at least 1.
-                m_tfScreenCenter = new PointFloat(fSumX / m_iPointCount, fSumY / m_iPointCount);
+                m_areaData = m_Chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.m_drawCenter, pf, ((AreaSeriesPolar)(this)).m_fillColorRD, m_axisPolar.m_bReversed);
             }
+            float fExtraDrawSize = 0;
+            if (IsHighlighted())
+                fExtraDrawSize = 2;
 
-
-            if(isClosedLine)
+            if (enumPlotStyle == PolarColorStyle.LineStyle)
             {
-                // After the loop, i equals m_iPointCount, which is exactly the extra slot reserved
-                // for closed lines.
-                tempPolarPointsF[i] = tempPolarPointsF[0];
-            }
+                bool bUsePerpendicularAveragingForPointNormals = true;
+                bool bReverseLineDirection = true;
 
-
-            if(isArea)
-            {
-                m_aSeriesSurfaceGraphics = m_Chart.m_rd.MakeSeriesSurface(m_axisPolar.m_fZLineCoord, tempPolarPointsF, (this as AreaSeriesPolar).m_bGround, m_axisPolar.m_bReversed);
-            }
-
-
-
-            // When the series is highlighted, the line is drawn 2 pixels wider. For example, a
-            // width of 1.5 becomes 3.5.
-            float fSelectionWidthProportion = 0.0f;
-
-            if(IsHighlighted())
-            {
-                fSelectionWidthProportion = 2.0f;
-            }
-
-
-            if(colorStyle == ElvaRo.WinForms.Charting.PolarColorStyle.LineStyle)
-            {
-                bool overridePointColorFromTheLinePointsColors = true;
-                bool overridePointShapeFromTheLinePointsShapes = true;
-
-                int[] LinePointCustomStyleShape = null;
-
-                if(IsCustomLinePointColorsAndShapingSubscribedTo())
+                int[] dataPointIdxs = null;
+                if (IsCustomLinePointColorsAndShapingSubscribedTo())
                 {
-                    // The identity mapping, where entry k is k, lets the hook report which
-                    // original vertex each output vertex came from if it inserts or reorders
-                    // points.
-                    LinePointCustomStyleShape = new int[tempPolarPointsF.Length];
-                    for(int linePointIndex = 0; linePointIndex < LinePointCustomStyleShape.Length; linePointIndex++)
+                    dataPointIdxs = new int[pf.Length];
+                    for (int idxData = 0; idxData < dataPointIdxs.Length; idxData++)
                     {
-                        LinePointCustomStyleShape[linePointIndex] = linePointIndex;
+                        dataPointIdxs[idxData] = idxData;
                     }
                 }
+                int[] aiColorArg = MakeCustomLinePointColorAndShaping(ref pf, bUsePerpendicularAveragingForPointNormals, bReverseLineDirection, ref dataPointIdxs);
 
-                int[] customStyleInfoIndexes = null;
-
-                // The hook may replace tempPolarPointsF, so everything below uses the array as
-                // returned.
-                customStyleInfoIndexes = MakeCustomLinePointColorAndShaping(ref tempPolarPointsF, overridePointColorFromTheLinePointsColors, overridePointShapeFromTheLinePointsShapes, ref LinePointCustomStyleShape);
-
-                bool unexitigentLine = true;
-                // The per-vertex styled path is used only when custom style indexes exist and the
-                // line width exceeds 1. Otherwise the simpler intensity-line call is used.
-                if(customStyleInfoIndexes != null && m_lineStyle.m_dWidth > 1.0)
-                    unexitigentLine = false;
-
-                // Draw line
-                if(m_bLineVisible)
+                bool useSimpleLineRendering = true;
+                // Per-point colors combined with a width above 1 force segment-by-segment
+                // rendering, so thin segments do not follow the thick line's joints.
+                if (aiColorArg != null && m_lineStyle.m_dWidth > 1)
                 {
-                    SeriesGraphics lineGraphics = null;
+                    useSimpleLineRendering = false;
+                }
 
-                    if(unexitigentLine)
-                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, false, false, customStyleInfoIndexes, false);
+                if (m_bLineVisible)
+                {
+                    ElvaRo.RenderingEngine.DrawData dd = null;
+                    if (useSimpleLineRendering)
+                        m_Chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref dd, pf,
+                                                      false, (float)m_lineStyle.m_dWidth + fExtraDrawSize,
+                                                      ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
+                                                      m_lineStyle.m_iPatternScale,
+                                                      (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(),
+                                                      m_lineStyle.natjn, false, false, aiColorArg);
                     else
                     {
-                        // Both arrays are converted to the renderer's cached format before this
-                        // overload is called with per-vertex styling enabled.
-                        RenderingDefinitions.PointFloat[] temTress = tempPolarPointsF.ToCachedNetFriendly();
-                        int[] netFriendlyIndexes = customStyleInfoIndexes.ToCachedNetFriendly();
-                        m_Chart.m_rd.GenerateIntensityLines(RenderingPlace.mainRenderTarget, ref lineGraphics, temTress, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, netFriendlyIndexes, false);
+                        // Separate segments with matching colors keep each segment's own width.
+                        RenderingDefinitions.PointFloat[] pathCoordPoints = Tools2D.SegmentsToLines(pf);
+                        int[] aiTmp = Tools2D.IndicesToLines(aiColorArg);
+                        m_Chart.m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref dd, pathCoordPoints,
+                                                      false, (float)m_lineStyle.m_dWidth + fExtraDrawSize,
+                                                      ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
+                                                      m_lineStyle.m_iPatternScale,
+                                                      (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(),
+                                                      m_lineStyle.natjn, true, false, aiTmp);
                     }
-
-                    m_aLineSurfaceGraphicsTransposed = lineGraphics;
+                    m_lineData = dd;
                 }
             }
-            else
+            else if (m_bLineVisible)
             {
-                // Draw line:
-                if(m_bLineVisible)
-                {
-                    // In paletted mode, colorMappingInfo holds one amplitude, angle or value per
-                    // vertex, and the renderer maps it through the line palette.
-                    m_Chart.m_rd.GenerateIntensityLines(ref m_aLineSurfaceGraphicsTransposed, tempPolarPointsF, false, (float)m_lineStyle.m_dWidth + fSelectionWidthProportion, m_lineStyle.m_enumPattern.ToLocal(), m_lineStyle.m_iPatternScale, (PrimitiveAntialiasing)m_lineStyle.m_enumAntiAliasing, m_lineStyle.Palette.ToLocal(), m_lineStyle.ColorBoost, true, false, colorMappingInfo);
-                }
+                m_Chart.m_rd.MakeLineDrawData(ref m_lineData, pf, false, (float)m_lineStyle.m_dWidth + fExtraDrawSize,
+                                       ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern), m_lineStyle.m_iPatternScale,
+                                       (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(),
+                                       m_lineStyle.natjn, true, false, indicesForPalettedColoring);
             }
 
-
-            // Draw points:
-            if(m_bPointsVisible)
+            if (m_bPointsVisible)
             {
-
-                if(m_pointStyle.Shape == Shape.Bitmap)
+                if (m_pointStyle.m_enumShape == Shape.Bitmap)
                 {
-                    // If the bitmap handle is missing or was disposed by the renderer, it is
-                    // reloaded before the point definition is built.
-                    if(m_pointStyle.m_iBitmapImageIndex < 0 || true == m_Chart.m_rd.IsD2DBitmapDisposed(m_pointStyle.m_iBitmapImageIndex))
+                    // A negative texture id or a disposed texture means the bitmap must be
+                    // uploaded again before any point shape can refer to it.
+                    if (m_pointStyle.m_iTextureResourceImage < 0 || m_Chart.m_rd.IsTextureDisposed(m_pointStyle.m_iTextureResourceImage))
                     {
-                        m_pointStyle.m_iBitmapImageIndex = m_Chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                        m_pointStyle.m_iTextureResourceImage = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
                     }
                 }
-
-
-                var info = m_pointStyle.ToLocalPointDefInfo();
-
-
-                // This is a second chance when the converted info still lacks an image index. It
-                // can also apply the image's own size.
-                if(m_pointStyle.Shape == Shape.Bitmap && info.imageIndex < 0 && m_pointStyle.m_bmpImage != null)
+                PointShapeData pointShapeData = ChartExtensions.ToShapeSettings(m_pointStyle);
+                // Point shape data need to be created only once in case we are using bitmap shape -> create it
+                if (m_pointStyle.m_enumShape == Shape.Bitmap && pointShapeData.textureID < 0 && m_pointStyle.m_bitmapImageRd != null)
                 {
-                    info.imageIndex = m_Chart.m_rd.LoadImageBitmap(m_pointStyle.m_bmpImage, m_pointStyle.m_iBitmapAlphaLevel);
+                    pointShapeData.textureID = m_Chart.m_rd.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
 
-                    if(m_pointStyle.m_bUseImageSize)
+                    if (m_pointStyle.m_bUseImageSize)
                     {
-                        info.width = m_pointStyle.m_iImageWidth;
-                        info.height = m_pointStyle.m_iImageHeight;
+                        pointShapeData.width = m_pointStyle.m_iBitmapImageWidth;
+                        pointShapeData.height = m_pointStyle.m_iBitmapImageHeight;
                     }
                 }
-
-
-                if(IsHighlighted())
+                if (IsHighlighted())
                 {
-                    ColorRD hColor;
-                    if(m_mouseHighlight == ElvaRo.WinForms.Charting.Highlight.Blink)
+                    ColorRD hlGrad;
+                    if (m_mouseHighlight == ElvaRo.WinForms.Charting.Highlight.Blink)
                     {
-                        // In blink mode, the shared chart counter advances and the shadow colour
-                        // changes on every redraw.
-                        m_Chart.m_shadowCounter++;
-                        hColor = m_Chart.m_shadow;
+                        // Counts the blink effect as active for this frame so the chart keeps
+                        // animating while the highlight lasts.
+                        m_Chart.lmtcq++;
+                        hlGrad = m_Chart.lmtby;
                     }
                     else
                     {
-                        hColor = RenderingDefinitionConverter.ToRDColorFrom24BitColor(DefaultColors.Orange);
+                        hlGrad = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
                     }
-
-                    // All three gradient stops get the same boosted highlight colour, so a
-                    // highlighted marker is drawn with a single colour.
-                    info.colorGradient1 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient2 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.colorGradient3 = m_pointStyle.m_fillColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-                    info.borderColorGradient = m_pointStyle.m_borderColor.ToColorGradientWithBoost(hColor, 50.0).Color;
-
-                    // Highlighted markers grow by 2 pixels in each direction.
-                    info.width += 2;
-                    info.height += 2;
+                    pointShapeData.color1 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).ToArgb();
+                    pointShapeData.color2 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).ToArgb();
+                    pointShapeData.color3 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).ToArgb();
+                    pointShapeData.colorBitmapTint = m_pointStyle.m_colorBitmapImageTint.CalculateGradient(hlGrad, 50).ToArgb();
+                    // Highlighted points grow by 2 pixels.
+                    pointShapeData.width += 2;
+                    pointShapeData.height += 2;
                 }
-
-                m_Chart.m_rd.GeneratePoints(ref m_aPointGraphicsTransposed, tempPolarPointsF, info, !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                m_Chart.m_rd.MakeShapeListDrawData(ref m_pointsData, pf, pointShapeData, !m_bUserInteraction, false);
             }
-
-            // This is reached only after a full rebuild. Early returns above leave the redraw flag
-            // set.
-            m_bChartNeedsRedraw = false;
+            // Reached only when every early-return check passed, so a skipped rebuild leaves the
+            // redraw flag set.
+            m_fRedrawRequested = false;
         }
 
         /// <summary>

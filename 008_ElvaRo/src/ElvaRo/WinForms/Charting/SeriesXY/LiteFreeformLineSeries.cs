@@ -748,8 +748,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_axisY.CoordToValue(y, out var value2, useDIP);
 				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
 				PointFloat mousePoint = RenderHelper.RoundToPixels(m_graphArea.m_viewXY.ValueToCoordinate(value, value2, top, height, m_axisX, m_axisY));
-				m_axisX.CoordToValueRaw(0, out var xAtStart, false);
-				m_axisX.CoordToValueRaw((int)m_dLineWidth + 2, out var xAtLineWidth, false);
+				m_axisX.CoordToValuePx(0, out var xAtStart, false);
+				m_axisX.CoordToValuePx((int)m_dLineWidth + 2, out var xAtLineWidth, false);
 				// The tolerance is the line width plus 2 pixels, converted to X value units. It is
 				// made positive so that reversed axes work too.
 				double xTolerance = xAtLineWidth - xAtStart;
@@ -757,8 +757,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					xTolerance = 0.0 - xTolerance;
 				}
-				m_axisY.CoordToValueRaw(0f, out var yAtStart);
-				m_axisY.CoordToValueRaw((float)((int)m_dLineWidth + 2), out var yAtLineWidth);
+				m_axisY.CoordToValue(0f, out var yAtStart);
+				m_axisY.CoordToValue((float)((int)m_dLineWidth + 2), out var yAtLineWidth);
 				// The same pixel tolerance is converted to Y value units.
 				double yTolerance = yAtLineWidth - yAtStart;
 				if (yTolerance < 0.0)

@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 // While attached to a valid chart, the index is read from the live axis list, so
                 // it follows axes that were reordered. Otherwise the stored index is returned.
-                if (ChartValidity.ValidViewAndChart(this.chart, false) && this.yAxis != null)
+                if (ChartExtensions.IsValid(this.chart, false) && this.yAxis != null)
                 {
                     return this.chart.m_viewXY.m_listYAxes.IndexOf(this.yAxis);
                 }
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             get
             {
-                if (ChartValidity.ValidViewAndChart(this.chart, false) && this.xAxis != null)
+                if (ChartExtensions.IsValid(this.chart, false) && this.xAxis != null)
                 {
                     return this.chart.m_viewXY.m_listXAxes.IndexOf(this.xAxis);
                 }
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 throw new ChartException(this, MessageType.InvalidOwnerViewForItem, "Bad series \"ChartOwnerAndValidXAndYAxes\"", true);
             }
 
-            return this.ownerViewBase != null && this.ownerViewBase == ownerViewBaseTarget && ChartValidity.ValidViewAndChart(this.chart, false) && this.xAxis != null && this.yAxis != null;
+            return this.ownerViewBase != null && this.ownerViewBase == ownerViewBaseTarget && ChartExtensions.IsValid(this.chart, false) && this.xAxis != null && this.yAxis != null;
         }
 
         #region Serialization
@@ -849,7 +849,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             bool internalReferenceChange = false;
 
-            if (ChartValidity.ValidViewAndChart(this.chart, false))
+            if (ChartExtensions.IsValid(this.chart, false))
             {
                 AxisY previousAxis = this.yAxis;
 
@@ -879,7 +879,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             bool internalReferenceChange = false;
 
-            if (ChartValidity.ValidViewAndChart(this.chart, false))
+            if (ChartExtensions.IsValid(this.chart, false))
             {
                 AxisX previousAxis = this.xAxis;
 
@@ -1003,8 +1003,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal void CalculateStepLine(PointDouble2D p1, PointDouble2D p2, bool ContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, Lcal scaleBreakInfo = null)
         {
-            rectLeft = xAxis.GetPixelCoordinate(p1.X, ContinuousOverScaleBreak, scaleBreakInfo);
-            rectRight = xAxis.GetPixelCoordinate(p2.X, ContinuousOverScaleBreak, scaleBreakInfo);
+            rectLeft = xAxis.ValueToCoordF(p1.X, ContinuousOverScaleBreak, scaleBreakInfo);
+            rectRight = xAxis.ValueToCoordF(p2.X, ContinuousOverScaleBreak, scaleBreakInfo);
             rectTop = yAxis.ValueToCoordPx(p1.Y);
             rectBottom = yAxis.ValueToCoordPx(p2.Y);
 
@@ -1321,7 +1321,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (xy != null)
             {
-                if (ChartValidity.ValidViewAndChart(this.chart, false))
+                if (ChartExtensions.IsValid(this.chart, false))
                 {
                     // The plot area is the render size minus the view margins. Only positions
                     // outside it are rejected; the exact data shape is not tested here.
@@ -2040,8 +2040,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Check whether both ends of line are in series rect area.
-            results.p1Inside = dataArea.IsPointInside(p1);
-            results.p2Inside = dataArea.IsPointInside(p2);
+            results.p1Inside = dataArea.Contains(p1);
+            results.p2Inside = dataArea.Contains(p2);
 
             // If either end of the line is outside the series rect area.
             if (!(results.p1Inside && results.p2Inside))
@@ -2116,13 +2116,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         minimum = clipArea.m_End;
 
                         // X-axis pixel coordinate of the end of the clip.
-                        float xf = xAxis.GetPixelCoordinateInScaleBreak(minimum, false, scaleBreakInfo);
+                        float xf = xAxis.ValueToCoordF(minimum, false, scaleBreakInfo);
 
                         RectangleRD clipRect = new RectangleRD();
                         clipRect.Y = dataArea.Y;
                         clipRect.Height = dataArea.Height;
 
-                        float begin = xAxis.GetPixelCoordinateInScaleBreak(clipArea.m_Begin, false, scaleBreakInfo);
+                        float begin = xAxis.ValueToCoordF(clipArea.m_Begin, false, scaleBreakInfo);
 
                         if (xaxis_rev)
                         {
@@ -2174,8 +2174,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                         if (clipArea.m_ClipDirection == ClipDirection.X)
                         {
-                            left = xAxis.GetPixelCoordinateInScaleBreak(clipArea.m_Begin, false, scaleBreakInfo);
-                            tmpPixelX = xAxis.GetPixelCoordinateInScaleBreak(clipArea.m_End, false, scaleBreakInfo);
+                            left = xAxis.ValueToCoordF(clipArea.m_Begin, false, scaleBreakInfo);
+                            tmpPixelX = xAxis.ValueToCoordF(clipArea.m_End, false, scaleBreakInfo);
 
                             if (xaxis_rev)
                             {
@@ -2474,8 +2474,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             p1 = results.p1;
             p2 = results.p2;
 
-            results.p1Inside = rect.IsPointInside(p1);
-            results.p2Inside = rect.IsPointInside(p2);
+            results.p1Inside = rect.Contains(p1);
+            results.p2Inside = rect.Contains(p2);
 
             if (!(results.p1Inside && results.p2Inside))
             {
@@ -2543,7 +2543,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return float.NaN;
             }
 
-            float left = xAxis.GetPixelCoordinateInScaleBreak(point1X, false, scaleBreakInfo);
+            float left = xAxis.ValueToCoordF(point1X, false, scaleBreakInfo);
 
             if (float.IsNaN(left))
             {
@@ -2553,7 +2553,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             PointFloat temp1;
             temp1.X = (int)left;
 
-            left = xAxis.GetPixelCoordinateInScaleBreak(point2X, false, scaleBreakInfo);
+            left = xAxis.ValueToCoordF(point2X, false, scaleBreakInfo);
 
             if (float.IsNaN(left))
             {
@@ -2627,8 +2627,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     if (dp1 <= newp1)
                     {
-                        xAxis.GetDataCoordinateY((int)returnPoint.X, out double tempX, false);
-                        yAxis.GetDataCoordinateY(returnPoint.Y, out double tempY);
+                        xAxis.CoordToValuePx((int)returnPoint.X, out double tempX, false);
+                        yAxis.CoordToValue(returnPoint.Y, out double tempY);
                         xy.X = tempX;
                         xy.Y = tempY;
                     }
@@ -2739,9 +2739,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // The data coordinates are refreshed only when a strictly closer hit was found.
             if (dp1 < orig_p1)
             {
-                xAxis.GetDataCoordinateY((int)returnPoint.X, out double tempX, false);
+                xAxis.CoordToValuePx((int)returnPoint.X, out double tempX, false);
                 xy.X = tempX;
-                yAxis.GetDataCoordinateY(returnPoint.Y, out double tempY);
+                yAxis.CoordToValue(returnPoint.Y, out double tempY);
                 xy.Y = tempY;
             }
 

@@ -5067,6 +5067,78 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return sizeFloat.Width;
 		}
 
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs (calculateGridColors): the chart's X grid drawing calls it; no 017/018 piece holds it.
+		/// <summary>
+		/// Gives each grid line one color per pattern segment end, so dashed patterns get many
+		/// segments. Example: a 100 px height with dash scale 1 gives 20 segments, so 40 entries
+		/// per line.
+		/// </summary>
+		internal int[] calculateGridColors(PointFloat[] points, int[] lineColors, bool[] visible, ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view, int height, int width, GridOptions gridOptions)
+		{
+			int[] result = null;
+			if (points == null || width <= 0 || height <= 0)
+			{
+				return null;
+			}
+			int pointCount = points.Length;
+			int index = 0;
+			float top = 0f;
+			float bottom = 0f;
+			top = view.m_iMarginTop;
+			bottom = height - view.m_iMarginBottom;
+			int segmentsPerPattern = 1;
+			int patternLength = 5;
+			int patternCount = 1;
+			if (gridOptions.m_enumPattern == LinePattern.Dash)
+			{
+				segmentsPerPattern = 1;
+				patternLength *= gridOptions.m_iPatternScale;
+				patternCount = (int)Math.Ceiling((double)((bottom - top) / patternLength));
+			}
+			else if (gridOptions.m_enumPattern == LinePattern.Dot)
+			{
+				segmentsPerPattern = 1;
+				patternLength = 4;
+				patternLength *= gridOptions.m_iPatternScale;
+				patternCount = (int)Math.Ceiling((double)((bottom - top) / patternLength));
+			}
+			else if (gridOptions.m_enumPattern == LinePattern.DashDot)
+			{
+				segmentsPerPattern = 2;
+				patternLength *= gridOptions.m_iPatternScale;
+				patternCount = (int)Math.Ceiling((double)((bottom - top) / patternLength));
+			}
+			else if (gridOptions.m_enumPattern == LinePattern.SmallDot)
+			{
+				segmentsPerPattern = 1;
+				patternLength = 2;
+				patternLength *= gridOptions.m_iPatternScale;
+				patternCount = (int)Math.Ceiling((double)((bottom - top) / patternLength));
+			}
+			else
+			{
+				segmentsPerPattern = 1;
+				patternCount = 1;
+			}
+			int segmentCount = patternCount * segmentsPerPattern;
+			int lineCount = pointCount / 2;
+			if (lineCount != 0 && lineCount * segmentCount * 2 > 0)
+			{
+				result = new int[lineCount * segmentCount * 2];
+				int color = 0;
+				for (int line = 0; line < lineCount && line < lineColors.Length; line++)
+				{
+					color = lineColors[line];
+					for (int j = 0; j < segmentCount * 2; j++)
+					{
+						result[index] = color;
+						index++;
+					}
+				}
+			}
+			return result;
+		}
+
 		internal struct SeriesXRange
 		{
 			internal double Minimum;

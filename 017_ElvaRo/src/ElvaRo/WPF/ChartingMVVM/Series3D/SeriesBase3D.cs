@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_userInteractiveDeviceEventType = eventType;
 
             // The mouse position is truncated to whole pixels.
-            var value = this.m_chart.mtutn;
+            var value = this.m_chart.m_d2UserInteractiveDeviceEventCoord;
             int num = (int)value.X;
             int num2 = (int)value.Y;
             m_bRefreshDraw = false;

@@ -2197,56 +2197,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         #endregion
 
         #region Regression
-        internal void CreateRegressionCoefficients()
-        {
-            double[] dTPoints;
-            double[] dTVoltage;
-            int iLen;
-            if (m_pointsType == PointsType.Points)
-            {
-                SeriesPoint[] aPts = m_points;
-                iLen = m_iPointCount;
-                dTPoints = new double[iLen];
-                dTVoltage = new double[iLen];
-                for (int i = 0; i < iLen; i++)
-                {
-                    dTPoints[i] = aPts[i].X;
-                    dTVoltage[i] = aPts[i].Y;
-                }
-            }
-            else
-            {
-                iLen = m_iPointCount;
-                dTPoints = new double[iLen];
-                dTVoltage = new double[iLen];
-                for (int i = 0; i < iLen; i++)
-                {
-                    dTPoints[i] = m_pointsWithErrors[i].X;
-                    dTVoltage[i] = m_pointsWithErrors[i].Y;
-                }
-            }
-            if (m_regressionFitting == Regression.LineFit)
-            {
-                m_oCurveFitting = new CurveFitting(dTPoints, dTVoltage, 1);
-                m_aFactors = m_oCurveFitting.m_aFactors;
-            }
-            else if (m_regressionFitting == Regression.PolynomialFit)
-            {
-                // An order of -1 (the coerced lower bound) means the order equals the number of
-                // points minus one. That is the highest order the points can fully determine.
-                int iOrder = m_iRegressionPolyOrder;
-                //
-                if (m_iRegressionPolyOrder == -1)
-                {
-                    iOrder = iLen - 1;
-                }
-                m_oCurveFitting = new CurveFitting(dTPoints, dTVoltage, iOrder);
-                m_aFactors = m_oCurveFitting.m_aFactors;
-            }
-            // Cleared only after the factors are rebuilt. Every change to points, fitting or order
-            // sets it again.
-            m_bRegressionDataMustBeCalculated = false;
-        }
         /// <summary>
         /// Returns null when fitting is off. Otherwise it returns the last computed factors, which
         /// may be null if no fit has run yet.

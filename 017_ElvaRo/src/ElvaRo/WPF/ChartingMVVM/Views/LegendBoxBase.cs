@@ -1614,7 +1614,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                         if (m_chart != null)
                         {
-                            Double2 position = m_chart.mtutn;
+                            Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
                             xpos = (int)position.X;
                             ypos = (int)position.Y;
                         }
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 // This branch reads mtqcj without a null check, so a chart must be attached
                 // whenever the state is Resize.
-                Double2 position = m_chart.mtutn;
+                Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
                 int xpos = (int)position.X;
                 int ypos = (int)position.Y;
 

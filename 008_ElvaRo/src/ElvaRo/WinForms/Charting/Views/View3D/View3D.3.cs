@@ -565,20 +565,20 @@ using SCG = System.Collections.Generic;
         float startZ = axisZ.AxisValueToCoord(startPoint.Z, this.m_dimensions.m_dDepth);
         Vector3 start = new Vector3(startX, startY, startZ);
         PointInt iniScreenPoint = this.dgndv(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
-        this.m_rayOnMovePoint = this.CreatePickRay(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
-        this.m_fDistanceMovePoint = Vector3.Distance(start, this.m_camera.relativeViewPos);
+        this.m_rayInteraction = this.CreatePickRay(new Vector2(iniScreenPoint.X, iniScreenPoint.Y));
+        this.m_fInteractionDistance = Vector3.Distance(start, this.m_camera.relativeViewPos);
         // The plane passes through the start point with its normal along the camera-to-point line,
         // so it faces the camera. This is the plane used for single-axis and all-axis moves.
         Vector3 normal = start - (this.m_camera.relativeViewPos);
-        this.m_planeOnMovePointLast = new Plane(start, normal);
+        this.m_planeInteraction = new Plane(start, normal);
         // natxs keeps the axis values of the point under the cursor, not of the start point. Later
         // moves add only the difference from natxs, so the offset between cursor and point stays
         // the same while dragging.
-        bool hit = this.m_planeOnMovePointLast.Intersects(ref this.m_rayOnMovePoint, out this.m_pointIntersectStartW);
+        bool hit = this.m_planeInteraction.Intersects(ref this.m_rayInteraction, out this.m_vec3InteractionStart);
         if (hit) {
-          this.m_movePointStart.X = axisX.CoordToAxisValue(this.m_pointIntersectStartW.X, this.m_dimensions.m_dWidth);
-          this.m_movePointStart.Y = axisY.CoordToAxisValue(this.m_pointIntersectStartW.Y, this.m_dimensions.m_dHeight);
-          this.m_movePointStart.Z = axisZ.CoordToAxisValue(this.m_pointIntersectStartW.Z, this.m_dimensions.m_dDepth);
+          this.m_ptInteractionStart.X = axisX.CoordToAxisValue(this.m_vec3InteractionStart.X, this.m_dimensions.m_dWidth);
+          this.m_ptInteractionStart.Y = axisY.CoordToAxisValue(this.m_vec3InteractionStart.Y, this.m_dimensions.m_dHeight);
+          this.m_ptInteractionStart.Z = axisZ.CoordToAxisValue(this.m_vec3InteractionStart.Z, this.m_dimensions.m_dDepth);
           this.m_movePointLast.X = startPoint.X;
           this.m_movePointLast.Y = startPoint.Y;
           this.m_movePointLast.Z = startPoint.Z;
@@ -602,15 +602,15 @@ using SCG = System.Collections.Generic;
       // With exactly two axes chosen, the ray is cut with an axis-aligned plane through the grab
       // hit point natxw, so the third axis cannot change. With one axis or all three, the
       // camera-facing plane is used.
-      Plane plane = this.m_planeOnMovePointLast;
+      Plane plane = this.m_planeInteraction;
       if (dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && !dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.m_pointIntersectStartW, new Vector3(0, 0, 1));
+        plane = new Plane(this.m_vec3InteractionStart, new Vector3(0, 0, 1));
       }
       else if (dimension.HasFlag(MovementDimension.X) && !dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.m_pointIntersectStartW, new Vector3(0, 1, 0));
+        plane = new Plane(this.m_vec3InteractionStart, new Vector3(0, 1, 0));
       }
       else if (!dimension.HasFlag(MovementDimension.X) && dimension.HasFlag(MovementDimension.Y) && dimension.HasFlag(MovementDimension.Z)) {
-        plane = new Plane(this.m_pointIntersectStartW, new Vector3(1, 0, 0));
+        plane = new Plane(this.m_vec3InteractionStart, new Vector3(1, 0, 0));
       }
       
       Vector3 newCoordinates;
@@ -623,22 +623,22 @@ using SCG = System.Collections.Generic;
           float length = Vector3.Distance(newCoordinates, this.m_camera.relativeViewPos);
           Vector3 dir = newCoordinates - (this.m_camera.relativeViewPos);
           dir.Normalize();
-          newCoordinates += dir * (this.m_fDistanceMovePoint - length);
+          newCoordinates += dir * (this.m_fInteractionDistance - length);
         }
 
         pointNew.X = startPoint.X;
         pointNew.Y = startPoint.Y;
         pointNew.Z = startPoint.Z;
         if (dimension.HasFlag(MovementDimension.X)) {
-          pointNew.X += axisX.CoordToAxisValue(newCoordinates.X, this.m_dimensions.m_dWidth) - this.m_movePointStart.X;
+          pointNew.X += axisX.CoordToAxisValue(newCoordinates.X, this.m_dimensions.m_dWidth) - this.m_ptInteractionStart.X;
         }
 
         if (dimension.HasFlag(MovementDimension.Y)) {
-          pointNew.Y += axisY.CoordToAxisValue(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.m_movePointStart.Y;
+          pointNew.Y += axisY.CoordToAxisValue(newCoordinates.Y, this.m_dimensions.m_dHeight) - this.m_ptInteractionStart.Y;
         }
 
         if (dimension.HasFlag(MovementDimension.Z)) {
-          pointNew.Z += axisZ.CoordToAxisValue(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.m_movePointStart.Z;
+          pointNew.Z += axisZ.CoordToAxisValue(newCoordinates.Z, this.m_dimensions.m_dDepth) - this.m_ptInteractionStart.Z;
         }
 
         // If a NaN or infinite value comes out, for example from a logarithmic axis given a

@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             
             // natxo holds the press point in 2D screen space. The plane intersection tests take it
             // by ref.
-            this.m_rayMouseDown = CreatePickRay(new Vector2((float)(m_pnMouseDownCoord.X), (float)(m_pnMouseDownCoord.Y)));
+            this.m_rayRayCastingStart = CreatePickRay(new Vector2((float)(m_pnMouseDownCoord.X), (float)(m_pnMouseDownCoord.Y)));
 
             var mouseOverMainChart = !(m_bUserInteractiveDeviceIsOverGraph);
             var mousePoint = m_Chart.lmtfd;
@@ -615,34 +615,34 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // natxp receives the intersection point. It is overwritten by each later plane
                 // test in the same call, so it holds the last tested plane's hit.
-                if (IntersectXYPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     // The plot box is centred on the origin, so a plane hit counts only within
                     // plus or minus half of each dimension. With a width of 200, X must lie in
                     // -100..100.
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
                 }
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomXZ || zoomAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ)
             {
-                if (IntersectXZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
                 }
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomYZ || zoomAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                if (IntersectYZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight && -halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth)
+                    if (-halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
                 }
             }
@@ -651,82 +651,82 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // For single-axis zoom, natxq records which plane the ray last hit: XZ or XY for
                 // X, XY or YZ for Y, XZ or YZ for Z. It stays None when no plane is hit. A hit
                 // outside the first plane's bounds falls back to the second plane.
-                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
+                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
-                    else if (IntersectXYPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                    else if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
-                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                        m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                         float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
-                        if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                        if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                             return true;
                     }
                 }
-                else if (IntersectXYPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                else if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
                 }
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
-                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXYPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
+                if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXY;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
-                    else if (IntersectYZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                    else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
-                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                        m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                        if (-halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                        if (-halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                             return true;
                     }
                 }
-                else if (IntersectYZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                    if (-halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
                 }
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
-                m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
+                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomXZ;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfWidth <= this.m_zoomPointIntersectStartW.X && this.m_zoomPointIntersectStartW.X <= halfWidth && -halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth)
+                    if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
-                    else if (IntersectYZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                    else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
-                        m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                        m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
-                        if (-halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                        if (-halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                             return true;
                     }
                 }
-                else if (IntersectYZPlane(ref this.m_rayMouseDown, out this.m_zoomPointIntersectStartW))
+                else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
-                    m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.ZoomYZ;
+                    m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
-                    if (-halfDepth <= this.m_zoomPointIntersectStartW.Z && this.m_zoomPointIntersectStartW.Z <= halfDepth && -halfHeight <= this.m_zoomPointIntersectStartW.Y && this.m_zoomPointIntersectStartW.Y <= halfHeight)
+                    if (-halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
                 }
             }

@@ -1047,7 +1047,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             natxl = ElvaRo.RenderingDefinitions.ZoomBoxStyle.None;
             m_v3FrontTopLeft = new Vector3();
             m_v3BackBottomRight = new Vector3();
-            m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
+            m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
             m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
 
             m_ptSeriesBoundingBoxMin = new PointDouble3D();

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.X, m_dimensions.m_dWidth);
                         double current = m_XAxisPrimary3D.CoordToAxisValue(pvMoveAffection.X, m_dimensions.m_dWidth);
                         double diff = start - current;
                         // Shifting both stored drag-start ends by the same diff keeps the range
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                        double start = m_ZAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.Z, m_dimensions.m_dDepth);
                         double current = m_ZAxisPrimary3D.CoordToAxisValue(pvMoveAffection.Z, m_dimensions.m_dDepth);
                         double diff = start - current;
                         m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_XAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.X, m_dimensions.m_dWidth);
+                        double start = m_XAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.X, m_dimensions.m_dWidth);
                         double current = m_XAxisPrimary3D.CoordToAxisValue(pvMoveAffection.X, m_dimensions.m_dWidth);
                         double diff = start - current;
                         m_XAxisPrimary3D.SetRange(m_rangePanOrZoomStartAMin + diff, m_rangePanOrZoomStartAMax + diff);
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                     {
-                        double start = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                        double start = m_YAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.Y, m_dimensions.m_dHeight);
                         double current = m_YAxisPrimary3D.CoordToAxisValue(pvMoveAffection.Y, m_dimensions.m_dHeight);
                         double diff = start - current;
                         m_YAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (m_YAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double start = m_YAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Y, m_dimensions.m_dHeight);
+                            double start = m_YAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.Y, m_dimensions.m_dHeight);
                             double current = m_YAxisPrimary3D.CoordToAxisValue(pvDiff.Y, m_dimensions.m_dHeight);
                             double diff = start - current;
                             // In this plane, A holds the Y range and B holds the Z range. In the
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         if (m_ZAxisPrimary3D.m_scaleType == ScaleType.Linear)
                         {
-                            double start = m_ZAxisPrimary3D.CoordToAxisValue(m_zoomPointIntersectStartW.Z, m_dimensions.m_dDepth);
+                            double start = m_ZAxisPrimary3D.CoordToAxisValue(m_vec3RayCastingStartForRotate.Z, m_dimensions.m_dDepth);
                             double current = m_ZAxisPrimary3D.CoordToAxisValue(pvDiff.Z, m_dimensions.m_dDepth);
                             double diff = start - current;
                             m_ZAxisPrimary3D.SetRange(m_rangePanOrZoomStartBMin + diff, m_rangePanOrZoomStartBMax + diff);
@@ -276,10 +276,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 // Corners are ordered so that natxm.X is never greater than natxn.X. Y travels
                 // with its X and is not sorted separately.
-                if (m_zoomPointIntersectStartW.X < pvTarget.X)
+                if (m_vec3RayCastingStartForRotate.X < pvTarget.X)
                 {
-                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
-                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3FrontTopLeft.X = m_vec3RayCastingStartForRotate.X;
+                    m_v3FrontTopLeft.Y = m_vec3RayCastingStartForRotate.Y;
                     m_v3BackBottomRight.X = pvTarget.X;
                     m_v3BackBottomRight.Y = pvTarget.Y;
                 }
@@ -287,8 +287,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_v3FrontTopLeft.X = pvTarget.X;
                     m_v3FrontTopLeft.Y = pvTarget.Y;
-                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
-                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3BackBottomRight.X = m_vec3RayCastingStartForRotate.X;
+                    m_v3BackBottomRight.Y = m_vec3RayCastingStartForRotate.Y;
                 }
                 
                 #endregion zoomXY 
@@ -314,10 +314,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_v3FrontTopLeft.Y = halfHeight;
                 m_v3BackBottomRight.Y = -halfHeight;
 
-                if (m_zoomPointIntersectStartW.X < pvTarget.X)
+                if (m_vec3RayCastingStartForRotate.X < pvTarget.X)
                 {
-                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
-                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3FrontTopLeft.X = m_vec3RayCastingStartForRotate.X;
+                    m_v3FrontTopLeft.Z = m_vec3RayCastingStartForRotate.Z;
                     m_v3BackBottomRight.X = pvTarget.X;
                     m_v3BackBottomRight.Z = pvTarget.Z;
                 }
@@ -325,8 +325,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_v3FrontTopLeft.X = pvTarget.X;
                     m_v3FrontTopLeft.Z = pvTarget.Z;
-                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
-                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.X = m_vec3RayCastingStartForRotate.X;
+                    m_v3BackBottomRight.Z = m_vec3RayCastingStartForRotate.Z;
                 }
                 #endregion zoomXZ
             }
@@ -351,17 +351,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Unlike the other planes, this branch puts the larger Y in natxm, so natxm.Y is
                 // never less than natxn.Y.
-                if (m_zoomPointIntersectStartW.Y < pvTarget.Y)
+                if (m_vec3RayCastingStartForRotate.Y < pvTarget.Y)
                 {
                     m_v3FrontTopLeft.Y = pvTarget.Y;
                     m_v3FrontTopLeft.Z = pvTarget.Z;
-                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
-                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.Y = m_vec3RayCastingStartForRotate.Y;
+                    m_v3BackBottomRight.Z = m_vec3RayCastingStartForRotate.Z;
                 }
                 else
                 {
-                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
-                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3FrontTopLeft.Y = m_vec3RayCastingStartForRotate.Y;
+                    m_v3FrontTopLeft.Z = m_vec3RayCastingStartForRotate.Z;
                     m_v3BackBottomRight.Y = pvTarget.Y;
                     m_v3BackBottomRight.Z = pvTarget.Z;
                 }
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 SharpDX.Vector3 pvTarget;
                 // A single-axis zoom needs the plane chosen for the drag in natxq. With any other
                 // value, nothing is hit-tested or drawn, and natxl stays None.
-                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                     #region ZoomX XZ
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         return;
                     #endregion ZoomX XZ
                 }
-                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                else if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XY;
                     #region ZoomX XY
@@ -400,15 +400,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 // Only X comes from the hit point. The other two axes are set to the full box, so
                 // the area is a slab across the graph.
-                if (m_zoomPointIntersectStartW.X < pvTarget.X)
+                if (m_vec3RayCastingStartForRotate.X < pvTarget.X)
                 {
-                    m_v3FrontTopLeft.X = m_zoomPointIntersectStartW.X;
+                    m_v3FrontTopLeft.X = m_vec3RayCastingStartForRotate.X;
                     m_v3BackBottomRight.X = pvTarget.X;
                 }
                 else
                 {
                     m_v3FrontTopLeft.X = pvTarget.X;
-                    m_v3BackBottomRight.X = m_zoomPointIntersectStartW.X;
+                    m_v3BackBottomRight.X = m_vec3RayCastingStartForRotate.X;
                 }
                 m_v3FrontTopLeft.Y = halfHeight;
                 m_v3FrontTopLeft.Z = -pos;
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
                 SharpDX.Vector3 pvTarget;
-                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXY)
+                if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXY)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XY;
                     #region ZoomY XY
@@ -427,7 +427,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     
                     #endregion ZoomY XY
                 }
-                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                else if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                     #region ZoomY YZ
@@ -448,15 +448,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 // Only Y comes from the hit point, and natxm.Y holds the lower value. X and Z span
                 // the full box.
-                if (m_zoomPointIntersectStartW.Y < pvTarget.Y)
+                if (m_vec3RayCastingStartForRotate.Y < pvTarget.Y)
                 {
-                    m_v3FrontTopLeft.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3FrontTopLeft.Y = m_vec3RayCastingStartForRotate.Y;
                     m_v3BackBottomRight.Y = pvTarget.Y;
                 }
                 else
                 {
                     m_v3FrontTopLeft.Y = pvTarget.Y;
-                    m_v3BackBottomRight.Y = m_zoomPointIntersectStartW.Y;
+                    m_v3BackBottomRight.Y = m_vec3RayCastingStartForRotate.Y;
                 }
                 m_v3FrontTopLeft.X = -halfWidth;
                 m_v3FrontTopLeft.Z = -pos;
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (m_userInteractiveDeviceAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
                 SharpDX.Vector3 pvTarget;
-                if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomXZ)
+                if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomXZ)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.XZ;
                     #region ZoomZ XZ
@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     #endregion ZoomZ XZ
                 }
-                else if (m_zoomPlaneForSingleAxis == UserInteractiveDeviceButtonAction3D.ZoomYZ)
+                else if (m_activeButtonAction == UserInteractiveDeviceButtonAction3D.ZoomYZ)
                 {
                     zoomDir = ElvaRo.RenderingDefinitions.Plane3D.YZ;
                     #region ZoomZ YZ
@@ -496,15 +496,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 // Only Z comes from the hit point, and natxm.Z holds the nearer-to-back value. X
                 // and Y span the full box.
-                if (m_zoomPointIntersectStartW.Z < pvTarget.Z)
+                if (m_vec3RayCastingStartForRotate.Z < pvTarget.Z)
                 {
-                    m_v3FrontTopLeft.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3FrontTopLeft.Z = m_vec3RayCastingStartForRotate.Z;
                     m_v3BackBottomRight.Z = pvTarget.Z;
                 }
                 else
                 {
                     m_v3FrontTopLeft.Z = pvTarget.Z;
-                    m_v3BackBottomRight.Z = m_zoomPointIntersectStartW.Z;
+                    m_v3BackBottomRight.Z = m_vec3RayCastingStartForRotate.Z;
                 }
                 m_v3FrontTopLeft.X = -halfWidth;
                 m_v3FrontTopLeft.Y = -halfHeight;
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // instead, so the plane picked always faces the same way as the reversed direction.
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0,0, (float)(-m_dimensions.m_dDepth/2)), new SharpDX.Vector3( 0, 0, -1));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayMouseDown.Direction, intersectionPlane.Normal);
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, 0, (float)(m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(0, 0, 1));
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // normal +Y).
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, 1, 0));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayMouseDown.Direction, intersectionPlane.Normal);
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(-m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, -1, 0));
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // has no effect on a plane whose normal lies along X.
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(-m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(-1, 0, 0));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayMouseDown.Direction, intersectionPlane.Normal);
+            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(1, 0, 0));

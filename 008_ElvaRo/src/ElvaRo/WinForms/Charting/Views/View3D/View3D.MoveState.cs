@@ -1,5 +1,5 @@
 // View3D's zoom and point-move state: 008's View3D pieces read these fields under scrambled names
-// (natxo..natxw) and no piece declares them; declared under 016's names (016 View3D.cs, same order),
+// (natxr; the others are View3D.cs's m_rayRayCastingStart … m_vec3InteractionStart) and no piece declares it; declared under 016's name,
 // the plane tests joined from 015 (Views/View3D/View3D.5.cs).
 using System;
 using SharpDX;
@@ -9,44 +9,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     public partial class View3D
     {
-        /// <summary>
-        /// Ray through the point where the zoom started.
-        /// </summary>
-        [NonSerialized]
-        internal Ray m_rayMouseDown;
-        /// <summary>
-        /// Where m_rayMouseDown meets the plane the zoom uses.
-        /// </summary>
-        [NonSerialized]
-        internal Vector3 m_zoomPointIntersectStartW;
-        /// <summary>
-        /// The plane the last single-axis zoom hit (ZoomXY or ZoomXZ).
-        /// </summary>
-        [NonSerialized]
-        internal UserInteractiveDeviceButtonAction3D m_zoomPlaneForSingleAxis;
-
+        // The zoom and point-move fields (016 m_rayMouseDown … m_pointIntersectStartW) are View3D.cs's first-commit
+        // m_rayRayCastingStart … m_vec3InteractionStart (same order and types); only m_movePointLast has no 008 declaration.
         [NonSerialized]
         internal PointDouble3D m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);
-        [NonSerialized]
-        internal PointDouble3D m_movePointStart;
-        [NonSerialized]
-        internal Plane m_planeOnMovePointLast;
-        [NonSerialized]
-        internal Ray m_rayOnMovePoint;
-        [NonSerialized]
-        internal float m_fDistanceMovePoint;
-        [NonSerialized]
-        internal Vector3 m_pointIntersectStartW;
 
         /// <summary>
         /// Intersects the ray with whichever XY face of the box the view looks at. The face at z =
-        /// -depth/2 is tried first; when the angle between the reversed m_rayMouseDown direction
+        /// -depth/2 is tried first; when the angle between the reversed m_rayRayCastingStart direction
         /// and its normal exceeds 90 degrees, the face at +depth/2 is used instead.
         /// </summary>
         bool IntersectXYPlane(ref Ray ray, out Vector3 intersection)
         {
             Plane zp = new Plane(new Vector3(0, 0, (float)(-m_dimensions.m_dDepth / 2.0)), new Vector3(0, 0, -1));
-            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayMouseDown.Direction, zp.Normal);
+            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, zp.Normal);
 
             if ((90.0 * Math.PI / 180.0) < pfResult)
                 zp = new Plane(new Vector3(0, 0, (float)(m_dimensions.m_dDepth / 2.0)), new Vector3(0, 0, 1));
@@ -60,7 +36,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         bool IntersectXZPlane(ref Ray ray, out Vector3 intersection)
         {
             Plane zp = new Plane(new Vector3(0, (float)(m_dimensions.m_dHeight / 2.0), 0), new Vector3(0, 1, 0));
-            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayMouseDown.Direction, zp.Normal);
+            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, zp.Normal);
 
             if ((90.0 * Math.PI / 180.0) < pfResult)
                 zp = new Plane(new Vector3(0, (float)(-m_dimensions.m_dHeight / 2.0), 0), new Vector3(0, -1, 0));
@@ -74,7 +50,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         bool IntersectYZPlane(ref Ray ray, out Vector3 intersection)
         {
             Plane zp = new Plane(new Vector3((float)(-m_dimensions.m_dWidth / 2.0), 0, (float)(-m_dimensions.m_dDepth / 2.0)), new Vector3(-1, 0, 0));
-            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayMouseDown.Direction, zp.Normal);
+            double pfResult = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, zp.Normal);
 
             if ((90.0 * Math.PI / 180.0) < pfResult)
                 zp = new Plane(new Vector3((float)(m_dimensions.m_dWidth / 2.0), 0, (float)(-m_dimensions.m_dDepth / 2.0)), new Vector3(1, 0, 0));

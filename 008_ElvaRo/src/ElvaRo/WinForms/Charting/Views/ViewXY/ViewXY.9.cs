@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 foreach (AxisX o in list_tAxisX)
                 {
-                    o.ZoomMultiTouch(this.natqb, this.natqc, firstTouch, secondTouch);
+                    o.AdjustValuesByZoomingRectangle(this.natqb.PointRDToPoint(), this.natqc.PointRDToPoint(), firstTouch, secondTouch);
                 }
             }
             else if (dir == MultiTouchZoomDirection.YAxis)
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     foreach (AxisY o in list_tAxisY)
                     {
-                        o.ZoomMultiTouch(this.natqd, this.natqe, firstTouch, secondTouch);
+                        o.UpdateTouchZoom(this.natqd, this.natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                     }
                 }
             }
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                     foreach (AxisX o in list_tAxisX)
                     {
-                        o.ZoomMultiTouch(this.natqb, this.natqc, firstTouch, secondTouch);
+                        o.AdjustValuesByZoomingRectangle(this.natqb.PointRDToPoint(), this.natqc.PointRDToPoint(), firstTouch, secondTouch);
                     }
 
                     if (!this.natqi)
@@ -160,12 +160,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 o.GetGraphSegmentTopAndHeight(out axisY1, out axisY2);
                                 if ((axisY1 <= yMean) && (yMean <= (axisY1 + axisY2)))
                                 {
-                                    o.ZoomMultiTouch(this.natqd, this.natqe, firstTouch, secondTouch);
+                                    o.UpdateTouchZoom(this.natqd, this.natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                                 }
                                 else
                                 {
-                                    o.RenderingMin = o.m_dMinimum;
-                                    o.RenderingMax = o.m_dMaximum;
+                                    o.m_dBeforeZoomMin = o.m_dMinimum;
+                                    o.m_dBeforeZoomMax = o.m_dMaximum;
                                 }
                             }
                         }
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         foreach (AxisX o in list_tAxisX)
                         {
-                            o.ZoomMultiTouch(natqb, natqc, firstTouch, secondTouch);
+                            o.AdjustValuesByZoomingRectangle(natqb.PointRDToPoint(), natqc.PointRDToPoint(), firstTouch, secondTouch);
                         }
                     }
 
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         foreach (AxisY o in list_tAxisY)
                         {
-                            o.ZoomMultiTouch(natqd, natqe, firstTouch, secondTouch);
+                            o.UpdateTouchZoom(natqd, natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                         }
                     }
                 }
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                     foreach (AxisX o in list_tAxisX)
                     {
-                        o.ZoomMultiTouch(this.natqb, this.natqc, firstTouch, secondTouch);
+                        o.AdjustValuesByZoomingRectangle(this.natqb.PointRDToPoint(), this.natqc.PointRDToPoint(), firstTouch, secondTouch);
                     }
                 }
                 else if (Math.Abs(angle - 90) < rail || Math.Abs(angle - 270) < rail)
@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             foreach (AxisY o in list_tAxisY)
                             {
-                                o.ZoomMultiTouch(this.natqd, this.natqe, firstTouch, secondTouch);
+                                o.UpdateTouchZoom(this.natqd, this.natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                             }
                         }
                     }
@@ -265,12 +265,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     o.GetGraphSegmentTopAndHeight(out axisY1, out axisY2);
                                     if ((axisY1 <= meanAxisY) && (meanAxisY <= (axisY1 + axisY2)))
                                     {
-                                        o.ZoomMultiTouch(this.natqd, this.natqe, firstTouch, secondTouch);
+                                        o.UpdateTouchZoom(this.natqd, this.natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                                     }
                                     else
                                     {
-                                        o.RenderingMin = o.m_dMinimum;
-                                        o.RenderingMax = o.m_dMaximum;
+                                        o.m_dBeforeZoomMin = o.m_dMinimum;
+                                        o.m_dBeforeZoomMax = o.m_dMaximum;
                                     }
                                 }
                             }
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                     foreach (AxisX o in list_tAxisX)
                     {
-                        o.ZoomMultiTouch(natqb, natqc, firstTouch, secondTouch);
+                        o.AdjustValuesByZoomingRectangle(natqb.PointRDToPoint(), natqc.PointRDToPoint(), firstTouch, secondTouch);
                     }
                     if (!this.natqi)
                     {
@@ -306,12 +306,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 o.GetGraphSegmentTopAndHeight(out axisY1, out axisY2);
                                 if ((axisY1 <= meanAxisY) && (meanAxisY <= (axisY1 + axisY2)))
                                 {
-                                    o.ZoomMultiTouch(natqd, natqe, firstTouch, secondTouch);
+                                    o.UpdateTouchZoom(natqd, natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                                 }
                                 else
                                 {
-                                    o.RenderingMin = o.m_dMinimum;
-                                    o.RenderingMax = o.m_dMaximum;
+                                    o.m_dBeforeZoomMin = o.m_dMinimum;
+                                    o.m_dBeforeZoomMax = o.m_dMaximum;
                                 }
                             }
                         }
@@ -331,14 +331,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         foreach (AxisX o in list_tAxisX)
                         {
-                            o.ZoomMultiTouch(natqb, natqc, firstTouch, secondTouch);
+                            o.AdjustValuesByZoomingRectangle(natqb.PointRDToPoint(), natqc.PointRDToPoint(), firstTouch, secondTouch);
                         }
                     }
                     if (list_tAxisY != null)
                     {
                         foreach (AxisY o in list_tAxisY)
                         {
-                            o.ZoomMultiTouch(natqd, natqe, firstTouch, secondTouch);
+                            o.UpdateTouchZoom(natqd, natqe, firstTouch.PointToPointRD(), secondTouch.PointToPointRD());
                         }
                     }
                 }
@@ -374,8 +374,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (o.m_bZoomingEnabled)
                     {
-                        o.RenderingMin = o.m_dMinimum;
-                        o.RenderingMax = o.m_dMaximum;
+                        o.m_dBeforeZoomMin = o.m_dMinimum;
+                        o.m_dBeforeZoomMax = o.m_dMaximum;
                     }
                 }
             }
@@ -385,8 +385,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (o.m_bZoomingEnabled)
                     {
-                        o.RenderingMin = o.m_dMinimum;
-                        o.RenderingMax = o.m_dMaximum;
+                        o.m_dBeforeZoomMin = o.m_dMinimum;
+                        o.m_dBeforeZoomMax = o.m_dMaximum;
                     }
                 }
             }
@@ -439,12 +439,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             this.natqh = true;
 
-            this.natqb = firstTouch;
-            this.natqc = secondTouch;
+            this.natqb = firstTouch.PointToPointRD();
+            this.natqc = secondTouch.PointToPointRD();
 
             foreach (AxisX o in listXAxes)
             {
-                o.StorePreStretch(firstTouch, secondTouch);
+                o.SetPanningDataValues(firstTouch, secondTouch);
             }
         }
 
@@ -456,14 +456,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             this.natqi = true;
 
-            this.natqd = firstTouch;
-            this.natqe = secondTouch;
+            this.natqd = firstTouch.PointToPointRD();
+            this.natqe = secondTouch.PointToPointRD();
 
             if (listYAxes != null)
             {
                 foreach (AxisY o in listYAxes)
                 {
-                    o.StorePreStretch(firstTouch, secondTouch);
+                    o.BeginTouchZoom(firstTouch, secondTouch);
                 }
             }
         }
@@ -510,12 +510,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 AxisX localX = listXAxes[i];
                 if (localX.m_bZoomingEnabled)
                 {
-                    if (localX.RenderingMin != localX.m_dMinimum || localX.RenderingMax != localX.m_dMaximum)
+                    if (localX.m_dBeforeZoomMin != localX.m_dMinimum || localX.m_dBeforeZoomMax != localX.m_dMaximum)
                     {
                         RangeChangeInfo info = new RangeChangeInfo();
                         info.Axis = localX;
-                        info.NewMin = localX.RenderingMin;
-                        info.NewMax = localX.RenderingMax;
+                        info.NewMin = localX.m_dBeforeZoomMin;
+                        info.NewMax = localX.m_dBeforeZoomMax;
                         info.OldMin = localX.m_dMinimum;
                         info.OldMax = localX.m_dMaximum;
                         listXRanges.Add(info);
@@ -528,12 +528,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 AxisY localY = listYAxes[i];
                 if (localY.m_bZoomingEnabled)
                 {
-                    if (localY.RenderingMin != localY.m_dMinimum || localY.RenderingMax != localY.m_dMaximum)
+                    if (localY.m_dBeforeZoomMin != localY.m_dMinimum || localY.m_dBeforeZoomMax != localY.m_dMaximum)
                     {
                         RangeChangeInfo info = new RangeChangeInfo();
                         info.Axis = localY;
-                        info.NewMin = localY.RenderingMin;
-                        info.NewMax = localY.RenderingMax;
+                        info.NewMin = localY.m_dBeforeZoomMin;
+                        info.NewMax = localY.m_dBeforeZoomMax;
                         info.OldMin = localY.m_dMinimum;
                         info.OldMax = localY.m_dMaximum;
                         listYRanges.Add(info);
@@ -654,8 +654,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 
             // Drawable size inside the margins, less 2 pixels.
-            double graphWidth = (double)m_Chart.MaxX - m_iMarginLeft - m_iMarginRight - 2;
-            double graphHeight = (double)m_Chart.MaxY - m_iMarginTop - m_iMarginBottom - 2;
+            double graphWidth = (double)m_Chart.lmtct - m_iMarginLeft - m_iMarginRight - 2;
+            double graphHeight = (double)m_Chart.lmtcs - m_iMarginTop - m_iMarginBottom - 2;
 
             double graphAspect = graphWidth / graphHeight;
             double newWidth = (double)width - xMin;
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Calculate width based on XAxis origin position modifying zoom behaviour.
                 if (mode != RectangleZoomMode.AboutYAxisZoomOrigin)
                 {
-                    float x0XAxis = axisX.getGraphIntPixelX(axisX.m_dZoomOrigin, false, null);
+                    float x0XAxis = axisX.ValueToCoordF(axisX.m_dZoomOrigin, false, null);
 
                     if (x0XAxis < m_zoomingInfo.EndPoint.X)
                     {
@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Calculate height based on YAxis origin position modifying zoom behaviour.
                 if (mode != RectangleZoomMode.AboutXAxisZoomOrigin)
                 {
-                    float y0YAxis = axisY.getGraphIntPixelY(axisY.m_dZoomOrigin);
+                    float y0YAxis = axisY.ValueToCoordNonDPI(axisY.m_dZoomOrigin);
                     if (y0YAxis < m_zoomingInfo.EndPoint.Y)
                     {
                         height = (int)m_zoomingInfo.EndPoint.Y;
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     break;
 
                 case RectangleZoomMode.AboutXAxisZoomOrigin:
-                    xMin = (int)(axisX.getGraphIntPixelX(axisX.m_dZoomOrigin, false, null) - newWidth / 2);
+                    xMin = (int)(axisX.ValueToCoordF(axisX.m_dZoomOrigin, false, null) - newWidth / 2);
                     width = xMin + (int)newWidth;
                     if (m_zoomingInfo.EndPoint.Y < m_zoomingInfo.StartPoint.Y)
                     {
@@ -776,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     break;
 
                 case RectangleZoomMode.AboutYAxisZoomOrigin:
-                    yMin = (int)(axisY.getGraphIntPixelY(axisY.m_dZoomOrigin) - newHeight / 2);
+                    yMin = (int)(axisY.ValueToCoordNonDPI(axisY.m_dZoomOrigin) - newHeight / 2);
                     height = yMin + (int)newHeight;
                     if (m_zoomingInfo.EndPoint.X < m_zoomingInfo.StartPoint.X)
                     {
@@ -791,9 +791,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     break;
 
                 case RectangleZoomMode.AboutXYZoomOrigin:
-                    xMin = (int)(axisX.getGraphIntPixelX(axisX.m_dZoomOrigin, false, null) - newWidth / 2);
+                    xMin = (int)(axisX.ValueToCoordF(axisX.m_dZoomOrigin, false, null) - newWidth / 2);
                     width = xMin + (int)newWidth;
-                    yMin = (int)(axisY.getGraphIntPixelY(axisY.m_dZoomOrigin) - newHeight / 2);
+                    yMin = (int)(axisY.ValueToCoordNonDPI(axisY.m_dZoomOrigin) - newHeight / 2);
                     height = yMin + (int)newHeight;
                     break;
             }
@@ -812,23 +812,23 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     yMin = m_iMarginTop + 1;
                     height = yMin + (int)newHeight;
                 }
-                if ((m_Chart.MaxX - m_iMarginRight - 1) < width)
+                if ((m_Chart.lmtct - m_iMarginRight - 1) < width)
                 {
-                    width = m_Chart.MaxX - m_iMarginRight - 1;
+                    width = m_Chart.lmtct - m_iMarginRight - 1;
                     xMin = width - (int)newWidth;
                 }
-                if ((m_Chart.MaxY - m_iMarginBottom - 1) < height)
+                if ((m_Chart.lmtcs - m_iMarginBottom - 1) < height)
                 {
-                    height = m_Chart.MaxY - m_iMarginBottom - 1;
+                    height = m_Chart.lmtcs - m_iMarginBottom - 1;
                     yMin = height - (int)newHeight;
                 }
             }
 
             // Calculate the exact coordinates for zooming.
-            axisX.convertGraphIntPixelXToAxisValue(xMin, out xMinReal, false);
-            axisY.convertGraphIntPixelYToAxisValue(yMin, out yMinReal);
-            axisX.convertGraphIntPixelXToAxisValue(width, out xMaxReal, false);
-            axisY.convertGraphIntPixelYToAxisValue(height, out yMaxReal);
+            axisX.CoordToValuePx(xMin, out xMinReal, false);
+            axisY.CoordToValue(yMin, out yMinReal);
+            axisX.CoordToValuePx(width, out xMaxReal, false);
+            axisY.CoordToValue(height, out yMaxReal);
         }
 
         /// <summary>

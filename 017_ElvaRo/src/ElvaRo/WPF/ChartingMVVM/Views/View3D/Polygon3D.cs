@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             m_userInteractiveDeviceEventArgs = args;
             m_userInteractiveDeviceEventType = eventType;
-            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.mtutn;
+            ElvaRo.RenderingDefinitions.Double2 mousePosition = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int mouseX = (int)mousePosition.X;
             int mouseY = (int)mousePosition.Y;
             m_bRefreshDraw = false;

@@ -809,70 +809,88 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return (RenderingEngine.UsesMouseInteractivity(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.GetRayHit(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
 		}
 
-		internal virtual bool UserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType deviceEvent, Ray RAY, UserInteractionCheck status)
-		{
-			// With interaction off, the state drops to Idle and no change is reported.
-			if (!m_bUserInteraction)
-			{
-				m_userInteractionState = InteractionState.Idle;
-				return false;
-			}
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/Rectangle3D.cs InteractiveObjectStateChanged (the views call it
+        // under this name; the first-commit UserInteraction, a rewrite on members declared nowhere, is in Rectangle3D.Uncalled.cs).
+        // Fitted: m_userInteractiveDeviceEventArgs, m_bMouseIsOver (UserInteractiveObject's), UserInteractionRAY (016's ray IsPositionOver).
+        /// <summary>
+        /// Returns true only when the interaction state changed. With interaction off, the state is
+        /// forced to Idle and false is returned.
+        /// </summary>
+        internal virtual bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus mouseOverStatus)
+        {
+            if (!m_bUserInteraction)
+            {
+                m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                return false;
+            }
+            if (m_owner == null || m_chart == null)
+            {
+                return false;
+            }
+            if (m_chart.m_rd == null)
+            {
+                return false;
+            }
 
-			if (m_owner == null || m_chart == null || m_chart.m_rd == null)
-				return false;
 
-			m_deviceEventArgs = e;
-			m_userInteractiveDeviceEventType = deviceEvent;
-			Double2 mousePos = m_chart.mousePosition;
-			int positionX = (int)mousePos.X;
-			int positionY = (int)mousePos.Y;
+            // Stored so the over and not-over handlers can read the triggering event.
+            m_userInteractiveDeviceEventArgs = eventArgs;
+            m_userInteractiveDeviceEventType = eventType;
+            Double2 coord = m_chart.m_d2UserInteractiveDeviceEventCoord;
+            Int32 x = (Int32)coord.X;
+            Int32 y = (Int32)coord.Y;
+            m_bRefreshDraw = false;
+            if (eventType == UserInteractiveDeviceEventType.Moved)
+            {
+                m_iLastMouseX = x;
+                m_iLastMouseY = y;
+            }
+            else
+            {
+                m_iLastMouseX = m_iMouseX;
+                m_iLastMouseY = m_iMouseY;
+            }
+            m_iMouseX = x;
+            m_iMouseY = y;
 
-			m_positionChanged = false;
+            //DON'T TOUCH THIS
+            m_enumPrevState = m_interactionState;
+            //DON'T TOUCH THIS
 
-			// On MouseDown the last position equals the current one, so the first move delta is
-			// zero. Other events shift the previous position into the last position.
-			if (deviceEvent == UserInteractiveDeviceEventType.ButtonDown)
-			{
-				m_iLastMouseX = positionX;
-				m_iLastMouseY = positionY;
-			}
-			else
-			{
-				m_iLastMouseX = m_iMouseX;
-				m_iLastMouseY = m_iMouseY;
-			}
+            if (mouseOverStatus == global::ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver)
+            {
+                m_bMouseIsOver = true;
+            }
+            if (mouseOverStatus == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
+            {
+                m_bMouseIsOver = false;
+            }
 
-			m_iMouseX = positionX;
-			m_iMouseY = positionY;
+            // Only an Unknown status costs a ray test; callers that already know Over or NotOver
+            // skip it.
+            if (mouseOverStatus == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
+            {
+                float distance = 0;
+                m_bMouseIsOver = UserInteractionRAY(m_iMouseX, m_iMouseY, pickRay, out distance);
+            }
 
-			m_previousUserInteractionState = m_userInteractionState;
+            // The handlers may change m_interactionState. m_enumPrevState was captured before
+            // them, so the refresh flag and return value reflect this event alone.
+            if (m_bMouseIsOver)
+            {
+                HandleOver();
+            }
+            else
+            {
+                HandleNotOver();
+            }
+            // The handlers may already have requested a refresh; |= keeps that request.
+            m_bRefreshDraw |= !(m_enumPrevState == m_interactionState);
 
-			// JustMoved forces the over state without a ray test, ForceNotOver clears it, and
-			// CheckIfOver runs the ray test. Any other status keeps the previous over state.
-			if (status == UserInteractionCheck.JustMoved)
-				m_userInteractionOver = true;
-			if (status == UserInteractionCheck.ForceNotOver)
-				m_userInteractionOver = false;
-			if (status == UserInteractionCheck.CheckIfOver)
-			{
-				float pDist;
-				m_userInteractionOver = UserInteractionRAY(m_iMouseX, m_iMouseY, RAY, out pDist);
-			}
-
-			if (m_userInteractionOver)
-			{
-				HandleOver();
-			}
-			else
-			{
-				HandleNotOver();
-			}
-			m_positionChanged |= (m_previousUserInteractionState != m_userInteractionState);
-
-			// The result is true only when HandleOver or HandleNotOver changed the interaction
-			// state.
-			return m_previousUserInteractionState != m_userInteractionState;
-		}
+            //DON'T TOUCH THIS
+            return !(m_enumPrevState == m_interactionState);
+            //DON'T TOUCH THIS
+        }
 
 		/// <summary>
 		/// Populates the specified collection with this Rectangle3D's 3D points.

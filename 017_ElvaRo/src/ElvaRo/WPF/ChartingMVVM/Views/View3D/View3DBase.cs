@@ -1610,32 +1610,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #endregion
 
-        /// <summary>
-        /// Adjusts the Z target of the selected annotation by mouse wheel input.
-        /// </summary>
-        /// <param name="actionType">Device action type.</param>
-        /// <param name="inputKind">Device input kind.</param>
-        /// <param name="inputState">Device input state.</param>
-        internal void HandleDeviceWheelInput(DeviceActionType actionType, DeviceInputKind inputKind, DeviceInputState inputState)
-        {
-            // Wheel input adjusting an annotation is ignored while rotating.
-            if (m_bRotationInProgress)
-                return;
-            if (inputKind == DeviceInputKind.MouseWheel)
-            {
-                #region MouseWheel
-                if (actionType == DeviceActionType.WheelUp)
-                {
-                    AdjustSelectedAnnotationTargetZ(1);
-                }
-                else if (actionType == DeviceActionType.WheelDown)
-                {
-                    AdjustSelectedAnnotationTargetZ(-1);
-                }
-
-                #endregion
-            }
-        }
 
         protected void AdjustSelectedAnnotationTargetZ(int zChange)
         {
@@ -1920,13 +1894,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (interactiveObject is Axis3DBase)
                 (interactiveObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
-                (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as WallBase).ScreenPositionOverTest(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
                 (interactiveObject as SeriesBase3D).ProcessUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
                 (interactiveObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
-                (interactiveObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as VolumeModel).MoveModel(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Rectangle3D)
                 (interactiveObject as Rectangle3D).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)

@@ -157,312 +157,283 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return m_wallType;
         }
 
-        /// <summary>
-        /// Releasing the resources forces a rebuild on the next render pass.
-        /// </summary>
-        internal void Resources_Dispose()
-        {
-            RenderAPIDriver.DisposeResource(m_drWallXMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallXMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallMesh);
-            m_drWallXMajorGrid = null;
-            m_drWallXMinorGrid = null;
-            m_drWallYMajorGrid = null;
-            m_drWallYMinorGrid = null;
-            m_drWallMesh = null;
-            m_bRecalculateRequired = true;
-        }
 
+        // Body: 016's RebuildDrawData (WallBase.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in WallBase.Uncalled.cs. Fitted: m_vOffset (016 m_vWallCenter),
+        // m_wallBoundingBox, IsHiddenFrom (016 IsAutoHiddenByViewPoint, as 017 View3DBase.IsWallVisible calls it).
         internal void Resources_Rebuild()
         {
-            try
-            {
-                // The bounding box is cleared first so that pointer hits miss while the wall is
-                // hidden or when rebuilding fails.
-                m_wallBoundingBox = default(BoundingBox);
-                RenderAPIDriver.DisposeResource(m_drWallXMajorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallXMinorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallYMajorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallYMinorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallMesh);
-                m_drWallXMajorGrid = null;
-                m_drWallXMinorGrid = null;
-                m_drWallYMajorGrid = null;
-                m_drWallYMinorGrid = null;
-                m_drWallMesh = null;
+			try
+			{
+				// The old box is cleared first, so a wall that is not rebuilt reports no hit area.
+				m_wallBoundingBox = new BoundingBox();
+				m_ddMajorGridDim1.NullSafeDispose();
+				m_ddMajorGridDim2.NullSafeDispose();
+				m_ddMinorGridDim1.NullSafeDispose();
+				m_ddMinorGridDim2.NullSafeDispose();
+				m_ddWall.NullSafeDispose();
 
-                // Every GPU resource is released before this exit, so an invisible wall holds none
-                // and is redrawn only after a later rebuild.
-                if (!m_bVisible || m_drawingLayers == null)
-                {
-                    return;
-                }
+				m_ddMajorGridDim1 = null;
+				m_ddMajorGridDim2 = null;
+				m_ddMinorGridDim1 = null;
+				m_ddMinorGridDim2 = null;
+				m_ddWall = null;
 
-                View3D viewInternal = m_owner as View3D;
+				//If not visible -> no need for work.
+				if(!m_bVisible || (m_chart == null))
+				{
+					return;
+				}
+                // From here on the owner is taken to be a View3D; the fields read below come from
+                // it.
+                View3D view3D = m_owner as View3D;
 
-                float width = (float)viewInternal.m_dimensions.m_dWidth;
-                float height = (float)viewInternal.m_dimensions.m_dHeight;
-                float depth = (float)viewInternal.m_dimensions.m_dDepth;
+				float fWidth = (float)view3D.m_dimensions.m_dWidth;
+				float fHeight = (float)view3D.m_dimensions.m_dHeight;
+				float fDepth = (float)view3D.m_dimensions.m_dDepth;
 
-                float lengthX = 1;
-                float lengthY = 1;
-                float lengthZ = 1;
+				//Side sizing.
+				float fSizeH = 1, fSizeV = 1, fSizeD = 1;
 
-                if (m_bVisible)
-                {
-                    switch (m_wallType)
-                    {
+				if(m_bVisible)
+				{
+					switch(m_wallType)
+					{
                         case WallType.Front:
-                            lengthX = width;
-                            lengthY = height;
-                            lengthZ = (float)m_dThickness;
+                        {
+                            fSizeH = fWidth;
+                            fSizeV = fHeight;
+                            fSizeD = (float)m_dThickness;
 
-                            // Each wall sits just outside the chart volume: its centre is offset
-                            // by half the chart size plus half its thickness; for depth 100 and
-                            // thickness 2 the front wall centre is at Z = -51.
-                            m_vOffset = new Vector3(0,0, -depth / 2 - lengthZ / 2);
-                            break;
+                            // Each wall sits outside the data box, with its inner face on the box
+                            // edge. Example: depth 100 and thickness 2 give centre Z -51, so the
+                            // slab spans -52..-50.
+                            this.m_vOffset = new Vector3(0, 0, (-fDepth / 2) - (fSizeD / 2));
+                        } break;
                         case WallType.Back:
-                            lengthX = width;
-                            lengthY = height;
-                            lengthZ = (float)m_dThickness;
+                        {
+                            fSizeH = fWidth;
+                            fSizeV = fHeight;
+                            fSizeD = (float)m_dThickness;
 
-                            m_vOffset = new Vector3(0,0, depth / 2 + lengthZ / 2);
-                            break;
+                            this.m_vOffset = new Vector3(0, 0, (fDepth / 2) + (fSizeD / 2));
+                        } break;
                         case WallType.Left:
-                            lengthX = (float)m_dThickness;
-                            lengthY = height;
-                            lengthZ = depth;
+                        {
+                            fSizeH = (float)m_dThickness;
+                            fSizeV = fHeight;
+                            fSizeD = fDepth;
 
-                            m_vOffset = new Vector3(-width / 2 - lengthX / 2, 0, 0);
-                            break;
+                            this.m_vOffset = new Vector3((-fWidth / 2) - (fSizeH / 2), 0, 0);
+                        } break;
                         case WallType.Right:
-                            lengthX = (float)m_dThickness;
-                            lengthY = height;
-                            lengthZ = depth;
+                        {
+                            fSizeH = (float)m_dThickness;
+                            fSizeV = fHeight;
+                            fSizeD = fDepth;
 
-                            m_vOffset = new Vector3(width / 2 + lengthX / 2, 0, 0);
-                            break;
+                            this.m_vOffset = new Vector3((fWidth / 2) + (fSizeH / 2), 0, 0);
+                        } break;
                         case WallType.Top:
-                            lengthX = width;
-                            lengthY = (float)m_dThickness;
-                            lengthZ = depth;
+                        {
+                            fSizeH = fWidth;
+                            fSizeV = (float)m_dThickness;
+                            fSizeD = fDepth;
 
-                            m_vOffset = new Vector3(0, height / 2 + lengthY / 2, 0);
-                            break;
+                            this.m_vOffset = new Vector3(0, (fHeight / 2) + (fSizeV / 2), 0);
+                        } break;
                         case WallType.Bottom:
-                            lengthX = width;
-                            lengthY = (float)m_dThickness;
-                            lengthZ = depth;
+                        {
+                            fSizeH = fWidth;
+                            fSizeV = (float)m_dThickness;
+                            fSizeD = fDepth;
 
-                            m_vOffset = new Vector3(0,-height / 2 - lengthY / 2, 0);
-                            break;
-                    }
-
-                    //first dim
-                    Vector3[] startPoints1;
-                    //second dim
-                    Vector3[] startPoints2;
-                    //first dim
-                    Vector3[] startMinorPoints1 = null;
-                    //second dim
-                    Vector3[] startMinorPoints2 = null;
-
-                    int[] gridDim1CatIndex;
-                    int[] gridDim2CatIndex;
-
-                    // Recalculate X dir
+                            this.m_vOffset = new Vector3(0, (-fHeight / 2) - (fSizeV / 2), 0);
+                        } break;
+					}
+					//Extend bottom and top wall to cover the visible adjacent walls.
                     if (m_wallType == WallType.Bottom || m_wallType == WallType.Top)
                     {
-                        // The min/max names for the floor and ceiling are swapped with respect to
-                        // axes: minX/maxX span Z and minZ/maxZ span X.
-                        float minX = -lengthZ / 2;
-                        float maxX = lengthZ / 2;
-                        float minZ = -lengthX / 2;
-                        float maxZ = lengthX / 2;
+                        // Top and Bottom grow along depth and width to cover the edges of every
+                        // neighbouring wall that is actually drawn. Example: depth 100 with
+                        // visible Front and Back walls of thickness 2 gives fMin -52 and fMax 52,
+                        // so size is 104 and centre Z is 0. With only Front drawn it is -52..50,
+                        // so size is 102 and centre Z is -1.
+                        float fMin = -fSizeD / 2;
+                        float fMax = fSizeD / 2;
 
-                        // The floor and ceiling grow by the thickness of each neighbouring wall
-                        // that is shown, so the corners close; a wall hidden by auto-hide leaves
-                        // no gap to fill.
-                        if (viewInternal.m_wallFront != null && viewInternal.m_wallFront.m_bVisible && !viewInternal.m_wallFront.WallHideTest(viewInternal.m_camera.m_vLocation))
                         {
-                            minX -= (float)viewInternal.m_wallFront.m_dThickness;
-                        }
-                        if (viewInternal.m_wallBack != null && viewInternal.m_wallBack.m_bVisible && !viewInternal.m_wallBack.WallHideTest(viewInternal.m_camera.m_vLocation))
-                        {
-                            maxX += (float)viewInternal.m_wallBack.m_dThickness;
-                        }
-
-                        lengthZ = maxX - minX;
-                        // The centre moves to the middle of the grown span, so extending one side
-                        // only shifts the box by half the added thickness.
-                        m_vOffset.Z = (maxX + minX) / 2;
-
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vLocation))
-                        {
-                            minZ -= (float)viewInternal.m_wallLeft.m_dThickness;
-                        }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vLocation))
-                        {
-                            maxZ += (float)viewInternal.m_wallRight.m_dThickness;
-                        }
-
-                        lengthX = maxZ - minZ;
-                        m_vOffset.X = (maxZ + minZ) / 2;
-                    }
-
-                    //Recalculate Z direction
-                    if (m_wallType == WallType.Front || m_wallType == WallType.Back)
-                    {
-                        float minX = -lengthX / 2;
-                        float maxX = lengthX / 2;
-
-                        if (viewInternal.m_wallLeft != null && viewInternal.m_wallLeft.m_bVisible && !viewInternal.m_wallLeft.WallHideTest(viewInternal.m_camera.m_vLocation))
-                        {
-                            minX -= (float)viewInternal.m_wallLeft.m_dThickness;
-                        }
-                        if (viewInternal.m_wallRight != null && viewInternal.m_wallRight.m_bVisible && !viewInternal.m_wallRight.WallHideTest(viewInternal.m_camera.m_vLocation))
-                        {
-                            maxX += (float)viewInternal.m_wallRight.m_dThickness;
-                        }
-
-                        lengthX = maxX - minX;
-                        m_vOffset.X = (maxX + minX) / 2;
-                    }
-
-                    m_pnBoxSize = new PointDouble3D(lengthX, lengthY, lengthZ);
-
-                    GetGridCatDimIndex(out gridDim1CatIndex, out gridDim2CatIndex,
-                    out startPoints1, out startMinorPoints1,
-                    out startPoints2, out startMinorPoints2);
-
-                    // The mesh is built before the grid points are shifted, so the strip
-                    // boundaries use the unshifted positions.
-                    m_drWallMesh = CreateMesh(lengthX, lengthY, lengthZ,
-                        m_vOffset, m_material.m_materialFace.Color1, startPoints1, startPoints2);
-
-                    #region x grid
-
-                    Axis3DBase xAxis = GetAxisX();
-
-                    if (xAxis != null && xAxis.m_bVisible)
-                    {
-                        if (xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible
-                            && startPoints1 != null)
-                        {
-                            // Major grid lines are moved towards the camera by a larger amount
-                            // than minor ones so they draw over the strips and over minor lines.
-                            startPoints1 = viewInternal.ShiftTowardsCameraRemoveZFight(startPoints1,
-                                m_cfMajorGridShiftTowardsCamera);
-
-                            if (xAxis.m_bCustomTicksEnabled)
+                            // Auto-hidden neighbours are left out, so the slab does not stick out
+                            // past a wall that is not drawn. The result depends on the camera
+                            // position, so this must be rebuilt when the camera moves.
+                            if ((view3D.m_wallFront != null) &&
+                                view3D.m_wallFront.m_bVisible &&
+                                !view3D.m_wallFront.IsHiddenFrom(view3D.m_camera.m_vLocation))
                             {
-                                m_drWallXMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(GetGridCatDimPositions(xAxis,
-                                    startPoints1, gridDim1CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
-                                    xAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1, GetGridCatDimColors(xAxis),
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                fMin -= (float)view3D.m_wallFront.m_dThickness;
+                            }
+                            if ((view3D.m_wallBack != null) &&
+                                view3D.m_wallBack.m_bVisible &&
+                                !view3D.m_wallBack.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                            {
+                                fMax += (float)view3D.m_wallBack.m_dThickness;
+                            }
+
+							fSizeD = fMax - fMin;
+							this.m_vOffset.Z = (fMax + fMin) / 2;
+
+							fMin = -fSizeH / 2;
+							fMax = fSizeH / 2;
+
+							if ((view3D.m_wallLeft != null) &&
+								view3D.m_wallLeft.m_bVisible &&
+								!view3D.m_wallLeft.IsHiddenFrom(view3D.m_camera.m_vLocation))
+							{
+								fMin -= (float)view3D.m_wallLeft.m_dThickness;
+							}
+							if ((view3D.m_wallRight != null) &&
+									view3D.m_wallRight.m_bVisible &&
+									!view3D.m_wallRight.IsHiddenFrom(view3D.m_camera.m_vLocation))
+							{
+								fMax += (float)view3D.m_wallRight.m_dThickness;
+							}
+
+							fSizeH = fMax - fMin;
+                            this.m_vOffset.X = (fMax + fMin) / 2;
+                        }
+                    }
+                    else if (m_wallType == WallType.Front || m_wallType == WallType.Back)
+                    {
+                        {
+                            // Front and Back only grow sideways to cover Left and Right. Their
+                            // height is not extended, because Top and Bottom already cover those
+                            // corners.
+                            float fMin = -fSizeH / 2;
+                            float fMax = fSizeH / 2;
+                            if ((view3D.m_wallLeft != null) &&
+                                view3D.m_wallLeft.m_bVisible &&
+                                !view3D.m_wallLeft.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                            {
+                                fMin -= (float)view3D.m_wallLeft.m_dThickness;
+                            }
+                            if ((view3D.m_wallRight != null) &&
+                                view3D.m_wallRight.m_bVisible &&
+                                !view3D.m_wallRight.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                            {
+                                fMax += (float)view3D.m_wallRight.m_dThickness;
+                            }
+
+							fSizeH = fMax - fMin;
+                            this.m_vOffset.X = (fMax + fMin) / 2;
+                        }
+                    }
+
+                    // The box size stored here is the extended size, including any growth over
+                    // neighbouring walls.
+                    this.m_pnBoxSize = new PointDouble3D(fSizeH, fSizeV, fSizeD);
+
+                    int[] aCatDimIndex1, aCatDimIndex2;
+
+                    SharpDX.Vector3[] aDim1MajorLineEnds, aDim1MinorLineEnds, aDim2MajorLineEnds, aDim2MinorLineEnds;
+                    // The base CalcWallGrids returns all nulls. Only derived walls supply grid
+                    // line ends and custom tick indices, and with nulls the wall is drawn with one
+                    // plain strip and no grid lines.
+                    CalcWallGrids(out aCatDimIndex1, out aCatDimIndex2, out aDim1MajorLineEnds, out aDim1MinorLineEnds, out aDim2MajorLineEnds, out aDim2MinorLineEnds);
+                    // The wall is built from the unshifted major line ends, so the strip borders
+                    // lie on the wall plane itself. Any line shift has to happen after this call.
+                    this.m_ddWall = this.MakeWallDrawData(fSizeH, fSizeV, fSizeD, this.m_vOffset,
+						m_material.m_material.m_diffuseColor,
+                        aDim1MajorLineEnds, aDim2MajorLineEnds);
+
+                    Axis3DBase dim1Axis = GetDim1Axis();
+                    Axis3DBase dim2Axis = GetDim2Axis();
+
+                    if ((dim1Axis != null) && dim1Axis.m_bVisible)
+                    {
+                        if ((dim1Axis.m_majorGrid != null) && dim1Axis.m_majorGrid.m_bVisible && (aDim1MajorLineEnds != null))
+                        {
+                            // Major lines are pushed further toward the camera (0.50) than minor
+                            // lines (0.25). This keeps both off the wall surface, and major lines
+                            // stay in front where the two overlap.
+                            aDim1MajorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim1MajorLineEnds, m_cfMajorGridShiftTowardsCamera);
+                            // With custom ticks the line ends are filtered down to the kept ticks.
+                            // The colours must come out in the same order and count: two vertices
+                            // per line, two colours per line.
+                            if (dim1Axis.m_bCustomTicksEnabled)
+                            {
+                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(RecalculateCustomTicksVector(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim1Axis),
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
                             {
-                                m_drWallXMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startPoints1, true, 1,
-                                    Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
-                                    xAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    xAxis.m_majorGrid.m_color,
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(aDim1MajorLineEnds, true, 1f,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim1Axis.m_majorGrid.m_color,
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                         }
-
-                        // Minor grid lines are only drawn while the major grid of the same axis is
-                        // visible.
-                        if (xAxis.m_minorGrid != null && xAxis.m_minorGrid.m_bVisible
-                            && xAxis.m_majorGrid != null && xAxis.m_majorGrid.m_bVisible
-                            && startMinorPoints1 != null)
+                        // Minor grid lines are only drawn when the major grid of the same axis is
+                        // also visible.
+                        if ((dim1Axis.m_minorGrid != null) && dim1Axis.m_minorGrid.m_bVisible &&
+                            (dim1Axis.m_majorGrid != null) && dim1Axis.m_majorGrid.m_bVisible && (aDim1MinorLineEnds != null))
                         {
-                            startMinorPoints1 = viewInternal.ShiftTowardsCameraRemoveZFight(startMinorPoints1,
-                                m_cfMinorGridShiftTowardsCamera);
-
-                            m_drWallXMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
-                                Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                (Driver_LinePattern)xAxis.m_minorGrid.m_enumPattern,
-                                xAxis.m_minorGrid.m_iPatternScale,
-                                VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                xAxis.m_minorGrid.m_color,
-                                BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                            aDim1MinorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim1MinorLineEnds, m_cfMinorGridShiftTowardsCamera);
+                            this.m_ddMinorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(aDim1MinorLineEnds, true, 1f,
+                                ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_minorGrid.m_enumPattern, dim1Axis.m_minorGrid.m_iPatternScale,
+                                ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim1Axis.m_minorGrid.m_color,
+                                ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                         }
                     }
 
-                    #endregion
-
-                    #region y grid
-
-                    Axis3DBase yAxis = GetAxisY();
-
-                    if (yAxis != null && yAxis.m_bVisible)
+                    if ((dim2Axis != null) && dim2Axis.m_bVisible)
                     {
-                        if (yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
-                            && startPoints2 != null)
+                        if ((dim2Axis.m_majorGrid != null) && dim2Axis.m_majorGrid.m_bVisible && (aDim2MajorLineEnds != null))
                         {
-                            startPoints2 = viewInternal.ShiftTowardsCameraRemoveZFight(startPoints2,
-                                m_cfMajorGridShiftTowardsCamera);
-
-                            if (yAxis.m_bCustomTicksEnabled)
+                            aDim2MajorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim2MajorLineEnds, m_cfMajorGridShiftTowardsCamera);
+                            if (dim2Axis.m_bCustomTicksEnabled)
                             {
-                                m_drWallYMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(GetGridCatDimPositions(yAxis,
-                                    startPoints2, gridDim2CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
-                                    yAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    GetGridCatDimColors(yAxis), BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(RecalculateCustomTicksVector(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim2Axis),
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
                             {
-                                m_drWallYMajorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startPoints2, true, 1,
-                                    Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
-                                    yAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    yAxis.m_majorGrid.m_color,
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(aDim2MajorLineEnds, true, 1f,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim2Axis.m_majorGrid.m_color,
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                         }
-
-                        if (yAxis.m_minorGrid != null && yAxis.m_minorGrid.m_bVisible
-                            && yAxis.m_majorGrid != null && yAxis.m_majorGrid.m_bVisible
-                            && startMinorPoints2 != null)
+                        if ((dim2Axis.m_minorGrid != null) && dim2Axis.m_minorGrid.m_bVisible &&
+                            (dim2Axis.m_majorGrid != null) && dim2Axis.m_majorGrid.m_bVisible && (aDim2MinorLineEnds != null))
                         {
-                            startMinorPoints2 = viewInternal.ShiftTowardsCameraRemoveZFight(startMinorPoints2,
-                                m_cfMinorGridShiftTowardsCamera);
-
-                            m_drWallYMinorGrid = m_drawingLayers.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
-                                Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                (Driver_LinePattern)yAxis.m_minorGrid.m_enumPattern,
-                                yAxis.m_minorGrid.m_iPatternScale,
-                                VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                yAxis.m_minorGrid.m_color,
-                                BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                            aDim2MinorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim2MinorLineEnds, m_cfMinorGridShiftTowardsCamera);
+                            this.m_ddMinorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(aDim2MinorLineEnds, true, 1f,
+                                ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_minorGrid.m_enumPattern, dim2Axis.m_minorGrid.m_iPatternScale,
+                                ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim2Axis.m_minorGrid.m_color,
+                                ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                         }
                     }
-
-                    #endregion
                 }
 
-                // The flag is cleared only after a full rebuild, so a failed rebuild is retried on
-                // the next pass.
-                m_bRecalculateRequired = false;
-            }
-            catch (Exception e)
-            {
-                // Any exception during rebuild is swallowed, which can leave only some grid
-                // resources built.
-                string message = e.Message;
-            }
-        }
+				// The dirty flag is only cleared when the rebuild finishes. An early return or a
+				// caught exception leaves it set, so the next render tries again.
+				m_bIsDrawDataDirty = false;
+			}
+			catch(Exception ex)
+			{
+				string s = ex.Message;
+			}
+		}
 
         /// <summary>
         /// Updates bounding box of wall
@@ -1946,12 +1917,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Tests whether the pointer is over this wall.
         /// </summary>
         internal bool ScreenPositionOverTest(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type,
-            Ray pickRay, PointerInfo pointerInfo)
+            Ray pickRay, global::ElvaRo.Common.InternalEnums.PositionOverStatus pointerInfo)
         {
             // The pick ray is stored here because IsPositionOver, called from the base test,
             // receives only screen coordinates.
             m_userInteractionPointerRay = pickRay;
-            return base.ScreenPositionOverTest(e, type, pointerInfo, true, false, false);
+            return base.InteractiveDeviceStateChanged(e, type, pointerInfo, true, false, false);
         }
 
         /// <summary>
@@ -2007,20 +1978,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return bIntersects;
         }
 
-        /// <summary>
-        /// Gets custom tick indexes and grid start points of both wall dimensions.
-        /// </summary>
-        internal virtual void GetGridCatDimIndex(out int[] gridDim1CatIndex, out int[] gridDim2CatIndex,
-            out Vector3[] startMajorPoints1, out Vector3[] startMinorPoints1,
-            out Vector3[] startMajorPoints2, out Vector3[] startMinorPoints2)
-        {
-            gridDim1CatIndex = null;
-            gridDim2CatIndex = null;
-            startMajorPoints1 = null;
-            startMinorPoints1 = null;
-            startMajorPoints2 = null;
-            startMinorPoints2 = null;
-        }
 
         /// <summary>
         /// Updates array of Indexes. This will tell which custom tick values are

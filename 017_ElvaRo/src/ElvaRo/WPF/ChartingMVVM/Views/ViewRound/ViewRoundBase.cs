@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				return true;
 			}
-			RD_DX::Double2 position=this.m_chart.mtutn;
+			RD_DX::Double2 position=this.m_chart.m_d2UserInteractiveDeviceEventCoord;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible && this.m_legendBox.m_bUserInteraction)
@@ -1246,7 +1246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			this.HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
 			this.HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, outsideGraph, ref objectFirst, ref handled);
-			RD_DX::Double2 position=this.m_chart.mtutn;
+			RD_DX::Double2 position=this.m_chart.m_d2UserInteractiveDeviceEventCoord;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_legendBox!=null && this.m_legendBox.m_bVisible)
@@ -1457,7 +1457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			base.DeviceButtonClicked(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.m_chart.mtutn;
+			RD_DX::Double2 position=this.m_chart.m_d2UserInteractiveDeviceEventCoord;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.m_chart.m_title!=null && this.m_chart.m_title.m_bVisible && this.m_chart.m_title.m_bUserInteraction)
@@ -1638,7 +1638,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 			bool outsideGraph=!this.m_bUserInteractiveDeviceIsOverGraph;
-			RD_DX::Double2 position=this.m_chart.mtutn;
+			RD_DX::Double2 position=this.m_chart.m_d2UserInteractiveDeviceEventCoord;
 			int x=(int)position.X;
 			int y=(int)position.Y;
 			if (this.MoveOnSameCoordinate(x, y))

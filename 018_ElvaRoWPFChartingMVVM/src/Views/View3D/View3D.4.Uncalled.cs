@@ -1,0 +1,154 @@
+// Out of the build: first-commit members of View3D.4.cs, kept verbatim. Uncalled (no caller in 015-018 under this or any name found); written on members declared nowhere.
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Media3D;
+using ElvaRo.WPF.ChartingMVVM;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using System.Drawing.Design;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
+using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using System.Threading.Tasks;
+using System.ComponentModel.Design;
+using Vector3 = SharpDX.Vector3;
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
+{
+	public partial class View3D
+	{
+		/// <summary>
+		/// Clears cached drawing for every series and annotation that scales against the axis, so
+		/// the next draw rebuilds it with the new axis settings.
+		/// </summary>
+		private void Free3DSeriesOfAxis(Axes.Axis3DBase axis)
+		{
+			List<Series3D.SeriesBase3D> r_3DSeriesOfAxis = this.Get3DSeriesOfAxis(axis);
+			foreach (Series3D.SeriesBase3D series in r_3DSeriesOfAxis)
+			{
+				if (series != null)
+				{
+					if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+						series.AddView3D(this);
+
+					// series is using scaling axes given as parameter
+					if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
+						// Invalidates the series, so that it regenerates drawing information the next time when it is drawn.
+						series.FreeDrawData();
+
+					// Intensity grid values are built from the Y axis alone (see
+					// CalculateIntensityGrid), so only a Y-dimension axis clears them; X or Z axis
+					// changes keep the cached grid.
+					if ((series is Series3D.SurfaceSeries3DBase) && (axis.m_dimension == AxisDimension3D.Y))
+					{
+						((Series3D.SurfaceSeries3DBase)series).FreeIntensityGridValues();
+					}
+				}
+			}
+
+			// m_listAnnotations must be non-null here; foreach over null throws.
+			foreach (Annotations.Annotation3D annotation in m_listAnnotations)
+			{
+				if (annotation != null)
+				{
+					if (annotation.m_axisX == null || annotation.m_axisY == null || annotation.m_axisZ == null)
+						annotation.AddView3D(this);
+
+					// Annotation is using scaling axes given as a parameter
+					if (annotation.m_axisX == axis || annotation.m_axisY == axis || annotation.m_axisZ == axis)
+					{
+						// Invalidates the annotation, so that it regenerates drawing information the next time when it is drawn.
+						annotation.FreeDrawData(DrawDataFlags.All);
+					}
+				}
+			}
+		}
+		/// <summary>
+		/// Returns one row per X index of the input grid, with the same zero-range and reversal
+		/// handling as CalculateIntensityGrid applied to all three axes.
+		/// </summary>
+		internal SharpDX.Vector3[][] CalculateSurfaceGridScreenCoordinates(SurfacePoint[,] pointsValue, Series3D.SeriesBase3D series3D)
+		{
+			CalculateSurfaceGridScreenCoordinatesClassLocalCopy local = new CalculateSurfaceGridScreenCoordinatesClassLocalCopy();
+
+			local.points = pointsValue;
+
+			if (m_listADrawBorderCoords == null || pointsValue == null)
+				return null;
+
+			// Retrieve scaling
+			if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
+				series3D.UpdateAxis();
+			local.xAxis = series3D.m_axisX;
+			local.yAxis = series3D.m_axisY;
+			local.zAxis = series3D.m_axisZ;
+			local.xScale = 0.0;
+			local.yScale = 0.0;
+			local.zScale = 0.0;
+
+			if (local.xAxis.m_dMaximum - local.xAxis.m_dMinimum != 0.0)
+			{
+				local.xScale = (m_dimensions.m_dWidth) / (local.xAxis.m_dMaximum - local.xAxis.m_dMinimum);
+			}
+			if (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum != 0.0)
+			{
+				local.yScale = (m_dimensions.m_dHeight) / (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum);
+			}
+			if (local.zAxis.m_dMaximum - local.zAxis.m_dMinimum != 0.0)
+			{
+				local.zScale = (m_dimensions.m_dDepth) / (local.zAxis.m_dMaximum - local.zAxis.m_dMinimum);
+			}
+			int pointsLengthX = pointsValue.GetLength(0);
+			local.pointsLengthZ = pointsValue.GetLength(1);
+
+			bool xReverse = local.xAxis.m_bReversed;
+			bool yReverse = local.yAxis.m_bReversed;
+			bool zReverse = local.zAxis.m_bReversed;
+
+			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+			local.view3DWidth = m_dimensions.m_dWidth;
+			local.view3DHeight = m_dimensions.m_dHeight;
+			local.view3dDepth = m_dimensions.m_dDepth;
+
+			local.xMin = local.xAxis.m_dMinimum;
+			local.yMin = local.yAxis.m_dMinimum;
+			local.zMin = local.zAxis.m_dMinimum;
+
+			// Only the outer array, one entry per X index, is allocated here; the inner arrays are
+			// not created in this method.
+			local.vectorArray = new Vector3[pointsLengthX][];
+
+			// As in CalculateIntensityGrid, reversal is folded into negated extents and scales
+			// here. ConvertSeriesPointsTo3DWorldCoords instead passes separate reverse flags to
+			// its worker.
+			if (xReverse == true)
+			{
+				local.view3DWidth = -local.view3DWidth;
+				local.xScale = -local.xScale;
+			}
+			if (yReverse == true)
+			{
+				local.view3DHeight = -local.view3DHeight;
+				local.yScale = -local.yScale;
+			}
+			if (zReverse == true)
+			{
+				local.view3dDepth = -local.view3dDepth;
+				local.zScale = -local.zScale;
+			}
+
+			// The linear path is taken only when all three axes are linear; a single logarithmic
+			// axis sends the whole grid through DoWork.
+			if (local.isXLinear && local.isYLinear && local.isZLinear)
+				// Use parallelization over X
+				Parallel.For(0, pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWorkLinear);
+			else
+				// Use parallelization over X
+				Parallel.For(0, pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.vectorArray;
+		}
+	}
+}
