@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
 			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 		}

@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (0 < aTickValueNumber)
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.UpdateAspectRatio();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
 
@@ -1390,7 +1390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Updating view port back to original
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
-                    m_view3D.UpdateAspectRatio();
+                    m_view3D.CalcCameraProjectionScaling();
                     m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
                 }
 

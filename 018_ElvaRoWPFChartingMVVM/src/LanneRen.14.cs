@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                 // A neutral material is used by default. Only the bitmap fill applies the series
                 // material through the fixed pipeline.
-                m_rd.SetMaterial(m_view3D.m_materialNone);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                 if (bEffectLoaded == true)
                 {
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                             // The neutral material is restored so the wireframe and contours are
                             // not lit with the series material.
-                            m_rd.SetMaterial(m_view3D.m_materialNone);
+                            m_rd.SetMaterial(m_view3D.m_materialDefault);
                         }
                     }
                     #endregion

@@ -416,224 +416,200 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
+        // Body: 016's DrawStockSeriesGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawTickMarks(AxisX axisX, double viewPortXMin, double viewPortXMax, int idx, double location, int drawnLabels, bool bDrawTicks)
         {
             if (m_rdGDI == null)
+            {
                 return;
-            // With no stock series there is nothing to draw, so no fill is placed.
+            }
             if (m_viewXY.m_listStockStickSeries.Count < 1)
+            {
                 return;
-
-            RectangleRD savedRect;
+            }
+            RectangleRD rectangleRD;
             if (idx == 0)
             {
-                savedRect = axisX.m_rectDefaultAxisDrawBounds;
+                rectangleRD = axisX.m_rectClipSweepPage0;
             }
             else
             {
-                savedRect = axisX.m_rectCustomAxisDrawBounds;
+                rectangleRD = axisX.m_rectClipSweepPage1;
             }
-
-            bool customDraws = axisX.CustomAxisRangeDefined(idx);
-            // A single white box is placed per call. Special boxes are placed on top of it inside
-            // a temporary fill.
-            FillRGBA enclBoxFill = m_rdGDI.PlaceFilledBox(savedRect, 0, ColorRD.White, ColorRD.White, 0);
-
-            YAxesLayout layoutStyle = YAxesLayout.Layered;
-            if (m_viewXY.m_axisLayout != null)
-                layoutStyle = m_viewXY.m_axisLayout.m_YAxesLayout;
-
-            bool bFinalLayoutStyleConsidered = m_dcGDI.m_renderingMode != RenderingMode.Classic;
-
-            foreach (StockSeries series in m_viewXY.m_listStockStickSeries)
+            bool hasOverlappingScaleBreaks = axisX.mudds(idx);
+            // A rectangle over the whole page clip serves as the stencil base; when clip areas
+            // exist, they are cut out of it per point.
+            RenderPrimitive drawDataGdi = this.m_rdGDI.CreateRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, 0.0);
+            YAxesLayout layeredLayout = YAxesLayout.Layered;
+            if (this.m_viewXY.m_axisLayout != null)
             {
-                if (series.m_bVisible == false || series.m_axisX != axisX || series.m_axisY == null)
-                    continue;
-
-                // A series is drawn only on the pass whose bDrawTicks matches its
-                // m_bBehindLineSeries, and never when m_iVisibilityMode is 0.
-                if (series.m_bBehindLineSeries != bDrawTicks || series.m_iVisibilityMode == 0)
-                    continue;
-
-                int yAxesIndex = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(series.m_axisY) : -1;
-                // With the Layered layout, every series counts as index 0, so it is drawn even if
-                // its Y axis is not in m_listYAxes.
-                if (m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
-                    yAxesIndex = 0;
-                if (yAxesIndex < 0)
-                    continue;
-
-                float top;
-                float height;
-                series.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-                RectangleRD drawBoundsForData = savedRect;
-
-
-                // This applies only to the default axis area with a custom range, and only when
-                // the selected index is inside the label list. The data bounds are then narrowed
-                // to that label's mark.
-                if (idx == 0 && customDraws && 0 <= axisX.m_iScrollBarDataTimeStampSelectedIndex && axisX.m_iScrollBarDataTimeStampSelectedIndex < axisX.m_DataTimeStampLabels.m_listLabels.Count)
+                layeredLayout = this.m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+            // For SVG output the clip is set after the stencil rather than before it; every other
+            // destination sets it first.
+            bool preventClippingForSVG = m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+            foreach (var stockSeries in this.m_viewXY.m_listStockStickSeries)
+            {
+                if ((!(stockSeries.m_bVisible) || (stockSeries.m_axisX != axisX) || (stockSeries.m_axisY == null) || stockSeries.m_bBehindLineSeries != bDrawTicks || stockSeries.m_iActualDataCount == 0))
                 {
-                    RectangleRD rect = axisX.m_DataTimeStampLabels.m_listLabels[axisX.m_iScrollBarDataTimeStampSelectedIndex].m_rectMark;
-                    rect.Intersect(drawBoundsForData);
-                    drawBoundsForData = rect;
+                    continue;
                 }
-
-
-                // The pan value and the label-disappear font size are overwritten only for the
-                // m_iPointsStock call and restored right after it, so the coordinates use
-                // viewPortXMin as the pan and -1 for the font size while the series keeps its own
-                // settings.
-                double tempPan = series.m_dPanValue;
-                series.m_dPanValue = viewPortXMin;
-                int legendValFontSize = series.m_iValueLabelDisappearFontSize;
-                series.m_iValueLabelDisappearFontSize = -1;
-                StockSeriesPointCoordinates[] pPoints = series.m_iPointsStock(viewPortXMin, viewPortXMax, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, viewPortXMin, 0, 0);
-                series.m_dPanValue = tempPan;
-                series.m_iValueLabelDisappearFontSize = legendValFontSize;
-
-                if (pPoints != null)
+                int yAxisIndex = (m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.IndexOf(stockSeries.m_axisY) : -1);
+                // In the layered layout every series is treated as if on axis 0, so the index only
+                // matters for rejecting series whose axis is not in the view's list.
+                if (m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered)
                 {
-                    ColorRD colorLj = series.m_ixLineColorUp;
-                    ColorRD colorLd = series.m_ixLineColorDown;
-                    ColorRD colorSu = series.m_fillUp.ARGBColor;
-                    ColorRD colorSd = series.m_fillDown.ARGBColor;
-                    ColorRD bannerColorUs = series.m_fillUp.m_colorBanner;
-                    ColorRD bannerColorLd = series.m_fillDown.m_colorBanner;
-
-                    LineStyle line = new LineStyle(null);
-
-
-                    // For Stacked and Segmented layouts, data is limited to its Y axis segment,
-                    // intersected with the current bounds.
-                    if (series.m_bLimitYToStackSegment)
+                    yAxisIndex = 0;
+                }
+                if (yAxisIndex < 0)
+                {
+                    continue;
+                }
+                stockSeries.m_axisY.GetGraphSegmentTopAndHeight(out float graphSegTop, out float segmentHeight);
+                RectangleRD segmentRect = rectangleRD;
+                RectangleRD clipRect = rectangleRD;
+                // With overlapping scale breaks on page 0, the clip is narrowed to the current
+                // visible range's rectangle; the index is bounds-checked against the list first.
+                if (idx == 0 & hasOverlappingScaleBreaks && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                {
+                    global::tasqq visibleRange = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
+                    var drw = visibleRange.DrawRectangle;
+                    drw.Intersect(clipRect);
+                    clipRect = drw;
+                }
+                double dLinePreviousUpdateLastPointX0 = stockSeries.m_dLinePreviousUpdateLastPointX0;
+                // The seek is started from the left edge of this range with no saved end index
+                // (-1), so the whole visible range is converted from scratch.
+                stockSeries.m_dLinePreviousUpdateLastPointX0 = viewPortXMin;
+                int iLineLastRangeSeekEndPointIndex0 = stockSeries.m_iLineLastRangeSeekEndPointIndex0;
+                stockSeries.m_iLineLastRangeSeekEndPointIndex0 = -1;
+                // PointsToCoords advances the series' seek state, so the previous last X and seek
+                // index are saved before the call and put back after it; otherwise a later draw
+                // would resume seeking from this draw's position.
+                StockSeriesPointCoordinates[] stockSeriesPointCoordinatesArray = stockSeries.PointsToCoords(viewPortXMin, viewPortXMax, m_iClientSizeW, m_viewXY.m_iMarginLeft,
+                    m_viewXY.m_iMarginRight, 0, viewPortXMin, 0, 0);
+                stockSeries.m_dLinePreviousUpdateLastPointX0 = dLinePreviousUpdateLastPointX0;
+                stockSeries.m_iLineLastRangeSeekEndPointIndex0 = iLineLastRangeSeekEndPointIndex0;
+                if (stockSeriesPointCoordinatesArray != null)
+                {
+                    ColorRD colorStickUp = stockSeries.m_colorStickUp;
+                    ColorRD colorStickDown = stockSeries.m_colorStickDown;
+                    ColorRD color = stockSeries.m_fillUp.m_color;
+                    ColorRD colorDown = stockSeries.m_fillDown.m_color;
+                    ColorRD colorGradient = stockSeries.m_fillUp.m_colorGradient;
+                    ColorRD colorGradientDown = stockSeries.m_fillDown.m_colorGradient;
+                    LineStyle lineStyle = new LineStyle(null);
+                    // Limiting a series to its stack segment applies only to stacked or segmented
+                    // layouts; in a layered layout the series keeps the full page clip.
+                    if (stockSeries.m_bLimitYToStackSegment)
                     {
-                        //Adjust Y according to the Y-axis layout
-                        if (layoutStyle == YAxesLayout.Stacked || layoutStyle == YAxesLayout.Segmented)
+                        if (layeredLayout == YAxesLayout.Stacked || layeredLayout == YAxesLayout.Segmented)
                         {
-                            RectangleRD r = new RectangleRD(drawBoundsForData.Left, top, drawBoundsForData.Width, height);
-                            r.Intersect(drawBoundsForData);
-                            drawBoundsForData = r;
+                            segmentRect = new RectangleRD(clipRect.Left, graphSegTop, clipRect.Width, segmentHeight);
+                            segmentRect.Intersect(clipRect);
+                            clipRect = segmentRect;
                         }
                     }
-
-
-                    FillRGBA spBoxFill = null;
-                    if (series.m_pStockSpecialCol != null)
+                    RenderPrimitive clipAreasDrawData = null;
+                    if (stockSeries.m_aClipAreas != null)
                     {
-                        spBoxFill = DrawSpecialBox(series, viewPortXMin, viewPortXMax, top, height);
+                        clipAreasDrawData = CreateClipAreaGeometry(stockSeries, viewPortXMin, viewPortXMax, graphSegTop, segmentHeight);
                     }
-
-                    for (int Point = 0; Point < pPoints.Length; Point++)
+                    for (int i = 0; i < stockSeriesPointCoordinatesArray.Length; i++)
                     {
-                        StockSeriesPointCoordinates coord = pPoints[Point];
-
-                        line.m_colorLine = pPoints[Point].CloseAboveOpen ? colorLj : colorLd;
-                        line.m_dWidth = series.m_iStickWidth;
-
-                        // The wick runs from High to Low. It is placed below, after the clip for
-                        // this layout mode is set.
-                        FillRGBA candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { coord.High, coord.Low }, true, line, false);
-
-                        // In non-Classic modes the data clip is set before the special box is
-                        // placed, so the box is clipped too. In Classic mode it is set afterwards,
-                        // so only the candle itself is clipped.
-                        if (bFinalLayoutStyleConsidered == true)
+                        StockSeriesPointCoordinates stockSeriesPointCoordinate = stockSeriesPointCoordinatesArray[i];
+                        // Up or down is picked per point, so one series mixes both colors.
+                        lineStyle.m_color = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorStickUp : colorStickDown;
+                        lineStyle.m_dWidth = stockSeries.m_iStickWidth;
+                        RenderPrimitive lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }).ToRenderingType(), true, lineStyle, false);
+                        if (preventClippingForSVG)
                         {
-                            m_rdGDI.SetClipRect(drawBoundsForData);
+                            m_rdGDI.SetClipRect(clipRect);
                         }
-
-                        if (spBoxFill != null)
+                        if (clipAreasDrawData != null)
                         {
-                            m_rdGDI.BeginTemporaryFill();
-                            m_rdGDI.SetFill(enclBoxFill);
-
-                            m_rdGDI.PlaceFilledBoxCustom(spBoxFill);
-
-                            m_rdGDI.RelocateTemporaryFillData();
+                            m_rdGDI.ResetClipPaths();
+                            m_rdGDI.AddClipRegion(drawDataGdi);
+                            m_rdGDI.AddExcludedRegion(clipAreasDrawData);
+                            m_rdGDI.ApplyClipPaths();
                         }
-
-                        if (bFinalLayoutStyleConsidered == false)
+                        if (!preventClippingForSVG)
                         {
-                            m_rdGDI.SetClipRect(drawBoundsForData);
+                            m_rdGDI.SetClipRect(clipRect);
                         }
-
-                        m_rdGDI.PlaceFillData(candleStickBox, true);
-
-                        if (series.m_style == StockStyle.CandleStick || series.m_style == StockStyle.OptimizedCandleStick)
+                        m_rdGDI.DrawPrimitive(lineDrawData, true);
+                        if (stockSeries.m_style == StockStyle.CandleStick || stockSeries.m_style == StockStyle.OptimizedCandleStick)
                         {
-                            //Draw open & close - box
-                            PointFloat ptCenter = new PointFloat(0.5f, 0.5f);
-                            // The up or down fill is shared by every point, so its colours are set
-                            // for this candle and restored after it.
-                            Fill fillText = coord.CloseAboveOpen ? series.m_fillUp : series.m_fillDown;
-                            ColorRD fillTextColor = fillText.ARGBColor;
-                            ColorRD bannerTextColor = fillText.m_colorBanner;
-                            fillText.ARGBColor = coord.CloseAboveOpen ? colorSu : colorSd;
-                            fillText.m_colorBanner = coord.CloseAboveOpen ? bannerColorUs : bannerColorLd;
-
-                            if (series.m_style == StockStyle.CandleStick)
+                            PointFloat pointFloat = new PointFloat(0.5f, 0.5f);
+                            Fill fill = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? stockSeries.m_fillUp : stockSeries.m_fillDown;
+                            // Fill colors are set for the candle's direction and restored after
+                            // drawing, so the shared fill objects keep their own values.
+                            ColorRD savedColor = fill.m_color;
+                            ColorRD savedColorGradient = fill.m_colorGradient;
+                            fill.m_color = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? color : colorDown;
+                            fill.m_colorGradient = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorGradient : colorGradientDown;
+                            if (stockSeries.m_style == StockStyle.CandleStick)
                             {
-                                DrawRectangle(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0, series.m_border.m_style,
-                                                    (float)series.m_border.m_dWidth, series.m_border.m_colorPen, series.m_border.m_colorHighlightPen);
-                            }
-                            else //Box with no borders
-                            {
-                                DrawRectangle(coord.Range, ptCenter, fillText, false, m_viewXY.m_rectGraphRect, 0,
-                                                    BorderType.None, 0f, series.m_border.m_colorPen, series.m_border.m_colorHighlightPen);
-                            }
-                            fillText.ARGBColor = fillTextColor;
-                            fillText.m_colorBanner = bannerTextColor;
-                        }
-                        else
-                        {
-                            // For bars, the left tick is drawn at the lower edge and the right
-                            // tick at the upper edge when the close is above the open, and the
-                            // reverse otherwise. A reversed X axis swaps the left and right ends.
-                            if (coord.CloseAboveOpen == true)
-                            {
-                                PointFloat up_left = new PointFloat(coord.Range.Left, coord.Range.Bottom);
-                                if (axisX.m_bReversed)
-                                    up_left.X = coord.Range.Right;
-
-                                PointFloat low_left = new PointFloat(coord.Low.X, coord.Range.Bottom);
-                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { up_left, low_left }, true, line, false);	// Line
-                                m_rdGDI.PlaceFillData(candleStickBox, true);
-
-                                PointFloat low_Right = new PointFloat(coord.Low.X, coord.Range.Top);
-                                PointFloat up_right = new PointFloat(coord.Range.Right, coord.Range.Top);
-                                if (axisX.m_bReversed)
-                                    up_right.X = coord.Range.Left;
-
-                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { low_Right, up_right }, true, line, false); // Line
-                                m_rdGDI.PlaceFillData(candleStickBox, true);
+                                this.DrawRectangle(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, stockSeries.m_border.m_style, (float)stockSeries.m_border.m_dWidth, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
                             else
                             {
-                                PointFloat up_left = new PointFloat(coord.Range.Left, coord.Range.Top);
-                                if (axisX.m_bReversed)
-                                    up_left.X = coord.Range.Right;
-
-                                PointFloat up_right = new PointFloat(coord.High.X, coord.Range.Top);
-                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { up_left, up_right }, true, line, false);	// Line
-                                m_rdGDI.PlaceFillData(candleStickBox, true);
-
-                                PointFloat low_Left = new PointFloat(coord.Low.X, coord.Range.Bottom);
-                                PointFloat low_Right = new PointFloat(coord.Range.Right, coord.Range.Bottom);
-                                if (axisX.m_bReversed)
-                                    low_Right.X = coord.Range.Left;
-
-                                candleStickBox = m_rdGDI.PlaceNewLine(new PointFloat[] { low_Left, low_Right }, true, line, false); // Line
-                                m_rdGDI.PlaceFillData(candleStickBox, true);
+                                this.DrawRectangle(stockSeriesPointCoordinate.Range, pointFloat, fill, false, this.m_viewXY.m_drawRoundGraphRectInside, 0.0, BorderType.None, 0f, stockSeries.m_border.m_color1, stockSeries.m_border.m_color2);
                             }
+                            fill.m_color = savedColor;
+                            fill.m_colorGradient = savedColorGradient;
+                        }
+                        else if (stockSeriesPointCoordinatesArray[i].CloseAboveOpen)
+                        {
+                            // For an up bar, the open tick runs from the range's bottom edge to
+                            // the stick on the left, and the close tick runs from the top edge to
+                            // the right. A reversed X axis swaps which side each tick is on.
+                            PointFloat openStart = new PointFloat(stockSeriesPointCoordinate.Range.Left, stockSeriesPointCoordinate.Range.Bottom);
+                            if (axisX.m_bReversed)
+                            {
+                                openStart.X = stockSeriesPointCoordinate.Range.Right;
+                            }
+                            PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
+                            m_rdGDI.DrawPrimitive(lineDrawData, true);
+                            PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Top);
+                            PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Top);
+                            if (axisX.m_bReversed)
+                            {
+                                closeEnd.X = stockSeriesPointCoordinate.Range.Left;
+                            }
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
+                            m_rdGDI.DrawPrimitive(lineDrawData, true);
+                        }
+                        else
+                        {
+                            // For a down bar, the open tick sits on the top edge and the close
+                            // tick on the bottom edge.
+                            PointFloat openStart = new PointFloat(stockSeriesPointCoordinate.Range.Left, stockSeriesPointCoordinate.Range.Top);
+                            if (axisX.m_bReversed)
+                            {
+                                openStart.X = stockSeriesPointCoordinate.Range.Right;
+                            }
+                            PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.High.X, stockSeriesPointCoordinate.Range.Top);
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
+                            m_rdGDI.DrawPrimitive(lineDrawData, true);
+                            PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
+                            PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Bottom);
+                            if (axisX.m_bReversed)
+                            {
+                                closeEnd.X = stockSeriesPointCoordinate.Range.Left;
+                            }
+                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
+                            m_rdGDI.DrawPrimitive(lineDrawData, true);
                         }
                     }
-                    line.Dispose();
+                    lineStyle.Dispose();
                 }
-                // Min/max drawing and freeing the draw data run for every matching series, even
-                // when no points were returned.
-                DrawMinMax(axisX.m_dMinimum, axisX.m_dMaximum, series, 0);
-                series.FreeDrawData(false);
+                // Series event markers are drawn after each series' bars, so they appear above
+                // them, and the series' draw data is freed afterwards.
+                RenderSeriesEventMarkers(axisX.m_dMinimum, axisX.m_dMaximum, stockSeries, 0);
+                stockSeries.FreeDrawData(false);
             }
         }
     }

@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 && this.m_renderOptions.m_bUpdateOnResize)
             {
                 this.ReleaseAssets(false);
-                bool afl = this.amxor(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
+                bool afl = this.OnResizeInternal(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height, true);
                 // amxor's result matters only in amygf and amygg: when it returns true, the extra
                 // InvalidateVisual is skipped.
                 if (this.m_deviceState == LightningChart.DeviceState.DeviceNotAvailableWaitingCreationOnTimer)
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // before loading skip it.
                     if (this.m_bControlLoaded)
                     {
-                        this.amxmf();
+                        this.BeginDataRecovery();
                     }
                 }
             }
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            this.amxmf();
+            this.BeginDataRecovery();
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

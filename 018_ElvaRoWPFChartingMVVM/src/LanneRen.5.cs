@@ -777,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_pageSettings = null;
         }
 
-        private void printHook(PrintMessageBoxCustom nephroid, string memo)
+        private void printHook(ElvaRo.Common.InternalEnums.Destination nephroid, string memo)
         {
             if (!verifyCanUseScreenCaptureFeatures())
                 return;
@@ -786,10 +786,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // are swapped for this one render and then restored.
             lock (m_renderingStateLock)
             {
-                ChartSynchronizationStatus s0 = m_renderingState;
+                RenderingState s0 = m_renderingState;
                 int s1 = m_iBeginEndUpdateCount;
 
-                m_renderingState = ChartSynchronizationStatus.CapturingToPrint;
+                m_renderingState = RenderingState.DrawingEnabled;
                 m_iBeginEndUpdateCount = 0;
                 m_bExporting = true;
                 m_destinationGDI = nephroid;

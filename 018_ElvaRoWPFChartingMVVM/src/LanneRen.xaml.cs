@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
 				// DRAW POINTS
-				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 				m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.UseZBuffer);
 				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 
@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// color comes from the series.
 							if (series.m_bIndividualPointColors == true && series.m_pointsType != PointsType3D.CompactPoints)
 							{
-								m_view3D.m_materialDiffuseWhite.m_specularColor = materialLocal.m_specularColor;
-								m_rd.SetMaterial(m_view3D.m_materialDiffuseWhite);
+								m_view3D.m_materialDiffuse.m_specularColor = materialLocal.m_specularColor;
+								m_rd.SetMaterial(m_view3D.m_materialDiffuse);
 							}
 							else
 							{
@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_rd.SetRenderState(RenderState.SpecularEnable, false);
 						m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
 
-						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialNone);
+						if (series.IsHighlighted() == false) m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 						if (series.m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
 						{
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					this.SetExportRenderStates(enableShading);
 					
-					m_rd.SetMaterial(m_view3D.m_materialNone);
+					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool blendingEnabled = false;
 					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddLine }, true);
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								material.m_diffuseColor = ColorRD.FromArgb(series.m_pointsCompactColored[iPointIndex].Color);
 							}
-							m_rd.SetMaterial(m_view3D.m_materialNone);
+							m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, material.m_diffuseColor);
 							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState(RenderState.SpecularEnable, false);
 				m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-				m_rd.SetMaterial(m_view3D.m_materialNone);
+				m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 				// Title
 				if (series.m_title.m_bVisible == true && string.IsNullOrEmpty(series.m_title.m_strTitleText) == false)
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-			m_view3D.UpdateAspectRatio();
+			m_view3D.CalcCameraProjectionScaling();
 			RectangleRD rectMarginArea = m_view3D.m_rectfMarginArea;
 			m_rd.SetClipRect(rectMarginArea);
 
@@ -555,7 +555,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (item.Text != null)
 				{
 					// value label
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					// Labels and titles are anchored at the screen projection of the bar's
 					// bounding box maximum corner.
 					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.Bounds.Maximum);
@@ -566,30 +566,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// restored after the text is drawn.
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
 					this.amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					// After the label is drawn, the aspect ratio and the view-projection matrix
 					// are refreshed for the next bar.
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
 				}
 
 				if (item.Title != null && item.Title.m_bVisible == true)
 				{
 					// title
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					SDX.Vector2 vScreenBar = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.Bounds.Maximum);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
 					amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), item.Title);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
-					m_view3D.UpdateAspectRatio();
+					m_view3D.CalcCameraProjectionScaling();
 					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
 				}
 			}
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 			m_rd.SetRenderState(RenderState.SpecularEnable, false);
 			m_rd.SetRenderState(RenderState.Ambient, ColorRD.Black.ToArgb());
-			m_rd.SetMaterial(m_view3D.m_materialNone);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.DisableLights();
 		}
 
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
-                m_rd.SetMaterial(m_view3D.m_materialNone);
+                m_rd.SetMaterial(m_view3D.m_materialDefault);
 
                 m_rd.CurrentEffectSet(null);
 

@@ -574,28 +574,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // The auto-label object is created once per title and then
                                         // refreshed in place, so its state carries over between
                                         // passes.
-                                        if (ownTitle.anbyv == null)
+                                        if (ownTitle.m_autoLabelItem == null)
                                         {
-                                            ownTitle.anbyv = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, ownTitle.m_dAngle, ref titleRect));
+                                            ownTitle.m_autoLabelItem = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, ownTitle, ownTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, ownTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, ownTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
-                                            ownTitle.anbyv.anbxs.m_color = ownTitle.m_color;
-                                            ownTitle.anbyv.anbxs.amvlz = ownTitle.m_dAngle;
-                                            ownTitle.anbyv.anbxs.m_font = font;
-                                            ownTitle.anbyv.anbxs.amvmb = series;
-                                            ownTitle.anbyv.anbxs.amvlq = ownTitle.m_strTitleText;
-                                            ownTitle.anbyv.anbxs.m_titleRelated = ownTitle;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_color = ownTitle.m_color;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_dAngle = ownTitle.m_dAngle;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_font = font;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_objectRelated = series;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_strText = ownTitle.m_strTitleText;
+                                            ownTitle.m_autoLabelItem.m_drawItem.m_titleRelated = ownTitle;
                                             // A locked auto position keeps its previous result.
                                             // Otherwise anbxv is reset to NaN and anbxx is cleared
                                             // on every pass.
                                             if (!ownTitle.m_bLockAutoPosition)
                                             {
-                                                ownTitle.anbyv.anbxv = new PointDouble2D(double.NaN, double.NaN);
-                                                ownTitle.anbyv.anbxx = null;
+                                                ownTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN);
+                                                ownTitle.m_autoLabelItem.m_aAvailableLocations = null;
                                             }
                                         }
-                                        autoLabel = ownTitle.anbyv;
+                                        autoLabel = ownTitle.m_autoLabelItem;
                                     }
                                 }
                                 else if (series is ConstantLine)
@@ -603,25 +603,25 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     SeriesTitle lineTitle = ((ConstantLine)series).m_title;
                                     if (placement == RenderTitleState.AutolabelFree || placement == RenderTitleState.AutolabelLocked)
                                     {
-                                        if (lineTitle.anbyv == null)
+                                        if (lineTitle.m_autoLabelItem == null)
                                         {
-                                            lineTitle.anbyv = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, lineTitle.m_dAngle, ref titleRect));
+                                            lineTitle.m_autoLabelItem = new AutoLabelItem(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, lineTitle, lineTitle.m_strTitleText, default(RenderingDefinitions.PointFloat), font, lineTitle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, lineTitle.m_dAngle, ref titleRect));
                                         }
                                         else
                                         {
-                                            lineTitle.anbyv.anbxs.m_color = lineTitle.m_color;
-                                            lineTitle.anbyv.anbxs.amvlz = lineTitle.m_dAngle;
-                                            lineTitle.anbyv.anbxs.m_font = font;
-                                            lineTitle.anbyv.anbxs.amvmb = series;
-                                            lineTitle.anbyv.anbxs.amvlq = lineTitle.m_strTitleText;
-                                            lineTitle.anbyv.anbxs.m_titleRelated = lineTitle;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_color = lineTitle.m_color;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_dAngle = lineTitle.m_dAngle;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_font = font;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_objectRelated = series;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_strText = lineTitle.m_strTitleText;
+                                            lineTitle.m_autoLabelItem.m_drawItem.m_titleRelated = lineTitle;
                                             if (!lineTitle.m_bLockAutoPosition)
                                             {
-                                                lineTitle.anbyv.anbxv = new PointDouble2D(double.NaN, double.NaN);
-                                                lineTitle.anbyv.anbxx = null;
+                                                lineTitle.m_autoLabelItem.m_locationFormAsValues = new PointDouble2D(double.NaN, double.NaN);
+                                                lineTitle.m_autoLabelItem.m_aAvailableLocations = null;
                                             }
                                         }
-                                        autoLabel = lineTitle.anbyv;
+                                        autoLabel = lineTitle.m_autoLabelItem;
                                     }
                                 }
 

@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>True if succeeded, false if failed.</returns>
         public bool SaveToFile(String fileName, BitmapAntialiasOptions antialiasOptions)
         {
-            if (!isInTreeOrInInitialization()) return false;
+            if (!verifyCanUseScreenCaptureFeatures()) return false;
             if (fileName == null || fileName.Length == 0) return false;
             ChartUpdateTypes updateType;
             // Rendering is stopped before the format is checked, so every early return below must
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (!m_rd.IsValidDevice())
                     {
                         m_bDeviceCreatePending = true;
-                        this.fixEngine();
+                        this.RenderFrame();
                         HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
                         if (!m_rd.IsValidDevice())
                         {
@@ -275,8 +275,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Any existing file is removed first, so a failed vector render cannot
                         // leave the older image looking like fresh output.
-                        ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(Destination.FileEMF, fileName);
+                        ChartTools.TryDelete(fileName);
+                        printHook(Destination.FileEMF, fileName);
                         // Only EMF gets the pixel size header patch; WMF and SVG files are left as
                         // rendered.
                         ApplyPixelSizeMetadata(fileName);
@@ -284,8 +284,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (format == TargetImageFormat.Wmf)
                     {
-                        ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(Destination.FileWMF, fileName);
+                        ChartTools.TryDelete(fileName);
+                        printHook(Destination.FileWMF, fileName);
                         return true;
                     }
                     else if (format == TargetImageFormat.Svg)
@@ -294,8 +294,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // load callback.
                         if (!this.m_bAskedSVGBitmapSaveByRenderFinish && !notifySaveToFileUsingVectorGraphics(TargetImageFormat.Svg)) return false;
 
-                        ChartTools.DeleteFileSafe(fileName);
-                        createVectorFormat(Destination.FileSVG, fileName);
+                        ChartTools.TryDelete(fileName);
+                        printHook(Destination.FileSVG, fileName);
                         return true;
                     }
                 }
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // given.
             if (!String.IsNullOrEmpty(m_strDestinationGDIFilename))
             {
-                ChartTools.DeleteFileSafe(m_strDestinationGDIFilename);
+                ChartTools.TryDelete(m_strDestinationGDIFilename);
                 m_strDestinationGDIFilename = null;
             }
             m_eventWaitForRenderToFinish.Set();
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (String.IsNullOrEmpty(fileName)) return false;
             if (width <= 0 || height <= 0) return false;
 
-            if (!isInTreeOrInInitialization()) return false;
+            if (!verifyCanUseScreenCaptureFeatures()) return false;
 
             int rW = m_iClientSizeW;
             int rH = m_iClientSizeH;
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             NativeMethods.PutEnhMetafileOnClipboard(Handle, metafile);
             metafile.Dispose();
-            ChartTools.DeleteFileSafe(fileName);
+            ChartTools.TryDelete(fileName);
             return true;
         }
 
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>Returns true if successfull, otherwise returns false</returns>
         public bool SaveToStream(System.IO.Stream stream, TargetImageFormat format, BitmapAntialiasOptions antialiasOptions)
         {
-            if (!isInTreeOrInInitialization() || stream == null) return false;
+            if (!verifyCanUseScreenCaptureFeatures() || stream == null) return false;
 
             ChartUpdateTypes updateType;
             storeRenderOptionsAndStopRendering(out updateType);
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (!m_rd.IsValidDevice())
                 {
                     m_bDeviceCreatePending = true;
-                    this.fixEngine();
+                    this.RenderFrame();
                     HandleChartMessage(MessageSeverity.Debug, MessageType.EngineReinitialization, this, "Rendering engine was corrupted, so trying to restart engine.", new StackTrace().ToString(), false, null);
                     if (!m_rd.IsValidDevice())
                     {
@@ -708,7 +708,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         String tempFileName = System.IO.Path.GetTempFileName();
                         if (format == TargetImageFormat.Emf)
                         {
-                            createVectorFormat(Destination.FileEMF, tempFileName);
+                            printHook(Destination.FileEMF, tempFileName);
                             ApplyPixelSizeMetadata(tempFileName);
                         }
                         else if (format == TargetImageFormat.Svg)
@@ -719,11 +719,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 restoreRenderOptions(updateType);
                                 return false;
                             }
-                            createVectorFormat(Destination.FileSVG, tempFileName);
+                            printHook(Destination.FileSVG, tempFileName);
                         }
                         else if (format == TargetImageFormat.Wmf)
                         {
-                            createVectorFormat(Destination.FileWMF, tempFileName);
+                            printHook(Destination.FileWMF, tempFileName);
                         }
 
                         System.IO.FileStream tempFS = System.IO.File.OpenRead(tempFileName);
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             stream.Write(metaData, 0, (int)len);
 
                             tempFS.Dispose();
-                            ChartTools.DeleteFileSafe(tempFileName);
+                            ChartTools.TryDelete(tempFileName);
 
                             // Restore graphics rendering with old update type.
                             restoreRenderOptions(updateType);
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!notifySaveToFileUsingVectorGraphics(format)) return false;
 
             
-            if (!isInTreeOrInInitialization()) return false;
+            if (!verifyCanUseScreenCaptureFeatures()) return false;
 
             int rW = m_iClientSizeW;
             int rH = m_iClientSizeH;
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Without a renderer, or outside the tree and initialization, width and height are -1,
             // the format is None and the result is null.
-            if (isInTreeOrInInitialization() && m_rd != null)
+            if (verifyCanUseScreenCaptureFeatures() && m_rd != null)
             {
                 PixelFormat tempFormat;
                 byte[] bytes = m_rd.CaptureToByteArray(out width, out height, out tempFormat);
@@ -964,7 +964,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="antialiasOptions">Anti-alias options</param>
         public bool CopyToClipboard(ClipboardImageFormat format, BitmapAntialiasOptions antialiasOptions)
         {
-            if (!isInTreeOrInInitialization()) return false;
+            if (!verifyCanUseScreenCaptureFeatures()) return false;
 
             // Raster formats go through an in-memory stream. WMF and SVG fall through and return
             // false.
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // so no frame draws into the file.
                     storeRenderOptionsAndStopRendering(out oldMode);
                     String tempFileName = System.IO.Path.GetTempFileName();
-                    createVectorFormat(Destination.FileEMF, tempFileName);
+                    printHook(Destination.FileEMF, tempFileName);
                     bool success = loadMetafileToClipboard(tempFileName);
                     restoreRenderOptions(oldMode);
                     return success;
@@ -1039,7 +1039,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (width <= 0 || height <= 0) return false;
 
-            if (!isInTreeOrInInitialization()) return false;
+            if (!verifyCanUseScreenCaptureFeatures()) return false;
 
             int rW = m_iClientSizeW;
             int rH = m_iClientSizeH;
@@ -1128,7 +1128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 int tempSuspend = m_iBeginEndUpdateCount;
                 this.setViewSize(width, height, true);
-                this.fixEngine();
+                this.RenderFrame();
                 m_iBeginEndUpdateCount = tempSuspend;
             }
         }
@@ -1151,9 +1151,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_iResizeWidth = (int)width;
             m_iResizeHeight = (int)height;
 
-            syncWindowSizeAndPanelSize();
-            syncDataWithView();
-            recalculateViewSize();
+            amxku();
+            NotifySizeChanged();
+            InvalidateTitleLayout();
         }
 
         #region PixelAlignment

@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (changed == true)//Recompute
             {
-                this.FreeAllDrawData(false);
+                this.ReleaseAssets(false);
             }
 
 

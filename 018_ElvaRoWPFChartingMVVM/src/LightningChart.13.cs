@@ -367,44 +367,44 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                         textFormatting, divStyle.m_fontColorRD,
                                         AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
                                         divStyle.m_dAngle,
-                                        ref city.m_rectText);
+                                        ref city.m_rectSize);
                             // Text bounds are measured once per city, then reused until
                             // m_bMeasureTextBounds is set again. A drop shadow widens the box by
                             // its absolute offset, so 40×12 with offset (3,-2) becomes 43×14. High
                             // contrast adds 2 in each direction.
-                            if (city.m_bMeasureTextBounds)
+                            if (city.m_bAnchorUpdate)
                             {
-                                city.m_bMeasureTextBounds = false;
-                                city.m_rectText = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
+                                city.m_bAnchorUpdate = false;
+                                city.m_rectSize = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
                                 if (divStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                                 {
-                                    city.m_rectText.Size = new SizeFloat(
-                                        city.m_rectText.Width + Math.Abs(divStyle.m_shadow.m_offset.m_iX),
-                                        city.m_rectText.Height + Math.Abs(divStyle.m_shadow.m_offset.m_iY));
+                                    city.m_rectSize.Size = new SizeFloat(
+                                        city.m_rectSize.Width + Math.Abs(divStyle.m_shadow.m_offset.m_iX),
+                                        city.m_rectSize.Height + Math.Abs(divStyle.m_shadow.m_offset.m_iY));
                                 }
                                 else if (divStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                                 {
-                                    city.m_rectText.Size = new SizeFloat(
-                                        city.m_rectText.Width + 2,
-                                        city.m_rectText.Height + 2);
+                                    city.m_rectSize.Size = new SizeFloat(
+                                        city.m_rectSize.Width + 2,
+                                        city.m_rectSize.Height + 2);
                                 }
-                                mapItemTitle.m_sizeSrcRect = city.m_rectText;
+                                mapItemTitle.m_sizeSrcRect = city.m_rectSize;
                             }
 
-                            city.m_rectText.Location = new PointFloat(0, 0);
+                            city.m_rectSize.Location = new PointFloat(0, 0);
 
                             // The label is centred horizontally and sits above the point. A point
                             // at (100,50) with a 40×12 box gives left 80 and top 38.
-                            city.m_rectText.SetLeftTop(viewX - city.m_rectText.Width / 2,
-                                                       viewY - city.m_rectText.Height);
+                            city.m_rectSize.SetLeftTop(viewX - city.m_rectSize.Width / 2,
+                                                       viewY - city.m_rectSize.Height);
 
                             // Moving the anchor up by half the height puts it at the box's
                             // vertical centre: 50 - 6 = 44.
-                            mapItemTitle.m_anchorPointPred.Y -= city.m_rectText.Height / 2;
+                            mapItemTitle.m_anchorPointPred.Y -= city.m_rectSize.Height / 2;
 
                             // All of these containers has related indices.
                             m_listMapItemNames.Add(mapItemTitle);
-                            m_listMapItemNameRectangles.Add(city.m_rectText);
+                            m_listMapItemNameRectangles.Add(city.m_rectSize);
                             this.m_listMapItemNameRectangleAngles.Add(0);
                             m_listMapItemNameShadows.Add(divStyle.m_shadow);
                             m_listMapItemNameRectangleLayers.Add(mapIdx);

@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         m_iResizeWidth = m_iClientSizeW;
                         m_iResizeHeight = m_iClientSizeH;
-                        FreeAllDrawData(true);
+                        ReleaseAssets(true);
 
                         // An XY view on the GDI path is drawn entirely by amyaf and always ends
                         // the pass here. It never reaches the device rendering below.
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 m_bTriggerGDIRender = false;
                                 if (m_bCaptureImage && amxdm != null) amxdm.Invoke();
-                                FreeAllDrawData(true);
+                                ReleaseAssets(true);
                             }
                             m_iActiveEffectCount = 0;
                             break;
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             m_bUseGDI = true;
                         }
-                        FreeAllDrawData(true);
+                        ReleaseAssets(true);
                     }
                 }
                 amxjw();
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         amxey(this, new CaptureEventArgs(bRenderDone, null, "Chart render pass was interrupted before actual rendering during export function concluding."));
                     }
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                     InvalidateVisual();
                     return;
                 }

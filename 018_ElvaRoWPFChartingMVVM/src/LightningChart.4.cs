@@ -135,7 +135,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_OrgEngine != null)
             {
-                FreeAllDrawData(false);
+                ReleaseAssets(false);
                 // Switch over to the original engine if animator is used.
                 IRenderingEngine dispose = m_rd;
                 // The active engine is kept in dispose and released only after m_rd points back at

@@ -669,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewXY.Initialize();
                     m_viewXY.SetSubNodeOwners(this);
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                 }
                 catch
                 {
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPolar.Initialize();
                     m_viewPolar.SetSubNodeOwners(this);
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                 }
                 catch (Exception)
                 {
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewSmith.Initialize();
                     m_viewSmith.SetSubNodeOwners(this);
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                 }
                 catch (Exception)
                 {
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_view3D.Initialize();
                     m_view3D.SetSubNodeOwners(this);
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                 }
                 catch (Exception)
                 {
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_viewPie3D.Initialize();
                     m_viewPie3D.SetSubNodeOwners(this);
-                    FreeAllDrawData(false);
+                    ReleaseAssets(false);
                 }
                 catch (Exception)
                 {
@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             finally
             {
-                FreeAllDrawData(false);
+                ReleaseAssets(false);
                 EndUpdateChange(true);
             }
         }
@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // the swap, so the switch leaves it unchanged.
                 var _state = m_updateState;
                 SehDisableRenderTrace(DisplayLockType.Downgrade);
-                FreeAllDrawData(true);
+                ReleaseAssets(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 UpdateDataBoundaries();
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     SehDisableRenderTrace(DisplayLockType.Downgrade);
-                    FreeAllDrawData(true);
+                    ReleaseAssets(true);
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
                     UpdateDataBoundaries();

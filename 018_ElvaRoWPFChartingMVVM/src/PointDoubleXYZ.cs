@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // This is the single notification for the whole update. The property callbacks stayed
             // silent because the fields already held the new values.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

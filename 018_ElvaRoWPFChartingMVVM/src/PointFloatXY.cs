@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             updatePropertyValues();
 
             // One change event covers both axes.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

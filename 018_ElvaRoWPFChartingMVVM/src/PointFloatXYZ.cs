@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             updatePropertyValues();
 
             // One notification covers the whole update.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

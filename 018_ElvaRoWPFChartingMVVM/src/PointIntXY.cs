@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             updatePropertyValues();
 
             // A single change event covers both coordinates.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             updatePropertyValues();
 
             // One notification covers angle and amplitude.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
         #endregion
 

@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             updatePropertyValues();
 
             // One notification covers the whole colour.
-            fireChanged(this, this);
+            ChildPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Fields are written and pushed to the dependency properties before clients are
             // notified, so listeners read the new values.
             Init(RealValue, ImgValue);
-            NotifyChange(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         internal void Init(double RealValue, double ImgValue)
         {

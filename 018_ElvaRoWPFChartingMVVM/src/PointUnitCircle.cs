@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_Y = Y;
             m_X = X;
             updatePropertyValues();
-            NotifyChange(this, this, 0u, null);
+            ChildPropertyChanged(this, this, 0u, null);
         }
         /// <summary>
         /// Copies only the coordinates from src; the owner of this point is kept.
@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_Y = src.m_Y;
             m_X = src.m_X;
             updatePropertyValues();
-            NotifyChange(this, this, 0u, null);
+            ChildPropertyChanged(this, this, 0u, null);
         }
 
         /// <summary>

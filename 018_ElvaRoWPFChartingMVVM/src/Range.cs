@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_min = min;
             m_max = max;
-            NotifyChange(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
         
         /// <summary>

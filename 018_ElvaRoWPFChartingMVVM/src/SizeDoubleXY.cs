@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             RaiseDependenciesInternally();
             // This reports the whole update once, even if neither value changed. The push above
             // stays silent because the fields were written first.
-            OnItemChanged(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
         public override string ToString()
         {
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<double, SizeDoubleXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeDoubleXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<double, SizeDoubleXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<double, SizeDoubleXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         protected override Freezable CreateInstanceCore()
         {
             // Clones start without an owner. The copied property values then reach the fields

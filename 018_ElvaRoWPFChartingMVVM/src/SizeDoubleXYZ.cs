@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (depth < 0) depth = 0;
             m_dDepth = depth;
             RaiseDependenciesInternally();
-            OnItemChanged(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
         public override string ToString()
         {
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         /// <summary>
         /// Gets or sets Depth value. This is a dependency property.
         /// </summary>
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(DepthProperty); }
             set { SetValue(DepthProperty, value); }
         }
-        public static readonly DependencyProperty DepthProperty = DefineDependencyProperty<double, SizeDoubleXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
+        public static readonly DependencyProperty DepthProperty = RegisterDependencyProperty<double, SizeDoubleXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
 
         protected override Freezable CreateInstanceCore()
         {

@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fHeight = height;
             RaiseDependenciesInternally();
             // This reports the update once, even if neither value changed.
-            OnItemChanged(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
         public override string ToString()
         {
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (float)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<float, SizeFloatXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<float, SizeFloatXY>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (float)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<float, SizeFloatXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<float, SizeFloatXY>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         protected override Freezable CreateInstanceCore()
         {
             // Clones start without an owner. The copied property values reach the fields through

@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fDepth = depth;
             RaiseDependenciesInternally();
             // This reports the update once, even if no value changed.
-            OnItemChanged(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
         public override string ToString()
         {
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(WidthProperty); }
             set { SetValue(WidthProperty, (double)value); }
         }
-        public static readonly DependencyProperty WidthProperty = DefineDependencyProperty<double, SizeFloatXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
+        public static readonly DependencyProperty WidthProperty = RegisterDependencyProperty<double, SizeFloatXYZ>("Width", 0, WidthPropertyChanged, ValidateWidthValue);
         /// <summary>
         /// Gets or sets Height value. This is a dependency property.
         /// </summary>
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(HeightProperty); }
             set { SetValue(HeightProperty, value); }
         }
-        public static readonly DependencyProperty HeightProperty = DefineDependencyProperty<double, SizeFloatXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
+        public static readonly DependencyProperty HeightProperty = RegisterDependencyProperty<double, SizeFloatXYZ>("Height", 0, HeightPropertyChanged, ValidateHeightValue);
         /// <summary>
         /// Gets or sets depth value. This is a dependency property.
         /// </summary>
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get { return (double)GetValue(DepthProperty); }
             set { SetValue(DepthProperty, value); }
         }
-        public static readonly DependencyProperty DepthProperty = DefineDependencyProperty<double, SizeFloatXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
+        public static readonly DependencyProperty DepthProperty = RegisterDependencyProperty<double, SizeFloatXYZ>("Depth", 0, DepthPropertyChanged, ValidateDepthValue);
 
         protected override Freezable CreateInstanceCore()
         {

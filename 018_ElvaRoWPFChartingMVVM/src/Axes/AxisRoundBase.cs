@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				axisObj.m_labelsFontRef = null;
 			}
 			axisObj.m_labelsFontRef = newValue;
-			axisObj.m_labelsFont = ChartTools.ToCoreFont(axisObj.m_labelsFontRef);
+			axisObj.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axisObj.m_labelsFontRef);
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
 			if (ChartTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
@@ -1221,7 +1221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title.m_color = RenderTools.ToColorRD(m_title.m_colorUI);
 
 			// Labels
-			m_labelsFont = ChartTools.ToCoreFont(m_labelsFontRef);
+			m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
 		}
 
 		/// <summary>

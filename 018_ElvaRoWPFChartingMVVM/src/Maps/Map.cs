@@ -2011,7 +2011,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			if(m_aCities != null)
 				for(int count = m_aCities.Length, index = 0; index < count; index++)
-					m_aCities[index].m_bInvalidateNameTextRectangle = true;
+					m_aCities[index].m_bAnchorUpdate = true;
 		}
 
 		/// <summary>

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_font = DefaultFonts.Create(FontUsage.ChartTitle);
             // The previous font is disposed before this one replaces it, so a rebuild frees the
             // old font.
-            m_fontRef = ChartTools.ToPlatFont(m_font, this);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
 
             //Do not remove
             SetCurrentValue(FontProperty, m_fontRef);

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // Rebuilds the font from m_fontUI and round-trips m_color so that m_colorUI matches
             // it. The public constructor that takes text and styling does not run these steps.
-            m_fontRef = ChartTools.ToPlatFont(m_font, this);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             ChartTools.SetColorAndUpdateColorWPF(ref m_color, ChartTools.CalcColor(m_color), ref m_colorUI);
         }
 
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_enumVertAlign = vertAlign;
             m_enumHorizAlign = horizAlign;
 
-            m_font = ChartTools.ToSharedFont(font);
-            m_fontRef = ChartTools.ToPlatFont(m_font, this);
+            m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_font, this);
             m_dAngle = angle;
             // The previous shadow is disposed unless it is the one passed in. shadow may be null,
             // which leaves the title without one; otherwise this title becomes its owner after the

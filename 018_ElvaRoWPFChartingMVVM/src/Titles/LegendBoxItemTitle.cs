@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_titleInternal.m_font = m_fontUI;
             if (m_titleInternal.m_fontRef != null)
                 m_titleInternal.m_fontRef.Dispose();
-            m_titleInternal.m_fontRef = ChartTools.ToPlatFont(m_fontUI, m_titleInternal);
+            m_titleInternal.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUI, m_titleInternal);
             // The internal title takes m_color directly and derives its own m_colorUI from it.
             ChartTools.SetColorAndUpdateColorWPF(ref m_titleInternal.m_color, m_color, ref m_titleInternal.m_colorUI);
 
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // The following SetCurrentValue fires OnFontPropertyChanged. That callback returns
             // early only because m_fontRef already equals the value, and past that check it uses
             // m_titleInternal.
-            m_fontRef = ChartTools.ToPlatFont(m_fontUI, this);
+            m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontUI, this);
 
             //Do not remove
             SetCurrentValue(FontProperty, m_fontRef);
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // m_color and m_fontUI are not serialized. Both are rebuilt from the serialized
             // m_colorUI and m_fontRef.
             SetColorInternal(m_colorUI);
-            m_fontUI = ChartTools.ToSharedFont(m_fontRef);
+            m_fontUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontRef);
         }
         #endregion
 
@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             // From here on the internal title holds the same font object as this node, not one
             // created separately as in Construct. Its previous font is disposed first.
             _this.m_fontRef = value;
-            _this.m_fontUI = ChartTools.ToSharedFont(_this.m_fontRef);
+            _this.m_fontUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(_this.m_fontRef);
             if (_this.m_titleInternal.m_fontRef != null)
                 _this.m_titleInternal.m_fontRef.Dispose();
             _this.m_titleInternal.m_font = _this.m_fontUI;

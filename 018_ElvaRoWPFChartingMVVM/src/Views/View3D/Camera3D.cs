@@ -1477,23 +1477,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #region Pointer position update ("drag")
 
-        /// <summary>
-        /// This starts a drag by recording the pointer location and the timestamp. Later moves
-        /// carrying a different timestamp are ignored.
-        /// </summary>
-        internal void SetHoriz_TargetCoordinate(Double2 newPointerLocation, uint tstamp)
-        {
-            DebugLog.Write("Setop drag detected. Pointer relative coordinate is {0}, {1}.", new object[] { newPointerLocation.X, newPointerLocation.Y });
-
-            lastPointerLocation = newPointerLocation;
-            originDragLocation = newPointerLocation;
-            dragRoutineId = tstamp;
-
-            // The stored orbit axis is reversed when it points more than 110 degrees away from the
-            // current view up, for example after the camera has rolled over.
-            double upAngle = VectorExtensions.AngleBetweenDeg(CameraUpAsVector(), (Vector3)CamToTarget().Column2);
-            vectorUpView *= (float)(upAngle > 110 ? -1 : 1);
-        }
 
         internal void EndPointerDrag()
         {

@@ -150,5 +150,51 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				Parallel.For(0, pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWork);
 			return local.vectorArray;
 		}
-	}
+	
+		internal float[,] CalculateIntensityGrid(SurfacePoint[,] pointsValue, Series3D.SeriesBase3D series3D)
+		{
+			CalculateIntensityGridClassLocalCopy local = new CalculateIntensityGridClassLocalCopy();
+
+			local.points = pointsValue;
+
+			if (m_listADrawBorderCoords == null || pointsValue == null)
+				return null;
+
+			local.pointsLengthX = pointsValue.GetLength(0);
+			local.pointsLengthZ = pointsValue.GetLength(1);
+
+			// Set axis dimension factor (value range mapped to world height).
+			local.view3DHeight = m_dimensions.m_dHeight;
+
+			// Set base axis data
+			local.yAxis = series3D.m_axisY;
+			local.yMin = local.yAxis.m_dMinimum;
+			// Same zero-range guard as the other conversions: a flat Y axis gives scale 0.
+			local.yScale = (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum == 0.0) ? 0.0 : m_dimensions.m_dHeight / (local.yAxis.m_dMaximum - local.yAxis.m_dMinimum);
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			// Output has the same [X, Z] shape as the input grid.
+			local.arrayOfValue = new float[local.pointsLengthX, local.pointsLengthZ];
+
+			// Axis reversal is folded into the signs of the height and scale, so no reverse flag
+			// is stored for the workers. A reversed axis mirrors every height through the same
+			// formula.
+			if (local.yAxis.m_bReversed == true)
+			{
+				local.view3DHeight = -local.view3DHeight;
+				local.yScale = -local.yScale;
+			}
+
+			// Half of the signed world height, e.g. height 100 gives 50, or -50 when the Y axis is
+			// reversed.
+			local.yAOTwo = local.view3DHeight / 2;
+			// Parallelization strategy depends on data size
+			if (local.pointsLengthX <= local.pointsLengthZ)
+				// Use parallelization over X
+				Parallel.For(0, local.pointsLengthX, ChartingMVVM.Tools.P.O, local.DoWorkIntensityGridX);
+			else
+				// Use parallelization over Z
+				Parallel.For(0, local.pointsLengthZ, ChartingMVVM.Tools.P.O, local.DoWorkIntensityGridZ);
+			return local.arrayOfValue;
+		}
+}
 }

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
 			if (instance.m_ZAxisPrimary3D == axis)
 				return;
-			instance.m_ZAxisPrimary3DChanged(axis);
+			instance.AxisZ3DHandleSwitched(axis);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisZ3D axis = (AxisZ3D)e.NewValue;
 			if (instance.m_ZAxisSecondary3D == axis)
 				return;
-			instance.m_ZAxisSecondary3DChanged(axis);
+			instance.AxisZ3DSecondaryHandleSwitched(axis);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// identical non-null wall is skipped.
 			if (instance.m_wallLeft == wall && wall != null)
 				return;
-			instance.m_wallLeftChanged(wall);
+			instance.WallLeftSwitched(wall);
 			instance.InvalidateChart(0u, null);
 		}
 
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			WallYZ wall = (WallYZ)e.NewValue;
 			if (instance.m_wallRight == wall && wall != null)
 				return;
-			instance.m_wallRightChanged(wall);
+			instance.WallRightSwitched(wall);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			WallXY wall = (WallXY)e.NewValue;
 			if (instance.m_wallBack == wall && wall != null)
 				return;
-			instance.m_wallBackChanged(wall);
+			instance.WallBackSwitched(wall);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			WallXY wall = (WallXY)e.NewValue;
 			if (instance.m_wallFront == wall && wall != null)
 				return;
-			instance.m_wallFrontChanged(wall);
+			instance.WallFrontSwitched(wall);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			WallXZ wall = (WallXZ)e.NewValue;
 			if (instance.m_wallTop == wall && wall != null)
 				return;
-			instance.m_wallTopChanged(wall);
+			instance.WallTopSwitched(wall);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			WallXZ wall = (WallXZ)e.NewValue;
 			if (instance.m_wallBottom == wall && wall != null)
 				return;
-			instance.m_wallBottomChanged(wall);
+			instance.WallBottomSwitched(wall);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -492,8 +492,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return;
 			// Display option changes also notify the view options change handler with false,
 			// before the redraw.
-			instance.m_barViewOptionChanged(displayOptions);
-			instance.m_viewOptionsChanged(false);
+			instance.BarViewOptionsSwitched(displayOptions);
+			instance.ViewOptionsChanged(false);
 			instance.InvalidateChart(0u, null);
 		}
 		static void s_OnDisplayOptionsThreeChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
@@ -502,8 +502,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			OrientationArrowsOptions3D displayOptions = (OrientationArrowsOptions3D)e.NewValue;
 			if (instance.m_orientationArrowsOptions == displayOptions)
 				return;
-			instance.m_orientationArrowsOptionChanged(displayOptions);
-			instance.m_viewOptionsChanged(false);
+			instance.OrientationArrowsOptionsSwitched(displayOptions);
+			instance.ViewOptionsChanged(false);
 			instance.InvalidateChart(0u, null);
 		}
 
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// Only setting the same non-null box again is skipped.
 			if (instance.m_legendBox3D == legendBox && legendBox != null)
 				return;
-			instance.m_legendBox3DChanged(legendBox);
+			instance.LegendBoxSwitched(legendBox);
 			instance.InvalidateChart(0u, null);
 		}
 
@@ -527,7 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// same non-null object is skipped.
 			if (instance.m_zoomPanOptions == zoomBand && zoomBand != null)
 				return;
-			instance.m_zoomPanOptions3DChanged(zoomBand);
+			instance.ZoomPanOptionsSwitched(zoomBand);
 			instance.InvalidateChart(0u, null);
 
 		}

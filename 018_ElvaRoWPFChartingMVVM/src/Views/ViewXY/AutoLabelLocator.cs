@@ -1660,7 +1660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null;
 				// LineCollection values are converted as endpoint pairs. Entries 2k and 2k+1 are
 				// one segment, so consumers step by 2.
-				m_chart.m_viewXY.ValuesToCoords(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
+				m_chart.m_viewXY.anapf(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
 				return aCoords.ToChartType();
 			}
 

@@ -106,11 +106,11 @@ namespace ElvaRo.WinForms.Charting
 
 		internal void ReleaseImage()
 		{
-			if(m_lc != null)
+			if(m_Chart != null)
 			{
 				if(0 <= m_iImageSurfaceIx)
 				{
-                    ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iImageSurfaceIx);
 				}
 			}
 		}
@@ -120,13 +120,13 @@ namespace ElvaRo.WinForms.Charting
 			// Setting the same image reference keeps the current surface and size.
 			if(m_img != img)
 			{
-				if(m_lc != null)
+				if(m_Chart != null)
 				{
 					// The old surface is released before the image changes, so it cannot outlive
 					// the image it was built from.
 					if(0 <= m_iImageSurfaceIx)
 					{
-						ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
+						ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iImageSurfaceIx);
 					}
 				}
 				m_img = img;
@@ -159,11 +159,11 @@ namespace ElvaRo.WinForms.Charting
 			if(val != m_iImageAlpha)
 			{
 				m_iImageAlpha = val;
-                if(m_lc != null)
+                if(m_Chart != null)
 				{
 					if(0 <= m_iImageSurfaceIx)
 					{
-                        ChartExtensions.ReleaseRendererObject(m_lc, ref m_iImageSurfaceIx);
+                        ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iImageSurfaceIx);
 					}
 				}
 			}
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetImage(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetImageTint(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetImageAlpha(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetLayout(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 

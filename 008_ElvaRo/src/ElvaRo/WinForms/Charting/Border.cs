@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetColor1(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				SetColor2(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_style = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting
 					m_dWidth = 0;
 				else
 					m_dWidth = value;	
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 

@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
 			m_dAngleMax = MathRoutines.DegreesAsRadians(aMax);
 			m_dRadiusMax = rMax;
             // Changed is raised once for all four values, not once per value.
-            Changed(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
 		}
 		
 		public override string ToString()
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
 				// would disagree.
 				m_dAngleMinUI = value;
 				m_dAngleMin = MathRoutines.DegreesAsRadians(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				m_dAngleMaxUI = value;
 				m_dAngleMax = MathRoutines.DegreesAsRadians(value);
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Radius values are stored as given. No check keeps RadiusMin below RadiusMax.
 				m_dRadiusMin = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_dRadiusMax = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		#endregion BoundsDoublePolar properties ---------------------------------------

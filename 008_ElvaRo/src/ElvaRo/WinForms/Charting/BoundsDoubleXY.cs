@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
 			m_dYMax = yMax;
             // Changed is raised once for all four values, where four property sets would raise it
             // four times.
-            Changed(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
 		}
 
 		
@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting
 				// Each single setter raises Changed, so setting several bounds this way notifies
 				// once per value.
 				m_dXMin = value;	
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_dXMax = value;	
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 		
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_dYMin = value;	
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting
 			set
 			{
 				m_dYMax = value;	
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
 			}
 		}
 

@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if(src is ChartNode)
 			{
-				lc = (src as ChartNode).m_lc;				
+				lc = (src as ChartNode).m_Chart;				
 			}
 
 			ChartTools.GatherDataOptions gathering;

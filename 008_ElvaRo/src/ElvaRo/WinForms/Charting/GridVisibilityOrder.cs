@@ -18,6 +18,7 @@ namespace ElvaRo.WinForms.Charting
         /// Grid lines in front of series.
         /// </summary>
         [Description("Grid lines in front of series.")]
-        FrontOfSeries
+        FrontOfSeries,
+        BackOfSeries = BehindSeries
     }
 }

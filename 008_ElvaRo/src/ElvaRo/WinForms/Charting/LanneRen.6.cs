@@ -805,13 +805,13 @@ namespace ElvaRo.WinForms.Charting
 
                     // Angular grid
                     ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.natji, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_colLabelColor, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref axis.m_title.m_color, axisTitle, ref axis.m_title.m_colorUI);
                     // The scale nib is the axis color with White at 30 rather than the axisNib
                     // value used by the XY axes.
                     ChartTools.AssignColor(ref axis.m_scaleNib.natja, axisSerieColor.CalculateGradient(ColorRD.White, 30.0), ref axis.m_scaleNib.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_majorGrid.natji, axisLabelsColor, ref axis.m_majorGrid.m_colLabelColorUI);
-                    ChartTools.AssignColor(ref axis.m_minorGrid.natji, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.m_colLabelColor, axisLabelsColor, ref axis.m_majorGrid.m_colLabelColorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.m_colLabelColor, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
                     // The major and minor ticks and grids start from the 2D tick shades and are
                     // then passed through SetColorAlpha with the fixed polar alpha values above.
                     ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha(axisTick2D.ToColor(), gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
@@ -902,12 +902,12 @@ namespace ElvaRo.WinForms.Charting
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
 
-                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.natji, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 // Angular ticks use the full 160 alpha, while the real, angular and imaginary
                 // grids use 80.
                 ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.natji, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_axisColor, axisSerieColor, ref model.m_Axis.m_axisColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_units.m_color, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);

@@ -16,5 +16,12 @@ namespace ElvaRo.WinForms.Charting
         internal List<Alignment> lmtla = new List<Alignment>();
         internal List<Axes.AxisY> lmtlf = new List<Axes.AxisY>();
         internal List<float> lmtlg = new List<float>();
+
+        // Declared nowhere in any part; written from its callers (LanneRen.6 colour themes: `(ColorRD)SetColorAlpha(c.ToColor(), alpha)`):
+        // the colour with its alpha replaced, as an ARGB value that ColorRD takes.
+        internal static int SetColorAlpha(System.Drawing.Color color, int alpha)
+        {
+            return System.Drawing.Color.FromArgb(alpha, color).ToArgb();
+        }
     }
 }

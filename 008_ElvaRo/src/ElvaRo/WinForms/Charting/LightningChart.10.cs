@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // geomItems and m_mapLayers share the layer index. Hidden or null layers leave
                 // null entries in m_aAllMapItems and m_dataLines.
-                if (geomItems[i] != null && map.m_mapLayers[i].m_bVisible)
+                if (geomItems[i] != null && map.naupq[i].m_bVisible)
                 {
                     // Starts true and is passed by reference to the region and line passes; in the
                     // line pass a true value makes line labels be measured again.
@@ -339,13 +339,13 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         Line[] HEREmapMeat98t3( int layerIndex, Map map, AxisY axisY, float plotAreaTop, float plotAreaHeight, double xMin, double xMax, double yMin, double yMax, List<Line> lines, ref bool titleSizeUpdateRequired )
         {
-            if (lines == null || lines.Count == 0 || map.m_mapLayers[layerIndex] is PointLayer)
+            if (lines == null || lines.Count == 0 || map.naupq[layerIndex] is PointLayer)
             {
                 return null;
             }
 
-            var lLayer = map.m_mapLayers[layerIndex] as LineLayer;
-            var arLayer = map.m_mapLayers[layerIndex] as RegionLayer;
+            var lLayer = map.naupq[layerIndex] as LineLayer;
+            var arLayer = map.naupq[layerIndex] as RegionLayer;
 
             var lAxisX = map.natwa;
 

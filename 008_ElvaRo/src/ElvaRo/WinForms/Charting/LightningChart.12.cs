@@ -83,11 +83,11 @@ namespace ElvaRo.WinForms.Charting
                             lyrLineStyle = map.m_landOptions.m_lineStyle;
                             break;
                         case ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.River:
-                            bLine = (mapLyr as ElvaRo.WinForms.Charting.Maps.LineLayer).m_lineDrawStyle != Maps.Map.DrawStyle.Hide;
+                            bLine = (mapLyr as ElvaRo.WinForms.Charting.Maps.LineLayer).m_lineDrawStyle != Maps.Map.DrawStyle.Off;
                             lyrLineStyle = map.m_riverOptions.m_lineStyle;
                             break;
                         case ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Road:
-                            bLine = (mapLyr as ElvaRo.WinForms.Charting.Maps.LineLayer).m_lineDrawStyle != Maps.Map.DrawStyle.Hide;
+                            bLine = (mapLyr as ElvaRo.WinForms.Charting.Maps.LineLayer).m_lineDrawStyle != Maps.Map.DrawStyle.Off;
                             lyrLineStyle = map.m_roadOptions.m_lineStyle;
                             break;
                         case ElvaRo.WinForms.Charting.Maps.MapLayer.LayerType.Other:

@@ -260,5 +260,9 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Collections.Generic.List<Annotations.AnnotationXY> m_listAnnotationsFront = new System.Collections.Generic.List<Annotations.AnnotationXY>();
 		// ThemeChanged's backing field (LightningChart.5; declared in no part).
 		internal ColorTheme _ThemeChanged;
+		// The designer container Dispose(bool) frees (LightningChart.2; InitializeComponent's pair in LightningChart.5; declared in no part).
+		private System.ComponentModel.IContainer components = null;
+		// The custom-message timer LightningChart.3 creates through ibifo(ref System.Windows.Forms.Timer, …) and starts (declared in no part).
+		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
 	}
 }

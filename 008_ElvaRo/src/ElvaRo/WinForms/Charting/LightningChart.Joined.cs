@@ -686,7 +686,7 @@ namespace ElvaRo.WinForms.Charting
             lock (m_renderingStateLock)
             {
                 //Temporarily switch to main-thread external rendering target without threading.
-                RenderingState stateBackup = lmtfk;
+                dgjsy stateBackup = lmtfk;
                 // The BeginUpdate/EndUpdate nesting count is saved and zeroed so the forced render
                 // below is not suppressed by an update block the caller still has open; it is put
                 // back unchanged afterwards.
@@ -3438,13 +3438,13 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            if (map.m_aLayers == null)
+            if (map.naupq == null)
             {
                 lmtjv = true;
                 UpdateMapData();
             }
 
-            if (map.m_aLayers == null)
+            if (map.naupq == null)
             {
                 lmtjv = true;
                 return;
@@ -3466,7 +3466,7 @@ namespace ElvaRo.WinForms.Charting
             // intensity series, and the rest are drawn straight over it afterwards. With -1 the
             // cached part is empty and every layer goes on top.
             int intensitySeriesBeforeLayer = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            bool drawMap = map.m_mapType != Map.MapType.Off && map.m_aLayers != null;
+            bool drawMap = map.m_mapType != Map.MapType.Off && map.naupq != null;
 
             if (drawMap)
             {
@@ -3600,7 +3600,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
                 }
 
-                ibivh(map, intensitySeriesBeforeLayer, map.m_aLayers.Length - 1);
+                ibivh(map, intensitySeriesBeforeLayer, map.naupq.Length - 1);
                 DrawHighlightedMapItem(map);
             }
         }
@@ -3651,13 +3651,13 @@ namespace ElvaRo.WinForms.Charting
 
             // Layers are missing, so the map is rebuilt once; the second check stops if that still
             // gave no layers.
-            if (map.m_aLayers == null)
+            if (map.naupq == null)
             {
                 lmtjv = true;
                 UpdateMapData();
             }
 
-            if (map.m_aLayers == null)
+            if (map.naupq == null)
             {
                 lmtjv = true;
                 return;
@@ -3689,7 +3689,7 @@ namespace ElvaRo.WinForms.Charting
             if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers)
             {
                 m_rd.SetClipRect(m_viewXY.natrb);
-                DrawMapAsCached(map, 0, map.m_aLayers.Length - 1);
+                DrawMapAsCached(map, 0, map.naupq.Length - 1);
             }
             else
             {
@@ -4088,54 +4088,54 @@ namespace ElvaRo.WinForms.Charting
                     {
                         m_view3D.m_wallBack.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallBack);
-                        if (m_view3D.m_wallBack.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallBack.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallBack.RebuildDrawData();
+                            m_view3D.m_wallBack.Resources_Rebuild();
                         }
                     }
                     if (m_view3D.m_wallFront != null && m_view3D.m_wallFront.m_bVisible)
                     {
                         m_view3D.m_wallFront.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallFront);
-                        if (m_view3D.m_wallFront.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallFront.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallFront.RebuildDrawData();
+                            m_view3D.m_wallFront.Resources_Rebuild();
                         }
                     }
                     if (m_view3D.m_wallBottom != null && m_view3D.m_wallBottom.m_bVisible)
                     {
                         m_view3D.m_wallBottom.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallBottom);
-                        if (m_view3D.m_wallBottom.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallBottom.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallBottom.RebuildDrawData();
+                            m_view3D.m_wallBottom.Resources_Rebuild();
                         }
                     }
                     if (m_view3D.m_wallTop != null && m_view3D.m_wallTop.m_bVisible)
                     {
                         m_view3D.m_wallTop.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallTop);
-                        if (m_view3D.m_wallTop.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallTop.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallTop.RebuildDrawData();
+                            m_view3D.m_wallTop.Resources_Rebuild();
                         }
                     }
                     if (m_view3D.m_wallLeft != null && m_view3D.m_wallLeft.m_bVisible)
                     {
                         m_view3D.m_wallLeft.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallLeft);
-                        if (m_view3D.m_wallLeft.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallLeft.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallLeft.RebuildDrawData();
+                            m_view3D.m_wallLeft.Resources_Rebuild();
                         }
                     }
                     if (m_view3D.m_wallRight != null && m_view3D.m_wallRight.m_bVisible)
                     {
                         m_view3D.m_wallRight.ChangeParentChartNode(m_view3D);
                         listTempDrawDataSorting.Add(m_view3D.m_wallRight);
-                        if (m_view3D.m_wallRight.m_bIsDrawDataDirty)
+                        if (m_view3D.m_wallRight.m_bRecalculateRequired)
                         {
-                            m_view3D.m_wallRight.RebuildDrawData();
+                            m_view3D.m_wallRight.Resources_Rebuild();
                         }
                     }
                     m_view3D.m_listWallsSorted = GetVisibleWallsSorted(listTempDrawDataSorting, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
@@ -4493,7 +4493,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_viewXY.UpdateYAxisTopAndHeight();
 
-                m_viewXY.natrb = m_viewXY.GetMarginsRectNonDPI();
+                m_viewXY.natrb = m_viewXY.anabg();
 
 
                 // The stencil rectangles are remade every frame, because the graph and client
@@ -4516,7 +4516,7 @@ namespace ElvaRo.WinForms.Charting
                     if (this._featureNumbers[8] > 0)
                         DrawLegendBoxViewXYGDI();
 
-                    m_viewXY.natrb = m_viewXY.GetMarginsRectNonDPI();
+                    m_viewXY.natrb = m_viewXY.anabg();
 
                     if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
                         ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);

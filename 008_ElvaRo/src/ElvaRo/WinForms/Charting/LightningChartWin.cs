@@ -551,7 +551,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					return RectangleRD.Empty;
 				}
 				RenderingDefinitions.PointFloat pointFloat = annotation.ywnjw(segment.oqoio, segment.oqoip, 0);
-				SizeFloat sizeFloat = annotation.svdgl(segment.oqoio, segment.oqoip, 0);
+				RenderingDefinitions.SizeFloat sizeFloat = annotation.svdgl(segment.oqoio, segment.oqoip, 0);
 				RectangleRD annotationRect = new RectangleRD(pointFloat.X - sizeFloat.Width / 2f, pointFloat.Y - sizeFloat.Height / 2f, sizeFloat.Width, sizeFloat.Height);
 				if (annotation.natkp != null)
 				{
@@ -613,7 +613,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		DrawData[] resizeHandles = null;
 		DrawData rotateHandle = null;
 		RenderingDefinitions.PointFloat center;
-		SizeFloat size;
+		RenderingDefinitions.SizeFloat size;
 		RenderingDefinitions.PointFloat textStart;
 		RenderingDefinitions.PointFloat textEnd;
 		if (pass == 0)

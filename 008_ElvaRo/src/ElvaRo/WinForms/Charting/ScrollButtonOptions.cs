@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
                     m_buttonShape.m_dHeight = (float)m_dHeight;
                 }
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
             set
             {
                 SetIcon(value);
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetAutoSize(value);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_color1UI = value;
                 m_buttonShape.m_color1 = ChartExtensions.ColorToRD(m_buttonShape.m_color1UI);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_color2UI = value;
                 m_buttonShape.m_color2 = ChartExtensions.ColorToRD(m_buttonShape.m_color2UI);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -296,7 +296,7 @@ namespace ElvaRo.WinForms.Charting
             { 
                 m_buttonShape.m_enumGradientFill = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting
             { 
                 m_buttonShape.m_enumLinearGradientDirection = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_buttonShape.m_dBorderWidth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting
                 m_buttonShape.m_colorBorderUI = value;
                 m_buttonShape.m_colorBorder = ChartExtensions.ColorToRD(m_buttonShape.m_colorBorderUI);
                 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetStyle(value);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

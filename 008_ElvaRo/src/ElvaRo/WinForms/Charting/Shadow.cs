@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetColor(value);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_bVisible = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 SetOffset(value);
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

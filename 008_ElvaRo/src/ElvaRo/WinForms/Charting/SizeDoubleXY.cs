@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_dHeight = height;
 
-            ChangeParentChartNode(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dWidth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dHeight = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_dDepth = depth;
 
-            ChangeParentChartNode(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dWidth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dHeight = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_dDepth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
             m_fWidth = width;
             m_fHeight = height;
 
-            ChangeParentChartNode(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fWidth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fHeight = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

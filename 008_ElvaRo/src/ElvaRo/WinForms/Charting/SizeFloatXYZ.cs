@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
             m_fHeight = height;
             m_fDepth = depth;
 
-            ChangeParentChartNode(this, this, 0, "");
+            ExecPropertyChanged(this, this, 0, "");
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fWidth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -145,7 +145,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fHeight = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -164,7 +164,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_fDepth = value;
 
-                ChangeParentChartNode(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
         #endregion

@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Previous trace will be left in the background and new trace will be swept over it.")]
         Sweeping = 3,
         [Description("The X axis minimum and maximum are set by detected level trigging position.")]
-        Triggering = 4
+        Triggering = 4,
+        Off = None
     }
 }

@@ -3695,7 +3695,7 @@ namespace ElvaRo.WinForms.Charting
 			lineGeometries.Add(this.dyckn(points, false, lineStyle, true));
 		}
 
-		internal void dyclt(PointFloatRD anchor, PointFloatRD position, SizeFloat size, BitmapFill fill, double angle, float margin)
+		internal void dyclt(PointFloatRD anchor, PointFloatRD position, RenderingDefinitions.SizeFloat size, BitmapFill fill, double angle, float margin)
 		{
 			if (fill.m_img == null || this.m_owner == null || this.m_chart == null)
 			{

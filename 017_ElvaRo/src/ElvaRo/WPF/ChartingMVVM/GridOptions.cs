@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_bVisible = value;
-            options.ChildPropertyChanged(0u, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.SetColorUI(newColor);
-            options.ChildPropertyChanged(0u, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_enumPattern = value;
-            options.ChildPropertyChanged(0u, null);
+            options.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
 
             options.m_iPatternScale = value;
-            options.ChildPropertyChanged(0u, null);
+            options.InvalidateChart(0u, null);
         }
         /// <summary>
         /// Gets or sets pattern scale. This is a dependency property.

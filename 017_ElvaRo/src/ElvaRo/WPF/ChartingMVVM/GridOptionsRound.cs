@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Grid line width dependency property
         /// </summary>
-        public static readonly DependencyProperty LineWidthProperty = RegisterProperty<double, GridOptionsRound>("LineWidth", 1.0, GridOptionsRound.LineWidthPropertyChanged, GridOptionsRound.CoerceLineWidthProperty);
+        public static readonly DependencyProperty LineWidthProperty = RegisterDependencyProperty<double, GridOptionsRound>("LineWidth", 1.0, GridOptionsRound.LineWidthPropertyChanged, GridOptionsRound.CoerceLineWidthProperty);
         #endregion
 
         #region LabelsColor property

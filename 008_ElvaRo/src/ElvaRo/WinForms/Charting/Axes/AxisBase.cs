@@ -4584,7 +4584,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return clen;
         }
 
-        internal static SizeFloat CalculateSizeOfString(string strValue, ElvaRo.RenderingDefinitions.SharedFont font, double angle, LightningChart.dgjsu measureString)
+        internal static ElvaRo.RenderingDefinitions.SizeFloat CalculateSizeOfString(string strValue, ElvaRo.RenderingDefinitions.SharedFont font, double angle, LightningChart.dgjsu measureString)
         {
             // Bounding size of a label rotated by angle degrees. Angles are folded into 0 to 90 by
             // swapping the sides per quadrant. Example: a 40 by 10 text gives 40 by 10 at 0° and
@@ -4628,7 +4628,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             angleToDraw = MathRoutines.DegreesAsRadians(angleToDraw);
             double sin = Math.Sin(angleToDraw);
             double cos = Math.Cos(angleToDraw);
-            return (new SizeFloat((float)Math.Ceiling(labelStringHeight * cos + labelStringWidth * sin), (float)Math.Ceiling(labelStringHeight * sin + labelStringWidth * cos)));
+            return (new ElvaRo.RenderingDefinitions.SizeFloat((float)Math.Ceiling(labelStringHeight * cos + labelStringWidth * sin), (float)Math.Ceiling(labelStringHeight * sin + labelStringWidth * cos)));
         }
     }
 }

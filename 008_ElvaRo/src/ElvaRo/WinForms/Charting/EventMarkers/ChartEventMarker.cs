@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             // Dragging needs a valid chart and an XY view; without them the drag position is left
             // unchanged.
-            if (!ChartInternalTools.IsChartValid(m_Chart, false))
+            if (!ChartExtensions.IsValid(m_Chart, false))
                 return;
 
             if (m_Chart.m_viewXY == null)
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // index is inside the view's current X-axis list; an out-of-range index leaves the
             // axis null.
             if (m_axisX == null && m_bBindToXAxis
-                && ChartInternalTools.IsChartValid(m_Chart, false)
+                && ChartExtensions.IsValid(m_Chart, false)
                 && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_listXAxes != null
                 && m_iAssignXAxisIndex >= 0 && m_iAssignXAxisIndex < m_Chart.m_viewXY.m_listXAxes.Count)
             {
@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             set
             {
                 m_bBindToXAxis = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             set
             {
                 m_bClipInsideXRange = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             get
             {
                 // Get the index in X-axis array
-                if (ChartInternalTools.IsChartValid(m_Chart, false) && m_axisX != null)
+                if (ChartExtensions.IsValid(m_Chart, false) && m_axisX != null)
                     return m_Chart.m_viewXY.m_listXAxes.IndexOf(m_axisX);
 
                 // Return internal property value instead
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // Before the chart is valid the index is stored without range checking, and
                 // CheckAssignedXY resolves it later.
-                if (ChartInternalTools.IsChartValid(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     AxisX OldAxisX = m_axisX;
 
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // A change notification is raised only when the resolved axis actually
                     // changes, not when only the index changes.
                     if (m_axisX != OldAxisX)
-                        Changed(this, this, 0, "");
+                        ExecPropertyChanged(this, this, 0, "");
                 }
                 else
                     m_iAssignXAxisIndex = value;
@@ -500,7 +500,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             set
             {
                 m_enumVertPosition = value;
-                Changed(this, this, 0, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                     // PositionChanged is raised only when the marker belongs to a valid chart; the
                     // value is stored either way.
-                    if (ChartInternalTools.IsChartValid(m_Chart, false))
+                    if (ChartExtensions.IsValid(m_Chart, false))
                         if (PositionChanged != null)
                         {
                             PositionChangedChartEventMarkerEventArgs cee = new PositionChangedChartEventMarkerEventArgs();
@@ -537,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     // Clearing this flag makes the map position be recalculated from the new
                     // XValue.
                     m_bMapPositionSet = false;
-                    Changed(this, this, 0, "");
+                    ExecPropertyChanged(this, this, 0, "");
                 }
             }
         }

@@ -39,7 +39,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		[NonSerialized]
 		internal float m_fDxCellSizeRadius;
 		[NonSerialized]
-		internal PointFloat m_ptfTranslationXYStart = new PointFloat(-1f, -1f);
+		internal RenderingDefinitions.PointFloat m_ptfTranslationXYStart = new RenderingDefinitions.PointFloat(-1f, -1f);
 		[NonSerialized]
 		private double m_dTranslationXYDims = -1.0;
 		[NonSerialized]
@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				// The GPU buffer gets the incoming block and its offsets, plus the full grid
 				// dimensions to place it.
 				m_Chart.m_rd.UpdateIntensityBuffer(ref m_objDxIntensityGrid, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -156,8 +156,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		/// </summary>
 		internal void WorldObjectModified()
 		{
-			m_ptfTranslationXYStart = m_axisPolar.RenderedCenter;
-			m_dTranslationXYDims = (double)m_axisPolar.RenderedDiameter * 0.5;
+			m_ptfTranslationXYStart = m_axisPolar.Center;
+			m_dTranslationXYDims = (double)m_axisPolar.m_dGridDiameterMax * 0.5;
 			double renderedEndAngle = 0.0;
 			double renderedBeginAngle;
 			if (m_axisPolar.m_bReversed)
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal override void OnRangeChanged(double fts)
 		{
 			// Skips work until the axis has been rendered at least one pixel wide.
-			if (m_axisPolar == null || m_Chart == null || m_axisPolar.RenderedDiameter < 1.0)
+			if (m_axisPolar == null || m_Chart == null || m_axisPolar.m_dGridDiameterMax < 1.0)
 			{
 				return;
 			}
@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				m_dBeginAngleUI = value;
 				m_dBeginAngle = m_dBeginAngleUI.DegToRad();
-				OnPropertyChanged(this);
+				InvalidateChart(32u);
 			}
 		}
 
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				m_dEndAngleUI = value;
 				m_dEndAngle = m_dEndAngleUI.DegToRad();
-				OnPropertyChanged(this);
+				InvalidateChart(32u);
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_dMinAmplitude = value;
-				OnPropertyChanged(this);
+				InvalidateChart(32u);
 			}
 		}
 
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_dMaxAmplitude = value;
-				OnPropertyChanged(this);
+				InvalidateChart(32u);
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_bShowInLegendBox = value;
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -451,7 +451,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_palette = value;
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this);
+				InvalidateChart(0u);
 			}
 		}
 
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				if (value != m_title)
 				{
 					SetTitleInternal(value);
-					OnPropertyChanged(this);
+					InvalidateChart(0u);
 				}
 			}
 		}

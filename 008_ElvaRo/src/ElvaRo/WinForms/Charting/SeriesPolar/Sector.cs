@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         [NonSerialized] internal PointFloat m_pointFloatTitleCorner;
 
-        [NonSerialized] PointFloat m_pointFloatCenter = new PointFloat(-1, -1);
+        [NonSerialized] RenderingDefinitions.PointFloat m_pointFloatCenter = new RenderingDefinitions.PointFloat(-1, -1);
         [NonSerialized] private double m_dTitleEndX = -1;
         [NonSerialized] private double m_dTitleEndY = -1;
         [NonSerialized] private double m_dTitleBeginX = -1;
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             m_bClipInsideGraph = true;
             m_bNeedDrawData = true;
-            m_pointFloatCenter = new PointFloat(-1, -1);
+            m_pointFloatCenter = new RenderingDefinitions.PointFloat(-1, -1);
             m_rectangleRD = new RectangleRD();
 
             m_dTitleEndY = -1;
@@ -507,20 +507,20 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 // both, and the BeginAngle and EndAngle properties return the degree values.
                 m_dBeginAngleUI = MathRoutines.RadiansAsDegrees(m_dBeginAngle);
                 m_dEndAngleUI = MathRoutines.RadiansAsDegrees(m_dEndAngle);
-                m_bNeedRedraw = true;
+                m_bFireUserInteractiveEvent = true;
 
             }
-            else if (m_eInteraction == InteractionState.Release && !m_bClick)
+            else if (m_eInteraction == InteractionState.Release && !m_bMouseOverItem)
             {
                 m_eInteraction = InteractionState.Idle;
             }
             if (!shiftPressed)
                 SetProperCursor();
-            if (m_stateOld != m_eInteraction)
-                m_bNeedRedraw = true;
+            if (m_eInteractionPrev != m_eInteraction)
+                m_bFireUserInteractiveEvent = true;
 
             // Reports a handled event only when the interaction state changed during this call.
-            return m_stateOld != m_eInteraction;
+            return m_eInteractionPrev != m_eInteraction;
         }
 
         internal void FinishInteraction()
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             
             if (m_axisPolar.m_dGridDiameterMax < 1)
                 return;
-            m_pointFloatCenter = m_axisPolar.AxisCenter;
+            m_pointFloatCenter = m_axisPolar.Center;
             double dRadiusPixHalf = m_axisPolar.m_dGridDiameterMax / 2;
 
 
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (m_axisPolar != null)
             {
                 double dMinM, dMaxM;
-                m_axisPolar.AbsRelAmplitude(out dMinM, out dMaxM);
+                m_axisPolar.GetValueToCoordConversionValues(out dMinM, out dMaxM);
 
                 // Amplitude bounds to draw are picked per clip mode. With a reversed axis the
                 // sector's max and min take the roles of the lower and upper draw bounds.
@@ -692,8 +692,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
                 // Outer and inner radii are pixel distances from the axis center to the
                 // begin-angle and end-angle points at the chosen amplitudes.
-                dRadiusOut = m_pointFloatCenter.DistanceTo(m_axisPolar.PolarXYAsAbsImageCoords(m_dBeginAngle, dAmplMin, false));
-                dRadiusIn = m_pointFloatCenter.DistanceTo(m_axisPolar.PolarXYAsAbsImageCoords(m_dEndAngle, dAmplMax, false));
+                dRadiusOut = m_pointFloatCenter.DistanceTo(m_axisPolar.ValueToCoord(m_dBeginAngle, dAmplMin, false));
+                dRadiusIn = m_pointFloatCenter.DistanceTo(m_axisPolar.ValueToCoord(m_dEndAngle, dAmplMax, false));
             }
 
 
@@ -752,7 +752,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 dAngleTo = dTemp;
             }
 
-            PointFloat[] pointRd = null;
+            RenderingDefinitions.PointFloat[] pointRd = null;
 
 
             #region | ** Create geometry for the sector (without border) ** |
@@ -765,8 +765,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
                 if (m_mouseHighlight == Highlight.Blink)
                 {
-                    m_Chart.m_iBlinkCounter++;
-                    colorFill = m_Chart.m_colorBlinkHighlight;
+                    m_Chart.lmtcq++;
+                    colorFill = m_Chart.lmtby;
                 }
                 else if (m_mouseHighlight == Highlight.Simple)
                 {
@@ -790,17 +790,17 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
 
                     RectangleRD recTemp = new RectangleRD();
-                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, dRadiusIn, colorFill, colorFill,
+                    m_Chart.m_rd.MakeCircleSectorDrawData(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, dRadiusIn, colorFill, colorFill,
                         dRadiusIn - dRadiusOut, ref pointRd, ref recTemp, ref m_intPtrFill);
 
 
-                    PointFloat[] tempArray = null;
-                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill, colorFill,
+                    RenderingDefinitions.PointFloat[] tempArray = null;
+                    m_Chart.m_rd.MakeCircleSectorDrawData(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill, colorFill,
                        dRingWidth, ref tempArray, ref m_rectangleRD, ref m_intPtrFill);
 
                 }
                 else
-                    m_Chart.m_rd.GraphicsClosedPath(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill ,colorFill,
+                    m_Chart.m_rd.MakeCircleSectorDrawData(m_pointFloatCenter, dAngleFrom, dAngleTo, dAngleOut, dAngleIn, first_pres_x, colorFill ,colorFill,
                         dRingWidth, ref pointRd, ref m_rectangleRD, ref m_intPtrFill);
             }
             #endregion
@@ -818,10 +818,10 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         {
                             // Opened path in same points which were in closed path because mitered joins can not be knew if it is opened or close
 
-                            m_intPtrBorder = m_Chart.m_rd.GraphicsOpenPath(pointRd, false, (float)dBorderWidth, 
-                              DevicesDependentGraphics.GridPatternToDashPattern(m_lineStyleBorder.m_enumPattern), 
-                              m_lineStyleBorder.m_iPatternScale, (RenderingAntiAliasing)m_lineStyleBorder.m_enumAntiAliasing,
-                              m_lineStyleBorder.m_intPtrColor.Get(), m_lineStyleBorder.m_intPtrThickness, true, false, true);
+                            m_intPtrBorder = m_Chart.m_rd.MakeLineDrawData(pointRd, false, (float)dBorderWidth, 
+                              ChartExtensions.ToLineDash(m_lineStyleBorder.m_enumPattern), 
+                              m_lineStyleBorder.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
+                              m_lineStyleBorder.natja.ToArgb(), m_lineStyleBorder.natjn, true, false, true);
                         }
                         else // Sector amplitudes are completely out of graph
                             m_intPtrBorder = null;
@@ -841,7 +841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             //Angle to point X at text area margin
             double a1 = (dAngleFrom + (dAngleTo - dAngleFrom) / 2) % (Math.PI * 2);
-            RectangleRD rec = m_Chart.m_measureTextSize(m_title.m_strTitleText, m_title.m_intPtrFontUI);
+            RectangleRD rec = m_Chart.lmtgt(m_title.m_strTitleText, m_title.m_font);
             
             float addX = 0, addY = 0;
             addX = m_pointFloatCenter.X + (int)(dRadiusIn * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Cos(a1));

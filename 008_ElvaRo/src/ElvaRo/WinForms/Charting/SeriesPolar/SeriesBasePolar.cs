@@ -250,7 +250,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // m_iPointCount is at least 1 here, so this division cannot be by zero.
             if (m_title.m_bVisible)
-                m_pointValueAverage = new PointFloat(fX / m_iPointCount, fY / m_iPointCount);
+                m_pointTemp = new PointFloat(fX / m_iPointCount, fY / m_iPointCount);
 
             // After the loop i equals m_iPointCount, which is the extra slot reserved above
             // for a closed line.
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             }
             // Reached only when every early-return check passed, so a skipped rebuild leaves the
             // redraw flag set.
-            m_fRedrawRequested = false;
+            m_bRenderDataDirty = false;
         }
 
         /// <summary>
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
                 double errAngle;
 
-                m_iNearestIndex = polarView.QueryNearestPolarDataPointIndex(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
+                m_iNearestIndex = polarView.GetNearestUCPointInScreenCoords(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
 
                 // The view's angle output is returned as the nearest angle value.
                 nearestAngleValue = errAngle;
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if(ClipValue != m_centerClipping)
             {
                 m_centerClipping = ClipValue;
-                m_bChartNeedsRedraw = true;
+                m_bRenderDataDirty = true;
                 return true;
             }
             return false;
@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             lock(sync)
             {
-                m_bChartNeedsRedraw = true;
+                m_bRenderDataDirty = true;
                 // Growth reallocates at 1.5 times the required size to amortise repeated appends.
                 // For example, 100 existing plus 20 new points give a capacity of 180.
                 if(m_iPointCount + points.Length > m_aPoints.Length)

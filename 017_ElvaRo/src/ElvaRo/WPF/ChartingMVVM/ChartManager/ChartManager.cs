@@ -564,12 +564,12 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 									if (series is Band == true)
 									{
 										if (((Band)series).m_enumBinding == AxisBinding.XAxis)
-											ownerChart.SetMouseCursor( MouseCursors.No);
+											ownerChart.SetCustomMouseCursor( MouseCursors.No);
 										else
-											ownerChart.SetMouseCursor(MouseCursors.DragDrop);
+											ownerChart.SetCustomMouseCursor(MouseCursors.DragDrop);
 									}
 									else
-										ownerChart.SetMouseCursor(MouseCursors.DragDrop);
+										ownerChart.SetCustomMouseCursor(MouseCursors.DragDrop);
 									_bMouseIsOverTargetYAxis = true;
 									break;
 								}
@@ -594,12 +594,12 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 									if (series is Band == true)
 									{
 										if ((series as Band).m_enumBinding == AxisBinding.XAxis)
-											ownerChart.SetMouseCursor(MouseCursors.Hand);
+											ownerChart.SetCustomMouseCursor(MouseCursors.Hand);
 										else
-											ownerChart.SetMouseCursor( MouseCursors.No);
+											ownerChart.SetCustomMouseCursor( MouseCursors.No);
 									}
 									else
-										ownerChart.SetMouseCursor( MouseCursors.DragDrop);
+										ownerChart.SetCustomMouseCursor( MouseCursors.DragDrop);
 									_bMouseIsOverTargetXAxis = true;
 									break;
 								}
@@ -620,18 +620,18 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 				{
 					if (series is ConstantLine == true)
 					{
-						ownerChart.SetMouseCursor( MouseCursors.No);
+						ownerChart.SetCustomMouseCursor( MouseCursors.No);
 					}
 					else
 					{
-						ownerChart.SetMouseCursor( MouseCursors.No);
+						ownerChart.SetCustomMouseCursor( MouseCursors.No);
 					}
 				}
 				else if (_bMouseIsOverSomeChart == true && _mouseOverChart == ownerChart)
 				{
 					if (series is ConstantLine == true)
 					{
-						ownerChart.SetMouseCursor( MouseCursors.ScrollNS);
+						ownerChart.SetCustomMouseCursor( MouseCursors.ScrollNS);
 					}
 					else
 					{
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 						}
 						else
 						{
-							ownerChart.SetMouseCursor( MouseCursors.No);
+							ownerChart.SetCustomMouseCursor( MouseCursors.No);
 						}
 					}
 				}

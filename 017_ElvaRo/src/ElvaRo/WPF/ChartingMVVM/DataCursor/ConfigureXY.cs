@@ -19,27 +19,27 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     #region [variable definitions]
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLabelBackgroundProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74108), System.Windows.Media.Colors.Black, XAxisLabelBackground_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74108), System.Windows.Media.Colors.Black, XAxisLabelBackground_PropertyChangedEventHandler, null, null);
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLabelBackgroundProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74170), System.Windows.Media.Colors.Black, YAxisLabelBackground_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74170), System.Windows.Media.Colors.Black, YAxisLabelBackground_PropertyChangedEventHandler, null, null);
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLabelForegroundProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74127), System.Windows.Media.Colors.Yellow, XAxisLabelForeground_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74127), System.Windows.Media.Colors.Yellow, XAxisLabelForeground_PropertyChangedEventHandler, null, null);
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLabelForegroundProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74132), System.Windows.Media.Colors.Yellow, YAxisLabelForeground_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74132), System.Windows.Media.Colors.Yellow, YAxisLabelForeground_PropertyChangedEventHandler, null, null);
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLabelBorderColorProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74233), System.Windows.Media.Colors.White, YAxisLabelBorderColor_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74233), System.Windows.Media.Colors.White, YAxisLabelBorderColor_PropertyChangedEventHandler, null, null);
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLabelBorderColorProperty = ChartNode
-    .RegisterProperty<Color, ConfigureXY>(StringTable.Get(74191), System.Windows.Media.Colors.White, XAxisLabelBorderColor_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<Color, ConfigureXY>(StringTable.Get(74191), System.Windows.Media.Colors.White, XAxisLabelBorderColor_PropertyChangedEventHandler, null, null);
     #endregion [variable definitions]
 
     #region dependency property definitions
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLabelUseSeriesColorProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(74197), true, XAxisLabelUseSeriesColor_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(74197), true, XAxisLabelUseSeriesColor_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// XAxisLabelUseSeriesColor. This is a dependency property.
@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLabelUseSeriesColorProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(73790), true, YAxisLabelUseSeriesColor_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(73790), true, YAxisLabelUseSeriesColor_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// YAxisLabelUseSeriesColor. This is a dependency property.
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLabelVisibleProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(74568), true, XAxisLabelVisible_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(74568), true, XAxisLabelVisible_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// XAxisLabelVisible. This is a dependency property.
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLabelVisibleProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(74586), true, YAxisLabelVisible_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(74586), true, YAxisLabelVisible_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// YAxisLabelVisible. This is a dependency property.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty YAxisLineVisibleProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(74668), true, YAxisLineVisible_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(74668), true, YAxisLineVisible_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// YAxisLineVisible. This is a dependency property.
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
     /// <summary>Corresponding dependency property. </summary>
     public static readonly DependencyProperty XAxisLineVisibleProperty = ChartNode
-    .RegisterProperty<bool, ConfigureXY>(StringTable.Get(74685), true, XAxisLineVisible_PropertyChangedEventHandler, null, null);
+    .RegisterDependencyProperty<bool, ConfigureXY>(StringTable.Get(74685), true, XAxisLineVisible_PropertyChangedEventHandler, null, null);
 
     /// <summary>
     /// XAxisLineVisible. This is a dependency property.

@@ -949,7 +949,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
 
-            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.anapf(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Finds the buffer group for the current X axis segment, or creates one. Each X axis
@@ -1290,7 +1290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float heightDIP = 0;
             m_axisY.GetGraphSegmentTopAndHeight(out topDIP, out heightDIP);
             PointFloat[] aPointsCoords = new PointFloat[aPoints.Length];
-            ev.ValuesToCoords(yAxisIndex, aPoints, topDIP, heightDIP,
+            ev.anapf(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
             // Create segment marker collection.

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 li.m_regressionFitting = eVal;
                 li.m_bRegressionDataMustBeCalculated = true;
-                li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+                li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
             }
         }
         public static readonly DependencyProperty RegressionFittingProperty
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             li.m_iRegressionPolyOrder = iVal;
             li.m_bRegressionDataMustBeCalculated = true;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         internal static object RegressionPolyOrderCoerceValue(DependencyObject obj, object value)
         {
@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PointLineSeries li = obj as PointLineSeries;
             PointsType ePtType = (PointsType)e.NewValue;
             li.SetPointsType(ePtType);
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         public static readonly DependencyProperty PointsTypeProperty
                = DependencyProperty.Register("PointsType",
@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 li.OnPointsChanged();
             }
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         public static readonly DependencyProperty PointsWithErrorsProperty
                = DependencyProperty.Register("PointsWithErrors",
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 li.OnPointsChanged();
             }
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         internal override void SetPointsOverridedChanges()
         {
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             li.m_bScrollModeShiftPixelRounding = bVal;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         public static readonly DependencyProperty ScrollingStabilizingProperty
                = DependencyProperty.Register("ScrollingStabilizing",
@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // settings.
             if (li.m_errorBarSettings != null) li.m_errorBarSettings.Dispose();
             li.m_errorBarSettings = eErrBarSetts;
-            li.SetRenderFlag(ChartNodeRenderFlag.CachedDataMustBeRecalculated);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
         public static readonly DependencyProperty ErrorBarsProperty
                = DependencyProperty.Register("ErrorBars",
@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             li.m_eColoringSource = eColoring;
-            li.SetRenderFlag(ChartNodeRenderFlag.Render);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.Render, null);
         }
         public static readonly DependencyProperty IndividualPointColoringProperty
                = DependencyProperty.Register("IndividualPointColoring",
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             li.m_bContinuousOverScaleBreak = bContinuousOverScaleBreak;
-            li.SetRenderFlag(ChartNodeRenderFlag.Render);
+            li.InvalidateChart((uint)ChartNodeRenderFlag.Render, null);
         }
         public static readonly DependencyProperty ContinuousOverScaleBreakProperty
             = DependencyProperty.Register("ContinuousOverScaleBreak",

@@ -679,13 +679,13 @@ using SCG = System.Collections.Generic;
         // that axis. All other axis changes still reach dgndo and allow a cursor reset.
         if ((propertyFlags & 2048U) == 2048 || (propertyFlags & 128U) == 128)
         {
-          this.dgndn((Axis3DBase) sender);
+          this.InvalidateSeriesForAxis((Axis3DBase) sender);
           this.dgned((Axis3DBase) sender);
           this.dgnee((Axis3DBase) sender);
           this.dgnef((Axis3DBase) sender);
         }
 
-        this.dgndo((Axis3DBase) sender);
+        this.InvalidateGridWallsForAxis((Axis3DBase) sender);
         canResetDataCursor = true;
       }
 
@@ -711,7 +711,7 @@ using SCG = System.Collections.Generic;
       {
         if (this.m_legendBox3D != null && this.m_legendBox3D.m_bVisible)
         {
-          this.myxnl();
+          this.FreeAllLegendBoxIconData();
         }
       }
 
@@ -731,7 +731,7 @@ using SCG = System.Collections.Generic;
 
       if (changedProperty is BarViewOptions3D)
       {
-        this.wsnvx(false);
+        this.InvalidateDrawData(false);
       }
 
       if (changedProperty == this.m_dimensions)
@@ -741,11 +741,11 @@ using SCG = System.Collections.Generic;
         // through naunz.
         this.wsnvw();
         this.dgneh();
-        this.wsnvx(false);
-        this.dgndf();
+        this.InvalidateDrawData(false);
+        this.FreeAllMeshModelBuffers();
         this.ysdbm(global::gtawy.jhwrk);
-        this.dgndk();
-        this.dgndl();
+        this.FreeAllPolygonObjectsData();
+        this.FreeAllRectangleObjectsData();
         foreach (SeriesBase3D s in this.GetAll3DSeries())
         {
           if (s is SurfaceSeries3DBase)
@@ -781,7 +781,7 @@ using SCG = System.Collections.Generic;
       {
         if (this.dgnes()) // Legend needs recalculation
         {
-          this.myxnl();
+          this.FreeAllLegendBoxIconData();
         }
       }
 
@@ -789,7 +789,7 @@ using SCG = System.Collections.Generic;
       // need.
       if ((propertyFlags & 16U) == 16)
       {
-        this.myxnl();
+        this.FreeAllLegendBoxIconData();
       }
 
       if (sender is Camera3D)

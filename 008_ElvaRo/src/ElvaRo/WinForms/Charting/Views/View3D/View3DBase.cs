@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Light3DCollection m_listLights;
 
         [NonSerialized]
-        private bool m_bSortingDirty = true;
+        internal bool m_bSortingDirty = true;
 
         [NonSerialized]
         internal bool m_bSortingDirtySortElements = true;

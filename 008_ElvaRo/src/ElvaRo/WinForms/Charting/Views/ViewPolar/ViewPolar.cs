@@ -459,12 +459,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         {
                             Axis a = m_listAxesPolar[i];
                             a.Center = CenterPoint;
-                            a.MouseEventListener(eventArguments, eventType, UserInteractiveDeviceAction.Click, false, bIsOutsideGraphArea, false);
+                            a.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                             // A click counts only when the pointer both belongs to the axis and is
                             // over one of its parts; the first such axis from the end takes it.
-                            if (a.m_mouseBelongState != MouseBelongState.None && a.m_mouseOverState != AxisRoundBase.MouseOverState.None)
+                            if (a.m_eInteraction != UserInteractiveObject.InteractionState.Idle && a.m_mouseOverState != AxisRoundBase.MouseOverState.None)
                             {
-                                m_deviceEventState.MousedObject = a; return true;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = a; return true;
                             }
                         }
                     }
@@ -476,10 +476,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nSeriesCount - 1; 0 <= i; i--)
                         {
                             PointLineSeriesPolar s = m_listPolarLineSeries[i];
-                            s.MouseEventListener(eventArguments, eventType, UserInteractiveDeviceAction.Click, false, bIsOutsideGraphArea, false);
-                            if (s.m_mouseBelongState != MouseBelongState.None)
+                            s.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                            if (s.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
-                                m_deviceEventState.MousedObject = s; return true;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = s; return true;
                             }
                         }
                     }
@@ -489,10 +489,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nAreaSeriesCount - 1; 0 <= i; i--)
                         {
                             AreaSeriesPolar s = m_listAreaSeriesPolar[i];
-                            s.MouseEventListener(eventArguments, eventType, UserInteractiveDeviceAction.Click, false, bIsOutsideGraphArea, false);
-                            if (s.m_mouseBelongState != MouseBelongState.None)
+                            s.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                            if (s.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
-                                m_deviceEventState.MousedObject = s; return true;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = s; return true;
                             }
                         }
                     }
@@ -730,116 +730,105 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// <summary>
         /// Wrapper function to setup graph view area, when view is changed.
         /// </summary>
+        // Body: 016's ViewPolar.HandleViewChanged (same override), made to 008's declared members (ViewRoundBase m_fMinDrawDimension,
+        // m_dDiameter, m_dMarkerZoneRadius, m_dCircleDiameter, m_fScreenToUnitCircle = 016 m_fDiameterNaturalPx, m_dOuterDiameter,
+        // m_dOuterRadSq, m_dContentDiameter, m_fRadius, same order and types); the first-commit body (a rewrite on members declared
+        // nowhere) is kept verbatim in ViewPolar.Uncalled.cs.
         protected override void HandleViewChanged()
         {
             if (m_listAxesPolar != null)
             {
-                PointFloat viewCenter = CenterPoint;
+                RenderingDefinitions.PointFloat pfPlotAreaCenter = CenterPoint;
+                double diameter = m_fMinDrawDimension * m_dZoomScale;
+                double dInitialDrawDiameter = m_fMinDrawDimension * m_dZoomScale;
 
-                double dRadius;
-                #region --- Diameter between plot area borders ---
+                m_dDiameter = dInitialDrawDiameter;
 
-                // Both values equal base radius times zoom; dRadius shrinks per axis below while
-                // pRadius keeps the full value.
-                dRadius = m_dBaseRadius * m_dZoomScale;
-                double pRadius = m_dBaseRadius * m_dZoomScale;
-                m_dPreviousRadius = pRadius;
-                #endregion
+                var chart = m_Chart;
+                // With no chart or render device, the method returns before the base update and
+                // the series refresh. Only the outer diameter has been updated at that point.
+                if (chart == null || chart.m_rd == null) { return; }
 
-                // Radius is stored before this exit so it stays current even before a render
-                // device exists.
-                if (m_diRender == null || m_diRender.m_rd == null)
+                double dUseDia = 0.0;
+
+                bool bFirst = true;
+
+                double dPrevAxisDrawInc = 0.0;
                 {
-                    return;
-                }
-
-                #region --- Minimum diameter axis line OUTER positions inside plot area! ---
-                double dAxisDiameter = 0;
-                bool bPlaneOutsetIsZero = true;
-                double dAxesDiameterInSectors = 0;
-                if (m_listAxesPolar != null)
-                {
-                    foreach (Axis a in m_listAxesPolar)
+                    foreach (Axis axis in m_listAxesPolar ?? Enumerable.Empty<Axis>())
                     {
-                        a.Center = viewCenter;
+                        axis.Center = pfPlotAreaCenter;
 
-                        // Calculate actual axesDiameter for the view coordinates
-                        if (!a.UsePreviousAxisDiameter)
-                        {
-                            // Unless told to reuse the previous diameter, each axis is given the
-                            // radius left after the previous axis's value-label length, stacking
-                            // axes inward.
-                            dRadius -= dAxesDiameterInSectors;
-                        }
-                        dAxisDiameter = a.EnterZoomBase(dRadius);
-                        a.m_dGridDiameterMax = dAxisDiameter;
+                        // Each axis shrinks inward by the label ring width of the axis before it,
+                        // unless it asks to reuse the previous diameter.
+                        if (!axis.UsePreviousAxisDiameter) diameter -= dPrevAxisDrawInc;
 
-                        // Only the first axis sets the annotation diameter; the flag stops later
-                        // axes overriding it.
-                        if (bPlaneOutsetIsZero == true)
+                        dUseDia = axis.CalcAxisDiameter(diameter);
+
+                        axis.m_dGridDiameterMax = dUseDia;
+                        if (bFirst)
                         {
-                            m_dDiameterInsideAnnotations = a.m_dGridDiameterMax;
-                            bPlaneOutsetIsZero = false;
+                            // The first axis, the outermost one, defines the content diameter and
+                            // so the view radius.
+                            m_dCircleDiameter = axis.m_dGridDiameterMax;
+                            bFirst = false;
                         }
-                        a.m_viewPolarsChanged = true;
-                        //actual axis length on screen:
-                        RectangleRD axisAreaPix = m_diRender.m_actualSizeRectangleInPixelsFunc.Invoke(FontDeviceType.FontNAxis1c, a.m_rdgmGridlineManager);
-                        a.RecalculateScreenValues(axisAreaPix.Height);
-                        dAxesDiameterInSectors = a.m_dValueTermLength;
-                        a.m_viewPolarsChanged = true;
-                        a.m_viewChanged = true;
+
+                        axis.m_bIsAxisDrawDataDirty = true;
+
+                        // The ring width is sized from the height of a sample label in the axis
+                        // label font (the sample 011 AxisPolar measures with the same font).
+                        RectangleRD sz = chart.lmtgt("Sample", axis.m_labelsFont);
+                        axis.InternalDefineScaleNib(sz.Height);
+                        dPrevAxisDrawInc = axis.m_dDiameterInc;
+
+                        axis.m_bIsAxisDrawDataDirty = true;
+                        axis.m_bIsGridDrawDataDirty = true;
                     }
                 }
-                m_dAnnotationSectorMargin = (float)(m_dDiameterInsideAnnotations / 2.0);
-                // Squared half of the view diameter, kept for distance checks without a square
-                // root; e.g. 400 gives 40000.
-                m_dViewRadiusSquared = Math.Pow(m_dPreviousRadius / 2.0, 2.0);
+
+                m_fScreenToUnitCircle = (float)(m_dCircleDiameter / 2);
+
+                // The outer radius is stored squared so hit tests can compare against squared
+                // distances without a square root.
+                m_dMarkerZoneRadius = Math.Pow(m_dDiameter / 2, 2);
 
                 if (m_listSectors != null)
                 {
-                    foreach (Sector se in m_listSectors)
+                    foreach (Sector sector in m_listSectors)
                     {
-                        se.m_viewChanged = true;
+                        sector.natsc = true;
                     }
                 }
-                #endregion --- Minimum diameter axis line OUTER positions inside plot area! ---
             }
-
-            // The base call may move the view center; if it did, each axis is given the new center
-            // so hit tests stay aligned.
-            PointFloat viewCenterBefore = CenterPoint;
+            // The center is captured before the base update, so the axes are re-centered only when
+            // the base layout actually moved it.
+            RenderingDefinitions.PointFloat center = CenterPoint;
 
             base.HandleViewChanged();
 
-            if (viewCenterBefore != CenterPoint && m_listAxesPolar != null)
+            if (!center.Equals(CenterPoint) && m_listAxesPolar != null)
             {
-                foreach (Axis ax in m_listAxesPolar)
+                foreach (Axis axisPolar in m_listAxesPolar)
                 {
-                    ax.Center = CenterPoint;
+                    axisPolar.Center = CenterPoint;
                 }
             }
-
-            #region --- Update polar line series ---
 
             if (m_listPolarLineSeries != null)
             {
-                foreach (PointLineSeriesPolar s in m_listPolarLineSeries)
+                foreach (PointLineSeriesPolar series in m_listPolarLineSeries)
                 {
-                    s.ViewPolarChanged();
+                    series.PreCalculate();
                 }
             }
-            #endregion
-
-            #region --- Update polar area series ---
             if (m_listAreaSeriesPolar != null)
             {
-                foreach (AreaSeriesPolar s in m_listAreaSeriesPolar)
+                foreach (AreaSeriesPolar series in m_listAreaSeriesPolar)
                 {
-                    s.ViewPolarChanged();
+                    series.PreCalculate();
                 }
             }
-
-            #endregion
         }
 
         /// <summary>

@@ -2023,8 +2023,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Clears the primitives just created above by the earlier FreeZoomDrawData
                     // before new ones replace them.
                     FreeZoomDrawData();
-                    anabe = m_Chart.m_rd.CreateLineStrip(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
-                    anabd = m_Chart.m_rd.CreateLineStrip(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.m_colorCache.ToColorRD(), zpo.m_zoomOutRectLine.m_lineCaps, true, false, true);
+                    anabe = m_Chart.m_rd.MakeLineDrawData(gr1, true, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToLineDash(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.natja.ToArgb(), zpo.m_zoomOutRectLine.natjn, true, false, true);
+                    anabd = m_Chart.m_rd.MakeLineDrawData(gr2, false, (float)zpo.m_zoomOutRectLine.m_dWidth, ChartExtensions.ToLineDash(zpo.m_zoomOutRectLine.m_enumPattern), zpo.m_zoomOutRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zpo.m_zoomOutRectLine.m_enumAntiAliasing, zpo.m_zoomOutRectLine.natja.ToArgb(), zpo.m_zoomOutRectLine.natjn, true, false, true);
                     m_rctZoomRectangle = RectangleRD.Empty;
                     // Kept in normalized form for hit tests and rendering, whatever the drag
                     // direction.
@@ -2032,10 +2032,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 else
                 {
-                    RenderPrimitive.SafeDispose(anabd);
+                    ElvaRo.RenderingEngine.DrawData.Dispose(anabd);
                     m_rctZoomRectangle = new RectangleRD(tmpLeft, tmpTop, tmpRight - tmpLeft, tmpBottom - tmpTop);
                     m_rctCanvasSelectRect = RectangleRD.Empty;
-                    anabd = m_Chart.m_rd.CreateRectangle(m_rctZoomRectangle, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToRenderPattern(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (RenderLineAntiAliasing)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.m_colorCache.ToColorRD(), zpo.m_zoomRectLine.m_lineCaps);
+                    anabd = m_Chart.m_rd.MakeBorderRectDrawData(m_rctZoomRectangle, false, (float)zpo.m_zoomRectLine.m_dWidth, ChartExtensions.ToLineDash(zpo.m_zoomRectLine.m_enumPattern), zpo.m_zoomRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zpo.m_zoomRectLine.m_enumAntiAliasing, zpo.m_zoomRectLine.natja.ToArgb(), zpo.m_zoomRectLine.natjn);
                 }
                 ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;

@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (AxisX localAxisX in this.m_listXAxes)
                 {
-                    if (activeAxisX == null && localAxisX.IsOverPositionAndStripArea(x1, x2) && localAxisX.IsOverPositionAndStripArea(x3, x4))
+                    if (activeAxisX == null && localAxisX.IsPositionOverActiveArea(x1, x2) && localAxisX.IsPositionOverActiveArea(x3, x4))
                     {
                         activeAxisX = localAxisX;
                     }
@@ -423,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (AxisY localAxisY in this.m_listYAxes)
                 {
-                    if (activeAxisY == null && localAxisY.IsOverPositionAndStripArea(x1, x2) && localAxisY.IsOverPositionAndStripArea(x3, x4))
+                    if (activeAxisY == null && localAxisY.IsPositionOverActiveArea(x1, x2) && localAxisY.IsPositionOverActiveArea(x3, x4))
                     {
                         activeAxisY = localAxisY;
                     }
@@ -478,14 +478,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (AxisX axisX1 in this.m_listXAxes)
                 {
-                    axisX1.ResetAnchors();
+                    axisX1.ResetTouchState();
                 }
             }
             if (this.m_listYAxes != null)
             {
                 foreach (AxisY axisY1 in this.m_listYAxes)
                 {
-                    axisY1.ResetAnchors();
+                    axisY1.ResetTouchState();
                 }
             }
             this.natqh = false;

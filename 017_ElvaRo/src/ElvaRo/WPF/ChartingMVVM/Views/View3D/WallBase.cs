@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         // Body: 016's RebuildDrawData (WallBase.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in WallBase.Uncalled.cs. Fitted: m_vOffset (016 m_vWallCenter),
-        // m_wallBoundingBox, IsHiddenFrom (016 IsAutoHiddenByViewPoint, as 017 View3DBase.IsWallVisible calls it).
+        // m_wallBoundingBox, WallHideTest (016 IsAutoHiddenByViewPoint, same body).
         internal void Resources_Rebuild()
         {
 			try
@@ -268,13 +268,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // position, so this must be rebuilt when the camera moves.
                             if ((view3D.m_wallFront != null) &&
                                 view3D.m_wallFront.m_bVisible &&
-                                !view3D.m_wallFront.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallFront.WallHideTest(view3D.m_camera.m_vLocation))
                             {
                                 fMin -= (float)view3D.m_wallFront.m_dThickness;
                             }
                             if ((view3D.m_wallBack != null) &&
                                 view3D.m_wallBack.m_bVisible &&
-                                !view3D.m_wallBack.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallBack.WallHideTest(view3D.m_camera.m_vLocation))
                             {
                                 fMax += (float)view3D.m_wallBack.m_dThickness;
                             }
@@ -287,13 +287,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 							if ((view3D.m_wallLeft != null) &&
 								view3D.m_wallLeft.m_bVisible &&
-								!view3D.m_wallLeft.IsHiddenFrom(view3D.m_camera.m_vLocation))
+								!view3D.m_wallLeft.WallHideTest(view3D.m_camera.m_vLocation))
 							{
 								fMin -= (float)view3D.m_wallLeft.m_dThickness;
 							}
 							if ((view3D.m_wallRight != null) &&
 									view3D.m_wallRight.m_bVisible &&
-									!view3D.m_wallRight.IsHiddenFrom(view3D.m_camera.m_vLocation))
+									!view3D.m_wallRight.WallHideTest(view3D.m_camera.m_vLocation))
 							{
 								fMax += (float)view3D.m_wallRight.m_dThickness;
 							}
@@ -312,13 +312,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             float fMax = fSizeH / 2;
                             if ((view3D.m_wallLeft != null) &&
                                 view3D.m_wallLeft.m_bVisible &&
-                                !view3D.m_wallLeft.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallLeft.WallHideTest(view3D.m_camera.m_vLocation))
                             {
                                 fMin -= (float)view3D.m_wallLeft.m_dThickness;
                             }
                             if ((view3D.m_wallRight != null) &&
                                 view3D.m_wallRight.m_bVisible &&
-                                !view3D.m_wallRight.IsHiddenFrom(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallRight.WallHideTest(view3D.m_camera.m_vLocation))
                             {
                                 fMax += (float)view3D.m_wallRight.m_dThickness;
                             }
