@@ -25,6 +25,9 @@ using Shape = ElvaRo.WPF.ChartingMVVM.Shape;
 using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
 using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
+using GradientFillPoint = ElvaRo.WPF.ChartingMVVM.GradientFillPoint;
+using BitmapFillLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout;
+using Direction = ElvaRo.WPF.ChartingMVVM.Direction;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 internal class GdiRenderer : IDisposable

@@ -696,7 +696,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (rectCount == 0)
 				return;
 
-			var Lights = CreateRELightsList(m_view3D);
+			var Lights = amxrn(m_view3D);
 			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
 
 			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
@@ -827,19 +827,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 		}
 
-    internal static System.Collections.Generic.List<global::taskd> amxrn(View3DBase view)
+    internal static ElvaRo.WPF.BindableCharting.RDLight3DList amxrn(View3DBase view)
     {
       // Only enabled lights are converted. A null light list gives an empty list.
-      var lights = new System.Collections.Generic.List<global::taskd>(view.m_listLights != null ? view.m_listLights.Count : 0);
+      var lights = new ElvaRo.WPF.BindableCharting.RDLight3DList();
 
       if (view.m_listLights != null)
       {
         var listOfLights = view.m_listLights;
-        foreach (var light in listOfLights ?? Enumerable.Empty<Light3D>())
+        foreach (var light in listOfLights ?? Enumerable.Empty<ElvaRo.WPF.ChartingMVVM.Views.View3D.Light3D>())
         {
           if (light.m_bEnabled)
           {
-            lights.Add(new global::taskd(light.m_bEnabled, (global::tasiy)light.m_type, light.amvoj, light.amvok, light.amvol,
+            lights.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ARGBamb, light.m_ARGBdiff, light.m_ARGBspec,
               new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_target.X, light.m_target.Y, light.m_target.Z),
               light.m_bLocationFromCamera,
               new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_location.X, light.m_location.Y, light.m_location.Z),

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (polygons3DTransparent.Count + polygons3DOpaque.Count < 1)
 				return;
 
-			var Lights = CreateRELightsList(m_view3D);
+			var Lights = amxrn(m_view3D);
 			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
 
 			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_activeView3D.m_ddCamTargetPoint == null)
 				m_activeView3D.m_ddCamTargetPoint = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
 
-			List<global::taskd> listPol = amxrn(m_activeView3D);
+			List<ElvaRo.RenderingDefinitions.Light3D> listPol = amxrn(m_activeView3D);
 			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
 
 			m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_view3D.m_listWalls == null || m_view3D.m_listWalls.Count < 1)
 				return;
 
-			List<taskd> listPol = amxrn(m_view3D);
+			List<ElvaRo.RenderingDefinitions.Light3D> listPol = amxrn(m_view3D);
 
 			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vecEye);
 

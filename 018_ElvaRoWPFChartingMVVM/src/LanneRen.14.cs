@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
 
                 #region Lighting
-                RDLight3DList lr_r3l = CreateRELightsList(m_view3D);
+                ElvaRo.WPF.BindableCharting.RDLight3DList lr_r3l = amxrn(m_view3D);
 
                 ElvaRo.RenderingEngine.RenderingEngineBase.Material material = series.m_material.m_material;
                 if (series.IsHighlighted())

@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (renderableCount > 0)
             {
                 bool forceUpdate = modelsUpdated;
-                m_rd.SetLighting(this.amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
+                m_rd.SetLighting(amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
 
                 // Matrices are uploaded only when the camera changed since the last call. A change
                 // also forces every model to update.
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
 			System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D> series3D = m_view3D.GetAll3DSeries();
 			renderers = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
-			RDLight3DList rdLightList = CreateRELightsList(m_view3D);
+			ElvaRo.WPF.BindableCharting.RDLight3DList rdLightList = amxrn(m_view3D);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, BlendOperation.Add);
 			foreach (ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D s3d in series3D)

@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (bIsShape2D == false)
 					{
-						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.m_vLocation);
+						m_rd.SetLighting(amxrn(m_view3D), m_view3D.m_camera.m_vLocation);
 						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasAlphaColorWithCompactColoredPoints);
 						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// distances must be computed in the loop above before this sort runs.
 			listBarItemDrawData.Sort(comparison);
 
-			RDLight3DList rdLight3dlist = CreateRELightsList(m_view3D);
+			ElvaRo.WPF.BindableCharting.RDLight3DList rdLight3dlist = amxrn(m_view3D);
 			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.m_vLocation);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
@@ -646,7 +646,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // With zero matching models the method leaves all render state untouched, including
             // the current effect.
             if (countInRenderingOrder > 0) {
-                RDLight3DList relightList = CreateRELightsList(m_view3D);
+                ElvaRo.WPF.BindableCharting.RDLight3DList relightList = amxrn(m_view3D);
 
                 // Under DirectX 9 the basic effect is loaded with the enabled directional and
                 // point light counts; other versions clear the current effect and rely on the

@@ -15,6 +15,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart
     {
+        // The save handlers' state, declared in no part here: 016 LightningChart.Fields.cs's
+        // m_bSaveFileSuccess, m_streamOnSave and m_antialiasOptionsOnSave under the names this file uses.
+        internal bool saveSucceeded;
+        internal System.IO.Stream stream;
+        internal BitmapAntialiasOptions antialiasOptions;
+
         #region SaveToFile
 
         /// <summary>
@@ -81,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             storeRenderOptionsAndStopRendering(out updateType);
 
             bAllowFrameBufferCopyForVectorOutput = false;
-            this.bOutputFrameForVectorOutput = false;
+            this.m_bWaitingForRefresh = false;
             m_bWaitingForFrame = false;
 
             m_bExporting = true;
@@ -153,8 +159,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Must be set before the render request, so the load callback knows a save or
             // clipboard copy is pending.
             this.m_bCaptureImage = true;
-            this.recalculateViewSize();
-            this.requestRender(false);
+            this.InvalidateTitleLayout();
+            this.ReleaseAssets(false);
 
             return threadMargins;
         }
@@ -441,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_iBeginEndUpdateCount++;
             ChartUpdateTypes updateType = ChartUpdateTypes.Sync;
             
-            bool AllowScreenModification = bOutputFrameForVectorOutput;
+            bool AllowScreenModification = m_bWaitingForRefresh;
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, fileName, streamFormat, out useGDIRendering, out updateType, out AllowScreenModification);
 
             this.m_iBeginEndUpdateCount--;
@@ -480,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 this.m_viewXY.m_map.m_drawOptimization = bufferOpt;
 
-                restoreAltDimensions(rW, rH, threadMargins, updateType, AllowScreenModification);
+                RestoreAfterExport(rW, rH, threadMargins, updateType, AllowScreenModification);
 
                 // Success also requires the file to exist, because a GDI render pass does not
                 // report its own result.
@@ -823,7 +829,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // caller's original mode.
             ChartUpdateTypes oldUpdateType = this.m_renderOptions.UpdateType;
             
-            bool AllowViewPortAdjust = this.bOutputFrameForVectorOutput;
+            bool AllowViewPortAdjust = this.m_bWaitingForRefresh;
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, null, format, out bUseGDIRenderTarget, out updateType, out AllowViewPortAdjust);
 
             this.m_iBeginEndUpdateCount--;
@@ -849,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             this.m_viewXY.m_map.m_drawOptimization = bufferOpt;
 
-            restoreAltDimensions(rW, rH, threadMargins, oldUpdateType, AllowViewPortAdjust);
+            RestoreAfterExport(rW, rH, threadMargins, oldUpdateType, AllowViewPortAdjust);
 
             return saveSucceeded;
         }
@@ -1075,7 +1081,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             bool bUseGDIRenderTarget = false;
             ChartUpdateTypes updateType = ChartUpdateTypes.Sync;
-            bool bAllowFrameBufferCopyForVectorOutput = this.bOutputFrameForVectorOutput;
+            bool bAllowFrameBufferCopyForVectorOutput = this.m_bWaitingForRefresh;
 
             System.Windows.Thickness threadMargins = saveToAltDimensions(width, height, rW, rH, AllowScreenCoordinateChanges, null, oFormat, out bUseGDIRenderTarget, out updateType, out bAllowFrameBufferCopyForVectorOutput);
 
@@ -1107,7 +1113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 this.m_viewXY.m_map.m_drawOptimization = bufferOpt;
 
-                restoreAltDimensions(rW, rH, threadMargins, updateType, bAllowFrameBufferCopyForVectorOutput);
+                RestoreAfterExport(rW, rH, threadMargins, updateType, bAllowFrameBufferCopyForVectorOutput);
 
                 return saveSucceeded;
             }

@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
 					}
-					lineY = MathRoutines.RoundToInt(axisY.anfco(line.m_dValue, segmentTop, segmentHeight));
+					lineY = MathRoutines.RoundToInt(axisY.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight));
 					if (axisX.m_activeAxisRange != null && rebuild)
 					{
 						if (reversed)

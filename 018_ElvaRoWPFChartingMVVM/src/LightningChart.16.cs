@@ -222,8 +222,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                       oBand.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 
-                      float yPixel1 = oAxisY.anfco(oBand.m_dValueBegin, segmentTop, segmentHeight);
-                      float yPixel2 = oAxisY.anfco(oBand.m_dValueEnd, segmentTop, segmentHeight);
+                      float yPixel1 = oAxisY.ValueToCoordInternal(oBand.m_dValueBegin, segmentTop, segmentHeight);
+                      float yPixel2 = oAxisY.ValueToCoordInternal(oBand.m_dValueEnd, segmentTop, segmentHeight);
 
                       // Pixel order depends on the axis direction, so the two edges are sorted
                       // into top and bottom.

@@ -461,17 +461,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// GetColoredPointShape reads them, so they must change before it runs
 							// and be restored afterwards, or the highlight would persist into
 							// later frames.
-							ColorRD clrOrg = cur.m_pointStyle.m_clrColor;
-							ColorRD fillClrNeg = cur.m_pointStyle.m_clrFillColorNeg;
-							ColorRD lineClrNeg = cur.m_pointStyle.m_clrLineColorNeg;
-							ColorRD shpClrNeg = cur.m_pointStyle.m_clrShapeColorNeg;
-							ColorRD shpLineClrNeg = cur.m_pointStyle.m_clrShapeLineColorNeg;
+							ColorRD clrOrg = cur.m_pointStyle.m_color1RD;
+							ColorRD fillClrNeg = cur.m_pointStyle.m_color2RD;
+							ColorRD lineClrNeg = cur.m_pointStyle.m_color3RD;
+							ColorRD shpClrNeg = cur.m_pointStyle.m_colorBorderRD;
+							ColorRD shpLineClrNeg = cur.m_pointStyle.m_colorBitmapImageTintRD;
 
-							cur.m_pointStyle.m_clrColor = cur.m_pointStyle.m_clrColor.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrColor.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrFillColorNeg = cur.m_pointStyle.m_clrFillColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrFillColorNeg.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrLineColorNeg = cur.m_pointStyle.m_clrLineColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrLineColorNeg.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrShapeColorNeg = cur.m_pointStyle.m_clrShapeColorNeg.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_clrShapeColorNeg.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_clrShapeLineColorNeg = ColorRD.Gray;
+							cur.m_pointStyle.m_color1RD = cur.m_pointStyle.m_color1RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color1RD.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_color2RD = cur.m_pointStyle.m_color2RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color2RD.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_color3RD = cur.m_pointStyle.m_color3RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color3RD.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_colorBorderRD = cur.m_pointStyle.m_colorBorderRD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_colorBorderRD.A, ColorRD.White), 50);
+							cur.m_pointStyle.m_colorBitmapImageTintRD = ColorRD.Gray;
 
 
 							// Antialiasing is switched only when it differs from the point style,
@@ -502,11 +502,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 
 
-							cur.m_pointStyle.m_clrColor = clrOrg;
-							cur.m_pointStyle.m_clrFillColorNeg = fillClrNeg;
-							cur.m_pointStyle.m_clrLineColorNeg = lineClrNeg;
-							cur.m_pointStyle.m_clrShapeColorNeg = shpClrNeg;
-							cur.m_pointStyle.m_clrShapeLineColorNeg = shpLineClrNeg;
+							cur.m_pointStyle.m_color1RD = clrOrg;
+							cur.m_pointStyle.m_color2RD = fillClrNeg;
+							cur.m_pointStyle.m_color3RD = lineClrNeg;
+							cur.m_pointStyle.m_colorBorderRD = shpClrNeg;
+							cur.m_pointStyle.m_colorBitmapImageTintRD = shpLineClrNeg;
 							m_rd.SetClipRect(oldClip);
 						}
 

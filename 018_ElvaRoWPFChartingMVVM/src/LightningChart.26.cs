@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int maxValueCount = 0;
                 // This is the screen coordinate of value 0 inside this Y axis segment. It is
                 // passed to amxqf with the groups.
-                float zeroCoord = yAxis.anfco(0.0, segmentTop, segmentHeight);
+                float zeroCoord = yAxis.ValueToCoordInternal(0.0, segmentTop, segmentHeight);
                 bool skip = false;
                 {
                     int barSeriesCount = (m_viewXY.m_listBarSeries != null) ? m_viewXY.m_listBarSeries.Count : 0;

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
 									bool hasScaleBreak = xAxis.anfiy(partIndex);
 									RenderPrimitive path = null;
-									lineY = yAxis.anfco(line.m_dValue, segmentTop, segmentHeight);
+									lineY = yAxis.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight);
 									if (xAxis.m_activeAxisRange != null) {
 										if (hasScaleBreak) {
 											// With a scale break, the near edge comes from ancab,
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									}
 									if (drawNow) {
 										band.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-										float beginY = yAxis.anfco(band.m_dValueBegin, segmentTop, segmentHeight), endY = yAxis.anfco(band.m_dValueEnd, segmentTop, segmentHeight);
+										float beginY = yAxis.ValueToCoordInternal(band.m_dValueBegin, segmentTop, segmentHeight), endY = yAxis.ValueToCoordInternal(band.m_dValueEnd, segmentTop, segmentHeight);
 										// Screen Y grows downward, so the values are swapped to
 										// keep bandTop <= bandBottom. Example: beginY 120.4 and
 										// endY 80.6 round to top 81 and bottom 120, a height of 40

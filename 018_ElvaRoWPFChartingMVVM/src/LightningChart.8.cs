@@ -156,7 +156,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
               group.amzka = (double) num;
               // amziv is the running width offset within the group. E.g. bar widths 1, 2, 1 give
               // offsets 0, 1 and 3, and amzkd becomes 4.
-              barSeries[index2].m_aValues[index1].amziv = d;
+              barSeries[index2].m_aValues[index1].m_dDrawCumulativeGroupWidth = d;
               group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
               group.amzkb.Add(barSeries[index2].m_aValues[index1]);
               group.amzkd += barSeries[index2].m_dBarWidth;

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 List<BarSeries> barSeries = new List<BarSeries>();
                 int iMaxValueCountInSeries = 0;
-                float yZeroPosition = currentAxisY.anfco(0, yGraphTop, yGraphHeight);
+                float yZeroPosition = currentAxisY.ValueToCoordInternal(0, yGraphTop, yGraphHeight);
                 // The same flag is passed by ref to ancxa for every series on this Y axis and is
                 // not reset between series. Once a series leaves it true, no later series on this
                 // axis is added to barSeries.

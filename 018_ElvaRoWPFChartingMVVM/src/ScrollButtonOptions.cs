@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ChartTools.SetAndFreeze(ref this.m_symbol.m_color1RD, ColorRD.Orange, ref this.m_symbol.m_color1UI);
             ChartTools.SetAndFreeze(ref this.m_symbol.m_color2RD, ColorRD.Black, ref this.m_symbol.m_color2UI);
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color3, ColorRD.White, ref this.m_symbol.m_color3UI);
+            ChartTools.SetAndFreeze(ref this.m_symbol.m_color3RD, ColorRD.White, ref this.m_symbol.m_color3UI);
             this.m_symbol.m_enumLinearGradientDirection = Direction.Right;
             this.m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
             this.m_symbol.m_enumShape = Shape.Triangle;
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             this.m_symbol.m_color1RD = ChartTools.GetTranslation(this.m_symbol.m_color1UI);
             this.m_symbol.m_color2RD = ChartTools.GetTranslation(this.m_symbol.m_color2UI);
-            this.m_symbol.m_color3 = ChartTools.GetTranslation(this.m_symbol.m_color3UI);
+            this.m_symbol.m_color3RD = ChartTools.GetTranslation(this.m_symbol.m_color3UI);
 
         }
 

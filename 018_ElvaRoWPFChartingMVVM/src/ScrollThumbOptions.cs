@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color1RD, ColorRD.FromArgb(240, 240, 240), ref this.m_buttonShape.m_color1UI);
             ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color2RD, ColorRD.FromArgb(100, 100, 100), ref this.m_buttonShape.m_color2UI);
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color3, ColorRD.White, ref this.m_buttonShape.m_color3UI);
+            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color3RD, ColorRD.White, ref this.m_buttonShape.m_color3UI);
             this.m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             this.m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
             this.m_buttonShape.m_enumShape = Shape.Rectangle;
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // deserialization.
             this.m_buttonShape.m_color1RD = ChartTools.GetTranslation(this.m_buttonShape.m_color1UI);
             this.m_buttonShape.m_color2RD = ChartTools.GetTranslation(this.m_buttonShape.m_color2UI);
-            this.m_buttonShape.m_color3 = ChartTools.GetTranslation(this.m_buttonShape.m_color3UI);
+            this.m_buttonShape.m_color3RD = ChartTools.GetTranslation(this.m_buttonShape.m_color3UI);
             
         }
 
@@ -418,11 +418,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
             ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
-            if (sbtop.m_buttonShape.m_colorBorder == newValue)
+            if (sbtop.m_buttonShape.m_colorBorderRD == newValue)
             {
                 return;
             }
-            sbtop.m_buttonShape.m_colorBorder = newValue;
+            sbtop.m_buttonShape.m_colorBorderRD = newValue;
             sbtop.InvalidateChart(0, null);
         }
 

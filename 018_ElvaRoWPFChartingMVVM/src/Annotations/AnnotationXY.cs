@@ -471,10 +471,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double b1;
                 // Dragging the top edge changes YMax and dragging the bottom edge changes YMin,
                 // because screen Y grows downward.
-                if (deltaTop != 0 && m_axisY.CoordToValueNonDPI(tmpYMin, out b1))
+                if (deltaTop != 0 && m_axisY.CoordToValueInternal(tmpYMin, out b1))
                     m_boundsAxisValues.m_dYMax = b1;
                 double b4;
-                if (deltaBottom != 0 && m_axisY.CoordToValueNonDPI(tmpYMax, out b4))
+                if (deltaBottom != 0 && m_axisY.CoordToValueInternal(tmpYMax, out b4))
                     m_boundsAxisValues.m_dYMin = b4;
                 m_boundsAxisValues.updatePropertyValues();
             }
@@ -1096,7 +1096,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         (pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), out m_locationAxisValues.m_dX, false);
             }
             if (m_axisY != null)
-                m_axisY.CoordToValueNonDPI(pnRenderLocationCoordOnButtonDown.Y +
+                m_axisY.CoordToValueInternal(pnRenderLocationCoordOnButtonDown.Y +
                     (y - m_pnMouseDownCoord.Y), out m_locationAxisValues.m_dY);
             m_locationAxisValues.UpdateDPValues();
         }
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (m_axisX != null && m_axisX.muddw((int)(x - vButtonDownFromTargetRenderCenter.X), out d, false))
                     m_pnTargetAxisValues.m_dX = d;
                 double e;
-                if (m_axisY != null && m_axisY.CoordToValueNonDPI(y - vButtonDownFromTargetRenderCenter.Y, out e))
+                if (m_axisY != null && m_axisY.CoordToValueInternal(y - vButtonDownFromTargetRenderCenter.Y, out e))
                     m_pnTargetAxisValues.m_dY = e;
                 m_pnTargetAxisValues.UpdateDPValues();
                 return;
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 delta = anfrs;
             if (m_axisX.muddw(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
-            if (m_axisY.CoordToValueNonDPI(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
+            if (m_axisY.CoordToValueInternal(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
             m_locationAxisValues.UpdateDPValues();
         }
@@ -1414,7 +1414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
                     m_axisX.muddw((int)location.X, out x, false);
-                    m_axisY.CoordToValueNonDPI((float)location.Y, out y);
+                    m_axisY.CoordToValueInternal((float)location.Y, out y);
                     m_pnLocationAsAxisValueForGDI.X = x;
                     m_pnLocationAsAxisValueForGDI.Y = y;
                 }
@@ -1422,7 +1422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     m_axisX.muddw((int)target.X, out x, false);
                     m_pnTargetLocationAsAxisValueForGDI.X = x;
-                    m_axisY.CoordToValueNonDPI(target.Y, out y);
+                    m_axisY.CoordToValueInternal(target.Y, out y);
                     m_pnTargetLocationAsAxisValueForGDI.Y = y;
                 }
             }
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_axisX.muddw((int)target.X, out x, false);
                     m_pnTargetLocationAsAxisValueForGDI.X = x;
                     double y;
-                    m_axisY.CoordToValueNonDPI(target.Y, out y);
+                    m_axisY.CoordToValueInternal(target.Y, out y);
                     m_pnTargetLocationAsAxisValueForGDI.Y = y;
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)

@@ -987,9 +987,9 @@ namespace ElvaRo.Common.InternalExtensions
                 borderWidth = (float)pss.m_dBorderWidth,                
                 color1 = pss.m_color1RD.ToArgb(),
                 color2 = pss.m_color2RD.ToArgb(),
-                color3 = pss.m_color3.ToArgb(),
-                colorBitmapTint = pss.m_colorBitmapImageTint.ToArgb(),
-                colorBorder = pss.m_colorBorder.ToArgb(),
+                color3 = pss.m_color3RD.ToArgb(),
+                colorBitmapTint = pss.m_colorBitmapImageTintRD.ToArgb(),
+                colorBorder = pss.m_colorBorderRD.ToArgb(),
                 gradientDirection = (Direction)pss.m_enumLinearGradientDirection,
                 gradientFillPoint = (GradientFillPoint)pss.m_enumGradientFill,
                 height = (float)pss.m_dHeight,
@@ -1196,11 +1196,11 @@ namespace ElvaRo.Common.InternalExtensions
             msd.m_color1UI = pss.m_color1UI;
             msd.m_color2 = pss.m_color2RD;
             msd.m_color2UI = pss.m_color2UI;
-            msd.m_color3 = pss.m_color3;
+            msd.m_color3 = pss.m_color3RD;
             msd.m_color3UI = pss.m_color3UI;
-            msd.m_colorBitmapImageTint = pss.m_colorBitmapImageTint;
+            msd.m_colorBitmapImageTint = pss.m_colorBitmapImageTintRD;
             msd.m_colorBitmapImageTintUI = pss.m_colorBitmapImageTintUI;
-            msd.m_colorBorder = pss.m_colorBorder;
+            msd.m_colorBorder = pss.m_colorBorderRD;
             msd.m_colorBorderUI = pss.m_colorBorderUI;
             msd.m_enumGradientFill = pss.m_enumGradientFill;
             msd.m_enumLinearGradientDirection = pss.m_enumLinearGradientDirection;

@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				foreach (LineSeriesCursor cursor in m_viewXY.m_listCursors)
 				{
-					cursor.natpg = new RectangleRD(-1f, -1f, 0f, 0f);
+					cursor.m_recLinePath = new RectangleRD(-1f, -1f, 0f, 0f);
 				}
 			}
 			#endregion

@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting
 					// Example: a coordinate of 100.3 with width 3 gives RoundToInt(99.3) = 99, so
 					// the line centre drawn below sits at 100.5.
 					float cursorLeft = MathRoutines.RoundToInt(cursorCoord - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
-					cursor.natpg = new RenderingDefinitions.RectangleRD(cursorLeft, cursorTop, (float)cursor.m_lineStyle.m_dWidth, cursorHeight);
+					cursor.m_recLinePath = new RenderingDefinitions.RectangleRD(cursorLeft, cursorTop, (float)cursor.m_lineStyle.m_dWidth, cursorHeight);
 
 					#region Cursor rendering
 					if (cursor.IsHighlighted() == true)
@@ -374,9 +374,9 @@ namespace ElvaRo.WinForms.Charting
 						highlightStyle.m_dWidth = cursor.m_lineStyle.m_dWidth;
 						highlightStyle.m_iPatternScale = cursor.m_lineStyle.m_iPatternScale;
 
-						float lineX = (float)(cursor.natpg.Left + cursor.m_lineStyle.m_dWidth / 2.0);
-						var lineTop = new ElvaRo.RenderingDefinitions.PointFloat(lineX, cursor.natpg.Top);
-						var lineBottom = new ElvaRo.RenderingDefinitions.PointFloat(lineX, cursor.natpg.Bottom);
+						float lineX = (float)(cursor.m_recLinePath.Left + cursor.m_lineStyle.m_dWidth / 2.0);
+						var lineTop = new ElvaRo.RenderingDefinitions.PointFloat(lineX, cursor.m_recLinePath.Top);
+						var lineBottom = new ElvaRo.RenderingDefinitions.PointFloat(lineX, cursor.m_recLinePath.Bottom);
 						ElvaRo.RenderingDefinitions.PointFloat[] linePoints = { lineTop, lineBottom };
 
 						var lineMesh = this.lmtlq.dyckn(linePoints, true, highlightStyle, false);
@@ -420,9 +420,9 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						float lineX = (float)(cursor.natpg.Left + cursor.m_lineStyle.m_dWidth / 2.0);
-						var lineTop = new RenderingDefinitions.PointFloat(lineX, cursor.natpg.Top);
-						var lineBottom = new RenderingDefinitions.PointFloat(lineX, cursor.natpg.Bottom);
+						float lineX = (float)(cursor.m_recLinePath.Left + cursor.m_lineStyle.m_dWidth / 2.0);
+						var lineTop = new RenderingDefinitions.PointFloat(lineX, cursor.m_recLinePath.Top);
+						var lineBottom = new RenderingDefinitions.PointFloat(lineX, cursor.m_recLinePath.Bottom);
 						RenderingDefinitions.PointFloat[] linePoints = { lineTop, lineBottom };
 
 						var lineMesh = this.lmtlq.dyckn(linePoints, true, cursor.m_lineStyle, false);

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
                 // frame is picked up before drawing.
                 if (series.m_palette.m_listSortedScaledPaletteSteps == null || count != series.m_palette.m_listSortedScaledPaletteSteps.Count)
                 {
-                    series.m_palette.sbqrn();
+                    series.m_palette.UpdateStepsActual();
                 }
                 // The effect is created once for the whole pass, sized to the largest palette
                 // among all series, so every series' steps fit into it.

@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // A live target that qodoa reports as not matching lmtct x lmtcs is passed to
             // ChartExtensions.ReleaseRendererObject before the creation check below.
-            if (layer.m_iPixelBufferIndexInternal >= 0 && !m_rd.IsTextureDisposed(layer.m_iPixelBufferIndexInternal) && !m_rd.qodoa(layer.m_iPixelBufferIndexInternal, this.lmtct, this.lmtcs))
+            if (layer.m_iPixelBufferIndexInternal >= 0 && !m_rd.IsTextureDisposed(layer.m_iPixelBufferIndexInternal) && !m_rd.TextureSizeMatch(layer.m_iPixelBufferIndexInternal, this.lmtct, this.lmtcs))
             {
                 ChartExtensions.ReleaseRendererObject(this, ref layer.m_iPixelBufferIndexInternal);
             }

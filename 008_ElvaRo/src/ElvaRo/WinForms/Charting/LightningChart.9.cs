@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal static RectangleRD ibiqr(LegendBoxBase legendBox, bool export = false)
         {
-            RectangleRD rect = legendBox.natmn;
+            RectangleRD rect = legendBox.nvjhs;
 
             // Export ignores scroll bars, so the whole box area stays available when it is
             // exported.
@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // A highlighted entry uses the legend's highlight colour in place of the colour
                 // that was passed in.
-                color = legendBox.natmg;
+                color = legendBox.nvjhm;
             }
 
             RectangleRD textSize = lmtgu(text, font);
@@ -234,7 +234,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD toneColor = item.ToneColor;
             SurfaceFillStyle fillStyle = item.SurfaceFillStyle;
             ValueRangePalette palette = item.Palette;
-            LegendBoxSurfaces surfaces = legendBox.xycih();
+            LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
             PointInt offset = legendBox.natnk.cyjln;
             ColorRD textColor = legendBox.natmk;
             SharedFont labelFont = ChartExtensions.CloneFont(legendBox.natns);
@@ -243,9 +243,9 @@ namespace ElvaRo.WinForms.Charting
             // The contour width is rounded to a whole number. For example, 1.4 becomes 1 and 1.5
             // becomes 2.
             float contourWidth = (int)(item.ContourLineWidth + 0.5);
-            float borderWidth = Math.Max(0, surfaces.ledml(dpiFactor));
-            float barWidth = surfaces.ledmn(dpiFactor);
-            float barHeight = surfaces.ledmm(dpiFactor);
+            float borderWidth = Math.Max(0, surfaces.GetScaleBorderWidth(dpiFactor));
+            float barWidth = surfaces.Dim2Size_to_pixelSize(dpiFactor);
+            float barHeight = surfaces.Dim1Size_to_pixelSize(dpiFactor);
             float offsetX = offset.X;
             float y = offset.Y;
             float baseY = offset.Y;
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting
             if (palette.m_listSortedScaledPaletteSteps == null || palette.m_listSortedScaledPaletteSteps.Count != stepCount ||
                 palette.m_listSortedPaletteStepsForLegendBox == null || palette.m_listSortedPaletteStepsForLegendBox.Count != stepCount)
             {
-                palette.sbqrn();
+                palette.UpdateStepsActual();
             }
 
             List<PaletteStep> steps = palette.m_listSortedPaletteStepsForLegendBox;

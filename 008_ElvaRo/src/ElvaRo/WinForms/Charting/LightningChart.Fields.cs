@@ -6,7 +6,7 @@ namespace ElvaRo.WinForms.Charting
 	public sealed partial class LightningChart
 	{
 		internal int globalTouchFrameCnt;
-		internal PointFloat[] globalTouchIntPoints;
+		internal PointFloat[] globalTouchIntPoints = new PointFloat[2];
 		internal bool globalTouchMinDistanceModeSet;
 		internal bool globalTouchMinDistanceModeSet2;
 		internal bool globalTouchOngoing;

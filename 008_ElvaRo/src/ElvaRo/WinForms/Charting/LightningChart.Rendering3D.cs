@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting
             int legendOffset = ibihg();
             ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
             m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
-            m_legendBoxLayoutCalculator.twwik(this, m_view3D.m_legendBox3D, legendOffset);
+            m_legendBoxLayoutCalculator.UpdatePosition(this, m_view3D.m_legendBox3D, legendOffset);
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));

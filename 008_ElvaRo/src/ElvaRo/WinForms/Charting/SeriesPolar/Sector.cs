@@ -395,8 +395,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_title.m_dAngle = 0.0;
 
             //Fonts
-            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 
             //Title shadow
             m_title.m_shadow.m_style = TextShadowStyle.Off;

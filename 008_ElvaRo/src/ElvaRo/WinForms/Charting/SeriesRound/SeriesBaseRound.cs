@@ -601,18 +601,18 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 				//pointfloats
 				if (sbp.m_PreCalculatedPF.Length < sbp.m_aPoints.Length)
-					sbp.m_PreCalculatedPF = new PointFloat[sbp.m_aPoints.Length];
+					sbp.m_PreCalculatedPF = new RenderingDefinitions.PointFloat[sbp.m_aPoints.Length];
 				// The buffer is grown to the capacity of m_aPoints, but only the first
 				// m_iPointCount entries are converted. With no polar axis, the old coordinates are
 				// left in place.
 				for (int i = 0; i < m_iPointCount; i++)
 				{
-					if (m_polarAxis != null)
-						sbp.m_PreCalculatedPF[i] = RenderTools.ToPointFloat(m_polarAxis.ValueToCoord(sbp.m_aPoints[i], true));
+					if (m_axisPolar != null)
+						sbp.m_PreCalculatedPF[i] = ChartExtensions.PointToPointRD(m_axisPolar.ValueToCoord(sbp.m_aPoints[i], true));
 				}
 
 				//mark to force new bounding rectangle calculation
-				m_bLegendBoxUpdateRequired = true;
+				m_bRenderDataDirty = true;
 				//clear draw data structures, so visuals are recalculated on next draw.
 				FreeDrawData();
 				//invalidate by repaint type
@@ -714,10 +714,10 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				if (seriesBasePolar.CenterClipping == CenterClipping.InnerCircle)
 				{
 					//We are using InnerCircle, so we should not call IsPositionOver during the inner hole.
-					if ((!m_polarAxis.m_bAmplitudeReversed) && m_polarAxis.CoordToValue(new PointFloat(x, y), true).Amplitude < m_polarAxis.m_dMinAmplitude)
+					if ((!m_axisPolar.m_bAmplitudeReversed) && m_axisPolar.CoordToValue(new PointFloat(x, y), true).Amplitude < m_axisPolar.m_dMinAmplitude)
 						return false;
 
-					if ((m_polarAxis.m_bAmplitudeReversed) && m_polarAxis.CoordToValue(new PointFloat(x, y), true).Amplitude > m_polarAxis.m_dMaxAmplitude)
+					if ((m_axisPolar.m_bAmplitudeReversed) && m_axisPolar.CoordToValue(new PointFloat(x, y), true).Amplitude > m_axisPolar.m_dMaxAmplitude)
 						return false;
 				}
 			}

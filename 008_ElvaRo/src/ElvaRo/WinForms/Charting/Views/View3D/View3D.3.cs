@@ -779,7 +779,7 @@ using SCG = System.Collections.Generic;
 
       if (this.m_legendBox3D != null && this.m_legendBox3D.m_bVisible)
       {
-        if (this.dgnes()) // Legend needs recalculation
+        if (this.HasSeriesChangedShadow()) // Legend needs recalculation
         {
           this.FreeAllLegendBoxIconData();
         }

@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             CreateZoomPanOptions();
             if (m_Chart != null)
             {
-                SetControlSize(m_Chart.m_iPixelSizeX, m_Chart.m_iPixelSizeY);
+                SetControlSize(m_Chart.lmtct, m_Chart.lmtcs);
             }
             else
             {
@@ -286,8 +286,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_fillGraph.Dispose();
             }
             m_fillGraph = new Fill(this);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
+            ChartTools.AssignColorUI(ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color);
+            ChartTools.AssignColorUI(ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient);
             m_fillGraph.m_enumGradientFillType = GradientFill.Radial;
         }
 
@@ -1702,7 +1702,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // Releasing over the axis that was already active always ends the handling chain.
                 bExit |= m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item;
                 AxisPolarBase axisPolarBase = item as AxisPolarBase;
-                if (axisPolarBase.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != UserInteractiveObject.InteractionState.Idle)
+                if (axisPolarBase.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != AxisRoundBase.MouseOverState.None)
                 {
                     if (!bMousedObjectFirst)
                     {
@@ -2278,7 +2278,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Uses the inner circle only: the radius is diameter · percentage / 200, which
                     // is half the diameter scaled by the percent. Example: diameter 400 and 20 %
                     // give 40.
-                    mg = axisPolar.m_dDiameter * axisPolar.InnerCircleRadiusPercentage / 200.0;
+                    mg = axisPolar.m_dGridDiameterMax * axisPolar.InnerCircleRadiusPercentage / 200.0;
                     ng2 = mg;
                 }
                 else
@@ -2286,7 +2286,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     mg = m_dCircleDiameter / 2.0;
                     // The second radius excludes the inner circle, giving a band from the inner
                     // radius out to the outer radius.
-                    ng2 = (useInnerCircle ? (m_dCircleDiameter / 2.0 - axisPolar.m_dDiameter * axisPolar.InnerCircleRadiusPercentage / 200.0) : mg);
+                    ng2 = (useInnerCircle ? (m_dCircleDiameter / 2.0 - axisPolar.m_dGridDiameterMax * axisPolar.InnerCircleRadiusPercentage / 200.0) : mg);
                 }
             }
             else
@@ -2296,7 +2296,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             // ss is passed by reference so that the engine can reuse or replace the previous
             // primitive instead of leaking it.
-            m_Chart.m_rd.CreateCircle(m_pfCenter, 0.0, Math.PI * 2.0, 0.0, 0.0, mg, ColorRD.White, ColorRD.White, ng2, ref gr, ref nr, ref ss);
+            m_Chart.m_rd.MakeCircleSectorDrawData(m_pfCenter, 0.0, Math.PI * 2.0, 0.0, 0.0, mg, ColorRD.White, ColorRD.White, ng2, ref gr, ref nr, ref ss);
             m_circlePrimitive = ss;
             m_bCircleDirty = false;
             return m_circlePrimitive;
