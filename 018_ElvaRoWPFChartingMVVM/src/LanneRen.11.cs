@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetClipRect(chartRectRD);
       this.m_view3D.CalcCameraProjectionScaling();
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
       if (this._featureNumbers[17] > 0)
       {
         this.amxsn();
@@ -453,9 +453,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The camera view is replaced with anbdq for the arrows. It and the world transform are
       // restored at 533–534, so an early return in between would leave the camera altered.
-      rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
+      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
       global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.m_projectionMtx;
-      rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.anbdp);
+      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.anbdp);
       global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.m_viewAndProjMtx;
       this.m_view3D.m_camera.m_viewAndProjMtx = this.m_view3D.m_camera.anbdq;
 
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref model6);
 
       rd.DisableLights();
-      rd.SetTransform(global::tashx.amvek, savedCameraWorldTransform);
+      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, savedCameraWorldTransform);
       this.m_view3D.m_camera.m_viewAndProjMtx = savedCameraViewTransform;
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
     }
@@ -601,12 +601,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         var listDynamic = amxrn(this.m_view3D);
         this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.m_vLocation);
 
-        this.m_rd.SetTransform(global::tashx.amvej, this.m_view3D.m_camera.m_viewMtx);
-        this.m_rd.SetTransform(global::tashx.amvek, this.m_view3D.m_camera.m_projectionMtx);
-        this.m_rd.SetTransform(global::tashx.amvet, global::SharpDX.Matrix.Identity);
+        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
+        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.m_projectionMtx);
+        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, global::SharpDX.Matrix.Identity);
 
         this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.None);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
 
         var chyData = new RenderingEngineBase.Material();
         // highlight color
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         this.m_rd.DisableLights();
 
-        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
+        this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
       }
     }
 

@@ -339,8 +339,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_activeView3D.m_ddCamTargetPoint == null)
 				m_activeView3D.m_ddCamTargetPoint = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
 
-			List<ElvaRo.RenderingDefinitions.Light3D> listPol = amxrn(m_activeView3D);
-			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vecEye);
+			ElvaRo.WPF.BindableCharting.RDLight3DList listPol = amxrn(m_activeView3D);
+			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vLocation);
 
 			m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
 			m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
@@ -363,9 +363,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_view3D.m_listWalls == null || m_view3D.m_listWalls.Count < 1)
 				return;
 
-			List<ElvaRo.RenderingDefinitions.Light3D> listPol = amxrn(m_view3D);
+			ElvaRo.WPF.BindableCharting.RDLight3DList listPol = amxrn(m_view3D);
 
-			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vecEye);
+			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vLocation);
 
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
 

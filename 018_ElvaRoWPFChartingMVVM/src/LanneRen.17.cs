@@ -620,11 +620,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Screen at the end so later drawing is unaffected.
 			if (map.m_yAxis.m_bReversed == true)
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
+				m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 			}
 			else
 			{
-				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
+				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 			}
 			// CombinedLayers draws all layers through the cached back buffer. Otherwise every
 			// layer is drawn directly each time.
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				RenderMapLayersDirect(map);
 			}
-			m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
+			m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 		}
 
 		/// <summary>
@@ -704,14 +704,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
+					m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
+					m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 				}
 				RenderMapToBackBuffer(map, 0, seriesLayerIndex - 1);
-				m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
+				m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 			}
 			if (m_viewXY.m_listXAxes != null)
 			{
@@ -797,11 +797,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.None);
+					m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 				}
 				else
 				{
-					m_rd.SetState<CoordinateSystem>(RenderState.CullMode, CoordinateSystem.Counterclockwise);
+					m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 				}
 				amxwi(map, seriesLayerIndex, (map.m_aLayers.Length - 1));
 				RenderHighlightedArea(map);

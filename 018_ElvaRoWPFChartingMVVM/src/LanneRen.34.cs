@@ -156,27 +156,27 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
                 this.amxan = new RectangleRD(new PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
-                if (this.amwzz == null)
+                if (this.m_timerResizeUpdate == null)
                 {
-                    this.amwzz = new DispatcherTimer();
-                    this.amwzz.Tick += (amxoq);
+                    this.m_timerResizeUpdate = new DispatcherTimer();
+                    this.m_timerResizeUpdate.Tick += (amxoq);
                 }
                 // Stop then Start restarts the countdown on every resize event, so the tick runs
                 // only once resizing has paused for a full interval.
-                this.amwzz.Stop();
+                this.m_timerResizeUpdate.Stop();
                 if (this.m_renderOptions != null)
                 {
                     // The setting is in milliseconds; for example, 250 gives a 0.25 s pause before
                     // the deferred update.
-                    this.amwzz.Interval = new TimeSpan(0, 0, 0, 0, this.m_renderOptions.m_iUpdateOnResizeTimeInterval);
+                    this.m_timerResizeUpdate.Interval = new TimeSpan(0, 0, 0, 0, this.m_renderOptions.m_iUpdateOnResizeTimeInterval);
                 }
                 else
                 {
                     // This branch is also reached when m_renderOptions is null, so 1000 ms is the
                     // fallback interval.
-                    this.amwzz.Interval = new TimeSpan(0, 0, 0, 0, 1000);
+                    this.m_timerResizeUpdate.Interval = new TimeSpan(0, 0, 0, 0, 1000);
                 }
-                this.amwzz.Start();
+                this.m_timerResizeUpdate.Start();
             }
             base.OnRenderSizeChanged(sizeInfo);
         }
@@ -402,39 +402,39 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (this.amxhm == null)
+            if (this.m_imageWPF == null)
             {
-                this.amxhm =
+                this.m_imageWPF =
                     new Image();
-                this.amxhm.MinWidth = this.MinWidth;
-                this.amxhm.MinHeight = this.MinHeight;
+                this.m_imageWPF.MinWidth = this.MinWidth;
+                this.m_imageWPF.MinHeight = this.MinHeight;
                 // Top-left alignment with Stretch.None keeps the bitmap unscaled at the canvas
                 // origin.
-                this.amxhm.HorizontalAlignment = HorizontalAlignment.Left;
-                this.amxhm.VerticalAlignment = VerticalAlignment.Top;
-                this.amxhm.Stretch = Stretch.None;
+                this.m_imageWPF.HorizontalAlignment = HorizontalAlignment.Left;
+                this.m_imageWPF.VerticalAlignment = VerticalAlignment.Top;
+                this.m_imageWPF.Stretch = Stretch.None;
             }
             // The old tasoa is detached from both m_rd and the Image before its replacement is
             // made.
             if (this.amxhl != null)
             {
-                this.m_rd.angkb(null);
-                this.amxhm.Source = null;
+                this.m_rd.SetWPFImage(null);
+                this.m_imageWPF.Source = null;
             }
             // Worked example: with amxbu 2 and amxbv 1.5, the new tasoa is 192 by 144.
             this.amxhl =
                 new tasoa(this.amxbu * 96f, this.m_fDPIYCoeff * 96f);
-            this.amxhm.Source =
+            this.m_imageWPF.Source =
                 this.amxhl;
-            this.m_rd.angkb(
+            this.m_rd.SetWPFImage(
                 this.amxhl);
             if (this.m_canvas != null)
             {
                 // The Image is removed before it is added again at the end, because a Panel cannot
                 // hold the same element twice.
-                if (this.m_canvas.Children.Contains(this.amxhm))
+                if (this.m_canvas.Children.Contains(this.m_imageWPF))
                 {
-                    this.m_canvas.Children.Remove(this.amxhm);
+                    this.m_canvas.Children.Remove(this.m_imageWPF);
                 }
                 if (this.m_canvas.Children != null)
                 {
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 this.m_canvas.Background = this.Background;
             }
-            this.m_canvas.Children.Add(this.amxhm);
+            this.m_canvas.Children.Add(this.m_imageWPF);
 
             // Content is reassigned to the canvas every time, including when the canvas was
             // reused.

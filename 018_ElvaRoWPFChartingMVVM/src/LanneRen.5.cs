@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (screensaverRunning != 0)
                     {
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.RenderDeviceIsLost, null, EncodedStrings.Decode(48142), "", false, null);
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.RenderDeviceIsLost, null, global::tastd.anfys(48142), "", false, null);
                         deviceDispose();
                         return;
                     }
@@ -370,11 +370,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (bCPUEngineFailedNoMemory) break;
                     }
 
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, null, EncodedStrings.Decode(48254), "", false, null);
+                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, null, global::tastd.anfys(48254), "", false, null);
 
                     if (!bCPUEngineFailedNoMemory)
                     {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, EncodedStrings.Decode(48619), "", false, null);
+                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, global::tastd.anfys(48619), "", false, null);
                     }   
 
                     m_iRenderEngine = -1;
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             catch (Exception e)
             {
                 hostElementSetNull(true);
-                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EncodedStrings.Decode(48254), "", false, e);
+                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, global::tastd.anfys(48254), "", false, e);
 
                 GetLastEngineInitResults();
 
@@ -466,7 +466,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 HighqualityFontConflictCheck();
                 return new RenderingEngineSoftwareGDI();
             }
-            else throw new NotImplementedException(EncodedStrings.Decode(47880));
+            else throw new NotImplementedException(global::tastd.anfys(47880));
         }
 
         public RenderDeviceInfo GetRenderDeviceInfo()
@@ -615,20 +615,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the current stack trace and returns false without throwing.
             if (m_renderOptions == null)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47954), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, global::tastd.anfys(47954), new StackTrace().ToString(), false, null);
                 return false;
             }
 
             if (m_renderOptions.m_deviceType == RendererDeviceType.None)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47323), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, global::tastd.anfys(47323), new StackTrace().ToString(), false, null);
 
                 return false;
             }
 
             if (m_rd == null)
             {
-                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, EncodedStrings.Decode(47552), new StackTrace().ToString(), false, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.MissingRenderDevice, this, global::tastd.anfys(47552), new StackTrace().ToString(), false, null);
                 return false;
             }
             return true;

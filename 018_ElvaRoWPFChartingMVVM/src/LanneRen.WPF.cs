@@ -101,10 +101,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 c1 = ColorSpectrumArray[k + 1];
                 pta[0] = new PointFloat(xgr, z);
                 pta[1] = new PointFloat(xgr, z - depth);
-                lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                (LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToColor(),
-                lineStyle.m_enumReliefEffect, true, false));
+                lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToArgb(),
+                lineStyle.m_enumJointMitering, true, false));
             }
             for (float zgr = z; z - depth < zgr; zgr -= zstep)
             {
@@ -125,10 +125,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     c1 = ColorSpectrumArray[k + 1];
                     pta[0] = new PointFloat(xgr, zgr);
                     pta[1] = new PointFloat(xgr + xstep, zgr);
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                    (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                    (LineAntialias)lineStyle.m_enumAntiAliasing,
-                    c0.CalculateGradient(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                    c0.CalculateGradient(c1, dPerc).ToArgb(), lineStyle.m_enumJointMitering, true, false));
                 }
             }
             return lines;
@@ -161,10 +161,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 c1 = ColorSpectrumArray[k + 1];
                 pta[0] = new PointFloat(x, zgr);
                 pta[1] = new PointFloat(x + width, zgr);
-                lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                (LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToColor(),
-                lineStyle.m_enumReliefEffect, true, false));
+                lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToArgb(),
+                lineStyle.m_enumJointMitering, true, false));
             }
 
             for (float xgr = x; xgr < x + width; xgr += xstep)
@@ -186,10 +186,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     c1 = ColorSpectrumArray[k + 1];
                     pta[0] = new PointFloat(xgr, zgr);
                     pta[1] = new PointFloat(xgr, zgr + zstep);
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                    (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                    (LineAntialias)lineStyle.m_enumAntiAliasing,
-                    c0.CalculateGradient(c1, dPerc).ToColor(), lineStyle.m_enumReliefEffect, true, false));
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                    c0.CalculateGradient(c1, dPerc).ToArgb(), lineStyle.m_enumJointMitering, true, false));
                 }
             }
             return lines;
@@ -442,13 +442,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         pta[0] = new PointFloat(xgr, zgr);
                         pta[1] = new PointFloat(xgr, zgr - zstep);
 
-                        lines.Add(m_rd.DrawLines(
+                        lines.Add(m_rd.MakeLineDrawData(
                                        pta, true, (float)lineStyle.m_dWidth,
-                                       (DashStyle3D)lineStyle.m_enumPattern,
+                                       (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                        lineStyle.m_iPatternScale,
-                                       (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                       c1.CalculateGradient(c0, dAlpha).ToColor(),
-                                       lineStyle.m_enumReliefEffect, true, false));
+                                       (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                       c1.CalculateGradient(c0, dAlpha).ToArgb(),
+                                       lineStyle.m_enumJointMitering, true, false));
                         dPerc++;
                     }
                 }
@@ -457,10 +457,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointFloat[] pta = new PointFloat[2];
                     pta[0] = new PointFloat(xgr, z);
                     pta[1] = new PointFloat(xgr, z - depth);
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect, true, false));
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
                 }
             }
 
@@ -476,22 +476,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (waterfall)
                 {
                     double dAlpha = 100 * dPerc / alphaY;
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern,
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   c1.CalculateGradient(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   c1.CalculateGradient(c0, dAlpha).ToArgb(), lineStyle.m_enumJointMitering,
                                    true, false));
                     dPerc++;
                 }
                 else
                 {
-                    lines.Add(m_rd.DrawLines(
+                    lines.Add(m_rd.MakeLineDrawData(
                                    pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering,
                                    true, false));
                 }
             }
@@ -537,11 +537,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dAlpha = 100 * dPerc / alphaX;
                         pta[0] = new PointFloat(xgr, zgr);
                         pta[1] = new PointFloat(xgr + xstep, zgr);
-                        lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                                       (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                       (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                       c1.CalculateGradient(c0, dAlpha).ToColor(),
-                                       lineStyle.m_enumReliefEffect, true, false));
+                        lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                                       (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                                       (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                       c1.CalculateGradient(c0, dAlpha).ToArgb(),
+                                       lineStyle.m_enumJointMitering, true, false));
                         dPerc++;
                     }
                 }
@@ -549,10 +549,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     pta[0] = new PointFloat(x, zgr);
                     pta[1] = new PointFloat(x + width, zgr);
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect, true, false));
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
                 }
             }
 
@@ -565,21 +565,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (waterfall)
                 {
                     double dAlpha = 100 * dPerc / alphaX;
-                    lines.Add(m_rd.DrawLines(pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   c1.CalculateGradient(c0, dAlpha).ToColor(), lineStyle.m_enumReliefEffect,
+                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   c1.CalculateGradient(c0, dAlpha).ToArgb(), lineStyle.m_enumJointMitering,
                                    true, false));
                     dPerc++;
                 }
                 else
                 {
-                    lines.Add(m_rd.DrawLines(
+                    lines.Add(m_rd.MakeLineDrawData(
                                    pta, true, (float)lineStyle.m_dWidth,
-                                   (DashStyle3D)lineStyle.m_enumPattern,
+                                   (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
-                                   (LineAntialias)lineStyle.m_enumAntiAliasing,
-                                   lineStyle.m_color.ToPlatColor(), lineStyle.m_enumReliefEffect,
+                                   (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                                   lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering,
                                    true, false));
                 }
             }

@@ -7,6 +7,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using GradientFill = ElvaRo.WPF.ChartingMVVM.GradientFill;
 
 /// <summary>
 /// Prints one chart through a PrintDocument, first on a raster or GDI pass that sets up the render,

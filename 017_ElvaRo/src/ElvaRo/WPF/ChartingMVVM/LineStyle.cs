@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Not serialised; derived from m_colorUI and rebuilt in OnDeserialized.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_color = (ColorRD)DefaultColors.mtulo[0];
+        internal ColorRD m_color = (ColorRD)DefaultColors.SeriesForBlackBackground[0];
 
         [NonSerialized]
         internal int m_iColor;
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             "Color",
             typeof(System.Windows.Media.Color),
             typeof(LineStyle),
-            new PropertyMetadata(DefaultColors.mtulo[0],
+            new PropertyMetadata(DefaultColors.SeriesForBlackBackground[0],
                                  OnColorChanged));
 
         #endregion Dependency Properties

@@ -42,10 +42,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// DefaultColors.mtulo[0], and OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_color = (DefaultColors.mtulo[0]).mttis();
+        internal ColorRD m_color = (DefaultColors.SeriesForBlackBackground[0]).mttis();
 
         [NonSerialized]
-        internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.mtulo[0]);
+        internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.SeriesForBlackBackground[0]);
         
         [NonSerialized]
         internal global::ElvaRo.RenderingDefinitions.LineJointMitering m_lineState;
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             "Color",
             typeof(System.Windows.Media.Color),
             typeof(LineStyle3D),
-            new PropertyMetadata(DefaultColors.mtulo[0],
+            new PropertyMetadata(DefaultColors.SeriesForBlackBackground[0],
                                  OnColorChanged));
 
         #endregion Dependency Properties

@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             "Color",
             typeof(System.Windows.Media.Color),
             typeof(LineStyle3DZoomBox),
-            new PropertyMetadata(DefaultColors.mtulo[0],
+            new PropertyMetadata(DefaultColors.SeriesForBlackBackground[0],
                                  OnColorChanged));
 
         #endregion Dependency Properties

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				return;
 
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
-			ChartTools.AssignColorUI( ref This.m_ColorUI, NewValue, ref This.anaba );
+			ChartTools.AssignColor( ref This.m_ColorUI, NewValue, ref This.anaba );
             
 			This.InvalidateChart( 0, null );
 		}

@@ -1747,8 +1747,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							// Widens the bar bounds by the pixel width of the widest bar group,
 							// converted to values through a temporary axis with the bar range.
 							// This keeps the edge bars fully visible.
-							barMinimum -= m_chart.m_viewXY.mtybb(axisX, num, 0, -1, -1.0);
-							barMaximum += m_chart.m_viewXY.mtybb(axisX, num2, 0, -1, -1.0);
+							barMinimum -= m_chart.m_viewXY.anapi(axisX, num, 0, -1, -1.0);
+							barMaximum += m_chart.m_viewXY.anapi(axisX, num2, 0, -1, -1.0);
 							axisX.Dispose();
 						}
 					}
@@ -3595,7 +3595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				breaks.DisposeAllAndClear();
 				// mtybb converts 100 px to values, here using the plot width minus break gaps, so
 				// mudgb is the value per pixel.
-				m_dValuePerPixel = (double)view.mtybb(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
+				m_dValuePerPixel = (double)view.anapi(this, 100, 100, (int)(m_chart.m_iClientSizeW - gapSum), valueRange) / 100.0;
 				num2 = m_dValuePerPixel * (double)num;
 				bool flag = false;
 				if (scaleBreak != null)
@@ -3747,7 +3747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				m_dValuePerPixel = (double)view.mtybb(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
+				m_dValuePerPixel = (double)view.anapi(this, 100, 100, m_chart.m_iClientSizeW - 1 - m_chart.m_iMarginLeft - m_chart.m_iMarginRight, -1.0) / 100.0;
 				num2 = m_dValuePerPixel * (double)num;
 			}
 

@@ -1050,9 +1050,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
 				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
-				m_vPanZoomStartCamLocation = m_camera.BackwardVector;
-				m_vecCameraUp = m_camera.UpVector;
-				m_vecCameraLeft = m_camera.LeftVector;
+				m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+				m_matPanZoomStartCamRotation = m_camera.matView;
+				m_matPanZoomStartProjection = m_camera.matProjection;
 				m_dCamRotationXOnStart = m_camera.RotationX;
 				m_dCamRotationYOnStart = m_camera.RotationY;
 				m_dCamRotationZOnStart = m_camera.RotationZ;
@@ -1064,13 +1064,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				(rightButtonDown && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Pan) ||
 				(middleButtonDown && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Pan))
 			{
-				m_enum3DUserInteractiveDeviceButtonAction = UserInteractiveDeviceButtonAction3D.Pan;
+				m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.Pan;
 
 				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
 				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
-				m_vPanZoomStartCamLocation = m_camera.BackwardVector;
-				m_vecCameraUp = m_camera.UpVector;
-				m_vecCameraLeft = m_camera.LeftVector;
+				m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+				m_matPanZoomStartCamRotation = m_camera.matView;
+				m_matPanZoomStartProjection = m_camera.matProjection;
 			}
 			#endregion
 
@@ -1401,7 +1401,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.ResetUserInteractiveBooleanMembers();
 
 			// This resets state on the chart's pie view, which is not necessarily this instance.
-			m_Chart.m_viewPie3D.m_enum3DUserInteractiveDeviceButtonAction = UserInteractiveDeviceButtonAction3D.None;
+			m_Chart.m_viewPie3D.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
 			m_Chart.m_viewPie3D.m_bIsZoomRotating = false;
 		}
 
