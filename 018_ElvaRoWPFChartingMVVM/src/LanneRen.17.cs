@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::System.Single maxX = global::System.Single.MinValue;
             global::System.Single maxY = global::System.Single.MinValue;
             Maps.MapLayer layer = map.m_aLayers[layerIndex];
-            Axes.AxisX axisX = map.m_xAxis;
+            Axes.AxisX axisX = map.m_axisX;
             ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
             if ((map.m_owner != null) && (map.m_ownerView.m_zoomPanOptions != null))
             {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bShowTitle)
             {
                 global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.m_center) };
-                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.ValuesToCoordsNonDPI(centerPoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_xAxis, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.ValuesToCoordsNonDPI(centerPoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY)[0];
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.m_rectText);
                 // A title flagged by its region forces a new measurement even when the caller
                 // passed false. The flag is passed back through the ref parameter, so later
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // bChanges without adding a renderable.
                                 if (region.m_ddDrawDataBorders == null)
                                 {
-                                    screenPoints = m_viewXY.ValuesToCoordsNonDPI(linePoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_xAxis, axisY);
+                                    screenPoints = m_viewXY.ValuesToCoordsNonDPI(linePoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY);
                                     // The bounds are taken after the renderer adjusts the points,
                                     // so they match what is drawn.
                                     screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
@@ -606,19 +606,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_xAxis == null)
+			if (map.m_axisX == null)
 			{
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_yAxis == null)
+			if (map.m_axisY == null)
 			{
 				m_bMapDataDirty = true;
 				return;
 			}
 			// A reversed Y axis renders in inverted screen coordinates. The state is reset to
 			// Screen at the end so later drawing is unaffected.
-			if (map.m_yAxis.m_bReversed == true)
+			if (map.m_axisY.m_bReversed == true)
 			{
 				m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 			}
@@ -687,12 +687,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_xAxis == null)
+			if (map.m_axisX == null)
 			{
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_yAxis == null)
+			if (map.m_axisY == null)
 			{
 				m_bMapDataDirty = true;
 				return;
@@ -702,7 +702,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (renderLayers)
 			{
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
+				if (map.m_axisY.m_bReversed ^ (map.m_axisX.m_bReversed))
 				{
 					m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 				}
@@ -795,7 +795,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (renderLayers)
 			{
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-				if (map.m_yAxis.m_bReversed ^ (map.m_xAxis.m_bReversed))
+				if (map.m_axisY.m_bReversed ^ (map.m_axisX.m_bReversed))
 				{
 					m_rd.SetRenderState(RenderState.CullMode, Cull.None);
 				}

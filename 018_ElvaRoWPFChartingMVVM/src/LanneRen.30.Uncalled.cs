@@ -233,5 +233,59 @@ namespace ElvaRo.WPF.ChartingMVVM
                 series.FreeDrawData(false);
             }
         }
+		// DrawEventMarkerLine (first commit)
+        /// <summary>
+        /// Draws the event marker line.
+        /// </summary>
+        /// <param name="markerEvent">The marker event.</param>
+        /// <param name="pointShapeStyle">The point shape style.</param>
+        /// <param name="axisY">The axis y.</param>
+        /// <param name="markerXOnScreen">The marker x on screen.</param>
+        private void DrawEventMarkerLine(SeriesEventMarker markerEvent, PointMarkerShapesStyle pointShapeStyle, AxisY axisY, int markerXOnScreen)
+        {
+            // The value -1000 is set first so that a marker with no line drawn never keeps an
+            // earlier on-screen X. It is replaced with the real X only when a line is drawn.
+            markerEvent.m_iDrawnLineXAxisPointer = -1000;
+            if (axisY != null && markerEvent.DrawEventMarkerLine())
+            {
+                markerEvent.m_iDrawnLineXAxisPointer = markerXOnScreen;
+                float lowestPoint;
+                float lineLength;
+                int[] lineColors;
+                PointFloat[] linePoints = CalculateEventMarkerLinePoints(pointShapeStyle, axisY, markerXOnScreen, out lowestPoint, out lineLength, out lineColors);
+
+                FillRGBA lineFill = null;
+                // A single colour draws a plain line. Otherwise the line is built from every
+                // colour in lineColors.
+                if (lineColors != null && lineColors.Length == 1)
+                {
+                    lineFill = m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false);
+                }
+                else
+                {
+                    m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false, lineColors, ref lineFill);
+                }
+                RectangleRD currentClipRect = m_rdGDI.GetClipRect();
+
+                // This area is inset one pixel from amxgg on the left and amxgi on the right. For
+                // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
+                RectangleRD NewMarkerLineArea = new RectangleRD(m_iMarginLeft + 1, lowestPoint, m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2, lineLength);
+                // When the X axis has a selected time-stamp label, the line is clipped to that
+                // label's horizontal span only.
+                if (markerEvent.m_axisX != null && markerEvent.m_axisX.m_selectedTimeStampLabel != null)
+                {
+                    NewMarkerLineArea.X = markerEvent.m_axisX.m_selectedTimeStampLabel.m_rectMark.Left;
+                    NewMarkerLineArea.Width = markerEvent.m_axisX.m_selectedTimeStampLabel.m_rectMark.Width;
+                }
+
+                // The clip is narrowed only while the line fill is placed, then the previous clip
+                // is restored.
+                m_rdGDI.SetClipRect(NewMarkerLineArea);
+                m_rdGDI.PlaceFillData(lineFill, true); // draw line here
+                m_rdGDI.SetClipRect(currentClipRect);
+
+                lineFill.Dispose();
+            }
+        }
 }
 }

@@ -369,50 +369,45 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="pointShapeStyle">The point shape style.</param>
         /// <param name="axisY">The axis y.</param>
         /// <param name="markerXOnScreen">The marker x on screen.</param>
+        // Body: 016's DrawYAxisTicksOnMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawEventMarkerLine(SeriesEventMarker markerEvent, PointMarkerShapesStyle pointShapeStyle, AxisY axisY, int markerXOnScreen)
         {
-            // The value -1000 is set first so that a marker with no line drawn never keeps an
-            // earlier on-screen X. It is replaced with the real X only when a line is drawn.
-            markerEvent.m_iDrawnLineXAxisPointer = -1000;
-            if (axisY != null && markerEvent.DrawEventMarkerLine())
+            // -1000 marks that no cursor was drawn for this markerEvent; it is overwritten with the
+            // drawn X only for cursored markers with a Y axis.
+            markerEvent.m_iDrawCenterCursorX = -1000;
+            if ((axisY != null) && markerEvent.IsCursoredMarker())
             {
-                markerEvent.m_iDrawnLineXAxisPointer = markerXOnScreen;
-                float lowestPoint;
-                float lineLength;
+                markerEvent.m_iDrawCenterCursorX = markerXOnScreen;
+                float clipTop;
+                float clipHeight;
                 int[] lineColors;
-                PointFloat[] linePoints = CalculateEventMarkerLinePoints(pointShapeStyle, axisY, markerXOnScreen, out lowestPoint, out lineLength, out lineColors);
-
-                FillRGBA lineFill = null;
-                // A single colour draws a plain line. Otherwise the line is built from every
-                // colour in lineColors.
+                var pointFloatArray = GetCursorDrawDataLinesPoints(pointShapeStyle, axisY, markerXOnScreen, out clipTop, out clipHeight, out lineColors);
+                RenderPrimitive drawDataGdi = null;
+                // A single color gives a plain line; otherwise the overload that takes a color per
+                // point builds the draw data.
                 if (lineColors != null && lineColors.Length == 1)
                 {
-                    lineFill = m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false);
+                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false);
                 }
                 else
                 {
-                    m_rdGDI.PlaceNewLine(linePoints, true, 1f, PenStyle.SolidPen, 1, LineBorderType.Simple, lineColors[0], MarkerLineTypes.Simple, false, false, lineColors, ref lineFill);
+                    m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
                 }
-                RectangleRD currentClipRect = m_rdGDI.GetClipRect();
-
-                // This area is inset one pixel from amxgg on the left and amxgi on the right. For
-                // example, with amwza 800, amxgg 60 and amxgi 40, it gives X = 61 and width 698.
-                RectangleRD NewMarkerLineArea = new RectangleRD(m_iMarginLeft + 1, lowestPoint, m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2, lineLength);
-                // When the X axis has a selected time-stamp label, the line is clipped to that
-                // label's horizontal span only.
-                if (markerEvent.m_axisX != null && markerEvent.m_axisX.m_selectedTimeStampLabel != null)
+                var clipRect = m_rdGDI.GetClipRect();
+                // Cursor ticks are clipped to the plot width minus 1 pixel each side, or to the X
+                // axis's active range rectangle when one exists. The clip from before is restored
+                // afterwards.
+                var rectangleRD = new RectangleRD((m_iMarginLeft + 1), clipTop, (m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2), clipHeight);
+                if ((markerEvent.m_axisX != null) && (markerEvent.m_axisX.m_activeAxisRange != null))
                 {
-                    NewMarkerLineArea.X = markerEvent.m_axisX.m_selectedTimeStampLabel.m_rectMark.Left;
-                    NewMarkerLineArea.Width = markerEvent.m_axisX.m_selectedTimeStampLabel.m_rectMark.Width;
+                    rectangleRD.X = markerEvent.m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                    rectangleRD.Width = markerEvent.m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 }
-
-                // The clip is narrowed only while the line fill is placed, then the previous clip
-                // is restored.
-                m_rdGDI.SetClipRect(NewMarkerLineArea);
-                m_rdGDI.PlaceFillData(lineFill, true); // draw line here
-                m_rdGDI.SetClipRect(currentClipRect);
-
-                lineFill.Dispose();
+                m_rdGDI.SetClipRect(rectangleRD);
+                m_rdGDI.DrawPrimitive(drawDataGdi, true);
+                m_rdGDI.SetClipRect(clipRect);
+                drawDataGdi.Dispose();
             }
         }
 

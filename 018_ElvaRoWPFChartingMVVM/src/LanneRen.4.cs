@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.WheelScrolled);
+			UserInteractiveDeviceEventArgs mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.WheelScrolled);
 			// Marked handled before dispatch so that an enclosing scroll container does not also
 			// scroll.
 			eventArgs.Handled = true;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void OnMouseEnter(object o, MouseEventArgs e)
 		{
 			CoordXY coordXY = InputUtils.ChartBoundaryLimitationEnforcer(e.GetPosition(this), true);
-			MouseEventIdentifier mouseEventIdentifier = new MouseEventIdentifier(InputUtils.GetMouseEventArgs(e, this, UserInteractiveDeviceEventType.Moved));
+			MouseEventIdentifier mouseEventIdentifier = new MouseEventIdentifier(Extensions.ConversionExtensions.ToDeviceEventArgs(e, this, UserInteractiveDeviceEventType.Moved));
 			new PointFloat((float)coordXY.X, (float)coordXY.Y);
 			m_bMouseIsOver = true;
 			// On re-entry after a leave, the state is reset unless the entering event equals the
@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				handleActions();
 				return;
 			}
-			UserInteractiveDeviceEventArgs mouseData = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
+			UserInteractiveDeviceEventArgs mouseData = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.Moved);
 			PrepareForChartInteraction(mouseData, false);
 			// Moves are forwarded to the view only when the mirrored position differs from the
 			// last forwarded one, so repeated events at the same spot cause no work.
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			m_meMouseLastDown = eventArgs;
-			UserInteractiveDeviceEventArgs mouseData = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
+			UserInteractiveDeviceEventArgs mouseData = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDown);
 			PrepareForChartInteraction(mouseData, true);
 			if (!IsMouseCaptured)
 			{
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 			m_meMouseLastUp = eventArgs;
-			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
+			UserInteractiveDeviceEventArgs mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonUp);
 			if (IsMouseCaptured && !mouseEventArgs.IsStateDown())
 			{
 				// Capture is released only when no button is still pressed, so a drag with two
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// only once.
 			if (_trialTimeAllmostOverNag != null && ((m_axisDragTracker != null) ? m_axisDragTracker.Status : 0) == 2)
 			{
-				mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+				mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
 				if (m_dmLeftAxisDragged.IsWithinArea((float)mouseEventArgs.Position.X, (float)mouseEventArgs.Position.Y))
 				{
 					if (m_iLeftAxisHiliteFrames <= 5)
@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (mouseEventArgs == null)
 			{
-				mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
+				mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
 			}
 			OnInputActivity(mouseEventArgs);
 			results();
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			m_bMouseDoubleClicked = true;
-			UserInteractiveDeviceEventArgs mouseEventArgs = InputUtils.GetMouseEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
+			UserInteractiveDeviceEventArgs mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonDoubleClicked);
 			OnInputActivity(mouseEventArgs);
 			handleActions();
 		}

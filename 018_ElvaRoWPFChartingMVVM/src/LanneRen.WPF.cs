@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	{
         #region private methods
 
-        private List<IRenderingObject> ShowGridlinesWF(float x, float z, float width,
+        private List<DrawData> ShowGridlinesWF(float x, float z, float width,
             float depth, float xstep, float zstep, LineStyle lineStyle,
             WaterfallWireframeType enumWfwireframe,
             List<PaletteStep> itemColors, int iWaveformIndex, bool bTransposeGrid)
@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Any wireframe type not handled below leaves this null, and null is returned.
-            List<IRenderingObject> riolList = null;
+            List<DrawData> riolList = null;
             if (enumWfwireframe == WaterfallWireframeType.Wireframe)
             {
                 riolList = ShowGridLinesTrans(
@@ -68,11 +68,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             return riolList;
         }
 
-        private List<IRenderingObject> ShowGridLinesSurfaceWF(
+        private List<DrawData> ShowGridLinesSurfaceWF(
            float x, float z, float width, float depth, float xstep, float zstep,
            SurfaceWireframeType3D enumSurfaceWireframe, LineStyle lineStyle)
         {
-            List<IRenderingObject> lines = new List<IRenderingObject>();
+            List<DrawData> lines = new List<DrawData>();
             ColorRD c0 = ColorRD.Red;
             ColorRD c1 = ColorRD.Violet;
             PointFloat[] pta = new PointFloat[2];
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 c1 = ColorSpectrumArray[k + 1];
                 pta[0] = new PointFloat(xgr, z);
                 pta[1] = new PointFloat(xgr, z - depth);
-                lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                 (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                 (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToArgb(),
                 lineStyle.m_enumJointMitering, true, false));
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     c1 = ColorSpectrumArray[k + 1];
                     pta[0] = new PointFloat(xgr, zgr);
                     pta[1] = new PointFloat(xgr + xstep, zgr);
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                     (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                     (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                     c0.CalculateGradient(c1, dPerc).ToArgb(), lineStyle.m_enumJointMitering, true, false));
@@ -134,11 +134,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             return lines;
         }
 
-        private List<IRenderingObject> ShowGridLinesSurface(
+        private List<DrawData> ShowGridLinesSurface(
             float x, float z, float width, float depth, float xstep, float zstep,
             SurfaceWireframeType3D enumSurfaceWireframe, LineStyle lineStyle)
         {
-            List<IRenderingObject> lines = new List<IRenderingObject>();
+            List<DrawData> lines = new List<DrawData>();
             ColorRD c0 = ColorRD.Red;
             ColorRD c1 = ColorRD.Violet;
             PointFloat[] pta = new PointFloat[2];
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 c1 = ColorSpectrumArray[k + 1];
                 pta[0] = new PointFloat(x, zgr);
                 pta[1] = new PointFloat(x + width, zgr);
-                lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                 (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                 (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, c0.CalculateGradient(c1, dPerc).ToArgb(),
                 lineStyle.m_enumJointMitering, true, false));
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     c1 = ColorSpectrumArray[k + 1];
                     pta[0] = new PointFloat(xgr, zgr);
                     pta[1] = new PointFloat(xgr, zgr + zstep);
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                     (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                     (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                     c0.CalculateGradient(c1, dPerc).ToArgb(), lineStyle.m_enumJointMitering, true, false));
@@ -195,13 +195,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             return lines;
         }
 
-        private List<IRenderingObject> ShowDepthColoredFieldGridDotsWF(bool leftDots,
+        private List<DrawData> ShowDepthColoredFieldGridDotsWF(bool leftDots,
            float x, float z, float zstep, float xstep, float depth, float width,
             SurfaceWireframeType3D dotsWireframeType,
             ColorRD generalColor, List<PaletteStep> itemColors, int iWaveformIndex,
             bool rightLineTrans, bool rightLine)
         {
-            List<IRenderingObject> dots = new List<IRenderingObject>();
+            List<DrawData> dots = new List<DrawData>();
             ColorRD c0;
             ColorRD c1;
 
@@ -309,10 +309,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             return dots;
         }
 
-        private List<IRenderingObject> ShowDepthColoredFieldGridDots(bool leftDots,
+        private List<DrawData> ShowDepthColoredFieldGridDots(bool leftDots,
            float x, float z, float width, float depth, float zstep, float xstep)
         {
-            List<IRenderingObject> dots = new List<IRenderingObject>();
+            List<DrawData> dots = new List<DrawData>();
             ColorRD c0 = ColorRD.Red;
             ColorRD c1 = ColorRD.Violet;
             // The counts pair width with zstep and depth with xstep, matching the loops below,
@@ -376,12 +376,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             return dots;
         }
 
-        private List<IRenderingObject> ShowGridLinesTransWF(float x, float z, float width,
+        private List<DrawData> ShowGridLinesTransWF(float x, float z, float width,
             float depth, float xstep, float zstep, SurfaceWireframeType3D enumSurfaceWireframe,
             List<PaletteStep> itemColors, int iWaveformIndex, LineStyle lineStyle,
             bool waterfall, bool bTransposeGrid)
         {
-            List<IRenderingObject> lines = new List<IRenderingObject>();
+            List<DrawData> lines = new List<DrawData>();
             ColorRD c0;
             ColorRD c1;
             c0 = (itemColors.Count > iWaveformIndex) ? itemColors[iWaveformIndex].m_color : ColorRD.Red;
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         pta[1] = new PointFloat(xgr, zgr - zstep);
 
                         lines.Add(m_rd.MakeLineDrawData(
-                                       pta, true, (float)lineStyle.m_dWidth,
+                                       pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                        (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                        lineStyle.m_iPatternScale,
                                        (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     PointFloat[] pta = new PointFloat[2];
                     pta[0] = new PointFloat(xgr, z);
                     pta[1] = new PointFloat(xgr, z - depth);
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                                    lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (waterfall)
                 {
                     double dAlpha = 100 * dPerc / alphaY;
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {
                     lines.Add(m_rd.MakeLineDrawData(
-                                   pta, true, (float)lineStyle.m_dWidth,
+                                   pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
@@ -498,12 +498,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             return lines;
         }
 
-        private List<IRenderingObject> ShowGridLinesTrans(float x, float z,
+        private List<DrawData> ShowGridLinesTrans(float x, float z,
             float width, float depth, float xstep, float zstep,
             SurfaceWireframeType3D enumSurfaceWireframe, List<PaletteStep> itemColors,
             int iWaveformIndex, LineStyle lineStyle, bool waterfall)
         {
-            List<IRenderingObject> lines = new List<IRenderingObject>();
+            List<DrawData> lines = new List<DrawData>();
             ColorRD c0;
             ColorRD c1;
             c0 = (itemColors.Count > iWaveformIndex) ? itemColors[iWaveformIndex].m_color : ColorRD.Red;
@@ -537,7 +537,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double dAlpha = 100 * dPerc / alphaX;
                         pta[0] = new PointFloat(xgr, zgr);
                         pta[1] = new PointFloat(xgr + xstep, zgr);
-                        lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                        lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                        (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                                        (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                                        c1.CalculateGradient(c0, dAlpha).ToArgb(),
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     pta[0] = new PointFloat(x, zgr);
                     pta[1] = new PointFloat(x + width, zgr);
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                                    lineStyle.m_color.ToArgb(), lineStyle.m_enumJointMitering, true, false));
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (waterfall)
                 {
                     double dAlpha = 100 * dPerc / alphaX;
-                    lines.Add(m_rd.MakeLineDrawData(pta, true, (float)lineStyle.m_dWidth,
+                    lines.Add(m_rd.MakeLineDrawData(pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                                    c1.CalculateGradient(c0, dAlpha).ToArgb(), lineStyle.m_enumJointMitering,
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {
                     lines.Add(m_rd.MakeLineDrawData(
-                                   pta, true, (float)lineStyle.m_dWidth,
+                                   pta.ToRenderingType(), true, (float)lineStyle.m_dWidth,
                                    (RenderingDefinitions.LinePattern)lineStyle.m_enumPattern,
                                    lineStyle.m_iPatternScale,
                                    (RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,

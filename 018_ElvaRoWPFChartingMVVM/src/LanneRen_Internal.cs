@@ -612,177 +612,186 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
+        // Body: 016's DrawRegionGDI (LightningChart.31.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen_Internal.Uncalled.cs.
         private void WriteMapRegion(ElvaRo.WPF.ChartingMVVM.Maps.Map map, ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer,
              bool bFilled, bool bPaintHatching, bool bBorderVisible,
              ElvaRo.WPF.ChartingMVVM.Maps.Region region)
         {
-            // A region with no point rings draws nothing; the ring loops below rely on there being
-            // at least one ring.
-            if (region.m_listADrawBorderCoords == null || region.m_listADrawBorderCoords.Count == 0)
-            {
-                return;
-            }
-            m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-            float fTop = 0;
-            float fHeight = 0;
-            map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
-            ElvaRo.WPF.ChartingMVVM.Fill fillRegion;
+			if (region.m_listADrawBorderCoords == null || region.m_listADrawBorderCoords.Count == 0)
+				return;
 
-            if (bFilled)
-            {
-                fillRegion = null;
-                switch (layer.m_layerType)
-                {
-                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake:
-                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
-                        {
-                            fillRegion = map.m_lakeOptions.m_fill;
-                        }
-                        break;
-                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Land:
-                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
-                        {
-                            fillRegion = map.m_landOptions.m_fill;
-                        }
-                        break;
-                    case ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Other:
-                        if ((layer as ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer).m_drawStyleRegion == ElvaRo.WPF.ChartingMVVM.Maps.Map.DrawStyle.Options)
-                        {
-                            fillRegion = map.m_otherOptions.m_fill;
-                        }
-                        break;
-                }
+			m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
+			float top = 0;
+			float h = 0;
+			map.m_axisY.GetGraphSegmentTopAndHeight(out top, out h);
 
-                // The layer options fill is used only when the region layer's draw style is
-                // Options; in every other case the region's own fill applies.
-                if (fillRegion == null)
-                {
-                    fillRegion = region.m_fillArea;
-                }
-                m_rdGDI.ResetClipPaths();
+			if (bFilled)
+				{
+				Fill layerFill = null;
 
-                float fMarginX = -m_rectForVectorPrint.Left;
-                float fMarginY = -m_rectForVectorPrint.Top;
-                float width = m_iClientSizeW;
-                float height = m_iClientSizeH;
+				switch (layer.m_layerType)
+					{
+					case MapLayer.LayerType.Lake:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_lakeOptions.m_fill;
+						break;
+					case MapLayer.LayerType.Land:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_landOptions.m_fill;
+						break;
+					case MapLayer.LayerType.Other:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_otherOptions.m_fill;
+						break;
+					}
 
-                // When printing, the band size comes from the paper, with width and height swapped
-                // for landscape, and the origin is offset by amwzs. On screen the chart margins
-                // are the origin.
-                if (m_pageSettingsForVectorPrint != (System.Drawing.Printing.PageSettings)null)
-                {
-                    width = (float)m_pageSettingsForVectorPrint.PaperSize.Width;
-                    height = (float)m_pageSettingsForVectorPrint.PaperSize.Height;
-                    if (m_pageSettingsForVectorPrint.Landscape)
-                    {
-                        float fVal = width;
-                        width = height;
-                        height = fVal;
-                    }
-                }
-                else
-                {
-                    fMarginX = m_viewXY.m_iMarginLeft;
-                    fMarginY = m_viewXY.m_iMarginTop;
-                }
+				if (layerFill == null)
+					layerFill = region.m_fillArea;
 
-                // These are four white bands over the top, bottom, left and right margins, each
-                // reaching 1 pixel into the plot edge. Without page settings the top band starts
-                // at the top margin, so with m_iMarginTop 40 it covers only y 40..41.
-                RectangleRD rectangleTop = new RectangleRD(fMarginX, fMarginY, width, -fMarginY + (float)m_viewXY.m_iMarginTop + (float)1);
-                RectangleRD rectangleBottom = new RectangleRD(fMarginX, (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - 1), width, height + fMarginY - (float)m_viewXY.m_iMarginBottom + (float)1);
-                RectangleRD rectangleLeft = new RectangleRD(fMarginX, fMarginY, -fMarginX + (float)m_viewXY.m_iMarginLeft + (float)1, height);
-                RectangleRD rectangleRight = new RectangleRD((float)(m_iClientSizeW - m_viewXY.m_iMarginRight - 1), fMarginY, width + fMarginX - (float)m_viewXY.m_iMarginRight + (float)1, height);
-                List<GraphicElement> listOut = new List<GraphicElement>();
+				// The fill is done with a stencil. Outer polygons are added, then the four margin
+				// strips and the holes are excluded, and finally only the region's bounding
+				// rectangle is filled. The fill is therefore clipped to the polygon, stays out of
+				// the holes, and does not spill into the chart margins.
+				m_rdGDI.ResetClipPaths();
 
-                listOut.Add(m_rdGDI.CreateRectangle(rectangleTop, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.CreateRectangle(rectangleBottom, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.CreateRectangle(rectangleLeft, 0, ColorRD.White, ColorRD.White, 0));
-                listOut.Add(m_rdGDI.CreateRectangle(rectangleRight, 0, ColorRD.White, ColorRD.White, 0));
+				// Erase the surroundings of the graph
 
-                Fill fillHelper = new Fill(null);
-                fillHelper.m_color = ColorRD.White;
-                fillHelper.m_enumStyle = ElvaRo.WPF.ChartingMVVM.RectFillStyle.ColorOnly;
-                int numGrups = region.m_listADrawBorderCoords.Count;
-                GraphicElement tempHole = null;
-                List<GraphicElement> listHolesTmp = new List<GraphicElement>(numGrups);
-                for (int iHoleIndex = 0; iHoleIndex < numGrups; iHoleIndex++)
-                {
-                    tempHole = MakeHoleForRegion(region.m_listADrawBorderCoords[iHoleIndex], fillHelper);
+				float left = -m_rectForVectorPrint.Left;
+				float top2 = -m_rectForVectorPrint.Top;
 
-                    if (m_dcGDI.m_renderState == Destination.FileSVG)
-                    {
-                        listHolesTmp.Add(tempHole);
-                    }
+				// For printing
+				float right = m_iClientSizeW;
+				float bottom = m_iClientSizeH;
+				
+				// When printing, the erased strips must cover the whole paper, so the page size is
+				// used as the far edge. In landscape the width and height are swapped.
+				if (m_pageSettingsForVectorPrint != null)
+					{
+					right = m_pageSettingsForVectorPrint.PaperSize.Width;
+					bottom = m_pageSettingsForVectorPrint.PaperSize.Height;
 
-                    // Rings flagged false in m_aboveOrBelow are rendered at once. Rings flagged
-                    // true join the margin bands and are rendered with the group.
-                    if (!region.m_drawDataAreaIsHole[iHoleIndex])
-                    {
-                        m_rdGDI.RenderGraphicElement(tempHole);
-                    }
-                    else
-                    {
-                        listOut.Add(tempHole);
-                    }
-                }
-                // In buffer rendering mode every ring is drawn again as a line with one solid
-                // brush in the region fill colour. The brush is created once and shared by all
-                // rings. In other modes the grouped margin bands and flagged rings are rendered,
-                // the group is closed, and a gradient fill is applied over the region bounds.
-                if (m_dcGDI.m_renderState == Destination.FileSVG)
-                {
-                    m_rdGDI.EndGroup();
-                    System.Drawing.Brush sb = tempHole.m_solidBrush = new SolidBrush(GraphicsConverter.ColorRDToDrawingColor(region.m_fillArea.m_color));
-                    foreach (GraphicElement ge in listHolesTmp)
-                    {
-                        ge.m_solidBrush = sb;
-                        m_rdGDI.DrawWithDrawData(ge, true);
-                    }
-                }
-                else
-                {
-                    int iLength = listOut.Count;
-                    for (int iIx = 0; iIx < iLength; iIx++)
-                    {
-                        m_rdGDI.RenderGroupElement(listOut[iIx]);
-                    }
-                    m_rdGDI.EndGroup();
+					if (m_pageSettingsForVectorPrint.Landscape)
+						{
+						// Swap
+						float fTemp = right;
+						right = bottom;
+						bottom = fTemp;
+						}
+					}
+				else
+					{
+					left = m_viewXY.m_iMarginLeft;
+					top2 = m_viewXY.m_iMarginTop;
+					}
 
-                    ElvaRo.RenderingDefinitions.RectangleRD regionBounds = new RectangleRD(
-                         (float)region.DrawMinX, (float)region.DrawMinY,
-                         (float)(region.DrawMaxX - region.DrawMinX), (float)(region.DrawMaxY - region.DrawMinY));
-                    // A region with zero width or height gets no gradient fill.
-                    if (0 < regionBounds.Width && 0 < regionBounds.Height)
-                    {
-                        FillRectangle(regionBounds, fillRegion, false);
-                        m_rdGDI.ResetClipPaths();
-                    }
-                }
-                fillHelper.Dispose();
+				// These four strips cover everything outside the graph margins, one pixel into the
+				// margin, and they are excluded from the stencil together with the holes.
+				RectangleRD rectTopBackground = new RectangleRD(left, top2, right, -top2 + m_viewXY.m_iMarginTop + 1);
+				RectangleRD rectBottomBackground = new RectangleRD(left, m_iClientSizeH - m_viewXY.m_iMarginBottom - 1, right, bottom + top2 - m_viewXY.m_iMarginBottom + 1);
+				RectangleRD rectLeftBackground = new RectangleRD(left, top2, -left + m_viewXY.m_iMarginLeft + 1, bottom);
+				RectangleRD rectRightBackground = new RectangleRD(m_iClientSizeW - m_viewXY.m_iMarginRight - 1, top2, right + left - m_viewXY.m_iMarginRight + 1, bottom);
 
-                m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-            }
+				List<RenderPrimitive> ddgListToStencil = new List<RenderPrimitive>();
 
-            bool bHatching = false;
-            ElvaRo.WPF.ChartingMVVM.LineStyle lineHatching = null;
-            GetLineDrawingSettings(map, region, layer, ref bHatching, ref lineHatching);            
+				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectTopBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectBottomBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectLeftBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(m_rdGDI.CreateRectangle(rectRightBackground, 0, ColorRD.White, ColorRD.White, 0));
 
-            if (bHatching)
-            {
-                // Hatching is drawn only for region layers; other layers return without outlines.
-                if (!(layer is ElvaRo.WPF.ChartingMVVM.Maps.RegionLayer))
-                {
-                    return;
-                }
-                for (int iIndex = region.m_listADrawBorderCoords.Count, ii = 0; ii < iIndex; ii++)
-                {
-                    m_rdGDI.DrawWithDrawData(
-                        m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[ii], false, lineHatching, true), true);
-                }
-            }
-        }
+				Fill fillWhite = new Fill((IChartNode)null);
+				fillWhite.m_color = ColorRD.White;
+				fillWhite.m_enumStyle = RectFillStyle.ColorOnly;
+
+				int iDrawDataCount = region.m_listADrawBorderCoords.Count;
+				RenderPrimitive wireFrameDrawData = null;
+				List<RenderPrimitive> forVectorDestinationUse = new List<RenderPrimitive>(iDrawDataCount);
+
+				for (int i = 0; i < iDrawDataCount; i++)
+					{
+
+					wireFrameDrawData = CreatePolygonFillGeometry(region.m_listADrawBorderCoords[i].ToRenderingType(), fillWhite);
+					// SVG output does not use the stencil exclusion. The polygons are kept here
+					// and filled directly with the region color, and holes are not cut out.
+					if (m_dcGDI.Item == Destination.FileSVG) 
+						{
+						forVectorDestinationUse.Add(wireFrameDrawData); // Store for later
+						}
+					// Non-hole polygons widen the drawable area. Holes are queued to be excluded
+					// after all the outer polygons are added.
+					if (!region.m_drawDataAreaIsHole[i])
+						m_rdGDI.AddClipRegion(wireFrameDrawData);
+					else
+						{
+						ddgListToStencil.Add(wireFrameDrawData); // Exlucde holes
+						}
+					}
+
+				// For vector destinations exclude holes from drawing area
+				if (m_dcGDI.Item == Destination.FileSVG)
+					{
+					// Apply polygon area to filter
+					m_rdGDI.ApplyClipPaths();
+					// Draw polygon area
+					System.Drawing.Brush stencilPattern = wireFrameDrawData.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(region.m_fillArea.m_color));
+					foreach (RenderPrimitive ddgExt in forVectorDestinationUse)
+						{
+						ddgExt.FillBrush = stencilPattern;
+						m_rdGDI.DrawPrimitive(ddgExt, true);
+						} 
+					}
+				else
+					{	
+						
+					// Exclude holes
+					int iExclude = ddgListToStencil.Count;
+					for (int i = 0; i < iExclude; i++)
+					
+					{
+						m_rdGDI.AddExcludedRegion(ddgListToStencil[i]);
+					}
+				
+
+				// Filled area
+				m_rdGDI.ApplyClipPaths();
+				// The filter should be applied to this area
+				RectangleRD rd = new RectangleRD((float)region.DrawMinX,
+												(float)region.DrawMinY,
+												(float)(region.DrawMaxX - region.DrawMinX),
+												(float)(region.DrawMaxY - region.DrawMinY));
+				// A region with zero width or height has nothing to fill. In that case the fill is
+				// skipped and the stencil is not cleared here.
+				if (rd.Width > 0 && rd.Height > 0)
+					{
+					DrawRectFillGDI(rd, layerFill, false);
+
+					// Clear
+					m_rdGDI.ResetClipPaths();
+					}
+				}
+
+				fillWhite.Dispose();
+				// The clip is reset because the stencil work above can leave a different clip in
+				// place.
+				m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+				}
+			bool bIndividualLineStyle = false;
+			LineStyle lineStyle = null;
+
+			GetLayerLineStyle(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
+
+			// Border lines are drawn here only when the layer shows them (GetLayerLineStyle), and only
+			// for region layers.
+			if (bIndividualLineStyle)
+				{
+				if (!(layer is RegionLayer))
+					return;
+				for (int i = region.m_listADrawBorderCoords.Count, j = 0; j < i; j++)
+					m_rdGDI.DrawPrimitive(
+						m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[j].ToRenderingType(), false, lineStyle, true), true);
+				}
+			}
 
         private void WriteMapCitiesForAxis(AxisX axisX)
         {

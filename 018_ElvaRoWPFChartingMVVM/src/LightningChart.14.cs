@@ -414,14 +414,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    series.amyys = true;
+                                    series.m_bLastTranslation = true;
                                     m_iActiveEffectCount++;
 
                                     error_color = error_bar_settings.m_colorX.CalculateGradient(m_colorBlinkGradient, 50);
                                 }
                                 else
                                 {
-                                    series.amyys = true;
+                                    series.m_bLastTranslation = true;
 
                                     error_color = error_bar_settings.m_colorX.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
@@ -488,20 +488,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (series.m_mouseHighlight == Highlight.Blink)
                                 {
-                                    series.amyys = true;
+                                    series.m_bLastTranslation = true;
                                     m_iActiveEffectCount++;
 
                                     error_color = error_color.CalculateGradient(m_colorBlinkGradient, 50);
                                 }
                                 else
                                 {
-                                    series.amyys = true;
+                                    series.m_bLastTranslation = true;
 
                                     error_color = error_color.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
                             else
-                                series.amyys = false;
+                                series.m_bLastTranslation = false;
 
 
                             y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.ToArgb(), Rendering.API.LinePattern.Solid, false, false));
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            series.amyys = series.IsHighlighted();
+            series.m_bLastTranslation = series.IsHighlighted();
 
             if (shouldUpdate || backFillRequired)
             {

@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (series.m_mouseHighlight == Highlight.Blink)
 						{
-							series.amyys = true;
+							series.m_bLastTranslation = true;
 							// The m_iActiveEffectCount counter goes up once for every candle drawn in blink mode.
 							m_iActiveEffectCount++;
 							fill.m_color = fill.m_color.CalculateGradient(m_colorBlinkGradient, 50.0);
@@ -171,14 +171,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							series.amyys = true;
+							series.m_bLastTranslation = true;
 							fill.m_color = fill.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
 							fill.m_colorGradient = fill.m_colorGradient.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
 						}
 					}
 					else
 					{
-						series.amyys = false;
+						series.m_bLastTranslation = false;
 					}
 					this.m_PaintRectangle(range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 					fill.m_color = oldColor;
@@ -302,14 +302,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 						float extraWidth = 0f;
 						if (line.m_mouseHighlight == Highlight.Blink)
 						{
-							line.amyys = true;
+							line.m_bLastTranslation = true;
 							highlightColor = m_colorBlinkGradient;
 							m_iActiveEffectCount++;
 							extraWidth = 2f;
 						}
 						else
 						{
-							line.amyys = true;
+							line.m_bLastTranslation = true;
 							highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 							// A highlighted line is drawn 2 px wider than its style width and
 							// blended 50% with the highlight colour.
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						line.amyys = false;
+						line.m_bLastTranslation = false;
 						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(m_iMarginLeft, lineY),

@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // toward DefaultColors.amysl. Both use a factor of 40.
                     if (oBand.m_mouseHighlight == Highlight.Blink)
                     {
-                      oBand.amyys = true;
+                      oBand.m_bLastTranslation = true;
                       oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(m_colorBlinkGradient, 40d);
                       oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(m_colorBlinkGradient, 40d);
                       oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(m_colorBlinkGradient, 40d);
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                      oBand.amyys = true;
+                      oBand.m_bLastTranslation = true;
                       oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                       oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
                       oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   }
                   else
                   {
-                    oBand.amyys = false;
+                    oBand.m_bLastTranslation = false;
                   }
 
                   if (bRenderDirect == false)

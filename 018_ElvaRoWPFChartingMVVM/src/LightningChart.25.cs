@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // Stores the highlight state that was used for this draw.
-                    series.amyys = highlighted;
+                    series.m_bLastTranslation = highlighted;
                     int rectCount = series.m_barRenderingData.amzoh.Count;
                     if (0 < rectCount)
                     {

@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool highlighted = barSeries.IsHighlighted();
                         if (highlighted)
                             barSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
-                        barSeries.amyys = highlighted;
+                        barSeries.m_bLastTranslation = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
                         while (barSeries.m_barRenderingData.amzoj.Count < barCount)

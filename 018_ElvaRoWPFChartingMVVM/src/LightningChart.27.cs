@@ -89,12 +89,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										ElvaRo.RenderingDefinitions.ColorRD highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 										float extraWidth = 0;
 										if (line.m_mouseHighlight == Highlight.Blink) {
-											line.amyys = true;
+											line.m_bLastTranslation = true;
 											highlightColor = m_colorBlinkGradient;
 											m_iActiveEffectCount++;
 											extraWidth = 2;
 										} else {
-											line.amyys = true;
+											line.m_bLastTranslation = true;
 											highlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 											extraWidth = 2;
 										}
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										// visible horizontal extent.
 										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - m_iMarginRight, lineY)}, false, (float) (line.m_lineStyle.m_dWidth + extraWidth), (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50).ToArgb(), line.m_lineStyle.m_lineState, true, false);
 									} else {
-										line.amyys = false;
+										line.m_bLastTranslation = false;
 										path = m_rdGDI.CreateLine(new ElvaRo.RenderingDefinitions.PointFloat[]{new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, lineY), new ElvaRo.RenderingDefinitions.PointFloat(m_iClientSizeW - m_iMarginRight, lineY)}, false, (float) line.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern) line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias) line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_lineState, true, false);
 									}
 									ElvaRo.RenderingDefinitions.RectangleRD lineRect = graphArea;

@@ -481,7 +481,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       ElvaRo.RenderingDefinitions.ColorRD originalColor = material.m_emissiveColor;
       if (slice.IsHighlighted())
       {
-        slice.amyys = slice.m_mouseHighlight != default;
+        slice.m_bLastTranslation = slice.m_mouseHighlight != default;
         ElvaRo.RenderingDefinitions.ColorRD colorRd = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
         if (slice.m_bBlinkOnMouseOver)
         {
@@ -493,7 +493,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(colorRd, 50.0);
       }
       else
-        slice.amyys = false;
+        slice.m_bLastTranslation = false;
       this.m_rd.SetMaterial(material);
       this.m_rd.DrawWith3DDrawData(sliceGeometry.m_ddDrawData);
       // Restores the base color so the highlight tint applied to this slice does not carry into

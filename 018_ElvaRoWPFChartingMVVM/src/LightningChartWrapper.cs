@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 
 
-                        currentBarSeries.amyys = highlightChanged;
+                        currentBarSeries.m_bLastTranslation = highlightChanged;
 
                         // If fill style uses a bitmap, register its image with the renderer:
                         if ((currentBarSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || currentBarSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) &&

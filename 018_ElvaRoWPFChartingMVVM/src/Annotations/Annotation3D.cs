@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(intersectPoint.Y, ownerView.m_dimensions.m_dHeight);
                     m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(intersectPoint.Z, ownerView.m_dimensions.m_dDepth);
 
-                    m_pnTargetAxisValues.UpdateDPValues();
+                    m_pnTargetAxisValues.updatePropertyValues();
                 }
             }
             else
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(preProductY + dimYMov, ownerView.m_dimensions.m_dHeight);
             m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(preProductZ + dimZMov, ownerView.m_dimensions.m_dDepth);
 
-            m_pnTargetAxisValues.UpdateDPValues();          
+            m_pnTargetAxisValues.updatePropertyValues();          
 
             // The modified event is raised here so the view redraws after a wheel move, in
             // addition to the coordinate change event.

@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             SetCurrentValue( SizingProperty, m_sizing );
             m_sizeScreenCoords.m_dWidth = eatenW;
             m_sizeScreenCoords.m_dHeight = eatenH;
-            m_sizeScreenCoords.UpdateDPValues();
+            m_sizeScreenCoords.RaiseDependenciesInternally();
             // Location shift weighted by the anchor. With anchor X 0.5, right +10 and left 0, the
             // location moves 5. With anchor X 0 it moves by -leftChange, so the right edge stays
             // put.
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_sizeScreenCoords.m_dWidth = tryGetSize.Width;
                 m_sizeScreenCoords.m_dHeight = tryGetSize.Height;
                 m_sizing = Annotation3DSizing.ScreenCoordinates;
-                m_sizeScreenCoords.UpdateDPValues();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
                 SetCurrentValue( SizingProperty, m_sizing );
             }
         }

@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // NotifyValueChanged, so one change notification is sent for both values.
             m_locationAxisValues.m_dAngle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
-            m_locationAxisValues.UpdateDPValues();
+            m_locationAxisValues.updatePropertyValues();
         }
 
 
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.UpdateDPValues();
+                m_locationAxisValues.updatePropertyValues();
             }
         }
 
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_axisPolar.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_dAngle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.UpdateDPValues();
+                m_locationAxisValues.updatePropertyValues();
             }
         }
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_dAngle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
-                    m_pnTargetAxisValues.UpdateDPValues();
+                    m_pnTargetAxisValues.updatePropertyValues();
                 }
             }
             else

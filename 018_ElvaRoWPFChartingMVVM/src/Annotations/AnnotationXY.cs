@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_sizeScreenCoords.m_dWidth = nSizeW;
                 m_sizeScreenCoords.m_dHeight = nSizeH;
-                m_sizeScreenCoords.UpdateDPValues();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
 
                 // The location must move by part of the size change, weighted by the anchor. With
                 // anchor X 0.5, deltaRight 10 and deltaLeft 0, the location moves 5 pixels right;
@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 double b4;
                 if (deltaBottom != 0 && m_axisY.CoordToValueInternal(tmpYMax, out b4))
                     m_boundsAxisValues.m_dYMin = b4;
-                m_boundsAxisValues.updatePropertyValues();
+                m_boundsAxisValues.UpdateDependencyProperties();
             }
 
             // The angle and radius fields in the event arguments are always zero here. They are
@@ -1063,7 +1063,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_sizeScreenCoords.m_dWidth = sz.Width;
                 m_sizeScreenCoords.m_dHeight = sz.Height;
                 m_sizing = AnnotationXYSizing.ScreenCoordinates;
-                m_sizeScreenCoords.UpdateDPValues();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
                 SetCurrentValue(SizingProperty, m_sizing);
             }
             // The axis-value location at the start of the drag is kept in anfpy.

@@ -1360,7 +1360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title.SetCurrentValue(RoundAxisTitle.ColorProperty, m_title.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-			m_title.m_shadow.m_offset.UpdateDPValues();
+			m_title.m_shadow.m_offset.updatePropertyValues();
 			m_title.SetCurrentValue(RoundAxisTitle.RadialOffsetPercentageProperty, m_title.m_iRadialOffsetPercentage);
 			m_title.SetCurrentValue(RoundAxisTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
 			SetCurrentValue(TitleProperty, m_title);

@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_scaleNib.m_size.m_dWidth = 3;
 			// The width of 3 set here is the overshoot CalculateRequiredWidth reserves for the
 			// nib.
-			m_scaleNib.m_size.UpdateDPValues();
+			m_scaleNib.m_size.RaiseDependenciesInternally();
 		} // CreateScaleNib
 
 		private void CreateMiniScale()

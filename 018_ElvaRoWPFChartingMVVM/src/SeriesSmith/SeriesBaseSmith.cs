@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 
            
             int iPointsCount = this.m_iPointCount;
-            ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[] aPointFCoords = null;
+            ElvaRo.RenderingDefinitions.PointFloat[] aPointFCoords = null;
    
-            aPointFCoords = new ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[iPointsCount];
+            aPointFCoords = new ElvaRo.RenderingDefinitions.PointFloat[iPointsCount];
 
             int i = 0;
             float centerx = 0, centery = 0;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             // when the point count changes.
             if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
             {
-                m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.RenderingDefinitions.PointFloat[m_iPointCount];
+                m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.PointFloat[m_iPointCount];
                 
             }
 
@@ -133,9 +133,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     aPointFCoords,
                     false,
                     (float)m_lineStyle.m_dWidth + highlightSizeIncrease,
-                    (ElvaRo.RenderingDefinitions.RenderingDefinitions.LinePattern)(int)m_lineStyle.m_enumPattern,
+                    (ElvaRo.RenderingDefinitions.LinePattern)(int)m_lineStyle.m_enumPattern,
                     m_lineStyle.m_iPatternScale,
-                    (ElvaRo.RenderingDefinitions.RenderingDefinitions.LineAntialias)(int)m_lineStyle.m_enumAntiAliasing,
+                    (ElvaRo.RenderingDefinitions.LineAntialias)(int)m_lineStyle.m_enumAntiAliasing,
                     m_lineStyle.m_color.ToArgb(),
                     m_lineStyle.m_enumJointMitering,
                     true,false);
@@ -148,9 +148,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 {
                     // A bitmap marker needs a valid texture; it is created again when it was never
                     // created (negative id) or the renderer has disposed it.
-                    if(m_pointStyle.m_texture < 0  || m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_texture))
+                    if(m_pointStyle.m_iBitmapResourceIndex < 0  || m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex))
                     {
-                        m_pointStyle.m_texture = this.m_chart.m_rd.CreateTexture(m_pointStyle.m_bitmapData,
+                        m_pointStyle.m_iBitmapResourceIndex = this.m_chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap,
                         m_pointStyle.m_iBitmapAlphaLevel);
                     }          
                 }
@@ -176,17 +176,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                    (ElvaRo.RenderingDefinitions.Shape)(int)m_pointStyle.m_enumShape,
                     (float)(m_pointStyle.m_dWidth + highlightSizeIncrease),
                     (float)(m_pointStyle.m_dHeight + highlightSizeIncrease),
-                    m_pointStyle.m_color1.CalculateGradient(colorToApply, 50).ToArgb(),
-                    m_pointStyle.m_color2.CalculateGradient(colorToApply, 50).ToArgb(),
-                    m_pointStyle.m_color3.CalculateGradient(colorToApply, 50).ToArgb(),
-                    m_pointStyle.m_colorBorder.ToArgb(),
+                    m_pointStyle.m_color1RD.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_color2RD.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_color3RD.CalculateGradient(colorToApply, 50).ToArgb(),
+                    m_pointStyle.m_colorBorderRD.ToArgb(),
                     (float)m_pointStyle.m_dBorderWidth, (float)m_pointStyle.m_dAngle,
                     (float)m_pointStyle.m_dBodyThickness);
 
                     std.gradientFillPoint = (ElvaRo.RenderingDefinitions.GradientFillPoint)m_pointStyle.m_enumGradientFill;
                     std.gradientDirection = (ElvaRo.RenderingDefinitions.Direction)m_pointStyle.m_enumLinearGradientDirection;
-                    std.textureID = this.m_pointStyle.m_texture;
-                    std.colorBitmapTint = m_pointStyle.m_colorBitmapImageTint.CalculateGradient(colorToApply, 50).ToArgb();
+                    std.textureID = this.m_pointStyle.m_iBitmapResourceIndex;
+                    std.colorBitmapTint = m_pointStyle.m_colorBitmapImageTintRD.CalculateGradient(colorToApply, 50).ToArgb();
 
                     // Passing !m_bUserInteraction as the fourth argument ties it to whether the
                     // user can interact with the series.
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 else
                 {
                     m_chart.m_rd.MakeShapeListDrawData(ref m_pxBufferPoints, aPointFCoords,
-                      this.m_pointStyle.ToPointShapeData(),
+                      ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_pointStyle),
                       !m_bUserInteraction, false, null, PointColoringTarget.Off);
                 }
             }

@@ -9,6 +9,8 @@ namespace ElvaRo.Common.InternalEnums
         Unknown,
         Over = IsOver,
         Take = IsOver,
+        apois = NotOver, // 008's name (WinForms chart)
+        apoit = Unknown, // 008's name (WinForms chart)
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The base result is ignored, and handling continues whatever it returned.
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
 
-            RenderingDefinitions.Double2 dmhd = m_chart.m_mouseLoc;
+            RenderingDefinitions.Double2 dmhd = m_chart.m_d2UserInteractiveDeviceEventCoord;
             // The position is truncated to int, so 10.2 and 10.8 both give 10.
             int iMouseX = (int)dmhd.X;
             int iMouseY = (int)dmhd.Y;
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The hit-test chain runs only when no zoom or pan action is under way. During a pan
             // that has not yet reached the threshold, the move falls through to the series checks
             // below.
-            if (m_mouseAction == View2D.MouseAction.None)
+            if (ZoomPanState == ZoomPanState2D.Idle)
             {
                 // If the primary button is held and nothing is active, the chart manager's
                 // interactive series becomes active. A drag can then continue on that series even
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             else if (m_mousedObject.Item is AxisXYBase)
                             {
                                 AxisXYBase ax = m_mousedObject.Item as AxisXYBase;
-                                if (ax.m_enumMouseActionState == AxisXYBase.AxisState.Pan)
+                                if (ax.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis)
                                 {
                                     // Panning an axis marks the map data invalid so that it
                                     // follows the new range.
@@ -129,14 +129,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         ax.m_bDontUpdateOnPan = ax.m_dMinimum <= ax.m_dZeroLogClamp;
                                     }
                                 }
-                                else if (ax.m_enumMouseActionState == AxisXYBase.AxisState.Zoom || ax.m_enumMouseActionState == AxisXYBase.AxisState.AngleZoom)
+                                else if (ax.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMinNib || ax.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingMaxNib)
                                 {
                                     if (m_map != null)
                                     {
                                         m_map.m_bRefreshDrawData = true;
                                     }
                                     // Zooming an axis clears the auto label locator.
-                                    m_autoLabelLocator.Clear();
+                                    m_autoLabelLocator.FullRecalculatePositions();
                                 }
                             }
                             // Any handled move on the active object ends the search, whatever type
@@ -327,11 +327,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (HandleDeviceMoveAction(eventArguments, bMouseOverView, chartStatisticsTable))
                     {
                         chartStatisticsTable.m_bUserInteraction = false;
-                        chartStatisticsTable.m_bMouseDownEventDetected = false;
+                        chartStatisticsTable.m_bKeepCurrentState = false;
                         return true;
                     }
                     chartStatisticsTable.m_bUserInteraction = false;
-                    chartStatisticsTable.m_bMouseDownEventDetected = false;
+                    chartStatisticsTable.m_bKeepCurrentState = false;
                     chartStatisticsTable.m_interactionState = UserInteractiveObject.InteractionState.Idle;
                 }
 
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The map is invalidated only when the axis left Idle, for example to pan
                         // or zoom.
-                        if (ax.m_enumMouseActionState != AxisXYBase.AxisState.Idle)
+                        if (ax.m_enumMouseActionState != AxisXYBase.AxisAction.Idle)
                         {
                             if (m_map != null)
                             {
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            if (m_mouseAction == View2D.MouseAction.RectangleZoom)
+            if (ZoomPanState == ZoomPanState2D.Zooming)
             {
                 // The event type is set to Zooming before the threshold test, so it stays Zooming
                 // even when a move is too short to draw.
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return true;
             }
 
-            if (m_mouseAction == View2D.MouseAction.Pan)
+            if (ZoomPanState == ZoomPanState2D.Panning)
             {
                 // X is measured start minus pointer and Y is measured pointer minus start. A start
                 // of (200,150) and a pointer of (180,170) give 20 and 20.

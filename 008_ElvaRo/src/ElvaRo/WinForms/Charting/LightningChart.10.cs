@@ -40,7 +40,7 @@ namespace ElvaRo.WinForms.Charting
 
             // PrepareForRender above runs on every call; the rebuild below runs only while lmtjv
             // is set, which both map methods set when no view exists.
-            if ( map == null || map.m_mapType == Map.Type.None || !lmtjv )
+            if ( map == null || map.m_mapType == Map.MapType.Off || !lmtjv )
             { return; }
 
 #region Release previous map resources
@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Charting
             // below leaves them empty. lmtjw, lmtjx, lmtjy, lmtjz and lmtka are filled together
             // per label, so one index refers to the same label in each; lmtkc gets entries only
             // for city labels.
-            m_viewXY.m_aAllMapItems = null;
-            map.GuiSelectedRegions_Border = null;
+            m_viewXY.natrm = null;
+            map.nvkjn = null;
 
             lmtjw.DisposeAllAndClear( );
             lmtjx.Clear( );
@@ -86,10 +86,10 @@ namespace ElvaRo.WinForms.Charting
                 global::gtawl.ReleaseTable( this, ref map.m_iContentToClipTableInTableManager );
             }
 
-            map.m_dMaxX = map.natwa.m_dMaximum;
-            map.m_dMinX = map.natwa.m_dMinimum;
-            map.m_dMinY = axisY.m_dMinimum;
-            map.m_dMaxY = axisY.m_dMaximum;
+            map.naups = map.natwa.m_dMaximum;
+            map.naupr = map.natwa.m_dMinimum;
+            map.naupt = axisY.m_dMinimum;
+            map.naupu = axisY.m_dMaximum;
 
             // adjust line primitive threshold values:
             var axisX = map.natwa;
@@ -106,8 +106,8 @@ namespace ElvaRo.WinForms.Charting
             }
 
             var lmts = geomItems.Length;
-            m_viewXY.m_aAllMapItems = new MapItem[lmts][];
-            m_viewXY.m_dataLines = new Line[lmts][];
+            m_viewXY.natrm = new MapItem[lmts][];
+            m_viewXY.natrn = new Line[lmts][];
             var dataCities = new City[lmts][];
 
             var mapsPopCatCount = map.m_cityOptions.m_listPopulationCategories.Count;
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             HEREmapMeat98t2( i, map, axisY, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, yMin, yMax, regionsList, ref sourceInvalid, geomItem as Maps.Region );
                         }
-                        else if (geomItem is City && map.m_cityOptions.m_cityType != CityOptions.CityType.None)
+                        else if (geomItem is City && map.m_cityOptions.m_cityType != CityOptions.CityType.Off)
                         {
                             citiesList.Add(geomItem as City);
                         }
@@ -152,20 +152,20 @@ namespace ElvaRo.WinForms.Charting
 
                     // Only region items are stored here; lines go to m_dataLines, and cities go to
                     // the label and marker lists.
-                    m_viewXY.m_aAllMapItems[ i ] = regionsList.ToArray();
+                    m_viewXY.natrm[ i ] = regionsList.ToArray();
 
-                    m_viewXY.m_dataLines[ i ] = HEREmapMeat98t3( i, map, axisY, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, yMin, yMax, linesList, ref sourceInvalid );
+                    m_viewXY.natrn[ i ] = HEREmapMeat98t3( i, map, axisY, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, yMin, yMax, linesList, ref sourceInvalid );
 
                     #region Cities
 
-                    if ( map.m_cityOptions.m_cityType != CityOptions.CityType.None && 0 < citiesList.Count )
+                    if ( map.m_cityOptions.m_cityType != CityOptions.CityType.Off && 0 < citiesList.Count )
                     {
                         var totCities = citiesList.Count;
 
                         // In major-city mode the loop below stops at the first city under the
                         // threshold, so it relies on CompareCities placing every such city after
                         // those at or above it.
-                        citiesList.Sort( map.CompareCities );
+                        citiesList.Sort( map.sqrzd );
 
                         var mapPoints = new RenderingDefinitions.PointFloat[totCities];
                         for (int ip = 0; ip < totCities; ip++)
@@ -173,10 +173,10 @@ namespace ElvaRo.WinForms.Charting
                             mapPoints[ ip ] = citiesList[ ip ].Location.PointDoubleToRenderPoint();
                         }
 
-                        var lf = m_viewXY.MapVisualMeat98t3(mapPoints, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, axisX, axisY);
+                        var lf = m_viewXY.LocationToValueCoord(mapPoints, yPlotAreaTop, yPlotAreaHeight, xMin, xMax, axisX, axisY);
                         var popCats = map.m_cityOptions.m_listPopulationCategories;
 
-                        map.data_cities_visible = citiesList.ToArray();
+                        map.nvkjj = citiesList.ToArray();
                         for (int cityIndex = 0; cityIndex < totCities; cityIndex++)
                         {
                             var city = citiesList[cityIndex];
@@ -214,15 +214,15 @@ namespace ElvaRo.WinForms.Charting
 
                                 // Bounds are inclusive; a city whose screen point falls outside
                                 // the chart pack area gets neither a label nor a marker.
-                                if (m_viewXY.rectDef_ChartPackArea.Left <= x &&
-                                    x <= m_viewXY.rectDef_ChartPackArea.Right &&
-                                    m_viewXY.rectDef_ChartPackArea.Top <= y &&
-                                    y <= m_viewXY.rectDef_ChartPackArea.Bottom)
+                                if (m_viewXY.natrc.Left <= x &&
+                                    x <= m_viewXY.natrc.Right &&
+                                    m_viewXY.natrc.Top <= y &&
+                                    y <= m_viewXY.natrc.Bottom)
                                 {
-                                    var cityLabelStyle = title.m_formatting;
+                                    var cityLabelStyle = title.m_font;
 
                                     var temp = new MapItemTitleTable(city, title, city.m_strName,
-                                        new PointFloat(x, y), cityLabelStyle, title.m_textColor,
+                                        new PointFloat(x, y), cityLabelStyle, title.m_color,
                                         Placement.NotAvailable, Placement.NotAvailable, title.m_dAngle,
                                         ref city.m_rectSize, false);
 
@@ -230,9 +230,9 @@ namespace ElvaRo.WinForms.Charting
                                     // shadow widens it by the absolute shadow offsets: 40 by 12
                                     // with offset (-3, 2) becomes 43 by 14. A high-contrast shadow
                                     // adds 2 to each dimension.
-                                    if (city.hasEmptyTitleSize)
+                                    if (city.m_bAnchorUpdate)
                                     {
-                                        city.hasEmptyTitleSize = false;
+                                        city.m_bAnchorUpdate = false;
                                         city.m_rectSize = lmtgt(temp.m_fontFormat, temp.m_strText);
                                         if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
                                         {
@@ -248,7 +248,7 @@ namespace ElvaRo.WinForms.Charting
                                     }
 
                                     city.m_rectSize.Location = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
-                                    city.m_rectSize.cqfdf(x - city.m_rectSize.Width / 2, y - city.m_rectSize.Height);
+                                    city.m_rectSize.Translate(x - city.m_rectSize.Width / 2, y - city.m_rectSize.Height);
                                     temp.m_ptOrigin.Y -= city.m_rectSize.Height / 2;
 
                                     this.lmtjw.Add(temp);
@@ -275,9 +275,9 @@ namespace ElvaRo.WinForms.Charting
 
             // Assigned after all layers, so each population category's point list holds cities
             // from every layer.
-            if ( map.m_cityOptions.m_cityType != CityOptions.CityType.None )
+            if ( map.m_cityOptions.m_cityType != CityOptions.CityType.Off )
             {
-                m_viewXY.m_map.m_aCityPoints = listOfCities;
+                m_viewXY.m_map.nvkji = listOfCities;
 
                 for ( int i = 0; i < mapsPopCatCount; i++ )
                 {
@@ -289,11 +289,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         global::ElvaRo.RenderingEngine.DrawData cityStamp = null;
 
-                        m_rd.GenerateMarkerStamp
+                        m_rd.MakeShapeListDrawData
                             (
                              ref cityStamp,
                              listOfCities[ i ].ToArray(),
-                             global::gtawl.ToMarkerShape( size ),
+                             size.ToShapeSettings( ),
                              !m_viewXY.m_map.m_bMouseInteraction,
                              false,
                              null,
@@ -351,7 +351,7 @@ namespace ElvaRo.WinForms.Charting
 
             ViewAspectRatio lAspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
 
-            if ( lLayer.m_lineDrawStyle == Map.DrawStyle.None )
+            if ( lLayer.m_lineDrawStyle == Map.DrawStyle.Off )
             {
                 return null;
             }
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting
             // into atan(2), about 63.4 degrees. An 800 by 400 area gives coefficient 1 and leaves
             // angles as they are.
             var viewVsRectAspectRatio = ( lAxisX.m_dMaximum - lAxisX.m_dMinimum ) / ( axisY.m_dMaximum - axisY.m_dMinimum );
-            var axisAspect = (double) m_viewXY.rectDef_ChartPackArea.Width / (double) m_viewXY.rectDef_ChartPackArea.Height;
+            var axisAspect = (double) m_viewXY.natrc.Width / (double) m_viewXY.natrc.Height;
             var manualAnisotropCorrectionCoefficient = viewVsRectAspectRatio / axisAspect;
 
             var draw_MapMinX = (float) xMin;
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
 
-                        PointFloat[] pntMapTable = m_viewXY.MapVisualMeat98t3( line.m_dataRawLines[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
+                        PointFloat[] pntMapTable = m_viewXY.LocationToValueCoord( line.m_dataRawLines[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
                         realDataStampsRacksStripMarkerPointsList.Add( pntMapTable );
                     }
 
@@ -459,8 +459,8 @@ namespace ElvaRo.WinForms.Charting
                     if (formatting != null)
                     {
                         titleVisible = formatting.m_bVisible;
-                        textStyle = formatting.m_formatting;
-                        textColor = formatting.m_textColor;
+                        textStyle = formatting.m_font;
+                        textColor = formatting.m_color;
                     }
 
                     if ( titleVisible && line.Name != null && 0 < line.Name.Length )
@@ -469,7 +469,7 @@ namespace ElvaRo.WinForms.Charting
                         // arrays must be as long as m_dataRawLines.
                         PointFloat[] labelRawRetainedMapP = { line.m_dataLabelPositions[ rawlineIndex ] };
 
-                        var labelRenderedPoints = m_viewXY.MapVisualMeat98t3(
+                        var labelRenderedPoints = m_viewXY.LocationToValueCoord(
                             labelRawRetainedMapP,
                             plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY);
 
@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting
                         // The label rectangle is centred on the anchor and truncated to whole
                         // pixels.
                         line.naupg.Location = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
-                        line.naupg.cqfdf((int)(labelRenderedPoint.X - line.naupg.Width / 2),
+                        line.naupg.Translate((int)(labelRenderedPoint.X - line.naupg.Width / 2),
                                                     (int)(labelRenderedPoint.Y - line.naupg.Height / 2));
 
                         lmtjw.Add(temp);

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					m_pnTargetAxisValues.m_dX = scene.m_vMouseCollisionPoint.X;
 					m_pnTargetAxisValues.m_dY = scene.m_vMouseCollisionPoint.Y;
 					m_pnTargetAxisValues.m_dZ = scene.m_vMouseCollisionPoint.Z;
-					m_pnTargetAxisValues.UpdateDPValues();
+					m_pnTargetAxisValues.updatePropertyValues();
 
 					return;
 				}
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 					m_pnTargetAxisValues.m_dX = (double)vColPoint.X;
 					m_pnTargetAxisValues.m_dY = (double)vColPoint.Y;
 					m_pnTargetAxisValues.m_dZ = (double)vColPoint.Z;
-					m_pnTargetAxisValues.UpdateDPValues();
+					m_pnTargetAxisValues.updatePropertyValues();
 
 					return;
 				}
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			m_pnTargetAxisValues.m_dX += _wheelMoveDir.X * m_dWheelChange;
 			m_pnTargetAxisValues.m_dY += _wheelMoveDir.Y * m_dWheelChange;
 			m_pnTargetAxisValues.m_dZ += _wheelMoveDir.Z * m_dWheelChange;
-			m_pnTargetAxisValues.UpdateDPValues();
+			m_pnTargetAxisValues.updatePropertyValues();
 
 			// Listeners are notified only after all three coordinates have been updated.
 			SendUserInteractiveDeviceEvent(this, this, 0, "");

@@ -1194,8 +1194,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         if (m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
-                            pp.DownSampledTextureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_bitmapData, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
-                            m_pointStyle.m_shape2D.m_texture = pp.DownSampledTextureID;
+                            pp.DownSampledTextureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_renderingBitmap, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+                            m_pointStyle.m_shape2D.m_iBitmapResourceIndex = pp.DownSampledTextureID;
                         }
                     }
 
@@ -1401,8 +1401,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             DrawData.DisposeAndNull(ref m_lineRenderData);
             DrawData.DisposeAndNull(ref m_pointDrawData);
             DrawData.DisposeAndNull(ref m_instanceBuffer);
-            if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_texture >= 0)
-                m_chart.DisposeTexture(ref m_pointStyle.m_shape2D.m_texture);
+            if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_iBitmapResourceIndex >= 0)
+                m_chart.DisposeTexture(ref m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
 
             m_bIsDrawDataDirty = true;
             m_bMinMaxCalculated = false;

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 			// m_iPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
-				m_titleLocation = new ElvaRo.WPF.ChartingMVVM.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
+				m_titleLocation = new ElvaRo.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
 
 			// After the loop i equals m_iPointCount, which is the extra slot reserved above
 			// for a closed line.
@@ -335,21 +335,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				{
 					// A negative texture id or a disposed texture means the bitmap must be
 					// uploaded again before any point shape can refer to it.
-					if (m_pointStyle.m_texture < 0 || m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_texture))
+					if (m_pointStyle.m_iBitmapResourceIndex < 0 || m_chart.m_rd.IsTextureDisposed(m_pointStyle.m_iBitmapResourceIndex))
 					{
-						m_pointStyle.m_texture = m_chart.m_rd.CreateTexture(m_pointStyle.m_bitmapData, m_pointStyle.m_iBitmapAlphaLevel);
+						m_pointStyle.m_iBitmapResourceIndex = m_chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
 					}
 				}
-				PointShapeData pointShapeData = m_pointStyle.ToPointShapeData();
+				PointShapeData pointShapeData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_pointStyle);
 				// Point shape data need to be created only once in case we are using bitmap shape -> create it
-				if (m_pointStyle.m_enumShape == Shape.Bitmap && pointShapeData.textureID < 0 && m_pointStyle.m_bitmapData != null)
+				if (m_pointStyle.m_enumShape == Shape.Bitmap && pointShapeData.textureID < 0 && m_pointStyle.m_renderingBitmap != null)
 				{
-					pointShapeData.textureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_bitmapData, m_pointStyle.m_iBitmapAlphaLevel);
+					pointShapeData.textureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_renderingBitmap, m_pointStyle.m_iBitmapAlphaLevel);
 
 					if (m_pointStyle.m_bUseImageSize)
 					{
-						pointShapeData.width = m_pointStyle.m_iBitmapImageWidth;
-						pointShapeData.height = m_pointStyle.m_iBitmapImageHeight;
+						pointShapeData.width = m_pointStyle.m_iBitmapWidth;
+						pointShapeData.height = m_pointStyle.m_iBitmapHeight;
 					}
 				}
 				if (IsHighlighted())
@@ -366,10 +366,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					{
 						hlGrad = DefaultColors.SimpleHighlightGradient.ToColorRD();
 					}
-					pointShapeData.color1 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).Color;
-					pointShapeData.color2 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).Color;
-					pointShapeData.color3 = m_pointStyle.m_color1.CalculateGradient(hlGrad, 50).Color;
-					pointShapeData.colorBitmapTint = m_pointStyle.m_colorBitmapImageTint.CalculateGradient(hlGrad, 50).Color;
+					pointShapeData.color1 = m_pointStyle.m_color1RD.CalculateGradient(hlGrad, 50).Color;
+					pointShapeData.color2 = m_pointStyle.m_color1RD.CalculateGradient(hlGrad, 50).Color;
+					pointShapeData.color3 = m_pointStyle.m_color1RD.CalculateGradient(hlGrad, 50).Color;
+					pointShapeData.colorBitmapTint = m_pointStyle.m_colorBitmapImageTintRD.CalculateGradient(hlGrad, 50).Color;
 					// Highlighted points grow by 2 pixels; the cursor hit test adds the same
 					// margin of 2 when mouse highlighting is on.
 					pointShapeData.width += 2;

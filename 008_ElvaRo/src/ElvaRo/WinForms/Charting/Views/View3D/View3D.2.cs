@@ -974,153 +974,142 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         }
 
 
+        // Body: 016's View3D.ConvertSeriesPointsTo3DWorldCoordsInternal (the same three public callers), made to 008's declared members
+        // (m_XAxis/m_YAxis/m_ZAxis, PullNodesViewInL, LogAxisValueToCoord, DataBreakingOptions m_bEnabled/m_bNaNValue/m_dValue); the
+        // first-commit body (a rewrite on members declared nowhere) is kept verbatim in View3D.2.Uncalled.cs.
         private CoordXYZ[] FillPoints<T>(SeriesBase3D chartSeries, T[] points) {
 
-            // A null or empty input array returns null, not an empty array. Callers must check for
-            // null.
-            int length = points != null ? points.Length : 0;
-            if (length <= 0 || points == null)
-            {
+            int pointsCount = points == null ? 0 : points.Length;
+            // Both null and empty input return null rather than an empty array.
+            if (pointsCount <= 0 || points == null)
                 return null;
-            }
 
-            // Assigned axes are only marked as changed here. Afterwards they are cast and
-            // dereferenced without a further null check.
-            if ( chartSeries.m_XAxis == null || chartSeries.m_YAxis == null || chartSeries.m_ZAxis == null ) {
-
+            if ((chartSeries.m_XAxis == null) || (chartSeries.m_YAxis == null) || (chartSeries.m_ZAxis == null)) {
                 chartSeries.PullNodesViewInL();
             }
 
-            CoordXYZ[] coords = new CoordXYZ[length];
+            CoordXYZ[] convertedPoints = new CoordXYZ[pointsCount];
             AxisX3D axisX = (AxisX3D)chartSeries.m_XAxis;
             AxisY3D axisY = (AxisY3D)chartSeries.m_YAxis;
             AxisZ3D axisZ = (AxisZ3D)chartSeries.m_ZAxis;
-            double width = base.m_dimensions.m_dWidth;
-            double height = base.m_dimensions.m_dHeight;
-            double depth = base.m_dimensions.m_dDepth;
-            double xMin = axisX.m_dMinimum;
-            double dMaximum = axisX.m_dMaximum;
-            double yMin = axisY.m_dMinimum;
-            double num3 = axisY.m_dMaximum;
-            double zMin = axisZ.m_dMinimum;
-            double num4 = axisZ.m_dMaximum;
-            // A zero axis range leaves the scale at 0, so every point lands at the axis origin and
-            // no division by zero happens. Example: min 5, max 5 gives scale 0.
-            double xScale = 0.0;
-            if (dMaximum - xMin != 0.0)
+            double w = m_dimensions.m_dWidth;
+            double h = m_dimensions.m_dHeight;
+            double d = m_dimensions.m_dDepth;
+            double minX = axisX.m_dMinimum;
+            double maxX = axisX.m_dMaximum;
+            double minY = axisY.m_dMinimum;
+            double maxY = axisY.m_dMaximum;
+            double minZ = axisZ.m_dMinimum;
+            double maxZ = axisZ.m_dMaximum;
+            // A zero-width axis range gives a zero coefficient, so every value lands on the axis
+            // start edge instead of dividing by zero.
+            double coeffX = 0;
+            if (maxX - minX != 0)
+                coeffX = w / (maxX - minX);
+            double coeffY = 0;
+            if (maxY - minY != 0)
+                coeffY = h / (maxY - minY);
+            double coeffZ = 0;
+            if (maxZ - minZ != 0)
+                coeffZ = d / (maxZ - minZ);
+
+            bool reversedX = axisX.m_bReversed;
+            bool reversedY = axisY.m_bReversed;
+            bool reversedZ = axisZ.m_bReversed;
+
+            // Only the linear case is done inline; any other scale type is handed to the axis log
+            // mapping.
+            bool isLinearX = axisX.m_scaleType == ScaleType.Linear;
+            bool isLinearY = axisY.m_scaleType == ScaleType.Linear;
+            bool isLinearZ = axisZ.m_scaleType == ScaleType.Linear;
+
+            SeriesPoint3D[] seriesPoints = points as SeriesPoint3D[];
+            SeriesPointCompact3D[] compactPoints = points as SeriesPointCompact3D[];
+            SeriesPointCompactColored3D[] coloredPoints = points as SeriesPointCompactColored3D[];
+
+            // Data breaking applies only to PointLineSeries3D; for every other series type no
+            // point is ever treated as a gap.
+            bool dbEnabled = false;
+            bool dbIsNaN = false;
+            double dbValue = 0;
+
+            PointLineSeries3D pls = chartSeries as PointLineSeries3D;
+            if (pls != null)
             {
-                xScale = width / (dMaximum - xMin);
-            }
-
-            double yScale = 0.0;
-            if (num3 - yMin != 0.0)
-            {
-                yScale = height / (num3 - yMin);
-            }
-
-            double zScale = 0.0;
-            if (num4 - zMin != 0.0)
-            {
-                zScale = depth / (num4 - zMin);
-            }
-
-            // Reversal flags are read into locals, but the mapping below does not use them.
-            bool xReversed = axisX.m_bReversed;
-            bool yReversed = axisY.m_bReversed;
-            bool zReversed = axisZ.m_bReversed;
-            bool xLinear = axisX.m_scaleType == ScaleType.Linear;
-            bool yLinear = axisY.m_scaleType == ScaleType.Linear;
-            bool zLinear = axisZ.m_scaleType == ScaleType.Linear;
-
-            SeriesPoint3D[] seriesPoints = null;
-            SeriesPointCompact3D[] compactPoints = null;
-            SeriesPointCompactColored3D[] coloredPoints = null;
-
-            // Exactly one of the three typed arrays is non-null. An element type that is none of
-            // these leaves all three null, and every slot of coords stays default.
-            if ((object)points is SeriesPoint3D[])
-            {
-                seriesPoints = (object)points as SeriesPoint3D[];
-            }
-            else if ((object)points is SeriesPointCompact3D[])
-            {
-                compactPoints = (object)points as SeriesPointCompact3D[];
-
-            }
-            else if ((object)points is SeriesPointCompactColored3D[])
-            {
-                coloredPoints = (object)points as SeriesPointCompactColored3D[];
-
-            }
-
-            bool usesDataBreaking = false;
-            bool dataBreakingEnabled = false;
-            double dataBreakingValue = 0;
-
-            // Data-breaking settings are read only for point-line series and only when the series
-            // reports that it uses data breaking. Otherwise the enabled flag stays false.
-            if (chartSeries is PointLineSeries3D)
-            {
-                PointLineSeries3D series = (chartSeries as PointLineSeries3D);
-                usesDataBreaking = series.pointLineDataUsesDataBreaking();
-                if (usesDataBreaking)
+                dbEnabled = pls.m_dataBreaking != null && pls.m_dataBreaking.m_bEnabled;
+                if (dbEnabled)
                 {
-                    dataBreakingEnabled = series.m_dataBreaking.Enabled;
-                    dataBreakingValue = series.m_dataBreaking.m_dValue;
+                    dbIsNaN = pls.m_dataBreaking.m_bNaNValue;
+                    dbValue = pls.m_dataBreaking.m_dValue;
                 }
             }
 
-            // Converts every point on the parallel-loop options held by BitmapProcDC. Each index
-            // writes only its own slot in coords, so the iterations share no mutable state. The
-            // output keeps the input order, so coords[i] always belongs to points[i].
-            Parallel.For(0, length, BitmapProcDC.ParallelOptions, index => {
-                Vector3 position = default(Vector3);
-                if ( seriesPoints != null ) {
-                    var point = seriesPoints[index];
-                    double x = point.X;
-                    double y = point.Y;
-                    double z = point.Z;
-                    // The first and last points (index 0 and Length-1) always use the offset form
-                    // scale*(v-min), plus half the width on a non-linear axis. Interior points on
-                    // a non-linear axis use scale*FastLog10(v)+width/2 instead. Example on a
-                    // linear X axis with min 0, max 10 and width 200: scale is 20, so x = 5 maps
-                    // to 100 at any index.
-                    position.X = (float)(index == 0 || index == seriesPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
-                    position.Y = (float)(index == 0 || index == seriesPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
-                    position.Z = (float)(index == 0 || index == seriesPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
-                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, point);
-                } else if ( compactPoints != null ) {
-                    var point = compactPoints[index];
-                    double x = point.X;
-                    double y = point.Y;
-                    double z = point.Z;
-                    // Same mapping as for SeriesPoint3D. The compact point carries no extra data,
-                    // so a new SeriesPoint3D is built from its X, Y and Z for the result.
-                    position.X = (float)(index == 0 || index == compactPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
-                    position.Y = (float)(index == 0 || index == compactPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
-                    position.Z = (float)(index == 0 || index == compactPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
-                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, new SeriesPoint3D(point.X, point.Y, point.Z));
-                } else if ( coloredPoints != null ) {
-                    var point = coloredPoints[index];
-                    double x = point.X;
-                    double y = point.Y;
-                    double z = point.Z;
-                    // Same mapping again. The colored point keeps its RGBA through the editable
-                    // point that is created next.
-                    position.X = (float)(index == 0 || index == coloredPoints.Length - 1 ? (xScale * (x - xMin)) + (xLinear ? 0.0 : (width / 2.0)) : (xLinear ? (xScale * (x - xMin)) : ((xScale * ArithmeticExtension.FastLog10(x)) + (width / 2.0))));
-                    position.Y = (float)(index == 0 || index == coloredPoints.Length - 1 ? (yScale * (y - yMin)) + (yLinear ? 0.0 : (height / 2.0)) : (yLinear ? (yScale * (y - yMin)) : ((yScale * ArithmeticExtension.FastLog10(y)) + (height / 2.0))));
-                    position.Z = (float)(index == 0 || index == coloredPoints.Length - 1 ? (zScale * (z - zMin)) + (zLinear ? 0.0 : (depth / 2.0)) : (zLinear ? (zScale * (z - zMin)) : ((zScale * ArithmeticExtension.FastLog10(z)) + (depth / 2.0))));
-                    EditableSeriesPoint3D editablePoint = EditableSeriesPoint3D.Create(new ColorRGBA(point.R, point.G, point.B, point.A), point.X, point.Y, point.Z);
-                    // Runs only when data breaking is enabled. If the series uses data breaking, a
-                    // Y value not below the break value becomes NaN in the stored point. Otherwise
-                    // a Y value not above it becomes NaN. The world position computed above is
-                    // left unchanged; only the Y carried with the point changes.
-                    if (dataBreakingEnabled) editablePoint.Y = usesDataBreaking ? (double)(!(y < dataBreakingValue) && dataBreakingEnabled ? double.NaN : y) : (double)(!(y > dataBreakingValue) && dataBreakingEnabled ? double.NaN : y);
-                    coords[index] = new CoordXYZ(position.X, position.Y, position.Z, editablePoint);
+            double[] arrX = new double[pointsCount];
+            double[] arrY = new double[pointsCount];
+            double[] arrZ = new double[pointsCount];
+            for (int i = 0; i < pointsCount; i++)
+            {
+                if (seriesPoints != null)
+                {
+                    arrX[i] = seriesPoints[i].X; arrY[i] = seriesPoints[i].Y; arrZ[i] = seriesPoints[i].Z;
                 }
-            });
+                else if (compactPoints != null)
+                {
+                    arrX[i] = compactPoints[i].X; arrY[i] = compactPoints[i].Y; arrZ[i] = compactPoints[i].Z;
+                }
+                else if (coloredPoints != null)
+                {
+                    arrX[i] = coloredPoints[i].X; arrY[i] = coloredPoints[i].Y; arrZ[i] = coloredPoints[i].Z;
+                }
+            }
 
-            return coords;
+            for (int i = 0; i < pointsCount; i++)
+            {
+                double dX = arrX[i], dY = arrY[i], dZ = arrZ[i];
+
+                if (dbEnabled)
+                {
+                    bool isInvalid = false;
+                    if (dbIsNaN)
+                    {
+                        if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY) || ChartTools.IsNaN(dZ))
+                            isInvalid = true;
+                    }
+                    else if ((dX == dbValue) || (dY == dbValue) || (dZ == dbValue))
+                    {
+                        isInvalid = true;
+                    }
+
+                    if (isInvalid)
+                    {
+                        // Gap points are stored as NaN so that later stages can split the line at
+                        // them; output indices stay aligned with the input.
+                        convertedPoints[i].X = float.NaN;
+                        convertedPoints[i].Y = float.NaN;
+                        convertedPoints[i].Z = float.NaN;
+                        continue;
+                    }
+                }
+
+                float convX, convY, convZ;
+                if (isLinearX)
+                    convX = reversedX ? (float)(w / 2 - (dX - minX) * coeffX) : (float)(-w / 2 + (dX - minX) * coeffX);
+                else
+                    convX = axisX.LogAxisValueToCoord(dX, w);
+                if (isLinearY)
+                    convY = reversedY ? (float)(h / 2 - (dY - minY) * coeffY) : (float)(-h / 2 + (dY - minY) * coeffY);
+                else
+                    convY = axisY.LogAxisValueToCoord(dY, h);
+                if (isLinearZ)
+                    convZ = reversedZ ? (float)(d / 2 - (dZ - minZ) * coeffZ) : (float)(-d / 2 + (dZ - minZ) * coeffZ);
+                else
+                    convZ = axisZ.LogAxisValueToCoord(dZ, d);
+
+                convertedPoints[i].X = convX;
+                convertedPoints[i].Y = convY;
+                convertedPoints[i].Z = convZ;
+            }
+            return convertedPoints;
         }
 
         #endregion
