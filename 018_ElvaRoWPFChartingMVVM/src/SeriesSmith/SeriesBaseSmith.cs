@@ -191,20 +191,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                     // Passing !m_bUserInteraction as the fourth argument ties it to whether the
                     // user can interact with the series.
                     m_chart.m_rd.MakeShapeListDrawData(ref m_pxBufferPoints, aPointFCoords, std,
-                      !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                      !m_bUserInteraction, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
                 }
                 else
                 {
                     m_chart.m_rd.MakeShapeListDrawData(ref m_pxBufferPoints, aPointFCoords,
                       ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_pointStyle),
-                      !m_bUserInteraction, false, null, PointColoringTarget.Off);
+                      !m_bUserInteraction, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
                 }
             }
 
 
             // Cleared only after a full rebuild; the early return above leaves the draw data
             // marked dirty.
-            this.m_bIsDrawDataDirty = false;
+            this.m_bCachedDrawingDataValid = true;
         }
 
         /// <summary>

@@ -9,8 +9,6 @@ namespace ElvaRo.Common.InternalEnums
         Unknown,
         Over = IsOver,
         Take = IsOver,
-        apois = NotOver, // 008's name (WinForms chart)
-        apoit = Unknown, // 008's name (WinForms chart)
     }
 
     /// <summary>

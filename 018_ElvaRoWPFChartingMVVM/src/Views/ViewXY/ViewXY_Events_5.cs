@@ -821,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         (LinePattern)m_zoomPanOptions.m_zoomRectLine.m_enumPattern,
                         m_zoomPanOptions.m_zoomRectLine.m_iPatternScale,
                         (LineAntialias)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
-                        (uint)m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
+                        m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomRectLine.m_enumJointMitering);
                 }
                 (m_chart as IChartNodeInt).ChildPropertyChanged(this, this, 0, "");
@@ -1015,21 +1015,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (prevMapItem != null && prevMapItem != m_map.m_mouseOverMapItem)
                     {
                         // Handle remove mouse move event from previous item, and then mouse move for new item
-                        m_map.ReportMapMouseLeave(prevMapItem, m_map.m_iMouseOverMapItemLayer);
-                        m_map.ReportMapMouseMove(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.OnOverOffMapItem(prevMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.OnOverOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
                         // Non map result not returned as map has preference
                         return bNonMapResult;
                     }
                     else if (prevMapItem == null)
                     {
-                        m_map.ReportMapMouseMove(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.OnOverOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
                         // Non map result not returned as map has preference
                         return bNonMapResult;
                     }
                 }
                 else if (prevMapItem != null)
                 {
-                    m_map.ReportMapMouseLeave(prevMapItem, m_map.m_iMouseOverMapItemLayer);
+                    m_map.OnOverOffMapItem(prevMapItem, m_map.m_iMouseOverMapItemLayer);
                 }
             }
             // Return non map result

@@ -35,7 +35,7 @@ namespace ElvaRo.WinForms.Charting
             Map map = m_viewXY.m_map;
             if ( map != null )
             {
-                map.PrepareForRender( m_viewXY );
+                map.ChangeParentChartNode( m_viewXY );
             }
 
             // PrepareForRender above runs on every call; the rebuild below runs only while lmtjv
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     title = popCats[categoryIndex].m_cityTitle;
 
-                                    title.PrepareForRender(map.m_cityOptions.m_listPopulationCategories[categoryIndex]);
+                                    title.ChangeParentChartNode(map.m_cityOptions.m_listPopulationCategories[categoryIndex]);
 
                                     break;
                                 }
@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
                 return null;
             }
 
-            bool dataUpdateRequired = m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updated || m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updating || m_viewXY.m_bResizing || m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || lAspectRatio == ViewAspectRatio.AutoLatitude || map.dataUpdate_Required;
+            bool dataUpdateRequired = m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updated || m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updating || m_viewXY.m_bResizing || m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || lAspectRatio == ViewAspectRatio.AutoLatitude || map.nvkjh;
 
             // Ratio of data spans over ratio of pixel sides. Example: X span 360 and Y span 180
             // give 2; an 800 by 800 area gives 1, so the coefficient 2 turns a 45 degree label
@@ -379,15 +379,15 @@ namespace ElvaRo.WinForms.Charting
                 // Stamps are rebuilt when a refresh is forced, when none exist, or when the last
                 // build dropped pieces outside the view, so pieces panned into view later get
                 // drawn.
-                bool hasRenderedStampSourceDataUpdate = dataUpdateRequired || line.m_aRenderedStamps == null ||
+                bool hasRenderedStampSourceDataUpdate = dataUpdateRequired || line.naupl == null ||
                                                   line.m_HasRenderedStampRawLinesUpdated;
 
                 if ( hasRenderedStampSourceDataUpdate)
                 {
-                    line.m_aRenderedStamps = null;
+                    line.naupl = null;
                 }
 
-                int countRawLineMapPoints = line.m_dataRawLines.Length;
+                int countRawLineMapPoints = line.naupi.Length;
                 var realDataStampsRacksStripMarkerPointsList = new List<PointFloat[]>(countRawLineMapPoints);
 
                 bool hasReducedData = false;
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if ( hasRenderedStampSourceDataUpdate )
                     {
-                        var curRawLine = line.m_dataRawLines[ rawlineIndex ];
+                        var curRawLine = line.naupi[ rawlineIndex ];
 
                         // During a rebuild an empty piece is skipped, and so is its label.
                         if (curRawLine == null || curRawLine.Length < 1)
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
 
-                        PointFloat[] pntMapTable = m_viewXY.LocationToValueCoord( line.m_dataRawLines[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
+                        PointFloat[] pntMapTable = m_viewXY.LocationToValueCoord( line.naupi[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
                         realDataStampsRacksStripMarkerPointsList.Add( pntMapTable );
                     }
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Label positions and rotations are read at the piece index, so those
                         // arrays must be as long as m_dataRawLines.
-                        PointFloat[] labelRawRetainedMapP = { line.m_dataLabelPositions[ rawlineIndex ] };
+                        PointFloat[] labelRawRetainedMapP = { line.naupj[ rawlineIndex ] };
 
                         var labelRenderedPoints = m_viewXY.LocationToValueCoord(
                             labelRawRetainedMapP,
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
                         labelRenderedPoint.Y = (int)labelRenderedPoint.Y;
 
                         // label rotation
-                        var textRenderedRotation = line.m_dataRotations[rawlineIndex];
+                        var textRenderedRotation = line.naupk[rawlineIndex];
                         // Zero, and angles whose remainder by 180 is ±90, keep their value because
                         // tangent is undefined there; 90, 270 and -90 pass unchanged. Any other
                         // angle comes out of Atan in (-90, 90), so 135 with a coefficient of 1
@@ -507,10 +507,10 @@ namespace ElvaRo.WinForms.Charting
 
                         // ORed into the caller's flag, so once one line needs measuring, every
                         // later line in this layer is measured and the caller's flag stays set.
-                        titleSizeUpdateRequired |= line.hasEmptyTitleSize;
+                        titleSizeUpdateRequired |= line.nauph;
                         if (titleSizeUpdateRequired)
                         {
-                            line.hasEmptyTitleSize = false;
+                            line.nauph = false;
                             line.naupg = lmtgt(temp.m_fontFormat, temp.m_strText);
                             temp.m_sizeFloat = line.naupg;
                         }
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
                 // m_aRenderedStamps stays null, which forces a rebuild on the next call.
                 if (hasRenderedStampSourceDataUpdate && 0 < realDataStampsRacksStripMarkerPointsList.Count)
                 {
-                    line.m_aRenderedStamps = new global::ElvaRo.RenderingEngine.DrawData[realDataStampsRacksStripMarkerPointsList.Count];
+                    line.naupl = new global::ElvaRo.RenderingEngine.DrawData[realDataStampsRacksStripMarkerPointsList.Count];
 
                     LineStyle lineFormatting = null;
                     float lineOriginalWidth;
@@ -634,7 +634,7 @@ namespace ElvaRo.WinForms.Charting
                     cntMapLineStrips = realDataStampsRacksStripMarkerPointsList.Count;
                     for ( int k = 0; k < cntMapLineStrips; k++ )
                     {
-                        line.m_aRenderedStamps[ k ] = m_rd.GenerateLineStamp( realDataStampsRacksStripMarkerPointsList[ k ],
+                        line.naupl[ k ] = m_rd.GenerateLineStamp( realDataStampsRacksStripMarkerPointsList[ k ],
                                                                      false,
                                                                      (float)lineFormatting.m_dWidth,
                                                                      global::gtawl.ToLinePattern( lineFormatting.m_enumPattern ),
@@ -650,10 +650,10 @@ namespace ElvaRo.WinForms.Charting
                     // Restore line width
                     lineFormatting.m_dWidth = lineOriginalWidth;
                 }
-                else if (line.m_aRenderedStamps != null)
+                else if (line.naupl != null)
                 {
                     // Existing stamps are kept and only their states are restored.
-                    RestoreBackedUpStampStates(line.m_aRenderedStamps, map.updateAfterColorStateChangeStage, map.updateAfterValueStateChangeStage);
+                    RestoreBackedUpStampStates(line.naupl, map.updateAfterColorStateChangeStage, map.updateAfterValueStateChangeStage);
                 }
             }
 

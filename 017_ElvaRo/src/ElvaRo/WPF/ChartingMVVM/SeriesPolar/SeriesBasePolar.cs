@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			}
 			// Reached only when every early-return check passed, so a skipped rebuild leaves the
 			// draw data marked dirty.
-			m_bIsDrawDataDirty = false;
+			m_bCachedDrawingDataValid = true;
 		}
 
         /// <summary>
