@@ -16,6 +16,7 @@ namespace ElvaRo.WPF.ChartingMVVM
   public sealed partial class LightningChart : IWeakEventListener, IChartNode, IChartNodeInt
 
   {
+    [NonSerialized] internal bool m_bClipDrawingOnAxesRange = false; // 016 LanneRenBack.cs:42 (its joined 3D pass below copies View3D's flag into it)
     #region private-methods
 
 

@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     ColorRD colorGradient;
                     if (series.m_mouseHighlight == Highlight.Blink)
                     {
-                        series.m_bIsDrawnHighlighted = true;
+                        series.m_bLastTranslation = true;
                         // Blink highlighting counts as an active effect, which keeps frames coming
                         // so the blink can animate.
                         m_iActiveEffectCount++;
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     }
                     else
                     {
-                        series.m_bIsDrawnHighlighted = true;
+                        series.m_bLastTranslation = true;
                         colorGradient = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     }
                     // The highlight tints only the emissive colour, blending it 50% toward the
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     material.m_emissiveColor = material.m_emissiveColor.CalculateGradient(colorGradient, 50D);
                 }
                 else
-                    series.m_bIsDrawnHighlighted = false;
+                    series.m_bLastTranslation = false;
 
                 // A neutral material is used by default. Only the bitmap fill applies the series
                 // material through the fixed pipeline.

@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The text is not drawn here. It is only added to the caller's list.
                 questionsPiesLegend.Add(new PieText(pieSlice.m_title, pieSlice.m_title, text,
-                    new PointFloat(iLegendStartTextX, iLegendStartTextY), font,
+                    new global::ElvaRo.RenderingDefinitions.PointFloat(iLegendStartTextX, iLegendStartTextY), font,
                     clrLegendStyleTextColor, TextAlignment.Far, TextAlignment.Far, 0.0,
                     ref rectTextLegendMaxWidthHeight));
 
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ampAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
-                        PointFloat pointFloat1 = GetLabelPosition(questionTitle, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat pointFloat1 = GetLabelPosition(questionTitle, amxcp);
                         // Centres the measured size on the point returned by amxqe. Point (100,
                         // 50) with size 40 x 12 gives left 80 and top 44.
                         RectangleRD rectS = new RectangleRD(pointFloat1.X - axisPolar.m_title.m_rectTextMeasured.Width / 2,
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
 
-                        PointFloat pointFloat2 = GetLabelPosition(
+                        ElvaRo.RenderingDefinitions.PointFloat pointFloat2 = GetLabelPosition(
                             questionUnits, amxcp);
                         RectangleRD rectS = new RectangleRD(pointFloat2.X - axisPolar.m_units.m_rectTextMeasured.Width / 2,
                             pointFloat2.Y - axisPolar.m_units.m_rectTextMeasured.Height / 2,

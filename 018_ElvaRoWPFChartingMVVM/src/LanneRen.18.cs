@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // same holds for amzso, anfby and the major tick object.
                                     if (axisState.amykj.amzsn == null)
                                     {
-                                        this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzsn,
+                                        this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzsn,
                                             amxzy(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
                                             global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_minorGrid.m_color.amvqd(),
                                             global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
@@ -732,13 +732,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 m_viewXY,
                                                 m_iClientSizeH, m_iClientSizeW, axisState.amykj.m_majorGrid);
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
-                                            this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
+                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, dashStyles);
                                         }
                                         else
                                         {
-                                            this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.amzso,
+                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
                                                 amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_majorGrid.m_color.amvqd(),
                                                 global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
@@ -846,7 +846,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     PointFloat[] skippedMinorPoints =
                                         amxxb(axisState.amykj.anfns, fTop, fTop + fHeight);
-                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfby,
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfby,
                                         skippedMinorPoints,
                                         true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                                         axisState.amykj.m_minorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
@@ -859,14 +859,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axisState.amykj.m_bCustomTicksEnabled)
                                 {
-                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfmx,
                                         skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                                         0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customDashStyles
                                         );
                                 }
                                 else
                                 {
-                                    this.m_rd.MakeLineDrawData(tasjg.amvjg, ref axisState.amykj.anfmx,
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfmx,
                                         skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                                         axisState.amykj.m_majorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 }
@@ -1020,7 +1020,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 var devicePoint = CreateYAxisTitleText(axisState.amykj, axisState.amykj.m_title, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
                                 axisState.amykj.m_title.m_iDistanceFromAxis = fTitleDistance; // Restore the autoplacement distance.
 
-                                PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
+                                ElvaRo.RenderingDefinitions.PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
                                 // The title size is measured by amxcp only while amvlr is Empty,
                                 // and it is reused afterwards.
                                 if (axisState.amykj.m_title.amvlr == RectangleRD.Empty)
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     axisState.amykj.m_units.amvlr =
                                         amxcp(axisState.amykj.m_units.m_strTitleText, axisState.amykj.m_units.m_font);
                                 }
-                                PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
+                                ElvaRo.RenderingDefinitions.PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
 
                                 RectangleRD
                                 rectTitle2 =

@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem yLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelY,
                             null,
                             yLabelString,
-                            new PointFloat(yLabelX, yLabelY),
+                            new global::ElvaRo.RenderingDefinitions.PointFloat(yLabelX, yLabelY),
                             yLabelFont,
                             yAxis.m_miniScale.m_labelY.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)yLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)yLabelVertAlign,
@@ -405,7 +405,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // rotated about its centre by the label angle.
                         yAxis.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(yLabelString, yLabelFont);
 
-                        PointFloat yLabelCenter = GetLabelPosition(yLabelItem, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat yLabelCenter = GetLabelPosition(yLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD yLabelRect = new RenderingDefinitions.RectangleRD(
                             yLabelCenter.X - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2,
                             yLabelCenter.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2,
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem xLabelItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(yAxis.m_miniScale.m_labelX,
                             null,
                             xLabelString,
-                            new PointFloat(xLabelX, xLabelY),
+                            new global::ElvaRo.RenderingDefinitions.PointFloat(xLabelX, xLabelY),
                             xLabelFont,
                             yAxis.m_miniScale.m_labelX.m_color,
                             (global::ElvaRo.RenderingDefinitions.Alignment)xLabelHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)xLabelVertAlign,
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         yAxis.m_miniScale.m_labelX.m_rectTextMeasured = amxcp(xLabelString, xLabelFont);
 
-                        PointFloat xLabelCenter = GetLabelPosition(xLabelItem, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat xLabelCenter = GetLabelPosition(xLabelItem, amxcp);
                         ElvaRo.RenderingDefinitions.RectangleRD xLabelRect = new RenderingDefinitions.RectangleRD(
                             xLabelCenter.X - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2,
                             xLabelCenter.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2,
@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzsn, amxzy(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzsn, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(),
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(tasjg.amvjg, ref axis.m_triggering.amzso, amxzy(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzso, amxzy(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(),

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // The text part must be added before the renderer, because the renderer takes a
             // reference into the last text part.
             textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             titleHeight += lineHeight;
             measureRect = amxcp.Invoke(line, titleFont);
             int width = (int)(measureRect.Width);
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X - lineHeight / 2, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           // A rotated line is one line height wide, so the widths add up and the height is that of
           // the longest line.
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           for (int index = 0; index < unitLines.Length; index++) {
             string unitLine = unitLines[index];
             textParts.Add(new TextWithDimensions(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new global::ElvaRo.RenderingDefinitions.PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             unitY += unitLineHeight;
           }
         }
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
               amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             // Width comes from the clipped rectangle, not from measuring the shortened line again.
             int width = (int)(clipRect.Width);
             titleHeight += lineHeight;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         for (int lineIndex = 0; lineIndex < titleLines.Length; lineIndex++) {
           string line = titleLines[lineIndex];
           textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.X, top + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           titleWidth += (int)(lineSize.Height);
           int width = (int)(lineSize.Width);
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // 100, 88 and 76.
             string unitLine = unitLines[unitLines.Length - index - 1];
             textParts.Add(new TextWithDimensions(unitLine, RectangleRD.Empty, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, unitLine, new global::ElvaRo.RenderingDefinitions.PointFloat(left + unitX, top + unitY), unitsFont, legend.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             unitY -= unitLineHeight;
           }
         }
@@ -363,10 +363,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
         if (topToBottom) {
           posY = top + scaleTop + borderWidth;
         }
-        labelRect.Location = new PointFloat((int)labelX, (int)posY);
+        labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)posY);
         if (palette.m_bShowMinValueLegendLabel) {
           textParts.Add(new TextWithDimensions(label, labelRect, false));
-          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+          renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
         }
       }
       for (int stepIndex = 1; stepIndex < count; stepIndex++) {
@@ -428,13 +428,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
         } else {
           posY += (-segmentHeight) + separatorHeight / 2f;
         }
-        labelRect.Location = new PointFloat((int)labelX, (int)posY);
+        labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)posY);
         // An intermediate label is added only when amvlm does not reject its rectangle against the
         // labels collected so far, and only when that step asks for a label.
         if (stepIndex < count - 1 && !AnyLabelIntersects(textParts, labelRect)) {
           if (steps[stepIndex - 1].m_bShowLegendLabel) {
             textParts.Add(new TextWithDimensions(label, labelRect, false));
-            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+            renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           }
         } else if (stepIndex == count - 1) {
           string lastLabel = global::tasrh.amzyy(series, palette, count - 1);
@@ -445,11 +445,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
           } else {
             lastLabelY -= (lastLabelRect.Height / 2f);
           }
-          lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
+          lastLabelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)lastLabelY);
           if (steps[stepIndex - 1].m_bShowLegendLabel && !AnyLabelIntersects(textParts, labelRect)) {
             if (!AnyLabelIntersects(new List<TextWithDimensions> { new TextWithDimensions(label, labelRect, false) }, lastLabelRect)) {
               textParts.Add(new TextWithDimensions(label, labelRect, false));
-              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+              renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
             }
           }
         }
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         label = global::tasrh.amzyy(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         textParts.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
-        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
+        renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
       }
       borderTop = borderTopY - borderWidth / 2f;
       borderLeft = scaleX - borderWidth / 2f;

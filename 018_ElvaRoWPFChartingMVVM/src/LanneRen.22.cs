@@ -480,7 +480,7 @@ public partial class LightningChart : IWeakEventListener
                                             // draw fill of the intensity graph
 
                                             bool bIsHighlighted = isb.IsHighlighted();
-                                            isb.m_bIsDrawnHighlighted = bIsHighlighted;
+                                            isb.m_bLastTranslation = bIsHighlighted;
 
                                             if (isb is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries)
                                             {

@@ -539,19 +539,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                                 m_iActiveEffectCount++;
                                                                                 lcol = series.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50).ToArgb();
                                                                                 lwidth = (float)(series.m_lineStyle.m_dWidth + 2);
-                                                                                series.m_bIsDrawnHighlighted = true;
+                                                                                series.m_bLastTranslation = true;
                                                                         }
                                                                         else if (Highlight.Simple == series.m_mouseHighlight) {
                                                                                 lcol = series.m_lineStyle.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50).ToArgb();
                                                                                 lwidth = (float)(series.m_lineStyle.m_dWidth + 2);
-                                                                                series.m_bIsDrawnHighlighted = true;
+                                                                                series.m_bLastTranslation = true;
                                                                         }
                                                                         else {
-                                                                                series.m_bIsDrawnHighlighted = false;
+                                                                                series.m_bLastTranslation = false;
                                                                         }
                                                                 }
                                                                 else {
-                                                                        series.m_bIsDrawnHighlighted = false;
+                                                                        series.m_bLastTranslation = false;
                                                                 }
 
                                                                 // The type of the existing page data is passed so
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 ColorRD point1Color = series.m_pointStyle.m_color1RD;
                                                                 ColorRD point2Color = series.m_pointStyle.m_color2RD;
                                                                 ColorRD point3Color = series.m_pointStyle.m_color3RD;
-                                                                series.m_bIsDrawnHighlighted = true;
+                                                                series.m_bLastTranslation = true;
                                                                 ColorRD gradColor;
                                                                 if (series.m_mouseHighlight == Highlight.Blink) {
                                                                         m_iActiveEffectCount++;
@@ -899,7 +899,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         colors, p);
                                                         }
                                                         else {
-                                                                series.m_bIsDrawnHighlighted = false;
+                                                                series.m_bLastTranslation = false;
                                                                 if (optimize) {
                                                                         RectangleRD rcClip;
                                                                         if (0 == dataIndex) {

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									if (series.IsHighlighted())
 									{
 										// highlighted
-										series.m_bIsDrawnHighlighted = true;
+										series.m_bLastTranslation = true;
 										LineStyle lsHighLowHigh;
 										LineStyle lsHighLowLow = null;
 
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									else
 									{
 										// Do not highlight
-										series.m_bIsDrawnHighlighted = false;
+										series.m_bLastTranslation = false;
 										List< DrawData > ddListLowHigh = null;
 										if (series.m_lineStyleLow != null)
 										{
@@ -512,10 +512,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 
 								// Make shapes for high-low series
-								PointColoringTarget enumSeriesColoredPointType = PointColoringTarget.Off;
+								ElvaRo.WPF.BindableCharting.PointColoringTarget enumSeriesColoredPointType = ElvaRo.WPF.BindableCharting.PointColoringTarget.Off; // the engine's MakeShapeListDrawData parameter type
 								if (ReferenceEquals(series,null) == false)
 								{
-									enumSeriesColoredPointType = ((IPerPointColoredSeries)series).PointColoringTaget;
+									enumSeriesColoredPointType = (ElvaRo.WPF.BindableCharting.PointColoringTarget)((IPerPointColoredSeries)series).PointColoringTaget;
 								}
 
 								// Default
@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								if (series.IsHighlighted())
 								{
 									// Highlighted
-									series.m_bIsDrawnHighlighted = true;
+									series.m_bLastTranslation = true;
 
 									// The highlight target color is the simple highlight gradient,
 									// or the blink gradient while blinking.
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// Color array (null if unnecessary)
 										aiHighShapeColorsHighlighted = aiHighShapeColors;
 
-										if (enumSeriesColoredPointType != PointColoringTarget.Off)
+										if (enumSeriesColoredPointType != ElvaRo.WPF.BindableCharting.PointColoringTarget.Off)
 										{
 											int iColorTo = iHighlightColorRD;
 											// Above 100000 points the per-point color gradient
@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											pssLow.m_enumLinearGradientDirection,
 											null);
 											
-										if (enumSeriesColoredPointType != PointColoringTarget.Off)
+										if (enumSeriesColoredPointType != ElvaRo.WPF.BindableCharting.PointColoringTarget.Off)
 										{
 											int iColorTo = iHighlightColorRD;
 											if (100000 < aiHighShapeColors.Length) 
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								else
 								{
 									// Do not highlight
-									series.m_bIsDrawnHighlighted = false;
+									series.m_bLastTranslation = false;
 
 									if (iDataSet == 0)
 									{

@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem objTitle = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(marker, null, marker.m_label.m_strTitleText
-																, new PointFloat(fX, fY)
+																, new global::ElvaRo.RenderingDefinitions.PointFloat(fX, fY)
 																, marker.m_label.m_font
 																, marker.m_label.m_color
 																, (global::ElvaRo.RenderingDefinitions.Alignment)eVA
@@ -730,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				objTitle.m_rectFTextMeasured = marker.m_label.m_rectTextMeasured;
 
-				PointFloat fVec = GetLabelPosition(objTitle, amxcp);
+				ElvaRo.RenderingDefinitions.PointFloat fVec = GetLabelPosition(objTitle, amxcp);
 
 				RectangleRD rectLabel = new RectangleRD(fVec.X - marker.m_label.m_rectTextMeasured.Width / 2
 						, fVec.Y - marker.m_label.m_rectTextMeasured.Height / 2
@@ -772,9 +772,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
+				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates.ToRenderingType(), true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
 			else
-				m_rd.MakeLineDrawData(global::tasjg.amvjg, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, arrStripLineIndices);
+				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates.ToRenderingType(), true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, arrStripLineIndices);
 
 			// crops off the left side of the graph for the stripline
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();

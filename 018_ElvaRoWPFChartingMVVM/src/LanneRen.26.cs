@@ -90,9 +90,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // A bitmap point needs a valid amzdx: it is reloaded through amune when
                         // negative or when amuoj reports it. The result is stored on the style, so
                         // later calls reuse it.
-                        if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (pointLineSeriesBase.m_pointStyle.amzdx < 0 || m_rd.IsTextureDisposed(pointLineSeriesBase.m_pointStyle.amzdx)))
+                        if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && (pointLineSeriesBase.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(pointLineSeriesBase.m_pointStyle.m_iBitmapResourceIndex)))
                         {
-                            pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                            pointLineSeriesBase.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                         }
                         if (pointLineSeriesBase.m_ddLegendIconPoint == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                         {
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             int pointX = iconX;
                             int pointY = iconCenterY;
-                            if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Flag || pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.FlagLightning)
+                            if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Flag || pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.FlagLightning)
                             {
                                 // Flag shapes are shifted by a quarter of the vector (0,
                                 // iconHeight) rotated by the flag angle. SharpDX's RotationZ with
@@ -137,14 +137,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 pointX -= (int)offset.X;
                                 pointY += (int)offset.Y;
                             }
-                            if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && pointLineSeriesBase.m_pointStyle.amzdx < 0)
+                            if (pointLineSeriesBase.m_pointStyle.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && pointLineSeriesBase.m_pointStyle.m_iBitmapResourceIndex < 0)
                             {
-                                pointLineSeriesBase.m_pointStyle.amzdx = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
+                                pointLineSeriesBase.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(pointLineSeriesBase.m_pointStyle.m_renderingBitmap, pointLineSeriesBase.m_pointStyle.m_iBitmapAlphaLevel);
                             }
                             m_rd.MakeShapeListDrawData(ref pointLineSeriesBase.m_ddLegendIconPoint, new ElvaRo.RenderingDefinitions.PointFloat[]
                             {
                                 new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY)
-                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeriesBase.m_pointStyle), true, false, null, PointColoringTarget.Off);
+                            }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointLineSeriesBase.m_pointStyle), true, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
                             // Size and border are put back right after the shape is built, so the
                             // series' own points keep their real size. Only the cached anctc
                             // carries the icon-sized values.
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         float pointSize = (float)iconWidth / 2f;
                         if (highLowSeriesBase.m_bPointsVisibleLow)
                         {
-                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex)))
+                            if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && (highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex)))
                             {
                                 highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                             }
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 int pointX = iconX;
                                 int pointY = iconCenterY;
-                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Flag || highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.FlagLightning)
+                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Flag || highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeriesBase.m_pointStyleLow.m_dAngle);
                                     SharpDX.Vector2 offset = new SharpDX.Vector2(0f, (float)iconHeight);
@@ -598,14 +598,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // rotated offset; high-value flags are not.
                                     pointY += (int)offset.Y - 4;
                                 }
-                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0)
+                                if (highLowSeriesBase.m_pointStyleLow.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex < 0)
                                 {
                                     highLowSeriesBase.m_pointStyleLow.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleLow.m_renderingBitmap, highLowSeriesBase.m_pointStyleLow.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.mtzyr, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY + iconHeight / 2)
-                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleLow), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleLow), true, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleLow.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleLow.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyle.m_dBorderWidth = savedBorderWidth;
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (highLowSeriesBase.m_bPointsVisibleHigh)
                         {
-                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex)))
+                            if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && (highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex)))
                             {
                                 highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.m_renderingBitmap, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                             }
@@ -640,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 int pointX = iconX;
                                 int pointY = iconCenterY;
-                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Flag || highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.FlagLightning)
+                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Flag || highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.FlagLightning)
                                 {
                                     float angle = (float)MathRoutines.DegreesAsRadians(highLowSeriesBase.m_pointStyleHigh.m_dAngle);
                                     SharpDX.Vector2 offset = new SharpDX.Vector2(0f, (float)iconHeight);
@@ -650,14 +650,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     pointX -= (int)offset.X;
                                     pointY += (int)offset.Y;
                                 }
-                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.SeriesXY.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0)
+                                if (highLowSeriesBase.m_pointStyleHigh.m_enumShape == ElvaRo.WPF.ChartingMVVM.Shape.Bitmap && highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex < 0)
                                 {
                                     highLowSeriesBase.m_pointStyleHigh.m_iBitmapResourceIndex = m_rd.CreateTexture(highLowSeriesBase.m_pointStyleHigh.m_renderingBitmap, highLowSeriesBase.m_pointStyleHigh.m_iBitmapAlphaLevel);
                                 }
                                 m_rd.MakeShapeListDrawData(ref highLowSeriesBase.m_ddLegendIconPoint, new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(pointX + iconWidth / 2, pointY - iconHeight / 2)
-                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleHigh), true, false, null, PointColoringTarget.Off);
+                                }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(highLowSeriesBase.m_pointStyleHigh), true, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
                                 highLowSeriesBase.m_pointStyleHigh.m_dWidth = savedWidth;
                                 highLowSeriesBase.m_pointStyleHigh.m_dHeight = savedHeight;
                                 highLowSeriesBase.m_pointStyleHigh.m_dBorderWidth = savedBorderWidth;

@@ -151,13 +151,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labelRect = amxcp(label, font);
 				labelX = (float)x + posX - labelRect.Width / 2f;
 				labelY = ((float)y + (float)origin.Y + (float)labelOffsetY) + scaleHeight + (float)labelGap;
-				labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+				labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
 				if (palette.m_bShowMinValueLegendLabel)
 				{
 					labels.Add(new TextWithDimensions(label, labelRect, false));
 					// The text takes the label's amvlr by ref, so every label added here is paired
 					// with a text appended at the same time.
-					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
+					texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 				}
 			}
 			posX += stepWidth + lineWidth;
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labelRect = amxcp(label, font);
 				labelX = (float)x + posX - labelRect.Width / 2f;
 				labelY = ((float)y + (float)origin.Y + (float)labelOffsetY) + scaleHeight + (float)labelGap;
-				labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+				labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)labelX, (int)labelY);
 				// An inner boundary label is kept only if it overlaps no label placed so far and
 				// the step asks for it.
 				if (i < count - 1 && !AnyLabelIntersects(labels, labelRect))
@@ -203,21 +203,21 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (steps[i - 1].m_bShowLegendLabel)
 					{
 						labels.Add(new TextWithDimensions(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 					}
 				}
 				else if (i == count - 1)
 				{
 					string nextLabel = global::tasrh.amzyy(series, palette, count - 1);
 					RectangleRD nextLabelRect = amxcp(nextLabel, font);
-					nextLabelRect.Location = new PointFloat((int)(labelX + (float)stepWidth + lineWidth), (int)labelY);
+					nextLabelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelX + (float)stepWidth + lineWidth), (int)labelY);
 					if (steps[i - 1].m_bShowLegendLabel && !AnyLabelIntersects(labels, labelRect) && !AnyLabelIntersects(new List<TextWithDimensions>
 					{
 						new TextWithDimensions(label, labelRect, false)
 					}, nextLabelRect))
 					{
 						labels.Add(new TextWithDimensions(label, labelRect, false));
-						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
+						texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 					}
 				}
 				// Separators go between steps only. The closing one after the last step is drawn
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				labels.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
 				int lastLabelX = (int)((float)x + posX - labelRect.Width / 2f);
 				int lastLabelY = (int)(y + origin.Y + labelOffsetY + scaleHeight + labelGap);
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBoxSurfaces, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(lastLabelX, lastLabelY), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[labels.Count - 1].m_rectTextMeasured));
 				RectangleRD lastLabelBounds = labelRect;
 				lastLabelBounds.X += lastLabelX;
 				lastLabelBounds.Y += lastLabelY;
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					amxzr(ref text, font, amxcp, ref textRect, textX);
 				}
-				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].m_rectTextMeasured));
+				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].m_rectTextMeasured));
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured));
+                        texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured));
                         titleHeight += lineHeight;
                         // The text is measured again so the title bounds use the shortened text.
                         measured = amxcp.Invoke(lineText, titleFont);
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X - lineHeight / 2), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
                     RectangleRD lineSize = amxcp.Invoke(lineText, titleFont);
                     titleWidth += (int)lineSize.Height;
                     int lineWidth = (int)lineSize.Width;
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         string unitsLine = unitsLines[line];
                         labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY += unitsLineHeight;
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                     // labels[line] addresses this line's label only while the title labels are the
                     // first entries in the list.
-                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured);
+                    global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lineItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured);
                     lineItem.m_rectFTextMeasured = amxcp.Invoke(lineText, titleFont);
                     texts.Add(lineItem);
                 }
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string lineText = titleLines[line];
                     labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
-                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
+                    texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + (line + firstRow) * lineHeight + titleOffset.X), (float)(y + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Near, 90d, ref labels[line].m_rectTextMeasured));
                 }
             }
             if ((surfaceLegend != null) && surfaceLegend.m_bVisible)
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // offset Y 100 put lines three, two and one at y+100, y+88 and y+76.
                         string unitsLine = unitsLines[unitsLines.Length - line - 1];
                         labels.Add(new TextWithDimensions(unitsLine, RectangleRD.Empty, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, unitsLine, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + unitsX), (float)(y + unitsY)), unitsFont, legendBox.m_colorUnits, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         unitsItem.m_rectFTextMeasured = amxcp.Invoke(unitsLine, unitsFont);
                         texts.Add(unitsItem);
                         unitsY -= unitsLineHeight;
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         oldClip = m_rdGDI.GetClipRect();
                         m_rdGDI.SetClipRect(borderClip);
-                        m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new PointFloat[]{new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
+                        m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new global::ElvaRo.RenderingDefinitions.PointFloat[]{new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Top - borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Right + borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Bottom + borderWidth / 2f), new global::ElvaRo.RenderingDefinitions.PointFloat(gradientRect.Left - borderWidth / 2f, gradientRect.Top - borderWidth / 2f)}, true, borderLine, false), true);
                         m_rdGDI.SetClipRect(oldClip);
                     }
                     borderLine.Dispose();
@@ -395,11 +395,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             labelRect = amxcp.Invoke(labelText, valueFont);
             float labelTop = (float)(top + gap + scaleThickness + labelGap);
             float labelLeft = (float)(left - labelRect.Width / 2f);
-            labelRect.Location = new PointFloat((int)(labelLeft), (int)(labelTop));
+            labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelLeft), (int)(labelTop));
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem minText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new global::ElvaRo.RenderingDefinitions.PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                 minText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(minText);
             }
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelText = tasrh.amzyy(series, palette, step - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labelLeft = (float)(stepLeft - labelRect.Width / 2f);
-                labelRect.Location = new PointFloat((int)(labelLeft), (int)(labelTop));
+                labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelLeft), (int)(labelTop));
                 // The label at a step's left edge shows the previous step's maximum, centred on
                 // that edge. It is left out when amvlm reports it against the labels already
                 // placed.
@@ -470,7 +470,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (steps[step - 1].m_bShowLegendLabel)
                     {
                         labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                        global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new global::ElvaRo.RenderingDefinitions.PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                         stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                         texts.Add(stepText);
                     }
@@ -483,13 +483,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // width further right.
                         string lastText = tasrh.amzyy(series, palette, stepCount - 1);
                         RectangleRD lastRect = amxcp.Invoke(lastText, valueFont);
-                        lastRect.Location = new PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
+                        lastRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
                         if (steps[stepCount - 1].m_bShowLegendLabel && (!AnyLabelIntersects(labels, labelRect)))
                         {
                             if (!AnyLabelIntersects(new List<TextWithDimensions>() { new TextWithDimensions(labelText, labelRect, false) }, lastRect))
                             {
                                 labels.Add(new TextWithDimensions(labelText, labelRect, false));
-                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem stepText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new global::ElvaRo.RenderingDefinitions.PointFloat(labelLeft, labelTop), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                                 stepText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                                 texts.Add(stepText);
                             }
@@ -505,7 +505,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelText = tasrh.amzyy(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
-                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);
                 maxText.m_rectFTextMeasured = amxcp.Invoke(labelText, valueFont);
                 texts.Add(maxText);
             }
@@ -541,7 +541,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 borderLine.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                 RectangleRD oldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
-                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new PointFloat[]{new PointFloat(borderLeft - borderWidth / 2f, borderTop), new PointFloat(borderRight + borderWidth / 2f, borderTop), new PointFloat(borderRight, borderTop), new PointFloat(borderRight, borderBottom), new PointFloat(borderLeft - borderWidth / 2f, borderBottom), new PointFloat(borderRight + borderWidth / 2f, borderBottom), new PointFloat(borderLeft, borderBottom), new PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
+                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(new global::ElvaRo.RenderingDefinitions.PointFloat[]{new global::ElvaRo.RenderingDefinitions.PointFloat(borderLeft - borderWidth / 2f, borderTop), new global::ElvaRo.RenderingDefinitions.PointFloat(borderRight + borderWidth / 2f, borderTop), new global::ElvaRo.RenderingDefinitions.PointFloat(borderRight, borderTop), new global::ElvaRo.RenderingDefinitions.PointFloat(borderRight, borderBottom), new global::ElvaRo.RenderingDefinitions.PointFloat(borderLeft - borderWidth / 2f, borderBottom), new global::ElvaRo.RenderingDefinitions.PointFloat(borderRight + borderWidth / 2f, borderBottom), new global::ElvaRo.RenderingDefinitions.PointFloat(borderLeft, borderBottom), new global::ElvaRo.RenderingDefinitions.PointFloat(borderLeft, borderTop)}, true, borderLine, false), true);
                 m_rdGDI.SetClipRect(oldClip);
             }
             if (stepFill != null)

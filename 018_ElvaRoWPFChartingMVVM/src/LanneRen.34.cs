@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_renderingState = LightningChart.RenderingState.DrawingDisabledByResize;
                     }
                 }
-                this.amxan = new RectangleRD(new PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
+                this.amxan = new RectangleRD(new global::ElvaRo.RenderingDefinitions.PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
                 if (this.m_timerResizeUpdate == null)
                 {
                     this.m_timerResizeUpdate = new DispatcherTimer();

@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_renderOptions == null) return;
 
             if (m_timerRenderDeviceRecreater != null)
-                amwzy.Stop();
+                m_timerRenderDeviceRecreater.Stop();
             amxdn = 0;
 
             try
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         m_deviceTypeCurrent = device.GetRendererDeviceType();
                         m_iRenderEngine = device.multiSampling;
-                        m_deviceState = EngineState.CpuGpu;
+                        m_deviceState = DeviceState.DeviceAvailable;
                         m_maxAntiAliasLevel = renderer.GetSupportedSamplingLevels();
 
                         m_rd = renderer;
@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.RenderDeviceNotification += new ElvaRo.RenderingEngine.RenderingEngineBase.NotificationHandler(rendererDeviceLost);
 
                     m_rd.RenderDeviceInit();
-                    m_deviceState = EngineState.CpuGpu;
+                    m_deviceState = DeviceState.DeviceAvailable;
                 }
                 else
                 {
@@ -480,8 +480,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Full device details are read only in the CpuGpu or Gpu state. Otherwise only the
             // fields set below are filled in.
-            if (m_rd != null  && (m_deviceState == EngineState.CpuGpu
-                || m_deviceState == EngineState.Gpu))
+            if (m_rd != null  && (m_deviceState == DeviceState.DeviceAvailable
+                || m_deviceState == DeviceState.DeviceAvailableOccluded))
             {
                 info = GetCompleteRenderDeviceInfo();
             }
@@ -583,10 +583,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Acts only before initialization or after a failed creation. A zero-size control
                 // returns with the timer still running, so the next tick tries again.
-                if (this.m_deviceState == EngineState.ReadyToInit || this.m_deviceState == EngineState.CreationFailed)
+                if (this.m_deviceState == DeviceState.DeviceNotAvailableWaitingCreationOnTimer || this.m_deviceState == DeviceState.DeviceNotAvailableSessionValid)
                 {
                     if (this.ActualWidth <= 0 || this.ActualHeight <= 0) return;
-                    amwzy.Stop();
+                    m_timerRenderDeviceRecreater.Stop();
                     m_bDeviceCreatePending = true;
                     FullRepaint();
                 }
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // After a failure the state becomes ResizeFailed, which this handler no longer
                 // acts on.
                 hostElementSetNull(true);
-                m_deviceState = EngineState.ResizeFailed;
+                m_deviceState = DeviceState.DeviceNotAvailableSessionInvalid;
             }
 
         }

@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (series.m_mouseHighlight == Highlight.Blink)
 						{
-							series.m_bIsDrawnHighlighted = true;
+							series.m_bLastTranslation = true;
 
 							// Each blinking item raises the active effect count, which keeps
 							// further frames coming while a blink is on screen. The count is
@@ -89,11 +89,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else if (series.m_mouseHighlight == Highlight.Simple)
 						{
-							series.m_bIsDrawnHighlighted = true;
+							series.m_bLastTranslation = true;
 							cPointHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
 						}
 						else{
-							series.m_bIsDrawnHighlighted = false;
+							series.m_bLastTranslation = false;
 							cPointHighlight = materialLocal.m_emissiveColor;
 						}
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						series.m_bIsDrawnHighlighted = false;
+						series.m_bLastTranslation = false;
 						// A series that is not highlighted has its stored emissive color cleared
 						// to transparent black.
 						materialLocal.m_emissiveColor = ColorRD.FromArgb(0, 0, 0, 0);
@@ -522,13 +522,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						if (item.Series.m_mouseHighlight == Highlight.Blink)
 						{
-							bs.m_bIsDrawnHighlighted = true;
+							bs.m_bLastTranslation = true;
 							++m_iActiveEffectCount;
 							cSeriesHighLight = this.m_colorBlinkGradient;
 						}
 						else
 						{
-							bs.m_bIsDrawnHighlighted = true;
+							bs.m_bLastTranslation = true;
 							cSeriesHighLight = DefaultColors.SimpleHighlightGradient.ToColorRD();
 						}
 						// The emissive color of the series material is changed here and never
@@ -538,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						bs.m_bIsDrawnHighlighted = false;
+						bs.m_bLastTranslation = false;
 					}
 
 					m_rd.SetMaterial(currentMaterial);

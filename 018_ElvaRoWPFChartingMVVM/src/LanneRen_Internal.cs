@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
 
             System.Drawing.Drawing2D.Matrix matrix;
-            if (m_dcGDI.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.Item == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -192,9 +192,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Outside paint-window state the current transform is set aside before tiles draw: it
             // is saved in buffer mode and reset otherwise. In paint-window state it is kept.
-            if (m_dcGDI.m_renderState != Destination.Print)
+            if (m_dcGDI.Item != Destination.Print)
             {
-                if (m_dcGDI.m_renderState == Destination.FileSVG)
+                if (m_dcGDI.Item == Destination.FileSVG)
                 {
                     m_rdGDI.m_bufferRenderingMode.SaveTransform();
                 }
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            if (m_dcGDI.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.Item == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
 
             System.Drawing.Drawing2D.Matrix matrix = null;
-            if (m_dcGDI.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.Item == Destination.FileSVG)
             {
                 matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
             }
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // The transform read at the start is put back after the attribution is drawn.
-            if (m_dcGDI.m_renderState == Destination.FileSVG)
+            if (m_dcGDI.Item == Destination.FileSVG)
             {
                 m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
             }

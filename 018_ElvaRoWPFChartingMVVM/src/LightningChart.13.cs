@@ -356,8 +356,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             float viewY = cityPointVec[i].Y;
 
                             // Cities whose screen point lies outside the graphs area get no title.
-                            if (viewX < m_viewXY.m_rectGraphsArea.Left || m_viewXY.m_rectGraphsArea.Right < viewX ||
-                                viewY < m_viewXY.m_rectGraphsArea.Top || m_viewXY.m_rectGraphsArea.Bottom < viewY)
+                            if (viewX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < viewX ||
+                                viewY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < viewY)
                                 continue;
 
                             TextFormatting textFormatting = divStyle.m_tf;
@@ -391,11 +391,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                 mapItemTitle.m_sizeSrcRect = city.m_rectSize;
                             }
 
-                            city.m_rectSize.Location = new PointFloat(0, 0);
+                            city.m_rectSize.Location = new RenderingDefinitions.PointFloat(0, 0);
 
                             // The label is centred horizontally and sits above the point. A point
                             // at (100,50) with a 40×12 box gives left 80 and top 38.
-                            city.m_rectSize.SetLeftTop(viewX - city.m_rectSize.Width / 2,
+                            city.m_rectSize.Translate(viewX - city.m_rectSize.Width / 2,
                                                        viewY - city.m_rectSize.Height);
 
                             // Moving the anchor up by half the height puts it at the box's
@@ -485,7 +485,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 map.m_bForceRecreate;
 
             // Aspect ratio of the entire map, in the map's local min-max format.
-            double aspectRatioY = (double) m_viewXY.m_rectGraphsArea.Width / (double)m_viewXY.m_rectGraphsArea.Height;
+            double aspectRatioY = (double) m_viewXY.m_drawRoundGraphRectInside.Width / (double)m_viewXY.m_drawRoundGraphRectInside.Height;
             // ratio compares the axis range aspect with the graph area aspect. X range 360 over Y
             // range 180 gives 2; an 800×400 area also gives 2, so ratio is 1 and name angles stay
             // as stored.
@@ -512,7 +512,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
 
                 bool bDontDrawLine;
-                int nLen = line.m_arrayCoords.Length;
+                int nLen = line.m_polylines.Length;
 
                 List<PointFloat[]> screenCoordVec = new List<PointFloat[]>(nLen);
                 bDontDrawLine = false;
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     PointFloat[] pointFloatVec;
                     if (bRecreateLine)
                     {
-                        pointFloatVec = line.m_arrayCoords[j];
+                        pointFloatVec = line.m_polylines[j];
                         if (pointFloatVec == null || pointFloatVec.Length < 1)
                             continue;
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             fBottom <= screenPixelLocation.Y && screenPixelLocation.Y <= fTop ||
                             this.ShouldCrop(pointFloatVec, screenPixelLocation, fLeft, fTop, fRight, fBottom))
                         {
-                            PointFloat[] screenPixelLocations = m_viewXY.ChartPointToScreen(line.m_arrayCoords[j],
+                            PointFloat[] screenPixelLocations = m_viewXY.ChartPointToScreen(line.m_polylines[j],
                                                                            top, height, dMinimum, dMaximum,
                                                                            axisX, axisYS);
                             screenCoordVec.Add(screenPixelLocations);
@@ -571,11 +571,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                     if (bNameVisible && line.Name != null && 0 < line.Name.Length)
                     {
-                        PointFloat[] namePoints = new PointFloat[] { line.m_arrayNamePositions[j] };
+                        PointFloat[] namePoints = new PointFloat[] { line.m_polylineLabelPoints[j] };
                         PointFloat namePoint = m_viewXY.ChartPointToScreen(namePoints, top, height, dMinimum, dMaximum, axisX, axisYS)[0];
                         namePoint.X = (int)namePoint.X;
                         namePoint.Y = (int)namePoint.Y;
-                        double dAngle = line.m_arrayNameAngles[j];
+                        double dAngle = line.m_polylineLengths[j];
                         // Angles of 0 and odd multiples of ±90 are left unchanged, so Math.Tan is
                         // never called at a vertical angle. Other angles are skewed by the
                         // data-to-screen ratio: 45° with ratio 2 becomes atan(2) ≈ 63.4°.
@@ -596,25 +596,25 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                     textFormatting, textColor,
                                     AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
                                     dAngle,
-                                    ref line.m_rectText);
+                                    ref line.m_boundingRect);
                         // Once the flag is true it stays true for the rest of the layer, so every
                         // later name there is measured again.
-                        bDontDrawDueToOutsideVisibleMap = bDontDrawDueToOutsideVisibleMap | line.m_bMeasureTextBounds;
+                        bDontDrawDueToOutsideVisibleMap = bDontDrawDueToOutsideVisibleMap | line.m_dataChanged;
                         if (bDontDrawDueToOutsideVisibleMap)
                         {
-                            line.m_bMeasureTextBounds = false;
-                            line.m_rectText = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
-                            mapItemTitle.m_sizeSrcRect = line.m_rectText;
+                            line.m_dataChanged = false;
+                            line.m_boundingRect = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
+                            mapItemTitle.m_sizeSrcRect = line.m_boundingRect;
                         }
 
-                        line.m_rectText.Location = new PointFloat(0, 0);
+                        line.m_boundingRect.Location = new RenderingDefinitions.PointFloat(0, 0);
                         // The name box is centred on the whole-pixel name point. A point at
                         // (200,100) with a 50×10 box gives (175,95).
-                        line.m_rectText.SetLeftTop((int)(namePoint.X - line.m_rectText.Width / 2),
-                                                   (int)(namePoint.Y - line.m_rectText.Height / 2));
+                        line.m_boundingRect.Translate((int)(namePoint.X - line.m_boundingRect.Width / 2),
+                                                   (int)(namePoint.Y - line.m_boundingRect.Height / 2));
 
                         m_listMapItemNames.Add(mapItemTitle);
-                        m_listMapItemNameRectangles.Add(line.m_rectText);
+                        m_listMapItemNameRectangles.Add(line.m_boundingRect);
                         m_listMapItemNameRectangleAngles.Add(dAngle);
                         m_listMapItemNameShadows.Add(nameStyle.m_shadow);
                         m_listMapItemNameRectangleLayers.Add(iMapIndex);

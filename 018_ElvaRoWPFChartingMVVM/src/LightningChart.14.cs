@@ -795,11 +795,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // A rebuild is also forced when there is no cached surface at all, or when the
                 // first cached entry is null.
                 if (
-                    (series.ancyj[arIndex].amzoq.Count + series.ancyi[arIndex].amzoq.Count < 1) || (
-                    ((0 < series.ancyj[arIndex].amzoq.Count) && (series.ancyj[arIndex].amzoq[0] == null))
-                    || ((0 < series.ancyi[arIndex].amzoq.Count) && (series.ancyi[arIndex].amzoq[0] == null))
-                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.ancyk[arIndex].amzoq.Count < 1) || (series.ancyk[arIndex].amzoq[0] == null)))
-                    || ((series.ancyy) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.ancyk[arIndex].amzoq.Count < 1) || (series.ancyk[arIndex].amzoq[0] == null)))
+                    (series.m_ddLineDown0[arIndex].amzoq.Count + series.m_ddLineUp0[arIndex].amzoq.Count < 1) || (
+                    ((0 < series.m_ddLineDown0[arIndex].amzoq.Count) && (series.m_ddLineDown0[arIndex].amzoq[0] == null))
+                    || ((0 < series.m_ddLineUp0[arIndex].amzoq.Count) && (series.m_ddLineUp0[arIndex].amzoq[0] == null))
+                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].amzoq.Count < 1) || (series.m_ddOptimizedFill0[arIndex].amzoq[0] == null)))
+                    || ((series.ancyy) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].amzoq.Count < 1) || (series.m_ddOptimizedFill0[arIndex].amzoq[0] == null)))
                     ))
                 {
                     shouldUpdate = true;
@@ -910,9 +910,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (zeroMove)
                     {
-                        toSend = m_rd.ShiftDataX(series.ancyi[arIndex].amzoq, fMove);
-                        toSend2 = m_rd.ShiftDataX(series.ancyj[arIndex].amzoq, fMove);
-                        toSend3 = m_rd.ShiftDataX(series.ancyk[arIndex].amzoq, fMove);
+                        toSend = m_rd.ShiftDataX(series.m_ddLineUp0[arIndex].amzoq, fMove);
+                        toSend2 = m_rd.ShiftDataX(series.m_ddLineDown0[arIndex].amzoq, fMove);
+                        toSend3 = m_rd.ShiftDataX(series.m_ddOptimizedFill0[arIndex].amzoq, fMove);
                         positions = series.m_aCandleStickCoords0[arIndex][0];
                         series.m_aCandleStickCoords0.Clear();
                         series.anczu(ref positions, fMove);
@@ -926,9 +926,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             fMove = 0;
                         }
 
-                        toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, fMove, true);
-                        toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, fMove, true);
-                        toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, fMove, true);
+                        toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].amzoq, fMove, true);
+                        toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].amzoq, fMove, true);
+                        toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].amzoq, fMove, true);
                         positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                     }
 
@@ -938,23 +938,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    toSend = m_rd.CombineDrawData(series.ancyi[arIndex].amzoq, false, true);
-                    toSend2 = m_rd.CombineDrawData(series.ancyj[arIndex].amzoq, false, true);
-                    toSend3 = m_rd.CombineDrawData(series.ancyk[arIndex].amzoq, false, true);
+                    toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].amzoq, false, true);
+                    toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].amzoq, false, true);
+                    toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].amzoq, false, true);
                     positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                 }
 
                 if (toSend != null)
                 {
-                    series.ancyi[arIndex].amzoo(toSend);
+                    series.m_ddLineUp0[arIndex].amzoo(toSend);
                 }
                 if (toSend2 != null)
                 {
-                    series.ancyj[arIndex].amzoo(toSend2);
+                    series.m_ddLineDown0[arIndex].amzoo(toSend2);
                 }
                 if (toSend3 != null)
                 {
-                    series.ancyk[arIndex].amzoo(toSend3);
+                    series.m_ddOptimizedFill0[arIndex].amzoo(toSend3);
                 }
                 if (positions != null)
                 {

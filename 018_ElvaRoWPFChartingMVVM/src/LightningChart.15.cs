@@ -51,11 +51,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].ListDrawData.Count)
 				{
-					m_rd.DrawWithDrawData(series.ancyi[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineUp0[dataIndex].amzoq[0]);
 				}
 				if (0 < series.m_ddLineDown0.Count && 0 < series.m_ddLineDown0[dataIndex].ListDrawData.Count)
 				{
-					m_rd.DrawWithDrawData(series.ancyj[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineDown0[dataIndex].amzoq[0]);
 				}
 			}
 			else
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (0 < series.m_ddOptimizedFill0.Count && 0 < series.m_ddOptimizedFill0[dataIndex].ListDrawData.Count)
 						{
-							m_rd.DrawWithDrawData(series.ancyk[dataIndex].amzoq[0]);
+							m_rd.DrawWithDrawData(series.m_ddOptimizedFill0[dataIndex].amzoq[0]);
 						}
 					}
 					else if (0 < series.m_ddOptimizedFill1.Count)

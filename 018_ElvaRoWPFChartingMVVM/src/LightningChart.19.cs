@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // iteration.
                     RectangleRD rectClippingOfSeries = this.m_rd.GetClipRect();
                     bool bIsHighlightedBarSeries = xyBar.IsHighlighted();
-                    ColorRD colorBorder = xyBar.m_colorBorder;
+                    ColorRD colorBorder = xyBar.mtwny;
                     if(bIsHighlightedBarSeries)
                     {
                         // A highlighted series gets its border blended 50 percent toward black.

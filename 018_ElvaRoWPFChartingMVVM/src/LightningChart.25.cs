@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     RectangleRD savedClip = m_rdGDI.GetClipRect();
                     bool highlighted = series.IsHighlighted();
-                    _ = series.m_colorBorder;
+                    _ = series.mtwny;
                     if (highlighted)
                     {
-                        series.m_colorBorder.CalculateGradient(ColorRD.Black, 50.0);
+                        series.mtwny.CalculateGradient(ColorRD.Black, 50.0);
                     }
 
                     // Stores the highlight state that was used for this draw.
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(barClip);
                         }
 
-                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.m_colorBorder, false);
+                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.mtwny, false);
                         // Writes the saved colours back to both m_fill and every per-bar fill. The
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         bool highlighted = barSeries.IsHighlighted();
                         if (highlighted)
-                            barSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
+                            barSeries.mtwny.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50.0);
                         barSeries.m_bLastTranslation = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!clipFirst)
                                 m_rdGDI.SetClipRect(graphRect);
                         }
-                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.m_colorBorder, false);
+                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.mtwny, false);
                         if (hasClip)
                             m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)

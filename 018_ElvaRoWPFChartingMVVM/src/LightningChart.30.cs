@@ -370,10 +370,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						barHeight -= lineWidth;
 					}
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX, scaleY + lineWidth, axisY.m_miniScale.m_iThickness, barHeight), axisY.m_miniScale.m_rdColor);
 					// The tick is centred on the bar. With thickness 3 and tickSize 7, integer
 					// division puts it at scaleX - 2.
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY, tickSize, lineWidth), axisY.m_miniScale.m_rdColor);
 					int endTickWidth = tickLength;
 					// The end tick spans the full tickSize when no X bar joins it or in Center
 					// direction. Otherwise it spans only tickLength and meets the X bar.
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						endTickWidth = tickSize;
 					}
-					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.m_color);
+					m_rdGDI.FillRectangle(new RectangleRD(scaleX - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth, endTickWidth, lineWidth), axisY.m_miniScale.m_rdColor);
 					
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
@@ -458,12 +458,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            startTickY = barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2;
 			            startTickHeight = tickSize;
 			        }
-			        m_rdGDI.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_color);
+			        m_rdGDI.FillRectangle(new RectangleRD(barX, barY, barWidth, axisY.m_miniScale.m_iThickness), axisY.m_miniScale.m_rdColor);
 			        if (drawStartTick)
 			        {
-			            m_rdGDI.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_color);
+			            m_rdGDI.FillRectangle(new RectangleRD(scaleX, startTickY, lineWidth, startTickHeight), axisY.m_miniScale.m_rdColor);
 			        }
-			        m_rdGDI.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.m_color);
+			        m_rdGDI.FillRectangle(new RectangleRD(scaleX + scaleWidth - lineWidth, barY - tickSize / 2 + axisY.m_miniScale.m_iThickness / 2, lineWidth, tickSize), axisY.m_miniScale.m_rdColor);
 			        
 			        if (axisY.m_miniScale.m_labelX.m_bVisible)
 			        {

@@ -1066,15 +1066,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         foreach (AxisY axisY in m_viewXY.m_listYAxes ?? global::tasph<AxisY>.amsyy)
                         {
-                            // Each axis title's distance is restored from the value held in anbyd.
-                            axisY.m_title.m_iDistanceFromAxis = axisY.m_title.anbyd;
+                            // Each axis title's distance is restored from the value held in runtimeDistanceFromAxis.
+                            axisY.m_title.m_iDistanceFromAxis = axisY.m_title.runtimeDistanceFromAxis;
                         }
                     }
                     if (m_viewXY.m_listXAxes != null)
                     {
                         foreach (AxisX axisX in m_viewXY.m_listXAxes ?? global::tasph<AxisX>.amsyy)
                         {
-                            axisX.m_title.m_iDistanceFromAxis = axisX.m_title.anbyd;
+                            axisX.m_title.m_iDistanceFromAxis = axisX.m_title.runtimeDistanceFromAxis;
                         }
                     }
                     break;

@@ -309,9 +309,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (0 < barsInSeriesCount)
                     {
                         bool highlightChanged = currentBarSeries.IsHighlighted();
-                        _ = currentBarSeries.m_colorBorder;
+                        _ = currentBarSeries.mtwny;
                         if (highlightChanged)
-                            currentBarSeries.m_colorBorder.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
+                            currentBarSeries.mtwny.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 
 
                         currentBarSeries.m_bLastTranslation = highlightChanged;
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // Plot bar borders
-                        DrawRectangleFills(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.m_colorBorder, usingOnDeviceRenderingPlatform);
+                        DrawRectangleFills(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.mtwny, usingOnDeviceRenderingPlatform);
 
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)

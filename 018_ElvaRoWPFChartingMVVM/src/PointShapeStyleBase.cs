@@ -391,11 +391,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void UpdateUIColors()
         {
-            m_color1UI         = m_color1RD.ToPlatColor();
-            m_color2UI         = m_color2RD.ToPlatColor();
-            m_color3UI         = m_color3RD.ToPlatColor();
-            m_colorBitmapImageTintUI = m_colorBitmapImageTintRD.ToPlatColor();
-            m_colorBorderUI    = m_colorBorderRD.ToPlatColor();
+            m_color1UI         = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color1RD);
+            m_color2UI         = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color2RD);
+            m_color3UI         = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color3RD);
+            m_colorBitmapImageTintUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBitmapImageTintRD);
+            m_colorBorderUI    = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorBorderRD);
         }
 
         internal void UpdateRenderingColors()

@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
             // The angle goes into the field directly and is followed by a single
             // NotifyValueChanged, so one change notification is sent for both values.
-            m_locationAxisValues.m_dAngle = dAngle;
+            m_locationAxisValues.m_dY = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
             m_locationAxisValues.updatePropertyValues();
         }
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
                 m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnMouseDownCoord.Y)), iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_locationAxisValues.m_dY = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.updatePropertyValues();
             }
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
                 m_axisPolar.CoordToValue(m_iMouseMoveOffsetFromDownX + (int)offset.X, m_iMouseMoveOffsetFromDownY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
-                m_locationAxisValues.m_dAngle = dAngle;
+                m_locationAxisValues.m_dY = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.updatePropertyValues();
             }
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // Subtracting the grab offset keeps the target under the same point of the
                     // grip instead of jumping to the cursor.
                     m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
-                    m_pnTargetAxisValues.m_dAngle = dAngle;
+                    m_pnTargetAxisValues.m_dY = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
                     m_pnTargetAxisValues.updatePropertyValues();
                 }
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 TargetChangedByUserPolarEventArgs args = new TargetChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_pnTargetAxisValues.m_dAngle;
+                args.Angle = m_pnTargetAxisValues.m_dY;
                 // Handlers may set CancelRendering, and the value is copied back through the ref
                 // parameter to the caller.
                 args.CancelRendering = cancelRendering;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 LocationAxisValuesChangedByUserPolarEventArgs args = new LocationAxisValuesChangedByUserPolarEventArgs();
                 args.Annotation = this;
-                args.Angle = m_locationAxisValues.m_dAngle;
+                args.Angle = m_locationAxisValues.m_dY;
                 args.CancelRendering = cancelRendering;
                 args.Radius = m_locationAxisValues.Amplitude;
                 LocationAxisValuesChangedByUser(this, args);

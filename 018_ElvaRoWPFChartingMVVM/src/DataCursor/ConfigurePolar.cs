@@ -103,12 +103,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private void SetDependencyPropertyDefaultValues()
         {
-            SetCurrentValue(AmplitudeLabelBackgroundProperty, m_AmplitudeLabelBackground.ToPlatColor());          
-            SetCurrentValue(AngleLabelBackgroundProperty, m_AngleLabelBackground.ToPlatColor());          
-            SetCurrentValue(AmplitudeLabelForegroundProperty, m_AmplitudeLabelForeground.ToPlatColor());          
-            SetCurrentValue(AngleLabelForegroundProperty, m_AngleLabelForeground.ToPlatColor());          
-            SetCurrentValue(AmplitudeBorderColorProperty, m_AmplitudeBorderColor.ToPlatColor());          
-            SetCurrentValue(AngleBorderColorProperty, m_AngleBorderColor.ToPlatColor());
+            SetCurrentValue(AmplitudeLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeLabelBackground));          
+            SetCurrentValue(AngleLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleLabelBackground));          
+            SetCurrentValue(AmplitudeLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeLabelForeground));          
+            SetCurrentValue(AngleLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleLabelForeground));          
+            SetCurrentValue(AmplitudeBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AmplitudeBorderColor));          
+            SetCurrentValue(AngleBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_AngleBorderColor));
 
             //Style
             SetCurrentValue(AmplitudeLineStyleProperty, m_AmplitudeLineStyle);          

@@ -248,6 +248,17 @@ namespace ElvaRo.Common.InternalExtensions
             return ToRD(pf);
         }
 
+        // RDConv pair for the chart's PointDouble2D joined from 016 Extensions/InternalExtensions.cs:257-266 (MathRoutines' RD wrappers call it).
+        static internal ElvaRo.RenderingDefinitions.PointDouble2D RDConv(this ElvaRo.WPF.ChartingMVVM.PointDouble2D p)
+        {
+            return new ElvaRo.RenderingDefinitions.PointDouble2D(p.X, p.Y);
+        }
+
+        static internal ElvaRo.WPF.ChartingMVVM.PointDouble2D RDConv(this ElvaRo.RenderingDefinitions.PointDouble2D p)
+        {
+            return new ElvaRo.WPF.ChartingMVVM.PointDouble2D(p.X, p.Y);
+        }
+
         static internal RDPoint[] RDConv(this PointFloat[] pf)
         {
             var Dest = new RDPoint[pf.Length];
@@ -1003,8 +1014,8 @@ namespace ElvaRo.Common.InternalExtensions
             // ID is non-negative.
             if (pss.m_bUseImageSize && 0 <= res.textureID)
             {
-                res.width = pss.m_iBitmapImageWidth;
-                res.height = pss.m_iBitmapImageHeight;
+                res.width = pss.m_iBitmapWidth;
+                res.height = pss.m_iBitmapHeight;
             }
 
             return res;
@@ -1210,8 +1221,8 @@ namespace ElvaRo.Common.InternalExtensions
             msd.m_dBorderWidth = pss.m_dBorderWidth;
             msd.m_dHeight = pss.m_dHeight;
             msd.m_dWidth = pss.m_dWidth;
-            msd.m_iBitmapImageWidth = pss.m_iBitmapImageWidth;
-            msd.m_iBitmapImageHeight = pss.m_iBitmapImageHeight;            
+            msd.m_iBitmapImageWidth = pss.m_iBitmapWidth;
+            msd.m_iBitmapImageHeight = pss.m_iBitmapHeight;            
         }
         #endregion
 
@@ -1434,86 +1445,6 @@ namespace ElvaRo.Common.InternalExtensions
                 return new CoordXY(source.X, source.Y);
         }        
 
-        static internal UserInteractiveDeviceEventArgs ToUserDeviceEventArgs(this MouseEventArgs source, 
-            IInputElement relative, UserInteractiveDeviceEventType eventType)
-        {
-            ButtonState state = new ButtonState();
-            state.State = UserInteractiveDeviceButtonState.Pressed;
-
-            // For press-like and move events the mask lists every button currently down. For
-            // ButtonUp it lists every button currently up, not only the one that changed. Event
-            // types not listed keep the Pressed state with no buttons.
-            switch (eventType)
-            {
-                case UserInteractiveDeviceEventType.Moved:
-                case UserInteractiveDeviceEventType.ButtonClicked:
-                case UserInteractiveDeviceEventType.ButtonDoubleClicked:
-                case UserInteractiveDeviceEventType.WheelScrolled:
-                case UserInteractiveDeviceEventType.ButtonDown:
-                    state.State = UserInteractiveDeviceButtonState.Pressed;
-
-                    if (source.LeftButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Primary;
-
-                    if (source.RightButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Secondary;
-
-                    if (source.MiddleButton == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Tertiary;
-
-                    if (source.XButton1 == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Other1;
-
-                    if (source.XButton2 == MouseButtonState.Pressed)
-                        state.Button |= UserInteractiveDeviceButton.Other2;
-                    break;
-
-                case UserInteractiveDeviceEventType.ButtonUp:
-                    state.State = UserInteractiveDeviceButtonState.Released;
-
-                    if (source.LeftButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Primary;
-
-                    if (source.RightButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Secondary;
-
-                    if (source.MiddleButton == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Tertiary;
-
-                    if (source.XButton1 == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Other1;
-
-                    if (source.XButton2 == MouseButtonState.Released)
-                        state.Button |= UserInteractiveDeviceButton.Other2;
-                    break;
-            }
-
-            // Only wheel events carry a delta, and every other mouse event reports 0.
-            double delta = source is MouseWheelEventArgs ? 
-                (source as MouseWheelEventArgs).Delta : 0.0;
-
-            // The position is converted from WPF device-independent units to pixels, relative to
-            // the given element.
-            CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
-            var res = new UserInteractiveDeviceEventArgs(state, cxy, delta, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
-            return res;
-        }
-
-        static internal UserInteractiveDeviceEventArgs ToUserDeviceEventArgs(this MouseButtonEventArgs source,
-            IInputElement relative, UserInteractiveDeviceEventType eventType)
-        {
-            // Button events report only the button that changed, and that button counts as
-            // released only for ButtonUp.
-            ButtonState state = new ButtonState(source.ChangedButton.ToUserDeviceButton(),
-                 eventType == UserInteractiveDeviceEventType.ButtonUp ?
-                UserInteractiveDeviceButtonState.Released : UserInteractiveDeviceButtonState.Pressed);
-
-            CoordXY cxy = source.GetPosition(relative).ToCoordXY(true);
-            var res = new UserInteractiveDeviceEventArgs(state, cxy, 0, eventType, 0, source.Handled);
-            res.OriginalMouseEventArgs = source;
-            return res;
-        }
         #endregion
 
         #region api conversion ext methods

@@ -1985,16 +1985,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					region.m_fillArea = null;
 				}
 				// Region buffers are released and then nulled, so a second call finds null.
-				region.rjvdt.rjnck(); region.rjvdv.rjnck(); region.rjvds.rjnck();
-				region.rjvdt = null; region.m_ddDrawDataArea = null; region.rjvds = null;
-				region.rjvdq = null; region.rjvdr = null; region.rjvdw.Clear();
+				region.m_ddDrawDataBorders.DisposeAll(); region.m_ddDrawDataArea.DisposeAll(); global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref region.m_ddDrawDataAreaCombined);
+				region.m_ddDrawDataBorders = null; region.m_ddDrawDataArea = null; region.m_ddDrawDataAreaCombined = null;
+				region.m_aTrianglePoints = null; region.m_borderPoints = null; region.m_listADrawBorderCoords.Clear();
 				region.m_dictValues.Clear();
 			}
 			else if(mapItem is Line)
 			{
-				((Line)mapItem).rjuxu = null; ((Line)mapItem).rjuxv = null; ((Line)mapItem).rjuxw = null;
+				((Line)mapItem).m_polylines = null; ((Line)mapItem).m_polylineLabelPoints = null; ((Line)mapItem).m_polylineLengths = null;
 				Line line = mapItem as Line;
-				line.rjsqz.rjnck();
+				line.m_ddDrawData.DisposeAll();
 				line.m_ddDrawData = null;
 			}
 			else if(mapItem is City) 

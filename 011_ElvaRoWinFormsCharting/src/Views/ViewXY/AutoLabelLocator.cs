@@ -1659,14 +1659,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				List<int[]> indices = null;
 				List<int[]> indicesLength = null;
-				List<PointFloat[]> lines = seriesBase.uqrxm(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
+				List<ElvaRo.RenderingDefinitions.PointFloat[]> lines = seriesBase.uqrxm(seriesBase.m_xAxis.m_dMinimum, seriesBase.m_xAxis.m_dMaximum, m_Chart.lmtct,
 					m_Chart.m_viewXY.m_iMarginLeft, m_Chart.m_viewXY.m_iMarginRight, 0, seriesBase.m_xAxis.m_dMinimum, 1,
 					(double)seriesBase.nauja, false, out indices, out indicesLength, false);
 
-				List<PointFloat> allPoints = new List<PointFloat>();
+				List<ElvaRo.RenderingDefinitions.PointFloat> allPoints = new List<ElvaRo.RenderingDefinitions.PointFloat>();
 				if (lines != null)
 				{
-					foreach (PointFloat[] line in lines)
+					foreach (ElvaRo.RenderingDefinitions.PointFloat[] line in lines)
 					{
 						allPoints.AddRange(line);
 					}

@@ -707,6 +707,14 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
+        /// Checks whether the given WinForms timer (the chart's own timers) is running.
+        /// </summary>
+        internal static bool IsTimerEnabled(System.Windows.Forms.Timer timer)
+        {
+            return timer != null && timer.Enabled;
+        }
+
+        /// <summary>
         /// Converts color text (e.g. "#FF00FF00" or a color name) to color.
         /// </summary>
         /// <param name="hex"></param>

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view = this.m_viewPolar;
-			ElvaRo.RenderingDefinitions.PointFloat centerPoint = view.niqsc;
+			ElvaRo.RenderingDefinitions.PointFloat centerPoint = view.CenterPoint;
 			// natsv is rebuilt on every pass, so it only ever holds texts from the current frame.
 			view.natsv.Clear();
 			int axisIndex = 0;
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> listRoundItems = this.m_viewPolar.ykdph();
+			IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> listRoundItems = this.m_viewPolar.GetRoundSeries();
 
 			ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase roundItemActive = null;
 			// An active round item forces the animation update for every item below.
@@ -274,12 +274,12 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (item is ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)
 						{
-							colorItemHighlight = ((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd;
+							colorItemHighlight = ((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).m_fillColorRD;
 							// This checks IsHighlighted again rather than bHighlight, so the
 							// override is applied whatever the highlight mode.
 							if (item.IsHighlighted())
 							{
-								((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight.CalculateGradient(colorItemHightlightBlink, 50);
+								((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).m_fillColorRD = colorItemHighlight.CalculateGradient(colorItemHightlightBlink, 50);
 							}
 						}
 						else
@@ -296,12 +296,12 @@ namespace ElvaRo.WinForms.Charting
 						item.natjj = false;
 					}
 					// A non-series item is always treated as valid; a series is valid only when
-					// nauma is set.
-					bool bSeriesValid = seriesPolar == null || seriesPolar.nauma;
+					// m_bStateFlag is set.
+					bool bSeriesValid = seriesPolar == null || seriesPolar.m_bStateFlag;
 					// Context item changed?
-					if (item.natsc || !bSeriesValid || roundItemActive != null || bHighlight)
+					if (item.m_bRenderDataDirty || !bSeriesValid || roundItemActive != null || bHighlight)
 					{
-						item.ycqvi(0);							// Needed to update possible animation
+						item.OnRangeChanged(0);							// Needed to update possible animation
 					}
 
 					// The clipping set here is cleared at the end of the item under exactly the
@@ -309,9 +309,9 @@ namespace ElvaRo.WinForms.Charting
 					// the next item.
 					if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
 					{
-						this.m_viewPolar.ixkxn();
+						this.m_viewPolar.SetCircleDirty();
 						ElvaRo.RenderingDefinitions.ColorRD colorScale = lmtfs;
-						var clipArea = this.ViewPolar.ixkxq(axPolar, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
+						var clipArea = this.ViewPolar.GetGraphCircle(axPolar, item.ClipInsideGraph, item.m_centerClipping == CenterClipping.InnerCircle);
 						// The same clip area is used two ways. With ClipInsideGraph drawing is
 						// kept inside it; otherwise the whole lmtkf area is allowed and the area
 						// is cut out, leaving a hole for the inner circle.
@@ -337,9 +337,9 @@ namespace ElvaRo.WinForms.Charting
 					bool palColorsEnabled = (item.m_palette != null && 0 < item.m_palette.Steps.Count);
 					if (seriesPolar != null)
 					{
-						if (seriesPolar.naulw != null)
+						if (seriesPolar.m_areaData != null)
 						{
-							this.m_rd.DrawWithDrawData(seriesPolar.naulw);
+							this.m_rd.DrawWithDrawData(seriesPolar.m_areaData);
 						}
 						palColorsEnabled &= seriesPolar.ColorStyle != SeriesColorStyle.SeriesColorStyleNone;
 					}
@@ -419,11 +419,11 @@ namespace ElvaRo.WinForms.Charting
 						&& (item.m_centerClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(dAmplitudeMax < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
 						&& (item.m_centerClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(dAmplitudeMin > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude));
 
-                    // naulx is drawn while the palette effect is still active, so it gets the
-                    // palette shading; nauly is drawn after the effect is cleared and does not.
-                    if (seriesPolar != null && seriesPolar.naulx != null && bInAmplitudeRange)
+                    // m_lineData is drawn while the palette effect is still active, so it gets the
+                    // palette shading; m_pointsData is drawn after the effect is cleared and does not.
+                    if (seriesPolar != null && seriesPolar.m_lineData != null && bInAmplitudeRange)
 					{
-						this.m_rd.DrawWithDrawData(seriesPolar.naulx);
+						this.m_rd.DrawWithDrawData(seriesPolar.m_lineData);
 					}
 					if (iGrid != null)
 					{
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting
 							(float)iGrid.naumk,
 							iGrid.naumo);
 					}
-					// The batch must end and the effect be cleared before nauly, the title and the
+					// The batch must end and the effect be cleared before m_pointsData, the title and the
 					// next item are drawn.
 					if (palColorsEnabled)
 					{
@@ -443,9 +443,9 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.CurrentEffectEndPass(); // end batch
 						this.m_rd.CurrentEffectEnd(); // clear effect
 					}
-					if (seriesPolar != null && seriesPolar.nauly != null && bInAmplitudeRange)
+					if (seriesPolar != null && seriesPolar.m_pointsData != null && bInAmplitudeRange)
 					{
-						this.m_rd.DrawWithDrawData(seriesPolar.nauly);
+						this.m_rd.DrawWithDrawData(seriesPolar.m_pointsData);
 					}
 					// Turn series antialiasing OFF
 					this.m_rd.EnableAntiAlias(false);
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (item is ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)
 						{
-							((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).naumd = colorItemHighlight;
+							((ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)item).m_fillColorRD = colorItemHighlight;
 						}
 						else
 						{
@@ -476,9 +476,9 @@ namespace ElvaRo.WinForms.Charting
 						// Clear clipping
 						this.m_rd.DisableLights();
 					}
-					// natsc keeps whether the item was highlighted this frame, so the frame after
+					// m_bRenderDataDirty keeps whether the item was highlighted this frame, so the frame after
 					// a highlight ends still forces one animation update.
-					item.natsc = bItemNeededRedraw;
+					item.m_bRenderDataDirty = bItemNeededRedraw;
 				}
 			}
 		}
@@ -615,8 +615,8 @@ namespace ElvaRo.WinForms.Charting
 						if (bClipInside)
 						{
 							// Set clipping
-							this.m_viewPolar.ixkxn();
-							var clipArea = this.ViewPolar.ixkxq(axPolar, true, false);
+							this.m_viewPolar.SetCircleDirty();
+							var clipArea = this.ViewPolar.GetGraphCircle(axPolar, true, false);
 							this.m_rd.ClearStencil(this.lmtfs, 0);
 							this.m_rd.DrawDataAsStencil(clipArea);
 						}
@@ -786,31 +786,31 @@ namespace ElvaRo.WinForms.Charting
         void ibisl(ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase view)
 		{
 			// Zoom rectangles are drawn only in the pikeq state.
-			if (view.cnppr == ElvaRo.WinForms.Charting.Views.View2D.ejycc.pikeq)
+			if (view.anabi == ElvaRo.WinForms.Charting.Views.View2D.trkou.anabk)
 			{
-				ElvaRo.WinForms.Charting.Views.ViewRound.ZoomPanOptionsRound optionsZoomPan = view.ysdbl();
-				if (view.natnz != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				ElvaRo.WinForms.Charting.Views.ViewRound.ZoomPanOptionsRound optionsZoomPan = view.GetZoomPanOptionsView();
+				if (view.m_rctZoomRectangle != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 				{
 					// Fill the rect
 					if (optionsZoomPan.m_zoomRectFill.m_enumStyle != RectFillStyle.NoFill)
 					{
-						this.ibivn(view.natnz, optionsZoomPan.m_zoomRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
+						this.ibivn(view.m_rctZoomRectangle, optionsZoomPan.m_zoomRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
 					}
 					// Draw a border
-					this.m_rd.DrawWithDrawData(view.natob);
+					this.m_rd.DrawWithDrawData(view.anabd);
 				}
 				// The zoom-out rectangle is shown only when a right-to-left zoom action is set,
-				// and gets both the natob and natoc borders.
-				if (optionsZoomPan.m_rightToLeftZoomAction != ElvaRo.WinForms.Charting.Zooming.RightToLeftZoomAction.None && view.natoa != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				// and gets both the anabd and anabe borders.
+				if (optionsZoomPan.m_rightToLeftZoomAction != ElvaRo.WinForms.Charting.Zooming.RightToLeftZoomAction.None && view.m_rctCanvasSelectRect != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 				{
 					// Fill the rect
 					if (optionsZoomPan.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)
 					{
-						this.ibivn(view.natoa, optionsZoomPan.m_zoomOutRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
+						this.ibivn(view.m_rctCanvasSelectRect, optionsZoomPan.m_zoomOutRectFill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, false, false);
 					}
 					// Draw a border
-					this.m_rd.DrawWithDrawData(view.natob);
-					this.m_rd.DrawWithDrawData(view.natoc);
+					this.m_rd.DrawWithDrawData(view.anabd);
+					this.m_rd.DrawWithDrawData(view.anabe);
 				}
 			}
 		}

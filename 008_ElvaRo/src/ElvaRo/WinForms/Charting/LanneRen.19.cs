@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
 				ibivt(anyXAxisScrollEnabled);
 			}
 
-			if (m_viewXY.cnppr == ElvaRo.WinForms.Charting.Views.View2D.ejycc.pikeq)
+			if (m_viewXY.anabi == ElvaRo.WinForms.Charting.Views.View2D.trkou.anabk)
 			{
 				// An empty rectangle means no zoom drag is in progress. A fill style of 0 skips
 				// the fill, but the outline is still drawn.

@@ -357,5 +357,45 @@ namespace ElvaRo.WinForms.Charting
             OnResizeCore();
             return isReturningClassic;
         }
+
+        internal void DisposeTextResources(bool dispose)
+        {
+            if (dispose)
+            {
+                if (m_listTextItems != null)
+                {
+                    foreach (RenderItem item in m_listTextItems)
+                    {
+                        if (item != null)
+                        {
+                            // Items are disposed and then their owner, geometry and brush links
+                            // are cut so the list holds no graph of live objects.
+                            item.Dispose();
+                            item.Owner = null;
+                            item.Geometry = null;
+                            item.Brush = null;
+                        }
+                    }
+                    m_listTextItems.Clear();
+                }
+                if (m_listTextShadows != null)
+                {
+                    foreach (TextShadow shadow in m_listTextShadows)
+                        shadow.Dispose();
+                }
+                if (m_listTextShadows != null) m_listTextShadows.Clear();
+                ResourceUtils.ReleaseAll(m_textLayoutCache);
+                if (m_listMapItemTitles != null)
+                {
+                    foreach (MapItemTitle title in m_listMapItemTitles)
+                        title.Dispose();
+                }
+                if (m_listMapItemTitles != null) m_listMapItemTitles.Clear();
+            }
+            m_listTextItems = null;
+            m_listTextShadows = null;
+            m_textLayoutCache = null;
+            m_listMapItemTitles = null;
+        }
     }
 }

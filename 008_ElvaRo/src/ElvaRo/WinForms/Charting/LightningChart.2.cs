@@ -527,43 +527,59 @@ namespace ElvaRo.WinForms.Charting
             m_renderDevice = null;
         }
 
+        // Body: 016 LightningChart.5.cs DisposeMapData(bool) (same slot in the dispose path), on 008's map-label lists
+        // (lmtjw/lmtjz/lmtkb, LightningChart.Fields.cs); the first-commit body is in LightningChart.2.Uncalled.cs.
         internal void DisposeTextResources(bool dispose)
         {
+            // Owned map texts, shadows, shape data and titles are disposed only when disposing
+            // explicitly; the references are always dropped so later code sees null lists.
             if (dispose)
             {
-                if (m_listTextItems != null)
+                //delete all data and empty lists
+                if (lmtjw != null)
                 {
-                    foreach (RenderItem item in m_listTextItems)
+                    foreach (var drawItem in lmtjw)
                     {
-                        if (item != null)
+                        if (drawItem != null)
                         {
-                            // Items are disposed and then their owner, geometry and brush links
-                            // are cut so the list holds no graph of live objects.
-                            item.Dispose();
-                            item.Owner = null;
-                            item.Geometry = null;
-                            item.Brush = null;
+                            drawItem.Dispose();
+                            // Font and related objects are cleared after disposal so the item
+                            // keeps no references that would hold them alive.
+                            drawItem.m_font = null;
+                            drawItem.m_objectRelated = null;
+                            drawItem.m_titleRelated = null;
                         }
                     }
-                    m_listTextItems.Clear();
+                    lmtjw.Clear();
                 }
-                if (m_listTextShadows != null)
+                if (lmtjz != null)
                 {
-                    foreach (TextShadow shadow in m_listTextShadows)
+                    foreach (var shadow in lmtjz)
+                    {
                         shadow.Dispose();
+                    }
                 }
-                if (m_listTextShadows != null) m_listTextShadows.Clear();
-                ResourceUtils.ReleaseAll(m_textLayoutCache);
+                if (lmtjz != null)
+                {
+                    lmtjz.Clear();
+                }
+                ElvaRo.RenderingEngine.DrawData.Dispose(lmtkb);
                 if (m_listMapItemTitles != null)
                 {
-                    foreach (MapItemTitle title in m_listMapItemTitles)
-                        title.Dispose();
+                    foreach (var itemTitle in m_listMapItemTitles)
+                    {
+                        itemTitle.Dispose();
+                        itemTitle.Font = null;
+                    }
                 }
-                if (m_listMapItemTitles != null) m_listMapItemTitles.Clear();
+                if (m_listMapItemTitles != null)
+                {
+                    m_listMapItemTitles.Clear();
+                }
             }
-            m_listTextItems = null;
-            m_listTextShadows = null;
-            m_textLayoutCache = null;
+            lmtjw = null;
+            lmtjz = null;
+            lmtkb = null;
             m_listMapItemTitles = null;
         }
 

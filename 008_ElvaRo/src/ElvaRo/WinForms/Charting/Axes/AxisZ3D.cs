@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// rebuilt from the notification reads the new location.
 			axis.m_location = axisZLocation;
 			axis.FreeDrawData();
-			axis.OnChartNodeChanged(ChartNodeChangeType.None, null);
+			axis.ExecPropertyChanged(axis, axis, 0, null);
 		}
 
 		[System.ComponentModel.Description("Gets or sets set location manually. This selection is ignored when AutoLocation is used. This is a dependency property.")]
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
             axis.m_orientationPlane = orientation;
             axis.FreeDrawData();
-            axis.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            axis.ExecPropertyChanged(axis, axis, 0, null);
 		}
 
         [System.ComponentModel.Description("Gets or sets orientation plane of the axis bar and ticks. This is a dependency property.")]

@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return;
             }
             customTick.m_style = newStyle;          
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.ExecPropertyChanged(customTick, customTick, 0, null);
         }
 		
 	/// <summary>
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             customtick.m_iLength = newLineLength;
 
-            customtick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customtick.ExecPropertyChanged(customtick, customtick, 0, null);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return;
             }
             customTick.m_bVisible = newVisible;
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.ExecPropertyChanged(customTick, customTick, 0, null);
         }
 
         public static readonly DependencyProperty ColorProperty =
@@ -277,7 +277,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return;
             }
             customTick.SetColor(newColor);
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.ExecPropertyChanged(customTick, customTick, 0, null);
         }
 
 
@@ -301,7 +301,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return;
             }
             customTick.m_dValue = newValue;
-            customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+            customTick.ExecPropertyChanged(customTick, customTick, 0, null);
         }
 
 
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				return;
 			}
 			customTick.m_strText = newLabelText;
-			customTick.OnChartNodeChanged(ChartNodeChangeType.None, null);
+			customTick.ExecPropertyChanged(customTick, customTick, 0, null);
 		}
 
 		[System.ComponentModel.Description("Gets or sets label text. This is a dependency property.")]

@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// serialization.
         /// </summary>
         [NonSerialized()]
-        internal PointFloat[][] naupi;
+        internal ElvaRo.RenderingDefinitions.PointFloat[][] naupi;
         [NonSerialized()]
         internal PointFloat[] naupj;
         [NonSerialized()]
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // each one takes, for its own point count.
             CheckItemCount(reader, daPointAmount, sizeof(int));
 
-            naupi = new PointFloat[daPointAmount][];
+            naupi = new ElvaRo.RenderingDefinitions.PointFloat[daPointAmount][];
             naupj = new PointFloat[daPointAmount];
             naupk = new double[daPointAmount];
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     // checked makes an overflowing byte count throw instead of wrapping. Each
                     // point is two 4-byte floats, so 3 points need 24 bytes.
                     int readSize = checked(index_PointAmount * dataSize * 2)/* (y+x)*/;
-                    naupi[i] = new PointFloat[index_PointAmount];
+                    naupi[i] = new ElvaRo.RenderingDefinitions.PointFloat[index_PointAmount];
                     sourceArray = reader.ReadBytes(readSize);
                     // ReadBytes returns fewer bytes at end of stream instead of throwing, so a
                     // short read is turned into an exception here.

@@ -76,6 +76,23 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         internal override void FreeDrawData() { }
 
+        // Joined from 016 SurfaceSeries3DBase.UpdatePaletteRange (called by View3D when the Y axis or the
+        // dimensions change): the palette steps are re-scaled (011 ValueRangePalette.UpdateStepsActual =
+        // 016 UpdateSortedScaledPalette), the contour-line draw data (016 FreeContourLineDrawData) is freed
+        // and the draw data is marked dirty.
+        internal void UpdatePaletteRange()
+        {
+            if (m_palette != null)
+                m_palette.UpdateStepsActual();
+            if (nauoj != null)
+            {
+                foreach (ElvaRo.RenderingEngine.DrawData dd in nauoj)
+                    if (dd != null) dd.Dispose();
+                nauoj = null;
+            }
+            natsc = true;
+        }
+
         // Settings that each surface type reports; a plain surface uses none of them.
         internal virtual bool hasSmoothEnabled() { return false; }
         internal virtual bool hasWireframeProperties() { return false; }

@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD m_colorOverlay = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(128, ElvaRo.RenderingDefinitions.ColorRD.White);
 		[NonSerialized] private double m_dTickStartX = double.NaN;
 		[NonSerialized] private double m_dLastMarkX = double.NaN;
-		[NonSerialized] private RectType m_currentKind = RectType.emjkc;
+		[NonSerialized] private RectType m_currentKind = RectType.Undefined;
 		[NonSerialized] private double m_dLastBitX = double.NaN;
 		[NonSerialized] private int m_iLastSegmentIndex = -1;
 		[NonSerialized] private int m_iLastValueIndex = -1;
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			ResetRenderState();
 			m_dTickStartX = double.NaN;
 			m_dLastMarkX = double.NaN;
-			m_currentKind = RectType.emjkc;
+			m_currentKind = RectType.Undefined;
 			m_dLastBitX = double.NaN;
 			m_iLastSegmentIndex = -1;
 			m_iLastValueIndex = -1;
@@ -896,7 +896,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (pointGain < this.m_dLastBitX - this.m_dLastMarkX)
 				{
 					m_bTickStarted = false; //let's say it's only "part"
-					if (this.m_currentKind == RectType.emjkc)
+					if (this.m_currentKind == RectType.Undefined)
 					{
 						if (value)
 						{
@@ -928,11 +928,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					//start new tick
 					this.m_bTickStarted = true;
 					this.m_dTickStartX = x;
-					this.m_currentKind = RectType.emjkc;
+					this.m_currentKind = RectType.Undefined;
 					// A vertical transition from High to Low at x, followed by the horizontal run
 					// of the new level.
 					this.inhwg(ref arrayIndex, x, x, naubq, x, this.m_dDigitalHigh, x, this.m_dDigitalLow, true);
-					this.m_segmentKinds[this.naubn] = RectType.emjkc;
+					this.m_segmentKinds[this.naubn] = RectType.Undefined;
 					this.m_dLastMarkX = this.m_dLastBitX;
 
 					if (value)
@@ -953,12 +953,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					//if same y value so far and up / down lines have a gap, raise center line
 					if (this.naubk[naubn, 2] - this.naubk[naubn, 0] < pointGain)
 					{
-						this.m_currentKind = RectType.emjkc;
+						this.m_currentKind = RectType.Undefined;
 
 						this.naubk[naubn, 1] = this.m_dDigitalHigh;
 						this.naubk[naubn, 3] = this.m_dDigitalLow;
 						this.naubk[naubn, 2] = x;
-						this.m_segmentKinds[this.naubn] = RectType.emjkc;
+						this.m_segmentKinds[this.naubn] = RectType.Undefined;
 					}
 					else
 					{

@@ -821,7 +821,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Overload for callers that do not need the per-point data indices.
 		/// </summary>
 		/// <summary>The chart's name for CreateContinuousSeriesRenderData.</summary>
-		internal List<PointFloat[]> uqrxm(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
+		internal List<ElvaRo.RenderingDefinitions.PointFloat[]> uqrxm(double dTranformationSegment_X_Begin, double dTranformationSegment_Y_Begin, int nTranformationSegment_width, int nTranformationSegment_height, int nLinePointLeft, int nLinePointTop, double dVisiblePointCoord_YBegin, int nVisiblePointBeginCoordX, double dVisiblePointBeginEndX, bool bPointsPresent, out List<int[]> listIndexesPerFillPath_Line, out List<int[]> listIndexesPerFillPath_Points, bool bReturnRenderPoints = true)
 		{
 			return CreateContinuousSeriesRenderData(dTranformationSegment_X_Begin, dTranformationSegment_Y_Begin, nTranformationSegment_width, nTranformationSegment_height, nLinePointLeft, nLinePointTop, dVisiblePointCoord_YBegin, nVisiblePointBeginCoordX, dVisiblePointBeginEndX, bPointsPresent, out listIndexesPerFillPath_Line, out listIndexesPerFillPath_Points, bReturnRenderPoints);
 		}

@@ -827,7 +827,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                     // that data depends on Y mapping.
                     if( (series as SurfaceSeries3DBase) != null && axis.m_dimension == AxisDimension3D.Y) {
 
-                        (series as SurfaceSeries3DBase).BY_MakeSurfacePostMapArrayInvalid();
+                        (series as SurfaceSeries3DBase).UpdatePaletteRange();
                     }
 
                 }

@@ -725,7 +725,7 @@ using SCG = System.Collections.Generic;
         if (((ChildPropertyChangedFlags) propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
         {
           // Add event trigger when the view is rotated and/or zoomed
-          this.dgndj();
+          this.ValidateSeriesZAndTransparencyOrder();
         }
       }
 
@@ -737,8 +737,8 @@ using SCG = System.Collections.Generic;
       if (changedProperty == this.m_dimensions)
       {
         // A change in dimensions alters every world-to-value scale. Axis, wall and series caches
-        // are cleared, surface series are told through fllkt, and point-line series are flagged
-        // through naunz.
+        // are cleared, surface series are told through UpdatePaletteRange, and point-line series are flagged
+        // through m_bPositionsChanged.
         this.wsnvw();
         this.dgneh();
         this.InvalidateDrawData(false);
@@ -750,11 +750,11 @@ using SCG = System.Collections.Generic;
         {
           if (s is SurfaceSeries3DBase)
           {
-            ((SurfaceSeries3DBase) s).fllkt();
+            ((SurfaceSeries3DBase) s).UpdatePaletteRange();
           }
           else if (s is PointLineSeries3D)
           {
-            (s as PointLineSeries3D).naunz = true;
+            (s as PointLineSeries3D).m_bPositionsChanged = true;
           }
         }
 
@@ -764,11 +764,11 @@ using SCG = System.Collections.Generic;
       if (sender is Annotation3D)
       {
         Annotation3D annot = (Annotation3D) sender;
-        // Flag bit 8192 routes the annotation to myxnd. Any other annotation change only frees its
+        // Flag bit 8192 routes the annotation to RecalculateAnnotationsOrder. Any other annotation change only frees its
         // cached objects.
         if ((propertyFlags & 8192U) == 8192)
         {
-          this.myxnd(annot, callerPropertyName, this);
+          this.RecalculateAnnotationsOrder(annot, callerPropertyName, this);
         }
         else
         {
@@ -821,7 +821,7 @@ using SCG = System.Collections.Generic;
         // DataCursor position may need refresh due to camera or view size change: update all cursors to make sure they display correct values
         foreach (PointLineSeries3D l in this.m_listPointLineSeries3D)
         {
-          l.naunz = true;
+          l.m_bPositionsChanged = true;
         }
       }
 

@@ -67,6 +67,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal ElvaRo.RenderingEngine.DrawData natxk;
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.ZoomBoxStyle natxl;
+        // natyd: the camera-target marker's draw data (016 View3DBase m_ddCamTargetPoint), cleared by View3D.3 on camera and
+        // dimension changes and built by LanneRen.10's target-point drawing; declared in no 008 piece.
+        [NonSerialized]
+        internal ElvaRo.RenderingEngine.DrawData natyd;
         // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;

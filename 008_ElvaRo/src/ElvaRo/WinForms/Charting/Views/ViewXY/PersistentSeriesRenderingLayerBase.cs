@@ -37,6 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // -1 means no texture is allocated; every release path checks 0 <= m_texture.
             m_texture = -1;
             m_sClearColor = ColorRD.Transparent;
+            natpx = -1;
             m_lastCachingFrameNumberPlus1 = -1;
         }
 
@@ -46,6 +47,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal ColorRD m_sClearColor = ColorRD.Transparent;
 
         internal float m_fAlphaFactor = 1.0f;
+        [NonSerialized]
+        internal int natpx = -1; // back buffer kept while drawing into the layer (016 m_backBufferSurface)
 
         internal bool m_bTextureRecreatingCloneFromOldTexture;
         internal bool m_bTexturePresentedOnBackbufferAtLeastOnce;

@@ -409,7 +409,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         }
 
         // transformations for several points at once -> fast
-        internal ElvaRo.RenderingDefinitions.PointFloat[] LocationToValueCoord(PointFloat[] pLoc, float y, float h, double xMin, double xMax, AxisX axisX, AxisY axisY)
+        internal ElvaRo.RenderingDefinitions.PointFloat[] LocationToValueCoord(ElvaRo.RenderingDefinitions.PointFloat[] pLoc, float y, float h, double xMin, double xMax, AxisX axisX, AxisY axisY)
         {
             // Null input yields an empty array here, not null as in the PointDouble2D overloads.
             if (pLoc == null || m_Chart == null)
