@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Stored per slice. It is set to Empty when the checkbox is hidden, so no
                     // rectangle from an earlier frame remains.
-                    pieSlice.m_legendBoxObject.amzza = rectCheckBox;
+                    pieSlice.m_objLegendBoxObject.m_rectLegendCheckBox = rectCheckBox;
 
                     // The current clip is saved, replaced by the checkbox rectangle for the draw,
                     // and restored afterwards. The restore must stay after amwcc.
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    pieSlice.m_legendBoxObject.amzza = RectangleRD.Empty;
+                    pieSlice.m_objLegendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
                 }
             }
 
@@ -151,12 +151,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     clrLegendStyleTextColor, TextAlignment.Far, TextAlignment.Far, 0.0,
                     ref rectTextLegendMaxWidthHeight));
 
-                pieSlice.m_legendBoxObject.amzzb = rectText;
+                pieSlice.m_objLegendBoxObject.m_rectLegendBoxTitleText = rectText;
             }
             else
             {
                 // Cleared when the text is not shown, in the same way as the checkbox rectangle.
-                pieSlice.m_legendBoxObject.amzzb = RectangleRD.Empty;
+                pieSlice.m_objLegendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
             }
         }
 

@@ -342,11 +342,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect1 =
                         new RenderingDefinitions.RectangleRD(
                             (int)scaleX, scaleY + lineWidth, yAxis.m_miniScale.m_iThickness, barLength);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_rdColor);
                     ElvaRo.RenderingDefinitions.RectangleRD rect2 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY,
                             capSize, lineWidth);
-                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect2, yAxis.m_miniScale.m_rdColor);
 
                     // When the X bar meets the Y bar at the bottom, only the part of the cap left
                     // of the Y bar is drawn, and the X bar covers the rest. Otherwise the full cap
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect3 =
                         new RenderingDefinitions.RectangleRD((int)scaleX - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2, scaleY + scaleHeight - lineWidth,
                             bottomCapLength, lineWidth);
-                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect3, yAxis.m_miniScale.m_rdColor);
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
@@ -470,19 +470,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ElvaRo.RenderingDefinitions.RectangleRD rect =
                         new RenderingDefinitions.RectangleRD(
                             barX, barY, xBarLength, yAxis.m_miniScale.m_iThickness);
-                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect, yAxis.m_miniScale.m_rdColor);
                     ElvaRo.RenderingDefinitions.RectangleRD rect1;
                     if (drawStartCap)
                     {
                         rect1 = new RenderingDefinitions.RectangleRD(
                                 (int)scaleX, startCapY, lineWidth, startCapHeight);
-                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                        m_rd.DrawRect(rect1, yAxis.m_miniScale.m_rdColor);
                     }
                     rect1 = new RenderingDefinitions.RectangleRD(
                             (int)scaleX + scaleWidth - lineWidth,
                             barY - capSize / 2 + yAxis.m_miniScale.m_iThickness / 2,
                             lineWidth, capSize);
-                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_color);
+                    m_rd.DrawRect(rect1, yAxis.m_miniScale.m_rdColor);
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).m_legendBoxObject.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
         (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         titleY -= titleHeight;
       }
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY) {
-        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).m_legendBoxObject.amzzb = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
+        (series as ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY).mtyio.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D) {
         (series as ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar) {
@@ -279,10 +279,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
       int stepCount = ((object)palette.m_listSteps != null) ? palette.m_listSteps.Count : 0;
       // The derived lists must match the step list in length. They are rebuilt before amztk is
       // read whenever they are missing or out of step.
-      if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount) {
+      if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.rblhg == null || palette.rblhg.Count != stepCount) {
         palette.rblhk();
       }
-      List<ElvaRo.WPF.ChartingMVVM.PaletteStep> steps = palette.amztk;
+      List<ElvaRo.WPF.ChartingMVVM.PaletteStep> steps = palette.rblhg;
       int count = steps.Count;
       // An empty palette draws no bar, labels or frame.
       if (count < 1) return;

@@ -780,13 +780,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labels.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, title, new ElvaRo.RenderingDefinitions.PointFloat(titleX, titleY), font, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref empty));
                 // The stored title area is truncated to whole pixels toward zero. Example: X 10.7
                 // becomes 10.
-                series.m_legendBoxObject.amzzb = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
+                series.mtyio.m_rectLegendBoxTitleText = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)titleRect.X), (float)((int)titleRect.Y), (float)((int)titleRect.Width), (float)((int)titleRect.Height));
             }
             else
             {
                 // The title area is cleared when the title is not placed, so no old hit area stays
                 // behind.
-                series.m_legendBoxObject.amzzb = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                series.mtyio.m_rectLegendBoxTitleText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
             // When showCheckBox is false, amzza keeps its previous value.
             if (showCheckBox)
@@ -800,11 +800,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // series.m_bVisible.
                     m_rd.DrawCheckBox(checkBoxX, checkBoxY, checkBoxSize, legendBox.m_iLegendBoxCheckBoxBorderWidth, series.m_bVisible, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
                     m_rd.SetClipRect(previousClip);
-                    series.m_legendBoxObject.amzza = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
+                    series.mtyio.m_rectLegendCheckBox = new ElvaRo.RenderingDefinitions.RectangleRD((float)((int)checkBoxRect.X), (float)((int)checkBoxRect.Y), (float)((int)checkBoxRect.Width), (float)((int)checkBoxRect.Height));
                     // The early return skips clearing amzza, because it was just set.
                     return;
                 }
-                series.m_legendBoxObject.amzza = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+                series.mtyio.m_rectLegendCheckBox = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             }
         }
     }

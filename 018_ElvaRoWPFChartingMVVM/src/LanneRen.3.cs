@@ -73,11 +73,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int stepCount = (palette.m_listSteps?.Count).GetValueOrDefault();
 			// Rebuild the derived step lists when either is missing or its count no longer matches
 			// m_listSteps. A null m_listSteps counts as zero steps.
-			if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.amztk == null || palette.amztk.Count != stepCount)
+			if (palette.rblhf == null || palette.rblhf.Count != stepCount || palette.rblhg == null || palette.rblhg.Count != stepCount)
 			{
 				palette.rblhk();
 			}
-			List<PaletteStep> steps = palette.amztk;
+			List<PaletteStep> steps = palette.rblhg;
 			int count = steps.Count;
 			if (count < 1)
 			{
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					break;
 				case SeriesBaseXY seriesXY:
 					isChecked = seriesXY.m_bVisible;
-					seriesXY.m_legendBoxObject.amzza = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
+					seriesXY.mtyio.m_rectLegendCheckBox = new RectangleRD((int)boxRect.X, (int)boxRect.Y, (int)boxRect.Width, (int)boxRect.Height);
 					break;
 				case PointLineSeriesPolar seriesPolar:
 					isChecked = seriesPolar.m_bVisible;
@@ -475,7 +475,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					hiddenSeries3D.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
 					break;
 				case SeriesBaseXY hiddenSeriesXY:
-					hiddenSeriesXY.m_legendBoxObject.amzza = RectangleRD.Empty;
+					hiddenSeriesXY.mtyio.m_rectLegendCheckBox = RectangleRD.Empty;
 					break;
 				case PointLineSeriesPolar hiddenSeriesPolar:
 					hiddenSeriesPolar.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;

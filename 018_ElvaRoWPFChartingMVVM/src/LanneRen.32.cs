@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Series of any other type get no stored title rectangle.
             if (series is SeriesXY.SeriesBaseXY)
-                ((SeriesXY.SeriesBaseXY)series).m_legendBoxObject.amzzb = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
+                ((SeriesXY.SeriesBaseXY)series).mtyio.m_rectLegendBoxTitleText = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
             else
                 if (series is Series3D.SeriesBase3D)
                     ((Series3D.SeriesBase3D)series).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD(titleLeft, titleTop, titleWidth, titleHeight);
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // null step list counts as zero. steps is read only after this.
             if (palette.rblhf.Count != (palette.m_listSteps == null ? 0 : palette.m_listSteps.Count))
                 palette.rblhk();
-            List<PaletteStep> steps = palette.amztk;
+            List<PaletteStep> steps = palette.rblhg;
             int stepCount = steps.Count;
             // With no steps, or a non-positive scale length below, nothing is drawn and no labels
             // are recorded.

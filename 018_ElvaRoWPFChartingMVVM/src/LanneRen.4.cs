@@ -808,9 +808,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_bEnableBeginUpdateCountOnResizeTimer = false;
 						BeginUpdateChange();
 					}
-					if (m_renderingState != ResizeUpdateState.RefreshRequestWaitFlush)
+					if (m_renderingState != RenderingState.DrawingDisabled)
 					{
-						m_renderingState = ResizeUpdateState.UpdateOnUiThreadWaitFlush;
+						m_renderingState = RenderingState.DrawingDisabledByResize;
 					}
 				}
 				m_resizeEventArgs = new RectangleRD(0f, 0f, (float)wControl, (float)hControl);
@@ -851,12 +851,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			lock (m_renderingStateLock)
 			{
 				m_iBeginEndUpdateCount--;
-				if (m_renderingState == ResizeUpdateState.UpdateOnUiThreadWaitFlush || m_renderingState == ResizeUpdateState.RefreshRequestWaitFlush)
+				if (m_renderingState == RenderingState.DrawingDisabledByResize || m_renderingState == RenderingState.DrawingDisabled)
 				{
-					m_renderingState = ResizeUpdateState.WidthAndHeightUpdate;
+					m_renderingState = RenderingState.DrawingEnabled;
 				}
 			}
-			if (m_renderingState == ResizeUpdateState.WidthAndHeightUpdate)
+			if (m_renderingState == RenderingState.DrawingEnabled)
 			{
 				OnResizeInternal(base.ActualWidth, base.ActualHeight, true);
 				FullRepaint();

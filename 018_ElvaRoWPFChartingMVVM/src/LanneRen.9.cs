@@ -13,6 +13,7 @@ using System.Windows.Media.Animation;
 
 using ElvaRo.RenderingEngine;
 using ElvaRo.Common.InternalExtensions; // 016 LightningChartWPF.cs's usings (joined bar bodies)
+using ElvaRo.RenderingDefinitions; using ElvaRo.WPF.ChartingMVVM.SeriesXY; // RectangleRD, BarSeries in the joined bar bodies
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -568,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if( bsi.m_aValues != null )
                     {
-                        for( int iPoint = bsi.m_aValues.Count, i = 0; i < iPoint; i++ )
+                        for( int iPoint = bsi.m_aValues.Length, i = 0; i < iPoint; i++ )
                         {
                             double location = bsi.m_aValues[ i ].Location;
                             // IndexOf makes distinct-location collection quadratic in the number
@@ -591,7 +592,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if( bsi.m_aValues != null )
                         {
-                            for( int iPoint = bsi.m_aValues.Count, j = 0; j < iPoint; j++ )
+                            for( int iPoint = bsi.m_aValues.Length, j = 0; j < iPoint; j++ )
                             {
                                 // Only the first value at a given location in each series joins
                                 // the group. Later duplicates at the same location are ignored.
@@ -634,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         BarSeries bsi = listAllBarSeries[ j ];
                         // In this branch every series must have a non-null value array. Only the
                         // location branch checks for null.
-                        if( iBarIndex < bsi.m_aValues.Count )
+                        if( iBarIndex < bsi.m_aValues.Length )
                         {
                             double location = iBarIndex;
                             foundGroup = false;
@@ -709,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if( bsi.m_aValues != null )
                     {
                         {
-                            int iPoint = bsi.m_aValues.Count;
+                            int iPoint = bsi.m_aValues.Length;
                             double location;
                             for( int i = 0; i < iPoint; i++ )
                             {
@@ -737,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if( bsi.m_aValues != null )
                         {
                             {
-                                int iPoint = bsi.m_aValues.Count;
+                                int iPoint = bsi.m_aValues.Length;
                                 int iBarI = 0;
                                 double barLocation;
                                 for( ; iBarI < iPoint; iBarI++ )
@@ -779,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for( int j = 0, iSeriesLen = listAllBarSeries.Count; j < iSeriesLen; j++ )
                     {
                         BarSeries bsi = listAllBarSeries[ j ];
-                        if( pointI < bsi.m_aValues.Count )
+                        if( pointI < bsi.m_aValues.Length )
                         {
                             double location = pointI;
                             foundGroup = false;

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (others_list.Count > 0)
                     {
-                        bool isInverted = axisX.anfiy(0);
+                        bool isInverted = axisX.mudds(0);
                         ProcessLineSeriesList(others_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum, isInverted);
                         RenderPointLineSeries(others_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1, -1);
                     }
@@ -666,7 +666,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 axisX_graphics_clientarea = axisX.mudcq;
             }
 
-            bool isInverted = axisX.anfiy(axisIndex);
+            bool isInverted = axisX.mudds(axisIndex);
 
             YAxesLayout yAxesLayout = YAxesLayout.Layered;
             if (this.m_viewXY.m_axisLayout != null)
@@ -781,7 +781,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             AxisX axisX = series.m_axisX;
 
             // An inverted axis at index 0 with a valid anfhz index always forces a rebuild.
-            if ((axisX.anfiy(axisIndex)) && (axisIndex == 0) && (axisX.mudcr >= 0))
+            if ((axisX.mudds(axisIndex)) && (axisIndex == 0) && (axisX.mudcr >= 0))
             {
                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex] = true;
             }
@@ -795,11 +795,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // A rebuild is also forced when there is no cached surface at all, or when the
                 // first cached entry is null.
                 if (
-                    (series.m_ddLineDown0[arIndex].amzoq.Count + series.m_ddLineUp0[arIndex].amzoq.Count < 1) || (
-                    ((0 < series.m_ddLineDown0[arIndex].amzoq.Count) && (series.m_ddLineDown0[arIndex].amzoq[0] == null))
-                    || ((0 < series.m_ddLineUp0[arIndex].amzoq.Count) && (series.m_ddLineUp0[arIndex].amzoq[0] == null))
-                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].amzoq.Count < 1) || (series.m_ddOptimizedFill0[arIndex].amzoq[0] == null)))
-                    || ((series.ancyy) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].amzoq.Count < 1) || (series.m_ddOptimizedFill0[arIndex].amzoq[0] == null)))
+                    (series.m_ddLineDown0[arIndex].ListDrawData.Count + series.m_ddLineUp0[arIndex].ListDrawData.Count < 1) || (
+                    ((0 < series.m_ddLineDown0[arIndex].ListDrawData.Count) && (series.m_ddLineDown0[arIndex].ListDrawData[0] == null))
+                    || ((0 < series.m_ddLineUp0[arIndex].ListDrawData.Count) && (series.m_ddLineUp0[arIndex].ListDrawData[0] == null))
+                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
+                    || ((series.ancyy) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
                     ))
                 {
                     shouldUpdate = true;
@@ -910,9 +910,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (zeroMove)
                     {
-                        toSend = m_rd.ShiftDataX(series.m_ddLineUp0[arIndex].amzoq, fMove);
-                        toSend2 = m_rd.ShiftDataX(series.m_ddLineDown0[arIndex].amzoq, fMove);
-                        toSend3 = m_rd.ShiftDataX(series.m_ddOptimizedFill0[arIndex].amzoq, fMove);
+                        toSend = m_rd.ShiftDataX(series.m_ddLineUp0[arIndex].ListDrawData, fMove);
+                        toSend2 = m_rd.ShiftDataX(series.m_ddLineDown0[arIndex].ListDrawData, fMove);
+                        toSend3 = m_rd.ShiftDataX(series.m_ddOptimizedFill0[arIndex].ListDrawData, fMove);
                         positions = series.m_aCandleStickCoords0[arIndex][0];
                         series.m_aCandleStickCoords0.Clear();
                         series.anczu(ref positions, fMove);
@@ -926,9 +926,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             fMove = 0;
                         }
 
-                        toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].amzoq, fMove, true);
-                        toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].amzoq, fMove, true);
-                        toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].amzoq, fMove, true);
+                        toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].ListDrawData, fMove, true);
+                        toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].ListDrawData, fMove, true);
+                        toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].ListDrawData, fMove, true);
                         positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                     }
 
@@ -938,23 +938,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].amzoq, false, true);
-                    toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].amzoq, false, true);
-                    toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].amzoq, false, true);
+                    toSend = m_rd.CombineDrawData(series.m_ddLineUp0[arIndex].ListDrawData, false, true);
+                    toSend2 = m_rd.CombineDrawData(series.m_ddLineDown0[arIndex].ListDrawData, false, true);
+                    toSend3 = m_rd.CombineDrawData(series.m_ddOptimizedFill0[arIndex].ListDrawData, false, true);
                     positions = series.CombineCoordinates(series.m_aCandleStickCoords0[arIndex], fMove);
                 }
 
                 if (toSend != null)
                 {
-                    series.m_ddLineUp0[arIndex].amzoo(toSend);
+                    series.m_ddLineUp0[arIndex].AddDrawData(toSend);
                 }
                 if (toSend2 != null)
                 {
-                    series.m_ddLineDown0[arIndex].amzoo(toSend2);
+                    series.m_ddLineDown0[arIndex].AddDrawData(toSend2);
                 }
                 if (toSend3 != null)
                 {
-                    series.m_ddOptimizedFill0[arIndex].amzoo(toSend3);
+                    series.m_ddOptimizedFill0[arIndex].AddDrawData(toSend3);
                 }
                 if (positions != null)
                 {

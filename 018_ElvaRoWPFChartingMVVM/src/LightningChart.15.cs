@@ -51,11 +51,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].ListDrawData.Count)
 				{
-					m_rd.DrawWithDrawData(series.m_ddLineUp0[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineUp0[dataIndex].ListDrawData[0]);
 				}
 				if (0 < series.m_ddLineDown0.Count && 0 < series.m_ddLineDown0[dataIndex].ListDrawData.Count)
 				{
-					m_rd.DrawWithDrawData(series.m_ddLineDown0[dataIndex].amzoq[0]);
+					m_rd.DrawWithDrawData(series.m_ddLineDown0[dataIndex].ListDrawData[0]);
 				}
 			}
 			else
@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (0 < series.m_ddOptimizedFill0.Count && 0 < series.m_ddOptimizedFill0[dataIndex].ListDrawData.Count)
 						{
-							m_rd.DrawWithDrawData(series.m_ddOptimizedFill0[dataIndex].amzoq[0]);
+							m_rd.DrawWithDrawData(series.m_ddOptimizedFill0[dataIndex].ListDrawData[0]);
 						}
 					}
 					else if (0 < series.m_ddOptimizedFill1.Count)
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if ((line.m_interactionState != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted())
 				{
-					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.m_ddLine);
 				}
 				m_rd.EnableAntiAlias(line.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 				// The gap stays at -1 when anfig.ScaleBreakIndex is negative.
@@ -262,11 +262,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// The non-short-circuit '|' makes sure anfiy runs and 'rebuild' is assigned even
 				// when no cached geometry exists yet, because 'rebuild' is read again further
 				// down.
-				if (line.ancek == null | (rebuild = axisX.anfiy(areaIndex)))
+				if (line.m_ddLine == null | (rebuild = axisX.mudds(areaIndex)))
 				{
-					if (line.ancek != null)
+					if (line.m_ddLine != null)
 					{
-						global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
+						global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.m_ddLine);
 					}
 					lineY = MathRoutines.RoundToInt(axisY.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight));
 					if (axisX.m_activeAxisRange != null && rebuild)
@@ -275,22 +275,22 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (!line.m_bFirstRender)
 							{
-								right = line.ancab;
+								right = line.m_fLastRenderRectEndX;
 							}
 							// The edge is moved by the gap, for example Right=200 with gap=5 gives
 							// 205. The edge is then kept in ancab for the next rebuild while ancaa
 							// is false.
 							left = (int)((float)axisX.m_activeAxisRange.DrawRectangle.Left - gap);
-							line.ancab = (int)left;
+							line.m_fLastRenderRectEndX = (int)left;
 						}
 						else
 						{
 							if (!line.m_bFirstRender)
 							{
-								left = line.ancab;
+								left = line.m_fLastRenderRectEndX;
 							}
 							right = (float)axisX.m_activeAxisRange.DrawRectangle.Right + gap;
-							line.ancab = (int)right;
+							line.m_fLastRenderRectEndX = (int)right;
 						}
 					}
 					// Centres the band on the rounded line Y. For example, lineY=100 with width 3
@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// blended 50% with the highlight colour.
 							extraWidth = 2f;
 						}
-						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
+						line.m_ddLine = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					else
 					{
 						line.m_bLastTranslation = false;
-						line.ancek = m_rd.MakeLineDrawData(new PointFloat[2]
+						line.m_ddLine = m_rd.MakeLineDrawData(new PointFloat[2]
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					line.ancwl = null;
 				}
-				m_rd.DrawWithDrawData(line.ancek);
+				m_rd.DrawWithDrawData(line.m_ddLine);
 				if (line.m_aClipAreas != null)
 				{
 					m_rd.DisableStencil();
@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// never kept in the cache.
 				if (rebuild)
 				{
-					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
+					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.m_ddLine);
 				}
 			}
 			m_rd.EnableAntiAlias(oldAntialias);

@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
                         // Axis has stacked mode => limit band coverage to match the stack
                         float fGap = 0f;
-                        bool bStackedAxis = axisX.anfiy(viewIndex);
+                        bool bStackedAxis = axisX.mudds(viewIndex);
 
                         // A negative ScaleBreakIndex means there is no entry in anfio, so the gap stays 0.
                         if (0 <= stackedInfo.ScaleBreakIndex)

@@ -81,7 +81,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 enumScrollMode = axisX.m_enumScrollMode;
                 // Scale-break clipping applies only to side 0, only when the axis neither scrolls
                 // nor sweeps, and only when both anfiy and m_bClipOnScaleBreak agree.
-                bClipRegion = axisX.anfiy(iSideIndex) && annotation.m_bClipOnScaleBreak && (iSideIndex == 0) && enumScrollMode == XAxisScrollMode.None;
+                bClipRegion = axisX.mudds(iSideIndex) && annotation.m_bClipOnScaleBreak && (iSideIndex == 0) && enumScrollMode == XAxisScrollMode.None;
             }
 
             // Rectangle region with chart client area width and height.

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // When anfiy reports false for this pass, the series' scan
                                     // position is put back after each polyline. When it reports
                                     // true, the position left by angof is kept.
-                                    bool keepState = axisX.anfiy(pass);
+                                    bool keepState = axisX.mudds(pass);
                                     // The scan position (ancte, ancdb and, for freeform series,
                                     // ancfz) is saved and then reset to minX, -1 and 0, so the
                                     // extraction starts at the beginning of the visible range.

@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // A scale break takes over from the Y segment clip, but only for rectangle 0 and
                 // only while anfhz indexes a valid entry of amznn.
-                if (rectangleIndex == 0 && axisX.anfiy(rectangleIndex) && 0 <= axisX.mudcr && axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                if (rectangleIndex == 0 && axisX.mudds(rectangleIndex) && 0 <= axisX.mudcr && axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
                     global::tasqq scaleBreakSegment = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                     ElvaRo.RenderingDefinitions.RectangleRD segmentBounds = scaleBreakSegment.DrawRectangle;

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        series.ancas = null;
+                        series.mtzpe = null;
                     }
                 }
 

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.SetClipRect(savedClip);
                     }
                     else
-                        barSeries.ancas = null;
+                        barSeries.mtzpe = null;
                     // This runs under the same hasClip condition as the block that pushed the
                     // series clip, keeping the two paired.
                     if (hasClip)

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										gap = (float) xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.ScaleBreakIndex].m_dGap;
 									}
 									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
-									bool hasScaleBreak = xAxis.anfiy(partIndex);
+									bool hasScaleBreak = xAxis.mudds(partIndex);
 									RenderPrimitive path = null;
 									lineY = yAxis.ValueToCoordInternal(line.m_dValue, segmentTop, segmentHeight);
 									if (xAxis.m_activeAxisRange != null) {
@@ -60,18 +60,18 @@ namespace ElvaRo.WPF.ChartingMVVM {
 											// axes swap the roles of left and right.
 											if (reversed) {
 												if (!line.m_bFirstRender) {
-													right = line.ancab;
+													right = line.m_fLastRenderRectEndX;
 												}
 												// Example: amzod.Left 100.6 and gap 5 give (int)95.6
 												// = 95, used both as left and as the stored ancab.
 												left = (int) (xAxis.m_activeAxisRange.DrawRectangle.Left - gap);
-												line.ancab = left;
+												line.m_fLastRenderRectEndX = left;
 											} else {
 												if (!line.m_bFirstRender) {
-													left = line.ancab;
+													left = line.m_fLastRenderRectEndX;
 												}
 												right = xAxis.m_activeAxisRange.DrawRectangle.Right + gap;
-												line.ancab = (int) right;
+												line.m_fLastRenderRectEndX = (int) right;
 											}
 										}
 									}
@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										m_rdGDI.RestoreClipRect();
 									}
 									path.Dispose();
-									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.ancek);
+									global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.m_ddLine);
 								}
 							}
 						}
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				scrollMode = xAxis.m_enumScrollMode;
 				// Clipping at the scale break needs all of these: part 0, no x-axis scrolling, a
 				// break in this part, and m_bClipOnScaleBreak set.
-				clipOnScaleBreak = xAxis.anfiy(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.None;
+				clipOnScaleBreak = xAxis.mudds(partIndex) && annotation.m_bClipOnScaleBreak && partIndex == 0 && annotation.m_axisX.m_enumScrollMode == XAxisScrollMode.None;
 			}
 			ElvaRo.RenderingDefinitions.RectangleRD clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH);
 			ElvaRo.RenderingDefinitions.RectangleRD fillClipRect = clipRect;

@@ -214,14 +214,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             if (m_bMapDataDirty)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref mapBackground.m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref mapBackground.m_resourceHandleMask);
             }
 
             // The texture is created on first use, when the handle is below zero. It is created
             // again whenever amuoj returns true for the current handle.
-            if (mapBackground.m_texture < 0 || m_rd.IsTextureDisposed(mapBackground.m_texture))
+            if (mapBackground.m_resourceHandleMask < 0 || m_rd.IsTextureDisposed(mapBackground.m_resourceHandleMask))
             {
-                mapBackground.m_texture = m_rd.CreateTexture(mapBackground.m_imageData, mapBackground.m_iImageAlpha);
+                mapBackground.m_resourceHandleMask = m_rd.CreateTexture(mapBackground.m_imageData, mapBackground.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle;
@@ -258,10 +258,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, ElvaRo.RenderingDefinitions.TextureFilter.Linear);
             }
 
-            m_bContainsBitmaps = !m_rd.IsTextureDisposed(mapBackground.m_texture);
+            m_bContainsBitmaps = !m_rd.IsTextureDisposed(mapBackground.m_resourceHandleMask);
             // The rectangle is normalised, so axis reversal is passed separately to let the image
             // be flipped.
-            m_rd.DrawTexture(mapBackground.m_texture, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
+            m_rd.DrawTexture(mapBackground.m_resourceHandleMask, (int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height, map.m_axisX.m_bReversed, map.m_axisY.m_bReversed);
         }
     }
 

@@ -213,8 +213,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // dispose prev resource, before acquiring new one.
-                        TransformInfo.amuzh(currentBarSeries.ancas);
-                        currentBarSeries.ancas = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.m_color, currentBarSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.m_color);
+                        TransformInfo.amuzh(currentBarSeries.mtzpe);
+                        currentBarSeries.mtzpe = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.m_color, currentBarSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.m_color);
                         if (currentBarSeries.m_bLimitYToStackSegment)
                         {
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
@@ -260,15 +260,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 TransformInfo.amuzh(tmpTrnsfrmInfo);
                             }
                         }
-                        m_rd.DrawWithDrawData(currentBarSeries.ancas);
+                        m_rd.DrawWithDrawData(currentBarSeries.mtzpe);
                         m_rd.SetClipRect(auxRenderRect);
                     }
                     else
                     {
                         // When shadows are off, the shadow resource from an earlier render is
                         // disposed and cleared so it is not reused.
-                        TransformInfo.amuzh(currentBarSeries.ancas);
-                        currentBarSeries.ancas = null;
+                        TransformInfo.amuzh(currentBarSeries.mtzpe);
+                        currentBarSeries.mtzpe = null;
                     }
                     if (usingOnDeviceRenderingPlatform)
                     {

@@ -1908,8 +1908,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				foreach(MapBackground mbg in m_listBackground)
 				{
 					if(renderer != null)
-						renderer.DisposeTexture(mbg.rjlth);
-					mbg.rjlth=-1;
+						renderer.DisposeTexture(mbg.m_resourceHandleMask);
+					mbg.m_resourceHandleMask=-1;
 				}
 			}
 

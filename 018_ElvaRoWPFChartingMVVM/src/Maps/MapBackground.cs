@@ -178,7 +178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
             background.m_dLongitudeMin = newValue;
             // 16384u is the same value MapBackgroundCollection uses as its event mask.
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnLongitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -190,7 +190,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLongitudeMax = newValue;
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnLatitudeMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLatitudeMin = newValue;
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnLatitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_dLatitudeMax = newValue;
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnImageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -231,9 +231,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             background.m_imageData = new BitmapFrameImageData(background.m_image);
             if (background.m_resourceHandleMask != -1)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
+                _Call.chartMapBackgroundDestroy(background.m_mapBackgroundHandle, ref background.m_resourceHandleMask);
             }
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnImageAlphaChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -248,9 +248,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // A new alpha also releases the native resource, the same way an image change does.
             if (background.m_resourceHandleMask >= 0)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
+                _Call.chartMapBackgroundDestroy(background.m_mapBackgroundHandle, ref background.m_resourceHandleMask);
             }
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 return;
             }
             background.m_bVisible = newValue;
-            background.InvokeChanged(16384u, null);
+            background.InvalidateChart(16384u, null);
         }
 
         internal static object CoerceLongitudeMin(DependencyObject d, object baseValue)

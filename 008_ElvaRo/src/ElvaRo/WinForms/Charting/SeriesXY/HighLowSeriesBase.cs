@@ -518,7 +518,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Renderer-owned vertex buffers can only be released while the graphics object is
             // alive. Paths still held without a live renderer are reported instead.
-            if (ChartRenderHelper.IsGraphicsAlive(this.m_ptrRefToOldOrOwnerGraphics, false) && this.m_ptrRefToOldOrOwnerGraphics.m_rd != null)
+            if (ChartExtensions.IsValid(this.m_ptrRefToOldOrOwnerGraphics, false) && this.m_ptrRefToOldOrOwnerGraphics.m_rd != null)
             {
                 this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_highPoints);
                 this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_lowPoints);
@@ -1799,7 +1799,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 
             ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view = m_ptrRefToOldOrOwnerIView as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
-            if (view != null && ChartRenderHelper.IsGraphicsAlive(m_ptrRefToOldOrOwnerGraphics, false))
+            if (view != null && ChartExtensions.IsValid(m_ptrRefToOldOrOwnerGraphics, false))
             {
                 // Positions outside the view margins never hit.
                 if (y < view.m_iMarginTop || m_ptrRefToOldOrOwnerGraphics.m_iClientHeight - view.m_iMarginBottom < y
@@ -1977,7 +1977,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     catch (OutOfMemoryException ex)
                     {
-                        if (ChartRenderHelper.IsGraphicsAlive(m_ptrRefToOldOrOwnerGraphics, false))
+                        if (ChartExtensions.IsValid(m_ptrRefToOldOrOwnerGraphics, false))
                         {
                             m_ptrRefToOldOrOwnerGraphics.OnDisplayErrMsg(MessageSeverity.RecoverableError,
                                 MessageType.MemoryAllocationError, this, LocalizedStrings.GetString(10326), ex.StackTrace,

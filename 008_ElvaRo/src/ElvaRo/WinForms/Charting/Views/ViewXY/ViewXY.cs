@@ -275,6 +275,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal BarSeriesList m_listBarSeries = new BarSeriesList();
         internal PolygonSeriesList m_listPolygonSeries = new PolygonSeriesList();
         internal LineSeriesCursorList m_listCursors = new LineSeriesCursorList();
+        // Written from its callers (ViewXY.3 mouse handling; no part declares it): the line series cursor being dragged, null when none.
+        internal LineSeriesCursor m_oDraggedLineSeriesCursor;
         internal LegendBoxXYList m_listLegendBoxes;
         internal ImageLayerList m_listImageLayers;
         internal ChartEventMarkerList m_listChartEventMarkers = new ChartEventMarkerList();
