@@ -248,6 +248,24 @@ namespace ElvaRo.Common.InternalExtensions
             return ToRD(pf);
         }
 
+        // DistanceCbSquareTo/Length joined from 016 Extensions/InternalExtensions.cs:423-452 (MathRoutines' circle tests and AxisSmith call them).
+        static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal double DistanceCbSquareTo(this PointFloat a, PointFloat b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        static internal float Length(this RDPoint p)
+        {
+            return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
+        }
+
         // RDConv pair for the chart's PointDouble2D joined from 016 Extensions/InternalExtensions.cs:257-266 (MathRoutines' RD wrappers call it).
         static internal ElvaRo.RenderingDefinitions.PointDouble2D RDConv(this ElvaRo.WPF.ChartingMVVM.PointDouble2D p)
         {
@@ -402,29 +420,6 @@ namespace ElvaRo.Common.InternalExtensions
         (this RectangleRD Rect, RDPoint StartPoint, RDPoint EndPoint)
         {
             return MathRoutines.AlignedRectLineIntersections(Rect, StartPoint, EndPoint);
-        }
-
-        static internal RDPoint Closest(this List<RDPoint> list, RDPoint Point)
-        {
-            RDPoint cpt;
-
-            int Count = list.Count;
-            if (Count <= 0) return Point;
-
-            cpt = list[0];
-            // When the list is empty, the query point itself is returned rather than throwing. On
-            // equal distances the first point wins, because the comparison is strict.
-            double Min = Point.DistanceCbSquareTo(cpt);
-            for (int i = 1; i < Count; i++)
-            {
-                double d = Point.DistanceCbSquareTo(list[i]);
-                if (d < Min)
-                {
-                    Min = d;
-                    cpt = list[i];
-                }
-            }
-            return cpt;
         }
         #endregion
 
