@@ -22,6 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Cull counterclockwise defined triangles
 		/// </summary>
 		[DescriptionAttribute("Cull counterclockwise defined triangles")]
-		CounterClockwise = 3
+		CounterClockwise = 3,
+		Counterclockwise = CounterClockwise // alias: the name the chart's 3D passes use (016 Cull.cs has the same alias)
 	}
 }
