@@ -49,11 +49,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             isHardwareAvailableByAdapterInfo = DeviceTypeFlags.None;
             // Both adapter checks always run, so the out flags report DX11 and DX9 independently
             // even when the first one succeeds.
-            if (Dx11HardwareCheck.IsAvailable(true))
+            if (ElvaRo.RenderingEngine11.RenderingEngine11.IsHardwareRenderingSupported(true))
             {
                 isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX11;
             }
-            if (Dx9cHardwareCheck.IsAvailable(true))
+            if (ElvaRo.RenderingEngine9.RenderingEngine9.IsHardwareRenderingSupported(true))
             {
                 isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX9;
             }
@@ -61,6 +61,41 @@ namespace ElvaRo.WPF.ChartingMVVM
             // software-only registry flag.
             return (isHardwareAvailableByAdapterInfo != DeviceTypeFlags.None && isSufficientLevelHardwareAvailableByTierTest && isHardwareEnabledByRegistryFlag);
         }
+        // Joined from 016 LanneRen.8.cs IsHardwareDisabledByWPFRegistryFlag (declared in no 017/018 piece).
+        /// <summary>
+        /// Check whether the Avalon.Graphics HardwareDisableartion flag is there. It is used by WPF to disable hardware rendering.
+        /// </summary>
+        /// <returns></returns>
+        internal static bool SoftwareRenderingOnlyRegistryOptionEnabled()
+        {
+            bool result = false;
+            Microsoft.Win32.RegistryKey regRoot = Microsoft.Win32.Registry.CurrentUser;
+            Microsoft.Win32.RegistryKey regKey = null;
+            try
+            {
+                if (regRoot != null)
+                {
+                    regKey = regRoot.OpenSubKey(@"Software\Microsoft\Avalon.Graphics", false);
+                    if (regKey != null)
+                    {
+                        // Any exception while reading, including a value that is not an Int32,
+                        // leaves the result false, meaning "not disabled".
+                        if ((Int32)regKey.GetValue("DisableHWAcceleration", 0) == 1)
+                            result = true;
+                    }
+                }
+            }
+            catch { }
+            finally
+            {
+                if (regKey != null)
+                    regKey.Dispose();
+                if (regRoot != null)
+                    regRoot.Dispose();
+            }
+            return result;
+        }
+
         public static bool IsHardwareRenderingSupported()
         {
             bool r1;
@@ -512,12 +547,17 @@ namespace ElvaRo.WPF.ChartingMVVM
         public void GetVersion(out string version, out string revision)
         {
             string productTag;
-            ChartTools.GetProductInfo(this, out productTag, out version);
+            ChartTools.GetAssemblyInfo(this, out productTag, out version);
             // The revision is always returned empty; only the version comes from the product info.
             revision = "";
         }
 
         public static event TotalChartCountChangedEventHandler TotalChartCountChanged;
+        // Backing fields of the four events below (declared in no piece; 016 declares these events field-like).
+        private AfterRenderingEventHandler amxev;
+        private BeforeRenderingEventHandler amxew;
+        private MouseButtonEventHandler amxex;
+        private CaptureEventHandler amxey;
         
         /// <summary>
         /// Occurs right after the chart has been rendered.
@@ -721,9 +761,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The data cursor is refreshed only when the output goes to the screen and amxet is
             // set; other outputs leave the cursor state as it is.
-            if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null && amxet)
+            if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null && m_bMouseIsOver)
             {
-                PointFloat pt = new PointFloat((float)amxaz.X, (float)amxaz.Y);
+                PointFloat pt = new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
                 UpdateDataCursor(m_view3D.m_dataCursor, pt, true);
             }
         }

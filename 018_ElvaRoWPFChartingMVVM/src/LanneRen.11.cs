@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // set.
       if (rd != null && rd.IsValidDevice() && o3D != null)
       {
-        if (this.amxet)
+        if (this.m_bMouseIsOver)
         {
           PointFloat xy = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
           o3D.m_dataCursor.SetShaderProgramIds(0, nClassicLights, nDotLights);

@@ -251,10 +251,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (m_viewPolar != null)
                     {
-                        if (m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && amxet)
+                        if (m_viewPolar.m_dataCursor != null && m_viewPolar.m_dataCursor.m_bVisible && m_bMouseIsOver)
                         {
-                            PointFloat pointFloat = new PointFloat((float) amxaz.X,
-                                (float) amxaz.Y);
+                            PointFloat pointFloat = new PointFloat((float) m_d2UserInteractiveDeviceEventCoord.X,
+                                (float) m_d2UserInteractiveDeviceEventCoord.Y);
                             m_viewPolar.m_dataCursor.SetSubNodeOwners(m_viewPolar);
                             UpdateDataCursor(m_viewPolar.m_dataCursor, pointFloat, false);
                         }
@@ -343,24 +343,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (axis.m_bVisible && axis.GridVisibilityOrder == GridVisibilityOrder.FrontOfSeries !=
                     drawFrontOfSeriesPass)
                 {
-                    if (axis.m_bIsGridDrawDataDirty)
+                    if (axis.m_bIsAngularGridDirty)
                     {
-                        axis.anfbu();
+                        axis.mucwl();
                     }
 
-                    axis.anfef(false);
+                    axis.UpdateAngularAxisCircle(false);
 
                     m_rd.EnableAntiAlias(axis.m_bAntialiasing);
                     if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible &&
-                        axis.anfdm != null)
+                        axis.m_vertexBufferAngularGrid != null)
                     {
-                        m_rd.DrawWithDrawData(axis.anfdm
+                        m_rd.DrawWithDrawData(axis.m_vertexBufferAngularGrid
                         );
                     }
 
-                    if (axis.m_bAngularAxisCircleVisible && axis.anfdo != null)
+                    if (axis.m_bAngularAxisCircleVisible && axis.m_vertexBufferCircle != null)
                     {
-                        m_rd.DrawWithDrawData(axis.anfdo
+                        m_rd.DrawWithDrawData(axis.m_vertexBufferCircle
                         );
                     }
 
@@ -383,15 +383,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    if (axis.anfdn != null)
+                    if (axis.m_vertexBufferTickMarks != null)
                     {
-                        m_rd.DrawWithDrawData(axis.anfdn
+                        m_rd.DrawWithDrawData(axis.m_vertexBufferTickMarks
                         );
                     }
 
-                    if (axis.anfdr != null)
+                    if (axis.m_tickTextDataAngular != null)
                     {
-                        m_rd.DrawRotatedStringBatch(axis.anfdr, false);
+                        m_rd.DrawRotatedStringBatch(axis.m_tickTextDataAngular, false);
                     }
                 }
             }
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         PieText questionTitle = RenderSingleAxisTitle(viewPolar, axisPolar,
                             axisPolar.m_title, pointFloat,
-                            axisPolar.anfdq,
+                            axisPolar.m_dGridDiameterMax,
                             ampAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         PieText questionUnits = RenderSingleAxisTitle(viewPolar, axisPolar,
                             axisPolar.m_units, pointFloat,
-                            axisPolar.anfdq,
+                            axisPolar.m_dGridDiameterMax,
                             angAxisRad, axisPolar.m_innerCircleRadiusPercentage, ref questionsPiesLegend);
 
                         viewPolar.m_listRoundAxisTitles.AddRange(questionsPiesLegend);
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
 
-                    if (axisPolar.m_bIsAxisDrawDataDirty || (axisPolar.m_bAllowMouseScaling))
+                    if (axisPolar.m_bIsAxisDirty || (axisPolar.m_bAllowMouseScaling))
                     {
                         axisPolar.muela();
                     }
@@ -541,17 +541,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                             );
                         }
 
-                        if (axisPolar.anfdp != null)
+                        if (axisPolar.m_vertexBufferAxisLine != null)
                         {
-                            m_rd.DrawWithDrawData(axisPolar.anfdp
+                            m_rd.DrawWithDrawData(axisPolar.m_vertexBufferAxisLine
                             );
                         }
 
 
                         PointFloat pointF = new PointFloat(0.5f, 0.5f);
 
-                        PointFloat pointFloat3 = new PointFloat(axisPolar.anfds.X, axisPolar.anfds.Y);
-                        SizeFloat sizeF = new SizeFloat(axisPolar.anfds.Width, axisPolar.anfds.Height);
+                        PointFloat pointFloat3 = new PointFloat(axisPolar.m_rectAmplitudeAxis.X, axisPolar.m_rectAmplitudeAxis.Y);
+                        SizeFloat sizeF = new SizeFloat(axisPolar.m_rectAmplitudeAxis.Width, axisPolar.m_rectAmplitudeAxis.Height);
 
                         ColorRD clrNib;
 
@@ -562,9 +562,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // m_iActiveEffectCount, as blinking series do.
                         if (axisPolar.m_bUserInteraction &&
                             axisPolar.m_mouseHighlight != Highlight.None &&
-                            (axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.DragAxis ||
-                             (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anewz &&
-                              axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum && axisPolar.m_bAllowMouseScrolling)))
+                            (axisPolar.m_dragMode == AxisRoundBase.DragMode.AngularAxisClicked ||
+                             (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.OverAxis &&
+                              axisPolar.m_dragMode == AxisRoundBase.DragMode.NothingClicked && axisPolar.m_bAllowMouseScrolling)))
                         {
                             if (axisPolar.m_mouseHighlight == Highlight.Simple)
                             {
@@ -583,10 +583,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 50);
                         }
 
-                        m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF,
-                            clrNib, clrNib, Direction.None,
+                        m_rd.DrawRotatedRectBordered(pointF.ToRenderingType(), pointFloat3.ToRenderingType(), sizeF.ToRenderingType(),
+                            clrNib, clrNib, Direction.None.ToRenderingType(),
                             axisPolar.AmplitudeAxisRenderedAngle,
-                            BorderType.amvio, 0f, axisPolar.m_axisColor,
+                            BorderType.Outer.ToRenderingType(), 0f, axisPolar.m_axisColor,
                             axisPolar.m_axisColor
                         );
 
@@ -597,13 +597,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             pointF = new PointFloat(0.5f, 0.5f);
 
-                            pointFloat3 = new PointFloat(axisPolar.anfdt.Left, axisPolar.anfdt.Top);
-                            sizeF = new SizeFloat(axisPolar.anfdt.Size.Width, axisPolar.anfdt.Size.Height);
+                            pointFloat3 = new PointFloat(axisPolar.m_rectNibMin.Left, axisPolar.m_rectNibMin.Top);
+                            sizeF = new SizeFloat(axisPolar.m_rectNibMin.Size.Width, axisPolar.m_rectNibMin.Size.Height);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.m_enumMouseActionState == AxisPolar.mbjve.anffd ||
-                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffg &&
-                                  axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
+                                (axisPolar.m_dragMode == AxisRoundBase.DragMode.AmplitudeScaleArrowMinClicked ||
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.OverScaleNibMin &&
+                                  axisPolar.m_dragMode == AxisRoundBase.DragMode.NothingClicked)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
@@ -612,19 +612,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
                             }
 
-                            m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                Direction.None,
-                                axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
+                            m_rd.DrawRotatedRectBordered(pointF.ToRenderingType(), pointFloat3.ToRenderingType(), sizeF.ToRenderingType(), clrNib, clrNib,
+                                Direction.None.ToRenderingType(),
+                                axisPolar.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f,
                                 axisPolar.m_scaleNib.m_colorRD,
                                 axisPolar.m_scaleNib.m_colorRD
                             );
 
-                            pointFloat3 = new PointFloat(axisPolar.anfdu.Left, axisPolar.anfdu.Top);
+                            pointFloat3 = new PointFloat(axisPolar.m_rectNibMax.Left, axisPolar.m_rectNibMax.Top);
 
                             if (axisPolar.m_bUserInteraction &&
-                                (axisPolar.m_enumMouseActionState == AxisPolar.mbjve.anffe ||
-                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.anffh &&
-                                  axisPolar.m_enumMouseActionState == AxisRoundBase.mbjve.mboum)))
+                                (axisPolar.m_dragMode == AxisRoundBase.DragMode.AmplitudeScaleArrowMaxClicked ||
+                                 (axisPolar.m_mouseOverState == AxisRoundBase.MouseOverState.OverScaleNibMax &&
+                                  axisPolar.m_dragMode == AxisRoundBase.DragMode.NothingClicked)))
                             {
                                 clrNib = axisPolar.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                             }
@@ -635,11 +635,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // The second nib's size comes from anfdu and is set after its colour
                             // is chosen.
-                            sizeF = new SizeFloat(axisPolar.anfdu.Size.Width, axisPolar.anfdu.Size.Height);
+                            sizeF = new SizeFloat(axisPolar.m_rectNibMax.Size.Width, axisPolar.m_rectNibMax.Size.Height);
 
-                            m_rd.DrawRotatedRectBordered(pointF, pointFloat3, sizeF, clrNib, clrNib,
-                                Direction.None,
-                                axisPolar.m_dAngleScaleNib, BorderType.amvio, 1f,
+                            m_rd.DrawRotatedRectBordered(pointF.ToRenderingType(), pointFloat3.ToRenderingType(), sizeF.ToRenderingType(), clrNib, clrNib,
+                                Direction.None.ToRenderingType(),
+                                axisPolar.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f,
                                 axisPolar.m_scaleNib.m_colorRD,
                                 axisPolar.m_scaleNib.m_colorRD
                             );
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            List<SeriesBasePolar> listSeriesAll = m_viewPolar.anazx();
+            List<SeriesBasePolar> listSeriesAll = m_viewPolar.GetSeriesCollectionPolar();
             SeriesBasePolar selectedSeriesRearrangeLayerDisabled = null;
             if (m_viewPolar.m_mousedObject.Item is SeriesBasePolar seriesBasePolar)
             {
@@ -868,11 +868,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (series.CenterClipping != CenterClipping.Center ||
                              ampAxis.m_bAmplitudeReversed ||
                              !(maxAngle <
-                               ampAxis.anfdq / 2.0 / -dAmplitudeCos + ampAxis.m_dMaxAmplitude)) &&
+                               ampAxis.m_dGridDiameterMax / 2.0 / -dAmplitudeCos + ampAxis.m_dMaxAmplitude)) &&
                             (series.CenterClipping != CenterClipping.Center ||
                              !ampAxis.m_bAmplitudeReversed ||
                              !(minAngle >
-                               ampAxis.anfdq / 2.0 / dAmplitudeCos + ampAxis.m_dMinAmplitude));
+                               ampAxis.m_dGridDiameterMax / 2.0 / dAmplitudeCos + ampAxis.m_dMinAmplitude));
 
 
                         if (series.andal != null & bDrawStar)

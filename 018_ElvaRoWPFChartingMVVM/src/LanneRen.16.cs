@@ -36,8 +36,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// These are captured before anything is written, so the final comparison sees the
 			// state from before this call.
-			int prevLeft = m_iMarginLeft, prevBottom = s_iBottomMargin, prevTop = m_iMarginTop, prevRight = s_iRightMargin;
-			int newLeft = m_iMarginLeft, newTop = m_iMarginTop, newRight = s_iRightMargin, newBottom = s_iBottomMargin;
+			int prevLeft = m_iMarginLeft, prevBottom = m_iMarginBottom, prevTop = m_iMarginTop, prevRight = m_iMarginRight;
+			int newLeft = m_iMarginLeft, newTop = m_iMarginTop, newRight = m_iMarginRight, newBottom = m_iMarginBottom;
 
 			m_viewXY.m_iMarginLeft = (int)m_viewXY.m_margins.Left;
 			m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( axx.m_bVisible )
 				{
 					m_listVisibleXAxes.Add( axx );
-					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, amxcp, m_iClientSizeW - m_iMarginLeft - s_iRightMargin, false ) );
+					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, amxcp, m_iClientSizeW - m_iMarginLeft - m_iMarginRight, false ) );
 					m_listXAxisOriginalLabelPos.Add( axx.m_enumLabelsPos );
 
 					if ( axx.m_title != null )
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Variables to store top and bottom boundaries
 			float fTop, fBottom;
 			fTop = m_viewXY.m_iMarginTop;
-			fBottom = m_iClientSizeH - s_iBottomMargin - 1;
+			fBottom = m_iClientSizeH - m_iMarginBottom - 1;
 
 			// Calculate the space needed for chart title autoplacement
 			if ( axisLayout != null && bAutoAdjustMargins && m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser )
@@ -583,14 +583,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// With a top title the legend space also has to clear the title height.
 					// Otherwise it only has to clear the top axes.
-					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop + fTitleHeight )
+					if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight + m_fTotalHeightOfXAxesOnTop + fTitleHeight )
 					{
-						fTopMax = m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop + fTitleHeight;
+						fTopMax = m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight + m_fTotalHeightOfXAxesOnTop + fTitleHeight;
 					}
 				}
-				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop )
+				else if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && fTopMax < m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight + m_fTotalHeightOfXAxesOnTop )
 				{
-					fTopMax = m_legendBoxLayoutCalculator.m_fMarginTop + m_fTotalHeightOfXAxesOnTop;
+					fTopMax = m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight + m_fTotalHeightOfXAxesOnTop;
 				}
 
 				if ( fTopMax < m_fTotalHeightOfXAxesOnTop )
@@ -697,9 +697,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 				}
 
-				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && newBottom < m_legendBoxLayoutCalculator.m_fMarginBottom + fTotalLength1 )
+				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null && newBottom < m_legendBoxLayoutCalculator.m_fMaxBottomLegendBoxHeight + fTotalLength1 )
 				{
-					newBottom = ( int )( m_legendBoxLayoutCalculator.m_fMarginBottom + fTotalLength1 );
+					newBottom = ( int )( m_legendBoxLayoutCalculator.m_fMaxBottomLegendBoxHeight + fTotalLength1 );
 				}
 
 				if ( m_title != null && m_title.m_bVisible
@@ -720,14 +720,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null )
 				{
-					if ( newTop < m_legendBoxLayoutCalculator.m_fMarginTop )
+					if ( newTop < m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight )
 					{
-						newTop = ( int )m_legendBoxLayoutCalculator.m_fMarginTop;
+						newTop = ( int )m_legendBoxLayoutCalculator.m_fMaxTopLegendBoxHeight;
 					}
 
-					if ( newBottom < m_legendBoxLayoutCalculator.m_fMarginBottom )
+					if ( newBottom < m_legendBoxLayoutCalculator.m_fMaxBottomLegendBoxHeight )
 					{
-						newBottom = ( int )m_legendBoxLayoutCalculator.m_fMarginBottom;
+						newBottom = ( int )m_legendBoxLayoutCalculator.m_fMaxBottomLegendBoxHeight;
 					}
 				}
 			}
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Top and bottom are stored, and the graph area refreshed, before the Y axes are
 			// gathered and measured. So the Y pass starts from the new vertical margins.
 			m_iMarginTop = newTop;
-			s_iBottomMargin = newBottom;
+			m_iMarginBottom = newBottom;
 			m_viewXY.m_iMarginTop = newTop;
 			m_viewXY.m_iMarginBottom = newBottom;
 
@@ -971,11 +971,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if ( m_viewXY.m_bAutoSpaceLegendBoxes )
 			{
-				if ( newLeft < m_legendBoxLayoutCalculator.m_fLeftMax )
-					newLeft = ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
+				if ( newLeft < m_legendBoxLayoutCalculator.m_fMaxLeftLegendBoxWidth )
+					newLeft = ( int )m_legendBoxLayoutCalculator.m_fMaxLeftLegendBoxWidth;
 
-				if ( newRight < m_legendBoxLayoutCalculator.m_fRightMax )
-					newRight = ( int )m_legendBoxLayoutCalculator.m_fRightMax;
+				if ( newRight < m_legendBoxLayoutCalculator.m_fMaxRightLegendBoxWidth )
+					newRight = ( int )m_legendBoxLayoutCalculator.m_fMaxRightLegendBoxWidth;
 			}
 
 			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in m_listVisibleYAxes )
@@ -1330,8 +1330,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// In auto mode the legend space is added on top of the axis margins. In manual
 					// mode it only acts as a lower bound.
-					newLeft += ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
-					newRight += ( int )m_legendBoxLayoutCalculator.m_fRightMax;
+					newLeft += ( int )m_legendBoxLayoutCalculator.m_fMaxLeftLegendBoxWidth;
+					newRight += ( int )m_legendBoxLayoutCalculator.m_fMaxRightLegendBoxWidth;
 				}
 			}
 			else
@@ -1341,10 +1341,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if ( m_viewXY.m_bAutoSpaceLegendBoxes )
 				{
-					if ( newLeft < ( int )m_legendBoxLayoutCalculator.m_fLeftMax )
-						newLeft = ( int )m_legendBoxLayoutCalculator.m_fLeftMax;
-					if ( newRight < ( int )m_legendBoxLayoutCalculator.m_fRightMax )
-						newRight = ( int )m_legendBoxLayoutCalculator.m_fRightMax;
+					if ( newLeft < ( int )m_legendBoxLayoutCalculator.m_fMaxLeftLegendBoxWidth )
+						newLeft = ( int )m_legendBoxLayoutCalculator.m_fMaxLeftLegendBoxWidth;
+					if ( newRight < ( int )m_legendBoxLayoutCalculator.m_fMaxRightLegendBoxWidth )
+						newRight = ( int )m_legendBoxLayoutCalculator.m_fMaxRightLegendBoxWidth;
 				}
 
 				// With manual margins the stored last position of each visible axis is cleared,
@@ -1368,8 +1368,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_iMarginLeft = newLeft;
 			m_iMarginTop = newTop;
-			s_iRightMargin = newRight;
-			s_iBottomMargin = newBottom;
+			m_iMarginRight = newRight;
+			m_iMarginBottom = newBottom;
 
 			m_viewXY.m_iMarginLeft = newLeft;
 			m_viewXY.m_iMarginTop = newTop;

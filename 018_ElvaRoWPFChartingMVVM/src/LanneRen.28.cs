@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             ChartUpdateTypes updateType;
             // The recommended update type is also stored in the render options when they exist.
-            UpdateReason_XYChart_GetRecommendedUpdateType(out updateType);
+            storeRenderOptionsAndStopRendering(out updateType);
             if (m_renderOptions != null)
                 m_renderOptions.UpdateType = updateType;
 
@@ -40,14 +40,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 setFontMeasurer(m_rdGDI);
 
                 DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_rdGDI);
-                m_destinationGDI = updateRequest.Target;
+                m_destinationGDI = updateRequest.Item;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
 
                 m_rdGDI.m_bSaveScreenshot = false;
                 GDIRectFEmpty = RectangleRD.Empty;
-                DoRenderingJobs_XAxes_Calculate();
+                ClearPositionOfTitles();
                 // A negative relative title size marks the title as not yet measured. Once
                 // measured, it is not measured again on later frames.
                 if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser &&
@@ -69,14 +69,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 amxcp);
 
-                m_autoLabelLocatorY.AttachXY(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, m_fDPIXCoeff);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
 
                 // A Y axis that points at a segment that does not exist stops the frame. The zero
                 // based index goes into the message, and the finally block still runs.
-                int invalidSegmentIndex = m_viewXY.FindInvalidYAxisSegmentIndex();
+                int invalidSegmentIndex = m_viewXY.UpdateYAxesSegments();
                 if (invalidSegmentIndex >= 0)
                     throw new ChartException(this, MessageType.InvalidSegmentForYAxis, "Zero based index: " + invalidSegmentIndex.ToString(), false);
 
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 amxuz(m_iVisibleXAxisCount, m_iVisibleYAxisCount, marginLeft, marginRight, marginTop, marginBottom, yAxesLayout);
 
-                m_timer_Rearmed = true;
+                m_bUpdateAutomaticMargins = true;
                 // Offscreen targets are translated by the render offset and keep their content.
                 // On-screen targets are cleared and have both transforms reset.
                 if (m_destinationGDI == Destination.Print)
@@ -202,9 +202,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // targets, after series clipping ends.
                 RectangleRD previousGraphAreaRect = m_viewXY.m_drawRoundGraphRectInside;
 
-                if (m_activeView.m_tbMarginBorder.HasThickness())
+                if (m_activeView.m_tbMarginBorder.anglw())
                 {
-                    DoRenderingJobs_AfterAxisMarginsSet_Log();
+                    DrawGraphBorder();
                 }
 
                 // The inner area is inset by one pixel on every side, while the graph area only
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The transform is saved before the map and intensity layers and put back after
                 // them, so later layers start from the same transform.
                 Matrix savedTransform = null;
-                if (m_dcGDI.Target == Destination.FileSVG)
+                if (m_dcGDI.Item == Destination.FileSVG)
                 {
                     savedTransform = m_rdGDI.m_vectorWriter.TransformMatrix;
                 }
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_bCheckAxesMinMaxBeforeRendering = true;
                 }
 
-                if (m_dcGDI.Target == Destination.FileSVG)
+                if (m_dcGDI.Item == Destination.FileSVG)
                 {
                     m_rdGDI.m_vectorWriter.TransformMatrix = savedTransform;
                 }
@@ -312,11 +312,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             if (triggeringAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && triggeringAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
                             {
-                                DoRenderingJobs_AxisX_XGridMinor_Triggered_Render(triggeringAxis);
+                                CompleteXAxis(triggeringAxis);
                             }
                             if (triggeringAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
                             {
-                                DoRenderingJobs_AxisX_XGridMajor_Triggered_Render(triggeringAxis);
+                                PrepareXAxis(triggeringAxis);
                             }
                         }
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         AdjustTransform(xAxes_count);
                     }
-                    DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
+                    amycj(false, true);
                 }
 
                 // Bands and constant lines are flagged for this frame before any series are drawn.
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                DoRenderingJobs_Y_Horizontal_SetColorMap();
+                UpdateAnnotations();
 
                 m_iOrigMarginLeft = m_iMarginLeft;
                 m_iOrigMarginRight = m_iMarginRight;
@@ -387,23 +387,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
                         {
-                            DoRenderingJobs_AxisX_XGridMinor_Triggered_Render(xAxis);
+                            CompleteXAxis(xAxis);
                         }
                         if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
                         {
-                            DoRenderingJobs_AxisX_XGridMajor_Triggered_Render(xAxis);
+                            PrepareXAxis(xAxis);
                         }
                     }
                 }
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
                     AdjustTransform(xAxes_count);
-                    DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(false, true);
+                    amycj(false, true);
                 }
 
                 DrawGraphics();
 
-                DoRenderingJobs_AxisXY_XGridMajor_YGridMajor_Render(true, false);
+                amycj(true, false);
 
                 // Y axis visualization areas are restored once, and the flag is cleared so it does
                 // not repeat.
@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_bRestoreYAxisProperties = false;
                     for (int i = 0; i < m_iVisibleYAxisCount; i++)
                     {
-                        m_arrayAxisY[i].VisualizationArea_Restore();
+                        m_listVisibleYAxes[i].RestorePlacement();
                     }
                 }
 
@@ -421,9 +421,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_destinationGDI == Destination.Print)
                 {
                     m_viewXY.m_drawRoundGraphRectInside = previousGraphAreaRect;
-                    if (m_activeView.m_tbMarginBorder.HasThickness())
+                    if (m_activeView.m_tbMarginBorder.anglw())
                     {
-                        DoRenderingJobs_AfterAxisMarginsSet_Log();
+                        DrawGraphBorder();
                     }
                 }
 
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
-                    m_autoLabelLocatorY.AttachXY(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, borderThickness);
+                    m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, m_fDPIXCoeff);
                     DrawLegendBoxes();
                     amyay(m_viewXY);
                 }
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // With a margin border, the area grows back by one pixel on every side. For
                     // example, inner 61,21,698,498 becomes 60,20,700,500, the same as the graph
                     // area before the inset.
-                    if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                    if (m_viewXY.m_tbMarginBorder.anglv())
                     {
                         xAxis.mudcp.X -= 1.0f;
                         xAxis.mudcp.Y -= 1.0f;
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 xAxis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
                 xAxis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
-                if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                if (m_viewXY.m_tbMarginBorder.anglv())
                 {
                     xAxis.mudcp.Y -= 1f;
                     xAxis.mudcp.Height += 2f;
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int gapWidth = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * xAxis.m_dSweepingGapPercents / 100.0);
                 if (xAxis.m_bReversed)
                 {
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (global::tasqq)null));
                     xAxis.mudcq.X = sweepCoord;
                     // When the gap would pass the inner left edge, the second part is the inner
                     // width minus the gap. Otherwise it runs from the sweep coordinate to the
@@ -601,7 +601,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // the gap would pass the right plot edge, the start moves right by the
                     // overflow. For example, a right edge of 760, a sweep coordinate of 720 and a
                     // 70 px gap give 790, so the start moves 30 px right.
-                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (DataRanges)null));
+                    int sweepCoord = MathRoutines.RoundToInt(xAxis.mtyav(xAxis.m_dScrollPos - total_axis_range, false, (global::tasqq)null));
                     xAxis.mudcq.X = wh_gap.X;
                     if (sweepCoord + gapWidth > m_iClientSizeW - m_viewXY.m_iMarginRight)
                     {
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 xAxis.mudcq.Y = wh_gap.Y;
                 xAxis.mudcq.Height = wh_gap.Height;
-                if (m_viewXY.m_tbMarginBorder.IsGreaterThanZero())
+                if (m_viewXY.m_tbMarginBorder.anglv())
                 {
                     xAxis.mudcq.X -= 1f;
                     xAxis.mudcq.Y -= 1f;
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
-                xAxis.m_iSweepGridXCounterX = 0;
+                xAxis.m_iVisibleRangeIndex0 = 0;
                 // A first part with no width falls back to annotation drawing. In the grid pass,
                 // !annotationsPass makes this draw annotations flagged to render behind axes.
                 if ((annotationsPass == true) || (xAxis.mudcp.Width <= 0f))
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// or empty ranges draw nothing.
         /// </summary>
         private void DoRenderingJobs_Annotations_Render(ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis,
-                                                        int part, int partCount, List<DataRanges> ranges,
+                                                        int part, int partCount, List<global::tasqq> ranges,
                                                         bool behind,
                                                         bool behindAxes)
         {
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // ResetClip returns the clip in force, which is set again at the end.
                 RectangleRD previousClip = m_rdGDI.GetClipRect();
-                bool samearea = xAxis.GridIsInsideAxis(part);
+                bool samearea = xAxis.mudds(part);
 
                 for (int i = 0; i < ranges.Count; i++)
                 {
@@ -765,21 +765,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Same per-range margins as in the grid drawing: left = range left, right =
                     // chart width - range right. All four margin fields are restored after the
                     // loop.
-                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)data.Range.Left;
-                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - data.Range.Right);
+                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)data.DrawRectangle.Left;
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - data.DrawRectangle.Right);
 
                     RectangleRD area;
                     if (part == 0)
                     {
-                        xAxis.m_iSweepGridXCounterX = i;
+                        xAxis.m_iVisibleRangeIndex0 = i;
                         if (samearea)
                         {
                             // When the grid lies inside the axis, the area takes its X and width
                             // from the range and its Y and height from the first grid area, all
                             // truncated to whole pixels.
-                            area = new RectangleRD((float)(int)data.Range.X,
+                            area = new RectangleRD((float)(int)data.DrawRectangle.X,
                                                    (float)(int)xAxis.mudcp.Y,
-                                                   (float)(int)data.Range.Width,
+                                                   (float)(int)data.DrawRectangle.Width,
                                                    (float)(int)xAxis.mudcp.Height);
                         }
                         else
@@ -789,12 +789,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        xAxis.m_iSweepGridXCounterY = i;
+                        xAxis.m_iVisibleRangeIndex1 = i;
                         if (samearea)
                         {
-                            area = new RectangleRD((float)(int)data.Range.X,
+                            area = new RectangleRD((float)(int)data.DrawRectangle.X,
                                                    (float)(int)xAxis.mudcp.Y,
-                                                   (float)(int)data.Range.Width,
+                                                   (float)(int)data.DrawRectangle.Width,
                                                    (float)(int)xAxis.mudcp.Height);
                         }
                         else
@@ -820,12 +820,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 continue;
                             // An axis-bound annotation is drawn only in the call for its own X
                             // axis, and it receives the current range's layout data.
-                            if (null != annotation.m_axisPolar)
+                            if (null != annotation.m_axisX)
                             {
-                                if (annotation.m_axisPolar == xAxis)
+                                if (annotation.m_axisX == xAxis)
                                 {
-                                    DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(annotation.m_axisPolar.m_dMinimum,
-                                                                                          annotation.m_axisPolar.m_dMaximum, part,
+                                    amybt(annotation.m_axisX.m_dMinimum,
+                                                                                          annotation.m_axisX.m_dMaximum, part,
                                                                                           partCount, area, annotation, data);
                                 }
                             }
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // An annotation bound to no axis uses the first X axis's limits.
                                 // The axis check at the start of the frame guarantees that axis
                                 // exists. It gets no range data.
-                                DoRenderingJobs_Conditional_GridDraw_SingleAnnotation(m_viewXY.m_listXAxes[0].m_dMinimum,
+                                amybt(m_viewXY.m_listXAxes[0].m_dMinimum,
                                                                                       m_viewXY.m_listXAxes[0].m_dMaximum,
                                                                                       part, partCount, area, annotation, null);
                             }
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void DoRenderingJobs_Conditional_GridDraw(int part, int partCount, bool renderIntensitySeriesBefore, bool gridRenderedSeparately, int axisIndex,
                                                           ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis,
-                                                          List<DataRanges> ranges)
+                                                          List<global::tasqq> ranges)
         {
             if (ranges != null && 0 < ranges.Count)
             {
@@ -864,7 +864,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int minLeftMargin = m_viewXY.m_iMarginLeft;
                 int minRightMargin = m_viewXY.m_iMarginRight;
 
-                bool samearea = xAxis.GridIsInsideAxis(part);
+                bool samearea = xAxis.mudds(part);
 
                 LinkChartEvents();
                 InitInteract();
@@ -876,18 +876,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // For each range, the margins are set from the range's pixel span. For
                     // example, a range from 100 to 500 in an 800 px chart gives a left margin of
                     // 100 and a right margin of 300. They are restored after the loop.
-                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)range.Range.Left;
-                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - range.Range.Right);
+                    m_iMarginLeft = m_viewXY.m_iMarginLeft = (int)range.DrawRectangle.Left;
+                    m_iMarginRight = m_viewXY.m_iMarginRight = (int)(m_iClientSizeW - range.DrawRectangle.Right);
 
                     RectangleRD area;
                     if (part == 0)
                     {
-                        xAxis.m_iSweepGridXCounterX = i;
+                        xAxis.m_iVisibleRangeIndex0 = i;
                         if (samearea)
                         {
-                            float dX = (int)range.Range.X;
+                            float dX = (int)range.DrawRectangle.X;
                             float dY = (int)xAxis.mudcp.Y;
-                            float dWidth = (int)range.Range.Width;
+                            float dWidth = (int)range.DrawRectangle.Width;
                             float dHeight = (int)xAxis.mudcp.Height;
                             area = new RectangleRD(dX, dY, dWidth, dHeight);
                         }
@@ -898,12 +898,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        xAxis.m_iSweepGridXCounterY = i;
+                        xAxis.m_iVisibleRangeIndex1 = i;
                         if (samearea)
                         {
-                            float dX = (int)range.Range.X;
+                            float dX = (int)range.DrawRectangle.X;
                             float dY = (int)xAxis.mudcp.Y;
-                            float dWidth = (int)range.Range.Width;
+                            float dWidth = (int)range.DrawRectangle.Width;
                             float dHeight = (int)xAxis.mudcp.Height;
                             area = new RectangleRD(dX, dY, dWidth, dHeight);
                         }
@@ -935,19 +935,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             int previous_axis_left = m_iMarginLeft;
             int previous_axis_right = m_iMarginRight;
 
-            bool samearea = xAxis.GridIsInsideAxis(part);
-            DataRanges data = LayoutCheck_GetCurrentChartRectRD(part, xAxis, rangeIndex);
+            bool samearea = xAxis.mudds(part);
+            global::tasqq data = LayoutCheck_GetCurrentChartRectRD(part, xAxis, rangeIndex);
 
             // The second argument passed here is true only when no X axis sweeps. The per-range
             // grid is drawn here only when at least one axis sweeps; otherwise the shared grid
             // pass has already drawn it.
             if (gridRenderedSeparately == false)
             {
-                DoRenderingJobs_XAxis_Grid_Minor_XGrid_Unit_Minor_Draw_Render(xAxis, part, partCount, minimum, maximum, axisIndex, data);
+                amybz(xAxis, part, partCount, minimum, maximum, axisIndex, data);
                 m_rdGDI.SetClipRect(area);
             }
 
-            DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, true, data);
+            WriteAnnotationsOfAxis(xAxis, minimum, maximum, part, partCount, area, true, true, data);
             // A range narrower than one pixel gets only the first annotation layer.
             if (area.Width < 1.0f)
             {
@@ -959,16 +959,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, false, true, data);
+            WriteAnnotationsOfAxis(xAxis, minimum, maximum, part, partCount, area, false, true, data);
             if (_featureNumbers[8] > 0)
             {
                 m_rdGDI.SetClipRect(area);
                 DrawCursors(xAxis, minimum, maximum, true, part);
                 m_rdGDI.SetClipRect(area);
-                Draw2DPolygons(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum, part, area);
-                amxyy(false, xAxis, RenderingLayer_Type.RenderingLayer_Bottom, minimum, maximum,
+                Draw2DPolygons(xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum, part, area);
+                amxyy(false, xAxis, SeriesDrawingOrderFilter.Behind, minimum, maximum,
                                                part, area, rangeIndex);
-                DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Bottom, part, area);
+                amybr(xAxis, SeriesDrawingOrderFilter.Behind, part, area);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, true, samearea);
 
                 // Secondary margins are drawn only when partCount is not 2, so never for a
@@ -1006,30 +1006,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderPointLineSeries(xAxis, minimum, maximum, part, startValue, partCount);
                 // Series lists are drawn in this order, sample data blocks first and basic series
                 // last, so later lists are drawn over earlier ones.
-                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries), xAxis, minimum, maximum, part, partCount);
-                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteLineSeries), xAxis, minimum, maximum, part, partCount);
-                DoRenderingJobs_DataSeries_Type_Render(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), xAxis, minimum, maximum, part,
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries), xAxis, minimum, maximum, part, partCount);
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteLineSeries), xAxis, minimum, maximum, part, partCount);
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), xAxis, minimum, maximum, part,
                                                        partCount);
                 DoRenderingJobs_Series_Basic_Render(xAxis, minimum, maximum, part, partCount, true);
                 DrawTickMarks(xAxis, minimum, maximum, part, startValue, partCount, false);
                 Draw2DLineCollections(xAxis, minimum, maximum, part, area, false, samearea);
-                DoRenderingJobs_XRulers_Render_Sweeping_Intervals(xAxis, RenderingLayer_Type.RenderingLayer_Top, part, area);
+                amybr(xAxis, SeriesDrawingOrderFilter.OnFront, part, area);
                 // Same columns as the area but the full chart height, so axis values and series
                 // rulers outside the plot's vertical span are not cut.
                 RectangleRD fullHeightArea = new RectangleRD(area.X, 0f, area.Width, (float)m_iClientSizeH);
                 m_rdGDI.SetClipRect(area);
-                amxyy(false, xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum,
+                amxyy(false, xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum,
                                                part, area, rangeIndex);
-                Draw2DPolygons(xAxis, RenderingLayer_Type.RenderingLayer_Top, minimum, maximum, part, area);
-                foreach (ChartOverlay overlay in m_viewXY.m_listOverlays)
+                Draw2DPolygons(xAxis, SeriesDrawingOrderFilter.OnFront, minimum, maximum, part, area);
+                foreach (BatchTextDrawItem overlay in m_viewXY.m_listPolygonSeriesTitles)
                 {
                     Draw2DPolygonTitle(area, overlay);
                 }
                 m_rdGDI.SetClipRect(fullHeightArea);
-                DoRenderingJobs_XAxis_Values_Render(xAxis, minimum, maximum, part);
+                DrawEventMarker(xAxis, minimum, maximum, part);
                 m_rdGDI.SetClipRect(fullHeightArea);
                 DrawCursors(xAxis, minimum, maximum, false, part);
-                DoRenderingJobs_Annotations_Render(xAxis, minimum, maximum, part, partCount, area, true, false, data);
+                WriteAnnotationsOfAxis(xAxis, minimum, maximum, part, partCount, area, true, false, data);
             }
             m_rdGDI.SetClipRect(RectangleRD.Empty);
             m_iClientSizeW = previous_width;
@@ -1038,6 +1038,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_viewXY.m_iMarginLeft = m_iMarginLeft;
             m_viewXY.m_iMarginRight = m_iMarginRight;
+        }
+        // Joined from 016 LanneRen.14.cs RestoreYAxisProperties (no 017/018 piece holds it; DoRenderingJobs calls it
+        // under this name at the lines where 016 DrawXYChartGDI calls RestoreYAxisProperties). 016 AxisY
+        // RestoreStoredPositioningSettings is 018 AxisY RestorePlacement.
+        private void DoRenderingJobs_Y_Horizontal_Flush_Resources()
+        {
+            if (m_bRestoreYAxisProperties)
+            {
+                m_bRestoreYAxisProperties = false;
+
+                for (int nAxisIndex = 0; nAxisIndex < m_iVisibleYAxisCount; nAxisIndex++)
+                    m_listVisibleYAxes[nAxisIndex].RestorePlacement();
+            }
         }
     }
 }

@@ -32,6 +32,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 	using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector
 	{
+		// Mouse state of the handlers below, declared in no piece; joined from 016 LightningChart.Fields.cs under the
+		// names these handlers use (016 m_bIsMouseDown, m_eLastMouseEvent, m_eventArgsForPointerPressed/Released).
+		internal bool m_bLcMouseDownHappened;
+		internal ElvaRo.Common.InternalEnums.EnumLastMouseEvent m_pointerPressState;
+		internal MouseButtonEventArgs m_meMouseLastDown;
+		internal MouseButtonEventArgs m_meMouseLastUp;
+
 		private void OnKeyUp(object o, KeyEventArgs e)
 		{
 			// Key-up goes to the active view only for XY, 3D and pie 3D, then to every scroll bar.
@@ -166,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				m_activeView.ResetInteractedObjectState();
 			}
-			RefreshInteractionState();
+			RenderFrame();
 		}
 
 		/// <summary>
@@ -200,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void OnMouseEnter(object o, MouseEventArgs e)
 		{
-			CoordXY coordXY = InputUtils.ChartBoundaryLimitationEnforcer(e.GetPosition(this), true);
+			CoordXY coordXY = Extensions.ConversionExtensions.ToCoordXY(e.GetPosition(this), true);
 			MouseEventIdentifier mouseEventIdentifier = new MouseEventIdentifier(Extensions.ConversionExtensions.ToDeviceEventArgs(e, this, UserInteractiveDeviceEventType.Moved));
 			new PointFloat((float)coordXY.X, (float)coordXY.Y);
 			m_bMouseIsOver = true;
@@ -326,8 +333,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			m_pointerPressState = PointerPressState.Pressed;
-			StoreMouseEvents(eventArgs);
+			m_pointerPressState = ElvaRo.Common.InternalEnums.EnumLastMouseEvent.Down;
+			RaiseMouseDown(eventArgs);
 			eventArgs.Handled = true;
 			Focus();
 			Action handleActions = delegate()
@@ -376,17 +383,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			m_pointerPressState = PointerPressState.Released;
+			m_pointerPressState = ElvaRo.Common.InternalEnums.EnumLastMouseEvent.Up;
 			// Releasing a button stops any continuous scaling or sliding started on an axis.
 			if (m_viewXY.m_listXAxes != null)
 			{
 				IList<AxisX> listXAxes = m_viewXY.m_listXAxes;
 				foreach (AxisX axisX in listXAxes)
 				{
-					if (axisX.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
+					if (axisX.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
 					{
-						axisX.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
-						axisX.m_enumMouseActionState = AxisXYBase.SlideContinuationStatus.Off;
+						axisX.m_scalingContinuation = AxisXYBase.ScalingContinuationEnum.None;
+						axisX.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
 					}
 				}
 			}
@@ -395,10 +402,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				IList<AxisY> listYAxes = m_viewXY.m_listYAxes;
 				foreach (AxisY axisY in listYAxes)
 				{
-					if (axisY.m_scalingContinuation != AxisXYBase.ContinuationDirection.Zero)
+					if (axisY.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
 					{
-						axisY.m_scalingContinuation = AxisXYBase.ContinuationDirection.Zero;
-						axisY.m_enumMouseActionState = AxisXYBase.SlideContinuationStatus.Off;
+						axisY.m_scalingContinuation = AxisXYBase.ScalingContinuationEnum.None;
+						axisY.m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
 					}
 				}
 			}
@@ -444,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				FireMouseButtonClicked(this, eventArgs);
 				if (!eventArgs.Handled)
 				{
-					Fire(MouseButtonClicked, new object[]
+					RaiseEvent(amxex, new object[]
 					{
 						this,
 						eventArgs
@@ -479,6 +486,30 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
+		// Joined from 016 LightningChart.19.cs OpenDefaultBrowser (declared in no 017/018 piece): the evaluation
+		// notice's click opens the given page in the default browser.
+		private static void SpawnAxisTooltip(string target)
+		{
+			try
+			{
+				var startInfo = new ProcessStartInfo()
+				{
+					FileName = target,
+					UseShellExecute = true
+				};
+				Process.Start(startInfo);
+			}
+			catch (System.ComponentModel.Win32Exception win32ex)
+			{
+				if (win32ex.ErrorCode == -2147467259)
+					MessageBox.Show(win32ex.Message);
+			}
+			catch (Exception other_ex)
+			{
+				MessageBox.Show(other_ex.Message);
+			}
+		}
+
 		private void FireMouseButtonClicked(object sender, MouseButtonEventArgs eventArgs)
 		{
 			if (m_bDisposed)
@@ -491,12 +522,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 			UserInteractiveDeviceEventArgs mouseEventArgs = null;
 			// The event args built for the axis drag check are reused below so they are created
 			// only once.
-			if (_trialTimeAllmostOverNag != null && ((m_axisDragTracker != null) ? m_axisDragTracker.Status : 0) == 2)
+			if (_trialTimeAllmostOverNag != null && ((m_license != null) ? m_license.Status : 0) == 2)
 			{
 				mouseEventArgs = Extensions.ConversionExtensions.ToDeviceEventArgs(eventArgs, this, UserInteractiveDeviceEventType.ButtonClicked);
-				if (m_dmLeftAxisDragged.IsWithinArea((float)mouseEventArgs.Position.X, (float)mouseEventArgs.Position.Y))
+				if (m_rectEvalNag.Contains((float)mouseEventArgs.Position.X, (float)mouseEventArgs.Position.Y))
 				{
-					if (m_iLeftAxisHiliteFrames <= 5)
+					if (m_iLastRemainingUsageDaysForEvalLicense <= 5)
 					{
 						SpawnAxisTooltip("");
 					}
@@ -618,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void UnloadChart(bool reusable = true)
 		{
-			m_deviceState = RenderingUpdateThreadState.Idle;
+			m_deviceState = DeviceState.DeviceNotCreated;
 			if (reusable)
 			{
 				// The engines are kept in locals because the fields are cleared before the engines
@@ -628,10 +659,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (m_OrgEngine != null)
 				{
 					ReleaseAssets(false);
-					AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
+					FreeUnmanagedResources(FreeDrawDataReason.EngineChanged);
 					m_rd = m_OrgEngine;
 				}
-				AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.Release);
+				FreeUnmanagedResources(FreeDrawDataReason.EngineChanged);
 				ReleaseAssets(true);
 				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
 				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
@@ -750,25 +781,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (full)
 			{
 				base.DataContext = null;
-				base.Loaded -= this.OnLoaded;
-				base.KeyDown -= this.OnKeyDown;
+				base.Loaded -= this.OnChartLoaded;
+				base.KeyDown -= this.onKeyDown;
 				base.KeyUp -= this.OnKeyUp;
 				base.LayoutTransform = Transform.Identity;
 				base.RenderTransform = Transform.Identity;
 				base.Dispatcher.ShutdownStarted -= this.OnDispatcherShutdownStarted;
-				base.Initialized -= this.Lc_Initialized;
+				base.Initialized -= this.OnLVCheckerTick;
 				base.MouseWheel -= this.OnMouseWheel;
 				base.MouseEnter -= this.OnMouseEnter;
 				base.MouseLeave -= this.OnMouseLeave;
-				base.PreviewKeyDown -= this.ViewXY_PreviewKeyDown;
-				m_iRfDispatchTime++;
+				base.PreviewKeyDown -= this.OnChartKeyUp;
+				m_iDisposedChartsCount++;
 			}
-			m_rtLocalExpirableTransform = null;
+			m_cursorStoredByEffectTimer = null;
 			m_resizeEventArgs = RectangleRD.Empty;
 			DisposeContent(full);
 			if (!m_bDisposed)
 			{
-				ReleaseOnFull(m_iLcInstanceCount = m_iLcInstanceCount - 1, full);
+				SetTotalChartCount(m_iTotalChartCount = m_iTotalChartCount - 1, full);
 			}
 			m_bDisposed = true;
 		}
@@ -789,9 +820,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				DpiHelper.UpdateDpiFromSystem();
 				ReleaseAssets(false);
 				OnResizeInternal(wControl, hControl, true);
-				if (m_deviceState == RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_deviceState == RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				if (m_deviceState == DeviceState.DeviceAvailable || m_deviceState == DeviceState.DeviceAvailableOccluded)
 				{
-					RefreshInteractionState();
+					RenderFrame();
 					InvalidateVisual();
 					return;
 				}
@@ -877,10 +908,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				throw new ChartException(this, MessageType.DisposedObjectAction, "LightningChart.OnResizeInternal()", true);
 			}
-			UpdateLocalExpirableTransformCopy();
+			amxku();
 			if (UpdateControlSizeMetricsIfChanged(wControl, hControl, bTranslateUnits))
 			{
-				RaiseChartSizeChanged();
+				CreateRenderImage();
 				return true;
 			}
 			if (bTranslateUnits)
@@ -939,7 +970,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			ReleaseAssets(false);
 			m_iClientSizeW = wControl;
 			m_iClientSizeH = hControl;
-			RaiseChartSizeChanged();
+			CreateRenderImage();
 			if (m_bDisposing || m_bConstructorRunning)
 			{
 				return false;
@@ -947,13 +978,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool flag = false;
 			if (wControl != 0 && hControl != 0)
 			{
-				TitleDrawDataCleanup();
+				amxyq();
 				DrawData.DisposeAndNull(ref m_ddFillWholeArea);
 				DrawData.DisposeAndNull(ref m_ddFillChartStencil);
-				InputUtils.HookupDpiDetector(this, ref m_renderTargetTextureEnhancedAA);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref m_renderTargetTextureEnhancedAA);
 				if (m_rd != null)
 				{
-					AcquireOrganizedDrawingAccess(OrgDrawAccessFlags.ProcessorBlocking);
+					FreeUnmanagedResources(FreeDrawDataReason.Resize);
 					try
 					{
 						// A false result from Configure unloads the engine without falling back;
@@ -970,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								m_rd.EndScene(true);
 							}
-							UpdateLocalExpirableTransformCopy();
+							amxku();
 						}
 					}
 					catch (SharpDX.SharpDXException ex)
@@ -982,13 +1013,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 							HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
 						}
 						UnloadChart(true);
-						CriticalSwitchOverToOld();
+						BeginDataRecovery();
 						flag = true;
 					}
 					catch
 					{
 						UnloadChart(true);
-						CriticalSwitchOverToOld();
+						BeginDataRecovery();
 						flag = true;
 					}
 				}
@@ -1007,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Overwrites any earlier resize flag with the failure state. The method returns true
 			// only after a successful rebuild while the update thread is consuming a resize.
 			m_bResizePending = flag;
-			return !flag && m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction;
+			return !flag && m_deviceState == LightningChart.DeviceState.DeviceAvailable;
 		}
 
 		private void NotifySizeChanged()
@@ -1024,9 +1055,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			global::ElvaRo.RenderingDefinitions.RectangleRD rectangleRD = new global::ElvaRo.RenderingDefinitions.RectangleRD(0f, 0f, (float)wControl, (float)hControl);
 			if (m_rd != null)
 			{
-				if (m_deviceState == LightningChart.RenderingUpdateThreadState.ResizeEventConsumptionRedepiction || m_deviceState == LightningChart.RenderingUpdateThreadState.InitialResizeEventConsumptionRedepiction)
+				if (m_deviceState == LightningChart.DeviceState.DeviceAvailable || m_deviceState == LightningChart.DeviceState.DeviceAvailableOccluded)
 				{
-					m_rd.DrawFilledRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ddFillChartStencil);
+					m_rd.MakeRectangle(rectangleRD, 0.0, ColorRD.White, ColorRD.White, ref m_ddFillChartStencil);
 				}
 			}
 		}
@@ -1060,11 +1091,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_view3D != null)
 			{
-				m_view3D.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_view3D.FreeDrawData();
 			}
 			if (m_viewXY != null)
 			{
-				m_viewXY.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewXY.FreeDrawData();
 				m_viewXY.AcquireSeriesExtentsChangedFootprintSlow();
 				m_viewXY.FreeAllLegendBoxIconData();
 				m_viewXY.PendingFreeLegendBoxIconData();
@@ -1086,19 +1117,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (m_viewPolar != null)
 			{
-				((ViewRoundBase)m_viewPolar).FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				((ViewRoundBase)m_viewPolar).FreeDrawData();
 				m_viewPolar.FreeAllLegendBoxIconData();
 				m_viewPolar.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewSmith != null)
 			{
-				m_viewSmith.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewSmith.FreeDrawData();
 				m_viewSmith.FreeAllLegendBoxIconData();
 				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
 			if (m_viewPie3D != null)
 			{
-				m_viewPie3D.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.RedrawableOnly);
+				m_viewPie3D.FreeDrawData();
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
@@ -1112,7 +1143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (0 <= m_renderTargetTextureEnhancedAA)
 			{
-				InputUtils.HookupDpiDetector(this, ref m_renderTargetTextureEnhancedAA);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref m_renderTargetTextureEnhancedAA);
 			}
 			if (bIncludingNonRedrawableStuff)
 			{
@@ -1123,17 +1154,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			DrawData.Dispose(m_listCityShapeDrawData);
 			if (_evaluationNag != null && _evaluationNag._label != null && _evaluationNag._label.m_fill != null)
 			{
-				_evaluationNag._label.m_fill.FreeAllDrawData();
+				_evaluationNag._label.m_fill.FreeDrawData();
 			}
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeDrawData(bIncludingNonRedrawableStuff ? OrgDrawAccessFlags.IncludingNonRedrawable : OrgDrawAccessFlags.None);
+				m_annotationMapPowered.FreeDrawData(bIncludingNonRedrawableStuff ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 			// Model resources are released only when the engine reports the pie 3D feature number,
 			// which is when it is cast to Engine3D.
 			if (m_rd != null && m_rd.GetDirectX() == FeatureNumberViewPie3D)
 			{
-				(m_rd as Engine3D).ReleaseModelResources();
+				(m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).ClearAllTextBuffers();
 			}
 		}
 

@@ -73,60 +73,60 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Defaults from DefaultColors come first. The SkyBlue and LightGray branches overwrite
             // them, and any other theme value reaching this point keeps them unchanged.
-            ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesColors);
+            ElvaRo.RenderingDefinitions.ColorRD[] colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.SeriesForBlackBackground);
             ElvaRo.RenderingDefinitions.ColorRD backgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Background);
             ElvaRo.RenderingDefinitions.ColorRD background2Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.BackgroundGradient);
-            ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphFill);
-            ElvaRo.RenderingDefinitions.ColorRD graphFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphBackground);
+            ElvaRo.RenderingDefinitions.ColorRD graphFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphBackgroundGradient);
             ElvaRo.RenderingDefinitions.ColorRD titleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Title);
-            ElvaRo.RenderingDefinitions.ColorRD borderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MarginBorder);
+            ElvaRo.RenderingDefinitions.ColorRD borderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.GraphBorder);
             ElvaRo.RenderingDefinitions.ColorRD axisTitleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisTitle);
-            ElvaRo.RenderingDefinitions.ColorRD axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisLine);
-            ElvaRo.RenderingDefinitions.ColorRD roundAxisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisRound);
-            ElvaRo.RenderingDefinitions.ColorRD axis3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Axis3D);
-            ElvaRo.RenderingDefinitions.ColorRD scaleNibColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScaleNib);
-            ElvaRo.RenderingDefinitions.ColorRD scaleNib3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScaleNib3D);
-            ElvaRo.RenderingDefinitions.ColorRD majorTickColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MajorTick);
-            ElvaRo.RenderingDefinitions.ColorRD majorTick3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.MajorTick3D);
+            ElvaRo.RenderingDefinitions.ColorRD axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.XAxis);
+            ElvaRo.RenderingDefinitions.ColorRD roundAxisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.PolarAxis);
+            ElvaRo.RenderingDefinitions.ColorRD axis3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.YAxis);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNibColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisNibs2D);
+            ElvaRo.RenderingDefinitions.ColorRD scaleNib3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisNibs3D);
+            ElvaRo.RenderingDefinitions.ColorRD majorTickColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisMajorDivTick);
+            ElvaRo.RenderingDefinitions.ColorRD majorTick3DColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisMajorDivTick3D);
             ElvaRo.RenderingDefinitions.ColorRD axisLabelsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AxisLabels);
             ElvaRo.RenderingDefinitions.ColorRD annotationBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationBorder);
             ElvaRo.RenderingDefinitions.ColorRD annotationArrowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationArrow);
-            ElvaRo.RenderingDefinitions.ColorRD annotationFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationFill);
-            ElvaRo.RenderingDefinitions.ColorRD annotationFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationFillGradient);
-            ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotationText);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxFill);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotFill);
+            ElvaRo.RenderingDefinitions.ColorRD annotationFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotFillGradient);
+            ElvaRo.RenderingDefinitions.ColorRD annotationTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.AnnotText);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBox);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxFillGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxGradient);
             ElvaRo.RenderingDefinitions.ColorRD legendBoxBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxBorder);
             ElvaRo.RenderingDefinitions.ColorRD legendBoxCategoryColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCategory);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxSeriesTitleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxSeriesTitle);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxSeriesTitleColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxText);
             ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckBoxColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckBox);
             ElvaRo.RenderingDefinitions.ColorRD legendBoxCheckMarkColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxCheckMark);
             ElvaRo.RenderingDefinitions.ColorRD legendBoxShadowColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxShadow);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxValueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabel);
-            ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabel);
-            ElvaRo.RenderingDefinitions.ColorRD cursorColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.Cursor);
-            ElvaRo.RenderingDefinitions.ColorRD zoomRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectLine);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxValueLabelColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabels);
+            ElvaRo.RenderingDefinitions.ColorRD legendBoxUnitsColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LegendBoxValueLabels);
+            ElvaRo.RenderingDefinitions.ColorRD cursorColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LineSeriesCursor);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectangle);
             // The zoom-out rectangle starts with the same line and fill defaults as the zoom
             // rectangle, and both light palettes also give the two identical values.
-            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectLine);
-            ElvaRo.RenderingDefinitions.ColorRD zoomRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectFill);
-            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectFill);
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectLineColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectangle);
+            ElvaRo.RenderingDefinitions.ColorRD zoomRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectangleFill);
+            ElvaRo.RenderingDefinitions.ColorRD zoomOutRectFillColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ZoomRectangleFill);
             // Read only when makeSeriesTransparent is true, which only the SkyBlue and LightGray
             // branches set.
             ElvaRo.RenderingDefinitions.ColorRD seriesBlendColor = ElvaRo.RenderingDefinitions.ColorRD.White;
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackground);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackgroundGradient);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorder1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorder2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButton1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButton2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbolBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbol1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarSymbol2);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbBorder);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumb1);
-            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumb2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackgroundFillColor);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBackgroundGradientColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBackgroundFillGradientColor);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorderColor1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarBorderColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarBorderColor2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonBorderColor);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonColor1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarButtonColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonColor2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonDownBorderColor);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonIconColor1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarSymbolColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarButtonIconColor2);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbBorderColor);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbColor1);
+            ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbColor2);
             ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorText);
             // Used only for the polar area series fill. It is the same for every non-preset theme.
             int areaSeriesAlpha = 160;
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Both light palettes switch to the light series colour set, so series colours
                 // differ from the default path even before blending.
-                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.Series);
                 #region Colors
                 backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.SteelBlue;
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (colorTheme == ColorTheme.LightGray)
             {
-                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.LightSeriesColors);
+                colorSet = ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ElvaRo.RenderingDefinitions.ColorRD>(DefaultColors.Series);
                 #region Colors
                 backgroundColor = ElvaRo.RenderingDefinitions.ColorRD.White;
                 background2Color = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(210, 210, 210);
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //2D- X-Axis
                 if (view2D.m_listXAxes != null)
                 {
-                    System.Collections.Generic.IList<AxisX> lStaX = view2D.m_listXAxes ?? Array.Empty<AxisX>();
+                    System.Collections.Generic.IList<AxisX> lStaX = view2D.m_listXAxes ?? global::tasph<AxisX>.amsyy;
                     // X and Y axes receive identical colours. Only the 3D and round axes use
                     // separate values.
                     foreach (AxisX axisX in lStaX)
@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //2D- Y-Axis
                 if (view2D.m_listYAxes != null)
                 {
-                    System.Collections.Generic.IList<AxisY> lStaY = view2D.m_listYAxes ?? Array.Empty<AxisY>();
+                    System.Collections.Generic.IList<AxisY> lStaY = view2D.m_listYAxes ?? global::tasph<AxisY>.amsyy;
                     foreach (AxisY axisY in lStaY)
                     {
                         axisY.m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(axisTitleColor));
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //2D- Annotations
                 if (view2D.m_listAnnotations != null)
                 {
-                    System.Collections.Generic.IList<AnnotationXY> lstAnnotations = view2D.m_listAnnotations ?? Array.Empty<AnnotationXY>();
+                    System.Collections.Generic.IList<AnnotationXY> lstAnnotations = view2D.m_listAnnotations ?? global::tasph<AnnotationXY>.amsyy;
                     // 2D annotations receive only border, arrow and fill colours. Their fill
                     // gradient and text colour are left as they were, unlike the 3D, polar, Smith
                     // and pie annotations.
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // nothing further.
                 if (view2D.m_listBarSeries != null)
                 {
-                    System.Collections.Generic.IList<BarSeries> lstBra = view2D.m_listBarSeries ?? Array.Empty<BarSeries>();
+                    System.Collections.Generic.IList<BarSeries> lstBra = view2D.m_listBarSeries ?? global::tasph<BarSeries>.amsyy;
                     foreach (BarSeries sraA in lstBra)
                     {
                         if (makeSeriesTransparent)
@@ -477,7 +477,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //2D- Cursor
                 if (view2D.m_listCursors != null)
                 {
-                    System.Collections.Generic.IList<LineSeriesCursor> lscAs = view2D.m_listCursors ?? Array.Empty<LineSeriesCursor>();
+                    System.Collections.Generic.IList<LineSeriesCursor> lscAs = view2D.m_listCursors ?? global::tasph<LineSeriesCursor>.amsyy;
                     foreach (LineSeriesCursor cvaA in lscAs)
                     {
                         // Every cursor gets the single cursorColor, not a palette entry.
@@ -488,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //2D- LegendBox
                 if (view2D.m_listLegendBoxes != null)
                 {
-                    System.Collections.Generic.IList<LegendBoxXY> lsAs = view2D.m_listLegendBoxes ?? Array.Empty<LegendBoxXY>();
+                    System.Collections.Generic.IList<LegendBoxXY> lsAs = view2D.m_listLegendBoxes ?? global::tasph<LegendBoxXY>.amsyy;
                     foreach (LegendBoxXY csfA in lsAs)
                     {
                         // Null entries in the legend box list are skipped rather than treated as
@@ -740,7 +740,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 #region //Pie3D- Annotation
                 if (viewPie3D.m_listAnnotations != null)
                 {
-                    System.Collections.Generic.IList<Annotation3DPie> lAs = viewPie3D.m_listAnnotations ?? Array.Empty<Annotation3DPie>();
+                    System.Collections.Generic.IList<Annotation3DPie> lAs = viewPie3D.m_listAnnotations ?? global::tasph<Annotation3DPie>.amsyy;
                     foreach (Annotation3DPie annotation in lAs)
                     {
                         annotation.m_lineStyleBorder.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationBorderColor));
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int iColor = 0;
                 if (viewPie3D.m_listPieItems != null)
                 {
-                    System.Collections.Generic.IList<PieSlice> lsP = viewPie3D.m_listPieItems ?? Array.Empty<PieSlice>();
+                    System.Collections.Generic.IList<PieSlice> lsP = viewPie3D.m_listPieItems ?? global::tasph<PieSlice>.amsyy;
                     foreach (PieSlice pieItem in lsP)
                     {
                         if (makeSeriesTransparent)

@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return rdRect;
         }
 
-        private void WriteAnnotationsOfAxis(AxisX axisX, double dMin, double dMax, int iSegmentIndex, int iXIndex, RectangleRD rdClip, bool bBehindAxes, bool bBehind, AxisBreakRange breakRange = null)
+        private void WriteAnnotationsOfAxis(AxisX axisX, double dMin, double dMax, int iSegmentIndex, int iXIndex, RectangleRD rdClip, bool bBehindAxes, bool bBehind, global::tasqq breakRange = null)
         {
             List<BatchTextDrawItem> listGrouped = new List<BatchTextDrawItem>();
             foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)

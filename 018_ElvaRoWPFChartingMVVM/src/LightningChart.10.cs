@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				Impl_DrawUserGraphics();
 				renderSmithLegendBox(circleMeasureBuffer1);
 
-				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && amxet)
+				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && m_bMouseIsOver)
 				{
 					PointFloat pointMouse = new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
 					m_viewSmith.m_dataCursor.CalculateRect(m_viewSmith);

@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out rectLocationYInPixelCoordinates, out rectLocationX,
                                     out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
                                     out fsizeY, ref intPnt);
-                                renderSmithLegendBoxColorMark(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
                                     lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
                                     out fsizeY, ref intPnt);
 
-                                renderSmithLegendBoxColorMark(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
+                                Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
                                     lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,

@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             this.m_viewXY.anamb = all;
 
-            if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx) | rebuild)
+            if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) | rebuild)
             {
                 this.m_viewXY.PendingFreeLegendBoxIconData();
             }
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The data cursor is drawn last, at amxaz, so it sits above everything else.
             if (this.m_rd != null && this.m_rd.IsValidDevice() == true && this.m_viewXY != null && this.m_viewXY.m_dataCursor != null &&
-                this.m_viewXY.m_dataCursor.m_bVisible == true && this.amxet == true)
+                this.m_viewXY.m_dataCursor.m_bVisible == true && this.m_bMouseIsOver == true)
             {
                 var lol = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
 

@@ -5,6 +5,7 @@ using global::System;
 using global::System.Windows;
 using global::System.Windows.Controls;
 using global::System.Windows.Markup;
+using tasni = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -233,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				// Lines marked behind are drawn only in layer 0, and all other lines only in layer
 				// tasni.amwka.
-				if ((!line.m_bIsBehind || layer != 0) && (line.m_bIsBehind || layer != tasni.amwka))
+				if ((!line.m_bIsBehind || layer != 0) && (line.m_bIsBehind || layer != tasni.OnFront))
 				{
 					continue;
 				}

@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using StackMode = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -209,11 +210,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Behind bands are drawn only in the BackgroundToForeground pass and the
                     // others only in ForegroundToBackground, so each band is drawn once across the
                     // two passes.
-                    if (oBand.m_bIsBehind && stackMode == StackMode.BackgroundToForeground)
+                    if (oBand.m_bIsBehind && stackMode == StackMode.Behind)
                     {
                       draw = true;
                     }
-                    else if (!oBand.m_bIsBehind && (stackMode == StackMode.ForegroundToBackground))
+                    else if (!oBand.m_bIsBehind && (stackMode == StackMode.OnFront))
                     {
                       draw = true;
                     }
@@ -483,11 +484,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                   {
                     bool draw = false;
 
-                    if (oBand.m_bIsBehind && stackMode == StackMode.BackgroundToForeground)
+                    if (oBand.m_bIsBehind && stackMode == StackMode.Behind)
                     {
                       draw = true;
                     }
-                    else if (!oBand.m_bIsBehind && (stackMode == StackMode.ForegroundToBackground))
+                    else if (!oBand.m_bIsBehind && (stackMode == StackMode.OnFront))
                     {
                       draw = true;
                     }

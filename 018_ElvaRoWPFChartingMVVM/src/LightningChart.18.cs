@@ -303,7 +303,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         return 1;
     }
 
-    private void RenderBarSeries(AxisX axisX, RectangleRD bounds, bool renderLabels, TextMeasurer measurer = null)
+    private void RenderBarSeries(AxisX axisX, RectangleRD bounds, bool renderLabels, global::tasqq measurer = null)
     {
         // A null or empty bar series list draws nothing.
         if (m_viewXY.m_listBarSeries == null ||
@@ -313,11 +313,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // orientation draws no bars.
         if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Horizontal)
         {
-            RenderBarSeriesHorizontal(axisX, bounds, renderLabels, measurer);
+            ApplyLayoutForYAxesOfX(axisX, bounds, renderLabels, measurer);
             return;
         }
 
         if (m_viewXY.BarViewOptions.m_orientation == BarsOrientation.Vertical)
-            RenderBarSeriesVertical(axisX, bounds, renderLabels, measurer);
+            CalculateAndRenderBarsXY(axisX, bounds, renderLabels, measurer);
     }
 }

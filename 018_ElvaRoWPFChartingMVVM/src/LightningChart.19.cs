@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
-        private void ApplyLayoutForYAxesOfX(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, TYaxesSpace yAxesSpace = null)
+        private void ApplyLayoutForYAxesOfX(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, global::tasqq yAxesSpace = null)
         {
             float fTop = rectDashBoard.Top;
             double fMinimum = axisX.m_dMinimum;
@@ -25,8 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A Y axes space overrides the X axis range used for the waterfall gradients.
             if(yAxesSpace != null)
             {
-                fMinimum = yAxesSpace.m_fMinimum;
-                fMaximum = yAxesSpace.m_fMaximum;
+                fMinimum = yAxesSpace.Minimum;
+                fMaximum = yAxesSpace.Maximum;
             }
             // Layered is used when the view has no axis layout object.
             YAxesLayout enumLayout = YAxesLayout.Layered;
@@ -725,8 +725,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             float fLabelXCroodMin = m_viewXY.m_iMarginLeft;
                             if(yAxesSpace != null)
                             {
-                                fLabelXCroodMin = yAxesSpace.m_xSpaceRect.Left;
-                                fLabelXCroodMax = yAxesSpace.m_xSpaceRect.Right;
+                                fLabelXCroodMin = yAxesSpace.DrawRectangle.Left;
+                                fLabelXCroodMax = yAxesSpace.DrawRectangle.Right;
                             }
 
                             bool bNeedToSkipThisLabel = false;

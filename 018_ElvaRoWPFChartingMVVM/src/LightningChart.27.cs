@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using tasni = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 
 namespace ElvaRo.WPF.ChartingMVVM {
 	public sealed partial class LightningChart : ContentControl, IWeakEventListener, IChartNode, IChartNodeInt, IDisposable, IComponentConnector {
@@ -37,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// Behind lines draw only in layer 0 and the rest only in layer
 							// tasni.amwka, so each line is drawn in exactly one layer pass and
 							// skipped in every other.
-							if (line.m_bIsBehind && layer == 0 ? true : !line.m_bIsBehind && layer == tasni.amwka) {
+							if (line.m_bIsBehind && layer == 0 ? true : !line.m_bIsBehind && layer == tasni.OnFront) {
 								Axes.AxisY yAxis = line.m_axisY;
 								yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 								line.ancxa(ref skip);
@@ -241,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									bool drawNow = false;
 									if (band.m_bIsBehind && layer == 0) {
 										drawNow = true;
-									} else if (!band.m_bIsBehind && layer == tasni.amwka) {
+									} else if (!band.m_bIsBehind && layer == tasni.OnFront) {
 										drawNow = true;
 									}
 									if (drawNow) {
@@ -335,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									bool drawNow = false;
 									if (band.m_bIsBehind && layer == 0) {
 										drawNow = true;
-									} else if (!band.m_bIsBehind && layer == tasni.amwka) {
+									} else if (!band.m_bIsBehind && layer == tasni.OnFront) {
 										drawNow = true;
 									}
 									if (drawNow) {

@@ -21,6 +21,7 @@ using global::System.Windows.Media;
 using global::System.Windows.Media.Imaging;
 using global::System.Windows.Shapes;
 using global::System.Threading;
+using tasni = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 #pragma warning disable 108
 // Suppress "Member hides inherited member; missing new keyword" warnings
 
@@ -329,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Only an amwju pass clears analo. Titles added by other passes stay in it until the
             // next amwju pass.
-            if (background == tasni.amwju)
+            if (background == tasni.Behind)
             {
                 this.m_viewXY.m_listPolygonSeriesTitles.Clear();
             }
@@ -389,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // The amwju pass takes only behind series and any other pass only the rest, so
                     // no series is drawn in both.
-                    if (background == tasni.amwju)
+                    if (background == tasni.Behind)
                     {
                         // First add all the behind series.
                         if (!ser.m_bBehind)

@@ -535,7 +535,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     if (_featureNumbers[9] > 0)
                                     {
-                                        if (m_viewXY.m_map.m_mapType == global::tasno.None)
+                                        if (m_viewXY.m_map.m_mapType == Maps.Map.MapType.Off)
                                         {
                                             UpdateMapData();
                                             UpdateMapRenderingData();
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else if (m_chartType == ActiveView.ViewXY)
                             {
                                 bool bIs2D = (m_viewXY.GetAll2DSeries().Count > 0);
-                                bool bIsMap = ((m_viewXY.m_map.m_mapType != global::tasno.None) || (m_viewXY.m_map.m_listTileLayers.Count > 0));
+                                bool bIsMap = ((m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off) || (m_viewXY.m_map.m_listTileLayers.Count > 0));
 
                                 // A map flagged with a faulty size is zoomed to fit before
                                 // drawing.
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (features[8] > 0 || features[9] > 0)
                                 {
                                     amxuv();
-                                    m_viewXY.m_enumFreeDrawDataTypeTarget = global::tasno.None;
+                                    m_viewXY.m_enumFreeDrawDataTypeTarget = ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.None;
                                     if (features[8] < 1)
                                     {
                                         if (bIs2D)
@@ -809,8 +809,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     bCantEdit = true;
-                    global::tasib eReturn = m_rd.EndDrawingFrame(m_bUsedOITBlending || m_bTweakPresentsDisabled, false);
-                    if (m_bUsedOITBlending && m_chartType == ActiveView.View3D && eReturn == global::tasib.amtbr)
+                    ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult eReturn = m_rd.EndDrawingFrame(m_bUsedOITBlending || m_bTweakPresentsDisabled, false);
+                    if (m_bUsedOITBlending && m_chartType == ActiveView.View3D && eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OK)
                     {
                         m_rd.StartDrawingFrame(true);
                         m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
@@ -831,29 +831,29 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Restore zoomrect values
                     m_rd.ZoomRectEnabled = bZoomRectEnabled;
 
-                    if (eReturn == global::tasib.amtbr)  //There is no device-- should stop rendering  
+                    if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceLost)  //There is no device-- should stop rendering  
                     {
                         m_deviceState = DeviceState.DeviceNotAvailableDrawError;
                         BeginDataRecovery();
                     }
-                    else if (eReturn == global::tasib.amvfk)  //Device created object are lost, should be recreated and continue rendering
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceNotReset)  //Device created object are lost, should be recreated and continue rendering
                     {
                         BeginDataRecovery(); // continue rendering
                     }
-                    else if (eReturn == global::tasib.amvfn)  //Device transition state, task not done, no problem but should continue rendering
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.InvalidWindowHandle)  //Device transition state, task not done, no problem but should continue rendering
                     {
                         BeginDataRecovery(); // continue rendering
                     }
-                    else if (eReturn == global::tasib.amvfj) //DRIVER REMOVAL -- try to reinitialize the engines
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.NoDevice) //DRIVER REMOVAL -- try to reinitialize the engines
                     {
                         m_deviceState = DeviceState.DeviceNotCreated;
                         BeginDataRecovery(); // continue rendering
                     }
-                    else if (eReturn == global::tasib.amvfl) //Device lost, Continue rendering
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.WindowOccluded) //Device lost, Continue rendering
                     {
                         m_deviceState = DeviceState.DeviceAvailableOccluded;
                     }
-                    else if (eReturn == global::tasib.amvfm)
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.PresentModeChanged)
                     {
                         // amxbn is set to amygi again after amxor, so the state ends as amygi
                         // whatever amxor assigns.
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_deviceState = DeviceState.DeviceNotAvailableWaitingCreationOnTimer;
                         BeginDataRecovery(); // continue rendering
                     }
-                    else if (eReturn == global::tasib.amvfo)     //Device lost, Continue rendering
+                    else if (eReturn == ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OtherError)     //Device lost, Continue rendering
                     {
                         // A result of amvfo maps to amyge when there is no device and to amygh
                         // otherwise.
@@ -876,9 +876,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         BeginDataRecovery(); // continue rendering
                     }
-                    else if (eReturn != global::tasib.amtbr)
+                    else if (eReturn != ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OK)
                     {
-                        // amtbr is taken by the first branch, so any result not listed above ends
+                        // Any result other than OK that is not listed above ends
                         // up here. The catch below logs it as Unknown.
                         throw new Exception("Unkown.");
                     }

@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Frees unmanaged resources allocated for drawing.
         /// </summary>
-        internal void FreeUnmanagedResources(global::FreeDrawDataReason cleanupMode)
+        internal void FreeUnmanagedResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason cleanupMode)
         {
             // View resources are freed only while m_rd exists. The background fill and amxfg below
             // are freed in every case.
@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref m_renderTargetTextureEnhancedAA);
 
                 // ViewXY.
-                bool bDeviceLost = cleanupMode == global::FreeDrawDataReason.amwky || cleanupMode == global::FreeDrawDataReason.amwkz;
+                bool bDeviceLost = cleanupMode == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged || cleanupMode == ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing;
                 // The cleanup modes amwky and amwkz both count as a lost device. That flag decides
                 // how marker data and view data are released.
                 if (m_viewXY != null)

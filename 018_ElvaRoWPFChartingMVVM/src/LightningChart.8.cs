@@ -377,13 +377,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     else
     {
       this.m_rd.InitializeXYDraw();
-      if (this.m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
+      if (this.m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
         this.m_viewPie3D.PendingFreeLegendBoxIconData();
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
-      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
+      this.m_rd.SetRenderState<ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
       this.amxmw();
-      this.m_rd.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+      this.m_rd.SetRenderState<ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
       // The legend layout is worked out before the margins and pie viewport are applied. The
       // legend is drawn last so it lies over the slices.
       global::tasql viewportClipRect = this.m_viewPie3D.anazk(this.amxbu, this.amxcp);
@@ -410,8 +410,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
   private void RenderPieSlices()
   {
-    this.m_rd.SetTransform(global::tashx.amvej, this.m_viewPie3D.m_camera.m_viewMtx);
-    this.m_rd.SetTransform(global::tashx.amvek, this.m_viewPie3D.m_camera.m_projectionMtx);
+    this.m_rd.SetTransform(TransformState.View, this.m_viewPie3D.m_camera.m_viewMtx);
+    this.m_rd.SetTransform(TransformState.Projection, this.m_viewPie3D.m_camera.m_projectionMtx);
     bool flag = this.m_rd.GetDirectX() == 11;
     if (this.m_viewPie3D.anbcf())
       this.m_viewPie3D.FreeDrawData();
@@ -476,7 +476,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         matrix = SharpDX.Matrix.Translation(slice.anbbb);
       else
         matrix = this.m_mtxIdentity;
-      this.m_rd.SetTransform(global::tashx.amvet, matrix);
+      this.m_rd.SetTransform(TransformState.World, matrix);
       ElvaRo.RenderingEngine.RenderingEngineBase.Material material = this.m_viewPie3D.m_material.m_material;
       ElvaRo.RenderingDefinitions.ColorRD originalColor = material.m_emissiveColor;
       if (slice.IsHighlighted())
@@ -502,7 +502,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     }
     // Resets the world matrix so nothing drawn after the slices is shifted by the last exploded
     // slice.
-    this.m_rd.SetTransform(global::tashx.amvet, this.m_mtxIdentity);
+    this.m_rd.SetTransform(TransformState.World, this.m_mtxIdentity);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ElvaRo.RenderingDefinitions.ColorRD.Black.ToArgb());
     this.m_rd.SetMaterial(this.m_viewPie3D.m_materialDefault);

@@ -620,7 +620,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    RenderLegendBoxItem(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim10, interim11, legend.m_iLegendBoxCheckBoxSize, squareSize, squareOffsetX,
+                                    Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim10, interim11, legend.m_iLegendBoxCheckBoxSize, squareSize, squareOffsetX,
                                         legend.m_iLegendBoxCheckBoxPadding, legend.m_iLegendBoxTextIndent, interim8, interim9, legend.m_bShowCheckboxes,
                                         ref header);
                                 }
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 else
                                 {
-                                    RenderLegendBoxItem(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim14, interim15, legend.m_iLegendBoxCheckBoxSize,
+                                    Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim14, interim15, legend.m_iLegendBoxCheckBoxSize,
                                         squareSize, squareOffsetX, legend.m_iLegendBoxCheckBoxPadding, legend.m_iLegendBoxTextIndent, interim12, interim13,
                                         legend.m_bShowCheckboxes, ref header);
                                 }

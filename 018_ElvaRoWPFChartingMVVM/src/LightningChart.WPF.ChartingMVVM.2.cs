@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (halfAlpha)
                     color = ColorRD.FromArgb(color.A / 2, color.R, color.G, color.B);
 
-                m_rd.CurrentEffectSetValue(global::tastd.anfys(77352) + istr + global::tastd.anfys(77358), taskl.amvry(color));
+                m_rd.CurrentEffectSetValue(global::tastd.anfys(77352) + istr + global::tastd.anfys(77358), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
             }     // color for step[i]
             m_rd.CurrentEffectSetValue(global::tastd.anfys(77403), count); // stepcount
 

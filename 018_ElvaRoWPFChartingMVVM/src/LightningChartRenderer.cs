@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // use.
             lock (m_renderingStateLock)
             {
-                m_updateState = LightningChart.UpdateState.Idle;
+                m_renderingState = RenderingState.DrawingEnabled;
             }
 
             this.PreviewKeyDown += OnPreviewKeyDown;
@@ -580,9 +580,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_effectControllerTimer.Stop();
 
             // A resume deferred while an update was in progress is carried out on this tick.
-            if (m_updateState == LightningChart.UpdateState.ResumePending)
+            if (m_renderingState == RenderingState.DrawingEnabled)
             {
-                ReallyResumeDisplay();
+                _MessageCountDeploymentKeyUpdate();
             }
         }
         #endregion
@@ -940,13 +940,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // The update state is captured before disabling rendering and written back after
                 // the swap, so the switch leaves it unchanged.
-                var _state = m_updateState;
+                var _state = m_renderingState;
                 SehDisableRenderTrace(DisplayLockType.Downgrade);
                 ReleaseAssets(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
                 UpdateDataBoundaries();
-                m_updateState = _state;  // State returns back after change..
+                m_renderingState = _state;  // State returns back after change..
             }
             else
             {
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 string _sVersion, sConfig;
                 ChartTools.GetVersionInfo(this, out _sVersion, out sConfig);
-                return string.Format(global::EncodedStrings.Get(9626), _sVersion, sConfig);
+                return string.Format(StringTable.Get(9626), _sVersion, sConfig);
             }
         }
 
@@ -1074,9 +1074,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             lock (m_renderingStateLock)
             {
-                if (m_updateState == LightningChart.UpdateState.ResumePending)
+                if (m_renderingState == RenderingState.DrawingEnabled)
                 {
-                    m_updateState = LightningChart.UpdateState.Updating;
+                    m_renderingState = RenderingState.DrawingDisabled;
                 }
                 RCandCN_CallEndOrBeginUpdate();
                 m_iBeginEndUpdateCount++;
@@ -1101,19 +1101,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The decrement and the state change happen before the mismatch check, so the
                 // counter is already negative when the exception is thrown.
                 m_iBeginEndUpdateCount--;
-                if (m_updateState == LightningChart.UpdateState.Updating)
+                if (m_renderingState == RenderingState.DrawingDisabled)
                 {
-                    m_updateState = LightningChart.UpdateState.Idle;
+                    m_renderingState = RenderingState.DrawingEnabled;
                 }
             }
             RCandCN_CallEndOrBeginUpdate();
             if (m_iBeginEndUpdateCount < 0)
-                throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, global::EncodedStrings.Get(9488), true);
+                throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, StringTable.Get(9488), true);
             // Display resumes only after the last suspend is released and only when the caller
             // asked for a repaint.
-            if (m_iSuspendRenderCount == 0 && repaint)
+            if (m_iActiveEffectCount == 0 && repaint)
             {
-                ReallyResumeDisplay();
+                _MessageCountDeploymentKeyUpdate();
             }
         }
 
@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     long lDurationInMSec = m_swRenderingGap.ElapsedMilliseconds;
                     if (lDurationInMSec > m_iMaxRenderingGap)
                     {
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(global::EncodedStrings.Get(9588), m_iBeginEndUpdateCountPublic, lDurationInMSec), null, false, null);
+                        HandleChartMessage(MessageSeverity.Warning, MessageType.BeginUpdateEndUpdateCallCountMismatch, this, string.Format(StringTable.Get(9588), m_iBeginEndUpdateCountPublic, lDurationInMSec), null, false, null);
                         m_bIsRenderGapWarningEmitted = true;
                     }
                 }

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// and labels, then the labels that were deferred. A series whose axis indexes fail anapy
         /// or anapz throws ChartException, so nothing after it is drawn in this call.
         /// </summary>
-        private void CalculateAndRenderBarsXY(AxisX axisX, RectangleRD plottingScreenRect, bool plotData, StackedBarsGroup stackedBarsGroup = null)
+        private void CalculateAndRenderBarsXY(AxisX axisX, RectangleRD plottingScreenRect, bool plotData, global::tasqq stackedBarsGroup = null)
         {
 
             // Both values are written by GetGraphSegmentTopAndHeight for each Y axis before any
@@ -33,8 +33,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // calculation and transform below.
             if (stackedBarsGroup != null)
             {
-                dXMin = stackedBarsGroup.dBarItemMin;
-                dXMax = stackedBarsGroup.dBarItemMax;
+                dXMin = stackedBarsGroup.Minimum;
+                dXMax = stackedBarsGroup.Maximum;
             }
             // This value is read once before any axis is processed and is passed back to amwbu
             // after each shadow pass and after each series.

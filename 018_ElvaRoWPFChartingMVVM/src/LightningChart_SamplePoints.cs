@@ -500,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Only alpha is halved, with integer division: 255 becomes 127.
                     color = ColorRD.FromArgb(color.A / 2, (int)color.R, (int)color.G, (int)color.B);
                 }
-                this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78333) + i.ToString() + global::tastd.anfys(78323), global::taskl.amvry(color));
+                this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78333) + i.ToString() + global::tastd.anfys(78323), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
                 stepCount++;
             }
             // The step count is set after all steps, and angas runs once at the end.
@@ -526,7 +526,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < count; i++)
                 {
                     this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78088) + i.ToString() + global::tastd.anfys(78125), (float)series.m_palette.rblhf[i].m_dMaxValue);
-                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), global::taskl.amvry(series.m_palette.rblhf[i].m_color));
+                    this.m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(78127) + i.ToString() + global::tastd.anfys(78125), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.rblhf[i].m_color));
                     stepCount++;
                 }
                 this.m_rd.CurrentEffectSetValue(global::tastd.anfys(78145), stepCount);

@@ -173,7 +173,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             /// <summary>
             /// The markers amplitude is selected as per the closest point calculated from all series
             /// </summary>
-            All = 2
+            All = 2,
+            /// <summary>The name 008's SmithEventMarker tests for None (016's alias).</summary>
+            Off = None
         }
         #endregion
         #region --Fields

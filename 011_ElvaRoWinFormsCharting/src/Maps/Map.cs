@@ -1374,6 +1374,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 		#region Layers
 		[NonSerialized]
 		internal bool naupz = false;
+		// 016 Map.m_bZoomOut, written from its callers: the XY view's zoom-to-fit sets it (ViewXY.11), the chart's map pass reads it (LightningChart.Joined).
+		internal bool m_bZoomOut;
 		#region Sorting
 		/// <summary>
 		/// Comparison for sorting cities by population, largest first. Equal populations keep

@@ -945,7 +945,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_textList.DisposeAllAndClear();
 			m_textList = new List<BatchTextDrawItem>();
 
-			DrawData.DisposeAndNull(ref m_ddAxis);
+			DrawData.DisposeAndNull(ref m_vertexBufferAxisLine);
 
 			base.FreeDrawData();
 		}
@@ -1751,11 +1751,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// Scale nibs are tested before the axis line and the circumference, so they win
 				// where the areas overlap.
-				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMin, eventArgs))
+				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectNibMin, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.OverScaleNibMin;
 				}
-				else if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMax, eventArgs))
+				else if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectNibMax, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.OverScaleNibMax;
 				}
@@ -1885,7 +1885,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double dVectorLen = MathRoutines.ProjectionLength(fT, dAngleBetween - m_dAmplitudeAxisRenderedAngleRad);
 
 				double dAmplDelta = (m_dOrigVectorLen - dVectorLen) *
-					(m_dMaxAmplitudeOnStart - m_dMinAmplitudeOnStart) / (m_rectAxisLine.Width);
+					(m_dMaxAmplitudeOnStart - m_dMinAmplitudeOnStart) / (m_rectAmplitudeAxis.Width);
 
 				if (m_bAmplitudeReversed)
 				{

@@ -15,6 +15,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 
 using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
+using VertexBuffer = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM.Axes
 {
@@ -1282,7 +1283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// dispose
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferAxisLine);
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferAngularGrid);
-			ChartTools.DisposeBuffer(m_vertexBufferTickMarks);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_vertexBufferTickMarks);
 			VertexBuffer.DisposeAndNull(ref m_vertexBufferCircle);
 
 			// reset 'dirty' flags
@@ -1826,9 +1827,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// Old buffers are released before the new ones are built. If a visibility flag is off,
 			// the matching buffer stays null after this method.
-			ChartTools.DisposeBuffer(m_vertexBufferAngularGrid);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_vertexBufferAngularGrid);
 			m_vertexBufferAngularGrid = null;
-			ChartTools.DisposeBuffer(m_vertexBufferTickMarks);
+			global::ElvaRo.RenderingEngine.DrawData.Dispose(m_vertexBufferTickMarks);
 			m_vertexBufferTickMarks = null;
 			double renderDiameter = m_diameter;
 			double renderRadius = renderDiameter / 2;

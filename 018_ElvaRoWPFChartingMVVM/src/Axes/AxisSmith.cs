@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (axisDirection == AxisDirection.Real)
 				{
 					// for real{ vertical}
-					measures = new RectangleRD(ptRealCenter.X - tmpSizeD.Height / 2, ptRealCenter.Y - tmpSizeD.Width - m_rectAxisLine.Height, tmpSizeD.Height, tmpSizeD.Width);
+					measures = new RectangleRD(ptRealCenter.X - tmpSizeD.Height / 2, ptRealCenter.Y - tmpSizeD.Width - m_rectAmplitudeAxis.Height, tmpSizeD.Height, tmpSizeD.Width);
 					fLblBaselineAngle = 0;
 					fTotalAngle = 90;
 				}
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// for real{ vertical}
 				measures = new RectangleRD(lineReal.X - tmpSize.Height / 2,
-					lineReal.Y - tmpSize.Width - m_rectAxisLine.Height,
+					lineReal.Y - tmpSize.Width - m_rectAmplitudeAxis.Height,
 					tmpSize.Height, tmpSize.Width);
 				fLblBaselineAngle = 0;
 				fTotalAngle = 90;
@@ -924,11 +924,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double fStep = fInnerViewDiameter / m_iGridDivCount;
 			pointsWhole[0] = new PointFloatRD((float)(m_pointCenter.X - fInnerViewDiameter / 2), (float)m_pointCenter.Y);
 			pointsWhole[1] = new PointFloatRD((float)(m_pointCenter.X + fInnerViewDiameter / 2), (float)m_pointCenter.Y);
-			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
-			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
+			m_rectAmplitudeAxis = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
+			PointFloatRD lineStart = new PointFloatRD(m_rectAmplitudeAxis.X, m_rectAmplitudeAxis.Y);
 			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
 			AxisRoundBase.PointToOriginalRotation(m_pointCenter, ref lineStart, fDiagonalDistance);
-			m_rectAxisLine.Location = new PointFloatRD(lineStart.X, lineStart.Y);
+			m_rectAmplitudeAxis.Location = new PointFloatRD(lineStart.X, lineStart.Y);
 			float fScaleNibWidth = (float)m_scaleNib.m_size.m_dWidth;
 			float fScaleNibHeight = (float)m_scaleNib.m_size.m_dHeight;
 
@@ -936,12 +936,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// center.
 			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
 			AxisRoundBase.PointToOriginalRotation(m_pointCenter, ref scaleNibPoint, fDiagonalDistance);
-			m_rectScaleNibMax = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
+			m_rectNibMax = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
 			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
 
 			// The old axis draw data is released before it is replaced so it is not leaked.
-			m_ddAxis.NullSafeDispose();
-			m_ddAxis = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
+			m_vertexBufferAxisLine.NullSafeDispose();
+			m_vertexBufferAxisLine = m_chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
 
 			m_bIsAxisDirty = false;
 		}

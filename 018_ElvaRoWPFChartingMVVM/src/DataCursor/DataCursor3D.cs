@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region non-serialisable variables
 
-        [NonSerialized] internal global::tasqx m_cursorData;
+        [NonSerialized] internal DataCursorItems3D m_cursorData;
         [NonSerialized] private View3D m_view;
         [NonSerialized] internal DataCursorAxisTickGrid m_axisTickGrid;
 
@@ -194,12 +194,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
         }
 
-        public static readonly DependencyProperty IndicatorLengthProperty = ChartNode.amynf<double, DataCursor3D>(global::tastd.anfys(33121), 5.0, new PropertyChangedCallback(OnIndicatorLengthChanged), null, null);
-        public static readonly DependencyProperty IndicatorWidthProperty = ChartNode.amynf<double, DataCursor3D>(global::tastd.anfys(97937), 2.5, new PropertyChangedCallback(OnIndicatorWidthChanged), null, null);
-        public static readonly DependencyProperty TrackSeriesProperty = ChartNode.amynf<bool, DataCursor3D>(global::tastd.anfys(97920), true, new PropertyChangedCallback(OnTrackSeriesChanged), null, null);
-        public static readonly DependencyProperty TrackSeriesPixelToleranceProperty = ChartNode.amynf<double, DataCursor3D>(global::tastd.anfys(97972), 20.0, new PropertyChangedCallback(OnTrackSeriesPixelToleranceChanged), null, null);
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.amynf<PointStyleBasic3D, DataCursor3D>(global::tastd.anfys(97966), null, new PropertyChangedCallback(OnTrackingPointStyleChanged), null, null);
-        public static readonly DependencyProperty LineStyleProperty = ChartNode.amynf<LineStyle, DataCursor>(global::tastd.anfys(98009), null, new PropertyChangedCallback(OnLineStyleChanged), null, null);
+        public static readonly DependencyProperty IndicatorLengthProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>(global::tastd.anfys(33121), 5.0, new PropertyChangedCallback(OnIndicatorLengthChanged), null, null);
+        public static readonly DependencyProperty IndicatorWidthProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>(global::tastd.anfys(97937), 2.5, new PropertyChangedCallback(OnIndicatorWidthChanged), null, null);
+        public static readonly DependencyProperty TrackSeriesProperty = ChartNode.RegisterDependencyProperty<bool, DataCursor3D>(global::tastd.anfys(97920), true, new PropertyChangedCallback(OnTrackSeriesChanged), null, null);
+        public static readonly DependencyProperty TrackSeriesPixelToleranceProperty = ChartNode.RegisterDependencyProperty<double, DataCursor3D>(global::tastd.anfys(97972), 20.0, new PropertyChangedCallback(OnTrackSeriesPixelToleranceChanged), null, null);
+        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterDependencyProperty<PointStyleBasic3D, DataCursor3D>(global::tastd.anfys(97966), null, new PropertyChangedCallback(OnTrackingPointStyleChanged), null, null);
+        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterDependencyProperty<LineStyle, DataCursor>(global::tastd.anfys(98009), null, new PropertyChangedCallback(OnLineStyleChanged), null, null);
 
         #endregion
 
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private void Initialize()
         {
-            m_cursorData = new global::tasqx();
+            m_cursorData = new DataCursorItems3D();
             m_axisTickGrid = new DataCursorAxisTickGrid(this);
             m_lineStyle = new LineStyle((IChartNode)this) { m_enumPattern = LinePattern.Dot };
             m_trackingPointStyle = new PointStyleBasic3D((IChartNode)this);
@@ -277,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         private void SetInitialPropertyValues()
         {
-            m_lineStyle.amyyy();
+            m_lineStyle.Dispose();
             // The values are pushed with SetCurrentValue, so the fields and the dependency
             // properties start out equal.
             m_trackingPointStyle.SetCurrentValue(PointStyleBasic3D.ShapeProperty, m_trackingPointStyle.m_shape);
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // always dropped, and angno creates new cursor data on its next call.
             if (disposing && m_cursorData != null)
             {
-                m_cursorData.amuzh();
+                m_cursorData.Dispose();
             }
 
             m_cursorData = null;
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             base.FreeDrawData(operation);
             // The cursor data is released only for this operation. Other operations are handled by
             // the base class alone.
-            if (operation == global::FreeDrawDataReason.amwky)
+            if (operation == global::ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged)
             {
                 UpdateTrackingState(true);
             }
@@ -413,14 +413,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             AxisX3D axisX;
             AxisY3D axisY;
             AxisZ3D axisZ;
-            GetAxes(m_cursorData.amzqw, out axisX, out axisY, out axisZ);
+            GetAxes(m_cursorData.ClosestItem, out axisX, out axisY, out axisZ);
             // The marker is placed at the 3D position of the stored nearest value, not at the
             // mouse point passed in.
-            SharpDX.Vector3 position = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, m_cursorData.amzrl);
-            global::taskg point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
-            point3DDrawData.amvpk = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
+            SharpDX.Vector3 position = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, m_cursorData.ClosestDataPoint);
+            PointShapeData point3DDrawData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_trackingPointStyle);
+            point3DDrawData.color1 = ExtensionsClass.ToArgb(m_trackingPointStyle.m_material.m_diffuseColorUI);
             // A single instance: one position, one color and a unit scale.
-            engine.MakePointDrawData3D(ref anenb, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.amvpk }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
+            engine.MakePointDrawData3D(ref m_trackingPointDrawData, new SharpDX.Vector3[] { position }, new int[] { point3DDrawData.color1 }, (SharpDX.Vector2[])null, new SharpDX.Vector3[]
             {
                 new SharpDX.Vector3(1f, 1f, 1f)
             }, point3DDrawData, false);
@@ -436,7 +436,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The margins and viewport are set before the camera and states so that the cursor
             // draws in the same area as the view.
             engine.SetMargins(m_view.m_iMarginLeft, m_view.m_iMarginTop, m_view.m_iMarginRight, m_view.m_iMarginBottom);
-            engine.SetRenderState<global::tasic>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+            engine.SetRenderState<ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
             engine.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             RectangleRD viewport = m_view.m_rectfMarginArea;
             engine.SetViewPort(viewport);
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (fullSetup)
             {
                 List<global::taskd> pointsForFloor = LightningChart.amxrn(m_view);
-                engine.SetLighting(pointsForFloor, m_view.m_camera.anbdn);
+                engine.SetLighting(pointsForFloor, m_view.m_camera.m_vLocation);
             }
 
             // amtbt and the two render states depend on the same flag, so the full and partial
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         {
                             // For an unnamed polygon, the title includes its index in the view's
                             // list. IndexOf gives -1 if the polygon is not in the list.
-                            title = $"{global::tastd.anfys(33236)}{m_view.m_listPolygons.IndexOf(polygon)}{global::tastd.anfys(33247)}";
+                            title = $"{tastd.anfys(33236)}{m_view.m_listPolygons.IndexOf(polygon)}{tastd.anfys(33247)}";
                         }
                     }
                 }
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                             }
                             if (string.IsNullOrEmpty(title))
                             {
-                                title = $"{global::tastd.anfys(33241)}{m_view.m_listMeshModels.IndexOf(meshModel)}{global::tastd.anfys(33247)}";
+                                title = $"{tastd.anfys(33241)}{m_view.m_listMeshModels.IndexOf(meshModel)}{tastd.anfys(33247)}";
                             }
                         }
                     }
@@ -532,15 +532,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
 
             List<string> values = new List<string>();
-            values.Add(m_cursorData.amzqx);
+            values.Add(m_cursorData.StrXLabel);
             // The X, Y and Z texts are each written as a separate entry under the same title. The
             // list is cleared in between so each entry holds exactly one value.
             AddResultRow(node, title, global::tastd.anfys(33228), values);
             values.Clear();
-            values.Add(m_cursorData.amzqy);
+            values.Add(m_cursorData.StrYLabel);
             AddResultRow(node, title, global::tastd.anfys(33230), values);
             values.Clear();
-            values.Add(m_cursorData.amzrm);
+            values.Add(m_cursorData.StrZLabel);
             AddResultRow(node, title, global::tastd.anfys(33224), values);
         }
 
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.m_vLocation);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33054), 0);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33026), 0);
-                engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), global::taskl.amvry(color));
+                engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
                 // These are offsets of half the view dimensions, negated. Example: a width of 200
                 // gives -100.
                 engine.CurrentEffectSetValue(global::tastd.anfys(33062), (float)(-m_view.m_dimensions.m_dWidth / 2.0));
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
 
             engine.SetMaterial(material);
-            engine.DrawWithDrawData(anenb);
+            engine.DrawWithDrawData(m_trackingPointDrawData);
             if (useEffect)
             {
                 engine.CurrentEffectEndPass();
@@ -629,14 +629,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             if (m_cursorData == null)
             {
-                m_cursorData = new global::tasqx();
+                m_cursorData = new DataCursorItems3D();
             }
 
-            SharpDX.Ray ray = m_view.anbty(new SharpDX.Vector2(mousePoint.X, mousePoint.Y));
+            SharpDX.Ray ray = m_view.CreatePickRay(new SharpDX.Vector2(mousePoint.X, mousePoint.Y));
             UserInteractiveDeviceEventArgs userInteractiveDeviceEventArgs = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.None, UserInteractiveDeviceButtonState.Pressed, new CoordXY((double)mousePoint.X, (double)mousePoint.Y), 0, UserInteractiveDeviceEventType.Moved);
             List<SeriesBase3D> all3DSeries = m_view.GetAll3DSeries();
-            List<global::tasqd> combinedSortedSeriesPointsDuringRealTime = new List<global::tasqd>();
-            m_view.anbpj(all3DSeries, combinedSortedSeriesPointsDuringRealTime, (int)mousePoint.X, (int)mousePoint.Y, ray, userInteractiveDeviceEventArgs);
+            List<UserInteractiveObjectHitInfo3D> combinedSortedSeriesPointsDuringRealTime = new List<UserInteractiveObjectHitInfo3D>();
+            m_view.HandleSeriesRayCastings(all3DSeries, combinedSortedSeriesPointsDuringRealTime, (int)mousePoint.X, (int)mousePoint.Y, ray, userInteractiveDeviceEventArgs);
             List<IDataCursor<PointDouble3D>> trackables = new List<IDataCursor<PointDouble3D>>();
             foreach (SeriesBase3D seriesBase3D in all3DSeries)
             {
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             float nearestDistance = float.MaxValue;
             PointFloat result = PointFloat.NaN;
             // Cleared before the search so a stale node is not used when no candidate qualifies.
-            m_cursorData.amzqw = null;
+            m_cursorData.ClosestItem = null;
             PointDouble3D nearestValue = PointDouble3D.NaN;
             List<IDataCursor<PointDouble3D>> equalMatches = new List<IDataCursor<PointDouble3D>>(10);
             float nearestCameraDistance = float.MaxValue;
@@ -713,8 +713,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                             result = pixelPoint;
                             nearestDistance = distanceMetric;
                             nearestValue = candidateValue;
-                            m_cursorData.amzqw = candidate as ChartNode;
-                            m_cursorData.amzrl = nearestValue;
+                            m_cursorData.ClosestItem = candidate as ChartNode;
+                            m_cursorData.ClosestDataPoint = nearestValue;
                             nearestCameraDistance = MathRoutines.DistanceOfPointsSquared(position, cameraPosition);
                         }
                         else
@@ -731,8 +731,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                                 result = pixelPoint;
                                 nearestDistance = distanceMetric;
                                 nearestValue = candidateValue;
-                                m_cursorData.amzqw = candidate as ChartNode;
-                                m_cursorData.amzrl = nearestValue;
+                                m_cursorData.ClosestItem = candidate as ChartNode;
+                                m_cursorData.ClosestDataPoint = nearestValue;
                                 nearestCameraDistance = cameraDistance;
                             }
                         }
@@ -742,8 +742,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // Must run before UpdateResultValues. It formats the X, Y and Z label texts into the
             // cursor data, and the result display then reads them.
-            UpdateAxisValueIndicators(engine, result, nearestValue, m_cursorData.amzqw);
-            UpdateResultValues(m_cursorData.amzqw);
+            UpdateAxisValueIndicators(engine, result, nearestValue, m_cursorData.ClosestItem);
+            UpdateResultValues(m_cursorData.ClosestItem);
 
             // Overlapping objects with the identical value and metric get their own result
             // entries, using the same formatted texts.
@@ -784,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
 
-            PointDouble3D cursorValue = m_cursorData.amzrl;
+            PointDouble3D cursorValue = m_cursorData.ClosestDataPoint;
             // The tick grid's view is refreshed before Reset. Reset clears every cached point so
             // that points from the previous cursor value are not reused.
             m_axisTickGrid.SetSubNodeOwners(this);
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             AxisX3D axisX;
             AxisY3D axisY;
             AxisZ3D axisZ;
-            GetAxes(m_cursorData.amzqw, out axisX, out axisY, out axisZ);
+            GetAxes(m_cursorData.ClosestItem, out axisX, out axisY, out axisZ);
 
             // Holds pairs of tick-grid indices, and each pair is one line segment: 3 axes times 2
             // segments times 2 ends = 12. For each axis, the cursor point (0) is first joined to
@@ -896,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 array[i] = m_axisTickGrid.GetPoint(list[i]);
             }
 
-            engine.UpdateLineDrawData3D(ref anena, array, true, (float)m_lineStyle.m_dWidth, global::tasiu.amtyv, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.amyyw, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+            engine.UpdateLineDrawData3D(ref m_cursorDrawData, array, true, (float)m_lineStyle.m_dWidth, global::ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, (ColorRD)m_lineStyle.m_color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
         }
 
         /// <summary>
@@ -912,9 +912,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             AxisY3D axisY;
             AxisZ3D axisZ;
             GetAxes(node, out axisX, out axisY, out axisZ);
-            if (m_cursorData.amzrh == null)
+            if (m_cursorData.XLabelFillTriangle == null)
             {
-                m_cursorData.amzrh = new PointFloat3D[3];
+                m_cursorData.XLabelFillTriangle = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
             }
 
             // With a reversed axis, the start is the maximum. Start and end therefore refer to the
@@ -933,59 +933,59 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                         // cursor X. Points 1 and 2 sit half a width on either side along X and one
                         // length away along Z. Example: with width 2.5 and length 5, they are at X
                         // ± 1.25 and Z + 5 for an inside indicator on a front axis.
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         // On front axes the inside of the box is toward positive Z, so an inside
                         // indicator uses +length. Back axes use the opposite sign.
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         // Subtracting the full width moves from +width/2 to -width/2 around the
                         // base X.
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopFront:
                     {
                         SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYEnd, dZStart);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.BottomBack:
                     {
                         SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYStart, dZEnd);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
                 case AxisXLocation3D.TopBack:
                     {
                         SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, value.X, dYEnd, dZEnd);
-                        m_cursorData.amzrh[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         float offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                         vector.X += (float)(m_dAxisIndicatorWidth / 2.0);
                         vector.Z += offset;
-                        m_cursorData.amzrh[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         vector.X -= (float)m_dAxisIndicatorWidth;
-                        m_cursorData.amzrh[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                        m_cursorData.XLabelFillTriangle[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                         break;
                     }
             }
             // The draw data is kept in the cursor data and drawn later by RenderLabels. The reference
             // lets the engine reuse or replace the existing object.
-            engine.MakeTriangleStripDrawData(ref m_cursorData.amzra, m_cursorData.amzrh, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.XLabelDD, m_cursorData.XLabelFillTriangle, color.Color);
         }
 
         /// <summary>
@@ -1001,9 +1001,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             AxisY3D axisY;
             AxisZ3D axisZ;
             GetAxes(node, out axisX, out axisY, out axisZ);
-            if (m_cursorData.amzri == null)
+            if (m_cursorData.YLabelFillTriangle == null)
             {
-                m_cursorData.amzri = new PointFloat3D[3];
+                m_cursorData.YLabelFillTriangle = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
             }
 
             double dXStart = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
@@ -1018,37 +1018,37 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // As for X, the Y indicator extends along Z into the box for front locations
                     // and away from it for back ones. Only the offset sign differs.
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, value.Y, dZStart);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.YLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.FrontRight:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, value.Y, dZStart);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.YLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackLeft:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.YLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisYLocation3D.BackRight:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, value.Y, dZEnd);
-                    m_cursorData.amzri[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.YLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
             }
 
             vector.Y += (float)(m_dAxisIndicatorWidth / 2.0);
             vector.Z += offset;
-            m_cursorData.amzri[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+            m_cursorData.YLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
             // The third corner is built from points 0 and 1 after both have been passed through
             // amwrw and amwii. It takes X from point 0, Y from point 0 lowered by half a width,
             // and Z from point 1.
-            m_cursorData.amzri[2].X = m_cursorData.amzri[0].X;
-            m_cursorData.amzri[2].Y = m_cursorData.amzri[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
-            m_cursorData.amzri[2].Z = m_cursorData.amzri[1].Z;
+            m_cursorData.YLabelFillTriangle[2].X = m_cursorData.YLabelFillTriangle[0].X;
+            m_cursorData.YLabelFillTriangle[2].Y = m_cursorData.YLabelFillTriangle[0].Y - (float)(m_dAxisIndicatorWidth / 2.0);
+            m_cursorData.YLabelFillTriangle[2].Z = m_cursorData.YLabelFillTriangle[1].Z;
 
-            engine.MakeTriangleStripDrawData(ref m_cursorData.amzrb, m_cursorData.amzri, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.YLabelDD, m_cursorData.YLabelFillTriangle, color.Color);
         }
 
         /// <summary>
@@ -1064,9 +1064,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             AxisY3D axisY;
             AxisZ3D axisZ;
             GetAxes(node, out axisX, out axisY, out axisZ);
-            if (m_cursorData.amzrq == null)
+            if (m_cursorData.ZLabelFillTriangle == null)
             {
-                m_cursorData.amzrq = new PointFloat3D[3];
+                m_cursorData.ZLabelFillTriangle = new ElvaRo.RenderingDefinitions.PointFloat3D[3];
             }
 
             double dXStart = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
@@ -1081,22 +1081,22 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     // The default location uses the X end and Y start. The inside direction there
                     // is negative X, hence the negated length.
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.ZLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.BottomLeft:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, dYStart, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.ZLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopRight:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXEnd, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.ZLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? -m_dAxisIndicatorLength : m_dAxisIndicatorLength);
                     break;
                 case AxisZLocation3D.TopLeft:
                     vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, dXStart, dYEnd, value.Z);
-                    m_cursorData.amzrq[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+                    m_cursorData.ZLabelFillTriangle[0] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
                     offset = (float)(m_bLabelIndicatorInside ? m_dAxisIndicatorLength : -m_dAxisIndicatorLength);
                     break;
             }
@@ -1105,11 +1105,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Point 1 is at Z - width/2 and point 2 at Z + width/2.
             vector.X += offset;
             vector.Z -= (float)m_dAxisIndicatorWidth / 2f;
-            m_cursorData.amzrq[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+            m_cursorData.ZLabelFillTriangle[1] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
             vector.Z += (float)m_dAxisIndicatorWidth;
-            m_cursorData.amzrq[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
+            m_cursorData.ZLabelFillTriangle[2] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(m_view.ShiftTowardsCameraRemoveZFight(vector, m_fIndicatorStep));
 
-            engine.MakeTriangleStripDrawData(ref m_cursorData.amzrn, m_cursorData.amzrq, color.Color);
+            engine.MakeTriangleStripDrawData(ref m_cursorData.ZLabelDD, m_cursorData.ZLabelFillTriangle, color.Color);
         }
 
         /// <summary>
@@ -1175,7 +1175,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             else
             {
                 // With automatic formatting turned off, the axis's own label format is used as is.
-                labelFormat = axis.aneye;
+                labelFormat = axis.IsLabelTimeFormat() ? axis.m_strLabelsTimeFormat : axis.m_strLabelsNumberFormat;
             }
             // Written back through the reference so the next call can fall back to this format.
             format = labelFormat;
@@ -1213,9 +1213,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 return;
             }
 
-            FormatIndicatorLabel(engine, point.X, axisX, value.X, ref m_strIndicatorLabelX, ref m_cursorData.amzqx, ref m_cursorData.amzre);
-            FormatIndicatorLabel(engine, point.X, axisY, value.Y, ref m_strIndicatorLabelY, ref m_cursorData.amzqy, ref m_cursorData.amzrf);
-            FormatIndicatorLabel(engine, point.X, axisZ, value.Z, ref m_strIndicatorLabelZ, ref m_cursorData.amzrm, ref m_cursorData.amzrp);
+            FormatIndicatorLabel(engine, point.X, axisX, value.X, ref m_strIndicatorLabelX, ref m_cursorData.StrXLabel, ref m_cursorData.RectXLabel);
+            FormatIndicatorLabel(engine, point.X, axisY, value.Y, ref m_strIndicatorLabelY, ref m_cursorData.StrYLabel, ref m_cursorData.RectYLabel);
+            FormatIndicatorLabel(engine, point.X, axisZ, value.Z, ref m_strIndicatorLabelZ, ref m_cursorData.StrZLabel, ref m_cursorData.RectZLabel);
             ColorRD color = GetIndicatorColor(node);
             DrawXAxisValueIndicator(engine, value, node, color);
             DrawYAxisValueIndicator(engine, value, node, color);
@@ -1232,16 +1232,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Draw*AxisValueIndicator methods. Each is drawn only as it currently exists in the
             // cursor data.
             BeginCursorDrawing(engine, false);
-            engine.DrawWithDrawData(m_cursorData.amzra);
-            engine.DrawWithDrawData(m_cursorData.amzrb);
-            engine.DrawWithDrawData(m_cursorData.amzrn);
+            engine.DrawWithDrawData(m_cursorData.XLabelDD);
+            engine.DrawWithDrawData(m_cursorData.YLabelDD);
+            engine.DrawWithDrawData(m_cursorData.ZLabelDD);
             EndCursorDrawing(engine);
         }
 
         internal override void RenderHaircross(RenderingEngine.IRenderingEngine engine)
         {
             BeginCursorDrawing(engine, false);
-            engine.DrawWithDrawData(anena);
+            engine.DrawWithDrawData(m_cursorDrawData);
             EndCursorDrawing(engine);
         }
 
@@ -1270,8 +1270,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // it with the new width, pattern and color.
             if (source == (object)m_lineStyle)
             {
-                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anena);
-                anena = null;
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_cursorDrawData);
+                m_cursorDrawData = null;
             }
             // The cursor itself is passed on as the sender, whatever the original sender was.
             base.ChildPropertyChanged(this, source, flags, propertyName);
@@ -1375,7 +1375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                     AxisX3D axisX;
                     AxisY3D axisY;
                     AxisZ3D axisZ;
-                    dataCursor3D.GetAxes(dataCursor3D.m_cursorData.amzqw, out axisX, out axisY, out axisZ);
+                    dataCursor3D.GetAxes(dataCursor3D.m_cursorData.ClosestItem, out axisX, out axisY, out axisZ);
                     double dXStart = axisX.m_bReversed ? axisX.m_dMaximum : axisX.m_dMinimum;
                     double dXEnd = axisX.m_bReversed ? axisX.m_dMinimum : axisX.m_dMaximum;
                     double dYStart = axisY.m_bReversed ? axisY.m_dMaximum : axisY.m_dMinimum;
@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 AxisX3D axisX;
                 AxisY3D axisY;
                 AxisZ3D axisZ;
-                dataCursor3D.GetAxes(dataCursor3D.m_cursorData.amzqw, out axisX, out axisY, out axisZ);
+                dataCursor3D.GetAxes(dataCursor3D.m_cursorData.ClosestItem, out axisX, out axisY, out axisZ);
                 SharpDX.Vector3 vector = m_view.ConvertValueTo3DWorldCoord(axisX, axisY, axisZ, x, y, z);
                 vector = m_view.ShiftTowardsCameraRemoveZFight(vector, dataCursor3D.m_fIndicatorStep);
                 vector.X += (float)offsetX;

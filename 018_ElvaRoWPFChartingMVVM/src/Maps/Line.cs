@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 		#endregion
 		protected override void Dispose(bool disposing) {
 			if (disposing) {
-				taskl.amszg(this.m_drawData);
+				ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.DisposeAll(this.m_drawData);
 				if (this.m_lineStyle != null)
 					this.m_lineStyle.Dispose();
 			}
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 			this.Dispose();
 		}
 		internal override void FreeDrawData() {
-			taskl.amszg(this.m_drawData);
+			ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.DisposeAll(this.m_drawData);
 			this.m_drawData = null;
 		}
 		[OnDeserialized]

@@ -442,24 +442,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
 
 
-        /// <summary>
-        /// Moves all data one step towards the small end along the first index.
-        /// </summary>
-        /// <param name="sizeX">Size of the first dimension.</param>
-        /// <param name="sizeZ">Size of the second dimension.</param>
-        private void InternalInsertRowBackAndScroll(int sizeX, int sizeZ)
-        {
-            // Move all rows/columns one step towards small End
-            for (int i = 0; i < sizeX - 1; i++)
-            {
-                for (int z = 0; z < sizeZ; z++)
-                {
-                
-                    m_data[i, z] = m_data[i + 1, z];
-                }
-            }
-            SetCurrentValue(DataProperty, m_data);
-        }
 
         /// <summary>
         /// Moves all data of the jagged array one step towards the small end along the first index.

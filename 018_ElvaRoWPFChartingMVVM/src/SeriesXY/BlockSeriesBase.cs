@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The rendering flag is cleared while the last position is read and then restored
                 // to its earlier value, so the caller's rendering state does not change.
                 m_bModifyingDataPoints = false;
-                if (GetPointAtIndex(GetPointCount() - 1, out pointTemp))
+                if (TryGetPoint(GetPointCount() - 1, out pointTemp))
                 {
                     m_stat.XMax = pointTemp.X;
                 }
@@ -626,9 +626,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     public class ConstantLine : SeriesBaseXY
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/ConstantLine.cs: fields this class reads and never declared.
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLine;
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
         internal bool m_bFirstRender = true;
         internal RectangleRD m_rectDraw;
+        internal float m_fLastRenderRectEndX;
 
         #region Appearances.
 

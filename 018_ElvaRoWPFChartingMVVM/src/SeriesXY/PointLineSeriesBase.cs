@@ -33,8 +33,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal PointFloat m_pointTextureTopLeft;
 		internal double m_dLinePreviousUpdateLastPointX = double.MinValue;
 		internal double m_dPointsPreviousUpdateLastPointX = double.MinValue;
-		internal DrawData m_ddLegendIconLine;
-		internal DrawData m_ddLegendIconPoint;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
 		internal int m_iLineLastRangeSeekStartPointIndex0;
 		internal int m_iLineLastRangeSeekStartPointIndex1;
 		internal int m_iLinePreviousUpdateLastSampleIndex = -1;
@@ -42,6 +42,28 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal int m_iPointsLastRangeSeekStartPointIndex1;
 		internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
 		internal long m_lSolvedPointIndex;
+		// Joined from the same 016 file (and m_bForceDDCreationForAllData from 016 ChartNode.cs): the draw-data state that the chart's
+		// point-line pass (LanneRen.23, 016 LightningChart.22) keeps on each series.
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddLineNewData;
+		internal global::ElvaRo.RenderingEngine.DrawData m_ddPoints;
+		internal object m_vbPage0;
+		internal float m_fLinePreviousUpdateCoordX;
+		internal float m_fPointsPreviousUpdateCoordX;
+		internal float m_fPreviousLastPointCoordX;
+		internal double m_dLineXAxisMaxPreviousRound;
+		internal double m_dPointsXAxisMaxPreviousRound;
+		internal bool m_bAddedNaNPoints;
+		internal bool m_bAddedPointsWithoutInvalidatingChart;
+		internal bool m_bForceDDCreationForAllData;
+		internal int m_iVertexStrideSize;
+		internal int m_texturePointsPixels;
+		internal bool[] m_aTexturePointPixels;
+		internal int m_iPitchInTexturePointPixelSurface;
+		internal int[] m_aCustomColorsFromUser;
+		internal int[] m_aDataIndexesForColorsFromUser;
+		internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
+		internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
+		internal double m_dValueForDataCursor;
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>
@@ -170,14 +192,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal List<DrawBlock<DrawPoint>> m_listBlocksFirstSheet = new List<DrawBlock<DrawPoint>>();
 		[NonSerialized]
 		internal List<DrawBlock<DrawPoint>> m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
-		[NonSerialized]
-		internal List<HitTestArea> m_aLineAreas = new List<HitTestArea>();
-		[NonSerialized]
-		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-		[NonSerialized]
-		internal List<HitTestArea> m_aPointAreas = new List<HitTestArea>();
-		[NonSerialized]
-		internal List<global::ElvaRo.RenderingEngine.DrawData> m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
 		[NonSerialized]
 		internal int m_iRenderResourceId = -1;
 		[NonSerialized]
@@ -716,10 +730,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_title != null)
 				m_title.FreeDrawData();
 
-			m_aLineAreas.DisposeAllAndClear();
-			m_aLineAreaRects.DisposeAllAndClear();
-			m_aPointAreas.DisposeAllAndClear();
-			m_aPointAreaRects.DisposeAllAndClear();
+			m_ddLineList0.DisposeAllAndClear();
+			m_ddLineList1.DisposeAllAndClear();
+			m_ddPointsList0.DisposeAllAndClear();
+			m_ddPointsList1.DisposeAllAndClear();
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightLineObject);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_highlightPointObject);
 
@@ -967,15 +981,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (m_bLineVisible)
 			{
-				for (int ai = 0; ai < m_aLineAreas.Count; ai++)
+				for (int ai = 0; ai < m_ddLineList0.Count; ai++)
 				{
-					if (m_aLineAreas[ai].InsideRect(x, y, owner.m_rd))
+					if (m_ddLineList0[ai].IsPointInside(x, y, owner.m_rd))
 						return true;
 				}
-				for (int ai = 0; ai < m_aLineAreaRects.Count; ai++)
+				for (int ai = 0; ai < m_ddLineList1.Count; ai++)
 				{
-					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aLineAreaRects[ai];
-					if (owner.m_rd.IsHit(tmpRect, x, y))
+					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddLineList1[ai];
+					if (owner.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -1002,15 +1016,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				else
 				{
-					for (int ai = 0; ai < m_aPointAreas.Count; ai++)
+					for (int ai = 0; ai < m_ddPointsList0.Count; ai++)
 					{
-						if (m_aPointAreas[ai].InsideRect(x, y, owner.m_rd))
+						if (m_ddPointsList0[ai].IsPointInside(x, y, owner.m_rd))
 							return true;
 					}
-					for (int ai = 0; ai < m_aPointAreaRects.Count; ai++)
+					for (int ai = 0; ai < m_ddPointsList1.Count; ai++)
 					{
-						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_aPointAreaRects[ai];
-						if (owner.m_rd.IsHit(tmpRect, x, y))
+						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddPointsList1[ai];
+						if (owner.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1086,10 +1100,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_bEnableCursorTracking = true;
 			m_listBlocksFirstSheet = new List<DrawBlock<DrawPoint>>();
 			m_listBlocksSecondSheet = new List<DrawBlock<DrawPoint>>();
-			m_aLineAreas = new List<HitTestArea>();
-			m_aLineAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
-			m_aPointAreas = new List<HitTestArea>();
-			m_aPointAreaRects = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_ddLineList0 = new List<PagedDrawData>();
+			m_ddLineList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			m_ddPointsList0 = new List<PagedDrawData>();
+			m_ddPointsList1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			m_iRenderResourceId = -1;
 			m_pointsHitMapOrigin = new PointFloat();
 			m_lockCursorResolverData = new object();
@@ -1330,24 +1344,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		///<summary>
 		/// Creates new entry and returns its index in draw data list.
 		///</summary>
-		internal virtual int CreateDrawDataEntry()
+		internal virtual int GetActivePageIndex()
 		{
 			if (m_axisX == null)
 				return -1;
 
 			if (m_axisX.m_enumScrollMode != XAxisScrollMode.None)
 			{
-				if (m_bLineVisible && m_aLineAreas.Count < 1) m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
-				if (m_bPointsVisible && m_aPointAreas.Count < 1) m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
+				if (m_bLineVisible && m_ddLineList0.Count < 1) m_ddLineList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				if (m_bPointsVisible && m_ddPointsList0.Count < 1) m_ddPointsList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 				return 0;
 			}
 
 			int newIndex = -1;
-			if (0 < m_aLineAreas.Count)
+			if (0 < m_ddLineList0.Count)
 			{
-				for (int i = 0; i < m_aLineAreas.Count; i++)
+				for (int i = 0; i < m_ddLineList0.Count; i++)
 				{
-					if (m_aLineAreas[i].IsReusable(m_axisX.m_activeAxisRange))
+					if (m_ddLineList0[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1356,9 +1370,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			if (newIndex < 0)
 			{
-				for (int i = 0; i < m_aPointAreas.Count; i++)
+				for (int i = 0; i < m_ddPointsList0.Count; i++)
 				{
-					if (m_aPointAreas[i].IsReusable(m_axisX.m_activeAxisRange))
+					if (m_ddPointsList0[i].Contains(m_axisX.m_activeAxisRange))
 					{
 						newIndex = i;
 						break;
@@ -1369,21 +1383,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// Create new entry.
 			if (newIndex < 0)
 			{
-				m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
-				m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
-				newIndex = m_aLineAreas.Count - 1;
+				m_ddLineList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				m_ddPointsList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
+				newIndex = m_ddLineList0.Count - 1;
 			}
 			// Both lists are padded up to the returned index, so later indexing into whichever
 			// layer is visible stays in range.
 			if (m_bLineVisible)
 			{
-				while (m_aLineAreas.Count < newIndex + 1)
-					m_aLineAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
+				while (m_ddLineList0.Count < newIndex + 1)
+					m_ddLineList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 			}
 			if (m_bPointsVisible)
 			{
-				while (m_aPointAreas.Count < newIndex + 1)
-					m_aPointAreas.Add(new HitTestArea(m_axisX.m_activeAxisRange));
+				while (m_ddPointsList0.Count < newIndex + 1)
+					m_ddPointsList0.Add(new PagedDrawData(m_axisX.m_activeAxisRange));
 			}
 			return newIndex;
 		}
@@ -2046,6 +2060,51 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_point = HLinternals.BestPoint;
 			return new PointDouble2D(best_x, best_y);
 			#endregion
+		}
+
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs (PointLineSeries' scroll drop and the
+		// chart's point-line pass call them; no 017/018 piece holds them).
+		/// <summary>
+		/// Drops the page 0 cursor resolver ranges that start before xValue's coordinate (HighLowSeriesBase's
+		/// FreeDrawDataBeforeX does the same on its own lists) and clears page 1; PointLineSeries calls it after
+		/// trimming its draw data in scrolling sweep mode.
+		/// </summary>
+		internal void FreeCursorResolverDataBeforeX(AxisX xAxis, double xValue)
+		{
+			float coordX = xAxis.mtyav(xValue, false, null);
+			lock (m_lockCursorResolverData)
+			{
+				if (m_aCursorResolverDataPage0 == null)
+					return;
+				int removeCount = m_aCursorResolverDataPage0.FindIndex(range => coordX <= range.MinX);
+				if (0 < removeCount)
+					m_aCursorResolverDataPage0.RemoveRange(0, removeCount);
+				if (m_aCursorResolverDataPage1 != null)
+					m_aCursorResolverDataPage1.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Moves the page 0 cursor resolver columns by the same X shift the chart applies to the scrolled line
+		/// draw data (ShiftDataX/CombineDrawData add shiftX to X), so cursor tracking stays on the drawn line.
+		/// The resolver keeps no per-axis-range split, so every page 0 entry moves.
+		/// </summary>
+		internal void ShiftCursorData(int activePageIndex, float shiftX)
+		{
+			lock (m_lockCursorResolverData)
+			{
+				if (m_aCursorResolverDataPage0 == null || shiftX == 0)
+					return;
+				foreach (DrawColumnsOnAxisRange<DrawColumn> range in m_aCursorResolverDataPage0)
+				{
+					range.MinX += shiftX;
+					range.MaxX += shiftX;
+					if (range.DrawColumns == null)
+						continue;
+					for (int i = 0; i < range.DrawColumns.Length; i++)
+						range.DrawColumns[i].iX += shiftX;
+				}
+			}
 		}
 
 		internal bool IsCustomColoringActive()

@@ -878,66 +878,66 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listFreeformPointLineSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2276), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionFreeformLines, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2276), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionFreeformLines, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listPointLineSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2077), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPointLines, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2077), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPointLines, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listSampleDataSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2051), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionSampleData, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2051), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionSampleData, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listSampleDataBlockSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2086), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionSampleDataBlocks, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2086), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionSampleDataBlocks, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listConstantLineSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2360), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionConstantLines, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2360), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionConstantLines, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listBarSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2351), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionBars, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2351), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionBars, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listBands, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2388), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionBands, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2388), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionBands, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listAreaSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2398), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionAreas, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2398), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionAreas, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listHighLowSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2407), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionHighLows, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2407), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionHighLows, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listIntensityGridSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(2410), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionIntensityGrids, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(2410), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionIntensityGrids, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listIntensityMeshSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(1690), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionIntensityMeshes, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(1690), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionIntensityMeshes, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listPolygonSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(1675), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPolygons, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(1675), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPolygons, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listStockStickSeries, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(1724), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionStock, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(1724), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionStock, ref iItemCount);
                 }
                 if (IsAnySeriesShownInLegendBox(viewXY.m_listLineCollections, iLegendBoxIndex))
                 {
-                    ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(1722), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionLineCollections, ref iItemCount);
+                    ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(1722), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionLineCollections, ref iItemCount);
                 }
                 // Only one persistence caption is added, however many layers show text.
                 foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase layer in viewXY.m_listPersistentSeriesRenderingLayers)
                 {
                     if (layer is Views.ViewXY.PersistentSeriesRenderingIntensityLayer && (layer as Views.ViewXY.PersistentSeriesRenderingIntensityLayer).m_bShowTextInLegendBox)
                     {
-                        ViewBase.MeasureCategoryCaption(measureText, StringResources.Get(1706), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPersistenceLayers, ref iItemCount);
+                        ViewBase.MeasureCategoryCaption(measureText, global::tastd.anfys(1706), legendBox.m_layoutResult, ref legendBox.m_layoutResult.m_rectCaptionPersistenceLayers, ref iItemCount);
                         break;
                     }
                 }
@@ -1139,12 +1139,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             string strMinValue = intensityLayer.m_palette.m_dMinValue.ToString(intensityLayer.m_strLegendBoxValuesFormat);
                             RectangleRD rectValueText = measureText(strMinValue, fontValueText);
                             iMinValueTextWidth = (int)rectValueText.Width;
-                            int iStepCount = intensityLayer.m_palette.m_listArrayThresholds.Count;
+                            int iStepCount = intensityLayer.m_palette.rblhg.Count;
                             // The last threshold is measured separately because only half of it
                             // juts past the end of the scale.
                             for (int iStep = 0; iStep < iStepCount - 1; iStep++)
                             {
-                                rectValueText = measureText(intensityLayer.m_palette.m_listArrayThresholds[iStep].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), fontValueText);
+                                rectValueText = measureText(intensityLayer.m_palette.rblhg[iStep].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), fontValueText);
                                 if (iMaxValueTextWidth < rectValueText.Width)
                                 {
                                     iMaxValueTextWidth = (int)rectValueText.Width;
@@ -1152,7 +1152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             }
                             if (0 < iStepCount)
                             {
-                                rectValueText = measureText(intensityLayer.m_palette.m_listArrayThresholds[iStepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), fontValueText);
+                                rectValueText = measureText(intensityLayer.m_palette.rblhg[iStepCount - 1].m_dMaxValue.ToString(intensityLayer.m_strLegendBoxValuesFormat), fontValueText);
                                 iLastValueTextWidth = (int)rectValueText.Width;
                             }
                             if (iMaxValueTextWidth < iMinValueTextWidth)

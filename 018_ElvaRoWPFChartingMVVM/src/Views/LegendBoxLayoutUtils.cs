@@ -109,9 +109,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 int iSteps = palette.m_listSteps != null ? palette.m_listSteps.Count : 0;
                 // The palette is rebuilt when the cached threshold arrays no longer match the step
                 // count. Otherwise the loops below would read thresholds that are out of date.
-                if (palette.m_listArrayThresholdsSizes == null || palette.m_listArrayThresholdsSizes.Count != iSteps || palette.m_listArrayThresholds == null || palette.m_listArrayThresholds.Count != iSteps)
+                if (palette.rblhf == null || palette.rblhf.Count != iSteps || palette.rblhg == null || palette.rblhg.Count != iSteps)
                 {
-                    palette.Initialize();
+                    palette.rblhk();
                 }
 
                 if (bShowUnitText == true && LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(palette))
@@ -147,9 +147,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         iMinValueTextHeight = (int)rectValueTextSize.Height;
                     }
 
-                    for (int i = 0; i < palette.m_listArrayThresholds.Count; i++)
+                    for (int i = 0; i < palette.rblhg.Count; i++)
                     {
-                        if (palette.m_listArrayThresholds[i].m_bShowLegendLabel == true)
+                        if (palette.rblhg[i].m_bShowLegendLabel == true)
                         {
                             sValueText = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i);
                             rectValueTextSize = measureText(sValueText, fontValueText);
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                             // Only the last threshold label is tracked separately, because half of
                             // its width hangs past the end of the scale.
-                            if (i == palette.m_listArrayThresholds.Count - 1)
+                            if (i == palette.rblhg.Count - 1)
                             {
                                 if (iLastValueTextMaxWidth < rectValueTextSize.Width)
                                 {
@@ -991,14 +991,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         internal static bool GetPaletteValueTextWidths(LightningChart.TextMeasureHandler measureText, object series, ValueRangePalette palette, SharedFont fontValueText, ref int iMinValueTextWidth, ref int iLastValueTextWidth, ref int iMaxValueTextWidth)
         {
             bool bHasValues = LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(palette);
-            if (bHasValues && palette != null && 0 < palette.m_listArrayThresholds.Count)
+            if (bHasValues && palette != null && 0 < palette.rblhg.Count)
             {
-                int iCount = palette.m_listArrayThresholds.Count;
+                int iCount = palette.rblhg.Count;
                 if (palette.m_bShowMinValueLegendLabel)
                 {
                     iMinValueTextWidth = (int)measureText(LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, -1), fontValueText).Width;
                 }
-                if (palette.m_listArrayThresholds[iCount - 1].m_bShowLegendLabel)
+                if (palette.rblhg[iCount - 1].m_bShowLegendLabel)
                 {
                     iLastValueTextWidth = (int)measureText(LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, iCount - 1), fontValueText).Width;
                 }
@@ -1012,7 +1012,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 for (int i = 0; i < iCount - 1; i++)
                 {
-                    if (palette.m_listArrayThresholds[i].m_bShowLegendLabel)
+                    if (palette.rblhg[i].m_bShowLegendLabel)
                     {
                         int iTextWidth = (int)measureText(LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i), fontValueText).Width;
                         if (iMaxValueTextWidth < iTextWidth)
@@ -1035,11 +1035,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (palette != null)
             {
                 // Assumes that a palette which is not null has a threshold list.
-                int iCount = palette.m_listArrayThresholds.Count;
+                int iCount = palette.rblhg.Count;
                 bResult = palette.m_bShowMinValueLegendLabel && 0 < iCount;
                 for (int i = 0; i < iCount; i++)
                 {
-                    if (palette.m_listArrayThresholds[i].m_bShowLegendLabel)
+                    if (palette.rblhg[i].m_bShowLegendLabel)
                     {
                         bResult = true;
                         break;
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         internal static string DimColorPaletteValueToLegendBoxString(object series, ValueRangePalette palette, int iIndex)
         {
-            string strResult = palette.GetCustomValueText(iIndex < 0 ? palette.m_dMinValue : palette.m_listArrayThresholds[iIndex].m_dMaxValue);
+            string strResult = palette.rblhh(iIndex < 0 ? palette.m_dMinValue : palette.rblhg[iIndex].m_dMaxValue);
             if (!string.IsNullOrEmpty(strResult))
             {
                 return strResult;
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     return null;
                 }
 
-                double dValue = iIndex < 0 ? palette.m_dMinValue : palette.m_listArrayThresholds[iIndex].m_dMaxValue;
+                double dValue = iIndex < 0 ? palette.m_dMinValue : palette.rblhg[iIndex].m_dMaxValue;
                 if (series is SurfaceSeries3DBase)
                 {
                     AxisBase valueAxis = (series as SurfaceSeries3DBase).m_valueAxis;
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 else
                 {
                     AxisValueType valueType = AxisValueType.Number;
-                    string strFormat = StringResources.Get(85472);
+                    string strFormat = global::tastd.anfys(85472);
                     if (series is IntensitySeriesBase)
                     {
                         IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
@@ -1115,7 +1115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             // value. The seconds are taken as a span from DateTime ticks zero.
                             if (dValue < 0d)
                             {
-                                strResult = StringResources.Get(85474);
+                                strResult = global::tastd.anfys(85474);
                                 dValue = -dValue;
                             }
                             TimeSpan timeSpan = TimeSpan.FromSeconds(dValue);
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             catch (Exception)
             {
-                strResult = StringResources.Get(85484);
+                strResult = global::tastd.anfys(85484);
             }
             return strResult;
         }

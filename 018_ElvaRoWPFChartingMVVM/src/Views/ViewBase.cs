@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
 
                 // Dictates if user interaction in charted data refreshes data view. 
-                if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                if (this.m_chart.m_chartType == ActiveView.ViewXY)
                 {
                     if (this.m_chart.m_viewXY.ZoomPanState == View2D.ZoomPanState2D.Zooming)
                     {
@@ -522,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                         this.m_activeMousedObject = null;
 
-                        if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                        if (this.m_chart.m_chartType == ActiveView.ViewXY)
                         {
                             if (this.m_chart.m_viewXY.ZoomPanState == View2D.ZoomPanState2D.ZoomByFactor &&
                                 this.m_chart.m_viewXY.m_bAllowRenderingAfterZoomEvent)
@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
 
                 // Dictates if user interaction in charted data refreshes data view.
-                if (this.m_chart.m_chartType == View.ViewType.ViewXY)
+                if (this.m_chart.m_chartType == ActiveView.ViewXY)
                 {
                     var sd = this.m_chart.m_viewXY;
                     // Finishing a zoom redraws only if the view allows rendering after zoom
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
             {
                 if (legendBox.m_horizontalScrollBar.m_interactionState ==
-                    ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                    UserInteractiveObject.InteractionState.Drag)
                 {
                     m_chart.m_scrollBarUnderDragging = legendBox.m_horizontalScrollBar;
                 }
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
             {
                 if (legendBox.m_verticalScrollBar.m_interactionState ==
-                    ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                    UserInteractiveObject.InteractionState.Drag)
                 {
                     m_chart.m_scrollBarUnderDragging = legendBox.m_verticalScrollBar;
                 }
@@ -1128,7 +1128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         // A bar whose thumb is being dragged is recorded on the chart, so that
                         // later moves reach it even outside its bounds.
-                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1158,7 +1158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (mibHandled != scrollbar && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1546,7 +1546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_horizontalScrollBar))
                 {
                     if (legendBox.m_horizontalScrollBar.m_interactionState ==
-                        ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        UserInteractiveObject.InteractionState.Drag)
                     {
                         m_chart.m_scrollBarUnderDragging = legendBox.m_horizontalScrollBar;
                     }
@@ -1559,7 +1559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, legendBox.m_verticalScrollBar))
                 {
                     if (legendBox.m_verticalScrollBar.m_interactionState ==
-                        ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        UserInteractiveObject.InteractionState.Drag)
                     {
                         m_chart.m_scrollBarUnderDragging = legendBox.m_verticalScrollBar;
                     }
@@ -1583,7 +1583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1609,7 +1609,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                     if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, scrollbar))
                     {
-                        if (scrollbar.m_interactionState == ScrollBarBase.ScrollBarState.DraggingScrollThumb)
+                        if (scrollbar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                         {
                             m_chart.m_scrollBarUnderDragging = scrollbar;
                         }
@@ -1913,46 +1913,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         #region INTERNAL METHODS
 
-        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.TextMeasureHandler measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
+        /// <summary>
+        /// Measures a legend box category caption in the layout's category font into the caption's
+        /// rectangle and counts it as an item (016 ViewBase.UpdateCategoryWidthMax in the form that this
+        /// flavour's LegendBoxLayoutCalculator calls).
+        /// </summary>
+        internal static void MeasureCategoryCaption(LightningChart.TextMeasureHandler measureText, string text, LegendBoxXYLayoutResult layout, ref RectangleRD captionRect, ref int iTextCount)
         {
-            RectangleRD drawnRect = measureString(text, specs.fontSeriesTitle);
-
-            // The legend entry width is 4 plus the checkbox with its borders plus 4, plus the icon
-            // plus 4, plus the text plus 4. With a 12 checkbox, border 1, icon 16 and text 50,
-            // that gives 4 + 18 + 20 + 54 = 96.
-            int iSSLBWidth = 4;
-
-            if (legendBox.m_bShowCheckboxes)
-            {
-                iSSLBWidth += legendBox.m_iLegendBoxCheckBoxSize + 2 * legendBox.m_iLegendBoxCheckBoxBorderWidth + 4;
-            }
-
-            if (legendBox.m_bShowIcons)
-            {
-                iSSLBWidth += legendBox.m_iLegendBoxIconWidth + 4;
-            }
-
-            iSSLBWidth += (int)drawnRect.Width + 4;
-
-            // The width only grows, so the widest title among all entries sets it.
-            if (specs.fSeriesLBWidth < iSSLBWidth)
-            {
-                specs.fSeriesLBWidth = iSSLBWidth * 1.0f;
-            }
-            return drawnRect;
-        }
-
-        internal static void UpdateCategoryWidthMax(LightningChart.TextMeasureHandler measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
-        {
-            // The counter is incremented for every call, whether or not the width changes.
+            // The counter is incremented for every call.
             iTextCount++;
-
-            var drawnRect = measureString(text, specs.fontCategory);
-            if (drawnRect.Width > specs.iCategoryWidthMax)
-            {
-                specs.iCategoryWidthMax = (int)drawnRect.Width;
-            }
-            showCategory = true;
+            captionRect = measureText(text, layout.m_fontCategory);
         }
 
         internal void AdjustMarginsByLegendBoxPosition(int lbWidth, int lbHeight, LegendBoxBase legendBox)

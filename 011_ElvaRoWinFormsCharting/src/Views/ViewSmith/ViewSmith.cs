@@ -240,9 +240,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				// zoom 2.5 gives 1000 px, and the axis converts that to a logical diameter.
 				var diameterPx = m_fMinDrawDimension * m_dZoomScale;
 
-				var loDiameter = axis.CalcLogicalDiameter(diameterPx);
+				var loDiameter = axis.CalcAxisDiameter(diameterPx);
 				m_dCircleDiameter = loDiameter;
-				m_fLoRadius = (float) (m_dCircleDiameter/2);
+				m_fScreenToUnitCircle = (float) (m_dCircleDiameter/2);
 				axis.m_dGridDiameterMax = loDiameter;
 
 				// The logical diameter is checked only after it has been stored in the view and
@@ -538,7 +538,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			// The false argument keeps the raw converted values, unlike the Translate methods,
 			// which call UpdateVector.
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
-			rightBottomCorner = m_Axis.CoordToValue(new PointFloat(m_szRenderSizePx), false);
+			rightBottomCorner = m_Axis.CoordToValue(ChartExtensions.ToChartPoint(ControlSize), false);
 		}
 
 		/// <summary>Gets the value values of the graph corners in current view (DO NOT MODIFY!).</summary>
@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 		/// <param name="leftBottomCorner">Lower left corner.</param>
 		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightTopCorner, out PointSmith rightBottomCorner, out PointSmith leftBottomCorner)
 		{
-			var sz = ChartExtensions.ToPointFloat(m_szRenderSizePx);
+			var sz = ChartExtensions.ToChartPoint(ControlSize);
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
 			rightTopCorner = m_Axis.CoordToValue(new PointFloat(sz.X, 0), false);
 			rightBottomCorner = m_Axis.CoordToValue(sz, false);

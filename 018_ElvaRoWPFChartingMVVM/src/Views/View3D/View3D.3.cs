@@ -29,8 +29,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [DescriptionAttribute("Camera viewpoint has changed.")]
         public event CameraViewChangedHandler CameraViewChanged
         {
-            add { anbbv += value; }
-            remove { anbbv -= value; }
+            add { _cameraChangedHandler += value; }
+            remove { _cameraChangedHandler -= value; }
         }
 
         /// <summary>
@@ -39,8 +39,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         [DescriptionAttribute("Dimensions have changed.")]
         public event DimensionsChangedHandler DimensionsChanged
         {
-            add { anbbw += value; }
-            remove { anbbw -= value; }
+            add { _dimensionsChangedHandler += value; }
+            remove { _dimensionsChangedHandler -= value; }
         }
 
         #endregion
@@ -665,53 +665,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        /// <summary>
-        /// Frees buffers of MeshModels.
-        /// </summary>
-        internal void FreeDrawDataOfMeshModels2()
-        {
-                if (m_listMeshModels != null)
-                    foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
-                    {
-                        meshModel.FreeMeshDrawData();
-                    }
-        }
 
-        /// <summary>
-        /// Frees buffers of VolumeModels.
-        /// </summary>
-        internal void FreeDrawDataOfVolumeModels()
-        {
-                if (m_listVolumeModels != null)
-                    foreach (VolumeModel volumeModel in m_listVolumeModels ?? Enumerable.Empty<VolumeModel>())
-                    {
-                        volumeModel.FreeVolumeModelDrawData();
-                    }
-        }
 
-        /// <summary>
-        /// Rerender MeshModel.
-        /// </summary>
-        internal void OnMeshModelRerender()
-        {
-            if (m_listMeshModels != null)
-                foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
-                {
-                    meshModel.OnImageRerender();
-                }
-        }
 
-        /// <summary>
-        /// Rerender VolumeModel.
-        /// </summary>
-        internal void OnVolumeModelRerender()
-        {
-                if (m_listVolumeModels != null)
-                    foreach (VolumeModel volumeModel in m_listVolumeModels ?? Enumerable.Empty<VolumeModel>())
-                    {
-                        volumeModel.OnImageRerender();
-                    }
-        }
 
 
         /// <summary>
@@ -725,18 +681,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        /// <summary>
-        /// Frees buffers of all polygons.
-        /// </summary>
-        internal void FreeDrawDataOfPolygons()
-        {
-            // Array.
-            if (m_listPolygons != null)
-                foreach (Polygon3D polygon in m_listPolygons ?? Enumerable.Empty<Polygon3D>())
-                {
-                    polygon.FreeAllDrawData();
-                }
-        }
 
         /// <summary>
         /// Frees buffers of all rectangles.

@@ -196,5 +196,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				Parallel.For(0, local.pointsLengthZ, ChartingMVVM.Tools.P.O, local.DoWorkIntensityGridZ);
 			return local.arrayOfValue;
 		}
+
+		/// <summary>
+		/// Recomputes where major grid lines start on every wall belonging to the axis.
+		/// </summary>
+		private void UpdateGridWalls(Axes.Axis3DBase axis)
+		{
+			List<WallBase> gridWalls = axis.GetGridWalls();
+			foreach (WallBase wall in gridWalls)
+				wall.UpdateMajorStart();
+		}
 }
 }

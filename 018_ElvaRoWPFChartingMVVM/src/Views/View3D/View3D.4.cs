@@ -109,15 +109,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		#region Private Methods
 
-		/// <summary>
-		/// Recomputes where major grid lines start on every wall belonging to the axis.
-		/// </summary>
-		private void UpdateGridWalls(Axes.Axis3DBase axis)
-		{
-			List<WallBase> gridWalls = axis.GetGridWalls();
-			foreach (WallBase wall in gridWalls)
-				wall.UpdateMajorStart();
-		}
 		internal Vector3 Point3DToCoordW(double x, double y, double z, Series3D.SeriesBase3D series3D)
 		{
 			// Retrieve scaling
@@ -300,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (series is PointLineSeries3D)
 			{
 				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
-				local.isDataBreakingEnabled = pointLineSeries.IsDataBreakingEnabled;
+				local.isDataBreakingEnabled = pointLineSeries.DataBreakingEnabled();
 				if (local.isDataBreakingEnabled)
 				{
 					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
@@ -533,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (series is PointLineSeries3D)
 			{
 				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
-				local.isDataBreakingEnabled = pointLineSeries.IsDataBreakingEnabled;
+				local.isDataBreakingEnabled = pointLineSeries.DataBreakingEnabled();
 				if (local.isDataBreakingEnabled)
 				{
 					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;

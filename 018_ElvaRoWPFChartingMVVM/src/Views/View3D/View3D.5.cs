@@ -193,8 +193,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Each flag is tested as a whole mask. Only these reposition changes reach
                 // polygon, mesh and volume models bound to the axis. Every axis change still frees
                 // the axis's own render objects.
-                if ((propertyFlags & (uint)ChildPropertyChangedFlags.View3DRepositionNeeded) == (uint)ChildPropertyChangedFlags.View3DRepositionNeeded
-                    || (propertyFlags & (uint)ChildPropertyChangedFlags.View3DScrollbarsNeedsRepositioning) == (uint)ChildPropertyChangedFlags.View3DScrollbarsNeedsRepositioning)
+                if ((propertyFlags & (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOf3DAxis) == (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOf3DAxis
+                    || (propertyFlags & (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOfAxis) == (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOfAxis)
                 {
                     InvalidateRenderObjectsUsingAxis((Axis3DBase)sender);
                     InvalidateRenderObjectsUsingPolygonModels((Axis3DBase)sender);
@@ -204,14 +204,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 InvalidateAxisRenderObjects((Axis3DBase)sender);
                 bView3DNeedsRepositioning = true;
             }
-            if (sender is Series3D.SeriesBase3D && (propertyFlags & (uint)ChildPropertyChangedFlags.View3DRepaintNeeded) == (uint)ChildPropertyChangedFlags.View3DRepaintNeeded)
+            if (sender is Series3D.SeriesBase3D && (propertyFlags & (uint)ChildPropertyChangedFlags.FreeSeriesDrawData) == (uint)ChildPropertyChangedFlags.FreeSeriesDrawData)
             {
                 ((Series3D.SeriesBase3D)sender).FreeDrawData();
             }
             if (childSender is WallBase)
             {
                 InvalidateRenderObjectsUsingWalls();
-                m_bShouldRepaintWalls = true;
+                m_bSortingDirtyInternal = true;
             }
             if (childSender is Titles.SeriesTitle3D || childSender is LegendBox3D)
             {
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (sender is Camera3D)
             {
                 FreeAxesDrawData();
-                FreeSkyboxRenderObjects(FreeDrawDataReason.PropertyChanged);
+                FreeAnnotationsDrawData(FreeDrawDataReason.PropertyChanged);
                 InvalidateRenderObjectsUsingWalls();
                 bView3DNeedsRepositioning = true;
                 if (((ChildPropertyChangedFlags)propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
@@ -241,7 +241,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 InvalidateRenderObjectsUsingWalls();
                 FreeAllSeriesDrawData(false);
                 InvalidateAxisScroll3D();
-                FreeSkyboxRenderObjects(FreeDrawDataReason.PropertyChanged);
+                FreeAnnotationsDrawData(FreeDrawDataReason.PropertyChanged);
                 InvalidateHorizontalAxisBarSeriesPositions();
                 InvalidateBarSpacingRenderObjects();
                 foreach (SeriesBase3D series in GetAll3DSeries())
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 var annotation = sender as Annotations.Annotation3D;
                 // Location changes go through the axis lock check. Any other annotation change
                 // frees its draw data.
-                if ((propertyFlags & (uint)ChildPropertyChangedFlags.View3DAnnotationLocationChanged) == (uint)ChildPropertyChangedFlags.View3DAnnotationLocationChanged)
+                if ((propertyFlags & (uint)ChildPropertyChangedFlags.ChangeAnnotationOrder) == (uint)ChildPropertyChangedFlags.ChangeAnnotationOrder)
                 {
                     ChangeAnnotationOrder(annotation, propertyName, this);
                 }
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // The view-changed flag invalidates the legend even when it is hidden.
-            if ((propertyFlags & (uint)ChildPropertyChangedFlags.View3DViewChanged) == (uint)ChildPropertyChangedFlags.View3DViewChanged)
+            if ((propertyFlags & (uint)ChildPropertyChangedFlags.FreeAllSeriesLegendIcons) == (uint)ChildPropertyChangedFlags.FreeAllSeriesLegendIcons)
             {
                 FreeAllLegendBoxIconData();
             }
@@ -288,20 +288,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (sender is Camera3D)
             {
                 m_ddCamTargetPoint = null;
-                m_bShouldRepaintWalls = true;
-                if (m_cameraLocationChanged != null)
+                m_bSortingDirtyInternal = true;
+                if (_cameraChangedHandler != null)
                 {
-                    m_chart.RaiseEvent(CameraViewChanged, new object[] { m_camera, this, m_owner });
+                    m_chart.RaiseEvent(_cameraChangedHandler, new object[] { m_camera, this, m_owner });
                 }
             }
 
             if (childSender == m_dimensions)
             {
                 m_ddCamTargetPoint = null;
-                m_bShouldRepaintWalls = true;
-                if (m_view3DSizeChanged != null)
+                m_bSortingDirtyInternal = true;
+                if (_dimensionsChangedHandler != null)
                 {
-                    m_chart.RaiseEvent(DimensionsChanged, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
+                    m_chart.RaiseEvent(_dimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_owner });
                 }
             }
 

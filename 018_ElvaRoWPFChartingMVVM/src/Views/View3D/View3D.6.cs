@@ -98,18 +98,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <inheritdoc/>
         protected override void RaiseCameraViewChangedEvent()
         {
-            if (m_cameraViewChangedHandler != null)
+            if (_cameraChangedHandler != null)
             {
-                m_chart.RaiseEvent(m_cameraViewChangedHandler, new object[] { m_camera, this, m_chart });
+                m_chart.RaiseEvent(_cameraChangedHandler, new object[] { m_camera, this, m_chart });
             }
         }
 
         /// <inheritdoc/>
         protected override void RaiseDimensionsChangedEvent()
         {
-            if (m_dimensionsChangedHandler != null)
+            if (_dimensionsChangedHandler != null)
             {
-                m_chart.RaiseEvent(m_dimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_chart });
+                m_chart.RaiseEvent(_dimensionsChangedHandler, new object[] { m_dimensions.m_dWidth, m_dimensions.m_dHeight, m_dimensions.m_dDepth, this, m_chart });
             }
         }
 

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             _viewPie3D_InitZoomPanOptions();
             // Existing lights are disposed before the defaults replace them, so their resources
             // are released.
-            m_listLights.DisposeAndClearList(m_listLights);
+            m_listLights.DisposeAllAndClear();
             m_listLights = CreateDefaultLights();
             Annotations = new Annotation3DPieCollection();
             Values = new PieSliceCollection();
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 foreach (PieSlice pieItem in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
                     pieItem.m_bDrawFill = true;
-                    m_listLights.DisposeList(pieItem.m_ddLegendIcon);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pieItem.m_ddLegendIcon);
                     pieItem.m_ddLegendIcon = null;
                     if (pieItem.m_fill != null)
                     {
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             if (pieItem != null)
             {
-                m_legendBox3DPie.RaiseSeriesTitleDeviceMoveOverOnOff(bState, pieItem);
+                m_legendBox3DPie.OnSeriesTitleMouseMove(bState, pieItem);
             }
         }
 
@@ -1452,13 +1452,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 viewPie32.m_listPieItems = pieSliceCollection;
                 if (chartObjects != null)
                 {
-                    chartObjects.m_parentRef.Target = null;
-                    chartObjects.OnParentRemoved();
+                    chartObjects.Owner.Target = null;
+                    chartObjects.UnHookCollectionChangedHandler();
                 }
                 if (pieSliceCollection != null)
                 {
-                    pieSliceCollection.m_parentRef.Target = viewPie32;
-                    pieSliceCollection.OnParentSet();
+                    pieSliceCollection.Owner.Target = viewPie32;
+                    pieSliceCollection.HookCollectionChangedHandler();
                     foreach (PieSlice item in pieSliceCollection)
                     {
                         // Each slice is bound to this view before the sum is rebuilt, because
@@ -1561,13 +1561,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 viewPie25.m_listAnnotations = annotation3DPieCollection;
                 if (chartObjects != null)
                 {
-                    chartObjects.m_parentRef.Target = null;
-                    chartObjects.OnParentRemoved();
+                    chartObjects.Owner.Target = null;
+                    chartObjects.UnHookCollectionChangedHandler();
                 }
                 if (annotation3DPieCollection != null)
                 {
-                    annotation3DPieCollection.m_parentRef.Target = viewPie25;
-                    annotation3DPieCollection.OnParentSet();
+                    annotation3DPieCollection.Owner.Target = viewPie25;
+                    annotation3DPieCollection.HookCollectionChangedHandler();
                     foreach (ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie item in annotation3DPieCollection)
                     {
                         item.SetSubNodeOwners(viewPie25);

@@ -342,5 +342,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 out layout.m_size, out layout.m_iWidth, out layout.m_iHeight, out layout.m_iScrollBarSize, layout.m_iItemMargin);
             return layout;
         }
-	}
+	
+        private void PolarAxisCollectionChanged_Check()
+        {
+            // An empty or missing collection is replaced by a new one holding a single default
+            // axis. This way placement never divides by zero and later code can index axis 0.
+            if (m_listAxesPolar == null || m_listAxesPolar.Count == 0)
+            {
+                m_listAxesPolar = new AxisPolarCollection();
+                SetCurrentValue(AxesProperty, m_listAxesPolar);
+                var axpolar = new ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar(this);
+                m_listAxesPolar.Add(axpolar);
+            }
+            m_iAxisCount = m_listAxesPolar.Count;
+            PolarAxisAutoPlacement();
+        }
+}
 }

@@ -40,13 +40,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     // The old collection is detached from this view, so it no longer refers back
                     // to a view it does not belong to.
-                    oldValue.m_viewObject.Target = null;
-                    oldValue.ClearParents();
+                    oldValue.Owner.Target = null;
+                    oldValue.UnHookCollectionChangedHandler();
                 }
                 if (newValue != null)
                 {
-                    newValue.m_viewObject.Target = view;
-                    newValue.SetParents();
+                    newValue.Owner.Target = view;
+                    newValue.HookCollectionChangedHandler();
 
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in newValue)
                         axisPolar.SetSubNodeOwners(view);
@@ -305,8 +305,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                             // The axis decides whether it is clicked by running its move handling
                             // at the click position. It counts as clicked only if it reports both
                             // an interaction state and a mouse-over part.
-                            axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
-                            if (axis.m_interactionState != InteractionState.None && axis.m_mouseOverState != ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.MouseOverState.Free)
+                            axis.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+                            if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle && axis.m_mouseOverState != ElvaRo.WPF.ChartingMVVM.Axes.AxisRoundBase.MouseOverState.Free)
                             {
                                 // The first axis that matches, searching from top to bottom,
                                 // becomes the clicked object. Axes under it are not tested.
@@ -323,8 +323,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = m_listPolarLineSeries.Count - 1; 0 <= i; i--)
                         {
                             var lineseries = m_listPolarLineSeries[i];
-                            lineseries.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
-                            if (lineseries.m_interactionState != InteractionState.None)
+                            lineseries.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+                            if (lineseries.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mousedObject.Item = lineseries;
                                 return true;
@@ -338,8 +338,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = m_listAreaSeriesPolar.Count - 1; 0 <= i; i--)
                         {
                             var areaseries = m_listAreaSeriesPolar[i];
-                            areaseries.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Percentage, false, bIsOutsideGraphArea, false);
-                            if (areaseries.m_interactionState != InteractionState.None)
+                            areaseries.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+                            if (areaseries.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mousedObject.Item = areaseries;
                                 return true;
@@ -708,20 +708,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         #endregion
 
         #region Common Check Boxes
-        private void PolarAxisCollectionChanged_Check()
-        {
-            // An empty or missing collection is replaced by a new one holding a single default
-            // axis. This way placement never divides by zero and later code can index axis 0.
-            if (m_listAxesPolar == null || m_listAxesPolar.Count == 0)
-            {
-                m_listAxesPolar = new AxisPolarCollection();
-                SetCurrentValue(AxesProperty, m_listAxesPolar);
-                var axpolar = new ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar(this);
-                m_listAxesPolar.Add(axpolar);
-            }
-            m_iAxisCount = m_listAxesPolar.Count;
-            PolarAxisAutoPlacement();
-        }
         #endregion
 
         #region DATA CURSOR

@@ -374,23 +374,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (m_listAreaSeriesPolar != null)
                 {
-                    m_listAreaSeriesPolar.DisposeCollection();
+                    m_listAreaSeriesPolar.DisposeAllAndClear();
                 }
                 if (m_listPolarLineSeries != null) 
                 {
-                    m_listPolarLineSeries.DisposeCollection();
+                    m_listPolarLineSeries.DisposeAllAndClear();
                 }
                 if (m_listEventMarkers != null)
                 {
-                    m_listEventMarkers.DisposeCollection();
+                    m_listEventMarkers.DisposeAllAndClear();
                 }
                 if (m_listSectors != null)
                 {
-                    m_listSectors.DisposeCollection();
+                    m_listSectors.DisposeAllAndClear();
                 }
                 if (m_listAnnotations != null)
                 {
-                    m_listAnnotations.DisposeCollection();
+                    m_listAnnotations.DisposeAllAndClear();
                 }
 
                 if (m_zoomPanOptions != null)
@@ -1202,12 +1202,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 if (oldValue != null)
                 {
                     oldValue.Owner.Target = null;
-                    oldValue.CleanUpCollection();
+                    oldValue.UnHookCollectionChangedHandler();
                 }
                 if (newValue != null)
                 {
                     newValue.Owner.Target = view;
-                    newValue.TakeOverCollection();
+                    newValue.HookCollectionChangedHandler();
                     foreach (var change in newValue)
                     {
                         change.SetSubNodeOwners(view);
@@ -1231,7 +1231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             if (view.m_listPolarLineSeries != null)
             {
-                view.m_listPolarLineSeries.CleanUpCollection();
+                view.m_listPolarLineSeries.UnHookCollectionChangedHandler();
                 view.m_listPolarLineSeries.Owner.Target = null;
             }
 
@@ -1240,7 +1240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listPolarLineSeries != null)
             {
                 type.Owner.Target = view;
-                type.TakeOverCollection();
+                type.HookCollectionChangedHandler();
                 foreach (var area in view.m_listPolarLineSeries)
                 {
                     area.SetSubNodeOwners(view);
@@ -1269,7 +1269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listAreaSeriesPolar != null)
             {
                 view.m_listAreaSeriesPolar.Owner.Target = null;
-                view.m_listAreaSeriesPolar.CleanUpCollection();
+                view.m_listAreaSeriesPolar.UnHookCollectionChangedHandler();
             }
 
             view.m_listAreaSeriesPolar = type;
@@ -1277,7 +1277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listAreaSeriesPolar != null)
             {
                 view.m_listAreaSeriesPolar.Owner.Target = view;
-                view.m_listAreaSeriesPolar.TakeOverCollection();
+                view.m_listAreaSeriesPolar.HookCollectionChangedHandler();
                 foreach (var area in view.m_listAreaSeriesPolar)
                 {
                     area.SetSubNodeOwners(view);
@@ -1303,18 +1303,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // then released from ownership.
                 if (view.m_listEventMarkers != null)
                 {
-                    view.m_listEventMarkers.DisposeCollection();
+                    view.m_listEventMarkers.DisposeAllAndClear();
                 }
                 view.m_listEventMarkers = newValue;
                 if (oldValue != null)
                 {
                     oldValue.Owner.Target = null;
-                    oldValue.CleanUpCollection();
+                    oldValue.UnHookCollectionChangedHandler();
                 }
                 if (newValue != null)
                 {
                     newValue.Owner.Target = view;
-                    newValue.TakeOverCollection();
+                    newValue.HookCollectionChangedHandler();
                     foreach (PolarEventMarker eventMarker in newValue)
                     {
                         eventMarker.SetSubNodeOwners(view);
@@ -1342,7 +1342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listAnnotations != null)
             {
                 view.m_listAnnotations.Owner.Target = null;
-                view.m_listAnnotations.CleanUpCollection();
+                view.m_listAnnotations.UnHookCollectionChangedHandler();
             }
 
             view.m_listAnnotations = newValue;
@@ -1350,7 +1350,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             if (view.m_listAnnotations != null)
             {
                 view.m_listAnnotations.Owner.Target = view;
-                view.m_listAnnotations.TakeOverCollection();
+                view.m_listAnnotations.HookCollectionChangedHandler();
                 foreach (var annotation in view.m_listAnnotations)
                 {
                     annotation.SetSubNodeOwners(view);

@@ -119,5 +119,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			return retVal;
 		}
-	}
+	
+		private void NotifyIndicatorChange(bool majorChange)
+		{
+			if(m_dataCursor != null)
+			{
+				m_dataCursor.NotifyDataCursorChangeMayorChange(majorChange);
+			}
+		}
+}
 }

@@ -447,13 +447,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			base.HandleMarginsChanged();
 		}
 
-		private void NotifyIndicatorChange(bool majorChange)
-		{
-			if(m_dataCursor != null)
-			{
-				m_dataCursor.NotifyDataCursorChangeMayorChange(majorChange);
-			}
-		}
 
 		internal void xConnectIndicator(DataCursorSmith dataCursor)
 		{

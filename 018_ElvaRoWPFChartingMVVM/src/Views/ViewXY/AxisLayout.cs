@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // The field still holds the old value at this point, so the auto margins are invalidated
       // only on a real change and only when the view allows updates.
       if ((true == m_chart.IsValidRef(false)) && (m_bAutoAdjustMargins != value))
-        m_chart.FreeDrawData(false);
+        m_chart.ReleaseAssets(false);
       m_bAutoAdjustMargins = value;
     }
 
@@ -247,14 +247,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
           // Detaches the old collection so it no longer refers back to this layout and no longer
           // inherits its defaults.
           oldValue.Owner.Target = null;
-          oldValue.OnRevertInheritedPropertyDefaults();
+          oldValue.UnHookCollectionChangedHandler();
         }
         if (null != newValue)
         {
           // The new collection and each of its segments are attached to this layout before the
           // legend hierarchy is rechecked.
           newValue.Owner.Target = al;
-          newValue.SetInheritedPropertyDefaults();
+          newValue.HookCollectionChangedHandler();
           foreach (YAxisSegment axisSeries in newValue)
             axisSeries.SetSubNodeOwners(al);
         }
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (disposing)
       {
         if (null != m_listYAxisSegments)
-          m_listYAxisSegments.Dispose();
+          m_listYAxisSegments.DisposeAllAndClear();
       }
 
       base.Dispose(disposing);
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_bXAxisTitleAutoplacement == newValue) return;
       sender.m_bXAxisTitleAutoplacement = newValue;
       // Title placement affects the margins, so the auto margins are flagged for recalculation.
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bYAxisTitleAutoplacement == newValue) return;
       sender.m_bYAxisTitleAutoplacement = newValue;
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bAutoAdjustMargins == newValue) return;
       sender.ResetValues(newValue);
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       double newValue = (double)e.NewValue;
       if (sender.m_dAutoAdjustAxisGap == newValue) return;
       sender.m_dAutoAdjustAxisGap = newValue;
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -396,7 +396,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       YAxisAutoPlacement newValue = (YAxisAutoPlacement)e.NewValue;
       if (sender.m_YAxisAutoPlacement == newValue) return;
       sender.m_YAxisAutoPlacement = newValue;
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       XAxisAutoPlacement newValue = (XAxisAutoPlacement)e.NewValue;
       if (sender.m_XAxisAutoPlacement == newValue) return;
       sender.m_XAxisAutoPlacement = newValue;
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 
@@ -425,9 +425,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       // ratio on an existing view triggers the revert.
       if ((sender.m_YAxesLayout == YAxesLayout.Stacked || sender.m_YAxesLayout == YAxesLayout.Segmented)
         && (null != v && null != v.m_zoomPanOptions && null != v.m_zoomPanOptions.m_aspectRatio
-        && v.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Free))
+        && v.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off))
       {
-        sender.m_chart.PostMessage(
+        sender.m_chart.HandleChartMessage(
           MessageSeverity.Warning,
           MessageType.InvalidPropertySetting,
           sender,
@@ -490,7 +490,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       bool newValue = (bool)e.NewValue;
       if (sender.m_bAutoShrinkSegmentsGap == newValue) return;
       sender.m_bAutoShrinkSegmentsGap = newValue;
-      sender.InvalidateChart(ChangeFlags.AutoAdjustMargins);
+      sender.InvalidateChart((uint)InvalidateChartFlags.Layout);
     }
     #endregion
 

@@ -818,31 +818,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					}
 				}
 			}
-			/// <summary>
-			/// Mirror of anasn: the same proportion is measured back from anash + anasj - 1.
-			/// </summary>
-			internal void anaso(int row)
-			{
-				if (anasb[row] == null || anasb[row].Length != amuuf)
-				{
-					anasb[row] = new global::taskb[amuuf];
-				}
-				for (int i = 0; i < amuuf; i++)
-				{
-					double val = amuuz[row, i].Y;
-					// Example: with the numbers above, the result is anash + 200 - 100 = anash +
-					// 100 for the midpoint. A value equal to anexn lands on anash + 200.
-					anasb[row][i].amsza = anash + anasj - 1f - (float)((anasi.LogClamp(val) - anasi.m_dLogMinimum) * (anasj - 1f) / (anasi.m_dLogMaximum - anasi.m_dLogMinimum));
-					if (anasd)
-					{
-						anasb[row][i].amsyu = ExtensionsClass.ToArgb(anase.m_data[row, i].Color);
-					}
-					else if (amuun)
-					{
-						anasb[row][i].amsyu = anasf;
-					}
-				}
-			}
         }
 
         private sealed partial class luxvt

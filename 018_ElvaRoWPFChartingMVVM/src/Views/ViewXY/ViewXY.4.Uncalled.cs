@@ -453,5 +453,138 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             analn.amzjr = maxX;
             analn.anart = maxY;
         }
+
+        /// <summary>
+        /// Calculates start and stop X-coordinates symmetrically around the zoom origin of the found X axis.
+        /// </summary>
+        /// <param name="stopX">Rectangle zoom coordinate in device space (not client space).</param>
+        /// <param name="bRectangleZoomLimitInsideGraph">Keep the range inside the axis minimum and maximum.</param>
+        /// <param name="minX">Minimum X which rectangle zooming will use to zoom in.</param>
+        /// <param name="maxX">Maximum X which rectangle zooming will use to zoom in.</param>
+        /// <returns>True if coordinates were calculated; false if no X axis was found or the zoom origin is outside the axis range.</returns>
+        private bool CalculateStartAndStopCoordinatesDependingOnZoomOrigin(int stopX, bool bRectangleZoomLimitInsideGraph, out int minX, out int maxX)
+        {
+            AxisX axisX = analn.amysn;
+
+            if (axisX == null)
+            {
+                minX = maxX = 0;
+                return false;
+            }
+
+            double posFresh;
+            axisX.GetCoordAsDouble(stopX, out posFresh, false);
+            // The distance is in axis values, and the rectangle spans zoom origin ± diff. Example:
+            // origin 0 and pointer at 30 give -30..30.
+            double diff = Math.Abs(posFresh - axisX.m_dZoomOrigin);
+
+            if (bRectangleZoomLimitInsideGraph)
+            {
+                // When the zoom origin lies outside minimum..maximum, no symmetric range can fit,
+                // so the method fails and the caller clears the rectangle.
+                if (axisX.m_dZoomOrigin < axisX.m_dMinimum || axisX.m_dMaximum < axisX.m_dZoomOrigin)
+                {
+                    minX = maxX = 0;
+                    return false;
+                }
+
+                // diff is shrunk to the nearer axis bound so both sides stay inside. Example: min
+                // 0, max 100, origin 20, pointer 70 give diff 50, which becomes 20, for the range
+                // 0..40.
+                if (axisX.m_dZoomOrigin - diff < axisX.m_dMinimum)
+                {
+                    diff = axisX.m_dZoomOrigin - axisX.m_dMinimum;
+                }
+                if (axisX.m_dMaximum < axisX.m_dZoomOrigin + diff)
+                {
+                    diff = axisX.m_dMaximum - axisX.m_dZoomOrigin;
+                }
+            }
+
+            minX = (int)axisX.mtyav(axisX.m_dZoomOrigin - diff, false);
+            maxX = (int)axisX.mtyav(axisX.m_dZoomOrigin + diff, false);
+
+            // Sorting keeps minX <= maxX in pixels whatever direction GetCoord maps values.
+            ChartTools.SortPair(minX, maxX, out minX, out maxX);
+
+            return true;
+        }
+        /// <summary>
+        /// Calculates start and stop Y-coordinates symmetrically around the zoom origin of the found Y axis.
+        /// </summary>
+        /// <param name="stopY">Rectangle zoom coordinate in device space (not client space).</param>
+        /// <param name="bRectangleZoomLimitInsideGraph">Keep the range inside the axis minimum and maximum.</param>
+        /// <param name="minY">Minimum Y which rectangle zooming will use to zoom in.</param>
+        /// <param name="maxY">Maximum Y which rectangle zooming will use to zoom in.</param>
+        /// <returns>True if coordinates were calculated; false if the zoom origin is outside the axis range.</returns>
+        private bool CalculateStartAndStopCoordinatesDependingOnYZoomOrigin(int stopY, bool bRectangleZoomLimitInsideGraph, out int minY, out int maxY)
+        {
+            // Precondition: analn.anarw is non-null. No check is made here, and the
+            // caller's mode check guarantees it.
+            AxisY axisY = analn.anarw;
+
+            double posFresh;
+            axisY.GetCoordAsDouble(stopY, out posFresh); // the mouse pixlocation in the system from the axis
+            
+            double preDiff = posFresh - axisY.m_dZoomOrigin;
+            
+            if (preDiff < 0) preDiff = -preDiff;
+           
+            double axisMin = axisY.m_dMinimum;
+            double axisMax = axisY.m_dMaximum;
+ 
+            // Limiting applies when layered with the limit flag set, or in any non-layered layout.
+            // When m_axisLayout is null, the range is never limited.
+            if (
+            (m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Layered && bRectangleZoomLimitInsideGraph)
+                ||
+            (m_axisLayout != null && m_axisLayout.m_YAxesLayout != YAxesLayout.Layered)
+            )
+            {
+                if (axisY.m_dZoomOrigin < axisY.m_dMinimum || axisY.m_dMaximum < axisY.m_dZoomOrigin)
+                {
+                    minY = maxY = 0;
+                    return false;
+                }
+                
+                preDiff = axisY.m_dZoomOrigin - posFresh;
+                
+                if (preDiff < 0) preDiff = -preDiff;
+            
+                // Hitting the lower bound pins the span to minimum..origin+(origin-minimum).
+                // Example: min 0, origin 20, distance 30 give 0..40.
+                if (axisY.m_dZoomOrigin - preDiff < axisY.m_dMinimum)
+                {
+                    axisMin = axisY.m_dMinimum;
+                    axisMax = axisY.m_dZoomOrigin + (axisY.m_dZoomOrigin - axisY.m_dMinimum);
+                }
+                else
+                {
+                    axisMin = axisY.m_dZoomOrigin - preDiff;
+                    axisMax = axisY.m_dZoomOrigin + preDiff;
+                }
+                
+                // Hitting the upper bound mirrors about the maximum. Example: max 100, origin 80,
+                // distance 30 give 110, which is capped to 100, with the lower end at 60.
+                if (axisY.m_dMaximum < axisMax)
+                {
+                    preDiff = axisMax - axisY.m_dMaximum;
+                    axisMax = axisY.m_dMaximum;
+                    axisMin = axisY.m_dZoomOrigin - (axisMax - axisY.m_dZoomOrigin);
+                }
+            }
+            else
+            {
+                axisMin = axisY.m_dZoomOrigin - preDiff;
+                axisMax = axisY.m_dZoomOrigin + preDiff;
+            }
+
+            minY = (int)(axisY.ValueToCoordNonDPI(axisMin));
+            maxY = (int)(axisY.ValueToCoordNonDPI(axisMax));
+            // Pixel order is made independent of the direction in which GetCoord maps values.
+            ChartTools.SortPair(minY, maxY, out minY, out maxY);
+          
+            return true;
+        }
 }
 }

@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         i.Axis.m_dBeforeZoomMin = i.OldMin;
                         i.Axis.m_dBeforeZoomMax = i.OldMax;
                     }
-                    FireBeforeZoomingEvent(m_listXAxes, m_listYAxes, false, false);
+                    RaiseBeforeZoomingEvents(m_listXAxes, m_listYAxes, false, false);
                     if (!m_bCancelZooming)
                     {
                         // Copies of the axis lists are passed, so the range correction works on a
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         UpdateAndCorrectAxesRanges(
                             (m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null,
                             (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null);
-                        FireAfterZoomingEvent();
+                        RaiseAfterZoomingEvents();
                     }
                     lock (m_chart.m_object)
                     {

@@ -415,6 +415,19 @@ namespace ElvaRo.Common.InternalExtensions
             }
             return cpt;
         }
+
+        // Joined from 016 Extensions/InternalExtensions.cs: the squared distance that Closest and the Smith axis compare.
+        static internal double DistanceCbSquareTo(this RDPoint a, RDPoint b)
+        {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+        }
+
+        // Joined from 016 Extensions/InternalExtensions.cs: the squared length of a point (the polar and Smith passes test a unit-circle point against 1).
+        static internal double SqSum(this RDPoint a)
+        {
+            return (double)a.X * a.X + (double)a.Y * a.Y;
+        }
         #endregion
 
         #region VectorRoutines

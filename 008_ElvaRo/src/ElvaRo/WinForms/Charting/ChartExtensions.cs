@@ -530,11 +530,11 @@ namespace ElvaRo.WinForms.Charting
             if(0 < count)
                 {
                 nearest = points[0];
-                double nearestDistance = target.euock(nearest), distance;
+                double nearestDistance = target.DistanceCbSquareTo(nearest), distance;
 
                 for(int index = 1; index < count; index++)
                     {
-                    distance = target.euock(points[index]);
+                    distance = target.DistanceCbSquareTo(points[index]);
 
                     // The comparison is strict, so among equally distant points the earliest in
                     // the list wins.
@@ -1669,6 +1669,44 @@ namespace ElvaRo.WinForms.Charting
                 }
             // Unlisted border types map to None.
             return ElvaRo.RenderingDefinitions.BorderType.None;
+            }
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs (Closest above is 016's Closest; this flavour
+        // holds none of these): the engine-point and vector helpers that ChartExtensions and MathRoutines call.
+        static internal double DistanceCbSquareTo(this ElvaRo.RenderingDefinitions.PointFloat a, ElvaRo.RenderingDefinitions.PointFloat b)
+            {
+            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
+            return dx * dx + dy * dy;
+            }
+
+        static internal ElvaRo.RenderingDefinitions.PointFloat[] Corners(this RectangleRD src, bool FirstTwice = false)
+            {
+            var dest = new ElvaRo.RenderingDefinitions.PointFloat[FirstTwice ? 5 : 4];
+            dest[0] = new ElvaRo.RenderingDefinitions.PointFloat(src.Left, src.Top);
+            dest[1] = new ElvaRo.RenderingDefinitions.PointFloat(src.Right, src.Top);
+            dest[2] = new ElvaRo.RenderingDefinitions.PointFloat(src.Right, src.Bottom);
+            dest[3] = new ElvaRo.RenderingDefinitions.PointFloat(src.Left, src.Bottom);
+            if (FirstTwice)
+                dest[4] = dest[0];
+            return dest;
+            }
+
+        static internal void Rotate(this ref ElvaRo.RenderingDefinitions.PointFloat p, float sin, float cos)
+            {
+            float x = p.X, y = p.Y;
+            p.X = x * cos - y * sin;
+            p.Y = x * sin + y * cos;
+            }
+
+        static internal SharpDX.Vector3 Normalized(this SharpDX.Vector3 src)
+            {
+            src.Normalize();
+            return src;
+            }
+
+        internal static ElvaRo.RenderingDefinitions.PointFloat3D ToRDPointFloat3D(this SharpDX.Vector3 source)
+            {
+            return new ElvaRo.RenderingDefinitions.PointFloat3D(source.X, source.Y, source.Z);
             }
         }
 

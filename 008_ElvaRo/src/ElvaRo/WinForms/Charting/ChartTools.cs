@@ -714,6 +714,46 @@ namespace ElvaRo.WinForms.Charting
             return timer != null && timer.Enabled;
         }
 
+        // GetMinAndMaxFromValues (both) and LimitMinAndMaxToValues: joined from 016 ChartTools.cs (the view code orders and limits ranges with them).
+        /// <summary>
+        /// Puts the two values in order: the smaller to min, the larger to max.
+        /// </summary>
+        internal static void GetMinAndMaxFromValues(double value1, double value2, out double min, out double max)
+        {
+            if (value1 <= value2)
+            {
+                min = value1;
+                max = value2;
+            }
+            else
+            {
+                min = value2;
+                max = value1;
+            }
+        }
+
+        internal static void GetMinAndMaxFromValues(int value1, int value2, out int min, out int max)
+        {
+            min = Math.Min(value1, value2);
+            max = Math.Max(value1, value2);
+        }
+
+        /// <summary>
+        /// Keeps min and max inside the limits.
+        /// </summary>
+        internal static void LimitMinAndMaxToValues(int lowLimit, int highLimit, ref int min, ref int max)
+        {
+            if (min < lowLimit)
+            {
+                min = lowLimit;
+            }
+            if (max > highLimit)
+            {
+                max = highLimit;
+            }
+        }
+
+
         /// <summary>
         /// Converts color text (e.g. "#FF00FF00" or a color name) to color.
         /// </summary>

@@ -683,7 +683,7 @@ namespace ElvaRo.WinForms.Charting
 						this.m_rd.SetViewPort(viewport);
 						view.CalcCameraProjectionScaling();
 						this.m_rd.SetViewAndProjectionMatrix(view.m_camera.matViewProjection);
-						this.m_rd.EndRenderWPF();
+						this.m_rd.InitializeXYDraw();
 					}
 				}
 				this.ibiit(annotation3DBase, renderItems);

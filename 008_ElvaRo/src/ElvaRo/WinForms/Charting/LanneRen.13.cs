@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_rd.GetDirectX() == 11)
             {
-                m_rd.EndRenderWPF();
+                m_rd.InitializeXYDraw();
             }
 
             // The fill and border are drawn with this state switched off. Line 105 switches it

@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting {
 					null, false, null);
 				return;
 			}
-			m_rd.EndRenderWPF();
+			m_rd.InitializeXYDraw();
 
 			//Update container for all slices.
 			if(this.m_viewPie3D.natok.HasFlag(global::gtawx.ovbef))
@@ -481,7 +481,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.EnableAntiAlias(true);
 			// Slices are drawn before the legend, so the legend ends up on top.
 			this.DrawPieSlices();
-			m_rd.EndRenderWPF();
+			m_rd.InitializeXYDraw();
 
 			//DRAW LEGENDBOX.
 			
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting {
 				aLegendItemCount);
 			this.m_viewPie3D.myxmr(this.m_rd, false);
 			this.ibipd(rd);
-			m_rd.EndRenderWPF();
+			m_rd.InitializeXYDraw();
 			this.ibiqp(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
 
 			//Release existing DirectX resources from memory.
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			if (bAntiAliasingBeforeDrawing)
 			{
-				m_rd.EndRenderWPF();
+				m_rd.InitializeXYDraw();
 			}
 			// The viewport is reset to the whole control before the 2D titles are placed.
 			m_rd.SetViewPort(new RectangleRD(0f, 0f, lmtct, lmtcs));
@@ -789,7 +789,7 @@ namespace ElvaRo.WinForms.Charting {
 		/// </summary>
 		private void DrawViewPolar()
 		{
-			this.m_rd.EndRenderWPF();
+			this.m_rd.InitializeXYDraw();
 
 			if(null == this.m_viewPolar)
 				return;
@@ -817,7 +817,7 @@ namespace ElvaRo.WinForms.Charting {
 			// block still runs.
 			try
 			{
-				this.m_viewPolar.natsw.Clear();
+				this.m_viewPolar.m_vecElementItems.Clear();
 				int aLegendItemCount = this.ibihg();
 
 				//Setup legendbox

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl
@@ -30,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
 			ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar view = this.m_viewPolar;
 			ElvaRo.RenderingDefinitions.PointFloat centerPoint = view.CenterPoint;
 			// natsv is rebuilt on every pass, so it only ever holds texts from the current frame.
-			view.natsv.Clear();
+			view.m_vecTitleItems.Clear();
 			int axisIndex = 0;
 			foreach (ElvaRo.WinForms.Charting.Axes.AxisPolar axPolar in view.m_listAxesPolar)
 			{
@@ -56,7 +57,7 @@ namespace ElvaRo.WinForms.Charting
 							axPolar.m_title.m_rectText = this.lmtgt(axPolar.m_title.m_strTitleText, axPolar.m_title.m_font);
 						}
 						ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_title, centerPoint, axPolar.m_dAxisDiameter, dAmplitudeAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
-						view.natsv.AddRange(listTexts);
+						view.m_vecTitleItems.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(titleText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - axPolar.m_title.m_rectText.Width / 2, titlePos.Y - axPolar.m_title.m_rectText.Height / 2, axPolar.m_title.m_rectText.Width, axPolar.m_title.m_rectText.Height);
 						// The stored hit rectangle is truncated to whole pixels, so 10.7 becomes
@@ -79,7 +80,7 @@ namespace ElvaRo.WinForms.Charting
 							axPolar.m_units.m_rectText = this.lmtgt(axPolar.m_units.m_strTitleText, axPolar.m_units.m_font);
 						}
 						ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsText = this.CreateAxisTitleSolid(view, axPolar, axPolar.m_units, centerPoint, axPolar.m_dAxisDiameter, dAngularAngleRad, axPolar.m_innerCircleRadiusPercentage, ref listTexts);
-						view.natsv.AddRange(listTexts);
+						view.m_vecTitleItems.AddRange(listTexts);
 						ElvaRo.RenderingDefinitions.PointFloat unitsPos = this.ibimb(unitsText, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectUnits = new RectangleRD(unitsPos.X - axPolar.m_units.m_rectText.Width / 2, unitsPos.Y - axPolar.m_units.m_rectText.Height / 2, axPolar.m_units.m_rectText.Width, axPolar.m_units.m_rectText.Height);
 						axPolar.m_units.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD(((int)rectUnits.Left), ((int)rectUnits.Top), ((int)rectUnits.Width), ((int)rectUnits.Height));
@@ -646,8 +647,8 @@ namespace ElvaRo.WinForms.Charting
 					// when the amplitude range falls outside the axis under the same center
 					// clipping rules as series.
 					if (title.m_bVisible
-						&& (!sector.ClipInsideGraph || axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialBeginX, pointRadialBeginY), false).goyvj().euoci() > 1.0))
-						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialEndX, pointRadialEndY), false).goyvj().euoci() > 1.0))
+						&& (!sector.ClipInsideGraph || axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialBeginX, pointRadialBeginY), false).ToPF().SqSum() > 1.0))
+						&& (!sector.ClipInsideGraph || !axPolar.m_bAmplitudeReversed || !(axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(pointRadialEndX, pointRadialEndY), false).ToPF().SqSum() > 1.0))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude))
 						&& (sector.CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude))
 						&& (sector.CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(sector.m_dMaxAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude))
@@ -655,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// This list is the view's shared natsw, not a new one, and is drawn as a
 						// whole.
-						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts = this.m_viewPolar.natsw;
+						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts = this.m_viewPolar.m_vecElementItems;
 
 						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.m_font;
 						
@@ -749,9 +750,9 @@ namespace ElvaRo.WinForms.Charting
 				// point, the amplitude tests the raw amplitude.
 				ElvaRo.RenderingDefinitions.PointFloat offExtra = ChartExtensions.IntPointToRenderPoint(marker.m_offset);
 				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
-				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).goyvj().euoci() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).ToPF().SqSum() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 				{
-					this.ibiyt<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
+					this.RenderMarkerShape<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
 					// The drawn position is stored in whole pixels.
 					marker.m_iDragOffsetX = (int)marker.m_valueRect.X;
 					marker.m_iDragOffsetY = (int)marker.m_valueRect.Y;

@@ -17,6 +17,8 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using SolidRD = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using AlignmentRD = ElvaRo.RenderingDefinitions.Alignment;
+using ElvaRo.Common.InternalExtensions;
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart : UserControl, IChartNode
@@ -26,25 +28,55 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void DrawImage_ViewRound_FillGraph(ViewRoundBase viewRound)
         {
-            if ((viewRound.m_fillGraph == null) || (viewRound.m_fillGraph.m_enumStyle == GradientFillStyle.None)) { return; }
+            if ((viewRound.m_fillGraph == null) || (viewRound.m_fillGraph.m_enumStyle == RectFillStyle.None)) { return; }
 
-            PointFloat pointCenter = viewRound.PointCenter;
+            RenderingDefinitions.PointFloat pointCenter = viewRound.CenterPoint;
             float fDiameter = viewRound.Diameter;
-            PointFloat[] pointsView = new PointFloat[] { new PointFloat(0f, 0f), new PointFloat(lmtct, 0f), new PointFloat(lmtct, lmtcs), new PointFloat(0f, lmtcs) };
+            RenderingDefinitions.PointFloat[] pointsView = new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(0f, 0f), new RenderingDefinitions.PointFloat(lmtct, 0f), new RenderingDefinitions.PointFloat(lmtct, lmtcs), new RenderingDefinitions.PointFloat(0f, lmtcs) };
             // The view polygon runs from (0,0) to (lmtct, lmtcs). The stencil circle is pushed
             // only when the graph circle extends past it.
-            bool bExceedsView = !MathRoutines.IsCircleInsidePolygon(pointsView, pointCenter, fDiameter / 2f);
+            bool bExceedsView = !MathRoutines.PointsInsideCircle(pointsView, pointCenter, fDiameter / 2f);
             if (bExceedsView == true)
             {
                 PushStencilCircle(new PointFloat(pointCenter.X, pointCenter.Y), fDiameter / 2f, 0d, Math.PI * 2.0);
             }
             RectangleRD rectangleGraph = new RectangleRD(pointCenter.X - fDiameter / 2f, pointCenter.Y - fDiameter / 2f, fDiameter, fDiameter);
-            FillRectangle(rectangleGraph, viewRound.m_fillGraph, false, viewRound.GraphFillImage, false, false);
+            ibivn(rectangleGraph, viewRound.m_fillGraph, false, viewRound.m_rectfMarginArea, false, false);
             // The pop is guarded by the same flag as the push, so the stencil stack stays
             // balanced.
             if (bExceedsView == true)
             {
-                m_rd.PopStencil();
+                m_rd.DisableStencil();
+            }
+        }
+
+        // Joined from 016 LanneRen.10.cs (EnableRoundBGStencil and its cache fields, LightningChart.Fields.cs), under the
+        // name the round-view fill calls; the stencil clear colour is lmtfs (016 m_colorStencilClear).
+        private ElvaRo.RenderingEngine.DrawData m_ddBGRoundStencil;
+        private RenderingDefinitions.PointFloat m_BGLastCenter;
+        private float m_BGLastRadius;
+        private double m_BGLastStartAngle;
+        private double m_BGLastEndAngle;
+
+        private void PushStencilCircle(PointFloat center, float radius, double startAngle, double endAngle)
+        {
+            RenderingDefinitions.PointFloat centerRD = center.PointToPointRD();
+            if (m_ddBGRoundStencil == null || m_BGLastCenter != centerRD || m_BGLastRadius != radius || m_BGLastStartAngle != startAngle || m_BGLastEndAngle != endAngle)
+            {
+                RenderingDefinitions.PointFloat[] ref1 = null;
+                RectangleRD rect = new RectangleRD();
+                m_rd.MakeCircleSectorDrawData(centerRD, startAngle, endAngle, 0, 0, radius,
+                    ColorRD.White, ColorRD.White, radius, ref ref1, ref rect, ref m_ddBGRoundStencil);
+                m_BGLastCenter = centerRD;
+                m_BGLastRadius = radius;
+                m_BGLastStartAngle = startAngle;
+                m_BGLastEndAngle = endAngle;
+            }
+
+            if (m_ddBGRoundStencil != null)
+            {
+                m_rd.ClearStencil(lmtfs, 0);
+                m_rd.DrawDataAsStencil(m_ddBGRoundStencil);
             }
         }
 
@@ -98,20 +130,20 @@ namespace ElvaRo.WinForms.Charting
             fY = (int)pointRotated.Y;
             PointFloat pointText = new PointFloat(fX, fY);
             // A custom position replaces only the point. The angle computed above still applies.
-            if (title.m_bCustomPosition == true)
+            if (title.m_bDraggedByUser == true)
             {
-                pointText = axis.GetCustomTitlePosition(title);
+                pointText = axis.GetTitlePosition(title).PointRDToPoint();
             }
 
-            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText, title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.RectanglePosition, false);
+            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText, false);
             // The highlight colour applies only while the mouse state refers to this exact title
             // object and highlighting is enabled for it.
-            if ((viewRound.m_mouseStateInformation.m_xSeriesData == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
             {
-                solidTitle.m_colorHighlight = GetHighlightedColor(title);
+                solidTitle.m_color = ibivs(title);
             }
             // Shadows go into the list before the title, so the title draws on top of them.
-            listSolids.AddRange(title.m_shadow.CreateShadowSolids(solidTitle));
+            listSolids.AddRange(title.m_shadow.CreateShadowStackItems(solidTitle));
             listSolids.Add(solidTitle);
             return solidTitle;
         }
@@ -121,47 +153,47 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void DrawSeriesTitle(AxisRoundBase axis, RoundItemBase item)
         {
-            PointFloat pointItem = item.TitlePoint;
+            PointFloat pointItem = item.m_pointTemp;
             // Position with NaN coordinates
-            if (item.TitlePoint != item.TitlePoint) { return; }
+            if (item.m_pointTemp != item.m_pointTemp) { return; }
 
             RoundSeriesTitle title = item.m_title;
             ViewRoundBase viewRound = axis.m_ViewBase;
             List<SolidRD> listSolids = new List<SolidRD>();
             // An empty rectangle means the text has not been measured yet. The measurement is
             // cached, so later frames skip lmtgt.
-            if (title.RectanglePosition == RectangleRD.Empty)
+            if (title.m_rectText == RectangleRD.Empty)
             {
-                title.RectanglePosition = lmtgt(title.m_strTitleText, title.m_font);
+                title.m_rectText = lmtgt(title.m_strTitleText, title.m_font);
             }
 
             PointFloat pointText = new PointFloat(pointItem.X + title.m_pointOffset.m_iX, pointItem.Y + title.m_pointOffset.m_iY);
             AlignmentRD alignmentVertical = AlignmentRD.Center;
             AlignmentRD alignmentHorizontal = AlignmentRD.Center;
-            if (title.m_bCustomPosition == true)
+            if (title.m_bDraggedByUser == true)
             {
-                pointText = axis.GetCustomTitlePosition(title);
+                pointText = axis.GetTitlePosition(title).PointRDToPoint();
             }
 
-            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText, title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, title.m_dAngle, ref title.RectanglePosition, false);
-            if ((viewRound.m_mouseStateInformation.m_xSeriesData == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, title.m_dAngle, ref title.m_rectText, false);
+            if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
             {
-                solidTitle.m_colorHighlight = GetHighlightedColor(title);
+                solidTitle.m_color = ibivs(title);
             }
             // Shadow solids are added before the title solid, so they render beneath it.
-            listSolids.AddRange(title.m_shadow.CreateShadowSolids(solidTitle));
+            listSolids.AddRange(title.m_shadow.CreateShadowStackItems(solidTitle));
             listSolids.Add(solidTitle);
 
-            PointFloat pointTextCenter = GetTextCenter(solidTitle, lmtgt);
+            RenderingDefinitions.PointFloat pointTextCenter = ibimb(solidTitle, lmtgt);
             // The background rectangle is centered on the rendered text center using the cached
             // size. RenderPosition keeps it truncated to whole pixels.
-            RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - title.RectanglePosition.Width / 2f, pointTextCenter.Y - title.RectanglePosition.Height / 2f, title.RectanglePosition.Width, title.RectanglePosition.Height);
-            title.RenderPosition = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
+            RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - title.m_rectText.Width / 2f, pointTextCenter.Y - title.m_rectText.Height / 2f, title.m_rectText.Width, title.m_rectText.Height);
+            title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
             // The background is drawn before the text solids below, so the text stays on top of
             // it.
-            this.DrawRectangle(rectanglePosition, new PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_colorOuter, title.m_border.m_colorInner, false, false);
-            viewRound.GraphicsSolidSeriesTitles.AddRange(listSolids);
-            m_rd.DrawGraphicsSolids(listSolids, false);
+            this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
+            viewRound.m_vecElementItems.AddRange(listSolids);
+            m_rd.DrawRotatedStringBatch(listSolids, false);
         }
 
         /// <summary>
@@ -171,13 +203,13 @@ namespace ElvaRo.WinForms.Charting
         {
             if (annotation.m_bVisible == false) { return; }
             // Position is recomputed only when the first update flag is set.
-            if (annotation.m_arrayUpdateFlags[0] == true)
+            if (annotation.navfi[0] == true)
             {
-                annotation.UpdatePosition(-1d, -1d, 0);
+                annotation.pabll(-1d, -1d, 0);
             }
             // The clipping region is reset before the annotation solids are built.
-            m_rd.SetClippingRegion(RectangleRD.Empty);
-            CreateAnnotationSolids(annotation, listSolids);
+            m_rd.SetClipRect(RectangleRD.Empty);
+            ibiit(annotation, listSolids);
         }
 
         /// <summary>
@@ -189,10 +221,10 @@ namespace ElvaRo.WinForms.Charting
         {
             // Layers are cleared before the null check, so a frame without a view still ends up
             // cleared.
-            m_rd.ClearAllLayers();
+            m_rd.InitializeXYDraw();
             if (m_viewSmith == null) { return; }
 
-            m_viewSmith.UpdateAxisPositionBase(this);
+            m_viewSmith.ChangeParentChartNode(this);
            
             m_viewSmith.SetCalculateLevel1();
             // The second calculation level is needed only when the grid type includes the
@@ -204,7 +236,7 @@ namespace ElvaRo.WinForms.Charting
 
            // Measurement mode is on only for an anti-alias level above 1. It is switched off again
            // after the try block, so a failed draw cannot leave it on.
-           m_rd.SetState_MeasurementMode(m_renderOptions.m_uiAntiAliasLevel > 1);
+           m_rd.EnableAntiAlias(m_renderOptions.m_uiAntiAliasLevel > 1);
             if (m_viewSmith.DoNotPaintWholeIamge())
             {
                 m_viewSmith.GetCalculateToNotToPaintWholeIamge();
@@ -215,18 +247,18 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtge == true)
                 {
                     RectangleRD r = new RectangleRD(0, 0, m_viewSmith.m_pointSize.X, m_viewSmith.m_pointSize.Y);
-                    m_rd.SetClippingRegion(r);
+                    m_rd.SetClipRect(r);
                 }
                 // The legend is first drawn in the measurement mode of the view, so its size is
                 // known before the title margins are set.
                 int measurementModeView = CheckLegendModeViewSamelevel();
-                DrawLegendBox(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
+                ibiqo(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
 
                 m_viewSmith.SetMarginTitles(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
-                this.m_legendBoxLayoutCalculator.CreateData(this, m_viewSmith.m_legendBox, measurementModeView);
+                this.m_legendBoxLayoutCalculator.UpdatePosition(this, m_viewSmith.m_legendBox, measurementModeView);
 
 
-                this.DrawTitles();
+                this.ibiis();
 
                     // Margins are applied only after the legend and titles have set them.
                     m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
@@ -246,7 +278,7 @@ namespace ElvaRo.WinForms.Charting
 
                 this.DrawImage_ViewSmith_Extra();
                 this.DrawImage_ViewSmith_AxisLine(false);
-                this.DrawImage_AddInsideClippingNoPerSeriesOrder(m_viewSmith);
+                this.ibisl(m_viewSmith);
                 this.DrawImage_ViewSmith_CalculateScale();
                 this.DrawImage_AddEventMakers();
 
@@ -257,16 +289,16 @@ namespace ElvaRo.WinForms.Charting
 
 
                 // This second legend call draws the legend on top of the finished graph.
-                this.DrawLegendBox(m_viewSmith.m_legendBox, m_viewSmith, 0, false);
-                if ((m_rd != null) && (m_rd.IsIntializedOK() == true))
+                this.ibiqp(m_viewSmith.m_legendBox, m_viewSmith, 0, false);
+                if ((m_rd != null) && (m_rd.IsValidDevice() == true))
                 {
                     if ((m_viewSmith != null) && (m_viewSmith.m_dataCursor != null))
                     {
                         if ((m_viewSmith.m_dataCursor.m_bVisible == true) && (lmtjb == true))
                         {
-                            PointFloat pointMouseMove = new PointFloat((float)lmtfd.X, (float)lmtfd.Y);
-                            m_viewSmith.m_dataCursor.UpdateAxisPositionBase(m_viewSmith);
-                            this.DrawDataCursor(m_viewSmith.m_dataCursor, pointMouseMove, false);
+                            RenderingDefinitions.PointFloat pointMouseMove = new RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
+                            m_viewSmith.m_dataCursor.ChangeParentChartNode(m_viewSmith);
+                            this.RenderDataCursor(m_viewSmith.m_dataCursor, pointMouseMove, false);
                         }
                     }
                 }
@@ -274,13 +306,13 @@ namespace ElvaRo.WinForms.Charting
             }
             catch (Exception x)
             {
-                this.CreateMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, x.ToString(), x.StackTrace, false, x);
+                this.ReportChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, x.ToString(), x.StackTrace, false, x);
             }
             // These steps run even after a failure, so the view is always marked as calculated and
             // finished.
-            m_rd.SetState_MeasurementMode(false);
+            m_rd.EnableAntiAlias(false);
             m_viewSmith.SetChartCalculated();
-            this.FinishViewDrawing(m_viewSmith);
+            this.RenderCustomMessage(m_viewSmith);
         }
 
         private void DrawViewSmith_CalculateDiameterAngle()
@@ -301,32 +333,32 @@ namespace ElvaRo.WinForms.Charting
             bool bageo = (bDrawBeforeSeries == (xAxisSmith.GridVisibilityOrder == GridVisibilityOrder.BehindSeries));
             // The cached calculation runs before the pass check, so it is refreshed on the first
             // call even when drawing happens on the second.
-            if (xAxisSmith.m_bClearCalculation == true) { xAxisSmith.CalculateVariablesBeforeDrawing(); }
+            if (xAxisSmith.anfhg == true) { xAxisSmith.RebuildGridDrawData(); }
             if (bageo == false) { return; }
 
 
 
             // Anti-aliasing of the grid follows the axis setting, not the render options.
-            m_rd.SetState_MeasurementMode(xAxisSmith.m_bAntialiasing);
+            m_rd.EnableAntiAlias(xAxisSmith.m_bAntialiasing);
 
-            if (xAxisSmith.SolidsRed != null) { for (int i = 0; i < xAxisSmith.SolidsRed.Count; i++) { m_rd.DrawGraphicsSolid(xAxisSmith.SolidsRed[i]); } }
-            if (xAxisSmith.SolidsIm != null) { for (int i = 0; i < xAxisSmith.SolidsIm.Count; i++) { m_rd.DrawGraphicsSolid(xAxisSmith.SolidsIm[i]); } }
+            if (xAxisSmith.m_ddGridReal != null) { for (int i = 0; i < xAxisSmith.m_ddGridReal.Count; i++) { m_rd.DrawWithDrawData(xAxisSmith.m_ddGridReal[i]); } }
+            if (xAxisSmith.m_ddGridImg != null) { for (int i = 0; i < xAxisSmith.m_ddGridImg.Count; i++) { m_rd.DrawWithDrawData(xAxisSmith.m_ddGridImg[i]); } }
 
-            m_rd.DrawGraphicsSolid(xAxisSmith.GraphicsAxisDiamX); 
-            m_rd.DrawGraphicsSolid(xAxisSmith.GraphicsAxisDiamY);
+            m_rd.DrawWithDrawData(xAxisSmith.m_ddIntersection); 
+            m_rd.DrawWithDrawData(xAxisSmith.m_ddMidIntersection);
 
-            if (xAxisSmith.GraphicsAxisDiamYVisible != null) { m_rd.DrawGraphicsSolid(xAxisSmith.GraphicsAxisDiamYVisible); }
+            if (xAxisSmith.m_circleBuffer != null) { m_rd.DrawWithDrawData(xAxisSmith.m_circleBuffer); }
             
             // Angular grid solids are drawn only when the angular grid options exist and are
             // visible.
             if ((xAxisSmith.m_gridOptionsAngular != null) && (xAxisSmith.m_gridOptionsAngular.m_bVisible))
             {
-                if (xAxisSmith.Solids3 != null) { m_rd.DrawGraphicsSolid(xAxisSmith.Solids3); }
+                if (xAxisSmith.m_ddGridAngular != null) { m_rd.DrawWithDrawData(xAxisSmith.m_ddGridAngular); }
             }
 
 
-            if (xAxisSmith.GraphicsAxisDiamZMinMax != null) { m_rd.DrawGraphicsSolid(xAxisSmith.GraphicsAxisDiamZMinMax); }
-            if (xAxisSmith.SolidsGridLabels != null) { m_rd.DrawGraphicsSolids(xAxisSmith.SolidsGridLabels, false); }
+            if (xAxisSmith.m_ddAngularTicks != null) { m_rd.DrawWithDrawData(xAxisSmith.m_ddAngularTicks); }
+            if (xAxisSmith.m_angularLabels != null) { m_rd.DrawRotatedStringBatch(xAxisSmith.m_angularLabels, false); }
         }
 
         /// <summary>
@@ -342,18 +374,18 @@ namespace ElvaRo.WinForms.Charting
             // by the Extra step.
             if (xAxisSmith.Visible == false)
             {
-                xAxisSmith.AxisShapesBuffer.Clear();
+                xAxisSmith.m_listRealLabels.Clear();
                 return;
             }
 
-            PointFloat pointCenter = xViewSmith.PointCenter;
+            PointFloat pointCenter = xViewSmith.CenterPoint.PointRDToPoint();
             double dDiameter = xViewSmith.Diameter;
             // With an axis angle of 0, the title and units are placed on the positive X side of
             // the center, and their draw angle is just their own angle.
             double dAngleAxis = 0;
 
-            if (xAxisSmith != null) { xAxisSmith.UpdateAxisPositionBase(xViewSmith); }
-            xViewSmith.GraphicsSolidAxisTitles.Clear();
+            if (xAxisSmith != null) { xAxisSmith.ChangeParentChartNode(xViewSmith); }
+            xViewSmith.m_vecTitleItems.Clear();
 
 
 
@@ -365,100 +397,100 @@ namespace ElvaRo.WinForms.Charting
             if ((xAxisSmith.m_title != null) && (xAxisSmith.m_title.m_bVisible == true))
             {
 
-                if (xAxisSmith.m_title.RectanglePosition == RectangleRD.Empty) { xAxisSmith.m_title.RectanglePosition = lmtgt(xAxisSmith.m_title.m_strTitleText, xAxisSmith.m_title.m_font); }
+                if (xAxisSmith.m_title.m_rectText == RectangleRD.Empty) { xAxisSmith.m_title.m_rectText = lmtgt(xAxisSmith.m_title.m_strTitleText, xAxisSmith.m_title.m_font); }
                 SolidRD solidSeriesTitle = this.CreateAxisTitleSolid(xViewSmith, xAxisSmith, xAxisSmith.m_title, pointCenter, dDiameter, dAngleAxis, 0, ref listSolidTemp);
-                xViewSmith.GraphicsSolidAxisTitles.AddRange(listSolidTemp);
+                xViewSmith.m_vecTitleItems.AddRange(listSolidTemp);
 
-                PointFloat pointTextCenter = GetTextCenter(solidSeriesTitle, lmtgt);
-                RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_title.RectanglePosition.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_title.RectanglePosition.Height / 2f), xAxisSmith.m_title.RectanglePosition.Width, xAxisSmith.m_title.RectanglePosition.Height);
-                xAxisSmith.m_title.RenderPosition = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
+                RenderingDefinitions.PointFloat pointTextCenter = ibimb(solidSeriesTitle, lmtgt);
+                RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_title.m_rectText.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_title.m_rectText.Height / 2f), xAxisSmith.m_title.m_rectText.Width, xAxisSmith.m_title.m_rectText.Height);
+                xAxisSmith.m_title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_title.m_dAngle;
                 dDrawAngle += MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectangle(rectanglePosition, new PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_colorOuter, xAxisSmith.m_title.m_border.m_colorInner, false, false);
+                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_color1, xAxisSmith.m_title.m_border.m_color2, false, false);
                 xAxisSmith.m_title.m_dDrawAngle = dDrawAngle;
             }
             // ============== Axis Units ============================================
             if ((xAxisSmith.m_units != null) && (xAxisSmith.m_units.m_bVisible == true))
             {
-                if (xAxisSmith.m_units.RectanglePosition == RectangleRD.Empty) { xAxisSmith.m_units.RectanglePosition = lmtgt(xAxisSmith.m_units.m_strTitleText, xAxisSmith.m_units.m_font); }
+                if (xAxisSmith.m_units.m_rectText == RectangleRD.Empty) { xAxisSmith.m_units.m_rectText = lmtgt(xAxisSmith.m_units.m_strTitleText, xAxisSmith.m_units.m_font); }
 
                 SolidRD solidSeriesTitle = this.CreateAxisTitleSolid(xViewSmith, xAxisSmith, xAxisSmith.m_units, pointCenter, dDiameter, dAngleAxis, 0, ref listSolidTemp);
-                xViewSmith.GraphicsSolidAxisTitles.AddRange(listSolidTemp);
+                xViewSmith.m_vecTitleItems.AddRange(listSolidTemp);
 
-                PointFloat pointTextCenter = GetTextCenter(solidSeriesTitle, lmtgt);
-                RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_units.RectanglePosition.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_units.RectanglePosition.Height / 2f), xAxisSmith.m_units.RectanglePosition.Width, xAxisSmith.m_units.RectanglePosition.Height);
-                xAxisSmith.m_units.RenderPosition = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
+                RenderingDefinitions.PointFloat pointTextCenter = ibimb(solidSeriesTitle, lmtgt);
+                RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_units.m_rectText.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_units.m_rectText.Height / 2f), xAxisSmith.m_units.m_rectText.Width, xAxisSmith.m_units.m_rectText.Height);
+                xAxisSmith.m_units.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectangle(rectanglePosition, new PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_colorOuter, xAxisSmith.m_units.m_border.m_colorInner, false, false);
+                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_color1, xAxisSmith.m_units.m_border.m_color2, false, false);
                 xAxisSmith.m_units.m_dDrawAngle = dDrawAngle;
             }
 
 
             // Axis shapes are recalculated only after the reversed or angle property has changed.
-            if ((xAxisSmith.m_bWasPropertyReversedChanged_FillOnlyTrue == true) || (xAxisSmith.m_bWasPropertyAngleChanged == true))
+            if (xAxisSmith.m_bIsAxisDrawDataDirty == true)
             {
-                xAxisSmith.CalculateAxisShapes();
+                xAxisSmith.RebuildAxisDrawData();
             }
 
-            m_rd.SetState_MeasurementMode(xAxisSmith.m_bAntialiasing);
+            m_rd.EnableAntiAlias(xAxisSmith.m_bAntialiasing);
 
             if (xAxisSmith.m_bDiamAxisLineVisible == true)
             {
-                if (xAxisSmith.GraphicsDiameterLine != null)
+                if (xAxisSmith.m_ddAxis != null)
                 {
-                    m_rd.DrawGraphicsSolid(xAxisSmith.GraphicsDiameterLine);
+                    m_rd.DrawWithDrawData(xAxisSmith.m_ddAxis);
                 }
-                PointFloat pointOrigin = new PointFloat(.5F, .5F);
-                PointFloat pointPosition = new PointFloat(xAxisSmith.RectanglePosition.X, xAxisSmith.RectanglePosition.Y);
-                SizeFloat sizeSize = new SizeFloat(xAxisSmith.RectanglePosition.Width, xAxisSmith.RectanglePosition.Height);
+                RenderingDefinitions.PointFloat pointOrigin = new RenderingDefinitions.PointFloat(.5F, .5F);
+                RenderingDefinitions.PointFloat pointPosition = new RenderingDefinitions.PointFloat(xAxisSmith.m_rectAxisLine.X, xAxisSmith.m_rectAxisLine.Y);
+                RenderingDefinitions.SizeFloat sizeSize = new RenderingDefinitions.SizeFloat(xAxisSmith.m_rectAxisLine.Width, xAxisSmith.m_rectAxisLine.Height);
 
-                ColorRD colDiameterLineEffect = xAxisSmith.DiameterLineColor;
+                ColorRD colDiameterLineEffect = xAxisSmith.m_axisColor;
                 // The diameter line is highlighted when it is selected, or when it is hovered with
                 // nothing selected and mouse scaling is allowed. In every other case it is
                 // darkened 50 toward black.
                 if ((xAxisSmith.m_bUserInteraction == true) && (xAxisSmith.m_mouseHighlight != Highlight.None)
-                    && ((xAxisSmith.m_selectionType == AxisRoundBase.AxisSelection.DiameterLine) || ((xAxisSmith.m_mouseOverState == AxisRoundBase.AxisMouseOver.DiameterLine) && (xAxisSmith.m_selectionType == AxisRoundBase.AxisSelection.None) && (xAxisSmith.m_bAllowMouseScaling == true))))
+                    && ((xAxisSmith.m_cursorState == AxisRoundBase.CursorState.OverAxis) || ((xAxisSmith.m_mouseOverState == AxisRoundBase.MouseOverState.Axis) && (xAxisSmith.m_cursorState == AxisRoundBase.CursorState.None) && (xAxisSmith.m_bAllowMouseScaling == true))))
                 {
                     switch (xAxisSmith.m_mouseHighlight)
                     {
-                        case Highlight.Simple: colDiameterLineEffect = xAxisSmith.DiameterLineColor.LightenColor(ColorRD.White, 50); break;
-                        case Highlight.Blink: this.lmtcq++; colDiameterLineEffect = xAxisSmith.DiameterLineColor.LightenColor(lmtby, 50); break;
+                        case Highlight.Simple: colDiameterLineEffect = xAxisSmith.m_axisColor.CalculateGradient(ColorRD.White, 50); break;
+                        case Highlight.Blink: this.lmtcq++; colDiameterLineEffect = xAxisSmith.m_axisColor.CalculateGradient(lmtby, 50); break;
                         default: break;
                     }
                 }
                 else
                 {
-                    colDiameterLineEffect = xAxisSmith.DiameterLineColor.LightenColor(ColorRD.Black, 50);
+                    colDiameterLineEffect = xAxisSmith.m_axisColor.CalculateGradient(ColorRD.Black, 50);
                 }
-                m_rd.DrawRectangle(pointOrigin, pointPosition, sizeSize, colDiameterLineEffect, colDiameterLineEffect, BordersRD.None, xAxisSmith.AmplitudeAxisRenderedAngle, CapStyle.NotRounded, 0, xAxisSmith.DiameterLineColor, xAxisSmith.DiameterLineColor);
+                m_rd.DrawRotatedRectBordered(pointOrigin, pointPosition, sizeSize, colDiameterLineEffect, colDiameterLineEffect, RenderingDefinitions.Direction.None, xAxisSmith.AmplitudeAxisRenderedAngle, RenderingDefinitions.BorderType.Outer, 0, xAxisSmith.m_axisColor, xAxisSmith.m_axisColor);
 
                 // The scale nib exists only when mouse scaling is allowed.
                 if (xAxisSmith.m_bAllowMouseScaling == true)
                 {
-                    pointPosition = new PointFloat(xAxisSmith.RectanglePositionForButtonScale.Left, xAxisSmith.RectanglePositionForButtonScale.Top);
-                    pointOrigin = new PointFloat(.5F, .5F);
-                    sizeSize = new SizeFloat(xAxisSmith.RectangleScaleNib.Size.Width, xAxisSmith.RectangleScaleNib.Size.Height);
+                    pointPosition = new RenderingDefinitions.PointFloat(xAxisSmith.m_scaleNibMaxRect.Left, xAxisSmith.m_scaleNibMaxRect.Top);
+                    pointOrigin = new RenderingDefinitions.PointFloat(.5F, .5F);
+                    sizeSize = new RenderingDefinitions.SizeFloat(xAxisSmith.m_scaleNibMinRect.Size.Width, xAxisSmith.m_scaleNibMinRect.Size.Height);
                     if (xAxisSmith.m_bUserInteraction == true)
                     {
                         // The nib is lightened while it is selected or hovered with nothing
                         // selected. Otherwise it is darkened.
-                        if ((xAxisSmith.m_selectionType == AxisRoundBase.AxisSelection.ScaleNib) || ((xAxisSmith.m_mouseOverState == AxisRoundBase.AxisMouseOver.ScaleNib) && (xAxisSmith.m_selectionType == AxisRoundBase.AxisSelection.None)))
+                        if ((xAxisSmith.m_cursorState == AxisRoundBase.CursorState.DraggingScaleNib) || ((xAxisSmith.m_mouseOverState == AxisRoundBase.MouseOverState.ScaleNibMax) && (xAxisSmith.m_cursorState == AxisRoundBase.CursorState.None)))
                         {
-                            colDiameterLineEffect = xAxisSmith.m_scaleNib.FillStyle.LightenColor(ColorRD.White, 50);
+                            colDiameterLineEffect = xAxisSmith.m_scaleNib.natja.CalculateGradient(ColorRD.White, 50);
                         }
-                        else { colDiameterLineEffect = xAxisSmith.m_scaleNib.FillStyle.LightenColor(ColorRD.Black, 50); }
+                        else { colDiameterLineEffect = xAxisSmith.m_scaleNib.natja.CalculateGradient(ColorRD.Black, 50); }
                     }
-                    else { colDiameterLineEffect = xAxisSmith.m_scaleNib.FillStyle.LightenColor(ColorRD.Black, 50); }
+                    else { colDiameterLineEffect = xAxisSmith.m_scaleNib.natja.CalculateGradient(ColorRD.Black, 50); }
 
 
-                    sizeSize = new SizeFloat(xAxisSmith.RectanglePositionForButtonScale.Size.Width, xAxisSmith.RectanglePositionForButtonScale.Size.Height);
-                    m_rd.DrawRectangle(pointOrigin, pointPosition, sizeSize, colDiameterLineEffect, colDiameterLineEffect, BordersRD.None, xAxisSmith.m_dAngleScaleNib, CapStyle.NotRounded, 1f, xAxisSmith.m_scaleNib.FillStyle, xAxisSmith.m_scaleNib.FillStyle);
+                    sizeSize = new RenderingDefinitions.SizeFloat(xAxisSmith.m_scaleNibMaxRect.Size.Width, xAxisSmith.m_scaleNibMaxRect.Size.Height);
+                    m_rd.DrawRotatedRectBordered(pointOrigin, pointPosition, sizeSize, colDiameterLineEffect, colDiameterLineEffect, RenderingDefinitions.Direction.None, xAxisSmith.m_dAngleScaleNib, RenderingDefinitions.BorderType.Outer, 1f, xAxisSmith.m_scaleNib.natja, xAxisSmith.m_scaleNib.natja);
                 }
             }
 
             if (listSolidTemp.Count > 0)
             {
-                m_rd.DrawGraphicsSolids(listSolidTemp, false);
+                m_rd.DrawRotatedStringBatch(listSolidTemp, false);
             }
         }
 
@@ -470,17 +502,17 @@ namespace ElvaRo.WinForms.Charting
         {
             SeriesBaseRound xSeriesLastClicked = null;
             // The last clicked series is set only when the mouse state holds a round series.
-            if (m_viewSmith.m_mouseStateInformation.m_xSeriesData is SeriesBaseRound) { xSeriesLastClicked = (SeriesBaseRound)m_viewSmith.m_mouseStateInformation.m_xSeriesData; }
+            if (m_viewSmith.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseRound) { xSeriesLastClicked = (SeriesBaseRound)m_viewSmith.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem; }
             AxisSmith xAxisSmith = this.m_viewSmith.Axis;
-            if (xAxisSmith.Visible == false) { xAxisSmith.AxisShapesBuffer.Clear(); }
+            if (xAxisSmith.Visible == false) { xAxisSmith.m_listRealLabels.Clear(); }
 
 
             for (int i1 = 0; i1 < m_viewSmith.m_listSmithLineSeries.Count; i1++)
             {
                 // Only visible series attached to this axis are drawn.
-                if ((m_viewSmith.m_listSmithLineSeries[i1].m_bVisible == true) && (m_viewSmith.m_listSmithLineSeries[i1].AxisConnected == xAxisSmith))
+                if ((m_viewSmith.m_listSmithLineSeries[i1].m_bVisible == true) && (m_viewSmith.m_listSmithLineSeries[i1].m_axisSmith == xAxisSmith))
                 {
-                    if (m_viewSmith.m_listSmithLineSeries[i1] != null) { m_viewSmith.m_listSmithLineSeries[i1].UpdateAxisPositionBase(m_viewSmith); }
+                    if (m_viewSmith.m_listSmithLineSeries[i1] != null) { m_viewSmith.m_listSmithLineSeries[i1].ChangeParentChartNode(m_viewSmith); }
 
                     bool bFillWithLighterColour = false;
                     ColorRD lighterColour = ColorRD.Violet;
@@ -495,24 +527,24 @@ namespace ElvaRo.WinForms.Charting
                         {
                             case Highlight.Blink:
                                     lmtcq++;
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighting = true; 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.LightenColor(lmtby, 50.0);
+                                    m_viewSmith.m_listSmithLineSeries[i1].natjj = true; 
+                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.CalculateGradient(lmtby, 50.0);
                             break;
                             // Any highlight mode other than Blink is handled like Simple.
                             default: 
                             case Highlight.Simple: 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighting = true; 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.LightenColor(DefaultColors.SimpleHighlightGradient.GradientLerpGetFirst(), 50.0);
+                                    m_viewSmith.m_listSmithLineSeries[i1].natjj = true; 
+                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.CalculateGradient(DefaultColors.SimpleHighlightGradient.GradientLerpGetFirst(), 50.0);
                                     break;
                         }
                     }
-                    else { m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighting = false; }
+                    else { m_viewSmith.m_listSmithLineSeries[i1].natjj = false; }
                     // Line data is rebuilt when the series was highlighted last frame, when any
                     // series is clicked, or when it is highlighted now. This lets the colour
                     // change reach the line solids both when highlighting starts and when it ends.
-                    if (true == (((m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighted == true) || (xSeriesLastClicked != null)) | bSeriesHighlighted))
+                    if (true == (((m_viewSmith.m_listSmithLineSeries[i1].m_bRenderDataDirty == true) || (xSeriesLastClicked != null)) | bSeriesHighlighted))
                     {
-                        m_viewSmith.m_listSmithLineSeries[i1].UpdateLineData(0);
+                        m_viewSmith.m_listSmithLineSeries[i1].OnRangeChanged(0);
                     }
 
                     // The stencil push here and the pop below are both guarded by ClipInsideGraph,
@@ -520,29 +552,29 @@ namespace ElvaRo.WinForms.Charting
                     // drawn.
                     if (m_viewSmith.m_listSmithLineSeries[i1].ClipInsideGraph == true)
                     {
-                        GraphicsRD renderSelection = ViewSmith.GenerateClippingArea(xAxisSmith, true, false);
-                        m_rd.SetStencil(lmtfs, 0); 
-                        m_rd.PushStencil(renderSelection);//select the Smith base area
+                        ElvaRo.RenderingEngine.DrawData renderSelection = ViewSmith.GetGraphCircle(xAxisSmith, true, false);
+                        m_rd.ClearStencil(lmtfs, 0); 
+                        m_rd.DrawDataAsStencil(renderSelection);//select the Smith base area
                     }
 
 
 
                     // Anti-aliasing follows the line style of each series and is switched off
                     // after its lines are drawn.
-                    m_rd.SetState_MeasurementMode(m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
-                    if (m_viewSmith.m_listSmithLineSeries[i1].LinePointsList != null)
+                    m_rd.EnableAntiAlias(m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
+                    if (m_viewSmith.m_listSmithLineSeries[i1].m_lineData != null)
                     {
-                        m_rd.DrawGraphicsSolid(m_viewSmith.m_listSmithLineSeries[i1].LinePointsList);
+                        m_rd.DrawWithDrawData(m_viewSmith.m_listSmithLineSeries[i1].m_lineData);
                     }
-                    if (m_viewSmith.m_listSmithLineSeries[i1].LinePointsListForAngularJumps != null)
+                    if (m_viewSmith.m_listSmithLineSeries[i1].m_pointsData != null)
                     {
-                        m_rd.DrawGraphicsSolid(m_viewSmith.m_listSmithLineSeries[i1].LinePointsListForAngularJumps);
+                        m_rd.DrawWithDrawData(m_viewSmith.m_listSmithLineSeries[i1].m_pointsData);
                     }
-                    m_rd.SetState_MeasurementMode(false);
+                    m_rd.EnableAntiAlias(false);
 
                     if (m_viewSmith.m_listSmithLineSeries[i1].m_title.m_bVisible == true)
                     {
-                        if (m_viewSmith.m_listSmithLineSeries[i1].m_title != null) { m_viewSmith.m_listSmithLineSeries[i1].m_title.UpdateAxisPositionBase(m_viewSmith.m_listSmithLineSeries[i1]); }
+                        if (m_viewSmith.m_listSmithLineSeries[i1].m_title != null) { m_viewSmith.m_listSmithLineSeries[i1].m_title.ChangeParentChartNode(m_viewSmith.m_listSmithLineSeries[i1]); }
                         this.DrawSeriesTitle(xAxisSmith, m_viewSmith.m_listSmithLineSeries[i1]);
                     }
 
@@ -554,11 +586,11 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if (m_viewSmith.m_listSmithLineSeries[i1].ClipInsideGraph == true)
                     {
-                        m_rd.PopStencil();//return where it was
+                        m_rd.DisableStencil();//return where it was
                     }
                     // This stores the highlight state of this frame for the rebuild check in the
                     // next frame.
-                    m_viewSmith.m_listSmithLineSeries[i1].m_bIsHighlighted = bFillWithLighterColour;
+                    m_viewSmith.m_listSmithLineSeries[i1].m_bRenderDataDirty = bFillWithLighterColour;
                 }
             }
         }
@@ -570,8 +602,8 @@ namespace ElvaRo.WinForms.Charting
         private void DrawImage_ViewSmith_Extra()
         {
             AxisSmith xAxisSmith = m_viewSmith.Axis;
-            if (xAxisSmith.AxisShapesBuffer != null) { m_rd.DrawGraphicsSolids(xAxisSmith.AxisShapesBuffer, false); }
-            if (xAxisSmith.SolidsOfTickMarkers != null) { m_rd.DrawGraphicsSolids(xAxisSmith.SolidsOfTickMarkers, false); }
+            if (xAxisSmith.m_listRealLabels != null) { m_rd.DrawRotatedStringBatch(xAxisSmith.m_listRealLabels, false); }
+            if (xAxisSmith.m_listImgLabels != null) { m_rd.DrawRotatedStringBatch(xAxisSmith.m_listImgLabels, false); }
 
 
         }
@@ -585,13 +617,13 @@ namespace ElvaRo.WinForms.Charting
 
 
             // The series point list is rebuilt before the markers are positioned.
-            if (m_viewSmith.PointListNeedsUpdate == true) { m_viewSmith.CreateSeriesPointList();   }
+            if (m_viewSmith.EventMarkerPositionsDirty == true) { m_viewSmith.UpdateEventMarkers();   }
 
 
             for (int i1 = 0; i1 < m_viewSmith.m_listEventMarkers.Count; i1++)
             {
                 // Positions are updated for every marker, including hidden ones.
-                if (m_viewSmith.m_listEventMarkers[i1] != null) { m_viewSmith.m_listEventMarkers[i1].UpdateAxisPositionBase(m_viewSmith); }
+                if (m_viewSmith.m_listEventMarkers[i1] != null) { m_viewSmith.m_listEventMarkers[i1].ChangeParentChartNode(m_viewSmith); }
                 if (m_viewSmith.m_listEventMarkers[i1].m_bVisible == true)
                 {
                    
@@ -603,7 +635,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (listEventMarkerSolids.Count > 0)
             {
-                m_rd.DrawGraphicsSolids(listEventMarkerSolids, false);
+                m_rd.DrawRotatedStringBatch(listEventMarkerSolids, false);
             }
         }
 
@@ -613,22 +645,22 @@ namespace ElvaRo.WinForms.Charting
         private void DrawEventMarkers(SmithEventMarker xRoundEventMarker, List<SolidRD> listSolidRet, PointFloat pointFill)
         {
             // Foreign events produce no shape here.
-            if (xRoundEventMarker.m_bForeignEvent == true) { return; }
-            PointFloat pointTitle = xRoundEventMarker.m_pointEventMarker + xRoundEventMarker.m_offset.ToPointFloat();
+            if (xRoundEventMarker.m_bIsDisposed == true) { return; }
+            PointFloat pointTitle = (xRoundEventMarker.m_DrawingPosition + xRoundEventMarker.m_offset.IntPointToRenderPoint()).PointRDToPoint();
             if (xRoundEventMarker.ClipInsideGraph == true)
             {
-                if (ViewSmith.GenerateClippingArea(pointTitle, false).Calculus_Intersect().Area() > 1)
+                if (ViewSmith.CoordsToUCValue(pointTitle, false).ToPF().SqSum() > 1)
                 {
                     return;
                 }
             }
 
 
-            this.CreateTheFinalShape<PointShapeStyle>(pointTitle.X, pointTitle.Y, xRoundEventMarker, 0, ref listSolidRet, false, true, null);
+            this.RenderMarkerShape<PointShapeStyle>(pointTitle.X, pointTitle.Y, xRoundEventMarker, 0, ref listSolidRet, false, true, null);
             // The collider uses the fill center set by CreateTheFinalShape, so it must be read
             // after that call. It is truncated to whole pixels.
-            xRoundEventMarker.m_iEventMarkerColliderX = (int)xRoundEventMarker.m_pointFillCenter.X;
-            xRoundEventMarker.m_iEventMarkerColliderY = (int)xRoundEventMarker.m_pointFillCenter.Y;
+            xRoundEventMarker.m_iSymbolX = (int)xRoundEventMarker.m_valueRect.X;
+            xRoundEventMarker.m_iSymbolY = (int)xRoundEventMarker.m_valueRect.Y;
         }
 
 
@@ -643,14 +675,14 @@ namespace ElvaRo.WinForms.Charting
 
             for (int i1 = 0; i1 < m_viewSmith.m_listAnnotations.Count; i1++)
             {
-                if (m_viewSmith.m_listAnnotations[i1] != null) { m_viewSmith.m_listAnnotations[i1].UpdateAxisPositionBase(m_viewSmith); }
+                if (m_viewSmith.m_listAnnotations[i1] != null) { m_viewSmith.m_listAnnotations[i1].ChangeParentChartNode(m_viewSmith); }
                 AnnotationBase xAnnotation = m_viewSmith.m_listAnnotations[i1] as AnnotationBase;
                 if (xAnnotation != null)
                 {
                     if (xAnnotation.m_bVisible == true)
                     {
                         // Only annotations attached to an axis are drawn.
-                        if (xAnnotation.AxisConnected != null)
+                        if (((AnnotationSmith)xAnnotation).m_firstAxis != null)
                         {
                             DrawAnnotation(xAnnotation, ref listAnnotationsSolid);
                         }
@@ -658,7 +690,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
             // All annotation solids are drawn in one batch after all of them have been built.
-            m_rd.DrawGraphicsSolids(listAnnotationsSolid, false);
+            m_rd.DrawRotatedStringBatch(listAnnotationsSolid, false);
         }
 
 

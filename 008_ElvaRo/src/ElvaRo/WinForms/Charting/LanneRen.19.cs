@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Renderer state is prepared before any early return, so a frame with no view or no
 			// axes still starts from the same renderer setup.
-			m_rd.EndRenderWPF();
+			m_rd.InitializeXYDraw();
 			m_rd.qodpo(m_renderOptions.m_bUseStencilForLineRendering);
 			ibiis();
 			// If no ViewXY, no render at all.
@@ -393,22 +393,22 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// An empty rectangle means no zoom drag is in progress. A fill style of 0 skips
 				// the fill, but the outline is still drawn.
-				if (m_viewXY.natnz != RectangleRD.Empty)
+				if (m_viewXY.m_rctZoomRectangle != RectangleRD.Empty)
 				{
 					if (m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != 0)
 					{
-						ibivn(m_viewXY.natnz, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.natrb, false, false);
+						ibivn(m_viewXY.m_rctZoomRectangle, m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, m_viewXY.natrb, false, false);
 					}
-					m_rd.DrawWithDrawData(m_viewXY.natob);
+					m_rd.DrawWithDrawData(m_viewXY.anabd);
 				}
-				if (m_viewXY.natoa != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.Off)
+				if (m_viewXY.m_rctCanvasSelectRect != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
 				{
 					if (m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != 0)
 					{
-						ibivn(m_viewXY.natoa, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.natrb, false, false);
+						ibivn(m_viewXY.m_rctCanvasSelectRect, m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, m_viewXY.natrb, false, false);
 					}
-					m_rd.DrawWithDrawData(m_viewXY.natob);
-					m_rd.DrawWithDrawData(m_viewXY.natoc);
+					m_rd.DrawWithDrawData(m_viewXY.anabd);
+					m_rd.DrawWithDrawData(m_viewXY.anabe);
 				}
 			}
 			m_viewXY.natrb = bounds;

@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 
             ibifo(ref m_timerResizeUpdate, t_BufferedRendering_Tick, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : WM_ENABLE, false);
 
-            m_legendBoxLayoutCalculator = new DebugEvents();
+            m_legendBoxLayoutCalculator = new LegendBoxLayoutCalculator();
 
             // The state is set under the same lock as the update counters before the repaint timer
             // starts.

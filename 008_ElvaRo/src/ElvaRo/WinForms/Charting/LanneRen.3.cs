@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (m_timerRenderDeviceRecreater == null)
                     {
-                        ibifo(ref m_timerRenderDeviceRecreater, new global::gtaxt(ibilj), 500, true);
+                        ibifo(ref m_timerRenderDeviceRecreater, ibilj, 500, true);
                     }
                     if (!ChartTools.IsTimerEnabled(m_timerRenderDeviceRecreater))
                     {
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting
                         if (sleepType == global::gtawn.nhujy)
                         {
                             lmtfn = true;
-                            ibifo(ref lmtbp, new global::gtaxt(ibihd), iSleepTime, false);
+                            ibifo(ref lmtbp, ibihd, iSleepTime, false);
                             lmtbp.Start();
                             ibihm();
                             return true;
@@ -991,7 +991,7 @@ namespace ElvaRo.WinForms.Charting
                 // the first present.
                 if (lmtcr == false || m_chartType != ElvaRo.WinForms.Charting.ActiveView.View3D)
                 {
-                    m_rd.EndRenderWPF();
+                    m_rd.InitializeXYDraw();
 
                     RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
                 }
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_bTimeredErrorPending)
             {
                 m_bTimeredErrorPending = false;
-                ibifo(ref lmtdv, new global::gtaxt(ibilh), 1000, false);
+                ibifo(ref lmtdv, ibilh, 1000, false);
                 lmtdv.Start();
             }
 
@@ -1427,6 +1427,60 @@ namespace ElvaRo.WinForms.Charting
                 lmtbq.Dispose();
                 lmtbq = null;
             }
+        }
+
+        // The timer ticks that LanneRen.2/.3 hand to ibifo (declared in no 008/011 piece), joined from 016: ibilj = LightningChart.6.cs
+        // m_timerRenderDeviceRecreater_Tick, ibihd = LanneRen.2.cs DrawChartFromDealayedSystem, ibilh = LightningChart.6.cs m_timerErrorPending_Tick
+        // (with its three queued-error fields and timer lmtdv). 016 -> 008: m_deviceState/DeviceState -> lmtfr/dgjsz (same order: phltn = WaitingCreationOnTimer,
+        // phlto = SessionValid, phltp = SessionInvalid), ActualWidth/Height -> ClientSize, m_bDeviceCreatePending -> lmtfq (LanneRen.3:138),
+        // DisposeDevices -> DisposeInstanciatedObjectsForRendering, m_tDrawTimer/m_bWaitingForRefresh -> lmtbp/lmtfn, DrawChartMain -> ibihh,
+        // HandleChartMessage -> ReportChartMessage.
+        internal System.Windows.Forms.Timer lmtdv;
+        internal object m_objTimeredErrorSender;
+        internal string m_strTimeredErrorMsg;
+        internal bool m_bThrowTimeredError;
+
+        void ibilj(object sender, EventArgs e)
+        {
+            if (m_bDisposing)
+                return;
+            try
+            {
+                if (lmtfr == dgjsz.phltn || lmtfr == dgjsz.phlto)
+                {
+                    if (ClientSize.Width <= 0 || ClientSize.Height <= 0)
+                        return;
+                    m_timerRenderDeviceRecreater.Stop();
+                    lmtfq = true;
+                    FullRepaint();
+                }
+            }
+            catch
+            {
+                DisposeInstanciatedObjectsForRendering(true);
+                lmtfr = dgjsz.phltp;
+            }
+        }
+
+        void ibihd(object sender, EventArgs e)
+        {
+            this.lmtbp.Stop();
+            this.lmtfn = false;
+            this.ibihh();
+        }
+
+        void ibilh(object sender, EventArgs e)
+        {
+            if (m_bDisposing)
+                return;
+            if (m_objTimeredErrorSender == null)
+            {
+                lmtdv.Stop();
+                return;
+            }
+            ReportChartMessage(MessageSeverity.Warning, MessageType.Unknown, m_objTimeredErrorSender, m_strTimeredErrorMsg, "", m_bThrowTimeredError);
+            m_objTimeredErrorSender = null;
+            m_strTimeredErrorMsg = "";
         }
     }
 }

@@ -172,166 +172,112 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.dycla(rdOrigClip);
         }
 
-        /// <summary>
-        /// Draws the intensity series of one X axis into a separate, cleared bitmap, then copies
-        /// the plot area of that bitmap onto the chart graphics. iIntensityPoint must be 0 or 1,
-        /// otherwise nothing is drawn.
-        /// </summary>
+        // Body joined from 016 LightningChart5NET.FileFormatVersion1.cs DrawIntensitySeriesGDI (same 7 parameters in the same order: sweep page,
+        // first value, page count, overlapping-exclude flag): the intensity series of one X axis are drawn by the engine into a cleared render
+        // target and that image is copied onto the GDI/SVG export surface. 016 -> 008: m_iClientSizeW/H -> lmtct/lmtcs, DrawIntensitySeries ->
+        // DrawIntensitySeriesOfAxisX (LanneRen.29), m_dcGDI.m_destination -> m_dcGDI.botgm, m_rdGDI.m_graphicsSVG/m_graphics -> lmtlq.hjsza/hjsyz.
+        // The first-commit body (on engine calls no part declares: GetBitmapID, MaskBitmap, ClearBitmap, SetFrameMargin, GL5) is in LanneRen.42.Uncalled.cs.
         private void ibjbw(Charting.Axes.AxisX axisX, double dX, double dY, int iIntensityPoint, double dIntensity, int iIValueIndex,
                                      bool bDrawIntensityMarker)
         {
-            if (m_rd == null) return;
-            if (m_viewXY == null) return;
-
-            // Any other point index returns here before any renderer state is touched, so nothing
-            // has to be restored.
-            if (iIntensityPoint < 0 || iIntensityPoint > 1) return;
-
-
-            System.Collections.Generic.IList<Charting.SeriesXY.IntensitySeriesBase> _intensitySeriesListOfAxisX = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
-
-            //count visible
-            if (_intensitySeriesListOfAxisX.Count < 1)
+            if (m_rd == null || m_viewXY == null)
                 return;
 
-            bool _atLeastOneVisible = false;
+            if (iIntensityPoint < 0 || iIntensityPoint > 1)
+                return;
 
-            // Stop at the first visible series. Rendering the off-screen bitmap is only worth
-            // doing when there is something to show.
-            foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
+            System.Collections.Generic.IList<Charting.SeriesXY.IntensitySeriesBase> listIntensitySelection = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+            if (listIntensitySelection.Count < 1)
+                return;
+
+            bool bHasVisibleSeries = false;
+            foreach (Charting.SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySelection)
             {
-                if (_intSeries.m_bVisible)
+                if (intensitySeries.m_bVisible == true)
                 {
-                    _atLeastOneVisible = true;
+                    bHasVisibleSeries = true;
                     break;
                 }
             }
+            if (bHasVisibleSeries == false)
+                return;
 
-            if (!_atLeastOneVisible) return;
+            int iCurrentRenderTarget = m_rd.GetRenderTarget();
+            ElvaRo.RenderingDefinitions.PointInt pnSizeSavedRenderingBounds = m_rd.GetSurfaceSize(iCurrentRenderTarget);
 
+            int rtid = m_rd.CreateRenderTargetTexture(lmtct, lmtcs);
 
-            // Save the active bitmap and frame position so the renderer can be put back after the
-            // off-screen pass. The branch at the end of the method depends on these values.
-            Int32 iRenderingBitmapOld = m_rd.GetRenderTarget();
-            PointInt iPointOld = m_rd.FramePos(iRenderingBitmapOld);
-
-            int iRenderingBitmap = m_rd.GetBitmapID(width, height);
-
-
-            bool bGL5 = (m_rd is ElvaRo.DirectX.Graphics3D.RenderingGL5);
-
-            if (bGL5)
-                m_rd.CopyBackBufferToDevice(false);
-
-            // Switch to the new bitmap and clear it to fully transparent black. Only pixels drawn
-            // by the series then cover the chart when the bitmap is copied.
-            m_rd.MaskBitmap(0, ref iRenderingBitmap, true);
-            ColorRD colorRd = new ColorRD(0, 0, 0, 0);
-            m_rd.ClearBitmap(colorRd, 0);
-
-            m_rd.SetClipRect(m_viewXY.natrc);
-            // Drop cached draw data so each series rebuilds it for the new target bitmap.
-            foreach (Charting.SeriesXY.IntensitySeriesBase _intSeries in _intensitySeriesListOfAxisX)
-                _intSeries.FreeDrawData(false);
-
-            int m_iLwidthOld = width;
-            int m_iLhigthOld = height;
-
-            int m_iMarginLeftOld = m_viewXY.m_iMarginLeft;
-            int m_iMarginTopOld = m_viewXY.m_iMarginTop;
-            int m_iMarginRightOld = m_viewXY.m_iMarginRight;
-            int m_iMarginBottomOld = m_viewXY.m_iMarginBottom;
-
-            // The frame margins are saved above and restored after the copy. They must be restored
-            // on every path out of this method.
-            m_rd.SetFrameMargin(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
-
-            int _intSeriesCount = _intensitySeriesListOfAxisX.Count;
-            Highlight[] _highlightsOfIntensitySeries = new Highlight[_intSeriesCount];
-
-            // Mouse highlights are cleared while drawing so the off-screen copy shows no
-            // highlight. They are put back right after the draw call, in the same index order.
-            for (int i = 0; i < _intSeriesCount; i++)
+            bool bIsRD11 = m_rd is ElvaRo.RenderingEngine11.RenderingEngine11;
+            if (bIsRD11)
             {
-                Charting.SeriesXY.IntensitySeriesBase _intSeries = _intensitySeriesListOfAxisX[i];
-                _highlightsOfIntensitySeries[i] = _intSeries.m_mouseHighlight;
-                _intSeries.m_mouseHighlight = Highlight.None;
-                // This flag must be cleared too, otherwise a point highlight would stay in the
-                // drawn image.
-                _intSeries.natkq.navdt = false; //add! highlight of point won't be removed otherwise
+                m_rd.BeginRenderWPF(pnSizeSavedRenderingBounds.X, pnSizeSavedRenderingBounds.Y);
+                m_rd.StartDrawingFrame(false);
             }
 
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
+            m_rd.SetRenderTarget(0, ref rtid, true);
+            ElvaRo.RenderingDefinitions.ColorRD transparentColor = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
+            m_rd.Clear(transparentColor, 0, 0);
 
-            ibiwu(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker, true);
-
-            for (int i = 0; i < _intSeriesCount; i++)
+            foreach (Charting.SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySelection)
             {
-                _intensitySeriesListOfAxisX[i].m_mouseHighlight = _highlightsOfIntensitySeries[i];
+                intensitySeries.FreeDrawData(false);
             }
 
-            if (bGL5)
-                m_rd.FlipGL5Enabled(true, false);
+            int iSavedClientSizeW = lmtct;
+            int iSavedClientSizeH = lmtcs;
+            lmtct = pnSizeSavedRenderingBounds.X;
+            lmtcs = pnSizeSavedRenderingBounds.Y;
 
+            int iSeriesCount = listIntensitySelection.Count;
+            Highlight[] highlights = new Highlight[iSeriesCount];
+            for (int i = 0; i < iSeriesCount; i++)
+            {
+                Charting.SeriesXY.IntensitySeriesBase intensitySeries = listIntensitySelection[i];
+                highlights[i] = intensitySeries.m_mouseHighlight;
+                intensitySeries.m_mouseHighlight = Highlight.None;
+                intensitySeries.m_axisY.m_bCachedTopAndHeight = false;
+            }
 
-            Bitmap _bmp = global::BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(iRenderingBitmap));
+            DrawIntensitySeriesOfAxisX(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker);
 
-            //need to crop 1px on top and left to make "margins" same as in "normal renderer"
-            RectangleRD rectClip = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1),
-                                                     width - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
-                                                     height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
-            RectangleRD rectDest = new RectangleRD((m_viewXY.m_iMarginLeft + 1), (m_viewXY.m_iMarginTop + 1), 
-                                                     m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
-                                                     m_iLhigthOld - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
+            for (int i = 0; i < iSeriesCount; i++)
+            {
+                listIntensitySelection[i].m_mouseHighlight = highlights[i];
+            }
 
-            // This renderer mode uses a rectangle 1 px larger on the top and left, and keeps the
-            // destination top on the margin itself.
+            if (bIsRD11)
+            {
+                m_rd.EndDrawingFrame(true, false);
+                m_rd.EndRenderWPF();
+            }
+
+            Bitmap drawingBitmap = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(rtid));
+            drawingBitmap.MakeTransparent(System.Drawing.Color.FromArgb(transparentColor.R, transparentColor.G, transparentColor.B));
+
+            RectangleRD rdSource = new RectangleRD(m_viewXY.m_iMarginLeft + 1, m_viewXY.m_iMarginTop + 1,
+                lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2, lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
+            RectangleRD rdDest = new RectangleRD(m_viewXY.m_iMarginLeft + 1, m_viewXY.m_iMarginTop + 1,
+                iSavedClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2, iSavedClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2);
+
             if (m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.Print)
             {
-                rectClip = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop - 1,
-                    m_iLwidthOld - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1,
-                    m_iLhigthOld - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
-
-                rectDest = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop,
-                    width - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
-                    height - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+                rdSource = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop - 1,
+                    lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1, lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1);
+                rdDest = new RectangleRD(m_viewXY.m_iMarginLeft - 1, m_viewXY.m_iMarginTop,
+                    iSavedClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, iSavedClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
             }
 
             if (m_dcGDI.botgm == global::ElvaRo.Common.InternalEnums.Destination.FileSVG)
-            {
-                lmtlq.hjsza.tquij(_bmp, rectDest.GraphicsRect(),
-                                                                     rectClip.GraphicsRect());
-            }
+                lmtlq.hjsza.DrawBitmap(drawingBitmap, rdDest.ToRectangle(), rdSource.ToRectangle());
             else
-            {
-                //drawing destination rectangle refers to submbmp and not actual transparent image, thus we change it to Pixel
-                lmtlq.hjsyz.DrawImage((Image)_bmp, rectDest.GraphicsRect(), rectClip.GraphicsRect(), GraphicsUnit.Pixel);
-            }
+                lmtlq.hjsyz.DrawImage(drawingBitmap, rdDest.ToRectangle(), rdSource.ToRectangle(), GraphicsUnit.Pixel);
 
-            // The bitmap taken from the renderer is only needed for this copy, so it is disposed
-            // here.
-            _bmp.Dispose();
+            drawingBitmap.Dispose();
 
-            m_rd.SetFrameMargin(m_iMarginLeftOld, m_iMarginTopOld, m_iMarginRightOld, m_iMarginBottomOld);
+            lmtct = iSavedClientSizeW;
+            lmtcs = iSavedClientSizeH;
 
-
-            // A non-negative old id means a bitmap was active before: switch back to it. Otherwise
-            // the old frame position is set again and a bitmap id is taken for it.
-            if (0 <= iRenderingBitmapOld)
-            {
-                m_rd.MaskBitmap(0, ref iRenderingBitmapOld, bGL5);
-                m_rd.ResetBackground();
-                return;
-            }
-            else
-            {
-                m_rd.SetFramePos(iPointOld.X, iPointOld.Y, false);
-
-                iRenderingBitmapOld = m_rd.GetBitmapID(iPointOld.X, iPointOld.Y);
-                m_rd.MaskBitmap(0, ref iRenderingBitmapOld, bGL5);
-                return;
-            }
-
+            m_rd.SetRenderTarget(0, ref iCurrentRenderTarget, bIsRD11);
         }
 
 

@@ -397,5 +397,294 @@ namespace ElvaRo.WinForms.Charting
             m_textLayoutCache = null;
             m_listMapItemTitles = null;
         }
+
+        private void PerformDisposeInstanciatedObjects(bool performClear)
+        {
+            m_pointerView = null;
+            if (performClear)
+            {
+                #region Reparenting
+                // The parent is checked again inside the try, and any removal exception is
+                // swallowed so disposal continues.
+                if (this.Parent != null)
+                {
+                    try
+                    {
+                        if (this.Parent != null) this.Parent.Controls.Remove(this);
+                    }
+                    catch { }
+                }
+                #endregion
+
+                #region Watermark events unsubscribe
+                CustomWeakEventAggregator.Unsubscribe(customWatermarkEventHandler);
+                customWatermarkEventHandler = null;
+                #endregion
+
+                #region Render tasks
+                if (m_rtMemoryOOCheck != null)
+                {
+                    // The event is set before disposal so that any waiter is released rather than
+                    // left blocked on a disposed handle.
+                    m_rtMemoryOOCheck.Set();
+                    m_rtMemoryOOCheck.Dispose();
+                    m_rtMemoryOOCheck = null;
+                }
+                if (m_resizeLock != null)
+                {
+                    // The resize state is forced to stopped under the same lock the tick uses.
+                    lock (m_resizeLock)
+                        m_resizeTimerState = ResizeTimerState.Stopped;
+                }
+                #endregion
+
+                #region Purge content from memory
+                if (m_CustomHwnd != IntPtr.Zero) { DestroyCustomWindow(m_CustomHwnd); m_CustomHwnd = IntPtr.Zero; }
+                if (m_customTextProviders != null) { m_customTextProviders.Dispose(); m_customTextProviders = null; }
+                if (m_tcpProviders != null) { m_tcpProviders.Dispose(); m_tcpProviders = null; }
+                if (m_markerTextProviders != null) { m_markerTextProviders.Dispose(); m_markerTextProviders = null; }
+                if (m_gradientFillProviders != null) { m_gradientFillProviders.Dispose(); m_gradientFillProviders = null; }
+                if (m_fontProviders != null) { m_fontProviders.Dispose(); m_fontProviders = null; }
+
+                // The static SessionSwitch event is unhooked so that the chart is no longer
+                // referenced from the system event list.
+                SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
+                if ( m_listTmpAnnotations != null) m_listTmpAnnotations.DisposeAllAndClear();
+                if (m_listAutoDispose != null) m_listAutoDispose.DisposeAllAndClear();
+                if (m_listFreeAfterScalingAnnotations != null) m_listFreeAfterScalingAnnotations.DisposeAllAndClear();
+                // Each timer is stopped and unhooked before disposal, so no tick reaches a
+                // half-disposed chart.
+                DeleteTimer(ref m_tmrDelayedUpdate, tmrDelayedUpdate_Tick, true);
+                DeleteTimer(ref m_tmrInteraction, tmrInteraction_Tick, true);
+                DeleteTimer(ref m_tmrAnimation, tmrAnimation_Tick, true);
+                DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick, true);
+                DeleteTimer(ref m_tmrDeferredRender, tmrDeferredRender_Tick, true);
+                DeleteTimer(ref m_effectControllerTimer, EffectControllerTimer_Tick, true);
+                DeleteTimer(ref m_scalingTimer, ScalingTimer_Tick, true);
+                DeleteTimer(ref m_SetChartMessageAsCustomMessageTimer, tmrSetChartMessageAsCustomMessage_Tick, true);
+
+                if (m_legendObject != null) m_legendObject.Dispose();
+                #endregion
+
+                #region Rendering
+                // Listeners are told about disposal before per-frame data is freed and the chart
+                // is unregistered from the manager.
+                NotifyRenderState(RenderState.Disposing);
+                GarbageCollectFreeObjectsAfterARenderPass(false);
+                if (m_chartManager != null) m_chartManager.UnRegisterChart(this);
+
+                ChartExtensions.ReleaseRendererObject(this, ref m_iRenderHandle);
+
+                if (m_renderStopwatch != null) m_renderStopwatch.Stop();
+                #endregion
+
+                #region Fill
+                if (m_fillBackground != null) m_fillBackground.Dispose();
+                if (m_fillBackgroundColor != null) m_fillBackgroundColor.Dispose();
+                if (m_fillEffectColor != null) m_fillEffectColor.Dispose();
+                if (m_fillPanelBackColor != null) m_fillPanelBackColor.Dispose();
+                if (m_listWeakItems != null)
+                {
+                    lock (m_listWeakItems)
+                    {
+                        // Weak items and their clone arrays are cleared under the list's lock, so
+                        // holders cannot reach the items after disposal.
+                        foreach (WeakPropertyCounter wr in m_listWeakItems)
+                        {
+                            wr.Item = null;
+                            if (wr.CloneArray != null)
+                                for (int iCount = wr.CloneArray.Length, i = 0; i < iCount; i++) wr.CloneArray[i] = null;
+                        }
+
+                        m_listWeakItems.Clear();
+                    }
+                }
+                if (m_listHorizontalScrollBars != null) ChartExtensions.DisposeAndClear(m_listHorizontalScrollBars);
+                if (m_listVerticalScrollBars != null) ChartExtensions.DisposeAndClear(m_listVerticalScrollBars);
+                #endregion
+                if (m_renderOptions != null) m_renderOptions.Dispose();
+                if (m_tmrGDIOptionsChanged != null) m_tmrGDIOptionsChanged.Dispose();
+                FreeNativeResourcesForDrawData();
+
+                if (m_title != null) m_title.Dispose();
+                #region object references remove
+                if (m_listAnnotations != null) m_listAnnotations.Clear();
+                if (m_listAnnotationsChartEnd != null) m_listAnnotationsChartEnd.Clear();
+                if (m_listAnnotationsChartTop != null) m_listAnnotationsChartTop.Clear();
+                if (m_listTitles != null) m_listTitles.Clear();
+                if (m_listCustomLines != null) m_listCustomLines.Clear();
+                if (m_listCustomLinesChartEnd != null) m_listCustomLinesChartEnd.Clear();
+                if (m_listCustomLinesChartTop != null) m_listCustomLinesChartTop.Clear();
+                if (m_listSeriesIndicators != null) m_listSeriesIndicators.Clear();
+                if (m_listIndicatorAnnotations != null) m_listIndicatorAnnotations.Clear();
+                if (m_listCustomDataLabels != null) m_listCustomDataLabels.Clear();
+                if (m_listAxisLabel != null) m_listAxisLabel.Clear();
+                if (m_listIndicators != null) m_listIndicators.DisposeAllAndClear();
+                if (m_listIndicatorLines != null) m_listIndicatorLines.DisposeAllAndClear();
+                if (m_listComputedSeries != null) m_listComputedSeries.Clear();
+                if (m_listComputedCustomLines != null) m_listComputedCustomLines.Clear();
+                if (m_listComputedCustomLinesLabels != null) m_listComputedCustomLinesLabels.Clear();
+                if (m_listComputedCustomLinesMarkerLabels != null) m_listComputedCustomLinesMarkerLabels.Clear();
+                #endregion
+
+                #region 3D and XY views, finally also chart options disposed
+                // The views are disposed before the rendering objects and chart options, since
+                // they are built from those.
+                if (m_view3D != null) m_view3D.Dispose();
+                if (m_viewPie3D != null) m_viewPie3D.Dispose();
+                if (m_viewPolar != null) m_viewPolar.Dispose();
+                if (m_viewSmith != null) m_viewSmith.Dispose();
+                if (m_viewXY != null) m_viewXY.Dispose();
+
+                DisposeInstanciatedObjectsForRendering(performClear);
+                if (m_chartOptions != null) m_chartOptions.Dispose();
+                if (m_watchdogTimer != null) m_watchdogTimer.Dispose();
+                if (m_watchdogTimer2 != null) m_watchdogTimer2.Dispose();
+                if (m_watchdogTimer3 != null) m_watchdogTimer3.Dispose();
+                #endregion
+            }
+            else
+            {
+                // Without performClear, only the rendering references are dropped. Nothing is
+                // disposed here.
+                DisposeInstanciatedObjectsForRendering(performClear);
+            }
+
+            // The nulling below runs on both paths, so every field is null afterwards whether or
+            // not it was disposed.
+            m_timerResizeUpdate = null;
+            m_listTmpAnnotations = null;
+            m_listAutoDispose = null;
+            m_listFreeAfterScalingAnnotations = null;
+            m_tmrDelayedUpdate = null;
+            m_tmrDeferredRender = null;
+            m_tmrAnimation = null;
+            m_effectControllerTimer = null;
+            m_scalingTimer = null;
+            m_legendObject = null;
+            m_mouseTracker = null;
+            m_eyeTrackingData = null;
+            m_chartManager = null;
+            m_delegateInnerOnResize = null;
+            m_iRenderHandle = -1;
+            m_renderStopwatch = null;
+            m_fillBackground = null;
+            m_fillBackgroundColor = null;
+            m_fillEffectColor = null;
+            m_fillPanelBackColor = null;
+            m_listHorizontalScrollBars = null;
+            m_listVerticalScrollBars = null;
+            m_delInvalidate = null;
+            m_delBufferedRendering = null;
+            m_delUpdate = null;
+            m_delRepaint = null;
+            m_delRecreate = null;
+            m_cacheStorage = null;
+            m_renderOptions = null;
+            m_tmrGDIOptionsChanged = null;
+            m_title = null;
+            m_listAnnotations = null;
+            m_listAnnotationsChartEnd = null;
+            m_listAnnotationsChartTop = null;
+            m_listTitles = null;
+            m_listCustomLines = null;
+            m_listCustomLinesChartEnd = null;
+            m_listCustomLinesChartTop = null;
+            m_listSeriesIndicators = null;
+            m_listIndicatorAnnotations = null;
+            m_listCustomDataLabels = null;
+            m_listAxisLabel = null;
+            m_listIndicators = null;
+            m_listIndicatorLines = null;
+            m_listComputedSeries = null;
+            m_listComputedCustomLines = null;
+            m_listComputedCustomLinesLabels = null;
+            m_listComputedCustomLinesMarkerLabels = null;
+            m_listWeakItems = null;
+            m_boundingBoxes = null;
+            m_listErrorRegistry = null;
+            m_listScrollBar = null;
+            m_listMapLabels = null;
+            m_CustomDynamicTheme = null;
+            m_DynamicTheme = null;
+            m_view3D = null;
+            m_viewPie3D = null;
+            m_viewPolar = null;
+            m_viewSmith = null;
+            m_viewXY = null;
+            m_resizeLock = null;
+            m_hitTestCache = null;
+            m_renderStatistics = null;
+            // Text resources are disposed only with performClear and are nulled either way.
+            DisposeTextResources(performClear);
+            m_watchdogTimer = null;
+            m_mouseDownTarget = null;
+            m_mouseOverTarget = null;
+            m_uxRecorder = null;
+            m_chartOptions = null;
+            m_watchdogTimer2 = null;
+            m_watchdogTimer3 = null;
+            m_weakPreStyleChangedHandler = null;
+            if (m_listRuntimePropList != null)
+                m_listRuntimePropList.Clear();
+            m_listRuntimePropList = null;
+        }
+
+        private void DisposeInstanciatedObjectsForRendering(bool dispose = true)
+        {
+            m_renderState = ChartRenderState.None;
+            if (dispose)
+            {
+                // The engines are captured before the fields are nulled, so they can still be
+                // disposed and unhooked below.
+                IRenderingEngine engine = m_rd;
+                IRenderingEngine orgEngine = m_OrgEngine;
+                // When an original engine exists, per-frame data is freed and listeners are
+                // notified before it is restored, then notified again for the active engine.
+                if (m_OrgEngine != null)
+                {
+                    GarbageCollectFreeObjectsAfterARenderPass(false);
+                    NotifyRenderState(RenderState.EngineReleased);
+                    m_rd = m_OrgEngine;
+                }
+                NotifyRenderState(RenderState.EngineReleased);
+                // Full release, including size-bound bitmaps, runs before the bitmap fields are
+                // released.
+                GarbageCollectFreeObjectsAfterARenderPass(true);
+                ResourceUtils.Release(ref m_clearAreaResource);
+                ResourceUtils.Release(ref m_chartBitmap);
+                ResourceUtils.Release(ref m_chartBitmap2);
+                ResourceUtils.Release(ref m_overlayBitmap);
+                m_renderTarget = null;
+                m_renderTargetBackup = null;
+                m_rd = m_OrgEngine = null;
+                if (m_reGDI != null) m_reGDI.Dispose();
+                if (engine != null)
+                {
+                    // DeviceLost is detached before disposal so that a late device-lost callback
+                    // cannot re-enter a torn-down chart.
+                    engine.DeviceLost -= RenderingEngine_DeviceLost;
+                    engine.Dispose();
+                }
+                if (orgEngine != null)
+                {
+                    orgEngine.DeviceLost -= RenderingEngine_DeviceLost;
+                    orgEngine.Dispose();
+                }
+            }
+            // With dispose false, these fields are just dropped, and a render target id of -1
+            // marks no target.
+            m_iRenderTargetId = -1;
+            m_renderTarget = null;
+            m_renderTargetBackup = null;
+            m_OrgEngine = null;
+            m_reGDI = null;
+            m_rd = null;
+            m_clearAreaResource = null;
+            m_chartBitmap = null;
+            m_chartBitmap2 = null;
+            m_overlayBitmap = null;
+            m_renderDevice = null;
+        }
     }
 }

@@ -211,213 +211,240 @@ namespace ElvaRo.WinForms.Charting
             return new Double2(px, mEvent.Position.Y);
         }
 
+        // Body: 016 LanneRen.6.cs DisposeCommon(bool) (the same step of Dispose(bool)), on this flavour's fields: the constructor's 1000 ms timer
+        // lmtbl/ibilg (in 016's m_timerErrorPending slot), the frame-delay timer lmtbp/ibihd and the device-recreate tick ibilj are the constructor's (LanneRen.2/.3 ibifo calls,
+        // 016 SetupTimer at the same places); the effect/rendering-gap/frame-limiter stopwatches lmtcl/lmtip/lmtiq, the map/polar-sector/polygon
+        // blink fills lmtcm/lmtcn/lmtco, the enhanced-AA target lmtds, the visible X axes lmtkt and the map-name rectangle lists lmtjx/lmtjy/lmtka
+        // are read at the statements where 016 reads its fields. Steps on WPF-only objects (window hook, D3DImage, canvas, Content) and on 016
+        // fields that this flavour has no twin of are not taken (016's LegendBoxLayoutCalculator.Dispose only drops its view reference; this
+        // flavour's calculator keeps none, so the field is just nulled). The first-commit body is in LightningChart.2.Uncalled.cs.
         private void PerformDisposeInstanciatedObjects(bool performClear)
         {
-            m_pointerView = null;
             if (performClear)
             {
-                #region Reparenting
-                // The parent is checked again inside the try, and any removal exception is
-                // swallowed so disposal continues.
-                if (this.Parent != null)
+                // The licence-change handler is held by the aggregator through a weak reference (LanneRen.2 subscribes it).
+                if (lmtir != null)
                 {
-                    try
+                    lmtir.Set();
+                    lmtir.Dispose();
+                    lmtir = null;
+                }
+                if (m_renderingStateLock != null)
+                {
+                    lock (m_renderingStateLock)
                     {
-                        if (this.Parent != null) this.Parent.Controls.Remove(this);
+                        lmtfk = dgjsy.exlva;
                     }
-                    catch { }
                 }
-                #endregion
-
-                #region Watermark events unsubscribe
-                CustomWeakEventAggregator.Unsubscribe(customWatermarkEventHandler);
-                customWatermarkEventHandler = null;
-                #endregion
-
-                #region Render tasks
-                if (m_rtMemoryOOCheck != null)
+                if (_academicNag != null)
                 {
-                    // The event is set before disposal so that any waiter is released rather than
-                    // left blocked on a disposed handle.
-                    m_rtMemoryOOCheck.Set();
-                    m_rtMemoryOOCheck.Dispose();
-                    m_rtMemoryOOCheck = null;
+                    _academicNag.Dispose();
+                    _academicNag = null;
                 }
-                if (m_resizeLock != null)
+                if (_trialTimeAllmostOverNag != null)
                 {
-                    // The resize state is forced to stopped under the same lock the tick uses.
-                    lock (m_resizeLock)
-                        m_resizeTimerState = ResizeTimerState.Stopped;
+                    _trialTimeAllmostOverNag.Dispose();
+                    _trialTimeAllmostOverNag = null;
                 }
-                #endregion
-
-                #region Purge content from memory
-                if (m_CustomHwnd != IntPtr.Zero) { DestroyCustomWindow(m_CustomHwnd); m_CustomHwnd = IntPtr.Zero; }
-                if (m_customTextProviders != null) { m_customTextProviders.Dispose(); m_customTextProviders = null; }
-                if (m_tcpProviders != null) { m_tcpProviders.Dispose(); m_tcpProviders = null; }
-                if (m_markerTextProviders != null) { m_markerTextProviders.Dispose(); m_markerTextProviders = null; }
-                if (m_gradientFillProviders != null) { m_gradientFillProviders.Dispose(); m_gradientFillProviders = null; }
-                if (m_fontProviders != null) { m_fontProviders.Dispose(); m_fontProviders = null; }
-
-                // The static SessionSwitch event is unhooked so that the chart is no longer
-                // referenced from the system event list.
-                SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
-                if ( m_listTmpAnnotations != null) m_listTmpAnnotations.DisposeAllAndClear();
-                if (m_listAutoDispose != null) m_listAutoDispose.DisposeAllAndClear();
-                if (m_listFreeAfterScalingAnnotations != null) m_listFreeAfterScalingAnnotations.DisposeAllAndClear();
-                // Each timer is stopped and unhooked before disposal, so no tick reaches a
-                // half-disposed chart.
-                DeleteTimer(ref m_tmrDelayedUpdate, tmrDelayedUpdate_Tick, true);
-                DeleteTimer(ref m_tmrInteraction, tmrInteraction_Tick, true);
-                DeleteTimer(ref m_tmrAnimation, tmrAnimation_Tick, true);
-                DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick, true);
-                DeleteTimer(ref m_tmrDeferredRender, tmrDeferredRender_Tick, true);
-                DeleteTimer(ref m_effectControllerTimer, EffectControllerTimer_Tick, true);
-                DeleteTimer(ref m_scalingTimer, ScalingTimer_Tick, true);
-                DeleteTimer(ref m_SetChartMessageAsCustomMessageTimer, tmrSetChartMessageAsCustomMessage_Tick, true);
-
-                if (m_legendObject != null) m_legendObject.Dispose();
-                #endregion
-
-                #region Rendering
-                // Listeners are told about disposal before per-frame data is freed and the chart
-                // is unregistered from the manager.
-                NotifyRenderState(RenderState.Disposing);
-                GarbageCollectFreeObjectsAfterARenderPass(false);
-                if (m_chartManager != null) m_chartManager.UnRegisterChart(this);
-
-                ChartExtensions.ReleaseRendererObject(this, ref m_iRenderHandle);
-
-                if (m_renderStopwatch != null) m_renderStopwatch.Stop();
-                #endregion
-
-                #region Fill
-                if (m_fillBackground != null) m_fillBackground.Dispose();
-                if (m_fillBackgroundColor != null) m_fillBackgroundColor.Dispose();
-                if (m_fillEffectColor != null) m_fillEffectColor.Dispose();
-                if (m_fillPanelBackColor != null) m_fillPanelBackColor.Dispose();
-                if (m_listWeakItems != null)
+                if (_evaluationNag != null)
                 {
-                    lock (m_listWeakItems)
+                    _evaluationNag.Dispose();
+                    _evaluationNag = null;
+                }
+                if (_licensingNag != null)
+                {
+                    _licensingNag.Dispose();
+                    _licensingNag = null;
+                }
+                if (_subscriptionExpiredNag != null)
+                {
+                    _subscriptionExpiredNag.Dispose();
+                    _subscriptionExpiredNag = null;
+                }
+                SystemEvents.SessionSwitch -= ibiga;
+                if (m_listDrawedAnnotations != null)
+                {
+                    m_listDrawedAnnotations.DisposeAllAndClear();
+                }
+                DeleteTimer(ref lmtbp, ibihd);
+                DeleteTimer(ref m_timerRenderDeviceRecreater, ibilj);
+                DeleteTimer(ref m_timerResizeUpdate, t_BufferedRendering_Tick);
+                DeleteTimer(ref lmtbl, ibilg);
+                DeleteTimer(ref m_effectControllerTimer, ibigf);
+                DeleteTimer(ref m_scalingTimer, ibifq);
+                if (m_annotationMapPowered != null)
+                {
+                    m_annotationMapPowered.Dispose();
+                }
+                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
+                FreeAllDrawData(engineChanging: false);
+                if (m_chartManager != null)
+                {
+                    m_chartManager.RemoveChart(this);
+                }
+                ChartExtensions.ReleaseRendererObject(this, ref lmtds);
+                if (lmtcl != null)
+                {
+                    lmtcl.Stop();
+                }
+                if (m_fillBackground != null)
+                {
+                    m_fillBackground.Dispose();
+                }
+                if (lmtcm != null)
+                {
+                    lmtcm.Dispose();
+                }
+                if (lmtcn != null)
+                {
+                    lmtcn.Dispose();
+                }
+                if (lmtco != null)
+                {
+                    lmtco.Dispose();
+                }
+                if (m_qDelegateEventsAfterDraw != null)
+                {
+                    lock (m_qDelegateEventsAfterDraw)
                     {
-                        // Weak items and their clone arrays are cleared under the list's lock, so
-                        // holders cannot reach the items after disposal.
-                        foreach (WeakPropertyCounter wr in m_listWeakItems)
+                        foreach (DelegateListEntry item in m_qDelegateEventsAfterDraw)
                         {
-                            wr.Item = null;
-                            if (wr.CloneArray != null)
-                                for (int iCount = wr.CloneArray.Length, i = 0; i < iCount; i++) wr.CloneArray[i] = null;
+                            item.m_deleg = null;
+                            if (item.m_aParams != null)
+                            {
+                                int num = item.m_aParams.Length;
+                                for (int i = 0; i < num; i++)
+                                {
+                                    item.m_aParams[i] = null;
+                                }
+                            }
                         }
-
-                        m_listWeakItems.Clear();
+                        m_qDelegateEventsAfterDraw.Clear();
                     }
                 }
-                if (m_listHorizontalScrollBars != null) ChartExtensions.DisposeAndClear(m_listHorizontalScrollBars);
-                if (m_listVerticalScrollBars != null) ChartExtensions.DisposeAndClear(m_listVerticalScrollBars);
-                #endregion
-                if (m_renderOptions != null) m_renderOptions.Dispose();
-                if (m_tmrGDIOptionsChanged != null) m_tmrGDIOptionsChanged.Dispose();
-                FreeNativeResourcesForDrawData();
-
-                if (m_title != null) m_title.Dispose();
-                #region object references remove
-                if (m_listAnnotations != null) m_listAnnotations.Clear();
-                if (m_listAnnotationsChartEnd != null) m_listAnnotationsChartEnd.Clear();
-                if (m_listAnnotationsChartTop != null) m_listAnnotationsChartTop.Clear();
-                if (m_listTitles != null) m_listTitles.Clear();
-                if (m_listCustomLines != null) m_listCustomLines.Clear();
-                if (m_listCustomLinesChartEnd != null) m_listCustomLinesChartEnd.Clear();
-                if (m_listCustomLinesChartTop != null) m_listCustomLinesChartTop.Clear();
-                if (m_listSeriesIndicators != null) m_listSeriesIndicators.Clear();
-                if (m_listIndicatorAnnotations != null) m_listIndicatorAnnotations.Clear();
-                if (m_listCustomDataLabels != null) m_listCustomDataLabels.Clear();
-                if (m_listAxisLabel != null) m_listAxisLabel.Clear();
-                if (m_listIndicators != null) m_listIndicators.DisposeAllAndClear();
-                if (m_listIndicatorLines != null) m_listIndicatorLines.DisposeAllAndClear();
-                if (m_listComputedSeries != null) m_listComputedSeries.Clear();
-                if (m_listComputedCustomLines != null) m_listComputedCustomLines.Clear();
-                if (m_listComputedCustomLinesLabels != null) m_listComputedCustomLinesLabels.Clear();
-                if (m_listComputedCustomLinesMarkerLabels != null) m_listComputedCustomLinesMarkerLabels.Clear();
-                #endregion
-
-                #region 3D and XY views, finally also chart options disposed
-                // The views are disposed before the rendering objects and chart options, since
-                // they are built from those.
-                if (m_view3D != null) m_view3D.Dispose();
-                if (m_viewPie3D != null) m_viewPie3D.Dispose();
-                if (m_viewPolar != null) m_viewPolar.Dispose();
-                if (m_viewSmith != null) m_viewSmith.Dispose();
-                if (m_viewXY != null) m_viewXY.Dispose();
-
+                if (m_listHorizontalScrollBars != null)
+                {
+                    int count = m_listHorizontalScrollBars.Count;
+                    for (int j = 0; j < count; j++)
+                    {
+                        m_listHorizontalScrollBars[j].Dispose();
+                    }
+                    m_listHorizontalScrollBars.Clear();
+                }
+                if (m_listVerticalScrollBars != null)
+                {
+                    int count = m_listVerticalScrollBars.Count;
+                    for (int j = 0; j < count; j++)
+                    {
+                        m_listVerticalScrollBars[j].Dispose();
+                    }
+                    m_listVerticalScrollBars.Clear();
+                }
+                if (m_renderOptions != null)
+                {
+                    m_renderOptions.Dispose();
+                }
+                if (m_currentlyInteractingScrollBar != null)
+                {
+                    m_currentlyInteractingScrollBar.Dispose();
+                }
+                ibigv();
+                if (m_title != null)
+                {
+                    m_title.Dispose();
+                }
+                if (lmtkt != null)
+                {
+                    lmtkt.Clear();
+                }
+                if (lmtjx != null)
+                {
+                    lmtjx.Clear();
+                }
+                if (lmtjy != null)
+                {
+                    lmtjy.Clear();
+                }
+                if (lmtka != null)
+                {
+                    lmtka.Clear();
+                }
+                if (m_listGridFillRectsX != null)
+                {
+                    m_listGridFillRectsX.Clear();
+                }
+                if (m_view3D != null)
+                {
+                    m_view3D.Dispose();
+                }
+                if (m_viewPie3D != null)
+                {
+                    m_viewPie3D.Dispose();
+                }
+                if (m_viewPolar != null)
+                {
+                    m_viewPolar.Dispose();
+                }
+                if (m_viewSmith != null)
+                {
+                    m_viewSmith.Dispose();
+                }
+                if (m_viewXY != null)
+                {
+                    m_viewXY.Dispose();
+                }
+                if (m_CustomDynamicTheme != null)
+                {
+                    m_CustomDynamicTheme.Dispose();
+                }
+                if (m_DynamicTheme != null)
+                {
+                    m_DynamicTheme.Dispose();
+                }
                 DisposeInstanciatedObjectsForRendering(performClear);
-                if (m_chartOptions != null) m_chartOptions.Dispose();
-                if (m_watchdogTimer != null) m_watchdogTimer.Dispose();
-                if (m_watchdogTimer2 != null) m_watchdogTimer2.Dispose();
-                if (m_watchdogTimer3 != null) m_watchdogTimer3.Dispose();
-                #endregion
+                if (m_chartOptions != null)
+                {
+                    m_chartOptions.Dispose();
+                }
+                if (m_ddFillChartStencilGDI != null)
+                {
+                    m_ddFillChartStencilGDI.Dispose();
+                }
             }
             else
             {
-                // Without performClear, only the rendering references are dropped. Nothing is
-                // disposed here.
                 DisposeInstanciatedObjectsForRendering(performClear);
             }
-
-            // The nulling below runs on both paths, so every field is null afterwards whether or
-            // not it was disposed.
             m_timerResizeUpdate = null;
-            m_listTmpAnnotations = null;
-            m_listAutoDispose = null;
-            m_listFreeAfterScalingAnnotations = null;
-            m_tmrDelayedUpdate = null;
-            m_tmrDeferredRender = null;
-            m_tmrAnimation = null;
+            m_listDrawedAnnotations = null;
+            lmtbl = null;
+            m_timerRenderDeviceRecreater = null;
             m_effectControllerTimer = null;
             m_scalingTimer = null;
-            m_legendObject = null;
-            m_mouseTracker = null;
-            m_eyeTrackingData = null;
+            m_annotationMapPowered = null;
+            lmtbs = null;
+            lmtbt = null;
             m_chartManager = null;
-            m_delegateInnerOnResize = null;
-            m_iRenderHandle = -1;
-            m_renderStopwatch = null;
+            lmtch = null;
+            lmtds = -1;
+            lmtcl = null;
             m_fillBackground = null;
-            m_fillBackgroundColor = null;
-            m_fillEffectColor = null;
-            m_fillPanelBackColor = null;
+            lmtcm = null;
+            lmtcn = null;
+            lmtco = null;
             m_listHorizontalScrollBars = null;
             m_listVerticalScrollBars = null;
-            m_delInvalidate = null;
-            m_delBufferedRendering = null;
-            m_delUpdate = null;
-            m_delRepaint = null;
-            m_delRecreate = null;
-            m_cacheStorage = null;
+            lmtgh = null;
             m_renderOptions = null;
-            m_tmrGDIOptionsChanged = null;
+            m_currentlyInteractingScrollBar = null;
             m_title = null;
-            m_listAnnotations = null;
-            m_listAnnotationsChartEnd = null;
-            m_listAnnotationsChartTop = null;
-            m_listTitles = null;
-            m_listCustomLines = null;
-            m_listCustomLinesChartEnd = null;
-            m_listCustomLinesChartTop = null;
-            m_listSeriesIndicators = null;
-            m_listIndicatorAnnotations = null;
-            m_listCustomDataLabels = null;
-            m_listAxisLabel = null;
-            m_listIndicators = null;
-            m_listIndicatorLines = null;
-            m_listComputedSeries = null;
-            m_listComputedCustomLines = null;
-            m_listComputedCustomLinesLabels = null;
-            m_listComputedCustomLinesMarkerLabels = null;
-            m_listWeakItems = null;
-            m_boundingBoxes = null;
-            m_listErrorRegistry = null;
-            m_listScrollBar = null;
-            m_listMapLabels = null;
+            lmtkt = null;
+            lmtjx = null;
+            lmtjy = null;
+            lmtka = null;
+            m_listGridFillRectsX = null;
+            m_qDelegateEventsAfterDraw = null;
+            m_legendBoxLayoutCalculator = null;
             m_CustomDynamicTheme = null;
             m_DynamicTheme = null;
             m_view3D = null;
@@ -425,22 +452,12 @@ namespace ElvaRo.WinForms.Charting
             m_viewPolar = null;
             m_viewSmith = null;
             m_viewXY = null;
-            m_resizeLock = null;
-            m_hitTestCache = null;
-            m_renderStatistics = null;
-            // Text resources are disposed only with performClear and are nulled either way.
+            lmtip = null;
             DisposeTextResources(performClear);
-            m_watchdogTimer = null;
-            m_mouseDownTarget = null;
-            m_mouseOverTarget = null;
-            m_uxRecorder = null;
+            lmtbq = null;
+            lmthp = null;
             m_chartOptions = null;
-            m_watchdogTimer2 = null;
-            m_watchdogTimer3 = null;
-            m_weakPreStyleChangedHandler = null;
-            if (m_listRuntimePropList != null)
-                m_listRuntimePropList.Clear();
-            m_listRuntimePropList = null;
+            lmtiq = null;
         }
 
         private void DeleteTimer(ref System.Windows.Forms.Timer timer, EventHandler tickHandler, bool dispose = true)
@@ -470,61 +487,51 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // Body: 016 LanneRen.6.cs DisposeDevices(bool) (DisposeCommon's device step), on this flavour's fields: device state lmtfr (dgjsz in
+        // 016 DeviceState's order: ibiga sets phltp/phlto where 016 sets SessionInvalid/SessionValid), chart stencil lmtke and whole-area fill lmtkf
+        // (made at 016's MakeRectangle statements), measure delegate lmtgt (set from m_rd's MeasureString as 016 sets m_measureString), engine
+        // message handler ibige. 016 fields with no twin here (test pattern, round stencil, engine index, AA level, WPF image) are not taken.
+        // The first-commit body is in LightningChart.2.Uncalled.cs.
         private void DisposeInstanciatedObjectsForRendering(bool dispose = true)
         {
-            m_renderState = ChartRenderState.None;
+            lmtfr = dgjsz.phltj;
             if (dispose)
             {
-                // The engines are captured before the fields are nulled, so they can still be
-                // disposed and unhooked below.
-                IRenderingEngine engine = m_rd;
-                IRenderingEngine orgEngine = m_OrgEngine;
-                // When an original engine exists, per-frame data is freed and listeners are
-                // notified before it is restored, then notified again for the active engine.
+                IRenderingEngine iRenderingEngine = m_rd;
+                IRenderingEngine oldEng = m_OrgEngine;
                 if (m_OrgEngine != null)
                 {
-                    GarbageCollectFreeObjectsAfterARenderPass(false);
-                    NotifyRenderState(RenderState.EngineReleased);
+                    FreeAllDrawData(engineChanging: false);
+                    FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                     m_rd = m_OrgEngine;
                 }
-                NotifyRenderState(RenderState.EngineReleased);
-                // Full release, including size-bound bitmaps, runs before the bitmap fields are
-                // released.
-                GarbageCollectFreeObjectsAfterARenderPass(true);
-                ResourceUtils.Release(ref m_clearAreaResource);
-                ResourceUtils.Release(ref m_chartBitmap);
-                ResourceUtils.Release(ref m_chartBitmap2);
-                ResourceUtils.Release(ref m_overlayBitmap);
-                m_renderTarget = null;
-                m_renderTargetBackup = null;
-                m_rd = m_OrgEngine = null;
-                if (m_reGDI != null) m_reGDI.Dispose();
-                if (engine != null)
+                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                FreeAllDrawData(engineChanging: true);
+                DrawData.DisposeAndNull(ref lmtke);
+                DrawData.DisposeAndNull(ref lmtkf);
+                lmtgt = null;
+                m_rd = (m_OrgEngine = null);
+                if (m_reGDI != null)
                 {
-                    // DeviceLost is detached before disposal so that a late device-lost callback
-                    // cannot re-enter a torn-down chart.
-                    engine.DeviceLost -= RenderingEngine_DeviceLost;
-                    engine.Dispose();
+                    m_reGDI.Dispose();
                 }
-                if (orgEngine != null)
+                if (iRenderingEngine != null)
                 {
-                    orgEngine.DeviceLost -= RenderingEngine_DeviceLost;
-                    orgEngine.Dispose();
+                    iRenderingEngine.EngineMessage -= ibige;
+                    iRenderingEngine.Dispose();
+                }
+                if (oldEng != null)
+                {
+                    oldEng.EngineMessage -= ibige;
+                    oldEng.Dispose();
                 }
             }
-            // With dispose false, these fields are just dropped, and a render target id of -1
-            // marks no target.
-            m_iRenderTargetId = -1;
-            m_renderTarget = null;
-            m_renderTargetBackup = null;
+            lmtgt = null;
             m_OrgEngine = null;
             m_reGDI = null;
             m_rd = null;
-            m_clearAreaResource = null;
-            m_chartBitmap = null;
-            m_chartBitmap2 = null;
-            m_overlayBitmap = null;
-            m_renderDevice = null;
+            lmtke = null;
+            lmtkf = null;
         }
 
         // Body: 016 LightningChart.5.cs DisposeMapData(bool) (same slot in the dispose path), on 008's map-label lists
@@ -612,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
             #endregion
 
             m_parentKeeper = null;
-            m_mouseReferenceControl = null;
+            lmtlv = null;
             m_VisibleRangeRect = RectangleRD.Empty;
 
             PerformDisposeInstanciatedObjects(disposing);         

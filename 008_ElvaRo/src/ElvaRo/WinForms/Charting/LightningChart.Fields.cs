@@ -264,5 +264,10 @@ namespace ElvaRo.WinForms.Charting
 		private System.ComponentModel.IContainer components = null;
 		// The custom-message timer LightningChart.3 creates through ibifo(ref System.Windows.Forms.Timer, …) and starts (declared in no part).
 		internal System.Windows.Forms.Timer m_SetChartMessageAsCustomMessageTimer;
+		// The constructor's 1000 ms timer, the frame-delay timer and the scaling timer (LanneRen.2/.3 create them through
+		// ibifo(ref System.Windows.Forms.Timer, …) = 016 SetupTimer; LightningChart.2 frees them; declared in no part).
+		internal System.Windows.Forms.Timer lmtbl, lmtbp, m_scalingTimer;
+		// Dispose(bool) counts disposed charts here (016 m_iDisposedChartsCount, static, in the same statement; declared in no part).
+		internal static int m_IsReparentedCustomChart;
 	}
 }

@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (fill.m_bitmapFill.m_iImageSurfaceIx < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_iImageSurfaceIx))
                     {
-                        fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
+                        fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(fill.m_bitmapFill.m_IImageFileRef, fill.m_bitmapFill.m_iImageAlpha);
                     }
 
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
                     // Tiled-original bitmaps are centered on the anchor point, turned by the
                     // angle, and moved by whole pixels so tiles stay pixel-aligned. With anchor
                     // (0, 0), dir is (0.5 × width, -0.5 × height) before rotation.
-                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.TiledOriginal)
+                    if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Tile)
                     {
                         ElvaRo.RenderingDefinitions.PointFloat cs = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2.0f, rect.Y + rect.Height / 2.0f);
                         ElvaRo.RenderingDefinitions.PointFloat dir = new ElvaRo.RenderingDefinitions.PointFloat((0.5f - anchor.X) * rect.Width, (anchor.Y - 0.5f) * rect.Height);
@@ -243,7 +243,7 @@ namespace ElvaRo.WinForms.Charting
 				
 				m_viewXY.FreeAllLegendBoxIconData();
 				m_viewXY.PendingFreeLegendBoxIconData();
-				m_viewXY.FreeAxesDrawData();
+				m_viewXY.ClearAllPersistencyAreas();
 				m_viewXY.pjpjq();
 				if (m_viewXY.m_map != null)
 				{
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Layers are disposed without being removed from the list, so they stay
                         // registered and are recreated on the next draw.
-                        persistentDrawLayer.DisposeWithoutRemoving();
+                        persistentDrawLayer.DisposeAllResources();
                     }
                 }
 			}
@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
 				m_viewPie3D.FreeAllLegendBoxIconData();
 				m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
-			FreeAllSeriesDrawData();
+			ClearMarkerData();
 			FreeScrollBarDrawData();
 			FreeAllFillDrawData();
 			ibigv();
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (0 <= lmtds)
 			{
-				InternalExtensions.DisposeTexture(this, ref lmtds);
+				ChartExtensions.ReleaseRendererObject(this, ref lmtds);
 			}
 			// Fill, stencil and test pattern survive an ordinary free and are released only when
 			// the engine changes.
@@ -298,7 +298,6 @@ namespace ElvaRo.WinForms.Charting
 			{
 				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtkf);
 				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
-				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddDrawTestPattern);
 			}
 			ElvaRo.RenderingEngine.DrawData.Dispose(lmtkb);
 
@@ -309,7 +308,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
+				m_annotationMapPowered.FreeDrawData(engineChanging ? gtawy.jhwrh : gtawy.jhwrg);
 			}
 
 			// Needs to be done when 3D is using a Pie device.
@@ -322,6 +321,42 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 		}
+
+        // from 016 LightningChart.Fields.cs (FeatureNumberViewPie3D)
+        private const int FeatureNumberViewPie3D = 11;
+
+        // from 016 LightningChart.WpfImage.cs (FreeScrollBarDrawData); the scroll bar's draw-data free is ScrollBarBase.Reset here
+        internal void FreeScrollBarDrawData()
+        {
+            if (m_listHorizontalScrollBars != null)
+            {
+                foreach (HorizontalScrollBar s in m_listHorizontalScrollBars)
+                {
+                    s.Reset();
+                }
+            }
+            if (m_listVerticalScrollBars != null)
+            {
+                foreach (VerticalScrollBar s in m_listVerticalScrollBars)
+                {
+                    s.Reset();
+                }
+            }
+        }
+
+        // from 016 LightningChart.WpfImage.cs (FreeAllFillDrawData); 016's blink fills on map, polar sector and polygon are lmtcm/lmtcn/lmtco,
+        // Fill.FreeDrawData is Fill.DisposeBrushes here
+        internal void FreeAllFillDrawData()
+        {
+            Fill[] fills = { m_fillBackground, lmtcm, lmtcn, lmtco };
+            foreach (Fill fill in fills)
+            {
+                if (fill != null)
+                {
+                    fill.DisposeBrushes();
+                }
+            }
+        }
 
         // from 016 LightningChart.Fields.cs (m_renderingStateLock)
         internal readonly object m_renderingStateLock = new object();
@@ -372,7 +407,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
 
-                    UpdateEngineDelegates(null);
+                    ibigr(null);
 
                     TmpRD.Dispose();
                 }
@@ -388,7 +423,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            CheckVisualErrorReport();
+            ibihm();
 
             // The timer is started only once per wait. The state change below stops repeated calls
             // from queuing more starts.
@@ -396,13 +431,14 @@ namespace ElvaRo.WinForms.Charting
             {
                 // The timer is started through the dispatcher, so it starts on the control's UI
                 // thread. The state is set straight away, before that start has happened.
-                this.Dispatcher.BeginInvoke((Action)(() =>
-                {
-                    if (m_timerRenderDeviceRecreater != null)
+                if (IsHandleCreated)
+                    BeginInvoke((Action)(() =>
                     {
-                        m_timerRenderDeviceRecreater.Start();
-                    }
-                }));
+                        if (m_timerRenderDeviceRecreater != null)
+                        {
+                            m_timerRenderDeviceRecreater.Start();
+                        }
+                    }));
                 lmtfr = dgjsz.phltn;
             }
         }
@@ -507,7 +543,7 @@ namespace ElvaRo.WinForms.Charting
         internal int m_iRenderEngine;
 
         // from 016 LightningChart.Fields.cs (m_timerRenderDeviceRecreater)
-        private System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
+        private System.Windows.Forms.Timer m_timerRenderDeviceRecreater;
 
         // from 016 LightningChart.4.cs (SetCursor; the WinForms control's cursor type)
 		internal void SetCursor(System.Windows.Forms.Cursor cursor)
@@ -569,9 +605,9 @@ namespace ElvaRo.WinForms.Charting
 						var pt3D_target = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_target.X, light.m_target.Y, light.m_target.Z);
 						var pt3D_loc = new ElvaRo.RenderingDefinitions.PointDouble3D(light.m_location.X, light.m_location.Y, light.m_location.Z);
 						
-						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ambientColor, light.m_diffuseColor, light.m_specularColor, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
+						list.Add(new ElvaRo.RenderingDefinitions.Light3D(light.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light.m_type, light.m_ambientColorRD, light.m_diffuseColorRD, light.m_specularColorRD, pt3D_target, light.m_bLocationFromCamera, pt3D_loc, light.m_dSpotlightDistribution, light.m_dSpotlightConeAngle, light.m_dAttn0, light.m_dAttn1, light.m_dAttn2));
 
-						if (light.m_type == LightType.SunLight)
+						if (light.m_type == LightType.Directional)
 							view.m_Chart.m_iEnabledDirectionalLightCount++;
 						else
 							view.m_Chart.m_iEnabledPointLightCount++;
@@ -617,7 +653,7 @@ namespace ElvaRo.WinForms.Charting
                 case TransparencyRenderMode.Unordered: { break; }
                 case TransparencyRenderMode.OrderingTriangles:
                     {
-                        if (item.m_bRequireOrderingOfTriangles)
+                        if (item.m_transparencyRenderpass)
                         {
                             foreach (var dd in listDrawData)
                             {
@@ -627,7 +663,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                             }
 
-                            item.m_bRequireOrderingOfTriangles = false;
+                            item.m_transparencyRenderpass = false;
                         }
                         break;
                     }
@@ -671,7 +707,7 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.6.cs (GetModifierKeys)
         internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
         {
-            return System.Windows.Input.Keyboard.Modifiers.ToModKeys();
+            return Control.ModifierKeys.KeysToModifiers();
         }
 
         // from 016 LightningChart.6.cs (Export)
@@ -749,15 +785,8 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LanneRen.8.cs (RenderDataCursor)
         void RenderDataCursor(ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor,  ElvaRo.RenderingDefinitions.PointFloat refLocation, bool isViewXY = false)
         {
-            if (isViewXY)
-            {
-                // The running maximum label sizes are updated before the visibility check, so they
-                // are tracked even when no cursor is drawn.
-                if (m_viewXY.m_iLastXAxisLabelHeightMax < m_viewXY.m_iLastXAxisLabelHeight)
-                    m_viewXY.m_iLastXAxisLabelHeightMax = m_viewXY.m_iLastXAxisLabelHeight;
-                if (m_viewXY.m_iLastYAxisLabelWidthMax < m_viewXY.m_iLastYAxisLabelWidth)
-                    m_viewXY.m_iLastYAxisLabelWidthMax = m_viewXY.m_iLastYAxisLabelWidth;
-            }
+            // 016 keeps running maxima of the cursor label sizes on ViewXY here (isViewXY); this flavour's data cursors record
+            // no label sizes on the view, so that step is not taken.
             
             if (cursor == null || !cursor.isVisible())
                 return;
@@ -791,6 +820,21 @@ namespace ElvaRo.WinForms.Charting
                 RefreshAutoFitTimerStatusForViewXY();
         }
 
+        // from 016 LightningChart.6.cs (RefreshAutoFitTimerStatusForViewXY); the auto-fit timer is AutoYFit.a_pTimerAutoYFit here
+        private void RefreshAutoFitTimerStatusForViewXY()
+        {
+            if (m_chartType == ActiveView.ViewXY && m_viewXY != null
+                && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_autoYFit != null)
+            {
+                bool bAutoFitEnabled = m_viewXY.m_zoomPanOptions.m_autoYFit.m_bEnabled;
+                bool bTimerEnabled = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit.a_pTimerAutoYFit);
+                if (!bAutoFitEnabled && bTimerEnabled)
+                    m_viewXY.m_zoomPanOptions.m_autoYFit.a_pTimerAutoYFit.Stop();
+                else if (!bTimerEnabled && bAutoFitEnabled)
+                    m_viewXY.m_zoomPanOptions.m_autoYFit.Enabled = true;
+            }
+        }
+
         // from 016 GCF.LanneRen.cs (DeploymentKey)
         /// <summary>
         /// DeploymentKey starts empty and HasDeploymentKeyChanged starts false. Every chart shares
@@ -815,7 +859,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
             {
                 AspectRatioOptions aspectRatioOptions = m_viewXY.m_zoomPanOptions.m_aspectRatio;
-                if (aspectRatioOptions.m_aspectRatio != ViewAspectRatio.Unconstrained &&
+                if (aspectRatioOptions.m_aspectRatio != ViewAspectRatio.Off &&
                     0 <= aspectRatioOptions.m_iXAxisIndex && aspectRatioOptions.m_iXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0) &&
                     0 <= aspectRatioOptions.m_iYAxisIndex && aspectRatioOptions.m_iYAxisIndex < (m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0))
                 {
@@ -831,7 +875,7 @@ namespace ElvaRo.WinForms.Charting
                     if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.Manual)
                         xWPerPixel = aspectRatioOptions.m_dManualAspectRatioWH * xWPerPixel;
                     else if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.AutoLatitude)
-                        xWPerPixel = Map.CalcAutolatitudeAspectRatio(xWPerPixel, dYMidLatitude);
+                        xWPerPixel = Map.sqrzc(xWPerPixel, dYMidLatitude);
 
                     // calculate new axis ranges
                     double dLenX = axisX.m_dMaximum - axisX.m_dMinimum;
@@ -842,7 +886,7 @@ namespace ElvaRo.WinForms.Charting
 
                     Map map = m_viewXY.m_map;
 
-                    bool bMapZoomOutForce = (map != null && map.m_mapType != AvailableMaps.None && map.m_bZoomOut);
+                    bool bMapZoomOutForce = (map != null && map.m_mapType != Map.MapType.Off && map.m_bZoomOut);
 
                     if ((m_viewXY.anabi == View2D.trkou.anabj || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
                     {
@@ -1025,7 +1069,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.EnableAntiAlias(false);
             ibiwl(axisX, pageIndex, pageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
                 axisIndex, xAxisMin, xAxisMax, false, false, applyStencilMinor, drawLines,
-                false, ref batchListLabels, ref batchListGuideText, ref batchListScaleBreakText, axisRange);
+                false, ref batchListLabels, ref batchListGuideText, ref batchListScaleBreakText, true, axisRange);
 
             // With a scale break, the grid draw data built here is thrown away. The grids are
             // drawn elsewhere, but the text uses the full-page scale break calculation.
@@ -1583,7 +1627,7 @@ namespace ElvaRo.WinForms.Charting
                 // size, so they are released before the reset recreates them.
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtkf);
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
-                InternalExtensions.DisposeTexture(this, ref lmtds);
+                ChartExtensions.ReleaseRendererObject(this, ref lmtds);
 
                 if (m_rd != null)		//if device exists
                 {
@@ -1596,7 +1640,7 @@ namespace ElvaRo.WinForms.Charting
                         // retried here.
                         if (!m_rd.ResetDevice(width, height, m_bIsXP)) //resetDevice
                         {
-                            DisposeDevices(true);
+                            DisposeInstanciatedObjectsForRendering(true);
                             lmtfq = true;
                         }
                         else
@@ -1616,14 +1660,14 @@ namespace ElvaRo.WinForms.Charting
                         {
                             ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
                         }
-                        DisposeDevices(true);
+                        DisposeInstanciatedObjectsForRendering(true);
                         RecreateRenderDeviceWithTimer();
                         bResizeFailed = true;
                     }
                     catch
                     {
                         //Free devices and create them again
-                        DisposeDevices(true);
+                        DisposeInstanciatedObjectsForRendering(true);
                         RecreateRenderDeviceWithTimer();
                         bResizeFailed = true;
                     }
@@ -3978,7 +4022,7 @@ namespace ElvaRo.WinForms.Charting
                                 light.ChangeParentChartNode(m_view3D);
                             }
 
-                            if (light.m_type == LightType.PointsLight)
+                            if (light.m_type == LightType.PointOfLight)
                             {
                                 iPointLights++;
                             }
@@ -4521,7 +4565,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
                         ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
 
-                    RestoreYAxisProperties();
+                    EnsureIsBounds();
                     return;
                 }
 
@@ -4541,7 +4585,7 @@ namespace ElvaRo.WinForms.Charting
                 if (aFeatureNumbers[8] <= 0 && aFeatureNumbers[9] <= 0)
                 {
                     DrawChartGdiNagAndFinalization(destinationGDI, true);
-                    RestoreYAxisProperties();
+                    EnsureIsBounds();
                     return;
                 }
 
@@ -4578,7 +4622,7 @@ namespace ElvaRo.WinForms.Charting
                 // A true result ends this frame early, after restoring the Y axis settings.
                 if (UpdateAspectRatioAxisRanges())
                 {
-                    RestoreYAxisProperties();
+                    EnsureIsBounds();
                     return;
                 }
 
@@ -4597,7 +4641,7 @@ namespace ElvaRo.WinForms.Charting
                 // If no X axis has a visible range on page 0, there is nothing to draw.
                 if (!bVisibleDrawingData)
                 {
-                    RestoreYAxisProperties();
+                    EnsureIsBounds();
                     return;
                 }
 
@@ -4791,42 +4835,6 @@ namespace ElvaRo.WinForms.Charting
             finally
             {
                 DrawChartGdiNagAndFinalization(destinationGDI, false);
-            }
-        }
-
-        // from 016 LanneRen.cs (SystemEvents_SessionSwitch)
-        private void SystemEvents_SessionSwitch(object sender, Microsoft.Win32.SessionSwitchEventArgs e)
-        {
-            // Session changes are ignored in headless mode, which has no on-screen device.
-            if (!lmtga)
-            {
-                if (e.Reason == Microsoft.Win32.SessionSwitchReason.ConsoleDisconnect ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.RemoteDisconnect ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLogoff ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLock)
-                {
-                    // When the session is gone the device cannot be recreated, so the retry timer
-                    // is stopped rather than left to keep failing.
-                    lmtfr = dgjsz.phltp;
-                    if (m_timerRenderDeviceRecreater != null)
-                    {
-                        m_timerRenderDeviceRecreater.Stop();
-                    }
-                }
-                else if (e.Reason == Microsoft.Win32.SessionSwitchReason.ConsoleConnect ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.RemoteConnect ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionLogon ||
-                    e.Reason == Microsoft.Win32.SessionSwitchReason.SessionUnlock)
-                {
-                    // When the session is back the vendor ID is reset to 0 and recreation is
-                    // retried through the timer.
-                    lmtfr = dgjsz.phlto;
-                    if (m_rd != null)
-                    {
-                        m_rd.SetRemoteDeskTopVendorId(0);
-                    }
-                    RecreateRenderDeviceWithTimer();
-                }
             }
         }
 

@@ -678,7 +678,7 @@ namespace ElvaRo.WinForms.Charting
                 case TransparencyRenderMode.OrderingTriangles:
                     // Sorting every primitive is costly, so it runs once per request rather than
                     // every frame. A camera move does not re-sort unless natwy is set again.
-                    if (item.natwy)
+                    if (item.m_transparencyRenderpass)
                     {
                         foreach (global::ElvaRo.RenderingEngine.DrawData primitive in primitives)
                         {
@@ -687,7 +687,7 @@ namespace ElvaRo.WinForms.Charting
                                 m_rd.Order3DTriangles(primitive, m_view3D.m_camera.relativeViewPos);
                             }
                         }
-                        item.natwy = false;
+                        item.m_transparencyRenderpass = false;
                     }
                     break;
 

@@ -27,6 +27,9 @@ namespace ElvaRo.WinForms.Charting
         [Description("Disabled.")]
         Off,
 
+        /// <summary>Same as Off (ViewRoundBase tests None).</summary>
+        None = Off,
+
         /// <summary>
         /// Zoom to show all data
         /// </summary>

@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMajorTickStyle()
 		{
 			base.CreateMajorTickStyle();
-            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, System.Windows.Media.Colors.Black, ref m_majorTickStyle.natja);
+            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, System.Drawing.Color.Black, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_iLineLength = 2;
 			m_majorTickStyle.m_enumAlignment = Alignment.Far;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateMinorTickStyle()
 		{
 			base.CreateMinorTickStyle();
-            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, System.Windows.Media.Colors.DarkGray, ref m_minorTickStyle.natja);
+            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, System.Drawing.Color.DarkGray, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_iLineLength = 1;
 			m_minorTickStyle.m_enumAlignment = Alignment.Far;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -495,7 +495,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			base.CreateMajorGrid();
 			m_majorGrid.m_bVisible = true;
 			m_majorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = jjkrh.mttmc(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
+			System.Drawing.Color color = ChartExtensions.ToColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 4, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
             ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, color, ref m_majorGrid.m_color);
             m_majorGrid.Visible = m_majorGrid.m_bVisible;
             m_majorGrid.Pattern = m_majorGrid.m_enumPattern;
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			base.CreateMinorGrid();
 			m_minorGrid.m_bVisible = true;
 			m_minorGrid.m_enumPattern = LinePattern.Solid;
-			System.Windows.Media.Color color = (System.Windows.Media.Color)ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B);
+			System.Drawing.Color color = ChartExtensions.ToColor(ColorRD.FromArgb(DefaultColors.AxisMajorDivTick3D.A / 8, DefaultColors.AxisMajorDivTick3D.R, DefaultColors.AxisMajorDivTick3D.G, DefaultColors.AxisMajorDivTick3D.B));
             ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, color, ref m_minorGrid.m_color);
             m_minorGrid.Visible = m_minorGrid.m_bVisible;
             m_minorGrid.Color = m_minorGrid.m_colorUI;

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             m_majorTickStyle = new AxisTickStyle(this);
             m_majorTickStyle.m_iLineLength = 8;
-            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.natja);
+            ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
             m_majorTickStyle.m_enumAlignment = Alignment.Near;
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
             m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -304,8 +304,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_minorTickStyle = new AxisTickStyle(this);
             m_minorTickStyle.m_iLineLength = 6;
             // Byte division truncates, so alpha 255 becomes 127.
-            System.Windows.Media.Color minorTickColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorTickStyle.natja.A / 2), m_majorTickStyle.natja.R, m_majorTickStyle.natja.G, m_majorTickStyle.natja.B).ToPlatColor();
-            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, minorTickColor, ref m_minorTickStyle.natja);
+            System.Drawing.Color minorTickColor = ChartExtensions.ToColor(new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorTickStyle.natja.A / 2), m_majorTickStyle.natja.R, m_majorTickStyle.natja.G, m_majorTickStyle.natja.B));
+            ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, minorTickColor, ref m_minorTickStyle.m_colorRD);
             m_minorTickStyle.m_enumAlignment = Alignment.Near;
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
             m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             m_majorGrid = new GridOptions(this);
             // The major grid takes its own default colour at quarter alpha.
-            System.Windows.Media.Color majorGridColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorGrid.m_color.A / 4), m_majorGrid.m_color.R, m_majorGrid.m_color.G, m_majorGrid.m_color.B).ToPlatColor();
+            System.Drawing.Color majorGridColor = ChartExtensions.ToColor(new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_majorGrid.m_color.A / 4), m_majorGrid.m_color.R, m_majorGrid.m_color.G, m_majorGrid.m_color.B));
             ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, majorGridColor, ref m_majorGrid.m_color);
             m_majorGrid.m_enumPattern = LinePattern.Dot;
             m_majorGrid.m_iPatternScale = 2;
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         protected virtual void CreateMinorGrid()
         {
             m_minorGrid = new GridOptions(this);
-            System.Windows.Media.Color minorGridColor = new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B).ToPlatColor();
+            System.Drawing.Color minorGridColor = ChartExtensions.ToColor(new ElvaRo.RenderingDefinitions.ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B));
             ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, minorGridColor, ref m_minorGrid.m_color);
             m_minorGrid.m_enumPattern = LinePattern.Dot;
             m_minorGrid.m_iPatternScale = 1;
@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         private void SetLabelsFontColor(System.Windows.Media.Color color)
         {
             m_labelsFontColorUI = color;
-            m_labelsFontColor = this.m_labelsFontColorUI.ToColorRD();
+            m_labelsFontColor = (ColorRD)this.m_labelsFontColorUI;
         }
 
         [OnDeserialized]
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         private void SetAxisColor(System.Windows.Media.Color color)
         {
             m_axisColorUI = color;
-            m_axisColor = m_axisColorUI.ToColorRD();
+            m_axisColor = (ColorRD)m_axisColorUI;
         }
         #endregion
 

@@ -399,7 +399,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					obj.m_iGridDivCount = 1;
 				}
-				obj.SetCurrentValue(MajorDivCountProperty, obj.m_iGridDivCount);
 			}
 
 			// Call the range changed event if the user has registered for it
@@ -444,7 +443,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					obj.m_iGridDivCount = 1;
 				}
-				obj.SetCurrentValue(MajorDivCountProperty, obj.m_iGridDivCount);
 			}
 
 			// Call the range changed event if the user has registered for it
@@ -647,6 +645,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 				newAmplitude = obj.m_dMaxAmplitude - cdMinRange;
 
 			return newAmplitude;
+		}
+
+		// Joined from 016 AxisRoundBase.ValidateDivCount: the MinorDivCount registration above names it.
+		protected static bool ValidateDivCount(object count)
+		{
+			return count is int && (int)count > 0;
 		}
 
 		internal static object CoerceMinorDivCount(DependencyObject d, object value)
@@ -854,8 +858,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void CreateLabelsFont()
 		{
 			m_labelsFont = DefaultFonts.Create(FontUsage.AxisPolarBaseLabels);
-			m_labelsFontRef = m_labelsFont.ToPlatFont(this);
-			SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
+			m_labelsFontRef = ChartExtensions.ToFont(m_labelsFont, this);
 		}
 
 		#region Private
@@ -865,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void CreateMajorTickStyle()
 		{
 			m_majorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 8};
-			ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.natja);
+			ChartTools.AssignColorUI(ref m_majorTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_majorTickStyle.m_colorRD);
 			m_majorTickStyle.m_enumAlignment = Alignment.Near;
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_majorTickStyle.m_iLineLength);
 			m_majorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_majorTickStyle.m_colorUI);
@@ -881,8 +884,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorTickStyle = new AxisTickStyleRound((IChartNode) this) {m_iLineLength = 6};
 
 			// Minor ticks use the major tick colour at half alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 2, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B)).ToPlatColor();
-			ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.natja);
+			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 2, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B));
+			ChartTools.AssignColorUI(ref m_minorTickStyle.m_colorUI, halfAlphaColor, ref m_minorTickStyle.m_colorRD);
 			m_minorTickStyle.m_enumAlignment = Alignment.Near;
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_minorTickStyle.m_iLineLength);
 			m_minorTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_minorTickStyle.m_colorUI);
@@ -898,7 +901,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_majorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The major grid uses the major tick colour at quarter alpha.
-			Color halfAlphaColor = (RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 4, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B)).ToPlatColor();
+			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(m_majorTickStyle.natja.A / 4, (int)m_majorTickStyle.natja.R, (int)m_majorTickStyle.natja.G, (int)m_majorTickStyle.natja.B));
 			ChartTools.AssignColorUI(ref m_majorGrid.m_colorUI, halfAlphaColor, ref m_majorGrid.m_color);
 			m_majorGrid.m_enumPattern = LinePattern.Dot;
 			m_majorGrid.m_iPatternScale = 2;
@@ -918,7 +921,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_minorGrid = new GridOptionsRound((IChartNode) this);
 
 			// The minor grid is derived from the minor tick colour, not the major one.
-			Color halfAlphaColor = (new ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B)).ToPlatColor();
+			System.Drawing.Color halfAlphaColor = ChartExtensions.ToColor(new ColorRD((byte)(m_minorTickStyle.natja.A / 4), m_minorTickStyle.natja.R, m_minorTickStyle.natja.G, m_minorTickStyle.natja.B));
 			ChartTools.AssignColorUI(ref m_minorGrid.m_colorUI, halfAlphaColor, ref m_minorGrid.m_color);
 			m_minorGrid.m_enumPattern = LinePattern.Dot;
 			m_minorGrid.m_iPatternScale = 1;
@@ -983,7 +986,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// π/6 and delta π/4 give an angular axis at 2π/3. The amplitude axis is then at 11π/12
 			// in relative mode or π/4 in absolute mode.
 			int reversedFactor = (m_bReversed) ? -1 : 1;
-			AngularAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart;
+			AngularAxisAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart;
 			if (m_eAmplitudeAxisAngleType.Equals(AxisAngleType.Absolute))
 			{
 				m_dAmplitudeAxisRenderedAngleRad = reversedFactor * m_dAmplitudeAxisDeltaAngle;
@@ -1009,7 +1012,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.SetSizingDirty();
 			}
 
 			return true;
@@ -1043,7 +1046,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_iGridDivCount = 1;
 				}
-				SetCurrentValue(MajorDivCountProperty, m_iGridDivCount);
 			}
 		}
 
@@ -1282,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// The axis diameter affects view sizing, so the view has to re-lay out.
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.SetSizingDirty();
 			}
 
 			return true;
@@ -1301,7 +1303,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// redone.
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.SetSizingDirty();
 			}
 
 			m_bIsGridDrawDataDirty = true;
@@ -1709,11 +1711,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 				returnValue |= m_scaleNib.ChangeParentChartNode(this);
 			}
 
-			if (m_labelsFont != null)
-			{
-				returnValue |= m_labelsFontRef.SetSubNodeOwners(this);
-			}
-
 			return returnValue || m_bIsAxisDrawDataDirty || m_bIsAxisDrawDataDirty;
 		}
 
@@ -1740,19 +1737,19 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				// Scale nibs are tested before the axis line and the circumference, so they win
 				// where the areas overlap.
-				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMin, eventArgs))
+				if (m_bAllowMouseScaling && IsPositionOverScaleNib(m_scaleNibMinRect, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.ScaleNib;
 				}
-				else if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectScaleNibMax, eventArgs))
+				else if (m_bAllowMouseScaling && IsPositionOverScaleNib(m_scaleNibMaxRect, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.ScaleNibMax;
 				}
-				else if (m_bDiamAxisLineVisible && PositionOverlapAxis(m_iMouseX, m_iMouseY))
+				else if (m_bDiamAxisLineVisible && IsPositionOverAxis(m_iMouseX, m_iMouseY))
 				{
 					m_mouseOverState = MouseOverState.Axis;
 				}
-				else if (m_bAngularAxisCircleVisible && PositionOverlapCircumference(m_iMouseX, m_iMouseY))
+				else if (m_bAngularAxisCircleVisible && IsPositionOverCircDrag(m_iMouseX, m_iMouseY))
 				{
 					m_mouseOverState = MouseOverState.Circle;
 				}
@@ -1786,7 +1783,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (m_eInteraction == InteractionState.Selecting)
 			{
-				if (eventType == UserInteractiveDeviceEventType.Down)
+				if (eventType == UserInteractiveDeviceEventType.ButtonDown)
 				{
 					double fX = m_iMouseXClick - fCenterX;
 					double fY = fCenterY - m_iMouseYClick;
@@ -1950,7 +1947,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 			#endregion
 
-			return m_eInteraction != m_enumPrevState;
+			return m_eInteraction != m_eInteractionPrev;
 		}
 
 		#endregion
@@ -1979,7 +1976,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			pt.X = x;
 			pt.Y = y;
 
-			return pt;
+			return ChartExtensions.PointRDToPoint(pt);
 		}
 
 		public PointFloat ValueToCoord(IPointPolar point, bool useDip = true)
@@ -1995,7 +1992,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			pt.X = x;
 			pt.Y = y;
 
-			return pt;
+			return ChartExtensions.PointRDToPoint(pt);
 		}
 
 		/// <summary>
@@ -2073,7 +2070,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			PointPolar result = new PointPolar();
 			double angle, amplitude;
 			CoordToValue(Coord.X, Coord.Y, m_dGridDiameterMax / 2.0, out angle, out amplitude, UseDip);
-			result.AngleRad = angle;
+			result.m_Radian = angle;
 			result.Amplitude = amplitude;
 			return result;
 		}

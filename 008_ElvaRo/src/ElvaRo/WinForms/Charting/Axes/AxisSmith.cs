@@ -1,1092 +1,1057 @@
-// AxisSmith: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Axes/AxisSmith.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Views.ViewSmith;
-using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Runtime.Serialization;
+// AxisSmith: joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisSmith.cs (replaces the earlier join of 017's AxisSmith, a rewrite on a
+// drawing model no part declares). 016's grid tree GridLineTree/GridLine is 011's first-commit SmithGridLineHandler/SmithGridLine
+// (ElvaRo.PrivateExtensions, same members in declaration order); 016's DrawGridLineType is DrawGridLineType, the name 011's DataCursorSmith calls.
 using System;
-using RendererText = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
-using PolylineCacheItem = ElvaRo.RenderingEngine.DrawData;
-using FontInfo = ElvaRo.RenderingDefinitions.SharedFont;
+using System.Collections.Generic;
+using ElvaRo.Common.InternalExtensions;
+using System.Linq;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.Drawing;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.PrivateExtensions;
+using PointFloatRD = ElvaRo.RenderingDefinitions.PointFloat;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
-    /// <summary>
-    /// Smith axis class.
-    /// </summary>
-    [Serializable()]
-    [Description("Smith axis class.")]
-    public class AxisSmith : AxisSmithBase 
-    {
-        #region Private Fields
-        [NonSerialized]
-        Styles mStyles;
-        static double m_limitFactor;
-        static double m_limitInc;
-        static double m_limitSkip;
-    #endregion
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+	#region AxisSmith class
+
+	[Serializable]
+	[TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
+	[Description("Smith axis class.")]
+	public class AxisSmith : AxisSmithBase
+	{
+		#region Private fields
+
+		[NonSerialized]
+		SmithGridLineHandler m_GridLineTree;
+
+		private static double m_limitFactor;
+		private static double m_limitInc;
+		private static double m_limitSkip;
+
+		#endregion Private fields
+
+		#region Constructor
+
+		public AxisSmith(Views.ViewSmith.ViewSmithBase owner) : base(owner) { }
+
+		// 016's internal AxisSmith(owner, createdInternally) is left out: nothing calls it, and no round axis declares m_bCreatedInternally.
+
+		public AxisSmith() { }
+		#endregion Constructor
 
 
-        #region Construction
+		#region Helpers
 
-        /// <summary>
-        /// AxisSmith constructor for internal use
-        /// </summary>
-        /// <param name="owner"></param>
-        public AxisSmith(ViewSmithBase owner) : base(owner) { }
+		protected override void Construct()
+		{
+			// The tree is rebuilt here and again after deserialization because the field is
+			// NonSerialized and is null on a deserialized instance.
+			m_GridLineTree = new SmithGridLineHandler(this, double.NaN);
+			// These limits are static, so every AxisSmith shares them and each construction writes
+			// them again.
+			m_limitFactor = 2;
+			this.GridDivSpacing = 80;
+			m_limitSkip = 2;
+			m_limitInc = -1;
+			base.Construct();
+			// The grid options must exist before their custom line lists can be linked, so this
+			// runs after base.Construct.
+			this.m_GridLineTree.m_ExtraLineOptions[gtazr.dfwxy.OrientationIndexAlt()] = this.m_GridOptionsImg.CustomGridLines;
+			this.m_GridLineTree.m_ExtraLineOptions[gtazr.dfwxw.OrientationIndexAlt()] = this.m_GridOptionsReal.CustomGridLines;
+		}
 
-        /// <summary>
-        /// AxisSmith default constructor.
-        /// </summary>
-        public AxisSmith() { }
 
-        #region Serialization
-        /// <summary>
-        /// Called when the object is deserialized. Recreates the grid styles.
-        /// </summary>
-        /// <param name="context"></param>
-        [OnDeserialized]
-        void OnDeserialized(StreamingContext context)
+        [System.Runtime.Serialization.OnDeserialized]
+        protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            mStyles = new Styles(this, double.NaN);
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Imaginary)] = m_GridOptionsImg.CustomGridLines;
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Real)] = m_GridOptionsReal.CustomGridLines;
-        }
-        #endregion
-
-        #endregion
-
-        #region Construct / Dispose
-        /// <summary>
-        /// Constructs this object
-        /// </summary>
-        protected override void Construct()
-        {
-            mStyles = new Styles(this, double.NaN);
-            m_limitFactor = 2;
-            GridDivSpacing = 80;
-            m_limitSkip = 2;
-            m_limitInc = -1;
-            base.Construct();
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Imaginary)] = m_GridOptionsImg.CustomGridLines;
-            mStyles.mCustomGridLines[Logic.ToIndex(SmithGridAxis.Real)] = m_GridOptionsReal.CustomGridLines;
-        }
-
-        /// <summary>
-        /// Disposes of all resources started by the object
-        /// </summary>
-        /// <param name="disposing">this indicates whether this object is
-        /// actually being disposed of - as in explicitly disposed of by the
-        /// user. If it is false it could mean that the class is being disposed
-        /// of by its finaliser</param>
-        protected override void Dispose(bool disposing)
-        {
-            mStyles = null;
-            base.Dispose(disposing);
-        }
-        #endregion
-
-
-
-        #region Construct grid geometry
-
-        /// <summary>
-        /// Builds the grid values for one axis when the grid comes from a division count. Returns
-        /// an empty array when the axis's grid source lacks the Normal flag. For the imaginary axis
-        /// each value is stored as a +/- pair, so the array is twice the count.
-        /// </summary>
-        private double[] ConstructGridValues(double diameter, GridIndex gridIndex)
-        {
-            if (gridIndex == GridIndex.imag && !m_GridOptionsImg.m_GridSource.HasFlag(GridLineSource.Normal) ||
-                gridIndex == GridIndex.real && !m_GridOptionsReal.m_GridSource.HasFlag(GridLineSource.Normal))
-            {
-                return new double[0];
-            }
-
-            // Integer division, so an odd division count loses one: 7 and 6 both give halfCount 3.
-            // A division count below 2 gives halfCount 0 and so an empty result.
-            int halfCount = m_iGridDivCount / 2;
-            double gridValue = 0;
-            double previousValue = 0;
-            // The imaginary axis gets one more slot than the real axis. With halfCount 3 the real
-            // axis yields 7 values and the imaginary axis 8 values, stored as 16 signed entries.
-            int extra = gridIndex == GridIndex.imag ? 2 : 1;
-            int count = halfCount != 0 ? halfCount * 2 + extra : 0;
-
-            var values = new double[count * (gridIndex == GridIndex.imag ? 2 : 1)];
-            for (int i = 0; i < count; i++)
-            {
-                // The first entry is always the unit circle (value 1). On the imaginary axis it is
-                // paired with -1.
-                if (i == 0)
-                {
-                    values[0] = 1;
-                    if (gridIndex == GridIndex.imag)
-                        values[1] = -1;
-                }
-                else
-                {
-                    // The first halfCount steps share out only the radius above 0.5, that is, the
-                    // region between the previous circle and the half-radius circle. Later steps
-                    // share out the whole remaining radius, so circles get denser toward the outer
-                    // edge.
-                    bool innerHalf = i <= halfCount;
-                    double previousRadius = AxisSmithBase.RealCircleRadius(previousValue, 1.0);
-                    double remaining = previousRadius;
-                    // Steps count down as i rises. With halfCount 3 and i 1 this is 7 before the
-                    // inner-half reduction and 4 after it. Steps stay at least 2, so the division
-                    // never hits zero.
-                    double steps = halfCount * 2 + 1 - i + 1;
-                    if (innerHalf)
-                    {
-                        remaining -= 0.5;
-                        steps -= halfCount;
-                    }
-                    double radiusStep = remaining / steps;
-                    // Each raw value comes from a radius one step smaller than the previous
-                    // circle's radius on a unit chart. previousValue starts at 0, so the first
-                    // step starts from the full outer circle.
-                    double rawValue = AxisSmithBase.RealValueFromRadius(previousRadius - radiusStep, 1);
-                    double divider = 0.0;
-                    // The divider picks the rounding grain from the value's decade. At or below 1
-                    // it rounds to tenths of the decade, up to 2 to fifths, and above 2 to halves.
-                    if (rawValue <= 1)
-                    {
-                        divider = 10;
-                    }
-                    else if (rawValue <= 2)
-                    {
-                        divider = 5;
-                    }
-                    else if (rawValue <= 5)
-                    {
-                        divider = 2;
-                    }
-                    else
-                    {
-                        divider = 2;
-                    }
-                    // Worked example: rawValue 0.37 gives decade 0.1 and divider 10, so rounding
-                    // is 0.01 and the result is 0.37. rawValue 3.3 gives rounding 0.5 and the
-                    // result is 3.5. Rounding up with Ceiling keeps each value at or above its raw
-                    // position.
-                    double rounding = Math.Pow(10, Math.Floor(Math.Log10(rawValue))) / divider;
-                    gridValue = Math.Ceiling(rawValue / rounding) * rounding;
-                    // The rounded value, not the raw one, seeds the next step, so rounding errors
-                    // do not pile up.
-                    previousValue = gridValue;
-                    if (gridIndex == GridIndex.imag)
-                    {
-                        values[i * 2    ] = gridValue;
-                        values[i * 2 + 1] = -gridValue;
-                    }
-                    else
-                    {
-                        values[i] = gridValue;
-                    }
-                }
-            }
-
-            return values;
-        }
-        #endregion
-
-        /// <summary>
-        /// Rebuilds the axis circle and the grid circles and labels for the current grid type. The
-        /// plot area width must already be laid out; a NaN width throws.
-        /// </summary>
-        internal void UpdateRendererItems()
-        {
-            if (double.IsNaN(m_View.mPlotAreaWidth))
-            {
-                throw new ArgumentException(ChartLocalization.smith11);
-            }
-
-            // Stops quietly when the axis is hidden or any renderer part is missing, so nothing
-            // below needs its own null checks.
-            if (!m_bVisible || CheckIfInvalidRefAndComplain(mRenderer) || CheckIfInvalidRefAndComplain(mRenderer.mTexts) || CheckIfInvalidRefAndComplain(mRenderer.m_rd))
-            {
-                return;
-            }
-
-            double plotWidth = m_View.mPlotAreaWidth;
-            double plotRadius = plotWidth / 2;
-
-            // Measures a fixed string in the label font before any drawing.
-            mRenderer.mTexts.Invoke(ChartLocalization.smith13, m_labelsFont);
-            RectangleRD plotRect = m_ViewBase.mPlotAreaRect;
-            // A plot narrower than one pixel has nothing to draw. The label font has still been
-            // measured at this point.
-            if (plotWidth < 1)
-            { return; }
-
-            if (m_bAngularAxisCircleVisible)
-            {
-                RenderingDefinitions.PointFloat[] circlePoints = null;
-                RectangleRD circleBounds = new RectangleRD();
-                double thickness = m_iAxisThickness;
-                // The outer circle is drawn one axis thickness beyond the plot radius, so its
-                // stroke sits just outside the plotted area.
-                mRenderer.m_rd.UpdateArcByCenterAndRadius(mCenter, 0.0, 2 * Math.PI, 0.0, 0.0, (plotWidth / 2) + thickness, mAxisColor, mAxisColor, m_iAxisThickness, ref circlePoints, ref circleBounds, ref mPolylineRangeRing);
-            }
-            double[] realValues = null;
-            double[] imagValues = null;
-            RenderingDefinitions.PointFloat[] realPoints = null;
-            RenderingDefinitions.PointFloat[] imagPoints = null;
-
-            switch (GridType)
-            {
-                case GridTypeSmith.CustomGridOptions:
-                    // Custom grid: everything is rebuilt together whenever visibility or either
-                    // axis's settings change, since both axes' lines share one list.
-                    if (mVisibilityChanged || m_GridOptionsReal.m_bIsGridlineSettingsDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
-                    {
-                        mRealGridLines.DisposeAllAndClear();
-                        mImgGridValArrays.DisposeAllAndClear();
-                        mImagGridValArrays.DisposeAllAndClear();
-                        // These two line styles serve every standard line of their axis and are
-                        // disposed after the loop. Per-line styles from GridOptionsRtOriginal are
-                        // made and disposed inside the loop.
-                        var realLineStyle = new LineStyle(null)
-                        {
-                            mPenLineColor                   = m_GridOptionsReal.mPenLineColor,
-                            m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA,
-                            m_enumPattern                   = m_GridOptionsReal.m_enumPattern,
-                            m_iPatternScale                 = m_GridOptionsReal.m_iPatternScale,
-                            m_dWidth                        = m_GridOptionsReal.m_dLineWidth,
-                        };
-                        var imagLineStyle = new LineStyle(null)
-                        {
-                            mPenLineColor                   = m_GridOptionsImg.mPenLineColor,
-                            m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA,
-                            m_enumPattern                   = m_GridOptionsImg.m_enumPattern,
-                            m_iPatternScale                 = m_GridOptionsImg.m_iPatternScale,
-                            m_dWidth                        = m_GridOptionsImg.m_dLineWidth,
-                        };
-
-                        Styles styles = mStyles;
-                        styles.mRadius = plotRadius;
-                        styles.mRefValue = m_dRefValue;
-                        styles.mGridSpacing = GridDivSpacing;
-                        styles.mLimitFactor = m_limitFactor;
-                        styles.mLimitInc = m_limitInc;
-                        // The skip limit is stored as a double but read here as an int, so any
-                        // fraction is dropped.
-                        styles.mLimitSkip = (int)m_limitSkip;
-                        styles.mDrawCircle = !m_bDrawGridOutside;
-                        styles.mShowSignedValues = !ShowAbsoluteValues;
-                        styles.mDrawingCustomGridLines = true;
-                        // GenerateGrid must run before mGridInfos is read. Index 0 holds the
-                        // real-axis infos and index 1 the imaginary ones.
-                        styles.GenerateGrid(plotRect);
-
-                        var gridInfos = new GridInfoCollection();
-                        if (m_GridOptionsReal.Visible)
-                        {
-                            if (m_GridOptionsReal.Source.HasFlag(GridLineSource.Normal))
-                            {
-                                gridInfos.AddList(styles.mGridInfos[0]);
-                            }
-                            
-                            if (m_GridOptionsReal.Source.HasFlag(GridLineSource.Custom))
-                            {
-                                gridInfos.AddList(styles.GenerateExtraGridInfos(SmithGridAxis.Real, plotRect));
-                            }
-                        }
-                        if (m_GridOptionsImg.Visible)
-                        {
-                            if (m_GridOptionsImg.Source.HasFlag(GridLineSource.Normal))
-                            {
-                                gridInfos.AddList(styles.mGridInfos[1]);
-                            }
-                            if (m_GridOptionsImg.Source.HasFlag(GridLineSource.Custom))
-                            {
-                                gridInfos.AddList(styles.GenerateExtraGridInfos(SmithGridAxis.Imaginary, plotRect));
-                            }
-                        }
-                        PolylineCacheItem gridLine = null;
-                        RendererText gridLabel = null;
-                        var lines = new List<PolylineCacheItem>();
-                        var labels = new List<RendererText>();
-                        GridOptionsSmith gridOptions = null;
-                        foreach (GridInfo gridInfo in gridInfos)
-                        {
-                            if (gridInfo.mVisible)
-                            {
-                                // The axis options decide label visibility and the default text
-                                // color, even for lines that carry their own original style.
-                                gridOptions = gridInfo.mOrientation == SmithGridAxis.Imaginary ? m_GridOptionsImg : m_GridOptionsReal;
-
-                                LineStyle lineStyle;
-                                ColorRD textColor;
-                                if (gridInfo.GridOptionsRtOriginal != null)
-                                {
-                                    GridOptionsRound originalOptions = gridInfo.GridOptionsRtOriginal;
-                                    lineStyle = new LineStyle(null) {
-                                        mPenLineColor                   = originalOptions.mPenLineColor,
-                                        m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA,
-                                        m_enumPattern                   = originalOptions.m_enumPattern,
-                                        m_iPatternScale                 = originalOptions.m_iPatternScale,
-                                        m_dWidth                        = originalOptions.m_dLineWidth,
-                                    };
-                                    textColor = gridInfo.GridOptionsRtOriginal.m_ColorText;
-                                }
-                                else
-                                {
-                                    lineStyle = (gridInfo.mOrientation == SmithGridAxis.Imaginary ? imagLineStyle : realLineStyle);
-                                    textColor = gridOptions.m_ColorText;
-                                }
-
-                                gridLine = CreateGridLineItem(gridInfo, lineStyle);
-
-                                gridLabel = gridOptions.LabelsVisible ? CreateGridLabel(gridInfo, m_labelsFont, textColor, plotRect) : null;
-
-                                if (gridLine != null)
-                                {
-                                    lines.Add(gridLine);
-                                }
-
-                                if (gridLabel != null)
-                                {
-                                    labels.Add(gridLabel);
-                                }
-
-                                // Only the per-line style is disposed here. The shared real and
-                                // imaginary styles stay alive for later lines.
-                                if (gridInfo.GridOptionsRtOriginal != null)
-                                {
-                                    lineStyle.Dispose();
-                                }
-                            }
-                        }
-                        realLineStyle.Dispose();
-                        imagLineStyle.Dispose();
-
-                        // Clearing both dirty flags after a rebuild stops the next call from
-                        // rebuilding again while nothing has changed.
-                        m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
-                        m_GridOptionsImg.m_bIsGridlineSettingsDirty = false;
-
-                        // Real and imaginary lines are all kept in the real-lines list, and all
-                        // labels in mImgGridValArrays. The imaginary lists were emptied above and
-                        // stay empty.
-                        mRealGridLines = lines;
-                        mImgGridValArrays = labels;
-                    }
-                    break;
-                case GridTypeSmith.DivCount:
-
-                    // Division-count grid: each axis is rebuilt on its own, only when its settings
-                    // change or visibility flips.
-                    if (mVisibilityChanged || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
-                    {
-                        mRealGridLines.DisposeAllAndClear();
-                        // Only this list is checked for null. The other lists are cleared without
-                        // a check.
-                        if (mImgGridValArrays != null)
-                        mImgGridValArrays.DisposeAllAndClear();
-                        if (m_GridOptionsReal.m_bVisible)
-                        {
-                            var lineStyle = new LineStyle(null);
-                            lineStyle.mPenLineColor = m_GridOptionsReal.mPenLineColor;
-                            lineStyle.m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA;
-                            lineStyle.m_enumPattern = m_GridOptionsReal.m_enumPattern;
-                            lineStyle.m_iPatternScale = m_GridOptionsReal.m_iPatternScale;
-                            lineStyle.m_dWidth = m_GridOptionsReal.m_dLineWidth;
-
-                            // The real-axis labels are written to mImgGridValArrays, which the
-                            // imaginary branch below leaves alone.
-                            DrawGridsAndLabels(GridIndex.real, lineStyle, m_labelsFont, m_GridOptionsReal.m_ColorText, plotRect, plotRadius, out mRealGridLines, out mImgGridValArrays, ref realValues, out realPoints);
-                            lineStyle.Dispose();
-                            lineStyle = null;
-                        }
-                        // The dirty flag is cleared even when the grid is hidden. The cleared
-                        // lists then stay empty until the settings change again.
-                        m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
-                    }
-
-                    if (mVisibilityChanged || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
-                    {
-                        mImagGridLines.DisposeAllAndClear();
-                        mImagGridValArrays.DisposeAllAndClear();
-                        if (m_GridOptionsImg.m_bVisible)
-                        {
-                            var lineStyle = new LineStyle(null);                
-                            lineStyle.m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA;
-                            lineStyle.mPenLineColor = m_GridOptionsImg.mPenLineColor;
-                            lineStyle.m_enumPattern = m_GridOptionsImg.m_enumPattern;
-                            lineStyle.m_iPatternScale = m_GridOptionsImg.m_iPatternScale;
-                            lineStyle.m_dWidth = m_GridOptionsImg.m_dLineWidth;
-                            DrawGridsAndLabels(GridIndex.imag, lineStyle, m_labelsFont, m_GridOptionsImg.m_ColorText, plotRect, plotRadius, out mImagGridLines, out mImagGridValArrays, ref imagValues, out imagPoints);
-                            lineStyle.Dispose();
-                            lineStyle = null;
-                        }
-                        m_GridOptionsImg.m_bIsGridlineSettingsDirty = false;
-                    }
-                    break;
-                default:
-                    throw new NotImplementedException(ChartLocalization.smith12);
-            }
-
-            // The angular grid is rebuilt on every call, after both axes' grids. The visibility
-            // flag is reset last so both branches above could see it.
-            RebuildAngularGrid();
-            mVisibilityChanged = false;
+            // This mirrors Construct; the custom line lists must be linked again or custom grid
+            // lines are lost after deserialization.
+            m_GridLineTree = new SmithGridLineHandler(this, double.NaN);
+			this.m_GridLineTree.m_ExtraLineOptions[gtazr.dfwxy.OrientationIndexAlt()] = this.m_GridOptionsImg.CustomGridLines;
+			this.m_GridLineTree.m_ExtraLineOptions[gtazr.dfwxw.OrientationIndexAlt()] = this.m_GridOptionsReal.CustomGridLines;
         }
 
-        /// <summary>
-        /// Converts a grid circle from chart values to screen coordinates and builds its arc. A
-        /// negative scaled radius is drawn with its absolute value.
-        /// </summary>
-        internal PolylineCacheItem CreateGridLineItem(GridInfo gridInfo, LineStyle lineStyle)
-        {
-            RenderingDefinitions.PointFloat center = Logic.Convert(m_View.UCValueToCoord(Logic.Convert(gridInfo.mCircle.mCenter), false));
-            double radius = gridInfo.mCircle.mRadius * gridInfo.mScale.mRadius;
-            RenderingDefinitions.PointFloat[] points = null;
-            RectangleRD pointsBounds = new RectangleRD();
+		protected override void Dispose(bool disposing)
+		{
+			this.m_GridLineTree = null;
+			base.Dispose(disposing);
+		}
 
-            PolylineCacheItem item = null;
-            mRenderer.m_rd.UpdatePolylineArrayByCenterAndRadius(center, ChartExtensions.DegToRad(gridInfo.mCircle.mStartAngle),
-                ChartExtensions.DegToRad(gridInfo.mCircle.mEndAngle), 0.0, 0.0, Math.Abs(radius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.PatternScale, ref points, ref pointsBounds, ref item);
+		double[] GetGridValues(double AvailableDiameter, DrawGridLineType Dir)
+		{
+			if (((Dir == DrawGridLineType.Img) && !this.m_GridOptionsImg.m_GridSource.HasFlag(GridLineSource.Normal))
+				|| ((Dir == DrawGridLineType.Real) && !this.m_GridOptionsReal.m_GridSource.HasFlag(GridLineSource.Normal)))
+			{
+				return new double[] { };
+			}
 
-            return item;
-        }
+			double fAvailableRadius = AvailableDiameter / 2;
+			double fInc;
+			int iHalfSteps = this.m_iGridDivCount / 2, cc = 0;
 
+			// Normed appearance grid is symmetrical about unity
+			double dringVal = 0, prev = 0;
 
+			// With iHalfSteps = 2 the step is 1/5 = 0.2; the +1 keeps the divisor non-zero when
+			// the div count is 0 or 1.
+			fInc = 1d / ((iHalfSteps * 2) + 1);
 
-        /// <summary>
-        /// Adds midpoints between neighbouring points of a grid laid out in rows of pointCount.
-        /// Both coordinate arrays and the result buffer are allocated here, so any passed-in arrays
-        /// are replaced.
-        /// </summary>
-        private void SubdividePolyline(RenderingDefinitions.PointFloat[] drawPos, ref float[] xValues, ref float[] yValues, float maxDistance, int pointCount, out RenderingDefinitions.PointFloat[] result)
-        {
-            // Capacity grows with the cube of pointCount, and the result buffer with the square of
-            // that. pointCount 4 gives capacity 64 and room for 4096 points.
-            int capacity = pointCount * pointCount * pointCount;
-            int sourceIndex = 0;
+			double preNRad = 0;
+			int resint = Dir == DrawGridLineType.Img ? 2 : 1;
+			// A zero half-step count yields no rings at all; otherwise the Img axis gets one extra
+			// slot. Example: iHalfSteps = 3 gives 7 entries for Real and 8 for Img.
+			int len = iHalfSteps == 0 ? 0 : (iHalfSteps * 2) + resint;
+			// Img stores each ring as a +value/-value pair, so its array is twice the loop length.
+			double[] results = new double[len * (Dir == DrawGridLineType.Img ? 2 : 1)];
+			for (int i = 0; i < len; i++)
+			{
+				cc += 1;
+				if (i == 0)
+				{
+					// Unity is always the first ring; for Img its mirror -1 is stored beside it.
+					results[0] = 1; if (Dir == DrawGridLineType.Img) { results[1] = -1; }
+				}
+				else
+				{
+					// X is the variable I am trying to solve for
+					// x = the difference between any two separate norm reals
+					// Given the current norm real
+					// p = the circumference of a circle with a radius of that norm real
+					// = 2 * PI * r = Sum from 1 to the amount of gridlines to be drawn of X
+					// So: X = p / Sum( 1 to n)
+					bool bFirstHalf = i <= iHalfSteps;
+					// The previous ring value is mapped to a radius on a unit circle, so the
+					// spacing is computed in radius space and then mapped back to a norm real.
+					double offset = anfgt(preNRad, 1d);
+					double p = offset, n = iHalfSteps * 2 + 1 - i + 1;
+					// In the first half the radius is reduced by 0.5 and the divisor by
+					// iHalfSteps, so rings in the first half are spaced differently from those in
+					// the second half.
+					if (bFirstHalf) { p -= 0.5; n -= iHalfSteps; }
+					double x = (p / n);
+					double nextN = anfgv(offset - x, 1d);
 
-            result = new RenderingDefinitions.PointFloat[capacity * capacity];
+					double mult = 0d;
+					// The divisor picks the rounding step per decade. Example: nextN = 0.37 gives
+					// 10^-1 / 10 = 0.01, so the ring rounds up to 0.37; nextN = 3.2 gives 10^0 / 2
+					// = 0.5, so it rounds up to 3.5.
+					if (nextN <= 1d) { mult = 10; }
+					else if (nextN <= 2d) { mult = 5; }
+					else if (nextN <= 5d) { mult = 2; }
+					else { mult = 2; }
 
-            xValues = new float[capacity];
-            yValues = new float[capacity];
+					// Log10 of a value at or below zero is NaN or negative infinity, and that
+					// carries into the ring value.
+					double fTemp = Math.Pow(10, Math.Floor((Math.Log10(nextN)))) / mult;
+					dringVal = Math.Ceiling(nextN / fTemp) * fTemp;
+					prev = dringVal;
+					// Each ring is derived from the rounded value before it, so a rounding change
+					// shifts every later ring.
+					preNRad = prev;
+					if (Dir == DrawGridLineType.Img) { results[i * 2] = dringVal; results[i * 2 + 1] = -dringVal; }
+					else { results[i] = dringVal; }
+				}
+			}
 
-            int resultCount = 0;
-            for (int row = 0; row < (pointCount - 1) * 2; row++)
-            {
-                for (int column = 0; column < pointCount; column++)
-                {
-                    if (column == 0)
-                    {
-                        SubdivideSegment(drawPos[(row + 1) * pointCount], drawPos[row * pointCount + 2], maxDistance, ref resultCount, ref result);
-                        sourceIndex += 1;
-                    }
-                    else if (column == pointCount / 2 - 1 || column == pointCount / 2)
-                    {
-                        SubdivideSegment(drawPos[sourceIndex + 1], drawPos[row * pointCount + 1], maxDistance, ref resultCount, ref result);
-                        sourceIndex += 1;
-                    }
-                    else if (column == pointCount - 1)
-                    {
-                        // Compares against maxDistance without a square root, because Norm2
-                        // returns the squared distance.
-                        if (Norm2(drawPos[sourceIndex], drawPos[0]) >= maxDistance)
-                        {
-                            result[resultCount++] = new RenderingDefinitions.PointFloat((float)((drawPos[sourceIndex].X + drawPos[0].X) / 2f), (float)((drawPos[sourceIndex].Y + drawPos[0].Y) / 2f));
-                        }
-                        sourceIndex += 1;
-                    }
-                    else if (column > pointCount / 2 && column < pointCount - 1)
-                    {
-                        SubdivideSegment(drawPos[sourceIndex + 1], drawPos[sourceIndex], maxDistance, ref resultCount, ref result);
-                        sourceIndex += 1;
-                    }
-                    else
-                    {
-                        SubdivideSegment(drawPos[sourceIndex + 1], drawPos[sourceIndex + 2], maxDistance, ref resultCount, ref result);
-                        sourceIndex += 1;
-                    }
-                }
-            }
+			return results;
+		}
 
-            // The result is trimmed to the points actually written. No resize happens when the
-            // counts happen to match.
-            if (sourceIndex != resultCount)
-            {
-                Array.Resize(ref result, resultCount);
-            }
-        }
+		/// <summary>
+		/// Build up objects for rendering grid.
+		/// </summary>
+		internal void RebuildGridDrawData()
+		{
+			// The grid is sized from the view content diameter, so the view must be measured
+			// before this runs.
+			if (double.IsNaN(m_View.m_dCircleDiameter))
+			{
+				throw new ArgumentException("Content diameter not calculated yet! Can not rebuild grid!");
+			}
+			if (!m_bVisible || CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_Chart.lmtgt) || CheckIfInvalidRefAndComplain(m_Chart.m_rd))
+			{
+				return;
+			}
+			double dViewDiameter = m_View.m_dCircleDiameter;
+			double dViewRadius = dViewDiameter / 2;
 
-        /// <summary>
-        /// Returns the squared distance, so callers must pass maxDistance as a squared length.
-        /// </summary>
-        private float Norm2(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end)
-        { return (float)((end.X - start.X) * (end.X - start.X) + (end.Y - start.Y) * (end.Y - start.Y)); }
+			int iTickLength = 0;
+			if (this.m_AngularTickStyle != null)
+			{
+				iTickLength = this.m_AngularTickStyle.m_iLineLength;
+			}
 
-        /// <summary>
-        /// Recursively bisects the segment until every piece is no longer than maxDistance
-        /// (squared). Each midpoint is written before its two halves, so the output is in
-        /// pre-order, not along the line. There is no bounds check against the result buffer.
-        /// </summary>
-        private void SubdivideSegment(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, float maxDistance, ref int resultCount, ref RenderingDefinitions.PointFloat[] result)
-        {
-            if (Norm2(start, end) > maxDistance)
-            {
-                RenderingDefinitions.PointFloat mid = new RenderingDefinitions.PointFloat((end.X + start.X) / 2f, (end.Y + start.Y) / 2f);
-                result[resultCount++] = mid;
-                SubdivideSegment(start, mid, maxDistance, ref resultCount, ref result);
-                SubdivideSegment(mid, end, maxDistance, ref resultCount, ref result);
-            }
-        }
+			var testSize = m_Chart.lmtgt.Invoke("M555M", this.m_labelsFont);
+			var constraint = this.m_View.ControlSize;
+			var vr = this.m_ViewBase.m_rectfMarginArea;
 
+			// Below one pixel nothing is built, but the dirty flags stay set so a later call
+			// rebuilds.
+			if (dViewDiameter < 1)
+				return;
+			if (this.m_bAngularAxisCircleVisible == true)
+			{
+				PointFloatRD[] points = null;
+				RectangleRD areaReal = default(RectangleRD);
+				double iLineWidth = this.m_iAxisThickness;
+				// The outer circle radius adds the line width so the stroke lies outside the
+				// content area.
+				this.m_Chart.m_rd.MakeCircleSectorDrawData(this.m_drawCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_circleBuffer);
+			}
+			double[] CircleRadiusesImg, CircleRadiusesReal;
+			PointFloatRD[] CircleCenterPointsImg, CircleCenterPointsReal;
+			CircleRadiusesImg = null;
+			CircleRadiusesReal = null;
+			CircleCenterPointsImg = null;
+			CircleCenterPointsReal = null;
+			if (GridType == GridTypeSmith.Distance)
+			{
+				// In Normal mode Real and Img share one tree update, so a change on either side
+				// rebuilds both.
+				if (m_bIsGridDrawDataDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				{
+					this.m_ddGridReal.DisposeAllAndClear();
+					this.m_listRealLabels.DisposeAllAndClear();
+					this.m_listImgLabels.DisposeAllAndClear();
 
+					#region Grid Real preparation
+					LineStyle gridStyleReal = new LineStyle(null)
+					{
+						natja = this.m_GridOptionsReal.m_color,
+						natjn = LineJointMitering.Mitered,
+						m_enumPattern = m_GridOptionsReal.m_enumPattern,
+						m_iPatternScale = m_GridOptionsReal.m_iPatternScale,
+						m_dWidth = this.m_GridOptionsReal.m_dLineWidth
+					};
+					#endregion Grid Real preparation
 
-        /// <summary>
-        /// Draws a single grid circle. The label is always returned as null even when one was
-        /// built, and the method always returns true.
-        /// </summary>
-        internal bool DrawGridLine(double value, GridIndex gridIndex, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem line, out RendererText label, ref double outValue, out RenderingDefinitions.PointFloat point)
-        {
-            double circleRadius = 0;
-            PolylineCacheItem drawnLine;
-            RendererText drawnLabel;
-            RenderingDefinitions.PointFloat drawnPoint;
-            DrawGridsAndLabels(value, gridIndex, gridLineStyle, font, labelTextColor, bounds, radius, out drawnLine, out drawnLabel, ref circleRadius, out drawnPoint);
-            line = drawnLine;
-            label = null;
-            outValue = circleRadius;
-            point = drawnPoint;
-            return true;
-        }
+					#region Grid Img preparation
+					LineStyle gridStyleImg = new LineStyle(null)
+					{
+						natja = this.m_GridOptionsImg.m_color,
+						natjn = LineJointMitering.Mitered,
+						m_enumPattern = this.m_GridOptionsImg.m_enumPattern,
+						m_iPatternScale = this.m_GridOptionsImg.m_iPatternScale,
+						m_dWidth = this.m_GridOptionsImg.m_dLineWidth
+					};
+					#endregion Grid Img preparation
 
-        /// <summary>
-        /// Builds one grid circle and, if labels are shown, its rotated label. Returns false only
-        /// for a NaN value, and then leaves the line, label, radius and point at their defaults.
-        /// </summary>
-        private bool DrawGridsAndLabels(double value, GridIndex gridIndex, LineStyle lineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out PolylineCacheItem myLine, out RendererText labelOut, ref double outSingleValue, out RenderingDefinitions.PointFloat point)
-        {
-            labelOut = null;
-            myLine = null;
-            outSingleValue = 0;
-            point = new RenderingDefinitions.PointFloat();
-            var plotRadius = new RenderingDefinitions.PointFloat(1f, 0f) * (float)radius;
-            if (double.IsNaN(value))
-            {
-                return false;
-            }
+					var ct = this.m_GridLineTree;
+					ct.MinimumValue = dViewRadius;
+					ct.MaximumValue = this.m_dRefValue;
+					ct.ArrayOffset = this.GridDivSpacing;
+					ct.MinimumDistance = m_limitFactor;
+					ct.ArrayWidth = m_limitInc;
+					ct.Step = (int)m_limitSkip;
 
-            RenderingDefinitions.PointFloat circleCenter;
-            double circleRadius;
-            ChartingMVVM.PointFloat gammaPoint;
-            double endAngle = 360;
-            double startAngle = 0;
-            GridOptionsSmith gridOptions;
+					// Clipping to the circle is the inverse of the draw-outside option.
+					ct.ClippingEnabled = !this.m_bDrawGridOutside;
+					ct.AxisLog = !this.ShowAbsoluteValues;
 
-            if (gridIndex == GridIndex.real)
-            {
-                // Real circles touch the right edge of the chart, so the center lies one circle
-                // radius inside the right end of the horizontal axis.
-                circleRadius = AxisSmithBase.RealCircleRadius(value, radius);
-                circleCenter = new RenderingDefinitions.PointFloat((float)(mCenter.X + radius - circleRadius), mCenter.Y);
-                gammaPoint = SmithToGamma(new PointSmith(value, 0d, false, null)) * (float)radius;
-                outSingleValue = circleRadius;
-                point = circleCenter;
-                gridOptions = m_GridOptionsReal;
-            }
-            else
-            {
-                // Imaginary circles are centered on the vertical line through the right edge. The
-                // sign of the radius chooses the half above or below; the offset radius is
-                // returned as a positive value.
-                circleRadius = AxisSmithBase.ImagCircleRadius(value, 1) * radius;
-                circleCenter = new RenderingDefinitions.PointFloat((float)(mCenter.X + radius), (float)(mCenter.Y - circleRadius));
+					ct.m_CalcEndpoints = true;
+					// The tree must be updated with the margin area before its Lines or custom
+					// lines are read.
+					ct.UpdateLines(vr);
 
-                if (circleRadius < 0)
-                {
-                    outSingleValue = -1 * circleRadius;
-                }
-                else
-                {
-                    outSingleValue = circleRadius;
-                }
-                point = circleCenter;
-                gammaPoint = SmithToGamma(new PointSmith(0.0, -value, null)) * (float)radius;
-                // When drawing inside the chart, the imaginary arc is cut to end where it meets
-                // the outer circle. The start angle is set to 90 or -90 depending on which half
-                // the arc is in.
-                if (!m_bDrawGridOutside)
-                {
-                    endAngle = ChartExtensions.RadToDeg(Math.Atan2(-1f * gammaPoint.Y - circleRadius, (double)(gammaPoint.X - plotRadius.X)));
-                    if (gammaPoint.Y > 0f)
-                    {
-                        endAngle += 360;
-                        startAngle = 90;
-                    }
-                    else
-                    {
-                        startAngle = endAngle - 360;
-                        endAngle = -90;
-                    }
-                    // The modulo keeps both angles in the range -360 to 360 after the adjustments
-                    // above.
-                    endAngle %= 360;
-                    startAngle %= 360;
-                }
-                gridOptions = m_GridOptionsImg;
-            }
+					// 016 collects the line lists in a MultiList (declared in no WinForms part); one list in the same order does the same.
+					var gridLinesToDraw = new List<SmithGridLine>();
 
-            var visible = gridOptions.m_bLabelsVisible;
-            var labelText = "";
-            RenderingDefinitions.PointFloat labelPosition = new RenderingDefinitions.PointFloat();
-            double textAngle = 0;
-            RectangleRD labelRect = new RectangleRD();
-
-            if (visible)
-            {
-                RenderingDefinitions.PointFloat gammaPosition = Logic.ToRD(gammaPoint) + mCenter;
-                double polarAngle = 0;
-                labelPosition = gammaPosition;
-
-                // The label shows either the absolute value or the signed value. The event
-                // handlers below get the same value that is formatted.
-                double shownValue = m_bShowAbsValues ? AbsReal(value) : value;
-                labelText = shownValue.ToString(ChartLocalization.smith17);
-
-                // With auto-formatting off, the event may replace the default text. The formatted
-                // text is passed in as the starting value.
-                if (!m_bAutoFormatLabels)
-                {
-                    if (gridIndex == GridIndex.imag)
-                    {
-                        var imgArgs = new SupplyCustomImgStringEventArgs(shownValue, this);
-                        imgArgs.ImgValueAsString = labelText;
-                        AxisEventToString(this, imgArgs);
-                        labelText = imgArgs.ImgValueAsString;
-                    }
-                    else if (gridIndex == GridIndex.real)
-                    {
-                        var realArgs = new SupplyCustomRealStringEventArgs(shownValue, this);
-                        realArgs.RealValueAsString = labelText;
-                        AxisEventToString(this, realArgs);
-                        labelText = realArgs.RealValueAsString;
-                    }
-                }
-
-                RectangleRD textBounds = mRenderer.mTexts.Invoke(labelText, font);
-
-                if (gridIndex == GridIndex.real)
-                {
-                    // Real labels are turned 90 degrees, so width and height swap. They sit above
-                    // the axis line, lifted by the axis line's height.
-                    labelRect = new RectangleRD(gammaPosition.X - (textBounds.Height / 2f), gammaPosition.Y - textBounds.Width - mAxisLine.Height, textBounds.Height, textBounds.Width);
-                    polarAngle = 0;
-                    textAngle = 90;
-                }
-                else
-                {
-                    polarAngle = ChartExtensions.RadToDeg(Math.Atan2((-1 * circleRadius) - (gammaPosition.Y - mCenter.Y), gammaPosition.X - mCenter.X - radius));
-                    // Imaginary labels run tangent to their circle, a quarter turn from the polar
-                    // angle. Positive angles turn back and others turn forward.
-                    textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
-
-                    double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
-                    // The label is pushed outward by half its extent, so it sits beside the
-                    // crossing point rather than centered on the circle.
-                    double sign = gammaPoint.Y > 0f ? 1 : -1;
-                    labelPosition.X += (float)(offset * Math.Sin(ChartExtensions.DegToRad(polarAngle)) * sign);
-                    labelPosition.Y += (float)(offset * Math.Cos(ChartExtensions.DegToRad(polarAngle)) * sign);
-
-                    labelRect = Logic.PositionAtPoint(labelRect, labelPosition);
-                }
-
-                labelPosition = Logic.GetCenter(labelRect);
-
-                // A label that spills out of the bounds is moved to the nearest point where its
-                // circle meets bounds shrunk by the text's longest side. It is re-angled there and
-                // shown only if it still lies inside the chart radius.
-                if (!bounds.ContainsRectangle(labelRect))
-                {
-                    labelPosition = Logic.ClosestPoint(Logic.IntersectCircle(Logic.Deflate(bounds, Logic.GetLargestSide(textBounds).ToDouble()), circleCenter, Math.Abs(circleRadius)), labelPosition);
-
-                    polarAngle = ChartExtensions.RadToDeg(Math.Atan2((double)(-1f * (labelPosition.Y - circleCenter.Y)), (double)(labelPosition.X - circleCenter.X)));
-                    textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
-                    labelPosition = Logic.GetCenter(labelRect);
-
-                    visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
-                }
-            }
-
-            RenderingDefinitions.PointFloat[] drawPos = null;
-            RectangleRD drawBounds = new RectangleRD();
-            mRenderer.m_rd.UpdatePolylineArrayByCenterAndRadius(circleCenter, ChartExtensions.DegToRad(startAngle), ChartExtensions.DegToRad(endAngle), 0.0, 0.0, Math.Abs(circleRadius), lineStyle.mPenLineColor, lineStyle.mPenLineColor, lineStyle.m_dWidth, false, Logic.Convert(lineStyle.Pattern), lineStyle.m_iPatternScale, ref drawPos, ref drawBounds, ref myLine);
-
-            if (visible)
-            {
-                // The text is measured again, and labelRect is overwritten with its unrotated size
-                // before it is passed to the text item.
-                labelRect = mRenderer.mTexts.Invoke(labelText, font);
-
-                labelOut = new RendererText(
-                    m_AngularTickStyle               ,
-                    null                             ,
-                    labelText                        ,
-                    labelPosition                    ,
-                    Logic.GetFont(m_labelsFont)      ,
-                    labelTextColor                   ,
-                    TextAlign.Center                 ,
-                    TextAlign.Center                 ,
-                    textAngle                        ,
-                    ref labelRect);
-            }
-            return true;
-        }
-
-
-        /// <summary>
-        /// Builds every circle and label for one axis: first the standard values, then any custom
-        /// extra lines. outVals and points get one slot per line, in that same order.
-        /// </summary>
-        private bool DrawGridsAndLabels(GridIndex iAxis, LineStyle gridLineStyle, FontInfo font, ColorRD labelTextColor, RectangleRD bounds, double radius, out List<PolylineCacheItem> retListLines, out List<RendererText> retListTexts, ref double[] outVals, out RenderingDefinitions.PointFloat[] points)
-        {
-
-            // An infinite or NaN radius would give no usable geometry, so it throws instead of
-            // drawing.
-            if (double.IsInfinity(radius) || double.IsNaN(radius))
-            {
-                throw new ArgumentException(ChartLocalization.smith23);
-            }
-
-            if (iAxis == GridIndex.unknown)
-            {
-                retListLines = new List<PolylineCacheItem>();
-                retListTexts = new List<RendererText>();
-                points = new RenderingDefinitions.PointFloat[] { };
-                return false;
-            }
-
-            double[] valsToDraw = ConstructGridValues(radius * 2, iAxis);
-
-            int number = valsToDraw.Length;
-            GridOptionsSmith gridOptions = iAxis == GridIndex.real ? m_GridOptionsReal : m_GridOptionsImg;
-            // Extra lines are counted only when the Custom flag is set and the list exists, so the
-            // loop below never indexes a null list.
-            int gridExtraLinesLength = gridOptions.m_GridSource.HasFlag(GridLineSource.Custom) && gridOptions.CustomGridLines != null ? gridOptions.CustomGridLines.Count : 0;
-            int totalCount = number + gridExtraLinesLength;
-
-            retListLines = new List<PolylineCacheItem>();
-            retListTexts = new List<RendererText>();
-            outVals = new double[totalCount];
-            points = new RenderingDefinitions.PointFloat[totalCount];
-            PolylineCacheItem line;
-            RendererText label;
-            double gridValue;
-
-            for (int i = 0; i < totalCount; i++)
-            {
-                bool res = false;
-                if (i < number)
-                {
-                    gridValue = valsToDraw[i];
-                    res = DrawGridsAndLabels(gridValue, iAxis, gridLineStyle, font, labelTextColor, bounds, radius, out line, out label, ref outVals[i], out points[i]);
-                }
-                else
-                {
-                    GridOptionsSmithExtraLine extraLine = gridOptions.CustomGridLines[i - number];
-                    // Extra-line values are normalised with NormReal before drawing. Each extra
-                    // line gets its own style, which is never disposed here.
-                    gridValue = NormReal(extraLine.Value);
-                    var lineColor = extraLine.m_ColorText;
-                    var lineStyle = new LineStyle(null)
-                    {
-                        mPenLineColor                   = extraLine.mPenLineColor,
-                        m_enumPattern                   = extraLine.m_enumPattern,
-                        m_iPatternScale                 = extraLine.m_iPatternScale,
-                        m_dWidth                        = extraLine.m_dLineWidth,
-                        m_enumPlotAreaColorMarkingStyle = PlotAreaColorMarkingStyle.NA 
+					if (this.m_GridOptionsReal.Visible)
+					{
+						// Index 0 of the tree lines holds the real lines and index 1 the imaginary
+						// lines.
+						if (this.m_GridOptionsReal.Source.HasFlag(GridLineSource.Normal)) { gridLinesToDraw.AddRange(ct.m_Lines[0]); }
+						if (this.m_GridOptionsReal.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.AddRange(ct.CreateExtraLines(gtazr.dfwxw, vr)); }
+					}
+					if (this.m_GridOptionsImg.Visible)
+					{
+						if (this.m_GridOptionsImg.Source.HasFlag(GridLineSource.Normal)) { gridLinesToDraw.AddRange(ct.m_Lines[1]); }
+						if (this.m_GridOptionsImg.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.AddRange(ct.CreateExtraLines(gtazr.dfwxy, vr)); }
+					}
+					DrawData ddGridLine = null;
+					BatchTextDrawItem labelGridLine = null;
+					var allDds = new List<DrawData>();
+					var allLabels = new List<BatchTextDrawItem>();
+					ColorRD[] colors = new[] {
+						ColorRD.Red,
                     };
-                    res = DrawGridsAndLabels(gridValue, iAxis, lineStyle, font, lineColor, bounds, radius, out line, out label, ref outVals[i], out points[i]);
-                }
+					int cCount = 0, rCount = 0;
+					GridOptionsSmith gOptions = null;
 
-                if (res)
-                {
-                    if (line != null) retListLines.Add(line);
-                    if (label != null) retListTexts.Add(label);
-                }
-            }
-            return true;
-        }
+					foreach (SmithGridLine line in gridLinesToDraw)
+						{
+						if (!line.m_Visible)
+							continue;
 
-        /// <summary>
-        /// Builds the label for one custom-grid circle. Returns null when the info is hidden, its
-        /// scale radius is infinite or NaN, or its charted value is NaN.
-        /// </summary>
-        private RendererText CreateGridLabel(GridInfo gridInfo, FontInfo font, ColorRD labelTextColor, RectangleRD bounds)
-        {
-            if (!gridInfo.mVisible) return null;
-            if (double.IsInfinity(gridInfo.mScale.mRadius) || double.IsNaN(gridInfo.mScale.mRadius)) return null;
-            double chartedValue = gridInfo.mChartedValue;
-            if (double.IsNaN(chartedValue)) return null;
-            string labelText = gridInfo.mText;
+						gOptions = (line.m_Type == gtazr.dfwxy ? this.m_GridOptionsImg : this.m_GridOptionsReal);
+						if (line.m_Type == gtazr.dfwxy) { cCount++; }
+						if (line.m_Type == gtazr.dfwxw) { rCount++; }
 
-            double shownValue = m_bShowAbsValues ? AbsReal(chartedValue) : chartedValue;
-
-            // Default formatting is used only when the info brings no text of its own. The event
-            // below can still override either kind of text.
-            if (string.IsNullOrEmpty(labelText))
-            {
-                labelText = shownValue.ToString(ChartLocalization.smith18);
-            }
-
-            if (!m_bAutoFormatLabels)
-            {
-                if (gridInfo.mOrientation == SmithGridAxis.Imaginary)
-                {
-                    var imgArgs = new SupplyCustomImgStringEventArgs(shownValue, this);
-                    imgArgs.ImgValueAsString = labelText;
-                    AxisEventToString(this, imgArgs);
-                    labelText = imgArgs.ImgValueAsString;
-                }
-                else
-                {
-                    var realArgs = new SupplyCustomRealStringEventArgs(shownValue, this);
-                    realArgs.RealValueAsString = labelText;
-                    AxisEventToString(this, realArgs);
-                    labelText = realArgs.RealValueAsString;
-                }
-            }
-
-            double radius = gridInfo.mScale.mRadius;
-            double circleRadius = gridInfo.mCircle.mRadius * radius;
-            RenderingDefinitions.PointFloat labelPosition = m_View.GetValueAsCoordinate(gridInfo.mLabelPoint, false);
-            RenderingDefinitions.PointFloat circleCenter = m_View.GetValueAsCoordinate(gridInfo.mCircle.mCenter, false);
-            bool visible = true;
-
-            RendererText label = null;
-            RectangleRD textBounds = mRenderer.mTexts.Invoke(labelText, font);
-            RectangleRD labelRect;
-            double polarAngle;
-            double textAngle;
-
-            if (gridInfo.mOrientation == SmithGridAxis.Real)
-            {
-                labelRect = new RectangleRD(labelPosition.X - textBounds.Height / 2f, labelPosition.Y - textBounds.Width - mAxisLine.Height, textBounds.Height, textBounds.Width);
-                polarAngle = 0;
-                textAngle = 90;
-            }
-            else
-            {
-                polarAngle = ChartExtensions.RadToDeg(Math.Atan2(-1 * circleRadius - (labelPosition.Y - mCenter.Y), labelPosition.X - mCenter.X - radius));
-                textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
-
-                double offset = (Logic.GetExtent(labelRect) / 2f).ToDouble();
-                // The push-out direction follows the sign of the info's Y direction, not the
-                // position of the crossing point.
-                double sign = gridInfo.mDirection.Y < 0f ? 1 : -1;
-                labelPosition.X += (float)(offset * Math.Sin(ChartExtensions.DegToRad(polarAngle)) * sign);
-                labelPosition.Y += (float)(offset * Math.Cos(ChartExtensions.DegToRad(polarAngle)) * sign);
-                labelRect = Logic.PositionAtPoint(labelRect, labelPosition);
-            }
-
-            labelPosition = Logic.GetCenter(labelRect);
-
-            if (!bounds.ContainsRectangle(labelRect))
-            {
-                labelPosition = Logic.ClosestPoint(Logic.IntersectCircle(Logic.Deflate(bounds, Logic.GetLargestSide(textBounds).ToDouble()), circleCenter, Math.Abs(circleRadius)), labelPosition);
-                // The angle is negated, which makes it match the Atan2 form used elsewhere, where
-                // screen Y points down.
-                polarAngle = ChartExtensions.RadToDeg(circleCenter.AngleTo(labelPosition, false)) * -1;
-                textAngle = polarAngle + (90 * (polarAngle > 0 ? -1 : 1));
-                visible = labelPosition.DistanceSquared(mCenter) < Math.Pow(radius, 2);
-                if (visible)
-                {
-                    labelRect = mRenderer.m_rd.GetRotatedBounds(textBounds.Size, textAngle, new RenderingDefinitions.PointFloat(0.5f, 0.5f), labelPosition);
-                    labelPosition = Logic.GetCenter(labelRect);
-                }
-            }
-
-            if (visible)
-            {
-                mRenderer.mTexts.Invoke(labelText, font);
-
-                label = new RendererText(
-                    gridInfo                    ,
-                    null                        ,
-                    labelText                   ,
-                    labelPosition               ,
-                    Logic.GetFont(m_labelsFont) ,
-                    labelTextColor              ,
-                    TextAlign.Center            ,
-                    TextAlign.Center            ,
-                    textAngle                   ,
-                    ref labelRect);
-            }
-
-            return label;
-        }
-
-        /// <summary>
-        /// Draws a temporary straight line at once and disposes of it, so nothing is kept in a
-        /// cache.
-        /// </summary>
-        void DrawLine(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, ColorRD color)
-        {
-            var line = CreateLine(start, end, color);
-            m_View.mRenderer.m_rd.DrawPolyLine(line);
-            line.Dispose();
-        }
-
-        PolylineCacheItem CreateLine(RenderingDefinitions.PointFloat start, RenderingDefinitions.PointFloat end, ColorRD color)
-        {
-            var points = new RenderingDefinitions.PointFloat[] { start, end };
-
-            return m_View.mRenderer.m_rd.CreatePolyLine(points, false, 5f, LineType2D.Solid, 1, LineEndStyle.None, color.ToUInt(), PlotAreaColorMarkingStyle.NA, false, false, true);
-        }
-
-        /// <summary>
-        /// Lays out the horizontal axis line across the effective plot width, with an arrow nib at
-        /// its right end, and rebuilds the axis polyline.
-        /// </summary>
-        internal virtual void UpdateRendererRanges()
-        {
-            if (CheckIfInvalidRefAndComplain(mRenderer) || CheckIfInvalidRefAndComplain(m_View))
-            {
-                return;
-            }
-
-            mRenderer.mTexts.Invoke(ChartLocalization.ledge36, m_labelsFont);
-
-            // The effective width is used here, unlike the rebuild above. A width under one pixel
-            // skips the layout.
-            double plotWidth = mPlotAreaWidthEffective;
-
-            if (!m_bVisible || plotWidth < 1)
-            {
-                return;
-            }
-
-            RenderingDefinitions.PointFloat[] axisPoints = new RenderingDefinitions.PointFloat[2];
-
-            double axisLength = plotWidth;
-            // Rotation is fixed at zero, so the Rotate calls leave the points as they are.
-            double rotation = 0.0;
-
-            axisPoints[0] = new RenderingDefinitions.PointFloat((float)(mCenter.X - axisLength / 2), (float)mCenter.Y);
-            axisPoints[1] = new RenderingDefinitions.PointFloat((float)(mCenter.X + axisLength / 2), (float)mCenter.Y);
-
-            mAxisLine = new RectangleRD(axisPoints[0].X + (float)axisLength / 2f, axisPoints[0].Y, (float)axisLength, (float)m_iAxisThickness);
-            RenderingDefinitions.PointFloat axisLocation = new RenderingDefinitions.PointFloat(mAxisLine.X, mAxisLine.Y);
-            AxisRoundBase.RotatePoint(mCenter, ref axisLocation, rotation);
-            mAxisLine.Location = new RenderingDefinitions.PointFloat(axisLocation.X, axisLocation.Y);
-            float nibWidth = (float)m_scaleNib.m_size.m_dWidth;
-            float nibHeight = (float)m_scaleNib.m_size.m_dHeight;
-            RenderingDefinitions.PointFloat nibLocation = new RenderingDefinitions.PointFloat(axisPoints[1].X - nibWidth / 2f, axisPoints[1].Y + nibHeight / 2f - 2f);
-            AxisRoundBase.RotatePoint(mCenter, ref nibLocation, rotation);
-            mAxisArrowHead = new RectangleRD(nibLocation.X, nibLocation.Y, nibWidth, nibHeight);
-            m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(rotation);
-
-            // The previous axis polyline is disposed before it is replaced, so each layout pass
-            // does not leave the old one behind.
-            Logic.DisposeIfNotNull(mPolylineAxis);
-            mPolylineAxis = mRenderer.m_rd.CreatePolyLine(axisPoints, true, (float)m_iAxisThickness, LineType2D.Solid, 1, LineEndStyle.Arrow, mAxisColor.ToUInt(), PlotAreaColorMarkingStyle.NA, true, false, true);
-
-            bShowDial = false;
-        }
-
-        /// <summary>
-        /// Builds a numeric format string for a value from its decade, its increment step, and the
-        /// overall real range.
-        /// </summary>
-        string LogGridToLabel(double val)
-        {
-            double logValue = Math.Log10(val);
-            double inc = logValue / 10;
-            int num = (int)logValue;
-            double number = Math.Pow(10, num - 1);
-            bool negative = num < 0;
-            if (negative)
-            {
-                num = -num;
-            }
-
-            string format = ChartLocalization.smith10;
-
-            int i = 0;
-            while (true)
-            {
-                // The search value is multiplied by a growing power of ten (1, 10, 100, ...) until
-                // the input falls below it. A non-positive or NaN input would never end the loop.
-                number = Math.Pow(10, i) * number;
-                if (val < number)
-                {
-                    if (val < (number * 0.1)) { inc = (number * 0.1); break; }
-                    if (val < number * 0.2) { inc = ((number) * 0.2); break; }
-                    if (val < number * 0.5) { inc = ((number) * 0.5); break; }
-                    if (val < number * 1) { inc = ((number) * 1); }
-                    break;
-                }
-                i++;
-            }
-
-            if (val < 1) { num = num + 1; }
-            double rightLog = Math.Log10(Math.Abs(AxisSmithBase.m_dMinRealVal));
-            double leftLog = Math.Log10(Math.Abs(AxisSmithBase.m_dMaxRealVal));
-            // When the decade or either end of the real range reaches 10^6, a different format is
-            // used. It is widened below until neighbouring tick labels at both ends can be told
-            // apart.
-            if (6 <= num || 6 <= rightLog || 6 <= leftLog)
-            {
-                format = ChartLocalization.ivmsz;
-                double min = (AxisSmithBase.m_dMinRealVal + inc) - (AxisSmithBase.m_dMinRealVal + inc) % inc;
-
-                var div = (int)((AxisSmithBase.m_dMaxRealVal - AxisSmithBase.m_dMinRealVal) / inc);
-                var gid = min + div * inc;
-                var x1 = min.ToString(format);
-                var x2 = (min + inc).ToString(format);
-                var x3 = gid.ToString(format);
-                var x4 = (gid - inc).ToString(format);
-                if (x1 == x2 || x3 == x4)
-                {
-                    format = ChartLocalization.irjkb;
-                    // The format is widened at most 12 times. If the labels still collide, it is
-                    // closed off and returned anyway.
-                    for (int j = 0; j < 12; j++)
-                    {
-                        string a1 = min.ToString(format + ChartLocalization.skksw);
-                        x2 = (min + inc).ToString(format + ChartLocalization.skksw);
-                        x3 = gid.ToString(format + ChartLocalization.skksw);
-                        x4 = (gid - inc).ToString(format + ChartLocalization.skksw);
-
-                        if (a1 != x2 && x3 != x4)
+						LineStyle ls;
+						ColorRD colLabel;
+						if (line.m_gridOptions != null)
                         {
-                            if (rightLog < 0) format += ChartLocalization.smith10;
-                            format += ChartLocalization.skksw;
-                            return format;
+							var custom = line.m_gridOptions;
+							ls = new LineStyle(null)
+							{
+								natja = custom.m_color,
+								natjn = LineJointMitering.Mitered,
+								m_enumPattern = custom.m_enumPattern,
+								m_iPatternScale = custom.m_iPatternScale,
+								m_dWidth = custom.m_dLineWidth
+							};
+							colLabel = line.m_gridOptions.m_colLabelColor;
+						}
+						else
+                        {
+							ls = (line.m_Type == gtazr.dfwxy ? gridStyleImg : gridStyleReal);
+							colLabel = gOptions.m_colLabelColor;
                         }
 
-                        format += ChartLocalization.smith10;
-                    }
-                    format += ChartLocalization.skksw;
-                }
+						ddGridLine = MakeArcDrawData(line, ls);
+						labelGridLine = null;
+						if (gOptions.LabelsVisible)
+						{
+							labelGridLine = MakeGridLineLabel(line, this.m_labelsFont, colLabel, vr);
+						}
+						if (ddGridLine != null)
+						{
+							allDds.Add(ddGridLine);
+						}
+						if (labelGridLine != null)
+						{
+							allLabels.Add(labelGridLine);
+						}
 
-                return format;
-            }
-            else if (negative || val < 0.5) 
-            {
-                format += ChartLocalization.uylz;
-                for (int j = 0; j < num; j++)
-                { format += ChartLocalization.smith10; }
+						// Only styles made per line are disposed here; the shared Real and Img
+						// styles are disposed once after the loop.
+						if (line.m_gridOptions != null)
+						{
+							ls.Dispose();
+                        }
+					}
+					gridStyleReal.Dispose();
+					gridStyleImg.Dispose();
 
-            }
-            return format;
-        }
+					m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
+					m_GridOptionsImg.m_bIsGridlineSettingsDirty = false;
+					// In Normal mode all arcs and labels of both kinds are stored in the Real
+					// lists; the Img lists stay empty.
+					this.m_ddGridReal = allDds;
+					this.m_listRealLabels = allLabels;
+				}
+			}
+			else if (GridType == GridTypeSmith.DivCount)
+			{
+				// In DivCount mode Real and Img are rebuilt separately, each only when its own
+				// settings or the whole grid are dirty.
+				if (m_bIsGridDrawDataDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
+				{
+					this.m_ddGridReal.DisposeAllAndClear();
+					if (this.m_listRealLabels != null)
+					{
+						this.m_listRealLabels.DisposeAllAndClear();
+					}
+					// A hidden side still has its dirty flag cleared below, so it is not rebuilt
+					// again until something changes.
+					if (m_GridOptionsReal.m_bVisible)
+					{
+						#region Grid Real preparation
+						var gridStyleReal = new LineStyle(null)
+						{
+							natja = m_GridOptionsReal.m_color,
+							natjn = LineJointMitering.Mitered,
+							m_enumPattern = m_GridOptionsReal.m_enumPattern,
+							m_iPatternScale = m_GridOptionsReal.m_iPatternScale,
+							m_dWidth = this.m_GridOptionsReal.m_dLineWidth
+						};
+						#endregion Grid Real preparation
+						MakeGridDrawData(DrawGridLineType.Real, gridStyleReal, this.m_labelsFont, this.m_GridOptionsReal.m_colLabelColor, vr, dViewRadius, out this.m_ddGridReal, out this.m_listRealLabels, ref CircleRadiusesReal, out CircleCenterPointsReal);
+						gridStyleReal.Dispose();
+						gridStyleReal = null;
+					}
+
+					m_GridOptionsReal.m_bIsGridlineSettingsDirty = false;
+				}
+				if (m_bIsGridDrawDataDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
+				{
+					this.m_ddGridImg.DisposeAllAndClear();
+					this.m_listImgLabels.DisposeAllAndClear();
+					if (m_GridOptionsImg.m_bVisible)
+					{
+						#region Grid Img preparation
+						var gridStyleImg = new LineStyle(null)
+						{
+							natjn = LineJointMitering.Mitered,
+							natja = this.m_GridOptionsImg.m_color,
+							m_enumPattern = this.m_GridOptionsImg.m_enumPattern,
+							m_iPatternScale = this.m_GridOptionsImg.m_iPatternScale,
+							m_dWidth = this.m_GridOptionsImg.m_dLineWidth
+						};
+						#endregion Grid Img preparation
+						MakeGridDrawData(DrawGridLineType.Img, gridStyleImg, this.m_labelsFont, this.m_GridOptionsImg.m_colLabelColor, vr, dViewRadius, out this.m_ddGridImg, out this.m_listImgLabels, ref CircleRadiusesImg, out CircleCenterPointsImg);
+						gridStyleImg.Dispose();
+						gridStyleImg = null;
+					}
+					m_GridOptionsImg.m_bIsGridlineSettingsDirty = false;
+				}
+			}
+			else
+			{
+				throw new NotImplementedException("Unknown gridtype encountered!");
+			}
+
+			// The angular grid is rebuilt on every call, even when the circle grids were not
+			// dirty.
+			RebuildAngularGrid();
+
+			m_bIsGridDrawDataDirty = false;
+		}
+
+		internal DrawData MakeArcDrawData(SmithGridLine line, LineStyle lineStyle)
+		{
+			var halfRad = m_View.UCValueToCoordInternal(line.m_transformParameters.lalwu, false);
+			PointFloatRD[] points = null;
+			RectangleRD areaReal = default(RectangleRD);
+			DrawData dd = null;
+			// The arc radius is stored relative to the tree radius and is scaled to pixels here; a
+			// negative result is made positive by Math.Abs.
+			var rad = line.m_transformParameters.lalwt * line.m_AxisHandler.MinimumValue;
+			this.m_Chart.m_rd.MakeArcSectorDrawData(halfRad,
+				line.m_transformParameters.lalwp.DegToRad(),
+				line.m_transformParameters.lalwr.DegToRad(),
+				0,
+				0,
+				Math.Abs(rad),
+				lineStyle.natja,
+				lineStyle.natja,
+				lineStyle.m_dWidth,
+				false,
+				lineStyle.Pattern.RDConv(),
+				lineStyle.PatternScale,
+				ref points, ref areaReal, ref dd);
+
+			return dd;
+		}
+
+		private void MeasureSqrDistancesOfIntersectionPoints(PointFloatRD[] aIntersectionPoints, ref float[] aImaginaryDistancies, ref float[] aRealDistancies, float cellLimit, int step, out PointFloatRD[] midPoints)
+		{
+			// The buffers are sized as step cubed, so that many entries are allocated even when
+			// most stay unused.
+			int totalPoints = step * step * step;
+			int p = 0;
+			midPoints = new PointFloatRD[totalPoints * totalPoints];
+			PointFloatRD[] aRealCenters = new PointFloatRD[totalPoints * totalPoints];
+			aImaginaryDistancies = new float[totalPoints];
+			aRealDistancies = new float[totalPoints];
+			int tmp_C = 0;
+			for (int i = 0; i < (((step - 1) * 2)); i++)
+			{
+				for (int j = 0; j < step; j++)
+				{
+					if (j == 0)//first value - distance to bttm left
+					{
+						getMidpoint(aIntersectionPoints[(i + 1) * step], aIntersectionPoints[i * step + 2], cellLimit, ref tmp_C, ref midPoints);
+						++p;
+					}
+					else if (j == step / 2 - 1 || j == step / 2)
+					{
+						getMidpoint(aIntersectionPoints[p + 1], aIntersectionPoints[i * step + 1], cellLimit, ref tmp_C, ref midPoints);
+						++p;
+					}
+					else if (j == step - 1)
+					{
+						if (MeasureSqrDistanceTwoIntersections(aIntersectionPoints[p], aIntersectionPoints[0]) >= cellLimit)
+						{
+							midPoints[tmp_C++] = new PointFloatRD((float)(aIntersectionPoints[p].X + aIntersectionPoints[0].X) / 2,
+								(float)(aIntersectionPoints[p].Y + aIntersectionPoints[0].Y) / 2);
+						}
+						++p;
+					}
+					else if (j > (step / 2) && j < step - 1) //midle point
+					{
+						getMidpoint(aIntersectionPoints[p + 1], aIntersectionPoints[p], cellLimit, ref tmp_C, ref midPoints);
+						++p;
+					}
+					else // symmetric points
+					{
+						getMidpoint(aIntersectionPoints[p + 1], aIntersectionPoints[p + 2], cellLimit, ref tmp_C, ref midPoints);
+						++p;
+					}
+				}
+			}
+			// The midpoint array is shrunk to the count actually written, so callers see only the
+			// real midpoints.
+			if (p != tmp_C)
+			{
+				Array.Resize(ref midPoints, tmp_C);
+			}
+		}
+
+		/// <summary>
+		/// This returns the squared distance, so cellLimit must also be a squared length.
+		/// </summary>
+		private float MeasureSqrDistanceTwoIntersections(PointFloatRD fFirstIntersection, PointFloatRD fSecondIntersection)
+		{
+			return (float)(((fSecondIntersection.X - fFirstIntersection.X) * (fSecondIntersection.X - fFirstIntersection.X) +
+				(fSecondIntersection.Y - fFirstIntersection.Y) * (fSecondIntersection.Y - fFirstIntersection.Y)));
+		}
+		private void getMidpoint(PointFloatRD fFirstIntersection, PointFloatRD fSecondIntersection, float cellLimit, ref int counter, ref PointFloatRD[] midPoints)
+		{
+			// Each half is split again until every segment is no longer than cellLimit. A zero or
+			// negative limit never stops while two points differ, and the array can overflow.
+			if (MeasureSqrDistanceTwoIntersections(fFirstIntersection, fSecondIntersection) > cellLimit)
+			{
+				var midpoint = new PointFloatRD((fSecondIntersection.X + fFirstIntersection.X) / 2, (fSecondIntersection.Y + fFirstIntersection.Y) / 2);
+				midPoints[counter++] = midpoint;
+				getMidpoint(fFirstIntersection, midpoint, cellLimit, ref counter, ref midPoints);
+				getMidpoint(midpoint, fSecondIntersection, cellLimit, ref counter, ref midPoints);
+			}
+		}
+
+		/// <summary>
+		/// The label is always returned as null and the result is always true, whatever the inner
+		/// call returns.
+		/// </summary>
+		internal bool DrawMarkingImg(double Value, DrawGridLineType axisDirection, LineStyle lineStyle, SharedFont labelsFont, ColorRD labelColor, RectangleRD ViewRect, double URad, out DrawData DD, out BatchTextDrawItem label, ref double CircleRad1, out PointFloatRD CircleCenter)
+		{
+			double fUnusedCircleRad = 0;
+			DrawData ddGridLine;
+			BatchTextDrawItem labelGridLine;
+			PointFloatRD ptCircleCenter;
+			MakeGridDrawData(Value, axisDirection, lineStyle, labelsFont, labelColor, ViewRect, URad, out ddGridLine, out labelGridLine, ref fUnusedCircleRad, out ptCircleCenter);
+			DD = ddGridLine;
+			label = null;
+			CircleRad1 = fUnusedCircleRad;
+			CircleCenter = ptCircleCenter;
+			return true;
+		}
+
+		bool MakeGridDrawData(double Value, DrawGridLineType axisDirection, LineStyle lineStyle, SharedFont labelsFont, ColorRD labelColor, RectangleRD ViewRect, double URad, out DrawData DD, out BatchTextDrawItem label, ref double CircleRad, out PointFloatRD CircleCenter)
+		{
+			label = null;
+			DD = null;
+			CircleRad = 0;
+			CircleCenter = default(PointFloatRD);
+			// This is the rightmost point of the chart circle, relative to its center, and is used
+			// as the reference for the angle of Img arcs.
+			PointFloatRD fRefPoint = new PointFloatRD(1, 0) * (float)URad;
+
+			if (double.IsNaN(Value))
+				return false;
+			PointFloatRD tmpArcCenter;
+			double fRadiusVal;
+			PointFloatRD ptRealCenter;
+			PointFloatRD ptRealCenter2;
+			double fAngleStart = 0.0;
+			double fAngleEnd = 360;
+			GridOptionsSmith gridOptions;
+			if (axisDirection == DrawGridLineType.Real)
+			{
+				fRadiusVal = anfgt(Value, URad);
+				// Real circles all touch the rightmost point of the chart, so each center lies its
+				// radius to the left of that point.
+				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad - fRadiusVal), (float)m_drawCenter.Y);
+				ptRealCenter2 = anfgw(new PointSmith(Value, 0, false, null)).AsRenderPoint() * (float)URad;
+
+				CircleRad = fRadiusVal;
+				CircleCenter = tmpArcCenter;
+				gridOptions = this.m_GridOptionsReal;
+			}
+			else
+			{
+				fRadiusVal = (anfgs(Value, 1d) * URad);
+				// Img circles are centered on the vertical line through the rightmost point,
+				// offset by their signed radius, so negative values lie on the other side.
+				tmpArcCenter = new PointFloatRD((float)(m_drawCenter.X + URad), (float)(m_drawCenter.Y - fRadiusVal));
+				if (fRadiusVal < 0)
+				{
+					CircleRad = -1 * fRadiusVal;
+				}
+				else
+				{
+					CircleRad = fRadiusVal;
+				}
+
+				CircleCenter = tmpArcCenter;
+				ptRealCenter2 = anfgw(new PointSmith(0, -Value, null)).AsRenderPoint() * (float)URad;
+				if (!this.m_bDrawGridOutside)
+				{
+					// When clipping, only the part of the arc inside the chart circle is kept. The
+					// end angle is taken from the point where the arc meets the real axis crossing
+					// of the value.
+					fAngleEnd = (Math.Atan2(((-1 * ptRealCenter2.Y) - fRadiusVal), (double)(ptRealCenter2.X - fRefPoint.X))).RadToDeg();
+					if (ptRealCenter2.Y > 0)
+					{
+						fAngleEnd += 360;
+						fAngleStart = 90;
+					}
+					else
+					{
+
+						fAngleStart = fAngleEnd - 360;
+						fAngleEnd = -90;
+					}
+					// The modulo keeps both angles within +/-360 degrees after the shifts above.
+					fAngleEnd = fAngleEnd % 360;
+					fAngleStart = fAngleStart % 360;
+				}
+				gridOptions = this.m_GridOptionsImg;
+
+			}
+
+			bool bDrawLabel = gridOptions.m_bLabelsVisible;
+
+			string sLabel = "";
+			PointFloatRD labelCenter = default(PointFloatRD);
+			double fTotalAngle = 0;
+
+			RectangleRD measures = default(RectangleRD);
+			if (bDrawLabel)
+			{
+				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_drawCenter;
+				double fLblBaselineAngle = 0;
+				var color = lineStyle.natja.ToArgb();
+				labelCenter = ptRealCenter;
+				var realValue = m_bShowAbsValues ? (AbsReal(Value)) : Value;
+
+				// This default text is used unless auto-formatting is off, in which case the event
+				// handler may replace it.
+				sLabel = realValue.ToString("F1");
+
+				if (this.m_bAutoFormatLabels == false)
+				{
+					if (axisDirection == DrawGridLineType.Img)
+					{
+						var eventArgs = new Axes.SupplyCustomImgStringEventArgs(realValue, this) { ImgValueAsString = sLabel };
+						this.AxisEventToString(this, eventArgs);
+						sLabel = eventArgs.ImgValueAsString;
+					}
+					else if (axisDirection == DrawGridLineType.Real)
+					{
+						var eventArgs = new Axes.SupplyCustomRealStringEventArgs(realValue, this) { RealValueAsString = sLabel };
+						this.AxisEventToString(this, eventArgs);
+						sLabel = eventArgs.RealValueAsString;
+					}
+				}
+				var tmpSizeD = this.m_Chart.lmtgt.Invoke(sLabel, labelsFont);
+				if (axisDirection == DrawGridLineType.Real)
+				{
+					// for real{ vertical}
+					measures = new RectangleRD(ptRealCenter.X - tmpSizeD.Height / 2, ptRealCenter.Y - tmpSizeD.Width - m_rectAxisLine.Height, tmpSizeD.Height, tmpSizeD.Width);
+					fLblBaselineAngle = 0;
+					fTotalAngle = 90;
+				}
+				else
+				{
+					// for imag {vertial}
+					fLblBaselineAngle = (Math.Atan2(-1 * fRadiusVal - (ptRealCenter.Y - m_drawCenter.Y), ptRealCenter.X - m_drawCenter.X - (URad))).RadToDeg();
+					// The label is turned a quarter turn toward the baseline angle, so it lies
+					// across the arc rather than along it.
+					fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+
+					var extension = (measures.SizeToPF() / 2).Length();
+					var mult = 1 * (ptRealCenter2.Y > 0 ? 1 : -1);
+					// The label is pushed outward by half its rotated diagonal so it does not
+					// overlap the arc.
+					labelCenter.X += (float)(extension * Math.Sin(fLblBaselineAngle.DegToRad()) * mult);
+					labelCenter.Y += (float)(extension * Math.Cos(fLblBaselineAngle.DegToRad()) * mult);
+
+					measures = measures.Centered(labelCenter);
+				}
+				labelCenter = measures.LTC();
+				if (!ViewRect.Contains(measures))
+				{
+					//Circle at center of the view to intersect with;
+					labelCenter = ViewRect.ReducedBySize(tmpSizeD.Center().Length()).CircleIntersections(tmpArcCenter, Math.Abs(fRadiusVal)).Closest(labelCenter);
+					fLblBaselineAngle = (Math.Atan2(-1 * (labelCenter.Y - tmpArcCenter.Y), labelCenter.X - tmpArcCenter.X)).RadToDeg();
+					fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSizeD.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+					labelCenter = measures.LTC();
+					// A moved label is dropped when it lands outside the chart circle.
+					bDrawLabel = labelCenter.DistanceCbSquareTo(base.m_drawCenter) < URad * URad;
+				}
+			}
+
+			PointFloatRD[] points1 = null;
+			RectangleRD area1 = default(RectangleRD);
+			this.m_Chart.m_rd.MakeArcSectorDrawData(tmpArcCenter, fAngleStart.DegToRad(), fAngleEnd.DegToRad(), 0, 0, Math.Abs(fRadiusVal), lineStyle.natja, lineStyle.natja, lineStyle.m_dWidth, false, lineStyle.Pattern.RDConv(), lineStyle.m_iPatternScale, ref points1, ref area1, ref DD);
+
+			if (bDrawLabel)
+			{
+				// The label box passed on is the unrotated text size, not the rotated bounds
+				// computed above.
+				measures = this.m_Chart.lmtgt.Invoke(sLabel, labelsFont);
+				var bt = new BatchTextDrawItem(
+				this.m_AngularTickStyle,
+				null,
+				sLabel,
+					labelCenter,
+				this.m_labelsFont.ToRDSharedFont(),
+				labelColor,
+				Alignment.Far,
+				Alignment.Far, fTotalAngle, ref measures);
+				label = bt;
+			}
+
+			return true;
+		}
+		/// <summary>
+		/// Build up grid which is information that is used to draw grid. Same function is used both Realdiv and Imgdiv modes.
+		/// </summary>
+		bool MakeGridDrawData(DrawGridLineType axisDirection, LineStyle lineStyle, SharedFont labelsFont, ColorRD labelColor, RectangleRD vr, double URad, out List<DrawData> listDD, out List<BatchTextDrawItem> listLabels, ref double[] CircleRadiuses, out PointFloatRD[] CircleCenterPoints)
+		{
+			// Infinity is rejected here as well, although the message names only NaN.
+			if (double.IsInfinity(URad) || double.IsNaN(URad))
+			{
+				throw new ArgumentException("NaN given as radius!");
+			}
+			if (axisDirection == DrawGridLineType.Angular)
+			{
+				listDD = new List<DrawData>();
+				listLabels = new List<BatchTextDrawItem>();
+				CircleCenterPoints = new PointFloatRD[0];
+				return false;
+			}
+
+			var gridValues = GetGridValues(URad * 2, axisDirection);
+			int libreFreqCount = gridValues.Length;
+			var gridOptions = (axisDirection == DrawGridLineType.Real ? m_GridOptionsReal : m_GridOptionsImg);
+			// Custom lines come after the generated ones, so index i - libreFreqCount selects the
+			// custom line.
+			int customLineCount = gridOptions.m_GridSource.HasFlag(GridLineSource.Custom) && gridOptions.CustomGridLines != null ?
+				gridOptions.CustomGridLines.Count : 0;
+			int freqCount = libreFreqCount + customLineCount;
+
+			listDD = new List<DrawData>();
+			listLabels = new List<BatchTextDrawItem>();
+			CircleRadiuses = new double[freqCount];
+			CircleCenterPoints = new PointFloatRD[freqCount];
+
+			// Create DrawData for each grid line.
+			for (int i = 0; i < freqCount; i++)
+			{
+				DrawData DD;
+				BatchTextDrawItem label;
+				bool bUseWhichGridOptions = false;
+				if (i < libreFreqCount) // Use normal gridlines.
+				{
+					var val = gridValues[i];
+					bUseWhichGridOptions = MakeGridDrawData(val, axisDirection, lineStyle, labelsFont, labelColor, vr, URad, out DD, out label, ref CircleRadiuses[i], out CircleCenterPoints[i]);
+				}
+				else // / Use custom gridlines
+				{
+					GridOptionsSmithExtraLine options = gridOptions.CustomGridLines[i - libreFreqCount];
+					// Custom values are converted to normed values first, because MakeGridDrawData
+					// works on normed values.
+					var val = NormReal(options.Value);
+					ColorRD labelColor2 = options.m_colLabelColor;
+					LineStyle lineStyle2 = new LineStyle(null)
+					{
+						natja = options.m_color,
+						m_enumPattern = options.m_enumPattern,
+						m_iPatternScale = options.m_iPatternScale,
+						m_dWidth = options.m_dLineWidth,
+						natjn = LineJointMitering.Mitered //hardcoded
+					};
+					bUseWhichGridOptions = MakeGridDrawData(val, axisDirection, lineStyle2, labelsFont, labelColor2, vr, URad, out DD, out label, ref CircleRadiuses[i], out CircleCenterPoints[i]);
+				}
+
+				if (bUseWhichGridOptions == true)
+				{
+					if (DD != null)
+					{
+						listDD.Add(DD);
+					}
+					if (label != null)
+					{
+						listLabels.Add(label);
+					}
+
+				}
+			}
+			return true;
+		}
+
+		BatchTextDrawItem MakeGridLineLabel(SmithGridLine line, SharedFont labelsFont, ColorRD colorFont, RectangleRD ViewRect)
+		{
+			//Visibility
+			if (line.m_Visible == false)
+				return null;
+
+			//Check if input is valid
+			if (double.IsInfinity(line.m_AxisHandler.MinimumValue) || double.IsNaN(line.m_AxisHandler.MinimumValue))
+			{
+				return null;
+			}
+			var val = line.ImgValue;
+			if (double.IsNaN(val))
+				return null;
+			var labelText = line.m_Text;
+
+			var val2 = m_bShowAbsValues ? (AbsReal(val)) : val;
+			// A line without its own text shows its value with up to 15 significant digits.
+			if (string.IsNullOrEmpty(labelText)) { labelText = val2.ToString("G15"); }
+			PointFloatRD labelCenter;
+
+			if (this.m_bAutoFormatLabels == false)
+			{
+				if (line.m_Type == gtazr.dfwxy)
+				{
+					var eventArgs = new Axes.SupplyCustomImgStringEventArgs(val2, this) { ImgValueAsString = labelText };
+					this.AxisEventToString(this, eventArgs);
+					labelText = eventArgs.ImgValueAsString;
+				}
+				else
+				{
+					var eventArgs = new Axes.SupplyCustomRealStringEventArgs(val2, this) { RealValueAsString = labelText };
+					this.AxisEventToString(this, eventArgs);
+					labelText = eventArgs.RealValueAsString;
+				}
+			}
 
 
-        internal enum GridIndex
-        { real, imag, unknown }
-    }
+
+			double fRadiusVal = line.m_AxisHandler.MinimumValue;
+			double rad = line.m_transformParameters.lalwt * fRadiusVal;
+			PointFloatRD lineReal = this.m_View.UCValueToCoordInternal(line.m_FarPointRD, false);
+			PointFloatRD realCenter = this.m_View.UCValueToCoordInternal(line.m_transformParameters.lalwu, false);
+			PointFloatRD grid2Center = this.m_drawCenter;
+			bool bDrawLabel = true;
+			BatchTextDrawItem label = null;
+			RectangleRD measures;
+			double fLblBaselineAngle;
+			double fTotalAngle;
+			var tmpSize = this.m_Chart.lmtgt.Invoke(labelText, labelsFont);
+			if (line.m_Type == gtazr.dfwxw)
+			{
+				// for real{ vertical}
+				measures = new RectangleRD(lineReal.X - tmpSize.Height / 2,
+					lineReal.Y - tmpSize.Width - m_rectAxisLine.Height,
+					tmpSize.Height, tmpSize.Width);
+				fLblBaselineAngle = 0;
+				fTotalAngle = 90;
+			}
+			else
+			{
+				// for imag {vertial}
+				fLblBaselineAngle = (Math.Atan2(-1 * rad - (lineReal.Y - m_drawCenter.Y), lineReal.X - m_drawCenter.X - fRadiusVal)).RadToDeg();
+				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
+				measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), lineReal);
+
+				var extension = (measures.SizeToPF() / 2).Length();
+				// The push direction depends on which side of the real axis the circle point lies,
+				// so labels move outward on both halves.
+				var mult = line.m_AxisPointRD.Y < 0 ? 1 : -1;
+				lineReal.X += (float)(extension * Math.Sin(fLblBaselineAngle.DegToRad()) * mult);
+				lineReal.Y += (float)(extension * Math.Cos(fLblBaselineAngle.DegToRad()) * mult);
+
+				measures = measures.Centered(lineReal);
+			}
+
+			labelCenter = measures.LTC();
+			if (!ViewRect.Contains(measures))
+			{
+				//Circle at center of the view to intersect with;
+				labelCenter = ViewRect.ReducedBySize(tmpSize.Center().Length()).CircleIntersections(realCenter, Math.Abs(rad)).Closest(labelCenter);
+				fLblBaselineAngle = realCenter.AngleToPoint(labelCenter, false).RadToDeg() * -1;
+				fTotalAngle = fLblBaselineAngle + (90 * (fLblBaselineAngle > 0 ? -1 : 1));
+				// The label is dropped when its moved position falls outside the chart circle.
+				bDrawLabel = labelCenter.DistanceCbSquareTo(this.m_drawCenter) < fRadiusVal * fRadiusVal;
+				if (bDrawLabel == true)
+				{
+					measures = this.m_Chart.m_rd.CalcRotatedRectBoundsRect(tmpSize.Size, fTotalAngle, new PointFloatRD(0.5f, 0.5f), labelCenter);
+					labelCenter = measures.LTC();
+				}
+			}
+
+			if (bDrawLabel == true)
+			{
+				this.m_Chart.lmtgt.Invoke(labelText, labelsFont);
+
+				label = new BatchTextDrawItem(
+					line,
+					null,
+					labelText,
+					labelCenter,
+					this.m_labelsFont.ToRDSharedFont(),
+					colorFont,
+					Alignment.Far,
+					Alignment.Far, fTotalAngle, ref measures);
+			}
+
+			return label;
+		}
+
+		/// <summary>
+		/// A helper function to draw calculated line coords.
+		/// </summary>
+		void DrawLine(PointFloatRD pfa, PointFloatRD pfb, ColorRD color)
+		{
+			var lineDd = MakeDebugLineDD(pfa, pfb, color);
+			m_View.m_Chart.m_rd.DrawWithDrawData(lineDd);
+			lineDd.Dispose();
+		}
+		DrawData MakeDebugLineDD(PointFloatRD pfa, PointFloatRD pfb, ColorRD color)
+		{
+			var points = new PointFloatRD[] { pfa, pfb };
+			var lineDd = m_View.m_Chart.m_rd.MakeLineDrawData(points, false, 5f, LinePattern.Solid, 1, LineAntialias.Normal, color.ToArgb(), LineJointMitering.Mitered, false, false);
+			return lineDd;
+		}
+
+		internal virtual void RebuildAxisDrawData()
+		{
+			if (CheckIfInvalidRefAndComplain(m_Chart) || CheckIfInvalidRefAndComplain(m_View))
+			{
+				return;
+			}
+			var testSize = m_Chart.lmtgt.Invoke("M555", m_labelsFont);
+			double dViewDiameter = m_dGridDiameterMax;
+			if (!m_bVisible || dViewDiameter < 1)
+				return;
+			PointFloatRD[] pointsWhole = new PointFloatRD[2];
+			PointFloatRD[] pointsSmall = new PointFloatRD[(m_iGridDivCount + 1) * 2];
+			double fInnerViewDiameter = dViewDiameter;
+			double fDiagonalDistance = 0;
+			// A zero div count makes the step infinite.
+			double fStep = fInnerViewDiameter / m_iGridDivCount;
+			pointsWhole[0] = new PointFloatRD((float)(m_drawCenter.X - fInnerViewDiameter / 2), (float)m_drawCenter.Y);
+			pointsWhole[1] = new PointFloatRD((float)(m_drawCenter.X + fInnerViewDiameter / 2), (float)m_drawCenter.Y);
+			m_rectAxisLine = new RectangleRD(pointsWhole[0].X + (float)(fInnerViewDiameter / 2), pointsWhole[0].Y, (float)fInnerViewDiameter, (float)m_iAxisThickness);
+			PointFloatRD lineStart = new PointFloatRD(m_rectAxisLine.X, m_rectAxisLine.Y);
+			// The rotation distance is always 0 here, so the rotation leaves the point unchanged.
+			AxisRoundBase.RotatePoint(m_drawCenter, ref lineStart, fDiagonalDistance);
+			m_rectAxisLine.Location = new PointFloatRD(lineStart.X, lineStart.Y);
+			float fScaleNibWidth = (float)m_scaleNib.m_size.m_dWidth;
+			float fScaleNibHeight = (float)m_scaleNib.m_size.m_dHeight;
+
+			// The scale nib is centered on the right end of the axis, 2 pixels off vertical
+			// center.
+			PointFloatRD scaleNibPoint = new PointFloatRD(pointsWhole[1].X - fScaleNibWidth / 2, pointsWhole[1].Y + fScaleNibHeight / 2 - 2);
+			AxisRoundBase.RotatePoint(m_drawCenter, ref scaleNibPoint, fDiagonalDistance);
+			m_scaleNibMaxRect = new RectangleRD(scaleNibPoint.X, scaleNibPoint.Y, fScaleNibWidth, fScaleNibHeight);
+			this.m_dAngleScaleNib = MathRoutines.RadiansAsDegrees(fDiagonalDistance);
+
+			// The old axis draw data is released before it is replaced so it is not leaked.
+			m_ddAxis.NullSafeDispose();
+			m_ddAxis = m_Chart.m_rd.MakeLineDrawData(pointsWhole, true, (float)m_iAxisThickness, LinePattern.Solid, 1, LineAntialias.None, m_axisColor.ToArgb(), LineJointMitering.Mitered, true, false);
+
+			m_bIsAxisDrawDataDirty = false;
+		}
+
+		private string CreateAxisLabelFormat(double divSize)
+		{
+			// The decade of the division size decides how many decimals are shown. Example:
+			// divSize = 0.05 gives div = -1, so it becomes 1, plus 1 below unity, which gives
+			// "0.00".
+			double num0 = Math.Log10(divSize);
+			double num = num0 / 10;
+			int div = (int)num0;
+			double divref = Math.Pow(10, div - 1);
+			bool isless = div < 0;
+			if (isless) { div = -div; }
+			string format = "0";
+			int cc = 0;
+			// The loop ends only when divref grows past divSize. A NaN or infinite divSize never
+			// meets that test, so the loop does not end.
+			while (true)
+			{
+				divref = Math.Pow(10, cc) * divref;
+				if (divSize < divref)
+				{
+					if (divSize < (divref * 0.1))
+					{
+						num = divref * 0.1; break;
+					}
+					else if (divSize < (divref * 0.2))
+					{
+						num = divref * 0.2; break;
+					}
+					else if (divSize < (divref * 0.5))
+					{
+						num = divref * 0.5; break;
+					}
+					else if (divSize < (divref * 1))
+					{
+						num = divref * 1; break;
+					}
+
+
+					else
+						break;
+				}
+
+				else
+					cc++;
+			}
+			if (divSize < 1) { div += 1; }
+
+			double num2 = Math.Log10(Math.Abs(m_dMinRealVal));
+			double num3 = Math.Log10(Math.Abs(m_dMaxRealVal));
+			// At a decade of 6 or more, for either the step or the value range, scientific format
+			// is used.
+			if (6 <= div || 6 <= num2 || 6 <= num3)
+			{
+				format = "0.0E+0";
+				var frs = m_dMinRealVal + num;
+				frs -= frs % num;
+				var lend = (int)((m_dMaxRealVal - m_dMinRealVal) / num);
+				var fre = frs + (lend * num);
+				string s0 = frs.ToString(format), s1 = ((frs) + num).ToString(format), s2 = fre.ToString(format), s3 = ((fre) - num).ToString(format);
+
+				// When neighboring ticks would print the same, more mantissa digits are added, up
+				// to 12 more, until they differ.
+				if (s0 == s1 || s2 == s3)
+				{
+					//Defer to more decimals
+					format = "0.00";
+					for (int i = 0; i < 12; i++)
+					{
+						var t0 = frs.ToString(format + "E+0");
+						var t1 = ((frs) + num).ToString(format + "E+0");
+						var t2 = fre.ToString(format + "E+0");
+						var t3 = ((fre) - num).ToString(format + "E+0");
+						if (t0 != t1 && t2 != t3)
+						{
+							if (num2 < 0) { format += "0"; }
+							format += "E+0"; return format;
+						}
+						format += "0";
+					}
+
+					format += "E+0";
+				}
+				return format;
+			}
+			if (isless || divSize < 0.5)
+			{
+				format += ".";
+				for (int i = 0; i < div; i++)
+				{
+					format += "0";
+				}
+			}
+			return format;
+		}
+
+		internal enum DrawGridLineType
+		{
+			Real,
+			Img,
+			Angular,
+			// 011 DataCursorSmith draws the imaginary marking arc under this name.
+			Full = Img
+		}
+		#endregion Helpers
+	}
+
+	#endregion AxisSmith class
+
 }

@@ -179,17 +179,17 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         // LOCALS:  
         [NonSerialized]
-        internal ElvaRo.RenderingEngine.DrawData anfgc = null;
+        internal ElvaRo.RenderingEngine.DrawData m_ddIntersection = null;
         [NonSerialized]
-        internal ElvaRo.RenderingEngine.DrawData anfgd = null;
+        internal ElvaRo.RenderingEngine.DrawData m_ddMidIntersection = null;
         [NonSerialized]
-        internal List<ElvaRo.RenderingEngine.DrawData> anfge = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> m_ddGridReal = null;
         [NonSerialized]
-        internal List<ElvaRo.RenderingEngine.DrawData> anfgf = null;
+        internal List<ElvaRo.RenderingEngine.DrawData> m_ddGridImg = null;
         [NonSerialized]
-        internal List<ElvaRo.RenderingEngine.DrawData> m_fill = null;
+        internal List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listRealLabels = null;
         [NonSerialized]
-        internal List<ElvaRo.RenderingEngine.DrawData> m_fillLegendIcon = null;
+        internal List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listImgLabels = null;
         internal GridOptionsSmith m_GridOptionsReal = null;
         internal GridOptionsSmith m_GridOptionsImg = null;
 
@@ -245,14 +245,14 @@ namespace ElvaRo.WinForms.Charting.Axes
             // both cases so that nothing is used after disposal.
             if(disposing)
             {          
-                if (m_fill != null) { m_fill.DisposeAllAndClear(); }
-                if (m_fillLegendIcon != null) { m_fillLegendIcon.DisposeAllAndClear(); }
+                if (m_listRealLabels != null) { m_listRealLabels.DisposeAllAndClear(); }
+                if (m_listImgLabels != null) { m_listImgLabels.DisposeAllAndClear(); }
                 if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
                 if (m_GridOptionsReal != null) { m_GridOptionsReal.Dispose(); }
                 if (m_GridOptionsImg != null) { m_GridOptionsImg.Dispose(); }
             }
-            m_fill = null;
-            m_fillLegendIcon = null;
+            m_listRealLabels = null;
+            m_listImgLabels = null;
             m_GridOptionsReal = null;
             m_GridOptionsImg = null;
             m_cursorAxisDrag = null;
@@ -265,10 +265,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         // FUNCTIONS REQUIRED BY OBJECT BASE :
         protected override void CreateLabelsFont()
         {
-            m_labelsFont = taspg.amwqd(taspf.amyvi);
+            m_labelsFont = DefaultFonts.Create(FontUsage.AxisSmithBaseLabels);
             if (m_labelsFontRef != null) { m_labelsFontRef.Dispose(); }
             m_labelsFontRef = ChartExtensions.ToFont(m_labelsFont, this);
-            SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
         void CreateAngularTickStyle()
@@ -276,7 +275,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_AngularTickStyle != null) { m_AngularTickStyle.Dispose(); }
             m_AngularTickStyle = new AxisTickStyleRound(this);
             m_AngularTickStyle.m_iLineLength = 8;
-            ChartTools.AssignColor(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.natja);
+            ChartTools.AssignColorUI(ref m_AngularTickStyle.m_colorUI, DefaultColors.AxisMajorDivTick, ref m_AngularTickStyle.m_colorRD);
             m_AngularTickStyle.m_enumAlignment = Alignment.Near;
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.LineLengthProperty, m_AngularTickStyle.m_iLineLength);
             m_AngularTickStyle.SetCurrentValue(AxisTickStyle.ColorProperty, m_AngularTickStyle.m_colorUI);
@@ -326,21 +325,21 @@ namespace ElvaRo.WinForms.Charting.Axes
         
         internal override void FreeDrawData()
         {
-            anfdj = true;
-            anfdk = true;
+            m_bIsAxisDrawDataDirty = true;
+            m_bIsGridDrawDataDirty = true;
 
-            // Both grid geometry caches and the label caches are released, and anfdj and anfdk are
+            // Both grid geometry caches and the label caches are released, and m_bIsAxisDrawDataDirty and m_bIsGridDrawDataDirty are
             // set so that everything is regenerated on the next draw.
-            ChartExtensions.SafeDispose(anfgc);
-            anfgc = null;    
-            ChartExtensions.SafeDispose(anfgd);
-            anfgd = null;
-            ElvaRo.RenderingEngine.DrawData.Dispose(anfge);
-            ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
-            anfge = null;
-            anfgf = null;
-            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdm);
-            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdp);
+            ChartExtensions.SafeDispose(m_ddIntersection);
+            m_ddIntersection = null;    
+            ChartExtensions.SafeDispose(m_ddMidIntersection);
+            m_ddMidIntersection = null;
+            ElvaRo.RenderingEngine.DrawData.Dispose(m_ddGridReal);
+            ElvaRo.RenderingEngine.DrawData.Dispose(m_ddGridImg);
+            m_ddGridReal = null;
+            m_ddGridImg = null;
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddGridAngular);
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddAxis);
             base.FreeDrawData();
             return;
         }
@@ -348,29 +347,29 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal override void ExecPropertyChanged(object sender, object changedObject, uint changeFlags, string propertyName)
         {
-            // A change in the angular tick style drops the cached anfdn so that the ticks are
+            // A change in the angular tick style drops the cached m_ddAngularTicks so that the ticks are
             // rebuilt.
             if (changedObject == m_AngularTickStyle) 
             { 
-                anfdj = true; 
-                ChartExtensions.SafeDispose(anfdn); 
-                anfdn = null; 
+                m_bIsAxisDrawDataDirty = true; 
+                ChartExtensions.SafeDispose(m_ddAngularTicks); 
+                m_ddAngularTicks = null; 
             } 
-            if (sender == m_scaleNib) { anfdj = true; }
+            if (sender == m_scaleNib) { m_bIsAxisDrawDataDirty = true; }
             base.ExecPropertyChanged(this, changedObject, changeFlags, propertyName);
             return;
         }
         
         /// <summary>
-        /// This returns false only if anfdk is clear, neither grid's gridline settings are dirty,
-        /// the angular ticks are hidden or anfdn exists, and either the angular labels are hidden
-        /// or anfdm exists. In every other case it returns true.
+        /// This returns false only if m_bIsGridDrawDataDirty is clear, neither grid's gridline settings are dirty,
+        /// the angular ticks are hidden or m_ddAngularTicks exists, and either the angular labels are hidden
+        /// or m_ddGridAngular exists. In every other case it returns true.
         /// </summary>
         internal bool anfhg
         {
             get
             {
-                if (anfdk == false)
+                if (m_bIsGridDrawDataDirty == false)
                 {
                     if ((m_GridOptionsReal == null) || (m_GridOptionsReal.m_bIsGridlineSettingsDirty == false))
                     {
@@ -378,9 +377,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                         {
                             // m_AngularTickStyle is dereferenced without a null check, so this
                             // requires the tick style to exist.
-                            if ((m_AngularTickStyle.Visible == false) || (anfdn != null))
+                            if ((m_AngularTickStyle.Visible == false) || (m_ddAngularTicks != null))
                             {
-                                return (m_bAngularLabelsVisible == true) && (anfdm == null);
+                                return (m_bAngularLabelsVisible == true) && (m_ddGridAngular == null);
                             }
                         }
                     }
@@ -407,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         void SetShowAbsoluteValues(bool value)
         {
             m_bShowAbsValues = value;
-            anfdk = true;
+            m_bIsGridDrawDataDirty = true;
         }
 
        
@@ -482,7 +481,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (m_GridType != gridType) 
             { 
                 m_GridType = gridType; 
-                anfdk = true; 
+                m_bIsGridDrawDataDirty = true; 
                 return true; 
             }
             return false;
@@ -495,7 +494,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_dGridSpacing = spacing;
                 // Spacing affects the grid only in Distance mode. In other modes the value is
                 // stored without forcing a grid rebuild.
-                if (m_GridType == GridTypeSmith.Distance) { anfdk = true; }
+                if (m_GridType == GridTypeSmith.Distance) { m_bIsGridDrawDataDirty = true; }
                 return true;
             } return false;
         }
@@ -505,7 +504,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (drawOutside != m_bDrawGridOutside)
             {
                 m_bDrawGridOutside = drawOutside;
-                anfdk = true;
+                m_bIsGridDrawDataDirty = true;
                 return true;
             }
             return false;
@@ -556,7 +555,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             flag |= flag2;
             // Reattaching either grid options object forces the grid to be rebuilt, in addition to
             // reporting the change.
-            if (flag2) { anfdk = true; }
+            if (flag2) { m_bIsGridDrawDataDirty = true; }
 
 
             if (m_scaleNib != null) { flag |= m_scaleNib.ChangeParentChartNode(this); }
@@ -578,20 +577,20 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             base.ProcessUserInteraction(e, enumEventType, mp, true, bOutside, bAxis);
 
-            anfdh = m_mouseOverState;
+            m_mouseOverStateCurrent = m_mouseOverState;
             m_mouseOverState = MouseOverState.None;
 
             if (!bOutside)
             {
-                if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
+                if ((m_bAllowMouseScaling) && (IsPositionOverScaleNib(m_scaleNibMaxRect, e)))
                 {
                     m_mouseOverState = MouseOverState.ScaleNibMax;
                 }
-                else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
+                else if ((m_bDiamAxisLineVisible) && (IsPositionOverAxis(m_iMouseX, m_iMouseY)))
                 {
                     m_mouseOverState = MouseOverState.Axis;
                 }
-                else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
+                else if ((m_bAngularAxisCircleVisible) && (IsPositionOverCircDrag(m_iMouseX, m_iMouseY)))
                 {
                     m_mouseOverState = MouseOverState.Circle;
                 }
@@ -608,18 +607,18 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
 
             // paint the visible handles if we're idling over axis
-            if ((m_mouseOverState != MouseOverState.None) && (amzbq == InteractionState.Idle))
+            if ((m_mouseOverState != MouseOverState.None) && (m_eInteraction == InteractionState.Idle))
             {
-                amzbq = InteractionState.IdleOver;
+                m_eInteraction = InteractionState.IdleOver;
             }
-            if (anfdh != m_mouseOverState)
+            if (m_mouseOverStateCurrent != m_mouseOverState)
             {
-                amzbs = true;
+                m_bRefreshDraw = true;
             }
 
-            if (amzbq == InteractionState.Selecting)
+            if (m_eInteraction == InteractionState.Selecting)
             {
-                if (enumEventType == UserInteractiveDeviceEventType.Pressed)
+                if (enumEventType == UserInteractiveDeviceEventType.ButtonDown)
                 {
                     // The reference is captured on press. Both drag formulas scale from this
                     // value, so it has to be taken before the state can switch to Drag.
@@ -627,56 +626,56 @@ namespace ElvaRo.WinForms.Charting.Axes
 
                     switch (m_mouseOverState) {
                         case MouseOverState.Axis:                            
-                            if (m_bAllowMouseScaling) { anfdg = mbjve.anffb; }
+                            if (m_bAllowMouseScaling) { m_cursorState = CursorState.OverAxis; }
                             break;
                         case MouseOverState.ScaleNibMax:
-                            if (m_bAllowMouseScaling) { anfdg = mbjve.anffe; }
+                            if (m_bAllowMouseScaling) { m_cursorState = CursorState.DraggingScaleNib; }
                             break;
                         default:
                             // Pressing outside a scalable part cancels the drag mode. It also
                             // drops back to IdleOver, so a later move cannot enter Drag from this
                             // press.
-                            anfdg = mbjve.amwmd;
-                            amzbq = UserInteractiveObject.InteractionState.IdleOver;
+                            m_cursorState = CursorState.None;
+                            m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
                             break;
                     }
                     
-                    amzbs = true;
+                    m_bRefreshDraw = true;
                     return true;
                 }
                 else if(enumEventType == UserInteractiveDeviceEventType.Moved)
                 {
-                    amzbq = UserInteractiveObject.InteractionState.Drag;
+                    m_eInteraction = UserInteractiveObject.InteractionState.Drag;
                 }
             }
-            if (amzbq == InteractionState.Drag)
+            if (m_eInteraction == InteractionState.Drag)
             {
                 // The distance is measured from amzbv, not from the previous move. Every drag step
                 // therefore recomputes the reference from m_dRefValueAtDragStart instead of
                 // compounding step by step.
                 double dMouseDiff = m_iMouseXClick - m_iMouseX;
-                switch (anfdg)  
+                switch (m_cursorState)  
                 {
-                    case mbjve.anffb:
-                    case mbjve.anffe:
+                    case CursorState.OverAxis:
+                    case CursorState.DraggingScaleNib:
                         // Only the anffe drag mode takes m_scaleNib.Reversed into account. Unless
                         // the nib is reversed, its direction is flipped so that it moves the
                         // opposite way to anffb.
-                        if (anfdg != mbjve.anffb)
+                        if (m_cursorState != CursorState.OverAxis)
                         {
                             if (!m_scaleNib.Reversed) { dMouseDiff *= -1; }
                         }
                         if (m_bAllowMouseScaling)
                         {
-                            // The pixel distance is divided by m_View.anaug to make the drag
+                            // The pixel distance is divided by m_View.m_dCircleDiameter to make the drag
                             // independent of chart size. Only the magnitude is used here; the sign
                             // of dMouseDiff picks the branch below.
-                            var dNormalizedMouseDiff = Math.Abs(dMouseDiff / m_View.anaug);
+                            var dNormalizedMouseDiff = Math.Abs(dMouseDiff / m_View.m_dCircleDiameter);
                             if (dMouseDiff < 0)
                             {         
                                 // Dragging one way shrinks the reference linearly: with a start
-                                // value of 50 and a drag of a quarter of m_View.anaug, the new
-                                // value is 50 * 0.75 = 37.5. Once the drag reaches the full anaug
+                                // value of 50 and a drag of a quarter of m_View.m_dCircleDiameter, the new
+                                // value is 50 * 0.75 = 37.5. Once the drag reaches the full m_dCircleDiameter
                                 // width the value hits 0, and the property callback then floors it
                                 // at 1e-8.
                                 ReferenceValue = m_dRefValueAtDragStart * (1 - dNormalizedMouseDiff);
@@ -684,33 +683,33 @@ namespace ElvaRo.WinForms.Charting.Axes
                             else
                             {
                                 // Dragging the other way grows the reference as a power of its
-                                // start value, so 50 dragged by 0.1 of anaug becomes 50^1.1 ≈
+                                // start value, so 50 dragged by 0.1 of m_dCircleDiameter becomes 50^1.1 ≈
                                 // 73.8. A start value below 1 gets smaller instead of larger.
                                 ReferenceValue = Math.Pow(m_dRefValueAtDragStart, 1 + dNormalizedMouseDiff);
                             }
                         }
                         break;
                 }
-                amzbs = true;
+                m_bRefreshDraw = true;
                 return true;
             }
-            if (amzbq != InteractionState.Release)
+            if (m_eInteraction != InteractionState.Release)
             {
-                anfdg = mbjve.amwmd;
+                m_cursorState = CursorState.None;
                 if (m_mouseOverState == MouseOverState.None)
                 {
-                    amzbq = InteractionState.Idle;
+                    m_eInteraction = InteractionState.Idle;
                 }
             }
             else
             {
                 if (m_mouseOverState == MouseOverState.None)
                 {
-                    amzbq = InteractionState.Idle;
+                    m_eInteraction = InteractionState.Idle;
                 }
             }
-            // A redraw is reported only if the interaction state differs from amzbr.
-            return (amzbq != amzbr);
+            // A redraw is reported only if the interaction state differs from m_eInteractionPrev.
+            return (m_eInteraction != m_eInteractionPrev);
         }
         
         /// <summary>
@@ -755,7 +754,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             // The point is converted to normalized form using the current reference and then
             // mapped. The temporary is disposed once its coordinates have been taken.
-            var point = value.amwhh(m_dRefValue);
+            var point = value.GetNormalized_Internal(m_dRefValue);
             var result = anfgw(point);
             m_View.UCValueToCoord(ref result, useDIP);
             point.Dispose();
@@ -797,7 +796,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             m_View.CoordsToUCValue(ref coord, useDIP);
             var point = anfgx(coord);
-            point.amzev(m_dRefValue);
+            point.Denormalize_Internal(m_dRefValue);
             return point;
         }
 
@@ -812,8 +811,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         public void CoordToValue(float x, float y, out double real, out double imaginary, bool useDIP = true)
         {
             var point = CoordToValue(new PointFloat(x, y), useDIP);
-            real = point.amzez;
-            imaginary = point.amzey;
+            real = point.RealValue_Internal;
+            imaginary = point.ImgValue_Internal;
 
             return;
         }
@@ -873,16 +872,16 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 p = point as PointSmith;
                 // A PointSmith that is already normalized is rescaled from the reference. Points
-                // of other IPointSmith types are copied and then converted with amzeu.
+                // of other IPointSmith types are copied and then converted with Normalize_Internal.
                 if(p.m_bNormalized) 
                 {
-                    p = p.amwhh(m_dRefValue);
+                    p = p.GetNormalized_Internal(m_dRefValue);
                 }
             }
             else
             {
                 p = new PointSmith(point);
-                p.amzeu(m_dRefValue);
+                p.Normalize_Internal(m_dRefValue);
             }
 
             return anfgw(p);
@@ -890,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal PointFloat anfgw(PointSmith point)
         {          
-            return anfgw(new PointDouble(point.amzez, point.amzey));
+            return anfgw(new PointDouble(point.RealValue_Internal, point.ImgValue_Internal));
         }
 
         internal PointFloat anfgw(PointDouble point)
@@ -931,7 +930,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             var point = new PointSmith(anfgv(realValue), anfgu(imgValue));
             // The result is in normalized units. CoordToValue scales it back with m_dRefValue
-            // through amzev.
+            // through Denormalize_Internal.
             point.m_bNormalized = true;
 
             return point;
@@ -950,7 +949,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return ChartExtensions.PointRDToPoint(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
+            return ChartExtensions.PointToPointRD(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
         internal override AngularRenderSettings GetAngularRenderingSettings()
@@ -1012,9 +1011,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal void aneyz(ref bool handled)
         {
-            // RangeChanged fires only while aneyd is set. It carries the reference value that was
+            // RangeChanged fires only while m_bAllowRangeChangedEvent is set. It carries the reference value that was
             // just stored.
-            if ((aneyd) && (m_rangeChanged != null)) { m_rangeChanged(this, new RangeChangedSmithEventArgs(this, m_dRefValue)); }
+            if ((m_bAllowRangeChangedEvent) && (m_rangeChanged != null)) { m_rangeChanged(this, new RangeChangedSmithEventArgs(this, m_dRefValue)); }
         }
 
 

@@ -8,6 +8,8 @@ using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
+	// The WinForms tick colour is a System.Drawing.Color, as in this flavour's other styles (LineStyle, GridOptions) and its callers (014 TradingChart).
+	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Tick appearance for an axis. Each dependency property has a cached field that only its
 	/// changed callback updates. The callbacks call amxoy only when the new value differs from that
@@ -19,7 +21,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class AxisTickStyle : ChartNode
 	{
 		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
+		// The chart's code names the tick's engine colour both natja (LanneRen.6, LightningChart.8/.14) and m_colorRD (LanneRen.7):
+		// one field, m_colorRD, which SetColor keeps in step with m_colorUI; natja hands out a reference to it.
+		internal ref ElvaRo.RenderingDefinitions.ColorRD natja => ref m_colorRD;
 		/// <summary>
 		/// Default constructor.
 		/// </summary>
@@ -132,7 +136,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			DependencyProperty.Register("Color",
 			typeof(Color),
 			typeof(AxisTickStyle),
-			new PropertyMetadata(Colors.White, new PropertyChangedCallback(OnColorChanged)));
+			new PropertyMetadata(Color.White, new PropertyChangedCallback(OnColorChanged)));
 
 		/// <summary>
 		/// Gets or sets line color.

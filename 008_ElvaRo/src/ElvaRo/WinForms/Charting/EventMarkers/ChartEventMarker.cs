@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         internal override void ImplDispose(ChartNode childNode)
         {
-            ViewXY view = m_chartOwner as ViewXY;
+            ViewXY view = m_Parent as ViewXY;
 
             // Removes the marker from the view's list only while it is in a collection; a marker
             // that has been detached or never added is left untouched.
@@ -133,26 +133,6 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        #region internal override CUIRect HitRectangle
-
-        internal CUIRect HitRectangle
-        {
-            get
-            {
-                // One rectangle is created lazily and reused, so each call overwrites the same
-                // instance instead of allocating a new one.
-                if (m_hitCalculatorRectangle == null)
-                    m_hitCalculatorRectangle = new CUIRect();
-
-                if (m_symbol != null)
-                    ChartInternalTools.CalculateHitRectangle(m_symbol, ref m_hitCalculatorRectangle);
-
-                return m_hitCalculatorRectangle;
-            }
-        }
-
-        #endregion
-
         #region internal override Shape ShapeType
 
         /// <summary>
@@ -177,13 +157,13 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 // Returns -1 when there is no symbol, and the setter ignores values until a symbol
                 // exists.
                 if (m_symbol != null)
-                    return m_symbol.m_iBasePintIndex;
+                    return m_symbol.m_iTextureResourceImage;
                 return -1;
             }
             set
             {
                 if (m_symbol != null)
-                    m_symbol.m_iBasePintIndex = value;
+                    m_symbol.m_iTextureResourceImage = value;
             }
         }
 
@@ -196,8 +176,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         protected override void SetItemDragStartPosition()
         {
-            m_iMapStartLocation = m_iMapLocation;
-            m_iMapStartLocationY = m_iMapLocationY;
+            m_iStartItemPaddleXPos = m_iMouseXClick;
+            m_iStartItemPaddleYPos = m_iMouseYClick;
             AxisX axisX = m_axisX;
             ViewXY view = m_Chart.m_viewXY;
 
@@ -210,8 +190,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // symbol centre. With the mouse at 105, width 10 and location 100, the result is 105 +
             // 5 - 100 = 10, and later drag positions add this back so the marker does not jump
             // under the cursor.
-            m_iDragPointX = (int)(m_mousePositionX + m_symbol.Width / 2.0) - m_iMapLocation;
-            m_iDragPointY = (int)(m_mousePositionY + m_symbol.Height / 2.0) - m_iMapLocationY;
+            m_iDraggedOffsetStartX = (int)(m_iDragOffsetX + m_symbol.Width / 2.0) - m_iMouseXClick;
+            m_iDraggedOffsetStartY = (int)(m_iDragOffsetY + m_symbol.Height / 2.0) - m_iMouseYClick;
         }
 
         #endregion
@@ -266,12 +246,12 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 double dX;
                 // The X value is clipped when the marker clips to the graph or to the X range; Y
                 // is clamped by hand below.
-                axisX.PixelToValue(x + m_iDragPointX, out dX, m_bClipInsideGraph || m_bClipInsideXRange);
+                axisX.CoordToValuePx(x + m_iDraggedOffsetStartX, out dX, m_bClipInsideGraph || m_bClipInsideXRange);
 
                 double dY;
                 // The pixel offset is removed before converting, so the stored Y describes the
                 // marker's base position and not the offset symbol.
-                int y1 = y + m_iDragPointY - m_offset.m_iY;
+                int y1 = y + m_iDraggedOffsetStartY - m_offset.m_iY;
 
                 if (m_bClipInsideGraph == true)
                 {
@@ -284,11 +264,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         y1 = m_Chart.m_iChartHeight - m_Chart.m_viewXY.m_iMarginBottom;
                 }
 
-                axisY.PixelToValue(y1, out dY);
+                axisY.CoordToValue(y1, out dY);
 
                 // The map position is only updated when both an X and a Y axis exist; otherwise
                 // the previous position stays.
-                m_cMapPosition = new PointDouble2D(dX, dY);
+                m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
             }
 
         }
@@ -311,17 +291,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             bool bRet = base.ProcessUserInteraction(e, tpUIDevice, hitInfo, bLButtonDown, bDraggingOutside, bForceToTool);
 
-            if (m_enumState == UserInteractiveObject.InteractionState.Drag)
+            if (m_eInteraction == UserInteractiveObject.InteractionState.Drag)
             {
                 // An unbound marker moves by pixel offset, so the offset is reset to its
                 // drag-start value and XValue stays as it is.
                 if (!m_bBindToXAxis)
                 {
-                    m_offset.m_iX = m_iStartDragOffsetX;
-                    m_offset.m_iY = m_iStartDragOffsetY;
+                    m_offset.m_iX = m_iMouseX;
+                    m_offset.m_iY = m_iMouseY;
                 }
                 else if (m_axisX != null)
-                    m_axisX.PixelToValue(m_iMapLocation + m_iDragPointX + m_iDragOffsetX, out m_dXValue, m_bClipInsideGraph);
+                    m_axisX.CoordToValuePx(m_iMouseXClick + m_iDraggedOffsetStartX + m_iMouseXDiffer, out m_dXValue, m_bClipInsideGraph);
             }
 
             // Check if X value has been changed
@@ -331,7 +311,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (m_bVisible)
                 {
                     bRet = true;
-                    m_bPropertryChanged = true;
+                    m_bRefreshDraw = true;
 
                     if (PositionChanged != null)
                     {
@@ -346,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // Drawing data is rebuilt only after a property change, and this includes changes made
             // before this call.
-            if (m_bPropertryChanged)
+            if (m_bRefreshDraw)
                 FreeDrawData(false);
 
             return bRet;
@@ -358,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         internal override bool ChangeParentChartNode(IChartNodeInt parentNode)
         {
-            bool bRet = base.CheckAssignedXY(parentNode);
+            bool bRet = base.ChangeParentChartNode(parentNode);
 
             // Restores the axis reference from the stored index only for a bound marker whose
             // index is inside the view's current X-axis list; an out-of-range index leaves the

@@ -62,9 +62,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             : base(owner)
         {
             // The axis is assigned before SetValue, because SetValue only converts a value to
-            // screen coordinates when m_axis is not null. Without an axis the marker would keep
+            // screen coordinates when m_axisSmith is not null. Without an axis the marker would keep
             // its values but have no drawing position.
-            m_axis = axis;
+            m_axisSmith = axis;
 
             init();
 
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             m_offset.m_iY = offset.Y;
 
             // Here updatePosition and refresh are both true, so the screen position is computed
-            // and InvokeModified runs even when the values equal the field defaults. One example
+            // and Dirty runs even when the values equal the field defaults. One example
             // is a marker created at (0, 0).
             SetValue(RealValue, ImgValue, true, true);
         }
@@ -109,20 +109,20 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt sender)
         {
-            if (!m_bValid)
+            if (m_bIsDisposed)
             {
                 return false;
             }
 
             bool ret = base.ChangeParentChartNode(sender);
 
-            if (Global.Exists(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 // The comparison is by reference, so a new axis object triggers the resync even
                 // when its settings match the old one.
-                if (m_Chart.m_viewSmith != null && m_axis != m_Chart.m_viewSmith.Axis)
+                if (m_Chart.m_viewSmith != null && m_axisSmith != m_Chart.m_viewSmith.Axis)
                 {
-                    m_axis = m_Chart.m_viewSmith.Axis;
+                    m_axisSmith = m_Chart.m_viewSmith.Axis;
                     RecalculatePosition(true);
                 }
             }
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         internal override void ImplDispose(ChartNode sender)
         {
             var viewSmith = m_Parent as ViewSmith;
-            if (!m_bValid && viewSmith != null)
+            if (m_bIsDisposed && viewSmith != null)
             {
                 if (viewSmith.m_listEventMarkers != null)
                 {
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             // Without an axis there is no mapping between pixels and values, so drag input is
             // ignored.
-            if (m_axis == null)
+            if (m_axisSmith == null)
             {
                 return;
             }
@@ -185,14 +185,14 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             {
                 // The unsnapped target keeps the grab offset recorded at the start of the drag.
                 // The snapping queries below use the raw cursor point (x, y) instead.
-                RenderingDefinitions.PointFloat snappedPosition = new RenderingDefinitions.PointFloat(x + m_dragStartX, y + m_dragStartY);
+                RenderingDefinitions.PointFloat snappedPosition = new RenderingDefinitions.PointFloat(x + m_iDraggedOffsetStartX, y + m_iDraggedOffsetStartY);
                 if (SnapToClosestPoint != MarkerSnapToType.Off)
                 {
                     if (SnapToClosestPoint == MarkerSnapToType.All)
                     {
                         // In All mode the snap search covers every series. The result is written
                         // back through ref, and the offset target is kept when nothing is found.
-                        m_axis.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), ref snappedPosition);
+                        m_axisSmith.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), ref snappedPosition);
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             double intensity;
                             // A NaN result means no point of that series was close enough to snap
                             // to. In that case the unsnapped position is kept.
-                            RenderingDefinitions.PointFloat pt = m_axis.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), s, out intensity);
+                            RenderingDefinitions.PointFloat pt = m_axisSmith.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), s, out intensity);
                             if (!pt.IsNaN)
                             {
                                 snappedPosition = pt;
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (finalPosition)
                     {
                         double realv, imgv;
-                        m_axis.CoordToValue(snappedPosition.X, snappedPosition.Y, out realv, out imgv, false);
+                        m_axisSmith.CoordToValue(snappedPosition.X, snappedPosition.Y, out realv, out imgv, false);
 
                         // On drop the values come from the final pixel position. With refresh
                         // false, SetValue keeps that pixel position and does not round-trip it
@@ -263,19 +263,19 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // During a drag, m_DrawingPosition belongs to the mouse. Overwriting it here would
             // make the marker jump back to its old value position.
-            if (m_axis != null && m_eInteraction != UserInteractiveObject.InteractionState.Drag)
+            if (m_axisSmith != null && m_eInteraction != UserInteractiveObject.InteractionState.Drag)
             {
                 if (updatePosition || valueChanged)
                 {
                     if (refresh)
                     {
                         float x, y;
-                        m_axis.ValueToCoord(real, img, out x, out y, false);
+                        m_axisSmith.ValueToCoord(real, img, out x, out y, false);
                     
                         m_DrawingPosition = new RenderingDefinitions.PointFloat(x, y);
                     }
 
-                    InvokeModified(valueChanged);
+                    Dirty(valueChanged);
                 }
             }
         }
@@ -286,10 +286,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// </summary>
         private void GetDeferredValue()
         {
-            if (m_axis != null)
+            if (m_axisSmith != null)
             {
                 double realV, imgv;
-                m_axis.CoordToValue(m_DrawingPosition.X, m_DrawingPosition.Y, out realV, out imgv, false);
+                m_axisSmith.CoordToValue(m_DrawingPosition.X, m_DrawingPosition.Y, out realV, out imgv, false);
 
                 SetValueInternalWOUpdate(realV, imgv);
             }

@@ -151,8 +151,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // regeneration pass is needed.
             _updateXZValues();
 
-            m_bValuesCached = true;
-            _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+            natsc = true;
+            ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
         }
 
 
@@ -168,8 +168,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Existing GPU smooth data is reused only when the rendering data was built for
             // exactly this grid size and GPU smoothing is still in use; any change in size forces
             // it to be rebuilt.
-            bool reuseGpuData = m_renderingData != null && m_renderingDataSizeX == m_iSizeX &&
-                                m_renderingDataSizeZ == m_iSizeZ && m_renderingDataSmoothGpu != null && smoothOnGpu;
+            bool reuseGpuData = m_ddSurfaceCache != null && m_iCacheSurfaceSizeX == m_iSizeX &&
+                                m_iCacheSurfaceSizeZ == m_iSizeZ && m_ibStaticSurface != null && smoothOnGpu;
 
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // The axis links are used below to transform Y values and are given the new X range,
             // so they are created here if they are missing.
             if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
-                _createAxisLinks();
+                PullNodesViewInL();
 
             // The axis range and the series range are set separately. This lets the axis scroll
             // ahead of the data, for example axis 10..110 while the series covers 0..100.
@@ -246,22 +246,22 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 return SurfaceGridInsertResult.NoData;
 
 
-            Dx11ProcDataSet newProcessing = null;
+            ElvaRo.RenderingEngine.DrawData newProcessing = null;
 
             // The smoothed CPU data set takes priority over the plain one, and the result is
             // written back into the same slot below.
-            if (this.m_renderingDataConvertedSmooth != null)
-                newProcessing = this.m_renderingDataConvertedSmooth;
-            else if (this.m_renderingData != null)
-                newProcessing = this.m_renderingData;
+            if (this.nauoh != null)
+                newProcessing = this.nauoh;
+            else if (this.m_ddSurfaceCache != null)
+                newProcessing = this.m_ddSurfaceCache;
 
 
             if (newProcessing != null)
             {
                 // Two sets of heights in screen space are prepared: the new column alone, and the
                 // whole shifted grid. The engine can use either one when updating the buffers.
-                m_YAxis.CalcPointsHeightRevArrF(columnValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
-                m_YAxis.CalcPointsHeightRevArr2F(this.m_data, view.m_dimensions.m_dHeight, ref m_gridPointsTransformed);
+                m_YAxis.AxisValuesToCoords(columnValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
+                m_YAxis.AxisValuesToCoords(this.m_data, view.m_dimensions.m_dHeight, ref m_gridPointsTransformed);
 
                 // Normals flip when the bottom side is lit, and flip again on a reversed Z axis.
                 // Both together cancel out.
@@ -271,28 +271,28 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     normalsReversed = !normalsReversed;
 
                 // will be calculated if is needed in the engine
-                m_gridLightingShift = GridLightingShift.None;
+                m_staticSurfaceDrawDataType = DrawDataType3D.TriangleListPrimitives;
 
                 // The engine may replace any of the data sets passed by ref, so the fields are
                 // read again after this call.
-                this.m_Chart.m_rd.CreateSurfaceRenderingDataInsert(ref newProcessing, ref this.m_renderingDataConvertedSmooth,
-                                                                    ref this.m_renderingData, ref this.m_renderingDataSmooth,
-                                                                    ref this.m_renderingDataSmoothGpu, ref this.m_columnPointsTransformed,
-                                                                    ref this.m_gridLightingShift, ref this.m_gridPointsTransformed,
+                this.m_Chart.m_rd.UpdateSurfaceGridSeries3DDrawData(ref newProcessing, ref this.nauoh,
+                                                                    ref this.m_ddSurfaceCache, ref this.m_vbStaticSurface,
+                                                                    ref this.m_ibStaticSurface, ref this.m_columnPointsTransformed,
+                                                                    ref this.m_staticSurfaceDrawDataType, ref this.m_gridPointsTransformed,
                                                                     sizeX, sizeZ, valuesLen,
                                                                     m_bSuppressLighting, normalsReversed, smoothOnGpu, reuseGpuData);
 
                 // If the smoothed slot is still in use after the call, the updated set goes there;
                 // otherwise it goes into the plain rendering data.
-                if (this.m_renderingDataConvertedSmooth != null)
-                    this.m_renderingDataConvertedSmooth = newProcessing;
+                if (this.nauoh != null)
+                    this.nauoh = newProcessing;
                 else
-                    this.m_renderingData = newProcessing;
+                    this.m_ddSurfaceCache = newProcessing;
             }
 
             // Cleared so the cached values are rebuilt from the shifted grid on the next repaint.
-            m_bValuesCached = false;
-            m_Chart.RequestRepaint();
+            natsc = false;
+            m_Chart.CheckNonActivatedHandling();
 
             return SurfaceGridInsertResult.OK;
         }
@@ -308,8 +308,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // The row version makes the same GPU smoothing and reuse decisions as
             // InsertColumnBackAndScroll. Both depend only on the grid size being unchanged.
             bool smoothOnGpu = hasSmoothEnabled() && CheckSurfaceSizeForGPU(m_iSizeX, m_iSizeZ);
-            bool reuseGpuData = m_renderingData != null && m_renderingDataSizeX == m_iSizeX &&
-                                m_renderingDataSizeZ == m_iSizeZ && m_renderingDataSmoothGpu != null && smoothOnGpu;
+            bool reuseGpuData = m_ddSurfaceCache != null && m_iCacheSurfaceSizeX == m_iSizeX &&
+                                m_iCacheSurfaceSizeZ == m_iSizeZ && m_ibStaticSurface != null && smoothOnGpu;
 
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             if (m_XAxis == null ||
                 m_YAxis == null ||
                 m_ZAxis == null)
-                _createAxisLinks();
+                PullNodesViewInL();
 
             // The Z axis range moves here, and the series keeps its own Z range so the axis can
             // scroll independently of the data.
@@ -382,12 +382,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             IRenderingEngine rend = this.m_Chart.m_rd;
 
-            Dx11ProcDataSet newProcessing = null;
+            ElvaRo.RenderingEngine.DrawData newProcessing = null;
 
-            if (this.m_renderingDataConvertedSmooth != null)
-                newProcessing = this.m_renderingDataConvertedSmooth;
-            else if (this.m_renderingData != null)
-                newProcessing = this.m_renderingData;
+            if (this.nauoh != null)
+                newProcessing = this.nauoh;
+            else if (this.m_ddSurfaceCache != null)
+                newProcessing = this.m_ddSurfaceCache;
 
 
             if (newProcessing != null)
@@ -400,45 +400,45 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 // If the existing processing data does not fit the current rendering type, only
                 // the reference is written back and no buffers are updated.
-                if (rend.DoesDataSatisfyRenderingType(newProcessing))
+                if (rend.DrawData3DContainsPrimitiveVerticesWithNormals(newProcessing))
                 {
-                    this.m_YAxis.CalcPointsHeightRevArrF(rowValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
+                    this.m_YAxis.AxisValuesToCoords(rowValuesY, view.m_dimensions.m_dHeight, ref m_columnPointsTransformed);
 
                     // If the engine could release the old buffers, they are created again in full
                     // with the new row. Otherwise only one row is patched in the existing buffers.
-                    if (rend.PerformDeferredDestroy(newProcessing))
+                    if (rend.IsDrawData3DIndexed(newProcessing))
                     {
                         // On the GPU smoothing path, lighting is suppressed in the base data,
                         // because the smoothed GPU copy produces the final shading.
-                        rend.PerformDeferredCreate(newProcessing, sizeX, sizeZ, valuesLen,
+                        rend.InsertRowBackAndScrollToSurfaceGrid3DIndexedDrawData(newProcessing, sizeX, sizeZ, valuesLen,
                                                     smoothOnGpu || m_bSuppressLighting, normalsReversed, ref this.m_columnPointsTransformed);
 
-                        if (this.m_renderingDataConvertedSmooth != null)
-                            this.m_renderingDataConvertedSmooth = newProcessing;
-                        else if (this.m_renderingData != null)
-                            this.m_renderingData = newProcessing;
+                        if (this.nauoh != null)
+                            this.nauoh = newProcessing;
+                        else if (this.m_ddSurfaceCache != null)
+                            this.m_ddSurfaceCache = newProcessing;
 
                         if (smoothOnGpu)
                         {
                             // The CPU smooth copy is always converted again. The GPU copy is
                             // rebuilt only when it could not be reused.
-                            this.m_renderingDataSmooth = this.m_Chart.m_rd.
-                                CreateConvertSingleProcData(this.m_renderingDataSmooth, newProcessing, false);
+                            this.m_vbStaticSurface = this.m_Chart.m_rd.
+                                StoreVertexBufferDataFrom3DVertices(this.m_vbStaticSurface, newProcessing, false);
 
                             if (!reuseGpuData)
                             {
-                                this.m_renderingDataSmoothGpu = this.m_Chart.m_rd.
-                                    CreateConvertGpuProcData(this.m_renderingDataSmoothGpu, newProcessing, false);
+                                this.m_ibStaticSurface = this.m_Chart.m_rd.
+                                    StoreIndexBufferDataFromIndices(this.m_ibStaticSurface, newProcessing, false);
                             }
 
-                            if (rend.GetGridLightingShift(newProcessing) == GridLightingShift.Shifted)
-                                m_gridLightingShift = GridLightingShift.Shifted;
+                            if (rend.Get3DDDType(newProcessing) == DrawDataType3D.TexturedTriangleListPrimitives)
+                                m_staticSurfaceDrawDataType = DrawDataType3D.TexturedTriangleListPrimitives;
                             else
-                                m_gridLightingShift = GridLightingShift.None;
+                                m_staticSurfaceDrawDataType = DrawDataType3D.TriangleListPrimitives;
 
                             // After GPU conversion the converted smooth slot is cleared, so the
-                            // write-back below targets m_renderingData.
-                            this.m_renderingDataConvertedSmooth = null;
+                            // write-back below targets m_ddSurfaceCache.
+                            this.nauoh = null;
                         }
                     }
                     else
@@ -456,11 +456,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         for (var ix = 0; ix < sizeX; ix++)
                         {
                             columnPointsTransformed[ix] =
-                                this.m_YAxis.CalcPointHeightRevF(this.m_data[ix, oneLayerZIndex].Y, view.m_dimensions.m_dHeight);
+                                this.m_YAxis.AxisValueToCoord(this.m_data[ix, oneLayerZIndex].Y, view.m_dimensions.m_dHeight);
                         }
 
 
-                        rend.UpdateSource(newProcessing, sizeX, sizeZ, valuesLen,
+                        rend.InsertRowBackAndScrollToSurfaceGrid3DTriangleDrawData(newProcessing, sizeX, sizeZ, valuesLen,
                             m_bSuppressLighting, normalsReversed,
                             oneLayerZIndex, columnPointsTransformed, ref this.m_columnPointsTransformed);
                     }
@@ -468,14 +468,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 // This writes the data back again after the branches above. It runs even when the
                 // rendering type did not match.
-                if (this.m_renderingDataConvertedSmooth != null)
-                    this.m_renderingDataConvertedSmooth = newProcessing;
+                if (this.nauoh != null)
+                    this.nauoh = newProcessing;
                 else
-                    this.m_renderingData = newProcessing;
+                    this.m_ddSurfaceCache = newProcessing;
             }
 
-            m_bValuesCached = false;
-            m_Chart.RequestRepaint();
+            natsc = false;
+            m_Chart.CheckNonActivatedHandling();
 
             return SurfaceGridInsertResult.OK;
         }
@@ -859,7 +859,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bPrimarySurfaceSideLit = value == LightedSurfaceSide.Top;
 
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 
@@ -916,7 +916,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bDrawWireframeThrough = value;
 
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 
@@ -1071,8 +1071,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 _updateXZValues();
 
-                m_bValuesCached = true;
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                natsc = true;
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 

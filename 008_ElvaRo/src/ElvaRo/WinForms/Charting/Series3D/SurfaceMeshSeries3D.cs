@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_bVisibleSurfaceOsb = false;
             // The values are marked as cached, but unlike the grid version no GPU buffer is
             // updated here. A repaint is requested only in stacked arrangement.
-            m_bValuesCached = true;
+            natsc = true;
 
             if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
                 this.m_Chart.RequestRepaint();
@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 
             m_bVisibleSurfaceOsb = false;
-            m_bValuesCached = true;
+            natsc = true;
 
             if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
                 this.m_Chart.RequestRepaint();
@@ -367,7 +367,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bTopSurfaceLighted = value == LightedSurfaceSide.Top;
 
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
                 // Unlike the grid series, changing the width here sends a data-level change
                 // notification and does not invalidate the legend box.
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 
@@ -454,7 +454,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_bDrawWireframeThrough = value;
 
-                _onPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
+                ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }
         }
 

@@ -24,6 +24,15 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData nauoi; // m_ddWireframe
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D nauou; // m_staticWireframeDrawDataType
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData[] nauoj; // m_ddContourLines
+        // The surface's cached draw data and static engine buffers that SurfaceGridSeries3D's column/row insert hands
+        // to the engine (joined from 016 SurfaceSeries3DBase "Fields", same names).
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddSurfaceCache;
+        [NonSerialized] internal object m_vbStaticSurface;
+        [NonSerialized] internal object m_ibStaticSurface;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D m_staticSurfaceDrawDataType;
+        [NonSerialized] internal int m_iCacheSurfaceSizeX;
+        [NonSerialized] internal int m_iCacheSurfaceSizeZ;
+        private const int MaxSurfaceVerticesForGPU = 65536;
         // Grid size in columns (X) and rows (Z), read by the subclasses (016 SurfaceSeries3DBase "Fields").
         internal int m_iSizeX;
         internal int m_iSizeZ;
@@ -91,6 +100,15 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 nauoj = null;
             }
             natsc = true;
+        }
+
+        /// <summary>
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it (joined from 016
+        /// SurfaceSeries3DBase.CheckSurfaceSizeForGPU).
+        /// </summary>
+        internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
+        {
+            return (long)sizeX * sizeZ <= MaxSurfaceVerticesForGPU;
         }
 
         // Settings that each surface type reports; a plain surface uses none of them.

@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			base.Construct();
 			// The default rendering colour, SteelBlue at alpha 120, is turned back into a UI
 			// colour so both fields start out the same.
-			SetFillColor(RenderTools.ToColor(m_fillColorRD));
+			SetFillColor(ChartExtensions.ToColor(m_fillColorRD));
 		}
 
 		#endregion
@@ -113,7 +113,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		void SetFillColor(Color value)
 		{
 			m_fillColorUI = value;
-			m_fillColorRD = RenderTools.ToColorRD(m_fillColorUI);
+			m_fillColorRD = ChartExtensions.ColorToRD(m_fillColorUI);
 		}
 
 		/// <summary>
@@ -136,15 +136,15 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				// Builds the filled rectangle centred on (x + width/2, y) with the 0.5, 0.5
 				// anchor, using the fill colour for both colour arguments.
-				renderingEngine.CreateRectangle(new PointFloat(0.5f, 0.5f), new PointFloat(x + width / 2, y), width, height, 0, m_fillColorRD, m_fillColorRD, ref m_legendAreaData);
+				renderingEngine.MakeRectangle(new RenderingDefinitions.PointFloat(0.5f, 0.5f), new RenderingDefinitions.PointFloat(x + width / 2, y), width, height, 0, m_fillColorRD, m_fillColorRD, ref m_legendAreaData);
 			}
 			// render
 			var rect = new RectangleRD(x, y - height / 2, width, height);
-			if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
+			if (LightningChart.ibiqq(lightningGauge, ref rect, false))
 			{
 				var prev = renderingEngine.GetClipRect();
 				renderingEngine.SetClipRect(rect);
-				renderingEngine.Render(m_legendAreaData);
+				renderingEngine.DrawWithDrawData(m_legendAreaData);
 
 				renderingEngine.SetClipRect(prev);
 			}

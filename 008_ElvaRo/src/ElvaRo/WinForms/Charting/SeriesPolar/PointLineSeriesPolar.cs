@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using System;
 using System.ComponentModel;
 using System.Threading;

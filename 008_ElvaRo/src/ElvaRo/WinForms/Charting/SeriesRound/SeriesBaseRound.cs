@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			// recalculation.
 			sync = new object();
 			this.m_legendBoxObject = new LegendBoxObject(this);
-			m_bLegendBoxUpdateRequired = true;
+			m_bRenderDataDirty = true;
 		}
 
 		/// <summary>
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			{
 				// The stored flag is the inverse, m_bDrawOutside, so the negated value is passed.
 				// A repaint is raised only when the value actually changes.
-				if (this.HasClipInsideValueChanged(!value))
+				if (this.SetDrawOutside(!value))
 					ExecPropertyChanged(this, this, Repaint.Data, "");
 			}
 		}
@@ -636,22 +636,22 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 
 			// A click, double click or button-up ends a drag. Tooltips and crosshair stay paused
 			// for that event, and true is returned so the caller redraws.
-			if (m_eInteraction == InteractionState.Drag && !m_bOwnObjectDestroyed)
+			if (m_eInteraction == InteractionState.Drag && !m_bMouseOverItem)
 			{
 				if (eventType == UserInteractiveDeviceEventType.ButtonClicked || eventType == UserInteractiveDeviceEventType.ButtonDoubleClicked || eventType == UserInteractiveDeviceEventType.ButtonUp)
 				{
 					m_eInteraction = InteractionState.Idle;
-					m_bTooltipOrCrosshairPause = true;
+					m_bFireUserInteractiveEvent = true;
 					return true;
 				}
 			}
 
 			if (m_eInteraction == InteractionState.Drag)
-				m_bTooltipOrCrosshairPause = true;
+				m_bFireUserInteractiveEvent = true;
 
 			// Returns true when the interaction state changed, or on every event while dragging,
 			// so the dragged position keeps refreshing.
-			return ((m_eInteraction != m_previousInteractionState) || (m_eInteraction == InteractionState.Drag));
+			return ((m_eInteraction != m_eInteractionPrev) || (m_eInteraction == InteractionState.Drag));
 		}
 
 		/// <summary>
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		internal override void FreeDrawData(bool unused = false)
 		{
 			//mark to force new bounding rectangle calculation
-			m_bLegendBoxUpdateRequired = true;
+			m_bRenderDataDirty = true;
 			// Releasing the series buffers also drops the legend buffers and bounds, so everything
 			// is rebuilt on the next draw.
 			RenderData.DisposeAndNull(ref m_areaData);
@@ -682,9 +682,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// </summary>
 		internal override void FreeDrawLegendBoxData()
 		{
-			RenderTools.Dispose(m_legendLineData);
-			RenderTools.Dispose(m_legendPointsData);
-			RenderTools.Dispose(m_legendAreaData);
+			RenderData.Dispose(m_legendLineData);
+			RenderData.Dispose(m_legendPointsData);
+			RenderData.Dispose(m_legendAreaData);
 			m_legendLineData = null;
 			m_legendPointsData = null;
 			m_legendAreaData = null;
@@ -692,8 +692,8 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			if (this.m_legendBoxObject != null)
 			{
 				// Empty rectangles force the legend box to measure this item again.
-				this.m_legendBoxObject.m_drawAreaRect = RectangleRD.Empty;
-				this.m_legendBoxObject.m_drawRect = RectangleRD.Empty;
+				this.m_legendBoxObject.m_rectTitle = RectangleRD.Empty;
+				this.m_legendBoxObject.m_rectCheckBox = RectangleRD.Empty;
 			}
 		}
 
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				return false;
 
 			if (useDIP)
-				UserInteractiveObject.ConvertDIPToPixels(ref x, ref y);
+				UserInteractiveObject.DipToPixels(ref x, ref y);
 
 			if (this is SeriesBasePolar)
 			{
@@ -780,7 +780,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				bFlag |= m_title.ChangeParentChartNode(this);
 
 			// Any theme change also makes the legend bounds stale.
-			m_bLegendBoxUpdateRequired |= bFlag;
+			m_bRenderDataDirty |= bFlag;
 			return bFlag;
 		}
 
@@ -831,27 +831,27 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				if (m_legendLineData == null || seriesTypeChanged)
 				{
 					RenderData.DisposeAndNull(ref m_legendLineData);
-					m_legendLineData = renderingEngine.CreatePolyline(
+					m_legendLineData = renderingEngine.MakeLegendIconLineDrawData(
 						width,
-						new PointFloat[] { new PointFloat(x, y), new PointFloat(x + width, y) },
+						new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(x, y), new RenderingDefinitions.PointFloat(x + width, y) },
 						false,
 						(float)m_lineStyle.m_dWidth,
-						RenderTools.ConvertLinePattern(m_lineStyle.m_enumPattern),
-						(Antialias)m_lineStyle.m_enumAntiAliasing,
-						m_lineStyle.natja.ToColorBGRA(),
-						LineCapStyle.NOTSET, true, false
+						ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
+						(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+						m_lineStyle.natja.ToArgb(),
+						ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false
 					);
 				}
 				// The clip rectangle is centred vertically on y: x, y−height/2, width, height.
 				var rect = new RectangleRD(x, y - height / 2, width, height);
-				if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
+				if (LightningChart.ibiqq(lightningGauge, ref rect, false))
 				{
 					var prev = renderingEngine.GetClipRect();
 					// render
 					renderingEngine.SetClipRect(rect);
 					// The previous clip is restored afterwards so later legend items are not
 					// clipped to this entry.
-					renderingEngine.Render(m_legendLineData);
+					renderingEngine.DrawWithDrawData(m_legendLineData);
 
 					renderingEngine.SetClipRect(prev);
 				}
@@ -864,8 +864,8 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				if (m_pointStyle.m_enumShape == Shape.Bitmap)
 				{
 					//create bitmap resource
-					if (m_pointStyle.m_iBitmapIndex < 0 || renderingEngine.IsBitmapInvalid(m_pointStyle.m_iBitmapIndex))
-						m_pointStyle.m_iBitmapIndex = renderingEngine.CreateBitmap(m_pointStyle.m_bitmap, m_pointStyle.m_iBitmapAlphaLevel);
+					if (m_pointStyle.m_iTextureResourceImage < 0 || renderingEngine.IsTextureDisposed(m_pointStyle.m_iTextureResourceImage))
+						m_pointStyle.m_iTextureResourceImage = renderingEngine.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
 				}
 
 				//create point batch resource
@@ -880,10 +880,10 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 					m_pointStyle.m_dWidth = 2.0 * width / 3.0;
 					m_pointStyle.m_dHeight = 2.0 * height / 3.0;
 
-					renderingEngine.CreatePoints(
+					renderingEngine.MakeShapeListDrawData(
 						ref m_legendPointsData,
-						new RenderingDefinitions.PointFloat[] { new PointFloat(x + width / 2, y) },
-						RenderTools.GetMarkerBatchInfo(m_pointStyle),
+						new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(x + width / 2, y) },
+						ChartExtensions.ToShapeSettings(m_pointStyle),
 						!m_bUserInteraction,
 						false,
 						null,
@@ -894,14 +894,14 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 					m_pointStyle.m_dHeight = h;
 				}
 				var rect = new RectangleRD(x, y - height / 2, width, height);
-				if (LightningChart.ClipRectToLegendBox(lightningGauge, ref rect, false))
+				if (LightningChart.ibiqq(lightningGauge, ref rect, false))
 				{
 					var prev = renderingEngine.GetClipRect();
 					renderingEngine.SetClipRect(rect);
 					//render
-					renderingEngine.SetMarkerMode(true);
-					renderingEngine.Render(m_legendPointsData);
-					renderingEngine.SetMarkerMode(false);
+					renderingEngine.EnableAntiAlias(true);
+					renderingEngine.DrawWithDrawData(m_legendPointsData);
+					renderingEngine.EnableAntiAlias(false);
 
 					renderingEngine.SetClipRect(prev);
 				}

@@ -176,14 +176,14 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 				this.m_in_iWorkingPointX = 0;
 				this.m_in_iWorkingPointY = 0;
-				this.m_in_iTextAreaSizeX = 0;
-				this.m_in_iTextAreaSizeY = 0;
+				this.m_iMouseXDiffer = 0;
+				this.m_iMouseYDiffer = 0;
 
-				this.m_iLockAutoPositionX = (int)(titleArea.X + (titleArea.Width / 2));
-				this.m_iLockAutoPositionY = (int)(titleArea.Y + (titleArea.Height / 2));
+				this.m_iStartItemPaddleXPos = (int)(titleArea.X + (titleArea.Width / 2));
+				this.m_iStartItemPaddleYPos = (int)(titleArea.Y + (titleArea.Height / 2));
 
-				this.m_iItemX = this.m_iLockAutoPositionX;
-				this.m_iItemY = this.m_iLockAutoPositionY;
+				this.m_iMouseXClick = this.m_iStartItemPaddleXPos;
+				this.m_iMouseYClick = this.m_iStartItemPaddleYPos;
 				// The same centre is passed as a non-final drag position.
 				this.SetItemDragPosition((int)(titleArea.X + (titleArea.Width / 2)), (int)(titleArea.Y + (titleArea.Height / 2)), false);
 			}
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				//LockAutoPosition disabled.
 				this.m_bDraggedByUser = false;
-				this.m_userDataLockAutoPosition = new PointDouble2D(double.NaN, double.NaN);
+				this.natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
 			}
 		}
 		#endregion

@@ -162,8 +162,8 @@ namespace ElvaRo.WinForms.Charting.Titles
 				{
 					this.m_in_iWorkingPointX = 0;
 					this.m_in_iWorkingPointY = 0;
-					this.m_in_iTextAreaSizeX = 0;
-					this.m_in_iTextAreaSizeY = 0;
+					this.m_iMouseXDiffer = 0;
+					this.m_iMouseYDiffer = 0;
 
 					this.m_iStartItemPaddleXPos = (int)(m_rectDraw.X + 1f + m_rectDraw.Width / 2f);
 					double d = m_rectDraw.Y  + m_rectDraw.Height / 2.0;
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 							&& this.m_Chart.m_viewXY.m_listYAxes != null
 							&& this.m_Chart.m_viewXY.m_listYAxes.Count > 0))
 							this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(this.m_iStartItemPaddleYPos, out dataY, false);
-						this.m_HelpVariables_userDataLockAutoPosition = new DataPoint2D(dataX, dataY);
+						this.natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(dataX, dataY);
 					}
 				}
 			}
@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				//LockAutoPosition disabled.
 				this.m_bDraggedByUser = false;
-				this.m_HelpVariables_userDataLockAutoPosition = new DataPoint2D(double.NaN, double.NaN);
+				this.natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(double.NaN, double.NaN);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 					&& this.m_Chart.m_viewXY.m_listYAxes.Count > 0))
 					this.m_Chart.m_viewXY.m_listYAxes[0].CoordToValue(y, out dataY, false);
 
-				this.m_userDataLockAutoPosition = new PointDouble2D(dataX, dataY);
+				this.natzo = new ElvaRo.RenderingDefinitions.PointDouble2D(dataX, dataY);
 			}
 			else
             {

@@ -1,3 +1,4 @@
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -595,7 +596,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             // Center is position plus half the size: (80,30) + (345,255) = (425,285) for the
             // example above.
-            ptMarginsRectCenter = (Common.FnGetRectangleSize(this.MarginsRect) / 2.0f) + Common.FnGetRectanglePos(this.MarginsRect);
+            ptMarginsRectCenter = (ChartExtensions.SizeAsPoint(this.MarginsRect) / 2.0f) + ChartExtensions.TopLeft(this.MarginsRect);
         }
 
         internal virtual DataCursor.DataCursor FetchAssociatedDataCursor()

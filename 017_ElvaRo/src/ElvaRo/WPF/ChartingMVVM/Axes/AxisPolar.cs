@@ -117,11 +117,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             double yValue = total / this.m_iGridDivCount;
             rawLinePnts[0] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin), (float)m_pointCenter.Y);
             rawLinePnts[1] = new ElvaRo.RenderingDefinitions.PointFloat((float)(m_pointCenter.X + margin + innerRadius), (float)m_pointCenter.Y);
-            m_rectAxisLine = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
+            m_rectAmplitudeAxis = new ElvaRo.RenderingDefinitions.RectangleRD(rawLinePnts[0].X + (float)innerRadius / 2, rawLinePnts[0].Y, (float)innerRadius, (float)this.m_iAxisThickness);
             double angle = this.m_dAmplitudeAxisRenderedAngleRad;
-            ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(m_rectAxisLine.X, m_rectAxisLine.Y);
+            ElvaRo.RenderingDefinitions.PointFloat scaleNibLoc = new ElvaRo.RenderingDefinitions.PointFloat(m_rectAmplitudeAxis.X, m_rectAmplitudeAxis.Y);
             PointToOriginalRotation(m_pointCenter, ref scaleNibLoc, angle);
-            m_rectAxisLine.Location = scaleNibLoc;
+            m_rectAmplitudeAxis.Location = scaleNibLoc;
             float scaleNibWidth = (float)this.m_scaleNib.m_size.m_dWidth;
             float scaleNibHeight = (float)this.m_scaleNib.m_size.m_dHeight;
             ElvaRo.RenderingDefinitions.PointFloat msLoc1, msLoc2;

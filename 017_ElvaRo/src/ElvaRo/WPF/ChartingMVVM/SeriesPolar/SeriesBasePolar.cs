@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				// When custom shaping is subscribed to, the index array maps each output
 				// coordinate back to its data index, since the callback may change the coordinates
 				// and the colors.
-				int[] aiColorArg = GetCustomLinePointColorsAndShaping(ref pf, bUsePerpendicularAveragingForPointNormals, bReverseLineDirection, ref dataPointIdxs);
+				int[] aiColorArg = MakeCustomLinePointColorAndShaping(ref pf, bUsePerpendicularAveragingForPointNormals, bReverseLineDirection, ref dataPointIdxs);
 
 				bool useSimpleLineRendering = true;
 				// Per-point colors combined with a width above 1 force segment-by-segment

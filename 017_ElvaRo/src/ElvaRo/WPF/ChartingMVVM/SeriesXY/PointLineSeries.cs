@@ -20,6 +20,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 	   "Point line series.")]
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeries.cs: the error-bar draw data that the chart's
+        // point-line pass (LanneRen.23, 016 LightningChart.22) keeps on each series; no 017/018 piece declares it.
+        [NonSerialized]
+        internal double m_dEBPreviousUpdateLastPointX = 0;
+        [NonSerialized]
+        internal double m_dEBXAxisMaxPreviousRound = double.MinValue;
+        [NonSerialized]
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsX0 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+        [NonSerialized]
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsX1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+        [NonSerialized]
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsY0 = new List<global::ElvaRo.RenderingEngine.DrawData>();
+        [NonSerialized]
+        internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsY1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         #region Variables
 
         /// <summary>
@@ -1168,33 +1182,112 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return iLen;
         }
+        // Body: 016's FreeDrawDataBeforeX (PointLineSeries.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in PointLineSeries.Uncalled.cs.
         internal void ClipGeometriesAtX(Axes.AxisX axisX, double xValue)
         {
-            // Each cached geometry is trimmed at the pixel of xValue. On a reversed axis the trim
-            // runs the other way.
-            float fCoord = axisX.ValueToCoord(xValue, false, null);
-            if (m_aPenGeometries != null)
-            {
-                for (int i = 0; i < m_aPenGeometries.Count; i++)
-                {
-                    ClipGeometries(m_aPenGeometries[i].m_aGeometries, axisX.m_bReversed, fCoord);
-                }
-            }
-            ClipGeometries(m_aFillGeometries, axisX.m_bReversed, fCoord);
-            if (m_aPenGeometriesSecondIndex != null)
-            {
-                for (int i = 0; i < m_aPenGeometriesSecondIndex.Count; i++)
-                {
-                    ClipGeometries(m_aPenGeometriesSecondIndex[i].m_aGeometries, axisX.m_bReversed, fCoord);
-                }
-            }
-            ClipGeometries(m_aFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerPenGeometries, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerFillGeometries, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerPenGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            ClipGeometries(m_aXMarkerFillGeometriesSecondIndex, axisX.m_bReversed, fCoord);
-            CleanAffectedNeighbours(axisX, xValue);
-        }
+			// Used in sweep mode with scrolling. Rendering data older than xValue is deleted from
+			// every draw data list, and then the matching cursor resolver data is freed.
+			float coordX = axisX.mtyav(xValue, false, null);
+
+			if(null != m_ddLineList0)
+			{
+				for(int i = 0;i < m_ddLineList0.Count;i++)
+				{
+					for(int j = 0; j < m_ddLineList0[i].ListDrawData.Count; j++)
+					{
+            global::ElvaRo.RenderingEngine.DrawData dd = m_ddLineList0[i].ListDrawData[j];
+            // On a reversed axis older values lie to the right, so data after the coordinate is
+            // removed instead of before it.
+            if(axisX.m_bReversed)
+							m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+						else
+							m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+					}
+				}
+			}
+			if(null != m_ddLineList1)
+			{
+				for(int i = 0;i < m_ddLineList1.Count;i++)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddLineList1[i];
+					if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			if(null != m_ddPointsList0)
+			{
+				for(int i = 0; i < m_ddPointsList0.Count; ++i)
+				{
+					for(int j = 0; j < m_ddPointsList0[i].ListDrawData.Count; j++)
+					{
+            global::ElvaRo.RenderingEngine.DrawData dd = m_ddPointsList0[i].ListDrawData[j];
+            if(axisX.m_bReversed)
+							m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+						else
+							m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+					}
+				}
+			}
+			if(null != m_ddPointsList1)
+			{
+				for(int i = 0; i < m_ddPointsList1.Count; ++i)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddPointsList1[i];
+          if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			if(null != m_ddErrorBarsX0)
+			{
+				for(int i = 0; i < m_ddErrorBarsX0.Count; ++i)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddErrorBarsX0[i];
+          if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			if(null != m_ddErrorBarsX1)
+			{
+				for(int i = 0; i < m_ddErrorBarsX1.Count; ++i)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddErrorBarsX1[i];
+          if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			if(null != m_ddErrorBarsY0)
+			{
+				for(int i = 0; i < m_ddErrorBarsY0.Count; ++i)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddErrorBarsY0[i];
+          if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			if(null != m_ddErrorBarsY1)
+			{
+				for(int i = 0; i < m_ddErrorBarsY1.Count; ++i)
+				{
+					global::ElvaRo.RenderingEngine.DrawData dd = m_ddErrorBarsY1[i];
+          if(axisX.m_bReversed)
+						m_chart.m_rd.DeleteRenderingDataAfterX(dd, coordX);
+					else
+						m_chart.m_rd.DeleteRenderingDataBeforeX(dd, coordX);
+				}
+			}
+			FreeCursorResolverDataBeforeX(axisX, xValue);
+		}
         private void ClipGeometries(List<RenderPrimitive> geometries, bool bReversed, float fCoord)
         {
             if (geometries == null)
@@ -1575,49 +1668,60 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             yMax= yMax0;
             return true;
         }
+        // Body: 016's GetDrawDataFirstXCoord (PointLineSeries.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in PointLineSeries.Uncalled.cs.
         internal bool GetCursorSnapYPos(Axes.AxisX axisX, out float snapY)
         {
-            // On a normal axis, the smallest pixel Y (the highest on screen) wins. On a reversed
-            // axis, the largest pixel Y wins. Returns false when no geometry gave a Y.
-            bool bNotReversed = !axisX.m_bReversed;
-            float fMin = float.MaxValue;
-            float fMax = float.MinValue;
-            float fY;
-            List<RenderPrimitive> geometries = new List<RenderPrimitive>();
-            if (m_aPenGeometries != null && m_aPenGeometries.Count > 0 && m_aPenGeometries[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometries[0].m_aGeometries);
-            if (m_aFillGeometries != null) geometries.AddRange(m_aFillGeometries);
-            if (m_aPenGeometriesSecondIndex != null && m_aPenGeometriesSecondIndex.Count > 0 && m_aPenGeometriesSecondIndex[0].m_aGeometries != null) geometries.AddRange(m_aPenGeometriesSecondIndex[0].m_aGeometries);
-            if (m_aFillGeometriesSecondIndex != null) geometries.AddRange(m_aFillGeometriesSecondIndex);
-            if (m_aXMarkerPenGeometries != null) geometries.AddRange(m_aXMarkerPenGeometries);
-            if (m_aXMarkerFillGeometries != null) geometries.AddRange(m_aXMarkerFillGeometries);
-            if (m_aXMarkerPenGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerPenGeometriesSecondIndex);
-            if (m_aXMarkerFillGeometriesSecondIndex != null) geometries.AddRange(m_aXMarkerFillGeometriesSecondIndex);
-            for (int i = 0; i < geometries.Count; i++)
-            {
-                RenderPrimitive geometry = geometries[i];
-                if (m_chart.m_rd.GetFirstXCoord(geometry, out fY))
-                {
-                    if (bNotReversed && fY < fMin)
-                    {
-                        fMin = fY;
-                    }
-                    else if (!bNotReversed && fY > fMax)
-                    {
-                        fMax = fY;
-                    }
-                }
-            }
-            if (bNotReversed)
-            {
-                snapY = fMin;
-                return snapY < float.MaxValue;
-            }
-            else
-            {
-                snapY = fMax;
-                return snapY > float.MinValue;
-            }
-        }
+			// "First" means the smallest coordinate on a normal axis and the largest on a reversed
+			// one. Returns false when no draw data reported a coordinate, because the sentinel is
+			// then still float.MaxValue or float.MinValue.
+			bool firstCoordIsMinimum = !axisX.m_bReversed;
+			float minCoordX = float.MaxValue;
+			float maxCoordX = float.MinValue;
+			float firstCoordX;
+			List<global::ElvaRo.RenderingEngine.DrawData> tmpddList = new List<global::ElvaRo.RenderingEngine.DrawData>();
+			// Only the first entry of the page-0 line and point lists is examined.
+			if(null != this.m_ddLineList0 && 0 < this.m_ddLineList0.Count && null != this.m_ddLineList0[0].ListDrawData)
+				tmpddList.AddRange(this.m_ddLineList0[0].ListDrawData);
+			if(null != m_ddLineList1)
+				tmpddList.AddRange(m_ddLineList1);
+			if(null != m_ddPointsList0 && 0 < m_ddPointsList0.Count && null != m_ddPointsList0[0].ListDrawData)
+				tmpddList.AddRange(m_ddPointsList0[0].ListDrawData);
+			if(null != m_ddPointsList1)
+				tmpddList.AddRange(m_ddPointsList1);
+			if(null != m_ddErrorBarsX0)
+				tmpddList.AddRange(m_ddErrorBarsX0);
+			if(null != m_ddErrorBarsX1)
+				tmpddList.AddRange(m_ddErrorBarsX1);
+			if(null != m_ddErrorBarsY0)
+				tmpddList.AddRange(m_ddErrorBarsY0);
+			if(null != m_ddErrorBarsY1)
+				tmpddList.AddRange(m_ddErrorBarsY1);
+			for(int i = 0; i < tmpddList.Count; ++i)
+			{
+				global::ElvaRo.RenderingEngine.DrawData drawData = tmpddList[i];
+				if(m_chart.m_rd.GetFirstXCoord(drawData, out firstCoordX))
+				{
+					if(firstCoordIsMinimum)
+					{
+						if(firstCoordX < minCoordX)
+							minCoordX = firstCoordX;
+					}
+					else
+					{
+						if(firstCoordX > maxCoordX)
+							maxCoordX = firstCoordX;
+					}
+				}					
+			}//for
+			if(firstCoordIsMinimum)
+			{
+				snapY = minCoordX;
+				return snapY < float.MaxValue;
+			}
+			snapY = maxCoordX;
+			return snapY > float.MinValue;
+		}
 
         public bool SolveNearestDataPointByCoord(int xCoordinate, int yCoordinate, out double nearestPointXValue,
             out double nearestPointYValue, out int nearestIndex)

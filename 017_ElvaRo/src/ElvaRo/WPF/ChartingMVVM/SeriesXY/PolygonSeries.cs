@@ -897,17 +897,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PrimitiveMdx.Free(ref m_legendBox_Polygon);
         }
 
-        /// <summary>
-        /// Frees resources.
-        /// </summary>
-        internal void FreeLightningChartResource()
-        {
-            //- free previously assigned texture resources
-            if (0 <= m_fill.m_bitmapFill.m_iResourceId)
-            {
-                m_colorSimpleHighlight.FreeTextureMdx(m_chart, ref m_fill.m_bitmapFill.m_iResourceId);
-            }
-        }
 
         /// <summary>
         /// Event handler.

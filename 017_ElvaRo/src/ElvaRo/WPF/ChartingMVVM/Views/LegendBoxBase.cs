@@ -1373,10 +1373,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         protected override void SetItemDragStartPosition()
         {
-            mtwmd = (int)mtxfx.Location.X;
-            mtwme = (int)mtxfx.Location.Y;
-            mtwmf = 0;
-            mtwmg = 0;
+            m_iDragStartItemPositionX = (int)mtxfx.Location.X;
+            m_iDragStartItemPositionY = (int)mtxfx.Location.Y;
+            m_iMouseMoveOffsetFromDownX = 0;
+            m_iMouseMoveOffsetFromDownY = 0;
         }
 
         /// <summary>
@@ -1945,7 +1945,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_upButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
@@ -1956,7 +1956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwpz, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_downButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat((float)xpos + (float)barWidth - buttonLength / 2f, buttonY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 scrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 scrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
@@ -1991,7 +1991,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_upArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 // The first arrow is drawn rotated by 180 degrees. The stored angle is restored
                 // before the second arrow, so the options are never left rotated.
@@ -2004,7 +2004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqb, new PointFloat[] { new PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_downArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat((float)xpos + (float)barWidth - buttonLength / 2f + shiftX, buttonY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (scrollBar.m_thumbGeometry == null)
@@ -2013,7 +2013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 var tmpColor_mouseOverColor = scrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
                 // The thumb counts as hovered either through mtwpx or while the bar is Selecting
                 // with mtwpw on the thumb. Colours are swapped only for that draw.
-                bool tmpBoolean_isMouseOver = (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
+                bool tmpBoolean_isMouseOver = (scrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (scrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && scrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox));
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2023,7 +2023,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 // The thumb centre uses integer halves of its length and height, so odd sizes
                 // round down.
-                engine.MakeShapeListDrawData(ref scrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref scrollBar.m_thumbGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(thumbX + thumbLength / 2, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(scrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2220,7 +2220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpy, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + dWidth / 2f, topButtonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
@@ -2231,7 +2231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwpz, new PointFloat[] { new PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downButtonGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + dWidth / 2f, bottombuttonPosY + buttonHeight / 2f) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color1RD = tmpColor_buttonColor;
                 m_verticalScrollBar.m_buttonOptions.m_buttonShape.m_color2RD = tmpColor_mouseOverColor;
@@ -2262,7 +2262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqa, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.m_upArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + dWidth / 2f + shiftX, topButtonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 // The stored angle is restored after the rotated first arrow, as in the horizontal
                 // bar.
@@ -2275,14 +2275,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     shiftX = 1; shiftY = 1;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqb, new PointFloat[] { new PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.m_downArrowGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(xpos + dWidth / 2f + shiftX, bottombuttonPosY + buttonHeight / 2f + shiftY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_buttonOptions.m_symbol), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
             }
             // "thumb" -button refreshing
             if (m_verticalScrollBar.m_thumbGeometry == null)
             {
                 var tmpColor_buttonColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color1RD;
                 var tmpColor_mouseOverColor = m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD;
-                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.mtwse));
+                bool tmpBoolean_isMouseOver = (m_verticalScrollBar.m_changedByUser == ScrollBarBase.ChangedByUser.scrollBoxDragged || (m_verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Selecting && m_verticalScrollBar.m_buttonState == ScrollBarBase.ScrollBarButtonState.scrollBox));
 
                 if (tmpBoolean_isMouseOver)
                 {
@@ -2290,7 +2290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape.m_color2RD = tmpColor_buttonColor;
                 }
 
-                engine.MakeShapeListDrawData(ref m_verticalScrollBar.mtwqc, new PointFloat[] { new PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, PointColoringTarget.Off);
+                engine.MakeShapeListDrawData(ref m_verticalScrollBar.m_thumbGeometry, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(thumbX + dWidth / 2f, thumbY + thumbHeight / 2) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_verticalScrollBar.m_scrollThumbOptions.m_buttonShape), false, false, null, ElvaRo.WPF.BindableCharting.PointColoringTarget.Off);
 
                 if (tmpBoolean_isMouseOver)
                 {

@@ -14,6 +14,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
+    using Strings = ElvaRo.WinForms.Charting.Localization.Strings; // the localisation table (Views/View3D/Localization.Strings.cs)
 
     public partial class View3D : View3DBase
     {
@@ -133,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // All axis and wall setters go through a Set method and then refresh. Assigning
                 // the field directly would skip whatever that Set method does.
-                this.SetXAxisPrimary3D(value);
+                this.SetValue_XAxisPrimary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -150,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetXAxisSecondary3D(value);
+                this.SetValue_XAxisSecondary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -167,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetYAxisPrimary3D(value);
+                this.SetValue_YAxisPrimary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -184,7 +185,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetYAxisSecondary3D(value);
+                this.SetValue_YAxisSecondary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -201,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetZAxisPrimary3D(value);
+                this.SetValue_ZAxisPrimary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -218,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetZAxisSecondary3D(value);
+                this.SetValue_ZAxisSecondary3D(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -237,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallLeft(value);
+                this.SetValue_WallLeft(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -254,7 +255,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallRight(value);
+                this.SetValue_WallRight(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -271,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallBack(value);
+                this.SetValue_WallBack(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -288,7 +289,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallFront(value);
+                this.SetValue_WallFront(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -305,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallTop(value);
+                this.SetValue_WallTop(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -322,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetWallBottom(value);
+                this.SetValue_WallBottom(value);
 
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -643,7 +644,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetBarViewOptions3D(value);
+                this.SetValue_barViewOptions(value);
                 // The series state is reset before the refresh, so the redraw rebuilds the bars
                 // with the new options. The false argument is passed through unchanged.
                 this.Reset3DSeriesState(false);
@@ -662,7 +663,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetOrientationArrowsOptions3D(value);
+                this.SetValue_orientationArrowsOptions(value);
                 // As with bar options, the series state is reset ahead of the refresh.
                 this.Reset3DSeriesState(false);
                 this.ExecPropertyChanged(this, this, 0u, "");
@@ -681,7 +682,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetLegendBox3D(value);
+                this.SetValue_LegendBox3D(value);
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -698,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                this.SetZoomPanOptions3D(value);
+                this.SetValue_zoomPanOptions3D(value);
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }

@@ -1517,9 +1517,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				// Slices with NaN angles or zero angular width have no extent and add no travel
 				// points.
-				if (!double.IsNaN(m_listPieItems[i].m_dFirstAngle) &&
-					!double.IsNaN(m_listPieItems[i].m_dSecondAngle) &&
-					m_listPieItems[i].m_dFirstAngle != m_listPieItems[i].m_dSecondAngle)
+				if (!double.IsNaN(m_listPieItems[i].dStartAngle) &&
+					!double.IsNaN(m_listPieItems[i].dStopAngle) &&
+					m_listPieItems[i].dStartAngle != m_listPieItems[i].dStopAngle)
 				{
 					float currentStepRadius = pieRadius;
 					if (m_listPieItems[i].m_bExplode)
@@ -1529,8 +1529,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 						currentStepRadius = pieRadius + (float)((pieRadius * m_dExplodePercent) / 100.0);
 					}
 
-					double iterationAngle = m_listPieItems[i].m_dFirstAngle;
-					double iterationEndAngle = m_listPieItems[i].m_dSecondAngle;
+					double iterationAngle = m_listPieItems[i].dStartAngle;
+					double iterationEndAngle = m_listPieItems[i].dStopAngle;
 					// The sweep takes one sample per 10 degrees of slice angle. For example, a 95
 					// degree slice gives 9 steps, and the do-while adds one more, so 10 samples
 					// start at the first angle.

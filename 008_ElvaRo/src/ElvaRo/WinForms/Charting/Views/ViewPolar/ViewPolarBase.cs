@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
 			if (m_listSectors != null)
 				foreach (Sector item in m_listSectors)
-					item.RefreshAxisValues();
+					item.DisposeDrawData();
 		}
 
 		protected override void FreeZoomDrawData ()
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 if (m_listSectors != null)
                     foreach (Sector sector in m_listSectors)
                         if (sector.m_axisAmplitude == inAxis)
-                            sector.RefreshSectorData();
+                            sector.FreeDrawData();
 			}
 
 			if ((propMask & (0x00000010u | 0x00000040u)) != 0)
@@ -265,12 +265,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 if (m_listSectors != null)
                     foreach (Sector sector in m_listSectors)
                         // Refresh axis values in sectors
-                        sector.RefreshAxisValues();
+                        sector.DisposeDrawData();
 			}
 
 			Sector inSec = sender as Sector;
 			if(inSec != null && (propMask & 0x00000020u) == 0x00000020u)
-                inSec.RefreshSectorData();
+                inSec.FreeDrawData();
 
 			base.ExecPropertyChanged(sender, ownerData, propMask, propertyName);
 		}
@@ -298,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 						{
 							sector.m_bVisible = !sector.m_bVisible;
 						}
-						sector.RefreshSectorData();
+						sector.FreeDrawData();
 						bExit=true;
 						bUpdateStatus = false;
 						break;
@@ -554,10 +554,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             int nLines = m_listPolarLineSeries.Count;
             int nAreas = m_listAreaSeriesPolar.Count;
 
-            PointFloat pfCenter = m_pfCenter;
+            PointFloat pfCenter = CenterPoint;
             // Squared radius, so each point is compared by squared distance without a square root.
             // For example, a diameter of 200 gives 10000.
-            double dradmax = Math.Pow(m_dataAreaDiameter / 2.0, 2);
+            double dradmax = Math.Pow(m_dCircleDiameter / 2.0, 2);
             for (int i = 0; i < (nLines + nAreas); i++)
             {
                 if (i < nLines)
@@ -575,8 +575,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     for (int p = 0; p < iCount; ++p)
                     {
                         spCur = pbs.Points[p];
-                        pfCur = pbs.m_axisAmplitude.ValueToCoord(spCur, false);
-                        if (!pbs.ClipInsideGraph || !(ChartUtils.DistanceSquared(pfCur, pfCenter) > dradmax))
+                        pfCur = ChartExtensions.PointToPointRD(pbs.m_axisPolar.ValueToCoord(spCur, false));
+                        if (!pbs.ClipInsideGraph || !(ChartExtensions.SquaredDistance(pfCur, pfCenter) > dradmax))
                         {
                             if (bFirst)
                             {
@@ -614,18 +614,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             }
 
             int iCount = pbsPolar.Points.Length;
-            PointFloat pfCenter = m_pfCenter;
+            PointFloat pfCenter = CenterPoint;
             bool clipInside = series.ClipInsideGraph;
-            double dmax = Math.Pow(m_dataAreaRadius, 2);
+            double dmax = Math.Pow(m_fScreenToUnitCircle, 2);
             for (int p = 0; p < iCount; ++p)
             {
                 PointFloat pfPoint = pbsPolar.m_PreCalculatedPF[p];
                 // This is a strict "<" test, while GetDataBounds keeps points lying exactly on the
                 // rim.
-                if (!clipInside || pfCenter.DistanceSquaredTo(pfPoint) < dmax)
+                if (!clipInside || pfCenter.SquaredDistance(pfPoint) < dmax)
                 {
                     pfCur = pfPoint;
-                    dDist = pointF.DistanceSquaredTo(pfCur);
+                    dDist = pointF.SquaredDistance(pfCur);
                     if (Double.IsNaN(dClosest) || dDist < dClosest)
                     {
                         dClosest = dDist;
@@ -651,18 +651,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             }
 
             // Only the first CurrentCount entries are scanned, not the full point array.
-            int iCount = pbsPolar.CurrentCount;
-            PointFloat pfCenter = m_pfCenter;
+            int iCount = pbsPolar.m_iPointCount;
+            PointFloat pfCenter = CenterPoint;
             bool clipInside = series.ClipInsideGraph;
-            double dmax = Math.Pow(m_dataAreaRadius, 2);
+            double dmax = Math.Pow(m_fScreenToUnitCircle, 2);
             int iClosest = -1;
             double dClosest = Double.MaxValue;
             for (int p = 0; p < iCount; ++p)
             {
                 PointFloat pfPoint = pbsPolar.m_PreCalculatedPF[p];
-                if (!clipInside || pfCenter.DistanceSquaredTo(pfPoint) < dmax)
+                if (!clipInside || pfCenter.SquaredDistance(pfPoint) < dmax)
                 {
-                    double dDist = pointF.DistanceSquaredTo(pfPoint);
+                    double dDist = pointF.SquaredDistance(pfPoint);
                     if (dDist < dClosest)
                     {
                         iClosest = p;

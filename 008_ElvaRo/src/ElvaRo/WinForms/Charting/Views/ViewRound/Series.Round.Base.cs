@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				m_bVisible = value;
 				// The Visible and CursorTrackEnabled setters notify even when the value is
 				// unchanged.
-				NotifyChange(this,
+				ExecPropertyChanged(this,
 					this, 
 					0, 
 					"");
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				// flag. A notification is raised only when the value changes.
 				if(SetDrawOutside(!value))
 				{
-					NotifyChange(this,
+					ExecPropertyChanged(this,
 						this,
 						32,
 						"");
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			set
 			{
 				m_bEnableCursorTracking = value;
-				NotifyChange(this,
+				ExecPropertyChanged(this,
 					this, 
 					0, 
 					"");
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				m_iLegendBoxOrderIndex = value;
 				// Order index -1 is the default. Changes notify with code 16, a different code
 				// from the visibility change.
-				NotifyChange(this,
+				ExecPropertyChanged(this,
 					this, 
 					16,
 					"");

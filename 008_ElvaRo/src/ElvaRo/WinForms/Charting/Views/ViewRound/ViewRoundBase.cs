@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (disposing)
             {
                 FreeDrawData();
-                if (ChartExtensions.IsNotNull(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_Chart.RenderingEngineChanged -= OnRenderingEngineChanged;
                 }
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.HandleItemsLayoutChanged();
             foreach (RoundItemBase item in GetSeriesPalAndTitle())
             {
-                item.HandleAxisRecsChanged();
+                item.FreeDrawLegendBoxData();
             }
         }
 
@@ -425,17 +425,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Records the first attachment before the base call changes m_ocParent. Only the first
             // attachment pulls the parent's pixel size.
             bool bFirstParent = newParent != null && m_Chart == null;
-            if (ChartExtensions.IsNotNull(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 m_Chart.RenderingEngineChanged -= OnRenderingEngineChanged;
             }
             bool bReturn = base.ChangeParentChartNode(newParent);
-            if (ChartExtensions.IsNotNull(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 m_Chart.RenderingEngineChanged += OnRenderingEngineChanged;
                 if (bFirstParent)
                 {
-                    SetControlSize(m_Chart.m_iPixelSizeX, m_Chart.m_iPixelSizeY);
+                    SetControlSize(m_Chart.lmtct, m_Chart.lmtcs);
                 }
             }
             IEnumerator<RoundEventMarkerBase> enumMarkers = GetEventMarkers(false);
@@ -600,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // and scale 100: point (500,250) gives (−1.0, −0.5). UCToScreenInternal is the exact
             // inverse of this, which panning relies on. Note that X has the opposite sign to the
             // public CoordsToUCValue.
-            RDPointFloat ret = (m_pfGraphCenter - pf) / m_fScreenToUnitCircle;
+            RDPointFloat ret = (ptMarginsRectCenter - pf) / m_fScreenToUnitCircle;
             return new PointUnitCircle(ret.X, 0.0 - ret.Y);
         }
 
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         private RDPointFloat UCToScreenInternal(PointUnitCircle pucvalue)
         {
-            RDPointFloat t1 = m_pfGraphCenter;
+            RDPointFloat t1 = ptMarginsRectCenter;
             RDPointFloat t2 = new RDPointFloat((float)pucvalue.X, (float)(0.0 - pucvalue.Y));
             return t1 - t2 * m_fScreenToUnitCircle;
         }
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 zoomFactor = 0.001;
             }
-            RDPointFloat graphSize = GraphAreaSize;
+            RDPointFloat graphSize = ControlSize;
             RDPointFloat point = new RDPointFloat(zoomCenterCoord.X, zoomCenterCoord.Y);
             // relative is the mouse position as a fraction of the graph area. zoomedSize is the
             // area's size after the factor is applied. Subtracting relative·zoomedSize from the
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Example for a 400×400 area at (0,0) with factor 2 and the mouse at (100,100):
             // relative = 0.25, zoomedSize = 200, offset = 50. The center is 100 − 50 + 0 + 100 =
             // (150,150).
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.GetSize(MarginsRect) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.TopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.SizeAsPoint(MarginsRect) / graphSize * zoomedSize / 2f;
             // useDip is false because the coordinates are already in the view's own pixel space.
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomFactor(zoomCenter, zoomFactor);
@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // therefore defer to the outermost one.
             if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
-                m_Chart.RequestRedraw();
+                m_Chart.CheckNonActivatedHandling();
             }
         }
 
@@ -715,12 +715,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 zoomScale = 0.001;
             }
-            RDPointFloat graphSize = GraphAreaSize;
+            RDPointFloat graphSize = ControlSize;
             RDPointFloat point = new RDPointFloat(zoomCenterCoord.X, zoomCenterCoord.Y);
             RDPointFloat relative = point / graphSize;
             RDPointFloat zoomedSize = graphSize / (float)zoomScale;
             RDPointFloat offset = relative * zoomedSize;
-            RDPointFloat centerCoord = point - offset + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.GetSize(MarginsRect) / graphSize * zoomedSize / 2f;
+            RDPointFloat centerCoord = point - offset + ChartExtensions.TopLeft(MarginsRect) / graphSize * zoomedSize + ChartExtensions.SizeAsPoint(MarginsRect) / graphSize * zoomedSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             ApplyZoomScale(zoomCenter, zoomScale);
         }
@@ -746,7 +746,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
-                m_Chart.RequestRedraw();
+                m_Chart.CheckNonActivatedHandling();
             }
         }
 
@@ -755,26 +755,26 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // Normalizing first gives the rectangle positive width and height, so the scale below
             // stays positive whichever way it was dragged.
             MathRoutines.MakeRectPositive(ref zoomRectangle);
-            RDPointFloat graphSize = GraphAreaSize;
-            RDPointFloat rectSize = ChartExtensions.GetSize(zoomRectangle);
+            RDPointFloat graphSize = ControlSize;
+            RDPointFloat rectSize = ChartExtensions.SizeXYFAsPoint(zoomRectangle);
             // The rectangle's top-left is moved to its center using the same background-relative
             // offset terms as the wheel path.
-            RDPointFloat centerCoord = ChartExtensions.GetTopLeft(zoomRectangle) + ChartExtensions.GetTopLeft(MarginsRect) / graphSize * rectSize + ChartExtensions.GetSize(MarginsRect) / graphSize * rectSize / 2f;
+            RDPointFloat centerCoord = ChartExtensions.MinCorner(zoomRectangle) + ChartExtensions.TopLeft(MarginsRect) / graphSize * rectSize + ChartExtensions.SizeAsPoint(MarginsRect) / graphSize * rectSize / 2f;
             PointUnitCircle zoomCenter = CoordsToUCValueInternal(centerCoord, false);
             // BeginUpdate/EndUpdate batch the two property changes into one update of the chart.
-            m_Chart.BeginUpdate();
+            m_Chart.ibigs();
             // New scale = graph width · current scale / rectangle width. Example: an 800 px graph
             // at scale 1 zoomed to a 200 px wide rectangle gives scale 4. Only the width is used,
             // because FixAspectRatio has already matched the height to the graph aspect.
             bool bChanged = SetZoomCenter(zoomCenter) | SetZoom((float)Math.Abs(graphSize.X * m_dZoomScale / zoomRectangle.Width));
-            m_Chart.EndUpdate(true);
+            m_Chart.ibigt(true);
             if (bChanged)
             {
                 HandleViewChanged();
             }
             if (m_Chart.lmtgx == 0 && m_bViewDirty)
             {
-                m_Chart.RequestRedraw();
+                m_Chart.CheckNonActivatedHandling();
             }
         }
 
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             double radius = CalcRadius(zoom2);
             // The offset between background and plot centers is converted to unit-circle units at
             // the new radius, with Y flipped because screen Y grows downward.
-            RDPointFloat pointF = ChartExtensions.GetCenter(MarginsRect) - ChartExtensions.GetCenter(m_irdPlotArea);
+            RDPointFloat pointF = ChartExtensions.Center(MarginsRect) - ChartExtensions.Center(m_rectViewArea);
             pointF.Y *= -1f;
             RDPointFloat delta = pointF / (float)radius;
             // The zoom is set before the center, and both setters fire their own events. No
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // The minimum draw dimension times the zoom gives the base diameter. The axis may
             // transform it before it is halved to a radius.
             double diameter = m_fMinDrawDimension * zoomFactor;
-            return axis.TransformDiameter(diameter) / 2.0;
+            return axis.CalcAxisDiameter(diameter) / 2.0;
         }
 
         protected virtual bool FireBeforePanningEvent(PointUnitCircle newCenter)
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // axis as primary or secondary axis are freed too.
                 if ((flaggedChanges & 0x80u) == 128)
                 {
-                    ((AxisRoundBase)objectChanged).SetAxisCommonCirclesDirty();
+                    ((AxisRoundBase)objectChanged).FreeDrawData();
                     foreach (AnnotationRound annt in GetAnnotations(false))
                     {
                         if (annt.m_axisPrimary == objectChanged || annt.m_axisSecondary == objectChanged)
@@ -1288,7 +1288,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     }
                     foreach (SeriesBaseRound rib in GetSeriesPalAndTitle())
                     {
-                        if (rib.m_axisPrimary == objectChanged || (rib is SeriesBaseSmith && (rib as SeriesBaseSmith).m_axisSecondary == objectChanged))
+                        if (rib.m_axisPolar == objectChanged || (rib is SeriesBaseSmith && (rib as SeriesBaseSmith).m_axisSmith == objectChanged))
                         {
                             rib.FreeDrawData(false);
                         }
@@ -1302,7 +1302,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // selectively. Any other annotation change only drops its graphics.
                 if ((flaggedChanges & 0x2000u) == 8192)
                 {
-                    HandleModifiedAnnotationAffected(annot, affectedProperty, this);
+                    RecalculateAnnotationsOrder(annot, affectedProperty, this);
                 }
                 else
                 {
@@ -1333,7 +1333,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 foreach (RoundItemBase item in GetSeriesPalAndTitle())
                 {
-                    item.HandleAxisRecsChanged();
+                    item.FreeDrawLegendBoxData();
                 }
             }
             if (NeedsMarginUpdate())
@@ -1436,9 +1436,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // drawn) item gets the press first.
                 for (int i = m_vecTitleItems.Count - 1; 0 <= i; i--)
                 {
-                    if (m_vecTitleItems[i].m_owner is TitleBase)
+                    if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase tb = m_vecTitleItems[i].m_interactiveElement as TitleBase;
+                        TitleBase tb = m_vecTitleItems[i].m_titleRelated as TitleBase;
                         if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, tb))
                         {
                             return true;
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 for (int i = m_vecElementItems.Count - 1; 0 <= i; i--)
                 {
-                    if (m_vecElementItems[i].m_interactiveElement != null && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_vecElementItems[i].m_interactiveElement as TitleBase))
+                    if (m_vecElementItems[i].m_titleRelated != null && HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_vecElementItems[i].m_titleRelated as TitleBase))
                     {
                         return true;
                     }
@@ -1572,9 +1572,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             for (int i = m_vecTitleItems.Count - 1; 0 <= i; i--)
             {
-                if (m_vecTitleItems[i].m_owner is TitleBase)
+                if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                 {
-                    TitleBase tb = m_vecTitleItems[i].m_owner as TitleBase;
+                    TitleBase tb = m_vecTitleItems[i].m_objectRelated as TitleBase;
                     HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, tb);
                 }
             }
@@ -1582,9 +1582,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 for (int i = m_vecElementItems.Count - 1; 0 <= i; i--)
                 {
-                    if (m_vecElementItems[i].m_interactiveElement != null)
+                    if (m_vecElementItems[i].m_titleRelated != null)
                     {
-                        UserInteractiveObject tb2 = m_vecElementItems[i].m_interactiveElement as TitleBase;
+                        UserInteractiveObject tb2 = m_vecElementItems[i].m_titleRelated as TitleBase;
                         HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, tb2);
                     }
                 }
@@ -1797,9 +1797,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 for (int i = tmpcntones - 1; 0 <= i; i--)
                 {
-                    if (m_vecTitleItems[i].m_owner is TitleBase)
+                    if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase tb = m_vecTitleItems[i].m_owner as TitleBase;
+                        TitleBase tb = m_vecTitleItems[i].m_objectRelated as TitleBase;
                         tb.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                         if (tb.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
@@ -1814,9 +1814,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 for (int i = tmpcntones - 1; 0 <= i; i--)
                 {
-                    if (m_vecElementItems[i].m_interactiveElement != null)
+                    if (m_vecElementItems[i].m_titleRelated != null)
                     {
-                        TitleBase tb2 = m_vecElementItems[i].m_interactiveElement as TitleBase;
+                        TitleBase tb2 = m_vecElementItems[i].m_titleRelated as TitleBase;
                         tb2.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
                         if (tb2.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
@@ -1929,9 +1929,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 for (int i = m_vecTitleItems.Count - 1; 0 <= i; i--)
                 {
-                    if (m_vecTitleItems[i].m_owner is TitleBase)
+                    if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                     {
-                        TitleBase tb = m_vecTitleItems[i].m_owner as TitleBase;
+                        TitleBase tb = m_vecTitleItems[i].m_objectRelated as TitleBase;
                         if (tb.m_bVisible && !ReferenceEquals(tb, mibMouse) && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, tb))
                         {
                             return true;
@@ -1940,9 +1940,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 for (int i = m_vecElementItems.Count - 1; 0 <= i; i--)
                 {
-                    if (m_vecElementItems[i].m_interactiveElement != null)
+                    if (m_vecElementItems[i].m_titleRelated != null)
                     {
-                        TitleBase tb2 = m_vecElementItems[i].m_interactiveElement as TitleBase;
+                        TitleBase tb2 = m_vecElementItems[i].m_titleRelated as TitleBase;
                         if (tb2.m_bVisible && !ReferenceEquals(tb2, mibMouse) && HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, tb2))
                         {
                             return true;
@@ -1982,8 +1982,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 FreeZoomDrawData();
                 RectangleXYF tmpZitoomRect = new RectangleXYF(m_piStart.X, m_piStart.Y, m_piStop.X - m_piStart.X, m_piStop.Y - m_piStart.Y);
                 FixZoomRectangle(ref tmpZitoomRect);
-                RDPointFloat tmpRectTopLeftCorner = ChartExtensions.GetTopLeft(tmpZitoomRect);
-                RDPointFloat tmpRecBottomRightCorner = ChartExtensions.GetBottomRight(tmpZitoomRect);
+                RDPointFloat tmpRectTopLeftCorner = ChartExtensions.MinCorner(tmpZitoomRect);
+                RDPointFloat tmpRecBottomRightCorner = ChartExtensions.MaxCorner(tmpZitoomRect);
                 float tmpLeft = tmpRectTopLeftCorner.X;
                 float tmpRight = tmpRecBottomRightCorner.X;
                 float tmpTop = tmpRectTopLeftCorner.Y;
@@ -2165,7 +2165,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             // A zero graph height or rectangle height gives an infinite or NaN ratio here. The
             // rectangle then comes out degenerate.
-            float aspect = GraphAreaSize.X / GraphAreaSize.Y;
+            float aspect = ControlSize.X / ControlSize.Y;
             float newRatio = rect.Width / rect.Height;
             if (aspect > Math.Abs(newRatio))
             {

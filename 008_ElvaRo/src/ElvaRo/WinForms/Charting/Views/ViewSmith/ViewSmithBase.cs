@@ -67,11 +67,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             {
                 if (m_listEventMarkers != null)
                 {
-                    DisposeHelper.DisposeAll<SmithEventMarker>(m_listEventMarkers);
+                    ChartExtensions.DisposeAll<SmithEventMarker>(m_listEventMarkers);
                 }
                 if (m_listSmithLineSeries != null)
                 {
-                    DisposeHelper.DisposeAll<PointLineSeriesSmith>(m_listSmithLineSeries);
+                    ChartExtensions.DisposeAll<PointLineSeriesSmith>(m_listSmithLineSeries);
                 }
                 if (m_zoomPanOptions != null)
                 {
@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 }
                 // Unlike the other members, the annotation list is passed on without a null check,
                 // so a dispose that runs twice depends on the helper accepting null.
-                DisposeHelper.DisposeAll<AnnotationSmith>(m_listAnnotations);
+                ChartExtensions.DisposeAll<AnnotationSmith>(m_listAnnotations);
             }
             m_listEventMarkers = null;
             m_listSmithLineSeries = null;
@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             foreach (var point in srs.Points)
             {
                 srs.m_axisSmith.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
-                dist = cursorPt.DeviceDistance(coord);
+                dist = cursorPt.SquaredDistance(coord);
                 if (double.IsNaN(minDist) || dist < minDist)
                 {
                     minDist = dist;
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             {
                 point = srs.Points[i];
                 srs.m_axisSmith.ValueToCoord(point.RealValue, point.ImgValue, out coord.X, out coord.Y, false);
-                double dist = cursorPt.DeviceDistance(coord);
+                double dist = cursorPt.SquaredDistance(coord);
                 if (dist < minDist)
                 {
                     minDist = dist;
@@ -427,10 +427,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         {
             base.CalcMarginEffects();
 
-            m_zoomRectRes = new RectangleRD(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left,
-                m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top, m_areaSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left -
+            m_rectViewArea = new RectangleRD(m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left,
+                m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top, ControlSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left -
                 m_zoomPanOptions.m_ppZoomPadding.Right,
-                m_areaSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom);
+                ControlSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom);
         }
 
         protected override Padding GetZoomPadding()

@@ -27,9 +27,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		]
 		public void ZoomToFit()
 		{
-			if (m_engine == null) return;
+			if (m_Chart == null) return;
 
-			m_engine.ClearAxisRanges();
+			m_Chart.ibigs();
 
 			// Series geometry depends on the axis ranges, so it is dropped before refitting; natqo
 			// marks the Y axes for update.
@@ -37,18 +37,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			natqo = true;
 
 			// Map fits differently than other views
-			if (m_map != null && m_map.m_mapType != MapType.None)
+			if (m_map != null && m_map.m_mapType != Map.MapType.Off)
 			{
-				double dMarginLongtLeft = m_map.m_dMarginLongtLeft;
-				double dMarginLongtRight = m_map.m_dMarginLongtRight;
-				double dMarginLatBottom = m_map.m_dMarginLatBottom;
-				double dMarginLatTop = m_map.m_dMarginLatTop;
+				double dMarginLongtLeft = m_map.naupv;
+				double dMarginLongtRight = m_map.naupw;
+				double dMarginLatBottom = m_map.naupx;
+				double dMarginLatTop = m_map.naupy;
 
 				// The flag is raised before Fit is called.
-				m_map.m_bInternalFitting = true;
+				m_map.m_bZoomOut = true;
 				m_map.Fit(dMarginLongtLeft, dMarginLatBottom, dMarginLongtRight, dMarginLatTop);
 			}
-			else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.None)
+			else if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
 			{
 				// Fit X.
 				if (m_listXAxes != null)
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 						// An axis that has lost its controller link, for example after
 						// deserialization, is reconnected before fitting.
-						if (axis.m_axisController == null) axis.RestoreController(this);
+						if (axis.m_Parent == null) axis.ChangeParentChartNode(this);
 
 						axis.Fit(out _, false);
 					}
@@ -73,8 +73,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						bool bAutoInvert = false;
 						bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
 
-						if (axis.m_axisController == null) axis.RestoreController(this);
-						axis.FitZoomToSeriesLimitsY(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, bAutoInvert, bIgnoreZerosInLogFit, false, 0, 0);
+						if (axis.m_Parent == null) axis.ChangeParentChartNode(this);
+						axis.FittingXaxis(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, bAutoInvert, bIgnoreZerosInLogFit, false, 0, 0);
 
 					}
 				}
@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// nothing is fitted.
 				if (aspect.m_iXAxisIndex < 0 || (m_listXAxes != null ? m_listXAxes.Count : 0) <= aspect.m_iXAxisIndex || aspect.m_iYAxisIndex < 0 || (m_listYAxes != null ? m_listYAxes.Count : 0) <= aspect.m_iYAxisIndex)
 				{
-					m_engine.ClearAxisRanges(true);
+					m_Chart.ibigt(true);
 					return;
 				}
 
@@ -99,12 +99,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				bool bIgnoreZerosInLogFit = m_zoomPanOptions.m_bIgnoreZerosInLogFit;
 
 				axisX.Fit(out _, true);
-				axisY.FitZoomToSeriesLimitsY(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, true, bIgnoreZerosInLogFit, false, 0, 0);
+				axisY.FittingXaxis(true, dViewDataHeight, m_zoomPanOptions.m_iViewFitYMarginPixels, out _, true, bIgnoreZerosInLogFit, false, 0, 0);
 
 				double dMid = (axisY.m_dMaximum + axisY.m_dMinimum) / 2;
 				// Width-to-height ratio of the graph area in pixels, margins removed. For example
 				// an 800x400 view with 50 px margins on every side gives 700 / 300, about 2.33.
-				double dAspectRatioWH = (m_engine.ViewWidth - m_iMarginLeft - m_iMarginRight) / (double)(m_engine.ViewHeight - m_iMarginTop - m_iMarginBottom);
+				double dAspectRatioWH = (m_Chart.lmtct - m_iMarginLeft - m_iMarginRight) / (double)(m_Chart.lmtcs - m_iMarginTop - m_iMarginBottom);
 				ViewAspectRatio aspectRatio = aspect.m_aspectRatio;
 				switch (aspectRatio)
 				{
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					case ViewAspectRatio.AutoLatitude:
 						// AutoLatitude corrects the ratio for the Y midpoint, which is taken as a
 						// latitude.
-						dAspectRatioWH = Map.GetAspectRatio(dAspectRatioWH, dMid);
+						dAspectRatioWH = Map.sqrzc(dAspectRatioWH, dMid);
 						break;
 				}
 
@@ -160,9 +160,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				axisY.Maximum = dMid + dWYZ / 2;
 			}
 
-			if(m_autoLabelLocator != null) m_autoLabelLocator.InvalidateAll();
+			if(m_autoLabelLocator != null) m_autoLabelLocator.AddGlobalSeriesTitles();
 			// Axis ranges are cleared both before and after fitting.
-			m_engine.ClearAxisRanges(true);
+			m_Chart.ibigt(true);
 		}
 
 		/// <summary>
@@ -263,37 +263,37 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 
-			if (Utils.ChartEngineActive(m_engine))
+			if (m_Chart.IsValid())
 			{
-				m_engine.NeedsClearAxisAreas = true;
+				m_Chart.lmtjv = true;
 			}
 		}
 
-		internal void FreeDrawData(TRenderingReason reason)
+		internal void FreeDrawData(gtawy reason)
 		{
 			// The reason is stored first, because FreeDrawData without arguments reads m_rrLast to
 			// decide how much to invalidate.
 			m_rrLast = reason;
 			FreeDrawData();
-			if (m_engine != null && m_engine.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase &&
+			if (m_Chart != null && m_Chart.m_rd is ElvaRo.RenderingEngine.RenderingEngineBase &&
 				natre != null)
 			{
-				ElvaRo.RenderingEngine.RenderingEngineBase engine = (m_engine.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase);
+				ElvaRo.RenderingEngine.RenderingEngineBase engine = (m_Chart.m_rd as ElvaRo.RenderingEngine.RenderingEngineBase);
 				foreach (PersistentSeriesRenderingLayerBase layer in natre)
 				{
 					// A negative ID means no render target is held. After clearing, the ID is set
 					// to -1 so the same target is never cleared twice.
-					if (layer.RenderTargetID >= 0)
+					if (layer.natpx >= 0)
 					{
-						engine.ClearPersistency(layer.RenderTargetID);
-						layer.RenderTargetID = -1;
+						engine.DisposeTexture(layer.natpx);
+						layer.natpx = -1;
 					}
 					// Live rendering targets are dropped only for new data; other reasons keep
 					// them.
-					if (reason == TRenderingReason.NewData && layer.LiveRenderingTargetID >= 0)
+					if (reason == gtawy.jhwrh && layer.m_texture >= 0)
 					{
-						engine.ClearPersistency(layer.LiveRenderingTargetID);
-						layer.LiveRenderingTargetID = -1;
+						engine.DisposeTexture(layer.m_texture);
+						layer.m_texture = -1;
 					}
 				}
 			}
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Forced geometry invalidation and segmentation clearing happen only when the last
 			// reason was NewData.
-			InvalidateDrawData(m_rrLast == TRenderingReason.NewData);
+			InvalidateDrawData(m_rrLast == gtawy.jhwrh);
 			ClearDrawDataAnnotations(m_rrLast);
 
 			if (m_listLegendBoxes != null)
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			m_dataCursor?.FreeDrawData(m_rrLast);
 
-			ClearSegmentationData(m_rrLast == TRenderingReason.NewData);
+			ClearSegmentationData(m_rrLast == gtawy.jhwrh);
 			// The base class is freed last, after every XY-specific resource.
 			base.FreeDrawData();
 		}
@@ -384,9 +384,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 
-			if (m_autoLabelLocator != null && m_autoLabelLocator.m_state != null)
+			if (m_autoLabelLocator != null && m_autoLabelLocator.m_seriesTitleLocations != null)
 			{
-				m_autoLabelLocator.ClearGridFirstPointAndSpacing();
+				m_autoLabelLocator.ClearGlobalSeriesTitles();
 			}
 
 			// All the graphics are disposed before either list is cleared, so none are dropped
@@ -402,9 +402,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if (m_listMousedYAxisTitles != null)
 				m_listMousedYAxisTitles.Clear();
 
-			if (m_engine != null)
+			if (m_Chart != null)
 			{
-				m_engine.NeedsClearAxisAreas = true;
+				m_Chart.lmtjv = true;
 			}
 
 			if (m_autoLabelLocator != null)
@@ -422,17 +422,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// reused.
 			if (bForceInvalidate)
 			{
-				RenderingVariables.DisposeAndNull(ref natqk);
-				RenderingVariables.DisposeAndNull(ref natql);
-				RenderingVariables.DisposeAndNull(ref natqm);
-				RenderingVariables.DisposeAndNull(ref natqn);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref natqk);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref natql);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref natqm);
+				ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref natqn);
 			}
 		}
 
 		/// <summary>
 		/// Clears annotations drawdata.
 		/// </summary>
-		internal void ClearDrawDataAnnotations(TRenderingReason reason)
+		internal void ClearDrawDataAnnotations(gtawy reason)
 		{
 			if (m_listAnnotations != null)
 			{
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			RectangleZoomMode zoomDirection = m_zoomPanOptions.m_rectangleZoomMode;
 			// Any aspect-ratio mode forces zooming in both directions, because zooming one axis
 			// alone would break the ratio.
-			if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.None && zoomDirection != RectangleZoomMode.HorizontalAndVertical)
+			if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off && zoomDirection != RectangleZoomMode.HorizontalAndVertical)
 			{
 				zoomDirection = RectangleZoomMode.HorizontalAndVertical;
 			}
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						// A series with no Y axis is reconnected to this view before it is
 						// compared. This means the query can change the series it looks at.
-						SeriesXY.RestoreController(this);
+						SeriesXY.ChangeParentChartNode(this);
 					}
 
 					if (SeriesXY.m_axisY == axisY)
@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					if (SeriesXY.m_axisX == null)
 					{
-						SeriesXY.RestoreController(this);
+						SeriesXY.ChangeParentChartNode(this);
 					}
 
 					if (SeriesXY.m_axisX == axisX)
@@ -643,6 +643,36 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			return listGivenXaxisSeries;
+		}
+
+		// FreeDrawDataSegmentationAxisX/Y: joined from 016 ViewXY.9.cs FreeSeriesDrawDataOfAxisY/X (008 keeps its names; the
+		// zoom apply step in ViewXY2 calls them). First-commit bodies (on m_engine, declared nowhere): ViewXY.11.Uncalled.cs.
+		private void FreeDrawDataSegmentationAxisX(AxisY dataSegmentationAxis)
+		{
+			foreach (SeriesBaseXY series in GetSeriesOfAxisY(dataSegmentationAxis))
+			{
+				series.FreeDrawData(false);
+			}
+
+			if (m_Chart.IsValid()) m_Chart.lmtjv = true;
+
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
+		}
+
+		private void FreeDrawDataSegmentationAxisY(AxisX axis, bool bExceptRealtimeShiftables)
+		{
+			foreach (SeriesBaseXY series in GetSeriesOfAxisX(axis))
+			{
+				// With bExceptRealtimeShiftables set, real-time shiftable series keep their draw data.
+				if (!(series is IRealtimeShiftable && bExceptRealtimeShiftables))
+					series.FreeDrawData(false);
+			}
+
+			if (m_Chart.IsValid()) m_Chart.lmtjv = true;
+
+			if (m_autoLabelLocator != null)
+				m_autoLabelLocator.m_bRecalculate = true;
 		}
 
 		/// <summary>

@@ -1005,11 +1005,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             int iYAxesCount = m_listYAxes.Count - 1;
             // With auto-sized margins, the measured arrays must exist before they are read below.
             // Until the margins have been measured, layout is skipped and false is returned.
-            if (iYAxesCount < 0 || (m_bAutoSizeMargins && m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft == null)) { return false; }
+            if (iYAxesCount < 0 || (m_bAutoSizeMargins && m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins == null)) { return false; }
 
             // The height is clamped to at least 1, so the division and the layered lengths never
             // work from zero or a negative value.
-            float fComponentHeight = m_Chart.m_fAvailableHeight - m_iMarginTop - m_iMarginBottom;
+            float fComponentHeight = m_Chart.lmtcs - m_iMarginTop - m_iMarginBottom;
             if (fComponentHeight < 1) { fComponentHeight = 1; }
             float fComponentHeightOrg = fComponentHeight;
             int iCurYAxisTop = m_iMarginTop;
@@ -1021,20 +1021,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // of the measured margins is used for all of them.
                 if (m_bAutoSizeMargins)
                 {
-                    fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
-                    fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[0];
-                    iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[0];
+                    fComponentHeight -= m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[0];
+                    fComponentHeight -= m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[0];
+                    iCurYAxisTop += (int)m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[0];
                 }
 
                 for (int i = 0; i < m_listYAxes.Count; i++)
                 {
                     if (m_listYAxes[i] != null)
                     {
-                        bUpdate |= m_listYAxes[i].m_position != iCurYAxisTop;
-                        bUpdate |= m_listYAxes[i].m_length != fComponentHeight;
-                        m_listYAxes[i].m_position = iCurYAxisTop;
-                        m_listYAxes[i].m_length = fComponentHeight;
-                        m_listYAxes[i].m_bUseHardMargins = true;
+                        bUpdate |= m_listYAxes[i].GraphSegmentTopCached != iCurYAxisTop;
+                        bUpdate |= m_listYAxes[i].GraphSegmentHeightCached != fComponentHeight;
+                        m_listYAxes[i].GraphSegmentTopCached = iCurYAxisTop;
+                        m_listYAxes[i].GraphSegmentHeightCached = fComponentHeight;
+                        m_listYAxes[i].m_bCachedGraphSegmentTopHeight = true;
                     }
                 }
 
@@ -1048,8 +1048,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     for (int i = 0; i <= iYAxesCount; i++)
                     {
-                        fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
-                        fComponentHeight -= m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
+                        fComponentHeight -= m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[i];
+                        fComponentHeight -= m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[i];
                     }
                 }
                 fComponentHeight /= m_listYAxes.Count;
@@ -1060,9 +1060,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     fComponentHeight = fComponentHeightOrg / m_listYAxes.Count;
                     iSegmentsGap = 0;
-                    if (natrt != null)
+                    if (YAxisGapChanged != null)
                     {
-                        natrt(this, new YAxisGapChangedEventArgs()
+                        YAxisGapChanged(this, new YAxisGapChangedEventArgs()
                         {
                             AveragedHeight = fComponentHeight
                         }
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (m_bAutoSizeMargins)
                     {
-                        iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[i];
+                        iCurYAxisTop += (int)m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[i];
                     }
 
                     // This catches up the fractions lost by cutting lengths to whole pixels. When
@@ -1096,56 +1096,56 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         fAxisLength = fAxisHeight;
                     }
-                    bUpdate |= (m_listYAxes[i].m_position != iCurYAxisTop);
-                    bUpdate |= (m_listYAxes[i].m_length != fAxisLength);
+                    bUpdate |= (m_listYAxes[i].GraphSegmentTopCached != iCurYAxisTop);
+                    bUpdate |= (m_listYAxes[i].GraphSegmentHeightCached != fAxisLength);
                     // bUpdate is never reset inside the loop. Once one axis differs, every later
                     // axis in the loop is rewritten too, even if its own values already match.
                     if (bUpdate)
                     {
-                        m_listYAxes[i].m_position = iCurYAxisTop;
-                        m_listYAxes[i].m_length = fAxisLength;
+                        m_listYAxes[i].GraphSegmentTopCached = iCurYAxisTop;
+                        m_listYAxes[i].GraphSegmentHeightCached = fAxisLength;
                     }
 
                     iCurYAxisTop += (int)fAxisLength + iSegmentsGap;
                     fAccumulate += fAxisLength + iSegmentsGap;
                     if (m_bAutoSizeMargins)
                     {
-                        iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[i];
+                        iCurYAxisTop += (int)m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[i];
                     }
                 }
                 // 'iCurYAxisTop' tells height info that is left for the last Y axis. Next lines of code try to handle that.
                 if (m_bAutoSizeMargins)
                 {
-                    iCurYAxisTop += (int)m_Chart.m_measuredMargins.m_arrayMeasuredPreLeft[iYAxesCount];
+                    iCurYAxisTop += (int)m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[iYAxesCount];
                 }
                 // The last Y axis gets whatever height is left down to the bottom margin, not the
                 // averaged height. Any leftover from whole-pixel cutting therefore ends up here.
-                float fComponentHeightTemp = m_Chart.m_fAvailableHeight - m_iMarginBottom - iCurYAxisTop;
+                float fComponentHeightTemp = m_Chart.lmtcs - m_iMarginBottom - iCurYAxisTop;
                 if (fComponentHeightTemp < 0) { fComponentHeightTemp = 0; }
-                bUpdate |= (m_listYAxes[iYAxesCount].m_position != iCurYAxisTop);
-                bUpdate |= (m_listYAxes[iYAxesCount].m_length != fComponentHeightTemp);
+                bUpdate |= (m_listYAxes[iYAxesCount].GraphSegmentTopCached != iCurYAxisTop);
+                bUpdate |= (m_listYAxes[iYAxesCount].GraphSegmentHeightCached != fComponentHeightTemp);
                 if (bUpdate)
                 {
-                    m_listYAxes[iYAxesCount].m_position = iCurYAxisTop;
-                    m_listYAxes[iYAxesCount].m_length = fComponentHeightTemp;
-                    m_listYAxes[iYAxesCount].m_bUseHardMargins = true;
+                    m_listYAxes[iYAxesCount].GraphSegmentTopCached = iCurYAxisTop;
+                    m_listYAxes[iYAxesCount].GraphSegmentHeightCached = fComponentHeightTemp;
+                    m_listYAxes[iYAxesCount].m_bCachedGraphSegmentTopHeight = true;
                 }
                 if (m_bAutoSizeMargins)
                 {
                     // This subtraction also runs when nothing changed, so the stored length is cut
                     // on every call with auto-sized margins. The clamp below keeps it from going
                     // negative.
-                    m_listYAxes[iYAxesCount].m_length -= (int)m_Chart.m_measuredMargins.m_arrayMeasuredPostLeft[iYAxesCount];
+                    m_listYAxes[iYAxesCount].GraphSegmentHeightCached -= (int)m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[iYAxesCount];
                 }
             }
 
             // In layered mode the last axis has the same length as the others. This clamp and the
             // hard-margin flag apply to the last axis whichever layout ran.
-            if (m_listYAxes[iYAxesCount].m_length < 0)
+            if (m_listYAxes[iYAxesCount].GraphSegmentHeightCached < 0)
             {
-                m_listYAxes[iYAxesCount].m_length = 0;
+                m_listYAxes[iYAxesCount].GraphSegmentHeightCached = 0;
             }
-            m_listYAxes[iYAxesCount].m_bUseHardMargins = true;
+            m_listYAxes[iYAxesCount].m_bCachedGraphSegmentTopHeight = true;
             return bUpdate;
         }
 

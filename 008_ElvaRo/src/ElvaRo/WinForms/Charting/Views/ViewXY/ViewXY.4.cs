@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             
             // Truncated to whole pixels. For example, 120.8 becomes 120. Legend, clamp and zoom
             // code all use these ints.
-            Double2 v2d_MousePosition = m_Chart.m_devicePosition;
+            Double2 v2d_MousePosition = m_Chart.lmtfd;
             int iMouseX = (int)v2d_MousePosition.X;
             int iMouseY = (int)v2d_MousePosition.Y;
 
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         LegendBoxXY legendBox = m_listLegendBoxes[i];
                         if (legendBox != null)
                         {
-                            if (HandleDeviceButtonUpLegendBox(iMouseX, iMouseY, legendBox, ListConversion.ToList<SeriesBaseXY>(GetAll2DSeries()), eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled))
+                            if (HandleLegendMouseButtonUp(iMouseX, iMouseY, legendBox, ChartExtensions.ToLegendBoxObjects<SeriesBaseXY>(GetAll2DSeries()).GetEnumerator(), eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled))
                             {
                                 return true;
                             }
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region annotations
 
             // The count is read once and reused by all three annotation passes.
-            int iNoChartsAnnotations = m_Chart.m_collectionAnnotationsXY.Count;
+            int iNoChartsAnnotations = m_Chart.m_listDrawedAnnotations.Count;
             if (anabi == View2D.trkou.amwmd)
             {
                 if (iNoChartsAnnotations > 0)
@@ -260,7 +260,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // just check if current object equals to this one, if so, we know that this will also responsible for processing the object as well
                             // we wont miss anything then, because this code is executed once per device action like click, press, release, ...
-                            bHandled |= m_interactiveObjects.m_activeObject == axis; 
+                            bHandled |= m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == axis; 
                             // If an earlier handler already claimed the release (bAllow is false),
                             // the axis is set to idle instead of becoming the active object.
                             // Either way bAllow goes false, so later handlers see the release as
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 }
                                 else
                                 {
-                                    m_interactiveObjects.m_activeObject = axis;
+                                    m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
                                 }
 
                                 bAllow = false;
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 natqa.FreeDrawData(false);
                                 natqa = null;
 
-                                m_interactiveObjects.m_activeObject = axis;
+                                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
 
                                 HandleDeviceButtonUpAnnotations(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, iNoChartsAnnotations, true, true);
 
@@ -383,13 +383,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         if (natqa != null)
                         {
                             HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, natqa);
-                            if (m_interactiveObjects.m_activeObject != null && m_interactiveObjects.m_activeObject != natqa)
+                            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != null && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != natqa)
                             {
-                                ViewBase.SetInteractiveObjectToIdle(m_interactiveObjects.m_activeObject as UserInteractiveObject);
+                                ViewBase.SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject);
                                 natqa.m_interactionStatePrevious = UserInteractiveObject.InteractionState.Selected;
                                 natqa.m_interactionState = UserInteractiveObject.InteractionState.Release;
                             }
-                            m_interactiveObjects.m_activeObject = natqa;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = natqa;
                         }
                         else
                         {
@@ -450,18 +450,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // edge.
                     if (m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph)
                     {
-                        RectangleXYToGraphArea(ref iMouseX, ref iMouseY, out bLeftClamp, out bRightClamp, out bTopClamp, out bBottomClamp);
+                        ClampToGraphArea(ref iMouseX, ref iMouseY, out bLeftClamp, out bRightClamp, out bTopClamp, out bBottomClamp);
                     }
 
                     // The rectangle runs from the mouse-down point to the (possibly clamped)
                     // release point.
-                    HandleRectangleZoom(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY, bLeftClamp, bRightClamp, bTopClamp, bBottomClamp);
-                    ViewBase.SetInteractiveObjectToIdle(m_interactiveObjects.m_activeObject as UserInteractiveObject);
+                    ZoomInrollIfNotCancelled(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY, bLeftClamp, bRightClamp, bTopClamp, bBottomClamp);
+                    ViewBase.SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject);
                     bHandled = true;
                 }
                 // Resetting the mode means the next release takes the normal interaction path.
-                m_2v2dRubberBandZoomBegin = RectangleRD.Empty;
-                m_2v2dRubberBandZoomEnd = RectangleRD.Empty;
+                m_rctZoomRectangle = RectangleRD.Empty;
+                m_rctCanvasSelectRect = RectangleRD.Empty;
                 anabi = View2D.trkou.amwmd;
                 m_zoomingInfo.Clear();
             }
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = iNoChartsAnnotations - 1; 0 <= i; i--)
                 {
-                    AnnotationXY annotationXY = m_Chart.m_collectionAnnotationsXY[i];
+                    AnnotationXY annotationXY = m_Chart.m_listDrawedAnnotations[i];
                     if (annotationXY.m_bVisible && annotationXY.m_bBehind == bBehind && annotationXY.m_bRenderBehindAxes == bRenderBehindAxes)
                     {
                         HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, annotationXY);

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bUserInteractiveDeviceIsOverGraphNow = !m_bUserInteractiveDeviceIsOverGraph;
 
             natrj = false;
-            m_zoomingInfo.m_bButtonDown = false;
+            m_zoomingInfo.IsActive = false;
 
             #region Title UserInteraction
             // Objects are offered the press in a fixed order, and the first handler returning true
@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Coordinates are truncated toward zero. For example, 120.7 becomes 120 and -0.5
             // becomes 0.
-            RD.Double2 vNow = m_Chart.m_vctMouseCoordinates;
+            RD.Double2 vNow = m_Chart.lmtfd;
             int x = (int)vNow.X;
             int y = (int)vNow.Y;
 
@@ -78,9 +78,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         // Series list is rebuilt for each non-null legend box, so every box gets a
                         // fresh enumerator starting at the first series.
-                        IList<LegendBoxObject> seriesList = ListConverter.ToLegendBoxObjectList<SeriesXY.SeriesBaseXY>(GetAll2DSeries());
+                        IList<LegendBoxObject> seriesList = ChartExtensions.ToLegendBoxObjects<SeriesXY.SeriesBaseXY>(GetAll2DSeries());
 
-                        if (HandleLegendBoxMouseEvent(x, y, legendBox, seriesList.GetEnumerator(), eventArguments, eventType, bUserInteractiveDeviceIsOverGraphNow))
+                        if (HandleMouseButtonDownOnLegend(x, y, legendBox, seriesList.GetEnumerator(), eventArguments, eventType, bUserInteractiveDeviceIsOverGraphNow))
                         {
                             return true;
                         }
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // m_listAnnotationXY is read without a null check, so it must exist once m_chartView
             // does.
-            int numAnnotations = m_Chart.m_listAnnotationXY.Count;
+            int numAnnotations = m_Chart.m_listDrawedAnnotations.Count;
             
             #region first annotations
             // Annotations are skipped entirely while a zoom is in progress. This pass takes only
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
                         if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, annotation))
@@ -113,13 +113,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region first visible titles
-            for (int i = m_listFirstVisibleTitles.Count - 1; 0 <= i; --i)
+            for (int i = m_listSeriesTitles.Count - 1; 0 <= i; --i)
             {
-                if (m_listFirstVisibleTitles[i].m_title != null)
+                if (m_listSeriesTitles[i].m_titleRelated != null)
                 {
-                    // as gives null when m_title is not a TitleBase, and that null is passed to
+                    // as gives null when m_titleRelated is not a TitleBase, and that null is passed to
                     // the handler.
-                    Titles.TitleBase titleBase = m_listFirstVisibleTitles[i].m_title as Titles.TitleBase;
+                    Titles.TitleBase titleBase = m_listSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, titleBase))
                     {
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     // Exclusive or: only annotations with exactly one of m_bBehind and
                     // m_bRenderBehindAxes set are tested here. With the earlier pass (neither set)
                     // and the pass after the series (both set), each visible annotation is tested
@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region series
-            IList<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY> all2DSeries = this.GetAll2DSeriesSeriesBaseXY();
+            IList<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY> all2DSeries = this.GetAll2DSeries();
 
             foreach(ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY sb in all2DSeries)
             {
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listAnnotationXY[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     // Last annotation pass takes the ones with both m_bBehind and
                     // m_bRenderBehindAxes set, so they get the press only after series, axes and
                     // behind cursors have declined it.
@@ -489,8 +489,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bool bRightMB = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // Shift and Ctrl only count when enabled in the zoom and pan options. Otherwise the
             // press goes on to the button-action checks.
-            bool bShift = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
-            bool bCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
+            bool bShift = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+            bool bCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
             // Runs for every press that reaches this point, before map, zoom and pan handling.
             HandleChartCursorInInteractiveObjects(eventArguments);
 
@@ -650,12 +650,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (zoomStart)
                 {
-                    m_Chart.m_iZoomStartAxisPosX = viewCoordinateX;
-                    m_Chart.m_iZoomStartAxisPosY = viewCoordinateY;
+                    m_Chart.globalTouchCenterXPrev = viewCoordinateX;
+                    m_Chart.globalTouchCenterYPrev = viewCoordinateY;
                 }
                 else
                 {
-                    m_Chart.m_pntReported_MouseDragStartPos = new RD.Double2(viewCoordinateX, viewCoordinateY);
+                    m_Chart.m_currentMouseDownPosition = new RD.Double2(viewCoordinateX, viewCoordinateY);
                 }
             }
 
@@ -663,7 +663,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisX ax in m_listXAxes)
                 {
-                    ax.SetPanStartCoordinates(this, viewCoordinateX, viewCoordinateY);
+                    ax.svngg(this, viewCoordinateX, viewCoordinateY);
                 }
             }
 
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisY ax in m_listYAxes)
                 {
-                    ax.SetPanStartCoordinates(this, viewCoordinateX, viewCoordinateY);
+                    ax.svngg(this, viewCoordinateX, viewCoordinateY);
                 }
             }
         }
@@ -681,7 +681,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         /// <summary>
         /// Copies each axis's current range into its pan-start fields. For example, an X axis
-        /// showing 10 to 50 gets m_dStartPanMin 10 and m_dStartPanMax 50. Null axis lists are
+        /// showing 10 to 50 gets m_dPanStartMin 10 and m_dPanStartMax 50. Null axis lists are
         /// skipped.
         /// </summary>
         internal void SetMinMaxForPan()
@@ -690,8 +690,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisX ax in m_listXAxes)
                 {
-                    ax.m_dStartPanMin = ax.m_dMinimum;
-                    ax.m_dStartPanMax = ax.m_dMaximum;
+                    ax.m_dPanStartMin = ax.m_dMinimum;
+                    ax.m_dPanStartMax = ax.m_dMaximum;
                 }
             }
 
@@ -699,8 +699,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisY ay in m_listYAxes)
                 {
-                    ay.m_dStartPanMin = ay.m_dMinimum;
-                    ay.m_dStartPanMax = ay.m_dMaximum;
+                    ay.m_dPanStartMin = ay.m_dMinimum;
+                    ay.m_dPanStartMax = ay.m_dMaximum;
                 }
             }
         }

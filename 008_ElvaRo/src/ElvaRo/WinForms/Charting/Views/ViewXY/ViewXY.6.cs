@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // some passes hand them false instead.
             bool bCursorIsOverPreviousObject = !m_bUserInteractiveDeviceIsOverGraph;
 
-            RenderingDefinitions.Double2 pnActualCoord = m_Chart.m_mousePosition;
+            RenderingDefinitions.Double2 pnActualCoord = m_Chart.lmtfd;
             // The cast truncates toward zero, for example 12.7 becomes 12. Sub-pixel moves inside
             // one pixel are then dropped by the same-coordinate check.
             int iMouseX = (int) pnActualCoord.X;
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // is not handled twice. The series pass may also set it to the first series hit.
             UserInteractiveObject objectToDiscard = null;
 
-            int iAnnoList = m_Chart.m_annotations.Count;
+            int iAnnoList = m_Chart.m_listDrawedAnnotations.Count;
 
             // Overlay elements are hit-tested only when no zoom or pan is in progress. During
             // RectangleZoom or Pan the call goes straight to those blocks.
@@ -92,16 +92,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             {
                                 ElvaRo.WinForms.Charting.Axes.AxisXYBase axisXY = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as ElvaRo.WinForms.Charting.Axes.AxisXYBase;
 
-                                if (axisXY.m_enumAxisAction == ElvaRo.WinForms.Charting.Axes.AxisXYBase.EnumAxisAction.ClickOnLabels)
+                                if (axisXY.m_enumMouseActionState == ElvaRo.WinForms.Charting.Axes.AxisXYBase.AxisAction.DraggingAxis)
                                 {
                                     if (m_map != null)
                                     {
-                                        m_map.m_bAreasCached = true;
+                                        m_map.naupz = true;
                                     }
 
-                                    if (axisXY.m_scaleType == ScaleTypeXY.Linear)
+                                    if (axisXY.m_scaleType == ScaleType.Linear)
                                     {
-                                        axisXY.m_bMouseIsOverAxisLogLabel = false;
+                                        axisXY.m_bDontUpdateOnPan = false;
                                     }
                                     else
                                     {
@@ -109,17 +109,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         // minimum is at or below m_dZeroLogClamp. For example, a
                                         // minimum of 0 against a clamp of 0.001 gives true, and a
                                         // minimum of 10 gives false.
-                                        axisXY.m_bMouseIsOverAxisLogLabel = axisXY.m_dMinimum <= axisXY.m_dZeroLogClamp;
+                                        axisXY.m_bDontUpdateOnPan = axisXY.m_dMinimum <= axisXY.m_dZeroLogClamp;
                                     }
                                 }
-                                else if (axisXY.m_enumAxisAction == ElvaRo.WinForms.Charting.Axes.AxisXYBase.EnumAxisAction.CustomAxisPan || axisXY.m_enumAxisAction == ElvaRo.WinForms.Charting.Axes.AxisXYBase.EnumAxisAction.CustomAxisScroll)
+                                else if (axisXY.m_enumMouseActionState == ElvaRo.WinForms.Charting.Axes.AxisXYBase.AxisAction.DraggingMinNib || axisXY.m_enumMouseActionState == ElvaRo.WinForms.Charting.Axes.AxisXYBase.AxisAction.DraggingMaxNib)
                                 {
                                     if (m_map != null)
                                     {
-                                        m_map.m_bAreasCached = true;
+                                        m_map.naupz = true;
                                     }
 
-                                    m_autoLabelLocator.ComputeCustomAxisLabelLocations();
+                                    m_autoLabelLocator.AddGlobalSeriesTitles();
                                 }
                             }
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_listDrawedAnnotations[i];
 
                     // && binds tighter than ||. An annotation is taken when it is visible and has
                     // neither behind flag, or when it is the current mouse-over source whatever
@@ -177,18 +177,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                         // The series list and a fresh enumerator are built for every legend box.
                         // An enumerator is used up as it advances, so boxes must not share one.
-                        IList<LegendBoxObject> legendBoxObjects = ConvertHelpers.ToLegendBoxObjects<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY>(GetAll2DSeries());
+                        IList<LegendBoxObject> legendBoxObjects = ChartExtensions.ToLegendBoxObjects<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY>(GetAll2DSeries());
 
-                        if (MouseMoveXYIsOverLegendBox(iMouseX, iMouseY, legendBox, objectToDiscard, legendBoxObjects.GetEnumerator(), eventArguments, eventType, bCursorIsOverPreviousObject))
+                        if (HandleMouseMovedOnLegendBox(iMouseX, iMouseY, legendBox, objectToDiscard, legendBoxObjects.GetEnumerator(), eventArguments, eventType, bCursorIsOverPreviousObject))
                         {
                             return true;
                         }
                     }
                 }
 
-                if (m_Chart.m_extraInfoBoxAnnotation != null)
+                if (m_Chart.m_annotationMapPowered != null)
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY extraAnno = m_Chart.m_extraInfoBoxAnnotation;
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY extraAnno = m_Chart.m_annotationMapPowered;
 
                     // User interaction is enabled on the extra info box only for this test. It is
                     // switched off again, and its pointer hidden, on both outcomes. On a miss the
@@ -198,13 +198,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, extraAnno))
                     {
                         extraAnno.m_bUserInteraction = false;
-                        extraAnno.m_bShowUserInteractivePointer = false;
+                        extraAnno.m_bSelected = false;
 
                         return true;
                     }
 
                     extraAnno.m_bUserInteraction = false;
-                    extraAnno.m_bShowUserInteractivePointer = false;
+                    extraAnno.m_bSelected = false;
                     extraAnno.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
 
@@ -223,11 +223,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         if (HandleDeviceMoveAction(eventArguments, bCursorIsOverPreviousObject, axy))
                         {
                             // The map flag is set only when the axis has entered an action.
-                            if (axy.m_enumAxisAction != ElvaRo.WinForms.Charting.Axes.AxisXYBase.EnumAxisAction.None)
+                            if (axy.m_enumMouseActionState != ElvaRo.WinForms.Charting.Axes.AxisXYBase.AxisAction.None)
                             {
                                 if (m_map != null)
                                 {
-                                    m_map.m_bAreasCached = true;
+                                    m_map.naupz = true;
                                 }
                             }
 
@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
                 {
-                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
+                    ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_listDrawedAnnotations[i];
 
                     // Exactly one of m_bBehind and m_bRenderBehindAxes is set here. Both false is
                     // handled in the front pass and both true in the pass after the series. Each
@@ -254,11 +254,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
 
                 // Axis titles
-                for (int i = m_listAxisXYTitles.Count - 1; 0 <= i; i--)
+                for (int i = m_listSeriesTitles.Count - 1; 0 <= i; i--)
                 {
-                    if (m_listAxisXYTitles[i].m_title != null)
+                    if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
-                        Titles.TitleBase title = m_listAxisXYTitles[i].m_title as Titles.TitleBase;
+                        Titles.TitleBase title = m_listSeriesTitles[i].m_titleRelated as Titles.TitleBase;
 
                         if (title.m_bVisible && (object)title != (object)objectToDiscard)
                         {
@@ -567,9 +567,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (anabi == View2D.trkou.anabk)
             {
-                // The clamping area is preset before HandleRectangleZoomingRectangleMove, and that
+                // The operation is preset before UpdateZoomRectangle, and that
                 // call may change it. The value is read again for None and ZoomRightToLeft below.
-                m_zoomingInfo.m_clampingArea = ClampingArea.ZoomLeftToRight;
+                m_zoomingInfo.Operation = ZoomState.ZoomingIn;
 
                 bool bZoomThresholdExceeded;
 
@@ -609,16 +609,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     return true;
                 }
 
-                HandleRectangleZoomingRectangleMove(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
+                UpdateZoomRectangle(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
 
-                // A None clamping area draws nothing, yet the move still counts as handled.
-                if (m_zoomingInfo.m_clampingArea == ClampingArea.None)
+                // An Idle operation draws nothing, yet the move still counts as handled.
+                if (m_zoomingInfo.Operation == ZoomState.Idle)
                     return true;
 
-                int iX1 = m_zoomingInfo.m_iX1;
-                int iX2 = m_zoomingInfo.m_iX2;
-                int iY1 = m_zoomingInfo.m_iY1;
-                int iY2 = m_zoomingInfo.m_iY2;
+                int iX1 = m_zoomingInfo.MinX;
+                int iX2 = m_zoomingInfo.MaxX;
+                int iY1 = m_zoomingInfo.MinY;
+                int iY2 = m_zoomingInfo.MaxY;
 
                 m_pointMouseZoomCurrent.X = iMouseX;
                 m_pointMouseZoomCurrent.Y = iMouseY;
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // two segments drawn as a cross: (X1,Y1)-(X2,Y2) and (X1,Y2)-(X2,Y1). line2 is the
                 // closed outline; its fifth point repeats the first. Example: X1=20, Y1=90,
                 // X2=120, Y2=40 gives a stored box at (20, 40) with width 100 and height 50.
-                if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn && m_zoomingInfo.m_clampingArea == ClampingArea.ZoomRightToLeft)
+                if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn && m_zoomingInfo.Operation == ZoomState.ZoomingOut)
                 {
                     RenderingDefinitions.PointFloat[] line1 = new RenderingDefinitions.PointFloat[] {
                         new RenderingDefinitions.PointFloat(iX1, iY1), new RenderingDefinitions.PointFloat(iX2, iY2),
@@ -637,47 +637,47 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         new RenderingDefinitions.PointFloat(iX2, iY2), new RenderingDefinitions.PointFloat(iX1, iY2),
                         new RenderingDefinitions.PointFloat(iX1, iY1) };
 
-                    m_Chart.m_rd.CreateOrUpdateLines(ref m_dxo2D, line1, true, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
-                                    ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
-                                    (AntiAliasingModeRD)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.m_line.ToArgb(),
-                                    m_zoomPanOptions.m_zoomOutRectLine.m_lineDasheArray, true, false, true);
+                    anabe = m_Chart.m_rd.MakeLineDrawData(line1, true, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
+                                    ChartExtensions.ToLineDash(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
+                                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.natja.ToArgb(),
+                                    m_zoomPanOptions.m_zoomOutRectLine.natjn, true, false, true);
 
-                    m_Chart.m_rd.CreateOrUpdateLines(ref m_plineTracker, line2, false, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
-                                    ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
-                                    (AntiAliasingModeRD)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.m_line.ToArgb(),
-                                    m_zoomPanOptions.m_zoomOutRectLine.m_lineDasheArray, true, false, true);
+                    anabd = m_Chart.m_rd.MakeLineDrawData(line2, false, (float)m_zoomPanOptions.m_zoomOutRectLine.m_dWidth,
+                                    ChartExtensions.ToLineDash(m_zoomPanOptions.m_zoomOutRectLine.m_enumPattern), m_zoomPanOptions.m_zoomOutRectLine.m_iPatternScale,
+                                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, m_zoomPanOptions.m_zoomOutRectLine.natja.ToArgb(),
+                                    m_zoomPanOptions.m_zoomOutRectLine.natjn, true, false, true);
 
-                    // The trackers swap roles in this branch. m_recTracker is emptied and the box
-                    // is kept in m_recPrevTracker.
-                    m_recTracker = RenderingDefinitions.RectangleRD.Empty;
-                    m_recPrevTracker = new RenderingDefinitions.RectangleRD(line2[0].X, Math.Min(line1[0].Y, line1[1].Y), line1[1].X - line1[0].X, Math.Abs(line1[1].Y - line1[0].Y));
+                    // The trackers swap roles in this branch. m_rctZoomRectangle is emptied and the box
+                    // is kept in m_rctCanvasSelectRect.
+                    m_rctZoomRectangle = RenderingDefinitions.RectangleRD.Empty;
+                    m_rctCanvasSelectRect = new RenderingDefinitions.RectangleRD(line2[0].X, Math.Min(line1[0].Y, line1[1].Y), line1[1].X - line1[0].X, Math.Abs(line1[1].Y - line1[0].Y));
                 }
                 else
                 {
-                    m_recPrevTracker = RenderingDefinitions.RectangleRD.Empty;
+                    m_rctCanvasSelectRect = RenderingDefinitions.RectangleRD.Empty;
 
                     // A zero-height rectangle is dropped unless Y axes are Layered. Both trackers
                     // are cleared and no change notification is sent.
                     if (iY1 == iY2 && m_axisLayout.m_YAxesLayout != YAxesLayout.Layered)
                     {
-                        m_recTracker = RenderingDefinitions.RectangleRD.Empty;
-                        m_recPrevTracker = RenderingDefinitions.RectangleRD.Empty;
+                        m_rctZoomRectangle = RenderingDefinitions.RectangleRD.Empty;
+                        m_rctCanvasSelectRect = RenderingDefinitions.RectangleRD.Empty;
                         return true;
                     }
 
-                    m_recTracker = new RenderingDefinitions.RectangleRD(iX1, iY1, iX2 - iX1, iY2 - iY1);
+                    m_rctZoomRectangle = new RenderingDefinitions.RectangleRD(iX1, iY1, iX2 - iX1, iY2 - iY1);
 
                     // The previous line object is released before a new one replaces it, since
-                    // CreateRectangleLines builds a new object on every move.
-                    if (m_plineTracker != null)
+                    // MakeBorderRectDrawData builds a new object on every move.
+                    if (anabd != null)
                     {
-                        m_plineTracker.Dispose();
+                        anabd.Dispose();
                     }
 
-                    m_plineTracker = m_Chart.m_rd.CreateRectangleLines(m_recTracker, false, (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
-                                    ConvertHelpers.LineRenderType(m_zoomPanOptions.m_zoomRectLine.m_enumPattern),
-                                    m_zoomPanOptions.m_zoomRectLine.m_iPatternScale, (AntiAliasingModeRD)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
-                                    m_zoomPanOptions.m_zoomRectLine.m_line.ToArgb(), m_zoomPanOptions.m_zoomRectLine.m_lineDasheArray);
+                    anabd = m_Chart.m_rd.MakeBorderRectDrawData(m_rctZoomRectangle, false, (float)m_zoomPanOptions.m_zoomRectLine.m_dWidth,
+                                    ChartExtensions.ToLineDash(m_zoomPanOptions.m_zoomRectLine.m_enumPattern),
+                                    m_zoomPanOptions.m_zoomRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing,
+                                    m_zoomPanOptions.m_zoomRectLine.natja.ToArgb(), m_zoomPanOptions.m_zoomRectLine.natjn);
                 }
 
                 ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             for (int i = iAnnoList - 1; 0 <= i; i--)  // reverse list order, latest added are in front
             {
-                ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_annotations[i];
+                ElvaRo.WinForms.Charting.Annotations.AnnotationXY annotationXY = m_Chart.m_listDrawedAnnotations[i];
 
                 // Annotations with both flags set sit behind everything and are tested only here,
                 // after series and cursors.

@@ -122,17 +122,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				m_zoomingInfo.Operation = ZoomState.Idle;
 			}
-			ChartTools.whyob(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
-			ChartTools.whyob(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
+			ChartTools.GetMinAndMaxFromValues(startX, currentX, out m_zoomingInfo.MinX, out m_zoomingInfo.MaxX);
+			ChartTools.GetMinAndMaxFromValues(startY, currentY, out m_zoomingInfo.MinY, out m_zoomingInfo.MaxY);
 			num = m_zoomingInfo.MinX;
 			num2 = m_zoomingInfo.MaxX;
 			num3 = m_zoomingInfo.MinY;
 			num4 = m_zoomingInfo.MaxY;
 			m_zoomingInfo.EndPoint.X = currentX;
 			m_zoomingInfo.EndPoint.Y = currentY;
-			Action action = nihsb;
-			// A mode whose needed axis is missing calls nihsb and returns, leaving the rectangle
-			// as whyob gave it above. Past this switch wkgmz is non-null wherever
+			Action action = ResetTrackingState;
+			// A mode whose needed axis is missing calls ResetTrackingState and returns, leaving the rectangle
+			// as GetMinAndMaxFromValues gave it above. Past this switch wkgmz is non-null wherever
 			// FitZoomRectangleVertically or GetYRangeAboutZoomOrigin is called.
 			switch (rectangleZoomMode)
 			{
@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						if (rectangleZoomLimitInsideGraph)
 						{
-							ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
+							ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 						}
 					}
 					else
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					num4 = m_Chart.lmtcs - m_iMarginBottom - 1;
 					if (rectangleZoomLimitInsideGraph)
 					{
-						ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
+						ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 					}
 					break;
 				case RectangleZoomMode.Vertical:
@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							num4 = startY;
 							num3 = num4 - num6;
 						}
-						ChartTools.whyoe(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
+						ChartTools.LimitMinAndMaxToValues(m_iMarginLeft - 1, m_Chart.lmtct - m_iMarginRight - 1, ref num, ref num2);
 					}
 					FitZoomRectangleVertically(rectangleZoomLimitInsideGraph, ref num3, ref num4);
 					break;
@@ -255,24 +255,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			default:
 				// This branch is reached only when aspectRatio is not Off, which needs both
 				// m_zoomPanOptions and m_aspectRatio to be non-null. The per-mode adjustments
-				// above are not applied here, and out-of-range axis indexes leave the whyob
+				// above are not applied here, and out-of-range axis indexes leave the GetMinAndMaxFromValues
 				// rectangle as it is.
 				if (m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex >= ((m_listXAxes != null) ? m_listXAxes.Count : 0) || m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex < 0 || m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex >= ((m_listYAxes != null) ? m_listYAxes.Count : 0) || m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex < 0)
 				{
 					break;
 				}
-				// Corners go to axis values through nihqn and back to pixels through nihqp.
+				// Corners go to axis values through CalculateAspectRatio and back to pixels through LocationToValueCoord.
 				// Without a read-only Y axis the whole plot height is used: height 400, top margin
 				// 20 and bottom margin 30 give top 21 and height 348.
-				nihqn(num, num3, num2, num4, out var minX, out var maxX, out var minY, out var maxY, false, out var axisXReadOnly, out var axisYReadOnly);
+				CalculateAspectRatio(num, num3, num2, num4, out var minX, out var maxX, out var minY, out var maxY, false, out var axisXReadOnly, out var axisYReadOnly);
 				float segmentTop2 = m_iMarginTop + 1;
 				float num7 = m_Chart.lmtcs - m_iMarginBottom - m_iMarginTop - 2;
 				if (axisYReadOnly != null)
 				{
 					axisYReadOnly.GetGraphSegmentTopAndHeight(out segmentTop2, out num7);
 				}
-				PointFloat pointFloat = nihqp(minY, minX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
-				PointFloat pointFloat2 = nihqp(maxY, maxX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				PointFloat pointFloat = LocationToValueCoord(minY, minX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				PointFloat pointFloat2 = LocationToValueCoord(maxY, maxX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
 				num = (int)pointFloat.X;
 				num3 = (int)pointFloat.Y;
 				num2 = (int)pointFloat2.X;
@@ -295,13 +295,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
 				if (rectPlus)
 				{
-					ChartTools.whyoe(m_iMarginTop + 1, m_Chart.lmtcs - m_iMarginBottom - 1, ref posTop, ref posBottom);
+					ChartTools.LimitMinAndMaxToValues(m_iMarginTop + 1, m_Chart.lmtcs - m_iMarginBottom - 1, ref posTop, ref posBottom);
 				}
 			}
 			else
 			{
 				m_zoomingInfo.YAxis.GetGraphSegmentTopAndHeight(out var segmentTop, out var segmentHeight);
-				ChartTools.whyoe((int)segmentTop, (int)(segmentTop + segmentHeight), ref posTop, ref posBottom);
+				ChartTools.LimitMinAndMaxToValues((int)segmentTop, (int)(segmentTop + segmentHeight), ref posTop, ref posBottom);
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			posLeft = (int)axisX.xqrne(axisX.m_dZoomOrigin - num2);
 			posRight = (int)axisX.xqrne(axisX.m_dZoomOrigin + num2);
-			ChartTools.whyob(posLeft, posRight, out posLeft, out posRight);
+			ChartTools.GetMinAndMaxFromValues(posLeft, posRight, out posLeft, out posRight);
 			return true;
 		}
 
@@ -398,7 +398,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			posTop = (int)axisY.faozf(num3);
 			posBottom = (int)axisY.faozf(num4);
-			ChartTools.whyob(posTop, posBottom, out posTop, out posBottom);
+			ChartTools.GetMinAndMaxFromValues(posTop, posBottom, out posTop, out posBottom);
 			return true;
 		}
 
@@ -619,21 +619,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			AxisY axisY = null;
 			if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.HorizontalAndVertical)
 			{
-				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
 				result = stopX <= startX;
-				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
 				axisY = GetZoomingYAxisAt(startY);
 			}
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Horizontal)
 			{
-				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
 				result = stopX <= startX;
 				minY = m_iMarginTop;
 				maxY = m_Chart.lmtcs - m_iMarginBottom - 1;
 			}
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.Vertical)
 			{
-				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
 				axisY = GetZoomingYAxisAt(startY);
 				if (axisY == null)
 				{
@@ -652,17 +652,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutXAxisZoomOrigin)
 			{
 				MirrorXAboutZoomOrigin(startX, stopX, out minX, out maxX);
-				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
 			}
 			else if (m_zoomPanOptions.m_rectangleZoomMode == RectangleZoomMode.AboutYAxisZoomOrigin)
 			{
 				MirrorYAboutZoomOrigin(startY, stopY, out minY, out maxY, out axisY);
-				ChartTools.whyob(startX, stopX, out minX, out maxX);
+				ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
 			}
 			else
 			{
-				ChartTools.whyob(startX, stopX, out minX, out maxX);
-				ChartTools.whyob(startY, stopY, out minY, out maxY);
+				ChartTools.GetMinAndMaxFromValues(startX, stopX, out minX, out maxX);
+				ChartTools.GetMinAndMaxFromValues(startY, stopY, out minY, out maxY);
 			}
 			// In non-Layered layout the Y range is kept inside the segment of the Y axis found at
 			// the start point.
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			else
 			{
-				ChartTools.whyob(posOnDeviceX, posOnDeviceX2, out newPosOnDeviceX, out newPosOnDeviceX2);
+				ChartTools.GetMinAndMaxFromValues(posOnDeviceX, posOnDeviceX2, out newPosOnDeviceX, out newPosOnDeviceX2);
 			}
 		}
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			else
 			{
-				ChartTools.whyob(posOnDeviceY, posOnDeviceY2, out newPosOnDeviceY, out newPosOnDeviceY2);
+				ChartTools.GetMinAndMaxFromValues(posOnDeviceY, posOnDeviceY2, out newPosOnDeviceY, out newPosOnDeviceY2);
 			}
 		}
 
@@ -854,145 +854,5 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
-		/// <summary>
-		/// The band takes over natom.asmbq only if nothing is active, the band is resizing or nauab
-		/// is set. The series it replaces is added to dragReceivers first, so it is set idle below.
-		/// </summary>
-		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
-		{
-			if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.nauab)
-			{
-				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != band && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY && !dragReceivers.Contains(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY))
-				{
-					dragReceivers.Add(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
-				}
-				m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = band;
-			}
-			// Every receiver except naton goes idle, and any bands among them have nauab cleared.
-			foreach (SeriesBaseXY item in dragReceivers)
-			{
-				if ((object)item != naton)
-				{
-					SetInteractiveObjectToIdle(item);
-					if (item is Band)
-					{
-						(item as Band).nauab = false;
-					}
-				}
-			}
-			// dataPoinSel goes idle unless it is the band or naton; if its natjq is still not Idle
-			// afterwards, it takes seriesSelState.
-			if ((object)dataPoinSel != band && (object)dataPoinSel != naton)
-			{
-				SetInteractiveObjectToIdle(dataPoinSel);
-				if (dataPoinSel.natjq != UserInteractiveObject.InteractionState.Idle)
-				{
-					dataPoinSel.natjq = seriesSelState;
-				}
-			}
-		}
-
-		/// <summary>
-		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
-		/// returns false at once without natiy.
-		/// </summary>
-		private bool HandleYAxesUserInteraction(UserInteractiveDeviceEventArgs deviceState, UserInteractiveDeviceEventType eventType, bool tracking)
-		{
-			if (m_Chart == null)
-			{
-				return false;
-			}
-			bool flag = false;
-			bool flag2 = false;
-			bool flag3 = false;
-			if (m_listYAxes != null)
-			{
-				foreach (AxisY listYAxis in m_listYAxes)
-				{
-					// An axis is skipped only when it is naton and idle.
-					if (naton != (object)listYAxis || listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
-					{
-						listYAxis.ProcessUserInteraction(deviceState, eventType, gtaws.apoit, true, tracking, false);
-						if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY)
-						{
-							SeriesBaseXY seriesBaseXY = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY;
-							if (seriesBaseXY.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
-							{
-								if (listYAxis.m_bAllowSeriesDragDrop && listYAxis.navcg == Axes.AxisXYBase.OverlapState.RectLine && listYAxis != seriesBaseXY.natkq)
-								{
-									flag2 = true;
-								}
-								else
-								{
-									flag3 = true;
-								}
-							}
-						}
-						if (listYAxis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
-						{
-							// With several active axes, the last one in the list ends up in
-							// natom.asmbq.
-							m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = listYAxis;
-							flag = true;
-							if (listYAxis.nauxu != 0 || listYAxis.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
-							{
-								if (m_map != null)
-								{
-									m_map.naupz = true;
-								}
-							}
-						}
-					}
-				}
-			}
-			// One axis that accepts the dragged series is enough for the hand cursor, even if
-			// others refuse it.
-			if (flag2)
-			{
-				SetChartCursor(MouseCursors.Hand);
-				flag = true;
-			}
-			else if (flag3)
-			{
-				Double2 lmtfd = m_Chart.lmtfd;
-				int num = (int)lmtfd.X;
-				int num2 = (int)lmtfd.Y;
-				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ConstantLine)
-				{
-					if (m_Chart.IsPositionOver(num, num2))
-					{
-						SetChartCursor(MouseCursors.HSplit);
-					}
-				}
-				else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is Band)
-				{
-					if (m_Chart.IsPositionOver(num, num2))
-					{
-						(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as Band).SetProperCursor();
-					}
-				}
-				else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is UserInteractiveObject)
-				{
-					UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
-					// The No cursor is set only during a drag and only when it is not already
-					// shown; a series gets it only if its dragging is disabled.
-					if (userInteractiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag && m_Chart.Cursor != MouseCursors.No)
-					{
-						if (userInteractiveObject is SeriesBaseXY)
-						{
-							if ((userInteractiveObject as SeriesBaseXY).m_bDisableDragging)
-							{
-								SetChartCursor(MouseCursors.No);
-							}
-						}
-						else
-						{
-							SetChartCursor(MouseCursors.No);
-						}
-					}
-				}
-			}
-			return flag;
-		}
 	}
 }

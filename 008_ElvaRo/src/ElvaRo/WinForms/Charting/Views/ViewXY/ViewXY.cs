@@ -150,6 +150,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal IList<SeriesXY.SeriesBaseXY> natrf;
+        // natrg..natrl (natri aside): declared in no piece; written from their readers (LanneRen.19, ViewXY.4/.5/.6/.14) with the types and
+        // meaning of the fields that follow m_listAllSeries (natrf) in 016 ViewXY.cs: m_iLastYAxisCount, m_iLastXAxisCount, m_bPanThresholdExceeded,
+        // m_iChartEventMarkerCount, m_iCursorCount.
+        internal int natrg;
+        internal int natrh;
+        internal bool natrj;
+        internal int natrk;
+        internal int natrl;
 
         [NonSerialized]
         internal List<PersistentSeriesRenderingLayerBase> natre = new List<PersistentSeriesRenderingLayerBase>();
@@ -277,6 +285,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal LineSeriesCursorList m_listCursors = new LineSeriesCursorList();
         // Written from its callers (ViewXY.3 mouse handling; no part declares it): the line series cursor being dragged, null when none.
         internal LineSeriesCursor m_oDraggedLineSeriesCursor;
+        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; 016 ViewXY m_freeDrawDataReason, gtawy = 016 FreeDrawDataReason).
+        // Declared in no piece.
+        [NonSerialized]
+        internal gtawy m_rrLast;
         internal LegendBoxXYList m_listLegendBoxes;
         internal ImageLayerList m_listImageLayers;
         internal ChartEventMarkerList m_listChartEventMarkers = new ChartEventMarkerList();

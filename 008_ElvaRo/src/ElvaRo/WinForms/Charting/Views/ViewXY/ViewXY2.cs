@@ -11,246 +11,243 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 	public partial class ViewXY : View2D
 	{
+		/// <summary>
+		/// Pans by given pixel amounts
+		/// </summary>
+		/// <param name="deltaX"></param>
+		/// <param name="deltaY"></param>
+		/// <param name="axesX"></param>
+		/// <param name="axesY"></param>
+		/// <param name="bOnlyRange">Touch pan (016's useTouch).</param>
 		[Description("Pan the view.")]
 		internal void PanViewInroll(int deltaX, int deltaY, List<AxisX> axesX, List<AxisY> axesY, bool bOnlyRange = false)
 		{
-			// Returns before the depth counter is raised, so leaving here cannot unbalance it.
-			if (m_Chart == null) return;
+			// Body of 016 ViewXYPrivate.Pan.cs DoPan (016 → 008: m_iBeginEndUpdateCount → lmtgx, PanLinear → svngh, touch down/move X → globalTouchCenterXPrev/New,
+			// device down/move coordinates → m_currentMouseDownPosition/lmtfd, client size → lmtct/lmtcs, PixelRangeToValueRange → ValueCoordTransformationByLength,
+			// AxisY segment conversions → Get…ConversionResult, FreeAllSeriesDrawData → InvalidateDrawData, FullRecalculatePositions → AddGlobalSeriesTitles).
+			// First-commit body: ViewXY2.Uncalled.cs.
+			if (m_Chart == null)
+				return;
 
+			// Raising the begin/end update count under the rendering lock holds back redraws while
+			// the ranges are half updated; it is lowered again at the end.
 			lock (m_Chart.m_renderingStateLock)
-			{
-				// Counts nested pan and zoom operations. It is raised here and lowered at the end
-				// under the same lock, and nothing in between returns early, so the count stays
-				// balanced unless something in between throws.
 				m_Chart.lmtgx++;
-			}
+			// With PanDirection.Horizontal, Y axes skip the move branch. If deltaY is nonzero,
+			// their before-pan values are also left from the previous pass.
+			bool bPanHor = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
+			bool bPanVer = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
 
-			bool bPanX = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
-
-			bool bPanY = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
-
-			if (bPanX && deltaX != 0)
+			if (bPanHor && deltaX != 0)
 			{
-				for (int a = 0; a < axesX.Count; a++)
+				foreach (AxisX xAxis in axesX)
 				{
-					AxisX axisX = axesX[a];
-					if (axisX.m_bPanningEnabled)
+					if (xAxis.m_bPanningEnabled)
 					{
-						axisX.m_bLogSafeChange = false;
+						// The flag is reset on every pass; only the log clamp branch sets it
+						// again.
+						xAxis.m_bDontUpdateOnPan = false;
+						double dStart = xAxis.m_dMinimum;
+						double dStop = xAxis.m_dMaximum;
+						double dRange = dStop - dStart;
 
-						double rtMinValue = axisX.m_dMinimum;
-						double rtMaxValue = axisX.m_dMaximum;
-
-						double rtMinMaxRange = rtMaxValue - rtMinValue;
-
-						if (axisX.m_scaleType == ScaleType.Linear)
+						if (xAxis.m_scaleType == ScaleType.Linear)
 						{
 							if (bOnlyRange)
 							{
-								// In range-only mode the running pixel shift is kept in
-								// m_iAlternativeDimensionTotal. It is passed by ref and written
-								// back, so the next call continues from the shift built up so far.
-								int iShiftTotalByAlternativeDimension = (int)m_Chart.m_iAlternativeDimensionTotal;
-
-								axisX.GetPan(this, deltaX, ref iShiftTotalByAlternativeDimension, (int)m_Chart.m_iAlternativeDimension, (int)m_Chart.m_iAlternativeDimension,
-									ref rtMinValue, ref rtMaxValue, rtMinMaxRange);
-
-								m_Chart.m_iAlternativeDimensionTotal = iShiftTotalByAlternativeDimension;
+								int iTouchDownX = (int)m_Chart.globalTouchCenterXPrev;
+								// The current touch X is passed for both move arguments, and
+								// PanLinear may adjust the touch-down X through ref; it is written
+								// back so the next move uses the adjusted anchor.
+								xAxis.svngh(this, deltaX, ref iTouchDownX, (int)m_Chart.globalTouchCenterXNew, (int)m_Chart.globalTouchCenterXNew, ref dStart, ref dStop, dRange);
+								m_Chart.globalTouchCenterXPrev = iTouchDownX;
 							}
 							else
 							{
-								// Otherwise the running shift is carried in the X part of the
-								// mouse-down coordinate. It is written back below with Y left as
-								// it was.
-								Double2 mouseCoord = m_Chart.m_pntMouseDownCoord;
-
-								int iShiftTotalByX = (int)mouseCoord.X;
-								Double2 alternativeDimension = m_Chart.m_alternativeDimensionRange;
-								int iAlternativeDimension = (int)alternativeDimension.X;
-								int iAlternativeDimensionHeight = (int)alternativeDimension.Y;
-
-								axisX.GetPan(this, deltaX, ref iShiftTotalByX, iAlternativeDimension, iAlternativeDimensionHeight,
-									ref rtMinValue, ref rtMaxValue, rtMinMaxRange);
-
-								m_Chart.m_pntMouseDownCoord = new Double2(iShiftTotalByX, mouseCoord.Y);
+								Double2 touchDownCoords = m_Chart.m_currentMouseDownPosition;
+								int iTouchDownX = (int)touchDownCoords.X;
+								Double2 touchMoveCoords = m_Chart.lmtfd;
+								int iTouchMoveX = (int)touchMoveCoords.X;
+								int iTouchMoveY = (int)touchMoveCoords.Y;
+								xAxis.svngh(this, deltaX, ref iTouchDownX, iTouchMoveX, iTouchMoveY, ref dStart, ref dStop, dRange);
+								// Only X of the down point is written back; Y keeps its original
+								// value.
+								m_Chart.m_currentMouseDownPosition = new Double2(iTouchDownX, touchDownCoords.Y);
 							}
 						}
 						else
 						{
-							// Non-linear axes map the range saved at pan start to pixels, shift it
-							// by deltaX and map it back. deltaX is therefore measured from the pan
-							// start, not added to the previous call's result.
-							float rtMinPixel = axisX.ValueToCoord(axisX.m_dPanStartMinimum, true);
-							float rtMaxPixel = axisX.ValueToCoord(axisX.m_dPanStartMaximum, true);
+							// Log axes work in pixel space from the range saved at pan start, so
+							// deltaX is the total shift since the gesture began, not an increment.
+							float fMinimumCoord = xAxis.ValueToCoord(xAxis.m_dPanStartMin, true);
+							float fMaximumCoord = xAxis.ValueToCoord(xAxis.m_dPanStartMax, true);
+							dStart = 0;
+							dStop = 0;
 
-							rtMinValue = 0.0;
-							rtMaxValue = 0.0;
+							xAxis.CoordToValue((int)fMinimumCoord + deltaX, out dStart, false, true);
+							xAxis.CoordToValue((int)fMaximumCoord + deltaX, out dStop, false, true);
 
-							axisX.CoordToValue((int)rtMinPixel + deltaX, out rtMinValue, false, true);
-							axisX.CoordToValue((int)rtMaxPixel + deltaX, out rtMaxValue, false, true);
-
-							// If either shifted edge maps to infinity, retry with the last shift
-							// that gave finite values. If that also fails, keep the previous
-							// future range. m_iShiftTotal is updated only when the new shift gave
-							// finite values.
-							if (double.IsInfinity(rtMaxValue) || double.IsInfinity(rtMinValue))
+							// An infinite result means the shifted pixel fell outside what the log
+							// scale can map. The last delta that gave finite values is tried
+							// instead, and failing that the previous proposal is kept.
+							if (double.IsInfinity(dStop) || double.IsInfinity(dStart))
 							{
-								axisX.CoordToValue((int)rtMinPixel + axisX.m_iShiftTotal, out rtMinValue, false, true);
-								axisX.CoordToValue((int)rtMaxPixel + axisX.m_iShiftTotal, out rtMaxValue, false, true);
+								xAxis.CoordToValue((int)fMinimumCoord + xAxis.m_iLastValidDiff, out dStart, false, true);
+								xAxis.CoordToValue((int)fMaximumCoord + xAxis.m_iLastValidDiff, out dStop, false, true);
 
-								if (double.IsInfinity(rtMinValue) || double.IsInfinity(rtMaxValue))
+								if (double.IsInfinity(dStart) || double.IsInfinity(dStop))
 								{
-									rtMinValue = axisX.m_dFutureMinimum;
-									rtMaxValue = axisX.m_dFutureMaximum;
+									dStart = xAxis.m_dBeforePanMin;
+									dStop = xAxis.m_dBeforePanMax;
 								}
 							}
 							else
-							{
-								axisX.m_iShiftTotal = deltaX;
-							}
+								xAxis.m_iLastValidDiff = deltaX;
 
-							// Keeps the minimum at the log clamp and puts the maximum one plot
-							// width to the right of it. Example: canvas 800 with margins 60 and 40
-							// gives 700 px.
-							if (rtMinValue < axisX.m_dZeroLogClamp)
+							// This stops a pan below the log clamp value. The start is pinned
+							// there and the stop is placed one graph width (client width minus
+							// margins) further on, so the visible span stays constant.
+							if (dStart < xAxis.m_dZeroLogClamp)
 							{
-								rtMinValue = axisX.m_dZeroLogClamp;
-								float fRefreshPosition = axisX.ValueToCoord(rtMinValue, true);
-								int plotWidth = m_Chart.m_iCanvasWidth - m_iMarginRight - m_iMarginLeft;
-								axisX.CoordToValue((int)(fRefreshPosition + plotWidth), out rtMaxValue, false, true);
+								dStart = xAxis.m_dZeroLogClamp;
+								float fStartPosCoord = xAxis.ValueToCoord(dStart, true);
 
-								// m_bLogSafeChange is set only when the axis already sits at the
-								// clamp, meaning the pan has run into the floor.
-								if (axisX.m_dMinimum <= axisX.m_dZeroLogClamp)
-								{
-									axisX.m_bLogSafeChange = true;
-								}
+								int iDiffXTotal = m_Chart.lmtct - this.m_iMarginRight - this.m_iMarginLeft;
+
+								xAxis.CoordToValue((int)(fStartPosCoord + iDiffXTotal), out dStop, false, true);
+
+								// The axis is marked as already at the clamp; further pulls toward
+								// zero should not move it.
+								if (xAxis.m_dMinimum <= xAxis.m_dZeroLogClamp)
+									xAxis.m_bDontUpdateOnPan = true;
 							}
 						}
-						// For X the future range is stored even when m_bLogSafeChange is set.
-						axisX.m_dFutureMinimum = rtMinValue;
-						axisX.m_dFutureMaximum = rtMaxValue;
+
+						// For X axes, the proposal is written even when m_bDontUpdateOnPan is set;
+						// Y axes skip the write in that case.
+						xAxis.m_dBeforePanMin = dStart;
+						xAxis.m_dBeforePanMax = dStop;
 					}
 				}
 			}
 			else if (deltaX == 0)
 			{
-				foreach (AxisX a in axesX)
+				foreach (AxisX ax in axesX)
 				{
-					a.m_dFutureMinimum = a.m_dMinimum;
-					a.m_dFutureMaximum = a.m_dMaximum;
+					ax.m_dBeforePanMin = ax.m_dMinimum;
+					ax.m_dBeforePanMax = ax.m_dMaximum;
 				}
 			}
 
-			if (bPanY && deltaY != 0)
+			if (bPanVer && deltaY != 0)
 			{
-				if (axesY != null)
+				// Y lists may be null here; a null list is treated as empty.
+				foreach (AxisY yAxis in axesY ?? new List<AxisY>())
 				{
-					for (int a = 0; a < axesY.Count; ++a)
-					{
-						AxisY axisY = axesY[a];
-						if (axisY.m_bPanningEnabled)
-						{
-							axisY.m_bLogSafeChange = false;
-							if (axisY.m_scaleType == ScaleType.Linear)
-							{
-								// Linear Y adds the pixel offset converted to a value onto the
-								// pan-start minimum and keeps the current span. Example: start
-								// minimum 10, offset 2.5, current range 0..20 gives 12.5..32.5.
-								double newMin = ValueCoordTransformationByLength(axisY, 0, deltaY, -1, -1);
-								double oldMin = axisY.m_dPanStartMinimum;
 
-								double diff = (axisY.m_dMaximum - axisY.m_dMinimum);
-								axisY.m_dFutureMinimum = oldMin + newMin;
-								axisY.m_dFutureMaximum = oldMin + newMin + diff;
+					if (yAxis.m_bPanningEnabled)
+					{
+						// Resetting the label size lets the value-label width be measured again
+						// for the new range.
+						yAxis.m_fValueLabelMaxSize = 0;
+						yAxis.m_bDontUpdateOnPan = false;
+
+						if (yAxis.m_scaleType == ScaleType.Linear)
+						{
+							// The linear Y pan converts the pixel delta to a value delta and
+							// applies it to the start minimum, keeping the current span. For
+							// example, with a start min of 10, a span of 50, and dDiff of 5, the
+							// result is 15..65.
+							double dDiff = ValueCoordTransformationByLength(yAxis, 0, deltaY, -1, -1);
+							double dStart = yAxis.m_dPanStartMin;
+							double dRange = yAxis.m_dMaximum - yAxis.m_dMinimum;
+
+							yAxis.m_dBeforePanMin = dStart + dDiff;
+							yAxis.m_dBeforePanMax = dStart + dDiff + dRange;
+						}
+						else
+						{
+							float fMinimumCoord, fMaximumCoord;
+							yAxis.GetGraphSegmentTopAndHeight(out fMinimumCoord, out fMaximumCoord);
+							float fStartCoord = yAxis.GetValueToCoordinatesConversionResult(yAxis.m_dPanStartMin, fMinimumCoord, fMaximumCoord);
+							float fEndCoord = yAxis.GetValueToCoordinatesConversionResult(yAxis.m_dPanStartMax, fMinimumCoord, fMaximumCoord);
+
+							// Pixel Y grows downward, so subtracting deltaY moves the values in
+							// the drag direction.
+							double dStart = yAxis.GetCoordinatesToValueConversionResult(fStartCoord - deltaY,fMinimumCoord,fMaximumCoord);
+							double dStop = yAxis.GetCoordinatesToValueConversionResult(fEndCoord - deltaY, fMinimumCoord, fMaximumCoord);
+
+							// Unlike X, there is no second fallback here; if the last valid delta
+							// is also infinite, infinite values may be proposed.
+							if (double.IsInfinity(dStop) || double.IsInfinity(dStart))
+							{
+								dStart = yAxis.GetCoordinatesToValueConversionResult((int)fStartCoord - yAxis.m_iLastValidDiff, fMinimumCoord, fMaximumCoord);
+								dStop = yAxis.GetCoordinatesToValueConversionResult((int)fEndCoord - yAxis.m_iLastValidDiff, fMinimumCoord, fMaximumCoord);
 							}
 							else
+								yAxis.m_iLastValidDiff = deltaY;
+
+							if (dStart < yAxis.m_dZeroLogClamp)
 							{
-								axisY.GetGraphSegmentTopAndHeight(out float gstop, out float gshei);
-								float fpixelMin = axisY.ValueToCoord(axisY.m_dPanStartMinimum, gstop, gshei);
-								float fpixelMax = axisY.ValueToCoord(axisY.m_dPanStartMaximum, gstop, gshei);
+								dStart = yAxis.m_dZeroLogClamp;
+								float fStartPosCoord = yAxis.ValueToCoordNonDPI(dStart);
 
-								// Subtracts deltaY because screen Y grows downward while values
-								// grow upward.
-								double rtMinValue = axisY.CoordToValue(fpixelMin - deltaY, gstop, gshei);
-								double rtMaxValue = axisY.CoordToValue(fpixelMax - deltaY, gstop, gshei);
+								int iDiffYTotal = m_Chart.lmtcs - this.m_iMarginBottom - this.m_iMarginTop;
 
-								if (double.IsInfinity(rtMaxValue) || double.IsInfinity(rtMinValue))
-								{
-									rtMinValue = axisY.CoordToValue((int)fpixelMin - axisY.m_iShiftTotal, gstop, gshei);
-									rtMaxValue = axisY.CoordToValue((int)fpixelMax - axisY.m_iShiftTotal, gstop, gshei);
-								}
+								// A reversed axis maps values in the opposite pixel direction, so
+								// the graph height is added instead of subtracted.
+								if (yAxis.m_bReversed)
+									dStop = yAxis.GetCoordinatesToValueConversionResult(fStartPosCoord + iDiffYTotal,fMinimumCoord,fMaximumCoord);
 								else
-								{
-									axisY.m_iShiftTotal = deltaY;
-								}
+									dStop = yAxis.GetCoordinatesToValueConversionResult(fStartPosCoord - iDiffYTotal,fMinimumCoord,fMaximumCoord);
 
-								if (rtMinValue < axisY.m_dZeroLogClamp)
-								{
-									rtMinValue = axisY.m_dZeroLogClamp;
-									float fRefreshPosition = axisY.ValueToCoord(rtMinValue);
+								if (yAxis.m_dMinimum <= yAxis.m_dZeroLogClamp)
+									yAxis.m_bDontUpdateOnPan = true;
+							}
 
-									int plotHeight = m_Chart.m_iCanvasHeight - m_iMarginBottom - m_iMarginTop;
-									// On a reversed axis values grow downward, so the maximum lies
-									// one plot height below the clamped minimum rather than above
-									// it.
-									if (axisY.m_bReversed)
-									{
-										rtMaxValue = axisY.CoordToValue(fRefreshPosition + plotHeight, gstop, gshei);
-									}
-									else
-									{
-										rtMaxValue = axisY.CoordToValue(fRefreshPosition - plotHeight, gstop, gshei);
-									}
-									if (axisY.m_dMinimum <= axisY.m_dZeroLogClamp)
-									{
-										axisY.m_bLogSafeChange = true;
-									}
-								}
-								// When the clamp is hit while the axis is already at it, the
-								// future range is left as it was, so the axis does not move.
-								if (!axisY.m_bLogSafeChange)
-								{
-									axisY.m_dFutureMinimum = rtMinValue;
-									axisY.m_dFutureMaximum = rtMaxValue;
-								}
+							// Once pinned at the clamp, the previous proposal is kept rather than
+							// replaced.
+							if (!yAxis.m_bDontUpdateOnPan)
+							{
+								yAxis.m_dBeforePanMin = dStart;
+								yAxis.m_dBeforePanMax = dStop;
 							}
 						}
 					}
 				}
 			}
-			else if (deltaY == 0 && axesY != null)
+			else if (deltaY == 0)
 			{
-				foreach (AxisY a in axesY)
+				foreach (AxisY ay in axesY ?? new List<AxisY>())
 				{
-					a.m_dFutureMinimum = a.m_dMinimum;
-					a.m_dFutureMaximum = a.m_dMaximum;
+					ay.m_dBeforePanMin = ay.m_dMinimum;
+					ay.m_dBeforePanMax = ay.m_dMaximum;
 				}
 			}
-
-			UpdateMargins(false);
+			// Cached series geometry depends on the axis ranges, so it is dropped before the next
+			// render.
+			InvalidateDrawData(false);
 
 			if (m_autoLabelLocator != null)
 			{
-				// Form-supplied title locations are switched off only for this relocation and then
+				bool bUseSeriesTitles = m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm;
+				// Positions are recalculated automatically for the pan, then the user's setting is
 				// restored.
-				bool bIsUsingTitleLoc = m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm;
 				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = false;
-				m_autoLabelLocator.UpdateLocations();
-				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bIsUsingTitleLoc;
+				m_autoLabelLocator.AddGlobalSeriesTitles();
+				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bUseSeriesTitles;
 			}
 
+
 			lock (m_Chart.m_renderingStateLock)
-			{
 				m_Chart.lmtgx--;
-			}
 		}
 
 		private void RaisePanningCancellableEvent()
 		{
 			// Cleared first so that when no handler is attached, panning counts as not cancelled.
 			natqx = false;
-			if (natrq != null)
+			if (BeforePanning != null)
 			{
 				// A null axis list counts as zero axes. Only axes with panning enabled are
 				// reported.
@@ -270,8 +267,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							Axis = axis,
 							OldMin = axis.m_dMinimum,
 							OldMax = axis.m_dMaximum,
-							NewMin = axis.m_dFutureMinimum,
-							NewMax = axis.m_dFutureMaximum
+							NewMin = axis.m_dBeforePanMin,
+							NewMax = axis.m_dBeforePanMax
 						};
 						xInfos.Add(info);
 					}
@@ -287,8 +284,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							Axis = axis,
 							OldMin = axis.m_dMinimum,
 							OldMax = axis.m_dMaximum,
-							NewMin = axis.m_dFutureMinimum,
-							NewMax = axis.m_dFutureMaximum
+							NewMin = axis.m_dBeforePanMin,
+							NewMax = axis.m_dBeforePanMax
 						};
 						yInfos.Add(info);
 					}
@@ -301,14 +298,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				e.Cancel = natqx;
 				e.XRanges = xInfos;
 				e.YRanges = yInfos;
-				natrq(this, e);
+				BeforePanning(this, e);
 				natqx = e.Cancel;
 			}
 		}
 
 		private void RaisePanningEvent()
 		{
-			if (natrs != null)
+			if (Panned != null)
 			{
 				int xAxesCount = m_listXAxes != null ? m_listXAxes.Count : 0;
 				int yAxesCount = m_listYAxes != null ? m_listYAxes.Count : 0;
@@ -352,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					YRanges = yInfos
 				};
 
-				natrs(this, args);
+				Panned(this, args);
 			}
 		}
 
@@ -361,6 +358,27 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 			// No edge-drag flags are passed, so both edges come from the rectangle corners.
 			ZoomInroll(startX, startY, stopX, stopY, false, false, false, false);
+		}
+
+		// Called by ViewXY.4's rubber-band release (016 ZoomNoRefresh; counter and lock as 016's: lmtgx, m_renderingStateLock).
+		internal void ZoomInrollIfNotCancelled(int mouseUpX, int mouseUpY, int mouseDownX, int mouseDownY, bool leftSideDrag, bool rightSideDrag, bool bottomDrag, bool topDrag)
+		{
+			lock (m_Chart.m_renderingStateLock)
+			{
+				m_Chart.lmtgx++;
+			}
+
+			// Holding Escape when the drag ends drops the zoom, but the depth counter is still
+			// lowered.
+			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
+			{
+				ZoomInroll(mouseUpX, mouseUpY, mouseDownX, mouseDownY, leftSideDrag, rightSideDrag, bottomDrag, topDrag);
+			}
+
+			lock (m_Chart.m_renderingStateLock)
+			{
+				m_Chart.lmtgx--;
+			}
 		}
 
 		[Description("Clear zoom stack.")]
@@ -380,10 +398,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (m_Chart == null || m_zoomPanOptions == null || m_zoomPanOptions.m_rectangleZoomingThreshold == null) return;
 
-			UpdateZoomRanges(mouseUpX, mouseUpY, mouseDownX, mouseDownY);
-			if (m_zoomingInfo.m_eShiftState == ShiftStates.RMBDragging)
+			UpdateZoomRectangle(mouseUpX, mouseUpY, mouseDownX, mouseDownY);
+			if (m_zoomingInfo.Operation == ZoomState.ZoomingOut)
 			{
-				if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Default)
+				if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
 				{
 					if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.PopFromZoomStack)
 					{
@@ -399,7 +417,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						// Turns the right-button drag into a left-button rectangle zoom handled
 						// further down.
-						m_zoomingInfo.m_eShiftState = ShiftStates.LMBDragging;
+						m_zoomingInfo.Operation = ZoomState.ZoomingIn;
 					}
 					else if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.ZoomOut)
 					{
@@ -407,8 +425,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						bool bYaxizZoomEnabled = false;
 						// With no enabled modifier held, both directions zoom. Shift limits the
 						// zoom to X and Ctrl to Y. With both held, both directions zoom.
-						bool bModifierShiftEnabled = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Shift) != 0;
-						bool bModifierControlEnabled = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & KeyModifiers.Control) != 0;
+						bool bModifierShiftEnabled = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+						bool bModifierControlEnabled = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 						if (!bModifierShiftEnabled && !bModifierControlEnabled)
 						{
 							bXaxizZoomEnabled = true;
@@ -426,8 +444,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						m_Chart.ibigs();
 						// Uses the reciprocal of the zoom factor, so a factor of 2 zooms out by
 						// 0.5 about the mouse-down point.
-						ZoomOutAtPoint(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, bXaxizZoomEnabled, bYaxizZoomEnabled, false, false);
-						m_eRefreshState = View2D.RefreshState.Pending;
+						Zoom(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, bXaxizZoomEnabled, bYaxizZoomEnabled, false, false);
+						anabi = View2D.trkou.anabm;
 						FinishPackageChanges();
 					}
 					else if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.RevertAxisRanges)
@@ -481,33 +499,33 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							}
 						}
 						m_Chart.ibigs();
-						ZoomAccordingToSelection(revertXAxes, revertYAxes, true, false);
+						EscapedXYZoom(revertXAxes, revertYAxes, true, false);
 						// When natqv is set after ZoomAccordingToSelection, ranges are not applied
 						// here and no range-change event is raised.
 						if (!natqv)
 						{
 							ApplyPostStackZoomOut(revertXAxes, revertYAxes);
-							RaiseRangesChangedIfExistsXY();
+							TriggerZoomedXY();
 						}
 
 						FinishPackageChanges();
 					}
 					// Only RectangleZoomIn continues to the rectangle zoom; every other
 					// right-button action ends here.
-					if (m_zoomingInfo.m_eShiftState != ShiftStates.LMBDragging)
+					if (m_zoomingInfo.Operation != ZoomState.ZoomingIn)
 					{
 						return;
 					}
 				}
 			}
 			
-			if (m_zoomingInfo.m_eShiftState == ShiftStates.LMBDragging)
+			if (m_zoomingInfo.Operation == ZoomState.ZoomingIn)
 			{
 				RectangleZoomMode rectangleZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
-				int mouseX = m_zoomingInfo.m_iMouseXClick;
-				int mouseY = m_zoomingInfo.m_iMouseYClick;
-				int mouseX2 = m_zoomingInfo.m_iMouseUpX;
-				int mouseY2 = m_zoomingInfo.m_iMouseUpY;
+				int mouseX = m_zoomingInfo.MinX;
+				int mouseY = m_zoomingInfo.MinY;
+				int mouseX2 = m_zoomingInfo.MaxX;
+				int mouseY2 = m_zoomingInfo.MaxY;
 
 				// A rectangle narrower or shorter than the threshold is ignored, so a plain click
 				// does not zoom.
@@ -519,7 +537,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				YAxesLayout yAxesLayout = m_axisLayout.m_YAxesLayout;
 
-				if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == RectangleZoomAspectRatioMode.Disabled)
+				if (m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
 				{
 					bool bXAxesZoomed = false;
 					bool bYAxesZoomed = false;
@@ -570,7 +588,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								}
 								// Axes with zooming disabled receive their current range, so
 								// applying the zoom leaves them unchanged.
-								ChartTools.AssignMinMax<double>(newXMin, newXMax, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
+								ChartTools.GetMinAndMaxFromValues(newXMin, newXMax, out axisX.m_dBeforeZoomMin, out axisX.m_dBeforeZoomMax);
 							}
 						}
 					}
@@ -615,7 +633,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 											}
 										}
 									}
-									ChartTools.AssignMinMax<double>(newYMin, newYMax, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
+									ChartTools.GetMinAndMaxFromValues(newYMin, newYMax, out axisY.m_dBeforeZoomMin, out axisY.m_dBeforeZoomMax);
 								}
 							}
 						}
@@ -628,7 +646,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						double newYMax = double.NaN;
 						string pstrUnitsTextOfZoomedAxis = null;
 						int iSegmentIndex = 0;
-						AxisY mouseDownOnAxisY = m_zoomingInfo.m_rectangleZoomingMouseDownAxis;
+						AxisY mouseDownOnAxisY = m_zoomingInfo.YAxis;
 						if (mouseDownOnAxisY != null)
 						{
 							iSegmentIndex = mouseDownOnAxisY.m_iSegmentIndex;
@@ -719,7 +737,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					if (bXAxesZoomed | bYAxesZoomed)
 					{
 						m_Chart.ibigs();
-						ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
+						EscapedXYZoom(m_listXAxes, m_listYAxes, true, false);
 
 						if (!natqv)
 						{
@@ -737,13 +755,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								ApplyPostStackZoomOut(null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
 							}
 
-							UpdateMargins(false);
+							InvalidateDrawData(false);
 							UpdateAutoLabelsIfHas();
 							if (m_autoLabelLocator != null)
 							{
-								m_autoLabelLocator.UpdateLocations();
+								m_autoLabelLocator.AddGlobalSeriesTitles();
 							}
-							RaiseRangesChangedIfExistsXY();
+							TriggerZoomedXY();
 						}
 
 						m_Chart.ibigt(true);
@@ -763,8 +781,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 					if (axisXAspectZoom.m_bZoomingEnabled)
 					{
-						axisXAspectZoom.CoordToValueLogarithmicSafe(mouseX, out cozix2, false);
-						axisXAspectZoom.CoordToValueLogarithmicSafe(mouseX2, out cozix1, false);
+						axisXAspectZoom.CoordToValuePx(mouseX, out cozix2, false);
+						axisXAspectZoom.CoordToValuePx(mouseX2, out cozix1, false);
 
 						if (cozix2 < cozix1)
 						{
@@ -798,8 +816,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 					if (axisYAspectZoom.m_bZoomingEnabled)
 					{
-						axisYAspectZoom.ConvertPixelToValueLogSafe(mouseY, out cziy1);
-						axisYAspectZoom.ConvertPixelToValueLogSafe(mouseY2, out cziy2);
+						axisYAspectZoom.CoordToValue((float)mouseY, out cziy1);
+						axisYAspectZoom.CoordToValue((float)mouseY2, out cziy2);
 
 						if (cziy1 < cziy2)
 						{
@@ -854,18 +872,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						}
 					}
 					m_Chart.ibigs();
-					ZoomAccordingToSelection(m_listXAxes, m_listYAxes, true, false);
+					EscapedXYZoom(m_listXAxes, m_listYAxes, true, false);
 					if (!natqv)
 					{
 						ApplyPostStackZoomOut(m_listXAxes, m_listYAxes);
 
-						UpdateMargins(false);
+						InvalidateDrawData(false);
 						UpdateAutoLabelsIfHas();
 						if (m_autoLabelLocator != null)
 						{
-							m_autoLabelLocator.UpdateLocations();
+							m_autoLabelLocator.AddGlobalSeriesTitles();
 						}
-						RaiseRangesChangedIfExistsXY();
+						TriggerZoomedXY();
 					}
 
 					m_Chart.ibigt(true);
@@ -968,19 +986,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				axisXYBase.FreeDrawData();
 				if (axisXYBase is AxisY)
 				{
-					InvalidateDataForYAxis(axisXYBase as AxisY);
+					FreeDrawDataSegmentationAxisX(axisXYBase as AxisY);
 				}
 				else if (axisXYBase is AxisX)
 				{
-					InvalidateDataForXAxis(axisXYBase as AxisX, false);
+					FreeDrawDataSegmentationAxisY(axisXYBase as AxisX, false);
 				}
 
 				// A zoomed latitude or longitude axis flags the map for a background reset.
 				if (m_map != null)
 				{
-					if (ReferenceEquals(m_map.m_axisLatitude, axisXYBase) || ReferenceEquals(m_map.m_axisLongitude, axisXYBase))
+					if (ReferenceEquals(m_map.natwa, axisXYBase) || ReferenceEquals(m_map.natwb, axisXYBase))
 					{
-						m_map.m_bResetMapToBackground = true;
+						m_map.naupz = true;
 					}
 				}
 
@@ -1031,17 +1049,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			if (axisXYBase.m_bPanningEnabled)
 			{
 				// Leaves the axis alone when the future range equals the current one.
-				if (axisXYBase.m_dMinimum == axisXYBase.m_dFutureMinimum && axisXYBase.m_dMaximum == axisXYBase.m_dFutureMaximum)
+				if (axisXYBase.m_dMinimum == axisXYBase.m_dBeforePanMin && axisXYBase.m_dMaximum == axisXYBase.m_dBeforePanMax)
 				{
 					return;
 				}
-				axisXYBase.SetRange(axisXYBase.m_dFutureMinimum, axisXYBase.m_dFutureMaximum);
+				axisXYBase.SetRange(axisXYBase.m_dBeforePanMin, axisXYBase.m_dBeforePanMax);
 			}
 		}
 
 		private void FinishPackageChanges()
 		{
-			if (!ChartGuard.IsUsable(m_Chart, false))
+			if (!ChartExtensions.IsValid(m_Chart, false))
 				return;
 
 			// When natqw is set, the chart finishes the package itself and nothing else happens
@@ -1056,10 +1074,32 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// done.
 			m_Chart.lmtgx--;
 
-			if (m_Chart.m_eRefreshState == LightningChart.RefreshState.Pending)
+			if (m_Chart.lmtfk == LightningChart.dgjsy.exlva)
 			{
-				m_Chart.m_eRefreshState = LightningChart.RefreshState.Done;
+				m_Chart.lmtfk = LightningChart.dgjsy.exluz;
 			}
+		}
+
+		// Declared in no 008/011 piece: joined from 016 ViewXY.9.cs FreeAxesDrawData (the rectangle zoom calls it after freeing
+		// the series draw data, where 016's DoZoom calls FreeAxesDrawData).
+		private void UpdateAutoLabelsIfHas()
+		{
+			if (m_listYAxes != null)
+			{
+				foreach (AxisY itemY in m_listYAxes)
+				{
+					itemY.FreeDrawData();
+				}
+			}
+			if (m_listXAxes != null)
+			{
+				foreach (AxisX itemX in m_listXAxes)
+				{
+					itemX.FreeDrawData();
+				}
+			}
+			// Freed axis geometry invalidates the cached map data.
+			if (m_Chart.IsValid()) m_Chart.lmtjv = true;
 		}
 	}
 }

@@ -345,8 +345,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 						m_material.m_material.m_diffuseColor,
                         aDim1MajorLineEnds, aDim2MajorLineEnds);
 
-                    Axis3DBase dim1Axis = GetDim1Axis();
-                    Axis3DBase dim2Axis = GetDim2Axis();
+                    Axis3DBase dim1Axis = GetAxisX();
+                    Axis3DBase dim2Axis = GetAxisY();
 
                     if ((dim1Axis != null) && dim1Axis.m_bVisible)
                     {
@@ -525,45 +525,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return new Vector3[0];
         }
 
-        /// <summary>
-        /// Builds custom label grid strip color data.
-        /// Removes colors for custom ticks that are not shown.
-        /// </summary>
-        /// <param name="axis">The axis when building the walls.</param>
-        internal ColorRD[] GetGridCatDimColors(Axis3DBase axis)
-        {           
-            var list = axis.m_listSortedCustomGrids;
-            int gridDimCount = list.Count;
-            // Each kept tick contributes its color twice, once per line endpoint, in the same
-            // order as the line positions.
-            ColorRD[] customAxisTicks = new ColorRD[gridDimCount * 2];
-
-            // Without custom ticks the array keeps its full length with default colors.
-            if (axis.m_bCustomTicksEnabled)
-            {
-                int count = 0;
-                for (int i = 0; i < gridDimCount; i++)
-                {
-                    if (list[i].m_bVisible)
-                    {
-                        double prev = list[i].m_dValue;
-                        if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
-                        {
-                            customAxisTicks[count++] = list[i].m_color;
-                            customAxisTicks[count] = customAxisTicks[count - 1];
-                            count++;
-                        }
-                    }
-                }
-
-                if (count != gridDimCount * 2)
-                {
-                    Array.Resize(ref customAxisTicks, count);
-                }
-            }
-
-            return customAxisTicks;
-        }
 
         /// <summary>
         /// Gets X-axis of wall.

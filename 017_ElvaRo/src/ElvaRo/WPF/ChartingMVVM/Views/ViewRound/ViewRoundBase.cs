@@ -696,28 +696,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 		}
 
-		/// <summary>
-		/// This is the same calculation as mtyau, but the zoomScale is applied as an absolute scale
-		/// rather than multiplied onto the current one.
-		/// </summary>
-		internal void mtyjn(PointInt coord, double zoomScale)
-		{
-			if (this.m_chart==null)
-			{
-				return;
-			}
-			if (System.Math.Abs(zoomScale) < 0.001)
-			{
-				zoomScale=0.001;
-			}
-			RD_DX::PointFloat graphSize=this.mtxoc;
-			RD_DX::PointFloat point=new RD_DX::PointFloat(coord.X, coord.Y);
-			RD_DX::PointFloat relative=point / graphSize;
-			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
-			RD_DX::PointFloat offset=relative * scaledSize;
-			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
-			this.ZoomAbsolute(this.CoordsToUCValue(center, false), zoomScale);
-		}
 		private void ZoomAbsolute(PointUnitCircle center, double zoomScale)
 		{
 			if (this.m_pucZoomCenter!=center || zoomScale!=this.m_dZoomScale)
