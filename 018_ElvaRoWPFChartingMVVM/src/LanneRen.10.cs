@@ -267,170 +267,154 @@ namespace ElvaRo.WPF.ChartingMVVM
             return false;
         }
 
-        private PointFloat[] BuildYAxisTickLocations(RenderingContext renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
+        // Body: 016's GetCursorDrawDataLinesPoints (LanneRen.8.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.10.Uncalled.cs.
+        private ElvaRo.RenderingDefinitions.PointFloat[] BuildYAxisTickLocations(MarkerSymbolData renderingContext, AxisY ay, int iX, out float top, out float height, out int[] tickCategories2)
         {
             ay.GetGraphSegmentTopAndHeight(out top, out height);
-            PointFloat[] retVal = null;
-            int idOfMajorGrid = renderingContext.m_renderingParameters.GetGridNumber();
+            int iColorData = renderingContext.m_color1.ToArgb();
             tickCategories2 = null;
-            int drawLabelLimit = 0;
-            double[] tickValuesToUse = null;
-            bool[] majorFlags = null;
-            double[] dereks = null;
-            int[] ticksCategories = null;
-            double zlevel = 0;
-            bool bMinorsDrawn = false;
-
+            double[] dMajorValues = null;
+            bool[] abLabelsToBeDrawn = null; double[] adLabelValues = null; int[] aiColors = null;
+            double dTickUnit = 0.0;
+                
+            bool bHaveMinor;
+            ElvaRo.RenderingDefinitions.PointFloat[] pts;
+            int j;
             if (ay.m_bCustomTicksEnabled)
-            {
-                tickValuesToUse = ay.GetCustomTicks(ref majorFlags, ref dereks, ref ticksCategories, false, true, ref zlevel);
-            }
+                dMajorValues = ay.CalculateTickMajor(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
             else
             {
-                string labelFormat = "";
-                string labelPrefix = "";
-                string labelUnits = "";
-                tickValuesToUse = ay.GetTickLocations(height, ref labelFormat, ref labelPrefix, ref labelUnits, amxcp);
+                string strFormat = "";
+                string strFormatComment = "";
+                string iUnderScript = "";
+                dMajorValues = ay.CalculateLabelTextFormatAndMajorGridValues(height,
+                    ref strFormat, ref strFormatComment, ref iUnderScript, amxcp);
             }
-            bool bDrawMinorTicks = ((ay.m_minorGrid != null && ay.m_minorGrid.m_bVisible) || (ay.m_minorTickStyle != null && ay.m_minorTickStyle.m_bVisible)) && !ay.m_bCustomTicksEnabled && ay.m_minorTickPositions != null;
-            if (tickValuesToUse != null && tickValuesToUse.Length > 0)
+
+            bHaveMinor = ((ay.m_minorGrid != null && ay.m_minorGrid.m_bVisible) ||
+                (ay.m_minorTickStyle != null && ay.m_minorTickStyle.m_bVisible)) && !ay.m_bCustomTicksEnabled && ay.m_aMinorTickPoints != null;
+
+            pts = null;
+
+            bool bTopAndBottomTickAdded = false;
+            j = 0;
+            if (dMajorValues != null && dMajorValues.Length > 0)
             {
-                // The point array has two slots for the axis line, two per major tick and one per
-                // minor position. For example, 5 ticks and 8 minor positions give 10 + 2 + 8 = 20
-                // points.
-                retVal = new PointFloat[tickValuesToUse.Length * 2 + 2 + (ay.m_minorTickPositions != null ? ay.m_minorTickPositions.Length : 0)];
+                // The array holds two points for the full-height top/bottom line, two points per
+                // major tick (left and right ends), and one point per minor tick point. Five major
+                // values and no minor ticks give 5*2+2 = 12 points.
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (ay.m_aMinorTickPoints != null? ay.m_aMinorTickPoints.Length : 0)];
+                int iMajorTickSmallHalf = ay.m_majorTickStyle.m_iLineLength / 2;
+                // Every major tick extends at least one pixel to each side of iX, even when the
+                // tick length is 0 or 1.
+                if (iMajorTickSmallHalf < 1) iMajorTickSmallHalf = 1;
 
-                // This is half the major tick length with a floor of 1, so a major tick always
-                // spans at least 2 pixels around iX. For example, a length of 1 gives 0, which is
-                // raised to 1.
-                int dellen = ay.m_majorTickStyle.m_iLineLength / 2;
-                if (dellen < 1)
-                {
-                    dellen = 1;
-                }
-
+                // With custom ticks there is one colour per point. Otherwise a single colour is
+                // used for the whole line batch.
                 if (ay.m_bCustomTicksEnabled)
                 {
-                    tickCategories2 = new int[retVal.Length];
+                    tickCategories2 = new int[pts.Length];
                 }
                 else
                 {
-                    // Without custom ticks the category array has a single entry for all segments
-                    // instead of one entry per point.
-                    tickCategories2 = new[] { idOfMajorGrid };
+                    tickCategories2 = new int[1] { iColorData };
                 }
 
-                // Vertical line
                 if (ay.m_bCustomTicksEnabled)
-                {
-                    // The first two points are always the vertical axis line at iX, from top to
-                    // top + height, and tick pairs follow after them.
-                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                }
-                retVal[drawLabelLimit].X = iX;
-                retVal[drawLabelLimit++].Y = top;
+                    tickCategories2[j] = iColorData;
+                pts[j].X = (float)iX;
+                pts[j++].Y = (float)top;
                 if (ay.m_bCustomTicksEnabled)
+                    tickCategories2[j] = iColorData;
+                pts[j].X = (float)iX;
+                pts[j++].Y = (float)(top + height);
+                bTopAndBottomTickAdded = true;
+                for (int i = 0; i < dMajorValues.Length; i++)
                 {
-                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                }
-                retVal[drawLabelLimit].X = iX;
-                retVal[drawLabelLimit++].Y = top + height;
-
-                // Setting the flag here records that the axis line has already been emitted, so
-                // neither the minor tick block nor the final fallback adds it a second time.
-                bMinorsDrawn = true;
-                for (int i = 0; i < tickValuesToUse.Length; i++)
-                {
-                    retVal[drawLabelLimit].X = iX - dellen;
-                    // The tick Y is rounded to a whole pixel, and the right end copies it, so each
-                    // major tick is a horizontal segment.
-                    retVal[drawLabelLimit].Y = MathRoutines.RoundToInt(ay.ConvertValueToUnitYLocation(tickValuesToUse[i], top, height));
-                    drawLabelLimit++;
-                    retVal[drawLabelLimit].X = iX + dellen;
-                    retVal[drawLabelLimit].Y = retVal[drawLabelLimit - 1].Y;
-                    drawLabelLimit++;
-                    if (ay.m_bCustomTicksEnabled && ticksCategories != null && tickValuesToUse.Length * 2 == ticksCategories.Length)
+                    pts[j].X = (float)iX - iMajorTickSmallHalf;
+                    pts[j].Y = MathRoutines.RoundToInt(ay.ValueToCoord(dMajorValues[i], top, height));
+                    j++;
+                    pts[j].X = iX + iMajorTickSmallHalf;
+                    pts[j].Y = pts[j-1].Y;
+                    j++;
+                    if (ay.m_bCustomTicksEnabled)
                     {
-                        tickCategories2[2 + i * 2] = ticksCategories[i * 2];
-                        tickCategories2[2 + i * 2 + 1] = ticksCategories[i * 2 + 1];
+                        // Per-tick colours are copied only when there are exactly two colours per
+                        // major value. Otherwise the slots keep the default value of 0.
+                        if (aiColors != null && dMajorValues.Length * 2 == aiColors.Length)
+                        {
+                            tickCategories2[2 + i*2] = aiColors[i*2];
+                            tickCategories2[2 + i*2+1] = aiColors[i*2+1];
+                        }
                     }
+
                 }
             }
             else
             {
-                // With no tick values there is room only for the axis line and the minor
-                // positions.
-                retVal = new PointFloat[2 + (ay.m_minorTickPositions != null ? ay.m_minorTickPositions.Length : 0)];
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (ay.m_aMinorTickPoints != null ? ay.m_aMinorTickPoints.Length : 0)];
                 if (ay.m_bCustomTicksEnabled)
                 {
-                    tickCategories2 = new int[retVal.Length];
+                    tickCategories2 = new int[pts.Length];
                 }
                 else
                 {
-                    tickCategories2 = new[] { idOfMajorGrid };
+                    tickCategories2 = new int[1] { iColorData };
+                }
+            }
+                
+            if (bHaveMinor)
+            {
+                // The top and bottom vertical line is added only once. It is emitted here when
+                // there were no major values but minor ticks exist.
+                if (!bTopAndBottomTickAdded)
+                {
+                    if (ay.m_bCustomTicksEnabled)
+                        tickCategories2[j] = iColorData;
+                    pts[j].X = (float)iX;
+                    pts[j++].Y = (float)top;
+                    if (ay.m_bCustomTicksEnabled)
+                        tickCategories2[j] = iColorData;
+                    pts[j].X = (float)iX;
+                    pts[j++].Y = (float)(top + height);
+                    bTopAndBottomTickAdded = true;
+                }
+                int iMinLeft = iX - ay.m_minorTickStyle.m_iLineLength/2;
+                int iMinRight = iX + ay.m_minorTickStyle.m_iLineLength/2;
+                // Minor tick points come in left/right pairs, so one tick is emitted for each
+                // pair.
+                for (int i = 0; i < ay.m_aMinorTickPoints.Length / 2; i++)
+                {
+                    pts[j].X = (float)iMinLeft;
+                    pts[j].Y = ay.m_aMinorTickPoints[i*2].Y;
+                    if (ay.m_bCustomTicksEnabled)
+                        tickCategories2[2 + j] = iColorData;
+                    j++;
+                    pts[j].X = (float)iMinRight;
+                    pts[j].Y = ay.m_aMinorTickPoints[i*2+1].Y;
+                    if (ay.m_bCustomTicksEnabled)
+                        tickCategories2[2 + j] = iColorData;
+                    j++;
                 }
             }
 
-            if (bDrawMinorTicks)
+            // This guarantees the vertical line even when there are no major values and no minor
+            // ticks, so pts always contains at least two points.
+            if (!bTopAndBottomTickAdded)
             {
-                if (!bMinorsDrawn)
-                {
-                    // Vertical line
-                    if (ay.m_bCustomTicksEnabled)
-                    {
-                        tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                    }
-                    retVal[drawLabelLimit].X = iX;
-                    retVal[drawLabelLimit++].Y = top;
-                    if (ay.m_bCustomTicksEnabled)
-                    {
-                        tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                    }
-                    retVal[drawLabelLimit].X = iX;
-                    retVal[drawLabelLimit++].Y = top + height;
-                    bMinorsDrawn = true;
-                }
-                int minorLeft = iX - ay.m_minorTickStyle.m_iLineLength / 2;
-                int minorRight = iX + ay.m_minorTickStyle.m_iLineLength / 2;
-                // Minor positions come in pairs: the even entry gives the Y of the left end and
-                // the odd entry gives the Y of the right end.
-                for (int i = 0; i < ay.m_minorTickPositions.Length / 2; i++)
-                {
-                    retVal[drawLabelLimit].X = minorLeft;
-                    retVal[drawLabelLimit].Y = ay.m_minorTickPositions[i * 2].Y;
-                    if (ay.m_bCustomTicksEnabled)
-                    {
-                        tickCategories2[2 + drawLabelLimit] = idOfMajorGrid;
-                    }
-                    drawLabelLimit++;
-                    retVal[drawLabelLimit].X = minorRight;
-                    retVal[drawLabelLimit].Y = ay.m_minorTickPositions[i * 2 + 1].Y;
-                    if (ay.m_bCustomTicksEnabled)
-                    {
-                        tickCategories2[2 + drawLabelLimit] = idOfMajorGrid;
-                    }
-                    drawLabelLimit++;
-                }
-            }
-            // Ensure that vertical line is drawn, even if other features are off.
-            if (!bMinorsDrawn)
-            {
-                // Vertical line
                 if (ay.m_bCustomTicksEnabled)
-                {
-                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                }
-                retVal[drawLabelLimit].X = iX;
-                retVal[drawLabelLimit++].Y = top;
+                    tickCategories2[j] = iColorData;
+                pts[j].X = (float)iX;
+                pts[j++].Y = (float)top;
                 if (ay.m_bCustomTicksEnabled)
-                {
-                    tickCategories2[drawLabelLimit] = idOfMajorGrid;
-                }
-                retVal[drawLabelLimit].X = iX;
-                retVal[drawLabelLimit++].Y = top + height;
-                bMinorsDrawn = true;
+                    tickCategories2[j] = iColorData;
+                pts[j].X = (float)iX;
+                pts[j++].Y = (float)(top + height);
+                bTopAndBottomTickAdded = true;
             }
-            return retVal;
+
+            return pts;
         }
 
         /// <summary>

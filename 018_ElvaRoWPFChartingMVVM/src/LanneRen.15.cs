@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewPolar.DrawMarginEdge();
 
                 RenderPolarAnnotations();
-                amxuc(pieLegendLayoutData);
+                RenderLegendBoxPolar(pieLegendLayoutData);
 
 
                 // The data cursor is drawn last, over everything else. This happens only when it

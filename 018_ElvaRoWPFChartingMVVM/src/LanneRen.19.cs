@@ -246,26 +246,26 @@ namespace ElvaRo.WPF.ChartingMVVM
             var firstXAxis = (m_viewXY.m_listXAxes != null) ? m_viewXY.m_listXAxes[0] : null;
             ElvaRo.WPF.ChartingMVVM.Axes.AxisX xAxis = firstXAxis;
 
-            yAxis.m_miniScale.anajb = m_viewXY.anapi(xAxis, (int)yAxis.m_miniScale.m_preferredSize.m_dWidth, 0, -1, -1);
-            yAxis.m_miniScale.anajc = m_viewXY.anapi(yAxis, 0, (int)yAxis.m_miniScale.m_preferredSize.m_dHeight, -1, -1);
+            yAxis.m_miniScale.m_dXGoalValueRange = m_viewXY.anapi(xAxis, (int)yAxis.m_miniScale.m_preferredSize.m_dWidth, 0, -1, -1);
+            yAxis.m_miniScale.m_dYGoalValueRange = m_viewXY.anapi(yAxis, 0, (int)yAxis.m_miniScale.m_preferredSize.m_dHeight, -1, -1);
             // The Y span can come out negative, so it is made positive before rounding. The same
             // is done for both pixel sizes below.
-            if (yAxis.m_miniScale.anajc < 0)
+            if (yAxis.m_miniScale.m_dYGoalValueRange < 0)
             {
-                yAxis.m_miniScale.anajc = -yAxis.m_miniScale.anajc;
+                yAxis.m_miniScale.m_dYGoalValueRange = -yAxis.m_miniScale.m_dYGoalValueRange;
             }
 
             // The preferred sizes are converted to value spans and rounded to friendly values. The
             // pixel size is then scaled by the same ratio. For example, if a 100 px preferred
             // width gives a span of 37 and the friendly value is 50, the width becomes round(50 /
             // 37 * 100) = 135 px.
-            yAxis.m_miniScale.anajd = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.anajb,
-                out yAxis.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.B2B5);
-            yAxis.m_miniScale.anaje = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.anajc,
-                out yAxis.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.B2B5);
+            yAxis.m_miniScale.m_dValueRangeX = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.m_dXGoalValueRange,
+                out yAxis.m_miniScale.m_strXValueFormat, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
+            yAxis.m_miniScale.m_dValueRangeY = Axes.AxisBase.CalculateUserFriendlyScaleRange(yAxis.m_miniScale.m_dYGoalValueRange,
+                out yAxis.m_miniScale.m_strYValueFormat, UserFriendlyScaleCalcCondition.Nearest, ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5);
 
-            int scaleWidth = (int)System.Math.Round(yAxis.m_miniScale.anajd / yAxis.m_miniScale.anajb * yAxis.m_miniScale.m_preferredSize.m_dWidth);
-            int scaleHeight = (int)System.Math.Round(yAxis.m_miniScale.anaje / yAxis.m_miniScale.anajc * yAxis.m_miniScale.m_preferredSize.m_dHeight);
+            int scaleWidth = (int)System.Math.Round(yAxis.m_miniScale.m_dValueRangeX / yAxis.m_miniScale.m_dXGoalValueRange * yAxis.m_miniScale.m_preferredSize.m_dWidth);
+            int scaleHeight = (int)System.Math.Round(yAxis.m_miniScale.m_dValueRangeY / yAxis.m_miniScale.m_dYGoalValueRange * yAxis.m_miniScale.m_preferredSize.m_dHeight);
             if (scaleWidth < 0)
             {
                 scaleWidth = -scaleWidth;
@@ -311,8 +311,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             scaleX += offsetX;
             scaleY += offsetY;
 
-            xAxis.muddw(scaleX, out yAxis.m_miniScale.anajh, false);
-            yAxis.CoordToValue(scaleY, out yAxis.m_miniScale.anaji);
+            xAxis.muddw(scaleX, out yAxis.m_miniScale.m_dTopLeftX, false);
+            yAxis.CoordToValue(scaleY, out yAxis.m_miniScale.m_dTopLeftY);
 
             int lineWidth = 1;   /* line width: 1 */
             int capLength = 2;
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (yAxis.m_miniScale.m_labelY.m_bVisible)
                     {
-                        string yLabelString = yAxis.m_miniScale.anaje.ToString(yAxis.m_miniScale.anajg) + tastd.anfys(77902) + yAxis.m_units.m_strTitleText;
+                        string yLabelString = yAxis.m_miniScale.m_dValueRangeY.ToString(yAxis.m_miniScale.m_strYValueFormat) + tastd.anfys(77902) + yAxis.m_units.m_strTitleText;
                         Alignment yLabelVertAlign = Alignment.Center;
                         Alignment yLabelHorizAlign = Alignment.Near;
                         // The Y label sits m_iDistance pixels left of the bar. Its vertical text
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (yAxis.m_miniScale.m_labelX.m_bVisible)
                     {
-                        string xLabelString = yAxis.m_miniScale.anajd.ToString(yAxis.m_miniScale.anajf) + tastd.anfys(77902) + xAxis.m_units.m_strTitleText;
+                        string xLabelString = yAxis.m_miniScale.m_dValueRangeX.ToString(yAxis.m_miniScale.m_strXValueFormat) + tastd.anfys(77902) + xAxis.m_units.m_strTitleText;
                         // Unlike the Y label, the requested alignment is used directly as the
                         // text's vertical alignment. Near puts the label above the bar, Center on
                         // its middle, and Far below it.

@@ -40,19 +40,19 @@ namespace ElvaRo.WPF.ChartingMVVM {
           titleColor = legend.m_colorHighlightSeriesTitle;
         }
         // When amzyx returns false, no half value-label height is added above the units text.
-        if (!global::tasrh.amzyx(intensity.m_palette)) valueTextHeight = 0;
+        if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(intensity.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase) {
         ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surface = series as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;
         if (surface.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || surface.IsHighlighted()) {
           titleColor = legend.m_colorHighlightSeriesTitle;
         }
-        if (!global::tasrh.amzyx(surface.m_palette)) valueTextHeight = 0;
+        if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(surface.m_palette)) valueTextHeight = 0;
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar polar = series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar;
         if (polar.m_interactionState == UserInteractiveObject.InteractionState.IdleOver && legend.m_bHighlightSeriesWhenMouseOverTitle || polar.IsHighlighted()) {
           titleColor = legend.m_colorHighlightSeriesTitle;
         }
-        if (!global::tasrh.amzyx(polar.m_palette)) valueTextHeight = 0;
+        if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(polar.m_palette)) valueTextHeight = 0;
       }
       titleX = 0;
       titleY = 0;
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       } else if (topToBottom) {
         offsetY += segmentHeight;
       }
-      label = global::tasrh.amzyy(series, palette, -1);
+      label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, -1);
       labelX = scaleX + scaleWidth + gap + borderWidth;
       posY = 0f;
       if (!string.IsNullOrEmpty(label)) {
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         posY = top + offsetY;
         // The label for the boundary after step stepIndex-1 carries that step's value. It is
         // centred on the separator that follows the boundary.
-        label = global::tasrh.amzyy(series, palette, stepIndex - 1);
+        label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, stepIndex - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         if (!topToBottom) {
           posY += separatorHeight + segmentHeight + separatorHeight / 2f;
@@ -437,7 +437,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
           }
         } else if (stepIndex == count - 1) {
-          string lastLabel = global::tasrh.amzyy(series, palette, count - 1);
+          string lastLabel = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
           RectangleRD lastLabelRect = amxcp.Invoke(lastLabel, valueFont);
           float lastLabelY = top + scaleTop + gap;
           if (topToBottom) {
@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         posY = borderBottomY;
       }
       if (steps[count - 1].m_bShowLegendLabel) {
-        label = global::tasrh.amzyy(series, palette, count - 1);
+        label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
         labelRect = amxcp.Invoke(label, valueFont);
         textParts.Add(new TextWithDimensions(label, RectangleRD.Empty, false));
         renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, label, new global::ElvaRo.RenderingDefinitions.PointFloat(labelX, posY), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));

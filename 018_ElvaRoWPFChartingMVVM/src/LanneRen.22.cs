@@ -156,7 +156,7 @@ public partial class LightningChart : IWeakEventListener
                         // The handler may set bSkipSeries. The flag is not reset per series, so
                         // once a handler sets it, later series in this call are skipped too unless
                         // their handlers clear it.
-                        isb.RaiseBeforeSeriesRenderingEvent(ref bSkipSeries);
+                        isb.muaob(ref bSkipSeries);
 
                         if (isb.m_bVisible == true)
                         {

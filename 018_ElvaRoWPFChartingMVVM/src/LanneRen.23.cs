@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // earlier round cannot cancel this one. Only a handler that sets it during
                         // this call skips rendering.
                         series.m_bCancelRendering = false;
-                        series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+                        series.muaob(ref series.m_bCancelRendering);
                         if (series.m_bCancelRendering) {
                                 return;
                         }
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 series.m_bPointsVisible &&
                                 xMax != series.m_dPointsXAxisMaxPreviousRound ||
                                 (true == isSeriesErrorBarable && null != lineseries && xMax != lineseries.m_dEBXAxisMaxPreviousRound &&
-                                series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 &&
                                 xAxis.m_bScrollingNow))
                        {
                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
@@ -174,9 +174,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 bRedrawPrevData = true;
                                                 series.m_bAddedPointsWithoutInvalidatingChart = false;
                                         }
-                                        else if (series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                        else if (series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 &&
                                                  series.m_bLineVisible ||
-                                                 series.m_iPointsPreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 &&
+                                                 series.m_iPointsPreviousUpdateLastSampleIndex < series.m_iPointCount - 1 &&
                                                  series.m_bPointsVisible) 
                                         {
                                                 // When new points already caused a redraw, it is not
@@ -246,11 +246,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 iPrevUpdateLastSampleValueX = 0;
 
                                                 if ((0 == dataIndex) &&
-                                                    (0 == freeformline.m_ddErrorBarsX0.Count)) {
+                                                    (0 == freeformline.m_errorDrawDataMain.Count)) {
                                                         badErrorbarPageIndex = 1;
                                                 }
                                                 else if ((1 == dataIndex) &&
-                                                         (0 == freeformline.m_ddErrorBarsX1.Count)) {
+                                                         (0 == freeformline.m_errorDrawDataOther.Count)) {
                                                         badErrorbarPageIndex = 2;
                                                 }
                                         }
@@ -277,12 +277,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 }
                                                 else if (null != freeformline) {
                                                         float fErrorBarShiftX = 0;
-                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsX0), fErrorBarShiftX);
-                                                        freeformline.m_ddErrorBarsX0.Clear();
-                                                        freeformline.m_ddErrorBarsX0.Add(ddResult);
-                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsY0), fErrorBarShiftX);
-                                                        freeformline.m_ddErrorBarsY0.Clear();
-                                                        freeformline.m_ddErrorBarsY0.Add(ddResult);
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_errorDrawDataMain), fErrorBarShiftX);
+                                                        freeformline.m_errorDrawDataMain.Clear();
+                                                        freeformline.m_errorDrawDataMain.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_errorLineDataMain), fErrorBarShiftX);
+                                                        freeformline.m_errorLineDataMain.Clear();
+                                                        freeformline.m_errorLineDataMain.Add(ddResult);
                                                 }
                                         }
                                         // Adds error bars for the new samples on top of the
@@ -323,12 +323,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 }
                                                 else if (null != freeformline)
                                                 {
-                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsX0), fErrorBarShiftX);
-                                                        freeformline.m_ddErrorBarsX0.Clear();
-                                                        freeformline.m_ddErrorBarsX0.Add(ddResult);
-                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_ddErrorBarsY0), fErrorBarShiftX);
-                                                        freeformline.m_ddErrorBarsY0.Clear();
-                                                        freeformline.m_ddErrorBarsY0.Add(ddResult);
+                                                        DrawData ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_errorDrawDataMain), fErrorBarShiftX);
+                                                        freeformline.m_errorDrawDataMain.Clear();
+                                                        freeformline.m_errorDrawDataMain.Add(ddResult);
+                                                        ddResult = m_rd.ShiftDataX(new List<DrawData>(freeformline.m_errorLineDataMain), fErrorBarShiftX);
+                                                        freeformline.m_errorLineDataMain.Clear();
+                                                        freeformline.m_errorLineDataMain.Add(ddResult);
                                                 }
                                         }
                                 }
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Custom colours and shaping apply only to freeform series that
                                 // have a subscriber.
                                 bool useCustomColorsAndShaping =
-                                        series.IsCustomLinePointColorsAndShapingSubscribedTo() && series is FreeformPointLineSeries;
+                                        series.HasUserDefinedColorShapingHandler() && series is FreeformPointLineSeries;
                                 List<Int32[]> customDataIndexesFromUser = null;
                                 if (0 == dataIndex && bRedrawPrevData ||
                                     1 == dataIndex && modifiedPage1)

@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Reset the flag before raising the event, so a cancel from an earlier frame does not
 			// carry over. A handler that sets it to true skips this series for this frame.
 			series.m_bCancelRendering = false;
-			series.RaiseBeforeSeriesRenderingEvent(ref series.m_bCancelRendering);
+			series.muaob(ref series.m_bCancelRendering);
 			if (series.m_bCancelRendering)
 				return;
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// scrolling keeps changing scale so recalc must be always done
-			if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iActualPointCount - 1 && axisx.m_bScrollingNow)
+			if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && axisx.m_bScrollingNow)
 				|| (series.m_dLineXAxisMaxPreviousRound != dXMax && axisx.m_bScrollingNow))
 			{
 				// Each new sample or each move of the visible maximum during scrolling shifts the

@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int labelGap = legendBoxSurfaces.m_iScaleBorderWidth * 2;
 			// Index -1 asks for the minimum-value label. It is centred on the left edge of the
 			// scale, because x + posX equals scaleLeft here.
-			label = global::tasrh.amzyy(series, palette, -1);
+			label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, -1);
 			float labelX = 0f;
 			float labelY = 0f;
 			if (!string.IsNullOrEmpty(label))
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				// The label for step i shows the boundary value of step i-1 and is centred on the
 				// left edge of step i.
-				label = global::tasrh.amzyy(series, palette, i - 1);
+				label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i - 1);
 				labelRect = amxcp(label, font);
 				labelX = (float)x + posX - labelRect.Width / 2f;
 				labelY = ((float)y + (float)origin.Y + (float)labelOffsetY) + scaleHeight + (float)labelGap;
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (i == count - 1)
 				{
-					string nextLabel = global::tasrh.amzyy(series, palette, count - 1);
+					string nextLabel = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 					RectangleRD nextLabelRect = amxcp(nextLabel, font);
 					nextLabelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelX + (float)stepWidth + lineWidth), (int)labelY);
 					if (steps[i - 1].m_bShowLegendLabel && !AnyLabelIntersects(labels, labelRect) && !AnyLabelIntersects(new List<TextWithDimensions>
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			if (steps[count - 1].m_bShowLegendLabel)
 			{
-				label = global::tasrh.amzyy(series, palette, count - 1);
+				label = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 				labelRect = amxcp(label, font);
 				// The rectangle starts empty and is filled through the ref passed to the text. The
 				// overlap test below therefore builds its own bounds from labelRect.

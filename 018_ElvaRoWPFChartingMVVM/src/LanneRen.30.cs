@@ -14,351 +14,349 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart
     {
+        // Body: 016's DrawChartEventMarkersGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
         private void DrawEventMarker(AxisX pAxisX, double viewPortXMin, double viewPortXMax, int idx)
         {
-            if (m_viewXY.m_listChartEventMarkers == null || m_viewXY.m_listChartEventMarkers.Count < 1)
+            if ((m_viewXY.m_listChartEventMarkers == null) || (m_viewXY.m_listChartEventMarkers.Count < 1))
+            {
                 return;
-
-            float XCoord;
-            float YCoord;
-
-            List<DrawData> moveDataToFront = new List<DrawData>();
-            List<DrawData> sameLayerDrawData = new List<DrawData>(9);
-            List<DrawData> moveDataToBack = new List<DrawData>();
-
-            // Each branch below restores this rectangle, so every marker starts from the same
-            // clip.
-            RectangleRD savedClipRectangle = m_rdGDI.GetClipRect(); //store for later
-            // Markers clipped inside the graph may draw only where both the graph rectangle and
-            // the current clip allow.
-            RectangleRD outsideGraphRect = RectangleRD.Intersect(m_viewXY.m_rectGraphRect, savedClipRectangle);
-
+            }
+            float markerX = 0f;
+            float markerY = 0f;
+            var listBatchTextMouseItemsPage = new System.Collections.Generic.List<BatchTextDrawItem>();
+            var listBatchTextsYAxis = new System.Collections.Generic.List<BatchTextDrawItem>(9);
+            var listBatchTextToGraph = new System.Collections.Generic.List<BatchTextDrawItem>();
+            var rectangleRD = m_rdGDI.GetClipRect();
+            // The graph clip is the inner graph rectangle cut to the clip in force on entry, so
+            // graph-clipped markers never draw outside either one.
+            var graphClipRect = RectangleRD.Intersect(m_viewXY.m_drawRoundGraphRectInside, rectangleRD);
             if (m_viewXY.m_listChartEventMarkers != null)
             {
-                foreach (ChartEventMarker marker in m_viewXY.m_listChartEventMarkers)
+                System.Collections.Generic.IList<ChartEventMarker> listChartEventMarkers = m_viewXY.m_listChartEventMarkers;
+                foreach (var chartEventMarker in listChartEventMarkers ?? global::tasph<ChartEventMarker>.amsyy)
                 {
-                    // The axis is assigned before the visibility check, so hidden markers are also
-                    // bound.
-                    if (marker.m_axisX == null && marker.m_bBindToXAxis == true)
-                        marker.AssignAxisX(m_viewXY); //set axis
-
-                    if (marker.m_bVisible == false)
-                        continue;
-
-
-                    if (marker.m_bBindToXAxis == true)
+                    // A marker bound to the X axis that has no axis yet gets its owners set from
+                    // the view before the checks below use its axis.
+                    if ((chartEventMarker.m_axisX == null) && chartEventMarker.m_bBindToXAxis)
                     {
-                        if (marker.m_axisX != pAxisX)
-                            continue; //not this axis
-
-                        if (AxisX.AxisVisibleRange(pAxisX, 0, marker.m_dXValue, marker.m_bClipInsideXRange) == false)
+                        chartEventMarker.SetSubNodeOwners(m_viewXY);
+                    }
+                    if (!chartEventMarker.m_bVisible)
+                    {
+                        continue;
+                    }
+                    if (chartEventMarker.m_bBindToXAxis)
+                    {
+                        // Markers bound to another X axis are skipped, so each marker is drawn
+                        // only in the pass for its own axis. Markers whose X value falls outside
+                        // the current range are skipped as well.
+                        if ((chartEventMarker.m_axisX != pAxisX) || !AxisX.IsValueValidOnCurrentAxisRange(pAxisX, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
+                        {
                             continue;
-
-                        //Calculate roughly X coordinate
-                        XCoord = pAxisX.ValueToCoord(marker.m_dXValue, viewPortXMin, viewPortXMax);
+                        }
+                        markerX = pAxisX.mtyav(chartEventMarker.m_dXValue, viewPortXMin, viewPortXMax);
                     }
                     else
                     {
-                        // A marker not bound to an X axis skips the axis check, so every call
-                        // draws it, whatever pAxisX is.
-                        XCoord = 0;
+                        // A marker not bound to the X axis starts at X 0 and is placed only by its
+                        // offset, or by drag position while dragged.
+                        markerX = 0f;
                     }
-
-
-                    //Calculate roughly Y coordinate
-                    switch (marker.m_enumVertPosition)
+                    switch (chartEventMarker.m_enumVertPosition)
                     {
-                        case ChartEventMarkerVerticalPosition.Top:
-                            YCoord = 0;
-                            break;
-                        case ChartEventMarkerVerticalPosition.GraphTop:
-                            YCoord = (float)m_viewXY.m_iMarginTop;
-                            break;
-                        case ChartEventMarkerVerticalPosition.GraphCenter:
-                            // This is the midpoint between the top margin and amwyz minus the
-                            // bottom margin. For example, (600 - 50 + 30) / 2 = 290.
-                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
-                            break;
-                        case ChartEventMarkerVerticalPosition.GraphBottom:
-                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom);
-                            break;
-                        case ChartEventMarkerVerticalPosition.Bottom:
-                            YCoord = (float)(m_iClientSizeH);
-                            break;
+                        case (ChartEventMarkerVerticalPosition.Top):
+                            {
+                                markerY = 0f;
+                                break;
+                            }
+                        case (ChartEventMarkerVerticalPosition.GraphTop):
+                            {
+                                markerY = m_viewXY.m_iMarginTop;
+                                break;
+                            }
+                        case (ChartEventMarkerVerticalPosition.GraphCenter):
+                            {
+                                // The graph center lies midway between the top margin and the
+                                // bottom graph edge. For example, a client height of 400, bottom
+                                // margin 40 and top margin 20 give (360 + 20) / 2 = 190.
+                                markerY = (float)((this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom) + this.m_viewXY.m_iMarginTop) / 2f;
+                                break;
+                            }
+                        case (ChartEventMarkerVerticalPosition.GraphBottom):
+                            {
+                                markerY = this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom;
+                                break;
+                            }
+                        case (ChartEventMarkerVerticalPosition.Bottom):
+                            {
+                                markerY = this.m_iClientSizeH;
+                                break;
+                            }
                         default:
-                            YCoord = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom + m_viewXY.m_iMarginTop) / 2;
-                            break;
+                            {
+                                markerY = (float)((this.m_iClientSizeH - this.m_viewXY.m_iMarginBottom) + this.m_viewXY.m_iMarginTop) / 2f;
+                                break;
+                            }
                     }
-
-                    // The scaled binding replaces the rough position computed above. The offset
-                    // below is added in every case.
-                    if (marker.m_bBind_XYScaled)
+                    if (chartEventMarker.m_bDraggedByUser)
                     {
-                        if (m_destinationGDI == RenderingMode.Mode2d)
+                        // While a marker is dragged, printing places it from the stored drag value
+                        // position on the marker's Y axis, or on the first Y axis if none is set;
+                        // this assumes the view has at least one Y axis.
+                        if (m_destinationGDI == ElvaRo.Common.InternalEnums.Destination.Print)
                         {
-                            AxisY axy = marker.m_axisY;
-                            if (axy == null)
-                                axy = m_viewXY.m_listYAxes[0];
-                            XCoord = pAxisX.ValueToCoord(marker.m_pointScaled.X, true);
-                            YCoord = axy.ValueToCoord(marker.m_pointScaled.Y);
+                            AxisY axisY = chartEventMarker.m_axisY;
+                            if (axisY == null)
+                            {
+                                axisY = m_viewXY.m_listYAxes[0];
+                            }
+                            markerX = pAxisX.ValueToCoord(chartEventMarker.m_pointMouseMoveValuePosition.m_X, true);
+                            markerY = axisY.ValueToCoordNonDPI(chartEventMarker.m_pointMouseMoveValuePosition.m_Y);
                         }
                         else
                         {
-                            if (marker.m_bBindToXAxis == true)
-                                XCoord = pAxisX.ValueToCoord(marker.m_pointScaled.X, true);
+                            if (chartEventMarker.m_bBindToXAxis)
+                            {
+                                markerX = pAxisX.ValueToCoord(chartEventMarker.m_pointMouseMoveValuePosition.m_X, true);
+                            }
                             else
-                                XCoord = marker.m_iGraphLeft + marker.m_iGraphWidth - marker.m_offset.m_iX + marker.m_iExpandoLeft;
-
-                            AxisY axy = marker.m_axisY;
-                            if (axy != null)
-                                YCoord = axy.ValueToCoord(marker.m_pointScaled.Y);
+                            {
+                                // The pixel drag position has the marker offset taken away because
+                                // the offset is added back below for every marker.
+                                markerX = ((chartEventMarker.m_iDragStartItemPositionX + chartEventMarker.m_iMouseMoveOffsetFromDownX) - chartEventMarker.m_offset.m_iX) + chartEventMarker.m_iDraggedOffsetStartX;
+                            }
+                            AxisY markerAxisY = chartEventMarker.m_axisY;
+                            if (markerAxisY != null)
+                            {
+                                markerY = markerAxisY.ValueToCoordNonDPI(chartEventMarker.m_pointMouseMoveValuePosition.m_Y);
+                            }
                             else
-                                YCoord = marker.m_iGraphTop + marker.m_iGraphHeight - marker.m_offset.m_iY + marker.m_iExpandoRight;
+                            {
+                                markerY = ((chartEventMarker.m_iDragStartItemPositionY + chartEventMarker.m_iMouseMoveOffsetFromDownY) - chartEventMarker.m_offset.m_iY) + chartEventMarker.m_iDraggedOffsetStartY;
+                            }
                         }
                     }
-                    XCoord += marker.m_offset.m_iX;
-                    YCoord += marker.m_offset.m_iY;
-
-                    if (marker.m_bClipInsideGraph == true)
+                    // The offset is applied after all positioning, including drag, so it always
+                    // shifts the final drawn point.
+                    markerX = markerX + chartEventMarker.m_offset.m_iX;
+                    markerY = markerY + chartEventMarker.m_offset.m_iY;
+                    if (chartEventMarker.m_bClipInsideGraph)
                     {
-                        //Draw on top; clipped to graph bounds
-                        m_rdGDI.SetClipRect(outsideGraphRect);
-                        // bClipInside is true in this branch and in the last one. It is false only
-                        // in the unclipped branch, where the shape is drawn even outside the
-                        // margins.
-                        drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToBack, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        m_rdGDI.SetClipRect(savedClipRectangle);
+                        m_rdGDI.SetClipRect(graphClipRect);
+                        // Three clip modes decide both the clip used for the symbol and which text
+                        // batch the label goes to: graph-only markers use the graph rectangle,
+                        // markers free of X-range clipping draw with an empty clip rectangle, and
+                        // the rest use the clip rectangle captured on entry. The entry clip is put
+                        // back after each draw.
+                        this.drawSingleEventMarker<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref listBatchTextToGraph, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+                        m_rdGDI.SetClipRect(rectangleRD);
                     }
-                    else if (marker.m_bClipInsideXRange == false)
+                    else if (!chartEventMarker.m_bClipInsideXRange)
                     {
-                        //Draw on the front; not clipped
+                        // The empty rectangle is passed as the clip here; the same is done for
+                        // this batch's labels further down.
                         m_rdGDI.SetClipRect(RectangleRD.Empty);
-                        drawSingleEventMarker(XCoord, YCoord, marker, 0, ref moveDataToFront, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
-                        m_rdGDI.SetClipRect(savedClipRectangle);
+                        this.drawSingleEventMarker<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref listBatchTextMouseItemsPage, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
+                        m_rdGDI.SetClipRect(rectangleRD);
                     }
                     else
                     {
-                        //Draw on the back; clipped to graph bounds
-                        m_rdGDI.SetClipRect(savedClipRectangle);
-                        drawSingleEventMarker(XCoord, YCoord, marker, 0, ref sameLayerDrawData, marker.m_bClipInsideXRange || marker.m_bClipInsideGraph);
+                        m_rdGDI.SetClipRect(rectangleRD);
+                        this.drawSingleEventMarker<PointShapeStyle>(markerX, markerY, chartEventMarker, 0, ref listBatchTextsYAxis, chartEventMarker.m_bClipInsideXRange || chartEventMarker.m_bClipInsideGraph);
                     }
                 }
             }
-
-            //Then if there are markers with setting ChartEventMarker.m_bClipInsideXRange == false
-            if (0 < moveDataToFront.Count)
+            // Labels are batched per clip mode and drawn only after every symbol, so text always
+            // sits above all marker symbols. Each batch is drawn under the same clip its symbols
+            // used.
+            if (0 < listBatchTextMouseItemsPage.Count)
             {
                 m_rdGDI.SetClipRect(RectangleRD.Empty);
-                m_rdGDI.PlaceDataCommon(moveDataToFront);
-                m_rdGDI.SetClipRect(savedClipRectangle);
+                m_rdGDI.DrawTexts(listBatchTextMouseItemsPage);
+                m_rdGDI.SetClipRect(rectangleRD);
             }
-
-            //Draw these regularly
-            if (0 < sameLayerDrawData.Count)
+            if (0 < listBatchTextsYAxis.Count)
             {
-                m_rdGDI.SetClipRect(savedClipRectangle);
-                m_rdGDI.PlaceDataCommon(sameLayerDrawData);
+                m_rdGDI.SetClipRect(rectangleRD);
+                m_rdGDI.DrawTexts(listBatchTextsYAxis);
             }
-
-            //All is drawn; finally draw items with (ChartEventMarker.m_bClipInsideGraph == true) on top of everything
-            if (0 < moveDataToBack.Count)
+            if (0 < listBatchTextToGraph.Count)
             {
-                m_rdGDI.SetClipRect(outsideGraphRect);
-                m_rdGDI.PlaceDataCommon(moveDataToBack);
-                m_rdGDI.SetClipRect(savedClipRectangle);
+                m_rdGDI.SetClipRect(graphClipRect);
+                m_rdGDI.DrawTexts(listBatchTextToGraph);
+                m_rdGDI.SetClipRect(rectangleRD);
             }
         }
 
-        private void drawSingleEventMarker<d>(float X, float Y, EventMarkerCommonBase<d> pMarker, int markerIndex, ref List<DrawData> targetContainer, bool bClipInside) where d : ChartNode
+        // Body: 016's DrawEventMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
+        private void drawSingleEventMarker<d>(float X, float Y, EventMarkerCommonBase<d> pMarker, int markerIndex, ref List<BatchTextDrawItem> targetContainer, bool bClipInside) where d : ChartNode
         {
-            // A NaN coordinate returns before the hit rectangle is written, so the marker keeps
-            // the rectangle from an earlier draw.
+            // A NaN coordinate skips the whole pMarker, so its hit rectangle and label are not
+            // updated either.
             if (ChartTools.IsNaN(X) || ChartTools.IsNaN(Y))
-                return;
-
-            PointMarkerShapesStyle pointShapeStyle = pMarker.m_viewStyle;
-
-            float lineLength = (float)pointShapeStyle.m_iPointLineLength;
-
-            //Calc Center
-            int offsetY, offsetX;
-            // When clipping applies, the shape is skipped unless it overlaps the span between the
-            // margins, with half the point width as tolerance. For example, with a width of 10 and
-            // m_iMarginLeft of 40, X must be at least 35. The hit rectangle and label below are
-            // still built.
-            if (!bClipInside || (X + pointShapeStyle.m_iPointWidth / 2 >= m_viewXY.m_iMarginLeft && X - pointShapeStyle.m_iPointWidth / 2 <= m_iClientSizeW - m_viewXY.m_iMarginRight))
             {
-                int x = MathRoutines.RoundToInt(X);
-                if (pointShapeStyle.m_iPointShape == Shape.Bitmap && pointShapeStyle.m_bitmap != null)
-                {
-                    BitmapFill fill = new BitmapFill(null);
-                    fill.m_bitmap = pointShapeStyle.m_bitmap;
-                    fill.m_enumLayout = BitmapFillLayout.Stretch;
-                    fill.m_colorTint = ColorRD.White;
-                    m_rdGDI.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), new PointFloat(X, Y), new SizeFloat((float)pointShapeStyle.m_iPointWidth, (float)pointShapeStyle.m_iPointHeight), fill, (float)pointShapeStyle.m_iPointAngle, 0);
-                    // The fill is local to this draw, so it is disposed as soon as the bitmap is
-                    // painted.
-                    fill.Dispose();
-                }
-                else if (pMarker.m_highlightState != Highlight.None)
-                {
-                    // The shared style is tinted in place and restored afterwards. The restore
-                    // must stay after DrawEventMarkerLine, which draws with the tinted colours.
-                    ColorRD com, cof, hic, hif, hib;
-                    com = pointShapeStyle.m_colorOutline;
-                    cof = pointShapeStyle.m_fillColor;
-                    hic = pointShapeStyle.m_colorHighlightOutline;
-                    hif = pointShapeStyle.m_colorHighlight;
-                    hib = pointShapeStyle.m_colorBackground;
+                return;
+            }
+            MarkerSymbolData symbolData = pMarker.SymbolData;
+            var bodyThicknessNotDPI = (float)symbolData.m_dBodyThickness;
+            // With range checking on, the symbol is drawn only when some of its width overlaps the
+            // span between the left and right margins. Its hit rectangle and label below are still
+            // updated when the symbol is skipped.
+            if (!bClipInside || (X + (symbolData.m_dWidth / 2.0) >= m_viewXY.m_iMarginLeft && X - (symbolData.m_dWidth / 2.0) <= m_iClientSizeW - m_viewXY.m_iMarginRight))
+            {
+                var xCoordAsInt = MathRoutines.RoundToInt(X);
 
-                    ColorRD color = DefaultColors.UNKNOWN.ToDrawingColor();
+                if ((symbolData.m_enumShape == Shape.Bitmap) && (symbolData.m_bitmapImage != null))
+                {
+                    var bitmapFill = new BitmapFill(null);
+                    bitmapFill.m_bitmapData = symbolData.m_bitmapImage;
+                    bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                    bitmapFill.m_imageTintColor = ColorRD.White;
+                    m_rdGDI.DrawRotatedTexturedRect((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(X, Y)).ToRenderingType(), (new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight)).ToRenderingType(), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
+                    // The bitmap fill is made per draw and disposed right after, so it is not kept
+                    // between frames.
+                    bitmapFill.Dispose();
+                }
+                else if (pMarker.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                {
+                    ColorRD color1 = symbolData.m_color1;
+                    ColorRD color2 = symbolData.m_color2;
+                    ColorRD color3 = symbolData.m_color3;
+                    ColorRD colorBorder = symbolData.m_colorBorder;
+                    ColorRD colorBitmapImageTint = symbolData.m_colorBitmapImageTint;
+                    ColorRD colorBitmapGradient = DefaultColors.SimpleHighlightGradient.ToColorRD();
                     if (pMarker.m_mouseHighlight == Highlight.Blink)
                     {
-                        // m_iActiveEffectCount is incremented once for every blinking marker drawn. Other
-                        // highlight states tint with the default colour instead of m_colorBlinkGradient.
+                        // Each blinking pMarker drawn adds one to the active effect count.
                         m_iActiveEffectCount++;
-                        color = m_colorBlinkGradient;
+                        colorBitmapGradient = m_colorBlinkGradient;
                     }
-
-                    pointShapeStyle.m_colorOutline = pointShapeStyle.m_colorOutline.MultiplyAlpha(color, 50);
-                    pointShapeStyle.m_fillColor = pointShapeStyle.m_fillColor.MultiplyAlpha(color, 50);
-                    pointShapeStyle.m_colorHighlightOutline = pointShapeStyle.m_colorHighlightOutline.MultiplyAlpha(color, 50);
-                    pointShapeStyle.m_colorHighlight = pointShapeStyle.m_colorHighlight.MultiplyAlpha(color, 50);
-                    pointShapeStyle.m_colorBackground = pointShapeStyle.m_colorBackground.MultiplyAlpha(color, 50);
-
-                    m_rdGDI.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
-
+                    double procentRaw = 50;
+                    // The highlight mutates the shared symbol data in place, blending each color
+                    // halfway (50) toward the highlight or blink gradient; the originals saved
+                    // above must be restored after drawing or the pMarker would stay tinted on
+                    // later frames.
+                    symbolData.m_color1 = symbolData.m_color1.CalculateGradient(colorBitmapGradient, procentRaw);
+                    symbolData.m_color2 = symbolData.m_color2.CalculateGradient(colorBitmapGradient, procentRaw);
+                    symbolData.m_color3 = symbolData.m_color3.CalculateGradient(colorBitmapGradient, procentRaw);
+                    symbolData.m_colorBorder = symbolData.m_colorBorder.CalculateGradient(colorBitmapGradient, procentRaw);
+                    symbolData.m_colorBitmapImageTint = symbolData.m_colorBitmapImageTint.CalculateGradient(colorBitmapGradient, procentRaw);
+                    m_rdGDI.DrawPointShape(symbolData, xCoordAsInt, MathRoutines.RoundToInt(Y));
                     if (pMarker is SeriesEventMarker)
                     {
-                        DrawEventMarkerLine(pMarker as SeriesEventMarker, pointShapeStyle, pMarker.m_axisY, x);
+                        DrawEventMarkerLine(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
                     }
-                    pointShapeStyle.m_colorOutline = com;
-                    pointShapeStyle.m_fillColor = cof;
-                    pointShapeStyle.m_colorHighlightOutline = hic;
-                    pointShapeStyle.m_colorHighlight = hif;
-                    pointShapeStyle.m_colorBackground = hib;
+                    // Restores the colors saved before the highlight blend, so the stored symbol
+                    // data is unchanged once drawing returns.
+                    symbolData.m_color1 = color1;
+                    symbolData.m_color2 = color2;
+                    symbolData.m_color3 = color3;
+                    symbolData.m_colorBorder = colorBorder;
+                    symbolData.m_colorBitmapImageTint = colorBitmapImageTint;
                 }
                 else
                 {
-                    m_rdGDI.DrawPointShape(pointShapeStyle, x, MathRoutines.RoundToInt(Y));
+                    m_rdGDI.DrawPointShape(symbolData, xCoordAsInt, MathRoutines.RoundToInt(Y));
                     if (pMarker is SeriesEventMarker)
                     {
-                        DrawEventMarkerLine(pMarker as SeriesEventMarker, pointShapeStyle, pMarker.m_axisY, x);
+                        DrawEventMarkerLine(pMarker as SeriesEventMarker, symbolData, pMarker.m_axisY, xCoordAsInt);
                     }
                 }
             }
-
-            offsetY = -(int)(pointShapeStyle.m_iPointHeight / 2);
-            // These offsets apply to flag shapes. For width 20, height 30 and line length 10:
-            // offsetX = 10 + 5 = 15 and offsetY = -15. The hit rectangle and the label follow the
-            // flag head, not the anchor point.
-            offsetX = (int)(pointShapeStyle.m_iPointWidth / 2 + lineLength / 2);
-            float range = (float)pointShapeStyle.m_iPointMouseRange;
-            RectangleRD PointRect;
-
-            if (pointShapeStyle.m_iPointShape == Shape.Flag || pointShapeStyle.m_iPointShape == Shape.FlagLightning)
+            // Flag shapes are drawn up and to the right of the anchor: up by half the height, and
+            // right by half the width plus half the body thickness. The hit rectangle is shifted
+            // by the same amount.
+            var flagOffsetY = -(int)(symbolData.m_dHeight / 2.0);
+            var flagOffsetX = (int)((symbolData.m_dWidth / 2.0) + (bodyThicknessNotDPI / 2.0));
+            var borderWidthNotDpi = (float)symbolData.m_dBorderWidth;
+            RectangleRD rectangleRD;
+            if ((symbolData.m_enumShape == Shape.Flag) || (symbolData.m_enumShape == Shape.FlagLightning))
             {
-                PointRect = new RectangleRD((float)(X + offsetX - pointShapeStyle.m_iPointWidth / 2 - range),
-                                            (float)(Y + offsetY - pointShapeStyle.m_iPointHeight / 2 - range),
-                                            ((float)pointShapeStyle.m_iPointWidth + 2 * range),
-                                            ((float)pointShapeStyle.m_iPointHeight + 2 * range));
+                // The hit rectangle is the symbol size grown by the border width on each side. For
+                // example, width 10, height 8 and border 1 give a 12 by 10 rectangle.
+                rectangleRD = new RectangleRD((float)(X + flagOffsetX - (symbolData.m_dWidth / 2.0) - borderWidthNotDpi), (float)(Y + flagOffsetY - (symbolData.m_dHeight / 2.0) - borderWidthNotDpi), (float)(symbolData.m_dWidth + (2.0 * borderWidthNotDpi)), (float)(symbolData.m_dHeight + (2.0 * borderWidthNotDpi)));
             }
             else
             {
-                // The hit rectangle grows by range on every side. For example, a width of 20 with
-                // range 3 gives a rectangle 26 wide.
-                PointRect = new RectangleRD((float)(X - pointShapeStyle.m_iPointWidth / 2 - range),
-                                            (float)(Y - pointShapeStyle.m_iPointHeight / 2 - range),
-                                            ((float)pointShapeStyle.m_iPointWidth + 2 * range),
-                                            ((float)pointShapeStyle.m_iPointHeight + 2 * range));
+                rectangleRD = new RectangleRD((float)(X - (symbolData.m_dWidth / 2.0) - borderWidthNotDpi), (float)(Y - (symbolData.m_dHeight / 2.0) - borderWidthNotDpi), (float)(symbolData.m_dWidth + (2.0 * borderWidthNotDpi)), (float)(symbolData.m_dHeight + (2.0 * borderWidthNotDpi)));
             }
-
-            // Index 1 stores the click rectangle. This file always passes 0, which updates
-            // m_rectMarker.
+            // Page 1 keeps its own hit rectangle; every other page index writes the page 0
+            // rectangle.
             if (markerIndex == 1)
-                pMarker.m_rectMarkerClick = PointRect;
-            else
-                pMarker.m_rectMarker = PointRect;
-            if (pMarker.m_label != null && pMarker.m_label.m_bVisible == true)
             {
-                Alignment textHAlign = Alignment.Near;
-                Alignment textVAlign = Alignment.Center;
-                float startX = X;
-                float startY = Y;
-                float distance = pMarker.m_label.m_iDistance;
-
+                pMarker.m_rectSymbolPage1 = rectangleRD;
+            }
+            else
+            {
+                pMarker.m_rectSymbolPage0 = rectangleRD;
+            }
+            if ((pMarker.m_label != null) && pMarker.m_label.m_bVisible)
+            {
+                Alignment center = Alignment.Center;
+                Alignment near = Alignment.Near;
+                var labelXCoord = X;
+                var labelYCoord = Y;
+                float labelDistance = pMarker.m_label.m_iDistance;
                 if (pMarker.m_label.m_enumVertAlign == AlignmentVertical.Bottom)
                 {
-                    textVAlign = Alignment.Far;
-                    // Bottom places the text below the shape and Top places it above. For example,
-                    // with Y = 100, height 30 and distance 5, Bottom gives startY = 120 and Top
-                    // gives 80. The int casts truncate fractions.
-                    startY = (int)(Y + pointShapeStyle.m_iPointHeight / 2 + distance);
+                    center = Alignment.Far;
+                    // Bottom and top alignment place the label the label distance past the
+                    // symbol's lower or upper edge. The coordinate is truncated to a whole pixel.
+                    labelYCoord = (int)(Y + (symbolData.m_dHeight / 2.0) + labelDistance);
                 }
                 else if (pMarker.m_label.m_enumVertAlign == AlignmentVertical.Center)
                 {
-                    textVAlign = Alignment.Center;
+                    center = Alignment.Center;
                 }
                 else if (pMarker.m_label.m_enumVertAlign == AlignmentVertical.Top)
                 {
-                    textVAlign = Alignment.Near;
-                    startY = (int)(Y - pointShapeStyle.m_iPointHeight / 2 - distance);
+                    center = Alignment.Near;
+                    labelYCoord = (int)(Y - (symbolData.m_dHeight / 2.0) - labelDistance);
                 }
-
                 if (pMarker.m_label.m_enumHorizAlign == AlignmentHorizontal.Left)
                 {
-                    textHAlign = Alignment.Near;
-                    startX = (int)(X - pointShapeStyle.m_iPointWidth / 2 - distance);
+                    near = Alignment.Near;
+                    labelXCoord = (int)(X - (symbolData.m_dWidth / 2.0) - labelDistance);
                 }
                 else if (pMarker.m_label.m_enumHorizAlign == AlignmentHorizontal.Center)
                 {
-                    textHAlign = Alignment.Center;
+                    near = Alignment.Center;
                 }
                 else if (pMarker.m_label.m_enumHorizAlign == AlignmentHorizontal.Right)
                 {
-                    textHAlign = Alignment.Far;
-                    startX = (int)(X + pointShapeStyle.m_iPointWidth / 2 + distance);
+                    near = Alignment.Far;
+                    labelXCoord = (int)(X + (symbolData.m_dWidth / 2.0) + labelDistance);
                 }
-
-                if (pointShapeStyle.m_iPointShape == Shape.Flag || pointShapeStyle.m_iPointShape == Shape.FlagLightning)
+                // Flag labels follow the same shift as the flag body, so the label stays placed
+                // relative to the drawn flag.
+                if ((symbolData.m_enumShape == Shape.Flag) || (symbolData.m_enumShape == Shape.FlagLightning))
                 {
-                    offsetY = -(int)(pointShapeStyle.m_iPointHeight / 2);
-                    offsetX = (int)(pointShapeStyle.m_iPointWidth / 2 + lineLength / 2);
-
-                    startY += offsetY;
-                    startX += offsetX;
+                    flagOffsetY = -(int)(symbolData.m_dHeight / 2.0);
+                    flagOffsetX = (int)((symbolData.m_dWidth / 2.0) + (bodyThicknessNotDPI / 2.0));
+                    labelYCoord = labelYCoord + flagOffsetY;
+                    labelXCoord = labelXCoord + flagOffsetX;
                 }
-
-                DrawData pointMarkerTitle = new DrawData(pMarker, null, pMarker.m_label.m_strTitleText,
-                                                         new PointFloat((float)startX, (float)startY), pMarker.m_label.TextStyle,
-                                                         pMarker.m_label.m_color, (TextAlign)textHAlign, (TextAlign)textVAlign, pMarker.m_label.m_dAngle, ref pMarker.m_label.m_rectTextMeasured);
-
-                pointMarkerTitle.m_textBounds = amxcp(pMarker.m_label.m_strTitleText, pMarker.m_label.TextStyle);
-
+                // The label rectangle is passed by reference so the batch draw can write back the
+                // measured text rectangle.
+                var batchTextDrawItem = new BatchTextDrawItem(pMarker, null, pMarker.m_label.m_strTitleText, (new PointFloat(labelXCoord, labelYCoord)).ToRenderingType(), pMarker.m_label.m_font, pMarker.m_label.m_color, (ElvaRo.RenderingDefinitions.Alignment)near, (ElvaRo.RenderingDefinitions.Alignment)center, pMarker.m_label.m_dAngle, ref pMarker.m_label.m_rectTextMeasured);
+                batchTextDrawItem.m_rectFTextMeasured = amxcp(pMarker.m_label.m_strTitleText, pMarker.m_label.m_font);
                 if (pMarker.m_label.m_shadow != null)
                 {
-                    // The shadow entries go in before the title, so they are placed beneath it.
-                    targetContainer.AddRange(pMarker.m_label.m_shadow.DrawData(pointMarkerTitle));
+                    targetContainer.AddRange(pMarker.m_label.m_shadow.CreateShadowTexts(batchTextDrawItem));
                 }
-                targetContainer.Add(pointMarkerTitle);
-
-                //Draw Background
-                TextStyle textStyle2 = new TextStyle(pMarker.m_label.TextStyle, pMarker.m_label.TextStyle.Size * 0.9f);
-                // This overwrites the bounds from the constructor with bounds measured at 90% of
-                // the font size, so the background box is slightly smaller than the measured
-                // title.
-                pMarker.m_label.m_rectTextMeasured = amxcp(pMarker.m_label.m_strTitleText, textStyle2);
-
-                PointFloat translatedPivotPoint = m_translateTextDrawPtToPivotPoint(pointMarkerTitle, amxcp);
-
-
-                RectangleRD rBackground = new RectangleRD(translatedPivotPoint.X - pMarker.m_label.m_rectTextMeasured.Width / 2,
-                    translatedPivotPoint.Y - pMarker.m_label.m_rectTextMeasured.Height / 2,
-                    pMarker.m_label.m_rectTextMeasured.Width,
-                    pMarker.m_label.m_rectTextMeasured.Height);
-
-                //Draw background, but don't take it into account for the rect
-                DrawRectangle(rBackground, new PointFloat(0.5f, 0.5f), pMarker.m_label.m_fill, false, RectangleRD.Empty, pMarker.m_label.m_dAngle, pMarker.m_label.m_border.m_style, (float)pMarker.m_label.m_border.m_dWidth, pMarker.m_label.m_border.m_colorPen, pMarker.m_label.m_border.m_colorHighlightPen);
+                targetContainer.Add(batchTextDrawItem);
+                // The stored measured rectangle is taken with a font at 0.9 of the label size,
+                // while the batch item keeps the full-size measurement; the label background is
+                // sized from this smaller rectangle.
+                var measuringFont = new SharedFont(pMarker.m_label.m_font, (pMarker.m_label.m_font.Size * 0.9f));
+                pMarker.m_label.m_rectTextMeasured = amxcp(pMarker.m_label.m_strTitleText, measuringFont);
+                var labelCenter = GetLabelPosition(batchTextDrawItem, amxcp);
+                // The background rectangle is centered on the label text's center point and drawn
+                // before the batched text, so the text lands on top of it.
+                var labelRect = new RectangleRD(labelCenter.X - pMarker.m_label.m_rectTextMeasured.Width / 2f, labelCenter.Y - pMarker.m_label.m_rectTextMeasured.Height / 2f, pMarker.m_label.m_rectTextMeasured.Width, pMarker.m_label.m_rectTextMeasured.Height);
+                DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), pMarker.m_label.m_fill, false, RectangleRD.Empty, pMarker.m_label.m_dAngle, pMarker.m_label.m_border.m_style, (float)pMarker.m_label.m_border.m_dWidth, pMarker.m_label.m_border.m_color1, pMarker.m_label.m_border.m_color2);
             }
         }
 
@@ -371,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="markerXOnScreen">The marker x on screen.</param>
         // Body: 016's DrawYAxisTicksOnMarkerGDI (LanneRen.27.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.30.Uncalled.cs.
-        private void DrawEventMarkerLine(SeriesEventMarker markerEvent, PointMarkerShapesStyle pointShapeStyle, AxisY axisY, int markerXOnScreen)
+        private void DrawEventMarkerLine(SeriesEventMarker markerEvent, MarkerSymbolData pointShapeStyle, AxisY axisY, int markerXOnScreen)
         {
             // -1000 marks that no cursor was drawn for this markerEvent; it is overwritten with the
             // drawn X only for cursored markers with a Y axis.
@@ -382,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 float clipTop;
                 float clipHeight;
                 int[] lineColors;
-                var pointFloatArray = GetCursorDrawDataLinesPoints(pointShapeStyle, axisY, markerXOnScreen, out clipTop, out clipHeight, out lineColors);
+                var pointFloatArray = BuildYAxisTickLocations(pointShapeStyle, axisY, markerXOnScreen, out clipTop, out clipHeight, out lineColors);
                 RenderPrimitive drawDataGdi = null;
                 // A single color gives a plain line; otherwise the overload that takes a color per
                 // point builds the draw data.

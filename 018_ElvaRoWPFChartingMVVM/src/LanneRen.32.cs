@@ -34,19 +34,19 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The units lines below are then not shifted down by half a value line.
             if (series is SeriesXY.IntensitySeriesBase)
             {
-                if (!tasrh.amzyx(((SeriesXY.IntensitySeriesBase)series).m_palette))
+                if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(((SeriesXY.IntensitySeriesBase)series).m_palette))
                     valueTextHeight = 0;
             }
             else
                 if (series is Series3D.SurfaceSeries3DBase)
                 {
-                    if (!tasrh.amzyx(((Series3D.SurfaceSeries3DBase)series).m_palette))
+                    if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(((Series3D.SurfaceSeries3DBase)series).m_palette))
                         valueTextHeight = 0;
                 }
                 else
                     if (series is SeriesPolar.PointLineSeriesPolar)
                     {
-                        if (!tasrh.amzyx(((SeriesPolar.PointLineSeriesPolar)series).m_palette))
+                        if (!ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(((SeriesPolar.PointLineSeriesPolar)series).m_palette))
                             valueTextHeight = 0;
                     }
             int titleLeft = 0;
@@ -391,7 +391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int labelGap = surfaceLegend.m_iScaleBorderWidth * 2;
             // Index -1 gives the minimum label. It is centred on the scale's left edge and shown
             // only when m_bShowMinValueLegendLabel is set.
-            labelText = tasrh.amzyy(series, palette, -1);
+            labelText = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, -1);
             labelRect = amxcp.Invoke(labelText, valueFont);
             float labelTop = (float)(top + gap + scaleThickness + labelGap);
             float labelLeft = (float)(left - labelRect.Width / 2f);
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     separatorFill.m_enumGradientFillType = GradientFill.Solid;
                     separatorFills.Add(separatorFill);
                 }
-                labelText = tasrh.amzyy(series, palette, step - 1);
+                labelText = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, step - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labelLeft = (float)(stepLeft - labelRect.Width / 2f);
                 labelRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelLeft), (int)(labelTop));
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Before the last step, the boundary label is kept only if it clears both
                         // the placed labels and the maximum label. The maximum label sits one step
                         // width further right.
-                        string lastText = tasrh.amzyy(series, palette, stepCount - 1);
+                        string lastText = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, stepCount - 1);
                         RectangleRD lastRect = amxcp.Invoke(lastText, valueFont);
                         lastRect.Location = new global::ElvaRo.RenderingDefinitions.PointFloat((int)(labelLeft + stepWidth), (int)(labelTop));
                         if (steps[stepCount - 1].m_bShowLegendLabel && (!AnyLabelIntersects(labels, labelRect)))
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             stepLeft = (float)(x + offsetX);
             if (steps[stepCount - 1].m_bShowLegendLabel)
             {
-                labelText = tasrh.amzyy(series, palette, stepCount - 1);
+                labelText = ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, stepCount - 1);
                 labelRect = amxcp.Invoke(labelText, valueFont);
                 labels.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, labelText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(stepLeft - labelRect.Width / 2f), (float)(y + offset.Y + gap + scaleThickness + labelGap)), valueFont, valueColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[labels.Count - 1].m_rectTextMeasured);

@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             amxos(base.ActualWidth, base.ActualHeight, true);
 
-            this.amxnt();
+            this.applyPixelAlignmentOffset();
 
             if (this.m_rd == null
                 || !this.m_rd.IsValidDevice())
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         void OnRefreshRequested(object sender, RoutedEventArgs e)
         {
-            this.amxnt();
+            this.applyPixelAlignmentOffset();
             this.amxqt();
         }
 

@@ -149,11 +149,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // layout. A null axis list is treated as empty.
                 foreach (AxisY axisY in m_viewXY.m_listYAxes ?? Enumerable.Empty<AxisY>())
                 {
-                    axisY.m_title.TextOffset = axisY.m_title.m_iDistanceFromAxis;
+                    axisY.m_title.runtimeDistanceFromAxis = axisY.m_title.m_iDistanceFromAxis;
                 }
                 foreach (AxisX axisX in m_viewXY.m_listXAxes ?? Enumerable.Empty<AxisX>())
                 {
-                    axisX.m_title.TextOffset = axisX.m_title.m_iDistanceFromAxis;
+                    axisX.m_title.runtimeDistanceFromAxis = axisX.m_title.m_iDistanceFromAxis;
                 }
             }
             // Must be set before the render request, so the load callback knows a save or

@@ -9,6 +9,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using System.Windows.Controls;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Axes;
+using GraphicsPrimitiveSet = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -110,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                List<StackBreakSection> listSectionsForBreak = new List<StackBreakSection>();
+                List<BarGroupData> listSectionsForBreak = new List<BarGroupData>();
                 // Fills the break sections and returns the index of the section that holds the
                 // zero value; the positioning and segment steps below depend on that index.
                 int iIndexOfSectionWithZeroValue = PrepareValueStackSpace(lBarSeriesSameStackOfXY, iMaxLengthYValues, ref listSectionsForBreak);
@@ -124,12 +125,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // These fields are reset for every Y axis, so after the loop they hold the first
                 // and last sections of the last Y axis. They stay null when it has no sections.
-                axisX.m_bundleStackFirst = null;
-                axisX.m_bundleStackLast = null;
+                axisX.mudcn = null;
+                axisX.mudco = null;
                 if(listSectionsForBreak.Count > 0)
                 {
-                    axisX.m_bundleStackFirst = listSectionsForBreak[0];
-                    axisX.m_bundleStackLast = listSectionsForBreak[listSectionsForBreak.Count - 1];
+                    axisX.mudcn = listSectionsForBreak[0];
+                    axisX.mudco = listSectionsForBreak[listSectionsForBreak.Count - 1];
                 }
 
                 float fRectLeft = rectDashBoard.Left;
@@ -199,12 +200,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // The previous primitive set is released before it is replaced, so each
                         // layout pass holds one shadow set per series.
-                        GraphicsPrimitiveSet.ReleasePrimitive(xyBar.m_graphicsPrimitiveSet);
-                        xyBar.m_graphicsPrimitiveSet = this.m_rd.MakeRectListDrawData(
+                        DrawData.Dispose(xyBar.mtzpe);
+                        xyBar.mtzpe = this.m_rd.MakeRectListDrawData(
                             arectShadow,
                             xyBar.m_shadow.m_color,
                             xyBar.m_shadow.m_color,
-                            TRect.Fill,
+                            ElvaRo.RenderingDefinitions.Direction.None,
                             0.0f,
                             xyBar.m_shadow.m_color);
                         // Per-segment clipping applies only to Stacked and Segmented layouts. The
@@ -220,13 +221,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if(bWaterFall == true)
                                 {
                                     // Create the bar gradient
-                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.GetRectangles(new RectangleRD[] { rectClipThisSegment }, ColorRD.White, ColorRD.White, TRect.Fill, 0.0f, ColorRD.White);
+                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectClipThisSegment }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                     // A white rectangle is pushed as the gradient mask and the
                                     // waterfall gradient is applied over it. The mask can be
                                     // released right after the push.
                                     this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
                                     this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                    GraphicsPrimitiveSet.ReleasePrimitive(backBarSegmentMaskGS);
+                                    DrawData.Dispose(backBarSegmentMaskGS);
                                 }
                             }
                             else
@@ -235,10 +236,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if(bWaterFall == true)
                                 {
                                     // Create the bar gradient
-                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.GetRectangles(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, TRect.Fill, 0.0f, ColorRD.White);
+                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                     this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
                                     this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                    GraphicsPrimitiveSet.ReleasePrimitive(backBarSegmentMaskGS);
+                                    DrawData.Dispose(backBarSegmentMaskGS);
                                 }
                             }
                         }
@@ -248,21 +249,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if(bWaterFall == true)
                             {
                                 // Create the bar gradient
-                                GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.GetRectangles(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, TRect.Fill, 0.0f, ColorRD.White);
+                                GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
                                 this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                GraphicsPrimitiveSet.ReleasePrimitive(backBarSegmentMaskGS);
+                                DrawData.Dispose(backBarSegmentMaskGS);
                             }
                         }
 
-                        this.m_rd.PlotGraphicsPrimitiveSet_BMode(xyBar.m_graphicsPrimitiveSet);
+                        this.m_rd.DrawWithDrawData(xyBar.mtzpe);
                         this.m_rd.SetClipRect(rectClipByDashBoardPrevious);
                     }
                     else
                     {
                         // When the shadow is off, the stored primitive set is dropped so no stale
                         // shadow remains.
-                        xyBar.m_graphicsPrimitiveSet = null;
+                        xyBar.mtzpe = null;
                     }
 
                     if(bWaterFall == true)
@@ -273,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     // The gradient is built per series and released at the end of each iteration.
-                    GraphicsPrimitiveSet.ReleasePrimitive(waterfallGradient);
+                    DrawData.Dispose(waterfallGradient);
                 }
 
                 List<List<GraphicsPrimitiveText>> listShadowForLabel = new List<List<GraphicsPrimitiveText>>();
@@ -406,10 +407,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Create the bar gradient
                                 this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
-                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
+                                GraphicsPrimitiveSet barGS = this.m_rd.MakeRectListDrawData(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);
                                 this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                GraphicsPrimitiveSet.ReleasePrimitive(barGS);
+                                DrawData.Dispose(barGS);
                             }
                         }
                         else
@@ -420,10 +421,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Create the bar gradient
                                 this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
 
-                                GraphicsPrimitiveSet barGS = this.m_rd.GetRectangles(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, TRect.Fill, (float)xyBar.m_dBorderWidth, ColorRD.White);
+                                GraphicsPrimitiveSet barGS = this.m_rd.MakeRectListDrawData(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)xyBar.m_dBorderWidth, ColorRD.White);
                                 this.m_rd.PushRectGradientParams(barGS);
                                 this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                GraphicsPrimitiveSet.ReleasePrimitive(barGS);
+                                DrawData.Dispose(barGS);
                             }
                         }
 
@@ -451,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-                    GraphicsPrimitiveSet.ReleasePrimitive(waterfallGradient);
+                    DrawData.Dispose(waterfallGradient);
 
                     //labels
                     for(int k = 0; k < lnValues; k++)

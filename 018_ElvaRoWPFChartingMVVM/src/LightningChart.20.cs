@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (iCounterTextInfo >= listTextLayoutInfoDummy.Count || iCounterSerie >= listRenderedSeriesItem.Count)
 								break;
 
-							if (listTextLayoutInfoDummy[iCounterTextInfo].bIsCategory)
+							if (listTextLayoutInfoDummy[iCounterTextInfo].m_bCategoryTitle)
 							{
 								DrawPredefinedAppearanceCategoryTitels(lb, iX, iY, c, r, lb.m_internalOldLayoutPart.iColumnWidth,
 									lb.m_internalOldLayoutPart.iRowHeight, iHScrollValue, iVScrollValue, iBorderWidth,
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
+									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].m_strText, cFont,
 										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
 										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
 								}
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if (iCounterTextInfo >= listTextLayoutInfoDummy.Count || iCounterSerie >= listRenderedSeriesItem.Count)
 								break;
 
-							if (listTextLayoutInfoDummy[iCounterTextInfo].bIsCategory)
+							if (listTextLayoutInfoDummy[iCounterTextInfo].m_bCategoryTitle)
 							{
 								DrawPredefinedAppearanceCategoryTitels(lb, iX, iY, c, r, lb.m_internalOldLayoutPart.iColumnWidth,
 									lb.m_internalOldLayoutPart.iRowHeight, iHScrollValue, iVScrollValue, iBorderWidth,
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
-									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].str, cFont,
+									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].m_strText, cFont,
 										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
 										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
 								}

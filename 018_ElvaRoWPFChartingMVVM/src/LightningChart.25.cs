@@ -109,18 +109,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 List<BarGroupData> barGroups = new List<BarGroupData>();
                 int groupCount = getBarData(seriesOnAxis, maxValueCount, ref barGroups);
-                axisY.anfmy = barGroups;
+                axisY.m_stackGroups = barGroups;
                 int bottomY = m_iClientSizeH - m_viewXY.m_iMarginBottom;
                 int columnWidth = setBarGrouping(axisY, groupCount, barGroups, bottomY);
                 setSeriesStackedHorizAxis(xAxis, axisY, groupCount, zeroCoord, barGroups, columnWidth, viewport);
                 // Reset for every Y axis, so after the loop these hold the first and last group of
                 // the last Y axis only, or null if it produced no groups.
-                xAxis.m_barGroupDataFirst = null;
-                xAxis.m_barGroupDataLast = null;
+                xAxis.mudcn = null;
+                xAxis.mudco = null;
                 if (barGroups.Count > 0)
                 {
-                    xAxis.m_barGroupDataFirst = barGroups[0];
-                    xAxis.m_barGroupDataLast = barGroups[barGroups.Count - 1];
+                    xAxis.mudcn = barGroups[0];
+                    xAxis.mudco = barGroups[barGroups.Count - 1];
                 }
 
                 // Graph-rect edges used to cull shadows and labels that lie wholly outside the

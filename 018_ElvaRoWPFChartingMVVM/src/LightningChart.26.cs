@@ -89,15 +89,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The Y axis keeps its groups along with the first and last group. Both ends are
                 // reset to null first, so an axis with no groups keeps nothing from an earlier
                 // render.
-                yAxis.anfmy = groups;
+                yAxis.m_stackGroups = groups;
                 int groupLayout = CalculateBarGroupCenters(axisX, groupCount, groups, range);
                 CalculateBarRectangles(axisX, segmentTop, segmentHeight, yAxis, groupLayout, groupCount, zeroCoord, groups);
-                yAxis.m_barGroupDataFirst = null;
-                yAxis.m_barGroupDataLast = null;
+                yAxis.m_minEdgeBarGroup = null;
+                yAxis.m_maxEdgeBarGroup = null;
                 if (groupCount > 0)
                 {
-                    yAxis.m_barGroupDataFirst = groups[0];
-                    yAxis.m_barGroupDataLast = groups[groups.Count - 1];
+                    yAxis.m_minEdgeBarGroup = groups[0];
+                    yAxis.m_maxEdgeBarGroup = groups[groups.Count - 1];
                 }
                 float graphLeft = graphRect.Left;
                 float graphRight = graphRect.Right;

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using BoxData = ElvaRo.RenderingDefinitions.TextWithDimensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -211,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // apart. Boxes whose amzjf is set go to amxlp, and iSeries moves on
                             // only when amxlp reports bActualSeries. That keeps
                             // listLegendBoxSeries[iSeries] matched to listBoxData[nBox].
-                            if (listBoxData[nBox].amzjf)
+                            if (listBoxData[nBox].m_bCategoryTitle)
                             {
                                 amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
@@ -247,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (plSeries != null || bSeries != null)
                                 {
                                     DrawSeriesIconAndTitle(m_legendBox3D,
-                                    listLegendBoxSeries[iSeries], listBoxData[nBox].amvlq,
+                                    listLegendBoxSeries[iSeries], listBoxData[nBox].m_strText,
                                     colorSeriesTitle,
                                     legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.m_iLegendBoxCheckBoxSize, iconX, iconY,
                                     legendState.amzmd, legendState.amzme,
@@ -304,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             bool bActualSeries;
 
-                            if (listBoxData[nBox].amzjf)
+                            if (listBoxData[nBox].m_bCategoryTitle)
                             {
                                 amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
@@ -338,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (listLegendBoxSeries[iSeries] is PointLineSeries3D || listLegendBoxSeries[iSeries] is BarSeries3D)
                                 {
                                     DrawSeriesIconAndTitle(m_legendBox3D,
-                                    listLegendBoxSeries[iSeries], listBoxData[nBox].amvlq,
+                                    listLegendBoxSeries[iSeries], listBoxData[nBox].m_strText,
                                     colorSeriesTitle,
                                     legendState.amzlx, checkBoxX, checkBoxY, m_legendBox3D.m_iLegendBoxCheckBoxSize, iconX, iconY,
                                     legendState.amzmd, legendState.amzme,

@@ -13,6 +13,7 @@ using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using LegendBoxItemSeries = ElvaRo.RenderingDefinitions.TextWithDimensions;
 
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -563,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 break;
                             }
                             bool nextItem_;
-                            if (listItems[iBoxesAlreadyUsed].m_bTitle)
+                            if (listItems[iBoxesAlreadyUsed].m_bCategoryTitle)
                             {
                                 // RenderLegendBoxHeader reports through nextItem_ whether this
                                 // slot also advances iItemIndex, so the header/item pairing
@@ -662,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 break;
                             }
                             bool nextItem_ = false;
-                            if (listItems[iBoxesAlreadyUsed].m_bTitle)
+                            if (listItems[iBoxesAlreadyUsed].m_bCategoryTitle)
                             {
                                 RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
                             }

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
+using TransformInfo = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -114,24 +115,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
                 }
-                List<TicklineRD> tickPositionsForBars = new(); //stores the tick information for later use in text component rendering
+                List<BarGroupData> tickPositionsForBars = new(); //stores the tick information for later use in text component rendering
                 // amxqk fills tickPositionsForBars and returns validDataIndex. The same list
                 // object is then stored on the axis as anfmy, so later changes to the list are
                 // visible there.
-                int validDataIndex = amxqk(barSeries, iMaxValueCountInSeries, ref tickPositionsForBars, dXMin, dXMax);
-                currentAxisY.anfmy = tickPositionsForBars;
+                int validDataIndex = getBarDataStretchToSum(barSeries, iMaxValueCountInSeries, ref tickPositionsForBars, dXMin, dXMax);
+                currentAxisY.m_stackGroups = tickPositionsForBars;
                 //calculate x positions, widths, and shift -values (optional)
                 int overlappingOffset = CalculateBarGroupCenters(axisX, validDataIndex, tickPositionsForBars, stackedBarsGroup);
-                amxqf(axisX, yGraphTop, yGraphHeight, currentAxisY, overlappingOffset, validDataIndex, yZeroPosition, tickPositionsForBars);
+                CalculateBarRectangles(axisX, yGraphTop, yGraphHeight, currentAxisY, overlappingOffset, validDataIndex, yZeroPosition, tickPositionsForBars);
 
-                currentAxisY.m_barGroupDataFirst = null;
-                currentAxisY.m_barGroupDataLast = null;
+                currentAxisY.m_minEdgeBarGroup = null;
+                currentAxisY.m_maxEdgeBarGroup = null;
                 // First and last ticks are set only when validDataIndex is positive, which needs
                 // at least one entry in tickPositionsForBars. Otherwise both stay null.
                 if (validDataIndex > 0)
                 {
-                    currentAxisY.m_barGroupDataFirst = tickPositionsForBars[0];
-                    currentAxisY.m_barGroupDataLast = tickPositionsForBars[^1];
+                    currentAxisY.m_minEdgeBarGroup = tickPositionsForBars[0];
+                    currentAxisY.m_maxEdgeBarGroup = tickPositionsForBars[tickPositionsForBars.Count - 1];
                 }
 
                 //get Y values
@@ -213,8 +214,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // dispose prev resource, before acquiring new one.
-                        TransformInfo.amuzh(currentBarSeries.mtzpe);
-                        currentBarSeries.mtzpe = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.m_color, currentBarSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, currentBarSeries.m_shadow.m_color);
+                        DrawData.Dispose(currentBarSeries.mtzpe);
+                        currentBarSeries.mtzpe = m_rd.MakeRectListDrawData(shadowRects, currentBarSeries.m_shadow.m_color, currentBarSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, currentBarSeries.m_shadow.m_color);
                         if (currentBarSeries.m_bLimitYToStackSegment)
                         {
                             if (enumAxesLayout == YAxesLayout.Stacked || enumAxesLayout == YAxesLayout.Segmented)
@@ -231,10 +232,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // A temporary transform is built from the clip rect with white
                                     // colors, applied together with info, and disposed right after
                                     // use. Only the effect of amwbh and amwcp is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { tmpRenderRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { tmpRenderRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
-                                    TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                    DrawData.Dispose(tmpTrnsfrmInfo);
                                 }
                             }
                             else
@@ -242,10 +243,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.SetClipRect(plottingScreenRect);
                                 if (usingOnDeviceRenderingPlatform)
                                 {
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
-                                    TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                    DrawData.Dispose(tmpTrnsfrmInfo);
                                 }
                             }
                         }
@@ -254,10 +255,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.SetClipRect(plottingScreenRect);
                             if (usingOnDeviceRenderingPlatform)
                             {
-                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, 0.0f, ColorRD.White);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(new RectangleRD[] { plottingScreenRect }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
                                 m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                 m_rd.ClearDataFromStencil(info);
-                                TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                DrawData.Dispose(tmpTrnsfrmInfo);
                             }
                         }
                         m_rd.DrawWithDrawData(currentBarSeries.mtzpe);
@@ -267,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // When shadows are off, the shadow resource from an earlier render is
                         // disposed and cleared so it is not reused.
-                        TransformInfo.amuzh(currentBarSeries.mtzpe);
+                        DrawData.Dispose(currentBarSeries.mtzpe);
                         currentBarSeries.mtzpe = null;
                     }
                     if (usingOnDeviceRenderingPlatform)
@@ -276,7 +277,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.DisableStencil();
                     }
                     // Delete band strip transform
-                    TransformInfo.amuzh(info);
+                    DrawData.Dispose(info);
                 }
 
                 var bandsWithTextToRender = new List<List<TextHelpTransformedRD>>();
@@ -434,10 +435,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The temporary transform is built from all bar rects with the
                                     // series border width and disposed after amwcp. Only its
                                     // effect on the renderer is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
-                                    TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                    DrawData.Dispose(tmpTrnsfrmInfo);
                                 }
                             }
                             else
@@ -446,10 +447,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (usingOnDeviceRenderingPlatform)
                                 {
                                     m_rd.ClearStencil(m_colorStencilClear, 0);
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
-                                    TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                    DrawData.Dispose(tmpTrnsfrmInfo);
                                 }
                             }
                         }
@@ -459,10 +460,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (usingOnDeviceRenderingPlatform)
                             {
                                 m_rd.ClearStencil(m_colorStencilClear, 0);
-                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Thickness.ThinLine, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                 m_rd.ClearDataFromStencil(info);
-                                TransformInfo.amuzh(tmpTrnsfrmInfo);
+                                DrawData.Dispose(tmpTrnsfrmInfo);
                             }
                         }
 
@@ -500,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                         }
                     }
-                    TransformInfo.amuzh(info);
+                    DrawData.Dispose(info);
 
                     // Render labels
 
@@ -895,7 +896,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // here.
                             m_rd.SetClipRect(zeroPositionRect);
                         }
-                        TransformInfo.amuzh(info);
+                        DrawData.Dispose(info);
 
                         // Unlike the immediate path, the deferred fill and border receive the
                         // series' on-device flag.

@@ -3,8 +3,8 @@
 // these names (LightningChart.23/24/26/27, AnnotationXY); 017's AxisX, whose copy is built, builds
 // it under 017's name jjkut (renamed here). It is 016's AxisRange: maximum (018 Maximum, 017 Max), the
 // scale-break index (018 ScaleBreakIndex, 017 mtwyn) and LogMinimum/LogMaximum carry AxisRange's names, as do
-// Minimum and DrawRectangle (018 amvfh, amzod). Fields only 017's AxisX uses keep 017's names: the screen
-// X of minimum and maximum (mtwyl, mtwym), the sweep flag (mtwyp) and the major-grid values (mtwyq).
+// Minimum and DrawRectangle (018 amvfh, amzod; 017 reads LogMinimum/LogMaximum as mtwyl/mtwym, pointed here).
+// Fields only 017's AxisX uses keep 017's names: the sweep flag (mtwyp) and the major-grid values (mtwyq).
 using ElvaRo.RenderingDefinitions;
 
 /// <summary>
@@ -26,12 +26,6 @@ internal class tasqq
 
     /// <summary>Index of the scale break that ends this segment; -1 when none.</summary>
     internal int ScaleBreakIndex = -1;
-
-    /// <summary>Screen X of the minimum.</summary>
-    internal float mtwyl;
-
-    /// <summary>Screen X of the maximum.</summary>
-    internal float mtwym;
 
     /// <summary>True for the sweep page segment that overdraws the previous pass.</summary>
     internal bool mtwyp;

@@ -153,8 +153,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		// 016 AxisRoundBase m_rectScaleNibMin/m_rectScaleNibMax under the names AxisPolar.CreateAngularAxis sets: the two scale-nib rectangles.
 		[NonSerialized] internal RectangleRD m_scaleNibMinRect;
 		[NonSerialized] internal RectangleRD m_scaleNibMaxRect;
-		// 016 AxisRoundBase/UserInteractiveObject fields that the round axes' interaction and range code (AxisPolarBase, AxisSmithBase) uses.
-		[NonSerialized] internal bool m_bRefreshDraw = true;
+		// 016 AxisRoundBase's range-event gate, which the joined AxisPolarBase/AxisSmithBase range code tests and sets.
 		internal bool m_bAllowRangeChangedEvent = true;
 		/// <remarks>Internal.</remarks>
 		internal PointFloatRD Center

@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             var boundingArea_2 = m_Chart.m_viewSmith.m_rectfMarginArea;
             TextPicture rFnt = null;
             double drawScale = 0.0f;
-            PointFloat drawOrigin = default;
+            ElvaRo.RenderingDefinitions.PointFloat drawOrigin = default;
             // This writes m_pImgLine again through its out parameter, replacing the circle created
             // just above without freeing it first.
             axis.DrawMarkingImg(pt2.RealValue, AxisSmith.DrawGridLineType.Full, m_Configure.m_ImgLineStyle, QFont, ChartExtensions.ColorToRD(Color.FromArgb(255, 255, 255, 255)), boundingArea_2, rRadialSpan, out m_pImgLine, out rFnt, ref drawScale, out drawOrigin);

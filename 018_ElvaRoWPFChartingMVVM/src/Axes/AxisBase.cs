@@ -4239,6 +4239,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
         }
 
+        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisBase.cs (FormatAxisValue with needsFallback, written there
+        // from AxisX's calls): 017 AxisX calls it (as mucub and under this name); no 016/017/018 file declares it.
+        internal string FormatAxisValue(double value, string formatStringTime, string formatStringValue, out bool needsFallback)
+        {
+            string text = FormatValueLabel != null ? DoFormatLabelValue(value) : FormatAxisValue(value, formatStringTime, formatStringValue, true);
+            needsFallback = string.IsNullOrEmpty(text);
+            return text;
+        }
+
         /// <summary>
         /// Returns "" when no handler is attached. Handler text has no format string, so the last
         /// format is cleared.

@@ -18,8 +18,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs: fields this class reads and never declared.
 		internal double[] m_aCreatedMajorGrid;
 		internal bool m_bCachedTopAndHeight;
-		internal BarGroupData m_barGroupDataFirst = null;
-		internal BarGroupData m_barGroupDataLast = null;
 		internal float m_fAxisWidth = -1;
 		internal float m_fCachedTop;
 		#region Dependency Property base references
@@ -191,9 +189,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		public static readonly global::System.Windows.DependencyProperty YAxisExplicitAutoPlacementSideProperty = global::System.Windows.DependencyProperty.Register(
 			""
 				+ "ExplicitAutoPlacementSide",
-			typeof(global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide),
+			typeof(global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide),
 			typeof(global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY),
-			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide)(global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide.Left),
+			new global::System.Windows.PropertyMetadata((global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide)(global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide.Left),
 				new global::System.Windows.PropertyChangedCallback(
 					global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY.
 					OnExplicitAutoPlacementSideChanged)));
@@ -582,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// Get div value and div count
 			double divValue = GetDivisionValue(labelsBreadth, out DivCount, measureTextRect);
 			// Calculate div values
-			return aneze(divValue, m_dMinimum, m_dMaximum, out divFormat);
+			return CalculateTicksFromMinStep(divValue, m_dMinimum, m_dMaximum, out divFormat);
 		} // GetAutoDivisionValues
 
 		/// <summary>
@@ -1380,36 +1378,36 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								}
 
 								// calculate axis specific margin
-								if (axisX.m_barGroupDataFirst != null)
+								if (axisX.mudcn != null)
 								{
 									// Concentric stacking adds one bar spacing per extra bar in
 									// the edge group on top of the group's own extent.
 									int curMinConcentMargin = 0;
 									if (bvo.m_enumStacking == BarsStacking.Concentric)
 									{
-										curMinConcentMargin = axisX.m_barGroupDataFirst.m_iBarsThicknessSum
-											+ (axisX.m_barGroupDataFirst.m_listValues.Count - 1) * bvo.m_iBarSpacing;
+										curMinConcentMargin = axisX.mudcn.m_iBarsThicknessSum
+											+ (axisX.mudcn.m_listValues.Count - 1) * bvo.m_iBarSpacing;
 									}
 									else
 									{
-										curMinConcentMargin = axisX.m_barGroupDataFirst.m_iBarsThicknessSum;
+										curMinConcentMargin = axisX.mudcn.m_iBarsThicknessSum;
 									}
 									if (curMinConcentMargin > totalMinMargin)
 									{
 										totalMinMargin = curMinConcentMargin;
 									}
 								}
-								if (axisX.m_barGroupDataLast != null)
+								if (axisX.mudco != null)
 								{
 									int curMaxConcentMargin = 0;
 									if (bvo.m_enumStacking == BarsStacking.Concentric)
 									{
-										curMaxConcentMargin = axisX.m_barGroupDataLast.m_iBarsThicknessSum
-											+ (axisX.m_barGroupDataLast.m_listValues.Count - 1) * bvo.m_iBarSpacing;
+										curMaxConcentMargin = axisX.mudco.m_iBarsThicknessSum
+											+ (axisX.mudco.m_listValues.Count - 1) * bvo.m_iBarSpacing;
 									}
 									else
 									{
-										curMaxConcentMargin = axisX.m_barGroupDataLast.m_iBarsThicknessSum;
+										curMaxConcentMargin = axisX.mudco.m_iBarsThicknessSum;
 									}
 									if (curMaxConcentMargin > totalMaxMargin)
 									{
@@ -2131,10 +2129,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			#region
 
-			global::ElvaRo.WPF.ChartingMVVM.Alignment horT0 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Bottom;
-			global::ElvaRo.WPF.ChartingMVVM.Alignment horT1 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Bottom;
-			global::ElvaRo.WPF.ChartingMVVM.Alignment horV0 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Bottom;
-			global::ElvaRo.WPF.ChartingMVVM.Alignment horV1 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Bottom;
+			global::ElvaRo.WPF.ChartingMVVM.Alignment horT0 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Center;
+			global::ElvaRo.WPF.ChartingMVVM.Alignment horT1 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Center;
+			global::ElvaRo.WPF.ChartingMVVM.Alignment horV0 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Center;
+			global::ElvaRo.WPF.ChartingMVVM.Alignment horV1 = global::ElvaRo.WPF.ChartingMVVM.Alignment.Center;
 
 			double size_AxisTitle = 0;
 			double size_AxisUnits = 0;
@@ -2627,10 +2625,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (autoFormatLogIssue)
 				{
-					result = anezb();
+					result = CalculateMajorTicksLog();
 					if (m_bAutoFormatLabels)
 					{
-						strCSharpFormat = anezh();
+						strCSharpFormat = CalculateAutolabelsFormatForLogAxis();
 						if (m_valueType == global::ElvaRo.WPF.ChartingMVVM.AxisValueType.Time
 							|| m_valueType == global::ElvaRo.WPF.ChartingMVVM.AxisValueType.DateTime)
 						{
@@ -2644,7 +2642,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 				else
 				{
-					result = aneza(m_dMinimum, m_dMaximum, labelsBreadth);
+					result = CalculateMajorTicks(m_dMinimum, m_dMaximum, labelsBreadth);
 					if (m_bAutoFormatLabels)
 					{
 						// With n ticks there are n - 1 steps, and at least two ticks are assumed.
@@ -2730,12 +2728,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					// The old span is measured in values for linear scales and in exponents for
 					// log scales.
-					oldRange = (anfls - m_dStoredMin);
+					oldRange = (m_dStoredMax - m_dStoredMin);
 				}
 				else
 				{
 					oldRange =
-						System.Math.Log(anfls, m_dLogBase)
+						System.Math.Log(m_dStoredMax, m_dLogBase)
 						- System.Math.Log(m_dStoredMin, m_dLogBase);
 				}
 				double dCalcZoomHeightUnit =
@@ -2869,7 +2867,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (m_dBeforeZoomMax == m_dBeforeZoomMin)
 				{
-					AxisBase.aneyl(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
+					AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
 				}
 			}
 		} // UpdateZoom
@@ -3389,8 +3387,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis =
 				(global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY)d;
-			global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide eExplicitAutoPlacementSide =
-				(global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide)e.NewValue;
+			global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide eExplicitAutoPlacementSide =
+				(global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide)e.NewValue;
 			if (axis.m_eExplicitAutoPlacementSide == eExplicitAutoPlacementSide)
 			{
 				return;
@@ -3605,7 +3603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			get
 			{
-				return (global::ElvaRo.WPF.ChartingMVVM.Axes.YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty);
+				return (global::ElvaRo.WPF.ChartingMVVM.YAxisExplicitAutoPlacementSide)GetValue(YAxisExplicitAutoPlacementSideProperty);
 			}
 			set
 			{

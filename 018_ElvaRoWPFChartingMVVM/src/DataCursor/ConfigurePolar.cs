@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Each boolean callback below updates its field through HasValueChanged and notifies only
         /// when that call reports a change.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty AngleLabelVisibleProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLabelVisibleProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(34670) // "AngleLabelVisible"
             , true, new PropertyChangedCallback(OnAngleLabelVisibleCallBack));
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeLabelVisible
 
-        public static readonly System.Windows.DependencyProperty AmplitudeLabelVisibleProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLabelVisibleProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(34044) // "AmplitudeLabelVisible"
            , true, new PropertyChangedCallback(OnMagnitudeLabelVisibleCallBack));
 
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AngleLineVisible
 
-        public static readonly System.Windows.DependencyProperty AngleLineVisibleProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLineVisibleProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(34026) // "AngleLineVisible"
             , true, new PropertyChangedCallback(OnAngleLineVisibleCallBack));
 
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeLineVisible
 
-        public static readonly System.Windows.DependencyProperty AmplitudeLineVisibleProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLineVisibleProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(33803) // "AmplitudeLineVisible"
             , true, new PropertyChangedCallback(OnAmplitudeLineVisibleCallBack));
 
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #region AngleLabelDynamicColor
 
-        public static readonly System.Windows.DependencyProperty AngleLabelDynamicColorProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLabelDynamicColorProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(33873) // "AngleLabelDynamicColor"
             , true, new PropertyChangedCallback(OnAngleLabelDynamicColorCallBack));
 
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeLabelDynamicColor
 
-        public static readonly System.Windows.DependencyProperty AmplitudeLabelDynamicColorProperty = DependencyProperty<bool, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLabelDynamicColorProperty = RegisterDependencyProperty<bool, ConfigurePolar>(
             StringTable.GetString(33864) // "AmplitudeLabelDynamicColor"
            , false, new PropertyChangedCallback(OnMagnitudeLabelDynamicColorCallBack));
 
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// <summary>
         /// Default is null; the constructor supplies the real style through SetCurrentValue.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty AmplitudeLineStyleProperty = DependencyProperty<LineStyle, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLineStyleProperty = RegisterDependencyProperty<LineStyle, ConfigurePolar>(
             StringTable.GetString(33891) // "AmplitudeLineStyle"
             , null, new PropertyChangedCallback(OnAmplitudeLineStyleCallBack));
 
@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AngleLineStyle
 
-        public static readonly System.Windows.DependencyProperty AngleLineStyleProperty = DependencyProperty<LineStyle, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLineStyleProperty = RegisterDependencyProperty<LineStyle, ConfigurePolar>(
             StringTable.GetString(34206) // "AngleLineStyle"
             , null, new PropertyChangedCallback(OnAngleLineStyleCallBack));
 
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeLabelBackground
 
-        public static readonly System.Windows.DependencyProperty AmplitudeLabelBackgroundProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLabelBackgroundProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34228) // "AmplitudeLabelBackground"
             , System.Windows.Media.Colors.Black, new PropertyChangedCallback(OnAmplitudeLabelBackgroundCallBack));
 
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeLabelForeground
 
-        public static readonly System.Windows.DependencyProperty AmplitudeLabelForegroundProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeLabelForegroundProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34221) // "AmplitudeLabelForeground"
             , System.Windows.Media.Colors.Yellow, new PropertyChangedCallback(OnAmplitudeLabelForegroundCallBack));
 
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AngleLabelBackground
 
-        public static readonly System.Windows.DependencyProperty AngleLabelBackgroundProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLabelBackgroundProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34246) // "AngleLabelBackground"
             , System.Windows.Media.Colors.Black, new PropertyChangedCallback(OnAngleLabelBackgroundCallBack));
 
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AngleLabelForeground
 
-        public static readonly System.Windows.DependencyProperty AngleLabelForegroundProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleLabelForegroundProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34291) // "AngleLabelForeground"
             , System.Windows.Media.Colors.Yellow, new PropertyChangedCallback(OnAngleLabelForegroundCallBack));
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AngleBorderColor
 
-        public static readonly System.Windows.DependencyProperty AngleBorderColorProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AngleBorderColorProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34120) // "AngleBorderColor"
             , System.Windows.Media.Colors.White, new PropertyChangedCallback(OnAngleBorderColorCallBack));
 
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         #endregion
         #region AmplitudeBorderColor
 
-        public static readonly System.Windows.DependencyProperty AmplitudeBorderColorProperty = DependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
+        public static readonly System.Windows.DependencyProperty AmplitudeBorderColorProperty = RegisterDependencyProperty<System.Windows.Media.Color, ConfigurePolar>(
             StringTable.GetString(34169) // "AmplitudeBorderColor"
             , System.Windows.Media.Colors.White, new PropertyChangedCallback(OnAmplitudeBorderColorCallBack));
 

@@ -96,14 +96,14 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             // SetCurrentValue is used rather than SetValue so that it does not replace local
             // values or bindings that a caller may already have set.
-            SetCurrentValue(ImgLabelBackgroundProperty, ElvaRo.RenderingDefinitions.TransformColor(m_ImgLabelBackground));
-            SetCurrentValue(RealLabelBackgroundProperty, ElvaRo.RenderingDefinitions.TransformColor(m_RealLabelBackground));
+            SetCurrentValue(ImgLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgLabelBackground));
+            SetCurrentValue(RealLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealLabelBackground));
 
-            SetCurrentValue(ImgLabelForegroundProperty, ElvaRo.RenderingDefinitions.TransformColor(m_ImgLabelForeground));
-            SetCurrentValue(RealLabelForegroundProperty, ElvaRo.RenderingDefinitions.TransformColor(m_RealLabelForeground));
+            SetCurrentValue(ImgLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgLabelForeground));
+            SetCurrentValue(RealLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealLabelForeground));
 
-            SetCurrentValue(ImgBorderColorProperty, ElvaRo.RenderingDefinitions.TransformColor(m_ImgBorderColor));
-            SetCurrentValue(RealBorderColorProperty, ElvaRo.RenderingDefinitions.TransformColor(m_RealBorderColor));
+            SetCurrentValue(ImgBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ImgBorderColor));
+            SetCurrentValue(RealBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_RealBorderColor));
 
             // The line-style properties are registered with a null default. Without this call,
             // ImgLineStyle and RealLineStyle would read back as null even though the fields hold
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // SetPropertyValue writes through the ref, so the field is updated before
             // InvalidateProperty triggers rendering.
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelVisible, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         /// <summary>
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelVisible, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty ImgLabelVisibleProperty = DependencyProperty.Register("ImgLabelVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnImgLabelVisiblePropertyChanged, null));
@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLineVisible, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty RealLineVisibleProperty = DependencyProperty.Register("RealLineVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnRealLineVisiblePropertyChanged, null));
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLineVisible, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty ImgLineVisibleProperty = DependencyProperty.Register("ImgLineVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnImgLineVisiblePropertyChanged, null));
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelDynamicColor, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty RealLabelDynamicColorProperty = DependencyProperty.Register("RealLabelDynamicColor", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnRealLabelDynamicColorPropertyChanged, null));
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
 
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelDynamicColor, (bool)e.NewValue))
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
 
         }
         /// <summary>
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 // The field is replaced with the new style. The style it held before is not
                 // disposed here, so its owner keeps responsibility for it.
                 c.m_ImgLineStyle = (LineStyle)e.NewValue;
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
             }
         }
         /// <summary>
@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (e.NewValue != e.OldValue)
             {
                 c.m_RealLineStyle = (LineStyle)e.NewValue;
-                c.InvalidateProperty(0, null);
+                c.InvalidateChart(0, null);
             }
 
         }
@@ -468,9 +468,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // TransformColor does the conversion from WPF Color, the reverse of the call used in
             // InitFormattings. For example, Colors.Black becomes the black value the field is
             // given in Initialize.
-            c.m_ImgLabelBackground = ElvaRo.RenderingDefinitions.TransformColor(n);
+            c.m_ImgLabelBackground = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(n);
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// Colors.Black matches ColorRD.Black in Initialize, so on construction the seeding call
@@ -504,9 +504,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
             var n = (Color)e.NewValue;
 
-            c.m_ImgLabelForeground = ElvaRo.RenderingDefinitions.TransformColor(n);
+            c.m_ImgLabelForeground = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(n);
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// Colors.Yellow matches the ColorRD.Yellow that Initialize stores in the field.
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             c.m_RealLabelBackground = (RenderingDefinitions.ColorRD)n;
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// Colors.Black matches the field default that Initialize assigns.
@@ -572,9 +572,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
             var n = (Color)e.NewValue;
 
-            c.m_RealLabelForeground = ElvaRo.RenderingDefinitions.TransformColor(n);
+            c.m_RealLabelForeground = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(n);
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// The dependency property is named RealLabelForeground, which is the name bindings and
@@ -608,9 +608,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
             var n = (Color)e.NewValue;
 
-            c.m_RealBorderColor = ElvaRo.RenderingDefinitions.TransformColor(n);
+            c.m_RealBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(n);
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// Colors.White matches ColorRD.White, the default in Initialize.
@@ -642,9 +642,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             var c = (ConfigureSmith)d;
             var n = (Color)e.NewValue;
 
-            c.m_ImgBorderColor = ElvaRo.RenderingDefinitions.TransformColor(n);
+            c.m_ImgBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(n);
 
-            c.InvalidateProperty(0, null);
+            c.InvalidateChart(0, null);
         }
         /// <summary>
         /// Colors.White matches the ColorRD.White that Initialize stores in m_ImgBorderColor.

@@ -272,8 +272,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return false;
                     }
                     AreaSeriesPoint pt = new AreaSeriesPoint();
-                    pt.X = fofqe(tok[0]);
-                    pt.Y = fofqe(tok[1]);
+                    pt.X = ParseCsvDouble(tok[0]);
+                    pt.Y = ParseCsvDouble(tok[1]);
                     points.Add(pt);
                     return true;
                 }).Item1;

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_iBlocksInUseCount = 0;
             m_iActualPointCount = 0;
             m_color = ColorRD.Yellow;
-            m_colorRef = gtawl.cwndq(m_color);
+            m_colorRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_color);
         }
         protected override void CreateTitle()
         {
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [OnDeserialized]
         void RestoreAfterDeserialization(StreamingContext context)
         {
-            m_color = gtawl.cwndp(m_colorRef);
+            m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(m_colorRef);
             naucr = -1;
         }
         /// <summary>
@@ -642,26 +642,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// The line color.
         /// </summary>
         [System.ComponentModel.Description("Line color.")]
-        public System.Drawing.Color Color
+        public System.Windows.Media.Color Color
         {
-            get
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(11387), StringTable.Get(12278));
-                }
-                return m_colorRef;
-            }
-            set
-            {
-                if (IsDisposed)
-                {
-                    throw new ObjectDisposedException(StringTable.Get(12246), StringTable.Get(12230));
-                }
-                m_colorRef = value;
-                m_color = gtawl.cwndp(m_colorRef);
-                ChildPropertyChanged(this, this, 96u, "");
-            }
+            get { return (System.Windows.Media.Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+        // ColorProperty and its callback joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs:627-635
+        // (the WPF form of this property; the chart's theme and SampleDataBlockSeries set it).
+        public static readonly System.Windows.DependencyProperty ColorProperty =
+            System.Windows.DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata(System.Windows.Media.Colors.Yellow, ColorChanged));
+        internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            impl.m_colorRef = (System.Windows.Media.Color)e.NewValue;
+            impl.m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(impl.m_colorRef);
+            impl.InvalidateChart(96u, "");
         }
         /// <summary>
         /// Series title.
@@ -1351,7 +1346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     else
                     {
-                        colors[seriesIndex] = gtawl.cwndp(DefaultColors.SimpleHighlightGradient);
+                        colors[seriesIndex] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                     }
                 }
                 else
@@ -2033,7 +2028,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #region --- Title, ITitled ---
         internal SeriesTitle m_title;
-        internal System.Drawing.Color m_colorRef;
+        internal System.Windows.Media.Color m_colorRef;
 
         #region --- ILegendBoxItem ---
 

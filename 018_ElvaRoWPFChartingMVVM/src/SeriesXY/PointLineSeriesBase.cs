@@ -64,6 +64,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage0 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
 		internal List<DrawColumnsOnAxisRange<DrawColumn>> m_aCursorResolverDataPage1 = new List<DrawColumnsOnAxisRange<DrawColumn>>();
 		internal double m_dValueForDataCursor;
+		internal float m_fPrintXMin;
+		internal float m_fPrintXMax;
+		internal float m_fPrintYMin;
+		internal float m_fPrintYMax;
+		internal bool m_bPointsAddedSinceCursorResolverFullUpdate;
+		internal int m_iNextContinuousPointIndex;
+		internal PointFloat m_lastPointForContinous;
+		internal int m_iLastPointColor;
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>
@@ -520,13 +528,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_palette.m_dMinValue = 0f;
 
 			int alpha = 255;
-			m_palette.ClearSteps();
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Gold)), 30));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.Red)), 50));
-			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartUtils.ToColor(ColorRD.FromArgb(alpha, ColorRD.White)), 100));
+			m_palette.rblhj();
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Blue)), 0));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Teal)), 10));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Green)), 20));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Gold)), 30));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.Red)), 50));
+			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(alpha, ColorRD.White)), 100));
 			m_palette.m_type = PaletteType.Gradient;
 		}
 
@@ -549,13 +557,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (m_lineStyle != null)
 					m_lineStyle.Dispose();
 
-				if (m_drawDataCacheKey != null && ChartUtils.IsUsable(m_owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
-
-				ChartUtils.ReleaseResource(m_owner, ref m_iRenderResourceId);
 
 				if (m_title != null)
 					m_title.Dispose();
@@ -678,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			else
 				CreatePalette();
 
-			m_palette.ColorTableFromPalette();
+			m_palette.rblhk();
 		}
 
 		/// <summary>
@@ -754,19 +757,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			m_iPreviousDrawIndex = -1;
 			m_fAccumulatedShift = 0f;
 			m_bIncrementalDrawActive = false;
-			if (m_drawDataCacheKey != null)
-			{
-				if (ChartUtils.IsUsable(m_owner, false) && owner.m_rd != null)
-					owner.m_rd.RemoveFromCache(ref m_drawDataCacheKey);
-				m_drawDataCacheKey = null;
-			}
+			m_drawDataCacheKey = null;
 			if (m_listBlocksFirstSheet != null)
 				m_listBlocksFirstSheet.Clear();
 			if (m_listBlocksSecondSheet != null)
 				m_listBlocksSecondSheet.Clear();
-			if (m_iRenderResourceId >= 0)
-				ChartUtils.ReleaseResource(m_owner, ref m_iRenderResourceId);
-
 			m_fAccumulatedShift = 0f;
 			m_stat.PointCount = m_iPointCount;
 			m_stat.VisiblePointCount = 0;
@@ -868,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			nearestY = 0.0;
 			int pointCount = m_iPointCount;
 
-			if (m_axisX == null || m_axisY == null || m_owner == null || owner.m_viewXY == null)
+			if (m_axisX == null || m_axisY == null || m_chart == null || m_chart.m_viewXY == null)
 				return false;
 
 			if (m_axisX.m_scaleType == ScaleType.Linear && m_axisY.m_scaleType == ScaleType.Linear)
@@ -880,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 				// Pixels per X unit: with plot width 800 and an axis range of 0..100 the factor is
 				// 8, so distances are compared in screen space and not in mixed value units.
-				double tmpHorzCoordCoef = (double)(owner.ControlWidth - owner.m_viewXY.m_margins.Left - owner.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
+				double tmpHorzCoordCoef = (double)(m_chart.m_iClientSizeW - m_chart.m_viewXY.m_margins.Left - m_chart.m_viewXY.m_margins.Right) / (m_axisX.m_dMaximum - m_axisX.m_dMinimum);
 				float vertSegmentTop, vertSegmentHeight;
 				m_axisY.GetGraphSegmentTopAndHeight(out vertSegmentTop, out vertSegmentHeight);
 				double tmpVertCoordCoef = (vertSegmentHeight) / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
@@ -970,26 +965,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			// Hit testing uses the hit areas recorded while drawing, so before the first draw
 			// nothing is hit.
-			if (m_owner == null || owner.m_rd == null)
+			if (m_chart == null || m_chart.m_rd == null)
 				return false;
 
 			if (useDIP)
 				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
-			if (!SeriesBaseXY.IsInsideGraph(x, y, m_axisX))
+			if (!SeriesBaseXY.muaoa(x, y, m_axisX))
 				return false;
 
 			if (m_bLineVisible)
 			{
 				for (int ai = 0; ai < m_ddLineList0.Count; ai++)
 				{
-					if (m_ddLineList0[ai].IsPointInside(x, y, owner.m_rd))
+					if (m_ddLineList0[ai].IsPointInside(x, y, m_chart.m_rd))
 						return true;
 				}
 				for (int ai = 0; ai < m_ddLineList1.Count; ai++)
 				{
 					global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddLineList1[ai];
-					if (owner.m_rd.IsMouseOverDrawData(tmpRect, x, y))
+					if (m_chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 						return true;
 				}
 			}
@@ -1018,13 +1013,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					for (int ai = 0; ai < m_ddPointsList0.Count; ai++)
 					{
-						if (m_ddPointsList0[ai].IsPointInside(x, y, owner.m_rd))
+						if (m_ddPointsList0[ai].IsPointInside(x, y, m_chart.m_rd))
 							return true;
 					}
 					for (int ai = 0; ai < m_ddPointsList1.Count; ai++)
 					{
 						global::ElvaRo.RenderingEngine.DrawData tmpRect = m_ddPointsList1[ai];
-						if (owner.m_rd.IsMouseOverDrawData(tmpRect, x, y))
+						if (m_chart.m_rd.IsMouseOverDrawData(tmpRect, x, y))
 							return true;
 					}
 				}
@@ -1060,7 +1055,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			else if (m_interactionState == UserInteractiveObject.InteractionState.Drag)
 			{
 				// The DragDrop cursor is left in place.
-				if (owner.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
+				if (m_chart.Cursor != MouseCursors.DragDrop) // Check for DragDrop to not steal it from SeriesXY while editing-dragging (that is dragging edit markers)
 					SetChartCursor(MouseCursors.No);
 			}
 			else

@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     foreach (VolumeModel modelBox in this.m_listVolumeModels)
                     {
-                        modelBox.FreeAllDrawData();
+                        modelBox.DisposeVolume();
                         modelBox.Dispose();
                     }
                     this.m_listVolumeModels.Clear();

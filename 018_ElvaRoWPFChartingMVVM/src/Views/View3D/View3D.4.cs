@@ -157,13 +157,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Unlike the series overload, scaling is not resolved here; an unbound polygon yields
 			// PointDouble3D.Empty.
-			if (polygon.m_axisX == null || polygon.m_yAxis == null || polygon.m_axisZ == null)
+			if (polygon.mtywy == null || polygon.m_yAxis == null || polygon.mtyxa == null)
 				return PointDouble3D.Empty;
 
 			return new PointDouble3D(
-				polygon.m_axisX.GetPixelPosition(point.X, m_dimensions.m_dWidth),
+				polygon.mtywy.GetPixelPosition(point.X, m_dimensions.m_dWidth),
 				polygon.m_yAxis.AxisValueToCoord(point.Y, m_dimensions.m_dHeight),
-				polygon.m_axisZ.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
+				polygon.mtyxa.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
 			);
 		}
 

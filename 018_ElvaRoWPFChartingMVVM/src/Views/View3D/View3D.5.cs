@@ -388,12 +388,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Models lacking any of the three axes get them assigned first. The
                         // comparison below then also matches models that use the view's default
                         // axes.
-                        if (polygon.m_axisX == null || polygon.m_yAxis == null || polygon.m_axisZ == null)
+                        if (polygon.mtywy == null || polygon.m_yAxis == null || polygon.mtyxa == null)
                         {
                             polygon.SetSubNodeOwners(this);
                         }
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
-                        if (polygon.m_axisX == axis || polygon.m_yAxis == axis || polygon.m_axisZ == axis)
+                        if (polygon.mtywy == axis || polygon.m_yAxis == axis || polygon.mtyxa == axis)
                         {
                             polygon.FreeAllDrawData();
                         }
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
                         {
-                            volume.FreeAllDrawData();
+                            volume.DisposeVolume();
                         }
                     }
                 }

@@ -587,15 +587,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             ///
             /// Then other objects.
-            if (m_uiObjectCurrent == null && base.WheelScrolled(eventArguments, chart))
+            if (m_activeMousedObject == null && base.WheelScrolled(eventArguments, chart))
             {
                 return true;
             }
             ///
             /// Then check if current object wants to handle the mouse wheel events.
-            if (!m_bRotationInProgress && m_uiObjectCurrent != null)
+            if (!m_bRotationInProgress && m_activeMousedObject != null)
             {
-                UserInteractiveObject uiObjectCurrent = m_uiObjectCurrent;
+                UserInteractiveObject uiObjectCurrent = m_activeMousedObject;
                 bool bObjectHandlesWheel = (uiObjectCurrent.m_interactionState != UserInteractiveObject.InteractionState.IdleOver &&
                     uiObjectCurrent.m_interactionState != UserInteractiveObject.InteractionState.Idle);
                 if (uiObjectCurrent is Annotation3D)

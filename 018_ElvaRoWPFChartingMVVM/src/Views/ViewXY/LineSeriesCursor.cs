@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // the index of the same axis causes no redraw.
                 if (this.m_axisX != oldReferenceXAxis)
                 {
-                    PropertyChange(this, this, 0, "");
+                    ChildPropertyChanged(this, this, 0, "");
                 }
             }
             m_iAssignXAxisIndex = value;
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     flags |= 32768u;
                 }
-                PropertyChange(this, this, flags, "");
+                ChildPropertyChanged(this, this, flags, "");
             }
         }
 

@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Convert color to UI representation.
             #region Convert color to UI representation.
 
-            this.m_colorUI = m_rdColor.ToPlatColor();
+            this.m_colorUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_rdColor);
             // m_colorUI is assigned before SetCurrentValue, so OnColorPropertyChanged sees an
             // equal value and returns without calling Update. SetCurrentValue also leaves any
             // local value or binding in place. The starting Color therefore comes from m_rdColor,
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // The color is read back from m_rdColor after ChartTools.SetColor has filled both
             // color fields, so the property value matches them.
-            this.m_labelX.SetCurrentValue(TitleBase.ColorProperty, this.m_labelX.m_color.ToColor());
+            this.m_labelX.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_labelX.m_color));
             this.m_labelX.SetCurrentValue(MiniScaleTitle.AlignProperty, this.m_labelX.m_enumAlign);
             this.m_labelX.SetCurrentValue(MiniScaleTitle.DistanceProperty, this.m_labelX.m_iDistance);
 
@@ -189,7 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_labelY.m_enumAlign = Alignment.Center;
             this.m_labelY.m_iDistance = 5;
 
-            this.m_labelY.SetCurrentValue(TitleBase.ColorProperty, this.m_labelY.m_color.ToColor());
+            this.m_labelY.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_labelY.m_color));
             this.m_labelY.SetCurrentValue(MiniScaleTitle.AlignProperty, this.m_labelY.m_enumAlign);
             this.m_labelY.SetCurrentValue(MiniScaleTitle.DistanceProperty, this.m_labelY.m_iDistance);
 

@@ -254,12 +254,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     this.m_chart.BeginUpdateInternal();
                     // The zoom event is raised before ranges are applied, so a handler can cancel
                     // through the flag checked next.
-                    this.anaoy(ListRevertedXAxes, ListRevertedYAxes, true, false);
+                    this.RaiseBeforeZoomingEvents(ListRevertedXAxes, ListRevertedYAxes, true, false);
                     //Do not proceed if fire ZoomedEvent returns true
                     if (m_bCancelZooming == false)
                     {
                         ApplyZoomedRanges(ListRevertedXAxes, ListRevertedYAxes);
-                        anaoz();
+                        RaiseAfterZoomingEvents();
                     }
                     this.anaor();
                 }
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         //Quick zoom axis stuff
                                         //Cached attributes should get new ranges, like Grid
                                         this.m_chart.BeginUpdateInternal();
-                                        this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
+                                        this.RaiseBeforeZoomingEvents(this.m_listXAxes, this.m_listYAxes, true, false);
                                         //Do not proceed if fire ZoomedEvent returns true
                                         if (m_bCancelZooming == false)
                                         {
@@ -514,8 +514,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             FreeAllSeriesDrawData(false);
                                             FreeAxesDrawData();
                                             if (m_autoLabelLocator != null)
-                                                m_autoLabelLocator.anaei();
-                                            anaoz();
+                                                m_autoLabelLocator.FullRecalculatePositions();
+                                            RaiseAfterZoomingEvents();
                                         }
                                         // The view is refreshed even when a handler cancels the
                                         // zoom.
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     }
 
                             this.m_chart.BeginUpdateInternal();
-                            this.anaoy(this.m_listXAxes, this.m_listYAxes, true, false);
+                            this.RaiseBeforeZoomingEvents(this.m_listXAxes, this.m_listYAxes, true, false);
                             //Do not proceed if fire ZoomedEvent returns true
                             if (m_bCancelZooming == false)
                             {
@@ -627,8 +627,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 FreeAllSeriesDrawData(false);
                                 FreeAxesDrawData();
                                 if (this.m_autoLabelLocator != null)
-                                    m_autoLabelLocator.anaei();
-                                this.anaoz();
+                                    m_autoLabelLocator.FullRecalculatePositions();
+                                this.RaiseAfterZoomingEvents();
                             }
                             //Refresh view/viewport only
                             this.m_chart.EndUpdateInternal(true);

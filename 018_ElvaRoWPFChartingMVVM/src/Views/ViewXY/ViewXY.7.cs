@@ -82,9 +82,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         // Example: amwza 800, amwzj 50, amwzk 30, point.X 410.
                                         // Then totalAllWidth = 720, widthAllLeft = 360 and
                                         // widthAllRight = 800-30-410-1 = 359.
-                                        int totalAllWidth = m_chart.m_iClientSizeW - m_chart.amwzj - m_chart.amwzk;
-                                        int widthAllLeft = point.X - m_chart.amwzj;
-                                        int widthAllRight = m_chart.m_iClientSizeW - m_chart.amwzk - point.X - TEMP;
+                                        int totalAllWidth = m_chart.m_iClientSizeW - m_chart.m_iOrigMarginLeft - m_chart.m_iOrigMarginRight;
+                                        int widthAllLeft = point.X - m_chart.m_iOrigMarginLeft;
+                                        int widthAllRight = m_chart.m_iClientSizeW - m_chart.m_iOrigMarginRight - point.X - TEMP;
 
                                         if (axisX.anfiz())
                                         {
@@ -149,8 +149,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     // The log case zooms in pixel space, where a log axis is
                                     // linear, so the cursor's value stays under the cursor. No
                                     // TEMP pixel is subtracted here.
-                                    int widthAllLeft = point.X - m_chart.amwzj;
-                                    int widthAllRight = m_chart.m_iClientSizeW - m_chart.amwzk - point.X;
+                                    int widthAllLeft = point.X - m_chart.m_iOrigMarginLeft;
+                                    int widthAllRight = m_chart.m_iClientSizeW - m_chart.m_iOrigMarginRight - point.X;
                                     double currentRangeLeft = 1.0 / zoomFactor * widthAllLeft;
                                     double currentRangeRight = 1.0 / zoomFactor * widthAllRight;
 
@@ -331,17 +331,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // The recalculation turns anexz/aneya into the axis ranges. Afterwards ZoomPanState
                     // is set to ZoomPanState2D.ZoomByFactor, which angme later resets.
-                    anaoy(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, bNotify);
+                    RaiseBeforeZoomingEvents(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, true, bNotify);
 
                     if (m_bCancelZooming == false)
                     {
                         anaon(m_listXAxes, m_listYAxes);
-                        anaoz();
+                        RaiseAfterZoomingEvents();
                     }
 
                     if (m_autoLabelLocator != null)
                     {
-                        m_autoLabelLocator.anaei();
+                        m_autoLabelLocator.FullRecalculatePositions();
                     }
 
                     ZoomPanState = ZoomPanState2D.ZoomByFactor;

@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					if (m_iCountVisibleSeries != vcCount)
 					{
-						m_autoLabelLocator.anaei();
+						m_autoLabelLocator.FullRecalculatePositions();
 						bVrKickJavaUpdates = false;
 					}
 
@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
 			base.amwle();
 
-			if (m_autoLabelLocator is object) m_autoLabelLocator.anaei();
+			if (m_autoLabelLocator is object) m_autoLabelLocator.FullRecalculatePositions();
 
 			if (m_zoomPanOptions is object)
 				if (m_zoomPanOptions.m_aspectRatio is object)

@@ -516,12 +516,12 @@ namespace ElvaRo.Common.InternalExtensions
 
         static internal int Int(this GridLineType type)
         {
-            return type == GridLineType.Re ? 0 : 1;
+            return type == GridLineType.Real ? 0 : 1;
         }
 
         static internal GridLineType Inverse(this GridLineType type)
         {
-            return type == GridLineType.Img ? GridLineType.Re : GridLineType.Img;
+            return type == GridLineType.Img ? GridLineType.Real : GridLineType.Img;
         }
         #endregion View Smith Extensions
 
@@ -780,7 +780,7 @@ namespace ElvaRo.Common.InternalExtensions
             // so no locking is needed.
             if (Count > 1000000)
             {                
-                Parallel.For(0, Count, BasicDefinitions.DefaultParallelOptions, i =>
+                Parallel.For(0, Count, ElvaRo.SM.DefaultParallelOptions, i =>
                 {
                     // The dynamic round trip allows user-defined conversions that a plain unboxing
                     // cast from object would reject. The price is a runtime binder call per
@@ -968,7 +968,7 @@ namespace ElvaRo.Common.InternalExtensions
                 gradientFillPoint = (GradientFillPoint)pss.m_enumGradientFill,
                 height = (float)pss.m_dHeight,
                 shape = (Shape)pss.m_enumShape,
-                textureID = pss.m_texture,
+                textureID = pss.m_iTextureResourceImage,
                 width = (float)pss.m_dWidth,
             };
 
@@ -1414,7 +1414,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.FontFamily.Name,
                 font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular,
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal,
                 font.Height);
         }
 
@@ -1425,7 +1425,7 @@ namespace ElvaRo.Common.InternalExtensions
             return new SharedFont(font.Family.Source,
                 (float)font.Size * 72.0f / 96.0f, // converting from points to pixels as E5 does not use DPI aware fonts creation
                 font.Italic ? SharedFontStyle.Italic : SharedFontStyle.Normal,
-                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Regular, (float)font.Size);
+                font.Bold ? SharedFontWeight.Bold : SharedFontWeight.Normal, (float)font.Size);
         }
 
         internal static WpfFont ToPlatFont(this SharedFont font, IChartNodeInt owner = null)

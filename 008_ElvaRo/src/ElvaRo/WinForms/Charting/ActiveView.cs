@@ -33,6 +33,10 @@ namespace ElvaRo.WinForms.Charting
 		/// 3D pie chart view.
 		/// </summary>
 		[DescriptionAttribute("3D pie chart view.")]
-		ViewPie3D
+		ViewPie3D,
+		/// <summary>
+		/// Same as ViewXY (the chart's draw and licence passes test View2D beside m_viewXY).
+		/// </summary>
+		View2D = ViewXY
 	}
 }

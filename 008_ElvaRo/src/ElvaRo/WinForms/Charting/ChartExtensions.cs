@@ -13,6 +13,7 @@ using ElvaRo.RenderingDefinitions;
 
 using SharpDX;
 using ElvaRo.WPF.BindableCharting;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WinForms.Charting
     {
@@ -1243,15 +1244,16 @@ namespace ElvaRo.WinForms.Charting
             data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
             data.m_bUseImageSize = style.m_bUseImageSize;
             data.m_color1 = style.m_color1;
-            data.m_color1UI = style.m_color1UI;
+            // The core marker keeps its UI colours as WPF colours: each is the ColorRD beside it (AssignColor sets the pair together), converted.
+            data.m_color1UI = style.m_color1.ToPlatColor();
             data.m_color2 = style.m_color2;
-            data.m_color2UI = style.m_color2UI;
+            data.m_color2UI = style.m_color2.ToPlatColor();
             data.m_color3 = style.m_color3;
-            data.m_color3UI = style.m_color3UI;
+            data.m_color3UI = style.m_color3.ToPlatColor();
             data.m_colorBitmapImageTint = style.m_colorBitmapImageTint;
-            data.m_colorBitmapImageTintUI = style.m_colorBitmapImageTintUI;
+            data.m_colorBitmapImageTintUI = style.m_colorBitmapImageTint.ToPlatColor();
             data.m_colorBorder = style.m_colorBorder;
-            data.m_colorBorderUI = style.m_colorBorderUI;
+            data.m_colorBorderUI = style.m_colorBorder.ToPlatColor();
             data.m_enumGradientFill = style.m_enumGradientFill;
             data.m_enumLinearGradientDirection = style.m_enumLinearGradientDirection;
             data.m_enumShape = style.m_enumShape;
@@ -1401,7 +1403,7 @@ namespace ElvaRo.WinForms.Charting
         internal static ElvaRo.RenderingDefinitions.IBitmapData ToImageResource(this System.Drawing.Image image)
             {
             // The image must be a Bitmap; any other Image type throws InvalidCastException here.
-            return new BitmapDataWinForms((System.Drawing.Bitmap)image, false);
+            return new ElvaRo.RenderingEngine.BitmapDataWinForms((System.Drawing.Bitmap)image, false);
             }
 
         internal static System.Drawing.Rectangle ToRectangle(this RectangleRD rect)
@@ -1459,7 +1461,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static System.Drawing.Bitmap ToBitmap(this ElvaRo.RenderingDefinitions.IBitmapData image)
             {
-            return BitmapDataWinForms.GetImage(image);
+            return ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(image);
             }
 
         internal static SharedFont ToFontInfo(this System.Drawing.Font font)
@@ -1671,42 +1673,13 @@ namespace ElvaRo.WinForms.Charting
             return ElvaRo.RenderingDefinitions.BorderType.None;
             }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs (Closest above is 016's Closest; this flavour
-        // holds none of these): the engine-point and vector helpers that ChartExtensions and MathRoutines call.
-        static internal double DistanceCbSquareTo(this ElvaRo.RenderingDefinitions.PointFloat a, ElvaRo.RenderingDefinitions.PointFloat b)
-            {
-            double dx = (double)a.X - b.X, dy = (double)a.Y - b.Y;
-            return dx * dx + dy * dy;
-            }
-
-        static internal ElvaRo.RenderingDefinitions.PointFloat[] Corners(this RectangleRD src, bool FirstTwice = false)
-            {
-            var dest = new ElvaRo.RenderingDefinitions.PointFloat[FirstTwice ? 5 : 4];
-            dest[0] = new ElvaRo.RenderingDefinitions.PointFloat(src.Left, src.Top);
-            dest[1] = new ElvaRo.RenderingDefinitions.PointFloat(src.Right, src.Top);
-            dest[2] = new ElvaRo.RenderingDefinitions.PointFloat(src.Right, src.Bottom);
-            dest[3] = new ElvaRo.RenderingDefinitions.PointFloat(src.Left, src.Bottom);
-            if (FirstTwice)
-                dest[4] = dest[0];
-            return dest;
-            }
-
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs:464 (MathRoutines calls it; the other engine-point
+        // helpers it calls, DistanceCbSquareTo/Corners/Normalized/ToRDPointFloat3D, stand in ElvaRo.Common.InternalExtensions).
         static internal void Rotate(this ref ElvaRo.RenderingDefinitions.PointFloat p, float sin, float cos)
             {
             float x = p.X, y = p.Y;
             p.X = x * cos - y * sin;
             p.Y = x * sin + y * cos;
-            }
-
-        static internal SharpDX.Vector3 Normalized(this SharpDX.Vector3 src)
-            {
-            src.Normalize();
-            return src;
-            }
-
-        internal static ElvaRo.RenderingDefinitions.PointFloat3D ToRDPointFloat3D(this SharpDX.Vector3 source)
-            {
-            return new ElvaRo.RenderingDefinitions.PointFloat3D(source.X, source.Y, source.Z);
             }
         }
 

@@ -181,7 +181,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_bInitDisposeStarted)
             {
                 if (newpchart != null)
-                    newpchart.SendChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, m_sObjectAlreadyDisposedMsg, new System.Diagnostics.StackTrace().ToString(), false, null);
+                    newpchart.ReportChartMessage(MessageSeverity.Warning, MessageType.DisposedObjectAction, this, m_sObjectAlreadyDisposedMsg, new System.Diagnostics.StackTrace().ToString(), false, null);
                 return false;
             }
 
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting
             bool bsent = false;
             if (m_Chart != null)
             {
-                m_Chart.SendChartMessage(eseverity, etype, sendercomponent, message, callstack, forcenocheck, exception);
+                m_Chart.ReportChartMessage(eseverity, etype, sendercomponent, message, callstack, forcenocheck, exception);
                 bsent = true;
             }
             else
@@ -313,6 +313,9 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
+        // from 016 ChartNode.cs (m_sParentChangedErrorMsg): the message text of the parent-sharing warning below.
+        private static string m_sParentChangedErrorMsg = "Chart objects parent changed. This could indicate sharing chart's object between multiple parents, and that is not supported";
+
         /// <summary>
         /// Warns when node newp already has another parent than newparent
         /// </summary>
@@ -345,7 +348,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // The labels are reversed: qparent is the existing parent but is
                             // printed as the new one.
-                            pchart.SendChartMessage(MessageSeverity.Warning, MessageType.ParentSharingError, newp, m_sParentChangedErrorMsg + "New parent: " + qparent.GetType().Name + ". Old parent:" + newparent.GetType().Name, null, false, null);
+                            pchart.ReportChartMessage(MessageSeverity.Warning, MessageType.ParentSharingError, newp, m_sParentChangedErrorMsg + "New parent: " + qparent.GetType().Name + ". Old parent:" + newparent.GetType().Name, null, false, null);
                             return true;
                         }
                     }

@@ -86,6 +86,8 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iMouseMoveOffsetFromDownY;
 		// The polar axis of a polar item (016 DraggableObject.m_axisPolar).
 		internal Axes.AxisPolar m_axisPolar = null;
+		// The Smith axis of a Smith item (011 DraggableObject.cs:58, first commit; 016 DraggableObject.m_axisSmith).
+		[NonSerialized] internal Axes.AxisSmith m_axisSmith;
 		[NonSerialized]
 		internal AxisX m_axisX;
 

@@ -125,13 +125,13 @@ namespace ElvaRo.WinForms.Charting
 				return null;
 			}
 
-			Fill returnOb = new Fill(fill.m_internalOwner as IChartNode);
+			Fill returnOb = new Fill(fill.m_Parent as IChartNode);
 			if (null != fill.m_bitmapFill)
 			{
 				// The fresh Fill already owns a default BitmapFill, which is disposed before it is
 				// replaced.
 				returnOb.m_bitmapFill.Dispose();
-				returnOb.m_bitmapFill = BitmapFill.HandleBitmapFill(fill.m_bitmapFill,externalApp);
+				returnOb.m_bitmapFill = BitmapFill.CloneForBitmapFill(fill.m_bitmapFill,externalApp);
 			}
 
 			returnOb.SetColor(fill.m_colorUI);

@@ -90,9 +90,9 @@ namespace ElvaRo.WinForms.Charting
 
 			// A polar axis owner drops its cached parameters on any grid change, so they are
 			// recomputed on the next use.
-			if (m_internalOwner != null && m_internalOwner is ElvaRo.WinForms.Charting.Axes.AxisPolarBase)
+			if (m_Parent != null && m_Parent is ElvaRo.WinForms.Charting.Axes.AxisPolarBase)
 			{
-				(m_internalOwner as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).ClearParameters();
+				(m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).ClearParameters();
 			}
 		
 			base.ExecPropertyChanged(this, node, chng, info);

@@ -47,7 +47,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 		internal override void ImplDispose(ChartNode node)
         {
-            LightningChart ownr = this.m_internalOwner as LightningChart;
+            LightningChart ownr = this.m_Parent as LightningChart;
             // The scroll bar is removed from the owner list only when the owner is a
             // LightningChart and the chart is attached.
             if (this.ChartIsAttached && ownr != null && ownr.m_listHorizontalScrollBars != null)

@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				rectangle.Update(m_view3D);
 				bool stateChanged = false;
-				PrepareItemRenderingMode(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
+				PrepareTransparency3D(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.m_matWorld);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MinFilter, RenderingDefinitions.TextureFilter.None);
 					m_rd.SetSamplerState(0, RenderingDefinitions.SamplerState.MagFilter, RenderingDefinitions.TextureFilter.None);
 				}
-				RestoreOITBlending(stateChanged);
+				FinishTransparency3D(stateChanged);
 			}
 			// When the last rectangle drawn ignored depth, depth testing is restored here so later
 			// passes are not drawn without it.
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 						if (polygon3D.mtqyh != null)
 						{
 							bool stateChanged = false;
-							PrepareItemRenderingMode(polygon3D, ref stateChanged, new DrawData[] { polygon3D.mtqyh, polygon3D.mtyzm }, true);
+							PrepareTransparency3D(polygon3D, ref stateChanged, new DrawData[] { polygon3D.mtqyh, polygon3D.mtyzm }, true);
 							polygon3D.mtyzx(this.m_view3D);
 							m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, polygon3D.natwi);
 							if (polygon3D.IsHighlighted())
@@ -380,7 +380,7 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 								m_rd.DrawWith3DDrawData(polygon3D.mtqyh);
 							}
-							RestoreOITBlending(stateChanged);
+							FinishTransparency3D(stateChanged);
 						}
 					}
 				}

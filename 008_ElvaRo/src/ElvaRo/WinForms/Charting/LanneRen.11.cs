@@ -125,7 +125,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 bool switchBlendParamsToDefault = false;
                 // nauoh is passed as a one-element array. ibiom may set
                 // switchBlendParamsToDefault, and that flag later decides whether xwzkd runs.
-                PrepareItemRenderingMode(series, ref switchBlendParamsToDefault, new DrawData[1] { series.nauoh }, false);
+                PrepareTransparency3D(series, ref switchBlendParamsToDefault, new DrawData[1] { series.nauoh }, false);
                 // The fill pass also runs for NoFill when contours are shown, so the NoFill branch
                 // below can only be reached with contours on.
                 if (showContours || series.m_fillStyle != SurfaceFillStyle.NoFill)
@@ -443,7 +443,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                     }
                 }
-                RestoreOITBlending(switchBlendParamsToDefault);
+                FinishTransparency3D(switchBlendParamsToDefault);
                 // Set again after the fill passes and ibion, before any wireframe pass.
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
                 // The four wireframe kinds are exclusive, and the first test that holds wins. In
@@ -829,7 +829,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.CreateShadowStackItems(item));
@@ -839,7 +839,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.m_rectText.Width / 2f, pointInt.Y - (float)series.m_title.m_rectText.Height / 2f, series.m_title.m_rectText.Width, series.m_title.m_rectText.Height);
                     // Anchor (0.5, 0.5) matches the centred box, so the title angle rotates it
                     // about the projected point.
-                    DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
+                    DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
                 }
             }
             // Runs for invisible series too. It puts the normals option back to 0 and applies it,

@@ -152,7 +152,7 @@ namespace ElvaRo.WinForms.Charting
 					// ibiom stores the previous fill state here, and ibion must get it back after
 					// the draw so the pair stays balanced.
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.m_pointGraphics }, true);
+					PrepareTransparency3D(series, ref prevFillState, new DrawData[] { series.m_pointGraphics }, true);
 
 					ibioh(series);
 					m_rd.DrawWith3DDrawData(series.m_pointGraphics);
@@ -174,7 +174,7 @@ namespace ElvaRo.WinForms.Charting
 
 					// The effect is detached so that the line pass below starts without it.
 					m_rd.CurrentEffectSet(null);
-					RestoreOITBlending(prevFillState);
+					FinishTransparency3D(prevFillState);
 				}
 				//LINES
 				if (series.m_bLineVisible && series.m_lineStyle != null && series.m_lineGraphics != null)
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { series.m_lineGraphics }, true);
+					PrepareTransparency3D(series, ref prevFillState, new DrawData[] { series.m_lineGraphics }, true);
 
 					ibioh(series);
 					m_rd.DrawWith3DDrawData(series.m_lineGraphics);
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.EnableAntiAlias(true);
 					}
 
-					RestoreOITBlending(prevFillState);
+					FinishTransparency3D(prevFillState);
 				}
 
 				//RESTORE THE PREVIOUS STATES......
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting
 
 					var title_geom = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText,
 						new ElvaRo.RenderingDefinitions.PointFloat(pi.X, pi.Y), series.m_title.m_font, series.m_title.m_color,
-						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText, false);
+						ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
 
 					// Shadow geometries are added before the title, so they come first in the
 					// list.
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting
 						(float)series.m_title.m_rectText.Width, (float)series.m_title.m_rectText.Height);
 					DrawRectFillRotatedBordered(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
-						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
 				}
 				m_rd.DisableAuxDepthStencilSurface();
 			} //VISIBLE SERIES
@@ -486,10 +486,10 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 					bool prevFillState = false;
-					PrepareItemRenderingMode(series, ref prevFillState, new DrawData[] { item.m_ddDrawData }, true);
+					PrepareTransparency3D(series, ref prevFillState, new DrawData[] { item.m_ddDrawData }, true);
 					if (item.m_ddDrawData != null)
 						m_rd.DrawWith3DDrawData(item.m_ddDrawData);
-					RestoreOITBlending(prevFillState);
+					FinishTransparency3D(prevFillState);
 
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 				}
@@ -706,7 +706,7 @@ namespace ElvaRo.WinForms.Charting
 
 						bool prevFillState = false;
 						// Textures come from both the fill chain and the wireframe chain.
-						PrepareItemRenderingMode(item, ref prevFillState, GetMeshModelTextures(item), true);
+						PrepareTransparency3D(item, ref prevFillState, GetMeshModelTextures(item), true);
 
 						//render the mesh
 						if (item.natwd != null)
@@ -717,7 +717,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (!wireColorM.IsEmpty && item.natwe != null)
 							item.natwe.Material.iljyg.cwyhm = wireColorM;
-						RestoreOITBlending(prevFillState);
+						FinishTransparency3D(prevFillState);
 					}
 				}
 				// Shared states are put back so later passes start from identity, Gouraud shading,

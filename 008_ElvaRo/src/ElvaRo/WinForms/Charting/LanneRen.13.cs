@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
                 title.m_strTitleText, textPosition,
                 title.m_font,
                 title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
-                title.m_dAngle, ref title.m_rectText, false);
+                title.m_dAngle, ref title.m_rectText);
 
             if (title == lmtbs.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem &&
                 title.m_mouseHighlight != Highlight.None)
@@ -111,7 +111,7 @@ namespace ElvaRo.WinForms.Charting
                 title.m_fill, false, RectangleRD.Empty,
                 title.m_dAngle, title.m_border.m_style,
                 (float) title.m_border.m_dWidth,
-                title.m_border.m_color1, title.m_border.m_color2, false, false);
+                title.m_border.m_color1, title.m_border.m_color2, false);
 
             m_rd.DrawRotatedStringBatch(texts, false);
 

@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
                             surfaceScales, null, text,
                             new ElvaRo.RenderingDefinitions.PointFloat(left, top),
                             titleFont, fontColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0,
-                            ref nameTextItemList[i].vfljj, true));
+                            ref nameTextItemList[i].vfljj));
 
                         // Each accepted line moves the next one down by its height plus a 2 pixel
                         // gap.
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
                         surfaceScales, null, text,
                         new ElvaRo.RenderingDefinitions.PointFloat(left + addToLeft, top),
                         titleFont, fontColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Near, 90,
-                        ref nameTextItemList[i].vfljj, true));
+                        ref nameTextItemList[i].vfljj));
                     ElvaRo.RenderingDefinitions.RectangleRD titleStringSize = this.lmtgu.Invoke(text, titleFont);
 
                     // With rotated text the line height adds to the block width and the longest

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			this.DrawRectFillRotatedBordered(rdInnerShow, pnHorizontalAlign, fill, true,
 				RectangleRD.Empty, 0.0, borderType, borderWidth, borderColor, borderColor,
-				bDeferred, bDeferred);
+				bDeferred);
 
 			// The caller's box rectangle receives the inner bounds, not the bounds that include
 			// the shadow or border.

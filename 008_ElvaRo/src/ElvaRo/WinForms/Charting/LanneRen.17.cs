@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dTitleAngle = -axPolar.m_title.m_dAngle;
 						}
-						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false);
 						axPolar.m_title.m_dDrawAngle = dTitleAngle;
 					}
 					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dUnitsAngle = -axPolar.m_units.m_dAngle;
 						}
-						this.DrawRectFillRotatedBordered(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false);
 						axPolar.m_units.m_dDrawAngle = dUnitsAngle;
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
@@ -123,8 +123,8 @@ namespace ElvaRo.WinForms.Charting
 						// over it in the Idle state with scrolling allowed.
 						if (axPolar.m_bUserInteraction && axPolar.m_mouseHighlight != Highlight.None &&
 							(
-							axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragAxis ||
-							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle && axPolar.m_bAllowMouseScrolling)
+							axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.OverAxis ||
+							(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.Axis && axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.None && axPolar.m_bAllowMouseScrolling)
 							))
 						{
 							if (axPolar.m_mouseHighlight == Highlight.Simple)
@@ -153,8 +153,8 @@ namespace ElvaRo.WinForms.Charting
 							// the mouse in the Idle state.
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragScaleMin ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle)))
+								axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.OverScaleNib ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNib && axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.None)))
 							{
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -169,8 +169,8 @@ namespace ElvaRo.WinForms.Charting
 							location = new ElvaRo.RenderingDefinitions.PointFloat(axPolar.m_scaleNibMaxRect.Left, axPolar.m_scaleNibMaxRect.Top);
 							if (axPolar.m_bUserInteraction &&
 								(
-								axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.DragScaleMax ||
-								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.m_state == ElvaRo.WinForms.Charting.Axes.AxisPolarBase.State.Idle)))
+								axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.DraggingScaleNib ||
+								(axPolar.m_mouseOverState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.MouseOverState.ScaleNibMax && axPolar.m_cursorState == ElvaRo.WinForms.Charting.Axes.AxisRoundBase.CursorState.None)))
 							{
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.White, 50);
 							}
@@ -671,7 +671,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							sector.naumr = axPolar.yqngu(title);
 						}
-						ElvaRo.RenderingDefinitions.BatchTextDrawItem textHandle1 = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText, false);
+						ElvaRo.RenderingDefinitions.BatchTextDrawItem textHandle1 = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText);
 
 						if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title && title.m_mouseHighlight != Highlight.None)
 						{
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.m_rectText.Width / 2f, titlePos.Y - title.m_rectText.Height / 2f, title.m_rectText.Width, title.m_rectText.Height);
 						title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
-						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
+						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
 						// Draw all titles I have generated
 						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}

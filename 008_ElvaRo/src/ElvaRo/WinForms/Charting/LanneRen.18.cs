@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                 pointText = axis.GetTitlePosition(title).PointRDToPoint();
             }
 
-            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText, false);
+            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText);
             // The highlight colour applies only while the mouse state refers to this exact title
             // object and highlighting is enabled for it.
             if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting
                 pointText = axis.GetTitlePosition(title).PointRDToPoint();
             }
 
-            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, title.m_dAngle, ref title.m_rectText, false);
+            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, title.m_dAngle, ref title.m_rectText);
             if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
             {
                 solidTitle.m_color = ibivs(title);
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting
             title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
             // The background is drawn before the text solids below, so the text stays on top of
             // it.
-            this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
+            this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
             viewRound.m_vecElementItems.AddRange(listSolids);
             m_rd.DrawRotatedStringBatch(listSolids, false);
         }
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
                 xAxisSmith.m_title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_title.m_dAngle;
                 dDrawAngle += MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_color1, xAxisSmith.m_title.m_border.m_color2, false, false);
+                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_color1, xAxisSmith.m_title.m_border.m_color2, false);
                 xAxisSmith.m_title.m_dDrawAngle = dDrawAngle;
             }
             // ============== Axis Units ============================================
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_units.m_rectText.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_units.m_rectText.Height / 2f), xAxisSmith.m_units.m_rectText.Width, xAxisSmith.m_units.m_rectText.Height);
                 xAxisSmith.m_units.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_color1, xAxisSmith.m_units.m_border.m_color2, false, false);
+                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_color1, xAxisSmith.m_units.m_border.m_color2, false);
                 xAxisSmith.m_units.m_dDrawAngle = dDrawAngle;
             }
 

@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
             Background = ibihc;
             CustomWeakEventAggregator.Subscribe(Background);
 
-            lmtfw = DpiHelper.yhukm();
+            lmtfw = DpiHelper.CheckIsProcessDPIAware();
             lmtft = (Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2));
 
             // Records this control's index before the count is raised. The event is not raised
@@ -802,7 +802,7 @@ namespace ElvaRo.WinForms.Charting
                 ibiik();
                 SizeChangedInt();
                 if (lmtlq != null)
-                    m_reGDI.gkgky = !(lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
+                    m_reGDI.AllowClipOptimization = !(lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
             }
 			catch (Exception)
 			{
@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting
 			if (lmtge && m_rd != m_reGDI && m_rd != null)
 			{
 				dgjsy eOldState = lmtfk;
-                ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
+                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 FreeAllDrawData(true);
 
                 m_OrgEngine = m_rd;
@@ -884,15 +884,15 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (!lmtge && m_OrgEngine != null)
 			{
-				// Before returning to the original engine, an image-output target on the GDI
-				// engine is finished through ibihu and reset to RenderEngine.
-				if (m_reGDI.gkglb != ElvaRo.RenderingEngine.CustomRenderTargetType.Unknown)
+				// Before returning to the original engine, a print target on the GDI
+				// engine is restored through RestoreRenderingProperties and reset to Form.
+				if (m_reGDI.destination != ElvaRo.Common.InternalEnums.Destination.Form)
 				{
-					if (m_reGDI.gkglb == ElvaRo.RenderingEngine.CustomRenderTargetType.ImageOutput)
-						ibihu();
-					m_reGDI.gkglb = ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine;
+					if (m_reGDI.destination == ElvaRo.Common.InternalEnums.Destination.Print)
+						RestoreRenderingProperties();
+					m_reGDI.destination = ElvaRo.Common.InternalEnums.Destination.Form;
 				}
-                ibiia(ElvaRo.RenderingEngine.CustomRenderTargetType.RenderEngine);
+                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 FreeAllDrawData(true);
 
                 m_rd = m_OrgEngine;

@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
 			if (!bRecalculateClippingBounds && iLeftMargin == iOldLeftMargin && iRightMargin == iOldRightMargin && iTopMargin == iOldTopMargin && iBottomMargin == iOldBottomMargin) {
 				return false;
 			}
-			m_viewXY.wsnvx(bRendering: false);
+			m_viewXY.InvalidateDrawData(false);
 			return true;
 		}
 		#endregion

@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_title.m_rectText = this.lmtgt.Invoke(this.m_title.m_strTitleText, font);
                 }
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, (IChartNodeInt)this.m_title, this.m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment) m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText);
                 ElvaRo.RenderingDefinitions.PointFloat pointFloat = ibimb( titleText, lmtgt );
                 // Centres the title box on the placed point. For example, a point of (200, 30) and
                 // a size of 80 x 20 give the box (160, 20, 80, 20).
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
                 // natzv keeps the same box with every component truncated to whole pixels. The
                 // fill is drawn with the unrounded box.
                 m_title.m_rectDraw = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
-                this.DrawRectFillRotatedBordered(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
+                this.DrawRectFillRotatedBordered(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false);
                 // Shadow items are added to the list before the title text, so the text is drawn
                 // after them and on top.
                 list.AddRange( m_title.m_shadow.CreateShadowStackItems( titleText ) );

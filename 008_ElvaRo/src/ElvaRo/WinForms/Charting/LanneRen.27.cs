@@ -483,7 +483,7 @@ namespace ElvaRo.WinForms.Charting
                 string valueText = axis.GetAxisEndPointLabelFormat(first);
                 string labelText = axis.FormatAxisValue(first, format, valueText, true);
                 // bounds is passed by reference to the label constructor.
-                BatchTextDrawItem label = new BatchTextDrawItem(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds, false);
+                BatchTextDrawItem label = new BatchTextDrawItem(axis.m_majorTickStyle, title, labelText, location, textPosition, color, backColor, borderColor, axis.m_dLabelsAngle, ref bounds);
                 ElvaRo.RenderingDefinitions.RectangleRD labelRect = label.m_rectFTextMeasured;
                 // When the label has no stored rectangle, it is measured from its text.
                 if (labelRect.IsEmpty)

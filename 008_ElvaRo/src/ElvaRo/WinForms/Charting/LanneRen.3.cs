@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.Views.ViewRound;
 using ElvaRo.WinForms.Charting.Views.ViewSmith;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -143,7 +144,7 @@ namespace ElvaRo.WinForms.Charting
             if (lmtfx)
             {
                 lmtfx = false;
-                ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.yhukn();
+                DpiHelper.UpdateDpiFromSystem();
                 UpdateDPI();
                 lmtbw = true;
             }
@@ -365,12 +366,12 @@ namespace ElvaRo.WinForms.Charting
                                 // Rendering can change the global DPI factors. They are restored
                                 // in the finally block because they are static and shared with
                                 // other charts.
-                                float dpiX_cachedX2 = ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiXFactor;
-                                float dpiY_cachedX2 = ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiYFactor;
+                                float dpiX_cachedX2 = DpiHelper.DpiXFactor;
+                                float dpiY_cachedX2 = DpiHelper.DpiYFactor;
                                 try
                                 {
-                                    DrawXYChartGDI();
-                                    ibizj(m_dcGDI);
+                                    ibihs();
+                                    DrawXYChartGDI(m_dcGDI);
                                 }
                                 catch (Exception e)
                                 {
@@ -418,8 +419,8 @@ namespace ElvaRo.WinForms.Charting
                                 finally
                                 {
                                     ibiht();
-                                    ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiXFactor = dpiX_cachedX2;
-                                    ElvaRo.WinForms.Charting.RenderOptions.DpiHelper.DpiYFactor = dpiY_cachedX2;
+                                    DpiHelper.DpiXFactor = dpiX_cachedX2;
+                                    DpiHelper.DpiYFactor = dpiY_cachedX2;
 
                                     if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                                     {
@@ -427,7 +428,7 @@ namespace ElvaRo.WinForms.Charting
                                         lmtcv = yOriginalWidth;
                                         lmtbw = true;
                                         lmtcx = lmtcw = 1;
-                                        ibihu();
+                                        RestoreRenderingProperties();
                                     }
 
                                     m_bTriggerGDIRender = false;
@@ -466,20 +467,20 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 else
                                 {
-                                    m_reGDI.gkgla = lmtdp;
-                                    m_reGDI.gkglb = rendererType;
+                                    m_reGDI.fileName = lmtdp;
+                                    m_reGDI.destination = rendererType;
                                 }
 
-                                m_reGDI.gkglc = m_iColorRenderDeviceClear;
-                                m_reGDI.gkgld = new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
+                                m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
+                                m_reGDI.PrintOffset = new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
                                 if (m_bTriggerGDIRender)
                                 {
-                                    m_reGDI.qodcg();
+                                    m_reGDI.ReInit();
                                 }
                                 // gkgkz false means the GDI device could not be created. This is
                                 // raised as RenderDeviceCreateFailed and reaches the caller,
                                 // because it is outside the try below.
-                                if (!m_reGDI.gkgkz)
+                                if (!m_reGDI.Usable)
                                 {
                                     throw new ChartException(this, MessageType.RenderDeviceCreateFailed, global::gtbbp.ljpln(43773), true);
                                 }
@@ -768,7 +769,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (_featureNumbers[2] > 0)
                                 {
-                                    if (m_viewXY.m_map.m_mapType == Map2DType.None)
+                                    if (m_viewXY.m_map.m_mapType == Map.MapType.Off)
                                     {
                                         CheckMapDDFreeingStatus();
                                         UpdateMapData();
@@ -911,7 +912,7 @@ namespace ElvaRo.WinForms.Charting
                             else if (m_chartType == ActiveView.View2D)
                             {
                                 bool hasXYSeries = m_viewXY.GetAll2DSeries().Count > 0;
-                                bool hasMap = m_viewXY.m_map.m_mapType != Map2DType.None || m_viewXY.m_map.m_listTileLayers.Count > 0;
+                                bool hasMap = m_viewXY.m_map.m_mapType != Map.MapType.Off || m_viewXY.m_map.m_listTileLayers.Count > 0;
                                 if (m_viewXY.m_map.m_bChartHasFaultySize)
                                 {
                                     m_viewXY.ZoomToFit();
@@ -1139,7 +1140,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (m_bDisposing || m_bDisposed)
                             break;
-                        global::gtayb iae;
+                        DelegateListEntry iae;
 
                         var go = m_qDelegateEventsAfterDraw;
                         lockTaken = false;
@@ -1157,24 +1158,24 @@ namespace ElvaRo.WinForms.Charting
                         }
                         
                         sendMaxCount++;
-                        if (iae.ylibn != null)
+                        if (iae.m_deleg != null)
                         {
                             if (InvokeRequired)
                             {
-                                BeginInvoke(iae.ylibn, iae.ylibo);
+                                BeginInvoke(iae.m_deleg, iae.m_aParams);
                             }
                             else
                             {
-                                iae.ylibn.DynamicInvoke(iae.ylibo);
+                                iae.m_deleg.DynamicInvoke(iae.m_aParams);
                             }
 
 
                             // After a cursor position event, a new value that differs from the
                             // cursor's value is applied through tvoxw. This code assumes the
                             // second argument is PositionChangedEventArgs.
-                            if (iae.ylibo[0] is LineSeriesCursor)
+                            if (iae.m_aParams[0] is LineSeriesCursor)
                             {
-                                PositionChangedEventArgs e = (iae.ylibo[1] as PositionChangedEventArgs);
+                                PositionChangedEventArgs e = (iae.m_aParams[1] as PositionChangedEventArgs);
                                 if (e.Cursor.m_dXValue != e.NewValue)
                                 {
                                     e.Cursor.tvoxw(e.NewValue);
@@ -1337,7 +1338,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_reGDI.Initialize(this, iabb);
 
-            m_reGDI.gkgky = !(lmtbt is ViewRoundBase);
+            m_reGDI.AllowClipOptimization = !(lmtbt is ViewRoundBase);
         }
 
         private int ibihj()
@@ -1467,6 +1468,34 @@ namespace ElvaRo.WinForms.Charting
             this.lmtbp.Stop();
             this.lmtfn = false;
             this.ibihh();
+        }
+
+        // from 016 LightningChart.cs (RestoreRenderingProperties), the pair of SaveRenderingProperties/SetPrintRenderingProperties (joined in
+        // LightningChart.Joined.cs); called where the first commit calls ibihu (LanneRen.2 engine swap back from GDI, LanneRen.3 print finally,
+        // both 016's RestoreRenderingProperties sites). 016 -> 008: m_bResizePending -> lmtbw (LanneRen.3:148 = 016 LanneRen.3:129),
+        // m_iResizeWidth/Height -> lmtcu/lmtcv and m_iClientSizeW/H -> lmtct/lmtcs (as SetPrintRenderingProperties), m_rdGDI -> lmtlq
+        // (its Graphics hjsyz, clip setter dycla).
+        private void RestoreRenderingProperties()
+        {
+            lmtbw |= (lmtcu != lmtct || lmtcv != lmtcs);
+            lmtcu = lmtct;
+            lmtcv = lmtcs;
+
+            m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
+            m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
+            m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
+            m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+            if (lmtlq != null)
+            {
+                if (lmtlq.hjsyz != null)
+                {
+                    lmtlq.hjsyz.ResetTransform();
+                }
+
+                lmtlq.dycla(RectangleRD.Empty);
+            }
+
+            SizeChangedInt();
         }
 
         void ibilh(object sender, EventArgs e)

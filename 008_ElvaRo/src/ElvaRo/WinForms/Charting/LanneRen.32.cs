@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting
 						// from the series fill.
 						while (serie.nauan.fbhiz.Count < RectCount)
 						{
-							serie.nauan.fbhiz.Add(Fill.ihjde(serie.m_fill, true));
+							serie.nauan.fbhiz.Add(Fill.HandleFill(serie.m_fill, true));
 						}
 
 						foreach (Fill fill in serie.nauan.fbhiz)
@@ -793,7 +793,7 @@ namespace ElvaRo.WinForms.Charting
 								BatchTextDrawItem TextPrimitive = new BatchTextDrawItem(serie, null,
 									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.m_color,
 									(ElvaRo.RenderingDefinitions.Alignment)horizontal_alignment, (ElvaRo.RenderingDefinitions.Alignment)vertical_alignment,
-									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle, false);
+									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle);
 								// The label is centred on the flipped point. It is drawn only if
 								// it overlaps the plot horizontally and the range 0 to lmtcs
 								// vertically.
@@ -836,7 +836,7 @@ namespace ElvaRo.WinForms.Charting
 
 										DrawRectFillRotatedBordered(DrawRect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 										serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth, serie.m_labelStyle.m_border.m_color1,
-										serie.m_labelStyle.m_border.m_color2, false, false);
+										serie.m_labelStyle.m_border.m_color2, false);
 									}
 
 									if (serie.m_labelStyle.m_shadow != null)
@@ -952,7 +952,7 @@ namespace ElvaRo.WinForms.Charting
 						DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 						serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth,
 						serie.m_labelStyle.m_border.m_color1, serie.m_labelStyle.m_border.m_color2,
-							AreaClipHolder, false);
+							AreaClipHolder);
 
 
 

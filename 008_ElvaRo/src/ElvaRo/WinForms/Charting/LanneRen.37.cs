@@ -802,7 +802,7 @@ namespace ElvaRo.WinForms.Charting
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlign,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlign,
 					marker.m_label.m_dAngle,
-					ref marker.m_label.m_rectText, false);
+					ref marker.m_label.m_rectText);
 				// osovb is measured with the label's own font. natzp is re-measured at 90% size
 				// and used for the background rectangle.
 				labelRender.m_rectFTextMeasured = this.lmtgt(marker.m_label.m_strTitleText, marker.m_label.m_font);

@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting
                 // the warning can appear again if the conflict returns after being resolved.
                 if (!m_bHighQualityFontBackgroundAlphaInvalidPropMsgGiven)
                 {
-                    ReportMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, gtbbp.ljpln(44763), string.Empty, false, null);
+                    ReportChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, gtbbp.ljpln(44763), string.Empty, false, null);
                     m_bHighQualityFontBackgroundAlphaInvalidPropMsgGiven = true;
                 }
             }
@@ -651,19 +651,19 @@ namespace ElvaRo.WinForms.Charting
         internal void ClearMarkerData()
         {
             if (m_view3D != null)
-                m_view3D.wsnvx(false);
+                m_view3D.InvalidateDrawData(false);
 
             if (m_viewPie3D != null)
                 m_viewPie3D.wsnvp();
 
             if (m_viewXY != null)
-                m_viewXY.wsnvx(false);
+                m_viewXY.InvalidateDrawData(false);
 
             if (m_viewPolar != null)
-                m_viewPolar.wsnvx(false);
+                m_viewPolar.InvalidateDrawData(false);
 
             if (m_viewSmith != null)
-                m_viewSmith.wsnvx(false);
+                m_viewSmith.InvalidateDrawData(false);
         }
 
         /// <summary>
@@ -673,14 +673,14 @@ namespace ElvaRo.WinForms.Charting
         internal bool RaiseChartEvent(Delegate dels, object[] par)
         {
             if (dels == null) return false;
-            if (m_chartObject == null) return false;
+            if (lmtbt == null) return false;
 
             if (m_chartOptions != null
-                 && m_chartOptions.m_bRaiseEventsAfterDraw && m_pendingChartEvents != null)
+                 && m_chartOptions.m_bRaiseEventsAfterDraw && m_qDelegateEventsAfterDraw != null)
             {
-                lock (m_pendingChartEvents)
+                lock (m_qDelegateEventsAfterDraw)
                 {
-                    m_pendingChartEvents.Enqueue(new global::gtayb(dels, par));
+                    m_qDelegateEventsAfterDraw.Enqueue(new DelegateListEntry(dels, par));
                 }
             }
             else
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         else if (method == null || target == null)
                         {
-                            ReportMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(44641), gtbbp.ljpln(44611), new StackTrace().ToString(), false, null);
+                            ReportChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(44641), gtbbp.ljpln(44611), new StackTrace().ToString(), false, null);
                         }
                         else
                         {
@@ -712,7 +712,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                     catch (TargetInvocationException)
                     {
-                        ReportMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(45537), gtbbp.ljpln(45365), new StackTrace().ToString(), false, null);
+                        ReportChartMessage(MessageSeverity.RecoverableError, MessageType.EventSystemError, gtbbp.ljpln(45537), gtbbp.ljpln(45365), new StackTrace().ToString(), false, null);
                     }
                 }
 
@@ -776,8 +776,8 @@ namespace ElvaRo.WinForms.Charting
 
             // Places the overlay 10 px inside the right and bottom margins, measured to its
             // centre, then converts the pixels through DIPs scaled by the DPI factor.
-            _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - m_chartObject.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
-            _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - m_chartObject.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - lmtbt.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
+            _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - lmtbt.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
 
             AddLogicalToRenderingList(_trialTimeAllmostOverNag._label);
         }
@@ -827,14 +827,14 @@ namespace ElvaRo.WinForms.Charting
                 m_strHint = "";
                 if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && IsInDesignMode()))
                 {
-                    if ((object)m_chartObject is ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar)
+                    if ((object)lmtbt is ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar)
                     {
                         if (m_viewPolar == null)
                         {
                             m_strHint = gtbbp.ljpln(45244);
                             return;
                         }
-                        var viewPolar = (object)m_chartObject as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
+                        var viewPolar = (object)lmtbt as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
                         var numPolarAxes = viewPolar.m_listAxesPolar != null ? viewPolar.m_listAxesPolar.Count : 0;
                         if (numPolarAxes == 0)
                         {
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting
                             return;
                         }
                     }
-                    else if ((object)m_chartObject is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY)
+                    else if ((object)lmtbt is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY)
                     {
                         if (m_viewXY == null)
                         {
@@ -850,7 +850,7 @@ namespace ElvaRo.WinForms.Charting
                             return;
                         }
 
-                        var viewXY = (object)m_chartObject as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+                        var viewXY = (object)lmtbt as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
                         var noXAxes = viewXY.m_listXAxes != null ? viewXY.m_listXAxes.Count : 0;
                         var noYAxes = viewXY.m_listYAxes != null ? viewXY.m_listYAxes.Count : 0;
 

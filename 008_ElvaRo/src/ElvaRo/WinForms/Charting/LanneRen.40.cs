@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
                         // created from m_fill.
                         while (series.nauan.fbhiz.Count < rectCount)
                         {
-                            series.nauan.fbhiz.Add(Fill.ihjde(series.m_fill, true));
+                            series.nauan.fbhiz.Add(Fill.HandleFill(series.m_fill, true));
                         }
 
                         if (series.nauan.fbhiz.Count > series.nauan.fbhix.Count)
@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.m_rectText;
                         series.m_labelStyle.m_rectText = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText, false);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText);
                         textItem.m_rectFTextMeasured = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         ElvaRo.RenderingDefinitions.PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.

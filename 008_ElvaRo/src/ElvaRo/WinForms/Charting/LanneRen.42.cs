@@ -31,10 +31,10 @@ namespace ElvaRo.WinForms.Charting
             if (!label.m_bVisible)
                 return;
 
-            RectangleRD LabelSize = MeasureText(label.m_strText, label.m_textStyle.m_font);
+            RectangleRD LabelSize = lmtgt(label.m_strText, label.m_textStyle.m_font);
 
-            float X = label.m_pnLocation.X;
-            float Y = label.m_pnLocation.Y;
+            float X = (float)label.m_pnLocation.X;
+            float Y = (float)label.m_pnLocation.Y;
 
             // The measured size is written back into the label so the rotation helper below, and
             // later hit tests, use the size of the current text.
@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Charting
             if (label.m_shadow.m_bVisible)
             {
                 Charting.Fill ShadowFill = new Charting.Fill((IChartNode)null);
-                ShadowFill.m_pnColor = label.m_shadow.m_pnColor;
+                ShadowFill.m_color = label.m_shadow.color;
                 ShadowFill.m_enumGradientFillType = Charting.GradientFill.Solid;
 
                 // The shadow uses the label rectangle centred on its location and moved by the
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting
                                                   LabelWidth, LabelHeight);
 
             DrawRectFillRotatedBorderedGDI(rdLabel, AnchorPoint, label.m_fill, label.m_bLimitInsideGraphMargins, m_viewXY.natrc, label.m_dAngle,
-                     label.m_border.m_style.PixAlign(), (float)label.m_border.m_dWidth, label.m_border.m_pnColor, label.m_border.m_pnColorHighlight);
+                     label.m_border.m_style.ToBorderKind(), (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2);
 
             //Rotation 
             Tools2D.ComputeAlignedPosition(new ElvaRo.RenderingDefinitions.SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight),
@@ -104,9 +104,9 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (bCutFlag)
                 {
-                    RectangleRD rdTextRectRot = m_rd.CalcRectRot(new SizeFloat(LabelWidth, LabelHeight), label.m_dAngle, 
-                                                                 new PointFloat(AnchorPoint.X, AnchorPoint.Y),
-                                                                 new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
+                    RectangleRD rdTextRectRot = m_rd.CalcRotatedRectBoundsRect(new ElvaRo.RenderingDefinitions.SizeFloat(LabelWidth, LabelHeight), label.m_dAngle, 
+                                                                 new ElvaRo.RenderingDefinitions.PointFloat(AnchorPoint.X, AnchorPoint.Y),
+                                                                 new ElvaRo.RenderingDefinitions.PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY));
                     // The rotated rectangle is moved down by half the text height less 2 px, and
                     // made 4 px taller. This gives 2 px of slack above and below, so glyph edges
                     // are not cut.
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                                                        pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + label.m_textStyle.m_shadow.m_offset.m_iY);
 
                     lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font, 
-                                        label.m_textStyle.m_shadow.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle,
+                                        label.m_textStyle.m_shadow.m_color, label.m_textStyle.m_dAngle + label.m_dAngle,
                                         ref rClipping);
                 }
                 else if (label.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
                                                            pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + iOffsetY[i]);
 
                         lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font,
-                                        label.m_textStyle.m_shadow.m_pnColorFar, label.m_textStyle.m_dAngle + label.m_dAngle,
+                                        label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle,
                                         ref rClipping);
                     }
                 }
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
                 // The main text is drawn last, over the shadow or outline. Its bounds are stored
                 // in the text style rectangle for later use.
                 lmtlq.dyckx(label.m_strText, new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX, pnStartposRot.Y + label.m_textStyle.m_offset.m_iY),
-                                pointAnchorRot, label.m_textStyle.m_font, label.m_textStyle.m_pnColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_RectangleRD);
+                                pointAnchorRot, label.m_textStyle.m_font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_rectText);
             }
 
             // Either flag may have changed the clip, so restore the clip saved above. When only

@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting
 				DrawRectFillRotatedBordered(shadowBounds, annotation.navgn, shadowFill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f,
-					ColorRD.Transparent, ColorRD.Transparent, true, false);
+					ColorRD.Transparent, ColorRD.Transparent, true);
 
 				m_rd.DisableLights();
 				m_rd.EnableAntiAlias(false);
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
 				DrawRectFillRotatedBordered(fillBounds, annotation.navgn, annotation.m_fill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f, ColorRD.Transparent,
-					ColorRD.Transparent, true, false);
+					ColorRD.Transparent, true);
 
 				// && binds tighter than ||, so natjk alone is enough to draw the highlight.
 				if (annotation.m_eInteraction != Interactable.No && annotation.m_bSelected ||
@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
 						DrawRectFillRotatedBordered(fillBounds, annotation.navgn, highlightFill, false,
 							RectangleRD.Empty, annotation.m_dAngle,
 							BorderType.None, 0.0f, ColorRD.Transparent,
-							ColorRD.Transparent, true, false);
+							ColorRD.Transparent, true);
 
 						highlightFill.Dispose();
 						highlightFill = null;
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
 				DrawRectFillRotatedBordered(bounds, new PointFloat(0.5f, 0.5f),
 					annotation.m_fillBorder, false, RectangleRD.Empty, 0,
 					BorderType.None, 0.0f, ColorRD.Transparent,
-					ColorRD.Transparent, true, false);
+					ColorRD.Transparent, true);
 
 				m_rd.DisableLights();
 			}

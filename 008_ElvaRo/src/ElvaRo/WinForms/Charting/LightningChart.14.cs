@@ -643,9 +643,9 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbf == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbf, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
+									m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbf, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid),
 										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
+										ElvaRo.RenderingDefinitions.LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(),
 										ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)
@@ -678,8 +678,8 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbh == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbh, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
-										LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
+									m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbh, GenerateDashedGridLinesData(minorGridPoints, true, state.pwndr.m_minorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_minorGrid.m_enumPattern), state.pwndr.m_minorGrid.m_iPatternScale,
+										ElvaRo.RenderingDefinitions.LineAntialias.None, state.pwndr.m_minorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								m_rd.DrawWithDrawData(state.pwndr.navbh);
 							}
@@ -727,16 +727,16 @@ namespace ElvaRo.WinForms.Charting
 										{
 											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
-										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
+										m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbg,
 											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											LineAntialias.None,
+											ElvaRo.RenderingDefinitions.LineAntialias.None,
 											gridColor, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, lineColors, true);
 									}
 									else
 									{
-										m_rd.MakeLineDrawData(ref state.pwndr.navbg,
+										m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbg,
 											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
-											LineAntialias.None,
+											ElvaRo.RenderingDefinitions.LineAntialias.None,
 											gridColor, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 									}
 								}
@@ -792,8 +792,8 @@ namespace ElvaRo.WinForms.Charting
 							{
 								if (state.pwndr.navbi == null)
 								{
-									m_rd.MakeLineDrawData(ref state.pwndr.navbi, GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
-										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, LineAntialias.None,
+									m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbi, GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid),
+										true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.None,
 										state.pwndr.m_majorGrid.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, true);
 								}
 								if (segment != null)

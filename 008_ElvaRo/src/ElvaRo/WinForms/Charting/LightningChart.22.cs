@@ -26,705 +26,889 @@ namespace ElvaRo.WinForms.Charting
 	{
 		#region Bar series rendering
 
-		private void RenderBarSeries(AxisX xAxis, RectangleRD fRect, chartscaletransforms winScaling = null)
+		// Body: 016 LightningChart.35.cs DrawBarSeriesVerticalGDI (the vertical twin of ibjat = 016 DrawBarSeriesHorizontalGDI; DrawBarSeries,
+		// 016 DrawBarSeriesGDI, calls it for vertical bars), names mapped by aligning 016's horizontal method with ibjat (GDI device lmtlq's
+		// dyc… methods, BarSeries nauan/fbhix/fbhiz/fbhja, group helpers ibimm/ibimh/ibimd); the third parameter is the axis area (Lcal) that
+		// DrawBarSeries passes, 016's AxisRange. The first-commit body is in LightningChart.22.Uncalled.cs.
+		private void RenderBarSeries(AxisX xAxis, RectangleRD fRect, Lcal segmentArea = null)
 		{
-			float segmentTop = 0.0f;
-			float segmentHeight  = 0.0f;
-			double minXVal = xAxis.m_dMinimum;
-			double maxXVal = xAxis.m_dMaximum;
+			float fGraphSegmentTopLocal;
+			float fGraphSegmentHeightLocal;
 
-			// winScaling replaces the X range only for sprite layout and base pixel. Series clip
-			// areas below still use the axis minimum and maximum.
-			if (winScaling != null)
+			double dMinimum = xAxis.m_dMinimum, dMaximum = xAxis.m_dMaximum;
+			if (segmentArea != null)
 			{
-				minXVal = winScaling.xMin;
-				maxXVal = winScaling.xMax;
+				dMinimum = segmentArea.oqoio;
+				dMaximum = segmentArea.oqoip;
 			}
-			int yAxisCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
-			// When ClipOrder is not AreaFirst, the rectangle clip is pushed before the series
-			// clip-area combination. Otherwise it is pushed after it. The shadow and bar passes
-			// both follow this order.
-			bool clipRectFirst = m_dcGDI.ClipOrder != ClipOrder.AreaFirst;
-			for (int yAxisIndx = 0; yAxisIndx < yAxisCount; yAxisIndx++)
+
+			int iYAxisCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+
+			// SVG output is the one case that sets the clip rectangle after the stencil is
+			// applied. Every other destination sets it before. This flag picks which of those two
+			// orders is used.
+			bool bDoStateSaveRestoreSVG = (m_dcGDI.botgm != global::ElvaRo.Common.InternalEnums.Destination.FileSVG);
+
+			for (int iYAxisIndex = 0; iYAxisIndex < iYAxisCount; iYAxisIndex++)
 			{
-				AxisY yAxis = m_viewXY.m_listYAxes[yAxisIndx];
-				yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-				var barSeriesList = new List<BarSeries>();
-				int maxSeriesLength = 0;
-				var zeroPos = yAxis.GetValueAtPosition(0, segmentTop, segmentHeight);
-				bool isGroupColored = false;
-				int seriesCount = m_viewXY.m_listBarSeries == null ? 0 : m_viewXY.m_listBarSeries.Count;
-				for (int barSeriesIndx = 0; barSeriesIndx < seriesCount; barSeriesIndx++)
+
+				AxisY axisY = m_viewXY.m_listYAxes[iYAxisIndex];
+
+				axisY.GetGraphSegmentTopAndHeight(out fGraphSegmentTopLocal, out fGraphSegmentHeightLocal);
+
+				List<BarSeries> listBarSeries = new List<BarSeries>();
+				Int32 iMaximumValueCount = 0;
+				// This is the pixel y of value 0 on this axis's segment. The group layout uses it
+				// as the base from which bars grow up or down.
+				float fYCoordOfZero = axisY.GetValueToCoordinatesConversionResult(0, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
+				bool bAborted = false;
+
+
+
+				int iCount = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
+				for (int i = 0; i < iCount; i++)
 				{
-					BarSeries barSeries = m_viewXY.m_listBarSeries[barSeriesIndx];
-					if (!barSeries.m_bVisible) continue;
-					// Draw data is built only when the check fails. It is released after the
-					// series' labels with FreeDrawData(false).
-					if (!barSeries.CheckDrawData(m_viewXY))
-						barSeries.CreateDrawData(m_viewXY);
-					// X axis validity is checked for every visible series, including those on
-					// other X axes. Y axis validity is checked only for series on this X axis.
-					// With no Y axes, neither check runs.
-					if (!m_viewXY.BarSeriesHasValidXAxis(barSeries))
-						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Tex.GetString(89239), false);
-					if (barSeries.XAxis == xAxis)
+					BarSeries barSeries = m_viewXY.m_listBarSeries[i];
+					if (barSeries.m_bVisible)
 					{
-						if (!m_viewXY.BarSeriesHasValidYAxis(barSeries))
-							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, Tex.GetString(89298), false);
-						if (barSeries.yAxis == yAxis)
+						// The series is reattached to the view before its axes are checked (unconditionally, as ibjat does: this
+						// flavour's series have no owner-and-axes test).
+						barSeries.ChangeParentChartNode(m_viewXY);
+
+						// A bar series whose x-axis cannot be resolved stops the whole draw with
+						// an exception. It is not skipped quietly.
+						if (!m_viewXY.ContainsXAxisIndex(barSeries))
 						{
-							barSeries.GetGroupColored(ref isGroupColored);
-							if (!isGroupColored)
+							throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for BarSeries when trying to draw.", false);
+						}
+						if (barSeries.natkp == xAxis)
+						{
+							if (!m_viewXY.ContainsYAxisIndex(barSeries))
 							{
-								barSeriesList.Add(barSeries);
-								// The longest values array among the collected series sets the
-								// sprite count passed to the layout.
-								int segLen = barSeries.m_aValues.Length;
-								if (segLen > maxSeriesLength)
+								throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for BarSeries when trying to draw.", false);
+							}
+
+							if (barSeries.natkq == axisY)
+							{
+
+								// If the handler sets bAborted, the series is left out of grouping
+								// and drawing. bAborted is shared by all series on this axis, so
+								// once it is set, every later series on this axis is also skipped.
+								barSeries.opjyy(ref bAborted);
+								if (!bAborted)
 								{
-									maxSeriesLength = segLen;
+
+									listBarSeries.Add(barSeries);
+
+									// The longest value list sets how many groups
+									// GetBarSeriesGroupsVertical has to consider.
+									int iCurrentValueCount = barSeries.m_aValues.Length;
+									if (iCurrentValueCount > iMaximumValueCount)
+									{
+										iMaximumValueCount = iCurrentValueCount;
+									}
 								}
 							}
 						}
 					}
 				}
-				List<BarSprite> yAxisBarSprites = new List<BarSprite>();
-				// CalculateSprites returns how many series were laid out. The first and last
-				// sprite are cleared before the check, so an axis that gets no bars this pass
-				// keeps no sprite references from an earlier pass.
-				int barSerCount = this.CalculateSprites(barSeriesList, maxSeriesLength, ref yAxisBarSprites, minXVal, maxXVal);
-				yAxis.m_firstBarSprite = null;
-				yAxis.m_lastBarSprite = null;
-				if (0 < barSerCount)
+
+				List<BarGroup> groupDataList = new List<BarGroup>();
+				Int32 iGroupCount = ibimm(listBarSeries, iMaximumValueCount, ref groupDataList, dMinimum, dMaximum);
+				// The group data is stored on the axis, together with the first and last groups
+				// below. When there are no groups, both end references are null, so code reading
+				// them has to handle null.
+				axisY.navde = groupDataList;
+
+				int fGroupWidth = ibimh(xAxis, iGroupCount, groupDataList, segmentArea);
+				ibimd(xAxis, fGraphSegmentTopLocal, fGraphSegmentHeightLocal, axisY, fGroupWidth, iGroupCount, fYCoordOfZero, groupDataList);
+
+				axisY.navbj = null;
+				axisY.navbk = null;
+				if (iGroupCount > 0)
 				{
-					yAxis.m_listBarSprites = yAxisBarSprites;
-					int valBasePix = CalculateValueBasePixel(xAxis, barSerCount, yAxisBarSprites, winScaling);
-					BarSeriesValueProgression(xAxis, segmentTop, segmentHeight, yAxis, valBasePix, barSerCount, zeroPos, yAxisBarSprites);
-					yAxis.m_firstBarSprite = yAxisBarSprites[0];
-					yAxis.m_lastBarSprite = yAxisBarSprites[yAxisBarSprites.Count - 1];
+					axisY.navbj = groupDataList[0];
+					axisY.navbk = groupDataList[groupDataList.Count - 1];
 				}
 
-				float rectLeft = fRect.Left;
-				float rectRight = fRect.Right;
-				float rectTop = fRect.Top;
-				float rectBottom = fRect.Bottom;
+				// Draw.
+				float fLeft = fRect.Left;
+				float fRight = fRect.Right;
+				float fTop = fRect.Top;
+				float fBottom = fRect.Bottom;
 
-				// This clip area covers the whole plot rectangle and is the base that each series
-				// clip area is intersected with.
-				ClipAreaGraphics bmpClip = lmtlq.CreateClipArea(fRect, 0.0, ColorRD.White, ColorRD.White, 0.0);
+				// This full clip rectangle is the stencil base. The clip areas are cut out of it,
+				// so bars show only outside those areas.
+				ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataClipRect = lmtlq.dyckt(fRect, 0, ColorRD.White, ColorRD.White, 0);
 
-				// Layered is used when no axis layout is set, so the stack-segment limit never
-				// applies then.
-				YAxesLayout yaxisLayout = YAxesLayout.Layered;
+
+
+				YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
 				if (m_viewXY.m_axisLayout != null)
-					yaxisLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-
-				// OrderBy is stable, so series with equal ZIndex keep their list order. The same
-				// ordering is used for the shadow pass and the bar pass.
-				foreach (BarSeries barSeries in m_viewXY.m_bApplyZIndex? barSeriesList.OrderBy(x => x.ZIndex).ToList() : barSeriesList)
 				{
-                    ClipAreaGraphics clipArea = null;
-                    bool hasClipping = (barSeries.m_aClipAreas != null);
-                    if (hasClipping)
+					enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+				}
+
+
+
+				// Draw shadows...
+				Int32 iBarSeriesCount = listBarSeries.Count;
+				for (Int32 j = 0; j < iBarSeriesCount; j++)
+				{
+					BarSeries barSeries = listBarSeries[j];
+
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataClipAreas = null;
+					// Clip-area draw data is rebuilt for each series in both the shadow pass and
+					// the fill pass. Only the fill pass disposes its copy.
+					bool bClipAreasExist = (barSeries.m_aClipAreas != null);
+					if (bClipAreasExist)
 					{
-						clipArea = CreateClipAreaFromSeriesClip(barSeries, xAxis.m_dMinimum,xAxis.m_dMaximum, segmentTop, segmentHeight);
+
+						drawDataClipAreas = ibjbf(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
 					}
+
 					if (barSeries.m_shadow.m_bVisible)
 					{
-						RectangleRD fCompRect = lmtlq.GetCurrentRotationRectangle();
-						RectangleRD[] newRects = new RectangleRD[barSeries.m_drawHelper.m_listBarRectangles.Count];
-						for (int i = 0; i < barSeries.m_drawHelper.m_listBarRectangles.Count; i++)
+						RectangleRD rectSaved = lmtlq.dyckz();
+						RectangleRD[] rects = new RectangleRD[barSeries.nauan.fbhix.Count];
+						for (Int32 k = 0; k < barSeries.nauan.fbhix.Count; k++)
 						{
-							RectangleRD rectShad = barSeries.m_drawHelper.m_listBarRectangles[i];
-							// A shadow is kept if either the bar or the bar moved by the shadow
-							// offset overlaps fRect. For example, with Right 95, offset X 10 and
-							// rectLeft 100, Max(105, 95) = 105 is not below 100, so the shadow is
-							// kept. Culled entries get Width 0 and stay in the array, so indexes
-							// still match barRects.
-							if (!(Math.Max(rectShad.Right + barSeries.m_shadow.m_offset.m_iX, rectShad.Right) < rectLeft ||
-								rectRight < Math.Min(rectShad.Left, rectShad.Left + barSeries.m_shadow.m_offset.m_iX) ||
-								Math.Max(rectShad.Bottom, rectShad.Bottom + barSeries.m_shadow.m_offset.m_iY) < rectTop ||
-								rectBottom < Math.Min(rectShad.Top, rectShad.Top + barSeries.m_shadow.m_offset.m_iY)))
+							RectangleRD rect = barSeries.nauan.fbhix[k];
+
+							// A shadow rectangle is kept only if the bar or its offset copy
+							// overlaps the clip rectangle on both axes. For example, a bar
+							// spanning x 10..20 with a shadow offset of +5 covers x 10..25, so it
+							// is kept whenever fLeft <= 25.
+							if (!(
+							  (Math.Max(rect.Right + barSeries.m_shadow.m_offset.m_iX, rect.Right) < fLeft) || (fRight < Math.Min(rect.Left, rect.Left + barSeries.m_shadow.m_offset.m_iX)) ||
+							  (Math.Max(rect.Bottom, rect.Bottom + barSeries.m_shadow.m_offset.m_iY) < fTop) || (fBottom < Math.Min(rect.Top, rect.Top + barSeries.m_shadow.m_offset.m_iY))
+							  ))
 							{
-								newRects[i].X = rectShad.X + barSeries.m_shadow.m_offset.m_iX;
-								newRects[i].Y = rectShad.Y + barSeries.m_shadow.m_offset.m_iY;
-								newRects[i].Width = rectShad.Width;
-								newRects[i].Height = rectShad.Height;
+
+								rects[k].X = rect.X + barSeries.m_shadow.m_offset.m_iX;
+								rects[k].Y = rect.Y + barSeries.m_shadow.m_offset.m_iY;
+								rects[k].Width = rect.Width;
+								rects[k].Height = rect.Height;
 							}
 							else
 							{
-								newRects[i].Width = 0;
+								// A culled shadow keeps its slot in the array but gets zero width.
+								// This keeps the indexes in step with m_rectangles.
+								rects[k].Width = 0;
 							}
 						}
-						ClipAreaGraphics bmpClipShad = lmtlq.CreateClipAreaForPolygon(newRects, barSeries.m_shadow.color,
-							barSeries.m_shadow.color, LinePatternRD.Solid, 0, barSeries.m_shadow.color);
-						RectangleRD shadowClipRect = fRect;
-						// With stacked or segmented Y axes, the clip is reduced to this axis
-						// segment band, combined with fRect.
-						if (barSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
+
+						ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataRects = lmtlq.dyclj(rects, barSeries.m_shadow.color, barSeries.m_shadow.color, Direction.None, 0, barSeries.m_shadow.color);
+
+						RectangleRD rectClipShadow = fRect;
+						if (barSeries.m_bLimitYToStackSegment)
 						{
-							shadowClipRect = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-							shadowClipRect.CombineRect(fRect);
+							if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
+							{
+								// With stacked or segmented y-axis layout, m_bLimitYToStackSegment
+								// narrows clipping to this axis's own segment band inside
+								// clipRect.
+								ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+								rectSegment.Intersect(fRect);
+								rectClipShadow = rectSegment;
+							}
 						}
-						if (clipRectFirst)
+
+						if (bDoStateSaveRestoreSVG)
 						{
-							lmtlq.AddClipRect(shadowClipRect);
+							lmtlq.dycla(rectClipShadow);
 						}
-						if (hasClipping)
+
+						if (bClipAreasExist)
 						{
-							lmtlq.BeginClipCombination();
-							lmtlq.SetBaseClipArea(bmpClip);
-							lmtlq.IntersectClipArea(clipArea);
-							lmtlq.EndClipCombination();
+							lmtlq.dyckd();
+
+							lmtlq.dycka(drawDataClipRect);
+							lmtlq.dyckf(drawDataClipAreas);
+							lmtlq.dycke();
 						}
-						if (!clipRectFirst)
+
+						if (!bDoStateSaveRestoreSVG)
 						{
-							lmtlq.AddClipRect(shadowClipRect);
+							lmtlq.dycla(rectClipShadow);
 						}
-						lmtlq.AddClipArea(bmpClipShad, true);
-						// Puts back the rotation rectangle captured before the shadow clips were
-						// pushed.
-						lmtlq.AddClipRect(fCompRect);
+
+						lmtlq.dyckj(drawDataRects, true);
+
+
+						// The caller's clip rectangle is restored, so the next series starts from
+						// the same clip state.
+						lmtlq.dycla(rectSaved);
 					}
 					else
 					{
-						barSeries.m_shadowDrawData = null;
+						barSeries.nauam = null;
 					}
-					if (hasClipping)
+
+					if (bClipAreasExist)
 					{
-                        lmtlq.RemoveClipArea();
-                    }
+						lmtlq.dyckg();
+					}
 				}
 
 
 
-				List<List<DrawObjText>> yAxisTitledBarsObjs = new List<List<DrawObjText>>();
-				List<BarSeries> matchedBarSeriesForTitles = new List<BarSeries>();
-				List<RectangleRD> matchedBarSeriesForTitlesRectangles = new List<RectangleRD>();
-				List<RectangleRD> matchedBarSeriesForClipArea = new List<RectangleRD>();
-				List<bool> matchedBarSeriesForTitlesIsVertClip = new List<bool>();
 				
-				foreach(var barSeries in m_viewXY.m_bApplyZIndex? barSeriesList.OrderBy(x => x.ZIndex).ToList() : barSeriesList)
+				// Labels of stacked bars are queued in these five parallel lists and drawn after
+				// every bar on this axis. This stops later bars from covering them. The lists must
+				// stay the same length and in the same order.
+				List<List<BatchTextDrawItem>> delayedTextInsideBarSShadow = new List<List<BatchTextDrawItem>>();
+				List<BarSeries> delayedCustomRenderingSStacked = new List<BarSeries>();
+				List<RectangleRD> delayedCustomRenderingRectangleSStacked = new List<RectangleRD>();
+				List<RectangleRD> delayedCustomRenderingRectangleRestoreSStacked = new List<RectangleRD>();
+				List<bool> delayedCustomRenderingClipRectRestoreSStacked = new List<bool>();
+				
+				
+				  // Draw border/fill.
+				for (Int32 i = 0; i < iBarSeriesCount; i++)
 				{
-                    ClipAreaGraphics clipArea = null;
-                    bool hasClipping = (barSeries.m_aClipAreas != null);
-					if(hasClipping)
+					BarSeries barSeries = listBarSeries[i];
+
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataClipAreas = null;
+					bool bClipAreasExist = (barSeries.m_aClipAreas != null);
+					if (bClipAreasExist)
 					{
-						clipArea = CreateClipAreaFromSeriesClip(barSeries,xAxis.m_dMinimum,xAxis.m_dMaximum,segmentTop,segmentHeight);
+
+						drawDataClipAreas = ibjbf(barSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
 					}
-					int barsCount = barSeries.m_drawHelper.m_listBarRectangles.Count;
-					RectangleRD fCompRectXX = lmtlq.GetCurrentRotationRectangle();
-					if (0 < barsCount)
+
+					int iVerticesCount = barSeries.nauan.fbhix.Count;
+
+					RectangleRD rectSaved = lmtlq.dyckz();
+
+					if (0 < iVerticesCount)
 					{
-						bool isHighlighted = barSeries.IsHighlighted();
-						if (isHighlighted)
-							barSeries.m_borderColor.Highlight(ColorRD.Black, 50);
-						barSeries.m_bIsHighlighted = isHighlighted;
-						// The per-bar fill list is kept the same length as barRects. Missing
-						// entries are padded with deep copies of the series fill, and extra
-						// entries are removed.
-						while (barSeries.m_drawHelper.m_listBarFills.Count < barsCount)
+						// Gradient drawing.
+						bool bIsMouseInteractingWithSeries = barSeries.IsHighlighted();
+
+						ColorRD colorBorderActual = barSeries.m_clrBorderBuffered;
+						if (bIsMouseInteractingWithSeries)
 						{
-							barSeries.m_drawHelper.m_listBarFills.Add(
-								Fill.DeepCopy(barSeries.m_fill, true));
+							// The returned value is discarded. Whether colorBorderActual changes
+							// depends on CalculateGradient, and the border is later drawn with
+							// m_colorBorder either way.
+							colorBorderActual.CalculateGradient(ColorRD.Black, 50);
 						}
-						if (barSeries.m_drawHelper.m_listBarFills.Count > barSeries.m_drawHelper.m_listBarRectangles.Count)
+						barSeries.natjj = bIsMouseInteractingWithSeries;
+
+						// Adding Fill collections, if it is less than needed...
+						while (barSeries.nauan.fbhiz.Count < iVerticesCount)
 						{
-							for (int segIndx = barSeries.m_drawHelper.m_listBarRectangles.Count; segIndx < barSeries.m_drawHelper.m_listBarFills.Count; segIndx++)
+							barSeries.nauan.fbhiz.Add(Fill.ihjde(barSeries.m_fill, true));
+						}
+
+						  // Make sure the amount of fill objects is same as amount of rectangles.
+						if (barSeries.nauan.fbhiz.Count > barSeries.nauan.fbhix.Count)
+						{
+							// The loop calls RemoveFills repeatedly with the same arguments. After
+							// the first call the extra fills are already gone.
+							for (int j = barSeries.nauan.fbhix.Count; j < barSeries.nauan.fbhiz.Count; j++)
 							{
-								barSeries.RemoveFillFromRenderingInfo(barSeries.m_drawHelper.m_listBarRectangles.Count, barSeries.m_drawHelper.m_listBarFills.Count - barSeries.m_drawHelper.m_listBarRectangles.Count);
+								barSeries.rknub(barSeries.nauan.fbhix.Count, barSeries.nauan.fbhiz.Count - barSeries.nauan.fbhix.Count);
 							}
 						}
-						int colorListCountXX = barSeries.m_drawHelper.m_listBarFills.Count;
 
-						ColorRD fillColor = barSeries.m_fill.m_color;
-						ColorRD fillColor2 = barSeries.m_fill.m_colorGradient;
-						ColorRD fillColor3 = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
-						double fillDir = barSeries.m_fill.m_dGradientDirection;
-						GradientFill grdFillType = barSeries.m_fill.m_enumGradientFillType;
-						// Highlight tints are written into the per-bar fills only for this draw.
-						// Every tint is computed from the series base colours read above, not from
-						// each bar's own colour.
-						if (isHighlighted)
+						int fillCount = barSeries.nauan.fbhiz.Count;
+						// The series colors are saved before highlighting. Per-bar fills are set
+						// from these values and reset to them after drawing, so the highlight is
+						// never kept.
+						ColorRD colorFillBackup = barSeries.m_fill.m_color;
+						ColorRD colorFillGradientBackup = barSeries.m_fill.m_colorGradient;
+						ColorRD colorFillBitmapImageTintBackup = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
+
+						Double dGradientDirectionBackup = barSeries.m_fill.m_dGradientDirection;
+						GradientFill gradientFillTypeBackup = barSeries.m_fill.m_enumGradientFillType;
+
+						// Mouse-interaction...
+						if (bIsMouseInteractingWithSeries)
 						{
 							if (barSeries.m_mouseHighlight == Highlight.Blink)
 							{
+
+								// Each frame that draws a blinking highlight adds to the active
+								// effect count.
 								lmtcq++;
-								for (int indxx = 0; indxx < colorListCountXX; indxx++)
-								{
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(lmtby, 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2.Highlight(lmtby, 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3.Highlight(lmtby, 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
-								}
-							}
-							else if (barSeries.m_mouseHighlight == Highlight.Simple)
-							{
-								for (int indxx = 0; indxx < colorListCountXX; indxx++)
-								{
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3.Highlight(ConversionHelpers.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_enumGradientFillType = grdFillType;
-								}
-							}
-						}
-						int barSegmentCount = barSeries.m_drawHelper.m_listBarFills.Count;
-						List<double> gradDirsXX = null;
-						if (0 < barSegmentCount)
-						{
-							gradDirsXX = new List<double>(barSegmentCount);
-							for (int indxx = 0; indxx < barSegmentCount; indxx++)
-							{
-								gradDirsXX.Add(barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection);
-							}
-							// Bars with a negative value get the series gradient direction
-							// mirrored, so the gradient runs away from the base line on both
-							// sides. For example, 90 gives 270 and 450 gives 270. The previous
-							// directions are saved first and put back after drawing, so the
-							// mirroring does not build up across frames.
-							for (int indxx = 0; indxx < barSegmentCount; indxx++)
-							{
-								// m_listBarValues is indexed by fill position, so it must hold at
-								// least as many entries as barRects.
-								if (barSeries.m_drawHelper.m_listBarValues[indxx] < 0.0)
-								{
-									barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection = (360.0 - (fillDir % 360));
-								}
-							}
-						}
-						RectangleRD barsClipRect = fRect;
-                        if (barSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
-						{
-							barsClipRect = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-							barsClipRect.CombineRect(fRect);
-						}
-						if (clipRectFirst)
-						{
-							lmtlq.AddClipRect(barsClipRect);
-						}
-						if (hasClipping)
-						{
-							lmtlq.BeginClipCombination();
-							lmtlq.SetBaseClipArea(bmpClip);
-							lmtlq.IntersectClipArea(clipArea);
-							lmtlq.EndClipCombination();
-						}
-						if (!clipRectFirst)
-						{
-							lmtlq.AddClipRect(barsClipRect);
-						}
 
-						this.DrawStacks(barSeries.m_drawHelper.m_listBarRectangles, barSeries.m_drawHelper.m_listBarFills, 0,
-							(float)barSeries.m_dBorderWidth, barSeries.m_borderColor, false, BorderType.Inner);
-						
-
-						if (hasClipping)
-						{
-							lmtlq.RemoveClipArea();
-						}
-						if (gradDirsXX != null)
-						{
-							for (int indxx = 0; indxx < barSegmentCount; indxx++)
-							{
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_dGradientDirection = gradDirsXX[indxx];
-							}
-						}
-						// The restore writes the series base colours into every per-bar fill.
-						// After a highlighted frame, all bars carry the m_fill colours.
-						if (isHighlighted)
-						{
-							barSeries.m_fill.m_color = fillColor;
-							barSeries.m_fill.m_colorGradient = fillColor2;
-
-							for (int indxx = 0; indxx < colorListCountXX; indxx++)
-							{
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_color = fillColor;
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_colorGradient = fillColor2;
-								barSeries.m_drawHelper.m_listBarFills[indxx].m_bitmapFill.m_imageTintColor = fillColor3;
-							}
-						}
-					}
-					// The series clip area is used only by the bar drawing above, so it is
-					// disposed before the labels.
-					if (clipArea != null)
-					{
-						clipArea.Dispose();
-					}
-					for (int indx = 0; indx < barsCount; indx++)
-					{
-						RectangleRD betRect = barSeries.m_drawHelper.m_listBarRectangles[indx];
-						// A negative value index means the bar has no value mapping, so the bar
-						// index is used instead.
-						int valIndx = barSeries.m_drawHelper.m_listReductedAndSortedBarsToValues[indx];
-						if (valIndx < 0)
-							valIndx = indx;
-						if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[indx].Text != null && barSeries.m_aValues[indx].Text.Length > 0)
-						{
-							FontObj font = barSeries.m_labelStyle.m_font;
-							// Text bounds are cached per value and measured again only when empty
-							// or when the font size changes.
-							if (barSeries.m_aValues[valIndx].textBoundsRect == RectangleRD.Empty ||
-								barSeries.m_aValues[valIndx].textBoundsHeight != font.m_iSize)
-							{
-								barSeries.m_aValues[valIndx].textBoundsRect = lmtgt.Invoke(barSeries.m_aValues[valIndx].Text, font);
-								barSeries.m_aValues[valIndx].textBoundsHeight = font.m_iSize; 
-							}
-							RectangleRD titleBounds = barSeries.m_aValues[valIndx].textBoundsRect;
-							// A rotated label uses the axis-aligned bounds of the rotated text for
-							// placement. For example, 40×10 at 90° becomes 10×40.
-							if (barSeries.m_labelStyle.m_dAngle % 360.0 != 0.0)
-							{
-								float right;
-								float left;
-								float bottom;
-								float top;
-								float angle = SharpDX.MathUtil.DegreesToRadians((float)barSeries.m_labelStyle.m_dAngle);
-								RenderingEngineBase.GetRotatedRectBoundaries(titleBounds.Width, titleBounds.Height, angle, out right, out left, out bottom, out top);
-								titleBounds.Width = right - left;
-								titleBounds.Height = bottom - top;
-							}
-							double value = barSeries.m_aValues[valIndx].Value;
-							Alignment horizAllign = Alignment.Center;
-							Alignment vertAllign = Alignment.Center;
-							int xpos = 0;
-							float ypos = 0;
-							bool isVertClip = false;
-							bool hasUngroupColors = false;
-							if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
-							{
-								ypos = MathRoutines.RoundToInt(betRect.Y + betRect.Height / 2);
-								vertAllign = Alignment.Center;
-							}
-							else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop || barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
-							{
-								bool isTop = false;
-								int labelDist = barSeries.m_labelStyle.m_iDistance;
-								float borderWidth = (float)barSeries.m_labelStyle.m_border.m_dWidth;
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None ||
-                                    m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
-                                {
-                                    // With no stacking or plain Stack, the label side depends on
-                                    // the value's sign and on axis reversal. For example, BarTop
-                                    // with value -3 on a non-reversed axis gives isTop false, so
-                                    // the label goes to the bar's lower pixel edge, which is its
-                                    // far end. Other stacking modes ignore the sign.
-                                    isTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.yAxis.m_bReversed && value >= 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.yAxis.m_bReversed && value < 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.yAxis.m_bReversed && value >= 0) ||
-                                            (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.yAxis.m_bReversed && value < 0);
-                                }
-                                else
-                                {
-                                    isTop = ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.yAxis.m_bReversed) ||
-                                        (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.yAxis.m_bReversed));
-                                }
-								// When stacking is on, labels placed at BarTop or BarBottom are
-								// deferred and drawn after all series on this axis. This keeps
-								// them above bars of later series. Other vertical alignments leave
-								// this false and draw at once.
-								hasUngroupColors = (m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.None);
-								if (isTop)
+								for (Int32 j = 0; j < fillCount; j++)
 								{
-									ypos = MathRoutines.RoundToInt(betRect.Y);
+									// Each highlight color is a 50 percent mix of the saved base
+									// color with the blink color, or in the Simple case with the
+									// default highlight color.
+									barSeries.nauan.fbhiz[j].m_color = colorFillBackup.CalculateGradient(lmtby, 50);
+									barSeries.nauan.fbhiz[j].m_colorGradient = colorFillGradientBackup.CalculateGradient(lmtby, 50);
+									barSeries.nauan.fbhiz[j].m_bitmapFill.m_imageTintColor = colorFillBitmapImageTintBackup.CalculateGradient(lmtby, 50);
+									barSeries.nauan.fbhiz[j].m_enumGradientFillType = gradientFillTypeBackup;
 								}
-								else//bottom
-								{
-									// For a bottom anchor, the position is shifted by the text
-									// height. The distance and border width are then negated, so
-									// the shared Outside/inside step below moves the label the
-									// other way. For example, bottom 200, height 12, inside,
-									// distance 5 gives 188 + (-5) = 183.
-									ypos = MathRoutines.RoundToInt(betRect.Y + betRect.Height);
-									if (barSeries.m_labelStyle.m_bOutside == false)
-									{
-										ypos -= titleBounds.Height;
-									}
-									else
-									{
-										ypos += titleBounds.Height;
-									}
-									labelDist = -labelDist;
-									borderWidth = -borderWidth;
-								}
-								if (barSeries.m_labelStyle.m_bOutside)
-								{
-									vertAllign = Alignment.Near;
-									ypos -= labelDist;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos -= (float)borderWidth;
-									}
-								}
-								else
-								{
-									vertAllign = Alignment.Far;
-									ypos += labelDist;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos += (float)borderWidth;
-									}
-								}
-								
-							}
-							else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
-							{
-								// Labels tied to the axis segment edge may lie outside the plot
-								// area. The clip is widened to lmtlu, and the saved rotation
-								// rectangle is put back after the label.
-								isVertClip = true;
-								ypos = segmentTop;
-								if (barSeries.m_labelStyle.m_bOutside)
-								{
-									vertAllign = Alignment.Near;
-									ypos -= barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-								else
-								{
-									vertAllign = Alignment.Far;
-									ypos += barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos += (float)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-							}
-							else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
-							{
-								isVertClip = true;
-								ypos = segmentTop + segmentHeight;
-								if (barSeries.m_labelStyle.m_bOutside)
-								{
-									vertAllign = Alignment.Far;
-									ypos += barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos += (float)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-								else
-								{
-									vertAllign = Alignment.Near;
-									ypos -= barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										ypos -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-							}
-							if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft)
-							{
-								xpos = MathRoutines.RoundToInt(betRect.X);
-								if (barSeries.m_labelStyle.m_bOutside)
-								{
-									horizAllign = Alignment.Near;
-									xpos -= barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										// Horizontal offsets truncate the border width to int, so
-										// 1.5 gives 1. Vertical offsets keep it as float.
-										xpos -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-								else
-								{
-									horizAllign = Alignment.Far;
-									xpos += barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										xpos += (int)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-							}
-							else if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
-							{
-								xpos = MathRoutines.RoundToInt(betRect.X + betRect.Width / 2);
-								horizAllign = Alignment.Center;
-							}
-							else if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight)
-							{
-								xpos = MathRoutines.RoundToInt(betRect.X + betRect.Width);
-								if (barSeries.m_labelStyle.m_bOutside)
-								{
-									horizAllign = Alignment.Far;
-									xpos += barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										xpos += (int)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-								else
-								{
-									horizAllign = Alignment.Near;
-									xpos -= barSeries.m_labelStyle.m_iDistance;
-									if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
-									{
-										xpos -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
-									}
-								}
-							}
-							xpos += barSeries.m_labelStyle.m_offset.m_iX;
-							ypos += barSeries.m_labelStyle.m_offset.m_iY;
-							// Labels not tied to a segment edge keep lmtlu as the rectangle
-							// recorded for the deferred pass.
-							RectangleRD fCompRect2 = lmtlu;
-							if (isVertClip)
-							{
-								fCompRect2 = lmtlq.GetCurrentRotationRectangle();
-								lmtlq.AddClipRect(lmtlu);
 							}
 							else
 							{
-								lmtlq.AddClipRect(fRect);
+								if (barSeries.m_mouseHighlight == Highlight.Simple)
+								{
+									for (Int32 j = 0; j < fillCount; j++)
+									{
+										barSeries.nauan.fbhiz[j].m_color = colorFillBackup.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+										barSeries.nauan.fbhiz[j].m_colorGradient = colorFillGradientBackup.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+										barSeries.nauan.fbhiz[j].m_bitmapFill.m_imageTintColor = colorFillBitmapImageTintBackup.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+										barSeries.nauan.fbhiz[j].m_enumGradientFillType = gradientFillTypeBackup;
+									}
+								}
+							}
+						}
+
+						int gradientCount = barSeries.nauan.fbhiz.Count;
+						List<double> dGradientDirectionsOriginal = null;
+						if (0 < gradientCount)
+						{
+							dGradientDirectionsOriginal = new List<double>(gradientCount);
+							for (int j = 0; j < gradientCount; j++)
+							{
+								dGradientDirectionsOriginal.Add(barSeries.nauan.fbhiz[j].m_dGradientDirection);
 							}
 
-                            List<DrawObjText> incDrawObjects = new List<DrawObjText>();
-							// The cached measured size is read before m_shapeTextBounds is
-							// replaced. The label style's bounds are swapped only for building the
-							// text object and are restored after, whether or not the label is
-							// drawn.
-							var titleMeasureCheck = barSeries.m_aValues[valIndx].textBoundsRect;
-							var stlCheck = barSeries.m_labelStyle.m_shapeTextBounds;
-							barSeries.m_labelStyle.m_shapeTextBounds = lmtgt.Invoke(barSeries.m_aValues[valIndx].Text, font);
-							var barTxtDrawObj = new DrawObjText(barSeries, null, barSeries.m_aValues[valIndx].Text, new PointFloat(xpos, ypos), font,
-								barSeries.m_labelStyle.m_textColor, (AlignmentRD)horizAllign, (AlignmentRD)vertAllign, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_shapeTextBounds, false);
-							barTxtDrawObj.m_sTextStored = lmtgt.Invoke(barSeries.m_aValues[valIndx].Text, font);
-							PointFloat titlePos = ConvertCoordinates(barTxtDrawObj, lmtgt);
-
-							// The label rectangle is centred on the converted position and uses
-							// the unrotated measured size.
-							RectangleRD titleRect = new RectangleRD(titlePos.X - titleMeasureCheck.Width / 2f, titlePos.Y - titleMeasureCheck.Height / 2, titleMeasureCheck.Width, titleMeasureCheck.Height);
-							// Labels are culled horizontally against fRect and vertically against
-							// 0 to lmtcs.
-							if (!(titleRect.Right < rectLeft || rectRight < titleRect.Left || titleRect.Bottom < 0 || lmtcs < titleRect.Top))
+							for (int j = 0; j < gradientCount; j++)
 							{
-								// These four lists and yAxisTitledBarsObjs are filled together
-								// under the same condition. They must stay the same length,
-								// because the deferred pass reads them by one shared index.
-								if (hasUngroupColors)
+								// For a negative value the gradient direction is mirrored, so the
+								// gradient runs away from zero. For example, with a base direction
+								// of 90, 360 - 90 % 360 = 270. The direction is computed from the
+								// series fill direction, not the bar's own, and the original
+								// per-bar directions are restored after drawing. This reads
+								// m_values[j] for every fill, so m_values needs at least as many
+								// entries as there are fills.
+								if (barSeries.nauan.fbhiy[j] < 0)
 								{
-									matchedBarSeriesForTitles.Add(barSeries);
-									matchedBarSeriesForTitlesRectangles.Add(titleRect);
-                                    matchedBarSeriesForClipArea.Add(fCompRect2);
-                                    matchedBarSeriesForTitlesIsVertClip.Add(isVertClip);
-                                }
-                                else
-								{
-									if (barSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
-									{
-										RectangleRD rectVert = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-										rectVert.CombineRect(titleRect);
-										lmtlq.AddClipRect(rectVert);
-									}
-									else
-									{
-										lmtlq.AddClipRect(titleRect);
-									}
-									this.DrawRectPolygon(titleRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.natrc, barSeries.m_labelStyle.m_dAngle,
-										ConversionHelpers.ToBorderStyle(barSeries.m_labelStyle.m_border.m_style), (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1,
-										barSeries.m_labelStyle.m_border.m_color2);
+									barSeries.nauan.fbhiz[j].m_dGradientDirection = 360 - dGradientDirectionBackup % 360;
 								}
+							}
+						}
 
-								// Shadow objects go in before the text so they are drawn under it.
-								if (barSeries.m_labelStyle.m_shadow != null)
-								{
-									incDrawObjects.AddRange(barSeries.m_labelStyle.m_shadow.GetDrawObjects(barTxtDrawObj));
-								}
-								incDrawObjects.Add(barTxtDrawObj);
-								if (hasUngroupColors)
-								{
-									yAxisTitledBarsObjs.Add(incDrawObjects);
-								}
-								else
-								{
-									if (barSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
-									{
-										RectangleRD rectVert = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-										rectVert.CombineRect(fRect);
-										lmtlq.AddClipRect(rectVert);
-									}
-									else if (barSeries.m_labelStyle.m_bOutside)
-									{
-										lmtlq.AddClipRect(lmtlu);
-									}
-									else
-									{
-										lmtlq.AddClipRect(fRect);
-									}
-									lmtlq.DrawDrawObjs(incDrawObjects);
-								}
-                            }
-                            barSeries.m_labelStyle.m_shapeTextBounds = stlCheck;
-							if (isVertClip)
+						RectangleRD rectClipFill = fRect;
+						if (barSeries.m_bLimitYToStackSegment)
+						{
+							if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
 							{
-								lmtlq.AddClipRect(fCompRect2);
+								ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+								rectSegment.Intersect(fRect);
+								rectClipFill = rectSegment;
+							}
+						}
+
+
+
+						if (bDoStateSaveRestoreSVG)
+						{
+							lmtlq.dycla(rectClipFill);
+						}
+
+						if (bClipAreasExist)
+						{
+							lmtlq.dyckd();
+
+							lmtlq.dycka(drawDataClipRect);
+							lmtlq.dyckf(drawDataClipAreas);
+							lmtlq.dycke();
+						}
+
+
+						if (!bDoStateSaveRestoreSVG)
+						{
+							lmtlq.dycla(rectClipFill);
+						}
+
+						// The border is drawn with m_colorBorder, not colorBorderActual.
+						DrawStacks(barSeries.nauan.fbhix, barSeries.nauan.fbhiz, 0, (float)barSeries.m_dBorderWidth, barSeries.m_clrBorderBuffered, false);
+
+						
+						if (bClipAreasExist)
+						{
+							lmtlq.dyckg();
+						}
+
+						if (dGradientDirectionsOriginal != null)
+						{
+							for (int j = 0; j < gradientCount; j++)
+							{
+								barSeries.nauan.fbhiz[j].m_dGradientDirection = dGradientDirectionsOriginal[j];
+							}
+						}
+
+						// If is colored because of interactions...
+						if (bIsMouseInteractingWithSeries)
+						{
+							barSeries.m_fill.m_color = colorFillBackup;
+							barSeries.m_fill.m_colorGradient = colorFillGradientBackup;
+
+							for (Int32 j = 0; j < fillCount; j++)
+							{
+								barSeries.nauan.fbhiz[j].m_color = colorFillBackup;
+								barSeries.nauan.fbhiz[j].m_colorGradient = colorFillGradientBackup;
+								barSeries.nauan.fbhiz[j].m_bitmapFill.m_imageTintColor = colorFillBitmapImageTintBackup;
 							}
 						}
 					}
-					// Restores the rotation rectangle captured before this series changed the
-					// clip.
-					lmtlq.AddClipRect(fCompRectXX);
-                    barSeries.FreeDrawData(false);
-                }
-				// Deferred labels are drawn only after every series on this Y axis has drawn its
-				// bars.
-				if (0 < matchedBarSeriesForTitles.Count)
-				{
-					int matchedLen = matchedBarSeriesForTitles.Count;
-					for(int matchIndx = 0;matchIndx < matchedLen;matchIndx++)
+
+
+
+					if (drawDataClipAreas != null)
 					{
-						var matchedBarSeries = matchedBarSeriesForTitles[matchIndx];
-						var matchedTitleRect = matchedBarSeriesForTitlesRectangles[matchIndx];
-						var matchedDrawObjs = yAxisTitledBarsObjs[matchIndx];
-						bool matchedIsVertClip = matchedBarSeriesForTitlesIsVertClip[matchIndx];
-						var matchedClipRect = matchedBarSeriesForClipArea[matchIndx];
-						ClipAreaGraphics clipArea = null;
-						bool hasClipping = (matchedBarSeries.m_aClipAreas != null);
-						if (hasClipping)
+						drawDataClipAreas.Dispose();
+					}
+
+					
+					// Draw texts...
+					for (int j = 0; j < iVerticesCount; j++)
+					{
+						RectangleRD rectRect = barSeries.nauan.fbhix[j];
+						// A negative data index means the rectangle has no mapped source point, so
+						// the rectangle index is used instead.
+						int iDataPointIndex = barSeries.nauan.fbhja[j];
+						if (iDataPointIndex < 0)
 						{
-							clipArea = CreateClipAreaFromSeriesClip(matchedBarSeries, xAxis.m_dMinimum, xAxis.m_dMaximum, segmentTop, segmentHeight);
-							lmtlq.BeginClipCombination();
-							lmtlq.SetBaseClipArea(m_ddFillChartStencilGDI);
-							lmtlq.IntersectClipArea(clipArea);
-							lmtlq.EndClipCombination();
+							iDataPointIndex = j;
 						}
-						if (matchedBarSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
+
+						if (barSeries.m_labelStyle.m_bVisible)
 						{
-							RectangleRD rectVert = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-							rectVert.CombineRect(matchedTitleRect);
-							lmtlq.AddClipRect(rectVert);
+							// The null and empty text checks use index j, while everything after
+							// them uses iDataPointIndex.
+							if (barSeries.m_aValues[j].Text != null)
+							{
+
+								if (barSeries.m_aValues[j].Text.Length > 0)
+								{
+
+									SharedFont fontFont = barSeries.m_labelStyle.m_font;
+									// 016 caches the measured size on the value; this flavour's values keep no text size, so it is
+									// measured here as ibjat does.
+									RectangleRD rectTextUnrotated = lmtgt(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
+									RectangleRD rectTextMeasured = rectTextUnrotated;
+
+									if (barSeries.m_labelStyle.m_dAngle % 360 != 0)
+									{
+
+										float fWidthNew, fHeightNew, fMinXNew, fMinYNew;
+										float fAngleInRads = SharpDX.MathUtil.DegreesToRadians((float)barSeries.m_labelStyle.m_dAngle);
+										// For a rotated label, the bounding box of the rotated
+										// text replaces the measured size, so its placement
+										// accounts for the real extent.
+										ElvaRo.RenderingEngine.RenderingEngineBase.RotateRect(rectTextMeasured.Width, rectTextMeasured.Height, fAngleInRads, out fWidthNew, out fMinXNew, out fHeightNew, out fMinYNew);
+										rectTextMeasured.Width = fWidthNew - fMinXNew;
+										rectTextMeasured.Height = fHeightNew - fMinYNew;
+									}
+
+									double dValue = barSeries.m_aValues[iDataPointIndex].Value;
+
+									Alignment enumAlignmentH = Alignment.Center;
+									Alignment enumAlignmentV = Alignment.Center;
+
+									Int32 iTextX = 0;
+									float fTextY = 0;
+
+									bool bDrawTextInsideBarRectangleLocal = false;
+									bool bIsStackingStacked = false;
+
+									if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
+									{
+
+										fTextY = MathRoutines.RoundToInt(rectRect.Y + rectRect.Height / 2);
+										enumAlignmentV = Alignment.Center;
+									}
+									else if ((barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop) || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom))
+									{
+
+										bool bUseRectangleTop = false;
+
+										int iOffset = (int)barSeries.m_labelStyle.m_iDistance;
+										float fOuterBorderWidth = (float)barSeries.m_labelStyle.m_border.m_dWidth;
+										// In Overlap and Stack modes, a negative bar grows the
+										// other way, so top and bottom swap with the sign of the
+										// value as well as with axis reversal. In other modes only
+										// axis reversal swaps them.
+										if ((m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Overlap) || (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack))
+										{
+											bUseRectangleTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.natkq.m_bReversed && 0 <= dValue)
+														 || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && barSeries.natkq.m_bReversed && dValue < 0)
+														 || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.natkq.m_bReversed && 0 <= dValue)
+														 || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && !barSeries.natkq.m_bReversed && dValue < 0);
+										}
+										else
+										{
+											bUseRectangleTop = (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && !barSeries.natkq.m_bReversed)
+														 || (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom && barSeries.natkq.m_bReversed);
+										}
+										// Every mode except Overlap defers labels, not only Stack
+										// mode. This flag is set only for the BarTop and BarBottom
+										// alignments.
+										bIsStackingStacked = (m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Overlap);
+
+										// Select bar top or bottom based on axis orientation...
+										if (bUseRectangleTop)
+										{
+											fTextY = MathRoutines.RoundToInt(rectRect.Y);
+										}
+										else
+										{
+											fTextY = MathRoutines.RoundToInt(rectRect.Y + rectRect.Height);
+											if (!barSeries.m_labelStyle.m_bOutside)
+											{
+												// When anchored at the bar's bottom edge, the text
+												// height moves the label inward, or outward when
+												// m_bOutside is set. The distance and border width
+												// are negated so that the shared code below moves
+												// the label the opposite way.
+												fTextY -= rectTextMeasured.Height;
+											}
+											else
+											{
+												fTextY += rectTextMeasured.Height;
+											}
+
+											iOffset = -iOffset;
+
+											// Negate outline width, so that offset works correctly.
+											fOuterBorderWidth = -fOuterBorderWidth;
+										}
+
+										// An outside label is pushed away from the bar by the
+										// distance plus the outer border width. An inside label is
+										// pulled into the bar by the same amount.
+										if (barSeries.m_labelStyle.m_bOutside)
+										{
+											enumAlignmentV = Alignment.Near;
+
+											fTextY -= iOffset;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY -= fOuterBorderWidth;
+											}
+										}
+										else
+										{
+											enumAlignmentV = Alignment.Far;
+
+											fTextY += iOffset;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY += fOuterBorderWidth;
+											}
+										}
+									}
+									else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
+									{
+										// Segment-anchored labels save the current clip and clear
+										// it, so they can sit outside the bar.
+										bDrawTextInsideBarRectangleLocal = true;
+
+										// Select stack segment top or bottom based on axis orientation...
+										fTextY = fGraphSegmentTopLocal;
+
+										if (barSeries.m_labelStyle.m_bOutside)
+										{
+											enumAlignmentV = Alignment.Near;
+
+											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+										else
+										{
+											enumAlignmentV = Alignment.Far;
+
+											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+									}
+									else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
+									{
+										bDrawTextInsideBarRectangleLocal = true;
+
+										// Select stack segment top or bottom based on axis orientation...
+										fTextY = fGraphSegmentTopLocal + fGraphSegmentHeightLocal;
+
+										if (barSeries.m_labelStyle.m_bOutside)
+										{
+											enumAlignmentV = Alignment.Far;
+
+											fTextY += (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+										else
+										{
+											enumAlignmentV = Alignment.Near;
+
+											fTextY -= (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												fTextY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+									}
+
+
+									if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft)
+									{
+
+										iTextX = MathRoutines.RoundToInt(rectRect.X);
+										if (barSeries.m_labelStyle.m_bOutside)
+										{
+											enumAlignmentH = Alignment.Near;
+
+											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+										else
+										{
+											enumAlignmentH = Alignment.Far;
+
+											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+									}
+									else if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
+									{
+
+										iTextX = MathRoutines.RoundToInt(rectRect.X + rectRect.Width / 2);
+										enumAlignmentH = Alignment.Center;
+									}
+									else if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight)
+									{
+
+										iTextX = MathRoutines.RoundToInt(rectRect.X + rectRect.Width);
+										if (barSeries.m_labelStyle.m_bOutside)
+										{
+											enumAlignmentH = Alignment.Far;
+
+											iTextX += (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												iTextX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+										else
+										{
+											enumAlignmentH = Alignment.Near;
+
+											iTextX -= (int)barSeries.m_labelStyle.m_iDistance;
+											if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+											{
+												iTextX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+											}
+										}
+									}
+
+									// The user offset is added last, after alignment and distance,
+									// so it moves the final position.
+									iTextX += barSeries.m_labelStyle.m_offset.m_iX; // Add given label offset to calculated text location...
+									fTextY += barSeries.m_labelStyle.m_offset.m_iY;
+
+
+									#region Draw batch of text draw items
+									RectangleRD rectTextClipSaved = lmtlu;
+									if (bDrawTextInsideBarRectangleLocal)
+									{
+										rectTextClipSaved = lmtlq.dyckz();
+										lmtlq.dycla(lmtlu);
+									}
+									else
+									{
+										lmtlq.dycla(fRect);
+									}
+
+									List<BatchTextDrawItem> batchTextDrawItems = new List<BatchTextDrawItem>();
+									RectangleRD rectTextReal = rectTextUnrotated;
+									RectangleRD rectTextOld = barSeries.m_labelStyle.m_rectText;
+									// The style's measured rectangle is replaced for this item,
+									// which takes it by ref. It is restored to rectTextOld after
+									// the label is handled.
+									barSeries.m_labelStyle.m_rectText = lmtgt(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
+
+									BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iDataPointIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(iTextX, fTextY), fontFont, barSeries.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentH, (ElvaRo.RenderingDefinitions.Alignment)enumAlignmentV, barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_rectText);
+									batchTextDrawItem.m_rectFTextMeasured = lmtgt(barSeries.m_aValues[iDataPointIndex].Text, fontFont);
+
+									ElvaRo.RenderingDefinitions.PointFloat ptfCenterPoint = ibimb(batchTextDrawItem, lmtgt);
+									RectangleRD rectTextActual = new RectangleRD(ptfCenterPoint.X - rectTextReal.Width / 2, ptfCenterPoint.Y - rectTextReal.Height / 2, rectTextReal.Width, rectTextReal.Height);
+									// The label is skipped if it lies fully outside the clip area
+									// horizontally or outside the client height vertically. The
+									// vertical test uses 0 and m_iClientSizeH, not clipRect.
+									if (!((rectTextActual.Right < fLeft) || (fRight < rectTextActual.Left) || (rectTextActual.Bottom < 0) || (lmtcs < rectTextActual.Top)))
+									{
+										if (bIsStackingStacked)
+										{
+											delayedCustomRenderingSStacked.Add(barSeries);
+											delayedCustomRenderingRectangleSStacked.Add(rectTextActual);
+											delayedCustomRenderingRectangleRestoreSStacked.Add(rectTextClipSaved);
+											delayedCustomRenderingClipRectRestoreSStacked.Add(bDrawTextInsideBarRectangleLocal);
+										}
+										else
+										{
+											#region draw bar text border/fill
+
+											RectangleRD rectTextClip = rectTextActual;
+											if (barSeries.m_bLimitYToStackSegment)
+											{
+												if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
+												{
+													ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+													// The label-box clip is the part of the label that
+													// lies within this axis's segment band.
+													rectSegment.Intersect(rectTextActual);
+													rectTextClip = rectSegment;
+												}
+											}
+
+											lmtlq.dycla(rectTextClip);
+
+											DrawRectFillRotatedBorderedGDI(rectTextActual, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.natrc, barSeries.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(barSeries.m_labelStyle.m_border.m_style), (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+											#endregion
+										}
+
+
+										if (barSeries.m_labelStyle.m_shadow != null)
+										{
+
+											batchTextDrawItems.AddRange(barSeries.m_labelStyle.m_shadow.CreateShadowStackItems(batchTextDrawItem));
+										}
+
+										batchTextDrawItems.Add(batchTextDrawItem);
+										
+
+										if (bIsStackingStacked)
+										{
+											delayedTextInsideBarSShadow.Add(batchTextDrawItems);
+										}
+										else
+										{
+											// Outside labels without segment limiting get the
+											// empty clip rectangle. Segment limiting replaces that
+											// with the segment band even for outside labels.
+											RectangleRD rectStringClip = barSeries.m_labelStyle.m_bOutside ? lmtlu : fRect;
+											if (barSeries.m_bLimitYToStackSegment)
+											{
+												if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
+												{
+													ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+													rectSegment.Intersect(fRect);
+													rectStringClip = rectSegment;
+												}
+											}
+
+											lmtlq.dycla(rectStringClip);
+
+											lmtlq.dyckv(batchTextDrawItems);
+										}
+									}
+
+									barSeries.m_labelStyle.m_rectText = rectTextOld;
+
+									if (bDrawTextInsideBarRectangleLocal)
+									{
+										lmtlq.dycla(rectTextClipSaved);
+									}
+									#endregion
+								}
+							}
 						}
-						else
+					}
+
+					lmtlq.dycla(rectSaved);
+
+					// Per-frame draw data is released after each series' fills and labels are
+					// drawn.
+					barSeries.FreeDrawData(false);
+				}
+
+				if (0 < delayedCustomRenderingSStacked.Count)
+				{
+					Int32 iCount2 = delayedCustomRenderingSStacked.Count;
+					for (Int32 i = 0; i < iCount2; i++)
+					{
+						BarSeries barSeriesStacked = delayedCustomRenderingSStacked[i];
+						RectangleRD rectTextActualStacked = delayedCustomRenderingRectangleSStacked[i];
+						List<BatchTextDrawItem> batchTextDrawItemsStacked = delayedTextInsideBarSShadow[i];
+						bool bDrawTextInsideBarRectangleStacked = delayedCustomRenderingClipRectRestoreSStacked[i];
+						RectangleRD rectSavedStacked = delayedCustomRenderingRectangleRestoreSStacked[i];
+						
+						#region draw bar text border/fill
+
+						ElvaRo.RenderingEngines.Gdi.DrawDataGdi drawDataClipAreas = null;
+						bool bClipAreasExist = (barSeriesStacked.m_aClipAreas != null);
+						if (bClipAreasExist)
 						{
-							lmtlq.AddClipRect(matchedTitleRect);
+						   
+							drawDataClipAreas = ibjbf(barSeriesStacked, xAxis.m_dMinimum, xAxis.m_dMaximum, fGraphSegmentTopLocal, fGraphSegmentHeightLocal);
+
+							lmtlq.dyckd();
+							
+							// Deferred labels use the chart fill stencil as the base, not the
+							// per-axis clipRect data.
+							lmtlq.dycka(m_ddFillChartStencilGDI);
+							lmtlq.dyckf(drawDataClipAreas);
+							lmtlq.dycke();
+
 						}
-						ObjectUtils.SafeDispose(clipArea);
-						this.DrawRectPolygon(matchedTitleRect, new PointFloat(0.5f, 0.5f), matchedBarSeries.m_labelStyle.m_fill, !matchedBarSeries.m_labelStyle.m_bOutside, m_viewXY.natrc, matchedBarSeries.m_labelStyle.m_dAngle,
-						ConversionHelpers.ToBorderStyle(matchedBarSeries.m_labelStyle.m_border.m_style), (float)matchedBarSeries.m_labelStyle.m_border.m_dWidth, matchedBarSeries.m_labelStyle.m_border.m_color1,
-						matchedBarSeries.m_labelStyle.m_border.m_color2);
-						if (matchedBarSeries.m_bLimitYToStackSegment && (yaxisLayout == YAxesLayout.Stacked || yaxisLayout == YAxesLayout.Segmented))
+
+						RectangleRD rectTextClipStacked = rectTextActualStacked;
+						if (barSeriesStacked.m_bLimitYToStackSegment)
 						{
-							RectangleRD rectVert = new RectangleRD(fRect.Left, segmentTop, fRect.Width, segmentHeight);
-							rectVert.CombineRect(fRect);
-							lmtlq.AddClipRect(rectVert);
+							if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
+							{
+								ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+								rectSegment.Intersect(rectTextActualStacked);
+								rectTextClipStacked = rectSegment;
+							}
 						}
-						else
+
+						lmtlq.dycla(rectTextClipStacked);
+	
+						// The clip-area data is disposed once it has been used to build the
+						// stencil. The stencil stays active until DisableStencil below.
+						ElvaRo.RenderingEngine.DrawData.Dispose(drawDataClipAreas);
+						DrawRectFillRotatedBorderedGDI(rectTextActualStacked, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeriesStacked.m_labelStyle.m_fill, !barSeriesStacked.m_labelStyle.m_bOutside, m_viewXY.natrc, barSeriesStacked.m_labelStyle.m_dAngle, ChartExtensions.ToBorderKind(barSeriesStacked.m_labelStyle.m_border.m_style), (float)barSeriesStacked.m_labelStyle.m_border.m_dWidth, barSeriesStacked.m_labelStyle.m_border.m_color1, barSeriesStacked.m_labelStyle.m_border.m_color2);
+
+						RectangleRD rectStringClipStacked = fRect;
+						if (barSeriesStacked.m_bLimitYToStackSegment)
 						{
-							lmtlq.AddClipRect(fRect);
+							if ((enumYAxesLayout == YAxesLayout.Stacked) || (enumYAxesLayout == YAxesLayout.Segmented))
+							{
+								ElvaRo.RenderingDefinitions.RectangleRD rectSegment = new RectangleRD(fRect.Left, fGraphSegmentTopLocal, fRect.Width, fGraphSegmentHeightLocal);
+								rectSegment.Intersect(fRect);
+								rectStringClipStacked = rectSegment;
+							}
 						}
-						lmtlq.DrawDrawObjs(matchedDrawObjs);
-						if (matchedIsVertClip)
+
+						lmtlq.dycla(rectStringClipStacked);
+
+						lmtlq.dyckv(batchTextDrawItemsStacked);
+
+						if (bDrawTextInsideBarRectangleStacked)
 						{
-							lmtlq.AddClipRect(matchedClipRect);
+							lmtlq.dycla(rectSavedStacked);
 						}
-						if (hasClipping)
+
+						if (bClipAreasExist)
 						{
-							lmtlq.RemoveClipArea();
+							lmtlq.dyckg();
 						}
+
+						#endregion
 					}
 				}
 			}
@@ -734,17 +918,23 @@ namespace ElvaRo.WinForms.Charting
 		/// Draws each rectangle with the fill at the same index, so fills needs at least as many
 		/// items as betRects. The clip bound is the current rotation rectangle.
 		/// </summary>
+		// Body: 016 LanneRen.28.cs DrawRectListColorFilledGDI (ibjat and RenderBarSeries call it at 016's call sites; the angle is matchInd,
+		// the clip flag matchOutside, 016's fixed BorderType.Inner is borderType's default). The first-commit body is in
+		// LightningChart.22.Uncalled.cs.
 		private void DrawStacks(List<RectangleRD> betRects, List<Fill> fills, int matchInd, float borderWidth, ColorRD borderColor, bool matchOutside, 
 			BorderType borderType = BorderType.Inner)
 		{
-			int rectLen = betRects.Count;
-			RectangleRD rectBound = lmtlq.GetCurrentRotationRectangle();
-			PointFloat origin = new PointFloat(0.5f, 0.5f);
-			for (int i = 0; i < rectLen; i++)
+			int nRects = betRects.Count;
+
+			RectangleRD oldClip = lmtlq.dyckz();
+			ElvaRo.RenderingDefinitions.PointFloat ptfOffsetAll = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+			for (int i = 0; i < nRects; i++)
 			{
-				RectangleRD betRect = betRects[i];
+				RectangleRD rect = betRects[i];
 				Fill fill = fills[i];
-				DrawRectPolygon(betRect, origin, fill, matchOutside, rectBound, matchInd, ConversionHelpers.ToBorderStyle(borderType), borderWidth, borderColor, borderColor);
+
+				DrawRectFillRotatedBorderedGDI(rect, ptfOffsetAll, fill, matchOutside, oldClip, matchInd, ChartExtensions.ToBorderKind(borderType), borderWidth, borderColor, borderColor);
 			}
 		}
 

@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Charting
 				m_viewXY.pjpjq();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeDrawData(true);
+					m_viewXY.m_map.sqrzv(true);
 				}
 				// Marks map data for rebuilding on the next draw.
 				lmtjv = true;
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WinForms.Charting
 
       if (title.m_bDraggedByUser)
       {
-        var pos = CalculateDraggedTitleLocation(title, out verticalAlignment, out horizontalAlignment);
+        var pos = GetDataPositionedTitleLocation(title, ref verticalAlignment, ref horizontalAlignment);
 
         textPosition.X = pos.X;
         textPosition.Y = pos.Y;
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WinForms.Charting
         (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
       if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
       {
-        if (title.m_mouseHighlight != MouseOverHighlightMode.None)
+        if (title.m_mouseHighlight != Highlight.None)
           item.m_color = ibivs(title);
       }
 
@@ -1102,10 +1102,10 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Freeing that was requested earlier is carried out here, and the flag is reset so
                 // the freeing happens only once per request.
-                if (map.m_bFreeAllDrawDataCalled)
+                if (map.nvkjl)
                 {
-                    map.FreeDrawDataActual();
-                    map.m_bFreeAllDrawDataCalled = false;
+                    map.sqrzw();
+                    map.nvkjl = false;
                 }
             }
         }
@@ -1186,7 +1186,7 @@ namespace ElvaRo.WinForms.Charting
 		        {
 			        axisX.navbl = m_viewXY.natrc;
 
-			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        if(m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
 			        {
 				        axisX.navbl.X -= 1;
 				        axisX.navbl.Y -= 1;
@@ -1237,7 +1237,7 @@ namespace ElvaRo.WinForms.Charting
 			        axisX.navbl.Y = m_viewXY.natrc.Y;
 			        axisX.navbl.Height = m_viewXY.natrc.Height;
 
-			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        if(m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
 			        {
 				        axisX.navbl.Y -= 1;
 				        axisX.navbl.Height += 2;
@@ -1292,7 +1292,7 @@ namespace ElvaRo.WinForms.Charting
 
 			        // When the margin border renders behind series, page 1 grows by one pixel on
 			        // the left, top and bottom so the border line is not clipped away.
-			        if(m_viewXY.m_tbMarginBorder.RenderBehindSeriesEnabled())
+			        if(m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
 			        {
 				        axisX.navbm.X -= 1;
 				        axisX.navbm.Y -= 1;
@@ -1507,7 +1507,7 @@ namespace ElvaRo.WinForms.Charting
                 for (int i = 0; i < dMajorValues.Length; i++)
                 {
                     pts[j].X = (float)x - iMajorTickSmallHalf;
-                    pts[j].Y = MathRoutines.RoundToInt(axisY.ValueToCoord(dMajorValues[i], fTopY, fSegmentHeight));
+                    pts[j].Y = MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(dMajorValues[i], fTopY, fSegmentHeight));
                     j++;
                     pts[j].X = x + iMajorTickSmallHalf;
                     pts[j].Y = pts[j-1].Y;
@@ -1707,7 +1707,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // A missing fill, or one with style None, draws nothing. In that case no draw data is
             // built and no stencil state is touched.
-            if (fill == null || fill.m_enumStyle == SolidGradient.None)
+            if (fill == null || fill.m_enumStyle == RectFillStyle.None)
             {
                 return;
             }
@@ -1954,7 +1954,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void DrawColoredFill(ElvaRo.RenderingDefinitions.RectangleRD rect, double objectAngle, Fill fill, bool bRectangle, bool enableStencil)
         {
-            if (fill == null || fill.m_enumStyle == SolidGradient.None)
+            if (fill == null || fill.m_enumStyle == RectFillStyle.None)
             {
                 return;
             }
@@ -2539,7 +2539,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // The Y conversion receives the segment start and its length, so the Y
                         // test below uses the same segment as the conversion.
-                        tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+                        tickCoord = y_axis.GetValueToCoordinatesConversionResult(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
 
                         if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                         {
@@ -2582,7 +2582,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else //Y axis
                 {
-                    tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+                    tickCoord = y_axis.GetValueToCoordinatesConversionResult(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
                     if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                     {
                         points[index].X = edge1;
@@ -2623,7 +2623,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else //Y axis
                 {
-                    tickCoord = y_axis.ValueToCoord(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
+                    tickCoord = y_axis.GetValueToCoordinatesConversionResult(tickValue, segmentLimit1, segmentLimit2 - segmentLimit1);
                     if (segmentLimit1 <= tickCoord && tickCoord <= segmentLimit2)
                     {
                         points[index].X = edge1;
@@ -3066,7 +3066,7 @@ namespace ElvaRo.WinForms.Charting
 									}
 									// The vertical anchor is the line's Y value converted to a
 									// pixel row within the segment, rounded to a whole pixel.
-									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.ValueToCoord(constantLine.m_dValue, num3, num4));
+									num = (float)MathRoutines.RoundToInt(constantLine.m_axisY.GetValueToCoordinatesConversionResult(constantLine.m_dValue, num3, num4));
 									if (title2.m_enumVertAlign == AlignmentVertical.Top)
 									{
 										// Near and Far are used the opposite way from the series
@@ -3191,7 +3191,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								if (renderTitleState == _AutoPlacementStatus.NORMAUTO)
 								{
-									pointFloat2 = this.CalculateDraggedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
+									pointFloat2 = this.GetDataPositionedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
 									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (renderTitleState == _AutoPlacementStatus.LOCKED)
@@ -3200,13 +3200,13 @@ namespace ElvaRo.WinForms.Charting
 									// The position is converted to pixels on every pass and
 									// truncated to whole pixels, so the title follows zoom and
 									// pan.
-									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.ValueToCoordNonDPI(borderedFilledTitle.m_pointLockedValuePosition.X, false, null));
-									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.ValueToCoord(borderedFilledTitle.m_pointLockedValuePosition.Y, num3, num4));
+									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.ValueToCoordNonDPI(borderedFilledTitle.natzo.X, false, null));
+									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.GetValueToCoordinatesConversionResult(borderedFilledTitle.natzo.Y, num3, num4));
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
 								}
 								BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(seriesBaseXY, borderedFilledTitle, borderedFilledTitle.m_strTitleText, (new ElvaRo.RenderingDefinitions.PointFloat(pointFloat2.X, pointFloat2.Y)), font, borderedFilledTitle.m_color, (RenderingDefinitions.Alignment)stringAlignmentBasedHor, (RenderingDefinitions.Alignment)stringAlignmentBasedVert, borderedFilledTitle.m_dAngle, ref borderedFilledTitle.m_rectText);
-								PointFloat pointFloat3 = LightningChart.ibimb(batchTextDrawItem, this.lmtgt);
+								RenderingDefinitions.PointFloat pointFloat3 = this.ibimb(batchTextDrawItem, this.lmtgt);
 								// The title rectangle is centred on the point computed from the
 								// alignments and has the measured text size.
 								RectangleRD rectangleRD = new RectangleRD(pointFloat3.X - borderedFilledTitle.m_rectText.Width / 2f, pointFloat3.Y - borderedFilledTitle.m_rectText.Height / 2f, borderedFilledTitle.m_rectText.Width, borderedFilledTitle.m_rectText.Height);
@@ -3235,9 +3235,9 @@ namespace ElvaRo.WinForms.Charting
 									{
 										DrawRectFillRotatedBordered(rectangleRD, (new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f)), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.natrc, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
-									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
+									if (borderedFilledTitle == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && borderedFilledTitle.m_mouseHighlight != Highlight.None)
 									{
-										batchTextDrawItem.m_color = LightningChart.ibivs(borderedFilledTitle);
+										batchTextDrawItem.m_color = this.ibivs(borderedFilledTitle);
 									}
 									// Shadow items are added before the text item, so they are
 									// drawn underneath it.
@@ -3767,7 +3767,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 string strMapPowered = "";
 
-                var copyrightInformation = m_viewXY.m_map.GetCopyrightForAllLayers();
+                var copyrightInformation = m_viewXY.m_map.sqsaa();
 
                 if (bSatelliteData && !bStreetData)
                     strMapPowered = "Satellite data " + copyrightInformation.Item1;
@@ -4593,7 +4593,7 @@ namespace ElvaRo.WinForms.Charting
 
                 RectangleRD rectRoundGraphRectFrame = m_viewXY.natrb;
 
-                if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
+                if (lmtbt.m_tbMarginBorder.anglw())
                     DrawGraphBorderGDI();
 
                 // The inside rectangle is inset by one pixel on each side, so series do not cover
@@ -4786,7 +4786,7 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtcg == Destination.Print)
                 {
                     m_viewXY.natrb = rectRoundGraphRectFrame;
-                    if (lmtbt.m_tbMarginBorder.ThinBorderVisible())
+                    if (lmtbt.m_tbMarginBorder.anglw())
                         DrawGraphBorderGDI();
                 }
 

@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (capturedImage != null)
 					{
-						bitmap = global::BitmapDataWinForms.GetImage(capturedImage);
+						bitmap = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(capturedImage);
 						if (bitmap != null)
 						{
 							// new Bitmap(bitmap) makes an independent copy, so the source can be
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The converted bitmap is stretched into e.ClipRectangle and disposed by the using
 				// block. With no m_rd, only the base print runs.
-				using (var bitmap = global::BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(-1)))
+				using (var bitmap = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(-1)))
 				{
 					e.Graphics.DrawImage(bitmap, e.ClipRectangle);
 				}

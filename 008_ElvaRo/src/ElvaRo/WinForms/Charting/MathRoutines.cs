@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows;
 
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using SharpDX;
 
 using Vector3 = SharpDX.Vector3;
@@ -355,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
         {
           // Orders below 1 yield null without building a regression.
           if (order < 1) return null;
-          Mathematics.PolynomialRegression pf = new ElvaRo.WPF.BindableCharting.Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
+          Mathematics.PolynomialRegression pf = new Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
           return pf.Fit(xValuesToFit);
         }
 
@@ -364,7 +365,7 @@ namespace ElvaRo.WinForms.Charting
           // factors stays null whenever null is returned early.
           factors = null;
           if (order < 1) return null;
-          Mathematics.PolynomialRegression pf = new ElvaRo.WPF.BindableCharting.Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
+          Mathematics.PolynomialRegression pf = new Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
           factors = pf.Factors;
           return pf.Fit(xValuesToFit);
         }
@@ -1143,9 +1144,10 @@ namespace ElvaRo.WinForms.Charting
         internal static float[] GetMaxDistancesToVectors(Vector3[] vectors, IList<Vector3> coords)
         {
           // Exactly four vectors and at least one point are required.
-          Asserts.AreEqual(4, vectors.Length, "Invalid number of normals delivered");
-          Asserts.IsTrue(coords != null, "Null item given to maximum distance calculation. ");
-          Asserts.IsTrue(coords.Count > 0, "No points given on maximum distance calculation.");
+          // 016 checks these with its flavour Diag.Asserts (AreEqual/IsTrue); this flavour has none, so the core's Diag.Asserts.IsTrue (the same conditional check).
+          ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(vectors.Length == 4, "Invalid number of normals delivered");
+          ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(coords != null, "Null item given to maximum distance calculation. ");
+          ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(coords.Count > 0, "No points given on maximum distance calculation.");
           Vector3 v0 = vectors[0], v1 = vectors[1], v2 = vectors[2], v3 = vectors[3];
           float imaxM = float.NegativeInfinity, imaxM2 = float.NegativeInfinity,
             omaxM = float.NegativeInfinity, omaxM2 = float.NegativeInfinity,

@@ -341,6 +341,9 @@ namespace ElvaRo.WinForms.Charting
 		internal LineStyle m_lineStyle = null;
 		internal bool m_bKeyControlEnabled = true;
 		internal SizeDoubleXY m_size = null;
+		// Design-time mode: the setters above fill a nulled sub-object with defaults only then (declared in no part; nothing in the library
+		// sets it, so at run time a nulled sub-object stays null, as those setters' comments say).
+		internal bool m_designTimeMode;
 		internal PointIntXY m_offset = null;
 		internal Border m_border = null;
 

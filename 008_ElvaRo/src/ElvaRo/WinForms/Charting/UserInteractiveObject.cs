@@ -173,6 +173,11 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iStartItemPaddleXPos;
 		[NonSerialized]
 		internal int m_iStartItemPaddleYPos;
+		// Joined from 016 UserInteractiveObject (read by the joined polar/Smith axis interaction, ChartEventMarker's drag and the dragged-title position):
+		// the redraw request and the drag's start offset.
+		[NonSerialized] internal bool m_bRefreshDraw = true;
+		[NonSerialized] internal int m_iDraggedOffsetStartX;
+		[NonSerialized] internal int m_iDraggedOffsetStartY;
 		[NonSerialized]
 		internal bool m_bMouseOverItem;
 		[NonSerialized]

@@ -27,12 +27,6 @@ namespace ElvaRo.WinForms.Charting.Axes
 	[Description("Base class for polar axes.")]
 	public class AxisPolarBase : AxisRoundBase
 	{
-		// What a mouse drag on the axis moves: the axis, the circumference or one end of the scale.
-		internal enum State { Idle, DragAxis, DragCircumference, DragScaleMin, DragScaleMax }
-
-		[NonSerialized]
-		internal State m_state = State.Idle;
-
 		#region Exposed dependency properties
 		/// <summary>
 		/// Inner margin. This is a dependency property.
@@ -1259,7 +1253,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		public override void SetProperCursor()
 		{
 			// The drag cursor is shown only while scrolling is allowed.
-			if (m_state == State.DragAxis)
+			if (m_cursorState == CursorState.OverAxis)
 			{
 				if (m_bAllowMouseScrolling)
 				{
@@ -1808,7 +1802,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 						case MouseOverState.Axis:
 							if (m_bAllowMouseScrolling)
 							{
-								m_state = State.DragAxis;
+								m_cursorState = CursorState.OverAxis;
 								// The range is captured once at press time. Every move rebuilds
 								// the range from this snapshot, so coercion and snapping on one
 								// move do not add up over later moves.
@@ -1817,12 +1811,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 							}
 							break;
 						case MouseOverState.Circle:
-							m_state = State.DragCircumference;
+							m_cursorState = CursorState.OverCircle;
 							break;
 						case MouseOverState.ScaleNib:
 							if (m_bAllowMouseScaling)
 							{
-								m_state = State.DragScaleMin;
+								m_cursorState = CursorState.OverScaleNib;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
@@ -1830,14 +1824,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 						case MouseOverState.ScaleNibMax:
 							if (m_bAllowMouseScaling)
 							{
-								m_state = State.DragScaleMax;
+								m_cursorState = CursorState.DraggingScaleNib;
 								m_dMinAmplitudeOnStart = m_dMinAmplitude;
 								m_dMaxAmplitudeOnStart = m_dMaxAmplitude;
 							}
 							break;
 						// A press on no interactive part leaves the axis idle.
 						default:
-							m_state = State.Idle;
+							m_cursorState = CursorState.None;
 							m_eInteraction = InteractionState.IdleOver;
 							break;
 					}
@@ -1885,9 +1879,9 @@ namespace ElvaRo.WinForms.Charting.Axes
 					dAmplDelta = ChartTools.RoundToNearestInterval(dAmplDelta, m_dMajorDivMagnitude);
 				}
 
-				switch (m_state)
+				switch (m_cursorState)
 				{
-					case State.DragAxis:
+					case CursorState.OverAxis:
 						if (m_bAllowMouseScrolling)
 						{
 							// Each amplitude coercion checks against the other bound's current
@@ -1897,10 +1891,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 							SetCurrentValue(MaxAmplitudeProperty, m_dMaxAmplitudeOnStart + dAmplDelta);
 						}
 						break;
-					case State.DragCircumference:
+					case CursorState.OverCircle:
 						SetCurrentValue(AngleOriginProperty, MathRoutines.RadiansAsDegrees(m_dOrigAngleAtDragStart + dAngleDelta));
 						break;
-					case State.DragScaleMin:
+					case CursorState.OverScaleNib:
 						// A reversed scale nib flips the direction in which dragging moves the
 						// bound.
 						if (m_scaleNib.m_bReversed)
@@ -1912,7 +1906,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							SetCurrentValue(MinAmplitudeProperty, (m_dMinAmplitudeOnStart + dAmplDelta));
 						}
 						break;
-					case State.DragScaleMax:
+					case CursorState.DraggingScaleNib:
 						if (m_scaleNib.m_bReversed)
 						{
 							dAmplDelta = -dAmplDelta;
@@ -1922,7 +1916,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							SetCurrentValue(MaxAmplitudeProperty, (m_dMaxAmplitudeOnStart + dAmplDelta));
 						}
 						break;
-					case State.Idle:
+					case CursorState.None:
 						break;
 				}
 				m_bRefreshDraw = true;
@@ -1939,7 +1933,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			else
 			{
 				// Any other state ends an active drag.
-				m_state = State.Idle;
+				m_cursorState = CursorState.None;
 				if (m_mouseOverState == MouseOverState.None)
 				{
 					m_eInteraction = InteractionState.Idle;

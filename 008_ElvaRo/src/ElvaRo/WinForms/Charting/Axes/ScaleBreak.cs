@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             typeof(bool),
             typeof(ScaleBreak),
             new PropertyMetadata(true, OnEnabledChanged));
-        public static readonly DependencyProperty GapProperty = amynf<double, ScaleBreak>(
+        public static readonly DependencyProperty GapProperty = RegisterDependencyProperty<double, ScaleBreak>(
                 "Gap",
                 10d,
                 OnGapChanged,
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             typeof(Fill),
             typeof(ScaleBreak),
             new PropertyMetadata(null, OnFillChanged));
-        public static readonly DependencyProperty DiagonalLineSpacingProperty = amynf<double, ScaleBreak>(
+        public static readonly DependencyProperty DiagonalLineSpacingProperty = RegisterDependencyProperty<double, ScaleBreak>(
                 "DiagonalLineSpacing",
                 10d,
                 OnDiagonalLineSpacingChanged,
@@ -156,9 +156,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The new instance made its own Fill and LineStyle in its constructor; they are
             // disposed before being replaced so they are not leaked.
             if (copy.m_fill != null) copy.m_fill.Dispose();
-            copy.m_fill = Fill.ihjde(m_fill, true);
+            copy.m_fill = Fill.HandleFill(m_fill, true);
             if (copy.m_lineStyle != null) copy.m_lineStyle.Dispose();
-            copy.m_lineStyle = m_lineStyle.Clone();
+            copy.m_lineStyle = (LineStyle)m_lineStyle.Clone();
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.
@@ -191,9 +191,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float GetRemainingGap(double value, out bool atBegin)
         {
             atBegin = false;
-            if (amynb is AxisX)
+            if (m_Parent is AxisX)
             {
-                AxisX axis = amynb as AxisX;
+                AxisX axis = m_Parent as AxisX;
                 if (m_dBegin <= value && value <= m_dEnd)
                 {
                     // Checked before the division, so a break with Begin equal to End returns the
@@ -227,9 +227,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float GetPassedGap(double value, out bool atEnd)
         {
             atEnd = false;
-            if (amynb is AxisX)
+            if (m_Parent is AxisX)
             {
-                AxisX axis = amynb as AxisX;
+                AxisX axis = m_Parent as AxisX;
                 if (m_dBegin <= value && value <= m_dEnd)
                 {
                     // Checked before the division, so a break with Begin equal to End returns the

@@ -5,6 +5,7 @@ using System.Drawing;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using IRenderingCompatibleImage = ElvaRo.RenderingEngine.DrawData;
 using IRenderingCompatibleFont = ElvaRo.RenderingDefinitions.SharedFont;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
@@ -137,8 +138,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			this.m_labelBorderStyle.m_color1 = ChartExtensions.ColorToRD(this.m_labelBorderStyle.m_color1UI);
 			this.m_labelBorderStyle.m_dWidth = 2.0;
 	
-			m_nMappedLabelFont = FontMapper.MapFont(GDIFactory.DefaultFont);
-			m_labelFont = RenderingUtils.ToFont(m_nMappedLabelFont, this);
+			m_nMappedLabelFont = DefaultFonts.Create(FontUsage.DataCursorLabel);
+			m_labelFont = ChartExtensions.ToFont(m_nMappedLabelFont, this);
 
 			m_labelFill = new Fill(this);
 			m_labelFill.m_colorUI = DefaultColors.DataCursorLabelFill1;
@@ -212,15 +213,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// DrawDataType.
 			if (aType == gtawy.jhwrh)
 			{
-				RenderingUtils.DisposeImage(m_executeDrawingImage);
-				RenderingUtils.DisposeImage(m_trackingPointImage);
+				ChartExtensions.SafeDispose(m_executeDrawingImage);
+				ChartExtensions.SafeDispose(m_trackingPointImage);
 				m_executeDrawingImage = null;
 				m_trackingPointImage = null;
 			}
 
 			if (m_results != null)
 			{
-				m_results.DrawDataFree(aType);
+				m_results.HandleRenderingEvent(aType);
 			}
 		}
 		#endregion DataCursorDrawing Resource Disposing
@@ -271,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// The mapped rendering font must stay in step with m_labelFont. A null font clears it.
 			if (m_labelFont != null)
 			{
-				m_nMappedLabelFont = RenderingUtils.ToRenderingFont(m_labelFont);
+				m_nMappedLabelFont = ChartExtensions.ToFontInfo(m_labelFont);
 			}
 			else
 			{
@@ -297,7 +298,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// <param name="tags">Tag (label) strings</param>
 		internal void UpdateResultTable(ChartNode node, string x, string y, List<string> tags)
 		{
-			m_results.UpdateResultTable( node, x, y, tags);
+			m_results.SetSeriesValues( node, x, y, tags);
 		}
 		#endregion property set methods
 
@@ -319,7 +320,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// point image is released so a stale image is not drawn.
 			if (!this.m_bShowTrackingPoint || ((this.m_trackingPointStyle.BitmapImage == null) && (this.m_trackingPointStyle.m_enumShape == Shape.Bitmap)))
 			{
-				RenderingUtils.DisposeImage(this.m_trackingPointImage);
+				ChartExtensions.SafeDispose(this.m_trackingPointImage);
 				this.m_trackingPointImage = null;
 			}
 			else
@@ -328,28 +329,28 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				{
 					// A negative handle means no native bitmap has been created yet. A disposed
 					// handle is rebuilt as well, because the renderer can drop bitmaps.
-					if (m_trackingPointStyle.m_nTpsbImage < 0 || iRenderer.IsBitmapDisposed(m_trackingPointStyle.m_nTpsbImage))
+					if (m_trackingPointStyle.m_iTextureResourceImage < 0 || iRenderer.IsTextureDisposed(m_trackingPointStyle.m_iTextureResourceImage))
 					{
-						RenderingUtils.DisposeImage(this.m_trackingPointImage);
+						ChartExtensions.SafeDispose(this.m_trackingPointImage);
 						m_trackingPointImage = null;
-						m_trackingPointStyle.m_nTpsbImage = iRenderer.CreateBitmap(m_trackingPointStyle.m_nativeBitmapImage, m_trackingPointStyle.m_iBitmapAlphaLevel);
+						m_trackingPointStyle.m_iTextureResourceImage = iRenderer.CreateTexture(m_trackingPointStyle.m_bitmapImageRd, m_trackingPointStyle.m_iBitmapAlphaLevel);
 					}
 				}
 				else
 				{
 					// When the shape is not Bitmap, a leftover bitmap handle from an earlier
 					// Bitmap shape is freed.
-					if (m_trackingPointStyle.m_nTpsbImage > 0)
+					if (m_trackingPointStyle.m_iTextureResourceImage > 0)
 					{
-						m_trackingPointStyle.ClearBitmap();
-						RenderingUtils.DisposeImage(m_trackingPointImage);
+						m_trackingPointStyle.ReleaseGraphicsResources();
+						ChartExtensions.SafeDispose(m_trackingPointImage);
 						m_trackingPointImage = null;
 					}
 				}
-				IRenderingCompatibleStyle pointBrushStyle = RenderingUtils.ToRenderingStyle(m_trackingPointStyle);
+				PointShapeData pointBrushStyle = m_trackingPointStyle.ToShapeSettings();
 				// The image is passed by ref so the renderer can create or reuse the cached
 				// tracking point image. HaircrossDraw(iRenderer) later blits that cache.
-				iRenderer.DrawPoint_RD(ref m_trackingPointImage, new RenderingDefinitions.PointFloat[] { locationRD_LT }, pointBrushStyle, false, false, null, PointColoringTarget.Off);
+				iRenderer.MakeShapeListDrawData(ref m_trackingPointImage, new RenderingDefinitions.PointFloat[] { locationRD_LT }, pointBrushStyle, false, false, null, PointColoringTarget.Off);
 			}
 		}
 
@@ -369,8 +370,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			// Node references and the measured size are refreshed before m_resultBookSizeRD is
 			// read, because the rectangle is built from that size.
 			m_results.ChangeParentChartNode(this);
-			m_results.UpdateResultBookSize(iRenderer, this);
-			SizeFloat sizeRD = m_results.m_resultBookSizeRD;
+			m_results.MeasureSize(iRenderer);
+			RenderingDefinitions.SizeFloat sizeRD = m_results.m_size;
 			// The table sits above the given point: its bottom edge is at locationRD_LT.Y. For
 			// example, location (200,300) and size 120x60 give rect (200,240,120,60).
 			m_rectResult = new RectangleRD(locationRD_LT.X, locationRD_LT.Y - sizeRD.Height, sizeRD.Width, sizeRD.Height);
@@ -390,15 +391,15 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		internal virtual void UpdateShowState(IRenderingEngine iRenderer, RenderingDefinitions.PointFloat locationRD_LT)
 		{
 			// Without a draw context nothing is evaluated, and m_isShowed keeps its last value.
-			if (m_drawContext == null)
+			Views.View2D view = m_Parent as Views.View2D;
+			if (view == null)
 			{
 				return;
 			}
-			RectangleRD booksWholeRD = new RectangleRD((float)m_drawContext.m_iWidthPixelStart,
-					(float)m_drawContext.m_iHeightPixelStart, m_drawContext.Width, m_drawContext.Height);
+			RectangleRD booksWholeRD = view.anabg();
 			// Results are cleared before the containment test, so a location outside the area
 			// leaves an empty table as well as a hidden cursor.
-			m_results.ClearResults();
+			m_results.ClearEntries();
 			if (!booksWholeRD.Contains(locationRD_LT))
 			{
 				m_isShowed = false;
@@ -418,170 +419,91 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// <summary>
 		/// Finds the rotated placement of the result table that stays inside the drawing area.
 		/// </summary>
+		// Body joined from 016 DataCursor.CalculateAnchorAndRotationOrigin (the first-commit body, on a draw context declared
+		// nowhere, stands verbatim in DataCursor.Uncalled.cs): the first of four placements whose rotated corners all lie
+		// inside the owner view's graph area wins.
 		private RenderingDefinitions.PointFloat ResultRectangle_FixRotate(double angleRad, ref RectangleRD rect, out RenderingDefinitions.PointFloat originAnchor, out RenderingDefinitions.PointFloat origin)
 		{
-			// Width and height are counted inclusively. For example, start 0 and limit 499 give
-			// 500.
-			float imageWidth = m_drawContext.m_iWidthPixelLimitWithBorders - m_drawContext.m_iWidthPixelStartWithBorders + 1;
-			float imageHeight = m_drawContext.m_iHeightPixelLimitWithBorders - m_drawContext.m_iHeightPixelStartWithBorders + 1;
-			float cornerScaler = 4;
-			// The candidate corner arrays are allocated once and overwritten on every call, so
-			// this method is not reentrant.
+			RectangleRD area = (m_Parent is Views.View2D) ? ((Views.View2D)m_Parent).anabg() : RectangleRD.Empty;
+			float xmax = area.Right - 2.0F;
+			float ymax = area.Bottom - 2.0F;
 			if (m_aRotatingCornerCandidates == null)
 			{
-				m_aRotatingCornerCandidates = new RenderingDefinitions.PointFloat[4][];
-				m_aRotatingCornerCandidates[0] = new RenderingDefinitions.PointFloat[4];
-				m_aRotatingCornerCandidates[1] = new RenderingDefinitions.PointFloat[4];
-				m_aRotatingCornerCandidates[2] = new RenderingDefinitions.PointFloat[4];
-				m_aRotatingCornerCandidates[3] = new RenderingDefinitions.PointFloat[4];
-			}
-			RenderingDefinitions.PointFloat displacementPixel;
-
-			// Rotating at origin 0_LB
-			RenderingDefinitions.PointFloat b0_LB = rect.Location + new RenderingDefinitions.PointFloat(0, rect.Height);
-			m_aRotatingCornerCandidates[0][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location, angleRad);
-			m_aRotatingCornerCandidates[0][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect), angleRad);
-			m_aRotatingCornerCandidates[0][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect), angleRad);
-			m_aRotatingCornerCandidates[0][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect), angleRad);
-			m_aRotatingCornerCandidates[1][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[1][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(0, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[2][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
-			m_aRotatingCornerCandidates[3][0] = AxisRoundBase.RotatePoint(b0_LB, rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][1] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetSecondCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][2] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetThirdCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
-			m_aRotatingCornerCandidates[3][3] = AxisRoundBase.RotatePoint(b0_LB, RenderingUtils.GetFourthCorner(rect) + new RenderingDefinitions.PointFloat(-rect.Width, 0), angleRad);
-			// First pass: the first candidate, in index order, with all four rotated corners
-			// inside the area wins outright. The inner loop stops at the first corner that falls
-			// outside.
-			for (int candidateIndex = 0; candidateIndex < m_aRotatingCornerCandidates.Length; candidateIndex++)
-			{
-				RenderingDefinitions.PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
-				int rotatedCandidateInside = 0;
-				for (int cornerIndex = 0; cornerIndex < cornerCandidates.Length; cornerIndex++)
+				m_aRotatingCornerCandidates = new[]
 				{
-					// This check allows one pixel before the start edge, while the grid check in
-					// the second pass does not.
-					if (m_drawContext.m_iWidthPixelStart - 1 <= cornerCandidates[cornerIndex].X && cornerCandidates[cornerIndex].X <= imageWidth && m_drawContext.m_iHeightPixelStart - 1 <= cornerCandidates[cornerIndex].Y && cornerCandidates[cornerIndex].Y <= imageHeight)
+					new RenderingDefinitions.PointFloat[4], new RenderingDefinitions.PointFloat[4],
+					new RenderingDefinitions.PointFloat[4], new RenderingDefinitions.PointFloat[4],
+				};
+			}
+			m_aRotatingCornerCandidates[0][0] = AxisRoundBase.GetRotatedPoint(rect.LBC(), rect.Location, angleRad);
+			m_aRotatingCornerCandidates[0][1] = AxisRoundBase.GetRotatedPoint(rect.LBC(), rect.RTC(), angleRad);
+			m_aRotatingCornerCandidates[0][2] = AxisRoundBase.GetRotatedPoint(rect.LBC(), rect.RBC(), angleRad);
+			m_aRotatingCornerCandidates[0][3] = AxisRoundBase.GetRotatedPoint(rect.LBC(), rect.LBC(), angleRad);
+
+			m_aRotatingCornerCandidates[1][0] = AxisRoundBase.GetRotatedPoint(rect.Location, rect.Location + new RenderingDefinitions.PointFloat(rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][1] = AxisRoundBase.GetRotatedPoint(rect.Location, rect.RTC() + new RenderingDefinitions.PointFloat(rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][2] = AxisRoundBase.GetRotatedPoint(rect.Location, rect.RBC() + new RenderingDefinitions.PointFloat(rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[1][3] = AxisRoundBase.GetRotatedPoint(rect.Location, rect.LBC() + new RenderingDefinitions.PointFloat(rect.Width, rect.Height), angleRad);
+
+			m_aRotatingCornerCandidates[2][0] = AxisRoundBase.GetRotatedPoint(rect.RTC(), rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][1] = AxisRoundBase.GetRotatedPoint(rect.RTC(), rect.RTC() + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][2] = AxisRoundBase.GetRotatedPoint(rect.RTC(), rect.RBC() + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+			m_aRotatingCornerCandidates[2][3] = AxisRoundBase.GetRotatedPoint(rect.RTC(), rect.LBC() + new RenderingDefinitions.PointFloat(-rect.Width, rect.Height), angleRad);
+
+			m_aRotatingCornerCandidates[3][0] = AxisRoundBase.GetRotatedPoint(rect.RBC(), rect.Location + new RenderingDefinitions.PointFloat(-rect.Width, 0f), angleRad);
+			m_aRotatingCornerCandidates[3][1] = AxisRoundBase.GetRotatedPoint(rect.RBC(), rect.RTC() + new RenderingDefinitions.PointFloat(-rect.Width, 0f), angleRad);
+			m_aRotatingCornerCandidates[3][2] = AxisRoundBase.GetRotatedPoint(rect.RBC(), rect.RBC() + new RenderingDefinitions.PointFloat(-rect.Width, 0f), angleRad);
+			m_aRotatingCornerCandidates[3][3] = AxisRoundBase.GetRotatedPoint(rect.RBC(), rect.LBC() + new RenderingDefinitions.PointFloat(-rect.Width, 0f), angleRad);
+			float shiftDistance = 4f;
+			for (int nCornerIndex = 0; nCornerIndex < m_aRotatingCornerCandidates.Length; nCornerIndex++)
+			{
+				RenderingDefinitions.PointFloat[] aSingleCorner = m_aRotatingCornerCandidates[nCornerIndex];
+				int nClock = 0;
+				for (int nPoint = 0; nPoint < aSingleCorner.Length; nPoint++)
+				{
+					if (((area.X + 1f) < aSingleCorner[nPoint].X) && (aSingleCorner[nPoint].X < xmax) &&
+						((area.Y + 1f) < aSingleCorner[nPoint].Y) && (aSingleCorner[nPoint].Y < ymax))
 					{
-						rotatedCandidateInside += 1;
 					}
 					else
 					{
 						break;
 					}
+					nClock++;
 				}
-				if (rotatedCandidateInside == 4)
+				if (nClock == aSingleCorner.Length)
 				{
-					switch (candidateIndex)
+					switch (nCornerIndex)
 					{
 						case 0:
-							originAnchor = new RenderingDefinitions.PointFloat(0, 1);
-							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
-							break;
+							originAnchor = new RenderingDefinitions.PointFloat(0f, 1f);
+							origin = rect.LBC();
+							return new RenderingDefinitions.PointFloat(shiftDistance, -shiftDistance);
 						case 1:
-							originAnchor = new RenderingDefinitions.PointFloat(0, 0);
-							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, cornerScaler);
-							break;
+							originAnchor = new RenderingDefinitions.PointFloat(0f, 0f);
+							origin = rect.LBC();
+							return new RenderingDefinitions.PointFloat(shiftDistance, shiftDistance);
 						case 2:
-							originAnchor = new RenderingDefinitions.PointFloat(1, 0);
-							displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, cornerScaler);
-							break;
+							originAnchor = new RenderingDefinitions.PointFloat(1f, 0f);
+							origin = rect.LBC();
+							return new RenderingDefinitions.PointFloat(-shiftDistance, shiftDistance);
 						case 3:
-							originAnchor = new RenderingDefinitions.PointFloat(1, 1);
-							displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, -cornerScaler);
-							break;
-						default:
-							originAnchor = new RenderingDefinitions.PointFloat(0, 1);
-							displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
-							break;
-					}
-					origin = RenderingUtils.GetFourthCorner(rect);
-					return displacementPixel;
-				}
-			}
-			// Second pass, used only when no candidate fits completely: every integer point
-			// between the un-rotated corners 0 and 2 is rotated back and counted if it lands
-			// inside. The candidate with the most points inside wins, and ties keep the lower
-			// index. The cost grows with the table's area in pixels.
-			int bestCandidateIndex = -1;
-			int bestCount = 0;
-			for (int candidateIndex = 0; candidateIndex < m_aRotatingCornerCandidates.Length; candidateIndex++)
-			{
-				RenderingDefinitions.PointFloat[] cornerCandidates = m_aRotatingCornerCandidates[candidateIndex];
-				// Rotating by -angleRad undoes the earlier rotation, which recovers the un-rotated
-				// corner coordinates.
-				int wBegin = (int)AxisRoundBase.RotatePoint(b0_LB, cornerCandidates[0], -angleRad).X;
-				int hBegin = (int)AxisRoundBase.RotatePoint(b0_LB, cornerCandidates[0], -angleRad).Y;
-				int wCount = (int)AxisRoundBase.RotatePoint(b0_LB, cornerCandidates[2], -angleRad).X;
-				int hCount = (int)AxisRoundBase.RotatePoint(b0_LB, cornerCandidates[2], -angleRad).Y;
-				int rotatedCandidateInside = 0;
-				for (int wIndex = wBegin; wIndex <= wCount; wIndex++)
-				{
-					for (int hIndex = hBegin; hIndex <= hCount; hIndex++)
-					{
-
-						RenderingDefinitions.PointFloat cornerCandidate = AxisRoundBase.RotatePoint(b0_LB, new RenderingDefinitions.PointFloat(wIndex, hIndex), angleRad);
-						if (!(cornerCandidate.X < m_drawContext.m_iWidthPixelStart) && !(cornerCandidate.X > imageWidth) && !(cornerCandidate.Y < m_drawContext.m_iHeightPixelStart) && !(cornerCandidate.Y > imageHeight))
-						{
-							rotatedCandidateInside += 1;
-						}
+							originAnchor = new RenderingDefinitions.PointFloat(1f, 1f);
+							origin = rect.LBC();
+							return new RenderingDefinitions.PointFloat(-shiftDistance, -shiftDistance);
 					}
 				}
-				if (rotatedCandidateInside > bestCount)
-				{
-					bestCount = rotatedCandidateInside;
-					bestCandidateIndex = candidateIndex;
-				}
 			}
-			// No grid point was inside for any candidate, so the unshifted placement (candidate 0)
-			// is used.
-			if (bestCandidateIndex == -1)
-			{
-				originAnchor = new RenderingDefinitions.PointFloat(0, 1);
-				origin = RenderingUtils.GetFourthCorner(rect);
-				return new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
-			}
-			else
-			{
-				switch (bestCandidateIndex)
-				{
-					case 0:
-						originAnchor = new RenderingDefinitions.PointFloat(0, 1);
-						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
-						break;
-					case 1:
-						originAnchor = new RenderingDefinitions.PointFloat(0, 0);
-						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, cornerScaler);
-						break;
-					case 2:
-						originAnchor = new RenderingDefinitions.PointFloat(1, 0);
-						displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, cornerScaler);
-						break;
-					case 3:
-						originAnchor = new RenderingDefinitions.PointFloat(1, 1);
-						displacementPixel = new RenderingDefinitions.PointFloat(-cornerScaler, -cornerScaler);
-						break;
-					default:
-						originAnchor = new RenderingDefinitions.PointFloat(0, 1);
-						displacementPixel = new RenderingDefinitions.PointFloat(cornerScaler, -cornerScaler);
-						break;
-				}
-				// Every branch reports the same origin, the fourth corner of rect. Callers rotate
-				// all table content about this point.
-				origin = RenderingUtils.GetFourthCorner(rect);
-				return displacementPixel;
-			}
+			originAnchor = new RenderingDefinitions.PointFloat(1f, 1f);
+			origin = rect.LBC();
+			return new RenderingDefinitions.PointFloat(shiftDistance, -shiftDistance);
 		}
 		#endregion DataCursorDrawing Rendering
 
+		// Body joined from 016 DataCursor.RenderTrackingPoint (the first-commit body stands in DataCursor.Uncalled.cs).
 		internal virtual void HaircrossDraw(IRenderingEngine iRenderer)
 		{
-			iRenderer.DrawBitmap_RD(m_trackingPointImage);
+			iRenderer.DrawWithDrawData(m_trackingPointImage);
 		}
 
 		#endregion drawing
@@ -631,6 +553,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		{
 		}
 
+		// Body joined from 016 DataCursor.Render (the first-commit body, on a draw context and rendering utilities declared
+		// nowhere, stands verbatim in DataCursor.Uncalled.cs): haircross, tracking point, labels, then the result table.
 		internal virtual void DrawCursor(IRenderingEngine iRenderer) {
 			if (!m_isShowed) {
 				return;
@@ -645,240 +569,132 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				this.DrawLabels(iRenderer);
 			}
 			if (m_bShowResultTable) {
-				// The table is drawn only when there is something to list: result groups, or a
-				// non-empty set of text results.
-				if (0 < this.m_results.m_resultGroups.Count || (this.m_results.m_textResults != null && 0 < this.m_results.m_textResults.Count)) {
-					float borderWidth = (float)this.m_results.m_border.m_dWidth;
-					RectangleRD drawRect = m_rectResult;
-					BorderType borderType = this.m_results.m_border.m_style;
-					switch (borderType)
-					{
-						// For an Outer border the content is moved inward by the border width.
+				if (0 < m_results.m_entries.Count) {
+					float fBorderWidth = (float)m_results.m_border.m_dWidth;
+					RectangleRD rect = m_rectResult;
+					switch (m_results.m_border.m_style) {
 						case BorderType.Outer:
-							drawRect.X += borderWidth;
-							drawRect.Y -= borderWidth;
+							rect.X += fBorderWidth;
+							rect.Y -= fBorderWidth;
 							break;
-						case BorderType.None:
-							break;
-						case BorderType.Inner:
+						default:
 							break;
 					}
-					double angle = this.m_results.m_dRotateAngle;
-					double angleRad = MathRoutines.DegreesAsRadians(angle);
-					RenderingDefinitions.PointFloat origin, originAnchor;
-					// drawRect may be adjusted by reference. All later positions are rotated about
-					// origin and then shifted by displacementPixel, so text, indicators and lines
-					// move with the frame.
-					RenderingDefinitions.PointFloat displacementPixel = this.ResultRectangle_FixRotate(angleRad, ref drawRect, out originAnchor, out origin);
+					double rotateAngle = m_results.m_dRotateAngle;
+					double rotateAngleAsRads = MathRoutines.DegreesAsRadians(rotateAngle);
+					RenderingDefinitions.PointFloat pfAnchor;
+					RenderingDefinitions.PointFloat pfRotationOrigin;
+					RenderingDefinitions.PointFloat shift = ResultRectangle_FixRotate(rotateAngleAsRads, ref rect, out pfAnchor, out pfRotationOrigin);
 
-					RectangleRD drawingRect = drawRect;
-					// Moved by half its size because the rectangle is drawn relative to
-					// originAnchor and rotated by angle.
-					drawingRect.X -= (drawingRect.Width/2) ;
-					drawingRect.Y += (drawingRect.Height/2);
-					drawingRect.Location += displacementPixel;
+					RectangleRD rectResult = rect;
+					rectResult.X -= rectResult.Width / 2.0f;
+					rectResult.Y += rectResult.Height / 2.0f;
+					rectResult.Location += shift;
 
-					// The DirectX renderer takes its own border-type mapping. Every other renderer
-					// uses the plain border style.
-					if (iRenderer is DirectXGraphicsWrapper)
-					{
-						m_drawContext.DrawRectangleDirectX(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, RenderingUtils.ToDirectXBorderType(this.m_results.m_border.m_style), borderWidth, this.m_results.m_border.m_color1, this.m_results.m_border.m_penColor2);
-					}
-					else
-					{
-						m_drawContext.DrawRectangle(drawingRect, originAnchor, this.m_results.m_backGround, false, RectangleRD.Empty, angle, this.m_results.m_border.m_style, borderWidth, this.m_results.m_border.m_color1, this.m_results.m_border.m_penColor2, false, false);
-					}
+					// 016 branches to its GDI engine here; this build's engine is always the core's (016's RenderingEngineGDI is not in it).
+					m_Chart.DrawRectFillRotatedBordered(rectResult, pfAnchor
+						, m_results.m_backGround, false, RectangleRD.Empty
+						, rotateAngle, m_results.m_border.m_style, fBorderWidth, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
+					RenderingDefinitions.PointFloat startLocation = rect.Location;
+					startLocation.X -= pfAnchor.X * rect.Width;
+					startLocation.Y += (1f - pfAnchor.Y) * rect.Height;
+					startLocation.X += (float)m_results.m_padding.Left;
+					startLocation.Y += (float)m_results.m_padding.Top;
+					RenderingDefinitions.PointFloat temLoc = startLocation;
+					AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
 
-					RenderingDefinitions.PointFloat regionRasterLocation_LT = drawRect.Location;
-					// Converts the anchored location back to the unrotated top-left corner, then
-					// applies the padding. For anchor (1,0) on a 120x60 table the X moves left by
-					// 120 and the Y is not shifted.
-					regionRasterLocation_LT.X -= originAnchor.X * drawRect.Width;
-					regionRasterLocation_LT.Y += (1-originAnchor.Y) * drawRect.Height;
-					regionRasterLocation_LT.X += this.m_results.m_padding.Left;
-					regionRasterLocation_LT.Y += this.m_results.m_padding.Top;
+					RenderingDefinitions.PointFloat labelAnchor = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 
-					RenderingDefinitions.PointFloat inner_LT = regionRasterLocation_LT;
-					RenderingDefinitions.PointFloat originAnchorZero = new RenderingDefinitions.PointFloat(0.5f,0.5f);
+					float baseX = startLocation.X;
+					for (int i = 0; i < m_results.m_entries.Count; i++) {
+						ResultTable.SeriesEntry seriesData = m_results.m_entries[i];
+						RectangleRD rectTitle = seriesData.TitleBounds;
+						rectTitle.X = baseX;
+						rectTitle.Y = startLocation.Y;
+						rectTitle.Width = (float)(rect.Width - m_results.m_padding.Left - m_results.m_padding.Right);
+						rectTitle.Height += 2.0f * 4.0f;
 
-					// One row's height is the height of an empty string in the value font.
-					RectangleRD emptyRect = iRenderer.GetStringRectangle("", this.m_results.m_mappedValueFont);
-					float yPixelStep = emptyRect.Height;
-					// Text results take precedence: when present, they are drawn and the method
-					// returns, so result groups are not drawn at all.
-					if (this.m_results.m_textResults != null && 0 < this.m_results.m_textResults.Count) {
-						ColorRD c = this.m_results.m_textColor;
-						// Each indicator strip is a quarter of a row high. For example, a row
-						// height of 16 gives a strip 4 high.
-						SizeFloat sizeRD = new SizeFloat(drawRect.Width, (float)(yPixelStep/(4)));
-						regionRasterLocation_LT.Y += 2;
-						inner_LT.Y = regionRasterLocation_LT.Y;
-						foreach (Tuple<ChartNode, string> valPair in this.m_results.m_textResults) {
-							if (!string.IsNullOrEmpty(valPair.Item2)) {
-								ChartNode node = valPair.Item1;
-								if (this.m_bShowColorIndicator) {
-									inner_LT.Y = regionRasterLocation_LT.Y;
-									RenderingDefinitions.PointFloat indicatorLocationRD_LT = new RenderingDefinitions.PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
-									AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
-									indicatorLocationRD_LT += displacementPixel;
-									ColorRD indicatorColor = this.IndicatorDefinition(node);
-									iRenderer.DrawRectangle_RD(originAnchorZero, indicatorLocationRD_LT, sizeRD, indicatorColor, indicatorColor, FillDirection.Solid, angle, SmoothingQuality.HighSpeed, 0f, indicatorColor, indicatorColor);
-									regionRasterLocation_LT.Y += sizeRD.Height;
-								}
-
-								if (this.m_results.m_bUseSeriesTitleColor) {
-									c = this.ForeColorDefinition(node);
-								}
-
-								// Environment.NewLine is listed first so a CRLF pair is taken as
-								// one break. Empty segments draw nothing but still advance one
-								// row.
-								string[] lines = valPair.Item2.Split(new string[] { Environment.NewLine, "\n", "\r", "\r\n", }, StringSplitOptions.None);
-								foreach (string line in lines) {
-									if (!string.IsNullOrEmpty(line)) {
-										RectangleRD bounds = iRenderer.GetStringRectangle(line, this.m_results.m_mappedValueFont);
-										RectangleRD outRect = new RectangleRD(0f, 0f, 0f, 0f);
-										inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(bounds.Width/2, yPixelStep/2) ;
-										AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
-										inner_LT += displacementPixel;
-
-										using (DrawingParameters rd = new DrawingParameters(this,
-											null, line, inner_LT, 
-											this.m_results.m_mappedValueFont,
-											c,
-											TextOrientation.Center,
-											TextOrientation.Center,
-											angle,
-											ref outRect,
-											false))
-										{
-											iRenderer.DrawString(rd);
-										}
-									}
-									regionRasterLocation_LT.Y += yPixelStep;
-
-								}
-								inner_LT.Y = regionRasterLocation_LT.Y;
-							}
-						}
-						return;
-					}
-					float y0 = regionRasterLocation_LT.X;
-					for (int a = 0; this.m_results.m_resultGroups.Count > a; a++) {
-						ResultTable.ResultGroup group = this.m_results.m_resultGroups[a];
-						RectangleRD groupRect = group.Bounds;
-						groupRect.X = y0;
-						groupRect.Y = regionRasterLocation_LT.Y;
-						groupRect.Width = (float)(drawRect.Width - this.m_results.m_padding.Left - this.m_results.m_padding.Right);
-						ColorRD column = ColorRD.Transparent;
-						if (this.m_results.m_bUseSeriesTitleColor) {
-							column = this.ForeColorDefinition(group.Node);
+						RenderingDefinitions.SizeFloat colorRectSize = new RenderingDefinitions.SizeFloat(rect.Width, rectTitle.Height / 4);
+						ColorRD labelColor = ColorRD.Transparent;
+						if (m_results.m_bUseSeriesTitleColor) {
+							labelColor = ForeColorDefinition(seriesData.Series);
 						} else {
-							column = this.m_results.m_textColor;
+							labelColor = m_results.m_textColor;
 						}
-						inner_LT = groupRect.Location + new RenderingDefinitions.PointFloat(groupRect.Width/2, groupRect.Height/2) ;
-						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
-						inner_LT += displacementPixel;
-						SizeFloat sizeRD = new SizeFloat();
-						if (this.m_bShowColorIndicator) {
-							int lineno = 1;
-							if (!string.IsNullOrEmpty(group.Title)) {
-								lineno = group.Title.Split('\n').Length;
-							}
-							// The group indicator height is divided by the number of title lines.
-							// For example, a group height of 40 with a two-line title gives 40/4/2
-							// = 5.
-							sizeRD = new SizeFloat(drawRect.Width, (float)(groupRect.Height/(4)/lineno));
-							RenderingDefinitions.PointFloat indicatorLocationRD_LT = new RenderingDefinitions.PointFloat(regionRasterLocation_LT.X + drawRect.Width/2 - this.m_results.m_padding.Left, regionRasterLocation_LT.Y - this.m_results.m_padding.Top);
-							AxisRoundBase.RotatePoint(origin, ref indicatorLocationRD_LT, angleRad);
-							indicatorLocationRD_LT += displacementPixel;
-							ColorRD indicatorColor = this.IndicatorDefinition(group.Node);
-							iRenderer.DrawRectangle_RD(originAnchorZero, indicatorLocationRD_LT, sizeRD, indicatorColor, indicatorColor, FillDirection.Solid, angle, SmoothingQuality.HighSpeed, 0f, indicatorColor, indicatorColor);
-							regionRasterLocation_LT.Y += 2;
+						temLoc = rectTitle.Location + new RenderingDefinitions.PointFloat(rectTitle.Size.Width / 2, rectTitle.Size.Height / 2);
+						RenderingDefinitions.PointFloat pfRectAnchor = new RenderingDefinitions.PointFloat(temLoc.X, temLoc.Y - (float)m_results.m_padding.Top - rectTitle.Size.Height / 2f);
+						AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
+						temLoc += shift;
+						if (m_bShowColorIndicator) {
+							ColorRD fillColor = IndicatorDefinition(seriesData.Series);
+							AxisRoundBase.RotatePoint(pfRotationOrigin, ref pfRectAnchor, rotateAngleAsRads);
+							pfRectAnchor += shift;
+							iRenderer.DrawRotatedRectBordered(labelAnchor, pfRectAnchor, colorRectSize, fillColor, fillColor, RenderingDefinitions.Direction.None, rotateAngle, RenderingDefinitions.BorderType.None, 0f, fillColor, fillColor);
 						}
-						regionRasterLocation_LT.X = y0;
-						inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(groupRect.Width/2, groupRect.Height/2) ;
-						AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
-						inner_LT += displacementPixel;
-						float num2 = groupRect.Height;
-						DrawingParameters rd = new DrawingParameters( this, 
-							null, 
-							group.Title, inner_LT,
-							this.m_results.m_mappedHeaderFont,
-							column,
-							TextOrientation.Center,
-							TextOrientation.Center,
-							angle, ref groupRect, false );
-						// The raster rectangle is cleared after construction, so groupRect is used
-						// only for layout and its Height is restored from num2.
-						rd.m_rasterRectangle = RectangleRD.Empty;
+						startLocation.X = baseX;
+						startLocation.Y += 2;
+						temLoc = startLocation + new RenderingDefinitions.PointFloat(rectTitle.Size.Width / 2, rectTitle.Size.Height / 2);
+						AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
+						temLoc += shift;
+						BatchTextDrawItem textDrawItem = new BatchTextDrawItem(this,
+							null, seriesData.Title, temLoc, m_results.m_titleFontRD, labelColor,
+							RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, rotateAngle, ref rectTitle);
+						textDrawItem.m_rectFTextMeasured = RectangleRD.Empty;
+						iRenderer.DrawRotatedString(textDrawItem);
 
-						iRenderer.DrawString(rd);
-						groupRect.Height = num2;
-						float num3 = groupRect.Bottom;
-						regionRasterLocation_LT.Y += groupRect.Height;
-						if (!this.m_results.IsGroupCollapsed(a)) {
-							float num4 = y0;
-							float tokenWidth = group.NameColumnWidth;
+						float lineY = rectTitle.Bottom;
+						startLocation.Y += rectTitle.Height - 2;
 
-							foreach (ResultTable.ResultItem items in group.Items) {
-								regionRasterLocation_LT.Y += 2;
-								num4 = regionRasterLocation_LT.X;
-								regionRasterLocation_LT.X = num4 + 4f;
-
-								RectangleRD ItemRect = iRenderer.GetStringRectangle(items.Name, this.m_results.m_mappedValueFont);
-								inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
-								AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
-								inner_LT += displacementPixel;
-
-								rd = new DrawingParameters( this, null, items.Name, inner_LT, this.m_results.m_mappedValueFont, column, TextOrientation.Center, TextOrientation.Center, angle, ref ItemRect, false );
-								iRenderer.DrawString(rd);
-								regionRasterLocation_LT.X += tokenWidth;
-								for (int b = 0; items.Values.Count > b; b++) {
-									ItemRect = iRenderer.GetStringRectangle(items.Values[b], this.m_results.m_mappedValueFont);
-									// Each value column starts ResultTable.ValueOffset plus 4
-									// pixels past the previous position.
-									regionRasterLocation_LT.X += ResultTable.ValueOffset + 4f;
-
-									inner_LT = regionRasterLocation_LT + new RenderingDefinitions.PointFloat(ItemRect.Width/2, ItemRect.Height/2) ;
-									AxisRoundBase.RotatePoint(origin, ref inner_LT, angleRad);
-									inner_LT += displacementPixel;
-
-									rd = new DrawingParameters( this, null, items.Values[b], inner_LT, this.m_results.m_mappedValueFont, column, TextOrientation.Center, TextOrientation.Center, angle, ref ItemRect, false );
-									iRenderer.DrawString(rd);
+						if (!m_results.EqualsNext(i)) {
+							startLocation.Y += 2;
+							{
+								float valuesX = baseX;
+								float labelWidth = seriesData.RowTitleWidth;
+								foreach (ResultTable.DataRow rowData in seriesData.Rows) {
+									valuesX = startLocation.X;
+									startLocation.X = valuesX + 4;
+									RectangleRD textMeasured = iRenderer.MeasureString(rowData.Title, m_results.m_dataRowFontRD);
+									temLoc = startLocation + new RenderingDefinitions.PointFloat(textMeasured.Width / 2, textMeasured.Height / 2);
+									AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
+									temLoc += shift;
+									textDrawItem = new BatchTextDrawItem(this,
+										null, rowData.Title, temLoc, m_results.m_dataRowFontRD,
+										labelColor, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, rotateAngle, ref textMeasured);
+									iRenderer.DrawRotatedString(textDrawItem);
+									startLocation.X += labelWidth;
+									for (int j = 0; j < rowData.Values.Count; j++) {
+										textMeasured = iRenderer.MeasureString(rowData.Values[j], m_results.m_dataRowFontRD);
+										startLocation.X += ResultTable.ValueOffset + 4;
+										temLoc = startLocation + new RenderingDefinitions.PointFloat(textMeasured.Width / 2, textMeasured.Height / 2);
+										AxisRoundBase.RotatePoint(pfRotationOrigin, ref temLoc, rotateAngleAsRads);
+										temLoc += shift;
+										textDrawItem = new BatchTextDrawItem(this, null, rowData.Values[j],
+											temLoc, m_results.m_dataRowFontRD,
+											labelColor, RenderingDefinitions.Alignment.Center, RenderingDefinitions.Alignment.Center, rotateAngle, ref textMeasured);
+										iRenderer.DrawRotatedString(textDrawItem);
+									}
+									startLocation.Y += rowData.Height;
+									startLocation.X = valuesX;
 								}
-								regionRasterLocation_LT.Y += items.Height;
-								regionRasterLocation_LT.X = num4;
+								valuesX += labelWidth + ResultTable.ValueOffset;
+								RenderingDefinitions.PointFloat valuesLineStart = new RenderingDefinitions.PointFloat(valuesX, lineY);
+								RenderingDefinitions.PointFloat valuesLineEnd = new RenderingDefinitions.PointFloat(valuesX, startLocation.Y);
+								AxisRoundBase.RotatePoint(pfRotationOrigin, ref valuesLineStart, rotateAngleAsRads);
+								AxisRoundBase.RotatePoint(pfRotationOrigin, ref valuesLineEnd, rotateAngleAsRads);
+								valuesLineStart += shift;
+								valuesLineEnd += shift;
+								iRenderer.DrawPolyLine(new[] { valuesLineStart, valuesLineEnd }, (float)(fBorderWidth / 2), RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, RenderingDefinitions.LineJointMitering.Mitered);
+								startLocation.Y += 2;
+								if (1 < m_results.m_entries.Count && i < m_results.m_entries.Count - 1) {
+									valuesLineStart = new RenderingDefinitions.PointFloat(rectTitle.X, startLocation.Y);
+									valuesLineEnd = new RenderingDefinitions.PointFloat(rectTitle.Right, startLocation.Y);
+									AxisRoundBase.RotatePoint(pfRotationOrigin, ref valuesLineStart, rotateAngleAsRads);
+									AxisRoundBase.RotatePoint(pfRotationOrigin, ref valuesLineEnd, rotateAngleAsRads);
+									valuesLineStart += shift;
+									valuesLineEnd += shift;
+									iRenderer.DrawPolyLine(new[] { valuesLineStart, valuesLineEnd }, (float)(fBorderWidth / 2), RenderingDefinitions.LinePattern.Solid, 1, RenderingDefinitions.LineAntialias.None, m_results.m_border.m_color1.Color, RenderingDefinitions.LineJointMitering.Mitered);
+								}
 							}
-							// The vertical divider sits just after the name column. It runs from
-							// the bottom of the group title to the last item row.
-							num4 += tokenWidth + ResultTable.ValueOffset;
-							RenderingDefinitions.PointFloat startPoint = new RenderingDefinitions.PointFloat ( num4, num3);
-							RenderingDefinitions.PointFloat endPoint = new RenderingDefinitions.PointFloat( num4, regionRasterLocation_LT.Y);
-
-							AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
-							AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
-
-							startPoint += displacementPixel;
-							endPoint += displacementPixel;
-							iRenderer.DrawLine_RD(new RenderingDefinitions.PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
-								this.m_results.m_border.m_color1.Color, DashCap.Flat);
-							// Horizontal separators go only between groups, never after the last
-							// one.
-							if (1 < this.m_results.m_resultGroups.Count && a < this.m_results.m_resultGroups.Count - 1) {
-								startPoint = new RenderingDefinitions.PointFloat ( groupRect.X, regionRasterLocation_LT.Y);
-								endPoint = new RenderingDefinitions.PointFloat( groupRect.Right, regionRasterLocation_LT.Y);
-
-								AxisRoundBase.RotatePoint(origin, ref startPoint, angleRad);
-								AxisRoundBase.RotatePoint(origin, ref endPoint, angleRad);
-
-								startPoint += displacementPixel;
-								endPoint += displacementPixel;
-								iRenderer.DrawLine_RD(new RenderingDefinitions.PointFloat[] { startPoint, endPoint }, (float)(borderWidth/2d), PointShape.Rectangle, 1, DashStyle.Solid, 
-									this.m_results.m_border.m_color1.Color, DashCap.Flat);
-							}
-						} else if (this.m_bShowColorIndicator) {
-							regionRasterLocation_LT.Y += sizeRD.Height;
 						}
 					}
 				}
@@ -899,9 +715,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 			{
 				if (m_trackingPointStyle != null)
 				{
-					// The native bitmap is released through ClearBitmap before the style itself is
+					// The native bitmap is released through ReleaseGraphicsResources before the style itself is
 					// disposed.
-					m_trackingPointStyle.ClearBitmap();
+					m_trackingPointStyle.ReleaseGraphicsResources();
 					m_trackingPointStyle.Dispose();
 				}
 
@@ -957,7 +773,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		{
 			// The mapped font and the show state are not serialized, so they are rebuilt or reset
 			// after load.
-			m_nMappedLabelFont = RenderingUtils.ToRenderingFont(m_labelFont);
+			m_nMappedLabelFont = ChartExtensions.ToFontInfo(m_labelFont);
 			m_isShowed = false;
 		}
 		#endregion Overrides

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal SharedFont GetLabelTextStyle()
         {
-            return new SharedFont(nautw.Family, nautw.Size, m_labelFont.Bold, m_labelFont.Italic);
+            return new SharedFont(m_nMappedLabelFont.Family, m_nMappedLabelFont.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
 
         /// <summary> 
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
 
             // dimensions
-            double polarAxisRadius = polarAxis.navaf / 2.0d;
+            double polarAxisRadius = polarAxis.m_dGridDiameterMax / 2.0d;
             double angle = this.m_target.dnofa.X;
             double ampl = this.m_target.dnofa.Y;
 
@@ -215,7 +215,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // The angle label sits 40 px beyond the axis edge plus half the label width. That
             // screen point is converted back to polar form so only its amplitude is reused at the
             // target angle.
-            PointPolar pPt = polarAxis.CoordToValue(new PointFloat((float)(polarAxis.navan.X + polarAxisRadius + 40d + this.m_angleLabelSize.Width / 2f), polarAxis.navan.Y), false);
+            PointPolar pPt = polarAxis.CoordToValue(new PointFloat((float)(polarAxis.m_drawCenter.X + polarAxisRadius + 40d + this.m_angleLabelSize.Width / 2f), polarAxis.m_drawCenter.Y), false);
 
 
             // The angle line runs from the cursor to the axis rim. The rim is the minimum
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                                  sAngle, this.m_angleLabelPosition, this.GetLabelTextStyle(),
                                  this.m_Configure.m_bAngleLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AngleLabelForeground,
                                  ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
-                                 (this.m_angleLabelRotation <= 270 && this.m_angleLabelRotation % 360.0d >= 90) ? this.m_angleLabelRotation - 180 : this.m_angleLabelRotation, ref labelSize, false
+                                 (this.m_angleLabelRotation <= 270 && this.m_angleLabelRotation % 360.0d >= 90) ? this.m_angleLabelRotation - 180 : this.m_angleLabelRotation, ref labelSize
                              );
 
 
@@ -287,7 +287,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                                 strAmpl, this.m_amplitudeLabelPosition, this.GetLabelTextStyle(),
                                 this.m_Configure.m_bAmplitudeLabelUseSeriesColor ? this.m_seriesColor : this.m_Configure.m_AmplitudeLabelForeground,
                                 ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center,
-                                ((amplAngle <= 360.0d && amplAngle >= 180.0d)) ? this.m_amplitudeLabelRotation - 180.0d : this.m_amplitudeLabelRotation, ref amplLabelSize, false
+                                ((amplAngle <= 360.0d && amplAngle >= 180.0d)) ? this.m_amplitudeLabelRotation - 180.0d : this.m_amplitudeLabelRotation, ref amplLabelSize
                                 );
 
             this.m_amplitudeLabelSize.Width += 10;
@@ -333,13 +333,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             // The amplitude circle passes through the tracking point itself, not through the
             // stored amplitude value, so it always meets the marker on screen.
-            double axisRad = this.GetDistance(polarAxis.navan, coord);
+            double axisRad = this.GetDistance(polarAxis.m_drawCenter, coord);
 
             RD.PointFloat[] ptCopy = null;
             RD.RectangleRD rcCopy;
             rcCopy = new RD.RectangleRD();
             engine.MakeArcSectorDrawData(
-                polarAxis.navan,
+                polarAxis.m_drawCenter,
                 0, 2.0d * Math.PI, 0, 0, axisRad + 0.5,
                 this.m_Configure.m_AmplitudeLineStyle.natja, this.m_Configure.m_AmplitudeLineStyle.natja,
                 this.m_Configure.m_AmplitudeLineStyle.m_dWidth, false,
@@ -363,9 +363,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
             IList<IDataCursor<PointDouble3D>> targetObjectList = new List<IDataCursor<PointDouble3D>>();
 
-            IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> viewItems = this.m_Chart.ViewPolar.ykdph();
+            IList<ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase> viewItems = this.m_Chart.ViewPolar.GetRoundSeries();
 
-            this.m_results.kjjgc();
+            this.m_results.ClearEntries();
 
             foreach (ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase target in viewItems)
             {
@@ -385,7 +385,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 // Each candidate reports a tracking point and a distance; the distance is
                 // recomputed below from the tracking point and the mouse coordinate, so every
                 // series is compared in the same screen units.
-                var point = targetObject.ycqvk(coord, this, out RD.PointFloat trackingPoint, out float currentDistance);
+                var point = targetObject.ycqvk(ChartExtensions.PointRDToPoint(coord), this, out ElvaRo.WinForms.Charting.PointFloat trackingPointUI, out float currentDistance);
+                RD.PointFloat trackingPoint = ChartExtensions.PointToPointRD(trackingPointUI); // ycqvk takes the public point (IDataCursor); the cursor works on the engine point
 
    
                 SeriesBasePolar seriesPolar = targetObject as SeriesBasePolar;
@@ -405,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             DataCursorPolarPointValue = (float)point.Z;
                     }
 
-                    currentDistance = MathRoutines.npnyk(trackingPoint, coord);
+                    currentDistance = MathRoutines.DistanceOfPoints(trackingPoint, coord);
                     // Ties are accepted with <=, so several series can share one result when they
                     // hit the same spot at the same screen distance.
                     if (currentDistance <= minDistance)
@@ -487,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // Rows are rebuilt only for the items that share the nearest point. The host handler
             // gets the first chance to supply each row's text; default rows are added only when it
             // gives none.
-            this.jodlu();
+            this.m_results.ClearEntries();
             foreach (IDataCursor<PointDouble3D> targetObject in roundItemsWithSamePointFocused)
             {
                 var roundItemBase = targetObject as ElvaRo.WinForms.Charting.Views.ViewRound.RoundItemBase;
@@ -501,9 +502,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 if (this.m_bShowTrackingPoint)
                 {
-                    this.jodmf(engine, minTrackingPoint);
+                    this.HaircrossDraw(engine, minTrackingPoint);
                 }
-                this.jodmg(engine, minTrackingPoint);
+                this.DrawResultTable(engine, minTrackingPoint);
             }
 
             // This is called even when nothing was hit. With dnoel null, the indicator geometry is
@@ -532,17 +533,17 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             {
                 roundItemDataToShow.Clear();
                 roundItemDataToShow.Add(this.m_target.dnofa.X.ToString());
-                this.jodlr(os, roundItemName, gtbbp.ljpln(35721), roundItemDataToShow);
+                this.UpdateResultTable(os, roundItemName, gtbbp.ljpln(35721), roundItemDataToShow);
 
                 roundItemDataToShow.Clear();
                 roundItemDataToShow.Add(this.m_target.dnofa.Y.ToString());
-                this.jodlr(os, roundItemName, gtbbp.ljpln(35827), roundItemDataToShow);
+                this.UpdateResultTable(os, roundItemName, gtbbp.ljpln(35827), roundItemDataToShow);
 
                 if (os is IntensityGridSeriesPolar)
                 {
                     roundItemDataToShow.Clear();
                     roundItemDataToShow.Add(this.m_target.dnofa.Z.ToString());
-                    this.jodlr(os, roundItemName, gtbbp.ljpln(35539), roundItemDataToShow);
+                    this.UpdateResultTable(os, roundItemName, gtbbp.ljpln(35539), roundItemDataToShow);
                 }
             }
         }
@@ -624,7 +625,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         }
                     case PolarColorStyle.LineStyle:
                     default:
-                        return seriesDrawData.ycqvl();
+                        return seriesDrawData.m_lineStyle.natja;
 
                 }
             }
@@ -693,8 +694,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         // the centred corners computed by GetRotatedRectangle.
                         engine.DrawRotatedRectBordered(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_angleLabelPosition,
-                                    this.m_angleLabelSize, angleLabelBackground, angleLabelBackground, Direction.bouhp, this.m_angleLabelRotation,
-                                            BorderType.Outer,
+                                    this.m_angleLabelSize, angleLabelBackground, angleLabelBackground, RD.Direction.Horizontal, this.m_angleLabelRotation,
+                                            RD.BorderType.Outer,
                                             2.0f, this.m_Configure.m_AngleLabelBorderColor, this.m_Configure.m_AngleLabelBorderColor);
 
                         if (this.m_angleLabel != null)
@@ -706,8 +707,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     {
                         engine.DrawRotatedRectBordered(new RD.PointFloat() { X = 0.5f, Y = 0.5f },
                                     this.m_amplitudeLabelPosition,
-                                    this.m_amplitudeLabelSize, amplLabelBackground, amplLabelBackground, Direction.bouhp, this.m_amplitudeLabelRotation,
-                                            BorderType.Outer,
+                                    this.m_amplitudeLabelSize, amplLabelBackground, amplLabelBackground, RD.Direction.Horizontal, this.m_amplitudeLabelRotation,
+                                            RD.BorderType.Outer,
                                             2.0f, this.m_Configure.m_AmplitudeLabelBorderColor, this.m_Configure.m_AmplitudeLabelBorderColor);
 
                         engine.DrawRotatedString(this.m_amplitudeLabel);
@@ -835,7 +836,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             get { return this.m_bShowPolarAxisIndicator; }
             set
             {
-                if (ChartNode.bmtcb<bool>(ref this.m_bShowPolarAxisIndicator, value))
+                if (ChartNode.SetWhenVDiffers<bool>(ref this.m_bShowPolarAxisIndicator, value))
                     this.ExecPropertyChanged(this, this, 0U, "");
             }
 
@@ -865,7 +866,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             get { return this.m_trackingPointStyle; }
             set
             {
-                this.jodlm(value);
+                this.SetTrackingPointStyle(value);
                 this.ExecPropertyChanged(this, this, 0U, "");
             }
         }

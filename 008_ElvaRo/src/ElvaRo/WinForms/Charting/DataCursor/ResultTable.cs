@@ -9,6 +9,8 @@ using System;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
+    // The WinForms result table takes System.Drawing colours and fonts, as the data cursor (m_labelFont) and Border/Fill of this flavour do.
+    using Color = System.Drawing.Color;
     /// <summary>
     /// Result table showing information about the closest data value to the mouse cursor.
     /// </summary>
@@ -64,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         internal Thickness m_padding;
 
-        internal WpfFont m_titleFont;
+        internal System.Drawing.Font m_titleFont;
 
         internal double m_dRotateAngle;
 
@@ -77,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.ColorRD m_textColor;
 
-        internal WpfFont m_dataRowFont;
+        internal System.Drawing.Font m_dataRowFont;
 
         [NonSerialized]
         internal ElvaRo.RenderingDefinitions.SharedFont m_titleFontRD;
@@ -165,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Shared by both fonts. It disposes the old font when it is replaced and rebuilds the
         /// cached rendering font, so the font and its cached counterpart always change together.
         /// </summary>
-        internal void SetFont(WpfFont value, ref WpfFont font, ref ElvaRo.RenderingDefinitions.SharedFont renderFont)
+        internal void SetFont(System.Drawing.Font value, ref System.Drawing.Font font, ref ElvaRo.RenderingDefinitions.SharedFont renderFont)
         {
             if (font != null && font != value)
             {
@@ -270,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             for (int i = 0; i < m_entries.Count; i++)
             {
                 SeriesEntry entry = m_entries[i];
-                ElvaRo.RenderingDefinitions.RectangleRD titleBounds = engine.amwcd(entry.Title, m_titleFontRD);
+                ElvaRo.RenderingDefinitions.RectangleRD titleBounds = engine.MeasureString(entry.Title, m_titleFontRD);
                 m_entries[i].TitleBounds = titleBounds;
                 float titleWidth = (float)titleBounds.Width;
                 if (maxWidth < titleWidth)
@@ -295,7 +297,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     // Line height is taken from the measured height of a single "H" in the data
                     // row font, rounded to whole pixels, so every text line in a row gets the same
                     // height.
-                    int lineHeight = MathRoutines.RoundToInt(engine.amwcd("H", m_dataRowFontRD).Height);
+                    int lineHeight = MathRoutines.RoundToInt(engine.MeasureString("H", m_dataRowFontRD).Height);
                     int lineCount = 0;
                     for (int j = 0; j < rows.Count; j++)
                     {
@@ -304,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                         string[] titleLines = rows[j].Title.Split(new string[] { Environment.NewLine, "\n", "\r", global::tastd.anfys(34032) }, StringSplitOptions.None);
                         foreach (string line in titleLines)
                         {
-                            float lineWidth = engine.amwcd(line, m_dataRowFontRD).Width;
+                            float lineWidth = engine.MeasureString(line, m_dataRowFontRD).Width;
                             if (rowTitleWidth < lineWidth)
                             {
                                 rowTitleWidth = lineWidth;
@@ -321,7 +323,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                             // row.
                             if (rows[j].Values[k] != null)
                             {
-                                float valueWidth = engine.amwcd(rows[j].Values[k], m_dataRowFontRD).Width;
+                                float valueWidth = engine.MeasureString(rows[j].Values[k], m_dataRowFontRD).Width;
                                 // Each value adds its measured width plus a gap of 4 to the row's
                                 // values width.
                                 rowValuesWidth += valueWidth + 4f;
@@ -412,21 +414,21 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         private void init()
         {
             m_backGround = new Fill(this);
-            ChartTools.AssignColor(ref m_backGround.m_color, ChartExtensions.ColorToRD(DefaultColors.amyrz), ref m_backGround.m_colorUI);
+            ChartTools.AssignColor(ref m_backGround.m_color, ChartExtensions.ColorToRD(DefaultColors.DataCursorTableBack), ref m_backGround.m_colorUI);
             m_backGround.m_enumStyle = RectFillStyle.ColorOnly;
             m_backGround.m_enumGradientFillType = GradientFill.Solid;
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.AssignColor(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.AssignColor(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.AssignColor(ref m_border.m_color1, ChartExtensions.ColorToRD(DefaultColors.DataCursorTableBorder1), ref m_border.m_color1UI);
+            ChartTools.AssignColor(ref m_border.m_color2, ChartExtensions.ColorToRD(DefaultColors.DataCursorTableBorder2), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
-            m_titleFontRD = global::taspg.amwqd(global::taspf.amyxa);
+            m_titleFontRD = DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
             m_titleFont = ChartExtensions.ToFont(m_titleFontRD, this);
-            m_dataRowFontRD = global::taspg.amwqd(global::taspf.amyxb);
+            m_dataRowFontRD = DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
             m_dataRowFont = ChartExtensions.ToFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.AssignColor(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.AssignColor(ref m_textColor, ChartExtensions.ColorToRD(DefaultColors.DataCursorTableText), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -444,10 +446,6 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_backGround.Style = m_backGround.m_enumStyle;
             m_backGround.GradientFill = m_backGround.m_enumGradientFillType;
             SetCurrentValue(BorderProperty, m_border);
-            m_border.SetCurrentValue(Border.WidthProperty, m_border.m_dWidth);
-            m_border.SetCurrentValue(Border.StyleProperty, m_border.m_style);
-            m_border.SetCurrentValue(Border.Color1Property, m_border.m_color1UI);
-            m_border.SetCurrentValue(Border.Color2Property, m_border.m_color2UI);
             SetCurrentValue(PaddingProperty, m_padding);
             SetCurrentValue(TitleFontProperty, m_titleFont);
             SetCurrentValue(DataRowFontProperty, m_dataRowFont);
@@ -463,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         {
             if (eventType == gtawy.jhwrh)
             {
-                m_backGround.amyxu();
+                m_backGround.DisposeBrushes();
             }
         }
 
@@ -504,7 +502,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_entries = new List<SeriesEntry>();
             m_titleFontRD = ChartExtensions.ToFontInfo(m_titleFont);
             m_dataRowFontRD = ChartExtensions.ToFontInfo(m_dataRowFont);
-            m_textColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_textColorUI.ToCurrentPlat();
+            m_textColor = ChartExtensions.ColorToRD(this.m_textColorUI);
             UpdateDependencyProperties();
         }
 
@@ -574,11 +572,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Gets and sets the title text font. This is a dependency property.
         /// </summary>
         [Description("Gets and sets the title text font. This is a dependency property.")]
-        public WpfFont TitleFont
+        public System.Drawing.Font TitleFont
         {
             get
             {
-                return (WpfFont)GetValue(TitleFontProperty);
+                return (System.Drawing.Font)GetValue(TitleFontProperty);
             }
             set
             {
@@ -591,11 +589,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Gets and sets data row text font. This is a dependency property.
         /// </summary>
         [Description("Gets and sets data row text font. This is a dependency property.")]
-        public WpfFont DataRowFont
+        public System.Drawing.Font DataRowFont
         {
             get
             {
-                return (WpfFont)GetValue(DataRowFontProperty);
+                return (System.Drawing.Font)GetValue(DataRowFontProperty);
             }
             set
             {
@@ -711,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal static void OnTitleFontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ResultTable resultTable = d as ResultTable;
-            var newValue = e.NewValue as WpfFont;
+            var newValue = e.NewValue as System.Drawing.Font;
             // Same instance: return without disposing the font or rebuilding its cached rendering
             // font.
             if (resultTable.m_titleFont != null && resultTable.m_titleFont == newValue)
@@ -726,7 +724,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         internal static void OnDataRowFontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ResultTable resultTable = d as ResultTable;
-            var newValue = e.NewValue as WpfFont;
+            var newValue = e.NewValue as System.Drawing.Font;
             if (resultTable.m_dataRowFont != null && resultTable.m_dataRowFont == newValue)
             {
                 return;
@@ -772,7 +770,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             // Passes the colour through the same conversion as the default colour before storing
             // it, so the UI copy and the rendering copy come from the same value.
-            resultTable.SetTextColor((Color)ChartExtensions.ColorToRD(newValue));
+            resultTable.SetTextColor(ChartExtensions.ToColor(ChartExtensions.ColorToRD(newValue)));
             resultTable.InvalidateChart(0u, null);
         }
         #endregion 
@@ -802,13 +800,13 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Identifies the TitleFont dependency property.
         /// </summary>
         public readonly static DependencyProperty TitleFontProperty =
-            ChartNode.RegisterDependencyProperty<WpfFont, ResultTable>(global::tastd.anfys(34064), null, new PropertyChangedCallback(OnTitleFontChanged), null, null);
+            ChartNode.RegisterDependencyProperty<System.Drawing.Font, ResultTable>(global::tastd.anfys(34064), null, new PropertyChangedCallback(OnTitleFontChanged), null, null);
 
         /// <summary>
         /// Identifies the DataRowFont dependency property.
         /// </summary>
         public readonly static DependencyProperty DataRowFontProperty =
-            ChartNode.RegisterDependencyProperty<WpfFont, ResultTable>(global::tastd.anfys(34074), null, new PropertyChangedCallback(OnDataRowFontChanged), null, null);
+            ChartNode.RegisterDependencyProperty<System.Drawing.Font, ResultTable>(global::tastd.anfys(34074), null, new PropertyChangedCallback(OnDataRowFontChanged), null, null);
 
         /// <summary>
         /// Identifies the RotateAngle dependency property.
@@ -826,7 +824,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// Identifies the TextColor dependency property.
         /// </summary>
         public readonly static DependencyProperty TextColorProperty =
-            ChartNode.RegisterDependencyProperty<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.amyse, new PropertyChangedCallback(OnTextColorChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.DataCursorTableText, new PropertyChangedCallback(OnTextColorChanged), null, null);
 
 
         #endregion

@@ -637,10 +637,10 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (base.NewPosition.m_bDefaultState)
                 {
                     double real = 0f, imag = 0f;
-                    if (Marker != null && Marker.m_viewSmith != null)
+                    if (Marker != null && Marker.m_axisSmith != null)
                     {
                         // Conver axis coordinates to value on the Smith chart.
-                        Marker.m_viewSmith.CoordToValue(Marker.m_mousePosition.X, Marker.m_mousePosition.Y, out real, out imag, false);
+                        Marker.m_axisSmith.CoordToValue(Marker.m_DrawingPosition.X, Marker.m_DrawingPosition.Y, out real, out imag, false);
 
                         // The computed values are also written back to the marker, so reading
                         // NewPosition changes the marker's real and imaginary values.

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         // In All mode the snap search covers every series. The result is written
                         // back through ref, and the offset target is kept when nothing is found.
-                        m_axisSmith.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), ref snappedPosition);
+                        m_axisSmith.m_ViewBase.FindNearestMarker(new RenderingDefinitions.PointFloat(x, y), ref snappedPosition);
                     }
                     else
                     {
@@ -202,7 +202,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             double intensity;
                             // A NaN result means no point of that series was close enough to snap
                             // to. In that case the unsnapped position is kept.
-                            RenderingDefinitions.PointFloat pt = m_axisSmith.m_ViewBase.GetPointCoordsSnapped(new RenderingDefinitions.PointFloat(x, y), s, out intensity);
+                            RenderingDefinitions.PointFloat pt = m_axisSmith.m_ViewBase.GetNearestMarker(new RenderingDefinitions.PointFloat(x, y), s, out intensity);
                             if (!pt.IsNaN)
                             {
                                 snappedPosition = pt;

@@ -178,12 +178,12 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             m_strName = reader.ReadString();
 
-            // The next four floats are read in the file's order into naupv, naupx, naupw, naupy;
+            // The next four floats are read in the file's order into m_dLonMin, m_dLatMin, m_dLonMax, m_dLatMax;
             // swapping the reads would mix up those fields.
-            naupv = reader.ReadSingle();
-            naupx = reader.ReadSingle();
-            naupw = reader.ReadSingle();
-            naupy = reader.ReadSingle();
+            m_dLonMin = reader.ReadSingle();
+            m_dLatMin = reader.ReadSingle();
+            m_dLonMax = reader.ReadSingle();
+            m_dLatMax = reader.ReadSingle();
 
             float lineWidthFile = reader.ReadSingle();
             // A width of zero in the file means no width was given, so it becomes 1 and the line

@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void rbivg()
         {
             if (m_fill != null)
-                m_fill.rbivg();
+                m_fill.DisposeBrushes();
         }
 
         #endregion

@@ -837,9 +837,9 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 						false,
 						(float)m_lineStyle.m_dWidth,
 						ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
-						(LineAntialias)m_lineStyle.m_enumAntiAliasing,
+						(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 						m_lineStyle.natja.ToArgb(),
-						ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false
+						ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false
 					);
 				}
 				// The clip rectangle is centred vertically on y: x, y−height/2, width, height.

@@ -73,7 +73,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // Syncs the UI border colour with the rendering default, a half-transparent black
             // (alpha 128).
-            this.SetBorderColor(Tools.ToColor(m_colorBorder));
+            this.SetBorderColor(ChartExtensions.ToColor(m_colorBorder));
         }
         internal const AlignmentHorizontal m_enumBorderColorTitleAlignmentHorizontal = AlignmentHorizontal.Right;
         internal const AlignmentVertical m_enumBorderColorTitleAlignmentVertical = AlignmentVertical.Top;
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void SetBorderColor(Color c)
         {
             m_colorBorderUI = c;
-            m_colorBorder = Tools.ToColorRD(m_colorBorderUI);
+            m_colorBorder = ChartExtensions.ColorToRD(m_colorBorderUI);
         }
             
         /// <summary>
@@ -251,11 +251,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             this.SetBorderColor(m_colorBorderUI);
             // Colours are serialized only in their UI form, so the rendering colours are rebuilt
             // from them. The title and fill must exist after deserialization or this throws.
-            m_title.m_color = Tools.ToColorRD(m_title.m_colorUI);
+            m_title.m_color = ChartExtensions.ColorToRD(m_title.m_colorUI);
 
             // fill
-            m_fill.m_color = Tools.ToColorRD(m_fill.m_colorUI);
-            m_fill.m_colorGradient = Tools.ToColorRD(m_fill.m_colorGradientUI);
+            m_fill.m_color = ChartExtensions.ColorToRD(m_fill.m_colorUI);
+            m_fill.m_colorGradient = ChartExtensions.ColorToRD(m_fill.m_colorGradientUI);
             
         }
 
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         {
                             // On a linear Y axis, screen Y grows downward, so the value offset is
                             // subtracted. The X branch adds its offset instead.
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.ValueCoordTransformationByLength(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
 
                             double valueR = m_dValueEnd - m_dValueBegin;
 
@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         else
                         {
-                            dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iMouseX - m_iMouseXClick, 0, -1, -1.0);
+                            dOffset = m_Chart.m_viewXY.ValueCoordTransformationByLength(m_axisX, m_iMouseX - m_iMouseXClick, 0, -1, -1.0);
                         }
 
                         double valueR = m_dValueEnd - m_dValueBegin;
@@ -961,7 +961,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (m_axisY.m_scaleType == ScaleType.Linear)
                         {
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.ValueCoordTransformationByLength(m_axisY, 0, m_iMouseY - m_iMouseYClick, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // The pixel difference here is start minus current, the reverse of the
                             // Y branch, so subtracting the offset again moves the edge in the
                             // pointer's direction.
-                            double dOffset = m_Chart.m_viewXY.CoordDistanceToValue(m_axisX, m_iMouseXClick - m_iMouseX, 0, -1, -1.0);
+                            double dOffset = m_Chart.m_viewXY.ValueCoordTransformationByLength(m_axisX, m_iMouseXClick - m_iMouseX, 0, -1, -1.0);
 
                             if (m_bIsOverBegin)
                             {

@@ -148,10 +148,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal bool m_bSpatialIndexValid;
 		internal bool m_bScrollModeShiftPixelRounding = false;
 
-		[NonSerialized] internal RenderPrimitive m_legendLineSample;
+		[NonSerialized] internal DrawData m_legendLineSample;
 		[NonSerialized] internal RenderPrimitive m_lineGeometry;
 		[NonSerialized] internal RenderPrimitive m_pointsGeometry;
-		[NonSerialized] internal RenderPrimitive m_legendPointSample;
+		[NonSerialized] internal DrawData m_legendPointSample;
 
 		[NonSerialized] internal float m_fLineWidthScaled;
 		[NonSerialized] internal double m_dLastRenderedValue;
@@ -392,32 +392,33 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		/// <summary>
 		/// Draws the legend sample: a horizontal line segment and one point centred on it. The
-		/// cached primitives are rebuilt only on first use or resize. Drawing is limited to the
-		/// legend's temporary sample area, and the previous render area and alignment are restored
-		/// afterwards.
+		/// cached draw data is rebuilt only on first use or when the legend box is dragged or
+		/// scrolled. Drawing is clipped to the legend box client area.
 		/// </summary>
 		void ILegendBoxItem.whdex(int nLeft, int nTop, int nWidth, int nHeight, bool bFirstTimeOrResized, IRenderingEngine renderingEngine, LegendBoxBase legendBox)
 		{
+			// Body of 016 LanneRen.24.cs's PointLineSeriesBase legend icon branch (016 → 008: m_ddLegendIconLine/Point → m_legendLineSample/
+			// m_legendPointSample, CalculateLegendBoxClientAreaRectangle → LightningChart.ibiqr, m_textureIcon/m_bitmapData →
+			// m_iTextureResourceImage/m_bitmapImageRd, line colour → natja; the rebuild condition is the caller's bool, as BlockSeriesBase's).
+			// First-commit body (on an engine API declared nowhere): PointLineSeriesBase.Uncalled.cs.
 			if (!(this.m_Parent is ViewXY))
 				return;
-
-			RectangleRD rectStored = LightningChart.GetLegendSampleTemporarilyAvailableSpace(legendBox, true);
 
 			if (this.m_bLineVisible)
 			{
 				if (m_legendLineSample == null || bFirstTimeOrResized)
 				{
-					PointFloat[] aPoints = new PointFloat[2] { new PointFloat(nLeft, nTop), new PointFloat(nLeft + nWidth, nTop) };
-					RenderPrimitive.Free(ref this.m_legendLineSample);
-					this.m_legendLineSample = renderingEngine.CreateLineGeometry(nWidth, aPoints, false, (float)m_lineStyle.m_dWidth, RenderHelper.ToPatternStyle(m_lineStyle.m_enumPattern), (RenderAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), LineJoinStyle.Miter, true, false);
+					ElvaRo.RenderingDefinitions.PointFloat[] aPoints = new ElvaRo.RenderingDefinitions.PointFloat[2] { new ElvaRo.RenderingDefinitions.PointFloat(nLeft, nTop), new ElvaRo.RenderingDefinitions.PointFloat(nLeft + nWidth, nTop) };
+					DrawData.DisposeAndNull(ref this.m_legendLineSample);
+					this.m_legendLineSample = renderingEngine.MakeLegendIconLineDrawData(nWidth, aPoints, false, (float)m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern), (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 				}
-
-				if ((rectStored.Width > 0) && (rectStored.Height > 0))
+				RectangleRD rectClient = LightningChart.ibiqr(legendBox, false);
+				if (rectClient.Width > 0 && rectClient.Height > 0)
 				{
-					RectangleRD rectForReset = renderingEngine.GetSpaceAvailableForRendering();
-					renderingEngine.SetSpaceAvailableForRendering(rectStored);
-					renderingEngine.DrawPrimitive(this.m_legendLineSample);
-					renderingEngine.SetSpaceAvailableForRendering(rectForReset);
+					RectangleRD rectBak = renderingEngine.GetClipRect();
+					renderingEngine.SetClipRect(rectClient);
+					renderingEngine.DrawWithDrawData(this.m_legendLineSample);
+					renderingEngine.SetClipRect(rectBak);
 				}
 			}
 
@@ -425,23 +426,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			{
 				if (this.m_pointStyle.m_enumShape == Shape.Bitmap)
 				{
-					// A bitmap point needs a live bitmap id in this engine. It is recreated when
-					// it is missing or the engine reports it invalid.
+					// A lost bitmap texture is created again.
 					if (this.m_pointStyle.m_iTextureResourceImage < 0 || renderingEngine.IsTextureDisposed(this.m_pointStyle.m_iTextureResourceImage))
 					{
 						this.m_pointStyle.m_iTextureResourceImage = renderingEngine.CreateTexture(this.m_pointStyle.m_bitmapImageRd, this.m_pointStyle.m_iBitmapAlphaLevel);
 					}
 				}
-
-				// The point style is resized to fit the sample box while keeping its aspect ratio,
-				// then restored, so the series keeps its real point size. Example: a 10 x 20 point
-				// in a 40 x 16 box has ratio 0.5 and is drawn at 10 x 8.
+				// The point style is scaled to fit the icon for this build only, keeping its aspect ratio, and restored after.
 				if (m_legendPointSample == null || bFirstTimeOrResized)
 				{
 					float fOldWidth = (float)m_pointStyle.m_dWidth;
 					float fOldHeight = (float)m_pointStyle.m_dHeight;
 					float fOldBorder = (float)m_pointStyle.m_dBorderWidth;
-
 					float fWH = fOldWidth / fOldHeight;
 					if (fWH < 1)
 					{
@@ -453,49 +449,41 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						this.m_pointStyle.m_dWidth = 0.5f * nWidth;
 						this.m_pointStyle.m_dHeight = 0.5f * nHeight / fWH;
 					}
-
-					// Any nonzero border is drawn 2 px wide in the legend, whatever the series
-					// uses.
 					if (0 < this.m_pointStyle.m_dBorderWidth)
 						this.m_pointStyle.m_dBorderWidth = 2;
-
-					int nPointPointLeft = nLeft;
-					int nPointPointTop = nTop;
-					// A flag's anchor is at its pole foot, so the anchor is moved back by a
-					// quarter of the rotated height vector to keep the flag visually centred.
+					int x0 = nLeft;
+					int y0 = nTop;
 					if (m_pointStyle.m_enumShape == Shape.Flag || m_pointStyle.m_enumShape == Shape.FlagLightning)
 					{
 						float fAngle = (float)MathRoutines.DegreesAsRadians(m_pointStyle.m_dAngle);
-						Vector2 v1 = new Vector2(0.0f, (float)nHeight);
-						Vector4 v = Vector2.Transform(v1, Matrix.RotationZ(fAngle));
-						v1.X = v.X / 4.0f;
-						v1.Y = v.Y / 4.0f;
-						nPointPointLeft -= (int)v1.X;
-						nPointPointTop += (int)v1.Y;
+						Vector2 position = new Vector2(0, nHeight);
+						Vector4 transformedPos = Vector2.Transform(position, Matrix.RotationZ(fAngle));
+						position.X = transformedPos.X / 4;
+						position.Y = transformedPos.Y / 4;
+						x0 -= (int)position.X;
+						y0 += (int)position.Y;
 					}
-
 					if (m_pointStyle.m_enumShape == Shape.Bitmap && m_pointStyle.m_iTextureResourceImage < 0)
 					{
 						m_pointStyle.m_iTextureResourceImage = renderingEngine.CreateTexture(m_pointStyle.m_bitmapImageRd, m_pointStyle.m_iBitmapAlphaLevel);
 					}
-
-					renderingEngine.CreatePointsGeometry(ref this.m_legendPointSample, new PointFloat[1] { new PointFloat(nPointPointLeft + nWidth / 2, nPointPointTop) }, RenderHelper.GetPointStyle(this.m_pointStyle), true, false, null, PointColoringTarget.Off);
+					ElvaRo.RenderingDefinitions.PointFloat[] aIconPoint = new ElvaRo.RenderingDefinitions.PointFloat[1] { new ElvaRo.RenderingDefinitions.PointFloat(x0 + nWidth / 2, y0) };
+					renderingEngine.MakeShapeListDrawData(ref this.m_legendPointSample, aIconPoint, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(this.m_pointStyle), true, false, null, PointColoringTarget.Off);
 					this.m_pointStyle.m_dWidth = fOldWidth;
 					this.m_pointStyle.m_dHeight = fOldHeight;
 					this.m_pointStyle.m_dBorderWidth = fOldBorder;
 				}
-
-				if (rectStored.Width > 0f && rectStored.Height > 0f)
+				RectangleRD rectBox = LightningChart.ibiqr(legendBox, false);
+				if (rectBox.Width > 0 && rectBox.Height > 0)
 				{
-					RectangleRD rectForReset = renderingEngine.GetSpaceAvailableForRendering();
-					bool bOldReversedAlign = renderingEngine.GetReversedAlign();
-					// Point primitives are drawn with reversed alignment in the legend. The
-					// previous setting is put back after drawing.
-					renderingEngine.SetReversedAlign(true);
-					renderingEngine.SetSpaceAvailableForRendering(rectStored);
-					renderingEngine.DrawPrimitive(this.m_legendPointSample);
-					renderingEngine.SetSpaceAvailableForRendering(rectForReset);
-					renderingEngine.SetReversedAlign(bOldReversedAlign);
+					RectangleRD rectBak = renderingEngine.GetClipRect();
+					// Point icons are drawn anti-aliased; the previous setting is restored.
+					bool bAA = renderingEngine.AntiAliasActive();
+					renderingEngine.EnableAntiAlias(true);
+					renderingEngine.SetClipRect(rectBox);
+					renderingEngine.DrawWithDrawData(this.m_legendPointSample);
+					renderingEngine.SetClipRect(rectBak);
+					renderingEngine.EnableAntiAlias(bAA);
 				}
 			}
 		}
@@ -509,23 +497,23 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (!(this.m_Parent is ViewXY))
 				return;
 
-			RectangleRD rectStored = LightningChart.GetLegendSampleTemporarilyAvailableSpace(legendBox, true);
+			RectangleRD rectStored = LightningChart.ibiqr(legendBox, true);
 
 			if (this.m_bLineVisible)
 			{
 				// The legend line always uses miter joins. The series' join style is restored
 				// right after the path is built.
-				LineJoinStyle lineJoinOld = this.m_lineStyle.natjn;
-				this.m_lineStyle.natjn = LineJoinStyle.Miter;
-				GraphicsPath pathLine = graphicsMetafile.CreateCompatibleLinePath(nWidth, new PointFloat[2] { new PointFloat(nLeft, nTop), new PointFloat(nLeft + nWidth, nTop) }, this.m_lineStyle);
+				ElvaRo.RenderingDefinitions.LineJointMitering lineJoinOld = this.m_lineStyle.natjn;
+				this.m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
+				ElvaRo.RenderingEngines.Gdi.DrawDataGdi pathLine = graphicsMetafile.dyclx(nWidth, new ElvaRo.RenderingDefinitions.PointFloat[2] { new ElvaRo.RenderingDefinitions.PointFloat(nLeft, nTop), new ElvaRo.RenderingDefinitions.PointFloat(nLeft + nWidth, nTop) }, this.m_lineStyle);
 				this.m_lineStyle.natjn = lineJoinOld;
 
 				if ((rectStored.Width > 0) && (rectStored.Height > 0))
 				{
-					RectangleRD rectForReset = graphicsMetafile.GetClipRectangle();
-					graphicsMetafile.SetClipRectangle(rectStored);
-					graphicsMetafile.DrawPath(pathLine, true);
-					graphicsMetafile.SetClipRectangle(rectForReset);
+					RectangleRD rectForReset = graphicsMetafile.dyckz();
+					graphicsMetafile.dycla(rectStored);
+					graphicsMetafile.dyckj(pathLine, true);
+					graphicsMetafile.dycla(rectForReset);
 				}
 			}
 
@@ -563,7 +551,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					nPointPointTop += (int)v1.Y;
 				}
 
-				GraphicsPath pathPoint = graphicsMetafile.CreatePointsPath(new PointFloat[1] { new PointFloat(nPointPointLeft + nWidth / 2, nPointPointTop) }, RenderHelper.GetMetafilePointStyle(this.m_pointStyle), PointColoringTarget.Off, null);
+				ElvaRo.RenderingEngines.Gdi.DrawDataGdi pathPoint = graphicsMetafile.dyclv(new ElvaRo.RenderingDefinitions.PointFloat[1] { new ElvaRo.RenderingDefinitions.PointFloat(nPointPointLeft + nWidth / 2, nPointPointTop) }, this.m_pointStyle, null);
 
 				this.m_pointStyle.m_dWidth = dOldWidth;
 				this.m_pointStyle.m_dHeight = dOldHeight;
@@ -571,10 +559,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if ((rectStored.Width > 0) && (rectStored.Height > 0))
 				{
-					RectangleRD rectForReset = graphicsMetafile.GetClipRectangle();
-					graphicsMetafile.SetClipRectangle(rectStored);
-					graphicsMetafile.DrawPath(pathPoint, true);
-					graphicsMetafile.SetClipRectangle(rectForReset);
+					RectangleRD rectForReset = graphicsMetafile.dyckz();
+					graphicsMetafile.dycla(rectStored);
+					graphicsMetafile.dyckj(pathPoint, true);
+					graphicsMetafile.dycla(rectForReset);
 				}
 
 				pathPoint?.Dispose();
@@ -893,8 +881,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal override void FreeLegendSamples()
 		{
 			base.FreeLegendSamples();
-			RenderPrimitive.Free(ref this.m_legendLineSample);
-			RenderPrimitive.Free(ref this.m_legendPointSample);
+			DrawData.DisposeAndNull(ref this.m_legendLineSample);
+			DrawData.DisposeAndNull(ref this.m_legendPointSample);
 		}
 
 		public override void Clear()

@@ -360,89 +360,31 @@ namespace ElvaRo.WinForms.Charting.Views
             base.Dispose(disposing);
         }
 
-        internal void DrawMarginBorder(IRenderingEngine renderingEngine, bool backGround = false)
+        // Joined from 016 ViewBase.DrawMarginEdge (the chart's draw passes call it; 008's own DrawMarginBorder, a rewrite on
+        // engine members declared nowhere, is in ViewBase.Uncalled.cs): a one-pixel frame along the margins, in the border's
+        // colour, drawn with anti-aliasing off. 016 names: m_chart.m_iClientSizeW/H -> lmtct/lmtcs, ThinBorderVisible -> anglw,
+        // m_Color -> anaba.
+        internal void DrawMarginEdge()
         {
-            if (this.m_tbMarginBorder != null)
+            if (m_tbMarginBorder != null && m_tbMarginBorder.anglw())
             {
-                // Drawn only in the pass that matches the border's interior setting: backGround
-                // true draws interior borders, false draws the others.
-                if (!this.m_tbMarginBorder.IsValid() || this.m_tbMarginBorder.GetIntersectObjectIsInterior() != backGround)
-                {
-                    return;
-                }
-                float x1 = MarginsRect.Left;
-                float x2 = MarginsRect.Right;
-                float y1 = MarginsRect.Top;
-                float y2 = MarginsRect.Bottom;
-                float width = m_tbMarginBorder.m_iWidth;
-                // Inner edges are inset by the border width. For a rect 80..500 by 30..300 with
-                // width 2, the inner frame is 82..498 by 32..298.
-                float x1a = x1 + width;
-                float x2a = x2 - width;
-                float y1a = y1 + width;
-                float y2a = y2 - width;
-
-                // Points alternate inner and outer corner around the frame and repeat the first
-                // pair at the end, closing the ring between the two rectangles.
-                ElvaRo.RenderingDefinitions.PointFloat[] xy = new ElvaRo.RenderingDefinitions.PointFloat[]
-                {
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a),
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1,y1),
-
-                    new ElvaRo.RenderingDefinitions.PointFloat(x2a,y1a),
-                    new ElvaRo.RenderingDefinitions.PointFloat(x2,y1),
-
-                    new ElvaRo.RenderingDefinitions.PointFloat(x2a,y2a),
-                    new ElvaRo.RenderingDefinitions.PointFloat(x2,y2),
-
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1a,y2a),
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1,y2),
-
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a),
-                    new ElvaRo.RenderingDefinitions.PointFloat(x1,y1)
-                };
-
-                if (renderingEngine != null)
-                {
-                    // The polygon is kept in m_marginBorderPolygon and reused by ref on later
-                    // draws; FreeDrawData releases it.
-                    renderingEngine.FillPolygon(ref this.m_marginBorderPolygon, xy, this.m_tbMarginBorder.anaba);
-                    renderingEngine.DrawPolygon(this.m_marginBorderPolygon);
-                }
-                else
-                {
-                    if (this.m_Chart != null && this.m_Chart.m_rd != null)
-                    {
-                        PolygonRD marginPolygon = null;
-
-                        // Without an engine the same ring is sent as a plain triangle list: two
-                        // triangles for each side, 24 points in total.
-                        ElvaRo.RenderingDefinitions.PointFloat[] triangles = new ElvaRo.RenderingDefinitions.PointFloat[]
-                        { 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a), new ElvaRo.RenderingDefinitions.PointFloat(x1,y1), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2a,y1a), new ElvaRo.RenderingDefinitions.PointFloat(x1,y1), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2,y1), new ElvaRo.RenderingDefinitions.PointFloat(x2a,y1a), 
-
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2a,y1a), new ElvaRo.RenderingDefinitions.PointFloat(x2,y1), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2a,y2a), new ElvaRo.RenderingDefinitions.PointFloat(x2,y1), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2,y2), new ElvaRo.RenderingDefinitions.PointFloat(x2a,y2a), 
-
-                        new ElvaRo.RenderingDefinitions.PointFloat(x2a,y2a), new ElvaRo.RenderingDefinitions.PointFloat(x2,y2), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1a,y2a), new ElvaRo.RenderingDefinitions.PointFloat(x2,y2), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1,y2), new ElvaRo.RenderingDefinitions.PointFloat(x1a,y2a), 
-
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1a,y2a), new ElvaRo.RenderingDefinitions.PointFloat(x1,y2), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a), new ElvaRo.RenderingDefinitions.PointFloat(x1,y2), 
-                        new ElvaRo.RenderingDefinitions.PointFloat(x1,y1), new ElvaRo.RenderingDefinitions.PointFloat(x1a,y1a) 
-                        };
-
-                        this.m_Chart.m_rd.CreateTriangleList(ref marginPolygon, triangles, (ColorRD)m_tbMarginBorder.anaba, true);
-                        this.m_Chart.m_rd.RenderItem(marginPolygon as IDDKeyItem, false);
-                        // This polygon is built, drawn and disposed within each call, so nothing
-                        // is cached on this path.
-                        marginPolygon.Dispose();
-                    }
-                }
+                m_Chart.m_rd.EnableAntiAlias(false);
+                var drawLines = m_Chart.m_rd.MakeLineDrawData(new[] {
+                new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, m_iMarginTop),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_Chart.lmtct - m_iMarginRight - 1, m_iMarginTop),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_Chart.lmtct - m_iMarginRight - 1, m_iMarginTop),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_Chart.lmtct - m_iMarginRight - 1,
+                               m_Chart.lmtcs - m_iMarginBottom - 1),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_Chart.lmtct - m_iMarginRight - 1,
+                               m_Chart.lmtcs - m_iMarginBottom - 1),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, m_Chart.lmtcs - m_iMarginBottom - 1),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, m_Chart.lmtcs - m_iMarginBottom - 1),
+                new ElvaRo.RenderingDefinitions.PointFloat(m_iMarginLeft, m_iMarginTop)
+            }, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+                    m_tbMarginBorder.anaba.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
+                m_Chart.m_rd.DrawWithDrawData(drawLines);
+                drawLines.Dispose();
+                m_Chart.m_rd.EnableAntiAlias(true);
             }
         }
 

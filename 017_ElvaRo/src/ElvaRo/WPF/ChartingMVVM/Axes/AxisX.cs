@@ -21,6 +21,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	[Description("X axis class.")]
 	public class AxisX : AxisXYBase
 	{
+		// Fields this class reads and writes and that no 016/017/018 file declares; 015's AxisX (the same lineage) declares
+		// them as rbqar/rbqay/rbqby/rbqbz/rbqls/rbqlt: the estimated label width and the label formats last used.
+		internal int mucri;
+		internal string mucrp;
+		internal string mucsm;
+		internal string mucsn;
+		internal string mudgg;
+		internal string mudgh;
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs: fields this class reads and never declared.
 		internal double m_dValuePerPixel;
 		internal int m_iLastScaleBreakCount;
@@ -60,11 +68,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal int mudcs = -1;
 
 		internal ColorRD m_colorGrid; // 016 AxisX: colour of the grid-strip rectangles fnDrawAxisX draws
-		// 016 AxisX: the first and last bar groups laid on this axis (018 AxisY reads them for its bar margins).
-		[NonSerialized]
-		internal BarGroupData m_barGroupDataFirst;
-		[NonSerialized]
-		internal BarGroupData m_barGroupDataLast;
 
 		[NonSerialized]
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudcf = new List<global::ElvaRo.RenderingEngine.DrawData>();
@@ -471,8 +474,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double num = maximum - minimum;
 			string text = IsLabelTimeFormat() ? AxisBase.GetTimeFormatByVisibleRange(num) : GetDefaultLabelFormat();
 			bool isValid;
-			string val = mucub(minimum, text, text, out isValid);
-			string val2 = mucub(maximum, text, text, out isValid);
+			string val = FormatAxisValue(minimum, text, text, out isValid);
+			string val2 = FormatAxisValue(maximum, text, text, out isValid);
 			int length = val.Length;
 			int length2 = val2.Length;
 			// Labels longer than 20 characters are measured as twenty zeros, which caps the width
@@ -507,9 +510,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						text = mucuf(text, num);
 					}
 
-					string text2 = mucub(num8, text, text, out isValid);
-					string text3 = mucub(num9, text, text, out isValid);
-					string text4 = mucub(num10, text, text, out isValid);
+					string text2 = FormatAxisValue(num8, text, text, out isValid);
+					string text3 = FormatAxisValue(num9, text, text, out isValid);
+					string text4 = FormatAxisValue(num10, text, text, out isValid);
 					// Makes the number format finer, up to 13 times, until three consecutive tick
 					// labels all differ, so that neighbouring ticks never show the same text.
 					int num11 = 13;
@@ -519,9 +522,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						num8 = num9;
 						num9 = num8 + num4;
 						num10 = num9 + num4;
-						text2 = mucub(num8, text, text, out isValid);
-						text3 = mucub(num9, text, text, out isValid);
-						text4 = mucub(num10, text, text, out isValid);
+						text2 = FormatAxisValue(num8, text, text, out isValid);
+						text3 = FormatAxisValue(num9, text, text, out isValid);
+						text4 = FormatAxisValue(num10, text, text, out isValid);
 					}
 
 					if (num11 <= 0 || num3 < num5)
@@ -531,8 +534,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				val = mucub(minimum + num7, text, text, out isValid);
-				val2 = mucub(maximum - num7, text, text, out isValid);
+				val = FormatAxisValue(minimum + num7, text, text, out isValid);
+				val2 = FormatAxisValue(maximum - num7, text, text, out isValid);
 			}
 
 			width = (float)((double)AxisBase.CalculateSizeOfString(val, m_labelsFont, m_dLabelsAngle, m_chart.amxcp).Width * (100.0 + m_dAutoDivSpacePercent) / 100.0);
@@ -1168,7 +1171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					num = m_drawingSettings.mtwyb.mtwyk;
 					num2 = segment.DrawRectangle.Width;
-					return (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
+					return (float)muddv(segment.Minimum, segment.LogMinimum, segment.LogMaximum, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 
 				// The first segment whose value span contains the value wins. A value on a shared
@@ -1179,7 +1182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						num = m_drawingSettings.mtwyb.mtwyk;
 						num2 = current.DrawRectangle.Width;
-						return (float)muddv(current.Minimum, current.mtwyl, current.mtwym, value, num, num2, current.DrawRectangle.Left, current.DrawRectangle.Right);
+						return (float)muddv(current.Minimum, current.LogMinimum, current.LogMaximum, value, num, num2, current.DrawRectangle.Left, current.DrawRectangle.Right);
 					}
 				}
 
@@ -1252,7 +1255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					num = m_drawingSettings.mtwyb.mtwyk;
 					num2 = segment.DrawRectangle.Width;
-					return (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
+					return (float)muddv(segment.Minimum, segment.LogMinimum, segment.LogMaximum, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 
 				double num7 = m_dMaximum - m_dMinimum;
@@ -1376,7 +1379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (segment.Minimum <= value && value <= segment.Maximum)
 							{
 								segmentWidth = segment.DrawRectangle.Width;
-								array[i] = (float)muddv(segment.Minimum, segment.mtwyl, segment.mtwym, value, pixelsPerUnit, segmentWidth, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
+								array[i] = (float)muddv(segment.Minimum, segment.LogMinimum, segment.LogMaximum, value, pixelsPerUnit, segmentWidth, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 								if (!useDip)
 								{
 									break;
@@ -1432,7 +1435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						if (segment2.Minimum <= value2 && value2 <= segment2.Maximum)
 						{
 							double segmentWidth2 = segment2.DrawRectangle.Width;
-							array[k] = (float)muddv(segment2.Minimum, segment2.mtwyl, segment2.mtwym, value2, pixelsPerUnit2, segmentWidth2, segment2.DrawRectangle.Left, segment2.DrawRectangle.Right);
+							array[k] = (float)muddv(segment2.Minimum, segment2.LogMinimum, segment2.LogMaximum, value2, pixelsPerUnit2, segmentWidth2, segment2.DrawRectangle.Left, segment2.DrawRectangle.Right);
 							if (!useDip)
 							{
 								break;
@@ -1719,20 +1722,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								continue;
 							}
 
-							if (yAxis.m_barGroupDataFirst != null)
+							if (yAxis.m_minEdgeBarGroup != null)
 							{
 								int num3 = 0;
-								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataFirst.m_iBarsThicknessSum : (yAxis.m_barGroupDataFirst.m_iBarsThicknessSum + (yAxis.m_barGroupDataFirst.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_minEdgeBarGroup.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num3 > num)
 								{
 									num = num3;
 								}
 							}
 
-							if (yAxis.m_barGroupDataLast != null)
+							if (yAxis.m_maxEdgeBarGroup != null)
 							{
 								int num4 = 0;
-								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_barGroupDataLast.m_iBarsThicknessSum : (yAxis.m_barGroupDataLast.m_iBarsThicknessSum + (yAxis.m_barGroupDataLast.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_maxEdgeBarGroup.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num4 > num2)
 								{
 									num2 = num4;
@@ -2626,14 +2629,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					num = mtyav(m_dStoredMin, true);
 					// Decides which finger or end is closer to the current minimum's pixel. That
 					// endpoint stays anchored to the value under it while zooming.
-					mudgo = Math.Abs(num - end.X) < Math.Abs(num - start.X);
+					m_bReverseTouchMinMax = Math.Abs(num - end.X) < Math.Abs(num - start.X);
 					m_dTouchV1 = muden((int)start.X);
 					m_dTouchV2 = muden((int)end.X);
 				}
 				else
 				{
 					num = mtyav(m_dStoredMin);
-					mudgo = Math.Abs(num - end.X) < Math.Abs(num - start.X);
+					m_bReverseTouchMinMax = Math.Abs(num - end.X) < Math.Abs(num - start.X);
 					muddw((int)start.X, out m_dTouchV1, false);
 					muddw((int)end.X, out m_dTouchV2, false);
 				}
@@ -2680,13 +2683,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bReversed)
 				{
 					double num9 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					m_dBeforeZoomMin = ((!mudgo) ? ((currentA.X - num9 + num8 * (double)m_dTouchV1) / num8) : ((currentB.X - num9 + num8 * (double)m_dTouchV2) / num8));
+					m_dBeforeZoomMin = ((!m_bReverseTouchMinMax) ? ((currentA.X - num9 + num8 * (double)m_dTouchV1) / num8) : ((currentB.X - num9 + num8 * (double)m_dTouchV2) / num8));
 				}
 				else
 				{
 					double num10 = (double)viewXY.m_iMarginLeft + 1.0;
-					double num11 = (mudgo ? (num10 + num8 * (double)m_dTouchV2) : (num10 + num8 * (double)m_dTouchV1));
-					m_dBeforeZoomMin = (mudgo ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
+					double num11 = (m_bReverseTouchMinMax ? (num10 + num8 * (double)m_dTouchV2) : (num10 + num8 * (double)m_dTouchV1));
+					m_dBeforeZoomMin = (m_bReverseTouchMinMax ? ((num11 - currentB.X) / num8) : ((num11 - currentA.X) / num8));
 				}
 
 				m_dBeforeZoomMax = m_dBeforeZoomMin + num4;
@@ -2697,12 +2700,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				if (m_bReversed)
 				{
 					double num12 = (double)m_chart.m_iClientSizeW - (double)viewXY.m_iMarginRight - 1.0;
-					num13 = (mudgo ? (num4 * ((currentB.X - num12 + num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / num5)));
+					num13 = (m_bReverseTouchMinMax ? (num4 * ((currentB.X - num12 + num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / num5)) : (num4 * ((currentA.X - num12 + num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / num5)));
 				}
 				else
 				{
 					double num14 = (double)viewXY.m_iMarginLeft + 1.0;
-					num13 = (mudgo ? (num4 * ((currentB.X - num14 - num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / (0.0 - num5))));
+					num13 = (m_bReverseTouchMinMax ? (num4 * ((currentB.X - num14 - num5 * Math.Log(m_dTouchV2, m_dLogBase) / num4) / (0.0 - num5))) : (num4 * ((currentA.X - num14 - num5 * Math.Log(m_dTouchV1, m_dLogBase) / num4) / (0.0 - num5))));
 				}
 
 				m_dBeforeZoomMin = Math.Pow(m_dLogBase, num13);
@@ -2896,8 +2899,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				item.Minimum = m_dMinimum;
 				item.Maximum = m_dMaximum;
 				item.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
-				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Maximum);
+				item.LogMinimum = LogClamp(item.Minimum);
+				item.LogMaximum = LogClamp(item.Maximum);
 				m_drawingSettings.mtwxz.Add(item);
 				mudcv.Add(item.DrawRectangle);
 				m_drawingSettings.mtwyb.mtwyh = mucsm;
@@ -2938,8 +2941,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					sweepSegment.Minimum = m_dMinimum + num;
 					sweepSegment.Maximum = m_dMaximum + num;
 					sweepSegment.DrawRectangle = item.DrawRectangle;
-					sweepSegment.mtwyl = LogClamp(sweepSegment.Minimum);
-					sweepSegment.mtwym = LogClamp(sweepSegment.Maximum);
+					sweepSegment.LogMinimum = LogClamp(sweepSegment.Minimum);
+					sweepSegment.LogMaximum = LogClamp(sweepSegment.Maximum);
 					sweepSegment.mtwyp = true;
 					m_drawingSettings.mtwya.Add(sweepSegment);
 					mudcv.Add(sweepSegment.DrawRectangle);
@@ -3075,8 +3078,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::tasqq singleSegment = new global::tasqq();
 				singleSegment.Minimum = m_dMinimum;
 				singleSegment.Maximum = m_dMaximum;
-				singleSegment.mtwyl = LogClamp(singleSegment.Minimum);
-				singleSegment.mtwym = LogClamp(singleSegment.Maximum);
+				singleSegment.LogMinimum = LogClamp(singleSegment.Minimum);
+				singleSegment.LogMaximum = LogClamp(singleSegment.Maximum);
 				singleSegment.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				mudcv.Add(singleSegment.DrawRectangle);
 				mucri = -1;
@@ -3275,8 +3278,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::tasqq item = new global::tasqq();
 				item.Minimum = minimum;
 				item.Maximum = maximum;
-				item.mtwyl = LogClamp(item.Minimum);
-				item.mtwym = LogClamp(item.Maximum);
+				item.LogMinimum = LogClamp(item.Minimum);
+				item.LogMaximum = LogClamp(item.Maximum);
 				item.mtwyp = true;
 				list.Add(item);
 				return list;
@@ -3296,8 +3299,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
 					segment.Maximum = num2;
-					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Maximum);
+					segment.LogMinimum = LogClamp(segment.Minimum);
+					segment.LogMaximum = LogClamp(segment.Maximum);
 					valueRange += num2 - num;
 					// A break that runs past the maximum adds only the visible share of its gap.
 					// With Begin 80, max 90 and gap 20, the added gap is (90 - 80) / mudkc * 20.
@@ -3320,20 +3323,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					segment = new global::tasqq();
 					segment.ScaleBreakIndex = scaleBreak.m_iGapRenderingIndex;
 					segment.Minimum = num;
-					segment.mtwyl = LogClamp(segment.Minimum);
+					segment.LogMinimum = LogClamp(segment.Minimum);
 					// A break that ends past the maximum closes the list: its partial gap is added
 					// scaled by (max - begin) / (end - begin), and no tail segment follows.
 					if (breakEnd <= maximum)
 					{
 						segment.Maximum = num2;
-						segment.mtwym = LogClamp(segment.Maximum);
+						segment.LogMaximum = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
 						gapSum = gapSum + muddg[scaleBreak.m_iGapRenderingIndex].m_dGap;
 					}
 					else
 					{
 						segment.Maximum = num2;
-						segment.mtwym = LogClamp(segment.Maximum);
+						segment.LogMaximum = LogClamp(segment.Maximum);
 						valueRange += num2 - num;
 						gapSum = gapSum + (maximum - num2) / (breakEnd - num2) * scaleBreak.m_dGap;
 						list.Add(segment);
@@ -3350,8 +3353,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					segment = new global::tasqq();
 					segment.Minimum = num;
 					segment.Maximum = maximum;
-					segment.mtwyl = LogClamp(segment.Minimum);
-					segment.mtwym = LogClamp(segment.Maximum);
+					segment.LogMinimum = LogClamp(segment.Minimum);
+					segment.LogMaximum = LogClamp(segment.Maximum);
 					valueRange += maximum - num;
 					list.Add(segment);
 				}
@@ -3362,8 +3365,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::tasqq item2 = new global::tasqq();
 				item2.Minimum = minimum;
 				item2.Maximum = maximum;
-				item2.mtwyl = LogClamp(item2.Minimum);
-				item2.mtwym = LogClamp(item2.Maximum);
+				item2.LogMinimum = LogClamp(item2.Minimum);
+				item2.LogMaximum = LogClamp(item2.Maximum);
 				list.Add(item2);
 			}
 
@@ -4348,7 +4351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							axisX.mucwj();
 							axisX.muddx();
 							bool aggregatedEventData12 = false;
-							axisX.muctm(ref aggregatedEventData12);
+							axisX.RaiseRangeChangedEvent(ref aggregatedEventData12);
 							if (aggregatedEventData12)
 							{
 								num2 |= 0x8000u;
@@ -4363,7 +4366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							axisX.m_dMaximum = axisX.m_dMinimum + num3;
 							axisX.mucwj();
 							bool aggregatedEventData13 = false;
-							axisX.muctm(ref aggregatedEventData13);
+							axisX.RaiseRangeChangedEvent(ref aggregatedEventData13);
 							if (aggregatedEventData13)
 							{
 								num2 |= 0x8000u;
@@ -4398,7 +4401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							axisX.mucwj();
 							axisX.muddx();
 							bool aggregatedEventData10 = false;
-							axisX.muctm(ref aggregatedEventData10);
+							axisX.RaiseRangeChangedEvent(ref aggregatedEventData10);
 							if (aggregatedEventData10)
 							{
 								num5 |= 0x8000u;
@@ -4413,7 +4416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							axisX.m_dMaximum = axisX.m_dMinimum + num6;
 							axisX.mucwj();
 							bool aggregatedEventData11 = false;
-							axisX.muctm(ref aggregatedEventData11);
+							axisX.RaiseRangeChangedEvent(ref aggregatedEventData11);
 							if (aggregatedEventData11)
 							{
 								num5 |= 0x8000u;
@@ -4444,7 +4447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							axisX.mucwj();
 							axisX.muddx();
 							bool aggregatedEventData9 = false;
-							axisX.muctm(ref aggregatedEventData9);
+							axisX.RaiseRangeChangedEvent(ref aggregatedEventData9);
 							if (aggregatedEventData9)
 							{
 								num7 |= 0x8000u;
@@ -4476,7 +4479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						axisX.muddx();
 						num10 |= 0x80u;
 						bool aggregatedEventData = false;
-						axisX.muctm(ref aggregatedEventData);
+						axisX.RaiseRangeChangedEvent(ref aggregatedEventData);
 						if (aggregatedEventData)
 						{
 							num10 |= 0x8000u;
@@ -5146,6 +5149,49 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			internal double Maximum;
 
 			internal bool IsValid;
+		}
+
+		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisBase.cs rbqcx / rbqdh / rbqdt (written there from AxisX's
+		// calls; no flavour declares them), under the names this AxisX calls.
+		internal bool muctj()
+		{
+			return this.m_valueType != AxisValueType.Number && !IsLabelTimeFormat();
+		}
+
+		internal double muctt(double step, int magnitude)
+		{
+			double decade = Math.Pow(10.0, magnitude);
+			double[] multiples = { 0.1, 0.2, 0.5, 1.0, 2.0, 5.0, 10.0 };
+			foreach (double multiple in multiples)
+			{
+				if (step <= multiple * decade)
+				{
+					return multiple * decade;
+				}
+			}
+			return step;
+		}
+
+		internal string mucuf(string format, double range)
+		{
+			if (IsLabelTimeFormat())
+			{
+				if (string.IsNullOrEmpty(format) || !format.Contains("f"))
+				{
+					return GetTimeFormatByVisibleRange(range) + System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + "f";
+				}
+				return format + "f";
+			}
+			if (string.IsNullOrEmpty(format))
+			{
+				return "0.0";
+			}
+			int lastDigit = format.LastIndexOfAny(new char[] { '0', '#' });
+			if (lastDigit < 0)
+			{
+				return format;
+			}
+			return format.Insert(lastDigit + 1, format.Contains(".") ? "0" : ".0");
 		}
 	}
 }

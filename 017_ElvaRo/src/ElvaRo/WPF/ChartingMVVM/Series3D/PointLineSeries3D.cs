@@ -2559,7 +2559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return m_title.m_strTitleText;
         }
 
-        internal override ColorRD GetTrackingColor()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             if (m_bCursorBetweenPoints || !m_bPointsVisible)
             {

@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 this.m_axisZ = a.m_ZAxisSecondary3D;
 
         } //End UpdateAxis()
-        internal virtual ColorRD GetDefaultColor()
+        internal virtual ColorRD GetTitleTextColor()
         {
             return ColorRD.Gray;
         } //End internal virtual ColorRD GetDefaultColor()
@@ -870,7 +870,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region internal virtual ColorRD GetDefaultAlternateColor()
 
-        internal virtual ColorRD GetDefaultAlternateColor()
+        internal virtual ColorRD GetDataCursorLabelColor()
         {
             return ColorRD.White;
         } //End internal virtual ColorRD GetDefaultAlternateColor()

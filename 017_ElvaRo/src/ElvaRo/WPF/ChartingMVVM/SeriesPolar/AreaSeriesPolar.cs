@@ -50,7 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             base.Construct();
             // The field is set before the property, so FillColorPropertyChanged returns early.
-            SetFillColor(fillColor.ToPlatColor());
+            SetFillColor(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(fillColor));
             SetCurrentValue(FillColorProperty, m_fillColorUI);
         }
         private void SetFillColor(Color color)

@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					count = m_iPointCountLimit;
 				}
 				m_bPointsCreatedByDesignerRandomizer = false;
-				muakl = 0;
-				muakm = 0;
+				m_iLineLastRangeSeekStartPointIndex0 = 0;
+				m_iLineLastRangeSeekStartPointIndex1 = 0;
 				m_iPointCount = count;
 				m_iPointsArrayUsedSizePoints = count;
 				m_stat.Reset();
@@ -300,8 +300,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					LimitPointCount(true);
 					count = m_iPointCountLimit;
 				}
-				muakl = 0;
-				muakm = 0;
+				m_iLineLastRangeSeekStartPointIndex0 = 0;
+				m_iLineLastRangeSeekStartPointIndex1 = 0;
 				m_bPointsCreatedByDesignerRandomizer = false;
 				m_iPointCount = count;
 				m_iPointsArrayUsedSizeError = count;
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-			mtzrt = true;
+			m_bPointsAddedSinceCursorResolverFullUpdate = true;
 			OnPointsChanged();
 
 			// The property is written outside the lock. The equality guard in the change callback
@@ -1088,7 +1088,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bHasScrolled;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-			mtzrt = true;
+			m_bPointsAddedSinceCursorResolverFullUpdate = true;
 			// The count and the points are pushed to their properties after the lock is released,
 			// so change callbacks do not run while muano is held.
 			SetValue(PointCountProperty, m_iPointCount);
@@ -1251,10 +1251,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			SetCurrentValue(PointsWithErrorsProperty, m_aPointsWithErrors);
 			m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
 			m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-			muakl = 0;
-			muakm = 0;
-			muajk = 0;
-			muajl = 0;
+			m_iLineLastRangeSeekStartPointIndex0 = 0;
+			m_iLineLastRangeSeekStartPointIndex1 = 0;
+			m_iPointsLastRangeSeekStartPointIndex0 = 0;
+			m_iPointsLastRangeSeekStartPointIndex1 = 0;
 			m_iLineStartIndexMain = m_iLineStartIndexOther = m_iPointStartIndexMain = m_iPointStartIndexOther = m_iErrorStartIndexMain = m_iErrorStartIndexOther = 0;
 			FreeDrawData(false);
 			ExtensionsClass.DisposeAllAndClear<PagedDrawData>(m_ddLineList0);
@@ -2219,7 +2219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// Ring read with the remainder by mtrbu. With the limit on, firstPointIndex is the
 				// oldest slot, so the line is drawn oldest to newest.
 				orbitIndex = (pointIndex + firstPointIndex) % m_iPointCount;
-				mtzrn = orbitIndex;
+				m_iLinePreviousUpdateLastSampleIndex = orbitIndex;
 				if (orbitIndex < pointCountInList)
 				{ 
 					if (m_pointsType == PointsType.Points)
@@ -2340,14 +2340,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					}
 
 					// Coordinate clip
-					if (xOut < muajs)
-						muajs = xOut;
-					if (muajt < xOut)
-						muajt = xOut;
-					if (yOut < muaju)
-						muaju = yOut;
-					if (muajv < yOut)
-						muajv = yOut;
+					if (xOut < m_fPrintXMin)
+						m_fPrintXMin = xOut;
+					if (m_fPrintXMax < xOut)
+						m_fPrintXMax = xOut;
+					if (yOut < m_fPrintYMin)
+						m_fPrintYMin = yOut;
+					if (m_fPrintYMax < yOut)
+						m_fPrintYMax = yOut;
 
 					if (count == 0)
 					{
@@ -2396,25 +2396,25 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_stat.StatDataValid = false;
 			// The range maximum and its pixel position are kept for the next pass to continue
 			// from.
-			muakf = xRangeMax;
+			m_dLinePreviousUpdateLastPointX = xRangeMax;
 
 			if (areaXLogarithmic == true)
 			{
 				if (areaXReversed == true)
 				{
-					mtzrv = (float)(horizontalSpan - (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					m_fLinePreviousUpdateCoordX = (float)(horizontalSpan - (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 				else
 				{
-					mtzrv = (float)(horizontalMin + (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
+					m_fLinePreviousUpdateCoordX = (float)(horizontalMin + (m_axisX.LogClamp(xRangeMax) - logRangeMin) * (horizontalAreaWidth - 1) / (logRangeMax - logRangeMin));
 				}
 			}
 			else
 			{
 				if (areaXReversed == true)
-					mtzrv = (float)(horizontalSpan - (xRangeMax - xRangeMin) * xLengthMult);
+					m_fLinePreviousUpdateCoordX = (float)(horizontalSpan - (xRangeMax - xRangeMin) * xLengthMult);
 				else
-					mtzrv = (float)(horizontalMin + (xRangeMax - xRangeMin) * xLengthMult);
+					m_fLinePreviousUpdateCoordX = (float)(horizontalMin + (xRangeMax - xRangeMin) * xLengthMult);
 			}
 			m_stat.VisiblePointCount += pointCount;
 			m_stat.PointCount = m_iPointCount;

@@ -426,11 +426,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_fillLegendIcon.Dispose();
             }
 
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzrq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIconLine);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyq);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muakd);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIconPoint);
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref mtzyr);
-            global::ElvaRo.RenderingEngine.DrawData.Dispose(muajz);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_ddLineNewData);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyx);
             global::ElvaRo.RenderingEngine.DrawData.Dispose(mtzyw);
             // Device objects are released through the renderer only while mtqcj is usable.
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             mtzzo();
             m_vbPageLowLine0 = null;
             m_vbPageHighLine0 = null;
-            muajz = null;
+            m_ddLineNewData = null;
             mtzyx = null;
             mtzyw = null;
             // The resume state is not reset here; only muaje returns to -1.
@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 result = true;
             }
 
-            if (mtzrq != null)
+            if (m_ddLegendIconLine != null)
             {
                 result = true;
             }
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 result = true;
             }
 
-            if (muakd != null)
+            if (m_ddLegendIconPoint != null)
             {
                 result = true;
             }
@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 result = true;
             }
 
-            if (muajz != null)
+            if (m_ddLineNewData != null)
             {
                 result = true;
             }
@@ -741,10 +741,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (m_iPointsPreviousUpdateLastSampleIndex == -1)
                 {
                     seekX = Math.Max(seekX, m_dPointsPreviousUpdateLastPointX);
-                    int knownStartIndex = muajk;
+                    int knownStartIndex = m_iPointsLastRangeSeekStartPointIndex0;
                     if (viewportIndex == 1)
                     {
-                        knownStartIndex = muajl;
+                        knownStartIndex = m_iPointsLastRangeSeekStartPointIndex1;
                     }
 
                     startIndex = SeekVisibleRangeStartPointIndex(seekX, knownStartIndex);
@@ -781,11 +781,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // and the next search for that viewport uses it as a hint.
                 if (viewportIndex == 1)
                 {
-                    muajl = startIndex;
+                    m_iPointsLastRangeSeekStartPointIndex1 = startIndex;
                 }
                 else
                 {
-                    muajk = startIndex;
+                    m_iPointsLastRangeSeekStartPointIndex0 = startIndex;
                 }
 
                 m_stat.PointCount = m_iPointCount;
@@ -941,7 +941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         m_stat.VisibleXMax = m_points[i - 1].X;
                         m_dPointsPreviousUpdateLastPointX = m_points[i - 1].X;
-                        muakg = lastCoordX;
+                        m_fPointsPreviousUpdateCoordX = lastCoordX;
                         m_iPointsPreviousUpdateLastSampleIndex = i - 1;
                         stoppedAtMax = true;
                         break;
@@ -991,7 +991,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (m_iPointCount > 0 && !stoppedAtMax)
                 {
                     m_dPointsPreviousUpdateLastPointX = m_points[m_iPointCount - 1].X;
-                    muakg = lastCoordX;
+                    m_fPointsPreviousUpdateCoordX = lastCoordX;
                     m_iPointsPreviousUpdateLastSampleIndex = m_iPointCount - 1;
                 }
 
@@ -2369,10 +2369,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // count. Both are clamped to -1, which for muajp makes the next drawing pass
                 // search its start again.
                 OnPointsChanged();
-                mtzrn -= deleteCount;
-                if (mtzrn < -1)
+                m_iLinePreviousUpdateLastSampleIndex -= deleteCount;
+                if (m_iLinePreviousUpdateLastSampleIndex < -1)
                 {
-                    mtzrn = -1;
+                    m_iLinePreviousUpdateLastSampleIndex = -1;
                 }
 
                 m_iPointsPreviousUpdateLastSampleIndex -= deleteCount;

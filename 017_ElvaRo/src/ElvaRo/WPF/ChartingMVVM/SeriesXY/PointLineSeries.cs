@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 li.m_pointsWithErrors = aPoints;
                 if (li.m_pointsWithErrors != null) li.m_iPointCount = li.m_pointsWithErrors.Length;
                 else li.m_iPointCount = 0;
-                li.m_iLastRealIndexVisibleRangeStart = 0;
-                li.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
+                li.m_iLineLastRangeSeekStartPointIndex0 = 0;
+                li.m_iLineLastRangeSeekStartPointIndex1 = 0;
                 li.m_bPointsCreatedByDesignerRandomizer = false;
                 li.m_stat.PointCount = li.m_iPointCount;
                 li.m_bRegressionDataMustBeCalculated = true;
@@ -240,8 +240,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The plain-points count is stored separately so that switching PointsType can
                 // restore the matching count.
                 li.m_iPointsArrayUsedSizePoints = li.m_iPointCount;
-                li.m_iLastRealIndexVisibleRangeStart = 0;
-                li.m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
+                li.m_iLineLastRangeSeekStartPointIndex0 = 0;
+                li.m_iLineLastRangeSeekStartPointIndex1 = 0;
                 li.m_bPointsCreatedByDesignerRandomizer = false;
                 li.m_stat.PointCount = li.m_iPointCount;
                 li.m_bRegressionDataMustBeCalculated = true;
@@ -619,8 +619,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 this.m_points = aPoints;
                 m_bPointsCreatedByDesignerRandomizer = false;
                 m_bRegressionDataMustBeCalculated = true;
-                m_iLastRealIndexVisibleRangeStart = 0;
-                m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
+                m_iLineLastRangeSeekStartPointIndex0 = 0;
+                m_iLineLastRangeSeekStartPointIndex1 = 0;
                 m_iPointCount = iPtCount;
                 m_iPointsArrayUsedSizePoints = m_iPointCount;
                 m_stat.Reset();
@@ -1137,10 +1137,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     m_iDrawDataStartIndex = -2;
                 }
-                m_iLastProcessedPointIndex -= iDropLen;
-                if (m_iLastProcessedPointIndex < -1)
+                m_iPointsPreviousUpdateLastSampleIndex -= iDropLen;
+                if (m_iPointsPreviousUpdateLastSampleIndex < -1)
                 {
-                    m_iLastProcessedPointIndex = -1;
+                    m_iPointsPreviousUpdateLastSampleIndex = -1;
                 }
                 m_iShowFromPointIndex -= iDropLen;
                 if (m_iShowFromPointIndex < -1)
@@ -1343,10 +1343,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-            m_iLastRealIndexVisibleRangeStart = 0;
-            m_iLastRealIndexVisibleRangeStart_XMinIndex = 0;
-            m_iVisibleRangeStartIndex = 0;
-            m_iVisibleRangeStartIndexSecond = 0;
+            m_iLineLastRangeSeekStartPointIndex0 = 0;
+            m_iLineLastRangeSeekStartPointIndex1 = 0;
+            m_iPointsLastRangeSeekStartPointIndex0 = 0;
+            m_iPointsLastRangeSeekStartPointIndex1 = 0;
             m_iShowFromPointIndex_XMinIndex = 0;
             m_iShowFromPointIndex_XMinIndexSecond = 0;
             base.Clear();
@@ -1536,7 +1536,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             CleanUpGeometryLists();
             m_bRegressionDataMustBeCalculated = true;
             m_iRegressionOldestPoint = -1;
-            m_iPendingStartIndex = -1;
+            m_iNextContinuousPointIndex = -1;
         }
         private void CleanUpGeometryLists()
         {
@@ -2550,22 +2550,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // -1 means no progress is stored, so the start is found by searching from the last
                 // processed X and the saved range start. Otherwise drawing continues right after
                 // the last processed point.
-                if (m_iLastProcessedPointIndex == -1)
+                if (m_iPointsPreviousUpdateLastSampleIndex == -1)
                 {
-                    if (m_dLastProcessedX > dSeekFrom)
+                    if (m_dPointsPreviousUpdateLastPointX > dSeekFrom)
                     {
-                        dSeekFrom = m_dLastProcessedX;
+                        dSeekFrom = m_dPointsPreviousUpdateLastPointX;
                     }
-                    int iSeekStart = m_iVisibleRangeStartIndex;
+                    int iSeekStart = m_iPointsLastRangeSeekStartPointIndex0;
                     if (callId == 1)
                     {
-                        iSeekStart = m_iVisibleRangeStartIndexSecond;
+                        iSeekStart = m_iPointsLastRangeSeekStartPointIndex1;
                     }
                     iStartIndex = SeekVisibleRangeStartPointIndex(dSeekFrom, iSeekStart);
                 }
                 else
                 {
-                    iStartIndex = m_iLastProcessedPointIndex + 1;
+                    iStartIndex = m_iPointsPreviousUpdateLastSampleIndex + 1;
                 }
                 // When the axis asks for a reseek, the stored progress is discarded and the search
                 // starts again from the view begin. It starts one point earlier so that a point
@@ -2587,11 +2587,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (callId == 1)
                 {
-                    m_iVisibleRangeStartIndexSecond = iStartIndex;
+                    m_iPointsLastRangeSeekStartPointIndex1 = iStartIndex;
                 }
                 else
                 {
-                    m_iVisibleRangeStartIndex = iStartIndex;
+                    m_iPointsLastRangeSeekStartPointIndex0 = iStartIndex;
                 }
                 m_stat.PointCount = m_iPointCount;
                 if (iStartIndex <= m_iPointCount - 1)
@@ -2632,12 +2632,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 float fLastXCoord = 0;
                 // A bridging point saved by the previous segment's pass is emitted first, and this
                 // pass continues from the index that was saved with it.
-                if (0 <= m_iPendingStartIndex)
+                if (0 <= m_iNextContinuousPointIndex)
                 {
-                    iStartIndex = m_iPendingStartIndex;
-                    m_iPendingStartIndex = -1;
-                    aPtFu[0] = m_pendingFirstPoint;
-                    pointColors[0] = m_iPendingFirstPointColor;
+                    iStartIndex = m_iNextContinuousPointIndex;
+                    m_iNextContinuousPointIndex = -1;
+                    aPtFu[0] = m_lastPointForContinous;
+                    pointColors[0] = m_iLastPointColor;
                     iCount = 1;
                 }
                 bool bDataBreakEnabled = IsDataBreakingEnabled();
@@ -2731,13 +2731,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     {
                                         // When the point sits exactly on the segment end, the slot
                                         // after the written point is kept as pending.
-                                        m_pendingFirstPoint = aPtFu[iCount];
-                                        m_iPendingFirstPointColor = pointColors[iCount - 1];
+                                        m_lastPointForContinous = aPtFu[iCount];
+                                        m_iLastPointColor = pointColors[iCount - 1];
                                     }
                                     else
                                     {
-                                        m_pendingFirstPoint = aPtFu[iCount - 1];
-                                        m_iPendingFirstPointColor = pointColors[iCount - 1];
+                                        m_lastPointForContinous = aPtFu[iCount - 1];
+                                        m_iLastPointColor = pointColors[iCount - 1];
                                     }
                                     if (dY < dVisibleYMin)
                                     {
@@ -2747,7 +2747,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     {
                                         dVisibleYMax = dY;
                                     }
-                                    m_iPendingStartIndex = iNextIndex;
+                                    m_iNextContinuousPointIndex = iNextIndex;
                                     endView = dSavedEndView;
                                     dChartXPos_Min = dSavedXPosMin;
                                     dChartXPos_Max = dSavedXPosMax;
@@ -2767,14 +2767,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             m_stat.VisibleXMax = dPrevX;
                             if (m_pointsType == PointsType.Points)
                             {
-                                m_dLastProcessedX = m_points[i - 1].X;
+                                m_dPointsPreviousUpdateLastPointX = m_points[i - 1].X;
                             }
                             else
                             {
-                                m_dLastProcessedX = m_pointsWithErrors[i - 1].X;
+                                m_dPointsPreviousUpdateLastPointX = m_pointsWithErrors[i - 1].X;
                             }
-                            m_fLastProcessedXCoord = fLastXCoord;
-                            m_iLastProcessedPointIndex = i - 1;
+                            m_fPointsPreviousUpdateCoordX = fLastXCoord;
+                            m_iPointsPreviousUpdateLastSampleIndex = i - 1;
                             bStoppedAtViewEnd = true;
                             break;
                         }
@@ -2883,9 +2883,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // When the loop ran to the end, the next call resumes after the last point.
                 if (m_iPointCount > 0 && !bStoppedAtViewEnd)
                 {
-                    m_dLastProcessedX = dLastX;
-                    m_iLastProcessedPointIndex = m_iPointCount - 1;
-                    m_fLastProcessedXCoord = fLastXCoord;
+                    m_dPointsPreviousUpdateLastPointX = dLastX;
+                    m_iPointsPreviousUpdateLastSampleIndex = m_iPointCount - 1;
+                    m_fPointsPreviousUpdateCoordX = fLastXCoord;
                 }
                 m_stat.VisibleYMax = dVisibleYMax;
                 m_stat.VisibleYMin = dVisibleYMin;

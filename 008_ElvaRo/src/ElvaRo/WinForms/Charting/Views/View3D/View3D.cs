@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Series are notified before layout is invalidated, so the next measure pass sees
             // their updated axis binding.
             WallsToDefaultOriented();
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             WallsToDefaultOriented();
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -833,7 +833,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             WallsToDefaultOriented();
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             WallsToDefaultOriented();
 
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -903,7 +903,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             WallsToDefaultOriented();
 
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             WallsToDefaultOriented();
-            InvalidateArrangeMeasure();
+            wsnvw();
         }
 
         /// <summary>
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             foreach (ElvaRo.WinForms.Charting.Series3D.SeriesBase3D series3D in GetAll3DSeries())
             {
-                series3D.OnAxisChanged();
+                series3D.PullNodesViewInL();
             }
         }
 

@@ -135,5 +135,108 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
             #endregion
         }
-    }
+            /// <summary>
+        /// Create a single entry or a entry for each axes or for each series type in unit circle graphs LegendBox.
+        /// </summary>
+        /// <returns></returns>
+        internal List<LegendBoxItemColection> CreateLegendBoxItems(int currSet = 0)
+        {
+            if (m_legendBox != null)
+            {
+                PolarLegendBoxCategorization cat = m_legendBox.m_enumCategorization;
+                switch (cat)
+                {
+                    case PolarLegendBoxCategorization.None:
+                        List<ILegendBoxItem> allLbItems = new List<ILegendBoxItem>();
+
+                        IList<RoundItemBase> currentSectors = GetSeriesPalAndTitle();
+                        if (currentSectors != null)
+                        {
+                            foreach (ILegendBoxItem lbi in currentSectors.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex))
+                            {
+                                allLbItems.Add(lbi);
+                            }
+                        }
+                        // Unlike GetRoundItems, m_listSectors is not null-checked here and must be
+                        // set.
+                        foreach (Sector lbi in m_listSectors.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex))
+                        {
+                            allLbItems.Add(lbi);
+                        }
+
+                        LegendBoxItemColection lbIC = new LegendBoxItemColection();
+                        lbIC.Items = allLbItems;
+                        lbIC.LbIcType = LegendBoxItemCollectionType.NoCategorization;
+                        lbIC.Title = string.Empty;
+                        return new List<LegendBoxItemColection>() { lbIC };
+                    case PolarLegendBoxCategorization.SeriesType:
+                        Tuple<IEnumerable<ILegendBoxItem>, string>[] collectionSortData = new Tuple<IEnumerable<ILegendBoxItem>, string>[]
+                        {
+                        new Tuple<IEnumerable<ILegendBoxItem>,string>( //area series
+                                m_listAreaSeriesPolar.Where(x => x.m_bShowInLegendBox== true).OrderBy(x => x.m_iLegendBoxOrderIndex), "Area Series Polar"),
+
+                        new Tuple<IEnumerable<ILegendBoxItem>,string>( //line series
+                            m_listPolarLineSeries.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex), "Line Series Polar"),
+
+                        new Tuple<IEnumerable<ILegendBoxItem>,string>( //intensity series
+                            m_listIntensityGridSeries.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex), "Intensity Grid Series Polar"),
+
+                        new Tuple<IEnumerable<ILegendBoxItem>,string>( //sectors
+                            m_listSectors.Where(x => x.m_bShowInLegendBox == true).OrderBy(x => x.m_iLegendBoxOrderIndex), "Sectors"),
+                        };
+                        List<LegendBoxItemColection> result = new List<LegendBoxItemColection>();
+                        for (int i = 0; i < collectionSortData.Length; i++)
+                        {
+                            Tuple<IEnumerable<ILegendBoxItem>, string> tuple = collectionSortData[i];
+                            // Empty series groups get no legend section.
+                            if (0 < tuple.Item1.Count())
+                            {
+                                LegendBoxItemColection lbIC = new LegendBoxItemColection();
+                                lbIC.Items = new List<ILegendBoxItem>(tuple.Item1);
+                                lbIC.LbIcType = LegendBoxItemCollectionType.SeriesType;
+                                lbIC.Title = tuple.Item2;
+                                result.Add(lbIC);
+                            }
+                        }
+                        return result;
+                    case PolarLegendBoxCategorization.Axes:
+                        List<LegendBoxItemColection> result4 = new List<LegendBoxItemColection>();
+                        // One section per axis, even if it has no items, titled with the axis
+                        // title; items match by their assigned axis index.
+                        for (int i = 0; i < m_listAxesPolar.Count; i++)
+                        {
+
+                            List<ILegendBoxItem> axesFilteredItems = new List<ILegendBoxItem>();
+                            IList<RoundItemBase> currentSectors = GetSeriesPalAndTitle();
+                            if (currentSectors != null)
+                            {
+                                foreach (ILegendBoxItem lbi in currentSectors.Where(x => x.m_bShowInLegendBox == true && x.m_iAssignPolarAxisIndex == i))
+                                {
+                                    axesFilteredItems.Add(lbi);
+                                }
+                            }
+                            foreach (Sector lbi in m_listSectors.Where(x => x.m_bShowInLegendBox == true && x.m_iAssignPolarAxisIndex == i))
+                            {
+                                axesFilteredItems.Add(lbi);
+                            }
+
+                            List<ILegendBoxItem> axesFilteredItemsS = new List<ILegendBoxItem>() ;
+                            foreach (ILegendBoxItem lbi in axesFilteredItems.OrderBy(x => x.LegendBoxOrderIndex))
+                            {
+                                axesFilteredItemsS.Add(lbi);
+                            }
+
+                            LegendBoxItemColection lbIC = new LegendBoxItemColection();
+                            lbIC.Items = axesFilteredItemsS;
+                            lbIC.LbIcType = LegendBoxItemCollectionType.AxisBelonging;
+                            lbIC.Title = this.m_listAxesPolar[i].m_title.m_strTitleText;
+                            result4.Add(lbIC);
+                        }
+                        return result4;
+                }
+            }
+            return null;
+        }
+
+}
 }

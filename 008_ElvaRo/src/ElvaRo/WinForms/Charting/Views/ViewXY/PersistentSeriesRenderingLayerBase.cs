@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [NonSerialized]
         internal AxisX m_xAxis_lightningChart;
         [NonSerialized]
-        internal MemCanvas m_memCanvas;
+        internal ElvaRo.RenderingDefinitions.IBitmapData m_memCanvas; // the layer read back as a bitmap (016 m_lastLayerAsBitmap)
 
         internal int m_iWidth;
         internal int m_iHeight;
@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 m_ownerView_lightningChart = ownerView;
                 // Registers the layer with the view; Dispose removes it again.
-                m_ownerView_lightningChart.m_memCanvases.Add(this);
+                m_ownerView_lightningChart.natre.Add(this);
 
                 m_xAxis_lightningChart = xAxis;
             }
@@ -79,8 +79,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // Resources are released before the layer leaves the owner's list.
                 DisposeAllResources();
-                if(m_ownerView_lightningChart != null && m_ownerView_lightningChart.m_memCanvases != null)
-                    m_ownerView_lightningChart.m_memCanvases.Remove(this);
+                if(m_ownerView_lightningChart != null && m_ownerView_lightningChart.natre != null)
+                    m_ownerView_lightningChart.natre.Remove(this);
             }
             m_xAxis_lightningChart = null;
 
@@ -108,19 +108,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             if(0 <= m_texture)
             {
-                m_machine.ReleaseTexture(ref m_texture);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);
             }
-            if(m_machine.IsReady(false))
+            if(m_Chart.IsValid(false))
             {			
                 // The texture is sized to the machine's current back buffer, so a resize needs a
                 // recreate.
-                m_iWidth = m_machine.m_iWidth;
-                m_iHeight = m_machine.m_iHeight;
+                m_iWidth = m_Chart.lmtct;
+                m_iHeight = m_Chart.lmtcs;
 
                 IRenderingEngine re = GetRenderingEngine();
                 if(re != null)
                 {
-                    m_texture = re.createTexture(m_iWidth, m_iHeight);
+                    m_texture = re.CreateRenderTargetTexture(m_iWidth, m_iHeight);
                     // A new texture has not reached the back buffer yet, which keeps the
                     // multisample recreation in RenderSeries from firing on it.
                     m_bTexturePresentedOnBackbufferAtLeastOnce = false;
@@ -135,8 +135,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // Copies the GPU texture back into m_memCanvas only when a texture exists and the
             // device is ready.
-            if ( 0 <= m_texture && m_machine.IsReady(false) && m_machine.m_rd != null)
-                m_memCanvas = m_machine.m_rd.readTexture(m_texture);
+            if ( 0 <= m_texture && m_Chart.IsValid(false) && m_Chart.m_rd != null)
+                m_memCanvas = m_Chart.m_rd.CaptureRenderTargetToBitmap(m_texture);
         }
 
         public PersistentRenderingResult RenderSeries(PointLineSeriesBase series)
@@ -151,12 +151,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal PersistentRenderingResult RenderSeries(List<PointLineSeriesBase> seriesCollection)
         {
             // A null machine passes this check; the owner-view test below then decides the result.
-            if ( m_machine != null && m_machine.State != SharedState.Ok)
+            if ( m_Chart != null && m_Chart.lmtfr != LightningChart.dgjsz.phltk)
                 return PersistentRenderingResult.NoRenderingDevice;
 
             var result = PersistentRenderingResult.Ok;
             try {
-                if (m_ownerView_lightningChart != null && m_ownerView_lightningChart.m_machine != null)
+                if (m_ownerView_lightningChart != null && m_ownerView_lightningChart.m_Chart != null)
                 {
                     if(this is PersistentSeriesRenderingLayer)
                     {
@@ -167,9 +167,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // nested ClearLayer call inside RecreateTexture.
                         if ( !m_bAlphaMultiplyPending && m_bTexturePresentedOnBackbufferAtLeastOnce && !m_bTextureRecreatingCloneFromOldTexture && !m_bClearPending )
                         {
-                            if (null != m_ownerView_lightningChart.m_machine.m_rd && 0 <= m_texture)
+                            if (null != m_ownerView_lightningChart.m_Chart.m_rd && 0 <= m_texture)
                             {
-                                if (!m_ownerView_lightningChart.m_machine.m_rd.IsDeviceLost() && m_ownerView_lightningChart.m_machine.m_rd.IsMultisampled() && 0 != m_ownerView_lightningChart.m_machine.m_rd.GetSampleCount())
+                                if (!m_ownerView_lightningChart.m_Chart.m_rd.ReusingAATextureAsRenderTargetSupported() && m_ownerView_lightningChart.m_Chart.m_rd.IsAntiAliasSupported() && 0 != m_ownerView_lightningChart.m_Chart.m_rd.AntiAliasFactor())
                                 {
                                     layer.m_oldTexture = m_texture;
                                     m_texture = -1;
@@ -178,22 +178,22 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     RecreateTexture();
                                     // The old texture is released only after RecreateTexture, so
                                     // it still exists while the replacement is created.
-                                    m_machine.ReleaseTexture(ref layer.m_oldTexture);
+                                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref layer.m_oldTexture);
                                 }
                             }
                         }
                     }
 
-                    m_ownerView_lightningChart.m_machine.BeginLayerRendering(this);
+                    m_ownerView_lightningChart.m_Chart.BeginPersistentLayerRendering(this);
 
                     var seriesList = new List<PointLineSeriesBase>();
                     // With z-index ordering on, series are drawn lowest m_iZIndex first, so higher
                     // values end up on top in the texture.
-                    foreach (var series in (m_machine.m_viewXY.m_bApplyZIndex ? seriesCollection.OrderBy(s => s.m_iZIndex).ToList() : seriesCollection))
+                    foreach (var series in (m_Chart.m_viewXY.m_bApplyZIndex ? seriesCollection.OrderBy(s => s.m_iZIndex).ToList() : seriesCollection))
                     {
                         // A series bound to another X axis is skipped and the whole call reports
                         // InvalidXAxis, but matching series in the same list are still drawn.
-                        if (series.m_xAxis_lightningChart == m_xAxis_lightningChart)
+                        if (series.m_axisX == m_xAxis_lightningChart)
                         {
                             seriesList.Add(series);
                         }
@@ -202,18 +202,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 
                         //if color is transparent sets to white
-                        if (0 == series.m_lineStyle.m_lineColor.A)
+                        if (0 == series.m_lineStyle.natja.A)
                         {
-                            series.m_lineStyle.m_lineColor = ColorRD.White;
+                            series.m_lineStyle.natja = ColorRD.White;
                         }
                     }
                     // RenderSeriesToLayer is skipped for an empty list, but
                     // Begin/EndLayerRendering still run, which is how a pending clear gets
                     // applied.
                     if(0< seriesList.Count)
-                        m_ownerView_lightningChart.m_machine.RenderSeriesToLayer(seriesList, m_xAxis_lightningChart);
+                        m_ownerView_lightningChart.m_Chart.ibixp(seriesList, m_xAxis_lightningChart);
 
-                    m_ownerView_lightningChart.m_machine.EndLayerRendering(this);
+                    m_ownerView_lightningChart.m_Chart.ibixo(this);
              
                     RefreshChart();
                 }
@@ -230,19 +230,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal void RefreshChart()
         {
             // Refresh is skipped while the device is not ready.
-            if (m_machine.IsReady(false))
-                m_machine.Refresh();
+            if (m_Chart.IsValid(false))
+                m_Chart.CheckNonActivatedHandling();
         }
         internal virtual void DisposeAllResources()
         {
             if(0 <= m_texture)
             {
-                m_machine.ReleaseTexture(ref m_texture);	
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_texture);	
             }
             // Released through the same texture call as m_texture; -1 marks it as holding nothing.
             if (0 <= m_lastCachingFrameNumberPlus1)
             {
-                m_machine.ReleaseTexture(ref m_lastCachingFrameNumberPlus1);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_Chart, ref m_lastCachingFrameNumberPlus1);
             }
 
             m_memCanvas = null;
@@ -329,8 +329,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 m_bAntiAliasing = value;
                 // A redraw is requested only when attached to a view whose device is ready.
-                if(m_ownerView_lightningChart != null && m_ownerView_lightningChart.m_machine.IsReady(false))
-                    m_ownerView_lightningChart.m_machine.RequestRedraw();
+                if(m_ownerView_lightningChart != null && m_ownerView_lightningChart.m_Chart.IsValid(false))
+                    m_ownerView_lightningChart.m_Chart.CheckNonActivatedHandling();
             }
         }
     }

@@ -879,9 +879,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             gsi.SegmentCount = 1;
             // Recomputes the segment layout when the first axis has no top yet or a negative
             // layout height.
-            if (m_listYAxes[0].m_fSegmentTop <= 0 || m_listYAxes[0].m_fLayoutHeight < 0)
+            if (m_listYAxes[0].GraphSegmentTopCached <= 0 || m_listYAxes[0].GraphSegmentHeightCached < 0)
             {
-                UpdateSegmentLayout();
+                PreUpdateMargins();
             }
 
             // Despite the single segment counted above, each Y axis gets its own entry from its
@@ -893,8 +893,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 gsi.SegmentBottoms = new float[gsi.SegmentCount];
                 for (int i = 0; i < gsi.SegmentCount; i++)
                 {
-                    gsi.SegmentTops[i] = m_listYAxes[i].m_fSegmentTop;
-                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_listYAxes[i].m_fSegmentHeight;
+                    gsi.SegmentTops[i] = m_listYAxes[i].GraphSegmentTopCached;
+                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_listYAxes[i].GraphSegmentHeightCached;
                 }
             }
             else if ((dAxisLayoutLayout == YAxesLayout.Segmented && dAxisLayoutSegments <= 1)
@@ -909,9 +909,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 else
                 {
-                    gsi.SegmentTops = new float[1] { m_listYAxes[0].m_fSegmentTop };
+                    gsi.SegmentTops = new float[1] { m_listYAxes[0].GraphSegmentTopCached };
                 }
-                gsi.SegmentBottoms = new float[1] { gsi.FirstSegmentTop + m_listYAxes[0].m_fSegmentHeight };
+                gsi.SegmentBottoms = new float[1] { gsi.FirstSegmentTop + m_listYAxes[0].GraphSegmentHeightCached };
             }
             else if (dAxisLayoutLayout == YAxesLayout.Stacked)
             {
@@ -921,8 +921,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 for (int i = gsi.SegmentCount - 1,
                     i_last = 0; i >= i_last; --i)
                 {
-                    gsi.SegmentTops[i] = m_listYAxes[i].m_fSegmentTop;
-                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_listYAxes[i].m_fSegmentHeight;
+                    gsi.SegmentTops[i] = m_listYAxes[i].GraphSegmentTopCached;
+                    gsi.SegmentBottoms[i] = gsi.SegmentTops[i] + m_listYAxes[i].GraphSegmentHeightCached;
                 }
             }
             else if (dAxisLayoutLayout == YAxesLayout.Segmented)

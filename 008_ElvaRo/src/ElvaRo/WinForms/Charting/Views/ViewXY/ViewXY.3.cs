@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		internal bool ZoomingIntent(ModifierKeyFlags ModifierKeys)
         {
             bool zoomIntent = false;
-            bool aspectRatioFixed = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatios.Unspecified;
+            bool aspectRatioFixed = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool zoomX = !aspectRatioFixed && m_zoomPanOptions.m_bShiftEnabled && ((ModifierKeys & ModifierKeyFlags.Shift) != 0);
             bool zoomY = !aspectRatioFixed && m_zoomPanOptions.m_bCtrlEnabled && ((ModifierKeys & ModifierKeyFlags.Control) != 0);
             if (zoomX && zoomY)
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             else
             {
-                if (CoordUtil.IsCoordOverGraph(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     if (m_Chart.Cursor == MouseCursors.ZoomX || m_Chart.Cursor == MouseCursors.ZoomY || m_Chart.Cursor == MouseCursors.ZoomXY)
                     {
@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             // This also reports true during an ongoing zoom drag, even after the keys are
             // released.
-            return (zoomIntent || anabi == trkou.anabl);
+            return (zoomIntent || anabi == trkou.anabk);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 this.SetChartCursor(MouseCursors.PanY);
             }
 
-            return (anabi == trkou.anabj);
+            return (anabi == trkou.anabo);
         }
         #region Mouse Policy
 
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 if (eventType == InputEventType.MouseMove || eventType == InputEventType.Scroll)
                 {
-                    if (actionZoomNeeded || m_zoomPanOptions.m_mouseWheelZooming != MouseWheelZooming.Disabled)
+                    if (actionZoomNeeded || m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off)
                     {
                         this.ZoomingIntent(ModifierKeys);
                     }
@@ -142,9 +142,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             
             return ((coord.X >= this.m_iMarginLeft &&
-                        coord.X <= m_Chart.ActualWidth - this.m_iMarginRight) &&
+                        coord.X <= m_Chart.lmtct - this.m_iMarginRight) &&
                        (   coord.Y >= this.m_iMarginTop &&
-                           coord.Y <= m_Chart.ActualHeight - this.m_iMarginBottom));
+                           coord.Y <= m_Chart.lmtcs - this.m_iMarginBottom));
         }
         #region Device Button handling
 
@@ -161,7 +161,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // receives this inverted value as its over-graph argument, except the front annotation
             // pass.
             bool bOverGraph = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 coordOriginal = m_Chart.MouseGraphCoord;
+            Double2 coordOriginal = m_Chart.lmtfd;
             // Casting to int truncates toward zero, so 12.7 becomes 12 and -0.5 becomes 0.
             int x = (int) coordOriginal.X;
             int y = (int) coordOriginal.Y;
@@ -207,7 +207,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     LegendBoxXY legend = m_listLegendBoxes[i];
                     // The series list is reversed for each legend box so that the last series is
                     // checked first. Legend boxes are also walked last-to-first.
-                    if (legend != null && HandleLegendDeviceButtonClicked(x, y, legend, CoordUtil.ReverseList<SeriesBaseXY>(this.GetAll2DSeries()).GetEnumerator(), eventArguments, eventType, bOverGraph))
+                    if (legend != null && HandleMouseButtonClickedOnLegend(x, y, legend, ChartExtensions.ToLegendBoxObjects<SeriesBaseXY>(this.GetAll2DSeries().Reverse().ToList()).GetEnumerator(), eventArguments, eventType, bOverGraph))
                     {
                         return true;
                     }
@@ -218,7 +218,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // Their result is ignored, so they never stop dispatch or take the shortcut. The pass
             // is skipped entirely while zooming.
             int numAnnotations = m_Chart.m_listDrawedAnnotations.Count;
-            if (anabi != trkou.anabl && 0 < numAnnotations)
+            if (anabi != trkou.anabk && 0 < numAnnotations)
             {
                 for (int i = numAnnotations - 1; 0 <= i; i--)
                 {
@@ -233,9 +233,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // User interaction is switched on only for the duration of this call. Afterwards the
             // drag flag and move operation are reset, so the annotation under the mouse never
             // stays in a drag between events. This annotation does not become the shortcut target.
-            if (anabi != trkou.anabl && m_Chart.m_oMouseOverAnnotation != null)
+            if (anabi != trkou.anabk && m_Chart.m_annotationMapPowered != null)
             {
-                AnnotationXY oAnn = m_Chart.m_oMouseOverAnnotation;
+                AnnotationXY oAnn = m_Chart.m_annotationMapPowered;
                 oAnn.m_bUserInteraction = true;
                 oAnn.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph,
                         false);
@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     m_Chart.OnAnnotationInteracted(oAnn, eventArguments);
                 }
                 oAnn.m_bUserInteraction = false;
-                oAnn.m_bIsDraggedFromUserMove = false;
+                oAnn.m_bSelected = false;
                 oAnn.m_sMouseMoveOperation = AnnotationBase.MouseMoveOperation.OnInactive;
             }
             int iSeriesTitleCount = m_listSeriesTitles.Count;
@@ -740,9 +740,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // resizing runs first. A map item click is raised only for the primary button
                 // while an item is under the mouse.
                 HandleAxisProportionResizing(eventArguments);
-                if (m_map != null && m_map.MouseOverMapItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
+                if (m_map != null && m_map.nvkjn != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
                 {
-                    m_map.OnMapItemClicked(m_map.MouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                    m_map.sqrzb(m_map.nvkjn, m_map.m_iMouseOverMapItemLayer);
                 }
 
                 return false;

@@ -100,13 +100,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (anabi != View2D.trkou.anabk)
             {
-                if (0 < m_listMainTitles.Count)
+                if (0 < m_listSeriesTitles.Count)
                 {
-                    for (int i = m_listMainTitles.Count - 1; 0 <= i; i--)
+                    for (int i = m_listSeriesTitles.Count - 1; 0 <= i; i--)
                     {
-                        if (m_listMainTitles[i].m_tag != null)
+                        if (m_listSeriesTitles[i].m_titleRelated != null)
                         {
-                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_listMainTitles[i].m_tag as TitleBase);
+                            HandleDeviceButtonUpAction(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, m_listSeriesTitles[i].m_titleRelated as TitleBase);
                         }
                     }
                 }
@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             // the axis is set to idle instead of becoming the active object.
                             // Either way bAllow goes false, so later handlers see the release as
                             // claimed.
-                            if (axis.HandleDeviceButtonUpAxis(eventArguments, eventType, DeviceInputType.Mouse, true, bNotOverGraph, false))
+                            if (axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bNotOverGraph, false))
                             {
                                 if (!bAllow)
                                 {
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 bHandled = true;
                             }
                             // Set for every visible axis, whether or not it handled the release.
-                            axis.m_bButtonUpHandled = true;
+                            axis.m_bDontUpdateOnPan = true;
                         }
                     }
 
@@ -306,27 +306,27 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // In the drag branch every non-null axis gets the release, visible or
                             // not, before the drop target is chosen.
-                            axis.HandleDeviceButtonUpAxis(eventArguments, eventType, DeviceInputType.Mouse, true, bNotOverGraph, false);
+                            axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bNotOverGraph, false);
                             // Y axes are added to listAxes before X axes, so for a Y axis i is
                             // also its index in m_listYAxes, which is what AssignYAxisIndex
                             // receives. The first Y axis in list order that permits series
                             // drag-drop takes the series and ends the method.
-                            if (axis.m_axisType == AxisXYBase.AxisTypeXY.YAxis && axis.m_bAllowSeriesDragDrop)
+                            if (axis.m_eOverlapState == AxisXYBase.OverlapState.RectLine && axis.m_bAllowSeriesDragDrop)
                             {
                                 // assign the y axis
                                 if (natqa.m_iAssignYAxisIndex != i)
                                 {
                                     natqa.AssignYAxisIndex = i;
-                                    InvalidateRenderSeries();
+                                    FreeAllLegendBoxIconData();
                                     // Set to idle before the designer is notified.
-                                    natqa.m_interactionState = UserInteractiveObject.InteractionState.Idle;
-                                    (m_Chart as IChartNodeInt).ChartDesignerPropertyNotify(this, natqa, 1, string.Empty);
+                                    natqa.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
+                                    (m_Chart as IChartNodeInt).ExecPropertyChanged(this, natqa, 1u, string.Empty);
                                 }
                                 if (m_Chart.m_chartManager != null)
                                 {
-                                    m_Chart.m_chartManager.NotifySeriesAssignYAxis(m_Chart, this, natqa);
+                                    m_Chart.m_chartManager.OnSeriesDragFinished(m_Chart, this, natqa);
                                 }
-                                natqa.m_interactionState = UserInteractiveObject.InteractionState.Idle;
+                                natqa.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                                 // Draw data is freed and the reference cleared, so the next
                                 // release does not repeat the drop.
                                 natqa.FreeDrawData(false);
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                                 return true;
                             }
-                            else if (axis.m_userInputState != UserInputState.Default)
+                            else if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.None)
                             {
                                 HandleDeviceButtonUpAnnotations(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, iNoChartsAnnotations, true, true);
 
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // send a message about dis-assigning the y axis
                     if (m_Chart.m_chartManager != null)
                     {
-                        m_Chart.m_chartManager.NotifySeriesDeAssignYAxis(m_Chart, this, natqa, new PointFloatXY(iMouseX, iMouseY));
+                        m_Chart.m_chartManager.OnSeriesDragging(m_Chart, this, natqa, new PointFloatXY(iMouseX, iMouseY));
                         natqa = null;
                     }
 
@@ -386,8 +386,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != null && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != natqa)
                             {
                                 ViewBase.SetInteractiveObjectToIdle(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject);
-                                natqa.m_interactionStatePrevious = UserInteractiveObject.InteractionState.Selected;
-                                natqa.m_interactionState = UserInteractiveObject.InteractionState.Release;
+                                natqa.m_eInteractionPrev = UserInteractiveObject.InteractionState.Selected;
+                                natqa.m_eInteraction = UserInteractiveObject.InteractionState.Release;
                             }
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = natqa;
                         }

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region first annotations
             // Annotations are skipped entirely while a zoom is in progress. This pass takes only
             // those drawn neither behind nor behind the axes.
-            if (anabi != trkou.anabl && numAnnotations > 0)
+            if (anabi != trkou.anabk && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region ann over series
-            if (anabi != trkou.anabl && numAnnotations > 0)
+            if (anabi != trkou.anabk && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -394,7 +394,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // including one that the pass below sets back to Idle.
                     if (seriesItem.m_eInteraction == UserInteractiveObject.InteractionState.Selecting && m_Chart.m_chartManager != null)
                     {
-                        m_Chart.m_chartManager.OnSelectedObjectStartSynchronization(m_Chart, this, seriesItem);
+                        m_Chart.m_chartManager.OnSeriesDragStarted(m_Chart, this, seriesItem);
                     }
 
                     if (seriesItem != currentSelectedSeries && seriesItem != currentSelectedSeriesBand)
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #region in graph series check
             // A press over a series is consumed here even when no series handler took it, so a
             // press over a series never reaches the zoom or pan code below.
-            if (m_struct.m_chartObjectXY is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
+            if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY)
             {
                 return true;
             }
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region annotations under series
-            if (anabi != trkou.anabl && numAnnotations > 0)
+            if (anabi != trkou.anabk && numAnnotations > 0)
             {
                 for (int i = numAnnotations - 1; 0 <= i; --i)
                 {
@@ -481,9 +481,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             #endregion
 
             #region left Mouse button - Zoom
-            // True for every aspect ratio except Free. In that case both axes zoom together,
+            // True for every aspect ratio except Off. In that case both axes zoom together,
             // whatever modifier is held.
-            bool bZoomHorizontal = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != AspectRatioOptions.AspectRatio.Free;
+            bool bZoomHorizontal = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool bLeftMB = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool bMiddleMB = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Tertiary);
             bool bRightMB = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
@@ -495,10 +495,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             HandleChartCursorInInteractiveObjects(eventArguments);
 
             #region Map handling
-            // Map index is refreshed on any left press, whether or not a zoom or pan follows.
-            if (m_map != null && m_map.m_mapFileEngine != null && bLeftMB)
+            // A left press over a map item raises its mouse-down event, whether or not a zoom or pan follows.
+            if (m_map != null && m_map.nvkjn != null && bLeftMB)
             {
-                m_map.RefreshMapIndex(m_map.m_mapFileEngine, m_map.m_iMouseOverMapItemLayer);
+                m_map.sqrzb(m_map.nvkjn, m_map.m_iMouseOverMapItemLayer);
             }
             #endregion
 
@@ -510,7 +510,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // Cleared as soon as a modifier zoom is requested, even when the press falls
                 // outside the plot area and nothing else happens.
-                m_struct.m_chartObjectXY = null;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
 
                 // Margin bounds are strict here and for pan, but inclusive for the zoom rectangle
                 // below. With m_iMarginLeft 40, x = 40 is rejected here but accepted there.
@@ -537,10 +537,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                     if (bZoomX || bZoomY)
                     {
-                        anabi = trkou.anabl;
+                        anabi = trkou.anabk;
                         // From here until release, annotations are no longer offered the press,
                         // because every annotation pass checks for Zooming.
-                        OnDeviceZoomChange(m_pnMouseDownCoord, bLeftMB ? m_zoomPanOptions.m_dZoomFactor : 1d / m_zoomPanOptions.m_dZoomFactor,
+                        Zoom(m_pnMouseDownCoord, bLeftMB ? m_zoomPanOptions.m_dZoomFactor : 1d / m_zoomPanOptions.m_dZoomFactor,
                                             bZoomX, bZoomY, false, false);
                         m_rctZoomRectangle = RD.RectangleRD.Empty;
                         m_rctCanvasSelectRect = RD.RectangleRD.Empty;
@@ -558,15 +558,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 || (m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Zoom && bMiddleMB)
                 || (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom && bRightMB))
             {
-                m_struct.m_chartObjectXY = null;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 if (x >= this.m_iMarginLeft && x < m_Chart.Width - this.m_iMarginRight
                     && y >= this.m_iMarginTop && y < m_Chart.Height - this.m_iMarginBottom)
                 {
                     bool bSetCrossAndenableZoom = true;
                     #region Annotations new interaction check
-                    if (m_Chart.m_annotationPanConnectMouseUp != null)
+                    if (m_Chart.m_annotationMapPowered != null)
                     {
-                        ElvaRo.WinForms.Charting.Annotations.AnnotationXY current = m_Chart.m_annotationPanConnectMouseUp;
+                        ElvaRo.WinForms.Charting.Annotations.AnnotationXY current = m_Chart.m_annotationMapPowered;
 
                         // The pending annotation is briefly made interactive so its handler
                         // accepts the press. Its interaction, ongoing flag and redraw stage are
@@ -577,7 +577,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             bSetCrossAndenableZoom = false;
                         }
                         current.m_bUserInteraction = false;
-                        current.m_bAnnotationOngoing = false;
+                        current.m_bSelected = false;
                         current.m_beforeDrawActionNextRedrawStage = ElvaRo.WinForms.Charting.Annotations.AnnotationBase.ActionNextRedrawStage.NoChange;
                     }
                     #endregion
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (bSetCrossAndenableZoom)
                     {
                         SetChartCursor(MouseCursors.Cross);
-                        anabi = trkou.anabl;
+                        anabi = trkou.anabk;
                     }
                     m_rctZoomRectangle = RD.RectangleRD.Empty;
                     m_rctCanvasSelectRect = RD.RectangleRD.Empty;
@@ -604,7 +604,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     || (m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction.Pan && bMiddleMB)
                     || (m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Pan && bRightMB))
             {
-                m_struct.m_chartObjectXY = null;
+                m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                 if (
                     x > this.m_iMarginLeft && x < m_Chart.Width - this.m_iMarginRight
                     && y > this.m_iMarginTop && y < m_Chart.Height - this.m_iMarginBottom)
@@ -615,11 +615,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // zoomStart false stores the drag start position rather than the zoom start
                     // position.
                     SetPanStartCoordinates(x, y, false);
-                    anabi = trkou.anabj;
+                    anabi = trkou.anabo;
 
                     if (m_map != null)
                     {
-                        m_map.MapLineNewPanStart(m_pointPanStart);
+                        m_map.sqrzt(m_pointPanStart);
                     }
 
                     return true;

@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 // skipped.
                                 if (m_Chart.m_chartManager != null && natqa != null)
                                 {
-                                    m_Chart.m_chartManager.HandleSeriesDrag (m_Chart, this, series, new PointInt (iMouseX, iMouseY));
+                                    m_Chart.m_chartManager.SetCorrectMouseCursor (m_Chart, this, series, new PointInt (iMouseX, iMouseY));
                                     return true;
                                 }
 
@@ -713,30 +713,30 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     natrj = true;
 
-                    PanGraph(iPanX, iPanY, m_listXAxes, m_listYAxes, false);
+                    PanViewInroll(iPanX, iPanY, m_listXAxes, m_listYAxes, false);
 
                     bool bHorizontalPan = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
                     bool bVerticalPan = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
 
                     if (m_map != null)
                     {
-                        m_map.SendFinalXYMapBoundary(iMouseX, bHorizontalPan, iMouseY, bVerticalPan);
+                        m_map.sqrzs(iMouseX, bHorizontalPan, iMouseY, bVerticalPan);
                     }
 
-                    Set_YAxesZoomValues();
+                    RaisePanningCancellableEvent();
 
-                    // Series rebuilding and the 3D surface update are skipped while natqx is set.
+                    // The new ranges are applied and Panned is raised only when BeforePanning did not cancel (natqx).
                     if (!natqx)
                     {
-                        RebuildAllSeriesXYPanning();
-                        ConfigureSurfaces3DZoomRotation();
+                        ApplyPanX();
+                        RaisePanningEvent();
                     }
 
                     if (m_map != null)
                     {
                         // The hovered map item is cleared after a pan so the map hover is found
                         // again on a later move.
-                        m_map.m_mouseOverMapItem = null;
+                        m_map.nvkjn = null;
                     }
 
                     return true;
@@ -890,26 +890,26 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
 
             // The previous hovered item is captured before HandleMouseMoveMap, which may replace
-            // m_mouseOverMapItem. If the item changed, the old one is set not-over and the new one
+            // nvkjn (the hovered item). If the item changed, the old one is set not-over and the new one
             // over. If there was no old item, the new one is set over. If the pointer left all
             // items, the old one is set not-over. If the item stayed the same, nothing changes.
-            ElvaRo.WinForms.Charting.Maps.MapItem mapToDiscard = m_map != null ? m_map.m_mouseOverMapItem : null;
+            ElvaRo.WinForms.Charting.Maps.MapItem mapToDiscard = m_map != null ? m_map.nvkjn : null;
             bool mustReRender = HandleMouseMoveMap(eventArguments);
             if (m_map != null)
             {
-                if (m_map.m_mouseOverMapItem != null)
+                if (m_map.nvkjn != null)
                 {
-                    if (mapToDiscard != null && (object)mapToDiscard != (object)m_map.m_mouseOverMapItem)
+                    if (mapToDiscard != null && (object)mapToDiscard != (object)m_map.nvkjn)
                     {
                         // The old item is cleared with the layer index as read after the map
                         // handler ran.
-                        m_map.MapItemSetNotOver(mapToDiscard, m_map.m_iMouseOverMapItemLayer);
-                        m_map.MapItemSetOver(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.sqrza(mapToDiscard, m_map.m_iMouseOverMapItemLayer);
+                        m_map.sqryz(m_map.nvkjn, m_map.m_iMouseOverMapItemLayer);
                         return mustReRender;
                     }
                     if (mapToDiscard == null)
                     {
-                        m_map.MapItemSetOver(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.sqryz(m_map.nvkjn, m_map.m_iMouseOverMapItemLayer);
                         return mustReRender;
                     }
                 }
@@ -917,7 +917,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (mapToDiscard != null)
                     {
-                        m_map.MapItemSetNotOver(mapToDiscard, m_map.m_iMouseOverMapItemLayer);
+                        m_map.sqrza(mapToDiscard, m_map.m_iMouseOverMapItemLayer);
                     }
                 }
             }

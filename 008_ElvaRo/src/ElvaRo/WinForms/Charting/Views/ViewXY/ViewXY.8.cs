@@ -31,10 +31,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // The cursor point is stored in natiy.lmtfd first; the view-wide zoom below reads it
             // back from there.
-            PointInt mousePoint = ChartExtensions.ToPointInt(m_Chart.ibijy(eventArguments, false), global::gtaww.rcjfg);
+            PointInt mousePoint = ChartExtensions.ToPointInt(m_Chart.ConvertToMinPointData(eventArguments, false), global::gtaww.rcjfg);
             m_Chart.lmtfd = new Double2(mousePoint.X, mousePoint.Y);
 
-            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.Disabled)
+            if (m_zoomPanOptions.m_mouseWheelAction != AxisWheelAction.None)
             {
                 bool panAxisUnderMouse = (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Pan);
                 bool zoomAxisUnderMouse = (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom);
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         if ((axis.m_bVisible)&&(axis.m_bUserInteraction))
                         {
-                            if (axis.hadfz(x, y))
+                            if (axis.IsPositionOverActiveArea(x, y))
                             {
                                 overYAxis = true;
                                 break;
@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                 // In Pan mode only the Y axis under the cursor pans. In PanAll
                                 // mode every pannable Y axis pans once the cursor is over any Y
                                 // axis, which is why overYAxis is found in a separate pass first.
-                                if (((panAxisUnderMouse) && (axis.hadfz(x, y))) || ((!panAxisUnderMouse) && (overYAxis)))
+                                if (((panAxisUnderMouse) && (axis.IsPositionOverActiveArea(x, y))) || ((!panAxisUnderMouse) && (overYAxis)))
                                 {
                                     ScrollPan(scrollUp, axis);
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             }
                             else if ((zooming) && (axis.m_bZoomingEnabled))
                             {
-                                   if ((zoomAxisUnderMouse && axis.hadfz(x, y)) || ((!zoomAxisUnderMouse) && (overYAxis)))
+                                   if ((zoomAxisUnderMouse && axis.IsPositionOverActiveArea(x, y)) || ((!zoomAxisUnderMouse) && (overYAxis)))
                                    {
                                        float segmentTop;
                                        float segmentHeight;
@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                        // value and the distances are taken per axis.
                                        axis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 
-                                       double value = axis.faozg(y, segmentTop, segmentHeight);
+                                       double value = axis.GetCoordinatesToValueConversionResult(y, segmentTop, segmentHeight);
 
                                        ScrollZoom(scrollUp, axis, y, value, segmentTop, segmentHeight);
 
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         if ((axis.m_bVisible) && (axis.m_bUserInteraction))
                         {
-                            if (axis.hadfz(x, y))
+                            if (axis.IsPositionOverActiveArea(x, y))
                             {
                                 overXAxis = true;
                                 break;
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             if ((panning) && (axis.m_bPanningEnabled))
                             {
-                                if (((panAxisUnderMouse) && (axis.hadfz(x, y))) || ((!panAxisUnderMouse) && (overXAxis)))
+                                if (((panAxisUnderMouse) && (axis.IsPositionOverActiveArea(x, y))) || ((!panAxisUnderMouse) && (overXAxis)))
                                 {
                                     ScrollPan(scrollUp, axis);
 
@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             }
                             else if ((zooming) && (axis.m_bZoomingEnabled))
                             {
-                                if ((zoomAxisUnderMouse && axis.hadfz(x, y)) || ((!zoomAxisUnderMouse) && (overXAxis)))
+                                if ((zoomAxisUnderMouse && axis.IsPositionOverActiveArea(x, y)) || ((!zoomAxisUnderMouse) && (overXAxis)))
                                 {
                                     ScrollZoom(scrollUp, axis, x);
 
@@ -170,13 +170,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             ElvaRo.Common.InternalEnums.ModKeys modifiers = m_Chart.GetModifierKeys();
             ZoomingIntent(modifiers);
-            bool aspect_ratio_locked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != GraphViewTwoDimen.AspectRatioValue.Free;
+            bool aspect_ratio_locked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             bool constrained_modifier_pressed = (m_zoomPanOptions.m_bShiftEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
             bool unconstrained_modifier_pressed = (m_zoomPanOptions.m_bCtrlEnabled) && ((m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
 
-            // The view-wide wheel zoom runs only when natiy.lmtdo is null and Delta is non-zero.
-            if ((m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Disabled) &&
-                    (m_Chart.lmtdo == null) &&
+            // The view-wide wheel zoom runs only when no scroll bar is dragged and Delta is non-zero.
+            if ((m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off) &&
+                    (m_Chart.m_currentlyInteractingScrollBar == null) &&
                     (eventArguments.Delta != 0))
             {
                 bool wheel_zooming_xaxis = (aspect_ratio_locked == false) && ((m_zoomPanOptions.m_mouseWheelZooming == WheelZooming.Horizontal) ||
@@ -274,11 +274,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             if ((axis is AxisXYBase) && (((AxisXYBase)axis).m_bReversed))
                 sgn = -sgn;
 
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double range = axis.m_dMaximum - axis.m_dMinimum;
 
-                // The old range is captured before SetRange so that nnmey can receive it
+                // The old range is captured before SetRange so that CheckAndRestoreAxisRangeOnPan can receive it
                 // afterwards.
                 double oldMin = axis.m_dMinimum;
                 double oldMax = axis.m_dMaximum;
@@ -295,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     double newMax = myaxis.xqrod(m_Chart.lmtct - m_iMarginRight + offset);
 
                     axis.SetRange(newMin, newMax);
-                    axis.nnmey(oldMin, oldMax);
+                    axis.CheckAndRestoreAxisRangeOnPan(oldMin, oldMax);
                 }
                 else
                 {
@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     double newMax = newMin + range;
 
                     axis.SetRange(newMin, newMax);
-                    axis.nnmey(oldMin, oldMax);
+                    axis.CheckAndRestoreAxisRangeOnPan(oldMin, oldMax);
                 }
             }
             else
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 double newMax = axis.m_dMaximum * multiplier;
 
                 // Below the clamp, only the minimum is set to the clamp, without SetRange or
-                // nnmey, and the maximum stays. An infinite new bound leaves the range unchanged.
+                // CheckAndRestoreAxisRangeOnPan, and the maximum stays. An infinite new bound leaves the range unchanged.
                 if (newMin < axis.m_dZeroLogClamp)
                 {
                     axis.m_dMinimum = axis.m_dZeroLogClamp;
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     double oldMax = axis.m_dMaximum;
                     
                     axis.SetRange(newMin, newMax);
-                    axis.nnmey(oldMin, oldMax);
+                    axis.CheckAndRestoreAxisRangeOnPan(oldMin, oldMax);
                 }
             }
         }
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             double valueAtMouse;
             axis.CoordToValue(x, out valueAtMouse, true, false);
 
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 if (double.IsNaN(valueAtMouse) == false)
                 {
@@ -444,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             double pixelsFromTop = y - segmentTop;
             double pixelsFromBottom = (segmentTop + segmentHeight) - y;
 
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 double range = axis.m_dMaximum - axis.m_dMinimum;
                 double newrange = (scrollUp) ? (1 / zoomPercent * range) : (zoomPercent * range);
@@ -463,8 +463,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 double pixelsFromBottomMult = depthMultiplier * pixelsFromBottom;
 
                 // Convert pixel coordinates to axis values
-                double topValue = axis.faozg((float)(y - pixelsFromTopMult), segmentTop, segmentHeight);
-                double bottomValue = axis.faozg((float)(y + pixelsFromBottomMult), segmentTop, segmentHeight);
+                double topValue = axis.GetCoordinatesToValueConversionResult((float)(y - pixelsFromTopMult), segmentTop, segmentHeight);
+                double bottomValue = axis.GetCoordinatesToValueConversionResult((float)(y + pixelsFromBottomMult), segmentTop, segmentHeight);
 
                 if (axis.m_bReversed == false)
                     axis.SetRange(bottomValue, topValue);
@@ -614,14 +614,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     foreach (AxisX axisX in m_listXAxes)
                     {
                         // In the all-axes case the start range is stored on every axis, including
-                        // those with panning disabled. nauyz and nauza are stored too, unlike in
+                        // those with panning disabled. m_dBeforePanMin and m_dBeforePanMax are stored too, unlike in
                         // the explicit case.
                         if (storeStart)
                         {
                             axisX.m_dPanStartMin = axisX.m_dMinimum;
                             axisX.m_dPanStartMax = axisX.m_dMaximum;
-                            axisX.nauyz = axisX.m_dMinimum;
-                            axisX.nauza = axisX.m_dMaximum;
+                            axisX.m_dBeforePanMin = axisX.m_dMinimum;
+                            axisX.m_dBeforePanMax = axisX.m_dMaximum;
                             axisX.m_iMouseXClick = x;
                             axisX.m_iMouseYClick = y;
                         }
@@ -639,8 +639,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             axisY.m_dPanStartMin = axisY.m_dMinimum;
                             axisY.m_dPanStartMax = axisY.m_dMaximum;
-                            axisY.nauyz = axisY.m_dMinimum;
-                            axisY.nauza = axisY.m_dMaximum;
+                            axisY.m_dBeforePanMin = axisY.m_dMinimum;
+                            axisY.m_dBeforePanMax = axisY.m_dMaximum;
                             axisY.m_iMouseXClick = x;
                             axisY.m_iMouseYClick = y;
                         }

@@ -1358,9 +1358,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         protected void AdjustSelectedAnnotationTargetZ(int zChange)
         {
-            if (m_selectedObject != null && m_selectedObject is Annotation3DBase && this is View3D)
+            if (m_activeMousedObject != null && m_activeMousedObject is Annotation3DBase && this is View3D)
             {
-                Annotation3DBase anno = m_selectedObject as Annotation3DBase;
+                Annotation3DBase anno = m_activeMousedObject as Annotation3DBase;
                 if (anno.m_bShown)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.

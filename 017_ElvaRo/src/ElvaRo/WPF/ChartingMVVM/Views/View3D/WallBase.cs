@@ -74,8 +74,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             UpdateDefaultMaterial();
             m_bUserInteraction = false;
             // Updating wall grid strip color from color to wpf color because of serialization problem
-            m_colorWallGridDim1UI = m_colorWallGridDim1.ToPlatColor();
-            m_colorWallGridDim2UI = m_colorWallGridDim2.ToPlatColor();
+            m_colorWallGridDim1UI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorWallGridDim1);
+            m_colorWallGridDim2UI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorWallGridDim2);
             SetCurrentValue(AllowUserInteractionProperty, m_bUserInteraction);
             SetWallNormal();
         }
@@ -158,6 +158,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallBase.cs FreeDrawData (no 017/018 piece holds it),
+        // under the name that 018 View3D.5 InvalidateRenderObjectsUsingWalls calls.
+        internal void FreeAllDrawData()
+        {
+            DrawData.DisposeAndNull(ref m_ddMajorGridDim1);
+            DrawData.DisposeAndNull(ref m_ddMajorGridDim2);
+            DrawData.DisposeAndNull(ref m_ddMinorGridDim1);
+            DrawData.DisposeAndNull(ref m_ddMinorGridDim2);
+            DrawData.DisposeAndNull(ref m_ddWall);
+
+            m_bIsDrawDataDirty = true;
+        }
+
         // Body: 016's RebuildDrawData (WallBase.cs, same parameters and call shape), made to this flavour; the first-commit
         // body (a rewrite on members declared nowhere) is kept verbatim in WallBase.Uncalled.cs. Fitted: m_vOffset (016 m_vWallCenter),
         // m_wallBoundingBox, WallHideTest (016 IsAutoHiddenByViewPoint, same body).
@@ -167,11 +180,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			{
 				// The old box is cleared first, so a wall that is not rebuilt reports no hit area.
 				m_wallBoundingBox = new BoundingBox();
-				m_ddMajorGridDim1.NullSafeDispose();
-				m_ddMajorGridDim2.NullSafeDispose();
-				m_ddMinorGridDim1.NullSafeDispose();
-				m_ddMinorGridDim2.NullSafeDispose();
-				m_ddWall.NullSafeDispose();
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorGridDim1);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorGridDim2);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorGridDim1);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorGridDim2);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddWall);
 
 				m_ddMajorGridDim1 = null;
 				m_ddMajorGridDim2 = null;
@@ -2159,7 +2172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor1()
         {
-            return m_colorWallGridDim1.ToPlatColor();
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorWallGridDim1);
         }
 
         /// <summary>
@@ -2168,7 +2181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor2()
         {
-            return m_colorWallGridDim2.ToPlatColor();
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorWallGridDim2);
         }
 
         /// <summary>

@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             Init();
 
-            m_colorPieUI = ChartTools.ToPlatColor(m_colorPie);
+            m_colorPieUI = ChartTools.CalcColor(m_colorPie);
             SetCurrentValue(ColorProperty, m_colorPieUI);
         }
 
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_title.m_bVisible = true;
 
             m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartTools.ToPlatColor(m_title.m_color));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartTools.CalcColor(m_title.m_color));
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             // m_title is already assigned, so OnTitlePropertyChanged returns without notifying.
             SetCurrentValue(TitleProperty, m_title);
