@@ -261,5 +261,68 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         #endregion
+        #region Invalid reference checks
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (ObjectRefResult, CheckIfInvalidRef and the two
+        // CheckIfInvalidRefAndComplain overloads; 017/018 axes and annotations call them and no 017/018 piece holds them).
+        // Made to fit: the message goes to the chart's HandleChartMessage with this node as its source, as 016's
+        // node-level HandleChartMessage forwards it.
+        enum ObjectRefResult { OK, NullRef, DisposedObject };
+
+        private ObjectRefResult CheckIfInvalidRef(object item)
+        {
+            if (item == null)
+                return ObjectRefResult.NullRef;
+            ChartNode node = item as ChartNode;
+            if (node != null && node.IsDisposed)
+                return ObjectRefResult.DisposedObject;
+            return ObjectRefResult.OK;
+        }
+
+        protected bool CheckIfInvalidRefAndComplain(object[] items)
+        {
+            bool bSuspiciousNulls = false;
+            bool bDisposedInstanceUsed = false;
+            if (items != null)
+            {
+                foreach (var x in items)
+                {
+                    var result = CheckIfInvalidRef(x);
+                    if (result != ObjectRefResult.OK)
+                    {
+                        if (result == ObjectRefResult.DisposedObject)
+                            bDisposedInstanceUsed = true;
+                        bSuspiciousNulls = true;
+                        break;
+                    }
+                }
+            }
+            else
+            {
+                bSuspiciousNulls = true;
+            }
+
+            if (bSuspiciousNulls)
+            {
+                string message = "Required internal object was null, recovery from situation is attempted, but it can result in weird functionality or something missing from rendered image.";
+                MessageType bug_type = bDisposedInstanceUsed ? MessageType.DisposedObjectAction : MessageType.BugInternalChartCode;
+                if (m_chart != null)
+                    m_chart.HandleChartMessage(MessageSeverity.RecoverableError, bug_type, this, message, null, false, null);
+                return true;
+            }
+            return false;
+        }
+
+        protected bool CheckIfInvalidRefAndComplain(object item)
+        {
+            var result = CheckIfInvalidRef(item);
+            if (result == ObjectRefResult.OK)
+                return false;
+            string message = "Required internal object was null, recovery from situation is attempted, but it can result in weird functionality or something missing from rendered image.";
+            MessageType bug_type = result == ObjectRefResult.DisposedObject ? MessageType.DisposedObjectAction : MessageType.BugInternalChartCode;
+            if (m_chart != null)
+                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, bug_type, this, message, null, false, null);
+            return true;
+        }
+        #endregion
     }
 }

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       {
         this.m_rd.InitializeXYDraw();
-        this.amxst();
+        this.ResetRenderStates();
       }
 
       var rd = this.m_rd;
@@ -60,25 +60,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The flag is cleared right after angma, so angma runs once each time the flag is set, not
       // on every frame.
-      if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::tasno.amwkx))
+      if (this.m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(global::ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
       {
         this.m_view3D.PendingFreeLegendBoxIconData();
 
-        this.m_view3D.m_enumFreeDrawDataTypeTarget &= ~global::tasno.amwkx;
+        this.m_view3D.m_enumFreeDrawDataTypeTarget &= ~global::ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
       }
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
 
       RectangleRD windowViewRD = RectangleRD.Empty;
       rd.SetClipRect(windowViewRD);
-      this.amxmw();
+      this.DrawBackgroundFill();
 
       global::tasqk chartPathMat = this.m_view3D.anazk(this.amxbu, this.amxcp);
       rd.SetMargins(this.m_view3D.m_iMarginLeft, this.m_view3D.m_iMarginTop, this.m_view3D.m_iMarginRight,
         this.m_view3D.m_iMarginBottom);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
       RectangleRD chartRectRD = this.m_view3D.m_rectfMarginArea;
       windowViewRD = rd.SetViewPort(chartRectRD);
       rd.SetClipRect(chartRectRD);
@@ -136,13 +136,13 @@ namespace ElvaRo.WPF.ChartingMVVM
       var listDynamic = this.m_view3D.m_listLights;
       if (listDynamic != null)
       {
-        foreach (var light in listDynamic ?? Enumerable.Empty<Light3D>())
+        foreach (var light in listDynamic ?? Enumerable.Empty<ElvaRo.WPF.ChartingMVVM.Views.View3D.Light3D>())
         {
           if (light.m_bEnabled)
           {
             light?.SetSubNodeOwners(this.m_view3D);
 
-            if (light.m_type == LightType.Classic)
+            if (light.m_type == LightType.Directional)
             {
               nClassicLights++;
             }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.Render3DSeries(out dle, i_max, nClassicLights, nDotLights);
 
         this.amxta(MeshModelRenderingOrder.AfterSeries);
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfq);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
       }
 
       if (rd.CurrentEffectLoaded())
@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         this.amxrk();
       }
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::tasic.amvfp);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
 
 
 
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
       if (this._featureNumbers[17] > 0)
       {
-        this.amxsn();
+        this.RenderVolumeModels();
       }
 
       rd.SetViewPort(windowViewRD);
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           PointFloat xy = new PointFloat((float)this.m_d2UserInteractiveDeviceEventCoord.X, (float)this.m_d2UserInteractiveDeviceEventCoord.Y);
           o3D.m_dataCursor.SetShaderProgramIds(0, nClassicLights, nDotLights);
-          this.amxrd(o3D.m_dataCursor, xy, false);
+          this.UpdateDataCursor(o3D.m_dataCursor, xy, false);
         }
       }
 
@@ -543,11 +543,11 @@ namespace ElvaRo.WPF.ChartingMVVM
       inPoints3[0] = farWorldFixed;
       inPoints3[1] = farWorldFixed + new Vector3(0, 0, arrowWidthClip); //zAxis
 
-      global::ElvaRo.RenderingEngine.DrawData model1 = rd.MakeLineDrawData3D(inPoints, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+      global::ElvaRo.RenderingEngine.DrawData model1 = rd.MakeLineDrawData3D(inPoints, true, arrowHeadLength, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
         global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowX, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-      global::ElvaRo.RenderingEngine.DrawData model2 = rd.MakeLineDrawData3D(inPoints2, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+      global::ElvaRo.RenderingEngine.DrawData model2 = rd.MakeLineDrawData3D(inPoints2, true, arrowHeadLength, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
         global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowY, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-      global::ElvaRo.RenderingEngine.DrawData model3 = rd.MakeLineDrawData3D(inPoints3, true, arrowHeadLength, global::tasiu.amsyx, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+      global::ElvaRo.RenderingEngine.DrawData model3 = rd.MakeLineDrawData3D(inPoints3, true, arrowHeadLength, global::ElvaRo.RenderingDefinitions.LineOptimization.Normal, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
         global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_view3D.m_orientationArrowsOptions.m_colorArrowZ, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
       // The rotation is applied before the translation, so each head is turned to its axis and

@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_viewPolar.SetSubNodeOwners(this);
 
-            m_viewPolar.anavf();
+            m_viewPolar.mtyju();
 
 
             if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(DirtyFlags.amwkx))
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // and anace() after the catch still run.
             try
             {
-                m_viewPolar.anaus.Clear();
+                m_viewPolar.mtyjg.Clear();
 
                 DrawBackgroundFill();
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The inner rectangle is read before drawing and written back afterwards, so
                 // changes made by the steps in between do not outlast this frame.
-                RectangleRD rectViewPolarInner = m_viewPolar.anavk();
+                RectangleRD rectViewPolarInner = m_viewPolar.mtyjz();
 
                 RenderRoundGraphArea(m_viewPolar);
                 // Called with true before the series and with false after them, so this pass draws
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderPolarEventMarkers();
 
 
-                m_viewPolar.anavk(rectViewPolarInner);
+                m_viewPolar.mtyjz(rectViewPolarInner);
                 m_viewPolar.DrawMarginEdge();
 
                 RenderPolarAnnotations();
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_viewPolar.amtxq();
+                m_viewPolar.mtqyw();
             }
             catch (Exception ex)
             {
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Each series is drawn once, under the amplitude axis it references by
                     // identity. A series whose axis is not in m_listAxesPolar is never drawn.
                     // Within one axis, series follow the order returned by anazx().
-                    if (series.m_bVisible && ReferenceEquals(series.amzcr, ampAxis))
+                    if (series.m_bVisible && ReferenceEquals(series.m_axisPolar, ampAxis))
                     {
                         series?.SetSubNodeOwners(m_viewPolar); //rarely the variable typed "Axis" might be null
 
@@ -713,17 +713,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // amyys is true only for Blink and Simple highlighting. Any other
                                 // mode clears bBlink, so palette colours are not blended and the
                                 // colour is not written back.
-                                series.amyys = true;
+                                series.m_bLastTranslation = true;
                                 currentdHighlightColor = m_colorBlinkGradient;
                             }
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
-                                series.amyys = true;
+                                series.m_bLastTranslation = true;
                                 currentdHighlightColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             else
                             {
-                                series.amyys = false;
+                                series.m_bLastTranslation = false;
                                 currentdHighlightColor = currentColor;
                                 bBlink = false;
                             }
@@ -747,12 +747,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            series.amyys = false;
+                            series.m_bLastTranslation = false;
                         }
 
 
                         //clip drawing if necessary
-                        if (((series.m_bIsDrawDataDirty || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
+                        if (((!series.m_bCachedDrawingDataValid || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
                              bBlink))
                         {
                             series.updateValue(0);
@@ -763,9 +763,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // series starts.
                         if (series.ClipInsideGraph || series.CenterClipping == CenterClipping.InnerCircle)
                         {
-                            m_viewPolar.anavh();
+                            m_viewPolar.mtyjw();
                             global::ElvaRo.RenderingEngine.DrawData shadowPathClip =
-                                ViewPolar.anavj(ampAxis, series.ClipInsideGraph,
+                                m_viewPolar.mtyjy(ampAxis, series.ClipInsideGraph,
                                     series.CenterClipping == CenterClipping.InnerCircle);
 
 
@@ -785,9 +785,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.EnableAntiAlias(true);
 
                         //Shadow
-                        if (series.andak != null)
+                        if (series.m_pxBufferAreaSeriesArea != null)
                         {
-                            m_rd.DrawWithDrawData(series.andak
+                            m_rd.DrawWithDrawData(series.m_pxBufferAreaSeriesArea
                             );
                         }
 
@@ -875,9 +875,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                ampAxis.m_dGridDiameterMax / 2.0 / dAmplitudeCos + ampAxis.m_dMinAmplitude));
 
 
-                        if (series.andal != null & bDrawStar)
+                        if (series.m_pxBufferLines != null & bDrawStar)
                         {
-                            m_rd.DrawWithDrawData(series.andal
+                            m_rd.DrawWithDrawData(series.m_pxBufferLines
                             );
                         }
 
@@ -891,9 +891,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         //point marker.
-                        if (series.andam != null & bDrawStar)
+                        if (series.m_pxBufferPoints != null & bDrawStar)
                         {
-                            m_rd.DrawWithDrawData(series.andam
+                            m_rd.DrawWithDrawData(series.m_pxBufferPoints
                             );
                         }
 
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // This frame's highlight state is kept in anbiq. The next frame's clipping
                         // check reads it, so a series highlighted last frame still goes through
                         // anbbk(0) once after the highlight ends.
-                        series.m_bIsDrawDataDirty = bHighlighted;
+                        series.m_bCachedDrawingDataValid = !bHighlighted;
                     }
                 }
             }

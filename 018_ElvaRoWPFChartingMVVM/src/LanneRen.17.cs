@@ -732,8 +732,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						if (sweepPart == 1)
 						{
-							axis.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
-							m_rd.SetClipRect(axis.m_rectClipSweepPage0);
+							axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
+							m_rd.SetClipRect(axis.mudcp);
 							RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, sweepPart, redraw);
 							m_rd.SetClipRect(RectangleRD.Empty);
 						}
@@ -743,23 +743,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// gap 10% and scroll position 105, old data is drawn from value 15 to
 							// the right edge. New data ends at 5, which leaves a 10-unit gap.
 							double scrollingPos = axis.m_dScrollPos - range + gap;
-							axis.m_rectClipSweepPage0.X = MathRoutines.RoundToInt(axis.mtyav(scrollingPos, false, null));
-							axis.m_rectClipSweepPage0.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
-							axis.m_rectClipSweepPage0.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
-							axis.m_rectClipSweepPage0.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.m_rectClipSweepPage0.X;
-							if (axis.m_rectClipSweepPage0.Width > 0f)
+							axis.mudcp.X = MathRoutines.RoundToInt(axis.mtyav(scrollingPos, false, null));
+							axis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
+							axis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
+							axis.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.mudcp.X;
+							if (axis.mudcp.Width > 0f)
 							{
-								m_rd.SetClipRect(axis.m_rectClipSweepPage0);
+								m_rd.SetClipRect(axis.mudcp);
 								RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, scrollingPos, sweepPart, redraw);
-								axis.m_rectClipSweepPage0.Y = 0;
-								axis.m_rectClipSweepPage0.Height = m_iClientSizeH;
-								axis.m_rectClipSweepPage0.Width = m_iClientSizeW - axis.m_rectClipSweepPage0.X;
+								axis.mudcp.Y = 0;
+								axis.mudcp.Height = m_iClientSizeH;
+								axis.mudcp.Width = m_iClientSizeW - axis.mudcp.X;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 							var quantityRectangle = m_viewXY.m_drawRoundGraphRectInside;
-							axis.m_rectClipSweepPage1.X = quantityRectangle.X;
-							axis.m_rectClipSweepPage1.Y = quantityRectangle.Y;
-							axis.m_rectClipSweepPage1.Height = quantityRectangle.Height;
+							axis.mudcq.X = quantityRectangle.X;
+							axis.mudcq.Y = quantityRectangle.Y;
+							axis.mudcq.Height = quantityRectangle.Height;
 							// Pixel where the new data ends, found by wrapping the scroll position
 							// back by one range.
 							int newDataEnd = MathRoutines.RoundToInt(axis.mtyav(axis.m_dScrollPos - range, false, null));
@@ -769,15 +769,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// the gap stays visible.
 							if ((newDataEnd + gapWidth) > (m_iClientSizeW - m_viewXY.m_iMarginRight))
 							{
-								axis.m_rectClipSweepPage1.X += newDataEnd + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
+								axis.mudcq.X += newDataEnd + gapWidth - (m_iClientSizeW - m_viewXY.m_iMarginRight);
 							}
 							// A non-positive width skips drawing the new part.
-							axis.m_rectClipSweepPage1.Width = newDataEnd - axis.m_rectClipSweepPage1.X;
-							if (axis.m_rectClipSweepPage1.Width > 0f)
+							axis.mudcq.Width = newDataEnd - axis.mudcq.X;
+							if (axis.mudcq.Width > 0f)
 							{
-								m_rd.SetClipRect(axis.m_rectClipSweepPage1);
+								m_rd.SetClipRect(axis.mudcq);
 								RenderIntensity(axis, axis.m_dMinimum + range, axis.m_dMaximum + range, 1, axis.m_dMinimum + range, sweepPart, redraw);
-								axis.m_rectClipSweepPage1.Height = m_iClientSizeH;
+								axis.mudcq.Height = m_iClientSizeH;
 								m_rd.SetClipRect(RectangleRD.Empty);
 							}
 						}
@@ -785,8 +785,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					else
 					{
 						// Non-sweeping axes render once over the whole quantity rectangle.
-						axis.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
-						m_rd.SetClipRect(axis.m_rectClipSweepPage0);
+						axis.mudcp = m_viewXY.m_drawRoundGraphRectInside;
+						m_rd.SetClipRect(axis.mudcp);
 						RenderIntensity(axis, axis.m_dMinimum, axis.m_dMaximum, 0, axis.m_dMinimum, 1, redraw);
 						m_rd.SetClipRect(RectangleRD.Empty);
 					}

@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool renderAxisLine = true;
 
             // Cleared first so analq holds only labels produced in this pass.
-            m_viewXY.analq.Clear();
+            m_viewXY.m_listMousedXAxisTitles.Clear();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> overlayItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> firstLabelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> labelItems = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     xAxis.SetSubNodeOwners(m_viewXY);
                 }
 
-                bool isActive = xAxis.anfmd(m_viewXY);
+                bool isActive = xAxis.AllowMouseScaling(m_viewXY);
 
                 // A sweeping axis is drawn as up to two clipped sub-windows. The first covers the
                 // older data after the gap, and the second covers the same range shifted by one
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // First-window labels go to firstLabelItems, and second-window labels
                             // go to labelItems. Both end up in analq.
-                            m_viewXY.analq.AddRange(firstLabelItems);
+                            m_viewXY.m_listMousedXAxisTitles.AddRange(firstLabelItems);
                         }
 
                         ExtensionsClass.DisposeAllAndClear(lst1);
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (0 < firstLabelItems.Count)
                             {
-                                m_viewXY.analq.AddRange(firstLabelItems);
+                                m_viewXY.m_listMousedXAxisTitles.AddRange(firstLabelItems);
                             }
 
                             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             if (0 < labelItems.Count)
                             {
-                                m_viewXY.analq.AddRange(labelItems);
+                                m_viewXY.m_listMousedXAxisTitles.AddRange(labelItems);
                             }
 
                             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (0 < labelItems.Count)
                     {
-                        m_viewXY.analq.AddRange(labelItems);
+                        m_viewXY.m_listMousedXAxisTitles.AddRange(labelItems);
                     }
 
                     ExtensionsClass.DisposeAllAndClear(items);

@@ -904,12 +904,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         RectangleRD rcClip;
                                                                         if (0 == dataIndex) {
                                                                                 rcClip = RectangleRD.Intersect(
-                                                                                        xAxis.m_rectClipSweepPage0,
+                                                                                        xAxis.mudcp,
                                                                                         m_viewXY.m_drawRoundGraphRectInside);
                                                                         }
                                                                         else {
                                                                                 rcClip = RectangleRD.Intersect(
-                                                                                        xAxis.m_rectClipSweepPage1,
+                                                                                        xAxis.mudcq,
                                                                                         m_viewXY.m_drawRoundGraphRectInside);
                                                                         }
                                                                         // One pixel is added in each direction so points on

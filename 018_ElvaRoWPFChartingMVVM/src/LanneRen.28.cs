@@ -1052,5 +1052,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_listVisibleYAxes[nAxisIndex].RestorePlacement();
             }
         }
+        // Joined from 016 LanneRen.15.cs MakeInitialClippingRectangleForXAxis (no 017/018 piece holds it; the GDI passes call
+        // it as CalculateXAxisGridOutLine here and in LanneRen_Internal AdjustTransform): the inside graph area, grown by
+        // one pixel on each side when the margin border is drawn behind the series (ThinBorder anglv).
+        private RectangleRD CalculateXAxisGridOutLine(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axisX)
+        {
+            RectangleRD gridRect = m_viewXY.m_drawRoundGraphRectInside;
+            if (m_viewXY.m_tbMarginBorder.anglv())
+            {
+                gridRect.X -= 1;
+                gridRect.Y -= 1;
+                gridRect.Width += 2;
+                gridRect.Height += 2;
+            }
+            return gridRect;
+        }
     }
 }

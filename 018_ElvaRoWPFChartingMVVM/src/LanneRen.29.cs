@@ -123,26 +123,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // In reversed mode, the first part runs from just left of the view to
                             // the gap position. The 1 px shift keeps the edge pixel inside the
                             // part.
-                            axisX.m_rectClipSweepPage0.X = rdViewRectangle.X - 1;
-                            axisX.m_rectClipSweepPage0.Width = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
+                            axisX.mudcp.X = rdViewRectangle.X - 1;
+                            axisX.mudcp.Width = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null) - m_viewXY.m_iMarginLeft);
                         }
                         else
                         {
                             // In normal mode, the first part starts at the gap position and runs
                             // to the right plot edge. The +1 includes the last pixel.
-                            axisX.m_rectClipSweepPage0.X = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null));
-                            axisX.m_rectClipSweepPage0.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.m_rectClipSweepPage0.X + 1;
+                            axisX.mudcp.X = MathRoutines.RoundToInt(axisX.mtyav(dGapPos, false, null));
+                            axisX.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axisX.mudcp.X + 1;
                         }
                         // A part of zero or negative width is off-screen and is not drawn.
-                        if (axisX.m_rectClipSweepPage0.Width > 0.0)
+                        if (axisX.mudcp.Width > 0.0)
                         {
                             // Update rectangle (height + y)
-                            axisX.m_rectClipSweepPage0.Y = 0;
-                            axisX.m_rectClipSweepPage0.Height = m_iClientSizeH;
+                            axisX.mudcp.Y = 0;
+                            axisX.mudcp.Height = m_iClientSizeH;
                             // Lower area background image
                             List<BatchTextDrawItem> secondGraphics = new List<BatchTextDrawItem>();
 
-                            m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage0);
+                            m_rdGDI.SetClipRect(axisX.mudcp);
                             // Draw lower area background
                             DrawAxisX(axisX, 0, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum, axisX.m_dMaximum,
@@ -155,22 +155,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // entities are added, so lines at the part's edge are not clipped.
                                 // The original X and width are put back afterwards, so
                                 // m_rectViewMeasures still describes only the data part.
-                                int iOriginalWidth = (int)axisX.m_rectClipSweepPage0.Width;
-                                int iOriginalX = (int)axisX.m_rectClipSweepPage0.X;
+                                int iOriginalWidth = (int)axisX.mudcp.Width;
+                                int iOriginalX = (int)axisX.mudcp.X;
                                 if (axisX.m_bReversed)
                                 {
-                                    axisX.m_rectClipSweepPage0.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
-                                    axisX.m_rectClipSweepPage0.X = 0;
+                                    axisX.mudcp.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
+                                    axisX.mudcp.X = 0;
                                 }
                                 else
                                 {
-                                    axisX.m_rectClipSweepPage0.Width = m_iClientSizeW - iOriginalX;
+                                    axisX.mudcp.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
-                                m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage0);
+                                m_rdGDI.SetClipRect(axisX.mudcp);
                                 m_rdGDI.DrawTexts(secondGraphics);
-                                axisX.m_rectClipSweepPage0.X = iOriginalX;
-                                axisX.m_rectClipSweepPage0.Width = iOriginalWidth;
+                                axisX.mudcp.X = iOriginalX;
+                                axisX.mudcp.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
                             m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -184,18 +184,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (axisX.m_bReversed)
                         {
                             int iLocation = MathRoutines.RoundToInt((float)axisX.mtyav(axisX.m_dScrollPos - dInterval, false, null));
-                            axisX.m_rectClipSweepPage1.X = iLocation;
+                            axisX.mudcq.X = iLocation;
                             // If the second part would reach into the gap, its width is limited to
                             // the view width minus the gap. The flag records this so the margin
                             // widening further down is skipped for this part.
                             if (iLocation - iAlign < rdViewRectangle.Left)
                             {
-                                axisX.m_rectClipSweepPage1.Width = rdViewRectangle.Right - rdViewRectangle.Left - iAlign;
+                                axisX.mudcq.Width = rdViewRectangle.Right - rdViewRectangle.Left - iAlign;
                                 bSecondGraphicsLeftIsValid = true;
                             }
                             else
                             {
-                                axisX.m_rectClipSweepPage1.Width = rdViewRectangle.Right - iLocation;
+                                axisX.mudcq.Width = rdViewRectangle.Right - iLocation;
                             }
                         }
                         else
@@ -206,26 +206,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // previous value.
                             if (iLocation + iAlign > m_iClientSizeW - m_viewXY.m_iMarginRight)
                             {
-                                axisX.m_rectClipSweepPage1.Width = m_iClientSizeW - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
+                                axisX.mudcq.Width = m_iClientSizeW - iAlign - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight;
                                 bSecondGraphicsLeftIsValid = true;
                             }
                             else
                             {
-                                axisX.m_rectClipSweepPage1.X = rdViewRectangle.X - 1;
-                                axisX.m_rectClipSweepPage1.Width = iLocation - axisX.m_rectClipSweepPage1.X;
+                                axisX.mudcq.X = rdViewRectangle.X - 1;
+                                axisX.mudcq.Width = iLocation - axisX.mudcq.X;
                             }
                         }
-                        if (axisX.m_rectClipSweepPage1.Width > 0.0)
+                        if (axisX.mudcq.Width > 0.0)
                         {
                             // Lower area background image
                             List<BatchTextDrawItem> graphics3DEntitySecond = new List<BatchTextDrawItem>();
                             // Update rectangle (height + y)
-                            axisX.m_rectClipSweepPage1.Y = 0;
-                            axisX.m_rectClipSweepPage1.Height = m_iClientSizeH;
+                            axisX.mudcq.Y = 0;
+                            axisX.mudcq.Height = m_iClientSizeH;
                             // This second part is drawn as view part 1 with the axis range moved
                             // by one interval. Its values therefore line up with the first part
                             // across the gap.
-                            m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage1);
+                            m_rdGDI.SetClipRect(axisX.mudcq);
                             // Draw upper area background
                             DrawAxisX(axisX, 1, iTotalViewPartCount, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                                 axisX.m_dMinimum + dInterval, axisX.m_dMaximum + dInterval,
@@ -235,28 +235,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Add points to image
                             if (graphics3DEntitySecond.Count > 0)
                             {
-                                int iOriginalWidth = (int)axisX.m_rectClipSweepPage1.Width;
-                                int iOriginalX = (int)axisX.m_rectClipSweepPage1.X;
+                                int iOriginalWidth = (int)axisX.mudcq.Width;
+                                int iOriginalX = (int)axisX.mudcq.X;
                                 if (axisX.m_bReversed)
                                 {
                                     // The second part is widened into the margin only when it was
                                     // not clamped against the gap. Otherwise the widened scissors
                                     // could cover the gap.
-                                    if (!bSecondGraphicsLeftIsValid) axisX.m_rectClipSweepPage1.Width = m_iClientSizeW - iOriginalX;
+                                    if (!bSecondGraphicsLeftIsValid) axisX.mudcq.Width = m_iClientSizeW - iOriginalX;
                                 }
                                 else
                                 {
                                     if (!bSecondGraphicsLeftIsValid)
                                     {
-                                        axisX.m_rectClipSweepPage1.X = 0;
-                                        axisX.m_rectClipSweepPage1.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
+                                        axisX.mudcq.X = 0;
+                                        axisX.mudcq.Width = m_viewXY.m_iMarginLeft + iOriginalWidth;
                                     }
                                 }
-                                m_rdGDI.SetClipRect(axisX.m_rectClipSweepPage1);
+                                m_rdGDI.SetClipRect(axisX.mudcq);
                                 // Make sure that Direct2D->Direct3D stretching will not cut-off lines
                                 m_rdGDI.DrawTexts(graphics3DEntitySecond);
-                                axisX.m_rectClipSweepPage1.X = iOriginalX;
-                                axisX.m_rectClipSweepPage1.Width = iOriginalWidth;
+                                axisX.mudcq.X = iOriginalX;
+                                axisX.mudcq.Width = iOriginalWidth;
                             }
                             // Reveret scissors rectangle to default
                             m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Standard mode measures the whole view including the margins and draws
                     // without clipping.
-                    axisX.m_rectClipSweepPage0 = m_viewXY.m_drawRoundGraphRectInside;
+                    axisX.mudcp = m_viewXY.m_drawRoundGraphRectInside;
 
                     List<BatchTextDrawItem> graphics = new List<BatchTextDrawItem>();
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         for (int iBreakIndex = 0; iBreakIndex < axisX.m_drawingSettings.m_breaksToShowIfShifted.Count; iBreakIndex++)
                         {
                             var scaleBreakConstant = axisX.m_drawingSettings.m_breaksToShowIfShifted[iBreakIndex];
-                            axisX.m_fScaleBreakZoneCurrentIndex = iBreakIndex;
+                            axisX.m_iVisibleRangeIndex0 = iBreakIndex;
                             DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                             scaleBreakConstant.m_dHigherEnd,
                             scaleBreakConstant.m_dLowerEnd,
@@ -725,13 +725,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     oldSecondary = cursor.m_pointStyle.m_color3RD,
                                     oldSecondaryOutline = cursor.m_pointStyle.m_colorBorderRD,
                                     oldBackground = cursor.m_pointStyle.m_colorBitmapImageTintRD;
-                                    cursor.m_pointStyle.m_color1RD = cursor.m_pointStyle.m_color1RD.ColorsMix(
+                                    cursor.m_pointStyle.m_color1RD = cursor.m_pointStyle.m_color1RD.CalculateGradient(
                                         ColorRD.FromArgb(cursor.m_pointStyle.m_color1RD.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_color2RD = cursor.m_pointStyle.m_color2RD.ColorsMix(
+                                    cursor.m_pointStyle.m_color2RD = cursor.m_pointStyle.m_color2RD.CalculateGradient(
                                         ColorRD.FromArgb(cursor.m_pointStyle.m_color2RD.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_color3RD = cursor.m_pointStyle.m_color3RD.ColorsMix(
+                                    cursor.m_pointStyle.m_color3RD = cursor.m_pointStyle.m_color3RD.CalculateGradient(
                                         ColorRD.FromArgb(cursor.m_pointStyle.m_color3RD.A, ColorRD.White), 50);
-                                    cursor.m_pointStyle.m_colorBorderRD = cursor.m_pointStyle.m_colorBorderRD.ColorsMix(
+                                    cursor.m_pointStyle.m_colorBorderRD = cursor.m_pointStyle.m_colorBorderRD.CalculateGradient(
                                         ColorRD.FromArgb(cursor.m_pointStyle.m_colorBorderRD.A, ColorRD.White), 50);
                                     // While highlighted, the marker background is always drawn
                                     // gray.

@@ -424,11 +424,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             RectangleRD rectangleRD;
             if (idx == 0)
             {
-                rectangleRD = axisX.m_rectClipSweepPage0;
+                rectangleRD = axisX.mudcp;
             }
             else
             {
-                rectangleRD = axisX.m_rectClipSweepPage1;
+                rectangleRD = axisX.mudcq;
             }
             bool hasOverlappingScaleBreaks = axisX.mudds(idx);
             // A rectangle over the whole page clip serves as the stencil base; when clip areas

@@ -101,11 +101,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					gridAxisIndex = layout.m_iYGridAxisIndex;
 					titleAutoPlacement = layout.m_bYAxisTitleAutoplacement;
 				}
-				for (int axisIndex = 0; axisIndex < amxgy; axisIndex++)
+				for (int axisIndex = 0; axisIndex < m_iVisibleYAxisCount; axisIndex++)
 				{
 					dcnel axisContext = new()
 					{
-						amykj = amxgw[axisIndex]
+						amykj = m_listVisibleYAxes[axisIndex]
 					};
 					if (axisContext.amykj is not null && axisContext.amykj.m_bVisible)
 					{
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else
 							{
-								axisX = (int)amxgz[axisIndex];
+								axisX = (int)m_aYAxisPosition[axisIndex];
 							}
 							// Left alignment moves the axis a full thickness left, Center by half.
 							// The thickness is truncated before halving, so 3 gives 1.

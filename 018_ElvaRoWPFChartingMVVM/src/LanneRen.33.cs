@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float fMarginLeft = 0;
 			float fMarginRight = 0;
 			bool bXYView = false;
-			if( m_chartType == ActiveView.System_XY )
+			if( m_chartType == ActiveView.ViewXY )
 			{
 				bXYView = true;
 				fMarginTop = m_viewXY.m_iMarginTop;
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fMarginRight = m_viewXY.m_iMarginRight;
 				// In the XY view the top margin is reduced by amxgv before it is used for the top
 				// gap.
-				fMarginTop -= amxgv;
+				fMarginTop -= m_fTotalHeightOfXAxesOnTop;
 			}
 
 			int iXAxisMargin = 0;
@@ -656,7 +656,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.amxjn( e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle ); // Set cached valued.
 
 			// Only the XY view gets the extra amxmc step after the title changes.
-			if( oLanneRen.m_chartType == ActiveView.System_XY )
+			if( oLanneRen.m_chartType == ActiveView.ViewXY )
 				oLanneRen.LinkChartEvents();
 
 			// Render when property value has changed

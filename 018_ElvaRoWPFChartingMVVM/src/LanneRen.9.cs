@@ -490,6 +490,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
+		// Joined from 016 LightningChart.27.cs CompareBarGroupData (declared in no 017/018 piece; setBarGrouping sorts by
+		// it under this name): ascending location.
+		private int barDataSorterComparerByLocation(BarGroupData bgd1, BarGroupData bgd2) {
+			if (bgd1.m_dLocation < bgd2.m_dLocation)
+				return -1;
+			else if (bgd1.m_dLocation == bgd2.m_dLocation)
+				return 0;
+			else
+				return 1;
+		}
+
 		/// <summary>
 		/// Sets each group's centre in sortByLocation and returns the fit-width or index slot
 		/// thickness, or -1 for location grouping.
@@ -503,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				barDataSorted.Sort(comparison);
 				for (int i = 0; i < nItems; i++)
 				{
-					barDataSorted[i].sortByLocation = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(barDataSorted[i].location2));
+					barDataSorted[i].m_iCenterCoord = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(barDataSorted[i].m_dLocation));
 				}
 			}
 			else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndex)
@@ -512,10 +523,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Plot height between the margins is shared equally. Example: height 500,
 					// margins 50 and 50, 4 items give 100 each with centres 100, 200, 300 and 400.
-					thickness = (windowHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / nItems;
+					thickness = (m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom) / nItems;
 					for (int z = 0; z < nItems; z++)
 					{
-						barDataSorted[z].sortByLocation = m_viewXY.m_iMarginTop + z * thickness + thickness / 2;
+						barDataSorted[z].m_iCenterCoord = m_viewXY.m_iMarginTop + z * thickness + thickness / 2;
 					}
 				}
 			}
@@ -527,7 +538,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// Group gaps and both side margins are removed before dividing, and one pixel
 					// less is used per slot. Example: height 500, margins 50 and 50, 3 items, gap
 					// 10, side margin 5 give 370 / 3 - 1 = 122.
-					thickness = (windowHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - (m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance * (nItems - 1)) - (m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins * 2)) / (nItems) - 1;
+					thickness = (m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - (m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance * (nItems - 1)) - (m_viewXY.m_barViewOptions.m_iIndexGroupFitSideMargins * 2)) / (nItems) - 1;
 					if (axisY.m_bReversed)
 					{
 						// Reversed layout starts from the control height minus the side margin and
@@ -538,14 +549,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						if (axisY.m_bReversed)
 						{
-							barDataSorted[z].sortByLocation = currentIndexGroupingVerticalCoordinate - thickness / 2;
+							barDataSorted[z].m_iCenterCoord = currentIndexGroupingVerticalCoordinate - thickness / 2;
 							// Each step adds one extra pixel, matching the one pixel taken off the
 							// thickness.
 							currentIndexGroupingVerticalCoordinate -= thickness + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
 						}
 						else
 						{
-							barDataSorted[z].sortByLocation = currentIndexGroupingVerticalCoordinate + thickness / 2;
+							barDataSorted[z].m_iCenterCoord = currentIndexGroupingVerticalCoordinate + thickness / 2;
 							currentIndexGroupingVerticalCoordinate += thickness + m_viewXY.m_barViewOptions.m_iIndexGroupingFitGroupDistance + 1;
 						}
 					}

@@ -124,5 +124,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
         }
+		// ResetRenderStates (first commit)
+        private void ResetRenderStates()
+        {
+            // Full-size target without transparency approximation, plus default effect states.
+            m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), false);
+            m_rd.SetRenderState(EffectParams.AA, false);
+            m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
+            m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.SetRenderState(EffectParams.CameraStatusWireframe, CameraStatusMode.ParallelExceptAxisPrimitives);
+            m_rd.SetRenderState(EffectParams.PaletteEffectMode, PaletteEffectMode.Classic);
+            m_rd.SetRenderState(EffectParams.PaletteEffectModeWireframe, PaletteEffectMode.Classic);
+            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingMode, PaletteEffectMode.Disabled);
+            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingModeWireframe, PaletteEffectMode.Disabled);
+        }
 }
 }

@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (model.m_bVisible)
                 {
-                    bool highlighted = this.m_view3D.m_mousedObject.Item == model && model.m_mouseHighlight != MouseOverHighlight.None;
+                    bool highlighted = this.m_view3D.m_mousedObject.Item == model && model.m_mouseHighlight != Highlight.None;
                     PointRGB darkness = model.Darkness;
                     if (highlighted)
                     {
@@ -234,8 +234,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (this.m_view3D.m_camera.m_viewMtx != this.m_oldView ||
                      this.m_view3D.m_camera.m_projectionMtx != this.m_oldProjection)
                 {
-                    m_rd.SetTransform(MatrixType.WVP, m_view3D.m_camera.m_viewMtx);
-                    m_rd.SetTransform(MatrixType.Projection, m_view3D.m_camera.m_projectionMtx);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
                     m_oldView = m_view3D.m_camera.m_viewMtx;
                     m_oldProjection = m_view3D.m_camera.m_projectionMtx;
                     forceUpdate = true;
@@ -243,12 +243,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 foreach (VolumeModel model in models)
                 {
-                    m_rd.SetTransform(MatrixType.World, model.amtbu);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, model.m_modelMatrix);
                     m_rd.DrawVolume(model.anbuq, forceUpdate);
                 }
                 // Restores the identity world matrix so later drawing is not transformed by the
                 // last model's world matrix.
-                m_rd.SetTransform(MatrixType.World, m_mtxIdentity);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
             }
         }
 
@@ -383,7 +383,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			renderers = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			ElvaRo.WPF.BindableCharting.RDLight3DList rdLightList = amxrn(m_view3D);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, BlendOperation.Add);
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
 			foreach (ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D s3d in series3D)
 			{
 				s3d.SetSubNodeOwners(m_view3D);
@@ -491,19 +491,26 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
+        // Body: 016's SetDefaultBlendProperties (LightningChart.14.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.WPF.ChartingMVVM.Uncalled.cs.
         private void ResetRenderStates()
         {
-            // Full-size target without transparency approximation, plus default effect states.
-            m_rd.PrepareRenderWithBlendOIT(new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), false);
-            m_rd.SetRenderState(EffectParams.AA, false);
-            m_rd.SetRenderState(EffectParams.IsSeriesRendeing, true);
-            m_rd.SetRenderState(EffectParams.CameraStatus, CameraStatusMode.ParallelExceptAxisPrimitives);
-            m_rd.SetRenderState(EffectParams.CameraStatusWireframe, CameraStatusMode.ParallelExceptAxisPrimitives);
-            m_rd.SetRenderState(EffectParams.PaletteEffectMode, PaletteEffectMode.Classic);
-            m_rd.SetRenderState(EffectParams.PaletteEffectModeWireframe, PaletteEffectMode.Classic);
-            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingMode, PaletteEffectMode.Disabled);
-            m_rd.SetRenderState(EffectParams.PaletteEffectBlendingModeWireframe, PaletteEffectMode.Disabled);
-        }
+			m_rd.PrepareRenderWithBlendOIT(
+				new RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH),
+				false);
+			// Separate alpha blending is off, but the alpha channel is given the same settings
+			// below.
+			m_rd.SetRenderState(RenderState.SeparateAlphaBlendEnable, false);
+			m_rd.SetRenderState(RenderState.AlphaBlendEnable, true);
+			m_rd.SetRenderState(RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			m_rd.SetRenderState(RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+			// Source factor One with destination InverseSourceAlpha expects colors already
+			// multiplied by alpha; straight-alpha colors would come out too bright.
+			m_rd.SetRenderState(RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.One);
+			m_rd.SetRenderState(RenderState.SourceBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.One);
+			m_rd.SetRenderState(RenderState.DestinationBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+			m_rd.SetRenderState(RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+		}
 
         private void SetSeriesRenderTarget(ChartNode node)
         {

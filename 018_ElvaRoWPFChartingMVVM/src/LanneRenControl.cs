@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Sweep page 0 and page 1 each have their own clip rectangle on the x-axis; any index
             // other than 0 selects page 1. The same rectangle is restored after the loop, so a
             // series may narrow the clip but never leaves it narrowed.
-            RectangleRD rectClipSweepPage = a_dataIndex == 0 ? xAxis.m_rectClipSweepPage0 : xAxis.m_rectClipSweepPage1;
+            RectangleRD rectClipSweepPage = a_dataIndex == 0 ? xAxis.mudcp : xAxis.mudcq;
             int paletteMaxSize = 0;
 
             // Prepare palette for each used series.

@@ -39,13 +39,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // An axis whose segment index is out of range keeps the amxhk window.
                 if (0 <= iIndex && iIndex < m_viewXY.m_drawRoundGsdi.SegmentCount)
                 {
-                    axisX.m_rdAxisPosition = GetAxisY4Chart(axisX);
+                    axisX.mudcp = CalculateXAxisGridOutLine(axisX);
                     // The horizontal extent comes from the axis and the vertical extent from its
                     // graph segment.
                     RectangleRD rectangle = new RectangleRD( 
-                        axisX.m_rdAxisPosition.Left,
+                        axisX.mudcp.Left,
                         m_viewXY.m_drawRoundGsdi.SegmentTops[iIndex],
-                        axisX.m_rdAxisPosition.Width,
+                        axisX.mudcp.Width,
                         m_viewXY.m_drawRoundGsdi.SegmentBottoms[iIndex] - m_viewXY.m_drawRoundGsdi.SegmentTops[iIndex]);
 
                     m_rdGDI.SetClipRect(rectangle);
@@ -58,14 +58,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     for (int iBreak = 0; iBreak < axisX.m_drawingSettings.m_listBreaks.Count; iBreak++)
                     {
-                        axisX.m_iBreakIndex = iBreak;
-                        WriteXAxisRange(axisX, 0, 1, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dBegin, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.m_drawingSettings.m_listBreaks[iBreak]);
+                        axisX.m_iVisibleRangeIndex0 = iBreak;
+                        amybz(axisX, 0, 1, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dBegin, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.m_drawingSettings.m_listBreaks[iBreak]);
                     }
                 }
                 else
                 {
-                    axisX.m_iBreakIndex = 0;
-                    WriteXAxisRange(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
+                    axisX.m_iVisibleRangeIndex0 = 0;
+                    amybz(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
                 }
 
                 // The window is set back to Empty only when a segment window was set; otherwise

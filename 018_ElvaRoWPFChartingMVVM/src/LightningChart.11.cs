@@ -26,6 +26,7 @@ using System.Windows.Input;
 
 using Mouse = System.Windows.Input.Mouse;
 using Point = System.Windows.Point;
+using DrawTextArgs = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using StackMode = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
+using GeometryRD = ElvaRo.RenderingEngine.DrawData;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -187,9 +188,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                       oBand.m_bLastTranslation = true;
-                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
-                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 40d);
+                      oBand.m_fill.m_color = oBand.m_fill.m_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 40d);
+                      oBand.m_fill.m_colorGradient = oBand.m_fill.m_colorGradient.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 40d);
+                      oBand.m_fill.m_bitmapFill.m_imageTintColor = oBand.m_fill.m_bitmapFill.m_imageTintColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 40d);
                     }
                   }
                   else
@@ -384,13 +385,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                           m_rd.DrawDataAsStencil(tempGeometry);
 
-                          GeometryRD.amuzh(tempGeometry);
+                          DrawData.Dispose(tempGeometry);
 
                           GeometryRD firstSectionPlotMatrixGeometry = amxvi(oBand, dMin, dMax, segmentTop, segmentHeight);
 
                           m_rd.ClearDataFromStencil(firstSectionPlotMatrixGeometry);
 
-                          GeometryRD.amuzh(firstSectionPlotMatrixGeometry);
+                          DrawData.Dispose(firstSectionPlotMatrixGeometry);
                         }
                         else
                         {
@@ -401,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           m_rdGDI.AddExcludedRegion(firstSectionPlotMatrixGeometry);
                           m_rdGDI.ApplyClipPaths();
 
-                          GeometryRD.amuzh(firstSectionPlotMatrixGeometry);
+                          DrawData.Dispose(firstSectionPlotMatrixGeometry);
                         }
                       }
                       else
@@ -613,12 +614,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                           m_rd.DrawDataAsStencil(tempGeometry);
 
-                          GeometryRD.amuzh(tempGeometry);
+                          DrawData.Dispose(tempGeometry);
                           GeometryRD plotMatrixGeometry = amxvi(oBand, dMin, dMax, m_viewXY.m_drawRoundGraphRectInside.Top, m_viewXY.m_drawRoundGraphRectInside.Height);
 
                           m_rd.ClearDataFromStencil(plotMatrixGeometry);
 
-                          GeometryRD.amuzh(plotMatrixGeometry);
+                          DrawData.Dispose(plotMatrixGeometry);
                         }
                         else
                         {
@@ -630,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                           m_rdGDI.AddExcludedRegion(listGeometriesForCallback0);
                           m_rdGDI.ApplyClipPaths();
 
-                          GeometryRD.amuzh(listGeometriesForCallback0);
+                          DrawData.Dispose(listGeometriesForCallback0);
 
                         }
                       }

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     
                         m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
-                            (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                            (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                             fill.m_bitmapFill.m_imageTintColor,
                             dCounterclockwiseRotationAngleDegrees, fShadowOffset);
@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
                        m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
-                            (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                            (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                             fill.m_bitmapFill.m_imageTintColor,
                             dCounterclockwiseRotationAngleDegrees, fShadowOffset);
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 m_rd.DrawRotatedBorder(rcBounds,
                     new PointFloat(pntRotationCenter.X, pntRotationCenter.Y),
-                    dCounterclockwiseRotationAngleDegrees, (RenderingEngine.RenderingDefinitions.BorderType)enumBorderType, fBorderThickness,
+                    dCounterclockwiseRotationAngleDegrees, (ElvaRo.RenderingDefinitions.BorderType)enumBorderType, fBorderThickness,
                     colorBorder, colorShadow);
             }
             #endregion Border
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.PaintRectangle(rotationCenterF,
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
-                    l_ColorUpLeft, l_ColorDownRight, (RenderingEngine.RenderingDefinitions.Direction)(l_enumGradientDirection),
+                    l_ColorUpLeft, l_ColorDownRight, (ElvaRo.RenderingDefinitions.Direction)(l_enumGradientDirection),
                     dCounterclockwiseRotationAngleDegrees,
-                    (RenderingEngine.RenderingDefinitions.BorderType)(borderType), borderThickness,
+                    (ElvaRo.RenderingDefinitions.BorderType)(borderType), borderThickness,
                     colorBorder, colorShadow);
             }
 
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
                     fill.m_bitmapFill.m_iResourceId,
-                    (RenderingEngine.RenderingDefinitions.Layout)fill.m_bitmapFill.m_enumLayout,
+                    (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
                     fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
                     fill.m_bitmapFill.m_imageTintColor,
                     dCounterclockwiseRotationAngleDegrees, fShadowOffset);
@@ -307,9 +307,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.PaintRectangle(rotationCenterF,
                     (PointFloat)l_PointBitmapFill,
                     (SizeFloat)s_SizeBitmapFill,
-                    l_ColorUpLeft, l_ColorDownRight, (RenderingEngine.RenderingDefinitions.Direction)(l_enumGradientDirection),
+                    l_ColorUpLeft, l_ColorDownRight, (ElvaRo.RenderingDefinitions.Direction)(l_enumGradientDirection),
                     dCounterclockwiseRotationAngleDegrees,
-                    (RenderingEngine.RenderingDefinitions.BorderType)(borderType), borderThickness,
+                    (ElvaRo.RenderingDefinitions.BorderType)(borderType), borderThickness,
                     colorBorder, colorShadow);
             }
             #endregion Fill Gradient / Bitmap / ColorOverBitmap

@@ -23,6 +23,7 @@ using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
+using PolygonFillObject3D = global::RenderPrimitive;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -1056,7 +1056,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_changedSizeCaptureRestoreValues = null;
             m_bUpdateAutomaticMargins = true;
             InvalidateTitleLayout();
-            BeginUpdateInternal();
+            BeginUpdateChange();
             restoreRenderOptions(updateType);
             switch (m_chartType)
             {
@@ -1096,7 +1096,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             m_bExporting = false;
             amxnr(width, height, false);
-            EndUpdateInternal(true);
+            EndUpdateChange(true);
             // The timer restarts only when requested and when one exists.
             if (restartTimer && m_tDrawTimer != null)
             {

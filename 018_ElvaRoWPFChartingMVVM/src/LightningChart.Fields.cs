@@ -60,9 +60,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ElvaRo.RenderingEngine.DrawData m_ddBGRoundStencil;
         internal ElvaRo.RenderingEngine.DrawData m_ddDrawTestPattern;
         internal ElvaRo.RenderingEngine.DrawData m_ddFillChartStencil = null;
-        internal DrawDataGdi m_ddFillChartStencilGDI;
+        internal global::RenderPrimitive m_ddFillChartStencilGDI;
         internal ElvaRo.RenderingEngine.DrawData m_ddFillWholeArea;
-        internal ElvaRo.RenderingEngines.Gdi.DrawDataGdi m_ddFillWholeAreaGDI;
+        internal global::RenderPrimitive m_ddFillWholeAreaGDI;
         internal InternalEnums.Destination m_destinationGDI;
         internal RendererDeviceType m_deviceTypeCurrent;
         internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> m_dictAxisSegments = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();

@@ -383,9 +383,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Simple highlight, by blending with the highlight color
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ColorRDConverter.ToColorRD(DefaultColors.amysl), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                     currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }

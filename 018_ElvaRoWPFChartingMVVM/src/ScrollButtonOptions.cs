@@ -110,9 +110,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             this.m_symbol = new PointShapeStyle(this);
 
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color1RD, ColorRD.Orange, ref this.m_symbol.m_color1UI);
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color2RD, ColorRD.Black, ref this.m_symbol.m_color2UI);
-            ChartTools.SetAndFreeze(ref this.m_symbol.m_color3RD, ColorRD.White, ref this.m_symbol.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_symbol.m_color1RD, ColorRD.Orange, ref this.m_symbol.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_symbol.m_color2RD, ColorRD.Black, ref this.m_symbol.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_symbol.m_color3RD, ColorRD.White, ref this.m_symbol.m_color3UI);
             this.m_symbol.m_enumLinearGradientDirection = Direction.Right;
             this.m_symbol.m_enumGradientFill = GradientFillPoint.Edge;
             this.m_symbol.m_enumShape = Shape.Triangle;
@@ -297,9 +297,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected void OnDeserialized(StreamingContext context)
         {
 
-            this.m_symbol.m_color1RD = ChartTools.GetTranslation(this.m_symbol.m_color1UI);
-            this.m_symbol.m_color2RD = ChartTools.GetTranslation(this.m_symbol.m_color2UI);
-            this.m_symbol.m_color3RD = ChartTools.GetTranslation(this.m_symbol.m_color3UI);
+            this.m_symbol.m_color1RD = ChartTools.CalcColor(this.m_symbol.m_color1UI);
+            this.m_symbol.m_color2RD = ChartTools.CalcColor(this.m_symbol.m_color2UI);
+            this.m_symbol.m_color3RD = ChartTools.CalcColor(this.m_symbol.m_color3UI);
 
         }
 

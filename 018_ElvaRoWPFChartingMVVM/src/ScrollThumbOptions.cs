@@ -276,9 +276,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // with a border width of 1.
             this.m_buttonShape = new PointShapeStyle(this);
 
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color1RD, ColorRD.FromArgb(240, 240, 240), ref this.m_buttonShape.m_color1UI);
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color2RD, ColorRD.FromArgb(100, 100, 100), ref this.m_buttonShape.m_color2UI);
-            ChartTools.SetAndFreeze(ref this.m_buttonShape.m_color3RD, ColorRD.White, ref this.m_buttonShape.m_color3UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_buttonShape.m_color1RD, ColorRD.FromArgb(240, 240, 240), ref this.m_buttonShape.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_buttonShape.m_color2RD, ColorRD.FromArgb(100, 100, 100), ref this.m_buttonShape.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_buttonShape.m_color3RD, ColorRD.White, ref this.m_buttonShape.m_color3UI);
             this.m_buttonShape.m_enumLinearGradientDirection = Direction.Down;
             this.m_buttonShape.m_enumGradientFill = GradientFillPoint.Linear;
             this.m_buttonShape.m_enumShape = Shape.Rectangle;
@@ -305,9 +305,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Rebuilds the three ColorRD values from their stored WPF colours after
             // deserialization.
-            this.m_buttonShape.m_color1RD = ChartTools.GetTranslation(this.m_buttonShape.m_color1UI);
-            this.m_buttonShape.m_color2RD = ChartTools.GetTranslation(this.m_buttonShape.m_color2UI);
-            this.m_buttonShape.m_color3RD = ChartTools.GetTranslation(this.m_buttonShape.m_color3UI);
+            this.m_buttonShape.m_color1RD = ChartTools.CalcColor(this.m_buttonShape.m_color1UI);
+            this.m_buttonShape.m_color2RD = ChartTools.CalcColor(this.m_buttonShape.m_color2UI);
+            this.m_buttonShape.m_color3RD = ChartTools.CalcColor(this.m_buttonShape.m_color3UI);
             
         }
 

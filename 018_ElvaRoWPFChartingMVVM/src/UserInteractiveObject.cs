@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             userInteractiveObject.m_bUserInteraction = value;
             // The field is updated before the change is raised, so ProcessEvent sees the new value
             // from then on.
-            userInteractiveObject.OnPropertyChanged(0, null);
+            userInteractiveObject.InvalidateChart(0, null);
         }
 
         internal static void EnableCursorTrackingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -97,10 +97,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		private void CreateDefaultStepList(){
 			this.rblhj();
 			m_listSteps = new PaletteStepList();
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Red), 25, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Blue), 50, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Lime), 75, true) );
-			m_listSteps.Add( new PaletteStep(this, tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.White), 100, true) );
+			m_listSteps.Add( new PaletteStep(this, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Red), 25, true) );
+			m_listSteps.Add( new PaletteStep(this, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Blue), 50, true) );
+			m_listSteps.Add( new PaletteStep(this, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Lime), 75, true) );
+			m_listSteps.Add( new PaletteStep(this, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.White), 100, true) );
 		}
 
 		internal void rblhj() {
@@ -239,7 +239,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		/// <param name="color">Result color of palette.</param>
 		/// <returns>True if ok, otherwise false.</returns>
 		public bool GetColorByValue(double value, out System.Windows.Media.Color color) {
-			color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Transparent);
+			color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Transparent);
 			// A count mismatch between the steps and the prepared list triggers a rebuild. This is
 			// a count check only, so edited values with an unchanged count are not caught here.
 			if( rblhf.Count != (m_listSteps != null ? m_listSteps.Count : 0)) { this.rblhk(); }
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							// Linear blend percentage between the surrounding steps. Example:
 							// steps at 25 and 50 with value 30 give (30-25)/(50-25)*100 = 20.
 							double num = (value-rblhf[i-1].m_dMaxValue)/(rblhf[i].m_dMaxValue-rblhf[i-1].m_dMaxValue) * 100;
-							color = tawak.rbhuy(rblhf[i-1].m_color.CalculateGradient(rblhf[i].m_color, num));
+							color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(rblhf[i-1].m_color.CalculateGradient(rblhf[i].m_color, num));
 							return true;
 						}
 						else {
@@ -342,10 +342,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
 		public static List<PaletteStep> CreateDefaultSteps()
 		{
 			List<PaletteStep> renderSteps = new List<PaletteStep>(4){
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Red),	MaxValue  = 25,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Blue),	MaxValue = 50,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.Lime),	MaxValue = 75,},
-				new PaletteStep{ Color = tawak.rbhuy(ElvaRo.RenderingDefinitions.ColorRD.White),	MaxValue = 100,},
+				new PaletteStep{ Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Red),	MaxValue  = 25,},
+				new PaletteStep{ Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Blue),	MaxValue = 50,},
+				new PaletteStep{ Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.Lime),	MaxValue = 75,},
+				new PaletteStep{ Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ElvaRo.RenderingDefinitions.ColorRD.White),	MaxValue = 100,},
 	 		};
 			return renderSteps;
 		}

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			get { return m_alignment; }
 			set { m_alignment = value;
 				// Alignment uses change flag 512 rather than 0, unlike the other setters here.
-				OnPropertyChanged(this, this, 512, "");}
+				ChildPropertyChanged(this, this, 512, "");}
 		}
 		#endregion
 	}

@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             // only for the other passes.
             if (forHdrColor)
             {
-                ElvaRo.RenderingEngine.RDLight3DList matrixes = LightningChart.CreateRELightsList(m_view3D);
+                ElvaRo.WPF.BindableCharting.RDLight3DList matrixes = LightningChart.CreateRELightsList(m_view3D);
                 renderingEngine.SetLighting(matrixes, m_view3D.m_camera.relativeViewPos);
             }
 

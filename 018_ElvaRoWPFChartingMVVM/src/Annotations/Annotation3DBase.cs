@@ -524,7 +524,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // value, angla is called in the normal way.
                 flags |= 32768u;
             }
-            OnPropertyChanged( this, this, flags, "" );
+            ChildPropertyChanged( this, this, flags, "" );
 
         }
 

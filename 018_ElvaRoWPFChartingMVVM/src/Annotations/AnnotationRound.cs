@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 iChange |= 0x8000;
             }
 
-            OnPropertyChanged(this, this, iChange, "");
+            ChildPropertyChanged(this, this, iChange, "");
         }
 
         internal override bool SetSubNodeOwners(IChartNodeInt owner)

@@ -508,7 +508,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 nStateFlags |= 0x00008000u;
             }
-            OnPropertyChanged(this, this, nStateFlags, "");
+            ChildPropertyChanged(this, this, nStateFlags, "");
         }
         /// <summary>
         /// Returns the target point in screen pixels. In axis-value mode it returns (0,0) when

@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_size != newValue)
             {
                 thisObject.m_size = newValue;
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
             else if (thisObject.m_size != null)
             {
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_bReversed != newValue)
             {
                 thisObject.m_bReversed = newValue;
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
         }
 
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_colorUI != newValue)
             {
                 thisObject.SetColorReferences(newValue);
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
         }
 #endregion

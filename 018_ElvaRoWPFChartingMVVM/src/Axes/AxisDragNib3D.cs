@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_size != newValue)
             {
                 thisObject.SizeInit(newValue);
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
             else if (thisObject.m_size != null)
             {
@@ -229,7 +229,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_bReversed != newValue)
             {
                 thisObject.m_bReversed = newValue;
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
         }
 
@@ -246,7 +246,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (thisObject.m_colorUI != newValue)
             {
                 thisObject.SetColorReferences(newValue);
-                thisObject.OnPropertyChanged(0u, null);
+                thisObject.InvalidateChart(0u, null);
             }
         }
         #endregion

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // Cached geometry was built for the old location; freeing it makes the next render
             // rebuild the axis at the new place.
             axis.FreeDrawData();
-            axis.OnPropertyChanged(0, null);
+            axis.InvalidateChart(0, null);
         }
 
         internal static void OnOrientationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -106,7 +106,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // Ticks and bar are built in the old plane, so their draw data must be dropped before
             // redrawing.
             axis.FreeDrawData();
-            axis.OnPropertyChanged(0, null);
+            axis.InvalidateChart(0, null);
         }
       
 

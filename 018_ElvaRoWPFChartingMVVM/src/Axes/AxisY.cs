@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				m_chart.BeginUpdateInternal();
+				m_chart.BeginUpdateChange();
 			}
 
 			// The fit is bracketed by amwht and amwhu(true) only when amtbt passes the amwhn
@@ -1101,7 +1101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				m_chart.EndUpdateInternal(true);
+				m_chart.EndUpdateChange(true);
 			}
 
 			#endregion
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				m_chart.BeginUpdateInternal();
+				m_chart.BeginUpdateChange();
 			}
 
 			this.FitInternal(false,
@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				m_chart.EndUpdateInternal(true);
+				m_chart.EndUpdateChange(true);
 			}
 
 			#endregion
@@ -1172,14 +1172,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// scaleChanged stays false.
 			if (m_chart == null) { return; }
 
-			m_chart.BeginUpdateInternal();
+			m_chart.BeginUpdateChange();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, false, 0, 0);
 
-			m_chart.EndUpdateInternal(true);
+			m_chart.EndUpdateChange(true);
 
 			#endregion
 		} // Fit
@@ -1209,14 +1209,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_chart == null) { return; }
 
-			m_chart.BeginUpdateInternal();
+			m_chart.BeginUpdateChange();
 
 			this.FitInternal(true,
 				0, marginPixels,
 				out scaleChanged,
 				thorough, ignoreLogZeros, true, limitMinimum, limitMaximum);
 
-			m_chart.EndUpdateInternal(true);
+			m_chart.EndUpdateChange(true);
 
 			#endregion
 		} // Fit

@@ -122,16 +122,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         #endregion
 
-
-        #region OnInternalPropertyChanged
-
-        internal void OnInternalPropertyChanged(AttrChangeInfo refInfo)
-        {
-        }
-
-        #endregion
-
-
         #region Dispose
 
         /// <summary>
@@ -160,7 +150,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             base.Dispose(disposing);
         }
 
-
         #endregion
 
         /// <summary>
@@ -177,7 +166,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             return "";
         }
-
 
         /// <summary>
         /// Real label visible.
@@ -203,7 +191,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             // SetPropertyValue writes through the ref, so the field is updated before
             // InvalidateProperty triggers rendering.
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelVisible, (bool)e.NewValue))
@@ -214,7 +201,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// The default of true matches the value Initialize gives the field.
         /// </summary>
         public static readonly DependencyProperty RealLabelVisibleProperty = DependencyProperty.Register("RealLabelVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnRealLabelVisiblePropertyChanged, null));
-
 
         /// <summary>
         /// ImgLabelVisible.
@@ -236,13 +222,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelVisible, (bool)e.NewValue))
                 c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty ImgLabelVisibleProperty = DependencyProperty.Register("ImgLabelVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnImgLabelVisiblePropertyChanged, null));
-
 
         /// <summary>
         /// RealLineVisible.
@@ -264,13 +248,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLineVisible, (bool)e.NewValue))
                 c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty RealLineVisibleProperty = DependencyProperty.Register("RealLineVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnRealLineVisiblePropertyChanged, null));
-
 
         /// <summary>
         /// ImgLineVisible.
@@ -292,15 +274,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLineVisible, (bool)e.NewValue))
                 c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty ImgLineVisibleProperty = DependencyProperty.Register("ImgLineVisible", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnImgLineVisiblePropertyChanged, null));
-
-
-
 
         /// <summary>
         /// RealLabelDynamicColor.
@@ -322,14 +300,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             if (ChartNode.UpdateValue<bool>(ref c.m_bRealLabelDynamicColor, (bool)e.NewValue))
                 c.InvalidateChart(0, null);
 
         }
         public static readonly DependencyProperty RealLabelDynamicColorProperty = DependencyProperty.Register("RealLabelDynamicColor", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(true, OnRealLabelDynamicColorPropertyChanged, null));
-
-
 
         /// <summary>
         /// ImgLabelDynamicColor.
@@ -351,7 +326,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         {
             var c = (ConfigureSmith)d;
 
-
             if (ChartNode.UpdateValue<bool>(ref c.m_bImgLabelDynamicColor, (bool)e.NewValue))
                 c.InvalidateChart(0, null);
 
@@ -360,8 +334,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// The default of false matches m_bImgLabelDynamicColor as set in Initialize.
         /// </summary>
         public static readonly DependencyProperty ImgLabelDynamicColorProperty = DependencyProperty.Register("ImgLabelDynamicColor", typeof(bool), typeof(ConfigureSmith), new PropertyMetadata(false, OnImgLabelDynamicColorPropertyChanged, null));
-
-
 
         /// <summary>
         /// ImgLineStyle.
@@ -401,9 +373,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         public static readonly DependencyProperty ImgLineStyleProperty = DependencyProperty.Register("ImgLineStyle", typeof(LineStyle), typeof(ConfigureSmith), new PropertyMetadata(null, OnImgLineStylePropertyChanged, null));
 
-
-
-
         /// <summary>
         /// RealLineStyle.
         /// This is a dependency property.
@@ -434,7 +403,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
         }
         public static readonly DependencyProperty RealLineStyleProperty = DependencyProperty.Register("RealLineStyle", typeof(LineStyle), typeof(ConfigureSmith), new PropertyMetadata(null, OnRealLineStylePropertyChanged, null));
-
 
         /// <summary>
         /// ImgLabelBackground.
@@ -477,7 +445,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// finds nothing to change.
         /// </summary>
         public static readonly DependencyProperty ImgLabelBackgroundProperty = DependencyProperty.Register("ImgLabelBackground", typeof(Color), typeof(ConfigureSmith), new PropertyMetadata(Colors.Black, OnImgLabelBackgroundPropertyChanged, null));
-
 
         /// <summary>
         /// ImgLabelForeground.
@@ -582,7 +549,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         public static readonly DependencyProperty RealLabelForegroundProperty = DependencyProperty.Register("RealLabelForeground", typeof(Color), typeof(ConfigureSmith), new PropertyMetadata(Colors.Yellow, OnRealLabelForegroundPropertyChanged, null));
 
-
         /// <summary>
         /// RealBorderColor.
         /// This is a dependency property.
@@ -617,7 +583,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// </summary>
         public static readonly DependencyProperty RealBorderColorProperty = DependencyProperty.Register("RealBorderColor", typeof(Color), typeof(ConfigureSmith), new PropertyMetadata(Colors.White, OnRealBorderColorPropertyChanged, null));
 
-
         /// <summary>
         /// ImgBorderColor.
         /// This is a dependency property.
@@ -650,9 +615,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Colors.White matches the ColorRD.White that Initialize stores in m_ImgBorderColor.
         /// </summary>
         public static readonly DependencyProperty ImgBorderColorProperty = DependencyProperty.Register("ImgBorderColor", typeof(Color), typeof(ConfigureSmith), new PropertyMetadata(Colors.White, OnImgBorderColorPropertyChanged, null));
-
-
-
 
     }
 }

@@ -619,8 +619,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             index = sampleseries.ancwg(m_pointMouseMoveValuePosition.X);
             if (index + 1 < sampleseries.m_iPointCount)
             {
-              double x1 = series.GetXAtIndex(index + 1);
-              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.GetXAtIndex(index)))
+              double x1 = series.getX(index + 1);
+              if (Math.Abs(m_pointMouseMoveValuePosition.X - x1) < Math.Abs(m_pointMouseMoveValuePosition.X - series.getX(index)))
               {
                 ++index;
               }
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           }
           else
           {
-            index = SeriesBaseXY.GetNearestIndex(series, m_pointMouseMoveValuePosition.X, series.ActualPointCount());
+            index = SeriesBaseXY.GetNearestIndex(series, m_pointMouseMoveValuePosition.X, series.getPointCount());
           }
           // A negative index means no point was found, and the values from the AtXValue or
           // AtYValue step above remain.
@@ -636,11 +636,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints)
             {
-              m_dXValue = series.GetXAtIndex(index);
+              m_dXValue = series.getX(index);
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries)
             {
-              m_dYValue = series.angob(index);
+              m_dYValue = series.getY(index);
             }
           }
         }
@@ -917,9 +917,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
               {
                 double x0 = m_dXValue;
 
-                double x1 = dataReader.GetXAtIndex(index + 1);
+                double x1 = dataReader.getX(index + 1);
 
-                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.GetXAtIndex(index)))
+                if (Math.Abs(m_dXValue - x1) < Math.Abs(x0 - dataReader.getX(index)))
                 {
                   ++index;
                 }
@@ -927,12 +927,12 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             else
             {
-              index = SeriesBaseXY.GetNearestIndex(dataReader, m_dXValue, dataReader.ActualPointCount());
+              index = SeriesBaseXY.GetNearestIndex(dataReader, m_dXValue, dataReader.getPointCount());
             }
             if (0 <= index)
             {              
-              xValue = dataReader.GetXAtIndex(index);
-              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.angob(index));
+              xValue = dataReader.getX(index);
+              lineSolvingResult.CoordTop = lineSolvingResult.CoordBottom = (float)m_axisY.ValueToCoordNonDPI(dataReader.getY(index));
             }
             else
             {

@@ -823,12 +823,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 			// Both axis ranges are set between rjoku and rjokv. m_bRangeChanged marks the range as
 			// coming from fitting.
-			ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
+			m_chart.BeginUpdateChange();
 
 			m_axisX.SetRange(xMin, xMax); m_axisY.SetRange(yMin, yMax);
 
 			m_bRangeChanged = true;
-			m_chart.EndUpdateInternal(true);
+			m_chart.EndUpdateChange(true);
 		}
 
 		/// <summary>
@@ -1246,10 +1246,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				// ClearLayer does.
 				if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 				{
-					ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
+					m_chart.BeginUpdateChange();
 					m_aLayers[targetLayerIndex] = null;
 					m_chart.m_bMapDataDirty = true;
-					m_chart.EndUpdateInternal(true);
+					m_chart.EndUpdateChange(true);
 				}
 				else m_aLayers[targetLayerIndex] = null;
 				return MapConverter.ConversionResult.SHPFileEmpty;
@@ -1276,10 +1276,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// allows it. Otherwise the slot is set directly.
 			if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
+				m_chart.BeginUpdateChange();
 				m_aLayers[layerIndex] = null;
 				m_chart.m_bMapDataDirty = true;
-				m_chart.EndUpdateInternal(true);
+				m_chart.EndUpdateChange(true);
 			}
 			else m_aLayers[layerIndex] = null;
 		}
@@ -1365,10 +1365,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					// whenever rjoko(false) allows it. Otherwise the array is assigned directly.
 					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					{
-						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
+						m_chart.BeginUpdateChange();
 						m_aLayers = newLayers;
 						m_chart.m_bMapDataDirty = true;
-						m_chart.EndUpdateInternal(true);
+						m_chart.EndUpdateChange(true);
 					}
 					else m_aLayers = newLayers;
 					// An import that produced a layer with no items still inserts it but reports
@@ -1438,10 +1438,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 					if(ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 					{
-						ElvaRo.Common.InternalExtensions.InternalExtensions.BeginUpdateInternal(m_chart);
+						m_chart.BeginUpdateChange();
 						m_aLayers[layerIndex] = layer;
 						m_chart.m_bMapDataDirty = true;
-						m_chart.EndUpdateInternal(true);
+						m_chart.EndUpdateChange(true);
 					}
 					else m_aLayers[layerIndex] = layer;
 					if(layer.m_aMapItems == null || layer.m_aMapItems.Length < 1)

@@ -356,34 +356,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         #region DependencyProperties
 
         /// <summary>
-        /// Registered property names come from StringResources by numeric id.
+        /// Registered property names come from StringTable (the hidden-string stand-in) by numeric id.
         /// </summary>
         public static readonly DependencyProperty LongitudeMinProperty = DependencyProperty.Register(
-            StringResources.Get(40061), typeof(double), typeof(MapBackground),
+            StringTable.Get(40061), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMinChanged)));
 
         public static readonly DependencyProperty LongitudeMaxProperty = DependencyProperty.Register(
-            StringResources.Get(40047), typeof(double), typeof(MapBackground),
+            StringTable.Get(40047), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMaxChanged)));
 
         public static readonly DependencyProperty LatitudeMinProperty = DependencyProperty.Register(
-            StringResources.Get(40348), typeof(double), typeof(MapBackground),
+            StringTable.Get(40348), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMinChanged)));
 
         public static readonly DependencyProperty LatitudeMaxProperty = DependencyProperty.Register(
-            StringResources.Get(40320), typeof(double), typeof(MapBackground),
+            StringTable.Get(40320), typeof(double), typeof(MapBackground),
             new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMaxChanged)));
 
         public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
-            StringResources.Get(40372), typeof(BitmapFrame), typeof(MapBackground),
+            StringTable.Get(40372), typeof(BitmapFrame), typeof(MapBackground),
             new PropertyMetadata(null, new PropertyChangedCallback(OnImageChanged)));
 
         public static readonly DependencyProperty ImageAlphaProperty = DependencyProperty.Register(
-            StringResources.Get(40370), typeof(int), typeof(MapBackground),
+            StringTable.Get(40370), typeof(int), typeof(MapBackground),
             new PropertyMetadata(255, new PropertyChangedCallback(OnImageAlphaChanged)));
 
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(
-            StringResources.Get(40357), typeof(bool), typeof(MapBackground),
+            StringTable.Get(40357), typeof(bool), typeof(MapBackground),
             new PropertyMetadata(true, new PropertyChangedCallback(OnVisibleChanged)));
 
         #endregion DependencyProperties

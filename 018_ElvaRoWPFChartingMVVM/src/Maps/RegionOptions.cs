@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_lineStyle; }
             set
-            { SetLineStyle(value); OnPropertyChanged(this, this, 16384u, ""); }
+            { SetLineStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_bShowLine; }
             set
-            { m_bShowLine = value; OnPropertyChanged(this, this, 16384u, ""); }
+            { m_bShowLine = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_fill; }
             set
-            { SetFill(value); OnPropertyChanged(this, this, 16384u, ""); }
+            { SetFill(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_itemNameTextStyle; }
             set
-            { SetLabelStyle(value); OnPropertyChanged(this, this, 16384u, ""); }
+            { SetLabelStyle(value); ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_bFillVisible; }
             set
-            { m_bFillVisible = value; OnPropertyChanged(this, this, 16384u, ""); }
+            { m_bFillVisible = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get
             { return m_bAntialiasFill; }
             set
-            { m_bAntialiasFill = value; OnPropertyChanged(this, this, 16384u, ""); }
+            { m_bAntialiasFill = value; ChildPropertyChanged(this, this, 16384u, ""); }
         }
 
 

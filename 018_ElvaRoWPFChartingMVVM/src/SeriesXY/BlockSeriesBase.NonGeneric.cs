@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
-                float testX = m_axisX.xqrne(ptMin.X, false, axisSegmentX);
+                float testX = m_axisX.mtyav(ptMin.X, false, axisSegmentX);
                 // A position left of the first sample (right of it on a reversed axis) has no
                 // sample before it.
                 if ((bReversedX && testX < x) || (!bReversedX && x < testX))
@@ -306,8 +306,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 dVal = ptMin.X;
                 double dVal2 = ptMax.X;
-                float dX = m_axisX.xqrne(dVal, false, axisSegmentX);
-                float dX2 = m_axisX.xqrne(dVal2, false, axisSegmentX);
+                float dX = m_axisX.mtyav(dVal, false, axisSegmentX);
+                float dX2 = m_axisX.mtyav(dVal2, false, axisSegmentX);
                 float dBottom = m_axisY.ValueToCoordNonDPI(ptMin.Y + m_dOffset);
                 float dBottom2 = m_axisY.ValueToCoordNonDPI(ptMax.Y + m_dOffset);
                 LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
@@ -1755,10 +1755,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (0 < nauaz)
                 {
                     double firstX = GetSeriesXFromIndex(min);
-                    float yReference = m_chart.lmtkp;
+                    float yReference = m_chart.m_iMarginLeft;
                     if (reversedY)
                     {
-                        yReference = m_chart.m_iClientSizeW - m_chart.lmtkr;
+                        yReference = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                         scaleX = -scaleX;
                         widthRatio = -widthRatio;
                     }
@@ -1780,10 +1780,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     nauaz *= 2;
                 }
                 double xRange = maxX - minX;
-                float yReference2 = m_chart.lmtkp;
+                float yReference2 = m_chart.m_iMarginLeft;
                 if (reversedY)
                 {
-                    yReference2 = m_chart.m_iClientSizeW - m_chart.lmtkr;
+                    yReference2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                     scaleX = -scaleX;
                     widthRatio = -widthRatio;
                 }
@@ -2257,7 +2257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     x1Value = pair.X;
                     y1Value = pair.Y + m_dOffset;
                 }
-                float x1 = this.m_axisX.xqrne(x1Value, false, valueRange);
+                float x1 = this.m_axisX.mtyav(x1Value, false, valueRange);
                 float y1 = m_axisY.ValueToCoordNonDPI(y1Value);
                 if (index == lastIndex)
                 {
@@ -2294,7 +2294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             break;
                         }
-                        float x2 = this.m_axisX.xqrne(x2Value, false, valueRange);
+                        float x2 = this.m_axisX.mtyav(x2Value, false, valueRange);
                         float y2 = this.m_axisY.ValueToCoordNonDPI(y2Value);
                         if (bReversed ? (x2 <= x && x <= x1) : (x1 <= x && x <= x2))
                         {

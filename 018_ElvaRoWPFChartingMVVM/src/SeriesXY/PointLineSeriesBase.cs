@@ -72,6 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal int m_iNextContinuousPointIndex;
 		internal PointFloat m_lastPointForContinous;
 		internal int m_iLastPointColor;
+		internal float m_fHighlightedPointFraction;
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>
@@ -614,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		///<inheritdoc/>
-		internal override ColorRD GetTitleColor()
+		internal override ColorRD GetTitleTextColor()
 		{
 			return m_title.m_color;
 		}
@@ -1522,7 +1523,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// to the highlighted point, and a highlighted point blends toward the next color by its
 		/// fraction. The line color is the final fallback.
 		/// </summary>
-		internal override ColorRD GetCursorColor()
+		internal override ColorRD GetDataCursorLabelColor()
 		{
 			if (m_bUsePalette && m_palette != null)
 			{
@@ -1536,13 +1537,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				int colorIndex = m_aCustomColorIndices[0];
 				for (int i = 0; i < m_aCustomColorIndices.Length; i++)
 				{
-					if (m_iHighlightedPointIndex == m_aCustomColorIndices[i])
+					if (muanp == m_aCustomColorIndices[i])
 					{
 						colorIndex = i;
 						break;
 					}
 				}
-				if (0 <= m_iHighlightedPointIndex)
+				if (0 <= muanp)
 				{
 					ColorRD color1 = (ColorRD)m_aCustomColors[colorIndex];
 					ColorRD color2 = color1;
@@ -1677,7 +1678,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			FindBestCrossing(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
 			if (0L <= tmpSegmCrossingAt)
 			{
-				m_iHighlightedPointIndex = (int)tmpSegmCrossingAt;
+				muanp = (int)tmpSegmCrossingAt;
 			}
 			// The X of the last vertex lets the caller measure how far the walk has moved from the
 			// pointer.
@@ -1881,7 +1882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			HLparams.Series = this;
 			HLparams.Point = wPoint;
 
-			m_iHighlightedPointIndex = -1;
+			muanp = -1;
 			int iIndex = FindBlockIndex(HLparams.Point.X, out HLinternals.SheetIndex);
 			if (iIndex < 0 || HLinternals.SheetIndex < 0)
 			{
@@ -2011,9 +2012,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// A crossing was matched to a data point. If the best point lies within 5 pixels of
 			// that marker, or at the same Y, the result snaps to the marker's data values instead
 			// of the interpolated position.
-			if (0 <= m_iHighlightedPointIndex)
+			if (0 <= muanp)
 			{
-				PointDouble2D highlighterPoint = GetDataPoint(m_iHighlightedPointIndex);
+				PointDouble2D highlighterPoint = GetDataPoint(muanp);
 
 				float conv = m_axisX.mtyav(highlighterPoint.m_X, false, null);
 				float tmpy = m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y);
@@ -2028,7 +2029,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					best_y = highlighterPoint.m_Y;
 					// The other end of the matched run is reached through ValidPointCount. The
 					// closer of the two markers to the click wins.
-					highlighterPoint = GetDataPoint(m_iHighlightedPointIndex + HLinternals.ValidPointCount - 1);
+					highlighterPoint = GetDataPoint(muanp + HLinternals.ValidPointCount - 1);
 					PointFloat secondHighlightedPoint = new PointFloat(m_axisX.mtyav(highlighterPoint.m_X, false, null), m_axisY.ValueToCoordNonDPI(highlighterPoint.m_Y));
 					if (MathRoutines.DistanceOfPoints(secondHighlightedPoint, clickedPoint) < distRefFromWaft)
 					{

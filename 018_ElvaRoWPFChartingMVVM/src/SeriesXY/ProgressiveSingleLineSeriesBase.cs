@@ -518,7 +518,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat refPos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
-            m_iIndexToClosestDataPointForDataCursor = -1;
+            muanp = -1;
             screenCoordinates = new PointFloat(float.NaN, float.NaN);
             // -1 and the NaN outputs mean no point for the cursor when tracking is off, the series
             // is hidden, or it has no points.
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 AxisRange ar = m_axisX.GetAxisRangeOnPoint((int)valueX, (int)refPos.Y, page);
                 if (ar != null)
                 {
-                    m_iIndexToClosestDataPointForDataCursor = ret.MinIndex;
+                    muanp = ret.MinIndex;
                     if (m_bLineVisible)
                     {
                         int retY = CalculateYCoordinate(ref valueX, false, ret, new DigitalLineSeriesCoordinateSolveResult(), true, ar.Minimum, ar.Maximum, ar);

@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 if (this.m_viewXY.m_listLegendBoxes != null)
                 {
-                    foreach (LegendBoxXY legendBoxXY in (this.m_viewXY.m_listLegendBoxes ?? new List<LegendBoxXY>()))
+                    foreach (LegendBoxXY legendBoxXY in (((System.Collections.Generic.IList<LegendBoxXY>)this.m_viewXY.m_listLegendBoxes) ?? new List<LegendBoxXY>()))
                     {
                         // Only the height gets the border added on both sides. The width is used
                         // as it stands.

@@ -1231,7 +1231,7 @@ public class RenderOptionsCommon : ChartNode
         bool headlessMode = (bool)e.NewValue;
         if (node.m_chart != null)
         {
-            node.m_chart.HeadlessModeChanged(headlessMode);
+            node.m_chart.onHeadlessModeChange(headlessMode);
         }
         // The field is stored after the chart is told. TryInitRenderingDevice then reads this new
         // value when it decides whether to create a device.

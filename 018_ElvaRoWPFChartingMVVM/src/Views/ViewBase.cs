@@ -2113,7 +2113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             if (vb.m_chart.IsValidRef())
             {
-                vb.m_chart.ResetTitlePosition();
+                vb.m_chart.InvalidateTitleLayout();
                 // The minimum control size is the sum of the opposing margins converted back to
                 // DIPs. The control can therefore never shrink below the space the margins take.
                 vb.m_chart.MinWidth = DpiHelper.PxToDip(vb.m_iMarginLeft + vb.m_iMarginRight, true);

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         m_chart.SetDrawing(true);
                         return;
                     }
-                    this.m_chart.m_iLockDepth--;
+                    this.m_chart.m_iBeginEndUpdateCount--;
                     if (this.m_chart.m_eLockedOwner == OgldHandler.Owner.View)
                     {
                         this.m_chart.m_eLockedOwner = OgldHandler.Owner.None;
@@ -196,9 +196,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     MultiTouchZoomDirection zoomDirection = m_zoomPanOptions.m_multiTouchZoomDirection;
                     // The lock depth is raised for the duration of the zoom and lowered at the end
                     // under the same lock object, so these two steps must stay paired.
-                    lock (m_chart.m_lockObject)
+                    lock (m_chart.m_renderingStateLock)
                     {
-                        m_chart.m_iLockDepth++;
+                        m_chart.m_iBeginEndUpdateCount++;
                     }
                     m_bCancelZooming = false;
 
@@ -447,9 +447,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         this.CollectValuePOIsOnZoomChange(xAxisList, yAxisList);
                         this.RaiseAfterZoomingEvents();
                     }
-                    lock (m_chart.m_lockObject)
+                    lock (m_chart.m_renderingStateLock)
                     {
-                        m_chart.m_iLockDepth--;
+                        m_chart.m_iBeginEndUpdateCount--;
                     }
                 }
             }
@@ -501,7 +501,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 IList<AxisX> xAxes = this.m_listXAxes;
                 foreach (AxisX xAxisPossible in xAxes ?? Array.Empty<AxisX>())
                 {
-                    if ((xAxis is null) && xAxisPossible.IsPositionOverAxisRange(selectionStartX, selectionStartY) && xAxisPossible.IsPositionOverAxisRange(selectionEndX, selectionEndY))
+                    if ((xAxis is null) && xAxisPossible.IsPositionOverActiveArea(selectionStartX, selectionStartY) && xAxisPossible.IsPositionOverActiveArea(selectionEndX, selectionEndY))
                     {
                         xAxis = xAxisPossible;
                     }
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     IList<AxisY> yAxes = this.m_listYAxes;
                     foreach (AxisY yAxisPossible in yAxes ?? Array.Empty<AxisY>())
                     {
-                        if ((yAxis is null) && yAxisPossible.IsPositionOverAxisRange(selectionStartX, selectionStartY) && yAxisPossible.IsPositionOverAxisRange(selectionEndX, selectionEndY))
+                        if ((yAxis is null) && yAxisPossible.IsPositionOverActiveArea(selectionStartX, selectionStartY) && yAxisPossible.IsPositionOverActiveArea(selectionEndX, selectionEndY))
                         {
                             yAxis = yAxisPossible;
                         }

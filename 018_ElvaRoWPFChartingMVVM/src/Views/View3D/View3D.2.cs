@@ -426,7 +426,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBottom.m_bVisible = true;
                 // The floor shows strips in both the X and Z directions. The top wall uses the
                 // same strip setting but starts hidden.
-                m_wallBottom.m_wallGridStrips = GridStrips3D.BothXZ;
+                m_wallBottom.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Both;
 
                 m_wallBottom.SetCurrentValue(WallBase.VisibleProperty, m_wallBottom.m_bVisible);
                 m_wallBottom.SetCurrentValue(WallXZ.GridStripsProperty, WallGridStripXZ.Both);
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 m_wallTop = new WallXZ(this, WallType.Top);
                 m_wallTop.m_bVisible = false;
-                m_wallTop.m_wallGridStrips = GridStrips3D.BothXZ;
+                m_wallTop.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Both;
 
                 m_wallTop.SetCurrentValue(WallBase.VisibleProperty, m_wallTop.m_bVisible);
                 m_wallTop.SetCurrentValue(WallXZ.GridStripsProperty, WallGridStripXZ.Both);
@@ -458,7 +458,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallLeft.m_bVisible = true;
                 // The side walls show only Y strips, so horizontal bands line up with the Y axis
                 // ticks.
-                m_wallLeft.m_wallGridStrips = GridStrips3D.YOnYZ;
+                m_wallLeft.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Dim1;
 
                 m_wallLeft.SetCurrentValue(WallBase.VisibleProperty, m_wallLeft.m_bVisible);
                 m_wallLeft.SetCurrentValue(WallYZ.GridStripsProperty, WallGridStripYZ.Y);
@@ -473,7 +473,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 m_wallRight = new WallYZ(this, WallType.Right);
                 m_wallRight.m_bVisible = true;
-                m_wallRight.m_wallGridStrips = GridStrips3D.YOnYZ;
+                m_wallRight.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Dim1;
 
                 m_wallRight.SetCurrentValue(WallBase.VisibleProperty, m_wallRight.m_bVisible);
                 m_wallRight.SetCurrentValue(WallYZ.GridStripsProperty, WallGridStripYZ.Y);
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 ColorRD rdColor = m_wallBack.m_colorWallGridDim1;
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, rdColor, ref m_wallBack.m_colorWallGridDim2UI);
-                m_wallBack.m_wallGridStrips = GridStrips3D.YOnXY;
+                m_wallBack.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Dim2;
 
                 m_wallBack.SetCurrentValue(WallBase.VisibleProperty, m_wallBack.m_bVisible);
                 // Once the swap is done, the X strip color property takes Dim2 and the Y strip
@@ -523,7 +523,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 rdColor = m_wallFront.m_colorWallGridDim1;
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, rdColor, ref m_wallFront.m_colorWallGridDim2UI);
-                m_wallFront.m_wallGridStrips = GridStrips3D.YOnXY;
+                m_wallFront.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Dim2;
 
                 m_wallFront.SetCurrentValue(WallBase.VisibleProperty, m_wallFront.m_bVisible);
                 m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallFront.m_colorWallGridDim2));

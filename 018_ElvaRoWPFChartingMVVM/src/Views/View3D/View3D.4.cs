@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				foreach (Series3D.SurfaceGridSeries3D sag3D in m_listSurfaceGridSeries3D)
 				{
 					if (sag3D != null)
-						sag3D.AddView3D(this);
+						sag3D.SetSubNodeOwners(this);
 					// Scaling is resolved first so the axis comparison below sees the series'
 					// actual axes.
 					if (sag3D.m_axisX == null || sag3D.m_axisY == null || sag3D.m_axisZ == null)
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				foreach (Series3D.SurfaceMeshSeries3D sam3D in m_listSurfaceMeshSeries3D)
 				{
 					if (sam3D != null)
-						sam3D.AddView3D(this);
+						sam3D.SetSubNodeOwners(this);
 					if (sam3D.m_axisX == null || sam3D.m_axisY == null || sam3D.m_axisZ == null)
 						sam3D.UpdateAxis();
 
@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				foreach (Series3D.WaterfallSeries3D waterfall3D in m_listWaterfallSeries3D)
 				{
 					if (waterfall3D != null)
-						waterfall3D.AddView3D(this);
+						waterfall3D.SetSubNodeOwners(this);
 					if (waterfall3D.m_axisX == null || waterfall3D.m_axisY == null || waterfall3D.m_axisZ == null)
 						waterfall3D.UpdateAxis();
 
@@ -80,7 +80,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				foreach (Series3D.PointLineSeries3D series3D in m_listPointLineSeries3D)
 				{
 					if (series3D != null)
-						series3D.AddView3D(this);
+						series3D.SetSubNodeOwners(this);
 					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
 						series3D.UpdateAxis();
 
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				foreach (Series3D.BarSeries3D series3D in m_listBarSeries3D)
 				{
 					if (series3D != null)
-						series3D.AddView3D(this);
+						series3D.SetSubNodeOwners(this);
 					if (series3D.m_axisX == null || series3D.m_axisY == null || series3D.m_axisZ == null)
 						series3D.UpdateAxis();
 

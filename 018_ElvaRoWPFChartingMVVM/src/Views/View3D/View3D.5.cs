@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 float z = zAxis3D.ValueToPixel(startPoint.Z, m_dimensions.m_dDepth);
                 SharpDX.Vector3 position3D = new SharpDX.Vector3(x, y, z);
                 PointInt screenCoordinate = ScreenCoordinate(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
-                m_rayOnMovePoint = Create3DRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));
+                m_rayOnMovePoint = CreatePickRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));
 
                 // Make the direction vector longer to ensure the intersection
                 SharpDX.Vector3 rayDirectionUnit = new SharpDX.Vector3(m_rayOnMovePoint.Direction.X, m_rayOnMovePoint.Direction.Y, m_rayOnMovePoint.Direction.Z);
@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 newX = DpiHelper.DipToPx(newX, true);
                 newY = DpiHelper.DipToPx(newY, true);
             }
-            SharpDX.Ray ray = Create3DRay(new SharpDX.Vector2(newX, newY));
+            SharpDX.Ray ray = CreatePickRay(new SharpDX.Vector2(newX, newY));
 
             // Every path below assigns all three components before returning, so these NaN values
             // are only a placeholder.
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 var pointLine3Ds = m_listPointLineSeries3D;
                 // A null point-line series list is treated as empty.
-                foreach (PointLineSeries3D series in pointLine3Ds ?? new List<PointLineSeries3D>())
+                foreach (PointLineSeries3D series in ((System.Collections.Generic.IList<PointLineSeries3D>)pointLine3Ds) ?? new List<PointLineSeries3D>())
                 {
                     series.m_bShouldRecreate2DPoints = true;
                 }
@@ -440,12 +440,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // Same axis assignment as for polygons, before matching against the
                         // changed axis.
-                        if (volume.m_axisX == null || volume.m_axisY == null || volume.m_axisZ == null)
+                        if (volume.m_XAxisFinal == null || volume.m_YAxisFinal == null || volume.m_ZAxisFinal == null)
                         {
                             volume.SetSubNodeOwners(this);
                         }
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
-                        if (volume.m_axisX == axis || volume.m_axisY == axis || volume.m_axisZ == axis)
+                        if (volume.m_XAxisFinal == axis || volume.m_YAxisFinal == axis || volume.m_ZAxisFinal == axis)
                         {
                             volume.DisposeVolume();
                         }
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 return false;
             }
-            SharpDX.Ray ray = Create3DRay(new SharpDX.Vector2(x, y));
+            SharpDX.Ray ray = CreatePickRay(new SharpDX.Vector2(x, y));
             SharpDX.Vector3 v3;
 
             // The box is centred on the origin, so each axis spans plus and minus half its
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // 3D objects are picked only after every 2D overlay element has declined the press.
             // The ray is kept in m_rayCasted.
-            m_pickRay = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
             UserInteractiveObject objectAt = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
             if (objectAt != null)
             {
@@ -994,7 +994,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 bFoundObjectForDevice |= bAxisTitleActionMode;
             }
 
-            m_pickRay = Create3DRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
             UserInteractiveObject foundObject = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
 
             m_camera.UpdateViewMatrix();

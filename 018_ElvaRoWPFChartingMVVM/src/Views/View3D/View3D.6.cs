@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.DeviceButtonDown(eventArguments, eventType, chart);
 
             // Save "device ray", a "ray" projected from the point where the mouse was clicked downm into the direction of the camera's view direction
-            m_rayMouseDown = ConvertScreenCoordsToRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
+            m_rayMouseDown = CreatePickRay(new Vector2((float)m_pnMouseDownCoord.X, (float)m_pnMouseDownCoord.Y));
 
             bool bMouseOutsideGraph = !m_bUserInteractiveDeviceIsOverGraph;
             Double2 chartMousePos = m_chart.m_d2UserInteractiveDeviceEventCoord;
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Find the (other) object below the mouse cursor
-            m_pickRay = ConvertScreenCoordsToRay(global::VectorConverter.ToVector2(overWhichGraphDisplay));
+            m_pickRay = CreatePickRay(global::VectorConverter.ToVector2(overWhichGraphDisplay));
             // Only the nearest ray-cast hit is offered. An object behind it never gets the press,
             // even if the nearest one declines it.
             if (FindObjectUnderMouseCursor(eventArguments, m_pickRay) is UserInteractiveObject u && HandleDeviceButtonDownAction(eventArguments, bMouseOutsideGraph, u))

@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             int num2 = (int) deviceCoords.Y;
             if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
-                m_chart.m_title.HandleMouseButtonClick(eventArguments, eventType, PositionOverStatus.Unknown, selection: true, handleDeviceMoveAction, false);
+                m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, handleDeviceMoveAction, false);
                 if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_chart.m_title;
@@ -759,7 +759,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     return true;
                 }
-                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
+                m_legendBox3DPie.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, handleDeviceMoveAction, false);
                 if (m_legendBox3DPie.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_legendBox3DPie;
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             for (int num3 = ((m_listAnnotations != null) ? m_listAnnotations.Count : 0) - 1; 0 <= num3; num3--)
             {
                 ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3DPie annotation = m_listAnnotations[ num3 ];
-                annotation.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, selection: false, false, false);
+                annotation.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, false, false);
                 if (annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = annotation;
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 foreach (PieSlice item3 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
                     ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3D title = item3.m_title;
-                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.BoundariesAffected, selection: true, handleDeviceMoveAction, false);
+                    title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, handleDeviceMoveAction, false);
                     if (title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         m_mousedObject.Item = title;
@@ -959,7 +959,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 // WheelScrolled. It consumes the wheel only if it stays non-idle.
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
-                    userInteractiveObject.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.BoundariesAffected, selection: false, handleDeviceMoveAction, false);
+                    userInteractiveObject.InteractiveDeviceStateChanged(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, PositionOverStatus.Unknown, false, handleDeviceMoveAction, false);
                     if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -1140,7 +1140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 // Slices with a NaN angle, or with equal start and end, have no extent and add no
                 // vertices.
-                if (!double.IsNaN(m_listPieItems[i].m_dLocalAbsoluteStart) && !double.IsNaN(m_listPieItems[i].m_dLocalAbsoluteEnd) && m_listPieItems[i].m_dLocalAbsoluteStart != m_listPieItems[i].m_dLocalAbsoluteEnd)
+                if (!double.IsNaN(m_listPieItems[i].m_dAngleFrom) && !double.IsNaN(m_listPieItems[i].m_dAngleTo) && m_listPieItems[i].m_dAngleFrom != m_listPieItems[i].m_dAngleTo)
                 {
                     float num9 = num6;
                     if (m_listPieItems[i].m_bExplode)
@@ -1149,8 +1149,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                         // radius. With radius 75 and 10 %, it becomes 82.5.
                         num9 += (float)((double)num9 * m_dExplodePercent / 100.0);
                     }
-                    double num10 = m_listPieItems[i].m_dLocalAbsoluteStart;
-                    double num11 = m_listPieItems[i].m_dLocalAbsoluteEnd;
+                    double num10 = m_listPieItems[i].m_dAngleFrom;
+                    double num11 = m_listPieItems[i].m_dAngleTo;
                     // Truncates to whole 10-degree steps. Because the loop is a do-while that runs
                     // until the counter drops below zero, it always emits count + 1 samples, so
                     // even a slice narrower than 10 degrees contributes one pair.

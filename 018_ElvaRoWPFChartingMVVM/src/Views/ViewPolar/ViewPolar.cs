@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationPolar annotation in m_listAnnotations)
                 {
-                    if (annotation.m_assignedAxis == axis)
+                    if (annotation.m_axisPolar == axis)
                     {
                         annotation.FreeDrawData(DrawDataState.Changed);
                     }
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
                 {
-                    if (series.m_assignedAxis == axis)
+                    if (series.m_axisPolar == axis)
                     {
                         series.FreeDrawData(false);
                     }
@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
                 {
-                    if (sector.m_assignedAxis == axis)
+                    if (sector.m_axisPolar == axis)
                     {
                         sector.FreeAllDrawData();
                     }

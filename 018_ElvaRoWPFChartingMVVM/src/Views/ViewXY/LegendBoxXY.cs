@@ -381,9 +381,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// The flag is raised only while SetCurrentValue runs. A Position change callback triggered
 		/// by that call can tell the change started here.
 		/// </summary>
-		internal override void SetPosition(LegendBoxPosition position)
+		internal override void mtyxj(LegendBoxPosition position)
 		{
-			base.SetPosition(position);
+			base.mtyxj(position);
 			m_bSkipDependencyPropertyChangedCallback = true;
 			SetCurrentValue(PositionProperty, ChartTools.Convert(position));
 			m_bSkipDependencyPropertyChangedCallback = false;

@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The lists are appended to, never cleared.
             if (storeStart)
             {
-                anank(x, y, storeStart);
+                SetPanStartReference(x, y, storeStart);
             }
             // When m_zoomedXAxis or m_zoomedYAxis is set, only those axes are collected, regardless of
             // m_bPanningEnabled. aneyb and aneyc are not stored for them.

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 bool bRecalc = true;
                 // The counter is raised under the lock and lowered at the end. Nested zoom calls
                 // therefore trigger amxke only once, when the outermost call finishes.
-                lock (m_chart.amxbh)
+                lock (m_chart.m_renderingStateLock)
                 {
                     m_chart.m_iBeginEndUpdateCount++;
                 }
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     ZoomPanState = ZoomPanState2D.ZoomByFactor;
                 }
-                lock (m_chart.amxbh)
+                lock (m_chart.m_renderingStateLock)
                 {
                     m_chart.m_iBeginEndUpdateCount--;
                 }

@@ -75,5 +75,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
+
+        /// <summary>
+        /// Frees the vertex collections of all series.
+        /// </summary>
+        internal override void FreeSeriesDrawData()
+        {
+            base.FreeSeriesDrawData();
+
+            IList<SeriesBaseXY> seriesList = GetAll2DSeries();
+
+            foreach (SeriesBaseXY serie in seriesList)
+            {
+                serie.FreeVertexCollection();
+            }
+        }
 }
 }

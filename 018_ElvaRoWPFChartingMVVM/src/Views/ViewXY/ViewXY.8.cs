@@ -375,20 +375,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return m_listPersistentSeriesRenderingLayers;
         }
 
-        /// <summary>
-        /// Frees the vertex collections of all series.
-        /// </summary>
-        internal override void FreeSeriesDrawData()
-        {
-            base.FreeSeriesDrawData();
-
-            IList<SeriesBaseXY> seriesList = GetAll2DSeries();
-
-            foreach (SeriesBaseXY serie in seriesList)
-            {
-                serie.FreeVertexCollection();
-            }
-        }
 
         internal void FreeAxisDrawData(AxisBase axis)
         {

@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						// The counter is raised before the fit and lowered after it, always under
 						// the same lock as amxbh. If anfnx throws, the decrement is skipped and
 						// the counter stays raised.
-						lock (m_chart.amxbh)
+						lock (m_chart.m_renderingStateLock)
 							m_chart.m_iBeginEndUpdateCount++;
 
 						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							}
 						}
 
-						lock (m_chart.amxbh)
+						lock (m_chart.m_renderingStateLock)
 							m_chart.m_iBeginEndUpdateCount--;
 					}
 				}

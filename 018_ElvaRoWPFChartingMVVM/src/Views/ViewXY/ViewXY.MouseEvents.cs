@@ -429,7 +429,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // The field is reset to 0 on every axis reached before its own hit test, so an
                 // axis tried here never keeps a value from an earlier press.
-                axisY.anflp = 0;
+                axisY.m_iLastValidDiff = 0;
                 if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl, axisY))
                     return true;
             }
@@ -439,7 +439,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             foreach (AxisX axisX in listXAxes ?? Array.Empty<AxisX>())
             {
                 // The same reset applies to X axes, which are tried only after all Y axes.
-                axisX.anflp = 0;
+                axisX.m_iLastValidDiff = 0;
                 if (HandleDeviceButtonDownAction(eventArguments, bUnderInDeviceControl,
                     axisX))
                     return true;
@@ -761,13 +761,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // A null axis list is treated as empty, so the method is safe to call before any axes
             // exist.
-            foreach (AxisX axisX in this.m_listXAxes ?? Array.Empty<AxisX>())
+            foreach (AxisX axisX in ((System.Collections.Generic.IList<AxisX>)this.m_listXAxes) ?? Array.Empty<AxisX>())
             {
-                axisX.anank(this, iX, iY);
+                axisX.StartPanning(this, iX, iY);
             }
-            foreach (AxisY axisY in this.m_listYAxes ?? Array.Empty<AxisY>())
+            foreach (AxisY axisY in ((System.Collections.Generic.IList<AxisY>)this.m_listYAxes) ?? Array.Empty<AxisY>())
             {
-                axisY.anank(this, iX, iY);
+                axisY.StartPanning(this, iX, iY);
             }
         }
 
@@ -777,12 +777,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         internal void StoreAxisRanges()
         {
-            foreach (AxisX axisX in this.m_listXAxes ?? Array.Empty<AxisX>())
+            foreach (AxisX axisX in ((System.Collections.Generic.IList<AxisX>)this.m_listXAxes) ?? Array.Empty<AxisX>())
             {
                 axisX.m_dPanStartMin = axisX.m_dMinimum;
                 axisX.m_dPanStartMax = axisX.m_dMaximum;
             }
-            foreach (AxisY axisY in this.m_listYAxes ?? Array.Empty<AxisY>())
+            foreach (AxisY axisY in ((System.Collections.Generic.IList<AxisY>)this.m_listYAxes) ?? Array.Empty<AxisY>())
             {
                 axisY.m_dPanStartMin = axisY.m_dMinimum;
                 axisY.m_dPanStartMax = axisY.m_dMaximum;

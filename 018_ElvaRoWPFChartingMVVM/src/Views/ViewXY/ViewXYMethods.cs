@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // zoom-ended event.
                 if (info.Count > 0)
                 {
-                    lock (m_chart.m_object)
+                    lock (m_chart.m_renderingStateLock)
                     {
                         // The UI update lock counter is raised under the render context lock so
                         // that restoring several axes shows up as one change. It must be lowered
@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null);
                         RaiseAfterZoomingEvents();
                     }
-                    lock (m_chart.m_object)
+                    lock (m_chart.m_renderingStateLock)
                     {
                         --m_chart.m_iBeginEndUpdateCount;
                     }
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             // notify annotations to re-acquire texture control id if necessary
-            foreach (AnnotationXY annotation in m_listAnnotations ?? Array.Empty<AnnotationXY>())
+            foreach (AnnotationXY annotation in ((System.Collections.Generic.IList<AnnotationXY>)m_listAnnotations) ?? Array.Empty<AnnotationXY>())
             {
                 if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
                 {
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             // notify axis titles to re-acquire texture control id if necessary
-            foreach (AxisX axis in m_listXAxes ?? Array.Empty<AxisX>())
+            foreach (AxisX axis in ((System.Collections.Generic.IList<AxisX>)m_listXAxes) ?? Array.Empty<AxisX>())
             {
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
@@ -342,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     axis.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (AxisY axis in m_listYAxes ?? Array.Empty<AxisY>())
+            foreach (AxisY axis in ((System.Collections.Generic.IList<AxisY>)m_listYAxes) ?? Array.Empty<AxisY>())
             {
                 if (axis.m_title != null && axis.m_title.m_fill != null 
                     && axis.m_title.m_fill.m_bitmapFill != null)
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
             // notify bands background to re-acquire texture control id if necessary
-            foreach (Band band in m_listBands ?? Array.Empty<Band>())
+            foreach (Band band in ((System.Collections.Generic.IList<Band>)m_listBands) ?? Array.Empty<Band>())
             {
                 if (band.m_fill != null && band.m_fill.m_bitmapFill != null)
                 {
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     band.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (ChartEventMarker marker in m_listChartEventMarkers ?? Array.Empty<ChartEventMarker>())
+            foreach (ChartEventMarker marker in ((System.Collections.Generic.IList<ChartEventMarker>)m_listChartEventMarkers) ?? Array.Empty<ChartEventMarker>())
             {
                 if (marker.m_symbol != null)
                 {
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     marker.m_symbol.DisposeTextures();
                 }
             }
-            foreach (AreaSeries area in m_listAreaSeries ?? Array.Empty<AreaSeries>())
+            foreach (AreaSeries area in ((System.Collections.Generic.IList<AreaSeries>)m_listAreaSeries) ?? Array.Empty<AreaSeries>())
             {
                 if (area.m_title != null && area.m_title.m_fill != null 
                     && area.m_title.m_fill.m_bitmapFill != null)
@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     area.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (BarSeries bar in m_listBarSeries ?? Array.Empty<BarSeries>())
+            foreach (BarSeries bar in ((System.Collections.Generic.IList<BarSeries>)m_listBarSeries) ?? Array.Empty<BarSeries>())
             {
                 // notify bar background to re-acquire texture control id if necessary
                 if (bar.m_fill != null && bar.m_fill.m_bitmapFill != null)
@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     bar.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (ConstantLine data in m_listConstantLineSeries ?? Array.Empty<ConstantLine>())
+            foreach (ConstantLine data in ((System.Collections.Generic.IList<ConstantLine>)m_listConstantLineSeries) ?? Array.Empty<ConstantLine>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -400,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (FreeformPointLineSeries data in m_listFreeformPointLineSeries ?? Array.Empty<FreeformPointLineSeries>())
+            foreach (FreeformPointLineSeries data in ((System.Collections.Generic.IList<FreeformPointLineSeries>)m_listFreeformPointLineSeries) ?? Array.Empty<FreeformPointLineSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (HighLowSeries data in m_listHighLowSeries ?? Array.Empty<HighLowSeries>())
+            foreach (HighLowSeries data in ((System.Collections.Generic.IList<HighLowSeries>)m_listHighLowSeries) ?? Array.Empty<HighLowSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (IntensityGridSeries data in m_listIntensityGridSeries ?? Array.Empty<IntensityGridSeries>())
+            foreach (IntensityGridSeries data in ((System.Collections.Generic.IList<IntensityGridSeries>)m_listIntensityGridSeries) ?? Array.Empty<IntensityGridSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -424,7 +424,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (IntensityMeshSeries data in m_listIntensityMeshSeries ?? Array.Empty<IntensityMeshSeries>())
+            foreach (IntensityMeshSeries data in ((System.Collections.Generic.IList<IntensityMeshSeries>)m_listIntensityMeshSeries) ?? Array.Empty<IntensityMeshSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (LineCollection data in m_listLineCollections ?? Array.Empty<LineCollection>())
+            foreach (LineCollection data in ((System.Collections.Generic.IList<LineCollection>)m_listLineCollections) ?? Array.Empty<LineCollection>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -440,7 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (PointLineSeries data in m_listPointLineSeries ?? Array.Empty<PointLineSeries>())
+            foreach (PointLineSeries data in ((System.Collections.Generic.IList<PointLineSeries>)m_listPointLineSeries) ?? Array.Empty<PointLineSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -448,7 +448,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (PolygonSeries data in m_listPolygonSeries ?? Array.Empty<PolygonSeries>())
+            foreach (PolygonSeries data in ((System.Collections.Generic.IList<PolygonSeries>)m_listPolygonSeries) ?? Array.Empty<PolygonSeries>())
             {
                 if (data.m_fill != null && data.m_fill.m_bitmapFill != null)
                 {
@@ -461,7 +461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (SampleDataSeries data in m_listSampleDataSeries ?? Array.Empty<SampleDataSeries>())
+            foreach (SampleDataSeries data in ((System.Collections.Generic.IList<SampleDataSeries>)m_listSampleDataSeries) ?? Array.Empty<SampleDataSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
-            foreach (StockSeries data in m_listStockStickSeries ?? Array.Empty<StockSeries>())
+            foreach (StockSeries data in ((System.Collections.Generic.IList<StockSeries>)m_listStockStickSeries) ?? Array.Empty<StockSeries>())
             {
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)

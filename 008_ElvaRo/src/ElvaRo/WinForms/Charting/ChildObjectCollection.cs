@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting
 			// A frozen owner node gets no redraw request, while a chart owner is always asked to
 			// redraw.
 			if (axisNodeOwner != null
-				&& !axisNodeOwner.IsNodeFrozen)
+				&& !axisNodeOwner.m_bIsDisposed)
 			{
 				axisNodeOwner.NotifyChartNode(
 					m_updateType,
@@ -422,9 +422,9 @@ namespace ElvaRo.WinForms.Charting
 			foreach (ChartNode item in items)
 			{
 				// Frozen items or owners keep their current owner.
-				if (item.Owner != owner     // Don't define anything again
-					&& !item.IsNodeFrozen   // nothing changes
-					&& !owner.IsNodeFrozen) // nothing changes
+				if (item.m_Parent != owner     // Don't define anything again
+					&& !item.m_bIsDisposed   // nothing changes
+					&& !owner.m_bIsDisposed) // nothing changes
 				{
 					item.ChangeParentChartNode(owner);
 				}
@@ -442,8 +442,8 @@ namespace ElvaRo.WinForms.Charting
 			// here and would throw.
 			foreach (ChartNode item in items)
 			{
-				if (item.Owner != owner     // Don't define anything again
-					&& !item.IsNodeFrozen)  // nothing changes
+				if (item.m_Parent != owner     // Don't define anything again
+					&& !item.m_bIsDisposed)  // nothing changes
 				{
 					item.ChangeParentChartNode(owner);
 				}

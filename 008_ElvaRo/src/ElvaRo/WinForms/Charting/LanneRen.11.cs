@@ -121,7 +121,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     m_rd.SetLighting(null, m_view3D.m_camera.relativeViewPos);
                 }
-                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
                 bool switchBlendParamsToDefault = false;
                 // nauoh is passed as a one-element array. ibiom may set
                 // switchBlendParamsToDefault, and that flag later decides whether xwzkd runs.
@@ -445,7 +445,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 FinishTransparency3D(switchBlendParamsToDefault);
                 // Set again after the fill passes and ibion, before any wireframe pass.
-                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, val: true);
+                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
                 // The four wireframe kinds are exclusive, and the first test that holds wins. In
                 // each, lines wider than 1.0 with ksohs() go through the shader with
                 // WireThickness. All other lines take the plain draw.
@@ -747,7 +747,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 // The wireframe paths set ibiqn from the line optimisation. This puts it back to
                 // true for the passes that follow.
-                ibiqn(val: true);
+                ibiqn(true);
                 if (switchBlendParamsToDefault)
                 {
                     m_rd.RestoreFromBlendOITRendering();
@@ -760,7 +760,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                     // Contour lines are drawn with ibiqn false, and the flag is set again before
                     // the next series.
-                    ibiqn(val: false);
+                    ibiqn(false);
                     SetTransparencyRenderTarget(series);
                     for (int i = 0; i < series.nauoj.Length; i++)
                     {
@@ -821,7 +821,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 {
                     // The title's world offset is projected to screen space and truncated to whole
                     // pixels.
-                    SharpDX.Vector2 vector = m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+                    SharpDX.Vector2 vector = m_view3D.Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
                     PointInt pointInt = new PointInt((int)vector.X, (int)vector.Y);
                     // natzp caches the measured title size. It is measured only when empty, for
                     // example after the rebuild above cleared it.
@@ -829,7 +829,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.CreateShadowStackItems(item));
@@ -839,7 +839,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     RectangleRD rectangleRD = new RectangleRD(pointInt.X - (float)series.m_title.m_rectText.Width / 2f, pointInt.Y - (float)series.m_title.m_rectText.Height / 2f, series.m_title.m_rectText.Width, series.m_title.m_rectText.Height);
                     // Anchor (0.5, 0.5) matches the centred box, so the title angle rotates it
                     // about the projected point.
-                    DrawRectFillRotatedBordered(rectangleRD, new PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+                    DrawRect(rectangleRD, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill, false, RectangleRD.Empty, series.m_title.m_dAngle, series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
                 }
             }
             // Runs for invisible series too. It puts the normals option back to 0 and applies it,
@@ -849,7 +849,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
                 m_rd.CurrentEffectCommitChanges();
             }
-            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, val: true);
-            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, val: true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
+            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
         }
 }

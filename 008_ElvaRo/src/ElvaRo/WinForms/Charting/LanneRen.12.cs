@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// The title is anchored at its world offset projected to the screen and
 					// truncated to whole pixels.
-					var tpos = m_view3D.Convert3DWorldCoordToScreenCoord(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
+					var tpos = m_view3D.Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3((float)series.m_title.m_worldOffset.X, (float)series.m_title.m_worldOffset.Y, (float)series.m_title.m_worldOffset.Z), false);
 					var pi = new ElvaRo.RenderingDefinitions.PointInt((int)tpos.X, (int)tpos.Y);
 
 					if (series.m_title.m_rectText.IsEmpty)
@@ -329,9 +329,9 @@ namespace ElvaRo.WinForms.Charting
 						pi.X - (float)series.m_title.m_rectText.Width / 2.0f,
 						pi.Y - (float)series.m_title.m_rectText.Height / 2.0f,
 						(float)series.m_title.m_rectText.Width, (float)series.m_title.m_rectText.Height);
-					DrawRectFillRotatedBordered(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
+					DrawRect(quad_rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), series.m_title.m_fill,
 						false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, series.m_title.m_dAngle,
-						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false);
+						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2, false, false);
 				}
 				m_rd.DisableAuxDepthStencilSurface();
 			} //VISIBLE SERIES
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item.m_valueAsString != null)
 				{
 					m_view3D.CalcCameraProjectionScaling();
-					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.m_boundingBox.Maximum, false);
 					// The shared value-label style takes each bar's text in turn, so afterwards it
 					// holds the last labelled bar's text.
 					series.m_valueLabelStyle.m_strTitleText = item.m_valueAsString;
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting
 				if (item.m_title != null && item.m_title.m_bVisible)
 				{
 					m_view3D.CalcCameraProjectionScaling();
-					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoord(item.m_boundingBox.Maximum, false);
+					var coord3d = m_view3D.Convert3DWorldCoordToScreenCoordVector(item.m_boundingBox.Maximum, false);
 
 					if (m_view3D.m_bUseFlatShading)
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));

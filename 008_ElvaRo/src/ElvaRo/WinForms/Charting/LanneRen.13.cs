@@ -107,11 +107,11 @@ namespace ElvaRo.WinForms.Charting
             // back on, so the two calls must stay paired.
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
 
-            DrawRectFillRotatedBordered(bounds, new PointFloat(0.5f, 0.5f),
+            DrawRect(bounds, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                 title.m_fill, false, RectangleRD.Empty,
                 title.m_dAngle, title.m_border.m_style,
                 (float) title.m_border.m_dWidth,
-                title.m_border.m_color1, title.m_border.m_color2, false);
+                title.m_border.m_color1, title.m_border.m_color2, false, false);
 
             m_rd.DrawRotatedStringBatch(texts, false);
 

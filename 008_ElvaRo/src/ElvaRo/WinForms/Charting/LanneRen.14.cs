@@ -211,7 +211,7 @@ namespace ElvaRo.WinForms.Charting
                 if (vrp.m_bShowMinValueLegendLabel)
                 {
                     textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                    textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new ElvaRo.RenderingDefinitions.PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
                 }
             }
 
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting
                     if (listSteps[a - 1].m_bShowLegendLabel)
                     {
                         textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                        textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
+                        textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new ElvaRo.RenderingDefinitions.PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
                     }
                 }
                 else if (a == iSteps - 1)
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting
                         if (!IntersectsAnyTextItem(new List<gtayc>() { new gtayc(strLabel, rctTextLabel, false) }, rctTextLabel1))
                         {
                             textRects.Add(new gtayc(strLabel, rctTextLabel, false));
-                            textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
+                            textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new ElvaRo.RenderingDefinitions.PointFloat(fltX, fltY), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
                         }
                     }
                 }
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
                 textRects.Add(new gtayc(strLabel, RectangleRD.Empty, false));
                 int ix = (int)(x + fltLocX - rctTextLabel.Width / 2f);
                 int iy = (int)(y + labelOffsetY + ptiInnerSurfaceOffset.Y + fltToneDepth + iBoxHeightIncrease);
-                textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
+                textLabels.Add(new BatchTextDrawItem(csurf, null, strLabel, new ElvaRo.RenderingDefinitions.PointFloat(ix, iy), flLegendTextLabelFont, clrLegendFrame, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
 
                 RectangleRD rc2 = rctTextLabel;
                 rc2.X += ix;
@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ibiyv(ref text, gflTextFont, lmtgu, ref rc, ix);
                 }
-                textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new PointFloat(ix, iy), gflTextFont, clrText, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref rc));
+                textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new ElvaRo.RenderingDefinitions.PointFloat(ix, iy), gflTextFont, clrText, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref rc));
             }
         }
 
@@ -779,7 +779,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     string strText = lines[lines.Length - e - 1];
                     textRects.Add(new gtayc(strText, RectangleRD.Empty, false));
-                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new PointFloat(x + ix, y + iy), inkTextFont, legendBox.nvjhr, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
+                    textLabels.Add(new BatchTextDrawItem(csurf, null, strText, new ElvaRo.RenderingDefinitions.PointFloat(x + ix, y + iy), inkTextFont, legendBox.nvjhr, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textRects[textRects.Count - 1].vfljj));
                     iy -= textLineHeight + 2;
                 }
             }

@@ -190,9 +190,9 @@ namespace ElvaRo.WinForms.Charting {
 			RectangleRD rdInnerShow = new RectangleRD(x, y, width,
 				height);
 
-			this.DrawRectFillRotatedBordered(rdInnerShow, pnHorizontalAlign, fill, true,
+			this.DrawRect(rdInnerShow, pnHorizontalAlign, fill, true,
 				RectangleRD.Empty, 0.0, borderType, borderWidth, borderColor, borderColor,
-				bDeferred);
+				bDeferred, bDeferred);
 
 			// The caller's box rectangle receives the inner bounds, not the bounds that include
 			// the shadow or border.
@@ -703,7 +703,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.m_viewPie3D.CalcCameraProjectionScaling();
 
 					//Visible Titles
-					SharpDX.Vector2 mapped = this.lmtbs.Convert3DWorldCoordToScreenCoord(dockPosition, false);
+					SharpDX.Vector2 mapped = this.lmtbs.Convert3DWorldCoordToScreenCoordVector(dockPosition, false);
 					PointFloat ptTitleLocation =
 						new PointFloat(mapped.X, mapped.Y);
 

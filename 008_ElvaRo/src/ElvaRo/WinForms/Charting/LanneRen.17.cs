@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dTitleAngle = -axPolar.m_title.m_dAngle;
 						}
-						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false);
+						this.DrawRect(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAmplitudeAngleRad) + dTitleAngle, axPolar.m_title.m_border.m_style, (float)axPolar.m_title.m_border.m_dWidth, axPolar.m_title.m_border.m_color1, axPolar.m_title.m_border.m_color2, false, false);
 						axPolar.m_title.m_dDrawAngle = dTitleAngle;
 					}
 					if (axPolar.m_units != null && axPolar.m_units.m_bVisible)
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							dUnitsAngle = -axPolar.m_units.m_dAngle;
 						}
-						this.DrawRectFillRotatedBordered(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false);
+						this.DrawRect(rectUnits, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axPolar.m_units.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(dAngularAngleRad) + dUnitsAngle, axPolar.m_units.m_border.m_style, (float)axPolar.m_units.m_border.m_dWidth, axPolar.m_units.m_border.m_color1, axPolar.m_units.m_border.m_color2, false, false);
 						axPolar.m_units.m_dDrawAngle = dUnitsAngle;
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting
 					if (sector.naumt != null)
 					{
 						// Render the fill
-						bool bUseFastRectFill = (sector.m_fill.m_enumStyle != ElvaRo.RenderingDefinitions.RectFillStyle.Bitmap && sector.m_fill.m_enumGradientFillType == ElvaRo.RenderingDefinitions.GradientFill.Solid);
+						bool bUseFastRectFill = (sector.m_fill.m_enumStyle != RectFillStyle.Bitmap && sector.m_fill.m_enumGradientFillType == GradientFill.Solid);
 						this.m_rd.EnableAntiAlias(true);
 						if (bUseFastRectFill)
 						{
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting
 						ElvaRo.RenderingDefinitions.PointFloat titlePos = this.ibimb(textHandle1, this.lmtgt);
 						ElvaRo.RenderingDefinitions.RectangleRD rectTitle = new RectangleRD(titlePos.X - title.m_rectText.Width / 2f, titlePos.Y - title.m_rectText.Height / 2f, title.m_rectText.Width, title.m_rectText.Height);
 						title.m_rectDraw = new ElvaRo.RenderingDefinitions.RectangleRD((int)rectTitle.Left, (int)rectTitle.Top, (int)rectTitle.Width, (int)rectTitle.Height);
-						this.DrawRectFillRotatedBordered(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+						this.DrawRect(rectTitle, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, ElvaRo.RenderingDefinitions.RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
 						// Draw all titles I have generated
 						this.m_rd.DrawRotatedStringBatch(listTexts, false);
 					}
@@ -802,7 +802,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// The zoom-out rectangle is shown only when a right-to-left zoom action is set,
 				// and gets both the anabd and anabe borders.
-				if (optionsZoomPan.m_rightToLeftZoomAction != ElvaRo.WinForms.Charting.Zooming.RightToLeftZoomAction.None && view.m_rctCanvasSelectRect != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
+				if (optionsZoomPan.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off && view.m_rctCanvasSelectRect != ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 				{
 					// Fill the rect
 					if (optionsZoomPan.m_zoomOutRectFill.m_enumStyle != RectFillStyle.NoFill)

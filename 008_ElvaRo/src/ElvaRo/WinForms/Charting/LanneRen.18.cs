@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Creates the text solid of an axis title placed along the axis at the given angle.
         /// </summary>
-        private SolidRD CreateAxisTitleSolid(ViewRoundBase viewRound, AxisRoundBase axis, RoundAxisTitle title, PointFloat pointCenter, double dDiameter, double dAngleRad, double dInsidePercentage, ref List<SolidRD> listSolids)
+        private SolidRD CreateAxisTitleSolid(ViewRoundBase viewRound, AxisRoundBase axis, RoundAxisTitle title, RenderingDefinitions.PointFloat pointCenter, double dDiameter, double dAngleRad, double dInsidePercentage, ref List<SolidRD> listSolids)
         {
             AlignmentRD alignmentHorizontal = AlignmentRD.Center;
             AlignmentRD alignmentVertical = AlignmentRD.Center;
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting
             fX += iInside + iRadialOffset;
 
             double dAngle = dAngleRad;
-            PointFloat pointRotated = new PointFloat(fX, fY);
+            RenderingDefinitions.PointFloat pointRotated = new RenderingDefinitions.PointFloat(fX, fY);
             AxisRoundBase.RotatePoint(pointCenter, ref pointRotated, dAngle);
             dAngle = MathRoutines.RadiansAsDegrees(dAngle);
             if (axis.m_bReversed == true) { dAngle -= title.m_dAngle; }
@@ -128,14 +128,14 @@ namespace ElvaRo.WinForms.Charting
             // The rotated point is cut to whole pixels before the text is placed.
             fX = (int)pointRotated.X;
             fY = (int)pointRotated.Y;
-            PointFloat pointText = new PointFloat(fX, fY);
+            RenderingDefinitions.PointFloat pointText = new RenderingDefinitions.PointFloat(fX, fY);
             // A custom position replaces only the point. The angle computed above still applies.
             if (title.m_bDraggedByUser == true)
             {
-                pointText = axis.GetTitlePosition(title).PointRDToPoint();
+                pointText = axis.GetTitlePosition(title);
             }
 
-            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText.PointToPointRD(), title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText);
+            SolidRD solidTitle = new SolidRD(title, title, title.m_strTitleText, pointText, title.m_font, title.m_color, alignmentVertical, alignmentHorizontal, dAngle, ref title.m_rectText);
             // The highlight colour applies only while the mouse state refers to this exact title
             // object and highlighting is enabled for it.
             if ((viewRound.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)title) && (title.m_mouseHighlight != Highlight.None))
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting
             title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
             // The background is drawn before the text solids below, so the text stays on top of
             // it.
-            this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+            this.DrawRect(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false, false);
             viewRound.m_vecElementItems.AddRange(listSolids);
             m_rd.DrawRotatedStringBatch(listSolids, false);
         }
@@ -378,7 +378,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            PointFloat pointCenter = xViewSmith.CenterPoint.PointRDToPoint();
+            RenderingDefinitions.PointFloat pointCenter = xViewSmith.CenterPoint;
             double dDiameter = xViewSmith.Diameter;
             // With an axis angle of 0, the title and units are placed on the positive X side of
             // the center, and their draw angle is just their own angle.
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
                 xAxisSmith.m_title.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_title.m_dAngle;
                 dDrawAngle += MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_color1, xAxisSmith.m_title.m_border.m_color2, false);
+                this.DrawRect(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_title.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_title.m_border.m_style, (float)xAxisSmith.m_title.m_border.m_dWidth, xAxisSmith.m_title.m_border.m_color1, xAxisSmith.m_title.m_border.m_color2, false, false);
                 xAxisSmith.m_title.m_dDrawAngle = dDrawAngle;
             }
             // ============== Axis Units ============================================
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectanglePosition = new RectangleRD(pointTextCenter.X - (xAxisSmith.m_units.m_rectText.Width / 2f), pointTextCenter.Y - (xAxisSmith.m_units.m_rectText.Height / 2f), xAxisSmith.m_units.m_rectText.Width, xAxisSmith.m_units.m_rectText.Height);
                 xAxisSmith.m_units.m_rectDraw = new RectangleRD((int)rectanglePosition.Left, (int)rectanglePosition.Top, (int)rectanglePosition.Width, (int)rectanglePosition.Height);
                 double dDrawAngle = xAxisSmith.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(dAngleAxis);
-                this.DrawRectFillRotatedBordered(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_color1, xAxisSmith.m_units.m_border.m_color2, false);
+                this.DrawRect(rectanglePosition, new RenderingDefinitions.PointFloat(.5F, .5F), xAxisSmith.m_units.m_fill, false, RectangleRD.Empty, dDrawAngle, xAxisSmith.m_units.m_border.m_style, (float)xAxisSmith.m_units.m_border.m_dWidth, xAxisSmith.m_units.m_border.m_color1, xAxisSmith.m_units.m_border.m_color2, false, false);
                 xAxisSmith.m_units.m_dDrawAngle = dDrawAngle;
             }
 

@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
                 lmtfk = dgjsy.exluz;
             lmtbl.Start();
 
-            ibiik();
+            UpdateHintAndStatisticsCollection();
 
             ibifo(ref m_scalingTimer, ibifq, 35, false);
 
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// Rendering from the effect tick happens only when no update batch is open.
 			if (lmtfk == dgjsy.exluz)
-                ibiha();
+                CheckNonActivatedHandling();
 		}
 
 		internal ElvaRo.RenderingEngine.IRenderingEngine ufqmy { get { return m_rd; } }
@@ -666,7 +666,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewXY.Initialize();
+					m_viewXY.InitInteraction();
 					m_viewXY.ChangeParentChartNode(this);
 					FreeAllDrawData();
 				}
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewPolar.Initialize();
+					m_viewPolar.InitInteraction();
 					m_viewPolar.ChangeParentChartNode(this);
 					FreeAllDrawData();
 				}
@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				try
 				{
-					m_viewSmith.Initialize();
+					m_viewSmith.InitInteraction();
 					m_viewSmith.ChangeParentChartNode(this);
 					FreeAllDrawData();
 				}
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_rd != null && m_rd is ElvaRo.RenderingEngine.SharpDXRenderDevice)               
                     ((ElvaRo.RenderingEngine.SharpDXRenderDevice)m_rd).QLAA = (lmtbt is View2D? m_renderOptions.m_LineAAType2D: m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
 
-                ibiik();
+                UpdateHintAndStatisticsCollection();
                 SizeChangedInt();
                 if (lmtlq != null)
                     m_reGDI.AllowClipOptimization = !(lmtbt is ElvaRo.WinForms.Charting.Views.ViewRound.ViewRoundBase);
@@ -979,7 +979,7 @@ namespace ElvaRo.WinForms.Charting
 				throw new ChartException(this, MessageType.BeginUpdateEndUpdateCallCountMismatch, SL(4194), true);
 			}
 			else if (lmtcq == 0 && render)
-				ibiha();
+				CheckNonActivatedHandling();
 		}
 
 		/// <summary>

@@ -67,7 +67,7 @@ namespace ElvaRo.WinForms.Charting
                 // natzv keeps the same box with every component truncated to whole pixels. The
                 // fill is drawn with the unrounded box.
                 m_title.m_rectDraw = new RectangleRD( (float)(int)rectangleRD2.Location.X, (float)(int)rectangleRD2.Location.Y, (float)(int)rectangleRD2.Size.Width, (float)(int)rectangleRD2.Size.Height );
-                this.DrawRectFillRotatedBordered(rectangleRD2, new PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false);
+                this.DrawRect(rectangleRD2, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, false, RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float) m_title.m_border.m_dWidth, this.m_title.m_border.m_color1, this.m_title.m_border.m_color2, false, false);
                 // Shadow items are added to the list before the title text, so the text is drawn
                 // after them and on top.
                 list.AddRange( m_title.m_shadow.CreateShadowStackItems( titleText ) );

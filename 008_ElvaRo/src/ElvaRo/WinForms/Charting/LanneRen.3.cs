@@ -769,7 +769,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 if (_featureNumbers[2] > 0)
                                 {
-                                    if (m_viewXY.m_map.m_mapType == Map.MapType.Off)
+                                    if (m_viewXY.m_map.m_mapType == Maps.Map.MapType.Off)
                                     {
                                         CheckMapDDFreeingStatus();
                                         UpdateMapData();
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting
                             else if (m_chartType == ActiveView.View2D)
                             {
                                 bool hasXYSeries = m_viewXY.GetAll2DSeries().Count > 0;
-                                bool hasMap = m_viewXY.m_map.m_mapType != Map.MapType.Off || m_viewXY.m_map.m_listTileLayers.Count > 0;
+                                bool hasMap = m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off || m_viewXY.m_map.m_listTileLayers.Count > 0;
                                 if (m_viewXY.m_map.m_bChartHasFaultySize)
                                 {
                                     m_viewXY.ZoomToFit();
@@ -1041,24 +1041,24 @@ namespace ElvaRo.WinForms.Charting
                 {
                 case default(ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult):
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnf:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceLost:
                     lmtfr = dgjsz.phltm;
                     RecreateRenderDeviceWithTimer();
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnh:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.DeviceNotReset:
                     RecreateRenderDeviceWithTimer();
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnk:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.InvalidWindowHandle:
                     RecreateRenderDeviceWithTimer();
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqng:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.NoDevice:
                     lmtfr = dgjsz.phltj;
                     RecreateRenderDeviceWithTimer();
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqni:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.WindowOccluded:
                     lmtfr = dgjsz.phltl;
                     break;
-                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.xmqnl:
+                case ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OtherError:
                     if (m_rd == null)
                     {
                         lmtfr = dgjsz.phltj;

@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtds = m_rd.CreateNewRenderTarget(textureWidth, textureHeight);
             }
-            m_rd.SetRenderTarget(0, ref lmtds, resetTargetOnly: false);
+            m_rd.SetRenderTarget(0, ref lmtds, false);
             if (m_viewXY.m_fillGraph != null)
             {
                 // Alpha 0 leaves pixels without lines fully transparent, while keeping the fill's
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 return;
             }
-            m_rd.SetRenderTarget(0, ref previousTarget, resetTargetOnly: true);
+            m_rd.SetRenderTarget(0, ref previousTarget, true);
             m_rd.CurrentEffectSetTechnique(gtbbp.ljpln(86503));
             m_rd.CurrentEffectBegin();
             // These are per-pixel steps, e.g. a width of 1025 gives 1/1024.

@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting
 								List<BatchTextDrawItem> GradientTextList = new List<BatchTextDrawItem>();
 								RectangleRD ModifiedMeasuredRectangle = serie.m_aValues[ivalues_iter].uuoqx;
 								BatchTextDrawItem TextPrimitive = new BatchTextDrawItem(serie, null,
-									serie.m_aValues[ivalues_iter].Text, new PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.m_color,
+									serie.m_aValues[ivalues_iter].Text, new ElvaRo.RenderingDefinitions.PointFloat(X_ToDraw, Y_ToDraw), MeasureFont, serie.m_labelStyle.m_color,
 									(ElvaRo.RenderingDefinitions.Alignment)horizontal_alignment, (ElvaRo.RenderingDefinitions.Alignment)vertical_alignment,
 									serie.m_labelStyle.m_dAngle, ref ModifiedMeasuredRectangle);
 								// The label is centred on the flipped point. It is drawn only if
@@ -834,9 +834,9 @@ namespace ElvaRo.WinForms.Charting
 											}
 										}
 
-										DrawRectFillRotatedBordered(DrawRect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
+										this.DrawRect(DrawRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 										serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth, serie.m_labelStyle.m_border.m_color1,
-										serie.m_labelStyle.m_border.m_color2, false);
+										serie.m_labelStyle.m_border.m_color2, false, false);
 									}
 
 									if (serie.m_labelStyle.m_shadow != null)
@@ -949,10 +949,10 @@ namespace ElvaRo.WinForms.Charting
 
 						DrawData.Dispose(serieClipArea);
 
-						DrawRectFillRotatedBordered(rect, new PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
+						DrawRect(rect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), serie.m_labelStyle.m_fill, !serie.m_labelStyle.m_bOutside, m_viewXY.natrc, serie.m_labelStyle.m_dAngle,
 						serie.m_labelStyle.m_border.m_style, (float)serie.m_labelStyle.m_border.m_dWidth,
 						serie.m_labelStyle.m_border.m_color1, serie.m_labelStyle.m_border.m_color2,
-							AreaClipHolder);
+							AreaClipHolder, false);
 
 
 

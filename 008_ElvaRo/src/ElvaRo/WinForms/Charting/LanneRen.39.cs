@@ -8,6 +8,7 @@ using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using LayeredItem = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // the marker label lists ibjag fills and the GDI device draws (016: List<BatchTextDrawItem>)
 using AxisSegment = global::Lcal;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
 

@@ -756,7 +756,7 @@ namespace ElvaRo.WinForms.Charting
             _evaluationNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _evaluationNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
 
-            if (IsInDesignMode())
+            if (IsDesignMode())
             {
                 // In design mode both bitmap dimension values of the notice are halved; each call
                 // halves them again.
@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting
             if (m_chartOptions != null)
             {
                 m_strHint = "";
-                if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && IsInDesignMode()))
+                if (m_chartOptions.m_ShowHints == HintsVisible.Always || (m_chartOptions.m_ShowHints == HintsVisible.DesignTime && IsDesignMode()))
                 {
                     if ((object)lmtbt is ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar)
                     {

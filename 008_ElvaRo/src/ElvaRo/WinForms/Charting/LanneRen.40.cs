@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting
                         // It is put back after the label is queued or drawn.
                         RectangleRD savedBoundingRect = series.m_labelStyle.m_rectText;
                         series.m_labelStyle.m_rectText = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
-                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText);
+                        BatchTextDrawItem textItem = new BatchTextDrawItem(series, null, series.m_aValues[labelIndex].Text, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), labelFont, series.m_labelStyle.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectText);
                         textItem.m_rectFTextMeasured = lmtgt(series.m_aValues[labelIndex].Text, labelFont);
                         ElvaRo.RenderingDefinitions.PointFloat labelCenter = ibimb(textItem, lmtgt);
                         // The bounds are natzp's size centred on the point that ibimb returns.

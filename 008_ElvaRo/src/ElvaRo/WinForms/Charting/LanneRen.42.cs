@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Charting
                                AnchorPoint, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign,
                                label.m_dAngle, label.m_textStyle.m_iDistance, out ElvaRo.RenderingDefinitions.PointFloat pnStartposRot, out ElvaRo.RenderingDefinitions.PointFloat pnAnchorRot);
 
-            PointFloat pointAnchorRot = new PointFloat(pnAnchorRot.X, pnAnchorRot.Y);
+            ElvaRo.RenderingDefinitions.PointFloat pointAnchorRot = new ElvaRo.RenderingDefinitions.PointFloat(pnAnchorRot.X, pnAnchorRot.Y);
 
             // Text is only cut at the box edges when the angle is a multiple of 90. At other
             // angles the rotated rectangle would not match the slanted box. For example, 180 cuts
@@ -131,7 +131,7 @@ namespace ElvaRo.WinForms.Charting
 
                     // The drop shadow adds the shadow offset on top of the normal text offset, so
                     // it follows the text when either offset changes.
-                    PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + label.m_textStyle.m_shadow.m_offset.m_iX,
+                    ElvaRo.RenderingDefinitions.PointFloat pStart = new ElvaRo.RenderingDefinitions.PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + label.m_textStyle.m_shadow.m_offset.m_iX,
                                                        pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + label.m_textStyle.m_shadow.m_offset.m_iY);
 
                     lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font, 
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting
                     //Outline text
                     for (int i = 0; i < 8; i++)
                     {
-                        PointFloat pStart = new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + iOffsetX[i],
+                        ElvaRo.RenderingDefinitions.PointFloat pStart = new ElvaRo.RenderingDefinitions.PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX + iOffsetX[i],
                                                            pnStartposRot.Y + label.m_textStyle.m_offset.m_iY + iOffsetY[i]);
 
                         lmtlq.dyckx(label.m_strText, pStart, pointAnchorRot, label.m_textStyle.m_font,
@@ -162,7 +162,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The main text is drawn last, over the shadow or outline. Its bounds are stored
                 // in the text style rectangle for later use.
-                lmtlq.dyckx(label.m_strText, new PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX, pnStartposRot.Y + label.m_textStyle.m_offset.m_iY),
+                lmtlq.dyckx(label.m_strText, new ElvaRo.RenderingDefinitions.PointFloat(pnStartposRot.X + label.m_textStyle.m_offset.m_iX, pnStartposRot.Y + label.m_textStyle.m_offset.m_iY),
                                 pointAnchorRot, label.m_textStyle.m_font, label.m_textStyle.m_color, label.m_textStyle.m_dAngle + label.m_dAngle, ref label.m_textStyle.m_rectText);
             }
 
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
 
         public override void Refresh()
         {
-            ibiha();
+            CheckNonActivatedHandling();
         }
 
         protected override void WndProc(ref Message message)

@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
 
         private void ibjco()
         {
-            ibiha();
+            CheckNonActivatedHandling();
         }
 
         private void ibjcp()

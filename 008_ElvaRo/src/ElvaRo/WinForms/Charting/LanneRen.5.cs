@@ -16,6 +16,13 @@ namespace ElvaRo.WinForms.Charting
 	public sealed partial class LightningChart : System.Windows.Forms.UserControl, IChartNode, IChartNodeInt, IDisposable
 	{
 		#region Callbacks
+		// Chart fields that the hint and debug overlays below read, declared in no 008/011 piece (types from their uses; 016: m_fontHintText,
+		// m_colorHintText (016 GCF.LanneRen.cs:79, value joined), m_fontRenderType, and m_strRenderType = the text GetD2DDriverDescription builds).
+		internal ElvaRo.RenderingDefinitions.SharedFont lmtez;
+		private static ElvaRo.RenderingDefinitions.ColorRD lmtfa = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(200, (int)247, (int)194, 0);
+		internal ElvaRo.RenderingDefinitions.SharedFont lmtex;
+		internal string m_szRenderDeviceAndD2D10DriverAndDeviceInfo;
+
 		/// <summary>
 		/// Draws nothing unless lmthp has a non-zero status and the renderer is a
 		/// RenderingEngineBase. ibiik still runs even when there is no text.
@@ -28,9 +35,9 @@ namespace ElvaRo.WinForms.Charting
 			if (m_rd == null || !(m_rd is ElvaRo.RenderingEngine.RenderingEngineBase))
 				return;
 
-			ibiik();
+			UpdateHintAndStatisticsCollection();
 
-			if (string.IsNullOrEmpty(lmtey))
+			if (string.IsNullOrEmpty(m_strHint))
 				return;
 
 			if (lmtez == null)
@@ -49,7 +56,7 @@ namespace ElvaRo.WinForms.Charting
 						(_evaluationNag._label.Size.Height) / 2D));
 			}
 
-			m_rd.DrawString(lmtey, textPosition, lmtez,
+			m_rd.DrawString(m_strHint, textPosition, lmtez,
 				lmtfa, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Far);
 		}
 
@@ -142,7 +149,7 @@ namespace ElvaRo.WinForms.Charting
 
 				versionText += gtbbp.ljpln(47077);
 
-				text = lmtfb + fontsText + frameCountText + fpsText
+				text = m_szRenderDeviceAndD2D10DriverAndDeviceInfo + fontsText + frameCountText + fpsText
 					+ versionText + newLine + newLine + gtbbp.ljpln(47077)
 					+ newLine + lmtbt.m_DebugString;
 			}
@@ -266,10 +273,10 @@ namespace ElvaRo.WinForms.Charting
 				shadowFill.m_color = annotation.m_shadow.color;
 				shadowFill.m_enumGradientFillType = GradientFill.Solid;
 
-				DrawRectFillRotatedBordered(shadowBounds, annotation.navgn, shadowFill, false,
+				DrawRect(shadowBounds, annotation.navgn, shadowFill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f,
-					ColorRD.Transparent, ColorRD.Transparent, true);
+					ColorRD.Transparent, ColorRD.Transparent, true, false);
 
 				m_rd.DisableLights();
 				m_rd.EnableAntiAlias(false);
@@ -342,10 +349,10 @@ namespace ElvaRo.WinForms.Charting
 					center.Y - (size.Height / 2f),
 					size.Width, size.Height);
 
-				DrawRectFillRotatedBordered(fillBounds, annotation.navgn, annotation.m_fill, false,
+				DrawRect(fillBounds, annotation.navgn, annotation.m_fill, false,
 					RectangleRD.Empty, annotation.m_dAngle,
 					BorderType.None, 0.0f, ColorRD.Transparent,
-					ColorRD.Transparent, true);
+					ColorRD.Transparent, true, false);
 
 				// && binds tighter than ||, so natjk alone is enough to draw the highlight.
 				if (annotation.m_eInteraction != Interactable.No && annotation.m_bSelected ||
@@ -371,10 +378,10 @@ namespace ElvaRo.WinForms.Charting
 						highlightFill.m_enumStyle = RectFillStyle.ColorOnly;
 						highlightFill.m_enumGradientFillType = GradientFill.Solid;
 
-						DrawRectFillRotatedBordered(fillBounds, annotation.navgn, highlightFill, false,
+						DrawRect(fillBounds, annotation.navgn, highlightFill, false,
 							RectangleRD.Empty, annotation.m_dAngle,
 							BorderType.None, 0.0f, ColorRD.Transparent,
-							ColorRD.Transparent, true);
+							ColorRD.Transparent, true, false);
 
 						highlightFill.Dispose();
 						highlightFill = null;
@@ -456,10 +463,10 @@ namespace ElvaRo.WinForms.Charting
 
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.natja;
 
-				DrawRectFillRotatedBordered(bounds, new PointFloat(0.5f, 0.5f),
+				DrawRect(bounds, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
 					annotation.m_fillBorder, false, RectangleRD.Empty, 0,
 					BorderType.None, 0.0f, ColorRD.Transparent,
-					ColorRD.Transparent, true);
+					ColorRD.Transparent, true, false);
 
 				m_rd.DisableLights();
 			}

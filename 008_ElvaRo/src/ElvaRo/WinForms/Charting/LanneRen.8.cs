@@ -28,8 +28,8 @@ namespace ElvaRo.WinForms.Charting
             view.m_wallBack.m_material.m_dSpecularPowerUI = view.m_wallBack.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
             // Back and front take gridColorA as Dim2 and gridColorB as Dim1.
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim2UI, gridColorA, ref view.m_wallBack.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim1UI, gridColorB, ref view.m_wallBack.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim2UI, gridColorA, ref view.m_wallBack.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallBack.m_colorWallGridDim1UI, gridColorB, ref view.m_wallBack.m_colorWallGridDim1);
 
             ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_ambientColorUI, ambientColor, ref view.m_wallFront.m_material.m_3DMaterial.m_ambientColor);
             ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallFront.m_material.m_3DMaterial.m_diffuseColor);
@@ -37,8 +37,8 @@ namespace ElvaRo.WinForms.Charting
             ChartTools.AssignColorUI(ref view.m_wallFront.m_material.m_specularColorUI, specularColor, ref view.m_wallFront.m_material.m_3DMaterial.m_specularColor);
             view.m_wallFront.m_material.m_dSpecularPowerUI = view.m_wallFront.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim2UI, gridColorA, ref view.m_wallFront.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim1UI, gridColorB, ref view.m_wallFront.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim2UI, gridColorA, ref view.m_wallFront.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallFront.m_colorWallGridDim1UI, gridColorB, ref view.m_wallFront.m_colorWallGridDim1);
 
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_ambientColorUI, ambientColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_ambientColor);
             ChartTools.AssignColorUI(ref view.m_wallLeft.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallLeft.m_material.m_3DMaterial.m_diffuseColor);
@@ -48,8 +48,8 @@ namespace ElvaRo.WinForms.Charting
 
             // Left, right, top and bottom take the grid colours the other way round from back and
             // front.
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim2UI, gridColorB, ref view.m_wallLeft.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim1UI, gridColorA, ref view.m_wallLeft.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim2UI, gridColorB, ref view.m_wallLeft.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallLeft.m_colorWallGridDim1UI, gridColorA, ref view.m_wallLeft.m_colorWallGridDim1);
 
             ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_ambientColorUI, ambientColor, ref view.m_wallRight.m_material.m_3DMaterial.m_ambientColor);
             ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallRight.m_material.m_3DMaterial.m_diffuseColor);
@@ -57,8 +57,8 @@ namespace ElvaRo.WinForms.Charting
             ChartTools.AssignColorUI(ref view.m_wallRight.m_material.m_specularColorUI, specularColor, ref view.m_wallRight.m_material.m_3DMaterial.m_specularColor);
             view.m_wallRight.m_material.m_dSpecularPowerUI = view.m_wallRight.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim2UI, gridColorB, ref view.m_wallRight.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim1UI, gridColorA, ref view.m_wallRight.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim2UI, gridColorB, ref view.m_wallRight.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallRight.m_colorWallGridDim1UI, gridColorA, ref view.m_wallRight.m_colorWallGridDim1);
 
             ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_ambientColorUI, ambientColor, ref view.m_wallTop.m_material.m_3DMaterial.m_ambientColor);
             ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallTop.m_material.m_3DMaterial.m_diffuseColor);
@@ -66,8 +66,8 @@ namespace ElvaRo.WinForms.Charting
             ChartTools.AssignColorUI(ref view.m_wallTop.m_material.m_specularColorUI, specularColor, ref view.m_wallTop.m_material.m_3DMaterial.m_specularColor);
             view.m_wallTop.m_material.m_dSpecularPowerUI = view.m_wallTop.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim2UI, gridColorB, ref view.m_wallTop.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim1UI, gridColorA, ref view.m_wallTop.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim2UI, gridColorB, ref view.m_wallTop.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallTop.m_colorWallGridDim1UI, gridColorA, ref view.m_wallTop.m_colorWallGridDim1);
 
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_ambientColorUI, ambientColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_ambientColor);
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_diffuseColorUI, diffuseColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_diffuseColor);
@@ -75,8 +75,8 @@ namespace ElvaRo.WinForms.Charting
             ChartTools.AssignColorUI(ref view.m_wallBottom.m_material.m_specularColorUI, specularColor, ref view.m_wallBottom.m_material.m_3DMaterial.m_specularColor);
             view.m_wallBottom.m_material.m_dSpecularPowerUI = view.m_wallBottom.m_material.m_3DMaterial.m_fSpecularPower = specularPower;
 
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim2UI, gridColorB, ref view.m_wallBottom.natzi);
-            ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim1UI, gridColorA, ref view.m_wallBottom.natzh);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim2UI, gridColorB, ref view.m_wallBottom.m_colorWallGridDim2);
+            ChartTools.AssignColorUI(ref view.m_wallBottom.m_colorWallGridDim1UI, gridColorA, ref view.m_wallBottom.m_colorWallGridDim1);
         }
 
         internal RenderingDefinitions.PointFloat ibimb(BatchTextDrawItem label, dgjsu measureText)

@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting
 										}
 										if (drawLabel)
 										{
-											labels.Add(new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb, false));
+											labels.Add(new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, labelState.txyvy, labelState.txyvz, labelState.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref labelState.txywb));
 											lastLabelRect = labelRect;
 										}
 									}

@@ -105,9 +105,9 @@ namespace ElvaRo.WinForms.Charting
 						}
 						else
 						{
-							x = item.m_iStartItemPaddleXPos + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.natzm;
+							x = item.m_iStartItemPaddleXPos + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.m_iDraggedOffsetStartX;
 						}
-						y = item.m_iStartItemPaddleYPos + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.natzn;
+						y = item.m_iStartItemPaddleYPos + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.m_iDraggedOffsetStartY;
 					}
 					else
 					{
@@ -123,7 +123,7 @@ namespace ElvaRo.WinForms.Charting
 						if (yax == null)
 							yax = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
 
-						xax.xqrnh((int)x + item.natzm, out valueConverted, item.m_bClipInsideGraph);
+						xax.xqrnh((int)x + item.m_iDraggedOffsetStartX, out valueConverted, item.m_bClipInsideGraph);
 						yax.faoyy(y, out valueConvertedTwo);
 						item.m_pointMouseMoveValuePosition = new PointDouble2D(valueConverted, valueConvertedTwo);
 					}
@@ -632,8 +632,7 @@ namespace ElvaRo.WinForms.Charting
 					(ElvaRo.RenderingDefinitions.Alignment)horizAlignment,
 					(ElvaRo.RenderingDefinitions.Alignment)vertAlignment,
 					marker.m_label.m_dAngle,
-					ref marker.m_label.m_rectText, false
-					);
+					ref marker.m_label.m_rectText);
 
 				// Shadow items are added ahead of the label item in the list.
 				if (marker.m_label.m_shadow != null)
@@ -691,11 +690,11 @@ namespace ElvaRo.WinForms.Charting
 				// array.
 				if (indices != null && indices.Length == 1)
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, indices[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, indices[0], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
 				}
 				else
 				{
-					m_rd.MakeLineDrawData(ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, indices, true);
+					m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.sqddz, hLinVertices, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, indices, true);
 				}
 
 

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
             // The Off type returns without setting lmtjv, unlike the missing-object exits above.
-            if (map.m_mapType == ElvaRo.WinForms.Charting.Maps.MapType.Off)
+            if (map.m_mapType == ElvaRo.WinForms.Charting.Maps.Map.MapType.Off)
             {
                 return;
             }
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             int iSerieseBeforeLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-            bool bContinue = map.m_mapType != Maps.MapType.Off && map.naupq != null;
+            bool bContinue = map.m_mapType != Maps.Map.MapType.Off && map.naupq != null;
             if (bContinue)
             {
                 this.lmtlq.dycla(this.m_viewXY.natrc);
@@ -255,7 +255,7 @@ namespace ElvaRo.WinForms.Charting
                 // natzp temporarily holds the measured size of the title text. Its previous value
                 // is put back once the title is drawn.
                 m_title.m_rectText = lmtgt.Invoke(m_title.m_strTitleText, m_title.m_font);
-                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
+                BatchTextDrawItem titleText = new BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, m_title.m_font, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectText);
                 titleText.m_rectFTextMeasured = m_title.m_rectText;
                 ElvaRo.RenderingDefinitions.PointFloat titleCenter = ibimb(titleText, lmtgt);
                 // The title rectangle is the measured size centred on the computed title centre.

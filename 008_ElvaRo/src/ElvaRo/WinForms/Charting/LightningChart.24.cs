@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelY.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelY, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelY.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelY.m_dAngle, ref axis.m_miniScale.m_labelY.m_rectText);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelY.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						// The label size is measured again after the text item is built, and the
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 						SharedFont font = axis.m_miniScale.m_labelX.m_font;
-						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText, false);
+						BatchTextDrawItem item = new BatchTextDrawItem(axis.m_miniScale.m_labelX, null, text, new ElvaRo.RenderingDefinitions.PointFloat((float)labelX, labelY), font, axis.m_miniScale.m_labelX.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, axis.m_miniScale.m_labelX.m_dAngle, ref axis.m_miniScale.m_labelX.m_rectText);
 						textItems.AddRange((IEnumerable<BatchTextDrawItem>)axis.m_miniScale.m_labelX.m_shadow.CreateShadowStackItems(item));
 						textItems.Add(item);
 						axis.m_miniScale.m_labelX.m_rectText = this.lmtlq.dyclq(text, axis.m_miniScale.m_labelX.m_font);

@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting
                         // time.
                         this.fgvrc.X = (float) this.fgvrd;
                         this.fgvrc.Y = (float) position;
-                        BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, ElvaRo.RenderingDefinitions.Alignment.Center, this.fgvra.m_dLabelsAngle, ref this.fgvrf, false);
+                        BatchTextDrawItem label = new BatchTextDrawItem(this.fgvrc, null, labels.bjjuz, this.fgvrc, textFormat, labels.bjjva, alignment, ElvaRo.RenderingDefinitions.Alignment.Center, this.fgvra.m_dLabelsAngle, ref this.fgvrf);
                         // The first label is always kept.
                         if (previousLabel == null)
                         {
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             this.txyvy.X = this.txyvv;
                             this.txyvy.Y = MathRoutines.RoundToInt(state.pwneb);
-                            BatchTextDrawItem label = new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb, false);
+                            BatchTextDrawItem label = new BatchTextDrawItem(state.pwndr.m_majorTickStyle, state.pwndr.m_title, state.pwndy, this.txyvy, this.txyvz, this.txywa, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment) state.pwndr.m_enumLabelsPos, state.pwndr.m_dLabelsAngle, ref this.txywb);
                             if (previousLabel == null)
                             {
                                 labels.Add(label);

@@ -464,7 +464,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// Calls that arrive once disposal has started or finished are ignored.
 			if(!m_bDisposing && !m_bDisposed)
-				ibiha();
+				CheckNonActivatedHandling();
 		}
 		internal bool WasMessageHandled()
 		{

@@ -2051,7 +2051,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (axis.nauxc != null && axis.m_title != null)
             {
-                m_rd.EndRenderWPF();
+                m_rd.InitializeXYDraw();
 
                 lbReturn1 = true;
 
@@ -2071,7 +2071,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (lbReturn1 == false)
                 {
-                    m_rd.EndRenderWPF();
+                    m_rd.InitializeXYDraw();
                 }
 
                 lbReturn1 = true;

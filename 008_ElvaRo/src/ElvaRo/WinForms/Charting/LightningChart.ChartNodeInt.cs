@@ -18,74 +18,47 @@ namespace ElvaRo.WinForms.Charting
 			((IChartNodeInt)this).ExecPropertyChanged(sender, changedItem, transactionCode, details);
 		}
 
+		// The body follows 016 LightningChart.ChartNodeInt.cs ChildPropertyChanged (016's own adaptation of the same 011 handler): the title
+		// reset is ibigv (016 ResetTitlePosition), the draw-data free FreeAllDrawData, the repaint the control's Invalidate (016
+		// RequestRenderingWpf) or, while exporting (lmtfo, set by Export as 016's m_bExporting), the draw OnPaint runs, CheckNonActivatedHandling
+		// (016 DrawChart/DoDrawChart; first commit ibiha). The 011 handler's other steps (effect-timer gate, scroll bar and auto-label refreshes, queued-effect check) name
+		// members no 008/011 piece declares and are not taken, as in 016; so is 016's automatic-margin flag, which has no twin found here.
 		void IChartNodeInt.ExecPropertyChanged(object sender, object changedItem, uint transactionCode, string details)
 		{
-			// With no effect intensity the change always repaints. Otherwise it repaints only when
-			// the effect timer check passes.
-			bool shouldDoRepaint = m_effectControllerIntensity == 0 || (m_effectControllerIntensity != 0 && ChartTools.cyjfo(m_effectControllerTimer));
-			// The branches for the sender or changed item run first. The generic bit handling
-			// below then runs for every notice.
+			if (m_bDisposing || m_bDisposed)
+				return;
 			if (sender is ElvaRo.WinForms.Charting.Titles.ChartTitle)
 			{
-				qbtrr();
-				if (m_chartType == ChartType.XY)
-				{
-					qbttw();
-				}
+				ibigv();
 			}
-			else if (changedItem == (object)m_fillBackground)
+			else if (changedItem != null && changedItem == (object)m_fillBackground)
 			{
-				m_iColorRenderDeviceClear = m_fillBackground.m_color.vhurj();
+				m_iColorRenderDeviceClear = m_fillBackground.m_color.ToArgb();
 				((Control)this).BackColor = ChartExtensions.ToDrawingColor(m_fillBackground.m_color);
 				HighqualityFontConflictCheck();
 			}
 			else if (changedItem is ElvaRo.WinForms.Charting.Axes.AxisX)
 			{
-				// For the X axis, only notices with bit 2 set trigger qbtrr.
+				// For the X axis, only notices with bit 2 set reset the title position.
 				if ((transactionCode & 2u) == 2u)
 				{
-					qbtrr();
+					ibigv();
 				}
 			}
-			else if (sender is HorizontalScrollBar)
-			{
-				// Bit 512 is handled for a scroll bar sender here and again below by qbtws.
-				if ((transactionCode & 512u) == 512u)
-				{
-					((HorizontalScrollBar)sender).enlvp();
-				}
-			}
-			else if (sender is VerticalScrollBar && (transactionCode & 512u) == 512u)
-			{
-				((VerticalScrollBar)sender).enlvp();
-			}
 
-			if ((transactionCode & 1u) == 1u)
-			{
-				qbttx();
-			}
-
-			// Bit 1024 releases the frame draw data but keeps the bitmaps and Dynamic data.
+			// Bit 1024 releases the frame draw data.
 			if ((transactionCode & 1024u) == 1024u)
 			{
-				ReleaseDrawData(false);
+				FreeAllDrawData(false);
 			}
 
-			if ((transactionCode & 512u) == 512u)
+			// Bit 32768 suppresses the repaint for this notice.
+			if ((transactionCode & 32768u) != 32768u)
 			{
-				qbtws();
-			}
-
-			if (changedItem is ElvaRo.WinForms.Charting.Views.ViewXY.AutoLabelLocator)
-			{
-				m_viewXY.m_autoLabelLocator.ontfy();
-			}
-
-			// Bit 32768 suppresses the repaint for this notice. Without it, a repaint follows when
-			// allowed by the effect check or while queued effects are being checked.
-			if ((transactionCode & 32768u) != 32768u && (shouldDoRepaint || m_checkingQueuedEffectsBeforeRepaint))
-			{
-				RequestRepaint(sender);
+				if (lmtfo)
+					CheckNonActivatedHandling();
+				else
+					Invalidate();
 			}
 		}
 

@@ -238,7 +238,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_updateCounter;
 		internal int lmtdf;
 		internal int lmtds;
-		internal double lmtcx;
+		internal int lmtcx;
 		internal ElvaRo.RenderingDefinitions.RectangleRD lmtlo;
 		internal int m_iChartHeightPx;
 		internal int m_iChartWidthPx;

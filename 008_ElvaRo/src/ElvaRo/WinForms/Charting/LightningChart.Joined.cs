@@ -32,6 +32,13 @@ namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart
     {
+        // from 016 GCF.LanneRen.cs:355 (018 LightningChart.cs:134 the same): the parameterless constructor the designer, the zoom bar's inner chart,
+        // HalfDonut and the programs use; LanneRen.cs's constructor takes null settings as defaults.
+        public LightningChart()
+            : this(null)
+        {
+        }
+
         // from 016 LightningChart.Fields.cs (m_legendBoxLayoutCalculator)
         internal LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
 
@@ -624,57 +631,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_rectForVectorPrint)
         internal RectangleRD m_rectForVectorPrint;
 
-        // from 016 LanneRenBack.cs (RestoreOITBlending)
-        /// <summary>
-        /// This undoes EnableOITRendering only when the shader approximation was used, and must be
-        /// paired with PrepareItemRenderingMode.
-        /// </summary>
-        private void RestoreOITBlending(bool usedOITBlending)
-        {
-            if (usedOITBlending)
-            {
-                this.m_rd.RestoreFromBlendOITRendering();
-            }
-        }
-
-        // from 016 LanneRenBack.cs (PrepareItemRenderingMode)
-        /// <summary>
-        /// Prepares one transparent item for drawing. ShaderApproximation only sets
-        /// usedOITBlending, so the caller must later call RestoreOITBlending. OrderingTriangles
-        /// sorts each item's triangles back to front from the camera once, then clears the flag, so
-        /// moving the camera does not sort again until the flag is set again. Null entries in the
-        /// draw data are skipped.
-        /// </summary>
-        private void PrepareItemRenderingMode(TransparencyRenderItem item, ref bool usedOITBlending, DrawData[] listDrawData, bool enableOIT = true)
-        {
-            switch (item.m_transparencyRenderMode)
-            {
-                case TransparencyRenderMode.ShaderApproximation: { usedOITBlending = true; break; }
-                case TransparencyRenderMode.Unordered: { break; }
-                case TransparencyRenderMode.OrderingTriangles:
-                    {
-                        if (item.m_transparencyRenderpass)
-                        {
-                            foreach (var dd in listDrawData)
-                            {
-                                if (dd != null)
-                                {
-                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.relativeViewPos);
-                                }
-                            }
-
-                            item.m_transparencyRenderpass = false;
-                        }
-                        break;
-                    }
-            }
-
-            if (enableOIT)
-            {
-                this.SetTransparencyRenderTarget(item);
-            }
-        }
-
         // from 016 LanneRen.20.cs (RemoveTicksOutOfAxisRangeByX)
         /// <summary>
         /// Same as the Y filter but tests X, with bounds in either order and inclusive ends.
@@ -888,7 +844,7 @@ namespace ElvaRo.WinForms.Charting
 
                     bool bMapZoomOutForce = (map != null && map.m_mapType != Map.MapType.Off && map.m_bZoomOut);
 
-                    if ((m_viewXY.anabi == View2D.trkou.anabj || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
+                    if ((m_viewXY.anabi == View2D.trkou.anabo || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
                     {
                         // zoom or pan w/handle : apply aspect ratio to the biggest limit so that the 
                         // view always kind of stays inside the proposed range.
@@ -1594,20 +1550,18 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.5.cs (ResizeOnDrawChartMain)
 		internal bool ResizeOnDrawChartMain(int width, int height)
 		{
-			// The next frame is treated as a first draw, so every cached item is rebuilt at the
-			// new size.
-			m_bDrawingFirstTime = true;
+			// (016 also sets m_bDrawingFirstTime here, a flag nothing in 016 reads; this flavour has none.)
 			FreeAllDrawData(
                 engineChanging: false);
 			//remember resized width and height
 			lmtct = width;
 			lmtcs = height;
 
-			CreateWpfImageAndSetControlContent();
+			// (016 recreates its WPF D3DImage content here; a WinForms control draws into its own window.)
 
 			// The client size and the image are updated even while disposing or constructing, but
 			// the device is not touched in those states.
-			if (m_bDisposing || m_bConstructorRunning)
+			if (m_bDisposing)
 			{
 				return false;
 			}
@@ -1638,7 +1592,7 @@ namespace ElvaRo.WinForms.Charting
                         // A false return means the device could not take the new size; it is
                         // dropped and creation is deferred through the pending flag rather than
                         // retried here.
-                        if (!m_rd.ResetDevice(width, height, m_bIsXP)) //resetDevice
+                        if (!m_rd.ResetDevice(width, height, lmtft)) //resetDevice
                         {
                             DisposeInstanciatedObjectsForRendering(true);
                             lmtfq = true;
@@ -1656,7 +1610,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Out-of-memory is reported as a recoverable error before the device is
                         // rebuilt; every other DirectX failure is recovered silently the same way.
-                        if (ex.ResultCode == SharpDX.ResultCode.OutOfMemory)
+                        if (ex.ResultCode == SharpDX.Result.OutOfMemory)
                         {
                             ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, ex.Source, ex.Message, ex.StackTrace, false, ex);
                         }
@@ -1674,7 +1628,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (m_reGDI != null)
                 {
-                    m_reGDI.ResetDevice(width, height, m_bIsXP);
+                    m_reGDI.ResetDevice(width, height, lmtft);
                 }
                 ibigv();
                 if (m_viewXY != null)
@@ -2149,6 +2103,10 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: X/Y/Width/Height written here,
+        // Left/Top/Right/Bottom read by RestoreRenderingProperties)
+        internal RectangleRD m_formPadding;
+
         // from 016 LightningChart.cs (SaveRenderingProperties)
         /// <summary>
         /// Stores the current margins as a rectangle so RestoreRenderingProperties can put them
@@ -2197,6 +2155,63 @@ namespace ElvaRo.WinForms.Charting
                 lmtfx = true;
             }
         }
+
+        // from 016 GCF.LanneRen.cs (m_strLimitedFrameRate)
+        private static readonly string m_strLimitedFrameRate =
+            "Framerate is seriously limited due to lack of development license. To run with full performance, run it outside Visual Studio and without debugger.";
+
+        // from 016 LightningChart.Fields.cs (m_iLastTickCountForEvalLicense, m_iLastRemainingUsageDaysForEvalLicense)
+        internal int m_iLastTickCountForEvalLicense;
+        internal int m_iLastRemainingUsageDaysForEvalLicense;
+
+        // from 016 LicenseStatus.cs (written there from its callers; no part declares it): the values RenderCommonFinalObjects compares
+        // with the int CustomLicense.Status. No licence code produces a status; 0 (no licence object) takes the no-licence notice.
+        internal static class LicenseStatus
+        {
+            internal const int NoLicense = 0;
+            internal const int ValidLicense = 1;
+            internal const int LicensedToEvaluation = -1;
+        }
+
+        // from 016 LanneRen.23.cs (CheckRectangleAgainstLegendBoxClientArea), under the name and static form HighLowSeriesBase calls
+        // (LightningChart.IsSeriesLegendVisible); 016's CalculateLegendBoxClientAreaRectangle is ibiqr here (static)
+        internal static bool IsSeriesLegendVisible(LegendBoxBase legendBoxBase, ref RectangleRD rectangle, bool relativeToLegendBoxStart = false)
+        {
+            RectangleRD legendBoxClientRectangle = ibiqr(legendBoxBase, relativeToLegendBoxStart);
+            if (rectangle.X < legendBoxClientRectangle.X)
+            {
+                if (rectangle.X + rectangle.Width - 1f <= legendBoxClientRectangle.X)
+                    return false;
+                rectangle.Width -= legendBoxClientRectangle.X - rectangle.X;
+                rectangle.X = legendBoxClientRectangle.X;
+            }
+            if (rectangle.X + rectangle.Width - 1f > legendBoxClientRectangle.X + legendBoxClientRectangle.Width - 1f)
+            {
+                if (rectangle.X >= legendBoxClientRectangle.X + legendBoxClientRectangle.Width - 1f)
+                    return false;
+                rectangle.Width = legendBoxClientRectangle.X + legendBoxClientRectangle.Width - rectangle.X;
+            }
+            if (rectangle.Y < legendBoxClientRectangle.Y)
+            {
+                if (rectangle.Y + rectangle.Height - 1f <= legendBoxClientRectangle.Y)
+                    return false;
+                rectangle.Height -= legendBoxClientRectangle.Y - rectangle.Y;
+                rectangle.Y = legendBoxClientRectangle.Y;
+            }
+            if (rectangle.Y + rectangle.Height - 1f > legendBoxClientRectangle.Y + legendBoxClientRectangle.Height - 1f)
+            {
+                if (rectangle.Y >= legendBoxClientRectangle.Y + legendBoxClientRectangle.Height - 1f)
+                    return false;
+                rectangle.Height = legendBoxClientRectangle.Y + legendBoxClientRectangle.Height - rectangle.Y;
+            }
+            if (rectangle.Height > 0f && rectangle.Width > 0f)
+                return true;
+            else
+                return false;
+        }
+
+        // from 016 LightningChart.Engine.cs (RenderingEngineChanged; 008 declares its delegate, LightningChart.25:225)
+        public event RenderingEngineChangedHandler RenderingEngineChanged;
 
         // from 016 LanneRen.2.cs (RenderCommonFinalObjects)
         private void RenderCommonFinalObjects(bool licenseOk, int licenseStatus, int alfErrorLevel, string licenseFeatureError, bool frameRateLicenseLimited)
@@ -2326,7 +2341,7 @@ namespace ElvaRo.WinForms.Charting
                             this.m_iLastTickCountForEvalLicense == 0)
                         {
                             this.m_iLastTickCountForEvalLicense = iTickCount;
-                            ElvaRo.Licensing.LicenseHandler lh = new LicenseHandler();
+                            ElvaRo.Licensing.LicenseHandler lh = new ElvaRo.Licensing.LicenseHandler();
                             m_iLastRemainingUsageDaysForEvalLicense = lh.GetLicenseInfo().RemainingUsageDays;
                         }
 
@@ -4396,9 +4411,9 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.6.cs (IsDesignMode)
         internal bool IsDesignMode()
         {
-            // Any call from a thread other than the dispatcher's is treated as design mode as
-            // well.
-            return !Dispatcher.CheckAccess() || DesignerProperties.GetIsInDesignMode(this);
+            // Any call from a thread other than the control's is treated as design mode as
+            // well (016's Dispatcher.CheckAccess / DesignerProperties test in WinForms terms).
+            return InvokeRequired || DesignMode;
         }
 
         // from 016 LightningChart.5.cs (SizeChangedInt)
@@ -4406,7 +4421,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			lmtbw = true;
 			if (lmtbt != null)
-				lmtbt.SizeChanged(lmtcu, lmtcv);
+				lmtbt.SetControlSize(lmtcu, lmtcv);
 		}
 
         // from 016 LightningChartWPFdotNET4.cs (DrawXYChartGDI)
@@ -4875,8 +4890,8 @@ namespace ElvaRo.WinForms.Charting
                 m_CustomDynamicTheme = value;
                 // The assigned theme and the dynamic theme are both tagged as custom, so a null
                 // value throws here.
-                m_CustomDynamicTheme.tag = ColorTheme.CustomDynamicTheme;
-                m_DynamicTheme.tag = ColorTheme.CustomDynamicTheme;
+                m_CustomDynamicTheme.m_colorTheme = ColorTheme.CustomDynamicTheme;
+                m_DynamicTheme.m_colorTheme = ColorTheme.CustomDynamicTheme;
             }
             get
             {

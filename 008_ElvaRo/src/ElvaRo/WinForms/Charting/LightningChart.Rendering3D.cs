@@ -327,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            m_rd.EndRenderWPF();
+            m_rd.InitializeXYDraw();
             ResetRenderStates();
 
             // Checked again because the calls just above can change the renderer, view or camera.
@@ -473,11 +473,11 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
-            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.kexzm, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOperation>(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.One);
-            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzk, ElvaRo.RenderingDefinitions.BlendOption.One);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.One);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
-            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.kexzl, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            m_rd.SetRenderState<ElvaRo.RenderingDefinitions.BlendOption>(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
@@ -589,7 +589,7 @@ namespace ElvaRo.WinForms.Charting
 
             ResetRenderStates();
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
-            m_rd.EndRenderWPF();
+            m_rd.InitializeXYDraw();
 
             // When lmtcr is not set, the stored frame is drawn straight away through the cached
             // path. The cached series primitives are released in that draw.
@@ -748,7 +748,7 @@ namespace ElvaRo.WinForms.Charting
             direction.Normalize();
             SharpDX.Vector3 origin = nearWorld + direction * 100f;
 
-            ElvaRo.RenderingDefinitions.RDLight3DList lights = CreateRELightsList(lmtbs);
+            ElvaRo.WPF.BindableCharting.RDLight3DList lights = CreateRELightsList(lmtbs);
             m_rd.SetLighting(lights, lmtbs.m_camera.relativeViewPos);
             ibiqn(false);
             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);

@@ -419,13 +419,13 @@ namespace ElvaRo.WinForms.Charting
 					System.Drawing.Bitmap bitmap = null;
 					ElvaRo.RenderingDefinitions.IBitmapData capturedImage = null;
 
-					BitmapAntialiasOptions antialias = null;
+					ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions antialias = null;
 					// A fresh BitmapAntialiasOptions is filled from the caller's values so that
 					// xwzao receives its own instance. Null is passed as null and keeps the
 					// current setting.
 					if (antialiasOptions != null)
 					{
-						antialias = new BitmapAntialiasOptions();
+						antialias = new ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions();
 						antialias.ActualPixelWeight = antialiasOptions.ActualPixelWeight;
 						antialias.BlurRadius = antialiasOptions.BlurRadius;
 						antialias.ResolutionDivider = antialiasOptions.ResolutionDivider;
@@ -1030,7 +1030,7 @@ namespace ElvaRo.WinForms.Charting
 			// When the DPI scaling state from DpiHelper differs from the one recorded in lmtfw,
 			// the new state is recorded, lmtfx is set and ibiib is called. This paint then returns
 			// without base.OnPaint.
-			bool dpiScaled = DpiHelper.yhukm();
+			bool dpiScaled = DpiHelper.CheckIsProcessDPIAware();
 			if (dpiScaled != lmtfw)
 			{
 				lmtfw = dpiScaled;
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			else
-				ibiha();
+				CheckNonActivatedHandling();
 
 			base.OnPaint(eventArgs);
 		}

@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting {
                                 // of drawn now, so it can be drawn later with the rest of that
                                 // annotation's layer.
                                 if (annotation.m_bLayerGrouping) {
-                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect, false);
+                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                     shadowText.m_pnAnchor = textOrigin;
                                     annotation.navgu.Add(shadowText);
                                 } else {
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting {
                                     RectangleRD contrastRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
                                     RenderingDefinitions.PointFloat contrastPoint = new RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
-                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect, false);
+                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                         contrastText.m_pnAnchor = textOrigin;
                                         annotation.navgu.Add(contrastText);
                                     } else {
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting {
                     }
 
                     if (annotation.m_bLayerGrouping) {
-                        BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rect, false);
+                        BatchTextDrawItem rowText = new BatchTextDrawItem(annotation, null, text2, point, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rect);
                         rowText.m_pnAnchor = textOrigin;
                         annotation.navgu.Add(rowText);
                     } else {
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting {
             }
 
             List<BatchTextDrawItem> texts = new List<BatchTextDrawItem>();
-            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.m_rectText, false);
+            BatchTextDrawItem titleText = new BatchTextDrawItem(band, m_title, m_title.m_strTitleText, point, textStyle, m_title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)vertAlign, m_title.m_dAngle, ref m_title.m_rectText);
             if (object.ReferenceEquals(m_title, this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && m_title.m_mouseHighlight != 0) {
                 titleText.m_color = this.ibivs(m_title);
             }

@@ -115,8 +115,9 @@ namespace ElvaRo.WinForms.Charting
 
         private void Dispose(bool disposing)
         {
-            ScopeValidation.Assert(fillBackgroundTemp == null, StringTable.Get(57288));
-            ScopeValidation.Assert(fillGraphTemp == null, StringTable.Get(57288));
+            // ScopeValidation.Assert (declared nowhere; 016 Asserts.IsTrue at the same checks) is the core's Diag.Asserts.IsTrue throughout this file.
+            ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillBackgroundTemp == null, StringTable.Get(57288));
+            ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillGraphTemp == null, StringTable.Get(57288));
 
             if (disposing)
             {
@@ -235,8 +236,8 @@ namespace ElvaRo.WinForms.Charting
             // the cached bitmap is reused and CompletePrint runs right away.
             if(mbForceUpdate || bmp == null)
             {
-                ScopeValidation.Assert(fillGraphTemp == null, StringTable.Get(57010));
-                ScopeValidation.Assert(fillBackgroundTemp == null, StringTable.Get(57010));
+                ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillGraphTemp == null, StringTable.Get(57010));
+                ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(fillBackgroundTemp == null, StringTable.Get(57010));
 
                 m_chart.ibigs();
                 int oldValue;
@@ -349,7 +350,8 @@ namespace ElvaRo.WinForms.Charting
                     }
                     if(m_chart.m_rd != null)
                     {
-                        chartImage = ChartUtils.ImageFromRawBitmap(m_chart.m_rd.ExportRawBitmap(null));
+                        // (first commit: ChartUtils.ImageFromRawBitmap(m_rd.ExportRawBitmap(null)), declared nowhere; the rendered frame as the public CaptureToBitmap takes it)
+                        chartImage = ChartExtensions.ToBitmap(m_chart.m_rd.CaptureToBitmap(null));
                         // The image is copied into a new Bitmap before the source is disposed, so
                         // the cached bmp does not depend on the exported image.
                         bmp = new Bitmap(chartImage);
@@ -371,7 +373,7 @@ namespace ElvaRo.WinForms.Charting
             //restore graph-area + background
             if(fillGraphTemp != null && ! fillGraphTemp.IsEmpty)
             {
-                ScopeValidation.Assert(m_chart.m_viewXY.m_fillGraph != fillGraphTemp, StringTable.Get(57049));
+                ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(m_chart.m_viewXY.m_fillGraph != fillGraphTemp, StringTable.Get(57049));
 
                 // The temporary white fill is disposed only when it is a different object from the
                 // saved fill, so the restored fill is never disposed.
@@ -383,7 +385,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if(fillBackgroundTemp != null && ! fillBackgroundTemp.IsEmpty)
             {
-                ScopeValidation.Assert(m_chart.m_fillBackground != fillBackgroundTemp, StringTable.Get(57049));
+                ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(m_chart.m_fillBackground != fillBackgroundTemp, StringTable.Get(57049));
 
                 Fill fillTemp = (m_chart.m_fillBackground != fillBackgroundTemp) ? m_chart.m_fillBackground : null;
                 m_chart.m_fillBackground = null;

@@ -1798,7 +1798,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         #region Protected methods
 
-        internal void HandleKey(global::CommonKey key, global::jjkrp keyState, global::jjkrm modifiers)
+        internal void HandleKey(ElvaRo.Common.InternalEnums.CommonKey key, ElvaRo.Common.InternalEnums.KeyEventType keyState, ElvaRo.Common.InternalEnums.ModKeys modifiers)
         {
             // Keys act only with key control on, the bar visible and enabled, and key focus taken
             // by an earlier click. Keys with modifiers are ignored. A value set by a Scroll
@@ -1806,9 +1806,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bHasKeyFocus)
                 return;
             bool handled = false;
-            if (modifiers == global::jjkrm.none)
+            if (modifiers == ElvaRo.Common.InternalEnums.ModKeys.None)
             {
-                if (key == global::CommonKey.mttny)
+                if (key == ElvaRo.Common.InternalEnums.CommonKey.PageUp)
                 {
                     // Large step down, to no lower than Minimum.
                     double newValue = m_dValue - m_dLargeChange;
@@ -1831,7 +1831,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::CommonKey.mttnz)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.PageDown)
                 {
                     // Large step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dLargeChange;
@@ -1856,7 +1856,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::CommonKey.mtrvs || key == global::CommonKey.mtsiu)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.Left || key == ElvaRo.Common.InternalEnums.CommonKey.Up)
                 {
                     // Small step down; it is also capped at Maximum - LargeChange + 1.
                     double newValue = m_dValue - m_dSmallChange;
@@ -1881,7 +1881,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     SetValueInternal(newValue);
                     handled = true;
                 }
-                else if (key == global::CommonKey.mtsis || key == global::CommonKey.mtsit)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.Right || key == ElvaRo.Common.InternalEnums.CommonKey.Down)
                 {
                     // Small step up, to no higher than Maximum - LargeChange + 1.
                     double newValue = m_dValue + m_dSmallChange;

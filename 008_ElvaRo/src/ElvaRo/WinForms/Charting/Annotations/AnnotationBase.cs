@@ -4145,7 +4145,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // The corner nibs are turned an extra 45° so they show as diamonds relative to the
                 // body.
                 NibShape cornerNib = new NibShape(
-                    NibShapeStyle.grtam,
+                    NibShapeStyle.Rectangle,
                     nibWidth,
                     nibHeight,
                     nibColor.ToArgb(),
@@ -4160,7 +4160,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     engine.MakeShapeListDrawData(ref resizeNibs[i], new RD.PointFloat[] { cornerPoints[i] }, cornerNib, false, false, null, PointColoringTarget.Off);
                 }
                 NibShape edgeNib = new NibShape(
-                    NibShapeStyle.grtam,
+                    NibShapeStyle.Rectangle,
                     nibWidth,
                     nibHeight,
                     nibColor.ToArgb(),
@@ -4180,7 +4180,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 float rotateWidth = (float)(12.0 * m_nibStyle.m_dSizeFactor);
                 float rotateHeight = (float)(14.0 * m_nibStyle.m_dSizeFactor);
                 NibShape rotateShape = new NibShape(
-                    NibShapeStyle.grtap,
+                    NibShapeStyle.Flag,
                     rotateWidth,
                     rotateHeight,
                     nibColor.ToArgb(),
@@ -4197,7 +4197,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 float anchorWidth = (float)(13.0 * m_nibStyle.m_dSizeFactor);
                 float anchorHeight = (float)(13.0 * m_nibStyle.m_dSizeFactor);
                 NibShape anchorShape = new NibShape(
-                    NibShapeStyle.grtao,
+                    NibShapeStyle.Circle,
                     anchorWidth,
                     anchorHeight,
                     nibColor.ToArgb(),
@@ -4224,7 +4224,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 float targetWidth = (float)(11.0 * m_nibStyle.m_dSizeFactor);
                 float targetHeight = (float)(11.0 * m_nibStyle.m_dSizeFactor);
                 NibShape targetShape = new NibShape(
-                    NibShapeStyle.grtar,
+                    NibShapeStyle.Cross,
                     targetWidth,
                     targetHeight,
                     nibColor.ToArgb(),
@@ -5166,7 +5166,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             if (useDIP)
             {
-                UserInteractiveObject.brtpk(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             int pageIndex = natkp != null ? natkp.xqrmy(x) : 0;

@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_title.m_dAngle = 0.0;
 			ChartTools.AssignColorUI(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			ColorRD colorRD = m_title.m_color.CalculateGradient(new ColorRD(200, 0, 0, 0), 50.0);
-            ChartTools.AssignColorUI(ref m_title.m_shadow.m_colorUI, jjkrh.mttmc(colorRD), ref m_title.m_shadow.m_color);
+            ChartTools.AssignColorUI(ref m_title.m_shadow.m_colorUI, ChartExtensions.ToColor(colorRD), ref m_title.m_shadow.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_units.m_dDistanceToAxis = 8.0;
 			m_units.m_strTitleText = "";
 			m_units.m_alignment = AxisTitleAlignment3D.OutsideEnd;
-			ChartTools.AssignColorUI(ref m_units.m_colorUI, DefaultColors.mtujp, ref m_units.m_color);
+			ChartTools.AssignColorUI(ref m_units.m_colorUI, DefaultColors.AxisUnits, ref m_units.m_color);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
             m_units.Visible = m_units.m_bVisible;
             m_units.Angle = m_units.m_dAngle;
@@ -938,7 +938,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_dimension == AxisDimension3D.X)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             else if (m_dimension == AxisDimension3D.Y)
             {
@@ -946,7 +946,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_dimension == AxisDimension3D.Z)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             return text;
         }
@@ -955,14 +955,14 @@ namespace ElvaRo.WinForms.Charting.Axes
         {
             int divCount = 1;
             string value = FormatMaximumValue();
-            Rectangle labelRect = m_Chart.mtuvd(value, m_labelsFont);
+            Rectangle labelRect = m_Chart.lmtgt(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
             {
                 error = "Division spacing not calculable";
                 return null;
             }
-            return muctr(divSpacing, m_dMinimum, m_dMaximum, out error);
+            return CalculateTicksFromMinStep(divSpacing, m_dMinimum, m_dMaximum, out error);
         }
 
         /// <summary>
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             List<WallBase> list = new List<WallBase>();
             View3D view3D = m_Parent as View3D;
-            foreach (WallBase wall in view3D.mtzam)
+            foreach (WallBase wall in view3D.GetWalls())
             {
                 if ((object)wall.mtzkn() == this)
                 {
@@ -1260,7 +1260,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 // This is called with the range from before this event, so it always runs after a
                 // scroll move, whether or not SetRange changed anything.
-                mucua(oldMinimum, oldMaximum);
+                CheckAndRestoreAxisRangeOnPan(oldMinimum, oldMaximum);
             }
 
             // When neither button is down, any drag state left over from a missed button-up is
@@ -1306,9 +1306,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The change flag is set only when the hit part, the drag mode or the interaction
             // state differs from the values at entry. That flag drives the redraw request, and the
             // return value also reports a state that differs from mtwlx.
-            mtwly = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
-            m_bNeedsRedraw = mtwly;
-            return mtwly || m_eInteraction != m_eInteractionPrev;
+            m_bRefreshDraw = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
+            m_bNeedsRedraw = m_bRefreshDraw;
+            return m_bRefreshDraw || m_eInteraction != m_eInteractionPrev;
         }
 
         /// <summary>
@@ -1321,8 +1321,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
             SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
-            m_dragPlane.Intersects(ref startRay, out var startPoint);
-            m_dragPlane.Intersects(ref ray, out var currentPoint);
+            m_dragPlane.Intersects(ref startRay, out SharpDX.Vector3 startPoint);
+            m_dragPlane.Intersects(ref ray, out SharpDX.Vector3 currentPoint);
             double coord = 0.0;
             double size = 0.0;
             double savedMinimum = m_dMinimum;
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = m_Chart.lmtbs.mtzip(new SharpDX.Vector2(mouseX, mouseY));
+            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
             GetDragValues(ref ray, m_Chart.lmtbs, out startValue, out currentValue);
             m_iMouseXClick = savedDownX;
             m_iMouseYClick = savedDownY;
@@ -1701,9 +1701,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             AllowScalingProperty = DependencyProperty.Register("AllowScaling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScalingChanged));
             AllowScrollingProperty = DependencyProperty.Register("AllowScrolling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScrollingChanged));
             DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
-            LabelTicksGapProperty = ChartNode.mtucz<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.mucux, AxisBase.mucwc, AxisBase.mucvv);
-            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.mtwrk, new ChartNode.cxqgz(AxisBase.mtwry).Invoke));
-            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.mucuw, new ChartNode.cxqgz(AxisBase.mucwb).Invoke));
+            LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.LabelTicksGapChanged, AxisBase.CoerceLabelTicksGap, AxisBase.ValidateLabelTicksGap);
+            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.MaximumChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceMaximum).Invoke));
+            AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.AxisThicknessChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceAxisThickness).Invoke));
         }
 
 		internal static void OnCornerAlignmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1824,7 +1824,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            DiameterLineColor = jjkrh.cwndp(DefaultColors.mtujm);
+            m_axisColor = ChartExtensions.ColorToRD(DefaultColors.YAxis);
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;
@@ -1834,7 +1834,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			CreateTitle();
 			CreateUnits();
 			CreateDragNib();
-            SetCurrentValue(AxisBase.AxisColorProperty, jjkrh.mttmc(DiameterLineColor));
+            SetCurrentValue(AxisBase.AxisColorProperty, ChartExtensions.ToColor(m_axisColor));
             SetCurrentValue(AxisBase.AxisThicknessProperty, m_dAxisThickness);
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);

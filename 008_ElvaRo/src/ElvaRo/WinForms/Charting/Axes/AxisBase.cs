@@ -235,7 +235,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         internal LogLabelsType m_logLabelsType;
 
-        internal System.Windows.Media.Color m_axisColorUI;
+        // The WinForms axis colour is a System.Drawing.Color: the first-commit AxisY/AxisX Construct and the theme code assign Drawing colours to it, and 014 sets AxisColor from its System.Drawing settings.
+        internal System.Drawing.Color m_axisColorUI;
 
         internal System.Windows.Media.Color m_labelsFontColorUI;
 
@@ -270,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.CreateMajorGrid();
             this.CreateMinorGrid();
             this.UpdateDateOrigin();
-            this.SetAxisColor(m_axisColor.ToPlatColor());
+            this.SetAxisColor(ChartExtensions.ToColor(m_axisColor));
             this.SetLabelsFontColor(m_labelsFontColor.ToPlatColor());
             this.CustomTicks = new CustomAxisTickCollection();
             DateTime minTime = new DateTime(this.m_lTicksDateOrigin);
@@ -347,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         private void SetLabelsFontColor(System.Windows.Media.Color color)
         {
             m_labelsFontColorUI = color;
-            m_labelsFontColor = (ColorRD)this.m_labelsFontColorUI;
+            m_labelsFontColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_labelsFontColorUI;
         }
 
         [OnDeserialized]
@@ -921,7 +922,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     throw new Exception("Set ScrollMode to 'None' to apply Logarithmic scale.");
                 }
-                if (newValue != ScaleType.Linear && ((AxisX)axis).HasEnabledScaleBreaks())
+                if (newValue != ScaleType.Linear && ((AxisX)axis).HasScales())
                 {
                     throw new Exception("Set ScaleType to 'Linear', if ScaleBreaks are enabled");
                 }
@@ -1131,22 +1132,22 @@ namespace ElvaRo.WinForms.Charting.Axes
         #region AxisColor
         /// <summary>Implementation of AxisColor dependency property.</summary>
         public static readonly DependencyProperty AxisColorProperty =
-            DependencyProperty.Register("AxisColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(System.Windows.Media.Colors.Black, (PropertyChangedCallback) AxisColorChanged));
+            DependencyProperty.Register("AxisColor", typeof(System.Drawing.Color), typeof(AxisBase), new PropertyMetadata(System.Drawing.Color.Black, (PropertyChangedCallback) AxisColorChanged));
 
         /// <summary>
         /// Gets or sets axis line color. This is a dependency property.
         /// </summary>
         [Description("Gets or sets axis line color. This is a dependency property.")]
-        public System.Windows.Media.Color AxisColor
+        public System.Drawing.Color AxisColor
         {
-            get { return (System.Windows.Media.Color)GetValue(AxisColorProperty); }
+            get { return (System.Drawing.Color)GetValue(AxisColorProperty); }
             set { SetValue(AxisColorProperty, value); }
         }
 
         internal static void AxisColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;
-            var newValue = (System.Windows.Media.Color)e.NewValue;
+            var newValue = (System.Drawing.Color)e.NewValue;
             if (axis.m_axisColorUI == newValue)
             {
                 return;
@@ -1156,10 +1157,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             axis.InvalidateChart(0u, null);
         }
 
-        private void SetAxisColor(System.Windows.Media.Color color)
+        private void SetAxisColor(System.Drawing.Color color)
         {
             m_axisColorUI = color;
-            m_axisColor = (ColorRD)m_axisColorUI;
+            m_axisColor = ChartExtensions.ColorToRD(m_axisColorUI);
         }
         #endregion
 
@@ -4569,7 +4570,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 var ctsl = m_listCustomAxisTicks;
                 IList<CustomAxisTick> cts = ctsl;
-                foreach (CustomAxisTick ct in cts ?? EmptyList<CustomAxisTick>.Value)
+                foreach (CustomAxisTick ct in cts ?? System.Linq.Enumerable.Empty<CustomAxisTick>())
                 {
                     if (ct.m_bVisible && m_dMinimum <= ct.m_dValue && ct.m_dValue <= m_dMaximum)
                     {

@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			RectangleRD measures = default(RectangleRD);
 			if (bDrawLabel)
 			{
-				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_drawCenter;
+				ptRealCenter = ptRealCenter2 + m_drawCenter;
 				double fLblBaselineAngle = 0;
 				var color = lineStyle.natja.ToArgb();
 				labelCenter = ptRealCenter;

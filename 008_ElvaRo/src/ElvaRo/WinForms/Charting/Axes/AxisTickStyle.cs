@@ -42,7 +42,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyle>("LineLength",
 			5,
 			new PropertyChangedCallback(OnLineLengthChanged),
-			new ChartNode.eiuij(CoerceLineLength),
+			new ChartNode.CoerceValueDelegate(CoerceLineLength),
 			new ValidateValueCallback(ValidateLineLength));
 
 		/// <summary>

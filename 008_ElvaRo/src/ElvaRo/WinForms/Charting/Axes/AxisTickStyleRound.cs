@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			ChartNode.RegisterDependencyProperty<Int32, AxisTickStyleRound>("TickMarkWidth",
 			2,
 			new PropertyChangedCallback(OnTickMarkWidthChanged),
-			new ChartNode.eiuij(CoerceTickMarkWidth),
+			new ChartNode.CoerceValueDelegate(CoerceTickMarkWidth),
 			null);
 
 		/// <summary>

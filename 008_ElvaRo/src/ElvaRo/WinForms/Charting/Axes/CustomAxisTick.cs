@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			m_strText = labelText;
 			m_dValue = axisValue;
-			SetColor(m_colorUI = m_colorTextGL.GetWPFColor());
+			SetColor(m_colorUI = (Color)m_colorTextGL);
 
             # region Dependency Property
 
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorTextGL = m_colorUI.GetLCColor();
+			m_colorTextGL = (ElvaRo.RenderingDefinitions.ColorRD)m_colorUI;
 		}
 
 		#endregion

@@ -747,9 +747,12 @@ namespace ElvaRo.WinForms.Charting.Printing
             this.MarkChanged();
         }
 
+        // Whether the preview window is still shown (PrintProvider closes it after a real print; declared in no part).
+        internal bool IsOpen { get { return !IsDisposed && Visible; } }
+
         internal void RefreshPreview()
         {
-            this.printer.RefreshPreview();
+            this.printer.UpdatePageSettings(this.pageSettings);
             this.refreshButton.Enabled = false;
         }
 

@@ -811,12 +811,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         // seriesMaxValueCount - 1 gaps; with one value per series this divides by
                         // zero and gives infinity or NaN.
                         groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1.0);
-                        double num6 = m_aValues[valueIndex].amzix.amzkd + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
+                        double num6 = m_aValues[valueIndex].m_status.vxcvn + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
                         // The group's left edge in pixels scales its index by width per group,
                         // then is changed to world units with worldPerPixel.
-                        double num7 = m_aValues[valueIndex].amzix.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
+                        double num7 = m_aValues[valueIndex].m_status.vxcvk * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
-                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].amziu * barSpacing) * worldPerPixel;
+                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
                         x = m_XAxis.m_dMinimum + groupOffset + num7 * worldPerPixel;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
@@ -838,7 +838,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         groupOffset = num8 + num7 / 2.0;
                         // Here the group is chosen by the value index itself, not by a stored
                         // group index.
-                        x = m_XAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].amziu;
+                        x = m_XAxis.m_dMinimum + groupOffset + (double)valueIndex * groupStep + barStep * m_aValues[valueIndex].m_dDrawGroupIndex;
                         barWidth = (float)num4;
                         baseY = m_dBaseLevel;
                         break;
@@ -847,7 +847,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     {
                         // Bars sharing an X value are centred on that X: shift left by half the
                         // total group width, then right to this bar's own slot.
-                        double num2 = ((0.0 - (m_aValues[valueIndex].amzix.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].amziu * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
+                        double num2 = ((0.0 - (m_aValues[valueIndex].m_status.vxcvn + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
                         x += num2;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
@@ -858,15 +858,15 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     {
                         // Stacked modes lift the bar by the stored offset of the values beneath
                         // it; the X position stays the raw value.
-                        baseY += m_aValues[valueIndex].amziw;
+                        baseY += m_aValues[valueIndex].m_dDrawStartY;
                         break;
                     }
                 case BarViewGrouping3D.StackedStretchedToSum:
                     // Stretched stacking rescales both offset and height by StackSum divided by
                     // the stored group total, so each stack reaches the same total; a zero total
                     // gives infinity or NaN.
-                    baseY += m_aValues[valueIndex].amziw * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].amzix.amzkc;
-                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].amzix.amzkc;
+                    baseY += m_aValues[valueIndex].m_dDrawStartY * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_status.vxcvm;
+                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_status.vxcvm;
                     break;
             }
         }
@@ -903,7 +903,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 // For ellipsoids a shared unit sphere mesh is made at half the detail level per
                 // direction; each bar below also builds its own.
-                natwd = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                natwd = m_Chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
             }
             double num2 = m_XAxis.m_dMaximum - m_XAxis.m_dMinimum;
             float num4 = (float)m_dBarWidth;
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             global::tasrn barDrawData3D3 = new global::tasrn(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
-                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].amziw + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
+                            SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
                             barDrawData3D3.anbcx.Minimum = position2;
                             barDrawData3D3.anbcx.Maximum = position2;
@@ -948,7 +948,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     case BarViewGrouping3D.StackedStretchedToSum:
                         {
                             global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Title);
-                            double num13 = m_dBaseLevel + m_aValues[0].amziw * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].amzix.amzkc / 2.0;
+                            double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.vxcvm + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.vxcvm / 2.0;
                             SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, num13, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
                             barDrawData3D.anbcx.Minimum = position3;
@@ -1024,13 +1024,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
                             barDrawData3D.anbcx.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
                             barDrawData3D.anbcx.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.naupl = m_Chart.m_rd.angcf(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            barDrawData3D.naupl = m_Chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
                             m_Chart.m_rd.ChangeVerticeColors3D(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
                             barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            m_Chart.m_rd.amwdo(barDrawData3D.naupl, ref barDrawData3D.anbcw);
+                            m_Chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.naupl, ref barDrawData3D.anbcw);
                             barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
                             barDrawData3D.anbcw = SharpDX.Matrix.Identity;
                             break;
@@ -1087,7 +1087,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             // Mesh height is the distance between the axis-mapped base and top, so bars below the
             // base level get a positive height too.
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbp(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
+            return m_Chart.m_rd.MakeBoxDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateBeveledBar(double yValue, double baseLevel, float width, float depth)
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbt(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
+            return m_Chart.m_rd.MakeBeveledBoxDrawData3D(width, num3, depth, bevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel)
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
             // Round shapes use half the width as radius; the depth argument is not used for them.
-            return m_Chart.m_rd.angbr(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
+            return m_Chart.m_rd.MakeCylinderDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateConeBar(double yValue, double baseLevel, float width, float depth, int detailLevel, bool reversed = false)
@@ -1117,7 +1117,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbs(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
+            return m_Chart.m_rd.MakeConeDrawData3D(width / 2f, num3, detailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreateRoundedCylinderBar(double yValue, double baseLevel, float width, float depth, int detailLevel, int cornerDetailLevel)
@@ -1127,7 +1127,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num2 = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num3 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num4 = (float)Math.Abs(num3 - num2);
-            return m_Chart.m_rd.angbq(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
+            return m_Chart.m_rd.MakeRoundedCylinderDrawData3D(width / 2f, num4, num, detailLevel, cornerDetailLevel, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor);
         }
 
         private ElvaRo.RenderingEngine.DrawData CreatePyramidBar(double yValue, double baseLevel, float width, float depth, bool reversed = false)
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double num = m_YAxis.AxisValueToCoord(baseLevel, view3D.m_dimensions.m_dHeight);
             double num2 = m_YAxis.AxisValueToCoord(yValue + baseLevel, view3D.m_dimensions.m_dHeight);
             float num3 = (float)Math.Abs(num2 - num);
-            return m_Chart.m_rd.angbu(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
+            return m_Chart.m_rd.MakePyramidDrawData3D(width, num3, depth, new SharpDX.Vector3(0f, 0f, 0f), m_material.m_3DMaterial.m_diffuseColor, reversed);
         }
 
         /// <summary>

@@ -1398,7 +1398,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       if (useDIP)
       {
-        UserInteractiveObject.brtpk(ref x, ref y);
+        UserInteractiveObject.DipToPixels(ref x, ref y);
       }
 
       SharpDX.Ray ray3D = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y)); // Ray unprojected from 3D space to mouse position

@@ -281,8 +281,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             if (m_legendBoxObject != null)
             {
-                m_legendBoxObject.m_rectSymbol = RectangleRD.Empty;
-                m_legendBoxObject.m_rectText = RectangleRD.Empty;
+                m_legendBoxObject.m_rectColorBox = RectangleRD.Empty;
+                m_legendBoxObject.m_rectTitle = RectangleRD.Empty;
             }
         }
 
@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // Convert from device-independent units before mapping to the axis, since the axis
             // maps absolute image coordinates.
             if(useDIP)
-                UserInteractiveObject.TranslateCoordinatesFromDIP(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
 
             double angle = 0, amplitude = 0;
             // Angle and amplitude for the hit test come from the axis, using half the radius in
@@ -987,16 +987,16 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
         void ILegendBoxItem.whdew(RectangleRD rec)
         {
-            m_legendBoxObject.m_rectSymbol = rec;
+            m_legendBoxObject.m_rectColorBox = rec;
         }
         void ILegendBoxItem.whdeu(RectangleRD rec)
         {
-            m_legendBoxObject.m_rectText = rec;
+            m_legendBoxObject.m_rectTitle = rec;
         }
         void ILegendBoxItem.whdev(RectangleRD rec)
         {
             if (m_legendBoxObject != null)
-                m_legendBoxObject.m_rectBorder = rec;
+                m_legendBoxObject.m_rectCheckBox = rec;
         }
         void ILegendBoxItem.whdex(int x1, int y1, int width, int height, bool bDirtyLook, IRenderingEngine rd, LegendBoxBase legendBase)
         {

@@ -2048,10 +2048,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (naucl == null || rebuild)
                 {
                     DrawData.DisposeAndNull(ref naucl);
-                    naucl = engine.MakeLegendIconLineDrawData(width, new PointFloat[2]
+                    naucl = engine.MakeLegendIconLineDrawData(width, new ElvaRo.RenderingDefinitions.PointFloat[2]
                     {
-                        new PointFloat(x, y),
-                        new PointFloat(x + width, y)
+                        new ElvaRo.RenderingDefinitions.PointFloat(x, y),
+                        new ElvaRo.RenderingDefinitions.PointFloat(x + width, y)
                     }, false, (float)m_dLineWidth, ElvaRo.RenderingDefinitions.LinePattern.Solid, ElvaRo.RenderingDefinitions.LineAntialias.Normal, natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                 }
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, false);
@@ -2076,10 +2076,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 lineStyle.Color = natja.ToColor();
                 lineStyle.AntiAliasing = LineAntialias.Normal;
                 lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                DrawDataGdi line = graphics.dyclx(width, new PointFloat[2]
+                DrawDataGdi line = graphics.dyclx(width, new ElvaRo.RenderingDefinitions.PointFloat[2]
                 {
-                    new PointFloat(x, y),
-                    new PointFloat(x + width, y)
+                    new ElvaRo.RenderingDefinitions.PointFloat(x, y),
+                    new ElvaRo.RenderingDefinitions.PointFloat(x + width, y)
                 }, lineStyle);
                 RectangleRD clientRD = LightningChart.ibiqr(legendBox, true);
                 if (0 < clientRD.Width && 0 < clientRD.Height)

@@ -59,6 +59,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal Fill m_fillLegendIcon;
         [NonSerialized]
         internal DrawData D2DPath_lowLineSegm_AlignedForLegend;
+        // The high-side twins of the legend-icon draw data (016 m_ddLegendIconLine / m_ddLegendIconPoint), which whdex/whdey and FreeDrawData
+        // use under these names; declared in no piece.
+        [NonSerialized]
+        internal DrawData D2DPath_highLineSegm_AlignedForLegend;
+        [NonSerialized]
+        internal DrawData D2DBitmap_highend;
         [NonSerialized]
         internal DrawData D2DBitmap_lowend;
         [NonSerialized]
@@ -1798,7 +1804,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return false;
 			}
 
-            ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view = m_ptrRefToOldOrOwnerIView as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+            ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view = m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
             if (view != null && ChartExtensions.IsValid(m_ptrRefToOldOrOwnerGraphics, false))
             {
                 // Positions outside the view margins never hit.
@@ -2385,7 +2391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         void ILegendBoxItem.whdex(int left, int top, int width,
 			int height, bool bAllowUpdateDrawData, IRenderingEngine rd, LegendBoxBase ownerLegendBox)
 		{
-			if (!(m_ptrRefToOldOrOwnerIView is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY))
+			if (!(m_Parent is ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY))
 			{
 				return;
 			}
@@ -2417,7 +2423,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					// 100 at the top. The weight blends the fill color with the back color.
 					// Example: height 16 with the vertex 4 px above the bottom gives 25.
 					double weight = 100f * ((yBottom - drawPoints[i].Y) / height);
-					colors[i] = m_fill.m_color.CalculateGradient(m_fill.m_backColorRD, weight);
+					colors[i] = m_fill.m_color.CalculateGradient(m_fill.m_colorGradient, weight);
 				}
 				
 				// The renderer's antialias and clip states are changed for the icon and restored
@@ -2565,7 +2571,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						
 						rd.MakeShapeListDrawData(ref D2DBitmap_lowend, new RenderingDefinitions.PointFloat[] {
 							new RenderingDefinitions.PointFloat(pointX + width / 2, pointY + height / 2) },
-							ChartRenderHelper.ToPointDrawStyle(m_pointStyleLow),
+							ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_pointStyleLow),
 							true,
 							false,
 							null,
@@ -2635,7 +2641,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 						rd.MakeShapeListDrawData(ref D2DBitmap_highend, new RenderingDefinitions.PointFloat[] {
 							new RenderingDefinitions.PointFloat(pointX + width / 2, pointY - height / 2) },
-							ChartRenderHelper.ToPointDrawStyle(m_pointStyleHigh),
+							ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_pointStyleHigh),
 							true, 
 							false,
 							null, 
@@ -2660,7 +2666,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int width, int height, gtawf exporter,
 			LegendBoxBase ownerLegendBox)
 		{
-            var chartView = m_ptrRefToOldOrOwnerIView as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+            var chartView = m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
             if (chartView == null) return;
 
 			int x1 = left;
@@ -2678,12 +2684,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (LightningChart.IsSeriesLegendVisible(ownerLegendBox, ref legendRect, true))
 			{
                 // The legend clip rectangle is replaced while exporting and restored at the end.
-                RectangleRD oldLp = new RectangleRD(chartView.m_rectLegendClipRect.Location.X, chartView.m_rectLegendClipRect.Location.Y, chartView.m_rectLegendClipRect.Width, chartView.m_rectLegendClipRect.Height);
-                chartView.m_rectLegendClipRect = new RectangleRD((int)legendRect.X, (int)legendRect.Y, (int)legendRect.Width, (int)legendRect.Height);
+                RectangleRD oldLp = exporter.dyckz();
+                exporter.dycla(new RectangleRD((int)legendRect.X, (int)legendRect.Y, (int)legendRect.Width, (int)legendRect.Height));
 
 				RenderingDefinitions.PointFloat[] points = GenerateMarkerTriangle(left, top, width, height);
 
-				exporter.AddItem(exporter.CreatePolygon(points, m_fill.m_color, false), true);
+				exporter.dyckj(exporter.dyclm(points, m_fill.m_color, false), true);
 
 				if (this.m_bLineVisibleLow && this is HighLowSeries)
 				{
@@ -2694,17 +2700,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					if (2 < widthBackup)
 						m_lineStyleLow.m_dWidth = 2;
 
-					ExportPathItem item = exporter.CreatePolyline(new RenderingDefinitions.PointFloat[]{
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi item = exporter.dyckq(new RenderingDefinitions.PointFloat[]{
 							new RenderingDefinitions.PointFloat(x1, yBottom),
 							new RenderingDefinitions.PointFloat(x2, yLower),
 							new RenderingDefinitions.PointFloat(x3, yLower) },
 							false,
-							m_lineStyleLow,
-						    false);
+							m_lineStyleLow, false, null);
 					m_lineStyleLow.natjn = shapeBackup;
 					m_lineStyleLow.m_dWidth = widthBackup;
 
-					exporter.AddItem(item, true);
+					exporter.dyckj(item, true);
 				}
 
 				if (this.m_bLineVisible)
@@ -2715,17 +2720,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						m_lineStyle.m_dWidth = 2;
 
 					m_lineStyle.natjn = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-					ExportPathItem item = exporter.CreatePolyline(new RenderingDefinitions.PointFloat[]{
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi item = exporter.dyckq(new RenderingDefinitions.PointFloat[]{
 							new RenderingDefinitions.PointFloat(x1, yUpper),
 							new RenderingDefinitions.PointFloat(x2, yTop),
 							new RenderingDefinitions.PointFloat(x3, yMid) },
 							false,
-							m_lineStyle,
-							false);
+							m_lineStyle, false, null);
 					m_lineStyle.natjn = shapeBackup;
 					m_lineStyle.m_dWidth = widthBackup;
 
-					exporter.AddItem(item, true);
+					exporter.dyckj(item, true);
 				}
 
 				float pointAreaSize = width / 2f;
@@ -2768,16 +2772,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						pointY += (int)offset.Y - 4;
 					}
 
-					ExportPathItem item = exporter.CreatePoints(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY + height / 2) },
-							ChartRenderHelper.ToExportPointStyle(this.m_pointStyleLow),
-							PointColoringTarget.Off,
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi item = exporter.dyclv(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY + height / 2) },
+							this.m_pointStyleLow,
                             null);
 
 					m_pointStyleLow.m_dWidth = widthBackup;
 					m_pointStyleLow.m_dHeight = heightBackup;
 					m_pointStyle.m_dBorderWidth = borderWidthBackup;
 
-					exporter.AddItem(item, true);
+					exporter.dyckj(item, true);
 				}
 
 				if (this.m_bPointsVisibleHigh)
@@ -2818,18 +2821,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						pointX -= (int)offset.X;
 						pointY += (int)offset.Y;
 					}
-					ExportPathItem item = exporter.CreatePoints(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY - height / 2) },
-					 ChartRenderHelper.ToExportPointStyle(this.m_pointStyleHigh),
-					 PointColoringTarget.Off,
+					ElvaRo.RenderingEngines.Gdi.DrawDataGdi item = exporter.dyclv(new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(pointX + width / 2, pointY - height / 2) },
+					 this.m_pointStyleHigh,
 					 null);
 
 					m_pointStyleHigh.m_dWidth = widthBackup;
 					m_pointStyleHigh.m_dHeight = heightBackup;
 					m_pointStyleHigh.m_dBorderWidth = borderWidthBackup;
 
-					exporter.AddItem(item, true);
+					exporter.dyckj(item, true);
 				}
-				chartView.m_rectLegendClipRect = oldLp;
+				exporter.dycla(oldLp);
 			}
 		}
 

@@ -128,18 +128,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal static ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
-            ElvaRo.DirectXInit.XY.SurfaceFillStyle eStyle =
-                ElvaRo.DirectXInit.XY.SurfaceFillStyle.None;
+            ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle eStyle =
+                ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.None;
             switch (surfaceSeries.m_fillStyle)
             {
                 case IntensityFillStyle.FromSurfacePoints:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.FromSurfacePoints;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
                     break;
                 case IntensityFillStyle.Paletted:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.PalettedByY;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
                     break;
                 case IntensityFillStyle.Toned:
-                    eStyle = ElvaRo.DirectXInit.XY.SurfaceFillStyle.Toned;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.Toned;
                     break;
                 case IntensityFillStyle.None:
                     break;
@@ -486,10 +486,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         double x;
                         // X is cast to int before conversion, so the reported X is snapped to a
                         // whole pixel while Y keeps its fraction.
-                        m_axisX.CoordToValueNonDPI((int)closestScreenCoord.X, out x, false);
+                        m_axisX.CoordToValuePx((int)closestScreenCoord.X, out x, false);
                         closestValue.m_X = x;
                         double y;
-                        m_axisY.CoordToValueNonDPI(closestScreenCoord.Y, out y);
+                        m_axisY.CoordToValue(closestScreenCoord.Y, out y);
                         closestValue.m_Y = y;
                         screenCoordinates = closestScreenCoord;
 

@@ -669,7 +669,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_legendObject != null)
             {
-                m_legendObject.m_rect_image = rect;
+                m_legendObject.m_rectColorBox = rect;
             }
         }
 
@@ -677,7 +677,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_legendObject != null)
             {
-                m_legendObject.m_rect_text = rect;
+                m_legendObject.m_rectTitle = rect;
             }
         }
 
@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_legendObject != null)
             {
-                m_legendObject.m_rect_item = rect;
+                m_legendObject.m_rectCheckBox = rect;
             }
         }
 
@@ -927,8 +927,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_legendObject != null)
             {
-                m_legendObject.m_rect_image = RectangleRD.Empty;
-                m_legendObject.m_rect_text = RectangleRD.Empty;
+                m_legendObject.m_rectColorBox = RectangleRD.Empty;
+                m_legendObject.m_rectTitle = RectangleRD.Empty;
             }
         }
 
@@ -1303,7 +1303,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (useDIP)
             {
-                UserInteractiveObject.ConvertDIP(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             // When stacked y-axes are limited, hits outside this axis segment are rejected before
@@ -1325,11 +1325,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     // The plot area is the render size minus the view margins. Only positions
                     // outside it are rejected; the exact data shape is not tested here.
-                    if (y < xy.m_iMarginTop || chart.m_iRenderHeight - xy.m_iMarginBottom < y)
+                    if (y < xy.m_iMarginTop || chart.lmtcs - xy.m_iMarginBottom < y)
                     {
                         return false;
                     }
-                    if (x < xy.m_iMarginLeft || chart.m_iRenderWidth - xy.m_iMarginRight < x)
+                    if (x < xy.m_iMarginLeft || chart.lmtct - xy.m_iMarginRight < x)
                     {
                         return false;
                     }

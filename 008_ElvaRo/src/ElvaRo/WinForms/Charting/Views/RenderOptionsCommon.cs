@@ -96,12 +96,12 @@ namespace ElvaRo.WinForms.Charting.Views
 				// Changing the AA level needs a full chart reset with rendering paused around it.
 				// The renderer gets the field by ref, so it can write back the level it actually
 				// used.
-				if (uiOldLevel != this.m_uiAntiAliasLevel && this.m_Chart.IsOperational(false) && this.m_Chart.m_rd != null)
+				if (uiOldLevel != this.m_uiAntiAliasLevel && ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_rd != null)
 				{
-					this.m_Chart.PauseRendering(true);
+					this.m_Chart.FreeAllDrawData(false);
 					this.m_Chart.ResetChart(ChartResetType.Full);
-					this.m_Chart.m_rd.SetAALevel(ref this.m_uiAntiAliasLevel);
-					this.m_Chart.ResumeRendering();
+					this.m_Chart.m_rd.SetAntiAliasFactor(ref this.m_uiAntiAliasLevel);
+					this.m_Chart.Invalidate();
 				}
             }
         }
@@ -118,11 +118,11 @@ namespace ElvaRo.WinForms.Charting.Views
                 }
                 // QLAA is only pushed to a version 11 device, and only when the active view is 2D;
                 // a 3D view uses the 3D setting instead.
-                if (this.m_Chart.lmtbt is View2D && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
+                if (this.m_Chart.lmtbt is View2D && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDirectX() == 11)
                 {
-                    (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType2D == LineAntiAliasingType.QLAA;
+                    (this.m_Chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = this.m_LineAAType2D == LineAntiAliasingType.QLAA;
                     // ResumeRendering is called here with no matching pause in this method.
-                    this.m_Chart.ResumeRendering();
+                    this.m_Chart.CheckNonActivatedHandling();
                 }
             }
         }
@@ -137,10 +137,10 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
-                if (!(this.m_Chart.lmtbt is View2D) && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDeviceVersion() == 11)
+                if (!(this.m_Chart.lmtbt is View2D) && this.m_Chart.m_rd != null && this.m_Chart.m_rd.GetDirectX() == 11)
                 {
-                    (this.m_Chart.m_rd as RendererDX11).QLAA = this.m_LineAAType3D == LineAntiAliasingType.QLAA;
-                    this.m_Chart.ResumeRendering();
+                    (this.m_Chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = this.m_LineAAType3D == LineAntiAliasingType.QLAA;
+                    this.m_Chart.CheckNonActivatedHandling();
                 }
             }
         }
@@ -155,10 +155,10 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_bRenderOptionsAlreadySetToDevice = false;
                     return;
                 }
-                if (this.m_Chart.m_rd is RendererDX11)
+                if (this.m_Chart.m_rd is ElvaRo.RenderingEngine11.RenderingEngine11)
                 {
-                    (this.m_Chart.m_rd as RendererDX11).LineOffset = this.m_LineOffset.ToPointFloatRD();
-                    this.m_Chart.ResumeRendering();
+                    (this.m_Chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).LineOffset = this.m_LineOffset.PointDoubleToPointRD();
+                    this.m_Chart.CheckNonActivatedHandling();
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 this.m_Chart.SuspendRendering();
                 this.m_Chart.m_rd.SetVSync(this.m_bVSync);
-                this.m_Chart.ResumeRendering();
+                this.m_Chart.CheckNonActivatedHandling();
             }
         }
 
@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // is used for its side effect of emptying cached title rectangles, so titles are
                 // measured again; the collected list is then thrown away.
                 this.m_Chart.HighqualityFontConflictCheck();
-                this.m_Chart.m_rd.SetFontRenderQuality((FontsRenderQualityRD)this.m_fontsQuality);
+                this.m_Chart.m_rd.SetFontsQuality((ElvaRo.RenderingDefinitions.FontsRenderingQuality)this.m_fontsQuality);
                 // Initial capacity of 100000 entries, reserved before the node tree is walked.
                 List<object> container = new List<object>(100000);
                 GetDisposableObjects(this.m_Chart, container);
@@ -232,13 +232,13 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bUpdate = false;
             // A device reset is flagged when the value differs from the renderer's current state
             // or from the previous value.
-            if (this.m_bForceDeviceCreateOnResize != this.m_Chart.m_rd.IsResizeByRecreateEnabled() || bOldValue != this.m_bForceDeviceCreateOnResize)
+            if (this.m_bForceDeviceCreateOnResize != this.m_Chart.m_rd.ForceRecreateDeviceOnResize() || bOldValue != this.m_bForceDeviceCreateOnResize)
             {
-                this.m_Chart.m_bDeviceResetRequired = true;
+                this.m_Chart.lmtfq = true;
                 bUpdate = true;
             }
             if (bUpdate)
-                this.m_Chart.ResumeRendering();
+                this.m_Chart.CheckNonActivatedHandling();
             // Unlike the other setters, this marks the options as applied even when no update was
             // needed.
             this.m_bRenderOptionsAlreadySetToDevice = true;
@@ -387,22 +387,22 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     #region Important: Set only values that are different.
                     // Changing or rechecking some of these makes the device to be reset, which is slow.
-                    bool forceDeviceCreateOnResize = m_Chart.m_rd.IsResizeByRecreateEnabled();
+                    bool forceDeviceCreateOnResize = m_Chart.m_rd.ForceRecreateDeviceOnResize();
 
                     // Checks are ordered so the first mismatch is enough; any of them means the
                     // device has to be reset, which then applies all of them together.
                     if (!m_deviceType.IsSameDeviceGeneration(m_Chart.m_deviceType))
                         deviceResetRequired = true;
-                    else if (m_Chart.m_rd.GetAALevel() != m_uiAntiAliasLevel)
+                    else if (m_Chart.m_rd.AntiAliasFactor() != m_uiAntiAliasLevel)
                         deviceResetRequired = true;
-                    else if ((int)m_Chart.m_rd.GetFontRenderQuality() != (int)m_fontsQuality)
+                    else if ((int)m_Chart.m_rd.FontsQuality() != (int)m_fontsQuality)
                         deviceResetRequired = true;
                     else if (this.m_bForceDeviceCreateOnResize != forceDeviceCreateOnResize)
                         deviceResetRequired = true;
 
                     if (deviceResetRequired)
                     {
-                        m_Chart.m_bDeviceResetRequired = true;
+                        m_Chart.lmtfq = true;
                         bNewFields = true;
                     }
                     else
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         // V-sync and line settings can change without a reset, so they are only
                         // renewed when no reset is pending. bForce applies them even when the
                         // stored value seems unchanged.
-                        if (m_Chart.m_rd.GetVSync() != m_bVSync)
+                        if (m_Chart.m_rd.VSync() != m_bVSync)
                         {
                             m_Chart.m_rd.SetVSync(m_bVSync);
                             if (!deviceResetRequired)
@@ -591,7 +591,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     m_deviceType = value;
                     if (m_Chart != null)
                     {
-                        m_Chart.m_bDeviceResetRequired = true;
+                        m_Chart.lmtfq = true;
                         m_Chart.FullRepaint();
                     }
                 }
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting.Views
 					this.m_gpuPreference = value;
 					if (this.m_Chart != null)
 					{
-						this.m_Chart.m_bDeviceResetRequired = true;
+						this.m_Chart.lmtfq = true;
 						this.m_Chart.FullRepaint();
 					}
 				}

@@ -915,16 +915,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             // The shadow is only built when a border path exists. It is the same polygon moved by
             // the shadow offset and filled with the same colour value as the fill.
-            if (m_ddGDIFillStencil != null && m_ddGDIFillStencil.mttbf != null && m_ddGDIFillStencil.mttbf.Count > 0)
+            if (m_ddGDIFillStencil != null && m_ddGDIFillStencil.Points != null && m_ddGDIFillStencil.Points.Count > 0)
             {
 
                 float offsetX = m_shadow.m_offset.m_iX;
                 float offsetY = m_shadow.m_offset.m_iY;
-                int count = m_ddGDIFillStencil.mttbf.Count;
+                int count = m_ddGDIFillStencil.Points.Count;
                 PointFloat[] shadowPoints = new PointFloat[count];
                 if (0 < count)
                 {
-                    PointFloat[] borderPoints = m_ddGDIFillStencil.mttbf.ToArray();
+                    ElvaRo.RenderingDefinitions.PointFloat[] borderPoints = m_ddGDIFillStencil.Points.ToArray();
                     for (int k = 0; k < count; k++)
                     {
                         shadowPoints[k].X = borderPoints[k].X + offsetX;

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Creates Callout Annotation 3D element in local XYZ space.
         /// </summary>
-        private void MakeBoxAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
+        private void MakeBoxAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out global::RenderPrimitive fillElement, out global::RenderPrimitive borderElement)
         {
             // Both outputs start as null so every early return leaves the caller with no fill and
             // no border element.
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
-            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+            fillElement = fill as global::RenderPrimitive;
             if (this.m_bBorderVisible == true)
             {
                 // The outline is the closed loop 0,1,3,2,0, which is 5 points. A tail inserts 3
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Creates Rounded Rectangle Annotation 3D element in local XYZ space.
         /// </summary>
-        private void MakeRoundedAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
+        private void MakeRoundedAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out global::RenderPrimitive fillElement, out global::RenderPrimitive borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -668,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
-            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+            fillElement = fill as global::RenderPrimitive;
             // 
             if (this.m_bBorderVisible == true)
             {
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Creates Ellipse Annotation 3D element in local XYZ space.
         /// </summary>
-        private void MakeEllipseAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
+        private void MakeEllipseAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out global::RenderPrimitive fillElement, out global::RenderPrimitive borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
-            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+            fillElement = fill as global::RenderPrimitive;
             // 
             if (this.m_bBorderVisible == true)
             {
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// <summary>
         /// Creates Pointer Annotation 3D element in local XYZ space.
         /// </summary>
-        private void MakeTriangleAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi fillElement, out ElvaRo.RenderingEngines.Gdi.DrawDataGdi borderElement)
+        private void MakeTriangleAnnotationDrawDataGDI(Matrix transform, PointFloat center, Vector2[] corners, out global::RenderPrimitive fillElement, out global::RenderPrimitive borderElement)
         {
             fillElement = null;
             borderElement = null;
@@ -917,7 +917,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].Y = trianglePoints[2].Y;
             global::ElvaRo.RenderingEngine.DrawData fill = null;
             this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
-            fillElement = fill as ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+            fillElement = fill as global::RenderPrimitive;
             //
             if (this.m_bBorderVisible == true)
             {

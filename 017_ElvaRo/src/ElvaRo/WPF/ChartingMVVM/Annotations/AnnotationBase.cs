@@ -4,6 +4,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WPF.ChartingMVVM.Views;
+using DrawDataGdi = global::RenderPrimitive;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {

@@ -603,7 +603,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region internal virtual void ResetLayoutCache()
 
-        internal virtual void ResetLayoutCache()
+        internal virtual void FreeLegendBoxIconData()
         {
             if (m_legendBoxObject != null)
             {
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 UpdateAxis();
                 FreeDrawData();
-                ResetLayoutCache();
+                FreeLegendBoxIconData();
             }
             if (this.m_material != null)
             {

@@ -1256,19 +1256,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // top-left corner, as written in ConvertImageToSubLayer.
         if (rendInterval == 0)
         {
-          left = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX - (imageData[iDL].SizeX / 2), false, null));
-          width = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX / 2, false, null)) - left;
+          left = MathRoutines.RoundToInt(m_axisX.mtyav(imageData[iDL].PositionX - (imageData[iDL].SizeX / 2), false, null));
+          width = MathRoutines.RoundToInt(m_axisX.mtyav(imageData[iDL].PositionX + imageData[iDL].SizeX / 2, false, null)) - left;
 
-          top = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY + imageData[iDL].SizeY / 2));
-          height = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY / 2)) - top;
+          top = MathRoutines.RoundToInt(m_axisY.ValueToCoordNonDPI(imageData[iDL].PositionY + imageData[iDL].SizeY / 2));
+          height = MathRoutines.RoundToInt(m_axisY.ValueToCoordNonDPI(imageData[iDL].PositionY - imageData[iDL].SizeY / 2)) - top;
         }
         else
         {
-          left = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX, false, null));
-          width = MathRoutines.RoundToInt(m_axisX.Value2Pixel(imageData[iDL].PositionX + imageData[iDL].SizeX, false, null)) - left;
+          left = MathRoutines.RoundToInt(m_axisX.mtyav(imageData[iDL].PositionX, false, null));
+          width = MathRoutines.RoundToInt(m_axisX.mtyav(imageData[iDL].PositionX + imageData[iDL].SizeX, false, null)) - left;
 
-          top = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY));
-          height = MathRoutines.RoundToInt(m_axisY.Value2Pixel(imageData[iDL].PositionY - imageData[iDL].SizeY)) - top;
+          top = MathRoutines.RoundToInt(m_axisY.ValueToCoordNonDPI(imageData[iDL].PositionY));
+          height = MathRoutines.RoundToInt(m_axisY.ValueToCoordNonDPI(imageData[iDL].PositionY - imageData[iDL].SizeY)) - top;
 
         }
         // Check width negativity

@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             // The array and its used count are swapped under the transform lock, so a draw pass
             // never sees one without the other.
-            lock (li.m_lockAxisTransformValues)
+            lock (li.m_lockDataPoints)
             {
                 li.m_pointsWithErrors = aPoints;
                 if (li.m_pointsWithErrors != null) li.m_iPointCount = li.m_pointsWithErrors.Length;
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 return;
             }
-            lock (li.m_lockAxisTransformValues)
+            lock (li.m_lockDataPoints)
             {
                 li.m_points = aPoints;
                 if (li.m_points != null) li.m_iPointCount = li.m_points.Length;

@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return m_bShowInLegendBox;
         }
 
-        internal override ColorRD GetTitleColor()
+        internal override ColorRD GetTitleTextColor()
         {
             return m_title.m_color;
         }
@@ -1698,7 +1698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets fill color.
         /// </summary>
         /// <returns>Fill color.</returns>
-        internal override ColorRD GetFillColor()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             return m_fill.m_color;
         }

@@ -1011,7 +1011,7 @@ using SCG = System.Collections.Generic;
     {
       if (useDIP) {
         // Converts the DIP input to device pixels in place before the test.
-        UserInteractiveObject.brtpk(ref x, ref y);
+        UserInteractiveObject.DipToPixels(ref x, ref y);
       }
 
       return this.PositionOverGraph(new CoordXY(x, y));
@@ -1047,7 +1047,7 @@ using SCG = System.Collections.Generic;
         float wHalf = (float) (this.m_dimensions.m_dWidth / 2);
         float hHalf = (float) (this.m_dimensions.m_dHeight / 2);
         float dHalf = (float) (this.m_dimensions.m_dDepth / 2);
-        if (this.dgnet(ref r, out p) &&
+        if (this.RayZoomPlaneIntersectionZ3D(ref r, out p) &&
             -wHalf <= p.X && p.X <= wHalf &&
             -hHalf <= p.Y && p.Y <= hHalf)
         {
@@ -1056,7 +1056,7 @@ using SCG = System.Collections.Generic;
         else
         {
           // Check ray intersection with Y=0 plane.
-          if (this.dgneu(ref r, out p) &&
+          if (this.RayZoomPlaneIntersectionY3D(ref r, out p) &&
               -wHalf <= p.X && p.X <= wHalf &&
               -dHalf <= p.Z && p.Z <= dHalf)
           {
@@ -1065,7 +1065,7 @@ using SCG = System.Collections.Generic;
           else
           {
             // Check ray intersection with Z=0 plane.
-            if (this.dgnev(ref r, out p) &&
+            if (this.RayZoomPlaneIntersectionX3D(ref r, out p) &&
                 -hHalf <= p.Y && p.Y <= hHalf &&
                 -dHalf <= p.Z && p.Z <= dHalf)
             {

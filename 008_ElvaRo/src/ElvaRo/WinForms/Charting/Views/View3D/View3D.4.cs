@@ -615,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // natxp receives the intersection point. It is overwritten by each later plane
                 // test in the same call, so it holds the last tested plane's hit.
-                if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionZ3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     // The plot box is centred on the origin, so a plane hit counts only within
                     // plus or minus half of each dimension. With a width of 200, X must lie in
@@ -628,7 +628,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomXZ || zoomAction == UserInteractiveDeviceButtonAction3D.PanPrimaryXZ)
             {
-                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionY3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomYZ || zoomAction == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionX3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
@@ -652,14 +652,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // X, XY or YZ for Y, XZ or YZ for Z. It stays None when no plane is hit. A hit
                 // outside the first plane's bounds falls back to the second plane.
                 m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionY3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
                     if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
-                    else if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                    else if (RayZoomPlaneIntersectionZ3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
                         m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                         float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
@@ -667,7 +667,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             return true;
                     }
                 }
-                else if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                else if (RayZoomPlaneIntersectionZ3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
@@ -679,14 +679,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomY)
             {
                 m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXYPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionZ3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXY;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
                     if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfHeight <= this.m_vec3RayCastingStartForRotate.Y && this.m_vec3RayCastingStartForRotate.Y <= halfHeight)
                         return true;
-                    else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                    else if (RayZoomPlaneIntersectionX3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
                         m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
@@ -694,7 +694,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             return true;
                     }
                 }
-                else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                else if (RayZoomPlaneIntersectionX3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
@@ -706,14 +706,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (zoomAction == UserInteractiveDeviceButtonAction3D.ZoomZ)
             {
                 m_activeButtonAction = UserInteractiveDeviceButtonAction3D.None;
-                if (IntersectXZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                if (RayZoomPlaneIntersectionY3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomXZ;
                     float halfWidth = (float)(this.m_dimensions.m_dWidth / 2);
                     float halfDepth = (float)(this.m_dimensions.m_dDepth / 2);
                     if (-halfWidth <= this.m_vec3RayCastingStartForRotate.X && this.m_vec3RayCastingStartForRotate.X <= halfWidth && -halfDepth <= this.m_vec3RayCastingStartForRotate.Z && this.m_vec3RayCastingStartForRotate.Z <= halfDepth)
                         return true;
-                    else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                    else if (RayZoomPlaneIntersectionX3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                     {
                         m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                         float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             return true;
                     }
                 }
-                else if (IntersectYZPlane(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
+                else if (RayZoomPlaneIntersectionX3D(ref this.m_rayRayCastingStart, out this.m_vec3RayCastingStartForRotate))
                 {
                     m_activeButtonAction = UserInteractiveDeviceButtonAction3D.ZoomYZ;
                     float halfHeight = (float)(this.m_dimensions.m_dHeight / 2);

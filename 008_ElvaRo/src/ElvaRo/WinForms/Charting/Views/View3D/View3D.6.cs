@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // instead, so the plane picked always faces the same way as the reversed direction.
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0,0, (float)(-m_dimensions.m_dDepth/2)), new SharpDX.Vector3( 0, 0, -1));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
+            double dOldA = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, 0, (float)(m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(0, 0, 1));
@@ -569,7 +569,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // normal +Y).
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, 1, 0));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
+            double dOldA = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3(0, (float)(-m_dimensions.m_dHeight / 2), 0), new SharpDX.Vector3(0, -1, 0));
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // has no effect on a plane whose normal lies along X.
             SharpDX.Plane intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(-m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(-1, 0, 0));
 
-            double dOldA = Misc.VectorMath.VectorMath.VectorAngleRadians(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
+            double dOldA = MathRoutines.AngleRadBetweenVectors(-m_rayRayCastingStart.Direction, intersectionPlane.Normal);
             if (dOldA > Math.PI / 2)
             {
                 intersectionPlane = new SharpDX.Plane(new SharpDX.Vector3((float)(m_dimensions.m_dWidth / 2), 0, (float)(-m_dimensions.m_dDepth / 2)), new SharpDX.Vector3(1, 0, 0));

@@ -20,9 +20,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     [Description("Wall base class.")]
     public class WallBase : UserInteractiveObject
     {
-        // Hooks that the subclasses override; the base does nothing.
-        internal virtual void CompileLineInformation(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid) { primaryIndex = default; secondaryIndex = default; primaryGrid = default; primarySubGrid = default; secondaryGrid = default; secondarySubGrid = default; }
-        internal virtual void CalculateGrids(out int[] longitudinalIndices, out int[] latitudinalIndices, out Vector3[] lines1, out Vector3[] lines2, out Vector3[] lines3, out Vector3[] lines4) { longitudinalIndices = default; latitudinalIndices = default; lines1 = default; lines2 = default; lines3 = default; lines4 = default; }
 
         [field: NonSerialized] internal DriverResource m_drWallMesh;
         [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
@@ -160,11 +157,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void Resources_Dispose()
         {
-            RenderAPIDriver.DisposeResource(m_drWallXMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallXMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallMesh);
+            DriverResource.Dispose(m_drWallXMajorGrid);
+            DriverResource.Dispose(m_drWallXMinorGrid);
+            DriverResource.Dispose(m_drWallYMajorGrid);
+            DriverResource.Dispose(m_drWallYMinorGrid);
+            DriverResource.Dispose(m_drWallMesh);
             m_drWallXMajorGrid = null;
             m_drWallXMinorGrid = null;
             m_drWallYMajorGrid = null;
@@ -180,11 +177,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // The bounding box is cleared first so that pointer hits miss while the wall is
                 // hidden or when rebuilding fails.
                 m_wallBoundingBox = default(BoundingBox);
-                RenderAPIDriver.DisposeResource(m_drWallXMajorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallXMinorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallYMajorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallYMinorGrid);
-                RenderAPIDriver.DisposeResource(m_drWallMesh);
+                DriverResource.Dispose(m_drWallXMajorGrid);
+                DriverResource.Dispose(m_drWallXMinorGrid);
+                DriverResource.Dispose(m_drWallYMajorGrid);
+                DriverResource.Dispose(m_drWallYMinorGrid);
+                DriverResource.Dispose(m_drWallMesh);
                 m_drWallXMajorGrid = null;
                 m_drWallXMinorGrid = null;
                 m_drWallYMajorGrid = null;
@@ -339,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // The mesh is built before the grid points are shifted, so the strip
                     // boundaries use the unshifted positions.
                     m_drWallMesh = CreateMesh(lengthX, lengthY, lengthZ,
-                        m_vOffset, m_material.m_materialFace.Color1, startPoints1, startPoints2);
+                        m_vOffset, m_material.m_3DMaterial.m_diffuseColor, startPoints1, startPoints2);
 
                     #region x grid
 
@@ -357,22 +354,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                             if (xAxis.m_bCustomTicksEnabled)
                             {
-                                m_drWallXMajorGrid = m_Chart.m_rd.CreateLinesClipped(GetGridCatDimPositions(xAxis,
-                                    startPoints1, gridDim1CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
+                                m_drWallXMajorGrid = m_Chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(xAxis,
+                                    startPoints1, gridDim1CatIndex), true, 1, ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1, GetGridCatDimColors(xAxis),
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, GetGridCatDimColors(xAxis),
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
                             {
-                                m_drWallXMajorGrid = m_Chart.m_rd.CreateLinesClipped(startPoints1, true, 1,
-                                    Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)xAxis.m_majorGrid.m_enumPattern,
+                                m_drWallXMajorGrid = m_Chart.m_rd.MakeLineDrawData3D(startPoints1, true, 1,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)xAxis.m_majorGrid.m_enumPattern,
                                     xAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                                     xAxis.m_majorGrid.m_color,
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                         }
 
@@ -385,13 +382,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             startMinorPoints1 = viewInternal.MoveTowardsCamera(startMinorPoints1,
                                 m_cfMinorGridShiftTowardsCamera);
 
-                            m_drWallXMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints1, true, 1,
-                                Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                (Driver_LinePattern)xAxis.m_minorGrid.m_enumPattern,
+                            m_drWallXMinorGrid = m_Chart.m_rd.MakeLineDrawData3D(startMinorPoints1, true, 1,
+                                ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                (ElvaRo.RenderingDefinitions.LinePattern)xAxis.m_minorGrid.m_enumPattern,
                                 xAxis.m_minorGrid.m_iPatternScale,
-                                VertexColorCopyMode.VertexColorCopyMode_Color1,
+                                ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                                 xAxis.m_minorGrid.m_color,
-                                BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                         }
                     }
 
@@ -411,22 +408,22 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                             if (yAxis.m_bCustomTicksEnabled)
                             {
-                                m_drWallYMajorGrid = m_Chart.m_rd.CreateLinesClipped(GetGridCatDimPositions(yAxis,
-                                    startPoints2, gridDim2CatIndex), true, 1, Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
+                                m_drWallYMajorGrid = m_Chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(yAxis,
+                                    startPoints2, gridDim2CatIndex), true, 1, ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
-                                    GetGridCatDimColors(yAxis), BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal,
+                                    GetGridCatDimColors(yAxis), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
                             {
-                                m_drWallYMajorGrid = m_Chart.m_rd.CreateLinesClipped(startPoints2, true, 1,
-                                    Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                    (Driver_LinePattern)yAxis.m_majorGrid.m_enumPattern,
+                                m_drWallYMajorGrid = m_Chart.m_rd.MakeLineDrawData3D(startPoints2, true, 1,
+                                    ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                    (ElvaRo.RenderingDefinitions.LinePattern)yAxis.m_majorGrid.m_enumPattern,
                                     yAxis.m_majorGrid.m_iPatternScale,
-                                    VertexColorCopyMode.VertexColorCopyMode_Color1,
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                                     yAxis.m_majorGrid.m_color,
-                                    BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                    ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                         }
 
@@ -437,13 +434,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             startMinorPoints2 = viewInternal.MoveTowardsCamera(startMinorPoints2,
                                 m_cfMinorGridShiftTowardsCamera);
 
-                            m_drWallYMinorGrid = m_Chart.m_rd.CreateLinesClipped(startMinorPoints2, true, 1,
-                                Driver_Options_Line.DOL_Line_SampleAlphaToCoverage,
-                                (Driver_LinePattern)yAxis.m_minorGrid.m_enumPattern,
+                            m_drWallYMinorGrid = m_Chart.m_rd.MakeLineDrawData3D(startMinorPoints2, true, 1,
+                                ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
+                                (ElvaRo.RenderingDefinitions.LinePattern)yAxis.m_minorGrid.m_enumPattern,
                                 yAxis.m_minorGrid.m_iPatternScale,
-                                VertexColorCopyMode.VertexColorCopyMode_Color1,
+                                ElvaRo.RenderingDefinitions.LineAntialias.Normal,
                                 yAxis.m_minorGrid.m_color,
-                                BufferUsageStratergy.BufferUsageStratergy_Dynamic);
+                                ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                         }
                     }
 

@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// height, Y grid lines run horizontally across the full width, all on the wall's z plane.
         /// Outputs stay null for an axis that is not found or has no grid data.
         /// </summary>
-        internal override void CompileLineInformation(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
+        internal override void GetGridCatDimIndex(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
         {
             // The index arrays stay null unless the matching axis block runs.
             primaryIndex = null;

@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// grid lines run along width, all at the wall's y height. Outputs stay null for an axis
         /// that is not found or has no grid data.
         /// </summary>
-        internal override void CompileLineInformation(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
+        internal override void GetGridCatDimIndex(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
         {
             primaryIndex = null;
             secondaryIndex = null;

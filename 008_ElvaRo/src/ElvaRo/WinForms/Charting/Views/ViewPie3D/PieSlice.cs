@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 if (m_legendBoxObject != null) m_legendBoxObject.Dispose();
                 if (m_title != null) m_title.Dispose();
 
-                RenderBuffer.DisposeMemory(ref this.__bitmap);
+                RenderBuffer.DisposeAndNull(ref this.__bitmap);
 
                 // m_pieGraphicData is created in Init_Internal, SetOwnerDevice and after
                 // deserialization, so it is expected to be non-null here.
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
             // The legend symbol bitmap is dropped so it is redrawn with the current colour at the
             // next legend draw.
-            RenderBuffer.DisposeMemory(ref this.__bitmap);
+            RenderBuffer.DisposeAndNull(ref this.__bitmap);
 
             ViewPie3D chartPie = m_ownerDevice as ViewPie3D;
 
@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
             // The old buffer is released before a new one is built. Styles other than Normal and
             // Donut get no new buffer.
-            RenderBuffer.DisposeMemory(ref this.m_pieGraphicData._VertexBuffer);
+            RenderBuffer.DisposeAndNull(ref this.m_pieGraphicData._VertexBuffer);
 
             // Calculate graphical geometry
             switch (chartPie.m_enumPieStyle)
@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                         // gives 6 segments, and zero height gives 2.
                         int segments = (int)(fShapeHeight2 * 4f) + 2;
 
-                        this.m_pieGraphicData._VertexBuffer = m_Chart.m_rd.MakePie3DGraphicsData(
+                        this.m_pieGraphicData._VertexBuffer = m_Chart.m_rd.MakePieSliceDrawData3D(
                             fShapeRadius, fShapeHeight, fShapeHeight2, _iNrOfSections, segments,
                             dStartAngle, dStopAngle,
                             new Vector3(0.0f, 0.0f, 0f),
@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                         int segments = (int)(fShapeHeight2 * 4f) + 2;
 
                         this.m_pieGraphicData._VertexBuffer =
-                                m_Chart.m_rd.MakePie3DDonutGraphicsData(
+                                m_Chart.m_rd.MakePieSliceDrawData3DTorus(
                                 fShapeRadius,
                                 fDonutInner,
                                 fShapeHeight,
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             if (useDIP)
             {
                 // DIP input is converted to pixels before the ray is built.
-                ConvDIP.ConvertDIPInput(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
             SharpDX.Ray ray = m_Chart.m_ChartBuffer.ConvertToRay(new SharpDX.Vector2(x, y));
@@ -646,9 +646,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // Slices with user interaction disabled never report a hit.
             if (!m_bUserInteraction || m_Chart == null || m_Chart.m_rd == null) return false;
 
-            float rtn = m_Chart.m_rd.RD_TestRayToShape(
+            float rtn = m_Chart.m_rd.IsMouseOver3DPieSlice(
                 m_bExplode, this.m_vertexExplodeCenter, m_pieGraphicData._VertexBuffer, ref mouseRay,
-                m_ownerDevice.m_camera.cameraPosition,
+                m_ownerDevice.m_camera.relativeViewPos,
                 out this.m_vertexHitPoint, out this.m_fMouseCollisionDistance);
 
             // float.MaxValue from the ray test means no hit.
@@ -834,7 +834,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// </summary>
         ElvaRo.WinForms.Charting.UserInteractiveObject.InteractionState ILegendBoxItem.InteractionState
         {
-            get { return m_isInteractionState; }
+            get { return m_eInteraction; }
         }
 
         /// <summary>
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         void ILegendBoxItem.whdeu(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
-                m_legendBoxObject.ItemTitleRect = rd;
+                m_legendBoxObject.m_rectTitle = rd;
         }
 
         /// <summary>
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         void ILegendBoxItem.whdev(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
-                m_legendBoxObject.ItemUnitLabelRect = rd;
+                m_legendBoxObject.m_rectCheckBox = rd;
         }
 
         /// <summary>
@@ -901,7 +901,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         void ILegendBoxItem.whdew(ElvaRo.RenderingDefinitions.RectangleRD rd)
         {
             if (m_legendBoxObject != null)
-                m_legendBoxObject.ItemUnitRect = rd;
+                m_legendBoxObject.m_rectColorBox = rd;
         }
 
         /// <summary>
@@ -927,7 +927,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             // Check for clipping
             ElvaRo.RenderingDefinitions.RectangleRD clipRD = new RectangleRD(LogoLeftX, LogoTopY - iLogoWidthY / 2, LogoWidthX, iLogoWidthY);
             // The cached bitmap is drawn only when the clipping check allows it.
-            if (LightningChart.CheckForSymbolClipping(lb, ref clipRD, false))
+            if (LightningChart.ibiqq(lb, ref clipRD, false))
                 rendeng.DrawBitmapToRendererRD(this.__bitmap);
         }
 

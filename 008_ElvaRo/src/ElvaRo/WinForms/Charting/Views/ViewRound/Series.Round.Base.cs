@@ -427,14 +427,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		{
 			if(m_legendBoxObject != null)
 			{
-				m_legendBoxObject.m_rectIcon = T0;
+				m_legendBoxObject.m_rectColorBox = T0;
 			}
 		}
 		void ILegendBoxItem.whdev(RectangleRD T0)
 		{
 			if(m_legendBoxObject != null)
 			{
-				m_legendBoxObject.m_rectUnits = T0;
+				m_legendBoxObject.m_rectCheckBox = T0;
 			}
 		}
 

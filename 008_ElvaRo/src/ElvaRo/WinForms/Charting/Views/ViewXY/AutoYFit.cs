@@ -357,14 +357,14 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 			}
 		}
 		// Calculate amount of pixel remaining for segments - a free area.
-		double iPlotAreaHeightForSegments = m_Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom - (iSegmentDenominatorSum - 1) * m_iSegmentsGap;
+		double iPlotAreaHeightForSegments = m_Chart.lmtcs - v.m_iMarginTop - v.m_iMarginBottom - (iSegmentDenominatorSum - 1) * m_iSegmentsGap;
 		// Omit extra axis parts (AutoSizeMargins).
-		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
+		if ((v.m_bAutoSizeMargins) && (m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins != null))
 		{
 			for (int i = 0; i <= iMaxIdx; i++)
 			{
-				iPlotAreaHeightForSegments -= m_Chart.a_autoSizeMargins.m_aAutoSize[ i ];
-				iPlotAreaHeightForSegments -= m_Chart.a_autoSizeMargins.m_aAutoSize2[ i ];
+				iPlotAreaHeightForSegments -= m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[ i ];
+				iPlotAreaHeightForSegments -= m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[ i ];
 			}
 		}
 		// special cases
@@ -375,8 +375,8 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		if (iPlotAreaHeightForSegments <= iMaxIdx)
 		{ // Too much segment gaps for the free pixel amount.
 			iGapForRecalculate = 0;
-			iPlotAreaHeightForSegments = m_Chart.a_iMaxY - v.m_iMarginTop - v.m_iMarginBottom;
-			m_Chart.f_AddMessage( MessageSeverity.Information, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_TOOMUCH_YAXES_GAP, null, false, null );
+			iPlotAreaHeightForSegments = m_Chart.lmtcs - v.m_iMarginTop - v.m_iMarginBottom;
+			m_Chart.ReportChartMessage( MessageSeverity.Information, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_TOOMUCH_YAXES_GAP, null, false, null );
 		}
 		// Init.
 		int y = v.m_iMarginTop;
@@ -385,9 +385,9 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		for (int t = 0; t < iMaxIdx; t++)
 		{
 			// Segment position top margin.
-			if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
+			if ((v.m_bAutoSizeMargins) && (m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins != null))
 			{ // AutoSizeMargins.
-				y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ t ];
+				y += (int)m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[ t ];
 			}
 			bAnyChanges |= (m_listYAxisSegments[ t ].natmz != y);
 			m_listYAxisSegments[ t ].natmz = y;
@@ -410,24 +410,24 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 				y += iGapForRecalculate;
 			}
 			// Segment position bottom margin.
-			if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+			if ((v.m_bAutoSizeMargins) && (m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins != null))
 			{ // AutoSizeMargins.
-				y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize2[ t ];
+				y += (int)m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[ t ];
 			}
 		}
 		// Last segment.
 		// Position.
-		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize != null))
+		if ((v.m_bAutoSizeMargins) && (m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins != null))
 		{
-			y += (int)m_Chart.a_autoSizeMargins.m_aAutoSize[ iMaxIdx ];
+			y += (int)m_Chart.m_legendBoxLayoutCalculator.GraphTopMargins[ iMaxIdx ];
 		}
 		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].natmz != y);
 		m_listYAxisSegments[ iMaxIdx ].natmz = y;
 		// Size.
-		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? m_Chart.a_iMaxY - v.m_iMarginBottom - y : 0;
-		if ((v.m_bAutoSizeMargins) && (m_Chart.a_autoSizeMargins.m_aAutoSize2 != null))
+		int height2 = m_listYAxisSegments[ iMaxIdx ].Height > 0 ? m_Chart.lmtcs - v.m_iMarginBottom - y : 0;
+		if ((v.m_bAutoSizeMargins) && (m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins != null))
 		{
-			height2 -= (int)m_Chart.a_autoSizeMargins.m_aAutoSize2[ iMaxIdx ];
+			height2 -= (int)m_Chart.m_legendBoxLayoutCalculator.GraphBottomMargins[ iMaxIdx ];
 		}
 		bAnyChanges |= (m_listYAxisSegments[ iMaxIdx ].natsb != height2);
 		m_listYAxisSegments[ iMaxIdx ].natsb = height2;
@@ -570,9 +570,9 @@ public YAxesLayout YAxesLayout
 		{
 			if (ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 			{
-				if (m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != RectangleAspectRatioMode.Free)
+				if (m_Chart.m_viewXY.m_zoomPanOptions != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null && m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
 				{
-					m_Chart.f_AddMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO + m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO2, "", false, null );
+					m_Chart.ReportChartMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO + m_Chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio.ToString() + language.LOCCHART_MSG_AXISLAYOUT_NEED_FREE_ASPECT_RATIO2, "", false, null );
 					m_YAxesLayout = YAxesLayout.Layered;
 					return;
 				}
@@ -580,8 +580,8 @@ public YAxesLayout YAxesLayout
 		}
 		if ((ChartExtensions.IsValid( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
-			m_Chart.m_viewXY.f_SetStackBarMaxSize();
-			m_Chart.m_viewXY.AdjustXAxisScroll( false );
+			m_Chart.m_viewXY.ClearAllPersistencyAreas();
+			m_Chart.m_viewXY.InvalidateDrawData(false);
 		}
 		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
@@ -610,8 +610,8 @@ public int SegmentsGap
 		}
 		if ((ChartExtensions.IsValid( m_Chart, false )) && (m_Chart.m_viewXY != null))
 		{
-			m_Chart.m_viewXY.AdjustXAxisScroll( false );
-			m_Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.InvalidateDrawData(false);
+			m_Chart.m_viewXY.ClearAllPersistencyAreas();
 		}
 		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
@@ -661,7 +661,7 @@ public int YGridStripAxisIndexLayered
 		m_iYGridAxisIndex = value;
 		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			m_Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.ClearAllPersistencyAreas();
 		}
 		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
@@ -682,7 +682,7 @@ public int XGridStripAxisIndex
 		m_iXGridAxisIndex = value;
 		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			m_Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.ClearAllPersistencyAreas();
 		}
 		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}
@@ -702,7 +702,7 @@ public XYAxisGridStrips AxisGridStrips
 		m_axisGridStrips = value;
 		if( ChartExtensions.IsValid( m_Chart, false ) && (m_Chart.m_viewXY != null))
 		{
-			m_Chart.m_viewXY.f_SetStackBarMaxSize();
+			m_Chart.m_viewXY.ClearAllPersistencyAreas();
 		}
 		ExecPropertyChanged(this, this, StdChanges.Version, "");
 	}

@@ -348,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			//only overwrite enumerated positions
 			if (!m_bManualOffsetSet && 9 <= (int) m_position && (int) m_position <= 16)
 			{
-				GraphSegmentInfo graphSegmentInfo = viewXY.m_segmentRectsInfo;
+				GraphSegmentInfo graphSegmentInfo = viewXY.natqy;
 				bool marginAutoSizeIsOn = viewXY.m_bAutoSizeMargins;
 				int segmentIndex = this.m_iSegmentIndex;
 				YAxesLayout yAxesLayout = viewXY.m_axisLayout.m_YAxesLayout;
@@ -403,7 +403,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					case LegendBoxPosition.GraphRightMarginCenter:
 					{
 						// The box is placed flush with the right edge of the view.
-						m_actualPosition.xPixels = viewXY.m_iWidth - m_actualPosition.xPixelsUsed;
+						m_actualPosition.xPixels = viewXY.m_Chart.lmtct - m_actualPosition.xPixelsUsed;
 						m_actualPosition.yPixels = (int) ((graphSegmentInfo.SegmentTops[segmentIndex] + graphSegmentInfo.SegmentBottoms[segmentIndex]) / 2f - m_actualPosition.yPixelsUsed / 2);
 						break;
 					}

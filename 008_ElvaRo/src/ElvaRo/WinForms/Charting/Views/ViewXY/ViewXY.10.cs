@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             // Runs before the location test, so it happens even when the wheel turns outside the
             // plot area.
-            ToZoomList(m_listXAxes, m_listYAxes);
+            SetZoomFactorToOne(m_listXAxes, m_listYAxes);
 
             // Zooming happens only when the pointer lies strictly inside the plot area. Pixels on
             // the margin borders do not count.
@@ -327,19 +327,19 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     // Limits are applied before the ranges are pushed to axes and series. The
                     // lists passed are copies of the current axis lists.
-                    LimitLowerAndUpperAxisValues(new List<AxisX>(m_listXAxes), new List<AxisY>(m_listYAxes), true, bRaiseEvents);
+                    EscapedXYZoom(new List<AxisX>(m_listXAxes), new List<AxisY>(m_listYAxes), true, bRaiseEvents);
                     // Range and series updates are skipped while natqv is set. Label placement and
                     // the refresh level still run.
                     if (!natqv)
                     {
-                        UpdateXYAxesValueRange(m_listXAxes, m_listYAxes);
-                        UpdateAxesAndSeries();
+                        ApplyPostStackZoomOut(m_listXAxes, m_listYAxes);
+                        TriggerZoomedXY();
                     }
                     if (m_autoLabelLocator != null)
                     {
-                        m_autoLabelLocator.AdjustToOptimalPositions();
+                        m_autoLabelLocator.AddGlobalSeriesTitles();
                     }
-                    m_iNeedsRefreshingLevel = View2D.RefreshLevel.Axes;
+                    anabi = View2D.trkou.anabl;
                 }
                 // Matches the increment made before any axis was touched.
                 lock (m_Chart.m_renderingStateLock)

@@ -54,11 +54,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				// Y axis
 				if(this.m_axisLayout != null && m_axisLayout.m_bAutoAdjustMargins && this.m_listYAxes != null)
 				{
-					// Each Y axis has its draw data freed before YAxisChanged runs for it.
+					// Each Y axis has its draw data freed before its series draw data is freed.
 					foreach(AxisY axis in this.m_listYAxes)
 					{
 						axis.FreeDrawData();
-						this.YAxisChanged(axis);
+						this.FreeDrawDataSegmentationAxisX(axis);
 					}
 				}
 			}
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					// The paint recursion counter is raised under the draw lock for the whole Y
 					// fit loop and lowered again afterwards. An exception inside
-					// SetInternalMinMaxLimits would leave it raised.
+					// FittingXaxis would leave it raised.
 					lock(this.m_Chart.m_renderingStateLock)
 					{
 						this.m_Chart.lmtgx++;
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							if(m_zoomPanOptions.m_autoYFit.m_bTargetAllYAxes || axis.m_bAllowAutoYFit)
 							{
 								bool retLimitsChange;
-								axis.SetInternalMinMaxLimits(
+								axis.FittingXaxis(
 									false, 
 									m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 
 									0, 
@@ -115,12 +115,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			else if(child is YAxisSegment)
 			{
-				// Segment space assignments exist only in the Segmented layout. They are freed and
-				// then rebuilt, in that order, so no stale segment keeps space.
+				// In the Segmented layout the axes' and the series' draw data are freed, in that order,
+				// so they are rebuilt for the new segments.
 				if(m_axisLayout != null && m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
 				{
-					FreeSegmentedYAxisSpaceAssignments();
-					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
+					ClearAllPersistencyAreas();
+					this.InvalidateDrawData(false);
 				}
 				if(ChartExtensions.IsValid(m_Chart, false))
 				{
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         LegendBoxXY legendBox = this.m_listLegendBoxes[series.m_iLegendBoxIndex];
 						if(legendBox != null && legendBox.m_bVisible)
 						{
-							series.InvalidateLegendBoxValues();
+							series.FreeLegendSamples();
 						}
 					}
 				}
@@ -169,7 +169,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// longer reserves space for other titles.
 					if(!title.m_bAutoPlacement)
 					{
-						this.m_autoLabelLocator.ExcludeTitle(title);
+						this.m_autoLabelLocator.HandleBorderedFilledTitleRemove(title);
 					}
 				}
                 #endregion
@@ -191,7 +191,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
                     else if(sender is ElvaRo.WinForms.Charting.SeriesXY.BarSeries)
                     {
-                        this.FreeBarDataPointDrawData();
+                        this.FreeDrawDataBarViewPortionsX();
                     }
 					else if(sender is Band)
 					{
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					== 
 					(UInt32)ChangeNotifyParam.RANGE)
 				{
-					this.YAxisChanged((AxisY)sender);
+					this.FreeDrawDataSegmentationAxisX((AxisY)sender);
 				}
 				if(
 					(childParamID & (UInt32)ChangeNotifyParam.MARKERTEXT) 
@@ -245,8 +245,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				if(m_axisLayout != null && this.m_axisLayout.m_bAutoAdjustMargins)
 				{
-					this.FreeSegmentedYAxisSpaceAssignments();
-					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
+					this.ClearAllPersistencyAreas();
+					this.InvalidateDrawData(false);
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
@@ -263,14 +263,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					// A range change recalculates without marker layout, and a marker layout
 					// change recalculates with it. If both flags are set, the calculation runs
 					// twice.
-					this.CalculateYAxesMinMaxChangeSubDevisions((AxisX) sender, false);
+					this.FreeDrawDataSegmentationAxisY((AxisX) sender, false);
 				}
 				if(
                     (childParamID & (UInt32)ChangeNotifyParam.MARKERLAYOUT) 
                     == 
                     (UInt32)ChangeNotifyParam.MARKERLAYOUT)
 				{
-					this.CalculateYAxesMinMaxChangeSubDevisions((AxisX) sender, true);
+					this.FreeDrawDataSegmentationAxisY((AxisX) sender, true);
 				}
 				if(
                     (childParamID & (UInt32)ChangeNotifyParam.MARKERTEXT) 
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					// Unlike a Y axis change, an X axis change only frees the segment assignments
 					// and does not rebuild them.
-					this.FreeSegmentedYAxisSpaceAssignments();
+					this.ClearAllPersistencyAreas();
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
@@ -301,13 +301,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			#region BarViewOptions
 			else if(sender is BarViewOptions)
             {
-                this.FreeBarDataPointDrawData();
+                this.FreeDrawDataBarViewPortionsX();
 			}
 			#endregion BarViewOptions
 			#region LegendBox
 			else if(sender is LegendBoxBase)
 			{
-				this.FreeLegendDrawProperties();
+				this.FreeAllLegendBoxIconData();
 
 				// natqo is set only for XY legend boxes and only when m_bAutoSizeMargins is on.
 				if(sender is LegendBoxXY && m_bAutoSizeMargins)
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // changed axis frees its own data.
                 if (m_axisLayout != null && m_axisLayout.m_bAutoAdjustMargins)
 				{
-					this.FreeSegmentedYAxisSpaceAssignments();
+					this.ClearAllPersistencyAreas();
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
 						m_Chart.m_cachedLayout = null;
@@ -365,10 +365,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
 			else if (child is AxisLayout)
 			{
-				this.FreeSegmentedYAxisSpaceAssignments();
+				this.ClearAllPersistencyAreas();
 				if (m_axisLayout != null)
 				{
-					this.CreateInitialSegmentedYAxisSpaceAssignments(false);
+					this.InvalidateDrawData(false);
 					// natqo is used when margins adjust automatically, natqp otherwise. The flag
 					// is only set when an axis layout exists.
 					if (m_axisLayout.m_bAutoAdjustMargins)
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					if(m_iCountVisibleSeries != countVisibleSeries)
 					{
-						m_autoLabelLocator.ClearAll();
+						m_autoLabelLocator.AddGlobalSeriesTitles();
 						forceRefresh = false;
 					}
 
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					if(title != null)
 					{
 						// Title needs to be in Array, make sure it its added.
-						m_autoLabelLocator.ChildHasChanged(title);
+						m_autoLabelLocator.HandleSeriesOrTitleRemove(title);
 					}
 				}
 
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 if (forceRefresh)
                 {
-                    m_autoLabelLocator.UpdateAllTitlesPlacement();
+                    m_autoLabelLocator.ClearGlobalSeriesTitles();
                 }
 			}
 

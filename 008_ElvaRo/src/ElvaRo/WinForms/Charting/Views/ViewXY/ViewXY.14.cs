@@ -385,11 +385,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// </summary>
         public void CancelRectangleZooming()
         {
-            if (_statModifier == StatModifier.Rectzooming)
+            if (anabi == View2D.trkou.anabk)
             {
                 natqv = true;
                 FreeZoomDrawData();
-                _statModifier = StatModifier.NoChange;
+                anabi = View2D.trkou.amwmd;
                 ExecPropertyChanged(this, this, 0, "");
             }
         }
@@ -410,12 +410,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // The synchronization counter is only changed under the chart's lock. The lock is held
             // just around the increment and the decrement, not during the range restore in
             // between.
-            object obj = m_Chart.m_synchronizingObject;
+            object obj = m_Chart.m_renderingStateLock;
             bool lockWasTaken = false;
             try
             {
                 Monitor.Enter(obj, ref lockWasTaken);
-                ++m_Chart.m_iSynchronizationEnabled;
+                ++m_Chart.lmtgx;
             }
             finally
             {
@@ -429,27 +429,27 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // are then applied for all axes together.
             foreach (RangeChangeInfo rci in rangeChangeInfos)
             {
-                rci.Axis.m_dRangeMinimum = rci.OldMin;
-                rci.Axis.m_dRangeMaximum = rci.OldMax;
+                rci.Axis.m_dBeforeZoomMin = rci.OldMin;
+                rci.Axis.m_dBeforeZoomMax = rci.OldMax;
             }
 
-            SetAxesProperties(m_listXAxes, m_listYAxes, false, false);
+            EscapedXYZoom(m_listXAxes, m_listYAxes, false, false);
             // Drawing and notification are skipped once rectangle zooming has been cancelled.
             if (!natqv)
             {
                 // Copies of the axis lists are passed, so later changes to the view's lists do not
                 // affect this draw.
-                ZoomOutDraw(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
-                ResetMouseCoordTipLineDistance();
+                ApplyPostStackZoomOut(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
+                TriggerZoomedXY();
             }
 
-            obj = m_Chart.m_synchronizingObject;
+            obj = m_Chart.m_renderingStateLock;
             lockWasTaken = false;
             
             try
             {
                 Monitor.Enter(obj, ref lockWasTaken);
-                --m_Chart.m_iSynchronizationEnabled;
+                --m_Chart.lmtgx;
             }
             finally
             {

@@ -349,10 +349,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // handler's Cancel ends up in natqv.
             EscapedXYZoom(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null, false, false);
 
-            // The zoom events follow only when the before-zoom handler left Cancel false.
+            // The new ranges are applied and Zoomed raised only when the before-zoom handler left Cancel false.
             if (!natqv)
             {
-                TriggerBeforeZoomingXY(list_tAxisX, list_tAxisY);
+                ApplyPostStackZoomOut(list_tAxisX, list_tAxisY);
                 TriggerZoomedXY();
             }
 
@@ -555,14 +555,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // ahead.
             this.natqw = true;
             this.natqv = false;
-            if (this.natrp != null)
+            if (this.BeforeZooming != null)
             {
                 BeforeZoomingXYEventArgs args1 = new BeforeZoomingXYEventArgs();
                 args1.ByWheel = ByWheel;
                 args1.Cancel = this.natqv;
                 args1.XRanges = listXRanges;
                 args1.YRanges = listYRanges;
-                this.natrp(this, args1);
+                this.BeforeZooming(this, args1);
                 this.natqv = args1.Cancel;
             }
         }
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         private void TriggerZoomedXY()
         {
             this.natqw = true;
-            if (this.natrr != null)
+            if (this.Zoomed != null)
             {
                 int zoomXNum = m_listXAxes != null ? m_listXAxes.Count : 0;
                 int zoomYNum = m_listYAxes != null ? m_listYAxes.Count : 0;
@@ -608,7 +608,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 ZoomedXYEventArgs args1 = new ZoomedXYEventArgs();
                 args1.XRanges = zoomXRanges;
                 args1.YRanges = zoomYRanges;
-                natrr(this, args1);
+                Zoomed(this, args1);
                 this.natqw = !args1.CancelRendering;
             }
         }

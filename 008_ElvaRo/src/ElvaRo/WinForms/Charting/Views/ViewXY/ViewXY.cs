@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             CreateDefaultBarViewOptions();
             CreateDefaultAxisLayout();
             CreateDefaultMarginBorder();
-            CreateDefaultDataCursor();
+            PrepareInternals();
 
             //Create at least default X and Y axis
             AxisY axisY = CreateDefaultAnAxisY();
@@ -431,8 +431,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Sync pattern used by all five syncronize... methods. The current object is disposed only
         /// when it differs from the incoming one, because disposing a shared instance would break
         /// the view that supplied it. The incoming object is then adopted and bound to this view
-        /// with ApplyNode. If null is passed, only a sync target rebuilds a default; any other view
-        /// keeps the null field.
+        /// with ChangeParentChartNode. If null is passed, a default is created (016 ViewXY.cs Set…).
         /// </summary>
         private void syncronizeAxisLayout(AxisLayout dxsxw)
         {
@@ -440,13 +439,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_axisLayout.Dispose();
             m_axisLayout = dxsxw;
             if (m_axisLayout != null)
-                m_axisLayout.ApplyNode(this);
-            else if (d_isSyncTarget)
+                m_axisLayout.ChangeParentChartNode(this);
+            else
             {
-                // In this null case the default layout is created first, and only then are the
-                // sync-mode settings applied to it.
+                // In this null case the default layout is created first, and then the axes' draw data is freed.
                 CreateDefaultAxisLayout();
-                ApplySyncModeSettings();
+                ClearAllPersistencyAreas();
             }
         }
 
@@ -456,8 +454,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_barViewOptions.Dispose();
             m_barViewOptions = dxsxw;
             if (m_barViewOptions != null)
-                m_barViewOptions.ApplyNode(this);
-            else if (d_isSyncTarget)
+                m_barViewOptions.ChangeParentChartNode(this);
+            else
                 CreateDefaultBarViewOptions();
         }
 
@@ -467,8 +465,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_tbMarginBorder.Dispose();
             m_tbMarginBorder = dxsxw;
             if (m_tbMarginBorder != null)
-                m_tbMarginBorder.ApplyNode(this);
-            else if (d_isSyncTarget)
+                m_tbMarginBorder.ChangeParentChartNode(this);
+            else
                 CreateDefaultMarginBorder();
         }
 
@@ -478,8 +476,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_autoLabelLocator.Dispose();
             m_autoLabelLocator = dxsxw;
             if (m_autoLabelLocator != null)
-                m_autoLabelLocator.ApplyNode(this);
-            else if (d_isSyncTarget)
+                m_autoLabelLocator.ChangeParentChartNode(this);
+            else
                 CreateDefaultAutoLabelLocator();
         }
 
@@ -489,8 +487,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_zoomPanOptions.Dispose();
             m_zoomPanOptions = dxsxw;
             if (m_zoomPanOptions != null)
-                m_zoomPanOptions.ApplyNode(this);
-            else if (d_isSyncTarget)
+                m_zoomPanOptions.ChangeParentChartNode(this);
+            else
                 CreateZoomPanOptions();
         }
 
@@ -671,10 +669,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // A series whose X axis has not been resolved yet is bound to this view first,
                     // so it can match axisX. Calling this query can therefore change the series'
                     // state.
-                    if (series.m_aX == null)
-                        series.ApplyNode(this);
+                    if (series.m_axisX == null)
+                        series.ChangeParentChartNode(this);
                     // Series are matched by reference, so an axis from another view never matches.
-                    if (series.m_aX == axisX)
+                    if (series.m_axisX == axisX)
                         list.Add(series);
                 }
             }
@@ -745,9 +743,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     // As with the line series, an unbound series is bound to this view before it
                     // is compared by reference with axisX.
-                    if (series.m_aX == null)
-                        series.ApplyNode(this);
-                    if (series.m_aX == axisX)
+                    if (series.m_axisX == null)
+                        series.ChangeParentChartNode(this);
+                    if (series.m_axisX == axisX)
                         list.Add(series);
                 }
             }

@@ -59,9 +59,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // tell this update apart from a user set.
             base.mtyxj(value);
 
-            m_setPosIgnoreCache = true;
+            m_bSkipDependencyPropertyChangedCallback = true;
             this.SetCurrentValue(LegendBox3DBase.PositionProperty, value);
-            m_setPosIgnoreCache = false;
+            m_bSkipDependencyPropertyChangedCallback = false;
         }
 
         /// <summary>

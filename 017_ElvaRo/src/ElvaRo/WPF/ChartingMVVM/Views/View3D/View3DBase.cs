@@ -1514,7 +1514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
-            Double2 devicePosition = OwnerChart.DevicePosition;
+            Double2 devicePosition = OwnerChart.m_d2UserInteractiveDeviceEventCoord;
             int x = (int)devicePosition.X;
             int y = (int)devicePosition.Y;
             // A move event at an unchanged coordinate is consumed without doing anything.
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.RotateCameraFromDevice(chart.DevicePosition * GetRotationRate(), eventArguments.PointerId);
+                m_camera.RotateCameraFromDevice(chart.m_d2UserInteractiveDeviceEventCoord * GetRotationRate(), eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;

@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // per line, two colours per line.
                             if (dim1Axis.m_bCustomTicksEnabled)
                             {
-                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(RecalculateCustomTicksVector(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
+                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim1Axis),
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             aDim2MajorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim2MajorLineEnds, m_cfMajorGridShiftTowardsCamera);
                             if (dim2Axis.m_bCustomTicksEnabled)
                             {
-                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(RecalculateCustomTicksVector(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
+                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim2Axis),

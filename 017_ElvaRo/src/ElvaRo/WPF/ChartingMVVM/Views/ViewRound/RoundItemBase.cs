@@ -215,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			return false;
 		}
 
-		internal virtual void Draw()
+		internal virtual void FreeLegendBoxIconData()
 		{
 
 		}
