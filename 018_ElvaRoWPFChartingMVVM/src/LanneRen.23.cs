@@ -822,9 +822,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 shiftSeries = amxyr(series, shiftSeries);
                                                         }
                                                 }
-                                                PointColoringTarget p = PointColoringTarget.Off;
+                                                ElvaRo.WPF.BindableCharting.PointColoringTarget p = ElvaRo.WPF.BindableCharting.PointColoringTarget.Off;
                                                 if (series is IPerPointColoredSeries) {
-                                                        p = (series as IPerPointColoredSeries).PointColoringTaget;
+                                                        p = (ElvaRo.WPF.BindableCharting.PointColoringTarget)(series as IPerPointColoredSeries).PointColoringTaget;
                                                 }
 
                                                 if (null != points) {
@@ -866,7 +866,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 point2Color = series.m_pointStyle.m_color2RD.CalculateGradient(gradColor, 50);
                                                                 point3Color = series.m_pointStyle.m_color3RD.CalculateGradient(gradColor, 50);
 
-                                                                if (p != PointColoringTarget.Off) {
+                                                                if (p != ElvaRo.WPF.BindableCharting.PointColoringTarget.Off) {
                                                                         Int32 c1 = gradColor.ToArgb();
                                                                         // Above 100000 colours the blending runs in
                                                                         // parallel. Each index is written only by its own
@@ -1038,7 +1038,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void amxyf( StockSeries series, int dataIndex, AxisX axisX, double xMin, double xMax, double position, int pageCount )
 		{
-			if ( !series.ancws( m_viewXY ) )
+			if ( !series.muant( m_viewXY ) )
 			{
 				series.SetSubNodeOwners( m_viewXY );
 			}
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			if ( series.ancya == 0 )
+			if ( series.m_iActualDataCount == 0 )
 			{
 				return;
 			}
@@ -1095,13 +1095,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Here ancsv is tested before being reset, the reverse of the point-line path; a true
 			// value left from before stops this draw.
-			if ( !series.m_bVisible || series.m_axisY == null || series.ancsv )
+			if ( !series.m_bVisible || series.m_axisY == null || series.m_bCancelRendering )
 			{
 				return;
 			}
 
-			series.ancsv = false;
-			series.ancxa(ref series.ancsv);
+			series.m_bCancelRendering = false;
+			series.muaob(ref series.m_bCancelRendering);
 			amxyv( series, xMin, xMax, dataIndex, position );
 		}
 		#endregion

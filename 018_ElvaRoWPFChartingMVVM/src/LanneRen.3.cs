@@ -53,19 +53,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float scaleTop = (float)y + posY;
 			if (series is WaterfallSeries3D)
 			{
-				lineWidth = (float)((((series as WaterfallSeries3D).m_contourLineStyle == ContourLinesStyle3D.None) ? 0.0 : contourLineWidth));
+				lineWidth = (float)((((series as WaterfallSeries3D).m_contourLineStyle == WaterfallContourLineType.None) ? 0.0 : contourLineWidth));
 			}
 			else if (series is SurfaceGridSeries3D)
 			{
-				lineWidth = (float)((((series as SurfaceGridSeries3D).m_contourLineType == SurfaceContourLinesType3D.None) ? 0.0 : contourLineWidth));
+				lineWidth = (float)((((series as SurfaceGridSeries3D).m_contourLineType == ContourLineType3D.None) ? 0.0 : contourLineWidth));
 			}
 			else if (series is SurfaceMeshSeries3D)
 			{
-				lineWidth = (float)((((series as SurfaceMeshSeries3D).m_contourLineType == SurfaceContourLinesType3D.None) ? 0.0 : contourLineWidth));
+				lineWidth = (float)((((series as SurfaceMeshSeries3D).m_contourLineType == ContourLineType3D.None) ? 0.0 : contourLineWidth));
 			}
 			else if (series is IntensitySeriesBase)
 			{
-				lineWidth = (float)((((series as IntensitySeriesBase).m_contourLineType == SurfaceContourLinesType3D.None) ? 0.0 : contourLineWidth));
+				lineWidth = (float)((((series as IntensitySeriesBase).m_contourLineType == ContourLineTypeXY.None) ? 0.0 : contourLineWidth));
 			}
 			// Round the separator width to whole pixels, half up. A series whose contour style is
 			// None got 0 above, which means no separators.

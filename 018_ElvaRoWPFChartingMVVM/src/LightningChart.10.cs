@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool bRenderNow = (bBehindSeries == (axis.GridVisibilityOrder == GridVisibilityOrder.BehindSeries));
 
 			// This runs in both passes, before the pass check below can return early.
-			if (axis.bOutsideAreaPointsCalculated)
+			if (axis.anfhg)
 				axis.RebuildGridDrawData();
 
 			if (!bRenderNow)
@@ -450,33 +450,33 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Grid pattern layers:
 			m_rd.EnableAntiAlias(axis.m_bAntialiasing);
-			if (axis.polyMajorGridCircularStraight != null)
+			if (axis.anfge != null)
 			{
-				foreach (DrawData poly in axis.polyMajorGridCircularStraight)
+				foreach (DrawData poly in axis.anfge)
 				{
 					m_rd.DrawWithDrawData(poly);
 				}
 			}
 
-			if (axis.polyMinorGridCircularStraight != null)
+			if (axis.anfgf != null)
 			{
-				foreach (DrawData poly in axis.polyMinorGridCircularStraight)
+				foreach (DrawData poly in axis.anfgf)
 				{
 					m_rd.DrawWithDrawData(poly);
 				}
 			}
-			m_rd.DrawWithDrawData(axis.polyMajorGridCircularStraightBack);
-			m_rd.DrawWithDrawData(axis.polyMinorGridCircularStraightBack);
+			m_rd.DrawWithDrawData(axis.anfgc);
+			m_rd.DrawWithDrawData(axis.anfgd);
 
 			// zero point line
-			if (axis.polyZeroPoint != null)
-				m_rd.DrawWithDrawData(axis.polyZeroPoint);
+			if (axis.m_vertexBufferCircle != null)
+				m_rd.DrawWithDrawData(axis.m_vertexBufferCircle);
 			if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible && axis.polyGridRadialCircularPerpendicular != null)
 				m_rd.DrawWithDrawData(axis.polyGridRadialCircularPerpendicular);
 			if (axis.polyTicksCircularPerpendicular != null)
 				m_rd.DrawWithDrawData(axis.polyTicksCircularPerpendicular);
-			if (axis.polyTicksCircularGraduationPath != null)
-				m_rd.DrawRotatedStringBatch(axis.polyTicksCircularGraduationPath, false);
+			if (axis.m_tickTextDataAngular != null)
+				m_rd.DrawRotatedStringBatch(axis.m_tickTextDataAngular, false);
 		}
 
 		internal void DrawSingleLine(PointFloat minPoint, PointFloat maxPoint, ColorRD color)
@@ -574,10 +574,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// check if should make new data structures:
-			if (axis.bStylesChanged)
+			if (axis.m_bIsAxisDirty)
 			{
 				// The outer points are recalculated only after styles change.
-				axis.Impl_CalculateOuterPts();
+				axis.RebuildAxisDrawData();
 			}
 			m_rd.EnableAntiAlias(axis.m_bAntialiasing);
 
@@ -585,13 +585,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (axis.m_bDiamAxisLineVisible)
 			{
 				// The axis line path is drawn only once it has been built.
-				if (axis.lastActivePolyAxisCircular != null)
+				if (axis.m_vertexBufferAxisLine != null)
 				{
-					m_rd.DrawWithDrawData(axis.lastActivePolyAxisCircular);
+					m_rd.DrawWithDrawData(axis.m_vertexBufferAxisLine);
 				}
 				PointFloat boxPoint = new PointFloat(.5f, .5f);
-				PointFloat boxSize = new PointFloat(axis.rect_polyCircularPartB.X, axis.rect_polyCircularPartB.Y);
-				SizeFloat sizeUsed = new SizeFloat(axis.rect_polyCircularPartB.Width, axis.rect_polyCircularPartB.Height);
+				PointFloat boxSize = new PointFloat(axis.m_rectAmplitudeAxis.X, axis.m_rectAmplitudeAxis.Y);
+				SizeFloat sizeUsed = new SizeFloat(axis.m_rectAmplitudeAxis.Width, axis.m_rectAmplitudeAxis.Height);
 
 				ColorRD col1, col2;
 				col2 = axis.m_axisColor;
@@ -601,24 +601,24 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// The line is highlighted when the mouse marks the circular line, or hovers
 					// the scale with no mark active while mouse scaling is allowed.
-					if (axis.cur_PolarMark == AxisRoundBase.PolarMark.LineCircular || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.Scale && axis.cur_PolarMark == AxisRoundBase.PolarMark.None && axis.m_bAllowMouseScaling == true))
+					if (axis.m_dragMode == AxisRoundBase.DragMode.AngularAxisClicked || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.AmplitudeAxis && axis.m_dragMode == AxisRoundBase.DragMode.NothingClicked && axis.m_bAllowMouseScaling == true))
 					{
 						if (axis.m_mouseHighlight == Highlight.Simple)
 						{
-							col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.White, 50d);
+							col2 = axis.m_axisColor.CalculateGradient(ColorRD.White, 50d);
 						}
 						else if (axis.m_mouseHighlight == Highlight.Blink)
 						{
 							// Each blinking frame advances m_iActiveEffectCount.
 							m_iActiveEffectCount++;
-							col2 = axis.ColourAmplitudeAxisLine.Blend(m_colorBlinkGradient, 50d);
+							col2 = axis.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50d);
 						}
 					}
 					else
-						col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
+						col2 = axis.m_axisColor.CalculateGradient(ColorRD.Black, 50d);
 				}
 				else
-					col2 = axis.ColourAmplitudeAxisLine.Blend(ColorRD.Black, 50d);
+					col2 = axis.m_axisColor.CalculateGradient(ColorRD.Black, 50d);
 
 				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.None,
 					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.m_axisColor, axis.m_axisColor);
@@ -628,23 +628,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// The grip is drawn only when mouse scaling is allowed. Its color lightens
 					// while the grip is marked or hovered with no mark active.
-					boxSize = new PointFloat(axis.GripOval.Left, axis.GripOval.Top);
+					boxSize = new PointFloat(axis.m_rectNibMax.Left, axis.m_rectNibMax.Top);
 					boxPoint = new PointFloat(0.5f, 0.5f);
-					sizeUsed = new SizeFloat(axis.lastGripOval.Size.Width, axis.lastGripOval.Size.Height);
+					sizeUsed = new SizeFloat(axis.m_rectNibMin.Size.Width, axis.m_rectNibMin.Size.Height);
 
 					if (axis.m_bUserInteraction)
 					{
-						if (axis.cur_PolarMark == AxisRoundBase.PolarMark.GripOvalCircularA || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.CircleCircular && axis.cur_PolarMark == AxisRoundBase.PolarMark.None))
+						if (axis.m_dragMode == AxisRoundBase.DragMode.AmplitudeScaleArrowMaxClicked || (axis.m_mouseOverState == AxisRoundBase.MouseOverState.ScaleNibMax && axis.m_dragMode == AxisRoundBase.DragMode.NothingClicked))
 						{
-							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.White, 50d);
+							col1 = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50d);
 						}
 						else
-							col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+							col1 = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50d);
 					}
 					else
-						col1 = axis.m_scaleNib.m_color.Blend(ColorRD.Black, 50d);
+						col1 = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50d);
 
-					sizeUsed = new SizeFloat(axis.GripOval.Size.Width, axis.GripOval.Size.Height);
+					sizeUsed = new SizeFloat(axis.m_rectNibMax.Size.Width, axis.m_rectNibMax.Size.Height);
 					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.None,
 						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 				}

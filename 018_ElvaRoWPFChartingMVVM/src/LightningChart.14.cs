@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             //--- X BARS
 
-                            PointFloat[] vs = new PointFloat[nPoints * 6];
+                            ElvaRo.RenderingDefinitions.PointFloat[] vs = new ElvaRo.RenderingDefinitions.PointFloat[nPoints * 6];
                             float fHalfThickness = error_bar_settings.m_iXThickness / 2.0f;
 
                             float posX; float posY;
@@ -427,14 +427,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                             }
 
-                            x_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iXThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.ToArgb(), Rendering.API.LinePattern.Solid, false, false));
+                            x_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, error_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false));
                         }
 
                         if (error_bar_settings.m_bShowYError && (ser_points != null) && (0 < nPoints))
                         {
                             //--- Y BARS
 
-                            PointFloat[] vs = new PointFloat[nPoints * 6];
+                            ElvaRo.RenderingDefinitions.PointFloat[] vs = new ElvaRo.RenderingDefinitions.PointFloat[nPoints * 6];
                             float fHalfThickness = error_bar_settings.m_iYThickness / 2.0f;
 
                             if (series.m_axisY.m_bReversed)
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 series.m_bLastTranslation = false;
 
 
-                            y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, Rendering.API.ShapeHint.Static, 1, Rendering.API.VertexColorQuality.Max, error_color.ToArgb(), Rendering.API.LinePattern.Solid, false, false));
+                            y_bar_list.Add(m_rd.MakeLineDrawData(vs, true, error_bar_settings.m_iYThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, error_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false));
 
                         }
                     }

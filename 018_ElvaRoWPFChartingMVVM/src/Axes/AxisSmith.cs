@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double iLineWidth = this.m_iAxisThickness;
 				// The outer circle radius adds the line width so the stroke lies outside the
 				// content area.
-				this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_pointCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_ddOuterCircle);
+				this.m_chart.m_rd.MakeCircleSectorDrawData(this.m_pointCenter, 0, 2 * Math.PI, 0, 0, dViewDiameter / 2 + iLineWidth, this.m_axisColor, this.m_axisColor, this.m_iAxisThickness, ref points, ref areaReal, ref this.m_vertexBufferCircle);
 			}
 			double[] CircleRadiusesImg, CircleRadiusesReal;
 			PointFloatRD[] CircleCenterPointsImg, CircleCenterPointsReal;
@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// rebuilds both.
 				if (m_bIsAngularGridDirty || this.m_GridOptionsReal.m_bIsGridlineSettingsDirty || this.m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
-					this.m_ddGridReal.DisposeAllAndClear();
+					this.anfge.DisposeAllAndClear();
 					this.m_listRealLabels.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
 
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					m_GridOptionsImg.m_bIsGridlineSettingsDirty = false;
 					// In Normal mode all arcs and labels of both kinds are stored in the Real
 					// lists; the Img lists stay empty.
-					this.m_ddGridReal = allDds;
+					this.anfge = allDds;
 					this.m_listRealLabels = allLabels;
 				}
 			}
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// settings or the whole grid are dirty.
 				if (m_bIsAngularGridDirty || m_GridOptionsReal.m_bIsGridlineSettingsDirty)
 				{
-					this.m_ddGridReal.DisposeAllAndClear();
+					this.anfge.DisposeAllAndClear();
 					if (this.m_listRealLabels != null)
 					{
 						this.m_listRealLabels.DisposeAllAndClear();
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							m_dWidth = this.m_GridOptionsReal.m_dLineWidth
 						};
 						#endregion Grid Real preparation
-						MakeGridDrawData(AxisDirection.Real, gridStyleReal, this.m_labelsFont, this.m_GridOptionsReal.m_colLabelColor, vr, dViewRadius, out this.m_ddGridReal, out this.m_listRealLabels, ref CircleRadiusesReal, out CircleCenterPointsReal);
+						MakeGridDrawData(AxisDirection.Real, gridStyleReal, this.m_labelsFont, this.m_GridOptionsReal.m_colLabelColor, vr, dViewRadius, out this.anfge, out this.m_listRealLabels, ref CircleRadiusesReal, out CircleCenterPointsReal);
 						gridStyleReal.Dispose();
 						gridStyleReal = null;
 					}
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 				if (m_bIsAngularGridDirty || m_GridOptionsImg.m_bIsGridlineSettingsDirty)
 				{
-					this.m_ddGridImg.DisposeAllAndClear();
+					this.anfgf.DisposeAllAndClear();
 					this.m_listImgLabels.DisposeAllAndClear();
 					if (m_GridOptionsImg.m_bVisible)
 					{
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							m_dWidth = this.m_GridOptionsImg.m_dLineWidth
 						};
 						#endregion Grid Img preparation
-						MakeGridDrawData(AxisDirection.Img, gridStyleImg, this.m_labelsFont, this.m_GridOptionsImg.m_colLabelColor, vr, dViewRadius, out this.m_ddGridImg, out this.m_listImgLabels, ref CircleRadiusesImg, out CircleCenterPointsImg);
+						MakeGridDrawData(AxisDirection.Img, gridStyleImg, this.m_labelsFont, this.m_GridOptionsImg.m_colLabelColor, vr, dViewRadius, out this.anfgf, out this.m_listImgLabels, ref CircleRadiusesImg, out CircleCenterPointsImg);
 						gridStyleImg.Dispose();
 						gridStyleImg = null;
 					}

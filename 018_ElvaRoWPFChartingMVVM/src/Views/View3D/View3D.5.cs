@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         // Since the rectangle has default axis(X Y Z axis) when no preset ,check on <Axises were set by user or axis changed
                         if (polygon.mtywy == axis || polygon.m_yAxis == axis || polygon.mtyxa == axis)
                         {
-                            polygon.FreeAllDrawData();
+                            polygon.mtuov();
                         }
                     }
                 }

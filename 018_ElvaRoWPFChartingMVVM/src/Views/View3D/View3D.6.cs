@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     // Mesh models are skipped unless user interaction is enabled on them. Volume
                     // models have no such check here.
-                    if (model.m_bVisible && model.CalculateRayCast(x, y, deviceRay, out distance) && model.m_bUserInteraction)
+                    if (model.m_bVisible && model.IsPositionOver(x, y, deviceRay, out distance) && model.m_bUserInteraction)
                     {
                         var newCast = CreateNewCast(eventArgs, distance, model);
                         m_listNearestMousedObjects.Add(newCast);
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 var models = m_listVolumeModels;
                 foreach (var model in models ?? Enumerable.Empty<VolumeModel>())
                 {
-                    if (model.m_bVisible && model.CalculateRayCast(x, y, deviceRay, out distance))
+                    if (model.m_bVisible && model.testModelWithRay(x, y, deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, model);
                         m_listNearestMousedObjects.Add(newCast);
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             foreach (var wall in GetWalls())
             {
                 // A wall is not hittable while the camera is below its plane.
-                if (wall.m_bVisible && wall.CalculateRayCast(x, y, deviceRay, out distance) && !wall.IsCameraBelowPlane(m_camera.m_vLocation))
+                if (wall.m_bVisible && wall.WallIsUserInteractionHit(x, y, deviceRay, out distance) && !wall.IsCameraBelowPlane(m_camera.m_vLocation))
                 {
                     var newCast = CreateNewCast(eventArgs, distance, wall);
                     m_listNearestMousedObjects.Add(newCast);
@@ -714,7 +714,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 var rectangles = m_listRectangles;
                 foreach (var rect in rectangles ?? Enumerable.Empty<Rectangle3D>())
                 {
-                    if (rect.m_bVisible && rect.CalculateRayCast(x, y, deviceRay, out distance))
+                    if (rect.m_bVisible && rect.UserInteractionRAY(x, y, deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, rect);
                         m_listNearestMousedObjects.Add(newCast);

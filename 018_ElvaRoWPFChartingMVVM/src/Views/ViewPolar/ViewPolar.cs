@@ -861,7 +861,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector s in m_listSectors)
                     {
-                        s.m_bIsDrawDataDirty = true;
+                        s.mtyin = true;
                     }
                 }
             }

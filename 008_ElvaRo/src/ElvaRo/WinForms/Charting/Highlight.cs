@@ -27,6 +27,7 @@ namespace ElvaRo.WinForms.Charting
         [Description("Highlight with blinking color, and possibly thicker object.")]
         Blink,
         Off = None,
+        Disabled = None,
         On = Simple
     }
 }

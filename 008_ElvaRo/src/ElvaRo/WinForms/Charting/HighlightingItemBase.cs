@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Charting
             return  m_bVisible
                     // either value of pointer or point of series is set (mouse or function)
                     && 
-                    ((m_mouseHighlight != Highlight.Disabled &&(this.m_mouseOverHighlightBool || this.m_legendBoxHighlightBool)) || this.m_functionHighlightBool);
+                    ((m_mouseHighlight != Highlight.Disabled &&(this.m_mouseHighlightBool || this.m_legendBoxHighlightBool)) || this.m_functionHighlightBool);
         }
         
         /// <summary>
@@ -184,11 +184,11 @@ namespace ElvaRo.WinForms.Charting
         protected virtual bool InvokeHighlightedStateChangedEvent(HighlightStateSource source)
         {
             // With no chart attached, nothing is raised and false is returned.
-            if (InternalTools.IsChartAttached(m_internalChart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 // Carries IsHighlighted() as it is after the change that caused this call.
                 HighlightedStateEventArgs e = new HighlightedStateEventArgs(this, source, this.IsHighlighted());
-                return m_internalChart.InvokeEvent(HighlightedStateChanged, new object[] { this, e });
+                return m_Chart.RaiseChartEvent(HighlightedStateChanged, new object[] { this, e });
             }
             return false;
         }
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         void IHighlightingItemInt.iuxwk(bool bMouseHighlightedBool)
         {
-            m_mouseOverHighlightBool = bMouseHighlightedBool;
+            m_mouseHighlightBool = bMouseHighlightedBool;
         }
         void IHighlightingItemInt.SetHighlighted(bool bLegendBoxHighlightBool)
         {

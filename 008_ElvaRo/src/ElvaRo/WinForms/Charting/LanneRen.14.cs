@@ -486,7 +486,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                DrawData triangles = m_rd.CombineDrawData(list, false, true, false);
+                DrawData triangles = m_rd.CombineDrawData(list, false, true);
                 m_rd.DrawWithDrawData(triangles);
                 DrawData.Dispose(triangles);
             }
@@ -576,7 +576,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                DrawData triangles = m_rd.CombineDrawData(list, false, true, false);
+                DrawData triangles = m_rd.CombineDrawData(list, false, true);
                 m_rd.DrawWithDrawData(triangles);
                 DrawData.Dispose(triangles);
             }

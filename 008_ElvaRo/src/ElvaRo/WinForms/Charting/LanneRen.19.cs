@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting
 					DrawMapGeometryWithIntensitySeries(true);
 				}
 				DrawMapTileLayers(true);
-				DrawMapPoweredByText(true);
+				DrawMapPoweredByText();
 			}
 			if (0 < lmtlf.Count)
 			{

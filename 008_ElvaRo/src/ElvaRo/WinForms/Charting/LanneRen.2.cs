@@ -796,8 +796,8 @@ namespace ElvaRo.WinForms.Charting
 						lmtbt = null;
 					break;
 				}
-                if (m_rd != null && m_rd is ElvaRo.RenderingEngine.SharpDXRenderDevice)               
-                    ((ElvaRo.RenderingEngine.SharpDXRenderDevice)m_rd).QLAA = (lmtbt is View2D? m_renderOptions.m_LineAAType2D: m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
+                if (m_rd != null && m_rd is ElvaRo.RenderingEngine11.RenderingEngine11)               
+                    ((ElvaRo.RenderingEngine11.RenderingEngine11)m_rd).QLAA = (lmtbt is View2D? m_renderOptions.m_LineAAType2D: m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
 
                 UpdateHintAndStatisticsCollection();
                 SizeChangedInt();

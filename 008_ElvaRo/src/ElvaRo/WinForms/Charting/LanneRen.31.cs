@@ -576,12 +576,12 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						geometry = this.m_rd.CombineDrawData(xErrorGeometries, offset, true, false);
+						geometry = this.m_rd.CombineDrawData(xErrorGeometries, offset, true);
 					}
 				}
 				else
 				{
-					geometry = this.m_rd.CombineDrawData(xErrorGeometries, false, true, false);
+					geometry = this.m_rd.CombineDrawData(xErrorGeometries, false, true);
 				}
 				if (geometry != null)
 				{
@@ -599,12 +599,12 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						geometry = this.m_rd.CombineDrawData(yErrorGeometries, offset, true, false);
+						geometry = this.m_rd.CombineDrawData(yErrorGeometries, offset, true);
 					}
 				}
 				else
 				{
-					geometry = this.m_rd.CombineDrawData(yErrorGeometries, false, true, false);
+					geometry = this.m_rd.CombineDrawData(yErrorGeometries, false, true);
 				}
 				if (geometry != null)
 				{

@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting
                                         series.natjj = false;
 
 
-                                    this.m_rd.MakeLineDrawData(ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices), series is FreeformPointLineSeries);
+                                    this.m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices));
 
                                     // The palette flag is true only when palette use is on and at
                                     // least one palette entry exists.

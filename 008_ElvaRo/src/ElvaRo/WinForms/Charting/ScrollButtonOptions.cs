@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                if (IsDisposed == false)
+                if (m_bIsDisposed == false)
                 {
                     InitDefaultValues();
                 }

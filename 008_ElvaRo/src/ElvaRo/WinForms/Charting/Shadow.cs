@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 #region Restore default
-                if (IsDisposed == false)
+                if (m_bIsDisposed == false)
                 {
                     Initdata();
                 }

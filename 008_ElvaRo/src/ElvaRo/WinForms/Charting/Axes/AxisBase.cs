@@ -499,12 +499,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             if (oldValue != null)
             {
-                oldValue.m_ownerWeakReference.Target = null;
+                oldValue.Owner.Target = null;
                 oldValue.UnsubscribeFromCollectionChanged();
             }
             if (newValue != null)
             {
-                newValue.m_ownerWeakReference.Target = axis;
+                newValue.Owner.Target = axis;
                 newValue.SubscribeToCollectionChanged();
                 // Each tick gets this axis as owner so its changes reach ChildPropertyChanged.
                 foreach (CustomAxisTick i in newValue)
@@ -935,7 +935,6 @@ namespace ElvaRo.WinForms.Charting.Axes
                 if ((chart != null) && (chart.m_viewXY != null) && (chart.m_viewXY.m_zoomPanOptions != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio != null) && (chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off))
                 {
                     chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio = ViewAspectRatio.Off;
-                    chart.m_viewXY.m_zoomPanOptions.m_aspectRatio.SetCurrentValue(Views.ViewXY.AspectRatioOptions.AspectRatioProperty, ViewAspectRatio.Off);
                 }
                 // The log of a non-positive minimum has no value, so the minimum is lifted to
                 // LogZeroClamp and written back to its property.

@@ -1,740 +1,932 @@
-// DataCursorXY: joined from 018_ElvaRoWPFChartingMVVM/src/DataCursor/DataCursorXY.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// DataCursorXY: joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/DataCursorXY.cs (itself 017's DataCursorXY on 016's
+// DataCursor), in place of the earlier join of an older 018 copy that called engine members no part declares. 016 names -> 008's:
+// SetSubNodeOwners/DisposeDataCursorItems/FreeDrawData(reason)/GetLabelFillColor/GetLabelColor/UpdateHaircrossDD/UpdateRenderingData(engine,
+// point, snap)/UpdateTrackingPointDD/UpdateResultTableDD/RenderHaircross/RenderLabels/RefreshResultTableData = ChangeParentChartNode/yweea/
+// FreeDrawData(gtawy)/IndicatorDefinition/ForeColorDefinition/PrepareHaircrossAndLabels/GetNearestPointRD/HaircrossDraw/DrawResultTable/
+// DrawHaircross/DrawLabels/UpdateResultTable (008 DataCursor's same virtuals), m_ddHaircross = m_executeDrawingImage, m_labelFontShared =
+// m_nMappedLabelFont, series GetDataCursorLabelColor/GetTitleTextColor = GetSeriesColor/GetToneColor, AxisX HasEnabledScaleBreaks/
+// FindAxisRangeAtCoordinate/AxisRange.DrawRectangle = 011 AxisX HasScales/ConvertScreenToAxisValue/Lcal.oqoit, GetNearestDataPoint = IDataCursor
+// ycqvk (public point at the boundary), view m_drawRoundGraphRectInside = ViewXY.natrc, chart m_iClientSizeW/H = lmtct/lmtcs, StockSeries'
+// closest index = m_iClosestIndex. The dependency-property plumbing is this flavour's plain properties (as DataCursorPolar), and the view's
+// cursor label-size fields are not written (this flavour's chart reads none: LightningChart.Joined RenderDataCursor).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.ComponentModel;
+
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
+using ElvaRo.Common.InternalEnums;
+using ElvaRo.Common.InternalExtensions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.TypeConverters;
-using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Views;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Globalization;
-using System.Windows;
-using System;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
-    /// <summary>
-    /// Implementation of interface IDataCursor for the XY-view type.
-    /// </summary>
+    using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
+    using LinePattern = ElvaRo.RenderingDefinitions.LinePattern;
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
+    using Alignment = ElvaRo.RenderingDefinitions.Alignment;
+    /// <summary> Represent XY type of DataCursor. </summary>
     [Serializable]
-    [TypeConverter(typeof(GeneralTypeConverter))]
-    [Description("DataCursor shows information about the closest data value to the mouse cursor.")]
+    [System.ComponentModel.Description("DataCursor shows information about the closest data value to the mouse cursor.")]
     public class DataCursorXY : DataCursor
     {
-        [NonSerialized]
-        internal DataCursorXYImplementation pdb;
+        #region Member Variables
 
         [NonSerialized]
-        internal int m_xLabelHeight;
+        internal DataCursorItems2D m_dataCursorItems;
+
+        internal LineStyle m_lineStyle;
+
 
         [NonSerialized]
-        internal int m_yLabelWidth;
-
+        private string m_strXFormat = "";
         [NonSerialized]
-        internal int m_xLabelHeightMax;
+        private ViewXY m_view = null;
+        internal ConfigureXY m_Configure;
 
-        [NonSerialized]
-        internal int m_yLabelWidthMax;
+        #endregion
 
-        [NonSerialized]
-        private ViewXY m_viewXY;
 
-        [NonSerialized]
-        private string m_sXlabelWithUnit = "";
+        /// <summary> Initializes a new DataCursorXY object. </summary>
+        public DataCursorXY()
+            : this(null)
+        {
+        }
 
-        /// <summary>
-        /// Initializes a new instance of the DataCursorXY class.
-        /// </summary>
-        public DataCursorXY() : this(null) { }
 
-        /// <summary>
-        /// Initializes a new instance of the DataCursorXY class
-        /// with the specified owner.
-        /// </summary>
-        /// <param name="owner">Owner object of this DataCursorXY.</param>
+        /// <summary> Initializes a new DataCursorXY object. </summary>
         public DataCursorXY(IChartNode owner) : base(owner)
         {
             Initialize();
         }
 
-        internal LineStyle m_lineStyle;
 
-        /// <summary>
-        /// Gets and sets tracking point style. This is a dependency property.
-        /// </summary>
-        [Description("Gets and sets tracking point style. This is a dependency property.")]
-        public PointShapeStyle TrackingPointStyle
+        private void Initialize()
         {
-            get { return (PointShapeStyle)GetValue(TrackingPointStyleProperty); }
-            set { SetValue(TrackingPointStyleProperty, value); }
+            m_dataCursorItems = new DataCursorItems2D();
+            m_Configure = new ConfigureXY(this);
+            m_lineStyle = new LineStyle(this) { m_enumPattern = ElvaRo.WinForms.Charting.LinePattern.Dot };
         }
 
-        public static readonly DependencyProperty TrackingPointStyleProperty = ChartNode.RegisterProperty<PointShapeStyle, DataCursorXY>(
-            nameof(TrackingPointStyle),
-            null,
-            PropertyChanged,
-            null);
 
-        /// <summary>
-        /// Gets and sets line style. This is a dependency property.
-        /// </summary>
-        [Description("Gets and sets line style. This is a dependency property.")]
-        public LineStyle LineStyle
+
+        internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            get { return (LineStyle)GetValue(LineStyleProperty); }
-            set { SetValue(LineStyleProperty, value); }
-        }
-
-        public static readonly DependencyProperty LineStyleProperty = ChartNode.RegisterProperty<LineStyle, DataCursorXY>(
-            nameof(LineStyle),
-            null,
-            OnLineStyleChanged);
-
-        internal static void OnLineStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            DataCursorXY dataCursor = (DataCursorXY)d;
-            LineStyle newValue = (LineStyle)e.NewValue;
-            // A reassignment of the same instance is ignored, so the view is not invalidated
-            // without need.
-            if (dataCursor.m_lineStyle != null && dataCursor.m_lineStyle == newValue) return;
-            dataCursor.m_lineStyle = newValue;
-            dataCursor.InvalidateView(0u, null);
-        }
-
-        internal override bool ChangeParentChartNode(IChartNodeInt view)
-        {
-            bool changed = base.ChangeParentChartNode(view);
-
-            m_viewXY = view as ViewXY;
-            if (m_results != null) {
-                changed |= m_results.ChangeParentChartNode(this);
+            bool flag = base.ChangeParentChartNode(owner);
+            m_view = owner as ViewXY;
+            if (null != m_results)
+            {
+                flag |= m_results.ChangeParentChartNode(this);
             }
-            return changed;
+            return flag;
         }
 
-        /// <summary>
-        /// The default line style uses a dotted pattern. InitializeInternals then pushes the fields
-        /// into the dependency properties.
-        /// </summary>
-        void Initialize()
-    {
-        pdb = new DataCursorXYImplementation();
-        m_lineStyle = new LineStyle(this);
-        m_lineStyle.m_enumPattern = LinePattern.Dot;
-            InitializeInternals();
-    }
 
-        void InitializeInternals()
+        private void SetLineStyle(LineStyle lineStyle)
         {
-            m_lineStyle.PropertyChanged();
-            SetCurrentValue(TrackingPointStyleProperty, m_trackingPointStyle);
-            SetCurrentValue(LineStyleProperty, m_lineStyle);
-        }
-
-        /// <summary>
-        /// A replaced style is disposed only when it is a different instance, so assigning the
-        /// current style again does not dispose it while it is in use.
-        /// </summary>
-        void SetLineStyleInternal(LineStyle lineStyle)
-        {
-            if (m_lineStyle != null && m_lineStyle != lineStyle)
+            if (null != m_lineStyle && m_lineStyle != lineStyle)
             {
                 m_lineStyle.Dispose();
             }
+
             m_lineStyle = lineStyle;
         }
 
-        /// <summary>
-        /// With everything false, the implementation is only dropped, not disposed. TrackPoint
-        /// recreates it lazily.
-        /// </summary>
-        internal override void FreeFrameMemory(bool everything)
+        /// <summary> Gets and sets tracking point style. </summary>
+        [Description("Gets and sets tracking point style.")]
+        public PointShapeStyle TrackingPointStyle
         {
-            if (everything && pdb != null) {
-                pdb.Dispose();
+            get { return m_trackingPointStyle; }
+            set
+            {
+                SetTrackingPointStyle(value);
+                ExecPropertyChanged(this, this, 0U, "");
             }
-            pdb = null;
         }
 
-        internal override void FreeDrawData(gtawy drawData)
+        /// <summary> Gets and sets line style. </summary>
+        [Description("Gets and sets line style.")]
+        public LineStyle LineStyle
         {
-            base.FreeDrawData(drawData);
+            get { return m_lineStyle; }
+            set
+            {
+                SetLineStyle(value);
+                ExecPropertyChanged(this, this, 0U, "");
+            }
         }
 
-        internal override ColorRD IndicatorDefinition(ChartNode activeSeries)
+        /// <summary> Gets and sets Configuration. </summary>
+        [Description("Gets and sets Configuration.")]
+        public ConfigureXY Configuration
+        {
+            get { return m_Configure; }
+            set
+            {
+                m_Configure = value;
+                ExecPropertyChanged(this, this, 0U, "");
+            }
+        }
+
+
+
+        internal override void yweea(bool disposing)
+        {
+            if (disposing)
+            {
+                if (null != m_dataCursorItems) m_dataCursorItems.Dispose();
+            }
+
+            m_dataCursorItems = null;
+        }
+
+
+        internal override void FreeDrawData(gtawy data)
+        {
+            base.FreeDrawData(data);
+        }
+
+        internal override ColorRD IndicatorDefinition(ChartNode series)
         {
             ColorRD color = ColorRD.White;
-            SeriesBaseXY series = activeSeries as SeriesBaseXY;
-            if (series != null) {
-                color = series.GetColor();
+
+            if (series is SeriesBaseXY seriesXY)
+            {
+                color = seriesXY.GetSeriesColor();
             }
-            // Find better color depending on the series color and background color
-            color = color.BlendColor(m_chartView.m_fillBackground.m_color, 50);
+
+            color = color.CalculateGradient(m_Chart.m_fillBackground.m_color, 50);
             color = ColorRD.FromArgb(200, color);
+
             return color;
         }
 
-        internal override ColorRD ForeColorDefinition(ChartNode activeSeries)
+        internal override ColorRD ForeColorDefinition(ChartNode series)
         {
             ColorRD color = ColorRD.White;
-            SeriesBaseXY series = activeSeries as SeriesBaseXY;
-            if (series != null) {
-                color = series.GetFillColor();
+
+            if (series is SeriesBaseXY seriesXY)
+            {
+                color = seriesXY.GetToneColor();
             }
+
             return color;
         }
 
-        /// <summary>
-        /// Draws four segments, from each plot margin to the edge of the tracking point. The lines
-        /// stop half the point size short of the centre so they do not cover the marker.
-        /// </summary>
-        internal override void DrawDCHairCross(IRenderingEngine engine, RenderingDefinitions.PointFloat cursorPoint)
+        internal override void PrepareHaircrossAndLabels(IRenderingEngine engine, PointFloat point)
         {
-            ViewBase view = m_parentView as ViewBase;
+            ViewBase view = m_view as ViewBase;
 
-            // The one-pixel inset keeps the lines inside the margins instead of on the border.
-            float minX = view.m_iMarginLeft + 1;
-            float minY = view.m_iMarginTop + 1;
-            float maxX = m_chartView.m_rectBounds.Width - view.m_iMarginRight - 1;
-            float maxY = m_chartView.m_rectBounds.Height - view.m_iMarginBottom - 1;
-            float tpw = (float)m_trackingPointStyle.m_dWidth / 2;
-            float tph = (float)m_trackingPointStyle.m_dHeight / 2;
+            // The crosshair stays one pixel inside the view margins on every side.
+            float left = view.m_iMarginLeft + 1;
+            float top = view.m_iMarginTop + 1;
+            float right = m_Chart.lmtct - view.m_iMarginRight - 1;
+            float bottom = m_Chart.lmtcs - view.m_iMarginBottom - 1;
 
-            engine.WritePrimitive(PrimitiveType.Lines, ref m_haircrossCache, new PointFloat[] {
-            new PointFloat(minX, cursorPoint.Y),
-            new PointFloat(cursorPoint.X - tpw, cursorPoint.Y),
-            new PointFloat(cursorPoint.X + tpw, cursorPoint.Y),
-            new PointFloat(maxX, cursorPoint.Y),
-            new PointFloat(cursorPoint.X, minY),
-            new PointFloat(cursorPoint.X, cursorPoint.Y - tph),
-            new PointFloat(cursorPoint.X, cursorPoint.Y + tph),
-            new PointFloat(cursorPoint.X, maxY),
-            },
-            true,
-            (float)m_lineStyle.m_dWidth,
-            m_lineStyle.m_enumPattern,
-            m_lineStyle.m_iPatternScale,
-            m_lineStyle.m_enumAntiAliasing,
-            m_lineStyle.natja,
-            ThicknessModeEnum.PIXEL,
-            xyInScreen: false,
-            keepFences: false);
-    }
+            // Half the tracking point size is the gap left on each side of the nearest point; for
+            // a 9 by 9 point the lines stop 4.5 pixels away from the point.
+            float pw2 = (float)m_trackingPointStyle.m_dWidth / 2;
+            float ph2 = (float)m_trackingPointStyle.m_dHeight / 2;
 
-    /// <summary>
-    /// Finds the closest tracking point over all series that allow cursor tracking, fills the
-    /// result tables and draws the cursor. Returns NaN coordinates when nothing matched.
-    /// </summary>
-    internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat cursorPoint, bool mouseMove)
-    {
-        // pdb may have been released by FreeFrameMemory, so it is recreated on demand.
-        if (pdb == null) {
-            pdb = new DataCursorXYImplementation();
+            PointFloat[] aver = new PointFloat[4];
+            if (m_Configure.XAxisLineVisible)
+            {
+                aver[0] = new PointFloat(point.X, top);
+                aver[1] = new PointFloat(point.X, point.Y - ph2);
+                aver[2] = new PointFloat(point.X, point.Y + ph2);
+                aver[3] = new PointFloat(point.X, bottom);
+            }
+
+            PointFloat[] averh = new PointFloat[4];
+            if (m_Configure.YAxisLineVisible)
+            {
+                averh[0] = new PointFloat(left, point.Y);
+                averh[1] = new PointFloat(point.X - pw2, point.Y);
+                averh[2] = new PointFloat(point.X + pw2, point.Y);
+                averh[3] = new PointFloat(right, point.Y);
+            }
+
+            int lineCount = 0;
+            if (m_Configure.XAxisLineVisible)
+            {
+                lineCount = lineCount + 4;
+            }
+            if (m_Configure.YAxisLineVisible)
+            {
+                lineCount = lineCount + 4;
+            }
+            var aver_temp = new PointFloat[lineCount];
+
+            int i;
+            if (m_Configure.XAxisLineVisible)
+            {
+                for (i = 0; i < 4; i++)
+                {
+                    aver_temp[i] = aver[i];
+                }
+            }
+
+            // The X-line segments, when present, fill slots 0..3 and the Y-line segments always
+            // fill the last four slots, so with both lines on the array holds 8 points and with
+            // only the Y line it holds 4 starting at index 0.
+            i = aver_temp.Length - 1;
+            int j = 0;
+            if (m_Configure.YAxisLineVisible)
+            {
+                int k = i - 3;
+                for (; j < 4; j++)
+                {
+                    aver_temp[k] = averh[j];
+                    k++;
+                }
+            }
+
+            // The point list is drawn as separate two-point segments, so each crosshair line is
+            // split around the tracking point: top to the point minus half its height, then the
+            // point plus half its height to bottom, leaving a gap the size of the tracking point.
+            engine.MakeLineDrawData(LineDrawDataType.Undefined, ref m_executeDrawingImage, aver_temp, true,
+                        (float)m_lineStyle.m_dWidth,
+                        (LinePattern)m_lineStyle.m_enumPattern, m_lineStyle.m_iPatternScale,
+                        (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm, LineJointMitering.Mitered,
+                        false, false, true);
+
+            return;
         }
 
-        IList<IDataCursor<PointDouble2D>> tmpCompatibles = new List<IDataCursor<PointDouble2D>>();
-        foreach (SeriesBaseXY srs in m_viewXY.GetAll2DSeries()) {
-            if (srs is IDataCursor<PointDouble2D> dataSeries && srs.m_bEnableCursorTracking) {
-                tmpCompatibles.Add((IDataCursor<PointDouble2D>)srs);
-            }
-        }
-
-            // Reset attachedSeries
-            pdb.m_refAttachedSeries = null;
-
-        float min = float.MaxValue;
-        // Find the closest tracking point from all series
-        PointFloat bestViewCoords = new PointFloat(float.NaN, float.NaN);
-        PointDouble2D bestPointResult = new PointDouble2D(double.NaN, double.NaN);
-        IList<IDataCursor<PointDouble2D>> overlaps = new List<IDataCursor<PointDouble2D>>(10);
-        foreach (IDataCursor<PointDouble2D> dataCursor in tmpCompatibles) {
-            SeriesBaseXY series = (SeriesBaseXY)dataCursor;
-            AxisX axisX = series.m_axisX;
-            AxisXIntermediate part = null;
-
-            // On a divided X axis, the segment under the cursor is looked up. A cursor in a gap
-            // (part == null) drops series that are not continuous over the scale break.
-            if (axisX.IsDivided() && axisX.CoordsToValueIntermediate((int)cursorPoint.X, 0, out part)) {
-                if (part == null && !series.m_bContinuousOverScaleBreak) {
-                    continue;
-                }
-            } else {
-                    part = axisX.m_part;
-                }
-
-                // Non-continuous series are also dropped when the cursor is outside the painted
-                // range of their axis segment.
-                if (!series.m_bContinuousOverScaleBreak
-                    && !part.m_valueToPaint.Includes(cursorPoint))
-                    continue;
-
-                    PointDouble2D pr = dataCursor.SearchDataCursorPointXY(cursorPoint, this, out PointFloat cursorPos, out float squaredDis);
-                    // Skip if search produced NaNs
-                    if (double.IsNaN(pr.Y)) continue;
-
-                if (dataCursor is StockSeries stockSeries) {
-                // With stock series, use X axis coordinate only of the closest tracking point,
-                // since with stock series each X axis value contains four values: Open, High, Low and Close
-                squaredDis = Math.Abs(cursorPos.X - cursorPoint.X);
-                var width = Math.Max(stockSeries.m_iItemWidth, stockSeries.m_iStickWidth);
-                // Integer half-width rounded up, e.g. width 4 gives (4+1)/2 = 2 pixels, width 5
-                // gives 3. With a width of 0, only an exact X match counts.
-                var isWithinBar = squaredDis <= (width + 1) / 2; // TP within center of the bar  0:0, 1:1, 2:1, 3:2, 4:2, 5:3, 6:3
-                if (!isWithinBar) continue; // not on the stock - with hover over the whole plot ignore other stock series - for multi stock plots
-                // Inside the bar, the squared vertical distance is used, so it can be compared
-                // with min like the Euclidean distances of the other series.
-                squaredDis = cursorPos.Y - cursorPoint.Y;
-                squaredDis *= squaredDis;
-                } else {
-                squaredDis = MathRoutines.Dist2(cursorPos, cursorPoint); // Get distance from TP to cursor
-                }
-
-                // Ties are kept instead of skipped, so the overlap check below can decide whether
-                // both series get a result table.
-                if (squaredDis > min) continue;
-                if (squaredDis == min) {
-                // Check for overlaps, if overlapping tracking points first return 0,0 pixel offset, then 0,1, 1,0, 1,1 and then on a wider spread.
-                // Values on a single, closest series are used; having two series in a place with ~ the same value is rare
-                // and some values might not appear, as it is not possible to go beyond 4,4 pixel spread
-                if (pr.X == bestPointResult.X && pr.Y == bestPointResult.Y) {  // TP are the same/overlapping  0-0; could be on different series
-                    overlaps.Add((IDataCursor<PointDouble2D>)dataCursor);
-                    continue;
-                }
-
-                // The differences are compared on a log10 scale. If both are below 1e-6 the points
-                // count as the same value, e.g. |dx| = 3e-7 gives log10 about -6.5. A zero
-                // difference gives negative infinity, which also passes.
-                double dx = pr.X - bestPointResult.X;
-                double dy = pr.Y - bestPointResult.Y;
-                        if (dx < 0.0) dx = -dx;
-                        if (dy < 0.0) dy = -dy;
-                        dx = Math.Log10(dx);
-                        dy = Math.Log10(dy);
-                        // Let the first series ignoring others that may be slightly difference due to averaging...
-                        // Log compare
-                        if (dx < -6 && dy < -6) {  // 0 - no action | +values - TP too separate | -1 separate TPs | -2 light overlap | -3 overlap | -4 probably very close tp - ignore | -5 ignore | -6 - ignore - last four nearly the same value
-                            overlaps.Add(dataCursor);
-                            continue;
-                        }
-                }
-
-                    // If the value from search is better than previously found, use it instead
-                    overlaps.Clear();
-                bestViewCoords = cursorPos;
-                min = squaredDis;
-                bestPointResult = pr;
-                    pdb.m_refAttachedSeries = dataCursor as SeriesBaseXY;
-            }
-
-            // This is null when no series produced a usable point. The label pass then clears the
-            // reserved label sizes, and only the NaN guard below stops drawing.
-            SeriesBaseXY attachedSeries = pdb.m_refAttachedSeries as SeriesBaseXY;
-            GetHaircrossAndValueFrameData(engine, bestViewCoords, bestPointResult, attachedSeries);
-
-            if (attachedSeries != null) {
-                DrawResultTable(attachedSeries);
-            }
-            foreach (IDataCursor<PointDouble2D> srs in overlaps) {
-                DrawResultTable(srs as SeriesBaseXY);
-            }
-            // bestViewCoords stays NaN unless some series won, so the hair cross, tracking point
-            // and labels are drawn only when a point exists.
-            if (!float.IsNaN(bestViewCoords.X)) {
-                if (m_bShowHaircross) {
-                    DrawDCHairCross(engine, bestViewCoords.PointToPointRD());
-                }
-                if (m_bShowTrackingPoint) {
-                    DrawTrackingPoint(engine, bestViewCoords);
-                }
-                DrawLabelsAndTag(engine, bestViewCoords);
-            }
-
-            return bestViewCoords.PointToPointRD();
-        }
 
         /// <summary>
-        /// Adds rows for one series. Plain series get X, Y and an optional tag row. Intensity
-        /// series get only the rows their cursor-data flags enable. Stock series get date, OHLC,
-        /// volume and transaction rows, but only when a closest index exists.
+        /// Finds the nearest data point to the mouse across all series that have cursor tracking
+        /// on, fills the result table for it and for every series that shares that point, then
+        /// draws the crosshair, tracking point and labels. Returns a NaN point when no series
+        /// yields a value, and in that case nothing is drawn.
         /// </summary>
-        private void DrawResultTable(SeriesBaseXY series)
+        internal override PointFloat GetNearestPointRD(IRenderingEngine engine, PointFloat mousePoint, bool render)
         {
-            if (series == null || !m_bShowResultTable) return;
+            // The cached state is created on demand because it is not serialized and is nulled on
+            // release.
+            if (null == m_dataCursorItems)
+            {
+                m_dataCursorItems = new DataCursorItems2D();
+            }
 
-            List<string> valueNames = new List<string>();
-            string title = series.GetTitleForDataCursor();
-            bool finOHLC = series is StockSeries;
-            bool intensity = series is IntensitySeriesBase;
-            if (!(finOHLC) && !(intensity)) {
-                valueNames.Add(pdb.m_sXLabel);
-                UpdateResultTable(series, title, BuiltInStrings.XAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add(pdb.m_sYLabel);
-                UpdateResultTable(series, title, BuiltInStrings.YAsString, valueNames);
-                valueNames.Clear();
-                // The tag row needs pdb.m_sZLabel, which is reset to empty on each label pass and
-                // set only when tags are shown and the point has one.
-                if (pdb.m_sZLabel != "") {
-                    valueNames.Add(pdb.m_sZLabel);
-                    UpdateResultTable(series, title, this.m_strTag, valueNames);
-                    valueNames.Clear();
+            var cursorSeries = new List<IDataCursor<PointDouble2D>>();
+            var views = m_view.GetAll2DSeries();
+            foreach (var series in views)
+            {
+                if (series is IDataCursor<PointDouble2D> && series.m_bEnableCursorTracking)
+                {
+                    cursorSeries.Add(series as IDataCursor<PointDouble2D>);
                 }
             }
-            if (intensity) {
-                IntensitySeriesBase intSeries = (IntensitySeriesBase)series;
-                IntensitySeriesCursorData isd = intSeries.m_IntensitySeriesCursorData;
-                if (isd.HasFlag(IntensitySeriesCursorData.X)) {
-                    valueNames.Add(pdb.m_sXLabel);
-                    UpdateResultTable(series, title, BuiltInStrings.XAsString, valueNames);
-                }
-                if (isd.HasFlag(IntensitySeriesCursorData.Y)) {
-                    valueNames.Clear();
-                    valueNames.Add(pdb.m_sYLabel);
-                    UpdateResultTable(series, title, BuiltInStrings.YAsString, valueNames);
-                }
-                if (isd.HasFlag(IntensitySeriesCursorData.Value)) {
-                    valueNames.Clear();
-                    valueNames.Add(intSeries.m_dValueLabel.ToString());
-                    UpdateResultTable(series, title, BuiltInStrings.ValueAsString, valueNames);
-                }
-                if (isd.HasFlag(IntensitySeriesCursorData.Color)) {
-                    // Colour rows appear only for fill styles where the series colour is
-                    // meaningful at a point. Other styles give no colour row.
-                    switch (intSeries.m_fillStyle) {
-                        case IntensityFillStyle.FromSurfacePoints:
-                        case IntensityFillStyle.Paletted:
-                            valueNames.Clear();
-                            valueNames.Add((intSeries.GetColor()).ToColorString());
-                            UpdateResultTable(series, title, BuiltInStrings.ColorAsString, valueNames);
-                            break;
+
+            float minDistance = float.MaxValue;
+            PointFloat nearestPoint = new PointFloat(float.NaN, float.NaN);
+            m_dataCursorItems.ClosestItem = null;
+            PointDouble2D nearestValue = new PointDouble2D(double.NaN, double.NaN);
+            var overlappingSeries = new List<IDataCursor<PointDouble2D>>(10);
+            foreach (var seriesCordinate in cursorSeries)
+            {
+                var series = seriesCordinate as SeriesBaseXY;
+                AxisX axisX = series.m_axisX;
+
+                Lcal breakGroup = null;
+                // When the X axis has scale breaks and the mouse lies over one, a series that is
+                // not continuous over breaks is skipped if no break group is found; otherwise the
+                // whole axis range is used as the group.
+                if (axisX.HasScales() && axisX.ConvertScreenToAxisValue((int)mousePoint.X, 0, out breakGroup))
+                {
+                    if (null == breakGroup && false == series.m_bContinuousOverScaleBreak)
+                    {
+                        continue;
                     }
                 }
-            } else if (finOHLC && 0 <= ((StockSeries)series).m_iClosestIndex) {
-                StockSeries oSeries = (StockSeries)series;
-                StockSeriesData data = oSeries.m_aDataPoints[oSeries.m_iClosestIndex];
-                // Prices are shown with a fixed four decimals, independent of the axis label
-                // format.
-                const string FRACTIONAL_NUMBER_FORMAT_STRING = "F4";
+                else
+                {
+                    breakGroup = axisX.m_mainArea;
+                }
 
-                valueNames.Clear();
-                valueNames.Add((data.Date.ToString(oSeries.m_axisX.m_strLabelsTimeFormat)));
-                UpdateResultTable(series, title, BuiltInStrings.DateTimeAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add((data.Open.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                UpdateResultTable(series, title, BuiltInStrings.OpenAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add((data.Low.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                UpdateResultTable(series, title, BuiltInStrings.LowAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add((data.High.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                UpdateResultTable(series, title, BuiltInStrings.HighAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add((data.Close.ToString(FRACTIONAL_NUMBER_FORMAT_STRING)));
-                UpdateResultTable(series, title, BuiltInStrings.CloseAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add(data.Volume.ToString());
-                UpdateResultTable(series, title, BuiltInStrings.VolumeAsString, valueNames);
-                valueNames.Clear();
-                valueNames.Add(data.Transaction.ToString());
-                UpdateResultTable(series, title, BuiltInStrings.TransactionAsString, valueNames);
+                // Series that are continuous over scale breaks are always searched; others only
+                // when the mouse lies inside their break group's area.
+                bool a = series.m_bContinuousOverScaleBreak || (breakGroup.oqoit.Contains(mousePoint));
+                if (a)
+                {
+                    var value = seriesCordinate.ycqvk(ChartExtensions.PointRDToPoint(mousePoint), this, out ElvaRo.WinForms.Charting.PointFloat pointFound, out float f);
+                    PointFloat point = ChartExtensions.PointToPointRD(pointFound);
+                    // A NaN Y means the series had no point to offer at this position.
+                    if (double.IsNaN(value.m_Y))
+                        continue;
+
+                    // Stock series are matched by column: the mouse must be within half the wider
+                    // of item and stick width (plus one) horizontally, e.g. widths 7 and 3 allow
+                    // up to 4 pixels, and then only the vertical distance, squared, ranks them.
+                    if (seriesCordinate is StockSeries stockSeries)
+                    {
+                        f = Math.Abs(point.X - mousePoint.X);
+                        var s = Math.Max(stockSeries.m_iItemWidth, stockSeries.m_iStickWidth);
+                        if (!(f <= (s + 1) / 2)) continue;
+
+                        f = point.Y - mousePoint.Y;
+                        f *= f;
+                    }
+                    else
+                        f = MathRoutines.RelativeDistanceOfPoints(point, mousePoint);
+
+                    // Ties are accepted with less-or-equal so a later series at the same distance
+                    // can be grouped with the current nearest one instead of being dropped.
+                    if (f <= minDistance)
+                    {
+                        // On an exact distance tie, a point with the same data value, or one whose
+                        // X and Y both differ by less than 1e-6, is added as an overlapping series
+                        // instead of replacing the nearest.
+                        if (0 == f.CompareTo(minDistance))
+                        {
+                            if ((value.m_X == nearestValue.m_X) && (value.m_Y == nearestValue.m_Y))
+                            {
+                                overlappingSeries.Add(seriesCordinate);
+                                continue;
+                            }
+                            else
+                            {
+                                double xDistance = value.m_X - nearestValue.m_X;
+                                double yDistance = value.m_Y - nearestValue.m_Y;
+
+                                if (xDistance < 0)
+                                    xDistance = -xDistance;
+                                if (yDistance < 0)
+                                    yDistance = -yDistance;
+                                // Log10 of a zero difference is negative infinity, which passes
+                                // the threshold test; a NaN difference fails it.
+                                xDistance = Math.Log10(xDistance);
+                                yDistance = Math.Log10(yDistance);
+
+                                if (xDistance < -6 && yDistance < -6)
+                                {
+                                    overlappingSeries.Add(seriesCordinate);
+                                    continue;
+                                }
+                            }
+                        }
+
+                        // A strictly closer point, or a tie with a different value, starts a new
+                        // overlap group.
+                        overlappingSeries.Clear();
+                        nearestPoint = point;
+                        minDistance = f;
+                        nearestValue = value;
+                        m_dataCursorItems.ClosestItem = seriesCordinate as SeriesBaseXY;
+                    }
+                }
             }
+
+            var nearestSeries = m_dataCursorItems.ClosestItem as SeriesBaseXY;
+            // Labels are updated before the result table so the formatted X, Y and tag strings
+            // read in AddResultTableRows belong to this search.
+            UpdateAxisLabels(engine, nearestPoint, nearestValue, nearestSeries);
+            // The result table is reset here, before the nearest and overlapping series add their
+            // rows.
+            m_results.ClearEntries();
+            if (null != nearestSeries)
+            {
+                // When the event supplies text, that text replaces the standard rows for the
+                // series; otherwise the default rows are added.
+                AddResultTableRows(nearestSeries);
+            }
+
+            // Overlapping series all report the nearest value, not their own, since they were
+            // grouped for sharing it.
+            foreach (var seriesCordinate in overlappingSeries)
+            {
+                var series = seriesCordinate as SeriesBaseXY;
+                if (null != series)
+                {
+                    AddResultTableRows(series);
+                }
+            }
+
+            // Nothing is drawn when no series produced a point.
+            if (float.IsNaN(nearestPoint.X))
+            {
+                return nearestPoint;
+            }
+
+            if (m_bShowHaircross)
+            {
+                if (m_Configure.YAxisLineVisible || m_Configure.XAxisLineVisible)
+                {
+                    PrepareHaircrossAndLabels(engine, nearestPoint);
+                }
+            }
+
+            if (m_bShowTrackingPoint)
+            {
+                HaircrossDraw(engine, nearestPoint);
+            }
+
+            DrawResultTable(engine, nearestPoint);
+
+            return nearestPoint;
         }
 
         /// <summary>
-        /// Builds the axis value labels and their pointer-shaped frame geometry for the attached
-        /// series. Without a series, the label maximum sizes are zeroed so no space is reserved.
+        /// Adds the default result table rows for one series: X, Y and an optional tag for ordinary
+        /// series, the flagged fields for intensity series, and date, open, low, high, close,
+        /// volume and transaction for stock series with a valid selected index.
         /// </summary>
-        private void GetHaircrossAndValueFrameData(IRenderingEngine engine, PointFloat cursorPoint, PointDouble2D pointValue, ChartNode attachedSeries)
+        private void AddResultTableRows(SeriesBaseXY series)
         {
-            DataCursorXYDrawImpl drawImpl;
-            drawImpl.view = this;
-            SeriesBaseXY cursorSeries = attachedSeries as SeriesBaseXY;
-            if (cursorSeries == null) {
-                m_viewXY.m_yLabelMaximumWidth = 0;
-                m_viewXY.m_xLabelMaximumHeight = 0;
+            if (null == series)
+            {
                 return;
             }
-            AxisX axisXRef = cursorSeries.m_axisX;
-            AxisY axisYRef = cursorSeries.m_axisY;
-            drawImpl.coords = null;
-            pdb.m_sZLabel = "";
-            // x label
-            int[] xx = new int[] {
-            (int) cursorPoint.X,
-            (int) cursorPoint.X + 1
-        };
-            axisXRef.CoordsToValues(xx, out drawImpl.coords, checkIsDivided: false);
-            double xvalUnit = (drawImpl.coords[1] - drawImpl.coords[0]) / 2.0;
-            if (xvalUnit < 0) xvalUnit = -xvalUnit;
-            pdb.m_sXLabel = GetAxisLabelFormatted(axisXRef, pointValue.X, xvalUnit, ref m_sXlabelWithUnit, ref drawImpl);
-            axisXRef.m_sLabelWithUnit = m_sXlabelWithUnit;
 
-            int half_viewWidth = (int)(m_viewXY.natrb.X + m_viewXY.natrb.Width / 2f);
-            float[] yy = new float[] {
-            cursorPoint.Y,
-            cursorPoint.Y + 1
-        };
-            axisYRef.CoordsToValues(yy, out drawImpl.coords, checkIsDivided: false);
-            // For Y the full one-pixel span is used, not half of it as for X.
-            double yvalUnit = drawImpl.coords[1] - drawImpl.coords[0];
-            if (yvalUnit < 0) yvalUnit = -yvalUnit;
-            pdb.m_sYLabel = GetAxisLabelFormatted(axisYRef, pointValue.Y, yvalUnit, ref axisYRef.m_sLabelWithUnit, ref drawImpl);
-
-            if (m_bShowTag && pointValue.Tag != null) {
-                pdb.m_sZLabel = pointValue.Tag.ToString();
-            }
-
-            if (!m_bShowLabels) {
-                m_viewXY.m_yLabelReservedWidth = 0;
-                m_viewXY.m_xLabelReservedHeight = 0;
+            if (!m_bShowResultTable)
+            {
                 return;
             }
-            pdb.m_xLabelRect = engine.GetTextSize(pdb.m_sXLabel, labelFont);
-            pdb.m_xLabelRect.X = cursorPoint.X;
+            var values = new List<string>();
+            string text = series.GetTitleText();
 
-            RectangleRD axisRectX = axisXRef.m_rectLabelFrame;
-            // The X axis counts as below when its label frame starts under the vertical middle of
-            // the data area. The rotated label then sits below the axis line, otherwise above it.
-            bool axisBelow = (int)(m_viewXY.natrb.Y + m_viewXY.natrb.Height / 2f) < axisRectX.Y;
-            if (axisBelow) pdb.m_xLabelRect.Y = axisRectX.Y + pdb.m_xLabelRect.Width / 2 + pdb.m_xLabelRect.Height;
-            else pdb.m_xLabelRect.Y = axisRectX.Y + axisRectX.Height - pdb.m_xLabelRect.Width / 2 - pdb.m_xLabelRect.Height;
+            if (!(series is StockSeries) && !(series is IntensitySeriesBase))
+            {
+                values.Add(m_dataCursorItems.StrXLabel);
+                UpdateResultTable(series, text, BuiltInStrings.XAsString, values);
+                values.Clear();
 
-            float b_width = (float)m_labelBorderStyle.m_dWidth;
-            PointFloat p = new PointFloat(cursorPoint.X, axisBelow ? axisRectX.Y : axisRectX.Y + axisRectX.Height);
+                values.Add(m_dataCursorItems.StrYLabel);
+                UpdateResultTable(series, text, BuiltInStrings.YAsString, values);
+                values.Clear();
 
-            if (axisXRef.m_bVisible) {
-                // The X label is drawn rotated by -90 degrees, so its text width adds to the
-                // reserved height.
-                m_viewXY.m_xLabelMaximumHeight = (int)(b_width * 2 + pdb.m_xLabelRect.Width + pdb.m_xLabelRect.Height * 1.5f + 4);
-                // Hysteresis: the reserved size resets only when the current label drops below 3/4
-                // of the tracked maximum. For example, a max of 40 resets only once the size is
-                // under 30, which avoids flicker as labels change length.
-                if (m_xLabelHeight < m_xLabelHeightMax * 3 / 4) {
-                    m_xLabelHeightMax = m_xLabelHeight;
-                    m_viewXY.m_xLabelReservedHeight = m_viewXY.m_xLabelMaximumHeight;
+                // The tag row appears only when a tag text was captured.
+                if (m_dataCursorItems.StrTag != "")
+                {
+                    values.Add(m_dataCursorItems.StrTag);
+                    UpdateResultTable(series, text, m_strTag, values);
+                    values.Clear();
                 }
-                if (m_xLabelHeightMax < m_xLabelHeight) {
-                    m_xLabelHeightMax = m_xLabelHeight;
-                }
-
-                // Twelve vertices trace the outer frame: a tip at the axis, widening by half the
-                // text height plus 4 pixels, then a box. Points 10 and 11 repeat 0 and 1 to close
-                // the outline.
-                if (axisBelow) {
-                    pdb.xBorder[0].X = p.X;
-                    pdb.xBorder[0].Y = p.Y + b_width;
-                    pdb.xBorder[1].X = p.X;
-                    pdb.xBorder[1].Y = p.Y;
-                    pdb.xBorder[2].X = p.X + pdb.m_xLabelRect.Height / 2 + 4;
-                    pdb.xBorder[2].Y = p.Y + pdb.m_xLabelRect.Height / 2 + 4 + b_width;
-                    pdb.xBorder[3].X = pdb.xBorder[2].X + b_width;
-                    pdb.xBorder[3].Y = pdb.xBorder[2].Y;
-                    pdb.xBorder[4].X = pdb.xBorder[2].X;
-                    pdb.xBorder[4].Y = pdb.xBorder[2].Y + pdb.m_xLabelRect.Width + pdb.m_xLabelRect.Height;
-                    pdb.xBorder[5].X = pdb.xBorder[3].X;
-                    pdb.xBorder[5].Y = pdb.xBorder[4].Y + b_width;
-                    pdb.xBorder[6].X = pdb.xBorder[0].X - pdb.m_xLabelRect.Height / 2 - 4;
-                    pdb.xBorder[6].Y = pdb.xBorder[4].Y;
-                    pdb.xBorder[7].X = pdb.xBorder[6].X - b_width;
-                } else {
-                    pdb.xBorder[0].X = p.X;
-                    pdb.xBorder[0].Y = p.Y - b_width;
-                    pdb.xBorder[1].X = p.X;
-                    pdb.xBorder[1].Y = p.Y;
-                    pdb.xBorder[2].X = p.X - pdb.m_xLabelRect.Height / 2 - 4;
-                    pdb.xBorder[2].Y = p.Y - pdb.m_xLabelRect.Height / 2 - 4 - b_width;
-                    pdb.xBorder[3].X = pdb.xBorder[2].X - b_width;
-                    pdb.xBorder[3].Y = pdb.xBorder[2].Y;
-                    pdb.xBorder[4].X = pdb.xBorder[2].X;
-                    pdb.xBorder[4].Y = pdb.xBorder[2].Y - pdb.m_xLabelRect.Width - pdb.m_xLabelRect.Height;
-                    pdb.xBorder[5].X = pdb.xBorder[3].X;
-                    pdb.xBorder[5].Y = pdb.xBorder[4].Y - b_width;
-                    pdb.xBorder[6].X = pdb.xBorder[0].X + pdb.m_xLabelRect.Height / 2 + 4;
-                    pdb.xBorder[6].Y = pdb.xBorder[4].Y;
-                    pdb.xBorder[7].X = pdb.xBorder[6].X + b_width;
-                }
-                pdb.xBorder[7].Y = pdb.xBorder[5].Y;
-                pdb.xBorder[8].X = pdb.xBorder[6].X;
-                pdb.xBorder[8].Y = pdb.xBorder[2].Y;
-                pdb.xBorder[9].X = pdb.xBorder[7].X;
-                pdb.xBorder[9].Y = pdb.xBorder[8].Y;
-                pdb.xBorder[10].X = pdb.xBorder[0].X;
-                pdb.xBorder[10].Y = pdb.xBorder[0].Y;
-                pdb.xBorder[11].X = pdb.xBorder[1].X;
-                pdb.xBorder[11].Y = pdb.xBorder[1].Y;
-                engine.CreateCache(ref pdb.xLabelBorderCache, pdb.xBorder, m_labelBorderStyle.m_color.Color);
-                // Three triangles fan out from the tip at xBorder[0] to fill the frame. They reuse
-                // the border vertices, so the border must be computed first.
-                pdb.xFill[0] = pdb.xBorder[0];
-                pdb.xFill[1] = pdb.xBorder[2];
-                pdb.xFill[2] = pdb.xBorder[4];
-                pdb.xFill[3] = pdb.xBorder[0];
-                pdb.xFill[4] = pdb.xBorder[4];
-                pdb.xFill[5] = pdb.xBorder[6];
-                pdb.xFill[6] = pdb.xBorder[0];
-                pdb.xFill[7] = pdb.xBorder[6];
-                pdb.xFill[8] = pdb.xBorder[8];
-            } else {
-                m_viewXY.m_xLabelMaximumHeight = 0;
             }
 
-            ColorRD fillColor = GetTrackingPointColor(cursorSeries);
-            engine.CreateCache(ref pdb.xLabelFillCache, pdb.xFill, fillColor.Color);
-
-            // y label
-            pdb.m_yLabelRect = engine.GetTextSize(pdb.m_sYLabel, labelFont);
-            pdb.m_yLabelRect.Y = cursorPoint.Y;
-
-            RectangleRD axisRectY = axisYRef.m_rectLabelFrame;
-            // The Y axis counts as left when its label frame starts left of the horizontal middle
-            // of the data area. The label then grows leftward from the frame's right edge.
-            bool axisLeft = axisRectY.X < half_viewWidth;
-            pdb.m_yLabelRect.X = axisLeft ? axisRectY.Right - pdb.m_yLabelRect.Width - pdb.m_yLabelRect.Height : axisRectY.X + pdb.m_yLabelRect.Height;
-
-            pdb.m_yLabelColor = GetTextBackgroundColor(cursorSeries);
-
-            p = new PointFloat(axisLeft ? axisRectY.Right : axisRectY.X, cursorPoint.Y);
-
-            if (axisYRef.m_bVisible) {
-                m_viewXY.m_yLabelMaximumWidth = (int)(b_width * 2 + pdb.m_yLabelRect.Height * 1.5f + pdb.m_yLabelRect.Width + 4);
-                if (m_yLabelWidth < m_yLabelWidthMax * 3 / 4) {
-                    m_yLabelWidthMax = m_yLabelWidth;
-                    m_viewXY.m_yLabelReservedWidth = m_viewXY.m_yLabelMaximumWidth;
-                }
-                if (m_yLabelWidthMax < m_yLabelWidth) {
-                    m_yLabelWidthMax = m_yLabelWidth;
+            if (series is IntensitySeriesBase surface)
+            {
+                {
+                    values.Add(m_dataCursorItems.StrXLabel);
+                    UpdateResultTable(series, text, BuiltInStrings.XAsString, values);
                 }
 
-                if (axisLeft) {
-                    pdb.yBorder[0].X = p.X - b_width;
-                    pdb.yBorder[0].Y = p.Y;
-                    pdb.yBorder[1].X = p.X;
-                    pdb.yBorder[1].Y = p.Y;
-                    pdb.yBorder[2].X = p.X - pdb.m_yLabelRect.Height / 2 - 4 - b_width;
-                    pdb.yBorder[2].Y = p.Y + pdb.m_yLabelRect.Height / 2 + 4;
-                    pdb.yBorder[3].X = pdb.yBorder[2].X;
-                    pdb.yBorder[3].Y = pdb.yBorder[2].Y + b_width;
-                    pdb.yBorder[4].X = pdb.yBorder[2].X - pdb.m_yLabelRect.Width - pdb.m_yLabelRect.Height / 2;
-                    pdb.yBorder[4].Y = pdb.yBorder[2].Y;
-                    pdb.yBorder[5].X = pdb.yBorder[4].X - b_width;
-                    pdb.yBorder[5].Y = pdb.yBorder[3].Y;
-                    pdb.yBorder[6].X = pdb.yBorder[4].X;
-                    pdb.yBorder[6].Y = pdb.yBorder[0].Y - pdb.m_yLabelRect.Height / 2 - 4;
-                    pdb.yBorder[7].X = pdb.yBorder[5].X;
-                    pdb.yBorder[7].Y = pdb.yBorder[6].Y - b_width;
-                } else {
-                    pdb.yBorder[0].X = p.X + b_width;
-                    pdb.yBorder[0].Y = p.Y;
-                    pdb.yBorder[1].X = p.X;
-                    pdb.yBorder[1].Y = p.Y;
-                    pdb.yBorder[2].X = p.X + pdb.m_yLabelRect.Height / 2 + 4;
-                    pdb.yBorder[2].Y = p.Y - pdb.m_yLabelRect.Height / 2 - 4;
-                    pdb.yBorder[3].X = pdb.yBorder[2].X;
-                    pdb.yBorder[3].Y = pdb.yBorder[2].Y - b_width;
-                    pdb.yBorder[4].X = pdb.yBorder[2].X + pdb.m_yLabelRect.Width + pdb.m_yLabelRect.Height / 2;
-                    pdb.yBorder[4].Y = pdb.yBorder[2].Y;
-                    pdb.yBorder[5].X = pdb.yBorder[4].X + b_width;
-                    pdb.yBorder[5].Y = pdb.yBorder[3].Y;
-                    pdb.yBorder[6].X = pdb.yBorder[4].X;
-                    pdb.yBorder[6].Y = pdb.yBorder[0].Y + pdb.m_yLabelRect.Height / 2 + 4;
-                    pdb.yBorder[7].X = pdb.yBorder[5].X;
-                    pdb.yBorder[7].Y = pdb.yBorder[6].Y + b_width;
+                {
+                    values.Clear();
+                    values.Add(m_dataCursorItems.StrYLabel);
+                    UpdateResultTable(series, text, BuiltInStrings.YAsString, values);
                 }
-                pdb.yBorder[8].X = pdb.yBorder[2].X;
-                pdb.yBorder[8].Y = pdb.yBorder[6].Y;
-                pdb.yBorder[9].X = pdb.yBorder[8].X;
-                pdb.yBorder[9].Y = pdb.yBorder[7].Y;
-                pdb.yBorder[10] = pdb.yBorder[0];
-                pdb.yBorder[11] = pdb.yBorder[1];
-                engine.CreateCache(ref pdb.yLabelBorderCache, pdb.yBorder, m_labelBorderStyle.m_color.Color);
-                pdb.yFill[0] = pdb.yBorder[0];
-                pdb.yFill[1] = pdb.yBorder[2];
-                pdb.yFill[2] = pdb.yBorder[4];
-                pdb.yFill[3] = pdb.yBorder[0];
-                pdb.yFill[4] = pdb.yBorder[4];
-                pdb.yFill[5] = pdb.yBorder[6];
-                pdb.yFill[6] = pdb.yBorder[0];
-                pdb.yFill[7] = pdb.yBorder[6];
-                pdb.yFill[8] = pdb.yBorder[8];
-                engine.CreateCache(ref pdb.yLabelFillCache, pdb.yFill, fillColor.Color);
-            } else {
-                m_viewXY.m_yLabelMaximumWidth = 0;
+
+                {
+                    values.Clear();
+                    values.Add(surface.m_dCursoredValue.ToString());
+                    UpdateResultTable(series, text, BuiltInStrings.ValueAsString, values);
+                }
+
+                // The color row is shown only for paletted or surface-point fills; none and toned
+                // fills give no color row.
+                switch (surface.m_fillStyle)
+                {
+                    case IntensityFillStyle.None:
+                    case IntensityFillStyle.Toned:
+                        return;
+
+                    case IntensityFillStyle.FromSurfacePoints:
+                    case IntensityFillStyle.Paletted:
+                        values.Clear();
+                        values.Add(surface.GetSeriesColor().ToString());
+                        UpdateResultTable(series, text, BuiltInStrings.ColorAsString, values);
+                        return;
+                }
+            }
+
+            // A negative index means the stock series has no selected data point, so no stock rows
+            // are added.
+            if (series is StockSeries && 0 <= ((StockSeries)series).m_iClosestIndex)
+            {
+                StockSeries stockSeries = (StockSeries)series;
+                StockSeriesData d = stockSeries.m_aDataPoints[stockSeries.m_iClosestIndex];
+
+                string numberFormat = "F4";
+                values.Clear();
+                values.Add(d.Date.ToString(stockSeries.m_axisX.m_strLabelsTimeFormat));
+                UpdateResultTable(series, text, BuiltInStrings.DateTimeAsString, values);
+                values.Clear();
+                values.Add(d.Open.ToString(numberFormat));
+                UpdateResultTable(series, text, BuiltInStrings.OpenAsString, values);
+                values.Clear();
+                values.Add(d.Low.ToString(numberFormat));
+                UpdateResultTable(series, text, BuiltInStrings.LowAsString, values);
+
+                values.Clear();
+                values.Add(d.High.ToString(numberFormat));
+                UpdateResultTable(series, text, BuiltInStrings.HighAsString, values);
+
+                values.Clear();
+                values.Add(d.Close.ToString(numberFormat));
+                UpdateResultTable(series, text, BuiltInStrings.CloseAsString, values);
+
+                values.Clear();
+                values.Add(d.Volume.ToString());
+                UpdateResultTable(series, text, BuiltInStrings.VolumeAsString, values);
+
+                values.Clear();
+                values.Add(d.Transaction.ToString());
+                UpdateResultTable(series, text, BuiltInStrings.TransactionAsString, values);
             }
         }
 
+
         /// <summary>
-        /// Only the hair cross comes from the shared cache. The labels are drawn in
-        /// WriteSavedPrimitivesOntoView.
+        /// Formats the X and Y value texts for the nearest point and builds the geometry of the
+        /// axis labels. With no nearest series it zeroes the view's label sizes and returns,
+        /// leaving earlier texts unchanged.
         /// </summary>
-        internal override void DrawCachedPrimitivesToEngine(IRenderingEngine engine)
+        private void UpdateAxisLabels(IRenderingEngine engine, PointFloat point, PointDouble2D value, ChartNode node)
         {
-            engine.WritePrimitive(m_haircrossCache);
-        }
+            FormatContext context;
+            context.Owner = this;
 
-        /// <summary>
-        /// Fill goes first, then text, then border, so the text is on the fill and the outline
-        /// stays on top. Labels of hidden axes are skipped. With no attached series, both axes
-        /// count as visible.
-        /// </summary>
-        internal override void WriteSavedPrimitivesOntoView(IRenderingEngine engine)
-        {
-            SeriesBaseXY attachedSpline = pdb.m_refAttachedSeries as SeriesBaseXY;
-            bool axisXVisible = true, axisYVisible = true;
-            if (attachedSpline != null) {
-                axisXVisible = attachedSpline.m_axisX.m_bVisible;
-                axisYVisible = attachedSpline.m_axisY.m_bVisible;
+            SeriesBaseXY seriesXY = node as SeriesBaseXY;
+            if (null == seriesXY)
+            {
+                return;
             }
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelFillCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelFillCache);
-            if (axisXVisible) engine.DrawRotatedText(pdb.m_sXLabel, pdb.m_xLabelRect.Location, new PointFloat(0.5f, 0.5f), labelFont, pdb.m_yLabelColor, -90, ref pdb.m_xLabelRect);
-            if (axisYVisible) engine.DrawText(pdb.m_sYLabel, pdb.m_yLabelRect.Location, labelFont, pdb.m_yLabelColor, StringAlignment.Near, StringAlignment.Center);
-            if (axisXVisible) engine.WritePrimitive(pdb.xLabelBorderCache);
-            if (axisYVisible) engine.WritePrimitive(pdb.yLabelBorderCache);
+
+            AxisX xAxis = seriesXY.m_axisX;
+            AxisY yAxis = seriesXY.m_axisY;
+
+            context.AxisValues = null;
+            m_dataCursorItems.StrTag = "";
+
+            // X
+            int[] xValues = { (int)point.X, (int)point.X + 1 };
+            xAxis.CoordsToValues(xValues, out context.AxisValues, false);
+            double resolution = (context.AxisValues[1] - context.AxisValues[0]) / 2;
+            if (resolution < 0)
+                resolution = -resolution;
+            // The X format is passed by reference so the format found here is kept for later
+            // calls.
+            m_dataCursorItems.StrXLabel = FormatCursorValue(xAxis, value.m_X, resolution, ref m_strXFormat, ref context);
+
+            // Y
+            int viewCenterX = (int)(m_view.natrc.X + m_view.natrc.Width / 2);
+            float[] yValues = { point.Y, point.Y + 1 };
+            yAxis.CoordsToValues(yValues, out context.AxisValues, false);
+            resolution = context.AxisValues[1] - context.AxisValues[0];
+            if (resolution < 0)
+                resolution = -resolution;
+            // The Y format is stored back into the Y axis field passed by reference, so
+            // FormatCursorValue changes that axis setting.
+            m_dataCursorItems.StrYLabel = FormatCursorValue(yAxis, value.m_Y, resolution, ref yAxis.m_strTickTextFormat, ref context);
+
+            if (m_bShowTag && null != value.Tag)
+            {
+                m_dataCursorItems.StrTag = value.Tag.ToString();
+            }
+
+            // Value texts are still computed when labels are hidden, since the result table needs
+            // them.
+            if (!m_bShowLabels && false == m_Configure.XAxisLabelVisible && false == m_Configure.YAxisLabelVisible)
+            {
+                return;
+            }
+
+            if (m_Configure.XAxisLabelVisible)
+            {
+                ColorRD backgroundColor = IndicatorDefinition(seriesXY);
+
+                m_dataCursorItems.RectXLabel = engine.MeasureString(m_dataCursorItems.StrXLabel, m_nMappedLabelFont);
+                m_dataCursorItems.RectXLabel.X = point.X;
+
+                int viewCenterY = (int)(m_view.natrc.Y + m_view.natrc.Height / 2);
+                RectangleRD bounds = xAxis.m_rectAxisActiveArea;
+                bool axisBelowCenter = viewCenterY < bounds.Y;
+                // The X label is placed beyond the axis edge that faces away from the plot center;
+                // its text is drawn rotated by -90 degrees, so its width runs vertically.
+                m_dataCursorItems.RectXLabel.Y = (axisBelowCenter ? bounds.Y + m_dataCursorItems.RectXLabel.Width / 2 + m_dataCursorItems.RectXLabel.Height : bounds.Bottom - m_dataCursorItems.RectXLabel.Width / 2 - m_dataCursorItems.RectXLabel.Height);
+
+                float borderWidth = (float)m_labelBorderStyle.m_dWidth;
+                PointFloat anchor = new PointFloat(point.X, axisBelowCenter ? bounds.Y : bounds.Bottom);
+                // Label size covers both borders, the text width, one and a half times the text
+                // height and 4 pixels of padding; the axis layout keeps room for it (view's running maximum).
+                float labelSize = borderWidth * 2.0f + m_dataCursorItems.RectXLabel.Width + m_dataCursorItems.RectXLabel.Height * 1.5f + 4.0f;
+
+                // The 12 border points trace the arrow-shaped outline: tip at the anchor on the
+                // axis, widening by half the text height plus 4 pixels, then along the text
+                // length. Points 10 and 11 repeat 0 and 1 to close it.
+                if (axisBelowCenter)
+                {
+                    m_dataCursorItems.XLabelBorderTriangle[0].X = anchor.X;
+                    m_dataCursorItems.XLabelBorderTriangle[0].Y = anchor.Y + borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[1] = anchor;
+
+                    m_dataCursorItems.XLabelBorderTriangle[2].X = anchor.X + m_dataCursorItems.RectXLabel.Height / 2 + 4;
+                    m_dataCursorItems.XLabelBorderTriangle[2].Y = anchor.Y + m_dataCursorItems.RectXLabel.Height / 2 + 4 + borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[3].X = m_dataCursorItems.XLabelBorderTriangle[2].X + borderWidth;
+                    m_dataCursorItems.XLabelBorderTriangle[3].Y = m_dataCursorItems.XLabelBorderTriangle[2].Y;
+
+                    m_dataCursorItems.XLabelBorderTriangle[4].X = m_dataCursorItems.XLabelBorderTriangle[2].X;
+                    m_dataCursorItems.XLabelBorderTriangle[4].Y = m_dataCursorItems.XLabelBorderTriangle[2].Y + m_dataCursorItems.RectXLabel.Width + m_dataCursorItems.RectXLabel.Height;
+
+                    m_dataCursorItems.XLabelBorderTriangle[5].X = m_dataCursorItems.XLabelBorderTriangle[3].X;
+                    m_dataCursorItems.XLabelBorderTriangle[5].Y = m_dataCursorItems.XLabelBorderTriangle[4].Y + borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[6].X = m_dataCursorItems.XLabelBorderTriangle[0].X - m_dataCursorItems.RectXLabel.Height / 2 - 4;
+                    m_dataCursorItems.XLabelBorderTriangle[6].Y = m_dataCursorItems.XLabelBorderTriangle[4].Y;
+
+                    m_dataCursorItems.XLabelBorderTriangle[7].X = m_dataCursorItems.XLabelBorderTriangle[6].X - borderWidth;
+                }
+                else
+                {
+                    m_dataCursorItems.XLabelBorderTriangle[0].X = anchor.X;
+                    m_dataCursorItems.XLabelBorderTriangle[0].Y = anchor.Y - borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[1] = anchor;
+
+                    m_dataCursorItems.XLabelBorderTriangle[2].X = anchor.X - m_dataCursorItems.RectXLabel.Height / 2 - 4;
+                    m_dataCursorItems.XLabelBorderTriangle[2].Y = anchor.Y - m_dataCursorItems.RectXLabel.Height / 2 - 4 - borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[3].X = m_dataCursorItems.XLabelBorderTriangle[2].X - borderWidth;
+                    m_dataCursorItems.XLabelBorderTriangle[3].Y = m_dataCursorItems.XLabelBorderTriangle[2].Y;
+
+                    m_dataCursorItems.XLabelBorderTriangle[4].X = m_dataCursorItems.XLabelBorderTriangle[2].X;
+                    m_dataCursorItems.XLabelBorderTriangle[4].Y = m_dataCursorItems.XLabelBorderTriangle[2].Y - m_dataCursorItems.RectXLabel.Width - m_dataCursorItems.RectXLabel.Height;
+
+                    m_dataCursorItems.XLabelBorderTriangle[5].X = m_dataCursorItems.XLabelBorderTriangle[3].X;
+                    m_dataCursorItems.XLabelBorderTriangle[5].Y = m_dataCursorItems.XLabelBorderTriangle[4].Y - borderWidth;
+
+                    m_dataCursorItems.XLabelBorderTriangle[6].X = m_dataCursorItems.XLabelBorderTriangle[0].X + m_dataCursorItems.RectXLabel.Height / 2 + 4;
+                    m_dataCursorItems.XLabelBorderTriangle[6].Y = m_dataCursorItems.XLabelBorderTriangle[4].Y;
+
+                    m_dataCursorItems.XLabelBorderTriangle[7].X = m_dataCursorItems.XLabelBorderTriangle[6].X + borderWidth;
+                }
+
+                m_dataCursorItems.XLabelBorderTriangle[7].Y = m_dataCursorItems.XLabelBorderTriangle[5].Y;
+
+                m_dataCursorItems.XLabelBorderTriangle[8].X = m_dataCursorItems.XLabelBorderTriangle[6].X;
+                m_dataCursorItems.XLabelBorderTriangle[8].Y = m_dataCursorItems.XLabelBorderTriangle[2].Y;
+
+                m_dataCursorItems.XLabelBorderTriangle[9].X = m_dataCursorItems.XLabelBorderTriangle[7].X;
+                m_dataCursorItems.XLabelBorderTriangle[9].Y = m_dataCursorItems.XLabelBorderTriangle[8].Y;
+
+                m_dataCursorItems.XLabelBorderTriangle[10].X = m_dataCursorItems.XLabelBorderTriangle[0].X;
+                m_dataCursorItems.XLabelBorderTriangle[10].Y = m_dataCursorItems.XLabelBorderTriangle[0].Y;
+
+                m_dataCursorItems.XLabelBorderTriangle[11].X = m_dataCursorItems.XLabelBorderTriangle[1].X;
+                m_dataCursorItems.XLabelBorderTriangle[11].Y = m_dataCursorItems.XLabelBorderTriangle[1].Y;
+
+                // Border
+                if (m_Configure.m_bXAxisLabelUseSeriesColor)
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.XLabelBorderDD, m_dataCursorItems.XLabelBorderTriangle, m_labelBorderStyle.m_color1.Color);
+                }
+                else
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.XLabelBorderDD, m_dataCursorItems.XLabelBorderTriangle, m_Configure.m_XAxisLabelBorderColor.Color);
+                }
+
+                // Background
+                m_dataCursorItems.XLabelFillTriangle[0] = m_dataCursorItems.XLabelBorderTriangle[0];
+                m_dataCursorItems.XLabelFillTriangle[1] = m_dataCursorItems.XLabelBorderTriangle[2];
+                m_dataCursorItems.XLabelFillTriangle[2] = m_dataCursorItems.XLabelBorderTriangle[4];
+                m_dataCursorItems.XLabelFillTriangle[3] = m_dataCursorItems.XLabelBorderTriangle[0];
+                m_dataCursorItems.XLabelFillTriangle[4] = m_dataCursorItems.XLabelBorderTriangle[4];
+                m_dataCursorItems.XLabelFillTriangle[5] = m_dataCursorItems.XLabelBorderTriangle[6];
+                m_dataCursorItems.XLabelFillTriangle[6] = m_dataCursorItems.XLabelBorderTriangle[0];
+                m_dataCursorItems.XLabelFillTriangle[7] = m_dataCursorItems.XLabelBorderTriangle[6];
+                m_dataCursorItems.XLabelFillTriangle[8] = m_dataCursorItems.XLabelBorderTriangle[8];
+
+                if (m_Configure.m_bXAxisLabelUseSeriesColor)
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.XLabelDD, m_dataCursorItems.XLabelFillTriangle, backgroundColor.Color);
+                }
+                else
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.XLabelDD, m_dataCursorItems.XLabelFillTriangle, m_Configure.m_XAxisLabelBackground.Color);
+                }
+            }
+
+
+            if (m_Configure.YAxisLabelVisible)
+            {
+                ColorRD backgroundColor = IndicatorDefinition(seriesXY);
+
+                float borderWidth = (float)m_labelBorderStyle.m_dWidth;
+
+                m_dataCursorItems.RectYLabel = engine.MeasureString(m_dataCursorItems.StrYLabel, m_nMappedLabelFont);
+                m_dataCursorItems.RectYLabel.Y = point.Y;
+
+                RectangleRD bounds = yAxis.m_rectAxisActiveArea;
+                // The Y label goes on the outer side of the axis, chosen by whether the axis lies
+                // left of the plot's horizontal center.
+                bool axisLeftOfCenter = bounds.X < viewCenterX;
+                m_dataCursorItems.RectYLabel.X = (axisLeftOfCenter ? bounds.Right - m_dataCursorItems.RectYLabel.Width - m_dataCursorItems.RectYLabel.Height : bounds.X + m_dataCursorItems.RectYLabel.Height);
+
+                m_dataCursorItems.LabelColor = ForeColorDefinition(seriesXY);
+
+                PointFloat anchor = new PointFloat(axisLeftOfCenter ? bounds.Right : bounds.X, point.Y);
+                float labelSize = borderWidth * 2.0f + m_dataCursorItems.RectYLabel.Height * 1.0f + m_dataCursorItems.RectYLabel.Width + 4.0f;
+
+                if (axisLeftOfCenter)
+                {
+                    m_dataCursorItems.YLabelBorderTriangle[0].X = anchor.X - borderWidth;
+                    m_dataCursorItems.YLabelBorderTriangle[0].Y = anchor.Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[1] = anchor;
+
+                    m_dataCursorItems.YLabelBorderTriangle[2].X = anchor.X - m_dataCursorItems.RectYLabel.Height / 2 - 4 - borderWidth;
+                    m_dataCursorItems.YLabelBorderTriangle[2].Y = anchor.Y + m_dataCursorItems.RectYLabel.Height / 2 + 4;
+
+                    m_dataCursorItems.YLabelBorderTriangle[3].X = m_dataCursorItems.YLabelBorderTriangle[2].X;
+                    m_dataCursorItems.YLabelBorderTriangle[3].Y = m_dataCursorItems.YLabelBorderTriangle[2].Y + borderWidth;
+
+                    m_dataCursorItems.YLabelBorderTriangle[4].X = m_dataCursorItems.YLabelBorderTriangle[2].X - m_dataCursorItems.RectYLabel.Width - m_dataCursorItems.RectYLabel.Height / 2;
+                    m_dataCursorItems.YLabelBorderTriangle[4].Y = m_dataCursorItems.YLabelBorderTriangle[2].Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[5].X = m_dataCursorItems.YLabelBorderTriangle[4].X - borderWidth;
+                    m_dataCursorItems.YLabelBorderTriangle[5].Y = m_dataCursorItems.YLabelBorderTriangle[3].Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[6].X = m_dataCursorItems.YLabelBorderTriangle[4].X;
+                    m_dataCursorItems.YLabelBorderTriangle[6].Y = m_dataCursorItems.YLabelBorderTriangle[0].Y - m_dataCursorItems.RectYLabel.Height / 2 - 4;
+
+                    m_dataCursorItems.YLabelBorderTriangle[7].X = m_dataCursorItems.YLabelBorderTriangle[5].X;
+                    m_dataCursorItems.YLabelBorderTriangle[7].Y = m_dataCursorItems.YLabelBorderTriangle[6].Y - borderWidth;
+                }
+                else
+                {
+                    m_dataCursorItems.YLabelBorderTriangle[0].X = anchor.X + borderWidth;
+                    m_dataCursorItems.YLabelBorderTriangle[0].Y = anchor.Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[1] = anchor;
+
+                    m_dataCursorItems.YLabelBorderTriangle[2].X = anchor.X + m_dataCursorItems.RectYLabel.Height / 2 + 4;
+                    m_dataCursorItems.YLabelBorderTriangle[2].Y = anchor.Y - m_dataCursorItems.RectYLabel.Height / 2 - 4;
+
+                    m_dataCursorItems.YLabelBorderTriangle[3].X = m_dataCursorItems.YLabelBorderTriangle[2].X;
+                    m_dataCursorItems.YLabelBorderTriangle[3].Y = m_dataCursorItems.YLabelBorderTriangle[2].Y - borderWidth;
+
+                    m_dataCursorItems.YLabelBorderTriangle[4].X = m_dataCursorItems.YLabelBorderTriangle[2].X + m_dataCursorItems.RectYLabel.Width + m_dataCursorItems.RectYLabel.Height / 2;
+                    m_dataCursorItems.YLabelBorderTriangle[4].Y = m_dataCursorItems.YLabelBorderTriangle[2].Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[5].X = m_dataCursorItems.YLabelBorderTriangle[4].X + borderWidth;
+                    m_dataCursorItems.YLabelBorderTriangle[5].Y = m_dataCursorItems.YLabelBorderTriangle[3].Y;
+
+                    m_dataCursorItems.YLabelBorderTriangle[6].X = m_dataCursorItems.YLabelBorderTriangle[4].X;
+                    m_dataCursorItems.YLabelBorderTriangle[6].Y = m_dataCursorItems.YLabelBorderTriangle[0].Y + m_dataCursorItems.RectYLabel.Height / 2 + 4;
+
+                    m_dataCursorItems.YLabelBorderTriangle[7].X = m_dataCursorItems.YLabelBorderTriangle[5].X;
+                    m_dataCursorItems.YLabelBorderTriangle[7].Y = m_dataCursorItems.YLabelBorderTriangle[6].Y + borderWidth;
+                }
+
+                m_dataCursorItems.YLabelBorderTriangle[8].X = m_dataCursorItems.YLabelBorderTriangle[2].X;
+                m_dataCursorItems.YLabelBorderTriangle[8].Y = m_dataCursorItems.YLabelBorderTriangle[6].Y;
+
+                m_dataCursorItems.YLabelBorderTriangle[9].X = m_dataCursorItems.YLabelBorderTriangle[8].X;
+                m_dataCursorItems.YLabelBorderTriangle[9].Y = m_dataCursorItems.YLabelBorderTriangle[7].Y;
+
+                m_dataCursorItems.YLabelBorderTriangle[10] = m_dataCursorItems.YLabelBorderTriangle[0];
+                m_dataCursorItems.YLabelBorderTriangle[11] = m_dataCursorItems.YLabelBorderTriangle[1];
+
+                if (m_Configure.m_bYAxisLabelUseSeriesColor)
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.YLabelBorderDD, m_dataCursorItems.YLabelBorderTriangle, m_labelBorderStyle.m_color1.Color);
+                }
+                else
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.YLabelBorderDD, m_dataCursorItems.YLabelBorderTriangle, m_Configure.m_YAxisLabelBorderColor.Color);
+                }
+
+                // Background
+                m_dataCursorItems.YLabelFillTriangle[0] = m_dataCursorItems.YLabelBorderTriangle[0];
+                m_dataCursorItems.YLabelFillTriangle[1] = m_dataCursorItems.YLabelBorderTriangle[2];
+                m_dataCursorItems.YLabelFillTriangle[2] = m_dataCursorItems.YLabelBorderTriangle[4];
+                m_dataCursorItems.YLabelFillTriangle[3] = m_dataCursorItems.YLabelBorderTriangle[0];
+                m_dataCursorItems.YLabelFillTriangle[4] = m_dataCursorItems.YLabelBorderTriangle[4];
+                m_dataCursorItems.YLabelFillTriangle[5] = m_dataCursorItems.YLabelBorderTriangle[6];
+                m_dataCursorItems.YLabelFillTriangle[6] = m_dataCursorItems.YLabelBorderTriangle[0];
+                m_dataCursorItems.YLabelFillTriangle[7] = m_dataCursorItems.YLabelBorderTriangle[6];
+                m_dataCursorItems.YLabelFillTriangle[8] = m_dataCursorItems.YLabelBorderTriangle[8];
+
+                if (m_Configure.m_bYAxisLabelUseSeriesColor)
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.YLabelDD, m_dataCursorItems.YLabelFillTriangle, backgroundColor.Color);
+                }
+                else
+                {
+                    engine.MakeTriangleListDrawData(ref m_dataCursorItems.YLabelDD, m_dataCursorItems.YLabelFillTriangle, m_Configure.m_YAxisLabelBackground.Color);
+                }
+            }
+        }
+
+        internal override void DrawHaircross(IRenderingEngine engine)
+        {
+            if (m_Configure.YAxisLineVisible || m_Configure.XAxisLineVisible)
+                engine.DrawWithDrawData(m_executeDrawingImage);
         }
 
         /// <summary>
-        /// Disposes DataCursorXY resources.
+        /// Draws the label backgrounds first, then the texts, then the borders, so the borders stay
+        /// on top of both.
         /// </summary>
+        internal override void DrawLabels(IRenderingEngine engine)
+        {
+            var seriesXY = m_dataCursorItems.ClosestItem;
+            bool xLabelVisible = m_Configure.m_bXAxisLabelVisible;
+            bool yLabelVisible = m_Configure.m_bYAxisLabelVisible;
+            if (xLabelVisible)
+            {
+                engine.DrawWithDrawData(m_dataCursorItems.XLabelDD);
+            }
+
+            if (yLabelVisible)
+            {
+                engine.DrawWithDrawData(m_dataCursorItems.YLabelDD);
+            }
+
+            if (xLabelVisible)
+            {
+                if (m_Configure.m_bXAxisLabelUseSeriesColor)
+                {
+                    engine.DrawRotatedString(m_dataCursorItems.StrXLabel, m_dataCursorItems.RectXLabel.Location, new PointFloat(0.5f, 0.5f), m_nMappedLabelFont, m_dataCursorItems.LabelColor, -90, ref m_dataCursorItems.RectXLabel);
+                }
+                else
+                {
+                    engine.DrawRotatedString(m_dataCursorItems.StrXLabel, m_dataCursorItems.RectXLabel.Location, new PointFloat(0.5f, 0.5f), m_nMappedLabelFont, m_Configure.m_XAxisLabelForeground, -90, ref m_dataCursorItems.RectXLabel);
+                }
+            }
+
+            if (yLabelVisible)
+            {
+                if (m_Configure.m_bYAxisLabelUseSeriesColor)
+                {
+                    engine.DrawString(m_dataCursorItems.StrYLabel, m_dataCursorItems.RectYLabel.Location, m_nMappedLabelFont, m_dataCursorItems.LabelColor, Alignment.Near, Alignment.Center);
+                }
+                else
+                {
+                    engine.DrawString(m_dataCursorItems.StrYLabel, m_dataCursorItems.RectYLabel.Location, m_nMappedLabelFont, m_Configure.m_YAxisLabelForeground, Alignment.Near, Alignment.Center);
+                }
+            }
+
+
+            if (xLabelVisible)
+            {
+                engine.DrawWithDrawData(m_dataCursorItems.XLabelBorderDD);
+            }
+            if (yLabelVisible)
+            {
+                engine.DrawWithDrawData(m_dataCursorItems.YLabelBorderDD);
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
-            if (disposing) {
-                if (m_lineStyle != null)
+            if (disposing)
+            {
+                if (null != m_lineStyle)
+                {
                     m_lineStyle.Dispose();
+                }
+
+                if (null != m_Configure) { ((IDisposable)m_Configure).Dispose(); }
             }
+
+            m_Configure = null;
             m_lineStyle = null;
+
             base.Dispose(disposing);
         }
 
-        /// <summary>
-        /// Return a string that represents the current object.
-        /// </summary>
+
         public override string ToString()
         {
             return "";
         }
 
-        #region Tracking helpers
-
-        struct DataCursorXYDrawImpl
-        {
-            public DataCursorXY view;
-            public double[] coords;
-        }
-
         /// <summary>
-        /// Returns the axis value as text, precise enough that v and v + unitWidth look different.
-        /// A custom tick within ±unitWidth of v replaces the formatted value, unless that tick has
-        /// an empty label. The chosen format is written back through axisLabelWithUnit.
+        /// Builds the display text of a cursor value. A matching custom tick label within plus or
+        /// minus the resolution wins outright. Otherwise the format is widened until value and
+        /// value plus resolution format differently, so adjacent pixels show distinct text, and it
+        /// is stored through the format argument.
         /// </summary>
-        private string GetAxisLabelFormatted(AxisBase axis, double v, double unitWidth, ref string axisLabelWithUnit, ref DataCursorXYDrawImpl d)
+        private string FormatCursorValue(AxisBase axis, double v, double unitWidth, ref string axisLabelWithUnit, ref FormatContext d)
         {
-            string label = axis.m_sLabelWithUnit;
+            string label = (axis.m_valueType == AxisValueType.Time ||
+                           axis.m_valueType == AxisValueType.DateTime) ? axis.m_strTimeFormat : axis.m_strTickTextFormat;
             bool customTickFound = false;
             if (axis.m_bCustomTicksEnabled && 0 < axis.m_listSortedCustomAxisTicks.Count) {
                 // The scan starts at the tick that GetCustomTick gives for v and stops at the
                 // first tick beyond v. This assumes the ticks are in ascending value order.
-                for (int i = axis.GetCustomTick(v, axis.m_listSortedCustomAxisTicks); i < axis.m_listSortedCustomAxisTicks.Count; i++) {
+                for (int i = axis.GetCustomTickIndexBelowOrAt(v, axis.m_listSortedCustomAxisTicks); i < axis.m_listSortedCustomAxisTicks.Count; i++) {
                     if (v - unitWidth <= axis.m_listSortedCustomAxisTicks[i].AxisValue && axis.m_listSortedCustomAxisTicks[i].AxisValue <= v + unitWidth) {
                         if (string.IsNullOrEmpty(axis.m_listSortedCustomAxisTicks[i].LabelText)) break;
                         label = axis.m_listSortedCustomAxisTicks[i].LabelText;
@@ -749,21 +941,37 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             if (customTickFound) return label;
 
             // Label text
-            if (unitWidth == 0 || double.IsNaN(unitWidth) || double.IsInfinity(unitWidth)) {
-                // Unit value is too small.
-                label = m_sXlabelWithUnit;
-            } else {
-                double roundTmp = 0.0;
-                axis.AutoFormatAxisValue(unitWidth, ref label, ref roundTmp, d.coords[0]);
-            }
+            if (axis.m_bAutoFormatLabels) {
+                if (unitWidth == 0 || double.IsNaN(unitWidth) || double.IsInfinity(unitWidth)) {
+                    // Unit value is too small.
+                    label = m_strXFormat;
+                } else {
+                    double roundTmp = 0.0;
+                    // The axis fields changed while computing a format for the resolution are
+                    // saved and restored afterwards, so the axis's own labels are not affected.
+                    string savedLastLabelFormat = axis.m_strLastLabelFormat;
+                    string savedTickTextFormat = axis.m_strTickTextFormat;
+                    string savedTimeFormat = axis.m_strTimeFormat;
+                    bool autoDivSpacing = axis.m_bAutoDivSpacing;
+                    axis.m_bAutoDivSpacing = true;
+                    axis.CalculateAutolabelsFormat(unitWidth, ref label, ref roundTmp, d.AxisValues[0]);
+                    unitWidth = roundTmp;
+                    axis.m_strTickTextFormat = savedTickTextFormat;
+                    axis.m_strTimeFormat = savedTimeFormat;
+                    axis.m_bAutoDivSpacing = autoDivSpacing;
+                    axis.m_strLastLabelFormat = savedLastLabelFormat;
+                }
 
-            // Empty label
-            if (string.IsNullOrEmpty(label)) {
-                label = axis.GetDefaultLabelText();
+                // Empty label
+                if (string.IsNullOrEmpty(label)) {
+                    label = axis.GetDefaultLabelFormat();
+                }
+            } else {
+                label = axis.IsLabelTimeFormat() ? axis.m_strLabelsTimeFormat : axis.m_strLabelsNumberFormat;
             }
 
             // Check for exact decimal representation length.
-            if (axis.IsTimeAxis()) {
+            if (axis.IsLabelTimeFormat()) {
                 int reformats = 0;
                 DateTime dtMin = axis.AxisValueToDateTime(v);
                 DateTime dtMid = axis.AxisValueToDateTime(v + unitWidth);
@@ -849,7 +1057,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             return axis.FormatAxisValue(v, label, label, true);
         }
 
-        #endregion
-
+        private struct FormatContext
+        { 
+			public DataCursorXY Owner;
+            public double[] AxisValues;
+		}
     }
 }

@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			m_bFireUserInteractiveEvent = false;
 			// On a move, the previous and last positions are set to the same point. For any other
 			// event, the previous position is the last one that was recorded.
-			if ( eventType == UserInteractiveDeviceEventType.MouseMove )
+			if ( eventType == UserInteractiveDeviceEventType.Moved )
 			{
 				m_iMouseXPrev = mouseX;
 				m_iMouseYPrev = mouseY;
@@ -599,8 +599,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			if ( m_legendBoxObject != null )
 			{
-				m_legendBoxObject.GetLegendBoxSample = new RectangleRD();
-				m_legendBoxObject.GetLegendBoxText = new RectangleRD();
+				m_legendBoxObject.m_rectColorBox = new RectangleRD();
+				m_legendBoxObject.m_rectTitle = new RectangleRD();
 			}
 			// Releasing the palette frame here makes it be rebuilt on the next use.
 			ValueRangePaletteFrame.Release( ref m_palette );
@@ -608,15 +608,15 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		public override bool IsPositionOver( int x, int y, bool useDIP = false )
 		{
-			if ( m_Chart == null || m_Chart.m_lightweightBase == null || m_Chart.m_rd == null )
+			if ( m_Chart == null || m_Chart.lmtbs == null || m_Chart.m_rd == null )
 				return false;
 
 			float toen = 0;
 			// Device-independent coordinates are turned into pixels before the pick ray is built,
 			// so the ray and the hit test use the same pixel position.
 			if ( useDIP )
-				UserInteractiveObject.ConvertDipToPixels( ref x, ref y );
-			return IsPositionOver( x, y, m_Chart.m_lightweightBase.CreatePickRay( new SharpDX.Vector2( x, y ) ), out toen );
+				UserInteractiveObject.DipToPixels( ref x, ref y );
+			return IsPositionOver( x, y, m_Chart.lmtbs.CreatePickRay( new SharpDX.Vector2( x, y ) ), out toen );
 		}
 
 		/// <summary>
@@ -916,19 +916,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		void ILegendBoxItem.whdew( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
-				m_legendBoxObject.GetLegendBoxSample = rect;
+				m_legendBoxObject.m_rectColorBox = rect;
 		}
 
 		void ILegendBoxItem.whdeu( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
-				m_legendBoxObject.GetLegendBoxText = rect;
+				m_legendBoxObject.m_rectTitle = rect;
 		}
 
 		void ILegendBoxItem.whdev( RectangleRD rect )
 		{
 			if ( m_legendBoxObject != null )
-				m_legendBoxObject.GetLegendBoxBounds = rect;
+				m_legendBoxObject.m_rectCheckBox = rect;
 		}
 
 		bool ILegendBoxItem.IsValid

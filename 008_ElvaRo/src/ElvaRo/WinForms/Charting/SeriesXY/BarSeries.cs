@@ -1254,7 +1254,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Stretch makes the bitmap fill the small legend icon instead of tiling it.
             if (m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
             {
-                m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                m_fillLegendIcon.m_bitmapFill.m_enumLayout = ElvaRo.WinForms.Charting.BitmapFillLayout.Stretch;
             }
 
             RectangleRD rectFill = new RectangleRD(x, centerY - iconsHeight / 2, legendTextsWidth, iconsHeight);

@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						// one in its own list.
 						borderLine = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							1f,
-							LinePattern.Solid,
+							ElvaRo.RenderingDefinitions.LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
 							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, 
@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 						naujw = m_Chart.m_rd.MakeLineDrawData(naukc, false,
 							1f,
-							LinePattern.Solid,
+							ElvaRo.RenderingDefinitions.LinePattern.Solid,
 							m_lineStyle.m_iPatternScale,
 							(ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing,
 							borderARGB, m_lineStyle.natjn,

@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         virtual internal Charting.PointDouble2D GetPoint(int i)
         {
-            return new PointDouble2D(double.NaN, double.NaN);
+            return new Charting.PointDouble2D(double.NaN, double.NaN);
         }
 
         /// <summary>
@@ -961,7 +961,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // read as NaN here.
             if (this is DigitalLineSeries)
             {
-                return new PointDouble2D(double.NaN, double.NaN);
+                return new Charting.PointDouble2D(double.NaN, double.NaN);
             }
             else
             {

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		[System.Runtime.Serialization.OnDeserialized]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
-			m_colorUI_DIP = ChartHelper.ToColorDIP(m_colorUI);
+			m_color = ChartExtensions.ColorToRD(m_colorUI);
 			m_fontRefDIP = ChartHelper.ToFontDIP(m_fontRef);
 		}
 
@@ -85,7 +85,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			this.m_dAngle = 0.0;
 			// CalcColor takes both the DIP colour and the rendering colour by ref, so the two are
 			// set together.
-			ChartTools.AssignColor(ref this.m_colorUI_DIP, ColorRD.Red, ref this.m_colorUI);
+			ChartTools.AssignColor(ref this.m_color, ColorRD.Red, ref this.m_colorUI);
 			CreateOffset();
 		}
 
@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// The base shadow must exist before its fields are overwritten. Alpha 200 of 255 gives
 			// a partly transparent black, dropped 1 px right and 1 px down.
 			base.CreateShadow();
-			ChartTools.AssignColor(ref this.m_shadow.m_colorUI_DIP, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
+			ChartTools.AssignColor(ref this.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
 			this.m_shadow.m_style = TextShadowStyle.DropShadow;
 			this.m_shadow.m_offset.m_iX = 1;
 			this.m_shadow.m_offset.m_iY = 1;

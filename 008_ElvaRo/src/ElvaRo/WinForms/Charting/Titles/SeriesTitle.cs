@@ -48,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
 			// Only the colour is refreshed here; the font is left as deserialized.
-			m_colorUI_DIP = ChartHelper.ToColorDIP(m_colorUI);
+			m_color = ChartExtensions.ColorToRD(m_colorUI);
         }
 
 		#endregion
@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			this.m_bVisible = false;            //set as disabled by default
 			this.m_strTitleText = "Title";
 			this.m_dAngle = 0.0;
-			ChartTools.AssignColor(ref this.m_colorUI_DIP, ColorRD.Red, ref this.m_colorUI);
+			ChartTools.AssignColor(ref this.m_color, ColorRD.Red, ref this.m_colorUI);
 	        this.m_enumHorizAlign = AlignmentHorizontal.Left;
 	        this.m_enumVertAlign = AlignmentVertical.Center;
 	        CreateOffset();
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		protected override void CreateShadow()     //overrided function, because it has local title offset point
 		{
 			base.CreateShadow();
-			ChartTools.AssignColor(ref this.m_shadow.m_colorUI_DIP, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
+			ChartTools.AssignColor(ref this.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref this.m_shadow.m_colorUI);
 			this.m_shadow.m_style = TextShadowStyle.DropShadow;
 			this.m_shadow.m_offset.m_iX = 1;
 			this.m_shadow.m_offset.m_iY = 1;

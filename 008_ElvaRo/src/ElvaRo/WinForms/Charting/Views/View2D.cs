@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
 				// size.
-				if ( gtawl.amwhn( m_Chart, false ) )
+				if ( ChartExtensions.IsValid( m_Chart, false ) )
 				{
 					// Margins are divided by the scale factors for DIPs, e.g. a left margin of 60
 					// with factor 1.5 gives X = 40. Values are truncated to whole units.
@@ -225,8 +225,8 @@ namespace ElvaRo.WinForms.Charting.Views
 					rect.Y = (int)( m_iMarginTop / m_Chart.m_fDPIYCoeff );
                     // Size is the client extent minus both margins, clamped at zero when the
                     // margins exceed it.
-                    rect.Height =  Math.Max( (int)((m_Chart.amwzc - m_iMarginTop - m_iMarginBottom) / m_Chart.m_fDPIYCoeff), 0 );
-					rect.Width =  Math.Max( (int)((m_Chart.amwzb - m_iMarginLeft - m_iMarginRight) / m_Chart.m_fDPIXCoeff), 0 );                    
+                    rect.Height =  Math.Max( (int)((m_Chart.lmtcv - m_iMarginTop - m_iMarginBottom) / m_Chart.m_fDPIYCoeff), 0 );
+					rect.Width =  Math.Max( (int)((m_Chart.lmtcu - m_iMarginLeft - m_iMarginRight) / m_Chart.m_fDPIXCoeff), 0 );                    
 				}
 				else
 				{
@@ -238,10 +238,10 @@ namespace ElvaRo.WinForms.Charting.Views
 			{
 				rect.X = m_iMarginLeft;
 				rect.Y = m_iMarginTop;
-				if ( gtawl.amwhn( m_Chart, false ) )
+				if ( ChartExtensions.IsValid( m_Chart, false ) )
 				{
-                    rect.Height =  Math.Max( m_Chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-					rect.Width =  Math.Max( m_Chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                    
+                    rect.Height =  Math.Max( m_Chart.lmtcv - m_iMarginTop - m_iMarginBottom, 0 );
+					rect.Width =  Math.Max( m_Chart.lmtcu - m_iMarginLeft - m_iMarginRight, 0 );                    
 				}
 			}
 			return rect;
@@ -256,10 +256,10 @@ namespace ElvaRo.WinForms.Charting.Views
 
 			rc.X = m_iMarginLeft;
 			rc.Y = m_iMarginTop;
-			if ( gtawl.amwhn( m_Chart, false ) )
+			if ( ChartExtensions.IsValid( m_Chart, false ) )
 			{
-                rc.Height =  Math.Max( m_Chart.amwzc - m_iMarginTop - m_iMarginBottom, 0 );
-				rc.Width =  Math.Max( m_Chart.amwzb - m_iMarginLeft - m_iMarginRight, 0 );                
+                rc.Height =  Math.Max( m_Chart.lmtcv - m_iMarginTop - m_iMarginBottom, 0 );
+				rc.Width =  Math.Max( m_Chart.lmtcu - m_iMarginLeft - m_iMarginRight, 0 );                
 			}
 
 			return rc;
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				m_fillGraph.DisposeBrushes();
 
 			// The base class data is released last, after this view's own fill and zoom resources.
-			wsnvx( false );
+			InvalidateDrawData( false );
 			FreeSegmentedYAxisSpaceAssignments();
 			FreeZoomDrawData();
 
@@ -280,10 +280,10 @@ namespace ElvaRo.WinForms.Charting.Views
 
 		protected virtual void FreeZoomDrawData()
 		{
-			gtawl.DisposeImage( anabd );
+			ElvaRo.RenderingEngine.DrawData.Dispose( anabd );
 			anabd = null;
 
-			gtawl.DisposeImage( anabe );
+			ElvaRo.RenderingEngine.DrawData.Dispose( anabe );
 			anabe = null;
 		}
 

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title.m_strTitleText = Guid.NewGuid().ToString();
             m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
             m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_title.m_shadow.m_color.ToMediaColor());
+            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_shadow.m_color));
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
             m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
@@ -1917,7 +1917,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 for (int i = 0; i < m_pointsInScreenCoord2D_3D.Count; i++)
                 {
                     PointFloat screenPoint = new PointFloat(m_pointsInScreenCoord2D_3D[i].ScreenCoordinates.X, m_pointsInScreenCoord2D_3D[i].ScreenCoordinates.Y);
-                    float dist = MathRoutines.PointDistance(mousePos, screenPoint);
+                    float dist = MathRoutines.DistanceOfPoints(mousePos, screenPoint);
                     if (dist < distance)
                     {
                         distance = dist;
@@ -2014,7 +2014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         }
                         if (float.IsNaN(state.Distance))
                         {
-                            state.Distance = MathRoutines.PointDistance(mousePos, state.SegmentStart);
+                            state.Distance = MathRoutines.DistanceOfPoints(mousePos, state.SegmentStart);
                             if (state.Distance < distance)
                             {
                                 distance = state.Distance;
@@ -2023,7 +2023,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                                 m_nLastMouseHoveringIndex = i - 1;
                                 onLine = false;
                             }
-                            state.Distance = MathRoutines.PointDistance(mousePos, state.SegmentEnd);
+                            state.Distance = MathRoutines.DistanceOfPoints(mousePos, state.SegmentEnd);
                             if (state.Distance < distance)
                             {
                                 distance = state.Distance;
@@ -2149,7 +2149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         if (iCoords > 3)
                         {
                             int iColor = int.Parse(arrCoords[3]);
-                            pnt.Color = ColorRD.FromArgb(iColor).ToMediaColor();
+                            pnt.Color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.FromArgb(iColor));
                         }
                         if (iCoords > 4)
                         {

@@ -318,6 +318,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             mtyin = true;
         }
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesPolar/Sector.cs FreeDrawData (no 017/018 piece holds it), under the
+        // name the polar views call; 016's m_ddSector/m_ddSectorBorderLine/m_bIsDrawDataDirty are this class's muatb/muatc/mtyin
+        // (same order; mtyin is the rebuild flag, 016's legend icons m_ddLegendIcon/Area are mtypq/muarq in FreeLegendBoxIconData).
+        internal void FreeAllDrawData()
+        {
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatb);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref muatc);
+            if (m_fill != null)
+            {
+                m_fill.FreeDrawData();
+            }
+
+            mtyin = true;
+        }
+
         /// <summary>
         /// Releases legend draw data and empties the legend box rectangles.
         /// </summary>

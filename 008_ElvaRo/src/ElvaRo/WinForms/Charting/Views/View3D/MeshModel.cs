@@ -1567,7 +1567,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
-            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseOver)
+            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseOverItem)
             {
                 if (m_eInteraction == InteractionState.IdleOver || m_eInteraction == InteractionState.Selected)
                 {
@@ -1625,7 +1625,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Uses the ray stored by the last interactive update, not a ray derived from x and y.
             var pickRay = this.m_pickRay;
-            if (useDIP) UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
+            if (useDIP) UserInteractiveObject.DipToPixels(ref x, ref y);
             var r = this.IsPositionOver(x, y, pickRay, out var distance);
             return r && m_bUserInteraction;
         }

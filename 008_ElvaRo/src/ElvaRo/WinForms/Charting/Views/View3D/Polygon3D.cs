@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The conversion must happen before the ray is built, because the ray uses the
             // converted x and y.
             if (useDIP)
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
 
             Ray ray = m_Chart.lmtbs.CreatePickRay(new Vector2(x, y));
             float distance = 0f;
@@ -889,7 +889,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_bFireUserInteractiveEvent = false;
             // For move events the current position also becomes the last position. For other
             // events the previous position is kept as the last one.
-            if (eventType == UserInteractiveDeviceEventType.Move)
+            if (eventType == UserInteractiveDeviceEventType.Moved)
             {
                 m_iMouseXPrev = mouseX;
                 m_iMouseYPrev = mouseY;

@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_bFireUserInteractiveEvent = false;
             // On mouse down the "over" position is the current point. Otherwise it is the previous
             // position, so movement is measured from the last event.
-            if (eventType == UserInteractiveDeviceEventType.MOUSE_Down)
+            if (eventType == UserInteractiveDeviceEventType.ButtonDown)
             {
                 m_iMouseXPrev = x;
                 m_iMouseYPrev = y;

@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 }
                 for (int ix = 0; ix < i; ix++)
                 {
-                    m_listEventMarkers[ix].UpdateLocation(true);
+                    m_listEventMarkers[ix].RecalculatePosition(true);
                 }
                 if (m_Chart != null)
                 {

@@ -42,12 +42,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// zoom. With no zoom key held, a zoom cursor is reset to Default only while the mouse is
 		/// over the graph. Any other cursor is left unchanged.
 		/// </summary>
-		internal bool ZoomingIntent(ModifierKeyFlags ModifierKeys)
+		internal bool ZoomingIntent(ElvaRo.Common.InternalEnums.ModKeys ModifierKeys)
         {
             bool zoomIntent = false;
             bool aspectRatioFixed = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
-            bool zoomX = !aspectRatioFixed && m_zoomPanOptions.m_bShiftEnabled && ((ModifierKeys & ModifierKeyFlags.Shift) != 0);
-            bool zoomY = !aspectRatioFixed && m_zoomPanOptions.m_bCtrlEnabled && ((ModifierKeys & ModifierKeyFlags.Control) != 0);
+            bool zoomX = !aspectRatioFixed && m_zoomPanOptions.m_bShiftEnabled && ((ModifierKeys & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0);
+            bool zoomY = !aspectRatioFixed && m_zoomPanOptions.m_bCtrlEnabled && ((ModifierKeys & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0);
             if (zoomX && zoomY)
             {
                 this.SetChartCursor(MouseCursors.ZoomXY);
@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// The cursor is set from the pan direction on every call, with no check of the keys. The
         /// result reflects only whether a pan is already in progress.
         /// </summary>
-        internal bool PanningIntent(ModifierKeyFlags ModifierKeys)
+        internal bool PanningIntent(ElvaRo.Common.InternalEnums.ModKeys ModifierKeys)
         {
             if (this.m_zoomPanOptions.m_panDirection == PanDirection.Both)
             {
@@ -102,11 +102,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         #region Mouse Policy
 
         /// <summary>
-        /// Zoom cursor feedback is shown only on move and scroll events, and only when no object
+        /// Zoom cursor feedback follows key up/press events (016 KeyStateChanged), only when no object
         /// holds the interaction. It also requires that some button or the wheel is configured to
         /// zoom.
         /// </summary>
-        internal void CheckMouseConditionsBeforeMotion(InputEventArgs eventArguments, ModifierKeyFlags ModifierKeys, InputEventType eventType)
+        internal void CheckMouseConditionsBeforeMotion(ElvaRo.Common.InternalEnums.CommonKey eventArguments, ElvaRo.Common.InternalEnums.ModKeys ModifierKeys, ElvaRo.Common.InternalEnums.KeyEventType eventType)
         {
             if (m_Chart == null)
             {
@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
             {
-                if (eventType == InputEventType.MouseMove || eventType == InputEventType.Scroll)
+                if (eventType == ElvaRo.Common.InternalEnums.KeyEventType.Up || eventType == ElvaRo.Common.InternalEnums.KeyEventType.Press)
                 {
                     if (actionZoomNeeded || m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off)
                     {

@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     natqa = null;
                 }
 
-                List<SeriesBaseXY> arrSeries = GetAllSeriesXY();
+                List<SeriesBaseXY> arrSeries = GetSeriesInDrawingOrder();
 
                 List<AxisXYBase> listAxes = new List<AxisXYBase>(20);
 
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // Here the series-items result is not added to bHandled; bHandled is
                             // already true.
-                            HandleDeviceButtonUpSeriesItems(eventArguments, eventType, bNotOverGraph, ref bAllow, arrSeries);
+                            HandleSeriesXYDeviceButtonClicked(eventArguments, eventType, bNotOverGraph, ref bAllow, arrSeries);
                         }
 
                         HandleDeviceButtonUpAnnotations(eventArguments, eventType, bNotOverGraph, ref bAllow, ref bHandled, iNoChartsAnnotations, true, true);
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
 
                 // if here, nothing processed
-                bHandled |= HandleDeviceButtonUpSeriesItems(eventArguments, eventType, bNotOverGraph, ref bAllow, arrSeries);
+                bHandled |= HandleSeriesXYDeviceButtonClicked(eventArguments, eventType, bNotOverGraph, ref bAllow, arrSeries);
 
                 #region behind
                 // Cursors marked behind come after series items, so objects in front get the

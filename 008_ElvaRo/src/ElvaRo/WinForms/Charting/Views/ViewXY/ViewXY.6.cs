@@ -746,7 +746,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // This pass also runs for a pan still below its threshold. Every visible series is
             // tested with no early exit, so each one updates its own state. The first hit in list
             // order becomes hitSeries.
-            List<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY> seriesList = GetAllSeriesXY();
+            List<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY> seriesList = GetSeriesInDrawingOrder();
 
             bool bAnyObjectChanged = false;
             List<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY> listSeriesCloseBy = new List<ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY>(seriesList.Count);
@@ -774,9 +774,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             }
                         }
 
-                        // The first hit Band with m_bHighlightPriority takes precedence over
+                        // The first hit Band with its resize edge under the pointer takes precedence over
                         // hitSeries below.
-                        if (band == null && series is ElvaRo.WinForms.Charting.SeriesXY.Band && (series as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bHighlightPriority)
+                        if (band == null && series is ElvaRo.WinForms.Charting.SeriesXY.Band && (series as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bIsOverBorder)
                         {
                             band = series as ElvaRo.WinForms.Charting.SeriesXY.Band;
 
@@ -806,7 +806,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             if (band != null)
             {
                 // The priority band is handled with IdleOver, and the call ends.
-                HandleAnySeriesHitInXYView(listSeriesCloseBy, band, hitSeries, UserInteractiveObject.InteractionState.IdleOver);
+                ActivateBandInteraction(listSeriesCloseBy, band, hitSeries, UserInteractiveObject.InteractionState.IdleOver);
 
                 return true;
             }
@@ -822,8 +822,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 foreach (ElvaRo.WinForms.Charting.SeriesXY.SeriesBaseXY series in listSeriesCloseBy)
                 {
-                    // m_seriesRenderingCoincideXY is left out of the reset.
-                    if ((object)series != (object)m_seriesRenderingCoincideXY)
+                    // The previously moused object (m_mouseOverUserInteractiveObject_LastTime) is left out of the reset.
+                    if ((object)series != m_mouseOverUserInteractiveObject_LastTime)
                     {
                         // other series are resetted to idle.
                         ViewBase.SetInteractiveObjectToIdle(series);

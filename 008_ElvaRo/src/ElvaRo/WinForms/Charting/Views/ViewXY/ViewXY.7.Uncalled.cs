@@ -1,5 +1,6 @@
 // Uncalled members of ViewXY.7.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// nothing in any part calls ActivateBandInteraction or HandleYAxesUserInteraction (by name or by a nih** declaration-order name), and both run on names declared nowhere (naton, Band.nauab, SeriesBaseXY.natjq, AxisY.navcg).
+// nothing in any part calls HandleYAxesUserInteraction (by name or by a nih** declaration-order name) and it runs on names declared nowhere (naton, AxisY.navcg). ActivateBandInteraction is back in
+// ViewXY.7.cs: ViewXY.6 calls it as HandleAnySeriesHitInXYView (= 016 HandleBandResize).
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;
@@ -10,44 +11,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 	public partial class ViewXY : View2D
     {
-		/// <summary>
-		/// The band takes over natom.asmbq only if nothing is active, the band is resizing or nauab
-		/// is set. The series it replaces is added to dragReceivers first, so it is set idle below.
-		/// </summary>
-		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
-		{
-			if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.nauab)
-			{
-				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != band && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY && !dragReceivers.Contains(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY))
-				{
-					dragReceivers.Add(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
-				}
-				m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = band;
-			}
-			// Every receiver except naton goes idle, and any bands among them have nauab cleared.
-			foreach (SeriesBaseXY item in dragReceivers)
-			{
-				if ((object)item != naton)
-				{
-					SetInteractiveObjectToIdle(item);
-					if (item is Band)
-					{
-						(item as Band).nauab = false;
-					}
-				}
-			}
-			// dataPoinSel goes idle unless it is the band or naton; if its natjq is still not Idle
-			// afterwards, it takes seriesSelState.
-			if ((object)dataPoinSel != band && (object)dataPoinSel != naton)
-			{
-				SetInteractiveObjectToIdle(dataPoinSel);
-				if (dataPoinSel.natjq != UserInteractiveObject.InteractionState.Idle)
-				{
-					dataPoinSel.natjq = seriesSelState;
-				}
-			}
-		}
-
 		/// <summary>
 		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
 		/// returns false at once without natiy.

@@ -271,8 +271,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					axisYReadOnly.GetGraphSegmentTopAndHeight(out segmentTop2, out num7);
 				}
-				PointFloat pointFloat = LocationToValueCoord(minY, minX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
-				PointFloat pointFloat2 = LocationToValueCoord(maxY, maxX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				RenderingDefinitions.PointFloat pointFloat = LocationToValueCoord(minY, minX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
+				RenderingDefinitions.PointFloat pointFloat2 = LocationToValueCoord(maxY, maxX, segmentTop2, num7, axisXReadOnly, axisYReadOnly);
 				num = (int)pointFloat.X;
 				num3 = (int)pointFloat.Y;
 				num2 = (int)pointFloat2.X;
@@ -854,5 +854,43 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
+
+		/// <summary>
+		/// The band takes over the moused object only if nothing is active, the band is resizing or
+		/// its resize edge is under the pointer (m_bIsOverBorder; 016 HandleBandResize). The series it replaces is added to dragReceivers first, so it is set idle below.
+		/// </summary>
+		private void ActivateBandInteraction(List<SeriesBaseXY> dragReceivers, Band band, SeriesBaseXY dataPoinSel, UserInteractiveObject.InteractionState seriesSelState)
+		{
+			if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || band.m_eInteraction == UserInteractiveObject.InteractionState.Resize || band.m_bIsOverBorder)
+			{
+				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem != band && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is SeriesBaseXY && !dragReceivers.Contains(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY))
+				{
+					dragReceivers.Add(m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as SeriesBaseXY);
+				}
+				m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = band;
+			}
+			// Every receiver except m_mouseOverUserInteractiveObject_LastTime goes idle, and any bands among them have m_bIsOverBorder cleared.
+			foreach (SeriesBaseXY item in dragReceivers)
+			{
+				if ((object)item != m_mouseOverUserInteractiveObject_LastTime)
+				{
+					SetInteractiveObjectToIdle(item);
+					if (item is Band)
+					{
+						(item as Band).m_bIsOverBorder = false;
+					}
+				}
+			}
+			// dataPoinSel goes idle unless it is the band or m_mouseOverUserInteractiveObject_LastTime; if its m_eInteractionPrev is still not Idle
+			// afterwards, it takes seriesSelState.
+			if ((object)dataPoinSel != band && (object)dataPoinSel != m_mouseOverUserInteractiveObject_LastTime)
+			{
+				SetInteractiveObjectToIdle(dataPoinSel);
+				if (dataPoinSel.m_eInteractionPrev != UserInteractiveObject.InteractionState.Idle)
+				{
+					dataPoinSel.m_eInteractionPrev = seriesSelState;
+				}
+			}
+		}
 	}
 }
