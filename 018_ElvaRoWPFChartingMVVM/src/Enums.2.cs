@@ -406,7 +406,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// NotRecognized takes its own bit (0x40), so it can be set together with recognised
         /// buttons.
         /// </summary>
-        NotRecognized = 0x40
+        NotRecognized = 0x40,
+        // The names the chart's button loops use (LanneRen.4): the middle and first extended mouse buttons.
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Middle = Tertiary,
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        ExtendedButton1 = Other1
     }
     /// <summary>
     /// UserInteractiveObject action related to device button.

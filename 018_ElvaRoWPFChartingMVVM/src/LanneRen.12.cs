@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				foreach (var polygon in polygons3D)
 				{
-					if (polygon.m_bIsDrawDataDirty)
+					if (polygon.mtyin)
 						polygon.mtyqa();
 
 					// A polygon whose draw data is still null after a rebuild is skipped, so it
@@ -95,10 +95,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (polygon.m_dd != null)
 					{
 						bool bOITBlending = false;
-						PrepareItemRenderingMode(polygon, ref bOITBlending, new [] { polygon.m_dd, polygon.m_ddClockwise }, true);
+						PrepareItemRenderingMode(polygon, ref bOITBlending, new [] { polygon.m_dd, polygon.mtyzm }, true);
 
 						polygon.mtyzx(m_view3D);
-						m_rd.SetTransform(TransformState.World, polygon.m_worldTransformMatrice);
+						m_rd.SetTransform(TransformState.World, polygon.mtqck);
 
 						if (polygon.IsHighlighted())
 						{
@@ -132,10 +132,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The clockwise mesh is drawn with clockwise culling and the main mesh
 						// with counter-clockwise culling, so each draw shows one winding of the
 						// polygon; the cull mode stays counter-clockwise once the method ends.
-						if (polygon.m_ddClockwise != null)
+						if (polygon.mtyzm != null)
 						{
 							m_rd.SetRenderState(RenderState.CullMode, Cull.Clockwise);
-							m_rd.DrawWith3DDrawData(polygon.m_ddClockwise);
+							m_rd.DrawWith3DDrawData(polygon.mtyzm);
 						}
 
 						if (polygon.m_dd != null)
@@ -168,12 +168,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// Centres are mapped through each polygon's normalisation strategy with the view
 			// dimensions, so the distance is measured in the same space as the camera eye.
-			float p1x = (float)p1.m_xAxis.ValueToCoordW(p1.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
+			float p1x = (float)p1.mtywy.AxisValueToCoord(p1.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
 			float p1y = (float)p1.m_yAxis.AxisValueToCoord(p1.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)p1.m_zAxis.ValueToCoordW(p1.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)p2.m_xAxis.ValueToCoordW(p2.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
+			float p1z = (float)p1.mtyxa.AxisValueToCoord(p1.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)p2.mtywy.AxisValueToCoord(p2.m_centerW.X, m_view3D.m_dimensions.m_dWidth);
 			float p2y = (float)p2.m_yAxis.AxisValueToCoord(p2.m_centerW.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)p2.m_zAxis.ValueToCoordW(p2.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2z = (float)p2.mtyxa.AxisValueToCoord(p2.m_centerW.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -192,12 +192,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private int amxrq(Rectangle3D r1, Rectangle3D r2)
 		{
-			float p1x = (float)r1.m_xAxis.ValueToCoordW(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p1y = (float)r1.m_yAxis.ValueToCoordW(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p1z = (float)r1.m_zAxis.ValueToCoordW(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
-			float p2x = (float)r2.m_xAxis.ValueToCoordW(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
-			float p2y = (float)r2.m_yAxis.ValueToCoordW(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
-			float p2z = (float)r2.m_zAxis.ValueToCoordW(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p1x = (float)r1.m_XAxisBinding3D.AxisValueToCoord(r1.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p1y = (float)r1.m_YAxisBinding3D.AxisValueToCoord(r1.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p1z = (float)r1.m_ZAxisBinding3D.AxisValueToCoord(r1.m_center.Z, m_view3D.m_dimensions.m_dDepth);
+			float p2x = (float)r2.m_XAxisBinding3D.AxisValueToCoord(r2.m_center.X, m_view3D.m_dimensions.m_dWidth);
+			float p2y = (float)r2.m_YAxisBinding3D.AxisValueToCoord(r2.m_center.Y, m_view3D.m_dimensions.m_dHeight);
+			float p2z = (float)r2.m_ZAxisBinding3D.AxisValueToCoord(r2.m_center.Z, m_view3D.m_dimensions.m_dDepth);
 
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
@@ -227,11 +227,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			//set light states
 			if (v3d.m_listLights != null)
 			{
-				foreach (Light3D lgt in v3d.m_listLights)
+				foreach (ElvaRo.WPF.ChartingMVVM.Views.View3D.Light3D lgt in v3d.m_listLights)
 				{
 					if (lgt.m_bEnabled)
 					{
-						if (lgt.m_type == LightType.DirectionalLight)
+						if (lgt.m_type == LightType.Directional)
 						{
 							Vector3 vecSource = new Vector3((float)lgt.m_location.X, (float)lgt.m_location.Y, (float)lgt.m_location.Z);
 							// When the light follows the camera, the eye position replaces the
@@ -246,8 +246,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             m_rd.CurrentEffectSetValue(tastd.anfys(45573) + iDIRLight.ToString() + tastd.anfys(45624), vec);
 
-							m_rd.CurrentEffectSetValue(tastd.anfys(45626) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiDiffuseColor.amvry());
-							m_rd.CurrentEffectSetValue(tastd.anfys(45656) + iDIRLight.ToString() + tastd.anfys(45624), lgt.m_uiAmbientColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45626) + iDIRLight.ToString() + tastd.anfys(45624), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(lgt.m_ARGBdiff));
+							m_rd.CurrentEffectSetValue(tastd.anfys(45656) + iDIRLight.ToString() + tastd.anfys(45624), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(lgt.m_ARGBamb));
 
 							iDIRLight++;
 
@@ -265,9 +265,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 							m_rd.CurrentEffectSetValue(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
 
 
-							m_rd.CurrentEffectSetValue(tastd.anfys(45675)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiDiffuseColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45675)+ iPOLLight.ToString() + tastd.anfys(45624),ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(lgt.m_ARGBdiff));
 
-							m_rd.CurrentEffectSetValue(tastd.anfys(45955)+ iPOLLight.ToString() + tastd.anfys(45624),lgt.m_uiAmbientColor.amvry());
+							m_rd.CurrentEffectSetValue(tastd.anfys(45955)+ iPOLLight.ToString() + tastd.anfys(45624),ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(lgt.m_ARGBamb));
 
 
 							m_rd.CurrentEffectSetValue(tastd.anfys(45988)+ iPOLLight.ToString() + tastd.anfys(45624),new Vector3((float)lgt.m_dAttn0, (float)lgt.m_dAttn1, (float)lgt.m_dAttn2));
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			#region Own background opaque objects
 			// The background material and culling state are restored between the opaque and
 			// transparent wall passes, so amxsp starts from the same state each time.
-			m_rd.SetMaterial(m_view3D.m_materialBackgound);
+			m_rd.SetMaterial(m_view3D.m_materialDefault);
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.ToArgb());
 			#endregion
@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
-            m_rd.SetMaterial(m_activeView3D.m_materialBackgound);
+            m_rd.SetMaterial(m_activeView3D.m_materialDefault);
 
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 

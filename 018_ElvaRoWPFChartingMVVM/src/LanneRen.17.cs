@@ -25,10 +25,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void CreateRegionShapes(int layerIndex, Map map, AxisY axisY, float projectionX, float projectionY, double minX, double maxX, double minY, double maxY, List<Region> visibleRegions, ref bool reevaluateTooltips, Region region)
 		{
             System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);
-            global::System.Single minX = global::System.Single.MaxValue;
-            global::System.Single minY = global::System.Single.MaxValue;
-            global::System.Single maxX = global::System.Single.MinValue;
-            global::System.Single maxY = global::System.Single.MinValue;
+            global::System.Single fMinX = global::System.Single.MaxValue;
+            global::System.Single fMinY = global::System.Single.MaxValue;
+            global::System.Single fMaxX = global::System.Single.MinValue;
+            global::System.Single fMaxY = global::System.Single.MinValue;
             Maps.MapLayer layer = map.m_aLayers[layerIndex];
             Axes.AxisX axisX = map.m_axisX;
             ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
@@ -141,10 +141,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         var lineCount = region.m_borderPoints.Length;
                         global::ElvaRo.RenderingDefinitions.PointFloat[] linePoints = null;
-                        minX = global::System.Single.MaxValue;
-                        minY = global::System.Single.MaxValue;
-                        maxX = global::System.Single.MinValue;
-                        maxY = global::System.Single.MinValue;
+                        fMinX = global::System.Single.MaxValue;
+                        fMinY = global::System.Single.MaxValue;
+                        fMaxX = global::System.Single.MinValue;
+                        fMaxY = global::System.Single.MinValue;
                         for (var lineIndex = 0; lineIndex < lineCount; lineIndex++)
                         {
                             linePoints = region.m_borderPoints[lineIndex].ToRenderingType();
@@ -176,28 +176,28 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     var pointCount = screenPoints.Length;
                                     for (var pointIndex = 0; pointIndex < pointCount; pointIndex++)
                                     {
-                                        if (screenPoints[pointIndex].X < minX)
+                                        if (screenPoints[pointIndex].X < fMinX)
                                         {
-                                            minX = screenPoints[pointIndex].X;
+                                            fMinX = screenPoints[pointIndex].X;
                                         }
-                                        if (screenPoints[pointIndex].X > maxX)
+                                        if (screenPoints[pointIndex].X > fMaxX)
                                         {
-                                            maxX = screenPoints[pointIndex].X;
+                                            fMaxX = screenPoints[pointIndex].X;
                                         }
-                                        if (screenPoints[pointIndex].Y < minY)
+                                        if (screenPoints[pointIndex].Y < fMinY)
                                         {
-                                            minY = screenPoints[pointIndex].Y;
+                                            fMinY = screenPoints[pointIndex].Y;
                                         }
-                                        if (screenPoints[pointIndex].Y > maxY)
+                                        if (screenPoints[pointIndex].Y > fMaxY)
                                         {
-                                            maxY = screenPoints[pointIndex].Y;
+                                            fMaxY = screenPoints[pointIndex].Y;
                                         }
                                     }
                                 }
                                 // The min and max values gather over all paths of the region, not
                                 // just the current one. This test therefore checks the union of
                                 // the paths so far against the graph area.
-                                if (!(maxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < minX || maxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < minY))
+                                if (!(fMaxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < fMinX || fMaxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < fMinY))
                                 {
                                     if (screenPoints != null)
                                     {
@@ -272,34 +272,34 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 continue;
                             }
                         }
-                        minX = global::System.Single.MaxValue;
-                        minY = global::System.Single.MaxValue;
-                        maxX = global::System.Single.MinValue;
-                        maxY = global::System.Single.MinValue;
+                        fMinX = global::System.Single.MaxValue;
+                        fMinY = global::System.Single.MaxValue;
+                        fMaxX = global::System.Single.MinValue;
+                        fMaxY = global::System.Single.MinValue;
                         global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.ValuesToCoordsNonDPI(polygon.ToChartType(), projectionX, projectionY, minX, maxX, axisX, axisY);
                         var screenPolygonLength = screenPolygon.Length;
                         for (var pointIndex = 0; pointIndex < screenPolygonLength; pointIndex++)
                         {
                             var pointX = screenPolygon[pointIndex].X;
                             var pointY = screenPolygon[pointIndex].Y;
-                            if (pointX < minX)
+                            if (pointX < fMinX)
                             {
-                                minX = pointX;
+                                fMinX = pointX;
                             }
-                            if (pointX > maxX)
+                            if (pointX > fMaxX)
                             {
-                                maxX = pointX;
+                                fMaxX = pointX;
                             }
-                            if (pointY < minY)
+                            if (pointY < fMinY)
                             {
-                                minY = pointY;
+                                fMinY = pointY;
                             }
-                            if (pointY > maxY)
+                            if (pointY > fMaxY)
                             {
-                                maxY = pointY;
+                                fMaxY = pointY;
                             }
                         }
-                        if (maxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < minX || maxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < minY)
+                        if (fMaxX < m_viewXY.m_drawRoundGraphRectInside.Left || m_viewXY.m_drawRoundGraphRectInside.Right < fMinX || fMaxY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < fMinY)
                         {
                             // The polygon lies off the graph area in screen pixels. It is treated
                             // like a polygon outside the visible range.
@@ -322,24 +322,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             // The bounds, fills and hole flags grow in step, one entry per visible
                             // polygon, so equal indexes refer to the same polygon.
-                            bounds.Add(new global::ElvaRo.RenderingDefinitions.RectangleRD(minX, minY, maxX - minX, maxY - minY));
-                            if (region.DrawMaxX < maxX)
+                            bounds.Add(new global::ElvaRo.RenderingDefinitions.RectangleRD(fMinX, fMinY, fMaxX - fMinX, fMaxY - fMinY));
+                            if (region.DrawMaxX < fMaxX)
                             {
                                 // The float bounds are truncated toward zero when stored as int.
                                 // For example, 12.7 becomes 12.
-                                region.DrawMaxX = (int)maxX;
+                                region.DrawMaxX = (int)fMaxX;
                             }
-                            if (region.DrawMaxY < maxY)
+                            if (region.DrawMaxY < fMaxY)
                             {
-                                region.DrawMaxY = (int)maxY;
+                                region.DrawMaxY = (int)fMaxY;
                             }
-                            if (minX < region.DrawMinX)
+                            if (fMinX < region.DrawMinX)
                             {
-                                region.DrawMinX = (int)minX;
+                                region.DrawMinX = (int)fMinX;
                             }
-                            if (minY < region.DrawMinY)
+                            if (fMinY < region.DrawMinY)
                             {
-                                region.DrawMinY = (int)minY;
+                                region.DrawMinY = (int)fMinY;
                             }
                             global::ElvaRo.RenderingEngine.DrawData fillRenderable = null;
                             // When exactly one of the two axes is reversed, the winding order is
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_mapType == MapType.None)
+			if (map.m_mapType == Map.MapType.Off)
 			{
 				return;
 			}
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_bMapDataDirty = true;
 				return;
 			}
-			if (map.m_mapType == MapType.None)
+			if (map.m_mapType == Map.MapType.Off)
 			{
 				return;
 			}
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 			}
 			int seriesLayerIndex = map.m_iRenderIntensitySeriesBeforeLayerIndex;
-			bool renderLayers = (map.m_mapType != MapType.None) && (map.m_aLayers != null);
+			bool renderLayers = (map.m_mapType != Map.MapType.Off) && (map.m_aLayers != null);
 			if (renderLayers)
 			{
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);

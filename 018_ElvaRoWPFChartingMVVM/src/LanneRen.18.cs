@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The palette scan covers every Y axis, visible or not, because only the
                     // largest step count matters.
-                    foreach (var axis in m_viewXY.m_listYAxes ?? Array.Empty<ElvaRo.WPF.ChartingMVVM.Axes.AxisY>())
+                    foreach (var axis in m_viewXY.m_listYAxes ?? global::tasph<ElvaRo.WPF.ChartingMVVM.Axes.AxisY>.amsyy)
                     {
                         if (axis.m_bUsePalette)
                         {
@@ -104,10 +104,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bAutoPlaceTitle = temp.m_bYAxisTitleAutoplacement;
                 
                 }
-                for (int iY = 0; iY < amxgy; iY++)
+                for (int iY = 0; iY < m_iVisibleYAxisCount; iY++)
                 {
                     var axisState = new LightningChart.dcnet();
-                    axisState.amykj = amxgw[iY];
+                    axisState.amykj = m_listVisibleYAxes[iY];
                     // Hidden or null entries in amxgw are skipped. iY also indexes amxgz and is
                     // compared with iYGridAxisIndex.
                     if (axisState.amykj == null || !(axisState.amykj.m_bVisible)) continue; //Skips for loop
@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            x = (int)amxgz[iY];
+                            x = (int)m_aYAxisPosition[iY];
                         }
                         // Left alignment moves the body left by its thickness so it ends at x.
                         // Center moves it by half. For Center, thickness is cast before dividing,

@@ -850,21 +850,21 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingLayer layer)
         {
-            if (layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture))
+            if (layer.m_iOffscreenTexture < 0 || m_rd.IsTextureDisposed(layer.m_iOffscreenTexture))
             {
-                layer.RecreateTextures();
+                layer._CreateLowLevelData();
             }
 
             if (m_rd.IsValidDevice())
             {
                 // The default target is captured once and reused until it is lost or negative. The
                 // end call switches back to it.
-                if (layer.m_backBufferSurface < 0 || m_rd.IsTextureDisposed(layer.m_backBufferSurface))
+                if (layer.m_iOffscreenTextureRow < 0 || m_rd.IsTextureDisposed(layer.m_iOffscreenTextureRow))
                 {
-                    layer.m_backBufferSurface = m_rd.GetRenderTarget();
+                    layer.m_iOffscreenTextureRow = m_rd.GetRenderTarget();
                 }
 
-                m_rd.SetRenderTarget(0, ref layer.m_texture, false);
+                m_rd.SetRenderTarget(0, ref layer.m_iOffscreenTexture, false);
                 if (m_iRenderEngine == 9)
                 {
                     // Must call this again to enable custom view again.
@@ -877,14 +877,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (layer.m_bClearPending)
                 {
-                    m_rd.Clear(layer.m_clearColor, 0, 0);
+                    m_rd.Clear(layer.m_clearColorRD, 0, 0);
                     layer.m_bClearPending = false;
                     bTexturesAlreadySet = true;
                 }
                 if (layer.m_bAlphaMultiplyPending)
                 {
                     if (!bTexturesAlreadySet)
-                        m_rd.Clear(layer.m_clearColor, 0, 0);
+                        m_rd.Clear(layer.m_clearColorRD, 0, 0);
 
                     int iWidth = layer.m_iWidth;
                     int iHeight = layer.m_iHeight;
@@ -936,7 +936,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (layer.m_bTextureRecreatingCloneFromOldTexture)
                 {
                     if (!bTexturesAlreadySet)
-                        m_rd.Clear(layer.m_clearColor, 0, 0);
+                        m_rd.Clear(layer.m_clearColorRD, 0, 0);
 
                     m_rd.SetRenderState(RenderState.AlphaBlendEnable, false);
                     int iWidth = layer.m_iWidth;
@@ -969,7 +969,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal void mBeginPersistentIntensityLayer(ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PersistentSeriesRenderingIntensityLayer layer)
         {
-            if (layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture))
+            if (layer.m_iOffscreenTexture < 0 || m_rd.IsTextureDisposed(layer.m_iOffscreenTexture))
             {
                 // Texture size has changed.
                 layer.m_bAllowViewUpdateOnClear = false;
@@ -981,7 +981,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // recreated below at the current size.
             if (0 <= layer.m_renderTargetTextureSeriesLines && !m_rd.IsTextureDisposed(layer.m_renderTargetTextureSeriesLines) && !m_rd.TextureSizeMatch(layer.m_renderTargetTextureSeriesLines, m_iClientSizeW, m_iClientSizeH))
             {
-                ChartUtils.ReleaseTexture(this, ref layer.m_renderTargetTextureSeriesLines);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.m_renderTargetTextureSeriesLines);
             }
 
             if (layer.m_renderTargetTextureSeriesLines == -1 || m_rd.IsTextureDisposed(layer.m_renderTargetTextureSeriesLines))
@@ -989,9 +989,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 layer.m_renderTargetTextureSeriesLines = m_rd.CreateRenderTargetTexture(m_iClientSizeW, m_iClientSizeH);
             }
 
-            if (layer.m_backBufferSurface == -1 || m_rd.IsTextureDisposed(layer.m_backBufferSurface))
+            if (layer.m_iOffscreenTextureRow == -1 || m_rd.IsTextureDisposed(layer.m_iOffscreenTextureRow))
             {
-                layer.m_backBufferSurface = m_rd.GetRenderTarget();
+                layer.m_iOffscreenTextureRow = m_rd.GetRenderTarget();
             }
 
             // Switch to render onto this texture.
@@ -1006,7 +1006,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The new-trace texture starts from the clear colour every frame, so only series drawn
             // between begin and end reach it.
-            m_rd.Clear(layer.m_clearColor, 0f, 0);
+            m_rd.Clear(layer.m_clearColorRD, 0f, 0);
         }
 
 
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // call.
                     if (0 <= intensityLayer.m_renderTargetTextureCombined && !m_rd.IsTextureDisposed(intensityLayer.m_renderTargetTextureCombined) && !m_rd.TextureSizeMatch(intensityLayer.m_renderTargetTextureCombined, m_iClientSizeW, m_iClientSizeH))
                     {
-                        ChartUtils.ReleaseTexture(this, ref intensityLayer.m_renderTargetTextureCombined);
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref intensityLayer.m_renderTargetTextureCombined);
                     }
 
                     if (intensityLayer.m_renderTargetTextureCombined < 0 || m_rd.IsTextureDisposed(intensityLayer.m_renderTargetTextureCombined))
@@ -1054,9 +1054,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // is still restored before leaving.
                         if (!m_rd.CurrentEffectLoaded())
                         {
-                            if (!m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface && m_iRenderEngine == 9)
+                            if (!m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_iOffscreenTextureRow && m_iRenderEngine == 9)
                             {
-                                ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
+                                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.m_iOffscreenTextureRow);
                             }
                             m_rd.SetViewPort(m_rectOldClipForPersistence);
                             return;
@@ -1069,10 +1069,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.StartDrawingFrame(false);
                         }
 
-                        m_rd.Clear(layer.m_clearColor, 0f, 0);
+                        m_rd.Clear(layer.m_clearColorRD, 0f, 0);
 
                         // old state history texture (persistent indexes).
-                        m_rd.CurrentEffectSetTexture("TraceIndexDataTex", intensityLayer.m_texture);
+                        m_rd.CurrentEffectSetTexture("TraceIndexDataTex", intensityLayer.m_iOffscreenTexture);
 
                         // new trace index texture.
                         m_rd.CurrentEffectSetTexture("NewTraceIndexDataTex", intensityLayer.m_renderTargetTextureSeriesLines);
@@ -1121,16 +1121,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.StartDrawingFrame(false);
                         }
 
-                        m_rd.Clear(layer.m_clearColor, 0f, 0);
+                        m_rd.Clear(layer.m_clearColorRD, 0f, 0);
                     }
 
                     if (m_iRenderEngine == 9)
                     {
-                        m_rd.DrawTexture(layer.m_texture, 0, 0, iWidth - 1, iHeight - 1);
+                        m_rd.DrawTexture(layer.m_iOffscreenTexture, 0, 0, iWidth - 1, iHeight - 1);
                     }
                     else
                     {
-                        m_rd.DrawTexture(layer.m_texture, 0, 0, iWidth, iHeight);
+                        m_rd.DrawTexture(layer.m_iOffscreenTexture, 0, 0, iWidth, iHeight);
                     }
 
                     if (intensityLayer.m_bUseEncodeEffect)
@@ -1148,8 +1148,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Ping-pong swap. The freshly encoded texture becomes the history that the
                     // next frame reads as TraceIndexDataTex. The old history becomes the next
                     // render target.
-                    int iTextureNumberTemp = intensityLayer.m_texture;
-                    intensityLayer.m_texture = intensityLayer.m_renderTargetTextureCombined;
+                    int iTextureNumberTemp = intensityLayer.m_iOffscreenTexture;
+                    intensityLayer.m_iOffscreenTexture = intensityLayer.m_renderTargetTextureCombined;
                     intensityLayer.m_renderTargetTextureCombined = iTextureNumberTemp;
                 }
                 else
@@ -1164,10 +1164,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Rendering returns to the target captured in the begin call. When amxck is 9 that
                 // handle is then released, and the begin call fetches the current target again
                 // whenever the handle is negative or lost.
-                m_rd.SetRenderTarget(0, ref layer.m_backBufferSurface, false);
-                if (m_iRenderEngine == 9 && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_backBufferSurface)
+                m_rd.SetRenderTarget(0, ref layer.m_iOffscreenTextureRow, false);
+                if (m_iRenderEngine == 9 && !m_rd.UseAuxSurface() && !m_rd.UseSaveSurface() && 0 <= layer.m_iOffscreenTextureRow)
                 {
-                    ChartUtils.ReleaseTexture(this, ref layer.m_backBufferSurface);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref layer.m_iOffscreenTextureRow);
                 }
 
                 // Restores the viewport saved in mBeginPersistentLayerRendering.

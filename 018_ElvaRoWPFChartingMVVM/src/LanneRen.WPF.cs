@@ -671,7 +671,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // would stay in the legend box's own settings.
             ColorRD cold = legendBox.m_fill.m_color;
             ColorRD coldEC = legendBox.m_fill.m_colorGradient;
-            if (legendBox.m_interactionState != UserInteractiveObject.mouseover_None)
+            if (legendBox.m_interactionState != UserInteractiveObject.InteractionState.Idle)
             {
                 // Blink changes only the start colour, by a 50% blend. Simple lightens both
                 // gradient ends.
@@ -682,8 +682,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else if (legendBox.m_mouseHighlight == Highlight.Simple)
                 {
-                    legendBox.m_fill.m_color = LegendBoxBase.GetHilightColor(legendBox.m_fill.m_color);
-                    legendBox.m_fill.m_colorGradient = LegendBoxBase.GetHilightColor(legendBox.m_fill.m_colorGradient);
+                    legendBox.m_fill.m_color = LegendBoxBase.mtxhe(legendBox.m_fill.m_color);
+                    legendBox.m_fill.m_colorGradient = LegendBoxBase.mtxhe(legendBox.m_fill.m_colorGradient);
                 }
             }
             if (forScreenshot)
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     x, y, iWidth, iHeight, iMinBorderGap,
                     ref legendBox.m_borderRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
-                    legendBox.m_colorBorder, legendBox.m_fill);
+                    legendBox.mtwny, legendBox.m_fill);
             }
             else
             {
@@ -700,7 +700,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     x, y, iWidth, iHeight, iMinBorderGap,
                     ref legendBox.m_borderRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
-                    legendBox.m_colorBorder, legendBox.m_fill);
+                    legendBox.mtwny, legendBox.m_fill);
             }
 
 

@@ -46,8 +46,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         private bool m_bFirstUpdate = true;
         [NonSerialized]
         private bool m_bSizeChanged = true;
-        [NonSerialized]
-        internal ColorRD m_colorChartBackground = ColorConversion.ToColorRD(DefaultColors.ChartBackground);
         /// <summary>
         /// Alpha 128 of 255 makes these white overlays about half transparent. Highlight, hover and
         /// selection each start with the same value but are separate fields.
@@ -90,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// This field has no [NonSerialized] mark, so serializers that honour the attribute include
         /// it. It holds the clear colour as a packed ARGB int.
         /// </summary>
-        private int m_iColorRenderDeviceClear = ExtensionsClass.ToArgb(DefaultColors.RenderDeviceClear);
+        private int m_iColorRenderDeviceClear = ExtensionsClass.ToArgb(DefaultColors.Background);
         /// <summary>
         /// The frame skip count starts at 1.
         /// </summary>
@@ -121,12 +119,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         private string m_strRendererInfo = "";
         [NonSerialized]
         private string m_strRendererName = "";
-        /// <summary>
-        /// volatile makes every read fetch the current value, so a thread polling the state sees
-        /// changes made on another thread. Compound updates still need m_lockState.
-        /// </summary>
-        [NonSerialized]
-        internal volatile RenderState m_renderState = RenderState.Idle;
         /// <summary>
         /// This lock is separate from m_lockRender. Code that takes both must take them in one
         /// fixed order.

@@ -27,6 +27,7 @@ using System.Windows.Input;
 using Mouse = System.Windows.Input.Mouse;
 using Point = System.Windows.Point;
 using DrawTextArgs = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using LegendBoxEntryRect = ElvaRo.RenderingDefinitions.TextWithDimensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -51,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // With the axis hidden, the X major tick labels are cleared, so renderSmithAxis draws
             // none of them.
             if (theAxis.Visible == false)
-                theAxis.m_ticksLabelMajorX.Clear();
+                theAxis.m_listRealLabels.Clear();
             foreach (SeriesBaseSmith sr in m_viewSmith.m_listSmithLineSeries)
             {
                 // Only visible series bound to this view's axis are drawn. Series on any other
@@ -72,22 +73,22 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (sr.m_mouseHighlight == Highlight.Blink) //for Blink
                         {
                             this.m_iActiveEffectCount++;
-                            sr.m_bIsHighlightedRendering = true;
+                            sr.m_bLastTranslation = true;
                             colorHighlight = this.m_colorBlinkGradient;
                         }
                         else
                         {
-                            sr.m_bIsHighlightedRendering = true;
-                            colorHighlight = DefaultColors.HighLightColor.ToColorRD();
+                            sr.m_bLastTranslation = true;
+                            colorHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
                         }
                         // The highlight color is an even 50 mix of the series' own line color and
                         // the highlight color. Blink mixes with m_colorBlinkGradient, and any other mode mixes
                         // with the default highlight color. The original color is kept in
                         // origColorHighlight and put back after the lines and title are drawn.
-                        sr.m_lineStyle.m_color = origColorHighlight.MixColor(colorHighlight, 50d);
+                        sr.m_lineStyle.m_color = origColorHighlight.CalculateGradient(colorHighlight, 50d);
                     }
                     else
-                        sr.m_bIsHighlightedRendering = false;
+                        sr.m_bLastTranslation = false;
 
 
                     // Reallocation runs when the series is highlighted now, when a previous series
@@ -113,9 +114,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.EnableAntiAlias(sr.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal); //antialiasing filter
 
                     if (sr.m_lineSegments != null)
-                        m_rd.DrawLineSegments(sr.m_lineSegments);
+                        m_rd.DrawWithDrawData(sr.m_lineSegments);
                     if (sr.m_lineCircles != null)
-                        m_rd.DrawLineSegments(sr.m_lineCircles);
+                        m_rd.DrawWithDrawData(sr.m_lineCircles);
 
 
                     m_rd.EnableAntiAlias(false);
@@ -146,13 +147,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private void renderSmithAxis()
         {
-            if (m_viewSmith.Axis.m_ticksLabelMajorX != null)
+            if (m_viewSmith.Axis.m_listRealLabels != null)
             {
-                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_ticksLabelMajorX, false); //without anti_aliasing
+                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_listRealLabels, false); //without anti_aliasing
             }
-            if (m_viewSmith.Axis.m_ticksLabelMajorY != null)
+            if (m_viewSmith.Axis.m_listImgLabels != null)
             {
-                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_ticksLabelMajorY, false); //without anti_aliasing
+                m_rd.DrawRotatedStringBatch(m_viewSmith.Axis.m_listImgLabels, false); //without anti_aliasing
             }
         }
 
@@ -186,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
             if (arrayTexts.Count > 0)
-                m_rd.DrawTexts(arrayTexts, false);
+                m_rd.DrawRotatedStringBatch(arrayTexts, false);
         }
 
 
@@ -230,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     renderAnnotation(annotation, ref arrayTexts);
             }
             // All annotation texts are drawn in a single call without antialiasing.
-            m_rd.DrawTexts(arrayTexts, false);
+            m_rd.DrawRotatedStringBatch(arrayTexts, false);
         }
 
         /// <summary>
@@ -308,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (iLegendEntryIndex >= listEntries.Count)
                                 break;
 
-                            if (listEntries[iLegendEntryIndex].m_bIsLabelLine)
+                            if (listEntries[iLegendEntryIndex].m_bCategoryTitle)
                             {
                                 renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
@@ -354,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out rectLocationY, out markLocationX, out markLocationY, out fsizeX,
                                     out fsizeY, ref intPnt);
                                 Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
-                                    listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
+                                    listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
                                     lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
                                     rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
@@ -374,9 +375,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD rdRectangleLegent = GetLegendBoxContentRect(lb, false);
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
-                        RectangleRD rd = m_rd.RenderState_GetClipRectangle();
+                        RectangleRD rd = m_rd.GetClipRect();
                         m_rd.SetClipRect(rdRectangleLegent);
-                        m_rd.DrawTexts(arrayLegendItems, false);
+                        m_rd.DrawRotatedStringBatch(arrayLegendItems, false);
                         m_rd.SetClipRect(rd);
                     }
 
@@ -399,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (iLegendEntryIndex >= listEntries.Count)
                                 break;
 
-                            if (listEntries[iLegendEntryIndex].m_bIsLabelLine)
+                            if (listEntries[iLegendEntryIndex].m_bCategoryTitle)
                             {
                                 renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
@@ -440,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out fsizeY, ref intPnt);
 
                                 Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
-                                    listEntries[iLegendEntryIndex].m_title, cTextColor, context.m_textStyle,
+                                    listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
                                     rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
                                     lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
                                     rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
@@ -456,9 +457,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD rdRectangleLegent = GetLegendBoxContentRect(lb, false);
                     if (rdRectangleLegent.Height > 0 && rdRectangleLegent.Width > 0)
                     {
-                        RectangleRD rd = m_rd.RenderState_GetClipRectangle();
+                        RectangleRD rd = m_rd.GetClipRect();
                         m_rd.SetClipRect(rdRectangleLegent);
-                        m_rd.DrawTexts(arrayLegendItems, false);
+                        m_rd.DrawRotatedStringBatch(arrayLegendItems, false);
                         m_rd.SetClipRect(rd);
                     }
                 }

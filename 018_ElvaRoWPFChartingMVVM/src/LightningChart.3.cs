@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 if (m_bPixelOffsetRequired) //Need to validate settings which are dependent from dll capabilities
                 {
-                    amxnt();
+                    applyPixelAlignmentOffset();
                 }
                 bool bWillUseGDIRendering = false;
                 if (m_renderOptions != null)

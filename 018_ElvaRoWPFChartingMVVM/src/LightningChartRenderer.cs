@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SetDefaultPropertiesTitle();
             }
-            this.Loaded += this.OnLoaded;
+            this.Loaded += this.OnChartLoaded;
             SetDefaultProperties6();
 
             m_deviceActionHandler = new LightningChart.DeviceActionHandler(HandleDeviceAction);
@@ -135,12 +135,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             MouseEnter += this.OnMouseEnter;
             MouseLeave += this.OnMouseLeave;
-            this.Initialized += this.OnInitialized;
+            this.Initialized += this.OnLVCheckerTick;
 
             // Enable mouse wheel event handler
             MouseWheel += this.OnMouseWheel;
 
-            KeyDown += OnKeyDown;
+            KeyDown += onKeyDown;
             KeyUp += OnKeyUp;
 
             IsManipulationEnabled = true;
@@ -156,9 +156,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_renderingState = RenderingState.DrawingEnabled;
             }
 
-            this.PreviewKeyDown += OnPreviewKeyDown;
-            this.PreviewLostKeyboardFocus += this.OnPreviewLostKeyboardFocus;
-            this.PreviewKeyUp += this.OnPreviewKeyUp;
+            this.PreviewKeyDown += OnChartKeyUp;
+            this.PreviewLostKeyboardFocus += this.OnKeyboardFocusChanging;
+            this.PreviewKeyUp += this.OnChartKeyDown;
             UpdateHintText();
             CreateTimer(ref m_scalingTimer, this.OnScalingTimer, 35);
             m_listJobs = new List<JobBridge>();

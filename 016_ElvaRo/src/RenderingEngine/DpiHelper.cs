@@ -22,11 +22,13 @@ namespace ElvaRo.WPF.BindableCharting
         public static float DpiXFactor
         {
             get { return DpiFactorEffective.X; }
+            set { DpiFactorEffective = new PointFloat(value, DpiFactorEffective.Y); }
         }
 
         public static float DpiYFactor
         {
             get { return DpiFactorEffective.Y; }
+            set { DpiFactorEffective = new PointFloat(DpiFactorEffective.X, value); }
         }
 
         /// <summary>

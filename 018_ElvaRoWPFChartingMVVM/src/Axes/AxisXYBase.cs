@@ -240,12 +240,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal global::tasqq m_activeAxisRange; // 016's AxisRange is tasqq in this flavour
 
         [NonSerialized]
-        internal RectangleRD m_rectClipSweepPage0;
-
-        [NonSerialized]
-        internal RectangleRD m_rectClipSweepPage1;
-
-        [NonSerialized]
         internal int m_iVisibleRangeIndex0;
 
         [NonSerialized]

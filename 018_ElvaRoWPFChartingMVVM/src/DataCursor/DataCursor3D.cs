@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             string title = null;
             if (series != null)
             {
-                title = series.GetTitleText();
+                title = series.GetDescriptionText();
             }
             else
             {
@@ -1136,9 +1136,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             Polygon3D polygon3D = node as Polygon3D;
             if (polygon3D != null)
             {
-                axisX = polygon3D.m_axisX as AxisX3D;
+                axisX = polygon3D.mtywy as AxisX3D;
                 axisY = polygon3D.m_yAxis as AxisY3D;
-                axisZ = polygon3D.m_axisZ as AxisZ3D;
+                axisZ = polygon3D.mtyxa as AxisZ3D;
                 return;
             }
 

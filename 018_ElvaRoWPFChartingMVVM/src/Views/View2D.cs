@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			base.Dispose( disposing );
 		}
 
-		internal override void anglx()
+		internal override void ResetViewPanAndRotateState()
 		{
 			// Only anabo falls back to amwmd; every other state is kept.
 			if ( ZoomPanState == ZoomPanState2D.Panning )

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <summary>
         /// A preferred size is reported only when some categorization is set.
         /// </summary>
-        internal override bool AdvancedIsPreferredSize()
+        internal override bool muegx()
         {
             return ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization.None != m_enumCategorization;
         }

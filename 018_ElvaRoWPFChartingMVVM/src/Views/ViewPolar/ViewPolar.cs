@@ -617,7 +617,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// Free Axis scale coefficients to make Axis fix-up it's scale test.
         /// </summary>
         /// <returns></returns>
-        internal override bool RefreshAxisAndPositions()
+        internal override bool mtzeg()
         {
             bool bAxChanged = false;
             // The axis collection is rearranged here if its count changed since the last
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 bAxChanged = true;
                 PolarAxisCollectionChanged();
             }
-            if (base.RefreshAxisAndPositions())
+            if (base.mtzeg())
             {
                 bAxChanged = true;
             }

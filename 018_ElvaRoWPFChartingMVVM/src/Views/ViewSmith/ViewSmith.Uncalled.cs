@@ -127,5 +127,48 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				m_dataCursor.NotifyDataCursorChangeMayorChange(majorChange);
 			}
 		}
+
+        internal override bool HasMultipleAxes()
+        {
+            return false;
+        }
+        internal override void xAfterDrawingBitmapFrame()
+        {
+			//Bitmap fills and symbols would not be freed when bitmap freed.
+			if (m_listAnnotations != null)
+			{
+				// Bitmap fills and symbols keep their own bitmaps, so after a bitmap frame they
+				// are released explicitly.
+				foreach (AnnotationSmith annotation in m_listAnnotations ?? Enumerable.Empty<AnnotationSmith>())
+				{
+					if(annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+					{
+						annotation.m_fill.m_bitmapFill.FreeBitmap();
+					}
+				}
+			}
+
+			if (m_listEventMarkers != null)
+			{
+				foreach (SmithEventMarker eventMarker in m_listEventMarkers ?? Enumerable.Empty<SmithEventMarker>())
+				{
+					if(eventMarker.m_symbol != null)
+					{
+						eventMarker.m_symbol.DisposeTextures();
+					}
+				}
+			}
+			if(m_listSmithLineSeries != null)
+			{
+				foreach (PointLineSeriesSmith series in m_listSmithLineSeries ?? Enumerable.Empty<PointLineSeriesSmith>())
+				{
+					if (series.m_title != null && series.m_title.m_fill != null && series.m_title.m_fill.m_bitmapFill != null)
+					{
+						series.m_title.m_fill.m_bitmapFill.DisposeTexture();
+					}
+				}
+			}
+			base.xAfterDrawingBitmapFrame();
+		}
 }
 }

@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		/// <summary>
 		/// Categories are drawn for every categorization except None.
 		/// </summary>
-		internal override bool DoDrawCategory()
+		internal override bool muegx()
 		{
 			return m_enumCategorization != LegendBoxCategorization.None;
 		}

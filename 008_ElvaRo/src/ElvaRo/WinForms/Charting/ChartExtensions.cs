@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting
     /// <summary>
     /// Advanced Extenction set for LightningChart engine
     /// </summary>
-    internal static class ChartExtensions
+    internal static partial class ChartExtensions
         {
 
         internal static ColorRD ToColorRD(this ColorRD color)
@@ -72,20 +72,6 @@ namespace ElvaRo.WinForms.Charting
             return new SizeFloat(size.Width, size.Height);
             }
 
-        internal static RenderingDefinitions.PointFloat[] ToCorners(this RectangleRD rect, bool closed = false)
-            {
-            // Corners run top-left, top-right, bottom-right, bottom-left. With closed set, the
-            // first corner is repeated at index 4, so a polyline drawn through all points returns
-            // to its start.
-            RenderingDefinitions.PointFloat[] corners = new RenderingDefinitions.PointFloat[closed ? 5 : 4];
-            corners[0] = new RenderingDefinitions.PointFloat(rect.Left, rect.Top);
-            corners[1] = new RenderingDefinitions.PointFloat(rect.Right, rect.Top);
-            corners[2] = new RenderingDefinitions.PointFloat(rect.Right, rect.Bottom);
-            corners[3] = new RenderingDefinitions.PointFloat(rect.Left, rect.Bottom);
-            if(closed) { corners[4] = corners[0]; }
-            return corners;
-            }
-
         internal static RenderingDefinitions.PointFloat TopLeft(this RectangleRD rect)
             {
             return new RenderingDefinitions.PointFloat(rect.X, rect.Y);
@@ -124,39 +110,6 @@ namespace ElvaRo.WinForms.Charting
             return Math.Pow(other.X - point.X, 2) + Math.Pow(other.Y - point.Y, 2);
             }
 
-        /// <summary>
-        /// The squared distance avoids a square root; compare it with squared thresholds. For
-        /// example, (0,0) to (3,4) gives 25.
-        /// </summary>
-        internal static double SquaredDistance(this RenderingDefinitions.PointFloat point, RenderingDefinitions.PointFloat other) // squared distance between points
-            {
-            return ((other.X - point.X) * (other.X - point.X)) + ((other.Y - point.Y) * (other.Y - point.Y));
-            }
-
-        // Joined from 016 InternalExtensions (Length/DistanceTo/AngleToPoint on the engine point, which the
-        // Smith and polar code holds); the bodies are 016 PointTypes.cs PointFloat's, since 008's WinForms
-        // PointFloat has no DistanceTo/AngleToPoint to delegate to.
-        internal static float Length(this RenderingDefinitions.PointFloat p)
-            {
-            return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
-            }
-
-        internal static float DistanceTo(this RenderingDefinitions.PointFloat a, RenderingDefinitions.PointFloat b)
-            {
-            float dx = b.X - a.X, dy = b.Y - a.Y;
-            return (float)Math.Sqrt(dx * dx + dy * dy);
-            }
-
-        internal static double AngleToPoint(this RenderingDefinitions.PointFloat from, RenderingDefinitions.PointFloat to, bool positive)
-            {
-            double angle = Math.Atan2(to.Y - from.Y, to.X - from.X);
-            if (positive && angle < 0)
-                {
-                angle += 2.0 * Math.PI;
-                }
-            return angle;
-            }
-
         internal static RectangleRD Deflate(this RectangleRD rect, double thickness)
             {
             // When the width is not negative, thickness - width/2 never exceeds thickness, so the
@@ -192,16 +145,6 @@ namespace ElvaRo.WinForms.Charting
             rect.X = corner.X;
             rect.Y = corner.Y;
             return rect;
-            }
-
-        internal static PointFloat ToChartPoint(this RenderingDefinitions.PointFloat point)
-            {
-            return new PointFloat(point.X, point.Y);
-            }
-
-        internal static RenderingDefinitions.PointFloat ToRenderPoint(this PointFloat point)
-            {
-            return new RenderingDefinitions.PointFloat(point.X, point.Y);
             }
 
         internal static RenderingDefinitions.PointFloat PointDoubleToRenderPoint(this PointDouble point)
@@ -345,16 +288,6 @@ namespace ElvaRo.WinForms.Charting
             rect.X = corner.X;
             rect.Y = corner.Y;
             return rect;
-            }
-
-        internal static PointDouble2D ToChartPointDouble(this RenderingDefinitions.PointDouble2D point)
-            {
-            return new PointDouble2D(point.X, point.Y);
-            }
-
-        internal static RenderingDefinitions.PointDouble2D ToRenderPointDouble(this PointDouble2D point)
-            {
-            return new RenderingDefinitions.PointDouble2D(point.m_X, point.m_Y);
             }
 
         internal static PointDouble2D AsChartPointDouble(this RenderingDefinitions.PointDouble2D point)
@@ -547,13 +480,6 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
             return nearest;
-            }
-
-        internal static Vector3 NormalizedCopy(this Vector3 vector)
-            {
-            // The parameter is a copy of the struct, so the caller's vector keeps its length.
-            vector.Normalize();
-            return vector;
             }
 
         internal static Vector4 NormalizedCopy4(this Vector4 vector)
@@ -796,17 +722,6 @@ namespace ElvaRo.WinForms.Charting
             return (YAxisTitleAlignmentHorizontal)alignment;
             }
 
-        // Written from its callers (SmithGridLine, AxisSmith, views: ChartExtensions.RadToDeg/DegToRad and x.RadToDeg()).
-        internal static double RadToDeg(this double radians)
-            {
-            return radians * 180.0 / Math.PI;
-            }
-
-        internal static double DegToRad(this double degrees)
-            {
-            return degrees * Math.PI / 180.0;
-            }
-
         internal static double RadiansToTurns(this double radians)
             {
             // One full turn is 2π radians, so π gives 0.5 and -π/2 gives -0.25.
@@ -943,11 +858,6 @@ namespace ElvaRo.WinForms.Charting
             return new RenderingDefinitions.PointFloat3D(point.X, point.Y, point.Z);
             }
 
-        internal static RenderingDefinitions.PointFloat3D Vector3ToPoint3DRD(this Vector3 vector)
-            {
-            return new RenderingDefinitions.PointFloat3D(vector.X, vector.Y, vector.Z);
-            }
-
         internal static RenderingDefinitions.PointFloat3D PointDouble3DToFloat3DRD(this PointDouble3D point)
             {
             return new RenderingDefinitions.PointFloat3D((float)point.X, (float)point.Y, (float)point.Z);
@@ -961,11 +871,6 @@ namespace ElvaRo.WinForms.Charting
         internal static RenderingDefinitions.PointFloat3D CoordToPoint3DRD(this CoordXYZ coord)
             {
             return new RenderingDefinitions.PointFloat3D(coord.X, coord.Y, coord.Z);
-            }
-
-        internal static Vector3 Point3DRDToVector3(this RenderingDefinitions.PointFloat3D point)
-            {
-            return new Vector3(point.X, point.Y, point.Z);
             }
 
         internal static Vector2 PointRDToVector2(this RenderingDefinitions.PointFloat point)
@@ -1673,14 +1578,6 @@ namespace ElvaRo.WinForms.Charting
             return ElvaRo.RenderingDefinitions.BorderType.None;
             }
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs:464 (MathRoutines calls it; the other engine-point
-        // helpers it calls, DistanceCbSquareTo/Corners/Normalized/ToRDPointFloat3D, stand in ElvaRo.Common.InternalExtensions).
-        static internal void Rotate(this ref ElvaRo.RenderingDefinitions.PointFloat p, float sin, float cos)
-            {
-            float x = p.X, y = p.Y;
-            p.X = x * cos - y * sin;
-            p.Y = x * sin + y * cos;
-            }
         }
 
     }

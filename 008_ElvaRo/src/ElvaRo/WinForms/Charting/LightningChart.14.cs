@@ -1238,7 +1238,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if (hardwareRendering)
 					{
-						DrawRectFillRotatedBordered(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
+						DrawRect(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_title.m_fill, false,
 							RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_title.m_dAngle, state.pwndr.m_title.m_border.m_style,
 							(float)state.pwndr.m_title.m_border.m_dWidth, state.pwndr.m_title.m_border.m_color1, state.pwndr.m_title.m_border.m_color2, false, false);
 					}
@@ -1298,7 +1298,7 @@ namespace ElvaRo.WinForms.Charting
 					state.pwndr.m_units.m_rectDraw = new RenderingDefinitions.RectangleRD((int)unitsRect.Left, (int)unitsRect.Top, (int)unitsRect.Width, (int)unitsRect.Height);
 					if (hardwareRendering)
 					{
-						DrawRectFillRotatedBordered(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
+						DrawRect(unitsRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), state.pwndr.m_units.m_fill,
 							false, RenderingDefinitions.RectangleRD.Empty, state.pwndr.m_units.m_dAngle,
 							state.pwndr.m_units.m_border.m_style, (float)state.pwndr.m_units.m_border.m_dWidth,
 							state.pwndr.m_units.m_border.m_color1, state.pwndr.m_units.m_border.m_color2, false, false);

@@ -288,7 +288,7 @@ public sealed partial class LightningChart : UserControl
 					ColorRD savedGradientColor = fill.m_colorGradient;
 					fill.m_color = (point.CloseAboveOpen ? series.naulf : series.naulh);
 					fill.m_colorGradient = (point.CloseAboveOpen ? series.naulg : series.nauli);
-					DrawRectFillRotatedBordered(point.Range, origo, fill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
+					DrawRect(point.Range, origo, fill, useClip: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, bUseGDI: false);
 					fill.m_color = savedColor;
 					fill.m_colorGradient = savedGradientColor;
 				}
@@ -372,7 +372,7 @@ public sealed partial class LightningChart : UserControl
 				{
 					series.natjj = false;
 				}
-				DrawRectFillRotatedBordered(range, barOrigo, barFill, left: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, shadow: false);
+				DrawRect(range, barOrigo, barFill, useClip: true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null, bUseGDI: false);
 				barFill.m_color = savedBarColor;
 				barFill.m_colorGradient = savedBarGradientColor;
 			}

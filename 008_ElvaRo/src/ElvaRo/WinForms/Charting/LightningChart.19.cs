@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting
 				// The border rectangle is centered on the point that ibimb returns.
 				ElvaRo.RenderingDefinitions.RectangleRD rekt = new RectangleRD(pointVals.X - marker.m_label.m_rectText.Width / 2, pointVals.Y - marker.m_label.m_rectText.Height / 2, marker.m_label.m_rectText.Width, marker.m_label.m_rectText.Height);
 
-				DrawRectFillRotatedBordered(
+				DrawRect(
 					rekt,
 					new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
 					marker.m_label.m_fill,

@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting
 						// Adding Fill collections, if it is less than needed...
 						while (barSeries.nauan.fbhiz.Count < iVerticesCount)
 						{
-							barSeries.nauan.fbhiz.Add(Fill.ihjde(barSeries.m_fill, true));
+							barSeries.nauan.fbhiz.Add(Fill.HandleFill(barSeries.m_fill, true));
 						}
 
 						  // Make sure the amount of fill objects is same as amount of rectangles.

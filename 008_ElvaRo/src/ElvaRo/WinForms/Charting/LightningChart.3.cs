@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 					
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			DrawRectFillRotatedBordered(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
+			DrawRect(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
 				scrollBar.m_border.m_color1,
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.DrawWithDrawData(scrollBar.rdoMesh);
 			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
-			DrawRectFillRotatedBordered(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
+			DrawRect(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
 				(float)scrollBar.m_border.m_dWidth, 
 				scrollBar.m_border.m_color1,

@@ -2061,7 +2061,7 @@ namespace ElvaRo.WinForms.Charting
                     axis.m_title.m_rectText.Height / 2f,
                     axis.m_title.m_rectText.Width, axis.m_title.m_rectText.Height);
 
-                DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
+                DrawRect(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
                     RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
                     (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1,
                     axis.m_title.m_border.m_color2, false, false);
@@ -2079,7 +2079,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.m_rectText.Width / 2f, axis.nauxd.m_pnLocation.Y -
                     axis.m_units.m_rectText.Height / 2f, axis.m_units.m_rectText.Width, axis.m_units.m_rectText.Height);
 
-                DrawRectFillRotatedBordered(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
+                DrawRect(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
                     RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,
                     (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1,
                     axis.m_units.m_border.m_color2, false, false);

@@ -92,8 +92,12 @@ namespace ElvaRo.WinForms.Charting
 		internal gtawn lmtha;
 		internal int lmthb;
 		internal int lmthc;
-		internal int lmthd;
-		internal int lmthe;
+		// 016 GCF.LanneRen.cs m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.2 ibifk reads lmthd statically).
+		internal static int lmthd;
+		internal static int lmthe;
+		// 016 m_delegateDrawChart / m_onResizeDelegate (LanneRen.2:181-182 sets them; LanneRenWinForms invokes lmtcf).
+		internal System.Action lmtcf;
+		internal System.Action lmtdj;
 		internal System.Action lmthh;
 		internal ElvaRo.Licensing.CustomLicense lmthp;
 		internal bool lmtib;

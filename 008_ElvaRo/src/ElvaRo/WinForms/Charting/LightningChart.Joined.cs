@@ -2213,6 +2213,9 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Engine.cs (RenderingEngineChanged; 008 declares its delegate, LightningChart.25:225)
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
+        // from 016 LightningChart.Fields.cs:286 (LanneRen.2 raises it; 008 declares its delegate, LightningChart.25:80)
+        public event DPIChangedHandler OnDPIChanged;
+
         // from 016 LanneRen.2.cs (RenderCommonFinalObjects)
         private void RenderCommonFinalObjects(bool licenseOk, int licenseStatus, int alfErrorLevel, string licenseFeatureError, bool frameRateLicenseLimited)
         {

@@ -1147,7 +1147,7 @@ namespace ElvaRo.WinForms.Charting
 			// Only ViewXY, View3D and ViewPie3D receive keys, while every scroll bar receives them
 			// whatever the view.
 			if (m_chartType == ActiveView.ViewXY)
-				m_viewXY.nihos(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
+				m_viewXY.CheckMouseConditionsBeforeMotion(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.View3D)
 				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.ViewPie3D)
@@ -1220,7 +1220,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// Mirrors OnKeyDown, with KeyEventType.Up in place of KeyEventType.Down.
 			if (m_chartType == ActiveView.ViewXY)
-				m_viewXY.nihos(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
+				m_viewXY.CheckMouseConditionsBeforeMotion(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.View3D)
 				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.ViewPie3D)

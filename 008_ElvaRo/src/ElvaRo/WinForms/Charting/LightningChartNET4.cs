@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting {
                 if (!outside || angle != 0.0) {
                     Fill fill = fills[i];
                     RenderingDefinitions.PointFloat origin = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
-                    this.DrawRectFillRotatedBordered(rect, origin, fill, !bFillRect, clip, angle, borderType, borderWidth, borderColor, borderColor, bFillRect, false);
+                    this.DrawRect(rect, origin, fill, !bFillRect, clip, angle, borderType, borderWidth, borderColor, borderColor, bFillRect, false);
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting {
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
-                    this.DrawRectFillRotatedBordered(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
+                    this.DrawRect(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
                     RectangleRD previousClip = this.m_rd.GetClipRect();

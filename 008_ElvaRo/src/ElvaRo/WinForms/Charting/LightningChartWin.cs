@@ -665,7 +665,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			Fill fill = new Fill((IChartNode)null);
 			fill.m_color = annotation.m_shadow.color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
-			DrawRectFillRotatedBordered(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+			DrawRect(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 			m_rd.DisableLights();
 			m_rd.EnableAntiAlias(false);
 			fill.Dispose();
@@ -755,7 +755,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						m_fill.m_enumStyle = RectFillStyle.ColorOnly;
 					}
 					m_rd.ClearDataFromStencil(scaleBreakClip);
-					DrawRectFillRotatedBordered(fillRect, annotation.navgn, m_fill, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+					DrawRect(fillRect, annotation.navgn, m_fill, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 					if (centeredBitmap)
 					{
 						RectangleRD bitmapRect = ((pass != 0) ? annotation.navgt : annotation.navgs);
@@ -789,7 +789,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 							fill2.m_color = ColorRD.FromArgb(100, highlightColor);
 							fill2.m_enumStyle = RectFillStyle.ColorOnly;
 							fill2.m_enumGradientFillType = GradientFill.Solid;
-							DrawRectFillRotatedBordered(fillRect, annotation.navgn, fill2, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
+							DrawRect(fillRect, annotation.navgn, fill2, true, clipRect, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
 							fill2.Dispose();
 						}
 					}

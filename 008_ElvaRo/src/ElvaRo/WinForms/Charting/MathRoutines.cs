@@ -1,11 +1,11 @@
 // MathRoutines: joined from 016_ElvaRo/src/WPF/BindableCharting/MathRoutines.cs (the bindable flavour's copy); 008 and 011 hold none.
+// 016's point helpers are called by this flavour's names for the same bodies (ChartExtensions: SquaredDistance, ToCorners, NormalizedCopy, Vector3ToPoint3DRD).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 
 using ElvaRo.RenderingDefinitions;
-using ElvaRo.Common.InternalExtensions;
 using SharpDX;
 
 using Vector3 = SharpDX.Vector3;
@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting
         {
           // Each point is compared with the squared radius. A point exactly on the circle passes
           // both this test and the outside test. An empty array returns true.
-          if (center.DistanceCbSquareTo(c) > r2)
+          if (center.SquaredDistance(c) > r2)
             return false;
         }
         return true;
@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting
         foreach (var c in points)
         {
           // Here a point strictly closer than the radius fails the test.
-          if (center.DistanceCbSquareTo(c) < r2)
+          if (center.SquaredDistance(c) < r2)
             return false;
         }
         return true;
@@ -420,7 +420,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static List<RenderingDefinitions.PointFloat> AlignedRectLineIntersections_old(RectangleRD Rect, RenderingDefinitions.PointFloat StartPoint, RenderingDefinitions.PointFloat EndPoint)
         {
-          var rect = Rect.Corners(true);
+          var rect = Rect.ToCorners(true);
           return LinesetIntersections(StartPoint, EndPoint, rect);
         }
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting
         {
           List<RenderingDefinitions.PointFloat> pts = new List<RenderingDefinitions.PointFloat>(2);
           double right = rect.Right, bottom= rect.Bottom;
-          RenderingDefinitions.PointFloat[] cor = rect.Corners(false);
+          RenderingDefinitions.PointFloat[] cor = rect.ToCorners(false);
           for (int i = 0; i < 4; i++)
           {
             // The modulo joins corner 3 back to corner 0, closing the rectangle.
@@ -1053,7 +1053,7 @@ namespace ElvaRo.WinForms.Charting
           // t is not clamped, so the closest point may lie behind the ray origin on the infinite
           // line.
           float t = Vector3.Dot(toPosition, direction) / directionLengthSq;
-          closestPoint = (searchRay.Position + t * direction).ToRDPointFloat3D();
+          closestPoint = (searchRay.Position + t * direction).Vector3ToPoint3DRD();
           return distanceSq;
         }
 
@@ -1509,7 +1509,7 @@ namespace ElvaRo.WinForms.Charting
         internal static RenderingDefinitions.PointFloat[] Rotate(RectangleRD rect, double angleRad)
         {
           // The corners are rotated about the coordinate origin, not about the rectangle's center.
-          RenderingDefinitions.PointFloat[] rectC = rect.Corners(false); 
+          RenderingDefinitions.PointFloat[] rectC = rect.ToCorners(false); 
           RotateAndMove(ref rectC, angleRad);
           return rectC;
         }
@@ -1698,7 +1698,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static Vector3 SolveNearestUnitAxis(Vector3 vector)
         {
-          Vector3 n = vector.Normalized();
+          Vector3 n = vector.NormalizedCopy();
           Vector3 result = new Vector3();
 
           // On ties the X axis wins over Y, and Y wins over Z. The sign of the component picks the
@@ -1769,8 +1769,8 @@ namespace ElvaRo.WinForms.Charting
         internal static double[] CameraVectorsToAngles(OrientationModes orientationMode, Vector3 direction, Vector3 up)
         {
           double[] res = new double[3];
-          Vector3 dir = direction.Normalized();
-          Vector3 u = up.Normalized();
+          Vector3 dir = direction.NormalizedCopy();
+          Vector3 u = up.NormalizedCopy();
           switch (orientationMode)
           {
             case OrientationModes.XYZ_Mixed:

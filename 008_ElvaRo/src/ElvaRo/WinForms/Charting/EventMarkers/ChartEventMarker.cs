@@ -25,6 +25,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         internal bool m_bBindToXAxis = true;
         internal bool m_bClipInsideXRange = true;
         internal ChartEventMarkerVerticalPosition m_enumVertPosition = ChartEventMarkerVerticalPosition.GraphCenter;
+        // Declared in no part; written from its one writer (the XValue setter clears it): set once the marker's map position is computed.
+        [NonSerialized]
+        internal bool m_bMapPositionSet;
 
         #endregion
 
@@ -77,9 +80,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             ViewXY view = m_Parent as ViewXY;
 
-            // Removes the marker from the view's list only while it is in a collection; a marker
-            // that has been detached or never added is left untouched.
-            if (m_bIsInCollection && view != null && view.m_listChartEventMarkers != null)
+            // Removes the marker from the view's list on an explicit dispose (ChartNode sets m_bDisposeCompleted
+            // before ImplDispose, as the XY series' ImplDispose read it); a finalized marker is left untouched.
+            if (m_bDisposeCompleted && view != null && view.m_listChartEventMarkers != null)
                 view.m_listChartEventMarkers.Remove((ChartEventMarker)childNode);
         }
 

@@ -1,360 +1,302 @@
-// Tile: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/Tile.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using CoreDouble = System.Double;
-using CoreFloat = System.Single;
-using CoreInt32 = System.Int32;
-using CoreInt64 = System.Int64;
-using CoreString = System.String;
-using CoreUInt16 = System.UInt16;
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.TypeConverters;
-using LightningChart = ElvaRo.WinForms.Charting.LightningChart;
-using System.Collections;
-using System.ComponentModel;
-using System.Drawing.Imaging;
-using System.Drawing;
-using System.IO.Compression;
+// Tile: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Tile.cs (in place of an earlier join of 018's copy, on a tile layer and
+// fetcher no part declares), fitted to 008's first-commit TileCacheWorker (016's TileProvider), whose names the members take:
+// TileReady/TileDataReadyHandler/TileDataReadyEventArgs = DownLoadCompleted/LoadComplete/TileLoadEventArgs, FetchStatus/m_fetchStatus
+// (RequireRefresh, Fetched, DownloadFailed) = TileLoadStatus/m_tileLoadStatus (Empty, Loaded, Failed), DisposeInternal = FreeDrawData(bool),
+// Request = LoadTileAsync, m_texture = m_tileImage, HashKey = GetId; TileCacheWorker's m_x/m_y/m_id/DateTimeID read the tile X, Y,
+// zoom level and layer type (016 TileProvider.TileInList compares these four).
+using System;
 using System.IO;
 using System.Net;
-using System.Runtime.CompilerServices;
-using System.Text;
-using System;
-using TileBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
+
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WinForms.Charting.Maps;
+using ElvaRo.WinForms.Charting.TypeConverters;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using PointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
+
+using LCIExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions;
+
 
 namespace ElvaRo.WinForms.Charting.Maps
 {
+    using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
     /// <summary>
-    /// Map tile.
+    /// A single map tile: its geographic corner and extent come from the tile X/Y/zoom, and its
+    /// image is downloaded asynchronously and reported through DownLoadCompleted, with AddToCache true on
+    /// success and false on failure.
     /// </summary>
-    [Serializable()]	//NOT TO BE DELETED!
-    [TypeConverter(typeof(GeneralTypeConverter))]
-    [Description("Map tile.")]
+    [Serializable]
+    [System.ComponentModel.TypeConverter(typeof(GeneralTypeConverter))]
+    [System.ComponentModel.Description("Map tile.")]
     internal class Tile : IChartNode, IDisposable, IChartNodeInt, IDDContainer
     {
-        /// <summary>
-        /// Download state of a tile. It is changed both from the request thread and from the
-        /// response callback.
-        /// </summary>
-        internal enum TileState
-        {
-            /// <summary>
-            /// Not defined status.
-            /// </summary>
-            NotDefined = 0,
-
-            /// <summary>
-            /// Downloading.
-            /// </summary>
-            Downloading = 1,
-
-            /// <summary>
-            /// Loading.
-            /// </summary>
-            Loading = 2,
-
-            /// <summary>
-            /// Download complete.
-            /// </summary>
-            DownloadComplete = 3,
-
-            /// <summary>
-            /// Download is being aborted.
-            /// </summary>
-            Aborting = 4,
-
-            /// <summary>
-            /// Aborted download.
-            /// </summary>
-            Aborted = 5,
-
-            /// <summary>
-            /// Request could not be started.
-            /// </summary>
-            RequestFailed = 6,
-
-            /// <summary>
-            /// Error. Try again.
-            /// </summary>
-            Error = 7,
-
-            /// <summary>
-            /// Not found.
-            /// </summary>
-            NotFound = 8
-        }
-
-        internal struct ItState
-        {
-            internal CoreInt32 m_iZoom;
-            internal HttpWebRequest m_request;
-        }
+        #region Public properties
 
         /// <summary>
-        /// Size of the tile in pixels. Width and height of a tile are equal.
+        /// Static and shared by every tile. It sets the nominal pixel size before download, and the
+        /// request URIs ask for 512-pixel images.
         /// </summary>
         public static int SizeWH = 512;
 
-        /// <summary>
-        /// Longitude of the tile.
-        /// </summary>
         public double Longitude
         {
-            get { return m_lon; }
+            get
+            {
+                return m_lon;
+            }
         }
 
-        /// <summary>
-        /// Latitude of the tile.
-        /// </summary>
         public double Latitude
         {
-            get { return m_lat; }
+            get
+            {
+                return m_lat;
+            }
         }
 
-        /// <summary>
-        /// The size in pixels of the tile.
-        /// </summary>
         public SizeInt SizePixels
         {
-            get { return m_sizePixels; }
+            get
+            {
+                return m_sizePixels;
+            }
+        }
+        #endregion
+
+        #region Fetch status enumeration
+
+        internal enum TileLoadStatus
+        {
+            Idle = 0,
+            Requesting = 1,
+            Empty = 2,
+            Loaded = 3,
+            Canceling = 4,
+            Canceled = 5,
+            RequestFailed = 6,
+            Failed = 7,
+            ErrorFailed = 8
+        };
+        #endregion
+
+        #region Tile request parameters
+
+        internal struct RequestParameters
+        {
+            internal int zoomLevel;
+            internal HttpWebRequest request;
+        }
+        #endregion
+
+        #region The delegate for the TileDataReady event handler.
+
+        [System.ComponentModel.Description("The delegate to use for handlers that receive the TileDataReady event.")]
+        public delegate void LoadComplete(object sender, TileLoadEventArgs e);
+        #endregion
+
+        #region Public events
+
+        [System.ComponentModel.Description("Occurs when the tile image is ready to be shown.")]
+        [field: NonSerialized]
+        public virtual event LoadComplete DownLoadCompleted;
+        #endregion
+
+        #region Private variables
+
+        private IChartNodeInt m_tileOwner;
+
+        [NonSerialized]
+        private TileLayer m_tileLayer;
+        internal double m_lon, m_lat;
+        internal SizeInt m_sizePixels;
+        internal double m_sizeDegreesHorizontal, m_sizeDegreesVertical;
+        [NonSerialized]
+        internal int m_iTileX, m_iTileY, m_iZoomLevel;
+        // 008 TileCacheWorker reads tile X, Y, zoom level and layer type under these names (016 TileProvider.TileInList).
+        internal int m_x { get { return m_iTileX; } }
+        internal int m_y { get { return m_iTileY; } }
+        internal int m_id { get { return m_iZoomLevel; } }
+        internal TileLayer.LayerType DateTimeID { get { return m_layerType; } }
+        [NonSerialized]
+        internal IBitmapData m_bitmapData;
+        [NonSerialized]
+        internal DateTime m_timeStampFetch;
+        [NonSerialized]
+        internal int m_iTileProviderIndex;
+
+
+        [NonSerialized]
+        internal Tile.TileLoadStatus m_tileLoadStatus;
+        [NonSerialized]
+        internal TileLayer.LayerType m_layerType;
+
+        [NonSerialized]
+        internal bool m_bRefreshTexture = true;
+        [NonSerialized]
+        internal object m_bitmapLock = new object();
+
+        [NonSerialized]
+        internal int m_tileImage = -1;
+        [NonSerialized]
+        internal object m_textureLock = new object();
+
+        [NonSerialized]
+        private HttpWebRequest m_webRequest;
+        [NonSerialized]
+        private bool m_bCanceled;
+        [NonSerialized]
+        private object m_webRequestLock = new object();
+
+        [NonSerialized]
+        private int m_iRequestCount;
+        #endregion
+
+        #region Constructors
+
+        public Tile()
+        {
+            Construct();
         }
 
-        private IChartNodeInt m_tileOwner = null;
-
-        [NonSerialized()]
-        private TileLayer m_tileLayer = null;
-
-        //{{Public variables
         /// <summary>
-        /// Longitude of the tile.
+        /// Field initializers and constructors do not run when an object is deserialized, and these
+        /// lock fields are NonSerialized. They are therefore recreated here before any lock
+        /// statement uses them.
         /// </summary>
-        internal CoreDouble m_lon;
-
-        /// <summary>
-        /// Latitude of the tile.
-        /// </summary>
-        internal CoreDouble m_lat;
-        
-        /// <summary>
-        /// The size in pixels of the tile.
-        /// </summary>
-        internal SizeInt m_sizePixels;
-        
-        /// <summary>
-        /// Horizontal size of the tile in degrees.
-        /// </summary>
-        internal CoreDouble m_sizeDegreesHorizontal;
-
-        /// <summary>
-        /// Vertical size of the tile in degrees.
-        /// </summary>
-        internal CoreDouble m_sizeDegreesVertical;
-
-        [NonSerialized()]
-        internal CoreInt32 m_tileIndex_X;
-        [NonSerialized()]
-        internal CoreInt32 m_tileIndex_Y;
-        [NonSerialized()]
-        internal CoreInt32 m_zoom;
-
-        [NonSerialized()]
-        internal TileBitmap m_bitmap;
-
-        [NonSerialized()]
-        internal DateTime m_dtUpdated;
-        [NonSerialized()]
-        internal CoreInt32 m_iLimitationsId;
-
-        [NonSerialized()]
-        internal TileState MapState;
-        [NonSerialized()]
-        internal TileLayer.LayerType MapType;
-
-        [NonSerialized()]
-        private HttpWebRequest m_webGetReq;
-        [NonSerialized()]
-        private bool m_bGetWebResponse_Aborted;
-        [NonSerialized()]
-        private CoreInt32 m_iRequestCount;
-
-        /// <summary>
-        /// The delegate to use for handlers that receive the TileDataReady event.
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        [Description("The delegate to use for handlers that receive the TileDataReady event.")]
-        public delegate void TileDataReadyHandler(object sender, TileDataReadyHandlerArgs e);
-
-        /// <summary>
-        /// Occurs when the tile image is ready to be shown.
-        /// </summary>
-        [Description("Occurs when the tile image is ready to be shown.")]
-        [field: NonSerialized()]
-        public virtual event TileDataReadyHandler TileDataReady;
-
-        //}}Public variables
-
-        //{{Internal
-        /// <summary>
-        /// Should bitmap be updated when resource allows?
-        /// </summary>
-        [NonSerialized()]
-        internal bool m_bUpdateBitmap = true;
-        [NonSerialized()]
-        internal Object m_syncBitmap = new Object();
-
-        /// <summary>
-        /// -1 means no renderer bitmap is held. Every release path resets the id to -1 so the same
-        /// bitmap is never freed twice.
-        /// </summary>
-        [NonSerialized()]
-        internal CoreInt32 m_bitmapId = -1;
-        [NonSerialized()]
-        internal Object m_syncBitmapId = new Object();
-        [NonSerialized()]
-        private Object m_syncW = new Object();
-        //}}Internal
-
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_syncBitmapId = new Object();
-            m_syncBitmap = new Object();
+            m_textureLock = new object();
+            m_bitmapLock = new object();
         }
 
-        /// <summary>
-        /// Constructor for Tile. Serialization is not copying this.
-        /// </summary>
-        public Tile()
-        {
-            Init();
-        }
-
-        /// <summary>
-        /// Constructor of new tile.
-        /// </summary>
-        /// <param name="owner">Owner.</param>
-        /// <param name="fid"></param>
-        /// <param name="dtUpdated"></param>
-        /// <param name="iIndex_X"></param>
-        /// <param name="iIndex_Y"></param>
-        /// <param name="iZoom"></param>
-        /// <param name="mapType"></param>
-        public Tile(IChartNode owner, CoreInt32 fid, DateTime dtUpdated, CoreInt32 iIndex_X, CoreInt32 iIndex_Y, CoreInt32 iZoom, TileLayer.LayerType mapType)
+        public Tile(IChartNode owner, int tileProviderIndex, DateTime timeStamp, int tilex, int tiley, int zoomLevel,
+            TileLayer.LayerType layerType)
         {
             m_tileOwner = owner as IChartNodeInt;
-            m_iLimitationsId = fid;
-            m_dtUpdated = dtUpdated;
-
+            m_iTileProviderIndex = tileProviderIndex;
+            m_timeStampFetch = timeStamp;
             m_tileLayer = m_tileOwner as TileLayer;
-            m_tileIndex_X = iIndex_X;
-            m_tileIndex_Y = iIndex_Y;
-            m_zoom = iZoom;
-            MapType = mapType;
-
-            // This sets the process-wide protocol for every ServicePointManager connection, not
-            // only the connections of this tile.
+            m_iTileX = tilex;
+            m_iTileY = tiley;
+            m_iZoomLevel = zoomLevel;
+            m_layerType = layerType;
+            // This sets a process-wide .NET setting, so it affects every request in the
+            // application, not just tile downloads.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+            Construct();
 
-            Init();
         }
-
+        #endregion
+        #region Dispose
+        /// <summary>
+        /// Dispose object data.
+        /// </summary>
         public void Dispose()
         {
+            // Finalization is suppressed because Dispose(true) already releases the draw data.
             GC.SuppressFinalize(this);
-            // FreeDrawData needs m_tileLayer to reach the chart, so it must run before the owner
-            // references are cleared below.
             Dispose(true);
         }
 
-        protected virtual void Dispose(Boolean disposing)
+        /// <summary>
+        /// Dispose object data.
+        /// </summary>
+        /// <param name="disposing">Are we also disposing managed data.</param>
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
                 FreeDrawData();
             }
-
             m_tileOwner = null;
-            m_bitmapId = -1;
+            m_tileImage = -1;
             m_tileLayer = null;
-            m_webGetReq = null;
+            m_webRequest = null;
         }
 
         void IDDContainer.FreeDrawData()
         {
             FreeDrawData();
         }
+
         internal void FreeDrawData()
         {
-            if (m_bitmapId >= 0)
+            // Unlike DisposeTexture, this frees the texture immediately through the chart, and
+            // only while the layer still references a chart.
+            if (0 <= m_tileImage)
             {
-                LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_lanneRen : null;
-                if (rcOwner != null)
-                    ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
+                LightningChart chart = m_tileLayer != null ? m_tileLayer.m_Chart : null;
+                if (chart != null)
+                {
+                    LCIExtensions.DisposeTexture(chart, ref m_tileImage);
+                }
             }
         }
+        #endregion Dispose
 
+        #region HashMap
         /// <summary>
-        /// Packs x, y and zoom into one key: x times 10^10 plus y*100 + zoom. For example, (3, 5,
-        /// 2) gives 30000000502. Because y is only multiplied by 100, a zoom of 100 or more
-        /// overlaps with y, and some distinct tiles can share an id.
+        /// Packs tile X, Y and zoom into one long as X * 10^10 + Y * 100 + zoom. For example, X=3,
+        /// Y=5, zoom 4 gives 30000000504. Zoom fills the last two decimal digits, so it must stay
+        /// below 100 or it spills into the Y part.
         /// </summary>
-        internal static CoreInt64 GetId(CoreInt32 a, CoreInt32 b, CoreInt32 c)
+        internal static long CalculateKey(int tilex, int tiley, int zoomLevel)
         {
-            return a * (CoreInt64)10000000000 + (b * 100 + c);
+            return (long)(tilex) * 10000000000L + (tiley * 100 + zoomLevel);
         }
 
-        internal CoreInt64 GetId()
+        internal long GetId()
         {
-            return GetId(m_tileIndex_X, m_tileIndex_Y, m_zoom);
+            return Tile.CalculateKey(m_iTileX, m_iTileY, m_iZoomLevel);
         }
 
-        /// <summary>
-        /// The hash ignores MapType while Equals compares it. This is consistent, because equal
-        /// tiles still hash alike.
-        /// </summary>
         public override int GetHashCode()
         {
-            return (int)(GetId(m_tileIndex_X, m_tileIndex_Y, m_zoom) % 12345);
+            // Derived from the same key that Equals compares (X, Y, zoom), so equal tiles always
+            // hash alike. The remainder keeps the value within about ±12345.
+            return (int)(CalculateKey(m_iTileX, m_iTileY, m_iZoomLevel) % 12345L);
         }
 
-        /// <summary>
-        /// Are the specified objects equal.
-        /// </summary>
-        /// <param name="obj"></param>
-        /// <returns></returns>
         public override bool Equals(object obj)
         {
-            // If parameter is null or of another type return false.
             if (obj == null || GetType() != obj.GetType())
             {
                 return false;
             }
+            Tile tileObj = obj as Tile;
 
-            Tile p = obj as Tile;
-
-            return p.m_tileIndex_X == m_tileIndex_X && p.m_tileIndex_Y == m_tileIndex_Y && p.m_zoom == m_zoom && p.MapType == MapType;
+            // Layer type takes part in equality but not in the hash key. Tiles of different layers
+            // at the same position therefore share a key and hash code.
+            return tileObj.m_iTileX == m_iTileX && tileObj.m_iTileY == m_iTileY && tileObj.m_iZoomLevel == m_iZoomLevel
+                && tileObj.m_layerType == m_layerType;
         }
+        #endregion
+        #region Overrides
 
         /// <summary>
-        /// Finds the tile's degree bounds from its north-west corner and the corner of the next
-        /// tile diagonally. At zoom 1, tile (0,0) spans longitude -180 to 0 and latitude about
-        /// 85.05 to 0.
+        /// Sets the nominal pixel size and computes the geographic box. The top-left corner comes
+        /// from tile (x, y) and the bottom-right corner from tile (x+1, y+1).
         /// </summary>
-        private void Init()
+        private void Construct()
         {
             m_sizePixels = new SizeInt(SizeWH, SizeWH);
-            PointDouble2D pNw = GetLonLat(m_tileIndex_X, m_tileIndex_Y, m_zoom);
-            PointDouble2D pSE = GetLonLat(m_tileIndex_X + 1, m_tileIndex_Y + 1, m_zoom);
 
-            m_lon = pNw.X;
-            m_lat = pNw.Y;
-            m_sizeDegreesHorizontal = pSE.X - m_lon;
-            m_sizeDegreesVertical = m_lat - pSE.Y;
+            PointDouble2D topLeft = Tile.TileToWorldPos(m_iTileX, m_iTileY, m_iZoomLevel);
+            PointDouble2D bottomRight = Tile.TileToWorldPos(m_iTileX + 1, m_iTileY + 1, m_iZoomLevel);
+            m_lon = topLeft.m_X;
+            m_lat = topLeft.m_Y;
+            m_sizeDegreesHorizontal = bottomRight.m_X - m_lon;
+            // Latitude falls as tile Y grows, so the vertical extent is top minus bottom. At zoom
+            // 1, tile (0,0) spans 180 degrees horizontally and about 85.05 degrees vertically.
+            m_sizeDegreesVertical = m_lat - bottomRight.m_Y;
         }
+        #endregion Overrides
 
-        //{{IChartNodeInt
-        LightningChart
-            IChartNodeInt.Chart
+        #region Interface IChartNodeInt
+
+        LightningChart IChartNodeInt.Chart
         {
             get
             {
@@ -362,260 +304,243 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
         }
 
-        IChartNodeInt
-            IChartNodeInt.Parent
+        IChartNodeInt IChartNodeInt.Parent
         {
             get
             {
                 return m_tileOwner;
             }
         }
-        //}}IChartNodeInt
+        #endregion
 
-        //{{Non user end resources
-        /// <summary>
-        /// Stop downloading.
-        /// </summary>
-        /// <param name="bLocking"></param>
-        internal void StopLoadingDownloading(bool bLocking)
+        #region Private methods
+
+        internal void FreeDrawData(bool lockThis)
         {
-            StopLoading(bLocking);
-            StopDownloading(false);
-
-            InvalidateBitmap(false);
+            AbortWebRequest(lockThis);
+            DisposeBitmap(false);
+            DisposeTexture(false);
         }
 
-        /// <summary>
-        /// Stop loading.
-        /// </summary>
-        /// <param name="bLocking"></param>
-        internal void StopLoading(bool bLocking)
+        internal void AbortWebRequest(bool lockThis)
         {
-            if (bLocking)
+            if (lockThis)
             {
-                lock (m_syncW)
+                lock (m_webRequestLock)
                 {
-                    if (m_webGetReq != null && MapState == TileState.Downloading)
-                        Abort2();
-                }
-            }
-            else
-            {
-                if (m_webGetReq != null && MapState == TileState.Downloading)
-                    Abort2();
-            }
-        }
-
-        /// <summary>
-        /// Stop loading local copies.
-        /// </summary>
-        /// <param name="bLocking"></param>
-        internal void StopDownloading(bool bLocking)
-        {
-            m_bUpdateBitmap = true;
-        }
-
-        internal void InvalidateBitmap(bool bLocking)
-        {
-            if (bLocking)
-            {
-                lock (m_syncBitmapId)
-                {
-                    if (m_bitmapId >= 0 && m_tileLayer != null)
+                    if (m_webRequest != null && this.m_tileLoadStatus == TileLoadStatus.Requesting)
                     {
-                        m_tileLayer.ReleaseBitmap(m_bitmapId);
-                        m_bitmapId = -1;
+                        AbortWebRequest();
                     }
                 }
             }
             else
             {
-                if (m_bitmapId >= 0 && m_tileLayer != null)
+                if (m_webRequest != null && this.m_tileLoadStatus == TileLoadStatus.Requesting)
                 {
-                    m_tileLayer.ReleaseBitmap(m_bitmapId);
-                    m_bitmapId = -1;
+                    AbortWebRequest();
                 }
             }
         }
 
         /// <summary>
-        /// Starts an asynchronous download for this tile. The URL is only built when the map
-        /// provider is 0; for any other provider the URI stays empty, new Uri throws, and the catch
-        /// marks the request as failed.
+        /// Only flags the texture for rebuilding. The bitmap itself is kept.
         /// </summary>
-        internal void GetMapAsync(CoreInt32 iApiTileUrl)
+        internal void DisposeBitmap(bool lockThis)
         {
-            if (m_tileLayer == null || m_tileLayer.m_map == null)
-                return;
+            m_bRefreshTexture = true;
+        }
+
+        /// <summary>
+        /// Texture ids are handed to the layer for later release rather than freed here. -1 means
+        /// the tile holds no texture.
+        /// </summary>
+        internal void DisposeTexture(bool lockThis)
+        {
+            if (lockThis)
+            {
+                lock (m_textureLock)
+                {
+                    if (0 <= m_tileImage && m_tileLayer != null)
+                    {
+                        m_tileLayer.ReleaseTileImage(m_tileImage);
+                        m_tileImage = -1;
+                    }
+                }
+            }
+            else
+            {
+                if (0 <= m_tileImage && m_tileLayer != null)
+                {
+                    m_tileLayer.ReleaseTileImage(m_tileImage);
+                    m_tileImage = -1;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Set and send the tile request to the Uri.
+        /// </summary>
+        internal void LoadTileAsync(int timeout)
+        {
+            // Without a layer or map no URI can be built. The fetch status is left untouched in
+            // that case.
+            if (m_tileLayer == null || m_tileLayer.m_map == null) return;
 
             try
             {
-                CoreString sResourceUri = "";
+                string strUri = "";
+                TileLayer.LayerType layerType = m_tileLayer.m_layerType;
 
-                TileLayer.LayerType imageTypeLocal = m_tileLayer.m_layerType;
+                String strDrawOverMajorWaterBodies = string.Empty;
+                String strAllowTransparentImages = string.Empty;
+                String strInterpolateImages = string.Empty;
 
-                CoreString mapTypes = "";
-                CoreString imageFormats = "";
-                CoreString imageSchemas = "";
-
-                ItState ist;
-
-                //Add uri to queue
-                Map ownerMap = m_tileLayer.m_map;
-                lock (ownerMap)
+                // The map lock makes URI building and the server-number increment atomic, so
+                // concurrent tiles rotate across the provider servers.
+                lock (m_tileLayer.m_map)
                 {
-                    if (!m_tileLayer.IsValid())
-                        return;
-
-                    if ((int)m_tileLayer.m_mapProvider == 0)
+                    // Without licence data the method returns before any request exists, so the
+                    // status stays as it was.
+                    if (!m_tileLayer.HasLicenseData()) return;
+                    if (m_tileLayer.m_mapProvider == TileLayer.MapProvider.HERE)
                     {
-                        sResourceUri = GetMapUrl2(imageTypeLocal, mapTypes, imageFormats, imageSchemas);
+                        // For any other provider strUri stays empty. Constructing a Uri from it
+                        // then throws, and the catch below marks the tile RequestFailed.
+                        strUri = GetHereAPIURI(layerType, strDrawOverMajorWaterBodies, strAllowTransparentImages, strInterpolateImages);
                     }
-
-                    m_tileLayer.RegisterRequest();
+                    m_tileLayer.IncServerNumber();
                 }
 
-                ist = new ItState();
-                ist.m_iZoom = m_zoom;
-                // Each new request replaces and aborts the previous one under m_syncW.
-                // OnGetResponse ignores any callback whose request is no longer the current one.
+                RequestParameters par = new RequestParameters();
+                par.zoomLevel = m_iZoomLevel;
+
+                // Counted outside the lock and before the request is created, so requests that
+                // fail to start are counted too.
                 m_iRequestCount++;
-
-                lock (m_syncW)
+                lock (m_webRequestLock)
                 {
-                    //Abort possible previous request
-                    if (m_webGetReq != null)
-                        Abort2();
-
-                    m_webGetReq = WebRequest.Create(new Uri(sResourceUri)) as HttpWebRequest;
-                    m_bGetWebResponse_Aborted = false;
-
-                    //Sent trough
-                    ist.m_request = m_webGetReq;
-
-                    MapState = TileState.Downloading;
-
-                    m_webGetReq.BeginGetResponse(new AsyncCallback(OnGetResponse), ist);
+                    // Aborting the previous request clears m_webRequest. That request's callback
+                    // then fails its reference check and treats itself as canceled instead of
+                    // delivering a stale image.
+                    if (m_webRequest != null)
+                    {
+                        AbortWebRequest();
+                    }
+                    m_webRequest = WebRequest.Create(new Uri(strUri)) as HttpWebRequest;
+                    m_bCanceled = false;
+                    // The callback receives this exact request object and compares it with
+                    // m_webRequest to detect that it has been superseded.
+                    par.request = m_webRequest;
+                    m_tileLoadStatus = Tile.TileLoadStatus.Requesting;
+                    m_webRequest.BeginGetResponse(new AsyncCallback(m_webRequestCallback), par);
                 }
             }
             catch (Exception)
             {
-                SizeInt sI = m_sizePixels;
-                sI.Width = 0;
-                sI.Height = 0;
-                m_sizePixels = sI;
-
+                // On failure the size and position are set to sentinels (0 pixels, MaxValue
+                // degrees), so the tile no longer matches a real map area.
+                m_sizePixels.Width = 0;
+                m_sizePixels.Height = 0;
                 m_lon = Double.MaxValue;
                 m_lat = Double.MaxValue;
-
-                MapState = TileState.RequestFailed;
+                m_tileLoadStatus = Tile.TileLoadStatus.RequestFailed;
             }
         }
 
-        private CoreString GetMapUrl2(TileLayer.LayerType mapProvider, CoreString mapTypes, CoreString imageFormats, CoreString imageSchemas)
-        {
-            var portNumber = m_tileLayer.m_randomPortNumber;
 
-            if (mapProvider == TileLayer.LayerType.Satellite)
+        private string GetHereAPIURI(TileLayer.LayerType layerType, String strDrawOverMajorWaterBodies,
+            String strAllowTransparentImages, String strInterpolateImages)
+        {
+            int server = m_tileLayer.m_iServerNumber;//alternating requests to the provider's servers,1,2,3,4
+            string URlstring;
+            if (layerType == TileLayer.LayerType.Satellite)
             {
-                return string.Format(Constantes.tileServerStringSatellite, portNumber, m_zoom, m_tileIndex_X, m_tileIndex_Y, m_tileLayer.m_strHEREApiKey);
+                URlstring = String.Format("https://{0}.aerial.maps.ls.hereapi.com/maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
             else
             {
-                return string.Format(Constantes.tileServerString, portNumber, m_zoom, m_tileIndex_X, m_tileIndex_Y, m_tileLayer.m_strHEREApiKey);
+                URlstring = String.Format("https://{0}.base.maps.ls.hereapi.com/maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
+            return URlstring;
         }
 
-        /// <summary>
-        /// The port number is derived from the writer's counter as (n % 4) + 1, which always gives
-        /// 1 to 4. For example, n = 6 gives 3.
-        /// </summary>
-        private CoreString GetMapUrl(TileCacheWriter writerCache, TileLayer.LayerType mapProvider, CoreString sResourceUri)
+        private string GetHereAPIURI(TileCacheWriter cacheWriter, TileLayer.LayerType layerType, string strUri)
         {
-            int cachePortNumber = (writerCache.m_randomPortNumber % 4) + 1;
-
-            //MAP
-            if (mapProvider == TileLayer.LayerType.Roadmap)
+            // The server number is mapped into 1..4. For example, 4 gives 1 and 2 gives 3.
+            int server = (cacheWriter.m_iServerNumber % 4) + 1;//alternating requests to the provider's servers,1,2,3,4
+            if (layerType == TileLayer.LayerType.Background)
             {
-                sResourceUri = string.Format(Constantes.tileServerString, cachePortNumber, m_zoom, m_tileIndex_X, m_tileIndex_Y, m_tileLayer.m_strHEREApiKey);
+                strUri = String.Format("https://{0}.base.maps.ls.hereapi.com/maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
-            //SATELLITE
-            else if (mapProvider == TileLayer.LayerType.Satellite)
+            else if (layerType == TileLayer.LayerType.Satellite)
             {
-                sResourceUri = string.Format(Constantes.tileServerStringSatellite, cachePortNumber, m_zoom, m_tileIndex_X, m_tileIndex_Y, m_tileLayer.m_strHEREApiKey);
+                strUri = String.Format("https://{0}.aerial.maps.ls.hereapi.com/maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
-
-            return sResourceUri;
+            return strUri;
         }
 
-        /// <summary>
-        /// Make sure that two heap allocators won't fail because of same random.
-        /// </summary>
-        /// <param name="writerCache"></param>
-        /// <param name="fid"></param>
-        /// <param name="mapType"></param>
-        internal void GetMapAsync(TileCacheWriter writerCache, CoreInt32 fid, TileLayer.LayerType mapType)
+        internal void RequestForCacheWriter(TileCacheWriter cacheWriter, int timeout, TileLayer.LayerType layerType)
         {
             try
             {
-                CoreString sResourceUri = "";
-                ItState ist;
-
-                //Add uri to queue
-                lock (writerCache)
+                string strUri = "";
+                lock (cacheWriter)
                 {
-                    sResourceUri = GetMapUrl(writerCache, mapType, sResourceUri);
-
-                    writerCache.m_randomPortNumber++;
-                    if (4 < writerCache.m_randomPortNumber)
-                        writerCache.m_randomPortNumber = 1;
+                    strUri = GetHereAPIURI(cacheWriter, layerType, strUri);
+                    // Advances and wraps within 1..4 under the cache writer's lock, so parallel
+                    // cache requests alternate servers.
+                    cacheWriter.m_iServerNumber++;
+                    if (4 < cacheWriter.m_iServerNumber)
+                    {
+                        cacheWriter.m_iServerNumber = 1;
+                    }
                 }
 
-                ist = new ItState();
-                ist.m_iZoom = m_zoom;
+                RequestParameters par = new RequestParameters();
+                par.zoomLevel = m_iZoomLevel;
 
-                lock (m_syncW)
+                lock (m_webRequestLock)
                 {
-                    //Abort possible previous request
-                    if (m_webGetReq != null)
-                        Abort2();
-
-                    m_webGetReq = WebRequest.Create(new Uri(sResourceUri)) as HttpWebRequest;
-                    m_bGetWebResponse_Aborted = false;
-
-                    ist.m_request = m_webGetReq;
-
-                    MapState = TileState.Downloading;
-
-                    m_webGetReq.BeginGetResponse(new AsyncCallback(OnGetResponse), ist);
+                    if (m_webRequest != null)
+                    {
+                        AbortWebRequest();
+                    }
+                    m_webRequest = WebRequest.Create(new Uri(strUri)) as HttpWebRequest;
+                    m_bCanceled = false;
+                    par.request = m_webRequest;
+                    m_tileLoadStatus = Tile.TileLoadStatus.Requesting;
+                    m_webRequest.BeginGetResponse(new AsyncCallback(m_webRequestCallback), par);
                 }
             }
             catch (Exception)
             {
-                SizeInt sI = m_sizePixels;
-                sI.Width = 0;
-                sI.Height = 0;
-                m_sizePixels = sI;
-
+                m_sizePixels.Width = 0;
+                m_sizePixels.Height = 0;
                 m_lon = Double.MaxValue;
                 m_lat = Double.MaxValue;
-
-                MapState = TileState.RequestFailed;
+                m_tileLoadStatus = Tile.TileLoadStatus.RequestFailed;
             }
         }
 
-
-        /// <summary>
-        /// Gets the quadkey which belongs to the specified tile.
-        /// </summary>
-        /// <param name="tileX"></param>
-        /// <param name="tileY"></param>
-        /// <param name="tilezoom"></param>
-        /// <returns></returns>
-        internal static CoreString GetQuadKey(CoreInt32 tileX, CoreInt32 tileY, CoreInt32 tilezoom)
+        /// <summary>  
+        /// Converts tile XY coordinates into a QuadKey at a specified level of detail.  
+        /// </summary>  
+        /// <param name="tileX">Tile X coordinate.</param>  
+        /// <param name="tileY">Tile Y coordinate.</param>  
+        /// <param name="levelOfDetail">Level of detail, from 1 (lowest detail)  
+        /// to 23 (highest detail).</param>  
+        /// <returns>A string containing the QuadKey.</returns> 
+        internal static string TileXYToQuadKey(int tileX, int tileY, int levelOfDetail)
         {
-            StringBuilder quadKey = new StringBuilder(tilezoom);
-            for (CoreInt32 i = tilezoom; i > 0; i--)
+            // Builds one digit per level, most significant bit first. The X bit adds 1 and the Y
+            // bit adds 2. For example, X=3 (011) and Y=5 (101) at level 3 give "213".
+            System.Text.StringBuilder quadKey = new System.Text.StringBuilder(levelOfDetail);
+            for (int i = levelOfDetail; i > 0; i--)
             {
                 char digit = '0';
                 int mask = 1 << (i - 1);
@@ -634,384 +559,367 @@ namespace ElvaRo.WinForms.Charting.Maps
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. Stale or aborted responses are dropped under m_syncW. A
-        /// 200 response is decoded into a bitmap. Any other status, or a failure, falls back to the
-        /// layer's bitmap. TileDataReady is raised in both cases.
+        /// Runs on a thread-pool thread when the response arrives. Every path ends either in
+        /// DownLoadCompleted with AddToCache true or in TileFetchFailure.
         /// </summary>
-        private void OnGetResponse(IAsyncResult ax)
+        private void m_webRequestCallback(IAsyncResult ar)
         {
-            HttpWebResponse httpResponse = null;
+            HttpWebResponse httpWResp = null;
             try
             {
-                WebResponse httpResp2 = null;
-                lock (m_syncW)
+                WebResponse webResponse = null;
+                lock (m_webRequestLock)
                 {
-                    ItState hRcOwnerState = (ItState)ax.AsyncState;
-
-                    //No data was returned
-                    if (m_webGetReq == null || m_bGetWebResponse_Aborted || m_webGetReq != hRcOwnerState.m_request || MapState == TileState.Aborted || MapState == TileState.Aborting)
+                    RequestParameters par = (RequestParameters)ar.AsyncState;
+                    // A response counts as stale if the tile was canceled or a newer request
+                    // replaced this one. Stale responses are discarded, the bitmap is marked for
+                    // refresh and the texture is released.
+                    if (m_webRequest == null || this.m_bCanceled || !Object.ReferenceEquals(par.request, m_webRequest)
+                        || m_tileLoadStatus == Tile.TileLoadStatus.Canceled || m_tileLoadStatus == Tile.TileLoadStatus.Canceling)
                     {
-                        MapState = TileState.Aborted;
-                        StopDownloading(true);
-                        InvalidateBitmap(true);
+                        m_tileLoadStatus = Tile.TileLoadStatus.Canceled;
+                        this.DisposeBitmap(true);
+                        this.DisposeTexture(true);
                         return;
                     }
 
-                    //OK, received data
-                    httpResp2 = m_webGetReq.EndGetResponse(ax);
-                    m_webGetReq = null;
+                    // The request field is cleared after EndGetResponse, so a later CancelFetch or
+                    // AbortWebRequest does not abort a completed request.
+                    webResponse = m_webRequest.EndGetResponse(ar);
+                    m_webRequest = null;
                 }
 
-                Action rRcFnInternal = null;
-
-                httpResponse = httpResp2 as HttpWebResponse;
-                // The response is closed exactly once: either through this delegate, or in the
-                // catch blocks when it was not already closed.
-                rRcFnInternal = new Action(delegate ()
-                {
-                    httpResponse.Close();
-                });
+                httpWResp = webResponse as HttpWebResponse;
+                Action FinishRequest = () => {
+                    httpWResp.Close();
+                };
 
                 Stream stream = null;
-                if (httpResponse != null)
+                if (httpWResp != null)
                 {
-                    HttpStatusCode akRcRunTime = httpResponse.StatusCode;
-                    if (akRcRunTime == HttpStatusCode.OK)
+                    Int32 iStatus = (int)httpWResp.StatusCode;
+                    switch (iStatus)
                     {
-                        stream = httpResponse.GetResponseStream();
-                    }
-                    else
-                    {
-                        if (akRcRunTime == HttpStatusCode.NotFound)
-                        {
-                            MapState = TileState.NotFound;
-                            rRcFnInternal();
-                            LoadLayerBitmap();
+                        case (int)System.Net.HttpStatusCode.OK:
+                            stream = httpWResp.GetResponseStream();
+                            break;
+                        case (int)System.Net.HttpStatusCode.NotFound:
+                            m_tileLoadStatus = Tile.TileLoadStatus.ErrorFailed;
+                            FinishRequest();
+                            TileFetchFailure();
                             return;
-                        }
-                        else if (akRcRunTime == HttpStatusCode.RequestTimeout)
-                        {
-                            MapState = TileState.Error;
-                            rRcFnInternal();
-                            LoadLayerBitmap();
+                        case (int)System.Net.HttpStatusCode.RequestTimeout:
+                            m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                            FinishRequest();
+                            TileFetchFailure();
                             return;
-                        }
-                        else if (akRcRunTime == HttpStatusCode.Accepted)
-                        {
-                            StopTimerGetResponse();
-
-                            MapState = TileState.Error;
-                            rRcFnInternal();
-                            LoadLayerBitmap();
+                        // A 202 response carries no image yet, so it is handled as a failed
+                        // download and the fetch is canceled.
+                        case (int)System.Net.HttpStatusCode.Accepted:// 202
+                            CancelFetch();
+                            m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                            FinishRequest();
+                            TileFetchFailure();
                             return;
-                        }
-                        else
-                        {
-                            MapState = TileState.Error;
-                            rRcFnInternal();
-                            LoadLayerBitmap();
+                        default:// Error with the status code
+                            m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                            FinishRequest();
+                            TileFetchFailure();
                             return;
-                        }
                     }
                 }
                 else
                 {
-                    LoadLayerBitmap();
+                    TileFetchFailure();
                     return;
                 }
 
-
-                m_bitmap = null;
+                // The previous bitmap is dropped before decoding. If no stream exists, the null
+                // check below routes to the failure path.
+                m_bitmapData = null;
                 if (stream != null)
                 {
-                    m_bitmap = new TileBitmapReader(stream);
-
-                    lock (m_syncBitmap)
+                    m_bitmapData = new BitmapDataWpf(stream);
+                    // Size and refresh flag change under the bitmap lock, so a reader never sees
+                    // the new bitmap with a stale size.
+                    lock (m_bitmapLock)
                     {
-                        StopDownloading(false);
+                        DisposeBitmap(false);
 
-                        ElvaRo.RenderingDefinitions.SizeFloat size = m_bitmap.GetSize();
-                        // The tile size is taken from the decoded image, so it can differ from
-                        // SizeWH.
-                        m_sizePixels = new SizeInt((int)size.Width, (int)size.Height);
-                        rRcFnInternal();
-                        httpResponse = null;
-
+                        SizeFloat szBitmap = m_bitmapData.GetSize();
+                        // The pixel size is replaced by the decoded image's real size, which can
+                        // differ from SizeWH.
+                        m_sizePixels = new SizeInt((int)szBitmap.Width, (int)szBitmap.Height);
+                        FinishRequest();
+                        httpWResp = null;
                         stream.Close();
                         stream = null;
 
-                        m_bUpdateBitmap = true;
+                        m_bRefreshTexture = true;
                     }
-
-                    MapState = TileState.DownloadComplete;
+                    m_tileLoadStatus = Tile.TileLoadStatus.Loaded;
                 }
                 else
                 {
-                    MapState = TileState.Error;
-                    StopDownloading(true);
+                    m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                    this.DisposeBitmap(true);
                 }
 
-                if (m_bitmap == null)
+                if (m_bitmapData is null)
                 {
-                    MapState = TileState.Error;
-                    LoadLayerBitmap();
+                    m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                    TileFetchFailure();
                 }
-                else if (TileDataReady != null)
+                else
                 {
-                    TileDataReadyHandlerArgs trdpNew = new TileDataReadyHandlerArgs();
-                    trdpNew.m_bInvalidateBitmap = true;
-                    trdpNew.m_tcMap = this;
-                    TileDataReady(this, trdpNew);
+                    if (DownLoadCompleted != null)
+                    {
+                        TileLoadEventArgs args = new TileLoadEventArgs();
+                        args.m_bSaveToCache = true;
+                        args.m_tile = this;
+                        DownLoadCompleted(this, args);
+                    }
                 }
             }
-            catch (WebException wf)
+            catch (WebException ex)
             {
-                MapState = TileState.Error;
-
-                if (wf.Response is HttpWebResponse)
+                m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                // An HTTP error response for a tile that is still in the layer's table, and of the
+                // layer's current type, makes the whole layer stop fetching with that status code.
+                if (ex.Response is HttpWebResponse)
                 {
-                    httpResponse = wf.Response as HttpWebResponse;
-
-                    bool bContainsKey = false;
-
-                    //Error, possibly a title message to developer.
+                    httpWResp = ex.Response as HttpWebResponse;
+                    bool falseRetryRequest = false;
                     if (m_tileLayer != null)
                     {
-                        Hashtable htLoadingLocal = m_tileLayer.m_htTilesInMemory;
-                        lock (htLoadingLocal)
+                        lock (m_tileLayer.m_hashTiles)
                         {
-                            bContainsKey = m_tileLayer.m_htTilesInMemory.Contains(GetId(m_tileIndex_X, m_tileIndex_Y, m_zoom));
+                            falseRetryRequest = m_tileLayer.m_hashTiles.Contains(CalculateKey(m_iTileX, m_iTileY, m_iZoomLevel));
                         }
 
-                        if (bContainsKey && MapType == m_tileLayer.m_layerType)
+                        if (falseRetryRequest && m_layerType == m_tileLayer.m_layerType)
                         {
-                            var tt = httpResponse.StatusCode;
-                            m_tileLayer.OnTileFetchFailed(tt);
+                            HttpStatusCode statusCode = httpWResp.StatusCode;
+                            m_tileLayer.StopFetching(statusCode);
                         }
                     }
                 }
 
-                if (httpResponse != null)
+                if (httpWResp != null)
                 {
-                    httpResponse.Close();
-                    httpResponse = null;
+                    httpWResp.Close();
+                    httpWResp = null;
                 }
-
-                m_webGetReq = null;
-
-                LoadLayerBitmap();
+                m_webRequest = null;
+                TileFetchFailure();
             }
             catch (Exception)
             {
-                if (httpResponse != null)
+                if (httpWResp != null)
                 {
-                    httpResponse.Close();
-                    httpResponse = null;
+                    httpWResp.Close();
+                    httpWResp = null;
                 }
-
-                MapState = TileState.Error;
-
-                m_webGetReq = null;
-
-                LoadLayerBitmap();
+                m_tileLoadStatus = Tile.TileLoadStatus.Failed;
+                m_webRequest = null;
+                TileFetchFailure();
             }
         }
 
         /// <summary>
-        /// Uses the tile layer's bitmap as the tile image and raises the TileDataReady event.
+        /// Get the tile image and info if download failed.
         /// </summary>
-        private void LoadLayerBitmap()
+        private void TileFetchFailure()
         {
             try
             {
-                StopDownloading(true);
-
-                //Copy data from the tile layer
-                if (m_tileLayer != null)
+                this.DisposeBitmap(true);
+                TileLoadEventArgs args;
+                if (this.m_tileLayer != null)
                 {
-                    lock (m_syncBitmap)
+                    lock (m_bitmapLock)
                     {
-                        if (m_tileLayer.m_bitmap != null)
+                        if (m_tileLayer.m_imageFetchFailed != null)
                         {
-                            StopDownloading(false);
-                            m_bitmap = m_tileLayer.m_bitmap;
-
-                            ElvaRo.RenderingDefinitions.SizeFloat size = m_bitmap.GetSize();
-                            // The size is set field by field, changing the stored struct in place.
-                            m_sizePixels.Width = (int)size.Width;
-                            m_sizePixels.Height = (int)size.Height;
-
-                            InvalidateBitmap(true);
+                            DisposeBitmap(false);
+                            m_bitmapData = m_tileLayer.m_imageFetchFailed;
+                            SizeFloat szBitmap = m_bitmapData.GetSize();
+                            m_sizePixels.Width = (int)szBitmap.Width;
+                            m_sizePixels.Height = (int)szBitmap.Height;
+                            // Releasing the texture forces it to be rebuilt from the placeholder
+                            // image.
+                            DisposeTexture(true);
                         }
                     }
                 }
 
-                //Event
-                TileDataReadyHandler rEh2Local = TileDataReady;
-                if (rEh2Local != null)
+                // The delegate is copied first, so a handler removed on another thread between the
+                // check and the call does not cause a null call.
+                LoadComplete seriesDelegate = DownLoadCompleted;
+                if (seriesDelegate != null)
                 {
-                    TileDataReadyHandlerArgs trdpNew = new TileDataReadyHandlerArgs();
-                    trdpNew.m_bInvalidateBitmap = false;
-                    trdpNew.m_tcMap = this;
-                    rEh2Local(this, trdpNew);
+                    args = new TileLoadEventArgs();
+                    args.m_bSaveToCache = false;
+                    args.m_tile = this;
+                    seriesDelegate(this, args);
                 }
             }
-            catch (WebException) { }
-            catch (Exception) { }
-        }
-
-        /// <summary>
-        /// Gets half of current map east to west width in degrees.
-        /// </summary>
-        /// <param name="iZoom"></param>
-        /// <returns></returns>
-        internal static CoreDouble GetDegreesEW(CoreInt32 iZoom)
-        {
-            return 360.0 / (((CoreInt32)1) << iZoom);
-        }
-
-        /// <summary>
-        /// Gets half of current map north to south height in degrees.
-        /// </summary>
-        /// <returns></returns>
-        internal static CoreDouble GetDegreesNS(CoreInt32 iZoom)
-        {
-            return 180.0 / (((CoreInt32)1) << iZoom);
-        }
-
-
-        /// <summary>
-        /// Gets the tile in which the coordinates belong to the map.
-        /// </summary>
-        /// <param name="lon"></param>
-        /// <param name="lat"></param>
-        /// <param name="iZoom"></param>
-        /// <returns></returns>
-        internal static PointInt GetTileIndexs(CoreDouble lon, CoreDouble lat, CoreInt32 iZoom)
-        {
-             PointInt pX = new PointInt();
- 
-            CoreDouble divider = (CoreInt32)1 << iZoom;
-            CoreDouble radioLat = lat * Math.PI / 180;
- 
-            pX.X = (CoreInt32)(((lon + 180) / 360) * divider);
-            pX.Y = (CoreInt32)((1 - (Math.Log(Math.Tan(radioLat) + 1 / Math.Cos(radioLat)) / Math.PI)) * divider / 2);
- 
-            if (pX.X < 0)
-                pX.X = 0;
-            if (pX.Y < 0)
-                pX.Y = 0;
- 
-            if (divider < pX.X)
-                pX.X = (CoreInt32)divider;
-            // pX.Y is already an integer here, so the NaN check never fires. A NaN cast to an
-            // integer is caught by the clamp above instead.
-            if (divider < pX.Y || Double.IsNaN(pX.Y))
-                pX.Y = (CoreInt32)divider;
- 
-            return pX;
-        }
-
-        /// <summary>
-        /// Gets the longitude and latitude of map tile in specified indexes.
-        /// </summary>
-        /// <param name="iIndex_X"></param>
-        /// <param name="iIndex_Y"></param>
-        /// <param name="iZoom"></param>
-        /// <returns></returns>
-        internal static PointDouble2D GetLonLat(CoreInt32 iIndex_X, CoreInt32 iIndex_Y, CoreInt32 iZoom)
-        {
-            CoreDouble mapWidth = (CoreInt32)1 << iZoom;
-            PointDouble2D pdLonLat = new PointDouble2D();
-            CoreDouble n = Math.PI - ((2 * Math.PI * iIndex_Y) / mapWidth);
-            pdLonLat.X = iIndex_X / mapWidth * 360.0 - 180.0;
-            pdLonLat.Y = 180.0 * Math.Atan(Math.Sinh(n)) / Math.PI;
-            return pdLonLat;
-        }
-
-        /// <summary>
-        /// Gets the width of map in tiles.
-        /// </summary>
-        /// <param name="iZoom"></param>
-        /// <returns></returns>
-        internal static CoreInt32 GetMapWidth_Tiles(CoreInt32 iZoom)
-        {
-            return ((CoreInt32)1) << iZoom;
-        }
-
-        /// <summary>
-        /// Aborts an active request if there is one. Otherwise it still marks the tile as aborted.
-        /// It returns false only when the tile had already finished or failed.
-        /// </summary>
-        internal bool StopTimerGetResponse()
-        {
-            lock (m_syncW)
+            catch (WebException)
             {
-                if (m_webGetReq != null && MapState != TileState.DownloadComplete && MapState != TileState.Aborted && MapState != TileState.Aborting)
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Divides the full 360 degrees of longitude by the tile count per row. Zoom 2 gives 90
+        /// degrees.
+        /// </summary>
+        internal static double GetTileSizeInDegreesHorizontal(int zoom)
+        {
+            return 360.0 / (1 << zoom);
+        }
+
+        /// <summary>
+        /// Linear split of 180 degrees, so zoom 2 gives 45 degrees. This does not follow the
+        /// Mercator spacing that TileToWorldPos uses.
+        /// </summary>
+        internal static double GetTileSizeInDegreesVertical(int zoom)
+        {
+            return 180.0 / (1 << zoom);
+        }
+
+        /// <summary>
+        /// Forward Web Mercator from degrees to tile indices. For example, lon 0 and lat 0 at zoom
+        /// 1 give (1,1). Results are clamped to 0..2^zoom, so the upper bound equals the tile
+        /// count, one past the last valid index.
+        /// </summary>
+        internal static PointInt WorldToTilePos(double lon, double lat, int zoom)
+        {
+            PointInt pixel = new PointInt();
+
+            double z = (double)(1 << zoom);
+            double latRad = lat * (Math.PI / 180.0);
+
+            pixel.X = (int)(((lon + 180.0) / 360.0) * z);
+            pixel.Y = (int)((1.0 - Math.Log(Math.Tan(latRad) + (1.0 / Math.Cos(latRad))) / Math.PI) / 2.0 * z);
+            if (pixel.X < 0)
+            {
+                pixel.X = 0;
+            }
+            if (pixel.Y < 0)
+            {
+                pixel.Y = 0;
+            }
+            if (z < pixel.X)
+            {
+                pixel.X = (int)z;
+            }
+            if (z < pixel.Y || Double.IsNaN(pixel.Y))
+            {
+                pixel.Y = (int)z;
+            }
+            return pixel;
+        }
+        /// <summary>
+        /// Inverse Web Mercator for a tile corner. Longitude is linear in X. Latitude is
+        /// atan(sinh(pi - 2*pi*y/2^zoom)), so y=0 gives about 85.0511 and y=2^zoom/2 gives 0.
+        /// </summary>
+        internal static PointDouble2D TileToWorldPos(int tile_x, int tile_y, int zoom)
+        {
+            double n = (double)(1 << zoom);
+            PointDouble2D worldPos = new PointDouble2D();
+            double unit = ((Math.PI * 2) * tile_y) / n;
+            double mercatorY = Math.PI - unit;
+            worldPos.m_X = ((double)tile_x) / n * 360.0 - 180.0;
+            worldPos.m_Y = 180.00 * Math.Atan(Math.Sinh(mercatorY)) / Math.PI;
+            return worldPos;
+        }
+
+        internal static int MaxTileCount(int iZoomLevel)
+        {
+            return 1 << iZoomLevel;
+        }
+
+        /// <summary>
+        /// Cancel the tile download.
+        /// </summary>
+        /// <returns>True is canceled, false if the request was completed.</returns>
+        internal bool CancelFetch()
+        {
+            lock (m_webRequestLock)
+            {
+                if (m_webRequest != null
+                    && m_tileLoadStatus != Tile.TileLoadStatus.Loaded
+                    && m_tileLoadStatus != Tile.TileLoadStatus.Canceled && m_tileLoadStatus != Tile.TileLoadStatus.Canceling)
                 {
-                    Abort2();
+                    AbortWebRequest();
                     return true;
                 }
-            }
-
-            if (MapState != TileState.DownloadComplete && MapState != TileState.Error)
+            } // lock
+            if (m_tileLoadStatus != Tile.TileLoadStatus.Loaded && m_tileLoadStatus != Tile.TileLoadStatus.Failed)
             {
-                MapState = TileState.Aborted;
-                m_bGetWebResponse_Aborted = true;
+                m_tileLoadStatus = Tile.TileLoadStatus.Canceled;
+                m_bCanceled = true;
                 return true;
             }
-
-            MapState = TileState.Aborted;
-            m_bGetWebResponse_Aborted = true;
+            m_tileLoadStatus = Tile.TileLoadStatus.Canceled;
+            m_bCanceled = true;
             return false;
         }
 
         /// <summary>
-        /// The caller must ensure m_webGetReq is not null. The aborted flag is set before the
-        /// request is cleared, so the late callback that Abort triggers sees the abort and drops
-        /// the response.
+        /// Expects m_webRequest to be non-null. The shown callers check this while holding
+        /// m_webRequestLock. Setting m_bCanceled makes any pending callback discard its result.
         /// </summary>
-        internal void Abort2()
+        internal void AbortWebRequest()
         {
-            MapState = TileState.Aborting;
-            m_webGetReq.Abort();
-            m_bGetWebResponse_Aborted = true;
-            MapState = TileState.Aborted;
-            m_webGetReq = null;
+            m_tileLoadStatus = Tile.TileLoadStatus.Canceling;
+            m_webRequest.Abort();
+            m_bCanceled = true;
+            m_tileLoadStatus = Tile.TileLoadStatus.Canceled;
+            m_webRequest = null;
         }
 
-        //}}Non user end resources
-
-        //{{IChartNodeInt
-        void IChartNodeInt.ExecPropertyChanged(object aOwner, object value, uint flags, CoreString aProperty)
+        /// <summary>
+        /// Relay a property change to the owner.
+        /// </summary>
+        void IChartNodeInt.ExecPropertyChanged(object relayer, object source, uint flags, string param)
         {
             if (m_tileOwner != null)
-                m_tileOwner.ChildChanged(aOwner, value, flags, aProperty);
-        }
-        bool IChartNodeInt.ChangeParentChartNode(IChartNodeInt owner)
-        {
-            // Only a TileLayer is accepted as owner. Setting the same owner again is a no-op that
-            // returns false.
-            if (owner is TileLayer && m_tileOwner != owner)
             {
-                ChartNode.ChangeOwner(this, owner);
-                m_tileOwner = owner;
+                m_tileOwner.ExecPropertyChanged(relayer, source, flags, param);
+            }
+        }
+
+        /// <summary>
+        /// Set sub nodes owner.
+        /// </summary>
+        bool IChartNodeInt.ChangeParentChartNode(IChartNodeInt ownerNode)
+        {
+            // Only a TileLayer is accepted as owner. The previous owner is checked before both
+            // owner references are replaced.
+            if (ownerNode is TileLayer && m_tileOwner != ownerNode)
+            {
+                ChartNode.bmtbw(this, ownerNode);
+                m_tileOwner = ownerNode;
                 m_tileLayer = m_tileOwner as TileLayer;
                 return true;
             }
-
             return false;
         }
-        //}}IChartNodeInt
-
 
         /// <summary>
-        /// Tile ToString.
+        /// Overrides the object.ToString() method.
         /// </summary>
-        /// <returns></returns>
+        /// <returns>String representation of the object.</returns>
         public override string ToString()
         {
-            return "";
+            string strReturn = string.Empty;
+            return strReturn;
         }
+
+        #endregion
     }
 }

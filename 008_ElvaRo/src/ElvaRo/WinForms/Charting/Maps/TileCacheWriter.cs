@@ -1,669 +1,675 @@
-// TileCacheWriter: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/TileCacheWriter.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// TileCacheWriter: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileCacheWriter.cs (in place of an earlier join of 017's
+// copy); Tile names as in Tile.cs.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Threading;
-using System;
+
+using ElvaRo.RenderingDefinitions;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {
-	/// <summary>
-	/// Class to write certain map area and zoom levels to file system folder.
-	/// </summary>
-	[Serializable]
-	[Description("Class to write certain map area and zoom levels to file system folder.")]
-	public class TileCacheWriter : IChartNode, IChartNodeInt, IDisposable
-	{
-		/// <summary>
-		/// The delegate to use for handlers that receive the TileFetchProgress event.
-		/// </summary>
-		[Description("The delegate to use for handlers that receive the TileFetchProgress event.")]
-		public delegate void TileFetchProgressEventHandler(object sender, TileFetchProgressEventArgs e);
-
-		private const int PROCTIMER_INTERVAL = 5000;
-		private const int MAX_ZOOM_LEVEL = 23;
-
-		[NonSerialized]
-		private bool m_bProcRunning = false;
-		[NonSerialized]
-		private ManualResetEvent m_eThreadPause = null;
-		[NonSerialized]
-		private Thread m_tProc = null;
-		[NonSerialized]
-		private TileLayer.LayerType m_eLayerType;
-		[NonSerialized]
-		private string m_sLastLayerFolder;
-		[NonSerialized]
-		private string m_sLayerFolder;
-		[NonSerialized]
-		private double m_dPercentage = 0;
-		[NonSerialized]
-		private int m_iTotalTiles = 0;
-		[NonSerialized]
-		private int m_iDownloadedTiles = 0;
-		[NonSerialized]
-		private int m_iZoomLevelCurrent = 0;
-		[NonSerialized]
-		private int m_iProcTileX = 0;
-		[NonSerialized]
-		private int m_iProcTileY = 0;
-		[NonSerialized]
-		private System.Threading.Timer m_aProcTimer;
-		private bool m_bDisposed;
-		[NonSerialized]
-		private string m_sRootFolder = "";
-		[NonSerialized]
-		private List<Tile> m_aWaitingTiles = new List<Tile>(1000);
-		[NonSerialized]
-		private int m_iQueueIndex = 1000;
-		[NonSerialized]
-		internal int m_iPriority = 1;
-		[NonSerialized]
-		private double m_dXLon = -180;
-		[NonSerialized]
-		private double m_dXLonTo = 180;
-		[NonSerialized]
-		private double m_dYLat = -90;
-		[NonSerialized]
-		private double m_dYLatTo = 90;
-		[NonSerialized]
-		private int m_iZoomLevelFrom = 1;
-		[NonSerialized]
-		private int m_iZoomLevelTo = 1;
-		[NonSerialized]
-		private int TILE_BATCH_COUNT = 100;
-		/// <summary>
-		/// Equals atan(sinh(pi)) in degrees, about 85.0511, the latitude where a square Web
-		/// Mercator map ends. Latitudes past it have no tiles.
-		/// </summary>
-		[NonSerialized]
-		private double m_dLatLimitRad = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
-
-		/// <summary>
-		/// Serialization skips field initializers on NonSerialized fields, so these defaults must
-		/// be restored here. The list would otherwise be null after deserialization.
-		/// </summary>
-		[OnDeserialized()]
-		private void IDeserialize(StreamingContext context)
-		{
-			this.m_sRootFolder = "";
-			this.m_aWaitingTiles = new List<Tile>(1000);
-			this.m_iQueueIndex = 1000;
-			this.m_iPriority = 1;
-			this.m_dXLon = -180.0;
-			this.m_dXLonTo = 180.0;
-			this.m_dYLat = -90.0;
-			this.m_dYLatTo = 90.0;
-			this.m_iZoomLevelFrom = 1;
-			this.m_iZoomLevelTo = 1;
-			this.TILE_BATCH_COUNT = 100;
-			this.m_dLatLimitRad = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
-		}
-
-
-		/// <summary>
-		/// Occurs during tile fetching.
-		/// </summary>
-		[Description("Occurs during tile fetching.")]
-		public virtual event TileFetchProgressEventHandler Progress;
-
-
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		public TileCacheWriter()
-		{
-		}
-
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		/// <param name="cacheFolder">Cache folder.</param>
-		public TileCacheWriter(string cacheFolder)
-		{
-			// The trailing backslash lets layer paths be built by plain concatenation. It also
-			// makes GetDirectoryName return the cache folder itself rather than its parent.
-			this.m_sRootFolder = cacheFolder;
-			if(this.m_sRootFolder.EndsWith(@"\") == false)
-				this.m_sRootFolder += @"\";
-
-			string sFolder = Path.GetDirectoryName(cacheFolder);
-
-			if(Directory.Exists(sFolder) == false) 
-				Directory.CreateDirectory(sFolder);
-
-			this.m_aProcTimer = new System.Threading.Timer(new TimerCallback(OnProcTimer));
-		}
-
-		/// <summary>
-		/// The timer is stopped before the callback runs, so a slow batch cannot overlap the next
-		/// tick. The timer is restarted only by the worker or by tile events.
-		/// </summary>
-		private void OnProcTimer(Object state)
-		{
-			StopProcTimer();
-			ProcTimer_CallBack();
-		}
-
-		private void StopProcTimer()
-		{
-			m_aProcTimer.Change(System.Threading.Timeout.Infinite, PROCTIMER_INTERVAL);
-		}
-
-		private void StartProcTimer()
-		{
-			m_aProcTimer.Change(PROCTIMER_INTERVAL, PROCTIMER_INTERVAL);
-		}
-
-		/// <summary>
-		/// Start writing a certain area and zoom levels of a map.
-		/// </summary>
-		/// <param name="dLonMin">Minimum longitude degrees.</param>
-		/// <param name="dLonMax">Maximum longitude degrees.</param>
-		/// <param name="dLatMin">Minimum latitude degrees.</param>
-		/// <param name="dLatMax">Maximum latitude degrees.</param>
-		/// <param name="startZoomLevel">Start zoom level.</param>
-		/// <param name="endZoomLevel">End zoom level.</param>
-		/// <param name="layerType">The map type to save.</param>
-		/// <returns>true if passed valid arguments.</returns>
-		public bool StartWriting(double dLonMin, double dLonMax, double dLatMin, double dLatMax, int startZoomLevel, int endZoomLevel, TileLayer.LayerType layerType)
-		{
-			// Stops any earlier run first, so only one worker thread feeds the waiting list.
-			this.StopWriting();
-
-			if(layerType != TileLayer.LayerType.Satellite 
-				&& layerType != TileLayer.LayerType.Street 
-				&& layerType != TileLayer.LayerType.StreetNight
-				&& layerType != TileLayer.LayerType.TerrainDay
-				&& layerType != TileLayer.LayerType.TerrainNight
-				)
-				return false;
-
-			this.m_sLayerFolder = this.m_sRootFolder + @"layer\" + layerType.ToString() + @"\";
-			this.m_eLayerType = layerType;
-
-			// Arguments may be given in either order. They are normalised to min/max and then
-			// clamped to the map's valid range.
-			this.m_dYLat = Math.Min(dLatMin, dLatMax);
-			this.m_dYLatTo = Math.Max(dLatMin, dLatMax);
-			this.m_dXLon = Math.Min(dLonMin, dLonMax);
-			this.m_dXLonTo = Math.Max(dLonMin, dLonMax);
-			if(this.m_dYLat < -this.m_dLatLimitRad)
-				this.m_dYLat = -(this.m_dLatLimitRad + 0.01);
-			if(this.m_dLatLimitRad < this.m_dYLatTo)
-				this.m_dYLatTo = this.m_dLatLimitRad;
-			if(this.m_dXLon < -180)
-				this.m_dXLon = -180;
-			if(180 < this.m_dXLonTo)
-				this.m_dXLonTo = 180;
-
-			// Zoom levels are clamped to 0..MAX_ZOOM_LEVEL. For example, 25..3 becomes 3..23.
-			this.m_iZoomLevelFrom = Math.Min(startZoomLevel, endZoomLevel);
-			this.m_iZoomLevelTo = Math.Max(startZoomLevel, endZoomLevel);
-			if(this.m_iZoomLevelFrom < 0)
-				this.m_iZoomLevelFrom = 0;
-			if(MAX_ZOOM_LEVEL < this.m_iZoomLevelTo)
-				this.m_iZoomLevelTo = MAX_ZOOM_LEVEL;
-
-			this.m_iZoomLevelCurrent = this.m_iZoomLevelFrom;
-			this.m_aWaitingTiles.Clear();
-
-			this.UpdateProcTileValues(true);
-			// Counts every tile of each level, not only those inside the chosen area. The
-			// percentage is based on this total.
-			this.m_iTotalTiles = this.CalculateTileCount(this.m_iZoomLevelFrom, this.m_iZoomLevelTo);
-			this.m_iDownloadedTiles = 0;
-
-			this.StartProc();
-			// Wakes the worker for the first batch that UpdateProcTileValues has already queued.
-			this.m_eThreadPause.Set();
-			return true;
-		}
-
-		/// <summary>
-		/// Stop writing of a map.
-		/// </summary>
-		public void StopWriting()
-		{
-			this.m_bProcRunning = false;
-			this.StopProcTimer();
-
-			if(this.m_eThreadPause != null)
-				this.m_eThreadPause.Set();
-		}
-
-		/// <summary>
-		/// Sums the square of the per-axis tile count for each level, because a level is a square
-		/// grid.
-		/// </summary>
-		private int CalculateTileCount(int startZoomLevel, int endZoomLevel)
-		{
-			int iCounter = 0;
-			for(int zl = startZoomLevel; zl <= endZoomLevel; zl++)
-			{
-				int iTmp = Tile.GetTileTotalCount(zl);
-				iCounter += (iTmp * iTmp);
-			}
-
-			return iCounter;
-		}
-
-		/// <summary>
-		/// Queues the next batch of tiles, starting from the saved cursor (m_iProcTileX,
-		/// m_iProcTileY). When the cursor passes the lower corner it moves to the next zoom level.
-		/// Once past m_iZoomLevelTo it reports completion instead.
-		/// </summary>
-		private void UpdateProcTileValues(bool bInitialize)
-		{
-			PointInt ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-			PointInt ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
-
-			// Tile indices run 0..count-1. The lower corner is clamped so that a longitude of 180
-			// does not produce an index one past the grid.
-			int iLimit = Tile.GetTileTotalCount(this.m_iZoomLevelCurrent) - 1;
-			if(iLimit < ptLower.X)
-				ptLower.X = iLimit;
-			if(iLimit < ptLower.Y)
-				ptLower.Y = iLimit;
-
-			if(bInitialize)
-			{
-				this.m_iProcTileX = ptUpper.X;
-				this.m_iProcTileY = ptUpper.Y;
-			}
-
-			int iCount = 0;
-			if(this.m_iZoomLevelCurrent <= this.m_iZoomLevelTo)
-				iCount = this.UpdateProcTileValues2(ptUpper.Y, ptLower);
-			else
-			{
-				// m_dPercentage is stored as a fraction, so 1.0 here is reported as 100.
-				this.m_dPercentage = 100.0 * 0.01;
-				bool bCancel = false;
-				if(this.Progress != null)
-				{
-					TileFetchProgressEventArgs e = new TileFetchProgressEventArgs();
-					e.Cancel = bCancel;
-					e.Percentage = this.m_dPercentage * 100;
-					this.Progress(this, e);
-					bCancel = e.Cancel;
-				}
-				this.m_bProcRunning = bCancel;
-				if(this.m_bProcRunning == false)
-					this.m_eThreadPause.Set();
-				return;
-			}
-
-			// Keeps filling across zoom levels until a batch is full or the last level is done.
-			// Small areas can then share one batch.
-			while(iCount < this.TILE_BATCH_COUNT && this.m_iZoomLevelCurrent <= this.m_iZoomLevelTo)
-			{
-				if(ptLower.X <= this.m_iProcTileX && ptLower.Y <= this.m_iProcTileY)
-				{
-					this.m_iZoomLevelCurrent++;
-					if(this.m_iZoomLevelCurrent <= this.m_iZoomLevelTo)
-					{
-						ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-						ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
-						this.m_iProcTileX = ptUpper.X;
-						this.m_iProcTileY = ptUpper.Y;
-						iLimit = Tile.GetTileTotalCount(this.m_iZoomLevelCurrent) - 1;
-						if(iLimit < ptLower.X)
-							ptLower.X = iLimit;
-						if(iLimit < ptLower.Y)
-							ptLower.Y = iLimit;
-					}
-					else
-						break;
-				}
-
-				iCount = this.UpdateProcTileValues2(ptUpper.Y, ptLower);
-			}
-		}
-
-		/// <summary>
-		/// Adds tiles column by column until the waiting list holds TILE_BATCH_COUNT tiles. iCount
-		/// starts at the current list size, so the cap covers tiles still pending. When the batch
-		/// fills, the cursor stops at column i, row j+1. The next call resumes there, and later
-		/// columns restart at tileUpper_Y.
-		/// </summary>
-		private int UpdateProcTileValues2(int tileUpper_Y, PointInt ptLower)
-		{
-			int iCount = this.m_aWaitingTiles.Count;
-			DateTime dtNow = DateTime.Now;
-
-			bool bFull = false;
-			lock(this.m_aWaitingTiles)
-			{
-				for(int i = this.m_iProcTileX; i <= ptLower.X; i++)
-				{
-					for(int j = this.m_iProcTileY; j <= ptLower.Y; j++)
-					{
-						Tile tile = new Tile(this, 1, dtNow, i, j, this.m_iZoomLevelCurrent, this.m_eLayerType);
-						this.m_aWaitingTiles.Add(tile);
-						iCount++;
-						if(this.TILE_BATCH_COUNT <= iCount)
-						{
-							this.m_iProcTileY = j + 1;
-							bFull = true;
-							break;
-						}
-					}
-
-					if(bFull)
-					{
-						this.m_iProcTileX = i;
-						break;
-					}
-					this.m_iProcTileY = tileUpper_Y;
-				}
-			}
-
-			// The whole rectangle was queued. The cursor is set to the lower corner, which the
-			// caller treats as the end of this level.
-			if(bFull == false)
-			{
-				this.m_iProcTileX = ptLower.X;
-				this.m_iProcTileY = ptLower.Y;
-			}
-
-			return iCount;
-		}
-
-		private void StartProc()
-		{
-			this.m_bProcRunning = true;
-
-			this.m_eThreadPause = new ManualResetEvent(false);
-			this.m_tProc = new Thread(new ThreadStart(Proc));
-			this.m_tProc.Name = "TileCacheWriterThread";
-			this.m_tProc.Start();
-		}
-
-		private void Proc()
-		{
-			// Reused buffer. The batch is copied under the lock and then processed outside it, so
-			// tile events can change the list meanwhile.
-			List<Tile> aTilesTemp = new List<Tile>(TILE_BATCH_COUNT);
-			while(this.m_bProcRunning)
-			{
-				// Blocks until StartWriting, the timer, a finished batch or StopWriting sets the
-				// event. m_bProcRunning is checked again afterwards, because StopWriting also sets
-				// the event.
-				this.m_eThreadPause.WaitOne();
-
-				if(this.m_bProcRunning == false)
-					break;
-
-				this.m_eThreadPause.Reset();
-
-				List<Tile> aWaitingTiles = this.m_aWaitingTiles;
-				lock(aWaitingTiles)
-				{
-					if(this.m_aWaitingTiles.Count == 0)
-						continue;
-
-					aTilesTemp.Clear();
-					aTilesTemp.AddRange(this.m_aWaitingTiles);
-				}
-
-				for(int i = 0; i < aTilesTemp.Count; i++)
-				{
-					Tile tile = aTilesTemp[i];
-					// Removing the handler before adding it keeps one subscription per tile when a
-					// tile is seen in several passes.
-					tile.ReadyToLoad -= new Tile.ReadyToLoadEvent(OnReadyToLoad);
-					// Tiles already on disk count as done without a fetch. This is what makes a
-					// rerun skip existing files.
-					if(CheckTileCache(tile))
-					{
-						tile.Status = Tile.TileStatus.Done;
-						this.m_iDownloadedTiles++;
-
-						aWaitingTiles = this.m_aWaitingTiles;
-						lock(aWaitingTiles)
-						{
-							this.m_aWaitingTiles.Remove(tile);
-						}
-					}
-					else
-					{
-						tile.ReadyToLoad += new Tile.ReadyToLoadEvent(OnReadyToLoad);
-						// Each tile gets a queue position 2000 apart from its neighbour, starting
-						// at m_iQueueIndex. For example, i = 3 gives 7000.
-						tile.StartLoading(this, this.m_iQueueIndex + i * 2000, this.m_eLayerType);
-					}
-				}
-
-				aWaitingTiles = this.m_aWaitingTiles;
-				lock(aWaitingTiles)
-				{
-					// If every tile was cached, the next batch is queued at once. Otherwise the
-					// timer acts as a fallback in case no tile event arrives within
-					// PROCTIMER_INTERVAL.
-					if(this.m_aWaitingTiles.Count == 0)
-					{
-						this.ProcTimer_CallBack();
-						continue;
-					}
-
-					StartProcTimer();
-				}
-			}
-		}
-
-		private void ProcTimer_CallBack()
-		{
-			this.UpdateProcTileValues(false);
-			this.m_eThreadPause.Set();
-		}
-
-		private bool CheckTileCache(Tile tile)
-		{
-			return File.Exists(this.GetCacheFileName(tile));
-		}
-
-		internal void OnReadyToLoad(object sender, SunstealerEventArgs e)
-		{
-			// Each tile event pushes the timer back, so the next batch starts only after 5 s
-			// without activity or when the list empties.
-			StartProcTimer();
-
-			if(this.m_bProcRunning == false)
-			{
-				e.Tile.ReadyToLoad -= new Tile.ReadyToLoadEvent(OnReadyToLoad);
-				return;
-			}
-
-			if(e.Tile.Status != Tile.TileStatus.Read)
-			{
-				e.Tile.Status = Tile.TileStatus.Done;
-				lock(this.m_aWaitingTiles)
-				{
-					if(this.m_aWaitingTiles.Contains(e.Tile))
-						this.m_aWaitingTiles.Remove(e.Tile);
-					if(this.m_aWaitingTiles.Count == 0)
-						this.ProcTimer_CallBack();
-					else
-						StartProcTimer();
-				}
-			}
-			else
-				StartProcTimer();
-
-			this.WriteFile(e.Tile);
-		}
-
-		private void WriteFile(Tile tile)
-		{
-			if(tile == null)
-				return;
-			if(tile.m_bitmap == null)
-				return;
-			if(tile.Status != Tile.TileStatus.Done)
-				return;
-
-			string tileFileName = this.GetCacheFileName(tile);
-
-			FileStream fileStream = null;
-			try
-			{
-				// The bitmap is checked again under the tile's lock, because it can change between
-				// the first check and here.
-				lock(tile.mExchangeData)
-				{
-					if(tile.m_bitmap == null)
-						return;
-
-					// After a write fails, m_sLastLayerFolder equals m_sLayerFolder and later
-					// tiles are skipped. Writing resumes only when a run with a different layer
-					// type changes m_sLayerFolder.
-					if(this.m_sLastLayerFolder != this.m_sLayerFolder)
-					{
-						int iRetry = 0;
-						bool bFolderCreated = false;
-						// Up to 20 tries with 50 ms waits, about 1 s, to create the folder and
-						// open the file. Folder creation runs only until it first succeeds.
-						while(iRetry < 20)
-						{
-							try
-							{
-								if(bFolderCreated == false)
-								{
-									string tileFolderName = Path.GetDirectoryName(tileFileName);
-									if(Directory.Exists(tileFolderName) == false) 
-										Directory.CreateDirectory(tileFolderName);
-
-									bFolderCreated = true;
-								}
-								fileStream = new FileStream(tileFileName, FileMode.Create, FileAccess.Write, FileShare.None);
-								break;
-							}
-							catch(Exception)
-							{
-								if(fileStream != null)
-								{
-									fileStream.Dispose();
-									fileStream = null;
-								}
-								ChartTools.Sleep(50);
-								iRetry++;
-							}
-						}
-						if(fileStream == null)
-							throw new FileNotFoundException("Unable to write tile into cache folder.");
-
-						tile.m_bitmap.Save(fileStream, global::System.Drawing.Imaging.ImageFormat.Jpeg);
-						fileStream.Close();
-						fileStream = null;
-						this.m_sLastLayerFolder = null;
-
-						this.m_iDownloadedTiles++;
-
-						// Fraction of m_iTotalTiles. Because the total covers whole levels, a
-						// small area stays well below 1.0 until the final report.
-						this.m_dPercentage = (double)this.m_iDownloadedTiles / (double)this.m_iTotalTiles;
-
-						bool bCancel = false;
-						if(this.Progress != null)
-						{
-							TileFetchProgressEventArgs e = new TileFetchProgressEventArgs();
-							e.Cancel = bCancel;
-							e.Percentage = this.m_dPercentage * 100;
-							this.Progress(this, e);
-							bCancel = e.Cancel;
-						}
-						// A listener setting Cancel stops the run and wakes the worker so it can
-						// exit.
-						this.m_bProcRunning = bCancel == false;
-						if(this.m_bProcRunning == false)
-							this.m_eThreadPause.Set();
-					}
-				}
-			}
-			catch(Exception)
-			{
-				// Any failure to write disables further writes for this layer folder, as described
-				// above.
-				this.m_sLastLayerFolder = this.m_sLayerFolder;
-			}
-			finally
-			{
-				if(fileStream != null)
-					fileStream.Close();
-			}
-		}
-
-		internal string GetCacheFileName(Tile tile)
-		{
-			// Layout is layer folder, level, then "x_y.jpg". For example, level 5, x 12, y 7 gives
-			// "...\5\12_7.jpg".
-			return this.m_sLayerFolder + tile.level.ToString() + @"\" + tile.x.ToString() + @"_" + tile.y.ToString() + @".jpg";
-		}
-
-		#region IChartNodeInt Members
-
-		void IChartNodeInt.ExecPropertyChanged(object sender, object message, uint ui32Tag, string sComments)
-		{
-		}
-
-		bool IChartNodeInt.ChangeParentChartNode(IChartNodeInt node)
-		{
-			return false;
-		}
-
-		LightningChart IChartNodeInt.Chart
-		{
-			get
-			{
-				return null;
-			}
-		}
-
-		IChartNodeInt IChartNodeInt.Parent
-		{
-			get
-			{
-				return null;
-			}
-		}
-
-		#endregion
-
-		/// <summary>
-		/// Resources are freed by this method.
-		/// </summary>
-		/// <param name="disposing">False if called from finalization.</param>
-		protected virtual void Dispose(bool disposing)
-		{
-			if(!this.m_bDisposed)
-			{
-				if(disposing)
-				{
-					if(this.m_aProcTimer != null)
-						this.m_aProcTimer.Dispose();
-
-					if(this.m_eThreadPause != null)
-						this.m_eThreadPause.Dispose();
-				}
-
-				// Cleared even when called from finalization, so a second call disposes nothing
-				// twice.
-				m_aProcTimer = null;
-				m_eThreadPause = null;
-
-				m_bDisposed = true;
-			}
-		}
-
-		/// <summary>
-		/// Resources are freed by this method. 
-		/// </summary>
-		public void Dispose() 
-		{
-			Dispose(true);
-			GC.SuppressFinalize(this);
-		}
-	}
+    /// <summary>
+    /// Writes every tile of a lon/lat box over a zoom range into a folder, in batches of at most
+    /// m_iFetchFileMaxCount, on its own thread. Files already present are counted as fetched and
+    /// skipped.
+    /// </summary>
+    [Serializable]
+    [TypeConverter(typeof(ElvaRo.WinForms.Charting.TypeConverters.GeneralTypeConverter))]
+    [Description("Class to write certain map area and zoom levels to file system folder.")]
+    public class TileCacheWriter : IChartNode, IChartNodeInt
+    {
+        /// <summary>
+        /// Non-serialized fields are not restored on deserialization, so this puts back the same
+        /// defaults the field initializers give. The cache folder becomes empty and no timer is
+        /// created.
+        /// </summary>
+        [OnDeserialized()]
+        protected void OnDeserialized(StreamingContext context)
+        {
+            m_strCacheFolder = "";
+            m_listRequestedTiles = new List<Tile>(1000);
+            m_iTimeOut = 1000;
+            m_iServerNumber = 1;
+
+            m_dLonMin = -180;
+            m_dLonMax = 180;
+            m_dLatMin = -90;
+            m_dLatMax = 90;
+            m_iStartZoomLevel = 1;
+            m_iEndZoomLevel = 1;
+
+            m_iFetchFileMaxCount = 100;
+            // This is the latitude at which Web Mercator y reaches pi, about 85.05 degrees. Tiles
+            // do not cover latitudes beyond it.
+            MaxAbsoluteYValue = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
+        }
+
+        [NonSerialized]
+        private bool m_bRunning;
+
+        [NonSerialized]
+        private ManualResetEvent m_eventWaitForRequestStart;
+
+        [NonSerialized]
+        private Thread m_threadReader;
+
+        [NonSerialized]
+        private TileLayer.LayerType m_layerType;
+
+        [NonSerialized]
+        private string m_strLastFetchFailedPath;
+
+        [NonSerialized]
+        private string m_strPathWithBackslash;
+
+        [NonSerialized]
+        private double m_dProgress;
+
+        [NonSerialized]
+        private int m_iTotalTileCount;
+
+        [NonSerialized]
+        private int m_iFetchedTileCount;
+
+        [NonSerialized]
+        private int m_iCurrentZoomLevel;
+
+        [NonSerialized]
+        private int m_iNextTileX;
+
+        [NonSerialized]
+        private int m_iNextTileY;
+
+        [NonSerialized]
+        private System.Threading.Timer m_timer;
+        
+        [NonSerialized]
+        private string m_strCacheFolder = "";
+
+        [NonSerialized]
+        private List<Tile> m_listRequestedTiles = new List<Tile>(1000);
+
+        [NonSerialized]
+        private int m_iTimeOut = 1000;
+
+        [NonSerialized]
+        internal int m_iServerNumber = 1;
+
+        [NonSerialized]
+        private double m_dLonMin = -180;
+
+        [NonSerialized]
+        private double m_dLonMax = 180;
+
+        [NonSerialized]
+        private double m_dLatMin = -90;
+
+        [NonSerialized]
+        private double m_dLatMax = 90;
+
+        [NonSerialized]
+        private int m_iStartZoomLevel = 1;
+
+        [NonSerialized]
+        private int m_iEndZoomLevel = 1;
+
+        [NonSerialized]
+        private int m_iFetchFileMaxCount = 100;
+
+        /// <summary>
+        /// This is the highest latitude the tile grid covers. StartWriting clamps the requested box
+        /// to plus or minus this value.
+        /// </summary>
+        [NonSerialized]
+        private double MaxAbsoluteYValue = MathRoutines.RadiansAsDegrees(Math.Atan(Math.Sinh(Math.PI)));
+
+        [Description("Occurs during tile fetching.")]
+        [field: NonSerialized]
+        public virtual event TileFetchProgressEventHandler Progress;
+
+        [Description("The delegate to use for handlers that receive the TileFetchProgress event.")]
+        public delegate void TileFetchProgressEventHandler(object sender, TileFetchProgressEventArgs e);
+
+        public TileCacheWriter()
+        {
+        }
+
+        public TileCacheWriter(string cacheFolder)
+        {
+            m_strCacheFolder = cacheFolder;
+            // The folder is stored with a trailing backslash. GetDirectoryName below uses the raw
+            // argument, so for "C:\maps" without a trailing separator it yields "C:\" rather than
+            // the cache folder itself.
+            if (!m_strCacheFolder.EndsWith("\\"))
+                m_strCacheFolder += "\\";
+
+            string folderPath = System.IO.Path.GetDirectoryName(cacheFolder);
+            if (!System.IO.Directory.Exists(folderPath))
+            {
+                System.IO.Directory.CreateDirectory(folderPath);
+            }
+
+            // The timer is created stopped. It is armed only through RestartFetchingTimer and acts
+            // as a watchdog: if no tile reports back within 5 s, the next batch is requested
+            // anyway.
+            m_timer = new System.Threading.Timer(m_timerRestartFetching);
+        }
+
+        private void m_timerRestartFetching(object o)
+        {
+            // Disarm the timer first so a new batch does not trigger a second timeout while it is
+            // being queued.
+            StopFetchingTimer();
+
+            RequestNewTiles();
+        }
+
+        private void StopFetchingTimer()
+        {
+            // A due time of Infinite stops the timer. The period argument has no effect then.
+            m_timer.Change(System.Threading.Timeout.Infinite, 5000);
+        }
+
+        private void RestartFetchingTimer()
+        {
+            m_timer.Change(5000, 5000);
+        }
+
+        /// <summary>
+        /// Returns false, without starting, for layer types other than Satellite and Terrain. Any
+        /// earlier run is stopped first in either case.
+        /// </summary>
+        public bool StartWriting(double dLonMin, double dLonMax, double dLatMin, double dLatMax, int startZoomLevel, int endZoomLevel, TileLayer.LayerType layerType)
+        {
+            StopWriting();
+
+            if (layerType != TileLayer.LayerType.Satellite && layerType != TileLayer.LayerType.Terrain)
+                return false;
+
+            // m_strCacheFolder already ends in a backslash, so this path contains a doubled
+            // separator. Windows accepts it. The tile file name is built from this string.
+            m_strPathWithBackslash = m_strCacheFolder + "\\HERE\\" + layerType.ToString() + "\\";
+            m_layerType = layerType;
+
+            // The bounds may be passed in either order. Min/max normalises them before clamping.
+            m_dLatMin = Math.Min(dLatMin, dLatMax);
+            m_dLatMax = Math.Max(dLatMin, dLatMax);
+            m_dLonMin = Math.Min(dLonMin, dLonMax);
+            m_dLonMax = Math.Max(dLonMin, dLonMax);
+
+            if (m_dLatMin < -MaxAbsoluteYValue)
+                m_dLatMin = -(MaxAbsoluteYValue + 0.01);
+
+            if (MaxAbsoluteYValue < m_dLatMax)
+                m_dLatMax = MaxAbsoluteYValue;
+
+            if (m_dLonMin < -180)
+                m_dLonMin = -180.0;
+
+            if (180 < m_dLonMax)
+                m_dLonMax = 180.0;
+
+            m_iStartZoomLevel = Math.Min(startZoomLevel, endZoomLevel);
+            m_iEndZoomLevel = Math.Max(startZoomLevel, endZoomLevel);
+
+            if (m_iStartZoomLevel < 0)
+                m_iStartZoomLevel = 0;
+
+            // Zoom is clamped to 0..23.
+            if (23 < m_iEndZoomLevel)
+                m_iEndZoomLevel = 23;
+
+            m_iCurrentZoomLevel = m_iStartZoomLevel;
+
+            m_listRequestedTiles.Clear();
+            // Queues the first batch before the thread starts, so the thread's first wake finds
+            // work.
+            AddNewTilesFetchList(true);
+
+            // The total counts every tile of each whole zoom level, not just the selected box. For
+            // zoom 1..2 with 2 and 4 tiles per side, that is 4 + 16 = 20. Progress computed from
+            // it therefore stays below 100 % for a partial area.
+            m_iTotalTileCount = CalculateTileCount(m_iStartZoomLevel, m_iEndZoomLevel);
+            m_iFetchedTileCount = 0;
+
+            StartReaderThread();
+
+            // The event must be set after StartReaderThread, because that method creates a new,
+            // unsignalled event.
+            m_eventWaitForRequestStart.Set();
+
+            return true;
+        }
+
+        public void StopWriting()
+        {
+            // Clearing the flag and then setting the event wakes the reader thread so it leaves
+            // its loop. A pending timer callback is also cancelled.
+            m_bRunning = false;
+
+            StopFetchingTimer();
+
+            if (m_eventWaitForRequestStart != null)
+            {
+                m_eventWaitForRequestStart.Set();
+            }
+        }
+
+        /// <summary>
+        /// For each zoom level this adds MaxTileCount squared. The selected area does not enter
+        /// into it.
+        /// </summary>
+        private int CalculateTileCount(int startZoomLevel, int endZoomLevel)
+        {
+            int count = 0;
+            for (int iZoomLevel = startZoomLevel; iZoomLevel <= endZoomLevel; iZoomLevel++)
+            {
+                int iTileCount = Tile.MaxTileCount(iZoomLevel);
+                count += iTileCount * iTileCount;
+            }
+
+            return count;
+        }
+
+        /// <summary>
+        /// Fills m_listRequestedTiles up to m_iFetchFileMaxCount. It walks X columns, and Y inside
+        /// each column, from the box's top-left tile to its bottom-right tile, then moves on to the
+        /// next zoom. The cursor m_iNextTileX/Y carries the position over between calls.
+        /// </summary>
+        private void AddNewTilesFetchList(bool freshStart)
+        {
+            // Top-left uses (lonMin, latMax) because tile Y grows southward.
+            PointInt p1 = Tile.WorldToTilePos(m_dLonMin, m_dLatMax, m_iCurrentZoomLevel);
+            PointInt p2 = Tile.WorldToTilePos(m_dLonMax, m_dLatMin, m_iCurrentZoomLevel);
+
+            // WorldToTilePos can return one past the last index at the right or bottom edge, for
+            // example at lon 180. The end tile is clipped to the grid.
+            int max = Tile.MaxTileCount(m_iCurrentZoomLevel) - 1;
+
+            if (max < p2.X)
+                p2.X = max;
+
+            if (max < p2.Y)
+                p2.Y = max;
+
+            // With freshStart false, the cursor from the previous batch is kept.
+            if (freshStart)
+            {
+                m_iNextTileX = p1.X;
+                m_iNextTileY = p1.Y;
+            }
+
+            int count = 0;
+
+            if (m_iCurrentZoomLevel <= m_iEndZoomLevel)
+            {
+                count = AddFreshTilesToRequestList(p1.Y, p2.X, p2.Y);
+            }
+            else
+            {
+                m_dProgress = 1.0;
+
+                bool cancel = false;
+                if (Progress != null)
+                {
+                    TileFetchProgressEventArgs progressArgs = new TileFetchProgressEventArgs();
+                    progressArgs.Cancel = cancel;
+                    progressArgs.Percentage = m_dProgress * 100;
+                    Progress(this, progressArgs);
+                    cancel = progressArgs.Cancel;
+                }
+
+                // Past the last zoom, a handler leaving Cancel false stops the run. Setting Cancel
+                // to true keeps m_bRunning true.
+                m_bRunning = cancel;
+
+                if (!m_bRunning)
+                {
+                    m_eventWaitForRequestStart.Set();
+                }
+
+                return;
+            }
+
+            while (count < m_iFetchFileMaxCount && m_iCurrentZoomLevel <= m_iEndZoomLevel)
+            {
+                // The cursor has reached the last tile of this zoom level, so move to the next
+                // level and reset the cursor to its top-left tile.
+                if (p2.X <= m_iNextTileX && p2.Y <= m_iNextTileY)
+                {
+                    m_iCurrentZoomLevel++;
+
+                    if (m_iCurrentZoomLevel <= m_iEndZoomLevel)
+                    {
+                        p1 = Tile.WorldToTilePos(m_dLonMin, m_dLatMax, m_iCurrentZoomLevel);
+                        p2 = Tile.WorldToTilePos(m_dLonMax, m_dLatMin, m_iCurrentZoomLevel);
+                    }
+                    else
+                        return;
+
+                    m_iNextTileX = p1.X;
+                    m_iNextTileY = p1.Y;
+
+                    max = Tile.MaxTileCount(m_iCurrentZoomLevel) - 1;
+
+                    if (max < p2.X)
+                        p2.X = max;
+
+                    if (max < p2.Y)
+                        p2.Y = max;
+                }
+
+                count = AddFreshTilesToRequestList(p1.Y, p2.X, p2.Y);
+            }
+        }
+
+        /// <summary>
+        /// Appends tiles from the cursor up to (endX, endY) until the list holds
+        /// m_iFetchFileMaxCount. Columns after the first start again at startY. The count returned
+        /// includes tiles already in the list.
+        /// </summary>
+        private int AddFreshTilesToRequestList(int startY, int endX, int endY)
+        {
+            int count = m_listRequestedTiles.Count;
+
+            DateTime myNow = DateTime.Now;
+            bool breakAll = false;
+            lock (m_listRequestedTiles)
+            {
+                for (int i = m_iNextTileX; i <= endX; i++)
+                {
+                    for (int j = m_iNextTileY; j <= endY; j++)
+                    {
+                        Tile tile = new Tile(this, 1, myNow, i, j, m_iCurrentZoomLevel, m_layerType);
+                        m_listRequestedTiles.Add(tile);
+
+                        count++;
+
+                        if (m_iFetchFileMaxCount <= count)
+                        {
+                            // Resume at the next row of this same column on the next call. j + 1
+                            // may exceed endY. The loop then moves to the next column, whose Y
+                            // restarts at startY.
+                            m_iNextTileY = j + 1;
+
+                            breakAll = true;
+                            break;
+                        }
+                    }
+
+                    if (breakAll)
+                    {
+                        m_iNextTileX = i;
+                        break;
+                    }
+                    else
+                        m_iNextTileY = startY;
+                }
+            }
+
+            if (!breakAll)
+            {
+                // When the batch ends without hitting the limit, the cursor is parked on the last
+                // tile. The caller's end-of-level test then advances the zoom.
+                m_iNextTileX = endX;
+                m_iNextTileY = endY;
+            }
+
+            return count;
+        }
+
+        private void StartReaderThread()
+        {
+            m_bRunning = true;
+            // A new event is created for each start, so the thread from an earlier run keeps
+            // waiting on the old one.
+            m_eventWaitForRequestStart = new ManualResetEvent(false);
+            m_threadReader = new Thread(RequestTilesMainThread);
+            m_threadReader.Name = "TileCacheWriterThread";
+
+            m_threadReader.Start();
+        }
+
+        private void RequestTilesMainThread()
+        {
+            // Snapshot buffer. Tiles are processed outside the lock because requests and file
+            // checks can be slow.
+            List<Tile> tilesToRequest = new List<Tile>(m_iFetchFileMaxCount);
+
+            while (m_bRunning)
+            {
+                m_eventWaitForRequestStart.WaitOne();
+
+                if (!m_bRunning)
+                    break;
+
+                // Reset happens before the snapshot. A Set made during processing is not lost and
+                // triggers another pass.
+                m_eventWaitForRequestStart.Reset();
+
+                lock (m_listRequestedTiles)
+                {
+                    if (m_listRequestedTiles.Count == 0)
+                        continue;
+
+                    tilesToRequest.Clear();
+                    tilesToRequest.AddRange(m_listRequestedTiles);
+                }
+
+                for (int i = 0; i < tilesToRequest.Count; i++)
+                {
+                    Tile tile = tilesToRequest[i];
+                    // Removed before the conditional re-add, so a tile requested again gets only
+                    // one handler.
+                    tile.DownLoadCompleted -= tile_TileReady;
+
+                    if (TileFromCache(tile))
+                    {
+                        tile.m_tileLoadStatus = Tile.TileLoadStatus.Loaded;
+                        m_iFetchedTileCount++;
+
+                        lock (m_listRequestedTiles)
+                        {
+                            m_listRequestedTiles.Remove(tile);
+                        }
+                    }
+                    else
+                    {
+                        tile.DownLoadCompleted += tile_TileReady;
+                        // Each tile's timeout is staggered by 2 s per position in the batch. The
+                        // 5th tile gets m_iTimeOut + 8000 ms.
+                        tile.RequestForCacheWriter(this, m_iTimeOut + i * 2000, m_layerType);
+                    }
+                }
+
+                lock(m_listRequestedTiles)
+                {
+                    if (m_listRequestedTiles.Count == 0)
+                    {
+                        // Every tile was already on disk, so the next batch is queued at once
+                        // instead of waiting for the timer.
+                        RequestNewTiles();
+                        continue;
+                    }
+                    else
+                        RestartFetchingTimer();
+                }
+            }
+        }
+
+        private void RequestNewTiles()
+        {
+            AddNewTilesFetchList(false);
+            m_eventWaitForRequestStart.Set();
+        }
+
+        private bool TileFromCache(Tile tile)
+        {
+            // A file that merely exists counts as cached. Its content is not checked.
+            return System.IO.File.Exists(CreateTileFilename(tile));
+        }
+
+        internal void tile_TileReady(object sender, TileLoadEventArgs e)
+        {
+            // Any response, success or failure, pushes the watchdog back by 5 s.
+            RestartFetchingTimer();
+
+            if (!m_bRunning)
+            {
+                e.m_tile.DownLoadCompleted -= tile_TileReady;
+                return;
+            }
+
+            // A failed download stays in the list. Only the watchdog timeout then moves the run on
+            // to the next batch.
+            if (e.m_tile.m_tileLoadStatus != Tile.TileLoadStatus.Failed)
+            {
+                e.m_tile.m_tileLoadStatus = Tile.TileLoadStatus.Loaded;
+
+                lock (m_listRequestedTiles)
+                {
+                    if (m_listRequestedTiles.Contains(e.m_tile))
+                        m_listRequestedTiles.Remove(e.m_tile);
+
+                    if (m_listRequestedTiles.Count == 0)
+                        RequestNewTiles();
+                    else
+                        RestartFetchingTimer();
+                }
+            }
+            else
+            {
+                RestartFetchingTimer();
+            }
+
+            AddTileBitmapToCache(e.m_tile);
+        }
+
+        private void AddTileBitmapToCache(Tile tile)
+        {
+            // Only successfully fetched tiles with bitmap data are written. A cancelled or failed
+            // tile is ignored.
+            if (tile != null && tile.m_bitmapData != null && tile.m_tileLoadStatus == Tile.TileLoadStatus.Loaded)
+            {
+                System.IO.FileStream fileStream = null;
+                string filenameFull = CreateTileFilename(tile);
+
+                try
+                {
+                    lock (tile.m_bitmapLock)
+                    {
+                        // After one failure under the current path, no more writes are attempted
+                        // until the path changes, because the catch records the path.
+                        if (tile.m_bitmapData != null && m_strLastFetchFailedPath != m_strPathWithBackslash)
+                        {
+                            int tryCount = 0;
+                            bool createdFolder = false;
+                            // Retries up to 20 times, 50 ms apart, about 1 s in total, for a file
+                            // held open by another writer or reader.
+                            while (tryCount < 20)
+                            {
+                                try
+                                {
+                                    if (createdFolder == false)
+                                    {
+                                        string folderPath = System.IO.Path.GetDirectoryName(filenameFull);
+                                        if (!System.IO.Directory.Exists(folderPath))
+                                        {
+                                            System.IO.Directory.CreateDirectory(folderPath);
+                                        }
+                                        createdFolder = true;
+                                    }
+
+                                    // FileMode.Create truncates an existing tile. FileShare.None
+                                    // keeps readers out until the PNG is complete.
+                                    fileStream = new System.IO.FileStream(filenameFull, FileMode.Create, FileAccess.Write, FileShare.None);
+                                    break;
+                                }
+                                catch (Exception)
+                                {
+                                    if (fileStream != null)
+                                    {
+                                        fileStream.Dispose();
+                                        fileStream = null;
+                                    }
+
+                                    ChartTools.Sleep(50);
+                                    tryCount++;
+                                }
+                            }
+
+                            if (fileStream == null)
+                                throw new FileNotFoundException("Cannot add tile to cache");
+
+                            tile.m_bitmapData.Save(fileStream, BitmapSaveFormat.Png);
+                            fileStream.Close();
+                            fileStream = null;
+                            m_strLastFetchFailedPath = null;
+
+                            m_iFetchedTileCount++;
+                            // Divides by the whole-level tile count from CalculateTileCount. A
+                            // zero total gives Infinity or NaN here.
+                            m_dProgress = m_iFetchedTileCount / (double)m_iTotalTileCount;
+
+                            bool cancel = false;
+                            if (Progress != null)
+                            {
+                                TileFetchProgressEventArgs progressArgs = new TileFetchProgressEventArgs();
+                                progressArgs.Cancel = cancel;
+                                progressArgs.Percentage = m_dProgress * 100;
+                                Progress(this, progressArgs);
+                                cancel = progressArgs.Cancel;
+                            }
+
+                            // Unlike the end-of-range check, here setting Cancel to true stops the
+                            // run.
+                            m_bRunning = !cancel;
+                            if (!m_bRunning)
+                            {
+                                m_eventWaitForRequestStart.Set();
+                            }
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    m_strLastFetchFailedPath = m_strPathWithBackslash;
+                }
+                finally
+                {
+                    if (fileStream != null)
+                        fileStream.Close();
+                }
+            }
+        }
+
+        internal string CreateTileFilename(Tile tile)
+        {
+            // Layout: <layer path><zoom>\_tilecache_<Y>_<X>.png, with Y before X. TileDiskCache
+            // builds the same layout, so the two share files.
+            return m_strPathWithBackslash + tile.m_iZoomLevel.ToString() + "\\_tilecache_" + tile.m_iTileY.ToString() + "_" + tile.m_iTileX.ToString() + ".png";
+        }
+
+        void IChartNodeInt.ExecPropertyChanged(object relayer, object source, uint flags, string param)
+        {
+        }
+
+        bool IChartNodeInt.ChangeParentChartNode(IChartNodeInt ownerNode)
+        {
+            return false;
+        }
+
+        LightningChart IChartNodeInt.Chart
+        {
+            get { return null; }
+        }
+
+        IChartNodeInt IChartNodeInt.Parent
+        {
+            get { return null; }
+        }
+    }
 }

@@ -1,10 +1,10 @@
-// TileDiskCache: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none. Its provider is 008's TileCacheWorker (016's TileProvider: same owner layer and disk-cache folder).
-using ElvaRo.Common.InternalExtensions;
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.RenderingEngine;
-using System.IO;
+// TileDiskCache: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/TileDiskCache.cs; its provider is 008's first-commit
+// TileCacheWorker (016 TileProvider; m_tpOwner = m_tileLayer), which sets the layer type as TimeNow. Tile names as in Tile.cs.
 using System;
-using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using System.IO;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {
@@ -25,6 +25,8 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [NonSerialized]
         internal TileLayer.LayerType m_layerType;
+        // 008 TileCacheWorker sets the layer type under this name (016 TileProvider.AddTile: m_tileDiskCache.m_layerType = tile.m_layerType).
+        internal TileLayer.LayerType TimeNow { get { return m_layerType; } set { m_layerType = value; } }
 
         [NonSerialized]
         private TileLayer m_tileLayer;
@@ -104,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     if (m_tileProvider.m_tileLayer.m_map != null)
                     {
-                        if (m_tileProvider.m_tileLayer.m_map.m_owner != null)
+                        if (m_tileProvider.m_tileLayer.m_map.m_Parent != null)
                         {
                             m_tileLayer = m_tileProvider.m_tileLayer;
                         }
@@ -140,7 +142,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal string CreateTileFilename(Tile tile)
         {
-            return m_strPathWithBackslash + tile.m_zoom.ToString() + "\\_tilecache_" + tile.m_tileIndex_Y.ToString() + "_" + tile.m_tileIndex_X.ToString() + ".png";
+            return m_strPathWithBackslash + tile.m_iZoomLevel.ToString() + "\\_tilecache_" + tile.m_iTileY.ToString() + "_" + tile.m_iTileX.ToString() + ".png";
         }
 
         public void AddTileBitmapToCache(Tile tile)
@@ -149,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 // Writes only tiles of this cache's layer type, and only when the layer has
                 // m_bCacheImages set.
-                if (tile.m_bitmapData != null && tile.m_fetchStatus == Tile.FetchStatus.Fetched && tile.MapType == m_layerType)
+                if (tile.m_bitmapData != null && tile.m_tileLoadStatus == Tile.TileLoadStatus.Loaded && tile.m_layerType == m_layerType)
                 {
                     if (m_tileLayer != null && m_tileLayer.m_bCacheImages)
                     {
@@ -158,7 +160,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                         try
                         {
-                            lock (tile.m_syncBitmap)
+                            lock (tile.m_bitmapLock)
                             {
                                 if (tile.m_bitmapData != null && m_strLastFetchFailedPath != m_strPathWithBackslash)
                                 {
@@ -213,7 +215,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             m_strLastFetchFailedPath = m_strPathWithBackslash;
                             if (m_tileLayer != null)
                             {
-                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
+                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
                             }
                         }
                         finally
@@ -228,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         public bool GetTileBitmapFromCache(Tile tile)
         {
-            if (m_layerType == tile.MapType && m_tileLayer != null)
+            if (m_layerType == tile.m_layerType && m_tileLayer != null)
             {
                 if (!m_tileLayer.m_bCacheImages)
                     return false;
@@ -252,7 +254,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         fileStream = new FileStream(filenameFull, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read);
                         if (fileStream != null)
                         {
-							lock (tile.m_syncBitmap)
+							lock (tile.m_bitmapLock)
 							{
 								// The old bitmap is released under the tile's lock. The new one is
 								// assigned outside it.
@@ -301,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         internal DateTime GetTileLastWriteTimeUTC(Tile tile)
         {
-            lock (tile.m_syncBitmap)
+            lock (tile.m_bitmapLock)
             {
                 // The lock keeps this from reading the timestamp while this process is writing the
                 // tile. A missing file returns the 1601-01-01 UTC default rather than throwing.

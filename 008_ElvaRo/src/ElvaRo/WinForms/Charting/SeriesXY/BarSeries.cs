@@ -74,6 +74,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <summary>The chart's name for m_drawHelper (the bars of the last drawing).</summary>
         internal BarSeriesDrawHelper nauan { get { return m_drawHelper; } }
 
+        // Shadow rectangles of the bars (016 BarSeries.m_ddBarShadows): the chart's bar passes (LanneRen.32, LanneRen.40,
+        // LightningChart.22) build, draw and drop it under the name nauam.
+        [NonSerialized]
+        internal DrawDataBuffer m_ddBarShadows;
+        internal DrawDataBuffer nauam { get { return m_ddBarShadows; } set { m_ddBarShadows = value; } }
+
         internal Fill m_fillLegendIcon;
 
         internal bool m_bValuesCreatedByDesignerRandomizer = false;
@@ -434,6 +440,28 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
+        /// <summary>
+        /// Removes count fills of the drawn bars from position on, disposing each (016 BarSeries.RemoveFills; the chart's
+        /// bar passes call it as rknub for the fills left over beyond the bar rectangles).
+        /// </summary>
+        /// <param name="position">Index of the first fill to remove</param>
+        /// <param name="count">Number of fills to remove</param>
+        internal void rknub(int position, int count)
+        {
+            List<Fill> fills = m_drawHelper.m_listBarFills;
+            int removedCount = count;
+            // The count is limited to the list length, but position is not checked (as in 016).
+            if (fills.Count < count) removedCount = fills.Count;
+
+            int removedIndex = position;
+            for (int i = 0; i < removedCount; i++)
+            {
+                fills[removedIndex++].Dispose();
+            }
+
+            fills.RemoveRange(position, removedCount);
+        }
+
         internal override void FreeLegendDrawData()
         {
             base.FreeLegendDrawData();
@@ -595,7 +623,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             List<BarSeriesValue> listPoint = new List<BarSeriesValue>();
 
-            ChartTools.ProcessLineHandler eachLineAction = (line) =>
+            ChartTools.CsvLineReader eachLineAction = (line) =>
             {
                 string[] split = line.Split(charToSplit);
                 // A line must split into exactly three fields, X, Y and Text. A text containing
@@ -618,9 +646,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return true;
             };
 
-            var readResult = ChartTools.ReadLines(file, separator, eachLineAction);
+            var readResult = ChartTools.ReadCsvFile(file, separator, eachLineAction);
 
-            // Values are replaced only when ChartTools.ReadLines reports success. On failure the
+            // Values are replaced only when ChartTools.ReadCsvFile reports success. On failure the
             // existing values stay as they are.
             if (readResult.Item1)
             {

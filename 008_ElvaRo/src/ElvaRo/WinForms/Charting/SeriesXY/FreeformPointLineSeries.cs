@@ -2928,7 +2928,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             bool retVal = true;
 
-            if (!ChartTools.CheckFile(file))
+            if (!ChartTools.FileExists(file))
                 return false;
 
 
@@ -2946,7 +2946,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     // Lines that do not split into the expected field count make the read fail,
                     // and the points are then left unchanged.
-                    bool failed = !ChartTools.CSVReadFile(file, separator, (string line) =>
+                    bool failed = !ChartTools.ReadCsvFile(file, separator, (string line) =>
                     {
                         string [] aLine = line.Split(oSeparator);
                         if (aLine.Length != 4)
@@ -2973,7 +2973,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     List<SeriesErrorPoint> pointList = new List<SeriesErrorPoint>();
 
-                    bool failed = !ChartTools.CSVReadFile(file, separator, (string line) =>
+                    bool failed = !ChartTools.ReadCsvFile(file, separator, (string line) =>
                     {
                         string [] aLine = line.Split(oSeparator);
                         if (aLine.Length != 6)
@@ -3015,7 +3015,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int arrayLen = m_aPoints.Length;
             bool retVal = false;
 
-            ChartTools.CheckCreateDirectory(file);
+            ChartTools.DeleteFile(file);
 
             using (System.IO.StreamWriter write = System.IO.File.CreateText(file))
             {

@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </returns>
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.FileExistsForCSVRead(file))
+            if (!ChartTools.FileExists(file))
                 return false;
 
             List<HighLowSeriesPoint> csvPoints = new List<HighLowSeriesPoint>();
@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
             #region Local Function
-            ChartTools.CSVLineParser readPoint = s =>
+            ChartTools.CsvLineReader readPoint = s =>
             {
                 // StringSplitOptions.None keeps empty fields. With ';' as separator, "1;;2" splits
                 // into three fields with an empty middle one and passes the count check. A
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             };
             #endregion
 
-            var readme = ChartTools.ReadCSV(file, separator, readPoint);
+            var readme = ChartTools.ReadCsvFile(file, separator, readPoint);
 
             // Points are replaced only when the whole read reports success; otherwise the current
             // data stays. Assigning Points goes through PointsChanged, so the loaded rows replace
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool bSuccessful = false;
 
             // File.CreateText below overwrites any existing file at this path.
-            ChartTools.PrepareFilepathForCSVWrite(file);
+            ChartTools.DeleteFile(file);
 
             // Open file
             using (StreamWriter writer = File.CreateText(file))

@@ -1949,7 +1949,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cSep1, out cSep2);
             List<SeriesPoint> aPtList = new List<SeriesPoint>();
             List<SeriesErrorPoint> aPtList2 = new List<SeriesErrorPoint>();
-            ChartTools.CsvLineHandler updateValuesWithRow = null;
+            ChartTools.CsvLineReader updateValuesWithRow = null;
             if (m_pointsType == PointsType.Points)
             {
                 updateValuesWithRow = (s) =>
@@ -1984,7 +1984,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return true;
                 };
             }
-            if (ChartTools.ReadLinesFromCSVFile(file, separator, updateValuesWithRow).Item1)
+            if (ChartTools.ReadCsvFile(file, separator, updateValuesWithRow).Item1)
             {
                 if (m_pointsType == PointsType.Points)
                 {
@@ -2009,7 +2009,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool bRet = false;
-            ChartTools.EnsureFolderByFilen(file);
+            ChartTools.DeleteFile(file);
             // File.CreateText overwrites an existing file. Only the used prefix of the active
             // array is written, after a header row.
             using (StreamWriter fu_cWriter = File.CreateText(file))

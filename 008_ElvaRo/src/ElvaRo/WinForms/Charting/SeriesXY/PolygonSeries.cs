@@ -1001,16 +1001,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Function successful.</returns>
 		public override bool LoadFromCSV(string file, SeparatorCSV separator)
 		{
-			if (!ChartTools.whynq(file))
+			if (!ChartTools.FileExists(file))
 			{
 				return false;
 			}
 
 			char sep, decSep;
-			ChartTools.whymv(separator, out sep, out decSep);
+			ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sep, out decSep);
 
 			List<PointDouble2D> loadedPoints = new List<PointDouble2D>();
-			ChartTools.gyngk parseLine = line =>
+			ChartTools.CsvLineReader parseLine = line =>
 			{
 				string[] parts = line.Split(new char[] { sep });
 				// Only lines with exactly two fields are accepted; any other line counts as a
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return true;
 			};
 
-			if (ChartTools.whynt(file, separator, parseLine).Item1)
+			if (ChartTools.ReadCsvFile(file, separator, parseLine).Item1)
 			{
 				// The setter is used so the triangulation and statistics reset take place.
 				Points = loadedPoints.ToArray();
@@ -1042,13 +1042,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public override bool SaveToCSV(string file, SeparatorCSV separator)
 		{
 			bool bAllOK = false;
-			ChartTools.whynr(file);
+			ChartTools.DeleteFile(file);
 			using (StreamWriter sw = File.CreateText(file))
 			{
 				if (m_aPoints != null)
 				{
 					char sep, decSep;
-					ChartTools.whymv(separator, out sep, out decSep);
+					ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sep, out decSep);
 
 					// The header line ends with a separator, while data lines do not.
 					sw.WriteLine("X" + sep.ToString() + "Y" + sep.ToString());
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						{
 							PointDouble2D p = m_aPoints[i];
 							string buf = string.Format("{0}" + sep.ToString() + "{1}",
-								ChartTools.whymw(p.m_X, decSep), ChartTools.whymw(p.m_Y, decSep));
+								ChartTools.DoubleValueToLineCSV(p.m_X, decSep), ChartTools.DoubleValueToLineCSV(p.m_Y, decSep));
 							sw.WriteLine(buf);
 						}
 					}

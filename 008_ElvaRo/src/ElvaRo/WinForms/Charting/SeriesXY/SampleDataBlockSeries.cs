@@ -1230,21 +1230,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // A file that cannot be opened returns false before any state changes.
-            if (!ChartTools.FileReadyForAccess(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
 
             char cValueSepar;
             char cfloatPoint;
-            ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
             double dFirstX = Double.NegativeInfinity;
             bool bFirstSet = false;
             double dLastX = 0;
 
             var listPointsSingle = new List<float>();
-            ChartTools.CSVLoadHelperMethod helperMethod = (line) =>
+            ChartTools.CsvLineReader helperMethod = (line) =>
             {
                 var parts = line.Split(cValueSepar);
                 // Only lines with exactly two fields are taken. A header or wider line makes the
@@ -1269,7 +1269,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return true;
             };
 
-            bool bLoadSuccess = ChartTools.LoadFromCSVHelper(file, separator, helperMethod).Item1;
+            bool bLoadSuccess = ChartTools.ReadCsvFile(file, separator, helperMethod).Item1;
 
             if (bLoadSuccess)
             {
@@ -1311,7 +1311,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 char cValueSepar;
                 char cfloatPoint;
-                ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+                ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
                 if (natwq > 0)
                 {
@@ -1327,8 +1327,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     for (int i=0; i < natwq; i++)
                     {
                         x = m_dFirstSampleTimeStamp + i / m_dSamplingFrequency;
-                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.FormatValueForCSV(x, cfloatPoint),
-                            ChartTools.FormatValueForCSV(data[blockIndex][subIndex], cfloatPoint));
+                        line = String.Format("{0}" + cValueSepar + "{1}", ChartTools.DoubleValueToLineCSV(x, cfloatPoint),
+                            ChartTools.DoubleValueToLineCSV(data[blockIndex][subIndex], cfloatPoint));
 
                         subIndex++;
                         if (data[blockIndex].Length <= subIndex)

@@ -162,10 +162,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal bool natjj;
 
         /// <summary>
-        /// Clip areas that the chart applies while drawing the series; null when none.
+        /// Clip areas that the chart applies while drawing the series; null when none: the merged list that DetermineClipAreas
+        /// builds (tempClipAreas, 016 m_aCombinedClipAreas); the chart's clip-area pass (LanneRen.21) and its resets read it as naukf.
         /// </summary>
-        [NonSerialized]
-        internal List<ClipArea> naukf;
+        internal ClipAreaList naukf { get { return tempClipAreas; } set { tempClipAreas = value; } }
 
         [NonSerialized]
         private int m_iDataCount;

@@ -31,10 +31,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return;
             // Old grid handles are released before any early return so a hidden or collapsed axis
             // leaves no stale circles.
-            this.mtxdh.DisposeAllAndClear();
-            this.mtxdh = null;
-            this.mtxdg.DisposeAllAndClear();
-            this.mtxdg = null;
+            this.m_ddMajorGrid.DisposeAllAndClear();
+            this.m_ddMajorGrid = null;
+            this.m_ddMinorGrid.DisposeAllAndClear();
+            this.m_ddMinorGrid = null;
             double axisLength = this.m_dGridDiameterMax;
             if (!this.m_bVisible)
                 return;
@@ -42,8 +42,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (axisLength < 1)
                 return;
             if (this.m_majorGrid != null && this.m_majorGrid.m_bVisible) {
-                this.mtxdh = new List<global::ElvaRo.RenderingEngine.DrawData>();
-                this.mtxdg = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                this.m_ddMajorGrid = new List<global::ElvaRo.RenderingEngine.DrawData>();
+                this.m_ddMinorGrid = new List<global::ElvaRo.RenderingEngine.DrawData>();
                 // Radial spacing of the major circles across the band outside the inner circle.
                 // Example: diameter 200 with 20 percent inner gives (200 - 40) / 5 = 32 per
                 // division for 5 divisions.
@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
                     // a diameter here.
                     m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((m_dGridDiameterMax - (double)divIndex * radiusProtion) / 2d), this.m_majorGrid.m_color, this.m_majorGrid.m_color, this.m_majorGrid.m_dLineWidth, false, this.m_majorGrid.Pattern.RDConv(), this.m_majorGrid.m_iPatternScale, ref p_tempPnts, ref rect, ref handle);
-                    this.mtxdh.Add(handle);
+                    this.m_ddMajorGrid.Add(handle);
                     if (this.m_minorGrid != null && this.m_minorGrid.m_bVisible) {
                         double minorDivRadiusDiff = radiusProtion / (double)this.m_iMinorDivCount;
                         // Starts at 1 because minor index 0 would coincide with the major circle
@@ -67,8 +67,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                                 PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
                                 global::ElvaRo.RenderingEngine.DrawData handle2 = null;
-                                m_chart.m_rd.MakeArcSectorDrawData(this.m_drawCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
-                                this.mtxdg.Add(handle2);
+                                m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
+                                this.m_ddMinorGrid.Add(handle2);
                             }
                         }
                     }

@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Gets the title text and returns whether the series is shown in the legend box.
         /// </summary>
-        internal override bool GetNearestLeftDataPointIndex(out string titleText)
+        internal override bool SetPieSampledRadiusEnd(out string titleText)
         {
             titleText = null;
 

@@ -254,9 +254,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             li.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null);
         }
-        internal override void SetPointsOverridedChanges()
+        internal override void UpdateDPValuesOfData()
         {
-            base.SetPointsOverridedChanges();
+            base.UpdateDPValuesOfData();
             // Pushes the field arrays back into the dependency properties without overriding any
             // local value or binding.
             this.SetCurrentValue(PointsProperty, m_points);

@@ -29,5 +29,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_colorSimpleHighlight.FreeTextureMdx(m_chart, ref m_fill.m_bitmapFill.m_iResourceId);
             }
         }
-	}
+	
+        /// <summary>
+        /// Overridable virtual method for freeing GPU resources.
+        /// </summary>
+        internal override void FreeGPUResources()
+        {
+            base.FreeGPUResources();
+
+            PrimitiveMdx.Free(ref m_legendBox_lineStrip);
+            PrimitiveMdx.Free(ref m_legendBox_Polygon);
+        }
+}
 }

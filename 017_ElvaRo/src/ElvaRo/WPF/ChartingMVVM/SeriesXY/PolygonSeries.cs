@@ -886,16 +886,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        /// <summary>
-        /// Overridable virtual method for freeing GPU resources.
-        /// </summary>
-        internal override void FreeGPUResources()
-        {
-            base.FreeGPUResources();
-
-            PrimitiveMdx.Free(ref m_legendBox_lineStrip);
-            PrimitiveMdx.Free(ref m_legendBox_Polygon);
-        }
 
 
         /// <summary>

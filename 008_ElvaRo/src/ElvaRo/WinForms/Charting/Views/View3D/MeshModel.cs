@@ -1222,7 +1222,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     this.CreateWireframeData();
                 UpdateGeometry(rd);
             }
-            m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            m_transparencyRenderpass = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
         }
 
         private void UpdateTextures(EngineMesh mesh)

@@ -544,7 +544,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (SeriesBase3D obj in series3DList)
                 {
 
-                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                    obj.m_transparencyRenderpass = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
                 }
             }
 
@@ -554,7 +554,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
                 foreach (MeshModel obj in m_listMeshModels)
                 {
 
-                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                    obj.m_transparencyRenderpass = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
                 }
             }
 
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             {
                 foreach (Polygon3D polygon in m_listPolygons)
                 {
-                    polygon.m_bUseOrderedList = polygon.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                    polygon.m_transparencyRenderpass = polygon.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
                 }
             }
 
@@ -570,7 +570,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             {
                 foreach (Rectangle3D rect in m_listRectangles)
                 {
-                    rect.m_bUseOrderedList = rect.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                    rect.m_transparencyRenderpass = rect.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
                 }
             }
 
@@ -598,7 +598,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                 foreach ( Polygon3D polygon in m_listPolygons ) {
 
-                    polygon.FreeDrawData2();
+                    polygon.mtuov();
                 }
             }
         }

@@ -826,7 +826,7 @@ using SCG = System.Collections.Generic;
 
             if (p.mtywy == axis || p.mtywz == axis || p.mtyxa == axis)
             {
-              p.uyhpb();
+              p.mtuov();
             }
           }
         }
@@ -853,7 +853,7 @@ using SCG = System.Collections.Generic;
 
             if (m.m_xAxis == axis || m.m_yAxis == axis || m.m_zAxis == axis)
             {
-              m.rydhk();
+              m.FreeDrawData();
             }
           }
         }

@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // rectangles and polygons need only be visible.
                     if (meshModel.m_bVisible && meshModel.m_bUserInteraction)
                     {
-                        if (meshModel.IsClicked(nWidth, nHeight, ray, out dDistance))
+                        if (meshModel.IsPositionOver(nWidth, nHeight, ray, out dDistance))
                         {
                             _MouseOverDistance item = SeriesToDistance(args, dDistance, meshModel);
                             m_listSeriesRenderItems.Add(item);
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (VolumeModel volume in m_listVolumeModels)
                 {
-                    if (volume.m_bVisible && volume.IsClicked(nWidth, nHeight, ray, out dDistance))
+                    if (volume.m_bVisible && volume.testModelWithRay(nWidth, nHeight, ray, out dDistance))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, volume);
                         m_listSeriesRenderItems.Add(item);
@@ -154,10 +154,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (WallBase wall in GetWalls())
             {
-                if (wall.m_bVisible && wall.IsClicked(nWidth, nHeight, ray, out dDistance))
+                if (wall.m_bVisible && wall.WallIsUserInteractionHit(nWidth, nHeight, ray, out dDistance))
                 {
                     // A wall the camera faces completely is never returned as a hit.
-                    if (!wall.IsCompletelyFaced(m_camera.CameraLocation))
+                    if (!wall.WallHideTest(m_camera.relativeViewPos))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, wall);
                         m_listSeriesRenderItems.Add(item);
@@ -171,11 +171,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (Axes.Axis3DBase axis3D in GetAxes())
             {
-                Axes.Axis3DBase.ClickArea area = Axes.Axis3DBase.ClickArea.Empty;
+                Axes.Axis3DBase.HitPart area = Axes.Axis3DBase.HitPart.None;
 
                 // The screen-area test runs first, and the ray test only when it fails. The
                 // distance recorded is the one from whichever test succeeded.
-                if (axis3D.m_bVisible && (axis3D.IsClicked(nWidth, nHeight, ray, out dDistance, out area) || axis3D.IsClicked(ray, out dDistance)))
+                if (axis3D.m_bVisible && (axis3D.HitTest(nWidth, nHeight, ray, out dDistance, out area) || axis3D.HitTestAxisLine(ray, out dDistance)))
                 {
                     _MouseOverDistance item = SeriesToDistance(args, dDistance, axis3D);
                     m_listSeriesRenderItems.Add(item);
@@ -190,7 +190,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (Rectangle3D rectangle3D in m_listRectangles)
                 {
-                    if (rectangle3D.m_bVisible && rectangle3D.IsClicked(nWidth, nHeight, ray, out dDistance))
+                    if (rectangle3D.m_bVisible && rectangle3D.IsPositionOver(nWidth, nHeight, ray, out dDistance))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, rectangle3D);
                         m_listSeriesRenderItems.Add(item);
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 foreach (Polygon3D polygon3D in m_listPolygons)
                 {
-                    if (polygon3D.m_bVisible && polygon3D.IsClicked(nWidth, nHeight, ray, out dDistance, out Vector3 point))
+                    if (polygon3D.m_bVisible && polygon3D.mtyxx(nWidth, nHeight, ray, out dDistance, out Vector3 point))
                     {
                         _MouseOverDistance item = SeriesToDistance(args, dDistance, polygon3D);
                         m_listSeriesRenderItems.Add(item);
@@ -697,7 +697,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                         // The nearest hit must also be crossed by the ray itself. A hit on the
                         // axis's screen area alone does not start a wheel pan or zoom.
-                        if (axis3D.IsClicked(m_pickRay, out dDistance))
+                        if (axis3D.HitTestAxisLine(m_pickRay, out dDistance))
                         {
                             // A positive delta gives true. A zero delta counts as backward.
                             bool bDirection = 0.0 < eventArguments.Delta ? true : false;

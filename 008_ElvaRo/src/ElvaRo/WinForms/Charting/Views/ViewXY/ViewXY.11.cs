@@ -675,6 +675,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				m_autoLabelLocator.m_bRecalculate = true;
 		}
 
+		// Joined from 016 ViewXY.9.cs FreeStaticXGridDrawData (the chart's FreeAllDrawData calls it): per X axis, the triggering
+		// static X grids' draw data goes. 011 keeps those grids as Triggering.m_filledXGridMajor/Minor and frees them in DisposeFilledGrids.
+		internal void FreeStaticXGridDrawData()
+		{
+			if (m_listXAxes == null)
+				return;
+
+			foreach (AxisX axisX in m_listXAxes)
+			{
+				if (axisX.m_triggering != null)
+					axisX.m_triggering.DisposeFilledGrids();
+			}
+		}
+
 		/// <summary>
 		/// Releases the resources used by the object.  
 		/// </summary>

@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Categories are shown for every categorization except None.
         /// </summary>
-        internal override bool showCategories()
+        internal override bool muegx()
         {
             return m_enumCategorization != LegendBox3DCategorization.None;
         }

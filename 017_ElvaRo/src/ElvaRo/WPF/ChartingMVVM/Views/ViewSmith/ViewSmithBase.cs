@@ -308,22 +308,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		#endregion
 
 		#region Pan, zoom, auto-fit
-		internal override void MoveCoordinateSystem()
-		{
-			if (m_listEventMarkers != null)
-			{
-				int count = m_listEventMarkers.Count;
-				// StoringToImage.Count is raised while the markers are recalculated and lowered
-				// afterwards. Code that reads this counter can tell the recalculation is running.
-				if (m_chart != null) m_chart.m_iBeginEndUpdateCount++;
-				for (int i = 0; i < count; i++)
-				{
-					m_listEventMarkers[i].ValidRecalc(true);
-				}
-				if (m_chart != null) m_chart.m_iBeginEndUpdateCount--;
-			}
-			base.MoveCoordinateSystem();
-		}
 
 		/// <summary>
 		/// Finds the screen point of the series point nearest mousePos. If nothing qualifies, it

@@ -1,0 +1,16 @@
+// HEREArea: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREArea.cs (TileLayer.GetCopyright reads it; 008 and 011 hold none).
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WinForms.Charting.Maps
+{
+	internal struct HEREArea
+	{
+		// Member vars.
+		public string Name;
+		/// <summary>
+		/// In a default struct this list is null, not empty. Check before enumerating.
+		/// </summary>
+		public List<RectangleRD> GeoRects;
+	}
+}
