@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Linq;
-using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+using static ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
 using ElvaRo.WPF.ChartingMVVM.Views;

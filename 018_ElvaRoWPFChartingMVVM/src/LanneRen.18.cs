@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // Dividing by 2 picks the middle minor point. For example, a length of
                             // 9 gives index 4.
                             axisState.amyjx.Y = axisState.amykj.anfns[axisState.amykj.anfns.Length / iMidAxisThickness].Y;
-                            amxxj(labelState.amyjt, axisState.amyjx, axisState.amyjz, labelState.amyka, axisState.amykb,
+                            AddEndPointLabel(labelState.amyjt, axisState.amyjx, axisState.amyjz, labelState.amyka, axisState.amykb,
                                 iMidAxisThickness, gridPoints,
                                 axisState.amykj.anfns, values2, labelState.amykh, axisState.amykj, axisState.amykj.m_title,
                                 taso, global::ElvaRo.RenderingDefinitions.Alignment.Center);

@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar) {
         (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       }
-      if ((object)(scale != null) && scale.m_bVisible) {
+      if ((scale != null) && scale.m_bVisible) {
         this.amxlh(left, top, gap, series, topToBottom, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
         if (!string.IsNullOrEmpty(unitsText)) {
           string[] unitLines = unitsText.Split('\n');
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       } else if (series is ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar) {
         (series as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)titleX, (float)titleY, (float)titleWidth, (float)titleHeight);
       }
-      if ((object)(scale != null) && scale.m_bVisible) {
+      if ((scale != null) && scale.m_bVisible) {
         this.DrawHorizontalPaletteScale(left, top, gap, series, contourLineWidth, baseColor, fillStyle, palette, legend, scaleOffset, textParts, renderers);
         if (!string.IsNullOrEmpty(unitsText)) {
           string[] unitLines = unitsText.Split('\n');

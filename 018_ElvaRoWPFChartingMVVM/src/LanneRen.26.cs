@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + 9),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + 9)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickUp.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickUp.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX, checkBoxY + 3),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 1, checkBoxY + iconHeight - 6),
                                 new ElvaRo.RenderingDefinitions.PointFloat(stickX + 5, checkBoxY + iconHeight - 6)
-                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
+                            }, true, 2f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, stockSeries.m_colorStickDown.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false);
                             previousClip = m_rd.GetClipRect();
                             m_rd.SetClipRect(iconRect);
                             m_rd.DrawWithDrawData(tick);

@@ -72,17 +72,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                     }
 
-					float fCoordTop = solveResult.CoordTop;
-					float fCoordBottom = solveResult.CoordBottom;
+					float fCoordTopAtIndex = solveResult.CoordTop;
+					float fCoordBottomAtIndex = solveResult.CoordBottom;
 
 					solveResult.MinIndex = iIndex;
 
 					if (plSeries.m_pointsType == PointsType.Points) {
-						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_points[iIndex].Y);
+						fCoordTopAtIndex = fCoordBottomAtIndex = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_points[iIndex].Y);
 						solveResult.NearestX = (int)plSeries.m_axisX.mtyav(plSeries.m_points[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 					else {
-						fCoordTop = fCoordBottom = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].Y);
+						fCoordTopAtIndex = fCoordBottomAtIndex = plSeries.m_axisY.ValueToCoordNonDPI(plSeries.m_pointsWithErrors[iIndex].Y);
 						solveResult.NearestX = (int)plSeries.m_axisX.mtyav(plSeries.m_pointsWithErrors[iIndex].X, /*bConsiderDiscontinuities=*/false, null);
 					}
 
@@ -90,8 +90,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// off the solver's index. Otherwise the solver's values stay, and they may
 					// span more than one point.
 					if(iStartIndex != solveResult.MinIndex) {
-						solveResult.CoordTop = fCoordTop;
-						solveResult.CoordBottom = fCoordBottom;
+						solveResult.CoordTop = fCoordTopAtIndex;
+						solveResult.CoordBottom = fCoordBottomAtIndex;
 						solveResult.PointCount = 1;
 					}
 

@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// The middle minor point is the anchor; with 10 points it is
 									// index 5.
 									axisContext.amyjx.Y = axisContext.amykj.anfns[axisContext.amykj.anfns.Length / divisor].Y;
-									amxxj(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center);
+									AddEndPointLabel(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center);
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);

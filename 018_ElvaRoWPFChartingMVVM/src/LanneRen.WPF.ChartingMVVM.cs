@@ -2,7 +2,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
-using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+using static ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 using SharpDX;
 using SharpDX.Direct3D11;

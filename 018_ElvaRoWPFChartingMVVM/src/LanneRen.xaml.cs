@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else if (series.m_mouseHighlight == Highlight.Simple)
 						{
 							series.m_bLastTranslation = true;
-							cPointHighlight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+							cPointHighlight = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 						}
 						else{
 							series.m_bLastTranslation = false;
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else if (series.m_mouseHighlight == Highlight.Simple)
 						{
-							colorLineHighlight = colorLineHighlight.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+							colorLineHighlight = colorLineHighlight.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
 							blink = true;
 						}
 					}
@@ -289,7 +289,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							else if (series.m_pointsType == PointsType3D.Points)
 							{
-								material.m_diffuseColor = series.m_points[iPointIndex].Color.ToColorRD();
+								material.m_diffuseColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(series.m_points[iPointIndex].Color);
 							}
 							else if (series.m_pointsType == PointsType3D.CompactPointsColor)
 							{
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							bs.m_bLastTranslation = true;
-							cSeriesHighLight = DefaultColors.SimpleHighlightGradient.ToColorRD();
+							cSeriesHighLight = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
 						}
 						// The emissive color of the series material is changed here and never
 						// restored in this method. Highlighting therefore changes the stored
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 new_highlight_emissive = this.m_colorBlinkGradient;
                             }
                             else {
-                                new_highlight_emissive = DefaultColors.SimpleHighlightGradient.ToColorRD();
+                                new_highlight_emissive = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             }
                             if (model.m_mesh != null) {
                                 new_emissive = model.m_mesh.Material.material.m_emissiveColor.CalculateGradient(new_highlight_emissive, 25d);

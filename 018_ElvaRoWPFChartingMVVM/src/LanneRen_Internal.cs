@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            if (m_viewXY.m_listXAxes != (List<AxisX>)null)
+            if (m_viewXY.m_listXAxes != null)
             {
                 foreach (AxisX axis in (IEnumerable<AxisX>)m_viewXY.m_listXAxes ?? (IEnumerable<AxisX>)new AxisX[0])
                 {
@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            if (m_viewXY.m_listYAxes != (List<AxisY>)null)
+            if (m_viewXY.m_listYAxes != null)
             {
                 foreach (AxisY axis in (IEnumerable<AxisY>)m_viewXY.m_listYAxes ?? (IEnumerable<AxisY>)new AxisY[0])
                 {

@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 				double x,y;
 				// The continuous coordinates are relative to the view, so the view's left and top
 				// are added back before conversion. The offsets are truncated to int first.
-				m_firstAxis.CoordToValue((float)(m_iMouseMoveOffsetFromDownX + (int)pu.X), (float)(m_iMouseMoveOffsetFromDownY + (int)pu.Y), out x, out y,false);
+				m_firstAxis.CoordToValue((float)(m_iMouseXDiffer + (int)pu.X), (float)(m_iMouseYDiffer + (int)pu.Y), out x, out y,false);
 				m_locationAxisValues.SetValues(x, y);
 			}
 		}

@@ -613,6 +613,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 		#region Variables
 		internal RenderingOptimization m_drawOptimization = RenderingOptimization.CombinedLayers;
 		internal string m_strTileDiskCacheFolder = System.IO.Path.GetTempPath();
+		// The HERE map server that 008 CopyrightManager and the joined HERECopyrightReader prefix their requests with (declared in
+		// no piece of this flavour; value as 023 Map.cs declares it).
+		internal static string MapHttpRequestPrefix = "https://image.maps.hereapi.com";
         #region Optimization
         /// <summary>
         /// Rendering optimization.
@@ -3294,36 +3297,36 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if (this.m_listTileLayers != null && 0 < this.m_listTileLayers.Count)
             {
-                List<global::tcxbr> listCredits = new List<global::tcxbr>();
+                List<HEREProvider> listCredits = new List<HEREProvider>();
                 List<string> listNames = new List<string>();
                 foreach (var layer in this.m_listTileLayers)
                 {
-                    var credits = layer.ucrza();
+                    var credits = layer.GetCopyright();
                     foreach (var credit in credits)
                     {
-                        if (!string.IsNullOrEmpty(credit.uxqle) && !listNames.Contains(credit.uxqle))
+                        if (!string.IsNullOrEmpty(credit.Name) && !listNames.Contains(credit.Name))
                         {
                             listCredits.Add(credit);
-                            listNames.Add(credit.uxqle);
+                            listNames.Add(credit.Name);
                         }
                     }
                 }
 
                 if (0 < listCredits.Count)
                 {
-                    string a = "Tiles from " + listCredits[0].uxqle;
-                    string b = listCredits[0].uxqlf;
-                    string c = listCredits[0].uxqlg;
+                    string a = "Tiles from " + listCredits[0].Name;
+                    string b = listCredits[0].Link;
+                    string c = listCredits[0].Text;
 
                     for (int j = 1; j < listCredits.Count; j++)
                     {
-                        a = a + ", " + listCredits[j].uxqle;
+                        a = a + ", " + listCredits[j].Name;
                         // Second parts are always joined, even when empty. Third parts are joined
                         // only when non-empty.
-                        b = b + ". " + listCredits[j].uxqlf;
-                        if (!string.IsNullOrEmpty(listCredits[j].uxqlg))
+                        b = b + ". " + listCredits[j].Link;
+                        if (!string.IsNullOrEmpty(listCredits[j].Text))
                         {
-                            c = c + ". " + listCredits[j].uxqlg;
+                            c = c + ". " + listCredits[j].Text;
                         }
                     }
                     return new Tuple<string, string, string>(a, b, c);
@@ -3378,7 +3381,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     foreach (var layer in this.m_listTileLayers)
                     {
                         if (layer.m_bVisible)
-                            layer.ucrzb(top, left, dY, dX, pixelX, pixelY);
+                            layer.Create(top, left, dY, dX, pixelX, pixelY);
                     }
                 }
 
@@ -3399,7 +3402,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 {
                     foreach (var layer in this.m_listTileLayers)
                     {
-                        value |= (layer.natle == TileLayer.otvtw.okkco) || (layer.natle == TileLayer.otvtw.okkcn) || (0 < layer.nvkme);
+                        value |= (layer.m_eState == TileLayer.State.Fetching) || (layer.m_eState == TileLayer.State.FetchPending) || (0 < layer.m_iFetchCount);
                     }
                 }
                 return value;

@@ -273,8 +273,8 @@ namespace ElvaRo.WinForms.Charting.Titles
                 m_iStartItemPaddleXPos = (int)m_rectDraw.Left;
                 m_iStartItemPaddleYPos = (int)(m_rectDraw.Top + m_rectDraw.Height / 2);
             }
-            m_iMouseMoveOffsetFromDownX = 0;
-            m_iMouseMoveOffsetFromDownY = 0;
+            m_iMouseXDiffer = 0;
+            m_iMouseYDiffer = 0;
         }
         /// <summary>
         /// Adjusts title color, font.

@@ -1290,8 +1290,8 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             m_iStartItemPaddleXPos = (int)nvjhs.Location.X;
             m_iStartItemPaddleYPos = (int)nvjhs.Location.Y;
-            m_iMouseMoveOffsetFromDownX = 0;
-            m_iMouseMoveOffsetFromDownY = 0;
+            m_iMouseXDiffer = 0;
+            m_iMouseYDiffer = 0;
         }
 
         /// <summary>

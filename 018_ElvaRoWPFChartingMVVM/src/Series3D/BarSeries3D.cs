@@ -1195,9 +1195,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_mesh = null;
         }
 
-        internal override void andbq()
+        internal override void FreeLegendBoxIconData()
         {
-            base.andbq();
+            base.FreeLegendBoxIconData();
             global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendIcon);
         }
 
@@ -1257,7 +1257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>
         /// The cursor color is transparent until the cursor has found a bar.
         /// </summary>
-        internal override ColorRD GetHighlightColor()
+        internal override ColorRD GetDataCursorLabelColor()
         {
             if (0 > m_cursorValueIndex)
             {
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal override void ChildPropertyChanged(object sender, object source, uint flags, string reason)
         {
             FreeDrawData();
-            andbq();
+            FreeLegendBoxIconData();
             base.ChildPropertyChanged(this, source, flags, reason);
         }
 

@@ -841,7 +841,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Gets primary color used in legend.
         /// </summary>
         /// <returns>ColorRD</returns>
-        internal override RD.ColorRD GetLegendMarkerColor()
+        internal override RD.ColorRD GetTitleTextColor()
         {
             return m_title.m_color;
         }

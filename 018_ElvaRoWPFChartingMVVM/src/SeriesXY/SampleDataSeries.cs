@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             Construct();
         }
 
-        internal override void ImplDispose(ChartNode prop)
+        internal override void muegk(ChartNode prop)
         {
             ViewXY view = OwnerView;
             if (view != null && view.m_listSampleDataSeries != null)

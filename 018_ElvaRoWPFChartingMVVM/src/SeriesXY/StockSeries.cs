@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			Construct();
 		}
 
-		internal override void ImplDispose(ChartNode parentNode)
+		internal override void muegk(ChartNode parentNode)
 		{
 			Views.ViewXY.ViewXY view = OwnerView;
 			if (view != null && view.m_listStockStickSeries != null)

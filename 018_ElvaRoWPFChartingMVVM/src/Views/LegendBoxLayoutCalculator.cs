@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 this.m_viewXY.m_listPersistentSeriesRenderingLayers = new List<Views.ViewXY.PersistentSeriesRenderingLayerBase>();
             }
 
-            List<SeriesXY.IntensitySeriesBase> listIntensitySeries = new List<SeriesXY.IntensitySeriesBase>(this.m_viewXY.GetIntensitySeries(iIndex));
+            List<SeriesXY.IntensitySeriesBase> listIntensitySeries = new List<SeriesXY.IntensitySeriesBase>(this.m_viewXY.GetIntensitySeriesOfLegendBox(iIndex));
             // Intensity series of this box are combined with every persistent rendering layer of
             // the view. The layers are not filtered by legend box index, so they appear in every
             // box.
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // Stays true only when this box lists nothing but intensity series.
             // UpdateIntensityItemWidth uses it to leave out icon width.
             bool bShowTitlesForOnlyThisLegendBox = true;
-            IList<SeriesXY.SeriesBaseXY> seriesToCheckLbTitles = this.m_viewXY.GetSeriesGroups(iIndex);
+            IList<SeriesXY.SeriesBaseXY> seriesToCheckLbTitles = this.m_viewXY.GetSeriesByLegendBoxIndex(iIndex);
             foreach (SeriesXY.SeriesBaseXY srsCurLoop in seriesToCheckLbTitles)
             {
                 if ((srsCurLoop is SeriesXY.IntensitySeriesBase) == false && srsCurLoop.m_bShowInLegendBox == true)
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            IList<SeriesXY.SeriesBaseXY> groupToCalcLayoutFor = this.m_viewXY.GetSeriesGroups(iIndex);
+            IList<SeriesXY.SeriesBaseXY> groupToCalcLayoutFor = this.m_viewXY.GetSeriesByLegendBoxIndex(iIndex);
             SharedFont fontSeriesTitle = legendBox.m_fontSeriesTitle;
             SharedFont fontCategory = legendBox.m_fontCategory;
             if (this.m_viewXY.m_listPersistentSeriesRenderingLayers == null)
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 this.m_viewXY.m_listPersistentSeriesRenderingLayers = new List<Views.ViewXY.PersistentSeriesRenderingLayerBase>();
             }
 
-            List<SeriesXY.IntensitySeriesBase> listIntensitySeries = new List<SeriesXY.IntensitySeriesBase>(this.m_viewXY.GetIntensitySeries(iIndex));
+            List<SeriesXY.IntensitySeriesBase> listIntensitySeries = new List<SeriesXY.IntensitySeriesBase>(this.m_viewXY.GetIntensitySeriesOfLegendBox(iIndex));
             List<object> listIntensityAndPersistencyIntensityLayers = new List<object>(listIntensitySeries.Count + this.m_viewXY.m_listPersistentSeriesRenderingLayers.Count);
             listIntensityAndPersistencyIntensityLayers.AddRange(listIntensitySeries);
             listIntensityAndPersistencyIntensityLayers.AddRange(this.m_viewXY.m_listPersistentSeriesRenderingLayers.ToArray());

@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // The markDirty flag only chooses which free mode the annotations get; the series are
             // freed the same way either way.
-            FreeDrawDataOfAnnotations3DCollection(markDirty ? ListFreeMarkDirtyAll : ListFreeAll);
+            FreeAnnotationsDrawData(markDirty ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.NeedsUpdateData);
         }
 
         /// <summary>
@@ -759,10 +759,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Frees all drawing data of the <see cref="ElvaRo.WPF.ChartingMVVM.Annotations.Annotation3D"/> objects.
         /// </summary>
-        internal override void FreeDrawDataOfAnnotations3DCollection(ListFreeType type)
+        internal override void FreeAnnotationsDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason type)
         {
             // The base annotations are freed first, then the annotations of this view.
-            base.FreeDrawDataOfAnnotations3DCollection(type);
+            base.FreeAnnotationsDrawData(type);
             // With no annotation list there is nothing more to free.
             if (m_listAnnotations == null) return;
 

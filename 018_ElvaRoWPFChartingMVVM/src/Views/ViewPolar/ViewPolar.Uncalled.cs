@@ -357,5 +357,62 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             m_iAxisCount = m_listAxesPolar.Count;
             PolarAxisAutoPlacement();
         }
+
+        internal override void DestroyBackBufferContent()
+        {
+            //free images etc. from renderTarget
+            if (m_listAnnotations != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationPolar annotation in m_listAnnotations)
+                {
+                    if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+                    {
+                        annotation.m_drawData.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listEventMarkers != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.PolarEventMarker eventm in m_listEventMarkers)
+                {
+                    if (eventm.m_symbol != null)
+                    {
+                        eventm.m_symbol.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listSectors != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
+                {
+
+                    if (sector.m_fill != null && sector.m_fill.m_bitmapFill != null)
+                    {
+                        sector.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listAreaSeriesPolar != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaseries in m_listAreaSeriesPolar)
+                {
+                    if (areaseries.m_title != null && areaseries.m_title.m_fill != null && areaseries.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        areaseries.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }
+            if (m_listPolarLineSeries != null)
+            {
+                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointline in m_listPolarLineSeries)
+                {
+                    if (pointline.m_title != null && pointline.m_title.m_fill != null && pointline.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        pointline.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
+                    }
+                }
+            }            
+            base.DestroyBackBufferContent();
+        }
 }
 }

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         {
                             // Each axis needs the current rotated center before hit testing,
                             // because its position relative to the pointer depends on it.
-                            m_listAxesPolar[i].PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            m_listAxesPolar[i].PointCenter = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                             UserInteractiveObject o = m_listAxesPolar[i];
                             HandleDeviceButtonUpAction(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit, o);
                         }
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         for (i = count - 1; 0 <= i; i--)
                         {
                             var axis = m_listAxesPolar[i];
-                            axis.PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
+                            axis.PointCenter = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                             // The axis decides whether it is clicked by running its move handling
                             // at the click position. It counts as clicked only if it reports both
                             // an interaction state and a mouse-over part.
@@ -386,7 +386,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     for (int i = m_listAxesPolar.Count - 1; 0 <= i; i--)
                     {
                         ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase iaPolar = m_listAxesPolar[i];
-                        iaPolar.PointCenterRotatedMargins = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
+                        iaPolar.PointCenter = DrawingCenter;//Warning: this is not thread-safely since it modifies the state of the class object.
                         // The object that already handled the move is skipped, so it is not
                         // processed twice in one pass.
                         if (iaPolar != mibHandled)
@@ -830,16 +830,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 double prevLabelsOutwardH = 0.0;
                 foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in m_listAxesPolar)
                 {
-                    axisPolar.PointCenterRotatedMargins = originalCenterPoint;
+                    axisPolar.PointCenter = originalCenterPoint;
                     if (!axisPolar.UsePreviousAxisDiameter)
                         dMinimumDimension -= prevLabelsOutwardH;
                     double currentAxisDiamHeight = axisPolar.CalculateMaximumAxisDiameter(dMinimumDimension);
-                    axisPolar.M_AxisDiameter = currentAxisDiamHeight;
+                    axisPolar.m_dGridDiameterMax = currentAxisDiamHeight;
                     if (setDiamOnFirst)
                     {
                         // The first axis sets the saved arena height and so the arena radius.
                         // Inner axes do not change it.
-                        m_fArenaHeightSaved = axisPolar.M_AxisDiameter;
+                        m_fArenaHeightSaved = axisPolar.m_dGridDiameterMax;
                         setDiamOnFirst = false;
                     }
                     axisPolar.m_bAfterAutofit = true;
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
                     {
-                        axis.PointCenterRotatedMargins = DrawingCenter;
+                        axis.PointCenter = DrawingCenter;
                     }
                 }
             }
@@ -977,62 +977,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // The previous center object is disposed only after the new one has been attached.
                 t.Dispose();
             }
-        }
-        internal override void DestroyBackBufferContent()
-        {
-            //free images etc. from renderTarget
-            if (m_listAnnotations != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationPolar annotation in m_listAnnotations)
-                {
-                    if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
-                    {
-                        annotation.m_drawData.m_bitmapFill.DestroyBackBufferContent();
-                    }
-                }
-            }
-            if (m_listEventMarkers != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.EventMarkers.PolarEventMarker eventm in m_listEventMarkers)
-                {
-                    if (eventm.m_symbol != null)
-                    {
-                        eventm.m_symbol.DestroyBackBufferContent();
-                    }
-                }
-            }
-            if (m_listSectors != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.Sector sector in m_listSectors)
-                {
-
-                    if (sector.m_fill != null && sector.m_fill.m_bitmapFill != null)
-                    {
-                        sector.m_fill.m_bitmapFill.DestroyBackBufferContent();
-                    }
-                }
-            }
-            if (m_listAreaSeriesPolar != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaseries in m_listAreaSeriesPolar)
-                {
-                    if (areaseries.m_title != null && areaseries.m_title.m_fill != null && areaseries.m_title.m_fill.m_bitmapFill != null)
-                    {
-                        areaseries.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
-                    }
-                }
-            }
-            if (m_listPolarLineSeries != null)
-            {
-                foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointline in m_listPolarLineSeries)
-                {
-                    if (pointline.m_title != null && pointline.m_title.m_fill != null && pointline.m_title.m_fill.m_bitmapFill != null)
-                    {
-                        pointline.m_title.m_fill.m_bitmapFill.DestroyBackBufferContent();
-                    }
-                }
-            }            
-            base.DestroyBackBufferContent();
         }
         protected override void HandleMarginsChanged()
         {

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // **** Chart update method ****
 
         internal bool m_RenderBehindSeries = false;
-        internal override bool GetRenderBehindSeries()
+        internal override bool anglv()
         {
             return m_RenderBehindSeries;
         }
@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ThinBorderXY obj = (ThinBorderXY)d;
             // The field mirrors the property. Comparing against it lets SetRenderBehindSeries
             // change the value without an update, while a public set still triggers one.
-            if (obj.GetRenderBehindSeries() != newval)
+            if (obj.anglv() != newval)
             {
                 obj.m_RenderBehindSeries = newval;
                 obj.InvalidateChart(0u, null);

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						LegendBoxXY legendBoxXY = m_listLegendBoxes[serie.m_iLegendBoxIndex];
 						if (legendBoxXY is object)
 						{
-							// Only a series in a visible legend box runs andbq; hidden legends
+							// Only a series in a visible legend box runs FreeLegendBoxIconData; hidden legends
 							// skip it.
 							if (legendBoxXY.m_bVisible)
 								serie.FreeLegendBoxIconData();

@@ -10,7 +10,7 @@ namespace ElvaRo.WinForms.Charting
     internal class ChartTitlePosition
     {
         /// <summary>Title location.</summary>
-        internal PointFloat Location;
+        internal RenderingDefinitions.PointFloat Location;
 
         /// <summary>Vertical text alignment.</summary>
         internal Alignment TextVertAlign;

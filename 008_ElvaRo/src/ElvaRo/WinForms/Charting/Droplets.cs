@@ -667,9 +667,9 @@ internal class LegendBoxLayout
 	public int ColumnSpacing;
 	public int TitleSpacing;
 	public int TextHeight;
-	public PointInt TitleOffset;
-	public PointInt ItemOffset;
-	public PointInt ShadowOffset;
+	public ElvaRo.WinForms.Charting.PointInt TitleOffset;
+	public ElvaRo.WinForms.Charting.PointInt ItemOffset;
+	public ElvaRo.WinForms.Charting.PointInt ShadowOffset;
 	public int ContentWidth;
 	public int ContentHeight;
 

@@ -749,9 +749,9 @@ namespace ElvaRo.WinForms.Charting
             // the font width changes.
             if (legendBox.natnk == null)
             {
-                var width = gtayr.wrpvk(legendBox.nvjip, lmtgu);
+                var width = global::LegendBoxLayout.MeasureTextHeight(legendBox.nvjip, lmtgu);
                 legendBox.natnk =
-                    new gtayr(legendBox, index, lmtgu, width);
+                    new global::LegendBoxLayout(legendBox, index, lmtgu, width);
             }
 
             m_legendBoxLayoutCalculator.MeasureLegendBox(lmtgu, lmtct, lmtcs, index, view, legendBox, offset);
@@ -785,8 +785,8 @@ namespace ElvaRo.WinForms.Charting
 
             legendBox.ChangeParentChartNode(view);
 
-            int left = legendBox.natnk.cyjld;
-            int top = legendBox.natnk.cyjle;
+            int left = legendBox.natnk.MarginLeft;
+            int top = legendBox.natnk.MarginTop;
             List<gtayq> groups =
                 view.wsnvz(index);
             // With no groups, even the box background is not drawn.
@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting
 
             int fontHeight = ibihg();
 
-            DrawLegendBox(legendBox, left, top, legendBox.natnk.cyjlf, legendBox.natnk.cyjlg,
+            DrawLegendBox(legendBox, left, top, legendBox.natnk.MarginRight, legendBox.natnk.MarginBottom,
                 fontHeight, useSecondaryRenderer);
 
             // The box is drawn even when there are no entries to put in it.
@@ -862,8 +862,8 @@ namespace ElvaRo.WinForms.Charting
             int scrollY = (legendBox.m_verticalScrollBar != null) ? ((int) legendBox.m_verticalScrollBar.Value) : 0;
             List<BatchTextDrawItem> vertexStorage = new List<BatchTextDrawItem>();
             // The row gap applies only when there is more than one row.
-            int rowGap = (legendBox.natnk.cyjlh > 1) ? legendBox.natmf : 0;
-            int rowHeight = legendBox.natnk.cyjli + rowGap;
+            int rowGap = (legendBox.natnk.ItemSpacing > 1) ? legendBox.natmf : 0;
+            int rowHeight = legendBox.natnk.RowHeight + rowGap;
 
             top += fontHeight;
             if (!renderWithScale)
@@ -873,9 +873,9 @@ namespace ElvaRo.WinForms.Charting
                 top -= rowGap / 2;
             }
 
-            for (int row = 0; row < legendBox.natnk.cyjlh; row++)
+            for (int row = 0; row < legendBox.natnk.ItemSpacing; row++)
             {
-                for (int column = 0; column < legendBox.natnk.cyjlj; column++)
+                for (int column = 0; column < legendBox.natnk.ColumnSpacing; column++)
                 {
                     // This stops the row as soon as either list runs out. An entry left over after
                     // the last item is not drawn.
@@ -893,8 +893,8 @@ namespace ElvaRo.WinForms.Charting
                         AddLegendItemTitle(legendBox, left, top, fontHeight,
                             scrollX,
                             scrollY, column, row,
-                            legendBox.natnk.cyjlk, rowHeight,
-                            legendBox.natnk.cyjll,
+                            legendBox.natnk.TitleSpacing, rowHeight,
+                            legendBox.natnk.TextHeight,
                             (int) lmtgu.Invoke(titleEntries[entryIndex].vflji, legendBox.nvjip).Height,
                             renderWithScale, titleEntries[entryIndex].vflji, out itemConsumed, vertexStorage);
                     }
@@ -908,8 +908,8 @@ namespace ElvaRo.WinForms.Charting
                             : legendBox.nvjhp;
                         CalculateItemLayout(legendBox, legendBox.nvjip, left, top, fontHeight, scrollX,
                             scrollY, column, row,
-                            legendBox.natnk.cyjlk, rowHeight,
-                            legendBox.natnk.cyjll,
+                            legendBox.natnk.TitleSpacing, rowHeight,
+                            legendBox.natnk.TextHeight,
                             renderWithScale, titleEntries[entryIndex].vflji, out var textLeft,
                             out var textTop, out var itemLeft,
                             out var itemTop, out var itemWidth, out var itemHeight, out var scaleLeft, out var scaleTop);

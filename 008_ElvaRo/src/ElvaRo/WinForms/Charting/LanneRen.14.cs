@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD clrToneColor = item.ToneColor;
             ValueRangePalette vrp = item.Palette;
             SurfaceFillStyle solidFillStyle = item.SurfaceFillStyle;
-            PointInt ptiInnerSurfaceOffset = legendBox.natnk.cyjln;
+            PointInt ptiInnerSurfaceOffset = legendBox.natnk.ItemOffset;
             float dpiScale = (legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f);
             float fltFrameThickness = (float)item.ContourLineWidth;
 
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (!string.IsNullOrEmpty(item.UnitsText))
             {
-                PointInt ptiInnerSurfaceOffset = legendBox.natnk.cyjlo;
+                PointInt ptiInnerSurfaceOffset = legendBox.natnk.ShadowOffset;
                 SharedFont inkTextFont = legendBox.nvjir;
                 ElvaRo.WinForms.Charting.Views.LegendBoxSurfaces csurf = legendBox.GetLegendBoxIntensityScales();
 

@@ -26,7 +26,7 @@ namespace ElvaRo.WinForms.Charting
         {
             var title = series.Title;
             var titleFont = legendBox.nvjip;
-            var surfaceMargin = legendBox.natnk.cyjlm;
+            var surfaceMargin = legendBox.natnk.TitleOffset;
             var surfaceScales = legendBox.GetLegendBoxIntensityScales();
             var titleStrings = title.m_strTitleText.Split('\n');
             // The measured height is discarded; only the call itself is kept.

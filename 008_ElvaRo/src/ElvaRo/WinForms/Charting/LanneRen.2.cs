@@ -101,8 +101,8 @@ namespace ElvaRo.WinForms.Charting
 
             lmtgw = new CustomMessageOptions();
             lmtgw.ChangeParentChartNode(this);
-            Background = ibihc;
-            CustomWeakEventAggregator.Subscribe(Background);
+            lmthw = ibihc;
+            CustomWeakEventAggregator.Subscribe(lmthw);
 
             lmtfw = DpiHelper.CheckIsProcessDPIAware();
             lmtft = (Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2));

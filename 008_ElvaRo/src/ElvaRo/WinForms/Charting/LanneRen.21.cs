@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="fHeight">Height pixel count.</param>
 		/// <returns>Returns merged clip area array.</returns>
 		private DrawData ibitv(SeriesBaseXY series, double minimum, double maximum, float fTop, float fHeight) {
-			series.opjyu();
+			series.DetermineClipAreas();
 			if (series.naukf == null || series.natkp == null || series.natkq == null) {
 				return null;
 			}

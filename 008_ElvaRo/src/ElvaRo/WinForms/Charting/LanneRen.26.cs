@@ -98,7 +98,7 @@ namespace ElvaRo.WinForms.Charting
                         // values and stores them in natkn.
                         axisX.xqrnh((int)(this.m_titlePosition.Location.X + this.m_title.m_rectDraw.Width / 2f), out double xValue, false);
                         axisY.faoyy(this.m_titlePosition.Location.Y + this.m_title.m_rectDraw.Height / 2f, out double yValue);
-                        m_title.m_pointMouseMoveValuePosition = new PointDouble2D(xValue, yValue);
+                        m_title.m_dragValue = new PointDouble2D(xValue, yValue);
                     }
                 }
                 list.Add(titleText);

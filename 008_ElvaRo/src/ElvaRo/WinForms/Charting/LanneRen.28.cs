@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
 				// stored in natkn. Missing axes fall back to the first axis of the view.
 				axisX.xqrnh((int)(pointFloat.X + title.m_rectDraw.Width / 2f), out double dValue, false);
 				axisY.faoyy(pointFloat.Y, out double dValue2);
-				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
+				title.m_dragValue = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
 			if ((object)title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != TitleMouseHighlightMode.None)
@@ -399,7 +399,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				axisX.xqrnh((int)pointFloat.X, out double dValue, false);
 				axisY.faoyy(pointFloat.Y, out double dValue2);
-				title.m_pointMouseMoveValuePosition = new PointDouble2D(dValue, dValue2);
+				title.m_dragValue = new PointDouble2D(dValue, dValue2);
 			}
 			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
@@ -421,14 +421,14 @@ namespace ElvaRo.WinForms.Charting
 		{
 			vertAlign = Alignment.Center;
 			// Default location, used unchanged when ChartTools.whynn(natkn.m_X) returns true.
-			PointFloat result = new PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX, title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY);
-			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
+			PointFloat result = new PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseXDiffer, title.m_iStartItemPaddleYPos + title.m_iMouseYDiffer);
+			if (!ChartTools.IsNaN(title.m_dragValue.m_X))
 			{
 				AxisX axisX = title.m_axisX;
 				AxisY axisY = title.m_axisY;
 				bool isSeriesTitle = false;
-				float x = title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX;
-				float y = title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY;
+				float x = title.m_iStartItemPaddleXPos + title.m_iMouseXDiffer;
+				float y = title.m_iStartItemPaddleYPos + title.m_iMouseYDiffer;
 				// Series titles use the series' axes instead of the title's own.
 				if (title.m_Parent is SeriesBaseXY)
 				{
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (axisY != null)
 				{
-					y = axisY.faozf(title.m_pointMouseMoveValuePosition.m_Y);
+					y = axisY.faozf(title.m_dragValue.m_Y);
 				}
 				title.natkj = y / (float)(this.lmtcs - this.m_viewXY.m_iMarginBottom);
 				if (axisX == null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_listXAxes.Count > 0)
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (isSeriesTitle)
 				{
-					result = new PointFloat(axisX.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, y);
+					result = new PointFloat(axisX.xqrne(title.m_dragValue.m_X, false, null) - title.m_rectText.Width / 2f, y);
 				}
 				else
 				{

@@ -547,7 +547,7 @@ namespace ElvaRo.WinForms.Charting
                 global::gtawn sleepType = lmtgy;
                 if (m_renderOptions != null)
                 {
-                    iSleep = m_renderOptions.dwgri;
+                    iSleep = m_renderOptions.m_iFrameRateLimitTimerInterval_UI;
                 }
 
                 // A trial-like state (licensed 1, state 2) without the deployment exception uses
@@ -774,8 +774,8 @@ namespace ElvaRo.WinForms.Charting
                                         CheckMapDDFreeingStatus();
                                         UpdateMapData();
                                         m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
-                                        bool mapWasRerendered = m_viewXY.m_map.gxphq(lmtct, lmtcs);
-                                        if (m_viewXY.m_map.toqvm == true && lmtfo == true)
+                                        bool mapWasRerendered = m_viewXY.m_map.sqsab(lmtct, lmtcs);
+                                        if (m_viewXY.m_map.jqqet == true && lmtfo == true)
                                         {
                                             return true;
                                         }
@@ -797,7 +797,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.MakeRectangle(new RectangleRD(0f, 0f, lmtct, lmtcs), 0d, ColorRD.White, ColorRD.White, ref lmtkf);
                 }
                 ibikk(lmtct, lmtcs);
-                if (lmtje != null)
+                if (BeforeRendering != null)
                 {
                     BeforeRenderingEventArgs beforeRenderingArgs = new BeforeRenderingEventArgs();
                     beforeRenderingArgs.Chart = this;
@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         beforeRenderingArgs.Height = Height;
                         beforeRenderingArgs.Width = Width;
-                        lmtje.Invoke(this, beforeRenderingArgs);
+                        BeforeRendering.Invoke(this, beforeRenderingArgs);
                     }
                     catch
                     {
@@ -817,7 +817,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (!m_rd.IsFpuPrecisionPreserved())
                 {
-                    global::gtaxr.pijsl(global::gtaxr.ofmye.vbgtg);
+                    ElvaRo.RenderingEngine9.FPUControl.SetFPUPrecision(ElvaRo.RenderingEngine9.FPUControl.FPUPrecision.Mantissa53);
                 }
                 // The device may be lost inside the handler, so it is checked again before
                 // drawing.
@@ -869,7 +869,7 @@ namespace ElvaRo.WinForms.Charting
                             // for XY series, 2 for maps, 6 for polar, 5 for Smith, 4 for 3D pie. A
                             // missing feature sets a licensing line in place of, or besides,
                             // drawing that view.
-                            bool has3DSeries = (m_view3D.GetAll3DSeries().Count > 0 || m_view3D.dgncy().Count > 0);
+                            bool has3DSeries = (m_view3D.GetAll3DSeries().Count > 0 || m_view3D.GetUserInteractableObjects().Count > 0);
                             bool hasVolumeSeries = m_view3D.m_listVolumeModels.Count > 0;
                             if (m_chartType == ElvaRo.WinForms.Charting.ActiveView.View3D)
                             {
@@ -920,7 +920,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (staticFeatureNumbers[1] > 0 || staticFeatureNumbers[2] > 0)
                                 {
                                     ibitb();
-                                    m_viewXY.natok = global::gtawx.ovbed;
+                                    m_viewXY.m_enumFreeDrawDataTypeTarget = ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.None;
                                     if (staticFeatureNumbers[1] < 1)
                                     {
                                         if (hasXYSeries)
@@ -1116,7 +1116,7 @@ namespace ElvaRo.WinForms.Charting
 
                     RecreateRenderDeviceWithTimer();
                 }
-                else if (e is global::gtaof)
+                else if (e is ElvaRo.RenderingEngine.RenderEngineException)
                 {
                     ReportChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, e.Source, global::gtbbp.ljpln(44148) + e.Message, e.StackTrace, false, e);
                     RecreateRenderDeviceWithTimer();
@@ -1283,13 +1283,13 @@ namespace ElvaRo.WinForms.Charting
                 // raised.
                 ibiiy(lmtiy.ydfvy, lmtiy.ydfvz, lmtiy.ydfwa, lmtiy.ydfwb, lmtiy.ydfwc);
 
-                lmtjh?.Invoke(this, new CaptureEventArgs((canShowResults && save_success), localSaveFileFullName, canShowResults ? null : global::gtbbp.ljpln(44898)));
+                Captured?.Invoke(this, new CaptureEventArgs((canShowResults && save_success), localSaveFileFullName, canShowResults ? null : global::gtbbp.ljpln(44898)));
 
                 return false;
             }
             else if (!canShowResults)
             {
-                lmtjh?.Invoke(this, new CaptureEventArgs(canShowResults, null, global::gtbbp.ljpln(44718)));
+                Captured?.Invoke(this, new CaptureEventArgs(canShowResults, null, global::gtbbp.ljpln(44718)));
 
                 FreeAllDrawData(false);
 
@@ -1373,7 +1373,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if (m_renderOptions != null)
             {
-                sleep = m_renderOptions.dwgri;
+                sleep = m_renderOptions.m_iFrameRateLimitTimerInterval_UI;
             }
 
             if (licensed == 1 && state == 2)
@@ -1511,5 +1511,22 @@ namespace ElvaRo.WinForms.Charting
             m_objTimeredErrorSender = null;
             m_strTimeredErrorMsg = "";
         }
+
+        // ibikk: joined from 016 LightningChart.5.cs CreateChartFillStencil (declared in no 008 piece; 016 calls it at the same
+        // frame-start statement, after the whole-area rectangle). 016 m_deviceState/DeviceAvailable/DeviceAvailableOccluded →
+        // lmtfr/dgjsz.phltk/phltl, m_ddFillChartStencil → lmtke (LanneRen.19:320, = 016 LanneRen.13:467).
+        void ibikk(int iWidth, int iHeight)
+        {
+            RectangleRD clientAreaRect = new RectangleRD(0, 0, iWidth, iHeight);
+            if (m_rd != null)
+                if (lmtfr == dgjsz.phltk ||
+                    lmtfr == dgjsz.phltl)
+                {
+                    m_rd.MakeRectangle(clientAreaRect, 0, ColorRD.White, ColorRD.White, ref lmtke);
+                }
+        }
+
+        // lmtht: the frame counter (016 LightningChart.Fields.cs:277 m_lFrameCount, counted at the same end-of-frame statement); declared in no 008 piece.
+        internal long lmtht;
     }
 }

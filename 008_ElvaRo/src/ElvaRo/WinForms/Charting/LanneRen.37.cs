@@ -562,29 +562,29 @@ namespace ElvaRo.WinForms.Charting
 								if (yAxis == null)
 									yAxis = this.m_viewXY.m_listYAxes[0];
 
-								markerX = axisX.ValueToCoord(marker.m_pointMouseMoveValuePosition.m_X, true);
-								markerY = yAxis.faozf(marker.m_pointMouseMoveValuePosition.m_Y);
+								markerX = axisX.ValueToCoord(marker.m_dragValue.m_X, true);
+								markerY = yAxis.faozf(marker.m_dragValue.m_Y);
 							}
 							else
 							{
 								if (marker.m_bBindToXAxis == true)
 								{
-									markerX = axisX.ValueToCoord(marker.m_pointMouseMoveValuePosition.m_X, true);
+									markerX = axisX.ValueToCoord(marker.m_dragValue.m_X, true);
 								}
 								else
 								{
 									// The offset is subtracted here and added back below. The net
 									// X is natkb + natkd + natzm, and Y works the same way.
-									markerX = marker.m_iStartItemPaddleXPos + marker.m_iMouseMoveOffsetFromDownX - marker.m_offset.m_iX + marker.natzm;
+									markerX = marker.m_iStartItemPaddleXPos + marker.m_iMouseXDiffer - marker.m_offset.m_iX + marker.natzm;
 								}
 								var yAxis = marker.m_axisY;
 								if (yAxis != null)
 								{
-									markerY = yAxis.faozf(marker.m_pointMouseMoveValuePosition.m_Y);
+									markerY = yAxis.faozf(marker.m_dragValue.m_Y);
 								}
 								else
 								{
-									markerY = marker.m_iStartItemPaddleYPos + marker.m_iMouseMoveOffsetFromDownY - marker.m_offset.m_iY + marker.natzn;
+									markerY = marker.m_iStartItemPaddleYPos + marker.m_iMouseYDiffer - marker.m_offset.m_iY + marker.natzn;
 								}
 							}
 						}

@@ -814,7 +814,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				updateType = m_renderOptions.UpdateType;
 				if (updateType == ChartUpdateTypes.LimitedFrameRate)
-					delay = m_renderOptions.dwgri;
+					delay = m_renderOptions.m_iFrameRateLimitTimerInterval_UI;
 				// In this state the delay is at least lmtgz. For example, dwgri 10 with lmtgz 40
 				// gives 40.
 				if (status == 1 && renderState == 2)

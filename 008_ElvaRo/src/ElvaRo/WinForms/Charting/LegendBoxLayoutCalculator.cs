@@ -153,8 +153,8 @@ namespace ElvaRo.WinForms.Charting
 
 				// The vertical margin counts the border on both sides, for example 40 + 2 * 2 =
 				// 44. The horizontal margin uses the measured width alone.
-				int height = legendBox.natnk.cyjlg + legendBox.m_iBorderWidth * 2;
-				int width = legendBox.natnk.cyjlf;
+				int height = legendBox.natnk.MarginBottom + legendBox.m_iBorderWidth * 2;
+				int width = legendBox.natnk.MarginRight;
 
 				// Each side keeps only the maximum over its boxes, so two top boxes 30 and 44 high
 				// reserve 44, not 74. A position not listed here, such as Manual, reserves no
@@ -514,16 +514,16 @@ namespace ElvaRo.WinForms.Charting
 
 			legendBox.m_iHeight = MathRoutines.RoundToInt(boxHeight);
 			legendBox.m_iWidth = MathRoutines.RoundToInt(boxWidth);
-			legendBox.natnk.cyjlf = MathRoutines.RoundToInt(boxWidth);
-			legendBox.natnk.cyjlg = MathRoutines.RoundToInt(boxHeight);
-			legendBox.natnk.cyjlj = columns;
-			legendBox.natnk.cyjlh = rows;
-			legendBox.natnk.cyjli = MathRoutines.RoundToInt(rowHeight);
-			legendBox.natnk.cyjlk = MathRoutines.RoundToInt(columnWidth);
-			legendBox.natnk.cyjll = MathRoutines.RoundToInt(fontHeight);
-			legendBox.natnk.cyjln = scalePosition;
-			legendBox.natnk.cyjlm = titlePosition;
-			legendBox.natnk.cyjlo = labelsPosition;
+			legendBox.natnk.MarginRight = MathRoutines.RoundToInt(boxWidth);
+			legendBox.natnk.MarginBottom = MathRoutines.RoundToInt(boxHeight);
+			legendBox.natnk.ColumnSpacing = columns;
+			legendBox.natnk.ItemSpacing = rows;
+			legendBox.natnk.RowHeight = MathRoutines.RoundToInt(rowHeight);
+			legendBox.natnk.TitleSpacing = MathRoutines.RoundToInt(columnWidth);
+			legendBox.natnk.TextHeight = MathRoutines.RoundToInt(fontHeight);
+			legendBox.natnk.ItemOffset = scalePosition;
+			legendBox.natnk.TitleOffset = titlePosition;
+			legendBox.natnk.ShadowOffset = labelsPosition;
 			return true;
 		}
 
@@ -848,7 +848,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		/// <summary>
-		/// Places a docked box in chart coordinates and writes the result to natnk.cyjld and cyjle.
+		/// Places a docked box in chart coordinates and writes the result to natnk.MarginLeft and cyjle.
 		/// width and height are the chart's drawing area, and the box size must already be in
 		/// natnk.
 		/// </summary>
@@ -862,8 +862,8 @@ namespace ElvaRo.WinForms.Charting
 			int offsetX = MathRoutines.RoundToInt(legendBox.m_offset.m_iX / dpiFactor);
 			int offsetY = MathRoutines.RoundToInt(legendBox.m_offset.m_iY / dpiFactor);
 			Shadow shadow = legendBox.m_shadow;
-			int boxWidth = legendBox.natnk.cyjlf;
-			int boxHeight = legendBox.natnk.cyjlg;
+			int boxWidth = legendBox.natnk.MarginRight;
+			int boxHeight = legendBox.natnk.MarginBottom;
 			bool shadowVisible = shadow.m_bVisible;
 			int x = 0;
 			int y = 0;
@@ -1089,8 +1089,8 @@ namespace ElvaRo.WinForms.Charting
 
 			x += offsetX;
 			y += offsetY;
-			legendBox.natnk.cyjld = x;
-			legendBox.natnk.cyjle = y;
+			legendBox.natnk.MarginLeft = x;
+			legendBox.natnk.MarginTop = y;
 		}
 
 		/// <summary>
@@ -1403,10 +1403,10 @@ namespace ElvaRo.WinForms.Charting
 				if (legendBox.m_bDraggedByUser)
 				{
 					float dpiFactor = scaleByDpi ? DpiHelper.DpiXFactor : 1f;
-					legendBox.natnk.cyjld = legendBox.nvjia;
-					legendBox.natnk.cyjle = legendBox.nvjhz;
-					legendBox.natnk.cyjld = MathRoutines.RoundToInt(legendBox.natnk.cyjld / dpiFactor);
-					legendBox.natnk.cyjle = MathRoutines.RoundToInt(legendBox.natnk.cyjle / dpiFactor);
+					legendBox.natnk.MarginLeft = legendBox.nvjia;
+					legendBox.natnk.MarginTop = legendBox.nvjhz;
+					legendBox.natnk.MarginLeft = MathRoutines.RoundToInt(legendBox.natnk.MarginLeft / dpiFactor);
+					legendBox.natnk.MarginTop = MathRoutines.RoundToInt(legendBox.natnk.MarginTop / dpiFactor);
 				}
 				else
 				{
@@ -1421,29 +1421,29 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// While dragging, the box goes to the drag anchor plus the mouse delta, and
 					// lmtcq is incremented on each pass.
-					PointInt dragPosition = new PointInt(legendBox.m_iStartItemPaddleXPos + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.m_iStartItemPaddleYPos + legendBox.m_iMouseMoveOffsetFromDownY);
+					PointInt dragPosition = new PointInt(legendBox.m_iStartItemPaddleXPos + legendBox.m_iMouseXDiffer, legendBox.m_iStartItemPaddleYPos + legendBox.m_iMouseYDiffer);
 					if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 					{
 						chart.lmtcq++;
 					}
-					legendBox.natnk.cyjld = dragPosition.X;
-					legendBox.natnk.cyjle = dragPosition.Y;
+					legendBox.natnk.MarginLeft = dragPosition.X;
+					legendBox.natnk.MarginTop = dragPosition.Y;
 				}
 				else
 				{
-					legendBox.natnk.cyjld = legendBox.nvjia;
-					legendBox.natnk.cyjle = legendBox.nvjhz;
+					legendBox.natnk.MarginLeft = legendBox.nvjia;
+					legendBox.natnk.MarginTop = legendBox.nvjhz;
 				}
 
 				float dpiFactor = scaleByDpi ? DpiHelper.DpiXFactor : 1f;
-				legendBox.natnk.cyjld = MathRoutines.RoundToInt(legendBox.natnk.cyjld / dpiFactor);
-				legendBox.natnk.cyjle = MathRoutines.RoundToInt(legendBox.natnk.cyjle / dpiFactor);
+				legendBox.natnk.MarginLeft = MathRoutines.RoundToInt(legendBox.natnk.MarginLeft / dpiFactor);
+				legendBox.natnk.MarginTop = MathRoutines.RoundToInt(legendBox.natnk.MarginTop / dpiFactor);
 				// Without DPI scaling, the dragged or stored position is also written back as the
 				// user offset, so it holds across layouts.
 				if (!scaleByDpi)
 				{
-					legendBox.m_offset.X = legendBox.natnk.cyjld;
-					legendBox.m_offset.Y = legendBox.natnk.cyjle;
+					legendBox.m_offset.X = legendBox.natnk.MarginLeft;
+					legendBox.m_offset.Y = legendBox.natnk.MarginTop;
 				}
 			}
 			else
@@ -1453,17 +1453,17 @@ namespace ElvaRo.WinForms.Charting
 
 			if (!scaleByDpi)
 			{
-				legendBox.nvjia = legendBox.natnk.cyjld;
-				legendBox.nvjhz = legendBox.natnk.cyjle;
+				legendBox.nvjia = legendBox.natnk.MarginLeft;
+				legendBox.nvjhz = legendBox.natnk.MarginTop;
 			}
 
 			// xychl runs only when the measured size actually changes. natnb and natnc keep the
 			// last size that was reported.
-			if (legendBox.natnk.cyjlf != legendBox.natnb || legendBox.natnk.cyjlg != legendBox.natnc)
+			if (legendBox.natnk.MarginRight != legendBox.natnb || legendBox.natnk.MarginBottom != legendBox.natnc)
 			{
 				legendBox.xychl();
-				legendBox.natnb = legendBox.natnk.cyjlf;
-				legendBox.natnc = legendBox.natnk.cyjlg;
+				legendBox.natnb = legendBox.natnk.MarginRight;
+				legendBox.natnc = legendBox.natnk.MarginBottom;
 			}
 		}
 	}

@@ -280,7 +280,7 @@ public sealed partial class LightningChart : UserControl
 				for (int i = 0; i < count; i++)
 				{
 					StockSeriesPointCoordinates point = coordinates[i];
-					PointFloat origo = new PointFloat(0.5f, 0.5f);
+					RenderingDefinitions.PointFloat origo = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 					// The fill colours are swapped temporarily to the series' up or down colours
 					// and restored after each candle.
 					Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
@@ -328,7 +328,7 @@ public sealed partial class LightningChart : UserControl
 			for (int j = 0; j < barCount; j++)
 			{
 				StockSeriesPointCoordinates barPoint = barCoordinates[j];
-				PointFloat barOrigo = new PointFloat(0.5f, 0.5f);
+				RenderingDefinitions.PointFloat barOrigo = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 				// The up and down fills are shared by all bars. Their colours are changed per bar
 				// and restored after drawing so that the next bar starts from the base colours.
 				Fill barFill = (barPoint.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);

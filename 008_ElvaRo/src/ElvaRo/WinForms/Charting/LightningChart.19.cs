@@ -101,13 +101,13 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (item.m_bBindToXAxis)
 						{
-							x = (float)xAxis.xqrne(item.m_pointMouseMoveValuePosition.m_X, false, null) - item.m_offset.m_iX;
+							x = (float)xAxis.xqrne(item.m_dragValue.m_X, false, null) - item.m_offset.m_iX;
 						}
 						else
 						{
-							x = item.m_iStartItemPaddleXPos + item.m_iMouseMoveOffsetFromDownX - item.m_offset.m_iX + item.m_iDraggedOffsetStartX;
+							x = item.m_iStartItemPaddleXPos + item.m_iMouseXDiffer - item.m_offset.m_iX + item.m_iDraggedOffsetStartX;
 						}
-						y = item.m_iStartItemPaddleYPos + item.m_iMouseMoveOffsetFromDownY - item.m_offset.m_iY + item.m_iDraggedOffsetStartY;
+						y = item.m_iStartItemPaddleYPos + item.m_iMouseYDiffer - item.m_offset.m_iY + item.m_iDraggedOffsetStartY;
 					}
 					else
 					{
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
 
 						xax.xqrnh((int)x + item.m_iDraggedOffsetStartX, out valueConverted, item.m_bClipInsideGraph);
 						yax.faoyy(y, out valueConvertedTwo);
-						item.m_pointMouseMoveValuePosition = new PointDouble2D(valueConverted, valueConvertedTwo);
+						item.m_dragValue = new PointDouble2D(valueConverted, valueConvertedTwo);
 					}
 					x += item.m_offset.m_iX;
 					y += item.m_offset.m_iY;

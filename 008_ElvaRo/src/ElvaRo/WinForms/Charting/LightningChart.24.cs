@@ -32,8 +32,8 @@ namespace ElvaRo.WinForms.Charting
 		private ElvaRo.RenderingDefinitions.PointFloat CalculateTitlePosition(BorderedFilledTitle title, ref Alignment alignmentX, ref Alignment alignmentY)
 		{
 			alignmentX = Alignment.Center;
-			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseMoveOffsetFromDownX, title.m_iStartItemPaddleYPos + title.m_iMouseMoveOffsetFromDownY);
-			if (!ChartTools.IsNaN(title.m_pointMouseMoveValuePosition.m_X))
+			ElvaRo.RenderingDefinitions.PointFloat result = new ElvaRo.RenderingDefinitions.PointFloat(title.m_iStartItemPaddleXPos + title.m_iMouseXDiffer, title.m_iStartItemPaddleYPos + title.m_iMouseYDiffer);
+			if (!ChartTools.IsNaN(title.m_dragValue.m_X))
 			{
 				// The fallback Y is a fraction of the plot's bottom edge. With a height of 400, a
 				// bottom margin of 50 and natkj of 0.5, it gives 175.
@@ -59,7 +59,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (series.natkq != null)
 					{
-						positionY = series.natkq.faozf(title.m_pointMouseMoveValuePosition.m_Y);
+						positionY = series.natkq.faozf(title.m_dragValue.m_Y);
 					}
 					else
 					{
@@ -81,7 +81,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (lockAutoPosition)
 				{
-					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
+					result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_dragValue.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
 				}
 				else
 				{
@@ -103,9 +103,9 @@ namespace ElvaRo.WinForms.Charting
 							// when one exists, even for series titles.
 							if (this.m_viewXY.m_listYAxes != null && this.m_viewXY.m_listYAxes.Count > 0)
 							{
-								positionY = this.m_viewXY.m_listYAxes[0].faozf(title.m_pointMouseMoveValuePosition.m_Y);
+								positionY = this.m_viewXY.m_listYAxes[0].faozf(title.m_dragValue.m_Y);
 							}
-							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_pointMouseMoveValuePosition.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
+							result = new ElvaRo.RenderingDefinitions.PointFloat(xAxis.xqrne(title.m_dragValue.m_X, false, null) - title.m_rectText.Width / 2f, positionY);
 						}
 					}
 				}

@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
 			if(scrollBar.m_bDrawKeyControlBorder)
 				m_rd.DrawWithDrawData(scrollBar.rdoMesh);
 					
-			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
+			RenderingDefinitions.PointFloat lptOrg = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			DrawRect(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 
@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if(scrollBar.m_bDrawKeyControlBorder)
 				m_rd.DrawWithDrawData(scrollBar.rdoMesh);
-			PointFloat lptOrg = new PointFloat(0.5f, 0.5f);
+			RenderingDefinitions.PointFloat lptOrg = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
 			RectangleRD rectScrollbar = new ElvaRo.RenderingDefinitions.RectangleRD(iX, iY, lockowidth, dHeight);
 			DrawRect(rectScrollbar, lptOrg, scrollBar.m_backgroundFill, false, 
 				ElvaRo.RenderingDefinitions.RectangleRD.Empty, 0, scrollBar.m_border.m_style, 

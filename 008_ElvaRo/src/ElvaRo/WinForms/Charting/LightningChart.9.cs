@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 texts.Add(new BatchTextDrawItem(
-                    legendBox, null, text, new PointFloat((float)textX, (float)textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0D, ref textBounds));
+                    legendBox, null, text, new RenderingDefinitions.PointFloat((float)textX, (float)textY), font, color, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0D, ref textBounds));
 
                 item.whdeu(textRect);
             }
@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting
             SurfaceFillStyle fillStyle = item.SurfaceFillStyle;
             ValueRangePalette palette = item.Palette;
             LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
-            PointInt offset = legendBox.natnk.cyjln;
+            PointInt offset = legendBox.natnk.ItemOffset;
             ColorRD textColor = legendBox.natmk;
             SharedFont labelFont = ChartExtensions.CloneFont(legendBox.natns);
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     labels.Add(new gtayc(label, labelRect, false));
                     textItems.Add(new BatchTextDrawItem(
-                        surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
+                        surfaces, null, label, new RenderingDefinitions.PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
                 }
             }
 
@@ -553,7 +553,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         labels.Add(new gtayc(label, labelRect, false));
                         textItems.Add(new BatchTextDrawItem(
-                            surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
+                            surfaces, null, label, new RenderingDefinitions.PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
                     }
                 }
                 else if (index == count - 1)
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             labels.Add(new gtayc(label, labelRect, false));
                             textItems.Add(new BatchTextDrawItem(
-                                surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
+                                surfaces, null, label, new RenderingDefinitions.PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
                         }
                     }
                 }
@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
                 // against others.
                 labels.Add(new gtayc(label, RectangleRD.Empty, false));
                 textItems.Add(new BatchTextDrawItem(
-                    surfaces, null, label, new PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
+                    surfaces, null, label, new RenderingDefinitions.PointFloat(labelX, labelY), labelFont, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0, ref labels[labels.Count - 1].vfljj));
             }
 
             // A frame is drawn only when the border is at least one unit wide.

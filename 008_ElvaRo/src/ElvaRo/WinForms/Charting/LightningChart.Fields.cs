@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Charting
 		internal ElvaRo.RenderingEngine.DrawData lmtkf;
 		internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> lmtkn;
 		internal int lmtkp;
-		internal float lmtkq;
+		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (016 m_iMarginTop; LanneRen.21 reads it as int)
 		internal int lmtkr;
 		internal int lmtks;
 		internal System.Collections.Generic.List<Axes.AxisX> lmtkt;

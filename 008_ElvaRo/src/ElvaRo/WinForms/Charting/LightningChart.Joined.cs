@@ -989,7 +989,7 @@ namespace ElvaRo.WinForms.Charting
       double valueY;
       axisYtoUse.anfjc((float)textPosition.Y, out valueY);
 
-      title.m_pointMouseMoveValuePosition = new PointDouble2D(axisVal, valueY);
+      title.m_dragValue = new PointDouble2D(axisVal, valueY);
 
       BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
         title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
@@ -2164,14 +2164,8 @@ namespace ElvaRo.WinForms.Charting
         internal int m_iLastTickCountForEvalLicense;
         internal int m_iLastRemainingUsageDaysForEvalLicense;
 
-        // from 016 LicenseStatus.cs (written there from its callers; no part declares it): the values RenderCommonFinalObjects compares
-        // with the int CustomLicense.Status. No licence code produces a status; 0 (no licence object) takes the no-licence notice.
-        internal static class LicenseStatus
-        {
-            internal const int NoLicense = 0;
-            internal const int ValidLicense = 1;
-            internal const int LicensedToEvaluation = -1;
-        }
+        // from 016 LanneRen.8.cs GetLicenseStatus, under the name ChartExceptions.GatherChartInfo reads (chart.LicenseStatus): 0 without a licence object.
+        internal int LicenseStatus { get { return lmthp == null ? 0 : lmthp.Status; } }
 
         // from 016 LanneRen.23.cs (CheckRectangleAgainstLegendBoxClientArea), under the name and static form HighLowSeriesBase calls
         // (LightningChart.IsSeriesLegendVisible); 016's CalculateLegendBoxClientAreaRectangle is ibiqr here (static)
@@ -2256,11 +2250,11 @@ namespace ElvaRo.WinForms.Charting
             // default and shows the evaluation notice.
             switch (licenseStatus)
             {
-                case (int)LicenseStatus.NoLicense:
+                case 0: // 016 LicenseStatus.NoLicense (no licence object: lmthp == null passes 0)
                     this.ibiio(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
                     break;
 
-                case (int)LicenseStatus.ValidLicense:
+                case 1: // 016 LicenseStatus.ValidLicense
 
                     StringBuilder strbld = null;
 
@@ -2324,7 +2318,7 @@ namespace ElvaRo.WinForms.Charting
 
                     break;
 
-                case (int)LicenseStatus.LicensedToEvaluation:
+                case -1: // 016 LicenseStatus.LicensedToEvaluation
                     if (alfErrorLevel > 0)
                     {
                         // show license information for any error level

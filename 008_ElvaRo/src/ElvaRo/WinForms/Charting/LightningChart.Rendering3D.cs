@@ -346,7 +346,7 @@ namespace ElvaRo.WinForms.Charting
 
             int legendOffset = ibihg();
             ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
-            m_view3D.myxne(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
+            m_view3D.CalcAutoMargins(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             m_legendBoxLayoutCalculator.UpdatePosition(this, m_view3D.m_legendBox3D, legendOffset);
 
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);

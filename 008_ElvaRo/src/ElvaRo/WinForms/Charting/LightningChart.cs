@@ -663,13 +663,13 @@ namespace ElvaRo.WinForms.Charting
 			// that the change starts.
 			ImageDrawnOnChart += ibijd;
 
-			// xwzht and ibikg both take the new size and run under lmtfl, so they are applied as
+			// xwzht and OnResizeInner both take the new size and run under lmtfl, so they are applied as
 			// one step with respect to other holders of that lock.
 			lock (m_renderingStateLock)
 			{
 				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
 
-				ibikg(width, height, false);
+				OnResizeInner(width, height, false);
 			}
 
 			//Wait for render tick to capture image.
@@ -937,7 +937,7 @@ namespace ElvaRo.WinForms.Charting
 			lock (m_renderingStateLock)
 			{
 				m_rd.PrepareRenderTargetSurfaceForSave(width, height);
-				ibikg(width, height, false);
+				OnResizeInner(width, height, false);
 			}
 
 			// For EMF, the file named by lmtdp is passed to ibijh right after the resize and
@@ -1154,10 +1154,10 @@ namespace ElvaRo.WinForms.Charting
 				m_viewPie3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-				horizontalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
+				horizontalScrollBar.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-				verticalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
+				verticalScrollBar.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 		}
 
 		/// <summary>
@@ -1177,10 +1177,10 @@ namespace ElvaRo.WinForms.Charting
 				// scroll bars here. Modifiers come from the event arguments rather than from
 				// ibilk.
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-					horizontalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
+					horizontalScrollBar.KeyStateChanged(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-					verticalScrollBar.bwkkc(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
+					verticalScrollBar.KeyStateChanged(ChartExtensions.KeysToKeyCode(eventArgs.KeyCode), ChartExtensions.KeysToModifiers(eventArgs.Modifiers), ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			}
 		}
 
@@ -1228,10 +1228,10 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_listHorizontalScrollBars != null)
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
-					horizontalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
+					horizontalScrollBar.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			if (m_listVerticalScrollBars != null)
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
-					verticalScrollBar.bwkkc(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
+					verticalScrollBar.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 		}
 		#endregion
 		#endregion

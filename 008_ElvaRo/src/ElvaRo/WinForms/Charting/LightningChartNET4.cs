@@ -462,7 +462,7 @@ namespace ElvaRo.WinForms.Charting {
 
             titleX += m_title.m_offset.m_iX;
             titleY += m_title.m_offset.m_iY;
-            PointFloat point = new PointFloat(titleX, titleY);
+            RenderingDefinitions.PointFloat point = new RenderingDefinitions.PointFloat(titleX, titleY);
             SharedFont textStyle = m_title.m_font;
             // The text size is measured only once, then cached; an empty rect means it still has
             // to be measured.
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting {
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
-                    this.DrawRect(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
+                    this.DrawRect(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, m_title.m_bLimitInsideGraphMargins, this.m_viewXY.natrc, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2, false, false);
                     // The renderer clip is saved and set back after drawing, so the title's own
                     // clip does not affect later drawing.
                     RectangleRD previousClip = this.m_rd.GetClipRect();

@@ -31,6 +31,9 @@ namespace ElvaRo.WinForms.Charting
         /// Donut.
         /// </summary>
         [Description("Donut.")]
-        Donut
+        Donut,
+
+        // Alias of Pie: the pie branch beside Donut in PieSlice names it Normal (016 PieStyle3D has Pie/Donut).
+        Normal = Pie
     }
 }

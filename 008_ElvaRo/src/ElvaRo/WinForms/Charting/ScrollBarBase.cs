@@ -1307,98 +1307,74 @@ namespace ElvaRo.WinForms.Charting
             m_timer.Interval = m_iRepeatIntervalMs;
         }
 
-        internal void HandleKey(VirtualKey vk, KeyCode k, VirtualKeyModifiers mod)
+        // Joined from 016 ScrollBarBase.cs KeyStateChanged (the key handler the chart's OnKeyDown/OnKeyUp call, first-commit name bwkkc,
+        // with the core's CommonKey/ModKeys/KeyEventType). The first-commit HandleKey holds the same steps on key types the callers do not pass
+        // (ScrollBarBase.Uncalled.cs). 016 → 008: m_bFocused → m_bDrawKeyControlBorder (set by the same click statements), IsValidRef → ChartExtensions.IsValid,
+        // SetValueInternal → SetValue, ChildPropertyChanged → ExecPropertyChanged. As in 016, the key state (down/up) is not tested.
+        internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey key, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType keyState)
         {
-            if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled) return;
-            // Keys act only after the bar has been clicked, which turns on the focus border.
-            // Clicking elsewhere turns it off again.
-            if (!m_bDrawKeyControlBorder) return;
+            if (!m_bKeyControlEnabled || !m_bVisible || !m_bEnabled || !m_bDrawKeyControlBorder) return;
 
-            bool bTriggered = false;
-            if (mod == VirtualKeyModifiers.None)
+            bool handled = false;
+            if (modifiers == ElvaRo.Common.InternalEnums.ModKeys.None)
             {
-                if (vk == VirtualKey.vkPageUp)
+                double newValue = m_dValue;
+                ScrollBarScrollType type = ScrollBarScrollType.SmallIncrement;
+                if (key == ElvaRo.Common.InternalEnums.CommonKey.PageUp)
                 {
-                    double dScrollValue = m_dValue - m_dLargeChange;
-                    if (dScrollValue < m_dMinimum) dScrollValue = m_dMinimum;
-                    if (dScrollValue > m_dMaximum) dScrollValue = m_dMaximum;
-                    if (dScrollValue > m_dValue) dScrollValue = m_dMinimum;
-                    if (ChartExtensions.IsValid(m_Chart, false) == true)
-                    {
-                        ScrollEventArgs e = new ScrollEventArgs();
-                        e.NewValue = dScrollValue;
-                        e.OldValue = m_dValue;
-                        e.Type = ScrollBarScrollType.LargeDecrement;
-                        RaiseScroll(e);
-                        if (m_dValue != e.OldValue) dScrollValue = m_dValue;
-                    }
-                    SetValue(dScrollValue);
-                    bTriggered = true;
+                    newValue = m_dValue - m_dLargeChange;
+                    if (newValue < m_dMinimum) newValue = m_dMinimum;
+                    if (newValue > m_dMaximum) newValue = m_dMaximum;
+                    if (newValue > m_dValue) newValue = m_dMinimum;
+                    type = ScrollBarScrollType.LargeDecrement;
+                    handled = true;
                 }
-                else if (vk == VirtualKey.vkPageDown)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.PageDown)
                 {
-                    double dScrollValue = m_dValue + m_dLargeChange;
-                    if (dScrollValue < m_dMinimum) dScrollValue = m_dMinimum;
-                    if (dScrollValue > m_dMaximum) dScrollValue = m_dMaximum;
-                    if (dScrollValue < m_dValue) dScrollValue = m_dMaximum;
-                    if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
-                    // Check if event is cancelled
-                    if (ChartExtensions.IsValid(m_Chart, false) == true)
-                    {
-                        ScrollEventArgs e = new ScrollEventArgs();
-                        e.NewValue = dScrollValue;
-                        e.OldValue = m_dValue;
-                        e.Type = ScrollBarScrollType.LargeIncrement;
-                        RaiseScroll(e);
-                        if (m_dValue != e.OldValue) dScrollValue = m_dValue;
-                    }
-                    SetValue(dScrollValue);
-                    bTriggered = true;
+                    newValue = m_dValue + m_dLargeChange;
+                    if (newValue < m_dMinimum) newValue = m_dMinimum;
+                    if (newValue > m_dMaximum) newValue = m_dMaximum;
+                    if (newValue < m_dValue) newValue = m_dMaximum;
+                    if (newValue > m_dMaximum - m_dLargeChange + 1) newValue = m_dMaximum - m_dLargeChange + 1;
+                    type = ScrollBarScrollType.LargeIncrement;
+                    handled = true;
                 }
-                else if (vk == VirtualKey.vkUp || vk == VirtualKey.vkLeft)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.Left || key == ElvaRo.Common.InternalEnums.CommonKey.Up)
                 {
-                    double dScrollValue = m_dValue - m_dSmallChange;
-                    if (dScrollValue < m_dMinimum) dScrollValue = m_dMinimum;
-                    if (dScrollValue > m_dMaximum) dScrollValue = m_dMaximum;
-                    if (dScrollValue > m_dValue) dScrollValue = m_dMinimum;
-                    // Stepping backward is also capped to the last full page, so a value that lies
-                    // above that cap moves down to it.
-                    if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
-                    // Check if event is cancelled
-                    if (ChartExtensions.IsValid(m_Chart, false) == true)
-                    {
-                        ScrollEventArgs e = new ScrollEventArgs();
-                        e.NewValue = dScrollValue;
-                        e.OldValue = m_dValue;
-                        e.Type = ScrollBarScrollType.SmallDecrement;
-                        RaiseScroll(e);
-                        if (m_dValue != e.OldValue) dScrollValue = m_dValue;
-                    }
-                    SetValue(dScrollValue);
-                    bTriggered = true;
+                    newValue = m_dValue - m_dSmallChange;
+                    if (newValue < m_dMinimum) newValue = m_dMinimum;
+                    if (newValue > m_dMaximum) newValue = m_dMaximum;
+                    if (newValue > m_dValue) newValue = m_dMinimum;
+                    if (newValue > m_dMaximum - m_dLargeChange + 1) newValue = m_dMaximum - m_dLargeChange + 1;
+                    type = ScrollBarScrollType.SmallDecrement;
+                    handled = true;
                 }
-                else if (vk == VirtualKey.vkDown || vk == VirtualKey.vkRight)
+                else if (key == ElvaRo.Common.InternalEnums.CommonKey.Right || key == ElvaRo.Common.InternalEnums.CommonKey.Down)
                 {
-                    double dScrollValue = m_dValue + m_dSmallChange;
-                    if (dScrollValue < m_dMinimum) dScrollValue = m_dMinimum;
-                    if (dScrollValue > m_dMaximum) dScrollValue = m_dMaximum;
-                    if (dScrollValue < m_dValue) dScrollValue = m_dMaximum;
-                    if (dScrollValue > m_dMaximum - m_dLargeChange + 1) dScrollValue = m_dMaximum - m_dLargeChange + 1;
-                    // Check if event is cancelled
+                    newValue = m_dValue + m_dSmallChange;
+                    if (newValue < m_dMinimum) newValue = m_dMinimum;
+                    if (newValue > m_dMaximum) newValue = m_dMaximum;
+                    if (newValue < m_dValue) newValue = m_dMaximum;
+                    if (newValue > m_dMaximum - m_dLargeChange + 1) newValue = m_dMaximum - m_dLargeChange + 1;
+                    type = ScrollBarScrollType.SmallIncrement;
+                    handled = true;
+                }
+                if (handled)
+                {
+                    // A Scroll handler may change the value; its value is then kept.
                     if (ChartExtensions.IsValid(m_Chart, false) == true)
                     {
                         ScrollEventArgs e = new ScrollEventArgs();
-                        e.NewValue = dScrollValue;
+                        e.NewValue = newValue;
                         e.OldValue = m_dValue;
-                        e.Type = ScrollBarScrollType.SmallIncrement;
+                        e.Type = type;
                         RaiseScroll(e);
-                        if (m_dValue != e.OldValue) dScrollValue = m_dValue;
+                        if (m_dValue != e.OldValue) newValue = m_dValue;
                     }
-                    SetValue(dScrollValue);
-                    bTriggered = true;
+                    SetValue(newValue);
                 }
             }
-            if (bTriggered) ExecPropertyChanged(this, this, 512u, "");
+            if (handled) ExecPropertyChanged(this, this, 512u, "");
         }
 				
 		#region Value

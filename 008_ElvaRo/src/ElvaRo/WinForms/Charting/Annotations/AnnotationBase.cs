@@ -4828,10 +4828,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                         navfo,
                                         navfs,
                                         navfq,
-                                        -m_iMouseMoveOffsetFromDownY,
-                                        m_iMouseMoveOffsetFromDownX,
-                                        m_iMouseMoveOffsetFromDownY,
-                                        -m_iMouseMoveOffsetFromDownX,
+                                        -m_iMouseYDiffer,
+                                        m_iMouseXDiffer,
+                                        m_iMouseYDiffer,
+                                        -m_iMouseXDiffer,
                                         false);
                                 }
                                 else
@@ -4843,10 +4843,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                         navfp,
                                         navft,
                                         navfr,
-                                        -m_iMouseMoveOffsetFromDownY,
-                                        m_iMouseMoveOffsetFromDownX,
-                                        m_iMouseMoveOffsetFromDownY,
-                                        -m_iMouseMoveOffsetFromDownX,
+                                        -m_iMouseYDiffer,
+                                        m_iMouseXDiffer,
+                                        m_iMouseYDiffer,
+                                        -m_iMouseXDiffer,
                                         false);
                                 }
                             }
@@ -4861,8 +4861,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                 else
                                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                                 {
-                                    m_pnLocationScreenCoords.m_dX = m_iMouseMoveOffsetFromDownX + navhe.X;
-                                    m_pnLocationScreenCoords.m_dY = m_iMouseMoveOffsetFromDownY + navhe.Y;
+                                    m_pnLocationScreenCoords.m_dX = m_iMouseXDiffer + navhe.X;
+                                    m_pnLocationScreenCoords.m_dY = m_iMouseYDiffer + navhe.Y;
 
                                     if (m_locationScreenCoordinatesChangedByUser != null)
                                     {
@@ -4879,8 +4879,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                                 else
                                 if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                                 {
-                                    m_pnLocationRelativeOffset.m_dY = m_iMouseMoveOffsetFromDownY + navhf.Y;
-                                    m_pnLocationRelativeOffset.m_dX = m_iMouseMoveOffsetFromDownX + navhf.X;
+                                    m_pnLocationRelativeOffset.m_dY = m_iMouseYDiffer + navhf.Y;
+                                    m_pnLocationRelativeOffset.m_dX = m_iMouseXDiffer + navhf.X;
 
                                     if (m_locationRelativeOffsetChangedByUser != null)
                                     {

@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
-            if (IsDisposed)
+            if (m_bIsDisposed)
             {
                 return false;
             }
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // Resolves a pending index once the chart is loaded; the index is not range checked
             // here, so an index past the end of the axis list throws.
-            if (m_axisPolar == null && m_Chart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && ChartExtensions.IsValid(m_Chart, false) && m_iAssignPolarAxisIndex >= 0)
             {
                 m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bAxisAssigned = true;
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // When the axis was already held, the stored index is refreshed from its current place
             // in the list, so removing or reordering axes keeps the index accurate; it becomes -1
             // if the axis is gone.
-            if (!bAxisAssigned && m_axisPolar != null && m_Chart.IsLoaded(false))
+            if (!bAxisAssigned && m_axisPolar != null && ChartExtensions.IsValid(m_Chart, false))
             {
                 m_iAssignPolarAxisIndex = m_Chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
             }
@@ -357,7 +357,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// </summary>
         private bool AssignPolarAxis(int index)
         {
-            if (m_Chart.IsLoaded(false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
                 AxisPolar previousAxis = m_axisPolar;
                 if (index == -1)
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // The new position is the render location at button-down plus the mouse movement
                 // since then. Example: (100, 80) with a move from (10, 10) to (25, 5) gives (115,
                 // 75).
-                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - m_pnButtonDownLocation.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - m_pnButtonDownLocation.Y)), iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - navfu.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();
@@ -402,14 +402,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
         {
             PointFloat offset;
-            offset = m_pnLocationRenderOffset;
+            offset = navfq;
 
             if (m_axisPolar != null)
             {
                 double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
                 // The render offset plus the stored location offset is turned back into angle and
                 // amplitude.
-                m_axisPolar.CoordToValue(m_iRenderOffsetX + (int)offset.X, m_iRenderOffsetY + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
+                m_axisPolar.CoordToValue(m_iMouseXDiffer + (int)offset.X, m_iMouseYDiffer + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
                 m_locationAxisValues.NotifyValueChanged();

@@ -1093,9 +1093,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 delta = anfrr;
             else if (sweepPageIndex == 1)
                 delta = anfrs;
-            if (natkp.anfjc(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
+            if (natkp.anfjc(m_iMouseXDiffer + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
-            if (amzcq.anfjc(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
+            if (amzcq.anfjc(m_iMouseYDiffer + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
             m_locationAxisValues.amymx();
         }

@@ -1024,11 +1024,11 @@ namespace ElvaRo.WinForms.Charting.Axes
             View3D view3D = m_Parent as View3D;
             foreach (WallBase wall in view3D.GetWalls())
             {
-                if ((object)wall.mtzkn() == this)
+                if ((object)wall.GetAxisX() == this)
                 {
                     list.Add(wall);
                 }
-                else if ((object)wall.mtzko() == this)
+                else if ((object)wall.GetAxisY() == this)
                 {
                     list.Add(wall);
                 }
@@ -1496,7 +1496,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             float distance = 0f;
             if (useDIP)
             {
-                UserInteractiveObject.mtwmo(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             }
             // Hit testing uses the last ray seen by the interaction or hit-test calls, not x and
             // y.

@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using ElvaRo.WinForms.Charting.Extensions;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -2330,7 +2331,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_bCustomTicksEnabled)
             {
-                List<CustomAxisTick> customTicks = nauye;
+                CustomAxisTickCollection customTicks = nauye;
                 int count = customTicks.Count;
                 double[] tickValues = new double[count];
                 int found = 0;
@@ -2575,7 +2576,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    List<CustomAxisTick> customTicks = nauyf;
+                    CustomAxisTickCollection customTicks = nauyf;
                     int count = customTicks.Count;
                     double[] gridValues = new double[count];
                     lengths = new double[count];

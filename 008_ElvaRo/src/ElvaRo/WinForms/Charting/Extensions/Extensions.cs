@@ -1,5 +1,5 @@
 // Written from its callers (ChartExtensions, InternalExtensions, AxisRoundBase, SmithGridLine, Views):
-// declared nowhere in this part; angle and DIP conversions, the DIP ones on the core's DPI factors.
+// declared nowhere in this part; angle and DIP conversions, the DIP ones on the core's DPI factors (extensions on float, as 016 Extensions).
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.Extensions
@@ -16,12 +16,12 @@ namespace ElvaRo.WinForms.Charting.Extensions
             return ChartExtensions.DegToRad(deg);
         }
 
-        internal static float PxToDip(float px, bool useXDirection = true)
+        internal static float PxToDip(this float px, bool useXDirection = true)
         {
             return DpiHelper.PxToDip(px, useXDirection);
         }
 
-        internal static float DipToPx(float dip, bool useXDirection = true)
+        internal static float DipToPx(this float dip, bool useXDirection = true)
         {
             return DpiHelper.DipToPx(dip, useXDirection);
         }

@@ -5,6 +5,7 @@ using System.IO;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.Common.InternalExtensions;
+using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 
 namespace ElvaRo.WinForms.Charting.Maps
 {
@@ -215,7 +216,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             m_strLastFetchFailedPath = m_strPathWithBackslash;
                             if (m_tileLayer != null)
                             {
-                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.HandleChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
+                                if (m_tileLayer.m_Chart.IsValidRef(false)) { m_tileLayer.m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.SaveToFileFailed, m_tileLayer, "Could not save map tile to cache. Please update cache folder.", ex.StackTrace, false, ex); }
                             }
                         }
                         finally
@@ -269,8 +270,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 							if (lastEx != null) // don't log normal cache reading
 							{
-                                DbgOut.LogFormat("{0} tile cache read succeeded, retry count:{1} fail: {2}",
-                                    DateTime.Now.ToString(), iCount.ToString(), lastEx.ToString());
+                                // 016 logs the retry here through DbgOut.LogFormat, whose body is empty; this flavour has no DbgOut.
 							}
 
 						    return true;

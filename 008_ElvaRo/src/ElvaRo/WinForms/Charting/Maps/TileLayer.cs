@@ -862,7 +862,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			// is smaller, with a minimum of 1. For example, 8 cores with affinity 4 give 4
 			// providers.
 			m_iTileProviderCount = System.Environment.ProcessorCount - 1;
-			var procCoresFromAffinity = LightningChart.GetProcessorCountFromAffinity();
+			var procCoresFromAffinity = LightningChart.__embed_GetLogicalProcessorCount();
 			if (0 < procCoresFromAffinity && procCoresFromAffinity < m_iTileProviderCount)
 			{
 				m_iTileProviderCount = procCoresFromAffinity;
@@ -1980,7 +1980,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		private void DrawGDIBitmap(RectangleRD rectTarget, LightningChart lc, bool bXReversed, bool bYReversed, IBitmapData bitmapData)
 		{
 			if (lc != null) {
-				if (lc.m_rdGDI != null) {
+				if (lc.lmtlq != null) {
 					if (bitmapData != null) {
 						Bitmap b = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(bitmapData);
 						if (bXReversed && !bYReversed)
@@ -2003,14 +2003,14 @@ namespace ElvaRo.WinForms.Charting.Maps
 							b = bm;
 						}
 						
-						if (lc.m_dcGDI.m_destination == Destination.FileSVG) {
-							if (lc.m_bAllowBitmapSaveOnSVG && lc.m_rdGDI.m_graphicsSVG != null) {
-								lc.m_rdGDI.m_graphicsSVG.DrawImage(b, rectTarget.ToRectangle());
+						if (lc.m_dcGDI.botgm == Destination.FileSVG) {
+							if (lc.m_bAllowBitmapSaveOnSVG && lc.lmtlq.hjsza != null) {
+								lc.lmtlq.hjsza.DrawImage(b, rectTarget.ToRectangle());
 							}
 						}
 						else {
-							if (lc.m_rdGDI.m_graphics != null) {
-								lc.m_rdGDI.m_graphics.DrawImage(b, rectTarget.ToRectangle());
+							if (lc.lmtlq.hjsyz != null) {
+								lc.lmtlq.hjsyz.DrawImage(b, rectTarget.ToRectangle());
 							}
 						}
 						b.Dispose();

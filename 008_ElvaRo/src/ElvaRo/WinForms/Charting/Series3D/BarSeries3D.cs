@@ -1343,11 +1343,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.amyox(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
-            ChartTools.amyoh(separator, out char separator2, out _);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out char separator2, out _);
             List<BarSeriesValue3D> list = new List<BarSeriesValue3D>();
             bool readRow(string row)
             {
@@ -1366,8 +1366,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 list.Add(barSeriesValue3D);
                 return true;
             }
-            ChartTools.rulfc reader = new ChartTools.rulfc(readRow);
-            if (ChartTools.amypa(file, separator, reader).Item1)
+            ChartTools.CsvLineReader reader = new ChartTools.CsvLineReader(readRow);
+            if (ChartTools.ReadCsvFile(file, separator, reader).Item1)
             {
                 // Values are replaced only when the reader reports success; assigning Values sets
                 // the count to the list size and rebuilds draw data.
@@ -1380,13 +1380,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool result = false;
-            ChartTools.amyoy(file);
+            ChartTools.TryDelete(file);
             using (StreamWriter streamWriter = File.CreateText(file))
             {
                 if (m_aValues != null)
                 {
                     BarSeriesValue3D barSeriesValue3D = null;
-                    ChartTools.amyoh(separator, out var separator2, out var separatorDecimalPoint);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out var separator2, out var separatorDecimalPoint);
                     streamWriter.WriteLine("X" + separator2 + "Y" + separator2 + "Z" + separator2 + "Text");
                     BarSeriesValue3D[] values = m_aValues;
                     // Only counted values are written, with nulls skipped; the header is written

@@ -2532,7 +2532,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       context.Series = that;
 
       // An unreadable file ends the load before any array is touched.
-      context.Success = ChartTools.whynq(file);
+      context.Success = ChartTools.FileExists(file);
 
       if (context.Success == false)
       {
@@ -2547,29 +2547,29 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
       try
       {
-        ChartTools.gyngk fileParse = null;
+        ChartTools.CsvLineReader fileParse = null;
 
         if (this.m_pointsType == PointsType3D.Points)
         {
           context.Points = new List<SeriesPoint3D>();
-          fileParse = new ChartTools.gyngk(context.ParsePoint);
+          fileParse = new ChartTools.CsvLineReader(context.ParsePoint);
         }
         else if (this.m_pointsType == PointsType3D.CompactPoints)
         {
           context.PointsCompact = new List<SeriesPointCompact3D>();
-          fileParse = new ChartTools.gyngk(context.ParsePointCompact);
+          fileParse = new ChartTools.CsvLineReader(context.ParsePointCompact);
         }
         else if (this.m_pointsType == PointsType3D.CompactPointsColor)
         {
           context.PointsCompactColored = new List<SeriesPointCompactColored3D>();
-          fileParse = new ChartTools.gyngk(context.ParsePointCompactColored);
+          fileParse = new ChartTools.CsvLineReader(context.ParsePointCompactColored);
         }
         else
         {
           throw new NotSupportedException();
         }
 
-        Tuple<bool, string> result = ChartTools.whynt(file, separator, fileParse);
+        Tuple<bool, string> result = ChartTools.ReadCsvFile(file, separator, fileParse);
 
         context.Success = result.Item1;
       }

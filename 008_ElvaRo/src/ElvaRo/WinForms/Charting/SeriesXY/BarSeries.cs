@@ -633,8 +633,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return false;
                 }
                 BarSeriesValue point = new BarSeriesValue();
-                point.Location = DoubleOld(split[0]);
-                point.Value = DoubleOld(split[1]);
+                point.Location = SafeParse(split[0]);
+                point.Value = SafeParse(split[1]);
                 point.Text = split[2];
                 // Loaded values start with no cached rectangle and no range position (-1), so the
                 // draw code computes them fresh.

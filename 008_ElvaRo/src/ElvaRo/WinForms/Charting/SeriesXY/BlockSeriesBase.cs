@@ -184,7 +184,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     throw new ObjectDisposedException(gtbbp.ljpln(13076), gtbbp.ljpln(13060));
                 }
                 // Clamps the keep level to 1..100.
-                ChartTools.whyoe<int>(1, 100, ref value, ref value);
+                ChartTools.LimitMinAndMaxToValues(1, 100, ref value, ref value);
                 m_iScrollModePointsKeepLevel = value;
             }
         }

@@ -2955,8 +2955,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
 
                         SeriesPoint points = new SeriesPoint();
-                        points.X = this.StringToDouble(aLine[0]);
-                        points.Y = this.StringToDouble(aLine[1]);
+                        points.X = this.SafeParse(aLine[0]);
+                        points.Y = this.SafeParse(aLine[1]);
                         pointList.Add(points);
 
                         return true;
@@ -2982,12 +2982,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
 
                         SeriesErrorPoint points = new SeriesErrorPoint();
-                        points.X = this.StringToDouble(aLine[0]);
-                        points.Y = this.StringToDouble(aLine[1]);
-                        points.ErrorXMinus = this.StringToDouble(aLine[2]);
-                        points.ErrorXPlus = this.StringToDouble(aLine[3]);
-                        points.ErrorYMinus = this.StringToDouble(aLine[4]);
-                        points.ErrorYPlus = this.StringToDouble(aLine[5]);
+                        points.X = this.SafeParse(aLine[0]);
+                        points.Y = this.SafeParse(aLine[1]);
+                        points.ErrorXMinus = this.SafeParse(aLine[2]);
+                        points.ErrorXPlus = this.SafeParse(aLine[3]);
+                        points.ErrorYMinus = this.SafeParse(aLine[4]);
+                        points.ErrorYPlus = this.SafeParse(aLine[5]);
                         pointList.Add(points);
 
                         return true;

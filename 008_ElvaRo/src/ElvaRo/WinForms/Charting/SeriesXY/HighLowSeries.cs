@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.m_oLockFont = LockFactory.CreateLock(LockKind.Font);
             m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_oLockFont, m_title);
 
-            ChartTools.SetColorRD(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
+            ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
             // These are changeble.
             m_title.m_shadow.Style = m_title.m_shadow.m_style;
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             #region Default values
             m_lineStyleLow.m_dWidth = 2f;
             m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
-            ChartTools.SetColorRD(ref m_lineStyleLow.natja, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyleLow.natja, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
             #endregion
 
             // Set current value to constructed attribs
@@ -443,16 +443,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // StringSplitOptions.None keeps empty fields. With ';' as separator, "1;;2" splits
                 // into three fields with an empty middle one and passes the count check. A
                 // trailing separator, as in "1;2;3;", gives four fields and the row is rejected.
-                var p = s.Split(separatorChar, StringSplitOptions.None);
+                var p = s.Split(new char[] { separatorChar }, StringSplitOptions.None);
 
                 if (p.Length != 3)
                     return false;
 
                 HighLowSeriesPoint hlp = new HighLowSeriesPoint();
 
-                hlp.X = StringToFloat(p[0]);
-                hlp.YHigh = StringToFloat(p[1]);
-                hlp.YLow = StringToFloat(p[2]);
+                hlp.X = SafeParse(p[0]);
+                hlp.YHigh = SafeParse(p[1]);
+                hlp.YLow = SafeParse(p[2]);
 
                 csvPoints.Add(hlp);
 

@@ -387,7 +387,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
             // dependency properties with SetCurrentValue, so that local values set later still
             // win.
-            ChartTools.mtufq(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
+            ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
             m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.natja));
@@ -1220,13 +1220,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        angels[i] = ChartTools.mtufi((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
+                        angels[i] = ChartTools.fxAtan2((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
                           (float)(m_aLineSegments[index].BX - m_aLineSegments[index].AX));
                     }
                 }
                 else
                 {
-                    angels[i] = ChartTools.mtufi(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
+                    angels[i] = ChartTools.fxAtan2(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
                       aPoints[i * 2 + 1].X - aPoints[i * 2].X);
                 }
             }
@@ -1527,7 +1527,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.mtuex(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
@@ -1536,10 +1536,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             char sepChar;
             char sepCharDot;
-            ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sepChar, out sepCharDot);
             // Every line must hold exactly four fields: x1, y1, x2, y2. A false return for any
             // line fails the whole load, and Lines is then left unchanged.
-            bool bSuccess = ChartTools.mtufa(file, separator, (line) =>
+            bool bSuccess = ChartTools.ReadCsvFile(file, separator, (line) =>
             {
                 // line is separated by the custom divider
                 string[] pieces = line.Split(sepChar);
@@ -1549,10 +1549,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return false;
                 }
                 SegmentLine segment = new SegmentLine();
-                segment.AX = muaoc(pieces[0]);
-                segment.AY = muaoc(pieces[1]);
-                segment.BX = muaoc(pieces[2]);
-                segment.BY = muaoc(pieces[3]);
+                segment.AX = SafeParse(pieces[0]);
+                segment.AY = SafeParse(pieces[1]);
+                segment.BX = SafeParse(pieces[2]);
+                segment.BY = SafeParse(pieces[3]);
                 listSegments.Add(segment);
                 return true;
             }).Item1;
@@ -1571,7 +1571,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             // This may fail, but the outcome doesn't matter
-            ChartTools.mtuey(file);
+            ChartTools.DeleteFile(file);
 
             // Open file
             bool result = false;
@@ -1581,7 +1581,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     char sepChar;
                     char sepCharDot;
-                    ChartTools.mtueh(separator, out sepChar, out sepCharDot);
+                    ChartTools.SeparatorCSV_GetValuesForSeries(separator, out sepChar, out sepCharDot);
 
                     // Write column headers
                     writer.WriteLine("x1" + sepChar.ToString() + "y1" + sepChar.ToString() +
@@ -1593,10 +1593,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         SegmentLine segment = m_aLineSegments[i];
                         var strSegment = string.Format("{0}" + sepChar.ToString() + "{1}" + sepChar.ToString() + "{2}" + sepChar.ToString() + "{3}",
-                          ChartTools.mtuei(segment.AX, sepCharDot),
-                          ChartTools.mtuei(segment.AY, sepCharDot),
-                          ChartTools.mtuei(segment.BX, sepCharDot),
-                          ChartTools.mtuei(segment.BY, sepCharDot));
+                          ChartTools.DoubleValueToLineCSV(segment.AX, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.AY, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.BX, sepCharDot),
+                          ChartTools.DoubleValueToLineCSV(segment.BY, sepCharDot));
 
                         writer.WriteLine(strSegment);
                     }

@@ -1962,8 +1962,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return false;
                     }
                     SeriesPoint pt = new SeriesPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = SafeParse(a[0]);
+                    pt.Y = SafeParse(a[1]);
                     aPtList.Add(pt);
                     return true;
                 };
@@ -1978,8 +1978,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = SafeParse(a[0]);
+                    pt.Y = SafeParse(a[1]);
                     aPtList2.Add(pt);
                     return true;
                 };

@@ -1254,8 +1254,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return false;
                 }
 
-                double x = ParseDouble(parts[0]);
-                double y = ParseDouble(parts[1]);
+                double x = SafeParse(parts[0]);
+                double y = SafeParse(parts[1]);
 
                 dLastX = x;
 

@@ -1469,6 +1469,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             return b;
         }
+        // UpdateXAxisIndex/UpdateYAxisIndex: joined from 016 SeriesBaseXY.UpdateAxisIndex (one method there, per axis kind here): the index is
+        // the axis' position in the view's axis list, -1 once it was removed. First-commit bodies (on ViewXY.FindXAxis/FindYAxis, declared
+        // nowhere): SeriesBaseXY.Uncalled.cs.
         private bool UpdateXAxisIndex(AxisX axisX, ref int index)
         {
             int temp = index;
@@ -1476,10 +1479,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (view != null)
             {
-                // FindXAxis may reassign xAxis, so the index is taken afterwards. An axis no
-                // longer in the list gives -1.
-                view.FindXAxis(this);
-                index = view.m_listXAxes.IndexOf(this.xAxis);
+                index = view.m_listXAxes.IndexOf(axisX);
             }
 
             return temp != index;
@@ -1491,8 +1491,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (view != null)
             {
-                view.FindYAxis(this);
-                index = view.m_listYAxes.IndexOf(this.yAxis);
+                index = view.m_listYAxes.IndexOf(axisY);
             }
 
             return temp != index;

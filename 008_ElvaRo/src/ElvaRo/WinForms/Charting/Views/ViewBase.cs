@@ -131,12 +131,12 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             foreach (HorizontalScrollBar hsb in this.m_Chart.HorizontalScrollBars)
             {
-                hsb.ProccessInteractions();
+                hsb.Reset();
             }
 
             foreach (VerticalScrollBar vsb in this.m_Chart.VerticalScrollBars)
             {
-                vsb.ProccessInteractions();
+                vsb.Reset();
             }
         }
 

@@ -170,8 +170,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				endAngle = this.m_dEndAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			this.m_fRenderBeginAngle = (float)beginAngle;
-			this.m_dMinAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.mucxg(beginAngle, this.m_dMinAmplitude, false));
-			this.m_dMaxAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.mucxg(beginAngle, this.m_dMaxAmplitude, false));
+			this.m_dMinAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMinAmplitude, false));
+			this.m_dMaxAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMaxAmplitude, false));
 			if (this.m_aData != null)
 			{
 				// Steps count the gaps between samples, so 361 angle rows over 0 to 2π give a step
@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					distance = 0f;
 					this.m_iCursorAngleIndex = angleIndex;
 					this.m_iCursorAmplitudeIndex = amplitudeIndex;
-					nearestCoord = this.m_axisPolar.mucxg(angle, amplitude, false);
+					nearestCoord = this.m_axisPolar.ValueToCoord(angle, amplitude, false);
 				}
 			}
 			return result;

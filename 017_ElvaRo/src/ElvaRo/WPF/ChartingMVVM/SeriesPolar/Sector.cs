@@ -1008,7 +1008,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_interactionState == InteractionState.Selecting)
             {
                 double assy;
-                m_axisPolar.mucxh(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dDragStartAngle, out assy, false);
+                m_axisPolar.CoordToValue(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out m_dDragStartAngle, out assy, false);
                 m_dDragBeginAngle = m_dBeginAngle;
                 m_dDragEndAngle = m_dEndAngle;
             }
@@ -1016,7 +1016,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             {
                 double x = 0;
                 double y;
-                m_axisPolar.mucxh(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out x, out y, false);
+                m_axisPolar.CoordToValue(m_iMouseX, m_iMouseY, m_axisPolar.m_dGridDiameterMax / 2, out x, out y, false);
                 // Both edges shift by the same delta, which keeps the span. For a press at 0.5 rad
                 // and a pointer now at 0.8 rad, a sector from 0 to 0.5 moves to 0.3 to 0.8.
                 double xp = x - m_dDragStartAngle;
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             double posAmplitude = 0;
             // The pointer is converted with the same radius argument, half of mucyh, that the drag
             // code uses.
-            m_axisPolar.mucxh(x, y, m_axisPolar.m_dGridDiameterMax / 2, out posAngle, out posAmplitude, false);
+            m_axisPolar.CoordToValue(x, y, m_axisPolar.m_dGridDiameterMax / 2, out posAngle, out posAmplitude, false);
             // With InnerCircle clipping, points inside the axis' inner circle never count as over
             // the sector. These are points below the axis minimum, or above its maximum when
             // amplitude is reversed.
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             {
                 double ri = 0;
                 double ro = 0;
-                m_axisPolar.mucxf(out ri, out ro);
+                m_axisPolar.GetValueToCoordConversionValues(out ri, out ro);
                 // On a reversed amplitude axis the roles swap: the inner radius comes from
                 // MaxAmplitude and the outer from MinAmplitude. Each is then limited according to
                 // CenterClipping.
@@ -1222,8 +1222,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     }
                 }
 
-                m_dInnerRadius = m_pointCenter.mtsmw(m_axisPolar.mucxg(m_dBeginAngle, minAmplitude, false));
-                m_dOuterRadius = m_pointCenter.mtsmw(m_axisPolar.mucxg(m_dEndAngle, maxAmplitude, false));
+                m_dInnerRadius = m_pointCenter.mtsmw(m_axisPolar.ValueToCoord(m_dBeginAngle, minAmplitude, false));
+                m_dOuterRadius = m_pointCenter.mtsmw(m_axisPolar.ValueToCoord(m_dEndAngle, maxAmplitude, false));
             }
 
             double rotateBeginBorder = 0;

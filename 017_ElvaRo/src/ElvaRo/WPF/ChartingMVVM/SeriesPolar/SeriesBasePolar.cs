@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Gets the title text and returns whether the series is shown in the legend box.
         /// </summary>
-        internal override bool SetPieSampledRadiusEnd(out string titleText)
+        internal override bool GetNearestLeftDataPointIndex(out string titleText)
         {
             titleText = null;
 
@@ -508,6 +508,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             return m_bShowInLegendBox;
         }
 
+        // The clipping value SetCenterClipping stores (016 SeriesBasePolar.cs:52 m_CenterClipping); no 017/018 piece declares it.
+        private CenterClipping m_centerClipping = CenterClipping.Center;
+
         /// <summary>
         /// Returns true only on an actual change, so callers fire change notifications only when
         /// something differs.
@@ -517,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if(ClipValue != m_centerClipping)
             {
                 m_centerClipping = ClipValue;
-                m_bChartNeedsRedraw = true;
+                m_bCachedDrawingDataValid = false;
                 return true;
             }
             return false;
@@ -623,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             lock(m_lockDataPoints)
             {
-                m_bChartNeedsRedraw = true;
+                m_bCachedDrawingDataValid = false;
                 // Growth reallocates at 1.5 times the required size to amortise repeated appends.
                 // For example, 100 existing plus 20 new points give a capacity of 180.
                 if(m_iPointCount + points.Length > m_aPoints.Length)

@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     {
                         axisPolar = m_chart.m_viewPolar.m_listAxesPolar[0];
                     }
-                    axisPolar.mucxh(x, y, axisPolar.m_dGridDiameterMax / 2d, out dX, out dY, false);
+                    axisPolar.CoordToValue(x, y, axisPolar.m_dGridDiameterMax / 2d, out dX, out dY, false);
                 }
 
                 // Both axes must be known. Otherwise dX and dY keep the values computed above.

@@ -880,7 +880,7 @@ using SCG = System.Collections.Generic;
 
             if (v.m_XAxisFinal == axis || v.m_YAxisFinal == axis || v.m_ZAxisFinal == axis)
             {
-              v.sppld();
+              v.DisposeVolume();
             }
           }
         }

@@ -6,7 +6,7 @@ using System.Windows;
 using System;
 using ElvaRo.WPF.BindableCharting;
 using ElvaRo.WinForms.Charting.Axes;
-using VolumeShader = ElvaRo.RenderingEngine.DrawData;
+using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take (016 VolumeModel m_volume)
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -1320,7 +1320,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // Otherwise only the cheaper settings updates below run.
                     if (m_imgOutOfDate)
                     {
-                        int maxXYSize = m_Chart.m_rd.System3DLimits_Max_XY_Size;
+                        int maxXYSize = m_Chart.m_rd.MaxTextureSize();
                         // A slice wider or taller than the engine's limit is reported as a warning
                         // and not uploaded. For example, with a limit of 2048, a 4096x512 slice
                         // map fails this check.
@@ -1335,11 +1335,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             // is a new one created.
                             if (m_shader != null)
                             {
-                                m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModel(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_Chart.m_rd.UpdateVolume(m_shader, m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                             else
                             {
-                                m_shader = m_Chart.m_rd.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                                m_shader = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                             }
                         }
                         // This flag is cleared even after the size warning, so the warning appears
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     // current.
                     if (m_shader == null)
                     {
-                        m_shader = m_Chart.m_rd.CreateDirectX11AppBufferPerVolumeModel(m_imgData, m_width, m_height, m_amountOfSlices);
+                        m_shader = m_Chart.m_rd.CreateVolume(m_imgData, m_width, m_height, m_amountOfSlices);
                     }
 
                     // If creation returned null, there is nothing to configure, and the model
@@ -1362,7 +1362,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                     // Sampling-rate settings go to the engine as raw fields, so
                     // m_samplingRateOptions and its range must not be null here.
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelRenderSettings(
+                    m_Chart.m_rd.UpdateVolumeSamplingRateOptions(
                         m_shader,
                         m_samplingRateOptions.m_enabled,
                         m_samplingRateOptions.m_manualSamplingRate,
@@ -1371,17 +1371,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         m_samplingRateOptions.m_samplingRateRange.m_max,
                         m_samplingRateOptions.m_inerthness);
 
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelBrightness(
+                    m_Chart.m_rd.UpdateVolumeBrtightness(
                         m_shader,
                         (float)m_brightness.m_dR,
                         (float)m_brightness.m_dG,
                         (float)m_brightness.m_dB);
 
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelRayFunction(
+                    m_Chart.m_rd.UpdateVolumeRayFunction(
                         m_shader,
                         m_rayFunction);
 
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelDarkness(
+                    m_Chart.m_rd.UpdateVolumeDarkness(
                         m_shader,
                         (float)m_darkness.m_dR,
                         (float)m_darkness.m_dG,
@@ -1389,7 +1389,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     // Slice range and thresholds are narrowed from double to float per channel, in
                     // the order min XYZ/RGB then max XYZ/RGB.
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelSliceRange(
+                    m_Chart.m_rd.UpdateVolumeSliceRange(
                         m_shader,
                         (float)m_sliceRange.m_min.m_dX,
                         (float)m_sliceRange.m_min.m_dY,
@@ -1397,7 +1397,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_sliceRange.m_max.m_dX,
                         (float)m_sliceRange.m_max.m_dY,
                         (float)m_sliceRange.m_max.m_dZ);
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelThreshold(
+                    m_Chart.m_rd.UpdateVolumeThreashold(
                         m_shader,
                         (float)m_threshold.m_min.m_dR,
                         (float)m_threshold.m_min.m_dG,
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)m_threshold.m_max.m_dB);
                     // The clip range is always sent. The trailing flag decides whether the engine
                     // applies it.
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelClipRange(
+                    m_Chart.m_rd.UpdateColorToClip(
                         m_shader,
                         (float)this.m_ColorRangeToClip.m_min.m_dR,
                         (float)this.m_ColorRangeToClip.m_min.m_dG,
@@ -1417,13 +1417,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         (float)this.m_ColorRangeToClip.m_max.m_dB, 
                         this.m_ClipColorRange
                         );
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelOpacity(
+                    m_Chart.m_rd.UpdateVolumeOpacity(
                         m_shader, 
                         (float)this.m_opacity);
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelSmoothness(
+                    m_Chart.m_rd.UpdateVolumeSmoothness(
                         m_shader,
                         (float)this.m_smoothness);
-                    m_Chart.m_rd.UpdateDirectX11AppBufferPerVolumeModelEmptySpaceSkip(
+                    m_Chart.m_rd.UpdateVolumeEmptySpaceSkippingSamplingRate(
                         m_shader,
                         this.m_emptySpaceSkipping);
                 }

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_categoryText3 = "";
             m_categoryText4 = "";
             m_categoryText5 = "";
-            m_fontCategory = m_fontCategoryRef.ToLeviathanFont();
+            m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             source.m_enumCategorization = newValue;
             // A categorization change marks only Render, while colour and surface scale changes
             // mark Data.
-            source.SetDirtyFlags(DirtyFlags.Render, null);
+            source.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The rendering font is always derived from the current WPF font, so the two stay in
             // step.
-            source.m_fontCategory = source.m_fontCategoryRef.ToLeviathanFont();
-            source.SetDirtyFlags(DirtyFlags.Render, null);
+            source.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(source.m_fontCategoryRef);
+            source.InvalidateChart(16u, null);
         }
 
         /// <summary>
@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
 
             source.handleCategroyColor(newValue);
-            source.SetDirtyFlags(DirtyFlags.Data, null);
+            source.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // A null value is replaced by a fresh default, so SurfaceScales never stays null.
             source.handleSurfaceScaleColors(newValue);
-            source.SetDirtyFlags(DirtyFlags.Data, null);
+            source.InvalidateChart(0u, null);
         }
 
         private void _initFonts()

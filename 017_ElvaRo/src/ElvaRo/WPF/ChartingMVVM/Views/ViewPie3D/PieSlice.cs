@@ -420,8 +420,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // Field initializers do not run on deserialization, and the NonSerialized fields come
             // back as defaults. The legend object, mesh flag, vectors and render colours are
             // rebuilt here from the serialized UI colours.
-            m_colorPie = ChartTools.ColorToColorRD(m_colorPieUI);
-            m_title.m_color = ChartTools.ColorToColorRD(m_title.m_colorUI);
+            m_colorPie = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorPieUI);
+            m_title.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_title.m_colorUI);
         }
 
         #region Tree logic.

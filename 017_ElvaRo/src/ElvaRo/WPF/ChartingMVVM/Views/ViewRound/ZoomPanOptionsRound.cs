@@ -205,9 +205,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			_this.m_ppZoomPadding = (System.Windows.Thickness)args.NewValue;
 			// Options that have no owner, or whose owner is not a round view, only cache the
 			// value.
-			if (_this.m_view2D is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase)
+			if (_this.m_owner is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase)
 			{
-				(_this.m_view2D as ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase).InvalidateMargins();
+				(_this.m_owner as ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase).MarginChangeByClipping();
 			}
 		}
 		#endregion
