@@ -23,6 +23,9 @@ using BorderType = ElvaRo.WPF.ChartingMVVM.BorderType;
 using LinePattern = ElvaRo.WPF.ChartingMVVM.LinePattern;
 using Shape = ElvaRo.WPF.ChartingMVVM.Shape;
 using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
+using tasio = ElvaRo.RenderingDefinitions.GradientFillPoint;
+using tasip = ElvaRo.RenderingDefinitions.Shape;
+using tasjr = ElvaRo.RenderingDefinitions.PointFloatColored;
 using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
 using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 using GradientFillPoint = ElvaRo.WPF.ChartingMVVM.GradientFillPoint;
@@ -1592,22 +1595,22 @@ internal class GdiRenderer : IDisposable
   {
     RenderPrimitive shapes = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Points);
     shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(style.m_color1));
-    tashn<ColorRD> fillColors = (tashn<ColorRD>)style.m_color1;
-    tashn<ColorRD> borderColors = (tashn<ColorRD>)style.m_colorBorder;
+    SingleItemArrayConverter<ColorRD> fillColors = (SingleItemArrayConverter<ColorRD>)style.m_color1;
+    SingleItemArrayConverter<ColorRD> borderColors = (SingleItemArrayConverter<ColorRD>)style.m_colorBorder;
     bool hollowShape = false;
     bool usePointColors = coloringTarget != default(PointColoringTarget) && pointColors != null && pointColors.Length != 0;
 
     if (usePointColors)
     {
       ColorRD[] colors = new ColorRD[pointColors.Length];
-      Parallel.For(0, pointColors.Length, tasei.amsvv, i => colors[i] = ColorRD.FromArgb(pointColors[i]));
+      Parallel.For(0, pointColors.Length, ElvaRo.SM.DefaultParallelOptions, i => colors[i] = ColorRD.FromArgb(pointColors[i]));
       if (coloringTarget == PointColoringTarget.Color1)
       {
-        fillColors = (tashn<ColorRD>)colors;
+        fillColors = (SingleItemArrayConverter<ColorRD>)colors;
       }
       else if (coloringTarget == PointColoringTarget.BorderColor)
       {
-        borderColors = (tashn<ColorRD>)colors;
+        borderColors = (SingleItemArrayConverter<ColorRD>)colors;
       }
     }
 
@@ -1632,7 +1635,7 @@ internal class GdiRenderer : IDisposable
 
         ColorRD firstColor = fillColors[0];
         SharpDX.Vector2[] outline;
-        PointFloat[] borderVertices = tasou.amtgh(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, firstColor.ToArgb(), borderWidth, out outline);
+        PointFloat[] borderVertices = ElvaRo.RenderingEngine.Tools.TriangulateSector(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, firstColor.ToArgb(), borderWidth, out outline);
         int vertexCount = borderVertices.Length;
         PointFloat[] triangle = new PointFloat[3];
         // Each marker produces the same number of triangles, so a marker index is triangle index ÷
@@ -1655,7 +1658,7 @@ internal class GdiRenderer : IDisposable
           shapes.AddPoints(triangle, triangleColors);
         }
 
-        tasjr[] fillVertices = tasou.amtgi(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, style.m_color1.ToArgb(), style.m_color2.ToArgb(), borderWidth, (tasio)style.m_enumGradientFill, outline);
+        tasjr[] fillVertices = ElvaRo.RenderingEngine.Tools.TriangulateCircleList(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, style.m_color1.ToArgb(), style.m_color2.ToArgb(), borderWidth, (tasio)style.m_enumGradientFill, outline);
         int fillCount = fillVertices.Length;
         trianglesPerPoint = fillCount / pointCount / 3;
         for (int t = 0; t < fillCount / 3; t++)
@@ -1928,15 +1931,15 @@ internal class GdiRenderer : IDisposable
 
       if (style.m_enumShape == Shape.Cross)
       {
-        vertices = tasou.amtgj(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
+        vertices = ElvaRo.RenderingEngine.Tools.TriangulateCrossList(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
       }
       else if (style.m_enumShape == Shape.CrossAim)
       {
-        vertices = tasou.amtgg(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
+        vertices = ElvaRo.RenderingEngine.Tools.TriangulateCrossAimList(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, borderColor, (float)style.m_dBorderWidth, (tasio)style.m_enumGradientFill);
       }
       else if (style.m_enumShape == Shape.Flag || style.m_enumShape == Shape.FlagLightning)
       {
-        vertices = tasou.amwrx(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, color3, borderColor, (float)style.m_dBorderWidth, (float)style.m_dBodyThickness, (tasip)style.m_enumShape, (tasio)style.m_enumGradientFill);
+        vertices = ElvaRo.RenderingEngine.Tools.TriangulateFlagList(centers, (float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, color1, color2, color3, borderColor, (float)style.m_dBorderWidth, (float)style.m_dBodyThickness, (tasip)style.m_enumShape, (tasio)style.m_enumGradientFill);
       }
       else if (style.m_enumShape == default(Shape))
       {
@@ -3387,7 +3390,7 @@ internal class GdiRenderer : IDisposable
         int sampleIndex = 0;
         int block = data.AllStartIndex[series];
         int blockCapacity = sampleBlocks[series].GetLength(0);
-        int blockCount = Tools.amwww(block, data.NewEndIndex[series], blockCapacity);
+        int blockCount = ElvaRo.RenderingEngine.Tools.CalculateCountBetweenIndexes(block, data.NewEndIndex[series], blockCapacity);
         double firstTimeStamp = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dFirstSampleTimeStamp;
         double samplingFrequency = m_chart.m_viewXY.m_listSampleDataBlockSeries[series].m_dSamplingFrequency;
         for (int r = 0; r < blockCount; r++)
@@ -3433,7 +3436,7 @@ internal class GdiRenderer : IDisposable
         int pointIndex = 0;
         int block = data.AllStartIndex[series];
         int blockCapacity = pointBlocks[series].GetLength(0);
-        int blockCount = Tools.amwww(block, data.NewEndIndex[series], blockCapacity);
+        int blockCount = ElvaRo.RenderingEngine.Tools.CalculateCountBetweenIndexes(block, data.NewEndIndex[series], blockCapacity);
         for (int r = 0; r < blockCount; r++)
         {
           if (pointBlocks[series][r] == null)

@@ -635,7 +635,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set fill background
-			oLanneRen.amxjm( e.NewValue as Fill ); // Set cached valued.
+			oLanneRen.SetFillBackground( e.NewValue as Fill ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );// Render chart and refresh screen.
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set the title
-			oLanneRen.amxjn( e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle ); // Set cached valued.
+			oLanneRen.SetTitle( e.NewValue as ElvaRo.WPF.ChartingMVVM.Titles.ChartTitle ); // Set cached valued.
 
 			// Only the XY view gets the extra amxmc step after the title changes.
 			if( oLanneRen.m_chartType == ActiveView.ViewXY )
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set the 3d view
-			oLanneRen.amxjr( newValue ); // Set cached valued.
+			oLanneRen.SetView3D( newValue ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );
@@ -689,7 +689,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set the XYView view
-			oLanneRen.amxjo( newValue ); // Set cached valued.
+			oLanneRen.SetViewXY( newValue ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set the PolarView view
-			oLanneRen.amxjp( newValue ); // Set cached valued.
+			oLanneRen.SetViewPolar( newValue ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			// set ChartSmithView
-			oLanneRen.amxjq( oSmithView ); // Set cached valued.
+			oLanneRen.SetViewSmith( oSmithView ); // Set cached valued.
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );
@@ -762,7 +762,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( oLanneRen.m_chartType == type )
 				return;
 
-			oLanneRen.amxjt( type );
+			oLanneRen.SetActiveView( type );
 
 			// Render when property value has changed
 			oLanneRen.InvalidateChart( oLanneRen );
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			oLanneRen.m_effectControllerTimer = effectControllerTimer;
 			// Only clearing the timer to null triggers amxjd. A new non-null timer is just stored.
 			if( oLanneRen.m_effectControllerTimer == null )
-				oLanneRen.amxjd();
+				oLanneRen.SetDefaultProperties6();
 		}
 	}
 }

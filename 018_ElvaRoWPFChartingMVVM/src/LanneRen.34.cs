@@ -70,6 +70,48 @@ namespace ElvaRo.WPF.ChartingMVVM
         #endregion
         #endregion
 
+        // Control-layer state that the handlers below read and no piece of this chart declares (017's twin of this file,
+        // LanneRen.38, uses the same flags at the same lines and declares none either): amxeu = the redraw request that
+        // requestUpdate sets and OnRender clears, m_bControlLoaded = set by OnChartLoaded, amxho = the keep-focus flag of
+        // the key handlers, amxhl = the image the engine presents into (017: the core's D3DImageCopy), amxhq = inertia
+        // started for this gesture (LightningChart.34 reads it), isRunningRender3D_lockedState = the first-pan flag of a
+        // gesture (LanneRen.9 multiTouchPanView), amxdc/amxdd = the gesture centre (UpdateGestureCenter, read by
+        // LanneRen.9 and ViewXY SetPanStartReference).
+        internal bool amxeu;
+        internal bool m_bControlLoaded;
+        internal bool amxho;
+        internal global::ElvaRo.RenderingEngine.D3DImageCopy amxhl;
+        internal bool amxhq;
+        internal bool isRunningRender3D_lockedState;
+        internal float amxdc, amxdd;
+        internal System.Windows.Interop.HwndSource m_hWndSource;
+        internal System.Windows.Interop.HwndSourceHook m_hookToWndProc;
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.30.cs InitializeWndProcHook (no piece of this flavour holds
+        // it; OnChartLoaded calls it, and it is what installs the chart's window hook, LightningChart.34 WndProcHook).
+        private void amyfe()
+        {
+            // Without a window handle no hook can be installed yet; the method returns and can be
+            // called again later.
+            if (m_hWndSource == null)
+            {
+                if (Handle != System.IntPtr.Zero)
+                {
+                    m_hWndSource = System.Windows.Interop.HwndSource.FromHwnd(Handle);
+                }
+                else
+                {
+                    m_hWndSource = null;
+                    return;
+                }
+            }
+            // Keeps a single hook instance, preventing double registration.
+            if (m_hookToWndProc != null)
+                return;
+            m_hookToWndProc = WndProcHook;
+            m_hWndSource.AddHook(m_hookToWndProc);
+        }
+
         #region Event Handlers
 
         #region BT: Layout events
@@ -109,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // This runs before the disposing check, so the size is recorded even while the control
             // is being disposed.
-            this.amxop(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height);
+            this.OnUpdateOnResize(sizeInfo.NewSize.Width, sizeInfo.NewSize.Height);
             if (this.m_bDisposing)
             {
                 return;
@@ -143,11 +185,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Both amwzx and amxbg are shared under amxbh, and amwht runs at most once until
                 // amwzx is set again. A value of amygb in amxbg is kept as it is.
-                lock (this.amxbh)
+                lock (this.m_renderingStateLock)
                 {
-                    if (this.amwzx)
+                    if (this.m_bEnableBeginUpdateCountOnResizeTimer)
                     {
-                        this.amwzx = false;
+                        this.m_bEnableBeginUpdateCountOnResizeTimer = false;
                         this.BeginUpdateChange();
                     }
                     if (this.m_renderingState != LightningChart.RenderingState.DrawingDisabled)
@@ -155,11 +197,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_renderingState = LightningChart.RenderingState.DrawingDisabledByResize;
                     }
                 }
-                this.amxan = new RectangleRD(new global::ElvaRo.RenderingDefinitions.PointFloat(), new SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
+                this.m_resizeEventArgs = new RectangleRD(new global::ElvaRo.RenderingDefinitions.PointFloat(), new global::ElvaRo.RenderingDefinitions.SizeFloat((float)sizeInfo.NewSize.Width, (float)sizeInfo.NewSize.Height));
                 if (this.m_timerResizeUpdate == null)
                 {
                     this.m_timerResizeUpdate = new DispatcherTimer();
-                    this.m_timerResizeUpdate.Tick += (amxoq);
+                    this.m_timerResizeUpdate.Tick += (OnChartResizeCompleted);
                 }
                 // Stop then Start restarts the countdown on every resize event, so the tick runs
                 // only once resizing has paused for a full interval.
@@ -185,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             base.OnRender(drawingContext);
 
-            amxos(base.ActualWidth, base.ActualHeight, true);
+            UpdateControlSizeMetricsIfChanged(base.ActualWidth, base.ActualHeight, true);
 
             this.applyPixelAlignmentOffset();
 
@@ -203,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_deviceState = LightningChart.DeviceState.DeviceNotCreated;
                 this.amxeu = false;
                 this.m_bDeviceCreatePending = true;
-                this.amxkn();
+                this.RenderFrame();
                 return;
             }
             else
@@ -215,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_timerRenderDeviceRecreater.Stop();
                     }
                     this.m_deviceState = LightningChart.DeviceState.DeviceAvailable;
-                    this.amxkn();
+                    this.RenderFrame();
                 }
                 else
                 {
@@ -233,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         void OnRefreshRequested(object sender, RoutedEventArgs e)
         {
             this.applyPixelAlignmentOffset();
-            this.amxqt();
+            this.requestUpdate();
         }
 
         protected override void OnVisualParentChanged(DependencyObject oldParent)
@@ -255,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (this.ActualWidth <= 0 || this.ActualHeight <= 0)
             {
                 // At zero or negative size, only amxqt runs and the render state stays as it was.
-                this.amxqt();
+                this.requestUpdate();
                 return;
             }
             this.amyfe();
@@ -293,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             throw new WorkAroundWarpException("amugpvlmfopmke", exception);
                         }
                         this.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this.m_rd, "(1748) amugpvnlenvbx: ", exception.StackTrace, false, exception);
-                        this.amxom(true);
+                        this.FreeContent(true);
                     }
                     else
                     {
@@ -311,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else
             {
                 this.m_deviceState = LightningChart.DeviceState.DeviceNotCreated;
-                this.amxqt();
+                this.requestUpdate();
             }
             if (this.m_viewXY != null)
             {
@@ -324,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amxkh is skipped while amxeu is set.
             if (!this.amxeu)
             {
-                this.amxkh();
+                this._DrawImmediatelyFromLicensingThread();
             }
         }
 
@@ -375,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             switch (key)
             {
-                case CommonKey.amwke:
+                case CommonKey.Alt:
                     {
                         return (((Enum)Keyboard.Modifiers).HasFlag(ModifierKeys.Alt));
                     }
@@ -423,7 +465,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             // Worked example: with amxbu 2 and amxbv 1.5, the new tasoa is 192 by 144.
             this.amxhl =
-                new tasoa(this.amxbu * 96f, this.m_fDPIYCoeff * 96f);
+                new global::ElvaRo.RenderingEngine.D3DImageCopy(this.amxbu * 96f, this.m_fDPIYCoeff * 96f);
             this.m_imageWPF.Source =
                 this.amxhl;
             this.m_rd.SetWPFImage(
@@ -552,7 +594,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // second.
                     twd = MathRoutines.RadiansAsDegrees(
                         MathRoutines.CalcAngleOfLineVectorDouble(
-                        ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_aCurrentPoints[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(m_aCurrentPoints[1])));
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(m_aCurrentPoints[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(m_aCurrentPoints[1])));
 
                 }
             }
@@ -579,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             base.OnManipulationStarted(e);
             tasre.amzuo("OnManipulationStarted ({0})", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
             // Per-gesture state is reset before the first delta arrives.
-            this.amxdv =
+            this.isRunningRender3D_lockedState =
                 true;
             this.m_bFirstZoomOnManipulationViewRound =
                 true;
@@ -637,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected override void OnManipulationCompleted(ManipulationCompletedEventArgs e)
         {
             tasre.amzuo("OnManipulationCompleted {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
-            amxjh();
+            UpdateIndicators();
             // When amxhp was never set, the completion is cancelled and the base handling is
             // skipped. amxpc runs in both cases.
             if (!this.m_bManipulationHandled)
@@ -892,7 +934,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            chart.amxjv(tat);
+            chart.SetRenderOptions(tat);
             chart.amxpc(chart, chart, 0, "");
         }
         #endregion
@@ -921,7 +963,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            chart.amxju(tat);
+            chart.SetOptions(tat);
             chart.amxpc(chart,chart, 0, "");
         }
 
@@ -991,7 +1033,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 m_iBeginEndUpdateCount--;
             }
-            amxqt();
+            requestUpdate();
         }
         #endregion
         #endregion

@@ -919,9 +919,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (m_bStartPanning)
 				{
 					m_bStartPanning = false;
-					lastMouseButtonDownPointX = m_fTouchMoveX;
-					lastMouseButtonDownPointY = m_fTouchMoveY;
-					m_viewXY.getAxesList(list1, list2, true, (int)lastMouseButtonDownPointX, (int)lastMouseButtonDownPointY);
+					amxdc = m_fTouchMoveX;
+					amxdd = m_fTouchMoveY;
+					m_viewXY.getAxesList(list1, list2, true, (int)amxdc, (int)amxdd);
 					m_translationSum.X = 0;
 					m_translationSum.Y = 0;
 				}
@@ -932,7 +932,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Zero distance change on both diagonals leaves the view untouched.
 				if (distanceScreenDiagonal1 != 0 || distanceScreenDiagonal2 != 0)
 				{
-					m_viewXY.zoomUsingTwoTouches((int)lastMouseButtonDownPointX, (int)lastMouseButtonDownPointY, (int)distanceScreenDiagonal1, (int)distanceScreenDiagonal2, false, list1, list2);
+					m_viewXY.zoomUsingTwoTouches((int)amxdc, (int)amxdd, (int)distanceScreenDiagonal1, (int)distanceScreenDiagonal2, false, list1, list2);
 				}
 
 			}
@@ -945,9 +945,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// The move counter is raised once per drag; while it is nonzero requestUpdate does
 				// not invalidate.
-				lock (lockValue)
+				lock (m_renderingStateLock)
 				{
-					m_numberOfOngoingMouseMoveEvents++;
+					m_iBeginEndUpdateCount++;
 				}
 				_multiTouchDragOngoing = true;
 			}
@@ -1172,9 +1172,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Only the first request sets the flag and invalidates; later ones are dropped while
 			// it stays set.
-			if (this.m_numberOfOngoingMouseMoveEvents == 0 && long_renderingRequestedBeforeEndUpdate == false)
+			if (this.m_iBeginEndUpdateCount == 0 && amxeu == false)
 			{
-				long_renderingRequestedBeforeEndUpdate = true;
+				amxeu = true;
 				base.InvalidateVisual();
 			}
 		}

@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // conversion.
                 if (indexX != clipAreaCount * 2) System.Array.Resize(ref arrX, indexX);
 
-                geometry = ser.m_axisX.anapd(arrX, xMin, xMax);
+                geometry = ser.m_axisX.mtyaw(arrX, xMin, xMax);
 
                 float min;
                 float max;
@@ -805,7 +805,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (indexY != clipAreaCount * 2) System.Array.Resize(ref arrY, indexY);
 
-                geometry1 = ser.m_axisY.anapf(arrY, segTop, segmentHeight, false);
+                geometry1 = ser.m_axisY.ValuesToCoordsInternal(arrY, segTop, segmentHeight, false);
 
                 float min;
                 float max;
@@ -839,6 +839,199 @@ namespace ElvaRo.WPF.ChartingMVVM
             geom1.FillBrush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
 
             return geom1;
+        }
+
+        // Joined at method level from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/LanneRen.Methods.cs mtvoc / mtvod (= 016
+        // LanneRen.15 MakeClipAreasDrawData / VerifyCoord, with 016 LightningChart.Fields.cs's two clip constants): the
+        // Direct3D twin of CreateClipAreaGeometry above, under the names that this flavour calls (amxvi, amxvj). 017's
+        // names made to fit: m_axisX/m_axisY, m_viewXY.m_drawRoundGraphRect, MakeTriangleDrawData, DrawData.
+        private const float MIN_COORDINATE_ON_CLIP = -1000000.0f;
+        private const float MAX_COORDINATE_ON_CLIP = 1000000.0f;
+
+        private ElvaRo.RenderingEngine.DrawData amxvi(SeriesBaseXY series, double xMin, double xMax, float yStart, float yEnd)
+        {
+            series.muanx();
+            if (series.muanm == null || series.m_axisX == null || series.m_axisY == null)
+            {
+                return null;
+            }
+
+            ClipArea[] clipAreas = series.muanm.ToArray();
+            int clipAreaCount = clipAreas.Length;
+            if (clipAreaCount == 0)
+            {
+                return null;
+            }
+
+            var xValues = new double[clipAreaCount * 2];
+            var xMargins = new int[clipAreaCount * 2];
+            var yValues = new double[clipAreaCount * 2];
+            var yMargins = new int[clipAreaCount * 2];
+            int xCount = 0;
+            int yCount = 0;
+            float graphTop = m_viewXY.m_drawRoundGraphRect.Top - 1f;
+            float graphBottom = m_viewXY.m_drawRoundGraphRect.Bottom + 1f;
+            float graphLeft = m_viewXY.m_drawRoundGraphRect.Left - 1f;
+            float graphRight = m_viewXY.m_drawRoundGraphRect.Right + 1f;
+            for (int i = 0; i < clipAreaCount; i++)
+            {
+                double begin = clipAreas[i].m_Begin;
+                double end = clipAreas[i].m_End;
+                ClipDirection clipDirection = clipAreas[i].m_ClipDirection;
+                int marginPixels = clipAreas[i].MarginPixels;
+                if (clipDirection == ClipDirection.X)
+                {
+                    if (begin < xMin && end < xMin)
+                    {
+                        continue;
+                    }
+
+                    if (begin > xMax && end > xMax)
+                    {
+                        continue;
+                    }
+
+                    xMargins[xCount] = marginPixels;
+                    xValues[xCount++] = begin;
+                    xMargins[xCount] = marginPixels;
+                    xValues[xCount++] = end;
+                }
+                else if (clipDirection == ClipDirection.Y)
+                {
+                    yMargins[yCount] = marginPixels;
+                    yValues[yCount++] = begin;
+                    yMargins[yCount] = marginPixels;
+                    yValues[yCount++] = end;
+                }
+            }
+
+            float[] xCoords = null;
+            float[] yCoords = null;
+            var points = new ElvaRo.RenderingDefinitions.PointFloat[(xCount + yCount) / 2 * 6];
+            int pointIndex = 0;
+            if (xCount > 0)
+            {
+                if (xCount != clipAreaCount * 2)
+                {
+                    System.Array.Resize(ref xValues, xCount);
+                    System.Array.Resize(ref xMargins, xCount);
+                }
+
+                xCoords = series.m_axisX.mtyaw(xValues, xMin, xMax);
+                for (int j = 0; j < xCount; j += 2)
+                {
+                    float margin = xMargins[j];
+                    float start;
+                    float end;
+                    if (xCoords[j] < xCoords[j + 1])
+                    {
+                        start = xCoords[j];
+                        start -= margin;
+                        end = xCoords[j + 1];
+                        end += margin;
+                    }
+                    else
+                    {
+                        start = xCoords[j + 1];
+                        start -= margin;
+                        end = xCoords[j];
+                        end += margin;
+                    }
+
+                    amxvj(ref start, ref end);
+                    if (end > start)
+                    {
+                        points[pointIndex].X = start;
+                        points[pointIndex++].Y = graphTop;
+                        points[pointIndex].X = end;
+                        points[pointIndex++].Y = graphTop;
+                        points[pointIndex].X = end;
+                        points[pointIndex++].Y = graphBottom;
+                        points[pointIndex].X = start;
+                        points[pointIndex++].Y = graphTop;
+                        points[pointIndex].X = end;
+                        points[pointIndex++].Y = graphBottom;
+                        points[pointIndex].X = start;
+                        points[pointIndex++].Y = graphBottom;
+                    }
+                }
+            }
+
+            if (yCount > 0)
+            {
+                if (yCount != clipAreaCount * 2)
+                {
+                    System.Array.Resize(ref yValues, yCount);
+                    System.Array.Resize(ref yMargins, yCount);
+                }
+
+                yCoords = series.m_axisY.ValuesToCoordsInternal(yValues, yStart, yEnd, false);
+                for (int k = 0; k < yCount; k += 2)
+                {
+                    float margin = yMargins[k];
+                    float start;
+                    float end;
+                    if (yCoords[k] < yCoords[k + 1])
+                    {
+                        start = yCoords[k] - margin;
+                        end = yCoords[k + 1] + margin;
+                    }
+                    else
+                    {
+                        start = yCoords[k + 1] - margin;
+                        end = yCoords[k] + margin;
+                    }
+
+                    amxvj(ref start, ref end);
+                    if (end > start)
+                    {
+                        points[pointIndex].X = graphLeft;
+                        points[pointIndex++].Y = start;
+                        points[pointIndex].X = graphRight;
+                        points[pointIndex++].Y = start;
+                        points[pointIndex].X = graphRight;
+                        points[pointIndex++].Y = end;
+                        points[pointIndex].X = graphLeft;
+                        points[pointIndex++].Y = start;
+                        points[pointIndex].X = graphRight;
+                        points[pointIndex++].Y = end;
+                        points[pointIndex].X = graphLeft;
+                        points[pointIndex++].Y = end;
+                    }
+                }
+            }
+
+            if (points.Length != 0)
+            {
+                ElvaRo.RenderingEngine.DrawData geometry = null;
+                m_rd.MakeTriangleDrawData(ref geometry, points, -1, true);
+                return geometry;
+            }
+
+            return null;
+        }
+
+        private void amxvj(ref float first, ref float second)
+        {
+            if (first < MIN_COORDINATE_ON_CLIP)
+            {
+                first = MIN_COORDINATE_ON_CLIP;
+            }
+
+            if (first > MAX_COORDINATE_ON_CLIP)
+            {
+                first = MAX_COORDINATE_ON_CLIP;
+            }
+
+            if (second < MIN_COORDINATE_ON_CLIP)
+            {
+                second = MIN_COORDINATE_ON_CLIP;
+            }
+
+            if (second > MAX_COORDINATE_ON_CLIP)
+            {
+                second = MAX_COORDINATE_ON_CLIP;
+            }
         }
 
         /// <summary>

@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ReleaseAssets(true);
                     }
                 }
-                amxjw();
+                EnableOrDisableGDI();
                 int iRenderDeviceUpdated = GetTickCount();
                 bool bEvaluationText = false;
                 lock (m_renderingStateLock)
@@ -1123,10 +1123,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     return;
                 }
                 //done to prevent repeating the same frame
-                amxjw();
+                EnableOrDisableGDI();
                 if (!m_bLastErrorHandled && ChartMessage != null)
                 {
-                    amxpb(m_messageSeverityLast, m_messageTypeLast, m_messageTypeLast.ToString(), m_strLastErrorDetails, m_strLastErrorStackTrace, this, m_objLastErrorSource, amxcg, null);
+                    ConstructChartMessageEvent(m_messageSeverityLast, m_messageTypeLast, m_messageTypeLast.ToString(), m_strLastErrorDetails, m_strLastErrorStackTrace, this, m_objLastErrorSource, m_dateTimeLastError, null);
                 }
                 amxec = false;
                 HighqualityFontConflictCheck();

@@ -144,6 +144,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ChartTitlePosition m_titlePosition;
         internal System.Windows.Vector m_translationSum;
         internal bool m_bUseGDI;
+        // 016 m_bRenderingDX (set around the Direct3D frame) and m_lFrameCount (frames drawn), under the names LightningChart.3 and LanneRen.5 use.
+        internal bool amxec;
+        internal long amxdn;
         internal ClipboardImageFormat m_clipboardImageformat;
         internal double m_dSetHeightAtResize;
         internal double m_dSetWidthAtResize;

@@ -1,4 +1,8 @@
-// Out of the build: LightningChartRenderer.cs's OnRE_IEMessage, moved here verbatim (lead rule: uncalled members).
+// Out of the build: LightningChartRenderer.cs's OnRE_IEMessage, moved here verbatim (lead rule: uncalled members), and the
+// first-commit body of InitializeChart, replaced in the build by 016's Construct (method-level join; it is written on members
+// declared nowhere: m_tmrBackGroundUpdater, RenderScheduler, JobBridge, TemporaryLockingImmutableDictionary...), and
+// UpdateDataBoundaries (016 UpdateEngineDelegates, written on m_dataBoundaries/DataBoundaries/DeviceSize, declared nowhere): its two
+// callers in EnableOrDisableGDI (016 CheckGDIEngine) call the declared twin setFontMeasurer(null) (LightningChart.Node.cs). The rest:
 // Nothing calls or subscribes it, and it switches on IApplicationMessage / RenderingEngineBase.EngineMessageType,
 // which no part declares; the engine-message path of 016 (LanneRen.cs m_rd_OnEngineMessage) has no 018 hook.
 namespace ElvaRo.WPF.ChartingMVVM
@@ -38,6 +42,159 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart : System.Windows.Controls.ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, System.IDisposable, System.Windows.Markup.IComponentConnector
     {
+        /// <summary>
+        /// Set data boundaries for GDI.
+        /// </summary>
+        /// <param name="drawingWindow">Optionally set data boundaries for GDI.</param>
+        private void UpdateDataBoundaries(IRenderingEngine drawingWindow = null)
+        {
+            // If no window is passed, the active engine's device size is used. If neither is
+            // available, the boundaries are cleared to null.
+            if (drawingWindow == null && m_rd != null)
+            {
+                m_dataBoundaries = new LightningChart.DataBoundaries(m_rd.DeviceSize);
+            }
+            else if (drawingWindow != null)
+            {
+                m_dataBoundaries = new LightningChart.DataBoundaries(drawingWindow.DeviceSize);
+            }
+            else
+            {
+                m_dataBoundaries = null;
+            }
+        }
+
+        /// <summary>
+        /// Initialize the chart.
+        /// </summary>
+        /// <param name="settings">Rendering settings.</param>
+        private void InitializeChart(RenderingSettings settings)
+        {
+            CustomWeakEventManager.AddListener(this);
+            Background = new SolidColorBrush(Colors.Transparent);
+            bUseExtraDPIcorrection = DpiHelper.WantToUse();
+            // True only for OS version 5.1 or 5.2.
+            bIsXpOld = Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2);
+
+            // The instance keeps the counter value from before the increment, and the engine is
+            // started with the incremented value. For example, with the counter at 3, the instance
+            // stores 3 and the engine gets 4.
+            m_iLicenseServerId = s_iLicenseServerId;
+            SetTotalChartCount(++s_iLicenseServerId, false);
+
+            s_iChartInstanceCount++;
+
+            m_CustomDynamicTheme = new LightningChart.ThemeBasics();
+            m_DynamicTheme = new LightningChart.ThemeBasics();
+
+            CreateRenderOptions(settings);
+            Options = new ChartOptions();
+            this.InitializeComponent();
+            if (settings != null && settings.ChartMessageDelegate != null)
+            {
+                this.ChartMessage += settings.ChartMessageDelegate;
+            }
+            CreateTimer(ref m_tmrBackGroundUpdater, this.OnTick, 500);
+            HorizontalScrollBars = new HorizontalScrollBarCollection();
+            VerticalScrollBars = new VerticalScrollBarCollection();
+            SystemEvents.SessionSwitch += this.OnSessionSwitch;
+
+            m_effectStopWatch = new System.Diagnostics.Stopwatch();
+            m_effectStopWatch.Start();
+            // Concurrency starts at the processor count and is lowered only by a positive, smaller
+            // configured limit. For example, 16 cores with a limit of 4 gives 4. A limit of 0
+            // keeps 16.
+            m_iConcurrencyLimitForViewXY = Environment.ProcessorCount;
+            int concurrencyMax = GetConcurrencyLimit();
+            if (concurrencyMax > 0 && concurrencyMax < m_iConcurrencyLimitForViewXY)
+            {
+                m_iConcurrencyLimitForViewXY = concurrencyMax;
+            }
+            InvalidateTitleLayout();
+              
+            // The background is created before the device clear colour is read.
+            if (bSetDefaultProperties)
+            {
+                SetDefaultProperties8();
+            }
+            m_iColorRenderDeviceClear = DefaultColors.Background.argb();
+
+            m_DefaultSeriesFillStyle = new Fill(null);
+
+            // The views must exist before SetActiveView. Without default properties, the view
+            // fields may be null and the active view is assigned null.
+            if (bSetDefaultProperties)
+            {
+                SetDefaultProperties();
+                SetDefaultProperties2();
+                SetDefaultProperties3();
+                SetDefaultProperties4();
+                SetDefaultProperties5();
+            }
+            SetActiveView(m_chartType);
+
+            // The minimum size is the XY view margins converted from pixels to DIPs, so the
+            // control cannot shrink below its margins.
+            if (m_viewXY != null)
+            {
+                this.MinWidth = DpiHelper.PxToDip(m_viewXY.m_iMarginLeft + m_viewXY.m_iMarginRight, true);
+                this.MinHeight = DpiHelper.PxToDip(m_viewXY.m_iMarginTop + m_viewXY.m_iMarginBottom, false);
+            }
+            if (bSetDefaultProperties)
+            {
+                SetDefaultPropertiesTitle();
+            }
+            this.Loaded += this.OnChartLoaded;
+            SetDefaultProperties6();
+
+            m_deviceActionHandler = new LightningChart.DeviceActionHandler(HandleDeviceAction);
+            m_renderActionHandler = new LightningChart.RenderActionHandler(OnResizeInternal);
+
+            // Both styles are forced to solid, whether they were created here or existed already.
+            if (m_fillSolidStyle == null)
+            {
+                m_fillSolidStyle = new Fill(null);
+            }
+            m_fillSolidStyle.m_enumGradientFillType = GradientFill.Solid;
+            if (m_TitleStyle == null)
+            {
+                m_TitleStyle = new Fill(null);
+            }
+            m_TitleStyle.m_enumGradientFillType = GradientFill.Solid;
+
+            MouseEnter += this.OnMouseEnter;
+            MouseLeave += this.OnMouseLeave;
+            this.Initialized += this.OnLVCheckerTick;
+
+            // Enable mouse wheel event handler
+            MouseWheel += this.OnMouseWheel;
+
+            KeyDown += onKeyDown;
+            KeyUp += OnKeyUp;
+
+            IsManipulationEnabled = true;
+            ManipulationInertiaStarting += this.OnManipulationInertiaStarting;
+            // Falls back to a 10 ms resize interval when no render options exist.
+            CreateTimer(ref m_dispatcherTimerFinalRender, this.OnTickFinalRender, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : 10);
+
+            m_renderScheduler = new RenderScheduler();
+            // The state is written under the same lock that BeginUpdateChange and EndUpdateChange
+            // use.
+            lock (m_renderingStateLock)
+            {
+                m_renderingState = RenderingState.DrawingEnabled;
+            }
+
+            this.PreviewKeyDown += OnChartKeyUp;
+            this.PreviewLostKeyboardFocus += this.OnKeyboardFocusChanging;
+            this.PreviewKeyUp += this.OnChartKeyDown;
+            UpdateHintText();
+            CreateTimer(ref m_scalingTimer, this.OnScalingTimer, 35);
+            m_listJobs = new List<JobBridge>();
+            m_jobDependencies = new Dictionary<int, List<int>>();
+            m_jobLocks = new TemporaryLockingImmutableDictionary(2 );
+        }
+
         /// <summary>
         /// Maps a render-engine message to a chart message. Unknown types are reported as Warning
         /// with type EngineMessage. The message is always reported before any special action runs.

@@ -3,7 +3,8 @@ namespace ElvaRo.WPF.ChartingMVVM
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
     using ElvaRo.Licensing;
     using ElvaRo.RenderingEngine;
-    using ElvaRo.RenderingEngine.RenderingEngineBase;
+    using static ElvaRo.RenderingEngine.RenderingEngineBase;
+    using HardwareRenderingEngine = ElvaRo.RenderingEngine11.RenderingEngine11;
     using ElvaRo.WPF.ChartingMVVM;
     using ElvaRo.WPF.ChartingMVVM.Axes;
     using ElvaRo.WPF.ChartingMVVM.Titles;
@@ -39,21 +40,30 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Initialize the chart.
         /// </summary>
         /// <param name="settings">Rendering settings.</param>
+        // Joined at method level from 016 LanneRen.cs Construct (the first-commit body, written on members declared
+        // nowhere, stands verbatim in LightningChartRenderer.Uncalled.cs). 016's names mapped to this flavour's:
+        // UpdateTotalChartCount = SetTotalChartCount, SetupTimer = CreateTimer, m_timerRenderDeviceRecreater_Tick =
+        // timeFire_ResizeEnd (LanneRen.5, same body), SystemEvents_SessionSwitch = OnSessionSwitch, ResetTitlePosition =
+        // InvalidateTitleLayout, CreateFillBackground = SetDefaultProperties8, CreateView3D/XY/Polar/Smith/Pie3D =
+        // SetDefaultProperties..SetDefaultProperties5, CreateTitle = SetDefaultPropertiesTitle, ControlLoadedWPF =
+        // OnChartLoaded, CreateEffectControllerTimer = SetDefaultProperties6, LanneRen_Initialized = OnLVCheckerTick,
+        // OnManipulationInertiaStarting = OnInertiaStarting (LanneRen.34), m_timerResizeUpdate_Tick = OnChartResizeCompleted
+        // (LanneRen.4), ScalingTimerTickEventHandler = OnScalingTimer. 016's writes to fields that no 018 piece declares
+        // or reads (m_iID, m_iCoreCount, m_fillBlinkOnPolygon, the DrawChart/DoResize delegates, m_listTextsDrawAnnotationsXY,
+        // m_touchPointContainer) are left out.
         private void InitializeChart(RenderingSettings settings)
         {
             CustomWeakEventManager.AddListener(this);
+
             Background = new SolidColorBrush(Colors.Transparent);
-            bUseExtraDPIcorrection = DpiHelper.WantToUse();
-            // True only for OS version 5.1 or 5.2.
-            bIsXpOld = Environment.OSVersion.Version.Major == 5 && (Environment.OSVersion.Version.Minor == 1 || Environment.OSVersion.Version.Minor == 2);
 
-            // The instance keeps the counter value from before the increment, and the engine is
-            // started with the incremented value. For example, with the counter at 3, the instance
-            // stores 3 and the engine gets 4.
-            m_iLicenseServerId = s_iLicenseServerId;
-            SetTotalChartCount(++s_iLicenseServerId, false);
+            m_bIsDPIAware = DpiHelper.CheckIsProcessDPIAware();
 
-            s_iChartInstanceCount++;
+            OperatingSystem os = Environment.OSVersion;
+            m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
+
+            SetTotalChartCount(m_iTotalChartCount = m_iTotalChartCount + 1, false);
+            m_iCreatedChartsCount++;
 
             m_CustomDynamicTheme = new LightningChart.ThemeBasics();
             m_DynamicTheme = new LightningChart.ThemeBasics();
@@ -61,40 +71,32 @@ namespace ElvaRo.WPF.ChartingMVVM
             CreateRenderOptions(settings);
             Options = new ChartOptions();
             this.InitializeComponent();
+
             if (settings != null && settings.ChartMessageDelegate != null)
             {
                 this.ChartMessage += settings.ChartMessageDelegate;
             }
-            CreateTimer(ref m_tmrBackGroundUpdater, this.OnTick, 500);
+
+            CreateTimer(ref m_timerRenderDeviceRecreater, this.timeFire_ResizeEnd, 500);
+
             HorizontalScrollBars = new HorizontalScrollBarCollection();
             VerticalScrollBars = new VerticalScrollBarCollection();
+
             SystemEvents.SessionSwitch += this.OnSessionSwitch;
 
             m_effectStopWatch = new System.Diagnostics.Stopwatch();
             m_effectStopWatch.Start();
-            // Concurrency starts at the processor count and is lowered only by a positive, smaller
-            // configured limit. For example, 16 cores with a limit of 4 gives 4. A limit of 0
-            // keeps 16.
-            m_iConcurrencyLimitForViewXY = Environment.ProcessorCount;
-            int concurrencyMax = GetConcurrencyLimit();
-            if (concurrencyMax > 0 && concurrencyMax < m_iConcurrencyLimitForViewXY)
-            {
-                m_iConcurrencyLimitForViewXY = concurrencyMax;
-            }
+
             InvalidateTitleLayout();
-              
-            // The background is created before the device clear colour is read.
-            if (bSetDefaultProperties)
+
+            if (m_bConstructorRunning)
             {
                 SetDefaultProperties8();
             }
-            m_iColorRenderDeviceClear = DefaultColors.Background.argb();
 
-            m_DefaultSeriesFillStyle = new Fill(null);
+            m_iColorRenderDeviceClear = DefaultColors.Background.ToArgb();
 
-            // The views must exist before SetActiveView. Without default properties, the view
-            // fields may be null and the active view is assigned null.
-            if (bSetDefaultProperties)
+            if (m_bConstructorRunning)
             {
                 SetDefaultProperties();
                 SetDefaultProperties2();
@@ -102,55 +104,53 @@ namespace ElvaRo.WPF.ChartingMVVM
                 SetDefaultProperties4();
                 SetDefaultProperties5();
             }
+
             SetActiveView(m_chartType);
 
-            // The minimum size is the XY view margins converted from pixels to DIPs, so the
-            // control cannot shrink below its margins.
             if (m_viewXY != null)
             {
                 this.MinWidth = DpiHelper.PxToDip(m_viewXY.m_iMarginLeft + m_viewXY.m_iMarginRight, true);
                 this.MinHeight = DpiHelper.PxToDip(m_viewXY.m_iMarginTop + m_viewXY.m_iMarginBottom, false);
             }
-            if (bSetDefaultProperties)
+
+            if (m_bConstructorRunning)
             {
                 SetDefaultPropertiesTitle();
             }
+
             this.Loaded += this.OnChartLoaded;
+
             SetDefaultProperties6();
 
-            m_deviceActionHandler = new LightningChart.DeviceActionHandler(HandleDeviceAction);
-            m_renderActionHandler = new LightningChart.RenderActionHandler(OnResizeInternal);
+            if (m_fillBlinkOnMap == null)
+            {
+                m_fillBlinkOnMap = new Fill(null);
+            }
+            m_fillBlinkOnMap.m_enumGradientFillType = GradientFill.Solid;
 
-            // Both styles are forced to solid, whether they were created here or existed already.
-            if (m_fillSolidStyle == null)
+            if (m_fillBlinkOnPolarSector == null)
             {
-                m_fillSolidStyle = new Fill(null);
+                m_fillBlinkOnPolarSector = new Fill(null);
             }
-            m_fillSolidStyle.m_enumGradientFillType = GradientFill.Solid;
-            if (m_TitleStyle == null)
-            {
-                m_TitleStyle = new Fill(null);
-            }
-            m_TitleStyle.m_enumGradientFillType = GradientFill.Solid;
+            m_fillBlinkOnPolarSector.m_enumGradientFillType = GradientFill.Solid;
 
             MouseEnter += this.OnMouseEnter;
             MouseLeave += this.OnMouseLeave;
+
             this.Initialized += this.OnLVCheckerTick;
 
-            // Enable mouse wheel event handler
             MouseWheel += this.OnMouseWheel;
 
             KeyDown += onKeyDown;
             KeyUp += OnKeyUp;
 
             IsManipulationEnabled = true;
-            ManipulationInertiaStarting += this.OnManipulationInertiaStarting;
-            // Falls back to a 10 ms resize interval when no render options exist.
-            CreateTimer(ref m_dispatcherTimerFinalRender, this.OnTickFinalRender, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : 10);
+            ManipulationInertiaStarting += this.OnInertiaStarting;
 
-            m_renderScheduler = new RenderScheduler();
-            // The state is written under the same lock that BeginUpdateChange and EndUpdateChange
-            // use.
+            CreateTimer(ref m_timerResizeUpdate, this.OnChartResizeCompleted, m_renderOptions != null ? m_renderOptions.m_iUpdateOnResizeTimeInterval : 10);
+
+            m_legendBoxLayoutCalculator = new LegendBoxLayoutCalculator();
+
             lock (m_renderingStateLock)
             {
                 m_renderingState = RenderingState.DrawingEnabled;
@@ -159,11 +159,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.PreviewKeyDown += OnChartKeyUp;
             this.PreviewLostKeyboardFocus += this.OnKeyboardFocusChanging;
             this.PreviewKeyUp += this.OnChartKeyDown;
+
             UpdateHintText();
             CreateTimer(ref m_scalingTimer, this.OnScalingTimer, 35);
-            m_listJobs = new List<JobBridge>();
-            m_jobDependencies = new Dictionary<int, List<int>>();
-            m_jobLocks = new TemporaryLockingImmutableDictionary(2 );
+
+            m_dictAxisSegments = new Dictionary<int, List<int>>();
         }
 
 
@@ -213,30 +213,30 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 var _A = m_viewXY.m_listXAxes;
                 // A null axis list is iterated as empty.
-                foreach (AxisX axis in _A ?? EmptyList<AxisX>.Instance)
+                foreach (AxisX axis in _A ?? global::tasph<AxisX>.amsyy)
                 {
                     if (axis != null)
                     {
                         axis.SetSubNodeOwners(m_viewXY);
                     }
-                    if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != LogicalScalingContinuationType.None)
+                    if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
                     {
-                        axis.UpdateScalingContinuation();
+                        axis.ScaleContinuation();
                     }
                 }
             }
             if (m_viewXY != null && m_viewXY.m_listYAxes != null)
             {
                 var _B = m_viewXY.m_listYAxes;
-                foreach (AxisY axis in _B ?? EmptyList<AxisY>.Instance)
+                foreach (AxisY axis in _B ?? global::tasph<AxisY>.amsyy)
                 {
                     if (axis != null)
                     {
                         axis.SetSubNodeOwners(m_viewXY);
                     }
-                    if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != LogicalScalingContinuationType.None)
+                    if (axis != null && axis.m_bVisible && axis.m_scalingContinuation != AxisXYBase.ScalingContinuationEnum.None)
                     {
-                        axis.UpdateScalingContinuation();
+                        axis.ScaleContinuation();
                     }
                 }
             }
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             m_renderOptions = new RenderOptionsCommon(this, settings);
             // Headless mode is applied before the options are published on the property.
-            HeadlessModeChanged(m_renderOptions.HeadlessMode);
+            onHeadlessModeChange(m_renderOptions.HeadlessMode);
 
 
             SetCurrentValue(ChartRenderOptionsProperty, m_renderOptions);
@@ -366,8 +366,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fillBackground?.Dispose();
             m_fillBackground = new Fill(this);
             // Each call fills both the UI colour and the RD colour from the same default.
-            ChartTools.CalcColor(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.m_color);
-            ChartTools.CalcColor(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fillBackground.m_colorUI, DefaultColors.Background, ref m_fillBackground.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fillBackground.m_colorGradientUI, DefaultColors.BackgroundGradient, ref m_fillBackground.m_colorGradient);
             m_fillBackground.m_dGradientDirection = -45;
             m_fillBackground.m_enumGradientFillType = GradientFill.RadialStretched;
             // The fields are written first, then mirrored to the dependency properties so both
@@ -399,17 +399,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                     e.Reason == SessionSwitchReason.SessionLogoff ||
                     e.Reason == SessionSwitchReason.SessionLock)
                 {
-                    m_deviceState = DisplayState.DisplayStopped;
-                    m_tmrBackGroundUpdater?.Stop();
+                    m_deviceState = DeviceState.DeviceNotAvailableSessionInvalid;
+                    m_timerRenderDeviceRecreater?.Stop();
                 }
                 else if (e.Reason == SessionSwitchReason.ConsoleConnect ||
                          e.Reason == SessionSwitchReason.RemoteConnect ||
                          e.Reason == SessionSwitchReason.SessionLogon ||
                          e.Reason == SessionSwitchReason.SessionUnlock)
                 {
-                    m_deviceState = DisplayState.DisplayStarted;
+                    m_deviceState = DeviceState.DeviceNotAvailableSessionValid;
                     // The engine is resumed before the chart restarts its own rendering.
-                    m_rd?.ResumeRendering(0);
+                    m_rd?.SetRemoteDeskTopVendorId(0);
                     BeginDataRecovery();
                 }
             }
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (m_rd as HardwareRenderingEngine).QLAA = (m_activeView is View2D ? m_renderOptions.m_LineAAType2D : m_renderOptions.m_LineAAType3D) == LineAntiAliasingType.QLAA;
                 }
                 UpdateHintText();
-                KickRenderScheduler();
+                NotifySizeChanged();
                 if (m_rdGDI != null)
                 {
                     // Clip optimisation is turned off for round views.
@@ -903,7 +903,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_renderOptions.HeadlessMode != m_bHeadlessMode)
                 {
-                    HeadlessModeChanged(m_renderOptions.HeadlessMode);
+                    onHeadlessModeChange(m_renderOptions.HeadlessMode);
                 }
                 // Clearing this flag makes the new options get applied to the render device again.
                 m_renderOptions.m_bRenderOptionsAlreadySetToDevice = false;
@@ -926,33 +926,33 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void EnableOrDisableGDI()
         {
-            bDiagram3DGDIAlreadyEnabled = false;
+            m_bUseGDI = false;
             if (m_activeView is ViewXY || m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase)
             {
                 if (m_renderOptions.m_renderOptionsViewXY != null)
                 {
-                    bDiagram3DGDIAlreadyEnabled = m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender;
+                    m_bUseGDI = m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender;
                 }
             }
             // Switches to the GDI engine only if a non-GDI engine is active. The original engine
             // is kept in m_OrgEngine so it can be restored later.
-            if (bDiagram3DGDIAlreadyEnabled && m_rd != m_reGDI && m_rd != null)
+            if (m_bUseGDI && m_rd != m_reGDI && m_rd != null)
             {
                 // The update state is captured before disabling rendering and written back after
                 // the swap, so the switch leaves it unchanged.
                 var _state = m_renderingState;
-                SehDisableRenderTrace(DisplayLockType.Downgrade);
+                FreeUnmanagedResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 ReleaseAssets(true);
                 m_OrgEngine = m_rd;
                 m_rd = m_reGDI;
-                UpdateDataBoundaries();
+                setFontMeasurer(null);
                 m_renderingState = _state;  // State returns back after change..
             }
             else
             {
                 // The original engine is restored only when one was saved by an earlier switch to
                 // GDI.
-                if (!bDiagram3DGDIAlreadyEnabled && m_OrgEngine != null)
+                if (!m_bUseGDI && m_OrgEngine != null)
                 {
                     // Any pending close request on the GDI engine is honoured first: the device is
                     // reinitialised if requested, then the request is marked Closed.
@@ -965,38 +965,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_reGDI.m_eDevReqClose = ElvaRo.RenderingEngine.DeviceReqClose.Closed;
                     }
 
-                    SehDisableRenderTrace(DisplayLockType.Downgrade);
+                    FreeUnmanagedResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                     ReleaseAssets(true);
                     m_rd = m_OrgEngine;
                     m_OrgEngine = null;
-                    UpdateDataBoundaries();
+                    setFontMeasurer(null);
                 }
 
             }
         }
 
-
-        /// <summary>
-        /// Set data boundaries for GDI.
-        /// </summary>
-        /// <param name="drawingWindow">Optionally set data boundaries for GDI.</param>
-        private void UpdateDataBoundaries(IRenderingEngine drawingWindow = null)
-        {
-            // If no window is passed, the active engine's device size is used. If neither is
-            // available, the boundaries are cleared to null.
-            if (drawingWindow == null && m_rd != null)
-            {
-                m_dataBoundaries = new LightningChart.DataBoundaries(m_rd.DeviceSize);
-            }
-            else if (drawingWindow != null)
-            {
-                m_dataBoundaries = new LightningChart.DataBoundaries(drawingWindow.DeviceSize);
-            }
-            else
-            {
-                m_dataBoundaries = null;
-            }
-        }
 
         /// <summary>
         /// Gets the chart's version.
@@ -1008,7 +986,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             get
             {
                 string _sVersion, sConfig;
-                ChartTools.GetVersionInfo(this, out _sVersion, out sConfig);
+                ChartTools.GetAssemblyInfo(this, out _sVersion, out sConfig);
                 return string.Format(StringTable.Get(9626), _sVersion, sConfig);
             }
         }
@@ -1159,7 +1137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Clearing the rectangle and setting the font height to -1 marks the title layout for
             // recalculation.
-            m_rectTitle = null;
+            m_titlePosition = null;
             if (m_title != null)
             {
                 m_title.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;

@@ -2539,7 +2539,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
                 {
-                    List<CustomAxisTick> listCustomTicks = m_listSortedCustomTicks;
+                    CustomAxisTickCollection listCustomTicks = m_listSortedCustomTicks;
                     int customTicksCount = listCustomTicks.Count;
                     double[] valArray = new double[customTicksCount];
                     int valueCount = 0;
@@ -2790,7 +2790,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 int colorIndex = 0;
                 if (ticks)
                 {
-                    List<CustomAxisTick> tickList = m_listSortedCustomTicks;
+                    CustomAxisTickCollection tickList = m_listSortedCustomTicks;
                     int count = tickList.Count;
                     double[] values = new double[count];
                     visible = new bool[count];
@@ -2826,7 +2826,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    List<CustomAxisTick> gridList = m_listSortedCustomGrids;
+                    CustomAxisTickCollection gridList = m_listSortedCustomGrids;
                     int count2 = gridList.Count;
                     lengths = new double[count2];
                     double[] values2 = new double[count2];

@@ -4547,7 +4547,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 var ctsl = m_listCustomAxisTicks;
                 IList<CustomAxisTick> cts = ctsl;
-                foreach (CustomAxisTick ct in cts ?? EmptyList<CustomAxisTick>.Value)
+                foreach (CustomAxisTick ct in cts ?? global::tasph<CustomAxisTick>.amsyy)
                 {
                     if (ct.m_bVisible && m_dMinimum <= ct.m_dValue && ct.m_dValue <= m_dMaximum)
                     {

@@ -157,7 +157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			// value from triggering a relayout.
 			legend.m_iScaleSizeDim1 = value;
 
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			if(legend.m_iScaleSizeDim2 == value) return;
 			legend.m_iScaleSizeDim2 = value;
 
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.SetColor(value);
 
 			// Only the color changed, so a color notification is sent instead of a size change.
-			legend.InvalidateChart(GenericChartPropertyIds.ColorChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.m_iScaleBorderWidth = value;
 
 			// A border width change alters the scale's outer size, so a size change is sent.
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			if(legend.m_sizeGrid == value) return;
 			legend.SetSizeGrid(value);
 
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 			// Moving the title changes the layout, so it is reported as a size change, not a
 			// redraw only.
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 
 		/// <summary>
@@ -368,7 +368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			legend.m_bVisible = value;
 
 			// Hiding or showing the scale changes the space it takes, so a size change is sent.
-			legend.InvalidateChart(GenericChartPropertyIds.SizeChange);
+			legend.InvalidateChart();
 		}
 		#endregion
         protected override void Dispose(bool disposing)

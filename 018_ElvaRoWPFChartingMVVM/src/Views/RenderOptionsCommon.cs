@@ -565,7 +565,7 @@ public class RenderOptionsCommon : ChartNode
             // pushed while a 2D view is active, so it does not overwrite the 3D choice.
             if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
-                (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
+                (m_chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
                 m_chart.RequestRedraw();
             }
         }
@@ -591,7 +591,7 @@ public class RenderOptionsCommon : ChartNode
             // 2D.
             if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
-                (m_chart.m_rd as RendererDX11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
+                (m_chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
                 m_chart.RequestRedraw();
             }
         }
@@ -613,11 +613,11 @@ public class RenderOptionsCommon : ChartNode
                 return;
             }
 
-            if (m_chart.m_rd is RendererDX11 renderer)
+            if (m_chart.m_rd is ElvaRo.RenderingEngine11.RenderingEngine11 renderer)
             {
                 // The offset is converted into the renderer's vector form before use. The default
                 // of (0.5, 0.5) is a half-pixel offset on each axis.
-                renderer.LineOffsetVector = Graphics11Device.ConvertLineOffset(m_LineOffset);
+                renderer.LineOffset = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(m_LineOffset);
                 m_chart.RequestRedraw();
             }
         }

@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // Releases the chart lock if this thread can take it, so the zoom below can run.
                 if (m_chart.IsValidRef(false))
                 {
-                    this.m_chart.BeginUpdateInternal();
+                    this.m_chart.BeginUpdateChange();
                 }
                 // Coordinates given in device-independent units are multiplied by the DPI scale to
                 // get device pixels. For example, 100 at a scale of 1.5 becomes 150.

@@ -227,9 +227,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         public OrientationArrowsOptions3D(IChartNode owner) : base(owner)
         {
-            m_colorArrowXUI = ColorRD.Red.ToWPFColor();
-            m_colorArrowYUI = ColorRD.Green.ToWPFColor();
-            m_colorArrowZUI = ColorRD.Blue.ToWPFColor();
+            m_colorArrowXUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Red);
+            m_colorArrowYUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Green);
+            m_colorArrowZUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(ColorRD.Blue);
             SetCurrentValue(ColorArrowXProperty, m_colorArrowXUI);
             SetCurrentValue(ColorArrowYProperty, m_colorArrowYUI);
             SetCurrentValue(ColorArrowZProperty, m_colorArrowZUI);

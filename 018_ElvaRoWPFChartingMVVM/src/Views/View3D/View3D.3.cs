@@ -119,8 +119,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallLeft.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void WallRightSwitched(WallYZ oWallRightNew)
@@ -138,8 +138,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallRight.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void WallBackSwitched(WallXY oWallBackNew)
@@ -157,8 +157,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBack.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void WallFrontSwitched(WallXY oWallFrontNew)
@@ -176,8 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallFront.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void WallTopSwitched(WallXZ oWallTopNew)
@@ -195,8 +195,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallTop.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void WallBottomSwitched(WallXZ oWallBottomNew)
@@ -214,8 +214,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBottom.SetSubNodeOwners(this);
             }
 
-            // Update theme.
-            m_bNeedReTheme = true;
+            // The set of walls taken into depth sorting changed (016 SetWallOn*: m_bSortingDirty).
+            m_bSortingDirtyInternal = true;
         }
 
         private void BarViewOptionsSwitched(BarViewOptions3D oBarViewOptions)

@@ -321,18 +321,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				series.UpdateAxis();
 
 			return new PointDouble3D(
-				series.m_axisX.GetValueFromPixel(x, m_dimensions.m_dWidth),
-				series.m_axisY.GetValueFromPixel(y, m_dimensions.m_dHeight),
-				series.m_axisZ.GetValueFromPixel(z, m_dimensions.m_dDepth)
+				series.m_axisX.CoordToAxisValue(x, m_dimensions.m_dWidth),
+				series.m_axisY.CoordToAxisValue(y, m_dimensions.m_dHeight),
+				series.m_axisZ.CoordToAxisValue(z, m_dimensions.m_dDepth)
 			);
 		}
 
 		internal PointDouble3D Convert3DWorldCoordToSeriesValue(Axes.AxisX3D xAxis, Axes.AxisY3D yAxis, Axes.AxisZ3D zAxis, Vector3 point)
 		{
 			return new PointDouble3D(
-				xAxis.GetValueFromPixel(point.X, m_dimensions.m_dWidth),
-				yAxis.GetValueFromPixel(point.Y, m_dimensions.m_dHeight),
-				zAxis.GetValueFromPixel(point.Z, m_dimensions.m_dDepth)
+				xAxis.CoordToAxisValue(point.X, m_dimensions.m_dWidth),
+				yAxis.CoordToAxisValue(point.Y, m_dimensions.m_dHeight),
+				zAxis.CoordToAxisValue(point.Z, m_dimensions.m_dDepth)
 			);
 		}
 

@@ -60,9 +60,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // below fails, the key is not stored and the next call tries again.
             if (startPoint.X != m_movePointLast.X || startPoint.Y != m_movePointLast.Y || startPoint.Z != m_movePointLast.Z)
             {
-                float x = xAxis3D.ValueToPixel(startPoint.X, m_dimensions.m_dWidth);
-                float y = yAxis3D.ValueToPixel(startPoint.Y, m_dimensions.m_dHeight);
-                float z = zAxis3D.ValueToPixel(startPoint.Z, m_dimensions.m_dDepth);
+                float x = xAxis3D.AxisValueToCoord(startPoint.X, m_dimensions.m_dWidth);
+                float y = yAxis3D.AxisValueToCoord(startPoint.Y, m_dimensions.m_dHeight);
+                float z = zAxis3D.AxisValueToCoord(startPoint.Z, m_dimensions.m_dDepth);
                 SharpDX.Vector3 position3D = new SharpDX.Vector3(x, y, z);
                 PointInt screenCoordinate = ScreenCoordinate(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
                 m_rayOnMovePoint = CreatePickRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));

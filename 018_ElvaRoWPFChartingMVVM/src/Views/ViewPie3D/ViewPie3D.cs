@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             // The 3D pick ray is stored on the view because slice handlers read
             // m_vcGraphicsHitTestRay.
-            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(num, num2));
             object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             if (positionInAllPiesAbsolute is PieSlice)
             {
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     }
                 }
             }
-            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(num, num2));
             object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             // A press on a slice that it handles stops here, so no rotate or pan starts.
             if (positionInAllPiesAbsolute is UserInteractiveObject && HandleDeviceButtonDownAction(eventArguments, handleDeviceMoveAction, positionInAllPiesAbsolute as UserInteractiveObject))
@@ -808,7 +808,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     }
                 }
             }
-            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(num, num2));
             object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);
             if (positionInAllPiesAbsolute is UserInteractiveObject)
             {
@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     HandleDeviceButtonUpAction(eventArguments, eventType, handleDeviceMoveAction, ref bRenderRequired, ref flag, item3.m_title);
                 }
             }
-            m_pickRay = _3dCalculateGraphicsHitTestRay(new SharpDX.Vector2(num, num2));
+            m_pickRay = CreatePickRay(new SharpDX.Vector2(num, num2));
             // The hit test runs again on release rather than reusing the press result, so the
             // slice under the pointer at release time gets the click.
             object positionInAllPiesAbsolute = GetPositionInAllPiesAbsolute(num, num2, eventArguments.ButtonsState, m_pickRay);

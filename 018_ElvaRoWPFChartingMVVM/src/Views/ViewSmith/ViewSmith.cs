@@ -177,9 +177,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// it redraws once.
 				if (!m_bSettingZoomCenter)
 				{
-					m_chart.BeginUpdateInternal();
+					m_chart.BeginUpdateChange();
 					SetZoomCenterStarting(startingZoomCenterSmith);
-					m_chart.EndUpdateInternal(true);
+					m_chart.EndUpdateChange(true);
 				}
 			}
 

@@ -145,15 +145,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         if (newind < 0)
                                             newind = 0;
                                         int uind = 0;
-                                        // The Y index bound comes from the base access view, not
-                                        // from m_owner. If the base is unavailable, the index is
+                                        // The Y index bound comes from the chart's XY view, not
+                                        // from m_owner. If the chart is unavailable, the index is
                                         // clamped to 0.
-                                        if (ChartAccess.EnsureBase(
-                                                aspopt.m_baseaccess, false) && 
-                                            aspopt.m_baseaccess.m_viewXY != null && 
-                                            aspopt.m_baseaccess.m_viewXY.m_listYAxes != null
+                                        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(
+                                                aspopt.m_chart, false) && 
+                                            aspopt.m_chart.m_viewXY != null && 
+                                            aspopt.m_chart.m_viewXY.m_listYAxes != null
                                            ) 
-                                            uind = aspopt.m_baseaccess.m_viewXY.m_listYAxes.Count - 1;
+                                            uind = aspopt.m_chart.m_viewXY.m_listYAxes.Count - 1;
                                         if (uind < newind)
                                             newind = uind;
                                         return newind;
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_aspectRatio != ViewAspectRatio.Off)
             {
-                if (viewxy != null && viewxy.m_axisLayout != null && ChartAccess.EnsureBase(viewxy.m_baseaccess, false))
+                if (viewxy != null && viewxy.m_axisLayout != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(viewxy.m_chart, false))
                 {
                     // Stacked and Segmented Y layouts are rejected with a warning, and the mode
                     // reverts to Off.

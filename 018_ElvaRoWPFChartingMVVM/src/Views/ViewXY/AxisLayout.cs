@@ -252,14 +252,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         if (null != newValue)
         {
           // The new collection and each of its segments are attached to this layout before the
-          // legend hierarchy is rechecked.
+          // axis draw data is dropped.
           newValue.Owner.Target = al;
           newValue.HookCollectionChangedHandler();
           foreach (YAxisSegment axisSeries in newValue)
             axisSeries.SetSubNodeOwners(al);
         }
         if (null != al.m_owner)
-          (al.m_owner as ViewXY).CheckLegendItemHierarchy();
+          (al.m_owner as ViewXY).FreeAxesDrawData();
         al.InvalidateChart();
       }
 
@@ -442,12 +442,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         sender.SetCurrentValue(AxisLayout.YAxesLayoutProperty, YAxesLayout.Layered);
         return;
       }
-      // Hierarchy checks run only after the layout has been accepted. A rejected value returns
+      // Axis and series draw data are dropped only after the layout has been accepted. A rejected value returns
       // above without refreshing the view.
       if (null != v)
       {
-        v.CheckLegendItemHierarchy();
-        v.CheckYAxesHierarchy(false);
+        v.FreeAxesDrawData();
+        v.FreeAllSeriesDrawData(false);
       }
       sender.InvalidateChart();
     }
@@ -461,12 +461,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       int newValue = (int)e.NewValue;
       if (sender.m_iSegmentsGap == newValue) return;
       sender.m_iSegmentsGap = newValue;
-      // The Y-axes hierarchy is rechecked before the legend items, and only when an owner view
+      // Series and axis draw data are dropped (016 AxisLayout does the same), only when an owner view
       // exists.
       if (null != sender.m_owner)
       {
-        (sender.m_owner as ViewXY).CheckYAxesHierarchy(false);
-        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).FreeAllSeriesDrawData(false);
+        (sender.m_owner as ViewXY).FreeAxesDrawData();
       }
       sender.InvalidateChart();
     }
@@ -503,7 +503,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_iYGridAxisIndex == newValue) return;
       sender.m_iYGridAxisIndex = newValue;
       if (null != sender.m_owner)
-        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).FreeAxesDrawData();
       sender.InvalidateChart();
     }
     #endregion
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_iXGridAxisIndex == newValue) return;
       sender.m_iXGridAxisIndex = newValue;
       if (null != sender.m_owner)
-        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).FreeAxesDrawData();
       sender.InvalidateChart();
     }
     #endregion
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_axisGridStrips == newValue) return;
       sender.m_axisGridStrips = newValue;
       if (null != sender.m_owner)
-        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).FreeAxesDrawData();
       sender.InvalidateChart();
     }
     #endregion
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
       if (sender.m_gridVisibilityOrder == newValue) return;
       sender.m_gridVisibilityOrder = newValue;
       if (null != sender.m_owner)
-        (sender.m_owner as ViewXY).CheckLegendItemHierarchy();
+        (sender.m_owner as ViewXY).FreeAxesDrawData();
       sender.InvalidateChart();
     }
     #endregion

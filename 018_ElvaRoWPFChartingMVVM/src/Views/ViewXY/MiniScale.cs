@@ -954,6 +954,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         internal MiniScaleTitle m_labelY;
 
+        // Joined from 016 MiniScale.cs:960-967: the per-frame state that the chart's mini scale passes
+        // write and read (LanneRen.19, LightningChart.30): goal and rounded value ranges, their number
+        // formats, the top-left position in axis values (NaN until placed). No 017/018 piece declared it.
+        [NonSerialized] internal double m_dXGoalValueRange, m_dYGoalValueRange;
+        [NonSerialized] internal double m_dValueRangeX, m_dValueRangeY;
+        [NonSerialized] internal string m_strXValueFormat = "", m_strYValueFormat = "";
+        [NonSerialized] internal double m_dTopLeftX = double.NaN, m_dTopLeftY = double.NaN;
+
         /// <summary>
         /// Alpha 160 with green. Initialize converts this into the Color dependency property, so
         /// this value, not Colors.Green, is the color a new instance starts with.

@@ -148,12 +148,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Rest handled by base class:
             base.WheelScrolled(eventArguments, chart);
             // Zoom shift/ctrl.
-            global::ModKeys modifierKeys = m_chart.amxpp();
-            anane(modifierKeys);
+            ElvaRo.Common.InternalEnums.ModKeys modifierKeys = m_chart.GetModifierKeys();
+            UpdateZoomCursor(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // Modifier keys pressed with mouse wheel.
-            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.amxpp() & global::ModKeys.amwkg) != 0;
-            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.amxpp() & global::ModKeys.amwkf) != 0;
+            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
             // Any wheel zooming enabled.
             if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.amwzt == null && eventArguments.Delta != 0)
             {

@@ -183,8 +183,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // Shift and Ctrl count only when enabled in the options; with neither held
                     // both directions zoom out, Shift limits it to the horizontal axes, Ctrl to
                     // the vertical ones.
-                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.amxpp() & ModKeys.amwkg) != 0;
-                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.amxpp() & ModKeys.amwkf) != 0;
+                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
                     if (!shiftDown && !ctrlDown)
                     {
                         left = true;
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         bottom = true;
                     }
-                    this.m_chart.BeginUpdateInternal();
+                    this.m_chart.BeginUpdateChange();
                     // Zoom out uses the reciprocal of the zoom factor about the mouse-down point;
                     // for example a factor of 2 gives 0.5.
                     this.anapb(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, left, bottom, false, false);
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             }
                         }
                     }
-                    this.m_chart.BeginUpdateInternal();
+                    this.m_chart.BeginUpdateChange();
                     // The zoom event is raised before ranges are applied, so a handler can cancel
                     // through the flag checked next.
                     this.RaiseBeforeZoomingEvents(ListRevertedXAxes, ListRevertedYAxes, true, false);
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                         //Quick zoom axis stuff
                                         //Cached attributes should get new ranges, like Grid
-                                        this.m_chart.BeginUpdateInternal();
+                                        this.m_chart.BeginUpdateChange();
                                         this.RaiseBeforeZoomingEvents(this.m_listXAxes, this.m_listYAxes, true, false);
                                         //Do not proceed if fire ZoomedEvent returns true
                                         if (m_bCancelZooming == false)
@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                         // The view is refreshed even when a handler cancels the
                                         // zoom.
-                                        this.m_chart.EndUpdateInternal(true);
+                                        this.m_chart.EndUpdateChange(true);
                                         return;
                                     }
                         }
@@ -618,7 +618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         }
                                     }
 
-                            this.m_chart.BeginUpdateInternal();
+                            this.m_chart.BeginUpdateChange();
                             this.RaiseBeforeZoomingEvents(this.m_listXAxes, this.m_listYAxes, true, false);
                             //Do not proceed if fire ZoomedEvent returns true
                             if (m_bCancelZooming == false)
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 this.RaiseAfterZoomingEvents();
                             }
                             //Refresh view/viewport only
-                            this.m_chart.EndUpdateInternal(true);
+                            this.m_chart.EndUpdateChange(true);
                         }
             }
         }

@@ -184,9 +184,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     bool bAllAxesZoomed = false;
                     // All Y axes are zoomed together only when the m_bAltEnabled option is off or
-                    // the tasnk.amwke bit of amxpp() is clear. Otherwise, only the segment under
+                    // the Alt bit of GetModifierKeys() is clear. Otherwise, only the segment under
                     // the cursor is zoomed.
-                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.amxpp() & ModKeys.amwke) != 0) == false)
+                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Alt) != 0) == false)
                     {
                         if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                         {

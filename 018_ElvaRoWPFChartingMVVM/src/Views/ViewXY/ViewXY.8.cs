@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Reset the data fit status.
-            m_chart.BeginUpdateInternal();
+            m_chart.BeginUpdateChange();
 
             FreeAllSeriesDrawData(false);
 

@@ -575,11 +575,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bRightDown = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // shift button down is legal and shift button down
             bool bShift = m_zoomPanOptions.m_bShiftEnabled &&
-                (m_chart.amxpp() &
-                 ModKeys.amwkg) != 0;
+                (m_chart.GetModifierKeys() &
+                 ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             // ctrl button down is legal and ctrl button down
             bool bControl = m_zoomPanOptions.m_bCtrlEnabled &&
-                (m_chart.amxpp() & ModKeys.amwkf) != 0;
+                (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
             // Runs before the map and zoom checks whatever button is down.
             anaoe(eventArguments);

@@ -113,17 +113,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         #region variables
 
-        /// <summary>
-        /// 50 is the initial capacity of these buffers, not a limit.
-        /// </summary>
-        [NonSerialized]
-        internal List<BarSeriesWpf> m_buffColorOneOfSetPalette = new List<BarSeriesWpf>(50);
-        [NonSerialized]
-        internal List<BarSeriesWpf> m_bufPointIndexes = new List<BarSeriesWpf>(50);
-        [NonSerialized]
-        internal List<BarSeriesWpf> m_bufPointOffsetValues = new List<BarSeriesWpf>(50);
-        [NonSerialized]
-        internal List<BarSeriesWpf> m_bufAnomalyDefinitions = new List<BarSeriesWpf>(50);
         //rendering thread safety
         [NonSerialized]
         internal bool m_bIsRendering = true;

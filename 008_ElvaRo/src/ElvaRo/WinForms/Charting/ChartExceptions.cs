@@ -574,9 +574,9 @@ namespace ElvaRo.WinForms.Charting
     /// </summary>
     public void GatherChartInfo(LightningChart chart)
     {
-      m_createdCount = LightningChart.ChartsCreated;
+      m_createdCount = LightningChart.ibifk();
       m_aliveCount = LightningChart.GetTotalChartCount();
-      m_disposedCount = LightningChart.ChartsDisposed;
+      m_disposedCount = LightningChart.m_IsReparentedCustomChart;
       // Same formula as UndisposedCount, stored as a snapshot taken at gather time.
       m_undisposedCount = this.CreatedCount - this.AliveCount - this.DisposedCount;
 
@@ -584,10 +584,10 @@ namespace ElvaRo.WinForms.Charting
       this.m_debuggerAttached = System.Diagnostics.Debugger.IsAttached;
       #endregion
       #region try to get DPI info.
-      this.m_IsDPIAware = DpiHelper.IsDPIAware;
+      this.m_IsDPIAware = DpiHelper.CheckIsProcessDPIAware();
       #endregion
       #region get deployment key change state
-      this.m_DeploymentKeyChanged = LightningChart.DeploymentKeyChanged;
+      this.m_DeploymentKeyChanged = LightningChart.HasDeploymentKeyBeenSet();
       #endregion
 
       // With a null chart only the static counters and flags are filled in, and the per-chart
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting
         #endregion
         #region get chart position
         // Maps the control's origin (0, 0) to screen coordinates to find the chart's position.
-        PointFloatXY p = chart.TranslateCoordinate(new PointFloatXY(0, 0));
+        PointFloatXY p = chart.ibijp(new PointFloatXY(0, 0));
         this.chartScreenPosition = new PointDouble((double)p.X, (double)p.Y);
 
 

@@ -280,16 +280,6 @@ namespace ElvaRo.WinForms.Charting
                 rect.Height - (2 * insetY));
             }
 
-        internal static RectangleRDD CenterAtD(this RectangleRDD rect, RenderingDefinitions.PointDouble2D center)
-            {
-            // Double-precision form of CenterAt. For example, a size of (6, 6) centred at (0, 0)
-            // gives a corner at (-3, -3).
-            var corner = center - (rect.SizeD() / 2);
-            rect.X = corner.X;
-            rect.Y = corner.Y;
-            return rect;
-            }
-
         internal static PointDouble2D AsChartPointDouble(this RenderingDefinitions.PointDouble2D point)
             {
             return point.ToChartPointDouble();
@@ -799,20 +789,20 @@ namespace ElvaRo.WinForms.Charting
 
         internal static bool IsCompatibleDevice(this RendererDeviceType deviceType, RendererDeviceType other)
             {
-            // None, D3DColoredTriangles and D3DDiscreteLine accept any device type except None.
-            // The other listed types accept only the identical type. Any value not listed throws
-            // ArgumentException.
+            // Joined from 016 InternalExtensions.cs IsIncluded (same signature and use: LanneRen.9 InitializeRenderingDevice keeps the device while the
+            // configured type still admits it): None and the Auto types accept any device type except None, the explicit types only themselves.
+            // The first-commit body (on device names no part declares) is in ChartExtensions.Uncalled.cs.
             switch(deviceType)
                 {
                 case RendererDeviceType.None:
-                case RendererDeviceType.D3DColoredTriangles:
-                case RendererDeviceType.D3DDiscreteLine:
+                case RendererDeviceType.Auto:
+                case RendererDeviceType.AutoPreferD9:
+                case RendererDeviceType.AutoPreferD11:
                     return RendererDeviceType.None != other;
-                case RendererDeviceType.D3DLineStripWithMarkers:
-                case RendererDeviceType.D3DPointMarkers:
-                case RendererDeviceType.D3DSurfaceColorMaps:
-                case RendererDeviceType.D3DSurfaceDots:
-                case RendererDeviceType.D3DSurfaceWireframe:
+                case RendererDeviceType.HardwareOnlyD9:
+                case RendererDeviceType.SoftwareOnlyD9:
+                case RendererDeviceType.HardwareOnlyD11:
+                case RendererDeviceType.SoftwareOnlyD11:
                     return other == deviceType;
                 default: throw new ArgumentException(gtbbp.ljpln(28359));
                 }
@@ -1267,42 +1257,42 @@ namespace ElvaRo.WinForms.Charting
             return modifiers;
             }
 
-        internal static gtawz ToKeyCode(this Key key)
+        internal static ElvaRo.Common.InternalEnums.CommonKey ToKeyCode(this Key key)
             {
             switch(key)
                 {
-                case Key.G: return gtawz.udemh;
-                case Key.X: return gtawz.udemi;
-                case Key.Y: return gtawz.udemj;
-                case Key.Left: return gtawz.udemk;
-                case Key.Right: return gtawz.udeml;
-                case Key.Next: return gtawz.udemo;
-                case Key.Prior: return gtawz.udemp;
-                case Key.Up: return gtawz.udemm;
-                case Key.Down: return gtawz.udemn;
+                case Key.G: return ElvaRo.Common.InternalEnums.CommonKey.G;
+                case Key.X: return ElvaRo.Common.InternalEnums.CommonKey.X;
+                case Key.Y: return ElvaRo.Common.InternalEnums.CommonKey.Y;
+                case Key.Left: return ElvaRo.Common.InternalEnums.CommonKey.Left;
+                case Key.Right: return ElvaRo.Common.InternalEnums.CommonKey.Right;
+                case Key.Next: return ElvaRo.Common.InternalEnums.CommonKey.PageDown;
+                case Key.Prior: return ElvaRo.Common.InternalEnums.CommonKey.PageUp;
+                case Key.Up: return ElvaRo.Common.InternalEnums.CommonKey.Up;
+                case Key.Down: return ElvaRo.Common.InternalEnums.CommonKey.Down;
                 // Left and right variants of Alt, Ctrl and Shift map to the same code.
-                case Key.LeftAlt: return gtawz.udems;
-                case Key.LeftCtrl: return gtawz.udemt;
-                case Key.LeftShift: return gtawz.udemu;
-                case Key.RightAlt: return gtawz.udems;
-                case Key.RightCtrl: return gtawz.udemt;
-                case Key.RightShift: return gtawz.udemu;
-                case Key.F1: return gtawz.udenb;
-                case Key.F2: return gtawz.udenc;
-                case Key.F3: return gtawz.udend;
-                case Key.F4: return gtawz.udene;
-                case Key.F5: return gtawz.udenf;
-                case Key.F6: return gtawz.udeng;
-                case Key.F7: return gtawz.udenh;
-                case Key.F8: return gtawz.udeni;
-                case Key.F9: return gtawz.udenj;
-                case Key.F10: return gtawz.udenk;
-                case Key.F11: return gtawz.udenl;
-                case Key.F12: return gtawz.udenm;
-                case Key.System: return gtawz.udemr;
+                case Key.LeftAlt: return ElvaRo.Common.InternalEnums.CommonKey.Alt;
+                case Key.LeftCtrl: return ElvaRo.Common.InternalEnums.CommonKey.Control;
+                case Key.LeftShift: return ElvaRo.Common.InternalEnums.CommonKey.Shift;
+                case Key.RightAlt: return ElvaRo.Common.InternalEnums.CommonKey.Alt;
+                case Key.RightCtrl: return ElvaRo.Common.InternalEnums.CommonKey.Control;
+                case Key.RightShift: return ElvaRo.Common.InternalEnums.CommonKey.Shift;
+                case Key.F1: return ElvaRo.Common.InternalEnums.CommonKey.F1;
+                case Key.F2: return ElvaRo.Common.InternalEnums.CommonKey.F2;
+                case Key.F3: return ElvaRo.Common.InternalEnums.CommonKey.F3;
+                case Key.F4: return ElvaRo.Common.InternalEnums.CommonKey.F4;
+                case Key.F5: return ElvaRo.Common.InternalEnums.CommonKey.F5;
+                case Key.F6: return ElvaRo.Common.InternalEnums.CommonKey.F6;
+                case Key.F7: return ElvaRo.Common.InternalEnums.CommonKey.F7;
+                case Key.F8: return ElvaRo.Common.InternalEnums.CommonKey.F8;
+                case Key.F9: return ElvaRo.Common.InternalEnums.CommonKey.F9;
+                case Key.F10: return ElvaRo.Common.InternalEnums.CommonKey.F10;
+                case Key.F11: return ElvaRo.Common.InternalEnums.CommonKey.F11;
+                case Key.F12: return ElvaRo.Common.InternalEnums.CommonKey.F12;
+                case Key.System: return ElvaRo.Common.InternalEnums.CommonKey.System;
                 }
             // Keys not listed map to udemg.
-            return gtawz.udemg;
+            return ElvaRo.Common.InternalEnums.CommonKey.None;
             }
 
         internal static ElvaRo.RenderingDefinitions.IBitmapData ToImageResource(this System.Drawing.Image image)
@@ -1392,7 +1382,8 @@ namespace ElvaRo.WinForms.Charting
             // it.
             if(font.Strikeout) { style |= System.Drawing.FontStyle.Strikeout; }
             if(font.Underline) { style |= System.Drawing.FontStyle.Underline; }
-            if(font.Weight == SharedFontWeight.Bold || font.Weight == SharedFontWeight.ioqlh || font.Weight == SharedFontWeight.ioqlh) { style |= System.Drawing.FontStyle.Bold; }
+            // The core's SharedFontWeight has no heavier weight; the first commit also tested ioqlh (declared nowhere) twice here.
+            if(font.Weight == SharedFontWeight.Bold) { style |= System.Drawing.FontStyle.Bold; }
 
             return style;
             }
@@ -1428,39 +1419,39 @@ namespace ElvaRo.WinForms.Charting
             return modifiers;
             }
 
-        internal static gtawz KeysToKeyCode(this System.Windows.Forms.Keys keys)
+        internal static ElvaRo.Common.InternalEnums.CommonKey KeysToKeyCode(this System.Windows.Forms.Keys keys)
             {
             switch(keys)
                 {
-                case System.Windows.Forms.Keys.G: return gtawz.udemh;
-                case System.Windows.Forms.Keys.X: return gtawz.udemi;
-                case System.Windows.Forms.Keys.Y: return gtawz.udemj;
-                case System.Windows.Forms.Keys.Left: return gtawz.udemk;
-                case System.Windows.Forms.Keys.Right: return gtawz.udeml;
-                case System.Windows.Forms.Keys.Next: return gtawz.udemo;
-                case System.Windows.Forms.Keys.Prior: return gtawz.udemp;
-                case System.Windows.Forms.Keys.Up: return gtawz.udemm;
-                case System.Windows.Forms.Keys.Down: return gtawz.udemn;
-                case System.Windows.Forms.Keys.Tab: return gtawz.udemq;
-                case System.Windows.Forms.Keys.F1: return gtawz.udenb;
-                case System.Windows.Forms.Keys.F2: return gtawz.udenc;
-                case System.Windows.Forms.Keys.F3: return gtawz.udend;
-                case System.Windows.Forms.Keys.F4: return gtawz.udene;
-                case System.Windows.Forms.Keys.F5: return gtawz.udenf;
-                case System.Windows.Forms.Keys.F6: return gtawz.udeng;
-                case System.Windows.Forms.Keys.F7: return gtawz.udenh;
-                case System.Windows.Forms.Keys.F8: return gtawz.udeni;
-                case System.Windows.Forms.Keys.F9: return gtawz.udenj;
-                case System.Windows.Forms.Keys.F10: return gtawz.udenk;
-                case System.Windows.Forms.Keys.F11: return gtawz.udenl;
-                case System.Windows.Forms.Keys.F12: return gtawz.udenm;
-                case System.Windows.Forms.Keys.Oemplus: return gtawz.udenn;
-                case System.Windows.Forms.Keys.Shift: return gtawz.udemu;
+                case System.Windows.Forms.Keys.G: return ElvaRo.Common.InternalEnums.CommonKey.G;
+                case System.Windows.Forms.Keys.X: return ElvaRo.Common.InternalEnums.CommonKey.X;
+                case System.Windows.Forms.Keys.Y: return ElvaRo.Common.InternalEnums.CommonKey.Y;
+                case System.Windows.Forms.Keys.Left: return ElvaRo.Common.InternalEnums.CommonKey.Left;
+                case System.Windows.Forms.Keys.Right: return ElvaRo.Common.InternalEnums.CommonKey.Right;
+                case System.Windows.Forms.Keys.Next: return ElvaRo.Common.InternalEnums.CommonKey.PageDown;
+                case System.Windows.Forms.Keys.Prior: return ElvaRo.Common.InternalEnums.CommonKey.PageUp;
+                case System.Windows.Forms.Keys.Up: return ElvaRo.Common.InternalEnums.CommonKey.Up;
+                case System.Windows.Forms.Keys.Down: return ElvaRo.Common.InternalEnums.CommonKey.Down;
+                case System.Windows.Forms.Keys.Tab: return ElvaRo.Common.InternalEnums.CommonKey.Tab;
+                case System.Windows.Forms.Keys.F1: return ElvaRo.Common.InternalEnums.CommonKey.F1;
+                case System.Windows.Forms.Keys.F2: return ElvaRo.Common.InternalEnums.CommonKey.F2;
+                case System.Windows.Forms.Keys.F3: return ElvaRo.Common.InternalEnums.CommonKey.F3;
+                case System.Windows.Forms.Keys.F4: return ElvaRo.Common.InternalEnums.CommonKey.F4;
+                case System.Windows.Forms.Keys.F5: return ElvaRo.Common.InternalEnums.CommonKey.F5;
+                case System.Windows.Forms.Keys.F6: return ElvaRo.Common.InternalEnums.CommonKey.F6;
+                case System.Windows.Forms.Keys.F7: return ElvaRo.Common.InternalEnums.CommonKey.F7;
+                case System.Windows.Forms.Keys.F8: return ElvaRo.Common.InternalEnums.CommonKey.F8;
+                case System.Windows.Forms.Keys.F9: return ElvaRo.Common.InternalEnums.CommonKey.F9;
+                case System.Windows.Forms.Keys.F10: return ElvaRo.Common.InternalEnums.CommonKey.F10;
+                case System.Windows.Forms.Keys.F11: return ElvaRo.Common.InternalEnums.CommonKey.F11;
+                case System.Windows.Forms.Keys.F12: return ElvaRo.Common.InternalEnums.CommonKey.F12;
+                case System.Windows.Forms.Keys.Oemplus: return ElvaRo.Common.InternalEnums.CommonKey.OemPlus;
+                case System.Windows.Forms.Keys.Shift: return ElvaRo.Common.InternalEnums.CommonKey.Shift;
                 // Both Shift and ShiftKey map to the same code.
-                case System.Windows.Forms.Keys.ShiftKey: return gtawz.udemu;
+                case System.Windows.Forms.Keys.ShiftKey: return ElvaRo.Common.InternalEnums.CommonKey.Shift;
                 }
             // Keys not listed map to udemg.
-            return gtawz.udemg;
+            return ElvaRo.Common.InternalEnums.CommonKey.None;
             }
 
         internal static ColorRD ColorToRD(this System.Drawing.Color color)

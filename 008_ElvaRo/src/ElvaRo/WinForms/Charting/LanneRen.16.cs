@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting {
 					HighlightingItemBase seriesXY = lbo_Series.xncoq
 						as HighlightingItemBase;
 					if(null != seriesXY &&
-						false == seriesXY.natjk)
+						false == seriesXY.m_functionHighlightBool)
 					{
 						((IHighlightingItemInt)seriesXY).iuxwl(false);
 						legendBox.m_bFireUserInteractiveEvent = true;
@@ -437,9 +437,9 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.InitializeXYDraw();
 
 			//Update container for all slices.
-			if(this.m_viewPie3D.natok.HasFlag(global::gtawx.ovbef))
+			if(this.m_viewPie3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
 			{
-				this.m_viewPie3D.ykdpl();
+				this.m_viewPie3D.PendingFreeLegendBoxIconData();
 			}
 			RectangleRD rd = RectangleRD.Empty;
 			m_rd.SetClipRect(rd);
@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.m_viewPie3D, aLegendItemCount, 0, false);
 
 			//Setup AxesRectangle with new dimensions.
-			this.m_viewPie3D.myxne(m_title,
+			this.m_viewPie3D.CalcAutoMargins(m_title,
 				this.m_viewPie3D.m_legendBox3DPie, ref lmtkp,
 				ref lmtkq, ref lmtkr, ref lmtks);
 			
@@ -490,13 +490,13 @@ namespace ElvaRo.WinForms.Charting {
 			this.m_legendBoxLayoutCalculator.UpdatePosition(this,
 				this.m_viewPie3D.m_legendBox3DPie,
 				aLegendItemCount);
-			this.m_viewPie3D.myxmr(this.m_rd, false);
+			this.m_viewPie3D.DrawMarginEdge();
 			this.ibipd(rd);
 			m_rd.InitializeXYDraw();
 			this.ibiqp(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
 
 			//Release existing DirectX resources from memory.
-			this.m_viewPie3D.myxmo();
+			this.m_viewPie3D.ProcessMarginsChanged();
 
 			this.RenderCustomMessage(this.m_viewPie3D);
 		}
@@ -651,7 +651,7 @@ namespace ElvaRo.WinForms.Charting {
 			// Dismiss lighting transformations.
 			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, this.m_mtxIdentity);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
-			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.kexxd, ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			m_rd.SetMaterial(this.m_viewPie3D.m_materialDefault);
 
 			m_rd.DisableAuxDepthStencilSurface();
@@ -801,8 +801,8 @@ namespace ElvaRo.WinForms.Charting {
 			this.m_viewPolar.ixkxl();
 
 			//Update container for all sectors.
-			if(this.m_viewPolar.natok.HasFlag(global::gtawx.ovbef))
-				this.m_viewPolar.ykdpl();
+			if(this.m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
+				this.m_viewPolar.PendingFreeLegendBoxIconData();
 
 			// Anti-aliasing is turned on only for levels above 1.
 			m_rd.EnableAntiAlias((1u < this.m_renderOptions.m_uiAntiAliasLevel));
@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting {
 			//Check if PixelPointToWorldValue() is ready to work, if not, update axis.
 			if(this.m_viewPolar.ykdpm())
 			{
-				this.m_viewPolar.myxnl();
+				this.m_viewPolar.FreeAllLegendBoxIconData();
 			}
 
 			// Any failure while drawing is reported as a warning, and the cleanup after the try
@@ -827,7 +827,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.m_viewPolar, aLegendItemCount, 0, false);
 
 				//Setup AxesRectangle.
-				this.m_viewPolar.myxne(m_title,
+				this.m_viewPolar.CalcAutoMargins(m_title,
 					this.m_viewPolar.m_legendBox, ref lmtkp,
 					ref lmtkq, ref lmtkr, ref lmtks);
 			
@@ -863,7 +863,7 @@ namespace ElvaRo.WinForms.Charting {
 
 				//Reset plug-in values
 				this.m_viewPolar.ixkxs(rdInner);
-				this.m_viewPolar.myxmr(m_rd, false);
+				this.m_viewPolar.DrawMarginEdge();
 
 				#region DRAW THE USER INTERFACE CONTROLS.
 
@@ -893,7 +893,7 @@ namespace ElvaRo.WinForms.Charting {
 			}
 
 			m_rd.EnableAntiAlias(false);
-			this.m_viewPolar.myxmo();
+			this.m_viewPolar.ProcessMarginsChanged();
 
 			this.RenderCustomMessage(this.m_viewPolar);		
 		}

@@ -229,9 +229,9 @@ namespace ElvaRo.WinForms.Charting
             m_viewSmith.SetCalculateLevel1();
             // The second calculation level is needed only when the grid type includes the
             // perimeter axis cursor.
-            if(m_viewSmith.m_smithGridType.HasFlag(SmithGridType.PerimeterAxisCursor))
+            if(m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
             {
-                m_viewSmith.SetCalculateLevel2();
+                m_viewSmith.PendingFreeLegendBoxIconData();
             }
 
            // Measurement mode is on only for an anti-alias level above 1. It is switched off again
@@ -239,14 +239,14 @@ namespace ElvaRo.WinForms.Charting
            m_rd.EnableAntiAlias(m_renderOptions.m_uiAntiAliasLevel > 1);
             if (m_viewSmith.DoNotPaintWholeIamge())
             {
-                m_viewSmith.GetCalculateToNotToPaintWholeIamge();
+                m_viewSmith.FreeAllLegendBoxIconData();
             }
 
             try
             {
                 if (lmtge == true)
                 {
-                    RectangleRD r = new RectangleRD(0, 0, m_viewSmith.m_pointSize.X, m_viewSmith.m_pointSize.Y);
+                    RectangleRD r = new RectangleRD(0, 0, m_viewSmith.ControlSize.X, m_viewSmith.ControlSize.Y);
                     m_rd.SetClipRect(r);
                 }
                 // The legend is first drawn in the measurement mode of the view, so its size is
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Charting
                 int measurementModeView = CheckLegendModeViewSamelevel();
                 ibiqo(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
 
-                m_viewSmith.SetMarginTitles(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
+                m_viewSmith.CalcAutoMargins(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
                 this.m_legendBoxLayoutCalculator.UpdatePosition(this, m_viewSmith.m_legendBox, measurementModeView);
 
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting
 
 
                 m_viewSmith.SetSmithClippingArea( rectangle);
-                m_viewSmith.DrawBitmapLayers(m_rd, false);
+                m_viewSmith.DrawMarginEdge();
                 this.DrawImage_ViewSmith_Annotations();
 
 
@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Charting
             // These steps run even after a failure, so the view is always marked as calculated and
             // finished.
             m_rd.EnableAntiAlias(false);
-            m_viewSmith.SetChartCalculated();
+            m_viewSmith.ProcessMarginsChanged();
             this.RenderCustomMessage(m_viewSmith);
         }
 

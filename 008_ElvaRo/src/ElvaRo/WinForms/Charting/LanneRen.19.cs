@@ -169,16 +169,16 @@ namespace ElvaRo.WinForms.Charting
 			bool recalculateRectangleDataProjections = true;
 			if (m_viewXY.m_map != null && _featureNumbers[2] > 0)
 			{
-				if (m_viewXY.m_map.m_mapType != MapXYType.None)
+				if (m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off)
 				{
 					// The map's pending flag is OR-ed, so a request set earlier is kept until a
 					// completed frame clears it.
 					m_viewXY.m_map.naupz |= UpdateAspectRatioAxisRanges();
-					m_viewXY.m_map.gxphs();
+					m_viewXY.m_map.sqsad();
 					CheckMapDDFreeingStatus();
 					UpdateMapData();
 				}
-				m_viewXY.m_map.gxphq(lmtct, lmtcs);
+				m_viewXY.m_map.sqsab(lmtct, lmtcs);
 				DrawMapTileLayers(false);
 				if (m_viewXY.m_map.m_iRenderIntensitySeriesBeforeLayerIndex < 0)
 				{
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			RenderCustomMessage(m_viewXY);
 			m_viewXY.m_bResizing = false;
-			m_viewXY.myxmo();
+			m_viewXY.ProcessMarginsChanged();
 			lmtbx = false;
 			if (m_viewXY.m_listXAxes != null)
 			{
@@ -612,9 +612,9 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			m_viewXY.natrf = seriesList;
-			if (m_viewXY.natok.HasFlag(global::gtawx.ovbef) || seriesChanged)
+			if (m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) || seriesChanged)
 			{
-				m_viewXY.ykdpl();
+				m_viewXY.PendingFreeLegendBoxIconData();
 			}
 			m_viewXY.natpz = ((m_viewXY.m_listAnnotations == null) ? 0 : m_viewXY.m_listAnnotations.Count);
 			m_viewXY.natrl = ((m_viewXY.m_listCursors == null) ? 0 : m_viewXY.m_listCursors.Count);

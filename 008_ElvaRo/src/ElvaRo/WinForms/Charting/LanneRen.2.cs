@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
             ibifx();
 
             lmtcf = ibihh;
-            lmtdj = ibikf;
+            lmtdj = OnResizeInner;
 
             if (lmtcm == null)
                 lmtcm = new Fill((IChartNode)null);

@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// Layer-grouped annotation parts from all matching annotations are submitted in one
 			// call.
-			m_rd.DrawRotatedStringBatch(m_listTextsDrawAnnotationsXY, bVisibilityConnect: false);
+			m_rd.DrawRotatedStringBatch(m_listTextsDrawAnnotationsXY, false);
 		}
 		#endregion
 		#region Method - GetClipAreaForSeriesCache
@@ -264,7 +264,7 @@ namespace ElvaRo.WinForms.Charting
 				return null;
 			}
 			DrawData ttsp = null;
-			m_rd.MakeTriangleDrawData(ref ttsp, vertices, -1, bVisibilityConnect: true);
+			m_rd.MakeTriangleDrawData(ref ttsp, vertices, -1, true);
 			return ttsp;
 		}
 		private void ibitw(ref float fStart, ref float fEnd) {

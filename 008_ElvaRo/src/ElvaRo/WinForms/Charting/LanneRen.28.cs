@@ -441,18 +441,18 @@ namespace ElvaRo.WinForms.Charting
 				{
 					y = axisY.faozf(title.m_dragValue.m_Y);
 				}
-				title.natkj = y / (float)(this.lmtcs - this.m_viewXY.m_iMarginBottom);
+				title.m_fMouseYRatioOutsideGraph = y / (float)(this.lmtcs - this.m_viewXY.m_iMarginBottom);
 				if (axisX == null && this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_listXAxes.Count > 0)
 				{
 					axisX = this.m_viewXY.m_listXAxes[0];
 				}
-				title.natkg = false;
-				title.natkh = false;
+				title.m_bMouseXAtLeftOfGraph = false;
+				title.m_bMouseXAtRightOfGraph = false;
 				if (x < (float)this.m_viewXY.m_iMarginLeft)
 				{
-					title.natkf = x / (float)this.m_viewXY.m_iMarginLeft;
-					title.natkg = true;
-					result = new PointFloat(title.natkf * (float)this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, y);
+					title.m_fMouseXRatioOutsideGraph = x / (float)this.m_viewXY.m_iMarginLeft;
+					title.m_bMouseXAtLeftOfGraph = true;
+					result = new PointFloat(title.m_fMouseXRatioOutsideGraph * (float)this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, y);
 				}
 				else if ((float)(this.lmtct - this.m_viewXY.m_iMarginRight) < x)
 				{
@@ -461,9 +461,9 @@ namespace ElvaRo.WinForms.Charting
 					// half the width. natkf with natkh keeps the margin fraction, and the left
 					// margin case does the same with natkg.
 					float distance = x - (float)this.lmtct + (float)this.m_viewXY.m_iMarginRight;
-					title.natkf = distance / (float)this.m_viewXY.m_iMarginRight;
-					title.natkh = true;
-					result = new PointFloat((float)(this.lmtct - this.m_viewXY.m_iMarginRight) + title.natkf * (float)this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, y);
+					title.m_fMouseXRatioOutsideGraph = distance / (float)this.m_viewXY.m_iMarginRight;
+					title.m_bMouseXAtRightOfGraph = true;
+					result = new PointFloat((float)(this.lmtct - this.m_viewXY.m_iMarginRight) + title.m_fMouseXRatioOutsideGraph * (float)this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, y);
 				}
 				else if (isSeriesTitle)
 				{

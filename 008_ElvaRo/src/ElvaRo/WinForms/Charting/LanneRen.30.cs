@@ -490,13 +490,13 @@ namespace ElvaRo.WinForms.Charting
         private void SetPaletteParameters(AxisY axisY, ValueRangePalette palette)
         {
             dgjth paletteMode;
-            if (axisY.m_scaleType == AxisScaleType.Linear)
+            if (axisY.m_scaleType == ScaleType.Linear)
             {
-                paletteMode = ((palette.m_type == PaletteType.Gradient) ? (axisY.m_bReversed ? dgjth.LinearGradientReversed : dgjth.LinearGradient) : (axisY.m_bReversed ? dgjth.UniformReversed : dgjth.Uniform));
+                paletteMode = ((palette.m_type == PaletteType.Gradient) ? (axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx) : (axisY.m_bReversed ? dgjth.fbgge : dgjth.fbggd));
             }
             else
             {
-                paletteMode = ((palette.m_type == PaletteType.Gradient) ? (axisY.m_bReversed ? dgjth.LogarithmicGradientReversed : dgjth.LogarithmicGradient) : (axisY.m_bReversed ? dgjth.UniformReversed : dgjth.Uniform));
+                paletteMode = ((palette.m_type == PaletteType.Gradient) ? (axisY.m_bReversed ? dgjth.fbgga : dgjth.fbgfz) : (axisY.m_bReversed ? dgjth.fbgge : dgjth.fbggd));
             }
             if (palette.m_listSortedScaledPaletteSteps.Count >= 1)
             {

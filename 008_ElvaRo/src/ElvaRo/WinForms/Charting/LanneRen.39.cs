@@ -114,7 +114,7 @@ namespace ElvaRo.WinForms.Charting
                 // the range.
                 if (series.natkp != axisX)
                 {
-                    this.GetSeriesXAxisProperties(series, xMin, xMax, segmentIndex, ref yind, ref graphLeft, ref graphRight, out axisX, ref rangeStart, ref rangeEnd, out rangeOffset);
+                    GetSeriesXAxisProperties(series, xMin, xMax, segmentIndex, ref yind, ref graphLeft, ref graphRight, out axisX, ref rangeStart, ref rangeEnd, out rangeOffset);
                 }
                 foreach (SeriesEventMarker seriesEventMarker in eventMarkers)
                 {
@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
                     float secondMarkerY;
                     // A marker is queued only when kyphc returns true. When drawSecondMarker is
                     // set, a second marker is queued at the same X using secondMarkerY.
-                    if (seriesEventMarker.kyphc(valueResolver, this.m_viewXY, series, axisX, xMin, xMax, segmentIndex, 1, yind, graphLeft, graphRight, graphSegmentStack, graphSegmentStackHeight, rangeOffset, rangeStart, rangeEnd, fillGraphOnly, ref invalidResolverData, ref notTrackable, out drawSecondMarker, out markerX, out markerY, out secondMarkerY))
+                    if (seriesEventMarker.rspvu(valueResolver, this.m_viewXY, series, axisX, xMin, xMax, segmentIndex, 1, yind, graphLeft, graphRight, graphSegmentStack, graphSegmentStackHeight, rangeOffset, rangeStart, rangeEnd, fillGraphOnly, ref invalidResolverData, ref notTrackable, out drawSecondMarker, out markerX, out markerY, out secondMarkerY))
                     {
                         // Markers are split by m_bClipInsideGraph into two lists. All unclipped
                         // markers are drawn before any clipped ones, whatever the list order.
@@ -164,6 +164,155 @@ namespace ElvaRo.WinForms.Charting
                     this.lmtlq.dycla(graphRect);
                     this.lmtlq.dyckv(clippedMarkers);
                 }
+                if (invalidResolverData)
+                {
+                    this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);
+                }
+                if (notTrackable)
+                {
+                    this.ReportChartMessage(MessageSeverity.Information, MessageType.SeriesIsNotTrackable, this, "", "", false, null);
+                }
+            }
+        }
+
+        // DrawSeriesEventMarkers (5 arguments, the Direct3D pass LanneRen.30/.31 and LightningChart.16 call): declared in no 008 piece;
+        // joined from 016 LightningChart.30.cs:195 DrawSeriesEventMarkers, written on the names of the GDI twin above (016
+        // DrawSeriesEventMarkersGDI): OwnerAndChartValidAndAxesNotNull/SetSubNodeOwners → opjyo/ChangeParentChartNode,
+        // CheckAndUpdateSeriesX/YAxis → ContainsX/YAxisIndex, m_axisY/m_axisX → natkq/natkp, CalculateLocation → kyphc (016 passes
+        // pageCount where the GDI twin passes 1), DrawEventMarker → RenderMarkerShape (LightningChart.19), HandleChartMessage →
+        // ReportChartMessage (the GDI twin's arguments). Engine calls are 016's: m_rd.GetClipRect/SetClipRect/DrawRotatedStringBatch.
+        // Left out: 016's m_iNonBindXCoordinate/Y updates (no such field in 008's SeriesEventMarker).
+        private void DrawSeriesEventMarkers(double xMin, double xMax, SeriesBaseXY series, int segmentIndex, int pageCount)
+        {
+            if (!series.opjyo(this.m_viewXY))
+            {
+                series.ChangeParentChartNode(this.m_viewXY);
+            }
+            if (!this.m_viewXY.ContainsXAxisIndex(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
+            }
+            if (!this.m_viewXY.ContainsYAxisIndex(series))
+            {
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "", false);
+            }
+            if (series.natkq == null || series.natkp == null)
+            {
+                return;
+            }
+            float graphSegmentStack;
+            float graphSegmentStackHeight;
+            series.natkq.GetGraphSegmentTopAndHeight(out graphSegmentStack, out graphSegmentStackHeight);
+            bool invalidResolverData = false;
+            bool notTrackable = false;
+            List<BatchTextDrawItem> unclippedMarkers = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> clippedMarkers = new List<BatchTextDrawItem>();
+            IList<SeriesEventMarker> eventMarkers = new List<SeriesEventMarker>();
+            LightningChart.dgjti valueResolver = null;
+            bool fillGraphOnly = false;
+            if (series is PointLineSeriesBase)
+            {
+                PointLineSeriesBase pointLineSeriesBase = series as PointLineSeriesBase;
+                if (pointLineSeriesBase.m_listSeriesEventMarkers != null)
+                {
+                    eventMarkers = pointLineSeriesBase.m_listSeriesEventMarkers;
+                }
+                if (series is HighLowSeriesBase)
+                {
+                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).atntf);
+                }
+                else if (series is ProgressiveSingleLineSeriesBase)
+                {
+                    valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
+                }
+                fillGraphOnly = pointLineSeriesBase.nauco;
+            }
+            else if (series is BlockSeriesBase)
+            {
+                BlockSeriesBase blockSeriesBase = series as BlockSeriesBase;
+                if (blockSeriesBase.m_listSeriesEventMarkers != null)
+                {
+                    eventMarkers = blockSeriesBase.m_listSeriesEventMarkers;
+                }
+                valueResolver = new LightningChart.dgjti(blockSeriesBase.inhwc);
+                fillGraphOnly = blockSeriesBase.nauco;
+            }
+            else if (series is StockSeries)
+            {
+                StockSeries stockSeries = series as StockSeries;
+                if (stockSeries.m_listSeriesEventMarkers != null)
+                {
+                    eventMarkers = stockSeries.m_listSeriesEventMarkers;
+                }
+                valueResolver = new LightningChart.dgjti(stockSeries.evlxd);
+            }
+            if (eventMarkers.Count > 0)
+            {
+                RectangleRD previousClipRect = m_rd.GetClipRect();
+                int yind = this.ibitf();
+                float graphLeft = (float)this.lmtkp;
+                float graphRight = (float)(this.lmtct - this.lmtkr);
+                AxisX axisX = null;
+                double rangeStart = 0.0;
+                double rangeEnd = 0.0;
+                double rangeOffset = 0.0;
+                if (series.natkp != axisX)
+                {
+                    GetSeriesXAxisProperties(series, xMin, xMax, segmentIndex, ref yind, ref graphLeft, ref graphRight, out axisX, ref rangeStart, ref rangeEnd, out rangeOffset);
+                }
+                foreach (SeriesEventMarker seriesEventMarker in eventMarkers)
+                {
+                    if (seriesEventMarker == null)
+                    {
+                        continue;
+                    }
+                    bool drawSecondMarker = false;
+                    seriesEventMarker.ChangeParentChartNode(series);
+                    float markerX;
+                    float markerY;
+                    float secondMarkerY;
+                    if (seriesEventMarker.rspvu(valueResolver, this.m_viewXY, series, axisX, xMin, xMax, segmentIndex, pageCount, yind, graphLeft, graphRight, graphSegmentStack, graphSegmentStackHeight, rangeOffset, rangeStart, rangeEnd, fillGraphOnly, ref invalidResolverData, ref notTrackable, out drawSecondMarker, out markerX, out markerY, out secondMarkerY))
+                    {
+                        if (!seriesEventMarker.m_bClipInsideGraph)
+                        {
+                            this.m_rd.SetClipRect(RectangleRD.Empty);
+                            this.RenderMarkerShape<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, seriesEventMarker.m_bClipInsideGraph, false);
+                            if (drawSecondMarker)
+                            {
+                                this.RenderMarkerShape<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref unclippedMarkers, seriesEventMarker.m_bClipInsideGraph, false);
+                            }
+                        }
+                        else
+                        {
+                            this.m_rd.SetClipRect(previousClipRect);
+                            this.RenderMarkerShape<SeriesMarkerPointShapeStyle>(markerX, markerY, seriesEventMarker, segmentIndex, ref clippedMarkers, seriesEventMarker.m_bClipInsideGraph, false);
+                            if (drawSecondMarker)
+                            {
+                                this.RenderMarkerShape<SeriesMarkerPointShapeStyle>(markerX, secondMarkerY, seriesEventMarker, segmentIndex, ref clippedMarkers, seriesEventMarker.m_bClipInsideGraph, false);
+                            }
+                        }
+                    }
+                }
+                // Marker labels are made again each frame, so they are disposed right after drawing.
+                if (0 < unclippedMarkers.Count)
+                {
+                    this.m_rd.SetClipRect(RectangleRD.Empty);
+                    this.m_rd.DrawRotatedStringBatch(unclippedMarkers, false);
+                    foreach (BatchTextDrawItem item in unclippedMarkers)
+                    {
+                        item.Dispose();
+                    }
+                }
+                if (0 < clippedMarkers.Count)
+                {
+                    this.m_rd.SetClipRect(previousClipRect);
+                    this.m_rd.DrawRotatedStringBatch(clippedMarkers, false);
+                    foreach (BatchTextDrawItem item in clippedMarkers)
+                    {
+                        item.Dispose();
+                    }
+                }
+                this.m_rd.SetClipRect(previousClipRect);
                 if (invalidResolverData)
                 {
                     this.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidSeriesResolverDataWithSeriesEventMarker, this, "", "", false, null);

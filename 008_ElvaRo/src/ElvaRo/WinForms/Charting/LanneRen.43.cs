@@ -497,15 +497,15 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="keyArgs"></param>
         /// <param name="key"></param>
         /// <returns></returns>
-        private bool ibjce(KeyEventArgs keyArgs, global::gtawz key)
+        private bool ibjce(KeyEventArgs keyArgs, ElvaRo.Common.InternalEnums.CommonKey key)
         {
             switch (key)
             {
-                case global::gtawz.udems:
+                case ElvaRo.Common.InternalEnums.CommonKey.Alt:
                     return keyArgs.Modifiers.HasFlag(Keys.Alt);
-                case global::gtawz.udemt:
+                case ElvaRo.Common.InternalEnums.CommonKey.Control:
                     return keyArgs.Modifiers.HasFlag(Keys.Control);
-                case global::gtawz.udemu:
+                case ElvaRo.Common.InternalEnums.CommonKey.Shift:
                     return keyArgs.Modifiers.HasFlag(Keys.Shift);
                 default:
                     return key == ChartExtensions.KeysToKeyCode(keyArgs.KeyCode);

@@ -320,7 +320,7 @@ namespace ElvaRo.WinForms.Charting
 				if (!annotation.m_bBorderVisible ||
 					(annotation.m_lineStyleBorder.m_enumAntiAliasing !=
 					LineAntialias.Normal) ||
-					annotation.m_fill.m_bitmapSmoothingFilter != ChartSmoothing.None)
+					annotation.m_fill.m_bitmapSmoothingFilter != BitmapSmoothing.None)
 				{
 					m_rd.EnableAntiAlias(true);
 				}
@@ -339,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 
 				if (!drawBorder || annotation.m_fill.m_bitmapSmoothingFilter ==
-					ChartSmoothing.None)
+					BitmapSmoothing.None)
 				{
 					m_rd.EnableAntiAlias(false);
 				}
@@ -355,8 +355,8 @@ namespace ElvaRo.WinForms.Charting
 					ColorRD.Transparent, true, false);
 
 				// && binds tighter than ||, so natjk alone is enough to draw the highlight.
-				if (annotation.m_eInteraction != Interactable.No && annotation.m_bSelected ||
-					annotation.natjk)
+				if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle && annotation.m_bSelected ||
+					annotation.m_functionHighlightBool)
 				{
 					if (annotation.m_mouseHighlight == Highlight.Blink ||
 						annotation.m_mouseHighlight == Highlight.Simple)
@@ -665,7 +665,7 @@ namespace ElvaRo.WinForms.Charting
 			lmtfo = false;
 
 			m_rd.EndRenderingForSave(width, height);
-			ibikg(width, height, false);
+			OnResizeInner(width, height, false);
 
 			ibigt(true);
 
@@ -958,7 +958,7 @@ namespace ElvaRo.WinForms.Charting
 			// lmtir, which the wait below tests.
 			ImageDrawnOnChart += ibijc;
 			m_rd.PrepareRenderTargetSurfaceForSave(width, height);
-			ibikg(width, height, false);
+			OnResizeInner(width, height, false);
 
 			// Waits only 1 ms for the render to signal lmtir. If it has not arrived, the request
 			// is stored in lmtiy, the old size is restored at once, and the method returns false.

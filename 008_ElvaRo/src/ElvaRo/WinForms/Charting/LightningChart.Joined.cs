@@ -797,6 +797,8 @@ namespace ElvaRo.WinForms.Charting
         /// these two fields, so reads and writes of them should hold DeploymentKeyLock.
         /// </summary>
         private static string DeploymentKey = string.Empty;
+        // 016 GCF.LanneRen.cs:108 m_iSetDeploymentKeyCount (static; SetDeploymentKey counts real key changes, HasDeploymentKeyBeenSet reads it)
+        private static int nChangeDeploymentKeyCntr;
 
         // from 016 LightningChart.Fields.cs (m_iLicenseWaitStarted)
         internal int m_iLicenseWaitStarted;

@@ -1184,24 +1184,24 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		int ibijo(global::gtawz key)
+		int ibijo(ElvaRo.Common.InternalEnums.CommonKey key)
 		{
-			// Twelve gtawz values map to 1 through 12 in order, and any other key gives 0, so 0
+			// Twelve CommonKey values (F1 to F12) map to 1 through 12 in order, and any other key gives 0, so 0
 			// means no match.
 			switch (key)
 			{
-				case global::gtawz.udenb: return 1;
-				case global::gtawz.udenc: return 2;
-				case global::gtawz.udend: return 3;
-				case global::gtawz.udene: return 4;
-				case global::gtawz.udenf: return 5;
-				case global::gtawz.udeng: return 6;
-				case global::gtawz.udenh: return 7;
-				case global::gtawz.udeni: return 8;
-				case global::gtawz.udenj: return 9;
-				case global::gtawz.udenk: return 10;
-				case global::gtawz.udenl: return 11;
-				case global::gtawz.udenm: return 12;
+				case ElvaRo.Common.InternalEnums.CommonKey.F1: return 1;
+				case ElvaRo.Common.InternalEnums.CommonKey.F2: return 2;
+				case ElvaRo.Common.InternalEnums.CommonKey.F3: return 3;
+				case ElvaRo.Common.InternalEnums.CommonKey.F4: return 4;
+				case ElvaRo.Common.InternalEnums.CommonKey.F5: return 5;
+				case ElvaRo.Common.InternalEnums.CommonKey.F6: return 6;
+				case ElvaRo.Common.InternalEnums.CommonKey.F7: return 7;
+				case ElvaRo.Common.InternalEnums.CommonKey.F8: return 8;
+				case ElvaRo.Common.InternalEnums.CommonKey.F9: return 9;
+				case ElvaRo.Common.InternalEnums.CommonKey.F10: return 10;
+				case ElvaRo.Common.InternalEnums.CommonKey.F11: return 11;
+				case ElvaRo.Common.InternalEnums.CommonKey.F12: return 12;
 				default: return 0;
 			}
 		}

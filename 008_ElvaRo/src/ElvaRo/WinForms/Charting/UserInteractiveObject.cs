@@ -178,6 +178,12 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized] internal bool m_bRefreshDraw = true;
 		[NonSerialized] internal int m_iDraggedOffsetStartX;
 		[NonSerialized] internal int m_iDraggedOffsetStartY;
+		// The dragged title's place in a side margin (016 UserInteractiveObject:76/78/135/137): written by the chart's title drag
+		// (LanneRen.28 GetDataPositionedTitleLocation) and read by its title placement (LightningChart.24); declared in no 008 piece.
+		[NonSerialized] internal bool m_bMouseXAtLeftOfGraph;
+		[NonSerialized] internal bool m_bMouseXAtRightOfGraph;
+		[NonSerialized] internal float m_fMouseXRatioOutsideGraph = Single.NaN;
+		[NonSerialized] internal float m_fMouseYRatioOutsideGraph = Single.NaN;
 		[NonSerialized]
 		internal bool m_bMouseOverItem;
 		[NonSerialized]

@@ -2618,7 +2618,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       {
         // Any exception while writing is caught and reported as false, and a partly written file
         // may remain.
-        ChartTools.whynr(file);
+        ChartTools.TryDelete(file);
 
         using (StreamWriter sw = File.CreateText(file))
         {

@@ -177,7 +177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         private void SetTitle(SeriesTitle value)
         {
-            SetChildNode(ref m_title, value);
+            SetTitle(ref m_title, value);
         }
         /// <summary>
         /// The old fill is disposed before it is replaced. Assigning null recreates the default
@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 m_fill.ChangeParentChartNode(this);
             }
-            else if (AutoCreateDefaults)
+            else if (m_bReferenceValidOpenForUse)
             {
                 this.CreateDefaultFill();
             }

@@ -106,16 +106,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // already use them.
             m_axisY = axisY;
             m_axisX = axisX;
-            AttachToView(ownerView);
+            UpdateAxisIndexes(ownerView);
             Construct();
         }
 
         internal override void ImplDispose(ChartNode obj)
         {
-            ViewXY objOwner = m_OwnerView as ViewXY;
+            ViewXY objOwner = m_Parent as ViewXY;
             // The series is removed from the view's bar list only while it is part of the chart
             // tree and the owner is an XY view.
-            if (bPartOfTree && objOwner != null && objOwner.m_listBarSeries != null)
+            if (m_bDisposeCompleted && objOwner != null && objOwner.m_listBarSeries != null)
             {
                 objOwner.m_listBarSeries.Remove((BarSeries)obj);
             }
@@ -144,8 +144,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_fill = new Fill(this);
             // New fills start with the default bar colour for both the solid and the gradient
             // colour, so a gradient shows as flat until it is changed.
-            ChartTools.SetStyleColor(ref m_fill.m_hsvStyleColor, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorUI);
-            ChartTools.SetStyleColor(ref m_fill.m_hsvGradientFillColor, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
+            ChartTools.AssignColor(ref m_fill.m_color, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorUI);
+            ChartTools.AssignColor(ref m_fill.m_colorGradient, ChartExtensions.ColorToRD(DefaultColors.Bars), ref m_fill.m_colorGradientUI);
         }
 
         private void CreateShadow()
@@ -245,7 +245,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override ColorRD GetToneColor()
         {
-            return m_title.m_hsvStyleColor;
+            return m_title.m_color;
         }
 
         internal override SeriesTitle GetSeriesTitle()
@@ -290,7 +290,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         private void SetTitle(SeriesTitle value)
         {
-            ReplaceChildNode(ref m_title, value);
+            SetTitle(ref m_title, value);
         }
 
         private void SetFill(Fill value)
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 // A null assignment is replaced by a fresh default only when
                 // bInstantiateNullObjects is set; otherwise the member stays null.
-                if (bInstantiateNullObjects)
+                if (m_bReferenceValidOpenForUse)
                 {
                     CreateFill();
                 }
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                if (bInstantiateNullObjects)
+                if (m_bReferenceValidOpenForUse)
                 {
                     CreateLabelStyle();
                 }
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                if (bInstantiateNullObjects)
+                if (m_bReferenceValidOpenForUse)
                 {
                     CreateShadow();
                 }
@@ -436,7 +436,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (m_fill != null)
             {
-                m_fill.ReleaseDrawResources();
+                m_fill.DisposeBrushes();
             }
         }
 
@@ -995,7 +995,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal override ColorRD GetSeriesColor()
         {
-            return m_fill.m_hsvStyleColor;
+            return m_fill.m_color;
         }
 
         public override bool SaveToCSV(string file, SeparatorCSV separator)
@@ -1050,12 +1050,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             out ElvaRo.WinForms.Charting.PointFloat graphXYCoord, out float distanceSquared)
         {
             // Setup default output as empty/max result
-            graphXYCoord = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            graphXYCoord = new ElvaRo.WinForms.Charting.PointFloat(float.NaN, float.NaN);
             distanceSquared = float.MaxValue;
             // m_aValues is read before the null check below, so a null array throws here rather
             // than returning the empty result.
             int valueCount = m_aValues.Length;
-            int valueIndex = m_axisX.ConvertPixelCoordToValueIndex(pt.X);
+            int valueIndex = m_axisX.GetAreaIndexOfCoordF(pt.X);
             PointDouble2D retResult = new PointDouble2D(double.NaN, double.NaN);
             // Check if series visible and we actually have values to test
             if (!m_bEnableCursorTracking || !m_bVisible || m_aValues == null || valueCount < 1 || valueIndex < 0)
@@ -1064,7 +1064,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Get the closest point inside axis bounds
-            BarSeriesPixelValue closestPoint = m_axisX.GetBarPixelValueAt(
+            Lcal closestPoint = m_axisX.GetWhichAxisAreaContainThisPoint(
                 (int)pt.X, 0, valueIndex, true);
             // If we don't have close points, we don't have to check more
             if (closestPoint == null)
@@ -1073,7 +1073,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Calculate bounding rectangle for the graph - will be simulating bar graph
-            RectangleRD boundingRectangle = closestPoint.m_rect;
+            RectangleRD boundingRectangle = closestPoint.m_rectBounds;
             if (m_bLimitYToStackSegment)
             {
                 // Update rectangle based on segment
@@ -1085,14 +1085,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             // Check is mouse over the x range and determine the segment to which point belongs inside bar
             float currentMinDist = float.MaxValue;
-            RenderingDefinitions.PointFloat tempResult = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            PointFloat tempResult = new PointFloat(float.NaN, float.NaN);
             // Current values at the point
             double x, y;
-            m_axisX.ConvertCoordToValueRT((int)pt.X, out x, false);
-            m_axisY.ConvertCoordToValueRT(pt.Y, out y);
+            m_axisX.CoordToValuePx((int)pt.X, out x, false);
+            m_axisY.CoordToValue(pt.Y, out y);
 
             // Check is horizontal
-            bool isHorizontal = (m_OwnerView as ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
+            bool isHorizontal = (m_Parent as ViewXY).m_barViewOptions.m_orientation == BarsOrientation.Horizontal;
 
             double retY = double.NaN;
             float curSegDistSq = float.MaxValue;
@@ -1138,7 +1138,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 retY = m_drawHelper.m_listBarValues[i];
                             }
                             // Convert to square graph coordinates
-                            tempResult.X = m_axisX.ConvertValueRTtoCoord(retY, false, null);
+                            tempResult.X = m_axisX.ValueToCoordF(retY, false, null);
                         }
                     }
                 }
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                 retY = m_drawHelper.m_listBarValues[i];
                             }
                             // Convert to square graph coordinates
-                            tempResult.Y = m_axisY.ConvertValueRTtoGraphCoord(retY);
+                            tempResult.Y = m_axisY.ValueToCoordNonDPI(retY);
                         }
                     }
                 }
@@ -1213,7 +1213,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     double tempY;
                     // The Y pixel is converted back to a value so the returned point is in axis
                     // value space, like the X result.
-                    m_axisY.ConvertCoordToValueRT(tempResult.Y, out tempY);
+                    m_axisY.CoordToValue(tempResult.Y, out tempY);
                     retResult.Y = tempY;
                 }
                 else
@@ -1226,7 +1226,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Set out result, if found
-            graphXYCoord = tempResult;
+            graphXYCoord = new ElvaRo.WinForms.Charting.PointFloat(tempResult.X, tempResult.Y);
 
             // Return the closest data point
             return retResult;
@@ -1248,7 +1248,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         private void DrawLegendData(int x, int centerY, int legendTextsWidth, int iconsHeight, bool resetStoredData, LegendBoxBase legendBox,
             ElvaRo.RenderingEngine.IRenderingEngine renderingEngine, CustomLegendBoxRenderer dxCustomLegendBox)
         {
-            ViewXY view = m_OwnerView as ViewXY;
+            ViewXY view = m_Parent as ViewXY;
             if (view == null)
             {
                 return;
@@ -1273,8 +1273,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // never changes the series fill itself.
                 m_fillLegendIcon.m_bitmapFill = BitmapFill.CreateCopy(m_fill.m_bitmapFill, true);
                 m_fillLegendIcon.m_bitmapSmoothingFilter = m_fill.m_bitmapSmoothingFilter;
-                m_fillLegendIcon.m_hsvStyleColor = m_fill.m_hsvStyleColor;
-                m_fillLegendIcon.m_hsvGradientFillColor = m_fill.m_hsvGradientFillColor;
+                m_fillLegendIcon.m_color = m_fill.m_color;
+                m_fillLegendIcon.m_colorGradient = m_fill.m_colorGradient;
                 m_fillLegendIcon.m_dGradientDirection = m_fill.m_dGradientDirection;
                 m_fillLegendIcon.m_enumGradientFillType = m_fill.m_enumGradientFillType;
                 m_fillLegendIcon.m_enumStyle = m_fill.m_enumStyle;

@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner = this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
 			// The series removes itself from the owner's list only if it was actually added.
-			if (this.m_dbAdded && owner != null && owner.m_listFreeformPointLineSeries != null) { owner.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)AController); }
+			if (this.m_bDisposeCompleted && owner != null && owner.m_listFreeformPointLineSeries != null) { owner.m_listFreeformPointLineSeries.Remove((FreeformPointLineSeries)AController); }
 		}
 
 		protected override void Dispose(bool disposing)

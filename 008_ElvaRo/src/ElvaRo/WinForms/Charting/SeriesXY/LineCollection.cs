@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Removes the source from the view's line collection list only when mtqxf is set and
             // the chain to that list exists.
-            if (mtqxf && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listLineCollections != null)
+            if (m_bDisposeCompleted && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_viewXY.m_listLineCollections != null)
             {
                 m_Parent.Chart.m_viewXY.m_listLineCollections.Remove((LineCollection)source);
             }

@@ -661,7 +661,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		private void SetTitle(SeriesTitle pTitle)
 		{
-			AssignNewObjectToNode<SeriesTitle>(ref m_title, pTitle);
+			SetTitle(ref m_title, pTitle);
 		}
 
 		#endregion

@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 series_title.ChangeParentChartNode(this);
             }
-            else if (isValidObject)
+            else if (m_bReferenceValidOpenForUse)
             {
                 CreateTitle();
             }

@@ -81,8 +81,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// </summary>
         internal override void muegk(ChartNode senderAxis)
         {
-            if (IsDisposed && OwnerView_ != null && OwnerView_.Chart != null && OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
-                OwnerView_.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)senderAxis);
+            if (IsDisposed && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewPolar.m_listAreaSeriesPolar != null)
+                m_owner.Chart.m_viewPolar.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)senderAxis);
         }
         #endregion
 

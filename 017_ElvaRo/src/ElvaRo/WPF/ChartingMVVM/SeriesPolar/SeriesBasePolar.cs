@@ -510,6 +510,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
         // The clipping value SetCenterClipping stores (016 SeriesBasePolar.cs:52 m_CenterClipping); no 017/018 piece declares it.
         private CenterClipping m_centerClipping = CenterClipping.Center;
+        // The index of the point the cursor solve last found, written and read only here (the same field as 015's SeriesBasePolar.cs:30); no 017/018 piece declared it.
+        internal int m_iNearestIndex;
 
         /// <summary>
         /// Returns true only on an actual change, so callers fire change notifications only when

@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Statistics stay invalid until the first drawing pass fills them.
             this.m_stat.StatDataValid = false;
-            ConstructColorBasedOnUI(m_colorSimpleHighlight.ColorRDToColor(m_colorSimpleHighlightRD));
+            ConstructColorBasedOnUI(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorSimpleHighlightRD));
 
             // SetCurrentValue changes the effective value without replacing bindings set on these
             // properties.
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         private void ConstructColorBasedOnUI(Color state)
         {
             m_colorSimpleHighlightUI = state;
-            m_colorSimpleHighlightRD = m_colorSimpleHighlight.ColorToColorRD(m_colorSimpleHighlightUI);
+            m_colorSimpleHighlightRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorSimpleHighlightUI);
         }
 
         /// <summary>
@@ -450,10 +450,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 num = pointsValue.Length;
             }
-            // The array and its count change under the lock that ConstructSeriesDrawingData holds,
+            // The array and its count change under the lock that RebuildDrawData holds,
             // so a drawing pass never pairs a new array with the old count. A null array gives a
             // count of 0.
-            lock (m_lockDataSync)
+            lock (m_lockDataPoints)
             {
                 // The array is stored by reference, not copied.
                 m_aPoints = pointsValue;
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="maxValuesSegmentAxes">Maximum values.</param>
         /// <param name="indexOfDrawingThread">Index of the drawing thread.</param>
         /// <param name="segmentBounds">Bounds of the segment.</param>
-        internal void ConstructSeriesDrawingData(float offsetX, float offsetY, double minValuesSegmentAxes, double maxValuesSegmentAxes, int indexOfDrawingThread, RectangleRD segmentBounds)
+        internal void RebuildDrawData(float offsetX, float offsetY, double minValuesSegmentAxes, double maxValuesSegmentAxes, int indexOfDrawingThread, RectangleRD segmentBounds)
         {
             // Builds the border strips, hit box and fill triangles for one axis segment. Index 0
             // writes into the per-render-context lists at GetRenderDataIndex. Any other index
@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double minYAxisValues = m_axisY.m_dMinimum;
             double maxYAxisValues = m_axisY.m_dMaximum;
 
-            lock (m_lockDataSync)
+            lock (m_lockDataPoints)
             {
                 m_stat.StatDataValid = false;
                 double curValX;
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             //- clear the points
             m_aPoints = new PointDouble2D[0];
-            // A zero count makes ConstructSeriesDrawingData and SolveNearestDataPoint return
+            // A zero count makes RebuildDrawData and SolveNearestDataPoint return
             // early. FreeDrawData drops the primitives already built.
             lastNumberOfVertices = 0;
 
@@ -1639,7 +1639,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // A new render context appends one entry to each of the four lists. The bounding box
-            // starts as a default value until ConstructSeriesDrawingData sets it.
+            // starts as a default value until RebuildDrawData sets it.
             if (index < 0)
             {
                 m_polygon_region.Add(new ViewportPrimitive(m_axisX.m_activeAxisRange));

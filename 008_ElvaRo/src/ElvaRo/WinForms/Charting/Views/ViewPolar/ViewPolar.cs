@@ -605,15 +605,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 foreach (Axis ax in m_listAxesPolar)
                 {
                     if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None &&
-                          ax.IsScrollPointOverThisAxisConsideringEndPlaneError(xValue, yValue))
+                          ax.IsPositionOverCircDrag(xValue, yValue))
                     {
                         if (bRotate)
                         {
                             // Each wheel notch turns the origin by one degree; reversed axes turn
                             // the opposite way so the visual direction matches the wheel.
                             ax.m_dAngleOriginUI += (bAdd ^ ax.m_bReversed) ? 1 : -1;
-                            ax.m_dAngleOriginRad = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
-                            ax.CheckOnChanges();
+                            ax.m_dAngleOrigin = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
+                            ax.UpdateAngleAxisDrawn();
                             ax.m_rotationChanged = true;
                             HandleSectorGeometryChange(ax);
                         }
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     // Once any axis matched rotation, later axes are no longer panned or zoomed
                     // for this event.
                     if (!bRotateAxes && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None &&
-                           ax.IsScrollPointOverAxis(xValue, yValue))
+                           ax.IsPositionOverAxis(xValue, yValue))
                     {
                         if (bPan)
                         {
@@ -644,8 +644,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     foreach (Axis ax in m_listAxesPolar)
                     {
                         ax.m_dAngleOriginUI += (bAdd ^ ax.m_bReversed) ? 1 : -1;
-                        ax.m_dAngleOriginRad = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
-                        ax.CheckOnChanges();
+                        ax.m_dAngleOrigin = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
+                        ax.UpdateAngleAxisDrawn();
                         ax.m_rotationChanged = true;
                     }
                     UnscreenAxes();

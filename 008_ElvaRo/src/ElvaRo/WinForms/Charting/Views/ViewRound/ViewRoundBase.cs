@@ -1079,7 +1079,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // through ScreenToUCInternal.
             m_pfPanMCenterDown = m_pfCenter;
             m_bPanStarted = false;
-            anabi = trkou.anabj;
+            anabi = trkou.anabo;
         }
 
         internal void UpdatePan(float x, float y)
@@ -1513,7 +1513,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     m_piStart = new PointInt(coordX, coordY);
                     SetChartCursor(MouseCursors.Cross);
-                    anabi = trkou.anabl;
+                    anabi = trkou.anabk;
                 }
                 // Starts each new drag without a stale preview from the previous one.
                 m_rctZoomRectangle = RectangleRD.Empty;
@@ -1530,7 +1530,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     m_pfPanMCenterDown = m_pfCenter;
                 }
-                anabi = trkou.anabj;
+                anabi = trkou.anabo;
                 return true;
             }
             return false;
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 m_bPanStarted = false;
             }
-            else if (anabi == trkou.anabl)
+            else if (anabi == trkou.anabk)
             {
                 ZoomPanOptionsRound tmpZPO = GetZoomPanOptionsView();
                 // The zoom is applied only if some button is still mapped to Zoom. If the mapping
@@ -1620,7 +1620,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 m_rctCanvasSelectRect = RectangleRD.Empty;
                 anabi = trkou.amwmd;
             }
-            else if (anabi == trkou.anabj)
+            else if (anabi == trkou.anabo)
             {
                 anabi = trkou.amwmd;
             }
@@ -1974,7 +1974,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     return true;
                 }
             }
-            if (anabi == trkou.anabl)
+            if (anabi == trkou.anabk)
             {
                 // The preview is rebuilt on every move: old primitives are freed and new ones are
                 // created from the current drag extents.
@@ -2040,7 +2040,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 ((IChartNodeInt)m_Chart).ExecPropertyChanged(this, this, 0u, "");
                 return true;
             }
-            if (anabi == trkou.anabj)
+            if (anabi == trkou.anabo)
             {
                 // Drag offset from the press point. The new zoom center comes from the screen
                 // center captured at press time plus this offset, not from the current center.
@@ -2203,12 +2203,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         internal void UpdateCursor(UserInteractiveObject ht)
         {
             bool flg = false;
-            if (anabi == trkou.anabl)
+            if (anabi == trkou.anabk)
             {
                 SetChartCursor(MouseCursors.Cross);
                 flg = true;
             }
-            if (!flg && anabi == trkou.anabj && m_bPanStarted)
+            if (!flg && anabi == trkou.anabo && m_bPanStarted)
             {
                 SetChartCursor(MouseCursors.Pan);
                 flg = true;

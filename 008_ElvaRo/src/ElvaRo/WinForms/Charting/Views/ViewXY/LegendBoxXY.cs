@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// This test reads the stored m_iSegmentIndex, not the possibly clamped
 			// passSegmentIndex. An out-of-range Stacked index therefore still shifts the box down
 			// by the gap.
-			if (passLegendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Top
+			if (passLegendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near
 				&& passYAxesLayout != YAxesLayout.Layered
 				&& 0 < passLegendBox.m_iSegmentIndex)
 			{
@@ -498,7 +498,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 				if (passYAxesLayout != YAxesLayout.Layered)
 				{
-					if (passLegendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Top)
+					if (passLegendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near)
 					{
 						// Top alignment cancels the gap, so the box starts right at the segment
 						// bottom.

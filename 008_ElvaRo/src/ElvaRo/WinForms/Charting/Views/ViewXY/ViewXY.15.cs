@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 // Binds the cursor's content to this view. This is skipped when the new cursor is
                 // null.
-                m_dataCursor.SetCursorStickedContent(this);
+                m_dataCursor.ChangeParentChartNode(this);
             }
         }
 

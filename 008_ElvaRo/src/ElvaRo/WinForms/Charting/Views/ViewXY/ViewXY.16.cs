@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                         if (axis != null) { axis.ChangeParentChartNode(this); }
                     }
 
-                    wsnvw();
+                    ClearAllPersistencyAreas();
                 }
                 else {
                     CreateDefaultAnAxisX();
@@ -105,7 +105,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                         if (axis != null) { axis.ChangeParentChartNode(this); }
                     }
 
-                    wsnvw();
+                    ClearAllPersistencyAreas();
                 }
                 else {
                     CreateDefaultAnAxisY();

@@ -193,16 +193,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // dereferenced.
                 if (hiLo != null)
                 {
-                    if (hiLo.AssignedAxisX == null)
+                    if (hiLo.m_axisX == null)
                     {
                         // A series with no X axis yet is bound to this view's axes first. Only
                         // then can it be compared, so calling this method can change the series it
                         // inspects.
-                        hiLo.AssignAxes(this);
+                        hiLo.ChangeParentChartNode(this);
                     }
                     // The match is by reference, so a different AxisX with the same settings does
                     // not count.
-                    if (hiLo.AssignedAxisX == axisX)
+                    if (hiLo.m_axisX == axisX)
                     {
                         highLowList.Add(hiLo);
                     }
@@ -225,8 +225,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Input arrives in DIPs and is scaled to device pixels before the hit test. The
                 // cast truncates toward zero, so with a factor of 1.5 an x of 101 gives 151.5,
                 // which becomes 151.
-                x = (int)(x * m_Chart.m_dpiFactorX);
-                y = (int)(y * m_Chart.m_dpiFactorY);
+                x = (int)(x * m_Chart.m_fDPIXCoeff);
+                y = (int)(y * m_Chart.m_fDPIYCoeff);
             } 
 
             // The hit test takes doubles, but the scaled values have already been truncated to

@@ -395,17 +395,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         // annotation still flagged as dragged is released and its draw data is
                         // freed. The diagram is redrawn once, and only if at least one annotation
                         // was released.
-                        if (annotation.m_bIsDraggedFromUserMove)
+                        if (annotation.m_bSelected)
                         {
                             bool bDiisFoo = false;
                             if (m_listAnnotations != null)
                             {
                                 foreach (AnnotationXY annot in m_listAnnotations)
                                 {
-                                    if (annot != annotation && annot.m_bIsDraggedFromUserMove)
+                                    if (annot != annotation && annot.m_bSelected)
                                     {
-                                        annot.m_bIsDraggedFromUserMove = false;
-                                        annot.FreeDrawData(DiagramNotificationType.AnnotationManipulationFinished);
+                                        annot.m_bSelected = false;
+                                        annot.FreeDrawData(gtawy.jhwrm);
                                         bDiisFoo = true;
                                     }
                                 }
@@ -709,17 +709,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
-                            if (annotation.m_bIsDraggedFromUserMove)
+                            if (annotation.m_bSelected)
                             {
                                 bool bDiisFoo = false;
                                 if (m_listAnnotations != null)
                                 {
                                     foreach (AnnotationXY annot in m_listAnnotations)
                                     {
-                                        if (annot != annotation && annot.m_bIsDraggedFromUserMove)
+                                        if (annot != annotation && annot.m_bSelected)
                                         {
-                                            annot.m_bIsDraggedFromUserMove = false;
-                                            annot.FreeDrawData(DiagramNotificationType.AnnotationManipulationFinished);
+                                            annot.m_bSelected = false;
+                                            annot.FreeDrawData(gtawy.jhwrm);
                                             bDiisFoo = true;
                                         }
                                     }

@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (0 <= this.m_nHolderID)
                 {
-                    InternalExtensions.ReleaseHolder(m_chart, ref m_nHolderID);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_nHolderID);
                 }
             }
             this.m_objImage = null;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             this.m_objImage = value;
             if (0 <= m_nHolderID)
             {
-                InternalExtensions.ReleaseHolder(m_chart, ref m_nHolderID);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_nHolderID);
             }
             if (m_objImage != null)
                 m_pixels = ChartTools.GetBitmapFramePixels(m_objImage);
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (value != m_iImageAlpha)
             {
                 m_iImageAlpha = value;
-                InternalExtensions.ReleaseHolder(m_chart, ref m_nHolderID);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_nHolderID);
                 ChildPropertyChanged(this, this, 0u, "");
             }
         }
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // the release.
             if (m_chart != null && m_nHolderID >= 0)
             {
-                InternalExtensions.ReleaseHolder(m_chart, ref m_nHolderID);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_nHolderID);
             }
         }
 

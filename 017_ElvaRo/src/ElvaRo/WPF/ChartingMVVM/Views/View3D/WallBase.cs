@@ -1269,7 +1269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_material.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             // The blend of the two strip colors marks cells where strips of both dimensions
@@ -1368,7 +1368,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_material.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
@@ -1461,7 +1461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_material.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();

@@ -259,9 +259,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             // The slice leaves the owner's pie list only when it belongs to a pie view and the
             // whole chain to that list is present.
-            if (IsDisposed && m_chartNode != null && m_chartNode.Chart != null && m_chartNode.Chart.m_viewPie3D.m_listPieItems != null)
+            if (IsDisposed && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewPie3D.m_listPieItems != null)
             {
-                m_chartNode.Chart.m_viewPie3D.m_listPieItems.Remove(node as PieSlice);
+                m_owner.Chart.m_viewPie3D.m_listPieItems.Remove(node as PieSlice);
             }
         }
 

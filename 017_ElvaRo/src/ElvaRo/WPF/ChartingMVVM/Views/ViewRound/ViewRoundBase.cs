@@ -732,11 +732,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
 			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(center, false);
-			this.m_chart.BeginUpdateInternal();
+			this.m_chart.BeginUpdateChange();
 			// The | operator is used so that both the center and the scale are applied, even when
 			// the center does not change.
 			bool changed=this.SetZoomCenter(pointUnitCircle, true) | this.SetZoomScale((float)System.Math.Abs(graphSize.X * this.m_dZoomScale / rect.Width), true);
-			this.m_chart.EndUpdateInternal(true);
+			this.m_chart.EndUpdateChange(true);
 			if (changed)
 			{
 				this.HandleViewChanged();

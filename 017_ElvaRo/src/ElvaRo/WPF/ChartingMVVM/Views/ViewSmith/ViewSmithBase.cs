@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			else
 				_this.m_listSmithLineSeries = new PointLineSeriesSmithCollection();
 
-			_this.InvalidateView(32u, null);
+			_this.InvalidateChart(32u, null);
 		}
 		#endregion
 		#endregion
@@ -591,8 +591,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			else
 				_this.m_listEventMarkers = new SmithEventMarkerCollection();
 
-			_this.SetForceCalcLimitValues(false);
-			_this.InvalidateView(0u, null);
+			_this.FreeAllSeriesDrawData(false);
+			_this.InvalidateChart(0u, null);
 		}
 		#endregion
 		#endregion
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			else
 				_this.m_listAnnotations = new AnnotationSmithCollection();
 
-			_this.InvalidateView(0u, null);
+			_this.InvalidateChart(0u, null);
 		}
 		#endregion
 		#endregion

@@ -1,0 +1,20 @@
+// Out of the build: first-commit members of ViewXY.cs, kept verbatim. Fields typed with BarSeriesWpf (declared in no part) that nothing reads or writes.
+
+
+namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
+{
+	public partial class ViewXY
+	{
+        /// <summary>
+        /// 50 is the initial capacity of these buffers, not a limit.
+        /// </summary>
+        [NonSerialized]
+        internal List<BarSeriesWpf> m_buffColorOneOfSetPalette = new List<BarSeriesWpf>(50);
+        [NonSerialized]
+        internal List<BarSeriesWpf> m_bufPointIndexes = new List<BarSeriesWpf>(50);
+        [NonSerialized]
+        internal List<BarSeriesWpf> m_bufPointOffsetValues = new List<BarSeriesWpf>(50);
+        [NonSerialized]
+        internal List<BarSeriesWpf> m_bufAnomalyDefinitions = new List<BarSeriesWpf>(50);
+	}
+}
