@@ -1670,8 +1670,8 @@ internal class GdiRenderer : IDisposable
 
           for (int k = 0; k < 3; k++)
           {
-            triangle[k].X = fillVertices[t * 3 + k].amsyz;
-            triangle[k].Y = fillVertices[t * 3 + k].amsza;
+            triangle[k].X = fillVertices[t * 3 + k].X;
+            triangle[k].Y = fillVertices[t * 3 + k].Y;
           }
 
           shapes.AddPoints(triangle, triangleColors);
@@ -1891,7 +1891,7 @@ internal class GdiRenderer : IDisposable
     }
     else
     {
-      if (!fillColors.amuyw)
+      if (!fillColors.IsArray)
       {
         shapes.FillBrush = new SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor((ColorRD)fillColors));
       }
@@ -2000,7 +2000,7 @@ internal class GdiRenderer : IDisposable
         shapes.Kind = RenderPrimitive.PrimitiveKind.Points;
         shapes.ScaleX = (float)style.m_dWidth;
         shapes.ScaleY = (float)style.m_dHeight;
-        if (fillColors.amuyw)
+        if (fillColors.IsArray)
         {
           shapes.AddPoints(points, (ColorRD[])fillColors);
         }
@@ -2027,9 +2027,9 @@ internal class GdiRenderer : IDisposable
         ColorRD[] colors = new ColorRD[vertexCount];
         for (int i = 0; i < vertexCount; i++)
         {
-          positions[i].X = vertices[i].amsyz;
-          positions[i].Y = vertices[i].amsza;
-          colors[i] = ColorRD.FromArgb(vertices[i].amsyu);
+          positions[i].X = vertices[i].X;
+          positions[i].Y = vertices[i].Y;
+          colors[i] = ColorRD.FromArgb(vertices[i].Color);
         }
 
         shapes.AddPoints(positions, colors);

@@ -2270,9 +2270,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
 
                 PointFloat p;
-                if (bft.m_bPositionSetManually)
+                if (bft.m_bDraggedByUser)
                 {
-                	p = new PointFloat(bft.m_fManualPositionX + bft.m_fOffsetX, bft.m_fManualPositionY + bft.m_fOffsetY);
+                	p = new PointFloat(bft.m_iStartItemPaddleXPos + bft.m_iMouseXDiffer, bft.m_iStartItemPaddleYPos + bft.m_iMouseYDiffer);
                 }
                 else
                 {
@@ -2318,11 +2318,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                             renderProperty.m_titleRelated,
                                                             renderProperty.m_strText,
                                                             p.PointToPointRD(),
-                                                            renderProperty.m_color,
-                                                            renderProperty.AlignmentPoint,
-                                                            RenderFlags.efNone,
-                                                            RenderFlags.efNone,
-                                                            renderProperty.Angle,
+                                                            renderProperty.m_font, renderProperty.m_color,
+                                                            ElvaRo.RenderingDefinitions.Alignment.Center,
+                                                            ElvaRo.RenderingDefinitions.Alignment.Center,
+                                                            renderProperty.m_dAngle,
+                                                            
                                                             ref rtmp);
 
                     RectangleRD r = new RectangleRD(p.X - renderProperty.m_rectFTextMeasured.Width / 2,
@@ -2333,33 +2333,33 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (IsWithinRectangle(r) == false)
                         continue;
 
-                    listRenderItemForRute.AddRange(bft.m_shadow.GetShadowGDI(rt));
+                    listRenderItemForRute.AddRange(bft.m_shadow.CreateShadowStackItems(rt));
                     listRenderItemForRute.Add(rt);
 
                     // The upper-left rectangle is saved. It is used later as the title's area, for
                     // example when another title is tested against a fixed item.
                     bft.m_rectDraw = new RectangleRD((int)r.Left, (int)r.Top, (int)r.Width, (int)r.Height);
-                    bft.m_rectAdjusted = bft.m_rect_UL;
+                    bft.m_rectDrawDX = bft.m_rectDraw;
 
 
-                    if (m_Chart.m_viewXY.m_focusedItem.m_item == (object)bft)
+                    if (m_Chart.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)bft)
                     {
-                        rt.AlignmentPoint = m_Chart.FromAutoTitlePosition(bft);
+                        rt.m_color = m_Chart.ibivs(bft);
                     }
 
-                    if (bft.m_fill != null && bft.m_fill.m_enumStyle != FillStyle.NoFill)
+                    if (bft.m_fill != null && bft.m_fill.m_enumStyle != RectFillStyle.None)
                     {
-                        m_Chart.RenderRectangleGDI(  r, new PointFloat(0.5f, 0.5f),
+                        m_Chart.DrawRectFillRotatedBordered(  r, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                                                                                 bft.m_fill, true,
-                                                                                m_Chart.m_viewXY.m_dTransformationContainerAngle,
+                                                                                m_Chart.m_viewXY.natrc,
                                                                                 bft.m_dAngle, bft.m_border.m_style,
-                                                                                (float)bft.m_border.m_dWidth, bft.m_border.m_koord, bft.m_border.m_color2, false);
+                                                                                (float)bft.m_border.m_dWidth, bft.m_border.m_color1, bft.m_border.m_color2, false);
                     }
                 }
             }
 
-            m_Chart.m_rd.DrawGDIs(listRenderItemForRute, false);
-            m_Chart.m_viewXY.m_listRenderItems.AddRange(listRenderItemForRute);
+            m_Chart.m_rd.DrawRotatedStringBatch(listRenderItemForRute, false);
+            m_Chart.m_viewXY.m_listSeriesTitles.AddRange(listRenderItemForRute);
 
             listRenderItemForRute.DisposeAllAndClear();
         }

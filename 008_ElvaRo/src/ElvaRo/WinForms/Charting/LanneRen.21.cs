@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 			// Each kept X or Y clip area adds one begin/end pair and six vertices (two triangles),
 			// so (xCount + yCount) / 2 * 6 sizes the buffer exactly; for example two X areas and
 			// one Y area give (4 + 2) / 2 * 6 = 18.
-			PointFloat[] vertices = new PointFloat[(xCount + yCount) / 2 * 6];
+			RenderingDefinitions.PointFloat[] vertices = new RenderingDefinitions.PointFloat[(xCount + yCount) / 2 * 6];
 			int vertexIndex = 0;
 			if (xCount > 0) {
 				// Trims the value and margin arrays to the pairs actually kept, because the

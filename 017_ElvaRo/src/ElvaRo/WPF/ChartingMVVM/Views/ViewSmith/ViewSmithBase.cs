@@ -81,11 +81,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			{
 				if (m_listEventMarkers != null)
 				{
-					m_listEventMarkers.DisposeChildItems<SmithEventMarker>();
+					m_listEventMarkers.DisposeAllAndClear();
 				}
 				if (m_listSmithLineSeries != null)
 				{
-					m_listSmithLineSeries.DisposeChildItems<PointLineSeriesSmith>();
+					m_listSmithLineSeries.DisposeAllAndClear();
 				}
 				if (m_zoomPanOptions != null)
 				{
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// No null check here. This relies on m_listAnnotations having been filled by
 				// Construct or by AnnotationsPropertyChanged, which swaps a null collection for an
 				// empty one.
-				m_listAnnotations.DisposeChildItems<AnnotationSmith>();
+				m_listAnnotations.DisposeAllAndClear();
 			}
 
 			m_listEventMarkers = null;
