@@ -1208,7 +1208,7 @@ internal class GdiRenderer : IDisposable
       {
         // Gradient angles are negated because screen Y grows downward.
         LinearGradientBrush gradient = new LinearGradientBrush(
-          ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
+          ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height)),
           ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color1),
           ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(color2),
           -(float)gradientAngle);
@@ -3179,7 +3179,7 @@ internal class GdiRenderer : IDisposable
 
     for (int i = first; i <= last; i++)
     {
-      RectangleRD clip = data.amvne[i];
+      RectangleRD clip = data.ClipRects[i];
       if (clipFirst)
       {
         SetClipRect(clip);
@@ -3188,8 +3188,8 @@ internal class GdiRenderer : IDisposable
       // Per-series clip paths are rebuilt only when that series has an exclude region.
       if (data.ClipAreas != null && data.ClipAreas[i] != null)
       {
-        ResetClipPaths(data.amvnk);
-        SetClipRegion(data.amvnj as RenderPrimitive);
+        ResetClipPaths(data.StencilClearColor);
+        SetClipRegion(data.Fill as RenderPrimitive);
         AddExcludedRegion(data.ClipAreas[i] as RenderPrimitive);
         ApplyClipPaths();
       }
@@ -3251,7 +3251,7 @@ internal class GdiRenderer : IDisposable
         float xStart, xEnd, yEnd, yStart;
         switch (barKinds[series][index])
         {
-          case global::ElvaRo.RenderingDefinitions.RectType.amveb:
+          case global::ElvaRo.RenderingDefinitions.RectType.LowHigh:
             xStart = (float)((x1 - minX) * scaleX + offsetX);
             xEnd = (float)((x2 - minX) * scaleX + offsetX);
             if (0d < scaleY)
@@ -3267,7 +3267,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case global::ElvaRo.RenderingDefinitions.RectType.amved:
+          case global::ElvaRo.RenderingDefinitions.RectType.Low:
             xStart = (float)((x1 - minX) * scaleX + offsetX);
             xEnd = (float)((x2 - minX) * scaleX + offsetX);
             if (0d < scaleY)
@@ -3283,7 +3283,7 @@ internal class GdiRenderer : IDisposable
 
             break;
 
-          case global::ElvaRo.RenderingDefinitions.RectType.amvjh:
+          case global::ElvaRo.RenderingDefinitions.RectType.High:
           default:
             yStart = (float)(offsetY + (y1 - minY) * scaleY);
             yEnd = (float)(offsetY + (y2 - minY) * scaleY);
@@ -3372,11 +3372,11 @@ internal class GdiRenderer : IDisposable
     }
     else
     {
-      seriesLines.amuas(pointData, sampleBlocks, pointBlocks, data);
+      seriesLines.SetData(pointData, sampleBlocks, pointBlocks, data);
     }
 
     int seriesCount = data.Color.Length;
-    if (!data.amvni)
+    if (!data.RequireRefresh)
     {
       return;
     }
@@ -3420,7 +3420,7 @@ internal class GdiRenderer : IDisposable
       else if (pointData[series] != null)
       {
         // pointData counts are stored as twice the point count, hence the halving.
-        int pointCount = data.amvng[series] / 2;
+        int pointCount = data.RenderCount[series] / 2;
         PointDouble2D[] seriesPoints = new PointDouble2D[pointCount];
         for (int i = 0; i < pointCount; i++)
         {
@@ -3473,7 +3473,7 @@ internal class GdiRenderer : IDisposable
     PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.amszk[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }
@@ -3486,7 +3486,7 @@ internal class GdiRenderer : IDisposable
     m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series], ref screenPoints);
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
-    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.amszk[series]);
+    line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);
     line.StrokePen.LineJoin = LineJoin.Round;
     seriesLines.SubPrimitives[series] = line;
   }
@@ -3525,7 +3525,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtc((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateSidebandCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3534,7 +3534,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtd((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateActiveSidebandCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3543,7 +3543,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwtb((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateHarmonicCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3552,7 +3552,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsx((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateBasicCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3561,7 +3561,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsz((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateTailedCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3570,7 +3570,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwta((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateTailedActiveCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 
@@ -3579,7 +3579,7 @@ internal class GdiRenderer : IDisposable
     PrepareHollowShape(style, shapes);
     SharpDX.Vector2[] vertices;
     bool[] visible;
-    ElvaRo.RenderingEngine.RenderingEngineBase.amwsy((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
+    ElvaRo.RenderingEngine.RenderingEngineBase.CreateBasicActiveCursorCommon((float)style.m_dWidth, (float)style.m_dHeight, (float)style.m_dAngle, out vertices, out visible);
     shapes.AddPoints(OffsetShapeVertices(points, vertices, visible));
   }
 

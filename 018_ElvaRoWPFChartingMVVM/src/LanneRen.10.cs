@@ -542,6 +542,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         private BeforeRenderingEventHandler amxew;
         private MouseButtonEventHandler amxex;
         private CaptureEventHandler amxey;
+        // Raised when the engine setup changes the rendering device (LanneRen.5; 016 LightningChart.Engine.cs declares it field-like,
+        // 017 ViewRoundBase subscribes to it).
+        public event RenderingEngineChangedHandler RenderingEngineChanged;
+        // Annotations drawn behind / in front of the series, filled by UpdateAnnotations below (016 m_listAnnotationBehindSeries /
+        // m_listAnnotationFrontSeries; no piece of this flavour declares them).
+        internal List<Annotations.AnnotationXY> amxfz = new List<Annotations.AnnotationXY>();
+        internal List<Annotations.AnnotationXY> amxgb = new List<Annotations.AnnotationXY>();
         
         /// <summary>
         /// Occurs right after the chart has been rendered.

@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Fully transparent walls are skipped in the opaque pass. Every matching
 						// wall still goes through amxsp below.
 						if (!w.m_bFullTransparent)
-							amxso(w);
+							RenderWall(w);
 					}
 				}
 			}
@@ -404,7 +404,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					bool bB = (w.m_vDistanceCamera < m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
 					if ((bBehindSeries && bB) || (!bBehindSeries && !bB))
 					{
-						amxsp(w);
+						RenderWallGridLines(w);
 					}
 				}
 			}

@@ -105,9 +105,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
                 #endregion
 
-                bool bFastContourZoneLines = series.IsFastContourZoneLines();
-                bool bRegularContourLines = series.IsRegularContourLines();
-                bool bPalettedContourLines = series.IsPalettedContourLines();
+                bool bFastContourZoneLines = series.isContourLinesOn();
+                bool bRegularContourLines = series.isContourLinesOnNonFast();
+                bool bPalettedContourLines = series.usesPaletteForContourLinesNonFast();
 
                 // Converts the fast contour zone range from axis units to world height. With a
                 // world height of 100, a range of 2 and a Y axis from 0 to 10, this is 100 * 2 /
@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     // Dotted wireframes wider than one pixel are drawn as point sprites
                     // (VSShaderIndex 2) sized by the line width. Other widths use the plain line
                     // path.
-                    if (series.m_lineStyleWireframe.m_dWidth > 1 && series.IsDottedWireframeStyle())
+                    if (series.m_lineStyleWireframe.m_dWidth > 1 && series.surfaceHasWireframeDots())
                     {
                         if (bEffectLoaded == true)
                         {
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 }
                 else if (IsWireframeSourcePointColored(series) == true)
                 {
-                    if (series.m_lineStyleWireframe.m_dWidth > 1 && series.IsDottedWireframeStyle())
+                    if (series.m_lineStyleWireframe.m_dWidth > 1 && series.surfaceHasWireframeDots())
                     {
                         if (bEffectLoaded == true)
                         {
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         m_rd.CurrentEffectSetTechnique("BasicEffect");
 
 
-                        if (series.m_lineStyleWireframe.m_dWidth > 1 && series.IsDottedWireframeStyle())
+                        if (series.m_lineStyleWireframe.m_dWidth > 1 && series.surfaceHasWireframeDots())
                         {
                             if (series.m_palette.m_type == PaletteType.Uniform)
                                 m_rd.CurrentEffectSetValue("ShaderIndex", 21);
@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (bEffectLoaded == true)
                     {
                         m_rd.CurrentEffectSetTechnique("BasicEffect");
-                        if (series.m_lineStyleWireframe.m_dWidth > 1 && series.IsDottedWireframeStyle())
+                        if (series.m_lineStyleWireframe.m_dWidth > 1 && series.surfaceHasWireframeDots())
                         {
                             if (series.m_palette.m_type == PaletteType.Uniform)
                                 m_rd.CurrentEffectSetValue("ShaderIndex", 21);
@@ -725,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                 // Contours are drawn only when contour data exists and at least one contour line
                 // mode is active.
-                if (series.m_ddContourLines != null && (bFastContourZoneLines == true || bPalettedContourLines == true || bRegularContourLines == true))
+                if (series.rbofi != null && (bFastContourZoneLines == true || bPalettedContourLines == true || bRegularContourLines == true))
                 {
                     m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
                     m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
@@ -734,9 +734,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     // change their set colours.
                     SetExportRenderStates(false);
                     SetSeriesRenderTarget(series);
-                    for (int i = 0; i < series.m_ddContourLines.Length; i++)
+                    for (int i = 0; i < series.rbofi.Length; i++)
                     {
-                        DrawData dd = series.m_ddContourLines[i];
+                        DrawData dd = series.rbofi[i];
                         m_rd.DrawWith3DDrawData(dd);
                     }
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (bPalettedContourLines == false || bRegularContourLines == false)
                         m_rd.ChangeVerticeColors3D(identity, series.m_colorContourLine);
 
-                    for (int k = 0; k < series.m_ddContourLines.Length; k++)
+                    for (int k = 0; k < series.rbofi.Length; k++)
                     {
                         // Marks for each contour come from a per-contour array of world matrices.
                         // A null or empty entry means that contour has no crossings.
@@ -787,7 +787,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // Lights are disabled only after the non-point solid or point-coloured wireframe
                 // paths, which are the ones that drew with fixed-pipeline lighting.
                 if (IsWireframeSingleColor(series) == true || IsWireframeSourcePointColored(series) == true)
-                    if ((series.m_lineStyleWireframe.m_dWidth > 1 && series.IsDottedWireframeStyle()) == false)
+                    if ((series.m_lineStyleWireframe.m_dWidth > 1 && series.surfaceHasWireframeDots()) == false)
                         m_rd.DisableLights();
 
                 #region Draw titles

@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // and the measuring delegate.
                 if (rectText.Width < rectTextBounds.Width)
                 {
-                    amxzr(ref text, font, amxcp, ref rectText, iLegendStartTextX);
+                    AppendCategIfTextLength(ref text, font, amxcp, ref rectText, iLegendStartTextX);
                 }
 
                 // The text is not drawn here. It is only added to the caller's list.

@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Logarithmic minor points come with their values in values2,
                                     // which the log-minor labels below use.
-                                    axisState.amykj.anfns = amxzx(gridPoints, values, false,
+                                    axisState.amykj.anfns = CreateDivisionLines(gridPoints, values, false,
                                         axisState.amykj.m_iMinorDivCount, iMinorTickStartYX, iMinorTickEndYX,
                                         fTop, (fTop + fHeight), axisState.amykj.m_bReversed, axisState.amykj.m_dLogBase, axisState.amykj,
                                         out values2);
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (axisState.amykj.amzsn == null)
                                     {
                                         this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzsn,
-                                            amxzy(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
+                                            CreateLines(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
                                             global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_minorGrid.m_color.amvqd(),
                                             global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                     }
@@ -733,13 +733,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 m_iClientSizeH, m_iClientSizeW, axisState.amykj.m_majorGrid);
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
                                             this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
-                                                amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
+                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, dashStyles);
                                         }
                                         else
                                         {
                                             this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
-                                                amxzy(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
+                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
                                                 global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_majorGrid.m_color.amvqd(),
                                                 global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                         }

@@ -638,7 +638,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzsn, amxzy(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzsn, CreateLines(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(),
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzso, amxzy(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzso, CreateLines(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(),

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       // Titles with fewer lines than maxLineCount are shifted by the missing lines so their last
       // lines line up. With maxLineCount 3, a one-line title and 14 px lines, the shift is 28 px.
       lineOffset = (int)(maxLineCount - titleLines.Length);
-      titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
+      titleColor = legend.m_bUseSeriesTitlesColors ? this.GetColorFromSeries(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
       if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase) {
         ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase intensity = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensitySeriesBase;
         // The highlight colour replaces the title colour while the series is highlighted. It also
@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           // short on the right are shortened by amxzr first.
           if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
-              amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
+              AppendCategIfTextLength(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             // The text part must be added before the renderer, because the renderer takes a
             // reference into the last text part.
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
         }
       }
       if (legend.m_bShowCheckboxes) {
-        amxlo(series, checkboxX, checkboxY, gap, legend);
+        DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legend);
       }
     }
     /// <summary>
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
       global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legend.m_fontUnitsText;
       int lineHeight = (int)(amxcp.Invoke(titleLines[0], titleFont).Height);
       int lineOffset = (int)(maxLineCount - titleLines.Length);
-      ColorRD titleColor = legend.m_bUseSeriesTitlesColors ? this.amxlz(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
+      ColorRD titleColor = legend.m_bUseSeriesTitlesColors ? this.GetColorFromSeries(series, legend.m_colorSeriesTitle) : legend.m_colorSeriesTitle;
       int titleX;
       int titleY;
       int titleWidth;
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           RectangleRD clipRect = new RectangleRD((float)(titleX), (float)(titleY), lineSize.Width, lineSize.Height);
           if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
-              amxzr(ref line, titleFont, amxcp, ref clipRect, titleX);
+              AppendCategIfTextLength(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
             textParts.Add(new TextWithDimensions(line, RectangleRD.Empty, false));
             renderers.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(scale, null, line, new global::ElvaRo.RenderingDefinitions.PointFloat(left + (int)titleOffset.X, top + (lineIndex + lineOffset) * lineHeight + (int)titleOffset.Y), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref textParts[textParts.Count - 1].m_rectTextMeasured));
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           }
         }
       }
-      amxlo(series, checkboxX, checkboxY, gap, legend);
+      DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legend);
     }
     /// <summary>
     /// Draws the value-range bar: one fill per palette step, optional separators, value labels at

@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// fit it.
 				if (textRect.Width < textSize.Width)
 				{
-					amxzr(ref text, font, amxcp, ref textRect, textX);
+					AppendCategIfTextLength(ref text, font, amxcp, ref textRect, textX);
 				}
 				texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(legendBox, null, text, new global::ElvaRo.RenderingDefinitions.PointFloat(textX, textY), font, color, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0.0, ref labels[index].m_rectTextMeasured));
 			}

@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 										else
 										{
-											axisContext.amykj.anfns = amxzx(tickPoints, tickValues, false, axisContext.amykj.m_iMinorDivCount, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight, axisContext.amykj.m_bReversed, axisContext.amykj.m_dLogBase, axisContext.amykj, out minorTickValues);
+											axisContext.amykj.anfns = CreateDivisionLines(tickPoints, tickValues, false, axisContext.amykj.m_iMinorDivCount, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight, axisContext.amykj.m_bReversed, axisContext.amykj.m_dLogBase, axisContext.amykj, out minorTickValues);
 										}
 									}
 								}

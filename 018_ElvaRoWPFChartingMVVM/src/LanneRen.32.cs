@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Example: titleRows 3 and a two-line title give firstRow 1, so the first line is
             // drawn one line height below y + titleOffset.Y.
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? GetColorFromSeries(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             // When tasrh.amzyx rejects the series palette, the value text height counts as zero.
             // The units lines below are then not shifted down by half a value line.
             if (series is SeriesXY.IntensitySeriesBase)
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (lineRect.Width < lineSize.Width)
                         {
-                            amxzr(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
+                            AppendCategIfTextLength(ref lineText, titleFont, amxcp, ref lineRect, titleLeft);
                         }
                         labels.Add(new TextWithDimensions(lineText, RectangleRD.Empty, false));
                         texts.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(surfaceLegend, null, lineText, new global::ElvaRo.RenderingDefinitions.PointFloat((float)(x + titleOffset.X), (float)(y + (line + firstRow) * lineHeight + titleOffset.Y)), titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0d, ref labels[line].m_rectTextMeasured));
@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Checkboxes are drawn only when the legend box shows them.
             if (legendBox.m_bShowCheckboxes)
             {
-                amydb(series, checkboxX, checkboxY, gap, legendBox);
+                DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legendBox);
             }
         }
 
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = legendBox.m_fontUnitsText;
             int lineHeight = (int)amxcp.Invoke(titleLines[0], title.m_font).Height;
             int firstRow = titleRows - titleLines.Length;
-            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? amxlz(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
+            ColorRD titleColor = legendBox.m_bUseSeriesTitlesColors ? GetColorFromSeries(series, legendBox.m_colorSeriesTitle) : legendBox.m_colorSeriesTitle;
             if (series is SeriesXY.IntensitySeriesBase)
             {
                 SeriesXY.IntensitySeriesBase intensitySeries = (SeriesXY.IntensitySeriesBase)series;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            amydb(series, checkboxX, checkboxY, gap, legendBox);
+            DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legendBox);
         }
 
         // paletted mode

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if( m_title.m_bDraggedByUser )
 			{
 				m_title.m_rectTextMeasured = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
-				oTitleSize.amwkk = amycl( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
+				oTitleSize.amwkk = CalculateTitlePosition( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
 				return oTitleSize;
 			}
 

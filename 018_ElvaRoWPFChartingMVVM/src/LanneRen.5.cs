@@ -413,10 +413,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool bChange = m_rd != null || m_deviceTypeCurrent != engine_previously;
                 if (bChange)
                 {
-                    if (this.amxdl != null)
+                    if (this.RenderingEngineChanged != null)
                     {
                         RenderDeviceInfo info = GetRenderDeviceInfo();
-                        this.amxdl(m_deviceTypeCurrent, info, this, DateTime.Now);
+                        this.RenderingEngineChanged(m_deviceTypeCurrent, info, this, DateTime.Now);
                     }
 
                     renderRefreshAllNew();

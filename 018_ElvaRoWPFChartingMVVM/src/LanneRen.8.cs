@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByLocation)
             {
-                System.Comparison<BarGroupData> comparison = amxzg;
+                System.Comparison<BarGroupData> comparison = barDataSorterComparerByLocation;
                 // This sorts the caller's list in place before centers are assigned, so list order
                 // becomes amxzg order.
                 groups.Sort(comparison);

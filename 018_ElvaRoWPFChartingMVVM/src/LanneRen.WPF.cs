@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SurfaceMeshSeries3D sen = selObj as SurfaceMeshSeries3D;
                 c = (sen.m_colorContourLine);
-                if (sen.IsContourLinePaletted())
+                if (sen.usesPaletteForContourLinesNonFast())
                 {
                     // When the contour is paletted, iWaveformIndex must be a valid index into
                     // itemColors.
@@ -609,7 +609,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SurfaceGridSeries3D sen = selObj as SurfaceGridSeries3D;
                 c = sen.m_colorContourLine;
-                if (sen.IsContourLinePaletted())
+                if (sen.usesPaletteForContourLinesNonFast())
                 {
                     c = itemColors[iWaveformIndex].m_color;
                 }
@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             ColorRD c;
             if (selObj is SeriesBaseXY)
-                c = (selObj as SeriesBaseXY).GetColorFromSeries();
+                c = (selObj as SeriesBaseXY).GetTitleTextColor();
             else if (selObj is BarSeries3D)
                 c = (selObj as BarSeries3D).m_title.m_color;
             else if (selObj is PointLineSeries3D)

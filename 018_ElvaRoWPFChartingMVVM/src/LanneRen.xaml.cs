@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             BatchTextDrawItem creationParams = new BatchTextDrawItem(title, title, title.m_strTitleText, pos, title.m_font, title.m_color, 0.0f, 0.0f, title.m_dAngle, ref title.m_rectTextMeasured);
             if (((object)title == this.m_activeView3D.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None))
             {
-                creationParams.m_color = this.amxwu(title);
+                creationParams.m_color = this.GetHighlightColor(title);
             }
             textCreationParamsList.AddRange((IEnumerable<BatchTextDrawItem>)title.m_shadow.CreateShadowTexts(creationParams));
             textCreationParamsList.Add(creationParams);

@@ -1130,7 +1130,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void setVirtualSize(int width, int height)
         {
-            lock (this.m_lockObjectOperation)
+            lock (this.m_renderingStateLock)
             {
                 int tempSuspend = m_iBeginEndUpdateCount;
                 this.setViewSize(width, height, true);
@@ -1172,6 +1172,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_bPixelOffsetRequired = true;
             amxpc(this, this, 0u, null);
         }
+
+        // The last pixel alignment offset applied below (NaN after three unsettled passes); PixelAlignmentOffset
+        // (LightningChart.2) returns it. Declared in no piece (016 keeps it as m_pfPixelAlignmentOffset).
+        internal PointFloat amxby;
 
         /// <summary>
         /// Shifts the content by a sub-pixel translation so drawing lands on device pixels. On any
@@ -1221,7 +1225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The correction is converted to DIPs and the total kept under one DIP. For
                     // example, 0.3 - 0.5 / 1.25 = -0.1.
-                    translate.X = (translate.X + (-correction.X / PixelToDipFactorX)) % 1.0;
+                    translate.X = (translate.X + (-correction.X / amxbu)) % 1.0;
                 }
 
                 if (Math.Abs(correction.Y) >= epsilon)
@@ -1229,12 +1233,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                     translate.Y = (translate.Y + (-correction.Y / m_fDPIYCoeff)) % 1.0;
                 }
 
-                lastPixelAlignment = correction;
+                amxby = correction;
                 // After three adjustments without settling, the offset is cleared to zero and
                 // lastPixelAlignment set to NaN.
                 if (++retries >= 3)
                 {
-                    lastPixelAlignment.Y = lastPixelAlignment.X = float.NaN;
+                    amxby.Y = amxby.X = float.NaN;
                     translate.X = translate.Y = 0;
                     hasAppliedAlignmentOffset = true;
                     HandleChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, "Pixel alignment not stabilized.", new StackTrace().ToString(), false, null);

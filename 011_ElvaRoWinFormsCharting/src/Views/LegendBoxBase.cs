@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Views
     public class LegendBoxBase : DraggableObject
     {
         /// <summary>The layout the legend box layout calculator last computed (position, size, rows, columns).</summary>
-        [NonSerialized] internal global::gtayr natnk;
+        [NonSerialized] internal global::LegendBoxLayout natnk;
         /// <summary>The category colour (016 m_colorCategory, which 016 declares on LegendBoxXY, LegendBox3D and LegendBoxRound
         /// with this default). Declared once here: the legend drawing (LanneRen.14) reads it through LegendBoxBase.</summary>
         [NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natnl = ChartExtensions.ColorToRD(DefaultColors.LegendBoxCategory);
@@ -1339,7 +1339,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     axisY.CoordToValue((int)nvjhs.Y, out dAxisY, true);
                 }
             }
-            m_pointMouseMoveValuePosition = new ElvaRo.WinForms.Charting.PointDouble2D(dAxisX, dAxisY);
+            m_dragValue = new ElvaRo.WinForms.Charting.PointDouble2D(dAxisX, dAxisY);
             nvjia = (int)nvjhs.X;
             nvjhz = (int)nvjhs.Y;
         }

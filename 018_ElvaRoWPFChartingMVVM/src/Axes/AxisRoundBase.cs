@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				StringTable.Get(97018),
 				typeof(Color),
 				typeof(AxisRoundBase),
-				new PropertyMetadata(DefaultColors.AxisLine, OnAxisColorChanged));
+				new PropertyMetadata(DefaultColors.PolarAxis, OnAxisColorChanged));
 		/// <summary>
 		/// Gets or sets axis line color.
 		/// This is a dependency property.
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <see cref="AxisRoundBase.AxisThickness"/> property.
 		/// </summary>
 		public static readonly DependencyProperty AxisThicknessProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(97004),
 				(int)4,
 				OnAxisThicknessChanged,
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <see cref="AxisRoundBase.LabelTicksGap"/> property.
 		/// </summary>
 		public static readonly DependencyProperty LabelTicksGapProperty =
-			RegisterDP<double, AxisRoundBase>(
+			RegisterDependencyProperty<double, AxisRoundBase>(
 				StringTable.Get(96786),
 				(double)5,
 				OnLabelTicksGapChanged,
@@ -366,7 +366,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <see cref="AxisRoundBase.MajorDivCount"/> property.
 		/// </summary>
 		public static readonly DependencyProperty MajorDivCountProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(96888),
 				(int)5,
 				OnMajorDivCountChanged,
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// <see cref="AxisRoundBase.AngularAxisMajorDivCount"/> property.
 		/// </summary>
 		public static readonly DependencyProperty AngularAxisMajorDivCountProperty =
-			RegisterDP<int, AxisRoundBase>(
+			RegisterDependencyProperty<int, AxisRoundBase>(
 				StringTable.Get(97160),
 				(int)8,
 				OnAngularAxisMajorDivCountChanged,
@@ -980,7 +980,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[NonSerialized]
 		internal int m_iTicktextHeight = 10;
 		[NonSerialized]
-		internal ColorRD m_axisColor = (ColorRD)DefaultColors.AxisLine;
+		internal ColorRD m_axisColor = (ColorRD)DefaultColors.PolarAxis;
 		internal bool m_bAutoFormatLabels = true;
 		internal int m_iAxisThickness = 4;
 		internal double m_dLabelTickGap = 5d;
@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CreateGridOptionsAngular();
 			// The field is set before the property, so OnAxisColorChanged returns early on the
 			// same value.
-			SetAxisColor(ChartTools.ToColor(m_axisColor));
+			SetAxisColor(ChartTools.CalcColor(m_axisColor));
 			// Set current values
 			SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
 			SetCurrentValue(TitleProperty, m_title);
@@ -1183,7 +1183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetAxisColor(Color colorUI)
 		{
 			m_axisColorUI = colorUI;
-			m_axisColor = RenderTools.ToColorRD(m_axisColorUI);
+			m_axisColor = ChartTools.CalcColor(m_axisColorUI);
 		}
 
 
@@ -1218,8 +1218,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			SetAxisColor(m_axisColorUI);
 
-			m_units.m_color = RenderTools.ToColorRD(m_units.m_colorUI);
-			m_title.m_color = RenderTools.ToColorRD(m_title.m_colorUI);
+			m_units.m_color = ChartTools.CalcColor(m_units.m_colorUI);
+			m_title.m_color = ChartTools.CalcColor(m_title.m_colorUI);
 
 			// Labels
 			m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_labelsFontRef);
@@ -1344,11 +1344,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// apply defaults
 			m_title.m_strTitleText = StringTable.Get(97444);
 			m_title.m_dAngle = 0;
-			ChartTools.AssignColor(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, DefaultColors.AxisTitle, ref m_title.m_color);
 			// The second assignment replaces the default title color with a version blended with
 			// black at 50.
-			Color newColor = ChartTools.ToColor(m_title.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 50));
-			ChartTools.AssignColor(ref m_title.m_colorUI, newColor, ref m_title.m_color);
+			Color newColor = ChartTools.CalcColor(m_title.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0), 50));
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, newColor, ref m_title.m_color);
 			m_title.m_shadow.m_style = TextShadowStyle.Off;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -1376,7 +1376,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// apply defaults
 			m_units.m_strTitleText = StringTable.Get(97455);
 			m_units.m_dAngle = 90;
-			ChartTools.AssignColorRD(ref m_units.m_color, RenderTools.ToColorRD(DefaultColors.AxisUnits), ref m_units.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_units.m_color, ChartTools.CalcColor(DefaultColors.AxisUnits), ref m_units.m_colorUI);
 			m_units.m_shadow.m_style = TextShadowStyle.Off;
 			m_units.m_iRadialOffsetPercentage = 100;
 			m_units.m_iRadialOffsetPixels = 25;
@@ -1414,13 +1414,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_gridOptionsAngular = new GridOptionsAngular(this);
 			// The grid uses the default grid-line color at one third of its alpha. Example: alpha
 			// 255 becomes 85 with integer division.
-			Color newColor = ChartTools.ToArgb(ColorRD.FromArgb(
-				DefaultColors.m_color.A / 3,
-				DefaultColors.m_color.R,
-				DefaultColors.m_color.G,
-				DefaultColors.m_color.B));
+			Color newColor = ChartTools.CalcColor(ColorRD.FromArgb(
+				m_gridOptionsAngular.m_color.A / 3,
+				m_gridOptionsAngular.m_color.R,
+				m_gridOptionsAngular.m_color.G,
+				m_gridOptionsAngular.m_color.B));
 
-			ChartTools.AssignColor(ref m_gridOptionsAngular.m_colorUI, newColor, ref m_gridOptionsAngular.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_gridOptionsAngular.m_colorUI, newColor, ref m_gridOptionsAngular.m_color);
 			m_gridOptionsAngular.m_enumPattern = LinePattern.Solid;
 
 			// Set current values

@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             view.m_LightedSurface = isFrontSurfaceLit;
 
-            view.OnChanged(ChangeInfo.SurfaceUICulling, null);
+            view.InvalidateChart(32u, null);
         }
 
         internal static void BaseLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double value = (double)e.NewValue;
             if (view.m_dBaseLevel == value) return;
             view.m_dBaseLevel = value;
-            view.OnChanged(ChangeInfo.SurfaceUICulling, null);
+            view.InvalidateChart(32u, null);
         }
 
         internal static void ContourLineTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             WaterfallContourLineType value = (WaterfallContourLineType)e.NewValue;
             if (view.m_contourLineStyle == value) return;
             view.m_contourLineStyle = value;
-            view.OnChanged(ChangeInfo.Style, null);
+            view.InvalidateChart(64u, null);
         }
 
         internal static void WireframeTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             view.m_wireframeStyle = value;
 
-            view.OnChanged(ChangeInfo.Style, null);
+            view.InvalidateChart(64u, null);
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             view.m_fillStyle = value;
 
-            view.OnChanged(ChangeInfo.Color, null);
+            view.InvalidateChart(96u, null);
         }
 
         #endregion

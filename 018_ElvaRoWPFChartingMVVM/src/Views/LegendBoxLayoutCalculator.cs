@@ -728,14 +728,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             // The enum range check assumes the top alignments TopLeft through
                             // TopRight are consecutive values. The box is moved down by the chart
                             // title height.
-                            if (Titles.TitlesAligned.Alignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.TopRight)
+                            if (ChartTitleAlignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= ChartTitleAlignment.TopRight)
                             {
                                 iLegendBoxY += (int)chart.m_title.m_fAxisTitleSize;
                             }
                         }
                         else if (legendBox.m_position == LegendBoxPosition.BottomLeft || legendBox.m_position == LegendBoxPosition.BottomCenter || legendBox.m_position == LegendBoxPosition.BottomRight)
                         {
-                            if (Titles.TitlesAligned.Alignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.BottomRight)
+                            if (ChartTitleAlignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= ChartTitleAlignment.BottomRight)
                             {
                                 iLegendBoxY -= (int)chart.m_title.m_fAxisTitleSize;
                             }
@@ -787,14 +787,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (legendBox.m_position == LegendBoxPosition.TopLeft || legendBox.m_position == LegendBoxPosition.TopCenter || legendBox.m_position == LegendBoxPosition.TopRight)
                     {
-                        if (Titles.TitlesAligned.Alignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.TopRight)
+                        if (ChartTitleAlignment.TopLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= ChartTitleAlignment.TopRight)
                         {
                             iLegendBoxY += (int)chart.m_title.m_fAxisTitleSize;
                         }
                     }
                     else if (legendBox.m_position == LegendBoxPosition.BottomLeft || legendBox.m_position == LegendBoxPosition.BottomCenter || legendBox.m_position == LegendBoxPosition.BottomRight)
                     {
-                        if (Titles.TitlesAligned.Alignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= Titles.TitlesAligned.Alignment.BottomRight)
+                        if (ChartTitleAlignment.BottomLeft <= chart.m_title.m_enumAlign && chart.m_title.m_enumAlign <= ChartTitleAlignment.BottomRight)
                         {
                             iLegendBoxY -= (int)chart.m_title.m_fAxisTitleSize;
                         }

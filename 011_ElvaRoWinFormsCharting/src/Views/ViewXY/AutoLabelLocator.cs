@@ -2201,7 +2201,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				finalTitle = st;
 			}
 
-			AutoTitlePositionat = finalTitle.m_AutoTitlePosition;
+			AutoTitlePositionat = new AutoTitlePosition { x = finalTitle.natzo.X, y = finalTitle.natzo.Y };
 		}
 
 
@@ -2445,10 +2445,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         p = new PointFloat(tmpx.ValueToCoord(stl.m_pointfAnchorCoord.X, true),
                                             tmpy.ValueToCoordNonDPI(stl.m_pointfAnchorCoord.Y));
                     }
-                    else if (bft.m_bPositionSetManually)
+                    else if (bft.m_bDraggedByUser)
                     {
-                        p = new PointFloat(tmpx.ValueToCoord(bft._fptManualPositionValues.X, true),
-                                            tmpy.ValueToCoordNonDPI(bft._fptManualPositionValues.Y));
+                        p = new PointFloat(tmpx.ValueToCoord(bft.m_pointMouseMoveValuePosition.m_X, true),
+                                            tmpy.ValueToCoordNonDPI(bft.m_pointMouseMoveValuePosition.m_Y));
                     }
                     else if (isManualPosition)
                     {
@@ -2463,32 +2463,32 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                             renderProperty.m_titleRelated,
                                                             renderProperty.m_strText,
                                                             p.PointToPointRD(),
-                                                            renderProperty.m_color,
-                                                            renderProperty.AlignmentPoint,
-                                                            RenderFlags.efNone,
-                                                            RenderFlags.efNone,
-                                                            renderProperty.Angle,
+                                                            renderProperty.m_font, renderProperty.m_color,
+                                                            ElvaRo.RenderingDefinitions.Alignment.Center,
+                                                            ElvaRo.RenderingDefinitions.Alignment.Center,
+                                                            renderProperty.m_dAngle,
+                                                            
                                                             ref rtmp);
 
                     // add shadow
-                    listRenderItemForRute.AddRange(bft.m_shadow.GetShadowGDI(rt));
+                    listRenderItemForRute.AddRange(bft.m_shadow.CreateShadowStackItems(rt));
                     listRenderItemForRute.Add(rt);
 
                     RectangleRD r = new RectangleRD(p.X - renderProperty.m_rectFTextMeasured.Width / 2,
                             p.Y - renderProperty.m_rectFTextMeasured.Height / 2,
                             renderProperty.m_rectFTextMeasured.Width, renderProperty.m_rectFTextMeasured.Height);
 
-                    if (bft.m_fill != null && bft.m_fill.m_enumStyle != FillStyle.NoFill)
+                    if (bft.m_fill != null && bft.m_fill.m_enumStyle != RectFillStyle.None)
                     {
-                        m_Chart.RenderRectangle(r, new PointFloat(0.5f, 0.5f), bft.m_fill, true,
-                                                                            m_Chart.m_viewXY.m_dTransformationContainerAngle,
-                                                                            bft.m_dAngle, bft.m_border.m_style,
-                                                                            (float)bft.m_border.m_dWidth, bft.m_border.m_koord, bft.m_border.m_color2);
+                        m_Chart.DrawRectFillRotatedBorderedGDI(r, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), bft.m_fill, true,
+                                                                            m_Chart.m_viewXY.natrc,
+                                                                            bft.m_dAngle, bft.m_border.m_style.ToBorderKind(),
+                                                                            (float)bft.m_border.m_dWidth, bft.m_border.m_color1, bft.m_border.m_color2);
                     }
                 }
             }
 
-            m_Chart.m_dxRenderer.DrawRenderProperties(listRenderItemForRute);
+            m_Chart.lmtlq.dyckv(listRenderItemForRute);
 
             listRenderItemForRute.DisposeAllAndClear();
         }
@@ -2532,10 +2532,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 					// The candidates are recalculated only when the colour or the text changed. A
 					// change of alignment alone does not trigger it.
-					bool bChanged = ColorRGBAClass.ColorsDiffer(m_seriesTitleLocations[i].m_titleBorderedFilled.m_color, newST.m_colorTitle)
+					bool bChanged = m_seriesTitleLocations[i].m_titleBorderedFilled.m_color != newST.m_color
 						|| m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText != newST.m_strTitleText;
 
-					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = ColorRGBAClass.FromColorRD(newST.m_colorTitle);
+					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = newST.m_color;
 					m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText = newST.m_strTitleText;
 
 					if (!bChanged)

@@ -1,9 +1,10 @@
-// Written from its callers (AutoLabelLocator.cs): declared nowhere in any part; only what they use.
+// Written from its callers (AutoLabelLocator.cs): declared nowhere in any part; only what they use. x/y are the locked title's
+// axis values (BorderedFilledTitle.natzo = 016 m_pointLockedValuePosition, doubles).
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
     internal class AutoTitlePosition
     {
-        internal float x;
-        internal float y;
+        internal double x;
+        internal double y;
     }
 }

@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // current size; equalization happens on the next size-component change.
             if (SetAndDetectChange(ref target.m_shape, newShape))
             {
-                target.InternalHostChanged_TreeUp(0, null);
+                target.InvalidateChart(0, null);
             }
         }
         internal static void OnSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // A reference-equal value skips re-hosting and notification.
             if (target.m_size == newSize) return;
             target.SetPointSize(newSize);
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0, null);
         }
         internal static void OnDetailLevelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (target.m_iDetailLevel == newDetailLevel) return;
             target.m_iDetailLevel = newDetailLevel;
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0, null);
         }
         internal static void OnRotation3DPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -325,7 +325,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             var newRotation = (PointDoubleXYZ)e.NewValue;
             if (target.m_rotation == newRotation) return;
             target.SetRotation3D(newRotation);
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0, null);
         }
         /// <summary>
         /// The detail level is clamped to at least 2, so 0 or -5 are stored as 2. The registered

@@ -499,8 +499,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallBack.SetCurrentValue(WallBase.VisibleProperty, m_wallBack.m_bVisible);
                 // Once the swap is done, the X strip color property takes Dim2 and the Y strip
                 // color property takes Dim1. These must stay in step with the swap above.
-                m_wallBack.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallBack.m_colorWallGridDim2));
-                m_wallBack.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallBack.m_colorWallGridDim1));
+                m_wallBack.SetCurrentValue(WallXY.GridStripColorXProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_wallBack.m_colorWallGridDim2));
+                m_wallBack.SetCurrentValue(WallXY.GridStripColorYProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_wallBack.m_colorWallGridDim1));
                 m_wallBack.SetCurrentValue(WallXY.GridStripsProperty, WallGridStripXY.Y);
                 this.SetCurrentValue(WallOnBackProperty, m_wallBack);
                 this._listWalls.Add(m_wallBack);
@@ -526,8 +526,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_wallFront.m_wallGridStrips = ElvaRo.Common.InternalEnums.WallGridStrip.Dim2;
 
                 m_wallFront.SetCurrentValue(WallBase.VisibleProperty, m_wallFront.m_bVisible);
-                m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, TypeConversion.Convert(m_wallFront.m_colorWallGridDim2));
-                m_wallFront.SetCurrentValue(WallXY.GridStripColorYProperty, TypeConversion.Convert(m_wallFront.m_colorWallGridDim1));
+                m_wallFront.SetCurrentValue(WallXY.GridStripColorXProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_wallFront.m_colorWallGridDim2));
+                m_wallFront.SetCurrentValue(WallXY.GridStripColorYProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_wallFront.m_colorWallGridDim1));
                 m_wallFront.SetCurrentValue(WallXY.GridStripsProperty, WallGridStripXY.Y);
                 this.SetCurrentValue(WallOnFrontProperty, m_wallFront);
                 this._listWalls.Add(m_wallFront);

@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// </summary>
         internal override bool muegx()
         {
-            return ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization.None != m_enumCategorization;
+            return ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization.None != m_enumCategorization;
         }
         #endregion
         #region IDisposable
@@ -177,13 +177,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <summary>
         /// The registered name is read from StringTable.
         /// </summary>
-        public static readonly DependencyProperty CategorizationProperty = DependencyProperty.Register(StringTable.Get(61300), typeof(ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization),
-            typeof(ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.LegendBoxPolar), new PropertyMetadata(ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization.None, OnCategorizationChanged));
+        public static readonly DependencyProperty CategorizationProperty = DependencyProperty.Register(StringTable.Get(61300), typeof(ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization),
+            typeof(ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.LegendBoxPolar), new PropertyMetadata(ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization.None, OnCategorizationChanged));
 
         internal static void OnCategorizationChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             LegendBoxPolar legendBoxCore = (LegendBoxPolar)d;
-            ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization value = (ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.PolarLegendBoxCategorization)e.NewValue;
+            ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization value = (ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization)e.NewValue;
             // An unchanged categorization causes no redraw.
             if (legendBoxCore.m_enumCategorization == value) return;
 

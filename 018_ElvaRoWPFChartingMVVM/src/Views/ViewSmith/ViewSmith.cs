@@ -159,11 +159,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			if (sender == m_Axis)
 			{
-				// A bounds or Z change on the axis is handled here by refreshing the zoom center,
-				// so the ZVALUE flag is cleared before it is passed on to the base class.
-				if(((changeFlags & (uint) ChangeType.GRAPHBOUNDS) != 0) || ((changeFlags & (uint) ChangeType.ZVALUE) != 0))
+				// A bounds (1024) or Z (524288) change on the axis is handled here by refreshing the zoom center,
+				// so the Z flag is cleared before it is passed on (016 ViewSmith :293-295 uses the same two values).
+				if(((changeFlags & 1024u) != 0) || ((changeFlags & 524288u) != 0))
 				{
-					changeFlags &= ~(uint)ChangeType.ZVALUE;
+					changeFlags &= ~524288u;
 				}
 				// Any axis change can alter the reference value or scale, so the public zoom
 				// center is recomputed from the unit-circle center.
@@ -203,17 +203,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// diameter from it, e.g. 400 px at zoom 1.5 gives 600 px.
 				double diameterPx = m_fDiameterNaturalPx * m_dZoomScale;
 				double graphDiameter = axis.CalcGraphDiameter(diameterPx);
-				calcCircDiam = graphDiameter;
-				calcCircRadius = (float)(calcCircDiam / 2);
+				mtyiv = graphDiameter;
+				mtyiw = (float)(mtyiv / 2);
 				axis.m_dGraphDiameter = graphDiameter;
 				// An infinite diameter would make every coordinate mapping meaningless, so it is
 				// rejected before it reaches layout.
-				if (double.IsInfinity(calcCircDiam))
+				if (double.IsInfinity(mtyiv))
 					throw new ArgumentException(StringTable.Get(61835));
-				m_dOuterDiameter = diameterPx;
+				mtyiu = diameterPx;
 				// Squared outer radius, kept for distance tests without a square root; 600 px
 				// gives 300² = 90000.
-				m_dOuterRadSq = Math.Pow(m_dOuterDiameter / 2, 2);
+				m_dOuterRadSq = Math.Pow(mtyiu / 2, 2);
 				m_Axis.m_bDrawDiamAxisLine = m_Axis.m_bDiamAxisLineVisible;
 				m_Axis.m_bLayoutDirty = true;
 				m_bContentMaskDirty = true;
@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if (!ReferenceEquals(e.NewValue, e.OldValue))
 			{
 				view.m_dataCursor = (DataCursorSmith)e.NewValue;
-				view.ChildPropertyChanged(view, view, (uint)ChangeType.GRAPHBOUNDS, null);
+				view.ChildPropertyChanged(view, view, 1024u, null);
 			}
 		}
 
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			PointFloat zoomCenter = plotMainLogicalCenter;
 			// Squared plot radius, compared with squared distances so points outside the circle
 			// can be skipped without a square root.
-			double radSquare = Math.Pow(calcCircDiam / 2, 2);
+			double radSquare = Math.Pow(mtyiv / 2, 2);
 			//! Calculate the new bounds.
 			foreach (PointLineSeriesSmith serie in m_listSmithLineSeries)
 			{

@@ -24,6 +24,12 @@ namespace ElvaRo.WinForms.Charting
             return corners;
             }
 
+        // Joined from 016 InternalExtensions.EqualPosition(RDPoint, RDPoint) (called by PolygonSeries' intersection pass).
+        static internal bool EqualPosition(this RenderingDefinitions.PointFloat a, RenderingDefinitions.PointFloat b)
+            {
+            return a.X == b.X && a.Y == b.Y;
+            }
+
         /// <summary>
         /// The squared distance avoids a square root; compare it with squared thresholds. For
         /// example, (0,0) to (3,4) gives 25.

@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (chart != null)
 				{
-					chart.HandleException(
+					chart.ReportChartMessage(
 						MessageSeverity.Warning,
 						MessageType.InvalidPropertySetting,
 						this,
@@ -321,11 +321,11 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (Owner.Target is ChartNode)
 				{
-					((ChartNode)Owner.Target).NotifyChartNode(flags, null);
+					((ChartNode)Owner.Target).InvalidateChart(flags, null);
 				}
 				else if (Owner.Target is LightningChart)
 				{
-					((LightningChart)Owner.Target).NotifyChart(flags);
+					((LightningChart)Owner.Target).ExecPropertyChanged(Owner.Target, Owner.Target, flags, null);
 				}
 			}
 		}
@@ -376,14 +376,14 @@ namespace ElvaRo.WinForms.Charting
 			if (axisNodeOwner != null
 				&& !axisNodeOwner.m_bIsDisposed)
 			{
-				axisNodeOwner.NotifyChartNode(
+				axisNodeOwner.InvalidateChart(
 					m_updateType,
 					null
 				   );
 			}
 			else if (chartOwner != null)
 			{
-				chartOwner.NotifyChart();
+				chartOwner.ExecPropertyChanged(chartOwner, chartOwner, 0u, null);
 			}
 		}
 

@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     // lmtfh keeps the result of the bitmap draw.
-                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.m_iImageSurfaceIx, (global::gtasc)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
+                    lmtfh = m_rd.DrawRotatedTexturedRect(pixelRect, rect, fill.m_bitmapFill.m_iImageSurfaceIx, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0d, 0f);
 
                     if (m_renderOptions.m_uiAntiAliasLevel != 0)
                     {

@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Charting
                                     // The palette colours are set up for the series' own Y axis
                                     // before the fill and lines, and are released again after the
                                     // lower fill.
-                                    InitializeMultiColorPaletteShader(series.natkq, series.m_palette);
+                                    SetPaletteParameters(series.natkq, series.m_palette);
                                     m_rd.CurrentEffectBegin();
                                     m_rd.CurrentEffectBeginPass(0);
                                 }
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         if (clip2 != null)
                                         {
-                                            m_rd.DisposeMesh(clip2);
+                                            m_rd.DisposeMesh(ref clip2);
                                         }
                                     }
                                     geometry = null;

@@ -36,8 +36,8 @@ namespace ElvaRo.WinForms.Charting
 			if (!ChartTools.IsNaN(title.m_dragValue.m_X))
 			{
 				// The fallback Y is a fraction of the plot's bottom edge. With a height of 400, a
-				// bottom margin of 50 and natkj of 0.5, it gives 175.
-				float positionY = (float)((this.lmtcs - this.m_viewXY.m_iMarginBottom) * title.natkj);
+				// bottom margin of 50 and m_fMouseYRatioOutsideGraph of 0.5, it gives 175.
+				float positionY = (float)((this.lmtcs - this.m_viewXY.m_iMarginBottom) * title.m_fMouseYRatioOutsideGraph);
 				AxisX xAxis = null;
 				if (this.m_viewXY.m_listXAxes != null && this.m_viewXY.m_listXAxes.Count > 0)
 				{
@@ -85,17 +85,17 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					// Margin titles sit at a fraction natkf of the margin width, centred. With a
-					// left margin of 60, natkf of 0.5 and a title width of 40, x = 30 - 20 = 10.
-					if (title.natkg)
+					// Margin titles sit at a fraction m_fMouseXRatioOutsideGraph of the margin width, centred. With a
+					// left margin of 60, m_fMouseXRatioOutsideGraph of 0.5 and a title width of 40, x = 30 - 20 = 10.
+					if (title.m_bMouseXAtLeftOfGraph)
 					{
-						result = new ElvaRo.RenderingDefinitions.PointFloat(title.natkf * this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, positionY);
+						result = new ElvaRo.RenderingDefinitions.PointFloat(title.m_fMouseXRatioOutsideGraph * this.m_viewXY.m_iMarginLeft - title.m_rectText.Width / 2f, positionY);
 					}
 					else
 					{
-						if (title.natkh)
+						if (title.m_bMouseXAtRightOfGraph)
 						{
-							result = new ElvaRo.RenderingDefinitions.PointFloat(this.lmtct - this.m_viewXY.m_iMarginRight + title.natkf * this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, positionY);
+							result = new ElvaRo.RenderingDefinitions.PointFloat(this.lmtct - this.m_viewXY.m_iMarginRight + title.m_fMouseXRatioOutsideGraph * this.m_viewXY.m_iMarginRight - title.m_rectText.Width / 2f, positionY);
 						}
 						else
 						{
@@ -447,7 +447,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			if (fill.m_enumStyle == RectFillStyle.Transparent)
+			if (fill.m_enumStyle == RectFillStyle.None)
 			{
 				if (borderStyle == default(ElvaRo.RenderingDefinitions.BorderType) || borderWidth <= 0f)
 				{
@@ -461,7 +461,7 @@ namespace ElvaRo.WinForms.Charting
 				previousClip = this.lmtlq.dyckz();
 				this.lmtlq.dycla(clipRect);
 			}
-			if (fill.m_enumStyle != RectFillStyle.Transparent)
+			if (fill.m_enumStyle != RectFillStyle.None)
 			{
 				// The angle is cut to whole degrees for the fill, so 12.7 becomes 12. The border
 				// above keeps the exact angle.
@@ -513,7 +513,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					penWidth = borderWidth;
 				}
-				if (fill.m_bitmapFill.m_enumLayout == BitmapLayout.Centered)
+				if (fill.m_bitmapFill.m_enumLayout == BitmapFillLayout.Center)
 				{
 					ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(rect.X + rect.Width / 2f, rect.Y + rect.Height / 2f);
 					// Same centre correction as the gradient fill. The bitmap is then placed about
@@ -646,17 +646,17 @@ namespace ElvaRo.WinForms.Charting
 				// other angle or origin uses the centre-and-size form.
 				if (angle % 90.0 == 0.0 && rotationOrigin.X == 0.5 && rotationOrigin.Y == 0.5)
 				{
-					// Full2Color passes natja as both colours.
-					gradient = this.lmtlq.dyckt(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient, gradientAngle);
+					// Solid passes m_color as both colours.
+					gradient = this.lmtlq.dyckt(rect, angle, fill.m_color, (fill.m_enumGradientFillType == GradientFill.Solid) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 				}
 				else
 				{
-					gradient = this.lmtlq.dycku(transformOrigin, center, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient);
+					gradient = this.lmtlq.dycku(transformOrigin, center, width, height, (float)angle, fill.m_color, (fill.m_enumGradientFillType == GradientFill.Solid) ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				gradient = this.lmtlq.dyckt(rect, 0.0, fill.m_color, (fill.m_enumGradientFillType == GradientFillType.Full2Color) ? fill.m_color : fill.m_colorGradient, gradientAngle);
+				gradient = this.lmtlq.dyckt(rect, 0.0, fill.m_color, (fill.m_enumGradientFillType == GradientFill.Solid) ? fill.m_color : fill.m_colorGradient, gradientAngle);
 			}
 			this.lmtlq.dyckj(gradient, true);
 		}

@@ -96,14 +96,5 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		#endregion
-
-		private PaletteStep FromActiveScale(PaletteStep in_from)
-		{
-			PaletteStep ps = new PaletteStep();
-			ps.m_dMaxValue = in_from.m_dMaxValue;
-			// Only the max value and the colour carry over; both colour fields are passed by ref.
-			ChartTools.ConvertColorFrom(ref ps.dwColor, in_from.dwColor, ref ps.m_colorUI);
-			return ps;
-		}
 	}
 }

@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting
 		public void GetVersion(out string version, out string revision)
 		{
 			string versionText;
-			ChartTools.GetChartVersion(this, out versionText, out version);
+			ChartTools.GetAssemblyInfo(this, out versionText, out version);
 			// Only the version is filled in; revision is always an empty string.
 			revision = "";
 		}
@@ -272,15 +272,6 @@ namespace ElvaRo.WinForms.Charting
 		#endregion
 
 		#region check for license
-		internal int EvaluationPeriodRemainingTime()
-		{
-			if (m_runTimeUsage == null)
-			{
-				// With no runtime usage object this reports 0, the same value as a spent period.
-				return 0;
-			}
-			return m_runTimeUsage.Status;
-		}
 		#endregion
 
 		#region Utility methods
@@ -590,15 +581,15 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return false;
 			}
-			SectionSpecificNDBoundsChecking clipFilter;
-			if (!TryGetSectionClipFilter(series, out clipFilter))
+			dgjtc clipFilter;
+			if (!TryGetSectionClipBounds3D(series, out clipFilter))
 			{
 				return false;
 			}
 			// Finite sections return the stored axis-value bounds as they were set. Other filters
 			// are converted through the axes to world coordinates, so the two cases return values
 			// in different units.
-			if (clipFilter.m_bFiniteSection)
+			if (clipFilter.dpult)
 			{
 				ExtractSectionClipBounds(clipFilter, out minX, out maxX, out minY, out maxY, out minZ, out maxZ);
 				return true;
@@ -643,12 +634,12 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return false;
 			}
-			SectionSpecificNDBoundsChecking clipFilter;
-			if (!TryGetSectionClipFilter(meshModel, out clipFilter))
+			dgjtc clipFilter;
+			if (!TryGetSectionClipBounds3D(meshModel, out clipFilter))
 			{
 				return false;
 			}
-			if (clipFilter.m_bFiniteSection)
+			if (clipFilter.dpult)
 			{
 				ExtractSectionClipBounds(clipFilter, out minX, out maxX, out minY, out maxY, out minZ, out maxZ);
 				return true;
@@ -664,7 +655,7 @@ namespace ElvaRo.WinForms.Charting
 		public void ClearSectionClipBounds3D(PointLineSeries3D series)
 		{
 			VerifySeriesBelongsToAndSetUpCachedAxesIfNeeded(series, nameof(series));
-			RemoveSectionClipBounds(series);
+			RemoveSectionClipBounds3D(series);
 		}
 
 		/// <summary>
@@ -674,7 +665,7 @@ namespace ElvaRo.WinForms.Charting
 		public void ClearSectionClipBounds3D(MeshModel meshModel)
 		{
 			VerifyModelBelongsToAndSetUpCachedAxesIfNeeded(meshModel, nameof(meshModel));
-			RemoveSectionClipBounds(meshModel);
+			RemoveSectionClipBounds3D(meshModel);
 		}
 
 		private bool VerifySeriesBelongsToAndOptionallySetUpCachedAxesIfNeeded(PointLineSeries3D series)
@@ -688,7 +679,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Axis bindings are refreshed only when a cached axis is missing; the result is
 				// false if any axis is still null afterwards.
-				series.UpdateAxisBindingsAndCaches();
+				series.PullNodesViewInL();
 			}
 			return (series.m_XAxis != null) && (series.m_YAxis != null) && (series.m_ZAxis != null);
 		}
@@ -703,15 +694,15 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Missing mesh axes are taken from the 3D view's primary or secondary axis set,
 				// according to the binding.
-				meshModel.m_xAxis = meshModel.m_xAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_XAxisPrimary3D : m_view3D.m_XAxisSecondary3D;
+				meshModel.m_xAxis = meshModel.m_xAxisBinding == Axis3DBinding.Primary ? m_view3D.m_XAxisPrimary3D : m_view3D.m_XAxisSecondary3D;
 			}
 			if (meshModel.m_yAxis == null)
 			{
-				meshModel.m_yAxis = meshModel.m_yAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_YAxisPrimary3D : m_view3D.m_YAxisSecondary3D;
+				meshModel.m_yAxis = meshModel.m_yAxisBinding == Axis3DBinding.Primary ? m_view3D.m_YAxisPrimary3D : m_view3D.m_YAxisSecondary3D;
 			}
 			if (meshModel.m_zAxis == null)
 			{
-				meshModel.m_zAxis = meshModel.m_zAxisBinding == MeshComponent.AxisBinding.Primary ? m_view3D.m_ZAxisPrimary3D : m_view3D.m_ZAxisSecondary3D;
+				meshModel.m_zAxis = meshModel.m_zAxisBinding == Axis3DBinding.Primary ? m_view3D.m_ZAxisPrimary3D : m_view3D.m_ZAxisSecondary3D;
 			}
 			return (meshModel.m_xAxis != null) && (meshModel.m_yAxis != null) && (meshModel.m_zAxis != null);
 		}
@@ -763,48 +754,48 @@ namespace ElvaRo.WinForms.Charting
 
 		private void PutSectionClipBounds(object key, double minX, double maxX, double minY, double maxY, double minZ, double maxZ)
 		{
-			if (m_sectionClipFilters == null)
+			if (lmtjj == null)
 			{
-				m_sectionClipFilters = new Dictionary<object, SectionSpecificNDBoundsChecking>();
+				lmtjj = new Dictionary<object, dgjtc>();
 			}
 			// Setting bounds again for the same series or model replaces its earlier filter. Each
 			// minimum/maximum pair is put in order, so passing 5 and 1 stores 1 to 5.
-			m_sectionClipFilters[key] = new SectionSpecificNDBoundsChecking
+			lmtjj[key] = new dgjtc
 			{
-				m_bFiniteSection = true,
-				m_dMinX = Math.Min(minX, maxX),
-				m_dMaxX = Math.Max(minX, maxX),
-				m_dMinY = Math.Min(minY, maxY),
-				m_dMaxY = Math.Max(minY, maxY),
-				m_dMinZ = Math.Min(minZ, maxZ),
-				m_dMaxZ = Math.Max(minZ, maxZ)
+				dpult = true,
+				dpuma = Math.Min(minX, maxX),
+				dpumb = Math.Max(minX, maxX),
+				dpumc = Math.Min(minY, maxY),
+				dpumd = Math.Max(minY, maxY),
+				dpume = Math.Min(minZ, maxZ),
+				dpumf = Math.Max(minZ, maxZ)
 			};
 			// The cached values are refreshed after every change, so rendering uses the new
 			// bounds.
-			UpdateSectionClipFilterCachedValues(this);
+			RefreshCallback(this);
 		}
 
-		private static void ExtractSectionClipBounds(SectionSpecificNDBoundsChecking clipFilter,
+		private static void ExtractSectionClipBounds(dgjtc clipFilter,
 			out double minX, out double maxX, out double minY, out double maxY, out double minZ, out double maxZ)
 		{
-			minX = clipFilter.m_dMinX;
-			maxX = clipFilter.m_dMaxX;
-			minY = clipFilter.m_dMinY;
-			maxY = clipFilter.m_dMaxY;
-			minZ = clipFilter.m_dMinZ;
-			maxZ = clipFilter.m_dMaxZ;
+			minX = clipFilter.dpuma;
+			maxX = clipFilter.dpumb;
+			minY = clipFilter.dpumc;
+			maxY = clipFilter.dpumd;
+			minZ = clipFilter.dpume;
+			maxZ = clipFilter.dpumf;
 		}
 
-		private void CalculateSectionClipBounds(SectionSpecificNDBoundsChecking clipFilter,
+		private void CalculateSectionClipBounds(dgjtc clipFilter,
 			Axis3DBase xAxis, Axis3DBase yAxis, Axis3DBase zAxis,
 			out double minX, out double maxX, out double minY, out double maxY, out double minZ, out double maxZ)
 		{
-			double world0x = xAxis.ValueToWorld(clipFilter.m_fMinX, m_view3D.m_dimensions.m_dWidth);
-			double world1x = xAxis.ValueToWorld(clipFilter.m_fMaxX, m_view3D.m_dimensions.m_dWidth);
-			double world0y = yAxis.ValueToWorld(clipFilter.m_fMinY, m_view3D.m_dimensions.m_dHeight);
-			double world1y = yAxis.ValueToWorld(clipFilter.m_fMaxY, m_view3D.m_dimensions.m_dHeight);
-			double world0z = zAxis.ValueToWorld(clipFilter.m_fMinZ, m_view3D.m_dimensions.m_dDepth);
-			double world1z = zAxis.ValueToWorld(clipFilter.m_fMaxZ, m_view3D.m_dimensions.m_dDepth);
+			double world0x = xAxis.AxisValueToCoord(clipFilter.dpulu, m_view3D.m_dimensions.m_dWidth);
+			double world1x = xAxis.AxisValueToCoord(clipFilter.dpulv, m_view3D.m_dimensions.m_dWidth);
+			double world0y = yAxis.AxisValueToCoord(clipFilter.dpulw, m_view3D.m_dimensions.m_dHeight);
+			double world1y = yAxis.AxisValueToCoord(clipFilter.dpulx, m_view3D.m_dimensions.m_dHeight);
+			double world0z = zAxis.AxisValueToCoord(clipFilter.dpuly, m_view3D.m_dimensions.m_dDepth);
+			double world1z = zAxis.AxisValueToCoord(clipFilter.dpulz, m_view3D.m_dimensions.m_dDepth);
 			// The pairs are ordered again after the conversion because an axis can map values in
 			// reverse, so a higher value may give a lower world coordinate.
 			minX = Math.Min(world0x, world1x);

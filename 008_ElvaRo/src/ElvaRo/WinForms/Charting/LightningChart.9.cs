@@ -88,13 +88,13 @@ namespace ElvaRo.WinForms.Charting
             {
                 bool scrollBarsShown = false;
                 if (legendBox.m_horizontalScrollBar != null &&
-                    legendBox.m_horizontalScrollBar.m_eMouseOverItem != ScrollBar.ScrollBarStyle.None)
+                    legendBox.m_horizontalScrollBar.m_eMouseOverItem != ScrollBarBase.MouseOverItem.eMouseOverNone)
                 {
                     scrollBarsShown = true;
                 }
 
                 if (legendBox.m_verticalScrollBar != null &&
-                    legendBox.m_verticalScrollBar.m_eMouseOverItem != ScrollBar.ScrollBarStyle.None)
+                    legendBox.m_verticalScrollBar.m_eMouseOverItem != ScrollBarBase.MouseOverItem.eMouseOverNone)
                 {
                     scrollBarsShown = true;
                 }

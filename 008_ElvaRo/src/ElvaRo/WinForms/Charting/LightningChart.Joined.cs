@@ -2657,49 +2657,11 @@ namespace ElvaRo.WinForms.Charting
             // pairs.
             if (index < minorTicksMax * 2)
             {
-                Array.Resize<PointFloat>(ref points, index);
+                Array.Resize<ElvaRo.RenderingDefinitions.PointFloat>(ref points, index);
                 Array.Resize<double>(ref minorTickValues, index / 2);
             }
 
             return points;
-        }
-
-        // from 016 LightningChart.Funcs.Render.cs (InitializeMultiColorPaletteShader)
-        private void InitializeMultiColorPaletteShader(AxisY axisY, ValueRangePalette palette)
-        {
-            // A logarithmic axis with a non-gradient palette uses the linear paletted shaders.
-            // Only gradients have logarithmic variants.
-            dgjth lineSeriesShaderIndex = dgjth.fbgfx;
-            if (axisY.m_scaleType == ScaleType.Linear)
-            {
-                if (palette.m_type == PaletteType.Gradient)
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
-                else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
-            }
-            else //if logarithmic
-            {
-                if (palette.m_type == PaletteType.Gradient)
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgga : dgjth.fbgfz;
-                else
-                    lineSeriesShaderIndex = axisY.m_bReversed ? dgjth.fbgfy : dgjth.fbgfx;
-            }
-
-            // With no sorted steps, the shader index and range are not set, so the effect keeps
-            // its previous values.
-            if (palette.m_listSortedScaledPaletteSteps.Count < 1)
-                return;
-
-            SetMultiColorPaletteToShader(axisY, palette, false);
-
-            m_rd.CurrentEffectSetValue("ShaderIndex", (int)lineSeriesShaderIndex);
-            // The palette spans from its minimum value to the end of its last sorted step, in
-            // non-DPI screen Y.
-            float minCoord = axisY.ValueToCoordNonDPI(palette.m_dMinValue);
-            float maxCoord = axisY.ValueToCoordNonDPI(palette.m_listSortedScaledPaletteSteps[palette.m_listSortedScaledPaletteSteps.Count - 1].m_dMaxValue);
-            m_rd.CurrentEffectSetValue("PaletteMinYCoordinate", minCoord);
-            m_rd.CurrentEffectSetValue("PaletteMaxYCoordinate", maxCoord);
-            m_rd.CurrentEffectCommitChanges();
         }
 
         // from 016 LightningChart.Funcs.Render.cs (IsAtLeastOneSeriesMarkerVisible)

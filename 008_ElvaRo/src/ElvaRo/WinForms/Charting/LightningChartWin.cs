@@ -673,7 +673,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		if (arrowLine != null)
 		{
 			m_rd.SetClipRect(arrowClipRect);
-			bool arrowAntialiased = annotation.m_lineStyleArrow.m_enumAntiAliasing != AntialiasingMode.Off;
+			bool arrowAntialiased = annotation.m_lineStyleArrow.m_enumAntiAliasing != LineAntialias.None;
 			if (arrowAntialiased)
 			{
 				m_rd.EnableAntiAlias(true);
@@ -766,10 +766,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 						{
 							m_fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(m_fill.m_bitmapFill.m_IImageFileRef, m_fill.m_bitmapFill.m_iImageAlpha);
 						}
-						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.m_iImageSurfaceIx, (gtasc)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
+						lmtfh = m_rd.DrawRotatedTexturedRect(pixelAlignedRect, bitmapRect, m_fill.m_bitmapFill.m_iImageSurfaceIx, (ElvaRo.RenderingDefinitions.BitmapFillLayout)m_fill.m_bitmapFill.m_enumLayout, m_fill.m_bitmapFill.m_iImageWidth, m_fill.m_bitmapFill.m_iImageHeight, m_fill.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
 					}
 					m_fill.m_enumStyle = enumStyle;
-					if ((annotation.m_eInteraction != gtaxf.jhawe && annotation.m_bSelected) || annotation.natjk)
+					if ((annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle && annotation.m_bSelected) || annotation.m_functionHighlightBool)
 					{
 						if (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)
 						{
@@ -802,7 +802,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			}
 			if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && borderGeometry != null)
 			{
-				bool borderAntialiased = annotation.m_lineStyleBorder.m_enumAntiAliasing != AntialiasingMode.Off;
+				bool borderAntialiased = annotation.m_lineStyleBorder.m_enumAntiAliasing != LineAntialias.None;
 				m_rd.EnableAntiAlias(borderAntialiased);
 				ibiiu(pass, annotation, borderGeometry, scaleBreakClip);
 				if (borderAntialiased)
@@ -819,7 +819,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 					m_rd.DisableLights();
 				}
 			}
-			if (annotation.m_bSelected || annotation.navfn != gtaxf.jhawe)
+			if (annotation.m_bSelected || annotation.navfn != AnnotationBase.shtrr.ludnk)
 			{
 				m_rd.EnableAntiAlias(true);
 				bool handlesClipped = ApplyAnnotationClip(annotation, scaleBreakClip);

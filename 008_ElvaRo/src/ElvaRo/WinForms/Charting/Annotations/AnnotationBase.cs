@@ -12,7 +12,7 @@ using ConvertTools = ElvaRo.WinForms.Charting.ChartExtensions;
 using GeometryTools = Tools2D;
 using FreeReason = gtawy;
 using FontObject = ElvaRo.RenderingDefinitions.SharedFont;
-using FontTools = gtayr;
+using FontTools = global::LegendBoxLayout;
 using NibShape = ElvaRo.RenderingDefinitions.PointShapeData;
 using NibShapeStyle = ElvaRo.RenderingDefinitions.Shape;
 using RenderAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
@@ -1400,7 +1400,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             // Only path output gets 4 extra pixels per row, and only when bmtbz() is false.
             float fCorrector = (pathOutput && !bmtbz()) ? 4 : 0;
 
-            m_fRowHeight = FontTools.wrpvk(font, m_Chart.lmtgt) + fCorrector;
+            m_fRowHeight = FontTools.MeasureTextHeight(font, m_Chart.lmtgt) + fCorrector;
 
             // For a single row, the last measured width is reused as-is. The loop below still
             // re-measures it when the text is not empty.

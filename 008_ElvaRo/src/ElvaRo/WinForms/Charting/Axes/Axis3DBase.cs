@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private SharpDX.Ray m_lastRay;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_axisBounds;
+		internal SharpDX.BoundingBox m_axisDrawData;
 
 		[NonSerialized]
 		internal SharpDX.BoundingBox m_minimumNibBounds;
@@ -1516,7 +1516,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 return false;
             }
-            if ((m_axisBounds.Maximum - m_axisBounds.Minimum).LengthSquared() == 0f)
+            if ((m_axisDrawData.Maximum - m_axisDrawData.Minimum).LengthSquared() == 0f)
             {
                 return false;
             }
@@ -1540,7 +1540,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             // The wider pick box is tried only when the visible axis box misses, which makes the
             // thin line easier to grab.
-            bool hit = ray.Intersects(ref m_axisBounds, out hitPoint);
+            bool hit = ray.Intersects(ref m_axisDrawData, out hitPoint);
             if (!hit)
             {
                 hit = ray.Intersects(ref m_axisPickBounds, out hitPoint);

@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 return;
             }
-            parent.Redraw(1 << 14, null);
+            parent.InvalidateChart(1 << 14, null);
 
         }
     }

@@ -1,4 +1,7 @@
 // StencilArea: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/StencilArea.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// ProcessStencil/ClearStencil and the draw lists follow 016 BindableCharting Maps/StencilArea.cs (RefreshDrawData/ClearDrawData, m_listaDDArea/
+// m_listaIsAreaHole = naurp/naurq, which LanneRen.29 reads); owner = 011 IntensitySeriesStencil.IntensitySeriesBase, map layers = Map.naupq,
+// drawn map areas = ViewXY.natrm, ValuesToCoords = ViewXY.LocationToValueCoord.
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -19,7 +22,8 @@ namespace ElvaRo.WinForms.Charting.Maps
     public class StencilArea : ChartNode
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]> naurp; // m_listaDDArea
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]> naurp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData[]>(); // m_listaDDArea
+        [NonSerialized] internal System.Collections.Generic.List<bool[]> naurq = new System.Collections.Generic.List<bool[]>(); // m_listaIsAreaHole
         /// <summary>
         /// The WPF property for <see cref="IgnoreHoles"/>.
         /// </summary>
@@ -42,7 +46,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             area.m_bIgnoreHoles = newValue;
 
             //Make visual changes
-            area.OnChanged(16384u, null);
+            area.InvalidateChart(16384u, null);
         }
 
         /// <summary>
@@ -86,13 +90,13 @@ namespace ElvaRo.WinForms.Charting.Maps
                 area.m_listMapLayers = newValue;
 
                 if (oldValue != null)
-                    oldValue.m_ownerReference.Target = null;
+                    oldValue.m_wrParent.Target = null;
                 if (newValue != null)
-                    newValue.m_ownerReference.Target = area;
+                    newValue.m_wrParent.Target = area;
             }
 
             //Make visual changes
-            area.OnChanged(16384u, null);
+            area.InvalidateChart(16384u, null);
         }
 
         /// <summary>
@@ -112,10 +116,6 @@ namespace ElvaRo.WinForms.Charting.Maps
         }
 
         //{{Internal
-        [NonSerialized()]
-        internal List<PointBD[]> m_listStencil;
-        [NonSerialized()]
-        internal List<bool[]> m_listbClockwise;
 
         [NonSerialized()]
         internal IntensitySeriesStencil m_intensityStencil;
@@ -175,8 +175,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_listMapLayers = new Int32ObservableCollection();
             SetCurrentValue(StencilArea.MapLayersProperty, m_listMapLayers);
 
-            m_listStencil = new List<PointBD[]>();
-            m_listbClockwise = new List<bool[]>();
+            naurp = new List<ElvaRo.RenderingEngine.DrawData[]>();
+            naurq = new List<bool[]>();
 
             m_listPolygons = new List<PointDouble2D[]>();
             m_listbPolyClockwise = new List<bool>();
@@ -189,8 +189,8 @@ namespace ElvaRo.WinForms.Charting.Maps
         [System.Runtime.Serialization.OnDeserialized]
         protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
         {
-            m_listStencil = new List<PointBD[]>();
-            m_listbClockwise = new List<bool[]>();
+            naurp = new List<ElvaRo.RenderingEngine.DrawData[]>();
+            naurq = new List<bool[]>();
 
             m_listPolygons = new List<PointDouble2D[]>();
             m_listbPolyClockwise = new List<bool>();
@@ -222,9 +222,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             LightningChart lanneRen = null;
             Map map = null;
 
-            if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartExtensions.IsValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))
+            if (m_intensityStencil != null && m_intensityStencil.IntensitySeriesBase != null && ChartExtensions.IsValid(m_intensityStencil.IntensitySeriesBase.m_Chart, false))
             {
-                lanneRen = m_intensityStencil.m_parentSeries.m_lanneRen;
+                lanneRen = m_intensityStencil.IntensitySeriesBase.m_Chart;
                 if (lanneRen.m_viewXY != null)
                     map = lanneRen.m_viewXY.m_map;
             }
@@ -234,11 +234,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                 return;
 
             //MAP
-            if (map.m_mapLayers != null)
+            if (map.naupq != null)
             {
-                var mapLayers = map.m_mapLayers;
-                // Each stored index is used directly to index map.m_mapLayers and m_seriesDataMap,
-                // so every index must be within range of both.
+                var mapLayers = map.naupq;
+                // Each stored index is used directly to index the map's layers and the drawn map
+                // areas, so every index must be within range of both.
                 int mapLayersCount = m_listMapLayers.Count;
 
                 for (int iCounter = 0; iCounter < mapLayersCount; iCounter++)
@@ -247,34 +247,29 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                     if (mapLayers[mapLayerIndex].m_bVisible)
                     {
-                        if (lanneRen.m_viewXY.m_seriesDataMap != null)
+                        if (lanneRen.m_viewXY.natrm != null)
                         {
-                            var itemsMap = lanneRen.m_viewXY.m_seriesDataMap[mapLayerIndex];
+                            var itemsMap = lanneRen.m_viewXY.natrm[mapLayerIndex];
                             if (itemsMap != null && 1 <= itemsMap.Length)
                             {
                                 int itemsMapCount = itemsMap.Length;
                                 for (int iCounter2 = 0; iCounter2 < itemsMapCount; iCounter2++)
                                 {
                                     //REGION
-                                    if (itemsMap[iCounter2] is Region regionItem && regionItem.TileCachePoints != null)
+                                    if (itemsMap[iCounter2] is Region regionItem && regionItem.m_ddDrawDataArea != null)
                                     {
-                                        int regionItemPointCount = regionItem.TileCachePoints.Length;
+                                        int len = regionItem.m_ddDrawDataArea.Length;
 
-                                        if (regionItemPointCount >= 1)
+                                        if (len >= 1)
                                         {
-                                            //Make copy of array
-                                            PointBD[] points = new PointBD[regionItemPointCount];
-                                            // The region's cached points are copied, so
-                                            // ClearStencil can free the stencil arrays without
-                                            // touching the region's own cache.
-                                            m_lanneRen.m_rd.CopyArray(ref regionItem.TileCachePoints, ref points);
+                                            // The region's area draw data becomes stencil draw data in a
+                                            // fresh array, so the region's own draw data stays for the map.
+                                            ElvaRo.RenderingEngine.DrawData[] tempDD = new ElvaRo.RenderingEngine.DrawData[len];
+                                            lanneRen.m_rd.UpdateMapStencilAreaDrawData(ref regionItem.m_ddDrawDataArea, ref tempDD);
 
-                                            //Add item
-                                            m_listStencil.Add(points);
-                                            // m_listStencil and m_listbClockwise are kept
-                                            // parallel: every entry added to one has a matching
-                                            // entry at the same position in the other.
-                                            m_listbClockwise.Add(regionItem.IsClockwise);
+                                            //Add item; naurp and naurq are kept parallel.
+                                            naurp.Add(tempDD);
+                                            naurq.Add(regionItem.m_drawDataAreaIsHole);
                                         }
                                     }
                                 }
@@ -309,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                     int countMap = m_listPolygons.Count;
 
                     //
-                    var arc = new PointBD[countMap];
+                    var arc = new ElvaRo.RenderingEngine.DrawData[countMap];
                     var arbClockwise = new bool[countMap];
 
                     // When exactly one axis is reversed, the image is mirrored and screen winding
@@ -323,17 +318,17 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                         ElvaRo.RenderingDefinitions.PointFloat[] arPointsScreen = null;
 
-                        lanneRen.m_viewXY.PointConvert_UserCoordinatesToScreen(0, m_listPolygons[iCounter],
+                        lanneRen.m_viewXY.LocationToValueCoord(0, m_listPolygons[iCounter],
                             screenTop, screenHeight, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref arPointsScreen);
 
-                        lanneRen.m_rd.CreateBorderData(ref arc[iCounter], arPointsScreen, ColorRD.White, bClock ^ ali);
+                        lanneRen.m_rd.MakeTriangleDrawData(ref arc[iCounter], arPointsScreen, ColorRD.White, bClock ^ ali);
 
                         arbClockwise[iCounter] = bClock;
                     }
 
                     //
-                    m_listStencil.Add(arc);
-                    m_listbClockwise.Add(arbClockwise);
+                    naurp.Add(arc);
+                    naurq.Add(arbClockwise);
                 }
             }
         }
@@ -411,11 +406,11 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal void ClearStencil()
         {
             //Free
-            PointBD.FreeArrayOfBorderDataArrays(m_listStencil);
+            ElvaRo.RenderingEngine.DrawData.Dispose(naurp);
 
             //Clear
-            m_listStencil.Clear();
-            m_listbClockwise.Clear();
+            naurp.Clear();
+            naurq.Clear();
         }
 
         /// <summary>

@@ -369,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 m_ogZValues = true;
                 // Resetting this flag makes the visible-surface state be computed again for the
                 // shifted data.
-                m_bVisibleSurfaceOsb = false;
+                m_bDataMinMaxValid = false;
             }
 
             View3D view = m_Parent as View3D;
@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 				sizeZ = m_data.GetLength(1);
 			}
 
-			m_bVisibleSurfaceOsb = false;
+			m_bDataMinMaxValid = false;
 
             for (var arrayIdxZ = 0; arrayIdxZ < sizeZ; arrayIdxZ++)
             {

@@ -188,13 +188,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 
 
-            m_bVisibleSurfaceOsb = false;
+            m_bDataMinMaxValid = false;
             // The values are marked as cached, but unlike the grid version no GPU buffer is
-            // updated here. A repaint is requested only in stacked arrangement.
+            // updated here. A repaint is requested when the chart is set.
             natsc = true;
 
-            if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
-                this.m_Chart.RequestRepaint();
+            if (ChartExtensions.IsValid(this.m_Chart, false))
+                this.m_Chart.CheckNonActivatedHandling();
 
             return true;
         }
@@ -240,11 +240,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 
 
-            m_bVisibleSurfaceOsb = false;
+            m_bDataMinMaxValid = false;
             natsc = true;
 
-            if (ViewUtils.IsChartArrangedInStackedMode(this.m_Chart, false))
-                this.m_Chart.RequestRepaint();
+            if (ChartExtensions.IsValid(this.m_Chart, false))
+                this.m_Chart.CheckNonActivatedHandling();
 
             return true;
         }

@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			ViewPolar.ViewPolar view = this.m_Parent as ViewPolar.ViewPolar;
 			// Removes the series from the view's area list only once it is marked destroyed. The
 			// cast throws if refNode is not an AreaSeriesPolar.
-			if (this.m_bDestroyed && view != null && view.m_listAreaSeriesPolar != null)
+			if (this.m_bIsDisposed && view != null && view.m_listAreaSeriesPolar != null)
 				view.m_listAreaSeriesPolar.Remove((AreaSeriesPolar)refNode);
 		}
 

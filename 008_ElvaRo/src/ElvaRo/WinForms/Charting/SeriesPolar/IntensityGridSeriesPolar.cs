@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		[Description("Set subnode owners.")]
 		internal override bool ChangeParentChartNode(IChartNodeInt node)
 		{
-			if (DisposeInProgress)
+			if (m_bIsDisposing)
 			{
 				return false;
 			}
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal override void ImplDispose(ChartNode chartNode)
 		{
 			ViewPolar viewPolar = (object)m_Parent as ViewPolar;
-			if (DisposeInProgress && viewPolar != null && viewPolar.m_listIntensityGridSeries != null)
+			if (m_bIsDisposed && viewPolar != null && viewPolar.m_listIntensityGridSeries != null)
 			{
 				viewPolar.m_listIntensityGridSeries.Remove((IntensityGridSeriesPolar)(object)chartNode);
 			}

@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal override void ImplDispose(ChartNode chartNode)
 		{
 			ViewPolar viewPolar = (object)m_refOwner as ViewPolar;
-			if (DisposeInProgress && viewPolar != null && viewPolar.m_listPolarLineSeries != null)
+			if (m_bIsDisposed && viewPolar != null && viewPolar.m_listPolarLineSeries != null)
 			{
 				viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)(object)chartNode);
 			}

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             ViewPolar viewPolar = m_Parent as ViewPolar;
             // Removes from the view's sector list only while this sector is being disposed.
-            if (m_bOnDispose && viewPolar != null && viewPolar.m_listSectors != null)
+            if (m_bIsDisposed && viewPolar != null && viewPolar.m_listSectors != null)
             {
                 viewPolar.m_listSectors.Remove((Sector)obj);
             }

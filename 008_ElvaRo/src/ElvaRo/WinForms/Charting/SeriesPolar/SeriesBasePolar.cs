@@ -27,6 +27,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     {
         // Hooks that the subclasses override; the base does nothing.
         internal virtual ColorRD ManipulateLineColorForColorStyle() { return default; }
+        internal int m_iNearestIndex; // index of the last nearest-point search (declared as in 015 SeriesBasePolar; written by the searches below)
 
         /// <summary>
         /// Backing storage for Points. It is replaced rather than resized in place, and access is

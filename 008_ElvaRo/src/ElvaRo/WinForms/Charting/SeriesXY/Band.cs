@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             m_axisX = axisX;
             m_axisY = axisY;
-            chartLink_GetChartLink(owner);
+            UpdateAxisIndexes(owner);
             this.Construct();
         }
         #endregion
@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Removes the band from its view's band list only when automatic removal is on and the
             // parent is a ViewXY.
-            if (AutoRemoveFromOwner && m_parent is Views.ViewXY.ViewXY viewxy && viewxy.m_listBands != null)
+            if (m_bDisposeCompleted && m_Parent is Views.ViewXY.ViewXY viewxy && viewxy.m_listBands != null)
             {
                 viewxy.m_listBands.Remove((Band)node);
             }
@@ -352,7 +352,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             if (m_fill != null)
             {
-                m_fill.ReleaseDrawData();
+                m_fill.DisposeBrushes();
             }
             m_bWasScrolled = true;
         }

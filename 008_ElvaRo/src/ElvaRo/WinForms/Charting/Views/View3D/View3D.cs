@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallBottom = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Bottom);
                 m_wallBottom.m_bVisible = true;
-                m_wallBottom.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBottom;
+                m_wallBottom.m_wallGridStrips = WallGridStrips.SwitchEvery;
                 m_listWallsInWalls1D.Add(m_wallBottom);
             }
         }
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallTop = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Top);
                 m_wallTop.m_bVisible = false;
-                m_wallTop.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBottom;
+                m_wallTop.m_wallGridStrips = WallGridStrips.SwitchEvery;
                 m_listWallsInWalls1D.Add(m_wallTop);
             }
         }
@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallLeft = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Left);
                 m_wallLeft.m_bVisible = true;
-                m_wallLeft.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallLeft;
+                m_wallLeft.m_wallGridStrips = WallGridStrips.SwitchEveryDimOne;
                 m_listWallsInWalls1D.Add(m_wallLeft);
             }
         }
@@ -443,7 +443,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallRight = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Right);
                 m_wallRight.m_bVisible = true;
-                m_wallRight.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallLeft;
+                m_wallRight.m_wallGridStrips = WallGridStrips.SwitchEveryDimOne;
                 m_listWallsInWalls1D.Add(m_wallRight);
             }
         }
@@ -465,7 +465,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // same colour.
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
-                m_wallBack.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBack;
+                m_wallBack.m_wallGridStrips = WallGridStrips.SwitchEveryDimTwo;
                 m_listWallsInWalls1D.Add(m_wallBack);
             }
         }
@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // takes the saved Dim1.
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
-                m_wallFront.m_wallGridStrips = ElvaRo.WinForms.Charting.GridStripColl.DefaultGridStripsWallBack;
+                m_wallFront.m_wallGridStrips = WallGridStrips.SwitchEveryDimTwo;
                 m_listWallsInWalls1D.Add(m_wallFront);
             }
         }

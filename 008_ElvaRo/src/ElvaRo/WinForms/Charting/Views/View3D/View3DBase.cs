@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_materialDiffuse.m_diffuseColor = ColorRD.White;
 
             //Default settings
-            Margins = new Thickness(0, 0, 0, 0);
+            Margins = new System.Windows.Forms.Padding(0, 0, 0, 0);
 
             CreateDimensions();
             CreateCamera();
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_dimensions != null)
                     m_dimensions.Dispose();
                 if (m_listLights != null)
-                    Utils.Dispose<Light3D>(m_listLights);
+                    ChartExtensions.DisposeEach(m_listLights);
                 if (m_camera != null)
                     m_camera.Dispose();
             }
@@ -433,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.IsHiddenFrom(m_camera.relativeViewPos));
+            return (wall.m_bVisible && !wall.WallHideTest(m_camera.relativeViewPos));
         }
 
         #region Point/Vector Utilities
@@ -838,7 +838,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
         {
-            Vector3 tVector = m_camera.relativeViewPos - Utils.ToVector3(point);
+            Vector3 tVector = m_camera.relativeViewPos - ChartExtensions.Point3DToVector3(point);
             tVector.Normalize();
             return point + Utils.ToPointFloat3D(tVector * distance);
         }
@@ -955,7 +955,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_listLights == null)
                 return;
 
-            Utils.Dispose<Light3D>(m_listLights);
+            ChartExtensions.DisposeEach(m_listLights); m_listLights.Clear(); // 016 m_listLights.DisposeAllAndClear()
 
             // Lights are enabled at creation only when there is no chart or the chart is
             // initialized. Otherwise chart updates are suspended under the draw lock while the
@@ -1649,14 +1649,35 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
         }
 
+        // Joined from 016 View3DBase.KeyStateChanged (the chart's key handlers call it for View3D and ViewPie3D);
+        // 016's m_bRotatingCamera is this piece's m_bRotationInProgress.
+        internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey keyCode, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType eventType)
+        {
+            // Keyboard nudges are ignored while the camera is rotating.
+            if (m_bRotationInProgress)
+                return;
+
+            if (modifiers == ElvaRo.Common.InternalEnums.ModKeys.Shift)
+            {
+                if (keyCode == ElvaRo.Common.InternalEnums.CommonKey.Up)
+                {
+                    AdjustSelectedAnnotationTargetZ(1);
+                }
+                else if (keyCode == ElvaRo.Common.InternalEnums.CommonKey.Down)
+                {
+                    AdjustSelectedAnnotationTargetZ(-1);
+                }
+            }
+        }
+
         protected void AdjustSelectedAnnotationTargetZ(int zChange)
         {
-            if (m_selectedObject != null && m_selectedObject is Annotation3DBase && this is View3D)
+            if (m_mouseOverUserInteractiveObject_Current != null && m_mouseOverUserInteractiveObject_Current is Annotation3DBase && this is View3D)
             {
-                Annotation3DBase anno = m_selectedObject as Annotation3DBase;
-                if (anno.m_bShown)
+                Annotation3DBase anno = m_mouseOverUserInteractiveObject_Current as Annotation3DBase;
+                if (anno.m_bSelected)
                 {
-                    // Only a shown annotation that is hovered or selected is moved in Z.
+                    // Only a selected annotation that is hovered or selected is moved in Z.
                     if (anno.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver || anno.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
                     {
                         anno.AdjustSelectedAnnotationTargetZ(zChange);

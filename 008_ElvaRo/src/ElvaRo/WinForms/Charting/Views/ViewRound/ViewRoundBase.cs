@@ -987,7 +987,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             // The scale fits the padded background into the minimum draw dimension. Example:
             // background 600×500, padding (100,100) and dimension 500 give min(500,400)/500 = 0.8.
-            RDPointFloat pfMarginMax = ChartExtensions.ToPointFloat(GetZoomPadding());
+            RDPointFloat pfMarginMax = ChartExtensions.TotalSize(GetZoomPadding());
             double zoom2 = (double)Math.Min(MarginsRect.Size.Width - pfMarginMax.X, MarginsRect.Size.Height - pfMarginMax.Y) / (double)m_fMinDrawDimension;
             double radius = CalcRadius(zoom2);
             // The offset between background and plot centers is converted to unit-circle units at
@@ -998,7 +998,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             // The zoom is set before the center, and both setters fire their own events. No
             // HandleViewChanged is called here.
             SetZoom((float)zoom2);
-            SetZoomCenter(new PointUnitCircle(ChartExtensions.ToPointDouble(delta)));
+            SetZoomCenter(new PointUnitCircle(ChartExtensions.ToChartPoint(delta)));
         }
 
         protected double CalcRadius(double zoomFactor, AxisRoundBase axis)

@@ -474,20 +474,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						case LegendBoxPosition.GraphLeftMarginCenter:
 							// The top of the left span comes from the last left box in list order,
 							// while the bottom is the largest lower edge.
-							legendTopMost = legend.natnk.cyjle;
-							if (legendBottomMost < legend.natnk.cyjle + legend.natnk.cyjlg)
+							legendTopMost = legend.natnk.MarginTop;
+							if (legendBottomMost < legend.natnk.MarginTop + legend.natnk.MarginBottom)
 							{
-								legendBottomMost = legend.natnk.cyjle + legend.natnk.cyjlg;
+								legendBottomMost = legend.natnk.MarginTop + legend.natnk.MarginBottom;
 							}
 							break;
 
 						case LegendBoxPosition.TopRight:
 						case LegendBoxPosition.RightCenter:
 						case LegendBoxPosition.BottomRight:
-							legendRightTopMargin = legend.natnk.cyjle + legend.natnk.cyjlg;
-							if (legend.natnk.cyjle < legendRightBottomMargin)
+							legendRightTopMargin = legend.natnk.MarginTop + legend.natnk.MarginBottom;
+							if (legend.natnk.MarginTop < legendRightBottomMargin)
 							{
-								legendRightBottomMargin = legend.natnk.cyjle;
+								legendRightBottomMargin = legend.natnk.MarginTop;
 							}
 							break;
 
@@ -495,8 +495,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							// A box in the right margin center is measured against the bottom
 							// pixel row of the view.
 							legendRightTopMargin = viewHeight - 1;
-							if (legendRightTopMargin - legend.natnk.cyjlg < legendRightBottomMargin)
-								legendRightBottomMargin = legendRightTopMargin - legend.natnk.cyjlg;
+							if (legendRightTopMargin - legend.natnk.MarginBottom < legendRightBottomMargin)
+								legendRightBottomMargin = legendRightTopMargin - legend.natnk.MarginBottom;
 							break;
 					}
 				}
@@ -527,13 +527,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 								// at the bottom. For example, with a span of 100..300 and a box
 								// height of 40, Center gives 200 - 20 = 180.
 								case AlignmentInVerticalMargin.Left:
-									legend.natnk.cyjle = legendTopMost;
+									legend.natnk.MarginTop = legendTopMost;
 									break;
 								case AlignmentInVerticalMargin.Center:
-									legend.natnk.cyjle = (midTopMargin) - legend.natnk.cyjlg / 2;
+									legend.natnk.MarginTop = (midTopMargin) - legend.natnk.MarginBottom / 2;
 									break;
 								case AlignmentInVerticalMargin.Right:
-									legend.natnk.cyjle = legendBottomMost - legend.natnk.cyjlg;
+									legend.natnk.MarginTop = legendBottomMost - legend.natnk.MarginBottom;
 									break;
 							}
 							break;
@@ -545,13 +545,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 							switch (legend.m_alignmentInVerticalMargin)
 							{
 								case AlignmentInVerticalMargin.Left:
-									legend.natnk.cyjle = legendRightBottomMargin;
+									legend.natnk.MarginTop = legendRightBottomMargin;
 									break;
 								case AlignmentInVerticalMargin.Center:
-									legend.natnk.cyjle = midRightMargin - legend.natnk.cyjlg / 2;
+									legend.natnk.MarginTop = midRightMargin - legend.natnk.MarginBottom / 2;
 									break;
 								case AlignmentInVerticalMargin.Right:
-									legend.natnk.cyjle = legendRightTopMargin - legend.natnk.cyjlg;
+									legend.natnk.MarginTop = legendRightTopMargin - legend.natnk.MarginBottom;
 									break;
 							}
 

@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				if(ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_Chart.m_cachedLayout = null;
+					m_Chart.m_titlePosition = null;
 				}
 			}
 
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					this.InvalidateDrawData(false);
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
-						m_Chart.m_cachedLayout = null;
+						m_Chart.m_titlePosition = null;
 					}
 				}
 			}
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					this.ClearAllPersistencyAreas();
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
-						m_Chart.m_cachedLayout = null;
+						m_Chart.m_titlePosition = null;
 					}
 				}
 			}
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				else
 				{
-					notation.FreeDrawData(false);
+					notation.FreeDrawData(gtawy.jhwrk);
 				}
 			}
 			#endregion
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					this.ClearAllPersistencyAreas();
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
-						m_Chart.m_cachedLayout = null;
+						m_Chart.m_titlePosition = null;
 					}
 				}
                 else
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				if(ChartExtensions.IsValid(m_Chart, false))
 				{
-					m_Chart.m_cachedLayout = null;
+					m_Chart.m_titlePosition = null;
 				}
 			}
 

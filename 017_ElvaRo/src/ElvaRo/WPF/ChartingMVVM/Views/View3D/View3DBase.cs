@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_dimensions != null)
                     m_dimensions.Dispose();
                 if (m_listLights != null)
-                    Utils.Dispose<Light3D>(m_listLights);
+                    m_listLights.DisposeAllAndClear();
                 if (m_camera != null)
                     m_camera.Dispose();
             }
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_listLights == null)
                 return;
 
-            Utils.Dispose<Light3D>(m_listLights);
+            m_listLights.DisposeAllAndClear();
 
             // Lights are enabled at creation only when there is no chart or the chart is
             // initialized. Otherwise chart updates are suspended under the draw lock while the

@@ -130,9 +130,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
 
                 zoomPanOptionsObj.m_bAutoFit = value;
-                // A graph-level change is signalled so that axis ranges can be refitted to the
-                // data.
-                zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.Graph, null);
+                // The chart is invalidated with no flags, as 016's ZoomPanOptions3D does at the same callback
+                // (the first-commit flag enum ChartSurfaceObjectChange3D is declared in no part).
+                zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal Boolean m_bAutoFit = false;
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (value != zoomPanOptionsObj.m_colorZoomBoxUI)
                 {
                     ChartTools.SetColorAndUpdateColorRD(ref zoomPanOptionsObj.m_colorZoomBoxUI, value, ref zoomPanOptionsObj.mtzll);
-                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
                 }
             }));
 
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomInBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomIn;
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 var lineStyle3D = (LineStyle3DZoomBox)e.NewValue;
                 if (zoomPanOptionsObj.SetZoomOutBoxLineStyle(lineStyle3D))
-                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
             }));
 
         internal LineStyle3DZoomBox m_lineStyleEdgeZoomOut;
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut != value)
                 {
                     zoomPanOptionsObj.m_bDrawFrontCrossWhenZoomingOut = value;
-                    zoomPanOptionsObj.InvalidateChart(ChartSurfaceObjectChange3D.DirectXGraphicsReallocation, null);
+                    zoomPanOptionsObj.InvalidateChart(0u, null);
                 }
             }));
 
