@@ -551,16 +551,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// The old collection's amyqj target is cleared and anglk is called, so it no
 					// longer refers back to this chart.
-					collOld.amyqj.Target = null;
-					collOld.anglk();
+					collOld.Owner.Target = null;
+					collOld.UnHookCollectionChangedHandler();
 				}
 
 				if( collNew != null )
 				{
 					// The new collection is pointed at this chart and every bar already in it gets
 					// anglb with this chart, before the render at line 629.
-					collNew.amyqj.Target = oLanneRen;
-					collNew.anglj();
+					collNew.Owner.Target = oLanneRen;
+					collNew.HookCollectionChangedHandler();
 					foreach( HorizontalScrollBar horizontalScrollBar in collNew )
 						horizontalScrollBar.SetSubNodeOwners( oLanneRen );
 				}
@@ -583,14 +583,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if( collOld != null )
 				{
-                    collOld.amyqj.Target = null;
-					collOld.anglk();
+                    collOld.Owner.Target = null;
+					collOld.UnHookCollectionChangedHandler();
 				}
 
 				if( collNew != null )
 				{
-                    collNew.amyqj.Target = oLanneRen;
-					collNew.anglj();
+                    collNew.Owner.Target = oLanneRen;
+					collNew.HookCollectionChangedHandler();
 					foreach( VerticalScrollBar verticalScrollBar in collNew )
 						verticalScrollBar.SetSubNodeOwners( oLanneRen );
 				}

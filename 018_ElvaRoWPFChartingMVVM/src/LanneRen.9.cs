@@ -954,14 +954,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			if (this.isRunningRender3D_lockedState)
 			{
-				m_chart3D.setMouse3DBehaviourNonAxisAction(currentPoint.X, currentPoint.Y, ElvaRo.RenderingEngine.UserInteractiveDeviceButtonAction3D.Pan);
+				m_activeView3D.StartPanZoom(currentPoint.X, currentPoint.Y, UserInteractiveDeviceButtonAction3D.Pan);
 				this.isRunningRender3D_lockedState = false;
 			}
 			else
 			{
 				if (isFirst)
 				{
-					m_chart3D.setMouseRotateBackgroundPoint(currentPoint.X, currentPoint.Y);
+					m_activeView3D.setMouseRotateBackgroundPoint(currentPoint.X, currentPoint.Y);
 				}
 			}
 			#endregion
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Headless sizes are converted from device-independent units to pixels before
 					// the rendering is resized.
-					lc.setDefaultSizeInPixelsAndAdjustRendering(
+					lc.OnResizeInternal(
 						DpiHelper.DipToPx(lc.Width, true),
 						DpiHelper.DipToPx(lc.Height, false),
 						false);

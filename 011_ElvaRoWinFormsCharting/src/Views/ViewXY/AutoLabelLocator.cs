@@ -2322,7 +2322,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                             ElvaRo.RenderingDefinitions.Alignment.Center,
                                                             ElvaRo.RenderingDefinitions.Alignment.Center,
                                                             renderProperty.m_dAngle,
-                                                            
                                                             ref rtmp);
 
                     RectangleRD r = new RectangleRD(p.X - renderProperty.m_rectFTextMeasured.Width / 2,
@@ -2467,7 +2466,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                                             ElvaRo.RenderingDefinitions.Alignment.Center,
                                                             ElvaRo.RenderingDefinitions.Alignment.Center,
                                                             renderProperty.m_dAngle,
-                                                            
                                                             ref rtmp);
 
                     // add shadow

@@ -150,7 +150,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		band.m_rectBand = new RectangleRD(lmtde + 1, bandTop, lmtct - lmtdf - lmtde - 2, bandHeight);
 		if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement && band.m_title.m_bAutoPlacement)
 		{
-			band.m_rectBand.cqfdg(m_viewXY.natrc);
+			band.m_rectBand.Intersect(m_viewXY.natrc);
 		}
 		RectangleRD bandRect = default(RectangleRD);
 		bandRect.X = band.m_rectBand.X;

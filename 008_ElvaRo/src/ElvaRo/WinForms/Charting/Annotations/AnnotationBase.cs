@@ -2011,7 +2011,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 RD.PointFloat[] borderPoints = CreateRectangleBorderPoints(corners, target, calloutStart, calloutEnd, onTop, onBottom, onLeft, onRight, found);
 
-                m_Chart.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(RD.LineDrawDataType.Undefined, // 016 AnnotationBase.3 passes Undefined here
                     ref borderItem,
                     borderPoints,
                     false,
@@ -2317,7 +2317,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
                 borderPoints[borderIndex].X = ellipsePoints[1].X;
                 borderPoints[borderIndex].Y = ellipsePoints[1].Y;
-                m_Chart.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(RD.LineDrawDataType.Undefined,
                     ref borderItem,
                     borderPoints,
                     false,
@@ -2377,7 +2377,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 array3[index++].Y = array[0].Y;
                 array3[index].X = array[0].X;
                 array3[index].Y = array[0].Y;
-                m_Chart.m_rd.MakeLineDrawData(
+                m_Chart.m_rd.MakeLineDrawData(RD.LineDrawDataType.Undefined,
                     ref borderItem,
                     array3,
                     false,

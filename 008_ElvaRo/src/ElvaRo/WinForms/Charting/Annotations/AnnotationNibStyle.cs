@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // Setting a color replaces any alpha set earlier through Alpha with the new
                 // color's own alpha.
                 SetColor(ref m_colorUI, value, ref m_color);
-                ExecPropertyChanged(this, this, ChartInvalidationFlags.None, null);
+                ExecPropertyChanged(this, this, (uint)InvalidateChartFlags.NoFlags, null);
             }
             get
             {
@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // gives an alpha of 0.
                 m_iAlpha = value;
                 m_color = new ColorRD((byte)m_iAlpha, m_colorUI.R, m_colorUI.G, m_colorUI.B);
-                ExecPropertyChanged(this, this, ChartInvalidationFlags.None, null);
+                ExecPropertyChanged(this, this, (uint)InvalidateChartFlags.NoFlags, null);
             }
             get
             {
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Not range-checked; the value is stored as given.
                 m_dSizeFactor = value;
-                ExecPropertyChanged(this, this, ChartInvalidationFlags.None, null);
+                ExecPropertyChanged(this, this, (uint)InvalidateChartFlags.NoFlags, null);
             }
             get
             {

@@ -350,9 +350,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 ref this.m_amplitudeCircle);
 
 
-            engine.MakeLineDrawData(ref this.m_angleLine,
+            engine.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref this.m_angleLine,
             new RD.PointFloat[] { new RD.PointFloat(coord.X, coord.Y), zeroCoord }, true, (float)this.m_Configure.m_AngleLineStyle.m_dWidth,
-            ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, true);
+            ChartExtensions.ToLineDash(this.m_Configure.m_AngleLineStyle.m_enumPattern), this.m_Configure.m_AngleLineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)this.m_Configure.m_AngleLineStyle.m_enumAntiAliasing, this.m_Configure.m_AngleLineStyle.natjm, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
         }
 
         internal override RenderingDefinitions.PointFloat GetNearestPointRD(IRenderingEngine engine, RenderingDefinitions.PointFloat coord, bool bExternalTrigger)

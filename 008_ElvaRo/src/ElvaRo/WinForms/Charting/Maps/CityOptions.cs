@@ -132,7 +132,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 					pcColNew.AddToPopulationCategoryList();
 					foreach( PopulationCategory pc in pcColNew ) pc.ChangeParentChartNode( cityOpts );
 				}
-				cityOpts.CityOptPropChangedNodeChanged( 0, null );
+				cityOpts.InvalidateChart( 0, null );
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			if( cityOpts.m_uiMajorCityPopulation == old ) return;
 
 			cityOpts.m_uiMajorCityPopulation = old;
-			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+			cityOpts.InvalidateChart( 16384, null );
 		}
 
 		internal static void OnPropShowCities( DependencyObject d, DependencyPropertyChangedEventArgs e )
@@ -157,7 +157,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 			if( cityOpts.m_cityType == old ) return;
 
 			cityOpts.m_cityType = old;
-			cityOpts.CityOptPropChangedNodeChanged( 16384, null );
+			cityOpts.InvalidateChart( 16384, null );
 		}
 
 		#region Dependency Property definitions.

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetCityTitle( value );
-                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 SetPointStyle( value );
-                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             set
             {
                 m_uiMinPopulation = value;
-                ExecPropertyChanged(this, this, sealed_namespace.NodeFlags.MA, "");
+                ExecPropertyChanged(this, this, 0, "");
             }
         }
 

@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         void CreateLabelStyle()
         {
-            m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
+            m_itemNameTextStyle = new MapItemTitle(this);
         }
 
         void CreateFill()
@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             bool bStyleChanged = base.ChangeParentChartNode(owner);
             if (m_lineStyle == null) m_lineStyle = new LineStyle(this);
-            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this, tawcm.rbiuc);
+            if (m_itemNameTextStyle == null) m_itemNameTextStyle = new MapItemTitle(this);
             if (m_fill == null) m_fill = new Fill(this);
             return bStyleChanged | m_lineStyle.ChangeParentChartNode(this)
                                   | m_itemNameTextStyle.ChangeParentChartNode(this)

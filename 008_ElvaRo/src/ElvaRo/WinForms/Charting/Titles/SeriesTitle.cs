@@ -160,8 +160,8 @@ namespace ElvaRo.WinForms.Charting.Titles
 			{
 				if (this.m_rectDraw != RectangleRD.Empty)
 				{
-					this.m_in_iWorkingPointX = 0;
-					this.m_in_iWorkingPointY = 0;
+					this.m_iDraggedOffsetStartX = 0;
+					this.m_iDraggedOffsetStartY = 0;
 					this.m_iMouseXDiffer = 0;
 					this.m_iMouseYDiffer = 0;
 

@@ -22,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 		#region Dependency Properties
 		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register( @"Color", typeof( Media.Color ), typeof( ThinBorder ), 
-			new PropertyMetadata( DefaultColors.amytl, new PropertyChangedCallback( OnColorChanged ) ) );
+			new PropertyMetadata( DefaultColors.GraphBorder, new PropertyChangedCallback( OnColorChanged ) ) );
 
 		
 
@@ -118,7 +118,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
 
 		[NonSerialized]
-		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ChartExtensions.ColorToRD( DefaultColors.amytl );
+		internal ElvaRo.RenderingDefinitions.ColorRD anaba = ChartExtensions.ColorToRD( DefaultColors.GraphBorder );
 
 
 		public ThinBorder()
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			: base( Owner )
 		{
 			m_Visible = Visible;
-			ChartTools.AssignColor( ref m_ColorUI, DefaultColors.amytl, ref anaba );
+			ChartTools.AssignColor( ref m_ColorUI, DefaultColors.GraphBorder, ref anaba );
 		}
 
 		[OnDeserialized]

@@ -135,9 +135,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		{
 			// The light is taken out of the owner's light list for either a View3D or a ViewPie3D
 			// owner, and only while a removal is in progress.
-			if (this.m_isRemoving && this.m_Parent != null && (this.m_Parent as View3D) != null && (this.m_Parent as View3D).m_listLights != null)
+			if (this.m_bIsDisposed && this.m_Parent != null && (this.m_Parent as View3D) != null && (this.m_Parent as View3D).m_listLights != null)
 				(this.m_Parent as View3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
-			if (this.m_isRemoving && this.m_Parent != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D) != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights != null)
+			if (this.m_bIsDisposed && this.m_Parent != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D) != null && (this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights != null)
 				(this.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPie3D.ViewPie3D).m_listLights.Remove((Light3D)nodeToBeRemoved);
 		}
 

@@ -830,7 +830,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#region UserInteractiveObject - eveluate primary user interactive object only that was captured or last hovered
 				UserInteractiveObject userInteractionObject = null;
 				// While a zoom-rotate is in progress, no captured object takes the move.
-				if (this.m_bIsZoomRotating == false)
+				if (this.m_bRotationInProgress == false)
 				{
 					UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 					// Only an object in an active interaction state, not idle, hovered or
@@ -1318,7 +1318,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			bool isOverMarginArea = !m_bUserInteractiveDeviceIsOverGraph;
 			#region UserInteractiveObjects, that use only Wheel Scrolling
 			#region UserInteractiveObject - evaluate primary user interactive object only that was previously captured or last hovered
-			if (this.m_bIsZoomRotating == false)
+			if (this.m_bRotationInProgress == false)
 			{
 				UserInteractiveObject userInteractiveObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
 				// A captured object that is not hovering gets the wheel first and keeps it while
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 			// This resets state on the chart's pie view, which is not necessarily this instance.
 			m_Chart.m_viewPie3D.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
-			m_Chart.m_viewPie3D.m_bIsZoomRotating = false;
+			m_Chart.m_viewPie3D.m_bRotationInProgress = false;
 		}
 
 		/// <summary>

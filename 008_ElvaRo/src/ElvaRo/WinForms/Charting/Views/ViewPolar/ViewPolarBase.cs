@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			{
                 if (m_listSectors != null)
                     foreach (Sector sector in m_listSectors)
-                        if (sector.m_axisAmplitude == inAxis)
+                        if (sector.m_axisPolar == inAxis)
                             sector.FreeDrawData();
 			}
 
