@@ -629,7 +629,7 @@ internal class LegendBoxXYLayout
 				// While dragging, the position is the drag origin plus the pointer offset.
 				// Relative fractions against the plot extent and the edge flags are stored so the
 				// box can be anchored after later resizes.
-				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseXDiffer, legendBox.natkc + legendBox.m_iMouseYDiffer);
 				legendBox.nvjfq = (float)legendBox.nvjhs.X / (float)(m_chartWidth - m_view.m_iMarginRight);
 				legendBox.nvjfu = (float)legendBox.nvjhs.Y / (float)(m_chartHeight - m_view.m_iMarginBottom);
 				legendBox.nvjfr = (legendBox.nvjhs.X <= m_view.m_iMarginLeft);
@@ -698,7 +698,7 @@ internal class LegendBoxXYLayout
 		axisX.ctlmm(x, out valueX, false);
 		double valueY;
 		axisY.umqdy(y, out valueY);
-		legendBox.m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
+		legendBox.m_dragValue = new PointDouble2D(valueX, valueY);
 		legendBox.m_renderingVariables.m_iPosY = x;
 		legendBox.m_renderingVariables.ixmue = y;
 		legendBox.m_renderingVariables.ixmuh = margin;
@@ -2382,7 +2382,7 @@ internal class LegendBoxXYLayout
 		{
 			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{
-				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseMoveOffsetFromDownX, legendBox.natkc + legendBox.m_iMouseMoveOffsetFromDownY);
+				PointInt dragPosition = new PointInt(legendBox.natkb + legendBox.m_iMouseXDiffer, legendBox.natkc + legendBox.m_iMouseYDiffer);
 				if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 				{
 					chart.lmtcq++;

@@ -612,12 +612,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 oLanneRen.m_chartManager = oController;
                 if (oLanneRen.m_chartManager != null)
-                    oLanneRen.m_chartManager.aneus(oLanneRen);
+                    oLanneRen.m_chartManager.AddChart(oLanneRen);
             }
             else
             {
                 if (oLanneRen.m_chartManager != null)
-                    oLanneRen.m_chartManager.aneut(oLanneRen);
+                    oLanneRen.m_chartManager.RemoveChart(oLanneRen);
 
                 oLanneRen.m_chartManager = null;
             }

@@ -2446,8 +2446,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                     else if (bft.m_bDraggedByUser)
                     {
-                        p = new PointFloat(tmpx.ValueToCoord(bft.m_pointMouseMoveValuePosition.m_X, true),
-                                            tmpy.ValueToCoordNonDPI(bft.m_pointMouseMoveValuePosition.m_Y));
+                        p = new PointFloat(tmpx.ValueToCoord(bft.m_dragValue.m_X, true),
+                                            tmpy.ValueToCoordNonDPI(bft.m_dragValue.m_Y));
                     }
                     else if (isManualPosition)
                     {

@@ -745,7 +745,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                     var srs = series as SeriesBasePolar;
                     if (srs != null)
                     {
-                        e.PrimaryDataIndex = srs.naumb;
+                        e.PrimaryDataIndex = srs.m_iNearestIndex;
                         e.SecondaryDataIndex = -1;
                     }
                 }

@@ -1653,7 +1653,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     // Polar series cache data that depends on zoom. Each must drop that cache
                     // after any wheel zoom, because the scale changed outside SetZoom's normal
                     // redraw path.
-                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetAllSeries())
+                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetSeriesPalAndTitle())
                     {
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
@@ -1675,7 +1675,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     }
                     HandleWheelZoom(p, ff4);
                     anabi = trkou.amwmd;
-                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetAllSeries())
+                    foreach (RoundItemBase item in m_Chart.m_viewPolar.GetSeriesPalAndTitle())
                     {
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
