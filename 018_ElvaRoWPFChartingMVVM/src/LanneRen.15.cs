@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);
 
-            if (m_viewPolar.anbpo())
+            if (m_viewPolar.mtzeg())
             {
                 m_viewPolar.FreeAllLegendBoxIconData();
             }

@@ -188,13 +188,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 pageSettings = xAxis.m_drawingSettings.PageSettings0;
                 if (!xAxis.m_bCustomTicksEnabled)
-                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.m_iVisibleRangeIndex0].MajorTicks;
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.mudcr].MajorTicks;
             }
             else
             {
                 pageSettings = xAxis.m_drawingSettings.PageSettings1;
                 if (!xAxis.m_bCustomTicksEnabled && xAxis.m_drawingSettings.ListVisibleRangePage1.Count > 0)
-                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage1[xAxis.m_iVisibleRangeIndex1].MajorTicks;
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage1[xAxis.mudcs].MajorTicks;
             }
 
             strTickTextFormat = pageSettings.TickTextFormat;

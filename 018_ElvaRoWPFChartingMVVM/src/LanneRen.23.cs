@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // page 0 to be rebuilt even when no points changed.
                         if (forceRefresh &&
                             0 == dataIndex &&
-                            0 <= xAxis.m_iVisibleRangeIndex0) {
+                            0 <= xAxis.mudcr) {
 
                                 series.m_aHasPointsChangedSinceLastDrawdataUpdate[dataIndex] = true;
                         }

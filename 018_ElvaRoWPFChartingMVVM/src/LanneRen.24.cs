@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// rebuild by marking the points as changed.
 			if (bOverlappingEnabledScaleBreaks && 
 				axisx.m_listScaleBreaks != null && 0 < axisx.m_listScaleBreaks.Count && 
-				iDataSet == 0 && 0 <= axisx.m_iVisibleRangeIndex0)
+				iDataSet == 0 && 0 <= axisx.mudcr)
 			{
 				series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet] = true;
 			}

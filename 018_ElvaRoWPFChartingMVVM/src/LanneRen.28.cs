@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 amxcp);
                 m_viewXY.VisualizeAxisArea();
 
-                m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
+                m_viewXY.m_drawRoundGraphRectInside = m_viewXY.anabg();
 
                 // The previous frame's rectangles are disposed before being replaced, so each
                 // frame holds only one of each.
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (_featureNumbers[8] > 0)
                         DrawLegendBoxes();
 
-                    m_viewXY.m_drawRoundGraphRectInside = m_viewXY.CalculateGraphArea();
+                    m_viewXY.m_drawRoundGraphRectInside = m_viewXY.anabg();
                     // The message is logged only when margins are fixed and the chart is larger
                     // than 1 x 1 px, so a collapsed control does not log.
                     if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_iClientSizeW) && (1 < m_iClientSizeH))
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
-                xAxis.m_iVisibleRangeIndex0 = 0;
+                xAxis.mudcr = 0;
                 // A first part with no width falls back to annotation drawing. In the grid pass,
                 // !annotationsPass makes this draw annotations flagged to render behind axes.
                 if ((annotationsPass == true) || (xAxis.mudcp.Width <= 0f))
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD area;
                     if (part == 0)
                     {
-                        xAxis.m_iVisibleRangeIndex0 = i;
+                        xAxis.mudcr = i;
                         if (samearea)
                         {
                             // When the grid lies inside the axis, the area takes its X and width
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        xAxis.m_iVisibleRangeIndex1 = i;
+                        xAxis.mudcs = i;
                         if (samearea)
                         {
                             area = new RectangleRD((float)(int)data.DrawRectangle.X,
@@ -882,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     RectangleRD area;
                     if (part == 0)
                     {
-                        xAxis.m_iVisibleRangeIndex0 = i;
+                        xAxis.mudcr = i;
                         if (samearea)
                         {
                             float dX = (int)range.DrawRectangle.X;
@@ -898,7 +898,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        xAxis.m_iVisibleRangeIndex1 = i;
+                        xAxis.mudcs = i;
                         if (samearea)
                         {
                             float dX = (int)range.DrawRectangle.X;

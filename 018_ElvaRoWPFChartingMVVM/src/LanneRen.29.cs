@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         for (int iBreakIndex = 0; iBreakIndex < axisX.m_drawingSettings.m_breaksToShowIfShifted.Count; iBreakIndex++)
                         {
                             var scaleBreakConstant = axisX.m_drawingSettings.m_breaksToShowIfShifted[iBreakIndex];
-                            axisX.m_iVisibleRangeIndex0 = iBreakIndex;
+                            axisX.mudcr = iBreakIndex;
                             DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
                             scaleBreakConstant.m_dHigherEnd,
                             scaleBreakConstant.m_dLowerEnd,

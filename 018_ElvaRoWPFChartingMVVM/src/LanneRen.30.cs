@@ -464,9 +464,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RectangleRD clipRect = rectangleRD;
                 // With overlapping scale breaks on page 0, the clip is narrowed to the current
                 // visible range's rectangle; the index is bounds-checked against the list first.
-                if (idx == 0 & hasOverlappingScaleBreaks && 0 <= axisX.m_iVisibleRangeIndex0 && axisX.m_iVisibleRangeIndex0 < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
+                if (idx == 0 & hasOverlappingScaleBreaks && 0 <= axisX.mudcr && axisX.mudcr < axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
-                    global::tasqq visibleRange = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0];
+                    global::tasqq visibleRange = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
                     var drw = visibleRange.DrawRectangle;
                     drw.Intersect(clipRect);
                     clipRect = drw;

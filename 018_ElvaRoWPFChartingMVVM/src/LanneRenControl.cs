@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // The bounds check guards an index that is kept separately from the range
                         // list. When it is out of range, the series keeps its stack or page clip.
-                        if (0 <= xAxis.m_iVisibleRangeIndex0 && xAxis.m_iVisibleRangeIndex0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
+                        if (0 <= xAxis.mudcr && xAxis.mudcr < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                         {
-                            global::tasqq visibleRange = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.m_iVisibleRangeIndex0];
+                            global::tasqq visibleRange = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.mudcr];
                             RectangleRD rectVisRange = visibleRange.DrawRectangle;
                             // A series that runs continuously over a scale break has its clip
                             // widened by the break gap, so the segment across the gap is not cut.
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (highLowSeries.m_aClipAreas != null)
                     {
                         //Make clip areas draw data...
-                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
+                        ddClipArea = this.amxvi(highLowSeries, a_min, a_max, fTop, fHeight);
                     }
                     else
                     {
@@ -662,7 +662,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (highLowSeries.m_aClipAreas != null)
                     {
                         //Make clip areas draw data...
-                        ddClipArea = this.MakeClipAreasDrawData(highLowSeries, a_min, a_max, fTop, fHeight);
+                        ddClipArea = this.amxvi(highLowSeries, a_min, a_max, fTop, fHeight);
                     }
                     else
                     {

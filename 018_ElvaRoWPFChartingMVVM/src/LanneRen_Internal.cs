@@ -58,13 +58,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     for (int iBreak = 0; iBreak < axisX.m_drawingSettings.m_listBreaks.Count; iBreak++)
                     {
-                        axisX.m_iVisibleRangeIndex0 = iBreak;
+                        axisX.mudcr = iBreak;
                         amybz(axisX, 0, 1, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dBegin, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.m_drawingSettings.m_listBreaks[iBreak]);
                     }
                 }
                 else
                 {
-                    axisX.m_iVisibleRangeIndex0 = 0;
+                    axisX.mudcr = 0;
                     amybz(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, iXIndex, null);
                 }
 

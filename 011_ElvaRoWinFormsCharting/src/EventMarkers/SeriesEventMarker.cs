@@ -492,8 +492,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 double yTempValue;
                 nvjga.anfjc(y, out yTempValue);
 
-                m_pointMouseMoveValuePosition.X = xTempValue;
-                m_pointMouseMoveValuePosition.Y = yTempValue;
+                m_dragValue.X = xTempValue;
+                m_dragValue.Y = yTempValue;
 
                 // A sweeping axis can show two data pages. GetAreaIndexOfCoord tells which one is under the
                 // pointer; otherwise page 0 is used.
@@ -566,11 +566,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.AtXValue)
             {
-                m_dXValue = m_pointMouseMoveValuePosition.X;
+                m_dXValue = m_dragValue.X;
             }
             if (m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
             {
-                m_dYValue = m_pointMouseMoveValuePosition.Y;
+                m_dYValue = m_dragValue.Y;
             }
 
             if (m_enumHorizPosition == SeriesEventMarkerHorizontalPosition.SnapToPoints
@@ -635,17 +635,17 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     if (nvjep is SampleDataSeries)
                     {
                         SampleDataSeries sampleDataSeries = nvjep as SampleDataSeries;
-                        srcPointIndex = sampleDataSeries.GetSampleIndex(m_pointMouseMoveValuePosition.X);
+                        srcPointIndex = sampleDataSeries.GetSampleIndex(m_dragValue.X);
                         if ((srcPointIndex + 1) < sampleDataSeries.natwq
-                            && (Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex + 1))
-                                < Math.Abs(m_pointMouseMoveValuePosition.X - dataSeries.ycjiy(srcPointIndex))))
+                            && (Math.Abs(m_dragValue.X - dataSeries.ycjiy(srcPointIndex + 1))
+                                < Math.Abs(m_dragValue.X - dataSeries.ycjiy(srcPointIndex))))
                         {
                             srcPointIndex++;
                         }
                     }
                     else
                     {
-                        srcPointIndex = SeriesBaseXY.GetMinimumIndexFast(dataSeries, m_pointMouseMoveValuePosition.X, dataSeries.ycjja());
+                        srcPointIndex = SeriesBaseXY.GetMinimumIndexFast(dataSeries, m_dragValue.X, dataSeries.ycjja());
                     }
 
                     // A negative index means no point was found, and the values stay at the raw
@@ -690,15 +690,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			// starts from the marker's own values.
 			if(m_bDraggedByUser)//interactive
 			{
-				if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
+				if (!ChartTools.IsNaN(m_dragValue.X) && !ChartTools.IsNaN(m_dragValue.Y))
 				{
-					x = (int)series.natkp.xqrng(m_pointMouseMoveValuePosition.X, xMin, xMax);
-					y = (int)series.nvjga.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
+					x = (int)series.natkp.xqrng(m_dragValue.X, xMin, xMax);
+					y = (int)series.nvjga.ValueToCoord(m_dragValue.Y, false);
 				}
 				else
 				{
-					x = m_iMouseXClick + m_iMouseMoveOffsetFromDownX;
-					y = m_iMouseYClick + m_iMouseMoveOffsetFromDownY;
+					x = m_iMouseXClick + m_iMouseXDiffer;
+					y = m_iMouseYClick + m_iMouseYDiffer;
 				}
 			}
 			else
@@ -740,15 +740,15 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             if (m_bDraggedByUser)//interactive
             {
-                if (!ChartTools.IsNaN(m_pointMouseMoveValuePosition.X) && !ChartTools.IsNaN(m_pointMouseMoveValuePosition.Y))
+                if (!ChartTools.IsNaN(m_dragValue.X) && !ChartTools.IsNaN(m_dragValue.Y))
                 {
-                    x = (int)series.natkp.xqrng(m_pointMouseMoveValuePosition.X, xMin, xMax);
-                    y = (int)series.nvjga.ValueToCoord(m_pointMouseMoveValuePosition.Y, false);
+                    x = (int)series.natkp.xqrng(m_dragValue.X, xMin, xMax);
+                    y = (int)series.nvjga.ValueToCoord(m_dragValue.Y, false);
                 }
                 else
                 {
-                    x = m_iMouseXClick + m_iMouseMoveOffsetFromDownX;
-                    y = m_iMouseYClick + m_iMouseMoveOffsetFromDownY;
+                    x = m_iMouseXClick + m_iMouseXDiffer;
+                    y = m_iMouseYClick + m_iMouseYDiffer;
                 }
             }
             else
@@ -778,8 +778,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         {
             if (m_bDraggedByUser)
             {
-                x = m_iMouseXClick + m_iDragOffsetX + m_iMouseMoveOffsetFromDownX;
-                y = m_iMouseYClick + m_iDragOffsetY + m_iMouseMoveOffsetFromDownY;
+                x = m_iMouseXClick + m_iDragOffsetX + m_iMouseXDiffer;
+                y = m_iMouseYClick + m_iDragOffsetY + m_iMouseYDiffer;
             }
             else
             {
@@ -844,7 +844,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                         }
                     }
                     yAxis.anfjc(yTemp, out yTempValue);
-                    m_pointMouseMoveValuePosition = new PointDouble2D(xTempValue, yTempValue);
+                    m_dragValue = new PointDouble2D(xTempValue, yTempValue);
                 }
             }
         }
@@ -1003,16 +1003,16 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             FreeformPointLineSeries series = nvjep as FreeformPointLineSeries;
                             if (series.m_pointsType == PointsType.Points)
                             {
-                                m_pointMouseMoveValuePosition.X = series.m_aPoints[solveResult.MinIndex].X;
+                                m_dragValue.X = series.m_aPoints[solveResult.MinIndex].X;
                             }
                             else
                             {
-                                m_pointMouseMoveValuePosition.X = series.m_aPointsWithErrors[solveResult.MinIndex].X;
+                                m_dragValue.X = series.m_aPointsWithErrors[solveResult.MinIndex].X;
                             }
                         }
                         else
                         {
-                            m_pointMouseMoveValuePosition.X = xValue;
+                            m_dragValue.X = xValue;
                         }
                     }
                 }
@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (!isTrackable && !(xySeries is FreeformPointLineSeries) || m_enumVertPosition == SeriesEventMarkerVerticalPosition.AtYValue)
                 {
                     //if user drags the maker insted of point - drag should keep its y coordinate not jump to track series
-                    coordY = nvjga.faozf(m_pointMouseMoveValuePosition.Y);
+                    coordY = nvjga.faozf(m_dragValue.Y);
                 }
             }
             else
@@ -1216,7 +1216,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 double yDragValue;
                 nvjga.umqdy(coordY, out yDragValue);
-                m_pointMouseMoveValuePosition = new PointDouble2D(xDragValue, yDragValue);
+                m_dragValue = new PointDouble2D(xDragValue, yDragValue);
             }
 
             // The offset is added last, after nvjfx has been derived, so the stored drag values
@@ -1303,7 +1303,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 {
                     if(m_bDraggedByUser)//interactive
 					{
-						m_pointMouseMoveValuePosition = new PointDouble2D(m_dXValue, m_dYValue);
+						m_dragValue = new PointDouble2D(m_dXValue, m_dYValue);
 					}
                     m_cursorDragging = Cursors.SizeAll;
                 }
@@ -1335,7 +1335,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 				{
 					if(m_bDraggedByUser)//interactive
 					{
-						m_pointMouseMoveValuePosition = new PointDouble2D(m_dXValue, m_dYValue);
+						m_dragValue = new PointDouble2D(m_dXValue, m_dYValue);
 					}
 					m_cursorDragging = Cursors.SizeAll;
 				}
@@ -1370,7 +1370,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 				m_dXValue = value;
 				if (m_bDraggedByUser)//interactive
 				{
-					m_pointMouseMoveValuePosition.X = m_dXValue;
+					m_dragValue.X = m_dXValue;
 				}
 				if(valueChanged)
 				{
@@ -1419,7 +1419,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 				m_dYValue = value;
 				if (m_bDraggedByUser)//interactive
 				{
-					m_pointMouseMoveValuePosition.Y = m_dYValue;
+					m_dragValue.Y = m_dYValue;
 				}
 				if(valueChanged)
 				{

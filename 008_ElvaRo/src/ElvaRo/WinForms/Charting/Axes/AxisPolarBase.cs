@@ -2146,14 +2146,14 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			// m_X holds a radian angle, since it is converted with RadToDeg. A sector's begin
 			// angle is added to it in the same unit.
-			double angle = title.m_pointMouseMoveValuePosition.m_X;
+			double angle = title.m_dragValue.m_X;
 			Sector sector = title.m_Parent as Sector;
 			if (sector != null)
 			{
 				angle += sector.m_dBeginAngle;
 			}
 
-			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
+			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_dragValue.m_Y, null), false).RDConv();
 			value.X += title.m_iDraggedOffsetStartX;
 			value.Y += title.m_iDraggedOffsetStartY;
 

@@ -949,7 +949,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return ChartExtensions.PointToPointRD(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
+            return ChartExtensions.PointToPointRD(ValueToCoord(new PointSmith(title.m_dragValue.X, title.m_dragValue.Y), false));
         }
         
         internal override AngularRenderSettings GetAngularRenderingSettings()

@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                 // The map position is only updated when both an X and a Y axis exist; otherwise
                 // the previous position stays.
-                m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
+                m_dragValue = new PointDouble2D(dX, dY);
             }
 
         }

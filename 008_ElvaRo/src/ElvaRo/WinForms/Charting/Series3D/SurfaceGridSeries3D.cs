@@ -290,8 +290,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     this.m_ddSurfaceCache = newProcessing;
             }
 
-            // Cleared so the cached values are rebuilt from the shifted grid on the next repaint.
-            natsc = false;
+            // Marked dirty so the cached values are rebuilt from the shifted grid on the next repaint.
+            natsc = true;
             m_Chart.CheckNonActivatedHandling();
 
             return SurfaceGridInsertResult.OK;
@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     this.m_ddSurfaceCache = newProcessing;
             }
 
-            natsc = false;
+            natsc = true;
             m_Chart.CheckNonActivatedHandling();
 
             return SurfaceGridInsertResult.OK;
