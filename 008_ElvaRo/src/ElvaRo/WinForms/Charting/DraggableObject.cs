@@ -80,10 +80,7 @@ namespace ElvaRo.WinForms.Charting
 
 		[NonSerialized]
 		internal bool m_bItemDragged = false;
-		internal PointDouble2D m_pointMouseMoveValuePosition;
 		internal bool m_bDraggedByUser;
-		internal int m_iMouseMoveOffsetFromDownX;
-		internal int m_iMouseMoveOffsetFromDownY;
 		// The polar axis of a polar item (016 DraggableObject.m_axisPolar).
 		internal Axes.AxisPolar m_axisPolar = null;
 		// The Smith axis of a Smith item (011 DraggableObject.cs:58, first commit; 016 DraggableObject.m_axisSmith).
