@@ -334,11 +334,11 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         }
 
 
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
         {
             // Hidden or non-interactive markers consume no input.
             if (!m_bVisible || !m_bUserInteraction) { return false; }
-            return base.ProcessUserInteraction(e, eventType, gtaws.apoit, dblclk, dblclkCatchExt, runScripts);
+            return base.ProcessUserInteraction(e, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, dblclk, dblclkCatchExt, runScripts);
         }
 
         // Drag (Move)

@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         }
         #endregion
 
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus isZ, bool dblclk, bool dblclkCatchExt, bool runScripts)
         {
             return base.ProcessUserInteraction(e, eventType, isZ, dblclk, dblclkCatchExt, runScripts);
         }

@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// and sets nvjfh to request a redraw.
         /// </summary>
         internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType,
-            gtaws state, bool option1, bool option2, bool option3)
+            ElvaRo.Common.InternalEnums.PositionOverStatus state, bool option1, bool option2, bool option3)
         {
             // The values before the drag are kept so that a change can be detected after the drag
             // values are applied.

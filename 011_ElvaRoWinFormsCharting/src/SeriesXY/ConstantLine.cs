@@ -438,7 +438,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
 
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, gtaws route, bool cursorAlreadySet, bool isHandled, bool isPrimary)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus route, bool cursorAlreadySet, bool isHandled, bool isPrimary)
         {
             // Check is visible.
             if (!m_bVisible || !m_bUserInteraction)

@@ -1483,7 +1483,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
 
         internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs eventArgs,
-        UserInteractiveDeviceEventType eventType, global::gtaws deviceState, bool firstOption, bool secondOption,
+        UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus deviceState, bool firstOption, bool secondOption,
         bool onEdge)
         {
             bool changed = false;

@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_dragValue = new PointDouble2D(double.NaN, double.NaN);
 		}
 
-		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, gtaws eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
+		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, ElvaRo.Common.InternalEnums.PositionOverStatus eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
 		{
 			// The base runs first and sets the state. This method then upgrades Selecting to Drag
 			// or Resize.

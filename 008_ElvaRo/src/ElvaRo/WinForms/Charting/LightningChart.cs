@@ -1284,10 +1284,10 @@ namespace ElvaRo.WinForms.Charting
 
 			//Move the scrollbars
 			foreach (HorizontalScrollBar scrollBar in m_listHorizontalScrollBars)
-				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
+				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
 
 			foreach (VerticalScrollBar scrollBar in m_listVerticalScrollBars)
-				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, global::gtaws.apoit, true, false, false);
+				scrollBar.ProcessUserInteraction(deviceArgs, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
 
 			bool handled = false;
 

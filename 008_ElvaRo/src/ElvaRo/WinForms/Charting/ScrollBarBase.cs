@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Defines UI Interaction functionality for the scrollbar.
         /// </summary>
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus modifiedBy, bool useClipping, bool deviceAbsolute, bool isDifferent)
         {
             if (!m_bUserInteraction || !m_bVisible) return false;
 
@@ -778,7 +778,7 @@ namespace ElvaRo.WinForms.Charting
             else if (this is HorizontalScrollBar) bIsHorizontal = false;
             else throw new Exception("Invalid scroll bar object (not inherited from HorizontalScrollBar or VerticalScrollBar class).");
 
-            bool bUpdateWholeScreen = base.ProcessUserInteraction(e, eventType, default(gtaws), true, false, isDifferent);
+            bool bUpdateWholeScreen = base.ProcessUserInteraction(e, eventType, default(ElvaRo.Common.InternalEnums.PositionOverStatus), true, false, isDifferent);
 
             bool leftDown = e.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool rightDown = e.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
@@ -1298,7 +1298,7 @@ namespace ElvaRo.WinForms.Charting
             // button or the background keeps stepping the value.
             UserInteractiveDeviceEventArgs e2 = new UserInteractiveDeviceEventArgs(UserInteractiveDeviceButton.Primary, UserInteractiveDeviceButtonState.Pressed,
                 new CoordXY((double)m_pointFXYMouseDown.X, (double)m_pointFXYMouseDown.Y), 0, UserInteractiveDeviceEventType.ButtonDown);
-            ProcessUserInteraction(e2, UserInteractiveDeviceEventType.ButtonDown, default(gtaws), true, false, false);
+            ProcessUserInteraction(e2, UserInteractiveDeviceEventType.ButtonDown, default(ElvaRo.Common.InternalEnums.PositionOverStatus), true, false, false);
             if (m_eScrollType != ScrollAction.eNone)
             {
                 ExecPropertyChanged(this, this, 512u, "");

@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting
         /// Order matters: the event is stored, the previous position and state are saved, over or
         /// not-over handling runs, and only then is the fire decision made.
         /// </summary>
-        internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, gtaws eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
+        internal virtual bool ProcessUserInteraction(UserInteractiveDeviceEventArgs pievent, UserInteractiveDeviceEventType enumInputWhat, ElvaRo.Common.InternalEnums.PositionOverStatus eCallerType, bool bOverPaddle, bool bFireHighlightEvent, bool resizeRequest)
 		{
 			// Returns false before touching any state when natiw, natiy or its m_rd is null.
 			if(this.m_Parent == null || this.m_Chart == null || this.m_Chart.m_rd == null) return false;
@@ -380,11 +380,11 @@ namespace ElvaRo.WinForms.Charting
 
 			// The default caller type forces "over", apois forces "not over", and any other value
 			// uses IsPositionOver.
-			if(eCallerType == default(gtaws))
+			if(eCallerType == default(ElvaRo.Common.InternalEnums.PositionOverStatus))
 			{
 				this.m_bMouseOverItem = true;
 			}
-			else if(eCallerType == gtaws.apois)
+			else if(eCallerType == ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
 			{
 				this.m_bMouseOverItem = false;
 			}

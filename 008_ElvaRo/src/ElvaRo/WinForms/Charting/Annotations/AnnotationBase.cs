@@ -17,7 +17,7 @@ using NibShape = ElvaRo.RenderingDefinitions.PointShapeData;
 using NibShapeStyle = ElvaRo.RenderingDefinitions.Shape;
 using RenderAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
 using RenderArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
-using InteractionSource = gtaws;
+using InteractionSource = ElvaRo.Common.InternalEnums.PositionOverStatus;
 using InteractionModifiers = ElvaRo.Common.InternalEnums.ModKeys;
 using FontDefaults = gtaxp;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
@@ -4283,7 +4283,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             int pageIndex = DetectPositionOverSweepPageIndex((int)x);
 
-            bool handled = base.ProcessUserInteraction(args, eventType, InteractionSource.apoit, cursorAlreadySet, outsideMargins, otherHandled);
+            bool handled = base.ProcessUserInteraction(args, eventType, InteractionSource.Unknown, cursorAlreadySet, outsideMargins, otherHandled);
 
             // This modifier snaps rotation to 15° steps and makes resizes keep proportions or stay
             // symmetric.

@@ -1036,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             return list;
         }
 
-        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, gtaws hitType)
+        internal bool HandleUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, ElvaRo.Common.InternalEnums.PositionOverStatus hitType)
         {
             m_lastRay = ray;
             HitPart previousHitPart = m_hitPart;
@@ -1044,7 +1044,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             UserInteractiveObject.InteractionState previousState = m_eInteraction;
             // The base handler runs first and can update the hit part and pointer fields that the
             // branches below read.
-            base.ProcessUserInteraction(args, eventType, gtaws.apoit, true, false, false);
+            base.ProcessUserInteraction(args, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
             if (m_Chart.lmtbs == null)
             {
                 return false;

@@ -567,7 +567,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// <summary>
         /// MOUSE INTERACTION HANDLER
         /// </summary>
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, gtaws mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEventType, ElvaRo.Common.InternalEnums.PositionOverStatus mp, bool bLeftMouseButtonPressed, bool bOutside, bool bAxis)
         {
             // A hidden axis ignores all mouse input and reports no change.
             if (m_bVisible == false)

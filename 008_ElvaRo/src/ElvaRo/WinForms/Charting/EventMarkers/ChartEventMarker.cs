@@ -278,9 +278,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
-        #region internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, gtaws hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
+        #region internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, ElvaRo.Common.InternalEnums.PositionOverStatus hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
 
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, gtaws hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType tpUIDevice, ElvaRo.Common.InternalEnums.PositionOverStatus hitInfo, bool bLButtonDown, bool bDraggingOutside, bool bForceToTool)
         {
             if (!m_bVisible)
                 return false;

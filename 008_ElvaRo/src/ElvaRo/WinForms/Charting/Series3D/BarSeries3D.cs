@@ -704,7 +704,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             return "";
         }
 
-        internal override bool DoMouseMove(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, gtaws state)
+        internal override bool DoMouseMove(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray, ElvaRo.Common.InternalEnums.PositionOverStatus state)
         {
             return base.DoMouseMove(args, eventType, ray, state);
         }

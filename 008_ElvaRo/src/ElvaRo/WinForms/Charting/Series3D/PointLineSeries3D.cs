@@ -1370,7 +1370,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// <param name="ray3D"></param>
     /// <param name="hitInfo"></param>
     /// <returns></returns>
-    internal override bool DoMouseMove(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, SharpDX.Ray ray3D, global::gtaws hitInfo)
+    internal override bool DoMouseMove(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, SharpDX.Ray ray3D, ElvaRo.Common.InternalEnums.PositionOverStatus hitInfo)
     {
       return base.DoMouseMove(evt, type, ray3D, hitInfo);
     }

@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// <param name="pickRay">Picking ray.</param>
 		/// <param name="overMode">How the mouse-over state is determined.</param>
 		/// <returns></returns>
-		internal virtual bool DoMouseMove( UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, gtaws overMode )
+		internal virtual bool DoMouseMove( UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus overMode )
 		{
 			// When user interaction is off, the state is forced to Idle and the method reports no
 			// change, even if the state was something else before.
@@ -569,11 +569,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 			// The default value and apois set the hover state without testing the ray. Only apoit
 			// calls IsPositionOver.
-			if ( overMode == default(gtaws) )
+			if ( overMode == default(ElvaRo.Common.InternalEnums.PositionOverStatus) )
 				m_bMouseOverItem = true;
-			if ( overMode == gtaws.apois )
+			if ( overMode == ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver )
 				m_bMouseOverItem = false;
-			if ( overMode == gtaws.apoit )
+			if ( overMode == ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown )
 			{
 				float t = 0;
 				m_bMouseOverItem = IsPositionOver( m_iMouseX, m_iMouseY, pickRay, out t );

@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 SetChartCursor(MouseCursors.Default);
             }
         }
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, gtaws hitTest, bool shiftPressed, bool isClipped, bool bDisableInteractivity)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus hitTest, bool shiftPressed, bool isClipped, bool bDisableInteractivity)
         {
             // Without a view, renderer or axis context, or when clipped with ClipInsideGraph on,
             // the sector drops to Idle and does not react to the mouse.

@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// Interaction is turned off when user interaction is disabled, when there is no chart or
 		/// renderer, or in the designer while clipping is on. Note that &amp; binds before ||.
 		/// </summary>
-		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs mea, UserInteractiveDeviceEventType eventType, gtaws context, bool test, bool isDesigner, bool isEditing)
+		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs mea, UserInteractiveDeviceEventType eventType, ElvaRo.Common.InternalEnums.PositionOverStatus context, bool test, bool isDesigner, bool isEditing)
 		{
 			if (!m_bUserInteraction || this.m_Chart == null || this.m_Chart.m_rd == null || ClipInsideGraph & isDesigner)
 			{

@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <inheritdoc/>
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType EventType, gtaws e2D, bool bCallFromParentObj, bool bIsPick, bool bLess)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType EventType, ElvaRo.Common.InternalEnums.PositionOverStatus e2D, bool bCallFromParentObj, bool bIsPick, bool bLess)
         {
             // A hidden or non-interactive band resets all of its hover and interaction state, so
             // it is not left stuck in Drag or Resize when it is hidden in the middle of a gesture.

@@ -906,7 +906,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 
 		#region mousehighlight events
-		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType userEventType, gtaws getClosest,
+		internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType userEventType, ElvaRo.Common.InternalEnums.PositionOverStatus getClosest,
 			bool mouseIsOverSeries, bool optimiseDimming, bool onlyIfDrawing)
 		{
 			bool bRet = base.ProcessUserInteraction(e, userEventType, getClosest, mouseIsOverSeries, optimiseDimming, onlyIfDrawing);

@@ -1203,7 +1203,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="base_proto">GChart core.</param>
         /// <param name="SuppressVisualCursorHandling"></param>
         /// <param name="SuppressCursorReset"></param>
-        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, gtaws base_proto, bool SuppressVisualCursorHandling, bool SuppressCursorReset, bool SuppressSelecting)
+        internal override bool ProcessUserInteraction(UserInteractiveDeviceEventArgs evt, UserInteractiveDeviceEventType type, ElvaRo.Common.InternalEnums.PositionOverStatus base_proto, bool SuppressVisualCursorHandling, bool SuppressCursorReset, bool SuppressSelecting)
         {
             // Hidden or non-interactive series ignore device events. Turning interaction off also
             // resets the state, so no drag is left hanging.

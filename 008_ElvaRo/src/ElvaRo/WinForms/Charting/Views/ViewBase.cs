@@ -1440,7 +1440,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (!bHandled)
             {
-                legendBox.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                legendBox.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
@@ -1624,7 +1624,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (hscrollBar.m_bUserInteraction)
                     {
-                        hscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                        hscrollBar.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                         if (hscrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = hscrollBar;
@@ -1644,7 +1644,7 @@ namespace ElvaRo.WinForms.Charting.Views
             bool bHandled = false;
             if (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_bUserInteraction)
             {
-                legendBox.m_horizontalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                legendBox.m_horizontalScrollBar.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                 if (legendBox.m_horizontalScrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_horizontalScrollBar;
@@ -1663,7 +1663,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (legendBox.m_verticalScrollBar.m_bUserInteraction)
                 {
-                    legendBox.m_verticalScrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                    legendBox.m_verticalScrollBar.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                     if (legendBox.m_verticalScrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox.m_verticalScrollBar;
@@ -1701,7 +1701,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (vscrollBar.m_bUserInteraction)
                     {
-                        vscrollBar.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                        vscrollBar.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                         if (vscrollBar.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = vscrollBar;
@@ -1744,7 +1744,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.Moved, gtaws.apoit, true, bIsOutsideGraphArea, false);
+            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.Moved, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
 
             if (item.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver ||
                 item.m_eInteraction == UserInteractiveObject.InteractionState.Drag ||
@@ -1800,7 +1800,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 bIsOutsideGraphArea = false;
             }
 
-            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, gtaws.apoit, true, bIsOutsideGraphArea, false);
+            item.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
 
             if (item.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
             {
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 // The exit flag is set when this item is the captured object, even if it does not
                 // handle the event.
                 bExit = bExit | this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == (object)item;
-                if (item.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false))
+                if (item.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false))
                 {
                     if (!interactedObjectFirst)
                         SetInteractiveObjectToIdle(item);

@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);
         }
-        internal virtual bool HandleDeviceButtonUp(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, gtaws overState)
+        internal virtual bool HandleDeviceButtonUp(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType eventType, Ray ray, ElvaRo.Common.InternalEnums.PositionOverStatus overState)
         {
             if (!m_bUserInteraction)
             {
@@ -902,16 +902,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_iMouseX = mouseX;
             m_iMouseY = mouseY;
             m_eInteractionPrev = m_eInteraction;
-            // Only gtaws.apoit runs a hit test; the other two states set the over flag directly.
-            if (overState == default(gtaws))
+            // Only ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown runs a hit test; the other two states set the over flag directly.
+            if (overState == default(ElvaRo.Common.InternalEnums.PositionOverStatus))
             {
                 m_bMouseOverItem = true;
             }
-            if (overState == gtaws.apois)
+            if (overState == ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 m_bMouseOverItem = false;
             }
-            if (overState == gtaws.apoit)
+            if (overState == ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0f;
                 Vector3 hitPoint;

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (m_Chart.m_title.m_bVisible == true && m_Chart.m_title.m_bUserInteraction == true)
             {
-                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, mouseOverMainChart, false);
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseOverMainChart, false);
                 if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             for (int i=m_listAnnotations.Count - 1; i >= 0; i--)
             {
                 var anno = m_listAnnotations[i];
-                anno.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
+                anno.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseOverMainChart, false);
 
                 if (anno.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             foreach (AxisTitle3D tmpTitle in GetAxisTitlesInDescendingPriority(null))
             {
-                tmpTitle.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, mouseOverMainChart, false);
+                tmpTitle.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseOverMainChart, false);
                 if (tmpTitle.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tmpTitle;
@@ -122,33 +122,33 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 if (skipObject is Axis3DBase)
                 {
-                    (skipObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is WallBase)
                 {
-                    (skipObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is SeriesBase3D)
                 {
-                    (skipObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is MeshModel)
                 {
-                    (skipObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is VolumeModel)
                 {
-                    (skipObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is Rectangle3D)
                 {
-                    (skipObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
 
                 }
 
                 else if (skipObject is Polygon3D)
                 {
-                    (skipObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    (skipObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
 
                 }
                 if (skipObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
@@ -332,31 +332,31 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 if (idleObject is Axis3DBase)
                 {
-                    mouseInside3DObject = (idleObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is WallBase)
                 {
-                    mouseInside3DObject = (idleObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is SeriesBase3D)
                 {
-                    mouseInside3DObject = (idleObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is MeshModel)
                 {
-                    mouseInside3DObject = (idleObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is VolumeModel)
                 {
-                    mouseInside3DObject = (idleObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is Rectangle3D)
                 {
-                    mouseInside3DObject = (idleObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is Polygon3D)
                 {
-                    mouseInside3DObject = (idleObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(gtaws));
+                    mouseInside3DObject = (idleObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 if (mouseInside3DObject)
                 {

@@ -21,7 +21,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (item is Axes.Axis3DBase axis)
             {
-                axis.HandleUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                axis.HandleUserInteraction(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 // The first object to leave Idle claims the button-down. Once an owner exists,
                 // later objects in the same gesture do not replace it.
                 if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Rectangle3D rectangle3D)
             {
-                rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (rectangle3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = rectangle3D;
@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Polygon3D polygon3D)
             {
-                polygon3D.HandleDeviceButtonUp(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, gtaws.apoit);
+                polygon3D.HandleDeviceButtonUp(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (polygon3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = polygon3D;
@@ -799,7 +799,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (bBlah)
                 {
-                    pInteractiveObject.HandleSpecialEvent(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, gtaws.apoit, false, isOutside, false);
+                    pInteractiveObject.HandleSpecialEvent(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOutside, false);
 
                     // An object that stays active after the wheel claims the button-down, unless
                     // another object already holds it.

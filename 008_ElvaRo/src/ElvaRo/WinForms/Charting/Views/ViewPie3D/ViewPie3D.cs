@@ -1094,7 +1094,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#region ViewPie3D - native user interactions
 			if (m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
 			{
-				m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, isOverMarginArea, false);
+				m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, isOverMarginArea, false);
 				if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
 					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -1130,7 +1130,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				for (int z = annotationCount - 1; z >= 0; z--)
 				{
 					Annotation3DPie annotation = m_listAnnotations[z];
-					annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, false, false);
+					annotation.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, false, false);
 					if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
@@ -1164,7 +1164,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				foreach (PieSlice UserInteractionableObject in m_listPieItems)
 				{
 					SeriesTitle3D title = UserInteractionableObject.m_title;
-					title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, isOverMarginArea, false);
+					title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, isOverMarginArea, false);
 					if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;

@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         {
                             Axis a = m_listAxesPolar[i];
                             a.Center = CenterPoint;
-                            a.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                            a.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                             // A click counts only when the pointer both belongs to the axis and is
                             // over one of its parts; the first such axis from the end takes it.
                             if (a.m_eInteraction != UserInteractiveObject.InteractionState.Idle && a.m_mouseOverState != AxisRoundBase.MouseOverState.None)
@@ -476,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nSeriesCount - 1; 0 <= i; i--)
                         {
                             PointLineSeriesPolar s = m_listPolarLineSeries[i];
-                            s.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                            s.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                             if (s.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = s; return true;
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         for (int i = nAreaSeriesCount - 1; 0 <= i; i--)
                         {
                             AreaSeriesPolar s = m_listAreaSeriesPolar[i];
-                            s.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                            s.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                             if (s.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = s; return true;

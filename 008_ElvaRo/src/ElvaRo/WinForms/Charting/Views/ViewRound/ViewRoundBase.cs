@@ -1702,7 +1702,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // Releasing over the axis that was already active always ends the handling chain.
                 bExit |= m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == item;
                 AxisPolarBase axisPolarBase = item as AxisPolarBase;
-                if (axisPolarBase.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != AxisRoundBase.MouseOverState.None)
+                if (axisPolarBase.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState != AxisRoundBase.MouseOverState.None)
                 {
                     if (!bMousedObjectFirst)
                     {
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             int coordY = (int)mouseCoord.Y;
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bIsOutsideGraphArea, false);
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false);
                 if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -1766,7 +1766,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             foreach (AnnotationRound ann in GetAnnotations(excludeTitleAndAxes: true))
             {
-                ann.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                ann.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                 if (ann.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ann;
@@ -1800,7 +1800,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     if (m_vecTitleItems[i].m_objectRelated is TitleBase)
                     {
                         TitleBase tb = m_vecTitleItems[i].m_objectRelated as TitleBase;
-                        tb.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                        tb.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                         if (tb.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb;
@@ -1817,7 +1817,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     if (m_vecElementItems[i].m_titleRelated != null)
                     {
                         TitleBase tb2 = m_vecElementItems[i].m_titleRelated as TitleBase;
-                        tb2.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                        tb2.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                         if (tb2.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = tb2;
@@ -1829,7 +1829,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             IEnumerator<RoundEventMarkerBase> enumMarkers = GetEventMarkers(true);
             while (enumMarkers.MoveNext())
             {
-                enumMarkers.Current.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bIsOutsideGraphArea, false);
+                enumMarkers.Current.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                 if (enumMarkers.Current.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = enumMarkers.Current;

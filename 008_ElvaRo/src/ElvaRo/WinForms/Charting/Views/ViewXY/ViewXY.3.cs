@@ -172,7 +172,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 UserInteractiveObject shortcutInteractionObject = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (shortcutInteractionObject != null)
                 {
-                    shortcutInteractionObject.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                    shortcutInteractionObject.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                     if (shortcutInteractionObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         return true;
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
             {
-                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
+                m_Chart.m_title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bOverGraph, false);
                 if (m_Chart.m_title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Chart.m_title;
@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     AnnotationXY annotation = m_Chart.m_listDrawedAnnotations[i];
                     if (annotation.m_bVisible && !annotation.m_bBehind && !annotation.m_bRenderBehindAxes)
                     {
-                        annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit,
+                        annotation.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown,
                                 false, false, false);
                     }
                 }
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 AnnotationXY oAnn = m_Chart.m_annotationMapPowered;
                 oAnn.m_bUserInteraction = true;
-                oAnn.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph,
+                oAnn.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bOverGraph,
                         false);
                 if (oAnn.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (m_listSeriesTitles[i].m_titleRelated != null)
                     {
                         TitleBase title = m_listSeriesTitles[i].m_titleRelated as TitleBase;
-                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
@@ -274,7 +274,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (m_listPolygonSeriesTitles[i].m_titleRelated != null)
                     {
                         TitleBase title = m_listPolygonSeriesTitles[i].m_titleRelated as TitleBase;
-                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (m_listBandTitles[i].m_titleRelated != null)
                     {
                         TitleBase title = m_listBandTitles[i].m_titleRelated as TitleBase;
-                        title.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        title.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (title.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = title;
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     TitleBase ab = m_listYAxes[i].m_title;
                     if (ab.m_bVisible && ab.m_bUserInteraction)
                     {
-                        ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        ab.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
@@ -331,7 +331,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     TitleBase ab = m_listYAxes[i].m_units;
                     if (ab.m_bVisible && ab.m_bUserInteraction)
                     {
-                        ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        ab.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         TitleBase ab = m_listXAxes[i].m_title;
                         if (ab.m_bVisible && ab.m_bUserInteraction)
                         {
-                            ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            ab.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                             if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
@@ -366,7 +366,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         TitleBase ab = m_listXAxes[i].m_units;
                         if (ab.m_bVisible && ab.m_bUserInteraction)
                         {
-                            ab.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            ab.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                             if (ab.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = ab;
@@ -386,7 +386,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // behind cursors.
                 if (annotation.m_bVisible && annotation.m_bBehind ^ annotation.m_bRenderBehindAxes)
                 {
-                    annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false,
+                    annotation.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false,
                                            bOverGraph, false);
                     if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         oDraggedCursor = oLineSeriesCursor;
                     }
-                    oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                    oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                     if (oLineSeriesCursor.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oLineSeriesCursor;
@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 ChartEventMarker eventmarker = m_listChartEventMarkers[i];	
                 // This OR-assigns the ProcessUserInteraction result, so any marker that reports handling sets
                 // bShortCutUsed even while its status stays Idle.
-                bShortCutUsed |= eventmarker.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                bShortCutUsed |= eventmarker.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                 if (eventmarker.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     // A marker that reacted but disallows interaction is put back to Idle. The
@@ -509,7 +509,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     if (eventmarker.m_label != null && eventmarker.m_label.m_bVisible)
                     {
-                        eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (eventmarker.m_label.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             if (!eventmarker.m_label.m_bUserInteraction)
@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         SeriesEventMarker eventmarker = eventMarkers[i];
                         if (eventmarker.m_bVisible)
                         {
-                            eventmarker.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                            eventmarker.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                             if (eventmarker.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                             {
                                 // This follows the same rules as chart event markers, with one
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             {
                                 if (eventmarker.m_label != null && eventmarker.m_label.m_bVisible)
                                 {
-                                    eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                                    eventmarker.m_label.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                                     if (eventmarker.m_label.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                                     {
                                         if (!eventmarker.m_label.m_bUserInteraction)
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (axis != null && axis.m_bVisible)
                     {
                         //shortcut request from tick/tick label
-                        axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
+                        axis.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bOverGraph, false);
                         if (axis.AxisInteractionStatus != UserInteractiveObject.InteractionState.Idle)
                         {
                             bShortCutUsed = true;
@@ -670,7 +670,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             oDraggedCursor = oLineSeriesCursor;
                         }
-                        oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        oLineSeriesCursor.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (oLineSeriesCursor.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = oLineSeriesCursor;
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     // after everything else has passed on it.
                     if (annotation.m_bVisible && annotation.m_bBehind && annotation.m_bRenderBehindAxes)
                     {
-                        annotation.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, false, bOverGraph, false);
+                        annotation.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bOverGraph, false);
                         if (annotation.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = annotation;
@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             for (int i = 0; i < series.Count; i++)
             {
                 SeriesBaseXY sbxy = series[i];
-                sbxy.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bOverGraph, false);
+                sbxy.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bOverGraph, false);
                 if (sbxy.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     bfoo = true;

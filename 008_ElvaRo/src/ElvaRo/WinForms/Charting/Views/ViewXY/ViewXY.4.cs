@@ -265,7 +265,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             // the axis is set to idle instead of becoming the active object.
                             // Either way bAllow goes false, so later handlers see the release as
                             // claimed.
-                            if (axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bNotOverGraph, false))
+                            if (axis.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bNotOverGraph, false))
                             {
                                 if (!bAllow)
                                 {
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         {
                             // In the drag branch every non-null axis gets the release, visible or
                             // not, before the drop target is chosen.
-                            axis.ProcessUserInteraction(eventArguments, eventType, gtaws.apoit, true, bNotOverGraph, false);
+                            axis.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bNotOverGraph, false);
                             // Y axes are added to listAxes before X axes, so for a Y axis i is
                             // also its index in m_listYAxes, which is what AssignYAxisIndex
                             // receives. The first Y axis in list order that permits series
