@@ -644,6 +644,25 @@ namespace ElvaRo.WinForms.Charting
 			Height = height;
 		}
 	}
+	public struct RectangleXYF
+	{
+		public float X;
+		public float Y;
+		public float Width;
+		public float Height;
+		/// <summary>
+		/// Same rule as RectangleXY. -0f compares equal to 0f, while any NaN field makes the
+		/// rectangle non-empty.
+		/// </summary>
+		public bool IsEmpty => Width == 0f && Height == 0f && X == 0f && Y == 0f;
+		public RectangleXYF(float x, float y, float width, float height)
+		{
+			X = x;
+			Y = y;
+			Width = width;
+			Height = height;
+		}
+	}
 }
 /// <summary>
 /// Title starts empty and Items starts as an empty list, so neither is null by default.
