@@ -5,6 +5,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 using SharpDX;
 using System;
 using System.ComponentModel;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
@@ -419,7 +420,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// <summary>
         /// Releases the crosshair before the base data so that it is rebuilt on the next draw.
         /// </summary>
-        internal override void FreeDrawData(gtawy vooav = gtawy.jhwrg)
+        internal override void FreeDrawData(FreeDrawDataReason vooav = FreeDrawDataReason.None)
         {
             if (navef != null)
             {

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Views.ViewXY;
 using ElvaRo.WinForms.Charting.Views.View3D;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Annotations
 {
@@ -701,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             ExecPropertyChanged(this, this, 0, "");
         }
 
-        internal override void FreeDrawData(gtawy vType = gtawy.jhwrg)
+        internal override void FreeDrawData(FreeDrawDataReason vType = FreeDrawDataReason.None)
         {
             if (_crosshairRenderer != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref _crosshairRenderer);

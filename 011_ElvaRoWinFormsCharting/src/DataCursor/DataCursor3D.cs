@@ -13,6 +13,7 @@ using System.Data;
 using System.Drawing.Design;
 using System.IO;
 using System.Runtime.CompilerServices;
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
@@ -127,10 +128,10 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             m_hitTestInfo = null;
         }
 
-        internal override void FreeDrawData(gtawy eventArgs)
+        internal override void FreeDrawData(FreeDrawDataReason eventArgs)
         {
             base.FreeDrawData(eventArgs);
-            if (eventArgs == gtawy.jhwrh)
+            if (eventArgs == FreeDrawDataReason.EngineChanged)
             {
                 FreeDrawResources(true);
             }

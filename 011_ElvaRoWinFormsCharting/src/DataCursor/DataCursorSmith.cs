@@ -15,6 +15,7 @@ using IRenderingObject = ElvaRo.RenderingEngine.DrawData;
 using FontRD = ElvaRo.RenderingDefinitions.SharedFont;
 using DataCursorData = global::gtaze;
 using TextPicture = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
@@ -187,11 +188,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Frees resources locked for drawing the control.
         /// </summary>
-        internal override void FreeDrawData(gtawy SetType)
+        internal override void FreeDrawData(FreeDrawDataReason SetType)
         {
             base.FreeDrawData(SetType);
 
-            if (SetType == gtawy.jhwrh)
+            if (SetType == FreeDrawDataReason.EngineChanged)
             {
                 m_poindicator_TEST.NullSafeDispose();
                 m_pPointCursorBackground.NullSafeDispose();

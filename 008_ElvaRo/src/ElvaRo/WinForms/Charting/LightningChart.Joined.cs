@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_annotationMapPowered != null)
 			{
-				m_annotationMapPowered.FreeDrawData(engineChanging ? gtawy.jhwrh : gtawy.jhwrg);
+				m_annotationMapPowered.FreeDrawData(engineChanging ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
 			}
 
 			// Needs to be done when 3D is using a Pie device.

@@ -7,6 +7,7 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.RenderingEngines.Gdi;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting;
 
@@ -537,7 +538,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		// is not reused.
 		if (!annotation.anfxm(pass, segmentIndex, segment))
 		{
-			annotation.FreeDrawData(gtawy.jhwrh);
+			annotation.FreeDrawData(FreeDrawDataReason.EngineChanged);
 			return RectangleRD.Empty;
 		}
 		if (segment != null)

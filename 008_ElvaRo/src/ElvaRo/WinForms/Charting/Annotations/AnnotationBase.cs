@@ -10,7 +10,7 @@ using RenderPath = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
 using RenderCache = ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using ConvertTools = ElvaRo.WinForms.Charting.ChartExtensions;
 using GeometryTools = Tools2D;
-using FreeReason = gtawy;
+using FreeReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason;
 using FontObject = ElvaRo.RenderingDefinitions.SharedFont;
 using FontTools = global::LegendBoxLayout;
 using NibShape = ElvaRo.RenderingDefinitions.PointShapeData;
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
         void IDDContainer.FreeDrawData()
         {
-            FreeDrawData(FreeReason.jhwrg);
+            FreeDrawData(FreeReason.None);
             return;
         }
 
@@ -1272,16 +1272,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// render while the existing items are kept. Only jhwri, jhwrh and jhwrn release the page
         /// items.
         /// </summary>
-        internal virtual void FreeDrawData(FreeReason reason = FreeReason.jhwrg)
+        internal virtual void FreeDrawData(FreeReason reason = FreeReason.None)
         {
-            if (reason != FreeReason.jhwrh)
+            if (reason != FreeReason.EngineChanged)
             {
                 m_bFireUserInteractiveEvent = true;
                 if (navfi != null)
                 {
                     navfi[0] = true;
                 }
-                if (reason == FreeReason.jhwrk)
+                if (reason == FreeReason.PropertyChanged)
                 {
                     natzp = RD.RectangleRD.Empty;
                 }
@@ -1292,9 +1292,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             FreeArrowData();
 
-            bool freeAll = reason == FreeReason.jhwri
-                      || reason == FreeReason.jhwrh
-                      || reason == FreeReason.jhwrn;
+            bool freeAll = reason == FreeReason.Disposing
+                      || reason == FreeReason.EngineChanged
+                      || reason == FreeReason.Resize;
             pablg(0, freeAll);
             pablg(1, freeAll);
             pablh();
@@ -4333,7 +4333,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                         m_bSelected = true;
                         handled = true;
                         m_bFireUserInteractiveEvent = true;
-                        FreeDrawData(FreeReason.jhwrm);
+                        FreeDrawData(FreeReason.MouseEvent);
                     }
                 }
                 if (m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting)
@@ -4341,7 +4341,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     m_bSelected = false;
                     handled = true;
                     m_bFireUserInteractiveEvent = true;
-                    FreeDrawData(FreeReason.jhwrm);
+                    FreeDrawData(FreeReason.MouseEvent);
                 }
                 return handled;
             }
@@ -5302,7 +5302,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             if (changed)
             {
-                FreeDrawData(FreeReason.jhwrg);
+                FreeDrawData(FreeReason.None);
             }
             return changed;
         }
@@ -5317,7 +5317,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // For collisions handling.
                 natzp = RD.RectangleRD.Empty;
-                FreeDrawData(FreeReason.jhwrk);
+                FreeDrawData(FreeReason.PropertyChanged);
             }
             base.ExecPropertyChanged(this, source, flags, info);
             return;

@@ -9,6 +9,7 @@ using ElvaRo.Common.InternalExtensions;
 using IRenderingCompatibleImage = ElvaRo.RenderingEngine.DrawData;
 using IRenderingCompatibleFont = ElvaRo.RenderingDefinitions.SharedFont;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
+using ElvaRo.Common.InternalEnums;
 
 
 
@@ -207,11 +208,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 		/// FreeDrawData, clears drawing cache.
 		/// </summary>
 		/// <param name="aType">DrawDataType to clear.</param>
-		internal virtual void FreeDrawData(gtawy aType)
+		internal virtual void FreeDrawData(FreeDrawDataReason aType)
 		{
 			// Cached images are freed only for StaticOnly. The result table receives every
 			// DrawDataType.
-			if (aType == gtawy.jhwrh)
+			if (aType == FreeDrawDataReason.EngineChanged)
 			{
 				ChartExtensions.SafeDispose(m_executeDrawingImage);
 				ChartExtensions.SafeDispose(m_trackingPointImage);

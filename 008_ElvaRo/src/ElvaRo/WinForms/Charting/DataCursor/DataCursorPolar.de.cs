@@ -1,4 +1,5 @@
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalEnums;
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
     using System;
@@ -140,14 +141,14 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 
         }
 
-        internal override void FreeDrawData(gtawy renderingPhase)
+        internal override void FreeDrawData(FreeDrawDataReason renderingPhase)
         {
 
             base.FreeDrawData(renderingPhase);
 
             // Geometry is freed only in this rendering phase; other phases keep the cached
             // connectors and lines.
-            if (renderingPhase == gtawy.jhwrh)
+            if (renderingPhase == FreeDrawDataReason.EngineChanged)
             {
                 ChartExtensions.SafeDispose(this.m_angleLabelConnector);
                 ChartExtensions.SafeDispose(this.m_amplitudeLabelConnector);

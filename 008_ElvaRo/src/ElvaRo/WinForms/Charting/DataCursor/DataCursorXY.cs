@@ -2,7 +2,7 @@
 // DataCursor), in place of the earlier join of an older 018 copy that called engine members no part declares. 016 names -> 008's:
 // SetSubNodeOwners/DisposeDataCursorItems/FreeDrawData(reason)/GetLabelFillColor/GetLabelColor/UpdateHaircrossDD/UpdateRenderingData(engine,
 // point, snap)/UpdateTrackingPointDD/UpdateResultTableDD/RenderHaircross/RenderLabels/RefreshResultTableData = ChangeParentChartNode/yweea/
-// FreeDrawData(gtawy)/IndicatorDefinition/ForeColorDefinition/PrepareHaircrossAndLabels/GetNearestPointRD/HaircrossDraw/DrawResultTable/
+// FreeDrawData(FreeDrawDataReason)/IndicatorDefinition/ForeColorDefinition/PrepareHaircrossAndLabels/GetNearestPointRD/HaircrossDraw/DrawResultTable/
 // DrawHaircross/DrawLabels/UpdateResultTable (008 DataCursor's same virtuals), m_ddHaircross = m_executeDrawingImage, m_labelFontShared =
 // m_nMappedLabelFont, series GetDataCursorLabelColor/GetTitleTextColor = GetSeriesColor/GetToneColor, AxisX HasEnabledScaleBreaks/
 // FindAxisRangeAtCoordinate/AxisRange.DrawRectangle = 011 AxisX HasScales/ConvertScreenToAxisValue/Lcal.oqoit, GetNearestDataPoint = IDataCursor
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         }
 
 
-        internal override void FreeDrawData(gtawy data)
+        internal override void FreeDrawData(FreeDrawDataReason data)
         {
             base.FreeDrawData(data);
         }

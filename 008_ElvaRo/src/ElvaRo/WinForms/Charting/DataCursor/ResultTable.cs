@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Windows.Media;
 using System.Windows;
 using System;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.DataCursor
 {
@@ -457,9 +458,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         /// <summary>
         /// Only the one event kind is acted on; any other event type is ignored.
         /// </summary>
-        internal void HandleRenderingEvent(gtawy eventType)
+        internal void HandleRenderingEvent(FreeDrawDataReason eventType)
         {
-            if (eventType == gtawy.jhwrh)
+            if (eventType == FreeDrawDataReason.EngineChanged)
             {
                 m_backGround.DisposeBrushes();
             }

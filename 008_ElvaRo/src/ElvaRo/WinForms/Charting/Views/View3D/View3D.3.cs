@@ -30,6 +30,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     using Titles;
 
 using SCG = System.Collections.Generic;
+using ElvaRo.Common.InternalEnums;
 
     public partial class View3D : View3DBase
     {
@@ -629,7 +630,7 @@ using SCG = System.Collections.Generic;
       {
         this.wsnvw();
         // Camera changes clear axis and wall caches, because both depend on the view matrix.
-        this.ysdbm(global::gtawy.jhwrk);
+        this.ysdbm(FreeDrawDataReason.PropertyChanged);
         this.dgneh();
         canResetDataCursor = true;
         if (((ChildPropertyChangedFlags) propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
@@ -653,7 +654,7 @@ using SCG = System.Collections.Generic;
         this.dgneh();
         this.InvalidateDrawData(false);
         this.FreeAllMeshModelBuffers();
-        this.ysdbm(global::gtawy.jhwrk);
+        this.ysdbm(FreeDrawDataReason.PropertyChanged);
         this.FreeAllPolygonObjectsData();
         this.FreeAllRectangleObjectsData();
         foreach (SeriesBase3D s in this.GetAll3DSeries())
@@ -683,7 +684,7 @@ using SCG = System.Collections.Generic;
         else
         {
           // Free cached control/paint objects
-          annot.FreeDrawData(global::gtawy.jhwrg);
+          annot.FreeDrawData(FreeDrawDataReason.None);
         }
       }
 
@@ -744,7 +745,7 @@ using SCG = System.Collections.Generic;
     /// Assigns the control.
     /// </summary>
     /// <param name="control">The control.</param>
-    internal void dgnec(global::gtawy control)
+    internal void dgnec(FreeDrawDataReason control)
     {
       // The control is assigned before freeing, because FreeDrawData passes natol to ysdbm and to
       // the data cursor.

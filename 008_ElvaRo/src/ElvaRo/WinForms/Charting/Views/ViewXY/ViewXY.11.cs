@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.Serialization;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -269,7 +270,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 		}
 
-		internal void FreeDrawData(gtawy reason)
+		internal void FreeDrawData(FreeDrawDataReason reason)
 		{
 			// The reason is stored first, because FreeDrawData without arguments reads m_rrLast to
 			// decide how much to invalidate.
@@ -290,7 +291,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					}
 					// Live rendering targets are dropped only for new data; other reasons keep
 					// them.
-					if (reason == gtawy.jhwrh && layer.m_texture >= 0)
+					if (reason == FreeDrawDataReason.EngineChanged && layer.m_texture >= 0)
 					{
 						engine.DisposeTexture(layer.m_texture);
 						layer.m_texture = -1;
@@ -305,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			// Forced geometry invalidation and segmentation clearing happen only when the last
 			// reason was NewData.
-			InvalidateDrawData(m_rrLast == gtawy.jhwrh);
+			InvalidateDrawData(m_rrLast == FreeDrawDataReason.EngineChanged);
 			ClearDrawDataAnnotations(m_rrLast);
 
 			if (m_listLegendBoxes != null)
@@ -339,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			m_dataCursor?.FreeDrawData(m_rrLast);
 
-			ClearSegmentationData(m_rrLast == gtawy.jhwrh);
+			ClearSegmentationData(m_rrLast == FreeDrawDataReason.EngineChanged);
 			// The base class is freed last, after every XY-specific resource.
 			base.FreeDrawData();
 		}
@@ -432,7 +433,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// <summary>
 		/// Clears annotations drawdata.
 		/// </summary>
-		internal void ClearDrawDataAnnotations(gtawy reason)
+		internal void ClearDrawDataAnnotations(FreeDrawDataReason reason)
 		{
 			if (m_listAnnotations != null)
 			{

@@ -6,6 +6,7 @@ using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -331,7 +332,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 				else
 				{
-					notation.FreeDrawData(gtawy.jhwrk);
+					notation.FreeDrawData(FreeDrawDataReason.PropertyChanged);
 				}
 			}
 			#endregion

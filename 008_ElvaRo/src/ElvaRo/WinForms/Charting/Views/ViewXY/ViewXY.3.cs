@@ -11,6 +11,7 @@ using ElvaRo.WinForms.Charting.SeriesXY;
 using ElvaRo.WinForms.Charting.EventMarkers;
 using ElvaRo;
 using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -405,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     if (annot != annotation && annot.m_bSelected)
                                     {
                                         annot.m_bSelected = false;
-                                        annot.FreeDrawData(gtawy.jhwrm);
+                                        annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                         bDiisFoo = true;
                                     }
                                 }
@@ -719,7 +720,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         if (annot != annotation && annot.m_bSelected)
                                         {
                                             annot.m_bSelected = false;
-                                            annot.FreeDrawData(gtawy.jhwrm);
+                                            annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                             bDiisFoo = true;
                                         }
                                     }

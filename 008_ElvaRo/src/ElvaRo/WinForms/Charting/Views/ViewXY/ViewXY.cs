@@ -11,6 +11,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using RD = global::ElvaRo.RenderingDefinitions;
 using GraphicsData = global::ElvaRo.RenderingEngine.DrawData;
+using ElvaRo.Common.InternalEnums;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
@@ -285,10 +286,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal LineSeriesCursorList m_listCursors = new LineSeriesCursorList();
         // Written from its callers (ViewXY.3 mouse handling; no part declares it): the line series cursor being dragged, null when none.
         internal LineSeriesCursor m_oDraggedLineSeriesCursor;
-        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; 016 ViewXY m_freeDrawDataReason, gtawy = 016 FreeDrawDataReason).
+        // The reason of the last FreeDrawData(reason) call, which FreeDrawData() reads (ViewXY.11; 016 ViewXY m_freeDrawDataReason).
         // Declared in no piece.
         [NonSerialized]
-        internal gtawy m_rrLast;
+        internal FreeDrawDataReason m_rrLast;
         internal LegendBoxXYList m_listLegendBoxes;
         internal ImageLayerList m_listImageLayers;
         internal ChartEventMarkerList m_listChartEventMarkers = new ChartEventMarkerList();
