@@ -324,5 +324,23 @@ namespace ElvaRo.WPF.ChartingMVVM
             return true;
         }
         #endregion
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (the node-level HandleChartMessage that 018 Camera3D,
+        // TransparencyRenderItem and 017 View3DBase call): the message goes to the chart with this node as its source.
+        // Made to fit: with no chart it is not delivered (016 hands it to a development-only assert there).
+        internal bool HandleChartMessage(MessageSeverity severity, MessageType type, string details = "", string stackTrace = null
+            , bool forceThrow = false, Exception exception = null, object source = null)
+        {
+            if (source == null)
+                source = this;
+            if (String.IsNullOrEmpty(details))
+                details = string.Format("Chart message of type {0} and severity {1}", type, severity);
+            if (stackTrace == null)
+                stackTrace = new System.Diagnostics.StackTrace().ToString();
+            if (m_chart == null)
+                return false;
+            m_chart.HandleChartMessage(severity, type, source, details, stackTrace, forceThrow, exception);
+            return true;
+        }
     }
 }

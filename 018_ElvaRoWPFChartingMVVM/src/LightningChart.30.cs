@@ -263,24 +263,24 @@ namespace ElvaRo.WPF.ChartingMVVM
             // preferred width and height and rounded to the nearest 1-2 or 1-5 multiple. The same
             // calls fill anajf and anajg, so this block runs again only after one of them is
             // cleared.
-            if (string.IsNullOrEmpty(axisY.m_miniScale.anajf) || string.IsNullOrEmpty(axisY.m_miniScale.anajg))
+            if (string.IsNullOrEmpty(axisY.m_miniScale.m_strXValueFormat) || string.IsNullOrEmpty(axisY.m_miniScale.m_strYValueFormat))
 			{ // One of them is not properly set. 
 			  // Start user friendly calculation of the mini scale, so that it covers the optimal range but has nice user-friendly values. 
-				axisY.m_miniScale.anajb = m_viewXY.anapi(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, (int)(0), -1, -1);
-				axisY.m_miniScale.anajc = m_viewXY.anapi(axisY, (int)(0), (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1);
+				axisY.m_miniScale.m_dXGoalValueRange = m_viewXY.anapi(axisX, (int)axisY.m_miniScale.m_preferredSize.m_dWidth / 2, (int)(0), -1, -1);
+				axisY.m_miniScale.m_dYGoalValueRange = m_viewXY.anapi(axisY, (int)(0), (int)axisY.m_miniScale.m_preferredSize.m_dHeight / 2, -1, -1);
 				// The Y step can come back negative, and only its magnitude is used.
-				if (axisY.m_miniScale.anajc < 0)
+				if (axisY.m_miniScale.m_dYGoalValueRange < 0)
 				{
-				    axisY.m_miniScale.anajc = -axisY.m_miniScale.anajc;
+				    axisY.m_miniScale.m_dYGoalValueRange = -axisY.m_miniScale.m_dYGoalValueRange;
 				}
-				axisY.m_miniScale.anajd = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajb, out axisY.m_miniScale.anajf, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
-				axisY.m_miniScale.anaje = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.anajc, out axisY.m_miniScale.anajg, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.m_dValueRangeX = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dXGoalValueRange, out axisY.m_miniScale.m_strXValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.m_dValueRangeY = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dYGoalValueRange, out axisY.m_miniScale.m_strYValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
 			}
 			// The pixel length of a step is the distance between the screen positions of the step
 			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.
 			// The sign depends on axis direction, so only the magnitude is kept.
-			int scaleWidth = (int)(axisX.mtyav(axisY.m_miniScale.anajd, false, null) - axisX.mtyav(0, false, null));
-			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaje) - axisY.ValueToCoordNonDPI(0));
+			int scaleWidth = (int)(axisX.mtyav(axisY.m_miniScale.m_dValueRangeX, false, null) - axisX.mtyav(0, false, null));
+			int scaleHeight = (int)(axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_dValueRangeY) - axisY.ValueToCoordNonDPI(0));
 
             if (scaleWidth < 0)
 			{
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			    scaleHeight = -scaleHeight;
 			}
 			int scaleX = 0; float scaleY = 0;
-			if (ChartTools.IsNaN(axisY.m_miniScale.anajh))
+			if (ChartTools.IsNaN(axisY.m_miniScale.m_dTopLeftX))
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
@@ -312,15 +312,15 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					scaleX = (int)axisX.mtyav(axisY.m_miniScale.anajh, false, null);
+					scaleX = (int)axisX.mtyav(axisY.m_miniScale.m_dTopLeftX, false, null);
 				}
 				scaleX += offsetX;
 			}
 			else
 			{
-				scaleX = (int)axisX.mtyav(axisY.m_miniScale.anajh, false, null);
+				scaleX = (int)axisX.mtyav(axisY.m_miniScale.m_dTopLeftX, false, null);
 			}
-			if (ChartTools.IsNaN(axisY.m_miniScale.anaji))
+			if (ChartTools.IsNaN(axisY.m_miniScale.m_dTopLeftY))
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
@@ -340,14 +340,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaji);
+					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_dTopLeftY);
 				}
 				scaleX += offsetX;
 				scaleY += offsetY;
 			}
 			else
 			{
-				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.anaji);
+				scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_dTopLeftY);
 			}
 
 			// Ticks overhang the bar by tickLength on each side. A thickness of 3 gives a tickSize
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					
 					if (axisY.m_miniScale.m_labelY.m_bVisible)
 					{
-						String labelText = axisY.m_miniScale.anaje.ToString(axisY.m_miniScale.anajg) + tastd.anfys(74092) + axisY.m_units.m_strTitleText;
+						String labelText = axisY.m_miniScale.m_dValueRangeY.ToString(axisY.m_miniScale.m_strYValueFormat) + tastd.anfys(74092) + axisY.m_units.m_strTitleText;
 						Alignment labelAlignVertical = Alignment.Center;
 						Alignment labelAlignHorizontal = Alignment.Near;
 						int labelX = scaleX - axisY.m_miniScale.m_labelY.m_iDistance;
@@ -467,7 +467,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			        
 			        if (axisY.m_miniScale.m_labelX.m_bVisible)
 			        {
-			            String labelText = axisY.m_miniScale.anajd.ToString(axisY.m_miniScale.anajf) + tastd.anfys(74092) + axisX.m_units.m_strTitleText;
+			            String labelText = axisY.m_miniScale.m_dValueRangeX.ToString(axisY.m_miniScale.m_strXValueFormat) + tastd.anfys(74092) + axisX.m_units.m_strTitleText;
 			            Alignment labelAlignVertical = axisY.m_miniScale.m_labelX.m_enumAlign;
 			            Alignment labelAlignHorizontal = Alignment.Center;
 			            int labelX = scaleX + scaleWidth / 2;

@@ -266,6 +266,25 @@ namespace ElvaRo.Common.InternalExtensions
             return (float)Math.Sqrt((double)p.X * p.X + (double)p.Y * p.Y);
         }
 
+        // Distance and direction between two engine points, which the polar and Smith code (017 Sector,
+        // IntensityGridSeriesPolar, ChartPane) calls; joined from 016 Extensions/InternalExtensions.cs and
+        // 016 PointTypes.cs (the direction is Math.Atan2 of the difference, in [0, 2pi) when positive is set).
+        static internal float DistanceTo(this RDPoint a, RDPoint b)
+        {
+            float dx = b.X - a.X, dy = b.Y - a.Y;
+            return (float)Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        static internal double AngleToPoint(this RDPoint from, RDPoint to, bool positive)
+        {
+            double angle = Math.Atan2(to.Y - from.Y, to.X - from.X);
+            if (positive && angle < 0)
+            {
+                angle += 2.0 * Math.PI;
+            }
+            return angle;
+        }
+
         // RDConv pair for the chart's PointDouble2D joined from 016 Extensions/InternalExtensions.cs:257-266 (MathRoutines' RD wrappers call it).
         static internal ElvaRo.RenderingDefinitions.PointDouble2D RDConv(this ElvaRo.WPF.ChartingMVVM.PointDouble2D p)
         {

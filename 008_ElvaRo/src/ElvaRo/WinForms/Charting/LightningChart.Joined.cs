@@ -723,6 +723,7 @@ namespace ElvaRo.WinForms.Charting
         public event ChartMessageHandler ChartMessage;
 
         // from 016 LanneRen.14.cs (RestoreYAxisProperties)
+        // (016 m_listVisibleYAxes / m_iVisibleYAxisCount / RestoreStoredPositioningSettings = lmtlf / lmtlh / AxisY.RestoreOriginalParameters, filled and backed up in LanneRen.19)
         /// <summary>
         /// Runs only once per request: the flag is cleared before the visible Y axes restore their
         /// stored positioning settings.
@@ -733,8 +734,8 @@ namespace ElvaRo.WinForms.Charting
 	        {
 		        lmtlj = false;
 
-		        for(int nAxisIndex = 0; nAxisIndex < lmtlb; nAxisIndex++)
-						m_listVisibleYAxes[nAxisIndex].RestoreStoredPositioningSettings();
+		        for(int nAxisIndex = 0; nAxisIndex < lmtlh; nAxisIndex++)
+						lmtlf[nAxisIndex].RestoreOriginalParameters();
 	        }
         }
 
@@ -1088,7 +1089,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_rd.SetClipRect(m_viewXY.natrc);
 
-                int handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
+                object handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
 
                 m_rd.CurrentEffectSet(handle);
                 m_rd.CurrentEffectSetTechnique("MultiplyAlpha");
@@ -1381,7 +1382,8 @@ namespace ElvaRo.WinForms.Charting
                 dLogMax = axisX.LogClamp(xAxisMax);
             }
 
-            AxisPageSettings ps;
+            // (016 AxisPageSettings / XFactor = this flavour's per-page measure group / wpasf, pixels per axis value)
+            TextMeasureInfo.MeasGroupFormatInfo ps;
             if (sweepPageIndex == 0)
                 ps = axisX.navbq.vumtb;
             else
@@ -1397,10 +1399,12 @@ namespace ElvaRo.WinForms.Charting
                 iGraphWidth = (int)(fRightEdge - fLeftEdge);
             }
 
-            dXFactor = ps.XFactor;
+            dXFactor = ps.wpasf;
         }
 
-        // from 016 LanneRen.8.cs (GetCursorDrawDataLinesPoints)
+        // from 016 LanneRen.8.cs (GetCursorDrawDataLinesPoints); AxisY CalculateTickMajor / CalculateLabelTextFormatAndMajorGridValues /
+        // m_aMinorTickPoints = this flavour's GetCustomTickValues / CalculateMajorAxisLabels (same parameters) / customTickSymbol (the
+        // point array after the created formats, cleared in FreeDrawData)
         ElvaRo.RenderingDefinitions.PointFloat[] GetCursorDrawDataLinesPoints(MarkerSymbolData symbolData, ElvaRo.WinForms.Charting.Axes.AxisY axisY, int x, out float fTopY, out float fSegmentHeight, out int[] aColor)
         {
             axisY.GetGraphSegmentTopAndHeight(out fTopY, out fSegmentHeight);
@@ -1414,18 +1418,18 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.PointFloat[] pts;
             int j;
             if (axisY.m_bCustomTicksEnabled)
-                dMajorValues = axisY.CalculateTickMajor(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
+                dMajorValues = axisY.GetCustomTickValues(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
             else
             {
                 string strFormat = "";
                 string strFormatComment = "";
                 string iUnderScript = "";
-                dMajorValues = axisY.CalculateLabelTextFormatAndMajorGridValues(fSegmentHeight,
+                dMajorValues = axisY.CalculateMajorAxisLabels(fSegmentHeight,
                     ref strFormat, ref strFormatComment, ref iUnderScript, lmtgt);
             }
 
             bHaveMinor = ((axisY.m_minorGrid != null && axisY.m_minorGrid.m_bVisible) ||
-                (axisY.m_minorTickStyle != null && axisY.m_minorTickStyle.m_bVisible)) && !axisY.m_bCustomTicksEnabled && axisY.m_aMinorTickPoints != null;
+                (axisY.m_minorTickStyle != null && axisY.m_minorTickStyle.m_bVisible)) && !axisY.m_bCustomTicksEnabled && axisY.customTickSymbol != null;
 
             pts = null;
 
@@ -1436,7 +1440,7 @@ namespace ElvaRo.WinForms.Charting
                 // The array holds two points for the full-height top/bottom line, two points per
                 // major tick (left and right ends), and one point per minor tick point. Five major
                 // values and no minor ticks give 5*2+2 = 12 points.
-                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (axisY.m_aMinorTickPoints != null? axisY.m_aMinorTickPoints.Length : 0)];
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (axisY.customTickSymbol != null? axisY.customTickSymbol.Length : 0)];
                 int iMajorTickSmallHalf = axisY.m_majorTickStyle.m_iLineLength / 2;
                 // Every major tick extends at least one pixel to each side of x, even when the
                 // tick length is 0 or 1.
@@ -1485,7 +1489,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (axisY.m_aMinorTickPoints != null ? axisY.m_aMinorTickPoints.Length : 0)];
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (axisY.customTickSymbol != null ? axisY.customTickSymbol.Length : 0)];
                 if (axisY.m_bCustomTicksEnabled)
                 {
                     aColor = new int[pts.Length];
@@ -1516,15 +1520,15 @@ namespace ElvaRo.WinForms.Charting
                 int iMinRight = x + axisY.m_minorTickStyle.m_iLineLength/2;
                 // Minor tick points come in left/right pairs, so one tick is emitted for each
                 // pair.
-                for (int i = 0; i < axisY.m_aMinorTickPoints.Length / 2; i++)
+                for (int i = 0; i < axisY.customTickSymbol.Length / 2; i++)
                 {
                     pts[j].X = (float)iMinLeft;
-                    pts[j].Y = axisY.m_aMinorTickPoints[i*2].Y;
+                    pts[j].Y = axisY.customTickSymbol[i*2].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
                     j++;
                     pts[j].X = (float)iMinRight;
-                    pts[j].Y = axisY.m_aMinorTickPoints[i*2+1].Y;
+                    pts[j].Y = axisY.customTickSymbol[i*2+1].Y;
                     if (axisY.m_bCustomTicksEnabled)
                         aColor[2 + j] = iColorData;
                     j++;
@@ -3176,7 +3180,7 @@ namespace ElvaRo.WinForms.Charting
 									// The position is converted to pixels on every pass and
 									// truncated to whole pixels, so the title follows zoom and
 									// pan.
-									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.ValueToCoordNonDPI(borderedFilledTitle.natzo.X, false, null));
+									pointFloat2.X = (float)((int)seriesBaseXY.m_axisX.ValueToCoordF(borderedFilledTitle.natzo.X, false, null));
 									pointFloat2.Y = (float)((int)seriesBaseXY.m_axisY.GetValueToCoordinatesConversionResult(borderedFilledTitle.natzo.Y, num3, num4));
 									stringAlignmentBasedHor = Alignment.Center;
 									stringAlignmentBasedVert = Alignment.Center;
@@ -3320,7 +3324,7 @@ namespace ElvaRo.WinForms.Charting
 									// Titles placed in this pass become fixed obstacles for the
 									// locator. They are also recorded as the drawn titles of this
 									// pass.
-									this.m_viewXY.m_autoLabelLocator.AddNonMovableTitle(batchTextDrawItem);
+									this.m_viewXY.m_autoLabelLocator.AddNonMovableItems(batchTextDrawItem);
 									this.m_viewXY.m_listSeriesTitles.Add(batchTextDrawItem);
 								}
 							}
@@ -4541,7 +4545,7 @@ namespace ElvaRo.WinForms.Charting
                     if (!m_viewXY.m_axisLayout.m_bAutoAdjustMargins && 1 < lmtct && 1 < lmtcs)
                         ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "The margins rectangle size is negative. Can't render ViewXY. Check margins.", "", false, null);
 
-                    EnsureIsBounds();
+                    RestoreYAxisProperties();
                     return;
                 }
 
@@ -4561,7 +4565,7 @@ namespace ElvaRo.WinForms.Charting
                 if (aFeatureNumbers[8] <= 0 && aFeatureNumbers[9] <= 0)
                 {
                     DrawChartGdiNagAndFinalization(destinationGDI, true);
-                    EnsureIsBounds();
+                    RestoreYAxisProperties();
                     return;
                 }
 
@@ -4598,7 +4602,7 @@ namespace ElvaRo.WinForms.Charting
                 // A true result ends this frame early, after restoring the Y axis settings.
                 if (UpdateAspectRatioAxisRanges())
                 {
-                    EnsureIsBounds();
+                    RestoreYAxisProperties();
                     return;
                 }
 
@@ -4617,7 +4621,7 @@ namespace ElvaRo.WinForms.Charting
                 // If no X axis has a visible range on page 0, there is nothing to draw.
                 if (!bVisibleDrawingData)
                 {
-                    EnsureIsBounds();
+                    RestoreYAxisProperties();
                     return;
                 }
 
@@ -4749,10 +4753,10 @@ namespace ElvaRo.WinForms.Charting
                 if (lmtlj)
                 {
                     lmtlj = false;
-                    for (int i = 0; i < lmtlb; i++)
+                    for (int i = 0; i < lmtlh; i++)
                     {
-                        AxisY axisY = m_listVisibleYAxes[i];
-                        axisY.RestoreStoredPositioningSettings();
+                        AxisY axisY = lmtlf[i];
+                        axisY.RestoreOriginalParameters();
                     }
                 }
 

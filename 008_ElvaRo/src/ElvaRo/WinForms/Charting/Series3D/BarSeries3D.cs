@@ -445,8 +445,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         /// <summary>
         /// Builds the default value label style: hidden, empty text, black text, outer border of
-        /// width 2, light gray fill, shadow off; each field is mirrored into its dependency
-        /// property with SetCurrentValue so the properties report the same defaults.
+        /// width 2, light gray fill, shadow off (the WinForms title nodes keep them in their
+        /// fields; they have no dependency properties to mirror them to).
         /// </summary>
         private void CreateValueLabelStyle()
         {
@@ -465,22 +465,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
             ChartTools.AssignColor(ref m_valueLabelStyle.m_fill.m_color, ColorRD.LightGray, ref m_valueLabelStyle.m_fill.m_colorUI);
             ChartTools.AssignColor(ref m_valueLabelStyle.m_fill.m_colorGradient, ColorRD.DarkGray, ref m_valueLabelStyle.m_fill.m_colorGradientUI);
             m_valueLabelStyle.m_shadow.m_style = TextShadowStyle.Off;
-            m_valueLabelStyle.SetCurrentValue(TitleBase.VisibleProperty, m_valueLabelStyle.m_bVisible);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.TextProperty, m_valueLabelStyle.m_strTitleText);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.AngleProperty, m_valueLabelStyle.m_dAngle);
-            m_valueLabelStyle.SetCurrentValue(TitleBase.ColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_color));
-            m_valueLabelStyle.m_border.SetCurrentValue(Border.StyleProperty, m_valueLabelStyle.m_border.m_style);
-            m_valueLabelStyle.m_border.SetCurrentValue(Border.WidthProperty, m_valueLabelStyle.m_border.m_dWidth);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.StyleProperty, m_valueLabelStyle.m_fill.m_enumStyle);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientFillProperty, m_valueLabelStyle.m_fill.m_enumGradientFillType);
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.ColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_fill.m_color));
-            m_valueLabelStyle.m_fill.SetCurrentValue(Fill.GradientColorProperty, ChartExtensions.ToColor(m_valueLabelStyle.m_fill.m_colorGradient));
-            m_valueLabelStyle.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_valueLabelStyle.m_shadow.m_style);
             SetCurrentValue(ValueLabelSettingsProperty, m_valueLabelStyle);
         }
         /// <summary>
         /// Builds the default series title: hidden, red text, shadow off with a semi-transparent
-        /// black drop color and a 1,1 offset, mirrored into its dependency properties.
+        /// black drop color and a 1,1 offset, kept in the title's fields.
         /// </summary>
         private void CreateTitle()
         {
@@ -493,14 +482,6 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_title.m_shadow.m_offset.m_iY = 1;
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_strTitleText = "";
-            m_title.SetCurrentValue(TitleBase.VisibleProperty, m_title.m_bVisible);
-            m_title.SetCurrentValue(TitleBase.AngleProperty, m_title.m_dAngle);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartExtensions.ToColor(m_title.m_color));
-            m_title.m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ChartExtensions.ToColor(m_title.m_shadow.m_color));
-            m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_title.m_shadow.m_offset.m_iX);
-            m_title.m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_title.m_shadow.m_offset.m_iY);
-            m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
-            m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
             SetCurrentValue(TitleProperty, m_title);
         }
 
@@ -1275,7 +1256,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 return PointDouble3D.amzje;
             }
-            SharpDX.Ray ray = m_Chart.lmtbs.anbty(new SharpDX.Vector2(location.X, location.Y));
+            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(location.X, location.Y)); // 016 ConvertScreenCoordToRayFromCameraLocation
             // Hit testing is forced on for the cursor search even when user interaction is off,
             // and the old setting is restored on both paths.
             bool userInteraction = m_bUserInteraction;

@@ -1736,8 +1736,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
       SharpDX.Vector2 pos_screen_dip1, pos_screen_dip2;
 
       // Line segment end points on screen
-      pos_screen_dip1 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoord(start3d, useDIP);
-      pos_screen_dip2 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoord(end3d, useDIP);
+      pos_screen_dip1 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoordVector(start3d, useDIP);
+      pos_screen_dip2 = m_Chart.m_view3D.Convert3DWorldCoordToScreenCoordVector(end3d, useDIP);
 
       PointFloat p1 = new PointFloat(pos_screen_dip1.X, pos_screen_dip1.Y);
       PointFloat p2 = new PointFloat(pos_screen_dip2.X, pos_screen_dip2.Y);
@@ -2120,7 +2120,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     PointDouble3D IDataCursor<PointDouble3D>.ycqvk(PointFloat targetPoint, DataCursor.DataCursor cursor, out PointFloat locatedPoint, out float distance)
     {
       CursorSearchState state = new CursorSearchState();
-      state.TargetPoint = targetPoint;
+      state.TargetPoint = ChartExtensions.PointToPointRD(targetPoint);
       state.Series = this;
 
       locatedPoint = PointFloat.NaN;
@@ -2154,7 +2154,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           screenPos.X = this.m_sortedPoints[i].ScreenPosition.X;
           screenPos.Y = this.m_sortedPoints[i].ScreenPosition.Y;
 
-          float dist = MathRoutines.npnyk(state.TargetPoint, screenPos);
+          float dist = MathRoutines.RelativeDistanceOfPoints(state.TargetPoint, ChartExtensions.PointToPointRD(screenPos));
           if (dist < distance)
           {
             distance = dist;
@@ -2287,22 +2287,22 @@ namespace ElvaRo.WinForms.Charting.Series3D
             if (Single.IsNaN(loc.Distance))
             {
               // closest possible point (point cursor)
-              loc.Distance = MathRoutines.npnyk(state.TargetPoint, loc.Start);
+              loc.Distance = MathRoutines.RelativeDistanceOfPoints(state.TargetPoint, loc.Start);
               if (loc.Distance < distance)
               {
                 distance = loc.Distance;
-                locatedPoint = loc.Start;
+                locatedPoint = ChartExtensions.PointRDToPoint(loc.Start);
                 loc.Index = this.m_cursorScreenPoints[i - 1].Index;
                 this.m_iCursorTrackIndex = i - 1;
                 state.OnLine = false;
               }
 
               // Test second point
-              loc.Distance = MathRoutines.npnyk(state.TargetPoint, loc.End);
+              loc.Distance = MathRoutines.RelativeDistanceOfPoints(state.TargetPoint, loc.End);
               if (loc.Distance < distance)
               {
                 distance = loc.Distance;
-                locatedPoint = loc.End;
+                locatedPoint = ChartExtensions.PointRDToPoint(loc.End);
                 loc.Index = pointsNext.Index;
                 this.m_iCursorTrackIndex = i;
                 state.OnLine = false;
@@ -2312,7 +2312,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             else if (loc.Distance < distance)
             {
               // hit happened between two points (line cursor)...
-              locatedPoint = loc.Closest;
+              locatedPoint = ChartExtensions.PointRDToPoint(loc.Closest);
               state.OnLine = true;
               loc.Index = this.m_cursorScreenPoints[i - 1].Index;
               this.m_iCursorTrackIndex = i - 1;
@@ -2507,7 +2507,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
       // is on the segment.
       if (segment.Distance < segment.Tolerance)
       {
-        locatedPoint = segment.Closest;
+        locatedPoint = ChartExtensions.PointRDToPoint(segment.Closest);
         segment.Index = index;
         m_fCursorSegmentRatio = GetSegmentRatio(segment.Start, segment.End, segment.Closest);
         distance = 0f;
@@ -3058,7 +3058,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
     /// </summary>
     private struct CursorSearchState
     {
-      public PointFloat TargetPoint;
+      public RenderingDefinitions.PointFloat TargetPoint;
       public PointLineSeries3D Series;
       public bool OnLine;
     }
@@ -3069,9 +3069,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
     private struct SegmentSearchState
     {
       public float Distance;
-      public PointFloat Start;
-      public PointFloat End;
-      public PointFloat Closest;
+      public RenderingDefinitions.PointFloat Start;
+      public RenderingDefinitions.PointFloat End;
+      public RenderingDefinitions.PointFloat Closest;
       public float Tolerance;
       public int Index;
     }

@@ -695,7 +695,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual bool HandleDeviceMove(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             // Events are ignored while the chart is in any state other than Normal.
-            if (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_eChartState != LightningChart.ChartState.Normal)
+            if (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.lmtfr != LightningChart.dgjsz.phltk)
                 return false;
 
             bool bDevicehandled = false;
@@ -761,14 +761,14 @@ namespace ElvaRo.WinForms.Charting.Views
                         // Handle cursor
                         userInteractive.SetProperCursor();
 
-                        if (userInteractive.m_bObjectWaitingForPositionChangeCheck)
+                        if (userInteractive.m_bFireUserInteractiveEvent)
                             bOnSeriesUpdate = true;
                     }
                 }
 
                 if (this.m_Chart.m_chartType == ActiveView.ViewXY && this.m_Chart.m_viewXY.anabi == View2D.trkou.anabk)
                 {
-                    bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
+                    bOnSeriesUpdate |= this.m_Chart.m_viewXY.natqw;
                 }
 
                 if (this.IsAssociatedDataCursorVisible(this.FetchAssociatedDataCursor()))
@@ -801,7 +801,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         }
                         this.m_mouseOverUserInteractiveObject_Current = null;
                         if (this.m_Chart.m_chartType == ActiveView.ViewXY)
-                            bOnSeriesUpdate |= this.m_Chart.m_viewXY.m_currentMouseInteraction == View2D.EMouseInteraction.PanningView && this.m_Chart.m_viewXY.m_bMouseHandledByInteractiveChart;
+                            bOnSeriesUpdate |= this.m_Chart.m_viewXY.anabi == View2D.trkou.anabl && this.m_Chart.m_viewXY.natqw;
                     }
                 }
                 else
@@ -825,7 +825,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     ViewXY.ViewXY viewXY = this.m_Chart.m_viewXY;
                     if (viewXY.anabi == View2D.trkou.anabm)
                     {
-                        bOnSeriesUpdate = viewXY.m_bMouseHandledByInteractiveChart;
+                        bOnSeriesUpdate = viewXY.natqw;
                         bRefreshAfterCursor = bOnSeriesUpdate;
                     }
                     viewXY.anabi = View2D.trkou.amwmd;
@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     if (this.m_mouseOverUserInteractiveObject_Current != null)
                     {
-                        this.m_mouseOverUserInteractiveObject_Current.m_eLastButtonEventArgs = eventArguments;
+                        this.m_mouseOverUserInteractiveObject_Current.m_tievent = eventArguments;
                     }
 
                     bDevicehandled = true;
@@ -890,7 +890,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     this.m_mouseOverUserInteractiveObject_Current = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     if (this.m_mouseOverUserInteractiveObject_Current != null)
                     {
-                        this.m_mouseOverUserInteractiveObject_Current.m_eLastButtonEventArgs = eventArguments;
+                        this.m_mouseOverUserInteractiveObject_Current.m_tievent = eventArguments;
                     }
 
                     bDevicehandled = true;
@@ -927,7 +927,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         LegendBoxBase legendBox = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as LegendBoxBase;
                         if (eventType != UserInteractiveDeviceEventType.Moved)
                         {
-                            legendBox.HandleStateChangeStopInteraction();
+                            legendBox.IsItemActive();
                         }
                     }
                     return true;
@@ -940,17 +940,17 @@ namespace ElvaRo.WinForms.Charting.Views
                     // interaction and has its draw data freed.
                     if (userInteractedMibBackup != null && userInteractedMibBackup != userInteractedMibNow)
                     {
-                        bOnSeriesUpdate |= userInteractedMibBackup.m_bObjectWaitingForPositionChangeCheck;
+                        bOnSeriesUpdate |= userInteractedMibBackup.m_bFireUserInteractiveEvent;
                         if (userInteractedMibBackup.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             SetInteractiveObjectToIdle(userInteractedMibBackup);
                             userInteractedMibBackup.m_eInteractionPrev = UserInteractiveObject.InteractionState.IdleOver;
                         }
-                        userInteractedMibBackup.HandleStateChangeStopInteraction();
+                        userInteractedMibBackup.IsItemActive();
                         DisposeUserInteractiveObject(userInteractedMibBackup);
                     }
 
-                    if (!userInteractedMibNow.HandleStateChangeStopInteraction() && userInteractedMibNow is AnnotationBase)
+                    if (!userInteractedMibNow.IsItemActive() && userInteractedMibNow is AnnotationBase)
                     {
                         AnnotationBase annotation = userInteractedMibNow as AnnotationBase;
                         if (annotation.m_eInteraction == UserInteractiveObject.InteractionState.Resize ||
@@ -960,14 +960,14 @@ namespace ElvaRo.WinForms.Charting.Views
                             // stopping the interaction already handled it.
                             if (eventType == UserInteractiveDeviceEventType.ButtonDown)
                             {
-                                annotation.FinalizeTransform();
+                                annotation.pabmg();
                             }
                         }
                     }
 
                     userInteractedMibNow.SetProperCursor();
 
-                    bOnSeriesUpdate |= userInteractedMibNow.m_bObjectWaitingForPositionChangeCheck;
+                    bOnSeriesUpdate |= userInteractedMibNow.m_bFireUserInteractiveEvent;
 
                     if (bOnSeriesUpdate)
                     {
@@ -1004,11 +1004,11 @@ namespace ElvaRo.WinForms.Charting.Views
                     SetInteractiveObjectToIdle(userInteractedMibBackup);
                 }
 
-                if (userInteractedMibBackup.m_bObjectWaitingForPositionChangeCheck)
+                if (userInteractedMibBackup.m_bFireUserInteractiveEvent)
                 {
                     DisposeUserInteractiveObject(userInteractedMibBackup);
                 }
-                userInteractedMibBackup.HandleStateChangeStopInteraction();
+                userInteractedMibBackup.IsItemActive();
                 userInteractedMibBackup.SetProperCursor();
             }
             else
@@ -1020,10 +1020,10 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // A redraw is requested only when no render is pending or no update is in
                 // progress.
-                bOnSeriesUpdate = this.m_Chart.m_iPendingRenderCount == 0 || !(this.m_Chart.m_updateCounter > 0);
+                bOnSeriesUpdate = this.m_Chart.lmtcq == 0 || !(this.m_Chart.m_updateCounter > 0);
             }
 
-            if (bOnSeriesUpdate || (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_bForceRefresh))
+            if (bOnSeriesUpdate || (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.lmtfp))
             {
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
@@ -1080,7 +1080,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         AxisY axisY = currentMouseOverObject as AxisY;
                         // Set the cursor to Drag & Drop if the axis under mouse cursor is not the same as the axis that
                         // the series belong to and the series can be dropped on it.
-                        if (axisY != seriesXY.m_axisY && axisY.m_bAllowSeriesDragDrop && axisY.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
+                        if (axisY != seriesXY.m_axisY && axisY.m_bAllowSeriesDragDrop && axisY.m_eOverlapState == AxisXYBase.OverlapState.RectLine && !seriesXY.m_bDisableDragging)
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
@@ -1098,7 +1098,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     if (currentMouseOverObject is AxisX)
                     {
                         AxisX axisX = currentMouseOverObject as AxisX;
-                        if (axisX != seriesXY.m_axisX && axisX.m_bAllowSeriesDragDrop && axisX.MouseGesture == AxisXYBase.EMouseGesture.SeriesDragDrop && !seriesXY.m_bDisableDragging)
+                        if (axisX != seriesXY.m_axisX && axisX.m_bAllowSeriesDragDrop && axisX.m_eOverlapState == AxisXYBase.OverlapState.RectLine && !seriesXY.m_bDisableDragging)
                         {
                             SetChartCursor(MouseCursors.DragDrop);
                             return;
@@ -1138,15 +1138,15 @@ namespace ElvaRo.WinForms.Charting.Views
                 bool isZoomEnabled = viewXY.m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction.Zoom || viewXY.m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction.Zoom;
 
                 bool bHandleCursor = false;
-                var renderingSize = this.m_Chart.GetRenderingSize();
+                var renderingSize = this.m_Chart.GetModifierKeys();
                 if (viewXY.anabi == View2D.trkou.anabk || (isZoomEnabled && currentMouseOverObject == null))
                 {
-                    bHandleCursor = viewXY.zoomingOnProcess(renderingSize);
+                    bHandleCursor = viewXY.ZoomingIntent(renderingSize);
                 }
 
-                if (!bHandleCursor && viewXY.anabi == View2D.trkou.anabo && viewXY.m_bPanningView)
+                if (!bHandleCursor && viewXY.anabi == View2D.trkou.anabo && viewXY.natrj)
                 {
-                    bHandleCursor = viewXY.panOnProcess(renderingSize);
+                    bHandleCursor = viewXY.PanningIntent(renderingSize);
                 }
 
                 if (!bHandleCursor && currentMouseOverObject == null)
@@ -1177,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     {
                         SetChartCursor(MouseCursors.Pan);
                     }
-                    else if (view3d.m_eFitResult != EFitResult.None)
+                    else if (view3d.natxl != ElvaRo.RenderingDefinitions.ZoomBoxStyle.None)
                     {
                         SetChartCursor(MouseCursors.Cross);
                     }
@@ -1806,7 +1806,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // Legend boxes and bands moved as a whole take the capture even when another
                 // object already holds it.
-                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || item is LegendBoxBase || (item is Band && (item as Band).m_bMovingWholeBand))
+                if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null || item is LegendBoxBase || (item is Band && (item as Band).m_bIsOverBorder))
                 {
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                     if (this.m_mouseOverUserInteractiveObject_Current != item)
@@ -1952,26 +1952,26 @@ namespace ElvaRo.WinForms.Charting.Views
             }
             // Always set, even when already idle, so the next dispatch re-checks the object's
             // position.
-            mib.m_bObjectWaitingForPositionChangeCheck = true;
+            mib.m_bFireUserInteractiveEvent = true;
 
             if (mib is AxisXYBase)
             {
-                (mib as AxisXYBase).m_enumProximatedHighlight = AxisXYBase.EProximatedHighlight.None;
-                (mib as AxisXYBase).MouseGesture = AxisXYBase.EMouseGesture.None;
+                (mib as AxisXYBase).m_enumMouseActionState = AxisXYBase.AxisAction.Idle;
+                (mib as AxisXYBase).m_eOverlapState = AxisXYBase.OverlapState.NotOver;
             }
             else if (mib is Axis3DBase)
             {
-                (mib as Axis3DBase).m_enumProximatedHighlight = Axis3DBase.EProximatedHighlight.None;
-                (mib as Axis3DBase).MouseGesture = Axis3DBase.EMouseGesture.None;
-                (mib as Axis3DBase).Scrollingflag = true;
+                (mib as Axis3DBase).m_dragMode = Axis3DBase.DragMode.None;
+                (mib as Axis3DBase).m_hitPart = Axis3DBase.HitPart.None;
+                (mib as Axis3DBase).m_bNeedsRedraw = true;
             }
             else if (mib is AnnotationBase)
             {
-                (mib as AnnotationBase).m_bObjectWaitingForPositionChangeCheck = true;
+                (mib as AnnotationBase).m_bFireUserInteractiveEvent = true;
             }
             else if (mib is Band)
             {
-                (mib as Band).m_bMovingWholeBand = false;
+                (mib as Band).m_bIsOverBorder = false;
             }
             else if (mib is SeriesBaseXY)
             {
@@ -1988,7 +1988,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 UserInteractiveObject tmp = this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 SetInteractiveObjectToIdle(tmp);
-                tmp.HandleStateChangeStopInteraction();
+                tmp.IsItemActive();
                 this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
             }
 

@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="pickRay">Mouse cursor picking ray.</param>
         /// <param name="mouseOverStatus">Change of the mouse-over status.</param>
         /// <returns>True if the interaction state changed.</returns>
-        internal virtual bool GenerateMouseEvent(UserInteractiveDeviceEventArgs mouseEvent, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, global::MouseOverChange mouseOverStatus)
+        internal virtual bool GenerateMouseEvent(UserInteractiveDeviceEventArgs mouseEvent, UserInteractiveDeviceEventType eventType, SharpDX.Ray pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus mouseOverStatus)
         {
             // Disabling interaction resets the state to Idle without reporting a change, even if
             // the item was hovered before.
@@ -610,13 +610,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_iMouseY = y;
             m_eInteractionPrev = m_eInteraction;
 
-            if (mouseOverStatus == global::MouseOverChange.NowOver)
+            if (mouseOverStatus == ElvaRo.Common.InternalEnums.PositionOverStatus.Over)
                 m_bMouseOverItem = true;
-            if (mouseOverStatus == global::MouseOverChange.JustLeft)
+            if (mouseOverStatus == ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
                 m_bMouseOverItem = false;
             // On hover the over state is recomputed by an actual ray test. NowOver and JustLeft
             // are taken from the caller as they are.
-            if (mouseOverStatus == global::MouseOverChange.OnHover)
+            if (mouseOverStatus == ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown)
             {
                 float distance = 0.0f;
                 m_bMouseOverItem = IsPositionOver(m_iMouseX, m_iMouseY, pickRay, out distance);

@@ -447,15 +447,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         }
 
         /// <summary>
-        /// Series draw data is always freed. The bitmapOnly flag limits only the bitmap release
-        /// that follows.
+        /// Series draw data is always freed. The annotations are then freed with EngineChanged when
+        /// bitmapOnly is set, else NeedsUpdateData (016 FreeAllSeriesDrawData's engineChanged).
         /// </summary>
         internal override void InvalidateDrawData(bool bitmapOnly = false) {
 
             foreach ( SeriesBase3D series3D in GetAll3DSeries() )
                 series3D.FreeDrawData();
 
-            FreeObjectsInternalBitmap( bitmapOnly ? eFreeDrawDataRange.BITMAP : eFreeDrawDataRange.ALL );
+            FreeObjectsInternalBitmap( bitmapOnly ? ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged : ElvaRo.Common.InternalEnums.FreeDrawDataReason.NeedsUpdateData );
         }
 
         internal void FreeAllBarSeriesDrawData() {
@@ -674,7 +674,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
         /// <summary>
         /// The base bitmaps are freed first. Then annotations release draw data of the same range.
         /// </summary>
-        internal void FreeObjectsInternalBitmap(eFreeDrawDataRange freeMode = eFreeDrawDataRange.ALL) {
+        internal override void FreeObjectsInternalBitmap(ElvaRo.Common.InternalEnums.FreeDrawDataReason freeMode = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged) {
 
             base.FreeObjectsInternalBitmap(freeMode);
 
@@ -846,7 +846,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
                     if ( annotation.natwa == axis || annotation.natwb == axis || annotation.natwc == axis ) {
 
-                        annotation.FreeDrawData( ElvaRo.RenderingDefinitions.eFreeDrawDataRange.BITMAP );
+                        annotation.FreeDrawData( ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged );
                     }
                 }
             }

@@ -630,7 +630,7 @@ using ElvaRo.Common.InternalEnums;
       {
         this.wsnvw();
         // Camera changes clear axis and wall caches, because both depend on the view matrix.
-        this.ysdbm(FreeDrawDataReason.PropertyChanged);
+        this.FreeObjectsInternalBitmap(FreeDrawDataReason.PropertyChanged);
         this.dgneh();
         canResetDataCursor = true;
         if (((ChildPropertyChangedFlags) propertyFlags).HasFlag(ChildPropertyChangedFlags.View3DRotationAndOrZoomChanged))
@@ -654,7 +654,7 @@ using ElvaRo.Common.InternalEnums;
         this.dgneh();
         this.InvalidateDrawData(false);
         this.FreeAllMeshModelBuffers();
-        this.ysdbm(FreeDrawDataReason.PropertyChanged);
+        this.FreeObjectsInternalBitmap(FreeDrawDataReason.PropertyChanged);
         this.FreeAllPolygonObjectsData();
         this.FreeAllRectangleObjectsData();
         foreach (SeriesBase3D s in this.GetAll3DSeries())
@@ -773,7 +773,7 @@ using ElvaRo.Common.InternalEnums;
       this.InvalidateDrawData(false);
       this.FreeAllPolygonObjectsData();
       this.FreeAllRectangleObjectsData();
-      this.ysdbm(natol);
+      this.FreeObjectsInternalBitmap(natol);
       
       // Free ping pong background image
       if (this.natxx != null)

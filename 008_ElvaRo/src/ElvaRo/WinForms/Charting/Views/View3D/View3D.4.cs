@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (skipObject is WallBase)
                 {
-                    (skipObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    (skipObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is SeriesBase3D)
                 {
@@ -134,15 +134,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (skipObject is MeshModel)
                 {
-                    (skipObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    (skipObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is VolumeModel)
                 {
-                    (skipObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    (skipObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (skipObject is Rectangle3D)
                 {
-                    (skipObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    (skipObject as Rectangle3D).GenerateMouseEvent(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
 
                 }
 
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (idleObject is WallBase)
                 {
-                    mouseInside3DObject = (idleObject as WallBase).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    mouseInside3DObject = (idleObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is SeriesBase3D)
                 {
@@ -344,15 +344,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else if (idleObject is MeshModel)
                 {
-                    mouseInside3DObject = (idleObject as MeshModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    mouseInside3DObject = (idleObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is VolumeModel)
                 {
-                    mouseInside3DObject = (idleObject as VolumeModel).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    mouseInside3DObject = (idleObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is Rectangle3D)
                 {
-                    mouseInside3DObject = (idleObject as Rectangle3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
+                    mouseInside3DObject = (idleObject as Rectangle3D).GenerateMouseEvent(eventArguments, eventType, m_pickRay, default(ElvaRo.Common.InternalEnums.PositionOverStatus));
                 }
                 else if (idleObject is Polygon3D)
                 {

@@ -27,6 +27,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // dimension changes and built by LanneRen.10's target-point drawing; declared in no 008 piece.
         [NonSerialized]
         internal ElvaRo.RenderingEngine.DrawData natyd;
+        // natol: the reason handed to the last FreeDrawData (016 ViewBase m_freeDrawDataReason), set by View3D.3's dgnec
+        // (016 View3D.4 FreeDrawData(reason)) and passed on to the annotations and the data cursor; declared in no 008 piece.
+        [NonSerialized]
+        internal ElvaRo.Common.InternalEnums.FreeDrawDataReason natol;
         // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;

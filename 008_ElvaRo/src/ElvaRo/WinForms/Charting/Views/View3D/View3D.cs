@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Series3D;
 using SharpDX;
 using ElvaRo.RenderingDefinitions;
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // the walls' grid-strip choice (016 View3D sets the same per wall)
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -392,7 +393,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallBottom = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Bottom);
                 m_wallBottom.m_bVisible = true;
-                m_wallBottom.m_wallGridStrips = WallGridStrips.SwitchEvery;
+                m_wallBottom.m_wallGridStrips = WallGridStrip.Both;
                 m_listWallsInWalls1D.Add(m_wallBottom);
             }
         }
@@ -410,7 +411,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallTop = new WallXZ(this, ElvaRo.WinForms.Charting.WallType.Top);
                 m_wallTop.m_bVisible = false;
-                m_wallTop.m_wallGridStrips = WallGridStrips.SwitchEvery;
+                m_wallTop.m_wallGridStrips = WallGridStrip.Both;
                 m_listWallsInWalls1D.Add(m_wallTop);
             }
         }
@@ -425,7 +426,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallLeft = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Left);
                 m_wallLeft.m_bVisible = true;
-                m_wallLeft.m_wallGridStrips = WallGridStrips.SwitchEveryDimOne;
+                m_wallLeft.m_wallGridStrips = WallGridStrip.Dim1;
                 m_listWallsInWalls1D.Add(m_wallLeft);
             }
         }
@@ -443,7 +444,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 m_wallRight = new WallYZ(this, ElvaRo.WinForms.Charting.WallType.Right);
                 m_wallRight.m_bVisible = true;
-                m_wallRight.m_wallGridStrips = WallGridStrips.SwitchEveryDimOne;
+                m_wallRight.m_wallGridStrips = WallGridStrip.Dim1;
                 m_listWallsInWalls1D.Add(m_wallRight);
             }
         }
@@ -465,7 +466,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // same colour.
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
-                m_wallBack.m_wallGridStrips = WallGridStrips.SwitchEveryDimTwo;
+                m_wallBack.m_wallGridStrips = WallGridStrip.Dim2;
                 m_listWallsInWalls1D.Add(m_wallBack);
             }
         }
@@ -488,7 +489,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // takes the saved Dim1.
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
                 ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
-                m_wallFront.m_wallGridStrips = WallGridStrips.SwitchEveryDimTwo;
+                m_wallFront.m_wallGridStrips = WallGridStrip.Dim2;
                 m_listWallsInWalls1D.Add(m_wallFront);
             }
         }

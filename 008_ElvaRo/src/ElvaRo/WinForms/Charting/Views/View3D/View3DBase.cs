@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal RenderingEngineBase.Material m_materialDiffuse;
 
-        internal Light3DCollection m_listLights;
+        internal Light3DList m_listLights; // the first-commit list type (ViewPie3D.Construct assigns a Light3DList; 011 a List<Light3D>)
 
         [NonSerialized]
         internal bool m_bSortingDirty = true;
@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_camera != null)
                 m_camera.Dispose();
             m_camera = new Camera3D(this);
-            m_camera.ResetToLegacy3DPreset(PredefinedCamera.Default);
+            m_camera.UpdateViewParameters(PredefinedCamera.Default); // 016 SetPredefinedCameraWithoutRefresh
             SetCurrentValue(CameraProperty, m_camera);
         }
 
@@ -389,7 +389,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         internal void RotateCamera(Double2 delta, uint pointerIntPtr)
         {
-            if (m_camera != null) m_camera.RotateCameraDelta(delta * GetRotationRate(), pointerIntPtr);
+            if (m_camera != null) m_camera.SetHoriz_TargetCoordinate(delta * GetRotationRate(), pointerIntPtr); // 016 StartRotate
             m_bRotationInProgress = true;
         }
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Each iteration writes only result[pointIndex]. The axis factors are computed once
             // before the loop, so the lambda only reads shared state.
-            Parallel.For(0, iMaxCount, ParallelSettings.Options, pointIndex =>
+            Parallel.For(0, iMaxCount, SM.DefaultParallelOptions, pointIndex =>
             {
                 //X
                 if (xAxis.m_scaleType == ScaleType.Linear)
@@ -578,12 +578,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             Axis3DBase yAxis = series.m_YAxis;
             Axis3DBase zAxis = series.m_ZAxis;
 
-            bool bIsDataBreaking = series.IsDataBreakingEnabled();
+            bool bIsDataBreaking = series.IsBreakingEnabled();
             bool bIsDataBreakingModeNan = false;
             double dDataBreakingValue = 0;
             if (bIsDataBreaking)
             {
-                bIsDataBreakingModeNan = series.m_dataBreaking.IsNaNMode;
+                bIsDataBreakingModeNan = series.m_dataBreaking.m_bNaNValue; // 016 m_bValueIsNaN
                 dDataBreakingValue = series.m_dataBreaking.m_dValue;
             }
 
@@ -810,7 +810,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Parallel.For is used only above 100000 points, where the work outweighs thread
             // scheduling. Each index writes only its own slot, so no locking is needed.
             if (100000 < iMaxCount)
-                Parallel.For(0, iMaxCount, ParallelSettings.Options, calcPoint);
+                Parallel.For(0, iMaxCount, SM.DefaultParallelOptions, calcPoint);
             else
                 for (int i = 0; i < iMaxCount; ++i)
                     calcPoint.Invoke(i);
@@ -840,7 +840,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             Vector3 tVector = m_camera.relativeViewPos - ChartExtensions.Point3DToVector3(point);
             tVector.Normalize();
-            return point + Utils.ToPointFloat3D(tVector * distance);
+            Vector3 vMoved = ChartExtensions.Point3DToVector3(point) + tVector * distance;
+            return new PointFloat3D(vMoved.X, vMoved.Y, vMoved.Z);
         }
 
         /// <summary>Returns the points moved towards the camera by the given distance.</summary>
@@ -957,12 +958,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             ChartExtensions.DisposeEach(m_listLights); m_listLights.Clear(); // 016 m_listLights.DisposeAllAndClear()
 
-            // Lights are enabled at creation only when there is no chart or the chart is
-            // initialized. Otherwise chart updates are suspended under the draw lock while the
-            // lights are added.
-            bool bEnableCreatedLights = OwnerChart == null || (OwnerChart != null && OwnerChart.IsInitialized);
+            // Lights made with no chart or while the chart's constructor runs (lmtfu, 016
+            // m_bConstructorRunning) are marked constructor-created. Otherwise chart updates are
+            // suspended under the draw lock while the lights are added.
+            bool bInFrameWorkStartupBlock = OwnerChart == null || (OwnerChart != null && OwnerChart.lmtfu);
 
-            if (!bEnableCreatedLights && OwnerChart != null)
+            if (!bInFrameWorkStartupBlock && OwnerChart != null)
             {
                 object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
@@ -980,9 +981,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
             }
 
-            if (scheme == LightingScheme.DirectionalAndPointOfLight)
+            if (scheme == LightingScheme.Default)
             {
-                Light3D dl1 = new Light3D(this, bEnableCreatedLights);
+                Light3D dl1 = new Light3D(this, bInFrameWorkStartupBlock);
                 dl1.m_type = LightType.Directional;
                 dl1.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 dl1.m_target.SetValues(0, 0, 0);
@@ -991,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 dl1.Enabled = dl1.m_bEnabled;
                 m_listLights.Add(dl1);
 
-                Light3D l1 = new Light3D(this, bEnableCreatedLights);
+                Light3D l1 = new Light3D(this, bInFrameWorkStartupBlock);
                 l1.m_type = LightType.PointOfLight;
                 l1.m_location.SetValues(0, DimensionsY, -60);
                 l1.m_bLocationFromCamera = false;
@@ -1009,7 +1010,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (scheme == LightingScheme.DarkPointOfLightAndDirectionalFromCamera)
             {
-                Light3D dl2 = new Light3D(this, bEnableCreatedLights);
+                Light3D dl2 = new Light3D(this, bInFrameWorkStartupBlock);
                 dl2.m_type = LightType.Directional;
                 dl2.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 dl2.m_target.SetValues(0, 0, 0);
@@ -1018,7 +1019,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 dl2.Enabled = dl2.m_bEnabled;
                 m_listLights.Add(dl2);
 
-                Light3D l3 = new Light3D(this, bEnableCreatedLights);
+                Light3D l3 = new Light3D(this, bInFrameWorkStartupBlock);
                 l3.m_type = LightType.PointOfLight;
                 l3.m_location.SetValues(0, DimensionsY, -60);
                 // The attenuation terms are the new light's own values multiplied by 10, which
@@ -1038,7 +1039,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else if (scheme == LightingScheme.DirectionalFromCamera)
             {
-                Light3D l4 = new Light3D(this, bEnableCreatedLights);
+                Light3D l4 = new Light3D(this, bInFrameWorkStartupBlock);
                 l4.m_type = LightType.Directional;
                 l4.m_location.SetValues(-m_dimensions.m_dWidth / 4d, m_dimensions.m_dHeight, -m_dimensions.m_dDepth * 2d);
                 l4.m_target.SetValues(0, 0, 0);
@@ -1054,7 +1055,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (scheme == LightingScheme.DiscoCMY)
             {
                 double dAttn0 = 0.01, dAttn1 = 0.03, dAttn2 = 0.0001;
-                Light3D l5 = new Light3D(this, bEnableCreatedLights);
+                Light3D l5 = new Light3D(this, bInFrameWorkStartupBlock);
                 l5.m_type = LightType.PointOfLight;
                 l5.m_location.SetValues(-30, DimensionsY, -30);
                 l5.m_bLocationFromCamera = false;
@@ -1074,7 +1075,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l5.AttenuationQuadratic = l5.m_dAttn2;
                 m_listLights.Add(l5);
 
-                Light3D l6 = new Light3D(this, bEnableCreatedLights);
+                Light3D l6 = new Light3D(this, bInFrameWorkStartupBlock);
                 l6.m_type = LightType.PointOfLight;
                 l6.m_location.SetValues(30, DimensionsY, -30);
                 l6.m_bLocationFromCamera = false;
@@ -1094,7 +1095,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l6.AttenuationQuadratic = l6.m_dAttn2;
                 m_listLights.Add(l6);
 
-                Light3D l7 = new Light3D(this, bEnableCreatedLights);
+                Light3D l7 = new Light3D(this, bInFrameWorkStartupBlock);
                 l7.m_type = LightType.PointOfLight;
                 l7.m_location.SetValues(0, DimensionsY, 30);
                 l7.m_bLocationFromCamera = false;
@@ -1117,7 +1118,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             else if (scheme == LightingScheme.DiscoRGB)
             {
                 double dAttn0 = 0.3, dAttn1 = 0.005, dAttn2 = 0.0001;
-                Light3D l8 = new Light3D(this, bEnableCreatedLights);
+                Light3D l8 = new Light3D(this, bInFrameWorkStartupBlock);
                 l8.m_type = LightType.PointOfLight;
                 l8.m_location.SetValues(-30, DimensionsY, -30);
                 l8.m_bLocationFromCamera = false;
@@ -1137,7 +1138,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l8.AttenuationQuadratic = l8.m_dAttn2;
                 m_listLights.Add(l8);
 
-                Light3D l9 = new Light3D(this, bEnableCreatedLights);
+                Light3D l9 = new Light3D(this, bInFrameWorkStartupBlock);
                 l9.m_type = LightType.PointOfLight;
                 l9.m_location.SetValues(30, DimensionsY, -30);
                 l9.m_bLocationFromCamera = false;
@@ -1157,7 +1158,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 l9.AttenuationQuadratic = l9.m_dAttn2;
                 m_listLights.Add(l9);
 
-                Light3D l10 = new Light3D(this, bEnableCreatedLights);
+                Light3D l10 = new Light3D(this, bInFrameWorkStartupBlock);
                 l10.m_type = LightType.PointOfLight;
                 l10.m_location.SetValues(0, DimensionsY, 30);
                 l10.m_bLocationFromCamera = false;
@@ -1181,7 +1182,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // none of the branches.
             m_iLightCount = m_listLights.Count;
 
-            if (!bEnableCreatedLights && OwnerChart != null)
+            if (!bInFrameWorkStartupBlock && OwnerChart != null)
             {
                 object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
@@ -1208,17 +1209,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             SetPredefinedLightingSchemeWithoutRefresh(scheme);
             if (OwnerChart == null)
                 return;
-            // A refresh is requested only when the view has an owner chart.
-            OwnerChart.RequestRefresh();
+            // A redraw is requested only when the view has an owner chart (016 DrawChart).
+            OwnerChart.CheckNonActivatedHandling();
         }
 
         /// <summary>
         /// Creates the default lights.
         /// </summary>
         /// <returns>Collection of default lights.</returns>
-        public static Light3DCollection CreateDefaultLights()
+        public static Light3DList CreateDefaultLights()
         {
-            Light3DCollection lights = new Light3DCollection();
+            Light3DList lights = new Light3DList();
             // These lights are created without an owner view. They are returned in a new
             // collection each call.
             Light3D directionalLight = new Light3D();
@@ -1315,16 +1316,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         foreach (Rectangle3D rectangle in view3D.m_listRectangles)
                         {
                             rectangle.m_size.SetValues(rectangle.m_size.m_dWidth * scaleFactor, rectangle.m_size.m_dHeight * scaleFactor);
-                            rectangle.m_bSizeChanged = true;
+                            rectangle.m_bDirty = true; // 016 m_bIsDrawDataDirty
                         }
                     }
                 }
-                // Width and height are written to the fields first and then mirrored to the
-                // dependency properties, so the property values match the fields.
+                // Width and height are written to the fields (the WinForms SizeDoubleXYZ has no
+                // dependency properties to mirror them to).
                 m_dimensions.m_dWidth *= scaleFactor;
                 m_dimensions.m_dHeight *= scaleFactor;
-                m_dimensions.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_dimensions.m_dWidth);
-                m_dimensions.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_dimensions.m_dHeight);
                 m_dimensions.Depth *= scaleFactor;
             }
             else if (zoomDirection < 0)
@@ -1338,14 +1337,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         {
                             rectangle.m_size.m_dWidth /= scaleFactor;
                             rectangle.m_size.m_dHeight /= scaleFactor;
-                            rectangle.m_bSizeChanged = true;
+                            rectangle.m_bDirty = true; // 016 m_bIsDrawDataDirty
                         }
                     }
                 }
                 m_dimensions.m_dWidth /= scaleFactor;
                 m_dimensions.m_dHeight /= scaleFactor;
-                m_dimensions.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_dimensions.m_dWidth);
-                m_dimensions.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_dimensions.m_dHeight);
                 m_dimensions.Depth /= scaleFactor;
             }
             // The camera-changed event is raised even when the direction is 0.
@@ -1383,17 +1380,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 ZoomToDataAndLabels();
             else
             {
-                DebugLog.Write(StringTable.Get(44579));
-
-                AddWarningError(
-                    MessageSeverity.Warning,
-                    MessageType.MissingImplementation,
-                    StringTable.Get(44566),
-                    null,
-                    false,
-                    null,
-                    null
-                    );
+                // 016 ZoomToFit: a warning through the node's chart message (SendChartMessageConditional = 016 HandleChartMessage).
+                SendChartMessageConditional(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44566));
             }
         }
 
@@ -1413,8 +1401,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     ZoomToFitPerspective();
                     break;
                 default:
-                    AddWarningError(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
-                    DebugLog.Write(StringTable.Get(44725));
+                    SendChartMessageConditional(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725));
                     break;
             }
         }
@@ -1461,30 +1448,28 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float[] fResult;
             if (!TryCalcHitDistances(directions, out fResult))
             {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null);
+                SendChartMessageConditional(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572));
                 return;
             }
-
-            DebugLog.AssertEqual(fResult.Length, 4, StringTable.Get(53249));
 
             // The view area spans from the farthest point on the left to the farthest on the
             // right, and from top to bottom. Example: distances 10 left and 30 right give a width
             // of 40.
-            PointFloat vViewArea = new PointFloat(fResult[0] + fResult[2], fResult[1] + fResult[3]);
-            PointFloat vPaddingShift = new PointFloat();
+            RenderingDefinitions.PointFloat vViewArea = new RenderingDefinitions.PointFloat(fResult[0] + fResult[2], fResult[1] + fResult[3]);
+            RenderingDefinitions.PointFloat vPaddingShift = new RenderingDefinitions.PointFloat();
 
             System.Windows.Forms.Padding zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            RenderingDefinitions.PointFloat zoomMarginsF = ChartExtensions.TotalSize(zoomPadding);
 
             if (zoomMarginsF.Y > 0 || zoomMarginsF.X > 0)
             {
                 //Resize view area by the zoom padding
-                PointFloat vOriginal = vViewArea;
+                RenderingDefinitions.PointFloat vOriginal = vViewArea;
                 // The area is enlarged by the back-area to zoom-area size ratio, so that after
                 // padding the data still fills the smaller zoom area.
                 vViewArea /= ChartExtensions.SizeAsPoint(m_rectViewArea) / ChartExtensions.SizeAsPoint(MarginsRect);
 
-                PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
+                RenderingDefinitions.PointFloat vPaddingRatio = new RenderingDefinitions.PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
                 // The target is shifted by the share of the growth belonging to the right and top
                 // padding. With equal padding on both sides, the shift is half the growth.
                 vPaddingShift = (vViewArea - vOriginal) * vPaddingRatio;
@@ -1500,21 +1485,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Only the target's component in the screen plane is kept from the old target. Depth
             // along the forward axis is replaced by the computed view distance.
-            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + Utils.ProjectOnPlane(vTarget, vForward);
+            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + MathRoutines.VectorProjection(vTarget, vForward);
             Vector3 newPos = newTarget + vForward * -workVDistance;
-            m_camera.SetCameraView(newPos, newTarget, new Vector3());
+            m_camera.SetCameraLocation(newPos, newTarget, new Vector3());
 
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
-                // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(MarginsRect);
-                // The target scale is 200 units multiplied by the smaller side of the back area in
-                // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
-                // top of the camera move.
-                PointFloat vTargetPixelScale = new PointFloat(200f, 200f);
-                MathRoutines.Scale(ref vTargetPixelScale, fMinimumMarginPixels);
+                // 016 ZoomToFitOrthographic: the target is a 200x200 area widened to the margin
+                // area's aspect ratio. Legacy orthographic zoom works on the dimensions, so it is
+                // applied on top of the camera move.
+                float fAspectRatio = ChartExtensions.AspectRatio(MarginsRect);
+                RenderingDefinitions.PointFloat vTargetPixelScale = new RenderingDefinitions.PointFloat(200f, 200f);
+                MathRoutines.GrowAreaByAspectRatio(ref vTargetPixelScale, fAspectRatio);
 
-                PointFloat zoomRatio = vTargetPixelScale / vViewArea;
+                RenderingDefinitions.PointFloat zoomRatio = vTargetPixelScale / vViewArea;
                 float fbyScale = Math.Min(zoomRatio.X, zoomRatio.Y);
                 // The direction is positive for any positive ratio, so the dimensions are
                 // multiplied by the ratio.
@@ -1552,7 +1536,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
             {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
+                SendChartMessageConditional(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417));
                 return;
             }
 
@@ -1565,7 +1549,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             System.Windows.Forms.Padding zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            RenderingDefinitions.PointFloat zoomMarginsF = ChartExtensions.TotalSize(zoomPadding);
             if (zoomMarginsF.X > 0 || zoomMarginsF.Y > 0)
             {
                 // Padding is applied in pixels. The extreme point is projected to the screen,
@@ -1607,7 +1591,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The new target is where the forward line through the new position meets the forward
             // line through the old target. The view direction is kept unchanged.
             Vector3 vNewTarget = MathRoutines.VectorPlaneIntersection(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
-            m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
+            m_camera.SetCameraLocation(vNewPosition, vNewTarget, new Vector3());
         }
 
         private Vector3 OffsetPointOnScreen(Vector3 point, Vector3 planeNormal, Vector2 screenOffset)
@@ -1622,32 +1606,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #endregion
 
-        /// <summary>
-        /// Adjusts the Z target of the selected annotation by mouse wheel input.
-        /// </summary>
-        /// <param name="actionType">Device action type.</param>
-        /// <param name="inputKind">Device input kind.</param>
-        /// <param name="inputState">Device input state.</param>
-        internal void HandleDeviceWheelInput(DeviceActionType actionType, DeviceInputKind inputKind, DeviceInputState inputState)
-        {
-            // Wheel input adjusting an annotation is ignored while rotating.
-            if (m_bRotationInProgress)
-                return;
-            if (inputKind == DeviceInputKind.MouseWheel)
-            {
-                #region MouseWheel
-                if (actionType == DeviceActionType.WheelUp)
-                {
-                    AdjustSelectedAnnotationTargetZ(1);
-                }
-                else if (actionType == DeviceActionType.WheelDown)
-                {
-                    AdjustSelectedAnnotationTargetZ(-1);
-                }
-
-                #endregion
-            }
-        }
+        // 016 View3DBase.FreeAnnotationsDrawData: the base frees nothing; View3D.2's override frees its 3D annotations.
+        internal virtual void FreeObjectsInternalBitmap(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason = ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged)
+        { }
 
         // Joined from 016 View3DBase.KeyStateChanged (the chart's key handlers call it for View3D and ViewPie3D);
         // 016's m_bRotatingCamera is this piece's m_bRotationInProgress.
@@ -1806,7 +1767,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool bHandled = base.DeviceButtonDoubleClicked(eventArguments, eventType, chart);
             // The zoom-to-fit double click applies only when the base handler did not consume the
             // event and the primary button was used.
-            if (!bHandled && eventArguments.IsButton(UserInteractiveDeviceButton.Primary))
+            if (!bHandled && eventArguments.SpecificButtonPressed(UserInteractiveDeviceButton.Primary))
             {
                 ZoomPanOptions3DBase options = GetZoomPanOptions();
                 if (options != null && options.m_leftDoubleClickAction == DoubleClickAction3D.ZoomToDataAndLabelsArea)
@@ -1835,7 +1796,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.RotateCameraFromDevice(chart.lmtfd * GetRotationRate(), eventArguments.PointerId);
+                m_camera.SetHoriz_TargetCoordinateAfterDrag(chart.lmtfd * GetRotationRate(), eventArguments.PointerId); // 016 ContinueRotate
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;
@@ -1949,21 +1910,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (interactiveObject is Axis3DBase)
                 (interactiveObject as Axis3DBase).HandleUserInteraction(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is WallBase)
-                (interactiveObject as WallBase).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as WallBase).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is SeriesBase3D)
                 (interactiveObject as SeriesBase3D).DoMouseMove(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is MeshModel)
-                (interactiveObject as MeshModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as MeshModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is VolumeModel)
-                (interactiveObject as VolumeModel).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as VolumeModel).InteractiveObjectStateChanged(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Rectangle3D)
-                (interactiveObject as Rectangle3D).HandleDeviceMove(eventArguments, eventType, m_pickRay, context);
+                (interactiveObject as Rectangle3D).GenerateMouseEvent(eventArguments, eventType, m_pickRay, context);
             else if (interactiveObject is Polygon3D)
                 (interactiveObject as Polygon3D).HandleDeviceButtonUp(eventArguments, eventType, m_pickRay, context);
             else
                 return base.HandleDeviceMoveAction(eventArguments, false, interactiveObject);
 
-            // Dragging, resizing or rotating marks the object as moved by the user. Any listed
+            // Dragging, resizing or rotating marks the object for a redraw event. Any listed
             // state, or an always-handled object, counts as handled.
             if (interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver
                 || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag
@@ -1978,11 +1939,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize
                     || interactiveObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate)
                 {
-                    interactiveObject.m_bMovedByUser = true;
+                    interactiveObject.m_bFireUserInteractiveEvent = true; // 016 m_bRefreshDraw
                 }
                 bHandled = true;
             }
-            else if (interactiveObject.m_bAlwaysHandled)
+            else if (interactiveObject.m_bMouseOverItem) // 016 m_bMouseOver
             {
                 bHandled = true;
             }
@@ -2134,7 +2095,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (view3DBase.m_dimensions == newValue)
                 return;
             view3DBase.SetDimensions(newValue);
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.InvalidateChart(1024u, null);
         }
 
         internal static void BorderPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2145,7 +2106,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             view3DBase.SetMarginBorder(newValue);
             // A border change marks the same dirtiness as a dimension change.
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.InvalidateChart(1024u, null);
         }
 
         internal static void CameraPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2155,7 +2116,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (view3DBase.m_camera == newValue)
                 return;
             view3DBase.SetCamera((Camera3D)e.NewValue);
-            view3DBase.SetDirtySource(0u, null);
+            view3DBase.InvalidateChart(0u, null);
         }
 
         private static void AutoSizeMarginsPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -2170,7 +2131,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 view3DBase.HandleMarginsChanged();
                 dirtiness = 1024u;
             }
-            view3DBase.SetDirtySource(dirtiness, null);
+            view3DBase.InvalidateChart(dirtiness, null);
         }
 
         #endregion

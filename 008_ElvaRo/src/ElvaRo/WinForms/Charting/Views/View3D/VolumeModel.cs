@@ -1487,12 +1487,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Check if ray from UserInteractiveDeviceEventArgs, passed from UserInput, intersects with model. If yes, move model to another position. 
         /// </summary>
         /// <param name="e">UserInteractiveDeviceEventArgs containing ray, cursor position, mouse/keyboard data</param>
-        internal bool MoveModel(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, SharpDX.Ray mousePositionToPerform, InputEventSource source)
+        internal bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, SharpDX.Ray mousePositionToPerform, ElvaRo.Common.InternalEnums.PositionOverStatus source)
         {
             // The ray is kept for IsPositionOver, which the base input processing can call with
             // only screen coordinates.
             this.m_mousePositionToPerform = mousePositionToPerform;
-            return ChartPartInputEventProcessing(e, type, source, true, false, false);
+            return ProcessUserInteraction(e, type, source, true, false, false); // 016 InteractiveDeviceStateChanged
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 using DriverResource = ElvaRo.RenderingEngine.DrawData;
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 WallBase m_wallGridStrips
 
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
@@ -48,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [field: NonSerialized] internal Vector3 m_vWallNormal = new Vector3(0f, 1f, 0f);
         internal bool m_bAutoHide = true;
         internal double m_dThickness = 2d;
-        internal WallGridStrips m_wallGridStrips = WallGridStrips.SwitchEvery;
+        internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
         [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = DefaultColors.WallGridStripColor1.ConvertFromWpf();
         [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = DefaultColors.WallGridStripColor2.ConvertFromWpf();
 
@@ -830,8 +831,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (startPoints1 != null)
             {
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery
-                    || m_wallGridStrips == WallGridStrips.SwitchEveryDimOne)
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.Dim1)
                 {
                     startPoints1Count = startPoints1.Length;
                 }
@@ -839,8 +840,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (startPoints2 != null)
             {
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery
-                    || m_wallGridStrips == WallGridStrips.SwitchEveryDimTwo)
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.Dim2)
                 {
                     startPoints2Count = startPoints2.Length;
                 }
@@ -1698,7 +1699,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// will return false if boundary value is cut or its over min/max.
         /// </summary>
         /// <param name="axis">The axis to calculate.</param>
-        internal bool WallRecalculateGridLinePositions(Axis3DBase axis, int count, WallGridStrips stripTypeGridDim2)
+        internal bool WallRecalculateGridLinePositions(Axis3DBase axis, int count, WallGridStrip stripTypeGridDim2)
         {
             bool bRecalculateRequired = false;
             double position = 0;
@@ -1776,7 +1777,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Strips are only checked when this wall alternates in the dimension passed as
                 // stripTypeGridDim2 or in both; otherwise the result stays false and the position
                 // stays zero.
-                if (m_wallGridStrips == WallGridStrips.SwitchEvery || m_wallGridStrips == stripTypeGridDim2)
+                if (m_wallGridStrips == WallGridStrip.Both || m_wallGridStrips == stripTypeGridDim2)
                 {
                     double[] vals = null;
 
@@ -1940,13 +1941,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <summary>
         /// Tests whether the pointer is over this wall.
         /// </summary>
-        internal bool ScreenPositionOverTest(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type,
-            Ray pickRay, PointerInfo pointerInfo)
+        internal bool InteractiveObjectStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type,
+            Ray pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus overStatus)
         {
             // The pick ray is stored here because IsPositionOver, called from the base test,
             // receives only screen coordinates.
             m_userInteractionPointerRay = pickRay;
-            return base.ScreenPositionOverTest(e, type, pointerInfo, true, false, false);
+            return base.ProcessUserInteraction(e, type, overStatus, true, false, false); // 016 InteractiveDeviceStateChanged
         }
 
         /// <summary>

@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Marks the wall for recalculation before observers are notified, so a refresh
             // triggered by the notification sees the new grid axis.
             wall.m_bRecalculateRequired = true;
-            wall.ExecPropertyChanged(0, null);
+            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
 
         internal static void OnZGridAxisChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -415,7 +415,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_zGridAxis = newVal;
             wall.m_bRecalculateRequired = true;
-            wall.ExecPropertyChanged(0, null);
+            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
 
         internal static void OnGridStripsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -431,7 +431,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_wallGridStrips = newVal;
             wall.m_bRecalculateRequired = true;
-            wall.ExecPropertyChanged(0, null);
+            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
 
         internal static void OnGridStripColorYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
             wall.m_gridStripColor1 = argb;
             wall.m_bRecalculateRequired = true;
-            wall.ExecPropertyChanged(0, null);
+            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
 
         internal static void OnGridStripColorZChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             wall.m_gridStripColor2 = argb;
             wall.m_bRecalculateRequired = true;
-            wall.ExecPropertyChanged(0, null);
+            wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
 
     }

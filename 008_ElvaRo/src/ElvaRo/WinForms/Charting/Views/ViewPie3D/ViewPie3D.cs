@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		{
 			base.CreateCamera();
 
-			this.m_camera.Set(PredefinedCamera.PiePerspective);
+			this.m_camera.UpdateViewParameters(PredefinedCamera.PiePerspective); // 016 SetPredefinedCameraWithoutRefresh
 		}
 
 		/// <summary>
