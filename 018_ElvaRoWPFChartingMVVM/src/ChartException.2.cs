@@ -42,6 +42,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 GatherExceptionInfo(sender);
             }
         }
+        // Joined from 016 ChartException.cs: the three-argument form that the throw sites call, without the chart and system details.
+        internal ChartException(object sender, MessageType messageType, string details) : this(sender, messageType, details, false)
+        {
+        }
         /// <summary>
         /// Chart details are gathered only when a chart is found, either from the sender itself or
         /// from a ChartNode's amtbt. Otherwise, including for a null sender, only system details

@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             // Sample-data, lite and digital block series are enumerated together
                             // and share one point-selection routine.
-                            ConcurrentDrawEnumerable<BlockSeriesBase> blockSeriesList = new ConcurrentDrawEnumerable<BlockSeriesBase>(m_viewXY.m_listSampleDataBlockSeries);
+                            MultiList<BlockSeriesBase> blockSeriesList = new MultiList<BlockSeriesBase>(m_viewXY.m_listSampleDataBlockSeries);
                             blockSeriesList.Add(m_viewXY.m_listLiteLineSeries);
                             blockSeriesList.Add(m_viewXY.m_listDigitalLineSeries);
                             foreach (BlockSeriesBase currentSeries in blockSeriesList)

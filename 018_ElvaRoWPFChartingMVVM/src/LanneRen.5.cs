@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // BeginUpdate and EndUpdate bracket the recoloring so the chart and all its views
             // change in one batch.
             BeginUpdate();
-            _applyColorConfigInfoBasics(ColorTheme.CustomDynamicTheme);
+            ApplyColorTheme(ColorTheme.CustomDynamicTheme);
             EndUpdate();
         }
 
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             palette2.m_listSteps.Clear();
             palette2.m_dMinValue = palette.m_dMinValue;
             for (int i=0; i< palette.m_listSteps.Count; i++)
-                palette2.m_listSteps.Add(duplicatePaletteColorStep(palette.m_listSteps[i]));
+                palette2.m_listSteps.Add(CopyPaletteStep(palette.m_listSteps[i]));
 
             return palette2;
         }
@@ -194,279 +194,111 @@ namespace ElvaRo.WPF.ChartingMVVM
             return LC_NAME;
         }
 
+        // Body: 016's RecreateRenderDevice (LightningChart.Engine.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.5.Uncalled.cs.
         internal void engineInit()
         {
-            // Without render options, nothing is stopped, disposed or created.
-            if (m_renderOptions == null) return;
-
-            if (m_timerRenderDeviceRecreater != null)
-                m_timerRenderDeviceRecreater.Stop();
-            amxdn = 0;
-
-            try
+            if (m_renderOptions == null)
             {
-                if (m_fillBackground != null && m_fillBackground.m_bitmapFill != null)
-                    m_fillBackground.m_bitmapFill.disposeImage();
-
-                hostElementSetNull(true);
-                // Checked under the same lock that printHook holds while rendering. A chart that
-                // is closing disposes its device and gets no engine.
-                lock (m_renderingStateLock)
-                {
-                    if (m_renderingState == ChartSynchronizationStatus.ChartIsClosing)
-                    {
-                        deviceDispose();
-                        return;
-                    }
-                }
-
-                // A fresh list each call, so the results describe only this attempt.
-                m_listEngineInitResults = new List<EngineInitResult>();
-
-                RendererDeviceType engineTypeToUse = m_renderOptions.m_deviceType;
-                RendererDeviceType engine_previously = m_deviceTypeCurrent;
-
-                List<DeviceCandidate> engines = getEnginesList(engineTypeToUse);
-
-                amxcj = true;
-                hostElementAdd();
-                initializeMainInfoEngine();
-
-                int screensaverRunning = 0;
-                // A warning is raised and no device is tried only when the query succeeds and
-                // reports a running screensaver. If the query itself fails, initialization goes
-                // on.
-                if (amxim(SPI_GETSCREENSAVERRUNNING, 0,  ref screensaverRunning, 0) != 0)
-                {
-                    if (screensaverRunning != 0)
-                    {
-                        HandleChartMessage(MessageSeverity.Warning, MessageType.RenderDeviceIsLost, null, global::tastd.anfys(48142), "", false, null);
-                        deviceDispose();
-                        return;
-                    }
-                }
-
-                bool hardwareEngineInited = false;
-
-                // Candidates are tried in the order getEnginesList returns them. The first whose
-                // init returns true is kept and the loop stops; each failed renderer is disposed
-                // before the next one is tried.
-                foreach (DeviceCandidate device in engines)
-                {
-                    // initEngine is called outside the inner try, so an unsupported engine kind
-                    // reaches the outer catch and ends the whole initialization instead of moving
-                    // on to the next candidate.
-                    IRenderingEngine renderer = initEngine(device.engineKind);
-                    List<Exception> exceptions = new List<Exception>();
-                    List<EngineWarning> warnings = new List<EngineWarning>();
-
-                    try
-                    {
-                        RenderingEngineInitializeParameters parameters = renderingEngineInitializeParameters();
-                        parameters.deviceType = (device.isCpu ? RenderingEngineDeviceType.Software : RenderingEngineDeviceType.Hardware);
-                        // Holds the result of init for both software and hardware candidates.
-                        hardwareEngineInited = renderer.init(this, parameters);
-                        // Runs whenever init did not throw, even when it returned false. The level
-                        // therefore comes from the last candidate that got this far.
-                        m_renderOptions._setMaxAntiAliasLevel(renderer.GetMaxAntiAliasLevel());
-
-                        if (hardwareEngineInited)
-                        {
-                            if (renderer.IsQLAASupported)
-                            {
-                                bool bQLAAOn;
-                                // Whether the view is 2D or 3D decides which line antialiasing
-                                // setting turns QLAA on.
-                                if (this.m_activeView is View2D)
-                                    bQLAAOn = this.m_renderOptions.m_LineAAType2D == LineAntiAliasingType.QLAA;
-                                else
-                                    bQLAAOn = this.m_renderOptions.m_LineAAType3D == LineAntiAliasingType.QLAA;
-
-                                renderer.QLAA = bQLAAOn;
-                            }
-                            if (renderer is RenderingEngineBaseWin && this.m_chartOptions != null) {
-                                (renderer as RenderingEngineBaseWin).adaptiveSizeRenderDimensions = !m_chartOptions.m_bFallbackWpfImagePresentation;
-                            } 
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        exceptions.Add(ex);
-                        hardwareEngineInited = false;
-                    }
-
-                    if (renderer != null)
-                    {
-                        // Errors and warnings the engine gathered internally are kept, in addition
-                        // to the thrown exception.
-                        exceptions.AddRange(renderer.GetExceptions());
-                        warnings.AddRange(TypeConverters.ConvertEngineWarnings(renderer.GetWarnings()));
-                    }
-
-                    m_listEngineInitResults.Add(new EngineInitResult(device.GetRendererDeviceType(), hardwareEngineInited, exceptions, warnings));
-
-                    if (hardwareEngineInited)
-                    {
-                        m_deviceTypeCurrent = device.GetRendererDeviceType();
-                        m_iRenderEngine = device.multiSampling;
-                        m_deviceState = DeviceState.DeviceAvailable;
-                        m_maxAntiAliasLevel = renderer.GetSupportedSamplingLevels();
-
-                        m_rd = renderer;
-                        break;
-                    }
-                    else
-                    {
-                        if (renderer != null) renderer.Dispose();
-                        renderer = null;
-                    }
-                }
-                engines.Clear();
-                engines = null;
-
-                bool bRetry = false;
-
-                if (m_rd == null && engineTypeToUse != RendererDeviceType.None)
-                {
-                    // The memory message is raised only when at least one exception was recorded
-                    // and every exception checked has a memory error somewhere in its inner chain.
-                    // With no exceptions at all, the flag stays true and only the create-failed
-                    // message is issued.
-                    bool bCPUEngineFailedNoMemory = true;
-
-                    foreach (EngineInitResult result in m_listEngineInitResults)
-                    {
-                        foreach (Exception ex in result.Exceptions)
-                        {
-                            Exception exCheck = ex;
-                            // Example: the first candidate fails with a SharpDXException carrying
-                            // E_OUTOFMEMORY, so the flag becomes false. The second candidate fails
-                            // with any other exception, so the flag becomes true and both loops
-                            // stop. Only the create-failed message follows.
-                            bCPUEngineFailedNoMemory = false;
-                            bool bMemoryError = false;
-
-                            // Walks the InnerException chain, so a memory error wrapped in another
-                            // exception still counts.
-                            while (true)
-                            {
-                                if ((exCheck is RenderingEngineException && (exCheck as RenderingEngineException).engineMessageType == EngineMessageType.MemoryAllocationError) ||
-                                    (exCheck is SharpDX.SharpDXException && (exCheck as SharpDX.SharpDXException).ResultCode.Code == E_OUTOFMEMORY))
-                                {
-                                    bMemoryError = true;
-                                    break;
-                                }
-                                if (exCheck.InnerException != null)
-                                    exCheck = exCheck.InnerException;
-                                else
-                                    break;
-                            }
-
-                            bCPUEngineFailedNoMemory = !bMemoryError;
-
-                            if (bCPUEngineFailedNoMemory) break;
-                        }
-
-                        if (bCPUEngineFailedNoMemory) break;
-                    }
-
-                    HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, null, global::tastd.anfys(48254), "", false, null);
-
-                    if (!bCPUEngineFailedNoMemory)
-                    {
-                        HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, null, global::tastd.anfys(48619), "", false, null);
-                    }   
-
-                    m_iRenderEngine = -1;
-                    // amwxu counts failed attempts: it is raised here and in the catch, and reset
-                    // to zero only when an attempt ends without a retry.
-                    m_iEngineInitFailCount++;
-
-                    bRetry = true;
-                }
-
-                // The font measurer is cleared before the new device is set up.
-                setFontMeasurer(null);
-
-                if (m_rd != null)
-                {
-                    applyAntiAliasing();
-
-                    if (m_renderOptions != null)
-                        m_rd.FontManager_setTextRenderingMode((TextRenderingMode)(int)m_renderOptions.m_fontsQuality);
-
-                    // Device-lost notifications come only from the renderer that was kept.
-                    m_rd.RenderDeviceNotification += new ElvaRo.RenderingEngine.RenderingEngineBase.NotificationHandler(rendererDeviceLost);
-
-                    m_rd.RenderDeviceInit();
-                    m_deviceState = DeviceState.DeviceAvailable;
-                }
-                else
-                {
-                    m_iRenderEngine = 0;
-                    m_deviceTypeCurrent = RendererDeviceType.None;
-                }
-
-                // Listeners are notified and the chart refreshed when a renderer exists or the
-                // device type changed. Repeated failures that leave the type at None raise no new
-                // notification.
-                bool bChange = m_rd != null || m_deviceTypeCurrent != engine_previously;
-                if (bChange)
-                {
-                    if (this.RenderingEngineChanged != null)
-                    {
-                        RenderDeviceInfo info = GetRenderDeviceInfo();
-                        this.RenderingEngineChanged(m_deviceTypeCurrent, info, this, DateTime.Now);
-                    }
-
-                    renderRefreshAllNew();
-                }
-
-                if (m_activeView is View2D)
-                    (m_activeView as View2D).m_bLastRenderGDI = false;
-
-                // This return sits inside the try, so the assignment of amxbm and hostElementAdd
-                // after the catch are skipped on the retry path. The same happens for the closing
-                // and screensaver returns above.
-                if (bRetry)
-                {
-                    deviceDispose();
-                    return;
-                }
-
-                // Reached when a renderer was found, or when no renderer was requested because the
-                // device type is None.
-                m_iEngineInitFailCount = 0;
+                return;
             }
-            catch (Exception e)
+            if (m_rd != null)
             {
-                hostElementSetNull(true);
-                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, global::tastd.anfys(48254), "", false, e);
+                IRenderingEngine previous = m_rd;
+                m_rd = null;
+                m_OrgEngine = null;
+                previous.Dispose();
+            }
+            m_deviceTypeCurrent = RendererDeviceType.None;
+            m_iRenderEngine = -1;
+            m_listEngineInitResults = new List<EngineInitResult>();
 
-                GetLastEngineInitResults();
+            EngineInitSettings settings = GenEngineInitSettings();
 
-                m_iEngineInitFailCount++;
-                deviceDispose();
+            RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
+            foreach (RendererDeviceType candidate in candidates)
+            {
+                bool d11 = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.SoftwareOnlyD11;
+                bool hardware = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.HardwareOnlyD9;
+                IRenderingEngine engine = null;
+                bool inited = false;
+                List<Exception> exceptions = new List<Exception>();
+                try
+                {
+                    engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+                    settings.deviceType = hardware ? DeviceType.Hardware : DeviceType.Software;
+                    inited = engine.Initialize(this, settings);
+                }
+                catch (Exception ex)
+                {
+                    exceptions.Add(ex);
+                    inited = false;
+                }
+                if (engine != null && engine.GetInitException() != null)
+                {
+                    exceptions.AddRange(engine.GetInitException());
+                }
+                m_listEngineInitResults.Add(new EngineInitResult(candidate, inited, exceptions, new List<EngineWarning>()));
+                if (inited)
+                {
+                    m_rd = engine;
+                    m_deviceTypeCurrent = candidate;
+                    m_iRenderEngine = d11 ? 11 : 9;
+                    // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.
+                    m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
+                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    setFontMeasurer(null);
+                    break;
+                }
+                if (engine != null)
+                {
+                    engine.Dispose();
+                }
             }
 
-            // amxbm is true whenever initialization ended without a renderer; this also runs after
-            // the catch.
-            m_bDeviceCreatePending = m_rd == null;
-            hostElementAdd();
+            if (m_rd != null && RenderingEngineChanged != null)
+            {
+                RenderingEngineChanged(m_deviceTypeCurrent, GetRenderDeviceInfo(), this, DateTime.Now);
+            }
+            // The failed-start count that CheckVisualErrorReport (LightningChart.cs) compares with m_iEngineInitFailCountLimit before it
+            // shows the engine error text (the device timer retries every 500 ms); a started engine clears it, so the text goes.
+            m_iEngineInitFailCount = m_rd == null ? m_iEngineInitFailCount + 1 : 0;
+            if (m_rd == null && candidates.Length > 0)
+            {
+                HandleChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(m_listEngineInitResults));
+            }
         }
 
-        private IRenderingEngine initEngine(EngineKind engineKind)
+        // The engine candidates for a requested device type (016 LightningChart.Engine.cs GetDeviceCandidates) and the engines'
+        // start settings (016 LanneRen.8 GenEngineInitSettings), which engineInit hands to each candidate. This chart is a WPF
+        // control (016 m_bIsWpfControl, always true), and DesignMode() is this flavour's design-mode test.
+        private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
         {
-            // Only Direct3D9 and software GDI are supported; any other kind throws.
-            if (engineKind == EngineKind.Direct3D9)
-                return new RenderingEngineD3D9(this);
-            else if (engineKind == EngineKind.SoftwareGdi)
+            switch (requested)
             {
-                // The font conflict check runs only when the GDI software engine is chosen.
-                HighqualityFontConflictCheck();
-                return new RenderingEngineSoftwareGDI();
+                case RendererDeviceType.Auto:
+                case RendererDeviceType.AutoPreferD11:
+                    return new[] { RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11, RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9 };
+                case RendererDeviceType.AutoPreferD9:
+                    return new[] { RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9, RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11 };
+                case RendererDeviceType.None:
+                    return new RendererDeviceType[0];
+                default:
+                    return new[] { requested };
             }
-            else throw new NotImplementedException(global::tastd.anfys(47880));
+        }
+
+        private ElvaRo.RenderingDefinitions.EngineInitSettings GenEngineInitSettings()
+        {
+            if (m_renderOptions == null)
+                throw new ArgumentException("Rendering settings not yet initialized.");
+            var settings = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
+            settings.DpiAware = m_bIsDPIAware;
+            settings.wpfControl = true;
+            settings.sizeDPIFactor =
+                new ElvaRo.RenderingDefinitions.SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+            settings.designMode = DesignMode();
+            return settings;
         }
 
         public RenderDeviceInfo GetRenderDeviceInfo()
@@ -500,31 +332,32 @@ namespace ElvaRo.WPF.ChartingMVVM
             return info;
         }
 
+        // Body: 016's GetRenderDeviceInfoFromEngine (LightningChart.6.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.5.Uncalled.cs.
         private RenderDeviceInfo GetCompleteRenderDeviceInfo()
         {
-            var d9info = m_rd.GetDeviceInformation();
-
-            return new RenderDeviceInfo
+            ElvaRo.RenderingDefinitions.RenderDeviceInfo info = m_rd.GetRenderDeviceInfo();
+            return new RenderDeviceInfo()
             {
-                AntiAliasingSupported = d9info.antiAliasingSupported,
-                Created = d9info.created,
-                Description = d9info.description,
-                FastVertexFormat = d9info.fastVertexFormat,
-                HardwareVertexProcessing = d9info.hardwareVertexProcessing,
-                IndexBufferMaxSize = d9info.indexBufferMaxSize,
-                IndexBuffers32Bit = d9info.indexBuffers32Bit,
-                PureDevice = d9info.pureDevice,
-                ShaderModel3 = d9info.shaderModel3,
-                TextureMaxHeight = d9info.textureMaxHeight,
-                TextureMaxWidth = d9info.textureMaxWidth,
-                TexturesSizesNonPowerOf2 = d9info.texturesSizesNonPowerOf2,
-                VendorID = d9info.vendorID,
-                RenderDeviceFeatureLevel = (DXFeatureLevel)d9info.renderDeviceFeatureLevel,
-                D2Dv11Supported = d9info.d2dv11Supported,
-                D3DImageUsed = d9info.d3dImageUsed,
-                Memory = d9info.memory,
-                AllGPUs = d9info.allGPUs,
-                ActiveObjects = d9info.rendererActiveObjects
+                AntiAliasingSupported = info.AntiAliasingSupported,
+                Created = info.Created,
+                Description = info.Description,
+                FastVertexFormat = info.FastVertexFormat,
+                HardwareVertexProcessing = info.HardwareVertexProcessing,
+                IndexBufferMaxSize = info.IndexBufferMaxSize,
+                IndexBuffers32Bit = info.IndexBuffers32Bit,
+                PureDevice = info.PureDevice,
+                ShaderModel3 = info.ShaderModel3,
+                TextureMaxHeight = info.TextureMaxHeight,
+                TextureMaxWidth = info.TextureMaxWidth,
+                TexturesSizesNonPowerOf2 = info.TexturesSizesNonPowerOf2,
+                VendorID = info.VendorID,
+                RenderDeviceFeatureLevel = (DXFeatureLevel)info.RenderDeviceFeatureLevel,
+                D2Dv11Supported= info.D2Dv11Supported,
+                D3DImageUsed = info.D3DImageUsed,
+                Memory = info.Memory,
+                AllGPUs = info.AllGPUs,
+                ActiveObjects = info.ActiveObjects
             };
         }
 
@@ -594,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }catch{
                 // After a failure the state becomes ResizeFailed, which this handler no longer
                 // acts on.
-                hostElementSetNull(true);
+                UnloadChart(true);
                 m_deviceState = DeviceState.DeviceNotAvailableSessionInvalid;
             }
 

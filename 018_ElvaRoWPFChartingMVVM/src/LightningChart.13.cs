@@ -18,131 +18,208 @@ namespace ElvaRo.WPF.ChartingMVVM {
         /// bound to axisX0 are drawn, and once FindClosestPoint3Distances sets drawTooltip, the
         /// rest are skipped.
         /// </summary>
+        // Body: 016's DrawLineCollections (LanneRen.17.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.13.Uncalled.cs.
         private void UpdateDataAndLabels(AxisX axisX0, double dXMinimum, double dXMaximum, int yIndex, RectangleRD rectATitle, Boolean noneBehind, bool useVisible) {
-            int lineCollectionCount = m_viewXY.m_listLineCollections == null ? 0 : m_viewXY.m_listLineCollections.Count;
-            if (lineCollectionCount <= 0) {
+            var listCount = m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0;
+            if (listCount < 1)
+            {
                 return;
             }
-            Boolean drawTooltip = false;
-            RectangleRD origRect = new RectangleRD(rectATitle.X, rectATitle.Y, rectATitle.Width, rectATitle.Height);
-            for (int index = 0; index < lineCollectionCount; index++) {
-                LineCollection lineCollection = m_viewXY.m_listLineCollections[index];
-                YAxesLayout yAxesLayout = YAxesLayout.Layered;
-                if (m_viewXY.m_axisLayout != null) {
-                    yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            bool skipThisAxisX = false;
+            RectangleRD origClipRect = new RectangleRD(rectATitle.X, rectATitle.Y, rectATitle.Width, rectATitle.Height);
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            for (int j = 0; j < listCount; ++j)
+            {
+                var lineCollections = m_viewXY.m_listLineCollections[j];
+                if (lineCollections == null || lineCollections.m_bBehind != noneBehind)
+                {
+                    continue;
                 }
-                if (lineCollection != null && lineCollection.m_bBehind == noneBehind && lineCollection.m_bVisible) {
-                    lineCollection.TestAxisAssigns(m_viewXY);
-                    if (lineCollection.m_iAssignXAxisIndex >= 0 && lineCollection.m_iAssignYAxisIndex >= 0) {
-                        // An axis index that cannot be matched throws ChartException instead of
-                        // silently skipping the series.
-                        if (!m_viewXY.TestAxisXAssign(lineCollection))
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "can not find corresponding X-Axis (" + lineCollection.m_iAssignXAxisIndex + ")", false);
-                        if (!m_viewXY.TestAxisYAssign(lineCollection))
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "can not find corresponding Y-Axis (" + lineCollection.m_iAssignYAxisIndex + ")", false);
-                        if (lineCollection.m_axisX == null || lineCollection.m_axisY == null) {
-                            lineCollection.TestAxisAssigns(m_viewXY);
-                        }
-                        if (lineCollection.m_axisX == axisX0 && !drawTooltip) {
-                            AxisY axisY = lineCollection.m_axisY;
-                            if (axisY == null) {
+                if (!lineCollections.m_bVisible)
+                {
+                    continue;
+                }
+                lineCollections.SetSubNodeOwners(m_viewXY);
+
+                // A negative axis index marks a collection that is not assigned to an axis. It is
+                // skipped silently, whereas an index that fails the check below throws.
+                if ((lineCollections.m_iAssignXAxisIndex < 0) || (lineCollections.m_iAssignYAxisIndex < 0))
+                {
+                    continue;
+                }
+
+                if (!m_viewXY.CheckAndUpdateSeriesXAxis(lineCollections))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for LineCollection in when trying to draw.");
+                }
+
+                if (!m_viewXY.CheckAndUpdateSeriesYAxis(lineCollections))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for LineCollection in when trying to draw.");
+                }
+
+                if (lineCollections.m_axisX == null || lineCollections.m_axisY == null)
+                {
+                    lineCollections.SetSubNodeOwners(m_viewXY);
+                }
+
+                if (lineCollections.m_axisX != axisX0) // draw only those lineCollections that are already assigned with current axisX0
+                {
+                    continue;
+                }
+
+                // Once a handler has set skipThisAxisX, every later collection on this axis is
+                // skipped as well, not only the one that raised the event.
+                if (skipThisAxisX)
+                {
+                    continue;
+                }
+
+                ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = lineCollections.m_axisY;
+                if (axisY == null)
+                {
+                    continue;
+                }
+                lineCollections.muaob(ref skipThisAxisX);
+                // The before-rendering event may change the clip, so every collection starts again
+                // from the saved original rectangle. Without this, one collection's segment clip
+                // would carry over to the next one.
+                rectATitle = origClipRect; //It is necessary here because before event getting changed this clip can too
+
+                float segmentTop, segmentHeight;
+                axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                if (lineCollections.m_bLimitYToStackSegment)
+                {
+                    if ((yAxesLayout == YAxesLayout.Stacked) || (yAxesLayout == YAxesLayout.Segmented))
+                    {
+                        // The segment band is intersected with the original clip so the result
+                        // never reaches outside the area the caller allowed. This narrowing
+                        // applies only to stacked and segmented layouts. In a layered layout every
+                        // axis shares the full height.
+                        rectATitle = new RectangleRD(origClipRect.Left, segmentTop, origClipRect.Width, segmentHeight);
+                        rectATitle.Intersect(origClipRect);
+                    }
+                }
+                m_rd.SetClipRect(rectATitle);
+
+                if (lineCollections.IsHighlighted())
+                {
+                    if (lineCollections.m_mouseHighlight == Highlight.Blink)
+                    {
+                        // Blinking highlight frees the draw data so it is rebuilt on every frame.
+                        // The active effect count keeps frames coming while the effect runs.
+                        lineCollections.mtuov(yIndex);
+                        ++m_iActiveEffectCount;
+                    }
+                    lineCollections.m_bLastTranslation = true;
+                }
+                else
+                {
+                    lineCollections.m_bLastTranslation = false;
+                }
+
+                bool rebuildDD = false;
+                if (useVisible && yIndex == 0 &&
+                    0 <= axisX0.m_iVisibleRangeIndex0) // use DD0 if there is new DD0 coming or we should draw from the scaleBreak
+                {
+                    rebuildDD = true;
+                }
+
+                // produce new DrawData if necessary
+                if (yIndex == 0 && lineCollections.muaga || rebuildDD)
+                {
+                    lineCollections.mtyqa(dXMinimum, dXMaximum, yIndex);
+                }
+                else if (yIndex == 1 && lineCollections.muagb)
+                {
+                    lineCollections.mtyqa(dXMinimum, dXMaximum, yIndex);
+                }
+
+                if (lineCollections.m_stat.StatDataValid)
+                {
+                    // The visible-range statistics are used only when valid. A collection is
+                    // skipped when it lies fully left or right of the X range, or, when limited to
+                    // its segment, fully above or below the Y axis range.
+                    if (lineCollections.m_stat.VisibleXMax < dXMinimum
+                    || lineCollections.m_stat.VisibleXMin > dXMaximum
+                    || (lineCollections.m_bLimitYToStackSegment &&
+                        (lineCollections.m_stat.VisibleYMax < axisY.m_dMinimum
+                        || lineCollections.m_stat.VisibleYMin > axisY.m_dMaximum)))
+                    {
+                        continue;
+                    }
+                }
+
+                ElvaRo.RenderingEngine.DrawData ddList = null;
+                if (yIndex == 0)
+                {
+                    if (lineCollections.m_listPointsCacheHighlightOff != null)
+                    {
+                        // With overlapping scale breaks, only the page that contains the axis's
+                        // active range is drawn. Otherwise the first page is used.
+                        foreach (PagedDrawData drawData in lineCollections.m_listPointsCacheHighlightOff)
+                        {
+                            if (useVisible && !drawData.Contains(lineCollections.m_axisX.m_activeAxisRange))
+                            {
                                 continue;
                             }
-                            lineCollection.FindClosestPoint3Distances(ref drawTooltip);
-                            // The viewport is reset for each collection, because an earlier one
-                            // may have narrowed it to its stack segment.
-                            rectATitle = origRect;
-                            // get the top and height of the segment range from the axis definition we just found
-                            float graphSegementTop, graphSegmentHeight;
-                            axisY.GetGraphSegmentTopAndHeight(out graphSegementTop, out graphSegmentHeight);
-                            if (lineCollection.m_bLimitYToStackSegment) {
-                                // Only Stacked and Segmented layouts narrow the viewport to the Y
-                                // axis segment; Layered always uses origRect.
-                                if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented) {
-                                    rectATitle = new RectangleRD(origRect.Left, graphSegementTop, origRect.Width, graphSegmentHeight);
-                                    rectATitle.Cross(origRect);
-                                }
-                            }
-                            m_rd.SetViewPort(rectATitle);
-                            if (lineCollection.IsHighlighted()) {
-                                if (lineCollection.m_mouseHighlight == Highlight.Blink) {
-                                    lineCollection.SetMouseHighlightFromTimer(yIndex, false);
-                                    m_iActiveEffectCount++;
-                                }
-                                lineCollection.m_bCurrHighlighted = true;
-                            }
-                            else {
-                                lineCollection.m_bCurrHighlighted = false;
-                            }
-                            // update render data (_arrays)
-                            Boolean yMaximum = false;
-                            // With useVisible on the first pass and an assigned Y axis on axisX0,
-                            // data is refreshed even when m_bUpdateXYLine is off.
-                            if (useVisible && yIndex == 0 && 0 <= axisX0.m_iAssignYAxisIndex) {
-                                yMaximum = true;
-                            }
-                            if ((yIndex == 0 && lineCollection.m_bUpdateXYLine) || yMaximum) {
-                                lineCollection.UpdateData(dXMinimum, dXMaximum, yIndex);
-                            }
-                            else if (yIndex == 1 && lineCollection.m_bUpdateXYZLine) {
-                                lineCollection.UpdateData(dXMinimum, dXMaximum, yIndex);
-                            }
-                            Boolean dontDrawSeries = false;
-                            // A series is skipped only when its statistics are valid and its
-                            // visible X range lies wholly outside dXMinimum..dXMaximum. With Y
-                            // limited to the stack segment, a visible Y range wholly outside the
-                            // axis range also skips it. Invalid statistics always draw.
-                            if (lineCollection.m_stat.StatDataValid) {
-                                if (lineCollection.m_stat.VisibleXMax < dXMinimum || lineCollection.m_stat.VisibleXMin > dXMaximum ||
-                                    (lineCollection.m_bLimitYToStackSegment &&
-                                     (lineCollection.m_stat.VisibleYMax < axisY.m_dMinimum || lineCollection.m_stat.VisibleYMin > axisY.m_dMaximum))) {
-                                    dontDrawSeries = true;
-                                }
-                            }
-                            if (!dontDrawSeries) {
-                                // draw it
-                                GPoint3DList gPoint3DList = null;
-                                if (yIndex == 0) {
-                                    if (lineCollection.ygPointsXYLineLOD0 != null) {
-                                        // select LOD
-                                        foreach (GPoint3DListLOD gPoint3DListLOD_ in lineCollection.ygPointsXYLineLOD0) {
-                                            // Without useVisible the first LOD entry is taken.
-                                            // Otherwise only an entry fitted to the axis's current
-                                            // range counter is taken, and when none fits nothing
-                                            // is drawn.
-                                            if (useVisible == false || gPoint3DListLOD_.IsAxisFitSame(lineCollection.m_axisX.m_iRangeChangeCounter)) {
-                                                gPoint3DList = gPoint3DListLOD_.LOD[0];
-                                                break;
-                                            }
-                                        }
-                                    }
-                                }
-                                else if (yIndex == 1) {
-                                    gPoint3DList = lineCollection.ygPointsXYZLine;
-                                }
-                                if (gPoint3DList != null) {
-                                    m_rd.EnableAntiAlias(lineCollection.m_lineStyle.m_enumAntiAliasing != LineAntialias.None);
-                                    // With a clipping area, the draw call is bracketed by
-                                    // amwbi/amwbh before and amwbl after. The temporary rectangle
-                                    // goes back through ReturnRD once amwcp has it.
-                                    if (lineCollection.m_clippingArea != null) {
-                                        m_rd.ClearStencil(m_colorStencilClear, 0);
-                                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
-                                        GPoint3DList rectF = ChartRDConvertIntoViewPortRD(lineCollection, dXMinimum, dXMaximum, graphSegementTop, graphSegmentHeight);
-                                        m_rd.ClearDataFromStencil(rectF);
-                                        GPoint3DList.ReturnRD(rectF);
-                                    }
-                                    else {
-                                        lineCollection.m_clippingRenderData = null;
-                                    }
-                                    m_rd.DrawWithDrawData(gPoint3DList);
-                                    if (lineCollection.m_clippingArea != null) {
-                                        m_rd.DisableStencil();
-                                    }
-                                }
-                            }
+                            ddList = drawData.ListDrawData[0];
+                            break;
                         }
                     }
+                }
+                else if (yIndex == 1)
+                {
+                    if (lineCollections.m_bufContextStrokeHighlightOn != null)
+                    {
+                        ddList = lineCollections.m_bufContextStrokeHighlightOn;
+                    }
+                }
+
+                if (ddList == null)
+                {
+                    continue;
+                }
+                // draw lineCollection
+
+                m_rd.EnableAntiAlias(lineCollections.m_lineStyle.m_enumAntiAliasing != LineAntialias.None);
+
+                // Stencil sequence: clear it, mark the whole chart area, then erase everything
+                // outside the clip areas so that lines are drawn only inside them. The stencil is
+                // disabled again after drawing so later drawing is not masked.
+                if (lineCollections.m_aClipAreas != null)
+                {
+                    // prepare stencil buffer: clear stencil
+                    m_rd.ClearStencil(m_colorStencilClear);
+
+                    // fill the viewRectangle into stencil
+                    m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+
+                    // remove the outside of the clip area
+                    DrawData ddClipArea = this.amxvi(lineCollections, dXMinimum, dXMaximum, segmentTop, segmentHeight);
+                    m_rd.ClearDataFromStencil(ddClipArea);
+                    DrawData.Dispose(ddClipArea);
+                }
+                else
+                {
+                    // The combined clip areas are cleared here because draw data that is not dirty
+                    // can still carry the clip areas from an earlier call.
+                    lineCollections.muanm = null; // it may be not null if last call we get clip areaas and now we do not have any byt draw data is not dirty
+                }
+
+                // DRAW!
+                m_rd.DrawWithDrawData(ddList);
+
+                if (lineCollections.m_aClipAreas != null)
+                {
+                    m_rd.DisableStencil();
                 }
             }
         }

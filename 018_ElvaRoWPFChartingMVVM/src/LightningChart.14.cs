@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        stockseries.ancwl = null;
+                        stockseries.muanm = null;
                     }
 
                     amxyw(axisIndex, stockseries, vecVolumeBars);

@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					continue;
 				}
-				if (!line.ancws(m_viewXY))
+				if (!line.muant(m_viewXY))
 				{
 					line.SetSubNodeOwners(m_viewXY);
 				}
@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				AxisY axisY = line.m_axisY;
 				axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-				line.ancxa(ref hidden);
+				line.muaob(ref hidden);
 				if (hidden)
 				{
 					continue;
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else
 				{
-					line.ancwl = null;
+					line.muanm = null;
 				}
 				m_rd.DrawWithDrawData(line.m_ddLine);
 				if (line.m_aClipAreas != null)

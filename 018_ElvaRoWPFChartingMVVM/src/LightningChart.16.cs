@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 AxisY oAxisY = oBand.m_axisY;
 
-                oBand.ancxa(ref bHidden);
+                oBand.muaob(ref bHidden);
                 if (bHidden == false)
                 {
                   RectangleRD rdAxesPlottingBand;
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       {
 
                         // Bands without a plot matrix have ancwl cleared.
-                        oBand.ancwl = null;
+                        oBand.muanm = null;
 
                       }
 
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       }
                       else
                       {
-                        oBand.ancwl = null;
+                        oBand.muanm = null;
                       }
 
 

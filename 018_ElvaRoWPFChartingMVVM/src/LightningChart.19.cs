@@ -18,890 +18,894 @@ namespace ElvaRo.WPF.ChartingMVVM
     /// </summary>
     public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, IChartNode, IChartNodeInt, IDisposable
     {
+        // Body: 016's DrawBarSeriesHorizontal (LightningChart.29.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.19.Uncalled.cs.
         private void ApplyLayoutForYAxesOfX(AxisX axisX, RectangleRD rectDashBoard, bool bLimitYToStackSegment, global::tasqq yAxesSpace = null)
         {
-            float fTop = rectDashBoard.Top;
-            double fMinimum = axisX.m_dMinimum;
-            double fMaximum = axisX.m_dMaximum;
-            // A Y axes space overrides the X axis range used for the waterfall gradients.
-            if(yAxesSpace != null)
+      double dMin = axisX.m_dMinimum;
+      double dMax = axisX.m_dMaximum;
+
+      // A supplied axis range overrides the axis minimum and maximum. These limits only feed the
+      // clip-area geometry. The label culling further down uses the range's DrawRectangle instead
+      // of the view margins.
+      if (yAxesSpace != null)
+      {
+        dMin = yAxesSpace.Minimum;
+        dMax = yAxesSpace.Maximum;
+      }
+
+      // When no axis layout object is set, the layout counts as Layered. With Layered, the
+      // stack-segment limiting below falls back to the plain clip rectangle.
+      YAxesLayout enumAxesLayout = YAxesLayout.Layered;
+      if (m_viewXY.m_axisLayout != null)
+        enumAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+      int iCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+      for (int iAxis = 0; iAxis < iCount; iAxis++)
+      {
+        AxisY axisY = m_viewXY.m_listYAxes[iAxis];
+
+        var arrayBarSeries = new List<BarSeries>();
+
+        float dAxisTop;
+        float dAxisHeight;
+        axisY.GetGraphSegmentTopAndHeight(out dAxisTop, out dAxisHeight);
+
+        int iMaxValueCount = 0;
+        // Screen X of value 0 is the base that the horizontal bars grow from. It is computed once
+        // and shared by every Y axis in this pass.
+        float fZeroLinePos = axisX.mtyav(0, false);
+        bool dummy_bIsBreak = false;
+        int iBarSeriesCount = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
+        for (int iSeries = 0; iSeries < iBarSeriesCount; iSeries++)
+        {
+            BarSeries barSeries = m_viewXY.m_listBarSeries[iSeries];
+
+            // This reads m_bVisible before the null test on the next line. A null entry in the
+            // list would therefore throw here and not be skipped.
+            if (!barSeries.m_bVisible)
+                continue;
+
+            if (barSeries != null)
+                barSeries.SetSubNodeOwners(m_viewXY);
+
+            // Axis binding is checked before the series is filtered by axis. A series with a bad
+            // X-axis index throws even when it would not belong to this axis.
+            if (!m_viewXY.CheckAndUpdateSeriesXAxis(barSeries))
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for BarSeries in when trying to draw.");
+
+            if (barSeries.m_axisX != axisX)
+                continue;
+
+            if (!m_viewXY.CheckAndUpdateSeriesYAxis(barSeries))
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for BarSeries in when trying to draw.");
+
+            if (barSeries.m_axisY != axisY)
+                continue;
+            if (barSeries.m_aValues == null)
+                continue;
+
+            // A handler can set the flag to skip the series for this frame. The flag is never
+            // reset inside the loop, so once one series sets it, every later series on this Y axis
+            // is skipped as well.
+            barSeries.muaob(ref dummy_bIsBreak);
+            if (dummy_bIsBreak)
+              continue;
+
+            arrayBarSeries.Add(barSeries);
+            // The rectangles are cleared right after they are copied. Without this they would be
+            // added to the mouse rects again when the same data is drawn a second time, for
+            // example with offset data under a scale break.
+            if (bLimitYToStackSegment)
             {
-                fMinimum = yAxesSpace.Minimum;
-                fMaximum = yAxesSpace.Maximum;
+              //Copy the rendering rects to MouseRects so that the user can hit test even if an overlay is drawn above this series.
+              barSeries.mtzpn(rectDashBoard);
+
+              //Clear the rectangles after copy since they are used more than once (often twice if the data is offset)
+              if (barSeries.m_barRenderingData != null)
+              {
+                barSeries.m_barRenderingData.amzoh.Clear();
+                barSeries.m_barRenderingData.amzok.Clear();
+              }
             }
-            // Layered is used when the view has no axis layout object.
-            YAxesLayout enumLayout = YAxesLayout.Layered;
-            if(m_viewXY.m_axisLayout != null)
-            {
-                enumLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-            }
 
-            int iCountYAxisOfX = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
-            for(int iYAxis = 0; iYAxis < iCountYAxisOfX; iYAxis++)
-            {
-                AxisY axisY = m_viewXY.m_listYAxes[iYAxis];
-                // Holds only the series bound to both this X axis and this Y axis that have values
-                // and no fill error.
-                List<BarSeries> lBarSeriesSameStackOfXY = new List<BarSeries>();
-                axisY.GetGraphSegmentTopAndHeight(out fTop, out float fHeight);
-
-                int iMaxLengthYValues = 0;
-                float fValueOfXZero = axisX.GetCoordinateForValue(0, false);
-                // This flag is passed by reference and is not reset between series, so once one
-                // series reports a dynamic fill error, it and every later series on this Y axis
-                // are left out of the stack.
-                bool bDynamicFillHasError = false;
-
-                int iCountSeries = this.m_viewXY.m_listBarSeries != null ? this.m_viewXY.m_listBarSeries.Count : 0;
-                for(int iSerie = 0; iSerie < iCountSeries; iSerie++)
-                {
-                    BarSeries xyBar = this.m_viewXY.m_listBarSeries[iSerie];
-                    if(xyBar.m_bVisible == false)
-                        continue;
-
-                    // Colouring info is refreshed for every visible series, including those on
-                    // other axes, because it feeds the max fill value over the stack axis.
-                    if(xyBar != null) xyBar.UpdateColoringInfo(this.m_viewXY);  //for providing max fill value over stack axis
-
-                    // Any visible series with a bad X axis index aborts the layout, even when it
-                    // belongs to another X axis.
-                    if(m_viewXY.IsUsedAxisXIndexForSeries(xyBar) == false)
-                    {
-                        throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid axis X index for the series.", false);
-                    }
-
-                    if(xyBar.m_axisX == axisX)
-                    {
-                        if(m_viewXY.IsUsedAxisYIndexForSeries(xyBar) == false)
-                        {
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid axis Y index for the series.", false);
-                        }
-                        if(xyBar.m_axisY == axisY)
-                        {
-                            if(xyBar.m_aValues != null)
-                            {
-                                xyBar.HasErrorsSettingDynamicFill(ref bDynamicFillHasError);
-                                if(bDynamicFillHasError == false)
-                                {
-                                    lBarSeriesSameStackOfXY.Add(xyBar);
-
-                                    // When limiting to the stack segment, the calculated spaces
-                                    // and segment-value map are emptied so the stack preparation
-                                    // below rebuilds them.
-                                    if(bLimitYToStackSegment)
-                                    {
-                                        xyBar.UpdateBarPointForSeriesInStack(rectDashBoard);
-                                        if(xyBar.m_barRenderingData != null)
-                                        {
-                                            xyBar.m_barRenderingData.m_listSpace.Clear();
-                                            xyBar.m_barRenderingData.m_listOfSegmentBarValues.Clear();
-                                        }
-                                    }
-
-                                    // The longest value array sets how many stack positions
-                                    // PrepareValueStackSpace prepares.
-                                    int ilenthValues = xyBar.m_aValues.Length;
-                                    if(ilenthValues > iMaxLengthYValues)
-                                    {
-                                        iMaxLengthYValues = ilenthValues;
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-                List<BarGroupData> listSectionsForBreak = new List<BarGroupData>();
-                // Fills the break sections and returns the index of the section that holds the
-                // zero value; the positioning and segment steps below depend on that index.
-                int iIndexOfSectionWithZeroValue = PrepareValueStackSpace(lBarSeriesSameStackOfXY, iMaxLengthYValues, ref listSectionsForBreak);
-
-                axisY.m_rectListSectionForStackBreak = listSectionsForBreak;
-
-                int iSectionBottom = m_iClientSizeH - m_viewXY.m_iMarginBottom;
-                int iSectionTop = PrepareValuePositionsOfStackSpace(axisY, iIndexOfSectionWithZeroValue, listSectionsForBreak, iSectionBottom);
-
-                setSeriesStackedHorizAxis(axisX, axisY, iIndexOfSectionWithZeroValue, fValueOfXZero, listSectionsForBreak, iSectionTop, yAxesSpace);
-
-                // These fields are reset for every Y axis, so after the loop they hold the first
-                // and last sections of the last Y axis. They stay null when it has no sections.
-                axisX.mudcn = null;
-                axisX.mudco = null;
-                if(listSectionsForBreak.Count > 0)
-                {
-                    axisX.mudcn = listSectionsForBreak[0];
-                    axisX.mudco = listSectionsForBreak[listSectionsForBreak.Count - 1];
-                }
-
-                float fRectLeft = rectDashBoard.Left;
-                float fRectRight = rectDashBoard.Right;
-                float fRectTop = rectDashBoard.Top;
-                float fRectBottom = rectDashBoard.Bottom;
-                int iCountOfBarSeriesInCaseOfApplyEffect = lBarSeriesSameStackOfXY.Count;
-                for(int j = 0; j < iCountOfBarSeriesInCaseOfApplyEffect; j++)
-                {
-                    BarSeries xyBar = lBarSeriesSameStackOfXY[j];
-
-                    // Update the fill bounds by stack
-                    xyBar.UpdateBarPointForSeriesInStack(rectDashBoard);
-                    if(xyBar.m_barRenderingData == null)
-                    {
-                        return;
-                    }
-                    int lenthValues = xyBar.m_barRenderingData.m_listSpace.Count;
-
-                    xyBar.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
-
-                    GraphicsPrimitiveSet waterfallGradient = null;
-                    bool bWaterFall = xyBar.m_waterfallSeries != null;
-                    if(bWaterFall == true)
-                    {
-                        waterfallGradient = ApplyWaterFall(xyBar, fMinimum, fMaximum, fTop, fHeight);
-                    }
-                    else
-                    {
-                        xyBar.m_waterfallGradient = null;
-                    }
-
-                    //shadow
-                    if(xyBar.m_shadow.m_bVisible)
-                    {
-                        // The caller's clipping is saved so it can be restored after the shadows
-                        // are plotted.
-                        RectangleRD rectClipByDashBoardPrevious = m_rd.GetClipRect();
-                        m_rd.SetClipRect(rectDashBoard);
-
-                        // This array is indexed like m_listSpace. A zero width marks a bar whose
-                        // shadow lies outside the dashboard.
-                        RectangleRD[] arectShadow = new RectangleRD[lenthValues];
-                        {
-                            for(int i = 0; i < lenthValues; i++)
-                            {
-                                RectangleRD rPt = xyBar.m_barRenderingData.m_listSpace[i];
-                                // Tests whether the union of the bar and its offset shadow
-                                // overlaps the dashboard. Example: bar Left 100, Right 120 and
-                                // offset X -5 give a horizontal extent of 95..120.
-                                if(Math.Max(rPt.Right + xyBar.m_shadow.m_offset.m_iX, rPt.Right) >= fRectLeft &&
-                                    fRectRight >= Math.Min(rPt.Left, rPt.Left + xyBar.m_shadow.m_offset.m_iX) &&
-                                    Math.Max(rPt.Bottom, rPt.Bottom + xyBar.m_shadow.m_offset.m_iY) >= fRectTop &&
-                                    fRectBottom >= Math.Min(rPt.Top, rPt.Top + xyBar.m_shadow.m_offset.m_iY))
-                                {
-                                    arectShadow[i].X = rPt.X + xyBar.m_shadow.m_offset.m_iX;
-                                    arectShadow[i].Y = rPt.Y + xyBar.m_shadow.m_offset.m_iY;
-                                    arectShadow[i].Width = rPt.Width;
-                                    arectShadow[i].Height = rPt.Height;
-                                }
-                                else
-                                {
-                                    arectShadow[i].Width = 0;
-                                }
-                            }
-                        }
-
-                        // The previous primitive set is released before it is replaced, so each
-                        // layout pass holds one shadow set per series.
-                        DrawData.Dispose(xyBar.mtzpe);
-                        xyBar.mtzpe = this.m_rd.MakeRectListDrawData(
-                            arectShadow,
-                            xyBar.m_shadow.m_color,
-                            xyBar.m_shadow.m_color,
-                            ElvaRo.RenderingDefinitions.Direction.None,
-                            0.0f,
-                            xyBar.m_shadow.m_color);
-                        // Per-segment clipping applies only to Stacked and Segmented layouts. The
-                        // segment rectangle is restricted to the dashboard so shadows never leave
-                        // it.
-                        if(xyBar.m_bLimitYToStackSegment)
-                        {
-                            if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Intersect(rectDashBoard);
-                                this.m_rd.SetClipRect(rectClipThisSegment);
-                                if(bWaterFall == true)
-                                {
-                                    // Create the bar gradient
-                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectClipThisSegment }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
-                                    // A white rectangle is pushed as the gradient mask and the
-                                    // waterfall gradient is applied over it. The mask can be
-                                    // released right after the push.
-                                    this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
-                                    this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                    DrawData.Dispose(backBarSegmentMaskGS);
-                                }
-                            }
-                            else
-                            {
-                                this.m_rd.SetClipRect(rectDashBoard);
-                                if(bWaterFall == true)
-                                {
-                                    // Create the bar gradient
-                                    GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
-                                    this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
-                                    this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                    DrawData.Dispose(backBarSegmentMaskGS);
-                                }
-                            }
-                        }
-                        else
-                        {
-                            this.m_rd.SetClipRect(rectDashBoard);
-                            if(bWaterFall == true)
-                            {
-                                // Create the bar gradient
-                                GraphicsPrimitiveSet backBarSegmentMaskGS = this.m_rd.MakeRectListDrawData(new RectangleRD[] { rectDashBoard }, ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, ColorRD.White);
-                                this.m_rd.PushRectGradientParams(backBarSegmentMaskGS);
-                                this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                DrawData.Dispose(backBarSegmentMaskGS);
-                            }
-                        }
-
-                        this.m_rd.DrawWithDrawData(xyBar.mtzpe);
-                        this.m_rd.SetClipRect(rectClipByDashBoardPrevious);
-                    }
-                    else
-                    {
-                        // When the shadow is off, the stored primitive set is dropped so no stale
-                        // shadow remains.
-                        xyBar.mtzpe = null;
-                    }
-
-                    if(bWaterFall == true)
-                    {
-                        // Colour mode is switched back after a waterfall gradient so the next
-                        // series is not drawn with that gradient.
-                        this.m_rd.EnableColorMode();
-                    }
-
-                    // The gradient is built per series and released at the end of each iteration.
-                    DrawData.Dispose(waterfallGradient);
-                }
-
-                List<List<GraphicsPrimitiveText>> listShadowForLabel = new List<List<GraphicsPrimitiveText>>();
-                List<BarSeries> listLabelSeries = new List<BarSeries>();
-                List<RectangleRD> listTextRect = new List<RectangleRD>();
-                List<RectangleRD> listPreviousClipping = new List<RectangleRD>();
-                List<bool> listShowLabelPerStack = new List<bool>();
-
-                for(int j = 0; j < iCountOfBarSeriesInCaseOfApplyEffect; j++)
-                {
-                    BarSeries xyBar = lBarSeriesSameStackOfXY[j];
-
-                    xyBar.m_axisY.GetGraphSegmentTopAndHeight(out float fTopOfSeries, out fHeight);
-
-                    GraphicsPrimitiveSet waterfallGradient = null;
-                    bool bWaterFall = xyBar.m_waterfallSeries != null;
-                    if(bWaterFall == true)
-                    {
-                        waterfallGradient = ApplyWaterFall(xyBar, fMinimum, fMaximum, fTopOfSeries, fHeight);
-                    }
-                    else
-                    {
-                        xyBar.m_waterfallGradient = null;
-                    }
-
-                    // The clipping in force before this series is restored at the end of its
-                    // iteration.
-                    RectangleRD rectClippingOfSeries = this.m_rd.GetClipRect();
-                    bool bIsHighlightedBarSeries = xyBar.IsHighlighted();
-                    ColorRD colorBorder = xyBar.mtwny;
-                    if(bIsHighlightedBarSeries)
-                    {
-                        // A highlighted series gets its border blended 50 percent toward black.
-                        colorBorder = colorBorder.CalculateGradient(ColorRD.Black, 50);
-                    }
-                    xyBar.m_bHighlighted = bIsHighlightedBarSeries;
-
-                    // segments
-                    int lnValues = xyBar.m_barRenderingData.m_listSpace.Count;
-                    if(lnValues > 0)
-                    {
-                        ColorRD bitmapFillDefault = ColorRD.White;
-                        if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-                        {
-                            if(xyBar.m_fill.m_bitmapFill != null)
-                            {
-                                bitmapFillDefault = xyBar.m_fill.m_bitmapFill.m_color;
-
-                                if(xyBar.m_fill.m_bitmapFill.m_image != null)
-                                {
-                                    //Upload image to render engine if not uploaded
-                                    if((xyBar.m_fill.m_bitmapFill.m_glToken < 0) || this.m_rd.IsInvalidGLToken(xyBar.m_fill.m_bitmapFill.m_glToken))
-                                    {
-                                        xyBar.m_fill.m_bitmapFill.m_glToken = this.m_rd.Upload2GLBMP(xyBar.m_fill.m_bitmapFill.m_bitmap, xyBar.m_fill.m_bitmapFill.m_iImageAlpha);
-                                    }
-                                }
-                            }
-                        }
-                        // Each bar needs its own fill, so missing entries are filled with copies
-                        // of the series fill.
-                        while(xyBar.m_barRenderingData.m_fillbarPoint.Count < lnValues)
-                        {
-                            xyBar.m_barRenderingData.m_fillbarPoint.Add(Fill.Clone(xyBar.m_fill, true));
-                        }
-                        // if custom fill list count is more than rectangles, remove excess (if additional removal is missed somewhere)
-                        if(xyBar.m_barRenderingData.m_fillbarPoint.Count > xyBar.m_barRenderingData.m_listSpace.Count)
-                        {
-                            for(int i = xyBar.m_barRenderingData.m_listSpace.Count; i < xyBar.m_barRenderingData.m_fillbarPoint.Count; i++)
-                            {
-                                xyBar.Update_BarPointDefinitionList(xyBar.m_barRenderingData.m_listSpace.Count, xyBar.m_barRenderingData.m_fillbarPoint.Count - xyBar.m_barRenderingData.m_listSpace.Count);
-                            }
-                        }
-
-                        int lnFillList = xyBar.m_barRenderingData.m_fillbarPoint.Count;
-                        ColorRD colorFill = xyBar.m_fill.m_color;
-                        ColorRD colorFillSecondary = xyBar.m_fill.m_colorFillSecondary;
-                        GradientFill enumGradientFillType = xyBar.m_fill.m_enumGradientFillType;
-                        // Highlight colours are written into the per-bar fills only for this draw.
-                        // They are put back after PrepareFills, so the restore must stay after the
-                        // drawing call or the highlight would stick.
-                        if(bIsHighlightedBarSeries)
-                        {
-                            if(xyBar.m_mouseHighlight == Highlight.Blink)
-                            {
-                                // m_iActiveEffectCount is incremented once for each blinking highlighted series
-                                // in each pass.
-                                m_iActiveEffectCount++;
-                                for(int i = 0; i < lnFillList; i++)
-                                {
-                                    // Blink blends each fill 50 percent toward m_colorBlinkGradient, and Simple
-                                    // blends toward the highlight style colour. The gradient type
-                                    // is copied from the series fill in both cases.
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill.CalculateGradient(m_colorBlinkGradient, 50);
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.CalculateGradient(m_colorBlinkGradient, 50);
-                                    if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-                                    {
-                                        xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.CalculateGradient(m_colorBlinkGradient, 50);
-                                    }
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
-                                }
-                            }
-                            else if(xyBar.m_mouseHighlight == Highlight.Simple)
-                            {
-                                for(int i = 0; i < lnFillList; i++)
-                                {
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
-                                    if(xyBar.m_fill.m_enumStyle == RectFillStyle.Bitmap || xyBar.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-                                    {
-                                        xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault.CalculateGradient(StyleManager.GetColorRD(DefaultColors.HighLight), 50);
-                                    }
-                                    xyBar.m_barRenderingData.m_fillbarPoint[i].m_enumGradientFillType = enumGradientFillType;
-                                }
-                            }
-                        }
-
-                        // Labels and bars start from dashboard clipping; per-segment clipping
-                        // below narrows it further.
-                        this.m_rd.SetClipRect(rectDashBoard);
-
-                        //apply clipping for bar segment to stay in stack segment
-                        if(xyBar.m_bLimitYToStackSegment && (enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented))
-                        {
-                            RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                            rectClipThisSegment.Intersect(rectDashBoard);
-                            this.m_rd.SetClipRect(rectClipThisSegment);
-
-                            if(bWaterFall == true)
-                            {
-                                // Create the bar gradient
-                                this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
-
-                                GraphicsPrimitiveSet barGS = this.m_rd.MakeRectListDrawData(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)xyBar.m_dBorderWidth, ColorRD.White);
-                                this.m_rd.PushRectGradientParams(barGS);
-                                this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                DrawData.Dispose(barGS);
-                            }
-                        }
-                        else
-                        {
-                            this.m_rd.SetClipRect(rectDashBoard);
-                            if(bWaterFall == true)
-                            {
-                                // Create the bar gradient
-                                this.m_rd.AssignGradientColors(m_colorStencilClear, 0);
-
-                                GraphicsPrimitiveSet barGS = this.m_rd.MakeRectListDrawData(xyBar.m_barRenderingData.m_listSpace.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)xyBar.m_dBorderWidth, ColorRD.White);
-                                this.m_rd.PushRectGradientParams(barGS);
-                                this.m_rd.ApplyRectGradientParams(waterfallGradient);
-                                DrawData.Dispose(barGS);
-                            }
-                        }
-
-                        // Draws the bars with their per-bar fills and the possibly darkened
-                        // border. In waterfall mode the gradient pushed above is applied.
-                        PrepareFills(xyBar.m_barRenderingData.m_listSpace, xyBar.m_barRenderingData.m_fillbarPoint, 0.0, (float)xyBar.m_dBorderWidth, colorBorder, bWaterFall);
-
-                        if(bWaterFall == true)
-                        {
-                            this.m_rd.EnableColorMode();
-                        }
-
-                        // Restores the colours saved before highlighting. The series fill gets its
-                        // own unchanged values back, and every per-bar fill is reset to them.
-                        if(bIsHighlightedBarSeries)
-                        {
-                            xyBar.m_fill.m_color = colorFill;
-                            xyBar.m_fill.m_colorFillSecondary = colorFillSecondary;
-                            for(int i = 0; i < lnFillList; i++)
-                            {
-                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFill = colorFill;
-                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_colorFillSecondary = colorFillSecondary;
-                                xyBar.m_barRenderingData.m_fillbarPoint[i].m_bitmapFill.m_colorFill = bitmapFillDefault;
-                            }
-                        }
-                    }
-
-                    DrawData.Dispose(waterfallGradient);
-
-                    //labels
-                    for(int k = 0; k < lnValues; k++)
-                    {
-                        RectangleRD rBar = xyBar.m_barRenderingData.m_listSpace[k];
-
-                        // Maps a drawn segment to the value whose label it carries. A negative
-                        // entry means the segment uses its own index k.
-                        int iIndexPrimitive = xyBar.m_barRenderingData.m_listOfSegmentBarValues[k];  // for stacking, which underlying bar to use for label
-                        if(iIndexPrimitive < 0)
-                        {
-                            iIndexPrimitive = k;
-                        }
-                        // A label is built only when the label style is visible and the mapped
-                        // value has non-empty text.
-                        if(xyBar.m_labelStyle.m_bVisible == true && xyBar.m_aValues[iIndexPrimitive].Text != null && xyBar.m_aValues[iIndexPrimitive].Text.Length > 0)
-                        {
-                            double dpValue = xyBar.m_aValues[iIndexPrimitive].Value;
-                            Alignment enumAlignHorizontal = Alignment.Center;
-                            Alignment enumAlignVertical = Alignment.Center;
-                            int iLabelX = 0;
-                            float fLabelY = 0f;
-
-                            bool showThisLabelPerStackWithProperOffset = false;
-                            if(xyBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop)
-                            {
-                                // At BarTop outside, the label hangs above the bar top by the
-                                // distance plus the width of an outer border. Example: Y 200.4
-                                // rounds to 200, and with distance 5 and an outer border of 2 the
-                                // anchor is 193.
-                                fLabelY = (float)MathRoutines.RoundToInt(rBar.Y);
-                                if(xyBar.m_labelStyle.m_bOutside)
-                                {
-                                    enumAlignVertical = Alignment.Near;
-                                    fLabelY -= xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY -= (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    enumAlignVertical = Alignment.Far;
-                                    fLabelY += xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY += (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if(xyBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
-                            {
-                                // Example: Y 100 and height 50 give an anchor at 125.
-                                fLabelY = (float)MathRoutines.RoundToInt(rBar.Y + rBar.Height / 2);
-                                enumAlignVertical = Alignment.Center;
-                            }
-                            else if(xyBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
-                            {
-                                // At BarBottom outside, the label sits below the bar bottom;
-                                // inside, it is pulled up by the same amounts.
-                                fLabelY = (float)MathRoutines.RoundToInt(rBar.Y + rBar.Height);
-                                if(xyBar.m_labelStyle.m_bOutside)
-                                {
-                                    enumAlignVertical = Alignment.Far;
-                                    fLabelY += xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY += (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    enumAlignVertical = Alignment.Near;
-                                    fLabelY -= xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY -= (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if(xyBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
-                            {
-                                // Stack-segment alignments anchor to the Y segment rather than to
-                                // the bar, and are drawn with their own clipping handling below.
-                                showThisLabelPerStackWithProperOffset = true;
-                                fLabelY = fTop;
-                                if(xyBar.m_labelStyle.m_bOutside)
-                                {
-                                    enumAlignVertical = Alignment.Near;
-                                    fLabelY -= xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY -= (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    enumAlignVertical = Alignment.Far;
-                                    fLabelY += xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY += (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if(xyBar.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
-                            {
-                                showThisLabelPerStackWithProperOffset = true;
-                                fLabelY = fTop + fHeight;
-                                if(xyBar.m_labelStyle.m_bOutside)
-                                {
-                                    enumAlignVertical = Alignment.Far;
-                                    fLabelY += xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY += (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    enumAlignVertical = Alignment.Near;
-                                    fLabelY -= xyBar.m_labelStyle.m_iDistance;
-                                    if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        fLabelY -= (float)xyBar.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-
-                            bool bReverseShadowList = false;
-                            if(xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
-                            {
-                                // Example: X 100 and width 30 give a centre anchor at 115.
-                                iLabelX = MathRoutines.RoundToInt(rBar.X + rBar.Width / 2);
-                                enumAlignHorizontal = Alignment.Center;
-                            }
-                            else
-                            {
-                                bool bAlignToLeft = false;
-                                // With Normal stacking the side flips with both the value sign and
-                                // axis reversal. For example, BarLeft on a non-reversed axis with
-                                // value -3 anchors at the bar's left edge, while the same value
-                                // with BarRight anchors at the right edge. Other stacking modes
-                                // look only at reversal.
-                                if(m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Points)
-                                {
-                                    if((xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
-                                        xyBar.m_axisX.m_bReversed == false &&
-                                        0 <= dpValue) ||
-                                        (xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
-                                        xyBar.m_axisX.m_bReversed == true &&
-                                        dpValue < 0) ||
-                                        (xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight &&
-                                        xyBar.m_axisX.m_bReversed == true &&
-                                        0 <= dpValue) ||
-                                        (xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight &&
-                                        xyBar.m_axisX.m_bReversed == false &&
-                                        dpValue < 0))
-                                    {
-                                        bAlignToLeft = true;
-                                    }
-                                }
-                                else
-                                {
-                                    bAlignToLeft = (xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && !xyBar.m_axisX.m_bReversed) ||
-                                                    (xyBar.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && xyBar.m_axisX.m_bReversed);
-                                    // Marks the label to be queued instead of drawn at once.
-                                    bReverseShadowList = true;
-                                }
-                                if(bAlignToLeft)
-                                {
-                                    iLabelX = MathRoutines.RoundToInt(rBar.X);
-                                    if(xyBar.m_labelStyle.m_bOutside)
-                                    {
-                                        enumAlignHorizontal = Alignment.Near;
-                                        iLabelX -= xyBar.m_labelStyle.m_iDistance;
-                                        if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            iLabelX -= (int)xyBar.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        enumAlignHorizontal = Alignment.Far;
-                                        iLabelX += xyBar.m_labelStyle.m_iDistance;
-                                        if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            iLabelX += (int)xyBar.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                }
-                                else
-                                {
-                                    iLabelX = MathRoutines.RoundToInt(rBar.X + rBar.Width);
-                                    if(xyBar.m_labelStyle.m_bOutside)
-                                    {
-                                        enumAlignHorizontal = Alignment.Far;
-                                        iLabelX += xyBar.m_labelStyle.m_iDistance;
-                                        if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            iLabelX += (int)xyBar.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        enumAlignHorizontal = Alignment.Near;
-                                        iLabelX -= xyBar.m_labelStyle.m_iDistance;
-                                        if(xyBar.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            iLabelX -= (int)xyBar.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                }
-                            }
-
-                            // The user offset is added after alignment, distance and border
-                            // adjustments.
-                            iLabelX = iLabelX + xyBar.m_labelStyle.m_offset.m_iX;
-                            fLabelY = fLabelY + xyBar.m_labelStyle.m_offset.m_iY;
-
-                            RectangleRD rectPreviousClipping = RectangleRD.Empty;
-                            // For stack-segment labels the current clipping is saved and the clip
-                            // is set to RectangleRD.Empty; the saved clip is restored after the
-                            // label.
-                            if(showThisLabelPerStackWithProperOffset)
-                            {
-                                rectPreviousClipping = this.m_rd.GetClipRect();
-                                this.m_rd.SetClipRect(RectangleRD.Empty);
-                            }
-                            else
-                            {
-                                this.m_rd.SetClipRect(rectDashBoard);
-                            }
-
-                            List<GraphicsPrimitiveText> shadowFrame = new List<GraphicsPrimitiveText>();
-
-                            HighLowSeriesTitle font;
-                            RectangleRD labelDimension;
-                            font = xyBar.m_labelStyle.m_font;
-                            // The measured text size is cached on the value and measured again
-                            // only when the cache is empty or the font size differs. A font change
-                            // that keeps the same size reuses the cached size.
-                            if(xyBar.m_aValues[iIndexPrimitive].m_rectTextDimension == RectangleRD.Empty || xyBar.m_aValues[iIndexPrimitive].m_fTestFontSize != font.m_fFontSize)
-                            {
-                                xyBar.m_aValues[iIndexPrimitive].m_rectTextDimension = amxcp(xyBar.m_aValues[iIndexPrimitive].Text, font);
-                                xyBar.m_aValues[iIndexPrimitive].m_fTestFontSize = font.m_fFontSize;
-                            } 
-                            labelDimension = xyBar.m_aValues[iIndexPrimitive].m_rectTextDimension;
-
-                            GraphicsPrimitiveText grpText = new GraphicsPrimitiveText(
-                                xyBar,
-                                null,
-                                xyBar.m_aValues[iIndexPrimitive].Text,
-                                new PointFloat((float)iLabelX, fLabelY),
-                                font,
-                                xyBar.m_labelStyle.m_color,
-                                (AlignmentRD)enumAlignHorizontal,
-                                (AlignmentRD)enumAlignVertical,
-                                xyBar.m_labelStyle.m_dAngle,
-                                ref labelDimension);
-
-                            // The label rectangle is centred on the text centre and uses the
-                            // measured size. Example: centre (150, 80) and size 40x12 give a
-                            // rectangle at (130, 74) with size 40x12.
-                            PointFloat pointCenter = GetCenterOfRectangle(grpText, amxcp);
-                            RectangleRD rectDrawn = new RectangleRD(pointCenter.X - labelDimension.Width / 2.0f, pointCenter.Y - labelDimension.Height / 2.0f, labelDimension.Width, labelDimension.Height);
-
-                            // The horizontal label limits are the view margins, or the Y axes
-                            // space rectangle when one is given.
-                            float fLabelXCroodMax = m_iClientSizeW;
-                            float fLabelXCroodMin = m_viewXY.m_iMarginLeft;
-                            if(yAxesSpace != null)
-                            {
-                                fLabelXCroodMin = yAxesSpace.DrawRectangle.Left;
-                                fLabelXCroodMax = yAxesSpace.DrawRectangle.Right;
-                            }
-
-                            bool bNeedToSkipThisLabel = false;
-                            // On a reversed axis only a label lying wholly left of the limit is
-                            // skipped; otherwise a label whose left edge crosses the minimum is
-                            // skipped. Vertically a label is skipped only when it lies wholly
-                            // above or below the dashboard. Example with limits 50..400: a
-                            // rectangle spanning 40..90 is skipped on a normal axis and kept on a
-                            // reversed one.
-                            if(axisX.m_bReversed)
-                            {
-                                bNeedToSkipThisLabel = rectDrawn.Right < 0 ||
-                                                   fLabelXCroodMax < rectDrawn.Left ||
-                                                   rectDrawn.Right < fLabelXCroodMin ||
-                                                   rectDrawn.Bottom < fRectTop ||
-                                                   fRectBottom < rectDrawn.Top;
-                            }
-                            else
-                            {
-                                bNeedToSkipThisLabel = rectDrawn.Right < 0 ||
-                                                   fLabelXCroodMax < rectDrawn.Left ||
-                                                   rectDrawn.Left < fLabelXCroodMin ||
-                                                   rectDrawn.Bottom < fRectTop ||
-                                                   fRectBottom < rectDrawn.Top;
-                            }
-
-                            if(bNeedToSkipThisLabel == false)
-                            {
-                                // Labels of any stacking mode other than Normal are queued here
-                                // and drawn after every series of the stack, so they sit on top of
-                                // all bars. The five label lists must stay index-aligned because
-                                // each queued label adds one entry to every list.
-                                if(bReverseShadowList)
-                                {
-                                    listLabelSeries.Add(xyBar);
-                                    listTextRect.Add(rectDrawn);
-                                    listPreviousClipping.Add(rectPreviousClipping);
-                                    listShowLabelPerStack.Add(showThisLabelPerStackWithProperOffset);
-                                }
-                                else
-                                {
-                                    if(xyBar.m_bLimitYToStackSegment)
-                                    {
-                                        if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
-                                        {
-                                            RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                            // The segment clip is restricted to the label
-                                            // rectangle, so the label background cannot spill out
-                                            // of either.
-                                            rectClipThisSegment.Intersect(rectDrawn);
-                                            this.m_rd.SetClipRect(rectClipThisSegment);
-                                        }
-                                        else
-                                        {
-                                            this.m_rd.SetClipRect(rectDashBoard);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        this.m_rd.SetClipRect(rectDashBoard);
-                                    }
-                                    // The background and border are drawn before the text so the
-                                    // text lands on top.
-                                    DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color1, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
-                                }
-
-                                // Shadow primitives are added ahead of the text, so PlotChain
-                                // draws them underneath.
-                                if(xyBar.m_labelStyle.m_shadow != null)
-                                {
-                                    shadowFrame.AddRange(xyBar.m_labelStyle.m_shadow.GetGraphicPrimitives(grpText));
-                                }
-                                shadowFrame.Add(grpText);
-
-                                if(bReverseShadowList)
-                                {
-                                    listShadowForLabel.Add(shadowFrame);
-                                }
-                                else
-                                {
-                                    if(xyBar.m_bLimitYToStackSegment)
-                                    {
-                                        if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
-                                        {
-                                            RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                            // The text is clipped to the segment within the
-                                            // dashboard; this is wider than the background clip
-                                            // above.
-                                            rectClipThisSegment.Intersect(rectDashBoard);
-                                            this.m_rd.SetClipRect(rectClipThisSegment);
-                                        }
-                                        else
-                                        {
-                                            this.m_rd.SetClipRect(rectDashBoard);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        this.m_rd.SetClipRect(rectDashBoard);
-                                    }
-                                    this.m_rd.PlotChain(shadowFrame, false);
-                                }
-                            }
-
-                            if(showThisLabelPerStackWithProperOffset)
-                            {
-                                this.m_rd.SetClipRect(rectPreviousClipping);
-                            }
-                        }
-                    }
-
-                    this.m_rd.SetClipRect(rectClippingOfSeries);
-                }
-
-                // Queued labels are drawn here, after every series of this Y axis, using the same
-                // clip rules as the immediate path.
-                if(0 < listLabelSeries.Count)
-                {
-                    int iCountOnSamplesList = listLabelSeries.Count;
-                    for(int iSampleLabel = 0; iSampleLabel < iCountOnSamplesList; iSampleLabel++)
-                    {
-                        BarSeries xyBar = listLabelSeries[iSampleLabel];
-                        RectangleRD rectDrawn = listTextRect[iSampleLabel];
-                        List<GraphicsPrimitiveText> shadowFrame = listShadowForLabel[iSampleLabel];
-                        bool bShowLabelPerStack = listShowLabelPerStack[iSampleLabel];
-                        RectangleRD rectPreviousClipping = listPreviousClipping[iSampleLabel];
-
-                        if(xyBar.m_bLimitYToStackSegment)
-                        {
-                            if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Intersect(rectDrawn);
-                                this.m_rd.SetClipRect(rectClipThisSegment);
-                            }
-                            else
-                            {
-                                this.m_rd.SetClipRect(rectDrawn);
-                            }
-                        }
-                        else
-                        {
-                            this.m_rd.SetClipRect(rectDrawn);
-                        }
-                        DrawRectangle(rectDrawn, new PointFloat(0.5f, 0.5f), xyBar.m_labelStyle.m_fill, !xyBar.m_labelStyle.m_bOutside, m_viewXY.m_bEdit3D, xyBar.m_labelStyle.m_dAngle, xyBar.m_labelStyle.m_border.m_style, (float)xyBar.m_labelStyle.m_border.m_dWidth, xyBar.m_labelStyle.m_border.m_color1, xyBar.m_labelStyle.m_border.m_colorSecondary, false);
-                        if(xyBar.m_bLimitYToStackSegment)
-                        {
-                            if(enumLayout == YAxesLayout.Stacked || enumLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD rectClipThisSegment = new RectangleRD(rectDashBoard.Left, fTop, rectDashBoard.Width, fHeight);
-                                rectClipThisSegment.Intersect(rectDashBoard);
-                                this.m_rd.SetClipRect(rectClipThisSegment);
-                            }
-                            else
-                            {
-                                this.m_rd.SetClipRect(rectDashBoard);
-                            }
-                        }
-                        else
-                        {
-                            this.m_rd.SetClipRect(rectDashBoard);
-                        }
-
-                        this.m_rd.PlotChain(shadowFrame, false);
-
-                        // Only stack-segment labels saved a previous clipping, so only they
-                        // restore it.
-                        if(bShowLabelPerStack)
-                        {
-                            this.m_rd.SetClipRect(rectPreviousClipping);
-                        }
-                    }
-                }
-            }
+            // The group count is sized by the longest value list. Example: series with 5, 8 and 3
+            // values give iMaxValueCount = 8.
+            int iValueCount = barSeries.m_aValues.Length;
+            if (iValueCount > iMaxValueCount)
+              iMaxValueCount = iValueCount;
         }
+
+        var barSeriesGroups = new List<BarGroupData>();
+        int iGroupCount = getBarData(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
+        // The groups are stored on the Y axis and the first and last groups on the X axis, where
+        // code outside this method reads them. They are reset to null when there are no groups, so
+        // stale groups from an earlier frame are never left behind.
+        axisY.m_stackGroups = barSeriesGroups;
+
+        // The bar area ends at the bottom margin of the client area. This bottom edge is passed to
+        // the group width calculation.
+        int nBarBottom = m_iClientSizeH - m_viewXY.m_iMarginBottom;
+        int iGroupWidth0 = setBarGrouping(axisY, iGroupCount, barSeriesGroups, nBarBottom);
+
+        setSeriesStackedHorizAxis(axisX, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, yAxesSpace);
+
+        axisX.mudcn = null;
+        axisX.mudco = null;
+        if (barSeriesGroups.Count > 0)
+        {
+          axisX.mudcn = barSeriesGroups[0];
+          axisX.mudco = barSeriesGroups[barSeriesGroups.Count - 1];
+        }
+
+        double dLimitLeft = rectDashBoard.Left;
+        double dLimitRight = rectDashBoard.Right;
+        double dLimitTop = rectDashBoard.Top;
+        double dLimitBottom = rectDashBoard.Bottom;
+
+        int iArrayBarSeriesCount = arrayBarSeries.Count;
+        for (int iBar = 0; iBar < iArrayBarSeriesCount; iBar++)
+        {
+          BarSeries barSeries = arrayBarSeries[iBar];
+
+          // The rendering rects are always copied to the mouse container before drawing, so hit
+          // testing matches what is drawn this frame.
+          barSeries.mtzpn(rectDashBoard);
+
+          if (barSeries.m_barRenderingData == null)
+            return;
+
+          int iRectangleCount = barSeries.m_barRenderingData.amzoh.Count;
+
+          // The axis top and height are refreshed from the series' own Y axis. Later steps that
+          // clip to the stack segment, and labels aligned to the segment, depend on these values.
+          barSeries.m_axisY.GetGraphSegmentTopAndHeight(out dAxisTop, out dAxisHeight);
+
+          #region Clipping area definition
+          DrawData ddClip = null;
+
+          bool hasClipArea = barSeries.m_aClipAreas != null;
+          if (hasClipArea)
+          {
+            // The clip area geometry is rebuilt here and disposed again at the end of this
+            // iteration. It is built once more in the bar pass, so a pass never reuses the other
+            // pass's DrawData.
+            ddClip = amxvi(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
+          }else
+            barSeries.muanm = null;
+          #endregion
+
+          #region barSeries.m_shadow.m_bVisible
+          if (barSeries.m_shadow.m_bVisible)
+          {
+            RectangleRD rectClipSaved = m_rd.GetClipRect();
+            m_rd.SetClipRect(rectDashBoard);
+
+            var shadowRects = new RectangleRD[iRectangleCount];
+
+            // One shadow entry is made per bar rectangle so the indices stay aligned. A shadow is
+            // culled only when both the bar and the bar shifted by the offset lie outside the clip
+            // limits. A culled entry keeps Width 0 rather than being removed.
+            for (int iRect = 0; iRect < iRectangleCount; iRect++)
+            {
+              RectangleRD rectangle = barSeries.m_barRenderingData.amzoh[iRect];
+
+              if (Math.Max(rectangle.Right + barSeries.m_shadow.m_offset.m_iX, rectangle.Right) < dLimitLeft ||
+                dLimitRight < Math.Min(rectangle.Left, rectangle.Left + barSeries.m_shadow.m_offset.m_iX) ||
+                Math.Max(rectangle.Bottom, rectangle.Bottom + barSeries.m_shadow.m_offset.m_iY) < dLimitTop ||
+                dLimitBottom < Math.Min(rectangle.Top, rectangle.Top + barSeries.m_shadow.m_offset.m_iY)
+                )
+              {
+                shadowRects[iRect].Width = 0;
+              }
+              else
+              {
+                shadowRects[iRect].X = rectangle.X + barSeries.m_shadow.m_offset.m_iX;
+                shadowRects[iRect].Y = rectangle.Y + barSeries.m_shadow.m_offset.m_iY;
+                shadowRects[iRect].Width = rectangle.Width;
+                shadowRects[iRect].Height = rectangle.Height;
+              }
+            }
+            
+            // The previous frame's shadow DrawData is released before it is replaced, so GPU
+            // resources are not left behind each frame.
+            DrawData.Dispose(barSeries.mtzpe);
+            barSeries.mtzpe = m_rd.MakeRectListDrawData(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color,
+              Direction.None.ToRenderingType(), 0.0f, barSeries.m_shadow.m_color);
+
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                // With Stacked or Segmented layouts, the shadows are confined to this series' own
+                // vertical segment, intersected with the graph clip area.
+                var rect1 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                rect1.Intersect(rectDashBoard);
+                m_rd.SetClipRect(rect1);
+
+                if (hasClipArea)
+                {
+                  DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { rect1 },
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
+                  ColorRD.White);
+                  // The stencil is written with the allowed area first, and then the clip areas
+                  // are cut out of it. If the two steps are swapped, the clip areas are
+                  // overwritten and nothing is hidden.
+                  m_rd.DrawDataAsStencil(ddAxisStencil);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(ddAxisStencil);
+                }
+              }
+              else
+              {
+                m_rd.SetClipRect(rectDashBoard);
+                if (hasClipArea)
+                {
+                  DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { rectDashBoard },
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
+                  ColorRD.White);
+                  m_rd.DrawDataAsStencil(ddAxisStencil);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(ddAxisStencil);
+                }
+              }
+              m_rd.DrawWithDrawData(barSeries.mtzpe);
+            }
+            else
+            {
+              m_rd.SetClipRect(rectDashBoard);
+              if (hasClipArea)
+              {
+                DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { rectDashBoard },
+                  ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), 0.0f,
+                  ColorRD.White);
+                m_rd.DrawDataAsStencil(ddAxisStencil);
+                m_rd.ClearDataFromStencil(ddClip);
+                DrawData.Dispose(ddAxisStencil);
+              }
+              m_rd.DrawWithDrawData(barSeries.mtzpe);
+            }
+
+            // The caller's clip rectangle is restored so later drawing is not limited by the
+            // segment clip.
+            m_rd.SetClipRect(rectClipSaved);
+          }else
+            barSeries.mtzpe = null;
+          #endregion
+
+          if (hasClipArea)
+          {
+            m_rd.DisableStencil();
+          }
+
+          DrawData.Dispose(ddClip);
+        }
+
+        var batchTextDrawItemList = new List<List<BatchTextDrawItem>>();
+        var listBarSeries = new List<BarSeries>();
+        var listLabelRect = new List<RectangleRD>();
+        var listStencilClipRect = new List<RectangleRD>();
+        var listNeedsAxisStencil = new List<bool>();
+        for (int iBar = 0; iBar < iArrayBarSeriesCount; iBar++)
+        {
+          BarSeries barSeries = arrayBarSeries[iBar];
+          float dYBarAxisTop;
+          barSeries.m_axisY.GetGraphSegmentTopAndHeight(out dYBarAxisTop, out dAxisHeight);
+
+          #region Clipping area definition
+          DrawData ddClip = null;
+          bool hasClipArea = barSeries.m_aClipAreas != null;
+          if (hasClipArea)
+          {
+            ddClip = amxvi(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
+          }
+          else
+            barSeries.muanm = null;
+          #endregion
+
+          #region Draw Bars
+
+          RectangleRD rectClipSaved = m_rd.GetClipRect();
+
+          bool isHighlighted = barSeries.IsHighlighted();
+
+          // Records whether this frame was drawn highlighted, so the drawn state can be compared
+          // later without calling IsHighlighted again.
+          barSeries.m_bLastTranslation = isHighlighted;
+          int iBarCount = barSeries.m_barRenderingData.amzoh.Count;
+          if (0 < iBarCount)
+          {
+            ColorRD colorTint = ColorRD.White;
+            if ((barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && barSeries.m_fill.m_bitmapFill != null)
+            {
+              colorTint = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
+              // A texture is created only when an image exists and the current handle is negative
+              // or already disposed. A texture that is still valid is reused.
+              if (barSeries.m_fill.m_bitmapFill.m_image != null && !(barSeries.m_fill.m_bitmapFill.m_iResourceId >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.m_iResourceId)))
+                barSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.m_bitmapData,
+                  barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+            }
+
+            #region Prepare Fills
+            // Keeps exactly one fill per bar rectangle. Missing fills are cloned from the series
+            // fill, and extra fills past the rectangle count are removed.
+            while (barSeries.m_barRenderingData.amzoj.Count < iBarCount)
+            {
+              barSeries.m_barRenderingData.amzoj.Add(Fill.Clone(barSeries.m_fill, true));
+            }
+            
+            if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
+            {
+              for (int i = barSeries.m_barRenderingData.amzoh.Count; i < barSeries.m_barRenderingData.amzoj.Count; i++)
+              {
+                // This call already removes every excess fill in one go. After the first pass the
+                // loop's condition is based on the old count, so later iterations ask to remove a
+                // zero or negative number of fills.
+                barSeries.mtzpo(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
+              }
+            }
+
+            //Highlight
+            int iFillCount = barSeries.m_barRenderingData.amzoj.Count;
+            // The base colors are saved before the highlight overwrites the per-bar fills, so the
+            // bars can be put back after drawing.
+            ColorRD color = barSeries.m_fill.m_color;
+            ColorRD colorGradient = barSeries.m_fill.m_colorGradient;
+            GradientFill gradFillType = barSeries.m_fill.m_enumGradientFillType;
+            if (isHighlighted)
+            {
+              if (barSeries.m_mouseHighlight == Highlight.Blink)
+              {
+                // Each blinking series adds to the count of active effects this frame.
+                m_iActiveEffectCount++;
+                for (int i = 0; i < iFillCount; i++)
+                {
+                    // Highlighting blends the fill color, the gradient color and the bitmap tint
+                    // halfway toward the highlight color, using the argument 50.
+                    barSeries.m_barRenderingData.amzoj[i].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
+                  barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient.CalculateGradient(m_colorBlinkGradient, 50);
+
+                  if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+                  {
+                    barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(m_colorBlinkGradient, 50);
+                  }
+
+                  barSeries.m_barRenderingData.amzoj[i].m_enumGradientFillType = gradFillType;
+                }
+              }
+              else if (barSeries.m_mouseHighlight == Highlight.Simple)
+              {
+                for (int i = 0; i < iFillCount; i++)
+                {
+                    barSeries.m_barRenderingData.amzoj[i].m_color = color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                  barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+
+                  if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+                  {
+                    barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                  }
+
+                  barSeries.m_barRenderingData.amzoj[i].m_enumGradientFillType = gradFillType;
+                }
+              }
+            }
+
+            #endregion
+
+            m_rd.SetClipRect(rectDashBoard);
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect1 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                rect1.Intersect(rectDashBoard);
+                m_rd.SetClipRect(rect1);
+
+                if (hasClipArea)
+                {
+                  // The stencil is cleared, the bar rectangles including their border width are
+                  // written to it, and then the clip areas are removed. After this only bar pixels
+                  // outside the clip areas pass.
+                  m_rd.ClearStencil(m_colorStencilClear);
+
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                    ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
+                    ColorRD.White);
+                  m_rd.DrawDataAsStencil(dd);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(dd);
+                }
+              }
+              else
+              {
+                m_rd.SetClipRect(rectDashBoard);
+                if (hasClipArea)
+                {
+                  m_rd.ClearStencil(m_colorStencilClear);
+
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                    ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
+                    ColorRD.White);
+                  m_rd.DrawDataAsStencil(dd);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(dd);
+                }
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(rectDashBoard);
+              if (hasClipArea)
+              {
+                m_rd.ClearStencil(m_colorStencilClear);
+
+                DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
+                ColorRD.White);
+                m_rd.DrawDataAsStencil(dd);
+                m_rd.ClearDataFromStencil(ddClip);
+                DrawData.Dispose(dd);
+              }
+            }
+
+            // The hasClipArea flag tells the fill routine to test against the stencil prepared
+            // above.
+            DrawRectangleFills(barSeries.m_barRenderingData.amzoh,
+              barSeries.m_barRenderingData.amzoj,
+              0, (float)barSeries.m_dBorderWidth,
+              barSeries.mtwny, hasClipArea);
+
+            if (hasClipArea)
+            {
+              m_rd.DisableStencil();
+            }
+
+            // The highlight colors are undone after drawing. This keeps the series fill free of
+            // the highlight tint from frame to frame. The tint is restored on every fill, so this
+            // step requires each fill to have a non-null m_bitmapFill.
+            if (isHighlighted)
+            {
+              barSeries.m_fill.m_color = color;
+              barSeries.m_fill.m_colorGradient = colorGradient;
+              for (int i = 0; i < iFillCount; i++)
+              {
+                barSeries.m_barRenderingData.amzoj[i].m_color = color;
+                barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient;
+                barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint;
+              }
+            }
+          }
+
+          DrawData.Dispose(ddClip);
+
+          #endregion
+
+          // Label loop. iBarCount is set only in this block. A data index below zero maps the
+          // rectangle to the value at the same position.
+          for (int iRectangle = 0; iRectangle < iBarCount; iRectangle++)
+          {
+            RectangleRD rectangle = barSeries.m_barRenderingData.amzoh[iRectangle];
+
+            int iValueIndex = barSeries.m_barRenderingData.amzok[iRectangle];
+            if (iValueIndex < 0)
+            {
+              iValueIndex = iRectangle;
+            }
+
+            #region Draw Bar labels
+            if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[iValueIndex].Text != null && barSeries.m_aValues[iValueIndex].Text.Length > 0)
+            {
+              double dX = barSeries.m_aValues[iValueIndex].Value;
+              Alignment enumAlignX;
+              Alignment enumAlignY = Alignment.Center;
+
+              int iCenterX = 0;
+              float iCenterY = 0;
+              bool specialVAlign = false;
+
+              if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop)
+              {
+                // Legacy alignment places the label against the bar's top edge. Outside shifts it
+                // up by the distance, plus the border width when the border is Outer. Inside
+                // shifts it down by the same amount.
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y);
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
+              {
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y + rectangle.Height / 2);
+                enumAlignY = Alignment.Center;
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
+              {
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y + rectangle.Height);
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
+              {
+                specialVAlign = true;
+                // Aligning to the stack segment places the label at the Y axis segment edge, not
+                // at the bar. This mode turns off the clip rectangle for that label and restores
+                // the saved clip afterwards.
+                iCenterY = dAxisTop;
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
+              {
+                specialVAlign = true;
+                iCenterY = dAxisTop + dAxisHeight;
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+
+              bool bPartitionedLabel = false;
+              if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
+              {
+                iCenterX = MathRoutines.RoundToInt(rectangle.X + rectangle.Width / 2);
+                enumAlignX = Alignment.Center;
+              }
+              else
+              {
+                bool bLeft = false;
+                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
+                {
+                  // With Side stacking, bar side depends on the sign of the value and on axis
+                  // reversal. Example: BarLeft on a non-reversed axis with a value of -3 uses the
+                  // right edge of the rectangle, because negative bars grow toward the left.
+                  if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.m_axisX.m_bReversed == false && 0 <= dX ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.m_axisX.m_bReversed && dX < 0 ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.m_axisX.m_bReversed && 0 <= dX ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.m_axisX.m_bReversed == false && dX < 0)
+                  {
+                    bLeft = true;
+                  }else
+                    bLeft = false;
+                }else
+                {
+                  if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.m_axisX.m_bReversed == false ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.m_axisX.m_bReversed)
+                  {
+                    bLeft = true;
+                  }
+                  else
+                    bLeft = false;
+                  // With any stacking other than Side, an edge-aligned label is partitioned. Its
+                  // box and text are deferred until every series' bars have been drawn, so bars
+                  // drawn later cannot cover it.
+                  bPartitionedLabel = true;
+                }
+
+                if (bLeft)
+                {
+                  iCenterX = MathRoutines.RoundToInt(rectangle.X);
+                  if (barSeries.m_labelStyle.m_bOutside)
+                  {
+                    enumAlignX = Alignment.Near;
+                    iCenterX -= barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                  else
+                  {
+                    enumAlignX = Alignment.Far;
+                    iCenterX += barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                }
+                else
+                {
+                  iCenterX = MathRoutines.RoundToInt(rectangle.X + rectangle.Width);
+                  if (barSeries.m_labelStyle.m_bOutside)
+                  {
+                    enumAlignX = Alignment.Far;
+                    iCenterX += barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                  else
+                  {
+                    enumAlignX = Alignment.Near;
+                    iCenterX -= barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                }
+              }
+
+              iCenterX += barSeries.m_labelStyle.m_offset.m_iX;
+              iCenterY += barSeries.m_labelStyle.m_offset.m_iY;
+
+              RectangleRD stencilClipRect = RectangleRD.Empty;
+              if (specialVAlign)
+              {
+                stencilClipRect = m_rd.GetClipRect();
+                m_rd.SetClipRect(RectangleRD.Empty);
+              }
+              else
+              {
+                m_rd.SetClipRect(rectDashBoard);
+              }
+
+              var arrayDrawItem = new List<BatchTextDrawItem>();
+
+              SharedFont font =barSeries.m_labelStyle.m_font;
+              // Measuring the text is skipped when a size is cached and the font size has not
+              // changed since it was measured. Any other font change does not trigger a new
+              // measurement.
+              if (barSeries.m_aValues[iValueIndex].amzis == RectangleRD.Empty ||
+                  barSeries.m_aValues[iValueIndex].amzit != font.Size)
+              {
+                barSeries.m_aValues[iValueIndex].amzis = amxcp(barSeries.m_aValues[iValueIndex].Text, font);
+                barSeries.m_aValues[iValueIndex].amzit = font.Size;
+              }
+
+              RectangleRD rectText = barSeries.m_aValues[iValueIndex].amzis;
+
+              var textDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iValueIndex].Text,
+                (new PointFloat(iCenterX, iCenterY)).ToRenderingType(),
+                font, barSeries.m_labelStyle.m_color,
+                (RenderingDefinitions.Alignment)enumAlignX, (RenderingDefinitions.Alignment)enumAlignY,
+                barSeries.m_labelStyle.m_dAngle, ref rectText);
+
+              PointFloat dCenter = GetLabelPosition(textDrawItem, amxcp).ToChartType();
+              // The culling box is the unrotated text size centered on the rotated anchor's
+              // center. It is not the true rotated outline.
+              RectangleRD centerRect = new RectangleRD(dCenter.X - rectText.Width / 2, dCenter.Y - rectText.Height / 2, rectText.Width, rectText.Height);
+
+              float right = m_iClientSizeW;
+              float left = m_viewXY.m_iMarginLeft;
+              if (yAxesSpace != null)
+              {
+                left = yAxesSpace.DrawRectangle.Left;
+                right = yAxesSpace.DrawRectangle.Right;
+              }
+
+              bool breakOut = false;
+              // On a reversed axis, the label's right edge is tested against the left limit.
+              // Otherwise its left edge is tested, so a label that starts left of the plot area is
+              // dropped even if part of it would be visible.
+              if (axisX.m_bReversed)
+              {
+                breakOut = centerRect.Right < 0 || right < centerRect.Left ||
+                                                            centerRect.Right < left || centerRect.Bottom < dLimitTop ||
+                                                            dLimitBottom < centerRect.Top;
+              }
+              else
+              {
+                breakOut = centerRect.Right < 0 || right < centerRect.Left ||
+                                                            centerRect.Left < left || centerRect.Bottom < dLimitTop ||
+                                                            dLimitBottom < centerRect.Top;
+              }
+
+              if (!breakOut)
+              {
+                if (bPartitionedLabel)
+                {
+                    // The four lists are appended to in step, together with batchTextDrawItemList
+                    // further down, so index i refers to the same label in every list.
+                    listBarSeries.Add(barSeries);
+                    listLabelRect.Add(centerRect);
+                    listStencilClipRect.Add(stencilClipRect);
+                    listNeedsAxisStencil.Add(specialVAlign);
+                  }
+                  else
+                  {
+                  #region Use clipping for axis if applicable
+                  if (barSeries.m_bLimitYToStackSegment)
+                  {
+                    if (enumAxesLayout == YAxesLayout.Stacked ||
+                        enumAxesLayout == YAxesLayout.Segmented)
+                    {
+                      var rect1 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                      // The segment strip here is intersected with the label box itself, not with
+                      // the graph clip area, which limits the label box to its segment.
+                      rect1.Intersect(centerRect);
+
+                      m_rd.SetClipRect(rect1);
+                    }
+                    else
+                    {
+                      m_rd.SetClipRect(rectDashBoard);
+                    }
+                  }
+                  else
+                  {
+                    m_rd.SetClipRect(rectDashBoard);
+                  }
+                  #endregion
+
+                  m_PaintRectangle(centerRect,
+                    (new PointFloat(0.5f, 0.5f)),
+                    barSeries.m_labelStyle.m_fill,
+                    !barSeries.m_labelStyle.m_bOutside,
+                    m_viewXY.m_drawRoundGraphRectInside,
+                    barSeries.m_labelStyle.m_dAngle,
+                    barSeries.m_labelStyle.m_border.m_style,
+                    (float)barSeries.m_labelStyle.m_border.m_dWidth,
+                    barSeries.m_labelStyle.m_border.m_color1,
+                    barSeries.m_labelStyle.m_border.m_color2,
+                    false);
+                }
+
+                if (barSeries.m_labelStyle.m_shadow != null)
+                  arrayDrawItem.AddRange(barSeries.m_labelStyle.m_shadow.CreateShadowTexts(textDrawItem));
+                    
+                arrayDrawItem.Add(textDrawItem);
+
+                if (bPartitionedLabel)
+                {
+                  batchTextDrawItemList.Add(arrayDrawItem);
+                }
+                else
+                {
+                  #region Use clipping for axis if applicable
+                  if (barSeries.m_bLimitYToStackSegment)
+                  {
+                    if (enumAxesLayout == YAxesLayout.Stacked ||
+                        enumAxesLayout == YAxesLayout.Segmented)
+                    {
+                      var rect2 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                      rect2.Intersect(rectDashBoard);
+
+                      m_rd.SetClipRect(rect2);
+                    }
+                    else
+                    {
+                      m_rd.SetClipRect(rectDashBoard);
+                    }
+                  }
+                  else
+                  {
+                    m_rd.SetClipRect(rectDashBoard);
+                  }
+                  #endregion
+
+                  m_rd.DrawRotatedStringBatch(arrayDrawItem, false);
+                    }
+              }
+
+              // Restores the clip that was saved for a stack-segment-aligned label.
+              if (specialVAlign)
+              {
+                m_rd.SetClipRect(stencilClipRect);
+              }
+            }
+            #endregion
+          }
+          m_rd.SetClipRect(rectClipSaved);
+        }
+        // Deferred partitioned labels are drawn here, after all bars on this Y axis, each clipped
+        // to its own label box. dAxisTop and dAxisHeight still hold the values for the last series
+        // processed, not the values for the series whose label is being drawn.
+        if (0 < listBarSeries.Count)
+        {
+          int count = listBarSeries.Count;
+          for (int i = 0; i < count; i++)
+          {
+            BarSeries barSeries = listBarSeries[i];
+            RectangleRD centerRect = listLabelRect[i];
+            var arrayDrawItem = batchTextDrawItemList[i];
+            bool specialVAlign = listNeedsAxisStencil[i];
+            var stencilClipRect = listStencilClipRect[i];
+            #region Use clipping for axis if applicable
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect2 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                rect2.Intersect(centerRect);
+
+                m_rd.SetClipRect(rect2);
+              }
+              else
+              {
+                m_rd.SetClipRect(centerRect);
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(centerRect);
+            }
+            #endregion
+
+            m_PaintRectangle(centerRect,
+                        (new PointFloat(0.5f, 0.5f)),
+                        barSeries.m_labelStyle.m_fill,
+                        !barSeries.m_labelStyle.m_bOutside,
+                        m_viewXY.m_drawRoundGraphRectInside,
+                        barSeries.m_labelStyle.m_dAngle,
+                        barSeries.m_labelStyle.m_border.m_style,
+                        (float)barSeries.m_labelStyle.m_border.m_dWidth,
+                        barSeries.m_labelStyle.m_border.m_color1,
+                        barSeries.m_labelStyle.m_border.m_color2,
+                        false);
+
+            #region Use clipping for axis if applicable
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect2 = new RectangleRD(rectDashBoard.Left, dAxisTop, rectDashBoard.Width, dAxisHeight);
+                rect2.Intersect(rectDashBoard);
+
+                m_rd.SetClipRect(rect2);
+              }
+              else
+              {
+                m_rd.SetClipRect(rectDashBoard);
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(rectDashBoard);
+            }
+            #endregion
+
+            m_rd.DrawRotatedStringBatch(arrayDrawItem, false);
+
+            if (specialVAlign)
+            {
+              m_rd.SetClipRect(stencilClipRect);
+            }
+          }
+        }
+      }
+    }
     }
 }

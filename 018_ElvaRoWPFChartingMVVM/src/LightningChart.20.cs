@@ -20,339 +20,384 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Draws one legend box of the XY view: background and border, then one cell per entry,
 		/// then the collected intensity titles. Invisible boxes draw nothing.
 		/// </summary>
+		// Body: 016's DrawLegendBoxXY (ChartMethodsLegend.WPF.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.20.Uncalled.cs.
 		private void UpdateLegendBoxXY(int iLegendBoxIndex)
 		{
-			var lb = m_viewXY.m_listLegendBoxes[iLegendBoxIndex];
-			if (!lb.m_bVisible)
-				return;
+			LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[iLegendBoxIndex];
 
-			// Measurements must be refreshed first, because every position and size below is read
-			// from m_internalOldLayoutPart.
-			amxla(lb);
+			// The scaled checkbox size is set before the visibility check, so hidden boxes also
+			// keep a size that matches the current DPI.
+			legendBoxXY.m_iLegendBoxCheckBoxSize = (int)(legendBoxXY.m_iLegendBoxCheckBoxSizeBase * m_fDPIXCoeff);
 
-			int iX = lb.m_internalOldLayoutPart.iX;
-			int iY = lb.m_internalOldLayoutPart.iY;
-			// The user offset only shifts boxes placed outside the plot area.
-			if (!lb.m_bShowInPlotArea && lb.m_offset != null)
+			// Visibility...
+			if( !legendBoxXY.m_bVisible ) return;
+
+			// Calculate LegendBoxXY rectangle...
+			amxla( legendBoxXY );
+
+			int legendBoxX = legendBoxXY.m_layoutResult.iX;
+			int legendBoxY = legendBoxXY.m_layoutResult.iY;
+
+			// The stored offset applies only while the box has not been dragged by the user.
+			if( !legendBoxXY.m_bDraggedByUser && legendBoxXY.m_offset != null ) {legendBoxX += legendBoxXY.m_offset.X; legendBoxY += legendBoxXY.m_offset.Y;}
+
+			// The inset used for frame and items is the border width plus the computed bounds
+			// margin.
+			int iBounds = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutResult.iBounds;
+
+			// DrawBox...
+			MakeLegendBox( legendBoxXY, legendBoxX, legendBoxY, legendBoxXY.m_layoutResult.iW, legendBoxXY.m_layoutResult.iH, iBounds, false );
+
+			// DrawItems...
+			if(	(
+					legendBoxXY.m_layoutResult.listAllSeries != null && 
+					legendBoxXY.m_layoutResult.listAllSeries.Count > 0
+				) 
+				||
+				(
+					legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries != null &&
+					legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries.Count > 0
+				)
+				)
 			{
-				iX += lb.m_offset.X;
-				iY += lb.m_offset.Y;
-			}
-
-			// The drawn border is the box's own width plus the width added by the layout pass.
-			int iBorderWidth = lb.m_iBorderWidth + lb.m_internalOldLayoutPart.iBorderWidth;
-			UpdateBackgroundAndBorder(lb, iX, iY,
-				lb.m_internalOldLayoutPart.iWidth, lb.m_internalOldLayoutPart.iHeight, iBorderWidth, false);
-
-			// render series titels
-			if ((lb.m_internalOldLayoutPart.seriesRenderingTitlesList != null && lb.m_internalOldLayoutPart.seriesRenderingTitlesList.Count > 0) ||
-				(lb.m_internalOldLayoutPart.intensityStripsRenderingList != null && lb.m_internalOldLayoutPart.intensityStripsRenderingList.Count > 0))
-			{
-				// Stays true only when no non-intensity series is shown in this box. Only the
-				// vertical layout uses it; the horizontal layout passes bHasIntensity in its
-				// place.
-				bool bDrawEmptySpace = true;
-
-				if (lb.m_internalOldLayoutPart.seriesRenderingTitlesList != null)
+				// This stays true unless the box holds at least one non-intensity series that is
+				// shown in this legend box. The vertical layout passes it on when positioning
+				// items.
+				bool onlyIntensitySeriesInLegendBoxXY = true;
+				if( legendBoxXY.m_layoutResult.listAllSeries != null ) 
 				{
-					foreach (var serie in lb.m_internalOldLayoutPart.seriesRenderingTitlesList)
+					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
 					{
-						if (!(serie is IntensitySeriesBase))
-						{
-							if (serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
-							{
-								bDrawEmptySpace = false;
-								break;
-							}
-						}
+						// Intensity series are skipped here, so a box that mixes them with other
+						// types counts as not only intensity.
+						if( seriesBase is IntensitySeriesBase ) continue;	// The case of mixed IntensitySeries and other types is not here considered as ‘only intensity’.
+						if( !seriesBase.m_bShowInLegendBox ) continue;
+
+						if( seriesBase.m_iLegendBoxIndex == iLegendBoxIndex ) {onlyIntensitySeriesInLegendBoxXY = false; break;}
 					}
 				}
 
-				// dummy list to store empty lines to create space for intensity
-				List<TextWithDimensions> listTextLayoutInfoDummy = new List<TextWithDimensions>();
-				// Two parallel lists. listTextLayoutInfoDummy holds every entry, including
-				// category headers (bIsCategory). listRenderedSeriesItem holds only the drawable
-				// items, so the two indexes drift apart after each header.
-				List<object> listRenderedSeriesItem = new List<object>();
+				// List of title-items to be shown in the LegendBoxXY.
+				List<TextWithDimensions> listTextItems = new List<TextWithDimensions>();
 
-				String str = "";
+				// List of series or layers corresponding to the text items.
+				List<object> listTextItemObject = new List<object>();
 
-				if (lb.m_enumCategorization == LegendBoxCategorization.SeriesType)
+				string titleText = "";
+
+				// Populate listTextItems...
+				if( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType ) 
 				{
-					AppendSeriesCategSortText(ref lb.m_internalOldLayoutPart, listTextLayoutInfoDummy, listRenderedSeriesItem, iLegendBoxIndex);
-				}
-				else if (lb.m_enumCategorization == LegendBoxCategorization.YAxes)
+					amxzs( ref legendBoxXY.m_layoutResult, listTextItems, listTextItemObject, iLegendBoxIndex );
+				} 
+				else if( legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes ) 
 				{
-					// i is the position of the axis in m_listYAxes and must match
-					// m_iAssignYAxisIndex. A header is added only if at least one series of this
-					// box is assigned to that axis.
-					int i = 0;
-					if (m_viewXY.m_listYAxes != null)
+					int yAxisIndex = 0;
+					if( m_viewXY.m_listYAxes != null ) 
 					{
-						foreach (var yAxis in m_viewXY.m_listYAxes)
+						foreach( AxisY axisY in m_viewXY.m_listYAxes ?? global::tasph<AxisY>.amsyy ) 
 						{
-							foreach (var serie in lb.m_internalOldLayoutPart.seriesRenderingTitlesList)
+							// Check if there are any series assigned to this Y-axis...
+							foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
 							{
-								if (i == serie.m_iAssignYAxisIndex && serie.m_bShowInLegendBox && serie.m_iLegendBoxIndex == iLegendBoxIndex)
+								if( yAxisIndex == seriesBase.m_iAssignYAxisIndex && seriesBase.m_bShowInLegendBox && seriesBase.m_iLegendBoxIndex == iLegendBoxIndex ) 
 								{
-									listTextLayoutInfoDummy.Add(new TextWithDimensions(yAxis.m_title.m_strTitleText, RectangleRD.Empty, true));
+									// The Y axis title is added once as a category title when at
+									// least one series of this box is assigned to that axis.
+									// Category titles add no entry to listTextItemObject.
+									listTextItems.Add( new TextWithDimensions( axisY.m_title.m_strTitleText, RectangleRD.Empty, true ) );
 									break;
 								}
 							}
 
-							foreach (var ser in m_viewXY.GetSeriesOfAxisY(yAxis))
+							// Series...
+							foreach( SeriesBaseXY seriesBase in m_viewXY.GetSeriesOfAxisY( axisY ) ) 
 							{
-								String s;
-								// A series is listed only when GetTitle returns true, and only
-								// under the axis it is assigned to.
-								if (ser.GetTitle(out s) && ser.m_iLegendBoxIndex == iLegendBoxIndex && ser.m_iAssignYAxisIndex == i)
+								// A series is listed under an axis only if its assigned Y axis
+								// iLegendBoxIndex matches this axis position and it belongs to this legend
+								// box.
+								if( seriesBase.IsTitleShownInLegendBox( out titleText ) && seriesBase.m_iLegendBoxIndex == iLegendBoxIndex && seriesBase.m_iAssignYAxisIndex == yAxisIndex ) 
 								{
-									listTextLayoutInfoDummy.Add(new TextWithDimensions(s, RectangleRD.Empty, false));
-									listRenderedSeriesItem.Add(ser);
+									listTextItems.Add( new TextWithDimensions( titleText, RectangleRD.Empty, false ) );
+									listTextItemObject.Add( seriesBase );
 								}
 							}
-							i++;
+
+							// yAxisIndex is the position of the axis in m_listYAxes and is
+							// compared against m_iAssignYAxisIndex.
+							yAxisIndex ++;
 						}
-					} // PersistenceLayers
-					// Persistent intensity layers are appended after all axes, even when
-					// m_listYAxes is null. Only m_bShowTextInLegendBox selects them.
-					foreach (var r in m_viewXY.m_listPersistentSeriesRenderingLayers)
+					}
+
+					// Persistent intensity layers...
+					foreach( PersistentSeriesRenderingLayerBase renderingLayerBase in m_viewXY.m_listPersistentRenderingLayers ) 
 					{
-						if (r is PersistentSeriesRenderingIntensityLayer)
-						{
-							PersistentSeriesRenderingIntensityLayer l = r as PersistentSeriesRenderingIntensityLayer;
-							if (l.m_bShowTextInLegendBox)
-							{
-								listTextLayoutInfoDummy.Add(new TextWithDimensions(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
-								listRenderedSeriesItem.Add(r);
-							}
-						}
+						// Only intensity layers get legend entries; other persistent layers are
+						// skipped.
+						if( !(renderingLayerBase is PersistentSeriesRenderingIntensityLayer) ) continue;
+						
+						PersistentSeriesRenderingIntensityLayer intensityLayer = renderingLayerBase as PersistentSeriesRenderingIntensityLayer;
+
+						if( !intensityLayer.m_bShowTextInLegendBox ) continue;
+
+						listTextItems.Add( new TextWithDimensions( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+						listTextItemObject.Add( renderingLayerBase );
+					}
+				} 
+				else 
+				{
+					// In plain categorization every series in the rendering specs that shows a
+					// title is listed, with no axis grouping.
+					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
+					{
+						if( !seriesBase.IsTitleShownInLegendBox( out titleText ) ) continue;
+
+						listTextItems.Add( new TextWithDimensions( titleText, RectangleRD.Empty, false ) );
+						listTextItemObject.Add( seriesBase );
+					}
+
+					// Persistent intensity layers...
+					foreach( PersistentSeriesRenderingLayerBase renderingLayerBase in m_viewXY.m_listPersistentRenderingLayers ) 
+					{
+						if( !(renderingLayerBase is PersistentSeriesRenderingIntensityLayer) ) continue;
+						
+						PersistentSeriesRenderingIntensityLayer intensityLayer = renderingLayerBase as PersistentSeriesRenderingIntensityLayer;
+
+						if( !intensityLayer.m_bShowTextInLegendBox ) continue;
+
+						listTextItems.Add( new TextWithDimensions( intensityLayer.m_titleItem.m_strTitleText, RectangleRD.Empty, false ) );
+						listTextItemObject.Add( renderingLayerBase );
 					}
 				}
-				else // LegendBoxCategorization.None
+
+				// Calculate position of each item...
+				int iItemIndex = 0;
+				int iCategoryTitles = 0;
+				bool isNextLinePersistentIntensityLayer;
+				bool isPersistentIntensityInLegendBoxXY = legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries != null && legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries.Count > 0;
+				// The color scale box is drawn only when the box holds intensity or persistent
+				// content and the intensity scale is visible.
+				bool drawColorScaleBox = isPersistentIntensityInLegendBoxXY && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
+
+				// Span layouts fill row by row. The other layout branch fills column by column, so
+				// the item order on screen differs between them.
+				if( legendBoxXY.m_layout == LegendBoxLayout.VerticalColumnSpan || legendBoxXY.m_layout == LegendBoxLayout.HorizontalRowSpan ) 
 				{
-					// Without categorization, there are no headers, so both lists stay
-					// index-aligned.
-					foreach (var serie in lb.m_internalOldLayoutPart.seriesRenderingTitlesList)
+					// Batch draw optimization: Collect all text items into one list to be drawn at once...
+					int horizontalScrollBarValue = legendBoxXY.m_horizontalScrollBar != null ? (int)legendBoxXY.m_horizontalScrollBar.Value : 0;
+					int verticalScrollBarValue = legendBoxXY.m_verticalScrollBar != null ? (int)legendBoxXY.m_verticalScrollBar.Value : 0;
+
+					List<BatchTextDrawItem> listBatchItems = new List<BatchTextDrawItem>();
+
+					// Item positions come from the row and column counts that were computed
+					// earlier. If there are more items than cells, the extra items are not drawn.
+					for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.iRowCount; iRow++ ) 
 					{
-						if (serie.GetTitle(out str))
+						int iRowIndex = iRow;
+
+						for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.iColumnCount; iColumn++ ) 
 						{
-							listTextLayoutInfoDummy.Add(new TextWithDimensions(str, RectangleRD.Empty, false));
-							listRenderedSeriesItem.Add(serie);
+							int iColumnIndex = iColumn;
+
+							// Anything to draw for the current item?
+							if( iItemIndex >= listTextItems.Count ) break;
+							// This stops drawing once the object list is used up, even if text
+							// items remain, so listTextItemObject is never read past its end.
+							if( iCategoryTitles >= listTextItemObject.Count ) break;
+
+							if( listTextItems[iItemIndex].m_bCategoryTitle )
+							{
+								// Category title -> draw as text...
+								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iRowH, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
+							}
+							else 
+							{
+								// A series or layer line uses one entry of listTextItemObject.
+								isNextLinePersistentIntensityLayer = true;
+
+								object objectLegendBoxXY = listTextItemObject[iCategoryTitles];
+
+								ColorRD titleTextColor = legendBoxXY.m_colorSeriesTitle;
+								if( legendBoxXY.m_bUseSeriesTitlesColors ) 
+								{
+									// Use series title color...
+									if( objectLegendBoxXY is SeriesBaseXY ) {titleTextColor = (objectLegendBoxXY as SeriesBaseXY).GetTitleTextColor();}
+									else if( objectLegendBoxXY is PersistentSeriesRenderingIntensityLayer ) {titleTextColor = (objectLegendBoxXY as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_color;}
+								}
+
+								// Precalculate item positions and dimensions...
+								amxld(legendBoxXY, legendBoxX, legendBoxY, iBounds,
+									horizontalScrollBarValue, verticalScrollBarValue,
+									iRow, iColumn,
+									legendBoxXY.m_layoutResult.iRowH, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iItemTextH,
+									drawColorScaleBox, isPersistentIntensityInLegendBoxXY,
+									out int iItemColumn, out int iItemRow, out int itemX, out int itemY, out int titleText_X, out int textHeight, out int textHeightFont,
+									out int iconWidth, ref legendBoxXY.m_layoutResult.pointTitleStartOffset);
+
+								// Actual draw...
+								if( objectLegendBoxXY is IntensityGridSeries || objectLegendBoxXY is IntensityMeshSeries ) 
+								{
+									// IntensityGridSeries and IntensityMeshSeries are both handled
+									// through their shared IntensitySeriesBase members.
+									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
+
+									amxlg( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.fontSeriesTitle, 
+										intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
+										IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette,
+										intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset,
+										ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										listTextItems, listBatchItems,
+										legendBoxXY );
+								} 
+								else if( objectLegendBoxXY is PersistentSeriesRenderingIntensityLayer ) 
+								{
+									PersistentSeriesRenderingIntensityLayer intensityLayer = objectLegendBoxXY as PersistentSeriesRenderingIntensityLayer;
+
+									// A layer is always drawn as visible, with zero contour width
+									// and paletted-by-Y fill.
+									amxlg( textHeightFont, iconWidth, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.fontSeriesTitle, 
+										true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
+										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette,
+										intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset,
+										ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										listTextItems, listBatchItems,
+										legendBoxXY );
+								} 
+								else 
+								{
+									amxzv( legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
+										legendBoxXY.m_layoutResult.fontSeriesTitle,
+										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
+										iItemColumn, iItemRow, legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
+								}
+							}
+
+							// listTextItemObject holds one entry per series or layer line and none
+							// for category titles, so this iLegendBoxIndex advances only when the current
+							// line used an object. Otherwise the objects would shift against the
+							// text items and later lines would draw the wrong series.
+							if( isNextLinePersistentIntensityLayer ) iCategoryTitles ++;
+
+							iItemIndex ++;
 						}
 					}
 
-					foreach (var r in m_viewXY.m_listPersistentSeriesRenderingLayers)
+					// Draw all batched text at once...
+					RectangleRD listRectangle = GetLegendBoxContentRect( legendBoxXY, false );
+					// A client area with no width or height draws no text, but the batch items are
+					// still released below.
+					if( listRectangle.Height > 0 && listRectangle.Width > 0 ) 
 					{
-						if (r is PersistentSeriesRenderingIntensityLayer)
+						// The previous clip is saved and restored so the clipping to the legend
+						// list does not leak into later drawing.
+						RectangleRD clipRectBackup = m_rd.GetClipRect();
+						m_rd.SetClipRect( listRectangle );
+						m_rd.DrawRotatedStringBatch( listBatchItems, false );
+						m_rd.SetClipRect( clipRectBackup );
+					}
+
+					// Batch items are disposed only after the batch draw, because the draw call
+					// still uses them.
+					foreach( BatchTextDrawItem batchItem in listBatchItems ) batchItem.Dispose();
+				} 
+				else {
+					// Batch draw optimization: Collect all text items into one list to be drawn at once...
+					int horizontalScrollBarValue = legendBoxXY.m_horizontalScrollBar != null ? (int)legendBoxXY.m_horizontalScrollBar.Value : 0;
+					int verticalScrollBarValue = legendBoxXY.m_verticalScrollBar != null ? (int)legendBoxXY.m_verticalScrollBar.Value : 0;
+					
+					List<BatchTextDrawItem> listBatchItems = new List<BatchTextDrawItem>();
+
+					// Fill column by column...
+					for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.iColumnCount; iColumn++ ) 
+					{
+						int iColumnIndex = iColumn;
+
+						for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.iRowCount; iRow++ ) 
 						{
-							PersistentSeriesRenderingIntensityLayer l = r as PersistentSeriesRenderingIntensityLayer;
-							if (l.m_bShowTextInLegendBox)
+							int iRowIndex = iRow;
+
+							// Anything to draw for this item?
+							if( iItemIndex >= listTextItems.Count ) break;
+							if( iCategoryTitles >= listTextItemObject.Count ) break;
+
+							if( listTextItems[iItemIndex].m_bCategoryTitle )
 							{
-								listTextLayoutInfoDummy.Add(new TextWithDimensions(l.m_titleItem.m_strTitleText, RectangleRD.Empty, false));
-								listRenderedSeriesItem.Add(r);
+								// Category title -> draw as text...
+								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iRowH, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
 							}
-						}
-					}
-				}
-
-				// iCounterTextInfo advances every cell; iCounterSerie advances only when
-				// bDrawElement is true.
-				int iCounterTextInfo = 0;
-				int iCounterSerie = 0;
-				bool bHasIntensity = (lb.m_internalOldLayoutPart.intensityStripsRenderingList != null && lb.m_internalOldLayoutPart.intensityStripsRenderingList.Count > 0);
-				bool bDrawIntensityScaleSpace = bHasIntensity && lb.m_legendBoxIntensityScale.m_bVisible;
-				// Horizontal layouts fill row by row; the vertical branch below fills column by
-				// column.
-				if (lb.m_layout == LegendBoxLayout.Horizontal
-					|| lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
-				{
-					int iHScrollValue = lb.m_horizontalScrollBar != null ? (int)lb.m_horizontalScrollBar.Value : 0;
-					int iVScrollValue = lb.m_verticalScrollBar != null ? (int)lb.m_verticalScrollBar.Value : 0;
-					List<TitleItem> qlistTitelItem = new List<TitleItem>();
-					for (int r = 0; r < lb.m_internalOldLayoutPart.iCountRows; r++)
-					{
-						for (int c = 0; c < lb.m_internalOldLayoutPart.iCountColumns; c++)
-						{
-							bool bDrawElement;
-
-							// break leaves only the inner loop. Each later outer pass breaks again
-							// at once, so no cell is drawn once either list is exhausted.
-							if (iCounterTextInfo >= listTextLayoutInfoDummy.Count || iCounterSerie >= listRenderedSeriesItem.Count)
-								break;
-
-							if (listTextLayoutInfoDummy[iCounterTextInfo].m_bCategoryTitle)
+							else 
 							{
-								DrawPredefinedAppearanceCategoryTitels(lb, iX, iY, c, r, lb.m_internalOldLayoutPart.iColumnWidth,
-									lb.m_internalOldLayoutPart.iRowHeight, iHScrollValue, iVScrollValue, iBorderWidth,
-									lb.m_internalOldLayoutPart.iOuterMargin, lb.m_listRenderRectangles,
-									listTextLayoutInfoDummy, iCounterTextInfo, out bDrawElement, qlistTitelItem);
-							}
-							else
-							{
-								bDrawElement = true;
-								object ob = listRenderedSeriesItem[iCounterSerie];
-								ColorRD cFont = lb.m_colorItemFont;
-								if (lb.m_bUseSeriesTitlesColors)
-								{
-									// In this layout, a persistent layer's title font colour is
-									// used too; the vertical branch does not do this.
-									if (ob is SeriesBaseXY)
-										cFont = (ob as SeriesBaseXY).GetSeriesColor();
-									else if (ob is PersistentSeriesRenderingIntensityLayer)
-										cFont = (ob as PersistentSeriesRenderingIntensityLayer).m_titleItem.m_colorFont;
-								}
+								object objectLegendBoxXY = listTextItemObject[iCategoryTitles];           
+								isNextLinePersistentIntensityLayer = true;
 
-								int iCellX, iCellY, iGapTop, iGapBottom, iTextX, iTextY, iGapLeft, iGapRight;
-								// rectSeries is passed by ref and updated per cell, so the next
-								// cell starts from the previous result.
-								AltGetTextGapPoints(lb, iX, iY, iBorderWidth, iHScrollValue, iVScrollValue, r, c, lb.m_internalOldLayoutPart.iRowHeight, lb.m_internalOldLayoutPart.iColumnWidth, lb.m_internalOldLayoutPart.innerMargin, bDrawIntensityScaleSpace,
-									bHasIntensity, out iCellX, out iCellY, out iGapTop, out iGapBottom, out iTextX, out iTextY, out iGapLeft, out iGapRight, ref lb.m_internalOldLayoutPart.rectSeries);
+								ColorRD titleTextColor = legendBoxXY.m_colorSeriesTitle;
+								// In the vertical layout, series title colors apply only to
+								// SeriesBaseXY items; intensity layers keep the box's title color.
+								if( legendBoxXY.m_bUseSeriesTitlesColors && objectLegendBoxXY is SeriesBaseXY ) {titleTextColor = (objectLegendBoxXY as SeriesBaseXY).GetTitleTextColor();}
 
-								// intensitymesh and intensitygrid
-								if (ob is IntensityGridSeries || ob is IntensityMeshSeries)
+								// Precalculate item positions and dimensions...
+								amxle(legendBoxXY, legendBoxX, legendBoxY, iBounds,
+									horizontalScrollBarValue, verticalScrollBarValue,
+									iRow, iColumn,
+									legendBoxXY.m_layoutResult.iRowH, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iItemTextH,
+									drawColorScaleBox, onlyIntensitySeriesInLegendBoxXY,
+									out int iItemRow, out int iItemColumn, out int itemX, out int itemY, out int titleText_X, out int textHeight, out int textHeightFont,
+									out int iconWidth, ref legendBoxXY.m_layoutResult.pointTitleStartOffset);
+
+								// Actual draw...
+								if( objectLegendBoxXY is IntensityGridSeries || objectLegendBoxXY is IntensityMeshSeries ) 
 								{
-									IntensitySeriesBase intensitySerie = ob as IntensitySeriesBase;
-									DrawIntensitySerieStripLabels(iGapLeft, iGapRight, iGapTop, iGapBottom, intensitySerie,
-										lb.m_internalOldLayoutPart.palSwatch, intensitySerie.m_bVisible, intensitySerie.m_bShowInLegendBox,
-										intensitySerie.m_contourLineStyle.m_dWidth, intensitySerie.m_contourLineColor,
-										IntensityMeshSeries.GetSerieLineThickness(intensitySerie), intensitySerie.m_title, intensitySerie.m_palette,
-										intensitySerie.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
-										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
-								}
-								else if (ob is PersistentSeriesRenderingIntensityLayer)
+									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
+
+									amxlf(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_layoutResult.fontSeriesTitle, legendBoxXY.m_layoutResult.iTitleBoxMinHeight,
+											false, itemX, itemY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
+											IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
+											legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset, ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+											listTextItems, listBatchItems,
+											legendBoxXY );
+								} 
+								else if( objectLegendBoxXY is PersistentSeriesRenderingIntensityLayer ) 
 								{
-									PersistentSeriesRenderingIntensityLayer persistentIntensityStrip = ob as PersistentSeriesRenderingIntensityLayer;
-									DrawIntensitySerieStripLabels(iGapLeft, iGapRight, iGapTop, iGapBottom, persistentIntensityStrip,
-										lb.m_internalOldLayoutPart.palSwatch, true, persistentIntensityStrip.m_bShowTextInLegendBox,
-										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBitmapImageTint,
-										persistentIntensityStrip.m_palette, persistentIntensityStrip.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
-										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
-								}
-								else
+									PersistentSeriesRenderingIntensityLayer intensityLayer = objectLegendBoxXY as PersistentSeriesRenderingIntensityLayer;
+
+									amxlf(textHeightFont, iconWidth, intensityLayer, legendBoxXY.m_layoutResult.fontSeriesTitle, legendBoxXY.m_layoutResult.iTitleBoxMinHeight,
+										false, itemX, itemY, true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
+										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4,
+										legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset, ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										listTextItems, listBatchItems,
+										legendBoxXY );
+								} 
+								else 
 								{
-									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].m_strText, cFont,
-										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
-										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
+									// Row and column come from the vertical precalculation, which
+									// returns them in row-then-column order.
+									amxzv(
+										legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
+										legendBoxXY.m_layoutResult.fontSeriesTitle,
+										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
+										iItemRow, iItemColumn,
+										legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
 								}
 							}
-							// A category cell may report bDrawElement false. In that case the
-							// series index stays put while the text index moves on.
-							if (bDrawElement)
-								iCounterSerie++;
-							iCounterTextInfo++;
-						}
-					}
 
-					// intensity title
-					RectangleRD rdIntensityTitleRect = GetLegendBoxContentRect(lb, false);
-					// Intensity titles gathered during the cell loop are drawn only into a
-					// non-empty work area. The previous viewport is restored afterwards so later
-					// drawing is not clipped to the legend box.
-					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
-					{
-						RectangleRD rdVp = m_rd.GetClipRect();
-						m_rd.SetViewPort(rdIntensityTitleRect);
-						m_rd.DrawTextItems(qlistTitelItem, false);
-						m_rd.SetViewPort(rdVp);
-					}
+							if( isNextLinePersistentIntensityLayer ) iCategoryTitles ++;
 
-					// The title items are created anew on every call and are disposed once drawn.
-					foreach (TitleItem t in qlistTitelItem)
-					{
-						t.Dispose();
-					}
-				}
-				else
-				{
-					int iHScrollValue = lb.m_horizontalScrollBar != null ? (int)lb.m_horizontalScrollBar.Value : 0;
-					int iVScrollValue = lb.m_verticalScrollBar != null ? (int)lb.m_verticalScrollBar.Value : 0;
-
-					// fill titleitemlist to draw intensity title additionally
-					List<TitleItem> qlistTitelItem = new List<TitleItem>();
-
-					for (int c = 0; c < lb.m_internalOldLayoutPart.iCountColumns; c++)
-					{
-						for (int r = 0; r < lb.m_internalOldLayoutPart.iCountRows; r++)
-						{
-							bool bDrawElement;
-
-							if (iCounterTextInfo >= listTextLayoutInfoDummy.Count || iCounterSerie >= listRenderedSeriesItem.Count)
-								break;
-
-							if (listTextLayoutInfoDummy[iCounterTextInfo].m_bCategoryTitle)
-							{
-								DrawPredefinedAppearanceCategoryTitels(lb, iX, iY, c, r, lb.m_internalOldLayoutPart.iColumnWidth,
-									lb.m_internalOldLayoutPart.iRowHeight, iHScrollValue, iVScrollValue, iBorderWidth,
-									lb.m_internalOldLayoutPart.iOuterMargin, lb.m_listRenderRectangles,
-									listTextLayoutInfoDummy, iCounterTextInfo, out bDrawElement, qlistTitelItem);
-							}
-							else
-							{
-								object ob = listRenderedSeriesItem[iCounterSerie];
-								bDrawElement = true;
-								ColorRD cFont = lb.m_colorItemFont;
-								// Only SeriesBaseXY items take their own colour here. Persistent
-								// layers keep m_colorItemFont.
-								if (lb.m_bUseSeriesTitlesColors && ob is SeriesBaseXY)
-									cFont = (ob as SeriesBaseXY).GetSeriesColor();
-
-								int iCellX, iCellY, iGapTop, iGapBottom, iTextX, iTextY, iGapLeft, iGapRight;
-								// The vertical gap calculation takes bDrawEmptySpace, not
-								// bHasIntensity.
-								AltGetTextGapPointsVertical(lb, iX, iY, iBorderWidth, iHScrollValue, iVScrollValue, r, c, lb.m_internalOldLayoutPart.iRowHeight, lb.m_internalOldLayoutPart.iColumnWidth, lb.m_internalOldLayoutPart.innerMargin, bDrawIntensityScaleSpace,
-									bDrawEmptySpace, out iCellX, out iCellY, out iGapTop, out iGapBottom, out iTextX, out iTextY, out iGapLeft, out iGapRight, ref lb.m_internalOldLayoutPart.rectSeries);
-
-								// intensitymesh and intensitygrid
-								if (ob is IntensityGridSeries || ob is IntensityMeshSeries)
-								{
-									IntensitySeriesBase intensitySerie = ob as IntensitySeriesBase;
-									DrawIntensitySerieStripLabelsVertical(iGapLeft, iGapRight, intensitySerie,
-										lb.m_internalOldLayoutPart.palSwatch, lb.m_internalOldLayoutPart.intensityScaleLayout, false, iGapTop, iGapBottom,
-										intensitySerie.m_bVisible, intensitySerie.m_bShowInLegendBox,
-										intensitySerie.m_contourLineStyle.m_dWidth, intensitySerie.m_contourLineColor,
-										IntensityMeshSeries.GetSerieLineThickness(intensitySerie), intensitySerie.m_title, intensitySerie.m_palette,
-										intensitySerie.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
-										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
-								}
-								else if (ob is PersistentSeriesRenderingIntensityLayer)
-								{
-									PersistentSeriesRenderingIntensityLayer persistentIntensityStrip = ob as PersistentSeriesRenderingIntensityLayer;
-									DrawIntensitySerieStripLabelsVertical(iGapLeft, iGapRight, persistentIntensityStrip,
-										lb.m_internalOldLayoutPart.palSwatch, lb.m_internalOldLayoutPart.intensityScaleLayout, false, iGapTop, iGapBottom,
-										true, persistentIntensityStrip.m_bShowTextInLegendBox,
-										0, ColorRD.White, SurfaceFillStyle.PalettedByY, persistentIntensityStrip.m_titleItem.m_colorBitmapImageTint,
-										persistentIntensityStrip.m_palette, persistentIntensityStrip.m_strUnitsText, 4, lb.m_internalOldLayoutPart.rectSwatch, ref lb.m_internalOldLayoutPart.rectSeries,
-										ref lb.m_internalOldLayoutPart.rectUnits, ref lb.m_internalOldLayoutPart.rectText, listTextLayoutInfoDummy, qlistTitelItem, lb);
-								}
-								else
-								{
-									amxzv(lb, ob as SeriesBaseXY, listTextLayoutInfoDummy[iCounterTextInfo].m_strText, cFont,
-										lb.m_internalOldLayoutPart.palSwatch, iGapTop, iGapBottom, lb.m_itemFont, iTextX, iTextY,
-										lb.m_iSwatchWidth, lb.m_iSwatchHeight, iCellX, iCellY, lb.m_bShowCheckboxes, ref qlistTitelItem);
-								}
-							}
-							if (bDrawElement)
-								iCounterSerie++;
-							iCounterTextInfo++;
+							iItemIndex ++;
 						}
 					}
 
-					// intensity title
-					RectangleRD rdIntensityTitleRect = GetLegendBoxContentRect(lb, false);
-					if (rdIntensityTitleRect.Height > 0 && rdIntensityTitleRect.Width > 0)
+					// Draw all batched text at once...
+					RectangleRD listRectangle = GetLegendBoxContentRect( legendBoxXY, false );
+					if( listRectangle.Height > 0 && listRectangle.Width > 0 ) 
 					{
-						RectangleRD rdVp = m_rd.GetClipRect();
-						m_rd.SetViewPort(rdIntensityTitleRect);
-						m_rd.DrawTextItems(qlistTitelItem, false);
-						m_rd.SetViewPort(rdVp);
+						RectangleRD clipRectBackup = m_rd.GetClipRect();
+						m_rd.SetClipRect( listRectangle );
+						m_rd.DrawRotatedStringBatch( listBatchItems, false );
+						m_rd.SetClipRect( clipRectBackup );
 					}
 
-					// The title items are built per call and disposed after drawing.
-					foreach (TitleItem t in qlistTitelItem)
-					{
-						t.Dispose();
-					}
+					foreach( BatchTextDrawItem batchItem in listBatchItems ) batchItem.Dispose();
 				}
 			}
 		}

@@ -9,6 +9,9 @@ using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
 using ElvaRo.WPF.ChartingMVVM.DirectX;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -19,582 +22,541 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// isBehindSeries, so each cursor is drawn in only one of the two passes. It also rebuilds
 		/// each drawn cursor's marker hit rectangles.
 		/// </summary>
+		// Body: 016's DrawCursors (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
 		private void DrawCursorLine(Axes.AxisX axisX, double viewStart, double viewEnd, bool isBehindSeries, int barRub)
 		{
-			int cursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
-			if (cursorCount < 1) return;
+			int iCursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
 
-			m_rd.EnableAntiAlias(false);
-			// Cursors are walked from last to first, so lower-index cursors are drawn later and
-			// end up on top.
-			for (int iCur = cursorCount - 1; iCur >= 0; iCur--)
-			{
-				Views.ViewXY.LineSeriesCursor cur = m_viewXY.m_listCursors[iCur];
-				if (cur.m_dXValue < viewStart || cur.m_dXValue > viewEnd || cur.m_bBehind != isBehindSeries) continue;
+            if (iCursorCount < 1)
+            {
+                return;
+            }
 
-				if (cur != null)
+			m_rd.EnableAntiAlias ( false );
+
+            LineSeriesCoordinateSolveResult ssrtNoResults = new LineSeriesCoordinateSolveResult
+            {
+                SolveStatus = LineSeriesSolveStatus.NoPointsFound
+            };
+
+            // Cursors are walked from last to first, so the cursor at index 0 is drawn last and
+            // ends up on top of the others.
+            for ( int i = iCursorCount - 1; 0 <= i; i-- )
+            {
+                LineSeriesCursor cursor = m_viewXY.m_listCursors[ i ];
+				// A NaN value makes both comparisons false, so it passes this range test; the NaN
+				// coordinate is caught further down.
+				if ( !( cursor.m_dXValue < viewStart ) && !( viewEnd < cursor.m_dXValue ) && (cursor.m_bBehind == isBehindSeries) )
 				{
-					cur.Validate(m_viewXY);
-				}
-				// The X axis is resolved from its index on first use. A negative or out-of-range
-				// index leaves it null, so the axis match below fails for any non-null axisX and
-				// the cursor is not drawn.
-				if (cur.m_axisX == null)
-				{
-					if (cur.m_iAssignXAxisIndex >= 0)
+					if ( cursor != null )
+						cursor.SetSubNodeOwners( m_viewXY );
+
+					// The X axis is resolved from the index only once, and only when the index
+					// falls inside the axis list; an index out of range leaves the axis null, and
+					// the cursor is then skipped.
+					if ( cursor.m_axisX == null && 0 <= cursor.m_iAssignXAxisIndex )
+						if ( cursor.m_iAssignXAxisIndex < ( m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0 ) )
+							cursor.m_axisX = ( m_viewXY.m_listXAxes [ cursor.m_iAssignXAxisIndex ] );
+
+					// Collects the screen points that get point shapes and hit rectangles. It
+					// stays empty for hidden cursors, which clears their rectangles below.
+					List<PointInt> listPointShapes = new List<PointInt> ();
+
+					if ( cursor.Visible && cursor.m_axisX == axisX )
 					{
-						if (cur.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
+						// xCoord keeps the unadjusted coordinate for the series solvers;
+						// xCoordForCursorLine may be moved to a scale break edge.
+						float xCoord = 0.0f;
+						float xCoordForCursorLine = 0.0f;
+						if ( cursor.m_bDraggedByUser )
+							xCoordForCursorLine = cursor.m_axisX.mtyav( cursor.m_dXValue, viewStart, viewEnd );
+						else
+							xCoordForCursorLine = axisX.mtyav( cursor.m_dXValue, viewStart, viewEnd );
+						xCoord = xCoordForCursorLine;
+
+						// A NaN coordinate means the value lies inside a scale break.
+						if ( ChartTools.IsNaN( xCoordForCursorLine ) &&
+							// We are in a scale break, place the cursor into the edge of the scale break nearest us.
+							cursor.m_axisX.mudds( barRub ) )
 						{
-							cur.m_axisX = m_viewXY.m_listXAxes[cur.m_iAssignXAxisIndex];
-						}
-					}
-				}
-
-				// This collects marker positions from every tracked series. The list is also the
-				// source for the hit rectangles at the end, so an invisible cursor ends up with
-				// none.
-				List<PointInt> listPoints = new List<PointInt>();
-
-				if (cur.Visible && cur.m_axisX == axisX)
-				{
-					float originalCoordX = 0f;
-					float nCoordX = 0f;
-
-					if (cur.m_bScreenCoord)
-					{
-						nCoordX = cur.AssignedXAxis.GetScreenAngle(cur.m_dXValue, viewStart, viewEnd);
-					}
-					else
-					{
-						nCoordX = axisX.GetScreenAngle(cur.m_dXValue, viewStart, viewEnd);
-					}
-					// This keeps the unadjusted coordinate. The series solves below use it, not
-					// the scale-break-adjusted nCoordX.
-					originalCoordX = nCoordX;
-
-					// A value inside a scale break has no screen position, so the line moves to
-					// the nearer break edge. For a break 10..20, X=13 goes to 10. X=15 ties and
-					// goes to 20 because the comparison is strict.
-					if (ChartTools.IsWrongFloat(nCoordX) && cur.AssignedXAxis.isBroken(barRub))
-					{
-						Axes.ScaleBreak scaleBreak = cur.AssignedXAxis.GetScaleBreakContainingCoordinate(cur.m_dXValue);
-						if (scaleBreak != null)
-						{
-							if (Math.Abs(scaleBreak.m_dBegin - cur.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - cur.m_dXValue))
+							ScaleBreak scb = cursor.m_axisX.mudek( cursor.m_dXValue );
+							if ( scb != null )
 							{
-								nCoordX = cur.AssignedXAxis.GetScreenAngle(scaleBreak.m_dBegin, false, null);
+								// When the value is equally far from both edges, the cursor goes
+								// to the end edge.
+								if ( Math.Abs( scb.m_dBegin - cursor.m_dXValue ) < Math.Abs( scb.m_dEnd - cursor.m_dXValue ) )
+								{
+									xCoordForCursorLine = cursor.m_axisX.mtyav( scb.m_dBegin, false, null );
+								}
+								else
+								{
+									xCoordForCursorLine = cursor.m_axisX.mtyav( scb.m_dEnd, false, null );
+
+								}
+							}
+						}
+						// If the coordinate is still NaN, the cursor is skipped entirely and gets
+						// no rectangle update.
+						if ( !ChartTools.IsNaN( xCoordForCursorLine ) )
+						{
+
+							if (cursor.m_enumStyle == CursorStyle.HairCrossTracking || cursor.m_enumStyle == CursorStyle.PointTracking || 
+								( cursor.m_bSnapToPoints )
+								)
+							{
+								// Find the point new points positions:
+								IList<PointLineSeriesBase> listPLS = m_viewXY.GetAllLineSeries();
+								// The clip rectangle is saved so that tracking marks stay inside
+								// the graph area; it is put back below once tracking is done.
+								RectangleRD rectTemp = m_rd.GetClipRect();
+								m_rd.SetClipRect( m_viewXY.m_drawRoundGraphRect );
+
+								// These are filled in by the helper calls through ref. The event
+								// fires only if a helper asks for it and the resulting value
+								// differs from the old one.
+								bool bSendCursorPosChangeEvent = false;
+
+								double dCursorPositionXNew = 0.0;
+								double dCursorPositionXOld = cursor.m_dXValue;
+								double dCursorPositionXDiff = 0.0;
+
+								bool bSnappedToSomething = false;
+
+
+								foreach ( PointLineSeriesBase pls in listPLS )
+								{
+									if ( pls.m_bVisible && pls.m_bEnableCursorTracking && pls.m_axisX == axisX )
+									{
+										if ( cursor.TrackLineSeries == null || cursor.TrackLineSeries( pls as ITrackable ) )
+										{
+											float xc = xCoordForCursorLine;
+											// Shared default result; it holds NoPointsFound until
+											// a solver or SolveYValue supplies something.
+											LineSeriesCoordinateSolveResult ssr = ssrtNoResults;
+
+											//override for specialized line series
+											if ( ( cursor?.SolveYValue?.Invoke( pls as ITrackable ) ) is LineSeriesCoordinateSolveResult result )
+											{
+												ssr = result;
+												if ( ssr.SolveStatus == LineSeriesSolveStatus.OK )
+													xc = ssr.NearestX;
+											}
+											else
+											{
+												//If freeform, there is NO ssr.
+												if ( !(pls is FreeformPointLineSeries) )
+												{
+													if ( pls is HighLowSeriesBase )
+													{
+														ssr = ( pls as ISingleLineSeriesSolveResultReturningSeries ).SolveYCoordAtXCoord( xCoord, false );
+													}
+													else if ( pls is ProgressiveSingleLineSeriesBase )
+													{
+														ssr = ( pls as ISingleLineSeriesSolveResultReturningSeries ).SolveYCoordAtXCoord( xCoord, false );
+													}
+												}
+
+											}
+
+											// Only solutions that land inside the view are drawn,
+											// and only these count as a snap.
+											if ( !IsOutSideXMargins( xc ) )
+											{
+												bSnappedToSomething = true;
+												DigitalLineSeriesCoordinateSolveResult ssrDigital = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+												amyac( axisX, viewStart, viewEnd, cursor, listPointShapes, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, pls, pls.m_lineStyle.m_color, ref xc, ref ssr, ref ssrDigital, true );
+											}
+										}
+
+									}
+								}
+
+								// Sample data block, lite line and digital line series are walked
+								// as one sequence of block series.
+								MultiList multilist = new MultiList( m_viewXY.m_listSampleDataBlockSeries )
+								{
+									m_viewXY.m_listLiteLineSeries,
+									m_viewXY.m_listDigitalLineSeries
+								};
+
+								foreach ( BlockSeriesBase bs in multilist )
+								{
+									DrawCursorHighlightPointFromBlockSeries( axisX, viewStart, viewEnd, cursor, listPointShapes, xCoordForCursorLine, ref bSendCursorPosChangeEvent, ref dCursorPositionXNew, dCursorPositionXOld, ref dCursorPositionXDiff, bs, true );
+								}
+
+								// Exact comparison is used, so any change, however small, updates
+								// the cursor and queues one event.
+								if ( bSendCursorPosChangeEvent && dCursorPositionXNew != dCursorPositionXOld )
+								{
+									cursor.DMXValue( dCursorPositionXNew );
+									if ( m_qDelegateEventsAfterDraw != null )
+									{
+										// The queue is locked because it is shared with the code
+										// that runs these delegates after drawing.
+										lock ( m_qDelegateEventsAfterDraw )
+										{
+											cursor.SetGpuDrawOperation( m_qDelegateEventsAfterDraw, dCursorPositionXNew );
+										}
+									}
+								}
+
+								IList<HighLowSeriesBase> hls = m_viewXY.GetAllHighLowSeries();
+								foreach ( HighLowSeriesBase hl in hls )
+								{
+									if ( hl.m_bVisible && hl.m_bEnableCursorTracking && hl.m_axisX == axisX )
+									{
+										float cp = xCoordForCursorLine;
+										var sshl = hl as ISingleLineSeriesSolveResultReturningSeries;
+										LineSeriesCoordinateSolveResult ssrhl = ssrtNoResults;
+
+										if ( ( cursor?.SolveYValue?.Invoke( hl ) ) is LineSeriesCoordinateSolveResult result )
+										{
+											ssrhl = result;
+											if ( ssrhl.SolveStatus == LineSeriesSolveStatus.OK )
+												cp = ssrhl.NearestX;
+										}
+										else
+											ssrhl = sshl.SolveYCoordAtXCoord( xCoord, false );
+
+
+										if ( ssrhl.SolveStatus == LineSeriesSolveStatus.OK )
+										{
+											// With snapping off and a single point found,
+											// CalculateYCoordinate is told to snap to the adjacent
+											// value, going by the flag's name. The top and center
+											// coordinates it returns are then used in place of
+											// CoordTop and CoordBottom.
+											bool bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint = false;
+											if ( cursor.m_bSnapToPoints )
+											{
+												// Snapping moves the mark to the nearest data
+												// point's coordinate.
+												cp = (float) ssrhl.NearestX;
+											}
+											else if ( ssrhl.PointCount == 1 )
+											{
+												bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint = true;
+											}
+											if ( !IsOutSideXMargins( cp ) )
+											{
+												bSnappedToSomething = true;
+												float yCenter = 0.0f;
+												float yTop = 0.0f;
+												hl.CalculateYCoordinate( ref cp, ssrhl, bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint, ref yCenter, ref yTop, viewStart, viewEnd );
+
+												// Cursor style: Hair cross tracking:
+												if ( cursor.m_enumStyle == CursorStyle.HairCrossTracking )
+												{
+													// Cursor position
+													float fLineWidth = 1.0f;
+													float yCoord = 0.0f;
+													if ( cursor.m_bThinHairCross )
+														fLineWidth = 1.0f;
+													else
+														fLineWidth = ( float ) cursor.m_lineStyle.m_dWidth;
+
+													ColorRD cHairColor;
+													if ( cursor.m_bHairCrossColorMixing )
+													{
+														// The hair cross color is the cursor color blended
+														// toward the series color with a weight of 40.
+														cHairColor = cursor.m_lineStyle.m_color.CalculateGradient( hl.m_lineStyle.m_color, 40.0 );
+													}
+													else
+													{
+														cHairColor = cursor.m_lineStyle.m_color;
+													}
+
+													// Area series mode:
+													if ( hl is AreaSeries )
+													{
+														if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = yTop;
+															else
+																yCoord = yTop - fLineWidth / 2.0f;
+														}
+														else
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = ssrhl.CoordTop;
+															else
+																yCoord = ssrhl.CoordTop - fLineWidth / 2.0f;
+														}
+
+														// The bar spans the plot width between the margins.
+														// For example, a client width of 800 with margins of
+														// 50 and 30 gives a bar 720 wide starting at x 50.
+														RectangleRD rectTo = new RectangleRD( m_viewXY.m_iMarginLeft,
+														   yCoord,
+														   m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
+														   fLineWidth );
+
+														m_rd.DrawRect( rectTo, cHairColor );
+													}
+													else
+													{
+														// Render top bar
+														if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = yTop;
+															else
+																yCoord = yTop - fLineWidth / 2.0f;
+														}
+														else
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = ssrhl.CoordTop;
+															else
+																yCoord = ssrhl.CoordTop - fLineWidth / 2.0f;
+														}
+
+														RectangleRD rectTo = new RectangleRD( m_viewXY.m_iMarginLeft,
+														   yCoord,
+														   m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
+														   fLineWidth );
+
+
+														m_rd.DrawRect( rectTo, cHairColor );
+														// Render bottom bar
+														if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = yCenter;
+															else
+																yCoord = yCenter - fLineWidth / 2.0f;
+														}
+														else
+														{
+															if ( cursor.m_bThinHairCross )
+																yCoord = ssrhl.CoordBottom;
+															else
+																yCoord = ssrhl.CoordBottom - fLineWidth / 2.0f;
+														}
+
+														// The bottom bar reuses the top bar's rectangle with
+														// only Y changed.
+														rectTo.Y = yCoord;
+
+														m_rd.DrawRect( rectTo, cHairColor );
+													}
+												}
+												else if ( cursor.m_enumStyle == CursorStyle.PointTracking )
+												{
+													float yPointTrack = ssrhl.CoordBottom;
+													// HighLow series: Add a point up so that the high low series point and the other point are both visible.
+													if ( hl is HighLowSeries )
+													{
+														if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
+															yPointTrack = yCenter;
+														listPointShapes.Add( new PointInt( ( int ) ( cp ), ( int ) yPointTrack ) );
+													}
+													if ( bSnapToAdjacentValueIFLessOrEqualHalfDistanceFromPoint )
+														yPointTrack = yTop;
+													else
+														yPointTrack = ssrhl.CoordTop;
+
+													listPointShapes.Add( new PointInt( ( int ) ( cp ), ( int ) yPointTrack ) );
+
+												}
+
+											}
+										}
+
+									}
+								}
+								// When nothing snapped and the line itself is outside the view,
+								// the cursor is skipped without drawing its line.
+								if ( bSnappedToSomething || !IsOutSideXMargins( xCoordForCursorLine ) )
+								{
+									m_rd.SetClipRect( rectTemp );
+								}
+								else
+								{
+									continue;
+								}
+							}
+
+							// Calculate cursor line rectangle.
+							int iTop, iHeight;
+							// A full-height cursor spans the whole client height; otherwise it
+							// spans only the graph area below the top margin.
+							iTop = 0;
+							iHeight = m_iClientSizeH;
+							if ( !cursor.m_bFullHeight )
+							{
+								iTop = m_viewXY.m_iMarginTop;
+								iHeight = ( int ) ( m_viewXY.m_drawRoundGraphRect.Height );
+							}
+
+							// The left edge is rounded to a whole pixel. For example, a coordinate
+							// of 100.2 with width 3 gives 100.2 - 1.5 + 0.5 = 99.2, which rounds
+							// to 99.
+							float x0 = MathRoutines.RoundToInt( xCoordForCursorLine - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5 );
+							cursor.m_rectVerticalLine = new RectangleRD ( x0, iTop, ( float ) cursor.m_lineStyle.m_dWidth, iHeight );
+
+							if ( cursor.m_pointStyle.m_enumShape == Shape.Bitmap )
+							{
+								// A bitmap texture is created when none exists yet or when the
+								// renderer has disposed it.
+								if ( cursor.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed( cursor.m_pointStyle.m_iBitmapResourceIndex ) )
+								{
+									cursor.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture( cursor.m_pointStyle.m_renderingBitmap, cursor.m_pointStyle.m_iBitmapAlphaLevel );
+								}
+							}
+
+
+							// Draw cursor line
+							if ( cursor.IsHighlighted() )
+							{
+								ColorRD color = cursor.m_lineStyle.m_color;
+								if ( cursor.m_mouseHighlight == Highlight.Simple )
+								{
+									// The simple highlight blends the line color 50% toward white,
+									// keeping the original alpha.
+									color = cursor.m_lineStyle.m_color.CalculateGradient( ColorRD.FromArgb( cursor.m_lineStyle.m_color.A, ColorRD.White ), 50 );
+								}
+								else if ( cursor.m_mouseHighlight == Highlight.Blink )
+								{
+									// Blinking counts as an active effect for this frame.
+									m_iActiveEffectCount++;
+									color = cursor.m_lineStyle.m_color.CalculateGradient( m_colorBlinkGradient, 50 );
+								}
+
+								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
+								m_rd.DrawWithDrawData( cursor.m_dd );
+								// Mouse hovering highlight
+
+								if ( cursor.m_enumStyle == CursorStyle.PointTracking )
+								{
+									RectangleRD rectTempClip = m_rd.GetClipRect();
+									m_rd.SetClipRect( m_viewXY.m_drawRoundGraphRect );
+									// The point style colors are lightened only while the
+									// highlighted shapes are drawn, then restored from these
+									// copies.
+									ColorRD cTempC1 = cursor.m_pointStyle.m_color1RD;
+									ColorRD cTempC2 = cursor.m_pointStyle.m_color2RD;
+									ColorRD cTempC3 = cursor.m_pointStyle.m_color3RD;
+									ColorRD cTempB = cursor.m_pointStyle.m_colorBorderRD;
+									ColorRD cTempN = cursor.m_pointStyle.m_colorBitmapImageTintRD;
+
+									cursor.m_pointStyle.m_color1RD = cursor.m_pointStyle.m_color1RD.CalculateGradient( ColorRD.FromArgb( cursor.m_pointStyle.m_color1RD.A, ColorRD.White ), 50 );
+									cursor.m_pointStyle.m_color2RD = cursor.m_pointStyle.m_color2RD.CalculateGradient( ColorRD.FromArgb( cursor.m_pointStyle.m_color2RD.A, ColorRD.White ), 50 );
+									cursor.m_pointStyle.m_color3RD = cursor.m_pointStyle.m_color3RD.CalculateGradient( ColorRD.FromArgb( cursor.m_pointStyle.m_color3RD.A, ColorRD.White ), 50 );
+									cursor.m_pointStyle.m_colorBorderRD = cursor.m_pointStyle.m_colorBorderRD.CalculateGradient( ColorRD.FromArgb( cursor.m_pointStyle.m_colorBorderRD.A, ColorRD.White ), 50 );
+									cursor.m_pointStyle.m_colorBitmapImageTintRD = ColorRD.Gray;
+
+									// Anti-aliasing is switched only when it differs from the
+									// point style, and it is switched back afterwards.
+									bool bWasAA = m_rd.AntiAliasActive();
+									if ( bWasAA != cursor.m_pointStyle.m_bAntialiasing )
+										m_rd.EnableAntiAlias( cursor.m_pointStyle.m_bAntialiasing );
+
+									DrawData dd = null;
+
+									PointShapeData pointShapeData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(cursor.m_pointStyle);
+
+									foreach ( PointInt pi in listPointShapes )
+									{
+										m_rd.UpdatePointShapeDrawData( ref dd, pi.X, pi.Y, pointShapeData );
+										m_rd.DrawWithDrawData( dd );
+										// After the first shape, only its position changes, so the
+										// renderer can reuse the draw data.
+										pointShapeData.OnlyPositionChanged = true;
+										pointShapeData.position2D.X = pi.X;
+										pointShapeData.position2D.Y = pi.Y;
+									}
+									// One draw data object serves all shapes and is released after
+									// the loop.
+									DrawData.Dispose( dd );
+
+									if ( bWasAA != cursor.m_pointStyle.m_bAntialiasing )
+										m_rd.EnableAntiAlias( bWasAA );
+
+									cursor.m_pointStyle.m_color1RD = ( cTempC1 ); ;
+									cursor.m_pointStyle.m_color2RD = ( cTempC2 ); ;
+									cursor.m_pointStyle.m_color3RD = ( cTempC3 ); ;
+									cursor.m_pointStyle.m_colorBorderRD = ( cTempB ); ;
+									cursor.m_pointStyle.m_colorBitmapImageTintRD = ( cTempN ); ;
+
+									m_rd.SetClipRect( rectTempClip );
+								}
+
 							}
 							else
 							{
-								nCoordX = cur.AssignedXAxis.GetScreenAngle(scaleBreak.m_dEnd, false, null);
-							}
-						}
-					}
+								// No mouse hover
+								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), cursor.m_lineStyle.m_color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
+								m_rd.DrawWithDrawData( cursor.m_dd );
 
-					// A cursor that still has no valid coordinate is skipped entirely, including
-					// the hit-rectangle rebuild, so its previous m_rectSeriesPoints stay as they
-					// were.
-					if (ChartTools.IsWrongFloat(nCoordX)) continue;
-
-					if (cur.m_enumStyle == CursorStyle.HairCrossTracking || cur.m_enumStyle == CursorStyle.PointTracking || cur.m_bSnapToPoints)
-					{
-						System.Collections.Generic.IList<SeriesXY.PointLineSeriesBase> series = m_viewXY.GetAllLineSeries();
-
-						RectangleRD oldClip = m_rd.GetClipRect();
-						// Tracking lines and markers are clipped to the plot area. The old clip is
-						// restored once all series are handled.
-						m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-
-						bool valueUpdated = false;
-						double lastUpdatedValue = 0;
-						double originalValue = cur.m_dXValue;
-						double oldestValue = 0;
-						bool success = false;
-						foreach (SeriesXY.PointLineSeriesBase srsxy in series)
-						{
-							if (srsxy.Visible == false || srsxy.m_bEnableCursorTracking == false) continue;
-							if (srsxy.m_axisX != axisX) continue;
-							// A null TrackLineSeries tracks every series. A delegate returning
-							// false excludes that series.
-							if (!(cur.TrackLineSeries?.Invoke(srsxy as SeriesXY.ITrackable) ?? true)) continue;
-							float nCoordXTemp = nCoordX;
-							LineSeriesCoordinateSolveResult coordinateResult = new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-							// A non-null SolveYValue result replaces the built-in solve. Its
-							// NearestX moves the cursor only when the status is OK.
-							LineSeriesCoordinateSolveResult? overridenSolvedResult = cur.SolveYValue?.Invoke(srsxy as SeriesXY.ITrackable);
-							if (overridenSolvedResult != null)
-							{
-								coordinateResult = (LineSeriesCoordinateSolveResult)overridenSolvedResult;
-								if (coordinateResult.SolveStatus == LineSeriesSolveStatus.OK) nCoordXTemp = coordinateResult.NearestX;
-							}
-							else
-							{
-								// Freeform series have no built-in solve here, so they keep
-								// NoPointsFound unless the delegate supplies a result.
-								if (srsxy is SeriesXY.FreeformPointLineSeries){
-									// do nothing;
-								}
-								else if (srsxy is SeriesXY.HighLowSeriesBase)
+								if ( cursor.m_enumStyle == CursorStyle.PointTracking )
 								{
-									coordinateResult = (srsxy as SeriesXY.HighLowSeriesBase).SolveYCoordAtXCoord(originalCoordX);
-								}
-								else if (srsxy is SeriesXY.ProgressiveSingleLineSeriesBase)
-								{
-									coordinateResult = (srsxy as SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord(originalCoordX);
+									RectangleRD rectTempClip = m_rd.GetClipRect();
+									m_rd.SetClipRect( m_viewXY.m_drawRoundGraphRect );
+
+
+									bool bWasAA = m_rd.AntiAliasActive();
+									if ( bWasAA != cursor.m_pointStyle.m_bAntialiasing )
+										m_rd.EnableAntiAlias( cursor.m_pointStyle.m_bAntialiasing );
+
+									DrawData dd = null;
+
+									PointShapeData pointShapeData = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(cursor.m_pointStyle);
+
+									foreach ( PointInt pi in listPointShapes )
+									{
+										m_rd.UpdatePointShapeDrawData( ref dd, pi.X, pi.Y, pointShapeData );
+										m_rd.DrawWithDrawData( dd );
+										pointShapeData.OnlyPositionChanged = true;
+										pointShapeData.position2D.X = pi.X;
+										pointShapeData.position2D.Y = pi.Y;
+									}
+
+									DrawData.Dispose( dd );
+
+									if ( bWasAA != cursor.m_pointStyle.m_bAntialiasing )
+										m_rd.EnableAntiAlias( bWasAA );
+
+									m_rd.SetClipRect( rectTempClip );
 								}
 							}
-							// success is set for any series with a valid coordinate, whatever its
-							// solve status.
-							if (ChartTools.IsWrongFloat(nCoordXTemp)) continue;
 
-							success = true;
-
-							// Single-line series never produce a digital result, so an empty one
-							// is passed to satisfy the shared helper.
-							DigitalLineSeriesCoordinateSolveResult digitalCoordinateResult = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-							amyac(
-								axisX,
-								viewStart, viewEnd,
-								cur,
-								listPoints,
-								ref valueUpdated,
-								ref lastUpdatedValue, originalValue, ref oldestValue,
-								srsxy, srsxy.m_lineStyle.m_color, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, true
-								);
 						}
-
-						// Sample-data, lite and digital series are handled together through the
-						// block-series path.
-						Helpers.ListOfBlockSeries blockSeries = new Helpers.ListOfBlockSeries(m_viewXY.m_listSampleDataBlockSeries);
-						blockSeries.AddRange(m_viewXY.m_listLiteLineSeries);
-						blockSeries.AddRange(m_viewXY.m_listDigitalLineSeries);
-
-						foreach (SeriesXY.BlockSeriesBase bs in blockSeries)
+						else
 						{
-							DrawCursorHighlightPointFromBlockSeries(
-									axisX, viewStart, viewEnd,
-									cur,
-									listPoints, nCoordX,
-									ref valueUpdated,
-								 ref lastUpdatedValue, originalValue, ref oldestValue,
-									bs,
-									true
-							);
+							continue;
 						}
-
-						// The reported value changes only when a helper updated it and it differs
-						// from the cursor's own X.
-						if (valueUpdated && oldestValue != originalValue)
-						{
-							cur.UpdateUserVisibleValue(oldestValue);
-							if (m_qDelegateEventsAfterDraw != null)
-							{
-								lock (m_qDelegateEventsAfterDraw)
-								{
-									cur.SetGpuDrawOperation(m_qDelegateEventsAfterDraw, oldestValue);
-								}
-							}
-						}
-
-						// High-low series are drawn directly here. Only OK results produce lines
-						// or markers.
-						foreach (SeriesXY.HighLowSeriesBase bs in m_viewXY.GetAllHighLowSeries())
-						{
-							if (bs.Visible == false || bs.m_bEnableCursorTracking == false) continue;
-							if (bs.m_axisX != axisX) continue;
-							float nCoordXTemp = nCoordX;
-							// This cast throws if a high-low series does not implement the
-							// interface.
-							SeriesXY.ISingleLineSeriesSolveResultReturningSeries singleLineSeries = (SeriesXY.ISingleLineSeriesSolveResultReturningSeries)bs;
-							LineSeriesCoordinateSolveResult coordinateResult = new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-							LineSeriesCoordinateSolveResult? overridenSolvedResult = cur.SolveYValue?.Invoke(bs as SeriesXY.ITrackable);
-							if (overridenSolvedResult != null)
-							{
-								coordinateResult = (LineSeriesCoordinateSolveResult)overridenSolvedResult;
-								if (coordinateResult.SolveStatus == LineSeriesSolveStatus.OK) nCoordXTemp = coordinateResult.NearestX;
-							}
-							else
-							{
-								coordinateResult = singleLineSeries.SolveYCoordAtXCoord(originalCoordX);
-							}
-							if (coordinateResult.SolveStatus == LineSeriesSolveStatus.OK)
-							{
-								bool preciseFound = false;
-								// With snapping, the cursor moves to the nearest data X. Without
-								// it, a one-point result is an exact hit, and the series' own
-								// low/high coordinates are used instead of the solved top/bottom.
-								if (cur.m_bSnapToPoints)
-								{
-									nCoordXTemp = (float)coordinateResult.NearestX;
-								}
-								else if (coordinateResult.PointCount == 1)
-								{
-									preciseFound = true;
-								}
-								if (ChartTools.IsWrongDouble(nCoordXTemp)) continue;
-
-								success = true;
-
-								float nSeriesCoordLow = 0f;
-								float nSeriesCoordHigh = 0f;
-								bs.ConvertCursorPoint(ref nCoordXTemp, coordinateResult, preciseFound, ref nSeriesCoordLow, ref nSeriesCoordHigh, viewStart, viewEnd);
-
-								if (cur.m_enumStyle == CursorStyle.HairCrossTracking)
-								{
-									// A thin hair-cross is always 1 px wide, whatever the line
-									// width.
-									Single fWidth = 1.0f;
-									Single fCoordYMin = 0.0f;
-									if (cur.m_bThinHairCross)
-									{
-										fWidth = 1.0f;
-									}
-									else
-									{
-										fWidth = (Single)cur.m_lineStyle.m_dWidth;
-									}
-									ColorRD colr;
-									if (cur.m_bHairCrossColorMixing)
-									{
-										colr = cur.m_lineStyle.m_color.CalculateGradient(bs.m_lineStyle.m_color, 40.0);
-									}
-									else
-									{
-										colr = cur.m_lineStyle.m_color;
-									}
-
-									// Area series get only the top line. Other high-low series get
-									// both top and bottom lines.
-									if (bs is SeriesXY.AreaSeries)
-									{
-										if (preciseFound)
-										{
-											if (cur.m_bThinHairCross)
-											{
-												fCoordYMin = nSeriesCoordHigh;
-											}
-											else
-											{
-												// A thick line is centred on the value. With width 3
-												// at Y=100, the band covers 98.5..101.5.
-												fCoordYMin = nSeriesCoordHigh - fWidth / 2;
-											}
-										}
-										else
-										{
-											if (cur.m_bThinHairCross)
-											{
-												fCoordYMin = coordinateResult.CoordTop;
-											}
-											else
-											{
-												fCoordYMin = coordinateResult.CoordTop - fWidth / 2;
-											}
-										}
-
-										// The horizontal line spans the plot width between the
-										// left and right margins.
-										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
-
-										m_rd.DrawRect(m_cursorRect, colr);
-									}
-									else
-									{
-										if (preciseFound)
-										{
-											if (cur.m_bThinHairCross)
-											{
-												fCoordYMin = nSeriesCoordHigh;
-											}
-											else
-											{
-												fCoordYMin = nSeriesCoordHigh - fWidth / 2;
-											}
-										}
-										else
-										{
-											if (cur.m_bThinHairCross)
-											{
-												//top
-												fCoordYMin = coordinateResult.CoordTop;
-											}
-											else
-											{
-												fCoordYMin = coordinateResult.CoordTop - fWidth / 2;
-											}
-										}
-										RectangleRD m_cursorRect = new RectangleRD(m_viewXY.m_iMarginLeft, fCoordYMin, (Single)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight), fWidth);
-
-										m_rd.DrawRect(m_cursorRect, colr);
-
-										if (preciseFound)
-										{
-											if (cur.m_bThinHairCross)
-											{
-												fCoordYMin = nSeriesCoordLow;
-											}
-											else
-											{
-												fCoordYMin = nSeriesCoordLow - fWidth / 2;
-											}
-										}
-										else
-										{
-											if (cur.m_bThinHairCross)
-											{
-												//bottom
-												fCoordYMin = coordinateResult.CoordBottom;
-											}
-											else
-											{
-												fCoordYMin = coordinateResult.CoordBottom - fWidth / 2;
-											}
-										}
-										// The same rectangle is reused and only its Y changes for
-										// the bottom line.
-										m_cursorRect.Y = fCoordYMin;
-
-										m_rd.DrawRect(m_cursorRect, colr);
-									}
-								}
-								else if (cur.m_enumStyle == CursorStyle.PointTracking)
-								{
-
-									float nSeriesCoordY = coordinateResult.CoordBottom;
-
-
-									// Only HighLowSeries gets a low marker, added before the high
-									// one. Other types get only the top marker.
-									if (bs is SeriesXY.HighLowSeries)
-									{
-										if (preciseFound)
-										{
-											nSeriesCoordY = nSeriesCoordLow;
-										}
-
-										listPoints.Add(new PointInt((int)nCoordXTemp, (int)nSeriesCoordY));
-									}
-
-									if (preciseFound)
-									{
-										nSeriesCoordY = nSeriesCoordHigh;
-									}
-									else
-									{
-										nSeriesCoordY = coordinateResult.CoordTop;
-									}
-
-									listPoints.Add(new PointInt((int)nCoordXTemp, (int)nSeriesCoordY));
-								}
-							}
-						}
-
-						if (!success && ChartTools.IsWrongFloat(nCoordX)) continue;
-
-						m_rd.SetClipRect(oldClip);
 					}
 
+					// Update point shape rectangles:
+					cursor.m_listTrackPointRectangles.Clear();
 
-					// A full-height cursor starts at 0 with height amwyz. Otherwise it covers the
-					// plot area from the top margin.
-					int nY = 0;
-					int nH = m_iClientSizeH;
-					if (cur.m_bFullHeight == false)
+					float fBorderThickness = ( float ) ( cursor.m_pointStyle.m_dBorderWidth );
+					foreach ( PointInt p in listPointShapes )
 					{
-						nY = m_viewXY.m_iMarginTop;
-						nH = (Int32)m_viewXY.m_drawRoundGraphRect.Height;
-					}
-
-					// The left edge is rounded to a whole pixel. With X=100 and width 3,
-					// 100-1.5+0.5=99, so the line covers 99..102 and its centre at 380 is 100.5.
-					float fRubber = (Single)MathRoutines.RoundToInt(nCoordX - cur.m_lineStyle.m_dWidth / 2.0 + 0.5);
-					cur.m_rectVerticalLine = new RectangleRD(fRubber, nY, (Single)cur.m_lineStyle.m_dWidth, nH);
-
-					if (cur.m_pointStyle.m_enumShape == Shape.Bitmap)
-					{
-						// A negative bitmap ID means none has been loaded yet.
-						if (cur.m_pointStyle.m_iCursorBmpID < 0 || m_rd.GetBitmapValidity(cur.m_pointStyle.m_iCursorBmpID))
+						RectangleRD rect;
+						if ( cursor.m_pointStyle.m_enumShape == Shape.Flag || cursor.m_pointStyle.m_enumShape == Shape.FlagLightning )
 						{
-							cur.m_pointStyle.m_iCursorBmpID = m_rd.LoadBitmapFromResource(cur.m_pointStyle.m_btmiCursorID, cur.m_pointStyle.m_iBitmapAlphaLevel);
+							// Allow for TOTAL height of trailing flag to be 1/2 specified height.
+							float vertFlagTailCoord = ( float ) ( -( cursor.m_pointStyle.m_dHeight / 2 ) );
+							float flagTailWidthAndXCoordAdjust = ( float ) ( ( cursor.m_pointStyle.m_dWidth / 2 ) + ( cursor.m_pointStyle.m_dBodyThickness / 2 ) );
+							rect = new RectangleRD( ( float ) ( p.X - cursor.m_pointStyle.m_dWidth / 2 - fBorderThickness + flagTailWidthAndXCoordAdjust ), ( float ) ( p.Y - cursor.m_pointStyle.m_dHeight / 2 - fBorderThickness + vertFlagTailCoord ), ( float ) ( cursor.m_pointStyle.m_dWidth + 2 * fBorderThickness ), ( float ) ( cursor.m_pointStyle.m_dHeight + 2 * fBorderThickness ) );
 						}
-					}
-
-					if (cur.IsHighlighted())
-					{
-						ColorRD chooseColor = cur.m_lineStyle.LineColor;
-
-						if (cur.m_mouseHighlight == Highlight.Simple)
+						else
 						{
-							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(ColorRD.FromArgb((int)cur.m_lineStyle.m_color.A, ColorRD.White), 50);
+							// The box is the shape size grown by the border on every side. For
+							// example, width 8 with border 1 gives a box 10 wide.
+							rect = new RectangleRD( ( float ) ( p.X - cursor.m_pointStyle.m_dWidth / 2 - fBorderThickness ), ( float ) ( p.Y - cursor.m_pointStyle.m_dHeight / 2 - fBorderThickness ), ( float ) ( cursor.m_pointStyle.m_dWidth + 2 * fBorderThickness ), ( float ) ( cursor.m_pointStyle.m_dHeight + 2 * fBorderThickness ) );
 						}
-						else if (cur.m_mouseHighlight == Highlight.Blink)
-						{
-							m_iActiveEffectCount++;
-							chooseColor = cur.m_lineStyle.m_color.CalculateGradient(m_colorBlinkGradient, 50);
-						}
-
-						const float HALF = 0.5f;
-						const int ELEMENT_NUM = 2;
-						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
-						// The path is cached in cur.m_pathHighlight and rebuilt into that same
-						// slot on every draw.
-						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_dd, new PointFloat[ELEMENT_NUM] {
-							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
-							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
-						},
-							true,
-							(float)cur.m_lineStyle.m_dWidth,
-							(PenStyle)cur.m_lineStyle.m_enumPattern,
-							cur.m_lineStyle.m_iPatternScale,
-							(AntialiasingMode)cur.m_lineStyle.m_enumAntiAliasing,
-							chooseColor.ToArgb(),
-							cur.m_lineStyle.m_lineState
-						);
-
-						m_rd.DrawWithDrawData(cur.m_dd);
-
-						if (cur.m_enumStyle == CursorStyle.PointTracking)
-						{
-							RectangleRD oldClip = m_rd.GetClipRect();
-							m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-							// The point-style colours are brightened only for this draw.
-							// GetColoredPointShape reads them, so they must change before it runs
-							// and be restored afterwards, or the highlight would persist into
-							// later frames.
-							ColorRD clrOrg = cur.m_pointStyle.m_color1RD;
-							ColorRD fillClrNeg = cur.m_pointStyle.m_color2RD;
-							ColorRD lineClrNeg = cur.m_pointStyle.m_color3RD;
-							ColorRD shpClrNeg = cur.m_pointStyle.m_colorBorderRD;
-							ColorRD shpLineClrNeg = cur.m_pointStyle.m_colorBitmapImageTintRD;
-
-							cur.m_pointStyle.m_color1RD = cur.m_pointStyle.m_color1RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color1RD.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_color2RD = cur.m_pointStyle.m_color2RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color2RD.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_color3RD = cur.m_pointStyle.m_color3RD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_color3RD.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_colorBorderRD = cur.m_pointStyle.m_colorBorderRD.CalculateGradient(ColorRD.FromArgb((int)cur.m_pointStyle.m_colorBorderRD.A, ColorRD.White), 50);
-							cur.m_pointStyle.m_colorBitmapImageTintRD = ColorRD.Gray;
-
-
-							// Antialiasing is switched only when it differs from the point style,
-							// then put back to the captured value.
-							bool antialiasing = m_rd.AntiAliasActive();
-							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
-							{
-								m_rd.EnableAntiAlias(cur.m_pointStyle.m_bAntialiasing);
-							}
-							RectReal cachePoint = null;
-							PointShape colPointShp = HelpSupport.GetColoredPointShape(cur.m_pointStyle);
-
-							foreach (PointInt pt in listPoints)
-							{
-								m_rd.AddPointShapeOutOfChartToCache(ref cachePoint, pt.X, pt.Y, colPointShp);
-								m_rd.DrawWithDrawData(cachePoint);
-								colPointShp.m_bIsListString = true;
-								colPointShp.m_PointCoord.X = pt.X;
-								colPointShp.m_PointCoord.Y = pt.Y;
-							}
-							// One cache slot is reused for all markers and freed once after the
-							// loop.
-							RectReal.FreeCacheResource(cachePoint);
-
-							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
-							{
-								m_rd.EnableAntiAlias(antialiasing);
-							}
-
-
-							cur.m_pointStyle.m_color1RD = clrOrg;
-							cur.m_pointStyle.m_color2RD = fillClrNeg;
-							cur.m_pointStyle.m_color3RD = lineClrNeg;
-							cur.m_pointStyle.m_colorBorderRD = shpClrNeg;
-							cur.m_pointStyle.m_colorBitmapImageTintRD = shpLineClrNeg;
-							m_rd.SetClipRect(oldClip);
-						}
-
+						cursor.m_listTrackPointRectangles.Add( rect );
 					}
-					else
-					{
-						const float HALF = 0.5f;
-						const int ELEMENT_NUM = 2;
-						float cursorLineStextXCoord = (float)(cur.m_rectVerticalLine.Left + cur.m_lineStyle.m_dWidth * HALF);
-						m_rd.AddPath2DToCache(PathType.PATH_OPEN, ref cur.m_dd, new PointFloat[ELEMENT_NUM] {
-							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Top),
-							new PointFloat(cursorLineStextXCoord, cur.m_rectVerticalLine.Bottom),
-						},
-							true,
-							(float)cur.m_lineStyle.m_dWidth,
-							(PenStyle)cur.m_lineStyle.m_enumPattern,
-							cur.m_lineStyle.m_iPatternScale,
-							(AntialiasingMode)cur.m_lineStyle.m_enumAntiAliasing,
-							cur.m_lineStyle.LineColor.amvqd(),
-							cur.m_lineStyle.m_lineState
-						);
-
-						m_rd.DrawWithDrawData(cur.m_dd);
-
-						if (cur.m_enumStyle == CursorStyle.PointTracking)
-						{
-							RectangleRD oldClip = m_rd.GetClipRect();
-							m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
-							bool antialiasing = m_rd.AntiAliasActive();
-							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
-							{
-								m_rd.EnableAntiAlias(cur.m_pointStyle.m_bAntialiasing);
-							}
-							RectReal rectCacheHighlight = null;
-							PointShape colPointShp = HelpSupport.GetColoredPointShape(cur.m_pointStyle);
-
-							foreach (PointInt pt in listPoints)
-							{
-								m_rd.AddPointShapeOutOfChartToCache(ref rectCacheHighlight, pt.X, pt.Y, colPointShp);
-								m_rd.DrawWithDrawData(rectCacheHighlight);
-								colPointShp.m_bIsListString = true;
-								colPointShp.m_PointCoord.X = pt.X;
-								colPointShp.m_PointCoord.Y = pt.Y;
-							}
-							RectReal.FreeCacheResource(rectCacheHighlight);
-
-							if (antialiasing != cur.m_pointStyle.m_bAntialiasing)
-							{
-								m_rd.EnableAntiAlias(antialiasing);
-							}
-
-							m_rd.SetClipRect(oldClip);
-						}
-					}
-				}
-
-				// Hit rectangles are the marker size plus the border on each side. A 10x10 marker
-				// with border 1 at (50,50) gives (44,44,12,12).
-				float fPointBorderWidth = (Single)cur.m_pointStyle.m_dBorderWidth;
-				cur.m_rectSeriesPoints.Clear();
-
-				foreach (PointInt ptLocal in listPoints)
-				{
-					RectangleRD rect;
-					if (cur.m_pointStyle.m_enumShape == Shape.Flag || cur.m_pointStyle.m_enumShape == Shape.FlagLightning)
-					{
-						// Flags are offset right by half the width plus half the body and up by
-						// half the height. With width 10, body 2 and height 10, the same point
-						// gives (50,39,12,12).
-						float fFlagHeight = (Single)(-1.0 * (cur.m_pointStyle.m_dHeight / 2.0));
-						float fFlagWidth = (Single)(cur.m_pointStyle.m_dWidth / 2.0 + cur.m_pointStyle.m_dBodyThickness / 2.0);
-						rect = new RectangleRD(
-							(Single)(ptLocal.X - cur.m_pointStyle.m_dWidth / 2.0 - fPointBorderWidth + fFlagWidth),
-							(Single)(ptLocal.Y - cur.m_pointStyle.m_dHeight / 2.0 - fPointBorderWidth + fFlagHeight),
-							(Single)(cur.m_pointStyle.m_dWidth + 2.0 * fPointBorderWidth),
-							(Single)(cur.m_pointStyle.m_dHeight + 2.0 * fPointBorderWidth)
-						);
-					}
-					else
-					{
-						rect = new RectangleRD(
-							(Single)(ptLocal.X - cur.m_pointStyle.m_dWidth / 2.0 - fPointBorderWidth),
-							(Single)(ptLocal.Y - cur.m_pointStyle.m_dHeight / 2.0 - fPointBorderWidth),
-							(Single)(cur.m_pointStyle.m_dWidth + 2.0 * fPointBorderWidth),
-							(Single)(cur.m_pointStyle.m_dHeight + 2.0 * fPointBorderWidth)
-						);
-					}
-					cur.m_rectSeriesPoints.Add(rect);
 				}
 			}
 		}
@@ -603,6 +565,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Solves the series Y from the cursor's X value in data units first. It falls back to a
 		/// screen-coordinate solve when that fails or is skipped.
 		/// </summary>
+		// Body: 016's UpdateAndRenderBlockSeriesShapeAtCursor (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
+		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
 		private void DrawCursorHighlightPointFromBlockSeries(
 			Axes.AxisX axisX, double viewStart, double viewEnd,
 			Views.ViewXY.LineSeriesCursor cur,
@@ -613,130 +577,147 @@ namespace ElvaRo.WPF.ChartingMVVM
 			SeriesXY.BlockSeriesBase srsxy, bool validateCursor = true
 		)
 		{
-			if (srsxy.Visible == false || srsxy.m_bEnableCursorTracking == false) return;
-			if (srsxy.m_axisX != axisX) return;
-			float nCoordXTemp = nCoordX;
-			LineSeriesCoordinateSolveResult coordinateResult = new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-			DigitalLineSeriesCoordinateSolveResult digitalCoordinateResult = new DigitalLineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-
-			// For non-digital series, m_iSnapSeriesIndex is set at 598. Once it is set and the
-			// cursor snaps, later draws skip the value solve and use the coordinate solve.
-			if (srsxy.m_iSnapSeriesIndex < 0 || !cur.m_bSnapToPoints)
+			if ( srsxy.m_bVisible && srsxy.m_bEnableCursorTracking && srsxy.m_axisX == axisX )
 			{
-				if (srsxy is SeriesXY.DigitalLineSeries)
+				float xc = nCoordX;
+				LineSeriesCoordinateSolveResult ssr = new LineSeriesCoordinateSolveResult {
+					SolveStatus = LineSeriesSolveStatus.NoPointsFound
+				};
+				DigitalLineSeriesCoordinateSolveResult ssrDigital = new DigitalLineSeriesCoordinateSolveResult {
+					SolveStatus = LineSeriesSolveStatus.NoPointsFound
+				};
+
+				PointDouble2D PointDouble2D;
+
+				// When snapping is on and a previous sample index exists, the value solve is
+				// skipped, and the coordinate fallback below is used instead.
+				if ( srsxy.m_iLastCursoredDataIndex >= 0 && cur.m_bSnapToPoints )
 				{
-					SeriesXY.DigitalLineSeries dligsr = srsxy as SeriesXY.DigitalLineSeries;
-					DigitalLineSeriesValueSolveResult valueResult = dligsr.SolveYValueAtXValue(cur.m_dXValue);
-					if (valueResult.SolveStatus == LineSeriesSolveStatus.OK)
-					{
-						dligsr.m_iNearestPointIndex = valueResult.NearestDataPointIndex;
-						if (cur.m_bSnapToPoints)
-						{
-							digitalCoordinateResult.MinIndex = valueResult.NearestDataPointIndex;
-						}
-						else if (cur.m_dXValue < valueResult.NearestX)
-						{
-							// When the cursor is left of the nearest point, the previous point is
-							// used, clamped at index 0. If the nearest index is 5 at X=10 and the
-							// cursor is at 9.6, MinIndex becomes 4.
-							digitalCoordinateResult.MinIndex = 0 < valueResult.NearestDataPointIndex ? valueResult.NearestDataPointIndex - 1 : 0;
-						}
-						else
-						{
-							digitalCoordinateResult.MinIndex = valueResult.NearestDataPointIndex;
-						}
-
-						digitalCoordinateResult.PointCount = 1;
-
-						int chunkID = dligsr.m_iMinChunkID;
-						// chunkID and queriedCount are passed by ref so GetPointByIndex can move
-						// them between chunks.
-						int queriedCount = dligsr.m_arrQueryReturnSize[chunkID];
-
-						bool limitYToSpecificSegment = (dligsr.m_eLimitYToSegment != DigitalLineSeriesLimitYToSegment.Disabled) || dligsr.m_bLimitYToStackSegment;
-
-						// When MinIndex is the nearest point, Y comes from the solved YMin.
-						// Otherwise it comes from the stored point. The series Offset is added
-						// before conversion in both cases.
-						if (digitalCoordinateResult.MinIndex == valueResult.NearestDataPointIndex)
-						{
-							if (dligsr.GetPointByIndex(digitalCoordinateResult.MinIndex, ref chunkID, ref queriedCount, out PointDouble2D rPt, limitYToSpecificSegment))
-							{
-								digitalCoordinateResult.CoordTop = digitalCoordinateResult.CoordBottom = dligsr.AssignedYAxis.GetScreenAngle(valueResult.YMin + dligsr.Offset);
-								digitalCoordinateResult.NearestX = axisX.GetScreenAngle(rPt.X, viewStart, viewEnd);
-							}
-						}
-						else
-						{
-							if (dligsr.GetPointByIndex(digitalCoordinateResult.MinIndex, ref chunkID, ref queriedCount, out PointDouble2D ptDbg, limitYToSpecificSegment))
-							{
-								digitalCoordinateResult.CoordTop = digitalCoordinateResult.CoordBottom = dligsr.AssignedYAxis.GetScreenAngle(ptDbg.Y + dligsr.Offset);
-								digitalCoordinateResult.NearestX = axisX.GetScreenAngle(ptDbg.X, viewStart, viewEnd);
-							}
-						}
-						digitalCoordinateResult.SolveStatus = LineSeriesSolveStatus.OK;
-					}
+					// Cursor must move from a sample to another.
 				}
 				else
 				{
-					LineSeriesValueSolveResult valueResult = srsxy.SolveYValueAtXValue(cur.m_dXValue);
-					if (valueResult.SolveStatus == LineSeriesSolveStatus.OK)
+					if ( srsxy is DigitalLineSeries )
 					{
-						srsxy.m_iSnapSeriesIndex = valueResult.NearestDataPointIndex;
-						if (cur.m_dXValue < valueResult.NearestX)
+						var dls = srsxy as DigitalLineSeries;
+						// The series is solved by the cur's X value, not by its screen
+						// coordinate.
+						DigitalLineSeriesValueSolveResult curveSSR = dls.SolveYValueAtXValue( cur.m_dXValue );
+						if ( curveSSR.SolveStatus == LineSeriesSolveStatus.OK )
 						{
-							coordinateResult.MinIndex = 0 < valueResult.NearestDataPointIndex ? valueResult.NearestDataPointIndex - 1 : 0;
-						}
-						else
-						{
-							coordinateResult.MinIndex = valueResult.NearestDataPointIndex;
-						}
+							dls.m_lLastCursoredDataIndex = curveSSR.NearestDataPointIndex;
 
+							// Solve snap to end
+							if ( cur.m_bSnapToPoints )
+							{
+								ssrDigital.MinIndex = curveSSR.NearestDataPointIndex;
+							}
+							else
+							{
+								// Solve snap to closest
+								if ( cur.m_dXValue < curveSSR.NearestX )
+								{
+									// A cur left of the nearest sample targets the previous
+									// sample, clamped at index 0.
+									ssrDigital.MinIndex = ( 0 < curveSSR.NearestDataPointIndex ? curveSSR.NearestDataPointIndex - 1 : 0 );
+								}
+								else
+								{
+									ssrDigital.MinIndex = curveSSR.NearestDataPointIndex;
+								}
+							}
 
-						coordinateResult.PointCount = 1;
-						if (coordinateResult.MinIndex == valueResult.NearestDataPointIndex)
-						{
-							srsxy.GetPointByIndex(coordinateResult.MinIndex, out var rPt);
-							coordinateResult.CoordTop = coordinateResult.CoordBottom = srsxy.AssignedYAxis.GetScreenAngle(valueResult.YMin + srsxy.Offset);
-							coordinateResult.NearestX = axisX.GetScreenAngle(rPt.X, viewStart, viewEnd);
+							ssrDigital.PointCount = 1;
+
+							// Finally solve y and x coords.
+							int iBlockIndex = dls.m_iStartBlockIndexForAllData;
+							// GetPointAtIndex starts its search from the first block and that
+							// block's sample index.
+							int iIndex0 = dls.m_aSampleIndex [ iBlockIndex ];
+							bool bLimit = ( ( dls.m_eLimitYToSegment != LimitYToSegment.None ) || dls.m_bLimitYToStackSegment );
+							if ( ssrDigital.MinIndex == curveSSR.NearestDataPointIndex )
+							{
+								// Snap to this point
+								if ( dls.GetPointAtIndex( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out PointDouble2D, bLimit, false ) )
+								{
+									// The Y value of the point itself comes from YMin plus the
+									// series offset, and top and bottom are the same coordinate.
+									ssrDigital.CoordTop = ssrDigital.CoordBottom = dls.m_axisY.ValueToCoordNonDPI( curveSSR.YMin + dls.m_dOffset );
+									ssrDigital.NearestX = axisX.mtyav( PointDouble2D.m_X, viewStart, viewEnd );
+								}
+							}
+							else
+							{
+								// Snap to the end point
+								PointDouble2D pointEnd;
+								if ( dls.GetPointAtIndex( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out pointEnd, bLimit, false ) )
+								{
+									ssrDigital.CoordTop = ssrDigital.CoordBottom = dls.m_axisY.ValueToCoordNonDPI( pointEnd.m_Y + dls.m_dOffset );
+									ssrDigital.NearestX = axisX.mtyav( pointEnd.m_X, viewStart, viewEnd );
+								}
+							}
+
+							// Status OK
+							ssrDigital.SolveStatus = LineSeriesSolveStatus.OK;
 						}
-						else
+					}
+					else
+					{
+						LineSeriesValueSolveResult curveSSR = srsxy.SolveYValueAtXValue ( cur.m_dXValue );
+						if ( curveSSR.SolveStatus == LineSeriesSolveStatus.OK )
 						{
-							srsxy.GetPointByIndex(coordinateResult.MinIndex, out var ptDbg);
-							coordinateResult.CoordTop = coordinateResult.CoordBottom = srsxy.AssignedYAxis.GetScreenAngle(ptDbg.Y + srsxy.Offset);
-							coordinateResult.NearestX = axisX.GetScreenAngle(ptDbg.X, viewStart, viewEnd);
+							srsxy.m_iLastCursoredDataIndex = curveSSR.NearestDataPointIndex;
+
+							// Solve snap to closest
+							if ( cur.m_dXValue < curveSSR.NearestX )
+							{
+								ssr.MinIndex = (0 < curveSSR.NearestDataPointIndex ? curveSSR.NearestDataPointIndex - 1 : 0);
+							}
+							else
+							{
+								ssr.MinIndex = curveSSR.NearestDataPointIndex;
+							}
+
+							ssr.PointCount = 1;
+
+							// Finally solve y and x coords.
+							if ( ssr.MinIndex == curveSSR.NearestDataPointIndex )
+							{
+								// Snap to this point
+								srsxy.GetPointAtIndex ( ssr.MinIndex, out PointDouble2D );
+								ssr.CoordTop = ssr.CoordBottom = srsxy.m_axisY.ValueToCoordNonDPI( curveSSR.YMin + srsxy.m_dOffset );
+								ssr.NearestX = axisX.mtyav( PointDouble2D.m_X, viewStart, viewEnd );
+							}
+							else
+							{
+								// Snap to the end point
+								PointDouble2D pointEnd;
+								srsxy.GetPointAtIndex ( ssr.MinIndex, out pointEnd );
+								ssr.CoordTop = ssr.CoordBottom = srsxy.m_axisY.ValueToCoordNonDPI( pointEnd.m_Y + srsxy.m_dOffset );
+								ssr.NearestX = axisX.mtyav( pointEnd.m_X, viewStart, viewEnd );
+							}
+
+							// Status OK
+							ssr.SolveStatus = LineSeriesSolveStatus.OK;
 						}
-						coordinateResult.SolveStatus = LineSeriesSolveStatus.OK;
 					}
 				}
+				// If the value solve did not succeed, or was skipped, the series is solved at the
+				// screen coordinate instead.
+				if ( !(srsxy is DigitalLineSeries ? ssrDigital.SolveStatus == LineSeriesSolveStatus.OK : ssr.SolveStatus == LineSeriesSolveStatus.OK) )
+				{
+					// Get what is in the cursorposition or mere
+					if ( srsxy is DigitalLineSeries )
+						ssrDigital = ( srsxy as DigitalLineSeries ).SolveYCoordAtXCoordInt ( nCoordX, false );
+					else
+						ssr = srsxy.SolveYCoordAtXCoordInt ( nCoordX, -1 , false );
+
+				}
+				amyac( axisX, viewStart, viewEnd, cur, listPoints, ref valueUpdated, ref lastUpdatedValue, originalValue, ref oldestValue, srsxy, srsxy.m_color, ref xc, ref ssr, ref ssrDigital, validateCursor );
+
 			}
 
-			// The coordinate solve runs only when the value solve did not give OK, including when
-			// it was skipped.
-			if (srsxy is SeriesXY.DigitalLineSeries ? digitalCoordinateResult.SolveStatus != LineSeriesSolveStatus.OK : coordinateResult.SolveStatus != LineSeriesSolveStatus.OK)
-			{
-				if (srsxy is SeriesXY.DigitalLineSeries)
-				{
-					digitalCoordinateResult = (srsxy as SeriesXY.DigitalLineSeries).solveYCoordAtXCoord(nCoordX, false);
-				}
-				else
-				{
-					coordinateResult = srsxy.solveYCoordAtXCoord(nCoordX, -1, false);
-				}
-			}
 
-
-			// nCoordXTemp is a local copy, so changes the helper makes never reach the caller's
-			// nCoordX.
-			amyac(
-				axisX,
-				viewStart, viewEnd,
-				cur,
-				listPoints,
-				ref valueUpdated,
-				ref lastUpdatedValue, originalValue, ref oldestValue,
-				srsxy, srsxy.m_color, ref nCoordXTemp, ref coordinateResult, ref digitalCoordinateResult, validateCursor
-				);
 		}
 	}
 }

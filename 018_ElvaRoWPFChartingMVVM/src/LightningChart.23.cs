@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The series is bound to the view first, so the axis checks below test the
                     // current binding.
-                    if (!series.ancws(m_viewXY))
+                    if (!series.muant(m_viewXY))
                     {
                         series.SetSubNodeOwners(m_viewXY);
                     }
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		private void RenderSeriesEventMarkers(double minX, double maxX, ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY series, int pass)
         {
-            if (!series.ancws(m_viewXY))
+            if (!series.muant(m_viewXY))
             {
                 series.SetSubNodeOwners(m_viewXY);
             }

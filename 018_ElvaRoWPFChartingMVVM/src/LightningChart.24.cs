@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     continue;
                 }
-                if (!series.ancws(m_viewXY))
+                if (!series.muant(m_viewXY))
                 {
                     series.SetSubNodeOwners(m_viewXY);
                 }

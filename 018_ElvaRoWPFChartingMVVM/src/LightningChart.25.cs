@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (barSeries.m_axisY == axisY)
                             {
-                                barSeries.ancxa(ref excluded);
+                                barSeries.muaob(ref excluded);
                                 if (!excluded)
                                 {
                                     // The rectangle list is emptied before layout and read back as
@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             for (int surplus = series.m_barRenderingData.amzoh.Count; surplus < series.m_barRenderingData.amzoj.Count; surplus++)
                             {
-                                series.ancbc(series.m_barRenderingData.amzoh.Count, series.m_barRenderingData.amzoj.Count - series.m_barRenderingData.amzoh.Count);
+                                series.mtzpo(series.m_barRenderingData.amzoh.Count, series.m_barRenderingData.amzoj.Count - series.m_barRenderingData.amzoh.Count);
                             }
                         }
 

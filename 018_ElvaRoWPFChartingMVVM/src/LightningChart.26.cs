@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.WPF.ChartingMVVM.SeriesXY.BarSeries series = m_viewXY.m_listBarSeries[seriesIndex];
                         if (series.m_bVisible)
                         {
-                            if (!series.ancws(m_viewXY))
+                            if (!series.muant(m_viewXY))
                                 series.SetSubNodeOwners(m_viewXY);
                             // The series' X axis is validated before it is compared with axisX.
                             // The Y axis is checked only for series on this X axis. Either failure
@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // ancxa decides through skip whether the series joins this
                                     // axis.
-                                    series.ancxa(ref skip);
+                                    series.muaob(ref skip);
                                     if (!skip)
                                     {
                                         axisSeries.Add(series);
@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
                         {
                             for (int fillIndex = barSeries.m_barRenderingData.amzoh.Count; fillIndex < barSeries.m_barRenderingData.amzoj.Count; ++fillIndex)
-                                barSeries.ancbc(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
+                                barSeries.mtzpo(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
                         }
                         int fillCount = barSeries.m_barRenderingData.amzoj.Count;
                         // These are the original colours and settings, captured before any

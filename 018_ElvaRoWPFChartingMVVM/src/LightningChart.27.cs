@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// Lines with a negative axis index are not drawn here.
 				if (line.m_iAssignXAxisIndex >= 0 && line.m_iAssignYAxisIndex >= 0) {
 					if (line.m_bVisible == true) {
-						if (!line.ancws(m_viewXY)) {
+						if (!line.muant(m_viewXY)) {
 							line.SetSubNodeOwners(m_viewXY);
 						}
 						// This check runs for every visible line. The anapz check below runs only
@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 							if (line.m_bIsBehind && layer == 0 ? true : !line.m_bIsBehind && layer == tasni.OnFront) {
 								Axes.AxisY yAxis = line.m_axisY;
 								yAxis.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-								line.ancxa(ref skip);
+								line.muaob(ref skip);
 								if (!skip) {
 									// A gap of -1 is used when ScaleBreakIndex is negative.
 									float gap = -1f;
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 						// outside the y axis minimum..maximum.
 						if (band.m_enumBinding != AxisBinding.YAxis || band.m_axisY == yAxis && !(yAxis.m_dMaximum < valueBegin) && !(valueEnd < yAxis.m_dMinimum)) {
 							bool skip = false;
-							band.ancxa(ref skip);
+							band.muaob(ref skip);
 							if (!skip) {
 								ElvaRo.RenderingDefinitions.RectangleRD area;
 								if (band.m_enumBinding == AxisBinding.XAxis) {

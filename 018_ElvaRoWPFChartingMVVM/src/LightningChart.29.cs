@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (ser.m_iAssignXAxisIndex >= 0 && ser.m_iAssignYAxisIndex >= 0)
                 {
                     // Assigned axes and ranges has precedence over YLayout
-                    if (!ser.ancws(this.m_viewXY))
+                    if (!ser.muant(this.m_viewXY))
                     {
                         ser.SetSubNodeOwners(this.m_viewXY); // Get assigned axes.
                     }
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Check whether visible.
                     bool bOutOfRange = false;
-                    ser.ancxa(ref bOutOfRange);
+                    ser.muaob(ref bOutOfRange);
                     // Series bound to another X axis, or reported out of range by ancxa, are
                     // skipped here.
                     if (ser.m_axisX != axisX || bOutOfRange)

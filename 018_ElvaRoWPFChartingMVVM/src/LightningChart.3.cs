@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // and it is cleared at the end.
                 if (m_bDeviceCreatePending || m_deviceState == DeviceState.DeviceAvailableOccluded)
                 {
-                    amxpi();
+                    engineInit();
                     m_bIsDPIAwarenessHasChanged = true;
                 }
 

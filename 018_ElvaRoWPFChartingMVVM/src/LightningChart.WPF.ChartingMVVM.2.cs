@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // anapy or anapz rejects throws.
                     if ((series.m_iAssignXAxisIndex >= 0) && (series.m_iAssignYAxisIndex >= 0))
                     {
-                        if (!series.ancws(m_viewXY)) { series.SetSubNodeOwners(m_viewXY); }
+                        if (!series.muant(m_viewXY)) { series.SetSubNodeOwners(m_viewXY); }
                         if (!m_viewXY.CheckAndUpdateSeriesXAxis(series))
                         {
                             throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, global::tastd.anfys(77418));
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                series.ancwl = null;
+                                series.muanm = null;
                             }
 
                             // Render series component

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             continue;
                         }
-                        if (serie.ancws(m_viewXY) == false)
+                        if (serie.muant(m_viewXY) == false)
                         {
                             // If bar series has a built in internal x axis, don't call this because then
                             // the x axis is invalid and won't be possible to get Luid.
@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // check.
                             if (serie.m_axisY == currentAxisY && serie.m_aValues != null)
                             {
-                                serie.ancxa(ref errorsProcessed);
+                                serie.muaob(ref errorsProcessed);
                                 if (errorsProcessed == false)
                                 {
                                     barSeries.Add(serie);
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // are kept and reused below.
                                     if (plotData)
                                     {
-                                        serie.ancbb(plottingScreenRect);
+                                        serie.mtzpn(plottingScreenRect);
                                         serie.m_barRenderingData.amzoh.Clear();
                                         serie.m_barRenderingData.amzok.Clear();
                                     }
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     var currentBarSeries = barSeries[iBarSeriesIndex];
                     // ancbb runs here for every collected series even when plotData is false. When
                     // plotData is true it was already called once in the collection loop.
-                    currentBarSeries.ancbb(plottingScreenRect);
+                    currentBarSeries.mtzpn(plottingScreenRect);
 
                     TransformInfo info = null;
 
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                         // We don't acquire logical transform:s in this case, so reset the transform:
-                        currentBarSeries.ancwl = null;
+                        currentBarSeries.muanm = null;
                     }
 
                     // render bar shadows:
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                     {
                         // We don't acquire logical transform:s in this case, so reset the transform:
-                        currentBarSeries.ancwl = null;
+                        currentBarSeries.muanm = null;
                     }
 
                     // A series with no bar rects skips fill, highlight and border work. Its label
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             for (int i = currentBarSeries.m_barRenderingData.amzoh.Count; i < currentBarSeries.m_barRenderingData.amzoj.Count; i++)
                             {
-                                currentBarSeries.ancbc(currentBarSeries.m_barRenderingData.amzoh.Count, currentBarSeries.m_barRenderingData.amzoj.Count - currentBarSeries.m_barRenderingData.amzoh.Count);
+                                currentBarSeries.mtzpo(currentBarSeries.m_barRenderingData.amzoh.Count, currentBarSeries.m_barRenderingData.amzoj.Count - currentBarSeries.m_barRenderingData.amzoh.Count);
                             }
                         }
 
@@ -880,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             // We don't acquire logical transform:s in this case, so reset the transform:
-                            currentBarSeries.ancwl = null;
+                            currentBarSeries.muanm = null;
                         }
 
                         if (currentBarSeries.m_bLimitYToStackSegment &&

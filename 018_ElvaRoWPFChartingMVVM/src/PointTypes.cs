@@ -21,6 +21,26 @@ namespace ElvaRo.WPF.ChartingMVVM
             Y = y;
         }
 
+        // DistanceTo and AngleToPoint: joined from 016 PointTypes.cs (017 Sector and ChartPane call them on this point).
+        /// <summary>Distance to another point.</summary>
+        public float DistanceTo(PointFloat other)
+        {
+            float dx = other.X - X, dy = other.Y - Y;
+            return (float)Math.Sqrt(dx * dx + dy * dy);
+        }
+
+        /// <summary>Angle in radians of the direction from this point to another (Math.Atan2 of the
+        /// difference). With positive set, the angle is given in [0, 2pi) instead of (-pi, pi].</summary>
+        public double AngleToPoint(PointFloat other, bool positive)
+        {
+            double angle = Math.Atan2(other.Y - Y, other.X - X);
+            if (positive && angle < 0)
+            {
+                angle += 2.0 * Math.PI;
+            }
+            return angle;
+        }
+
         /// <summary>Point with both coordinates NaN: "no point".</summary>
         public static PointFloat NaN
         {

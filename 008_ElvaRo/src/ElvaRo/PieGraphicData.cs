@@ -64,7 +64,7 @@ namespace ElvaRo
         internal void Dispose()
         {
             // Only the vertex buffer holds unmanaged memory; the centre vectors are value types.
-            RenderBuffer.DisposeMemory(ref this._VertexBuffer);
+            RenderBuffer.DisposeAndNull(ref this._VertexBuffer);
             return;
         }
 

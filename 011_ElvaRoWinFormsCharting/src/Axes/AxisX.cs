@@ -68,6 +68,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal TextMeasureInfo.MeasGroupFormatInfo m_activeFormatInfo;
         [NonSerialized]
         internal Lcal m_mainArea;
+        // The nib-drag cursor Construct sets (declared in no XY axis piece; AxisRoundBase holds its own; read by nothing here).
+        [NonSerialized]
+        internal System.Windows.Forms.Cursor m_cursorNibScaleDrag;
         [NonSerialized]
         internal double m_panOffsetBegin;
         [NonSerialized]

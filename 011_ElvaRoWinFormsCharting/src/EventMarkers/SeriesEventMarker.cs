@@ -10,6 +10,7 @@ using ElvaRo.WinForms.Charting.Views.ViewXY;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.Common.InternalExtensions;
 using dgjti = ElvaRo.WinForms.Charting.LightningChart.dgjti;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
@@ -199,19 +200,19 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     nvkmv = new ElvaRo.WinForms.Charting.MarkerSymbolData();
                 }
                 nvkmv.m_bAntialiasing = m_symbol.m_bAntialiasing;
-                nvkmv.m_bitmapImage = m_symbol.m_bitmapImage;
+                nvkmv.m_bitmapImage = m_symbol.m_bitmapImageRd;
                 nvkmv.m_iBitmapAlphaLevel = m_symbol.m_iBitmapAlphaLevel;
                 nvkmv.m_bUseImageSize = m_symbol.m_bUseImageSize;
                 nvkmv.m_color1 = m_symbol.m_color1;
-                nvkmv.m_color1UI = m_symbol.m_color1UI;
+                nvkmv.m_color1UI = m_symbol.m_color1.ToPlatColor();
                 nvkmv.m_color2 = m_symbol.m_color2;
-                nvkmv.m_color2UI = m_symbol.m_color2UI;
+                nvkmv.m_color2UI = m_symbol.m_color2.ToPlatColor();
                 nvkmv.m_color3 = m_symbol.m_color3;
-                nvkmv.m_color3UI = m_symbol.m_color3UI;
+                nvkmv.m_color3UI = m_symbol.m_color3.ToPlatColor();
                 nvkmv.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
-                nvkmv.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
+                nvkmv.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTint.ToPlatColor();
                 nvkmv.m_colorBorder = m_symbol.m_colorBorder;
-                nvkmv.m_colorBorderUI = m_symbol.m_colorBorderUI;
+                nvkmv.m_colorBorderUI = m_symbol.m_colorBorder.ToPlatColor();
                 nvkmv.m_enumGradientFill = m_symbol.m_enumGradientFill;
                 nvkmv.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
                 nvkmv.m_dAngle = m_symbol.m_dAngle;
@@ -219,8 +220,8 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 nvkmv.m_dBorderWidth = m_symbol.m_dBorderWidth;
                 nvkmv.m_dHeight = m_symbol.m_dHeight;
                 nvkmv.m_dWidth = m_symbol.m_dWidth;
-                nvkmv.qmgvi = m_symbol.natkx;
-                nvkmv.qmgvj = m_symbol.natky;
+                nvkmv.m_iBitmapImageWidth = m_symbol.m_iBitmapImageWidth;
+                nvkmv.m_iBitmapImageHeight = m_symbol.m_iBitmapImageHeight;
                 nvkmv.m_enumShape = GetShapeShape();
                 return nvkmv;
             }
@@ -708,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 			}
 
 
-			if (series.dcafw(x, y, out xResult, out yResult, out index, false, nearestByX))
+			if (series.p_solveNearestDataPointByCoord(x, y, out xResult, out yResult, out index, false, nearestByX))
             {
                 result.CoordBottom = result.CoordTop = series.nvjga.ValueToCoord(yResult, false);
                 result.MinIndex = index;
@@ -892,7 +893,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // Markers whose X value falls outside the segment being drawn are skipped (for
             // sweeping and segmented axes).
-            if (!AxisX.ctlnn(xAxis, segmentIndex, m_dXValue, m_bClipInsideGraph))
+            if (!AxisX.IsValueInMainArea(xAxis, segmentIndex, m_dXValue, m_bClipInsideGraph))
             {
                 return false;
             }
@@ -1215,7 +1216,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 xAxis.CoordToValuePx((int)coordX, out xDragValue, m_bClipInsideGraph);
 
                 double yDragValue;
-                nvjga.umqdy(coordY, out yDragValue);
+                nvjga.CoordToValue(coordY, out yDragValue);
                 m_dragValue = new PointDouble2D(xDragValue, yDragValue);
             }
 

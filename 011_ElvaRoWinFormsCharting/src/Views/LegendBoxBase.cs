@@ -104,6 +104,10 @@ namespace ElvaRo.WinForms.Charting.Views
         internal bool nvjie = false;
         [NonSerialized]
         internal pegdv nvjif = pegdv.None;
+        // The entry part (title, icon, check box) and the item under the pointer: written by LegendBoxObject (m_interactionMark,
+        // m_objLegendBoxSeries) and read by ViewBase's legend handling under these names; declared in no part.
+        [NonSerialized] internal LegendBoxInteractionItem m_currentlyHighlightedIcon;
+        [NonSerialized] internal object m_currentlyHighlightedItem;
         [NonSerialized]
         private int m_iResizeLastX;
         [NonSerialized]

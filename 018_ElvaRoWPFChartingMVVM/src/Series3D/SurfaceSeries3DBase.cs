@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal SurfacePoint[,] m_data;
         internal int m_iSizeX;
         internal int m_iSizeZ;
-        internal SeriesTitle m_title;
+        internal SeriesTitle3D m_title; // 016 SurfaceSeries3DBase types the surface title SeriesTitle3D (the chart reads m_worldOffset)
         internal ValueRangePalette m_palette;
         internal LineStyle3D m_lineStyleWireframe;
         internal PointDoubleXYZ m_wireframeOffset;
@@ -83,6 +83,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// <summary>Contour line colour handed to the surface effect.</summary>
         [NonSerialized]
         internal ColorRD rbogc = ColorRD.Black;
+        /// <summary>Fill colour of the Toned fill style (016 SurfaceSeries3DBase.m_toneColor; no property sets it).</summary>
+        [NonSerialized]
+        internal ColorRD m_toneColor = ColorRD.Green;
         /// <summary>Contour line meshes, the marker mesh drawn where contour lines cross and its world
         /// matrices per contour line (016 m_ddContourLines, m_meshContourLineIntersectionPoint,
         /// m_aWTMatricesForContourLineIntersectionPoints); the chart draws them when set.</summary>
@@ -159,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 m_title.Dispose();
             }
-            m_title = new SeriesTitle(this);
+            m_title = new SeriesTitle3D(this);
         }
 
         /// <summary>

@@ -25,14 +25,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // The base handling runs first, and then this view's rotate, pan and zoom state is
             // reset.
-            base.DeviceButtonUp();
+            base.ResetViewPanAndRotateState();
 
             // Store the past button action and clear the current status. 
-            m_chart.m_view3D.m_eDevButtonActionXYZHover = m_chart.m_view3D.m_eDevButtonActionXYZShowing;
-            m_chart.m_view3D.m_eDevButtonActionXYZShowing = UserInteractiveDeviceButtonAction3D.None;
+            m_chart.m_view3D.m_userInteractiveDeviceActionStart = m_chart.m_view3D.m_userInteractiveDeviceAction;
+            m_chart.m_view3D.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
 
-            // Any axis-zoom region captured on press ends with the release.
-            m_chart.m_view3D.m_bDevButtonInXYZAxisZoomRegion = false;
+            // A camera rotation in progress ends with the release.
+            m_chart.m_view3D.m_bRotationInProgress = false;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Check Axis Titles
-            foreach (var axisTitle in GetAllAxisTitles(null))
+            foreach (var axisTitle in GetVisibleAndUserInputableTitles(null))
             {
                 if (HandleDeviceButtonDownAction(eventArguments, bMouseOutsideGraph, axisTitle))
                 {
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Find the (other) object below the mouse cursor
-            m_pickRay = CreatePickRay(global::VectorConverter.ToVector2(overWhichGraphDisplay));
+            m_pickRay = CreatePickRay(new Vector2((float)overWhichGraphDisplay.X, (float)overWhichGraphDisplay.Y));
             // Only the nearest ray-cast hit is offered. An object behind it never gets the press,
             // even if the nearest one declines it.
             if (FindObjectUnderMouseCursor(eventArguments, m_pickRay) is UserInteractiveObject u && HandleDeviceButtonDownAction(eventArguments, bMouseOutsideGraph, u))
@@ -250,12 +250,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             UserInteractiveDeviceButtonAction3D action = GetDefinedUserInteractiveDeviceButtonAction(button1IsDown, button2IsDown, button3IsDown);
             if (action == UserInteractiveDeviceButtonAction3D.Rotate)
             {
-                ChangeMouseCursor(overWhichGraphDisplay, eventArguments.PointerId);
-                m_vPanZoomStartMousePoint = global::VectorConverter.ToScaledVector2(overWhichGraphDisplay, global::DisplayScaling.Current);
+                RotateCamera(overWhichGraphDisplay, eventArguments.PointerId);
+                m_userInteractiveDeviceLastPositionForTouch = new ElvaRo.WPF.ChartingMVVM.PointInt((int)overWhichGraphDisplay.X, (int)overWhichGraphDisplay.Y);
                 m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamRotationEuler = m_camera.m_viewMtx;
-                m_vPanZoomStartCamUp = m_camera.m_projectionMtx;
+                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
+                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             else if (action == UserInteractiveDeviceButtonAction3D.Pan)
             {
-                Drag(x, y, action);
+                StartPanZoom(x, y, action);
                 return true;
             }
 
@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 action == UserInteractiveDeviceButtonAction3D.PanPrimaryXY ||
                 action == UserInteractiveDeviceButtonAction3D.PanPrimaryYZ)
             {
-                Drag(x, y, action);
+                StartPanZoom(x, y, action);
                 return true;
             }
             else if (action == UserInteractiveDeviceButtonAction3D.ZoomXY || action == UserInteractiveDeviceButtonAction3D.ZoomXZ ||
@@ -286,13 +286,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // not handled.
                 if (!m_zoomPanOptions.m_bLimitZoomInsideGraph || (m_zoomPanOptions.m_bLimitZoomInsideGraph & isInsideGraph))
                 {
-                    Drag(x, y, action);
+                    StartPanZoom(x, y, action);
                     return true;
                 }
                 else
                 {
-                    this.m_eDevButtonActionXYZHover = UserInteractiveDeviceButtonAction3D.None;
-                    this.m_eDevButtonActionXYZShowing = UserInteractiveDeviceButtonAction3D.None;
+                    this.m_userInteractiveDeviceActionStart = UserInteractiveDeviceButtonAction3D.None;
+                    this.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
                 }
             }
 

@@ -1397,11 +1397,6 @@ namespace ElvaRo.Common.InternalExtensions
             return System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
-        internal static ColorRD ToColorRD(this ColorPlat color)
-        {            
-            return new ColorRD(color.A, color.R, color.G, color.B);
-        }
-
         internal static SharedFont ToSharedFont(this Platform.Font font)
         {
             if (font == null) return null;

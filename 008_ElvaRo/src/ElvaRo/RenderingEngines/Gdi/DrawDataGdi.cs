@@ -75,7 +75,7 @@ namespace ElvaRo.RenderingEngines.Gdi {
 		/// </summary>
 		protected override void Dispose(bool disposing) {
 			if(disposing) {
-				RenderDeviceGDIPlus.DisposeDrawData(this);
+				global::ElvaRo.WinForms.Charting.gtawf.dyckk(this);
 				if(m_brush != null) {
 					m_brush.Dispose();
 					m_brush = null;

@@ -47,7 +47,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 if (series.natsc || (series.nauoh == null && series.m_fillStyle != SurfaceFillStyle.NoFill))
                 {
                     series.ChangeParentChartNode(m_view3D);
-                    series.ycqvi();
+                    series.RebuildDrawData();
                     // Emptying the cached title size makes the title be measured again after a
                     // rebuild.
                     series.m_title.m_rectText = RectangleRD.Empty;
@@ -103,9 +103,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     m_rd.CurrentEffectSetValue("CalculateSurfaceNormalsOption", 0);
                     m_rd.CurrentEffectCommitChanges();
                 }
-                bool showContours = series.ksoht();
-                bool coloredContours = series.ksohu();
-                bool paletteContours = series.ksohw();
+                bool showContours = series._isPaletteAutoScale();
+                bool coloredContours = series._isContourLinesInUse();
+                bool paletteContours = series.hasPalettedPropertiesEnabled();
                 // Zone height in world units, which is the axis range scaled to the view height.
                 // For example, with view height 100, m_dFastContourZoneRange 10 and natwb spanning
                 // 0 to 50, the result is 100 * 10 / 50 = 20. The shader branches below then pass
@@ -209,7 +209,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         if (directX11)
                         {
                             m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                            m_rd.CurrentEffectSetValue("ReflectedVectorInHG", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naufy));
+                            m_rd.CurrentEffectSetValue("ReflectedVectorInHG", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_toneColor));
                             m_rd.CurrentEffectSetValue("SpecularColor", global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.naupd));
                             m_rd.CurrentEffectSetValue("SpecularExponent", (float)(fastContourZoneHeight / 2.0));
                             SetPaletteShaderParameters(series.m_palette);
@@ -451,7 +451,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 // WireThickness. All other lines take the plain draw.
                 if (ibiqh(series))
                 {
-                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                     {
                         // A thick wireframe without DirectX 11 is not drawn at all. There is no
                         // plain-line fallback in this branch.
@@ -470,9 +470,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.CurrentEffectCommitChanges();
                             // techf is set only around this draw and replaced by techg straight
                             // after, so nauov never leaves techf active for later passes.
-                            if (series.nauov)
+                            if (series.m_bDrawWireframeThrough)
                             {
-                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
@@ -488,7 +488,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             m_rd.CurrentEffectEndPass();
                             m_rd.CurrentEffectEnd();
-                            if (series.nauov)
+                            if (series.m_bDrawWireframeThrough)
                             {
                                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
@@ -498,9 +498,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         SetTransparencyRenderTarget(series);
@@ -512,7 +512,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.DrawWith3DDrawData(series.nauoi);
                         }
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
@@ -520,7 +520,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 else if (ibiqi(series))
                 {
-                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                    if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                     {
                         if (directX11)
                         {
@@ -533,9 +533,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                             m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
                             m_rd.CurrentEffectCommitChanges();
-                            if (series.nauov)
+                            if (series.m_bDrawWireframeThrough)
                             {
-                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                                m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                             }
                             ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                             m_rd.CurrentEffectBegin();
@@ -551,7 +551,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                             }
                             m_rd.CurrentEffectEndPass();
                             m_rd.CurrentEffectEnd();
-                            if (series.nauov)
+                            if (series.m_bDrawWireframeThrough)
                             {
                                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                             }
@@ -567,9 +567,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         SetTransparencyRenderTarget(series);
@@ -581,7 +581,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         {
                             m_rd.DrawWith3DDrawData(series.nauoi);
                         }
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
@@ -592,7 +592,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     if (directX11)
                     {
                         m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                         {
                             // Palette-coloured wire uses option 21 for a continuous palette and 22
                             // for any other type.
@@ -626,9 +626,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetWireframePaletteShaderParameters(series);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
@@ -645,7 +645,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         m_rd.CurrentEffectEndPass();
                         m_rd.CurrentEffectEnd();
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
@@ -668,7 +668,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     if (directX11)
                     {
                         m_rd.CurrentEffectSetTechnique("LightPointSCe_UVInGrid");
-                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.ksohs())
+                        if (series.m_lineStyleWireframe.m_dWidth > 1.0 && series.hasDotsMode())
                         {
                             if (series.m_palette.m_type == PaletteType.Gradient)
                             {
@@ -707,9 +707,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         SetWireframePaletteShaderParameters(series);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
                         m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
-                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
+                            m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
                         }
                         ibiqn(series.m_lineStyleWireframe.m_enumLineOptimization == LineOptimization.NormalWithShading);
                         m_rd.CurrentEffectCommitChanges();
@@ -726,7 +726,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         }
                         m_rd.CurrentEffectEndPass();
                         m_rd.CurrentEffectEnd();
-                        if (series.nauov)
+                        if (series.m_bDrawWireframeThrough)
                         {
                             m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                         }
@@ -767,7 +767,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                         DrawData gObject = series.nauoj[i];
                         m_rd.DrawWith3DDrawData(gObject);
                     }
-                    var contourLabelObject = series.nauok;
+                    var contourLabelObject = series.m_meshContourLineIntersectionPoint;
                     // With stepColors, contour level j takes the colour of palette step j.
                     // m_listSteps must then hold an entry for every level j that has label
                     // transforms, or the index throws.
@@ -782,11 +782,11 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     {
                         // When nauol is null, every level is skipped and no contour labels are
                         // drawn, though the contour lines above still are.
-                        if (series.nauol == null)
+                        if (series.m_aWTMatricesForContourLineIntersectionPoints == null)
                         {
                             continue;
                         }
-                        SharpDX.Matrix[] transforms = series.nauol[j];
+                        SharpDX.Matrix[] transforms = series.m_aWTMatricesForContourLineIntersectionPoints[j];
                         if (transforms == null || transforms.Length == 0)
                         {
                             continue;
@@ -813,7 +813,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 }
                 // Same condition as the thin wireframe paths of the first two kinds. xwzcj runs
                 // only after those plain-line draws, not after the shader ones.
-                if ((ibiqh(series) || ibiqi(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.ksohs()))
+                if ((ibiqh(series) || ibiqi(series)) && (!(series.m_lineStyleWireframe.m_dWidth > 1.0) || !series.hasDotsMode()))
                 {
                     m_rd.DisableAuxDepthStencilSurface();
                 }
@@ -827,9 +827,9 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                     // example after the rebuild above cleared it.
                     if (series.m_title.m_rectText.IsEmpty)
                     {
-                        series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.natjb);
+                        series.m_title.m_rectText = lmtgt(series.m_title.m_strTitleText, series.m_title.m_font);
                     }
-                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(pointInt.X, pointInt.Y), series.m_title.natjb, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
+                    BatchTextDrawItem item = new BatchTextDrawItem(series.m_title, series.m_title, series.m_title.m_strTitleText, new ElvaRo.RenderingDefinitions.PointFloat(pointInt.X, pointInt.Y), series.m_title.m_font, series.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, series.m_title.m_dAngle, ref series.m_title.m_rectText);
                     // The shadow entries are added first and the title entry last, and that order
                     // is kept in the list.
                     titleTexts.AddRange(series.m_title.m_shadow.CreateShadowStackItems(item));

@@ -123,12 +123,12 @@ namespace ElvaRo.WinForms.Charting
 			{
 				LegendBoxXY obj = m_viewXY.m_listLegendBoxes[i];
 				m_legendBoxLayoutCalculator.UpdatePosition(this, obj, maxYAxisCount);
-				obj.tyfol(maxYAxisCount);
+				obj.SetPositionRelativeToGraph(maxYAxisCount);
 			}
 			ibivm();
 			RectangleRD bounds = m_viewXY.natrb;
 			m_viewXY.m_rectfMarginArea = bounds;
-			m_viewXY.myxmr(m_rd, true);
+			m_viewXY.DrawMarginEdge();
 			// The same check is repeated later for the map. If it is true here, the frame is ended
 			// before any data is drawn.
 			if (UpdateAspectRatioAxisRanges())
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				foreach (AxisX xAxis in m_viewXY.m_listXAxes)
 				{
-					xAxis.xqrns(m_viewXY, lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
+					xAxis.CalculateAreas(lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
 					if (xAxis.navbq.yxkhn != null && 0 < xAxis.navbq.yxkhn.Count)
 					{
 						bAnySeriesType = true;
@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// The Y axes are relaid out again only when one of the visible axes fails the
 				// check, for example after the map pass.
-				if (!lmtlf.TrueForAll(p.ao.pgspu))
+				if (!lmtlf.TrueForAll(v => v.m_bVisible))
 				{
 					ibitc(lmtlf, axisLayout);
 				}
@@ -218,11 +218,11 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 						{
-							BeginPersistentLayerRendering(xAxis);
+							ibiwh(xAxis);
 						}
 						if (xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 						{
-							BeginPersistentSeriesLayerRendering(xAxis);
+							ibiwi(xAxis);
 						}
 					}
 					if (!recalculateRectangleDataProjections && _featureNumbers[2] > 0)
@@ -347,16 +347,16 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (xAxis.m_triggering.m_staticXGridMinorOptions.m_bVisible && !xAxis.m_triggering.m_staticXGridMinorOptions.m_bBehind)
 					{
-						BeginPersistentLayerRendering(xAxis);
+						ibiwh(xAxis);
 					}
 					if (!xAxis.m_triggering.m_staticXGridMajorOptions.m_bBehind)
 					{
-						BeginPersistentSeriesLayerRendering(xAxis);
+						ibiwi(xAxis);
 					}
 				}
 			}
 			// The second myxmr pass runs after the series; the first one ran before the data.
-			m_viewXY.myxmr(m_rd, false);
+			m_viewXY.DrawMarginEdge();
 			if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
 			{
 				ibits(xAxisCount);
@@ -364,7 +364,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// These are drawn after the data and the front grid, so they appear on top of the
 			// series.
-			BeginPersistentIntensityLayerRendering(true);
+			RenderXAxes(true);
 			ibivz(true, false, true);
 
 			m_rd.SetClipRect(RectangleRD.Empty);
@@ -531,7 +531,7 @@ namespace ElvaRo.WinForms.Charting
 					double value;
 					// The cached range list is disposed and then rebuilt over the full double
 					// range.
-					axisX.navcc = axisX.xqrnx(double.MinValue, double.MaxValue, out value, out value, true);
+					axisX.navcc = axisX.GetExtraScaleBreaks(double.MinValue, double.MaxValue, out value, out value, true);
 					if (axisX.navca != null)
 					{
 						axisX.navca.Clear();
@@ -691,12 +691,12 @@ namespace ElvaRo.WinForms.Charting
 			{
 				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84505));
 			}
-			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(ibitf(), lmtgt, true);
+			m_viewXY.nihrv(ibitf(), lmtgt, true);
 			if (0 < m_viewXY.XAxes.Count)
 			{
 				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84598));
 			}
-			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
+			m_viewXY.nihrw(lmtgt);
 			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			int invalidSegmentIndex = m_viewXY.FindLastUnsegmentedYAxis();
 			if (invalidSegmentIndex >= 0)
@@ -710,7 +710,7 @@ namespace ElvaRo.WinForms.Charting
 			// Y axes are sized twice. The second pass uses the height after ibitl changed the
 			// margins.
 			int graphHeight = ibitf();
-			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(graphHeight, lmtgt, true);
+			m_viewXY.nihrv(graphHeight, lmtgt, true);
 			ibiud((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
 			if (0 < m_viewXY.XAxes.Count)
 			{
@@ -755,6 +755,84 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetClipRect(m_viewXY.natrc);
 			imageLayer.rssnp(m_rd);
 			m_rd.SetClipRect(RectangleRD.Empty);
+		}
+		#endregion
+
+		#region Static X grids
+		// ibiwh/ibiwi (the triggering static X grids, minor and major; declared in no 008 piece) joined from
+		// 016 LanneRen.20.cs DrawStaticXGridMinor/DrawStaticXGridMajor on 008's names: the cached draw data is
+		// 011 Triggering's m_filledXGridMinor/Major (016 m_ddMinorGrid/m_ddMajorGrid), the grid points go through
+		// GenerateDashedGridLinesData (016 MakeGridLinesFromTickCoords), the visible ranges are navbq.yxkhn
+		// (016 m_drawingSettings.ListVisibleRangePage0), lmtct the client width (016 m_iClientSizeW).
+		private void ibiwh(AxisX axisX)
+		{
+			if (axisX.m_triggering.m_filledXGridMinor == null)
+			{
+				int minorDivs = (int)(axisX.m_triggering.m_staticXGridMajorOptions.m_uiDivCount * axisX.m_triggering.m_staticXGridMinorOptions.m_uiDivCount) + 1;
+				if (minorDivs < 2)
+				{
+					return;
+				}
+				int pointCount = minorDivs * 2;
+				ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[pointCount];
+				float iXPos = m_viewXY.m_iMarginLeft;
+				float xCoordUn;
+				float stepWidth = (float)(lmtct - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) / (float)(minorDivs - 1);
+				for (int i = 0; i < pointCount; i += 2)
+				{
+					xCoordUn = iXPos + i * stepWidth / 2f;
+					points[i].X = xCoordUn;
+					points[i + 1].X = xCoordUn;
+				}
+				m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisX.m_triggering.m_filledXGridMinor,
+					GenerateDashedGridLinesData(points, true, axisX.m_triggering.m_staticXGridMinorOptions),
+					true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+					axisX.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+			}
+			bool applyStencil = false;
+			if (axisX.navbq.yxkhn != null && 0 < axisX.navbq.yxkhn.Count)
+			{
+				applyStencil = true;
+				foreach (Lcal range in axisX.navbq.yxkhn)
+				{
+					ElvaRo.RenderingEngine.DrawData ddStencilMask = m_rd.MakeRectangleRotatedDrawData(range.m_rectBounds, 0, ColorRD.White);
+					m_rd.DrawDataAsStencil(ddStencilMask);
+					ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ddStencilMask);
+				}
+			}
+			m_rd.DrawWithDrawData(axisX.m_triggering.m_filledXGridMinor);
+			if (applyStencil)
+			{
+				m_rd.DisableStencil();
+			}
+		}
+
+		private void ibiwi(AxisX axisX)
+		{
+			if (axisX.m_triggering.m_filledXGridMajor == null)
+			{
+				int majorDivs = (int)axisX.m_triggering.m_staticXGridMajorOptions.m_uiDivCount + 1;
+				if (majorDivs < 2)
+				{
+					return;
+				}
+				int pointCount = majorDivs * 2;
+				ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[pointCount];
+				float iXPos = m_viewXY.m_iMarginLeft;
+				float xCoordUn;
+				float stepWidth = (float)(lmtct - m_viewXY.m_iMarginRight - m_viewXY.m_iMarginLeft) / (float)(majorDivs - 1);
+				for (int i = 0; i < pointCount; i += 2)
+				{
+					xCoordUn = iXPos + i * stepWidth / 2f;
+					points[i].X = xCoordUn;
+					points[i + 1].X = xCoordUn;
+				}
+				m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisX.m_triggering.m_filledXGridMajor,
+					GenerateDashedGridLinesData(points, true, axisX.m_triggering.m_staticXGridMajorOptions),
+					true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+					axisX.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+			}
+			m_rd.DrawWithDrawData(axisX.m_triggering.m_filledXGridMajor);
 		}
 		#endregion
 	}

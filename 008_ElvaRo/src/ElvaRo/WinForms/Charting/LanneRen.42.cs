@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_chartType == ActiveView.ViewXY)
                 {
                     m_viewXY.ResetAnchorsXY();
-                    m_viewXY.ysdbk();
+                    m_viewXY.ResetUserInteraction();
                 }
 
                 ibjcd(_inputs);
@@ -523,12 +523,12 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ibigb();
                     if (lmtbs != null)
-                        lmtbs.ysdbk();
+                        lmtbs.ResetUserInteraction();
 
                     if (m_chartType == ActiveView.ViewXY)
                     {
                         m_viewXY.ResetAnchorsXY();
-                        m_viewXY.ysdbk();
+                        m_viewXY.ResetUserInteraction();
                     }
                 }
 

@@ -693,11 +693,11 @@ namespace ElvaRo.WinForms.Charting
                             if (bFirstZoom)
                             {
                                 // First pan.
-                                lmtbs.ysdbp(pt.X, pt.Y, UserInteractiveDeviceButtonAction3D.Pan);
+                                lmtbs.StartPanZoom(pt.X, pt.Y, UserInteractiveDeviceButtonAction3D.Pan);
                             }
                             else
                             {
-                                lmtbs.ysdbf(pt.X, pt.Y);
+                                lmtbs.HandlePanZoomMove(pt.X, pt.Y);
                             }
                             ExecPropertyChanged(this, this, 0, "");
                         }

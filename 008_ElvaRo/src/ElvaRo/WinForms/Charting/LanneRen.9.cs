@@ -874,12 +874,12 @@ namespace ElvaRo.WinForms.Charting
 			// continue it only while panning is true.
 			if (lmtid)
 			{
-				lmtbs.ysdbp(position.X, position.Y, UserInteractiveDeviceButtonAction3D.Pan);
+				lmtbs.StartPanZoom(position.X, position.Y, UserInteractiveDeviceButtonAction3D.Pan);
 				lmtid = false;
 			}
 			else if (panning)
 			{
-				lmtbs.ysdbf(position.X, position.Y);
+				lmtbs.HandlePanZoomMove(position.X, position.Y);
 			}
 		}
 

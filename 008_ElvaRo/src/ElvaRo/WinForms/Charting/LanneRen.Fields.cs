@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Charting
         internal List<AlignmentVertical> lmtky = new List<AlignmentVertical>();
         internal List<Alignment> lmtkz = new List<Alignment>();
         internal List<Alignment> lmtla = new List<Alignment>();
-        internal List<Axes.AxisY> lmtlf = new List<Axes.AxisY>();
+        internal AxisYList lmtlf = new AxisYList();
         internal List<float> lmtlg = new List<float>();
 
         // Declared nowhere in any part; written from its callers (LanneRen.6 colour themes: `(ColorRD)SetColorAlpha(c.ToColor(), alpha)`):

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting
                 //Check if the background image is visible and if there is any image defined
                 if ((mapBackground == null)
                     || (!mapBackground.m_bVisible)
-                    || (mapBackground.nauqz == null))
+                    || (mapBackground.m_imageData == null))
                 {
                     continue;
                 }
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting
                 //Check if graphics engine has image. If not: try to upload
                 if ((mapBackground.m_resourceHandleMask < 0) || (m_rd.IsTextureDisposed(mapBackground.m_resourceHandleMask)))
                 {
-                    mapBackground.m_resourceHandleMask = m_rd.CreateTexture(mapBackground.nauqz, mapBackground.m_iImageAlpha);
+                    mapBackground.m_resourceHandleMask = m_rd.CreateTexture(mapBackground.m_imageData, mapBackground.m_iImageAlpha);
                 }
 
                 //Actually drawing the background
@@ -467,10 +467,10 @@ namespace ElvaRo.WinForms.Charting
         {
             ElvaRo.WinForms.Charting.Maps.Map map = m_viewXY.m_map;//sees if the provided axis is a map x-axis
 
-            // Nothing is drawn here for a Global map or an optimized map unless
+            // Nothing is drawn here for a map that is off or an optimized map unless
             // m_iRenderIntensitySeriesBeforeLayerIndex is set.
             if ((map == null)
-                || (((map.m_mapType == ElvaRo.WinForms.Charting.Maps.Map.MapType.Global) || (map.m_drawOptimization != Maps.Map.DrawOptimization.None))
+                || (((map.m_mapType == ElvaRo.WinForms.Charting.Maps.Map.MapType.Off) || (map.m_drawOptimization != Maps.Map.RenderingOptimization.None))
                     && (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)))
             {
                 //if no map is provided Or if map is Global map type and renderintensitygridbeforelayerindex is not set...

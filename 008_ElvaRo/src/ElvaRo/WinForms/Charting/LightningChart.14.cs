@@ -56,15 +56,15 @@ namespace ElvaRo.WinForms.Charting
 			double[] tickLengths = null;
 			int[] tickColors = null;
 			var customTickMaxLength = 0.0d;
-			// The custom tick list is refreshed here so the xqrnr call just below reads current
+			// The custom tick list is refreshed here so the GetCustomTicksPositions call just below reads current
 			// values.
-			if (state.pwndr.m_bCustomTicksEnabled && state.pwndr.nauyi)
+			if (state.pwndr.m_bCustomTicksEnabled && state.pwndr.m_bCustomTicksSortPending)
 			{
 				state.pwndr.UpdateSortedCustomAxisTickList();
 			}
 			if (state.pwndr.m_bCustomTicksEnabled)
 			{
-				tickValues = state.pwndr.xqrnr(state.pwnds, state.pwndt, ref tickGridVisible, ref tickLengths, ref tickColors, drawGrid, state.pwndx, ref customTickMaxLength);
+				tickValues = state.pwndr.GetCustomTicksPositions(state.pwnds, state.pwndt, ref tickGridVisible, ref tickLengths, ref tickColors, drawGrid, state.pwndx, ref customTickMaxLength);
 			}
 			if (state.pwndr.m_majorTickStyle != null)
 			{
@@ -91,11 +91,11 @@ namespace ElvaRo.WinForms.Charting
 			var thicknessOffset = 0;
 			// thicknessOffset moves tick origins so that they line up with the axis bar. For a 4
 			// px axis, Top alignment gives -4, Center gives -2, and Bottom gives 0.
-			if (state.pwndr.xqrmt(AlignmentVertical.Top))
+			if (state.pwndr.m_enumAlignment == AlignmentVertical.Top)
 			{
 				thicknessOffset = (int)(-state.pwndr.m_dAxisThickness);
 			}
-			else if (state.pwndr.xqrmt(AlignmentVertical.Center))
+			else if (state.pwndr.m_enumAlignment == AlignmentVertical.Center)
 			{
 				thicknessOffset = (int)(-state.pwndr.m_dAxisThickness / 2d);
 			}
@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
 				// nauyw is 0 or less. Once measured, it is reused on every later frame.
 				if (state.pwndr.nauyw <= 0f)
 				{
-					state.pwndr.xqrnn(axisLayout, axisIndex, state.pwnds, state.pwndt, lmtgt, state.pwndu);
+					state.pwndr.GetClientSize(axisLayout, axisIndex, state.pwnds, state.pwndt, lmtgt, state.pwndu);
 				}
 				// The hit and layout band holds the axis thickness, a gap on both sides of the
 				// labels, and the label height. For example, 3 + 2*5 + 12 gives 25 px. It is then
@@ -721,11 +721,11 @@ namespace ElvaRo.WinForms.Charting
 										int[] lineColors = null;
 										if (segment != null)
 										{
-											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, (int)segment.oqoit.Width, state.pwndr.m_majorGrid);
+											lineColors = state.pwndr.GetGridLineColors(majorGridPoints, tickColors, tickGridVisible, m_viewXY, lmtcs, (int)segment.oqoit.Width, state.pwndr.m_majorGrid);
 										}
 										else
 										{
-											lineColors = state.pwndr.hadfu(majorGridPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
+											lineColors = state.pwndr.GetGridLineColors(majorGridPoints, tickColors, tickGridVisible, m_viewXY, lmtcs, lmtct, state.pwndr.m_majorGrid);
 										}
 										m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref state.pwndr.navbg,
 											GenerateDashedGridLinesData(majorGridPoints, true, state.pwndr.m_majorGrid), true, 1f, ChartExtensions.ToLineDashAlt(state.pwndr.m_majorGrid.m_enumPattern), state.pwndr.m_majorGrid.m_iPatternScale,
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting
 								DrawDataGdi gridShape;
 								if (state.pwndr.m_bCustomTicksEnabled)
 								{
-									var lineColors = state.pwndr.hadfu(majorTickPoints, tickColors, tickGridVisible, lmtcs, lmtct, state.pwndr.m_majorGrid);
+									var lineColors = state.pwndr.GetGridLineColors(majorTickPoints, tickColors, tickGridVisible, m_viewXY, lmtcs, lmtct, state.pwndr.m_majorGrid);
 									gridShape = lmtlq.dyckq(ibjbm(majorGridPoints, true), true, gridLineStyle, false, lineColors);
 								}
 								else
@@ -834,17 +834,17 @@ namespace ElvaRo.WinForms.Charting
 			{
 				var axisRect = new RenderingDefinitions.RectangleRD();
 				var nibY = 0f;
-				if (state.pwndr.xqrmt(AlignmentVertical.Bottom))
+				if (state.pwndr.m_enumAlignment == AlignmentVertical.Bottom)
 				{
 					axisRect.Y = axisY;
 					nibY = axisRect.Y;
 				}
-				else if (state.pwndr.xqrmt(AlignmentVertical.Center))
+				else if (state.pwndr.m_enumAlignment == AlignmentVertical.Center)
 				{
 					axisRect.Y = axisY - (float)state.pwndr.m_dAxisThickness / 2;
 					nibY = axisY - (float)state.pwndr.m_scaleNib.m_size.Height / 2;
 				}
-				else if (state.pwndr.xqrmt(AlignmentVertical.Top))
+				else if (state.pwndr.m_enumAlignment == AlignmentVertical.Top)
 				{
 					axisRect.Y = axisY - (float)state.pwndr.m_dAxisThickness;
 					nibY = axisY - (float)state.pwndr.m_scaleNib.m_size.Height;
@@ -888,7 +888,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					lmtlq.dyclb(axisRect, state.pwndr.m_axisColor);
 				}
-				if (((state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingAxis || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.RectLine) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
+				if (((state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingAxis || state.pwndr.m_eOverlapState == Axes.AxisXYBase.OverlapState.RectLine) && state.pwndr.m_bAllowMouseScrolling) && highlightEnabled)
 				{
 					if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 					{
@@ -1082,7 +1082,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtlq.dyclb(state.pwndr.navaj, state.pwndr.m_scaleNib.natja);
 						}
-						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMaxNib || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.NibMax)
+						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMaxNib || state.pwndr.m_eOverlapState == Axes.AxisXYBase.OverlapState.NibMax)
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{
@@ -1113,7 +1113,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							lmtlq.dyclb(state.pwndr.navai, state.pwndr.m_scaleNib.natja);
 						}
-						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMinNib || state.pwndr.navcg == Axes.AxisXYBase.OverlapState.NibMin)
+						if (state.pwndr.nauxu == Axes.AxisXYBase.AxisAction.DraggingMinNib || state.pwndr.m_eOverlapState == Axes.AxisXYBase.OverlapState.NibMin)
 						{
 							if (state.pwndr.m_mouseHighlight == Highlight.Simple)
 							{
@@ -1259,7 +1259,7 @@ namespace ElvaRo.WinForms.Charting
 						// The units offset uses only the axis thickness, the major tick, the gap
 						// and the units spacing. Unlike the title offset, it does not include the
 						// minor tick extent.
-						var offset = (int)(Math.Max((int)state.pwndr.m_dAxisThickness, majorTickLength) + state.pwndr.m_dLabelTickGap + state.pwndr.navby);
+						var offset = (int)(Math.Max((int)state.pwndr.m_dAxisThickness, majorTickLength) + state.pwndr.m_dLabelTickGap + state.pwndr.m_fUnitsHeight);
 						if (state.pwndr.m_bLabelsVisible)
 						{
 							offset += (int)state.pwndr.nauyw;

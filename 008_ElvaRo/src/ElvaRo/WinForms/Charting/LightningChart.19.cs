@@ -58,9 +58,9 @@ namespace ElvaRo.WinForms.Charting
 
 					if (item.m_bBindToXAxis)
 					{
-						// Each call renders only markers bound to this X axis that pass the xqrog
+						// Each call renders only markers bound to this X axis that pass the IsValueInMainArea
 						// test, so with several X axes every marker is drawn once.
-						if ((object)item.m_axisX != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
+						if ((object)item.m_axisX != (object)xAxis || ElvaRo.WinForms.Charting.Axes.AxisX.IsValueInMainArea(xAxis, 0, item.m_dXValue, item.m_bClipInsideXRange) == false)
 							continue;
 						x = xAxis.xqrng(item.m_dXValue, minimum, maximum);
 					}

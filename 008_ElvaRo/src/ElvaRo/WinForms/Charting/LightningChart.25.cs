@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting
                         overlapsPrevious = false;
                     }
                     bool ignored;
-                    labels.bjjuz = this.fgvra.DoFormatLabelValue(value, this.fgvrb, this.fgvra.nnmfb(value), out ignored);
+                    labels.bjjuz = this.fgvra.DoFormatLabelValue(value, this.fgvrb, this.fgvra.GetAxisEndPointLabelFormat(value), out ignored);
                     if (!string.IsNullOrEmpty(labels.bjjuz))
                     {
                         // Uses dsjjl unless the axis has a major tick style, in which case that
@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting
                 if (state.pwndx && state.pwndr.m_bLabelsVisible)
                 {
                     bool ignored;
-                    state.pwndy = state.pwndr.DoFormatLabelValue(value, state.pwndz, state.pwndr.nnmfb(value), out ignored);
+                    state.pwndy = state.pwndr.DoFormatLabelValue(value, state.pwndz, state.pwndr.GetAxisEndPointLabelFormat(value), out ignored);
                     if (!string.IsNullOrEmpty(state.pwndy))
                     {
                         // Estimated width is text length * txyvx / txyvw. For example, 6

@@ -1165,7 +1165,7 @@ namespace ElvaRo.WinForms.Charting
 			        else
                         m_rd.SetClipRect(axisX.navbl);
                     if(justRenderAnnotationsOnFront)
-                        ibitu(axisX, 0, 1, axisX.navbq.vumsz, false, false);
+                        RenderAnnotations(axisX, 0, 1, axisX.navbq.vumsz, false, false);
                     else
 			            RenderSweepPages(nsp, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
                 }
@@ -1278,7 +1278,7 @@ namespace ElvaRo.WinForms.Charting
 			        // pass, the last argument asks for the annotations drawn behind the axes.
 			        if(justRenderAnnotationsOnFront || axisX.navbl.Width <= 0)
 			        {
-				        ibitu(axisX, 0, 2, axisX.navbq.vumsz, false, !justRenderAnnotationsOnFront);
+				        RenderAnnotations(axisX, 0, 2, axisX.navbq.vumsz, false, !justRenderAnnotationsOnFront);
 			        }
 			        else
 			        {
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WinForms.Charting
 
 			        if (justRenderAnnotationsOnFront || axisX.navbm.Width <= 0)
 			        {
-				        ibitu(axisX, 1, 2, axisX.navbq.vumta, false, !justRenderAnnotationsOnFront);
+				        RenderAnnotations(axisX, 1, 2, axisX.navbq.vumta, false, !justRenderAnnotationsOnFront);
 			        }
 			        else if (0 < axisX.navbm.Width)
 			        {
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WinForms.Charting
 
 					if(justRenderAnnotationsOnFront)
 					{
-						ibitu(axisX, 0, 1, axisX.navbq.vumsz, false, false);
+						RenderAnnotations(axisX, 0, 1, axisX.navbq.vumsz, false, false);
 					}
 					else
 					{
@@ -1362,6 +1362,116 @@ namespace ElvaRo.WinForms.Charting
 
 	        // The clip is always cleared on exit so later drawing is not limited to the last page.
 	        m_rd.SetClipRect(RectangleRD.Empty);
+        }
+
+        // from 016 LanneRen.14.cs (RenderAnnotations over the visible ranges of a sweep page; its per-range overload, 016 LanneRen.15,
+        // is this flavour's ibitu). m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; AxisX HasOverlappingEnabledScaleBreaks =
+        // IsBrokenScale (011 AxisX:839, the same per-page test), m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 =
+        // navbn/navbo; annotation m_axisX = natkp; DrawAnnotation = DrawAnnotationXY.
+        private void RenderAnnotations(AxisX axisX, int sweepPageIndex, int sweepPageCount, List<Lcal> listVisibleRange,
+            bool renderBehindSeries, bool renderBehindAxes)
+        {
+            if(listVisibleRange != null && 0 < listVisibleRange.Count)
+            {
+                int nSaved0 = lmtkp, nSaved1 = lmtkr, nSaved2 = m_viewXY.m_iMarginLeft, nSaved3 = m_viewXY.m_iMarginRight;
+
+                RectangleRD nSaved4 = m_rd.GetClipRect();
+
+                bool scaleBreakEnabled = axisX.IsBrokenScale(sweepPageIndex);
+
+                for(int r = 0; r < listVisibleRange.Count; r++)
+                {
+                    Lcal axisRange = listVisibleRange[r];
+
+                    // Margins are set from the range's draw rectangle so coordinate conversion
+                    // maps into this range.
+                    lmtkp = m_viewXY.m_iMarginLeft = (int)axisRange.oqoit.Left;
+                    lmtkr = m_viewXY.m_iMarginRight = (int)(lmtct - axisRange.oqoit.Right);
+
+                    RectangleRD rect;
+                    if(sweepPageIndex == 0)
+                    {
+                        axisX.navbn = r;
+
+                        if(scaleBreakEnabled)
+                            rect = new RectangleRD((float)(int)axisRange.oqoit.X, (float)(int)axisX.navbl.Y, (float)(int)axisRange.oqoit.Width, (float)(int)axisX.navbl.Height);
+                        else
+                            rect = axisX.navbl;
+                    }
+                    else
+                    {
+                        axisX.navbo = r;
+
+                        if(scaleBreakEnabled)
+                            rect = new RectangleRD((float)(int)axisRange.oqoit.X, (float)(int)axisX.navbl.Y, (float)(int)axisRange.oqoit.Width, (float)(int)axisX.navbl.Height);
+                        else
+                            rect = axisX.navbm;
+                    }
+
+                    Lcal activeAxisRange = UpdateAxisSettingsAndActiveAxisRange(sweepPageIndex, axisX, r);
+
+                    IEnumerable<AnnotationXY> list = m_viewXY.m_listAnnotations;
+
+                    if(list != null)
+                    {
+                        foreach(AnnotationXY ann in list)
+                        {
+                            if(ann.m_bVisible && ann.m_bBehind == renderBehindSeries && ann.m_bRenderBehindAxes == renderBehindAxes)
+                            {
+                                // Annotations bound to an X axis are drawn only in the pass for
+                                // that same axis; unbound ones use the first X axis's range.
+                                if((object)ann.natkp != null)
+                                {
+                                    if((object)ann.natkp == (object)axisX)
+                                        this.DrawAnnotationXY(ann.natkp.m_dMinimum, ann.natkp.m_dMaximum, sweepPageIndex, sweepPageCount, rect, ann, activeAxisRange);
+                                }
+                                else
+                                    this.DrawAnnotationXY(m_viewXY.m_listXAxes[0].m_dMinimum, m_viewXY.m_listXAxes[0].m_dMaximum, sweepPageIndex, sweepPageCount, rect, ann, null);
+
+                                if(!m_listDrawedAnnotations.Contains(ann))
+                                {
+                                    m_listDrawedAnnotations.Add(ann);
+                                }
+                            }
+                        }
+                    }
+                }
+
+                lmtkp = nSaved0; lmtkr = nSaved1; m_viewXY.m_iMarginLeft = nSaved2; m_viewXY.m_iMarginRight = nSaved3;
+
+                m_rd.SetClipRect(nSaved4);
+            }
+        }
+
+        // from 016 LanneRen.14.cs (UpdateAxisSettingsAndActiveAxisRange); page settings / visible range lists / m_activePageSettings /
+        // m_activeAxisRange = this flavour's navbq.vumtb/vumtc, navbq.vumsz/vumta, m_activeFormatInfo, navbu (011 AxisX).
+        private static Lcal UpdateAxisSettingsAndActiveAxisRange(int sweepPageIndex, AxisX axisX, int rangeIndex)
+        {
+            Lcal activeAxisRange = null;
+
+            if(sweepPageIndex == 0)
+            {
+                axisX.m_activeFormatInfo = axisX.navbq.vumtb;
+            }
+            else
+            {
+                axisX.m_activeFormatInfo = axisX.navbq.vumtc;
+            }
+
+            if(0 <= rangeIndex)
+            {
+                if(sweepPageIndex == 0)
+                {
+                    activeAxisRange = axisX.navbq.vumsz[rangeIndex];
+                }
+                else
+                {
+                    activeAxisRange = axisX.navbq.vumta[rangeIndex];
+                }
+            }
+
+            axisX.navbu = activeAxisRange;
+            return activeAxisRange;
         }
 
         // from 016 LanneRen.8.cs (GetSeriesXAxisProperties)
@@ -3726,7 +3836,167 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetRenderState(RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
         }
 
-        // from 016 LightningChart.19.cs (DrawMapPoweredByText)
+        // from 016 LanneRen.18.cs (DrawMapAsNonOptimized, DrawMapAsCached, DrawHighlightedMapItem); 016 DrawMapBackground /
+        // DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion = this flavour's ibivi / ibivh /
+        // ibivl / ibivm / ibivj (LightningChart.12, same parameters and steps); m_iClientSizeW/H = lmtct/lmtcs; the view's
+        // m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer =
+        // naupo / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq (G39); Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount
+        // = lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
+        private void DrawMapAsNonOptimized(Map map)
+        {
+            if (m_viewXY == null)
+            {
+                return;
+            }
+
+            if (m_rd == null
+                || !m_rd.IsValidDevice())
+            {
+                return;
+            }
+
+            if (map == null)
+            {
+                return;
+            }
+
+            ibivi(map);
+            ibivh(map, 0, map.naupq.Length - 1);
+            DrawHighlightedMapItem(map);
+        }
+
+        private void DrawMapAsCached(Map map, int startLayer, int endLayer)
+        {
+            if (map == null)
+            {
+                return;
+            }
+
+            if (lmtct == 0
+                || lmtcs == 0)
+            {
+                return;
+            }
+
+            var destinationRect = new RectangleRD(m_viewXY.natrc.Location, m_viewXY.natrc.Size);
+
+            // A non-negative handle means a cached combined image exists and is reused. If the
+            // copy fails, the texture is freed so the next frame builds it again.
+            if (0 <= map.naupo)
+            {
+                if (m_rd.DrawMapTexture(map.naupo, 0, 0, lmtct, lmtcs, ref destinationRect))
+                {
+                    DrawHighlightedMapItem(map);
+                }
+                else
+                {
+                    this.ReleaseRendererObject(ref map.naupo);
+                }
+            }
+            else
+            {
+                map.naupo = m_rd.CreateNewRenderTarget(lmtct, lmtcs);
+                int iOldRenderTarget = m_rd.GetRenderTarget();
+                m_rd.SetRenderTarget(0, ref map.naupo, false);
+
+                m_rd.Clear(ColorRD.Transparent, 0.0f, 0);
+
+                RectangleRD rectTemp = new RectangleRD(m_viewXY.natrb.Location, m_viewXY.natrb.Size);
+
+                // The graph rectangle is moved by one pixel up and left only while drawing the
+                // background into the target, then put back, so the background lines up when the
+                // texture is copied back.
+                m_viewXY.natrb = new RectangleRD(m_viewXY.natrb.X - 1,
+                    m_viewXY.natrb.Y - 1,
+                    m_viewXY.natrb.Width,
+                    m_viewXY.natrb.Height);
+
+                ibivm();
+
+                m_viewXY.natrb = rectTemp;
+
+                ibivi(map);
+
+                m_rd.SetClipRect(m_viewXY.natrb);
+
+                ibivh(map, startLayer, endLayer);
+
+                // Map points go into the cache only when the whole map is cached with nothing
+                // drawn between layers.
+                if (map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))
+                {
+                    ibivl(map);
+                }
+
+                m_rd.EnableAntiAlias(false);
+
+                // The old render target is restored before the cached texture is drawn to the
+                // screen; the local is then set to -1 to mark it as given back.
+                m_rd.SetRenderTarget(0, ref iOldRenderTarget, true);
+                iOldRenderTarget = -1;
+
+                if (m_rd.DrawMapTexture(map.naupo, 0, 0, lmtct, lmtcs, ref destinationRect))
+                {
+                    DrawHighlightedMapItem(map);
+                }
+                else
+                {
+                    this.ReleaseRendererObject(ref map.naupo);
+                }
+            }
+        }
+
+        private void DrawHighlightedMapItem(Map map)
+        {
+            if (map.nvkjn != null)
+            {
+                m_rd.SetClipRect(m_viewXY.natrc);
+
+                if (map.nvkjn is ElvaRo.WinForms.Charting.Maps.Region)
+                {
+                    if (map.m_mouseOverHighLight == Highlight.Blink)
+                    {
+                        // Blink highlighting raises the active effect count each frame so
+                        // redrawing keeps going while the blink lasts.
+                        lmtcm.m_color = lmtca;
+                        lmtcq++;
+                    }
+                    else if (map.m_mouseOverHighLight == Highlight.Simple)
+                    {
+                        lmtcm.m_color = map.m_colorSimpleHighlight;
+                    }
+
+                    ibivj(map, map.nvkjo, false, map.nvkjq, true, map.nvkjn as ElvaRo.WinForms.Charting.Maps.Region);
+                }
+                else if (map.nvkjn is ElvaRo.WinForms.Charting.Maps.Line)
+                {
+                    if (map.m_mouseOverHighLight == Highlight.Blink)
+                    {
+                        lmtcq++;
+                    }
+                    ElvaRo.WinForms.Charting.Maps.Line highLightedLine = map.nvkjn as ElvaRo.WinForms.Charting.Maps.Line;
+
+                    int iNewColor = lmtcm.m_color.ToArgb();
+                    int iDdCount = highLightedLine.naupl.Length;
+                    for (int i = 0; i < iDdCount; i++)
+                    {
+                        // Vertex colors are changed to the highlight color only for this draw,
+                        // then the returned old color is put back so the line's stored data stays
+                        // as it was.
+                        int tempOldColor = m_rd.ChangeVerticeColors2D(highLightedLine.naupl[i], iNewColor);
+                        m_rd.DrawWithDrawData(highLightedLine.naupl[i]);
+                        m_rd.ChangeVerticeColors2D(highLightedLine.naupl[i], tempOldColor);
+                    }
+                }
+            }
+        }
+
+        // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below)
+        internal List<string> m_listMapPoweredLinks = new List<string>();
+
+        // from 016 LightningChart.19.cs (DrawMapPoweredByText); text style m_fontRef / m_color = this flavour's FontReference /
+        // m_colorRD, SharedFont.ToPlatFont = ChartExtensions.ToFont, annotation m_aIsDrawDataDirty = navfi (per sweep page),
+        // DrawAnnotation = DrawAnnotationXY (same seven parameters)
         private void DrawMapPoweredByText()
         {
             bool bSatelliteData = false, bStreetData = false;
@@ -3767,15 +4037,15 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_annotationMapPowered != null)
                 {
-                    if (m_annotationMapPowered.m_textStyle.m_fontRef != null)
-                        m_annotationMapPowered.m_textStyle.m_fontRef.Dispose();
+                    if (m_annotationMapPowered.m_textStyle.FontReference != null)
+                        m_annotationMapPowered.m_textStyle.FontReference.Dispose();
 
                     m_annotationMapPowered.m_textStyle.m_font = DefaultFonts.Create(FontUsage.AnnotationMapPowered);
-                    m_annotationMapPowered.m_textStyle.m_fontRef = m_annotationMapPowered.m_textStyle.m_font.ToPlatFont(null);
+                    m_annotationMapPowered.m_textStyle.FontReference = m_annotationMapPowered.m_textStyle.m_font.ToFont(null);
                     m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
                     m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
                     m_annotationMapPowered.m_shadow.m_bVisible = false;
-                    m_annotationMapPowered.m_textStyle.m_color = ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_colorRD = ColorRD.Black;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
                     m_annotationMapPowered.m_textStyle.m_shadow.m_contrastColor = ColorRD.FromArgb(100, 255, 255, 255);
                     m_annotationMapPowered.m_bAllowDragging = false;
@@ -3799,8 +4069,8 @@ namespace ElvaRo.WinForms.Charting
                 float fMapPoweredY = this.lmtcs - this.m_viewXY.m_iMarginBottom - textRect.Height / 2.0f - 5;
 
                 m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, fMapPoweredX, fMapPoweredY);
-                m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
-                DrawAnnotation(m_annotationMapPowered.m_axisX.m_dMinimum,
+                m_annotationMapPowered.navfi[0] = true;
+                DrawAnnotationXY(m_annotationMapPowered.m_axisX.m_dMinimum,
                                m_annotationMapPowered.m_axisX.m_dMaximum,
                                0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
             }
@@ -4389,7 +4659,13 @@ namespace ElvaRo.WinForms.Charting
 				lmtbt.SetControlSize(lmtcu, lmtcv);
 		}
 
-        // from 016 LightningChartWPFdotNET4.cs (DrawXYChartGDI)
+        // from 016 LightningChartWPFdotNET4.cs (DrawXYChartGDI); RenderDeviceGDIPlus = gtawf (its ctor takes the context and the chart), UpdateEngineDelegates(dev) = ibigr (LanneRen.2:909),
+        // m_bExportBitmapsWithSVG = gtawf.hjszj (the bool after the destination field, as in 016 RenderDeviceGDIPlus:44)
+        // ViewXY CalculateXAxisHeights(w, measure) / CalculateYAxisWidths(w, measure) / YAxisSegmentCheckAndUpdate = this flavour's
+        // StartBuildingRectAnglesYOffsetsScaleFactors(w, measure, true) (sums the visible X axes' heights into natra = 016 m_fTotalXAxisHeight,
+        // resetting their cached sizes first as 016 does) / StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) (016's width argument is
+        // unused in its body) / FindLastUnsegmentedYAxis (same body) — the calls LanneRen.19's D3D layout makes at the same steps;
+        // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh.
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
         /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
@@ -4424,15 +4700,15 @@ namespace ElvaRo.WinForms.Charting
             Destination destinationGDI = lmtcg;
             try
             {
-                lmtlq = new RenderDeviceGDIPlus(context, this);
-                UpdateEngineDelegates(lmtlq);
+                lmtlq = new gtawf(context, this);
+                ibigr(lmtlq);
                 lmtcg = context.botgm;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
 
                 // Bitmaps are not embedded in SVG output on this path.
-                lmtlq.m_bExportBitmapsWithSVG = false;
+                lmtlq.hjszj = false;
 
                 lmtlu = RectangleRD.Empty;
 
@@ -4451,10 +4727,10 @@ namespace ElvaRo.WinForms.Charting
                 int iMarginTop = m_viewXY.m_iMarginTop = (int)m_viewXY.m_margins.Top;
                 int iMarginBottom = m_viewXY.m_iMarginBottom = (int)m_viewXY.m_margins.Bottom;
 
-                m_viewXY.CalculateXAxisHeights(lmtct - lmtkp - lmtkr, lmtgt);
+                m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(lmtct - lmtkp - lmtkr, lmtgt, true);
                 // Y axis widths are computed here and again after the Y axis caches are reset
                 // below. The second pass runs after automatic margins are known.
-                m_viewXY.CalculateYAxisWidths(lmtct - lmtkp - lmtkr, lmtgt);
+                m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 
                 this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
 
@@ -4464,7 +4740,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // A non-negative return is the index of a Y axis with an invalid segment, which
                 // aborts the frame.
-                int iSegIndex = m_viewXY.YAxisSegmentCheckAndUpdate();
+                int iSegIndex = m_viewXY.FindLastUnsegmentedYAxis();
                 if (iSegIndex >= 0)
                     throw new ChartException(this, MessageType.InvalidSegmentForYAxis, "Y-axis index: " + iSegIndex.ToString(), false);
 
@@ -4473,7 +4749,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                CalculateAutomaticMarginsForViewXY(m_iVisibleXAxisCount, lmtlb, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
+                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
 
                 this.lmtbx = true;
 
@@ -4513,7 +4789,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 
-				m_viewXY.CalculateYAxisWidths(lmtct - lmtkp - lmtkr, lmtgt);
+				m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 
                 m_viewXY.UpdateYAxisTopAndHeight();
 

@@ -25,6 +25,8 @@ namespace ElvaRo.WinForms.Charting
         /// Line as shaded with specified width.
         /// </summary>
         [Description("Line as shaded with specified width.")]
-        NormalWithShading
+        NormalWithShading,
+        // Alias of Normal: the surface wireframe pass (LanneRen.11) names it Simple where 016's same pass tests Normal.
+        Simple = Normal
     }
 }

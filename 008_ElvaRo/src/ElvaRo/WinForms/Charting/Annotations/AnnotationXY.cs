@@ -447,8 +447,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = anftg.X + pnAnchor.X;
-                    m_pnLocationRelativeOffset.m_dY = anftg.Y + pnAnchor.Y;
+                    m_pnLocationRelativeOffset.m_dX = navhf.X + pnAnchor.X;
+                    m_pnLocationRelativeOffset.m_dY = navhf.Y + pnAnchor.Y;
                     m_pnLocationRelativeOffset.amymx();
                 }
             }
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     e.AngleValueMin = radMin;
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
-                    e.NewSize = new SizeFloat(nSizeW, nSizeH);
+                    e.NewSize = ChartExtensions.ToSizeFloat(new SizeFloat(nSizeW, nSizeH));
                     e.OldSize = ChartExtensions.ToSizeFloat(oldSize);
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
-            PointFloat aCenterBound = ChartExtensions.PointRDToPoint(tmp);
+            PointFloat aCenterBound = tmp;
             anfxe = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
                 tmp = ywnjv(minimum, maximum, sweepPageIndex);
-                aCenterBound = ChartExtensions.PointRDToPoint(tmp);
+                aCenterBound = tmp;
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
                 anfxe = true;
@@ -732,11 +732,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
             int nDisplayBlockIndexLast = 0;
             double range = natkp.anfif.vuomg;
             if (sweepPageIndex <= 0) nDisplayBlockIndexLast = natkp.navbq.yxkhn.Count - 1;
-            else nDisplayBlockIndexLast = natkp.navbq.amzno.Count - 1;
+            else nDisplayBlockIndexLast = natkp.navbq.yxkho.Count - 1;
 
-            ScaleBreak atSB = natkp.anfjt(value);
+            ScaleBreak atSB = natkp.GetScaleBreakByAxisValue(value);
 
-            bool visibleAtSB = atSB != null ? atSB.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
+            bool visibleAtSB = atSB != null ? atSB.IsWithin(natkp.m_dMinimum, natkp.m_dMaximum) : false;
 
             // One loop scans blocks from the start for the first block starting at or after the
             // value, and from the end for the last block ending at or before it.
@@ -744,7 +744,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 Lcal e
                     = sweepPageIndex <= 0 ? natkp.navbq.yxkhn[i] :
-                    natkp.navbq.amzno[i];
+                    natkp.navbq.yxkho[i];
 
                 // A value inside a block maps directly, but only when it is not in a scale break.
                 if (atSB == null && e.oqoio <= value && value <= e.oqoip)
@@ -760,7 +760,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 if (eAtMax == null)
                 {
                     e = sweepPageIndex <= 0 ? natkp.navbq.yxkhn[nDisplayBlockIndexLast - i] :
-                        natkp.navbq.amzno[nDisplayBlockIndexLast - i];
+                        natkp.navbq.yxkho[nDisplayBlockIndexLast - i];
                     if (e.oqoip <= value)
                         eAtMax = e;
                 }
@@ -820,7 +820,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 case AnnotationXYSizing.AxisValuesBoundaries:
                     // Pixel differences can be negative on reversed axes, so their absolute value
                     // is used.
-                    size.Width = natkp.anapc(m_boundsAxisValues.m_dXMax, minimum, maximum) - natkp.anapc(m_boundsAxisValues.m_dXMin, minimum, maximum);
+                    size.Width = natkp.ValueToCoordNoXRL(m_boundsAxisValues.m_dXMax, minimum, maximum) - natkp.ValueToCoordNoXRL(m_boundsAxisValues.m_dXMin, minimum, maximum);
                     if (size.Width < 0)
                         size.Width = -size.Width;
                     size.Height = amzcq.anapc(m_boundsAxisValues.m_dYMax) - amzcq.anapc(m_boundsAxisValues.m_dYMin);
@@ -832,11 +832,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     // renderer exists.
                     if (m_textStyle.m_bVisible && natzp.IsEmpty && m_Chart.m_rd != null)
                     {
-                        anfuj(false);
+                        pablk(false);
                     }
                     if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                     {
-                        anfvf(natzp, ref size);
+                        pabml(natzp, ref size);
                     }
                     else
                     {
@@ -925,7 +925,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             PointFloat[] abs = new PointFloat[4];
             PointFloat apn = ywnjw(p, q, sweepPageIndex);
             SizeFloat octf = svdgl(p, q, sweepPageIndex);
-            anful(apn, octf, r, abs, out SharpDX.Vector2 x0,
+            pablo(apn, octf, r, abs, out SharpDX.Vector2 x0,
                 out SharpDX.Matrix x2, out SharpDX.Vector2 x3, out SharpDX.Vector2 x4,
                 out SharpDX.Vector2 x5);
             RectangleRD e;
@@ -978,7 +978,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             // With no arrow or callout to the target, a box that misses the area counts as
             // outside.
-            if (anfui() == false)
+            if (pablj() == false)
                 return false;
             PointFloat apn2;
             if (natkp != null)
@@ -1049,14 +1049,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // Which conversion is used is decided by the X axis through anfiz.
                 if (natkp.HasGraphSegment())
                     m_locationAxisValues.m_dX = natkp.anfjw((int)
-                        (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)));
+                        (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)));
                 else
                     natkp.anfjc((int)
-                        (pnRenderLocationCoordOnButtonDown.X + (x - anfrv.X)), out m_locationAxisValues.m_dX, false);
+                        (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), out m_locationAxisValues.m_dX, false);
             }
             if (amzcq != null)
                 amzcq.anfjc(pnRenderLocationCoordOnButtonDown.Y +
-                    (y - anfrv.Y), out m_locationAxisValues.m_dY);
+                    (y - navfu.Y), out m_locationAxisValues.m_dY);
             m_locationAxisValues.amymx();
         }
         protected override void MoveTargetLocationByUser(float x, float y,
@@ -1090,9 +1090,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             delta.X = 0;
             delta.Y = 0;
             if (sweepPageIndex <= 0)
-                delta = anfrr;
+                delta = navfq;
             else if (sweepPageIndex == 1)
-                delta = anfrs;
+                delta = navfr;
             if (natkp.anfjc(m_iMouseXDiffer + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
             if (amzcq.anfjc(m_iMouseYDiffer + delta.Y, out d) == true)
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             int index = -1;
             if (natkp != null)
             {
-                index = natkp.anfiv(x);
+                index = natkp.GetAreaIndexOfCoordF(x);
                 if (index == -1 && m_bLimitInsideGraphMargins == false)
                     index = 0;
             }
@@ -1222,11 +1222,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
             anfxe = false;
             Lcal blockAtMin = null;
             Lcal blockAtMax = null;
-            ScaleBreak breakAtMin = natkp.anfjt(m_boundsAxisValues.m_dXMin);
-            ScaleBreak breakAtMax = natkp.anfjt(m_boundsAxisValues.m_dXMax);
-            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
-            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.anfpg(natkp.m_dMinimum, natkp.m_dMaximum) : false;
-            List<Lcal> blocks = sweepPageIndex == 0 ? natkp.navbq.yxkhn : natkp.navbq.amzno;
+            ScaleBreak breakAtMin = natkp.GetScaleBreakByAxisValue(m_boundsAxisValues.m_dXMin);
+            ScaleBreak breakAtMax = natkp.GetScaleBreakByAxisValue(m_boundsAxisValues.m_dXMax);
+            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.IsWithin(natkp.m_dMinimum, natkp.m_dMaximum) : false;
+            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.IsWithin(natkp.m_dMinimum, natkp.m_dMaximum) : false;
+            List<Lcal> blocks = sweepPageIndex == 0 ? natkp.navbq.yxkhn : natkp.navbq.yxkho;
 
             // Blocks are searched only for edges outside breaks. Max is searched from the end and
             // min from the start, so a value between blocks takes the closest block on its side.
@@ -1299,7 +1299,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             double minimum = block.oqoio;
             double maximum = block.oqoip;
             PointFloat target = ywnjv(minimum, maximum, sweepPageIndex);
-            if (anfui() && IsPointInsideBlock(block, target))
+            if (pablj() && IsPointInsideBlock(block, target))
                 anfxe = true;
             if (!anfxe)
                 return;
@@ -1309,13 +1309,13 @@ namespace ElvaRo.WinForms.Charting.Annotations
             SizeFloat renderSize = size;
             bool firstFlag;
             bool secondFlag;
-            angqb(out firstFlag, out secondFlag, minimum, maximum, sweepPageIndex);
+            pabmx(out firstFlag, out secondFlag, minimum, maximum, sweepPageIndex);
             if (!useSecondaryRenderer)
             {
-                anfuk(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
+                pablm(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
                 return;
             }
-            anfuu(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
+            pabma(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
         }
 
         private bool IsPointInsideBlock(Lcal block, PointFloat point)
@@ -1389,7 +1389,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
                 {
-                    location.X = natkp.anapc(navhc.X, false, null);
+                    location.X = natkp.ValueToCoordF(navhc.X, false, null);
                     location.Y = amzcq.anapc(navhc.Y);
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
@@ -1403,7 +1403,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 }
                 if (m_targetCoordSystem == AnnotationTargetCoordinates.ScreenCoordinates)
                 {
-                    target.X = natkp.anapc(navhd.X, false, null);
+                    target.X = natkp.ValueToCoordF(navhd.X, false, null);
                     target.Y = amzcq.anapc(navhd.Y);
                 }
             }

@@ -87,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal ElvaRo.RenderingDefinitions.ColorRD m_axisColor = ElvaRo.RenderingDefinitions.ColorRD.Black;
 
         [NonSerialized]
-        internal ElvaRo.RenderingDefinitions.ColorRD m_labelsFontColor = DefaultColors.AxisLabels.ToColorRD();
+        internal ElvaRo.RenderingDefinitions.ColorRD m_labelsFontColor = ChartExtensions.ColorToRD(DefaultColors.AxisLabels);
 
         /// <summary>
         /// Ticks of the date origin at midnight; the axis value 0 of time axes.

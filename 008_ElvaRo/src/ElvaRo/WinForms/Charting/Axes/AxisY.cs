@@ -1548,7 +1548,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         Double yMin;
                         Double yMax;
-                        if (lineCollection.hedqn(out yMin, out yMax, series.natkp.m_dMinimum, series.natkp.m_dMaximum, ignoreZeros) == true)
+                        if (lineCollection.GetMinMaxFromXRange(out yMin, out yMax, series.natkp.m_dMinimum, series.natkp.m_dMaximum, ignoreZeros) == true)
                         {
                             arrStat[index].maximum = yMax;
                             arrStat[index].minimum = yMin;
@@ -2264,7 +2264,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     {
                         bool needsFallback;
                         string labelText = DoFormatLabelValue(value, timeFormat, numberFormat, out needsFallback);
-                        SizeFloat size = AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString);
+                        RenderingDefinitions.SizeFloat size = AxisBase.CalculateSizeOfString(labelText, textInfo, m_dLabelsAngle, measureString);
                         maxLabelWidth = Math.Max(maxLabelWidth, size.Width);
                         anyLabel = true;
                     }

@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 // Frees the drawing point cache before dropping the reference. This runs only when
                 // disposing, while the fields are cleared either way.
-                gtatt.asgdv(naupl);
+                DrawData.Dispose(naupl);
                 if (m_lineStyle != null)
                 {
                     m_lineStyle.Dispose();
@@ -86,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         internal override void FreeDrawData()
         {
-            gtatt.asgdv(naupl);
+            DrawData.Dispose(naupl);
             naupl = null;
         }
 
@@ -281,7 +281,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         y = naupi[i][halfOfPoints].Y;
                     }
                     naupj[i] = new PointFloat(x, y);
-                    naupk[i] = MathRoutines.npnyw(naupi[i], false);
+                    naupk[i] = MathRoutines.LeastSquareApproxLineAngle(naupi[i], false);
                 }
             }
 

@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         }
         private void CreateLabelStyle()
         {
-            m_itemNameTextStyle = new MapItemTitle(this, TextOrientation.Horizontal);
+            m_itemNameTextStyle = new MapItemTitle(this);
         }
         #endregion
 
@@ -178,7 +178,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             if (m_itemNameTextStyle == null)
             {
-                m_itemNameTextStyle = new MapItemTitle(this, TextOrientation.Horizontal);
+                m_itemNameTextStyle = new MapItemTitle(this);
             }
             return flag | m_lineStyle.ChangeParentChartNode(this) | m_itemNameTextStyle.ChangeParentChartNode(this);
         }

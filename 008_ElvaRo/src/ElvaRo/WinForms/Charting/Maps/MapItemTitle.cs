@@ -32,15 +32,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         { }
 
         /// <summary>
-        /// The default owner flags are NodeFlags.MA, the same flags PopulationCategory uses when it
-        /// creates its default title.
+        /// The title takes the default font usage (gtaxp.mytnx, TitleBase's default), as 016's MapItemTitle passes FontUsage.Default.
         /// </summary>
         public MapItemTitle( IChartNode owner )
-            : this( owner, sealed_namespace.NodeFlags.MA )
+            : this( owner, global::gtaxp.mytnx )
         { }
 
-        internal MapItemTitle( IChartNode owner, sealed_namespace.NodeFlags flags )
-            : base( owner, flags )
+        internal MapItemTitle( IChartNode owner, global::gtaxp fontUsage )
+            : base( owner, fontUsage )
         {
             initialise( );
         }
@@ -57,7 +56,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             m_shadow.m_style = TextShadowStyle.HighContrast;
 
-            ChartTools.AssignColor( ref m_color, sealed_namespace.Library.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
+            ChartTools.AssignColor( ref m_color, ChartExtensions.ColorToRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
         #endregion

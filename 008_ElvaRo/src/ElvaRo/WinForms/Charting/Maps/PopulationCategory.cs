@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             if( m_cityTitle != null ) m_cityTitle.Dispose( );
 
-            m_cityTitle = new MapItemTitle( this, sealed_namespace.NodeFlags.MA );
+            m_cityTitle = new MapItemTitle( this );
 
             ChartTools.AssignColor( ref m_cityTitle.m_color, ColorRD.Black, ref m_cityTitle.m_colorUI );
         }

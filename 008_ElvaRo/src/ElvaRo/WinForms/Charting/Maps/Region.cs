@@ -209,10 +209,8 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 m_fillArea.Dispose();
             }
-            // A new fill defaults to a radial gradient. The next line writes the same value into
-            // the dependency property so the field and the property agree.
+            // A new fill defaults to a radial gradient (the WinForms Fill keeps it in its field).
             m_fillArea = new Fill(this) { m_enumGradientFillType = GradientFill.Radial };
-            m_fillArea.SetCurrentValue(Fill.GradientFillProperty, m_fillArea.m_enumGradientFillType);
             // This triggers FillChanged, which returns early because the instance is already
             // m_fillArea, so there is no recursion.
             SetCurrentValue(Region.FillProperty, m_fillArea);

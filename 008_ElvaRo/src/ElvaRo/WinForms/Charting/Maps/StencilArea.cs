@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             var pC = new MapConverter(true);
             List<PointDouble2D> pointsD = new List<PointDouble2D>(aPoints.Length);
-            pC.ConvertPoints(aPoints, pointsD, out bool clockwise);
+            pC.Triangulate(aPoints, pointsD, out bool clockwise);
 
             m_listPolygons.Add(pointsD.ToArray());
             m_listbPolyClockwise.Add(clockwise);
@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 pointsFF[iC] = new PointDouble2D(aPoints[iC].X, aPoints[iC].Y);
             }
 
-            pC.ConvertPoints(pointsFF, pointsD, out bool clockwise);
+            pC.Triangulate(pointsFF, pointsD, out bool clockwise);
 
             m_listPolygons.Add(pointsD.ToArray());
             m_listbPolyClockwise.Add(clockwise);

@@ -582,7 +582,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                         {
                             if (ChartExtensions.IsValid(m_Chart, false))
                             {
-                                m_Chart.amxpa(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
+                                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Not enough memory for problem resolving. Change: MaxDataPointsX value.", ex.StackTrace, false, ex);
                             }
                             return m_iActualPointCount;
                         }
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             andcf.Clear();
             if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
             {
-                anbjg();
+                PullNodesViewInL(); // 016 UpdateAxesFromOwner
             }
             if (!m_bVisible || m_aValues == null)
             {
@@ -1216,7 +1216,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// Indexes above the count, or no values, give a point of double.MinValue coordinates; a
         /// negative index is not checked and a null entry throws.
         /// </summary>
-        internal override PointDouble3D amzqp(int valueIndex)
+        internal override PointDouble3D whdfg(int valueIndex) // 016 GetPoint: the first-commit point getter PointLineSeries3D overrides too
         {
             if (m_aValues != null && valueIndex < m_iActualPointCount)
             {
@@ -1254,7 +1254,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             m_cursorValueIndex = -1;
             if (!m_bVisible || !m_bEnableCursorTracking)
             {
-                return PointDouble3D.amzje;
+                return PointDouble3D.NaN;
             }
             SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(location.X, location.Y)); // 016 ConvertScreenCoordToRayFromCameraLocation
             // Hit testing is forced on for the cursor search even when user interaction is off,
@@ -1284,7 +1284,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 return new PointDouble3D(x, baseY + y, z);
             }
             m_bUserInteraction = userInteraction;
-            return PointDouble3D.amzje;
+            return PointDouble3D.NaN;
         }
 
         /// <summary>

@@ -31,7 +31,6 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void andbq() { }
 		internal virtual PointDouble3D whdfg(int index) { return default; }
-		internal virtual PointDouble3D amzqp(int valueIndex) { return default; }
 
 		private View3D OwnerViewDeSerialization = null;
 
@@ -264,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		{
 			this.m_material = m;
 			if ( this.m_material != null )
-				this.m_material.PullChartNodes( this );
+				this.m_material.ChangeParentChartNode( this );
 			else if (this.b_defaultConstruction)
 				CreateMaterial();
 		}
@@ -505,7 +504,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			// loop changes how many points are read.
 			for ( int i = 0; i < GetDataPointCount(); i++ )
 			{
-				PointDouble3D p = GetDataPoint( i );
+				PointDouble3D p = whdfg( i );
 				// A point is skipped only when X, Y and Z are all double.MinValue. A point with
 				// just one coordinate at double.MinValue is still added and mapped.
 				if ( p.X != double.MinValue || p.Y != double.MinValue || p.Z != double.MinValue )
@@ -544,8 +543,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
 				return false;
   
 			m_tievent	= args;
-			m_currEventType = eventType;
-			Double2 d = m_Chart.mouse;
+			m_enumInputWhat = eventType;
+			Double2 d = m_Chart.lmtfd;
 			int mouseX = (int)d.X;
 			int mouseY = (int)d.Y;
 
@@ -704,7 +703,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 			for ( int i = 0; i < pCount; i++ )
 			{
-				PointDouble3D p = GetDataPoint( i );
+				PointDouble3D p = whdfg( i );
 
 				if ( p.X < minx )
 					minx = p.X;
@@ -777,7 +776,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			double d = double.NaN;
 			try
 			{
-				ChartTools.ToDouble( s, ch, out d );
+				ChartTools.TextToDoubleNumber( s, ch, out d );
 			}
 			catch
 			{
@@ -797,7 +796,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			float f = float.NaN;
 			try
 			{
-				ChartTools.ToFloat( s, ch, out f );
+				ChartTools.TextToFloatNumber( s, ch, out f );
 			}
 			catch
 			{
@@ -829,7 +828,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		/// </summary>
 		PointDouble3D IDataCursor<PointDouble3D>.ycqvk( ElvaRo.WinForms.Charting.PointFloat mousePosition, ElvaRo.WinForms.Charting.DataCursor.DataCursor dataCursor, out ElvaRo.WinForms.Charting.PointFloat closestPointLocation, out float pixelDistance )
 		{
-			closestPointLocation = RenderingDefinitions.PointFloat.NaN;
+			closestPointLocation = ElvaRo.WinForms.Charting.PointFloat.NaN;
 			pixelDistance = float.MaxValue;
 			return PointDouble3D.NaN;
 		
@@ -862,7 +861,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
 		internal override bool ChangeParentChartNode( IChartNodeInt newOwner )
 		{
-			bool somethingDirty = base.PullChartNodes( newOwner );
+			bool somethingDirty = base.ChangeParentChartNode( newOwner );
 			// If any axis is missing, the axes are bound again and the drawing and legend data are
 			// rebuilt, so nothing stays tied to a previous view.
 			if ( m_XAxis == null || m_YAxis == null || m_ZAxis == null )
@@ -875,7 +874,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 			// The material follows the series to its new owner, and any change it reports is
 			// merged into the result.
 			if ( m_material != null )
-				somethingDirty |= m_material.PullChartNodes( this );	
+				somethingDirty |= m_material.ChangeParentChartNode( this );	
 
 			return somethingDirty;
 		}

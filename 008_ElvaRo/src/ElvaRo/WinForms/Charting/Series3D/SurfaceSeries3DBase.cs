@@ -32,6 +32,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [NonSerialized] internal ElvaRo.RenderingDefinitions.DrawDataType3D m_staticSurfaceDrawDataType;
         [NonSerialized] internal int m_iCacheSurfaceSizeX;
         [NonSerialized] internal int m_iCacheSurfaceSizeZ;
+        // The marker mesh drawn where contour lines cross and its world matrices per contour line (016 SurfaceSeries3DBase :70/:71;
+        // first-commit LanneRen.11 read them as nauok/nauol), read by the chart's surface contour-label pass.
+        [NonSerialized] internal object m_meshContourLineIntersectionPoint;
+        [NonSerialized] internal SharpDX.Matrix[][] m_aWTMatricesForContourLineIntersectionPoints;
         private const int MaxSurfaceVerticesForGPU = 65536;
         // Grid size in columns (X) and rows (Z), read by the subclasses (016 SurfaceSeries3DBase "Fields").
         internal int m_iSizeX;

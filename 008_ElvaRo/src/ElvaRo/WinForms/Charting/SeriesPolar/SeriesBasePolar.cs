@@ -100,13 +100,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
             // Both sides of the comparison below read the same field, so the first clause is
             // always false. Reassignment therefore happens only when m_axisPolar is still null.
-            IChartNodeInt tAxisOwner = _xAxisCartesian;
+            IChartNodeInt tAxisOwner = m_Parent;
 
 
             // If assigned axis index has been changed via PPT or Win Forms assign property and it does not match with the axis reference it dos not related to it. 
             // Let it make re-assign:
 
-            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != _xAxisCartesian) || m_axisPolar == null)
+            if( (m_iAssignPolarAxisIndex >= 0 && tAxisOwner != m_Parent) || m_axisPolar == null)
             {
                 if(m_Chart == null)
                 {
@@ -541,7 +541,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     for(int i = 0; i < m_iPointCount; i++)
                     {
                         p = m_aPoints[i];
-                        string line = string.Format("{0}" + separator1.ToString() + "{1}", p.Angle.ChartToIndependentString(separator2), p.Amplitude.ChartToIndependentString(separator2));
+                        string line = string.Format("{0}" + separator1.ToString() + "{1}", ChartTools.DoubleValueToLineCSV(p.Angle, separator2), ChartTools.DoubleValueToLineCSV(p.Amplitude, separator2));
                         writer.WriteLine(line);
                     }
                 }
@@ -582,13 +582,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     return true;
                 }
 
-                var ret = ChartTools.LoadStreamOperation(file, separator, parseLine);
+                var ret = ChartTools.ReadCsvFile(file, separator, parseLine);
                 if(ret.Item1 == true)
                 {
                     // Assigning Points replaces the whole data set through the property callback,
                     // which resets the point count.
                     Points = pointsList.ToArray();
-                    AdjustPointXLimits();
+                    PreCalculate();
                     return true;
                 }
             }
@@ -641,7 +641,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         {
                             if(m_Chart != null)
                             {
-                                m_Chart.InvokeMessageEvent(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
+                                m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
                             }
                             // On failure, the existing points are kept and the error is reported
                             // as a chart message instead of an exception.
@@ -657,7 +657,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
                 System.Array.Copy(points, 0, m_aPoints, m_iPointCount, points.Length);
                 m_iPointCount += points.Length;
-                AdjustPointXLimits();
+                PreCalculate();
 
                 // The same array reference is pushed, so OnPointsPropertyChanged returns early and
                 // does not reset the count.
@@ -680,7 +680,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             // The pixel location starts as NaN, and the returned data point stays NaN unless a
             // candidate is found.
-            ptNearestPixelLocation = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            RenderingDefinitions.PointFloat ptNearest = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            RenderingDefinitions.PointFloat ptScreen = ChartExtensions.PointToPointRD(ptScreenLocationParam);
             fMouseCursorToNearestPointDistanceInPixels = 0;
 
             //in case of defferend available series is not visible on live chart
@@ -689,6 +690,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // Hidden series and series with tracking disabled never report a nearest point.
             if(m_bEnableCursorTracking == false || m_bVisible == false)
             {
+                ptNearestPixelLocation = ChartExtensions.PointRDToPoint(ptNearest);
                 return new PointDouble3D(double.NaN, double.NaN, double.NaN);
             }
 
@@ -709,8 +711,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                     if(SolveNearestDataPointByCoord((double)ptScreenLocationParam.X, (double)ptScreenLocationParam.Y, out double newNearestRelativeX, out double newNearestRelativeY))
                     {
                         var scr = m_axisPolar.ValueToCoordDouble(newNearestRelativeX, newNearestRelativeY, false);
-                        ptNearestPixelLocation = new RenderingDefinitions.PointFloat(scr.X, scr.Y);
+                        ptNearest = new RenderingDefinitions.PointFloat(scr.X, scr.Y);
                         xyzNearestData = new PointDouble3D(newNearestRelativeX, newNearestRelativeY, double.NaN);
+                        ptNearestPixelLocation = ChartExtensions.PointRDToPoint(ptNearest);
                         return xyzNearestData;
                     }
                 }
@@ -737,9 +740,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                             // A marker hit reports the mouse position itself, so the distance is
                             // zero. Later hits overwrite earlier ones, so the last overlapping
                             // point wins.
-                            ptNearestPixelLocation = new RenderingDefinitions.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
+                            ptNearest = new RenderingDefinitions.PointFloat(ptScreenLocationParam.X, ptScreenLocationParam.Y);
                             xyzNearestData = new PointDouble3D(tempPolarPoints[i].m_Angle, tempPolarPoints[i].m_Amplitude, double.NaN);
-                            fMinTotalDistance = MathRoutines.DistanceBetweenPointsSize(ptScreenLocationParam, ptNearestPixelLocation);
+                            fMinTotalDistance = MathRoutines.RelativeDistanceOfPoints(ptScreen, ptNearest);
                             bLabelPointMatch = true;
                             m_iNearestIndex = i;
                         }
@@ -763,13 +766,13 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         var p1 = m_PreCalculatedPF[m];
                         var p2 = m_PreCalculatedPF[m + 1];
 
-                        float fDistance1 = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                        float fDistance2 = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                        float fDistance1 = MathRoutines.RelativeDistanceOfPoints(p1, ptScreen);
+                        float fDistance2 = MathRoutines.RelativeDistanceOfPoints(p2, ptScreen);
 
                         if(fDistance1 <= fMinTotalDistance)
                         {
                             fMinTotalDistance = fDistance1;
-                            ptNearestPixelLocation = p1;
+                            ptNearest = p1;
                             iPointIndex = m; //new value to absIndex
                             m_iNearestIndex = m;
                         }
@@ -777,7 +780,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         if(fDistance2 < fMinTotalDistance)
                         {
                             fMinTotalDistance = fDistance2;
-                            ptNearestPixelLocation = p2;
+                            ptNearest = p2;
                             iPointIndex = m + 1; //new value to absIndex
                             // m_iNearestIndex is the segment start m, while iPointIndex is the
                             // actual vertex m+1.
@@ -794,26 +797,26 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         var p1 = m_PreCalculatedPF[i];
                         var p2 = m_PreCalculatedPF[i + 1];
 
-                        float fDistance = MathRoutines.GetDistanceFromLineToPointAndTouchPointOnLine(p1, p2, ptScreenLocationParam, out RenderingDefinitions.PointFloat correctP, out _);
+                        float fDistance = MathRoutines.RDPointDistanceFromLineSquared(p1, p2, ptScreen, out RenderingDefinitions.PointFloat correctP, out _);
 
                         if(!float.IsNaN(fDistance) && fDistance < fMinTotalDistance)
                         {
                             if(fDistance < fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistance;
-                                ptNearestPixelLocation = new RenderingDefinitions.PointFloat(correctP.X, correctP.Y);
+                                ptNearest = new RenderingDefinitions.PointFloat(correctP.X, correctP.Y);
                                 m_iNearestIndex = i;
                             }
                         }
                         else
                         {
-                            float fDistancep1ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p1, ptScreenLocationParam);
-                            float fDistancep2ToMouseCursor = MathRoutines.DistanceBetweenPointsSize(p2, ptScreenLocationParam);
+                            float fDistancep1ToMouseCursor = MathRoutines.RelativeDistanceOfPoints(p1, ptScreen);
+                            float fDistancep2ToMouseCursor = MathRoutines.RelativeDistanceOfPoints(p2, ptScreen);
 
                             if(fDistancep1ToMouseCursor <= fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistancep1ToMouseCursor;
-                                ptNearestPixelLocation = p1;
+                                ptNearest = p1;
                                 iPointIndex = i;
                                 m_iNearestIndex = i;
                             }
@@ -821,7 +824,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                             if(fDistancep2ToMouseCursor < fMinTotalDistance)
                             {
                                 fMinTotalDistance = fDistancep2ToMouseCursor;
-                                ptNearestPixelLocation = p2;
+                                ptNearest = p2;
                                 iPointIndex = i + 1;
                                 m_iNearestIndex = i;
                             }
@@ -837,10 +840,11 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             // the vertex index, or -1 after a segment projection.
             if(fMinTotalDistance < float.MaxValue)
             {
-                var cdc = m_axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
+                var cdc = m_axisPolar.CoordToValue(ChartExtensions.PointRDToPoint(ptNearest), false);
                 xyzNearestData = new PointDouble3D(cdc.Angle, cdc.Amplitude, iPointIndex);
             }
 
+            ptNearestPixelLocation = ChartExtensions.PointRDToPoint(ptNearest);
             return xyzNearestData;
         }
 
@@ -875,8 +879,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 "PointCount",
                 typeof(int),
                 typeof(SeriesBasePolar),
-                new PropertyMetadata(0,
-                new PropertyChangedCallback(UserInteractiveObject.OnPointCountPropertyChanged)));
+                new PropertyMetadata(0));
+                // no callback: PointCount is read-only (017 PointLineSeries3D.OnPointCountPropertyChanged has no code)
         // ==============
 
 
@@ -925,7 +929,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                 {
                     // A change notification fires only when the resolved axis reference actually
                     // changed.
-                    polarseries.OnSeriesBaseChanged(96u, null);
+                    polarseries.InvalidateChart(96u, null);
                 }
             }
             return;
@@ -950,7 +954,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             if((d as SeriesBasePolar).SetCenterClipping((CenterClipping)e.NewValue))
             {
-                (d as SeriesBasePolar).OnSeriesBaseChanged(0u, null);
+                (d as SeriesBasePolar).InvalidateChart(0u, null);
             }
         }
 
@@ -1000,7 +1004,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             }
 
             // The notification is raised outside the data lock.
-            series.OnSeriesBaseChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         [Description("Gets point count stored in the Points array. This is a dependency property.")]

@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 m_title.Dispose();
             }
-            m_title = new SeriesTitle(this, TitleLayer.Back);
+            m_title = new SeriesTitle(this);
             m_title.m_shadow.m_style = TextShadowStyle.Off;
             m_title.m_strTitleText = global::gtbbp.ljpln(9410);
             m_title.m_enumHorizAlign = AlignmentHorizontal.Right;
@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 #region idle_over
                 // With no device event seen yet, an off-surface point (-10, -10) is used, so the
                 // hover test reports no border.
-                if (m_lastDeviceEventArgs != null)
+                if (m_tievent != null)
                 {
                     CheckBorderHit(m_iMouseX, m_iMouseY, ref bResult, ref bResult2);
                 }
@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (m_bVisible == false || m_bUserInteraction == false)
             {
                 m_eInteraction = UserInteractiveObject.InteractionState.Idle;
-                m_bIsMouseOver = false;
+                m_bMouseOverItem = false;
                 m_bIsOverBorder = false;
                 m_bIsOverEnd = false;
                 m_bIsOverBegin = false;
@@ -812,14 +812,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (m_axisX.m_scaleType == ScaleType.Linear)
                     {
                         double dOffset;
-                        // When the X axis has appearance ticks, positions map through
-                        // GetAbsoluteIndex instead of a continuous pixel-to-value distance.
-                        if (m_axisX.m_appearanceTicks != null && m_axisX.m_appearanceTicks.Count > 0)
+                        // When the X axis has scale breaks, positions map through
+                        // the axis's scale-break CoordToValue instead of a continuous pixel-to-value distance.
+                        if (m_axisX.m_listScaleBreaks != null && m_axisX.m_listScaleBreaks.Count > 0)
                         {
-                            double coordEnd = m_axisX.GetAbsoluteIndex(m_iMouseX);
+                            m_axisX.CoordToValue(m_iMouseX, out double coordEnd, false, false);
                             double coordStart = 0;
                             {
-                                coordStart = m_axisX.GetAbsoluteIndex(m_iMouseXClick);
+                                m_axisX.CoordToValue(m_iMouseXClick, out coordStart, false, false);
                             }
                             dOffset = coordEnd - coordStart;
                         }
@@ -996,9 +996,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     if (m_axisX.m_scaleType == ScaleType.Linear)
                     {
-                        if (m_axisX.m_appearanceTicks != null && m_axisX.m_appearanceTicks.Count > 0)
+                        if (m_axisX.m_listScaleBreaks != null && m_axisX.m_listScaleBreaks.Count > 0)
                         {
-                            double newCoordValue = m_axisX.GetAbsoluteIndex(m_iMouseX);
+                            m_axisX.CoordToValue(m_iMouseX, out double newCoordValue, false, false);
                             if (!double.IsNaN(newCoordValue))
                             {
                                 if (m_bIsOverBegin)
@@ -1053,11 +1053,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 SetProperCursor();
             }
 
-            // Records that the state changed during this event; the flag is set here and never
-            // cleared in this method.
+            // A state change forces a redraw even when the values did not change (016 sets
+            // m_bRefreshDraw at this test).
             if (m_eInteractionPrev != m_eInteraction)
             {
-                m_bStateChanged = true;
+                m_bRefreshDraw = true;
             }
 
             return ret;
@@ -1211,10 +1211,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else if (m_eInteraction == UserInteractiveObject.InteractionState.Selecting)
                 {
                     #region begin check
-                    // A press that enters Selecting or Resize straight from hover, with no
-                    // modifier key, is reported as a button-down. Later Resize events are reported
+                    // A press that enters Selecting or Resize straight from hover, on a
+                    // button-down event, is reported as a button-down. Later Resize events are reported
                     // as resizes.
-                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
+                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_enumInputWhat == UserInteractiveDeviceEventType.ButtonDown)
                     {
                         retVal = this.InvokeButtonDownEvent();
                     }
@@ -1223,7 +1223,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else if (m_eInteraction == UserInteractiveObject.InteractionState.Resize)
                 {
                     #region begin check
-                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_eventModifier == UserInteractiveDeviceEventModifier.None)
+                    if (m_eInteractionPrev == UserInteractiveObject.InteractionState.IdleOver && m_enumInputWhat == UserInteractiveDeviceEventType.ButtonDown)
                     {
                         retVal = this.InvokeButtonDownEvent();
                     }
@@ -1244,9 +1244,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>Event invocation result.</returns>
         protected virtual bool InvokeDraggedByUserEvent()
         {
-            if (Tools.CanRaiseEvents(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false))
             {
-                return m_Chart.InvokeGenericEvent(DraggedByUser, new object[] { this, m_lastDeviceEventArgs.OriginalEventArgs });
+                return m_Chart.RaiseChartEvent(DraggedByUser, new object[] { this, m_tievent.Arg });
             }
             else
             {
@@ -1266,7 +1266,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // start values always compare as different, so the first resize is always reported.
             if (m_prevValueBegin != m_dValueBegin || m_prevValueEnd != m_dValueEnd)
             {
-                if (Tools.CanRaiseEvents(m_Chart, false))
+                if (ChartExtensions.IsValid(m_Chart, false))
                 {
                     m_prevValueBegin = m_dValueBegin;
                     m_prevValueEnd = m_dValueEnd;
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     ev.ValueBegin = m_dValueBegin;
                     ev.ValueEnd = m_dValueEnd;
                     ev.CancelRendering = false;
-                    ret = m_Chart.InvokeGenericEvent(ResizedByUser, new object[] { this, ev });
+                    ret = m_Chart.RaiseChartEvent(ResizedByUser, new object[] { this, ev });
                 }
                 else
                 {

@@ -1274,7 +1274,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (refreshLevel == 0)
                 {
                     uwnvv(minX, maxX, graphWidth);
-                    nauce = natkp.navbt.vuomg;
+                    nauce = natkp.m_activeFormatInfo.wpasf;
                 }
                 natkq.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
                 naucf = yHeight / (natkq.m_dMaximum - natkq.m_dMinimum);
@@ -1794,7 +1794,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             if (m_title == null)
             {
-                return base.whdfd();
+                return base.GetToneColor();
             }
             else
             {
@@ -1848,7 +1848,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 bool b2 = mjlpl(i, ref blockIndex, ref nLastCA, out val2);
                 if (b & b2)
                 {
-                    if (edge == TriggeringEdge.Positive)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         if (val1 < level && level <= val2)
                         {
@@ -2128,7 +2128,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             float segmentHeight;
             this.natkq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
             RectangleRD area = this.natkp.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
-            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.NoClamping;
+            bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
                 area.Y = segmentTop;
@@ -2146,12 +2146,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.LocationToValueCoord(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         i += 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint.PointToPointRD());
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2176,12 +2176,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     var pt = this.GetPoint(iBack);
                     pt.m_Y += m_dOffset;
                     var ptCoordDataPoint = viewXY.LocationToValueCoord(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.natkp, this.natkq);
-                    if (!area.cqfcy(ptCoordDataPoint))
+                    if (!area.Contains(ptCoordDataPoint))
                     {
                         iBack -= 1;
                         continue;
                     }
-                    float dist = MathRoutines.npnyk(ptCoordDataPoint, cursorPoint);
+                    float dist = MathRoutines.RelativeDistanceOfPoints(ptCoordDataPoint, cursorPoint.PointToPointRD());
                     if (dist < minDistance)
                     {
                         minDistance = dist;
@@ -2228,8 +2228,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         x1Value = this.naubk[index, BIN_X0];
                         y1Value = this.naubk[index, BIN_Y0] + m_dOffset;
-                        GetPointDistSq(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
-                        snappedPoint = ptClosestSnappedDataPoint;
+                        var resultRD = result.ToRenderPointDouble(); GetPointDistSq(cursorPoint.PointToPointRD(), ref minDistance, ref ptClosestSnappedDataPoint, ref resultRD, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true); result = resultRD.ToChartPointDouble();
+                        snappedPoint = ptClosestSnappedDataPoint.PointRDToPoint();
                         return new PointDouble2D(x1Value, y1Value);
                     }
                 }
@@ -2309,10 +2309,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                             else
                             {
-                                var P = new PointFloat(x1, y1);
-                                var Q = new PointFloat(x2, y2);
+                                var P = new RenderingDefinitions.PointFloat(x1, y1);
+                                var Q = new RenderingDefinitions.PointFloat(x2, y2);
                                 snappedPoint = this.inhwn(P, Q, valueRange, area, segmentIndex, index - 1, index,
-                                    cursorPoint, ref minDistance, out result);
+                                    cursorPoint.PointToPointRD(), ref minDistance, out result).PointRDToPoint();
                                 // A flat segment snaps at the segment's Y so rounding in the
                                 // back-conversion does not drift the value.
                                 if (y1Value == y2Value)
@@ -2321,7 +2321,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     result.m_Y = y1Value;
                                 }
                             }
-                            if (!snappedPoint.IsNaN)
+                            if (!snappedPoint.PointToPointRD().IsNaN)
                             {
                                 return result;
                             }
@@ -2337,7 +2337,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                 }
             }
-            snappedPoint = ptClosestSnappedDataPoint;
+            snappedPoint = ptClosestSnappedDataPoint.PointRDToPoint();
             return result;
         }
         #endregion

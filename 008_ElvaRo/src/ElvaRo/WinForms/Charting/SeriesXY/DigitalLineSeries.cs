@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <returns>Bit count after adding new bits.</returns>
 		public long AddBits(uint[] data, bool invalidateChart)
 		{
-			int pointsAdded = jswhu(data, invalidateChart);
+			int pointsAdded = AddBlock(data, invalidateChart);
 			// Returned count is in uints, so total bits are 32 per value; the 32L literal keeps
 			// the multiply in long so large counts do not overflow int.
 			m_lBitCount = pointsAdded * 32L;
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="compactMemory">Whether to try to compact memory usage by removing (by default true)</param>
 		public void DeletePointsBeforeX(double xValue, bool compactMemory = true)
 		{
-			this.jswhx(xValue, compactMemory);
+			this.RemoveFromHead(xValue, CalculatePointsToDelete(xValue), compactMemory);
 		}
 		/// <summary>
 		/// Get samples per pixel gain between two X values.
@@ -885,7 +885,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		[Description("Series bools. Each uint contains 32 bits corresponding to bool.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public uint[][] Digits { set {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.jswhr(value, false); ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, ""); } }
+		public uint[][] Digits { set {if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed."); this.SetLockedBlocks(value, false); ExecPropertyChanged(this, this, 32u, ""); } }
 		private void AddBitToDrawData(ref bool lastValue, ref int arrayIndex, double pointGain, double x, bool value)
 		{
 			//when previous and current values are the same, only extend the current tick
@@ -1456,7 +1456,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		}
 		#endregion
 		#region [ DATA CURSOR ]
+		// The cursor interface takes the public point; the body (first commit) works on the engine's point.
 		PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat coordinate, out float distance)
+		{ ElvaRo.RenderingDefinitions.PointFloat c; PointDouble2D r = ycqvkRD(position.PointToPointRD(), cursor, out c, out distance); coordinate = c.PointRDToPoint(); return r; }
+		private PointDouble2D ycqvkRD(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat coordinate, out float distance)
 		{
 			distance = float.MaxValue;
 			if (!m_bEnableCursorTracking || !m_bVisible || this.m_lBitCount < 1)
@@ -1659,7 +1662,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// XMax is recomputed from the point count and the new frequency so the X range
 				// follows the timing change.
 				this.nauck.XMax = this.m_dFirstSampleTimeStamp + ((this.natwq - 1) / this.m_dSamplingFrequency);
-				ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 		/// <summary>
@@ -1674,7 +1677,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (m_bDisposeCompleted) throw new ObjectDisposedException("DigitalLineSeries", "This object instance has already been disposed.");
 				this.m_dFirstSampleTimeStamp = value;
 				this.nauck.XMax = this.m_dFirstSampleTimeStamp + ((this.natwq - 1) / this.m_dSamplingFrequency);
-				ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+				ExecPropertyChanged(this, this, 32u, "");
 			}
 		}
 		/// <summary>
@@ -1690,7 +1693,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (value != this.m_dDigitalLow)
 				{
 					this.m_dDigitalLow = value;
-					ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+					ExecPropertyChanged(this, this, 32u, "");
 				}
 			}
 		}
@@ -1707,7 +1710,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				if (value != this.m_dDigitalHigh)
 				{
 					this.m_dDigitalHigh = value;
-					ExecPropertyChanged(this, this, ElvaRo.WinForms.Charting.ChartUpdateFlags.STYLE, "");
+					ExecPropertyChanged(this, this, 32u, "");
 				}
 			}
 		}

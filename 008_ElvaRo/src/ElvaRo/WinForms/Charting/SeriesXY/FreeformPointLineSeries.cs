@@ -156,6 +156,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		internal List<LineRenderData> m_errorBarsY0 = new List<LineRenderData>();
 		[NonSerialized]
 		internal List<LineRenderData> m_errorBarsY1 = new List<LineRenderData>();
+		// Read and set by this class and declared in no part; 016's copy names them as in the comments.
+		[NonSerialized] internal int m_iNormalPointCount; // m_iPointCountHolder
+		[NonSerialized] internal int m_iErrorPointCount; // m_iErrorPointCountHolder
+		[NonSerialized] internal int m_uiMinNewDataVersionChange; // m_iLineLastRangeSeekStartPointIndex0
+		[NonSerialized] internal int m_uiDataVersionPrecBrConv; // m_iLineLastRangeSeekStartPointIndex1
+		[NonSerialized] internal int m_iLastDrawnPointIndex; // m_iPointsLastRangeSeekStartPointIndex0
+		[NonSerialized] internal int m_iLastDrawnErrorPointIndex; // m_iPointsLastRangeSeekStartPointIndex1
+		[NonSerialized] internal bool m_bHasDataBreaks; // a data break split the line (no 016 counterpart)
+		[NonSerialized] internal bool m_NeedsUpdate; // IndividualPointColoring changed (no 016 counterpart)
 		#endregion
 
 		#region Constructor
@@ -275,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			this.m_errorBarSettings = settings;
 
 			if (this.m_errorBarSettings != null) { this.m_errorBarSettings.ChangeParentChartNode(this); }
-			else if (m_bIsDestructing) { InstantiateErrorBarSettings(); }
+			else if (m_bReferenceValidOpenForUse) { InstantiateErrorBarSettings(); }
 		}
 		private void SetPointCountLimitEnabled(bool bEnable)
 		{
@@ -836,7 +845,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // In sweeping scroll mode past the axis maximum, the flag for index 0 is left false.
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bReplaceOldestPoints;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-            m_bDataChangedForPriceBand = true;
+            nauco = true;
             p_OnPointDataChanged();
 
             // invalidate
@@ -980,7 +989,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !bReplaceOldestPoints;
             m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-            m_bDataChangedForPriceBand = true;
+            nauco = true;
 
             // invalidate
             if (invalidateChart)
@@ -1170,10 +1179,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			FreeDrawData(false);
 
-            ExtensionsClass.DisposeAllAndClear<PointRenderData>(p_aVisibleDataPoints);
-            p_aVisibleDataPoints1.Clear();
-            ExtensionsClass.DisposeAllAndClear<PointRenderData>(p_aVisibleDataPoints_Grav);
-            p_aVisibleDataPoints_Grav1.Clear();
+            ExtensionsClass.DisposeAllAndClear<gtayy>(nauiq);
+            nauir.Clear();
+            ExtensionsClass.DisposeAllAndClear<gtayy>(nauiu);
+            nauiv.Clear();
             if (m_errorBarsX0 != null) { m_errorBarsX0.Clear(); }
             if (m_errorBarsX1 != null) { m_errorBarsX1.Clear(); }
             if (m_errorBarsY0 != null) { m_errorBarsY0.Clear(); }
@@ -1217,7 +1226,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return p_solveNearestPointLimitedToStackSegment(mouseXValue, mouseYValue, out nearestPointXValue, out nearestPointYValue, out nearestIndex, this.m_pointsType, this.m_aPoints, this.m_aPointsWithErrors, !interpolateOnLine, null);
             }
-            return p_SolveNearestDataPoint(mouseXValue, mouseYValue, out nearestPointXValue, out nearestPointYValue, out nearestIndex, this.m_pointsType, this.m_aPoints, this.m_aPointsWithErrors);
+            return FindNearestPointByValue(mouseXValue, mouseYValue, out nearestPointXValue, out nearestPointYValue, out nearestIndex, this.m_pointsType, this.m_aPoints, this.m_aPointsWithErrors);
         }
 
         /// <summary> Gets nearest data point for correspondingvalue for axes. 
@@ -1229,7 +1238,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <param name="nearestIndex"> Index of nearest visible point.</param>
         public bool SolveNearestDataPointByValue(double xValue, double yValue, out double nearestPointXValue, out double nearestPointYValue, out int nearestIndex)
         {
-            return p_SolveNearestDataPoint(xValue, yValue, out nearestPointXValue, out nearestPointYValue, out nearestIndex, this.m_pointsType, this.m_aPoints, this.m_aPointsWithErrors);
+            return FindNearestPointByValue(xValue, yValue, out nearestPointXValue, out nearestPointYValue, out nearestIndex, this.m_pointsType, this.m_aPoints, this.m_aPointsWithErrors);
         }
 
         /// <summary> Gets nearest point of the stack. That is the same segment as will potentially be the closest point. </summary>
@@ -1583,9 +1592,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return rlist;
             }
 
-            if (this.m_axisX.HasScaleBreaks())
+            if (this.m_axisX.HasScales())
             {
-                ScaleBreak sb = m_axisX.p_GetContainingBreak(x);
+                ScaleBreak sb = m_axisX.GetScaleBreakByAxisValue(x);
                 bool visible = true;
                 if (sb != null)
                 {
@@ -1804,12 +1813,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // On the first pass over a scale-broken X axis, the current segment's bounds, scale
             // and value range replace the whole-axis ones.
-            if (iPass == 0 && this.m_axisX.PrepareScaleBreakPass(iPass) && this.m_axisX.m_segmentScaler != null && this.m_axisX.m_currentSegment != null)
+            if (iPass == 0 && this.m_axisX.IsBrokenScale(iPass) && this.m_axisX.m_measureInfo != null && this.m_axisX.m_currentSegment != null)
             {
                 bUseSegment = true;
                 AxisXMin = this.m_axisX.m_currentSegment.oqoit.Left;
                 AxisXMax = this.m_axisX.m_currentSegment.oqoit.Right;
-                scaleX = this.m_axisX.m_segmentScaler.Transform.Scale;
+                scaleX = this.m_axisX.m_measureInfo.vumtb.wpasf;
                 AxisXSize = this.m_axisX.m_currentSegment.oqoit.Width;
                 fXMin = this.m_axisX.m_currentSegment.oqoio;
                 fXMax = this.m_axisX.m_currentSegment.oqoip;
@@ -1836,14 +1845,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 iStartIndex = m_iIndexOfFirstPointInArray;
                 if (iPass == 0)
                 {
-                    foreach (PointRenderData renderData in p_aVisibleDataPoints)
+                    foreach (gtayy renderData in nauiq)
                     {
-                        renderData.Clear();
+                        renderData.jdtsl();
                     }
                 }
                 else
                 {
-                    LineRenderData.Dispose(p_aVisibleDataPoints1);
+                    LineRenderData.Dispose(nauir);
                 }
                 
                 m_stat.XMax = double.MinValue;
@@ -1895,7 +1904,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Initialize the point array
-            bool arraysRequireBroken = p_arraysRequireBroken();
+            bool arraysRequireBroken = IsDataBreakingEnabled();
             ElvaRo.RenderingDefinitions.PointFloat[] aPointVisible = null;
             int[] tmpArray = null;
             int[] tmpArray2 = null;
@@ -1981,7 +1990,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // The modulo lets the limited ring buffer wrap. With count 5 and oldest point at
                 // index 3, i = 0..4 visits 3, 4, 0, 1, 2, which is oldest to newest.
                 iPointIndex = (i + iStartIndex) % m_iPointCount;
-                m_iCurrentPointIndex = iPointIndex;
+                nauci = iPointIndex;
 
                 if (iPointIndex < arrayLen)
                 {
@@ -2001,7 +2010,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     bool dataBreakCondition = false;
 
-                    if (this.m_dataBreaking.m_bStopAllPointChecks)
+                    if (this.m_dataBreaking.m_bNaNValue)
                     {
                         if ( ChartTools.IsNaN(pointX) || ChartTools.IsNaN(pointY) )
                             dataBreakCondition = true;
@@ -2134,10 +2143,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                     // These coordinate extremes only widen. They accumulate across calls until
                     // something outside this method resets them.
-                    if (currValPointX < m_fCoordMinX) { m_fCoordMinX = currValPointX; }
-                    if (m_fCoordMaxX < currValPointX) { m_fCoordMaxX = currValPointX; }
-                    if (currValPointY < m_fCoordMinY) { m_fCoordMinY = currValPointY; }
-                    if (m_fCoordMaxY < currValPointY) { m_fCoordMaxY = currValPointY; }
+                    if (currValPointX < m_fCoordXMin) { m_fCoordXMin = currValPointX; }
+                    if (m_fCoordXMax < currValPointX) { m_fCoordXMax = currValPointX; }
+                    if (currValPointY < m_fCoordYMin) { m_fCoordYMin = currValPointY; }
+                    if (m_fCoordYMax < currValPointY) { m_fCoordYMax = currValPointY; }
 
                     if (0 == aPointVisibleLen)
                     {
@@ -2183,22 +2192,22 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             else
                 m_stat.StatDataValid = false;
 
-            m_fMaxX = fXMax;
+            nauiy = fXMax;
 
             if (bLogX)
             {
                 if (reverseX)
-                    LastDrawnXValueCoord = (float)(AxisXMax - (this.m_axisX.GetLogValue(fXMax) - dXLogMin) * (AxisXSize - 1) / (dXLogMax - dXLogMin));
+                    naucq = (float)(AxisXMax - (this.m_axisX.GetLogValue(fXMax) - dXLogMin) * (AxisXSize - 1) / (dXLogMax - dXLogMin));
                 else
-                    LastDrawnXValueCoord = (float)(AxisXMin + (this.m_axisX.GetLogValue(fXMax) - dXLogMin) * (AxisXSize - 1) / (dXLogMax - dXLogMin));
+                    naucq = (float)(AxisXMin + (this.m_axisX.GetLogValue(fXMax) - dXLogMin) * (AxisXSize - 1) / (dXLogMax - dXLogMin));
             }
             else if (reverseX)
             {
-                LastDrawnXValueCoord = (float)(AxisXMax - (fXMax - fXMin) * scaleX);
+                naucq = (float)(AxisXMax - (fXMax - fXMin) * scaleX);
             }
             else
             {
-                LastDrawnXValueCoord = (float)(AxisXMin + (fXMax - fXMin) * scaleX);
+                naucq = (float)(AxisXMin + (fXMax - fXMin) * scaleX);
             }
 
             // Density calculation of the line, points per pixel resolution.
@@ -2300,14 +2309,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     scaleY = (yHeight - 1f) / (axisYMaximum - axisYMinimum);
                 }
 
-                bool bSegmentPass = m_axisX.PrepareScaleBreakPass(pass);
+                bool bSegmentPass = m_axisX.IsBrokenScale(pass);
                 // Segment bounds replace the whole-axis mapping only when scale break segments
                 // actually exist.
-                if (pass == 0 && m_axisX.m_segments != null && 0 < m_axisX.m_segments.Count && m_axisX.m_currentSegment != null && m_axisX.m_segmentScaler != null)
+                if (pass == 0 && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count && m_axisX.m_currentSegment != null && m_axisX.m_measureInfo != null)
                 {
                     axisXMin = m_axisX.m_currentSegment.oqoit.Left;
                     axisXMax = m_axisX.m_currentSegment.oqoit.Right;
-                    scaleX = m_axisX.m_segmentScaler.Transform.Scale;
+                    scaleX = m_axisX.m_measureInfo.vumtb.wpasf;
                     axisXSize = m_axisX.m_currentSegment.oqoit.Width;
                     xMin = m_axisX.m_currentSegment.oqoio;
                     xMax = m_axisX.m_currentSegment.oqoip;
@@ -2327,11 +2336,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     startIndex = m_iIndexOfFirstPointInArray;
                     if (pass == 0)
                     {
-                        ExtensionsClass.DisposeAllAndClear<PointRenderData>(p_aVisibleDataPoints_Grav);
+                        ExtensionsClass.DisposeAllAndClear<gtayy>(nauiu);
                     }
                     else
                     {
-                        LineRenderData.Dispose(p_aVisibleDataPoints_Grav1);
+                        LineRenderData.Dispose(nauiv);
                     }
                     // The limited ring resets X and Y statistics here only when the line is
                     // hidden. When the line is visible, the line export has already restarted
@@ -2393,12 +2402,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 float axisXMaxCoord = (float)axisXMax;
                 double axisYSizeCorrected = yHeight - 1d;
 
-                if (!p_arraysRequireBroken())
+                if (!IsDataBreakingEnabled())
                 {
                     // Without data breaks, each index maps to its own output slot, so the loop can
                     // run in parallel. With breaks, the sequential loop compacts skipped points
                     // through coordCount.
-                    Parallel.For(0, pointCount, ParallelSettings.Options, (index) =>
+                    Parallel.For(0, pointCount, SM.DefaultParallelOptions, (index) =>
                     {
                         int arrayIndex = (index + startIndex) % m_iPointCount;
                         double valueX, valueY;
@@ -2490,7 +2499,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             }
                         }
 
-                        if (m_dataBreaking.m_bStopAllPointChecks)
+                        if (m_dataBreaking.m_bNaNValue)
                         {
                             if (ChartTools.IsNaN(valueX) || ChartTools.IsNaN(valueY))
                             {
@@ -2608,12 +2617,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 fYScale = (fHeightDimensionInUse - 1f) / (fYMaximum - fYMinimum);
             }
 
-            this.m_axisX.PrepareScaleBreakPass(iPass);
-            if (iPass == 0 && this.m_axisX.m_segments != null && 0 < this.m_axisX.m_segments.Count && this.m_axisX.m_currentSegment != null && this.m_axisX.m_segmentScaler != null)
+            this.m_axisX.IsBrokenScale(iPass);
+            if (iPass == 0 && this.m_axisX.m_listScaleBreaks != null && 0 < this.m_axisX.m_listScaleBreaks.Count && this.m_axisX.m_currentSegment != null && this.m_axisX.m_measureInfo != null)
             {
                 fXAxisMin_Normal = this.m_axisX.m_currentSegment.oqoit.Left;
                 fXAxisMax_Normal = this.m_axisX.m_currentSegment.oqoit.Right;
-                fXScale = this.m_axisX.m_segmentScaler.Transform.Scale;
+                fXScale = this.m_axisX.m_measureInfo.vumtb.wpasf;
                 fXAxisSize_Normal = this.m_axisX.m_currentSegment.oqoit.Width;
                 fXMin = this.m_axisX.m_currentSegment.oqoio;
                 fXMax = this.m_axisX.m_currentSegment.oqoip;
@@ -2813,7 +2822,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 xRangeMax = segment.oqoip;
             }
 
-            int segmentpoints = p_getPointCount();
+            int segmentpoints = GetPointCount();
             int coordResultIndex = 0;
 			if(interpolate)
 			{
@@ -2844,7 +2853,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         p0 = GetPoint(lsrLineCoordSolve.MinIndex - 1);
                         p1 = GetPoint(lsrLineCoordSolve.MinIndex);
 
-                        p_calculateXYCoords(p0, p1, m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
+                        CalculateStepLine(p0.ToRenderPointDouble(), p1.ToRenderPointDouble(), m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
                         
                         if ((-1f < dAngle && dAngle < 1f))
                         {
@@ -2872,7 +2881,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         p0 = GetPoint(ii);
                         p1 = GetPoint(ii + 1);
 
-                        p_calculateXYCoords(p0, p1, m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
+                        CalculateStepLine(p0.ToRenderPointDouble(), p1.ToRenderPointDouble(), m_bContinuousOverScaleBreak, out dAngle, out y2_y1Zoomed, out x1, out x2, out y2_Zoomed, out y1_Zoomed, segment);
                         if ((-1f < dAngle && dAngle < 1f))
                         {
                             coordResultIndex = (int)(y1_Zoomed + (x2 - xCoord) / dAngle * y2_y1Zoomed);
@@ -3251,8 +3260,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (dc.m_bSnapToNearestDataPoint || !m_bLineVisible)
                 return this.SolveNearestDataPoint((int)startPoint.X, (int)startPoint.Y, out output_pt);
 
-            int segmentIndex = m_axisX.CoordToSegmentIndex(startPoint.X);
-            XAxisSegment segment = m_axisX.GetSegmentAtCoord((int)startPoint.X, (int)startPoint.Y, segmentIndex, false);
+            int segmentIndex = m_axisX.GetAreaIndexOfCoordF(startPoint.X);
+            XAxisSegment segment = m_axisX.GetWhichAxisAreaContainThisPoint((int)startPoint.X, (int)startPoint.Y, segmentIndex, false);
             if (segment == null)
             {
                 output_pt = new PointFloat(float.NaN, float.NaN);
@@ -3267,7 +3276,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             double yMinimum = m_axisY.m_dMinimum;
             double yMaximum = m_axisY.m_dMaximum;
             bool breakingEnabled = m_dataBreaking != null && m_dataBreaking.m_bEnabled;
-            bool breakOnNaN = breakingEnabled && m_dataBreaking.m_bStopAllPointChecks;
+            bool breakOnNaN = breakingEnabled && m_dataBreaking.m_bNaNValue;
             double breakValue = breakingEnabled ? m_dataBreaking.m_dValue : 0;
             // Each iteration considers the segment from the previous point to this one, so the
             // loop starts at 1.
@@ -3343,7 +3352,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 bool onSegment;
                 // p_getDistance may lower minDist for the segment from prev to curr. If it does
                 // not improve, the earlier minimum is restored.
-                p_getDistance(startPoint, ref minDist, ref nearestCoord, ref nearestPoint, prevX, prevY, currX, currY, segment, m_bLimitYToStackSegment, out onSegment, false);
+                var nearestPointRD = nearestPoint.ToRenderPointDouble(); GetPointDistSq(startPoint.PointToPointRD(), ref minDist, ref nearestCoord, ref nearestPointRD, prevX, prevY, currX, currY, segment, m_bLimitYToStackSegment, out onSegment, false); nearestPoint = nearestPointRD.ToChartPointDouble();
                 if (minDist < previousMinDist)
                 {
                     if (nearestPoint.m_X == prevX && nearestPoint.m_Y == prevY)

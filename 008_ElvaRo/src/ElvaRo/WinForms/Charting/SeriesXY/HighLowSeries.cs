@@ -85,8 +85,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 m_title.m_fontRef.Dispose();
             }
-            m_title.m_oLockFont = LockFactory.CreateLock(LockKind.Font);
-            m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_oLockFont, m_title);
+            m_title.m_font = global::gtaxq.uwaha(global::gtaxp.mytnx);
+            m_title.m_fontRef = ChartExtensions.ToFont(m_title.m_font, m_title);
 
             ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
@@ -98,10 +98,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_title.HorizontalAlign = m_title.m_enumHorizAlign;
             m_title.VerticalAlign = m_title.m_enumVertAlign;
             m_title.Font = m_title.m_fontRef;
-            m_title.Color = ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color);
-
-            // Published only after all title fields and their dependency values are set.
-            SetCurrentValue(TitleProperty, m_title); // Calls dependency object's SetCurrentValue.
+            m_title.Color = ChartExtensions.ToColor(m_title.m_color);
         }
 
         // PointStyleHigh default setup
@@ -153,11 +150,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_lineStyleLow.m_enumAntiAliasing = LineAntialias.Normal;
             ChartTools.AssignColor(ref m_lineStyleLow.natja, ColorRD.Red, ref m_lineStyleLow.m_colorUI);
             #endregion
-
-            // Set current value to constructed attribs
-            m_lineStyleLow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleLow.m_dWidth);
-            m_lineStyleLow.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleLow.m_enumAntiAliasing);
-            m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_lineStyleLow.natja));
 
             // Set current value of dependency property LineStyleLow too
             SetCurrentValue(LineStyleLowProperty, m_lineStyleLow);
@@ -239,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (value != null)
             {
-                value.HandleOwnerPropertyChanged(this);
+                value.ChangeParentChartNode(this);
             }
             else
             {
@@ -250,13 +242,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Native Set for LineStyleLow property.
         private void SetLineStyleLow(LineStyle value)
         {
-            ChartNode.SetPropertyValue(ref m_lineStyleLow, value, this, CreateLineStyleLow);
+            // 016 ChartNode.SetMember: the old member is disposed when another replaces it; null creates the default.
+            if (m_lineStyleLow != null && !object.ReferenceEquals(m_lineStyleLow, value)) { m_lineStyleLow.Dispose(); }
+            m_lineStyleLow = value;
+            if (value != null) { value.ChangeParentChartNode(this); } else { CreateLineStyleLow(); }
         }
 
         // Native Set for PointStyleLow property.
         private void SetPointStyleLow(PointShapeStyle value)
         {
-            ChartNode.SetPropertyValue(ref m_pointStyleLow, value, this, CreatePointStyleLow);
+            // 016 ChartNode.SetMember: the old member is disposed when another replaces it; null creates the default.
+            if (m_pointStyleLow != null && !object.ReferenceEquals(m_pointStyleLow, value)) { m_pointStyleLow.Dispose(); }
+            m_pointStyleLow = value;
+            if (value != null) { value.ChangeParentChartNode(this); } else { CreatePointStyleLow(); }
         }
 
         // Native Set for PointStyleHigh property.
@@ -266,7 +264,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (value != null)
             {
-                value.HandleOwnerPropertyChanged(this);
+                value.ChangeParentChartNode(this);
             }
             else
             {
@@ -288,10 +286,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Call DependencyObject.SetCurrentValue() to avoid the precedence calculations of binding/animations
             // and to change the PropertyChanged() ONLY for the property changed handlers.
             SetCurrentValue(PointsProperty, clearPoints);
-
-            // Set after Points is replaced, so it publishes the count left by PointsChanged, which
-            // is 0.
-            SetCurrentValue(PointCountProperty, m_iPointCount);
         }
 
         /// <summary>
@@ -350,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
 
-            lock (m_oLockPoints)
+            lock (m_lockPointsChanged)
             {
                 bool sweepingPastMaximum;
 
@@ -378,7 +372,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                         catch (OutOfMemoryException ex)
                         {
-                            m_Chart.ReportMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
+                            m_Chart.ReportChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory when adding points.", ex.StackTrace, false, ex);
                         }
                     }
                     Array.Copy(m_points, newPoints, m_iPointCount);
@@ -402,7 +396,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
 
                 sweepingPastMaximum = false;
-                if (ChartControl.IsValid(m_Chart, false) && m_axisX != null)
+                if (ChartExtensions.IsValid(m_Chart, false) && m_axisX != null)
                 {
                     // In sweeping scroll mode with the scroll position past the axis maximum, flag
                     // 0 is left false. Flag 1 and m_bPointsChanged are set on every change.
@@ -553,7 +547,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             HighLowSeries obj = (HighLowSeries)d;
             LineStyle value = (LineStyle)e.NewValue;
             if (Object.ReferenceEquals(obj.m_lineStyle, value)) return;
-            ChartNode.SetPropertyValue(ref obj.m_lineStyle, value, obj, obj.CreateLineStyleHigh);
+            if (obj.m_lineStyle != null && !object.ReferenceEquals(obj.m_lineStyle, value)) { obj.m_lineStyle.Dispose(); }
+            obj.m_lineStyle = value;
+            if (value != null) { value.ChangeParentChartNode(obj); } else { obj.CreateLineStyleHigh(); }
             obj.InvalidateChart(BufferSwapWaitTime, null);
         }
 

@@ -76,6 +76,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal bool m_bPointsVisibleLow;
         internal bool m_bPointsVisibleHigh;
         internal LineStyle m_lineStyleLow;
+        // Read and set by this class's first-commit code and declared in no part; 016's copy names them as in the comments.
+        [NonSerialized] internal int m_iDrawStartIndex; // m_iPointsLastRangeSeekStartPointIndex0
+        [NonSerialized] internal int m_iDrawStartIndexSecondary; // m_iPointsLastRangeSeekStartPointIndex1
+        [NonSerialized] internal int m_iScrollSegmentIndex; // m_iLineLastRangeSeekStartPointIndex0
+        [NonSerialized] internal int m_iScrollSegmentIndexSecondary; // m_iLineLastRangeSeekStartPointIndex1
+        [NonSerialized] internal int m_iDrawnGraphSegmHash = -1; // m_iNextContinuousLinePointIndex
+        [NonSerialized] internal object m_lock_access_to_coords = new object(); // m_lockCursorResolverData
+        [NonSerialized] internal bool mbPalettedMultiColoring; // IndividualPointColoring changed (no 016 counterpart)
         [NonSerialized]
         internal float m_fLastCursorX;
         [NonSerialized]
@@ -177,7 +185,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             axisYRef = axisY;
             axisXRef = axisX;
-            Construct(owner);
+            UpdateAxisIndexes(owner);
         }
 
 		#endregion --- End of Public Constructors ---
@@ -272,8 +280,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if(m_title.m_fontRef != null)
 				m_title.m_fontRef.Dispose();
             
-            m_title.m_fontDescriptor = FontDescriptorFactory.Create(FontDescriptorPreset.Default);
-            m_title.m_fontRef = ChartRenderHelper.CreateFont(m_title.m_fontDescriptor, m_title);
+            m_title.m_font = global::gtaxq.uwaha(global::gtaxp.mytnx);
+            m_title.m_fontRef = ChartExtensions.ToFont(m_title.m_font, m_title);
             
 			ChartTools.AssignColor(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 		}
@@ -327,8 +335,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Chooses the neighbour that lies on the cursor's side of the nearest point. A
                 // reversed X axis flips which side leads toward lower indices.
                 bool searchTowardsZeroIndex = (solveResultY.NearestX < screenX && axisXRef.m_bReversed) || (screenX < solveResultY.NearestX && !axisXRef.m_bReversed);
-                int segmentIndex = axisXRef.GetSegmentIndex(screenX);
-                SegmentRectangle segmentRect = axisXRef.GetSegmentRectangle((int)screenX, 0, segmentIndex, true);
+                int segmentIndex = axisXRef.GetAreaIndexOfCoordF(screenX);
+                Lcal segmentRect = axisXRef.GetWhichAxisAreaContainThisPoint((int)screenX, 0, segmentIndex, true);
 
                 if (searchTowardsZeroIndex)
                 {
@@ -346,12 +354,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         double px, pyLow, pyHigh;
                         HighLowXYY_GetXAndY(leftIndex, out px, out pyLow, out pyHigh);
-                        nearestXLeft = axisXRef.XToCanvasX(px, false, segmentRect);
+                        nearestXLeft = axisXRef.ValueToCoordF(px, false, segmentRect);
                         float lowLeft = axisYRef.ValueToCoord(pyLow);
                         float highLeft = axisYRef.ValueToCoord(pyHigh);
 
                         HighLowXYY_GetXAndY(leftIndex + 1, out px, out pyLow, out pyHigh);
-                        nearestXRight = axisXRef.XToCanvasX(px, false, segmentRect);
+                        nearestXRight = axisXRef.ValueToCoordF(px, false, segmentRect);
                         float lowRight = axisYRef.ValueToCoord(pyLow);
                         float highRight = axisYRef.ValueToCoord(pyHigh);
 
@@ -378,12 +386,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     double px, pyLow, pyHigh;
                     HighLowXYY_GetXAndY(index, out px, out pyLow, out pyHigh);
-                    nearestXLeft = axisXRef.XToCanvasX(px, false, segmentRect);
+                    nearestXLeft = axisXRef.ValueToCoordF(px, false, segmentRect);
                     float lowLeft = axisYRef.ValueToCoord(pyLow);
                     float highLeft = axisYRef.ValueToCoord(pyHigh);
 
                     HighLowXYY_GetXAndY(index + 1, out px, out pyLow, out pyHigh);
-                    nearestXRight = axisXRef.XToCanvasX(px, false, segmentRect);
+                    nearestXRight = axisXRef.ValueToCoordF(px, false, segmentRect);
                     float lowRight = axisYRef.ValueToCoord(pyLow);
                     float highRight = axisYRef.ValueToCoord(pyHigh);
 
@@ -468,7 +476,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // A null fill is replaced with a new default only when auto-creation is enabled.
             if(m_fill != null)
                 m_fill.ChangeParentChartNode(this);
-            else if (m_bAutoCreateFill)
+            else if (m_bReferenceValidOpenForUse)
                 CreateFill();
         }
         #endregion
@@ -518,7 +526,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             DrawData.DisposeAndNull(ref D2DPath_lowLineSegm_AlignedForLegend);
             DrawData.DisposeAndNull(ref D2DBitmap_highend);
             DrawData.DisposeAndNull(ref D2DBitmap_lowend);
-            DrawData.Dispose(m_legendFillPath);
+            DrawData.Dispose(nauis);
             DrawData.Dispose(D2DBitmap_highend_reverse);
             DrawData.Dispose(D2DBitmap_lowend_reverse);
 
@@ -526,18 +534,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // alive. Paths still held without a live renderer are reported instead.
             if (ChartExtensions.IsValid(this.m_ptrRefToOldOrOwnerGraphics, false) && this.m_ptrRefToOldOrOwnerGraphics.m_rd != null)
             {
-                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_highPoints);
-                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DrawMesh(ref D2DVertexBuffer_lowPoints);
+                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DisposeVertexBuffer(ref D2DVertexBuffer_highPoints);
+                this.m_ptrRefToOldOrOwnerGraphics.m_rd.DisposeVertexBuffer(ref D2DVertexBuffer_lowPoints);
             }
             else if (IsFillOrLineD2DPathInUse())
             {
-                LightningChart.ThrowPropertyAccessException(1, true);
+                LightningChart.ibimw(1, true);
             }
             ReleaseRenderingRegisteredResourcesFromFillAndLineStructures();
 
             this.D2DVertexBuffer_highPoints = null;
             this.D2DVertexBuffer_lowPoints = null;
-            this.m_legendFillPath = null;
+            this.nauis = null;
             this.D2DBitmap_highend_reverse = null;
             this.D2DBitmap_lowend_reverse = null;
 
@@ -556,15 +564,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 antialiasUsed = true;
             }
             else if (this is AreaSeries && m_fill != null
-                     && !(m_fill.m_enumStyle == RectFillStyle.ColorOnly && m_fill.m_enumGradientFillType == GradientFillType.Off))
+                     && !(m_fill.m_enumStyle == RectFillStyle.ColorOnly && m_fill.m_enumGradientFillType == GradientFill.Solid))
             {
                 antialiasUsed = true;
             }
             else if (this is HighLowSeries && m_fill != null)
             {
                 if (m_fill.m_enumStyle == RectFillStyle.ColorOnly
-                    && (m_fill.m_enumGradientFillType == GradientFillType.Off || m_fillReverse.m_enumStyle == RectFillStyle.ColorOnly))
-                    antialiasUsed = m_fillReverse.m_enumGradientFillType != GradientFillType.Off;
+                    && (m_fill.m_enumGradientFillType == GradientFill.Solid || m_fillReverse.m_enumStyle == RectFillStyle.ColorOnly))
+                    antialiasUsed = m_fillReverse.m_enumGradientFillType != GradientFill.Solid;
                 else
                     antialiasUsed = true;
             }
@@ -583,15 +591,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bool fillOrLinePathInUse = false;
             if (m_fill != null)
             {
-                fillOrLinePathInUse = (m_fill.D2DPath_fillarea != null || m_fill.D2DPath_line != null);
+                fillOrLinePathInUse = (m_fill.m_brush != null || m_fill.m_brushGradient != null);
             }
             if (m_fillReverse != null)
             {
-                fillOrLinePathInUse |= (m_fillReverse.D2DPath_fillarea != null || m_fillReverse.D2DPath_line != null);
+                fillOrLinePathInUse |= (m_fillReverse.m_brush != null || m_fillReverse.m_brushGradient != null);
             }
             if (m_fillLegendIcon != null)
             {
-                fillOrLinePathInUse |= (m_fillLegendIcon.D2DPath_fillarea != null || m_fillLegendIcon.D2DPath_line != null);
+                fillOrLinePathInUse |= (m_fillLegendIcon.m_brush != null || m_fillLegendIcon.m_brushGradient != null);
             }
             if (D2DVertexBuffer_highPoints != null)
             {
@@ -617,7 +625,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 fillOrLinePathInUse = true;
             }
-            if (m_legendFillPath != null)
+            if (nauis != null)
             {
                 fillOrLinePathInUse = true;
             }
@@ -771,7 +779,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // A draw index of -1 means the next draw restarts from a seek. Otherwise drawing
                 // resumes just after the last drawn point, which supports incremental scroll
                 // drawing.
-                if (m_iDrawIndex == -1)
+                if (nauii == -1)
                 {
                     rangeStartX = Math.Max(rangeStartX, m_dLastDrawnX);
                     int searchStartIndex = m_iDrawStartIndex;
@@ -781,7 +789,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else
                 {
-                    startIndex = m_iDrawIndex + 1;
+                    startIndex = nauii + 1;
                 }
 
                 // The start index is moved back by the curve subdivision count, so that curve
@@ -793,7 +801,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
                 // With autorange margins the start is re-sought from minX. One point of slack is
                 // kept before the current start.
-                if (axisXRef.HasOwnOrSharedAutorangeMarigns(segmentIndex))
+                if (axisXRef.IsBrokenScale(segmentIndex))
                     startIndex = SeekVisibleRangeStartPointIndex(minX, 0 < startIndex ? startIndex - 1 : 0);
 
                 if (startIndex < 0)
@@ -824,7 +832,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 int count = 0;
                 double yMinFound = double.MaxValue;
                 double yMaxFound = double.MinValue;
-                UpdateVisibleYRange(this, ref yMinFound, ref yMaxFound, m_iPointCount - 1);
+                UpdateStatisticsFromReader(this, ref yMinFound, ref yMaxFound, m_iPointCount - 1);
 
                 int drawnPointCount = 0;
                 bool stoppedAtMaxX = false;
@@ -833,8 +841,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     yLow = baseValue;
                 float prevCoordX = 0;
                 double yPixelSpan = graphHeight - 1d;
-                bool dataBreakingActive = IsDataBreakingActive();
-                bool breakOnNaN = dataBreakingActive && m_dataBreaking.m_bEnabled;
+                bool dataBreakingActive = IsDataBreakingEnabled();
+                bool breakOnNaN = dataBreakingActive && m_dataBreaking.m_bNaNValue;
 
                 for (int i = startIndex; i < m_iPointCount; i++)
                 {
@@ -921,8 +929,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         m_stat.VisibleXMax = m_points[i - 1].X;
                         m_dLastDrawnX = m_points[i - 1].X;
-                        m_fLastDrawnCoordX = prevCoordX;
-                        m_iDrawIndex = i - 1;
+                        nauiz = prevCoordX;
+                        nauii = i - 1;
                         stoppedAtMaxX = true;
                         break;
                     }
@@ -954,8 +962,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (m_iPointCount > 0 && !stoppedAtMaxX)
                 {
                     m_dLastDrawnX = m_points[m_iPointCount - 1].X;
-                    m_fLastDrawnCoordX = prevCoordX;
-                    m_iDrawIndex = m_iPointCount - 1;
+                    nauiz = prevCoordX;
+                    nauii = m_iPointCount - 1;
                 }
                 m_stat.VisibleYMax = yMaxFound;
                 m_stat.VisibleYMin = yMinFound;
@@ -1019,7 +1027,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             for (int i = 0; i < paths.Count; i++)
             {
                 DrawData path = paths[i];
-                if (m_ptrRefToOldOrOwnerGraphics.m_rd.xwzef(path, out coord))
+                if (m_ptrRefToOldOrOwnerGraphics.m_rd.GetFirstXCoord(path, out coord))
                 {
                     if (seekMinimum && coord < minCoord)
                     {
@@ -1130,7 +1138,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             lock (m_lock_access_to_coords)
             {
                 // A screen X outside every X-axis segment gives NoPointsFound.
-                segmentIndex = axisXRef.GetSegmentIndex(x);
+                segmentIndex = axisXRef.GetAreaIndexOfCoordF(x);
                 if (segmentIndex < 0)
                 {
                     return new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
@@ -1742,7 +1750,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		internal override bool ChangeParentChartNode(IChartNodeInt parentObject)
 		{
-			if (m_bIsRemoved)
+			if (m_bDisposeCompleted)
 			{
 				return false;
 			}
@@ -1784,7 +1792,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
 		{
             if (useDIP)
-                UserInteractiveObject.DipCoordsToIntPx(ref x, ref y);
+                UserInteractiveObject.DipToPixels(ref x, ref y);
             if (!SeriesBaseXY.IsCoordinateTestableIfNotNull(x, y, axisXRef))
             {
                 return false;
@@ -1808,8 +1816,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (view != null && ChartExtensions.IsValid(m_ptrRefToOldOrOwnerGraphics, false))
             {
                 // Positions outside the view margins never hit.
-                if (y < view.m_iMarginTop || m_ptrRefToOldOrOwnerGraphics.m_iClientHeight - view.m_iMarginBottom < y
-                    || x < view.m_iMarginLeft || m_ptrRefToOldOrOwnerGraphics.m_iClientWidth - view.m_iMarginRight < x)
+                if (y < view.m_iMarginTop || m_ptrRefToOldOrOwnerGraphics.lmtcs - view.m_iMarginBottom < y
+                    || x < view.m_iMarginLeft || m_ptrRefToOldOrOwnerGraphics.lmtct - view.m_iMarginRight < x)
                     return false;
             }
 
@@ -1985,8 +1993,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     {
                         if (ChartExtensions.IsValid(m_ptrRefToOldOrOwnerGraphics, false))
                         {
-                            m_ptrRefToOldOrOwnerGraphics.OnDisplayErrMsg(MessageSeverity.RecoverableError,
-                                MessageType.MemoryAllocationError, this, LocalizedStrings.GetString(10326), ex.StackTrace,
+                            m_ptrRefToOldOrOwnerGraphics.ReportChartMessage(MessageSeverity.RecoverableError,
+                                MessageType.MemoryAllocationError, this, gtbbp.ljpln(10326), ex.StackTrace,
                                 false, ex);
                         }
                         return;
@@ -2008,15 +2016,15 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Stored indices still refer to the old array positions, so they are shifted by
                 // the number of dropped points. Anything that now falls before the new start
                 // becomes -1, meaning none.
-                m_iTrackedPointIndex -= firstIndex;
-                if (m_iTrackedPointIndex < -1)
-                    m_iTrackedPointIndex = -1;
+                nauci -= firstIndex;
+                if (nauci < -1)
+                    nauci = -1;
 
                 // A draw index of -1 makes GetDrawGraphArray seek its start point again, instead
                 // of continuing from the last drawn index.
-                m_iDrawIndex -= firstIndex;
-                if (m_iDrawIndex < -1)
-                    m_iDrawIndex = -1;
+                nauii -= firstIndex;
+                if (nauii < -1)
+                    nauii = -1;
             }
         }
 
@@ -2031,7 +2039,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // In scroll mode all draw data lives in a single group at index 0, which is created on
             // first use.
-            if (axisXRef.m_enumScrollMode != AxisXScrollMode.None)
+            if (axisXRef.m_enumScrollMode != XAxisScrollMode.None)
             {
                 if (m_fillSegments.Count < 1)
                     m_fillSegments.Add(new SegmentPathGroup(axisXRef.m_currentSegmentRect));
@@ -2245,21 +2253,45 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return m_lineStyleLow.natja;
         }
 
+        // 016 SeriesBaseXY.IsClipAreaOverlapping under the caller's name (no 008/011 piece holds it): true when the
+        // position's X or Y value lies in one of the series' clip areas.
+        private bool IsCursorSuppressedAt(PointFloat point, out ClipArea clipArea)
+        {
+            double valueX;
+            axisXRef.CoordToValuePx((int)point.X, out valueX, false);
+            double valueY;
+            axisYRef.CoordToValue(point.Y, out valueY);
+            if (m_aClipAreas != null)
+            {
+                for (int i = 0; i < m_aClipAreas.Count; i++)
+                {
+                    ClipArea area = m_aClipAreas[i];
+                    if ((area.m_ClipDirection == ClipDirection.X && area.m_Begin <= valueX && valueX <= area.m_End) || (area.m_ClipDirection == ClipDirection.Y && area.m_Begin <= valueY && valueY <= area.m_End))
+                    {
+                        clipArea = area;
+                        return true;
+                    }
+                }
+            }
+            clipArea = new ClipArea(double.NaN, double.NaN, 0, ClipDirection.None);
+            return false;
+        }
+
         PointDouble2D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position,
             ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, 
             out ElvaRo.WinForms.Charting.PointFloat graphicsPosition, out float displayY)
         {
             displayY = float.MaxValue;
-            graphicsPosition = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            graphicsPosition = new PointFloat(float.NaN, float.NaN);
             PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
             LineSeriesCoordinateSolveResult yCoordAtScreenX = this.SolveYCoordAtXCoord(position.X, false);
 
-            int segmentIndex = axisXRef.GetSegmentIndex(position.X);
-            SegmentRectangle segmentRect = axisXRef.GetSegmentRectangle((int)position.X, 0, segmentIndex, true);
+            int segmentIndex = axisXRef.GetAreaIndexOfCoordF(position.X);
+            Lcal segmentRect = axisXRef.GetWhichAxisAreaContainThisPoint((int)position.X, 0, segmentIndex, true);
             if (yCoordAtScreenX.SolveStatus == LineSeriesSolveStatus.OK && segmentRect != null)
             {
                 float xPosition = position.X;
-                m_iSnappedPointIndex = yCoordAtScreenX.MinIndex;
+                m_iCursorPointIndex = yCoordAtScreenX.MinIndex;
                 if (axisXRef.m_bReversed)
                 {
                     // A cursor beyond the first or last point of the series yields a NaN result,
@@ -2282,7 +2314,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // With snapping the coordinates come straight from the nearest point. Without
                 // snapping the band is interpolated at the cursor X.
                 SetUpSensibleCoordsForTransition(ref xPosition, yCoordAtScreenX, !cursor.m_bSnapToNearestDataPoint,
-                    ref ycoordLow, ref ycoordHigh, segmentRect.m_dMin, segmentRect.m_dMax);
+                    ref ycoordLow, ref ycoordHigh, segmentRect.oqoio, segmentRect.oqoip);
 
                 graphicsPosition.X = xPosition;
                 double xValue;
@@ -2300,7 +2332,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        axisXRef.XCoordToValue((int)graphicsPosition.X, out xValue, false);
+                        axisXRef.CoordToValuePx((int)graphicsPosition.X, out xValue, false);
                         axisYRef.CoordToValue(graphicsPosition.Y, out yValue);
                     }
                 }
@@ -2315,7 +2347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     }
                     else
                     {
-                        axisXRef.XCoordToValue((int)graphicsPosition.X, out xValue, false);
+                        axisXRef.CoordToValuePx((int)graphicsPosition.X, out xValue, false);
                         axisYRef.CoordToValue(graphicsPosition.Y, out yValue);
                     }
                 }
@@ -3087,7 +3119,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_iScrollSegmentIndexSecondary = 0;
             m_iDrawStartIndex = 0;
             m_iDrawStartIndexSecondary = 0;
-            m_iDrawIndex = -1;
+            nauii = -1;
             
             m_fillSegments.Clear();
 			m_fillSegmentsClipped.Clear();

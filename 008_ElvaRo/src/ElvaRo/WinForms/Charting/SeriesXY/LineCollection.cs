@@ -16,7 +16,7 @@ using System.Windows;
 using System;
 using VariableBufferGroup = global::gtayy;
 using VariableBuffer = ElvaRo.RenderingEngine.DrawData;
-using SegmentMarkerCollection = ElvaRo.RenderingEngine.DrawData;
+using SegmentMarkerCollection = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public static readonly DependencyProperty StatisticsProperty =
             DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
             new PropertyMetadata(default(LineSeriesStat),
-            new PropertyChangedCallback(UserInteractiveObject.mtwms)));
+            new PropertyChangedCallback(UserInteractiveObject.ReadOnlyChanged)));
 
         /// <summary>
         /// Gets statistics of the series. This is a dependency property.
@@ -151,7 +151,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Dependency property for CursorTrackEnabled property.
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            ChartNode.mtucz<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+            ChartNode.RegisterDependencyProperty<bool, LineCollection>("CursorTrackEnabled", true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
 
         /// <summary>
         /// Cursor tracking enabled. This is a dependency property.
@@ -237,8 +237,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
           new PointDouble2D[MaxCachedPointCount];
 
         [NonSerialized]
-        private PointFloat[] m_aCachePointCoords =
-          new PointFloat[MaxCachedPointCount];
+        private RenderingDefinitions.PointFloat[] m_aCachePointCoords =
+          new RenderingDefinitions.PointFloat[MaxCachedPointCount];
 
         #endregion
 
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_axisY = axisY;
             m_axisX = axisX;
 
-            muans(owner);
+            UpdateAxisIndexes(owner);
 
             Construct();
         }
@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 VariableBuffer.DisposeAndNull(ref mtztl);
                 VariableBuffer.DisposeAndNull(ref muafz);
                 muafu.DisposeAllAndClear();
-                RenderHelper.mttkg(muafv);
+                VariableBuffer.DisposeAndNull(ref muafv);
                 VariableBuffer.DisposeAndNull(ref m_bsMarkerData);
                 if (muafx != null)
                 {
@@ -384,15 +384,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             m_lineStyle = new LineStyle(this);
 
-            // Defaults: black color, width 2, normal anti-aliasing. They are pushed to the
-            // dependency properties with SetCurrentValue, so that local values set later still
-            // win.
+            // Defaults: black color, width 2, normal anti-aliasing (the WinForms LineStyle holds them in its fields).
             ChartTools.AssignColor(ref m_lineStyle.natja, ColorRD.Black, ref m_lineStyle.m_colorUI);
             m_lineStyle.m_dWidth = 2;
             m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
-            m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, RenderHelper.mttmc(m_lineStyle.natja));
-            m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, m_lineStyle.m_dWidth);
-            m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyle.m_enumAntiAliasing);
 
             SetCurrentValue(LineStyleProperty, m_lineStyle);
         }
@@ -418,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>Color used for drawing the series title.</returns>
         internal override ColorRD GetToneColor()
         {
-            return m_title.mtsnw;
+            return m_title.m_color;
         }
 
         internal override SeriesTitle GetSeriesTitle()
@@ -455,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// the segments that cross either limit. If no segment falls inside, min stays
         /// double.MaxValue and max stays double.MinValue, but the method still returns true.
         /// </summary>
-        internal bool oswrr(out double min, out double max, double startX, double endX, bool onlyVisible)
+        internal bool GetMinMaxFromXRange(out double min, out double max, double startX, double endX, bool onlyVisible)
         {
             // Start values chosen so that the first value compared replaces them.
             min = double.MaxValue;
@@ -605,7 +600,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         private void UpdateTitle(SeriesTitle m)
         {
-            mtvbr(ref m_title, m);
+            SetTitle(ref m_title, m);
         }
 
         private void UpdateLineStyle(LineStyle o)
@@ -714,7 +709,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (useDIP)
             {
-                mtwmo(ref x, ref y);
+                DipToPixels(ref x, ref y);
             }
 
             // Detect if pointer is over line segments.
@@ -727,7 +722,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // Detect if pointer is over marker (only center annotation point).
-            if (m_Chart.m_rd.PositionOverRect(m_bsMarkerData, x, y))
+            if (m_Chart.m_rd.IsMouseOverDrawData(m_bsMarkerData, x, y))
             {
                 return true;
             }
@@ -753,8 +748,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Only segments inside the X range of the axis segment under the pointer are
             // considered. Without such a range the cursor gets NaN, just as it does for an empty
             // or hidden series.
-            int segmentIndex = m_axisX.muddq(position.X);
-            AxisSegmentRange range = m_axisX.mudej((int)position.X, (int)position.Y, segmentIndex, false);
+            int segmentIndex = m_axisX.GetAreaIndexOfCoordF(position.X);
+            Lcal range = m_axisX.GetWhichAxisAreaContainThisPoint((int)position.X, (int)position.Y, segmentIndex, false);
             if (range == null)
             {
                 nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -773,8 +768,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 double by = segment.BY;
 
                 // Skip segments lying completely outside the X range.
-                if ((ax < range.mtsha && bx < range.mtsha) ||
-                    (range.mtshb < ax && range.mtshb < bx))
+                if ((ax < range.oqoio && bx < range.oqoio) ||
+                    (range.oqoip < ax && range.oqoip < bx))
                 {
                     continue;
                 }
@@ -783,7 +778,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     // Adds 0.5 and truncates to round the value to the nearest pixel column. On a
                     // reversed axis one pixel is taken off so the pixel matches the drawn line.
-                    float coordX = m_axisX.ValueToCoordNonDPI(ax, false, range) + 0.5f;
+                    float coordX = m_axisX.ValueToCoordF(ax, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -795,7 +790,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         PointFloat pointA;
                         pointA.X = (int)coordX;
                         pointA.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(ay) + 0.5);
-                        float distA = MathRoutines.mtwka(position, pointA);
+                        float distA = MathRoutines.RelativeDistanceOfPoints(position, pointA);
                         // Uses <= so that when distances tie, the later end point wins. B is
                         // tested after A, so B wins over A of the same segment.
                         if (distA <= minDistance)
@@ -807,7 +802,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         }
                     }
 
-                    coordX = m_axisX.ValueToCoordNonDPI(bx, false, range) + 0.5f;
+                    coordX = m_axisX.ValueToCoordF(bx, false, range) + 0.5f;
                     if (m_axisX.m_bReversed)
                     {
                         coordX -= 1f;
@@ -817,7 +812,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         PointFloat pointB;
                         pointB.X = (int)coordX;
                         pointB.Y = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(by) + 0.5);
-                        float distB = MathRoutines.mtwka(position, pointB);
+                        float distB = MathRoutines.RelativeDistanceOfPoints(position, pointB);
                         if (distB <= minDistance)
                         {
                             minDistance = distB;
@@ -830,7 +825,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 else
                 {
                     bool isOver;
-                    muaoj(position, ref minDistance, ref nearest, ref nearestValue, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
+                    // SeriesBaseXY.GetPointDistSq works on the engine's point types; converted at this boundary.
+                    RenderingDefinitions.PointFloat nearestRD = nearest.PointToPointRD();
+                    RenderingDefinitions.PointDouble2D nearestValueRD = new RenderingDefinitions.PointDouble2D(nearestValue.m_X, nearestValue.m_Y);
+                    GetPointDistSq(position.PointToPointRD(), ref minDistance, ref nearestRD, ref nearestValueRD, ax, ay, bx, by, range, m_bLimitYToStackSegment, out isOver, false);
+                    nearest = nearestRD.PointRDToPoint();
+                    nearestValue = new PointDouble2D(nearestValueRD.X, nearestValueRD.Y);
                 }
             }
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             else if (iAllPointCount < MaxCachedPointCount)
             {
                 m_aCachePoints = new PointDouble2D[iAllPointCount];
-                m_aCachePointCoords = new PointFloat[iAllPointCount];
+                m_aCachePointCoords = new RenderingDefinitions.PointFloat[iAllPointCount];
                 m_iCachePointCount = iAllPointCount;
 
                 aPoints = m_aCachePoints;
@@ -881,7 +881,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             else
             {
                 aPoints = new PointDouble2D[iAllPointCount];
-                aPointsCoords = new PointFloat[iAllPointCount];
+                aPointsCoords = new RenderingDefinitions.PointFloat[iAllPointCount];
             }
 
             int n = 0;
@@ -937,119 +937,53 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             ev.LocationToValueCoord(yAxisIndex, aPoints, topDIP, heightDIP,
               minX, maxX, m_axisX, m_axisY, ref aPointsCoords);
 
-            // Finds the buffer group for the current X axis segment, or creates one. Each X axis
-            // segment keeps its own group of line buffers.
-            int index = -1;
-            if (0 < muafu.Count)
+            // The line as 016 LineCollection.RebuildDrawData builds it: one draw data for all segments; a highlighted
+            // collection is drawn 2 wider, mixed 50% toward the simple highlight gradient or (Blink) the chart's blink
+            // colour, as PolygonSeries does.
+            ColorRD color = m_lineStyle.natja;
+            float width = (float)m_lineStyle.m_dWidth;
+            if (IsHighlighted())
             {
+                if (m_mouseHighlight == Highlight.Blink)
+                {
+                    m_Chart.lmtcq++;
+                    color = color.CalculateGradient(m_Chart.lmtby, 50.0);
+                }
+                else
+                {
+                    color = color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                }
+                width += 2;
+            }
+            VariableBuffer dd = m_Chart.m_rd.MakeLineDrawData(aPointsCoords, true, width,
+              ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern), m_lineStyle.m_iPatternScale,
+              (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, color.ToArgb(),
+              m_lineStyle.natjn, false, false);
+
+            if (yAxisIndex == 0)
+            {
+                // Each X axis range (scale break page) keeps its own group of draw data.
+                int index = -1;
                 for (int i = 0; i < muafu.Count; i++)
                 {
-                    if (muafu[i].jdtso(m_axisX.mudcy))
+                    if (muafu[i].jdtso(m_axisX.navbu))
                     {
                         index = i;
                         break;
                     }
                 }
-            }
-
-            if (index < 0)
-            {
-                muafu.Add(new VariableBufferGroup(m_axisX.mudcy));
-                index = muafu.Count - 1;
-            }
-
-            float[] angele = CalculateSegmentAngles(aPointsCoords, aPoints);
-
-            // draw line
-            if (IsHighlighted())
-            {
-                ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
-
-                // Highlighted segments are drawn 2 units wider than the line style width.
-                float dx = 0;
-                if (m_mouseHighlight == Highlight.Blink)
+                if (index < 0)
                 {
-                    dx = 2;
+                    muafu.Add(new VariableBufferGroup(m_axisX.navbu));
+                    index = muafu.Count - 1;
                 }
-                else
-                {
-                    ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
-                    dx = 2;
-                }
-
-                if (yAxisIndex == 0)
-                {
-                    // A disposed buffer is dropped and not reused, so a new one is created
-                    // by mudwc.
-                    if (muafv != null && muafv.Disposed)
-                    {
-                        muafv = null;
-                    }
-                    // Only the first group reuses the buffer kept in muafv. Other groups always
-                    // get a fresh buffer.
-                    VariableBuffer first = (index == 0) ? muafv : null;
-                    m_Chart.m_rd.mudwc(ref first, aPointsCoords, angele,
-                      (float)(m_lineStyle.m_dWidth + dx),
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.natja.ToArgb());
-
-                    muafu[index].jdtsm(first);
-                    if (index == 0)
-                    {
-                        muafv = first;
-                    }
-                }
-                else
-                {
-                    if (m_bsMarkerData != null && m_bsMarkerData.Disposed)
-                    {
-                        m_bsMarkerData = null;
-                    }
-                    m_Chart.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
-                      (float)(m_lineStyle.m_dWidth + dx),
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.natja.ToArgb());
-                }
+                muafu[index].jdtsl();
+                muafu[index].jdtsm(dd);
             }
             else
             {
-                if (yAxisIndex == 0)
-                {
-                    if (muafv != null && muafv.Disposed)
-                    {
-                        muafv = null;
-                    }
-                    VariableBuffer first = (index == 0) ? muafv : null;
-                    m_Chart.m_rd.mudwc(ref first, aPointsCoords, angele,
-                      (float)m_lineStyle.m_dWidth,
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.natja.ToArgb());
-
-                    muafu[index].jdtsm(first);
-                    if (index == 0)
-                    {
-                        muafv = first;
-                    }
-                }
-                else
-                {
-                    if (m_bsMarkerData != null && m_bsMarkerData.Disposed)
-                    {
-                        m_bsMarkerData = null;
-                    }
-                    m_Chart.m_rd.mudwc(ref m_bsMarkerData, aPointsCoords, angele,
-                      (float)m_lineStyle.m_dWidth,
-                      (Pattern)m_lineStyle.m_enumPattern,
-                      m_lineStyle.m_iPatternScale,
-                      (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
-                      m_lineStyle.natja.ToArgb());
-                }
+                VariableBuffer.DisposeAndNull(ref m_bsMarkerData);
+                m_bsMarkerData = dd;
             }
 
             // Invalidated nothing remains to be invalidated.
@@ -1142,7 +1076,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                Parallel.For(0, count, ParallelSettings.Options, () =>
+                Parallel.For(0, count, ParallelSettings.DefaultOptions, () =>
                 {
                     return (new List<int>());
                 }, (i, loop, hits) =>
@@ -1305,17 +1239,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 highlight.m_enumPattern = m_lineStyle.m_enumPattern;
                 highlight.m_iPatternScale = m_lineStyle.m_iPatternScale;
                 highlight.natjn = m_lineStyle.natjn;
-                highlight.natja = m_lineStyle.natja.ivhfx(c, 50);
+                highlight.natja = m_lineStyle.natja.CalculateGradient(c, 50);
                 highlight.m_enumAntiAliasing = m_lineStyle.m_enumAntiAliasing;
 
                 if (yAxisIndex == 0)
                 {
-                    muafx = m_Chart.lmtlq.mttdo(
+                    muafx = m_Chart.lmtlq.dyckn(
                       aPointsCoords, true, highlight, true);
                 }
                 else
                 {
-                    muafy = m_Chart.lmtlq.mttdo(
+                    muafy = m_Chart.lmtlq.dyckn(
                       aPointsCoords, true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
@@ -1325,12 +1259,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    muafx = m_Chart.lmtlq.mttdo(
+                    muafx = m_Chart.lmtlq.dyckn(
                       aPointsCoords, true, m_lineStyle, true);
                 }
                 else
                 {
-                    muafy = m_Chart.lmtlq.mttdo(
+                    muafy = m_Chart.lmtlq.dyckn(
                       aPointsCoords, true, m_lineStyle, true);
                 }
             }
@@ -1405,7 +1339,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             if (m_title != null)
             {
                 m_title.m_rectDraw = RectangleRD.Empty;
-                m_title.mtsnr = RectangleRD.Empty;
+                m_title.m_rectText = RectangleRD.Empty;
             }
         }
 

@@ -350,7 +350,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                = DependencyProperty.Register("CursorTrackEnabled",
                                              typeof(bool),
                                              typeof(PointLineSeries),
-                                             new PropertyMetadata(true, UserInteractiveObject.CursorTrackEnabledPropertyChanged));
+                                             new PropertyMetadata(true, UserInteractiveObject.CursorTrackEnabledChanged));
         internal static void IndividualPointColoringPropertyChanged(DependencyObject obj,
             DependencyPropertyChangedEventArgs e)
         {

@@ -691,7 +691,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 						RenderingDefinitions.PointFloat[] pointsF = new RenderingDefinitions.PointFloat[naukb.Length + 1];
 						Array.Copy(naukb, pointsF, naukb.Length);
 						pointsF[naukb.Length] = pointsF[0];
-						RenderingDefinitions.PointFloat center = ChartTools.whymq(pointsF);
+						RenderingDefinitions.PointFloat center = ChartTools.CalcPolygonCenterOfGravity(pointsF);
 						nauka = new RenderingDefinitions.PointFloat(center.X, center.Y);
 					}
 					if (nPanelIndex == 0)
@@ -822,7 +822,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				naujy = RectangleRD.Empty;
 			}
 
-			if (m_fill != null) { m_fill.ihjdc(); }
+			if (m_fill != null) { m_fill.DisposeBrushes(); }
 		}
 
 		/// <summary>
@@ -837,7 +837,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			FreePanelDrawData(0); FreePanelDrawData(1);
 
-			if (m_fill != null) { m_fill.ihjdc(); }
+			if (m_fill != null) { m_fill.DisposeBrushes(); }
 		}
 
 		internal override void whdfa()
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			bool bRet = base.ProcessUserInteraction(e, userEventType, getClosest, mouseIsOverSeries, optimiseDimming, onlyIfDrawing);
 			// Cached draw data depends on the highlight state, so it is rebuilt when that state
 			// changes.
-			if (natjq != m_eInteraction) { FreeDrawData(false); }
+			if (m_eInteractionPrev != m_eInteraction) { FreeDrawData(false); }
 			return bRet;
 		}
 
@@ -928,7 +928,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_Chart == null || m_Chart.m_rd == null) { return false; }
 			if (useDIP)
 			{
-				UserInteractiveObject.brtpk(ref x, ref y);
+				UserInteractiveObject.DipToPixels(ref x, ref y);
 			}
 
 			bool doOriginalChecking;
@@ -1231,9 +1231,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 							if (MathRoutines.LineIntersection(omp.Value, omc.Value, onc.Value, onn.Value, out inc))
 							{
 								// if intersection n is somewhere within(not an end) the two lines, arrange it to lists
-								if (!omp.Value.euoct(inc) && !omc.Value.euoct(inc))
+								if (!omp.Value.EqualPosition(inc) && !omc.Value.EqualPosition(inc))
 								{ poly1.AddAfter(omp, inc);/* place it after old item pointer p as intersection */ omc = omp.Next; }
-								if (!onc.Value.euoct(inc) && !onn.Value.euoct(inc))
+								if (!onc.Value.EqualPosition(inc) && !onn.Value.EqualPosition(inc))
 								{ poly1.AddAfter(onc, inc); }
 							}
 							onc = onn; onn = onc.Next;
@@ -1319,7 +1319,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int PMAX, npts_index, m, v;
 			double area;
 
-			area = ChartTools.whymp(polygon);
+			area = ChartTools.CalcPolygonArea(polygon);
 
 			// The index order is picked from the sign of the area so that IsEar always sees the
 			// same turning direction; a positive area keeps the input order and reports reversed
@@ -1498,7 +1498,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RenderingDefinitions.PointFloat sirg = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
 
 			PointDouble2D rt = new PointDouble2D(double.NaN, double.NaN);
-			closestGraphValueInPx = sirg;
+			closestGraphValueInPx = sirg.PointRDToPoint();
 			if (naukb == null || !m_bVisible || natwq < 1) return rt;
 
 			int focusedGridKey = natkp.xqrmz(dataPointPx.X);
@@ -1528,12 +1528,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					bool allow = true;
 					if (m_bLimitYToStackSegment)
 					{
-						if (!focusRect.cqfcy(at))
+						if (!focusRect.Contains(at))
 						{ allow = false; }
 					}
 					if (allow)
 					{
-						float len = MathRoutines.DistanceOfPoints(dataPointPx, at);
+						float len = MathRoutines.DistanceOfPoints(dataPointPx.PointToPointRD(), at);
 						if (len < nClosestDist)
 						{
 							nClosestDist = len;
@@ -1544,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 				}
 			}
-			else if (MathRoutines.npnyq(dataPointPx, naukb))
+			else if (MathRoutines.PointInsidePolygon(dataPointPx.PointToPointRD(), naukb))
 			{
 				// stay at the mouse x'y
 				double dataCursorPointX;
@@ -1591,7 +1591,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					NearestObject(clipped, pointWithInRectangle, 
 						previousP.X, j - 1, 1, 
 						nextq.X, j, 1, 
-						dataPointPx, ref sirg, ref mTick, ref nn, ref nClosestDist);
+						dataPointPx.PointToPointRD(), ref sirg, ref mTick, ref nn, ref nClosestDist);
 					previousP = nextq;
 				}
 			}
@@ -1618,7 +1618,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				} 
 				rt.m_X = intValX;
 				rt.m_Y = intValY;
-				closestGraphValueInPx = sirg;
+				closestGraphValueInPx = sirg.PointRDToPoint();
 			}
 
 			return rt;

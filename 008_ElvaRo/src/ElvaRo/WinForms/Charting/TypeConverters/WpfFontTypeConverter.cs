@@ -81,9 +81,9 @@ namespace ElvaRo.WinForms.Charting.TypeConverters
             if (value is WpfFont && destinationType == typeof(string))
             {
                 WpfFont wpfFont = (value as WpfFont);
-                // Bold is read through the property while italic and size come from fields; the
+                // Family, bold and size are read through the properties, italic from its field; the
                 // size is formatted with the invariant culture.
-                return wpfFont.m_ffWpfFontFamily.ToString() + (wpfFont.Bold ? ", Bold" : "") + (wpfFont.m_bItalic ? ", Italic" : "") + ", " + wpfFont.m_dFontSize.ToString(CultureInfo.InvariantCulture);
+                return wpfFont.Family.ToString() + (wpfFont.Bold ? ", Bold" : "") + (wpfFont.m_bItalic ? ", Italic" : "") + ", " + wpfFont.Size.ToString(CultureInfo.InvariantCulture);
             }
             if (value is string && destinationType == typeof(WpfFont))
             {

@@ -106,16 +106,16 @@ namespace ElvaRo.WinForms.Charting.Views
                 // Title hover uses the holder's current mouse coordinate as the press point, so
                 // both points given to the rectangle test are the live position.
                 if (legendBox.m_bHighlightSeriesWhenMouseOverTitle
-                    && IsMouseInsideRectangle(iX, iY, new PointInt((int)view.m_Chart.m_pnMouseCoord.X, (int)view.m_Chart.m_pnMouseCoord.Y), m_rectTitle))
+                    && IsMouseInsideRectangle(iX, iY, new PointInt((int)view.m_Chart.lmtfd.X, (int)view.m_Chart.lmtfd.Y), m_rectTitle))
                 {
                     // Found.
-                    view.m_mouseInteraction.ActiveLegendBox = legendBox;
+                    view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
                     // The legend box keeps which item's title is highlighted, so it can draw that
                     // entry differently.
-                    legendBox.m_objMarkedForTitle = this.m_objSeries;
+                    legendBox.nvjhx = this.m_objSeries;
                     // Rendering is only requested on entry to the hover state; moving within the
                     // title does not trigger a new frame.
-                    legendBox.m_bRenderingRequired = !bWasOver;
+                    legendBox.m_bFireUserInteractiveEvent = !bWasOver;
                     series.m_bOver = true;
                     // Cached draw data is freed only on a state change, so the item rebuilds once
                     // with or without its highlight instead of on every mouse move.
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         }
                         else if (sector != null)
                         {
-                            sector.SetModified();
+                            sector.FreeDrawData();
                         }
                     }
                     return true;
@@ -155,8 +155,8 @@ namespace ElvaRo.WinForms.Charting.Views
                     {
                         // Still points the legend box at this item when the hover ends, so the
                         // item that was highlighted is redrawn without the highlight.
-                        legendBox.m_objMarkedForTitle = this.m_objSeries;
-                        legendBox.m_bRenderingRequired = true;
+                        legendBox.nvjhx = this.m_objSeries;
+                        legendBox.m_bFireUserInteractiveEvent = true;
                         if (seriesXY != null)
                         {
                             seriesXY.FreeDrawData(false);
@@ -175,7 +175,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         }
                         else if (sector != null)
                         {
-                            sector.SetModified();
+                            sector.FreeDrawData();
                         }
                     }
                 }
@@ -192,11 +192,11 @@ namespace ElvaRo.WinForms.Charting.Views
         /// </summary>
         private void OnPositionMarked(LegendBoxBase legendBox, ViewBase view, LegendBoxInteractionItem item)
         {
-            view.m_mouseInteraction.ActiveLegendBox = legendBox;
-            legendBox.m_interactionMark = item;
-            legendBox.m_objLegendBoxSeries = this.m_objSeries;
-            legendBox.m_objMarkedForCheckBox = item == LegendBoxInteractionItem.CheckBox ? this.m_objSeries : null;
-            legendBox.m_objMarkedForTitle = item == LegendBoxInteractionItem.Title ? this.m_objSeries : null;
+            view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
+            legendBox.m_currentlyHighlightedIcon = item;
+            legendBox.m_currentlyHighlightedItem = this.m_objSeries;
+            legendBox.nvjhw = item == LegendBoxInteractionItem.CheckBox ? this.m_objSeries : null;
+            legendBox.nvjhx = item == LegendBoxInteractionItem.Title ? this.m_objSeries : null;
         }
 
         /// <summary>
@@ -220,17 +220,17 @@ namespace ElvaRo.WinForms.Charting.Views
                 {
                     // On release of the primary button the box goes back to the hover state and
                     // asks to be redrawn.
-                    legendBox.m_objectInteractionState = UserInteractiveObject.InteractionState.IdleOver;
-                    legendBox.m_bRenderingRequired = true;
+                    legendBox.m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
+                    legendBox.m_bFireUserInteractiveEvent = true;
 
                     // ActiveLegendBox was just set to legendBox by OnPositionMarked, so this sets
                     // the same box to Idle, after IdleOver was written just above.
-                    UserInteractiveObject itemParent = view.m_mouseInteraction.ActiveLegendBox as UserInteractiveObject;
+                    UserInteractiveObject itemParent = view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                     if (itemParent != null)
-                        itemParent.m_objectInteractionState = UserInteractiveObject.InteractionState.Idle;
+                        itemParent.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
                 }
                 else
-                    legendBox.m_objMarkedForCheckBox = null;
+                    legendBox.nvjhw = null;
                 return true;
             }
 
@@ -247,7 +247,7 @@ namespace ElvaRo.WinForms.Charting.Views
             int y = (int)e.Position.Y;
 
             // Icon and title hover test only the current point, not the press point.
-            if (this.m_rectColorBox.IsPointInside(x, y))
+            if (this.m_rectColorBox.Contains(x, y))
             {
                 OnPositionMarked(legendBox, view, LegendBoxInteractionItem.Icon);
                 return true;
@@ -262,7 +262,7 @@ namespace ElvaRo.WinForms.Charting.Views
             int x = (int)e.Position.X;
             int y = (int)e.Position.Y;
 
-            if (this.m_rectTitle.IsPointInside(x, y))
+            if (this.m_rectTitle.Contains(x, y))
             {
                 OnPositionMarked(legendBox, view, LegendBoxInteractionItem.Title);
                 return true;
@@ -284,15 +284,15 @@ namespace ElvaRo.WinForms.Charting.Views
             if (IsMouseInsideRectangle(x, y, view.m_pnMouseDownCoord, this.m_rectCheckBox))
             {
                 // Remove mouse-over active state from the currently active LegendBox.
-                UserInteractiveObject itemParent = view.m_mouseInteraction.ActiveLegendBox as UserInteractiveObject;
+                UserInteractiveObject itemParent = view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem as UserInteractiveObject;
                 if (itemParent != null)
-                    itemParent.m_objectInteractionState = UserInteractiveObject.InteractionState.Idle;
+                    itemParent.m_eInteraction = UserInteractiveObject.InteractionState.Idle;
 
-                view.m_mouseInteraction.ActiveLegendBox = legendBox;
-                legendBox.m_objMarkedForCheckBox = this.m_objSeries;
-                legendBox.m_interactionMark = LegendBoxInteractionItem.CheckBox;
-                legendBox.m_objectInteractionState = UserInteractiveObject.InteractionState.IdleOver;
-                legendBox.m_bRenderingRequired = true;
+                view.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
+                legendBox.nvjhw = this.m_objSeries;
+                legendBox.m_currentlyHighlightedIcon = LegendBoxInteractionItem.CheckBox;
+                legendBox.m_eInteraction = UserInteractiveObject.InteractionState.IdleOver;
+                legendBox.m_bFireUserInteractiveEvent = true;
                 return true;
             }
 
@@ -312,12 +312,12 @@ namespace ElvaRo.WinForms.Charting.Views
                 OnPositionMarked(legendBox, view, LegendBoxInteractionItem.Title);
                 if (legendBox.m_bMoveFromSeriesTitle == false)
                 {
-                    legendBox.m_objMarkedForTitle = this.m_objSeries;
+                    legendBox.nvjhx = this.m_objSeries;
                     return true;
                 }
                 else
                 {
-                    legendBox.m_objMarkedForTitle = null;
+                    legendBox.nvjhx = null;
                 }
             }
 

@@ -196,7 +196,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                 if (ChartExtensions.IsValid(this.m_Chart, false))
                 {
-                    this.m_Chart.CalcViewRect();
+                    this.m_Chart.ibigv();
                     // The control cannot shrink below the sum of opposite margins; with the
                     // default 80/30/30/60 at factor 1 the minimum is 110 x 90 pixels.
                     this.m_Chart.MinimumSize = new System.Drawing.Size(this.m_iMarginLeft + this.m_iMarginRight, this.m_iMarginTop + this.m_iMarginBottom);
@@ -555,15 +555,15 @@ namespace ElvaRo.WinForms.Charting.Views
         internal bool HandleMouseMovedOrButtonDownOnLegend(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LegendBoxBase legendBox, LegendBoxObject legendBoxObject, bool bIsOutsideGraphArea)
         {
             bool bHandled = false;
-            if (legendBoxObject.HandleTitleMovedOrButtonDown(eventArguments, legendBox, this))
+            if (legendBoxObject.HandleMouseOverTitle(eventArguments, legendBox, this))
                 bHandled = true;
-            if (!bHandled && legendBoxObject.HandleCheckBoxMovedOrButtonDown(eventArguments, legendBox, this))
+            if (!bHandled && legendBoxObject.HandleMouseOver(eventArguments, legendBox, this))
                 bHandled = true;
 
             // A hit on the icon is reported as handled but not forwarded to the legend box, unless
             // moving from a series title is enabled.
             bool bFilteredHandling = bHandled;
-            if (!bHandled && legendBoxObject.HandleIconMovedOrButtonDown(eventArguments, legendBox, this))
+            if (!bHandled && legendBoxObject.HandleMouseOverIcon(eventArguments, legendBox, this))
             {
                 if (!legendBox.m_bMoveFromSeriesTitle)
                 {
@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             if (bHandled)
             {
-                if (legendBox.HandleDeviceEvent(eventArguments, eventType, InteractionSource.Legend, true, bIsOutsideGraphArea, false))
+                if (legendBox.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver, true, bIsOutsideGraphArea, false))
                     return true;
             }
 
@@ -589,57 +589,57 @@ namespace ElvaRo.WinForms.Charting.Views
 
             // Inner hit references are cleared on every move, so stale check box or inner-object
             // hits do not survive.
-            legendBox.m_mibCheckBox = null;
-            legendBox.m_mibLegendInnerObject = null;
+            legendBox.nvjhw = null;
+            legendBox.nvjhx = null;
 
             if (!legendBox.m_bVisible || !legendBox.m_bUserInteraction || handledObject == legendBox)
                 return false;
 
             bool bHighlightChanged = false;
-            if (legendBox.IsDeviceOverLegend())
+            if (legendBox.LegendBoxTitleStateUpdateEnabled())
             {
                 bool bTitleFound = false;
                 // The update counter is set to -1 while highlights change, and the saved value is
                 // put back afterwards.
                 int iUpdateCounter = this.m_Chart.m_updateCounter;
                 this.m_Chart.m_updateCounter = -1;
-                legendBox.m_bItemsHighlighted = false;
+                legendBox.nvjii = false;
 
                 while (interiorObjects.MoveNext())
                 {
                     LegendBoxObject lbObject = (LegendBoxObject)interiorObjects.Current;
                     bool bWasHighlighted = false;
                     bool bIsHighlighted = false;
-                    UserInteractiveObject item = lbObject.m_itemInLegendBox as UserInteractiveObject;
+                    UserInteractiveObject item = lbObject.m_objSeries as UserInteractiveObject;
                     if (item != null)
                     {
-                        bWasHighlighted = item.m_bHighlighted;
+                        bWasHighlighted = item.m_bOver;
                         IHighlightingItemInt highlightingItem = item as IHighlightingItemInt;
                         if (highlightingItem != null)
                         {
                             // Only the first item whose title is under the pointer is highlighted;
                             // every other item is un-highlighted, so at most one title highlight
                             // is set in this pass.
-                            if (!bTitleFound && lbObject.IsPositionOverTitle(mouseX, mouseY, legendBox, this))
+                            if (!bTitleFound && lbObject.HandleMouseMove(mouseX, mouseY, legendBox, this))
                             {
                                 highlightingItem.SetHighlighted(true);
                                 bHighlightChanged = true;
                                 bTitleFound = true;
                                 legendBox.m_currentlyHighlightedIcon = LegendBoxInteractionItem.Title;
-                                legendBox.m_currentlyHighlightedItem = lbObject.m_itemInLegendBox;
+                                legendBox.m_currentlyHighlightedItem = lbObject.m_objSeries;
                             }
                             else
                             {
                                 highlightingItem.SetHighlighted(false);
-                                if (bWasHighlighted != item.m_bHighlighted)
+                                if (bWasHighlighted != item.m_bOver)
                                     bHighlightChanged = true;
                             }
-                            bIsHighlighted = item.m_bHighlighted;
+                            bIsHighlighted = item.m_bOver;
                         }
                     }
 
                     if (bWasHighlighted != bIsHighlighted)
-                        legendBox.OnItemHighlightChanged(bIsHighlighted, item);
+                        legendBox.InvokeSeriesTitleEvent(bIsHighlighted, item);
                 }
 
                 this.m_Chart.m_updateCounter = iUpdateCounter;
@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting.Views
                 if (bTitleFound)
                 {
                     legendBox.m_eInteractionPrev = legendBox.m_eInteraction;
-                    legendBox.m_bItemsHighlighted = true;
+                    legendBox.nvjii = true;
                     if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                         this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = legendBox;
                     return true;
@@ -656,29 +656,29 @@ namespace ElvaRo.WinForms.Charting.Views
 
             // When the pointer has left the legend while it is idle, all highlights are cleared;
             // Reset restarts the enumerator already used above.
-            if (legendBox.m_bItemsHighlighted && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
+            if (legendBox.nvjii && legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Idle)
             {
                 interiorObjects.Reset();
                 while (interiorObjects.MoveNext())
                 {
-                    IHighlightingItemInt highlightingItem = ((LegendBoxObject)interiorObjects.Current).m_itemInLegendBox as IHighlightingItemInt;
+                    IHighlightingItemInt highlightingItem = ((LegendBoxObject)interiorObjects.Current).m_objSeries as IHighlightingItemInt;
                     if (highlightingItem != null)
                         highlightingItem.SetHighlighted(false);
                 }
-                legendBox.m_bItemsHighlighted = false;
+                legendBox.nvjii = false;
             }
 
             if (this.HandleDeviceMoveOnLegendBoxScrollBars(legendBox, eventArguments, bIsOutsideGraphArea))
             {
                 if (bHighlightChanged)
-                    legendBox.m_bObjectWaitingForPositionChangeCheck = true;
+                    legendBox.m_bFireUserInteractiveEvent = true;
                 return true;
             }
 
             if (this.HandleDeviceMoveAction(eventArguments, bIsOutsideGraphArea, legendBox))
             {
                 if (bHighlightChanged)
-                    legendBox.m_bObjectWaitingForPositionChangeCheck = true;
+                    legendBox.m_bFireUserInteractiveEvent = true;
                 return true;
             }
 
@@ -1037,7 +1037,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         internal bool HandleLegendBoxClick(UserInteractiveDeviceEventArgs eventArguments, LegendBoxBase args)
         {
-            return (args != null && eventArguments.IsButtonReleased(UserInteractiveDeviceButton.Primary) && args.m_mibCheckBox != null
+            return (args != null && eventArguments.IsButtonReleased(UserInteractiveDeviceButton.Primary) && args.nvjhw != null
                && args.m_currentlyHighlightedIcon == LegendBoxInteractionItem.CheckBox);
         }
 
@@ -1046,15 +1046,15 @@ namespace ElvaRo.WinForms.Charting.Views
             if (userObject is LegendBoxBase)
             {
                 LegendBoxBase legendBox = userObject as LegendBoxBase;
-                if (legendBox.m_mibLegendInnerObject != null && legendBox.m_currentlyHighlightedIcon == LegendBoxInteractionItem.Title && !legendBox.m_bMoveFromSeriesTitle)
+                if (legendBox.nvjhx != null && legendBox.m_currentlyHighlightedIcon == LegendBoxInteractionItem.Title && !legendBox.m_bMoveFromSeriesTitle)
                 {
-                    legendBox.HandleLegendBoxInnerObjectMouseEvent(eventType, eventArguments);
+                    legendBox.xychq(eventType);
                     return true;
                 }
-                if (eventArguments.WasButtonReleased(UserInteractiveDeviceButton.Primary) && legendBox.m_mibCheckBox != null
+                if (eventArguments.IsButtonReleased(UserInteractiveDeviceButton.Primary) && legendBox.nvjhw != null
                     && legendBox.m_currentlyHighlightedIcon == LegendBoxInteractionItem.CheckBox)
                 {
-                    legendBox.CheckBoxElementChanged();
+                    legendBox.xychp();
                     return true;
                 }
             }
@@ -1267,8 +1267,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 // the saved cursor.
                 if (this.m_iCountOfOnMouseMoveCoordOnSameLocation >= 2)
                 {
-                    if (this.m_Chart.m_cursorSave != null)
-                        SetChartCursor(this.m_Chart.m_cursorSave);
+                    if (this.m_Chart.lmtlv != null)
+                        SetChartCursor(this.m_Chart.lmtlv);
                     bMouseIsNotMoving = true;
                 }
             }
@@ -1473,7 +1473,7 @@ namespace ElvaRo.WinForms.Charting.Views
                     {
                         if (this.HandleLegendBoxClick(eventArguments, legendBox))
                         {
-                            IVisible itemAsVisible = lbObject.m_itemInLegendBox as IVisible;
+                            IVisible itemAsVisible = lbObject.m_objSeries as IVisible;
                             if (itemAsVisible != null)
                             {
                                 // A primary click on a check box flips the item's visibility.
@@ -2145,7 +2145,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
         protected virtual void ItemListChanged(object sender, ListChangedEventArgs e)
         {
-            this.ChartDesignChanged(this, sender, 0u, "");
+            this.ExecPropertyChanged(this, sender, 0u, "");
         }
 
         /// <summary>
@@ -2169,8 +2169,8 @@ namespace ElvaRo.WinForms.Charting.Views
             marginRight = 0;
             marginBottom = 0;
 
-            int legendWidth = legendBox.m_size.Width;
-            int legendHeight = legendBox.m_size.Height;
+            int legendWidth = legendBox.m_iWidth;
+            int legendHeight = legendBox.m_iHeight;
 
             if (legendBox.m_bVisible)
             {
@@ -2216,17 +2216,17 @@ namespace ElvaRo.WinForms.Charting.Views
                 // The title adds to the margin only when its alignment falls in the same top or
                 // bottom range as the legend: 0..4 for the top, 7..11 for the bottom. Frame height
                 // is used first, then text height.
-                if (legendBox.IsPositionedTop() && 0 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 4)
+                if (legendBox.IsPositionUpperSideOfView() && 0 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 4)
                 {
-                    if (0f < title.m_rectFrame.Height)
-                        marginTop += (int)title.m_rectFrame.Height;
+                    if (0f < title.natzw.Height)
+                        marginTop += (int)title.natzw.Height;
                     else if (0f < title.m_rectText.Height)
                         marginTop += (int)title.m_rectText.Height;
                 }
-                else if (legendBox.IsPositionedBottom() && 7 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 11)
+                else if (legendBox.IsPositionBottomSideOfView() && 7 <= (int)title.m_enumAlign && (int)title.m_enumAlign <= 11)
                 {
-                    if (0f < title.m_rectFrame.Height)
-                        marginBottom += (int)title.m_rectFrame.Height;
+                    if (0f < title.natzw.Height)
+                        marginBottom += (int)title.natzw.Height;
                     else if (0f < title.m_rectText.Height)
                         marginBottom += (int)title.m_rectText.Height;
                 }

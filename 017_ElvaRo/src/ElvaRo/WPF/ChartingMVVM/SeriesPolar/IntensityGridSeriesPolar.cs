@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using ElvaRo.Common.InternalExtensions; // DistanceTo (018 Extensions/InternalExtensions.cs)
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {
 	/// <summary>
@@ -170,8 +171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 				endAngle = this.m_dEndAngleRad + this.m_axisPolar.m_dAngularAxisRenderedAngleRad;
 			}
 			this.m_fRenderBeginAngle = (float)beginAngle;
-			this.m_dMinAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMinAmplitude, false));
-			this.m_dMaxAmplitudeRadius = this.m_center.mtsmw(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMaxAmplitude, false));
+			this.m_dMinAmplitudeRadius = this.m_center.DistanceTo(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMinAmplitude, false));
+			this.m_dMaxAmplitudeRadius = this.m_center.DistanceTo(this.m_axisPolar.ValueToCoord(beginAngle, this.m_dMaxAmplitude, false));
 			if (this.m_aData != null)
 			{
 				// Steps count the gaps between samples, so 361 angle rows over 0 to 2π give a step

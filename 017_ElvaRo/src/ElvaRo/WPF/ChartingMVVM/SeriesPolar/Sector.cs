@@ -8,6 +8,7 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF;
+using ElvaRo.Common.InternalExtensions; // DistanceTo (018 Extensions/InternalExtensions.cs)
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {
@@ -85,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         [NonSerialized]
         internal RectangleRD muasy;
         [NonSerialized]
-        PointFloat m_pointCenter = new PointFloat(-1, -1);
+        ElvaRo.RenderingDefinitions.PointFloat m_pointCenter = new ElvaRo.RenderingDefinitions.PointFloat(-1, -1); // the engine point, as 016 Sector.m_center (its readers hand it to the engine)
         [NonSerialized]
         internal PointFloat muasz;
         /// <summary>
@@ -249,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // ClipInsideGraph returns to its default here, whatever value was stored.
             m_bClipInsideGraph = m_bClipInsideGraphDefault;
             mtyin = true;
-            m_pointCenter = new PointFloat(-1, -1);
+            m_pointCenter = new ElvaRo.RenderingDefinitions.PointFloat(-1, -1);
             muasy = new RectangleRD();
             m_dInnerRadius = -1;
             m_dOuterRadius = -1;
@@ -1222,8 +1223,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     }
                 }
 
-                m_dInnerRadius = m_pointCenter.mtsmw(m_axisPolar.ValueToCoord(m_dBeginAngle, minAmplitude, false));
-                m_dOuterRadius = m_pointCenter.mtsmw(m_axisPolar.ValueToCoord(m_dEndAngle, maxAmplitude, false));
+                m_dInnerRadius = m_pointCenter.DistanceTo(m_axisPolar.ValueToCoord(m_dBeginAngle, minAmplitude, false));
+                m_dOuterRadius = m_pointCenter.DistanceTo(m_axisPolar.ValueToCoord(m_dEndAngle, maxAmplitude, false));
             }
 
             double rotateBeginBorder = 0;

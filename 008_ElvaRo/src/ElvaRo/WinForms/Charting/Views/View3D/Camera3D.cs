@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             c.AssignTarget(newVal);
             // The target is assigned first, so listeners see a camera that already follows the new
             // target.
-            c.NotifyPropertyChanged(0u, null);
+            c.InvalidateChart(0u, null); // 016 TargetChanged: InvalidateChart(0u)
         }
         /// <summary>
         /// True maps to OrthographicLegacy, false to Perspective. The guards avoid setting a value
@@ -777,7 +777,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (value < m_dMinViewDist)
             {
                 value = m_dMinViewDist;
-                ReportMessage(
+                SendChartMessageConditional( // = 016 HandleChartMessage, same argument order
                     MessageSeverity.Information, MessageType.CameraPositioningFailed,
                     "Camera distance to target must be at least as much as MinimumViewDistance property. View distance will be set to minimum.",
                     null, false, null, null);
@@ -1404,9 +1404,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             SetCurrentValue(Camera3D.RotationZProperty, m_dRotationZ);
             SetCurrentValue(Camera3D.ViewDistanceProperty, m_dViewDistance);
 
-            m_target.SetCurrentValue(PointDoubleXYZ.XProperty, m_target.m_dX);
-            m_target.SetCurrentValue(PointDoubleXYZ.YProperty, m_target.m_dY);
-            m_target.SetCurrentValue(PointDoubleXYZ.ZProperty, m_target.m_dZ);
             SetCurrentValue(Camera3D.ProjectionProperty, m_eProjection);
 
             // The projection is rebuilt before the orientation. UpdateViewOrientationParameters
@@ -1455,8 +1452,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         return;
                     }
                 default:
-                    // An unknown mode leaves the up vector as it was and is only logged.
-                    Log.Exception("Camera orientation mode unrecognized.");
+                    // An unknown mode leaves the up vector as it was (016 only asserts in debug builds).
                     return;
             }
         }
@@ -1479,8 +1475,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         internal void SetHoriz_TargetCoordinate(Double2 newPointerLocation, uint tstamp)
         {
-            DebugLog.Write("Setop drag detected. Pointer relative coordinate is {0}, {1}.", new object[] { newPointerLocation.X, newPointerLocation.Y });
-
             lastPointerLocation = newPointerLocation;
             originDragLocation = newPointerLocation;
             dragRoutineId = tstamp;
@@ -1593,7 +1587,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // give target (0,0,50).
             if (distance < m_dMinViewDist)
             {
-                ReportMessage(MessageSeverity.Information, MessageType.CameraPositioningFailed,
+                SendChartMessageConditional(MessageSeverity.Information, MessageType.CameraPositioningFailed,
                     string.Format("Camera distance to target must be at least {0}, was {1}. Target will be moved accordingly.", m_dMinViewDist, distance),
                     null, false, null, null);
                 distance = (float)m_dMinViewDist;
@@ -1651,7 +1645,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             double rotY = m_dRotationY.DegToRad();
             double rotX = m_dRotationX.DegToRad();
             double rotZ = m_dRotationZ.DegToRad();
-            Vector3 target = VectorExtensions.ToVector3(m_target);
+            Vector3 target = ChartExtensions.DoubleXYZToVector3(m_target); // 016 m_target.ToVector3()
             MathRoutines.AnglesToCameraVectors(m_eOrientationMode, new double[] { rotX, rotY, rotZ }, out Vector3 dirVec, out Vector3 vecUp);
             // The camera sits behind the target along the view direction. For example, direction
             // (0,0,1), distance 200 and target (0,0,0) give the position (0,0,-200).
@@ -1691,14 +1685,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         void RaiseBadRotationRecoveryMessage(string extraInfo)
         {
             // Reported once per run of bad orientations, and only when the camera is attached to a
-            // tree root.
-            if (!anglesWereAssignedOverLimitsWarningGiven && this.TreeRoot != null)
+            // chart.
+            if (!anglesWereAssignedOverLimitsWarningGiven && this.m_Chart != null)
             {
                 string str = ((m_eOrientationMode != OrientationModes.XYZ_Mixed) ? ", will automatically turn to ZXY_Extrinsic mode" : "");
                 string message = string.Format(
                     "Automatic rotation angle changed to avoid a singularity in vertical axis {0},{1},{2}{3}. \r\n{4}",
                     new object[] { m_dRotationX, m_dRotationY, m_dRotationZ, str, extraInfo });
-                this.TreeRoot.ReportMessage(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, message, null, false, null);
+                this.m_Chart.ReportChartMessage(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, message, null, false, null);
                 anglesWereAssignedOverLimitsWarningGiven = true;
             }
         }
@@ -1722,8 +1716,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // unchanged and an error is reported.
             if (perspX == 0)
             {
-                Log.Exception("x pers. projection divisor == zero. matric invalid. !!>");
-                ReportMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed,
+                SendChartMessageConditional(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed,
                     "There was there was an error causing that 3D View could not be computed. View will be of favor reset.",
                     null, false, null, null);
                 return;

@@ -260,12 +260,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (propertyName == "Depth")
                     {
                         m_size.m_dWidth = m_size.m_dDepth;
-                        m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
                     }
                     else if (propertyName == "Width")
                     {
                         m_size.m_dDepth = m_size.m_dWidth;
-                        m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                     }
                 }
                 else if (m_shape == PointShape3D.Sphere)
@@ -289,9 +287,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     m_size.m_dHeight = v;
                     m_size.m_dDepth = v;
 
-                    m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
-                    m_size.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_size.m_dHeight);
-                    m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                 }
             }
             // Forwards the change with this node as sender.

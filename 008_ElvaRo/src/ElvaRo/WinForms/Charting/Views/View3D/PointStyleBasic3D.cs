@@ -187,12 +187,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     if (strPropName == nameof(m_size.m_dWidth))
                     {
                         m_size.m_dDepth = m_size.m_dWidth;
-                        m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                     }
                     else if (strPropName == nameof(m_size.m_dDepth))
                     {
                         m_size.m_dWidth = m_size.m_dDepth;
-                        m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
                     }
                 }
                 else if (m_shape == PointShape3D.Sphere)
@@ -210,14 +208,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         newValue = m_size.m_dWidth;
                     }
-                    // Fields are written before SetCurrentValue, and SetCurrentValue keeps any
-                    // existing binding on the size object instead of replacing it.
+                    // The fields are the values (the WinForms SizeDoubleXYZ has no dependency properties).
                     m_size.m_dWidth = newValue;
                     m_size.m_dHeight = newValue;
                     m_size.m_dDepth = newValue;
-                    m_size.SetCurrentValue(SizeDoubleXYZ.WidthProperty, m_size.m_dWidth);
-                    m_size.SetCurrentValue(SizeDoubleXYZ.HeightProperty, m_size.m_dHeight);
-                    m_size.SetCurrentValue(SizeDoubleXYZ.DepthProperty, m_size.m_dDepth);
                 }
             }
             // This always passes itself as the sender, so the owner sees the change as coming from
@@ -289,9 +283,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             var newShape = (PointShape3D)e.NewValue;
             // The owner is notified only on a real change. A shape change does not re-sync the
             // current size; equalization happens on the next size-component change.
-            if (SetAndDetectChange(ref target.m_shape, newShape))
+            if (target.m_shape != newShape)
             {
-                target.InternalHostChanged_TreeUp(0, null);
+                target.m_shape = newShape;
+                target.InvalidateChart(0u, null);
             }
         }
         internal static void OnSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -301,7 +296,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // A reference-equal value skips re-hosting and notification.
             if (target.m_size == newSize) return;
             target.SetPointSize(newSize);
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
         internal static void OnDetailLevelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -310,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (target.m_iDetailLevel == newDetailLevel) return;
             target.m_iDetailLevel = newDetailLevel;
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
         internal static void OnRotation3DPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -318,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             var newRotation = (PointDoubleXYZ)e.NewValue;
             if (target.m_rotation == newRotation) return;
             target.SetRotation3D(newRotation);
-            target.InternalHostChanged_TreeUp(0, null);
+            target.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
         /// <summary>
         /// The detail level is clamped to at least 2, so 0 or -5 are stored as 2. The registered

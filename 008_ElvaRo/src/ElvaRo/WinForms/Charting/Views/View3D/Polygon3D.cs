@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public static readonly DependencyProperty YMinProperty = DependencyProperty.Register(nameof (YMin), typeof (double), typeof (Polygon3D), new PropertyMetadata(0.0, OnYMinChanged));
         public static readonly DependencyProperty YMaxProperty = DependencyProperty.Register(nameof (YMax), typeof (double), typeof (Polygon3D), new PropertyMetadata(50.0, OnYMaxChanged));
         public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(nameof(Visible), typeof(bool), typeof(Polygon3D), new PropertyMetadata(true, OnVisibleChanged));
-        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.mtucz<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.mtwmr), null, null);
+        public static readonly DependencyProperty CursorTrackEnabledProperty = ChartNode.RegisterDependencyProperty<bool, Polygon3D>(nameof(CursorTrackEnabled), true, new PropertyChangedCallback(UserInteractiveObject.CursorTrackEnabledChanged), null, null);
         internal PointDoubleXYZ m_rotation = null;
         internal Axis3DBinding m_xAxisBinding;
         internal Axis3DBinding m_yAxisBinding;
@@ -705,7 +705,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             MapConverter mapConverter = new MapConverter(true);
             // Z is passed as the 2D Y coordinate and copied back into m_Z, so triangulation works
             // in the X-Z plane. mtyzn is a reused buffer and is emptied both before and after.
-            mapConverter.muamv(points2D, points, out flipped);
+            mapConverter.Triangulate(points2D, points, out flipped); // 015 Polygon3D TriangulatePolygon at the same step
             int count = points.Count;
             shapePoints = new Polygon3DPoint[count];
             for (int i = 0; i < count; i++)

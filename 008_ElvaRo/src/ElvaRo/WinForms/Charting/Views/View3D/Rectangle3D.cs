@@ -373,13 +373,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public virtual void FreeDrawData()
         {
             LightningChart lc = m_Chart;
-            Model3D.DisposeModel3D(ref m_model);
+            Model3D.DisposeAndNull(ref m_model);
             m_bDirty = true;
             // A material id of -1 means no texture material is allocated. The delete call takes
             // the id by ref, so it can reset it.
             if (lc != null && lc.m_rd != null && m_rectangleFill != null && 0 <= m_rectangleFill.m_idMaterialID)
             {
-                Graphics3D.DeleteTextureMaterial(lc, ref m_rectangleFill.m_idMaterialID);
+                ChartExtensions.ReleaseRendererObject(lc, ref m_rectangleFill.m_idMaterialID);
             }
         }
 
@@ -398,20 +398,20 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The old model is released before the upload fills m_model by ref, so a rebuild never
             // leaves the previous geometry allocated.
-            Model3D.DisposeModel3D(ref m_model);
-            view.m_Chart.m_rd.UploadTestAsset_ColoredRectangle(
+            Model3D.DisposeAndNull(ref m_model);
+            view.m_Chart.m_rd.MakeRectangleDrawData3D(
                                                             m_size.m_dWidth,
                                                             m_size.m_dHeight,
                                                             m_rectangleFill.m_iImageAlpha,
                                                             m_rectangleFill.m_bUseImage,
-                                                            m_rectangleFill.m_enumLayout == FillLayout.Tile ? Texture2DCoordinateType.Tiled : Texture2DCoordinateType.Stretched,
+                                                            m_rectangleFill.m_enumLayout == FillLayout.Tile ? ElvaRo.RenderingDefinitions.BitmapFillLayout.Tile : ElvaRo.RenderingDefinitions.BitmapFillLayout.Stretch,
                                                             m_rectangleFill.m_iImageWidth,
                                                             m_rectangleFill.m_iImageHeight,
                                                             m_rectangleFill.m_imageBits,
                                                             m_rectangleFill.m_iTileCountWidth,
                                                             m_rectangleFill.m_iTileCountHeight,
-                                                            m_rectangleFill.m_material.m_color,
-                                                            view.m_camera.matViewProjection,
+                                                            m_rectangleFill.m_material.m_3DMaterial,
+                                                            view.m_camera.relativeViewPos,
                                                             ref m_rectangleFill.m_idMaterialID,
                                                             ref m_model);
 
@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_model == null || m_Chart == null || m_Chart.m_rd==null)
                 return;
-            m_Chart.m_rd.UpdateModel_Bounds(m_model, ref m_matWorld, ref m_3dsModelPositionsWorld, ref m_3dsModelFacesNormals);
+            m_Chart.m_rd.UpdatePolygon3DMousePoints(m_model, ref m_matWorld, ref m_3dsModelPositionsWorld, ref m_3dsModelFacesNormals);
             return;
         }
 
@@ -543,13 +543,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             // Hit testing is off when user interaction is disabled or no picking resources exist.
             // DIP coordinates from mouse events are converted to pixels before the ray is built.
-            if( m_Chart == null || !m_bUserInteraction || m_Chart.pickFXRes == null)
+            if( m_Chart == null || !m_bUserInteraction || m_Chart.lmtbs == null)
                 return false;
 
             if(useDIP)
-                ConvertMouseCoordinates(ref x,ref y);
+                DipToPixels(ref x,ref y);
 
-            SharpDX.Ray pickRay = m_Chart.pickFXRes.GetPickingRay(new SharpDX.Vector2(x, y));
+            SharpDX.Ray pickRay = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y));
             float distance = 0.0f;
             return IsPositionOver(x, y, pickRay, out distance);
         }
@@ -564,7 +564,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (!m_bUserInteraction)
                 return false;
             SharpDX.Vector3 pos;
-            return Graphics3D.CheckForMouseAndView(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.FindNearestIntersectionPos_Test(m_model, x, y, pickRay, m_3dsModelPositionsWorld, m_3dsModelFacesNormals, out distance, out pos, true);
+            return ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null && m_Chart.m_rd.IsPositionOverDrawData(m_model, x, y, pickRay, m_3dsModelPositionsWorld, m_3dsModelFacesNormals, out distance, out pos, true);
         }
 
         /// <summary>Helper method for handling mouse events, should be called only by the class implementing the interactions.</summary>
@@ -766,12 +766,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // before the bits change. Setting the image to null keeps the previous bits and size.
             if (m_Chart != null && 0 <= m_idMaterialID)
             {
-                Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
+                ChartExtensions.ReleaseRendererObject(m_Chart, ref m_idMaterialID);
             }
             if (m_image != null)
             {
-                m_imageBits = ChartTools.GetRGBBits(m_image);
-                ElvaRo.RenderingDefinitions.SizeFloat size = m_imageBits.GetImageSize();
+                m_imageBits = ChartExtensions.ToImageResource(m_image);
+                ElvaRo.RenderingDefinitions.SizeFloat size = m_imageBits.GetSize();
                 m_iImageWidth = (int)size.Width;
                 m_iImageHeight = (int)size.Height;
             }
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // changes.
                 if (m_Chart != null && 0 <= m_idMaterialID)
                 {
-                    Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_idMaterialID);
                 }
                 m_bDirty = true;
                 ExecPropertyChanged(this, this, 0, "");
@@ -800,7 +800,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (m_Chart != null && 0 <= m_idMaterialID)
             {
-                Graphics3D.DeleteTextureMaterial(m_Chart, ref m_idMaterialID);
+                ChartExtensions.ReleaseRendererObject(m_Chart, ref m_idMaterialID);
             }
         }
 
@@ -991,7 +991,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // caller gets true only when the mode actually changed.
                 if (m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles)
                 {
-                    ReportMessage(MessageSeverity.Information, MessageType.PerformanceWarning, LcMessages.TRANSPARENCY_RENDER_MODE_ORDERING_TRIANGLES_BRINGS_NEGATIVE_PERFORMANCE_EFFECT, null, false, null, null);
+                    SendChartMessageConditional(MessageSeverity.Information, MessageType.PerformanceWarning, "OrderingTriangles TransparencyRenderMode can cause severe performance drop when data amount is large.", null, false, null, null); // 016 TransparencyRenderItem's message
                 }
                 return true;
             }

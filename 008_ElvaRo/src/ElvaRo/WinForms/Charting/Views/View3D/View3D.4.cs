@@ -472,20 +472,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             bool anyOtherPressed = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             var action = GetUserInteractionAction(shiftPressed, ctrlPressed, anyOtherPressed);
 
-            // Rotation keeps the camera's target, up vector, position, direction and three angles
-            // as they stood at press time. Later moves can then rotate relative to this start
-            // rather than accumulating per-event errors.
+            // Rotation keeps the camera's target, location, view and projection matrices and three
+            // angles as they stood at press time (016 View3D.5 DeviceButtonDown, same statements).
+            // Later moves can then rotate relative to this start rather than accumulating
+            // per-event errors.
             if (action == UserInteractiveDeviceButtonAction3D.Rotate)
             {
-                TrackPointer(mousePointParent, eventArguments.PointerId);
-                this.m_rotationStartMousePoint = GeometryExtensions.ConvertToUserInteractionCoordinates(mousePointParent, CoordinateRounding.Round);
-                this.m_rotationStartTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-                this.m_rotationStartUpVector = this.m_camera.m_upVector;
-                this.m_rotationStartPosition = this.m_camera.m_position;
-                this.m_rotationStartDirection = this.m_camera.m_direction;
-                this.m_dRotationStartX = this.m_camera.m_dRotationX;
-                this.m_dRotationStartY = this.m_camera.m_dRotationY;
-                this.m_dRotationStartZ = this.m_camera.m_dRotationZ;
+                RotateCamera(mousePointParent, eventArguments.PointerId);
+                this.m_userInteractiveDeviceLastPositionForTouch = ChartExtensions.ToPointInt(mousePointParent, gtaww.rcjfj);
+                this.m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
+                this.m_vPanZoomStartCamLocation = this.m_camera.relativeViewPos;
+                this.m_matPanZoomStartCamRotation = this.m_camera.matView;
+                this.m_matPanZoomStartProjection = this.m_camera.matProjection;
+                this.m_dCamRotationXOnStart = this.m_camera.m_dRotationX;
+                this.m_dCamRotationYOnStart = this.m_camera.m_dRotationY;
+                this.m_dCamRotationZOnStart = this.m_camera.m_dRotationZ;
                 return true;
             }
             else if (action == UserInteractiveDeviceButtonAction3D.Pan)
@@ -520,7 +521,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    m_userInteractiveDeviceActionStart = m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
+                    m_userInteractiveDeviceActionStart = m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
                 }
             }
             return false;

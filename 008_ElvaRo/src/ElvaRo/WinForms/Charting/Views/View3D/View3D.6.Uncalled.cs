@@ -1,5 +1,5 @@
 // Uncalled members of View3D.6.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// they are a rewrite on engine members declared nowhere (the 3D frame graphics natxx, SetClearColor, RenderStateKey, RenderingGroup3D, Graphic3D2DViewPosition). The README lists this file.
+// they are a rewrite on engine members declared nowhere (the 3D frame graphics natxx, SetClearColor, RenderStateKey, RenderingGroup3D, Graphic3D2DViewPosition). The README lists this file. ChartLocationResize (overrides a session-written hook nothing calls; DrawDimensions, UpdateCameraDefaultDistance, UpdateCameraFov, DrawGraphicResize, DrawGraphicFrameSize declared nowhere) is here too.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -182,5 +182,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 EnumAntiAliasing.MaximumQuality, bgColor, EnumMeshType.Normal);
         }
 
+        internal override void ChartLocationResize(int width, int height)
+        {
+            // The base resize runs first, then the dimensions are rebuilt, and only then are the
+            // camera distance, field of view and graphic sizes updated.
+            base.ChartLocationResize(width, height);
+            DrawDimensions();
+
+            UpdateCameraDefaultDistance(false);
+            UpdateCameraFov();
+            DrawGraphicResize();
+            DrawGraphicFrameSize();
+        }
     }
 }

@@ -528,21 +528,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             
             if (natxl == ZoomBoxStyle.In)
             {
-                m_Chart.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // 016 View3D.8 zoom box
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight, 
-                    m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
+                    m_zoomPanOptions.m_colorZoomBoxRD.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_iPatternScale, 
-                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, 
-                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_fWidth, zoomDir);
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_enumAntiAliasing, 
+                    m_zoomPanOptions.m_lineStyleEdgeZoomIn.m_carInternalArgb, zoomDir);
             }
             else
             {
-                m_Chart.m_rd.DrawZoomArea(ref natxj, ref natxk, natxl,
+                m_Chart.m_rd.Create3DBoxTube(ref natxj, ref natxk, natxl, // 016 View3D.8 zoom box
                     m_zoomPanOptions.m_bDrawFrontCrossWhenZoomingOut, m_v3FrontTopLeft, m_v3BackBottomRight,
-                    m_zoomPanOptions.m_zoomAreaColor.ToColorRD(), m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
+                    m_zoomPanOptions.m_colorZoomBoxRD.ToArgb(), (ElvaRo.RenderingDefinitions.LinePattern)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumPattern,
                     m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_iPatternScale,
-                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, 
-                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_fWidth, zoomDir);
+                    (ElvaRo.RenderingDefinitions.LineAntialias)m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_enumAntiAliasing, 
+                    m_zoomPanOptions.m_lineStyleEdgeZoomOut.m_carInternalArgb, zoomDir);
             }
         }
 
@@ -601,19 +601,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         #endregion
 
         #region - Update Control Methods -
-
-        internal override void ChartLocationResize(int width, int height)
-        {
-            // The base resize runs first, then the dimensions are rebuilt, and only then are the
-            // camera distance, field of view and graphic sizes updated.
-            base.ChartLocationResize(width, height);
-            DrawDimensions();
-
-            UpdateCameraDefaultDistance(false);
-            UpdateCameraFov();
-            DrawGraphicResize();
-            DrawGraphicFrameSize();
-        }
 
         internal FrameBox FrameBoxGraphic3D
         {

@@ -143,7 +143,7 @@ internal void MapRow(int index)
 					double value = this.Data[index, i].Value;
 					// In linear mode a value equal to Minimum maps to -Offset. Otherwise the axis
 					// maps it over Dimension.
-					this.Values[index, i] = (this.IsLinear ? ((float)(-this.Offset + (value - this.Minimum) * this.Scale)) : this.Axis.cakwd(value, this.Dimension));
+					this.Values[index, i] = (this.IsLinear ? ((float)(-this.Offset + (value - this.Minimum) * this.Scale)) : this.Axis.AxisValueToCoord(value, this.Dimension));
 				}
 			}
 
@@ -153,7 +153,7 @@ internal void MapColumn(int index)
 				for (int i = 0; i < this.RowCount; i++)
 				{
 					double value = this.Data[i,index].Value;
-					this.Values[i,index] = (this.IsLinear ? ((float)(-this.Offset + (value - this.Minimum) * this.Scale)) : this.Axis.cakwd(value, this.Dimension));
+					this.Values[i,index] = (this.IsLinear ? ((float)(-this.Offset + (value - this.Minimum) * this.Scale)) : this.Axis.AxisValueToCoord(value, this.Dimension));
 				}
 			}
 		}
@@ -229,7 +229,7 @@ internal void MapRowLinear(int index)
 					}
 					else
 					{
-						vector.X = this.AxisX.cakwd(surfacePoint.X, this.Width);
+						vector.X = this.AxisX.AxisValueToCoord(surfacePoint.X, this.Width);
 					}
 					if (this.LinearY)
 					{
@@ -237,7 +237,7 @@ internal void MapRowLinear(int index)
 					}
 					else
 					{
-						vector.Y = this.AxisY.cakwd(surfacePoint.Y, this.Height);
+						vector.Y = this.AxisY.AxisValueToCoord(surfacePoint.Y, this.Height);
 					}
 					if (this.LinearZ)
 					{
@@ -245,7 +245,7 @@ internal void MapRowLinear(int index)
 					}
 					else
 					{
-						vector.Z = this.AxisZ.cakwd(surfacePoint.Z, this.Depth);
+						vector.Z = this.AxisZ.AxisValueToCoord(surfacePoint.Z, this.Depth);
 					}
 					array[i] = vector;
 				}

@@ -26,14 +26,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void CreateDataCursor() { }
         internal virtual void HandleResize(int width, int height) { }
-        internal virtual List<LegendBoxLayout> GetLegendBoxLayouts(int viewIndex = 0) { return default; }
         internal virtual void ResetUserInteractiveBooleanMembers() { }
         internal virtual void FreeDrawDataStackChanged() { }
         internal virtual void wsnvw() { }
         internal virtual void OnLanguageChanged() { }
         internal virtual void ZoomAction(int x, int y) { }
         internal virtual void FreezeAll() { }
-        internal virtual void ChartLocationResize(int width, int height) { }
 
         /// <summary>
         /// Width of 3D view.

@@ -50,8 +50,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal bool m_bAutoHide = true;
         internal double m_dThickness = 2d;
         internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
-        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = DefaultColors.WallGridStripColor1.ConvertFromWpf();
-        [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = DefaultColors.WallGridStripColor2.ConvertFromWpf();
+        [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartExtensions.ColorToRD(DefaultColors.WallGridStrip1); // 016 DefaultColors.WallGridStrip1.ToColorRD()
+        [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = ChartExtensions.ColorToRD(DefaultColors.WallGridStrip2);
 
         public WallBase(IChartNode owner, WallType type)
             : base(owner)
@@ -72,7 +72,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Updating wall grid strip color from color to wpf color because of serialization problem
             m_colorWallGridDim1UI = m_colorWallGridDim1.GetWpfColor();
             m_colorWallGridDim2UI = m_colorWallGridDim2.GetWpfColor();
-            SetCurrentValue(AllowUserInteractionProperty, m_bUserInteraction);
             SetWallNormal();
         }
         // Setting normal vector
@@ -92,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void UpdateDefaultMaterial()
         {
             m_material = new Material3D(this);
-            m_material.SetMaterial(DefaultColors.ChartContentBackground);
+            m_material.SetDiffuseColorSilent(DefaultColors.Walls); // 016 SetDiffuseColorWithoutRefresh(DefaultColors.Walls)
             SetCurrentValue(WallBase.MaterialProperty, m_material);
         }
 
@@ -489,7 +488,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (list.Count != axis.m_listSortedCustomAxisTicks.Count)
                 {
-                    axis.AdjustCustomAxisTickCollection();
+                    axis.UpdateSortedCustomAxisTickList(); // 016 RecalculateCustomTicksVector
                     list = axis.m_listSortedCustomAxisTicks;
                 }
 
@@ -574,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         double prev = list[i].m_dValue;
                         if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
                         {
-                            customAxisTicks[count++] = list[i].m_xColor1;
+                            customAxisTicks[count++] = list[i].natja; // CustomAxisTick m_color (016 ticks[i].m_color)
                             customAxisTicks[count] = customAxisTicks[count - 1];
                             count++;
                         }
@@ -1304,7 +1303,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // Only one strip mesh is produced because exactly one of the six face flags can be
             // true for a wall.
-            return m_Chart.m_rd.CreateMesh(points, gridPoints);
+            return m_Chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints); // 016 MakeWallDrawData's engine call
         }
 
         /// <summary>
@@ -1320,12 +1319,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             // The blend of the two strip colors marks cells where strips of both dimensions
             // overlap.
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
             int determinedColor = 0;
 
             // Each cell is two triangles of three vertices, so a 3 by 4 strip grid needs 72
@@ -1419,10 +1418,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];
@@ -1512,10 +1511,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             int lCount = grid1s.Length;
             int wCount = grid2s.Length;
 
-            int meshColor = m_material.m_materialFace.Color1.ToArgb();
+            int meshColor = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb(); // 016 iCrossColor
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];
@@ -1706,14 +1705,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // A count below one leaves the axis flag untouched and returns its current value.
             if (count < 1) // Gridcount should be at least one at this point.
             {
-                return axis.m_bRecalculateRequired;
+                return axis.m_bSwitchGridFillOnAxisLast;
             }
             else if (count < 2)
             {
                 // Only one grid strip can exist on wall. 
                 // The m_bWallInvertedNormalsX/Y must be calculated using 
                 // one tick/grid strip settings.
-                position = axis.m_dGridStripDistance;
+                position = axis.m_dLastGridFillGridRange;
 
                 double first = 0;
 
@@ -1725,7 +1724,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
                 else
                 {
-                    first = axis.m_dAxisTicks[0];
+                    first = axis.m_aTickValuesMajor0[0];
                 }
 
                 // Worked example for a linear axis: with strip spacing 10, dMax is 20; a first
@@ -1768,7 +1767,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                 }               
 
-                axis.m_bRecalculateRequired = bRecalculateRequired;
+                axis.m_bSwitchGridFillOnAxisLast = bRecalculateRequired;
             
                 return bRecalculateRequired;
             }
@@ -1787,7 +1786,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                     else
                     {
-                        vals = axis.m_dAxisTicks;
+                        vals = axis.m_aTickValuesMajor0;
                     }
 
                     bool bZero = false;
@@ -1933,8 +1932,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The axis flag is stored as the inverse of the returned value, so the axis is marked
             // for recalculation exactly when no strip shift is needed; the grid strip distance is
             // always overwritten with the spacing computed above.
-            axis.m_bRecalculateRequired = !bRecalculateRequired;
-            axis.m_dGridStripDistance = position;
+            axis.m_bSwitchGridFillOnAxisLast = !bRecalculateRequired;
+            axis.m_dLastGridFillGridRange = position;
             return bRecalculateRequired;
         }
 
@@ -1972,7 +1971,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (useDIP)
             {
-                ConvertRelativePixelToAbsolutePixel(ref x, ref y);
+                DipToPixels(ref x, ref y); // 016 ConvertDIPsToPixels
             }
 
             return WallIsUserInteractionHit(x, y, m_userInteractionPointerRay, out fDistance);
@@ -2201,7 +2200,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             List<double> list = new List<double>();
 
             // Duplicate tick values are dropped and the first occurrence order is kept.
-            foreach (double v in axis.m_dAxisTicks)
+            foreach (double v in axis.m_aTickValuesMajor0)
             {
                 if (!list.Contains(v))
                 {
@@ -2471,7 +2470,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Identifies the WallBase.Thickness dependency property.
         /// </summary>
         public static readonly DependencyProperty ThicknessProperty =
-            ChartNode.RegisterDependencyPropertyWithCustomValidation<double, WallBase>("Thickness", 2.0d,
+            ChartNode.RegisterDependencyProperty<double, WallBase>("Thickness", 2.0d,
             OnThicknessChanged,
             OnCoerceThicknessChanged,
             null);

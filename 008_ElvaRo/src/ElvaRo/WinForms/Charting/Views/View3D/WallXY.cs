@@ -9,6 +9,8 @@ using Color = System.Drawing.Color;
 using System.Windows;
 using System;
 
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 walls' strip choice
+
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     /// <summary>
@@ -69,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 typeof(Color),
                 typeof(WallXY),
                 new PropertyMetadata(
-                    DefaultColors.GridStripColor,
+                    DefaultColors.WallGridStrip1,
                     new PropertyChangedCallback(VisualDP_GridStripColorX)
                     ));
 
@@ -82,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 typeof(Color),
                 typeof(WallXY),
                 new PropertyMetadata(
-                    DefaultColors.GridStripAltColor,
+                    DefaultColors.WallGridStrip2,
                     new PropertyChangedCallback(VisualDP_GridStripColorY)
                     ));
 
@@ -138,223 +140,257 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region --- Implementation ---
 
-        /// <summary>
-        /// Builds the wall's grid line vertex pairs: X grid lines run vertically across the full
-        /// height, Y grid lines run horizontally across the full width, all on the wall's z plane.
-        /// Outputs stay null for an axis that is not found or has no grid data.
-        /// </summary>
-        internal override void GetGridCatDimIndex(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
+        // Joined from 016 WallXY.CalcWallGrids (WallBase.Resources_Rebuild calls it as 016 RebuildDrawData does); 016 names
+        // mapped to 008's: GetCustomTickValues/GetMajorTickValues = GetValsFromCustomTicksList, SwitchGridFillColor =
+        // WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 = m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
+        internal override void GetGridCatDimIndex(out int[] aCatDimIndex1, out int[] aCatDimIndex2, out SharpDX.Vector3[] majorLineEndsDim1, out SharpDX.Vector3[] minorLineEndsDim1, out SharpDX.Vector3[] majorLineEndsDim2, out SharpDX.Vector3[] minorLineEndsDim2)
         {
-            // The index arrays stay null unless the matching axis block runs.
-            primaryIndex = null;
-            secondaryIndex = null;
+            AxisX3D xa = null;
+            AxisY3D ya = null;
+            // This is an "as" cast, so view is null if the owner is not a View3D, and the axis
+            // lookups below then throw.
+            View3D view = m_Parent as View3D;
 
-            Axes.AxisX3D xAxis = null;
-            Axes.AxisY3D yAxis = null;
-
-            // The owner is expected to be a View3D; any other owner makes v3d null and the axis
-            // lookups below throw.
-            var v3d = m_Parent as View3D;
-
-            // A GridAxis value other than Primary or Secondary leaves xAxis null, so no X grid is
-            // built.
+            // These stay null unless the matching axis block runs, so callers must handle null as
+            // well as empty arrays.
+            aCatDimIndex1 = null;
+            aCatDimIndex2 = null;
+            
+            // A GridAxis value other than Primary or Secondary leaves xa null, and no X lines are
+            // produced.
             if (m_xGridAxis == GridAxis.Primary)
-                xAxis = v3d.m_XAxisPrimary3D;
+            {
+                xa = view.m_XAxisPrimary3D;
+            }
             else if (m_xGridAxis == GridAxis.Secondary)
-                xAxis = v3d.m_XAxisSecondary3D;
+            {
+                xa = view.m_XAxisSecondary3D;
+            }
 
             if (m_yGridAxis == GridAxis.Primary)
-                yAxis = v3d.m_YAxisPrimary3D;
+            {
+                ya = view.m_YAxisPrimary3D;
+            }
             else if (m_yGridAxis == GridAxis.Secondary)
-                yAxis = v3d.m_YAxisSecondary3D;
+            {
+                ya = view.m_YAxisSecondary3D;
+            }
 
-            Vector3[] par_gl = null;
-            Vector3[] par_gl_sub = null;
-            Vector3[] par_gp = null;
-            Vector3[] par_gp_sub = null;
+            SharpDX.Vector3[] verticalMajorLineEnds = null;
+            SharpDX.Vector3[] verticalMinorLineEnds = null;
+            SharpDX.Vector3[] horizontalMajorLineEnds = null;
+            SharpDX.Vector3[] horizontalMinorLineEnds = null;
 
-            // Front sits at minus half the depth and Back at plus half. Any other wall type keeps
-            // z at 0. Example: depth 100 gives z = -50 for Front and 50 for Back.
-            float z = 0;
+            // Walls other than Front and Back keep Z at 0, the middle of the box. For a depth of
+            // 10, Front is at -5 and Back is at +5.
+            float zPos = 0;
 
             if (m_wallType == WallType.Front)
-                z = (float)(-v3d.m_dimensions.m_dDepth / 2);
+            {
+                zPos = (float)(-1.0F * view.m_dimensions.m_dDepth / 2.0f);
+            }
             else if (m_wallType == WallType.Back)
-                z = (float)(v3d.m_dimensions.m_dDepth / 2);
-
-            // m_gridLData only gates this block; the positions come from custom ticks or
-            // GetWallGridDivisions instead.
-            if (xAxis != null && xAxis.m_gridLData != null)
             {
-                double[] vlocations = new double[0];
+                zPos = (float)(view.m_dimensions.m_dDepth / 2.0f);
+            }
 
-                if (xAxis.m_bCustomTicksEnabled)
-                    vlocations = GetWallGridLocationsFromCustomTicks(xAxis.m_listSortedCustomGrids);
+            // The major ticks come from GetCustomTickValues or GetMajorTickValues, but the block
+            // only runs when m_aTickValuesMajor0 is set.
+            if (xa != null && xa.m_aTickValuesMajor0 != null)
+            {
+                double[] ticks = new double[0];
+
+                if (xa.m_bCustomTicksEnabled)
+                {
+                    ticks = GetValsFromCustomTicksList(xa.m_listSortedCustomGrids);
+                }
                 else
-                    vlocations = GetWallGridDivisions(xAxis);
+                {
+                    ticks = GetValsFromCustomTicksList(xa);
+                }
 
-                // The strip step is worked out from the full location count, before locations
-                // outside the axis range are dropped.
-                int count = vlocations.Length;
+                int count = ticks.Length;
 
-                m_iGridStep = GetGridStripDivision(xAxis, count, GridStripSelection.Primary);
+                // Uses the full tick count, before out-of-range ticks are dropped, to decide
+                // whether the fill colour alternation is switched for this dimension.
+                this.m_bWallInvertedNormalsX = WallRecalculateGridLinePositions(xa, count, WallGridStrip.Dim1);
 
-                // Sized for the worst case of two vertices per location; trimmed to the used
-                // length after the loop.
-                par_gl = new Vector3[(count * 2)];
-                primaryIndex = new int[count];
-
+                // Sized for every tick and trimmed after the loop. Two slots per tick hold the top
+                // and bottom ends.
+                verticalMajorLineEnds = new SharpDX.Vector3[count * 2];
+                // Gets one slot per tick. Only UpdateCustomTickIndex fills it and advances
+                // customTickIndex, so without custom ticks it is cut to length 0.
+                aCatDimIndex1 = new int[count];
                 int pos = 0;
-                float castx = 0;
-                float width = (float)v3d.m_dimensions.m_dWidth;
-                // Lines span from +height/2 to -height/2. Example: height 80 gives endpoints at y
-                // = 40 and y = -40.
-                float ypt = (float)(v3d.m_dimensions.m_dHeight / 2);
-                float ynpt = -ypt;
 
-                int customIdx = 0;
+                float xpos = 0.0f;
+                float width = (float)view.m_dimensions.m_dWidth;
+                // The box is centred on the origin, so a height of 8 gives lines running from y =
+                // +4 to y = -4.
+                float yhighpos = (float)(view.m_dimensions.m_dHeight / 2.0f);
+                float ylowpos = -1.0f * yhighpos;
+                int customTickIndex = 0;
 
                 for (int i = 0; i < count; i++)
                 {
-                    double loc = vlocations[i];
+                    double tick = ticks[i];
 
-                    // Only locations inside [Minimum, Maximum], ends included, get a line; the
-                    // rest are skipped without taking a slot.
-                    if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
+                    // Ticks outside [m_dMinimum, m_dMaximum] are skipped, so they use up no slot.
+                    // The bounds are inclusive.
+                    if (xa.m_dMinimum <= tick && tick <= xa.m_dMaximum)
                     {
-                        castx = xAxis.AxisValueToCoord(loc, width);
+                        // Maps the axis value to a world X across the full width. The result is
+                        // expected to fall within ±width/2.
+                        xpos = xa.AxisValueToCoord(tick, width);
+                        verticalMajorLineEnds[pos++] = new SharpDX.Vector3(xpos, yhighpos, zPos);
+                        verticalMajorLineEnds[pos++] = new SharpDX.Vector3(xpos, ylowpos, zPos);
 
-                        par_gl[pos++] = new Vector3(castx, ypt, z);
-                        par_gl[pos++] = new Vector3(castx, ynpt, z);
-
-                        // Custom tick indices are recorded only for kept locations, so
-                        // primaryIndex lines up with the kept line pairs rather than with
-                        // vlocations.
-                        if (xAxis.m_bCustomTicksEnabled)
-                            UpdateCustomTickIndex(primaryIndex, ref customIdx, loc, xAxis.m_listCustomAxisTicks);
+                        if (xa.m_bCustomTicksEnabled)
+                        {
+                            UpdateCustomTickIndex(aCatDimIndex1, ref customTickIndex, tick, xa.m_listCustomAxisTicks);
+                        }
                     }
                 }
 
-                // Trims the buffer to the vertices actually written. When every location is out of
-                // range, this gives an empty array rather than null.
-                if (par_gl.Length >= pos)
-                    System.Array.Resize<Vector3>(ref par_gl, pos);
-
-                // Without custom ticks customIdx stays 0, so primaryIndex ends up empty.
-                if (primaryIndex.Length != customIdx)
-                    System.Array.Resize<int>(ref primaryIndex, customIdx);
-
-                // Minor grid lines use the axis's own m_gridLSData positions and the same range
-                // filter, with no custom tick handling.
-                if (xAxis.m_gridLSData != null)
+                // Resize array if tick values have not been valid
+                if (verticalMajorLineEnds.Length >= pos)
                 {
-                    int len = xAxis.m_gridLSData.Length;
+                    Array.Resize<SharpDX.Vector3>(ref verticalMajorLineEnds, pos);
+                }
 
-                    par_gl_sub = new Vector3[len * 2];
+                // Trims to the number of custom indices actually recorded. With 5 ticks of which 3
+                // are in range, the length becomes 3. Without custom ticks it becomes 0.
+                if (aCatDimIndex1.Length != customTickIndex)
+                {
+                    Array.Resize<int>(ref aCatDimIndex1, customTickIndex);
+                }
 
+                // Minor lines are built only when major ticks exist too, because this sits inside
+                // the major block. A null minor array leaves minorLineEndsDim1 null.
+                if (xa.m_aTickValuesMinor != null)
+                {
+                    int numMinorTicks = xa.m_aTickValuesMinor.Length;
+
+                    verticalMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
+                    // pos is reused for the minor array, so it must be reset here. Leaving it
+                    // unreset would make the writes start past the end of the array.
                     pos = 0;
 
-                    for (int i = 0; i < len; i++)
+                    for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double loc = xAxis.m_gridLSData[i];
+                        double dMinorTick = xa.m_aTickValuesMinor[i];
 
-                        if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
+                        if (xa.m_dMinimum <= dMinorTick && dMinorTick <= xa.m_dMaximum)
                         {
-                            castx = xAxis.AxisValueToCoord(loc, width);
-
-                            par_gl_sub[pos++] = new Vector3(castx, ypt, z);
-                            par_gl_sub[pos++] = new Vector3(castx, ynpt, z);
+                            xpos = xa.AxisValueToCoord(dMinorTick, width);
+                            verticalMinorLineEnds[pos++] = new SharpDX.Vector3(xpos, yhighpos, zPos);
+                            verticalMinorLineEnds[pos++] = new SharpDX.Vector3(xpos, ylowpos, zPos);
                         }
                     }
 
-                    if (par_gl_sub.Length >= pos)
-                        System.Array.Resize<Vector3>(ref par_gl_sub, pos);
+                    // Resize array if minor tick values have not been valid
+                    if (verticalMinorLineEnds.Length >= pos)
+                    {
+                        Array.Resize<SharpDX.Vector3>(ref verticalMinorLineEnds, pos);
+                    }
                 }
             }
 
-            // Same steps as the X block, but these lines run horizontally across the width at each
-            // Y location.
-            if (yAxis != null && yAxis.m_gridLData != null)
+            // Mirrors the X block with Y ticks. Lines run horizontally from -width/2 to +width/2
+            // at the mapped Y.
+            if (ya != null && ya.m_aTickValuesMajor0 != null)
             {
-                double[] vlocations = new double[0];
+                double[] ticks = new double[0];
 
-                if (yAxis.m_bCustomTicksEnabled)
-                    vlocations = GetWallGridLocationsFromCustomTicks(yAxis.m_listSortedCustomGrids);
+                if (ya.m_bCustomTicksEnabled)
+                {
+                    ticks = GetValsFromCustomTicksList(ya.m_listSortedCustomGrids);
+                }
                 else
-                    vlocations = GetWallGridDivisions(yAxis);
+                {
+                    ticks = GetValsFromCustomTicksList(ya);
+                }
 
-                int count = vlocations.Length;
+                int count = ticks.Length;
 
-                // The Y step is kept in m_jGridStep, separate from the X step in m_iGridStep.
-                m_jGridStep = GetGridStripDivision(yAxis, count, GridStripSelection.Secondary);
+                this.m_bWallInvertedNormalsY = WallRecalculateGridLinePositions(ya, count, WallGridStrip.Dim2);
 
-                par_gp = new Vector3[(count * 2)];
-                secondaryIndex = new int[count];
-
+                horizontalMajorLineEnds = new SharpDX.Vector3[count * 2];
+                aCatDimIndex2 = new int[count];
                 int pos = 0;
-                float caspt = 0;
-                float height = (float)v3d.m_dimensions.m_dHeight;
-                // Lines span from -width/2 to +width/2. Example: width 120 gives x = -60 and x =
-                // 60.
-                float xpt = -(float)(v3d.m_dimensions.m_dWidth / 2);
-                float xnpt = -xpt;
 
-                int customIdx = 0;
+                float ypos = 0.0f;
+                float height = (float)view.m_dimensions.m_dHeight;
+                // For a width of 6, horizontal lines span from x = -3 to x = +3.
+                float xleftpos = -1.0f * (float)(view.m_dimensions.m_dWidth / 2.0f);
+                float xrightpos = -xleftpos;
+                int customTickIndex = 0;
 
                 for (int i = 0; i < count; i++)
                 {
-                    double loc = vlocations[i];
+                    double tick = ticks[i];
 
-                    if (yAxis.m_dMinimum <= loc && loc <= yAxis.m_dMaximum)
+                    if (ya.m_dMinimum <= tick && tick <= ya.m_dMaximum)
                     {
-                        caspt = yAxis.AxisValueToCoord(loc, height);
+                        // Maps the value across the full height. The result is expected to fall
+                        // within ±height/2.
+                        ypos = ya.AxisValueToCoord(tick, height);
+                        horizontalMajorLineEnds[pos++] = new SharpDX.Vector3(xleftpos, ypos, zPos);
+                        horizontalMajorLineEnds[pos++] = new SharpDX.Vector3(xrightpos, ypos, zPos);
 
-                        par_gp[pos++] = new Vector3(xpt, caspt, z);
-                        par_gp[pos++] = new Vector3(xnpt, caspt, z);
-
-                        if (yAxis.m_bCustomTicksEnabled)
-                            UpdateCustomTickIndex(secondaryIndex, ref customIdx, loc, yAxis.m_listCustomAxisTicks);
+                        if (ya.m_bCustomTicksEnabled)
+                        {
+                            UpdateCustomTickIndex(aCatDimIndex2, ref customTickIndex, tick, ya.m_listCustomAxisTicks);
+                        }
                     }
                 }
 
-                if (par_gp.Length >= pos)
-                    System.Array.Resize<Vector3>(ref par_gp, pos);
-
-                // As with X, this is empty unless custom ticks are enabled.
-                if (secondaryIndex.Length != customIdx)
-                    System.Array.Resize<int>(ref secondaryIndex, customIdx);
-
-                if (yAxis.m_gridLSData != null)
+                // Resize array if tick values have not been valid
+                if (horizontalMajorLineEnds.Length >= pos)
                 {
-                    int len = yAxis.m_gridLSData.Length;
+                    Array.Resize<SharpDX.Vector3>(ref horizontalMajorLineEnds, pos);
+                }
 
-                    par_gp_sub = new Vector3[len * 2];
+                if (aCatDimIndex2.Length != customTickIndex)
+                {
+                    Array.Resize<int>(ref aCatDimIndex2, customTickIndex);
+                }
 
+                // Minor Y lines reuse the horizontal span and zPos of the major lines.
+                if (ya.m_aTickValuesMinor != null)
+                {
+                    int numMinorTicks = ya.m_aTickValuesMinor.Length;
+
+                    horizontalMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     pos = 0;
 
-                    for (int i = 0; i < len; i++)
+                    for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double loc = yAxis.m_gridLSData[i];
+                        double dMinorTick = ya.m_aTickValuesMinor[i];
 
-                        if (yAxis.m_dMinimum <= loc && loc <= yAxis.m_dMaximum)
+                        if (ya.m_dMinimum <= dMinorTick && dMinorTick <= ya.m_dMaximum)
                         {
-                            caspt = yAxis.AxisValueToCoord(loc, height);
-
-                            par_gp_sub[pos++] = new Vector3(xpt, caspt, z);
-                            par_gp_sub[pos++] = new Vector3(xnpt, caspt, z);
+                            ypos = ya.AxisValueToCoord(dMinorTick, height);
+                            horizontalMinorLineEnds[pos++] = new SharpDX.Vector3(xleftpos, ypos, zPos);
+                            horizontalMinorLineEnds[pos++] = new SharpDX.Vector3(xrightpos, ypos, zPos);
                         }
                     }
 
-                    if (par_gp_sub.Length >= pos)
-                        System.Array.Resize<Vector3>(ref par_gp_sub, pos);
+
+                    // Resize array if minor tick values have not been valid
+                    if (horizontalMinorLineEnds.Length >= pos)
+                    {
+                        Array.Resize<SharpDX.Vector3>(ref horizontalMinorLineEnds, pos);
+                    }
                 }
             }
 
-            primaryGrid = par_gl;
-            primarySubGrid = par_gl_sub;
-
-            secondaryGrid = par_gp;
-            secondarySubGrid = par_gp_sub;
+            // The order of the outputs is fixed: Dim1 is X (vertical) and Dim2 is Y (horizontal).
+            // Callers match these to the Dim1 and Dim2 colours and strips.
+            majorLineEndsDim1 = verticalMajorLineEnds;
+            minorLineEndsDim1 = verticalMinorLineEnds;
+            majorLineEndsDim2 = horizontalMajorLineEnds;
+            minorLineEndsDim2 = horizontalMinorLineEnds;
         }
 
         /// <summary>
@@ -412,9 +448,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             var wallGrid = (WallXY)d;
 
-            // WallGridStripXY is cast through to the shared GridStripSelection, so the two enums
+            // WallGridStripXY is cast through to the shared WallGridStrip, so the two enums
             // are expected to share the same underlying values.
-            GridStripSelection gridstrip = (GridStripSelection)(WallGridStripXY)e.NewValue;
+            WallGridStrip gridstrip = (WallGridStrip)(WallGridStripXY)e.NewValue;
 
             if (wallGrid.m_wallGridStrips == gridstrip)
                 return;
@@ -437,10 +473,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // same ColorRD does not cause a redraw.
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_primaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim1 == rd)
                 return;
 
-            wallGrid.m_primaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim1 = rd;
 
             wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
@@ -455,10 +491,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_secondaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_secondaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);

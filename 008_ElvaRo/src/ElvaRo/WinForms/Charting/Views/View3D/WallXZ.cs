@@ -9,6 +9,8 @@ using Color = System.Drawing.Color;
 using System.Windows;
 using System;
 
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 walls' strip choice
+
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     /// <summary>
@@ -69,7 +71,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 typeof(Color),
                 typeof(WallXZ),
                 new PropertyMetadata(
-                    DefaultColors.GridStripColor,
+                    DefaultColors.WallGridStrip1,
                     new PropertyChangedCallback(VisualDP_GridStripColorX)
                     ));
 
@@ -82,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 typeof(Color),
                 typeof(WallXZ),
                 new PropertyMetadata(
-                    DefaultColors.GridStripAltColor,
+                    DefaultColors.WallGridStrip2,
                     new PropertyChangedCallback(VisualDP_GridStripColorZ)
                     ));
 
@@ -138,206 +140,223 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         #region --- Implementation ---
 
-        /// <summary>
-        /// Builds grid line vertex pairs on the horizontal wall: X grid lines run along depth and Z
-        /// grid lines run along width, all at the wall's y height. Outputs stay null for an axis
-        /// that is not found or has no grid data.
-        /// </summary>
-        internal override void GetGridCatDimIndex(out int[] primaryIndex, out int[] secondaryIndex, out Vector3[] primaryGrid, out Vector3[] primarySubGrid, out Vector3[] secondaryGrid, out Vector3[] secondarySubGrid)
+        // Joined from 016 WallXZ.CalcWallGrids (WallBase.Resources_Rebuild calls it as 016 RebuildDrawData does); 016 names
+        // mapped to 008's: GetCustomTickValues/GetMajorTickValues = GetValsFromCustomTicksList, SwitchGridFillColor =
+        // WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 = m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
+        internal override void GetGridCatDimIndex(out int[] aCatDimIndex1, out int[] aCatDimIndex2, out SharpDX.Vector3[] majorLineEndsDim1, out SharpDX.Vector3[] minorLineEndsDim1, out SharpDX.Vector3[] majorLineEndsDim2, out SharpDX.Vector3[] minorLineEndsDim2)
         {
-            primaryIndex = null;
-            secondaryIndex = null;
+            AxisX3D xa = null;
+            AxisZ3D za = null;
+            // This is an "as" cast, so a non-View3D owner gives null, and the axis lookups below
+            // then throw.
+            View3D view = m_Parent as View3D;
 
-            Axes.AxisX3D xAxis = null;
-            Axes.AxisZ3D zAxis = null;
-
-            // The owner must be a View3D; any other owner makes v3d null and the lookups below
-            // throw.
-            var v3d = m_Parent as View3D;
-
-            // A selection that is neither Primary nor Secondary leaves the axis null, and that
-            // grid is skipped.
+            aCatDimIndex1 = null;
+            aCatDimIndex2 = null;
+            
             if (m_xGridAxis == GridAxis.Primary)
-                xAxis = v3d.m_XAxisPrimary3D;
+            {
+                xa = view.m_XAxisPrimary3D;
+            }
             else if (m_xGridAxis == GridAxis.Secondary)
-                xAxis = v3d.m_XAxisSecondary3D;
+            {
+                xa = view.m_XAxisSecondary3D;
+            }
 
             if (m_zGridAxis == GridAxis.Primary)
-                zAxis = v3d.m_ZAxisPrimary3D;
+            {
+                za = view.m_ZAxisPrimary3D;
+            }
             else if (m_zGridAxis == GridAxis.Secondary)
-                zAxis = v3d.m_ZAxisSecondary3D;
+            {
+                za = view.m_ZAxisSecondary3D;
+            }
 
-            Vector3[] par_gl = null;
-            Vector3[] par_gl_sub = null;
-            Vector3[] par_gp = null;
-            Vector3[] par_gp_sub = null;
+            SharpDX.Vector3[] hMajorLineEnds = null;
+            SharpDX.Vector3[] hMinorLineEnds = null;
+            SharpDX.Vector3[] dMajorLineEnds = null;
+            SharpDX.Vector3[] dMinorLineEnds = null;
 
-            // Top sits at plus half the height and Bottom at minus half. Other wall types keep y
-            // at 0. Example: height 80 gives 40 for Top and -40 for Bottom.
-            float y = 0;
+            // Walls other than Top and Bottom keep Y at 0. For a height of 8, Top is at +4 and
+            // Bottom is at -4.
+            float yPos = 0;
 
             if (m_wallType == WallType.Top)
-                y = (float)(v3d.m_dimensions.m_dHeight / 2);
+            {
+                yPos = (float)(view.m_dimensions.m_dHeight / 2.0f);
+            }
             else if (m_wallType == WallType.Bottom)
-                y = (float)(-v3d.m_dimensions.m_dHeight / 2);
-
-            if (xAxis != null && xAxis.m_gridLData != null)
             {
-                double[] vlocations = xAxis.m_bCustomTicksEnabled ? GetWallGridLocationsFromCustomTicks(xAxis.m_listSortedCustomGrids) : GetWallGridDivisions(xAxis);
-                
-                int count = vlocations.Length;
+                yPos = (float)(-1.0F * view.m_dimensions.m_dHeight / 2.0f);
+            }
 
-                // The strip step uses the full location count, taken before the range filter.
-                m_iGridStep = GetGridStripDivision(xAxis, count, GridStripSelection.Primary);
+            if (xa != null && xa.m_aTickValuesMajor0 != null)
+            {
+                double[] ticks = (xa.m_bCustomTicksEnabled == true ? GetValsFromCustomTicksList(xa.m_listSortedCustomGrids) : GetValsFromCustomTicksList(xa));
 
-                // Sized for two vertices per location; trimmed after the loop.
-                par_gl = new Vector3[(count * 2)];
-                primaryIndex = new int[count];
-
+                int count = ticks.Length;
+                // The fill switch uses the unfiltered tick count, before out-of-range ticks are
+                // dropped.
+                this.m_bWallInvertedNormalsX = WallRecalculateGridLinePositions(xa, count, WallGridStrip.Dim1);
+                hMajorLineEnds = new SharpDX.Vector3[count * 2];
+                // Filled only by UpdateCustomTickIndex, so without custom ticks it is trimmed to
+                // length 0.
+                aCatDimIndex1 = new int[count];
                 int pos = 0;
-                float castx = 0;
-                float width = (float)v3d.m_dimensions.m_dWidth;
-                // X lines span from -depth/2 to +depth/2. Example: depth 100 gives z = -50 and z =
-                // 50.
-                float zpt = -(float)(v3d.m_dimensions.m_dDepth / 2);
-                float znpt = -zpt;
 
-                int customIdx = 0;
+                float xpos = 0.0f;
+                float width = (float)view.m_dimensions.m_dWidth;
+                // Despite the name, zhighpos is the negative end. For a depth of 10, the lines run
+                // from z = -5 to z = +5.
+                float zhighpos = (float)(-1.0f * view.m_dimensions.m_dDepth / 2.0f);
+                float zlowpos = -1.0f * zhighpos;
+
+                int tickIdx = 0;
 
                 for (int i = 0; i < count; i++)
                 {
-                    double loc = vlocations[i];
+                    double tick = ticks[i];
 
-                    // Only locations inside [Minimum, Maximum], ends included, are drawn; skipped
-                    // ones take no slot.
-                    if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
+                    // Ticks outside the inclusive axis range take no slot in the output.
+                    if (xa.m_dMinimum <= tick && tick <= xa.m_dMaximum)
                     {
-                        castx = xAxis.AxisValueToCoord(loc, width);
+                        xpos = xa.AxisValueToCoord(tick, width);
+                        hMajorLineEnds[pos++] = new Vector3(xpos, yPos, zhighpos);
+                        hMajorLineEnds[pos++] = new Vector3(xpos, yPos, zlowpos);
 
-                        par_gl[pos++] = new Vector3(castx, y, zpt);
-                        par_gl[pos++] = new Vector3(castx, y, znpt);
-
-                        // Custom tick indices follow the kept lines only, so primaryIndex lines up
-                        // with the vertex pairs.
-                        if (xAxis.m_bCustomTicksEnabled)
-                            UpdateCustomTickIndex(primaryIndex, ref customIdx, loc, xAxis.m_listCustomAxisTicks);
+                        if (xa.m_bCustomTicksEnabled)
+                        {
+                            UpdateCustomTickIndex(aCatDimIndex1, ref tickIdx, tick, xa.m_listCustomAxisTicks);
+                        }
                     }
                 }
 
-                // Trims to the vertices actually written. An all-out-of-range axis gives an empty
-                // array rather than null.
-                if (par_gl.Length > pos)
-                    System.Array.Resize<Vector3>(ref par_gl, pos);
-
-                // Stays empty unless custom ticks are enabled.
-                if (primaryIndex.Length != customIdx)
-                    System.Array.Resize<int>(ref primaryIndex, customIdx);
-
-                // Minor lines use m_gridLSData with the same range filter and no custom tick
-                // indexing.
-                if (xAxis.m_gridLSData != null)
+                // Resize array if tick values have not been valid
+                if (hMajorLineEnds.Length > pos)
                 {
-                    int len = xAxis.m_gridLSData.Length;
+                    Array.Resize<SharpDX.Vector3>(ref hMajorLineEnds, pos);
+                }
 
-                    par_gl_sub = new Vector3[len * 2];
+                // Keeps only the custom indices actually recorded. For example, 4 ticks with 2 in
+                // range give a length of 2.
+                if (aCatDimIndex1.Length != tickIdx)
+                {
+                    Array.Resize<int>(ref aCatDimIndex1, tickIdx);
+                }
 
+                // Minor lines are built only inside the major block. A null minor array leaves
+                // minorLineEndsDim1 null.
+                if (xa.m_aTickValuesMinor != null)
+                {
+                    int numMinorTicks = xa.m_aTickValuesMinor.Length;
+
+                    hMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
+                    // pos must be reset because the new minor array is filled from index 0.
                     pos = 0;
 
-                    for (int i = 0; i < len; i++)
+                    for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double loc = xAxis.m_gridLSData[i];
+                        double dMinorTick = xa.m_aTickValuesMinor[i];
 
-                        if (xAxis.m_dMinimum <= loc && loc <= xAxis.m_dMaximum)
+                        if (xa.m_dMinimum <= dMinorTick && dMinorTick <= xa.m_dMaximum)
                         {
-                            castx = xAxis.AxisValueToCoord(loc, width);
-
-                            par_gl_sub[pos++] = new Vector3(castx, y, zpt);
-                            par_gl_sub[pos++] = new Vector3(castx, y, znpt);
+                            xpos = xa.AxisValueToCoord(dMinorTick, width);
+                            hMinorLineEnds[pos++] = new Vector3(xpos, yPos, zhighpos);
+                            hMinorLineEnds[pos++] = new Vector3(xpos, yPos, zlowpos);
                         }
                     }
 
-                    if (par_gl_sub.Length >= pos)
-                        System.Array.Resize<Vector3>(ref par_gl_sub, pos);
+                    // Resize array if minor tick values have not been valid
+                    if (hMinorLineEnds.Length >= pos)
+                    {
+                        Array.Resize<SharpDX.Vector3>(ref hMinorLineEnds, pos);
+                    }
                 }
             }
 
-            // Same steps as the X block, but these lines run across the width at each Z location,
-            // with positions mapped over the depth.
-            if (zAxis != null && zAxis.m_gridLData != null)
+            // Mirrors the X block for Z ticks. Each line spans the full width at the mapped Z.
+            if (za != null && za.m_aTickValuesMajor0 != null)
             {
-                double[] vlocations = zAxis.m_bCustomTicksEnabled ? GetWallGridLocationsFromCustomTicks(zAxis.m_listSortedCustomGrids) : GetWallGridDivisions(zAxis);
+                double[] ticks = (za.m_bCustomTicksEnabled == true ? GetValsFromCustomTicksList(za.m_listSortedCustomGrids) : GetValsFromCustomTicksList(za));
 
-                int count = vlocations.Length;
+                int count = ticks.Length;
 
-                // The Z step is kept in m_jGridStep, apart from the X step in m_iGridStep.
-                m_jGridStep = GetGridStripDivision(zAxis, count, GridStripSelection.Secondary);
-
-                par_gp = new Vector3[(count * 2)];
-                secondaryIndex = new int[count];
-
+                this.m_bWallInvertedNormalsY = WallRecalculateGridLinePositions(za, count, WallGridStrip.Dim2);
+                dMajorLineEnds = new SharpDX.Vector3[count * 2];
+                aCatDimIndex2 = new int[count];
                 int pos = 0;
-                float caspt = 0;
-                float depth = (float)v3d.m_dimensions.m_dDepth;
-                // Z lines span from -width/2 to +width/2. Example: width 120 gives x = -60 and x =
-                // 60.
-                float xpt = -(float)(v3d.m_dimensions.m_dWidth / 2);
-                float xnpt = -xpt;
 
-                int customIdx = 0;
+                float zpos = 0.0f;
+                float depth = (float)view.m_dimensions.m_dDepth;
+                // For a width of 6, the lines run from x = -3 to x = +3.
+                float xleftpos = -1.0f * (float)(view.m_dimensions.m_dWidth / 2.0f);
+                float xrightpos = -xleftpos;
+                int tickIdx = 0;
 
                 for (int i = 0; i < count; i++)
                 {
-                    double loc = vlocations[i];
+                    double dMajorTick = ticks[i];
 
-                    if (zAxis.m_dMinimum <= loc && loc <= zAxis.m_dMaximum)
+                    if (za.m_dMinimum <= dMajorTick && dMajorTick <= za.m_dMaximum)
                     {
-                        caspt = zAxis.AxisValueToCoord(loc, depth);
+                        // Maps the value across the full depth. The result is expected to fall
+                        // within ±depth/2.
+                        zpos = za.AxisValueToCoord(dMajorTick, depth);
+                        dMajorLineEnds[pos++] = new Vector3(xleftpos, yPos, zpos);
+                        dMajorLineEnds[pos++] = new Vector3(xrightpos, yPos, zpos);
 
-                        par_gp[pos++] = new Vector3(xpt, y, caspt);
-                        par_gp[pos++] = new Vector3(xnpt, y, caspt);
-
-                        if (zAxis.m_bCustomTicksEnabled)
-                            UpdateCustomTickIndex(secondaryIndex, ref customIdx, loc, zAxis.m_listCustomAxisTicks);
+                        if (za.m_bCustomTicksEnabled)
+                        {
+                            UpdateCustomTickIndex(aCatDimIndex2, ref tickIdx, dMajorTick, za.m_listCustomAxisTicks);
+                        }
                     }
                 }
 
-                if (par_gp.Length >= pos)
-                    System.Array.Resize<Vector3>(ref par_gp, pos);
-
-                if (secondaryIndex.Length != customIdx)
-                    System.Array.Resize<int>(ref secondaryIndex, customIdx);
-                
-                if (zAxis.m_gridLSData != null)
+                // Resize array if tick values have not been valid
+                if (dMajorLineEnds.Length >= pos)
                 {
-                    int len = zAxis.m_gridLSData.Length;
+                    Array.Resize<SharpDX.Vector3>(ref dMajorLineEnds, pos);
+                }
 
-                    par_gp_sub = new Vector3[len * 2];
+                if (aCatDimIndex2.Length != tickIdx)
+                {
+                    Array.Resize<int>(ref aCatDimIndex2, tickIdx);
+                }
 
+                if (za.m_aTickValuesMinor != null)
+                {
+                    int numMinorTicks = za.m_aTickValuesMinor.Length;
+
+                    dMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     pos = 0;
 
-                    for (int i = 0; i < len; i++)
+                    for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double loc = zAxis.m_gridLSData[i];
+                        double dMinorTick = za.m_aTickValuesMinor[i];
 
-                        if (zAxis.m_dMinimum <= loc && loc <= zAxis.m_dMaximum)
+                        if (za.m_dMinimum <= dMinorTick && dMinorTick <= za.m_dMaximum)
                         {
-                            caspt = zAxis.AxisValueToCoord(loc, depth);
-
-                            par_gp_sub[pos++] = new Vector3(xpt, y, caspt);
-                            par_gp_sub[pos++] = new Vector3(xnpt, y, caspt);
+                            zpos = za.AxisValueToCoord(dMinorTick, depth);
+                            dMinorLineEnds[pos++] = new Vector3(xleftpos, yPos, zpos);
+                            dMinorLineEnds[pos++] = new Vector3(xrightpos, yPos, zpos);
                         }
                     }
 
-                    if (par_gp_sub.Length >= pos)
-                        System.Array.Resize<Vector3>(ref par_gp_sub, pos);
+
+                    // Resize array if minor tick values have not been valid
+                    if (dMinorLineEnds.Length >= pos)
+                    {
+                        Array.Resize<SharpDX.Vector3>(ref dMinorLineEnds, pos);
+                    }
                 }
             }
 
-            primaryGrid = par_gl;
-            primarySubGrid = par_gl_sub;
-
-            secondaryGrid = par_gp;
-            secondarySubGrid = par_gp_sub;
+            // The output order is fixed: Dim1 is X and Dim2 is Z. Callers pair these with the Dim1
+            // and Dim2 colours and strips.
+            majorLineEndsDim1 = hMajorLineEnds;
+            minorLineEndsDim1 = hMinorLineEnds;
+            majorLineEndsDim2 = dMajorLineEnds;
+            minorLineEndsDim2 = dMinorLineEnds;
         }
 
         /// <summary>
@@ -395,9 +414,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             var wallGrid = (WallXZ)d;
 
-            // WallGridStripXZ is cast to GridStripSelection, so both enums are expected to share
+            // WallGridStripXZ is cast to WallGridStrip, so both enums are expected to share
             // the same underlying values.
-            GridStripSelection gridstrip = (GridStripSelection)(WallGridStripXZ)e.NewValue;
+            WallGridStrip gridstrip = (WallGridStrip)(WallGridStripXZ)e.NewValue;
 
             if (wallGrid.m_wallGridStrips == gridstrip)
                 return;
@@ -420,10 +439,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // redraw.
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_primaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim1 == rd)
                 return;
 
-            wallGrid.m_primaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim1 = rd;
 
             wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);
@@ -438,10 +457,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             ColorRD rd = ((Color)e.NewValue).ToColorRD();
 
-            if (wallGrid.m_secondaryGridStripColorRD == rd)
+            if (wallGrid.m_colorWallGridDim2 == rd)
                 return;
 
-            wallGrid.m_secondaryGridStripColorRD = rd;
+            wallGrid.m_colorWallGridDim2 = rd;
 
             wallGrid.m_bRecalculateRequired = true;
             wallGrid.InvalidateChart(0, null);

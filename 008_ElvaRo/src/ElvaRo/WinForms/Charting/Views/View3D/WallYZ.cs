@@ -9,6 +9,8 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 
+using WallGridStrip = ElvaRo.Common.InternalEnums.WallGridStrip; // 016 walls' strip choice
+
 namespace ElvaRo.WinForms.Charting.Views.View3D
 {
     /// <summary>
@@ -50,7 +52,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public static readonly DependencyProperty GridStripColorYProperty = DependencyProperty.Register(
             nameof(GridStripColorY),
             typeof(Color),
-            typeof(WallYZ), new PropertyMetadata(DefaultColors.GridStripColorY, OnGridStripColorYChanged));
+            typeof(WallYZ), new PropertyMetadata(DefaultColors.WallGridStrip1, OnGridStripColorYChanged));
 
         /// <summary>
         ///     Light weight property. 
@@ -58,7 +60,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public static readonly DependencyProperty GridStripColorZProperty = DependencyProperty.Register(
             nameof(GridStripColorZ),
             typeof(Color),
-            typeof(WallYZ), new PropertyMetadata(DefaultColors.GridStripColorZ, OnGridStripColorZChanged));
+            typeof(WallYZ), new PropertyMetadata(DefaultColors.WallGridStrip2, OnGridStripColorZChanged));
         #endregion
 
         #region Local properties
@@ -164,217 +166,334 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="lines3">Lines (axis grid) (1)</param>
         /// <param name="lines4">Lines (custom grid) (1)</param>
         [Description("Calculate wall grids.")]
-        internal override void GetGridCatDimIndex(out int[] longitudinalIndices, out int[] latitudinalIndices, out Vector3[] lines1, out Vector3[] lines2, out Vector3[] lines3, out Vector3[] lines4)
+        // Joined from 016 WallYZ.CalcWallGrids (WallBase.Resources_Rebuild calls it as 016 RebuildDrawData does); 016 names
+        // mapped to 008's: GetCustomTickValues/GetMajorTickValues = GetValsFromCustomTicksList, SwitchGridFillColor =
+        // WallRecalculateGridLinePositions, m_bSwitchGridFillOnAxis1/2 = m_bWallInvertedNormalsX/Y, ValueToCoordW = AxisValueToCoord.
+        internal override void GetGridCatDimIndex(
+            out int[]       aCatDimIndex1,
+            out int[]       aCatDimIndex2,
+            out SharpDX.Vector3[]   majorLineEndsDim1,
+            out SharpDX.Vector3[]   minorLineEndsDim1,
+            out SharpDX.Vector3[]   majorLineEndsDim2,
+            out SharpDX.Vector3[]   minorLineEndsDim2)
         {
-            // Both index arrays stay null unless the matching axis exists and has major ticks, so
-            // callers must handle null as well as empty arrays.
-            longitudinalIndices = null;
-            latitudinalIndices = null;
+            #region Initialization
 
-            // Owner is assumed to be a View3D; the wall reads its axes and dimensions directly.
-            View3D view = m_Parent as View3D;
+            // These stay null when an axis is missing or has no major ticks, so callers must
+            // accept null outputs for each dimension.
+            aCatDimIndex1 = null;
+            aCatDimIndex2 = null;
 
-            AxisY3D axis1 = null;
-            // Any GridAxis value other than Primary or Secondary leaves the axis null, and that
-            // grid is then skipped.
+            // Axis / dimension 1.
+            AxisY3D axisDim1 = null;
+            // Axis / dimension 2.
+            AxisZ3D axisDim2 = null;
+
+            // Chart 3D.
+            View3D chart3D = m_Parent as View3D;
+
+            // Primary Y axis.
             if (m_yGridAxis == GridAxis.Primary)
             {
-                axis1 = view.m_YAxisPrimary3D;
+                // The owner is cast with "as", so an owner that is not a View3D leaves chart3D
+                // null.
+                axisDim1 = chart3D.m_YAxisPrimary3D;
             }
+            // Secondary Y axis.
             else if (m_yGridAxis == GridAxis.Secondary)
             {
-                axis1 = view.m_YAxisSecondary3D;
+                axisDim1 = chart3D.m_YAxisSecondary3D;
             }
 
-            AxisZ3D axis2 = null;
+            // Primary Z axis.
             if (m_zGridAxis == GridAxis.Primary)
             {
-                axis2 = view.m_ZAxisPrimary3D;
+                axisDim2 = chart3D.m_ZAxisPrimary3D;
             }
+            // Secondary Z axis.
             else if (m_zGridAxis == GridAxis.Secondary)
             {
-                axis2 = view.m_ZAxisSecondary3D;
+                axisDim2 = chart3D.m_ZAxisSecondary3D;
             }
 
-            Vector3[] axisLinesY = null;
-            Vector3[] customLinesY = null;
-            Vector3[] axisLinesZ = null;
-            Vector3[] customLinesZ = null;
+            // Output.
+            SharpDX.Vector3[] majorLineEndsDim1_temp = null;
+            SharpDX.Vector3[] minorLineEndsDim1_temp = null;
+            SharpDX.Vector3[] majorLineEndsDim2_temp = null;
+            SharpDX.Vector3[] minorLineEndsDim2_temp = null;
 
-            // The wall's x position follows its type: half the view width to the left or right of
-            // centre. Any other wall type keeps x at 0.
             float x = 0;
+
             if (m_wallType == WallType.Left)
             {
-                x = (float)-(view.m_dimensions.m_dWidth / 2);
+                // Only the Left and Right walls are positioned at the half width. Any other wall
+                // type keeps x at 0. For example, a width of 20 puts the left wall at -10 and the
+                // right wall at +10.
+                x = (float)(-chart3D.m_dimensions.m_dWidth / 2);
             }
             else if (m_wallType == WallType.Right)
             {
-                x = (float)(view.m_dimensions.m_dWidth / 2);
+                x = (float)(chart3D.m_dimensions.m_dWidth / 2);
             }
 
-            // The Y grid is skipped unless the axis has major ticks, leaving lines1, lines2 and
-            // longitudinalIndices null.
-            if (axis1 != null && axis1.m_majorTicks != null)
+            #endregion
+
+
+            #region Dimension 1
+
+            // If the selected grid axis value is neither Primary nor Secondary, axisDim1 stays
+            // null and this dimension produces no lines.
+            if (axisDim1 != null)
             {
-                #region axis1
-                // Custom tick mode draws at the sorted custom grid values; otherwise the axis
-                // major grid values are used. The count sizes both the line buffer and the index
-                // buffer as an upper bound.
-                double[] gridValues = axis1.m_bCustomTicksEnabled ? GetSortedAxisValues(axis1.m_listSortedCustomGrids) : GetMajorGridValues(axis1);
-
-                int count = gridValues.Length;
-                m_gridsInfo1 = GetGridsInfo(axis1, count, WallGridStrip.Y);
-                // Two endpoints per grid value, so the buffer holds count * 2 vectors; values
-                // outside the axis range are skipped and the array is trimmed afterwards.
-                axisLinesY = new Vector3[count * 2];
-
-                longitudinalIndices = new int[count];
-
-                int c = 0;
-                float y1 = 0;
-                // The Y axis spans the full view height, which is passed to CalculateValuePosition
-                // as the length to map onto.
-                float z1 = (float)view.m_dimensions.m_dHeight;
-                // Each Y line runs across the whole depth, from -depth/2 to +depth/2; with a depth
-                // of 100 the ends sit at z = -50 and z = 50.
-                float z2 = -(float)(view.m_dimensions.m_dDepth / 2);
-                float z3 = -z2;
-                // K counts the entries written to longitudinalIndices; it only grows in custom
-                // tick mode, so without custom ticks the index array ends up empty.
-                int K = 0;
-                for (int i = 0; i < count; i++)
+                // A null major tick array means that ticks have not been calculated for this axis.
+                // In that case no dimension 1 output is produced, and the category indices and
+                // line arrays stay null.
+                if (axisDim1.m_aTickValuesMajor0 != null)
                 {
-                    double gridValue = gridValues[i];
-                    // Both range ends are inclusive, so a grid value equal to the axis minimum or
-                    // maximum still gets a line.
-                    if (axis1.m_dMinimum <= gridValue && gridValue <= axis1.m_dMaximum)
+                    // Major grid tick values (latestly calculated).
+                    double[] tickValues;
+                    // With custom ticks enabled, the sorted custom grid values replace the
+                    // computed major ticks. The minor ticks are still read from the axis.
+                    if (axisDim1.m_bCustomTicksEnabled)
+                        tickValues = GetValsFromCustomTicksList(axisDim1.m_listSortedCustomGrids);
+                    else
+                        tickValues = GetValsFromCustomTicksList(axisDim1);
+
+                    // Count.
+                    int majorTickValueCount = tickValues.Length;
+
+                    // Calculate and store grid strip color usage.
+                    m_bWallInvertedNormalsX = WallRecalculateGridLinePositions(
+                        axisDim1,
+                        majorTickValueCount,
+                        WallGridStrip.Dim1);
+
+                    // Major lines.
+                    majorLineEndsDim1_temp = new SharpDX.Vector3[majorTickValueCount * 2];
+                    // This is sized for the worst case where every tick is in range. It is trimmed
+                    // after the loop.
+                    aCatDimIndex1 = new int[majorTickValueCount];
+
+                    // Line coordinate counter.
+                    int dim1Counter = 0;
+
+                    // Line in world coordinates.
+                    float w1 = 0;
+                    // The height is passed to ValueToCoordW as the extent that axis values are
+                    // mapped onto.
+                    float w2 = (float)chart3D.m_dimensions.m_dHeight;
+                    float y1 = (float)-chart3D.m_dimensions.m_dDepth / 2;
+                    // The Y grid lines run across the full depth, centred on zero. For example, a
+                    // depth of 10 gives ends at -5 and +5.
+                    float y2 = -y1;
+
+                    // For category usage.
+                    int catDimIndex1Counter = 0;
+
+                    // Go through major ticks.
+                    for (int i = 0; i < majorTickValueCount; i++)
                     {
-                        y1 = axis1.AxisValueToCoord(gridValue, z1);
-                        axisLinesY[c++] = (new Vector3(x, y1, z2));
-                        axisLinesY[c++] = (new Vector3(x, y1, z3));
+                        // Tick value.
+                        double val = tickValues[i];
 
-                        if (axis1.m_bCustomTicksEnabled)
+                        // Only draw the value inside axis range.
+                        if (axisDim1.m_dMinimum <= val && val <= axisDim1.m_dMaximum)
                         {
-                            UpdateCustomTickIndex(longitudinalIndices, ref K, gridValue, axis1.m_listCustomAxisTicks);
-                        }
-                    }
-                }
-                // This always holds, because c never exceeds count * 2, so the buffer is always
-                // trimmed to the lines actually written; an all out-of-range axis yields an empty
-                // array, not null.
-                if (axisLinesY.Length >= c)
-                {
-                    Array.Resize(ref axisLinesY, c);
-                }
-                // Trims the index array to the number of custom tick indices found.
-                if (longitudinalIndices.Length != K)
-                {
-                    Array.Resize(ref longitudinalIndices, K);
-                }
+                            // Value to world coordinate.
+                            w1 = axisDim1.AxisValueToCoord(val, w2);
+                            // Coordinates of line.
+                            majorLineEndsDim1_temp[dim1Counter++] = new SharpDX.Vector3(x, w1, y1);
+                            // Each in-range tick adds two points, one at each end of the wall's
+                            // depth span, so the array always holds whole point pairs.
+                            majorLineEndsDim1_temp[dim1Counter++] = new SharpDX.Vector3(x, w1, y2);
 
-                // Minor lines are built only when the axis has minor values; otherwise lines2
-                // stays null, unlike an empty major array.
-                if (axis1.m_minorGridValues != null)
-                {
-                    int minorCount = axis1.m_minorGridValues.Length;
-                    customLinesY = new Vector3[minorCount * 2];
-                    c = 0;
-                    for (int i = 0; i < minorCount; i++)
-                    {
-                        double gridValue = axis1.m_minorGridValues[i];
-                        if (axis1.m_dMinimum <= gridValue && gridValue <= axis1.m_dMaximum)
-                        {
-                            y1 = axis1.AxisValueToCoord(gridValue, z1);
-                            customLinesY[c++] = new Vector3(x, y1, z2);
-                            customLinesY[c++] = new Vector3(x, y1, z3);
+                            if (axisDim1.m_bCustomTicksEnabled)
+                            {
+                                UpdateCustomTickIndex(aCatDimIndex1, ref catDimIndex1Counter, val, axisDim1.m_listCustomAxisTicks);
+                            }
                         }
                     }
 
-                    if (customLinesY.Length >= c)
+                    // Resize if necessary.
+                    if (majorLineEndsDim1_temp.Length > dim1Counter)
+                        System.Array.Resize<SharpDX.Vector3>(ref majorLineEndsDim1_temp, dim1Counter);
+
+                    // The category index array only holds entries for in-range ticks that
+                    // UpdateCustomTickIndex recorded, so it is trimmed to that count. If custom
+                    // ticks are off, the counter stays zero and the array ends up empty rather
+                    // than null.
+                    if (aCatDimIndex1.Length != catDimIndex1Counter)
+                        System.Array.Resize<int>(ref aCatDimIndex1, catDimIndex1Counter);
+
+                    // Minor lines.
+                    if (axisDim1.m_aTickValuesMinor != null)
                     {
-                        Array.Resize(ref customLinesY, c);
+                        // Minor ticks are filtered to the axis range in the same way as major
+                        // ticks but do not record category indices.
+                        int minorTickValueCount = axisDim1.m_aTickValuesMinor.Length;
+
+                        // Array for grid line ends.
+                        minorLineEndsDim1_temp = new SharpDX.Vector3[minorTickValueCount * 2];
+
+                        // Grid counter.
+                        dim1Counter = 0;
+
+                        // Go through minor ticks.
+                        for (int i = 0; i < minorTickValueCount; i++)
+                        {
+                            // Tick value.
+                            double val = axisDim1.m_aTickValuesMinor[i];
+
+                            // Only draw the value inside axis range.
+                            if (axisDim1.m_dMinimum <= val && val <= axisDim1.m_dMaximum)
+                            {
+                                // Value to world coordinate.
+                                w1 = axisDim1.AxisValueToCoord(val, w2);
+
+                                // Coordinates of line.
+                                minorLineEndsDim1_temp[dim1Counter++] = new SharpDX.Vector3(x, w1, y1);
+                                // The minor lines use the same pairing and the same depth span as
+                                // the major lines for dimension 1.
+                                minorLineEndsDim1_temp[dim1Counter++] = new SharpDX.Vector3(x, w1, y2);
+                            }
+                        }
+                        // Resize if necessary.
+                        if (minorLineEndsDim1_temp.Length > dim1Counter)
+                            System.Array.Resize<SharpDX.Vector3>(ref minorLineEndsDim1_temp, dim1Counter);
                     }
                 }
-                #endregion
             }
 
-            // The Z grid is skipped unless the axis has major ticks, leaving lines3, lines4 and
-            // latitudinalIndices null.
-            if (axis2 != null && axis2.m_majorTicks != null)
+            #endregion
+
+
+            #region Dimension 2
+
+            if (axisDim2 != null)
             {
-                #region axis2
-                double[] gridValues = axis2.m_bCustomTicksEnabled ? GetSortedAxisValues(axis2.m_listSortedCustomGrids) : GetMajorGridValues(axis2);
-
-                int count = gridValues.Length;
-                m_gridsInfo2 = GetGridsInfo(axis2, count, WallGridStrip.Z);
-                axisLinesZ = new Vector3[count * 2];
-
-                latitudinalIndices = new int[count];
-
-                int c = 0;
-                float z1 = 0;
-                // The Z axis maps onto the full view depth, and each Z line spans the height from
-                // +height/2 to -height/2. With a height of 80 the ends are y = 40 and y = -40.
-                float y1 = (float)view.m_dimensions.m_dDepth;
-                float y2 = (float)(view.m_dimensions.m_dHeight / 2);
-                float y3 = -y2;
-                // K counts latitudinal custom tick indices in the same way as on the Y side.
-                int K = 0;
-                for (int i = 0; i < count; i++)
+                // A null major tick array skips dimension 2 entirely, leaving its outputs null.
+                if (axisDim2.m_aTickValuesMajor0 != null)
                 {
-                    double gridValue = gridValues[i];
-                    if (axis2.m_dMinimum <= gridValue && gridValue <= axis2.m_dMaximum)
-                    {
-                        z1 = axis2.AxisValueToCoord(gridValue, y1);
-                        axisLinesZ[c++] = new Vector3(x, y2, z1);
-                        axisLinesZ[c++] = new Vector3(x, y3, z1);
+                    // Major grid tick values (latestly calculated).
+                    double[] tickValues;
+                    if (axisDim2.m_bCustomTicksEnabled)
+                        tickValues = GetValsFromCustomTicksList(axisDim2.m_listSortedCustomGrids);
+                    else
+                        tickValues = GetValsFromCustomTicksList(axisDim2);
 
-                        if (axis2.m_bCustomTicksEnabled)
+                    // Count.
+                    int majorTickValueCount = tickValues.Length;
+
+                    // Calculate and store grid strip color usage.
+                    m_bWallInvertedNormalsY = WallRecalculateGridLinePositions(
+                        axisDim2,
+                        majorTickValueCount,
+                        WallGridStrip.Dim2);
+
+                    // Major lines.
+                    majorLineEndsDim2_temp = new SharpDX.Vector3[majorTickValueCount * 2];
+                    // This is sized for the worst case where every major tick is in range. It is
+                    // trimmed to the recorded custom tick count below.
+                    aCatDimIndex2 = new int[majorTickValueCount];
+
+                    // Line coordinate counter.
+                    int dim2Counter = 0;
+
+                    // Line in world coordinates.
+                    float y = 0;
+                    // The depth is passed as the extent that Z axis values are mapped onto. The
+                    // lines then span the height, centred on zero.
+                    float z1 = (float)chart3D.m_dimensions.m_dDepth;
+                    float w1 = (float)chart3D.m_dimensions.m_dHeight / 2;
+                    float w2 = -w1;
+
+                    // For category usage.
+                    int catDimIndex2Counter = 0;
+
+                    // Go through major ticks.
+                    for (int i = 0; i < majorTickValueCount; i++)
+                    {
+                        // Tick value.
+                        double val = tickValues[i];
+
+                        // Only draw the value inside axis range.
+                        if (axisDim2.m_dMinimum <= val && val <= axisDim2.m_dMaximum)
                         {
-                            UpdateCustomTickIndex(latitudinalIndices, ref K, gridValue, axis2.m_listCustomAxisTicks);
+                            // Value to world coordinate.
+                            y = axisDim2.AxisValueToCoord(val, z1);
+
+                            // Coordinates of line.
+                            majorLineEndsDim2_temp[dim2Counter++] = new SharpDX.Vector3(x, w1, y);
+                            // Each in-range Z tick gives a vertical line at that depth position,
+                            // running between the two height bounds.
+                            majorLineEndsDim2_temp[dim2Counter++] = new SharpDX.Vector3(x, w2, y);
+
+                            if (axisDim2.m_bCustomTicksEnabled)
+                            {
+                                UpdateCustomTickIndex(aCatDimIndex2, ref catDimIndex2Counter, val, axisDim2.m_listCustomAxisTicks);
+                            }
                         }
                     }
-                }
 
-                // Trims to the written endpoints, so the result always has an even length.
-                if (axisLinesZ.Length >= c)
-                {
-                    Array.Resize(ref axisLinesZ, c);
-                }
-                if (latitudinalIndices.Length != K)
-                {
-                    Array.Resize(ref latitudinalIndices, K);
-                }
+                    // Resize if necessary.
+                    if (majorLineEndsDim2_temp.Length > dim2Counter)
+                        System.Array.Resize<SharpDX.Vector3>(ref majorLineEndsDim2_temp, dim2Counter);
 
-                if (axis2.m_minorGridValues != null)
-                {
-                    int minorCount = axis2.m_minorGridValues.Length;
-                    customLinesZ = new Vector3[minorCount * 2];
-                    c = 0;
-                    for (int i = 0; i < minorCount; i++)
+                    // As for dimension 1, this trims the category index array to the custom ticks
+                    // actually recorded. With custom ticks disabled it becomes a zero-length
+                    // array.
+                    if (aCatDimIndex2.Length != catDimIndex2Counter)
+                        System.Array.Resize<int>(ref aCatDimIndex2, catDimIndex2Counter);
+
+                    // Minor lines.
+                    if (axisDim2.m_aTickValuesMinor != null)
                     {
-                        double gridValue = axis2.m_minorGridValues[i];
-                        if (axis2.m_dMinimum <= gridValue && gridValue <= axis2.m_dMaximum)
+                        int minorTickValueCount = axisDim2.m_aTickValuesMinor.Length;
+
+                        // Array for grid line ends.
+                        minorLineEndsDim2_temp = new SharpDX.Vector3[minorTickValueCount * 2];
+
+                        // Grid counter.
+                        dim2Counter = 0;
+
+                        // Go through minor ticks.
+                        for (int i = 0; i < minorTickValueCount; i++)
                         {
-                            z1 = axis2.AxisValueToCoord(gridValue, y1);
-                            customLinesZ[c++] = new Vector3(x, y2, z1);
-                            customLinesZ[c++] = new Vector3(x, y3, z1);
-                        }
-                    }
+                            // Tick value.
+                            double val = axisDim2.m_aTickValuesMinor[i];
 
-                    if (customLinesZ.Length >= c)
-                    {
-                        Array.Resize(ref customLinesZ, c);
+                            // Only draw the value inside axis range.
+                            if (axisDim2.m_dMinimum <= val && val <= axisDim2.m_dMaximum)
+                            {
+                                // Value to world coordinate.
+                                y = axisDim2.AxisValueToCoord(val, z1);
+
+                                // Coordinates of line.
+                                minorLineEndsDim2_temp[dim2Counter++] = new SharpDX.Vector3(x, w1, y);
+                                // The minor lines use the same vertical span as the major Z lines.
+                                minorLineEndsDim2_temp[dim2Counter++] = new SharpDX.Vector3(x, w2, y);
+                            }
+                        }
+                        // Resize if necessary.
+                        if (minorLineEndsDim2_temp.Length > dim2Counter)
+                            System.Array.Resize<SharpDX.Vector3>(ref minorLineEndsDim2_temp, dim2Counter);
                     }
                 }
-                #endregion
             }
 
-            lines1 = axisLinesY;
-            lines2 = customLinesY;
-            lines3 = axisLinesZ;
-            lines4 = customLinesZ;
+            #endregion
+
+
+            #region Output
+
+            // The outputs are assigned only here, so every path leaves each out parameter set,
+            // possibly to null.
+            majorLineEndsDim1 = majorLineEndsDim1_temp;
+            minorLineEndsDim1 = minorLineEndsDim1_temp;
+            majorLineEndsDim2 = majorLineEndsDim2_temp;
+            minorLineEndsDim2 = minorLineEndsDim2_temp;
+
+            #endregion
         }
         #endregion
 
@@ -440,14 +559,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The comparison is made on the converted ColorRD, so a change is noticed only if it
             // alters the converted value.
             ColorRD argb = ((Color)e.NewValue).ToColorRD();
-            if (wall.m_gridStripColor1 == argb)
+            if (wall.m_colorWallGridDim1 == argb)
             {
                 return;
             }
 
             // Y strips use the first strip colour slot and Z strips use the second; this matches
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
-            wall.m_gridStripColor1 = argb;
+            wall.m_colorWallGridDim1 = argb;
             wall.m_bRecalculateRequired = true;
             wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }
@@ -456,12 +575,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             WallYZ wall = (WallYZ)d;
             ColorRD argb = ((Color)e.NewValue).ToColorRD();
-            if (wall.m_gridStripColor2 == argb)
+            if (wall.m_colorWallGridDim2 == argb)
             {
                 return;
             }
 
-            wall.m_gridStripColor2 = argb;
+            wall.m_colorWallGridDim2 = argb;
             wall.m_bRecalculateRequired = true;
             wall.InvalidateChart(0u, null); // 016 InvalidateChart()
         }

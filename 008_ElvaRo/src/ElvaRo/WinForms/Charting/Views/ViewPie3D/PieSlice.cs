@@ -598,11 +598,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// <summary>
         /// (Camera) left button up/down.
         /// </summary>
-        internal virtual bool OnButtonLRUD(UserInteractiveDeviceEventArgs uie, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray3D, RenderingEngine.IRenderingEngine rendeng)
+        internal virtual bool OnButtonLRUD(UserInteractiveDeviceEventArgs uie, UserInteractiveDeviceEventType eventType, SharpDX.Ray ray3D, ElvaRo.Common.InternalEnums.PositionOverStatus overStatus)
         {
             // The ray is stored before the base call handles the event.
             m_rayVolume = ray3D;
-            bool rtn = base.OnButtonLRUD(uie, eventType, rendeng, true, false, false);
+            bool rtn = base.ProcessUserInteraction(uie, eventType, overStatus, true, false, false); // 016 InteractiveDeviceStateChanged
             return rtn;
         }
 
@@ -611,8 +611,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// </summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            // Without a chart buffer there is no ray to test, so nothing is over the slice.
-            if (m_Chart == null || m_Chart.m_ChartBuffer == null)
+            // Without an active 3D view there is no ray to test, so nothing is over the slice.
+            if (m_Chart == null || m_Chart.lmtbs == null) // 016 m_activeView3D
             {
                 return false;
             }
@@ -624,7 +624,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
                 UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
-            SharpDX.Ray ray = m_Chart.m_ChartBuffer.ConvertToRay(new SharpDX.Vector2(x, y));
+            SharpDX.Ray ray = m_Chart.lmtbs.CreatePickRay(new SharpDX.Vector2(x, y)); // 016 ConvertScreenCoordToRayFromCameraLocation
 
             return IsPositionOver(x, y, ray, out fakeCollisionDistance);
         }

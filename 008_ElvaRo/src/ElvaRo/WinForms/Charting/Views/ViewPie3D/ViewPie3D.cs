@@ -9,6 +9,7 @@ using ElvaRo.WinForms.Charting.Views.View3D;
 using ElvaRo.WinForms.Charting.Views.ViewPie3D;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.Titles;
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // 016 ViewPie3D frees with the core reason
 
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
@@ -21,6 +22,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 	[Description("3D pie view class.")]
 	public class ViewPie3D : View3DBase
 	{
+		// The reason handed to the last SetFreeDrawDataLevel (016 ViewBase m_freeDrawDataReason); declared in no 008 piece.
+		[NonSerialized]
+		internal FreeDrawDataReason m_freeDrawDataLevel;
+
 		/// <summary>
 		/// Delegate for CameraViewChanged event
 		/// </summary>
@@ -716,7 +721,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			}
 		}
 
-		internal void SetFreeDrawDataLevel(FreeDrawDataLevel freeDrawDataLevel)
+		internal void SetFreeDrawDataLevel(FreeDrawDataReason freeDrawDataLevel)
 		{
 			m_freeDrawDataLevel = freeDrawDataLevel;
 
@@ -738,14 +743,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				foreach (PieSlice pieSlice in m_listPieItems)
 				{
-					// The material is disposed but the reference is kept; the draw-data flag marks
-					// the slice for rebuilding.
-					pieSlice.m_bFreeDrawData = true;
-					ExtensionsClass.DisposeAndSetToNull(pieSlice.m_drawImage);
-					pieSlice.m_drawImage = null;
-					if (pieSlice.material != null)
+					// The slice's mesh is disposed but its holder is kept; the draw-data flag marks
+					// the slice for rebuilding (016 FreeAllDrawData: m_bDrawDataDirty, m_ddLegendIcon, m_pieDrawData).
+					pieSlice.m_bPropertiesChanged = true;
+					ElvaRo.RenderingEngine.DrawData.Dispose(pieSlice.__bitmap);
+					pieSlice.__bitmap = null;
+					if (pieSlice.m_pieGraphicData != null)
 					{
-						pieSlice.material.Dispose();
+						pieSlice.m_pieGraphicData.Dispose();
 					}
 				}
 			}
@@ -761,7 +766,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		internal override void InvalidateDrawData(bool excludeAxisTicksAndLabels = false)
 		{
 			// Partial freeing maps to the full level unless axis ticks and labels are excluded.
-			FreeDrawData((excludeAxisTicksAndLabels) ? FreeDrawDataLevel.AxisTicksAndLabelsExcluded : FreeDrawDataLevel.All);
+			FreeDrawData((excludeAxisTicksAndLabels) ? FreeDrawDataReason.RenderingEngineChanged : FreeDrawDataReason.SizeChanged); // 016 FreeAllSeriesDrawData
 		}
 
 		internal override void FreeDrawDataStackChanged()
@@ -769,9 +774,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 
 		}
 
-		internal void FreeDrawData(FreeDrawDataLevel level = FreeDrawDataLevel.All)
+		internal void FreeDrawData(FreeDrawDataReason level = FreeDrawDataReason.PropertyChanged)
 		{
-			base.FreeDrawData(level);
+			base.FreeObjectsInternalBitmap(level); // 016 base.FreeAnnotationsDrawData(reason)
 
 			if (this.m_listAnnotations != null)
 			{
@@ -918,7 +923,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// slice is offered the move so it can leave its hover state.
 				if (rayCastUserInteractionObject is PieSlice)
 				{
-					if (HandleDeviceMoveAction(eventArguments, eventType, rayCastUserInteractionObject as PieSlice, UserInteractiveDataRangeAxis.None))
+					if (HandleDeviceMoveAction(eventArguments, eventType, rayCastUserInteractionObject as PieSlice, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 					{
 						return true;
 					}
@@ -927,7 +932,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				{
 					foreach (PieSlice userInteractionableObject in m_listPieItems)
 					{
-						if ((object)userInteractionableObject != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, eventType, userInteractionableObject, UserInteractiveDataRangeAxis.None))
+						if ((object)userInteractionableObject != (object)userInteractionObject && HandleDeviceMoveAction(eventArguments, eventType, userInteractionableObject, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown))
 						{
 							return true;
 						}
@@ -1144,7 +1149,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 								if ((object)annotation2 != (object)annotation && annotation2.m_bSelected)
 								{
 									annotation2.m_bSelected = false;
-									annotation2.FreeDrawData(FreeDrawDataLevel.Lowest);
+									annotation2.FreeDrawData(FreeDrawDataReason.None);
 									somethingWasUnselected = true;
 								}
 							}
@@ -1182,7 +1187,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				if (rayCastUserInteractionObject is PieSlice)
 				{
-					(rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_pickRay, UserInteractiveDataRangeAxis.X);
+					(rayCastUserInteractionObject as PieSlice).OnButtonLRUD(eventArguments, eventType, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				if (rayCastUserInteractionObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
@@ -1268,7 +1273,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				bool handled = false;
 				if (rayCastUserInteractionObject is PieSlice)
 				{
-					handled = (rayCastUserInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(eventArguments, eventType, m_pickRay, UserInteractiveDataRangeAxis.X);
+					handled = (rayCastUserInteractionObject as PieSlice).OnButtonLRUD(eventArguments, eventType, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver);
 				}
 
 				// A slice hit on release becomes primary only if no other object already is, and
@@ -1325,7 +1330,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				// it stays non-idle. Otherwise the base class scans for a target.
 				if (userInteractiveObject != null && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 				{
-					userInteractiveObject.SendUserInteractiveDeviceEvent(eventArguments, eventType: UserInteractiveDeviceEventType.WheelScrolled, position: UserInteractiveDataRangeAxis.None, isOverUserInteractiveObject: false, isOverMarginArea: isOverMarginArea, ignoreUserInteractiveObjectGrading: false);
+					userInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOverMarginArea, false); // 016 InteractiveDeviceStateChanged
 					if (userInteractiveObject.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 					{
 						return true;
@@ -1343,12 +1348,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			return false;
 		}
 
-		internal bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject userInteractionObject, UserInteractiveDataRangeAxis position)
+		internal override bool HandleDeviceMoveAction(UserInteractiveDeviceEventArgs userInteractiveDeviceEventArguments, UserInteractiveDeviceEventType eventType, UserInteractiveObject userInteractionObject, ElvaRo.Common.InternalEnums.PositionOverStatus position)
 		{
 			bool moveWasDone = false;
 			if (userInteractionObject is PieSlice)
 			{
-				(userInteractionObject as PieSlice).SendUserInteractiveDeviceEvent(userInteractiveDeviceEventArguments, eventType, m_pickRay, position);
+				(userInteractionObject as PieSlice).OnButtonLRUD(userInteractiveDeviceEventArguments, eventType, m_pickRay, position);
 			}
 			else
 			{
@@ -1360,7 +1365,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// becomes primary only if no other object already holds that role.
 			if ((((object)userInteractionObject == m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem) && userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Drag || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Resize || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Rotate || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.ContextMenuSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.OtherUserInteractiveDeviceButtonSelecting || userInteractionObject.m_eInteraction == UserInteractiveObject.InteractionState.Selected)
 			{
-				userInteractionObject.m_bCaptured = true;
+				userInteractionObject.m_bFireUserInteractiveEvent = true; // 016 m_bRefreshDraw
 				moveWasDone = true;
 
 				if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
@@ -1641,28 +1646,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 		public override string ToString()
 		{
 			return "ViewPie3D";
-		}
-
-		internal List<LegendBoxItemGroup> GetLegendBoxItemGroups(int index = 0)
-		{
-			if (m_legendBox3DPie != null)
-			{
-				List<ILegendBoxItem> items = new List<ILegendBoxItem>();
-				// Only slices flagged to show in the legend are listed, under one untitled group.
-				foreach (PieSlice pieSlice in m_listPieItems.Where(slice => slice.m_bShowInLegendBox))
-				{
-					items.Add(pieSlice);
-				}
-
-				LegendBoxItemGroup group = new LegendBoxItemGroup();
-				group.Items = items;
-				group.Kind = LegendBoxItemGroupKind.PieSlices;
-				group.Title = string.Empty;
-				return new List<LegendBoxItemGroup>() { group };
-			}
-
-			// Without a legend box there are no groups, and the result is null.
-			return null;
 		}
 
 		#region Device move helper methods

@@ -12,6 +12,7 @@ using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.RenderingDefinitions;
 
 using Axis = ElvaRo.WinForms.Charting.Axes.AxisPolar;
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason;
 
 
 namespace ElvaRo.WinForms.Charting.Views.ViewPolar
@@ -85,7 +86,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 // Release the managed resources you added in this method here.
                 if (m_listAxesPolar != null)
                 {
-                    MiscRoutines.Dispose(m_listAxesPolar);
+                    ExtensionsClass.DisposeAllAndClear(m_listAxesPolar);
                 }
                 if (m_dataCursor != null)
                 {
@@ -152,7 +153,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             }
             foreach (Axis axPolar in m_listAxesPolar)
             {
-                axPolar.m_dDefaultRadius = dShift;
+                axPolar.AngleAxisStart = dShift;
                 // Subtracting the negative step makes the offset grow by 2π/Count per axis, so the
                 // first axis always stays at 0.
                 dShift -= dDefRot;
@@ -263,7 +264,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 foreach (Axis ax in m_listAxesPolar)
                 {
-                    ax.ReleaseScreenMemory();
+                    ax.FreeDrawData();
                 }
             }
             if (m_listSectors != null)
@@ -285,9 +286,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 foreach (AnnotationPolar ann in m_listAnnotations)
                 {
-                    if (ann.m_assignedAxis == ax)
+                    if (ann.m_axisPolar == ax)
                     {
-                        ann.FreeDrawData(DrawDataRelease.Partial);
+                        ann.FreeDrawData(FreeDrawDataReason.None);
                     }
                 }
             }
@@ -308,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 foreach (Sector se in m_listSectors)
                 {
-                    if (se.m_assignedAxis == ax)
+                    if (se.m_axisPolar == ax)
                     {
                         se.FreeDrawData();
                     }
@@ -317,12 +318,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_drawDataRelease);
+                m_dataCursor.FreeDrawData(m_layersToClear);
             }
 
             // A full release also resets the cursor's mouse handling state; a partial one keeps
             // it.
-            RaiseDataCursorEvents(m_drawDataRelease == DrawDataRelease.Full);
+            RaiseDataCursorEvents(m_layersToClear == FreeDrawDataReason.EngineChanged);
         }
 
         /// <summary> Check if user interaction is started. </summary>
@@ -586,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
             // Without a projection window no screen position can be mapped to an axis, so the
             // wheel goes unhandled.
-            if (m_projWindow == null)
+            if (m_Parent == null)
             {
                 return false;
             }
@@ -598,7 +599,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 bool bPan = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Pan;
                 bool bZoom = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Zoom;
                 // The pointer is rounded to the nearest pixel before axis hit tests.
-                PointInt pnt = MiscRoutines.GetPixelFromUserToolNegation(new Double2(eventArguments.Position.X, eventArguments.Position.Y), PixelRounding.Nearest);
+                PointInt pnt = ChartExtensions.ToPointInt(new Double2(eventArguments.Position.X, eventArguments.Position.Y), gtaww.rcjfj);
                 int xValue = (int)pnt.X;
                 int yValue = (int)pnt.Y;
                 bool bAdd = (eventArguments.Delta > 0);
@@ -614,7 +615,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                             ax.m_dAngleOriginUI += (bAdd ^ ax.m_bReversed) ? 1 : -1;
                             ax.m_dAngleOrigin = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
                             ax.UpdateAngleAxisDrawn();
-                            ax.m_rotationChanged = true;
+                            ax.m_bFireUserInteractiveEvent = true;
                             HandleSectorGeometryChange(ax);
                         }
                         // Set even when the action is RotateAll, which suppresses pan and zoom and
@@ -646,7 +647,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                         ax.m_dAngleOriginUI += (bAdd ^ ax.m_bReversed) ? 1 : -1;
                         ax.m_dAngleOrigin = MathRoutines.DegreesAsRadians(ax.m_dAngleOriginUI);
                         ax.UpdateAngleAxisDrawn();
-                        ax.m_rotationChanged = true;
+                        ax.m_bFireUserInteractiveEvent = true;
                     }
                     UnscreenAxes();
                     FreeDeviceData();
@@ -695,7 +696,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(bFull ? DrawDataRelease.Full : DrawDataRelease.Partial);
+                m_dataCursor.FreeDrawData(bFull ? FreeDrawDataReason.EngineChanged : FreeDrawDataReason.None);
             }
         }
 
@@ -852,7 +853,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             // Corner values come from pixel corners (0,0) and the view's pixel size, so they
             // describe the visible rectangle in that axis's polar values.
             leftTopCorner = ap.CoordToValue(new PointFloat(0, 0), false);
-            rightBottomCorner = ap.CoordToValue(new PointFloat(ViewPixelSize), false);
+            rightBottomCorner = ap.CoordToValue(ChartExtensions.ToChartPoint(ControlSize), false);
         }
 
         /// <summary>
@@ -874,7 +875,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 throw new ArgumentException("Index value cannot be larger than Axes.Count-1!");
             }
             Axis ap = m_listAxesPolar[AxisIndex];
-            PointFloat rightBottomPixels = MiscRoutines.ToPointFloat(ViewPixelSize);
+            PointFloat rightBottomPixels = ChartExtensions.ToChartPoint(ControlSize);
             leftTopCorner = ap.CoordToValue(new PointFloat(0, 0), false);
             rightTopCorner = ap.CoordToValue(new PointFloat(rightBottomPixels.X, 0), false);
             rightBottomCorner = ap.CoordToValue(rightBottomPixels, false);
@@ -907,7 +908,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             // fix adjusts the rectangle to the view shape before it is applied.
             RectangleXYF zoomRange = new RectangleXYF(a.X, a.Y, b.X - a.X, b.Y - a.Y);
             FixAspectRatio(ref zoomRange, true);
-            SetViewCornerValues(zoomRange);
+            ZoomTo(zoomRange);
         }
 
 

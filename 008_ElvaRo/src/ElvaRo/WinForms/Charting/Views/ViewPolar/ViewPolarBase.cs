@@ -25,7 +25,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		internal virtual bool RefreshInternalDataStructures() { return false; }
 		internal virtual void CreateDataCursorPolar() { }
 		internal virtual void InvalidateImages() { }
-		internal virtual void UnscreenAxes() { }
 
 		#region fields and const
 		/// <summary>
@@ -292,9 +291,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 				foreach (Sector sector in m_listSectors)
 				{
 					LegendBoxObject legend = sector;
-					if (legend.HandleDeviceButtonUpAction(eventArguments, m_legendBox, this))
+					if (legend.HandleMouseOver(eventArguments, m_legendBox, this))
 					{
-						if (HandleClickOrTap(eventArguments, m_legendBox))
+						if (HandleLegendBoxClick(eventArguments, m_legendBox))
 						{
 							sector.m_bVisible = !sector.m_bVisible;
 						}
@@ -304,13 +303,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 						break;
 					}
 					// Check animations related to title. Do not contain clicking
-					else if (legend.HandleDeviceButtonUpHighlightAnimation(eventArguments, m_legendBox, this))
+					else if (legend.HandleMouseOverTitle(eventArguments, m_legendBox, this))
 					{
 						bExit=true;
 						bUpdateStatus = false;
 						break;
 					}
-					else if (!m_legendBox.m_bMoveFromSeriesTitle && legend.HandleDeviceButtonUpTextClick(eventArguments, m_legendBox, this))
+					else if (!m_legendBox.m_bMoveFromSeriesTitle && legend.HandleTitleMouseDown(eventArguments, m_legendBox, this))
 					{
 						bExit=true;
 						bUpdateStatus = false;
@@ -375,10 +374,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 					// check left click
 					if(gaSector.m_bIsBehind != front)
 					{
-						gaSector.HandleDeviceClickAction(eventArguments , eventType, ChartPoints.Empty, false, bIsOutsideGraphArea, false);
-						if (gaSector.m_deviceClickResults != DeviceClickResults.None)
+						gaSector.ProcessUserInteraction(eventArguments , eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+						if (gaSector.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
 						{
-							m_eInteraction.ClickedObject = gaSector;
+							m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = gaSector;
 							return true;
 						}
 					}
@@ -450,7 +449,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		internal override IEnumerator<RoundEventMarkerBase> GetEventMarkers(bool reverse = false)
 		{
             if (m_listEventMarkers != null)
-                return new TypedListEnumerator<RoundEventMarkerBase>(m_listEventMarkers, reverse);
+                return new MultiListEnumerator<RoundEventMarkerBase>(m_listEventMarkers, reverse);
             return null;
 		}
 
@@ -723,9 +722,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             // Zooms by a factor of 1.1, anchored on where the pointer sits between the inner and
             // outer circle. The range is split around the value under the pointer (the ang output)
             // by factor and 1 - factor.
-            double xCenter = axis.m_pCenterCoordinates.X;
-            double yCenter = axis.m_pCenterCoordinates.Y;
-            double outerRadius = axis.radius / 2;
+            double xCenter = axis.Center.X;
+            double yCenter = axis.Center.Y;
+            double outerRadius = axis.m_dGridDiameterMax / 2;
             double innerRadius = axis.m_innerCircleRadiusPercentage * outerRadius / 100;
             double distanceToCenter = Math.Sqrt(Math.Pow(xCenter - iCoordX, 2) + Math.Pow(yCenter - iCoordY, 2));
 
@@ -734,7 +733,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             double extent = zoomIn ? distance / zoomOffset : distance * zoomOffset;
 
             double val,ang;
-            axis.GetValueFromCoordinate(iCoordX, iCoordY, outerRadius, out val, out ang, false);
+            axis.CoordToValue(iCoordX, iCoordY, outerRadius, out val, out ang, false);
 
             double factor;
             // Raises a shared counter for the duration of SetRange, under the shared lock, so
@@ -766,11 +765,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
     protected override void CalcMarginEffects()
     {
       base.CalcMarginEffects();
-            m_rectZoom = new RectangleRD(
+            m_rectViewArea = new RectangleRD(
                 m_margins.Left + m_zoomPanOptions.m_ppZoomPadding.Left,
                                            m_margins.Top + m_zoomPanOptions.m_ppZoomPadding.Top,
-                m_szObject.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left- m_zoomPanOptions.m_ppZoomPadding.Right,
-                m_szObject.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom);
+                ControlSize.X - m_margins.Right - m_margins.Left - m_zoomPanOptions.m_ppZoomPadding.Left- m_zoomPanOptions.m_ppZoomPadding.Right,
+                ControlSize.Y - m_margins.Bottom - m_margins.Top - m_zoomPanOptions.m_ppZoomPadding.Top - m_zoomPanOptions.m_ppZoomPadding.Bottom);
     }
 
     /// <summary>

@@ -15,6 +15,7 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using RDPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason;
 
 namespace ElvaRo.WinForms.Charting.Views.ViewRound
 {
@@ -222,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             if (m_bConstructed)
             {
-                throw new Exception(NonLocalizableStringsClass.GetString(5038));
+                throw new Exception(StringTable.GetString(5038));
             }
             if (m_Chart != null)
             {
@@ -340,7 +341,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             base.Dispose(disposing);
         }
 
-        internal void SetLayersToClear(LayersToClear value)
+        // The reason the next FreeDrawData passes to the annotations (016 ViewBase.m_freeDrawDataReason; declared in no 008 piece).
+        [NonSerialized] internal FreeDrawDataReason m_layersToClear;
+
+        internal void SetLayersToClear(FreeDrawDataReason value)
         {
             m_layersToClear = value;
             FreeDrawData();
@@ -374,7 +378,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
         }
 
-        internal void FreeAnnotationsDrawData(LayersToClear layersToClear = LayersToClear.All)
+        internal void FreeAnnotationsDrawData(FreeDrawDataReason layersToClear = FreeDrawDataReason.PropertyChanged)
         {
             GridList<AnnotationRound> annlist = GetAnnotations(false);
             if (annlist != null)
@@ -968,7 +972,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     }
                     break;
                 default:
-                    fireMessage(MessageSeverity.Warning, MessageType.MissingImplementation, NonLocalizableStringsClass.GetString(5505), null, false, null, null);
+                    SendChartMessageConditional(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.GetString(5505), null, false, null, null);
                     break;
             }
         }
@@ -1158,7 +1162,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             if (m_Chart == null)
             {
-                throw new ArgumentException(NonLocalizableStringsClass.GetString(5079));
+                throw new ArgumentException(StringTable.GetString(5079));
             }
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
@@ -1173,7 +1177,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             if (m_Chart == null)
             {
-                throw new ArgumentException(NonLocalizableStringsClass.GetString(4882));
+                throw new ArgumentException(StringTable.GetString(4882));
             }
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
@@ -1281,9 +1285,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                     ((AxisRoundBase)objectChanged).FreeDrawData();
                     foreach (AnnotationRound annt in GetAnnotations(false))
                     {
-                        if (annt.m_axisPrimary == objectChanged || annt.m_axisSecondary == objectChanged)
+                        if (annt.m_axisPolar == objectChanged || annt.m_axisSmith == objectChanged)
                         {
-                            annt.FreeDrawData(LayersToClear.Graphics);
+                            annt.FreeDrawData(FreeDrawDataReason.None);
                         }
                     }
                     foreach (SeriesBaseRound rib in GetSeriesPalAndTitle())
@@ -1306,7 +1310,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 }
                 else
                 {
-                    annot.FreeDrawData(LayersToClear.Graphics);
+                    annot.FreeDrawData(FreeDrawDataReason.None);
                 }
             }
             // Flag 0x400 (margins) does a full relayout. Flag 1 only refreshes margins and axis
@@ -1315,8 +1319,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 FreeAllLegendBoxIconData();
                 FreeAxisRecs(false);
-                FreeAnnotationsDrawData(LayersToClear.All);
-                RecalculateLayout();
+                FreeAnnotationsDrawData(FreeDrawDataReason.PropertyChanged);
+                UnscreenAxes();
             }
             else if ((flaggedChanges & 1u) == 1u)
             {
@@ -1350,7 +1354,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         protected virtual void HandleViewChanged()
         {
-            FreeAnnotationsDrawData(LayersToClear.All);
+            FreeAnnotationsDrawData(FreeDrawDataReason.PropertyChanged);
             FreeMarkersDrawData(false);
             if (m_pucZoomCenter != null)
             {
@@ -1362,11 +1366,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             m_bCircleDirty = true;
         }
 
+        // Frees the axes' draw data (016 ViewBase.FreeAxesDrawData; ViewPolar overrides it with 016 ViewPolar's body). Moved here from ViewPolarBase,
+        // where a session had put it, as ViewRoundBase calls it.
+        internal virtual void UnscreenAxes() { }
+
         internal override void SetControlSize(int width, int height)
         {
             // Layout is recalculated before axis records are freed, so that they are rebuilt
             // against the new size.
-            RecalculateLayout();
+            UnscreenAxes();
             FreeAxisRecs(false);
             base.SetControlSize(width, height);
         }
@@ -1378,7 +1386,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (m_renderTarget == null)
+            if (m_Parent == null)
             {
                 return true;
             }
@@ -1411,14 +1419,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 return true;
             }
-            Double2 mouseCoord = m_Chart.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.lmtfd;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             if (m_legendBox != null)
             {
                 // Prepares the series list before the legend reads it through enumSeries.
                 ChartExtensions.PrepareList<RoundItemBase>(GetSeriesPalAndTitle());
-                if (HandleLegendBoxDeviceButtonDown(coordX, coordY, m_legendBox, ChartExtensions.ToObjectList(enumSeries()), eventArguments, eventType, bIsOutsideGraphArea))
+                if (HandleMouseButtonDownOnLegend(coordX, coordY, m_legendBox, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea))
                 {
                     return true;
                 }
@@ -1497,17 +1505,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 bool bStartZoom = true;
                 // The active annotation gets one chance to claim the press. Its interaction flags
                 // are forced on for that test only, then reset so it stays unselected either way.
-                if (m_Chart.m_activeAnnotation != null)
+                if (m_Chart.m_annotationMapPowered != null)
                 {
-                    AnnotationXY ann2 = m_Chart.m_activeAnnotation;
+                    AnnotationXY ann2 = m_Chart.m_annotationMapPowered;
                     ann2.m_bUserInteraction = true;
-                    if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_activeAnnotation))
+                    if (HandleDeviceButtonDownAction(eventArguments, bIsOutsideGraphArea, m_Chart.m_annotationMapPowered))
                     {
                         bStartZoom = false;
                     }
                     ann2.m_bUserInteraction = false;
                     ann2.m_bSelected = false;
-                    ann2.m_mouseState = AnnotationBase.MouseState.None;
+                    ann2.navfj = AnnotationBase.shtrq.hkqpp;
                 }
                 if (bStartZoom)
                 {
@@ -1543,7 +1551,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
         protected override bool DeviceButtonUp(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
-            if (m_renderTarget == null)
+            if (m_Parent == null)
             {
                 return false;
             }
@@ -1559,10 +1567,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             HandleHorizontalScrollBarsDeviceButtonUp(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit);
             HandleVerticalScrollBarsDeviceButtonUp(eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit);
-            Double2 mouseCoord = m_Chart.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.lmtfd;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
-            if (m_legendBox != null && HandleLegendBoxDeviceButtonUp(coordX, coordY, m_legendBox, ChartExtensions.ToObjectList(enumSeries()), eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit))
+            if (m_legendBox != null && HandleLegendMouseButtonUp(coordX, coordY, m_legendBox, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea, ref bMousedObjectFirst, ref bExit))
             {
                 return true;
             }
@@ -1635,9 +1643,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 return false;
             }
             base.WheelScrolled(eventArguments, chart);
-            if (tmpZPO.m_mouseWheelZooming && m_Chart.m_mouseCaptureObject == null && eventArguments.Delta != 0.0)
+            if (tmpZPO.m_mouseWheelZooming && m_Chart.m_currentlyInteractingScrollBar == null && eventArguments.Delta != 0.0)
             {
-                PointInt p = ChartExtensions.ToPointInt(new Double2(eventArguments.Position.X, eventArguments.Position.Y), RoundingMode.Nearest);
+                PointInt p = ChartExtensions.ToPointInt(new Double2(eventArguments.Position.X, eventArguments.Position.Y), gtaww.rcjfj);
                 if (eventArguments.Delta > 0.0)
                 {
                     // The wheel factor grows linearly with delta. Example: ZoomFactor 2 and delta
@@ -1740,7 +1748,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             base.DeviceButtonClicked(eventArguments, eventType, chart);
             bool bIsOutsideGraphArea = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 mouseCoord = m_Chart.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.lmtfd;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             if (m_Chart.m_title != null && m_Chart.m_title.m_bVisible && m_Chart.m_title.m_bUserInteraction)
@@ -1760,7 +1768,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 return true;
             }
-            if (m_legendBox != null && HandleLegendBoxDeviceButtonClicked(coordX, coordY, m_legendBox, ChartExtensions.ToObjectList(enumSeries()), eventArguments, eventType, bIsOutsideGraphArea))
+            if (m_legendBox != null && HandleMouseButtonClickedOnLegend(coordX, coordY, m_legendBox, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea))
             {
                 return true;
             }
@@ -1780,7 +1788,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                             if (annotation != ann && annotation.m_bSelected)
                             {
                                 annotation.m_bSelected = false;
-                                annotation.FreeDrawData(LayersToClear.Graphics);
+                                annotation.FreeDrawData(FreeDrawDataReason.None);
                                 fireAllAnnVisiblePropChanged = true;
                             }
                         }
@@ -1867,13 +1875,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         protected override bool UserInteractiveDeviceMoved(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, LightningChart chart)
         {
             UserDeviceCheckStarting();
-            if (m_renderTarget == null)
+            if (m_Parent == null)
             {
                 return false;
             }
             base.UserInteractiveDeviceMoved(eventArguments, eventType, chart);
             bool bIsOutsideGraphArea = !m_bUserInteractiveDeviceIsOverGraph;
-            Double2 mouseCoord = m_Chart.m_d2MousePosition;
+            Double2 mouseCoord = m_Chart.lmtfd;
             int coordX = (int)mouseCoord.X;
             int coordY = (int)mouseCoord.Y;
             // A move event with unchanged coordinates does nothing, which avoids repeated hit
@@ -1915,7 +1923,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 {
                     return true;
                 }
-                if (HandleLegendBoxMouseMove(coordX, coordY, m_legendBox, mibMouse, ChartExtensions.ToObjectList(enumSeries()), eventArguments, eventType, bIsOutsideGraphArea))
+                if (HandleMouseMovedOnLegendBox(coordX, coordY, m_legendBox, mibMouse, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea))
                 {
                     return true;
                 }
@@ -2330,7 +2338,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
         public override string ToString()
         {
-            return NonLocalizableStringsClass.GetString(5552);
+            return StringTable.GetString(5552);
         }
 
         [Description("The delegate to use for handlers that receive the BeforePanning event.")]

@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             {
                 return null;
             }
-            return new ElvaRo.GenericContainers.OuterEnumerator<SmithEventMarker>(m_listEventMarkers, bRemoveNulls);
+            return new MultiListEnumerator<SmithEventMarker>(m_listEventMarkers, bRemoveNulls);
         }
 
 
@@ -281,10 +281,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                     for (int i = itemCount - 1; i >= 0; i--)
                     {
                         var item = m_listSmithLineSeries[i];
-                        item.PointerNow(eventArguments, eventType, PointerCheckMode.Click, false, bIsOutsideGraphArea, false);
-                        if (item.m_eminentObjectType != ObjectType.None)
+                        item.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+                        if (item.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
-                            m_eInteraction.MousedObject = item;
+                            m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = item;
                             return true;
                         }
                     }
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
         internal override System.Collections.IEnumerator enumSeries()
         {
-            return new ElvaRo.GenericContainers.InnerContainer(
+            return new MultiListEnumerator(
                 new System.Collections.IList[] { m_listSmithLineSeries }, false);
         }
 

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                         double fSegmentLeftWidthFactor = (double)iMouseInSegmentLeftWidthPx / iSegmentWidth;
                                         double fSegmentRightWidthFactor = (double)iMouseInSegmentRightWidthPx / iSegmentWidth;
 
-                                        if (axisX.HasGraphSegment())
+                                        if (axisX.HasScales())
                                         {
                                             // Pixel-space zoom for axes with a graph segment: the
                                             // window is 1/factor of the segment width, split
@@ -109,8 +109,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                             int iMouseLocationValueX1 = (int)(pLocation.X - fZoomWidth * fSegmentLeftWidthFactor);
                                             int iMouseLocationValueX2 = (int)(pLocation.X + fZoomWidth * fSegmentRightWidthFactor);
 
-                                            double dTempValue1 = axisX.CoordToValue(iMouseLocationValueX1);
-                                            double dTempValue2 = axisX.CoordToValue(iMouseLocationValueX2);
+                                            axisX.CoordToValue(iMouseLocationValueX1, out double dTempValue1, false, false);
+                                            axisX.CoordToValue(iMouseLocationValueX2, out double dTempValue2, false, false);
 
                                             if (!double.IsNaN(dTempValue1) && !double.IsNaN(dTempValue2))
                                             {
@@ -373,7 +373,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             double m = 0;
             // X uses the axis's own mapping. Below, xCoord serves as the top pixel row of the Y
             // area and height as its pixel height.
-            pValueCoord.X = axisX.LocationToValueCoord(x, false, null);
+            pValueCoord.X = axisX.ValueToCoordF(x, false, null);
             if (axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 // A zero range leaves m at 0, mapping every Y to the bottom row, or the top row
@@ -570,27 +570,27 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
             double fXScale = 0.0;
             double fYScale = 0.0;
-            var horSc = axisX.m_graphSegmentHorScrollbar;
+            var horSc = axisX.m_activeFormatInfo;
             double fRange = fVisibleMax - fVisibleMin;
             float fXMin = 0.0f;
             float fXRMax = 0.0f;
-            // A graph segment's rectangle sets the pixel span; otherwise the plot area between the
+            // The axis area in use (scale breaks) sets the pixel span; otherwise the plot area between the
             // margins does.
-            if (axisX.m_graphSegmentRD != null)
+            if (axisX.m_currentSegment != null)
             {
-                fXMin = axisX.m_graphSegmentRD.m_RDRectangle.Left;
-                fXRMax = axisX.m_graphSegmentRD.m_RDRectangle.Right - 1;
+                fXMin = axisX.m_currentSegment.oqoit.Left;
+                fXRMax = axisX.m_currentSegment.oqoit.Right - 1;
             }
             else
             {
                 fXMin = this.m_iMarginLeft;
                 fXRMax = m_Chart.lmtct - this.m_iMarginRight - 1;
             }
-            // A horizontal scrollbar's pixels-per-unit overrides the scale computed from the
+            // The active axis page's pixels per unit override the scale computed from the
             // visible range.
             if (horSc != null)
             {
-                fXScale = horSc.m_fPixelsPerValueUnit;
+                fXScale = horSc.wpasf;
             }
             else if (fRange != 0.0)
             {
@@ -614,20 +614,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 fYScale = -fYScale;
             }
             double fYMin_s = axisY.m_dMinimum;
-            // With a graph segment the origin value becomes the segment's minimum. The scale above
+            // With scale breaks the origin value becomes the area's minimum. The scale above
             // was already fixed from the visible range or the scrollbar.
-            if (axisX.HasGraphSegment())
+            if (axisX.HasScales())
             {
-                fVisibleMin = axisX.m_graphSegmentRD.m_dbMinimum;
-                fVisibleMax = axisX.m_graphSegmentRD.m_dbMaximum;
+                fVisibleMin = axisX.m_currentSegment.oqoio;
+                fVisibleMax = axisX.m_currentSegment.oqoip;
             }
             if (axisX.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear && axisY.m_scaleType == ElvaRo.WinForms.Charting.ScaleType.Linear)
             {
                 for (int i = length - 1; i >= 0; --i)
                 {
                     // Rounded to whole pixels.
-                    pCoords[i].X = (float)MathRoutines.RoundDoubleToInt(fXMin + (pLoc[i].m_X - fVisibleMin) * fXScale);
-                    pCoords[i].Y = (float)MathRoutines.RoundDoubleToInt(fYMin - (pLoc[i].m_Y - fYMin_s) * fYScale);
+                    pCoords[i].X = (float)MathRoutines.RoundToInt(fXMin + (pLoc[i].m_X - fVisibleMin) * fXScale);
+                    pCoords[i].Y = (float)MathRoutines.RoundToInt(fYMin - (pLoc[i].m_Y - fYMin_s) * fYScale);
                 }
                 return;
             }
@@ -700,11 +700,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         private void LocationToValueCoordNonLinear(PointDouble2D[] pLocIn, float fYRange, double fXMinValue, double fXMaxValue, AxisX axisX, AxisY axisY, ElvaRo.RenderingDefinitions.PointFloat[] pCoords, double fXScale, double fYScale, float fXStart, float fYStart, bool bRound = true)
         {
             float fAxisWidth = 0.0f;
-            // A graph segment's rectangle width replaces the plot width as the pixel span for
+            // The axis area's width replaces the plot width as the pixel span for
             // logarithmic X.
-            if (axisX.m_graphSegmentRD != null)
+            if (axisX.m_currentSegment != null)
             {
-                fAxisWidth = axisX.m_graphSegmentRD.m_RDRectangle.Width;
+                fAxisWidth = axisX.m_currentSegment.oqoit.Width;
             }
             else
             {

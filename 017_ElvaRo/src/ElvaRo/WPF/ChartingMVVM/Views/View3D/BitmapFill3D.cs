@@ -32,7 +32,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         [NonSerialized] internal int m_nHolderID = -1;
         // Private cache.
-        [NonSerialized] internal ARGBPixelMap m_pixels = null;
+        [NonSerialized] internal ElvaRo.RenderingDefinitions.IBitmapData m_pixels = null; // 016 BitmapFill3D.m_bitmapData (filled by Make32BitBitmapData); ARGBPixelMap is declared nowhere
 
         #region Public constructors
 
@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_nHolderID);
             }
             if (m_objImage != null)
-                m_pixels = ChartTools.GetBitmapFramePixels(m_objImage);
+                m_pixels = ChartTools.Make32BitBitmapData(m_objImage);
         }
 
         /// <summary>

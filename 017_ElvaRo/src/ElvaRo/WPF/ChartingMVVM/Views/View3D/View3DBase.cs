@@ -697,14 +697,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
                 try
                 {
                     // The counter is changed only under the draw lock, so rendering never sees a
                     // half-updated count.
                     Monitor.Enter(oDrawLock, ref bLocked);
-                    OwnerChart.m_iSuspendUpdateCount++;
+                    OwnerChart.m_iBeginEndUpdateCount++;
                 }
                 finally
                 {
@@ -916,14 +916,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (!bEnableCreatedLights && OwnerChart != null)
             {
-                object oDrawLock = OwnerChart.DrawLock;
+                object oDrawLock = OwnerChart.m_renderingStateLock;
                 bool bLocked = false;
                 try
                 {
                     Monitor.Enter(oDrawLock, ref bLocked);
                     // This undoes the increment made before the lights were created. The two must
                     // stay paired.
-                    OwnerChart.m_iSuspendUpdateCount--;
+                    OwnerChart.m_iBeginEndUpdateCount--;
                 }
                 finally
                 {
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 DebugLog.Write(StringTable.Get(44579));
 
-                AddWarningError(
+                HandleChartMessage(
                     MessageSeverity.Warning,
                     MessageType.MissingImplementation,
                     StringTable.Get(44566),
@@ -1146,7 +1146,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     ZoomToFitPerspective();
                     break;
                 default:
-                    AddWarningError(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
+                    HandleChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
                     DebugLog.Write(StringTable.Get(44725));
                     break;
             }
@@ -1171,87 +1171,98 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return true;
         }
 
+        // Body: 016's ZoomToFitOrthographic (View3DBase.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in View3DBase.Uncalled.cs.
         private void ZoomToFitOrthographic()
         {
+
+            // This repeats the camera check because the method can be reached without going
+            // through ZoomToFitDataAndLabelsArea.
             if (CheckIfInvalidRefAndComplain(m_camera))
                 return;
 
-            Matrix tViewMatrix = m_camera.m_viewMtx;
-            Vector3 vRight = tViewMatrix.Column1.ToNormalVector3();
-            Vector3 vUp = tViewMatrix.Column2.ToNormalVector3();
-            Vector3 vForward = tViewMatrix.Column3.ToNormalVector3();
+            SharpDX.Matrix viewMtx = m_camera.m_viewMtx;
+            var cameraXAxisVector = viewMtx.Column1.ToNormalVector3();
+            var cameraYAxisVector = viewMtx.Column2.ToNormalVector3();
+            var cameraZAxisVector = viewMtx.Column3.ToNormalVector3();
 
-            Vector3[] directions =
+            // The four normals point left, up, right and down in camera space.
+            // TryCalcHitDistances returns the distances in the same order, so distances[0] +
+            // distances[2] is the width and distances[1] + distances[3] is the height of the area
+            // to fit.
+            SharpDX.Vector3[] normals = new SharpDX.Vector3[] { -cameraXAxisVector, cameraYAxisVector, cameraXAxisVector, -cameraYAxisVector };
+
+            SharpDX.Vector3 camTarget = m_camera.m_target.ToVector3();
+
+            float[] distances;
+            if (!TryCalcHitDistances(normals, out distances))
             {
-                -vRight,
-                 vUp,
-                 vRight,
-                -vUp
-            };
-
-            Vector3 vTarget = m_camera.m_target.ToVector3();
-
-            float[] fResult;
-            if (!TryCalcHitDistances(directions, out fResult))
-            {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53572), null, false, null, null); // the first commit's hidden text id
                 return;
             }
 
-            DebugLog.AssertEqual(fResult.Length, 4, StringTable.Get(53249));
-
-            // The view area spans from the farthest point on the left to the farthest on the
-            // right, and from top to bottom. Example: distances 10 left and 30 right give a width
-            // of 40.
-            PointFloat vViewArea = new PointFloat(fResult[0] + fResult[2], fResult[1] + fResult[3]);
-            PointFloat vPaddingShift = new PointFloat();
-
-            Thickness zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
-
-            if (zoomMarginsF.Y > 0 || zoomMarginsF.X > 0)
+            // Each distance lines up with its normal by index. The rest of this method assumes
+            // exactly 4 values.
+            ElvaRo.WPF.ChartingMVVM.Debug.Assert.AreEqual(distances.Length, 4, StringTable.Get(53249));
+            SharpDX.Vector3[] edgeVectors = new SharpDX.Vector3[4];
+            for (int i = 0; i < 4; i++)
             {
-                //Resize view area by the zoom padding
-                PointFloat vOriginal = vViewArea;
-                // The area is enlarged by the back-area to zoom-area size ratio, so that after
-                // padding the data still fills the smaller zoom area.
-                vViewArea /= Utils.GetSize(m_rectZoomPadArea) / Utils.GetSize(m_rectfMarginArea);
-
-                PointFloat vPaddingRatio = new PointFloat((float)(zoomMarginsF.X == 0 ? 0 : zoomPadding.Right / zoomMarginsF.X), (float)(zoomMarginsF.Y == 0 ? 0 : zoomPadding.Top / zoomMarginsF.Y));
-                // The target is shifted by the share of the growth belonging to the right and top
-                // padding. With equal padding on both sides, the shift is half the growth.
-                vPaddingShift = (vViewArea - vOriginal) * vPaddingRatio;
+                edgeVectors[i] = normals[i] * distances[i];
             }
 
-            // The offset recentres the target between the extremes. Example: left 10, right 30,
-            // width 40 gives an offset of 30 - 20 = 10 along the right axis.
-            Vector3 vOffsetHorizontal = vRight * (fResult[2] - vViewArea.X / 2f + vPaddingShift.X);
-            Vector3 vOffsetVertical = vUp * (fResult[1] - vViewArea.Y / 2f + vPaddingShift.Y);
+            var currentArea = new ElvaRo.RenderingDefinitions.PointFloat(distances[0] + distances[2], distances[1] + distances[3]);
 
-            // Calculate view distance from goal view area (the orthographic projection clip area)
-            float workVDistance = m_camera.OrthographicViewAreaToDistance(new SizeFloat(vViewArea.X, vViewArea.Y));
+            //Applying margin scaling to non-custom offsets
+            var offsetScale = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
 
-            // Only the target's component in the screen plane is kept from the old target. Depth
-            // along the forward axis is replaced by the computed view distance.
-            Vector3 newTarget = vOffsetHorizontal + vOffsetVertical + Utils.ProjectOnPlane(vTarget, vForward);
-            Vector3 newPos = newTarget + vForward * -workVDistance;
-            m_camera.SetCameraView(newPos, newTarget, new Vector3());
+            var zoomPadding = GetZoomPadding();
+            var zoomPadSize = zoomPadding.SizeAsRDPF();
 
+            if (zoomPadSize.Y > 0 || zoomPadSize.X > 0)
+            {
+                var initialSize = currentArea;
+
+                // When there is zoom padding, the area is enlarged by the ratio of the margin area
+                // to the padded area, so the data fills only the padded rectangle. For example, a
+                // margin area of 1000 px and a padded area of 800 px enlarge a width of 40 to 50.
+                // offsetScale then shifts the centre by the right and top paddings' share of that
+                // growth.
+                currentArea /= m_rectZoomPadArea.SizeToPF() / m_rectfMarginArea.SizeToPF();
+
+                var ratio = new ElvaRo.RenderingDefinitions.PointFloat(zoomPadSize.X == 0 ? 0 : (float)zoomPadding.Right / zoomPadSize.X, zoomPadSize.Y == 0 ? 0 : (float)zoomPadding.Top / zoomPadSize.Y);
+                offsetScale = (currentArea - initialSize) * ratio;
+            }
+
+            // This measures from the right and top extremes back by half the fitted area. The
+            // result centres the new look point on the data, in the camera's X and Y directions.
+            var vLCameraCoordinate = cameraXAxisVector * (distances[2] - (currentArea.X / 2) + offsetScale.X);
+            var vUCameraCoordinate = cameraYAxisVector * (distances[1] - (currentArea.Y / 2) + offsetScale.Y);
+
+            float sideCamDistance = m_camera.OrthographicViewAreaToDistance(new SizeFloat(currentArea.X, currentArea.Y));
+
+            // The component of the current target along the view axis is kept, so the target does
+            // not move in depth. The camera is then placed behind it at the distance
+            // OrthographicViewAreaToDistance gives for the fitted area.
+            var newLook = (vLCameraCoordinate + vUCameraCoordinate + camTarget.ProjectTo(cameraZAxisVector));
+            var newPos = newLook + (cameraZAxisVector * -sideCamDistance);
+
+            m_camera.SetCameraLocation(newPos, newLook);
+
+            // The legacy projection also needs the dimensions scaled, because its zoom works on
+            // the box and not on the camera distance. The target is a 200x200 area widened to the
+            // margin aspect ratio. The smaller of the two scale factors is used, so both
+            // directions fit.
             if (m_camera.m_eProjection == ProjectionType.OrthographicLegacy)
             {
-                // Also zoom it to pixel scale
-                float fMinimumMarginPixels = Utils.GetMinSide(m_rectfMarginArea);
-                // The target scale is 200 units multiplied by the smaller side of the back area in
-                // pixels. Legacy orthographic zoom works on the dimensions, so it is applied on
-                // top of the camera move.
-                PointFloat vTargetPixelScale = new PointFloat(200f, 200f);
-                MathRoutines.Scale(ref vTargetPixelScale, fMinimumMarginPixels);
-
-                PointFloat zoomRatio = vTargetPixelScale / vViewArea;
-                float fbyScale = Math.Min(zoomRatio.X, zoomRatio.Y);
-                // The direction is positive for any positive ratio, so the dimensions are
-                // multiplied by the ratio.
-                ZoomByDimensions(fbyScale, fbyScale > 0 ? 1 : -1);
+                var aspectRatio = m_rectfMarginArea.GetAspectRatio();
+                var targetSize = new ElvaRo.RenderingDefinitions.PointFloat(200, 200);
+                MathRoutines.GrowAreaByAspectRatio(ref targetSize, aspectRatio);
+                var scaling = targetSize / currentArea;
+                float adjustScaling = Math.Min(scaling.X, scaling.Y);
+                // A positive scaling makes this call multiply the dimensions by the scaling. A
+                // scaling that is zero or negative passes a delta of -1, which divides by it
+                // instead.
+                ZoomByDimensions(adjustScaling, adjustScaling > 0 ? 1 : -1);
             }
         }
 
@@ -1285,7 +1296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float[] result;
             if (!TryCalcHitDistances(new Vector3[] { vNormalLeft, vNormalTop, vNormalRight, vNormalBottom }, out result))
             {
-                AddWarningError(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
+                HandleChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, StringTable.Get(53417), null, false, null, null);
                 return;
             }
 
@@ -1340,7 +1351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The new target is where the forward line through the new position meets the forward
             // line through the old target. The view direction is kept unchanged.
             Vector3 vNewTarget = MathRoutines.VectorPlaneIntersection(vForward, vNewPosition, vForward, vTarget, out fTargetParam);
-            m_camera.SetCameraView(vNewPosition, vNewTarget, new Vector3());
+            m_camera.SetCameraLocation(vNewPosition, vNewTarget, new Vector3());
         }
 
         private Vector3 OffsetPointOnScreen(Vector3 point, Vector3 planeNormal, Vector2 screenOffset)
@@ -1682,13 +1693,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_userInteraction.ActiveObject = interactiveObject;
 
             return bHandled;
-        }
-
-        internal override void ResetUserInteraction()
-        {
-            base.ResetUserInteraction();
-            m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
-            m_bRotationInProgress = false;
         }
 
         internal override bool IsViewActive()

@@ -7,6 +7,7 @@ using ElvaRo.WPF.ChartingMVVM.Extensions;
 using Axes = ElvaRo.WPF.ChartingMVVM.Axes;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+using ElvaRo.Common.InternalExtensions; // DistanceTo/AngleToPoint (018 Extensions/InternalExtensions.cs)
 
 /// <summary>
 /// A node in the Smith chart grid tree. It holds the line's value, circle geometry, end points,
@@ -301,7 +302,7 @@ internal class axis_smith_grid
                     if (this.Geometry.mtsix.Y > 0)
                     {
                         startScreen = originScreen;
-                        this.Geometry.mtylc = 360 - _tfrom.mtsmz(startScreen, true).RadToDeg();
+                        this.Geometry.mtylc = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
                         if (this.Geometry.mtylc > this.Geometry.mtyle)
                         {
                             this.Geometry.mtylc -= 360;
@@ -310,7 +311,7 @@ internal class axis_smith_grid
                     else
                     {
                         stopScreen = originScreen;
-                        this.Geometry.mtyle = 360 - _tfrom.mtsmz(stopScreen, true).RadToDeg();
+                        this.Geometry.mtyle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
                         if (this.Geometry.mtylc > this.Geometry.mtyle)
                         {
                             this.Geometry.mtyle += 360;
@@ -348,18 +349,18 @@ internal class axis_smith_grid
                             if (isstartinside)
                             {
                                 stopScreen = intersections[0];
-                                this.Geometry.mtyle = 360 - _tfrom.mtsmz(stopScreen, true).RadToDeg();
+                                this.Geometry.mtyle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
                             }
                             else
                             {
                                 startScreen = intersections[0];
-                                this.Geometry.mtylc = 360 - _tfrom.mtsmz(startScreen, true).RadToDeg();
+                                this.Geometry.mtylc = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
                             }
                         }
                         else if (intersections.Count == 2)
                         {
-                            double distance1 = 360 - _tfrom.mtsmz(intersections[0], true).RadToDeg();
-                            double distance2 = 360 - _tfrom.mtsmz(intersections[1], true).RadToDeg();
+                            double distance1 = 360 - _tfrom.AngleToPoint(intersections[0], true).RadToDeg();
+                            double distance2 = 360 - _tfrom.AngleToPoint(intersections[1], true).RadToDeg();
 
                             // With two crossings, the one at the larger angle becomes the start,
                             // so the arc keeps its direction.
@@ -814,7 +815,7 @@ internal class axis_smith_grid_system
                     }
 
                     PointFloat p_dom = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(cur_wi.GetCoordAtValue(wii.Value)); //domaca pozicija
-                    if (p_grid.mtsmw(p_dom) < min)
+                    if (p_grid.DistanceTo(p_dom) < min)
                     {
                         break;
                     }

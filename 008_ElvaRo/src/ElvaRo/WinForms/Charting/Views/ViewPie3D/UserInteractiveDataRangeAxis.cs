@@ -1,9 +1,0 @@
-// Written from its callers (ViewPie3D.cs): declared nowhere in any part; only what they use.
-namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
-{
-    internal enum UserInteractiveDataRangeAxis
-    {
-        None,
-        X
-    }
-}
