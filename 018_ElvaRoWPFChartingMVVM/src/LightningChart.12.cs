@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             this.m_rd.InitializeXYDraw();
 
-            amxmw();
+            DrawBackgroundFill();
 
             if (this.m_viewXY == null)
             {
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             int iAllSeriesCount_Holder = m_iVisibleXAxisCount;
-            int iVisibleSeriesCount_Holder = amxgy, VisibleSeriesCount = 0;
+            int iVisibleSeriesCount_Holder = m_iVisibleYAxisCount, VisibleSeriesCount = 0;
 
             var all = this.m_viewXY.GetAll2DSeries();
             int sc = all.Count;
@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
 
             //Try to fit x labels into fixed margin
-            amxed.amzym(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
+            m_legendBoxLayoutCalculator.CalculateLayout(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
 
             {//Get the segmentation first so that axis LabelIndex m_iGridSegmentIndex properties can be set.
                 this.m_viewXY.m_drawRoundGsdi = this.m_viewXY.GetGraphSegmentInfo();
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 //Texts updating when caption property set etc.
-                amxuy();
+                DoRenderingJobs_Y_Horizontal_Flush_Resources();
                 return;
             }
             {
@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Further drawing would cause an exception: not possible to draw anything, surface will be empty.
 
                 //Texts updating when caption property set etc.
-                amxuy();
+                DoRenderingJobs_Y_Horizontal_Flush_Resources();
 
                 return;
             }
@@ -381,7 +381,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (newDataOk == false)
             {   //Do not red render when there is no data
                 //Texts updating when caption property set etc.
-                amxuy();
+                DoRenderingJobs_Y_Horizontal_Flush_Resources();
                 return;
             }
 
@@ -545,7 +545,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             {
-                amxqz();
+                UpdateAnnotations();
 
                 // Created once and reused through the ref argument on later passes.
                 if (this.m_ddFillChartStencil == null)
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Clipping is off while texts are drawn.
                 this.m_rd.SetClipRect(RectangleRD.Empty);
 
-                amxuy();
+                DoRenderingJobs_Y_Horizontal_Flush_Resources();
 
                 if (this.m_viewXY.m_listXAxes != null)
                 {
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (this.m_viewXY.anabb != RectangleRD.Empty)
                     {
-                        if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != FillStyle.None)
+                        if (this.m_viewXY.m_zoomPanOptions.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                         {
                             amxwp(this.m_viewXY.anabb, this.m_viewXY.m_zoomPanOptions.m_zoomRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }
@@ -632,9 +632,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         this.m_rd.DrawWithDrawData(this.m_viewXY.anabd);
                     }
 
-                    if (this.m_viewXY.anabc != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomAction.None)
+                    if (this.m_viewXY.anabc != RectangleRD.Empty && m_viewXY.m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
                     {
-                        if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != FillStyle.None)
+                        if (this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                         {
                             amxwp(this.m_viewXY.anabc, this.m_viewXY.m_zoomPanOptions.m_zoomOutRectFill, true, this.m_viewXY.m_drawRoundGraphRect);
                         }

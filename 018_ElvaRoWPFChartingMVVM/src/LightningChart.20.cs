@@ -36,28 +36,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Calculate LegendBoxXY rectangle...
 			amxla( legendBoxXY );
 
-			int legendBoxX = legendBoxXY.m_layoutResult.iX;
-			int legendBoxY = legendBoxXY.m_layoutResult.iY;
+			int legendBoxX = legendBoxXY.m_layoutResult.m_iX;
+			int legendBoxY = legendBoxXY.m_layoutResult.m_iY;
 
 			// The stored offset applies only while the box has not been dragged by the user.
 			if( !legendBoxXY.m_bDraggedByUser && legendBoxXY.m_offset != null ) {legendBoxX += legendBoxXY.m_offset.X; legendBoxY += legendBoxXY.m_offset.Y;}
 
 			// The inset used for frame and items is the border width plus the computed bounds
 			// margin.
-			int iBounds = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutResult.iBounds;
+			int iBounds = legendBoxXY.m_iBorderWidth + legendBoxXY.m_layoutResult.m_iTitlesMargin;
 
 			// DrawBox...
-			MakeLegendBox( legendBoxXY, legendBoxX, legendBoxY, legendBoxXY.m_layoutResult.iW, legendBoxXY.m_layoutResult.iH, iBounds, false );
+			MakeLegendBox( legendBoxXY, legendBoxX, legendBoxY, legendBoxXY.m_layoutResult.Width, legendBoxXY.m_layoutResult.Height, iBounds, false );
 
 			// DrawItems...
 			if(	(
-					legendBoxXY.m_layoutResult.listAllSeries != null && 
-					legendBoxXY.m_layoutResult.listAllSeries.Count > 0
+					legendBoxXY.m_layoutResult.m_listSeries != null && 
+					legendBoxXY.m_layoutResult.m_listSeries.Count > 0
 				) 
 				||
 				(
-					legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries != null &&
-					legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries.Count > 0
+					legendBoxXY.m_layoutResult.m_listIntensityLayers != null &&
+					legendBoxXY.m_layoutResult.m_listIntensityLayers.Count > 0
 				)
 				)
 			{
@@ -65,9 +65,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// shown in this legend box. The vertical layout passes it on when positioning
 				// items.
 				bool onlyIntensitySeriesInLegendBoxXY = true;
-				if( legendBoxXY.m_layoutResult.listAllSeries != null ) 
+				if( legendBoxXY.m_layoutResult.m_listSeries != null ) 
 				{
-					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
+					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.m_listSeries ) 
 					{
 						// Intensity series are skipped here, so a box that mixes them with other
 						// types counts as not only intensity.
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Populate listTextItems...
 				if( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType ) 
 				{
-					amxzs( ref legendBoxXY.m_layoutResult, listTextItems, listTextItemObject, iLegendBoxIndex );
+					AppendSeriesCategSortText( ref legendBoxXY.m_layoutResult, listTextItems, listTextItemObject, iLegendBoxIndex );
 				} 
 				else if( legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes ) 
 				{
@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						foreach( AxisY axisY in m_viewXY.m_listYAxes ?? global::tasph<AxisY>.amsyy ) 
 						{
 							// Check if there are any series assigned to this Y-axis...
-							foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
+							foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.m_listSeries ) 
 							{
 								if( yAxisIndex == seriesBase.m_iAssignYAxisIndex && seriesBase.m_bShowInLegendBox && seriesBase.m_iLegendBoxIndex == iLegendBoxIndex ) 
 								{
@@ -149,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// In plain categorization every series in the rendering specs that shows a
 					// title is listed, with no axis grouping.
-					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.listAllSeries ) 
+					foreach( SeriesBaseXY seriesBase in legendBoxXY.m_layoutResult.m_listSeries ) 
 					{
 						if( !seriesBase.IsTitleShownInLegendBox( out titleText ) ) continue;
 
@@ -175,7 +175,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				int iItemIndex = 0;
 				int iCategoryTitles = 0;
 				bool isNextLinePersistentIntensityLayer;
-				bool isPersistentIntensityInLegendBoxXY = legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries != null && legendBoxXY.m_layoutResult.listIntensityAndPersistentSeries.Count > 0;
+				bool isPersistentIntensityInLegendBoxXY = legendBoxXY.m_layoutResult.m_listIntensityLayers != null && legendBoxXY.m_layoutResult.m_listIntensityLayers.Count > 0;
 				// The color scale box is drawn only when the box holds intensity or persistent
 				// content and the intensity scale is visible.
 				bool drawColorScaleBox = isPersistentIntensityInLegendBoxXY && legendBoxXY.m_legendBoxIntensityScale.m_bVisible;
@@ -192,11 +192,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					// Item positions come from the row and column counts that were computed
 					// earlier. If there are more items than cells, the extra items are not drawn.
-					for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.iRowCount; iRow++ ) 
+					for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.m_iRowCount; iRow++ ) 
 					{
 						int iRowIndex = iRow;
 
-						for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.iColumnCount; iColumn++ ) 
+						for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.m_iColumnCount; iColumn++ ) 
 						{
 							int iColumnIndex = iColumn;
 
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if( listTextItems[iItemIndex].m_bCategoryTitle )
 							{
 								// Category title -> draw as text...
-								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iRowH, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
+								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iRowHeight, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.m_fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
 							}
 							else 
 							{
@@ -230,10 +230,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 								amxld(legendBoxXY, legendBoxX, legendBoxY, iBounds,
 									horizontalScrollBarValue, verticalScrollBarValue,
 									iRow, iColumn,
-									legendBoxXY.m_layoutResult.iRowH, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iItemTextH,
+									legendBoxXY.m_layoutResult.m_iRowHeight, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iTitleTextHeight,
 									drawColorScaleBox, isPersistentIntensityInLegendBoxXY,
 									out int iItemColumn, out int iItemRow, out int itemX, out int itemY, out int titleText_X, out int textHeight, out int textHeightFont,
-									out int iconWidth, ref legendBoxXY.m_layoutResult.pointTitleStartOffset);
+									out int iconWidth, ref legendBoxXY.m_layoutResult.m_ptTitlePos);
 
 								// Actual draw...
 								if( objectLegendBoxXY is IntensityGridSeries || objectLegendBoxXY is IntensityMeshSeries ) 
@@ -242,11 +242,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// through their shared IntensitySeriesBase members.
 									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
 
-									amxlg( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.fontSeriesTitle, 
+									amxlg( textHeightFont, iconWidth, itemX, itemY, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
 										intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
 										IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette,
-										intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset,
-										ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										intensitySeries.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos,
+										ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,
 										listTextItems, listBatchItems,
 										legendBoxXY );
 								} 
@@ -256,18 +256,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 									// A layer is always drawn as visible, with zero contour width
 									// and paletted-by-Y fill.
-									amxlg( textHeightFont, iconWidth, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.fontSeriesTitle, 
+									amxlg( textHeightFont, iconWidth, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, 
 										true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
-										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette,
-										intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset,
-										ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette,
+										intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos,
+										ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,
 										listTextItems, listBatchItems,
 										legendBoxXY );
 								} 
 								else 
 								{
 									amxzv( legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
-										legendBoxXY.m_layoutResult.fontSeriesTitle,
+										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
 										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
 										iItemColumn, iItemRow, legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
 								}
@@ -309,11 +309,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					List<BatchTextDrawItem> listBatchItems = new List<BatchTextDrawItem>();
 
 					// Fill column by column...
-					for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.iColumnCount; iColumn++ ) 
+					for( int iColumn = 0; iColumn < legendBoxXY.m_layoutResult.m_iColumnCount; iColumn++ ) 
 					{
 						int iColumnIndex = iColumn;
 
-						for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.iRowCount; iRow++ ) 
+						for( int iRow = 0; iRow < legendBoxXY.m_layoutResult.m_iRowCount; iRow++ ) 
 						{
 							int iRowIndex = iRow;
 
@@ -324,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if( listTextItems[iItemIndex].m_bCategoryTitle )
 							{
 								// Category title -> draw as text...
-								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iRowH, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
+								DrawLegendEntryText( legendBoxXY, legendBoxX, legendBoxY, iColumnIndex, iRowIndex, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iRowHeight, horizontalScrollBarValue, verticalScrollBarValue, iBounds, legendBoxXY.m_layoutResult.m_fontCategory, legendBoxXY.m_colorCategory, listTextItems, iItemIndex, out isNextLinePersistentIntensityLayer, listBatchItems );
 							}
 							else 
 							{
@@ -340,20 +340,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 								amxle(legendBoxXY, legendBoxX, legendBoxY, iBounds,
 									horizontalScrollBarValue, verticalScrollBarValue,
 									iRow, iColumn,
-									legendBoxXY.m_layoutResult.iRowH, legendBoxXY.m_layoutResult.iColumnW, legendBoxXY.m_layoutResult.iItemTextH,
+									legendBoxXY.m_layoutResult.m_iRowHeight, legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iTitleTextHeight,
 									drawColorScaleBox, onlyIntensitySeriesInLegendBoxXY,
 									out int iItemRow, out int iItemColumn, out int itemX, out int itemY, out int titleText_X, out int textHeight, out int textHeightFont,
-									out int iconWidth, ref legendBoxXY.m_layoutResult.pointTitleStartOffset);
+									out int iconWidth, ref legendBoxXY.m_layoutResult.m_ptTitlePos);
 
 								// Actual draw...
 								if( objectLegendBoxXY is IntensityGridSeries || objectLegendBoxXY is IntensityMeshSeries ) 
 								{
 									IntensitySeriesBase intensitySeries = objectLegendBoxXY as IntensitySeriesBase;
 
-									amxlf(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_layoutResult.fontSeriesTitle, legendBoxXY.m_layoutResult.iTitleBoxMinHeight,
+									amxlf(textHeightFont, iconWidth, intensitySeries, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
 											false, itemX, itemY, intensitySeries.m_bVisible, intensitySeries.m_bShowInLegendBox, intensitySeries.m_contourLineStyle.m_dWidth, intensitySeries.m_toneColor,
 											IntensityMeshSeries.GetSurfaceMeshFillStyle( intensitySeries ).ToChartType(), intensitySeries.m_title, intensitySeries.m_palette, intensitySeries.m_strUnitsText, 4,
-											legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset, ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+											legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,
 											listTextItems, listBatchItems,
 											legendBoxXY );
 								} 
@@ -361,10 +361,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									PersistentSeriesRenderingIntensityLayer intensityLayer = objectLegendBoxXY as PersistentSeriesRenderingIntensityLayer;
 
-									amxlf(textHeightFont, iconWidth, intensityLayer, legendBoxXY.m_layoutResult.fontSeriesTitle, legendBoxXY.m_layoutResult.iTitleBoxMinHeight,
+									amxlf(textHeightFont, iconWidth, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2,
 										false, itemX, itemY, true, intensityLayer.m_bShowTextInLegendBox, 0, ColorRD.White,
-										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4,
-										legendBoxXY.m_layoutResult.iTitleRowMaxCount, ref legendBoxXY.m_layoutResult.pointTitleStartOffset, ref legendBoxXY.m_layoutResult.pointScaleBoxStartOffset, ref legendBoxXY.m_layoutResult.pointUnitTextStartOffset,
+										SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4,
+										legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos,
 										listTextItems, listBatchItems,
 										legendBoxXY );
 								} 
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									// returns them in row-then-column order.
 									amxzv(
 										legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
-										legendBoxXY.m_layoutResult.fontSeriesTitle,
+										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
 										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
 										iItemRow, iItemColumn,
 										legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Shortens text with a trailing "..." until it fits within seriesRect.X + seriesRect.Width
 		/// - iTextGap. Null text is left unchanged. Text that already fits is returned unchanged.
 		/// </summary>
-		private void AppendCategIfTextLength(ref string text, FontRD font, MeasureTextDelegate measureText, ref RectangleRD seriesRect, int iTextGap)
+		private void AppendCategIfTextLength(ref string text, global::ElvaRo.RenderingDefinitions.SharedFont font, TextMeasureHandler measureText, ref RectangleRD seriesRect, int iTextGap)
 		{
 			if (text != null)
 			{
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// its layoutPart flag is set, whether or not any series of that type passes the filter for
 		/// this box.
 		/// </summary>
-		private void AppendSeriesCategSortText(ref LayoutPartCalculationData layoutPart, List<TextWithDimensions> textLayoutInfos, List<object> listRenderedSeriesItem, int iLegendBoxIndex)
+		private void AppendSeriesCategSortText(ref LegendBoxXYLayoutResult layoutPart, List<TextWithDimensions> textLayoutInfos, List<object> listRenderedSeriesItem, int iLegendBoxIndex)
 		{
 			if (layoutPart.m_bUseFreeformPointLineSerieses)
 			{

@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 string title = "";
                 if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.SeriesType )
                 {
-                    amxzs( ref legendBoxXY.m_layoutResult, items, itemSources, legendBoxIndex );
+                    AppendSeriesCategSortText( ref legendBoxXY.m_layoutResult, items, itemSources, legendBoxIndex );
                 }
                 else if ( legendBoxXY.m_enumCategorization == LegendBoxCategorization.YAxes )
                 {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Layers have no visibility flag, contour width or fill style
                                     // of their own, so fixed values stand in for those series
                                     // properties.
-                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    amydh( scaleX, scaleY, itemX, itemY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strLegendBoxValuesFormat, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {
@@ -356,7 +356,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else if ( source is PersistentSeriesRenderingIntensityLayer )
                                 {
                                     PersistentSeriesRenderingIntensityLayer intensityLayer = source as PersistentSeriesRenderingIntensityLayer;
-                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, bDrawScaleTitle: false, itemX, itemY, bVisible: true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.anbyr, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
+                                    amydg( scaleX, scaleY, intensityLayer, legendBoxXY.m_layoutResult.m_fontSeriesTitle, legendBoxXY.m_layoutResult.m_iTitleSizeDim2, bDrawScaleTitle: false, itemX, itemY, bVisible: true, intensityLayer.m_bShowTextInLegendBox, 0.0, ColorRD.White, SurfaceFillStyle.PalettedByY, intensityLayer.m_titleItem.m_titleInternal, intensityLayer.m_palette, intensityLayer.m_strUnitsText, 4, legendBoxXY.m_layoutResult.m_iTitleLineCount, ref legendBoxXY.m_layoutResult.m_ptTitlePos, ref legendBoxXY.m_layoutResult.m_ptScalePos, ref legendBoxXY.m_layoutResult.m_ptTextsPos, items, renderItems, legendBoxXY );
                                 }
                                 else
                                 {

@@ -5,12 +5,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.EventMarkers;
-using ElvaRo.WPF.ChartingMVVM.Views.View2D;
+using static ElvaRo.WPF.ChartingMVVM.Views.View2D;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using LegendBoxItemSeries = ElvaRo.RenderingDefinitions.TextWithDimensions;
@@ -27,256 +28,217 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Draws the sectors whose m_bIsBehind equals behind, axis by axis in m_listAxesPolar
         /// order, each followed by its border and title.
         /// </summary>
+        // Body: 016's DrawPolarSectors (LightningChart.18.cs, same parameters and call shape), made to this flavour; the first-commit
+        // body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.9.Uncalled.cs.
         private void RenderChartPolar(bool behind)
         {
-            if (m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
-            {
+            if ( m_viewPolar == null || m_viewPolar.m_listAxesPolar == null)
                 return;
-            }
-            foreach (var axPolar in m_viewPolar.m_listAxesPolar)
-            {
-                //sectors
-                if (m_viewPolar.m_listSectors != null)
-                {
-                    foreach (Sector sector in m_viewPolar.m_listSectors ?? Enumerable.Empty<Sector>())
+
+            // Draw sectors
+		    foreach( AxisPolar axis in m_viewPolar.m_listAxesPolar )
+		    {
+		        if ( m_viewPolar.m_listSectors == null )
+		            continue;
+
+		        // Each sector is visited once per axis. The axis test below keeps only sectors
+		        // that belong to the current axis.
+		        foreach( SeriesPolar.Sector sectorItem in ( m_viewPolar.m_listSectors ?? global::tasph<SeriesPolar.Sector>.amsyy ) )
+		        {
+                    // Fix amplitude axis
+                    if ( sectorItem != null )
+                    	sectorItem.SetSubNodeOwners( this.m_viewPolar );
+                    
+		            // test also axis index
+		            if ( sectorItem.m_axisPolar == null && 0 <= sectorItem.m_iAssignPolarAxisIndex && sectorItem.m_iAssignPolarAxisIndex < m_viewPolar.m_listAxesPolar.Count )
+		                sectorItem.m_axisPolar = m_viewPolar.m_listAxesPolar[ sectorItem.m_iAssignPolarAxisIndex ];
+
+		            if ( sectorItem.m_axisPolar == null || sectorItem.m_axisPolar != axis || sectorItem.m_bVisible == false || sectorItem.m_bIsBehind != behind )
+		                continue;
+
+                    bool previousMemo = false;
+                    // A sector that is being interacted with claims the moused-object slot only
+                    // when no other item holds it.
+                    if ( sectorItem.m_interactionState != UserInteractiveObject.InteractionState.Idle && m_viewPolar.m_mousedObject.Item == null )
                     {
-                        if (sector != null)
+                        m_viewPolar.m_mousedObject.Item = sectorItem;
+                    }
+
+                    if ( sectorItem.IsHighlighted() )
+                    {
+                        previousMemo = true;
+
+                        if ( sectorItem.m_mouseHighlight == Highlight.Blink )
                         {
-                            sector.SetSubNodeOwners(m_viewPolar);
+                            sectorItem.m_bLastTranslation = true;
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( m_colorFillBlinkOnPolarSector, (double)50 );
                         }
-
-                        // The sector is bound lazily to the axis at m_iAssignPolarAxisIndex, and
-                        // only while unbound. An index outside the list leaves it unbound, so it
-                        // is never drawn. Once bound, later index changes are not read here.
-                        if (sector.m_axisPolar == null && 0 <= sector.m_iAssignPolarAxisIndex &&
-                            sector.m_iAssignPolarAxisIndex < m_viewPolar.m_listAxesPolar.Count)
+                        else
                         {
-                            sector.m_axisPolar = m_viewPolar.m_listAxesPolar[sector.m_iAssignPolarAxisIndex];
+                            sectorItem.m_bLastTranslation = true;
+                            m_fillBlinkOnPolarSector.m_color = sectorItem.Fill.m_color.CalculateGradient( ColorRD.White, (double)50 );
                         }
+                    }
+                    else
+                    {
+                        sectorItem.m_bLastTranslation = false;
+                    }
 
-                        // Only sectors bound to the axis of this iteration, visible, and on the
-                        // requested side (behind flag) are drawn. A skipped sector also skips its
-                        // title and highlight bookkeeping.
-                        if (sector.m_axisPolar != null && (sector.m_axisPolar == axPolar) && sector.m_bVisible
-                            && sector.m_bIsBehind == behind)
-                        {
-                            // bHighLightedNow is stored into m_bWasHighlighted at the end so the
-                            // next frame knows to regenerate. Also, when nothing is under the
-                            // mouse yet, the first drawn sector with highlighting enabled claims
-                            // ObjectUnderMouse. Later sectors see a non-null value and leave it.
-                            bool bHighLightedNow = false;
-                            //assign hilight
+                    // A highlighted sector is rebuilt, and previousMemo is stored as dirty at the
+                    // end. This forces one more rebuild the next frame, to clear the highlight
+                    // colours.
+                    if ( sectorItem.mtyin || sectorItem.m_bRefreshDraw || previousMemo )
+		                sectorItem.mtyqa();
 
-                            if (sector.m_interactionState != UserInteractiveObject.NoSurfaceHighlight &&
-                                m_viewPolar.MouseController.ObjectUnderMouse == null)
+		            if ( sectorItem.muatb != null )
+		            {
+		                RectFillStyle fillStyle = sectorItem.m_fill.m_enumStyle;
+		                GradientFill gradientStyle = sectorItem.m_fill.m_enumGradientFillType;
+
+		                m_rd.EnableAntiAlias( true );
+
+		                // Solid, non-bitmap fills are drawn by recolouring the vertices directly.
+		                // Gradients and bitmaps are masked through the stencil and painted as a
+		                // rectangle fill.
+		                bool advancedRenderingAllowed = ( fillStyle != RectFillStyle.Bitmap ) && ( gradientStyle == GradientFill.Solid );
+		                if ( advancedRenderingAllowed )
+		                {
+                            if ( sectorItem.IsHighlighted() )
                             {
-                                //set up cursor over this sector
-                                m_viewPolar.MouseController.ObjectUnderMouse = sector;
-                            }
-                            if (sector.IsHighlighted())
-                            {
-                                bHighLightedNow = true;
-                                if (sector.m_mouseHighlight == Highlight.Blink)
-                                {
-                                    sector.m_bHighlighted = true;
-                                    m_fillBlinkOnPolarSector.m_color = sector.Fill.m_color.CalculateGradient(
-                                        amwyi, 50.0);
-                                }
-                                else
-                                {
-                                    sector.m_bHighlighted = true;
-                                    m_fillBlinkOnPolarSector.m_color = sector.Fill.m_color.CalculateGradient(ColorRD.White,
-                                        50.0);
-                                }
+                                m_rd.ChangeVerticeColors2D( sectorItem.muatb, this.m_fillBlinkOnPolarSector.m_color.Color );
                             }
                             else
                             {
-                                sector.m_bHighlighted = false;
+                                m_rd.ChangeVerticeColors2D( sectorItem.muatb, sectorItem.m_fill.m_color.Color );
                             }
 
-                            //generate geomety if some edit has been made to 
-                            if (sector.m_bWasHighlighted || sector.m_bCurrentStateChanged || bHighLightedNow)
+		                    m_rd.DrawWithDrawData( sectorItem.muatb );
+		                }
+		                else
+		                {
+		                    m_rd.ClearStencil( m_colorStencilClear, 0 );
+		                    m_rd.DrawDataAsStencil( sectorItem.muatb );
+		                    RectangleRD drawingRect = new RectangleRD( (float)(int)sectorItem.muasy.X, (float)(int)sectorItem.muasy.Y, (float)(int)sectorItem.muasy.Width, (float)(int)sectorItem.muasy.Height );
+                            // The highlight overlay is painted over the normal fill inside the
+                            // same stencil.
+                            amxwp( sectorItem.muasy, sectorItem.m_fill, false, drawingRect );
+                            if ( sectorItem.IsHighlighted() )
                             {
-                                // Geometry is rebuilt when it is dirty, while the sector is
-                                // highlighted, and once more in the first frame after the
-                                // highlight ends (m_bWasHighlighted). That last rebuild is what
-                                // restores the unhighlighted geometry.
-                                sector.AuxGeometryGeneration();
+                                amxwp( sectorItem.muasy, m_fillBlinkOnPolarSector, false, drawingRect );
                             }
+		                    m_rd.DisableStencil();
+		                }
+		            }
 
-                            //draw the sector
-                            if (sector.m_fillGeometry != null)
-                            {
-                                // A solid, non-bitmap fill is drawn by coloring the geometry
-                                // directly. Bitmap and gradient fills are rendered as a rectangle
-                                // clipped to the sector shape instead.
-                                bool fillEllipseWithColor = sector.m_fill.m_enumStyle != RectFillStyle.Bitmap &&
-                                                            sector.m_fill.m_enumGradientFillType ==
-                                                            GradientFill.Solid;
-                                m_rd.EnableAntiAlias(true);
-                                if (fillEllipseWithColor)
-                                {
-                                    if (sector.IsHighlighted())
-                                    {
-                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, m_fillBlinkOnPolarSector.m_color.Color);
-                                    }
-                                    else
-                                    {
-                                        m_rd.ChangeVerticeColors2D(sector.m_fillGeometry, sector.m_fill.m_color.Color);
-                                    }
-                                    m_rd.DrawWithDrawData(sector.m_fillGeometry);
-                                }
-                                else
-                                {
-                                    m_rd.ClearStencil(m_colorStencilClear, 0);
-                                    m_rd.DrawDataAsStencil(sector.m_fillGeometry);
+		            // Border line
+		            if ( sectorItem.muatc != null )
+		            {
+		                m_rd.EnableAntiAlias( sectorItem.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal );
+		                // clipping
+		                bool clipInGraph = sectorItem.ClipInsideGraph;
+		                // Only the border line is clipped to the graph. The fill above is never
+		                // clipped here.
+		                if ( clipInGraph == true )
+		                {
+		                    m_viewPolar.MarkContentMaskDirty();
+		                    DrawData ddStencil = ViewPolar.GetContentAreaMask( axis, true, false );
 
-                                    // The int casts truncate the bounds to whole pixels toward
-                                    // zero. For example, X 10.7 becomes 10 and width 99.6 becomes
-                                    // 99.
-                                    RectangleRD rect = new RectangleRD(
-                                        (float)(int)sector.m_boundsRect.X,
-                                        (float)(int)sector.m_boundsRect.Y, (float)(int)sector.m_boundsRect.Width,
-                                        (float)(int)sector.m_boundsRect.Height);
-                                    RenderFill(sector.m_boundsRect, sector.m_fill, false, rect);
-                                    // The highlight fill is laid over the normal fill inside the
-                                    // same sector clip.
-                                    if (sector.IsHighlighted())
-                                    {
-                                        RenderFill(sector.m_boundsRect, m_fillBlinkOnPolarSector, false, rect);
-                                    }
-                                    // The clip is reset before the border so the border is not cut
-                                    // to the fill shape.
-                                    m_rd.DisableStencil();
-                                }
-                            }
-                            if (sector.m_borderGeometry != null)
-                            {
-                                m_rd.EnableAntiAlias(sector.m_lineStyleBorder.m_enumAntiAliasing == LineAntialias.Normal);
+                            m_rd.ClearStencil( m_colorStencilClear, 0 );
+		                    m_rd.DrawDataAsStencil( ddStencil );
+		                }
+		                m_rd.DrawWithDrawData( sectorItem.muatc );
+		                if ( clipInGraph == true )
+		                {
+		                    m_rd.DisableStencil();
+		                }
 
-                                bool useClip = sector.ClipInsideGraph;
-                                if (useClip)
-                                {
-                                    // The clip region is refreshed before reading it, so the
-                                    // border is cut to the current graph area.
-                                    m_viewPolar.UpdateClipRegion();
-                                    RegionD clipRegion = ViewPolar.GetAxisClipRegion(axPolar, true, false);
-                                    m_rd.ClearStencil(m_colorStencilClear, 0);
-                                    m_rd.DrawDataAsStencil(clipRegion);
-                                }
+		                m_rd.EnableAntiAlias( false );
+		            }
 
-                                m_rd.DrawWithDrawData(sector.m_borderGeometry);
+		            PolarSectorTitle title = sectorItem.m_title;
 
-                                if (useClip)
-                                {
-                                    m_rd.DisableStencil();
-                                }
-                                // Antialiasing is always switched off after the border, whatever
-                                // the line style chose.
-                                m_rd.EnableAntiAlias(false);
-                            }
+		            double dScaleValueToCoordX, dScaleValueToCoordY;
 
-                            PolarSectorTitle title = sector.m_title;
-                            double pRadians, rgAngleRange;
-                            axPolar.GetAngleInterval(out pRadians, out rgAngleRange);
+		            axis.GetValueToCoordConversionValues( out dScaleValueToCoordX, out dScaleValueToCoordY );
 
-                            float xp, yp, xp2, yp2;
-                            // Both edges are mapped at value 0.0. Which one the clip test uses
-                            // depends on m_bAmplitudeReversed.
-                            axPolar.ValueToCoord(0.0, sector.m_dMinAmplitude, pRadians, rgAngleRange, out xp, out yp, false);
-                            axPolar.ValueToCoord(0.0, sector.m_dMaxAmplitude, pRadians, rgAngleRange, out xp2, out yp2, false);
+		            float tMinAngle, tMinAmplitude, tMaxAngle, tMaxAmplitude;
 
-                            if (title.m_bVisible)
-                            {
-                                // The title is hidden when any test holds. The first applies with
-                                // ClipInsideGraph: the inner edge point (min amplitude, or max
-                                // when reversed) lies outside the unit circle in normalized
-                                // coordinates, e.g. (0.8, 0.7) has length about 1.063 > 1. The
-                                // second is the sector lying wholly inside the axis's inner
-                                // circle. The third is the sector lying beyond the center
-                                // threshold. For example, center offset 10, range 5 and max 100
-                                // give a threshold of 10/2/-5 + 100 = 99.
-                                bool titleClipped =
-                                    (sector.ClipInsideGraph && !axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp, yp), false).ToPointFloat_Internal().SqSum() > 1.0)
-                                    || (sector.ClipInsideGraph && axPolar.m_bAmplitudeReversed &&
-                                     axPolar.m_ViewBase.CoordsToUCValue(new PointFloat(xp2, yp2), false).ToPointFloat_Internal().SqSum() > 1.0)
-                                    || (sector.CenterClipping == CenterClipping.InnerCircle && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < axPolar.m_dMinAmplitude)
-                                    || (sector.CenterClipping == CenterClipping.InnerCircle && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > axPolar.m_dMaxAmplitude)
-                                    || (sector.CenterClipping == CenterClipping.Center && !axPolar.m_bAmplitudeReversed && sector.m_dMaxAmplitude < (axPolar.m_dGridDiameterMax / 2.0 / -rgAngleRange + axPolar.m_dMaxAmplitude))
-                                    || (sector.CenterClipping == CenterClipping.Center && axPolar.m_bAmplitudeReversed && sector.m_dMinAmplitude > (axPolar.m_dGridDiameterMax / 2.0 / rgAngleRange + axPolar.m_dMinAmplitude));
+		            // Angle 0 is used only to get the pixel positions of the sector's min and max
+		            // amplitudes for the clipping tests below.
+		            axis.ValueToCoord( 0, sectorItem.m_dMinAmplitude, dScaleValueToCoordX, dScaleValueToCoordY, out tMinAngle, out tMinAmplitude, false );
+		            axis.ValueToCoord( 0, sectorItem.m_dMaxAmplitude, dScaleValueToCoordX, dScaleValueToCoordY, out tMaxAngle, out tMaxAmplitude, false );
 
-                                if (!titleClipped)
-                                {
-                                    //Ascending header list in order of drawing order priority.
-                                    List<BatchTextDrawItem> listVertexBuffers = m_viewPolar.m_listLrd_VertexBuffersForSingleDraw;
-                                    TextStyle titleTextStyle = title.m_font;
-                                    // The text size is measured only while the rect is Empty.
-                                    // After that the stored size is reused.
-                                    if (title.m_rectTextMeasured == RectangleRD.Empty)
-                                    {
-                                        title.m_rectTextMeasured = amxcp(title.m_strTitleText, titleTextStyle);
-                                    }
+		            // For title...
+		            if ( title.m_bVisible )
+		            {
+		                // With graph clipping, the title is shown only if the relevant amplitude
+		                // edge lies within the unit circle (squared length ≤ 1). That edge is min
+		                // on a normal axis and max on a reversed one.
+		                if ( !sectorItem.ClipInsideGraph || axis.m_bAmplitudeReversed || axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMinAngle, tMinAmplitude ), false ).ToPF().SqSum() <= (double)1 )
+		                {
+		                    if ( !sectorItem.ClipInsideGraph || !( axis.m_bAmplitudeReversed ) || axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMaxAngle, tMaxAmplitude ), false ).ToPF().SqSum() <= (double)1 )
+		                    {
+		                        if ( sectorItem.CenterClipping != CenterClipping.InnerCircle || axis.m_bAmplitudeReversed || sectorItem.m_dMaxAmplitude >= axis.m_dMinAmplitude )
+		                        {
+		                            if ( sectorItem.CenterClipping != CenterClipping.InnerCircle || !( axis.m_bAmplitudeReversed ) || sectorItem.m_dMinAmplitude <= axis.m_dMaxAmplitude )
+		                            {
+		                                if ( sectorItem.CenterClipping != CenterClipping.Center || axis.m_bAmplitudeReversed || sectorItem.m_dMaxAmplitude >= ( ( axis.m_dGridDiameterMax / 2 / -dScaleValueToCoordY ) + axis.m_dMaxAmplitude ) )
+		                                {
+		                                    if ( sectorItem.CenterClipping != CenterClipping.Center || !( axis.m_bAmplitudeReversed ) || sectorItem.m_dMinAmplitude <= ( ( axis.m_dGridDiameterMax / 2 / dScaleValueToCoordY ) + axis.m_dMinAmplitude ) )
+		                                    {
+		                                        List<BatchTextDrawItem> labelDrawList = m_viewPolar.m_listRoundSeriesTitles;
+		                                        // Insert shadow first
 
-                                    // Only with m_bPlaceToCache does the axis-cached position
-                                    // replace the stored one. Otherwise the last stored position
-                                    // is used unchanged.
-                                    if (title.m_bDraggedByUser)
-                                    {
-                                        sector.m_ptAutomaticTitleCacheInitial =
-                                            axPolar.GetTitlePosition(title);
-                                    }
+		                                        SharedFont font = title.m_font;
+		                                        if ( title.m_rectTextMeasured == RectangleRD.Empty )
+		                                            title.m_rectTextMeasured = amxcp( title.m_strTitleText, font );
 
-                                    // m_textRect is passed by ref, so the buffer constructor can
-                                    // write the size back to the title.
-                                    BatchTextDrawItem vertexBuffer = new BatchTextDrawItem(sector, title, title.m_strTitleText,
-                                                                    sector.m_ptAutomaticTitleCacheInitial,
-                                                                    titleTextStyle,
-                                                                    title.m_color, TextAlignment.Center,
-                                                                    TextAlignment.Center,
-                                                                    title.m_dAngle, ref title.m_rectTextMeasured);
+                                                // A title dragged by the user moves the sector's
+                                                // title anchor to the dragged position.
+                                                if ( title.m_bDraggedByUser )
+                                                    sectorItem.muasz = axis.GetTitlePosition(title).ToChartType();
+                                            
+                                                BatchTextDrawItem chartTitle = new BatchTextDrawItem( sectorItem, title, title.m_strTitleText, sectorItem.muasz.ToRenderingType(),
+                                                                                                        font, title.m_color,
+                                                                                                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), title.m_dAngle, ref title.m_rectTextMeasured );
+		                                if( m_viewPolar.m_mousedObject.Item == title && title.m_mouseHighlight != Highlight.None )
+		                                {
+		                                    chartTitle.m_color = this.GetHighlightColor( title );
+		                                }
 
-                                    if ((m_viewPolar.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.None))
-                                    {
-                                        vertexBuffer.m_color = GetHighlightColor(title);
-                                    }
-                                    // Shadow buffers are added before the text buffer so the text
-                                    // is drawn over its shadow.
-                                    listVertexBuffers.AddRange(title.m_shadow.CreateShadowBuffers(vertexBuffer));
-                                    listVertexBuffers.Add(vertexBuffer);
+		                                // Shadow items are added before the title, so the shadow
+		                                // is drawn underneath it.
+		                                labelDrawList.AddRange( title.m_shadow.CreateShadowTexts( chartTitle ) );
+		                                labelDrawList.Add( chartTitle );
+		                                PointFloat tcen = GetLabelPosition( chartTitle, amxcp ).ToChartType();
 
-                                    PointFloat tPos = GetTextPosition(vertexBuffer, amxcp);
-                                    // The background rect is centered on the text position. Its
-                                    // copy in m_hrtBoundingRect is truncated to whole pixels.
-                                    RectangleRD rec = new RectangleRD(tPos.X - (title.m_rectTextMeasured.Width / 2),
-                                        tPos.Y - (title.m_rectTextMeasured.Height / 2),
-                                        title.m_rectTextMeasured.Width,
-                                        title.m_rectTextMeasured.Height);
-                                    title.m_rectDraw =
-                                        new RectangleRD(
-                                        (float)(int)rec.Left,
-                                        (float)(int)rec.Top,
-                                        (float)(int)rec.Width,
-                                        (float)(int)rec.Height);
+		                                RectangleRD rr = new RectangleRD( tcen.X - title.m_rectTextMeasured.Width / 2f, tcen.Y - title.m_rectTextMeasured.Height / 2f,
+		                                                                        title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height );
 
-                                    // The background is rotated about its own center (0.5, 0.5) by
-                                    // the title angle.
-                                    RenderRotatedFill(rec, new PointFloat(0.5f, 0.5f), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+		                                title.m_rectDraw = new RectangleRD( (float)(int)rr.Left, (float)(int)rr.Top, (float)(int)rr.Width, (float)(int)rr.Height );
+		                                title.UpdateDrawRectWPF();
 
-                                    // The whole shared list is rendered here, not only this
-                                    // title's buffers.
-                                    m_rd.DrawRotatedStringBatch(listVertexBuffers, false);
-                                }
-                            }
+		                                m_PaintRectangle( rr, new PointFloat( 0.5f, 0.5f ),
+		                                                            title.m_fill,
+		                                                            false, RectangleRD.Empty,
+		                                                            title.m_dAngle,
+		                                                            title.m_border.m_style,
+		                                                            (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false );
 
-                            // This is reached only for sectors drawn in this pass, so highlight
-                            // history changes only for them.
-                            sector.m_bWasHighlighted = bHighLightedNow;
-                        }
-                    }
-                }
-            }
-        }
+		                                // This draws the whole shared series-title list on every
+		                                // visible sector title, not just this sector's items.
+		                                m_rd.DrawRotatedStringBatch( labelDrawList, false );
+		                                    }
+		                                }
+		                            }
+		                        }
+		                    }
+		                }
+		            }
+		            sectorItem.mtyin = previousMemo;
+		        }   // foreach sectors
+		    }   // axes
+		}
 
         /// <summary>
         /// Collects marker buffers from all axes, renders them in one call, and disposes them

@@ -93,6 +93,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iVisibleYAxisCount;
         internal System.Windows.Controls.Image m_imageWPF;
         internal ElvaRo.WPF.ChartingMVVM.Views.LegendBoxLayoutCalculator m_legendBoxLayoutCalculator;
+        // The client size at the last aspect-ratio pass (016 LightningChart.Fields.cs; LightningChart.MapLayers amxvn keeps it).
+        internal int m_iLastWidthOnAspectRatio;
+        internal int m_iLastHeightOnAspectRatio;
         internal LegendBox3DRenderingSpecs m_legendBoxRenderingSpecsForView3D;
         internal ElvaRo.Licensing.CustomLicense m_license;
         internal List<RenderingDefinitions.BatchTextDrawItem> m_listAxisBtdisForView3D;

@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             
 
-            updateRelativeOffset(-1, -1, 0);
+            pabll(-1, -1, 0);
 
             if (this.m_eTargetCrosshair != TargetCrossHair.Off && m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
@@ -340,16 +340,16 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (m_textStyle.Visible && natzp.IsEmpty)
                 {
-                    if (m_Chart.m_rd != null) m_szTextMeasured = m_Chart.MeasureTextRenderSize(m_strText, m_textStyle.m_font);
+                    if (m_Chart.m_rd != null) natzp = m_Chart.lmtgt(m_strText, m_textStyle.m_font);
                 }
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    this.updateTriangleXYSize(natzp, ref szFloatTot);
+                    this.pabml(natzp, ref szFloatTot);
                 }
                 else
                 {
-                    szFloatTot.Width = (m_szTextMeasured.Width + 2 * m_iAutoSizePadding);
-                    szFloatTot.Height = (m_szTextMeasured.Height + 2 * m_iAutoSizePadding);
+                    szFloatTot.Width = (natzp.Width + 2 * m_iAutoSizePadding);
+                    szFloatTot.Height = (natzp.Height + 2 * m_iAutoSizePadding);
                 }
                 if (m_textStyle.m_shadow.Style == TextShadowStyle.DropShadow)
                 {
@@ -424,8 +424,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 e.AngleValueMin = valAngleMin;
                 e.Annotation = this;
                 e.CancelRendering = vCancelRendering;
-                e.NewSize = new SizeFloat(valPixWidth, valPixHeight);
-                e.OldSize = vRenderSize.CloneRD();
+                e.NewSize = ChartExtensions.ToSizeFloat(new SizeFloat(valPixWidth, valPixHeight));
+                e.OldSize = ChartExtensions.ToSizeFloat(vRenderSize);
                 e.RadiusValueMax = valRadiusMax;
                 e.RadiusValueMin = valRadiusMin;
                 resizedByUserEvent(this, e);
@@ -461,8 +461,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
             float x, float y, Charting.PointFloat pnRenderLocationCoordOnMouseDown)
         {
             double zWidth = 1;
-            float deltaLocationX = (float)(((x - this.m_vBeginDragBeginClick.X)) / zWidth);
-            float deltaLocationY = (float)(((y - this.m_vBeginDragBeginClick.Y)) / zWidth);
+            float deltaLocationX = (float)(((x - this.navfu.X)) / zWidth);
+            float deltaLocationY = (float)(((y - this.navfu.Y)) / zWidth);
             this.m_pnLocationScreenCoords.X = pnRenderLocationCoordOnMouseDown.X + deltaLocationX;
             this.m_pnLocationScreenCoords.Y = pnRenderLocationCoordOnMouseDown.Y + deltaLocationY;
         }
@@ -627,18 +627,18 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 SharpDX.Vector3 ptRst = new SharpDX.Vector3((float)this.m_pnTargetAxisValues.m_dX,
                                                             (float)this.m_pnTargetAxisValues.m_dY,
                                                             (float)this.m_pnTargetAxisValues.m_dZ);
-                viewPie3D.m_Chart.m_viewProjValues = viewPie3D.m_Chart.m_viewPie3D;
+                viewPie3D.m_Chart.lmtbs = viewPie3D.m_Chart.m_viewPie3D;
                 SharpDX.Ray ray = viewPie3D.CreatePickRay(new SharpDX.Vector2(x, y));
                 m_ptMouseDirection = new SharpDX.Vector3(ray.Direction.X, ray.Direction.Y, ray.Direction.Z);
                 m_ptMouseDirection.Normalize();
-                object obj = viewPie3D.findEntitiesUnderScreenPixel((int)x, (int)y, default(ButtonState), ray, false);
+                object obj = viewPie3D.GetRayCastUserInteractableObjectOver((int)x, (int)y, default(ButtonState), ray, false);
                 if (obj != null)
                 {
                     Views.ViewPie3D.PieSlice pie = (Views.ViewPie3D.PieSlice)obj;
                     ptRst = new SharpDX.Vector3(m_ptMouseDirection.X * pie.m_fMouseCollisionDistance, m_ptMouseDirection.Y * pie.m_fMouseCollisionDistance, m_ptMouseDirection.Z * pie.m_fMouseCollisionDistance);
-                    m_pnTargetAxisValues.m_dX = pie.m_ptLocationOfOrigoAxisSpace.X;
-                    m_pnTargetAxisValues.m_dY = pie.m_ptLocationOfOrigoAxisSpace.Y;
-                    m_pnTargetAxisValues.m_dZ = pie.m_ptLocationOfOrigoAxisSpace.Z;
+                    m_pnTargetAxisValues.m_dX = pie.m_vertexHitPoint.X;
+                    m_pnTargetAxisValues.m_dY = pie.m_vertexHitPoint.Y;
+                    m_pnTargetAxisValues.m_dZ = pie.m_vertexHitPoint.Z;
                     return;
                 }
 

@@ -158,6 +158,20 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal int m_mainLayerIndex = -1;
         [NonSerialized]
         internal int m_splitLayerIndex = -1;
+        // 008's chart reads the four tick draw-data lists (016 m_ddMinorTicksList0, m_ddMajorTicksList0, m_ddMinorTicksList1,
+        // m_ddMajorTicksList1) under these names, in declaration order; the page-1 visible range index (016 m_iVisibleRangeIndex1;
+        // navbn = m_layerIndex is page 0), the grid fill start value (016 AxisXYBase m_dGridFillStartValue) and the grid colour
+        // (016 AxisX m_colorGrid) are declared in no 011 piece.
+        internal List<Shape_TextBufferProxy> navbb { get { return m_listTextBuffers1; } }
+        internal List<Shape_TextBufferProxy> navbc { get { return m_listTextBuffers2; } }
+        internal List<Shape_TextBufferProxy> navbd { get { return m_listTextBuffers3; } }
+        internal List<Shape_TextBufferProxy> navbe { get { return m_listTextBuffers4; } }
+        [NonSerialized]
+        internal int navbo;
+        [NonSerialized]
+        internal double navcs;
+        [NonSerialized]
+        internal ElvaRo.RenderingDefinitions.ColorRD navcu;
 
         [NonSerialized]
         internal TextMeasureInfo m_measureInfo = new TextMeasureInfo();
@@ -2867,7 +2881,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// segments. Example: a 100 px height with dash scale 1 gives 20 segments, so 40 entries
         /// per line.
         /// </summary>
-        internal int[] GetGridLineColors(PointFloat[] points, int[] lineColors, bool[] visible, ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view, int height, int width, GridOptions gridOptions)
+        internal int[] GetGridLineColors(ElvaRo.RenderingDefinitions.PointFloat[] points, int[] lineColors, bool[] visible, ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY view, int height, int width, GridOptions gridOptions)
         {
             int[] result = null;
             if (points == null || width <= 0 || height <= 0)
@@ -4114,6 +4128,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 return axis.m_mainArea.oqoio <= value && value <= axis.m_mainArea.oqoip;
             }
             return true;
+        }
+
+        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisX.cs (UpdateLabelFormat, first commit, empty there as well); the chart
+        // calls it (008 LightningChart.14, LanneRen.19) under the name xqroi.
+        internal void UpdateLabelFormat(string format)
+        {
         }
 
         #region >--- MyRegion Properties ---

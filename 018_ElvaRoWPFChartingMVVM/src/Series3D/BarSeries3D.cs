@@ -1266,7 +1266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_material.m_diffuseColorUI);
         }
 
-        PointDouble3D IDataCursor<PointDouble3D>.angmr(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(PointFloat location, DataCursor.DataCursor cursor, out PointFloat nearestLocation, out float distanceSquared)
         {
             nearestLocation = PointFloat.NaN;
             distanceSquared = float.MaxValue;

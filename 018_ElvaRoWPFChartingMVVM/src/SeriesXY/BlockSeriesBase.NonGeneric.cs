@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_title?.Dispose();
                 naucm?.Dispose();
-                naucl?.Dispose();
+                m_ddLegendIconLine?.Dispose();
                 if (m_listSeriesEventMarkers != null)
                 {
                     global::ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeAllAndClear(m_listSeriesEventMarkers);
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             m_title = null;
             naucm = null;
-            naucl = null;
+            m_ddLegendIconLine = null;
             m_listSeriesEventMarkers = null;
         }
         #region --- Construct ---
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// one. NoPointsFound is returned when there are no axes or samples, when x is outside
         /// every segment, or when x is before the first sample or at the last one.
         /// </summary>
-        internal virtual LineSeriesCoordinateSolveResult inhwv(float x,
+        internal virtual LineSeriesCoordinateSolveResult muahw(float x,
             int segmentIndex = -1, bool useDIP = false)
         {
             if (IsDisposed)
@@ -358,7 +358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // times half of (width + 2).
                     double dCompensate = (hitVals[1] - hitVals[0]) /
                         m_axisX.m_activeAxisRange.DrawRectangle.Width * (m_dLineWidth + 2) / 2;
-                    if (dVal < mjlpm() - dCompensate)
+                    if (dVal < mueio() - dCompensate)
                     {
                         return false;
                     }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Raw mode walks from the found sample outward in both directions while
                     // segment distances keep shrinking. Once distance starts growing, farther
                     // segments cannot be closer and the walk stops.
-                    if (!nauch)
+                    if (!m_bRenderingDataPacked)
                     {
                         TryGetPoint(result, ref min, ref nextmin, out var pt);
                         float dPointDistance = float.MaxValue;
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal LineSeriesCoordinateSolveResult inhwc(float x, int segmentIndex,
             int reserved = -1)
         {
-            return inhwv(x, segmentIndex, false);
+            return muahw(x, segmentIndex, false);
         }
         /// <summary>
         /// Walks forward from a cached block and its start index to the block holding index,
@@ -579,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// first empty block. The cached start must match the cached block.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal virtual bool mjlpl(int index, ref int blockIndex, ref int blockStart, out double value)
+        internal virtual bool FindPointBlock(int index, ref int blockIndex, ref int blockStart, out double value)
         {
             value = 0;
             if (m_iActualPointCount <= index)
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Index of the last filled block in the circular block list, wrapping past the capacity;
         /// the first filled block plus the filled count minus one.
         /// </summary>
-        internal int inhwd()
+        internal int GetLastAddedBlockIndex()
         {
             int n = m_iStartBlockIndexForAllData + m_iBlocksInUseCount - 1;
             if (m_iBlockCapacity <= n)
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return base.GetDataPoint(index);
         }
 
-        internal bool inhwe(int index, out double yValue)
+        internal bool mtzsd(int index, out double yValue)
         {
             yValue = double.NaN;
             if (index < m_iActualPointCount)
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Maps a global sample index to a block and an offset within it using the start-index
         /// table. Returns false when the index lies outside the stored blocks.
         /// </summary>
-        internal bool inhwf(int index, out int blockIndex, out int indexInBlock)
+        internal bool FindBlockIndexes(int index, out int blockIndex, out int indexInBlock)
         {
             blockIndex = -1;
             indexInBlock = -1;
@@ -833,11 +833,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return false;
         }
-        internal virtual double mjlpm()
+        internal virtual double mueio()
         {
             return GetSeriesXFromIndex(0);
         }
-        internal virtual double inhxa()
+        internal virtual double mueip()
         {
             return GetSeriesXFromIndex(m_iActualPointCount - 1);
         }
@@ -846,15 +846,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             point = new PointDouble2D();
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception(StringTable.Get(11172) + nauct);
+                    throw new Exception(StringTable.Get(11172) + m_strUsingDataPointLastUpdate);
                 }
                 if (m_iActualPointCount <= index)
                 {
                     return false;
                 }
-                if (inhwf(index, out var block, out var indexInBlock))
+                if (FindBlockIndexes(index, out var block, out var indexInBlock))
                 {
                     point = GetBlockPoint(block, indexInBlock);
                     return true;
@@ -918,7 +918,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// order.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal void inhwg(ref int binIndex, double x, double y, int lastBinIndex, double x0,
+        internal void UpdateBinPointsAndIncreaseIndex(ref int binIndex, double x, double y, int lastBinIndex, double x0,
             double y0, double x1, double y1, bool keepOrder = false)
         {
             m_iBinIndexActive = binIndex;
@@ -983,7 +983,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 nauax = numn;
                 double max = min + w;
                 int hit = FindBlockForX(max, out nn, out numn);
-                nauaz = hit - first + 1;
+                m_iPointCountToRender = hit - first + 1;
                 nauav = nn;
             }
             else
@@ -1000,8 +1000,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
             }
-            naucc = minX;
-            naucd = maxX;
+            m_dPrevUpdateXMin = minX;
+            m_dPrevUpdateXMax = maxX;
         }
         /// <summary>
         /// Rebuilds or extends the min/max bins for the visible X range. It reuses earlier work
@@ -1015,33 +1015,33 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_aBinPoints == null)
             {
                 naubp = 0;
-                nauci = -1;
+                m_iLinePreviousUpdateLastSampleIndex = -1;
             }
             // Same width and range as last time with a valid resume index: only the live-bin count
             // needs refreshing.
-            if (!nauco && graphWidth == naubr && m_aBinPoints != null && naubz == minX &&
-                nauca == maxX && 0 <= nauci)
+            if (!m_bPointsAddedSinceCursorResolverFullUpdate && graphWidth == m_fLastAvailableWidth && m_aBinPoints != null && m_dColumnPackingXMin == minX &&
+                m_dColumnPackingXMax == maxX && 0 <= m_iLinePreviousUpdateLastSampleIndex)
             {
-                inhwk(minX);
+                UpdateStartIndexAndColumnCount(minX);
                 return;
             }
             else
             {
                 // In the second render pass, when the view lies before the scroll position, the
                 // existing bins are kept.
-                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == naubr &&
-                    m_aBinPoints != null && 0 <= nauci)
+                if (renderPass == 2 && refreshLevel == 0 && maxX < m_axisX.m_dScrollPos && graphWidth == m_fLastAvailableWidth &&
+                    m_aBinPoints != null && 0 <= m_iLinePreviousUpdateLastSampleIndex)
                 {
-                    inhwk(minX);
+                    UpdateStartIndexAndColumnCount(minX);
                     return;
                 }
                 else
                 {
-                    inhwi(graphWidth);
-                    int n = nauci;
+                    UpdateBinSize(graphWidth);
+                    int n = m_iLinePreviousUpdateLastSampleIndex;
                     double dPrevVal = float.MaxValue, dPrevVal2 = float.MinValue;
                     bool bForceRefresh = false;
-                    if (0 < nauci)
+                    if (0 < m_iLinePreviousUpdateLastSampleIndex)
                     {
                         int firstIndex = FindBlockForX(minX, out var blockIndex, out var indexInBlock);
                         // If the first visible sample is older than the oldest bin, the bins no
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.navbp && !nauco && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.navbp && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
@@ -1072,29 +1072,29 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // of the range and 64 machine epsilons of the largest bound. Smaller
                         // changes count as pure scrolling so rounding noise does not trigger a
                         // rebuild.
-                        double dRangePrev = nauca - naubz;
+                        double dRangePrev = m_dColumnPackingXMax - m_dColumnPackingXMin;
                         double dRange = maxX - minX;
                         double dMovementAbs = Math.Abs(dRangePrev - dRange);
                         double d1error = Math.Max(Math.Abs(dRangePrev), Math.Abs(dRange)) / 100000000;
-                        double d2error = Math.Max(Math.Max(Math.Abs(naubz), Math.Abs(nauca)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
+                        double d2error = Math.Max(Math.Max(Math.Abs(m_dColumnPackingXMin), Math.Abs(m_dColumnPackingXMax)), Math.Max(Math.Abs(minX), Math.Abs(maxX))) * 32 * 2.220446049250313E-16;
                         double deltaerror = Math.Max(d1error, d2error);
                         bCheckScrollPos = dMovementAbs <= deltaerror;
                     }
-                    if (bForceRefresh || !bCheckScrollPos || naubt != m_axisX.m_bReversed ||
-                        (minX < naucc && refreshLevel == 0))
+                    if (bForceRefresh || !bCheckScrollPos || m_bLastXAxisReverseStatus != m_axisX.m_bReversed ||
+                        (minX < m_dPrevUpdateXMin && refreshLevel == 0))
                     {
-                        nauci = -1;
+                        m_iLinePreviousUpdateLastSampleIndex = -1;
                     }
                     bool bBegin = false;
                     // Full restart: remembers the width, scroll mode and axis direction used,
                     // empties the ring and seeds the running min and max from the first visible
                     // sample.
-                    if (bForceRefresh || (refreshLevel == 0 && (0 > nauci || graphWidth != naubr || m_axisX.m_enumScrollMode != naubs)))
+                    if (bForceRefresh || (refreshLevel == 0 && (0 > m_iLinePreviousUpdateLastSampleIndex || graphWidth != m_fLastAvailableWidth || m_axisX.m_enumScrollMode != m_lastXAxisScrollMode)))
                     {
                         bBegin = true;
-                        naubr = graphWidth;
-                        naubs = m_axisX.m_enumScrollMode;
-                        naubt = m_axisX.m_bReversed;
+                        m_fLastAvailableWidth = graphWidth;
+                        m_lastXAxisScrollMode = m_axisX.m_enumScrollMode;
+                        m_bLastXAxisReverseStatus = m_axisX.m_bReversed;
                         naubp = 0;
                         m_iBinStartIndexForAllData = 0;
                         m_iBinIndexActive = m_iBinStartIndexForAllData;
@@ -1102,26 +1102,26 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         m_iBinCountToRender = 0;
                         m_bRefreshAllDDFromBlocks = true;
                         n = FindBlockForX(minX, out m_iStartBlockIndexForReader, out _);
-                        nauci = -1;
-                        naubd = naube = n;
+                        m_iLinePreviousUpdateLastSampleIndex = -1;
+                        m_iLastXIndexOfLow = m_iLastXIndexOfHigh = n;
                         naubg = naubh = minX;
                         m_iIndexToBlockStartForReader = m_aSampleIndex[m_iStartBlockIndexForReader];
-                        mjlpl(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
-                        naubf = m_iPointsPerPixel;
-                        naubi = Double.NaN;
+                        FindPointBlock(n, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal); dPrevVal2 = dPrevVal;
+                        m_iRemainingPointCountInBin = m_iPointsPerPixel;
+                        m_dNextXMaxOnResample = Double.NaN;
                     }
                     if (refreshLevel == 0)
                     {
-                        naubz = minX;
-                        nauca = maxX;
+                        m_dColumnPackingXMin = minX;
+                        m_dColumnPackingXMax = maxX;
                     }
                     bool bReversedX = m_axisX.m_bReversed;
                     if (refreshLevel == 0)
                     {
-                        naubu = m_chart.m_viewXY.m_iMarginLeft;
+                        m_fEdgeHorizontal = m_chart.m_viewXY.m_iMarginLeft;
                         if (bReversedX)
                         {
-                            naubu = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
+                            m_fEdgeHorizontal = m_chart.m_iClientSizeW - m_chart.m_viewXY.m_iMarginRight;
                         }
                     }
                     GetSeriesXFromIndex(n);
@@ -1130,16 +1130,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // bin was complete, a new bin is opened at the next slot, wrapping to zero and
                     // marking the ring full. Otherwise the partial bin's min, max and bounds are
                     // restored.
-                    if (1 <= nauci)
+                    if (1 <= m_iLinePreviousUpdateLastSampleIndex)
                     {
-                        if (nauci == m_iActualPointCount)
+                        if (m_iLinePreviousUpdateLastSampleIndex == m_iActualPointCount)
                         {
-                            inhwk(minX);
+                            UpdateStartIndexAndColumnCount(minX);
                             return;
                         }
                         else
                         {
-                            if (naubf == 0)
+                            if (m_iRemainingPointCountInBin == 0)
                             {
                                 nComputed++;
                                 if (nComputed == length + 1)
@@ -1148,9 +1148,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     m_bBinDataWrapped = true;
                                 }
                                 m_iBinIndexActive = nComputed;
-                                naubf = m_iPointsPerPixel;
-                                naubd = naube = end = begin = nauci;
-                                if (mjlpl(nauci, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
+                                m_iRemainingPointCountInBin = m_iPointsPerPixel;
+                                m_iLastXIndexOfLow = m_iLastXIndexOfHigh = end = begin = m_iLinePreviousUpdateLastSampleIndex;
+                                if (FindPointBlock(m_iLinePreviousUpdateLastSampleIndex, ref m_iStartBlockIndexForReader, ref m_iIndexToBlockStartForReader, out dPrevVal))
                                 {
                                     dPrevVal2 = naubh = naubg = dPrevVal;
                                 }
@@ -1167,15 +1167,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             {
                                 dPrevVal = naubg;
                                 dPrevVal2 = naubh;
-                                end = naube;
-                                begin = naubd;
+                                end = m_iLastXIndexOfHigh;
+                                begin = m_iLastXIndexOfLow;
                             }
                         }
                     }
                     double dMin = dPrevVal, dMax = dPrevVal2;
                     if (bBegin)
                     {
-                        naubd = naube = n;
+                        m_iLastXIndexOfLow = m_iLastXIndexOfHigh = n;
                         naubg = dMin;
                         naubh = dMax;
                     }
@@ -1185,23 +1185,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // The per-type worker fills bins up to maxX and returns false to abandon the
                     // pass without saving state.
                     if (!uwnvr(maxX, ref n, ref nComputed, ref bKeepIndex, n2, length, ref dMax, ref dMin, ref begin, ref end)) return;
-                    naubd = begin;
-                    naube = end;
+                    m_iLastXIndexOfLow = begin;
+                    m_iLastXIndexOfHigh = end;
                     naubg = dMin;
                     naubh = dMax;
-                    naucc = minX;
-                    naucd = maxX;
+                    m_dPrevUpdateXMin = minX;
+                    m_dPrevUpdateXMax = maxX;
                     if (bKeepIndex)
                     {
-                        nauci = n;
+                        m_iLinePreviousUpdateLastSampleIndex = n;
                     }
                     else
                     {
                         // The resume index steps back one sample so the last sample is binned
                         // again next time. If that moves before the cached block start, the cached
                         // block steps back too (never past the first block).
-                        nauci = n - 1;
-                        if (nauci < m_iIndexToBlockStartForReader)
+                        m_iLinePreviousUpdateLastSampleIndex = n - 1;
+                        if (m_iLinePreviousUpdateLastSampleIndex < m_iIndexToBlockStartForReader)
                         {
                             if (m_iStartBlockIndexForReader != m_iStartBlockIndexForAllData)
                             {
@@ -1213,13 +1213,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // The live-bin count is refreshed only when a new bin was written.
                     if (nComputed != nComputed2)
                     {
-                        inhwk(minX);
+                        UpdateStartIndexAndColumnCount(minX);
                     }
-                    nauco = false;
+                    m_bPointsAddedSinceCursorResolverFullUpdate = false;
                 }
             }
         }
-        internal void inhwi(float graphWidth)
+        internal void UpdateBinSize(float graphWidth)
         {
             // Capacity is three bins per pixel, rounded down to an even number; 801 pixels give
             // 2402 bins.
@@ -1228,7 +1228,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_aBinPoints = new double[length, 4];
                 naubl = new double[length, 2];
-                nauci = -1;
+                m_iLinePreviousUpdateLastSampleIndex = -1;
             }
             else if (m_aBinPoints.GetLength(0) < length)
             {
@@ -1245,7 +1245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_aBinPoints = array;
                 naubl = array2;
                 m_bBinDataWrapped = false;
-                nauci = -1;
+                m_iLinePreviousUpdateLastSampleIndex = -1;
             }
             // Index of the last usable bin slot, used as the wrap target.
             m_iBinMaxIndex = m_aBinPoints.GetLength(0) - 1;
@@ -1263,33 +1263,33 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Skips the rebuild only when nothing changed since the last pass (same visible range,
             // width, no pending invalidation); an empty series (no filled blocks) also returns at
             // once.
-            if (!nauco &&
-                minX == naucc && maxX == naucd && !m_bRefreshAllDDFromBlocks &&
-                graphWidth == naubr || m_iBlocksInUseCount < 1) return;
+            if (!m_bPointsAddedSinceCursorResolverFullUpdate &&
+                minX == m_dPrevUpdateXMin && maxX == m_dPrevUpdateXMax && !m_bRefreshAllDDFromBlocks &&
+                graphWidth == m_fLastAvailableWidth || m_iBlocksInUseCount < 1) return;
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
-                    throw new Exception(StringTable.Get(10893) + nauct);
+                    throw new Exception(StringTable.Get(10893) + m_strUsingDataPointLastUpdate);
                 }
                 if (refreshLevel == 0)
                 {
                     ComputeRenderStartX(minX, maxX, graphWidth);
-                    nauce = m_axisX.navbt.vuomg;
+                    m_dXFactor = m_axisX.navbt.vuomg;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
-                naucf = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
+                m_dYFactor = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
                 // Bin width is the integer number of X units per pixel. While it is at most the
                 // threshold the raw samples are drawn directly; above it the data is reduced into
                 // bins of min/max pairs.
-                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= naubx)
+                if (0 < m_iPointsPerPixel && m_iPointsPerPixel <= m_iMinPointPerPixelCountForColumnPacking)
                 {
                     // Switching between raw and binned mode invalidates the resume index so the
                     // next pass starts over.
-                    if (nauch)
+                    if (m_bRenderingDataPacked)
                     {
-                        nauch = false;
-                        nauci = -1;
+                        m_bRenderingDataPacked = false;
+                        m_iLinePreviousUpdateLastSampleIndex = -1;
                     }
                     inhxl(minX, maxX, graphWidth, grabVisible);
                 }
@@ -1298,21 +1298,24 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // A non-positive bin width is forced to one so the binning loop always
                     // advances.
                     if (m_iPointsPerPixel < 0) m_iPointsPerPixel = 1;
-                    if (!nauch)
+                    if (!m_bRenderingDataPacked)
                     {
-                        nauch = true;
-                        nauci = -1;
+                        m_bRenderingDataPacked = true;
+                        m_iLinePreviousUpdateLastSampleIndex = -1;
                     }
                     inhwh(forceUpdate, minX, maxX, graphWidth, refreshLevel, renderPass, seriesIndex);
                 }
-                naubr = graphWidth;
+                m_fLastAvailableWidth = graphWidth;
             }
         }
-        internal virtual void uwnvs(double minX, double maxX, int refreshLevel,
+        // 016 BlockSeriesBase.RefreshRenderingData (the name and 15 parameters 018 SampleDataBlockSeries overrides and calls as base).
+        internal virtual void RefreshRenderingData(double minX, double maxX, int refreshLevel,
             int renderPass, ref ColorRD[] colors, ref float[][] transforms, ref double[][,] bins,
             ref float[][][] data, ref float[][][,] data2, ref double[][][,] data3,
-            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex, bool grabVisible)
+            int graphWidth, bool reversedY, MultiSeriesCommonProperties renderData, bool forceUpdate, int seriesIndex)
         {
+            // Only the GDI pass (forceUpdate true) grabs the visible range alone.
+            bool grabVisible = forceUpdate;
             naubc = false;
             if (m_chart == null || m_chart.m_viewXY == null || m_axisX == null || m_axisY == null)
             {
@@ -1333,7 +1336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // If the requested maximum X lies at or before the oldest kept bin, the stored
                 // bins cannot cover the view and a rebuild is forced.
                 bool bForceRefresh = (m_aBinPoints != null && maxX <= m_aBinPoints[m_iBinStartIndexForAllData, BIN_X0]);
-                if (nauco || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != naubr || !(m_axisX.m_enumScrollMode == naubs) || bForceRefresh || m_axisX.m_bReversed != naubt)
+                if (m_bPointsAddedSinceCursorResolverFullUpdate || m_bRefreshAllDDFromBlocks || refreshLevel == 1 || graphWidth != m_fLastAvailableWidth || !(m_axisX.m_enumScrollMode == m_lastXAxisScrollMode) || bForceRefresh || m_axisX.m_bReversed != m_bLastXAxisReverseStatus)
                 {
                     ywedz(seriesIndex, forceUpdate, graphWidth, minX, maxX, refreshLevel, renderPass, grabVisible);
                 }
@@ -1366,12 +1369,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             else
             {
                 transforms[seriesIndex] = new float[4];
-                nauaz = 0;
+                m_iPointCountToRender = 0;
                 m_iBinCountToRender = 0;
             }
             // Binned mode hands the bin ring to the renderer: vertex count is two per bin, and the
             // oldest and newest bin slots tell it where the ring starts and wraps.
-            if (nauch)
+            if (m_bRenderingDataPacked)
             {
                 bins[seriesIndex] = m_aBinPoints;
                 renderData.IsSingleFloat[seriesIndex] = false;
@@ -1396,19 +1399,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 renderData.NewEndIndex[seriesIndex] = nauav;
                 renderData.AxisMin[seriesIndex, 0] = minX;
                 renderData.RenderIndex[seriesIndex] = nauax;
-                renderData.RenderCount[seriesIndex] = nauaz;
+                renderData.RenderCount[seriesIndex] = m_iPointCountToRender;
                 renderData.RequireRefresh = m_bRefreshAllDDFromBlocks;
                 // In raw mode the render state is consumed here: the upload position catches up to
                 // the write position and the pending-change flags clear, so the next frame only
                 // sends new samples.
                 m_iFirstNewBlockIndex = m_iNextBlockAddIndex;
                 m_bRefreshAllDDFromBlocks = false;
-                nauco = false;
+                m_bPointsAddedSinceCursorResolverFullUpdate = false;
                 naubc = true;
             }
             renderData.AxisMin[seriesIndex, 1] = m_axisY.m_dMinimum;
-            renderData.AxisFactor[seriesIndex, 0] = nauce;
-            renderData.AxisFactor[seriesIndex, 1] = naucf;
+            renderData.AxisFactor[seriesIndex, 0] = m_dXFactor;
+            renderData.AxisFactor[seriesIndex, 1] = m_dYFactor;
             // With clamping, the limits are the Y axis range; in raw sample mode they stay in axis
             // units, otherwise they are scaled to pixels relative to the offset.
             if (m_eLimitYToSegment == LimitYToSegment.ClampToSegment)
@@ -1419,8 +1422,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     renderData.YAxisMinMax[seriesIndex, 1] = m_axisY.m_dMaximum;
                     return;
                 }
-                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * naucf;
-                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * naucf;
+                renderData.YAxisMinMax[seriesIndex, 0] = -m_dOffset * m_dYFactor;
+                renderData.YAxisMinMax[seriesIndex, 1] = (m_axisY.m_dMaximum - m_axisY.m_dMinimum) * m_dYFactor;
                 return;
             }
             else
@@ -1484,6 +1487,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>
         /// Allocates the start-index table at the initial block capacity.
         /// </summary>
+        /// <summary>
+        /// Pushes the point count into the subclass's bindable PointCount property (016 BlockSeriesBase; the generic half
+        /// calls it, DigitalLineSeries, LiteLineSeries, LiteFreeformLineSeries and SampleDataBlockSeries override it).
+        /// </summary>
+        internal virtual void UpdatePointCountBindableProperty()
+        {
+        }
         internal virtual void CreateBlockStorage()
         {
             m_iBlockCapacity = ciSampleBlocksInitCount;
@@ -1544,12 +1554,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// still filling with a full bin width of samples left, that bin is excluded from the
         /// count.
         /// </summary>
-        internal void inhwk(double minX)
+        internal void UpdateStartIndexAndColumnCount(double minX)
         {
             if (m_aBinPoints == null) return;
             naubc = true;
             int lastBin = m_iBinIndexActive;
-            if (naubf == m_iPointsPerPixel)
+            if (m_iRemainingPointCountInBin == m_iPointsPerPixel)
             {
                 lastBin--;
                 if (lastBin < 0)
@@ -1575,7 +1585,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 m_iBinCountToRender = m_aBinPoints.GetLength(0) - m_iBinStartIndexForAllData + lastBin + 1;
             }
-            nauay = mjlpw(minX);
+            m_iDrawStartIndex = mjlpw(minX);
         }
         internal override void FreeDrawData(bool freeAll = false)
         {
@@ -1600,10 +1610,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_bRefreshAllDDFromBlocks = true;
             m_iFirstNewBlockIndex = m_iStartBlockIndexForAllData;
         }
-        internal void inhwl(string operation, bool busy)
+        internal void TraceSection(string operation, bool busy)
         {
-            nauby = busy;
-            nauct = operation;
+            m_bModifyingDataPoints = busy;
+            m_strUsingDataPointLastUpdate = operation;
         }
         public virtual bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
         {
@@ -1646,7 +1656,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 throw new ObjectDisposedException(StringTable.Get(11626), StringTable.Get(11612));
             }
-            inhxt();
+            ReleaseBlockData();
             ChildPropertyChanged(this, this, 0u, "");
         }
         /// <summary>
@@ -1654,15 +1664,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// concurrent readers see the busy flag and throw. With reset the block table is
         /// reallocated and draw buffers are fully freed.
         /// </summary>
-        internal virtual void inhxt(bool reset = true)
+        internal virtual void ReleaseBlockData(bool reset = true)
         {
             lock (m_lockPointsChanged)
             {
-                if (nauby)
+                if (m_bModifyingDataPoints)
                 {
                     throw new Exception(StringTable.Get(11426));
                 }
-                inhwl(StringTable.Get(11495), true);
+                TraceSection(StringTable.Get(11495), true);
                 m_iActualPointCount = 0;
                 m_iBinIndexActive = -1;
                 m_iBinStartIndexForAllData = 0;
@@ -1670,7 +1680,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 naubp = 0;
                 m_bBinDataWrapped = false;
                 m_iFirstNewBlockIndex = 0;
-                nauci = -1;
+                m_iLinePreviousUpdateLastSampleIndex = -1;
                 m_iStartBlockIndexForAllData = 0;
                 m_iStartBlockIndexForReader = 0;
                 m_iIndexToBlockStartForReader = 0;
@@ -1683,10 +1693,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     CreateBlockStorage();
                 }
-                inhwl(StringTable.Get(11495), false);
+                TraceSection(StringTable.Get(11495), false);
             }
-            naucn[0] = true;
-            naucn[1] = true;
+            m_aHasPointsChangedSinceLastDrawdataUpdate[0] = true;
+            m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
             FreeDrawData(reset);
         }
         internal override long GetPointCountLong()
@@ -1718,7 +1728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dBottomStay += heightCoord;
             }
-            offsetY = 1 - (dBottomStay) / m_chart.m_iClientSizeH * 2 + (float)(m_dOffset * naucf * scaleY);
+            offsetY = 1 - (dBottomStay) / m_chart.m_iClientSizeH * 2 + (float)(m_dOffset * m_dYFactor * scaleY);
         }
 
         /// <summary>
@@ -1730,7 +1740,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             offsetX = 0;
             float widthRatio = (float)m_chart.ibitf() / (float)m_chart.m_iClientSizeW;
-            if (!nauch)
+            if (!m_bRenderingDataPacked)
             {
                 scaleX = uwnvn(widthRatio, maxX - minX, m_chart.m_iClientSizeW);
                 double val = minX, val2 = maxX;
@@ -1747,12 +1757,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 var max = FindBlockForX(val2, out _, out _);
                 // One extra sample on each side keeps the lines to off-screen neighbours drawn;
                 // the count is capped at the samples that remain.
-                nauaz = max - min + 2;
-                if (m_iActualPointCount <= min + nauaz - 1)
+                m_iPointCountToRender = max - min + 2;
+                if (m_iActualPointCount <= min + m_iPointCountToRender - 1)
                 {
-                    nauaz = m_iActualPointCount - min;
+                    m_iPointCountToRender = m_iActualPointCount - min;
                 }
-                if (0 < nauaz)
+                if (0 < m_iPointCountToRender)
                 {
                     double firstX = GetSeriesXFromIndex(min);
                     float yReference = m_chart.m_iMarginLeft;
@@ -1769,15 +1779,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             else
             {
                 scaleX = inhxh(m_chart.m_iClientSizeW);
-                if (!naubc) inhwk(minX);
+                if (!naubc) UpdateStartIndexAndColumnCount(minX);
                 if (m_iBinCountToRender <= 0) return;
                 double firstBinX = m_aBinPoints[m_iBinStartIndexForAllData, 0];
-                nauay = 0;
-                nauaz = m_iBinCountToRender;
+                m_iDrawStartIndex = 0;
+                m_iPointCountToRender = m_iBinCountToRender;
                 if (grabVisible)
                 {
                     // With visible grabbing two vertices are counted per bin.
-                    nauaz *= 2;
+                    m_iPointCountToRender *= 2;
                 }
                 double xRange = maxX - minX;
                 float yReference2 = m_chart.m_iMarginLeft;
@@ -1828,7 +1838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// is the first pair with prev &lt; level &lt;= current; a negative edge is prev &gt; level
         /// &gt;= current. Returns the X of the crossing sample.
         /// </summary>
-        internal bool inhwm(out double triggerX, int startIndex, int blockIndex,
+        internal bool mtzsj(out double triggerX, int startIndex, int blockIndex,
             double level, double minX, double maxX, TriggeringEdge edge)
         {
             int nLastCA = m_aSampleIndex[blockIndex];
@@ -1844,9 +1854,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     break;
                 }
                 double val1;
-                bool b = mjlpl(i - 1, ref blockIndex, ref nLastCA, out val1);
+                bool b = FindPointBlock(i - 1, ref blockIndex, ref nLastCA, out val1);
                 double val2;
-                bool b2 = mjlpl(i, ref blockIndex, ref nLastCA, out val2);
+                bool b2 = FindPointBlock(i, ref blockIndex, ref nLastCA, out val2);
                 if (b & b2)
                 {
                     if (edge == TriggeringEdge.Positive)
@@ -1906,39 +1916,31 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         internal const int BIN_X0 = 0, BIN_Y0 = 1, BIN_X1 = 2, BIN_Y1 = 3;
         [System.NonSerialized]
-        internal XAxisScrollMode naubs;
+        internal XAxisScrollMode m_lastXAxisScrollMode;
         [System.NonSerialized]
-        internal bool naubt;
+        internal bool m_bLastXAxisReverseStatus;
         [System.NonSerialized]
-        internal float naubu;
+        internal float m_fEdgeHorizontal;
         [System.NonSerialized]
-        internal float naubv;
+        internal float m_fEdgeVertical;
         [System.NonSerialized]
         internal int m_iPointsPerPixel;
         [System.NonSerialized]
-        internal int naubx = 3;
+        internal int m_iMinPointPerPixelCountForColumnPacking = 3;
         [System.NonSerialized]
-        internal bool nauby;
+        internal double m_dColumnPackingXMin;
         [System.NonSerialized]
-        internal string nauct;
-        [System.NonSerialized]
-        internal double naubz;
-        [System.NonSerialized]
-        internal double nauca;
+        internal double m_dColumnPackingXMax;
         [System.NonSerialized]
         internal int m_iActualPointCount;
         [System.NonSerialized]
         internal double naucb = double.MinValue;
         [System.NonSerialized]
-        internal double nauce;
+        internal double m_dYFactor;
         [System.NonSerialized]
-        internal double naucf;
+        internal double m_dPrevUpdateXMin = double.MaxValue;
         [System.NonSerialized]
-        internal double naucc = double.MaxValue;
-        [System.NonSerialized]
-        internal double naucd = double.MaxValue;
-        [System.NonSerialized]
-        internal bool nauch;
+        internal double m_dPrevUpdateXMax = double.MaxValue;
         [System.NonSerialized]
         internal int[] m_aSampleIndex;
         [System.NonSerialized]
@@ -1956,27 +1958,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [System.NonSerialized]
         internal int m_iBinMaxIndex;
         [System.NonSerialized]
-        internal int nauci = -1;
+        internal int naucr = -1;
         [System.NonSerialized]
         internal LineSeriesStat m_stat;
         [System.NonSerialized]
-        internal float naubr = float.MinValue;
+        internal float m_fLastAvailableWidth = float.MinValue;
         [System.NonSerialized]
         internal bool m_bRefreshAllDDFromBlocks = true;
         [System.NonSerialized]
-        internal gtanv naucl;
+        internal global::ElvaRo.RenderingEngine.DrawData naucm;
         [System.NonSerialized]
-        internal gtanv naucm;
-        [System.NonSerialized]
-        internal bool[] naucn = new bool[2] { true, true };
-        [System.NonSerialized]
-        internal bool nauco = true;
-        [System.NonSerialized]
-        internal bool naucp = false;
+        internal bool[] m_aHasPointsChangedSinceLastDrawdataUpdate = new bool[2] { true, true };
         [System.NonSerialized]
         internal float naucq = float.MinValue;
-        [System.NonSerialized]
-        internal int naucr = -1;
         [System.NonSerialized]
         private bool m_bGrabVisible;
         internal double m_dLineWidth = 1;
@@ -1999,9 +1993,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal int nauax;
         [NonSerialized]
-        internal int nauay;
+        internal int m_iDrawStartIndex;
         [NonSerialized]
-        internal int nauaz;
+        internal int m_iPointCountToRender;
         [NonSerialized]
         internal int m_iStartBlockIndexForReader;
         [NonSerialized]
@@ -2009,17 +2003,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal bool naubc;
         [NonSerialized]
-        internal int naubd;
-        [NonSerialized]
-        internal int naube;
-        [NonSerialized]
-        internal int naubf;
+        internal int m_iRemainingPointCountInBin;
         [NonSerialized]
         internal double naubg;
         [NonSerialized]
         internal double naubh;
         [NonSerialized]
-        internal double naubi = double.NaN;
+        internal double m_dNextXMaxOnResample = double.NaN;
         [NonSerialized]
         internal int m_iBinStartIndexForAllData;
         internal const int ciSampleBlocksInitCount = 1000;
@@ -2046,10 +2036,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (!(m_owner is ViewXY)) return;
             if (m_bVisible)
             {
-                if (naucl == null || rebuild)
+                if (m_ddLegendIconLine == null || rebuild)
                 {
-                    gtanv.cfdum(ref naucl);
-                    naucl = engine.xwzgf(width, new PointFloat[2]
+                    gtanv.cfdum(ref m_ddLegendIconLine);
+                    m_ddLegendIconLine = engine.xwzgf(width, new PointFloat[2]
                     {
                         new PointFloat(x, y),
                         new PointFloat(x + width, y)
@@ -2060,7 +2050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     RectangleRD previousClip = engine.xwzea();
                     engine.xwzic(clientRD);
-                    engine.xwzdk(naucl);
+                    engine.xwzdk(m_ddLegendIconLine);
                     engine.xwzic(previousClip);
                 }
             }
@@ -2214,7 +2204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 int index;
                 int lastIndex;
                 double x1Value, y1Value;
-                if (this.nauch)
+                if (this.m_bRenderingDataPacked)
                 {
                     // Starts one bin before the bin under the cursor so the segment entering it is
                     // considered, wrapping to the last slot when the ring is full.
@@ -2242,7 +2232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 int blockStart = this.m_aSampleIndex[blockIndex];
                 PointDouble2D pair;
-                if (this.nauch)
+                if (this.m_bRenderingDataPacked)
                 {
                     x1Value = this.m_aBinPoints[index, BIN_X0];
                     y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
@@ -2271,7 +2261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     while (index++ != lastIndex)
                     {
                         double x2Value, y2Value;
-                        if (this.nauch)
+                        if (this.m_bRenderingDataPacked)
                         {
                             // On reaching the end of a full ring the walk wraps to slot zero.
                             if (lastBin <= index && this.m_bBinDataWrapped)

@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (m_blocks[iIndex] != null)
                     {
                         m_aSampleIndex[iIndex] = m_iActualPointCount;
-                        m_iActualPointCount += CalculateBlockPointCount(iIndex);
+                        m_iActualPointCount += GetBlockLength(iIndex);
                         m_iBlocksInUseCount++;
                     }
                 }
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         if (m_blocks[block] != null)
                         {
                             // Get count of the block.
-                            int blockPointCount = CalculateBlockPointCount(block);
+                            int blockPointCount = GetBlockLength(block);
                             if (noOfPoints < blockPointCount)
                             {
                                 break;
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             m_iNextBlockAddIndex = 0;
                             removedPointCount = m_iActualPointCount;
                             m_iLinePreviousUpdateLastSampleIndex = -1;
-                            m_dRemoveX = x;
+                            m_dColumnPackingXMin = x;
                             break;
                         }
                         // Coming back to the start block means one full circle is done, so the
@@ -629,7 +629,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLine;
         internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
         internal bool m_bFirstRender = true;
-        internal RectangleRD m_rectDraw;
+        internal RD.RectangleRD m_rectDraw;
         internal float m_fLastRenderRectEndX;
 
         #region Appearances.

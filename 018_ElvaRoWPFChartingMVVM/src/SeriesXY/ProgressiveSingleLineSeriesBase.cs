@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return startIndex != oldStart || endIndex != oldEnd;
         }
 
-        PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat refPos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat refPos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
             muanp = -1;

@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 return;
             }
-            sds.SetSeriesData(fSamples, false);
+            sds.SetBlockArray(fSamples, false);
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>TheIndex of last sample</returns>
         public int AddSamples(float[] samples, bool invalidateChart)
         {
-            return AddBlockData(samples, invalidateChart);
+            return AddDataBlock(samples, invalidateChart);
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // When the index is out of range the point is NaN,NaN and false is returned, so
             // callers can tell a miss from a real zero.
-            if (mjlpl(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
+            if (FindPointBlock(index, ref startBlockIndex, ref indexToBlockStart, out double yValue))
             {
                 value = new PointDouble2D(GetSeriesXFromIndex(index), yValue);
                 return true;
@@ -422,7 +422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // The success flag is ignored here, so a missing index reads as whatever
             // GetValueAtIndex outputs.
-            GetValueAtIndex(index, out double value);
+            mtzsd(index, out double value);
             return value;
         }
 
@@ -534,7 +534,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetSampleAtIndex() on disposed item.");
             }
 
-            GetValueAtIndex(index, out double val);
+            mtzsd(index, out double val);
             return (float)val;
         }
 
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if(FindBlockIndexes(startIndex, out startBlockIndex, out indexToBlockStart))
                 {
-                    return SeekTriggerPosInt(out trigPosX, startIndex, startBlockIndex, trigLevel, seekStartX, seekEndX, edge);
+                    return mtzsj(out trigPosX, startIndex, startBlockIndex, trigLevel, seekStartX, seekEndX, edge);
                 }
             }
             return false;
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             // Converts x to a whole sample count first. The base then drops blocks and updates the
             // first time stamp through OnDataRemoved.
-            DeleteDataBeforeX(xValue, FindLastBlockIndex(xValue), compactMemory);
+            RemoveMany(xValue, FindLastBlockIndex(xValue), compactMemory);
         }
 
         /// <summary>
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (FindPointBlock((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (ignoreZeros && yvalue == 0)
                     {
@@ -735,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             for (long i = startIndex; i <= endIndex; i++)
             {
-                if (mjlpl((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
+                if (FindPointBlock((int)i, ref iBlockIndex, ref nIndexToBlockStart, out yvalue))
                 {
                     if (yvalue == dIgnoreValue)
                     {
@@ -837,7 +837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// constant time.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override bool mjlpl(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
+        internal override bool FindPointBlock(int index, ref int startBlockIndex, ref int indexToBlockStart, out double value)
         {
             if (m_iActualPointCount <= index)
             {
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 for (int i = 0; i < remainingPointCountInBin; i++)
                 {
                     //read Y
-                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
+                    if (FindPointBlock(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double yValue))
                     {
                         // Because of else-if, a sample that raises the high is never tested as a
                         // new low. This is exact only while high and low start from one shared
@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
                 if (this.m_iRemainingPointCountInBin == 0)
                 {
-                    if (mjlpl(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
+                    if (FindPointBlock(srcIndex, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out double y))
                     {
                         lowY = highY = y;
                         xValue = GetSeriesXFromIndex(srcIndex);
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <returns>A structure returning at least the best 'solved' screen y and x-coordinates</returns>
         public LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
         {
-            return SolveYCoordAtXCoordInt(x, -1, useDIP);
+            return muahw(x, -1, useDIP);
         }
         #endregion
         #region Methods in IRealtimeShiftable
@@ -1071,8 +1071,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         int iBlockIndex = m_iStartBlockIndexForAllData;
                         int nIndexToBlockStart = m_aSampleIndex[iBlockIndex];
-                        mjlpl(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
-                        mjlpl(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
+                        FindPointBlock(indexLocal, ref iBlockIndex, ref nIndexToBlockStart, out yVal1);
+                        FindPointBlock(indexLocal2, ref iBlockIndex, ref nIndexToBlockStart, out double yVal2);
                         double deltaY = yVal2 - yVal1;
 
                         lsqr.NearestX = x;

@@ -225,7 +225,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			// This evaluates CalcRadius(zoomFactor, m_Axis) one extra time just to build the trace
 			// arguments.
-			DebugTrace.Write("m_fDiameterNaturalPx {0}", new object[] { m_fMinDrawDimension, CalcRadius(zoomFactor, m_Axis), zoomFactor });
+			Diag.DbgOut.LogFormat("m_fDiameterNaturalPx {0}", new object[] { m_fMinDrawDimension, CalcRadius(zoomFactor, m_Axis), zoomFactor });
 
 			return CalcRadius(zoomFactor, m_Axis);
 		}
@@ -269,7 +269,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			UpdateEventMarkers();
 			if (m_Axis != null)
 			{
-				m_Axis.m_zoomCenter = m_ZoomCenterLogRef;
+				m_Axis.Center = CenterPoint;
 			}
 
 			if (m_listSmithLineSeries != null)
@@ -382,12 +382,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			if (type == View2D.ObjectType.Axis)
 			{
-				m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, Tsw.DeviceChecking.DeviceUsage.Click, false, bIsOutsideGraphArea, false);
+				m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
 				// The axis is made the active object only when the click left it in a non-None
 				// mouse-over state.
 				if (m_Axis.m_mouseOverState != AxisRoundBase.MouseOverState.None)
 				{
-					m_interactNode.m_objectUnderUse = m_Axis;
+					m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = m_Axis;
 					return true;
 				}
 			}
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				// relative to the axis reference value, so handlers see the same units as
 				// ZoomCenter.
 				var newPp = m_Axis.anfgx(new PointFloat((float)newCenter.X, (float)newCenter.Y));
-				newPp.UpdateVector(m_Axis.m_dRefValue);
+				newPp.Denormalize_Internal(m_Axis.m_dRefValue);
 				BeforePanningSmithEventArgs eventArgs = new BeforePanningSmithEventArgs
 				{
 					Cancel = false,
@@ -430,7 +430,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			if (m_panned != null && m_Axis != null)
 			{
 				var oldPp = m_Axis.anfgx(new PointFloat((float)oldCenter.X, (float)oldCenter.Y));
-				oldPp.UpdateVector(m_Axis.m_dRefValue);
+				oldPp.Denormalize_Internal(m_Axis.m_dRefValue);
 				PannedSmithEventArgs eventArgs = new PannedSmithEventArgs
 				{
 					CancelRendering = false,
@@ -455,7 +455,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			min = max = new PointFloat();
 
 			var bFirstPoint = true;
-			var pZoomCenter = m_ZoomCenterLogRef;
+			var pZoomCenter = CenterPoint;
 			// Squared distances are compared, so a series with ClipInsideGraph drops points
 			// outside the circle of logical radius m_dLoDiameter/2 around the zoom centre.
 			var maxLoRadiusSq = Math.Pow(m_dCircleDiameter/2, 2);
@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 					{
 						var v = ((AxisRoundBase) Axis).ValueToCoord(pnt);
 
-						if (!pls.ClipInsideGraph || !(ChartExtensions.DistanceSquared(v, pZoomCenter) > maxLoRadiusSq))
+						if (!pls.ClipInsideGraph || !(ChartExtensions.SquaredDistance(ChartExtensions.PointToPointRD(v), pZoomCenter) > maxLoRadiusSq))
 						{
 							// The first accepted point seeds both min and max. If no point is
 							// accepted, min and max stay at their default and the result is an
@@ -505,7 +505,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				}
 			}
 
-			var size = max - min;
+			var size = new PointFloat(max.X - min.X, max.Y - min.Y);
 			return new RectangleXYF(min.X, min.Y, size.X, size.Y);
 		}
 
@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			// FixAspectRatio then reshapes the rectangle before zooming.
 			var rect = new RectangleXYF(v1.X, v1.Y, v2.X - v1.X, v2.Y - v1.Y);
 			FixAspectRatio(ref rect, true);
-			ZoomPartly(rect);
+			ZoomTo(rect);
 		}
 
 		#region Corners
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 				// explicitly set point moves the view.
 				if (vPp.m_bDefaultState)
 				{
-					vPp.Assign(m_ppZoomCenter.RealValue, m_ppZoomCenter.ImgValue);
+					vPp.Init(m_ppZoomCenter.RealValue, m_ppZoomCenter.ImgValue);
 				}
 				else
 				{
@@ -601,7 +601,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
 			// Work on a copy so that updating the coordinates does not change the caller's point.
 			var ppuc = new PointSmith(vPp);
-			ppuc.UpdateCoordinates(m_Axis.m_dRefValue);
+			ppuc.Normalize_Internal(m_Axis.m_dRefValue);
 			var center = new PointUnitCircle(m_Axis.ValueToCoord(ppuc));
 			m_bSettingZoomCenter = true;
 			var bChanged = base.SetZoomCenter(center, true);
@@ -644,13 +644,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			}
 
 			var p2 = m_Axis.anfgx(new PointFloat((float)vPc.X, (float)vPc.Y));
-			p2.UpdateVector(m_Axis.m_dRefValue);
+			p2.Denormalize_Internal(m_Axis.m_dRefValue);
 
 			// The value is copied into the existing instance so that anyone holding the ZoomCenter
 			// reference sees the update.
 			if (!ReferenceEquals(p2, vPp))
 			{
-				vPp.Assign(p2.RealValue, p2.ImgValue);
+				vPp.Init(p2.RealValue, p2.ImgValue);
 			}
 		}
 

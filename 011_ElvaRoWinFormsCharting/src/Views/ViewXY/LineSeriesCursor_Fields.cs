@@ -27,6 +27,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		internal RectangleRD m_recLinePath;
 		[NonSerialized]
 		internal List<RectangleRD> m_recMouseGrabAreas = new List<RectangleRD>();
+		/// <summary>
+		/// The cursor line's draw data (016 LineSeriesCursor.m_dd); ViewXY.FreeDrawData frees it. Declared in no 008/011 piece.
+		/// </summary>
+		[NonSerialized]
+		internal ElvaRo.RenderingEngine.DrawData m_persistentGraphics;
 		#endregion
 
 		#region m_iAssignXAxisIndex

@@ -1622,7 +1622,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					aPoints[iPoint].X = series.m_axisX.mtyav(series.GetSeriesXFromIndex(iIndex), false, null);
 					double dY;
-					if (series.mjlpl(iIndex, ref iSeekIndex, ref iSampleIndex, out dY) == false)
+					if (series.FindPointBlock(iIndex, ref iSeekIndex, ref iSampleIndex, out dY) == false)
 						break;
 					aPoints[iPoint].Y = series.m_axisY.ValueToCoordNonDPI(dY);
 					iPoint++;

@@ -906,12 +906,12 @@ namespace ElvaRo.WinForms.Charting
 		/// With no argument, both wrappers are built from the current engine. With an engine
 		/// argument, both wrap the same dyclq. With neither, they are cleared.
 		/// </summary>
-		void ibigr(ElvaRo.RenderingEngine.IRenderingEngine engine = null)
+		void ibigr(gtawf engine = null)
 		{
 			if (engine == null && m_rd != null)
 			{
-				lmtgt = new dgjsu(m_rd.xwzho);
-				lmtgu = new dgjsu(m_rd.MeasureStringTight);
+				lmtgt = new dgjsu(m_rd.MeasureStringTight);
+				lmtgu = new dgjsu(m_rd.MeasureString);
                 return;
 			}
             

@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting {
 							if (intensityGridSeries != null) {
 								intensityGridSeries.ChangeParentChartNode(m_viewXY);
 							}
-							if (intensityGridSeries.paqcf()) {
+							if (intensityGridSeries.NeedsAnEffect()) {
 								bIsPalettedTextureNeeded = true;
 							}
 						}
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting {
 							// for which xwzbv() then fails is skipped. The other series unbind the
 							// texture, and bRebuildSurfaceDrawData stays false for them, so no
 							// effect parameters are set.
-							if (intensityGridSeries.paqcf()) {
+							if (intensityGridSeries.NeedsAnEffect()) {
 								bRebuildSurfaceDrawData = true;
 								this.m_rd.CurrentEffectSet(oPalettedTexture);
 								if (!this.m_rd.CurrentEffectLoaded()) {
@@ -202,13 +202,13 @@ namespace ElvaRo.WinForms.Charting {
 								// the pass has neither of its two kinds of surface data:
 								// naugj/naufz for pass 0, naugk/nauga for pass 1.
 								if (intensityGridSeries.naucn[iPass] ||
-									( ( iPass == 0 ) && ( intensityGridSeries.naugj == null ) && ( intensityGridSeries.naufz == null ) ) ||
-									( ( iPass == 1 ) && ( intensityGridSeries.naugk == null ) && ( intensityGridSeries.nauga == null ) )) {
+									( ( iPass == 0 ) && ( intensityGridSeries.m_vbStaticSurface0 == null ) && ( intensityGridSeries.m_ddIntensity0 == null ) ) ||
+									( ( iPass == 1 ) && ( intensityGridSeries.m_vbStaticSurface1 == null ) && ( intensityGridSeries.m_ddIntensity1 == null ) )) {
 									float fSegmentTop, fSegmentHeight;
 									// The Y axis is taken from the list by index here, not from
 									// the cached natkq.
 									m_viewXY.m_listYAxes[intensityGridSeries.m_iAssignYAxisIndex].GetGraphSegmentTopAndHeight(out fSegmentTop, out fSegmentHeight);
-									intensityGridSeries.ycqvi(dMin, dMax, iPass, fSegmentTop, fSegmentHeight);
+									intensityGridSeries.RebuildDrawData(dMin, dMax, iPass, fSegmentTop, fSegmentHeight);
 								}
 								bool bHasToRelaseMesh = false;
 								ElvaRo.WinForms.Charting.SeriesXY.IntensityGridSeries cIntensityGridSeries = null;
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting {
 
 								if (bRebuildSurfaceDrawData) {
 									this.m_rd.CurrentEffectSetTechnique(global::gtbbp.ljpln(85620));
-									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(intensityGridSeries.naufy));
+									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85604), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(intensityGridSeries.m_toneColor));
 									this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(85591), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(intensityGridSeries.m_contourLineStyle.natja));
 									// The shader gets half of the fast contour zone range; a range
 									// of 10 is passed as 5.
@@ -452,7 +452,7 @@ namespace ElvaRo.WinForms.Charting {
 								// Pass 0 data is kept per index from paqbx(); pass 1 uses single
 								// objects such as nauge, naugi and naugg.
 								if (iPass == 0) {
-									iIndx = intensityGridSeries.paqbx();
+									iIndx = intensityGridSeries.GetAndAddActivePageIndex();
 								}
 								if (intensityGridSeries.m_wireframeType == SurfaceWireframeType.Wireframe || intensityGridSeries.m_wireframeType == SurfaceWireframeType.Dots) {
 									if (iPass == 0 && intensityGridSeries.naugd != null && 0 < intensityGridSeries.naugd.Count && 0 < intensityGridSeries.naugd[iIndx].paodn.Count) {
@@ -506,7 +506,7 @@ namespace ElvaRo.WinForms.Charting {
 									}
 								}
 								if (iPass == 0) {
-									iIndx = intensityGridSeries.paqbx();
+									iIndx = intensityGridSeries.GetAndAddActivePageIndex();
 									if (0 < intensityGridSeries.naugf.Count) {
 										m_rd.EnableAntiAlias(intensityGridSeries.m_contourLineStyle.m_enumAntiAliasing == LineAntialias.Normal);
 										global::ElvaRo.RenderingEngine.DrawData oClippingRegion = null;
@@ -771,25 +771,25 @@ namespace ElvaRo.WinForms.Charting {
 						}
 					}
 					else {
-						if (series.naugj != null) {
-							this.m_rd.DrawWithVertexAndIndexBufferData(series.naugj, series.naugl, series.m_staticSurfaceDrawDataType, series.naugr);
+						if (series.m_vbStaticSurface0 != null) {
+							this.m_rd.DrawWithVertexAndIndexBufferData(series.m_vbStaticSurface0, series.m_ibStaticSurface0, series.m_staticSurfaceDrawDataType, series.naugr);
 						}
 						else {
-							int iIndx = series.paqbx();
-							if (0 < series.naufz[iIndx].paodn.Count) {
-								this.m_rd.DrawWithDrawData(series.naufz[iIndx].paodn[0]);
+							int iIndx = series.GetAndAddActivePageIndex();
+							if (0 < series.m_ddIntensity0[iIndx].paodn.Count) {
+								this.m_rd.DrawWithDrawData(series.m_ddIntensity0[iIndx].paodn[0]);
 							}
 						}
 					}
 				}
 				else {
-					if (series.naugn != null) {
-						this.m_rd.DrawWithVertexAndIndexBufferData(series.naugj, series.naugn, series.m_staticSurfaceDrawDataType, series.naugr);
+					if (series.m_ibStaticSurfaceCross0 != null) {
+						this.m_rd.DrawWithVertexAndIndexBufferData(series.m_vbStaticSurface0, series.m_ibStaticSurfaceCross0, series.m_staticSurfaceDrawDataType, series.naugr);
 					}
 					else {
-						int iIndx = series.paqbx();
-						if (series.naugb[iIndx].paodn.Count > 0) {
-							this.m_rd.DrawWithDrawData(series.naugb[iIndx].paodn[0]);
+						int iIndx = series.GetAndAddActivePageIndex();
+						if (series.m_ddIntensityCross0[iIndx].paodn.Count > 0) {
+							this.m_rd.DrawWithDrawData(series.m_ddIntensityCross0[iIndx].paodn[0]);
 						}
 					}
 				}
@@ -819,20 +819,20 @@ namespace ElvaRo.WinForms.Charting {
 						}
 					}
 					else {
-						if (series.naugk != null) {
-							this.m_rd.DrawWithVertexAndIndexBufferData(series.naugk, series.naugm, series.m_staticSurfaceDrawDataType, series.naugr);
+						if (series.m_vbStaticSurface1 != null) {
+							this.m_rd.DrawWithVertexAndIndexBufferData(series.m_vbStaticSurface1, series.m_ibStaticSurface1, series.m_staticSurfaceDrawDataType, series.naugr);
 						}
 						else {
-							this.m_rd.DrawWithDrawData(series.nauga);
+							this.m_rd.DrawWithDrawData(series.m_ddIntensity1);
 						}
 					}
 				}
 				else {
-					if (series.naugo != null) {
-						this.m_rd.DrawWithVertexAndIndexBufferData(series.naugk, series.naugo, series.m_staticSurfaceDrawDataType, series.naugr);
+					if (series.m_ibStaticSurfaceCross1 != null) {
+						this.m_rd.DrawWithVertexAndIndexBufferData(series.m_vbStaticSurface1, series.m_ibStaticSurfaceCross1, series.m_staticSurfaceDrawDataType, series.naugr);
 					}
 					else {
-						this.m_rd.DrawWithDrawData(series.naugc);
+						this.m_rd.DrawWithDrawData(series.m_ddIntensityCross1);
 					}
 				}
 			}

@@ -81,9 +81,9 @@ namespace ElvaRo.WinForms.Charting
                 map.HEREupdateStencilMapBG( true );
             }
 
-            if ( 0 <= map.m_iContentToClipTableInTableManager )
+            if ( 0 <= map.naupo )
             {
-                global::gtawl.ReleaseTable( this, ref map.m_iContentToClipTableInTableManager );
+                ChartExtensions.ReleaseRendererObject( this, ref map.naupo );
             }
 
             map.naups = map.natwa.m_dMaximum;
@@ -111,10 +111,10 @@ namespace ElvaRo.WinForms.Charting
             var dataCities = new City[lmts][];
 
             var mapsPopCatCount = map.m_cityOptions.m_listPopulationCategories.Count;
-            var listOfCities = new List<PointFloat>[mapsPopCatCount];
+            var listOfCities = new List<ElvaRo.RenderingDefinitions.PointFloat>[mapsPopCatCount];
             for ( int ij = 0; ij < mapsPopCatCount; ij++ )
             {
-                listOfCities[ ij ] = new List<PointFloat>(200);
+                listOfCities[ ij ] = new List<ElvaRo.RenderingDefinitions.PointFloat>(200);
             }
 
             for ( int i = 0; i < lmts; i++ )
@@ -221,10 +221,10 @@ namespace ElvaRo.WinForms.Charting
                                 {
                                     var cityLabelStyle = title.m_font;
 
-                                    var temp = new MapItemTitleTable(city, title, city.m_strName,
-                                        new PointFloat(x, y), cityLabelStyle, title.m_color,
-                                        Placement.NotAvailable, Placement.NotAvailable, title.m_dAngle,
-                                        ref city.m_rectSize, false);
+                                    var temp = new BatchTextDrawItem(city, title, city.m_strName,
+                                        new ElvaRo.RenderingDefinitions.PointFloat(x, y), cityLabelStyle, title.m_color,
+                                        ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle,
+                                        ref city.m_rectSize);
 
                                     // The label size is measured once per city and cached. A drop
                                     // shadow widens it by the absolute shadow offsets: 40 by 12
@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Charting
                                     if (city.m_bAnchorUpdate)
                                     {
                                         city.m_bAnchorUpdate = false;
-                                        city.m_rectSize = lmtgt(temp.m_fontFormat, temp.m_strText);
+                                        city.m_rectSize = lmtgt(temp.m_strText, temp.m_font);
                                         if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
                                         {
                                             city.m_rectSize.Size = new ElvaRo.RenderingDefinitions.SizeFloat(city.m_rectSize.Width + Math.Abs(title.m_shadow.m_offset.m_iX),
@@ -244,12 +244,12 @@ namespace ElvaRo.WinForms.Charting
                                             city.m_rectSize.Size = new ElvaRo.RenderingDefinitions.SizeFloat(city.m_rectSize.Width + 2, city.m_rectSize.Height + 2);
                                         }
 
-                                        temp.m_sizeFloat = city.m_rectSize;
+                                        temp.m_rectFTextMeasured = city.m_rectSize;
                                     }
 
                                     city.m_rectSize.Location = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
                                     city.m_rectSize.Translate(x - city.m_rectSize.Width / 2, y - city.m_rectSize.Height);
-                                    temp.m_ptOrigin.Y -= city.m_rectSize.Height / 2;
+                                    temp.m_pnLocation.Y -= city.m_rectSize.Height / 2;
 
                                     this.lmtjw.Add(temp);
                                     this.lmtjx.Add(city.m_rectSize);
@@ -258,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
                                     this.lmtka.Add(i);
 
                                     // Marker positions are truncated to whole pixels.
-                                    listOfCities[ categoryIndex ].Add(new PointFloat((int) x, (int) y));
+                                    listOfCities[ categoryIndex ].Add(new ElvaRo.RenderingDefinitions.PointFloat((int) x, (int) y));
 
                                     this.m_listMapItemTitles.Add(title);
                                 }
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 int countRawLineMapPoints = line.naupi.Length;
-                var realDataStampsRacksStripMarkerPointsList = new List<PointFloat[]>(countRawLineMapPoints);
+                var realDataStampsRacksStripMarkerPointsList = new List<ElvaRo.RenderingDefinitions.PointFloat[]>(countRawLineMapPoints);
 
                 bool hasReducedData = false;
 
@@ -429,7 +429,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
 
-                        PointFloat[] pntMapTable = m_viewXY.LocationToValueCoord( line.naupi[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
+                        ElvaRo.RenderingDefinitions.PointFloat[] pntMapTable = m_viewXY.LocationToValueCoord( line.naupi[ rawlineIndex ], plotAreaTop, plotAreaHeight, xMin, xMax, lAxisX, axisY );
                         realDataStampsRacksStripMarkerPointsList.Add( pntMapTable );
                     }
 
@@ -467,7 +467,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Label positions and rotations are read at the piece index, so those
                         // arrays must be as long as m_dataRawLines.
-                        PointFloat[] labelRawRetainedMapP = { line.naupj[ rawlineIndex ] };
+                        ElvaRo.RenderingDefinitions.PointFloat[] labelRawRetainedMapP = { line.naupj[ rawlineIndex ] };
 
                         var labelRenderedPoints = m_viewXY.LocationToValueCoord(
                             labelRawRetainedMapP,
@@ -501,9 +501,9 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
 
-                        var temp = new MapItemTitleTable(line, null, line.m_strName, labelRenderedPoint,
-                            textStyle, textColor, Placement.NotAvailable, Placement.NotAvailable, textRenderedRotation,
-                            ref line.naupg, false);
+                        var temp = new BatchTextDrawItem(line, null, line.m_strName, labelRenderedPoint,
+                            textStyle, textColor, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, textRenderedRotation,
+                            ref line.naupg);
 
                         // ORed into the caller's flag, so once one line needs measuring, every
                         // later line in this layer is measured and the caller's flag stays set.
@@ -511,8 +511,8 @@ namespace ElvaRo.WinForms.Charting
                         if (titleSizeUpdateRequired)
                         {
                             line.nauph = false;
-                            line.naupg = lmtgt(temp.m_fontFormat, temp.m_strText);
-                            temp.m_sizeFloat = line.naupg;
+                            line.naupg = lmtgt(temp.m_strText, temp.m_font);
+                            temp.m_rectFTextMeasured = line.naupg;
                         }
 
                         // The label rectangle is centred on the anchor and truncated to whole

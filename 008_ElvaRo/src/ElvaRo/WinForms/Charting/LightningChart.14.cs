@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting
 				if (state.pwndx && logarithmic && minorTickPoints != null && minorTickPoints.Length != 0 && labels.Count <= state.pwndr.m_iEndPointMajorTickThreshold && state.pwndr.m_bEndPointLabelsVisible)
 				{
 					labelState.txyvy.Y = state.pwneb;
-					ibiwk(state.pwndz, labelState.txyvy, labelState.txyvz, labelState.txywa, labelState.txywb, 2, majorTickPoints, minorTickPoints, minorTickValues, labels, state.pwndr, state.pwndr.m_title, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos);
+					AddEndPointLabel(state.pwndz, labelState.txyvy, labelState.txyvz, labelState.txywa, labelState.txywb, 2, majorTickPoints, minorTickPoints, minorTickValues, labels, state.pwndr, state.pwndr.m_title, ElvaRo.RenderingDefinitions.Alignment.Center, (ElvaRo.RenderingDefinitions.Alignment)state.pwndr.m_enumLabelsPos);
 				}
 				var majorPointCount = majorTickPoints.Length;
 				if (axisLayout != null && axisIndex == axisLayout.m_iXGridAxisIndex && drawGrid)
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									m_rd.SetClipRect(new RenderingDefinitions.RectangleRD(lmtkp, lmtkq, state.pwndu, lmtcs - lmtkq - lmtks));
 								}
-								var stripShape = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), state.pwndr.navcu, state.pwndr.navcu, Direction.None, 0f, state.pwndr.navcu);
+								var stripShape = m_rd.MakeRectListDrawData(m_listGridFillRectsX.ToArray(), state.pwndr.navcu, state.pwndr.navcu, RenderingDefinitions.Direction.None, 0f, state.pwndr.navcu);
 								m_rd.DrawWithDrawData(stripShape);
 								m_rd.SetClipRect(previousClip);
 								DrawData.Dispose(stripShape);
@@ -764,11 +764,11 @@ namespace ElvaRo.WinForms.Charting
 								if (state.pwndr.m_bCustomTicksEnabled)
 								{
 									var lineColors = state.pwndr.GetGridLineColors(majorTickPoints, tickColors, tickGridVisible, m_viewXY, lmtcs, lmtct, state.pwndr.m_majorGrid);
-									gridShape = lmtlq.dyckq(ibjbm(majorGridPoints, true), true, gridLineStyle, false, lineColors);
+									gridShape = lmtlq.dyckq(CreateGraphSpanningLinePoints(majorGridPoints, true), true, gridLineStyle, false, lineColors);
 								}
 								else
 								{
-									gridShape = lmtlq.dyckn(ibjbm(majorGridPoints, true), true, gridLineStyle, false);
+									gridShape = lmtlq.dyckn(CreateGraphSpanningLinePoints(majorGridPoints, true), true, gridLineStyle, false);
 								}
 								if (segment != null)
 								{
@@ -979,7 +979,7 @@ namespace ElvaRo.WinForms.Charting
 							{
 								// Custom-coloured major ticks are built into a temporary shape
 								// that is released after drawing, not stored in the cache.
-								m_rd.MakeLineDrawData(ref customTickShape, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false,
+								m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref customTickShape, points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false,
 									tickColors, true);
 							}
 							else
@@ -1140,7 +1140,7 @@ namespace ElvaRo.WinForms.Charting
 				if (state.pwndr.IsBrokenScale(cacheSet) && segment != null && 0 <= segment.oqois)
 				{
 					var scaleBreak = state.pwndr.navcc[segment.oqois];
-					if (scaleBreak.m_style != Axes.ScaleBreakStyle.Line_and_break)
+					if (scaleBreak.m_style != AxisRangeGapStyle.None)
 					{
 						if (hardwareRendering)
 						{
@@ -1220,7 +1220,7 @@ namespace ElvaRo.WinForms.Charting
 						state.pwndr.m_title.m_rectText = lmtgt(state.pwndr.m_title.m_strTitleText, state.pwndr.m_title.m_font);
 					}
 					BatchTextDrawItem titleItem;
-					titleItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
+					titleItem = CreateXAxisTitleItem(state.pwndr, state.pwndr.m_title, titleY, ref titleItems, hardwareRendering, false);
 					if (hardwareRendering)
 					{
 						renderedTitles.Add(titleItem);
@@ -1279,7 +1279,7 @@ namespace ElvaRo.WinForms.Charting
 						state.pwndr.m_units.m_rectText = lmtgt(state.pwndr.m_units.m_strTitleText, state.pwndr.m_units.m_font);
 					}
 					BatchTextDrawItem unitsItem;
-					unitsItem = DrawXAxisTitle(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
+					unitsItem = CreateXAxisTitleItem(state.pwndr, state.pwndr.m_units, titleY, ref titleItems, hardwareRendering, true);
 					if (hardwareRendering)
 					{
 						renderedTitles.Add(unitsItem);

@@ -914,101 +914,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_iLastWidthOnAspectRatio)
         internal int m_iLastWidthOnAspectRatio;
 
-        // from 016 LanneRen.21.cs (DrawXAxisTitle)
-    private BatchTextDrawItem DrawXAxisTitle(AxisX axisX, AxisXTitle title, float lineY, ref List<BatchTextDrawItem> listBatchTitlesAndUnits, bool isUnits = false)
-    {
-      float verticalAlignmentPixelValue;
-      int horizontalAlignmentPixelValue;
-      Alignment verticalAlignment, horizontalAlignment;
-
-      if (title.m_enumVertAlign == XAxisTitleAlignmentVertical.Bottom)
-      {
-        verticalAlignmentPixelValue = lineY + title.m_iDistanceFromAxis + 1;
-        verticalAlignment = Alignment.Far;
-
-        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
-          verticalAlignmentPixelValue = verticalAlignmentPixelValue + (float)title.m_border.m_dWidth;
-      }
-      else if (title.m_enumVertAlign == XAxisTitleAlignmentVertical.Center)
-      {
-        verticalAlignmentPixelValue = lineY;
-        verticalAlignment = Alignment.Center;
-      }
-      else
-      {
-        verticalAlignmentPixelValue = lineY - title.m_iDistanceFromAxis - 1;
-        verticalAlignment = Alignment.Near;
-
-        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
-          verticalAlignmentPixelValue = verticalAlignmentPixelValue - (float)title.m_border.m_dWidth;
-      }
-
-      if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Left)
-      {
-        horizontalAlignmentPixelValue = m_viewXY.m_iMarginLeft + 1;
-        horizontalAlignment = Alignment.Far;
-        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
-          horizontalAlignmentPixelValue = horizontalAlignmentPixelValue + (int)title.m_border.m_dWidth;
-      }
-      else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Center)
-      {
-        horizontalAlignmentPixelValue = (m_viewXY.m_iMarginLeft + lmtct - m_viewXY.m_iMarginRight) / 2;
-        horizontalAlignment = Alignment.Center;
-      }
-      else if (title.m_enumHorizAlign == XAxisTitleAlignmentHorizontal.Right)
-      {
-        horizontalAlignmentPixelValue = lmtct - m_viewXY.m_iMarginRight - 1;
-        horizontalAlignment = Alignment.Near;
-        if (isUnits && title.m_border != null && title.m_border.m_style == BorderType.Outer)
-          horizontalAlignmentPixelValue = horizontalAlignmentPixelValue - (int)title.m_border.m_dWidth;
-      }
-      else
-      {
-        horizontalAlignmentPixelValue = (int)axisX.ValueToCoordF(title.m_dAlignToValue, false);
-        horizontalAlignment = Alignment.Center;
-      }
-
-      RenderingDefinitions.PointFloat textPosition = new RenderingDefinitions.PointFloat(horizontalAlignmentPixelValue, MathRoutines.RoundToInt(verticalAlignmentPixelValue));
-
-      if (title.m_bDraggedByUser)
-      {
-        var pos = GetDataPositionedTitleLocation(title, ref verticalAlignment, ref horizontalAlignment);
-
-        textPosition.X = pos.X;
-        textPosition.Y = pos.Y;
-      }
-
-      AxisX axisXtoUse = title.m_axisX;
-      AxisY axisYtoUse = title.m_axisY;
-      if (axisXtoUse == null)
-        axisXtoUse = m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes[0] : null;
-      if (axisYtoUse == null)
-        axisYtoUse = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes[0] : null;
-
-      double axisVal;
-
-      axisXtoUse.anfjc((int)(textPosition.X + title.m_rectDraw.Width / 2), out axisVal, false);
-
-      double valueY;
-      axisYtoUse.anfjc((float)textPosition.Y, out valueY);
-
-      title.m_dragValue = new PointDouble2D(axisVal, valueY);
-
-      BatchTextDrawItem item = new BatchTextDrawItem(title, title, title.m_strTitleText, textPosition, title.m_font,
-        title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment,
-        (ElvaRo.RenderingDefinitions.Alignment)verticalAlignment, title.m_dAngle, ref title.m_rectText);
-      if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem)
-      {
-        if (title.m_mouseHighlight != Highlight.None)
-          item.m_color = ibivs(title);
-      }
-
-      listBatchTitlesAndUnits.AddRange(title.m_shadow.CreateShadowStackItems(item));
-
-      listBatchTitlesAndUnits.Add(item);
-
-      return item;
-    }
 
         // from 016 LanneRen.20.cs (DrawXGrid)
         /// <summary>
@@ -1362,6 +1267,381 @@ namespace ElvaRo.WinForms.Charting
 
 	        // The clip is always cleared on exit so later drawing is not limited to the last page.
 	        m_rd.SetClipRect(RectangleRD.Empty);
+        }
+
+        // from 016 LanneRen.17.cs (DrawPolygonSeriesTitle); the view's m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph
+        // .HighlightedItem, Highlight.Off = None, MouseTitleHighlightColor = ibivs, DrawRectFillRotatedBordered as joined here,
+        // AutoLabelLocator.AddNonMovableTitle(list) = AddNonMovableItems(list) (same body), m_iClientSizeH = lmtcs. The first-commit
+        // body (on names no part declares) is in LightningChart.23.Uncalled.cs.
+        private void DrawPolygonSeriesTitle(RectangleRD clipRect, BatchTextDrawItem btdiText)
+        {
+            var batch = new List<BatchTextDrawItem>(9);
+            var series = btdiText.m_objectRelated as PolygonSeries;
+            var loc = btdiText.m_pnLocation;
+            var title = series.m_title;
+            var vAlign = btdiText.m_enumVerticalAlign;
+            var hAlign = btdiText.m_enumHorizontalAlign;
+            var rectangleRD = title.m_rectDraw;
+            var offsetXFloat = loc.X;
+            var offsetYFloat = loc.Y;
+            var origClipRect = m_rd.GetClipRect();
+
+            // When the series is limited to its stack segment, only the Y range is narrowed to
+            // that segment while X keeps the given clip width.
+            if (series.m_bLimitYToStackSegment)
+            {
+                RectangleRD limitClipRect = new RectangleRD();
+                float segmentTop = m_viewXY.m_iMarginTop;
+                float segmentHeight = lmtcs - segmentTop - m_viewXY.m_iMarginBottom;
+                if (series.m_axisY != null)
+                {
+                    series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                }
+                limitClipRect.X = clipRect.X;
+                limitClipRect.Y = (float)segmentTop;
+                limitClipRect.Width = clipRect.Width;
+                limitClipRect.Height = (float)segmentHeight;
+
+                m_rd.SetClipRect(limitClipRect);
+            }
+            else
+            {
+                m_rd.SetClipRect(clipRect);
+            }
+
+            // The title background and border are drawn before the text batch, so the text is
+            // painted over the fill.
+            DrawRectFillRotatedBordered(rectangleRD, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, clipRect,
+                           title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth,
+                           title.m_border.m_color1, title.m_border.m_color2, false);
+
+
+            var font = title.m_font;
+
+            // shadow:
+            if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
+            {
+                // Drop shadow is a single copy of the text moved by the shadow offset.
+                var offset = new ElvaRo.RenderingDefinitions.PointFloat(offsetXFloat + title.m_shadow.m_offset.m_iX, offsetYFloat + title.m_shadow.m_offset.m_iY);
+                var rect = new RectangleRD();
+                batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset, font, title.m_shadow.m_color, hAlign, vAlign, title.m_dAngle, ref rect));
+            }
+            else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
+            {
+                var rect = new RectangleRD();
+                // Eight offsets, one per neighbouring pixel around the text, so the contrast
+                // colour forms a one-pixel outline on every side.
+                int[] xOffsets = new int[] { 1, 1, 1, 0, -1, -1, -1, 0 };
+                int[] yOffsets = new int[] { -1, 0, 1, 1, 1, 0, -1, -1 };
+                for (int i = 0; i < 8; ++i)
+                {
+                    var offset = new ElvaRo.RenderingDefinitions.PointFloat(offsetXFloat + xOffsets[i], offsetYFloat + yOffsets[i]);
+                    batch.Add(new BatchTextDrawItem(series, title, title.m_strTitleText, offset, font, title.m_shadow.m_contrastColor, hAlign, vAlign, title.m_dAngle, ref rect));
+                }
+            }
+
+            // A mouse highlight only recolours the main text item, never the shadow items already
+            // queued.
+            if ((m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title) &&
+                (title.m_mouseHighlight != Highlight.None))
+            {
+                btdiText.m_color = ibivs(title);
+            }
+
+            // The real title text is added last so it is drawn over the shadow copies.
+            batch.Add(btdiText);
+            m_rd.DrawRotatedStringBatch(batch, false);
+
+            // The original clip rectangle is restored only in the limited case, because only that
+            // branch changed it to something other than clipRect.
+            if (series.m_bLimitYToStackSegment)
+            {
+                m_rd.SetClipRect(origClipRect);
+            }
+            // Polygon series titles are drawn after the polygon series themselves, after the
+            // locator's non-movable list was cleared, so they are added to it here.
+            m_viewXY.m_autoLabelLocator.AddNonMovableItems(batch);
+        }
+
+        // from 016 LanneRen.4.cs (FreeAxesDrawData); the views' FreeAxesDrawData = this flavour's ViewXY.ClearAllPersistencyAreas
+        // (ViewXY.11:248, same body as 016 ViewXY.9:510), View3D.wsnvw (View3D.3:896, the six 3D axes and the move point, as 016
+        // View3D.4:601) and ViewRoundBase.UnscreenAxes (ViewPolar:261, the polar axes and sectors, as 016 ViewPolar:226).
+        private void FreeAxesDrawData()
+        {
+            if (m_viewXY != null)
+            {
+                m_viewXY.ClearAllPersistencyAreas();
+            }
+
+            if (m_view3D != null)
+            {
+                m_view3D.wsnvw();
+            }
+
+            if (m_viewPolar != null)
+            {
+                m_viewPolar.UnscreenAxes();
+            }
+
+            if (m_viewSmith != null)
+            {
+                m_viewSmith.UnscreenAxes();
+            }
+        }
+
+        // from 016 LanneRen.14.cs (RenderSweepPages, RenderPage). Names as in RenderAnnotations below; FreeAllSeriesDrawData =
+        // ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body),
+        // UpdateYAxisTopAndHeight is declared in no part (016 calls it on its ViewXY too). RenderPage's passes, 016 → 008 (same
+        // parameters): RenderAnnotations(9) = ibitu, ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters),
+        // ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries = RenderHighLowSeriesOfAxis (LanneRen.34),
+        // DrawCursors = ibjae (LanneRen.37), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
+        // (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
+        // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers
+        // (LightningChart.19), DrawLicensingNag = AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList =
+        // ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries / LiteFreeformToBlockSeries. DrawBands / DrawConstantLines /
+        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb / ibitr (their first-commit bodies, on names no part
+        // declares, are in LightningChart.18.Uncalled.cs / LanneRen.21.Uncalled.cs); DrawPolygonSeries, DrawLineCollections,
+        // DrawPolygonSeriesTitle (first-commit GDI bodies in LightningChart.23.Uncalled.cs) and DrawBlockSeries keep 016's names: not
+        // joined yet (README open list).
+        private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
+	        List<Lcal> listVisibleRange)
+        {
+            if(listVisibleRange != null && 0 < listVisibleRange.Count)
+            {
+	            int nSaved0 = lmtkp, nSaved1 = lmtkr, nSaved2 = m_viewXY.m_iMarginLeft, nSaved3 = m_viewXY.m_iMarginRight;
+
+                bool recalculateSeriesDrawdata = false;
+                // With overlapping scale breaks, every range needs different axis and series draw
+                // data, so all of it is freed. Otherwise only the bar series draw data is rebuilt.
+                if (axisX.IsBrokenScale(sweepPageIndex))
+                {
+                    FreeAxesDrawData();
+                    ClearMarkerData();
+                    recalculateSeriesDrawdata = true;
+                }
+                else
+                {
+                    m_viewXY.FreeDrawDataBarViewPortionsX();
+                }
+
+                m_viewXY.UpdateYAxisTopAndHeight();
+
+                for(int r = 0; r < listVisibleRange.Count; r++)
+                {
+	                Lcal axisRange = listVisibleRange[r];
+
+                    lmtkp = m_viewXY.m_iMarginLeft = (int)axisRange.oqoit.Left;
+	                lmtkr = m_viewXY.m_iMarginRight = (int)(lmtct - axisRange.oqoit.Right);
+
+	                RectangleRD rect;
+	                if(sweepPageIndex == 0)
+	                {
+		                axisX.navbn = r;
+
+                        if (recalculateSeriesDrawdata)
+                            rect = new RectangleRD((float)(int)axisRange.oqoit.X, (float)(int)axisX.navbl.Y, (float)(int)axisRange.oqoit.Width, (float)(int)axisX.navbl.Height);
+                        else
+                            rect = axisX.navbl;
+	                }
+                    else
+	                {
+		                axisX.navbo = r;
+
+                        if (recalculateSeriesDrawdata)
+                            rect = new RectangleRD((float)(int)axisRange.oqoit.X, (float)(int)axisX.navbl.Y, (float)(int)axisRange.oqoit.Width, (float)(int)axisX.navbl.Height);
+                        else
+                            rect = axisX.navbm;
+	                }
+
+	                // Each range is drawn from its own minimum to its maximum, and the minimum is
+	                // also passed as the first value to draw.
+	                RenderPage(sweepPageIndex, sweepPageCount, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisRange.oqoio, axisRange.oqoip, axisRange.oqoio,
+                        rect, axisX, r);
+                }
+
+	            lmtkp = nSaved0; lmtkr = nSaved1; m_viewXY.m_iMarginLeft = nSaved2; m_viewXY.m_iMarginRight = nSaved3;
+            }
+        }
+
+        /// <summary>
+        /// Render one page of data.
+        /// </summary>
+        /// <param name="rectClipPage">Rectangle on which the series need to be clipped.</param>
+        private void RenderPage(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex, double minimum, double maximum, double firstValueToDraw,
+            RectangleRD rectClipPage, AxisX axisX, int rangeIndex)
+        {
+	        // Client width and margins are saved here and restored at both exits, because the
+	        // drawing routines below may change them.
+	        int iSaved0 = lmtct;
+	        int iSaved1 = lmtkp;
+	        int iSaved2 = lmtkr;
+
+            bool scaleBreakEnabled = axisX.IsBrokenScale(sweepPageIndex);
+
+
+            Lcal activeAxisRange = UpdateAxisSettingsAndActiveAxisRange(sweepPageIndex, axisX, rangeIndex);
+
+            // When X grids are not drawn together in the background or front, this page draws its
+            // own grid before the clip is set, so the grid is not limited to the page.
+            if (drawAllXGridsInBackgroundOrFront == false)
+            {
+                DrawXGrid(axisX, sweepPageIndex, sweepPageCount, minimum, maximum, xAxisIndex, activeAxisRange);
+
+                //Clip every render inside graph rectangle.
+                m_rd.SetClipRect(rectClipPage);
+            }
+
+            // Annotations marked behind series and behind axes are drawn first. This happens even
+            // when the page turns out to be empty.
+            ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, true, activeAxisRange);
+
+            //If we have nothing to show with this scale break page, then return without drawing anything
+            if (rectClipPage.Width < 1)
+            {
+                // The early exit restores the same state as the normal exit, including the view
+                // margins.
+                lmtct = iSaved0; lmtkp = iSaved1; lmtkr = iSaved2;
+                m_viewXY.m_iMarginLeft = lmtkp;
+                m_viewXY.m_iMarginRight = lmtkr;
+                return;
+            }
+
+            // Next come annotations that render behind the axes but in front of series.
+            // Annotations in front of both are drawn at the very end, after the cursors.
+            ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, false, true, activeAxisRange);
+
+            if (_featureNumbers[8] > 0)
+            {
+                //These create drawing context from list of visible points etc...
+		        DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, scaleBreakEnabled);
+		        // The draw data is composed before the clip is set, and before any series using it
+		        // are drawn.
+		        RenderHighLowAndAreaSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
+
+                m_rd.SetClipRect(rectClipPage);
+
+                ibjae(axisX, minimum, maximum, true, sweepPageIndex);
+
+                //Cursors will reset our clip rect, set it again
+                m_rd.SetClipRect(rectClipPage);
+
+                DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
+                ibiyc(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                ibiyb(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
+                DrawLineCollections(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
+
+                //This series are overlapping which does not make sense to draw it too many times
+                if (sweepPageIndex != 1 && sweepPageCount != 2)
+                    ibiyo(axisX, rectClipPage, scaleBreakEnabled, activeAxisRange);
+            }
+
+	        m_rd.SetClipRect(rectClipPage);
+
+	        if(drawIntensitySeries)
+            {
+                //Intensity series
+                if (_featureNumbers[8] > 0)
+                    DrawIntensitySeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, scaleBreakEnabled);
+
+                if(_featureNumbers[9] > 0)
+                    ibivk(axisX);
+
+                if(sweepPageIndex != 1 && sweepPageCount != 2)
+                    m_rd.SetClipRect(rectClipPage);
+	        }
+
+            // Stays empty unless a stock series exists without the feature enabled. Either stock
+            // pass can set the notice.
+            string licenseNag = "";
+            if (_featureNumbers[8] > 0)
+            {
+                if(sweepPageIndex != 1 && sweepPageCount != 2)
+                {
+                    ibixr(axisX);
+                }
+
+                RenderHighLowSeriesOfAxis(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
+
+                // Stock series are drawn in two passes, before and after the normal series; the
+                // last argument tells them apart.
+                if (m_viewXY.m_listStockStickSeries.Count > 0)
+                {
+                    // Proper license for StockSeries.
+                    if (_featureNumbers[22] > 0)
+                        ibixy(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
+                    else
+                        licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
+                }
+
+                // Normal series
+                DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+
+                DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(),
+                     ref m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(),
+                     ref m_viewXY.m_ddMultiSeriesLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(),
+                     ref m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
+
+
+
+                if (m_viewXY.m_listStockStickSeries.Count > 0)
+                {
+                    //Proper license for StockSeries.
+                    if (_featureNumbers[22] > 0)
+                        ibixy(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
+                    else
+                        licenseNag = "StockSeries is not allowed to use in this License. Please contact to sales to buy proper license";
+                }
+
+
+
+                //Render curves
+                    DrawLineCollections(axisX, minimum, maximum,sweepPageIndex, rectClipPage, false, scaleBreakEnabled);
+
+                    //Constant lines render
+                    ibiyb(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
+
+                    // Event markers and cursors are clipped to the page's horizontal extent but
+                    // the full client height, so they can extend above and below the graph area.
+                    RectangleRD rectFullHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, lmtcs);
+                    m_rd.SetClipRect(rectClipPage);
+
+                    ibiyc(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+
+                    DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
+                    foreach(BatchTextDrawItem item in m_viewXY.m_listPolygonSeriesTitles)
+                    {
+                        DrawPolygonSeriesTitle(rectClipPage, item);
+                    }
+
+                    m_rd.SetClipRect(rectFullHeight);
+
+                    RenderChartEventMarkers(axisX, minimum, maximum, sweepPageIndex, activeAxisRange);
+
+                    m_rd.SetClipRect(rectFullHeight);
+
+                    ibjae(axisX, minimum, maximum, false, sweepPageIndex);
+
+                    ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, activeAxisRange);
+            }
+            // The notice is drawn after all series so that nothing covers it.
+            if (licenseNag != "")
+            {
+                StringBuilder message = new StringBuilder();
+                message.Append(licenseNag);
+                AddPointValueTipToCollection(message.ToString());
+            }
+
+            m_rd.SetClipRect(RectangleRD.Empty);
+
+
+            lmtct = iSaved0;
+            lmtkp  = iSaved1;
+            lmtkr = iSaved2;
+            m_viewXY.m_iMarginLeft = lmtkp;
+            m_viewXY.m_iMarginRight = lmtkr;
         }
 
         // from 016 LanneRen.14.cs (RenderAnnotations over the visible ranges of a sweep page; its per-range overload, 016 LanneRen.15,
@@ -4920,7 +5200,8 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         bDrawIntensitySeries = false;
-                        DrawMapGeometryWithIntensitySeriesGDI(true);
+                        // 016 DrawMapGeometryWithIntensitySeriesGDI = this flavour's RenderMapAndXAxes (LightningChart.21, same bool and steps on the GDI device)
+                        RenderMapAndXAxes(true);
                     }
 
                     DrawMapTileLayersGDI(true);

@@ -342,11 +342,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             double iWidth = m_axisPolar.m_dGridDiameterMax / 2;
             m_axisPolar.CoordToValue((int)Coords.X, (int)Coords.Y, iWidth, out double dAngle, out double dAmplitude, false);
-            // The angle goes into the field directly and is followed by a single
-            // NotifyValueChanged, so one change notification is sent for both values.
+            // The angle goes into the field directly, so the Amplitude setter sends the one
+            // change notification for both values.
             m_locationAxisValues.m_Angle = dAngle;
             m_locationAxisValues.Amplitude = dAmplitude;
-            m_locationAxisValues.NotifyValueChanged();
         }
 
 
@@ -395,7 +394,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_axisPolar.CoordToValue((int)(pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), (int)(pnRenderLocationCoordOnButtonDown.Y + (y - navfu.Y)), iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
             }
         }
 
@@ -412,7 +410,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_axisPolar.CoordToValue(m_iMouseXDiffer + (int)offset.X, m_iMouseYDiffer + (int)offset.Y, iWidth, out double dAngle, out double dAmplitude, false);
                 m_locationAxisValues.m_Angle = dAngle;
                 m_locationAxisValues.Amplitude = dAmplitude;
-                m_locationAxisValues.NotifyValueChanged();
             }
         }
 
@@ -428,7 +425,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     m_axisPolar.CoordToValue((int)(x - vButtonDownFromTargetRenderCenter.X), (int)(y - vButtonDownFromTargetRenderCenter.Y), iWidth, out double dAngle, out double dAmplitude, false);
                     m_pnTargetAxisValues.m_Angle = dAngle;
                     m_pnTargetAxisValues.Amplitude = dAmplitude;
-                    m_pnTargetAxisValues.NotifyValueChanged();
                 }
             }
             else
@@ -437,7 +433,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // screen coordinate.
                 m_targetScreenCoord.m_dX = x;
                 m_targetScreenCoord.m_dY = y;
-                m_targetScreenCoord.NotifyValueChanged();
             }
         }
 
@@ -552,7 +547,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;
                 // The field is switched before SetCurrentValue, so OnChange_Sizing sees an equal
                 // value and does not request another update.
-                m_sizeScreenCoords.NotifyValueChanged();
                 SetCurrentValue(AnnotationRound.SizingProperty, m_sizing);
             }
         }

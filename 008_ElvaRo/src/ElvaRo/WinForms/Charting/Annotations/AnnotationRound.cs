@@ -113,14 +113,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && natzp.IsEmpty && m_Chart.MeasureText != null)
+                if (m_textStyle.m_bVisible && natzp.IsEmpty && m_Chart.m_rd != null)
                 {
-                    natzp = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    pablk(false);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(natzp, ref size);
+                    pabml(natzp, ref size);
                 }
                 else
                 {
@@ -166,12 +166,12 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 // This checks m_rd, not MeasureText, before calling MeasureText.
                 if (natzp.IsEmpty && m_Chart.m_rd != null)
                 {
-                    natzp = m_Chart.MeasureText(m_strText, m_textStyle.RenderFont);
+                    pablk(false);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
                 {
-                    CalculateTriangleSize(natzp, ref size);
+                    pabml(natzp, ref size);
                 }
                 else
                 {
@@ -229,7 +229,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 m_sizeScreenCoords.m_dWidth = iWidth;
                 m_sizeScreenCoords.m_dHeight = iHeight;
-                m_sizeScreenCoords.NotifyValueChanged();
                 SharpDX.Vector2 offset = new SharpDX.Vector2();
                 // The anchor fraction decides how much of each edge's movement shifts the
                 // location. Example: anchor X 0.5 with deltaRight 10 shifts X by 5.
@@ -243,13 +242,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     m_pnLocationScreenCoords.m_dX = locationScreenCoord.X + offset.X;
                     m_pnLocationScreenCoords.m_dY = locationScreenCoord.Y + offset.Y;
-                    m_pnLocationScreenCoords.NotifyValueChanged();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
-                    m_pnLocationRelativeOffset.m_dX = m_pnRelativeOffsetRender.X + offset.X;
-                    m_pnLocationRelativeOffset.m_dY = m_pnRelativeOffsetRender.Y + offset.Y;
-                    m_pnLocationRelativeOffset.NotifyValueChanged();
+                    m_pnLocationRelativeOffset.m_dX = navhf.X + offset.X;
+                    m_pnLocationRelativeOffset.m_dY = navhf.Y + offset.Y;
                 }
             }
 
@@ -262,8 +259,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 e.AngleValueMin = dAngleMin;
                 e.Annotation = this;
                 e.CancelRendering = cancelRendering;
-                e.NewSize = new SizeFloat(iWidth, iHeight);
-                e.OldSize = oldSize.ToSize();
+                e.NewSize = ChartExtensions.ToSizeFloat(new SizeFloat(iWidth, iHeight));
+                e.OldSize = ChartExtensions.ToSizeFloat(oldSize);
                 e.RadiusValueMax = dRadiusMax;
                 e.RadiusValueMin = dRadiusMin;
                 ResizedByUser(this, e);

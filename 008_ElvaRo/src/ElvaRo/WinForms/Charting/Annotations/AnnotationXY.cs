@@ -415,7 +415,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 m_sizeScreenCoords.m_dWidth = nSizeW;
                 m_sizeScreenCoords.m_dHeight = nSizeH;
-                m_sizeScreenCoords.amymx();
 
                 // The location must move by part of the size change, weighted by the anchor. With
                 // anchor X 0.5, deltaRight 10 and deltaLeft 0, the location moves 5 pixels right;
@@ -430,7 +429,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     m_pnLocationScreenCoords.m_dX = screenLocation.X + pnAnchor.X;
                     m_pnLocationScreenCoords.m_dY = screenLocation.Y + pnAnchor.Y;
-                    m_pnLocationScreenCoords.amymx();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
                 {
@@ -439,17 +437,14 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     float tmpY;
                     tmpY = locationCoord.Y + pnAnchor.Y;
                     // The X axis takes an integer pixel and the Y axis a float one, so X is
-                    // rounded here. Both write straight into the stored location fields, which
-                    // bypasses the dependency property setter, so amymx is called afterwards.
+                    // rounded here. Both write straight into the stored location fields.
                     natkp.anfjc(MathRoutines.RoundToInt(tmpX), out m_locationAxisValues.m_dX, true);
                     amzcq.CoordToValue((float)tmpY, out m_locationAxisValues.m_dY, false);
-                    m_locationAxisValues.amymx();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     m_pnLocationRelativeOffset.m_dX = navhf.X + pnAnchor.X;
                     m_pnLocationRelativeOffset.m_dY = navhf.Y + pnAnchor.Y;
-                    m_pnLocationRelativeOffset.amymx();
                 }
             }
             else if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
@@ -484,7 +479,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 double b4;
                 if (deltaBottom != 0 && amzcq.anfjc(tmpYMax, out b4))
                     m_boundsAxisValues.m_dYMin = b4;
-                m_boundsAxisValues.amymx();
             }
 
             // The angle and radius fields in the event arguments are always zero here. They are
@@ -715,7 +709,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     m_pnLocationRelativeOffset.m_dX = tmp.X - aCenterBound.X;
                     m_pnLocationRelativeOffset.m_dY = tmp.Y - aCenterBound.Y;
-                    m_pnLocationRelativeOffset.amymx();
                 }
             }
             return tmp;
@@ -1022,7 +1015,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_sizeScreenCoords.m_dWidth = sz.Width;
                 m_sizeScreenCoords.m_dHeight = sz.Height;
                 m_sizing = AnnotationXYSizing.ScreenCoordinates;
-                m_sizeScreenCoords.amymx();
                 SetCurrentValue(SizingProperty, m_sizing);
             }
             // The axis-value location at the start of the drag is kept in anfpy.
@@ -1057,7 +1049,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (amzcq != null)
                 amzcq.anfjc(pnRenderLocationCoordOnButtonDown.Y +
                     (y - navfu.Y), out m_locationAxisValues.m_dY);
-            m_locationAxisValues.amymx();
         }
         protected override void MoveTargetLocationByUser(float x, float y,
             Charting.PointFloat vButtonDownFromTargetRenderCenter)
@@ -1072,12 +1063,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 double e;
                 if (amzcq != null && amzcq.anfjc(y - vButtonDownFromTargetRenderCenter.Y, out e))
                     m_pnTargetAxisValues.m_dY = e;
-                m_pnTargetAxisValues.amymx();
                 return;
             }
             m_targetScreenCoord.m_dX = x;
             m_targetScreenCoord.m_dY = y;
-            m_targetScreenCoord.amymx();
         }
 
         /// <summary>
@@ -1097,7 +1086,6 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_locationAxisValues.m_dX = d;
             if (amzcq.anfjc(m_iMouseYDiffer + delta.Y, out d) == true)
                 m_locationAxisValues.m_dY = d;
-            m_locationAxisValues.amymx();
         }
         /// <summary>
         /// Returns the sweep page under pixel x. Outside every page it returns -1, except that 0 is

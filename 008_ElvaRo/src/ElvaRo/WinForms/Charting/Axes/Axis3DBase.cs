@@ -53,7 +53,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal AxisDimension3D m_dimension;
 
 		[NonSerialized]
-		internal double[] m_cachedValues;
+		internal double[] m_aTickValuesMinor;
 
 		[NonSerialized]
 		internal jjkoa m_drawItem1;
@@ -68,10 +68,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal List<jjkoa> m_drawItemsB;
 
 		[NonSerialized]
-		internal bool m_bStateFlag;
+		internal bool m_bSwitchGridFillOnAxisLast;
 
 		[NonSerialized]
-		internal double m_dStateValue;
+		internal double m_dLastGridFillGridRange;
 
 		[NonSerialized]
 		private SharpDX.Ray m_lastRay;
@@ -402,7 +402,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			m_drawObject2 = null;
 			m_drawObject4 = null;
 			m_drawObject5 = null;
-			m_cachedValues = null;
+			m_aTickValuesMinor = null;
 			m_axisDragNib = null;
 			m_drawItem1 = null;
 			m_drawItem2 = null;

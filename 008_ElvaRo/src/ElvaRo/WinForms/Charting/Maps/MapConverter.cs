@@ -1,4 +1,8 @@
 // MapConverter: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Maps/MapConverter.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// Its shape-file reader and configuration (MapConversion, LccXmlParser, LccXmlLayerDesc, XmlParserColumns/PolyLines/Polygons, declared in no part)
+// are 016's ShapefileReader and Maps.Configuration classes, joined beside it: BuildRepresentation = ReadFiles, Read_SHP = ReadFileAsync, the point/
+// line/area items = SHPPoint/LineRecord/AreaRecord (Name, Keys, ValuesRaw), their shapes = Polygon/PolyLine (BoundingBox, NumParts, Parts).
+using ElvaRo.WinForms.Charting.Maps.Configuration;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -36,6 +40,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal string mErrorMessage = "";                           // ex error message
         internal string          mConfigFile;          // used configuration file for encoding
 
+        [NonSerialized]        private string mEncodingName;       // encoding name read from the configuration (EncodingType), written to the map header
         internal bool            mCleanFile;           //tells if internal configuration file is created 
                                                           //by software so it needs to be cleaned after use
                                                           //or it is given to software by user
@@ -340,19 +345,19 @@ namespace ElvaRo.WinForms.Charting.Maps
                 // if has read succesfully
                 if (xReader.Read())
                 {
-                    LccXmlParser XmlParser = new LccXmlParser();
-                    XmlParser.XmlFile = fileName;
+                    MapConfiguration XmlParser = new MapConfiguration();
+                    XmlParser.m_strFileName = fileName;
 
                     xReader.ReadToFollowing("Metadata");
                     // int.Parse throws when the attribute is missing or not a number. That is not
                     // an XmlException, so it isn't mapped to SHPConfigurationMismatch.
-                    XmlParser.MetadataValue = int.Parse(xReader.GetAttribute(StringTable.Get(68007)));
+                    XmlParser.m_iVersion = int.Parse(xReader.GetAttribute(StringTable.Get(68007)));
 
-                    // NumberOfLayers
-                    XmlParser.MapLayerCount = MapConverter_ReadIntContent(xReader, "NumberOfLayers");
+                    // NumberOfLayers (the writers put the base layer index, the wizard's selection index, here)
+                    XmlParser.m_iBaseLayerIndex = MapConverter_ReadIntContent(xReader, "NumberOfLayers");
 
                     // Encoding type
-                    XmlParser.EncodingName = MapConverter_ReadStringContent(xReader, "EncodingType");
+                    mEncodingName = MapConverter_ReadStringContent(xReader, "EncodingType");
 
                     xReader.Read();
                     xReader.Read();
@@ -366,25 +371,25 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                         while (xReaderSubTree != null)
                         {
-                            LccXmlLayerDesc cXmlLayerDesc = new LccXmlLayerDesc();
-                            XmlParser.XmlParserLayers.Add(cXmlLayerDesc);
-                            cXmlLayerDesc.XColumn = MapConverter_ReadStringContent(xReaderSubTree, "XColumn");
-                            cXmlLayerDesc.YColumn = MapConverter_ReadStringContent(xReaderSubTree, "YColumn");
+                            LayerConfiguration cXmlLayerDesc = new LayerConfiguration();
+                            XmlParser.m_listLayers.Add(cXmlLayerDesc);
+                            cXmlLayerDesc.m_strFilename = MapConverter_ReadStringContent(xReaderSubTree, "XColumn");
+                            cXmlLayerDesc.m_strName = MapConverter_ReadStringContent(xReaderSubTree, "YColumn");
 
                             xReaderSubTree.ReadToFollowing("LayerType");
                             // Layer type names are matched case-insensitively. An unknown name
                             // throws ArgumentException, which leaves this method.
-                            cXmlLayerDesc.LayerType = (MapLayer.LayerType)(System.Enum.Parse(typeof(MapLayer.LayerType), xReaderSubTree.ReadString(), true));
+                            cXmlLayerDesc.m_layerType = (MapLayer.LayerType)(System.Enum.Parse(typeof(MapLayer.LayerType), xReaderSubTree.ReadString(), true));
 
-                            cXmlLayerDesc.Encoding = GetEncoding(MapConverter_ReadStringContent(xReaderSubTree, "Encoding"));
+                            cXmlLayerDesc.m_encoding = GetEncoding(MapConverter_ReadStringContent(xReaderSubTree, "Encoding"));
                    
                             xReaderSubTree.Read();
 
 
-                            // The layer type decides which block is read: Point reads Columns,
+                            // The layer type decides which block is read: City (point data) reads Columns,
                             // River and Road read Lines, Land and Lake read Polygons. Any other
                             // type uses the name of the next element.
-                            if (MapLayer.LayerType.Point == cXmlLayerDesc.LayerType)
+                            if (MapLayer.LayerType.City == cXmlLayerDesc.m_layerType)
                             {
                                 xReaderSubTree.ReadToFollowing("Columns");
                                 if (xReaderSubTree.NodeType == XmlNodeType.Element)
@@ -392,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     ReadColumnXml(xReaderSubTree, cXmlLayerDesc);
                                 }
                             }
-                            else if (cXmlLayerDesc.LayerType == MapLayer.LayerType.River || cXmlLayerDesc.LayerType == MapLayer.LayerType.Road)
+                            else if (cXmlLayerDesc.m_layerType == MapLayer.LayerType.River || cXmlLayerDesc.m_layerType == MapLayer.LayerType.Road)
                             {
                                 xReaderSubTree.ReadToFollowing("Lines");
                                 if (xReaderSubTree.NodeType == XmlNodeType.Element)
@@ -400,7 +405,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     ReadPolyLineXml(xReaderSubTree, cXmlLayerDesc);
                                 }
                             }
-                            else if (cXmlLayerDesc.LayerType == MapLayer.LayerType.Land || cXmlLayerDesc.LayerType == MapLayer.LayerType.Lake)
+                            else if (cXmlLayerDesc.m_layerType == MapLayer.LayerType.Land || cXmlLayerDesc.m_layerType == MapLayer.LayerType.Lake)
                             {
                                 xReaderSubTree.ReadToFollowing("Polygons");
 
@@ -488,34 +493,34 @@ namespace ElvaRo.WinForms.Charting.Maps
             reader.ReadToFollowing(tagName);
             return reader.ReadString();
         }
-        private static void ReadColumnXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadColumnXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderColumn = xReaderSubTree.ReadSubtree();
-            XmlParserColumns XmlParser = new XmlParserColumns();
-            XmlParser.Read_Config_XML(xReaderColumn);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            PointConfiguration XmlParser = new PointConfiguration();
+            XmlParser.ReadFromXml(xReaderColumn);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderColumn.Close();
         }
 
-        private static void ReadPolyLineXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadPolyLineXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderPolyLine = xReaderSubTree.ReadSubtree();
-            XmlParserPolyLines XmlParser = new XmlParserPolyLines();
-            XmlParser.Read_Config_XML(xReaderPolyLine);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            LineConfiguration XmlParser = new LineConfiguration();
+            XmlParser.ReadFromXml(xReaderPolyLine);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderPolyLine.Close();
         }
 
-        private static void ReadPolygonXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadPolygonXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderPolygon = xReaderSubTree.ReadSubtree();
-            XmlParserPolygons XmlParser = new XmlParserPolygons();
-            XmlParser.Read_Config_XML(xReaderPolygon);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            PolygonConfiguration XmlParser = new PolygonConfiguration();
+            XmlParser.ReadFromXml(xReaderPolygon);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderPolygon.Close();
         }
 
-        private void ConversionDispatcher( LccXmlParser XmlParser )
+        private void ConversionDispatcher( MapConfiguration XmlParser )
         {
             // The parsed configuration is handed to the worker thread. Join runs only when the
             // caller asked for a synchronous conversion.
@@ -597,14 +602,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// </summary>
         private void ConvertLayers(object conversionArguments)
         {
-            MapConversion session = null;
+            ShapefileReader session = null;
             ConversionArguments arguments = (ConversionArguments)conversionArguments;
 
             try
             {
                 // build XY-representation for each selected layer
-                session = new MapConversion();
-                session.BuildRepresentation(arguments.FileNames, arguments.LayerNames, arguments.LayerTypes, null, arguments.EncodingSelectionIndex, arguments.ConfigurationWriter);
+                session = new ShapefileReader();
+                session.ReadFiles(arguments.FileNames, arguments.LayerNames, arguments.LayerTypes, null, arguments.EncodingSelectionIndex, arguments.ConfigurationWriter);
 
                 if (ConversionStateChanged != null)
                 {
@@ -630,10 +635,10 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             catch (Exception e)
             {
-                ChartTools.ShowMessageBox(null, StringTable.Get(67818) + e.Message, StringTable.Get(68210), MessageButtons.OK, MessageIcon.Error);
+                MessageBox.Show(StringTable.Get(67818) + e.Message, StringTable.Get(68210), MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                if (session.OutFile != null)
-                    session.OutFile.Close();
+                if (session != null && session.m_binaryReader != null)
+                    session.m_binaryReader.Close();
 
                 // Failures are reported as Done too. The message box above is the only error
                 // report from this path.
@@ -665,14 +670,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         {
             try
             {
-                LccXmlParser XParser = (LccXmlParser)XmlParser;
-                MapConversion mapConv = new MapConversion();
+                MapConfiguration XParser = (MapConfiguration)XmlParser;
+                ShapefileReader mapConv = new ShapefileReader();
 
                 mFinalResult = ConversionResult.OK;
                 mErrorMessage = "";
 
                 // read the shape files
-                if (!mapConv.Read_SHP(XParser))
+                if (!mapConv.ReadFileAsync(XParser))
                 {
                     // With no shape data, no events are raised and no output file is created.
                     mFinalResult = ConversionResult.SHPFileEmpty;
@@ -693,7 +698,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 mStreamFileName = Path.GetTempFileName();
                 using (Stream outS = File.Create(mStreamFileName))
                 {
-                    Encoder(mapConv, outS, XParser.EncodingName);
+                    Encoder(mapConv, outS, mEncodingName);
 
                     // status event
                     if ( ConversionStateChanged != null )
@@ -719,22 +724,23 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
         }
 
-        private void Encoder(MapConversion session, Stream outFileStream, string encodingName)
+        private void Encoder(ShapefileReader session, Stream outFileStream, string encodingName)
         {
             // One entry per layer, all set to the session's single encoding.
-            System.Text.Encoding[] encodings = new System.Text.Encoding[session.LayerNames.Length];
+            System.Text.Encoding[] encodings = new System.Text.Encoding[session.m_aLayerNames.Length];
             for (int i = 0; i < encodings.Length; i++)
             {
                 // only one encoding allowed
-                encodings[i] = session.Encoding;
+                encodings[i] = session.m_enc;
             }
 
             // The bounds are passed as YMin, YMax, XMin, XMax, and the binary header keeps this
             // order.
-            Encoder(null, outFileStream, encodingName, session.XYArrArr, session.PolygonsArrArr, session.PolylinesArrArr, session.LayerTypes, session.LayerNames, session.IDColumnIndexArr, session.PlotIDIndexArr, new float[] { session.YMin, session.YMax, session.XMin, session.XMax }, encodings);
+            // The population field gives the points' numeric id and the country field their plot id (City.Load reads country, then population).
+            Encoder(null, outFileStream, encodingName, session.m_aPoints, session.m_aAreas, session.m_aLines, session.m_aLayerTypes, session.m_aLayerNames, session.m_aPopulationField, session.m_aPointCountryFieldIndex, new float[] { session.m_fAreaMinY, session.m_fAreaMaxY, session.m_fAreaMinX, session.m_fAreaMaxX }, encodings);
         }
 
-        internal bool Encoder(ContentControl owner, Stream outFileStream, string encodingName, MapConversion.PointItem[][] points, MapConversion.PolygonItem[][] polygons, MapConversion.PolyLineItem[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
+        internal bool Encoder(ContentControl owner, Stream outFileStream, string encodingName, ShapefileReader.SHPPoint[][] points, ShapefileReader.AreaRecord[][] polygons, ShapefileReader.LineRecord[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
         {
             // With no data arrays at all, nothing is written, the result is SHPFileEmpty and false
             // is returned.
@@ -832,7 +838,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
                                 for ( int j = 0; j < pointCount; j++ )
                                 {
-                                    MapConversion.PointItem point = points[i][j];
+                                    ShapefileReader.SHPPoint point = points[i][j];
                                     binWriter.Write( point.Name );                                                // id of each point
 
                                     string plotID = "";
@@ -840,7 +846,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     // An empty string is written, so the record size stays the
                                     // same.
                                     if (0 <= plotIDColumnIndex)
-                                        plotID = encodings[i].GetString(point.RecordValues[plotIDColumnIndex]).Trim();
+                                        plotID = encodings[i].GetString(point.ValuesRaw[plotIDColumnIndex]).Trim();
                                     binWriter.Write(plotID);
 
                                     // bitmap id from the id column
@@ -851,24 +857,24 @@ namespace ElvaRo.WinForms.Charting.Maps
                                         // Invariant culture with no sign allowed. A value that
                                         // doesn't parse leaves 0, and the cast truncates, so
                                         // "1,234.9" becomes 1234.
-                                        double.TryParse(encodings[i].GetString(point.RecordValues[IDColumnIndex]).Trim(), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out idValue);
+                                        double.TryParse(encodings[i].GetString(point.ValuesRaw[IDColumnIndex]).Trim(), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out idValue);
                                         idata = (UInt32)idValue;
                                     }
                                     binWriter.Write(idata);
 
                                     // coordinates of each point
-                                    binWriter.Write((float)point.Location.m_X);
-                                    binWriter.Write((float)point.Location.m_Y);
+                                    binWriter.Write((float)point.Point.m_X);
+                                    binWriter.Write((float)point.Point.m_Y);
 
                                     // Column id k is paired with RecordValues[k], so RecordValues
                                     // must hold at least ColumnIds.Count entries.
-                                    binWriter.Write(point.ColumnIds.Count);
+                                    binWriter.Write(point.Keys.Count);
 
-                                    for (int k = 0; k < point.ColumnIds.Count; k++)
+                                    for (int k = 0; k < point.Keys.Count; k++)
                                     {
-                                        binWriter.Write(point.ColumnIds[k]);
+                                        binWriter.Write(point.Keys[k]);
                                         // write ID value
-                                        string ID = encodings[i].GetString(point.RecordValues[k]).Trim();
+                                        string ID = encodings[i].GetString(point.ValuesRaw[k]).Trim();
                                         binWriter.Write(ID);
                                     }
                                 }
@@ -879,18 +885,18 @@ namespace ElvaRo.WinForms.Charting.Maps
                                 binWriter.Write( polyLines[i].Length );                                           // line count
                                 for ( int j = 0; j < polyLines[i].Length; j++ )
                                 {
-                                    MapConversion.PolyLineItem polyLine = polyLines[i][j];
+                                    ShapefileReader.LineRecord polyLine = polyLines[i][j];
                                     binWriter.Write(polyLine.Name);                                               // line id
 
                                     // x/y minimum /maximum of the line
-                                    binWriter.Write((float)polyLine.Shape.Bounds[0]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[1]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[2]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[3]);
+                                    binWriter.Write((float)polyLine.Polyline.BoundingBox[0]);
+                                    binWriter.Write((float)polyLine.Polyline.BoundingBox[1]);
+                                    binWriter.Write((float)polyLine.Polyline.BoundingBox[2]);
+                                    binWriter.Write((float)polyLine.Polyline.BoundingBox[3]);
 
                                     // Only line records carry this value, between the bounds and
                                     // the part data.
-                                    binWriter.Write(polyLine.Value);
+                                    binWriter.Write(polyLine.Width);
 
                                     WritePolyLine(binWriter, encodings[i], polyLine);
                                 }
@@ -903,14 +909,14 @@ namespace ElvaRo.WinForms.Charting.Maps
                                 
                                 for ( int j = 0; j < polygons[i].Length; j++ )
                                 {
-                                    MapConversion.PolygonItem polygon = polygons[i][j];
+                                    ShapefileReader.AreaRecord polygon = polygons[i][j];
                                     binWriter.Write(polygon.Name);                                    // area name
 
                                     // x/y minimum /maximum of the area
-                                    binWriter.Write((float)polygon.Shape.Bounds[0]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[1]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[2]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[3]);
+                                    binWriter.Write((float)polygon.Polygon.BoundingBox[0]);
+                                    binWriter.Write((float)polygon.Polygon.BoundingBox[1]);
+                                    binWriter.Write((float)polygon.Polygon.BoundingBox[2]);
+                                    binWriter.Write((float)polygon.Polygon.BoundingBox[3]);
 
                                     WritePolygon(binWriter, encodings[i], polygon);
                                 }
@@ -992,7 +998,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 if ( output != null && output.Length != 0 && binArrayOriginalLength > 0 )
                 {
                     // if user wants retry, ...
-                    bool retry = ChartTools.ShowMessageBox(owner, StringTable.Get(79321) + message, caption, MessageButtons.YesNo, MessageIcon.Question) == MessageResult.Yes; 
+                    bool retry = MessageBox.Show(StringTable.Get(79321) + message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes; 
 
                     // Retry loop. A successful save breaks out with OK. A failed save asks again
                     // and loops. Cancelling the file dialog ends with Canceled.
@@ -1015,7 +1021,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             }
                             catch( Exception e2)
                             {
-                                retry = ChartTools.ShowMessageBox(owner, "File saving error.\nError description: " + e2.Message + ".\nDo you want to select a new file location?", "ERROR!", MessageButtons.YesNo, MessageIcon.Question) == MessageResult.Yes; 
+                                retry = MessageBox.Show("File saving error.\nError description: " + e2.Message + ".\nDo you want to select a new file location?", "ERROR!", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes; 
                                 mFinalResult =  ConversionResult.SHPAccessLimited;
                                 mErrorMessage = e2.Message;
                                 continue;
@@ -1030,7 +1036,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 }
                 else
                 {
-                    ChartTools.ShowMessageBox( owner, "File saving error.\nError description: " + e.Message, "File saving error", MessageButtons.OK, MessageIcon.Error );
+                    MessageBox.Show( "File saving error.\nError description: " + e.Message, "File saving error", MessageBoxButtons.OK, MessageBoxIcon.Error );
                     mFinalResult = ConversionResult.SHPFileEmpty;
                 }
             }
@@ -1055,17 +1061,17 @@ namespace ElvaRo.WinForms.Charting.Maps
             outFileStream.Write(data, 0, data.Length);
         }
 
-        private void WritePolyLine(BinaryWriter binWriter, System.Text.Encoding encoding, MapConversion.PolyLineItem polyLine)
+        private void WritePolyLine(BinaryWriter binWriter, System.Text.Encoding encoding, ShapefileReader.LineRecord polyLine)
         {
-            MapConversion.PolyLineShape shape = polyLine.Shape;
-            int partCount = shape.PartCount;
+            ShapefileReader.PolyLine shape = polyLine.Polyline;
+            int partCount = shape.NumParts;
 
             PointDouble2D[][] parts = new PointDouble2D[partCount][];
 
             // Line record layout: part count, column count, each part's point count and points,
             // then the column id and value pairs.
             binWriter.Write(partCount);
-            binWriter.Write(polyLine.ColumnIds.Count);
+            binWriter.Write(polyLine.Keys.Count);
 
             for (int i = 0; i < partCount; i++)
             {
@@ -1093,22 +1099,22 @@ namespace ElvaRo.WinForms.Charting.Maps
 
             // Column id i is paired with RecordValues[i]. The value bytes are decoded with the
             // layer encoding and trimmed.
-            for (int i = 0; i < polyLine.ColumnIds.Count; i++)
+            for (int i = 0; i < polyLine.Keys.Count; i++)
             {
                 // polyline id number
-                binWriter.Write(polyLine.ColumnIds[i]);
+                binWriter.Write(polyLine.Keys[i]);
 
                 // write ID value
-                string ID = encoding.GetString(polyLine.RecordValues[i]).Trim();
+                string ID = encoding.GetString(polyLine.ValuesRaw[i]).Trim();
 
                 binWriter.Write(ID);
             }
         }
 
-        private void WritePolygon(BinaryWriter binWriter, System.Text.Encoding encoding, MapConversion.PolygonItem polygon)
+        private void WritePolygon(BinaryWriter binWriter, System.Text.Encoding encoding, ShapefileReader.AreaRecord polygon)
         {
-            MapConversion.PolygonShape shape = polygon.Shape;
-            int partCount = shape.PartCount;
+            ShapefileReader.Polygon shape = polygon.Polygon;
+            int partCount = shape.NumParts;
 
             PointDouble2D[][] parts = new PointDouble2D[partCount][];
             PointDouble2D[][] triangles = new PointDouble2D[partCount][];
@@ -1186,7 +1192,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // clockwise part count, column count, label x/y, each part's points, each part's
             // triangles, the clockwise part indices, then the column id and value pairs.
             binWriter.Write(clockwiseParts.Count);
-            binWriter.Write(polygon.ColumnIds.Count);
+            binWriter.Write(polygon.Keys.Count);
 
             // fixed label positions for some areas
             if (polygon.Name == StringTable.Get(79774))
@@ -1258,13 +1264,13 @@ namespace ElvaRo.WinForms.Charting.Maps
             for (int i = 0; i < clockwiseParts.Count; i++)
                 binWriter.Write(clockwiseParts[i]);
 
-            for (int i = 0; i < polygon.ColumnIds.Count; i++)
+            for (int i = 0; i < polygon.Keys.Count; i++)
             {
                 // polygon id number
-                binWriter.Write(polygon.ColumnIds[i]);
+                binWriter.Write(polygon.Keys[i]);
 
                 // write ID value
-                string ID = encoding.GetString(polygon.RecordValues[i]).Trim();
+                string ID = encoding.GetString(polygon.ValuesRaw[i]).Trim();
                 binWriter.Write(ID);
             }
         }

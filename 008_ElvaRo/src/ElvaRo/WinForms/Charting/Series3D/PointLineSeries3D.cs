@@ -2009,7 +2009,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         default:
           if (this.m_bIndividualPointColors && m_points != null && 0 <= m_iCursorIndex)
           {
-            return ChartExtensions.ColorToRD(this.m_points[this.m_iCursorIndex].Color);
+            return RenderingDefinitions.ColorRD.FromArgb(ChartTools.ColorToInt(this.m_points[this.m_iCursorIndex].Color)); // the point colour is a WPF Color (016 FromArgb(A, R, G, B))
           }
           if (this.m_pointStyle.m_shapeType == ShapeType.Shape2D)
           {
@@ -2067,7 +2067,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           {
             return m_lineStyle.m_colorRD;
           }
-          return ChartExtensions.ColorToRD(m_points[index].Color);
+          return RenderingDefinitions.ColorRD.FromArgb(ChartTools.ColorToInt(m_points[index].Color));
         case PointsType3D.CompactPointsColor:
           if (m_pointsCompactColored == null)
           {
@@ -2649,7 +2649,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                   "{3}" + delimiterMark +
                   "{4}",
                     ChartTools.DoubleValueToLineCSV(pnt.X, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Y, decimalSeparator), ChartTools.DoubleValueToLineCSV(pnt.Z, decimalSeparator),
-                    ChartTools.whync(pnt.Color), pnt.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    ChartTools.ColorToInt(pnt.Color).ToString(System.Globalization.CultureInfo.InvariantCulture), pnt.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                 sw.WriteLine(lineOfData);
               }
@@ -2868,10 +2868,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
           // recalculation path runs.
           global::ElvaRo.RenderingEngine.DrawData.Dispose(m_legendPointGraphics);
 
-          m_legendPointGraphics = renderingEngine.qodlu(new RenderingDefinitions.PointFloat(x + width / 2, y),
+          m_legendPointGraphics = renderingEngine.MakeShapeDrawData(new RenderingDefinitions.PointFloat(x + width / 2, y), // 016 LightningChart.13 legend point icon
             width,
             height,
-            (gtarq)this.m_pointStyle.m_shape,
+            (ElvaRo.RenderingDefinitions.PointShape3D)this.m_pointStyle.m_shape,
             this.m_material.m_3DMaterial.m_diffuseColor);
         }
 
@@ -2897,7 +2897,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
           m_legendLineGraphics = renderingEngine.MakeLegendIconLineDrawData(width, new PointFloat[] { new PointFloat(x, y), 
           new PointFloat(x + width, y) },
             false, (float)m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
-            (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.natjm,
+            (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_iARGB,
             ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
 
         }
@@ -2995,7 +2995,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         if (count > 3)
         {
           int color = int.Parse(values[3]);
-          point.Color = ChartExtensions.ToColor(RenderingDefinitions.ColorRD.FromArgb(color));
+          point.Color = System.Windows.Media.Color.FromArgb((byte)(color >> 24), (byte)(color >> 16), (byte)(color >> 8), (byte)color); // ARGB int as saved by SaveToCSV (016 FromArgb(color).ToPlatColor())
         }
 
         if (count > 4)

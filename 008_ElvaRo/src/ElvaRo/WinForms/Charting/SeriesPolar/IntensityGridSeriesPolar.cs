@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 
 		private void ConstructInternal()
 		{
-			Title.m_strTitleText = ChartLocalization.GetEnumText(LanguageStrings.LegendItemDefaultTitleIntensityGridPolarSeries);
+			Title.m_strTitleText = Localization.Strings.LegendItemDefaultTitleIntensityGridPolarSeries;
 		}
 
 		[Description("Set subnode owners.")]
@@ -83,7 +83,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			ViewPolar viewPolar = node as ViewPolar;
 			// The axis is resolved from m_iAssignPolarAxisIndex only once, when no axis is
 			// assigned yet and the owner view has active graphics.
-			if (viewPolar != null && m_axisPolar == null && ViewTools.ValidateAngularViewActiveGraphics(m_Chart, false) && m_iAssignPolarAxisIndex >= 0)
+			if (viewPolar != null && m_axisPolar == null && ChartExtensions.IsValid(m_Chart, false) && m_iAssignPolarAxisIndex >= 0)
 			{
 				m_axisPolar = viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
 				result = true;
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				}
 				// The GPU buffer gets the incoming block and its offsets, plus the full grid
 				// dimensions to place it.
-				m_Chart.m_rd.UpdateIntensityBuffer(ref m_objDxIntensityGrid, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
+				m_Chart.m_rd.UpdateIntensityPolarPartialDrawData(ref m_objDxIntensityGrid, data, (uint)angleStart, (uint)amplitudeStart, angleCount, amplitudeCount);
 				InvalidateChart(0u);
 			}
 		}
@@ -192,25 +192,25 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				return;
 			}
-			if (m_arrDataIntensities2Dim == null || !instChanged)
+			if (m_arrDataIntensities2Dim == null || !m_bRenderDataDirty)
 			{
 				return;
 			}
-			instChanged = false;
-			// The GPU buffer is rebuilt from scratch only when data was replaced (instChanged);
+			m_bRenderDataDirty = false;
+			// The GPU buffer is rebuilt from scratch only when data was replaced (m_bRenderDataDirty);
 			// UpdateData patches it in place instead.
-			DisposeHelper.SafeDispose(m_objDxIntensityGrid);
+			ChartExtensions.SafeDispose(m_objDxIntensityGrid);
 			m_objDxIntensityGrid = null;
-			m_Chart.m_rd.CreateIntensityBuffer(ref m_objDxIntensityGrid, m_arrDataIntensities2Dim);
+			m_Chart.m_rd.UpdateIntensityPolarDrawData(ref m_objDxIntensityGrid, m_arrDataIntensities2Dim);
 		}
 
 		internal override void FreeDrawData(bool fts = false)
 		{
 			base.FreeDrawData(fts);
-			DisposeHelper.SafeDispose(m_objDxIntensityGrid);
+			ChartExtensions.SafeDispose(m_objDxIntensityGrid);
 			m_objDxIntensityGrid = null;
 			// Forces MarkChanges to rebuild the buffer after draw data is freed.
-			instChanged = true;
+			m_bRenderDataDirty = true;
 		}
 
 		internal override bool SeriesHasLegendBoxSettings(out string legendBoxName)
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar polarValue = m_axisPolar.CoordToValue(ViewTools.ToPointDouble(coord), false);
+			PointPolar polarValue = m_axisPolar.CoordToValue(coord, false);
 			// Assumes CoordToValue reports the angle in degrees; the range checks work in radians.
 			double angle = polarValue.Angle.DegToRad();
 			double amplitude = polarValue.Amplitude;
@@ -293,7 +293,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				// Splits the cell into triangles and picks the one containing the cursor, with
 				// barycentric weights for its three corners; a negative index means no triangle
 				// was found.
-				ChartTools.GetTriangleInterpolation(angleIndex, nextAmplitudeIndex, nextAngleIndex, amplitudeIndex, (float)cellAngleLow, (float)cellAmplitudeLow, (float)cellAngleLow, (float)cellAmplitudeHigh, (float)cellAngleHigh, (float)cellAmplitudeHigh, (float)cellAngleHigh, (float)cellAmplitudeLow, (float)angle, (float)amplitude, out double weightA, out double weightB, out double weightC, out int iAAngleIndex, out int iBAngleIndex, out int iCAngleIndex, out int iAAmplitudeIndex, out int iBAmplitudeIndex, out int iCAmplitudeIndex);
+				ChartTools.CalculateBarycentricCoeffs(angleIndex, nextAmplitudeIndex, nextAngleIndex, amplitudeIndex, (float)cellAngleLow, (float)cellAmplitudeLow, (float)cellAngleLow, (float)cellAmplitudeHigh, (float)cellAngleHigh, (float)cellAmplitudeHigh, (float)cellAngleHigh, (float)cellAmplitudeLow, (float)angle, (float)amplitude, out double weightA, out double weightB, out double weightC, out int iAAngleIndex, out int iBAngleIndex, out int iCAngleIndex, out int iAAmplitudeIndex, out int iBAmplitudeIndex, out int iCAmplitudeIndex);
 				if (0 <= iAAngleIndex)
 				{
 					double value = weightA * m_arrDataIntensities2Dim[iAAngleIndex, iAAmplitudeIndex] + weightB * m_arrDataIntensities2Dim[iBAngleIndex, iBAmplitudeIndex] + weightC * m_arrDataIntensities2Dim[iCAngleIndex, iCAmplitudeIndex];
@@ -408,8 +408,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				// Replacing the array marks the GPU buffer for a full rebuild on the next
 				// MarkChanges.
 				m_arrDataIntensities2Dim = value;
-				instChanged = true;
-				OnPropertyChanged(this, TransformationUpdateBit.DataVisuals);
+				m_bRenderDataDirty = true;
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 

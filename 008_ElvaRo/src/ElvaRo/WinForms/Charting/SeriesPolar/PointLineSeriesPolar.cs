@@ -25,6 +25,10 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 		internal bool m_bClosedLine;
 		[NonSerialized]
 		private CustomLinePointColoringAndShapingEventHandler m_eventCustomLinePointColoringAndShaping;
+		// The last CustomLinePointColoringAndShaping result, stored by GetCustomLinePointColorsAndShaping (declared in no part; its
+		// only reader, ManipulateLineColorForColorStyle, is in PointLineSeriesPolar.Uncalled.cs).
+		[NonSerialized] internal PointFloat[] m_coordsAndColorSetByUser;
+		[NonSerialized] internal int[] m_colorsSetByUser;
 
 		[Description("Custom line coloring and shaping.")]
 		public event CustomLinePointColoringAndShapingEventHandler CustomLinePointColoringAndShaping
@@ -88,12 +92,12 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				int pointCount = coords.Length;
 				int[] colors = new int[pointCount];
-				PointFloat[] scaledCoords = new PointFloat[pointCount];
+				ElvaRo.WinForms.Charting.PointFloat[] scaledCoords = new ElvaRo.WinForms.Charting.PointFloat[pointCount];
 				// Scaling applies only when the series has an owner view; otherwise coordinates
 				// pass through unscaled.
 				float dpiFactorX = 1f;
 				float dpiFactorY = 1f;
-				if (m_refDxOwnerview != null)
+				if (m_Chart != null)
 				{
 					dpiFactorX = DpiHelper.DpiXFactor;
 					dpiFactorY = DpiHelper.DpiYFactor;
@@ -102,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 				{
 					scaledCoords[i].X = coords[i].X / dpiFactorX;
 					scaledCoords[i].Y = coords[i].Y / dpiFactorY;
-					colors[i] = LineStyle.m_iColorArgb;
+					colors[i] = LineStyle.natjm;
 				}
 				CustomLinePointColoringAndShapingPolarEventArgs customLinePointColoringAndShapingPolarEventArgs = new CustomLinePointColoringAndShapingPolarEventArgs();
 				customLinePointColoringAndShapingPolarEventArgs.CanModifyColors = bAllowManipulateColors;
@@ -136,21 +140,9 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			return null;
 		}
 
-		internal override ColorRD ManipulateLineColorForColorStyle()
-		{
-			ColorRD result;
-			// With the LineStyle colour style and a subscriber, the colour comes from the
-			// handler's last output when CalcColor succeeds; otherwise the base rule applies.
-			if (m_ColorStyle == PolarColorStyle.LineStyle && IsCustomLinePointColorsAndShapingSubscribedTo() && ChartTools.AssignColor(m_coordsAndColorSetByUser, m_colorsSetByUser, m_iLineColorArgb, out result))
-			{
-				return result;
-			}
-			return base.ManipulateLineColorForColorStyle();
-		}
-
 		internal override void ImplDispose(ChartNode chartNode)
 		{
-			ViewPolar viewPolar = (object)m_refOwner as ViewPolar;
+			ViewPolar viewPolar = (object)m_Parent as ViewPolar;
 			if (m_bIsDisposed && viewPolar != null && viewPolar.m_listPolarLineSeries != null)
 			{
 				viewPolar.m_listPolarLineSeries.Remove((PointLineSeriesPolar)(object)chartNode);
@@ -174,7 +166,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_strUnitsText = value;
-				OnPropertyChanged(this);
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -191,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_strLegendBoxValuesFormat = value;
-				OnPropertyChanged(this);
+				ExecPropertyChanged(this, this, 0u, "");
 			}
 		}
 
@@ -227,7 +219,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			set
 			{
 				m_bClosedLine = value;
-				OnPropertyChanged(this, TransformationUpdateBit.DataVisuals);
+				ExecPropertyChanged(this, this, Repaint.Series | Repaint.Data, "");
 			}
 		}
 

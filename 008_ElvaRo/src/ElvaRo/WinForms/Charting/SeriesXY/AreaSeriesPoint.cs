@@ -90,7 +90,7 @@ new PropertyMetadata(0.0));
     private static void PointColorChanged(DependencyObject d,
        DependencyPropertyChangedEventArgs e)
     {
-      (d as AreaSeriesPoint).m_iColor = ((Color)e.NewValue).ToArgb();
+      Color c = (Color)e.NewValue; (d as AreaSeriesPoint).m_iColor = (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;
     }
 
     int IColorPointInt.ColorInt

@@ -27,6 +27,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> nauha; // m_aDDContourLabels1
         [NonSerialized] internal ElvaRo.RenderingEngine.DrawData naugi; // m_ddNodes1
         [NonSerialized] internal int naugr; // m_iVertexStrideSize
+        // The intensity fill's draw data and static surface buffers, under 016's names (016 IntensitySeriesBase; the intensity pass reads them).
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> m_ddIntensity0 = new System.Collections.Generic.List<gtayy>();
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddIntensity1;
+        [NonSerialized] internal System.Collections.Generic.List<gtayy> m_ddIntensityCross0 = new System.Collections.Generic.List<gtayy>();
+        [NonSerialized] internal ElvaRo.RenderingEngine.DrawData m_ddIntensityCross1;
+        [NonSerialized] internal object m_vbStaticSurface0;
+        [NonSerialized] internal object m_vbStaticSurface1;
+        [NonSerialized] internal object m_ibStaticSurface0;
+        [NonSerialized] internal object m_ibStaticSurface1;
+        [NonSerialized] internal object m_ibStaticSurfaceCross0;
+        [NonSerialized] internal object m_ibStaticSurfaceCross1;
+        internal bool m_intensityGridIsTooBig;
         // Grid size and the cursor state (joined from 016's IntensitySeriesBase, "Cursor and rendering state").
         internal int m_iSizeX;
         internal int m_iSizeY;
@@ -49,6 +61,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal LineStyle m_lineStyleWireframe;
         internal ContourLineTypeXY m_contourLineType = ContourLineTypeXY.None;
         internal LineStyle m_contourLineStyle;
+        internal ContourLineLabels m_contourLabelsOptions;
+        internal double m_dFastContourZoneRange = 5;
+        internal bool m_bUseCrossTriangulating;
         internal IntensitySeriesStencil m_intensitySeriesStencil;
         internal int m_staticSurfaceDrawDataType;
 
@@ -234,6 +249,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             m_palette = new ValueRangePalette(this);
             m_lineStyleWireframe = new LineStyle(this);
             m_contourLineStyle = new LineStyle(this);
+            m_contourLabelsOptions = new ContourLineLabels(this);
             m_intensitySeriesStencil = new IntensitySeriesStencil(this);
         }
 
@@ -271,6 +287,58 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         internal virtual void anbbk(double dWindowMinX, double dWindowMaxX, int viewIndex, float fViewSizeX, float fViewSizeY)
         {
+        }
+
+        // From 016 IntensitySeriesBase (the draw-data hooks the intensity pass calls), on 008's names: PagedDrawData = gtayy
+        // (Contains = jdtso), m_activeAxisRange = AxisX.navbu, m_ddWireframe0/m_ddNodes0/m_aDDContourLines0 = naugd/naugh/naugf.
+
+        /// <summary>
+        /// Rebuilds the draw data of the sweep page for the X range and the Y axis segment.
+        /// </summary>
+        internal virtual void RebuildDrawData(double xAxisMin, double xAxisMax, int sweepPageIndex, float graphSegmentTop, float graphSegmentHeight)
+        {
+        }
+
+        /// <summary>
+        /// Returns the page whose axis range holds the active X range; if none does, a page is
+        /// appended to every page list, so one index is valid in each.
+        /// </summary>
+        internal int GetAndAddActivePageIndex()
+        {
+            for (int i = 0; i < m_ddIntensity0.Count; ++i)
+            {
+                if (m_ddIntensity0[i].jdtso(m_axisX.navbu))
+                    return i;
+            }
+            m_ddIntensity0.Add(new gtayy(m_axisX.navbu));
+            m_ddIntensityCross0.Add(new gtayy(m_axisX.navbu));
+            naugd.Add(new gtayy(m_axisX.navbu));
+            naugh.Add(new gtayy(m_axisX.navbu));
+            naugf.Add(new gtayy(m_axisX.navbu));
+            return m_ddIntensity0.Count - 1;
+        }
+
+        /// <summary>
+        /// Rebuilds the draw data of the additive and subtractive stencil areas.
+        /// </summary>
+        internal void InvalidateStencil()
+        {
+            if (m_intensitySeriesStencil == null)
+                return;
+            foreach (var area in m_intensitySeriesStencil.m_listAdditiveStencilData)
+                area.ProcessStencil();
+            foreach (var area in m_intensitySeriesStencil.m_listSubtractiveStencilData)
+                area.ProcessStencil();
+        }
+
+        /// <summary>
+        /// True when the fill or the contour lines are drawn by the intensity effect: paletted or
+        /// toned fill, or the fast contour zones.
+        /// </summary>
+        internal bool NeedsAnEffect()
+        {
+            return m_fillStyle == IntensityFillStyle.Paletted || m_fillStyle == IntensityFillStyle.Toned
+                || m_contourLineType == ContourLineTypeXY.FastColorZones || m_contourLineType == ContourLineTypeXY.FastPalettedZones;
         }
     }
 }

@@ -84,7 +84,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 			{
 				throw new ObjectDisposedException(global::gtbbp.ljpln(14377), global::gtbbp.ljpln(14440));
 			}
-			jswhr(value, invalidateChart: false);
+			SetLockedBlocks(value);
 			ExecPropertyChanged(this, this, 32, "");
 		}
 	}
@@ -174,7 +174,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	/// <returns>Return how many old points were removed because of memory management.</returns>
 	public int AddPoints(double[,] data, bool invalidateChart)
 	{
-		return jswhu(data, invalidateChart);
+		return AddBlock(data, invalidateChart);
 	}
 
 	/// <summary>
@@ -240,7 +240,7 @@ public class LiteLineSeries : BlockSeriesBase<double[,]>, ILevelTriggable, ISing
 	/// <param name="compactMemory">Whether to compact data memory, may decelerate operation.</param>
 	public void DeletePointsBeforeX(double xValue, bool compactMemory = true)
 	{
-		jswhx(xValue, compactMemory);
+		RemoveFromHead(xValue, uwnvz(xValue), compactMemory);
 	}
 
 	internal override double uwnvv(double minX, double maxX, float width)

@@ -76,6 +76,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int mouseStartX { get { return m_iMouseXClick; } }
         internal int mouseStartY { get { return m_iMouseYClick; } }
         internal InteractionState interactStateExit { get { return m_eInteractionPrev; } set { m_eInteractionPrev = value; } }
+        // Set by IVisible.SetVisible on a hidden-to-visible change (declared in no part; read by nothing).
+        [NonSerialized] internal bool becameVisible;
         internal bool m_bSendInteractionEvents { get { return m_bFireUserInteractiveEvent; } }
 
         /// <summary>018's name (in the series joined from it) for ExecPropertyChanged(this, this, flags, info).</summary>
@@ -1284,7 +1286,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // consumer must reset it.
             if (this.m_eInteraction != this.interactStateExit)
             {
-                this.interactStateChange = true;
+                this.m_bFireUserInteractiveEvent = true;
             }
 
             return triggered;
@@ -1524,7 +1526,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // Arrow shapes depend on the line style and are rebuilt at once.
                     if (this is FreeformPointLineSeries)
                     {
-                        ((FreeformPointLineSeries)this).CreateArrows();
+                        ((FreeformPointLineSeries)this).p_updateLineStyleCustomizationStatus();
                     }
                 }
                 else if (origin is Fill)
@@ -1567,13 +1569,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // earlier are lost.
                     if (sender == barSeries.m_fill)
                     {
-                        foreach (var itm in barSeries.m_segmentedColorStyle.m_colorList)
+                        foreach (var itm in barSeries.m_drawHelper.m_listBarFills)
                         {
                             itm.Dispose();
                         }
-                        for (int i = 0; i < barSeries.m_segmentedColorStyle.m_colorList.Count; ++i)
+                        for (int i = 0; i < barSeries.m_drawHelper.m_listBarFills.Count; ++i)
                         {
-                            barSeries.m_segmentedColorStyle.m_colorList[i] = new Fill((IChartNode)barSeries.m_fill);
+                            barSeries.m_drawHelper.m_listBarFills[i] = new Fill((IChartNode)barSeries.m_fill);
                         }
                         changes |= (uint)NotifyPropertyFlags.InvalidateData;
                         changes |= (uint)NotifyPropertyFlags.InteractionBreak;

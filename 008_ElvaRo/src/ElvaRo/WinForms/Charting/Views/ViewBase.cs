@@ -601,8 +601,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 bool bTitleFound = false;
                 // The update counter is set to -1 while highlights change, and the saved value is
                 // put back afterwards.
-                int iUpdateCounter = this.m_Chart.m_updateCounter;
-                this.m_Chart.m_updateCounter = -1;
+                int iUpdateCounter = this.m_Chart.lmtgx;
+                this.m_Chart.lmtgx = -1;
                 legendBox.nvjii = false;
 
                 while (interiorObjects.MoveNext())
@@ -642,7 +642,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         legendBox.InvokeSeriesTitleEvent(bIsHighlighted, item);
                 }
 
-                this.m_Chart.m_updateCounter = iUpdateCounter;
+                this.m_Chart.lmtgx = iUpdateCounter;
 
                 if (bTitleFound)
                 {
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // The counter is raised for the whole dispatch and lowered after it under the same
                 // lock, so render requests made during dispatch can be held back.
-                this.m_Chart.m_updateCounter++;
+                this.m_Chart.lmtgx++;
             }
 
             // Remove reference to user interactive object if it is not being interacted anymore.
@@ -912,7 +912,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
             lock (this.m_Chart.m_renderingStateLock)
             {
-                this.m_Chart.m_updateCounter--;
+                this.m_Chart.lmtgx--;
             }
 
             if (bDevicehandled)
@@ -1020,7 +1020,7 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 // A redraw is requested only when no render is pending or no update is in
                 // progress.
-                bOnSeriesUpdate = this.m_Chart.lmtcq == 0 || !(this.m_Chart.m_updateCounter > 0);
+                bOnSeriesUpdate = this.m_Chart.lmtcq == 0 || !(this.m_Chart.lmtgx > 0);
             }
 
             if (bOnSeriesUpdate || (ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.lmtfp))

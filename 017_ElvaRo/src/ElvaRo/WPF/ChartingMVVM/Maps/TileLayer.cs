@@ -489,6 +489,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             owner.InvalidateChart(0, null);
         }
 
+        // Joined from 016 Maps/TileLayer.cs HasLicenseData (the chart draws a tile layer and its credit only with a key).
+        internal bool HasLicenseData() {
+            return !string.IsNullOrEmpty(m_strHEREApiKey);
+        }
+
         /// <summary>
         /// Gets or sets ApiKey from HERE map provider.
         /// </summary>

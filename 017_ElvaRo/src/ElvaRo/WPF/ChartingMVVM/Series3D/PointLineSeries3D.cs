@@ -1894,7 +1894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region Data cursor
 
-        PointDouble3D IDataCursor<PointDouble3D>.SolveNearestPoint(PointFloat mousePos, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
+        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(PointFloat mousePos, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
         {
             nearestCoord = PointFloat.NaN;
             distance = float.MaxValue;

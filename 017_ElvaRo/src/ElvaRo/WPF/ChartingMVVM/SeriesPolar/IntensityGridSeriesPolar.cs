@@ -279,7 +279,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 		[global::System.NonSerialized]
 		internal int m_iCursorAmplitudeIndex;
 
-		PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.RenderingDefinitions.PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestCoord, out float distance)
+		// The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+		// engine point, so the interface member converts at the boundary (RDConv) and calls it.
+		PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
+		{
+			ElvaRo.RenderingDefinitions.PointFloat nearestRD;
+			PointDouble3D result = FindNearestSourcePointRD(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(position), cursor, out nearestRD, out score);
+			nearest = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(nearestRD);
+			return result;
+		}
+		private PointDouble3D FindNearestSourcePointRD(ElvaRo.RenderingDefinitions.PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestCoord, out float distance)
 		{
 			// Outputs and cursor indices start as a miss (NaN point, maximum distance, index -1),
 			// so every early return reports no hit.

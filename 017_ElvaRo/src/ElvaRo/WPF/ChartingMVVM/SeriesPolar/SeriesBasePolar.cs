@@ -685,10 +685,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         }
 
 
+        // The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+        // engine point, so the interface member converts at the boundary (RDConv) and calls it.
+        PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat nearestRD;
+            PointDouble3D result = FindNearestSourcePointRD(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(position), cursor, out nearestRD, out score);
+            nearest = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(nearestRD);
+            return result;
+        }
         /// <summary>
         /// Used by the data cursor class.
         /// </summary>
-        PointDouble3D IDataCursor<PointDouble3D>.findNearestSourcePoint(RenderingDefinitions.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
+        private PointDouble3D FindNearestSourcePointRD(RenderingDefinitions.PointFloat ptScreenLocationParam, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat ptNearestPixelLocation, out float fMouseCursorToNearestPointDistanceInPixels)
         {
             // The pixel location starts as NaN, and the returned data point stays NaN unless a
             // candidate is found.

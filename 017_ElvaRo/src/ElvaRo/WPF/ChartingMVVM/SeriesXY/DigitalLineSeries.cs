@@ -166,8 +166,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public Int64 AddBits(uint[] data, bool invalidateChart)
         {
             // The stored bit count is always a whole number of words, 32 per uint, taken from the
-            // total word count that mtzst returns.
-            int dataArrayCount = mtzst(data, invalidateChart);
+            // total word count that AddDataBlock returns.
+            int dataArrayCount = AddDataBlock(data, invalidateChart);
             m_lActualBitCount = dataArrayCount * 32L;
 
             UpdatePointCountBindableProperty();// Update dependency property
@@ -343,16 +343,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal override void UpdatePointCountBindableProperty()
         {
             SetValue(BitCountProperty, m_lActualBitCount);
-        }
-
-        internal override void mueij()
-        {
-            SetCurrentValue(DigitsProperty, m_blocks);
-        }
-
-        internal override void mueik()
-        {
-            SetValue(FirstSampleTimeStampProperty, m_dFirstSampleTimeStamp);
         }
 
         #region QRenderable realization
@@ -831,7 +821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             bufferIndex = indexInBuffer = -1;
             int dataArrayIndex = m_iStartBlockIndexForAllData;
-            int lastDataArrayIndex = (dataArrayIndex + mtzpy - 1) % m_iBlockCapacity;
+            int lastDataArrayIndex = (dataArrayIndex + m_iBlocksInUseCount - 1) % m_iBlockCapacity;
             if (lastDataArrayIndex < dataArrayIndex)
             {
 
@@ -904,8 +894,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void muahu(double isMinX, double isMaxX, int segIndex, int drawPass)
         {
-            mtzrm = true;
-            if (mtzpy < 1)
+            m_bRenderingDataPacked = true;
+            if (m_iBlocksInUseCount < 1)
                 return;
 
             int middleX = (int)m_axisX.mtyav((isMinX + isMaxX) / 2d, false);
@@ -931,8 +921,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if ((m_aBinPoints == null) || (m_iCachedWidth != width) || (double.IsNaN(m_dCachedStep)) || ((double.NegativeInfinity < pixelStep) && (pixelStep < -6)))
             {
                 m_iCachedWidth = width;
-                mtzsg(width);
-                mtzrl = true;
+                UpdateBinSize(width);
+                m_bRefreshAllDDFromBlocks = true;
                 m_iCachedEndDataArrayIndex = -1;
                 m_dCachedStep = newStep;
                 m_dLastDrawnX = double.MinValue;
@@ -962,21 +952,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // If the visible range ends before the first stored entry, the data has been shifted
             // out from under the cache and it must be rebuilt.
             bool isShiftedData = isMaxX <= m_aBinPoints[m_iBinStartIndexForAllData, 0];
-            mtzrl |= ((width != mtzqw) || (m_axisX.m_enumScrollMode != mtzqx) || ((m_axisX.m_bReversed != mtzqy)) || isShiftedData);
+            m_bRefreshAllDDFromBlocks |= ((width != m_fLastAvailableWidth) || (m_axisX.m_enumScrollMode != m_lastXAxisScrollMode) || ((m_axisX.m_bReversed != m_bLastXAxisReverseStatus)) || isShiftedData);
 
             // On the second draw pass of segment 0, a range that lies wholly left of both the
             // scroll position and the last drawn X has already been drawn, so the update is
             // skipped.
-            bool skipUpdate = mtzrl == false && drawPass == 2 && segIndex == 0 && isMaxX < m_axisX.m_dScrollPos && isMaxX < m_dLastDrawnX;
+            bool skipUpdate = m_bRefreshAllDDFromBlocks == false && drawPass == 2 && segIndex == 0 && isMaxX < m_axisX.m_dScrollPos && isMaxX < m_dLastDrawnX;
 
-            if (skipUpdate == false && (mtzrt || mtzrl))
+            if (skipUpdate == false && (m_bPointsAddedSinceCursorResolverFullUpdate || m_bRefreshAllDDFromBlocks))
             {
-                mtzqw = width;
-                mtzqx = m_axisX.m_enumScrollMode;
-                mtzqy = m_axisX.m_bReversed;
+                m_fLastAvailableWidth = width;
+                m_lastXAxisScrollMode = m_axisX.m_enumScrollMode;
+                m_bLastXAxisReverseStatus = m_axisX.m_bReversed;
 
-                mtzrh = isMinX;
-                mtzri = isMaxX;
+                m_dPrevUpdateXMin = isMinX;
+                m_dPrevUpdateXMax = isMaxX;
 
                 int curIndex = m_iCachedEndDataArrayIndex;
                 int indexInBuffer = m_iCachedEndIndexInBuffer;
@@ -989,12 +979,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bool restart = 0 <= m_iCachedEndDataArrayIndex;
                 if (restart == true)
                 {
-                    int nearest = mueja(isMinX);
+                    int nearest = mjlpw(isMinX);
                     if (0 <= nearest && isMinX < m_aBinPoints[nearest, 0] && m_dFirstSampleTimeStamp <= isMinX)
                         restart = false;
                 }
 
-                if ((restart == false) || (mtzrl == true))
+                if ((restart == false) || (m_bRefreshAllDDFromBlocks == true))
                 {
                     ResetDigitalState();
 
@@ -1186,8 +1176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_iCachedEndIndexInBuffer = endIndexInBuffer;
                     m_iCachedEndBitIndex = endIndexOfSampleInBuffer;
                     m_bCachedLastBit = prevBit;
-                    mtzrt = false;
-                    mtzrl = false;
+                    m_bPointsAddedSinceCursorResolverFullUpdate = false;
+                    m_bRefreshAllDDFromBlocks = false;
                 }
             }
 
@@ -1198,17 +1188,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_axisX.m_bReversed == true)
             {
                 m_dXFactor = -m_dXFactor;
-                mtzqz = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                m_fEdgeHorizontal = m_axisX.m_activeAxisRange.DrawRectangle.Right;
             }
             else
             {
-                mtzqz = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                m_fEdgeHorizontal = m_axisX.m_activeAxisRange.DrawRectangle.Left;
             }
 
             float viewTop2, viewHeight;
             m_axisY.GetGraphSegmentTopAndHeight(out viewTop2, out viewHeight);
             m_dYFactor = -viewHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
-            mtzra = viewTop2;
+            m_fEdgeVertical = viewTop2;
 
             if (m_axisY.m_bReversed == true)
             {
@@ -1216,7 +1206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                mtzra += viewHeight;
+                m_fEdgeVertical += viewHeight;
             }
 
             // mtzqs is set to the last written slot, wrapping to the last row when writing ended
@@ -1235,10 +1225,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             //indicate we have drawn last added data
-            mtzsh(isMinX);
+            UpdateStartIndexAndColumnCount(isMinX);
 
             //Try to detect if no points can be drawn ->this helps for ScrollMode::Scope
-            if (isMaxX < m_aBinPoints[mtzqd, 0])
+            if (isMaxX < m_aBinPoints[m_iDrawStartIndex, 0])
                 m_iBinCountToRender = 0;//not drawable
             // If the newest entry ends before the visible range, nothing can be drawn.
             if (m_aBinPoints[m_iBinIndexActive, 2] < isMinX)
@@ -1411,7 +1401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // and Y values.
             if (m_chart != null && m_axisX != null && m_axisY != null && 0 < m_iActualPointCount && m_axisX.CoordToValue(x, out xValue, false, useDIP) && m_axisY.CoordToValue(y, out yValue))
             {
-                int index = mueja(xValue);
+                int index = mjlpw(xValue);
                 if (index < 0)
                     return false;
 
@@ -1440,7 +1430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     //circular
                     if (index < 0 && m_bBinDataWrapped)
                         index = m_iBinMaxIndex;
-                    if (mtzqd <= index)
+                    if (m_iDrawStartIndex <= index)
                     {
                         double left0 = m_aBinPoints[index, 0];
                         top = m_aBinPoints[index, 1] + m_dOffset;

@@ -3394,7 +3394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return minDistClosestPoint;
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.GetNearestDataPoint(PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat coord, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor owner, out PointFloat pxPositionNearestShape, out float distance)
 		{
 			distance = float.MaxValue;
 			// Tracking disabled, a hidden series or an empty series gives NaN results and a

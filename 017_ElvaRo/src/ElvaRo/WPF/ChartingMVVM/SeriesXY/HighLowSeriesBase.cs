@@ -2648,13 +2648,22 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return m_lineStyleLow.m_color;
         }
 
+        // The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+        // engine point, so the interface member converts at the boundary (RDConv) and calls it.
+        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat nearestRD;
+            PointDouble2D result = FindNearestSourcePointRD(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(position), cursor, out nearestRD, out score);
+            nearest = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(nearestRD);
+            return result;
+        }
         /// <summary>
         /// Data cursor solve. It returns a NaN point when the position has no section or viewport,
         /// when it lies outside the data in the cursor direction, or when muejx reports true for
         /// the snapped position. Otherwise it returns axis values of the snapped position on the
         /// nearer of the low and high lines.
         /// </summary>
-        PointDouble2D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>.muehy(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat snappedPosition, out float distance)
+        private PointDouble2D FindNearestSourcePointRD(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat snappedPosition, out float distance)
         {
             distance = float.MaxValue;
             snappedPosition = new ElvaRo.RenderingDefinitions.PointFloat(float.NaN, float.NaN);

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="invalidateChart">True: appended data is displayed. False: view redraw must be triggered later by invoking InvalidateChart.</param>
     public Int32 AddPoints(Double[,] data, Boolean invalidateChart)
     {
-      return this.mtzst(data, invalidateChart);
+      return this.AddDataBlock(data, invalidateChart);
     }
 
     /// <summary>
@@ -334,11 +334,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     internal override void UpdatePointCountBindableProperty()
     {
       this.SetValue(PointCountProperty, this.m_iActualPointCount);
-    }
-
-    internal override void mueij()
-    {
-      this.SetCurrentValue(PointsProperty, this.m_blocks);
     }
 
     /// <summary>Calculates the number of points per pixel within the given x range, stores it (at least 1) in mtzrb and returns it.</summary>
@@ -596,10 +591,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var count = this.GetBlockLength(this.m_iStartBlockIndexForAllData);
       // When mtzrm is set, the counters mtzqj and mtzqi are shifted down by the row count of the
       // first block.
-      if (this.mtzrm)
+      if (this.m_bRenderingDataPacked)
       {
-        this.mtzqj -= count;
-        this.mtzqi -= count;
+        this.m_iLastXIndexOfHigh -= count;
+        this.m_iLastXIndexOfLow -= count;
       }
 
       return count;
@@ -631,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // Resuming a pixel column left unfinished by the previous call: the x positions of the
       // carried-over min and max are restored from row mtzqs of mtzqp. Which stored x belongs to
       // the minimum is decided by comparing yMin with column 1.
-      if (!this.m_segmentCompleted && !double.IsNaN(this.mtzqn))
+      if (!this.m_segmentCompleted && !double.IsNaN(this.m_dNextXMaxOnResample))
       {
         if (yMin == this.m_aBinPoints[this.m_iBinIndexActive, 1])
         {
@@ -644,20 +639,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           yMaxX = this.m_aBinPoints[this.m_iBinIndexActive, 0];
         }
 
-        pixelStartX = this.mtzqn - xPerPixel;
+        pixelStartX = this.m_dNextXMaxOnResample - xPerPixel;
       }
       else
       {
         // mtzqn is the x where the next pixel column starts; NaN means no column has been opened
         // yet, so the first sample opens one.
-        if (double.IsNaN(this.mtzqn))
+        if (double.IsNaN(this.m_dNextXMaxOnResample))
         {
           pixelStartX = this.GetSeriesXFromIndex(index);
-          this.mtzqn = pixelStartX + xPerPixel;
+          this.m_dNextXMaxOnResample = pixelStartX + xPerPixel;
         }
         else
         {
-          pixelStartX = this.mtzqn - xPerPixel;
+          pixelStartX = this.m_dNextXMaxOnResample - xPerPixel;
         }
 
         if (yMinIndex == index)
@@ -680,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         this.m_segmentStartX = pixelStartX;
         this.m_segmentEndX = pixelStartX;
-        if (0 <= this.mtzrn)
+        if (0 <= this.m_iLinePreviousUpdateLastSampleIndex)
         {
           segmentIndex++;
           if (lastSegmentIndex < segmentIndex)
@@ -691,14 +686,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       dataEnded = false;
-      this.mtzqk = this.m_iPointsPerPixel;
+      this.m_iRemainingPointCountInBin = this.m_iPointsPerPixel;
       // Each pass collects the y minimum and maximum of the samples in one pixel column. A column
       // is emitted through mtzsf when a sample reaches the boundary mtzqn.
       while (index < this.m_iActualPointCount && !dataEnded)
       {
         var found = false;
         PointDouble2D point = default;
-        while (this.TryGetPoint(index, ref this.mtzqf, ref this.mtzqg, out point))
+        while (this.TryGetPoint(index, ref this.m_iStartBlockIndexForReader, ref this.m_iIndexToBlockStartForReader, out point))
         {
           var y = point.m_Y;
           if (yMax < y)
@@ -715,15 +710,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           }
 
           this.m_segmentEndX = point.m_X;
-          if (this.mtzqn <= point.m_X)
+          if (this.m_dNextXMaxOnResample <= point.m_X)
           {
-            this.mtzqn += xPerPixel;
+            this.m_dNextXMaxOnResample += xPerPixel;
             pixelStartX = point.m_X;
             // A gap wider than one pixel would leave the boundary behind the data, so it jumps to
             // one pixel past the current sample instead of stepping.
-            if (this.mtzqn <= pixelStartX)
+            if (this.m_dNextXMaxOnResample <= pixelStartX)
             {
-              this.mtzqn = pixelStartX + xPerPixel;
+              this.m_dNextXMaxOnResample = pixelStartX + xPerPixel;
             }
 
             found = true;
@@ -741,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         this.UpdateBinPointsAndIncreaseIndex(ref segmentIndex, this.m_segmentStartX, this.m_segmentEndX, lastSegmentIndex, yMaxX, yMax, yMinX, yMin, false);
-        this.mtzrn = index;
+        this.m_iLinePreviousUpdateLastSampleIndex = index;
         // An unfinished column is remembered so the next call continues it through the branch
         // above.
         this.m_segmentCompleted = found;
@@ -752,14 +747,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           pixelStartX = x;
           yMaxX = (yMinX = x);
           yMinIndex = (yMaxIndex = index);
-          if (this.mtzqn < pixelStartX)
+          if (this.m_dNextXMaxOnResample < pixelStartX)
           {
-            this.mtzqn = pixelStartX + xPerPixel;
+            this.m_dNextXMaxOnResample = pixelStartX + xPerPixel;
           }
 
           this.m_segmentStartX = pixelStartX;
           this.m_segmentEndX = pixelStartX;
-          this.mtzqk = 0;
+          this.m_iRemainingPointCountInBin = 0;
           // The new column already starts past endX, so it is emitted as a single point and the
           // scan stops.
           if (endX < pixelStartX)
@@ -773,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
 
       // The trailing return reports whether any sample was consumed.
-      this.mtzqk = this.mtzqu - 1;
+      this.m_iRemainingPointCountInBin = this.naubp - 1;
       return startIndex != index;
     }
 
@@ -782,7 +777,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       base.muahu(xMin, xMax, firstIndex, lastIndex, ref colors, ref coordinates, ref points, ref blockCoordinates, ref blockPointCoordinates, ref blockPoints, pointCount, fullUpdate, renderData, highlighted, seriesIndex, visible);
       // When mtzrm is set, the blocks are not handed over. Otherwise the block array itself is
       // passed for drawing, and the flat point array is cleared.
-      if (this.mtzrm)
+      if (this.m_bRenderingDataPacked)
       {
         blockCoordinates[seriesIndex] = null;
         blockPointCoordinates[seriesIndex] = null;
@@ -828,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       var blockStartIndex = this.m_aSampleIndex[blockIndex] + indexInBlock;
       for (var index = startIndex; index <= endIndex; index++)
       {
-        if (this.mueil(index, ref blockIndex, ref blockStartIndex, out var y))
+        if (this.FindPointBlock(index, ref blockIndex, ref blockStartIndex, out var y))
         {
           // With ignoreZeros, y values exactly equal to 0.0 are skipped.
           if (!ignoreZeros || y != 0.0)
@@ -860,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         xMin = this.m_blocks[this.m_iStartBlockIndexForAllData][0, 0];
         // The last live block in the ring. Example: first block 6, 3 live blocks, ring size 8
         // gives (6 + 3 - 1) % 8 = 0.
-        var lastBlockIndex = (this.m_iStartBlockIndexForAllData + this.mtzpy - 1) % this.m_iBlockCapacity;
+        var lastBlockIndex = (this.m_iStartBlockIndexForAllData + this.m_iBlocksInUseCount - 1) % this.m_iBlockCapacity;
         xMax = this.m_blocks[lastBlockIndex][this.m_blocks[lastBlockIndex].GetLength(0) - 1, 0];
         return true;
       }

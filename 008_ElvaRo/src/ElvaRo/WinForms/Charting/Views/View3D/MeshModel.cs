@@ -1523,7 +1523,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_Chart.lmtbs.CreatePickRay(refPos.ToVector2());
+            var pickRay = m_Chart.lmtbs.CreatePickRay(new Vector2(refPos.X, refPos.Y));
 
             var r = this.IsPositionOver(
                 (int)refPos.X,
@@ -1563,7 +1563,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // The ray is stored, so the parameterless IsPositionOver overload can test the same
             // ray later.
             this.m_pickRay = pickRay;
-            bool result = InteractiveDeviceStateChanged(eventArgs, eventType, mouseOverStatus, true, false, false);
+            bool result = ProcessUserInteraction(eventArgs, eventType, mouseOverStatus, true, false, false); // 016 InteractiveDeviceStateChanged
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
@@ -1607,7 +1607,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             m_yAxis.World3DCoordToValue(p.Y),
                             m_zAxis.World3DCoordToValue(p.Z));
 
-                        m_Chart.RaiseChartEvent(TriangleTraced, this, e);
+                        m_Chart.RaiseChartEvent(TriangleTraced, new object[] { this, e }); // 016 RaiseEvent(TriangleTraced, this, e)
                     }
                 }
             }
@@ -1660,7 +1660,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 distance = hitDistance;
                 // A highlighted model looks different while hovered, so its draw data has to be
                 // rebuilt.
-                if (m_mouseHighlight != MouseHighlight.None)
+                if (m_mouseHighlight != Highlight.None)
                 {
                     m_bIsDrawDataDirty = true;
                 }

@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         internal override void ImplDispose(ChartNode node)
         {
-            if (mtqxf && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPolygons != null)
+            if (m_bIsDisposed && m_Parent != null && m_Parent.Chart != null && m_Parent.Chart.m_view3D.m_listPolygons != null)
             {
                 m_Parent.Chart.m_view3D.m_listPolygons.Remove(((Polygon3D)node));
             }
@@ -578,14 +578,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             int colorArgb = m_material.m_3DMaterial.m_diffuseColor.ToArgb();
-            RenderingEngineBase.xwbyz materialParams = new RenderingEngineBase.xwbyz();
-            materialParams.mtsqk = m_material.m_3DMaterial.mtsqk;
-            materialParams.cwyhl = m_material.m_3DMaterial.m_diffuseColor;
-            materialParams.cwyhm = m_material.m_3DMaterial.m_emissiveColor;
-            materialParams.cwyho = m_material.m_3DMaterial.m_specularColor;
-            materialParams.cwyhn = (float)m_material.SpecularPower;
-            mtqyh = m_Chart.m_rd.mudwx(vertices, colorArgb, materialParams, out mtyzm);
-            mtzaj = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            // 016 Polygon3D.RebuildDrawData: the material values are copied into the draw data.
+            RenderingEngineBase.Material materialParams = new RenderingEngineBase.Material();
+            materialParams.m_ambientColor = m_material.m_3DMaterial.m_ambientColor;
+            materialParams.m_diffuseColor = m_material.m_3DMaterial.m_diffuseColor;
+            materialParams.m_emissiveColor = m_material.m_3DMaterial.m_emissiveColor;
+            materialParams.m_specularColor = m_material.m_3DMaterial.m_specularColor;
+            materialParams.m_fSpecularPower = (float)m_material.SpecularPower;
+            mtqyh = m_Chart.m_rd.MakePolygon3DDrawData(vertices, colorArgb, materialParams, out mtyzm);
+            m_transparencyRenderpass = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles; // 016 m_bRequireOrderingOfTriangles
             mtyin = false;
         }
         private void UpdateLocalPoints(View3DBase view)
@@ -756,7 +757,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            m_Chart.m_rd.mttgz(mtqyh, ref natwi, ref m_hitTestPositions, ref m_hitTestNormals);
+            m_Chart.m_rd.UpdatePolygon3DMousePoints(mtqyh, ref natwi, ref m_hitTestPositions, ref m_hitTestNormals);
         }
         /// <summary>
         /// Material values are read into the render call when the mesh is built, so a change
@@ -832,9 +833,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 return false;
             }
-            if (jjkrh.mttkf(m_Chart, false))
+            if (ChartExtensions.IsValid(m_Chart, false)) // 016 IsValidRef(false)
             {
-                if (m_Chart.m_rd != null && m_Chart.m_rd.mueaz(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
+                if (m_Chart.m_rd != null && m_Chart.m_rd.IsPositionOverDrawData(mtqyh, x, y, ray, m_hitTestPositions, m_hitTestNormals, out distance, out hitPoint, false))
                 {
                     return true;
                 }
@@ -844,17 +845,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
         PointDouble3D ElvaRo.WinForms.Charting.DataCursor.IDataCursor<PointDouble3D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat position, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestPosition, out float distanceSquared)
         {
-            nearestPosition = ElvaRo.RenderingDefinitions.PointFloat.NaN;
+            nearestPosition = ElvaRo.WinForms.Charting.PointFloat.NaN;
             distanceSquared = float.MaxValue;
-            // A polygon with no points, a hidden one, or one with tracking off returns mtwtl. A
+            // A polygon with no points, a hidden one, or one with tracking off returns NaN. A
             // miss further down returns a NaN point instead.
             if (m_iPointCount < 1 || !m_bVisible || !m_bEnableCursorTracking)
             {
-                return PointDouble3D.mtwtl;
+                return PointDouble3D.NaN; // 016 returns NaN here
             }
 
             View3D owner = m_Parent as View3D;
-            Ray ray = m_Chart.lmtbs.CreatePickRay(jjkrh.mtrcv(position));
+            Ray ray = m_Chart.lmtbs.CreatePickRay(new Vector2(position.X, position.Y));
             float distance;
             Vector3 hitPoint;
             if (mtyxx((int)position.X, (int)position.Y, ray, out distance, out hitPoint))

@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             if ( m_Chart != null ) {
 
-                this.SetControlSize();
+                this.CalcCameraProjectionScaling(); // 016 UpdateAspectRatio(): the aspect ratio affects the margins
             }
         }
 
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             {
                 foreach (VolumeModel obj in m_listVolumeModels)
                 {
-                    obj.m_bUseOrderedList = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+                    obj.m_transparencyRenderpass = obj.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
                 }
             }
 

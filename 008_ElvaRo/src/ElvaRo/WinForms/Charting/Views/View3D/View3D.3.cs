@@ -191,9 +191,9 @@ using ElvaRo.Common.InternalEnums;
       {
         b.tibwj = points as IList<SeriesPoint3D>;                
       }
-      else if(points as IList<PointLineSeries3D.ycncm> != null)
+      else if(points as IList<PointLineSeries3D.SortedPoint> != null)
       {
-        b.tibwk = points as IList<PointLineSeries3D.ycncm>;                
+        b.tibwk = points as IList<PointLineSeries3D.SortedPoint>;                
       }
       else if(points as IList<SeriesPointCompact3D> != null)
       {
@@ -259,7 +259,7 @@ using ElvaRo.Common.InternalEnums;
       if (series as PointLineSeries3D != null)
       {
         PointLineSeries3D l = series as PointLineSeries3D;
-        b.tibwn = l.illcq();
+        b.tibwn = l.IsBreakingEnabled(); // 016 IsDataBreakingEnabled
         if (b.tibwn)
         {
           b.tibwo = l.m_dataBreaking.m_bNaNValue;
@@ -315,9 +315,9 @@ using ElvaRo.Common.InternalEnums;
     /// <param name="series">Target series.</param>
     /// <param name="points">Points.</param>
     /// <returns>Converted points.</returns>
-    internal PointInt[] dgndx(SeriesBase3D series, List<PointLineSeries3D.ycncm> points)
+    internal PointInt[] dgndx(SeriesBase3D series, List<PointLineSeries3D.SortedPoint> points)
     {
-      return this.dgndw<PointLineSeries3D.ycncm>(series, points);
+      return this.dgndw<PointLineSeries3D.SortedPoint>(series, points);
     }
 
     /// <summary>

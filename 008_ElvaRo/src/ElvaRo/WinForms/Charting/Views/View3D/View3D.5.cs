@@ -45,7 +45,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             if (item is Rectangle3D rectangle3D)
             {
-                rectangle3D.HandleDeviceEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
+                rectangle3D.GenerateMouseEvent(eventArguments, UserInteractiveDeviceEventType.ButtonDown, m_pickRay, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown);
                 if (rectangle3D.m_eInteraction != UserInteractiveObject.InteractionState.Idle && m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == null)
                 {
                     m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = rectangle3D;

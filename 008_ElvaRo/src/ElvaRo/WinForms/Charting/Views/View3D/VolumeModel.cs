@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     [Serializable]
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
     [Description("Volume model.")]
-    public class VolumeModel : HighlightingItemBase
+    public class VolumeModel : TransparencyRenderItem // 016 VolumeModel's base: LanneRen.c2 and View3D.2 read its transparency mode
     {
         public VolumeModel() : base()
         {
@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // Without a chart, the data waits until something else triggers a redraw.
                 if (this.m_Chart != null)
                 {
-                    this.m_Chart.InvalidateVisual();
+                    this.m_Chart.Invalidate(); // the WinForms control's repaint request (WPF InvalidateVisual)
                 }
             }
             else
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             };
             m_samplingRateOptions.ChangeParentChartNode(this);
 
-            m_rayFunction = ElvaRo.WinForms.Charting.RayFunction.Isosurface;
+            m_rayFunction = RayFunction.Isosurface;
             m_modelMatrixOutOfDate = true;
             // The slice count stays at int.MaxValue until data is loaded, so it must not be used
             // before a load.
@@ -800,7 +800,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
 
         public static readonly DependencyProperty RayFunctionProperty =
-           DependencyProperty.Register("RayFunction", typeof(RayFunction), typeof(VolumeModel), new PropertyMetadata(ElvaRo.WinForms.Charting.RayFunction.Isosurface,
+           DependencyProperty.Register("RayFunction", typeof(RayFunction), typeof(VolumeModel), new PropertyMetadata(RayFunction.Isosurface,
            new PropertyChangedCallback(OnRayFunctionPropertyChanged)));
 
         private void SetRayFunction(RayFunction value)
@@ -851,7 +851,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_brightness == value) return;
             model.m_brightness = value;
-            if (model.m_brightness.owner != model)
+            if (model.m_brightness.m_Parent != model)
                 model.m_brightness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -886,7 +886,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_darkness == value) return;
             model.m_darkness = value;
-            if (model.m_darkness.owner != model)
+            if (model.m_darkness.m_Parent != model)
                 model.m_darkness.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -921,7 +921,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_sliceRange == value) return;
             model.m_sliceRange = value;
-            if (model.m_sliceRange.owner != model)
+            if (model.m_sliceRange.m_Parent != model)
                 model.m_sliceRange.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -956,7 +956,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_ColorRangeToClip == value) return;
             model.m_ColorRangeToClip = value;
-            if (model.m_ColorRangeToClip.owner != model)
+            if (model.m_ColorRangeToClip.m_Parent != model)
                 model.ColorRangeToClip.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -1023,7 +1023,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Do not repeat an assignment. When properties are bound with each other could cause an infinite loop.
             if (model.m_threshold == value) return;
             model.m_threshold = value;
-            if (model.m_threshold.owner != model)
+            if (model.m_threshold.m_Parent != model)
                 model.m_threshold.ChangeParentChartNode(model);
 
             model.m_modelMatrixOutOfDate = true;
@@ -1276,7 +1276,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal RangeRGB m_threshold;
         internal RangeRGB m_ColorRangeToClip;
         internal SamplingRateOptions m_samplingRateOptions;
-        internal RayFunction m_rayFunction = ElvaRo.WinForms.Charting.RayFunction.Isosurface;
+        internal RayFunction m_rayFunction = RayFunction.Isosurface;
         internal bool m_imgOutOfDate = true;
         internal float m_opacity;
         internal float m_smoothness;
@@ -1542,7 +1542,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // The engine tests the shader's volume data, so picking reflects the rendered voxels,
             // not just the bounding box.
-            if (m_Chart.m_rd.CheckIfRayHit3DVolume(m_shader, x, y, transformedRay, null, null, out distanceInt, true))
+            if (m_Chart.m_rd.IsMouseOverVolumeData(m_shader, x, y, transformedRay, null, null, out distanceInt, true)) // 016 IsMouseOverVolumeData, same arguments
             {
                 distance = distanceInt;
                 return true;

@@ -147,12 +147,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         /// Render data points from several point-line series to the off-screen buffer.
         /// </summary>
         /// <param name="seriesCollection"></param>
-        /// <returns>Returns NoRenderingDevice if the rendering device is not available.</returns>
+        /// <returns>Returns Ok without drawing when the rendering device is not available (016 RenderSeriesList).</returns>
         internal PersistentRenderingResult RenderSeries(List<PointLineSeriesBase> seriesCollection)
         {
             // A null machine passes this check; the owner-view test below then decides the result.
             if ( m_Chart != null && m_Chart.lmtfr != LightningChart.dgjsz.phltk)
-                return PersistentRenderingResult.NoRenderingDevice;
+                return PersistentRenderingResult.Ok;
 
             var result = PersistentRenderingResult.Ok;
             try {

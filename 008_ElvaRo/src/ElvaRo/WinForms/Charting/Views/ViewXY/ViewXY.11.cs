@@ -324,7 +324,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// Free zoom/pan draw data
 			if (m_zoomPanOptions != null)
 			{
-				m_zoomPanOptions.FreeDrawData();
+				m_zoomPanOptions.RecreateObjects();
 			}
 
 			if (m_listCursors != null)
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 			m_dataCursor?.FreeDrawData(m_rrLast);
 
-			ClearSegmentationData(m_rrLast == FreeDrawDataReason.EngineChanged);
+			UpdateDataCursorState(m_rrLast == FreeDrawDataReason.EngineChanged);
 			// The base class is freed last, after every XY-specific resource.
 			base.FreeDrawData();
 		}
@@ -731,7 +731,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (m_listAnnotations != null) m_listAnnotations.DisposeAndClear();
 				if (m_zoomPanOptions != null) m_zoomPanOptions.Dispose();
 
-				// Map items in natrm are taken off the map's rendering queue before the map itself
+				// Map items in natrm are handed back to the map (which frees their geometry) before the map itself
 				// is disposed.
 				if (m_map != null && natrm != null)
 				{
@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						{
 							foreach (MapItem item in items)
 							{
-								m_map.RenderingQueueRemove(item);
+								m_map.sqrzy(item);
 							}
 						}
 					}
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (m_listMousedXAxisTitles != null) m_listMousedXAxisTitles.DisposeAllAndClear();
 				if (m_listMousedYAxisTitles != null) m_listMousedYAxisTitles.DisposeAllAndClear();
 				if (m_listPolygonSeriesTitles != null) m_listPolygonSeriesTitles.DisposeAllAndClear();
-				if (m_arrPersistentGraphics != null) m_arrPersistentGraphics.DisposeAllAndClear();
+				if (m_listSeriesTitles != null) m_listSeriesTitles.DisposeAllAndClear();
 
 				if (natqk != null) natqk.Dispose();
 				if (natql != null) natql.Dispose();
@@ -773,9 +773,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				if (m_listImageLayers != null) m_listImageLayers.DisposeAndClear();
 			}
 
-			// Segmentation data is cleared on both paths. Every field is then set to null, so any
+			// The data cursor's items are disposed on both paths. Every field is then set to null, so any
 			// later access finds null instead of disposed objects.
-			ClearSegmentationData(disposing);
+			UpdateDataCursorState(disposing);
 
 			m_listBandTitles = null;
 			m_listMousedXAxisTitles = null;
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			m_map = null;
 			m_zoomPanOptions = null;
 			m_zoomingInfo = null;
-			m_arrPersistentGraphics = null;
+			m_listSeriesTitles = null;
 			natqk = null;
 			natql = null;
 			natqm = null;
@@ -821,10 +821,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		{
 
 			// Renderers
-			m_listPolygonSeriesTitles = new List<PersistentGraphics>(50);
-			m_listMousedYAxisTitles = new List<PersistentGraphics>(50);
-			m_listMousedXAxisTitles = new List<PersistentGraphics>(50);
-			m_listBandTitles = new List<PersistentGraphics>(50);
+			m_listPolygonSeriesTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+			m_listMousedYAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+			m_listMousedXAxisTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
+			m_listBandTitles = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>(50);
 			natre = new List<PersistentSeriesRenderingLayerBase>();
 			natqw = true;
 

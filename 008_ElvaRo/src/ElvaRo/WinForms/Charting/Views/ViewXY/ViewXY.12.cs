@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 						// instance are freed.
 						if((object)notation.m_axisY == sender)
 						{
-							notation.FreeDrawData(true);
+							notation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 				}
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					{
 						if((object)notation.m_axisX == sender)
 						{
-							notation.FreeDrawData(true);
+							notation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 				}
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			{
                 if(ChartExtensions.IsValid(m_Chart, false))
                 {
-                    m_Chart.m_needsFillGraphReCalc = true;
+                    m_Chart.lmtjv = true;
                 }
 			}
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 natqj = m_axisLayout.m_listYAxisSegments.Count;
                 if (ChartExtensions.IsValid(m_Chart, false))
 				{
-                    m_Chart.RefreshFromVolatileDrawData(false);
+                    m_Chart.FreeAllDrawData(false);
 				}
 			}
 
@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 && ChartExtensions.IsValid(m_Chart, false)
                 )
 			{
-				m_Chart.m_needsFillGraphReCalc = true;
+				m_Chart.lmtjv = true;
 			}
 
 			// The parent is notified last, with this view as sender, after all local caches have

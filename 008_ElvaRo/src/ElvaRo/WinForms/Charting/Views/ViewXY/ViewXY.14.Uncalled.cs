@@ -14,28 +14,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 public partial class ViewXY : View2D
 {
-        /// <summary>
-        /// Inspect a change in scale breaks and exit as true if found.
-        /// </summary>
-        /// <returns></returns>
-        internal bool AxisXlistItemAdded()
-        {
-            if (m_listXAxes != null)
-            {
-                for (int i = 0; i < m_listXAxes.Count; i++)
-                {
-                    // Only the first axis whose user scale break count changed is synced per call.
-                    // Any other changed axes are picked up on later calls.
-                    if (m_listXAxes[i].m_listScaleBreaksFromUser != null && (m_listXAxes[i].m_listScaleBreaksFromUser.Count != m_listXAxes[i].m_iScaleBreaksCount))
-                    {
-                        m_listXAxes[i].m_iScaleBreaksCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
-                        return true;
-                    }
-                }
-            }
-
-            return false;
-        }
 // Session 9 (G38): PreUpdatedEvent and InvalidateAllGpuData override View2D's empty virtuals, which nothing calls (bodies on names declared
 // nowhere); the two StartBuildingRectAnglesYOffsetsScaleFactors bodies below are the first commit's, replaced in ViewXY.14.cs by 016
 // ViewXY.12's CalculateXAxisHeights / CalculateYAxisWidths (method-level join; the chart calls them as nihrv/nihrw).

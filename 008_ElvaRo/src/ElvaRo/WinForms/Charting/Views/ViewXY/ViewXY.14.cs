@@ -344,6 +344,31 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return new Padding();
         }
 
+        // Back from ViewXY.14.Uncalled.cs (session 9): the chart calls it as nihrx() (LanneRen.19:642) where 016 LanneRen.13:300 calls
+        // XAxisScaleBreakCountChanged(), which has this body.
+        /// <summary>
+        /// Inspect a change in scale breaks and exit as true if found.
+        /// </summary>
+        /// <returns></returns>
+        internal bool AxisXlistItemAdded()
+        {
+            if (m_listXAxes != null)
+            {
+                for (int i = 0; i < m_listXAxes.Count; i++)
+                {
+                    // Only the first axis whose user scale break count changed is synced per call.
+                    // Any other changed axes are picked up on later calls.
+                    if (m_listXAxes[i].m_listScaleBreaksFromUser != null && (m_listXAxes[i].m_listScaleBreaksFromUser.Count != m_listXAxes[i].m_iScaleBreaksCount))
+                    {
+                        m_listXAxes[i].m_iScaleBreaksCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
+                        return true;
+                    }
+                }
+            }
+
+            return false;
+        }
+
         #endregion
 
         #region public methods

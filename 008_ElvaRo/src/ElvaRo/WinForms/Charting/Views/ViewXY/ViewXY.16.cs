@@ -841,9 +841,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
                     if (m_Padding != value) {
                         m_Padding = value;
                         // The per-side padding fields take the AutoPadding values only for a
-                        // NORMAL chart whose axis layout auto-adjusts margins. In every other case
+                        // XY chart (ActiveView.ViewXY) whose axis layout auto-adjusts margins. In every other case
                         // they are zero, while AutoPadding itself still keeps the clamped value.
-                        if (m_Chart.m_chartType == ChartType.NORMAL && m_Chart.m_viewXY.m_axisLayout.m_bAutoAdjustMargins) {
+                        if (m_Chart.m_chartType == ActiveView.ViewXY && m_Chart.m_viewXY.m_axisLayout.m_bAutoAdjustMargins) {
                             m_iPaddingLeft = m_Padding.Left;
                             m_iPaddingRight = m_Padding.Right;
                             m_iPaddingTop = m_Padding.Top;

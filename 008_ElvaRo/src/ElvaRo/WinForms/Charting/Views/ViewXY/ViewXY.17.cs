@@ -339,12 +339,26 @@ public partial class ViewXY : View2D
    }
    icgfn();
   }
+  // 016 ZoomPanOptions.IsZoomingAroundOrigin under the caller's name (ViewXY.9 CalculateAspectRatio; declared in no 008/011 piece):
+  // true only for the three About...ZoomOrigin modes.
+  internal bool UseFixedOrigin()
+  {
+   switch (m_rectangleZoomMode)
+   {
+    case RectangleZoomMode.AboutXYZoomOrigin:
+    case RectangleZoomMode.AboutXAxisZoomOrigin:
+    case RectangleZoomMode.AboutYAxisZoomOrigin:
+     return true;
+    default:
+     return false;
+   }
+  }
   internal void icgfn()
   {
    // Checks only for a conflict and reports it. A one-directional rectangle zoom cannot preserve a
    // locked aspect ratio, so an informational message is raised when a target for the message
    // exists. The mode itself is not changed.
-   if (m_aspectRatio != null && m_aspectRatio.m_aspectRatio != AspectRatio.Off)
+   if (m_aspectRatio != null && m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off)
    {
     switch (m_rectangleZoomMode)
     {

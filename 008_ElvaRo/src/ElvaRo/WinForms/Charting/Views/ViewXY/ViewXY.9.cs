@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
 
             // Called for its effect; the returned value is not used here.
-            UpdateGraphAreaPixelData();
+            anabg();
 
             RectangleZoomMode mode = m_zoomPanOptions.m_rectangleZoomMode;
             bool limit = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             base.HandleMarginsChanged();
             natqy = GetGraphSegmentInfo();
-            natrb = UpdateGraphAreaPixelData();
+            natrb = anabg();
             this.natqo = true;
         }
         protected virtual void HandlePaddingChange()

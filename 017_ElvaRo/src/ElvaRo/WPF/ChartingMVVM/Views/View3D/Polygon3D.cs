@@ -842,7 +842,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             return false;
         }
-        PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
+        // The data cursor hands this flavour's PointFloat (IDataCursor, as DataCursorXY/Polar/Smith call it); the search below works on the
+        // engine point, so the interface member converts at the boundary (RDConv) and calls it.
+        PointDouble3D ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat nearestRD;
+            PointDouble3D result = FindNearestSourcePointRD(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(position), cursor, out nearestRD, out score);
+            nearest = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(nearestRD);
+            return result;
+        }
+        private PointDouble3D FindNearestSourcePointRD(ElvaRo.RenderingDefinitions.PointFloat position, ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor cursor, out ElvaRo.RenderingDefinitions.PointFloat nearestPosition, out float distanceSquared)
         {
             nearestPosition = ElvaRo.RenderingDefinitions.PointFloat.NaN;
             distanceSquared = float.MaxValue;

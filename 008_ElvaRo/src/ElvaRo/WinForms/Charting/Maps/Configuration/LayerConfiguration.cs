@@ -1,0 +1,26 @@
+// LayerConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/LayerConfiguration.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+using System.Text;
+
+namespace ElvaRo.WinForms.Charting.Maps.Configuration
+{
+    /// <summary>
+    /// Settings of one map layer: its file, name, layer type and the text encoding used to read it,
+    /// UTF-8 by default.
+    /// </summary>
+    internal class LayerConfiguration
+    {
+        internal string m_strFilename;
+        internal string m_strName;
+        internal ItemConfigurationBase m_layerData;
+
+        internal MapLayer.LayerType m_layerType = MapLayer.LayerType.Other;
+
+        internal Encoding m_encoding = Encoding.UTF8;
+
+        #region Constructors
+        public LayerConfiguration()
+        {
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,38 @@
+// LineConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/LineConfiguration.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+using System.Xml;
+
+namespace ElvaRo.WinForms.Charting.Maps.Configuration
+{
+    /// <summary>
+    /// Line item settings. -1 marks a value that was not read.
+    /// </summary>
+    internal class LineConfiguration : ItemConfigurationBase
+    {
+
+        internal int m_iColor = -1;
+
+        internal int m_iPopulationFieldIndex = -1;
+
+        internal int m_iCountryFieldIndex = -1;
+
+        internal int m_iLineStrokeWidthField = -1;
+
+        public LineConfiguration()
+        {
+        }
+
+        /// <summary>
+        /// Elements must appear in this order; the reader is closed at the end, so it cannot be
+        /// used after this call.
+        /// </summary>
+        internal void ReadFromXml(XmlReader xml)
+        {
+            m_iColor = ReadXmlNodeValueAsInt(xml, "color");
+            m_iNameFieldIndex = ReadXmlNodeValueAsInt(xml, "namefield");
+            m_iCountryFieldIndex = ReadXmlNodeValueAsInt(xml, "countryfield");
+            m_iLineStrokeWidthField = ReadXmlNodeValueAsInt(xml, "linestrokewidth");
+            ReadFields(xml);
+            xml.Close();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// MapConfiguration: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Configuration/MapConfiguration.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+using System.Collections.Generic;
+
+namespace ElvaRo.WinForms.Charting.Maps.Configuration
+{
+    /// <summary>
+    /// Map settings with its list of layers. Version and base layer index stay -1 until set.
+    /// </summary>
+    internal class MapConfiguration
+    {
+        internal string m_strFileName;
+        internal string m_strDescription;
+
+        internal int m_iVersion = -1;
+        internal int m_iBaseLayerIndex = -1;
+
+        internal List<LayerConfiguration> m_listLayers = new List<LayerConfiguration>();
+
+
+        public MapConfiguration()
+        {
+        }
+    }
+}

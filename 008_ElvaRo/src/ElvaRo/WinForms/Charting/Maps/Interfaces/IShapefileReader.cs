@@ -1,0 +1,16 @@
+// IShapefileReader: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Interfaces/IShapefileReader.cs (the 016 flavour's copy; 008 holds none, 011's ShapeFileReader.cs is a rewrite on types no part declares) for MapConverter's shape-file conversion.
+using System.Collections.Generic;
+using System.Text;
+
+namespace ElvaRo.WinForms.Charting.Maps.Interfaces
+{
+    internal interface IShapefileReader
+    {
+        List<SHPRecord> ReadDBFData(string file);
+
+        /// <summary>
+        /// Settable per reader, so one reader's encoding choice does not affect another.
+        /// </summary>
+        Encoding TextEncoding { get; set; }
+    }
+}

@@ -1,0 +1,163 @@
+// Joined from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.19.cs (first commit): UpdateAspectRatioAxisRanges and
+// DrawMapTileLayers, under the names this flavour's Direct3D frame calls them (LightningChart.12 amxuv, LightningChart.3:
+// `amxvn()` returning whether an axis range changed, `amxvo(bool above)`; declared in no 017/018 piece). They stand in
+// 016 in the same order, right after MakeClipAreasDrawData/VerifyCoord (here amxvi/amxvj), as the scrambled names do.
+using System;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WPF.ChartingMVVM.Axes;
+using ElvaRo.WPF.ChartingMVVM.Maps;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
+using static ElvaRo.WPF.ChartingMVVM.Views.View2D;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart
+    {
+        private bool amxvn()
+        {
+            if (m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_aspectRatio != null)
+            {
+                AspectRatioOptions aspectRatioOptions = m_viewXY.m_zoomPanOptions.m_aspectRatio;
+                if (aspectRatioOptions.m_aspectRatio != ViewAspectRatio.Off &&
+                    0 <= aspectRatioOptions.m_iXAxisIndex && aspectRatioOptions.m_iXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0) &&
+                    0 <= aspectRatioOptions.m_iYAxisIndex && aspectRatioOptions.m_iYAxisIndex < (m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0))
+                {
+                    AxisX axisX = m_viewXY.m_listXAxes[aspectRatioOptions.m_iXAxisIndex];
+                    AxisY axisY = m_viewXY.m_listYAxes[aspectRatioOptions.m_iYAxisIndex];
+                    double dYMidLatitude = (axisY.m_dMaximum + axisY.m_dMinimum) / 2.0;
+
+                    // calculate one pixel aspect ratio of the client
+                    double xWPerPixel = ((double)(m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2.0)) /
+                        ((double)(m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2.0));
+
+                    // calculate aspect ratio
+                    if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.Manual)
+                        xWPerPixel = aspectRatioOptions.m_dManualAspectRatioWH * xWPerPixel;
+                    else if (aspectRatioOptions.m_aspectRatio == ViewAspectRatio.AutoLatitude)
+                        xWPerPixel = Map.NormalizeByLatitude(xWPerPixel, dYMidLatitude);
+
+                    // calculate new axis ranges
+                    double dLenX = axisX.m_dMaximum - axisX.m_dMinimum;
+                    double dLenY = axisY.m_dMaximum - axisY.m_dMinimum;
+                    double dXMid = (axisX.m_dMaximum + axisX.m_dMinimum) / 2.0;
+                    double dYLenIfXWasAdjusted = dLenX;
+                    double dXLenIfYWasAdjusted = dLenY;
+
+                    Map map = m_viewXY.m_map;
+
+                    bool bMapZoomOutForce = (map != null && map.m_mapType != Map.MapType.Off && map.m_bZoomOut);
+
+                    if ((m_viewXY.ZoomPanState == ZoomPanState2D.Panning || axisY.m_enumMouseActionState == AxisXYBase.AxisAction.DraggingAxis) || bMapZoomOutForce)
+                    {
+                        // zoom or pan w/handle : apply aspect ratio to the biggest limit so that the 
+                        // view always kind of stays inside the proposed range.
+                        if (map != null)
+                        {
+                            if (bMapZoomOutForce)
+                            {
+                                dYLenIfXWasAdjusted = dLenX;
+                                dXLenIfYWasAdjusted = dLenY;
+                                map.m_bZoomOut = false;
+                            }
+                            else if (xWPerPixel < 1.0)
+                                dXLenIfYWasAdjusted = dLenX / xWPerPixel;
+                            else
+                                dYLenIfXWasAdjusted = dLenY * xWPerPixel;
+                        }
+                    }
+                    else // between above 2 special cases, adjust smaller limit
+                        if (Math.Abs(m_iLastWidthOnAspectRatio - m_iClientSizeW) < Math.Abs(m_iLastHeightOnAspectRatio - m_iClientSizeH))
+                            dXLenIfYWasAdjusted = dLenX / xWPerPixel;
+                        else
+                            dYLenIfXWasAdjusted = dLenY * xWPerPixel;
+                    m_iLastWidthOnAspectRatio = m_iClientSizeW;
+                    m_iLastHeightOnAspectRatio = m_iClientSizeH;
+
+                    bool bXToBeChanged = axisX.m_dMaximum != dXMid + dYLenIfXWasAdjusted / 2.0 || axisX.m_dMinimum != dXMid - dYLenIfXWasAdjusted / 2.0;
+                    bool bYToBeChanged = axisY.m_dMaximum != dYMidLatitude + dXLenIfYWasAdjusted / 2.0 || axisY.m_dMinimum != dYMidLatitude - dXLenIfYWasAdjusted / 2.0;
+
+                    // assign new values to axis ranges
+                    if (bXToBeChanged)
+                    {
+                        axisX.FreeDrawData();
+                        axisX.m_dMaximum = dXMid + dYLenIfXWasAdjusted / 2.0;
+                        axisX.m_dMinimum = dXMid - dYLenIfXWasAdjusted / 2.0;
+                        axisX.SetCurrentValue(AxisX.MaximumProperty, axisX.m_dMaximum);
+                        axisX.SetCurrentValue(AxisX.MinimumProperty, axisX.m_dMinimum);
+                    }
+
+                    if (bYToBeChanged)
+                    {
+                        axisY.FreeDrawData();
+                        axisY.m_dMaximum = dYMidLatitude + dXLenIfYWasAdjusted / 2.0;
+                        axisY.m_dMinimum = dYMidLatitude - dXLenIfYWasAdjusted / 2.0;
+                    }
+
+                    bool bEventResultX = false;
+                    if (bXToBeChanged)
+                        axisX.RaiseRangeChangedEvent(ref bEventResultX);
+                    bool bEventResultY = false;
+                    if (bYToBeChanged)
+                        axisY.RaiseRangeChangedEvent(ref bEventResultY);
+                    return bEventResultX | bEventResultY;
+                }
+            }
+            return false;
+        }
+
+        private void amxvo(bool bAbove)
+        {
+            if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null && m_viewXY.m_map.m_listTileLayers.Count > 0)
+            {
+                TextureAddress addrU = TextureAddress.Wrap;
+                TextureAddress addrV = TextureAddress.Wrap;
+
+                bool bSamplerChanged = false;
+                if (m_rd.SupportGettingSamplerState())
+                {
+                    addrU = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressU);
+                    addrV = (TextureAddress)m_rd.GetSamplerState(0, SamplerState.AddressV);
+                    bSamplerChanged = true;
+                }
+                m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Clamp);
+                m_rd.SetSamplerState(0, SamplerState.AddressV, TextureAddress.Clamp);
+
+                m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+
+                object handle = m_rd.LoadEffect(EffectFlags.BlurEffect, null);
+
+                m_rd.CurrentEffectSet(handle);
+                m_rd.CurrentEffectSetTechnique("MultiplyAlpha");
+                foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (tileLayer.m_bVisible && tileLayer.m_bAboveVectorMap == bAbove && tileLayer.HasLicenseData())
+                    {
+                        bool bUseAlpha = tileLayer.m_iAlphaLevel < 255;
+                        if (bUseAlpha)
+                        {
+                            m_rd.CurrentEffectBegin();
+                            m_rd.CurrentEffectSetValue("AlphaFactor", tileLayer.m_iAlphaLevel / 255f);
+                            m_rd.CurrentEffectCommitChanges();
+                            m_rd.CurrentEffectBeginPass(0);
+                        }
+
+                        tileLayer.Draw(true);
+
+                        if (bUseAlpha)
+                        {
+                            m_rd.CurrentEffectEndPass();
+                            m_rd.CurrentEffectEnd();
+                        }
+                    }
+                }
+
+                if (bSamplerChanged)
+                {
+                    m_rd.SetSamplerState(0, SamplerState.AddressU, addrU);
+                    m_rd.SetSamplerState(0, SamplerState.AddressV, addrV);
+                }
+            }
+        }
+    }
+}
