@@ -26,6 +26,7 @@ using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 using tasio = ElvaRo.RenderingDefinitions.GradientFillPoint;
 using tasip = ElvaRo.RenderingDefinitions.Shape;
 using tasjr = ElvaRo.RenderingDefinitions.PointFloatColored;
+using taslp = ElvaRo.SvgNet.SvgGraphics; // the SVG writer: the core's SvgGraphics (016 RenderDeviceGDIPlus m_graphicsSVG, the same calls)
 using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
 using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 using GradientFillPoint = ElvaRo.WPF.ChartingMVVM.GradientFillPoint;
@@ -304,7 +305,7 @@ internal class GdiRenderer : IDisposable
 
       case ElvaRo.Common.InternalEnums.Destination.FileSVG:
         {
-          string content = m_vectorWriter.amvsq();
+          string content = m_vectorWriter.WriteSVGString();
           using (StreamWriter writer = File.CreateText(m_outputPath))
           {
             writer.Write(content);
@@ -457,12 +458,12 @@ internal class GdiRenderer : IDisposable
     {
       if (m_includeClipPath != null && 0 < m_includeClipPath.PointCount)
       {
-        m_vectorWriter.angjr(m_includeClipPath, CombineMode.Intersect);
+        m_vectorWriter.SetClip(m_includeClipPath, CombineMode.Intersect);
       }
 
       if (m_excludeClipPath != null && 0 < m_excludeClipPath.PointCount)
       {
-        m_vectorWriter.angjr(m_excludeClipPath, CombineMode.Exclude);
+        m_vectorWriter.SetClip(m_excludeClipPath, CombineMode.Exclude);
       }
     }
   }
@@ -482,7 +483,7 @@ internal class GdiRenderer : IDisposable
     SetClipRect(m_clipRect);
     if (m_vectorWriter != null)
     {
-      m_vectorWriter.amvvu();
+      m_vectorWriter.ResetExcludePath();
     }
   }
 
@@ -633,17 +634,17 @@ internal class GdiRenderer : IDisposable
               else if (useWriter)
               {
                 Bitmap image = (Bitmap)primitive.Picture;
-                Matrix saved = m_vectorWriter.amvsf;
+                Matrix saved = m_vectorWriter.Transform;
                 float offsetX = saved.OffsetX;
                 float offsetY = saved.OffsetY;
-                m_vectorWriter.amvsf = new Matrix();
-                m_vectorWriter.angir(-primitive.Thickness);
-                m_vectorWriter.angip(
+                m_vectorWriter.Transform = new Matrix();
+                m_vectorWriter.RotateTransform(-primitive.Thickness);
+                m_vectorWriter.TranslateTransform(
                   primitive.Points[i].X + offsetX - image.Width / 2,
                   primitive.Points[i].Y + offsetY - image.Height / 2,
                   MatrixOrder.Append);
-                m_vectorWriter.amvwe(image);
-                m_vectorWriter.amvsf = saved;
+                m_vectorWriter.DrawBitmap(image);
+                m_vectorWriter.Transform = saved;
               }
             }
 
@@ -676,7 +677,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjh(brush, x, y, primitive.ScaleX, primitive.ScaleY);
+                  m_vectorWriter.FillEllipse(brush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
               }
 
@@ -697,7 +698,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjh(pointBrush, x, y, primitive.ScaleX, primitive.ScaleY);
+                  m_vectorWriter.FillEllipse(pointBrush, x, y, primitive.ScaleX, primitive.ScaleY);
                 }
               }
 
@@ -726,7 +727,7 @@ internal class GdiRenderer : IDisposable
                   }
                   else if (useWriter)
                   {
-                    m_vectorWriter.amxun(primitive.StrokePen, start, end);
+                    m_vectorWriter.DrawLine(primitive.StrokePen, start, end);
                   }
                 }
               }
@@ -754,7 +755,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.amxun(primitive.StrokePen, start, end);
+                  m_vectorWriter.DrawLine(primitive.StrokePen, start, end);
                 }
               }
 
@@ -793,7 +794,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angiu(primitive.StrokePen, chunk);
+                  m_vectorWriter.DrawLines(primitive.StrokePen, chunk);
                 }
               }
             }
@@ -812,7 +813,7 @@ internal class GdiRenderer : IDisposable
               }
               else if (useWriter)
               {
-                m_vectorWriter.angiu(primitive.StrokePen, line);
+                m_vectorWriter.DrawLines(primitive.StrokePen, line);
               }
             }
 
@@ -839,7 +840,7 @@ internal class GdiRenderer : IDisposable
                   }
                   else if (useWriter)
                   {
-                    m_vectorWriter.angje(rectBrush, rect);
+                    m_vectorWriter.FillRectangle(rectBrush, rect);
                   }
                 }
                 else if (useGraphics)
@@ -848,7 +849,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angje(primitive.FillBrush, rect);
+                  m_vectorWriter.FillRectangle(primitive.FillBrush, rect);
                 }
               }
             }
@@ -878,7 +879,7 @@ internal class GdiRenderer : IDisposable
                   }
                   else if (useWriter)
                   {
-                    m_vectorWriter.angjg(triangleBrush, triangle);
+                    m_vectorWriter.FillPolygon(triangleBrush, triangle);
                   }
                 }
                 else if (useGraphics)
@@ -887,7 +888,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjg(primitive.FillBrush, triangle);
+                  m_vectorWriter.FillPolygon(primitive.FillBrush, triangle);
                 }
               }
 
@@ -901,7 +902,7 @@ internal class GdiRenderer : IDisposable
             }
             else if (useWriter)
             {
-              m_vectorWriter.angjg(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.Points));
+              m_vectorWriter.FillPolygon(primitive.FillBrush, ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<PointF>(primitive.Points));
             }
 
             break;
@@ -935,7 +936,7 @@ internal class GdiRenderer : IDisposable
                   }
                   else if (useWriter)
                   {
-                    m_vectorWriter.angjg(polygonBrush, polygon);
+                    m_vectorWriter.FillPolygon(polygonBrush, polygon);
                   }
                 }
                 else if (useGraphics)
@@ -944,7 +945,7 @@ internal class GdiRenderer : IDisposable
                 }
                 else if (useWriter)
                 {
-                  m_vectorWriter.angjg(primitive.FillBrush, polygon);
+                  m_vectorWriter.FillPolygon(primitive.FillBrush, polygon);
                 }
 
                 start += primitive.Index;
@@ -1175,7 +1176,7 @@ internal class GdiRenderer : IDisposable
 
     if (m_vectorWriter != null)
     {
-      m_vectorWriter.amvpe(Color.FromArgb(argb));
+      m_vectorWriter.Clear(Color.FromArgb(argb));
     }
   }
 
@@ -1359,10 +1360,10 @@ internal class GdiRenderer : IDisposable
       global::ElvaRo.RenderingDefinitions.SharedFont font = text.m_font;
       if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
       {
-        Matrix saved = m_vectorWriter.amvsf;
-        m_vectorWriter.angin();
-        m_vectorWriter.angir((float)(-text.m_dAngle));
-        m_vectorWriter.angip(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
+        Matrix saved = m_vectorWriter.Transform;
+        m_vectorWriter.ResetTransform();
+        m_vectorWriter.RotateTransform((float)(-text.m_dAngle));
+        m_vectorWriter.TranslateTransform(text.m_pnLocation.X + shiftX, text.m_pnLocation.Y + shiftY, MatrixOrder.Append);
         global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
         // Vector output scales the font by the DPI factor and adds the ascent, because the vector
         // writer positions text at the baseline rather than the top of the cell.
@@ -1377,8 +1378,8 @@ internal class GdiRenderer : IDisposable
           / gdiFont.FontFamily.GetLineSpacing(gdiFont.Style) / DpiHelper.DpiFactorReal.Y;
         StringFormat format = StringFormat.GenericTypographic;
         format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-        m_vectorWriter.anggn(text.m_strText, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
-        m_vectorWriter.amvsf = saved;
+        m_vectorWriter.DrawString(text.m_strText, gdiFont, brush, new PointF(-width / 2f, -height / 2f + ascent), format);
+        m_vectorWriter.Transform = saved;
         if (gdiFont != null)
         {
           gdiFont.Dispose();
@@ -1427,11 +1428,11 @@ internal class GdiRenderer : IDisposable
       {
         ResetClipPaths();
         ApplyClipPaths();
-        m_vectorWriter.angju();
+        m_vectorWriter.ResetClip();
         return;
       }
 
-      m_vectorWriter.angjr(new RectangleF(m_clipRect.X, m_clipRect.Y, m_clipRect.Width, m_clipRect.Height));
+      m_vectorWriter.SetClip(new RectangleF(m_clipRect.X, m_clipRect.Y, m_clipRect.Width, m_clipRect.Height));
     }
   }
 
@@ -1567,11 +1568,11 @@ internal class GdiRenderer : IDisposable
 
     if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
-      Matrix saved = m_vectorWriter.amvsf;
-      m_vectorWriter.angir((float)(-angle));
-      m_vectorWriter.angip(pivot.X, pivot.Y, MatrixOrder.Append);
+      Matrix saved = m_vectorWriter.Transform;
+      m_vectorWriter.RotateTransform((float)(-angle));
+      m_vectorWriter.TranslateTransform(pivot.X, pivot.Y, MatrixOrder.Append);
       DrawPrimitive(CreateTriangles(vertices, color, true), true);
-      m_vectorWriter.amvsf = saved;
+      m_vectorWriter.Transform = saved;
     }
     else
     {
@@ -2080,9 +2081,9 @@ internal class GdiRenderer : IDisposable
 
     if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
     {
-      Matrix saved = m_vectorWriter.amvsf;
-      m_vectorWriter.angir((float)(-angle));
-      m_vectorWriter.angip(x, y, MatrixOrder.Append);
+      Matrix saved = m_vectorWriter.Transform;
+      m_vectorWriter.RotateTransform((float)(-angle));
+      m_vectorWriter.TranslateTransform(x, y, MatrixOrder.Append);
       global::ElvaRo.RenderingDefinitions.SharedFont scaledFont = font;
       if (DpiHelper.DpiFactorReal.Y != 1f)
       {
@@ -2095,8 +2096,8 @@ internal class GdiRenderer : IDisposable
       offset.Y += ascent;
       StringFormat format = StringFormat.GenericTypographic;
       format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
-      m_vectorWriter.anggn(text, gdiFont, brush, offset, format);
-      m_vectorWriter.amvsf = saved;
+      m_vectorWriter.DrawString(text, gdiFont, brush, offset, format);
+      m_vectorWriter.Transform = saved;
       gdiFont.Dispose();
       return;
     }
@@ -2531,7 +2532,7 @@ internal class GdiRenderer : IDisposable
     }
     else if (m_vectorWriter != null)
     {
-      SizeF size = m_vectorWriter.amwce(text, gdiFont, new PointF(0f, 0f), format);
+      SizeF size = m_vectorWriter.MeasureString(text, gdiFont, new PointF(0f, 0f), format);
       bounds = new RectangleRD(0f, 0f, size.Width, size.Height);
     }
     else
@@ -2740,14 +2741,14 @@ internal class GdiRenderer : IDisposable
           float y = -origin.Y * drawHeight + margin;
           if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
-            Matrix saved = m_vectorWriter.amvsf;
-            float offsetX = m_vectorWriter.amvsf.OffsetX;
-            float offsetY = m_vectorWriter.amvsf.OffsetY;
-            m_vectorWriter.amvsf = new Matrix();
-            m_vectorWriter.angir((float)(-angle));
-            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
-            m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, drawWidth, drawHeight);
-            m_vectorWriter.amvsf = saved;
+            Matrix saved = m_vectorWriter.Transform;
+            float offsetX = m_vectorWriter.Transform.OffsetX;
+            float offsetY = m_vectorWriter.Transform.OffsetY;
+            m_vectorWriter.Transform = new Matrix();
+            m_vectorWriter.RotateTransform((float)(-angle));
+            m_vectorWriter.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            m_vectorWriter.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, drawWidth, drawHeight);
+            m_vectorWriter.Transform = saved;
             return;
           }
 
@@ -2770,23 +2771,23 @@ internal class GdiRenderer : IDisposable
           float y = -origin.Y * drawHeight + margin;
           if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
-            Matrix saved = m_vectorWriter.amvsf;
-            float offsetX = m_vectorWriter.amvsf.OffsetX;
-            float offsetY = m_vectorWriter.amvsf.OffsetY;
-            m_vectorWriter.amvsf = new Matrix();
-            m_vectorWriter.angir((float)(-angle));
-            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            Matrix saved = m_vectorWriter.Transform;
+            float offsetX = m_vectorWriter.Transform.OffsetX;
+            float offsetY = m_vectorWriter.Transform.OffsetY;
+            m_vectorWriter.Transform = new Matrix();
+            m_vectorWriter.RotateTransform((float)(-angle));
+            m_vectorWriter.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
             if (imageHeight < areaHeight || imageWidth < areaWidth)
             {
-              m_vectorWriter.angiq(areaWidth / imageWidth, areaHeight / imageHeight);
-              m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, imageWidth, imageHeight);
+              m_vectorWriter.ScaleTransform(areaWidth / imageWidth, areaHeight / imageHeight);
+              m_vectorWriter.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, imageWidth, imageHeight);
             }
             else
             {
-              m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, areaWidth, areaHeight);
+              m_vectorWriter.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), x, y, areaWidth, areaHeight);
             }
 
-            m_vectorWriter.amvsf = saved;
+            m_vectorWriter.Transform = saved;
             return;
           }
 
@@ -2859,18 +2860,18 @@ internal class GdiRenderer : IDisposable
 
             if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
             {
-              Matrix saved = m_vectorWriter.amvsf;
-              float offsetX = m_vectorWriter.amvsf.OffsetX;
-              float offsetY = m_vectorWriter.amvsf.OffsetY;
-              m_vectorWriter.amvsf = new Matrix();
-              m_vectorWriter.angir((float)(-angle));
-              m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+              Matrix saved = m_vectorWriter.Transform;
+              float offsetX = m_vectorWriter.Transform.OffsetX;
+              float offsetY = m_vectorWriter.Transform.OffsetY;
+              m_vectorWriter.Transform = new Matrix();
+              m_vectorWriter.RotateTransform((float)(-angle));
+              m_vectorWriter.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
               for (int i = 0; i < cellCount; i++)
               {
-                m_vectorWriter.angjp(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
+                m_vectorWriter.DrawImage(ConversionRoutines.ConvertToWinFormsImage(fill.m_image), tilePositions[i].X, tilePositions[i].Y, imageWidth, imageHeight);
               }
 
-              m_vectorWriter.amvsf = saved;
+              m_vectorWriter.Transform = saved;
               return;
             }
 
@@ -2909,31 +2910,31 @@ internal class GdiRenderer : IDisposable
           RectangleF destination = new RectangleF(x, y, areaWidth, areaHeight);
           if (m_targetType == ElvaRo.Common.InternalEnums.Destination.FileSVG)
           {
-            Matrix saved = m_vectorWriter.amvsf;
-            float offsetX = m_vectorWriter.amvsf.OffsetX;
-            float offsetY = m_vectorWriter.amvsf.OffsetY;
-            m_vectorWriter.amvsf = new Matrix();
-            m_vectorWriter.angir((float)(-angle));
-            m_vectorWriter.angip(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
+            Matrix saved = m_vectorWriter.Transform;
+            float offsetX = m_vectorWriter.Transform.OffsetX;
+            float offsetY = m_vectorWriter.Transform.OffsetY;
+            m_vectorWriter.Transform = new Matrix();
+            m_vectorWriter.RotateTransform((float)(-angle));
+            m_vectorWriter.TranslateTransform(position.X + offsetX, position.Y + offsetY, MatrixOrder.Append);
             if (imageHeight < areaHeight && imageWidth < areaWidth)
             {
-              m_vectorWriter.angiq(areaWidth / imageWidth, areaHeight / imageHeight);
+              m_vectorWriter.ScaleTransform(areaWidth / imageWidth, areaHeight / imageHeight);
               source.Width *= areaWidth / imageWidth;
               source.Height *= areaHeight / imageHeight;
             }
             else if (imageHeight < areaHeight)
             {
-              m_vectorWriter.angiq(1f, areaHeight / imageHeight);
+              m_vectorWriter.ScaleTransform(1f, areaHeight / imageHeight);
               source.Height *= areaHeight / imageHeight;
             }
             else if (imageWidth < areaWidth)
             {
-              m_vectorWriter.angiq(areaWidth / imageWidth, 1f);
+              m_vectorWriter.ScaleTransform(areaWidth / imageWidth, 1f);
               source.Width *= areaWidth / imageWidth;
             }
 
-            m_vectorWriter.angjp(image, destination, source, GraphicsUnit.Pixel);
-            m_vectorWriter.amvsf = saved;
+            m_vectorWriter.DrawImage(image, destination, source, GraphicsUnit.Pixel);
+            m_vectorWriter.Transform = saved;
           }
           else
           {

@@ -99,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (m_rdGDI.m_vectorWriter != null)
                     {
-                        m_rdGDI.m_vectorWriter.SetTranslate((float)(int)m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
+                        m_rdGDI.m_vectorWriter.TranslateTransform((float)(int)m_rectForVectorPrint.X, (float)(int)m_rectForVectorPrint.Y);
                     }
                 }
                 else
@@ -113,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (m_rdGDI.m_vectorWriter != null)
                     {
-                        m_rdGDI.m_vectorWriter.Reset();
+                        m_rdGDI.m_vectorWriter.ResetTransform();
                     }
                 }
 
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Matrix savedTransform = null;
                 if (m_dcGDI.Item == Destination.FileSVG)
                 {
-                    savedTransform = m_rdGDI.m_vectorWriter.TransformMatrix;
+                    savedTransform = m_rdGDI.m_vectorWriter.Transform;
                 }
                 else
                 {
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (m_dcGDI.Item == Destination.FileSVG)
                 {
-                    m_rdGDI.m_vectorWriter.TransformMatrix = savedTransform;
+                    m_rdGDI.m_vectorWriter.Transform = savedTransform;
                 }
                 else
                 {

@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
             if( m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
-                m_rdGDI.m_vectorWriter.amvwe( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ) );
+                m_rdGDI.m_vectorWriter.DrawBitmap( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ) );
             }
             else
             {

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using ElvaRo.WPF.ChartingMVVM.Series3D;
+using ElvaRo.WPF.ChartingMVVM.Views.View3D;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -832,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     rhs = this.m_colorBlinkGradient;
                 }
                 else if (meshModel.m_mouseHighlight == Highlight.Simple)
-                    rhs = Extensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
+                    rhs = InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                 withoutLight.m_emissiveColor = material.m_emissiveColor.CalculateGradient(rhs, 50.0);
                 withoutLight.m_fSpecularPower = material.m_fSpecularPower;
                 withoutLight.m_specularColor = material.m_specularColor;

@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Drawing.Drawing2D.Matrix matrix;
             if (m_dcGDI.Item == Destination.FileSVG)
             {
-                matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
+                matrix = m_rdGDI.m_vectorWriter.Transform;
             }
             else
             {
@@ -196,7 +196,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_dcGDI.Item == Destination.FileSVG)
                 {
-                    m_rdGDI.m_bufferRenderingMode.SaveTransform();
+                    m_rdGDI.m_vectorWriter.ResetTransform();
                 }
                 else
                 {
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (m_dcGDI.Item == Destination.FileSVG)
             {
-                m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
+                m_rdGDI.m_vectorWriter.Transform = matrix;
             }
             else
             {
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Drawing.Drawing2D.Matrix matrix = null;
             if (m_dcGDI.Item == Destination.FileSVG)
             {
-                matrix = m_rdGDI.m_bufferRenderingMode.m_matrixTransform;
+                matrix = m_rdGDI.m_vectorWriter.Transform;
             }
             else
             {
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // license text
                 string strContent = "";
-                string strLicense = m_viewXY.m_map.GetAttributionLicense().Item1;
+                string strLicense = m_viewXY.m_map.GetTileAttributions().Item1;
                 if (bSatelliteTilesFound && !bOSMTilesFound)
                 {
                     strContent = "SATELLITE MAP TILES " + strLicense;
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The transform read at the start is put back after the attribution is drawn.
             if (m_dcGDI.Item == Destination.FileSVG)
             {
-                m_rdGDI.m_bufferRenderingMode.m_matrixTransform = matrix;
+                m_rdGDI.m_vectorWriter.Transform = matrix;
             }
             else
             {
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            if (m_viewXY.m_mapItemsByLayer == null)
+            if (m_viewXY.m_aaDrawMapAreas == null)
             {
                 return;
             }
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lineStyle = null;
                         bDrawHatching = true;
                     }
-                    ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] regions = m_viewXY.m_mapItemsByLayer[iIx];
+                    ElvaRo.WPF.ChartingMVVM.Maps.MapItem[] regions = m_viewXY.m_aaDrawMapAreas[iIx];
                     // The kind of items is judged by the first entry only. If it is a Region, the
                     // whole layer is drawn as regions; otherwise it is drawn as lines, and only
                     // when hatching is on.
@@ -594,14 +594,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 float fTop = 0;
                                 float fHeight = 0;
                                 map.m_axisY.GetGraphSegmentTopAndHeight(out fTop, out fHeight);
-                                for (int pointArrayIndex = line.m_arrayPoints.Length, i2 = 0; i2 < pointArrayIndex; i2++)
+                                for (int pointArrayIndex = line.m_polylines.Length, i2 = 0; i2 < pointArrayIndex; i2++)
                                 {
                                     ElvaRo.RenderingDefinitions.PointFloat [] points = 
-                                        m_viewXY.CalcPoints(line.m_arrayPoints[i2], fTop, fHeight, 
+                                        m_viewXY.CalcPoints(line.m_polylines[i2], fTop, fHeight, 
                                                             map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
                                                             map.m_axisX, map.m_axisY);
-                                    m_rdGDI.DrawWithDrawData(
-                                        m_rdGDI.MakeLineDrawData(points, false, lineStyle, true), true);
+                                    m_rdGDI.DrawPrimitive(
+                                        m_rdGDI.CreateLine(points, false, lineStyle, true), true);
                                 }
 
                                 lineStyle.m_dWidth = fOriginalWidth;
@@ -789,7 +789,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					return;
 				for (int i = region.m_listADrawBorderCoords.Count, j = 0; j < i; j++)
 					m_rdGDI.DrawPrimitive(
-						m_rdGDI.MakeLineDrawData(region.m_listADrawBorderCoords[j].ToRenderingType(), false, lineStyle, true), true);
+						m_rdGDI.CreateLine(region.m_listADrawBorderCoords[j].ToRenderingType(), false, lineStyle, true), true);
 				}
 			}
 

@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     // Rebuilt over the full double range on every pass. The previous contents are
                     // disposed first.
-                    x.m_listScaleBreaks = x.anfjq(double.MinValue, double.MaxValue, out _, out _, true);
+                    x.m_listScaleBreaks = x.mudeh(double.MinValue, double.MaxValue, out _, out _, true);
                 }
             }
 
@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (AxisX x in this.m_viewXY.m_listXAxes)
                 {
-                    x.anfjl(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
+                    x.mudec(m_viewXY, m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
                     if (x.m_drawingSettings.ListVisibleRangePage0 != null && 0 < x.m_drawingSettings.ListVisibleRangePage0.Count)
                     {
                         newDataOk = true;
@@ -394,15 +394,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Map drawing runs only when _featureNumbers[9] is positive.
                     if (this.m_viewXY.m_map != null && 0 < this._featureNumbers[9])
                     {
-                        if (this.m_viewXY.m_map.m_mapType != MapType.None)
+                        if (this.m_viewXY.m_map.m_mapType != Maps.Map.MapType.Off)
                         {
                             this.m_viewXY.m_map.m_bRefreshDrawData |= this.amxvn();
-                            this.m_viewXY.m_map.andvp();
+                            this.m_viewXY.m_map.UpdateBackgroundList();
                             UpdateMapData();
                             UpdateMapRenderingData();
                         }
 
-                        this.m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
+                        this.m_viewXY.m_map.CreateTiles(m_iClientSizeW, m_iClientSizeH);
 
 
                         amxvo(false);
@@ -890,7 +890,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                x.mudcp = this.amxvh(x);
+                x.mudcp = this.CalculateXAxisGridOutLine(x);
 
                 {//Possible Segmentation.
                     int segmentIndex = x.m_iGridSegmentIndex;

@@ -189,9 +189,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             bool advanceSource;
-                            if ( items[ itemIndex ].amzjf )
+                            if ( items[ itemIndex ].m_bCategoryTitle )
                             {
-                                amxlp( legendBoxXY, left, top, j, i,
+                                DrawLegendEntryText( legendBoxXY, left, top, j, i,
                                     legendBoxXY.m_layoutResult.m_iColumnWidth, legendBoxXY.m_layoutResult.m_iRowHeight, horizontalOffsetValue, verticalOffsetValue, inset, legendBoxXY.m_layoutResult.m_fontCategory,
                                     legendBoxXY.m_colorCategory, items, itemIndex, out advanceSource, renderItems );
                             }
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             bool advanceSource;
-                            if ( items[ itemIndex ].m_strText != null && items[ itemIndex ].m_strText.Length > 0 && items[ itemIndex ].amzjf )
+                            if ( items[ itemIndex ].m_strText != null && items[ itemIndex ].m_strText.Length > 0 && items[ itemIndex ].m_bCategoryTitle )
                             {
                                 //TITLE ITEM
                                 advanceSource = false;
@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     //Shorten the text to fit into the boundaries
                                     if ( clippedBounds.Width < textBounds.Width )
                                     {
-                                        amxzr( ref itemText, legendBoxXY.m_layoutResult.m_fontCategory, amxcp.Invoke, ref clippedBounds, textX );
+                                        AppendCategIfTextLength( ref itemText, legendBoxXY.m_layoutResult.m_fontCategory, amxcp.Invoke, ref clippedBounds, textX );
                                     }
 
                                     global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem( legendBoxXY, null,

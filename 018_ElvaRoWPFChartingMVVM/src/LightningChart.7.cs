@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // listLegendBoxSeries[iSeries] matched to listBoxData[nBox].
                             if (listBoxData[nBox].m_bCategoryTitle)
                             {
-                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
+                                DrawLegendEntryText(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
                             else
                             {
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (listBoxData[nBox].m_bCategoryTitle)
                             {
-                                amxlp(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
+                                DrawLegendEntryText(m_legendBox3D, legendState.amvmf, legendState.amzlc, column, row, legendState.amzlj, legendState.amzlh, x, iStartFromIndex, legendState.amzlf, legendState.amzlw, m_legendBox3D.m_colorCategory, listBoxData, nBox, out bActualSeries, listToolTipAreas);
                             }
                             else
                             {
@@ -792,11 +792,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bool scaleChanged = false;
                 // A scroll bar whose amzfq is not amuaa forces every icon below to be rebuilt, the
                 // same as amzco being set.
-                if (m_legendBox3D.m_horizontalScrollBar != null && m_legendBox3D.m_horizontalScrollBar.m_changedByUser != ScrollBarBase.amuaa)
+                if (m_legendBox3D.m_horizontalScrollBar != null && m_legendBox3D.m_horizontalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none)
                 {
                     scaleChanged = true;
                 }
-                if (m_legendBox3D.m_verticalScrollBar != null && m_legendBox3D.m_verticalScrollBar.m_changedByUser != ScrollBarBase.amuaa)
+                if (m_legendBox3D.m_verticalScrollBar != null && m_legendBox3D.m_verticalScrollBar.m_changedByUser != ScrollBarBase.ChangedByUser.none)
                 {
                     scaleChanged = true;
                 }
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // remaining width from x_text.
                 if (checkBoxRect.Width < titleSize.Width)
                 {
-                    amxzr(ref text, fontSeriesTitle, amxcp, ref checkBoxRect, x_text);
+                    AppendCategIfTextLength(ref text, fontSeriesTitle, amxcp, ref checkBoxRect, x_text);
                 }
 
                 // Titles are not drawn here. They are queued in listToolTipAreas, which the caller

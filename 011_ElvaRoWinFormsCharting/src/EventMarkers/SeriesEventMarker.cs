@@ -1160,7 +1160,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                             }
                             else
                             {
-                                coordY = xySeries.fofrc(ref nearestY, false, solveResult,  new DigitalLineSeriesCoordinateSolveResult(),
+                                coordY = xySeries.SolveNearestPointYValueY(ref nearestY, false, solveResult,  new DigitalLineSeriesCoordinateSolveResult(),
                                     m_enumVertPosition == SeriesEventMarkerVerticalPosition.TrackSeries,
                                     xMin, xMax, null);
                             }

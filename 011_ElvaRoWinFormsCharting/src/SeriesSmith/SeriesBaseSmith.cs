@@ -238,9 +238,9 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
             if (view != null)
             {
                 double distance = 0;
-                view.FindPointIndex(new PointFloat((float)xCoordinate, (float)yCoordinate), this, out distance, out nearestRealComponent, out nearestImaginaryComponent);
+                view.GetNearestUCPointInScreenCoords(new ElvaRo.RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out distance, out nearestRealComponent, out nearestImaginaryComponent);
 
-                // FindPointIndex signals "no point found" with a NaN distance.
+                // GetNearestUCPointInScreenCoords signals "no point found" with a NaN distance.
                 return !double.IsNaN(distance);
             }
             nearestRealComponent = double.NaN;

@@ -47,29 +47,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // The lists are disposed only when disposing is true. The owner link is cleared on
                 // both paths.
-                if (m_listAdditiveStencilData != null) LCMath.Dispose(m_listAdditiveStencilData);
-                if (m_listSubtractiveStencilData != null) LCMath.Dispose(m_listSubtractiveStencilData);
+                if (m_listAdditiveStencilData != null) m_listAdditiveStencilData.DisposeAllAndClear();
+                if (m_listSubtractiveStencilData != null) m_listSubtractiveStencilData.DisposeAllAndClear();
             }
             m_owner = null;
             base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// Passes PrepareForDispose on to every area in both lists and leaves the lists themselves
-        /// in place.
-        /// </summary>
-        internal void PrepareForDispose()
-        {
-            if (m_listAdditiveStencilData != null)
-            {
-                // The count is read once before the loop, so the list must not change while this
-                // runs.
-                for (int i = m_listAdditiveStencilData.Count, j = 0; j < i; j++) m_listAdditiveStencilData[j].PrepareForDispose();
-            }
-            if (m_listSubtractiveStencilData != null)
-            {
-                for (int i = m_listSubtractiveStencilData.Count, j = 0; j < i; j++) m_listSubtractiveStencilData[j].PrepareForDispose();
-            }
         }
 
         #endregion
@@ -85,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             bool invalidate = base.SetSubNodeOwners(owner);
             // m_owner becomes null when the new owner is not an intensity series.
-            m_owner = this.m_oOwner as IntensitySeriesBase;
+            m_owner = this.m_owner as IntensitySeriesBase;
 
             if (m_listAdditiveStencilData != null)
             {
@@ -129,20 +111,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     // Clear the old list's back-link before Destroy(), so the released list no
                     // longer points at this stencil.
-                    oldColl.m_oStencilAreaChild.Target = null;
-                    oldColl.Destroy();
+                    oldColl.Owner.Target = null;
+                    oldColl.UnHookCollectionChangedHandler();
                 }
                 if (newColl != null)
                 {
                     // Link the new list back to this stencil before Rebase() and the owner pass,
                     // so areas added to it later can reach this stencil.
-                    newColl.m_oStencilAreaChild.Target = us;
-                    newColl.Rebase();
+                    newColl.Owner.Target = us;
+                    newColl.HookCollectionChangedHandler();
                     foreach (Maps.StencilArea a in newColl) a.SetSubNodeOwners(us);
                 }
                 // A change from one list to another, or to or from null, always triggers a redraw.
                 // Setting the same instance again skips all of this, including the redraw.
-                us.InternalInvalidate(0, null);
+                us.InvalidateChart(0, null);
             }
         }
 
@@ -158,16 +140,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 us.m_listSubtractiveStencilData = newColl;
                 if (oldColl != null)
                 {
-                    oldColl.m_oStencilAreaChild.Target = null;
-                    oldColl.Destroy();
+                    oldColl.Owner.Target = null;
+                    oldColl.UnHookCollectionChangedHandler();
                 }
                 if (newColl != null)
                 {
-                    newColl.m_oStencilAreaChild.Target = us;
-                    newColl.Rebase();
+                    newColl.Owner.Target = us;
+                    newColl.HookCollectionChangedHandler();
                     foreach (Maps.StencilArea a in newColl) a.SetSubNodeOwners(us);
                 }
-                us.InternalInvalidate(0, null);
+                us.InvalidateChart(0, null);
             }
         }
 

@@ -501,8 +501,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				m_pointStyle.Dispose();
 
 			m_pointStyle = new PointShapeStyle(this);
-			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color1RD, ColorRD.Red, ref m_pointStyle.m_color1UI);
-			ChartTools.SetColorAndUpdateColorRD(ref m_pointStyle.m_color2RD, ColorRD.Black, ref m_pointStyle.m_color2UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color1RD, ColorRD.Red, ref m_pointStyle.m_color1UI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_pointStyle.m_color2RD, ColorRD.Black, ref m_pointStyle.m_color2UI);
 			m_pointStyle.m_enumLinearGradientDirection = Direction.None;
 			m_pointStyle.m_enumShape = Shape.Circle;
 			m_pointStyle.m_dHeight = 10;

@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             else if (this is View3D.View3D)
             {
                 View3D.View3D _view3D = this as View3D.View3D;
-                if (_view3D.m_bRotatingCamera)
+                if (_view3D.m_bRotationInProgress)
                 {
                     SetChartCursor(MouseCursors.Rotate);
                 }
@@ -975,7 +975,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             else if (this is ViewPie3D.ViewPie3D)
             {
                 ViewPie3D.ViewPie3D _viewPie3D = this as ViewPie3D.ViewPie3D;
-                if (_viewPie3D.m_bRotatingCamera)
+                if (_viewPie3D.m_bRotationInProgress)
                 {
                     SetChartCursor(MouseCursors.Rotate);
                 }
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             UserInteractiveDeviceEventType eventType,
             LightningChart chart)
         {
-            this.m_pnMouseDownCoord = this.m_chart.m_d2UserInteractiveDeviceEventCoord.ToPointInt();
+            this.m_pnMouseDownCoord = new PointInt((int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.X, (int)this.m_chart.m_d2UserInteractiveDeviceEventCoord.Y); // 016 Double2.ToPointInt() (Direct: truncates)
 
             m_mousedObject.Item = null;
 
@@ -1259,7 +1259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             UserInteractiveDeviceEventType eventType,
             LightningChart chart)
         {
-            this.m_pnMouseClickedCoord = chart.m_d2UserInteractiveDeviceEventCoord.ToPointInt();
+            this.m_pnMouseClickedCoord = new PointInt((int)chart.m_d2UserInteractiveDeviceEventCoord.X, (int)chart.m_d2UserInteractiveDeviceEventCoord.Y);
 
             return false;
         }

@@ -1695,7 +1695,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			seriesBase.nauii = prevIndex;
 			seriesBase.nauif = prevRangeMin;
 
-			return points;
+			return points == null ? null : System.Array.ConvertAll(points, ChartExtensions.PointRDToPoint); // the engine's points, as the callers' chart points
 		}
 
 

@@ -77,8 +77,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 factor = 0;
             }
             m_fAlphaFactor = (float)factor;
-            // Only the software engine goes further; for other engines the factor is just stored.
-            if (m_Chart != null && (m_Chart.m_renderingEngine != LightningChart.RenderingEngine.Software))
+            // While the rendering device is unavailable the factor is just stored (016: m_deviceState != DeviceAvailable).
+            if (m_Chart != null && (m_Chart.lmtfr != LightningChart.dgjsz.phltk))
             {
                 return;
             }

@@ -58,7 +58,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_ZAxisPrimary3D != null)
                 m_ZAxisPrimary3D.SetSubNodeOwners(this);
             else
-                CreateDefaultAxisZ3DPrimary();
+                Views3DInitZAxisPrimary();
 
             // Update series axis.
             AxesSwitched();
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_ZAxisSecondary3D != null)
                 m_ZAxisSecondary3D.SetSubNodeOwners(this);
             else
-                CreateDefaultAxisZ3DSecondary();
+                Views3DInitZAxisSecondary();
 
             // Update series axis.
             AxesSwitched();
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_barViewOptions != null)
                 m_barViewOptions.SetSubNodeOwners(this);
             else
-                CreateDefaultBarViewOptions3D();
+                Views3DInitBarViewOptions();
         }
 
         private void OrientationArrowsOptionsSwitched(OrientationArrowsOptions3D oOrientationArrowsOptions)
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_orientationArrowsOptions != null)
                 m_orientationArrowsOptions.SetSubNodeOwners(this);
             else
-                CreateDefaultOrientationArrowsOptions3D();
+                Views3DInitOrientationArrowsOptions();
         }
 
         private void LegendBoxSwitched(LegendBox3D oLegendBox)
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_zoomPanOptions != null)
                 m_zoomPanOptions.SetSubNodeOwners(this);
             else
-                CreateZoomPanOptions();
+                Views3DInitZoomPanOptions();
         }
 
         /// <summary>

@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisY is object && annotationXY.m_axisY == owner) annotationXY.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					{
 						foreach (AnnotationXY annotationXY in m_listAnnotations ?? Enumerable.Empty<AnnotationXY>())
 						{
-							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeDrawData(FreeDrawDataReason.amwlc);
+							if (annotationXY.m_axisX is object && annotationXY.m_axisX == owner) annotationXY.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.AxisPropertyChanged);
 						}
 					}
 
@@ -235,11 +235,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					AnnotationXY ann = owner as AnnotationXY;
 
 					// Flag bit 8192 sends the named property to anacm. Any other annotation change
-					// frees its draw data with amwlb.
+					// frees its draw data with PropertyChanged.
 					if ((flags & 8192U) == 8192U)
 						anacm(ann, propertyName, this);
 					else
-						ann.FreeDrawData(FreeDrawDataReason.amwlb);
+						ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				}
 			}
 
@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			anapl();
 			FreeAllLegendBoxIconData();
 			FreeAllSeriesDrawData(false);
-			anapm(FreeDrawDataReason.amwle);
+			anapm(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
 			anapj();
 		}
 		#endregion

@@ -611,8 +611,8 @@ namespace ElvaRo.WinForms.Charting
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
+                    (copy[i].m_style == CustomTickStyle.Tick && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Tick)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Grid))
                 {
                     copy.RemoveAt(i--);
@@ -641,8 +641,8 @@ namespace ElvaRo.WinForms.Charting
                 if (copy[i].m_dValue == copy[i - 1].m_dValue &&
                     copy[i].m_bVisible == copy[i - 1].m_bVisible &&
                     (copy[i].m_style == copy[i - 1].m_style ||
-                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.None) ||
-                    (copy[i].m_style == CustomTickStyle.None && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
+                    (copy[i].m_style == CustomTickStyle.Grid && copy[i - 1].m_style == CustomTickStyle.TickAndGrid) ||
+                    (copy[i].m_style == CustomTickStyle.TickAndGrid && copy[i - 1].m_style == CustomTickStyle.Grid)) ||
                     (!copy[i].m_bVisible || copy[i].m_style == CustomTickStyle.Tick))
                 {
                     copy.RemoveAt(i--);

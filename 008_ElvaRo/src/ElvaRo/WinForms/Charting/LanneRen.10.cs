@@ -257,11 +257,11 @@ namespace ElvaRo.WinForms.Charting
 			view.m_Chart.m_iEnabledPointLightCount = 0;
 			if (view.m_listLights != null)
 			{
-				foreach (Light3D light3D in view.m_listLights)
+				foreach (Views.View3D.Light3D light3D in view.m_listLights)
 				{
 					if (light3D.m_bEnabled)
 					{
-						lightList.Add(new gtatk(light3D.m_bEnabled, (gtasf)light3D.m_type, light3D.natva, light3D.natvb, light3D.natvc, new PointDouble3D(light3D.m_target.X, light3D.m_target.Y, light3D.m_target.Z), light3D.m_bLocationFromCamera, new PointDouble3D(light3D.m_location.X, light3D.m_location.Y, light3D.m_location.Z), light3D.m_dSpotlightDistribution, light3D.m_dSpotlightConeAngle, light3D.m_dAttn0, light3D.m_dAttn1, light3D.m_dAttn2));
+						lightList.Add(new ElvaRo.RenderingDefinitions.Light3D(light3D.m_bEnabled, (ElvaRo.RenderingDefinitions.LightType)light3D.m_type, light3D.m_ambientColorRD, light3D.m_diffuseColorRD, light3D.m_specularColorRD, new ElvaRo.RenderingDefinitions.PointDouble3D(light3D.m_target.X, light3D.m_target.Y, light3D.m_target.Z), light3D.m_bLocationFromCamera, new ElvaRo.RenderingDefinitions.PointDouble3D(light3D.m_location.X, light3D.m_location.Y, light3D.m_location.Z), light3D.m_dSpotlightDistribution, light3D.m_dSpotlightConeAngle, light3D.m_dAttn0, light3D.m_dAttn1, light3D.m_dAttn2));
 						if (light3D.m_type == LightType.DirectionalLight)
 						{
 							view.m_Chart.m_iEnabledDirectionalLightCount++;
@@ -453,7 +453,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_iEnabledPointLightCount = 0;
 			if (view.m_listLights != null)
 			{
-				foreach (Light3D light3D in view.m_listLights)
+				foreach (Views.View3D.Light3D light3D in view.m_listLights)
 				{
 					if (light3D.m_bEnabled)
 					{
@@ -470,8 +470,8 @@ namespace ElvaRo.WinForms.Charting
 							SharpDX.Vector3 direction = new SharpDX.Vector3((float)light3D.m_target.X - location.X, (float)light3D.m_target.Y - location.Y, (float)light3D.m_target.Z - location.Z);
 							direction.Normalize();
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83157) + directionalCount.ToString() + global::gtbbp.ljpln(82992), direction);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvb));
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvc));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82998) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.m_diffuseColorRD));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(82960) + directionalCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.m_specularColorRD));
 							directionalCount++;
 						}
 						if (light3D.m_type == LightType.PointOfLight)
@@ -482,8 +482,8 @@ namespace ElvaRo.WinForms.Charting
 								value = view.m_camera.relativeViewPos;
 							}
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83059) + pointCount.ToString() + global::gtbbp.ljpln(82992), value);
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvb));
-							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.natvc));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83047) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.m_diffuseColorRD));
+							m_rd.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::gtbbp.ljpln(83039) + pointCount.ToString() + global::gtbbp.ljpln(82992), global::ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(light3D.m_specularColorRD));
 							m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(83892) + pointCount.ToString() + global::gtbbp.ljpln(82992), new SharpDX.Vector3((float)light3D.m_dAttn0, (float)light3D.m_dAttn1, (float)light3D.m_dAttn2));
 							pointCount++;
 						}
@@ -545,14 +545,14 @@ namespace ElvaRo.WinForms.Charting
 
 		private void RenderWalls(bool frontWalls)
 		{
-			if (this.m_view3D.natwz == null || this.m_view3D.natwz.Count < 1)
+			if (this.m_view3D.m_listWallsSorted == null || this.m_view3D.m_listWallsSorted.Count < 1)
 			{
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
 			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.relativeViewPos);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-			foreach (WallBase wallBase in this.m_view3D.natwz)
+			foreach (WallBase wallBase in this.m_view3D.m_listWallsSorted)
 			{
 				if (frontWalls)
 				{
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
-			using (List<WallBase>.Enumerator enumerator = this.m_view3D.natwz.GetEnumerator())
+			using (List<WallBase>.Enumerator enumerator = this.m_view3D.m_listWallsSorted.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -658,14 +658,14 @@ namespace ElvaRo.WinForms.Charting
 				}
 				if (annotation3DBase.navfi[0])
 				{
-					annotation3DBase.qeljv();
+					annotation3DBase.OnTargetBackgroundChanged();
 				}
 				this.m_rd.SetClipRect(RectangleRD.Empty);
 				if (annotation3DBase.m_eTargetCrosshair != TargetCrossHair.Off && annotation3DBase.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 				{
 					if (annotation3DBase.navef == null)
 					{
-						annotation3DBase.wpahl();
+						annotation3DBase.onDrawingBackgroundChanged();
 					}
 					if (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.On || (annotation3DBase.m_eTargetCrosshair == TargetCrossHair.Auto && ((annotation3DBase.m_bSelected && annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.IdleOver) || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Drag || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Selected || annotation3DBase.m_eInteraction == UserInteractiveObject.InteractionState.Release)))
 					{

@@ -700,7 +700,7 @@ namespace ElvaRo.WinForms.Charting
 
             // When bmtbz() is true, the divisor equals lmtfy, so the gap and checkbox size are
             // left unscaled and the other sizes are divided by lmtfy.
-            float scaleDivisor = legendBox.bmtbz() ? lmtfy : 1f;
+            float scaleDivisor = legendBox.IsChartMasterSlave() ? lmtfy : 1f;
 
             legendBox.natmf =
                 MathRoutines.RoundToInt(legendBox.m_dVerticalTitlesGapUI * lmtfy / scaleDivisor);

@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
             ValueRangePalette vrp = item.Palette;
             SurfaceFillStyle solidFillStyle = item.SurfaceFillStyle;
             PointInt ptiInnerSurfaceOffset = legendBox.natnk.ItemOffset;
-            float dpiScale = (legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f);
+            float dpiScale = (legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1.0f);
             float fltFrameThickness = (float)item.ContourLineWidth;
 
             float fltToneWidth = Math.Max(0, csurf.GetScaleBorderWidth(dpiScale));

@@ -347,7 +347,7 @@ namespace ElvaRo.WinForms.Charting
 
 					ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar iGrid = item as ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar;
 					if (iGrid != null)
-						iGrid.efars();
+						iGrid.WorldObjectModified();
 					if (palColorsEnabled)
                     {
 						this.m_rd.SetPrimitiveVerticesPalettedByValue(true);
@@ -369,11 +369,11 @@ namespace ElvaRo.WinForms.Charting
 							// left.
 							m_rd.CurrentEffectSetValue("Matrix", SharpDX.Matrix.OrthoOffCenterLH(0, (float)this.lmtct, (float)this.lmtcs, 0, 0, 1));
 							
-							m_rd.CurrentEffectSetValue("Center", new SharpDX.Vector2(iGrid.naumi.X, iGrid.naumi.Y));
-							m_rd.CurrentEffectSetValue("CenterDiameter", iGrid.naumm);
-							m_rd.CurrentEffectSetValue("ThicknessOuter", iGrid.naumn);
-							m_rd.CurrentEffectSetValue("ColorCount", (float)iGrid.naumk);
-							m_rd.CurrentEffectSetValue("SectorInfo", iGrid.naumo);
+							m_rd.CurrentEffectSetValue("Center", new SharpDX.Vector2(iGrid.m_ptfTranslationXYStart.X, iGrid.m_ptfTranslationXYStart.Y));
+							m_rd.CurrentEffectSetValue("CenterDiameter", iGrid.m_fDxRenderedBeginAngle);
+							m_rd.CurrentEffectSetValue("ThicknessOuter", iGrid.m_fDxCellSizeAngle);
+							m_rd.CurrentEffectSetValue("ColorCount", (float)iGrid.m_dMinRadius);
+							m_rd.CurrentEffectSetValue("SectorInfo", iGrid.m_fDxCellSizeRadius);
 						}
 						else
                         {
@@ -429,12 +429,12 @@ namespace ElvaRo.WinForms.Charting
 					if (iGrid != null)
 					{
 						this.m_rd.xwzkg(
-							ref iGrid.naumh,
-							iGrid.naumi,
-							(float)iGrid.naumm,
-							iGrid.naumn,
-							(float)iGrid.naumk,
-							iGrid.naumo);
+							ref iGrid.m_objDxIntensityGrid,
+							iGrid.m_ptfTranslationXYStart,
+							(float)iGrid.m_fDxRenderedBeginAngle,
+							iGrid.m_fDxCellSizeAngle,
+							(float)iGrid.m_dMinRadius,
+							iGrid.m_fDxCellSizeRadius);
 					}
 					// The batch must end and the effect be cleared before m_pointsData, the title and the
 					// next item are drawn.

@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting
             top = view.m_iPaddingTop;
             right = view.m_iPaddingRight;
             bottom = view.m_iPaddingBottom;
-            float num = view.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+            float num = view.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
             if (num != 1f)
             {
                 view.m_iPaddingLeft   = (int) ((float) left / num + 0.5f);

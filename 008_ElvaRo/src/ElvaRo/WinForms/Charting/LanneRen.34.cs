@@ -684,7 +684,7 @@ namespace ElvaRo.WinForms.Charting
 			marginTop = view.m_iMarginTop;
 			marginRight = view.m_iMarginRight;
 			marginBottom = view.m_iMarginBottom;
-			if (view.bmtbz())
+			if (view.IsChartMasterSlave())
 			{
 				float dpiFactor = DpiHelper.DpiXFactor;
 				// Margins are divided by the DPI factor and rounded to the nearest integer. For

@@ -190,12 +190,12 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// A model is rebuilt when natsc is set or natyu is null, and any rebuild
 					// forces viewChanged below.
-					if (volumeModel.natsc || volumeModel.natyu == null)
+					if (volumeModel.natsc || volumeModel.m_shader == null)
 					{
 						rebuilt = true;
-						volumeModel.Darkness();
+						volumeModel.HandleImageData();
 					}
-					if (volumeModel.natyu != null)
+					if (volumeModel.m_shader != null)
 					{
 						modelCount++;
 					}
@@ -221,12 +221,12 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (volumeModel2.Visible)
 					{
-						bool rfyfg = volumeModel2.natyu.rfyfg = (volumeModel2.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation);
+						bool rfyfg = volumeModel2.m_shader.m_bUseOITRendering = (volumeModel2.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation);
 						// lmtcr is only OR-ed here and never cleared. Once it is true, every
 						// visible model calls sppld on later passes.
 						lmtcr |= rfyfg;
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, volumeModel2.natwi);
-						m_rd.DrawVolume(volumeModel2.natyu, viewChanged);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, volumeModel2.m_modelMatrix);
+						m_rd.DrawVolume(volumeModel2.m_shader, viewChanged);
 					}
 				}
 				// Restores identity for oghrv so later draws don't inherit the last model's

@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
 			PointInt scalePosition = default(PointInt);
 			PointInt labelsPosition = default(PointInt);
 			float scaleItemHeight = 0f;
-			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+			float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
 
 			if (hasScaleItems)
 			{
@@ -707,7 +707,7 @@ namespace ElvaRo.WinForms.Charting
 			MeasureScaleItemWidth(legendBox, gap, measureText, ref itemWidth, item, ref titleBounds);
 
 			float height = 0f;
-			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+			float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
 			// In a horizontal layout the text goes under the bar, so the item height is bar plus
 			// border plus gap plus the taller of labels and units. A title on top adds its own
 			// height and a gap; a title at the side only needs the taller of the two.
@@ -782,7 +782,7 @@ namespace ElvaRo.WinForms.Charting
 				titlePosition.Y = -2;
 			}
 
-			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+			float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
 			if (layout == LegendBoxLayout.Horizontal || layout == LegendBoxLayout.HorizontalRowSpan)
 			{
 				scaleHeight = surfaces.Dim2Size_to_pixelSize(dpiFactor);
@@ -856,7 +856,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			LegendBoxPosition position = legendBox.m_position;
 			ViewBase view = legendBox.m_Parent as ViewBase;
-			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+			float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
 			// The user offset is divided by the DPI factor before it is applied, so it matches the
 			// unscaled coordinates used for the box.
 			int offsetX = MathRoutines.RoundToInt(legendBox.m_offset.m_iX / dpiFactor);
@@ -1104,7 +1104,7 @@ namespace ElvaRo.WinForms.Charting
 			ValueRangePalette palette = item.Palette;
 			SharedFont labelFont = legendBox.nvjiq;
 			SharedFont unitsFont = legendBox.nvjir;
-			float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1f;
+			float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f;
 			bool horizontal = legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan;
 			int border = Math.Max(0, surfaces.GetScaleBorderWidth(dpiFactor));
 			int scaleLength = horizontal ? surfaces.Dim1Size_to_pixelSize(dpiFactor) : surfaces.Dim2Size_to_pixelSize(dpiFactor);
@@ -1376,7 +1376,7 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 
-			bool scaleByDpi = legendBox.bmtbz();
+			bool scaleByDpi = legendBox.IsChartMasterSlave();
 
 			if (legendBox.m_eInteraction == UserInteractiveObject.InteractionState.Drag)
 			{

@@ -634,14 +634,14 @@ namespace ElvaRo.WinForms.Charting
                     cntMapLineStrips = realDataStampsRacksStripMarkerPointsList.Count;
                     for ( int k = 0; k < cntMapLineStrips; k++ )
                     {
-                        line.naupl[ k ] = m_rd.GenerateLineStamp( realDataStampsRacksStripMarkerPointsList[ k ],
+                        line.naupl[ k ] = m_rd.MakeLineDrawData( realDataStampsRacksStripMarkerPointsList[ k ],
                                                                      false,
                                                                      (float)lineFormatting.m_dWidth,
-                                                                     global::gtawl.ToLinePattern( lineFormatting.m_enumPattern ),
+                                                                     ChartExtensions.ToLineDash( lineFormatting.m_enumPattern ),
                                                                      lineFormatting.m_iPatternScale,
                                                                      (ElvaRo.RenderingDefinitions.LineAntialias)lineFormatting.m_enumAntiAliasing,
                                                                      lineFormatting.natja.ToArgb(),
-                                                                     lineFormatting.m_rawId,
+                                                                     lineFormatting.natjn,
                                                                      true,
                                                                      false,
                                                                      false);
@@ -652,8 +652,8 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (line.naupl != null)
                 {
-                    // Existing stamps are kept and only their states are restored.
-                    RestoreBackedUpStampStates(line.naupl, map.updateAfterColorStateChangeStage, map.updateAfterValueStateChangeStage);
+                    // Existing stamps are kept and only moved by the map's stored pan offsets.
+                    PanMapDrawData(line.naupl, (float)map.nvkjv, (float)map.nvkjw);
                 }
             }
 

@@ -546,6 +546,9 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_ddFillChartStencilGDI)
         internal DrawDataGdi m_ddFillChartStencilGDI;
 
+        // from 016 LightningChart.Fields.cs:235 (the whole-client stencil rectangle DrawXYChartGDI remakes each frame, beside m_ddFillChartStencilGDI)
+        internal DrawDataGdi m_ddFillWholeAreaGDI;
+
         // from 016 LightningChart.Fields.cs (m_iRenderEngine)
         internal int m_iRenderEngine;
 
@@ -1267,6 +1270,85 @@ namespace ElvaRo.WinForms.Charting
 
 	        // The clip is always cleared on exit so later drawing is not limited to the last page.
 	        m_rd.SetClipRect(RectangleRD.Empty);
+        }
+
+        // from 016 LightningChart.41.cs (DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI): empty in the first commit of the WPF copy too — the
+        // triggering static grids are drawn by the engine passes (LanneRen.19 ibiwh/ibiwi), not on the GDI export surface.
+        private void DrawStaticXGridMajorGDI(AxisX axisX)
+        {
+        }
+
+        private void DrawStaticXGridMinorGDI(AxisX axisX)
+        {
+        }
+
+        // from 016 LanneRen.25.cs (DrawChartGdiNagAndFinalization), LanneRen.2.cs (ResetTitlePosition), LanneRen.25.cs
+        // (ClearMarginSourceObjectData): DrawLicensingNagGdi = ibiio (LanneRen.5), UpdateEngineDelegates = ibigr, RenderDeviceGDIPlus.Flush =
+        // gtawf.dycjw, m_destinationGDI = lmtcg, ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call
+        // ClearMarkerData makes), a title's m_rectTextMeasured / m_fAxisTitleSize = m_rectText / natzw ((-1, -1) = not measured).
+        private void DrawChartGdiNagAndFinalization(Destination destination, bool nag)
+        {
+            if (nag)
+            {
+                ibiio("The current license does not allow ViewXY.");
+            }
+
+            // The engine delegates are cleared before the renderer reference is dropped, so no
+            // callback can still reach the released renderer.
+            ibigr(null);
+
+            // finalization
+            lmtlq.dycjw();
+            // Flush must come before the renderer reference is cleared.
+            lmtlq = null;
+            lmtcg = destination;
+
+            // Series draw data is released only after output has been flushed.
+            this.m_viewXY.InvalidateDrawData(false);
+            ResetTitlePosition();
+            // Titles positioned from their source objects are measured again on the next render.
+            ClearMarginSourceObjectData();
+        }
+
+        internal void ResetTitlePosition()
+        {
+            // Clearing the cached position and measurement forces the title to be measured again
+            // on the next draw.
+            this.m_titlePosition = null;
+            if (this.m_title != null)
+            {
+                this.m_title.m_rectText = RectangleRD.Empty;
+                this.m_title.natzw = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
+            }
+        }
+
+        private void ClearMarginSourceObjectData()
+        {
+            if (m_viewXY != null)
+            {
+                if (m_viewXY.m_listXAxes != null)
+                {
+                    foreach (AxisX axisX in m_viewXY.m_listXAxes)
+                    {
+                        if (axisX.m_bVisible)
+                        {
+                            // A size of (-1, -1) marks the title as not yet measured. Only visible
+                            // axes are reset.
+                            axisX.m_title.natzw = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
+                        }
+                    }
+                }
+                if (m_viewXY.m_listYAxes != null)
+                {
+                    foreach (AxisY axisY in m_viewXY.m_listYAxes)
+                    {
+                        if (axisY.m_bVisible)
+                        {
+                            axisY.m_title.natzw = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
+                        }
+                    }
+                }
+            }
         }
 
         // from 016 LanneRen.17.cs (DrawPolygonSeriesTitle); the view's m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph
@@ -4271,6 +4353,21 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // from 016 LightningChart.RefreshRegion.cs (PanMapDrawData): LightningChart.10's map-line refresh moves the kept line stamps by
+        // the map's pan step (011 Map nvkjv/nvkjw = 016 m_iPanningAmountX/Y, set by the same drag statements).
+        private void PanMapDrawData(ElvaRo.RenderingEngine.DrawData[] renderables, float dX, float dY)
+        {
+            if (renderables == null || m_rd == null)
+            {
+                return;
+            }
+            for (var index = 0; index < renderables.Length; index++)
+            {
+                if (renderables[index] != null)
+                    m_rd.PanDrawData(renderables[index], dX, dY);
+            }
+        }
+
         // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below)
         internal List<string> m_listMapPoweredLinks = new List<string>();
 
@@ -4403,6 +4500,8 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // from 016 LanneRenBack.cs (Draw3DChart)
+        // (Get3DViewInsideCorners / Draw3DOrientationArrows = this flavour's GetBoundingBoxCorners (LanneRen.10:518, same corners) /
+        // RenderOrientationArrows3D (Rendering3D:721).)
         /// <summary>
         /// Renders one frame of the 3D view. The order is fixed: background, frame and axes, sorted
         /// walls, clipped series and models, front walls, zoom box, orientation arrows, volume
@@ -4644,7 +4743,7 @@ namespace ElvaRo.WinForms.Charting
                     // value in the same squared units.
                     m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
                     float fBoundingDistanceSq = float.MaxValue;
-                    var corners = Get3DViewInsideCorners();
+                    var corners = GetBoundingBoxCorners();
                     int m = corners.Length;
                     for (int i = 0; i < m; ++i)
                     {
@@ -4823,7 +4922,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_view3D.m_orientationArrowsOptions.m_bArrowVisible)
                 {
-                    Draw3DOrientationArrows();
+                    RenderOrientationArrows3D();
                 }
 
 
@@ -4946,6 +5045,15 @@ namespace ElvaRo.WinForms.Charting
         // resetting their cached sizes first as 016 does) / StartBuildingRectAnglesYOffsetsScaleFactorsY(measure) (016's width argument is
         // unused in its body) / FindLastUnsegmentedYAxis (same body) — the calls LanneRen.19's D3D layout makes at the same steps;
         // m_iVisibleXAxisCount / m_iVisibleYAxisCount = lmtlb / lmtlh.
+        // DrawLegendBoxViewXYGDI = ibiqt(true) (LightningChart.9:171, the XY legend pass; its export flag selects the GDI device as LanneRen.19's
+        // ibiqt(false) calls select the engine).
+        // DrawGraphBorderGDI = DrawMarginBorder (LightningChart.24:548, the GDI outline of the graph rectangle in the margin border's colour, solid,
+        // mitered, no antialiasing, as 016's).
+        // DrawXAxesGDI() = RenderXAxes(false) (LanneRen.27:23, the X-axis pass with the GDI device when its flag is false; LanneRen.19 calls
+        // it with true for the engine); DrawYAxesGDI(axes, grid) = ibivz(axes, grid, false) (the first-commit Y-axis pass LanneRen.19 calls as
+        // ibivz(…, true) for the engine; declared in no part yet).
+        // The GDI notices DrawEvaluationNagGdi / DrawAcademicNagGdi / DrawSubscriptionEndedNagGdi = LanneRen.5 ibiin / ibiip / ibiir (same bodies on
+        // ibjbv = 016 DrawOverlayLabelGDI).
         /// <summary>
         /// Draws the XY view through the GDI+ render device for print, SVG export or bitmap
         /// targets. The order matters: layout (margins, axis sizes, legends), then clearing or
@@ -4996,8 +5104,9 @@ namespace ElvaRo.WinForms.Charting
 
                 // The title height is measured once and cached. A negative value means it has not
                 // been measured yet. A title dragged by the user keeps its own placement.
-                if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.m_fAxisTitleSize < 0.0f)
-                    m_title.m_fAxisTitleSize = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt).Height;
+                // (016 m_fAxisTitleSize = the title's measured size natzw, (-1, -1) until measured; LanneRen.19:623 makes the same test)
+                if (m_title != null && m_title.m_bVisible && !m_title.m_bDraggedByUser && m_title.natzw.Height < 0.0f)
+                    m_title.natzw = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
 
 
                 // The margins are truncated to whole pixels and written to both the locals and the
@@ -5065,7 +5174,7 @@ namespace ElvaRo.WinForms.Charting
                         obj.navdt = false;
                         obj.m_iLabelsDimensionsOnAxis = -1;
 						if (!obj.m_bCustomTicksEnabled)
-							obj.m_aCreatedMajorGrid = null;
+							obj.nauya = null; // 016 m_aCreatedMajorGrid: the major values AxisY.CalculateMajorAxisLabels caches
 					}
 				}
 
@@ -5094,7 +5203,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_viewXY.natrb.Width <= 0.0f || m_viewXY.natrb.Height <= 0.0f)
                 {
                     if (this._featureNumbers[8] > 0)
-                        DrawLegendBoxViewXYGDI();
+                        ibiqt(true);
 
                     m_viewXY.natrb = m_viewXY.anabg();
 
@@ -5130,7 +5239,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD rectRoundGraphRectFrame = m_viewXY.natrb;
 
                 if (lmtbt.m_tbMarginBorder.anglw())
-                    DrawGraphBorderGDI();
+                    DrawMarginBorder();
 
                 // The inside rectangle is inset by one pixel on each side, so series do not cover
                 // the thin frame. The graph rectangle moves by one pixel but shrinks by only one.
@@ -5251,7 +5360,7 @@ namespace ElvaRo.WinForms.Charting
                     if (bDrawAllXGridsInBackgroundOrFront)
                         DrawXAxisGridsInBatchGDI(iXCount);
 
-                    DrawYAxesGDI(false, true);
+                    ibivz(false, true, false);
                 }
 
                 // Bands and constant lines are marked as first-rendered again, because they may be
@@ -5265,7 +5374,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_viewXY.m_listConstantLineSeries != null)
                 {
                     foreach (ConstantLine constantLine in m_viewXY.m_listConstantLineSeries ?? Enumerable.Empty<ConstantLine>())
-                        constantLine.m_bFirstRender = true;
+                        constantLine.nauag = true;
                 }
 
                 RefreshAnnotations();
@@ -5299,11 +5408,11 @@ namespace ElvaRo.WinForms.Charting
                 if (m_viewXY.m_axisLayout.m_gridVisibilityOrder == GridVisibilityOrder.FrontOfSeries)
                 {
                     DrawXAxisGridsInBatchGDI(iXCount);
-                    DrawYAxesGDI(false, true);
+                    ibivz(false, true, false);
                 }
 
-                ibjae();
-                DrawYAxesGDI(true, false);
+                RenderXAxes(false);
+                ibivz(true, false, false);
 
                 // Y axis positions that were changed temporarily for layout are restored once per
                 // frame.
@@ -5324,7 +5433,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_viewXY.natrb = rectRoundGraphRectFrame;
                     if (lmtbt.m_tbMarginBorder.anglw())
-                        DrawGraphBorderGDI();
+                        DrawMarginBorder();
                 }
 
                 lmtlq.dycla(lmtlu);
@@ -5354,7 +5463,7 @@ namespace ElvaRo.WinForms.Charting
                     // The legend layout is computed again, because the series drawing may have
                     // changed legend content.
                     this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
-                    DrawLegendBoxViewXYGDI();
+                    ibiqt(true);
 
                     RenderChartTitle(m_viewXY);
                 }
@@ -5362,12 +5471,12 @@ namespace ElvaRo.WinForms.Charting
                 if (this.lmthp.Status == 1)
                 {
                     if (lmtgr)
-                        DrawSubscriptionEndedNagGdi();
+                        ibiir();
                     else if (lmthp.IsAcademic)
-                        DrawAcademicNagGdi();
+                        ibiip();
                 }
                 else if (this.lmthp.Status == 2)
-                    DrawEvaluationNagGdi();
+                    ibiin();
             }
             finally
             {

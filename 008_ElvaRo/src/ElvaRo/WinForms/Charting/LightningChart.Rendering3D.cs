@@ -270,7 +270,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void RenderCachedView3D()
         {
-            m_view3D.myxmr(m_rd, false);
+            m_view3D.DrawMarginEdge();
             m_view3D.CalcCameraProjectionScaling();
 
             m_rd.SetClipRect(lmtjk);
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_view3D.CalcCameraProjectionScaling();
             m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-            ibipd(lmtjl);
+            RenderAnnotations3D(lmtjl);
             m_view3D.CalcCameraProjectionScaling();
 
             if (_featureNumbers[3] > 0)
@@ -619,7 +619,7 @@ namespace ElvaRo.WinForms.Charting
         {
             m_view3D.m_fSeriesBoundingBoxClosestDistanceSq = float.MaxValue;
 
-            SharpDX.Vector3[] corners = ibioy();
+            SharpDX.Vector3[] corners = GetBoundingBoxCorners();
             for (int index = 0; index < corners.Length; index++)
             {
                 float distanceSq = SharpDX.Vector3.DistanceSquared(corners[index], m_view3D.m_camera.relativeViewPos);

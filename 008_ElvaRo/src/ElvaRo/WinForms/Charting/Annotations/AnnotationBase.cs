@@ -1397,8 +1397,8 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 m_iRowCount = rowCount = this.m_sRowStrings.Length;
             }
 
-            // Only path output gets 4 extra pixels per row, and only when bmtbz() is false.
-            float fCorrector = (pathOutput && !bmtbz()) ? 4 : 0;
+            // Only path output gets 4 extra pixels per row, and only when IsChartMasterSlave() is false.
+            float fCorrector = (pathOutput && !IsChartMasterSlave()) ? 4 : 0;
 
             m_fRowHeight = FontTools.MeasureTextHeight(font, m_Chart.lmtgt) + fCorrector;
 
@@ -1487,7 +1487,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 {
                     navhb = Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                m_Chart.m_rd.xwzfz(
+                m_Chart.m_rd.MakeLineAndArrowTips(
                     new RD.PointFloat[]
                     {
                     new RD.PointFloat(location.X, location.Y),
@@ -1500,9 +1500,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     m_lineStyleArrow.natjn,
                     m_lineStyleArrow.natja.ToArgb(),
                     (RenderArrowStyle)m_arrowStyleBegin,
-                    m_fArrowBeginWidthMultiplicator,
                     (RenderArrowStyle)m_arrowStyleEnd,
-                    m_fArrowEndWidthMultiplicator,
                     (float)navhb,
                     ref m_arrowLine,
                     ref m_arrowBegin,
@@ -3105,7 +3103,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             double previousX = navhc.X,
                  previousY = navhc.Y;
             pabmy(rangeMin, rangeMax, sweepPageIndex, out target, out location, out size, out renderSize, true);
-            if (!this.bmtbz()
+            if (!this.IsChartMasterSlave()
             && m_locationCoordSystem == CoordinateSystem.ScreenCoordinates
             && natkp != null
             && natkq != null)
@@ -3303,7 +3301,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 horizAlign,
                 vertAlign,
                 m_dAngle,
-                (Int32)(m_iAutoSizePadding / (bmtbz() ? DpiHelper.DpiXFactor : 1f)),
+                (Int32)(m_iAutoSizePadding / (IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1f)),
                 out textLocation,
                 out textLocationBeforeAngle);
 
@@ -3387,9 +3385,9 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 radius = navgc.Height / 2f;
             }
-            // When bmtbz() is true, the radius is divided by the DPI factor, so the rounding
+            // When IsChartMasterSlave() is true, the radius is divided by the DPI factor, so the rounding
             // matches the other scaled path geometry.
-            if (bmtbz()
+            if (IsChartMasterSlave()
             && DpiHelper.DpiXFactor != 1)
             {
                 radius /= DpiHelper.DpiXFactor;
@@ -5169,7 +5167,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
                 UserInteractiveObject.DipToPixels(ref x, ref y);
             }
 
-            int pageIndex = natkp != null ? natkp.xqrmy(x) : 0;
+            int pageIndex = natkp != null ? natkp.GetAreaIndexOfCoord(x) : 0;
             // A negative page index, meaning the point is outside the sweep pages, is treated as
             // page 0.
             if (pageIndex < 0)

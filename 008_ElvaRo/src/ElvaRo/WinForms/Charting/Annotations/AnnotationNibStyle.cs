@@ -16,7 +16,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
     [Description("Annotation nib style.")]
     public class AnnotationNibStyle : ChartNode, IChartNode
     {
-        System.Windows.Media.Color m_colorUI;
+        System.Drawing.Color m_colorUI;
         internal int m_iAlpha = 200;
         internal double m_dSizeFactor = 1.0;
 
@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Keeps the UI color and render color together and takes the alpha from the result, so
         /// Alpha reports the color's own alpha after every color change.
         /// </summary>
-        void SetColor(ref System.Windows.Media.Color col, System.Windows.Media.Color value, ref ColorRD clr)
+        void SetColor(ref System.Drawing.Color col, System.Drawing.Color value, ref ColorRD clr)
         {
  	        ChartTools.AssignColorUI(ref col, value, ref clr);
             m_iAlpha = clr.A;
@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
         /// Nib color.
         /// </summary>
         [Description("Nib color.")]
-        public System.Windows.Media.Color Color
+        public System.Drawing.Color Color
         {
             set
             {

@@ -263,9 +263,9 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
       {
         // Only the cached draw data is released. The fill itself stays, so the element can be
         // drawn again.
-        m_fill.Unhash();
+        m_fill.DisposeBrushes();
         if (m_fill.m_bitmapFill != null)
-          m_fill.m_bitmapFill.ReleaseUnmanagedResources();
+          m_fill.m_bitmapFill.ReleaseImage();
       }
     }
 

@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.OverlayElements
         m_strText = value;
         // A new text clears the cached text bounds, so the size is measured again on the next
         // draw.
-        m_textStyle.m_rectLastSeenGeometry = RectangleRD.Empty;
+        m_textStyle.m_rectText = RectangleRD.Empty;
         ExecPropertyChanged(this, this, 0, "");
       }
     }

@@ -1046,7 +1046,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 barDrawData3D2.anbcy = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
-                m_valueLabelStyle.amvlr = RectangleRD.Empty;
+                m_valueLabelStyle.m_rectText = RectangleRD.Empty; // TitleBase's cached text rectangle (016 m_rectTextMeasured)
                 SupplyCustomValueStringEventArgs supplyCustomValueStringEventArgs = new SupplyCustomValueStringEventArgs();
                 supplyCustomValueStringEventArgs.Series = this;
                 supplyCustomValueStringEventArgs.Value = m_aValues[i].Y;

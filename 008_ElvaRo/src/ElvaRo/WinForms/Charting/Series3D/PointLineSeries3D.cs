@@ -1501,7 +1501,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               // A hit is kept only if the engine reports the 3D hit point as visible, so segments
               // hidden behind the view clipping are ignored.
-              if (m_Chart.ibiof(this, vHit))
+              if (m_Chart.IsInsideSectionClipBounds3D(this, vHit))
               {
                 // Each entry is added only when it is closer than all earlier ones, so after
                 // sorting the first entry is the nearest hit.
@@ -1578,7 +1578,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
               // When no world positions are known, or i runs past them, the box is tested without
               // the visibility check.
-              if (points == null || i >= points.Length || m_Chart.ibiof(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
+              if (points == null || i >= points.Length || m_Chart.IsInsideSectionClipBounds3D(this, new SharpDX.Vector3((float)points[i].X, (float)points[i].Y, (float)points[i].Z)))
               {
                 if (ray3D.Intersects(ref m_pointHitBoxes[i], out hit))
                 {
@@ -1622,7 +1622,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 PointDouble3D value3d = m_Chart.m_view3D.ConvertSeriesValueTo3DWorldCoord(this,
                   m_sortedPoints[i].Value.X, m_sortedPoints[i].Value.Y, m_sortedPoints[i].Value.Z);
 
-                if (m_Chart.ibiof(this, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z)))
+                if (m_Chart.IsInsideSectionClipBounds3D(this, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z)))
                 {
                   fMinDistToCamera = SharpDX.Vector3.Distance(ray3D.Position, new SharpDX.Vector3((float)value3d.X, (float)value3d.Y, (float)value3d.Z));
 
@@ -2894,11 +2894,11 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
           global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_legendLineGraphics);
 
-          m_legendLineGraphics = renderingEngine.MakeLegendIconLineDrawData(width, new PointFloat[] { new PointFloat(x, y), 
-          new PointFloat(x + width, y) },
+          m_legendLineGraphics = renderingEngine.MakeLegendIconLineDrawData(width, new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(x, y), 
+          new RenderingDefinitions.PointFloat(x + width, y) },
             false, (float)m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(m_lineStyle.m_enumPattern),
-            (LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_iARGB,
-            ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, true, false);
+            (RenderingDefinitions.LineAntialias)m_lineStyle.m_enumAntiAliasing, m_lineStyle.m_iARGB,
+            RenderingDefinitions.LineJointMitering.Mitered, true, false);
 
         }
 

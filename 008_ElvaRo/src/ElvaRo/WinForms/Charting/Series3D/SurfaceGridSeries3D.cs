@@ -82,7 +82,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         void Init()
         {
-            m_title.m_strTitleText = Localizer.ov_StandardSurfaceGridSeriesName;
+            m_title.m_strTitleText = Localization.Strings.ov_StandardSurfaceGridSeriesName;
         }
 
 
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             if (m_bitmapFill != null)
             {
-                m_bitmapFill._setOwner(this);
+                m_bitmapFill.ChangeParentChartNode(this); // 016 SetSubNodeOwners
             }
         }
 
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_dContourLineWidth = value;
 
-                _invalidateLegendBox();
+                FreeContourLineDrawData(); // 016 contour-line callbacks: FreeContourLineDrawData()
                 ExecPropertyChanged(this, this, 64, "");
             }
         }
@@ -895,7 +895,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             {
                 m_contourLineType = value;
 
-                _invalidateLegendBox();
+                FreeContourLineDrawData(); // 016 contour-line callbacks: FreeContourLineDrawData()
                 ExecPropertyChanged(this, this, 64, "");
             }
         }

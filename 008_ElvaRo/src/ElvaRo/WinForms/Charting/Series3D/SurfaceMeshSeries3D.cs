@@ -55,7 +55,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         void Init()
         {
-            m_title.m_strTitleText = Localizer.ov_StandardSurfaceMeshSeriesName;
+            m_title.m_strTitleText = Localization.Strings.ov_StandardSurfaceMeshSeriesName;
         }
 
 
@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             if (m_bitmapFill != null)
             {
-                m_bitmapFill._setOwner(this);
+                m_bitmapFill.ChangeParentChartNode(this); // 016 SetSubNodeOwners
             }
         }
 
@@ -358,14 +358,14 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             get
             {
-                if (!m_bTopSurfaceLighted)
+                if (!m_bPrimarySurfaceSideLit)
                     return LightedSurfaceSide.Bottom;
 
                 return LightedSurfaceSide.Top;
             }
             set
             {
-                m_bTopSurfaceLighted = value == LightedSurfaceSide.Top;
+                m_bPrimarySurfaceSideLit = value == LightedSurfaceSide.Top;
 
                 ExecPropertyChanged(this, this, 12 + 20/*data, XZ, inv value*/, "");
             }

@@ -89,6 +89,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         internal override void FreeDrawData() { }
 
+        // Joined from 016 SurfaceSeries3DBase.FreeContourLineDrawData (SurfaceGridSeries3D's contour-line setters call it
+        // where 016's callbacks do): the contour-line draw data (nauoj = 016 m_ddContourLines) and the label matrices are freed.
+        internal void FreeContourLineDrawData()
+        {
+            if (nauoj != null)
+            {
+                foreach (ElvaRo.RenderingEngine.DrawData dd in nauoj)
+                    if (dd != null) dd.Dispose();
+                nauoj = null;
+            }
+            m_aWTMatricesForContourLineIntersectionPoints = null;
+        }
+
         // Joined from 016 SurfaceSeries3DBase.UpdatePaletteRange (called by View3D when the Y axis or the
         // dimensions change): the palette steps are re-scaled (011 ValueRangePalette.UpdateStepsActual =
         // 016 UpdateSortedScaledPalette), the contour-line draw data (016 FreeContourLineDrawData) is freed
@@ -104,6 +117,21 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 nauoj = null;
             }
             natsc = true;
+        }
+
+        /// <summary>
+        /// Maps the waterfall's IntensityFillStyle onto the surface fill styles; Paletted colours by Y (joined from 016
+        /// SurfaceSeries3DBase.GetSurfaceFillStyle; WaterfallSeries3D's fill callback calls it).
+        /// </summary>
+        internal static SurfaceFillStyle GetSurfaceFillStyle(IntensityFillStyle fill)
+        {
+            switch (fill)
+            {
+                case IntensityFillStyle.FromSurfacePoints: return SurfaceFillStyle.FromSurfacePoints;
+                case IntensityFillStyle.Toned: return SurfaceFillStyle.Toned;
+                case IntensityFillStyle.Paletted: return SurfaceFillStyle.PalettedByY;
+                default: return SurfaceFillStyle.None;
+            }
         }
 
         /// <summary>

@@ -45,14 +45,12 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             base.CreatePalette();
             m_palette.m_type = PaletteType.Gradient;
-            m_palette.SetCurrentValue(ValueRangePalette.TypeProperty, m_palette.m_type);
         }
 
         protected override void CreateTitle()
         {
             base.CreateTitle();
             m_title.m_strTitleText = "Waterfall Series 3D";
-            m_title.SetCurrentValue(TitleBase.TextProperty, m_title.m_strTitleText);
         }
 
         protected override void CreateWireframeOffset()
@@ -279,7 +277,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             view.m_bPrimarySurfaceSideLit = isFrontSurfaceLit;
 
-            view.OnChanged(ChangeInfo.SurfaceUICulling, null);
+            view.InvalidateChart(32u, null); // 016 WaterfallSeries3D: InvalidateChart(32u)
         }
 
         internal static void BaseLevelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -288,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             double value = (double)e.NewValue;
             if (view.m_dBaseLevel == value) return;
             view.m_dBaseLevel = value;
-            view.OnChanged(ChangeInfo.SurfaceUICulling, null);
+            view.InvalidateChart(32u, null); // 016 WaterfallSeries3D: InvalidateChart(32u)
         }
 
         internal static void ContourLineTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -297,7 +295,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
             WaterfallContourLineType value = (WaterfallContourLineType)e.NewValue;
             if (view.m_contourLineStyle == value) return;
             view.m_contourLineStyle = value;
-            view.OnChanged(ChangeInfo.Style, null);
+            view.InvalidateChart(64u, null); // 016: 64u
         }
 
         internal static void WireframeTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -310,20 +308,20 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             view.m_wireframeStyle = value;
 
-            view.OnChanged(ChangeInfo.Style, null);
+            view.InvalidateChart(64u, null); // 016: 64u
         }
 
         internal static void FillChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             WaterfallSeries3D view = (WaterfallSeries3D)d;
 
-            SurfaceFillStyle value = InternalToFillStyle((IntensityFillStyle)e.NewValue);
+            SurfaceFillStyle value = GetSurfaceFillStyle((IntensityFillStyle)e.NewValue);
 
             if (view.m_fillStyle == value) return;
 
             view.m_fillStyle = value;
 
-            view.OnChanged(ChangeInfo.Color, null);
+            view.InvalidateChart(96u, null); // 016: 96u
         }
 
         #endregion

@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 					dist = 0f;
 					m_refDxAngleDataIndexHit = angleIndex;
 					m_refDxAmplitudeDataIndexHit = amplitudeIndex;
-					dataCoord = m_axisPolar.ValueToCoord(angle, amplitude, false);
+					dataCoord = ChartExtensions.PointRDToPoint(m_axisPolar.ValueToCoord(angle, amplitude, false));
 				}
 			}
 			return result;
@@ -497,7 +497,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			{
 				if (value != m_title)
 				{
-					SetTitleInternal(value);
+					SetTitle(value);
 					InvalidateChart(0u);
 				}
 			}

@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             m_title = new PolarSectorTitle(this, global::gtaxp.mytnx);
             m_title.m_shadow.ChangeParentChartNode(m_title);
             m_title.m_bVisible = false;
-            m_title.m_strTitleText = LocalizationManager.m_definitionFillProperties;
+            m_title.m_strTitleText = Localization.Strings.PolarSector_DefaultTitle;
             m_title.m_dAngle = 0.0;
 
             //Fonts
@@ -1072,7 +1072,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
                         m_axisPolar = m_Chart.m_viewPolar.m_listAxesPolar[value];
                     else
                     {
-                        throw (new Exception(LocalizationManager.m_polarView_IndexError));
+                        throw (new Exception(Localization.Strings.PolarView_IndexError));
                     }
                     if (m_axisPolar != axisPrev)
                         ExecPropertyChanged(this, this, 32u | 64u, "");
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         public bool ShowInLegendBox
         {
             get { return m_bShowInLegendBox; }
-            set { m_bShowInLegendBox = value; ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
+            set { m_bShowInLegendBox = value; ExecPropertyChanged(this, this, Repaint.Series, ""); }
         }
 
         /// <summary>
@@ -1235,7 +1235,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             get { return m_iLegendBoxOrderIndex; }
             // Reordering requires an attached view, because the legend box is modified through it.
-            set { m_iLegendBoxOrderIndex = value; m_Chart.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Const.ACTION_SHOW_IN_LEGEND_BOX_STATE_CHANGED, ""); }
+            set { m_iLegendBoxOrderIndex = value; m_Chart.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Repaint.Series, ""); }
         }
 
 

@@ -1297,12 +1297,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         void ILegendBoxItem.whdex(int x, int y, int width, int height, bool draw, ElvaRo.RenderingEngine.IRenderingEngine gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LightningChart.RenderLegendBoxFillIcon(m_Chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
+            LightningChart.DrawLegendFillSample(m_Chart, x, y, width, height, this.m_fill, draw, gs, legendBox, false);
         }
 
         void ILegendBoxItem.whdey(int x, int y, int width, int height, gtawf gs, ElvaRo.WinForms.Charting.Views.LegendBoxBase legendBox)
         {
-            LightningChart.RenderLegendBoxFillIcon(m_Chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
+            LightningChart.DrawLegendFillSample(m_Chart, x, y, width, height, this.m_fill, true, null, legendBox, true);
         }
         #endregion
 

@@ -1,5 +1,5 @@
 using DrawDataBuffer = ElvaRo.RenderingEngine.DrawData;
-using CustomLegendBoxRenderer = ElvaRo.RenderingEngine.IRenderingEngine;
+using CustomLegendBoxRenderer = ElvaRo.WinForms.Charting.gtawf;
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
     using ElvaRo.RenderingDefinitions;
@@ -1254,10 +1254,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return;
             }
 
-            // The cached icon fill is rebuilt when it is missing, when the legend marks cached
-            // icons invalid, or when a reset is requested. Custom legend rendering always asks for
+            // The cached icon fill is rebuilt when it is missing, while the legend box is dragged
+            // by the user (016's test), or when a reset is requested. Custom legend rendering always asks for
             // a reset.
-            if ((m_fillLegendIcon == null || legendBox.m_bCachedIconsInvalidated) || resetStoredData)
+            if ((m_fillLegendIcon == null || legendBox.m_bDraggedByUser) || resetStoredData)
             {
                 if (m_fillLegendIcon != null)
                 {
@@ -1271,7 +1271,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 // The icon gets its own copy of the bitmap fill, so forcing Stretch layout below
                 // never changes the series fill itself.
-                m_fillLegendIcon.m_bitmapFill = BitmapFill.CreateCopy(m_fill.m_bitmapFill, true);
+                m_fillLegendIcon.m_bitmapFill = BitmapFill.CloneForBitmapFill(m_fill.m_bitmapFill, true);
                 m_fillLegendIcon.m_bitmapSmoothingFilter = m_fill.m_bitmapSmoothingFilter;
                 m_fillLegendIcon.m_color = m_fill.m_color;
                 m_fillLegendIcon.m_colorGradient = m_fill.m_colorGradient;
@@ -1290,16 +1290,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             bForDX = dxCustomLegendBox != null;
             // The icon is drawn only when the fill rectangle survives clipping to the legend box;
             // otherwise nothing, not even the base line, is drawn.
-            if (LightningChart.ClipToLegendBox(legendBox, ref rectFill, bForDX))
+            if (LightningChart.IsSeriesLegendVisible(legendBox, ref rectFill, bForDX))
             {
                 // Get legend PLOT area, which has already been retrieved in calculations.
-                RectangleRD rectLegendPlot = LightningChart.GetLegendPlotArea(legendBox, bForDX);
+                RectangleRD rectLegendPlot = LightningChart.ibiqr(legendBox, bForDX);
 
                 #region Paint symbol
 
                 // The symbol is inset by 3 pixels on each side, so the icon is 6 pixels narrower
                 // than the available width.
-                m_chartOwner.DrawFill(new RectangleRD(x + 3, centerY - iconsHeight / 2, legendTextsWidth - 6, iconsHeight), m_fillLegendIcon, true, rectFill, false, bForDX);
+                m_Chart.ibivn(new RectangleRD(x + 3, centerY - iconsHeight / 2, legendTextsWidth - 6, iconsHeight), m_fillLegendIcon, true, rectFill, false, bForDX);
 
                 #endregion Paint symbol
 
@@ -1315,8 +1315,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else if (dxCustomLegendBox != null)
                 {
-                    rectTemp = dxCustomLegendBox.GetClipRect();
-                    dxCustomLegendBox.SetClipRect(rectLegendPlot);
+                    rectTemp = dxCustomLegendBox.dyckz();
+                    dxCustomLegendBox.dycla(rectLegendPlot);
                 }
 
                 RectangleRD rectLine = RectangleRD.Empty;
@@ -1336,13 +1336,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 ColorRD clr = ColorRD.Black;
                 if (renderingEngine != null)
                 {
-                    renderingEngine.FillRectangle(rectLine, clr);
+                    renderingEngine.DrawRect(rectLine, clr);
                     renderingEngine.SetClipRect(rectTemp);
                 }
                 else if (dxCustomLegendBox != null)
                 {
-                    dxCustomLegendBox.FillRectangle(rectLine, clr);
-                    dxCustomLegendBox.SetClipRect(rectTemp);
+                    dxCustomLegendBox.dyclb(rectLine, clr);
+                    dxCustomLegendBox.dycla(rectTemp);
                 }
             }
         }

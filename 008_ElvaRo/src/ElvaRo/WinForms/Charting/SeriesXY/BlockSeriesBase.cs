@@ -1375,7 +1375,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 bins[seriesIndex] = naubk;
                 renderData.IsSingleFloat[seriesIndex] = false;
                 renderData.PointCount[seriesIndex] = naubo * 2;
-                renderData.npywi[seriesIndex] = false;
                 renderData.AllStartIndex[seriesIndex] = naubj;
                 renderData.NewStartIndex[seriesIndex] = naubj;
                 renderData.NewEndIndex[seriesIndex] = naubn;
@@ -1389,7 +1388,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 bins[seriesIndex] = null;
                 renderData.IsSingleFloat[seriesIndex] = (this is SampleDataBlockSeries);
                 renderData.PointCount[seriesIndex] = natwq;
-                renderData.npywi[seriesIndex] = grabVisible;
                 renderData.AllStartIndex[seriesIndex] = nauaw;
                 renderData.NewStartIndex[seriesIndex] = nauau;
                 renderData.NewEndIndex[seriesIndex] = nauav;

@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <param name="compactMemory">Whether to try to compact memory usage by removing (by default true)</param>
 		public void DeletePointsBeforeX(double xValue, bool compactMemory = true)
 		{
-			this.RemoveFromHead(xValue, CalculatePointsToDelete(xValue), compactMemory);
+			this.RemoveFromHead(xValue, uwnvz(xValue), compactMemory);
 		}
 		/// <summary>
 		/// Get samples per pixel gain between two X values.

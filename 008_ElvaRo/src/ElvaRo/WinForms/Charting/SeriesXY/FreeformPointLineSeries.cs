@@ -2814,7 +2814,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return base.GetPoint(iIndex);
         }
 
-		internal int p_getCoordAngleFromData(ref float xCoord, bool storePointCoordAndIndex, LineSeriesCoordinateSolveResult lsrLineCoordSolve, DigitalLineSeriesCoordinateSolveResult digitalLineCoordSolve, bool interpolate, double xRangeMin, double xRangeMax, XAxisSegment segment = null)
+		internal override int SolveNearestPointYValueY(ref float xCoord, bool storePointCoordAndIndex, LineSeriesCoordinateSolveResult lsrLineCoordSolve, DigitalLineSeriesCoordinateSolveResult digitalLineCoordSolve, bool interpolate, double xRangeMin, double xRangeMax, XAxisSegment segment = null)
 		{
             if (segment != null)
             {

@@ -1793,7 +1793,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
             if (useDIP)
                 UserInteractiveObject.DipToPixels(ref x, ref y);
-            if (!SeriesBaseXY.IsCoordinateTestableIfNotNull(x, y, axisXRef))
+            if (!SeriesBaseXY.IsXCoordinateInScreenForScaleBreaks(x, y, axisXRef))
             {
                 return false;
             }

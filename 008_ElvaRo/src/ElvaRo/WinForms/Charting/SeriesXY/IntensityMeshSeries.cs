@@ -57,7 +57,6 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             base.Construct();
 
             m_title.m_strTitleText = "Intensity mesh";
-            m_title.SetCurrentValue( Titles.TitleBase.TextProperty, m_title.m_strTitleText);
 
         }
 
@@ -157,7 +156,30 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
         PointDouble2D IDataCursor<PointDouble2D>.ycqvk(
-            ElvaRo.WinForms.Charting.PointFloat refPos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
+            ElvaRo.WinForms.Charting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
+        {
+            // The cursor interface takes the flavour's point; the search works in the engine's (as 016's copy).
+            PointDouble2D value = GetNearestDataPointRD(pos.PointToPointRD(), cursor, out RenderingDefinitions.PointFloat coord, out closestDistance);
+            screenCoordinates = coord.PointRDToPoint();
+            return value;
+        }
+
+        /// <summary>
+        /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
+        /// all three non-negative when p lies inside or on the triangle (joined from 016's copy, there from 015's IntensityMeshSeries).
+        /// </summary>
+        private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
+            double x1, double y1, double x2, double y2, double x3, double y3,
+            out double w0, out double w1, out double w2)
+        {
+            double det = (y2 - y3) * (x1 - x3) + (x3 - x2) * (y1 - y3);
+            w0 = ((y2 - y3) * (p.X - x3) + (x3 - x2) * (p.Y - y3)) / det;
+            w1 = ((y3 - y1) * (p.X - x3) + (x1 - x3) * (p.Y - y3)) / det;
+            w2 = 1 - w0 - w1;
+        }
+
+        private PointDouble2D GetNearestDataPointRD(
+            RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
             RenderingDefinitions.PointFloat pointfScreenCoordinates = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
@@ -169,21 +191,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return closestValue;
             }
 
-            ElvaRo.DirectXInit.XY.ClipArea iClipArea = new ElvaRo.DirectXInit.XY.ClipArea();
-            if (IsClipAreaOverlapping(refPos, out iClipArea))
+            ClipArea iClipArea;
+            if (IsPointInClipArea(refPos, out iClipArea))
             {
                 return closestValue;
             }
 
             // A negative sweep page index means the X coordinate lies on no page of the X axis.
-            int iOfPage = m_axisX.GetSweepPageIndexFromCoordinate(refPos.X);
+            int iOfPage = m_axisX.GetAreaIndexOfCoordF(refPos.X);
             if (iOfPage < 0)
             {
                 return closestValue;
             }
 
-            AxisRange pgAxisRange;
-            if (!GetAxisRange(refPos.X, iOfPage, out pgAxisRange))
+            Lcal pgAxisRange;
+            if (!TryGetScaleBreakPartInfo(refPos.X, iOfPage, out pgAxisRange))
             {
                 return closestValue;
             }

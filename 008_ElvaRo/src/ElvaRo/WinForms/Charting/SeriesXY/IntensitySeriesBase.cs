@@ -39,6 +39,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal object m_ibStaticSurfaceCross0;
         [NonSerialized] internal object m_ibStaticSurfaceCross1;
         internal bool m_intensityGridIsTooBig;
+        internal bool m_bColorInterpolation;
         // Grid size and the cursor state (joined from 016's IntensitySeriesBase, "Cursor and rendering state").
         internal int m_iSizeX;
         internal int m_iSizeY;
@@ -316,6 +317,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             naugh.Add(new gtayy(m_axisX.navbu));
             naugf.Add(new gtayy(m_axisX.navbu));
             return m_ddIntensity0.Count - 1;
+        }
+
+        /// <summary>
+        /// A reference point may lie between the segments of stacked Y axes: limits its Y
+        /// coordinate to the segment of the series' own Y axis (016 IntensitySeriesBase, engine-point form).
+        /// </summary>
+        internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(Lcal axisRange, ref ElvaRo.RenderingDefinitions.PointFloat refPos)
+        {
+            float segmentTop, segmentHeight;
+            if (m_axisY == null || !m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight))
+                return;
+            if (refPos.Y < segmentTop)
+                refPos.Y = segmentTop;
+            else if (refPos.Y > segmentTop + segmentHeight)
+                refPos.Y = segmentTop + segmentHeight;
         }
 
         /// <summary>

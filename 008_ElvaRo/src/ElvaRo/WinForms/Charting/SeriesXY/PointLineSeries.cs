@@ -2109,7 +2109,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bNaNValue)
                     {
                         if (double.IsNaN(m_points[index].X) || double.IsNaN(m_points[index].Y))
                         {
@@ -2127,7 +2127,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (bBreakingEnabled)
                 {
-                    if (m_dataBreaking.m_bBreakInValues)
+                    if (m_dataBreaking.m_bNaNValue)
                     {
                         if (double.IsNaN(m_pointsWithErrors[index].X) || double.IsNaN(m_pointsWithErrors[index].Y))
                         {
@@ -2493,7 +2493,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     // pixel, which leaves a gap in the line.
                     if (bDataBreakEnabled)
                     {
-                        if (m_dataBreaking.m_bBreakInValues)
+                        if (m_dataBreaking.m_bNaNValue)
                         {
                             if (ChartTools.IsNaN(dX) || ChartTools.IsNaN(dY))
                             {

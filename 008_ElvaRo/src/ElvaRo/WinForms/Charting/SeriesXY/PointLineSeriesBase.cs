@@ -913,7 +913,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_xAxis.m_scaleType == ScaleType.Linear && m_yAxis.m_scaleType == ScaleType.Linear)
 			{
 				double dMinSqDist = double.MaxValue;
-				double dXFactor = (m_Chart.m_iWidth - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum);
+				double dXFactor = (m_Chart.lmtct - m_Chart.m_viewXY.m_margins.Left - m_Chart.m_viewXY.m_margins.Right) / (m_xAxis.m_dMaximum - m_xAxis.m_dMinimum);
 				float fGraphTop, fGraphHeight;
 				m_yAxis.GetGraphSegmentTopAndHeight(out fGraphTop, out fGraphHeight);
 				double dYFactor = fGraphHeight / (m_yAxis.m_dMaximum - m_yAxis.m_dMinimum);
@@ -999,9 +999,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return false;
 
 			if (useDIP)
-				UserInteractiveObject.ConvertDipToPixel(ref x, ref y);
+				UserInteractiveObject.DipToPixels(ref x, ref y);
 
-			if (!SeriesBaseXY.IsInsideXAxisArea(x, y, m_xAxis))
+			if (!SeriesBaseXY.IsXCoordinateInScreenForScaleBreaks(x, y, m_xAxis))
 				return false;
 
 			if (m_bLineVisible)
@@ -1111,7 +1111,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					_coords[index].X = aPoints[index].X / fDpiXFactor;
 					_coords[index].Y = aPoints[index].Y / fDpiYFactor;
-					_colors[index] = this.LineStyle.m_iColorArgb;
+					_colors[index] = this.LineStyle.natjm;
 				}
 
 				var e = new CustomLinePointColoringAndShapingEventArgs
@@ -1163,8 +1163,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		internal bool IsDataBreakValue(double coordinate)
 		{
-			return this.IsDataBreakingEnabled() && (this.m_dataBreaking.m_bUseNaN && double.IsNaN(coordinate)
-                                                             || !this.m_dataBreaking.m_bUseNaN && coordinate == this.m_dataBreaking.m_dValue);
+			return this.IsDataBreakingEnabled() && (this.m_dataBreaking.m_bNaNValue && double.IsNaN(coordinate)
+                                                             || !this.m_dataBreaking.m_bNaNValue && coordinate == this.m_dataBreaking.m_dValue);
 		}
 
 		#endregion
@@ -1357,7 +1357,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// </summary>
 		internal void RemoveGroupsBeforeX(AxisX pAxisX, double dXMin)
 		{
-			float fXMin = pAxisX.ValueToCoordForRange(dXMin, false, null);
+			float fXMin = pAxisX.ValueToCoordF(dXMin, false, null);
 
 			if ((m_listColumnGroups != null) && (0 < m_listColumnGroups.Count))
 			{
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			search.MinDistance = float.MaxValue;
 			search.Index = -1;
 
-			nValueValidity = m_xAxis.GetSweepPageIndex(dXCoord);
+			nValueValidity = m_xAxis.GetAreaIndexOfCoordF(dXCoord);
 
 			if (nValueValidity == 0)
 			{
@@ -1448,7 +1448,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (this.m_xAxis == null)
 				return -1;
 
-			if (this.m_xAxis.m_enumScrollMode != ScrollMode.Off)
+			if (this.m_xAxis.m_enumScrollMode != XAxisScrollMode.None)
 			{
 				if (m_bLineVisible && m_listLineSpatialIndexes.Count < 1)
 					m_listLineSpatialIndexes.Add(new SpatialIndex(m_xAxis.m_scaleStateKey));
@@ -1536,7 +1536,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			if (0 <= nTemplIndex)
 			{
-				this.m_stat.VisibleXMax = pIDR.GetX(nTemplIndex);
+				this.m_stat.VisibleXMax = pIDR.ycjiy(nTemplIndex);
 
 				m_stat.StatDataValid = true;
 			}
@@ -1745,7 +1745,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// order, so they are swapped to keep min below max for the break query.
 				if (m_xAxis.m_bReversed)
 				{
-					GMath.Swap<double>(ref _dMin, ref _dMax);
+					RenderingEngine.Tools.Swap<double>(ref _dMin, ref _dMax);
 				}
 				double _dRangeMin;
 				double _dRangeMax;
@@ -1759,13 +1759,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					{
 						float fSBDelta = fSBMin - fSBMax;
 						float fPercentage = (fSBMin - pFoundPoint.X) / fSBDelta;
-						dFoundPoint_X = sb.m_dBegin + fPercentage * sb.m_dValueSpan;
+						dFoundPoint_X = sb.m_dBegin + fPercentage * sb.m_dRangeLength;
 					}
 					else
 					{
 						float fSBDelta = fSBMax - fSBMin;
 						float fPercentage = (pFoundPoint.X - fSBMin) / fSBDelta;
-						dFoundPoint_X = sb.m_dBegin + fPercentage * sb.m_dValueSpan;
+						dFoundPoint_X = sb.m_dBegin + fPercentage * sb.m_dRangeLength;
 					}
 					this.m_yAxis.CoordToValue(pFoundPoint.Y, out dFoundPoint_Y);
 				}

@@ -1,4 +1,7 @@
 // SampleDataBlockSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/SampleDataBlockSeries.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// On 008's blocks: 016 BlockSeriesBase SetSeriesData/AddBlockData/DeleteDataBeforeX = 011 BlockSeriesBase<T> SetLockedBlocks/AddBlock/RemoveFromHead; the non-generic
+// base's GetPointAtIndex/GetValueAtIndex/FindBlockIndexes/SeekTriggerPosInt/SolveYCoordAtXCoordInt/UpdateBinPointsAndIncreaseIndex/GetYValue(block, sub) are 008
+// BlockSeriesBase's uwnvk/inhwe/inhwf/inhwm/inhwv/inhwg/uwnvm (same order and shapes); m_lockDataPoints = m_lockPointsChanged; m_color = natja.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
 using ElvaRo.RenderingDefinitions;
@@ -65,7 +68,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
             sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart(PropLevels.ChartElementData);
         }
 
         /// <summary>
@@ -84,7 +87,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
             sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart(PropLevels.ChartElementData);
         }
 
         /// <summary>
@@ -101,12 +104,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 return;
             }
-            sds.SetSeriesData(fSamples, false);
+            sds.SetLockedBlocks(fSamples);
             sds.nauck.XMax = sds.m_dFirstSampleTimeStamp + (sds.natwq - 1) / sds.m_dSamplingFrequency;
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
             sds.SetCurrentValue(PointCountProperty, sds.natwq);
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart(PropLevels.ChartElementData);
         }
 
         /// <summary>
@@ -230,10 +233,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             base.Construct();
 
-            // The base colour and marker list are pushed into the bindable properties so reads
-            // through the dependency system match the internal fields.
-            SetCurrentValue(BlockSeriesBase<float[]>.ColorProperty, m_colorRef);
-            SetCurrentValue(BlockSeriesBase<float[]>.SeriesEventMarkersProperty, m_listSeriesEventMarkers);
+            // (016 pushes the base colour and marker list into its bindable properties; the WinForms base holds them as plain properties.)
         }
 
         #endregion
@@ -249,7 +249,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>TheIndex of last sample</returns>
         public int AddSamples(float[] samples, bool invalidateChart)
         {
-            return AddBlockData(samples, invalidateChart);
+            return AddBlock(samples, invalidateChart);
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // there.
                 int iIndex = nauar;
                 int nIndexToBlockStart = naucj[iIndex];
-                if (GetPointAtIndex(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
+                if (uwnvk(index, ref iIndex, ref nIndexToBlockStart, out PointDouble2D value))
                 {
                     return value;
                 }
@@ -306,7 +306,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Block start index plus offset gives the global sample index, which the sampling rate
             // converts to x.
-            return new PointDouble2D(GetPointY(naucj[blockIndex] + subIndex), GetYValue(blockIndex, subIndex));
+            return new PointDouble2D(GetPointY(naucj[blockIndex] + subIndex), uwnvm(blockIndex, subIndex));
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -349,7 +349,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
             else
             {
-                ColorRD color = base.m_color;
+                ColorRD color = base.natja;
             }
         }
 
@@ -377,7 +377,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return natwq - 1;
             }
 
-            if (FindBlockIndexes(index, out blockIndex, out indexAtBlock))
+            if (inhwf(index, out blockIndex, out indexAtBlock))
             {
                 return index;
             }
@@ -414,7 +414,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // The success flag is ignored here, so a missing index reads as whatever
             // GetValueAtIndex outputs.
-            GetValueAtIndex(index, out double value);
+            inhwe(index, out double value);
             return value;
         }
 
@@ -526,7 +526,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 throw new ObjectDisposedException("SampleDataBlockSeries", "Calling GetSampleAtIndex() on disposed item.");
             }
 
-            GetValueAtIndex(index, out double val);
+            inhwe(index, out double val);
             return (float)val;
         }
 
@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The data lock keeps blocks from being swapped mid-seek. A modification in progress
             // throws instead of reading half-updated blocks.
-            lock (this.m_lockDataPoints)
+            lock (this.m_lockPointsChanged)
             {
                 if (nauby)
                 {
@@ -605,9 +605,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 int startBlockIndex;
                 int indexToBlockStart;
 
-                if(FindBlockIndexes(startIndex, out startBlockIndex, out indexToBlockStart))
+                if(inhwf(startIndex, out startBlockIndex, out indexToBlockStart))
                 {
-                    return SeekTriggerPosInt(out trigPosX, startIndex, startBlockIndex, trigLevel, seekStartX, seekEndX, edge);
+                    return inhwm(out trigPosX, startIndex, startBlockIndex, trigLevel, seekStartX, seekEndX, edge);
                 }
             }
             return false;
@@ -623,7 +623,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             // Converts x to a whole sample count first. The base then drops blocks and updates the
             // first time stamp through UpdatePropertiesAfterDeletingBeforeX.
-            DeleteDataBeforeX(xValue, CalculatePointsToDelete(xValue), compactMemory);
+            RemoveFromHead(xValue, CalculatePointsToDelete(xValue), compactMemory);
         }
 
         /// <summary>
@@ -931,7 +931,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 double xFirstRaw = GetPointY(indexOfHigh);
                 double xLastRaw = GetPointY(indexOfLow);
 
-                UpdateBinPointsAndIncreaseIndex(ref dstBinPointIndex, (xValue), xFirst, maxBinPointIndex,
+                inhwg(ref dstBinPointIndex, (xValue), xFirst, maxBinPointIndex,
                                                                 xFirstRaw, highY, xLastRaw, lowY, false);
                 if (this.naubf == 0)
                 {
@@ -1005,7 +1005,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// <returns>A structure returning at least the best 'solved' screen y and x-coordinates</returns>
         public LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
         {
-            return SolveYCoordAtXCoordInt(x, -1, useDIP);
+            return inhwv(x, -1, useDIP);
         }
         #endregion
         #region Methods in IRealtimeShiftable
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 return lsqr;//no point match
             }
 
-            lock (this.m_lockDataPoints)
+            lock (this.m_lockPointsChanged)
             {
                 if (nauby)
                 {

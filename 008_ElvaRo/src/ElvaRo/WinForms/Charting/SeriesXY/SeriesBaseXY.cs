@@ -1000,6 +1000,288 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         /// <summary>
+        /// Calculates the y pixel coordinate of the series at the x pixel coordinate, using the nearest data points
+        /// or the line between them. The x coordinate may be moved onto the nearest data point.
+        /// </summary>
+        virtual internal int SolveNearestPointYValueY(ref float x, bool opposite, LineSeriesCoordinateSolveResult lineSeriesSolve, DigitalLineSeriesCoordinateSolveResult digitalSolve, bool polyLineSeries, double currentOffsetX, double currentOffsetY, Lcal scaleBreakInfo = null)
+        {
+            // The result is a y pixel coordinate, and x may be moved onto the nearest data point.
+            // opposite selects the digital line path and its solve result and long indexes;
+            // otherwise the line series solve result is used.
+            int value;
+
+            // When no scale break part is given, the part under the pixel x is used. Its xMin and
+            // xMax then replace both offsets, so the passed offsets are kept only when no part is
+            // found.
+            if (scaleBreakInfo == null)
+            {
+                int i = xAxis.GetAreaIndexOfCoordF(x);
+                scaleBreakInfo = xAxis.GetWhichAxisAreaContainThisPoint((int)x, 0, i, true);
+            }
+
+            if (scaleBreakInfo != null)
+            {
+                currentOffsetX = scaleBreakInfo.oqoio;
+                currentOffsetY = scaleBreakInfo.oqoip;
+            }
+
+            // The point count must match the indexing used below: long for the digital path, int
+            // otherwise.
+            long xAxisDataPointAmount = opposite ? GetPointCountLongComplementary() : GetPointCount();
+            BlockSeriesBase blockSeries = this as BlockSeriesBase;
+
+            // The data X value at the pixel is used only by the digital path to choose between
+            // neighbouring points.
+            xAxis.CoordToValuePx((int)x, out double xAxisDataPointXValue, false);
+
+            value = 0;
+            float lineSeriesNearestX;
+            float lineSeriesTop;
+            float lineSeriesBottom;
+
+            if (opposite)
+            {
+                lineSeriesNearestX = digitalSolve.NearestX;
+                lineSeriesTop = digitalSolve.CoordTop;
+                lineSeriesBottom = digitalSolve.CoordBottom;
+            }
+            else
+            {
+                lineSeriesNearestX = lineSeriesSolve.NearestX;
+                lineSeriesTop = lineSeriesSolve.CoordTop;
+                lineSeriesBottom = lineSeriesSolve.CoordBottom;
+            }
+
+            // Other series types take the midpoint of the solved top and bottom coordinates, with
+            // no interpolation.
+            if (polyLineSeries)
+            {
+                int MAXIMUM_POINT_COMPARISION_DISTANCE = 1;
+
+                // Within one pixel of the nearest solved point, x snaps onto that point and its y
+                // is used directly.
+                if (MathRoutines.RoundToInt(x) - MAXIMUM_POINT_COMPARISION_DISTANCE <= lineSeriesNearestX && MathRoutines.RoundToInt(x) + MAXIMUM_POINT_COMPARISION_DISTANCE >= lineSeriesNearestX)
+                {
+                    x = lineSeriesNearestX;
+
+                    if (opposite)
+                    {
+                        Charting.PointDouble2D geta = GetPoint(digitalSolve.MinIndex);
+                        // In the opposite branches blockSeries is dereferenced without a null
+                        // check, unlike the non-opposite branches.
+                        value = (int)yAxis.ValueToCoordPx(geta.Y + blockSeries.m_dOffset);
+                    }
+                    else
+                    {
+                        value = MathRoutines.RoundToInt(((lineSeriesTop + lineSeriesBottom) / 2f));
+                    }
+                }
+                else if (lineSeriesNearestX < x && xAxis.m_bReversed || x < lineSeriesNearestX && !xAxis.m_bReversed)
+                {
+                    long leftSegmentIndex = opposite ? digitalSolve.MinIndex - 1 : lineSeriesSolve.MinIndex - 1;
+                    // No earlier segment exists, so x snaps to the first solved point.
+                    if (leftSegmentIndex < 0)
+                    {
+                        x = lineSeriesNearestX;
+                        var temp5 = opposite ? GetPoint(digitalSolve.MinIndex) : GetPoint(lineSeriesSolve.MinIndex);
+                        if (blockSeries != null)
+                        {
+                            temp5.m_Y += blockSeries.m_dOffset;
+                        }
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
+                    }
+                    else if (leftSegmentIndex < xAxisDataPointAmount - 1)
+                    {
+                        var p1 = GetPoint(leftSegmentIndex);
+                        var p2 = GetPoint(leftSegmentIndex + 1);
+                        if (opposite)
+                        {
+                            // Digital data is drawn as steps, so the y of whichever endpoint has
+                            // the closer X value is taken without interpolation.
+                            if (Math.Abs(p1.m_X - xAxisDataPointXValue) <= Math.Abs(p2.m_X - xAxisDataPointXValue))
+                            {
+                                value = (int)yAxis.ValueToCoordPx(p1.m_Y + blockSeries.m_dOffset);
+                            }
+                            else
+                            {
+                                value = (int)yAxis.ValueToCoordPx(p2.m_Y + blockSeries.m_dOffset);
+                            }
+                        }
+                        else
+                        {
+                            if (blockSeries != null)
+                            {
+                                p1.m_Y += blockSeries.m_dOffset;
+                                p2.m_Y += blockSeries.m_dOffset;
+                            }
+
+                            CalculateStepLine(p1.ToRenderPointDouble(), p2.ToRenderPointDouble(), m_bContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, scaleBreakInfo);
+
+                            // A segment less than one pixel wide would make the slope divide
+                            // unstable, so the midpoint of its two ends is used.
+                            if (-1 < width && width < 1)
+                            {
+                                value = (int)(((rectTop + rectBottom) / 2));
+                            }
+                            else
+                            {
+                                // Linear interpolation along the segment. For example, rectTop =
+                                // 100, height = 40, rectLeft = 10, width = 20 and x = 15 give 100
+                                // + 5/20 × 40 = 110.
+                                value = (int)(rectTop + (x - rectLeft) / width * height);
+
+                                // A top beyond about ±2.147e9 is outside the int range and would
+                                // overflow the cast, so the interpolation is done from the bottom
+                                // end instead.
+                                if (rectTop < -2.14748365e9f || 2.14748365e9f < rectTop)
+                                {
+                                    value = (int)(rectBottom - (rectRight - x) / width * height);
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // The left segment index is past the last segment, so x snaps and the last
+                        // data point's y is used.
+                        x = lineSeriesNearestX;
+                        var temp5 = opposite ? GetPoint(xAxisDataPointAmount - 1) : GetPoint((int)xAxisDataPointAmount - 1);
+                        if (blockSeries != null)
+                        {
+                            temp5.m_Y += blockSeries.m_dOffset;
+                        }
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
+                    }
+                }
+                else
+                {
+                    // The cursor lies after the nearest point, so the segment that starts at the
+                    // last solved point is used.
+                    long pointIndex = opposite ? digitalSolve.MinIndex + digitalSolve.PointCount - 1 : lineSeriesSolve.MinIndex + lineSeriesSolve.PointCount - 1;
+                    if (pointIndex < xAxisDataPointAmount - 1)
+                    {
+                        var p1 = GetPoint(pointIndex);
+                        var p2 = GetPoint(pointIndex + 1);
+                        if (opposite)
+                        {
+                            // The step is still at p1's level until the cursor's data X passes p1.
+                            if (p1.m_X <= xAxisDataPointXValue)
+                            {
+                                value = (int)yAxis.ValueToCoordPx(p1.m_Y + blockSeries.m_dOffset);
+                            }
+                            else
+                            {
+                                value = (int)yAxis.ValueToCoordPx(p2.m_Y + blockSeries.m_dOffset);
+                            }
+                        }
+                        else
+                        {
+                            if (blockSeries != null)
+                            {
+                                p1.m_Y += blockSeries.m_dOffset;
+                                p2.m_Y += blockSeries.m_dOffset;
+                            }
+
+                            CalculateStepLine(p1.ToRenderPointDouble(), p2.ToRenderPointDouble(), m_bContinuousOverScaleBreak, out float width, out float height, out float rectLeft, out float rectRight, out float rectTop, out float rectBottom, scaleBreakInfo);
+
+                            // Near-vertical segments interpolate from the right end, which differs
+                            // from the midpoint rule used for the left segment.
+                            if (-1 < width && width < 1)
+                            {
+                                value = (int)(rectBottom + (rectRight - x) / width * height);
+                            }
+                            else
+                            {
+                                value = (int)(rectTop + (x - rectLeft) / width * height);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        x = lineSeriesNearestX;
+                        var temp5 = opposite ? GetPoint(xAxisDataPointAmount - 1) : GetPoint((int)xAxisDataPointAmount - 1);
+                        if (blockSeries != null)
+                        {
+                            temp5.m_Y += blockSeries.m_dOffset;
+                        }
+                        value = (int)yAxis.ValueToCoordPx(temp5.m_Y);
+                    }
+                }
+            }
+            else
+            {
+                value = MathRoutines.RoundToInt(((lineSeriesTop + lineSeriesBottom) / 2f));
+            }
+
+            return value;
+        }
+
+        /// <summary>
+        /// Checks is the x mouse pixel inside scale breaks.
+        /// </summary>
+        /// <param name="x">Mouse x-pixel coordinates.</param>
+        /// <param name="y">Mouse y-pixel coordinates.</param>
+        /// <param name="xAxis">X axis.</param>
+        /// <returns></returns>
+        static internal bool IsXCoordinateInScreenForScaleBreaks(int x, int y, AxisX xAxis)
+        {
+            // An axis with no visible draw areas counts as unbroken, so every x is in screen.
+            if (xAxis != null && 0 < xAxis.m_listAreaRects.Count)
+            {
+                foreach (var r in xAxis.m_listAreaRects)
+                {
+                    if (r.Contains(x, y))
+                    {
+                        return true;
+                    }
+                }
+
+                return false;
+            }
+
+            return true;
+        }
+
+        /// <summary>
+        /// Checks whether the pixel point falls inside any of the clip areas.
+        /// </summary>
+        internal virtual bool IsPointInClipArea(PointFloat point, out ClipArea clipArea)
+        {
+            xAxis.CoordToValuePx((int)point.X, out double valueX, false);
+            yAxis.CoordToValue(point.Y, out double valueY);
+
+            if (m_aClipAreas != null)
+            {
+                for (int i = 0; i < m_aClipAreas.Count; i++)
+                {
+                    ClipArea ca = m_aClipAreas[i];
+
+                    // Areas are tested in list order and the first containing one is returned,
+                    // with bounds inclusive. Begin must be ≤ End, because no swap is done here.
+                    if (ca.m_ClipDirection == ClipDirection.X && ca.m_Begin <= valueX && valueX <= ca.m_End ||
+                        ca.m_ClipDirection == ClipDirection.Y && ca.m_Begin <= valueY && valueY <= ca.m_End)
+                    {
+                        clipArea = ca;
+                        return true;
+                    }
+                }
+            }
+
+            // The NaN area with direction None signals no match.
+            clipArea = new ClipArea(double.NaN, double.NaN, ClipDirection.None, null);
+            return false;
+        }
+
+        /// <summary>
+        /// Gets the scale break part info of the x pixel coordinate.
+        /// </summary>
+        internal bool TryGetScaleBreakPartInfo(float x, int scaleBreakIndex, out Lcal scaleBreakInfo)
+        {
+            scaleBreakInfo = xAxis.GetWhichAxisAreaContainThisPoint((int)x, 0, scaleBreakIndex, true);
+            return scaleBreakInfo != null;
+        }
+
+        /// <summary>
         /// Converts two data points to pixels and orders them left to right, swapping y along with
         /// x so the slope keeps its sign. width is never negative, and height may be.
         /// </summary>
@@ -1862,8 +2144,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             // The returned part info is discarded; the call is made only for its effect on the
             // axis.
-            int scaleBreak = this.xAxis.GetScaleBreakIndexOfPixelCoordinate(mp.X);
-            this.xAxis.GetScaleBreakPartInfo((int)mp.X, 0, scaleBreak, true);
+            int scaleBreak = this.xAxis.GetAreaIndexOfCoordF(mp.X);
+            this.xAxis.GetWhichAxisAreaContainThisPoint((int)mp.X, 0, scaleBreak, true);
 
             var len = linell.Count;
             // linell holds segment end points in pairs, so an odd count would read past the end.
@@ -2049,7 +2331,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 // ClipLine gives 0, 1 or 2 border crossings. With one crossing, the outside end is
                 // replaced by it.
-                var relevancies = MathRoutines.ClipLine(dataArea, results.p1, results.p2);
+                var relevancies = MathRoutines.AlignedRectLineIntersections(dataArea, results.p1, results.p2);
 
                 switch (relevancies.Count)
                 {
@@ -2480,7 +2762,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             if (!(results.p1Inside && results.p2Inside))
             {
-                List<PointFloat> l = MathRoutines.ClipLine(rect, p1, p2);
+                List<PointFloat> l = MathRoutines.AlignedRectLineIntersections(rect, p1, p2);
 
                 switch (l.Count)
                 {
@@ -2578,7 +2860,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 area.Height = height;
             }
 
-            int index = xAxis.GetScaleBreakIndexOfPixelCoordinate(ip1.X);
+            int index = xAxis.GetAreaIndexOfCoordF(ip1.X);
             List<PointFloat> plst = DetermineUsableLineSegments(temp1, temp2, area, scaleBreakInfo, index);
 
             if (plst == null || plst.Count < 1)

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 			// 3D axis titles cannot be dragged; the read-only AllowDragging property below exposes
 			// this fixed value.
 			m_bAllowDragging = false;
-			ChartTools.AssignColor(ref m_colorUI, this.DefaultColors.AxisTitle, ref this.m_color);
+			ChartTools.AssignColorUI(ref m_colorUI, Charting.DefaultColors.AxisTitle, ref this.m_color);
 		}
 
 		protected override void Dispose(bool disposing)
@@ -88,7 +88,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 				// a center of 20.
 				float centerX = (m_rectDraw.Left + m_rectDraw.Right) / 2f;
 				float centerY = (m_rectDraw.Top + m_rectDraw.Bottom) / 2f;
-				PointFloat p = MathRoutines.Rotate(
+				var p = MathRoutines.Rotate(
 					new ElvaRo
 						.RenderingDefinitions
 						.PointFloat(x - centerX, y - centerY),

@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 
 		internal void InitAxisXTitle()
 		{
-			m_strTitleText = m_owner.Interface.Language.xqaaj(LanguageItems.X_NA);
+			m_strTitleText = Localization.Strings.AxisX_DefaultTitle;
 			// X titles are horizontal; Y titles use 90 degrees.
 			m_dAngle = 0.0F;
 			// Any font from the base construction is disposed before the axis font replaces it, so
@@ -48,13 +48,13 @@ namespace ElvaRo.WinForms.Charting.Titles
 				m_fontRef.Dispose();
 			}
 
-            m_font = m_owner.Interface.FontCollection.bnqlm(ChartFontCollection.ChartFontUsage.Axis);
+            m_font = global::gtaxq.uwaha(m_fontUsage);
 			m_fontRef = ChartExtensions.ToFont(m_font, this);
 
 			// Shadow color is black at alpha 200, adjusted by the text color, with a 1,1 pixel
 			// drop offset.
-			ChartTools.AssignColor(ref m_shadow.m_colorUI, 
-				ChartExtensions.ToColor(this.m_color.vhurk(ColorRD.FromArgb(200, 0, 0, 0),
+			ChartTools.AssignColorUI(ref m_shadow.m_colorUI, 
+				ChartExtensions.ToColor(this.m_color.CalculateGradient(ColorRD.FromArgb(200, 0, 0, 0),
 					90.0)), ref m_shadow.m_color);
             m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_shadow.m_offset.m_iX = 1;

@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.Titles
                 this.m_border.Dispose();
             }
             this.m_border = new Border(this);
-            this.m_border.m_style = BorderType.None;
+            this.m_border.m_style = ElvaRo.WinForms.Charting.BorderType.None;
             this.m_border.m_dWidth = 3.0;
             ChartTools.AssignColor(ref this.m_border.m_color1, ColorRD.FromArgb(180, ColorRD.Silver), ref this.m_border.m_color1UI);
             ChartTools.AssignColor(ref this.m_border.m_color2, ColorRD.FromArgb(180, ColorRD.Black), ref this.m_border.m_color2UI);

@@ -66,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)
 		{
 			m_color = ChartExtensions.ColorToRD(m_colorUI);
-			m_fontRefDIP = ChartHelper.ToFontDIP(m_fontRef);
+			m_font = ChartExtensions.ToFontInfo(m_fontRef);
 		}
 
 		#endregion
@@ -129,8 +129,8 @@ namespace ElvaRo.WinForms.Charting.Titles
 				this.m_fontRef.Dispose();
 			// Order matters: the rendering font is derived from the DIP font, so the DIP font must
 			// be assigned first.
-			this.m_font = Font_DIP.UIFont(SerializationOptions.SERIALIZATIONMODEV6);
-			this.m_fontRef = ChartHelper.ToFontRD(m_fontRefDIP, this);
+			this.m_font = global::gtaxq.uwaha(m_fontUsage);
+			this.m_fontRef = ChartExtensions.ToFont(m_font, this);
 		}
 			
 		

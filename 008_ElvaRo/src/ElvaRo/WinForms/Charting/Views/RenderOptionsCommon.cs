@@ -305,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         {
                             Titles.TitleBase titleBase = objValue as Titles.TitleBase;
                             if (titleBase != null)
-                                titleBase.m_rectangle = RenderingDefinitions.RectangleRD.Empty;
+                                titleBase.m_rectText = RenderingDefinitions.RectangleRD.Empty;
                             if (container.Contains(objValue)) continue;
                             container.Add(objValue);
 

@@ -16,12 +16,12 @@ namespace ElvaRo.WinForms.Charting.Views
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual bool IsRenderedBehindSeries() { return false; }
 
-		internal Media.Color m_ColorUI;
+		internal System.Drawing.Color m_ColorUI;
 		
 
 
 		#region Dependency Properties
-		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register( @"Color", typeof( Media.Color ), typeof( ThinBorder ), 
+		public static readonly DependencyProperty ColorProperty = DependencyProperty.Register( @"Color", typeof( System.Drawing.Color ), typeof( ThinBorder ), 
 			new PropertyMetadata( DefaultColors.GraphBorder, new PropertyChangedCallback( OnColorChanged ) ) );
 
 		
@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		// OnPropertyChanged notifications
 		internal static void OnColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e )
 		{
-			Media.Color NewValue = (Media.Color)e.NewValue;
+			System.Drawing.Color NewValue = (System.Drawing.Color)e.NewValue;
 			ThinBorder This = (ThinBorder)d;
 			// Returns early when the colour is unchanged so that no render colour is rebuilt and
 			// no update is requested.
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				return;
 
 			// Keeps m_ColorUI and the render colour anaba in step; both must change together.
-			ChartTools.AssignColor( ref This.m_ColorUI, NewValue, ref This.anaba );
+			ChartTools.AssignColorUI( ref This.m_ColorUI, NewValue, ref This.anaba );
             
 			This.InvalidateChart( 0, null );
 		}
@@ -45,11 +45,11 @@ namespace ElvaRo.WinForms.Charting.Views
 		// Properties
 		[Category( "Chart" )]
 		[Description( "Gets or sets Color Values View. This is a dependency property." )]
-		public Media.Color Color
+		public System.Drawing.Color Color
 		{
 			get
 			{
-				return (Media.Color)GetValue( ColorProperty );
+				return (System.Drawing.Color)GetValue( ColorProperty );
 			}
 
 			set
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting.Views
 			: base( Owner )
 		{
 			m_Visible = Visible;
-			ChartTools.AssignColor( ref m_ColorUI, DefaultColors.GraphBorder, ref anaba );
+			ChartTools.AssignColorUI( ref m_ColorUI, DefaultColors.GraphBorder, ref anaba );
 		}
 
 		[OnDeserialized]

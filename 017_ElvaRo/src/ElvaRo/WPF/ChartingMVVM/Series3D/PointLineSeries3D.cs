@@ -147,7 +147,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
             ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
-            ChartTools.SetColorAndUpdateColorRD(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.Yellow, ref m_title.m_shadow.m_colorUI);
             m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
             m_title.m_shadow.m_offset.m_iX = 1;
             m_title.m_shadow.m_offset.m_iY = 1;
@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     else
                     {
                         m_pointDrawData = m_chart.m_rd.MakePointDrawData3D(m_pointsInPixels, 
-                            m_material.m_diffuseColor.m_colorRD, maxCount);
+                            m_material.m_material.m_diffuseColor, maxCount);
                     }
                 }
                 else
@@ -1188,7 +1188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // Check shape2d bitmap resource
                     if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
                     {
-                        pp.ConstFillColor = m_material.m_diffuseColor.m_colorRD.ToArgb();
+                        pp.ConstFillColor = m_material.m_material.m_diffuseColor.ToArgb();
                     }
                     else if (m_pointStyle.m_shape2D != null)
                     {
@@ -1304,7 +1304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     R3Points = new Vector3[iPointCountTemp];
                     m_colorsArr = new ColorRD[iPointCountTemp];
-                    var defaultColor = m_material.m_diffuseColor.m_colorRD;
+                    var defaultColor = m_material.m_material.m_diffuseColor;
                     for (int i = 0; i < iPointCountTemp; i++)
                     {
                         R3Points[i].X = m_pointsInPixels[i].X;

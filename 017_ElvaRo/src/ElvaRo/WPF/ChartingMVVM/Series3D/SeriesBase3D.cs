@@ -645,7 +645,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             // The inner call always gets useDIP false because x and y have already been converted.
-            return this.IsPositionOver(x, y, m_chart.m_activeView3D.mtzip(new Vector2((float)x, (float)y)), out t, false);
+            return this.IsPositionOver(x, y, m_chart.m_activeView3D.CreatePickRay(new Vector2((float)x, (float)y)), out t, false);
         }
         #endregion //public override bool IsPositionOver(int x, int y, bool useDIP = false)
 

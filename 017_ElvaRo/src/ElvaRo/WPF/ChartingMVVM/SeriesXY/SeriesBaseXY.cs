@@ -922,7 +922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						// A reversed range is swapped so that begin <= end.
 						if (end < begin)
 						{
-							jjksy.mttzy(ref begin, ref end);
+							global::ElvaRo.RenderingEngine.Tools.Swap(ref begin, ref end);
 						}
 
 						for (int j = i + 1; j < ranges.Count; j++)
@@ -966,11 +966,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (current.m_End < current.m_Begin)
 			{
-				jjksy.mttzy(ref current.m_End, ref current.m_Begin);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref current.m_End, ref current.m_Begin);
 			}
 			if (next.m_End < next.m_Begin)
 			{
-				jjksy.mttzy(ref next.m_End, ref next.m_Begin);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref next.m_End, ref next.m_Begin);
 			}
 
 			if (current.m_ClipDirection == next.m_ClipDirection)
@@ -992,11 +992,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			if (first.m_End < first.m_Begin)
 			{
-				jjksy.mttzy(ref first.m_End, ref first.m_Begin);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref first.m_End, ref first.m_Begin);
 			}
 			if (second.m_End < second.m_Begin)
 			{
-				jjksy.mttzy(ref second.m_End, ref second.m_Begin);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref second.m_End, ref second.m_Begin);
 			}
 
 			if (first.m_Begin < second.m_Begin)
@@ -2699,8 +2699,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// The endpoints are ordered by X so the slope is always taken left to right.
 			if (endX < startX)
 			{
-				jjksy.mttzy(ref startX, ref endX);
-				jjksy.mttzy(ref startY, ref endY);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref startX, ref endX);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref startY, ref endY);
 			}
 
 			slopeX = endX - startX;
@@ -2716,8 +2716,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 			if (endX < startX)
 			{
-				jjksy.mttzy(ref startX, ref endX);
-				jjksy.mttzy(ref startY, ref endY);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref startX, ref endX);
+				global::ElvaRo.RenderingEngine.Tools.Swap(ref startY, ref endY);
 			}
 
 			slopeX = endX - startX;

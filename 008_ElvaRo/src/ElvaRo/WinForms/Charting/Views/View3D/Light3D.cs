@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		/// <param name="objThis"></param>
 		internal override bool ChangeParentChartNode(IChartNodeInt objThis)
 		{
-			bool bRet = base.SetOwner (objThis);
+			bool bRet = base.ChangeParentChartNode (objThis);
 			// Returns true if the owner of the light or of either point changed.
 			if (this.m_target != null) bRet |= this.m_target.ChangeParentChartNode(this);
 			if (this.m_location != null) bRet |= this.m_location.ChangeParentChartNode(this);

@@ -909,7 +909,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
             if ( polygon.mtywy == null || polygon.mtywz == null || polygon.mtyxa == null ) {
 
-                return PointDouble3D.NULL;
+                return PointDouble3D.NaN; // 016 ConvertPolygonValueTo3DWorldCoord: NaN
             }
 
             double num = polygon.mtywy.AxisValueToCoord( point3D.X, m_dimensions.m_dWidth );

@@ -65,7 +65,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return true;
             if (m_legendBox3D != null)
             {
-                if (HandleLegendBoxDeviceButtonClicked(x, y, m_legendBox3D, GetAll3DSeries().Cast<LegendBoxObject>().GetEnumerator(), eventArguments, eventType, mouseOverMainChart))
+                if (HandleMouseButtonClickedOnLegend(x, y, m_legendBox3D, GetAll3DSeries().Cast<LegendBoxObject>().GetEnumerator(), eventArguments, eventType, mouseOverMainChart))
                     return true;
             }
 
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             if (anno2 != anno && anno2.m_bSelected == true)
                             {
                                 anno2.m_bSelected = false;
-                                anno2.FreeDrawData(RenderLayer.Overlay);
+                                anno2.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None); // 016 View3D.4 deselect loop: FreeDrawData(None)
                                 otherAnnotationDeactivated = true;
                             }
                         }
@@ -282,7 +282,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 // A legend that handles the release ends processing, unlike the title and scroll
                 // bars, which only update the shared flags.
-                if (HandleLegendBoxDeviceButtonUp(x, y, m_legendBox3D, GetAll3DSeries(), eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref anyInteractionHandled))
+                if (HandleLegendMouseButtonUp(x, y, m_legendBox3D, GetAll3DSeries().GetEnumerator(), eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref anyInteractionHandled))
                 {
                     return true;
                 }
@@ -311,9 +311,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 HandleDeviceButtonUpAction(eventArguments, eventType, mouseOverMainChart, ref allInteractiveObjectsIdle, ref tmpbool, tmpTitle);
                 if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == tmpTitle)
                 {
-                    // A clicked axis title stays recorded as the clicked object only when its
-                    // legend entry is enabled.
-                    if (tmpTitle.m_bLegendEntryEnabled == false)
+                    // A clicked axis title stays recorded as the clicked object only while the
+                    // pointer is still over it (016 View3D.5: !titleAxis.m_bMouseOver).
+                    if (tmpTitle.m_bMouseOverItem == false)
                     {
                         m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = null;
                     }
@@ -323,9 +323,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             m_pickRay = CreatePickRay(new Vector2(x, y));
             UserInteractiveObject idleObject = HitTest(eventArguments, m_pickRay) as UserInteractiveObject;
-            // Z-button zoom properties on the camera are released on every ordinary button-up that
-            // reaches this point.
-            m_camera.FreeZButtonZoomProperties();
+            // The camera's pointer drag (rotation) is ended on every ordinary button-up that
+            // reaches this point (016 View3D.5: m_camera.EndRotate()).
+            m_camera.EndPointerDrag();
             bool mouseInside3DObject = false;
 
             if (idleObject != null)
@@ -386,15 +386,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return anyInteractionHandled || prevState != natxl;
         }
 
-        internal override void OnLanguageChanged()
-        {
-            base.OnLanguageChanged();
-            // A stored zoom action is restored as the active one and then cleared, and any pending
-            // zoom is cancelled.
-            m_Chart.m_view3D.m_zoomActiveOnAction = m_Chart.m_view3D.m_zoomStoredAction;
-            m_Chart.m_view3D.m_zoomStoredAction = UserInteractiveDeviceButtonAction3D.None;
-            m_Chart.m_view3D.m_bZoomActionPending = false;
-        }
         /// <summary>
         /// Occurs when device button is in down state.
         /// </summary>
@@ -432,7 +423,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_legendBox3D != null)
             {
                 IList<LegendBoxObject> serieses3D = GetAll3DSeries().Cast<LegendBoxObject>().ToList();
-                if (HandleLegendBoxDeviceButtonDownAction(x, y, m_legendBox3D, serieses3D.GetEnumerator(), eventArguments, eventType, mouseOverMainChart))
+                if (HandleMouseButtonDownOnLegend(x, y, m_legendBox3D, serieses3D.GetEnumerator(), eventArguments, eventType, mouseOverMainChart))
                     return true;
             }
 
@@ -736,7 +727,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         private void HandleDeviceButtonUp_ZoomOut(Axis3DBase axis, double zoomOutFactor)
         {
-            if (axis.m_scaleType == AxisScaleType.Linear)
+            if (axis.m_scaleType == ScaleType.Linear)
             {
                 // The linear range is scaled around its centre. With minimum 0, maximum 10 and
                 // factor 2, the half-width 5 becomes 10 around centre 5, giving -5..15. A factor

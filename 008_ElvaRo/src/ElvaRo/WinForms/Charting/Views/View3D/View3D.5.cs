@@ -233,26 +233,25 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return hitItem;
         }
 
+        // Joined from 016 View3D.6 UpdateListWithNearestSeries (the first-commit body, a rewrite on members declared nowhere, is in
+        // View3D.5.Uncalled.cs): one hit entry for each visible series under the pointer (nWidth/nHeight carry the pointer x/y, as
+        // 016's iMouseX/iMouseY); 016's temporary mouse-over flag has no 008 reader and is left out.
         internal void HitTestSeries(List<Series3D.SeriesBase3D> seriesBase3Ds, List<_MouseOverDistance> mouseOverDistances, int nWidth, int nHeight, Ray ray, UserInteractiveDeviceEventArgs args)
         {
             object pLockObject = new object();
-
-            // The series are hit-tested on parallel threads. List<T>.Add is not thread-safe, so
-            // each add goes through the local lock. The order in which hits land in the list is
-            // not fixed, and HitTest sorts the list afterwards.
-            System.Threading.Tasks.Parallel.ForEach(seriesBase3Ds, SeriesClickTestOptions.regularParallelOptions, series =>
+            foreach (Series3D.SeriesBase3D series in seriesBase3Ds)
             {
-                if (series.HitTest(ray, nWidth, nHeight, out float distance, out object feature))
+                // Starts at float.MaxValue so that a series whose test does not set a nearer value would sort last.
+                float distance = float.MaxValue;
+                if (series.m_bVisible && series.IsPositionOver(nWidth, nHeight, ray, out distance, false))
                 {
                     _MouseOverDistance item = SeriesToDistance(args, distance, series);
-                    item.feature_object = feature;
-
                     lock (pLockObject)
                     {
                         mouseOverDistances.Add(item);
                     }
                 }
-            });
+            }
         }
 
         /// <summary>
@@ -295,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return false;
             }
 
-            if (m_Renderer == null)
+            if (m_Parent == null) // 016: chart == null || m_owner == null
             {
                 return false;
             }
@@ -398,7 +397,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             // If LegendBox3D handles the device move, stop looking for other moused items and return immediately
 
-            if (HandleLegendBoxDeviceMove(nWidth, nHeight, m_legendBox3D, draggedObject, ListHelper.ToBaseList<Series3D.SeriesBase3D>(GetAll3DSeries()), eventArguments, eventType, isOutside))
+            if (HandleMouseMovedOnLegendBox(nWidth, nHeight, m_legendBox3D, draggedObject, GetAll3DSeries().GetEnumerator(), eventArguments, eventType, isOutside))
             {
                 return true;
             }
@@ -799,7 +798,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 if (bBlah)
                 {
-                    pInteractiveObject.HandleSpecialEvent(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOutside, false);
+                    pInteractiveObject.ProcessUserInteraction(eventArguments, UserInteractiveDeviceEventType.WheelScrolled, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, isOutside, false); // 016 InteractiveDeviceStateChanged
 
                     // An object that stays active after the wheel claims the button-down, unless
                     // another object already holds it.

@@ -565,7 +565,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.SetValue_barViewOptions(value);
                 // The series state is reset before the refresh, so the redraw rebuilds the bars
                 // with the new options. The false argument is passed through unchanged.
-                this.Reset3DSeriesState(false);
+                this.InvalidateDrawData(false); // 016 FreeAllSeriesDrawData(false) in the options callbacks
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }
@@ -583,7 +583,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             {
                 this.SetValue_orientationArrowsOptions(value);
                 // As with bar options, the series state is reset ahead of the refresh.
-                this.Reset3DSeriesState(false);
+                this.InvalidateDrawData(false); // 016 FreeAllSeriesDrawData(false) in the options callbacks
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
         }

@@ -31,6 +31,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // (016 View3D.4 FreeDrawData(reason)) and passed on to the annotations and the data cursor; declared in no 008 piece.
         [NonSerialized]
         internal ElvaRo.Common.InternalEnums.FreeDrawDataReason natol;
+        // CompareObjectDistances: the nearest-first order ViewPie3D sorts its ray-cast hits in (first-commit ViewPie3D names
+        // View3D.CompareObjectDistances, declared in no 008 piece); joined from 016 View3D.6 CompareMousedObjectsNearestHitInfo.
+        internal static int CompareObjectDistances(ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance first, ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance second)
+        {
+            if (first.m_distanceToCameraPoint < second.m_distanceToCameraPoint)
+                return -1;
+            if (first.m_distanceToCameraPoint == second.m_distanceToCameraPoint)
+                return 0;
+            return 1;
+        }
         // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;

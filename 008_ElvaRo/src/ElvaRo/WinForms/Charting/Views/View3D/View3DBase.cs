@@ -29,7 +29,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal virtual void ResetUserInteractiveBooleanMembers() { }
         internal virtual void FreeDrawDataStackChanged() { }
         internal virtual void wsnvw() { }
-        internal virtual void OnLanguageChanged() { }
         internal virtual void ZoomAction(int x, int y) { }
         internal virtual void FreezeAll() { }
 

@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         private void SetSamplingRateOption(SamplingRateOptions value)
         {
             this.m_samplingRateOptions = value;
-            if (this.m_samplingRateOptions.owner != this)
+            if (this.m_samplingRateOptions.m_Parent != this)
                 this.m_samplingRateOptions.ChangeParentChartNode(this);
 
             this.m_modelMatrixOutOfDate = true;
@@ -1577,7 +1577,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     (float)((m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX) * m_size.m_dWidth),
                     (float)((m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) * m_size.m_dHeight),
                     (float)((m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) * m_size.m_dDepth));
-                Box3D box = new Box3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize);
+                ElvaRo.RenderingDefinitions.RectFloat3D box = new ElvaRo.RenderingDefinitions.RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize); // 016 RectFloat3D
 
                 // Size is already applied to the box, so only rotation and translation are used
                 // here, in the same order as PerformModelMatrix.

@@ -294,11 +294,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// </summary>
         internal override void ImplDispose(ChartNode node)
         {
-            // The slice is removed from the view list only when NeedsDispose is set and the owner
-            // is a ViewPie3D.
-            ViewPie3D vw = OwnerNod as ViewPie3D;
+            // The slice is removed from the view list only while it is being disposed and the owner
+            // is a ViewPie3D (m_bIsDisposed, as Light3D's and Polygon3D's removals).
+            ViewPie3D vw = m_Parent as ViewPie3D;
 
-            if (NeedsDispose && vw != null)
+            if (m_bIsDisposed && vw != null)
             {
                 // Remove the slice from the view
                 if (vw.m_listPieItems != null)
@@ -914,7 +914,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             {
                 // The symbol bitmap is rebuilt only when it is missing or an update is requested.
                 // The same colour at both ends gives a solid fill.
-                rendeng.DrawBitmapCentered(
+                rendeng.MakeRectangle( // 016 LanneRen.10 pie legend icon: MakeRectangle(anchor, position, w, h, 0, colour, colour, ref dd)
                     new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
                     new ElvaRo.RenderingDefinitions.PointFloat(LogoLeftX + LogoWidthX / 2, LogoTopY),
                     LogoWidthX, iLogoWidthY,
@@ -928,7 +928,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             ElvaRo.RenderingDefinitions.RectangleRD clipRD = new RectangleRD(LogoLeftX, LogoTopY - iLogoWidthY / 2, LogoWidthX, iLogoWidthY);
             // The cached bitmap is drawn only when the clipping check allows it.
             if (LightningChart.ibiqq(lb, ref clipRD, false))
-                rendeng.DrawBitmapToRendererRD(this.__bitmap);
+                rendeng.DrawWithDrawData(this.__bitmap);
         }
 
         void ILegendBoxItem.whdey(int pictureAreaX, int pictureAreaY, int pictureAreaWidthX, int pictureAreaWidthY, gtawf symbolParameters, LegendBoxBase lb)

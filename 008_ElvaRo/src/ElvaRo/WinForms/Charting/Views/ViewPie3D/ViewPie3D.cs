@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				#endregion
 
 				#region Process LegendBox3DPie
-				if (DeviceMovedCheckAgainstLegendBox3DPie(mouseX, mouseY, m_legendBox3DPie, userInteractionObject, m_listPieItems, eventArguments, eventType, isOverMarginArea))
+				if (HandleMouseMovedOnLegendBox(mouseX, mouseY, m_legendBox3DPie, userInteractionObject, m_listPieItems.GetEnumerator(), eventArguments, eventType, isOverMarginArea))
 				{
 					return true;
 				}
@@ -992,7 +992,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction)
 			{
 				IList<LegendBoxObject> dataObject = m_listPieItems.Cast<LegendBoxObject>().ToList();
-				if (DeviceButtonDownCheckAgainstLegendBoxes(mouseX, mouseY, m_legendBox3DPie, dataObject.GetEnumerator(), eventArguments, eventType, isOverMarginArea))
+				if (HandleMouseButtonDownOnLegend(mouseX, mouseY, m_legendBox3DPie, dataObject.GetEnumerator(), eventArguments, eventType, isOverMarginArea))
 				{
 					return true;
 				}
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 				(rightButtonDown && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Rotate) ||
 				(middleButtonDown && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Rotate))
 			{
-				FreezeUnfreezeUserInteractiveDevice(new Double2(mouseX, mouseY), eventArguments.PointerId);
+				RotateCamera(new Double2(mouseX, mouseY), eventArguments.PointerId); // 016 StartRotate(new Double2(x, y), PointerId)
 
 				m_userInteractiveDeviceLastPositionForTouch = new PointInt(mouseX, mouseY);
 				m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.Target.X, (float)m_camera.Target.Y, (float)m_camera.Target.Z);
@@ -1237,7 +1237,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#region Process LegendBox
 			if (m_legendBox3DPie != null)
 			{
-				if (DeviceButtonUpCheckAgainstLegendBoxes(mouseX, mouseY, m_legendBox3DPie, m_listPieItems, eventArguments, eventType, isOverMarginArea, ref moveCoordIdle, ref buttonUp))
+				if (HandleLegendMouseButtonUp(mouseX, mouseY, m_legendBox3DPie, m_listPieItems.GetEnumerator(), eventArguments, eventType, isOverMarginArea, ref moveCoordIdle, ref buttonUp))
 				{
 					return true;
 				}
@@ -1636,7 +1636,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			base.HandleResize(width, height);
 			// The camera projection follows the new aspect ratio, and the slice images are rebuilt
 			// at the new size.
-			UpdateCameraProjection();
+			CalcCameraProjectionScaling(); // 016 UpdateAspectRatio()
 			FreePieImages();
 		}
 

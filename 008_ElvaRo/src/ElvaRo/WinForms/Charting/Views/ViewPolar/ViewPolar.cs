@@ -702,7 +702,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
         internal override void FreeDeviceData(bool bFull = false)
         {
-            base.InvalidateScreenComponents(bFull);
+            base.FreeAxisRecs(bFull);
             if (m_listEventMarkers != null)
             {
                 foreach (PolarEventMarker evm in m_listEventMarkers)
@@ -940,7 +940,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     if (ap.m_fill != null && ap.m_fill.m_bitmapFill != null)
                     {
-                        ap.m_fill.m_bitmapFill.ReleaseImage(false);
+                        ap.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -950,7 +950,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     if (ep.m_symbol != null)
                     {
-                        ep.m_symbol.FreeBitmapSurfaceResources();
+                        ep.m_symbol.ReleaseGraphicsResources();
                     }
                 }
             }
@@ -960,7 +960,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     if (st.m_fill != null && st.m_fill.m_bitmapFill != null)
                     {
-                        st.m_fill.m_bitmapFill.ReleaseImage(false);
+                        st.m_fill.m_bitmapFill.ReleaseImage();
                     }
                 }
             }
@@ -972,7 +972,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         if (st.m_title.m_fill.m_bitmapFill != null)
                         {
-                            st.m_title.m_fill.m_bitmapFill.ReleaseImage(false);
+                            st.m_title.m_fill.m_bitmapFill.ReleaseImage();
                         }
                     }
                 }
@@ -985,7 +985,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         if (st.m_title.m_fill.m_bitmapFill != null)
                         {
-                            st.m_title.m_fill.m_bitmapFill.ReleaseImage(false);
+                            st.m_title.m_fill.m_bitmapFill.ReleaseImage();
                         }
                     }
                 }

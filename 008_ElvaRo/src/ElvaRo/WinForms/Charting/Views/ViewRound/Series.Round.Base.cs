@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
 		internal ValueRangePalette		m_palette = null;
 
-		internal CenterClipping 		m_centerClipping = null;
+		internal CenterClipping 		m_centerClipping = CenterClipping.None;
 
 		[ NonSerialized ]
 		internal bool 			m_bRenderDataDirty = true;
@@ -156,20 +156,20 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 
 		internal void SetTitle(RoundSeriesTitle title)
 		{
-			ChartNode.SetChildNode<RoundSeriesTitle>(ref m_title, title, this, null);
+			ChartNode.ChangeNodeParentWithoutImplInit<RoundSeriesTitle>(ref m_title, title, this, null);
 		}
 
 		private void InitTitle()
 		{
 			// The default title is hidden, with the text "title", red colour and a one-pixel drop
 			// shadow at 200 alpha.
-			m_title = new RoundSeriesTitle((IChartNode)this, DefaultCustomizations.Instance);
+			m_title = new RoundSeriesTitle((IChartNode)this);
 			m_title.m_bVisible = false;
 			m_title.m_strTitleText = "title";
 			m_title.m_dAngle = 0.0;
 
-			SetColor(ref m_title.m_colorUI, Color.Red, ref m_title.m_color);
-			SetColorRD(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.AssignColorUI(ref m_title.m_colorUI, Color.Red, ref m_title.m_color);
+			ChartTools.AssignColor(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;
@@ -221,7 +221,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				InitPalette();
 			}
 
-			m_palette.Refresh();
+			m_palette.UpdateStepsActual();
 		}
 
 		/// <summary>

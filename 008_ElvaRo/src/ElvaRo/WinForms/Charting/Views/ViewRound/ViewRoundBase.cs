@@ -99,7 +99,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		internal List<TitleRenderItem> m_vecElementItems;
 
 		[NonSerialized]
-		private RenderPrimitive m_circlePrimitive;
+		private ElvaRo.RenderingEngine.DrawData m_circlePrimitive;
 
 		internal SeriesBaseRound seriesFound;
 
@@ -1366,10 +1366,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             m_bCircleDirty = true;
         }
 
-        // Frees the axes' draw data (016 ViewBase.FreeAxesDrawData; ViewPolar overrides it with 016 ViewPolar's body). Moved here from ViewPolarBase,
-        // where a session had put it, as ViewRoundBase calls it.
-        internal virtual void UnscreenAxes() { }
-
         internal override void SetControlSize(int width, int height)
         {
             // Layout is recalculated before axis records are freed, so that they are rebuilt
@@ -2267,7 +2263,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         /// view or explicit change. Arguments that differ between calls are ignored while the cache
         /// is clean.
         /// </summary>
-        internal RenderPrimitive GetGraphCircle(AxisRoundBase axis, bool far, bool useInnerCircle)
+        internal ElvaRo.RenderingEngine.DrawData GetGraphCircle(AxisRoundBase axis, bool far, bool useInnerCircle)
         {
             if (!m_bCircleDirty && m_circlePrimitive != null)
             {
@@ -2275,7 +2271,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             }
             RDPointFloat[] gr = null;
             RectangleRD nr = default(RectangleRD);
-            RenderPrimitive ss = m_circlePrimitive;
+            ElvaRo.RenderingEngine.DrawData ss = m_circlePrimitive;
             double mg;
             double ng2;
             if (axis is AxisPolar)

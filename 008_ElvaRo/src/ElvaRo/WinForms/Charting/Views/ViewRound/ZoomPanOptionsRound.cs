@@ -84,7 +84,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                 // the new padding at once; any other owner only gets the change notification.
                 if (m_Parent is ViewBase)
                 {
-                    (m_Parent as ViewBase)._HandleDimensionUpdate();
+                    (m_Parent as ViewBase).UpdateMarginEffects();
                 }
                 // Notification is sent even when the owner is not a ViewBase, so listeners always
                 // see the padding change.

@@ -525,7 +525,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
                 }
                 // Active markers are refreshed before the change notification so listeners see the
                 // new set.
-                UpdateActiveMarkers(false);
+                FreeAxisRecs(false);
                 this.ExecPropertyChanged(this, this, 0, "");
             }
         }

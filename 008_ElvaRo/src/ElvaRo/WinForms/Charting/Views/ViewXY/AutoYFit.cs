@@ -301,7 +301,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	internal			bool						m_bAutoShrinkSegmentsGap = true;
 	internal			int							m_iYGridAxisIndex;
 	internal			int							m_iXGridAxisIndex;
-	internal			XYAxisGridStrips			m_axisGridStrips = null;
+	internal			XYAxisGridStrips			m_axisGridStrips = XYAxisGridStrips.None;
 	internal			GridVisibilityOrder			m_gridVisibilityOrder;
 	[NonSerialized]		internal bool				m_bSegmentsYAxesAdjusted = true;
 	internal			YAxisSegmentList			m_listYAxisSegments = new YAxisSegmentList();
@@ -331,7 +331,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		}
 		if (m_Chart == null)
 		{
-			Init( v );
+			ChangeParentChartNode( v );
 		}
 		if ( m_Chart == null )
 		{
@@ -445,14 +445,14 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	/// </summary>
 	internal override bool ChangeParentChartNode( IChartNodeInt param )
 	{
-		bool bAnyChanges = base.Init( param );
+		bool bAnyChanges = base.ChangeParentChartNode( param );
 		if (m_listYAxisSegments != null)
 		{
 			foreach( YAxisSegment axisSegment in m_listYAxisSegments )
 			{
 				if (axisSegment != null)
 				{
-					bAnyChanges |= axisSegment.Init( this );
+					bAnyChanges |= axisSegment.ChangeParentChartNode( this );
 				}
 			}
 		}

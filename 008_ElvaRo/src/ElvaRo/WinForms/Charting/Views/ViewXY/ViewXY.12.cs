@@ -328,7 +328,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					// A move from A to B is handled by the move routine. Only for other changes
 					// are the annotation's draw data freed.
-					this.ChildHasChanged_Notation_MovedFromAtoB(notation, childParamName, this);
+					this.RecalculateAnnotationsOrder(notation, childParamName, this);
 				}
 				else
 				{

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (0 <= series.m_iAssignXAxisIndex && 0 <= series.m_iAssignYAxisIndex)
                 {
                     // Not assigned into chart.
-                    if (!series.IsInsertedInto(this))
+                    if (!series.ChartOwnerAndValidXAndYAxes(this))
                     {
                         series.ChangeParentChartNode(this);
                     }
@@ -71,17 +71,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             if (series is BlockSeriesBase)
                             {
                                 var ser = series as BlockSeriesBase;
-                                if (ser.UpdatePortion(chartRange, syncScale))
+                                if (ser.inhwj(chartRange, syncScale))
                                 {
                                     hasSeriesChanged = true;
                                     seriesGotContent = true;
                                 }
                                  // Data points are counted for every block series that gets this
-                                 // far, even when its portion did not change.
-                                 dataPointCount += ser.GetXYDataPointCount();
+                                 // far, even when none of its event markers is visible (016 IsAtLeastOneSeriesMarkerVisible).
+                                 dataPointCount += ser.GetPointCount();
                             }
                             else { Debugger.Break(); }
-                            seriesGotContent |= series.m_bVisible && (0 < series.GetSampleCount());
+                            seriesGotContent |= series.m_bVisible && (0 < series.GetPointCount());
 
                             if (series != null)
                             {

@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 }
                 oAnn.m_bUserInteraction = false;
                 oAnn.m_bSelected = false;
-                oAnn.m_sMouseMoveOperation = AnnotationBase.MouseMoveOperation.OnInactive;
+                oAnn.navfj = AnnotationBase.shtrq.hkqpp;
             }
             int iSeriesTitleCount = m_listSeriesTitles.Count;
             if (iSeriesTitleCount > 0)
@@ -466,7 +466,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
 
             //list of series
-            List<SeriesBaseXY> series = GetAllOnView2DSeries();
+            List<SeriesBaseXY> series = GetSeriesInDrawingOrder();
 
             int numEventMarkers = m_listChartEventMarkers != null ? m_listChartEventMarkers.Count : 0;
             #region Chart Event Marker
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     {
                         //shortcut request from tick/tick label
                         axis.ProcessUserInteraction(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bOverGraph, false);
-                        if (axis.AxisInteractionStatus != UserInteractiveObject.InteractionState.Idle)
+                        if (axis.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                         {
                             bShortCutUsed = true;
                             m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem = axis;
@@ -737,10 +737,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     }
                 }
 
-                // This is reached only when nothing above consumed the event. Axis proportion
-                // resizing runs first. A map item click is raised only for the primary button
+                // This is reached only when nothing above consumed the event. The map item under the
+                // mouse is found first (016 GetItemUnderMouse). A map item click is raised only for the primary button
                 // while an item is under the mouse.
-                HandleAxisProportionResizing(eventArguments);
+                HitTestMapItems(eventArguments);
                 if (m_map != null && m_map.nvkjn != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
                 {
                     m_map.sqrzb(m_map.nvkjn, m_map.m_iMouseOverMapItemLayer);
@@ -770,7 +770,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (sbxy.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
                     bfoo = true;
-                    if (oBand == null && sbxy is ElvaRo.WinForms.Charting.SeriesXY.Band && (sbxy as ElvaRo.WinForms.Charting.SeriesXY.Band).HasInteractionPriority)
+                    if (oBand == null && sbxy is ElvaRo.WinForms.Charting.SeriesXY.Band && (sbxy as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bIsOverBorder)
                     {
                         oBand = sbxy as ElvaRo.WinForms.Charting.SeriesXY.Band;
                         // Stopping here means the series after the priority Band never receive

@@ -339,9 +339,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisY ayh in m_listYAxes)
                 {
-                    // The title hit count is reset just before each axis's hit test. Axes after
+                    // The last pan difference (016 m_iLastValidDiff) is reset just before each axis's hit test. Axes after
                     // the one that takes the press keep their old count.
-                    ayh.m_countHitTitle = 0;
+                    ayh.m_iLastValidDiff = 0;
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, ayh))
                     {
                         return true;
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             {
                 foreach (ElvaRo.WinForms.Charting.Axes.AxisX ayh in m_listXAxes)
                 {
-                    ayh.m_countHitTitle = 0;
+                    ayh.m_iLastValidDiff = 0;
                     if (HandleDeviceButtonDownAction(eventArguments, bUserInteractiveDeviceIsOverGraphNow, ayh))
                     {
                         return true;
@@ -376,9 +376,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 {
                     bHandledSelected = true;
 
-                    // A symmetrical band that is no longer Idle after its hit test ends the scan,
+                    // A band hit on its resize edge that is no longer Idle after its hit test ends the scan,
                     // so series later in the list are not hit-tested at all.
-                    if(currentSelectedSeriesBand == null && seriesItem is ElvaRo.WinForms.Charting.SeriesXY.Band && (seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bSymmetricalProperties && seriesItem.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
+                    if(currentSelectedSeriesBand == null && seriesItem is ElvaRo.WinForms.Charting.SeriesXY.Band && (seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band).m_bIsOverBorder && seriesItem.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                     {
                         //Series band was hit first at both subseries (UpperSeries, LowerSeries), then take band sub-series as hit object
                         currentSelectedSeriesBand = seriesItem as ElvaRo.WinForms.Charting.SeriesXY.Band;
@@ -492,7 +492,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             bool bShift = m_zoomPanOptions.m_bShiftEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             bool bCtrl = m_zoomPanOptions.m_bCtrlEnabled && (m_Chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
             // Runs for every press that reaches this point, before map, zoom and pan handling.
-            HandleChartCursorInInteractiveObjects(eventArguments);
+            HitTestMapItems(eventArguments);
 
             #region Map handling
             // A left press over a map item raises its mouse-down event, whether or not a zoom or pan follows.
@@ -578,7 +578,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         }
                         current.m_bUserInteraction = false;
                         current.m_bSelected = false;
-                        current.m_beforeDrawActionNextRedrawStage = ElvaRo.WinForms.Charting.Annotations.AnnotationBase.ActionNextRedrawStage.NoChange;
+                        current.navfj = ElvaRo.WinForms.Charting.Annotations.AnnotationBase.shtrq.hkqpp;
                     }
                     #endregion
 

@@ -81,11 +81,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                                     return true;
                                 }
 
-                                // The axis label handler runs only when the map enlarge handler
-                                // does not take the move.
-                                if (!HandleMouseMoveEnlargeMap (eventArguments, eventType, bCursorIsOverPreviousObject))
+                                // The X-axis handler runs only when the Y-axis handler
+                                // does not take the move (016 CheckMouseMoveYAxis / CheckMouseMoveXAxis).
+                                if (!HandleYAxesUserInteraction (eventArguments, eventType, bCursorIsOverPreviousObject))
                                 {
-                                    HandleMouseMoveAxisLabel (eventArguments, eventType, bCursorIsOverPreviousObject);
+                                    HandleXAxesInteraction (eventArguments, eventType, bCursorIsOverPreviousObject);
                                 }
                             }
                             else if (m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem is ElvaRo.WinForms.Charting.Axes.AxisXYBase)
@@ -894,7 +894,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             // over. If there was no old item, the new one is set over. If the pointer left all
             // items, the old one is set not-over. If the item stayed the same, nothing changes.
             ElvaRo.WinForms.Charting.Maps.MapItem mapToDiscard = m_map != null ? m_map.nvkjn : null;
-            bool mustReRender = HandleMouseMoveMap(eventArguments);
+            bool mustReRender = HitTestMapItems(eventArguments);
             if (m_map != null)
             {
                 if (m_map.nvkjn != null)

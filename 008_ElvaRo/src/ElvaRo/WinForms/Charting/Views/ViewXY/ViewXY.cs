@@ -374,7 +374,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         internal override void UpdateNodeState()
         {
             base.UpdateNodeState();
-            UpdateRecycledLayersAfterComponentnamedObjectByIndex();
+            ResetShadowEffects();
         }
 
         protected override void CreateZoomPanOptions()

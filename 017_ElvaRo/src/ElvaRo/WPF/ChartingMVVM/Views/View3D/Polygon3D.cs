@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (useDIP)
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 
-            Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
+            Ray ray = m_chart.m_activeView3D.CreatePickRay(new Vector2(x, y));
             float distance = 0f;
             Vector3 hitPoint;
             bool isOver = IsPositionOver(x, y, ray, out distance, out hitPoint);
@@ -863,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             View3D owner = m_owner as View3D;
-            Ray ray = m_chart.m_activeView3D.mtzip(jjkrh.mtrcv(position));
+            Ray ray = m_chart.m_activeView3D.CreatePickRay(ElvaRo.Common.InternalExtensions.InternalExtensions.ToVector2(position));
             float distance;
             Vector3 hitPoint;
             if (IsPositionOver((int)position.X, (int)position.Y, ray, out distance, out hitPoint))

@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             if(useDIP)
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
           
-            Ray ray = m_chart.m_activeView3D.mtzip(new Vector2(x, y));
+            Ray ray = m_chart.m_activeView3D.CreatePickRay(new Vector2(x, y));
 
             return IsPositionOver(x, y, ray, out distance);
         }

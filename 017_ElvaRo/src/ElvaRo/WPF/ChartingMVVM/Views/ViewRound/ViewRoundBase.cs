@@ -2364,11 +2364,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			RD_DX::PointFloat padding=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeAsRDPF(this.GetZoomPadding());
 			double zoomScale=(double)System.Math.Min(this.m_rectfMarginArea.Size.Width - padding.X, this.m_rectfMarginArea.Size.Height - padding.Y) / (double)this.m_fDiameterNaturalPx;
 			double radius=this.CalcRadius(zoomScale);
-			RD_DX::PointFloat offset=jjkrh.mttjn(this.m_rectfMarginArea) - jjkrh.mttjn(this.m_rectZoomPadArea);
+			RD_DX::PointFloat offset=ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.m_rectfMarginArea) - ElvaRo.Common.InternalExtensions.InternalExtensions.CenterWithOffset(this.m_rectZoomPadArea);
 			offset.Y = offset.Y * -1;
 			RD_DX::PointFloat center=offset / (float)radius;
 			this.SetZoomScale((double)((float)zoomScale), true);
-			this.SetZoomCenter(new PointUnitCircle(jjkrh.mttfb(center)), true);
+			this.SetZoomCenter(new PointUnitCircle(ElvaRo.Common.InternalExtensions.InternalExtensions.ToChart(center)), true);
 		}
 		/// <summary>
 		/// This is the radius in pixels for a zoom factor. The natural diameter is scaled and
