@@ -180,11 +180,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // axis.
                     if (ann.m_axisX == null)
                     {
-                        ann.UpdateXAxisReference(ann.m_iAssignXAxisIndex);
+                        ann.ancwu(ann.m_iAssignXAxisIndex);
                     }
                     if (ann.m_axisY == null)
                     {
-                        ann.UpdateYAxisReference(ann.m_iAssignYAxisIndex);
+                        ann.ancwt(ann.m_iAssignYAxisIndex);
                     }
                     if (ann.Visible)
                     {
@@ -282,18 +282,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.PointFloat[] pts;
             int j;
             if (ay.m_bCustomTicksEnabled)
-                dMajorValues = ay.CalculateTickMajor(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
+                dMajorValues = ay.GetCustomTickValues(ref abLabelsToBeDrawn, ref adLabelValues, ref aiColors, false, true, ref dTickUnit);
             else
             {
                 string strFormat = "";
                 string strFormatComment = "";
                 string iUnderScript = "";
-                dMajorValues = ay.CalculateLabelTextFormatAndMajorGridValues(height,
+                dMajorValues = ay.GetTickValues(height,
                     ref strFormat, ref strFormatComment, ref iUnderScript, amxcp);
             }
 
             bHaveMinor = ((ay.m_minorGrid != null && ay.m_minorGrid.m_bVisible) ||
-                (ay.m_minorTickStyle != null && ay.m_minorTickStyle.m_bVisible)) && !ay.m_bCustomTicksEnabled && ay.m_aMinorTickPoints != null;
+                (ay.m_minorTickStyle != null && ay.m_minorTickStyle.m_bVisible)) && !ay.m_bCustomTicksEnabled && ay.m_tickPoints != null;
 
             pts = null;
 
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The array holds two points for the full-height top/bottom line, two points per
                 // major tick (left and right ends), and one point per minor tick point. Five major
                 // values and no minor ticks give 5*2+2 = 12 points.
-                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (ay.m_aMinorTickPoints != null? ay.m_aMinorTickPoints.Length : 0)];
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[dMajorValues.Length * 2 + 2 + (ay.m_tickPoints != null? ay.m_tickPoints.Length : 0)];
                 int iMajorTickSmallHalf = ay.m_majorTickStyle.m_iLineLength / 2;
                 // Every major tick extends at least one pixel to each side of iX, even when the
                 // tick length is 0 or 1.
@@ -333,7 +333,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < dMajorValues.Length; i++)
                 {
                     pts[j].X = (float)iX - iMajorTickSmallHalf;
-                    pts[j].Y = MathRoutines.RoundToInt(ay.ValueToCoord(dMajorValues[i], top, height));
+                    pts[j].Y = MathRoutines.RoundToInt(ay.ValueToCoordInternal(dMajorValues[i], top, height));
                     j++;
                     pts[j].X = iX + iMajorTickSmallHalf;
                     pts[j].Y = pts[j-1].Y;
@@ -353,7 +353,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else
             {
-                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (ay.m_aMinorTickPoints != null ? ay.m_aMinorTickPoints.Length : 0)];
+                pts = new ElvaRo.RenderingDefinitions.PointFloat[2  + (ay.m_tickPoints != null ? ay.m_tickPoints.Length : 0)];
                 if (ay.m_bCustomTicksEnabled)
                 {
                     tickCategories2 = new int[pts.Length];
@@ -384,15 +384,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 int iMinRight = iX + ay.m_minorTickStyle.m_iLineLength/2;
                 // Minor tick points come in left/right pairs, so one tick is emitted for each
                 // pair.
-                for (int i = 0; i < ay.m_aMinorTickPoints.Length / 2; i++)
+                for (int i = 0; i < ay.m_tickPoints.Length / 2; i++)
                 {
                     pts[j].X = (float)iMinLeft;
-                    pts[j].Y = ay.m_aMinorTickPoints[i*2].Y;
+                    pts[j].Y = ay.m_tickPoints[i*2].Y;
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[2 + j] = iColorData;
                     j++;
                     pts[j].X = (float)iMinRight;
-                    pts[j].Y = ay.m_aMinorTickPoints[i*2+1].Y;
+                    pts[j].Y = ay.m_tickPoints[i*2+1].Y;
                     if (ay.m_bCustomTicksEnabled)
                         tickCategories2[2 + j] = iColorData;
                     j++;

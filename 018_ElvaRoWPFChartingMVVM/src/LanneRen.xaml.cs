@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						series.m_title.m_rectTextMeasured.Width,
 						series.m_title.m_rectTextMeasured.Height);
 
-					m_PaintRectangle(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F), series.m_title.m_fill, false, RectangleRD.Empty,
+					m_PaintRectangle(rectText, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5F).ToChartType(), series.m_title.m_fill, false, RectangleRD.Empty,
 						series.m_title.m_dAngle,
 						series.m_title.m_border.m_style, (float)series.m_title.m_border.m_dWidth, series.m_title.m_border.m_color1, series.m_title.m_border.m_color2,
 						false);
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
             ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             // The box is drawn before the texts, so the text lands over the fill.
-            this.m_PaintRectangle(rectangleRd, mixPoint, title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
+            this.m_PaintRectangle(rectangleRd, mixPoint.ToChartType(), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
             this.m_rd.DrawRotatedStringBatch(textCreationParamsList, false);
             this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
             this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);

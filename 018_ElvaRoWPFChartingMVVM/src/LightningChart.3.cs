@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             m_viewXY.m_map.m_bRefreshDrawData |= amxvn();
 
                                             // *** Map fetcher scans the map content: ***
-                                            bool bJustStarted = m_viewXY.m_map.andvn(m_iClientSizeW, m_iClientSizeH);
+                                            bool bJustStarted = m_viewXY.m_map.CreateTiles(m_iClientSizeW, m_iClientSizeH);
                                             // While amxbk is set and the map fetcher reports
                                             // andwi, the frame is skipped. If the fetcher was
                                             // already running, the frame is drawn but marked
@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.MakeRectangle(new ElvaRo.RenderingDefinitions.RectangleRD(0, 0, m_iClientSizeW, m_iClientSizeH), 0.0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, ref m_ddFillWholeArea);
                     }
 
-                    amxov(m_iClientSizeW, m_iClientSizeH);
+                    ResetToB0Fallback(m_iClientSizeW, m_iClientSizeH);
 
                     if (amxew != null)
                     {
@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rd.EnableAntiAlias(false);
                         m_rd.DisableStencil(); // clear to black before overlay
                         //Draw the missing licence rendering bar
-                        amxrh();
+                        RenderContent();
                         ShowFloatingMessage(bDrawMissingLic, m_iRenderingLicensePresent, status, strMissingLicText, bEvaluationText);
                         eReturn = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false);
                         m_bUsedOITBlending = false;
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // written through amynh only when it differs from NewValue.
                                     ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs positionArgs = removedEvent.amvlp[1] as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs;
                                     if (positionArgs.Cursor.m_dXValue != positionArgs.NewValue)
-                                        positionArgs.Cursor.amynh(positionArgs.NewValue);
+                                        positionArgs.Cursor.DMXValue(positionArgs.NewValue);
                                 }
                             }
                             else
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_spinLockAllowRendering.Exit();
                 }
 
-                amxmg(amxev, new Object[] { this, new AfterRenderingEventArgs() { Chart = this } });
+                RaiseEvent(amxev, new Object[] { this, new AfterRenderingEventArgs() { Chart = this } });
                 m_bTriggerGDIRender = false;
                 if (m_bCaptureImage && amxdm != null)
                 {

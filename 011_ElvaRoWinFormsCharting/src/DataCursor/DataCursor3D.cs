@@ -1180,7 +1180,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<Views.View3D.PointStyleBasic3D>(ref m_trackingPointStyle, value))
+                if (ChartNode.SetWhenVDiffers<Views.View3D.PointStyleBasic3D>(ref m_trackingPointStyle, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }
@@ -1200,7 +1200,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             }
             set
             {
-                if (ChartNode.SetField<LineStyle>(ref m_lineStyle, value))
+                if (ChartNode.SetWhenVDiffers<LineStyle>(ref m_lineStyle, value))
                 {
                     ExecPropertyChanged(this, this, 0u, "");
                 }

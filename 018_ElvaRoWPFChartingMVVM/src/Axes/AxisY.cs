@@ -300,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY> tmp12 = owner.m_listYAxes;
 				foreach (global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in tmp12 ?? global::tasph<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY>.amsyy)
 				{
-					axisY.anfdy = false;
+					axisY.m_bCreatedInternally = false;
 				}
 			}
 			m_ownerView = owner;
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				global::System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY> tmp13 = owner.m_listYAxes;
 				foreach (global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in tmp13 ?? global::tasph<global::ElvaRo.WPF.ChartingMVVM.Axes.AxisY>.amsyy)
 				{
-					axisY.anfdy = false;
+					axisY.m_bCreatedInternally = false;
 				}
 			}
 			Construct();
@@ -2692,7 +2692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				#region get start values
 
-				this.anfmg();
+				this.TouchZoomStart();
 
 				float dCalcAxisCoord1 =
 					ValueToCoordNonDPI(m_dStoredMin);
@@ -2703,7 +2703,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				// anflu is true when the drag end lies closer than the start to the pixel of
 				// anflr.
-				anflu =
+				m_bReverseTouchMinMax =
 					System.Math.Abs(dCalcAxisCoord1 - end.Y)
 					< System.Math.Abs(dCalcAxisCoord1 - start.Y);
 				// The values under the start and end points are captured for UpdateZoom to keep
@@ -2779,7 +2779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						if (minY == 0) { minY = segmentTop; }
 						// anflu picks which remembered value, the one under the drag end (anflw)
 						// or under the start (anflv), is kept under the pointer.
-						if (anflu) // choose lower
+						if (m_bReverseTouchMinMax) // choose lower
 						{
 							m_dBeforeZoomMin =
 								(minY + dDynamicVisualTicks * m_dTouchV2
@@ -2796,7 +2796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						double maxY = m_rectAxisActiveArea.Bottom;
 						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
-						if (anflu) // choose lower
+						if (m_bReverseTouchMinMax) // choose lower
 						{
 							m_dBeforeZoomMin =
 								(dragEnd.Y - maxY + dDynamicVisualTicks * m_dTouchV2)
@@ -2820,7 +2820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						double minY = m_rectAxisActiveArea.Top;
 						if (minY == 0) { minY = segmentTop; }
-						if (anflu) // choose lower
+						if (m_bReverseTouchMinMax) // choose lower
 						{
 							dynamicVisualTicks = dValueMultiply *
 								((dragEnd.Y - minY - workingAreaHeight *
@@ -2837,7 +2837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					{
 						double maxY = m_rectAxisActiveArea.Bottom;
 						if (maxY == 0) { maxY = segmentTop + workingAreaHeight; }
-						if (anflu) // choose lower
+						if (m_bReverseTouchMinMax) // choose lower
 						{
 							dynamicVisualTicks =
 								(dValueMultiply * (dragEnd.Y - maxY
@@ -3854,9 +3854,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// blockSeries.m_statistics.m_statDataValid.m_min/MaxX != m_min/Max
 
 					if (Thorough
-						|| !blockSeries.ancdd.StatDataValid
-						|| blockSeries.ancdd.VisibleXMin != blockSeries.m_axisX.m_dMinimum
-						|| blockSeries.ancdd.VisibleXMax != dRangeMax)
+						|| !blockSeries.m_stat.StatDataValid
+						|| blockSeries.m_stat.VisibleXMin != blockSeries.m_axisX.m_dMinimum
+						|| blockSeries.m_stat.VisibleXMax != dRangeMax)
 					{
 						#region
 
@@ -3882,15 +3882,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 							#region
 
-							blockSeries.ancdd.VisibleYMax =
+							blockSeries.m_stat.VisibleYMax =
 								maximum;
-							blockSeries.ancdd.VisibleYMin =
+							blockSeries.m_stat.VisibleYMin =
 								minimum;
-							blockSeries.ancdd.VisibleXMin =
+							blockSeries.m_stat.VisibleXMin =
 								blockSeries.m_axisX.m_dMinimum;
-							blockSeries.ancdd.VisibleXMax =
+							blockSeries.m_stat.VisibleXMax =
 								dRangeMax;
-							blockSeries.ancdd.StatDataValid =
+							blockSeries.m_stat.StatDataValid =
 								true;
 
 							#endregion
@@ -3905,12 +3905,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					#region CASE blockSeries.m_statistics.m_statDataValid
 
-					else if (blockSeries.ancdd.StatDataValid)
+					else if (blockSeries.m_stat.StatDataValid)
 					{
 						Ranges[index].Maximum =
-							blockSeries.ancdd.VisibleYMax;
+							blockSeries.m_stat.VisibleYMax;
 						Ranges[index].Minimum =
-							blockSeries.ancdd.VisibleYMin;
+							blockSeries.m_stat.VisibleYMin;
 						Ranges[index].Valid = true;
 						return;
 					}
@@ -4039,7 +4039,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					#endregion
 
 					#region CASE thorough || !polygonSeries.m_statistics.m_statDataValid
-					if (Thorough || !polygonSeries.ancdd.StatDataValid)
+					if (Thorough || !polygonSeries.m_stat.StatDataValid)
 					{
 						#region
 
@@ -4062,10 +4062,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					#endregion
 
 					#region CASE polygonSeries.m_statistics.m_statDataValid
-					else if (polygonSeries.ancdd.StatDataValid)
+					else if (polygonSeries.m_stat.StatDataValid)
 					{
-						Ranges[index].Maximum = polygonSeries.ancdd.VisibleYMax;
-						Ranges[index].Minimum = polygonSeries.ancdd.VisibleYMin;
+						Ranges[index].Maximum = polygonSeries.m_stat.VisibleYMax;
+						Ranges[index].Minimum = polygonSeries.m_stat.VisibleYMin;
 						Ranges[index].Valid = true;
 						return;
 					}
@@ -4095,7 +4095,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						#endregion
 
-						if (polygonSeries.ancqq(out minimum, out maximum,
+						if (polygonSeries.muagf(out minimum, out maximum,
 							series.m_axisX.m_dMinimum, series.m_axisX.m_dMaximum, IgnoreZeros))
 						{
 							Ranges[index].Maximum =

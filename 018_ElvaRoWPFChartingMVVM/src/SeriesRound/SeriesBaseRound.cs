@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// re-entered.
 			this.m_lineStyle = new LineStyle(this);
 			this.m_lineStyle.m_dWidth = 2;
-			this.m_lineStyle.m_enumAntiAliasing = LineAntialias.Normal;
+			this.m_lineStyle.m_enumAntiAliasing = ElvaRo.WPF.ChartingMVVM.LineAntialias.Normal;
 
 			this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);
 			this.m_lineStyle.SetCurrentValue(LineStyle.AntiAliasingProperty, this.m_lineStyle.m_enumAntiAliasing);
@@ -189,8 +189,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color1RD, ColorRD.Red, ref this.m_pointStyle.m_color1UI);
 			ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color2RD, ColorRD.Black, ref this.m_pointStyle.m_color2UI);
 
-			this.m_pointStyle.m_enumLinearGradientDirection = Direction.None;
-			this.m_pointStyle.m_enumShape = Shape.Circle;
+			this.m_pointStyle.m_enumLinearGradientDirection = ElvaRo.WPF.ChartingMVVM.Direction.None;
+			this.m_pointStyle.m_enumShape = ElvaRo.WPF.ChartingMVVM.Shape.Circle;
 
 			this.m_pointStyle.m_dHeight = 10;
 			this.m_pointStyle.m_dWidth = 10;

@@ -17,6 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.cs: fields this class reads and never declared.
             internal MapItem[][] m_aaDrawMapAreas;
+            internal ElvaRo.WPF.ChartingMVVM.Maps.Line[][] m_mapLines; // 016 ViewXY m_aaLines (the map lines per layer, indexed as m_aaDrawMapAreas); read by the GDI map pass, written by no part
             internal bool m_bAllowRenderingAfterZoomEvent = true;
             internal bool m_bCancelPanning;
             internal bool m_bCancelZooming;

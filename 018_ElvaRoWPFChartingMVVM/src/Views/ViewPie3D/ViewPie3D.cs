@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         protected override void CreateCamera()
         {
             base.CreateCamera();
-            m_camera.SetPredefinedView(PredefinedCamera.PiePerspective);
+            m_camera.UpdateViewParameters(PredefinedCamera.PiePerspective);
         }
         /// <summary>
         /// Create dimensions
@@ -296,6 +296,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
         #endregion
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs (FreeDrawData(reason)): the reason overload
+        // FreeAllSeriesDrawData calls; it records the reason (ViewBase.m_freeDrawDataReason) and frees as FreeDrawData().
+        internal void FreeDrawData(FreeDrawDataReason reason)
+        {
+            m_freeDrawDataReason = reason;
+            FreeDrawData();
+        }
+
         internal override void FreeDrawData()
         {
             FreePieDrawData();
@@ -392,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             UserInteractiveObject userInteractiveObjectFromDeviceState = null;
             // An object that captured the device on an earlier event gets first refusal, unless it
             // is idle, hovered or released.
-            if (!m_isDragStarted && m_mousedObject.Item is UserInteractiveObject)
+            if (!m_bRotationInProgress && m_mousedObject.Item is UserInteractiveObject)
             {
                 UserInteractiveObject userInteractiveObject = m_mousedObject.Item as UserInteractiveObject;
                 if (userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.IdleOver && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Idle && userInteractiveObject.m_interactionState != UserInteractiveObject.InteractionState.Release)
@@ -677,12 +685,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // press time are saved so the drag can be applied relative to them.
             if (((flag && m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction3DPie.Rotate) || (num5 && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Rotate)) || (flag2 && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Rotate))
             {
-                _SetPanZoomCursor(new Double2(num, num2), eventArguments.PointerId);
-                m_clickStartPoint = new PointInt(num, num2);
+                RotateCamera(new Double2(num, num2), eventArguments.PointerId);
+                m_userInteractiveDeviceLastPositionForTouch = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamLookDir = m_camera.m_viewMtx;
-                m_vPanZoomStartCamUpDir = m_camera.m_projectionMtx;
+                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
+                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -691,12 +699,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // actions records both.
             if (((flag && m_zoomPanOptions.m_mouseButtonActionLeft == UserInteractiveDeviceButtonAction3DPie.Pan) || (num5 && m_zoomPanOptions.m_mouseButtonActionRight == UserInteractiveDeviceButtonAction3DPie.Pan)) || (flag2 && m_zoomPanOptions.m_mouseButtonActionMiddle == UserInteractiveDeviceButtonAction3DPie.Pan))
             {
-                m_eShiftDragAction = UserInteractiveDeviceButtonAction3D.Pan;
-                m_clickStartPoint = new PointInt(num, num2);
+                m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.Pan;
+                m_userInteractiveDeviceLastPositionForTouch = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
                 m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_vPanZoomStartCamLookDir = m_camera.m_viewMtx;
-                m_vPanZoomStartCamUpDir = m_camera.m_projectionMtx;
+                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
+                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
             }
             // Returns false even after starting a rotate or pan, so the base class still sees the
             // press.
@@ -952,7 +960,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
             bool handleDeviceMoveAction = !m_bUserInteractiveDeviceIsOverGraph;
-            if (!m_isDragStarted && m_mousedObject.Item is UserInteractiveObject)
+            if (!m_bRotationInProgress && m_mousedObject.Item is UserInteractiveObject)
             {
                 UserInteractiveObject userInteractiveObject = m_mousedObject.Item as UserInteractiveObject;
                 // A captured object in an active state gets the wheel first, as a click of type
@@ -1029,8 +1037,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             base.ResetViewPanAndRotateState();
             // The drag state is reset on the view the panel holds, which can be a different
             // instance from this one.
-            m_chart.m_viewPie3D.m_eShiftDragAction = UserInteractiveDeviceButtonAction3D.None;
-            m_chart.m_viewPie3D.m_isDragStarted = false;
+            m_chart.m_viewPie3D.m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.None;
+            m_chart.m_viewPie3D.m_bRotationInProgress = false;
         }
 
 
@@ -1966,7 +1974,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // The material reference is assigned as is, while the legend box and zoom options are
             // cloned.
             m_material = obj.m_material;
-            m_isDragStarted = obj.m_isDragStarted;
+            m_bRotationInProgress = obj.m_bRotationInProgress;
             m_iPrevAnnotationCount = obj.m_iPrevAnnotationCount;
             m_iCountOfOnMouseMoveCoordOnSameLocation = obj.m_iCountOfOnMouseMoveCoordOnSameLocation;
             m_iPrevPieItemCount = obj.m_iPrevPieItemCount;

@@ -457,6 +457,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs (AddToEventList), under the name
+        // the chart's D3D cursor pass calls (LightningChart.22: SetGpuDrawOperation(m_qDelegateEventsAfterDraw, newX)):
+        // queues one after-draw PositionChanged entry with the listeners as they are now.
+        internal void SetGpuDrawOperation(System.Collections.Generic.Queue<DelegateListEntry> uiTaskQueue, double newValue)
+        {
+            if (this.m_aPositionChangedListeners != null) // If event has subscribers
+            {
+                PositionChangedEventArgs ev = new PositionChangedEventArgs();
+                ev.CancelRendering = false;
+                ev.NewValue = newValue;
+                ev.Cursor = this;
+                uiTaskQueue.Enqueue(new DelegateListEntry(this.m_aPositionChangedListeners, new object[] { this, ev }));
+            }
+        }
+
         public override string ToString()
         {
             return "";

@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				if (series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
 				{
-					if (!series.ancws(this)) series.SetSubNodeOwners(this);
+					if (!series.muant(this)) series.SetSubNodeOwners(this);
 					// A series with a bad axis index throws ChartException instead of being
 					// skipped, so one bad series stops the whole pass.
 					if (!CheckAndUpdateSeriesXAxis(series))
@@ -720,6 +720,70 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					m_listXAxes[aviCounter].m_fValueLabelMaxSize = 0f;
 				}
+			}
+		}
+
+		// anapl/anapm/anapn/anapo: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs (first commit), whose
+		// FreeAllBarSeriesDrawData, FreeAnnotationsDrawData, FreeSeriesDrawDataOfAxisY and FreeSeriesDrawDataOfAxisX are the
+		// members declared there between PixelRangeToValueRange (= anapi) and GetValidZoomDirection, in the order the scrambled
+		// names follow; the callers here (Resize amwle, ChildPropertyChanged, ViewXY.6) call them with 016's arguments.
+		internal void anapl()
+		{
+			if (m_listBarSeries != null)
+			{
+				foreach (BarSeries itemX in m_listBarSeries)
+				{
+					itemX.FreeDrawData(false);
+				}
+			}
+
+			if (m_autoLabelLocator != null)
+			{
+				m_autoLabelLocator.m_bRecalculate = true;
+			}
+		}
+
+		internal void anapm(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
+		{
+			if (m_listAnnotations != null)
+			{
+				foreach (AnnotationXY itemX in m_listAnnotations)
+				{
+					itemX.FreeDrawData(reason);
+				}
+			}
+		}
+
+		private void anapn(AxisY axisY)
+		{
+			foreach (SeriesBaseXY itemX in GetSeriesOfAxisY(axisY))
+			{
+				itemX.FreeDrawData(false);
+			}
+
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false)) m_chart.m_bMapDataDirty = true;
+
+			if (m_autoLabelLocator != null)
+			{
+				m_autoLabelLocator.m_bRecalculate = true;
+			}
+		}
+
+		private void anapo(AxisX axisX, bool bKeepRealtimeShiftable)
+		{
+			foreach (SeriesBaseXY itemX in GetSeriesOfAxisX(axisX))
+			{
+				// With bKeepRealtimeShiftable set, series implementing IRealtimeShiftable keep their
+				// draw data. This lets them be scrolled instead of rebuilt.
+				if (!(itemX is IRealtimeShiftable && bKeepRealtimeShiftable))
+					itemX.FreeDrawData(false);
+			}
+
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false)) m_chart.m_bMapDataDirty = true;
+
+			if (m_autoLabelLocator != null)
+			{
+				m_autoLabelLocator.m_bRecalculate = true;
 			}
 		}
 

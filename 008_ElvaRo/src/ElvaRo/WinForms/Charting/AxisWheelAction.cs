@@ -29,5 +29,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Pan all axis in same direction (X or Y).
 		/// </summary>
 		PanAll,
+		// Alias of None: View3D.5 (first commit) tests NoAction.
+		NoAction = None,
 	}
 }

@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 					bool prevFillState = false;
 					PrepareTransparency3D(series, ref prevFillState, new DrawData[] { series.m_pointGraphics }, true);
 
-					ibioh(series);
+					ApplySectionClipPlanes3D(series);
 					m_rd.DrawWith3DDrawData(series.m_pointGraphics);
 
 					if (bShaderMode)
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting
 					bool prevFillState = false;
 					PrepareTransparency3D(series, ref prevFillState, new DrawData[] { series.m_lineGraphics }, true);
 
-					ibioh(series);
+					ApplySectionClipPlanes3D(series);
 					m_rd.DrawWith3DDrawData(series.m_lineGraphics);
 
 					if (isSelected)
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting
 					// natwd is checked again because a rebuild may still leave it null.
 					if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder && item.natwd != null)
 					{
-						ibioh(item);
+						ApplySectionClipPlanes3D(item);
 
 						var fillColorL = ElvaRo.RenderingDefinitions.ColorRD.White;
 						var fillColorO = ElvaRo.RenderingDefinitions.ColorRD.White;
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				// Shared states are put back so later passes start from identity, Gouraud shading,
 				// dlhnm culling and no effect.
-				ibioj();
+				ApplyDefaultClipPlanes3D();
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ShadeMode>(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);

@@ -798,7 +798,7 @@ namespace ElvaRo.WinForms.Charting {
 			this.m_viewPolar.ChangeParentChartNode(this);
 
 			//Update RDAngleInterval from AngleInterval().
-			this.m_viewPolar.ixkxl();
+			this.m_viewPolar.MakePreRenderChecks();
 
 			//Update container for all sectors.
 			if(this.m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
@@ -808,7 +808,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.EnableAntiAlias((1u < this.m_renderOptions.m_uiAntiAliasLevel));
 
 			//Check if PixelPointToWorldValue() is ready to work, if not, update axis.
-			if(this.m_viewPolar.ykdpm())
+			if(this.m_viewPolar.UpdateViewItemCount())
 			{
 				this.m_viewPolar.FreeAllLegendBoxIconData();
 			}
@@ -842,7 +842,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.m_viewPolar.m_iMarginRight, this.m_viewPolar.m_iMarginBottom);
 
 				this.UpdateRoundViewValue();
-				RectangleRD rdInner = this.m_viewPolar.ixkxr();
+				RectangleRD rdInner = this.m_viewPolar.SetMarginClipping();
 
 				this.DrawImage_ViewRound_FillGraph(this.m_viewPolar);
 
@@ -862,7 +862,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.ibisi();
 
 				//Reset plug-in values
-				this.m_viewPolar.ixkxs(rdInner);
+				this.m_viewPolar.SetMarginClipping(rdInner);
 				this.m_viewPolar.DrawMarginEdge();
 
 				#region DRAW THE USER INTERFACE CONTROLS.
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.RenderDataCursor(this.m_viewPolar.m_dataCursor, actual, false);
 				}
 
-				this.m_viewPolar.ixkyc();
+				this.m_viewPolar.MarkDrawn();
 			}
 			catch(System.Exception e)
 			{

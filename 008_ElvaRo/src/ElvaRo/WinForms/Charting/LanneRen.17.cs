@@ -141,7 +141,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							color = axPolar.m_axisColor.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 						}
-						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.WindowRD2.None, 0, axPolar.m_axisColor, axPolar.m_axisColor);
+						this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.Direction.None, axPolar.AmplitudeAxisRenderedAngle, ElvaRo.RenderingDefinitions.BorderType.None, 0, axPolar.m_axisColor, axPolar.m_axisColor);
 						if (axPolar.m_bAllowMouseScaling)
 						{
 							// Scale nib for angle range
@@ -163,7 +163,7 @@ namespace ElvaRo.WinForms.Charting
 								color = axPolar.m_scaleNib.natja.CalculateGradient(ElvaRo.RenderingDefinitions.ColorRD.Black, 50);
 							}
 
-							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.Direction.None, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 
 							// Scale nib for radial range
 							location = new ElvaRo.RenderingDefinitions.PointFloat(axPolar.m_scaleNibMaxRect.Left, axPolar.m_scaleNibMaxRect.Top);
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							size = new ElvaRo.RenderingDefinitions.SizeFloat(axPolar.m_scaleNibMaxRect.Size.Width, axPolar.m_scaleNibMaxRect.Size.Height);
-							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.RectangleShape4.Rectangle, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.WindowRD2.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
+							this.m_rd.DrawRotatedRectBordered(origin, location, size, color, color, ElvaRo.RenderingDefinitions.Direction.None, axPolar.m_dAngleScaleNib, ElvaRo.RenderingDefinitions.BorderType.None, 1, axPolar.m_scaleNib.natja, axPolar.m_scaleNib.natja);
 						}
 					}
 					// Draw conventional grid
@@ -428,7 +428,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (iGrid != null)
 					{
-						this.m_rd.xwzkg(
+						this.m_rd.RenderIntensityPolarDrawData(
 							ref iGrid.m_objDxIntensityGrid,
 							iGrid.m_ptfTranslationXYStart,
 							(float)iGrid.m_fDxRenderedBeginAngle,

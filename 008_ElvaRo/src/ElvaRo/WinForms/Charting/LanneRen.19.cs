@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting
 				axesCountChanged = true;
 				recalculate = true;
 			}
-			if (m_viewXY.nihrx())
+			if (m_viewXY.AxisXlistItemAdded())
 			{
 				axesCountChanged = true;
 				recalculate = true;
@@ -689,14 +689,14 @@ namespace ElvaRo.WinForms.Charting
 			lmtdf = lmtkr;
 			if (0 < m_viewXY.XAxes.Count)
 			{
-				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84505));
+				m_viewXY.XAxes[0].UpdateLabelFormat(global::gtbbp.ljpln(84505));
 			}
-			m_viewXY.nihrv(ibitf(), lmtgt, true);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(ibitf(), lmtgt, true);
 			if (0 < m_viewXY.XAxes.Count)
 			{
-				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84598));
+				m_viewXY.XAxes[0].UpdateLabelFormat(global::gtbbp.ljpln(84598));
 			}
-			m_viewXY.nihrw(lmtgt);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 			m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
 			int invalidSegmentIndex = m_viewXY.FindLastUnsegmentedYAxis();
 			if (invalidSegmentIndex >= 0)
@@ -710,11 +710,11 @@ namespace ElvaRo.WinForms.Charting
 			// Y axes are sized twice. The second pass uses the height after ibitl changed the
 			// margins.
 			int graphHeight = ibitf();
-			m_viewXY.nihrv(graphHeight, lmtgt, true);
+			m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactors(graphHeight, lmtgt, true);
 			ibiud((float)m_viewXY.m_axisLayout.m_dAutoAdjustAxisGap, m_viewXY.m_axisLayout.m_XAxisAutoPlacement, lmtkq, lmtcs - lmtks);
 			if (0 < m_viewXY.XAxes.Count)
 			{
-				m_viewXY.XAxes[0].xqroi(global::gtbbp.ljpln(84569));
+				m_viewXY.XAxes[0].UpdateLabelFormat(global::gtbbp.ljpln(84569));
 			}
 		}
 

@@ -50,11 +50,11 @@ namespace ElvaRo.WinForms.Charting
 					for (int j = 0; j < axisX.navbq.yxkhn.Count; j++) {
 						// navbn holds the current segment index, which other drawing code reads.
 						axisX.navbn = j;
-						DrawXGrid(axisX, 0.0, 1.0, axisX.navbq.yxkhn[j].oqoio, axisX.navbq.yxkhn[j].oqoip, i, axisX.navbq.yxkhn[j]);
+						DrawXGrid(axisX, 0, 1, axisX.navbq.yxkhn[j].oqoio, axisX.navbq.yxkhn[j].oqoip, i, axisX.navbq.yxkhn[j]);
 					}
 				} else {
 					axisX.navbn = 0;
-					DrawXGrid(axisX, 0.0, 1.0, axisX.m_dMinimum, axisX.m_dMaximum, i, null);
+					DrawXGrid(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, i, null);
 				}
 				if (bClipped) {
 					m_rd.SetClipRect(RectangleRD.Empty);
@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting
 				annotationXY.navgu.Clear();
 				// Only annotations that produced non-empty bounds are counted as drawn; lmtkd
 				// collects each such annotation once across calls.
-				if (DrawAnnotation(minimum, maximum, iType, iIndex, rtBounds, annotationXY, segment) != RectangleRD.Empty) {
+				if (DrawAnnotationXY(minimum, maximum, iType, iIndex, rtBounds, annotationXY, segment) != RectangleRD.Empty) {
 					if (annotationXY.m_bLayerGrouping) {
 						m_listTextsDrawAnnotationsXY.AddRange(annotationXY.navgu);
 					}

@@ -320,8 +320,8 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.m_dragValue = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
-			if ((object)title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != TitleMouseHighlightMode.None)
+			BatchTextDrawItem textItem = new BatchTextDrawItem(title, title, title.m_strTitleText, pointFloat.PointToPointRD(), title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)horizAlign, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
+			if ((object)title == this.m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != Highlight.None)
 			{
 				textItem.m_color = this.ibivs(title);
 			}
@@ -401,7 +401,7 @@ namespace ElvaRo.WinForms.Charting
 				axisY.faoyy(pointFloat.Y, out double dValue2);
 				title.m_dragValue = new PointDouble2D(dValue, dValue2);
 			}
-			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat, title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
+			BatchTextDrawItem textItem = new BatchTextDrawItem(axis, title, title.m_strTitleText, pointFloat.PointToPointRD(), title.m_font, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)alignment, (ElvaRo.RenderingDefinitions.Alignment)align, title.m_dAngle, ref title.m_rectText);
 			// Data-positioned titles are also collected in positionedItems. The others carry their
 			// measured size in osovb.
 			if (useDataPosition)

@@ -279,8 +279,8 @@ namespace ElvaRo.WinForms.Charting {
 										}
 										if (bRebuildSurfaceDrawData) {
 											if (bReconstructMesh) {
-												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86462), cIntensityGridSeries.naufg);
-												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86447), cIntensityGridSeries.naufh);
+												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86462), cIntensityGridSeries.m_fPixelMapMinValue);
+												this.m_rd.CurrentEffectSetValue(global::gtbbp.ljpln(86447), cIntensityGridSeries.m_fPixelMapMaxValue);
 											}
 										}
 									}
@@ -763,7 +763,7 @@ namespace ElvaRo.WinForms.Charting {
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufc); // Draw shading
+							this.m_rd.DrawWithDrawData(cIntensityGridSeries.m_ddPixelMap0); // Draw shading
 
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);
@@ -811,7 +811,7 @@ namespace ElvaRo.WinForms.Charting {
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, ElvaRo.RenderingDefinitions.TextureAddress.Clamp);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
-							this.m_rd.DrawWithDrawData(cIntensityGridSeries.naufd); // Draw shading
+							this.m_rd.DrawWithDrawData(cIntensityGridSeries.m_ddPixelMap1); // Draw shading
 
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, oAddressU_old);
 							this.m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, oAddressV_old);

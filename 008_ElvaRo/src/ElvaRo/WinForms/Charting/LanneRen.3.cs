@@ -876,7 +876,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (staticFeatureNumbers[3] > 0 || staticFeatureNumbers[16] > 0)
                                 {
                                     lmtbs = m_view3D;
-                                    Draw3DChart();
+                                    RenderView3D();
                                     m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ChartExtensions.ToShading(ShadeMode.Gouraud));
                                     if (staticFeatureNumbers[3] < 1)
                                     {
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting
                       lmtct - lmtkp - lmtkr,
                       lmtcs - lmtkq - lmtks));
                     m_rd.EnableAntiAlias(false);
-                    RenderFinalObjectsForView3D();
+                    RenderCachedView3D();
 
                     RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
 
@@ -1178,7 +1178,7 @@ namespace ElvaRo.WinForms.Charting
                                 PositionChangedEventArgs e = (iae.m_aParams[1] as PositionChangedEventArgs);
                                 if (e.Cursor.m_dXValue != e.NewValue)
                                 {
-                                    e.Cursor.tvoxw(e.NewValue);
+                                    e.Cursor._UI_SetCursorLocation(e.NewValue);
                                 }
                             }
                         }

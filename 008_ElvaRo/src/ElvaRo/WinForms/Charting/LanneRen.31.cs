@@ -213,7 +213,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					// Only layers on this X axis are drawn, but the step count is taken across all
 					// layers.
-					if (persistentSeriesRenderingLayerBase.natkp == axisX)
+					if (persistentSeriesRenderingLayerBase.m_xAxis_lightningChart == axisX)
 					{
 						this.ibixs(persistentSeriesRenderingLayerBase, stepCount);
 					}
@@ -236,12 +236,12 @@ namespace ElvaRo.WinForms.Charting
 				int height = layer.m_iHeight;
 				int target = layer.m_texture;
 				bool loadedFromStream = false;
-				if (this.lmtbu && layer.natpv != null)
+				if (this.lmtbu && layer.m_memCanvas != null)
 				{
 					loadedFromStream = true;
 					using (MemoryStream memoryStream = new MemoryStream())
 					{
-						layer.natpv.ujcms(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
+						layer.m_memCanvas.ujcms(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
 						memoryStream.Position = 0L;
 						this.m_rd.UpdateTextureFromStream(target, memoryStream);
 					}
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				foreach (PersistentSeriesRenderingLayerBase persistentSeriesRenderingLayerBase in this.m_viewXY.natre)
 				{
-					persistentSeriesRenderingLayerBase.jiaed();
+					persistentSeriesRenderingLayerBase.ReadTextureToMemCanvas();
 				}
 			}
 		}

@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting
 				// This is reached by every cursor on the requested side, even one that is hidden
 				// or bound to another axis. Such a cursor has no track points, so its hover list
 				// ends up empty.
-				cursor.natph.Clear();
+				cursor.m_recMouseGrabAreas.Clear();
 				borderWidth = (float)cursor.m_pointStyle.m_dBorderWidth;
 
 				foreach (var trackPoint in trackPoints)
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
 							break;
 					}
 
-					cursor.natph.Add(hoverRect); // Clip area for hover detection
+					cursor.m_recMouseGrabAreas.Add(hoverRect); // Clip area for hover detection
 				}
 			}
 		}

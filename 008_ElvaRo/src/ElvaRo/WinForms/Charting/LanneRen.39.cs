@@ -68,7 +68,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (series is ProgressiveSingleLineSeriesBase)
                     {
-                        valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
+                        valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveFromMappingBlock);
                     }
                 }
                 // Only point-line and block series set fillGraphOnly; stock series keep false.
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else if (series is ProgressiveSingleLineSeriesBase)
                 {
-                    valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
+                    valueResolver = new LightningChart.dgjti((series as ProgressiveSingleLineSeriesBase).SolveFromMappingBlock);
                 }
                 fillGraphOnly = pointLineSeriesBase.nauco;
             }

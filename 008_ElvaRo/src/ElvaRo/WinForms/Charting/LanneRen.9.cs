@@ -910,11 +910,11 @@ namespace ElvaRo.WinForms.Charting
             // delta is applied.
             if (lmtid)
             {
-                view.ixkxu(globalTouchCenterXNew, globalTouchCenterYNew);
+                view.StartPan(globalTouchCenterXNew, globalTouchCenterYNew);
                 lmtid = false;
             }
 
-            view.ixkxv(deltaX, deltaY);
+            view.UpdatePan(deltaX, deltaY);
         }
 
         private void ibimq(ref bool zoomed, double scale, ref bool pinchActive)

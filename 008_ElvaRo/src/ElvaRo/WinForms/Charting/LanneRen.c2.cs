@@ -182,7 +182,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (volumeModel.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation || lmtcr)
 					{
-						volumeModel.sppld();
+						volumeModel.DisposeVolume();
 					}
 					if (volumeModel.m_Parent != m_view3D)
 					{
@@ -372,7 +372,7 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
                 if (series3DBase is PointLineSeries3D)
                 {
-                    ibioh(series3DBase);
+                    ApplySectionClipPlanes3D(series3DBase);
                     m_rd.CurrentEffectSet(null);
                     if (lmtji)
                     {
@@ -437,7 +437,7 @@ namespace ElvaRo.WinForms.Charting
                     renderItems.AddRange(list4);
                 }
                 // Restores defaults after every series so each one starts from the same state.
-                ibioj();
+                ApplyDefaultClipPlanes3D();
                 m_rd.SetRenderState<ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
                 SetShaderSwitch(false);
             }

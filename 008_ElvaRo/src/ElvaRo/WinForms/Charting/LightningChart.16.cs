@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 DrawData geometry = null;
 
-                                int dataIndex = series.atntm();
+                                int dataIndex = series.GetOrCreateSegmentGroupIndex();
 
                                 // UPPER LINES
 

@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
             bool boShiftApplied = false;
             if (boClearAndRedrawAll || boClearAndRedrawLastPoint)
             {
-                int iObjectStatIndex = series.atntm();
+                int iObjectStatIndex = series.GetOrCreateSegmentGroupIndex();
                 // Defaults to 1. It becomes 2 only for draw data index 1 while nauee is still
                 // empty.
                 int iPointStorageData2ndArrayIndex = 1;
@@ -194,27 +194,27 @@ namespace ElvaRo.WinForms.Charting
                                 // xwzfw fills naueq and nauep by reference. They are handed to
                                 // storage and then set to null, so the next storage element starts
                                 // empty and shares no reference.
-                                m_rd.MakeHighLowAreaStencilDrawData(ref series.naueq, aquadDrawProgress, series.naues, series.nauer, boXAxisReversed, series.nauex || series.nauey, series.m_fill.m_color, series.m_fillReverse.m_color, ref series.nauep);
+                                m_rd.MakeHighLowAreaStencilDrawData(ref series.D2DBitmap_highend_reverse, aquadDrawProgress, series.naues, series.nauer, boXAxisReversed, series.nauex || series.nauey, series.m_fill.m_color, series.m_fillReverse.m_color, ref series.D2DBitmap_lowend_reverse);
                                 if (drawDataIndex == 0)
                                 {
                                     // Index 0 places data into the slot for iObjectStatIndex.
                                     // Other indices append to lists, and null results are skipped.
-                                    series.naued[iObjectStatIndex].jdtsm(series.naueq);
-                                    series.nauef[iObjectStatIndex].jdtsm(series.nauep);
+                                    series.naued[iObjectStatIndex].jdtsm(series.D2DBitmap_highend_reverse);
+                                    series.nauef[iObjectStatIndex].jdtsm(series.D2DBitmap_lowend_reverse);
                                 }
                                 else
                                 {
-                                    if (series.naueq != null)
+                                    if (series.D2DBitmap_highend_reverse != null)
                                     {
-                                        series.nauee.Add(series.naueq);
+                                        series.nauee.Add(series.D2DBitmap_highend_reverse);
                                     }
-                                    if (series.nauep != null)
+                                    if (series.D2DBitmap_lowend_reverse != null)
                                     {
-                                        series.naueg.Add(series.nauep);
+                                        series.naueg.Add(series.D2DBitmap_lowend_reverse);
                                     }
                                 }
-                                series.naueq = null;
-                                series.nauep = null;
+                                series.D2DBitmap_highend_reverse = null;
+                                series.D2DBitmap_lowend_reverse = null;
 
                                 if (series.m_bLineVisible || series.m_bLineVisibleLow)
                                 {
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting
 
                         RenderingDefinitions.PointFloat[] lowPointDrawArray = null;
                         int[] pointsMeta = null;
-                        var pointDrawArray = series.atntc(visibleXMin, visibleXMax, lmtct, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, drawDataIndex, scaleParameter, iVarPointIndex, out lowPointDrawArray, fPreviousScrollShiftStreak, out pointsMeta);
+                        var pointDrawArray = series.GetDrawGraphArray(visibleXMin, visibleXMax, lmtct, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, drawDataIndex, scaleParameter, iVarPointIndex, out lowPointDrawArray, fPreviousScrollShiftStreak, out pointsMeta);
 
                         bool boFifoShiftForPoints = (series.nauii != iMaximumIndexTemp);
 

@@ -251,12 +251,12 @@ namespace ElvaRo.WinForms.Charting
 				if (series is ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase)
 				{
 					ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase buffer2 = series as ElvaRo.WinForms.Charting.SeriesXY.HighLowSeriesBase;
-					ratioValue = new LightningChart.dgjti(buffer2.atntf);
+					ratioValue = new LightningChart.dgjti(buffer2.privGetValueYatScreenX);
 				}
 				else if (series is ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase)
 				{
 					ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase buffer2 = series as ElvaRo.WinForms.Charting.SeriesXY.ProgressiveSingleLineSeriesBase;
-					ratioValue = new LightningChart.dgjti(buffer2.SolveYCoordAtXCoord);
+					ratioValue = new LightningChart.dgjti(buffer2.SolveFromMappingBlock);
 				}
 				
 				useIndexRange = buffer.nauco;

@@ -548,7 +548,7 @@ namespace ElvaRo.WinForms.Charting
 		private void DrawMarginBorder()
 		{
 			LineStyle lineStyle = new LineStyle();
-			lineStyle.natja = this.lmtbt.m_tbMarginBorder.natny;
+			lineStyle.natja = this.lmtbt.m_tbMarginBorder.anaba;
 			lineStyle.m_dWidth = this.m_viewXY.m_tbMarginBorder.m_iWidth;
 			lineStyle.m_enumPattern = LinePattern.Solid;
 			lineStyle.m_enumAntiAliasing = LineAntialias.None;

@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
             for (int index = 0; index < this.m_viewXY.m_listLegendBoxes.Count; index++)
             {
                 // Every box gets the same draw index before it is laid out.
-                this.m_viewXY.m_listLegendBoxes[index].tyfol(drawIndex);
+                this.m_viewXY.m_listLegendBoxes[index].SetPositionRelativeToGraph(drawIndex);
                 ibiqp(this.m_viewXY.m_listLegendBoxes[index], this.m_viewXY, index, export);
             }
 
@@ -673,7 +673,7 @@ namespace ElvaRo.WinForms.Charting
                 if (ibiqq(legendBox, ref rect, export))
                 {
                     LineStyle frameLine = new LineStyle((IChartNode)null);
-                    frameLine.natja = surfaces.natnu;
+                    frameLine.natja = surfaces.m_scaleBorderColor;
                     frameLine.m_dWidth = borderWidth;
                     frameLine.m_enumPattern = LinePattern.Solid;
                     frameLine.m_enumAntiAliasing = LineAntialias.None;
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting
                         new PointFloat(frameLeft + borderWidth, frameTop + borderWidth),
                         new PointFloat(frameLeft, frameTop)
                     },
-                    surfaces.natnu.ToArgb());
+                    surfaces.m_scaleBorderColor.ToArgb());
 
                 m_rd.DrawWithDrawData(frameGeometry);
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(frameGeometry);

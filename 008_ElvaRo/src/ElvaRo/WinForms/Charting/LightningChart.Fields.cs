@@ -234,12 +234,11 @@ namespace ElvaRo.WinForms.Charting
 		internal Views.ViewPolar.ViewPolar m_viewPolar;
 		internal Views.ViewSmith.ViewSmith m_viewSmith;
 		internal Views.ViewXY.ViewXY m_viewXY;
-		internal ElvaRo.RenderingEngine.IRenderingEngine m_reGDI;
+		internal global::gtawh m_reGDI;
 		internal byte[] _featureNumbers;
 		internal int lmtde;
 		internal ElvaRo.RenderingDefinitions.Double2 lmtfd;
 		internal ScrollBarBase m_currentlyInteractingScrollBar;
-		internal int m_updateCounter;
 		internal int lmtdf;
 		internal int lmtds;
 		internal int lmtcx;

@@ -1272,6 +1272,60 @@ namespace ElvaRo.WinForms.Charting
 	        m_rd.SetClipRect(RectangleRD.Empty);
         }
 
+        // from 016 LanneRen.25.cs (DrawMapTileLayersGDI): m_rdGDI = lmtlq (GetClipRect / SetClipRect = dyckz / dycla, m_graphicsSVG /
+        // m_graphics = hjsza / hjsyz), m_dcGDI.m_destination = m_dcGDI.botgm, the view's m_drawRoundGraphRectInside = natrc.
+        private void DrawMapTileLayersGDI(bool bAbove)
+        {
+            if (m_viewXY != null && m_viewXY.m_map != null && m_viewXY.m_map.m_listTileLayers != null)
+            {
+                // The caller's clip rectangle is saved and restored around the tile drawing, which
+                // clips to the inner graph area.
+                RectangleRD clipRect = lmtlq.dyckz();
+                lmtlq.dycla(m_viewXY.natrc);
+
+                // Tiles are drawn with the transform reset, because tiles are positioned in device
+                // pixels. When printing, the transform is kept so print scaling still applies.
+                System.Drawing.Drawing2D.Matrix transform;
+                if (m_dcGDI.botgm == Destination.FileSVG)
+                {
+                    transform = lmtlq.hjsza.Transform;
+                }
+                else
+                {
+                    transform = lmtlq.hjsyz.Transform;
+                }
+
+                if (m_dcGDI.botgm != Destination.Print)
+                {
+                    if (m_dcGDI.botgm == Destination.FileSVG)
+                    {
+                        lmtlq.hjsza.ResetTransform();
+                    }
+                    else
+                    {
+                        lmtlq.hjsyz.ResetTransform();
+                    }
+                }
+                // Called once for the layers below the vector map and once for those above it.
+                foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (tileLayer.m_bVisible && tileLayer.m_bAboveVectorMap == bAbove)
+                    {
+                        tileLayer.Draw(false);
+                    }
+                }
+                if (m_dcGDI.botgm == Destination.FileSVG)
+                {
+                    lmtlq.hjsza.Transform = transform;
+                }
+                else
+                {
+                    lmtlq.hjsyz.Transform = transform;
+                }
+                lmtlq.dycla(clipRect);
+            }
+        }
+
         // from 016 LightningChart.41.cs (DrawStaticXGridMajorGDI, DrawStaticXGridMinorGDI): empty in the first commit of the WPF copy too — the
         // triggering static grids are drawn by the engine passes (LanneRen.19 ibiwh/ibiwi), not on the GDI export surface.
         private void DrawStaticXGridMajorGDI(AxisX axisX)
@@ -1473,7 +1527,8 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LanneRen.14.cs (RenderSweepPages, RenderPage). Names as in RenderAnnotations below; FreeAllSeriesDrawData =
         // ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body),
-        // UpdateYAxisTopAndHeight is declared in no part (016 calls it on its ViewXY too). RenderPage's passes, 016 → 008 (same
+        // UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body; G38/G25), m_ddMultiSeries* = natqk/natql/natqm (ViewXY.cs, disposed
+        // in ViewXY.11's Dispose where 016 disposes the m_ddMultiSeries* fields, G38). RenderPage's passes, 016 → 008 (same
         // parameters): RenderAnnotations(9) = ibitu, ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters),
         // ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries = RenderHighLowSeriesOfAxis (LanneRen.34),
         // DrawCursors = ibjae (LanneRen.37), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
@@ -1506,7 +1561,7 @@ namespace ElvaRo.WinForms.Charting
                     m_viewXY.FreeDrawDataBarViewPortionsX();
                 }
 
-                m_viewXY.UpdateYAxisTopAndHeight();
+                m_viewXY.PreUpdateMargins();
 
                 for(int r = 0; r < listVisibleRange.Count; r++)
                 {
@@ -1659,11 +1714,11 @@ namespace ElvaRo.WinForms.Charting
                 DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
 
                 DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(),
-                     ref m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     ref m_viewXY.natqk, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(),
-                     ref m_viewXY.m_ddMultiSeriesLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     ref m_viewXY.natql, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(),
-                     ref m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     ref m_viewXY.natqm, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
 
 
@@ -4368,6 +4423,9 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it, G39)
+        internal static float m_fTriangleEdgeInc = 1.0f;
+
         // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below)
         internal List<string> m_listMapPoweredLinks = new List<string>();
 
@@ -5180,7 +5238,7 @@ namespace ElvaRo.WinForms.Charting
 
 				m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 
-                m_viewXY.UpdateYAxisTopAndHeight();
+                m_viewXY.PreUpdateMargins();
 
                 m_viewXY.natrb = m_viewXY.anabg();
 

@@ -30,5 +30,27 @@ namespace ElvaRo.WinForms.Charting
             X = x;
             Y = y;
         }
+
+        // Equality joined from 016_ElvaRo/src/WPF/BindableCharting/PointDouble.cs (RenderOptionsCommon compares line offsets with !=).
+        /// <summary>Coordinate-wise equality.</summary>
+        public static bool operator ==(PointDouble a, PointDouble b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
+        public static bool operator !=(PointDouble a, PointDouble b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is PointDouble && this == (PointDouble)obj;
+        }
+
+        public override int GetHashCode()
+        {
+            return X.GetHashCode() ^ (Y.GetHashCode() << 1);
+        }
     }
 }

@@ -120,7 +120,10 @@ namespace ElvaRo.WinForms.Charting
 			/// Other user interactive device button up.
 			/// </summary>
 			[Description("Other user interactive device button up.")]
-			OtherUserInteractiveDeviceButtonRelease
+			OtherUserInteractiveDeviceButtonRelease,
+			// Aliases: SeriesBaseXY (first commit) names Selected ("clicked once") ClickSelect and Open ("clicked twice") DoubleClickSelect.
+			ClickSelect = Selected,
+			DoubleClickSelect = Open
 		}
 		#endregion
 
@@ -236,6 +239,21 @@ namespace ElvaRo.WinForms.Charting
 		#region Properties
 		internal bool m_bUserInteraction = true;
 		internal bool m_bEnableCursorTracking = true;
+
+		// The dependency-property callbacks that LineCollection/PointLineSeries register (CursorTrackEnabled, ReadOnly), joined from
+		// 016 UserInteractiveObject.cs (UpdateValue = 008 ChartNode.SetWhenVDiffers, InvalidateChart() = InvalidateChart(0)).
+		internal static void CursorTrackEnabledChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			UserInteractiveObject obj = d as UserInteractiveObject;
+			if (ChartNode.SetWhenVDiffers<bool>(ref obj.m_bEnableCursorTracking, (bool)e.NewValue))
+				obj.InvalidateChart(0);
+		}
+
+		internal static void ReadOnlyChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			// Read-only is no more relevant property. The basic algorithm is that whenever
+			// there is user interaction possibility, the user is free to change things.
+		}
 
         /// <summary>
         /// Allow user interaction.

@@ -3337,9 +3337,9 @@ namespace ElvaRo.WinForms.Charting
 			if (this.m_chart != null && this.m_chart.m_rd != null && !this.m_chart.m_rd.GetType().FullName.Contains(gtbbp.ljpln(32057)))
 			{
 				measured = true;
-				RectangleRD bounds = this.m_chart.m_rd.MeasureStringTight(text, font);
-				float scaleX = (DpiHelper.DpiXFactor > 0f) ? DpiHelper.DpiXFactor : this.m_chart.lmtfy;
-				float scaleY = (DpiHelper.DpiYFactor > 0f) ? DpiHelper.DpiYFactor : this.m_chart.lmtfz;
+				RectangleRD bounds = this.m_chart.m_rd.MeasureString(text, font);
+				float scaleX = (DpiHelper.DpiXFactor > 0f) ? DpiHelper.DpiXFactor : this.m_chart.m_fDPIXCoeff;
+				float scaleY = (DpiHelper.DpiYFactor > 0f) ? DpiHelper.DpiYFactor : this.m_chart.m_fDPIYCoeff;
 				return new RectangleRD(bounds.X, bounds.Y, bounds.Width / scaleX, bounds.Height / scaleY - 4f);
 			}
 			measured = false;

@@ -524,7 +524,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
-                if (natkp == null || amzcq == null || natkp.anfif == null)
+                if (natkp == null || amzcq == null || natkp.navbq.vumtb == null)
                     return tmp;
                 tmp.X = ValueToBlockCoord(minimum, maximum, m_pnTargetAxisValues.m_dX, sweepPageIndex);
                 tmp.Y = amzcq.anapc(m_pnTargetAxisValues.m_dY);
@@ -562,7 +562,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             {
                 if (natkp != null && amzcq != null)
                 {
-                    double d10 = natkp.anfif.vuomg;
+                    double d10 = natkp.navbq.vumtb.wpasf;
                     double d1 = m_Chart.lmtct;
                     double d2 = m_Chart.lmtkp;
                     double d3 = m_Chart.lmtct - m_Chart.lmtkr;
@@ -610,7 +610,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                if (natkp != null && amzcq != null && natkp.anfif != null)
+                if (natkp != null && amzcq != null && natkp.navbq.vumtb != null)
                 {
                     tmp.X = ValueToBlockCoord(minimum, maximum, m_locationAxisValues.m_dX, sweepPageIndex);
                     tmp.Y = amzcq.anapc(m_locationAxisValues.m_dY);
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             Lcal eAtMin = null;
             Lcal eAtMax = null;
             int nDisplayBlockIndexLast = 0;
-            double range = natkp.anfif.vuomg;
+            double range = natkp.navbq.vumtb.wpasf;
             if (sweepPageIndex <= 0) nDisplayBlockIndexLast = natkp.navbq.yxkhn.Count - 1;
             else nDisplayBlockIndexLast = natkp.navbq.yxkho.Count - 1;
 
@@ -1038,10 +1038,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (m_bAllowSecondaryDragging == default) return;
             if (natkp != null)
             {
-                // Which conversion is used is decided by the X axis through anfiz.
-                if (natkp.HasGraphSegment())
-                    m_locationAxisValues.m_dX = natkp.anfjw((int)
-                        (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)));
+                // With enabled scale breaks the pixel is converted without range validation or DIP scaling (016 CoordToValueWithScaleBreaks).
+                if (natkp.HasScales())
+                    natkp.CoordToValue((int)
+                        (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), out m_locationAxisValues.m_dX, false, false);
                 else
                     natkp.anfjc((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - navfu.X)), out m_locationAxisValues.m_dX, false);
@@ -1242,7 +1242,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
 
             // An edge with no block of its own is worked out with a neighbouring block, or with
             // the given block when there is none, so the block must not be null.
-            double range = natkp.anfif.vuomg;
+            double range = natkp.navbq.vumtb.wpasf;
             float xMin = 0;
             if (blockAtMin != null)
                 xMin = (float)natkp.ValueToCoordConversion(blockAtMin.oqoio, blockAtMin.amzoa, blockAtMin.amzob, m_boundsAxisValues.m_dXMin, range,

@@ -392,7 +392,12 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 if (m_listCustomAxisTicks != null)
                 {
-                    m_listCustomAxisTicks.DisposeAllAndClear<CustomAxisTick>();
+                    // The collection is a FreezableCollection (ExtensionsClass.DisposeAllAndClear takes a List): each tick is disposed, then the collection cleared.
+                    foreach (CustomAxisTick tick in m_listCustomAxisTicks)
+                    {
+                        tick.Dispose();
+                    }
+                    m_listCustomAxisTicks.Clear();
                 }
                 if (m_listSortedCustomAxisTicks != null)
                 {

@@ -1644,7 +1644,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				};
 
 				// Form 32 bit words
-				long nLength = innerChart1.m_viewXY.DigitalLineSeries[i].m_lSampleCount;
+				long nLength = innerChart1.m_viewXY.DigitalLineSeries[i].m_lBitCount;
 				// Digital samples are packed 32 per word. Sample j sets bit j1 of the current
 				// word, so sample 0 is the least significant bit. For example, 64 samples give two
 				// words: samples 0 to 31 in data[0] and samples 32 to 63 in data[1]. The array
@@ -1736,7 +1736,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			}
 			if (innerChart2.m_viewXY.AreaSeries.Count > index)
 			{
-				innerChart2.m_viewXY.AreaSeries[index].AddValues(data, false);
+				innerChart2.m_viewXY.AreaSeries[index].AddValues(data);
 				if (zoomBarOptions.AutoScaleForDataAdding)
 				{
 					AutofitYAxis();
@@ -1752,7 +1752,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			}
 			if (innerChart2.m_viewXY.HighLowSeries.Count > index)
 			{
-				innerChart2.m_viewXY.HighLowSeries[index].AddValues(data, false);
+				innerChart2.m_viewXY.HighLowSeries[index].AddValues(data);
 				if (zoomBarOptions.AutoScaleForDataAdding)
 				{
 					AutofitYAxis();
@@ -2325,8 +2325,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			labelsFormat = axis.ValueType == AxisValueType.Time || axis.ValueType == AxisValueType.DateTime ? axis.LabelsTimeFormat : axis.LabelsNumberFormat;
 
 		  bool b1;
-		  markerBegin.Label.Text = axis.GetLabelText(_new1, labelsFormat, labelsFormat, out b1);
-		  markerEnd.Label.Text = axis.GetLabelText(_new2, labelsFormat, labelsFormat, out b1);
+		  markerBegin.Label.Text = axis.DoFormatLabelValue(_new1, labelsFormat, labelsFormat, out b1);
+		  markerEnd.Label.Text = axis.DoFormatLabelValue(_new2, labelsFormat, labelsFormat, out b1);
 		}
 
 		/// <summary>

@@ -1176,10 +1176,10 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natwd = null;
         }
 
-        internal override void andbq()
+        internal override void whdfa() // the legend-icon free (016 FreeLegendBoxIconData; PointLineSeries3D overrides the same)
         {
-            base.andbq();
-            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anbba);
+            base.whdfa();
+            ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nattm);
         }
 
         protected override void Dispose(bool disposing)
@@ -1294,7 +1294,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal override void ExecPropertyChanged(object sender, object source, uint flags, string reason)
         {
             FreeDrawData();
-            andbq();
+            whdfa();
             base.ExecPropertyChanged(this, source, flags, reason);
         }
 

@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 	{
 		[NonSerialized] internal bool natsc = true; // m_bIsDrawDataDirty
 		// Hooks that the subclasses override; the base does nothing.
-		internal virtual void andbq() { }
+		[NonSerialized] internal ElvaRo.RenderingEngine.DrawData nattm; // m_ddLegendIcon (016 SeriesBase3D:176), freed by the subclasses' whdfa
 		internal virtual PointDouble3D whdfg(int index) { return default; }
 
 		private View3D OwnerViewDeSerialization = null;

@@ -35,6 +35,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         // The marker mesh drawn where contour lines cross and its world matrices per contour line (016 SurfaceSeries3DBase :70/:71;
         // first-commit LanneRen.11 read them as nauok/nauol), read by the chart's surface contour-label pass.
         [NonSerialized] internal object m_meshContourLineIntersectionPoint;
+        // When the surface is drawn relative to the point-line series (016 SurfaceSeries3DBase :52); View3D.2's
+        // depth-order walk reads it.
+        internal SurfaceRenderingOrder m_renderingOrder = SurfaceRenderingOrder.BeforePointLineSeries;
         [NonSerialized] internal SharpDX.Matrix[][] m_aWTMatricesForContourLineIntersectionPoints;
         private const int MaxSurfaceVerticesForGPU = 65536;
         // Grid size in columns (X) and rows (Z), read by the subclasses (016 SurfaceSeries3DBase "Fields").

@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// </summary>
 		void ConstructTitle()
 		{
-			m_title = new RoundSeriesTitle(this, RoundTitleCoordSys.Polar);
+			m_title = new RoundSeriesTitle(this);
 			m_title.m_bVisible = false;								//title
 			m_title.m_strTitleText = "Series Title";
 			m_title.m_dAngle = 0;
@@ -765,7 +765,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 				}
 			}
 
-			base.OnPropertyChanged(this, obj, value, name);
+			base.ExecPropertyChanged(this, obj, value, name);
 		}
 
 		internal override bool ChangeParentChartNode(IChartNodeInt refNode)

@@ -1,1137 +1,1050 @@
-// IntensityGridSeries: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/IntensityGridSeries.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.DataCursor;
-using ElvaRo.WinForms.Charting.SeriesXY;
-using ElvaRo.WinForms.Charting.Titles;
-using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting.Views;
-using ElvaRo.WinForms.Charting;
+// IntensityGridSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/IntensityGridSeries.cs (first commit; 008 and 011 hold none; an earlier join of
+// 018's copy ran on 018 base-class names no part declares). On 008's names: m_Chart = m_Chart, ChildPropertyChanged = ExecPropertyChanged, AxisX m_activeAxisRange =
+// navbu (an Lcal: Minimum/Maximum/LogMinimum/LogMaximum/DrawRectangle = oqoio/oqoip/oqoiq/oqoir/oqoit), m_activePageSettings.XFactor = m_activeFormatInfo.wpasf,
+// ValueToCoordNonDPId = 011 AxisX.ValueToCoordConversion (same 8 arguments), m_iVisibleRangeIndex0 = navbn, CoordToValueNonDPI = AxisX.CoordToValuePx /
+// AxisY.CoordToValue, GetSweepPageIndexFromCoordinate = GetAreaIndexOfCoordF, IsClipAreaOverlapping / GetAxisRange = IsPointInClipArea /
+// TryGetScaleBreakPartInfo, m_aHasPointsChangedSinceLastDrawdataUpdate = naucn, GetEngine() = m_Chart.m_rd.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows;
-using System;
-using OpenGLTessellatorVBOIndices = ElvaRo.RenderingEngine.DrawData;
-using OpenGLTessellatorIndexBufferBase = ElvaRo.RenderingEngine.DrawData;
 
-namespace ElvaRo.WinForms.Charting.SeriesXY
-{
-    /// <summary>
-    /// Intensity grid series.
-    /// </summary>
-    [Serializable]
-    [DescriptionAttribute("Intensity grid series.")]
-    public class IntensityGridSeries 
-        : IntensitySeriesBase, IDataCursor<PointDouble2D>
-    {
-        #region --- declarations ---
-
-        [NonSerialized]
-        internal bool                           m_bPixelRenderingChanged = false;
-
-        [NonSerialized]
-        internal OpenGLTessellatorVBOIndices              m_vboIndices;
-
-        [NonSerialized]
-        internal OpenGLTessellatorVBOIndices              m_vboIndicesSecondary;
-
-        [NonSerialized]
-        internal OpenGLTessellatorIndexBufferBase              m_indexBuffer;
-
-        [NonSerialized]
-        internal OpenGLTessellatorIndexBufferBase              m_indexBufferSecondary;
-
-        [NonSerialized]
-        internal float                          m_fScaleX;
-
-        [NonSerialized]
-        internal float                          m_fScaleY;
-
-
-        [NonSerialized]
-        private byte[]                          m_pixelBuffer = null;
-        
-        [NonSerialized]
-        internal RectangleRD                    m_secondaryViewRectangle;
-
-        [NonSerialized]
-        internal List< RectangleRD >               m_viewRectangles = new List< RectangleRD >();
-        
-
-        internal double                         m_dXMin = 0;
-
-        internal double                         m_dYMin = 0;
-
-        internal double                         m_dXMax = 100;
-
-        internal double                         m_dYMax = 100;
-
-        internal bool                           m_bPixelRendering = false;
-
-        #endregion // --- declarations ---
-
-
-        #region --- public methods ---
-
-        #region --- constructors ---
-
-        /// <summary>
-        /// Initializes a new instance of the IntensityGridSeries
-        /// class.
-        /// </summary>
-        public IntensityGridSeries() : base()
-        {
-            Construct();
-        }
-
-        /// <summary>
-        /// Internal constructor.
-        /// </summary>
-        public IntensityGridSeries(
-            Views.ViewXY.ViewXY                         owner,
-            AxisX                                       axisX,
-            AxisY                                       axisY
-            )
-            : base(owner)
-        {
-            amzcq = axisY;
-            natkp = axisX;
-            // --- attach to data point owner ---
-            ancwr(owner);
-
-            Construct();
-
-        }
-
-        /// <summary>
-        /// Internal construct method.
-        /// </summary>
-        protected override void Construct()
-        {
-            // Base construction runs first so the title exists before its default text is set.
-            base.Construct();
-
-            // default values
-            m_title.m_strTitleText = "Intensity Cells Series";
-            // The text is set on both the field and the dependency property so they start in step.
-            m_title.Text = m_title.m_strTitleText;
-        }
-
-        #endregion // --- constructors ---
-        
-
-        internal override void FreeDrawData(bool bFreeIndices = false)
-        {
-            // Index buffers are released only on request; otherwise the base class frees the
-            // remaining draw data and the indices are kept for reuse.
-            if (bFreeIndices)
-            {
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
-                if (m_indexBuffer != null)
-                {
-                    m_indexBuffer.Dispose();
-                }
-                if (m_indexBuffer != null)
-                {
-                    m_indexBuffer.Dispose();
-                }
-                if (m_indexBufferSecondary != null)
-                {
-                    m_indexBufferSecondary.Dispose();
-                }
-                ancnq = -1;
-            }
-
-            base.FreeDrawData(bFreeIndices);
-        }
-
-        #region --- serialization ---
-
-        [OnDeserialized]
-        protected void OnDeserialized(StreamingContext context)
-        {
-            // The non-serialized list is null after deserialization, and UpdateDataArea depends on
-            // it, so it is recreated here.
-            m_viewRectangles = new List<RectangleRD>();
-        }
-
-        #endregion // --- serialization ---
-
-
-        #region --- public methods ---
-
-
-        /// <summary>
-        /// Sets X and Y ranges.
-        /// </summary>
-        /// <param name="minX">Minimum X value</param>
-        /// <param name="maxX">Maximum X value</param>
-        /// <param name="minY">Minimum Y value</param>
-        /// <param name="maxY">Maximum Y value</param>
-        public void SetRangesXY(
-            double minX,
-            double maxX,
-            double minY,
-            double maxY)
-        {
-            // swap values as necessary
-            if (minX > maxX)
-            {
-                double temp = maxX;
-                maxX = minX;
-                minX = temp;
-            }
-            m_dXMin = minX;
-            m_dXMax = maxX;
-
-            if (minY > maxY)
-            {
-                double temp = maxY;
-                maxY = minY;
-                minY = temp;
-            }
-            m_dYMin = minY;
-            m_dYMax = maxY;
-            
-            // SetCurrentValue keeps the properties in step without removing bindings; the change
-            // callbacks see equal values and return early.
-            this.SetCurrentValue(RangeMinXProperty, m_dXMin);
-            this.SetCurrentValue(RangeMaxXProperty, m_dXMax);
-            this.SetCurrentValue(RangeMinYProperty, m_dYMin);
-            this.SetCurrentValue(RangeMaxYProperty, m_dYMax);
-
-            // Grid point coordinates matter only for surface rendering.
-            if (m_bPixelRendering == false)
-            {
-                UpdateDataPointCoordinates();
-            }
-
-            ExecPropertyChanged(this, this, (uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), "");
-        }
-
-        #region --- IntensityBaseSeries abstract methods ---
-
-        /// <summary>
-        /// Internal method. DO NOT USE
-        /// </summary>
-        public override bool GetMinimumsAndMaximums(
-            out double                  minX,
-            out double                  maxX,
-            out double                  minY,
-            out double                  maxY,
-            out double                  minValue,
-            out double                  maxValue)
-        {
-            minX = m_dXMin;
-            maxX = m_dXMax;
-            minY = m_dYMin;
-            maxY = m_dYMax;
-            minValue = 0;
-            maxValue = 0;
-
-            // With no data the ranges are still returned but the value bounds stay 0 and false is
-            // returned.
-            if (m_data == null)
-            {
-                return false;
-            }
-
-            int                         iXLen = m_data.GetLength(0);
-            int                         iYLen = m_data.GetLength(1);
-
-            // Start from the opposite extremes so the first value sets both bounds.
-            minValue = double.MaxValue;
-            maxValue = double.MinValue;
-            for (int i = 0; i < iXLen; i++)
-            {
-                for (int m = 0; m < iYLen; m++)
-                {
-                    IntensityPoint       p = m_data[i, m];
-                    if (p.Value > maxValue) maxValue = p.Value;
-                    if (p.Value < minValue) minValue = p.Value;
-                }
-            }
-
-            return true;
-        }
-
-        internal override void anbbk(
-            double                      dWindowMinX,
-            double                      dWindowMaxX,
-            int                         viewIndex,
-            float                       fViewSizeX,
-            float                       fViewSizeY)
-        {
-            // Pixel rendering builds its image through anclb; the surface path instead drops the
-            // geometry for this view and rebuilds it through the base class.
-            if (m_bPixelRendering)
-            {
-                anclb(dWindowMinX, dWindowMaxX, viewIndex, fViewSizeX, fViewSizeY);
-            }
-            else
-            {
-                // Resetting ancnq to -1 here and in FreeDrawData and Dispose marks the index state
-                // as not built.
-                ancnq = -1;
-                if (viewIndex == 0)
-                {
-                    // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
-                }
-                else
-                {
-                    // free volumetric geometry
-                    OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
-                }
-
-                // Grid point coordinates are not updated while pixel rendering is on, so they are
-                // refreshed once when switching back to surface rendering.
-                if (m_bPixelRenderingChanged)
-                {
-                    UpdateDataPointCoordinates();
-                }
-                base.anbbk(dWindowMinX, dWindowMaxX, viewIndex, fViewSizeX, fViewSizeY);
-            }
-
-            // The data area is recorded for both render modes, and the switch flag is cleared only
-            // after the rebuild so the coordinate refresh runs exactly once per switch.
-            UpdateDataArea(fViewSizeX, fViewSizeY, dWindowMinX, dWindowMaxX, viewIndex);
-            m_bPixelRenderingChanged = false;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            // GPU index objects are released only on explicit disposal, but the references are
-            // cleared in every case.
-            if (disposing)
-            {
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndices);
-                OpenGLTessellatorVBOIndices.DisposeAndNull(ref m_vboIndicesSecondary);
-            }
-            m_vboIndices = null;
-            m_vboIndicesSecondary = null;
-            ancnq = -1;
-
-            base.Dispose(disposing);
-        }
-
-        #endregion // --- IntensityBaseSeries abstract methods ---
-
-        #endregion // --- public methods ---
-
-
-        #region --- private methods ---
-
-        /// <summary>
-        /// Recomputes X and Y of every grid point from the current ranges; used only for surface
-        /// rendering, since pixel rendering places cells from the ranges directly.
-        /// </summary>
-        internal void UpdateDataPointCoordinates()
-        {
-            int                         iSizeX = 0;
-            int                         iSizeY = 0;
-            if (m_data != null)
-            {
-                iSizeX = m_data.GetLength(0);
-                iSizeY = m_data.GetLength(1);
-
-                for (int m = 0; m < iSizeY; m++)
-                {
-                    for (int i = 0; i < iSizeX; i++)
-                    {
-                        // A single column or row cannot be spread, so it is placed at the minimum,
-                        // which also avoids dividing by zero.
-                        if (iSizeX > 1)
-                        {
-                            // Grid points are spread evenly so the first sits on the range minimum
-                            // and the last on the maximum. Example: range 0..100 with 5 columns
-                            // gives X = 0, 25, 50, 75, 100.
-                            m_data[i, m].X = m_dXMin + i * (m_dXMax - m_dXMin) / (iSizeX - 1);
-                        }
-                        else
-                        {
-                            m_data[i, m].X = m_dXMin;
-                        }
-                        if (iSizeY > 1)
-                        {
-                            m_data[i, m].Y = m_dYMin + m * (m_dYMax - m_dYMin) / (iSizeY - 1);
-                        }
-                        else
-                        {
-                            m_data[i, m].Y = m_dYMin;
-                        }
-                    }
-                }
-            }
-        }
-        
-        private void UpdateDataArea(float fSizeX, float fSizeY, double minX, double maxX, int viewi)
-        {
-            if (m_Chart == null || m_Chart.m_viewXY == null)
-            {
-                return;
-            }
-
-            if ((natkp == null) || (amzcq == null))
-                return;
-
-            // Calculate min and max X
-            PointFloat                  ptStart = m_Chart.m_viewXY.anapc(m_dXMin, m_dYMin, fSizeX, fSizeY, natkp, amzcq);
-            PointFloat                  ptEnd   = m_Chart.m_viewXY.anapc(m_dXMax, m_dYMax, fSizeX, fSizeY, natkp, amzcq);
-            float minTempX = ptStart.X;
-            if (ptEnd.X < minTempX) minTempX = ptEnd.X;
-            float maxTempX = ptStart.X;
-            if (ptEnd.X > maxTempX) maxTempX = ptEnd.X;
-            float minTempY = ptStart.Y;
-            if (ptEnd.Y < minTempY) minTempY = ptEnd.Y;
-            float maxTempY = ptStart.Y;
-            if (ptEnd.Y > maxTempY) maxTempY = ptEnd.Y;
-
-            RectangleRD                 rc = new RectangleRD(minTempX, minTempY, maxTempX - minTempX, maxTempY - minTempY);
-
-            if (viewi == 0)
-            {
-                // After deserialization the list is recreated in OnDeserialized; a null list means
-                // there is nowhere to store the rectangle, so nothing is recorded.
-                if (m_viewRectangles == null)
-                    return;
-
-                List<RectangleRD> rcs = m_viewRectangles;
-
-                // The primary-view rectangle list is indexed by the X axis value of anfhz; the
-                // list grows by one entry when that index is new, otherwise the slot is
-                // overwritten.
-                if (rcs.Count < natkp.navbn + 1)
-                {
-                    rcs.Add(rc);
-                }
-                else
-                {
-                    rcs[natkp.navbn] = rc;
-                }
-            }
-            else
-            {
-                // The secondary view keeps a single rectangle instead of a list.
-                m_secondaryViewRectangle = rc;
-            }
-        }
-
-        private void UpdatePickedValue()
-        {
-            // Negative indices mean no cell has been picked yet, so the previous picked value and
-            // colour stay unchanged.
-            if (m_iCursoredCol < 0 || m_iCursoredRow < 0)
-            {
-                return;
-            }
-
-
-            if (m_bPixelRendering)
-            {
-                // In pixel rendering the picked cell indices come straight from the cursor; with
-                // RowsColumns order the jagged arrays are indexed row first, so the two indices
-                // are swapped before lookup.
-                int             i = m_iCursoredCol;
-                int             k = m_iCursoredRow;
-                if (ancnm == IntensityGridValuesDataOrder.RowsColumns)
-                {
-                    i = m_iCursoredRow;
-                    k = m_iCursoredCol;
-                }
-                if (ancmb != null)
-                {
-                    // With FromSurfacePoints fill only the colour is taken from the colour array;
-                    // otherwise only the value is taken, leaving the other output as it was.
-                    if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
-                    {
-                        if (ancmc != null)
-                        {
-                            ancmf = (ColorRD)ancmc[i][k];
-                        }
-                    }
-                    else
-                    {
-                        ancme = ancmb[i][k];
-                    }
-                }
-                else if (m_data != null)
-                {
-                    ancme = m_data[i, k].Value;
-                    ancmf = m_data[i, k].Color.ColorToRD();
-                }
-                else if (ancmc != null)
-                {
-                    ancmf = (ColorRD)ancmc[i][k];
-                }
-            }
-            else
-            {
-                //
-                //   barycentric coordinates at picked position in the triangle
-                //
-                //   P = l0 * p0 + l1 * p1 + l2 * p2;
-                //   l0 + l1 + l2 = 1
-                //
-                //   x = l0 * x0 + l1 * x1 + l2 * x2;
-                //   y = l0 * y0 + l1 * y1 + l2 * y2;
-                //
-                double                  dDet;
-                double                  dL0, dL1, dL2;
-                // r0/r2 are the two neighbouring column indices and r1/r3 the two neighbouring row
-                // indices of the picked cell; they are swapped below when an axis is reversed so
-                // that the triangle split matches the on-screen orientation.
-                int                     r0 = m_iCursoredCol, r1 = m_iCursoredRow + 1, r2 = m_iCursoredCol + 1, r3 = m_iCursoredRow;
-                // fXLambda and fYLambda are the cell width and height in screen units; x and y are
-                // the cursor offset inside the cell, built from the fractions ancml and ancmm.
-                float                   fXLambda = m_fCursoredCellWidth;
-                float                   fYLambda = m_fCursoredCellHeight;
-                float                   x = m_fCursoredCellWidth * ancml;
-                float                   y = m_fCursoredCellHeight * ancmm;
-                                           
-                // The diagonal of the cell flips when exactly one axis is reversed, so the two
-                // triangle layouts are chosen by XOR of the reversal flags, not by either flag
-                // alone.
-                bool                    bColumnsRows = (natkp.m_bReversed ^ amzcq.m_bReversed);
-                if (natkp.m_bReversed)
-                {
-                    r0 = m_iCursoredCol + 1;
-                    r2 = m_iCursoredCol;
-                    // With a reversed X axis the in-cell fraction is measured from the other side,
-                    // so it is mirrored as 1 - fraction.
-                    x = m_fCursoredCellWidth * (1 - ancml);
-                }
-                if (amzcq.m_bReversed)
-                {
-                    r1 = m_iCursoredRow;
-                    r3 = m_iCursoredRow + 1;
-                    y = m_fCursoredCellHeight * (1 - ancmm);
-                }
-                // Clamp neighbour indices to the last grid index so the cell at the far edge
-                // reuses its own row or column instead of reading past the array.
-                if (m_iSizeX <= r0) r0 = m_iSizeX - 1;
-                if (m_iSizeY <= r1) r1 = m_iSizeY - 1;
-                if (m_iSizeX <= r2) r2 = m_iSizeX - 1;
-                if (m_iSizeY <= r3) r3 = m_iSizeY - 1;
-
-                int             iX0 = -1, iY0 = -1, iX1 = -1, iY1 = -1, iX2 = -1, iY2 = -1;
-                if (bColumnsRows)
-                {
-                    dDet = (fYLambda - 0) * (fXLambda - 0);
-                    dL0 = (fYLambda - 0) * (x - 0) / dDet;
-                    dL1 = ((0 - fYLambda) * (x - 0) + (fXLambda - 0) * (y - 0)) / dDet;
-                    dL2 = 1 - dL0 - dL1;
-
-                    // All three barycentric weights non-negative means the cursor lies inside the
-                    // first triangle of the cell; otherwise the other triangle of the same cell is
-                    // used with weights recomputed for it.
-                    if ((0 <= dL0) && (0 <= dL1) && (0 <= dL2))
-                    {
-                        iX0 = r2;
-                        iY0 = r1;
-                        iX1 = r0;
-                        iY1 = r1;
-                        iX2 = r0;
-                        iY2 = r3;
-                    }
-                    else
-                    {
-                        dDet = (fXLambda - 0) * (fYLambda - 0);
-                        dL0 = (fXLambda - 0) * (y - 0) / dDet;
-                        dL1 = (0 - fYLambda) * (x - fXLambda) / dDet;
-                        dL2 = 1 - dL0 - dL1;
-
-                        iX0 = r2;
-                        iY0 = r1;
-                        iX1 = r0;
-                        iY1 = r3;
-                        iX2 = r2;
-                        iY2 = r3;
-                    }
-                }
-                else
-                {
-                    dDet = (fXLambda) * (fYLambda);
-                    dL0 = (fXLambda - 0) * (y - 0) / dDet;
-                    dL1 = ((0 - fYLambda) * (x - fXLambda) + (0 - fXLambda) * (y - 0)) / dDet;
-                    dL2 = 1 - dL0 - dL1;
-                    if ((0 <= dL0) && (0 <= dL1) && (0 <= dL2))
-                    {
-                        iX0 = r0;
-                        iY0 = r1;
-                        iX1 = r0;
-                        iY1 = r3;
-                        iX2 = r2;
-                        iY2 = r3;
-                    }
-                    else
-                    {
-                        dL0 = ((fYLambda - 0) * (x - fXLambda) + (fXLambda - 0) * (y - 0)) / dDet;
-                        dL1 = (0 - fYLambda) * (x - fXLambda) / dDet;
-                        dL2 = 1 - dL0 - dL1;
-
-                        iX0 = r2;
-                        iY0 = r1;
-                        iX1 = r0;
-                        iY1 = r1;
-                        iX2 = r2;
-                        iY2 = r3;
-                    }
-                }
-                // Value and colour are blended with the same weights, so the reported colour
-                // matches the interpolated value. Example: weights 0.5, 0.25, 0.25 over values 10,
-                // 20, 30 give 17.5.
-                ancme = dL0 * m_data[iX0, iY0].Value + dL1 * m_data[iX1, iY1].Value + dL2 * m_data[iX2, iY2].Value;
-                ancmf = dL0 * m_data[iX0, iY0].Color.ColorToRD() + dL1 * m_data[iX1, iY1].Color.ColorToRD() + dL2 * m_data[iX2, iY2].Color.ColorToRD();
-            }
-        }
-        #endregion // --- private methods ---
-
-        #region --- IDataCursor Members ---
-
-        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(PointFloat ptCursor, DataCursor.DataCursor dataCursor, out PointFloat ptScreen, out float distScreen)
-        {
-            distScreen = float.MaxValue;
-            PointFloat  ptScreenMark = new PointFloat(float.NaN, float.NaN);
-
-            PointDouble2D   ptResult = new PointDouble2D(double.NaN, double.NaN);
-            ptScreen = ptScreenMark;
-
-            // Surface picking needs the projected points in ancmd; pixel picking works from the
-            // ranges alone.
-            if ((ancmd == null)  &&  !m_bPixelRendering)
-            {
-                return ptResult;
-            }
-
-            ClipArea                    clip;
-            if (angoj(ptCursor, out clip))
-            {
-                return ptResult;
-            }
-
-            // A negative view index means the cursor is outside every X view part, so no point is
-            // reported and the result stays NaN.
-            int             iViewIndex = natkp.anfiw(ptCursor.X);
-            if (iViewIndex < 0)
-                return ptResult;
-
-            ViewPart        viewPart;
-            if (!ancxi(ptCursor.X, iViewIndex, out viewPart))
-                return ptResult;
-
-            // The cursor is moved into the coordinate frame of the chosen view part before any
-            // screen comparisons.
-            ancos(viewPart, ref ptCursor);
-
-            RectangleRD     rc = viewPart.oqoit;
-
-            int         iSizeX = m_iSizeX;
-            int         iSizeY = m_iSizeY;
-            bool            revX = natkp.m_bReversed;
-            bool            revY = amzcq.m_bReversed;
-            // ancmk records whether the value is to be interpolated inside the cell rather than
-            // taken at the grid point.
-            ancmk = !dataCursor.m_bSnapToNearestDataPoint;
-
-            if (m_bPixelRendering)
-            {
-                // Find the data point
-                float                   left = natkp.anapc(m_dXMin, false, viewPart);
-                float                   right = natkp.anapc(m_dXMax, false, viewPart);
-                float                   bottom = amzcq.anapc(m_dYMin);
-                float                   top = amzcq.anapc(m_dYMax);
-
-                // no chance for hits behind the picture
-                if ((left <= rc.X && right <= rc.X) || (rc.Right <= left && rc.Right <= right))
-                {
-                    return ptResult;
-                }
-                if ((bottom <= rc.Y && top <= rc.Y) || (rc.Bottom <= bottom && rc.Bottom <= top))
-                {
-                    return ptResult;
-                }
-                // The second view part is drawn shifted by amyfo, so the image edges are shifted
-                // the same way before mapping the cursor to a cell.
-                if (iViewIndex == 1)
-                {
-                    float               shift = m_Chart.amyfo;
-                    if (revX)
-                    {
-                        left += shift;
-                        right += shift;
-                    }
-                    else
-                    {
-                        left -= shift;
-                        right -= shift;
-                    }
-                }
-
-                if (revX)
-                {
-                    // Cell width in screen units and the cell under the cursor. Example: left 100,
-                    // right 300, 10 columns gives 20 px cells; a cursor at 165 falls in cell 3
-                    // with its centre at 170.
-                    m_fCursoredCellWidth = (left - right) / m_iSizeX;
-                    m_iCursoredCol = (int)((left - ptCursor.X) * iSizeX / (left - right));
-                    // Clamped so a cursor exactly on the far edge or just outside still maps to
-                    // the first or last cell.
-                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
-                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
-
-                    ptScreen.X = left - m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
-                }
-                else
-                {
-                    m_fCursoredCellWidth = (right - left) / m_iSizeX;
-                    m_iCursoredCol = (int)((ptCursor.X - left) * iSizeX / (right - left));
-                    if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
-                    if (m_iCursoredCol < 0) m_iCursoredCol = 0;
-
-                    ptScreen.X = left + m_fCursoredCellWidth * m_iCursoredCol + m_fCursoredCellWidth / 2;
-                }
-
-                if (revY)
-                {
-                    // Y grows downwards on screen, so with a non-reversed Y axis the cell index is
-                    // counted from the bottom edge upwards.
-                    m_fCursoredCellHeight = (top - bottom) / m_iSizeY;
-                    m_iCursoredRow = (int)((ptCursor.Y - bottom) * iSizeY / (top - bottom));
-                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
-                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
-
-                    ptScreen.Y = bottom + m_fCursoredCellHeight * m_iCursoredRow + m_fCursoredCellHeight / 2;
-                }
-                else
-                {
-                    m_fCursoredCellHeight = (bottom - top) / m_iSizeY;
-                    m_iCursoredRow = (int)((bottom - ptCursor.Y) * iSizeY / (bottom - top));
-                    if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
-                    if (m_iCursoredRow < 0) m_iCursoredRow = 0;
-
-                    ptScreen.Y = bottom - m_fCursoredCellHeight * m_iCursoredRow - m_fCursoredCellHeight / 2;
-                }
-
-                if (m_iCursoredCol == iSizeX)
-                {
-                    ptScreen.X -= m_fCursoredCellWidth;
-                }
-                if (m_iCursoredRow == iSizeY)
-                {
-                    ptScreen.Y += m_fCursoredCellHeight;
-                }
-
-                if(dataCursor.m_bSnapToNearestDataPoint)
-                {
-                    double x;
-
-                    natkp.anfjc((int)ptScreen.X,  out x, false);
-                    ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
-                    ptResult.Y = x;
-                }
-                else
-                {
-                    double x;
-                    natkp.anfjc((int)ptScreen.X, out x, false);
-                    ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
-                    ptResult.Y = x;
-                }
-            }
-            else
-            {
-                //
-                // visible part of the surface
-                //
-                float                   left = revX ? ancmd[iSizeX - 1][0].amsyz : ancmd[0][0].amsyz;
-                float                   right = revX ? ancmd[0][0].amsyz : ancmd[iSizeX - 1][0].amsyz;
-                float                   bottom = revY ? ancmd[0][0].amsza : ancmd[0][iSizeY - 1].amsza;
-                float                   top = revY ? ancmd[0][iSizeY - 1].amsza : ancmd[0][0].amsza;
-
-                // no chance for hits behind the picture
-                if ((left <= rc.X && right <= rc.X) || (rc.Right <= left && rc.Right <= right))
-                {
-                    return ptResult;
-                }
-                if ((bottom <= rc.Y && top <= rc.Y) || (rc.Bottom <= bottom && rc.Bottom <= top))
-                {
-                    return ptResult;
-                }
-                // Surface rendering places points on cell corners, so the span is divided by size
-                // - 1 intervals rather than size cells. Example: width 200 px and 11 points give
-                // 20 px intervals.
-                m_iCursoredCol = revX ? (int)((right - ptCursor.X) * (iSizeX - 1) / (right - left)) : (int)((ptCursor.X - left) * (iSizeX - 1) / (right - left));
-                m_iCursoredRow = revY ? (int)((ptCursor.Y - bottom) * (iSizeY - 1) / (top - bottom)) : (int)((top - ptCursor.Y) * (iSizeY - 1) / (top - bottom));
-
-                if (m_iCursoredCol < 0) m_iCursoredCol = 0;
-                if (m_iCursoredRow < 0) m_iCursoredRow = 0;
-                if (iSizeX <= m_iCursoredCol) m_iCursoredCol = iSizeX - 1;
-                if (iSizeY <= m_iCursoredRow) m_iCursoredRow = iSizeY - 1;
-
-                // Interval size between neighbouring grid points in screen units, needed below for
-                // the in-cell fractions.
-                m_fCursoredCellWidth = (right - left) / (m_iSizeX - 1);
-                m_fCursoredCellHeight = (top - bottom) / (m_iSizeY - 1);
-
-                double                  x, y;
-                if (revX)
-                {
-                    natkp.anfjc((int)(right - m_iCursoredCol * m_fCursoredCellWidth), out x, false);
-                }
-                else
-                {
-                    natkp.anfjc((int)(m_iCursoredCol * m_fCursoredCellWidth + left), out x, false);
-                }
-                if (revY)
-                {
-                    amzcq.anfjc(m_iCursoredRow * m_fCursoredCellHeight - bottom, out y);
-                }
-                else
-                {
-                    amzcq.anfjc(top - m_iCursoredRow * m_fCursoredCellHeight, out y);
-                }
-
-                ptScreen.X = natkp.anapc(x, false, null);
-                ptScreen.Y = amzcq.anapc(y);
-
-                if(dataCursor.m_bSnapToNearestDataPoint)
-                {
-                    natkp.anfjc((int)ptScreen.X,  out x, false);
-                    ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
-                    ptResult.Y = x;
-                }
-                else
-                {
-                    if (revX)
-                    {
-                        // Fraction of the way across the current interval, between 0 and 1.
-                        // Example: 20 px intervals with the cursor 47 px from the edge give 7 / 20
-                        // = 0.35.
-                        ancml = ((right - ptCursor.X) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
-                    }
-                    else
-                    {
-                        ancml = ((ptCursor.X - left) % m_fCursoredCellWidth) / m_fCursoredCellWidth;
-                    }
-                    if (revY)
-                    {
-                        ancmm = ((ptCursor.Y - bottom) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
-                    }
-                    else
-                    {
-                        ancmm = ((top - ptCursor.Y) % m_fCursoredCellHeight) / m_fCursoredCellHeight;
-                    }
-
-                    // Now the picked point. 
-                    float xx = ptCursor.X;
-                    float yy = ptCursor.Y;
-                    // The reported point is kept on the surface even when the cursor is slightly
-                    // outside it.
-                    if (ptCursor.X < left) xx = left;
-                    if (ptCursor.Y < bottom) yy = bottom;
-                    if (right < ptCursor.X) xx = right;
-                    if (top < ptCursor.Y) yy = top;
-
-                    ptScreen.X = xx;
-                    ptScreen.Y = yy;
-
-                    natkp.anfjc((int)ptScreen.X, out x, false);
-                    ptResult.X = x;
-                    amzcq.anfjc(ptScreen.Y, out x);
-                    ptResult.Y = x;
-                }
-            }
-
-            // Picked value and colour are refreshed last because they depend on the cell indices
-            // and fractions set above.
-            UpdatePickedValue();
-
-            return ptResult;
-        }
-
-        #endregion // --- IDataCursornMembers ---
-
-
-        #region --- dependency property handler ---
-
-        internal static void OnRangeMaxXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            IntensityGridSeries intensitySeries = (IntensityGridSeries)d;
-
-            double newValue = (double)e.NewValue;
-
-            // Equal values return early, which also absorbs the echo from SetCurrentValue in
-            // SetRangesXY.
-            if (intensitySeries.m_dXMax == newValue)
-            {
-                return;
-            }
-
-            intensitySeries.m_dXMax = newValue;
-            // Without data only a refresh is needed; with data the geometry must be rebuilt for
-            // the new range.
-            if (intensitySeries.m_data != null)
-            {
-                if (intensitySeries.m_bPixelRendering == false)
-                {
-                    intensitySeries.UpdateDataPointCoordinates();
-                }
-                // Both view slots of naucn are set so the primary and secondary views are both
-                // rebuilt.
-                intensitySeries.naucn[0] = true;
-                intensitySeries.naucn[1] = true;
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
-            }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
-        }
-
-        internal static void OnRangeMinXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            IntensityGridSeries intensitySeries = (IntensityGridSeries)d;
-
-            double newValue = (double)e.NewValue;
-
-            if (intensitySeries.m_dXMin == newValue)
-            {
-                return;
-            }
-
-            intensitySeries.m_dXMin = newValue;
-            if (intensitySeries.m_data != null)
-            {
-                if (intensitySeries.m_bPixelRendering == false)
-                {
-                    intensitySeries.UpdateDataPointCoordinates();
-                }
-                intensitySeries.naucn[0] = true;
-                intensitySeries.naucn[1] = true;
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
-            }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
-        }
-
-        internal static void OnRangeMaxYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            IntensityGridSeries intensitySeries = (IntensityGridSeries)d;
-
-            double newValue = (double)e.NewValue;
-
-            if (intensitySeries.m_dYMax == newValue)
-            {
-                return;
-            }
-
-            intensitySeries.m_dYMax = newValue;
-            if (intensitySeries.m_data != null)
-            {
-                if (intensitySeries.m_bPixelRendering == false)
-                {
-                    intensitySeries.UpdateDataPointCoordinates();
-                }
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
-            }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
-        }
-
-        internal static void OnRangeMinYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            IntensityGridSeries intensitySeries = (IntensityGridSeries)d;
-
-            double newValue = (double)e.NewValue;
-
-            if (intensitySeries.m_dYMin == newValue)
-            {
-                return;
-            }
-
-            intensitySeries.m_dYMin = newValue;
-            if (intensitySeries.m_data != null)
-            {
-                if (intensitySeries.m_bPixelRendering == false)
-                {
-                    intensitySeries.UpdateDataPointCoordinates();
-                }
-                intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
-            }
-            intensitySeries.amxoy((uint)WhyNotValidEvents.Refresh, null);
-        }
-
-        internal static void OnPixelRenderingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            IntensityGridSeries intensitySeries = (IntensityGridSeries)d;
-
-            bool newValue = (bool) e.NewValue;
-
-            if (intensitySeries.m_bPixelRendering == newValue)
-            {
-                return;
-            }
-
-            // The switch flag is read by anbbk on the next rebuild to refresh grid point
-            // coordinates.
-            intensitySeries.ancnp = true;
-            intensitySeries.m_bPixelRendering = newValue;
-            intensitySeries.m_bPixelRenderingChanged = true;
-            intensitySeries.amxoy((uint)(WhyNotValidEvents.MustReconstruct | WhyNotValidEvents.ValuesChanged), null);
-        }
-
-        #endregion // --- dependency property handler ---
-
-
-        #region --- properties ---
-
-        /// <summary>
-        /// Gets or sets maximum X range value. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets maximum X range value. This is a dependency property.")]
-        [DefaultValue(typeof(double), "100")]
-        public double RangeMaxX
-        {
-            set { this.SetValue(RangeMaxXProperty, value); }
-            get { return (double)(this.GetValue(RangeMaxXProperty)); }
-        }
-
-        /// <summary>
-        /// Gets or sets minimum X range value. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets minimum X range value. This is a dependency property.")]
-        [DefaultValue(typeof(double), "0")]
-        public double RangeMinX
-        {
-            set { this.SetValue(RangeMinXProperty, value); }
-            get { return (double)(this.GetValue(RangeMinXProperty)); }
-        }
-
-        /// <summary>
-        /// Gets or sets maximum Y range value. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets maximum Y range value. This is a dependency property.")]
-        [DefaultValue(typeof(double), "100")]
-        public double RangeMaxY
-        {
-            set { this.SetValue(RangeMaxYProperty, value); }
-            get { return (double)(this.GetValue(RangeMaxYProperty)); }
-        }
-
-        /// <summary>
-        /// Gets or sets minimum Y range value. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets minimum Y range value. This is a dependency property.")]
-        [DefaultValue(typeof(double), "0")]
-        public double RangeMinY
-        {
-            set { this.SetValue(RangeMinYProperty, value); }
-            get { return (double)(this.GetValue(RangeMinYProperty)); }
-        }
-
-        /// <summary>
-        /// Gets or sets if render as non-interpolated bitmap, data point in the middle of each cell. This is a dependency property.
-        /// </summary>
-        [DescriptionAttribute("Gets or sets if render as non-interpolated bitmap, data point in the middle of each cell. This is a dependency property.")]
-        [DefaultValue(false)]
-        public bool PixelRendering
-        {
-            // Changing this property rebuilds the series through OnPixelRenderingChanged.
-            set { this.SetValue(PixelRenderingProperty, value); }
-            get { return (bool)(this.GetValue(PixelRenderingProperty)); }
-        }
-        #endregion // --- properties ---
-
-        #endregion // --- public methods ---
-
-        #region --- dependency properties ---
-
-        /// <summary>
-        /// Defines the RangeMaxX property.
-        /// </summary>
-        public static readonly DependencyProperty RangeMaxXProperty = DependencyProperty.Register
-        (
-            "RangeMaxX",
-            typeof(double),
-            typeof(IntensityGridSeries),
-            new PropertyMetadata(
-                100.0,
-                new PropertyChangedCallback(OnRangeMaxXChanged),
-                null
-            )
-        );
-
-        /// <summary>
-        /// Defines the RangeMinX property.
-        /// </summary>
-        public static readonly DependencyProperty RangeMinXProperty = DependencyProperty.Register
-        (
-            "RangeMinX",
-            typeof(double),
-            typeof(IntensityGridSeries),
-            new PropertyMetadata(
-                0.0,
-                new PropertyChangedCallback(OnRangeMinXChanged),
-                null
-            )
-        );
-
-        /// <summary>
-        /// Defines the RangeMaxY property.
-        /// </summary>
-        public static readonly DependencyProperty RangeMaxYProperty = DependencyProperty.Register
-        (
-            "RangeMaxY",
-            typeof(double),
-            typeof(IntensityGridSeries),
-            new PropertyMetadata(
-                100.0,
-                new PropertyChangedCallback(OnRangeMaxYChanged),
-                null
-            )
-        );
-
-        /// <summary>
-        /// Defines the RangeMinY property.
-        /// </summary>
-        public static readonly DependencyProperty RangeMinYProperty = DependencyProperty.Register
-        (
-            "RangeMinY",
-            typeof(double),
-            typeof(IntensityGridSeries),
-            new PropertyMetadata(
-                0.0,
-                new PropertyChangedCallback(OnRangeMinYChanged),
-                null
-            )
-        );
-
-        /// <summary>
-        /// Defines the PixelRendering property.
-        /// </summary>
-        public static readonly DependencyProperty PixelRenderingProperty = DependencyProperty.Register
-        (
-            "PixelRendering",
-            typeof(bool),
-            typeof(IntensityGridSeries),
-            new PropertyMetadata(
-		        false,
-                new PropertyChangedCallback(OnPixelRenderingChanged),
-                null
-            )
-        );
-        #endregion // --- dependency properties ---
-
-        #region --- Freezable implementation ---
-
-        protected override Freezable CreateInstanceCore()
-        {
-            // Required by Freezable so WPF can create clones of this series type.
-            return new IntensityGridSeries();
-        }
-
-        #endregion // --- Freezable implementation ---
-    }
+using ElvaRo.Common.InternalExtensions;
+using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
+using ElvaRo.RenderingEngines.Gdi;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.DataCursor;
+using ElvaRo.WinForms.Charting.Titles;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+
+namespace ElvaRo.WinForms.Charting.SeriesXY {
+	[Serializable()]
+	[Description( "Intensity grid series." )]
+	public class IntensityGridSeries : IntensitySeriesBase, IDataCursor<PointDouble2D> {
+		public IntensityGridSeries() : base() {
+			Construct();
+		}
+
+		public IntensityGridSeries( ViewXY owner, AxisX axisX, AxisY axisY ) : base( owner ) {
+			m_axisY = axisY;
+			m_axisX = axisX;
+			UpdateAxisIndexes( owner );
+			Construct();
+		}
+
+		protected override void Construct() {
+			base.Construct();
+			m_title.m_strTitleText = "Intensity grid";
+		}
+
+		[NonSerialized]
+		internal bool m_bRecalcXYOnBuildDrawData = false;
+
+		[NonSerialized]
+		internal DrawData m_ddPixelMap0;
+		[NonSerialized]
+		internal DrawData m_ddPixelMap1;
+		[NonSerialized]
+		internal DrawDataGdi m_ddGDIPixelMap0;
+		[NonSerialized]
+		internal DrawDataGdi m_ddGDIPixelMap1;
+		[NonSerialized]
+		internal float m_fPixelMapMinValue;
+		[NonSerialized]
+		internal float m_fPixelMapMaxValue;
+		[NonSerialized]
+		byte[] m_aBitmapBytes = null;
+
+		// Mouse detect coordinates (calculated in RebuildDrawData):
+		[NonSerialized]
+		internal List<RectangleRD> m_rectBoundsCoords0 = new List<RectangleRD>();
+		[NonSerialized]
+		internal RectangleRD m_rectBoundsCoords1;
+
+
+		internal double m_dXMax = 100, m_dYMax = 100;
+		internal double m_dXMin = 0, m_dYMin = 0;
+
+		// Rendering as bitmap.
+		internal bool m_bPixelRendering = false;
+
+
+		[OnDeserialized]
+		protected void OnDeserialized( StreamingContext context ) {
+			m_rectBoundsCoords0 = new List<RectangleRD>();
+		}
+
+
+		/// <summary>
+		/// Reversed bounds are swapped, so min is never greater than max afterwards. Example:
+		/// SetRangesXY(10, 0, 5, -5) stores X 0..10 and Y -5..5.
+		/// </summary>
+		public void SetRangesXY( double minX, double maxX, double minY, double maxY ) {
+			if( minX > maxX ) {
+				double dTempValue = maxX; maxX = minX; minX = dTempValue;
+			}
+			m_dXMin = minX;
+			m_dXMax = maxX;
+
+			if( minY > maxY ) {
+				double dTempValue = maxY; maxY = minY; minY = dTempValue;
+			}
+			m_dYMin = minY;
+			m_dYMax = maxY;
+
+			// SetCurrentValue keeps any bindings on the range properties. The change callbacks see
+			// values equal to the fields already set and return early, so recalculation and
+			// notification happen once below.
+			SetCurrentValue( RangeMinXProperty, m_dXMin );
+			SetCurrentValue( RangeMaxXProperty, m_dXMax );
+
+			SetCurrentValue( RangeMinYProperty, m_dYMin );
+			SetCurrentValue( RangeMaxYProperty, m_dYMax );
+
+			// In pixel mode cell positions come from the texture rectangle, so per-point X and Y
+			// are not rewritten.
+			if( m_bPixelRendering == false ) 
+				RecalcXYValues();
+
+			ExecPropertyChanged( this, this, PropLevels.ChartElementData, "" );
+		}
+		/// <summary>
+		/// The X and Y bounds come from the set ranges, not from the points. minValue and maxValue
+		/// stay 0 and the method returns false when m_data is null; only m_data is scanned, never
+		/// the fast lists.
+		/// </summary>
+		public override bool GetMinimumsAndMaximums( out double minX, out double maxX, out double minY, out double maxY, out double minValue, out double maxValue ) {
+			minX = m_dXMin;
+			maxX = m_dXMax;
+			minY = m_dYMin;
+			maxY = m_dYMax;
+			minValue = maxValue = 0;
+
+			if( m_data == null ) {
+				return false;
+			}
+
+			int iGridSizeX = m_data.GetLength( 0 );
+			int iGridSizeY = m_data.GetLength( 1 );
+
+			// The extremes start inverted so the first point sets both of them.
+			minValue = double.MaxValue;
+			maxValue = double.MinValue;
+
+			for( int i = 0; i < iGridSizeX; i++ ) {
+				for( int j = 0; j < iGridSizeY; j++ ) {
+					var point = m_data[i, j];
+					if( point.Value > maxValue )
+						maxValue = point.Value;
+					if( point.Value < minValue )
+						minValue = point.Value;
+				}
+			}
+
+			return true;
+		}
+
+		// Define public properties to aid component users to build meaningful Bindings and Styles.
+		public static readonly DependencyProperty RangeMaxXProperty = DependencyProperty.Register( "RangeMaxX", typeof( double ), typeof( IntensityGridSeries ),
+			new PropertyMetadata( 100.0d, new PropertyChangedCallback( RangeMaxXChanged ) ) );
+		[Description( "Gets or sets maximum X range value. This is a dependency property." )]
+		public double RangeMaxX {
+			get { return (double)GetValue( RangeMaxXProperty ); }
+			set { SetValue( RangeMaxXProperty, value ); }
+		}
+
+		public static readonly DependencyProperty RangeMinXProperty = DependencyProperty.Register( "RangeMinX", typeof( double ), typeof( IntensityGridSeries ),
+			new PropertyMetadata( 0.0d, new PropertyChangedCallback( RangeMinXChanged ) ) );
+		[Description( "Gets or sets minimum X range value. This is a dependency property." )]
+		public double RangeMinX {
+			get { return (double)GetValue( RangeMinXProperty ); }
+			set { SetValue( RangeMinXProperty, value ); }
+		}
+
+		public static readonly DependencyProperty RangeMaxYProperty = DependencyProperty.Register( "RangeMaxY", typeof( double ), typeof( IntensityGridSeries ),
+			new PropertyMetadata( 100.0d, new PropertyChangedCallback( RangeMaxYChanged ) ) );
+		[Description( "Gets or sets maximum Y range value. This is a dependency property." )]
+		public double RangeMaxY {
+			get { return (double)GetValue( RangeMaxYProperty ); }
+			set { SetValue( RangeMaxYProperty, value ); }
+		}
+
+		public static readonly DependencyProperty RangeMinYProperty = DependencyProperty.Register( "RangeMinY", typeof( double ), typeof( IntensityGridSeries ),
+			new PropertyMetadata( 0.0d, new PropertyChangedCallback( RangeMinYChanged ) ) );
+		[Description( "Gets or sets minimum Y range value. This is a dependency property." )]
+		public double RangeMinY {
+			get { return (double)GetValue( RangeMinYProperty ); }
+			set { SetValue( RangeMinYProperty, value ); }
+		}
+
+		public static readonly DependencyProperty PixelRenderingProperty = DependencyProperty.Register( "PixelRendering", typeof( bool ), typeof( IntensityGridSeries ),
+			new PropertyMetadata( false, new PropertyChangedCallback( PixelRenderingChanged ) ) );
+		[Description( "Gets or sets if render as non-interpolated bitmap, data point in the middle of each cell. This is a dependency property." )]
+		public bool PixelRendering {
+			get { return (bool)GetValue( PixelRenderingProperty ); }
+			set { SetValue( PixelRenderingProperty, value ); }
+		}
+
+
+		internal override void FreeDrawData( bool engineChanged = false ) {
+			if( engineChanged ) {
+				DrawData.DisposeAndNull( ref m_ddPixelMap0 );
+				DrawData.DisposeAndNull( ref m_ddPixelMap1 );
+				if( m_ddGDIPixelMap0 != null ) {
+					m_ddGDIPixelMap0.Dispose();
+				}
+				// The first GDI pixel map is checked and disposed twice; neither GDI field is set
+				// to null afterwards.
+				if( m_ddGDIPixelMap0 != null ) {
+					m_ddGDIPixelMap0.Dispose();
+				}
+				if( m_ddGDIPixelMap1 != null ) {
+					m_ddGDIPixelMap1.Dispose();
+				}
+				// -1 marks that no texture exists, so the next pixel rebuild creates one.
+				m_iLastTexture = -1;
+			}
+			base.FreeDrawData( engineChanged );
+		}
+
+		/// <summary>
+		/// Pixel mode builds a texture rectangle; interpolated mode drops that page's pixel draw
+		/// data and lets the base class build the interpolated mesh. Both modes then store the
+		/// mouse detection rectangle.
+		/// </summary>
+		internal override void RebuildDrawData( double xAxisMin, double xAxisMax, int sweepPageIndex, float graphSegmentTop, float graphSegmentHeight ) { // Calculating drawdata.
+
+			if( m_bPixelRendering ) 
+				RebuildPixelsDrawData( xAxisMin, xAxisMax, sweepPageIndex, graphSegmentTop, graphSegmentHeight );
+			else {
+				m_iLastTexture = -1;
+				if( sweepPageIndex == 0 )
+					DrawData.DisposeAndNull( ref m_ddPixelMap0 );
+				else
+					DrawData.DisposeAndNull( ref m_ddPixelMap1 );
+
+				// XY positions are recomputed once, after a switch of rendering mode, because
+				// positions are not kept up to date while in pixel mode.
+				if( m_bRecalcXYOnBuildDrawData )
+					RecalcXYValues(); 
+
+				base.RebuildDrawData( xAxisMin, xAxisMax, sweepPageIndex, graphSegmentTop, graphSegmentHeight );
+			}
+
+			StoreMouseDetectBoundsRect( graphSegmentTop, graphSegmentHeight, xAxisMin, xAxisMax, sweepPageIndex );
+			m_bRecalcXYOnBuildDrawData = false;
+		}
+
+		protected override void Dispose( bool disposing ) {
+			if( disposing ) {
+				DrawData.DisposeAndNull( ref m_ddPixelMap0 );
+				DrawData.DisposeAndNull( ref m_ddPixelMap1 );
+			}
+			// The fields are cleared even when not disposing, so a finalizer path drops the
+			// references without disposing.
+			m_ddPixelMap0 = null;
+			m_ddPixelMap1 = null;
+			m_iLastTexture = -1;
+
+			base.Dispose( disposing );
+		}
+
+		internal unsafe void RebuildPixelsDrawData( double xAxisMin, double xAxisMax, int sweepPageIndex, float graphSegmentTop, float graphSegmentHeight ) { // Calculating drawdata.
+
+			// Nothing is drawn when there is no data source at all or when any source present is
+			// empty.
+			if( ( ( m_data == null && m_aFastValuesData == null && m_aFastColorsData == null ) || ( m_data != null && m_data.Length == 0 ) ||
+				( m_aFastValuesData != null && m_aFastValuesData.Count == 0 ) || ( m_aFastColorsData != null && m_aFastColorsData.Length == 0 ) ) )
+				return;
+
+			if( m_Chart == null || m_Chart.m_rd == null || m_Chart.m_viewXY == null )
+				return;
+
+			int iLastTextureUnit = m_iLastTexture;
+			int iTextureUnit = iLastTextureUnit;
+			// The texture is rebuilt only when pixel data is marked stale or no texture exists
+			// yet; otherwise the last texture unit is reused and only the rectangle is recomputed.
+			if( m_bPixelDDNeedUpdate || iLastTextureUnit < 0 ) { // To avoid recalculation.
+				m_bPixelDDNeedUpdate = false;
+				int iGridSizeX = 0;
+				int iGridSizeY = 0;
+				// Pixel rendering reads the grid size only from m_aFastValuesData; if that list is
+				// empty nothing is drawn.
+				if( m_aFastValuesData.Count > 0 ) {
+					if( m_fastDataOrder == IntensityGridValuesDataOrder.RowsColumns ) {
+						iGridSizeY = m_aFastValuesData.Count;
+						if( iGridSizeY > 0 )
+							iGridSizeX = m_aFastValuesData[ 0 ].Count;
+					} else {
+						iGridSizeX = m_aFastValuesData.Count;
+						if( iGridSizeX > 0 )
+							iGridSizeY = m_aFastValuesData[ 0 ].Count;
+					}
+				} else
+					return;
+				int iPaletteStepCount = m_palette.m_listSortedScaledPaletteSteps.Count;
+
+				int[] aPaletteColors = new int[ iPaletteStepCount ];
+				for( int i = 0; i < iPaletteStepCount; i++ ) {
+					aPaletteColors[ i ] = m_palette.m_listSortedScaledPaletteSteps[ i ].m_colorRD.ToArgb();
+				}
+
+				// Four bytes per cell: every texel holds one 32-bit ARGB colour or palette index.
+				int iRGBAChannelsTextureSize = 4 * iGridSizeY * iGridSizeX;
+				// The byte buffer is reused while the grid size stays the same, to avoid
+				// allocating on every rebuild.
+				if( m_aBitmapBytes == null || m_aBitmapBytes.Length != iRGBAChannelsTextureSize ) {
+					m_aBitmapBytes = new byte[ iRGBAChannelsTextureSize ];
+				}
+				// The previous orientation is kept when no branch below sets it, for example the
+				// Toned fill, so texture size and draw data stay consistent with the last upload.
+				bool bTransponedBitmapData = m_bLastTransponedBitmapData;
+				if( m_fillStyle == IntensityFillStyle.FromSurfacePoints ) {
+					if( m_aFastColorsData != null ) {
+						if( m_fastDataOrder == IntensityGridValuesDataOrder.ColumnsRows ) {
+							for( int j = 0; j < iGridSizeX; j++ ) {
+								fixed( byte* dstPointer = &m_aBitmapBytes[ 0 ] ) {
+									// In ColumnsRows order each colour list is one column and is
+									// copied as a contiguous block of iGridSizeY ints, so the
+									// bitmap is laid out transposed (rows of the texture are
+									// columns of the grid). Marshal.Copy counts ints here, while
+									// the pointer offset counts bytes, hence the 4 *.
+									Marshal.Copy( m_aFastColorsData[ j ], 0, (IntPtr)( dstPointer + ( 4 * ( iGridSizeY * j ) ) ), iGridSizeY );
+								}
+							}
+							// A transposed bitmap swaps width and height in every texture call
+							// below and is passed on to the rectangle draw data so it can be
+							// mapped back.
+							bTransponedBitmapData = true;
+						} else {
+							for( int j = 0; j < iGridSizeY; j++ ) {
+								fixed( byte* dstPointer = &m_aBitmapBytes[ 0 ] ) {
+									Marshal.Copy( m_aFastColorsData[ j ], 0, (IntPtr)( dstPointer + ( 4 * ( iGridSizeX * j ) ) ), iGridSizeX );
+								}
+							}
+							bTransponedBitmapData = false;
+						}
+					} else {
+						for( int x = 0; x < iGridSizeX; x++ ) {
+							fixed( byte* dstPointer = &m_aBitmapBytes[ 0 ] ) {
+								int idx;
+								for( int y = 0; y < iGridSizeY; y++ ) {
+									idx = 4 * ( y * iGridSizeX + x );
+									if( m_fastDataOrder == IntensityGridValuesDataOrder.ColumnsRows ) {
+										*(int*)( dstPointer + idx ) = m_aFastValuesData[ x ][ y ].Color.ToArgb();
+									} else {
+										*(int*)( dstPointer + idx ) = m_aFastValuesData[ y ][ x ].Color.ToArgb();
+									}
+								}
+							}
+						}
+					}
+				} else if( m_fillStyle == IntensityFillStyle.Paletted && m_palette.m_listSortedScaledPaletteSteps.Count > 0 ) {
+					// Each palette step stores its upper bound in m_dMaxValue, so the first and
+					// last steps give the value span that the texture encodes.
+					m_fPixelMapMinValue = (float)m_palette.m_listSortedScaledPaletteSteps[ 0 ].m_dMaxValue;
+					m_fPixelMapMaxValue = (float)m_palette.m_listSortedScaledPaletteSteps[ m_palette.m_listSortedScaledPaletteSteps.Count - 1 ].m_dMaxValue;
+					// fPalCount is 2^24 - 1 = 16777215, so a scaled value fits the low three bytes
+					// of each 32-bit texel; the value is written into the texel as an int, not as
+					// a palette colour.
+					float fPalCount = 256.0f * 256.0f * 256.0f - 1f;
+
+					ComputePalettePixelColors( m_aBitmapBytes, m_fPixelMapMinValue, m_fPixelMapMaxValue, fPalCount, iGridSizeX, iGridSizeY );
+
+				} else if( m_fillStyle == IntensityFillStyle.Toned ) {
+					fixed( byte* pBitmapPtr = &m_aBitmapBytes[ 0 ] ) {
+						int iArgbColor = m_toneColor.ToArgb();
+						for( int i = 0; i < iRGBAChannelsTextureSize; i += 4 ) {
+							*(int*)( pBitmapPtr + i ) = iArgbColor;
+						}
+					}
+				}
+
+				if( sweepPageIndex == 0 ) {
+					if( bTransponedBitmapData == true ) {
+						m_Chart.m_rd.UpdateIntensityGridPixelTexture( m_ddPixelMap0, out iTextureUnit, iGridSizeY, iGridSizeX );
+					} else {
+						m_Chart.m_rd.UpdateIntensityGridPixelTexture( m_ddPixelMap0, out iTextureUnit, iGridSizeX, iGridSizeY );
+					}
+				} else {
+					if( bTransponedBitmapData == true ) {
+						m_Chart.m_rd.UpdateIntensityGridPixelTexture( m_ddPixelMap1, out iTextureUnit, iGridSizeY, iGridSizeX );
+					} else {
+						m_Chart.m_rd.UpdateIntensityGridPixelTexture( m_ddPixelMap1, out iTextureUnit, iGridSizeX, iGridSizeY );
+					}
+				}
+
+				// A non-negative unit means the existing texture was updated in place and only its
+				// bytes are replaced; otherwise a new texture is created.
+				if( 0 <= iTextureUnit ) {
+					if( bTransponedBitmapData == true ) {
+						m_Chart.m_rd.SetTextureBytes( iTextureUnit, m_aBitmapBytes, iGridSizeY, iGridSizeX );
+					} else {
+						m_Chart.m_rd.SetTextureBytes( iTextureUnit, m_aBitmapBytes, iGridSizeX, iGridSizeY );
+					}
+					iLastTextureUnit = iTextureUnit;
+				} else if( bTransponedBitmapData == true ) {
+					iLastTextureUnit = m_Chart.m_rd.CreateTexture( m_aBitmapBytes, iGridSizeY, iGridSizeX );
+				} else {
+					iLastTextureUnit = m_Chart.m_rd.CreateTexture( m_aBitmapBytes, iGridSizeX, iGridSizeY );
+				}
+				m_iLastTexture = iLastTextureUnit;
+				m_bLastTransponedBitmapData = bTransponedBitmapData;
+			}
+			if( m_axisX != null && m_axisY != null && m_axisX.m_activeFormatInfo != null && m_axisX.navbu != null ) {
+
+				// Rectangle round so that text on top or right doesn't stay behind rectangle (antialiasing).
+				float left = (float)Math.Floor( m_axisX.ValueToCoordConversion( xAxisMin, m_axisX.navbu.oqoiq, m_axisX.navbu.oqoir, m_dXMin, m_axisX.m_activeFormatInfo.wpasf, m_axisX.navbu.oqoit.Width, m_axisX.navbu.oqoit.Left, m_axisX.navbu.oqoit.Right ) + 0.5 );
+				float right = (float)Math.Floor( m_axisX.ValueToCoordConversion( xAxisMin, m_axisX.navbu.oqoiq, m_axisX.navbu.oqoir, m_dXMax, m_axisX.m_activeFormatInfo.wpasf, m_axisX.navbu.oqoit.Width, m_axisX.navbu.oqoit.Left, m_axisX.navbu.oqoit.Right ) + 0.5 );
+				float top = (float)Math.Floor( m_axisY.ValueToCoordNonDPI( m_dYMin ) + 0.5f );
+				float bottom = (float)Math.Floor( m_axisY.ValueToCoordNonDPI( m_dYMax ) + 0.5f );
+
+				// The triangle edge increment is added to the far edge in the drawing direction,
+				// which depends on whether each axis is reversed.
+				if( m_axisX.m_bReversed == true ) {
+					left += LightningChart.m_fTriangleEdgeInc;
+				} else {
+					right += LightningChart.m_fTriangleEdgeInc;
+				}
+				if( m_axisY.m_bReversed == true ) {
+					bottom += LightningChart.m_fTriangleEdgeInc;
+				} else {
+					top += LightningChart.m_fTriangleEdgeInc;
+				}
+
+				if( sweepPageIndex == 0 ) {
+					m_Chart.m_rd.MakeRectangleTextureDrawData( ref m_ddPixelMap0, iLastTextureUnit, left, right, top, bottom, m_axisX.m_bReversed, m_axisY.m_bReversed, m_bLastTransponedBitmapData );
+				} else {
+					m_Chart.m_rd.MakeRectangleTextureDrawData( ref m_ddPixelMap1, iLastTextureUnit, left, right, top, bottom, m_axisX.m_bReversed, m_axisY.m_bReversed, m_bLastTransponedBitmapData );
+				}
+			}
+
+			// A texture was created in this call rather than updated in place; it is freed through
+			// the engine here, after the draw data has used it.
+			if( 0 <= iLastTextureUnit && iTextureUnit < 0 ) { // Texture was not updated but created => free it. 
+
+				m_Chart.m_rd.DisposeTexture( iLastTextureUnit );
+			}
+
+			// The page's change flag is cleared only after draw data for that sweep page has been
+			// rebuilt.
+			naucn[ sweepPageIndex ] = false;
+			return;
+		}
+
+
+		private unsafe void ComputePalettePixelColors( byte[] aBitmapBytes, float pixelMapMinValue, float pixelMapMaxValue, float rangeMax, int columns, int rows ) {
+
+			if( m_Chart == null )
+				return;
+
+			// The scale ratio maps the palette span onto 0..rangeMax. Example: min 0, max 100,
+			// rangeMax 16777215 gives about 167772 per unit, so value 50 becomes about 8388607. If
+			// min equals max the divisor is zero and the float ratio becomes infinity or NaN.
+			float paletteScaleRatio = rangeMax / ( pixelMapMaxValue - pixelMapMinValue );
+
+			if( m_aFastValuesData != null ) {
+
+				// Float rounding can put the top value a little above rangeMax, so it is clamped
+				// here before being written for values at or above the maximum.
+				int iMaxPaletteValue = (int)( ( pixelMapMaxValue - pixelMapMinValue ) * paletteScaleRatio );
+				if( rangeMax < iMaxPaletteValue )
+					iMaxPaletteValue = (int)rangeMax;
+
+				if( m_fastDataOrder == IntensityGridValuesDataOrder.ColumnsRows ) {
+					for( int x = 0; x < columns; x++ ) {
+						fixed( byte* pBitmapPtr = &aBitmapBytes[ 0 ] ) {
+							for( int y = 0; y < rows; y++ ) {
+								float pointValue = (float)m_aFastValuesData[ x ][ y ].Value;
+								// Texels are always stored row by row (y * columns + x), whatever
+								// the order of the source lists, so the texture is columns wide
+								// and rows high.
+								int index = 4 * ( y * columns + x );
+								// Values at or above the top palette step get the full range,
+								// values at or below the bottom step get 0, and only those
+								// strictly between are scaled.
+								if( pixelMapMaxValue <= pointValue ) {
+									*(int*)( pBitmapPtr + index ) = iMaxPaletteValue;
+								} else if( pointValue <= pixelMapMinValue ) {
+									*(int*)( pBitmapPtr + index ) = 0;
+								} else {
+									pointValue -= pixelMapMinValue;
+									pointValue *= paletteScaleRatio;
+									if( rangeMax < pointValue )
+										pointValue = rangeMax;
+									*(int*)( pBitmapPtr + index ) = (int)pointValue;
+								}
+							}
+						}
+					}
+				} else {
+					for( int y = 0; y < rows; y++ ) {
+						fixed( byte* pBitmapPtr = &aBitmapBytes[ 0 ] ) {
+							// This is the byte offset of the start of row y; each texel takes 4
+							// bytes.
+							int idy = 4 * y * columns;
+							for( int x = 0; x < columns; x++ ) {
+								float pointValue = (float)m_aFastValuesData[ y ][ x ].Value;
+								if( pixelMapMaxValue <= pointValue ) {
+									*(int*)( pBitmapPtr + idy + ( 4 * x ) ) = iMaxPaletteValue;
+								} else if( pointValue <= pixelMapMinValue ) {
+									*(int*)( pBitmapPtr + idy + ( 4 * x ) ) = 0;
+								} else {
+									pointValue -= pixelMapMinValue;
+									pointValue *= paletteScaleRatio;
+									if( rangeMax < pointValue )
+										pointValue = rangeMax;
+									*(int*)( pBitmapPtr + idy + ( 4 * x ) ) = (int)pointValue;
+								}
+							}
+						}
+					} // Rows.
+				}
+			} else {
+				// Here the 2D point array m_data is read, indexed [column, row]; values are
+				// clamped to the palette span first, so the result is always within 0..rangeMax.
+				for( int i = 0; i < columns; i++ ) {
+					fixed( byte* pBitmapPtr = &aBitmapBytes[ 0 ] ) {
+						for( int j = 0; j < rows; j++ ) {
+							var point = m_data[ i, j ];
+							float pointValue = (float)point.Value;
+							int index = 4 * ( j * columns + i );
+							if( pointValue > pixelMapMaxValue )
+								pointValue = pixelMapMaxValue;
+							else if( pointValue < pixelMapMinValue )
+								pointValue = pixelMapMinValue;
+							float scaledValue = ( pointValue - pixelMapMinValue ) * paletteScaleRatio;
+							if( scaledValue > rangeMax )
+								scaledValue = rangeMax;
+							*(int*)( pBitmapPtr + index ) = (int)scaledValue;
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Points are spread evenly across the range, with the first and last columns on the edges.
+		/// Example: X 0..100 with 5 columns gives 0, 25, 50, 75, 100. A single column or row sits
+		/// at the minimum so the divisor is never zero. The outer list is treated as X here
+		/// whatever the data order.
+		/// </summary>
+		internal void RecalcXYValues() {
+
+			int iGridSizeX = 0;
+			int iGridSizeY = 0;
+
+			if( m_aFastValuesData != null && m_aFastValuesData.Count > 0 ) {
+
+				iGridSizeX = m_aFastValuesData.Count;
+				iGridSizeY = m_aFastValuesData[ 0 ].Count;
+
+				for( int j = 0; j < iGridSizeY; j++ ) {
+					for( int i = 0; i < iGridSizeX; i++ ) {
+						// The WinForms IntensityPoint is a struct: each cell is read, updated and stored back.
+						IntensityPoint cell = m_aFastValuesData[ i ][ j ];
+						if( iGridSizeX > 1 ) {
+							cell.X = m_dXMin + i * ( m_dXMax - m_dXMin ) / ( iGridSizeX - 1 );
+						} else {
+							cell.X = m_dXMin;
+						}
+						if( iGridSizeY > 1 ) {
+							cell.Y = m_dYMin + j * ( m_dYMax - m_dYMin ) / ( iGridSizeY - 1 );
+						} else {
+							cell.Y = m_dYMin;
+						}
+						m_aFastValuesData[ i ][ j ] = cell;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The rectangle is normalised so left is less than right and top less than bottom,
+		/// whatever the axis directions.
+		/// </summary>
+		void StoreMouseDetectBoundsRect( float graphSegmentTop, float graphSegmentHeight, double xAxisMin, double xAxisMax, int sweepPageIndex ) { // Storing mouse detect coordinates.
+
+			if( m_Chart == null || m_Chart.m_viewXY == null || m_axisX == null || m_axisY == null )
+				return;
+
+			var screenMin = m_Chart.m_viewXY.LocationToValueCoord( m_dXMin, m_dYMin, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY );
+			var screenMax = m_Chart.m_viewXY.LocationToValueCoord( m_dXMax, m_dYMax, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY );
+
+			float left = screenMin.X;
+			if( screenMax.X < left )
+				left = screenMax.X;
+			float right = screenMin.X;
+			if( screenMax.X > right )
+				right = screenMax.X;
+			float top = screenMin.Y;
+			if( screenMax.Y < top )
+				top = screenMax.Y;
+			float bottom = screenMin.Y;
+			if( screenMax.Y > bottom )
+				bottom = screenMax.Y;
+
+			RectangleRD rectBoundsCoords = new RectangleRD( left, top, right - left, bottom - top );
+
+			if( sweepPageIndex == 0 ) {
+				if( m_rectBoundsCoords0 == null )
+					return;
+				var list = m_rectBoundsCoords0;
+				// Page 0 keeps one rectangle per visible range index and appends while the list is
+				// still shorter than that index; page 1 keeps a single rectangle.
+				if( list.Count < m_axisX.navbn + 1 ) {
+					list.Add( rectBoundsCoords );
+				} else {
+					list[ m_axisX.navbn ] = rectBoundsCoords;
+				}
+			} else {
+				m_rectBoundsCoords1 = rectBoundsCoords;
+			}
+		}
+
+		/// <summary>
+		/// Cursor column and row must already be set by GetNearestDataPoint; a negative index means
+		/// nothing is cursored.
+		/// </summary>
+		private void UpdateCursoredValue() {
+
+			if( m_iCursoredCol < 0 || m_iCursoredRow < 0 )
+				return;
+
+			if( m_bPixelRendering ) {
+				int col = m_iCursoredCol;
+				int row = m_iCursoredRow;
+				// In RowsColumns order the outer list is the row, so column and row are swapped
+				// before indexing.
+				if( m_fastDataOrder == IntensityGridValuesDataOrder.RowsColumns ) {
+					col = m_iCursoredRow;
+					row = m_iCursoredCol;
+				}
+				if( m_aFastValuesData != null ) {
+					if( m_fillStyle == IntensityFillStyle.FromSurfacePoints ) {
+						if( m_aFastColorsData != null )
+							m_colorCursored = (ColorRD)m_aFastColorsData[col][row];
+					} else {
+						m_dCursoredValue = m_aFastValuesData[col][row].Value;
+						m_colorCursored = ChartExtensions.ColorToRD(m_aFastValuesData[col][row].Color);
+					}
+				} else if( m_data != null ) {
+					m_dCursoredValue = m_data[col, row].Value;
+					m_colorCursored = ChartExtensions.ColorToRD(m_data[col, row].Color);
+				} else if( m_aFastColorsData != null )
+					m_colorCursored = (ColorRD)m_aFastColorsData[col][row];
+				return;
+			} // Pixel rendering ends.
+
+			// In interpolated mode the cell is split into triangles and the value and colour are
+			// blended with barycentric weights from the cursor offset within the cell.
+			int iv0x = m_iCursoredCol;     // Vertex for which we want to calculate the color. X
+			int iv0y = m_iCursoredRow + 1; // Vertex for which we want to calculate the color. Y
+			int iv1x = m_iCursoredCol + 1; // Vertex 1 for triangle.
+			int iv1y = m_iCursoredRow;     // Vertex 1 for triangle.
+			float lengthx = m_fCursoredCellWidth;   // We assume all triangles have same size so we just need one height and width.
+			float lengthy = m_fCursoredCellHeight;
+			float f0px = m_fCursoredCellWidth * m_fColorInterpolationOffsetX;  // Location of point P0 within the triangle. X
+			float f0py = m_fCursoredCellHeight * m_fColorInterpolationOffsetY; // Location of point P0 within the triangle. Y
+			bool xReversed = m_axisX.m_bReversed;
+			bool yReversed = m_axisY.m_bReversed;
+			// X: 1 is either right/bottom
+			if( m_axisX.m_bReversed ) {
+				iv0x = m_iCursoredCol + 1;
+				iv1x = m_iCursoredCol;
+				f0px = m_fCursoredCellWidth * ( 1f - m_fColorInterpolationOffsetX );
+			}
+			if( m_axisY.m_bReversed ) {
+				iv0y = m_iCursoredRow;
+				iv1y = m_iCursoredRow + 1;
+				f0py = m_fCursoredCellHeight * ( 1f - m_fColorInterpolationOffsetY );
+			}
+
+			// Vertex indices are clamped to the last grid index so the cell at the edge does not
+			// read past the grid.
+			if( m_iSizeX <= iv0x )
+				iv0x = m_iSizeX - 1;
+			if( m_iSizeY <= iv0y )
+				iv0y = m_iSizeY - 1;
+			if( m_iSizeX <= iv1x )
+				iv1x = m_iSizeX - 1;
+			if( m_iSizeY <= iv1y )
+				iv1y = m_iSizeY - 1;
+
+			int vertex0idx = -1;
+			int vertex1idx = -1;
+			int vertex2idx = -1;
+			int vertex3idx = -1;
+			int vertex4idx = -1;
+			int vertex5idx = -1;
+
+			double p0x = -1;
+			double p0y = -1;
+			double p0z = -1;
+
+			ChartTools.CalculateBarycentricCoeffs( iv0x, iv0y, iv1x, iv1y, 0f, 0f, 0f, lengthy, lengthx, lengthy, lengthx, 0f, f0px, f0py, out p0x, out p0y, out p0z, out vertex0idx, out vertex1idx, out vertex2idx, out vertex3idx, out vertex4idx, out vertex5idx );
+			// A negative vertex index means no triangle was found, so the value is NaN and the
+			// colour is left as it was.
+			if( 0 <= vertex0idx ) {
+				m_dCursoredValue =
+					p0x * m_aFastValuesData[ vertex0idx ][ vertex3idx ].Value +
+					p0y * m_aFastValuesData[ vertex1idx ][ vertex4idx ].Value +
+					p0z * m_aFastValuesData[ vertex2idx ][ vertex5idx ].Value;
+				m_colorCursored =
+					p0x * m_aFastValuesData[ vertex0idx ][ vertex3idx ].Color.ToColorRD() +
+					p0y * m_aFastValuesData[ vertex1idx ][ vertex4idx ].Color.ToColorRD() +
+					p0z * m_aFastValuesData[ vertex2idx ][ vertex5idx ].Color.ToColorRD();
+			} else
+				m_dCursoredValue = double.NaN;
+		}
+
+		PointDouble2D IDataCursor<PointDouble2D>.ycqvk( PointFloat refPos, DataCursor.DataCursor cursor, out PointFloat screenCoordinates, out float closestDistance ) {
+			closestDistance = float.MaxValue;
+			PointDouble2D ret = new PointDouble2D( double.NaN, double.NaN );
+			PointFloat screenPos = new PointFloat( float.NaN, float.NaN );
+
+			screenCoordinates = screenPos;
+			if( m_renderingPoints == null && m_bPixelRendering == false )
+				return ret;
+
+			ClipArea clipArea = default(ClipArea);
+			bool overlapping = IsPointInClipArea( refPos.PointToPointRD(), out clipArea );
+			if( overlapping ) {
+				return ret;
+			}
+
+
+			// Sweep page 1 is the second page of a sweeping axis; pixel mode moves its rectangle
+			// by one graph width to line up with it.
+			int sweepPageIndex = m_axisX.GetAreaIndexOfCoordF( refPos.X );
+			if( sweepPageIndex < 0 )  // Test if ref point not begin/has.
+				return ret;
+
+			Lcal axisRange = null;
+			bool grapAreaFound = TryGetScaleBreakPartInfo( refPos.X, sweepPageIndex, out axisRange );
+			if( grapAreaFound == false ) // Test if ref point not in any graph area.
+				return ret;
+
+			// ref point may lie between segments, fix refPos and axisRange if necessary:
+			GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary( axisRange, ref refPos );
+
+			RectangleRD graphArea = axisRange.oqoit;
+
+			int columns = m_iSizeX;
+			int rows = m_iSizeY;
+
+			bool xReversed = m_axisX.m_bReversed;
+			bool yReversed = m_axisY.m_bReversed;
+
+			// Snapping turns off colour interpolation; otherwise the value under the cursor is
+			// blended.
+			m_bColorInterpolation = !cursor.m_bSnapToNearestDataPoint;
+
+			if( m_bPixelRendering ) {
+				float left = m_axisX.ValueToCoordF( m_dXMin, false, axisRange );
+				float right = m_axisX.ValueToCoordF( m_dXMax, false, axisRange );
+				float top = m_axisY.ValueToCoordNonDPI( m_dYMin );
+				float bottom = m_axisY.ValueToCoordNonDPI( m_dYMax );
+
+				// The cursor is skipped when the series lies wholly outside the visible graph area
+				// on either axis.
+				if( left <= graphArea.X && right <= graphArea.X ) { // Test inside axis visible range X.
+					return ret;
+				} else if( graphArea.Right <= left && graphArea.Right <= right ) {
+					return ret;
+				}
+				if( graphArea.Bottom <= top && graphArea.Bottom <= bottom ) { // Test inside axis visible range Y.
+					return ret;
+				} else if( bottom <= graphArea.Y && top <= graphArea.Y ) {
+					return ret;
+				}
+
+				if( sweepPageIndex == 1 ) {
+					var view = m_Parent;
+					float diff = m_Chart.lmtct - m_Chart.lmtkp - m_Chart.lmtkr; // 016 GraphWidth = client width less the margins
+					if( xReversed ) {
+						left += diff;
+						right += diff;
+					} else {
+						left -= diff;
+						right -= diff;
+					}
+				}
+
+				if( xReversed ) {
+					m_fCursoredCellWidth = ( left - right ) / m_iSizeX;
+					// In pixel mode there are columns cells between the edges, so the position is
+					// divided by the cell count and the marker goes to the cell centre. Example:
+					// 10 columns over 200 px with the cursor at 45 px gives column 2, centred at
+					// 50 px.
+					m_iCursoredCol = (int)( ( left - refPos.X ) * columns / ( left - right ) );
+					if( columns <= m_iCursoredCol )
+						m_iCursoredCol = columns - 1;
+					if( m_iCursoredCol < 0 )
+						m_iCursoredCol = 0;
+					screenCoordinates.X = left - ( m_fCursoredCellWidth * m_iCursoredCol ) + ( m_fCursoredCellWidth / 2 );
+				} else {
+					m_fCursoredCellWidth = ( right - left ) / m_iSizeX;
+					m_iCursoredCol = (int)( ( refPos.X - left ) * columns / ( right - left ) );
+					if( columns <= m_iCursoredCol )
+						m_iCursoredCol = columns - 1;
+					if( m_iCursoredCol < 0 )
+						m_iCursoredCol = 0;
+					screenCoordinates.X = left + ( m_fCursoredCellWidth * m_iCursoredCol ) + ( m_fCursoredCellWidth / 2 );
+				}
+
+				if( yReversed ) {
+					m_fCursoredCellHeight = ( bottom - top ) / m_iSizeY;
+					m_iCursoredRow = (int)( ( refPos.Y - top ) * rows / ( bottom - top ) );
+					if( rows <= m_iCursoredRow )
+						m_iCursoredRow = rows - 1;
+					if( m_iCursoredRow < 0 )
+						m_iCursoredRow = 0;
+					screenCoordinates.Y = top + ( m_fCursoredCellHeight * m_iCursoredRow ) + ( m_fCursoredCellHeight / 2 );
+				} else {
+					m_fCursoredCellHeight = ( top - bottom ) / m_iSizeY;
+					m_iCursoredRow = (int)( ( top - refPos.Y ) * rows / ( top - bottom ) );
+					if( rows <= m_iCursoredRow )
+						m_iCursoredRow = rows - 1;
+					if( m_iCursoredRow < 0 )
+						m_iCursoredRow = 0;
+					screenCoordinates.Y = top - ( m_fCursoredCellHeight * m_iCursoredRow ) - ( m_fCursoredCellHeight / 2 );
+				}
+
+				// After clamping the index is at most columns - 1 and rows - 1, so these
+				// adjustments do not take effect.
+				if( m_iCursoredCol == columns )
+					screenCoordinates.X -= m_fCursoredCellWidth;
+				if( m_iCursoredRow == rows )
+					screenCoordinates.Y += m_fCursoredCellHeight;
+
+				// Return Cursored Value +X and Y Values.
+				if( cursor.m_bSnapToNearestDataPoint ) {
+					double value;
+					m_axisX.CoordToValuePx( (int)screenCoordinates.X, out value, false );
+					ret.m_X = value;
+					m_axisY.CoordToValue( screenCoordinates.Y, out value );
+					ret.m_Y = value;
+				} else {
+					double value;
+					m_axisX.CoordToValuePx( (int)screenCoordinates.X, out value, false );
+					ret.m_X = value;
+					m_axisY.CoordToValue( screenCoordinates.Y, out value );
+					ret.m_Y = value;
+				}
+			} // Pixel rendering ends.
+
+			else { // Interpolated, non pixel rendering:
+				float left = xReversed ? m_renderingPoints[ columns - 1 ][ 0 ].X : m_renderingPoints[ 0 ][ 0 ].X;
+				float right = xReversed ? m_renderingPoints[ 0 ][ 0 ].X : m_renderingPoints[ columns - 1 ][ 0 ].X;
+				float top = yReversed ? m_renderingPoints[ 0 ][ 0 ].Y : m_renderingPoints[ 0 ][ rows - 1 ].Y;
+				float bottom = yReversed ? m_renderingPoints[ 0 ][ rows - 1 ].Y : m_renderingPoints[ 0 ][ 0 ].Y;
+
+				if( left <= graphArea.X && right <= graphArea.X ) { // Test inside axis visible range X.
+					return ret;
+				} else if( graphArea.Right <= left && graphArea.Right <= right ) {
+					return ret;
+				}
+				if( graphArea.Bottom <= top && graphArea.Bottom <= bottom ) { // Test inside axis visible range Y.
+					return ret;
+				} else if( bottom <= graphArea.Y && top <= graphArea.Y ) {
+					return ret;
+				}
+
+				// In interpolated mode data points sit on the cell corners, so there are columns -
+				// 1 spans. Example: 5 columns over 200 px with the cursor at 120 px gives column
+				// 2.
+				m_iCursoredCol = xReversed ? (int)( ( right - refPos.X ) * ( columns - 1 ) / ( right - left ) ) : (int)( ( refPos.X - left ) * ( columns - 1 ) / ( right - left ) );
+				m_iCursoredRow = yReversed ? (int)( ( refPos.Y - top ) * ( rows - 1 ) / ( bottom - top ) ) : (int)( ( bottom - refPos.Y ) * ( rows - 1 ) / ( bottom - top ) );
+				// Forcing to valid data area to avoid NullException below.
+				if( m_iCursoredCol < 0 )
+					m_iCursoredCol = 0;
+				if( m_iCursoredRow < 0 )
+					m_iCursoredRow = 0;
+				// Same for >= cases.
+				if( columns <= m_iCursoredCol )
+					m_iCursoredCol = columns - 1;
+				if( rows <= m_iCursoredRow )
+					m_iCursoredRow = rows - 1;
+
+
+				// Fewer than two points on an axis makes this a division by zero.
+				m_fCursoredCellWidth = ( right - left ) / ( m_iSizeX - 1 );
+				m_fCursoredCellHeight = ( bottom - top ) / ( m_iSizeY - 1 );
+
+				// Convert screen coordinates to curved values, assign this value to screen X and Y coordinates.
+				double dCursoredValue;
+				if( xReversed ) {
+					m_axisX.CoordToValuePx( (int)( right - m_iCursoredCol * m_fCursoredCellWidth ), out dCursoredValue, false );
+				} else {
+					m_axisX.CoordToValuePx( (int)( m_iCursoredCol * m_fCursoredCellWidth + left ), out dCursoredValue, false );
+				}
+				double dCursoredValue1;
+				if( yReversed ) {
+					m_axisY.CoordToValue( ( m_iCursoredRow * m_fCursoredCellHeight ) - top, out dCursoredValue1 );
+				} else {
+					m_axisY.CoordToValue( bottom - ( m_iCursoredRow * m_fCursoredCellHeight ), out dCursoredValue1 );
+				}
+
+				screenCoordinates.X = m_axisX.ValueToCoordNonDPI( dCursoredValue );
+				screenCoordinates.Y = m_axisY.ValueToCoordNonDPI( dCursoredValue1 );
+
+				// Return Cursored Value +X and Y Values.
+				if( cursor.m_bSnapToNearestDataPoint ) {
+					double value;
+					m_axisX.CoordToValuePx( (int)screenCoordinates.X, out value, false );
+					ret.m_X = value;
+					m_axisY.CoordToValue( screenCoordinates.Y, out value );
+					ret.m_Y = value;
+				} else {
+
+					if( xReversed ) {
+						// The offset is the fractional position within the cell, from 0 to 1, used
+						// as the barycentric location.
+						m_fColorInterpolationOffsetX = ( right - refPos.X ) % m_fCursoredCellWidth / m_fCursoredCellWidth;
+					} else {
+						m_fColorInterpolationOffsetX = ( refPos.X - left ) % m_fCursoredCellWidth / m_fCursoredCellWidth;
+					}
+					if( yReversed ) {
+						m_fColorInterpolationOffsetY = ( refPos.Y - top ) % m_fCursoredCellHeight / m_fCursoredCellHeight;
+					} else {
+						m_fColorInterpolationOffsetY = ( bottom - refPos.Y ) % m_fCursoredCellHeight / m_fCursoredCellHeight;
+					}
+
+					// If the mouse is outside the bounds, limit the position to the bounds.
+					float _x = refPos.X;
+					float _y = refPos.Y;
+					if( refPos.X < left ) {
+						_x = left;
+					}
+					if( refPos.Y < top ) {
+						_y = top;
+					}
+					if( right < refPos.X ) {
+						_x = right;
+					}
+					if( bottom < refPos.Y ) {
+						_y = bottom;
+					}
+					screenCoordinates.X = _x;
+					screenCoordinates.Y = _y;
+
+					// Return Cursored Value +X and Y Values.
+					double posx;
+					m_axisX.CoordToValuePx( (int)screenCoordinates.X, out posx, false );
+					ret.m_X = posx;
+					double posy;
+					m_axisY.CoordToValue( screenCoordinates.Y, out posy );
+					ret.m_Y = posy;
+				}
+			}
+
+			UpdateCursoredValue();
+			return ret;
+		}
+
+		protected override Freezable CreateInstanceCore() {
+			return new IntensityGridSeries();
+		}
+
+
+		/// <summary>
+		/// The range callbacks return early when the value equals the field, which is also what
+		/// happens when SetRangesXY has just set it. Only the X callbacks mark both pages as
+		/// changed.
+		/// </summary>
+		internal static void RangeMaxXChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+			IntensityGridSeries ser = (IntensityGridSeries)d;
+
+			double newValue = (double)e.NewValue;
+			if( ser.m_dXMax == newValue )
+				return;
+
+			ser.m_dXMax = newValue;
+
+			if( ser.m_data != null ) {
+				if( ser.m_bPixelRendering == false )
+					ser.RecalcXYValues();
+				ser.naucn[ 0 ] = true;
+				ser.naucn[ 1 ] = true;
+				ser.InvalidateChart( PropLevels.ChartElementData );
+			}
+			ser.InvalidateChart( PropLevels.None );
+		}
+
+		internal static void RangeMinXChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+			IntensityGridSeries ser = (IntensityGridSeries)d;
+
+			double newValue = (double)e.NewValue;
+			if( ser.m_dXMin == newValue )
+				return;
+
+			ser.m_dXMin = newValue;
+
+			if( ser.m_data != null ) {
+				if( ser.m_bPixelRendering == false )
+					ser.RecalcXYValues();
+				ser.naucn[ 0 ] = true;
+				ser.naucn[ 1 ] = true;
+				ser.InvalidateChart( PropLevels.ChartElementData );
+			}
+			ser.InvalidateChart( PropLevels.None );
+		}
+
+		internal static void RangeMaxYChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+			IntensityGridSeries ser = (IntensityGridSeries)d;
+
+			double newValue = (double)e.NewValue;
+			if( ser.m_dYMax == newValue )
+				return;
+
+			ser.m_dYMax = newValue;
+
+			if( ser.m_data != null ) {
+				if( ser.m_bPixelRendering == false )
+					ser.RecalcXYValues();
+				ser.InvalidateChart( PropLevels.ChartElementData );
+			}
+			ser.InvalidateChart( PropLevels.None );
+		}
+
+		internal static void RangeMinYChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+			IntensityGridSeries ser = (IntensityGridSeries)d;
+
+			double newValue = (double)e.NewValue;
+			if( ser.m_dYMin == newValue )
+				return;
+
+			ser.m_dYMin = newValue;
+
+			if( ser.m_data != null ) {
+				if( ser.m_bPixelRendering == false )
+					ser.RecalcXYValues();
+				ser.InvalidateChart( PropLevels.ChartElementData );
+			}
+			ser.InvalidateChart( PropLevels.None );
+		}
+
+		/// <summary>
+		/// Switching mode marks the pixel texture stale and asks the next rebuild to recompute XY
+		/// positions.
+		/// </summary>
+		internal static void PixelRenderingChanged( DependencyObject d, DependencyPropertyChangedEventArgs e ) {
+			IntensityGridSeries ser = (IntensityGridSeries)d;
+
+			bool newValue = (bool)e.NewValue;
+			if( ser.m_bPixelRendering == newValue )
+				return;
+
+			ser.m_bPixelDDNeedUpdate = true;
+			ser.m_bPixelRendering = newValue;
+			ser.m_bRecalcXYOnBuildDrawData = true;
+
+			ser.InvalidateChart( PropLevels.ChartElementData );
+		}
+	}
 }

@@ -40,6 +40,18 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal object m_ibStaticSurfaceCross1;
         internal bool m_intensityGridIsTooBig;
         internal bool m_bColorInterpolation;
+        // The legend box's value labels of the palette (016 IntensitySeriesBase; LegendBoxLayoutCalculator reads them).
+        internal string m_strLegendBoxValuesFormat = "0.0";
+        internal AxisValueType m_valueType = AxisValueType.Number;
+        // IntensityGridSeries' fast value arrays and cursor/texture state (016 IntensitySeriesBase).
+        internal System.Collections.Generic.List<System.Collections.Generic.List<IntensityPoint>> m_aFastValuesData;
+        internal int[][] m_aFastColorsData;
+        internal IntensityGridValuesDataOrder m_fastDataOrder = IntensityGridValuesDataOrder.ColumnsRows;
+        internal float m_fColorInterpolationOffsetX;
+        internal float m_fColorInterpolationOffsetY;
+        internal int m_iLastTexture = -1;
+        internal bool m_bLastTransponedBitmapData;
+        internal bool m_bPixelDDNeedUpdate = true;
         // Grid size and the cursor state (joined from 016's IntensitySeriesBase, "Cursor and rendering state").
         internal int m_iSizeX;
         internal int m_iSizeY;
@@ -323,6 +335,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// A reference point may lie between the segments of stacked Y axes: limits its Y
         /// coordinate to the segment of the series' own Y axis (016 IntensitySeriesBase, engine-point form).
         /// </summary>
+        /// <summary> The same limit on the flavour's public point (016's chart-type overload; IntensityGridSeries' cursor search). </summary>
+        internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(Lcal axisRange, ref ElvaRo.WinForms.Charting.PointFloat refPos)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat pos = refPos.PointToPointRD();
+            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(axisRange, ref pos);
+            refPos = pos.PointRDToPoint();
+        }
+
         internal void GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(Lcal axisRange, ref ElvaRo.RenderingDefinitions.PointFloat refPos)
         {
             float segmentTop, segmentHeight;

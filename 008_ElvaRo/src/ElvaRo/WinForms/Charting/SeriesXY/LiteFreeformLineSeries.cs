@@ -1,912 +1,1226 @@
-// LiteFreeformLineSeries: joined from 018_ElvaRoWPFChartingMVVM/src/SeriesXY/SeriesXY.LiteFreeformLineSeries.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using ElvaRo.RenderingDefinitions;
-using ElvaRo.WinForms.Charting.Axes;
-using ElvaRo.WinForms.Charting.DataCursor;
-using ElvaRo.WinForms.Charting.Views.ViewXY;
-using ElvaRo.WinForms.Charting;
-using ElvaRo;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
-using System.Windows;
-using System;
+// LiteFreeformLineSeries: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/LiteFreeformLineSeries.cs (first commit; 008 and 011 hold none; an earlier join of
+// 018's copy ran on names no part declares). On 008's block series base: 016 BlockSeriesBase fields = 008 BlockSeriesBase's in declaration order (m_iActualPointCount
+// natwq, m_iStartBlockIndexForAllData nauar, m_iBlockCapacity nauaq, m_iBlocksInUseCount nauat, m_aSampleIndex naucj, m_stat nauck, m_dXFactor nauce, …; m_aaSamples = 011
+// BlockSeriesBase<T>.lockedBlocks), its virtuals = 008's (GetPointAtIndex uwnvk, GetPointCountInBlock uwnvl, GetYValue uwnvm, CalculateXFactorNonPacked/
+// XOffsetNonPacked uwnvn/uwnvo, GetSeriesDataPointFromBlock uwnvp, UpdateGDIDrawDataAtEngine uwnvq, GetIndexBelowOrAtX uwnvu, UpdatePointsPerPixel uwnvv,
+// GetSeriesXFromIndex uwnvw, GetBlockLength uwnvy, CalculateIndexesXFactorAndOffset inhxw (008 puts the bool before the outs), SolveYCoordAtXCoordInt inhwv;
+// same shapes); SetSeriesData/AddBlockData/DeleteDataBeforeX = SetLockedBlocks/AddBlock/RemoveFromHead; chart m_iClientSizeW/m_iMarginLeft/Right = lmtct/lmtkp/lmtkr;
+// ViewXY.ValueToCoordNonDPI = LocationToValueCoord; UpdateClosestDistance = SeriesBaseXY.GetPointDistSq; IsDisposed = m_bDisposeCompleted.
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+using System;
+using System.Linq;
+using System.ComponentModel;
+
+using ElvaRo;
+using ElvaRo.WinForms.Charting;
+using System.Runtime.CompilerServices;
+using ElvaRo.RenderingEngine;
+using ElvaRo.WinForms.Charting.Axes;
+using RC = ElvaRo.RenderingDefinitions;
+using System.Windows;
+using ElvaRo.WinForms.Charting.DataCursor;
+using CommonInternalExtension = ElvaRo.Common.InternalExtensions.InternalExtensions;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
-	/// <summary>
-	/// Lite freeform line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.
-	/// </summary>
-	[Serializable]
-	[Description("Lite freeform line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.")]
-	public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>, IRealtimeShiftable, IDataCursor<PointDouble2D>
-	{
-		/// <summary>
-		/// Occurs when old data samples have been dropped.
-		/// </summary>
-		[Description("Occurs when old data samples have been dropped.")]
-		[field: NonSerialized]
-		public event OldDataDroppedEventHandler OldDataDropped;
+    /// <summary>
+    /// Bindable Lite freeform line series. Uses arrays of points as input data—double[N,2]. Can be only used with Linear axes and DirectX11 engine.
+    /// </summary>
+    [Description("Lite freeform line series. Uses arrays of points as input data: double[N,2]. Can be only used with Linear axis and DirectX11 engine.")]
+    [Serializable]
+    public class LiteFreeformLineSeries : BlockSeriesBase<double[,]>,
+        IRealtimeShiftable,
+        IDataCursor<PointDouble2D>
+    {
 
-		/// <summary>
-		/// The delegate to use for handlers that receive the OldDataDropped event.
-		/// </summary>
-		[Description("The delegate to use for handlers that receive the OldDataDropped event.")]
-		public delegate void OldDataDroppedEventHandler(object sender, OldDataDroppedLiteFreeFormLineSeriesEventArgs e);
+        #region Dependency properties
 
-		/// <summary>
-		/// Dependency property: Series.PointCount property.
-		/// </summary>
-		public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(LiteFreeformLineSeries), new PropertyMetadata(0));
+        /// <summary>
+        /// Property containing current value of PointCount
+        /// </summary>
+        public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(LiteFreeformLineSeries), new PropertyMetadata(0));
 
-		/// <summary>
-		/// Dependency property: LiteFreeformLineSeries.Points property.
-		/// </summary>
-		public static readonly DependencyProperty PointsProperty = DependencyProperty.Register("Points", typeof(double[][,]), typeof(LiteFreeformLineSeries), new PropertyMetadata(null, new PropertyChangedCallback(OnPointsChanged)));
+        /// <summary>
+        /// The points dependency property definition. Use this to bind a array of points to the series with MVVM.
+        /// </summary>
+        public static readonly DependencyProperty PointsProperty =
+            DependencyProperty.Register("Points", typeof(double[][,]), typeof(LiteFreeformLineSeries), new PropertyMetadata(null, new PropertyChangedCallback(PointsChanged)));
 
-		/// <summary>
-		/// Dependency property: LiteFreeformLineSeries.PointCountLimit property.
-		/// </summary>
-		public static readonly DependencyProperty PointCountLimitProperty = ChartNode.RegisterDependencyProperty<int, LiteFreeformLineSeries>("PointCountLimit", 10000, new PropertyChangedCallback(OnPointCountLimitChanged), null, null);
+        /// <summary>
+        /// The point count limit dependency property.
+        /// </summary>
+        public static readonly DependencyProperty PointCountLimitProperty = ChartNode.RegisterDependencyProperty<int, LiteFreeformLineSeries>
+            ("PointCountLimit", 10000, new PropertyChangedCallback(PointCountLimitChanged));
 
-		/// <summary>
-		/// Dependency property: LiteFreeformLineSeries.PointCountLimitEnabled property.
-		/// </summary>
-		public static readonly DependencyProperty PointCountLimitEnabledProperty = ChartNode.RegisterDependencyProperty<bool, LiteFreeformLineSeries>("PointCountLimitEnabled", false, new PropertyChangedCallback(OnPointCountLimitEnabledChanged), null, null);
+        /// <summary>
+        /// The enable point count limiter dependency property.
+        /// </summary>
+        public static readonly DependencyProperty PointCountLimitEnabledProperty = ChartNode.RegisterDependencyProperty<bool, LiteFreeformLineSeries>
+            ("PointCountLimitEnabled", false, new PropertyChangedCallback(PointCountLimitEnabledChanged));
 
-		/// <summary>
-		/// Dependency property: LiteFreeformLineSeries.LimitYToStackSegment property.
-		/// </summary>
-		public static readonly DependencyProperty LimitYToStackSegmentProperty = ChartNode.RegisterDependencyProperty<LimitYToSegment, LiteFreeformLineSeries>("LimitYToStackSegment", LimitYToSegment.None, new PropertyChangedCallback(OnLimitYToStackSegmentChanged), null, null);
+        /// <summary>
+        /// The line y-axis segment rendering style dependency property.
+        /// </summary>
+        public static readonly DependencyProperty LimitYToStackSegmentProperty = ChartNode.RegisterDependencyProperty<LimitYToSegment, LiteFreeformLineSeries>
+            ("LimitYToStackSegment", LimitYToSegment.None,
+            new PropertyChangedCallback(LimitYToStackSegmentChanged_enum));
 
-		internal bool m_bPointCountLimitEnabled;
+        #endregion
 
-		internal int m_iPointCountLimit = 10000;
+        #region Private fields
 
-		/// <summary>
-		/// Gets added point count.
-		/// </summary>
-		[Description("Gets added point count.")]
-		public int PointCount
-		{
-			get
-			{
-				return (int)GetValue(PointCountProperty);
-			}
-		}
+        internal bool m_bPointCountLimitEnabled = false;
+        internal int m_iPointCountLimit = 10000;
 
-		/// <summary>
-		/// Sets series points as data blocks, each a double[N,2] array with x at index 0 and y at index 1. This is a dependency property.
-		/// </summary>
-		[Description("Sets series points. This is a dependency property.")]
-		public double[][,] Points
-		{
-			set
-			{
-				SetValue(PointsProperty, value);
-			}
-		}
+        #endregion
 
-		/// <summary>
-		/// ScrollModePointsKeepLevel not applicable for LiteFreeformLineSeries.
-		/// </summary>
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		[Description("ScrollModePointsKeepLevel not applicable for LiteFreeformLineSeries.")]
-		[Browsable(false)]
-		public new int ScrollModePointsKeepLevel => base.m_iScrollModePointsKeepLevel;
+        #region Construction and destruction
+        /// <summary>
+        /// The default constructor.
+        /// </summary>
+        public LiteFreeformLineSeries()
+        {
 
-		/// <summary>
-		/// Point count limit. Series will contain at least this amount of points, but will limit to higher count based on data blocks. This is a dependency property.
-		/// </summary>
-		[Description("Point count limit. Series will contain at least this amount of points, but will limit to higher count based on data blocks. This is a dependency property.")]
-		public int PointCountLimit
-		{
-			get
-			{
-				return (int)GetValue(PointCountLimitProperty);
-			}
-			set
-			{
-				SetValue(PointCountLimitProperty, value);
-			}
-		}
+        }
 
-		/// <summary>
-		/// Enable/disable point count limiter. This is a dependency property.
-		/// </summary>
-		[Description("Enable/disable point count limiter. This is a dependency property.")]
-		public bool PointCountLimitEnabled
-		{
-			get
-			{
-				return (bool)GetValue(PointCountLimitEnabledProperty);
-			}
-			set
-			{
-				SetValue(PointCountLimitEnabledProperty, value);
-			}
-		}
+        /// <summary>
+        /// The constructor that links a series to a certain owner and set of axes.
+        /// </summary>
+        /// <param name="owner">The view where the series will belong.</param>
+        /// <param name="axisX">The X-axis for series.</param>
+        /// <param name="axisY">The Y-axis for series.</param>
+        public LiteFreeformLineSeries(ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY owner, AxisX axisX, AxisY axisY)
+            : base(owner, axisX, axisY)
+        {
+        }
 
-		/// <summary>
-		/// Gets or sets line y-axis segment rendering style. This is a dependency property.
-		/// </summary>
-		[Description("Gets or sets line y-axis segment rendering style. This is a dependency property.")]
-		public LimitYToSegment LimitYToStackSegment
-		{
-			get
-			{
-				return (LimitYToSegment)GetValue(LimitYToStackSegmentProperty);
-			}
-			set
-			{
-				SetValue(LimitYToStackSegmentProperty, value);
-			}
-		}
+        /// <summary>
+        /// Constructor of the class.
+        /// </summary>
+        protected override void Construct()
+        {
+            base.Construct();
+        }
 
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		public LiteFreeformLineSeries()
-		{
-		}
+        /// <summary>
+        /// Occurs when old data samples have been dropped.
+        /// </summary>
+        [Description("Occurs when old data samples have been dropped.")]
+        [field: NonSerialized]
+        public event OldDataDroppedEventHandler OldDataDropped;
 
-		/// <summary>
-		/// Constructor.
-		/// </summary>
-		/// <param name="owner">Link to owner ViewXY instance.</param>
-		/// <param name="axisX">X-axis.</param>
-		/// <param name="axisY">Y-axis.</param>
-		public LiteFreeformLineSeries(ViewXY owner, AxisX axisX, AxisY axisY)
-			: base(owner, axisX, axisY)
-		{
-		}
+        /// <summary>
+        /// The delegate to use for handlers that receive the OldDataDropped event.
+        /// </summary>
+        /// <param name="sender">The object where the event handler is attached.</param>
+        /// <param name="e">the event data</param>
+        [Description("The delegate to use for handlers that receive the OldDataDropped event.")]
+        public delegate void OldDataDroppedEventHandler(
+             object sender,
+             OldDataDroppedLiteFreeFormLineSeriesEventArgs e);
 
-		/// <summary>
-		/// Construct.
-		/// </summary>
-		protected override void Construct()
-		{
-			base.Construct();
-		}
+        #endregion
 
-		/// <summary>
-		/// Adds a block of points.
-		/// </summary>
-		/// <param name="data">Points as double[N,2], x at index 0 and y at index 1.</param>
-		/// <param name="invalidateChart">Whether to refresh the chart.</param>
-		/// <returns>Point count after adding.</returns>
-		public int AddPoints(double[,] data, bool invalidateChart)
-		{
-			AddDataBlock(data, false);
-			// The limiter runs only when the total goes above the limit. At exactly the limit,
-			// nothing is dropped.
-			if (m_bPointCountLimitEnabled && m_iPointCountLimit < natwq)
-			{
-				ApplyPointCountLimit();
-			}
-			if (invalidateChart)
-			{
-				ExecPropertyChanged(this, this, 0u, "");
-			}
-			return natwq;
-		}
-
-		/// <summary>
-		/// Gets point at given index.
-		/// </summary>
-		/// <param name="index">Point index.</param>
-		/// <returns>Point.</returns>
-		public PointDouble2D GetPointAtIndex(int index)
-		{
-			return this[index];
-		}
-
-		/// <summary>
-		/// Gets point at given index.
-		/// </summary>
-		/// <param name="index">Point index.</param>
-		/// <returns>Point.</returns>
-		public PointDouble2D this[int index]
-		{
-			get
-			{
-				int block = nauar;
-				int blockStart = naucj[block];
-				if (uwnvk(index, ref block, ref blockStart, out PointDouble2D point))
-				{
-					return point;
-				}
-				throw new IndexOutOfRangeException("Point index " + index + " is out of range.");
-			}
-		}
+        #region Methods
 
 
-		internal static void OnPointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-		{
-			LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
-			double[][,] blocks = (double[][,])e.NewValue;
-			// Assigning the same array instance again is ignored.
-			if (series.lockedBlocks == blocks)
-			{
-				return;
-			}
-			series.SetDataBlocks(blocks, false);
-			if (blocks != null)
-			{
-				// The X range is taken from the first X of the first block and the last X of the
-				// last block, so every block is expected to be non-empty and the data to run in X
-				// order for this to match the real extremes.
-				series.nauck.XMin = blocks[0][0, 0];
-				// With blocks of lengths 3 and 5, XMax is read from blocks[1][4, 0].
-				series.nauck.XMax = blocks[blocks.GetLength(0) - 1][blocks[blocks.GetLength(0) - 1].GetLength(0) - 1, 0];
-			}
-			// The point count property is kept in step with the new blocks.
-			series.SetCurrentValue(PointCountProperty, series.natwq);
-			series.MarkDirty(32u, null);
-		}
+        /// <summary>
+        /// Adds a block of points to the series.
+        /// 
+        /// </summary>
+        /// <param name="data">The array of points (double[N,2]) to add. First dimension of the array defines count of the points, second dimension defines X and Y values of the point.</param>
+        /// <param name="invalidateChart">Define here whether the chart will invalidate afterwards or not. It's faster to set the chart to be invalidated during the last call to AddPoints.</param>
+        public int AddPoints(double[,] data, bool invalidateChart)
+        {
+            AddBlock(data, false);
 
-		internal static void OnPointCountLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-		{
-			LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
-			int limit = (int)e.NewValue;
-			// Setting the same limit again is ignored, so no drop is triggered a second time.
-			if (series.m_iPointCountLimit == limit)
-			{
-				return;
-			}
-			series.m_iPointCountLimit = limit;
-			if (series.m_bPointCountLimitEnabled)
-			{
-				// A new limit takes effect at once only while limiting is enabled.
-				series.ApplyPointCountLimit();
-			}
-		}
+            // Trimming runs only once the live count has passed the limit, and only while the
+            // limiter is on; points added while it is off stay until it is switched on.
+            if (m_bPointCountLimitEnabled && m_iPointCountLimit < natwq)
+                ResizeBlocksArrayAsLimited();
 
-		internal static void OnPointCountLimitEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-		{
-			LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
-			bool enabled = (bool)e.NewValue;
-			if (series.m_bPointCountLimitEnabled == enabled)
-			{
-				return;
-			}
-			series.m_bPointCountLimitEnabled = enabled;
-			if (series.m_bPointCountLimitEnabled)
-			{
-				// Turning the limiter on trims existing data right away. Turning it off keeps what
-				// is stored.
-				series.ApplyPointCountLimit();
-			}
-		}
+            // Passing false lets several AddPoints calls share one redraw, triggered by the last
+            // call.
+            if (invalidateChart)
+                ExecPropertyChanged(this, this, 0, string.Empty);
 
-		internal static void OnLimitYToStackSegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-		{
-			LiteFreeformLineSeries series = d as LiteFreeformLineSeries;
-			LimitYToSegment limit = (LimitYToSegment)e.NewValue;
-			if (limit == series.m_eLimitYToSegment)
-			{
-				return;
-			}
-			series.m_eLimitYToSegment = limit;
-			// The Y segment mode changes only how the line is drawn, so the series is marked dirty
-			// without touching the data.
-			series.MarkDirty(0u, null);
-		}
+            return natwq;
+        }
 
-		internal override void UpdatePointCountProperty()
-		{
-			SetValue(PointCountProperty, natwq);
-		}
 
-		internal override double uwnvv(double xMin, double xMax, float width)
-		{
-			// The start X is pinned one unit before the end X, whatever X range is passed in.
-			m_dRenderStartX = m_dRenderEndX - 1d;
-			return m_dRenderStartX;
-		}
 
-		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int uwnvl(int block)
-		{
-			if (lockedBlocks[block] == null)
-			{
-				return 0;
-			}
-			return lockedBlocks[block].GetLength(0);
-		}
+        /// <summary>
+        /// Gets a data point.
+        /// </summary>
+        /// <param name="index">Index of the data point.</param>
+        /// <returns>The data point.</returns>
+        public PointDouble2D GetPointAtIndex(int index)
+        {
+            return this[index];
+        }
 
-		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override double uwnvm(int block, int index)
-		{
-			return lockedBlocks[block][index, 1];
-		}
+        /// <summary>
+        /// Gets a certain data point.
+        /// </summary>
+        /// <param name="index">The index of the data point.</param>
+        
+        public PointDouble2D this[int index]
+        {
+            get
+            {
+                int blockIndex = nauar;
+                // The scan starts at the first block still holding data; its entry in
+                // naucj seeds the running index, and GetPointAtIndex walks forward from
+                // there.
+                int indexToBlockStart = naucj[blockIndex];
 
-		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override PointDouble2D uwnvp(int block, int index)
-		{
-			return new PointDouble2D(lockedBlocks[block][index, 0], lockedBlocks[block][index, 1]);
-		}
+                PointDouble2D retVal;
+                // A false result means index is at or beyond natwq, or the walk
+                // reached an empty block before covering it; both surface as
+                // IndexOutOfRangeException rather than a NaN point.
+                if (uwnvk(index, ref blockIndex, ref indexToBlockStart, out retVal) != true)
+                    throw new IndexOutOfRangeException(string.Format("Can't get point at index: {0}.", index));
 
-		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		internal override int GetBlockDataLength(double[,] data)
-		{
-			if (data == null)
-			{
-				return 0;
-			}
-			return data.GetLength(0);
-		}
+                return retVal;
+            }
 
-		internal override void CreateBlockStorage()
-		{
-			base.CreateBlockStorage();
-			lockedBlocks = new double[nauaq][,];
-		}
 
-		internal override double GetPointY(int index)
-		{
-			return GetPointAt(index).X;
-		}
+        }
 
-		internal override void uwnvq(double xMin, double xMax, int segment)
-		{
-			base.uwnvq(xMin, xMax, segment);
-			if (IsHighlighted())
-			{
-				if (m_mouseHighlight == Highlight.Blink)
-				{
-					return;
-				}
-				RenderHelper.ApplyHighlightColor(DefaultColors.Highlight);
-			}
-		}
+        /// <summary>
+        /// Updates the PointCountProperty after data has been added or removed.
+        /// </summary>
+        internal override void UpdatePointCountBindableProperty()
+        {             
+                this.SetValue(PointCountProperty, natwq);
+        }
 
-		internal override int uwnvu(double x, out int block, out int index)
-		{
-			block = nauar;
-			index = 0;
-			return 0;
-		}
+        internal override double uwnvv(double xAxisMin, double xAxisMax, float fAvailWidth)
+        {
+            // 1 point doesn't require decimation, so it's filtered out as earlier.
+            naubw = naubx - 1;
+            return naubw;
 
-		internal override float uwnvo(float totalWidth, float scale, float left, double firstX, double rangeMin, double rangeLength, float unused)
-		{
-			// Maps to device X in the range -1..1. For example, left=50, totalWidth=1000 and
-			// firstX equal to rangeMin give -1 + 2*0.05 = -0.9.
-			return -1f + (float)(2.0 * ((double)(left / totalWidth) + (firstX - rangeMin) / rangeLength * (double)scale));
-		}
+        }
 
-		public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
-		{
-			if (m_bIsDisposed)
-			{
-				throw new ObjectDisposedException("LiteFreeformLineSeries.GetMinMaxFromXRange", "GetMinMaxFromXRange called on disposed object.");
-			}
-			double min = double.MaxValue;
-			double max = double.MinValue;
-			int iNextBlock = 0;
-			int index = 0;
-			int i = 0;
-			while (i < natwq)
-			{
-				PointDouble2D point;
-				if (uwnvk(i, ref iNextBlock, ref index, out point))
-				{
-					double x = point.X;
-					if (xRangeMin <= x && x <= xRangeMax)
-					{
-						double y = point.Y;
-						if (!ignoreZeros || y != 0.0)
-						{
-							if (y > max)
-							{
-								max = y;
-							}
-							if (y < min)
-							{
-								min = y;
-							}
-						}
-					}
-				}
-				i++;
-			}
-			yMin = min;
-			yMax = max;
-			return true;
-		}
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal override int uwnvl(int blockIndex)
+        {
+            if (lockedBlocks[blockIndex] != null)
+                return lockedBlocks[blockIndex].GetLength(0);
+            else
+                return 0;
+        }
 
-		/// <summary>
-		/// Walks forward from the block and block start passed in, wrapping to block 0 at
-		/// m_iBlockCapacity. Callers that read rising indices reuse the updated block and
-		/// blockStart so each call resumes where the last one stopped. The index must not be lower
-		/// than blockStart.
-		/// </summary>
-		internal override bool uwnvk(int index, ref int block, ref int blockStart, out PointDouble2D point)
-		{
-			point = new PointDouble2D(double.NaN, double.NaN);
-			// Indices at or past the total count fail at once, without walking the blocks.
-			if (natwq <= index)
-			{
-				return false;
-			}
-			int currentBlock = block;
-			int length = GetBlockLength(currentBlock);
-			// An empty or null block ends the search. The point is then reported as not found and
-			// stays NaN.
-			while (0 < length)
-			{
-				if (index < blockStart + length)
-				{
-					block = currentBlock;
-					point = uwnvp(currentBlock, index - blockStart);
-					return true;
-				}
-				blockStart += length;
-				currentBlock++;
-				if (nauaq <= currentBlock)
-				{
-					currentBlock = 0;
-				}
-				length = GetBlockLength(currentBlock);
-			}
-			return false;
-		}
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal override double uwnvm(int blockIndex, int subindex)
+        {
+            return lockedBlocks[blockIndex][subindex, 1];
+        }
+        
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal override PointDouble2D uwnvp(int blockIndex, int subIndex)
+        {
+            return new PointDouble2D(lockedBlocks[blockIndex][subIndex, 0], lockedBlocks[blockIndex][subIndex, 1]);
+        }
 
-		internal override void CalculateTransform(double xMin, double xMax, bool reversed, out float offset, out float scale, bool unused)
-		{
-			// Points are sent to rendering as raw double blocks, not screen coordinates.
-			// FillRenderBuffers reads this flag.
-			m_bRenderFromCoordinates = false;
-			float widthRatio = m_graphArea.GraphWidth / m_graphArea.ViewportWidth;
-			scale = 2f / m_graphArea.ViewportWidth;
-			float left = m_graphArea.MarginLeft;
-			if (reversed)
-			{
-				left = m_graphArea.ViewportWidth - m_graphArea.MarginRight;
-				// For a reversed axis, the scale and width ratio are negated, and the origin moves
-				// to the right edge minus the right margin.
-				scale = 0f - scale;
-				widthRatio = 0f - widthRatio;
-			}
-			// The offset is anchored on the X of the first point in the first block, so that block
-			// must hold at least one point.
-			offset = uwnvo(m_graphArea.ViewportWidth, widthRatio, left, lockedBlocks[nauar][0, 0], xMin, xMax - xMin, 0f);
-			m_iRenderFirstIndex = 0;
-			// All points are always rendered, starting from index 0. No visible-range culling is
-			// done here.
-			m_iRenderCount = natwq;
-		}
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        internal override int uwnvy(double[,] data)
+        {
+            if (data == null)
+                return 0;
+            else
+                return data.GetLength(0);
+        }
 
-		internal void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
-		{
-			base.FillRenderBuffers(xMin, xMax, firstIndex, lastIndex, ref colors, ref values, ref points, ref valueBlocks, ref floatPointBlocks, ref doublePointBlocks, segment, reversed, renderData, highlighted, slot);
-			// Only one data path is kept per slot, so the renderer does not pick up stale buffers
-			// from the other mode.
-			if (m_bRenderFromCoordinates)
-			{
-				valueBlocks[slot] = null;
-				floatPointBlocks[slot] = null;
-				doublePointBlocks[slot] = null;
-			}
-			else
-			{
-				points[slot] = null;
-				valueBlocks[slot] = null;
-				floatPointBlocks[slot] = null;
-				// The live block array is handed over as it is, and the first block index tells
-				// the renderer where the ring starts.
-				doublePointBlocks[slot] = lockedBlocks;
-			}
-			renderData.FirstBlockIndices[slot] = nauar;
-			renderData.Offsets[slot, 0] = m_dRenderOffset;
-		}
+        internal override void CreateEmptyDataArray()
+        {
+            base.CreateEmptyDataArray();
+            // The array of sample blocks is recreated at the block capacity set by the base call,
+            // so the base call must run first.
+            lockedBlocks = new double[nauaq][,];
+        }
 
-		public override bool GetXMinMax(out double xMin, out double xMax)
-		{
-			if (0 < natwq)
-			{
-				// Cached statistics are returned when they are valid. Otherwise one full pass
-				// computes them and marks them valid.
-				if (nauck.StatDataValid)
-				{
-					xMin = nauck.XMin;
-					xMax = nauck.XMax;
-					return true;
-				}
-				if (0 < natwq)
-				{
-					int iNextBlock = nauar;
-					int index = 0;
-					PointDouble2D point;
-					uwnvk(0, ref iNextBlock, ref index, out point);
-					xMin = point.X;
-					xMax = point.X;
-					double yMin = point.Y;
-					double yMax = point.Y;
-					for (int i = 1; i < natwq; i++)
-					{
-						if (!uwnvk(i, ref iNextBlock, ref index, out point))
-						{
-							break;
-						}
-						if (point.X < xMin)
-						{
-							xMin = point.X;
-						}
-						else if (xMax < point.X)
-						{
-							xMax = point.X;
-						}
-						if (point.Y < yMin)
-						{
-							yMin = point.Y;
-						}
-						else if (yMax < point.Y)
-						{
-							yMax = point.Y;
-						}
-					}
-					nauck.XMin = xMin;
-					nauck.XMax = xMax;
-					// Visible Y is clamped to the Y axis minimum and maximum before it is stored.
-					if (yMin < m_axisY.m_dMinimum)
-					{
-						yMin = m_axisY.m_dMinimum;
-					}
-					if (m_axisY.m_dMaximum < yMax)
-					{
-						yMax = m_axisY.m_dMaximum;
-					}
-					nauck.VisibleYMin = yMin;
-					nauck.VisibleYMax = yMax;
-					nauck.StatDataValid = true;
-					return true;
-				}
-			}
-			xMin = (xMax = 0.0);
-			return false;
-		}
+        internal void RaiseOldDataDroppedEvent(double existingDataPointMinX, double droppedBeforeX)
+        {
+            // Handlers are invoked synchronously on the calling thread; with no subscribers no
+            // event args are allocated.
+            if (OldDataDropped != null)
+            {
+                var args = new OldDataDroppedLiteFreeFormLineSeriesEventArgs();
 
-		internal void OnOldDataDropped(double existingDataPointMinX, double droppedBeforeX)
-		{
-			// The event is copied to a local variable, so a handler removed between the check and
-			// the call does not cause a null invocation.
-			OldDataDroppedEventHandler oldDataDroppedEventHandler = this.OldDataDropped;
-			if (oldDataDroppedEventHandler != null)
-			{
-				oldDataDroppedEventHandler(this, new OldDataDroppedLiteFreeFormLineSeriesEventArgs
-				{
-					DroppedBeforeX = droppedBeforeX,
-					ExistingDataPointMinX = existingDataPointMinX,
-					Series = this
-				});
-			}
-		}
+                args.DroppedBeforeX = droppedBeforeX;
 
-		/// <summary>
-		/// Tries to solve y-coord at x-coord.
-		/// </summary>
-		/// <param name="x">X-coord to solve y-coord at.</param>
-		/// <param name="useDIP">Whether to use DIP for Y-coord unit of measurement.</param>
-		/// <returns></returns>
-		public LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
-		{
-			return SolveYCoordAtXCoordCore(x, -1, useDIP);
-		}
+                args.ExistingDataPointMinX = existingDataPointMinX;
 
-		/// <summary>
-		/// Tries to solve y-value at x-value.
-		/// </summary>
-		/// <param name="x">X-value to solve y-value at.</param>
-		/// <returns></returns>
-		public override LineSeriesValueSolveResult SolveYValueAtXValue(double x)
-		{
-			if (m_bIsDisposed)
-			{
-				throw new ObjectDisposedException("LiteFreeformLineSeries.SolveYValueAtXValue", "SolveYValueAtXValue called on disposed object.");
-			}
-			LineSeriesValueSolveResult result = default(LineSeriesValueSolveResult);
-			result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
-			result.NearestX = double.NaN;
-			if (m_axisX == null || natwq < 1)
-			{
-				return result;
-			}
-			// The data lock is held for the whole lookup, so blocks cannot be swapped or dropped
-			// while they are being read.
-			lock (m_dataLock)
-			{
-				if (m_bCustomDataMode)
-				{
-					throw new Exception("not implemented!: " + m_strDataModeName);
-				}
-				// X values before the first stored point or after the last stored point give
-				// NoPointsFound.
-				if (x < lockedBlocks[nauar][0, 0])
-				{
-					return result;
-				}
-				// The block storage is a ring. For example, first block 6, count 3 and capacity 8
-				// give 8, which wraps to 0.
-				int lastBlock = nauar + m_iBlockCount - 1;
-				if (nauaq <= lastBlock)
-				{
-					lastBlock -= nauaq;
-				}
-				if (lockedBlocks[lastBlock][lockedBlocks[lastBlock].GetLength(0) - 1, 0] < x)
-				{
-					return result;
-				}
-				// In this series, the lookup always yields index 0 in the first block.
-				int index = uwnvu(x, out int block, out int blockIndex);
-				if (index < 0)
-				{
-					return result;
-				}
-				PointDouble2D point = uwnvp(block, blockIndex);
-				// An exact X match returns that point's Y without interpolating.
-				if (point.X == x)
-				{
-					result.SolveStatus = LineSeriesSolveStatus.OK;
-					result.NearestX = point.X;
-					result.NearestDataPointIndex = index;
-					result.YMin = (result.YMax = point.Y);
-					return result;
-				}
-				if (index + 1 < natwq)
-				{
-					PointDouble2D nextPoint = GetPointAt(index + 1);
-					// A NaN X in the next point is treated as a gap. The current Y is held, with
-					// no interpolation across it.
-					if (double.IsNaN(nextPoint.X))
-					{
-						result.SolveStatus = LineSeriesSolveStatus.OK;
-						result.NearestX = x;
-						result.NearestDataPointIndex = index;
-						result.YMin = (result.YMax = point.Y);
-						return result;
-					}
-					double dx = nextPoint.X - point.X;
-					double dy = nextPoint.Y - point.Y;
-					result.NearestX = x;
-					// The reported index is whichever of the two neighbours lies closer in X. Ties
-					// go to the later one.
-					if (Math.Abs(point.X - x) < Math.Abs(nextPoint.X - x))
-					{
-						result.NearestDataPointIndex = index;
-					}
-					else
-					{
-						result.NearestDataPointIndex = index + 1;
-					}
-					// Linear interpolation: between (0,0) and (2,4), x=1 gives 0 + 1*4/2 = 2.
-					result.YMin = (result.YMax = point.Y + (x - point.X) * dy / dx);
-					result.SolveStatus = LineSeriesSolveStatus.OK;
-				}
-				else
-				{
-					// With no next point, the last point's own value is returned.
-					result.SolveStatus = LineSeriesSolveStatus.OK;
-					result.NearestX = point.X;
-					result.NearestDataPointIndex = index;
-					result.YMin = (result.YMax = point.Y);
-				}
-			}
-			return result;
-		}
+                args.Series = this;
 
-		public override bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
-		{
-			int iNextBlock = nauar;
-			int index = naucj[iNextBlock];
-			double nearestDistance = double.MaxValue;
-			nearestSampleXValue = (nearestSampleYValue = double.NaN);
-			nearestIndex = -1;
-			for (int i = 0; i < natwq; i++)
-			{
-				PointDouble2D point;
-				if (!uwnvk(i, ref iNextBlock, ref index, out point))
-				{
-					break;
-				}
-				// Squared distance is enough for comparing points, so no square root is taken. X
-				// and Y are weighted in their raw value units.
-				double distance = (point.X - xValue) * (point.X - xValue) + (point.Y - yValue) * (point.Y - yValue);
-				if (distance < nearestDistance)
-				{
-					nearestDistance = distance;
-					nearestSampleXValue = point.X;
-					nearestSampleYValue = point.Y;
-					nearestIndex = i;
-				}
-			}
-			// The result is false only when no point could be read, for example when the series is
-			// empty.
-			return 0 <= nearestIndex;
-		}
+                OldDataDropped(this, args);
 
-		/// <summary>
-		/// IsPositionOver.
-		/// </summary>
-		/// <param name="x"></param>
-		/// <param name="y"></param>
-		/// <param name="useDIP"></param>
-		/// <returns></returns>
-		public override bool IsPositionOver(int x, int y, bool useDIP = true)
-		{
-			if (m_bIsDisposed)
-			{
-				throw new ObjectDisposedException("LiteFreeformLineSeries.IsPositionOver", "IsPositionOver called on disposed object.");
-			}
-			if (useDIP)
-			{
-				y = (int)DpiHelper.DipToPx((float)y, useVerticalDpi: false);
-			}
-			if (m_graphArea != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < natwq)
-			{
-				int iNextBlock = nauar;
-				int index = 0;
-				m_axisY.CoordToValue(y, out var value2, useDIP);
-				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-				PointFloat mousePoint = RenderHelper.RoundToPixels(m_graphArea.m_viewXY.ValueToCoordinate(value, value2, top, height, m_axisX, m_axisY));
-				m_axisX.CoordToValuePx(0, out var xAtStart, false);
-				m_axisX.CoordToValuePx((int)m_dLineWidth + 2, out var xAtLineWidth, false);
-				// The tolerance is the line width plus 2 pixels, converted to X value units. It is
-				// made positive so that reversed axes work too.
-				double xTolerance = xAtLineWidth - xAtStart;
-				if (xTolerance < 0.0)
-				{
-					xTolerance = 0.0 - xTolerance;
-				}
-				m_axisY.CoordToValue(0f, out var yAtStart);
-				m_axisY.CoordToValue((float)((int)m_dLineWidth + 2), out var yAtLineWidth);
-				// The same pixel tolerance is converted to Y value units.
-				double yTolerance = yAtLineWidth - yAtStart;
-				if (yTolerance < 0.0)
-				{
-					yTolerance = 0.0 - yTolerance;
-				}
-				if (uwnvk(0, ref iNextBlock, ref index, out var previous))
-				{
-					// The Y offset of the series is added, so hit testing matches the shifted line
-					// that is drawn.
-					PointFloat previousCoord = m_graphArea.m_viewXY.ValueToCoordinate(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
-					bool previousCoordValid = true;
-					double minX = previous.X;
-					double minY = previous.Y;
-					for (int i = 1; i < natwq; i++)
-					{
-						uwnvk(i, ref iNextBlock, ref index, out var current);
-						if (!previousCoordValid)
-						{
-							// The screen coordinate of the previous point is computed again only
-							// when the last iteration did not already produce it. This avoids a
-							// conversion per segment.
-							previousCoord = m_graphArea.m_viewXY.ValueToCoordinate(previous.X, previous.Y + m_dOffset, top, height, m_axisX, m_axisY);
-						}
-						previousCoordValid = false;
-						double maxX = current.X;
-						double maxY = current.Y;
-						if (maxX < minX)
-						{
-							ValueUtils.Swap(ref minX, ref maxX);
-						}
-						// A cheap bounding-box check in value space, widened by the tolerance,
-						// filters segments before the exact pixel distance test.
-						if (minX - xTolerance <= value && value <= maxX + xTolerance)
-						{
-							if (maxY < minY)
-							{
-								ValueUtils.Swap(ref minY, ref maxY);
-							}
-							if (minY - yTolerance + m_dOffset <= value2 && value2 <= maxY + yTolerance + m_dOffset)
-							{
-								PointFloat currentCoord = m_graphArea.m_viewXY.ValueToCoordinate(current.X, current.Y + m_dOffset, top, height, m_axisX, m_axisY);
-								// The position is over the line when it lies within half the line
-								// width of the segment, measured in rounded pixels.
-								if (MathRoutines.PointDistanceFromLineSegment(RenderHelper.RoundToPixels(previousCoord), RenderHelper.RoundToPixels(currentCoord), mousePoint) < m_dLineWidth / 2.0)
-								{
-									return true;
-								}
-								previousCoord = currentCoord;
-								previousCoordValid = true;
-							}
-						}
-						// The current point becomes the start of the next segment, and its
-						// unswapped values are restored for the next bounding box.
-						minX = current.X;
-						minY = current.Y;
-						previous = current;
-					}
-				}
-			}
-			return false;
-		}
+            }
+                
+        }
 
-		private void ApplyPointCountLimit()
-		{
-			// The drop count is the overshoot: with 12000 points and a limit of 10000, 2000 old
-			// points are requested for removal. Because data is stored in whole blocks, more
-			// points than the limit may remain.
-			DropOldData(double.NaN, natwq - m_iPointCountLimit, true);
-		}
+        internal override double uwnvw(int index)
+        {
+            return GetPoint(index).m_X;
+        }
 
-		PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat mousePosition, ElvaRo.WinForms.Charting.DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat nearestCoord, out float distance)
-		{
-			distance = float.MaxValue;
-			if (m_bEnableCursorTracking && m_bVisible && natwq >= 1)
-			{
-				// A position outside every X graph segment yields a NaN point and a NaN
-				// coordinate.
-				int segmentIndex = m_axisX.GetGraphSegmentIndex(mousePosition.X);
-				if (segmentIndex < 0)
-				{
-					nearestCoord = new PointFloat(float.NaN, float.NaN);
-					return new PointDouble2D(double.NaN, double.NaN);
-				}
-				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-				// Y limiting is applied when either the segment limit mode or the stack segment
-				// flag asks for it.
-				bool limitY = m_eLimitYToSegment != LimitYToSegment.None || m_bLimitYToStackSegment;
-				ViewXY view = m_ownerNode as ViewXY;
-				float nearestDistance = float.MaxValue;
-				PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
-				PointFloat resultCoord = new PointFloat(float.NaN, float.NaN);
-				// In snap mode, only actual data points are candidates, compared by screen
-				// distance. Otherwise, the nearest position along each line segment is used.
-				if (cursor.m_bSnapToNearestDataPoint)
-				{
-					int pointIndex = 0;
-					int block = nauar;
-					int blockStart = naucj[pointIndex];
-					while (uwnvk(pointIndex, ref block, ref blockStart, out var point))
-					{
-						PointFloat pointCoord = view.ValueToCoordinate(point.X, point.Y, top, height, m_axisX, m_axisY);
-						float pointDistance = MathRoutines.DistanceOfPoints(pointCoord, mousePosition);
-						if (pointDistance < nearestDistance)
-						{
-							nearestDistance = pointDistance;
-							result = point;
-							resultCoord = pointCoord;
-						}
-						pointIndex++;
-					}
-				}
-				else
-				{
-					AxisSegmentArea area = m_axisX.GetSegmentArea((int)mousePosition.X, (int)mousePosition.Y, segmentIndex, pbFullX: false);
-					if (area == null || natwq < 1)
-					{
-						nearestCoord = new PointFloat(float.NaN, float.NaN);
-						return new PointDouble2D(double.NaN, double.NaN);
-					}
-					int block = nauar;
-					int blockStart = naucj[block];
-					int lastIndex = natwq - 1;
-					if (uwnvk(0, ref block, ref blockStart, out var first))
-					{
-						double pdXValue = first.X;
-						double pdYValue = first.Y;
-						// Each consecutive pair of points forms one segment that is tested against
-						// the mouse position.
-						for (int j = 1; j <= lastIndex; j++)
-						{
-							if (!uwnvk(j, ref block, ref blockStart, out var current))
-							{
-								break;
-							}
-							double currentX = current.X;
-							double currentY = current.Y;
-							UpdateNearestOnSegment(mousePosition, ref nearestDistance, ref resultCoord, ref result, pdXValue, pdYValue, currentX, currentY, area, useYLimiting: limitY, out var _, useSnapX: false);
-							pdXValue = currentX;
-							pdYValue = currentY;
-						}
-					}
-				}
-				nearestCoord = resultCoord;
-				return result;
-			}
-			nearestCoord = new PointFloat(float.NaN, float.NaN);
-			return new PointDouble2D(double.NaN, double.NaN);
-		}
-	}
+        internal override void uwnvq(double axisMin, double axisMax, int renderBlockLastIndex)
+        {
+            base.uwnvq(axisMin, axisMax, renderBlockLastIndex);
+        }
+
+        internal override int uwnvu(double x, out int blockIndex, out int indexAtBlock)
+        {
+            // This always reports index 0 in the first block with data, so callers that depend on
+            // it (SolveYValueAtXValue) treat the first point as the point below or at x.
+            blockIndex = nauar;
+            indexAtBlock = 0;
+            return 0;
+        }
+
+        internal override float uwnvo(float clientWidth, float relativeWidth, float xEdge, double axisValue, double axisMin, double axisRange, float xFactor)
+        {
+            // Maps an axis value to normalized device X in the range -1..1; for xEdge 0,
+            // clientWidth 100, relativeWidth 1 and a value at mid-axis, the result is -1 + 2*0.5 =
+            // 0.
+            return -1 + (float)(2 * (xEdge / clientWidth + ((axisValue - axisMin) / axisRange) * ((double)relativeWidth)));
+        }
+
+        /// <summary>
+        /// This method returns min/max values of points which are in the region of interest defined by xMin and xMax.
+        /// </summary>
+        /// <param name="yMin">Y min</param>
+        /// <param name="yMax">Y max</param>
+        /// <param name="xRangeMin">Min x defining the region of interest</param>
+        /// <param name="xRangeMax">Max x defining the region of interest</param>
+        /// <param name="ignoreZeros">Ignore points of which Y position are zero</param>
+        /// <returns>True if operation was successfull</returns>
+        public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
+        {
+
+            if (m_bDisposeCompleted)
+            {
+                throw new ObjectDisposedException("LiteFreeformLineSeries",
+                    "Calling GetMinMaxFromXRange() on disposed item.");
+            }
+
+            double retValMin = double.MaxValue;
+            // Double.MinValue is the most negative double, so any finite Y raises the maximum.
+            double retValMax = Double.MinValue;
+            int blockIndex = 0;
+            int indexToBlockStart = 0;
+
+            // The scan covers every point because freeform X values need not be sorted, so no
+            // binary search over X is possible.
+            for (int i = 0; i < natwq; i++)
+            {
+                PointDouble2D d;
+                if (uwnvk(i, ref blockIndex, ref indexToBlockStart, out d) == true)
+                {
+                    double aX = d.m_X;
+
+                    if (xRangeMin <= aX && aX <= xRangeMax)
+                    {
+                        double y = d.m_Y;
+                        // With ignoreZeros, Y exactly 0 is skipped; NaN fails both comparisons and
+                        // is never taken as min or max.
+                        if ((ignoreZeros == false) || (y != 0))
+                        {
+                            if (retValMax < y)
+                                retValMax = y;
+                            if (y < retValMin)
+                                retValMin = y;
+                        }
+                    }
+
+                }
+
+            }
+
+            // When no point falls in the range, yMin stays double.MaxValue and yMax
+            // double.MinValue, yet the method still returns true.
+            yMin = retValMin;
+            yMax = retValMax;
+
+            return true;
+        }
+
+
+        internal override bool uwnvk(int index, ref int startBlockIndex, ref int indexToBlockStart, out PointDouble2D value)
+        {
+            value = new PointDouble2D(double.NaN, double.NaN);
+            // An index at or above the live point count is rejected before any block is read, so
+            // value stays (NaN, NaN) and the caller sees false.
+            if (natwq <= index)
+                return false;
+            // Blocks form a ring of nauaq slots, so the walk starts at the caller's
+            // block and wraps to slot 0 at the end.
+            int blockIndex = startBlockIndex;
+            int blockLength = uwnvl(blockIndex);
+            while (blockLength > 0)
+            {
+                // indexToBlockStart is the global index of the current block's first point; with a
+                // block starting at 100 and holding 50 points, index 120 maps to subindex 20 of
+                // this block.
+                if (index < indexToBlockStart + blockLength)
+                {
+                    // Writing back the block and its start index lets a caller walking ascending
+                    // indexes resume here instead of rescanning from the first block, which keeps
+                    // sequential loops linear.
+                    startBlockIndex = blockIndex;
+                    value = uwnvp(blockIndex, index - indexToBlockStart);
+                    return true;
+                }
+                // The running start index only moves forward, so a caller reusing the ref values
+                // must ask for indexes in ascending order; a smaller index after a larger one is
+                // never found again.
+                indexToBlockStart += blockLength;
+                blockIndex++;
+                if (blockIndex >= nauaq)
+                    blockIndex = 0;
+                // An empty or null block has length 0 and ends the loop, so a gap in the ring
+                // stops the search and the method returns false.
+                blockLength = uwnvl(blockIndex);
+            }
+
+            return false;
+        }
+
+        internal override void inhxw(double xAxisMin, double xAxisMax, bool xReversed, bool gdi, out float xOffset, out float xFactor)
+        {
+            nauch = false;
+
+            // graphWidth is the graph width as a fraction of the client width, later scaled into
+            // the -1..1 device range by CalculateXOffsetNonPacked.
+            float graphWidth = (m_Chart.lmtct - m_Chart.lmtkp - m_Chart.lmtkr) / m_Chart.lmtct;
+            xFactor = 2.0f / ((float)m_Chart.lmtct);
+            float xEdge = m_Chart.lmtkp;
+
+            // With a reversed axis the offset is measured from the right margin and factor and
+            // width are negated so X grows leftward.
+            if (xReversed == true)
+            {
+                xEdge = m_Chart.lmtct - m_Chart.lmtkr;
+                xFactor = -xFactor;
+                graphWidth = -graphWidth;
+            }
+
+
+            // The offset is anchored at the X of the first stored point; this reads block
+            // nauar directly, so that block must hold at least one point
+            // when rendering.
+            xOffset = uwnvo(m_Chart.lmtct, graphWidth, xEdge, lockedBlocks[nauar][0, 0], xAxisMin, xAxisMax - xAxisMin, 0);
+
+
+            // Every point is rendered from index 0, consistent with UpdatePointsPerPixel disabling
+            // packing.
+            nauay = 0; // No downsampling for this Lite series
+            nauaz = natwq;
+
+
+        }
+
+        internal override void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref RenderingDefinitions.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks, ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex)
+        {
+            base.RefreshRenderingData(minimum, maximum, sweepPageIndex, sweepPageCount, ref aColors, ref aaOffsetAndFactor, ref aaResampledDoubleData, ref aaaSeriesOrigDataFloatSampleBlocks, ref aaaSeriesOrigDataFloatPointBlocks, ref aaaSeriesOrigDataDoublePointBlocks, availableWidth, xReversed, properties, isGdi, seriesIndex);
+
+            // When data is unpacked the renderer receives the raw double point blocks directly,
+            // and the other buffers are cleared so only one source is used for this series.
+            if (nauch)
+            {
+                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = null;
+                aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
+                aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = null;
+            }
+            else
+            {
+                aaResampledDoubleData[seriesIndex] = null;
+                aaaSeriesOrigDataFloatSampleBlocks[seriesIndex] = null;
+                aaaSeriesOrigDataFloatPointBlocks[seriesIndex] = null;
+                // The renderer gets the live block array itself, so block contents must not change
+                // while a frame is being built from it.
+                aaaSeriesOrigDataDoublePointBlocks[seriesIndex] = this.lockedBlocks;
+            }
+
+            // The renderer needs the ring start block to read the blocks in order.
+            properties.AllStartIndex[seriesIndex] = nauar;
+            properties.AxisFactor[seriesIndex, 0] = nauce;
+        }
+
+        /// <summary>
+        /// Gets the minimum and maximum values of all points.
+        /// </summary>
+        /// <param name="xMin">Output variable for minimum X axis value</param>
+        /// <param name="xMax">Output variable for maximum X axis value</param>
+        /// <returns>True if operation was successful.</returns>
+        public override bool GetXMinMax(out double xMin, out double xMax)
+        {
+
+            if (natwq > 0)
+            {
+                // Cached min/max is reused until something marks the statistics invalid; the first
+                // call after a change scans all points.
+                if (nauck.StatDataValid == false)
+                {
+                    if (natwq > 0)
+                    {
+                        int startBlockIndex = nauar;
+                        int indexToBlockStart = 0;
+
+                        PointDouble2D firstPoint;
+                        uwnvk(0, ref startBlockIndex, ref indexToBlockStart, out firstPoint);
+
+                        xMin = firstPoint.m_X;
+                        xMax = firstPoint.m_X;
+                        double yMin = firstPoint.m_Y;
+                        double yMax = firstPoint.m_Y;
+
+                        for (int i = 1; i < natwq; i++)
+                        {
+                            PointDouble2D info;
+                            bool valid = uwnvk(i, ref startBlockIndex, ref indexToBlockStart, out info);
+                            if (!valid)
+                            {
+                                break;
+                            }
+
+                            // The else-if is valid because xMin and xMax both start at the first
+                            // point, so a value cannot be both a new minimum and a new maximum.
+                            if (info.m_X < xMin)
+                            {
+                                xMin = info.m_X;
+                            }
+                            else if (xMax < info.m_X)
+                            {
+                                xMax = info.m_X;
+                            }
+
+                            if (info.m_Y < yMin)
+                                yMin = info.m_Y;
+                            else if (info.m_Y > yMax)
+                                yMax = info.m_Y;
+                        }
+
+                        nauck.XMin = xMin;
+                        nauck.XMax = xMax;
+                        // The cached Y range is clamped to the Y axis range, so it describes the
+                        // visible part only; the X range is not clamped.
+                        if (yMin < m_axisY.m_dMinimum)
+                            yMin = m_axisY.m_dMinimum;
+                        if (m_axisY.m_dMaximum < yMax)
+                            yMax = m_axisY.m_dMaximum;
+                        nauck.VisibleYMin = yMin;
+                        nauck.VisibleYMax = yMax;
+                        nauck.StatDataValid = true;
+
+
+                        return true;
+                    }
+                }
+                else
+                {
+                    xMin = nauck.XMin;
+                    xMax = nauck.XMax;
+
+                    return true;
+                }
+            }
+            // With no points, or when the statistics are invalid yet the count check fails, both
+            // outputs are 0 and false is returned.
+            xMin = 0;
+            xMax = 0;
+            return false;
+
+        }
+
+
+
+        /// <summary>
+        /// Calculates the Y coordinate of the position where X coordinate equals parameter x.
+        /// </summary>
+        /// <param name="x">The X coordinate of the position.</param>
+        /// <param name="useDIP">Whether to use device-independent pixels. If true, the x must also be in device-independent pixels. Coordinate system's origin (0, 0) is at the top-left corner of the client area.</param>
+        public ElvaRo.WinForms.Charting.LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
+        {
+            // -1 passes no explicit sweep page or index preference to the shared solver.
+            return inhwv(x, -1, useDIP);
+        }
+
+        /// <summary>
+        /// Calculates the Y value of the position where the X value equals parameter x.
+        /// </summary>
+        /// <param name="x">The X value of the position.</param>
+        /// <exception cref="System.ObjectDisposedException">When this resource has already been disposed.</exception>
+        public override ElvaRo.WinForms.Charting.LineSeriesValueSolveResult SolveYValueAtXValue(double x)
+        {
+            if (m_bDisposeCompleted)
+            {
+                throw new ObjectDisposedException("LiteFreeformLineSeries",
+                    "Calling SolveYValueAtXValue() on disposed item.");
+            }
+
+            ElvaRo.WinForms.Charting.LineSeriesValueSolveResult solveResult = new ElvaRo.WinForms.Charting.LineSeriesValueSolveResult();
+
+            solveResult.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
+            solveResult.NearestX = Double.NaN;
+
+            if (m_axisX == null)
+                return solveResult;
+
+            // NoPointsFound with NearestX NaN is the result for every early exit.
+            if (natwq < 1)
+                return solveResult;
+
+            lock (m_lockPointsChanged)
+            {
+                // Reading while another thread is replacing blocks could index stale arrays, so a
+                // call during modification throws instead of returning partial data.
+                if (nauby == true)
+                {
+                    throw new Exception("SolveYValueAtXValue during data point modify is forbidden for LiteFreeformLineSeries. Last called at: " + nauct);
+                }
+
+                // X below the first stored point's X is outside the data; this compares only the
+                // first point and assumes X grows with index.
+                if (x < lockedBlocks[nauar][0, 0])
+                    return solveResult;
+
+                // The last block in use is start + count - 1, wrapped round the ring; with
+                // capacity 8, start 6 and 3 blocks, it is 8 - 8 = 0.
+                int blockIndex = nauar + nauat - 1;
+                if (nauaq <= blockIndex)
+                    blockIndex -= nauaq;
+
+                // X beyond the last stored point's X is likewise outside the data.
+                if (lockedBlocks[blockIndex][(lockedBlocks[blockIndex]).GetLength(0) - 1, 0] < x)
+                    return solveResult;
+
+                // Find closest point index.
+                int blockIndexAtCoord;
+                int indexOfCoord;
+                int nIndex = uwnvu(x, out blockIndexAtCoord, out indexOfCoord);
+                if (nIndex < 0)
+                {
+                    return solveResult;
+                }
+
+                PointDouble2D pointBelow = uwnvp(blockIndexAtCoord, indexOfCoord);
+
+                // Point is exactly over a line start point?
+                if (pointBelow.m_X == x)
+                {
+                    solveResult.SolveStatus = LineSeriesSolveStatus.OK;
+                    solveResult.NearestX = pointBelow.m_X;
+                    solveResult.NearestDataPointIndex = nIndex;
+                    solveResult.YMin = solveResult.YMax = pointBelow.m_Y;
+                    return solveResult;
+                }
+
+
+                if (nIndex + 1 < natwq)
+                {
+
+                        PointDouble2D pointAbove = GetPoint(nIndex + 1);
+                        // A NaN X in the next point marks a line break, so the value is held at
+                        // the point below instead of interpolating across the gap.
+                        if (double.IsNaN(pointAbove.m_X))
+                        {
+                            solveResult.SolveStatus = LineSeriesSolveStatus.OK;
+                            solveResult.NearestX = x;
+                            solveResult.NearestDataPointIndex = nIndex;
+                            solveResult.YMin = solveResult.YMax = pointBelow.m_Y;
+                            return solveResult;
+                        }
+                        else
+                        {
+
+
+                            double dValueDeltaX = pointAbove.m_X - pointBelow.m_X;
+                            double dValueDeltaY = pointAbove.m_Y - pointBelow.m_Y;
+
+                            solveResult.NearestX = x;
+
+
+                            // These measure X distance despite their names; the nearer of the two
+                            // neighbours by X becomes NearestDataPointIndex, with ties going to
+                            // the upper point.
+                            double dDeltaY_below = Math.Abs(pointBelow.m_X - x);
+                            double dDeltaY_above = Math.Abs(pointAbove.m_X - x);
+
+                            if (dDeltaY_below < dDeltaY_above)
+                            {
+                                solveResult.NearestDataPointIndex = nIndex;
+                            }
+                            else
+                            {
+                                solveResult.NearestDataPointIndex = nIndex + 1;
+                            }
+
+                            // Linear interpolation between neighbours; for (0,10) and (4,30) at x
+                            // = 1 it gives 10 + 1/4 * 20 = 15.
+                            solveResult.YMin = solveResult.YMax = pointBelow.m_Y + (x - pointBelow.m_X) / dValueDeltaX * dValueDeltaY;
+
+                            solveResult.SolveStatus = LineSeriesSolveStatus.OK;
+                            return solveResult;
+                        }
+                }
+                else
+                {
+                    // At the last point there is no segment to interpolate, so its own Y is
+                    // returned.
+                    solveResult.SolveStatus = LineSeriesSolveStatus.OK;
+                    solveResult.NearestX = pointBelow.m_X;
+                    solveResult.NearestDataPointIndex = nIndex;
+                    solveResult.YMin = solveResult.YMax = pointBelow.m_Y;
+                    return solveResult;
+                }
+            }
+
+
+        }
+
+        /// <summary>
+        /// Finds the nearest data point from the series according to the given X and Y value. Brute force.
+        /// </summary>
+        /// <param name="xValue">X value of the target data point.</param>
+        /// <param name="yValue">Y value of the target data point.</param>
+        /// <param name="nearestSampleXValue">If a data is found, the x value of the data will be returned here.</param>
+        /// <param name="nearestSampleYValue">If a data is found, the y value of the data will be returned here.</param>
+        /// <param name="nearestIndex">If a data is found, the index of the data will be returned here.</param>
+        /// <returns>True if a data point is found.</returns>
+        public override bool SolveNearestSampleByValue(double xValue, double yValue, out double nearestSampleXValue, out double nearestSampleYValue, out int nearestIndex)
+        {
+            int blockIndex = nauar;
+            int indexToBlockStart = naucj[blockIndex];
+            double shortestDistance = double.MaxValue;
+            nearestSampleXValue = nearestSampleYValue = double.NaN;
+            nearestIndex = -1;
+
+            // Distance is compared squared in data units, so X and Y scales mix directly and no
+            // square root is needed to rank points; ties keep the earlier index.
+            for (int i = 0; i < natwq; i++)
+            {
+                PointDouble2D d;
+                if (uwnvk(i, ref blockIndex, ref indexToBlockStart, out d) != true)
+                    break;
+
+                var distance = (d.m_X - xValue) * (d.m_X - xValue) + (d.m_Y - yValue) * (d.m_Y - yValue);
+
+                if (distance < shortestDistance)
+                {
+                    shortestDistance = distance;
+                    nearestSampleXValue = d.m_X;
+                    nearestSampleYValue = d.m_Y;
+                    nearestIndex = i;
+                }
+            }
+            // -1 is left only when no point could be read, giving false with NaN outputs.
+            return nearestIndex >= 0;
+        }
+
+        /// <summary>
+        /// Tells if the coordinate x, y is over this LineSeries.
+        /// </summary>
+        /// <param name="x">The x-coordinate telling the position.</param>
+        /// <param name="y">The y-coordinate telling the position.</param>
+        /// <param name="useDIP">Use device-independent pixels. If true, the x and y must also be in device-independent pixels. Coordinate system's origin (0, 0) is at the top-left corner of the client area.</param>
+        /// <returns>True, if the coordinate tells that the line is over, otherwise false.</returns>
+        public override bool IsPositionOver(int x, int y, bool useDIP = true)
+        {
+
+            if (m_bDisposeCompleted)
+            {
+                throw new ObjectDisposedException("BlockSeriesBase",
+                    "Calling IsPositionOver() on disposed item.");
+            }
+
+            // Y is converted to pixels here but X only after CoordToValue, which takes the DIP
+            // flag itself.
+            if (useDIP)
+                y = (int)DpiHelper.DipToPx(y, false);
+            double xValue;
+
+            if (m_Chart != null && m_axisX != null && m_axisY != null)
+            {
+                if (m_axisX.CoordToValue(x, out xValue, false, useDIP) == false)
+                    return false;
+
+                // At least two points are needed to form a segment to test.
+                if (natwq <= 1)
+                    return false;
+
+                // The hit tolerance is half the line width in pixels, measured from the segment.
+                double lineWidth = m_dLineWidth / 2.0;
+
+                if (useDIP)
+                    x = (int)DpiHelper.DipToPx(x, true);
+
+                float graphSegmentTop;
+                float graphSegmentHeight;
+
+                m_axisY.GetGraphSegmentTopAndHeight(out graphSegmentTop, out graphSegmentHeight);
+
+                int blockIndex = nauar;
+                int indexToBlockStart = 0;
+
+                double yValue;
+                m_axisY.CoordToValue(y, out yValue, useDIP);
+
+                // Convert test point to internal coordinates.
+                PointFloat pFloatInternal = CommonInternalExtension.ToPointFloat(m_Chart.m_viewXY.LocationToValueCoord(xValue, yValue, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY));
+
+                // Create rect for boundary check (value space).
+                double vMinX, vMinY, vMaxX, vMaxY;
+                m_axisX.CoordToValuePx(0, out vMinX, false);
+                // vDX and vDY are the line width plus 2 pixels expressed in axis units, used as a
+                // cheap value-space margin before the exact pixel test; abs covers reversed axes.
+                m_axisX.CoordToValuePx((int)m_dLineWidth + 2, out vMaxX, false);
+                double vDX = vMaxX - vMinX;
+                if (vDX < 0)
+                    vDX = -vDX;
+
+                m_axisY.CoordToValue(0, out vMinY);
+                m_axisY.CoordToValue((float)((int)m_dLineWidth + 2), out vMaxY);
+                double vDY = vMaxY - vMinY;
+                if (vDY < 0)
+                    vDY = -vDY;
+
+                PointDouble2D dataPoint;
+
+
+
+                if (uwnvk(0, ref blockIndex, ref indexToBlockStart, out dataPoint))
+                {
+                    var offs = m_dOffset;
+                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal1 = m_Chart.m_viewXY.LocationToValueCoord(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                    ElvaRo.RenderingDefinitions.PointFloat pFloatInternal2;
+                    bool bNotInView = true;
+
+                    // This will check if the first and second point make an edge that crosses the
+                    // vale space boundary.
+                    double prevX = dataPoint.m_X;
+                    double prevY = dataPoint.m_Y;
+
+                    for (int i = 1; i < natwq; i++)
+                    {
+                        PointDouble2D data;
+                        uwnvk(i, ref blockIndex, ref indexToBlockStart, out data);
+                        // After a rejected segment the start point's screen position is stale, so
+                        // it is recomputed from dataPoint; after a tested segment pFloatInternal2
+                        // is already carried over.
+                        if (bNotInView == false)
+                        {
+                            pFloatInternal1 = m_Chart.m_viewXY.LocationToValueCoord(dataPoint.m_X, dataPoint.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+                        }
+                        bNotInView = false;
+
+                        // Check if this line segment is really worth checking.
+                        // "Reverse" order ok as prevX/prevY has been calculated.
+                        {
+                            var currentX = data.m_X;
+                            var currentY = data.m_Y;
+
+                            // Convert order if wrong.
+                            if (currentX < prevX)
+                                ElvaRo.RenderingEngine.Tools.Swap(ref prevX, ref currentX);
+
+                            if (!(prevX - vDX <= xValue && xValue <= currentX + vDX))
+                            {
+                                prevX = data.m_X;
+                                prevY = data.m_Y;
+                                dataPoint = data;
+                                continue;
+                            }
+
+
+                            // Convert order if wrong.
+                            if (currentY < prevY)
+                                ElvaRo.RenderingEngine.Tools.Swap(ref prevY, ref currentY);
+
+                            // Y bounds include the series offset m_dOffset, matching how points
+                            // are shifted when converted to screen coordinates.
+                            if (!(prevY - vDY + offs <= yValue && yValue <= currentY + vDY + offs))
+                            {
+                                prevX = data.m_X;
+                                prevY = data.m_Y;
+                                dataPoint = data;
+                                continue;
+                            }
+                        }
+
+                        pFloatInternal2 = m_Chart.m_viewXY.LocationToValueCoord(data.m_X, data.m_Y + offs, graphSegmentTop, graphSegmentHeight, m_axisX, m_axisY);
+
+                        // The exact test runs in unscaled pixel space, the same space the test
+                        // point was converted to.
+                        if (MathRoutines.PointDistanceFromLineSegment(CommonInternalExtension.ToPointFloat(pFloatInternal1), CommonInternalExtension.ToPointFloat(pFloatInternal2), pFloatInternal) < lineWidth)
+                            return true;
+
+                        pFloatInternal1 = pFloatInternal2;
+                        bNotInView = true;
+                        prevX = data.m_X;
+                        prevY = data.m_Y;
+                        dataPoint = data;
+
+                    }
+                }
+
+            }
+            return false;
+
+        }
+
+        #endregion
+
+        internal static void PointsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
+            var newData = (double[][,])e.NewValue;
+
+            // Skip if we are setting the internal property.
+            if (series.lockedBlocks == newData)
+                return;
+
+            series.SetLockedBlocks(newData, false);
+            if (newData != null)
+            {
+                // The cached X range is taken from the first point of the first block and the last
+                // point of the last block, which is correct only when X increases across the data;
+                // this assumes non-empty first and last blocks.
+                series.nauck.XMin = newData[0][0, 0];
+                series.nauck.XMax = newData[newData.GetLength(0) - 1][newData[newData.GetLength(0) - 1].GetLength(0) - 1, 0];
+            }
+            // SetCurrentValue updates the count without replacing an existing binding on
+            // PointCount.
+            series.SetCurrentValue(LiteFreeformLineSeries.PointCountProperty, series.natwq);
+            series.InvalidateChart(32, null);
+        }
+
+        #region Properties
+
+        /// <summary>
+        /// The points.
+        /// </summary>
+        [Description("Sets series points. This is a dependency property.")]
+        public double[][,] Points
+        {
+            set
+            {
+                SetValue(PointsProperty, value);
+            }
+        }
+
+        /// <summary>
+        /// Gets added point count.
+        /// </summary>
+        [Description("Gets added point count.")]
+        public int PointCount
+        {
+            get { return (int)GetValue(PointCountProperty); }
+        }
+
+        /// <summary>
+        /// Not applicable for LiteFreeformLineSeries.
+        /// </summary>
+        [Browsable(false)]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [Description("ScrollModePointsKeepLevel not applicable for LiteFreeformLineSeries.")]
+        public int ScrollModePointsKeepLevel => m_iScrollModePointsKeepLevel;
+
+        /// <summary>
+        /// Point count limit. Series will contain at least this amount of points, but will limit to higher count based on data blocks.
+        /// </summary>
+        [Description("Point count limit. Series will contain at least this amount of points, but will limit to higher count based on data blocks. This is a dependency property.")]
+        public int PointCountLimit
+        {
+            get { return (int)GetValue(PointCountLimitProperty); }
+            set { SetValue(PointCountLimitProperty, value); }
+        }
+
+        internal static void PointCountLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
+            var newPointCountLimit = (int)e.NewValue;
+
+            // Equal values return early so setting the same limit never triggers a trim.
+            if (series.m_iPointCountLimit == newPointCountLimit)
+                return;
+
+            series.m_iPointCountLimit = newPointCountLimit;
+
+            // A new limit is applied at once only while the limiter is enabled.
+            if (series.m_bPointCountLimitEnabled)
+                series.ResizeBlocksArrayAsLimited();
+        }
+
+        /// <summary>
+        /// Enable/disable point count limiter.
+        /// </summary>
+        [Description("Enable/disable point count limiter. This is a dependency property.")]
+        public bool PointCountLimitEnabled
+        {
+            get { return (bool)GetValue(PointCountLimitEnabledProperty); }
+            set { SetValue(PointCountLimitEnabledProperty, value); }
+        }
+
+        internal static void PointCountLimitEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            LiteFreeformLineSeries series = (LiteFreeformLineSeries)d;
+            var newPointCountLimitEnabled = (bool)e.NewValue;
+
+            if (series.m_bPointCountLimitEnabled == newPointCountLimitEnabled)
+                return;
+
+            series.m_bPointCountLimitEnabled = newPointCountLimitEnabled;
+
+            // Enabling the limiter trims immediately; disabling keeps existing data.
+            if (series.m_bPointCountLimitEnabled)
+                series.ResizeBlocksArrayAsLimited();
+        }
+
+        /// <summary>
+        /// The line y-axis segment rendering style.
+        /// </summary>
+        [Description("Gets or sets line y-axis segment rendering style. This is a dependency property.")]
+        public LimitYToSegment LimitYToStackSegment
+        {
+            get { return (LimitYToSegment)GetValue(LimitYToStackSegmentProperty); }
+            set { SetValue(LimitYToStackSegmentProperty, value); }
+        }
+
+        internal static void LimitYToStackSegmentChanged_enum(DependencyObject d,
+            DependencyPropertyChangedEventArgs e)
+        {
+
+            LiteFreeformLineSeries series = (d as LiteFreeformLineSeries);
+            var newVal = (LimitYToSegment)e.NewValue;
+
+            if (newVal == series.m_eLimitYToSegment)
+                return;
+
+            series.m_eLimitYToSegment = newVal;
+            series.InvalidateChart(0, null);
+
+        }
+        #endregion
+
+        private void ResizeBlocksArrayAsLimited()
+        {
+            // Requests removal of the oldest (count - limit) points; the property text says whole
+            // blocks are kept, so more than the limit may remain.
+            RemoveFromHead(Double.NaN, natwq - m_iPointCountLimit, true);
+        }
+
+        #region PLUMBING
+
+        /// <summary>
+        /// Creates a new instance of the <see cref="LiteFreeformLineSeries" /> class.
+        /// </summary>
+        /// <returns>A new instance of the "<see cref="LiteFreeformLineSeries" />" class.</returns>
+        protected override Freezable CreateInstanceCore()
+        {
+            return new LiteFreeformLineSeries();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Finds the data point and the its screen coordinates which is nearest to the specified reference coordinates. 
+        /// Data cursor class uses this method to get the coordinates and nearest data point to place the data cursor and pointer on.
+        /// This method is meant for internal use and should not be used separately.
+        /// </summary>
+        /// <param name="refPos">Coordinates of the reference, i.e. mouse pointer.</param>
+        /// <param name="cursor">Cursor to use to find the data point.</param>
+        /// <param name="screenCoordinates">If found, screen coordinates of the data point are set to this parameter.</param>
+        /// <param name="closestDistance">Set to the maximum float value.</param>
+        /// <returns>The data point if found, otherwise structure containing NaNs.</returns>
+        /// 
+        // IDataCursor takes the flavour's PointFloat; the search below works in the engine's (IntensityMeshSeries' form).
+        PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat pos, DataCursor.DataCursor cursor, out ElvaRo.WinForms.Charting.PointFloat screenCoordinates, out float closestDistance)
+        {
+            PointDouble2D value = GetNearestDataPointRD(pos.PointToPointRD(), cursor, out RC.PointFloat coord, out closestDistance);
+            screenCoordinates = coord.PointRDToPoint();
+            return value;
+        }
+
+        PointDouble2D GetNearestDataPointRD(
+    RC.PointFloat refPos,
+    DataCursor.DataCursor cursor,
+    out RC.PointFloat screenCoordinates,
+    out float closestDistance
+)
+        {
+            closestDistance = float.MaxValue;
+
+            if (m_bEnableCursorTracking != true)
+            {
+                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+
+            if (m_bVisible == false)
+            {
+                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            if (natwq < 1)
+            {
+                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+            // A negative page index means the reference X is outside any sweep page, so no point
+            // is reported.
+            int pageIndex = m_axisX.GetAreaIndexOfCoordF(refPos.X);
+
+            if (pageIndex < 0)
+            {
+                screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                return new PointDouble2D(double.NaN, double.NaN);
+            }
+
+
+            float y, height;
+            m_axisY.GetGraphSegmentTopAndHeight(out y, out height);
+
+
+
+            RenderingDefinitions.RectangleRD graphRect = m_axisX.GetWhichAxisAreaContainThisPoint((int)refPos.X, (int)refPos.Y, pageIndex, true).oqoit;
+            // The search rectangle is narrowed to the Y segment when either limit setting is
+            // active.
+            bool limitYToSegment = m_eLimitYToSegment != LimitYToSegment.None || this.m_bLimitYToStackSegment;
+
+
+
+            if (limitYToSegment)
+            {
+                graphRect.Y = y;
+                graphRect.Height = height;
+            }
+
+
+            double xValue;
+            m_axisX.CoordToValuePx((int)(refPos.X), out xValue, false);
+
+
+            var viewXY = m_Parent as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY;
+
+            float px = float.MaxValue;
+
+            var closestPointInDataSpace = new PointDouble2D(double.NaN, double.NaN); // The closest data point in data space.
+
+            var ss = new RC.PointFloat(float.NaN, float.NaN); // Closest screen position.
+
+            if (cursor.m_bSnapToNearestDataPoint)
+            {
+
+                int blockIndex = 0;
+
+
+                // These names are swapped relative to GetPointAtIndex's parameters:
+                // indexToBlockStart here is passed as the start block and blockLength as the
+                // block's starting index.
+                int indexToBlockStart = nauar;
+                int blockLength = naucj[blockIndex];
+
+
+
+
+
+
+                // Snapping compares every point by on-screen distance, so the result follows pixel
+                // geometry rather than data units.
+                for (int i = 0; i < natwq; i++)
+                {
+                    PointDouble2D dataPoint;
+                    if (uwnvk(i, ref indexToBlockStart, ref blockLength, out dataPoint) != true)
+                        break;
+
+                    // Calculate where the data point is in screen coordinates.
+                    var screenPosCurrent = viewXY.LocationToValueCoord(dataPoint.m_X, dataPoint.m_Y, y, height, m_axisX, m_axisY);
+
+                    // Distance from cursor to this data point.
+                    var distCurrent = MathRoutines.DistanceOfPoints(screenPosCurrent, refPos);
+
+
+                    // If shortest distance found so far, save screen position and data point.
+                    if (distCurrent < px)
+                    {
+                        px = distCurrent;
+                        closestPointInDataSpace = dataPoint;
+                        ss = screenPosCurrent;
+                    }
+
+                }
+
+
+
+
+            }
+
+            else
+            {
+
+                // Without snapping, each consecutive segment is passed to UpdateClosestDistance,
+                // which can report a position along the line rather than only at stored points.
+                Lcal axisRange = m_axisX.GetWhichAxisAreaContainThisPoint((int)(refPos.X), (int)(refPos.Y), pageIndex, false);
+
+                if (axisRange == null || natwq < 1)
+                {
+                    screenCoordinates = new RC.PointFloat(float.NaN, float.NaN);
+                    return new PointDouble2D(double.NaN, double.NaN);
+                }
+
+
+
+
+                int indexToBlockStart = nauar;
+                int blockLength = naucj[indexToBlockStart];
+                int blockIndexMax = natwq - 1;
+
+                PointDouble2D cPrev;
+                if (uwnvk(0, ref indexToBlockStart, ref blockLength, out cPrev))
+                {
+                    double prevX = cPrev.m_X;
+                    double prevY = cPrev.m_Y;
+
+                    for (int cIndex = 1; cIndex <= blockIndexMax; cIndex++)
+                    {
+                        PointDouble2D c;
+                        if (uwnvk(cIndex, ref indexToBlockStart, ref blockLength, out c) != true)
+                            break;
+
+                        double currentX = c.m_X;
+                        double currentY = c.m_Y;
+                        bool rayCrossedRange;
+
+                        // SeriesBaseXY.GetPointDistSq (016 UpdateClosestDistance, same 12 arguments) keeps the data point as the engine's PointDouble2D.
+                        RenderingDefinitions.PointDouble2D closestRD = new RenderingDefinitions.PointDouble2D(closestPointInDataSpace.m_X, closestPointInDataSpace.m_Y);
+                        GetPointDistSq(refPos, ref px, ref ss, ref closestRD, prevX, prevY, currentX, currentY, axisRange, limitYToSegment, out rayCrossedRange, false);
+                        closestPointInDataSpace = new PointDouble2D(closestRD.X, closestRD.Y);
+
+                        prevX = currentX;
+                        prevY = currentY;
+                    }
+                }
+
+
+
+            }
+
+
+            // If no candidate beat float.MaxValue, both outputs remain NaN.
+            screenCoordinates = ss;
+            return closestPointInDataSpace;
+        }
+    }
+
+
+
+
+
+
 }

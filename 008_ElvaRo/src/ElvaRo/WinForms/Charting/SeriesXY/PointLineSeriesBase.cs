@@ -141,6 +141,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal bool m_bDrawDataCreated;
 		[NonSerialized] internal List<ColumnGroup<PixelColumn>> m_listColumnGroups = new List<ColumnGroup<PixelColumn>>();
 		[NonSerialized] internal List<ColumnGroup<PixelColumn>> m_listSweepColumnGroups = new List<ColumnGroup<PixelColumn>>();
+		// Lock around the cursor-resolver column groups (016 PointLineSeriesBase.m_lockCursorResolverData; declared in no 008 piece,
+		// taken by the progressive series' solve and PointLineSeries).
+		[NonSerialized] internal object m_lockCursorResolverData = new object();
 		[NonSerialized] internal List<SpatialIndex> m_listLineSpatialIndexes = new List<SpatialIndex>();
 		[NonSerialized] internal List<RenderPrimitive> m_listLineHitGeometries = new List<RenderPrimitive>();
 		[NonSerialized] internal List<SpatialIndex> m_listPointSpatialIndexes = new List<SpatialIndex>();

@@ -11,7 +11,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
     [Serializable]
     [System.ComponentModel.Description("Base class for single line series which are progressive by X-value.")]
-    public abstract class ProgressiveSingleLineSeriesBase : PointLineSeriesBase, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
+    public abstract partial class ProgressiveSingleLineSeriesBase : PointLineSeriesBase, ISingleLineSeriesSolveResultReturningSeries, IDataCursor<PointDouble2D>
     {
         // Hooks that the subclasses override; the base does nothing.
         internal virtual void SetPointsOverridedChanges() { }
@@ -28,529 +28,485 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
         }
 
+        // SolveYCoordAtXCoord, SolveFromMappingBlock, SolveFromCoordBlock and SkipToValidPointForSolveResult run 016
+        // ProgressiveSingleLineSeriesBase's SolveYCoordAtXCoord (both overloads), FindNearestPoint and CheckAndUpdateStartAndEndIndexes
+        // on 008's cursor-resolver columns (PointLineSeriesBase.m_listColumnGroups / m_listSweepColumnGroups of PixelColumn = 016
+        // m_aCursorResolverDataPage0/1 of DrawColumn, field for field); the first-commit bodies, a rewrite on mapping blocks
+        // declared nowhere, are kept verbatim in ProgressiveSingleLineSeriesBase.Uncalled.cs.
+        /// <summary>
+        /// Closestx X-coordinate search method.
+        /// </summary>
+        /// <param name="x">X-coordinate</param>
+        /// <param name="useDIP">Is coordinate using DIP?</param>
         public LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
         {
-            int axisIndex = -1;
+            // Stays -1 unless a sweep page with usable resolver data is found, and -1 makes the
+            // method report NoPointsFound.
+            int page = -1;
             if (m_axisX == null)
             {
-                return new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+                return new LineSeriesCoordinateSolveResult
+                {
+                    SolveStatus = LineSeriesSolveStatus.NoPointsFound
+                };
             }
             if (useDIP)
                 x = DpiHelper.DipToPx(x, true);
-
-            bool isXAxisReversed = this.m_axisX.m_bReversed;
-
-            int minIndexForXBottom = -1;
-            // The lock keeps the cached blocks from being rebuilt by a paint while they are read.
-            lock (m_arrayListAccess)
+            // When set, rangeIndex makes the second overload search only that one range of page 0
+            // instead of every range on the page.
+            int pageIndex;
+            int rangeIndex = -1;
+            lock (m_lockCursorResolverData)
             {
-                /// find the axis which contains the value of pixel x
-                int iSegmentAxisNum = m_axisX.SolveSegment(x);
-                if (iSegmentAxisNum < 0)
+                // The page lookup and both scans run under the resolver lock so the range lists
+                // cannot be rebuilt while they are being read.
+                pageIndex = m_axisX.GetAreaIndexOfCoordF(x);
+                if (pageIndex < 0)
+                    return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+                // On page 1 only containment counts; a coordinate outside every page-1 range gets
+                // no result, because page 0 is searched only when the axis reported page 0.
+                if (pageIndex == 1)
                 {
-                    LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
-                    result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
-                    return result;
-                }
-
-                // Segment 1 only marks that a newer block spans x. The block index stays -1, so
-                // SolveFromMappingBlock searches every block in m_axisCoords.
-                if (iSegmentAxisNum == 1)/// Solve from newer source data points list...
-                {
-                    foreach (MappingBlock<MappingPoint> sb in this.m_axisCoords)
+                    foreach (ColumnGroup<PixelColumn> range in m_listSweepColumnGroups)
                     {
-                        if (sb != null && (sb.m_dBeginPixel <= x) && (x <= sb.m_dEndPixel))
+                        if (range != null && range.Left <= x && x <= range.Right)
                         {
-                            axisIndex = 1;
+                            page = 1;
                             break;
                         }
                     }
                 }
-
-                // This runs only for segment 0. A segment-1 x with no spanning block leaves
-                // axisIndex at -1 and returns NoPointsFound.
-                if ((axisIndex == -1) && iSegmentAxisNum == 0)/// Solve from older source data points list...
+                if (page == -1 && pageIndex == 0)
                 {
-                    bool isAxisReversed = this.m_axisX.IsReversed(0);
-                    float closestDistance = float.MaxValue;
-
-                    for (int yAxisNum = 0; yAxisNum < m_coords.Count; yAxisNum++)
+                    // Where enabled scale breaks overlap, column positions do not give usable
+                    // bounds, so the range's own MinX and MaxX are used and no nearest-range
+                    // fallback is taken for a miss.
+                    bool doNotCheckContainment = m_axisX.IsBrokenScale(0);
+                    // Holds the smallest gap so far to a range end; when no range contains x, the
+                    // range with the nearest edge is chosen.
+                    float distance = float.MaxValue;
+                    for (int i = 0; i < m_listColumnGroups.Count; i++)
                     {
-                        MappingBlock<MappingPoint> block = m_coords[yAxisNum];
-                        if (block == null || block.pointCoords.Length == 0)
+                        var range = m_listColumnGroups[i];
+                        if (range != null && range.Items.Length > 0)
                         {
-                            continue;
-                        }
+                            float min = range.Items[0].X;
+                            float max = range.Items[range.Items.Length - 1].X;
 
-                        float XTop = block.pointCoords[0].X;
-                        float XBottom = block.pointCoords[block.pointCoords.Length - 1].X;
-
-                        if (isAxisReversed)
-                        {
-                            XTop = block.m_dBeginPixel;
-                            XBottom = block.m_dEndPixel;
-                            if ((block.m_dBeginPixel <= x) && (x <= block.m_dEndPixel))
+                            if (doNotCheckContainment)
                             {
-                                axisIndex = 0;
-                                minIndexForXBottom = yAxisNum;
-                                break;
-                            }
-                        }
-                        else
-                        {
-                            int ind = 0;
-                            XTop = block.pointCoords[ind].X;
-                            // Leading and trailing points with an invalid X are skipped to find
-                            // the real pixel extent. If every point but the last is invalid,
-                            // XBottom becomes NaN and the range test fails.
-                            while (ChartTools.IsNaN(XTop) && ind < block.pointCoords.Length - 1)
-                            {
-                                ind++;
-                                XTop = block.pointCoords[ind].X;
-                            }
-                            if (ind < block.pointCoords.Length - 1)
-                            {
-                                ind = block.pointCoords.Length - 1;
-                                XBottom = block.pointCoords[ind].X;
-                                while (ChartTools.IsNaN(XBottom) && 0 < ind)
+                                min = range.Left;
+                                max = range.Right;
+                                if (range.Left <= x && x <= range.Right)
                                 {
-                                    ind--;
-                                    XBottom = block.pointCoords[ind].X;
+                                    page = 0;
+                                    rangeIndex = i;
+                                    goto endLoop;
                                 }
                             }
                             else
-                                XBottom = float.NaN;
-
-                            // On a reversed axis the range test is widened by half a pixel each
-                            // way, so an x that rounds just outside the block's end pixels still
-                            // matches.
-                            float offs = isXAxisReversed ? 0.5f : 0.0f;
-                            if (Math.Min(XTop, XBottom) <= x + offs && x - offs <= Math.Max(XTop, XBottom))
                             {
-                                axisIndex = 0;
-                                minIndexForXBottom = yAxisNum;
-                                break;// closest to my x
-                            }
-                        }
-
-                        // A block that does not contain x is still a candidate. The one whose
-                        // nearest end is closest to x is remembered, so x in a gap between blocks
-                        // still resolves. If either end is NaN the distance is NaN, the comparison
-                        // is false, and the block is never chosen.
-                        float distance = Math.Abs(XTop - x);
-                        float distance2 = Math.Abs(XBottom - x);
-
-                        if (distance2 < distance)
-                            distance = distance2;
-
-                        //  means that this mapping block is closer to given x than any other found before, so we assign it to solved mapping block var:
-                        if (distance < closestDistance)
-                        {
-                            closestDistance = distance;
-                            axisIndex = 0;
-                            minIndexForXBottom = yAxisNum;
-                        }
-                    }
-                }
-            }
-
-            if (axisIndex == -1)/// If at this point we do not have an axis yet we probably don't mapping block...
-            {
-                LineSeriesCoordinateSolveResult result = new LineSeriesCoordinateSolveResult();
-                result.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
-                return result;
-            }
-            /// Solve from mapping block...
-            LineSeriesCoordinateSolveResult res2 = this.SolveFromMappingBlock(x, axisIndex, minIndexForXBottom);
-            return res2;
-        }
-
-        internal LineSeriesCoordinateSolveResult SolveFromMappingBlock(float xCoord, int axisIndex, int blockIndex = -1)
-        {
-            PointLineSeriesBase pointlineSeriesBase = this;
-            LineSeriesCoordinateSolveResult coordReturn = new LineSeriesCoordinateSolveResult();
-
-            coordReturn.CoordTop = 0f;
-            coordReturn.CoordBottom = 0f;
-            coordReturn.NearestX = 0f;
-            coordReturn.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
-
-            // An empty series has no drawn blocks, so NoPointsFound is returned before the lock is
-            // taken.
-            if (this.m_nSeriesPointCount < 1)
-            {
-                return coordReturn;
-            }
-            lock (m_arrayListAccess)
-            {
-                List<MappingBlock<MappingPoint>> blocks = null;
-                if (axisIndex == 1)
-                    blocks = m_axisCoords; ///get coords from result of last paint
-                else
-                    blocks = m_coords; ///get coords from result of last paint
-
-                if (blocks != null)
-                {
-                    LineSeriesCoordinateSolveResult resultVar = new LineSeriesCoordinateSolveResult();
-
-                    float closestDistance = (float)Int32.MaxValue;
-
-                    // With no block index given, every block whose pixel span holds xCoord is
-                    // solved, and the nearest result across them is kept.
-                    if (blockIndex < 0)
-                    {
-                        PointLineSeries pointLineSeries = pointlineSeriesBase as PointLineSeries;
-
-                        SampleDataSeries sampleDataSeries = null;
-                        if (pointLineSeries == null)
-                            sampleDataSeries = pointlineSeriesBase as SampleDataSeries;
-
-                        foreach (MappingBlock<MappingPoint> wholeBlocks in blocks)
-                        {
-                            if (xCoord < wholeBlocks.m_dBeginPixel || wholeBlocks.m_dEndPixel < xCoord)
-                                continue;
-
-                            LineSeriesCoordinateSolveResult resultInBlock = SolveFromCoordBlock(xCoord, wholeBlocks.pointCoords);
-                            if (resultInBlock.SolveStatus == LineSeriesSolveStatus.OK && Math.Abs(xCoord - resultInBlock.NearestX) < closestDistance)
-                            {
-                                /*
-                                 *  continue means that scaleBreak is not visible in this x coord
-                                 */
-                                if (m_axisX.IsReversed(axisIndex))
+                                // Skips leading NaN columns to find the first real X. If every
+                                // column is NaN the scan stops one short of the end, and max is
+                                // then forced to NaN.
+                                int j;
+                                for (j = 0, min = range.Items[j].X; ChartTools.IsNaN(min) && j < range.Items.Length - 1; j++, min = range.Items[j].X)
                                 {
-                                    double XPower = double.MinValue;
-
-                                    if (pointLineSeries != null)
+                                }
+                                if (j < range.Items.Length - 1)
+                                {
+                                    // Walks back from the last column to the last one with a real
+                                    // X, which is the right edge of the range.
+                                    for (j = range.Items.Length - 1, max = range.Items[j].X; ChartTools.IsNaN(max) && 0 < j; j--, max = range.Items[j].X)
                                     {
-                                        if (pointLineSeries.m_pointsType == PointsType.XY)
-                                            XPower = pointLineSeries.m_points[resultInBlock.MinIndex].X;
-                                        else
-                                            XPower = pointLineSeries.m_pointsWithErrors[resultInBlock.MinIndex].X;
                                     }
-                                    else if (sampleDataSeries != null)
-                                    {
-                                        XPower = sampleDataSeries.m_dFirstSampleTimeStamp +
-                                            resultInBlock.MinIndex / sampleDataSeries.m_dSamplingFrequency;
-                                    }
-
-                                    bool inBreak = false;
-                                    if (pointLineSeries != null || sampleDataSeries != null)
-                                    {
-                                        foreach (ScaleBreak sb in m_axisX.m_aScaleBreaks)
-                                        {
-                                            if (sb.m_dBegin < XPower && XPower < sb.m_dEnd)
-                                            {
-                                                inBreak = true;
-                                                break;
-                                            }
-                                        }
-                                    }
-                                    if (inBreak)
-                                        continue;
+                                }
+                                else
+                                {
+                                    // With max NaN the containment test fails and distanceToMax is
+                                    // NaN, so only distanceToMin can decide the nearest range.
+                                    max = float.NaN;
                                 }
 
-                                resultVar = resultInBlock;
-                                closestDistance = Math.Abs(xCoord - resultInBlock.NearestX);
+                                if (min <= x && x <= max)
+                                {
+                                    page = 0;
+                                    rangeIndex = i;
+                                    goto endLoop;
+                                }
+                            }
+
+                            // Example: a range spanning 100 to 200 with x = 230 has an edge
+                            // distance of 30. A NaN min never compares smaller, so a range with a
+                            // NaN min is never chosen.
+                            float distanceToMin = Math.Abs(min - x);
+                            float distanceToMax = Math.Abs(max - x);
+                            if (distanceToMax < distanceToMin)
+                                distanceToMin = distanceToMax;
+                            if (distanceToMin < distance)
+                            {
+                                distance = distanceToMin;
+                                page = 0;
+                                rangeIndex = i;
+                            }
+                        }
+                    }
+                }
+            }
+        // A goto leaves both loops at once when a range contains x. The first containing range
+        // wins, even if a later range also covers x.
+        endLoop:
+            if (page == -1)
+            {
+                return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+            }
+            return SolveFromMappingBlock(x, page, rangeIndex);
+        }
+
+        /// <summary>
+        /// sweepPageIndex chooses which resolver list to read. resolverPage, when 0 or above,
+        /// limits the search to one range and skips the scale-break check.
+        /// </summary>
+        internal LineSeriesCoordinateSolveResult SolveFromMappingBlock(float x, int sweepPageIndex, int resolverPage = -1)
+        {
+            PointLineSeriesBase series = this;
+            LineSeriesCoordinateSolveResult rtn = new LineSeriesCoordinateSolveResult()
+            {
+                CoordTop = 0,
+                CoordBottom = 0,
+                NearestX = 0,
+                SolveStatus = LineSeriesSolveStatus.NoPointsFound
+            };
+
+            // A series with no points never reads the resolver data, so it returns the default
+            // NoPointsFound result.
+            if (natwq < 1)
+            {
+                return rtn;
+            }
+            lock (m_lockCursorResolverData)
+            {
+                List<ColumnGroup<PixelColumn>> aCursorResolverData = null;
+
+                if (sweepPageIndex == 1)
+                {
+                    aCursorResolverData = m_listSweepColumnGroups;
+                }
+                else
+                {
+                    aCursorResolverData = m_listColumnGroups;
+                }
+
+                if (aCursorResolverData != null)
+                {
+                    LineSeriesCoordinateSolveResult res = new LineSeriesCoordinateSolveResult();
+
+                    // Int32.MaxValue doubles as a not-found marker, which is tested after the
+                    // search.
+                    float minDistance = Int32.MaxValue;
+
+                    if (resolverPage < 0)
+                    {
+                        var pointSeries = series as PointLineSeries;
+                        SampleDataSeries sampleSeries = null;
+                        if (pointSeries == null)
+                            sampleSeries = series as SampleDataSeries;
+
+                        foreach (var range in aCursorResolverData)
+                        {
+                            // The negated comparisons let a NaN bound pass, so a range with NaN
+                            // edges is still searched instead of being skipped.
+                            if (!(x < range.Left) && !(range.Right < x))
+                            {
+                                LineSeriesCoordinateSolveResult newRes = SolveFromCoordBlock(x, range.Items);
+                                if (newRes.SolveStatus == LineSeriesSolveStatus.OK && Math.Abs(x - newRes.NearestX) < minDistance)
+                                {
+                                    //If there are scalebreaks, make sure the nearest column doesn't actually lie inside a scale break
+                                    if (m_axisX.IsBrokenScale(sweepPageIndex))
+                                    {
+                                        // The X value of the column's first point is needed in
+                                        // axis units so it can be compared with the scale-break
+                                        // bounds, which are axis values.
+                                        double minColumnValue = double.MinValue;
+
+                                        if (pointSeries != null)
+                                        {
+                                            if (pointSeries.m_pointsType == PointsType.Points)
+                                                minColumnValue = pointSeries.m_points[newRes.MinIndex].X;
+                                            else
+                                                minColumnValue = pointSeries.m_pointsWithErrors[newRes.MinIndex].X;
+                                        }
+                                        else if (sampleSeries != null)
+                                        {
+                                            // Sample series have no stored X values, so X is
+                                            // rebuilt from the index. Example: first timestamp
+                                            // 2.0, index 50, 100 Hz gives 2.0 + 0.5 = 2.5.
+                                            minColumnValue = sampleSeries.m_dFirstSampleTimeStamp + newRes.MinIndex / sampleSeries.m_dSamplingFrequency;
+                                        }
+                                        bool isInScaleBreak = false;
+                                        if (pointSeries != null || sampleSeries != null)
+                                        {
+                                            foreach (ScaleBreak scaleBreak in m_axisX.m_listScaleBreaks)
+                                            {
+                                                // Bounds are exclusive, so a column that sits
+                                                // exactly on a break edge is still accepted.
+                                                if (scaleBreak.m_dBegin < minColumnValue && minColumnValue < scaleBreak.m_dEnd)
+                                                {
+                                                    isInScaleBreak = true;
+                                                    break;
+                                                }
+                                            }
+                                        }
+
+                                        if (isInScaleBreak)
+                                        {
+                                            // A column whose first point lies inside a break is
+                                            // dropped, and a farther column outside any break can
+                                            // win instead.
+                                            continue;
+                                        }
+                                    }
+
+                                    res = newRes;
+                                    minDistance = Math.Abs(x - newRes.NearestX);
+                                }
                             }
                         }
                     }
                     else
                     {
-                        bool isAxisReversed = m_axisX.m_bReversed;
-                        // On a reversed axis the block's first and last points swap roles, so XTop
-                        // <= XBottom holds for the range test.
-                        float XTop = isAxisReversed ? blocks[blockIndex].pointCoords[blocks[blockIndex].pointCoords.Length - 1].X :
-                            blocks[blockIndex].pointCoords[0].X;
-                        float XBottom = isAxisReversed ? blocks[blockIndex].pointCoords[0].X :
-                            blocks[blockIndex].pointCoords[blocks[blockIndex].pointCoords.Length - 1].X;
-
-                        float offs = isAxisReversed ? 0.5f : 0;
-                        if (XTop <= xCoord + offs && xCoord - offs <= XBottom)/// If my X is inside the range of this block  
+                        LineSeriesCoordinateSolveResult newRes = SolveFromCoordBlock(x, aCursorResolverData[resolverPage].Items);
+                        if (newRes.SolveStatus == LineSeriesSolveStatus.OK && Math.Abs(x - newRes.NearestX) < minDistance)
                         {
-                            LineSeriesCoordinateSolveResult resultInBlock =
-                                SolveFromCoordBlock((float)xCoord, blocks[blockIndex].pointCoords);
-
-                            if (resultInBlock.SolveStatus == LineSeriesSolveStatus.OK && Math.Abs(xCoord - resultInBlock.NearestX) < closestDistance)
-                            {
-                                resultVar = CheckIfSolvedPointsAreDuringShadowing(xCoord, resultInBlock);
-                                closestDistance = Math.Abs(xCoord - resultInBlock.NearestX);
-                            }
+                            res = newRes;
+                            minDistance = Math.Abs(x - newRes.NearestX);
                         }
                     }
-                    // The distance stays at Int32.MaxValue only when nothing was accepted; then
-                    // the NoPointsFound default is returned.
-                    if (closestDistance < Int32.MaxValue)
-                        return resultVar;
+                    // Still at the marker means no range produced a usable column, so the empty
+                    // result is returned.
+                    if (minDistance < Int32.MaxValue)
+                    {
+                        return res;
+                    }
                 }
             }
-
-            return coordReturn;
+            return rtn;
         }
 
-        private LineSeriesCoordinateSolveResult CheckIfSolvedPointsAreDuringShadowing(float xCoord, LineSeriesCoordinateSolveResult resultIn)
+        /// <summary>
+        /// Function for finding point on resolver's data array that is closest to given X coordinate
+        /// </summary>
+        /// <param name="x">X coordinate</param>
+        /// <param name="aPageResolverData">PixelColumn array to solve point from</param>
+        private LineSeriesCoordinateSolveResult SolveFromCoordBlock(float x, PixelColumn[] aPageResolverData)
         {
-            // PointCount above 1 means the entry stands for several source points drawn in one
-            // pixel column. It is reduced to a single point: the group's first or last point,
-            // whichever is nearer to xCoord.
-            if (resultIn.PointCount == 1)//no shadowing
-                return resultIn;
-
-            PointDouble2D top = GetPointOrderedXY(resultIn.MinIndex);
-            PointDouble2D bottom = GetPointOrderedXY(resultIn.MinIndex + resultIn.PointCount - 1);
-
-            float xTop = m_axisX.ValueToCoordNonDPI(top.X);
-            float xBottom = m_axisX.ValueToCoordNonDPI(bottom.X);
-
-            resultIn.PointCount = 1;/// disable shadowing
-
-            float yCoord = 0;
-            // The two end points share a data X, so the pixel distance cannot choose between them.
-            // The side of xCoord relative to xTop does, with the test flipped on a reversed axis.
-            if (top.X != bottom.X)
+            LineSeriesCoordinateSolveResult rtn = new LineSeriesCoordinateSolveResult()
             {
-                if (Math.Abs(xTop - xCoord) <= Math.Abs(xBottom - xCoord))
+                SolveStatus = LineSeriesSolveStatus.NoPointsFound
+            };
+            if (aPageResolverData == null || aPageResolverData.Length < 1 || m_axisX == null)
+            {
+                return rtn;
+            }
+            // Arrays of one or two columns are settled directly, because the binary search below
+            // needs at least three.
+            if (aPageResolverData.Length == 1)
+            {
+                PixelColumn col = aPageResolverData[0];
+                rtn.NearestX = col.X;
+                rtn.CoordTop = col.YTop;
+                rtn.CoordBottom = col.YBottom;
+                rtn.MinIndex = col.FirstDataIndex;
+                rtn.PointCount = col.PointCount;
+                rtn.SolveStatus = LineSeriesSolveStatus.OK;
+                return rtn;
+            }
+            if (aPageResolverData.Length == 2)
+            {
+                PixelColumn col1 = aPageResolverData[0];
+                PixelColumn col2 = aPageResolverData[1];
+                // Ties go to the first column.
+                if (Math.Abs(col1.X - x) <= Math.Abs(col2.X - x))
                 {
-                    resultIn.NearestX = xTop;
-                    resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y);
-                    resultIn.CoordTop = yCoord;
+                    rtn.NearestX = col1.X;
+                    rtn.CoordTop = col1.YTop;
+                    rtn.CoordBottom = col1.YBottom;
+                    rtn.MinIndex = col1.FirstDataIndex;
+                    rtn.PointCount = col1.PointCount;
                 }
                 else
                 {
-                    resultIn.NearestX = xBottom;
-                    resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y);
-                    resultIn.CoordTop = yCoord;
+                    rtn.NearestX = col2.X;
+                    rtn.CoordTop = col2.YTop;
+                    rtn.CoordBottom = col2.YBottom;
+                    rtn.MinIndex = col2.FirstDataIndex;
+                    rtn.PointCount = col2.PointCount;
                 }
-            }
-            else
-            {
-                if (m_axisX.m_bReversed)
-                {
-                    if (xTop <= xCoord)
-                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y); resultIn.CoordTop = yCoord; }
-                    else
-                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y); resultIn.CoordTop = yCoord; }
-                }
-                else
-                {
-                    if (xCoord <= xTop)
-                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(top.Y); resultIn.CoordTop = yCoord; }
-                    else
-                    { resultIn.CoordBottom = yCoord = m_axisY.ValueToCoordNonDPI(bottom.Y); resultIn.CoordTop = yCoord; }
-                }
-            }
-            return resultIn;
-        }
-
-        private LineSeriesCoordinateSolveResult SolveFromCoordBlock(float xCoord, MappingPoint[] blockVar)
-        {
-            LineSeriesCoordinateSolveResult coordReturn = new LineSeriesCoordinateSolveResult();
-
-            coordReturn.SolveStatus = LineSeriesSolveStatus.NoPointsFound;
-            if (blockVar == null || blockVar.Length < 1 || m_axisX == null)
-            {
-                return coordReturn;
-            }
-            // With one or two points there is nothing to search, so the nearer point is taken
-            // directly. On a tie the first point wins.
-            if (blockVar.Length == 1)
-            {
-                MappingPoint pP = blockVar[0];
-
-                coordReturn.NearestX = pP.X;
-                coordReturn.CoordTop = pP.Y;
-                coordReturn.CoordBottom = blockVar[0].YTop;
-                coordReturn.MinIndex = blockVar[0].segmentIndex;
-                coordReturn.PointCount = (int)blockVar[0].PointCount;
-                coordReturn.SolveStatus = LineSeriesSolveStatus.OK;
-                return coordReturn;
-            }
-            if (blockVar.Length == 2)
-            {
-                MappingPoint pp1 = blockVar[0];
-                MappingPoint pp2 = blockVar[1];
-
-                if (Math.Abs(pp1.X - xCoord) <= Math.Abs(pp2.X - xCoord))
-                {
-                    coordReturn.NearestX = pp1.X;
-                    coordReturn.CoordTop = pp1.Y;
-                    coordReturn.CoordBottom = blockVar[0].YTop;
-                    coordReturn.MinIndex = blockVar[0].segmentIndex;
-                    coordReturn.PointCount = (int)blockVar[0].PointCount;
-                    coordReturn.SolveStatus = LineSeriesSolveStatus.OK;
-                }
-                else
-                {
-                    coordReturn.NearestX = pp2.X;
-                    coordReturn.CoordTop = pp2.Y;
-                    coordReturn.CoordBottom = blockVar[1].YTop;
-                    coordReturn.MinIndex = blockVar[1].segmentIndex;
-                    coordReturn.PointCount = (int)blockVar[1].PointCount;
-                    coordReturn.SolveStatus = LineSeriesSolveStatus.OK;
-                }
-                return coordReturn;
+                rtn.SolveStatus = LineSeriesSolveStatus.OK;
+                return rtn;
             }
 
-            // Int32.MaxValue acts as "no distance yet"; any real pixel distance is smaller.
-            double nextXAxisClosestDistance = Int32.MaxValue;
-
-            int start = 0;
-            int blocksForMyXMaxIndex = blockVar.Length - 1;
-
-            /// Binary search of coords
+            // The result starts with NearestX 0. The bracket ends are compared against that, so a
+            // column at 0 only replaces it when it is strictly closer.
+            float minDistance = Int32.MaxValue;
+            float forSecond = Int32.MaxValue;
+            int startIndex = 0;
+            int endIndex = aPageResolverData.Length - 1;
             while (true)
             {
-                /// find the mid index
-                int indexMid = (start + blocksForMyXMaxIndex) / 2;
-
-                /// current pixel value
-                MappingPoint pointPixel = blockVar[indexMid];
-                if (ChartTools.IsNaN(pointPixel.X))
+                // Binary search over columns ordered by X, running in the opposite direction on a
+                // reversed axis. It stops when halfway meets startIndex and one of the two bracket
+                // ends is picked.
+                int halfway = (startIndex + endIndex) / 2;
+                PixelColumn currentColumn = aPageResolverData[halfway];
+                // A NaN midpoint cannot steer the search, so the bracket is first narrowed past
+                // empty or NaN columns. If that fails, the search drops to the start column.
+                if (ChartTools.IsNaN(currentColumn.X))
                 {
-                    if (SkipToValidPointForSolveResult(xCoord, blockVar, ref start, ref blocksForMyXMaxIndex, m_axisX.m_bReversed))
-                        continue;
-                    else
+                    if (SkipToValidPointForSolveResult(x, aPageResolverData, ref startIndex, ref endIndex, m_axisX.m_bReversed))
                     {
-                        if (indexMid != start)
+                        continue;
+                    }
+                    if (halfway != startIndex)
+                    {
+                        halfway = startIndex;
+                        currentColumn = aPageResolverData[halfway];
+                    }
+                }
+                if (halfway == startIndex)
+                {
+                    if (Math.Abs(currentColumn.X - x) < Math.Abs(rtn.NearestX - x))
+                    {
+                        rtn.NearestX = currentColumn.X;
+                        rtn.CoordTop = currentColumn.YTop;
+                        rtn.CoordBottom = currentColumn.YBottom;
+                        rtn.MinIndex = currentColumn.FirstDataIndex;
+                        rtn.PointCount = currentColumn.PointCount;
+                    }
+                    if (Math.Abs(aPageResolverData[endIndex].X - x) < Math.Abs(rtn.NearestX - x))
+                    {
+                        currentColumn = aPageResolverData[endIndex];
+                        rtn.NearestX = currentColumn.X;
+                        rtn.CoordTop = currentColumn.YTop;
+                        rtn.CoordBottom = currentColumn.YBottom;
+                        rtn.MinIndex = currentColumn.FirstDataIndex;
+                        rtn.PointCount = currentColumn.PointCount;
+                    }
+                    rtn.SolveStatus = LineSeriesSolveStatus.OK;
+                    return rtn;
+                }
+
+                // Columns with points both narrow the bracket and serve as the closest candidate
+                // so far. Empty columns can only trim the bracket ends, and the loop ends when
+                // they cannot.
+                if (currentColumn.PointCount > 0)
+                {
+                    if (currentColumn.X < x)
+                    {
+                        minDistance = x - currentColumn.X;
+                        if (m_axisX.m_bReversed)
                         {
-                            indexMid = start;
-                            pointPixel = blockVar[indexMid];
+                            endIndex = halfway;
+                        }
+                        else
+                        {
+                            startIndex = halfway;
+                        }
+
+                    }
+                    else if (x < currentColumn.X)
+                    {
+                        minDistance = currentColumn.X - x;
+                        if (m_axisX.m_bReversed)
+                        {
+                            startIndex = halfway;
+                        }
+                        else
+                        {
+                            endIndex = halfway;
                         }
                     }
-                }
-
-                /// first point has the closest value
-                if (indexMid == start)
-                {
-                    if (Math.Abs(pointPixel.X - xCoord) < Math.Abs(coordReturn.NearestX - xCoord))
-                    {
-                        coordReturn.NearestX = pointPixel.X;
-                        coordReturn.CoordTop = pointPixel.Y;
-                        coordReturn.CoordBottom = pointPixel.YTop;
-                        coordReturn.MinIndex = pointPixel.segmentIndex;
-                        coordReturn.PointCount = (int)pointPixel.PointCount;
-                    }
-
-                    if (Math.Abs(blockVar[blocksForMyXMaxIndex].X - xCoord) < Math.Abs(coordReturn.NearestX - xCoord))
-                    {
-                        pointPixel = blockVar[blocksForMyXMaxIndex];
-                        coordReturn.NearestX = pointPixel.X;
-                        coordReturn.CoordTop = pointPixel.Y;
-                        coordReturn.CoordBottom = pointPixel.YTop;
-                        coordReturn.MinIndex = pointPixel.segmentIndex;
-                        coordReturn.PointCount = (int)pointPixel.PointCount;
-                    }
-                    coordReturn.SolveStatus = LineSeriesSolveStatus.OK;
-                    return coordReturn;
-                }
-
-                // Only entries that carry points narrow the range. Empty entries go to
-                // SkipToValidPointForSolveResult, and the loop ends when that can move neither
-                // bound.
-                if (pointPixel.PointCount > 0)
-                {
-                    //This is a whole mapping block - Solve based on minimum distance
-                    double distance;
-                    if (pointPixel.X < xCoord)
-                    {
-                        distance = xCoord - pointPixel.X;
-                        // On a reversed axis pixel X falls as the index rises, so the half kept
-                        // for a point left of xCoord is the lower-index half.
-                        if (m_axisX.m_bReversed)
-                            blocksForMyXMaxIndex = indexMid;
-                        else
-                            start = indexMid;
-                    }
-                    else if (xCoord < pointPixel.X)
-                    {
-                        distance = pointPixel.X - xCoord;
-                        if (m_axisX.m_bReversed)
-                            start = indexMid;
-                        else
-                            blocksForMyXMaxIndex = indexMid;
-                    }
                     else
                     {
-                        coordReturn.NearestX = pointPixel.X;
-                        coordReturn.CoordTop = pointPixel.Y;
-                        coordReturn.CoordBottom = pointPixel.YTop;
-                        coordReturn.MinIndex = pointPixel.segmentIndex;
-                        coordReturn.PointCount = (int)pointPixel.PointCount;
-                        coordReturn.SolveStatus = LineSeriesSolveStatus.OK;
-                        return coordReturn;
+                        rtn.NearestX = currentColumn.X;
+                        rtn.CoordTop = currentColumn.YTop;
+                        rtn.CoordBottom = currentColumn.YBottom;
+                        rtn.MinIndex = currentColumn.FirstDataIndex;
+                        rtn.PointCount = currentColumn.PointCount;
+                        rtn.SolveStatus = LineSeriesSolveStatus.OK;
+                        return rtn;
                     }
-                    if (distance < nextXAxisClosestDistance)
+
+                    // forSecond keeps the smallest midpoint distance seen, so the result holds the
+                    // best midpoint until the final bracket check.
+                    if (minDistance < forSecond)
                     {
-                        nextXAxisClosestDistance = distance;
-                        coordReturn.NearestX = pointPixel.X;
-                        coordReturn.CoordTop = pointPixel.Y;
-                        coordReturn.CoordBottom = pointPixel.YTop;
-                        coordReturn.MinIndex = pointPixel.segmentIndex;
-                        coordReturn.PointCount = (int)pointPixel.PointCount;
+                        forSecond = minDistance;
+
+                        rtn.NearestX = currentColumn.X;
+                        rtn.CoordTop = currentColumn.YTop;
+                        rtn.CoordBottom = currentColumn.YBottom;
+                        rtn.MinIndex = currentColumn.FirstDataIndex;
+                        rtn.PointCount = currentColumn.PointCount;
                     }
 
                 }
                 else
                 {
-                    if (!SkipToValidPointForSolveResult(xCoord, blockVar, ref start, ref blocksForMyXMaxIndex, m_axisX.m_bReversed))
+                    if (!SkipToValidPointForSolveResult(x, aPageResolverData, ref startIndex, ref endIndex, m_axisX.m_bReversed))
+                    {
+                        // If empty columns can no longer be trimmed, the search ends with the best
+                        // midpoint found so far.
                         break;
+                    }
                 }
             }
-
-            return coordReturn;
-
+            return rtn;
         }
 
-        private static bool SkipToValidPointForSolveResult(float xCoord, MappingPoint[] blockVar,
-            ref int start, ref int max, bool reversed)
+        /// <summary>
+        /// Iterates through startIndex and endIndex until both indexes point to valid and relevant columns or equal Index.
+        /// </summary>
+        /// <returns>True: indexes were changed. False: indexes were not changed</returns>
+        private static bool SkipToValidPointForSolveResult(float x, PixelColumn[] pageResolverData, ref int startIndex, ref int endIndex, bool xAxisReversed)
         {
-            /* Look if there is a multi pointblock half */
-            int noCheckStart = start;
-            // Advance start past entries with no points or an invalid X. The first valid entry is
-            // stepped over once so that the scan reaches the next valid point beyond it.
-            while (start < max)
+            // The start index moves past empty or NaN columns to the next usable column. If that
+            // column lies beyond x on the search side, the index is put back so x never leaves the
+            // bracket.
+            int oldStart = startIndex;
+            while (startIndex < endIndex)
             {
-                if (blockVar[start].PointCount == 0 || ChartTools.IsNaN(blockVar[start].X))
-                    start++;
+                if (pageResolverData[startIndex].PointCount == 0 || float.IsNaN(pageResolverData[startIndex].X))
+                    startIndex++;
+                else if (startIndex != oldStart)
+                    break;
                 else
-                {
-                    if (start != noCheckStart)
-                        break;
-
-                    start++;
-                }
+                    startIndex++;
             }
+            // && binds tighter than ||, so this reads: NaN, or past x on a reversed axis, or past
+            // x on a normal axis.
+            if (float.IsNaN(pageResolverData[startIndex].X) || pageResolverData[startIndex].X < x && xAxisReversed || x < pageResolverData[startIndex].X && !xAxisReversed)
+                startIndex = oldStart;
 
-            // Reset start unless it landed on a valid point that does not lie past xCoord in the
-            // axis direction, so the search never skips over the target.
-            if (ChartTools.IsNaN(blockVar[start].X) || (blockVar[start].X < xCoord && reversed) || (xCoord < blockVar[start].X && !reversed))
-                start = noCheckStart;
-
-            if (start != noCheckStart)
+            if (startIndex != oldStart)
                 return true;
 
-            int noCheckMax = max;
-            // This runs only when start did not move: max is moved inward by the same rule, from
-            // the other end.
-            while (start < max)
+            // The end index gets the same treatment only when the start index did not move, so
+            // each call narrows one end at a time.
+            int oldEnd = endIndex;
+            while (startIndex < endIndex)
             {
-                if (blockVar[max].PointCount == 0 || ChartTools.IsNaN(blockVar[max].X))
-                    max--;
+                if (pageResolverData[endIndex].PointCount == 0 || float.IsNaN(pageResolverData[endIndex].X))
+                    endIndex--;
+                else if (endIndex != oldEnd)
+                    break;
                 else
-                {
-                    if (max != noCheckMax)
-                        break;
-                    max--;
-                }
+                    endIndex--;
             }
 
-            // Reset max unless it landed on a valid point that does not lie before xCoord in the
-            // axis direction; the mirror of the check made on start.
-            if (ChartTools.IsNaN(blockVar[max].X) || (xCoord < blockVar[max].X && reversed) || (blockVar[max].X < xCoord && !reversed))
-                max = noCheckMax;
-           
-            // True means a bound moved and the binary search can retry; false tells the caller no
-            // valid point remains to narrow on.
-            return start != noCheckStart || max != noCheckMax;
+            if (float.IsNaN(pageResolverData[endIndex].X) || x < pageResolverData[endIndex].X && xAxisReversed || pageResolverData[endIndex].X < x && !xAxisReversed)
+                endIndex = oldEnd;
+            return startIndex != oldStart || endIndex != oldEnd;
         }
 
         PointDouble2D IDataCursor<PointDouble2D>.ycqvk(ElvaRo.WinForms.Charting.PointFloat MouseLocation, DataCursor dataCursor, out ElvaRo.WinForms.Charting.PointFloat coordPoint, out float snapXDistance)

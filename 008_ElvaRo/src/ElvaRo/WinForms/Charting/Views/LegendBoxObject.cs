@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         {
                             // Pie slices have no FreeDrawData here; they are marked for update
                             // through this flag.
-                            pieSlice.m_PieSection_updateRenderingRequired = true;
+                            pieSlice.m_bPropertiesChanged = true;
                         }
                         else if (roundItem != null)
                         {
@@ -167,7 +167,7 @@ namespace ElvaRo.WinForms.Charting.Views
                         }
                         else if (pieSlice != null)
                         {
-                            pieSlice.m_PieSection_updateRenderingRequired = true;
+                            pieSlice.m_bPropertiesChanged = true;
                         }
                         else if (roundItem != null)
                         {

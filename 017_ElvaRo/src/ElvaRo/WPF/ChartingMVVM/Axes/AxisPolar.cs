@@ -14,10 +14,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         public AxisPolar(ViewPolar owner) : base(owner) {
             if (owner != null) {
                 foreach (AxisPolar axis in owner.m_listAxesPolar)
-                    axis.mucyp = false;
+                    axis.m_bOwnedByPolarView = false;
             }
         }
-        internal AxisPolar(ViewPolarBase owner, bool polarBase) : base(owner) { mucyp = true; }
+        internal AxisPolar(ViewPolarBase owner, bool polarBase) : base(owner) { m_bOwnedByPolarView = true; }
         public AxisPolar() { }
 
         internal override void muegk(ChartNode node)
@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // division for 5 divisions.
                 double radiusProtion = (((this.m_dGridDiameterMax) - (this.m_innerCircleRadiusPercentage * this.m_dGridDiameterMax / 100d)) / this.m_iGridDivCount);
                 for (int divIndex = 0; divIndex < this.m_iGridDivCount; divIndex++) {
-                    PointFloat[] p_tempPnts = null;
+                    ElvaRo.RenderingDefinitions.PointFloat[] p_tempPnts = null;
                     RectangleRD rect = default(RectangleRD);
                     global::ElvaRo.RenderingEngine.DrawData handle = null;
                     // The radius passed is half of the remaining diameter, so mucyh is treated as
@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             double tempRadius = m_dGridDiameterMax - (double)divIndex * radiusProtion - ((double)minorDivIndex * minorDivRadiusDiff);
                             // Minor circles with a non-positive radius are skipped.
                             if (0 < tempRadius) {
-                                PointFloat[] p_tempPnts2 = null;
+                                ElvaRo.RenderingDefinitions.PointFloat[] p_tempPnts2 = null;
                                 RectangleRD rect2 = default(RectangleRD);
                                 global::ElvaRo.RenderingEngine.DrawData handle2 = null;
                                 m_chart.m_rd.MakeArcSectorDrawData(this.m_pointCenter, 0d, Math.PI * 2.0, 0d, 0d, ((double)(tempRadius) / 2d), this.m_minorGrid.m_color, this.m_minorGrid.m_color, this.m_minorGrid.m_dLineWidth, false, this.m_minorGrid.Pattern.RDConv(), this.m_minorGrid.m_iPatternScale, ref p_tempPnts2, ref rect2, ref handle2);
@@ -80,34 +80,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         internal void mucwm(float labelHeightFloat) {
             // Reserved size is counted on both sides of the axis, hence the factor of two.
             if (m_majorTickStyle != null)
-                this.mucwp = (this.m_iMarginOuter + (float)labelHeightFloat + (float)m_majorTickStyle.m_iLineLength + this.m_iAxisThickness + this.m_iMarginInner) * 2;
+                this.m_dDiameterInc = (this.m_iMarginOuter + (float)labelHeightFloat + (float)m_majorTickStyle.m_iLineLength + this.m_iAxisThickness + this.m_iMarginInner) * 2;
             else
-                this.mucwp = (this.m_iMarginOuter + (float)labelHeightFloat + this.m_iAxisThickness + this.m_iMarginInner) * 2;
+                this.m_dDiameterInc = (this.m_iMarginOuter + (float)labelHeightFloat + this.m_iAxisThickness + this.m_iMarginInner) * 2;
         }
         /// <summary>
         /// Previous line and tick handles are released before the guard checks so nothing lingers
         /// after an early return.
         /// </summary>
         internal virtual void muela() {
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucyg);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwr);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.mucwq);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_vertexBufferAxisLine);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddMajorAxisTicks);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddMinorTicks);
             if (CheckIfInvalidRefAndComplain(m_chart) || CheckIfInvalidRefAndComplain(m_View))
                 return;
-            this.m_rectTextMeasured = m_chart.amxcp(_prj._0x5294262f2d815d68, this.m_labelsFont);
+            this.m_rectTickText = m_chart.amxcp(_prj._0x5294262f2d815d68, this.m_labelsFont);
             // Label height is measured from a fixed sample string so the reserved margin does not
             // depend on the actual values.
-            this.mucwm((float)this.m_rectTextMeasured.Height);
+            this.mucwm((float)this.m_rectTickText.Height);
             double axisLength = this.m_dGridDiameterMax;
             if (!this.m_bVisible || axisLength < 1)
                 return;
-            PointFloat[] rawLinePnts = new PointFloat[2];
+            ElvaRo.RenderingDefinitions.PointFloat[] rawLinePnts = new ElvaRo.RenderingDefinitions.PointFloat[2];
             // One more major tick than divisions, so both ends of the axis get a tick; two points
             // per tick.
-            PointFloat[] rawTickPnts = new PointFloat[(this.m_iGridDivCount + 1) * 2];
+            ElvaRo.RenderingDefinitions.PointFloat[] rawTickPnts = new ElvaRo.RenderingDefinitions.PointFloat[(this.m_iGridDivCount + 1) * 2];
             // Each of the m_iGridDivCount divisions holds m_iMinorDivCount - 1 minor ticks of two
             // points each. Example: 5 divisions with 4 minor divisions gives 30 points.
-            PointFloat[] rawMinorTickPnts = new PointFloat[this.m_iGridDivCount * (this.m_iMinorDivCount - 1) * 2];
+            ElvaRo.RenderingDefinitions.PointFloat[] rawMinorTickPnts = new ElvaRo.RenderingDefinitions.PointFloat[this.m_iGridDivCount * (this.m_iMinorDivCount - 1) * 2];
             double total = this.m_dMaxAmplitude - m_dMinAmplitude;
             // Half the inner-circle percentage of the diameter gives its radius in pixels, where
             // the axis line begins.
@@ -131,19 +131,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             msLoc2 = new ElvaRo.RenderingDefinitions.PointFloat(rawLinePnts[1].X - scaleNibWidth / 2, rawLinePnts[1].Y + scaleNibHeight / 2 - 2);
             PointToOriginalRotation(m_pointCenter, ref msLoc2, angle);
             ElvaRo.RenderingDefinitions.RectangleRD scaleNibRect2 = new ElvaRo.RenderingDefinitions.RectangleRD(msLoc2.X, msLoc2.Y, scaleNibWidth, scaleNibHeight);
-            // With reversed amplitude the scale handles at the two ends swap roles, so mucyl and
-            // mucyk follow the drawing direction.
+            // With reversed amplitude the scale handles at the two ends swap roles, so m_rectNibMax and
+            // m_rectNibMin follow the drawing direction.
             if (this.m_bAmplitudeReversed) {
-                this.mucyl = scaleNibRect;
+                this.m_rectNibMax = scaleNibRect;
             }
             else {
-                this.mucyl = scaleNibRect2;
+                this.m_rectNibMax = scaleNibRect2;
             }
             if (this.m_bAmplitudeReversed) {
-                this.mucyk = scaleNibRect2;
+                this.m_rectNibMin = scaleNibRect2;
             }
             else {
-                this.mucyk = scaleNibRect;
+                this.m_rectNibMin = scaleNibRect;
             }
             PointToOriginalRotation(m_pointCenter, ref rawLinePnts[0], angle);
             PointToOriginalRotation(m_pointCenter, ref rawLinePnts[1], angle);
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         PointToOriginalRotation(m_pointCenter, ref labelLoc, angle);
                         labelRect = labelRect.Centered(labelLoc);
                         double angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg(angle) + this.m_dAmplitudeLabelsAngle;
-                        labelRect = this.m_chart.m_rd.muefg(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
+                        labelRect = this.m_chart.m_rd.CalcRotatedRectBoundsRect(labelRect.Size, angleLocal, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelLoc);
                         // When the rotated label leaves the viewport, it is moved back inside a
                         // viewport shrunk by half the label size on each side, at the same
                         // distance from the centre, and its angle is recomputed from the new
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             RectangleRD newVp = new ElvaRo.RenderingDefinitions.RectangleRD(viewPort.X + labelRect.Width / 2, viewPort.Y + labelRect.Height / 2, viewPort.Width - labelRect.Width, viewPort.Height - labelRect.Height);
                             double distance0 = Math.Abs(_axLabelX - m_pointCenter.X);
                             var adjustedLabelLochere = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(newVp, m_pointCenter, distance0);
-                            labelLoc = adjustedLabelLochere.mttjy(labelLoc);
+                            labelLoc = adjustedLabelLochere.Closest(labelLoc);
                             angleLocal = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.RadToDeg((labelLoc - m_pointCenter).Angle * -1d) + AmplitudeLabelsAngle;
                         }
                         // Adding 1800 (five full turns) first keeps the remainder non-negative for
@@ -274,24 +274,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         if (angleLocal > 90 && angleLocal < 270) {
                             angleLocal = (angleLocal + 180) % 360;
                         }
-                        var col = m_majorGrid.mtupg;
-                        BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.ToRDSharedFont(), col, jjkmq.mtsix, jjkmq.mtsix, angleLocal, ref labelRect);
+                        var col = m_majorGrid.m_colLabelColor;
+                        BatchTextDrawItem ovho = new BatchTextDrawItem(m_majorTickStyle, null, text, labelLoc, font.ToRDSharedFont(), col, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, angleLocal, ref labelRect);
                         this.m_textList.Add(ovho);
                     }
                     _axLabelDrawCounter++;
                 }
             }
-            mucyg.mttkg();
-            this.mucyg = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_axisColor.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(m_vertexBufferAxisLine);
+            this.m_vertexBufferAxisLine = this.m_chart.m_rd.MakeLineDrawData(rawLinePnts, true, (float)this.m_iAxisThickness, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_axisColor.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             if (this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible) {
-                this.mucwr.mttkg();
-                this.mucwr = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_majorTickStyle.m_color.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddMajorAxisTicks);
+                this.m_ddMajorAxisTicks = this.m_chart.m_rd.MakeLineDrawData(rawTickPnts, true, (float)this.m_majorTickStyle.TickMarkWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_majorTickStyle.m_colorRD.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
             if (this.m_minorTickStyle != null && this.m_minorTickStyle.m_bVisible) {
-                this.mucwq.mttkg();
-                this.mucwq = this.m_chart.m_rd.MakeLineDrawData(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, jjkmw.mtsiy, 1, LineAntialias.mtrbe, this.m_minorTickStyle.m_color.mtssf(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddMinorTicks);
+                this.m_ddMinorTicks = this.m_chart.m_rd.MakeLineDrawData(rawMinorTickPnts, true, (float)this.m_minorTickStyle.TickMarkWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, this.m_minorTickStyle.m_colorRD.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false, true);
             }
-            this.mucya = false;
+            this.m_bIsAxisDirty = false;
         }
         /// <summary>
         /// Builds a numeric format string for labels from the division step. Zero or negative steps

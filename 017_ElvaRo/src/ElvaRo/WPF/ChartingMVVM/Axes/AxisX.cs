@@ -3571,16 +3571,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return null;
 		}
 
-		internal override void mtxzd(ViewXY view, int coordX, int coordY)
+		internal override void StartPanning(ViewXY view, int coordX, int coordY)
 		{
-			base.mtxzd(view, coordX, coordY);
+			base.StartPanning(view, coordX, coordY);
 			m_drawingSettings.mtwyc = false;
 			m_drawingSettings.mtwyd = false;
 		}
 
-		internal override void muele(ViewXY view, int delta, ref int panStart, int coord, int unused, ref double newMinimum, ref double newMaximum, double range)
+		internal override void PanLinear(ViewXY view, int delta, ref int panStart, int coord, int unused, ref double newMinimum, ref double newMaximum, double range)
 		{
-			base.muele(view, delta, ref panStart, coord, unused, ref newMinimum, ref newMaximum, range);
+			base.PanLinear(view, delta, ref panStart, coord, unused, ref newMinimum, ref newMaximum, range);
 			int num = delta;
 			double num2 = 0.0;
 			ScaleBreak scaleBreak = null;

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary>Measured label rectangle; Empty until the label is measured.</summary>
         internal ElvaRo.RenderingDefinitions.RectangleRD amzis;
 
-        /// <summary>Id of the font that amzis was measured with; -1 before the first measurement.</summary>
-        internal int amzit;
+        /// <summary>Font size that amzis was measured with (016 BarSeriesValue.m_fLastFontHeight; the chart compares it with the label font's size).</summary>
+        internal float amzit;
     }
 }

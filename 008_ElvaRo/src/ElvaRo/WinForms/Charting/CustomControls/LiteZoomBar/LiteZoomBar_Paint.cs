@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
 
             Rectangle oldBounds = Frame.Bounds;
             bool boundsChanged = oldBounds != bounds;
-            bool stateChanged = Frame.IsOutOfRange != outOfRange;
+            bool stateChanged = Frame.ShowError != outOfRange;
             // Unchanged bounds and state: no invalidation, which avoids repaint storms on every
             // chart render.
             if (!boundsChanged && !stateChanged)
@@ -188,7 +188,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
                 return;
             }
 
-            Frame.IsOutOfRange = outOfRange;
+            Frame.ShowError = outOfRange;
             Frame.Bounds = bounds;
 
             // The old and new areas together are repainted, padded by the border thickness plus

@@ -167,5 +167,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             return coords;
         }
+
+        // FreezeAll: uncalled (it overrode a session-written View3DBase hook, dropped) and written on
+        // SeriesBase3D.IncludeTimesFreezed, declared nowhere; moved here verbatim.
+        internal override void FreezeAll() {
+
+            foreach ( SeriesBase3D series3D in GetAll3DSeries() ) {
+
+                series3D.IncludeTimesFreezed();
+            }
+        }
     }
 }

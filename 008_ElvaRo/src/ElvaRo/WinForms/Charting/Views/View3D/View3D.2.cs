@@ -584,14 +584,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
 
         }
 
-        internal override void FreezeAll() {
-
-            foreach ( SeriesBase3D series3D in GetAll3DSeries() ) {
-
-                series3D.IncludeTimesFreezed();
-            }
-        }
-
         internal void FreeAllPolygonObjectsData() {
 
             if ( m_listPolygons != null ) {

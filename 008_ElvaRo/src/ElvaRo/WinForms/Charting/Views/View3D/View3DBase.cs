@@ -30,7 +30,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal virtual void FreeDrawDataStackChanged() { }
         internal virtual void wsnvw() { }
         internal virtual void ZoomAction(int x, int y) { }
-        internal virtual void FreezeAll() { }
 
         /// <summary>
         /// Width of 3D view.

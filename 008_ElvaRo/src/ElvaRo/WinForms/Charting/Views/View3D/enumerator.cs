@@ -7,7 +7,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
     /// <summary>
     /// Series lists walked one after another.
     /// </summary>
-    internal class enumerator<T> : IEnumerable<T>
+    internal class enumerator<T> : IEnumerable<T>, System.IDisposable // View3D.2.GetAll3DSeries walks it in a using block
     {
         private readonly List<IEnumerable<T>> m_lists = new List<IEnumerable<T>>();
 
@@ -27,6 +27,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        /// <summary>Drops the held list references once the caller has copied the series.</summary>
+        public void Dispose()
+        {
+            m_lists.Clear();
         }
     }
 }

@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		/// <returns>object base class ToString value</returns>
 		public override string ToString()
 		{
-			return mainterp.Resources.StringPolarView;
+			return Resources.StringPolarView;
 		}
 		#endregion
 
@@ -609,7 +609,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             SeriesBasePolar pbsPolar = series as SeriesBasePolar;
             if (pbsPolar == null)
             {
-                throw new ArgumentException(mainterp.Resources.ExceptionPolarPointlineSeriesExpected);
+                throw new ArgumentException(Resources.ExceptionPolarPointlineSeriesExpected);
             }
 
             int iCount = pbsPolar.Points.Length;
@@ -646,7 +646,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             SeriesBasePolar pbsPolar = series as SeriesBasePolar;
             if (pbsPolar == null)
             {
-                throw new ArgumentException(mainterp.Resources.ExceptionPolarPointlineSeriesExpected);
+                throw new ArgumentException(Resources.ExceptionPolarPointlineSeriesExpected);
             }
 
             // Only the first CurrentCount entries are scanned, not the full point array.

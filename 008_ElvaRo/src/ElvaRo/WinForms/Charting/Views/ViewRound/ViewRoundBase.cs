@@ -1662,7 +1662,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
                         {
-                            polarSeries.InvalidateZoomCache();
+                            polarSeries.PreCalculate();
                         }
                     }
                     return true;
@@ -1684,7 +1684,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
                         SeriesBasePolar polarSeries = item as SeriesBasePolar;
                         if (polarSeries != null)
                         {
-                            polarSeries.InvalidateZoomCache();
+                            polarSeries.PreCalculate();
                         }
                     }
                     return true;

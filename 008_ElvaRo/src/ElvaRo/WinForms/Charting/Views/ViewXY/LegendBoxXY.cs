@@ -99,12 +99,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			set
 			{
 				// The check reads the position before it is overwritten. Any assignment made while
-				// the box is Manual clears the manual-offset flag, even one that sets Manual
+				// the box is Manual clears the dragged-by-user flag, even one that sets Manual
 				// again. SetPositionRelativeToGraph then recomputes enumerated positions instead
 				// of keeping the stored offset.
 				if (m_position == LegendBoxPosition.Manual)
 				{
-					m_bManualOffsetSet = false;
+					m_bDraggedByUser = false;
 				}
 				this.m_position = (LegendBoxPosition) value;
 				this.ExecPropertyChanged(this, this, (uint) OChartPropertyChanged.DELAYEDCHANGE, "");
@@ -329,11 +329,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			return this.m_legendBoxIntensityScale;
 		}
 
-		internal DX.ChartCategorization GetDXInitChartCategorization()
-		{
-			return this.m_enumCategorization.COMMonitorConvertChartCategorizationToDirectXInited();
-		}
-
 		internal void SetPositionRelativeToGraph(int iAxesLayoutInfo)
 		{
 			ViewXY viewXY = this.m_Parent as ViewXY;
@@ -346,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			int pixelLeft = viewXY.m_iMarginLeft;
 
 			//only overwrite enumerated positions
-			if (!m_bManualOffsetSet && 9 <= (int) m_position && (int) m_position <= 16)
+			if (!m_bDraggedByUser && 9 <= (int) m_position && (int) m_position <= 16)
 			{
 				GraphSegmentInfo graphSegmentInfo = viewXY.natqy;
 				bool marginAutoSizeIsOn = viewXY.m_bAutoSizeMargins;

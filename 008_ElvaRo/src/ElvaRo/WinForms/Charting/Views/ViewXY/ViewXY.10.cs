@@ -349,14 +349,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             }
         }
 
-        internal override void ChangeRenderingQuality()
-        {
-            base.ChangeRenderingQuality();
-            // Set after the base call, because a quality change needs a full redraw and not only
-            // axes.
-            m_iNeedsRefreshingLevel = View2D.RefreshLevel.Full;
-        }
-
         /// <summary>
         /// Transform axis values to screen coordinates
         /// </summary>

@@ -223,16 +223,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			return natre;
 		}
 
-		internal override void GetSegmentBoundsFromDrawData()
-		{
-			base.GetSegmentBoundsFromDrawData();
-
-			foreach (var series in GetAll2DSeries())
-			{
-				series.UpdateLastMinMaxIndexes();
-			}
-		}
-
 		internal void FreeDrawData(AxisBase axis)
 		{
 			if (axis is AxisY)
@@ -460,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			for (int index = 0; index < m_listLegendBoxes.Count; index++)
 			{
 				LegendBoxXY legend = m_listLegendBoxes[index];
-				if (legend.m_bVisible && !legend.m_bIndependentRendering)
+				if (legend.m_bVisible && !legend.m_bDraggedByUser)
 				{
 					switch (legend.m_position)
 					{
@@ -509,7 +499,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			for (int index = 0; index < m_listLegendBoxes.Count; index++)
 			{
 				LegendBoxXY legend = m_listLegendBoxes[index];
-				if (legend.m_bVisible && !legend.m_bIndependentRendering)
+				if (legend.m_bVisible && !legend.m_bDraggedByUser)
 				{
 					switch (legend.m_position)
 					{

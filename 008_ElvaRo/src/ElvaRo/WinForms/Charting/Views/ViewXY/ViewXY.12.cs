@@ -130,11 +130,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			}
 
 			
-			// Any appearance change of any child sets the scroll bar overlap flag in
-			// m_resizeValues, so scroll bar sizing is recomputed on the next layout pass.
+			// An appearance change (a font property) of any child asks for all legend box icons to be
+			// rebuilt (016 ViewXY.10 at the same place; the chart's render pass reads the flag).
 			if((childParamID & (UInt32)ChangeNotifyParam.APPEARANCE) == (UInt32)ChangeNotifyParam.APPEARANCE)
 			{
-				this.m_resizeValues |= YScrollBar.m_SCROLLBAROVERLAP_LEFTRIGHT;
+				m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
 			}
 
 			#region Series

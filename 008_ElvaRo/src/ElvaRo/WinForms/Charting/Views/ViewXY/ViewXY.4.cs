@@ -465,14 +465,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 anabi = View2D.trkou.amwmd;
                 m_zoomingInfo.Clear();
             }
-            else if (m_interactionMode == InteractionMode.SelectMapLocation)
+            else if (anabi == View2D.trkou.anabo)
             {
-                // Any release ends map location selection.
+                // Any release ends the pan; the map's pending drag deltas are cleared.
                 if (m_map != null)
                 {
-                    m_map.KillSelectionLocation();
+                    m_map.sqrzu();
                 }
-                m_interactionMode = InteractionMode.UserInteraction;
+                anabi = View2D.trkou.amwmd;
                 // When natrj is set, it is cleared and the release is reported as handled
                 // regardless of bHandled.
                 if (natrj)

@@ -863,9 +863,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_Chart.m_fDPIXCoeff);
                 zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_Chart.m_fDPIYCoeff);
             }
-            zoomAboutGivenPoint(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
-            // After the zoom the cursor returns to its default state and the chart is rendered.
-            cursorState = CursorState.Default;
+            Zoom(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
+            // After the zoom the view is in the zoomed state (016 ViewXY.8 ZoomByFactor: ZoomPanState2D.Zoomed) and the chart is rendered.
+            anabi = View2D.trkou.anabm;
             Render2();
         }
 

@@ -218,6 +218,14 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal Maps.Line[][] natrn;
+        // natrw..natsa: read and set by LanneRen.19 and declared in no piece (G35's request); types and meaning from 016 ViewXY.cs
+        // (m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax, both int.MinValue) and 015's twin (rblvj/rblvk: the previous frame's
+        // copies of the two; rblvl: the data cursor's visibility in the previous frame).
+        [NonSerialized] internal int natrw = int.MinValue;
+        [NonSerialized] internal int natrx = int.MinValue;
+        [NonSerialized] internal int natry;
+        [NonSerialized] internal int natrz;
+        [NonSerialized] internal bool natsa;
 
         #endregion Map ***************************************************
 

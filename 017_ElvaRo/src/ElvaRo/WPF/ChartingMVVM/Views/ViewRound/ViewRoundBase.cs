@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		internal abstract IEnumerator GetLegedBoxObjectContainersIterator();
 
-		internal abstract jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
+		internal abstract MultiList<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> GetAnnotations(bool interactive=false);
 
 		internal abstract List<RoundItemBase> GetAllSeries();
 
@@ -346,7 +346,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal void mtybf(jjkru freeMode=jjkru.mttnt)
 		{
-			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
+			MultiList<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (object annotation in annotations)
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					changed|=enumerator.Current.SetSubNodeOwners(this);
 				}
 			}
-			jjktp<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
+			MultiList<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
 			{
 				foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound in annotations)
