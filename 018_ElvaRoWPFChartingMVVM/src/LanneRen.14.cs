@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     #region Bitmap
                     if (series.m_fillStyle == SurfaceFillStyle.Bitmap)
                     {
-                        if ((series.m_bitmapFill != null && series.m_bitmapFill.m_image != null) && bEffectLoaded == true)
+                        if ((series.m_bitmapFill != null && series.m_bitmapFill.m_objImage != null) && bEffectLoaded == true)
                         {
                             m_rd.CurrentEffectSetTechnique("BasicEffect");
 
@@ -171,10 +171,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             // The texture is created lazily and again if the renderer has disposed
                             // it, for example after a device reset. A negative handle means none
                             // exists yet.
-                            if (bf.m_texture < 0 || m_rd.IsTextureDisposed(bf.m_texture))
-                                bf.m_texture = m_rd.CreateTexture(bf.m_bitmapData, bf.m_iImageAlpha);
+                            if (bf.m_nHolderID < 0 || m_rd.IsTextureDisposed(bf.m_nHolderID))
+                                bf.m_nHolderID = m_rd.CreateTexture(bf.m_pixels, bf.m_iImageAlpha);
 
-                            m_rd.CurrentEffectSetTexture("BasicTexture", bf.m_texture);
+                            m_rd.CurrentEffectSetTexture("BasicTexture", bf.m_nHolderID);
 
                             m_rd.CurrentEffectCommitChanges();
 
@@ -831,7 +831,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     // The background is centred on the anchor and rotated about its centre (0.5,
                     // 0.5) by the title angle, matching the centred text.
                     m_PaintRectangle(rect,
-                        (new PointFloat(0.5F, 0.5F)).ToRenderingType(),
+                        new PointFloat(0.5F, 0.5F),
                         series.m_title.m_fill, false,
                         RectangleRD.Empty,
                         series.m_title.m_dAngle,

@@ -146,7 +146,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Checkboxes are drawn only when the legend box shows them.
             if (legendBox.m_bShowCheckboxes)
             {
-                DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legendBox);
+                amydb(series, checkboxX, checkboxY, gap, legendBox);
             }
         }
 
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            DrawLegendCheckbox(series, checkboxX, checkboxY, gap, legendBox);
+            amydb(series, checkboxX, checkboxY, gap, legendBox);
         }
 
         // paletted mode

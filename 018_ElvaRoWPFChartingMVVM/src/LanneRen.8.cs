@@ -311,9 +311,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 break;
                             }
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(value);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_rectangles.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_values.Add(value);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_dataIndexs.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
@@ -394,9 +394,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
                             }
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(stackedValue);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_rectangles.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_values.Add(stackedValue);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_dataIndexs.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     else if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.StackStretchToSum)
@@ -466,9 +466,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 stretchY += positiveHeight;
                             }
                             rect = new ElvaRo.RenderingDefinitions.RectangleRD(barX, positiveY, barWidth, positiveHeight);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoh.Add(rect);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzoi.Add(barValue);
-                            group.m_listBarSeries[barIndex].m_barRenderingData.amzok.Add(group.m_listValueIndexes[barIndex]);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_rectangles.Add(rect);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_values.Add(barValue);
+                            group.m_listBarSeries[barIndex].m_barRenderingData.m_dataIndexs.Add(group.m_listValueIndexes[barIndex]);
                         }
                     }
                     groupIndex++;

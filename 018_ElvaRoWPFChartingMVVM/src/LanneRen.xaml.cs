@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 
-				bool bHasTransformMatricesForPoints = (series.m_aWorldTransformMatrices != null && series.m_aWorldTransformMatrices.Length > 0);
+				bool bHasTransformMatricesForPoints = (series.m_pointWMatrices != null && series.m_pointWMatrices.Length > 0);
 
 
 				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
@@ -132,7 +132,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (bIsShape2D == false)
 					{
 						m_rd.SetLighting(amxrn(m_view3D), m_view3D.m_camera.m_vLocation);
-						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasAlphaColorWithCompactColoredPoints);
+						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasTransparentPoints);
 						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
 					}
@@ -173,8 +173,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 
 					bool blendingEnabled = false;
-					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddPointsOptimized }, true);
-					m_rd.DrawWith3DDrawData(series.m_ddPointsOptimized);
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_pointDrawData }, true);
+					m_rd.DrawWith3DDrawData(series.m_pointDrawData);
 
 					if (bDirectX9Used == true)
 					{
@@ -208,7 +208,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Points end
 
 				// DRAW LINES
-				if (series.m_bLineVisible == true && series.m_lineStyle != null && series.m_ddLine != null)
+				if (series.m_bLineVisible == true && series.m_lineStyle != null && series.m_lineRenderData != null)
 				{
 					// Set color for highlight if needed.
 
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						// Recolors the line vertices in place for the highlight. The same draw
 						// data has to be recolored back or rebuilt after drawing.
-						m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineHighlight);
+						m_rd.ChangeVerticeColors3D(series.m_lineRenderData, colorLineHighlight);
 					}
 
 					m_rd.EnableAntiAlias(series.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.SetMaterial(m_view3D.m_materialDefault);
 
 					bool blendingEnabled = false;
-					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_ddLine }, true);
-					this.m_rd.DrawWith3DDrawData(series.m_ddLine);
+					PrepareItemRenderingMode(series, ref blendingEnabled, new DrawData[] { series.m_lineRenderData }, true);
+					this.m_rd.DrawWith3DDrawData(series.m_lineRenderData);
 
 					if (blink == true)
 					{
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							m_rd.ChangeVerticeColors3D(series.m_ddLine, colorLineBackup);
+							m_rd.ChangeVerticeColors3D(series.m_lineRenderData, colorLineBackup);
 						}
 					}
 
@@ -272,18 +272,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// transforms. This if has no braces, so it controls the whole if/else that
 					// follows.
 					if(series.m_lineStyle.m_enumLineOptimization != LineOptimization.Normal && series.m_lineStyle.m_enumPattern == LinePattern.Solid &&
-						series.m_aWorldTransformMatricesForLineIntersectionPoints != null && series.m_aWorldTransformMatricesForLineIntersectionPoints.Length > 0
+						series.m_lineWMatrices != null && series.m_lineWMatrices.Length > 0
 					  )
 					if(series.m_bMultiColorLine == true)
 					{
-						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						for (int i = 0; i < series.m_lineWMatrices.Length; i++)
 						{
-							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
+							m_rd.SetTransform(TransformState.World, series.m_lineWMatrices[i]);
 
 							// The joint at position i takes its color from the point whose index
 							// is stored in m_aCoordsW[i]. So m_aCoordsW must hold at least as many
 							// entries as there are joint matrices.
-							int iPointIndex = series.m_aCoordsW[i].Index;
+							int iPointIndex = series.m_pointsInPixels[i].Index;
 
 							if (blink == true)
 							{
@@ -299,8 +299,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 							}
 							m_rd.SetMaterial(m_view3D.m_materialDefault);
 
-							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, material.m_diffuseColor);
-							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+							m_rd.ChangeVerticeColors3D(series.m_pointModelData, material.m_diffuseColor);
+							m_rd.DrawMesh(series.m_pointModelData);
 						}
 					}
 					else
@@ -309,16 +309,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// The one shared joint mesh is recolored once for all joints, then set
 							// back to the line color after the loop.
-							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, colorLineHighlight);
+							m_rd.ChangeVerticeColors3D(series.m_pointModelData, colorLineHighlight);
 						}
-						for (int i = 0; i < series.m_aWorldTransformMatricesForLineIntersectionPoints.Length; i++)
+						for (int i = 0; i < series.m_lineWMatrices.Length; i++)
 						{
-							m_rd.SetTransform(TransformState.World, series.m_aWorldTransformMatricesForLineIntersectionPoints[i]);
-							m_rd.DrawMesh(series.m_meshLineIntersectionPoint);
+							m_rd.SetTransform(TransformState.World, series.m_lineWMatrices[i]);
+							m_rd.DrawMesh(series.m_pointModelData);
 						}
 						if (blink == true)
 						{
-							m_rd.ChangeVerticeColors3D(series.m_meshLineIntersectionPoint, series.m_lineStyle.m_color);
+							m_rd.ChangeVerticeColors3D(series.m_pointModelData, series.m_lineStyle.m_color);
 						}
 					}
 

@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (image != null)
                     {
                         BitmapDataWpf streamOut = new BitmapDataWpf(image);
-                        streamOut.Save(stream, GraphicsTools.imageFormatTLAToDotNetImageFormat(format));
+                        streamOut.Save(stream, ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmapSaveFormat(format));
                     }
 
                     // Restore graphics rendering with old update type.
@@ -1269,7 +1269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void onKeyDown(object sender, KeyEventArgs e)
         {
-            CommonKey key = GraphicsTools.WPFKeyToKey(e.Key);
+            CommonKey key = ElvaRo.Common.InternalExtensions.InternalExtensions.ToCommonKey(e.Key);
 
             if (m_bDisposed) return;
             KeyboardModifiers keyboardModifiers = getKeyboardModifiers();

@@ -597,9 +597,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int pointArrayIndex = line.m_polylines.Length, i2 = 0; i2 < pointArrayIndex; i2++)
                                 {
                                     ElvaRo.RenderingDefinitions.PointFloat [] points = 
-                                        m_viewXY.CalcPoints(line.m_polylines[i2], fTop, fHeight, 
+                                        m_viewXY.anapd(line.m_polylines[i2], fTop, fHeight, 
                                                             map.m_axisX.m_dMinimum, map.m_axisX.m_dMaximum,
-                                                            map.m_axisX, map.m_axisY);
+                                                            map.m_axisX, map.m_axisY).ToRenderingType();
                                     m_rdGDI.DrawPrimitive(
                                         m_rdGDI.CreateLine(points, false, lineStyle, true), true);
                                 }

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (m_rd.TextureSizeMatch(psril.m_renderTargetTextureCombined, this.m_iClientSizeW, this.m_iClientSizeH) == false)
                         {
-                            Utils.DisposeTexture(this, ref psril.m_renderTargetTextureCombined);
+                            ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref psril.m_renderTargetTextureCombined);
 
                         }
                         // Builds the buffer at the current amwza × amwyz whenever it is missing
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.CurrentEffectSet(m_rd.LoadEffect(EffectFlags.PersistentIntensityEffect, new int[] { paletteSize }));
                     m_rd.CurrentEffectSetTechnique("f1");
 
-                    amxxq(psril.m_palette, false);
+                    SetPaletteShaderParameters(psril.m_palette, false);
 
                     // The value sent as "prg" is 0 for PaletteType.Gradient and 1 for every other
                     // type. Go by that mapping, not by the variable name.
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.m_bLastTranslation = true;
 
-                                    error_color = error_bar_settings.m_colorX.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    error_color = error_bar_settings.m_colorX.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
 
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.m_bLastTranslation = true;
 
-                                    error_color = error_color.CalculateGradient(Utils.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    error_color = error_color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                 }
                             }
                             else

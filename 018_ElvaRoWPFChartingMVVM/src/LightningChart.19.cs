@@ -104,8 +104,8 @@ namespace ElvaRo.WPF.ChartingMVVM
               //Clear the rectangles after copy since they are used more than once (often twice if the data is offset)
               if (barSeries.m_barRenderingData != null)
               {
-                barSeries.m_barRenderingData.amzoh.Clear();
-                barSeries.m_barRenderingData.amzok.Clear();
+                barSeries.m_barRenderingData.m_rectangles.Clear();
+                barSeries.m_barRenderingData.m_dataIndexs.Clear();
               }
             }
 
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           if (barSeries.m_barRenderingData == null)
             return;
 
-          int iRectangleCount = barSeries.m_barRenderingData.amzoh.Count;
+          int iRectangleCount = barSeries.m_barRenderingData.m_rectangles.Count;
 
           // The axis top and height are refreshed from the series' own Y axis. Later steps that
           // clip to the stack segment, and labels aligned to the segment, depend on these values.
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // limits. A culled entry keeps Width 0 rather than being removed.
             for (int iRect = 0; iRect < iRectangleCount; iRect++)
             {
-              RectangleRD rectangle = barSeries.m_barRenderingData.amzoh[iRect];
+              RectangleRD rectangle = barSeries.m_barRenderingData.m_rectangles[iRect];
 
               if (Math.Max(rectangle.Right + barSeries.m_shadow.m_offset.m_iX, rectangle.Right) < dLimitLeft ||
                 dLimitRight < Math.Min(rectangle.Left, rectangle.Left + barSeries.m_shadow.m_offset.m_iX) ||
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           // Records whether this frame was drawn highlighted, so the drawn state can be compared
           // later without calling IsHighlighted again.
           barSeries.m_bLastTranslation = isHighlighted;
-          int iBarCount = barSeries.m_barRenderingData.amzoh.Count;
+          int iBarCount = barSeries.m_barRenderingData.m_rectangles.Count;
           if (0 < iBarCount)
           {
             ColorRD colorTint = ColorRD.White;
@@ -330,24 +330,24 @@ namespace ElvaRo.WPF.ChartingMVVM
             #region Prepare Fills
             // Keeps exactly one fill per bar rectangle. Missing fills are cloned from the series
             // fill, and extra fills past the rectangle count are removed.
-            while (barSeries.m_barRenderingData.amzoj.Count < iBarCount)
+            while (barSeries.m_barRenderingData.m_fills.Count < iBarCount)
             {
-              barSeries.m_barRenderingData.amzoj.Add(Fill.Clone(barSeries.m_fill, true));
+              barSeries.m_barRenderingData.m_fills.Add(Fill.Clone(barSeries.m_fill, true));
             }
             
-            if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
+            if (barSeries.m_barRenderingData.m_fills.Count > barSeries.m_barRenderingData.m_rectangles.Count)
             {
-              for (int i = barSeries.m_barRenderingData.amzoh.Count; i < barSeries.m_barRenderingData.amzoj.Count; i++)
+              for (int i = barSeries.m_barRenderingData.m_rectangles.Count; i < barSeries.m_barRenderingData.m_fills.Count; i++)
               {
                 // This call already removes every excess fill in one go. After the first pass the
                 // loop's condition is based on the old count, so later iterations ask to remove a
                 // zero or negative number of fills.
-                barSeries.mtzpo(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
+                barSeries.mtzpo(barSeries.m_barRenderingData.m_rectangles.Count, barSeries.m_barRenderingData.m_fills.Count - barSeries.m_barRenderingData.m_rectangles.Count);
               }
             }
 
             //Highlight
-            int iFillCount = barSeries.m_barRenderingData.amzoj.Count;
+            int iFillCount = barSeries.m_barRenderingData.m_fills.Count;
             // The base colors are saved before the highlight overwrites the per-bar fills, so the
             // bars can be put back after drawing.
             ColorRD color = barSeries.m_fill.m_color;
@@ -363,30 +363,30 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Highlighting blends the fill color, the gradient color and the bitmap tint
                     // halfway toward the highlight color, using the argument 50.
-                    barSeries.m_barRenderingData.amzoj[i].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
-                  barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient.CalculateGradient(m_colorBlinkGradient, 50);
+                    barSeries.m_barRenderingData.m_fills[i].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
+                  barSeries.m_barRenderingData.m_fills[i].m_colorGradient = colorGradient.CalculateGradient(m_colorBlinkGradient, 50);
 
                   if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                   {
-                    barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(m_colorBlinkGradient, 50);
+                    barSeries.m_barRenderingData.m_fills[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(m_colorBlinkGradient, 50);
                   }
 
-                  barSeries.m_barRenderingData.amzoj[i].m_enumGradientFillType = gradFillType;
+                  barSeries.m_barRenderingData.m_fills[i].m_enumGradientFillType = gradFillType;
                 }
               }
               else if (barSeries.m_mouseHighlight == Highlight.Simple)
               {
                 for (int i = 0; i < iFillCount; i++)
                 {
-                    barSeries.m_barRenderingData.amzoj[i].m_color = color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
-                  barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                    barSeries.m_barRenderingData.m_fills[i].m_color = color.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                  barSeries.m_barRenderingData.m_fills[i].m_colorGradient = colorGradient.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
 
                   if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
                   {
-                    barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
+                    barSeries.m_barRenderingData.m_fills[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(DefaultColors.SimpleHighlightGradient.ToColorRD(), 50);
                   }
 
-                  barSeries.m_barRenderingData.amzoj[i].m_enumGradientFillType = gradFillType;
+                  barSeries.m_barRenderingData.m_fills[i].m_enumGradientFillType = gradFillType;
                 }
               }
             }
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                   // outside the clip areas pass.
                   m_rd.ClearStencil(m_colorStencilClear);
 
-                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
                     ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                     ColorRD.White);
                   m_rd.DrawDataAsStencil(dd);
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                   m_rd.ClearStencil(m_colorStencilClear);
 
-                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
                     ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                     ColorRD.White);
                   m_rd.DrawDataAsStencil(dd);
@@ -441,7 +441,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               {
                 m_rd.ClearStencil(m_colorStencilClear);
 
-                DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.amzoh.ToArray(),
+                DrawData dd = m_rd.MakeRectListDrawData(barSeries.m_barRenderingData.m_rectangles.ToArray(),
                 ColorRD.White, ColorRD.White, Direction.None.ToRenderingType(), (float)barSeries.m_dBorderWidth,
                 ColorRD.White);
                 m_rd.DrawDataAsStencil(dd);
@@ -452,8 +452,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // The hasClipArea flag tells the fill routine to test against the stencil prepared
             // above.
-            DrawRectangleFills(barSeries.m_barRenderingData.amzoh,
-              barSeries.m_barRenderingData.amzoj,
+            DrawRectangleFills(barSeries.m_barRenderingData.m_rectangles,
+              barSeries.m_barRenderingData.m_fills,
               0, (float)barSeries.m_dBorderWidth,
               barSeries.mtwny, hasClipArea);
 
@@ -471,9 +471,9 @@ namespace ElvaRo.WPF.ChartingMVVM
               barSeries.m_fill.m_colorGradient = colorGradient;
               for (int i = 0; i < iFillCount; i++)
               {
-                barSeries.m_barRenderingData.amzoj[i].m_color = color;
-                barSeries.m_barRenderingData.amzoj[i].m_colorGradient = colorGradient;
-                barSeries.m_barRenderingData.amzoj[i].m_bitmapFill.m_imageTintColor = colorTint;
+                barSeries.m_barRenderingData.m_fills[i].m_color = color;
+                barSeries.m_barRenderingData.m_fills[i].m_colorGradient = colorGradient;
+                barSeries.m_barRenderingData.m_fills[i].m_bitmapFill.m_imageTintColor = colorTint;
               }
             }
           }
@@ -486,9 +486,9 @@ namespace ElvaRo.WPF.ChartingMVVM
           // rectangle to the value at the same position.
           for (int iRectangle = 0; iRectangle < iBarCount; iRectangle++)
           {
-            RectangleRD rectangle = barSeries.m_barRenderingData.amzoh[iRectangle];
+            RectangleRD rectangle = barSeries.m_barRenderingData.m_rectangles[iRectangle];
 
-            int iValueIndex = barSeries.m_barRenderingData.amzok[iRectangle];
+            int iValueIndex = barSeries.m_barRenderingData.m_dataIndexs[iRectangle];
             if (iValueIndex < 0)
             {
               iValueIndex = iRectangle;

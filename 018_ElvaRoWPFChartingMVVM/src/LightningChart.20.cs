@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								{
 									amxzv( legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
 										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
-										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
+										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight,
 										iItemColumn, iItemRow, legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
 								}
 							}
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 									amxzv(
 										legendBoxXY, objectLegendBoxXY as SeriesBaseXY, listTextItems[iItemIndex].m_strText, titleTextColor,
 										legendBoxXY.m_layoutResult.m_fontSeriesTitle,
-										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.amzvf, legendBoxXY.amzvg,
+										itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, titleText_X, textHeight, legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight,
 										iItemRow, iItemColumn,
 										legendBoxXY.m_bShowCheckboxes, ref listBatchItems );
 								}

@@ -684,7 +684,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if ( ssr.MinIndex == curveSSR.NearestDataPointIndex )
 							{
 								// Snap to this point
-								srsxy.GetPointAtIndex ( ssr.MinIndex, out PointDouble2D );
+								srsxy.TryGetPoint ( ssr.MinIndex, out PointDouble2D );
 								ssr.CoordTop = ssr.CoordBottom = srsxy.m_axisY.ValueToCoordNonDPI( curveSSR.YMin + srsxy.m_dOffset );
 								ssr.NearestX = axisX.mtyav( PointDouble2D.m_X, viewStart, viewEnd );
 							}
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Snap to the end point
 								PointDouble2D pointEnd;
-								srsxy.GetPointAtIndex ( ssr.MinIndex, out pointEnd );
+								srsxy.TryGetPoint ( ssr.MinIndex, out pointEnd );
 								ssr.CoordTop = ssr.CoordBottom = srsxy.m_axisY.ValueToCoordNonDPI( pointEnd.m_Y + srsxy.m_dOffset );
 								ssr.NearestX = axisX.mtyav( pointEnd.m_X, viewStart, viewEnd );
 							}
@@ -710,7 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if ( srsxy is DigitalLineSeries )
 						ssrDigital = ( srsxy as DigitalLineSeries ).SolveYCoordAtXCoordInt ( nCoordX, false );
 					else
-						ssr = srsxy.SolveYCoordAtXCoordInt ( nCoordX, -1 , false );
+						ssr = srsxy.muahw ( nCoordX, -1 , false );
 
 				}
 				amyac( axisX, viewStart, viewEnd, cur, listPoints, ref valueUpdated, ref lastUpdatedValue, originalValue, ref oldestValue, srsxy, srsxy.m_color, ref xc, ref ssr, ref ssrDigital, validateCursor );

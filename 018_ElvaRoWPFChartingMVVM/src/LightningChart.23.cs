@@ -528,17 +528,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         lineWidth += 2f;
                                     }
-                                    m_multiSeriesCommonProperties.amszk[seriesIndex] = lineWidth;
+                                    m_multiSeriesCommonProperties.LineWidth[seriesIndex] = lineWidth;
                                     if (renderPerSeries)
                                     {
                                         m_rdGDI.DrawClippedSeries(batch, m_multiSeriesCommonProperties, clipBeforeMask, seriesIndex);
                                     }
                                     else
                                     {
-                                        m_multiSeriesCommonProperties.amvne[seriesIndex] = seriesClip;
+                                        m_multiSeriesCommonProperties.ClipRects[seriesIndex] = seriesClip;
                                         m_multiSeriesCommonProperties.ClipAreas[seriesIndex] = maskGeometry;
-                                        m_multiSeriesCommonProperties.amvnj = m_ddFillChartStencil;
-                                        m_multiSeriesCommonProperties.amvnk = m_colorStencilClear;
+                                        m_multiSeriesCommonProperties.Fill = m_ddFillChartStencil;
+                                        m_multiSeriesCommonProperties.StencilClearColor = m_colorStencilClear;
                                     }
                                     // Paired with the mask: amwbl runs only when ancwk made a mask
                                     // possible.

@@ -92,7 +92,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The rectangle list is emptied before layout and read back as
                                     // bar rectangles afterwards, so rectangles from an earlier
                                     // pass do not survive.
-                                    barSeries.m_barRenderingData.amzoh.Clear();
+                                    barSeries.m_barRenderingData.m_rectangles.Clear();
                                     seriesOnAxis.Add(barSeries);
                                     // maxValueCount ends as the longest value array among the
                                     // included series, e.g. arrays of 3, 7 and 5 values give 7.
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int k = 0; k < seriesCount; k++)
                 {
                     BarSeries series = seriesOnAxis[k];
-                    int rectCount = series.m_barRenderingData.amzoh.Count;
+                    int rectCount = series.m_barRenderingData.m_rectangles.Count;
                     series.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                     // A clip mask is built only for series whose ancwk is set.
                     RenderPrimitive clipMask = null;
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         RectangleRD[] shadowRects = new RectangleRD[rectCount];
                         for (int l = 0; l < rectCount; l++)
                         {
-                            RectangleRD barRect = series.m_barRenderingData.amzoh[l];
+                            RectangleRD barRect = series.m_barRenderingData.m_rectangles[l];
                             // The test covers the bar and its offset copy together. Example: bar
                             // Left 10, Right 30, offset X -5 spans 5..30; with clipLeft 40,
                             // Max(25, 30) = 30 < 40, so it is culled.
@@ -236,27 +236,27 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Stores the highlight state that was used for this draw.
                     series.m_bLastTranslation = highlighted;
-                    int rectCount = series.m_barRenderingData.amzoh.Count;
+                    int rectCount = series.m_barRenderingData.m_rectangles.Count;
                     if (0 < rectCount)
                     {
                         // Pads amzoj from m_fill so every bar rectangle has a fill entry; the bars
                         // are drawn with one fill per rectangle.
-                        while (series.m_barRenderingData.amzoj.Count < rectCount)
+                        while (series.m_barRenderingData.m_fills.Count < rectCount)
                         {
-                            series.m_barRenderingData.amzoj.Add(Fill.Clone(series.m_fill, true));
+                            series.m_barRenderingData.m_fills.Add(Fill.Clone(series.m_fill, true));
                         }
 
-                        if (series.m_barRenderingData.amzoj.Count > series.m_barRenderingData.amzoh.Count)
+                        if (series.m_barRenderingData.m_fills.Count > series.m_barRenderingData.m_rectangles.Count)
                         {
-                            for (int surplus = series.m_barRenderingData.amzoh.Count; surplus < series.m_barRenderingData.amzoj.Count; surplus++)
+                            for (int surplus = series.m_barRenderingData.m_rectangles.Count; surplus < series.m_barRenderingData.m_fills.Count; surplus++)
                             {
-                                series.mtzpo(series.m_barRenderingData.amzoh.Count, series.m_barRenderingData.amzoj.Count - series.m_barRenderingData.amzoh.Count);
+                                series.mtzpo(series.m_barRenderingData.m_rectangles.Count, series.m_barRenderingData.m_fills.Count - series.m_barRenderingData.m_rectangles.Count);
                             }
                         }
 
                         // Original colours, saved before the highlight overwrites the per-bar
                         // fills so they can be written back after drawing.
-                        int fillCount = series.m_barRenderingData.amzoj.Count;
+                        int fillCount = series.m_barRenderingData.m_fills.Count;
                         ColorRD fillColor = series.m_fill.m_color;
                         ColorRD gradientColor = series.m_fill.m_colorGradient;
                         ColorRD bitmapTint = series.m_fill.m_bitmapFill.m_imageTintColor;
@@ -271,20 +271,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Per-bar fills are changed for this draw only; the block
                                     // after drawing writes back the saved colours.
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
+                                    series.m_barRenderingData.m_fills[f].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_enumGradientFillType = gradientType;
                                 }
                             }
                             else if (series.m_mouseHighlight == Highlight.Simple)
                             {
                                 for (int f = 0; f < fillCount; f++)
                                 {
-                                    series.m_barRenderingData.amzoj[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.m_barRenderingData.amzoj[f].m_enumGradientFillType = gradientType;
+                                    series.m_barRenderingData.m_fills[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_enumGradientFillType = gradientType;
                                 }
                             }
                         }
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rdGDI.SetClipRect(barClip);
                         }
 
-                        amybq(series.m_barRenderingData.amzoh, series.m_barRenderingData.amzoj, 0, (float)series.m_dBorderWidth, series.mtwny, false);
+                        amybq(series.m_barRenderingData.m_rectangles, series.m_barRenderingData.m_fills, 0, (float)series.m_dBorderWidth, series.mtwny, false);
                         // Writes the saved colours back to both m_fill and every per-bar fill. The
                         // gradient type needs no restore because it was set to its own value.
                         if (highlighted)
@@ -328,9 +328,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             series.m_fill.m_colorGradient = gradientColor;
                             for (int f = 0; f < fillCount; f++)
                             {
-                                series.m_barRenderingData.amzoj[f].m_color = fillColor;
-                                series.m_barRenderingData.amzoj[f].m_colorGradient = gradientColor;
-                                series.m_barRenderingData.amzoj[f].m_bitmapFill.amylq = bitmapTint;
+                                series.m_barRenderingData.m_fills[f].m_color = fillColor;
+                                series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor;
+                                series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint;
                             }
                         }
                     }
@@ -338,13 +338,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Runs even when no bars were drawn; with rectCount 0 it does nothing.
                     for (int n = 0; n < rectCount; n++)
                     {
-                        RectangleRD barRect = series.m_barRenderingData.amzoh[n];
+                        RectangleRD barRect = series.m_barRenderingData.m_rectangles[n];
                         // Bars narrower than one pixel get no label.
                         if (!(barRect.Width < 1f))
                         {
                             // amzok maps a rectangle to its value index; a negative entry falls
                             // back to the rectangle index.
-                            int valueIndex = series.m_barRenderingData.amzok[n];
+                            int valueIndex = series.m_barRenderingData.m_dataIndexs[n];
                             if (valueIndex < 0)
                             {
                                 valueIndex = n;

@@ -122,10 +122,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                         // The array holds one slot per bar rectangle, so a culled shadow keeps its
                         // index.
-                        ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.m_barRenderingData.amzoh.Count];
-                        for (int rectIndex = 0; rectIndex < barSeries.m_barRenderingData.amzoh.Count; ++rectIndex)
+                        ElvaRo.RenderingDefinitions.RectangleRD[] shadowRects = new ElvaRo.RenderingDefinitions.RectangleRD[barSeries.m_barRenderingData.m_rectangles.Count];
+                        for (int rectIndex = 0; rectIndex < barSeries.m_barRenderingData.m_rectangles.Count; ++rectIndex)
                         {
-                            ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.amzoh[rectIndex];
+                            ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.m_rectangles[rectIndex];
                             // The test uses the box spanning both the bar and its shadow. A bar
                             // whose shadow is offset out of view is still kept while the bar
                             // overlaps the graph. Entries that fail the test get zero width but
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool hasClip = barSeries.m_aClipAreas != null;
                     if (hasClip)
                         seriesClip = CreateClipAreaGeometry(barSeries, axisX.m_dMinimum, axisX.m_dMaximum, segmentTop, segmentHeight);
-                    int barCount = barSeries.m_barRenderingData.amzoh.Count;
+                    int barCount = barSeries.m_barRenderingData.m_rectangles.Count;
                     ElvaRo.RenderingDefinitions.RectangleRD savedClip = m_rdGDI.GetClipRect();
                     if (0 < barCount)
                     {
@@ -209,14 +209,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                         barSeries.m_bLastTranslation = highlighted;
                         // Each bar needs its own fill. Missing fills are appended as copies built
                         // from the series fill.
-                        while (barSeries.m_barRenderingData.amzoj.Count < barCount)
-                            barSeries.m_barRenderingData.amzoj.Add(Fill.Clone(barSeries.m_fill, true));
-                        if (barSeries.m_barRenderingData.amzoj.Count > barSeries.m_barRenderingData.amzoh.Count)
+                        while (barSeries.m_barRenderingData.m_fills.Count < barCount)
+                            barSeries.m_barRenderingData.m_fills.Add(Fill.Clone(barSeries.m_fill, true));
+                        if (barSeries.m_barRenderingData.m_fills.Count > barSeries.m_barRenderingData.m_rectangles.Count)
                         {
-                            for (int fillIndex = barSeries.m_barRenderingData.amzoh.Count; fillIndex < barSeries.m_barRenderingData.amzoj.Count; ++fillIndex)
-                                barSeries.mtzpo(barSeries.m_barRenderingData.amzoh.Count, barSeries.m_barRenderingData.amzoj.Count - barSeries.m_barRenderingData.amzoh.Count);
+                            for (int fillIndex = barSeries.m_barRenderingData.m_rectangles.Count; fillIndex < barSeries.m_barRenderingData.m_fills.Count; ++fillIndex)
+                                barSeries.mtzpo(barSeries.m_barRenderingData.m_rectangles.Count, barSeries.m_barRenderingData.m_fills.Count - barSeries.m_barRenderingData.m_rectangles.Count);
                         }
-                        int fillCount = barSeries.m_barRenderingData.amzoj.Count;
+                        int fillCount = barSeries.m_barRenderingData.m_fills.Count;
                         // These are the original colours and settings, captured before any
                         // highlight blending so they can be restored after the bars are drawn.
                         ElvaRo.RenderingDefinitions.ColorRD fillColor = barSeries.m_fill.m_color;
@@ -233,10 +233,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 for (int k = 0; k < fillCount; ++k)
                                 {
                                     // Blink blends every per-bar colour halfway toward m_colorBlinkGradient.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
+                                    barSeries.m_barRenderingData.m_fills[k].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_enumGradientFillType = gradientType;
                                 }
                             }
                             else if (barSeries.m_mouseHighlight == Highlight.Simple)
@@ -245,10 +245,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Simple highlight blends halfway toward the default highlight
                                     // colour.
-                                    barSeries.m_barRenderingData.amzoj[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    barSeries.m_barRenderingData.amzoj[k].m_enumGradientFillType = gradientType;
+                                    barSeries.m_barRenderingData.m_fills[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_enumGradientFillType = gradientType;
                                 }
                             }
                         }
@@ -256,17 +256,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // example, 90 becomes 270, 450 also becomes 270, and 0 becomes 360. The
                         // per-bar directions are saved first and put back after drawing, so the
                         // mirroring never carries into the next frame.
-                        int directionCount = barSeries.m_barRenderingData.amzoj.Count;
+                        int directionCount = barSeries.m_barRenderingData.m_fills.Count;
                         List<double> savedDirections = (List<double>)null;
                         if (0 < directionCount)
                         {
                             savedDirections = new List<double>(directionCount);
                             for (int k = 0; k < directionCount; ++k)
-                                savedDirections.Add(barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection);
+                                savedDirections.Add(barSeries.m_barRenderingData.m_fills[k].m_dGradientDirection);
                             for (int k = 0; k < directionCount; ++k)
                             {
-                                if (barSeries.m_barRenderingData.amzoi[k] < 0.0)
-                                    barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection = 360.0 - gradientDirection % 360.0;
+                                if (barSeries.m_barRenderingData.m_values[k] < 0.0)
+                                    barSeries.m_barRenderingData.m_fills[k].m_dGradientDirection = 360.0 - gradientDirection % 360.0;
                             }
                         }
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
@@ -299,13 +299,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (!clipFirst)
                                 m_rdGDI.SetClipRect(graphRect);
                         }
-                        amybq(barSeries.m_barRenderingData.amzoh, barSeries.m_barRenderingData.amzoj, 0, (float)barSeries.m_dBorderWidth, barSeries.mtwny, false);
+                        amybq(barSeries.m_barRenderingData.m_rectangles, barSeries.m_barRenderingData.m_fills, 0, (float)barSeries.m_dBorderWidth, barSeries.mtwny, false);
                         if (hasClip)
                             m_rdGDI.RestoreClipRect();
                         if (savedDirections != null)
                         {
                             for (int k = 0; k < directionCount; ++k)
-                                barSeries.m_barRenderingData.amzoj[k].m_dGradientDirection = savedDirections[k];
+                                barSeries.m_barRenderingData.m_fills[k].m_dGradientDirection = savedDirections[k];
                         }
                         // Put the captured colours back after drawing. Otherwise the next frame
                         // would capture the already blended colours as the originals and blend
@@ -316,9 +316,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             barSeries.m_fill.m_colorGradient = gradientColor;
                             for (int k = 0; k < fillCount; ++k)
                             {
-                                barSeries.m_barRenderingData.amzoj[k].m_color = fillColor;
-                                barSeries.m_barRenderingData.amzoj[k].m_colorGradient = gradientColor;
-                                barSeries.m_barRenderingData.amzoj[k].m_bitmapFill.amylq = bitmapTint;
+                                barSeries.m_barRenderingData.m_fills[k].m_color = fillColor;
+                                barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor;
+                                barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint;
                             }
                         }
                     }
@@ -326,10 +326,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         seriesClip.Dispose();
                     for (int barIndex = 0; barIndex < barCount; ++barIndex)
                     {
-                        ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.amzoh[barIndex];
+                        ElvaRo.RenderingDefinitions.RectangleRD barRect = barSeries.m_barRenderingData.m_rectangles[barIndex];
                         // amzok maps a bar to its entry in m_aValues. A negative entry means the
                         // bar index itself is used.
-                        int valueIndex = barSeries.m_barRenderingData.amzok[barIndex];
+                        int valueIndex = barSeries.m_barRenderingData.m_dataIndexs[barIndex];
                         if (valueIndex < 0)
                             valueIndex = barIndex;
                         if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[barIndex].Text != null && (barSeries.m_aValues[barIndex].Text.Length > 0))

@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
-                                        legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
+                                        legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }
 
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     amxzv( legendBoxXY, source as SeriesBaseXY, items[ itemIndex ].m_strText, baseColor,
                                         legendBoxXY.m_layoutResult.m_fontSeriesTitle, itemX, itemY, legendBoxXY.m_iLegendBoxCheckBoxSize, symbolX, symbolY,
-                                        legendBoxXY.amzvf, legendBoxXY.amzvg, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
+                                        legendBoxXY.m_iIconSizeWidth, legendBoxXY.m_iIconSizeHeight, checkboxX, checkboxY, legendBoxXY.m_bShowCheckboxes, ref renderItems );
                                 }
                             }
 

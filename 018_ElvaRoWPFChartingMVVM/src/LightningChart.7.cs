@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (m_legendBox3D.m_bShowIcons)
                     {
-                        sidesMargin += m_legendBox3D.amzvf + 4;
+                        sidesMargin += m_legendBox3D.m_iIconSizeWidth + 4;
                     }
                     sidesMargin += max_textWidth;
                     if (max_TextX < sidesMargin)
@@ -532,7 +532,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // shading is on.
                     if (m_legendBox3D.m_bShowIcons && !IsFlatShadingEnabled)
                     {
-                        sidesMargin += m_legendBox3D.amzvf + 4;
+                        sidesMargin += m_legendBox3D.m_iIconSizeWidth + 4;
                     }
                     sidesMargin += max_textWidth;
                     if (max_TextX < sidesMargin)

@@ -382,7 +382,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       ElvaRo.RenderingDefinitions.RectangleRD rectangleRd1 = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
       this.m_rd.SetClipRect(rectangleRd1);
       this.m_rd.SetRenderState<ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.DontUseZBuffer);
-      this.amxmw();
+      this.DrawBackgroundFill();
       this.m_rd.SetRenderState<ZBufferType>(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, ZBufferType.UseZBuffer);
       // The legend layout is worked out before the margins and pie viewport are applied. The
       // legend is drawn last so it lies over the slices.
@@ -461,7 +461,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     // the start. The highest-ranked slices are painted first and lower-ranked ones overdraw them,
     // so the draw loop's direction and the comparer's sign must change together.
     slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
-    List<global::taskd> list = this.amxrn(this.m_viewPie3D);
+    List<global::taskd> list = amxrn(this.m_viewPie3D);
     this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.anbdn);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
     int cl = slices.Count;
@@ -647,7 +647,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ++num2;
           }
         }
-        ElvaRo.RenderingDefinitions.RectangleRD rect = this.GetLegendBoxContentRect(legendBox, false);
+        ElvaRo.RenderingDefinitions.RectangleRD rect = GetLegendBoxContentRect(legendBox, false);
         // Titles are drawn clipped to the legend rectangle and skipped when it has no area. The
         // previous clip is restored afterwards.
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
@@ -683,7 +683,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             ++num2;
           }
         }
-        ElvaRo.RenderingDefinitions.RectangleRD rect = this.GetLegendBoxContentRect(legendBox, false);
+        ElvaRo.RenderingDefinitions.RectangleRD rect = GetLegendBoxContentRect(legendBox, false);
         if ((double) rect.Height > 0.0 && (double) rect.Width > 0.0)
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();

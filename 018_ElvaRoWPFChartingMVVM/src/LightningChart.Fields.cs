@@ -261,6 +261,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ColorRD m_colorFillBlinkOnPolarSector;
         // Win32 SetWindowPos flag 0x0080; the effect tick (LightningChartRenderer.cs) uses it as the blink fills' alpha, where 016 writes 128.
         private const int SWP_HIDEWINDOW = 0x0080;
+        // Win32 WM_SHOWWINDOW (0x0018) and SetWindowPos flag SWP_NOCOPYBITS (0x0100): LanneRen_Draw's image-size metadata
+        // uses them as the 24-bit shift of a size's top byte and as the byte weight 256 when it reads a size back.
+        private const int WM_SHOWWINDOW = 0x0018;
+        private const int SWP_NOCOPYBITS = 0x0100;
         // 016 LightningChart.46.cs: the render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
         internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid, NotCreated = DeviceNotCreated }
         internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };

@@ -525,7 +525,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             // Render highlight
-                            amxzm(destWidth, destHeight, series, graphIndex, highlightParam);
+                            RenderSeriesEventMarkers(destWidth, destHeight, series, graphIndex, highlightParam);
                             // Runs only when ancwk was set, matching the branch at the start of
                             // drawing this series.
                             if (series.m_aClipAreas != null)

@@ -661,7 +661,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			textX = iconX;
 			if (legendBox.m_bShowIcons)
 			{
-				textX += legendBox.amzvf + 4;
+				textX += legendBox.m_iIconSizeWidth + 4;
 			}
 			textY = y + padding + row * rowHeight - scrollY + 2;
 			if (skipOffset)
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					// drops amzvf.
 					if (iconHidden)
 					{
-						offset.X -= legendBox.amzvf;
+						offset.X -= legendBox.m_iIconSizeWidth;
 					}
 				}
 				else if (legendBox.m_bShowCheckboxes && !legendBox.m_bShowIcons)
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			textX = iconX;
 			if (showIcons)
 			{
-				textX += legendBox.amzvf + 4;
+				textX += legendBox.m_iIconSizeWidth + 4;
 			}
 			textY = y + padding + row * rowHeight - scrollY + 2;
 			if (skipOffset)
@@ -763,7 +763,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (!legendBox.m_bShowCheckboxes && showIcons)
 				{
-					offset = new PointInt(4 + padding + legendBox.amzvf, padding);
+					offset = new PointInt(4 + padding + legendBox.m_iIconSizeWidth, padding);
 				}
 				else
 				{

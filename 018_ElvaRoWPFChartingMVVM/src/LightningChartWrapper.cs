@@ -100,8 +100,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     if (plotData)
                                     {
                                         serie.mtzpn(plottingScreenRect);
-                                        serie.m_barRenderingData.amzoh.Clear();
-                                        serie.m_barRenderingData.amzok.Clear();
+                                        serie.m_barRenderingData.m_rectangles.Clear();
+                                        serie.m_barRenderingData.m_dataIndexs.Clear();
                                     }
                                     int iValuesCount = serie.m_aValues.Length;
                                     // This tracks the longest value array among the accepted
@@ -184,11 +184,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // This returns from the whole method, not only from this series. Later
                         // series and later Y axes are not processed in this call.
                         if (currentBarSeries.m_barRenderingData == null) return;
-                        RectangleRD[] shadowRects = new RectangleRD[currentBarSeries.m_barRenderingData.amzoh.Count];
+                        RectangleRD[] shadowRects = new RectangleRD[currentBarSeries.m_barRenderingData.m_rectangles.Count];
                         {
-                            for (int iBarIndex = 0; iBarIndex < currentBarSeries.m_barRenderingData.amzoh.Count; iBarIndex++)
+                            for (int iBarIndex = 0; iBarIndex < currentBarSeries.m_barRenderingData.m_rectangles.Count; iBarIndex++)
                             {
-                                RectangleRD r = currentBarSeries.m_barRenderingData.amzoh[iBarIndex];
+                                RectangleRD r = currentBarSeries.m_barRenderingData.m_rectangles[iBarIndex];
 
                                 // This overlap test uses the union of the bar rect and its shifted
                                 // copy. For example, with Left 10, Right 20 and X offset -5, the
@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // A series with no bar rects skips fill, highlight and border work. Its label
                     // loop also runs zero times.
-                    int barsInSeriesCount = currentBarSeries.m_barRenderingData.amzoh.Count;
+                    int barsInSeriesCount = currentBarSeries.m_barRenderingData.m_rectangles.Count;
                     if (0 < barsInSeriesCount)
                     {
                         bool highlightChanged = currentBarSeries.IsHighlighted();
@@ -325,11 +325,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_bitmapData, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
-                        while (currentBarSeries.m_barRenderingData.amzoj.Count < barsInSeriesCount)
+                        while (currentBarSeries.m_barRenderingData.m_fills.Count < barsInSeriesCount)
                         {
-                            currentBarSeries.m_barRenderingData.amzoj.Add(Fill.Clone(currentBarSeries.m_fill, true));
+                            currentBarSeries.m_barRenderingData.m_fills.Add(Fill.Clone(currentBarSeries.m_fill, true));
                         }
-                        foreach (var fill in currentBarSeries.m_barRenderingData.amzoj)
+                        foreach (var fill in currentBarSeries.m_barRenderingData.m_fills)
                         {
 
                             if (fill.amyxr != null)
@@ -343,16 +343,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         }
                         // Clones of the fills needs to sync with match amount of rects.
-                        if (currentBarSeries.m_barRenderingData.amzoj.Count > currentBarSeries.m_barRenderingData.amzoh.Count)
+                        if (currentBarSeries.m_barRenderingData.m_fills.Count > currentBarSeries.m_barRenderingData.m_rectangles.Count)
                         {
-                            for (int i = currentBarSeries.m_barRenderingData.amzoh.Count; i < currentBarSeries.m_barRenderingData.amzoj.Count; i++)
+                            for (int i = currentBarSeries.m_barRenderingData.m_rectangles.Count; i < currentBarSeries.m_barRenderingData.m_fills.Count; i++)
                             {
-                                currentBarSeries.mtzpo(currentBarSeries.m_barRenderingData.amzoh.Count, currentBarSeries.m_barRenderingData.amzoj.Count - currentBarSeries.m_barRenderingData.amzoh.Count);
+                                currentBarSeries.mtzpo(currentBarSeries.m_barRenderingData.m_rectangles.Count, currentBarSeries.m_barRenderingData.m_fills.Count - currentBarSeries.m_barRenderingData.m_rectangles.Count);
                             }
                         }
 
                         // Cache current color states:
-                        int iFillCount = currentBarSeries.m_barRenderingData.amzoj.Count;
+                        int iFillCount = currentBarSeries.m_barRenderingData.m_fills.Count;
                         // The original series colors and gradient type are cached here. Highlight
                         // blending always starts from them, and they are written back after
                         // drawing.
@@ -372,10 +372,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // Every fill gets the blended series-level color, so per-fill
                                     // colors are replaced while the series is highlighted.
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(m_colorBlinkGradient, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(m_colorBlinkGradient, 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                             else if (currentBarSeries.m_mouseHighlight == Highlight.Simple)
@@ -383,16 +383,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Simple highlight, by blending with the highlight color
                                 for (int j = 0; j < iFillCount; ++j)
                                 {
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_color = color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_enumGradientFillType = enumGradientFillType;
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_color = color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
                         }
 
                         // Invert gradient angles for negative values
-                        int clonedFillsCount = currentBarSeries.m_barRenderingData.amzoj.Count;
+                        int clonedFillsCount = currentBarSeries.m_barRenderingData.m_fills.Count;
                         // Gradient angles of all fills are saved so they can be written back after
                         // drawing. The inversion below must not persist into the next frame.
                         List<double> dGradientDirectionBeforeFilling = null;
@@ -401,18 +401,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                             dGradientDirectionBeforeFilling = new(clonedFillsCount);
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
-                                dGradientDirectionBeforeFilling.Add(currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection);
+                                dGradientDirectionBeforeFilling.Add(currentBarSeries.m_barRenderingData.m_fills[j].m_dGradientDirection);
                             }
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
                                 // amzoi is indexed with the fill index, so it must hold at least
                                 // as many entries as there are fills.
-                                if (currentBarSeries.m_barRenderingData.amzoi[j] < 0)
+                                if (currentBarSeries.m_barRenderingData.m_values[j] < 0)
                                 {
                                     // The inverted angle is taken from the series angle, not the
                                     // fill's own. For example, 30 gives 330 and 400 gives 320;
                                     // because C# % keeps the sign, -30 gives 390.
-                                    currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection = (360.0 - (gradientFillAngle % 360.0));
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_dGradientDirection = (360.0 - (gradientFillAngle % 360.0));
                                 }
                             }
                         }
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The temporary transform is built from all bar rects with the
                                     // series border width and disposed after amwcp. Only its
                                     // effect on the renderer is kept.
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
                                     DrawData.Dispose(tmpTrnsfrmInfo);
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (usingOnDeviceRenderingPlatform)
                                 {
                                     m_rd.ClearStencil(m_colorStencilClear, 0);
-                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                    TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                     m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                     m_rd.ClearDataFromStencil(info);
                                     DrawData.Dispose(tmpTrnsfrmInfo);
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (usingOnDeviceRenderingPlatform)
                             {
                                 m_rd.ClearStencil(m_colorStencilClear, 0);
-                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.amzoh.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
+                                TransformInfo tmpTrnsfrmInfo = m_rd.MakeRectListDrawData(currentBarSeries.m_barRenderingData.m_rectangles.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)currentBarSeries.m_dBorderWidth, ColorRD.White);
                                 m_rd.DrawDataAsStencil(tmpTrnsfrmInfo);
                                 m_rd.ClearDataFromStencil(info);
                                 DrawData.Dispose(tmpTrnsfrmInfo);
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         // Plot bar borders
-                        DrawRectangleFills(currentBarSeries.m_barRenderingData.amzoh, currentBarSeries.m_barRenderingData.amzoj, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.mtwny, usingOnDeviceRenderingPlatform);
+                        DrawRectangleFills(currentBarSeries.m_barRenderingData.m_rectangles, currentBarSeries.m_barRenderingData.m_fills, 0, (float)currentBarSeries.m_dBorderWidth, currentBarSeries.mtwny, usingOnDeviceRenderingPlatform);
 
                         // Finish (reset) rendering transform if used:
                         if (usingOnDeviceRenderingPlatform)
@@ -484,7 +484,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // inverted.
                             for (int j = 0; j < clonedFillsCount; ++j)
                             {
-                                currentBarSeries.m_barRenderingData.amzoj[j].m_dGradientDirection = dGradientDirectionBeforeFilling[j];
+                                currentBarSeries.m_barRenderingData.m_fills[j].m_dGradientDirection = dGradientDirectionBeforeFilling[j];
                             }
                         }
 
@@ -495,9 +495,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_colorGradient = Color2;
                             for (int j = 0; j < iFillCount; ++j)
                             {
-                                currentBarSeries.m_barRenderingData.amzoj[j].m_color = color;
-                                currentBarSeries.m_barRenderingData.amzoj[j].m_colorGradient = Color2;
-                                currentBarSeries.m_barRenderingData.amzoj[j].m_bitmapFill.amylq = colorInImageFill;
+                                currentBarSeries.m_barRenderingData.m_fills[j].m_color = color;
+                                currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2;
+                                currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill;
                             }
                         }
                     }
@@ -509,10 +509,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     for (int iBarIndex = 0; iBarIndex < barsInSeriesCount; iBarIndex++)
                     {
                         // Get bar rect
-                        RectangleRD barRect = currentBarSeries.m_barRenderingData.amzoh[iBarIndex];
+                        RectangleRD barRect = currentBarSeries.m_barRenderingData.m_rectangles[iBarIndex];
 
                         // Get values index
-                        int valsIndex = currentBarSeries.m_barRenderingData.amzok[iBarIndex];
+                        int valsIndex = currentBarSeries.m_barRenderingData.m_dataIndexs[iBarIndex];
                         // A negative entry in amzok means this bar maps straight to the value at
                         // the same index. Either way the index must be within m_aValues.
                         if (valsIndex < 0)

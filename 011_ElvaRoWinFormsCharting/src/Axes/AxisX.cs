@@ -168,6 +168,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal List<Shape_TextBufferProxy> navbe { get { return m_listTextBuffers4; } }
         [NonSerialized]
         internal int navbo;
+        // The forced-fit minimum label height LanneRen.22 reads (015 AxisX rbqjf; set by no surface, so it stays 0) and the user
+        // scale-break count at the last test that ViewXY.14 keeps (016 AxisX m_iLastScaleBreakCount); declared in no 011 piece.
+        [NonSerialized]
+        internal float navce;
+        internal int m_iScaleBreaksCount;
         [NonSerialized]
         internal double navcs;
         [NonSerialized]
@@ -3614,7 +3619,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 GetAreasForYLabelsAndXTicksForBrokenAxis(m_dMinimum, m_dMaximum, out extraScaleBreaks, out visibleRange, out gapsTotal);
                 ExtensionsClass.DisposeAllAndClear(extraScaleBreaks);
                 // The value per pixel excludes the break gaps from the width.
-                nvkuv = view.ValueCoordTransformationByLength(this, 100, 100, (int)(m_Chart.ylcyv - gaps), visibleRange) / 100.0;
+                nvkuv = view.ValueCoordTransformationByLength(this, 100, 100, (int)(m_Chart.ibitf() - gaps), visibleRange) / 100.0;
                 deltaValue = nvkuv * delta;
                 bool beginAdjusted = false;
                 if (beginBreak != null)

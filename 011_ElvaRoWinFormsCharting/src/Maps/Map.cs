@@ -1544,7 +1544,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		[NonSerialized]
 		internal bool nvkjh = false;
 		[NonSerialized]
-		internal List<PointFloat>[] nvkji = null;
+		internal List<ElvaRo.RenderingDefinitions.PointFloat>[] nvkji = null;
 		[NonSerialized]
 		internal City[] nvkjj = null;
 		#endregion
@@ -1795,7 +1795,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 
 				if (this.nvkji != null)
 				{
-					foreach (List<PointFloat> hs in this.nvkji)
+					foreach (List<ElvaRo.RenderingDefinitions.PointFloat> hs in this.nvkji)
 					{
 						hs.Clear();
 					}

@@ -51,6 +51,8 @@ namespace ElvaRo.RenderingDefinitions
         // Names the engines use.
         Basic,
         None_Active,
-        UserCursorActive
+        UserCursorActive,
+        // The hexagon point that 008's GDI device and 015's Direct3D 11 engine draw (CreateHexagons).
+        Hexagon
     }
 }

@@ -1088,8 +1088,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_axisX != null)
             {
                 // Which conversion is used is decided by the X axis through anfiz.
-                if (m_axisX.anfiz())
-                    m_locationAxisValues.m_dX = m_axisX.anfjw((int)
+                if (m_axisX.muddt())
+                    m_locationAxisValues.m_dX = m_axisX.muden((int)
                         (pnRenderLocationCoordOnButtonDown.X + (x - m_pnMouseDownCoord.X)));
                 else
                     m_axisX.muddw((int)

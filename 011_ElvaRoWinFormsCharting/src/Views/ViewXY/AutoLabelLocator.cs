@@ -2526,14 +2526,15 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					SeriesTitle newST = removeMe;
 
-					m_seriesTitleLocations[i].m_titleBorderedFilled.AlignmentPoint = newST.m_pfAlignment;
+					// Session 9 (G38): 016 AutoLabelLocator.UpdateItemProperties is this body. By the first commit's own reuse of the names (its
+					// RenderProperty constructor and highlight line, mapped in this file to m_font, m_color), its AlignmentPoint here is the item's
+					// colour and its m_color the font: colour is always copied, and only a font or text change recalculates the candidates.
+					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = newST.m_color;
 
-					// The candidates are recalculated only when the colour or the text changed. A
-					// change of alignment alone does not trigger it.
-					bool bChanged = m_seriesTitleLocations[i].m_titleBorderedFilled.m_color != newST.m_color
+					bool bChanged = ElvaRo.Common.InternalExtensions.InternalExtensions.SharedFontEquals(m_seriesTitleLocations[i].m_titleBorderedFilled.m_font, newST.m_font) == false
 						|| m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText != newST.m_strTitleText;
 
-					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = newST.m_color;
+					m_seriesTitleLocations[i].m_titleBorderedFilled.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDSharedFont(newST.m_font);
 					m_seriesTitleLocations[i].m_titleBorderedFilled.m_strText = newST.m_strTitleText;
 
 					if (!bChanged)

@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         if (aspopt.m_aspectRatio == arnew)
                                             return;
                                         uint prew = aspopt.PrewAspectRatio(arnew);
-                                        aspopt.PropChanged(prew);
+                                        aspopt.InvalidateChart(prew, null);
                                     })
                             );
 
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         if (aspopt.m_dManualAspectRatioWH == arnew)
                                             return;
                                         uint prew = aspopt.PrewManualAspectRatioWH(arnew);
-                                        aspopt.PropChanged(prew);
+                                        aspopt.InvalidateChart(prew, null);
                                     })
                             );
 
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         // The field mirrors the coerced index, so it stays within
                                         // the bounds the coercion computed.
                                         aspopt.m_iXAxisIndex = nw;
-                                        aspopt.PropChanged(0);
+                                        aspopt.InvalidateChart(0, null);
                                     },
                                     (DependencyObject depobj, object nw) =>
                                     {
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         if (aspopt.m_iYAxisIndex == nw)
                                             return;
                                         aspopt.m_iYAxisIndex = nw;
-                                        aspopt.PropChanged(0);
+                                        aspopt.InvalidateChart(0, null);
                                     },
                                     (DependencyObject depobj, object nw) =>
                                     {

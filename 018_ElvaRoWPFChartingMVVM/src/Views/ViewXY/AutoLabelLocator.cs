@@ -1377,16 +1377,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						candidatePoint.Y = y;
 						// A spot is accepted only when all four corners of the box are inside the
 						// polygon. The stored candidate is the box centre.
-						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
 						{
 							candidatePoint.X = x + fItemWidth;
-							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
 							{
 								candidatePoint.Y = y + fItemHeight;
-								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
 								{
 									candidatePoint.X = x;
-									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges.ToChartType()))
+									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
 									{
 										listPotentialLocations.Add(new PointFloat(x + fItemWidth / 2, y + fItemHeight / 2));
 									}

@@ -263,15 +263,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 double oldMinimum = axis.m_dMinimum;
                 double oldMaximum = axis.m_dMaximum;
                 AxisX axisX = axis as AxisX;
-                if (axisX != null && axisX.anfiz())
+                if (axisX != null && axisX.muddt())
                 {
                     // Horizontal axis.
                     int shift = (direction * (m_chart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2) / 100);
                     // The shift is 1% of the plot width in pixels, truncated. Example: amwza 1000
                     // with margins 60 and 40 gives 898 / 100 = 8 px. The new limits are the values
                     // at the margin pixels moved by that shift.
-                    double minimum = axisX.anfjw(m_iMarginLeft + shift);
-                    double maximum = axisX.anfjw(m_chart.m_iClientSizeW - m_iMarginRight + shift);
+                    double minimum = axisX.muden(m_iMarginLeft + shift);
+                    double maximum = axisX.muden(m_chart.m_iClientSizeW - m_iMarginRight + shift);
                     axis.SetRange(minimum, maximum);
                 }
                 else

@@ -59,13 +59,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // Handlers see the current range as Old and the pending target as New; whatever Cancel
             // they leave in the args becomes the stored cancel state.
-            if (this.anaml != null)
+            if (this.BeforePanning != null)
             {
                 BeforePanningXYEventArgs args = new BeforePanningXYEventArgs();
                 args.Cancel = this.m_bCancelPanning;
                 args.XRanges = list_ranges_x;
                 args.YRanges = list_ranges_y;
-                this.anaml(this, args);
+                this.BeforePanning(this, args);
                 this.m_bCancelPanning = args.Cancel;
 
             }
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// </summary>
         private void FirePanned() {
             //Fire the even if there are event handlers...
-            if (this.anabp != null)
+            if (this.Panned != null)
             {
                 // Reports ranges after panning has been applied, so only current values are sent,
                 // not old/new pairs.
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // The event is raised only when a handler is attached; the lists are built only in
                 // that case.
-                this.anabp(this, new PannedXYEventArgs() { XRanges = list_ranges_x, YRanges = list_ranges_y });
+                this.Panned(this, new PannedXYEventArgs() { XRanges = list_ranges_x, YRanges = list_ranges_y });
             }
         }
         #endregion
@@ -132,9 +132,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public void ClearZoomStack()
         {
             // A stack that was never created is left as null.
-            if (this.analw != null)
+            if (this.m_stackOfZoomAxisRanges != null)
             {
-                this.analw.Clear();
+                this.m_stackOfZoomAxisRanges.Clear();
             }
         }
 

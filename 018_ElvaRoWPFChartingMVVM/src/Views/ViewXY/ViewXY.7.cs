@@ -86,9 +86,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         int widthAllLeft = point.X - m_chart.m_iOrigMarginLeft;
                                         int widthAllRight = m_chart.m_iClientSizeW - m_chart.m_iOrigMarginRight - point.X - TEMP;
 
-                                        if (axisX.anfiz())
+                                        if (axisX.muddt())
                                         {
-                                            // On an axis where anfiz() is true, the zoom is worked
+                                            // On an axis where muddt() (scale breaks on) is true, the zoom is worked
                                             // out in pixels and then converted back. With factor 2
                                             // and 720 px the new span is 360 px. startr =
                                             // 410-360*360/720 = 230 and endr = 410+360*359/720 ≈
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             int startr = (int)(point.X - currentRange * widthAllLeft / totalAllWidth);
                                             int endr = (int)(point.X + currentRange * widthAllRight / totalAllWidth);
 
-                                            double ds = axisX.anfjw(startr);
-                                            double de = axisX.anfjw(endr);
+                                            double ds = axisX.muden(startr);
+                                            double de = axisX.muden(endr);
 
                                             if (!double.IsNaN(ds) && !double.IsNaN(de))
                                             {
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // When anfiz() is true, minX and maxX are replaced by the anfig limits to match the
             // anfif scale.
-            if (axisX.anfiz())
+            if (axisX.muddt())
             {
                 minX = axisX.m_activeAxisRange.Minimum;
                 maxX = axisX.m_activeAxisRange.Maximum;

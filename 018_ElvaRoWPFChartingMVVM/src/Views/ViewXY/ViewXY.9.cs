@@ -723,6 +723,141 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
+		// anaop/anaoq/anaor: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit):
+		// SetAxisMinMaxAfterSuccessfullPan(lists), SetAxisMinMaxFromPan and HandleAfterZoomChartUpdate, the 5th-7th internal/private
+		// members of 016 ViewXY.7 (DoZoom = anaol ... then 016 ViewXY.8's nine, then ViewXY.ViewXY's DoZoomByFactor = anapb, as
+		// 018 ViewXY.7 declares it); ViewXY.5 reverts the pan through anaop, ViewXY.6 balances BeginUpdateChange with anaor.
+		// anaon/anaoo (016 ViewXY.7 SetAxisMinMaxAfterSuccessfullZoom / SetAxisMinMaxFromZoom: ViewXY.7 calls anaon(x axes, y axes)
+		// after RaiseBeforeZoomingEvents where 016 ViewXY.11 :593 calls SetAxisMinMaxAfterSuccessfullZoom) and anaot (016 ViewXY.8
+		// InitializeBeforeZoomValuesOnAxes, the member after TouchZoom; same two list parameters): joined from 016's first commit.
+		private void anaon(IList<AxisX> listXAxes, IList<AxisY> listYAxes)
+		{
+			if (listXAxes != null)
+				foreach (AxisX axis in listXAxes)
+				{
+					//Set world rect defined by zooming
+					anaoo(axis);
+				}
+
+			if (listYAxes != null)
+				foreach (AxisY axis in listYAxes)
+				{
+					//Set world rect defined by zooming
+					anaoo(axis);
+				}
+		}
+
+		private void anaoo(AxisXYBase axis)
+		{
+			if (axis.m_bZoomingEnabled)
+			{
+				// When the range is unchanged, the method returns early, so no draw data is torn
+				// down and SetRange is not called.
+				if (axis.m_dMinimum == axis.m_dBeforeZoomMin
+					&& axis.m_dMaximum == axis.m_dBeforeZoomMax)
+				{
+					return; //No zooming
+				}
+
+				//Tear down drawdata of the axis, and the series that are linked to it
+				axis.FreeDrawData();
+
+				if (axis is AxisY)
+				{
+					anapn(axis as AxisY);
+				}
+				else if (axis is AxisX)
+				{
+					anapo(axis as AxisX, false);
+				}
+
+				//Tear down map's image cache
+				if (m_map != null)
+				{
+					if (m_map.m_axisX == axis || m_map.m_axisY == axis)
+					{
+						// The map caches its image for its own axes, so the cache must be
+						// refreshed when either of those axes changes.
+						m_map.m_bRefreshDrawData = true;
+					}
+				}
+
+				//Finally, set the min-max to generated min-max values
+				axis.SetRange(axis.m_dBeforeZoomMin, axis.m_dBeforeZoomMax);
+			}
+		}
+
+		private static void anaot(List<AxisX> listZoomedXAxis, List<AxisY> listZoomedYAxis)
+		{
+			foreach (AxisX axisX in listZoomedXAxis)
+			{
+				if (axisX.m_bZoomingEnabled)
+				{
+					axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
+					axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
+				}
+			}
+
+			if (listZoomedYAxis != null)
+				foreach (AxisY y in listZoomedYAxis)
+				{
+					if (y.m_bZoomingEnabled)
+					{
+						y.m_dBeforeZoomMin = y.m_dMinimum;
+						y.m_dBeforeZoomMax = y.m_dMaximum;
+					}
+				}
+		}
+
+		private void anaop(List<AxisX> listXAxes, List<AxisY> listYAxes)
+		{
+			foreach (AxisX axis in listXAxes)
+			{
+				anaoq(axis);
+			}
+
+			if (listYAxes != null)
+				foreach (AxisY axis in listYAxes)
+				{
+					anaoq(axis);
+				}
+		}
+
+		private void anaoq(AxisXYBase axis)
+		{
+			if (axis.m_bPanningEnabled)
+			{
+				if (axis.m_dMinimum == axis.m_dBeforePanMin
+					 && axis.m_dMaximum == axis.m_dBeforePanMax)
+				{
+					return; //No panning
+				}
+
+				axis.SetRange(axis.m_dBeforePanMin, axis.m_dBeforePanMax);
+			}
+		}
+
+		private void anaor()
+		{
+			// Every zoom-out and revert path calls this after BeginUpdateChange to balance the
+			// update count.
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
+			{
+				if (m_bAllowRenderingAfterZoomEvent)
+				{
+					m_chart.EndUpdateChange(true);
+				}
+				else
+				{
+					m_chart.m_iBeginEndUpdateCount--;
+
+					// Painting is turned back on.
+					if (m_chart.m_renderingState == LightningChart.RenderingState.DrawingDisabled)
+						m_chart.m_renderingState = LightningChart.RenderingState.DrawingEnabled;
+				}
+			}
+		}
+
 		// anapl/anapm/anapn/anapo: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs (first commit), whose
 		// FreeAllBarSeriesDrawData, FreeAnnotationsDrawData, FreeSeriesDrawDataOfAxisY and FreeSeriesDrawDataOfAxisX are the
 		// members declared there between PixelRangeToValueRange (= anapi) and GetValidZoomDirection, in the order the scrambled

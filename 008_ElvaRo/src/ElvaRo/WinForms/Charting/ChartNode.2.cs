@@ -229,7 +229,7 @@ namespace ElvaRo.WinForms.Charting
             else
             {
                 // With no chart attached, the message only goes to the log and false is returned.
-                Tools.WriteLogLine(string.Format("Chart message,{0}/{1} with message {2}, can't be sent for {3} type control on callstack {4}", etype, eseverity, message, sendercomponent.GetType().Name, callstack));
+                Diag.DbgOut.Log(string.Format("Chart message,{0}/{1} with message {2}, can't be sent for {3} type control on callstack {4}", etype, eseverity, message, sendercomponent.GetType().Name, callstack));
                 bsent = false;
             }
             return bsent;
@@ -312,6 +312,10 @@ namespace ElvaRo.WinForms.Charting
             return true;
         }
 
+
+        // Declared nowhere; written from its name and its three readers (the ObjectDisposedException message and the
+        // disposed-object warning above).
+        private static string m_sObjectAlreadyDisposedMsg = "Object is already disposed.";
 
         // from 016 ChartNode.cs (m_sParentChangedErrorMsg): the message text of the parent-sharing warning below.
         private static string m_sParentChangedErrorMsg = "Chart objects parent changed. This could indicate sharing chart's object between multiple parents, and that is not supported";

@@ -1,4 +1,4 @@
-// CustomMessageOptions: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartApplicationPalettes.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// CustomMessageOptions: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartApplicationPalettes.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. 017 helper names go to the plain ones as in 015 CustomMessageOptions.cs (mtucz = ChartNode.RegisterDependencyProperty, jjkrh.mttmd/mtqrg = InternalExtensions.ToSharedFont/ToPlatFont, jjktk.mttta = DefaultFonts.Create, jjkol = SharedFont, jjktj = FontUsage); colours are System.Drawing.Color (lead decision, session 9).
 using ColorConverter = System.Windows.Media.ColorConverter;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
@@ -12,6 +12,8 @@ using System.Windows.Media;
 using System.Windows;
 using System;
 using ElvaRo.WPF.BindableCharting;
+// The WinForms flavour's UI colour (lead decision; the chart converts it with ChartExtensions.ColorToRD).
+using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -26,19 +28,19 @@ namespace ElvaRo.WinForms.Charting
         ///     Register ForegroundColor as a dependency property.
         /// </summary>
         public static readonly DependencyProperty ForegroundColorProperty =
-            DependencyProperty.Register("ForegroundColor", typeof(Color), typeof(CustomMessageOptions), new PropertyMetadata(Colors.Black, new PropertyChangedCallback(OnForegroundColorChanged)));
+            DependencyProperty.Register("ForegroundColor", typeof(Color), typeof(CustomMessageOptions), new PropertyMetadata(Color.Black, new PropertyChangedCallback(OnForegroundColorChanged)));
 
         /// <summary>
         ///     Register BackgroundColor as a dependency property.
         /// </summary>
         public static readonly DependencyProperty BackgroundColorProperty =
-            DependencyProperty.Register("BackgroundColor", typeof(Color), typeof(CustomMessageOptions), new PropertyMetadata(Colors.White, new PropertyChangedCallback(OnBackgroundColorChanged)));
+            DependencyProperty.Register("BackgroundColor", typeof(Color), typeof(CustomMessageOptions), new PropertyMetadata(Color.White, new PropertyChangedCallback(OnBackgroundColorChanged)));
 
         /// <summary>
         ///     Register Font as a dependency property.
         /// </summary>
         public static readonly DependencyProperty FontProperty =
-            mtucz<WpfFont, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
+            RegisterDependencyProperty<WpfFont, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
 
         /// <summary>
         ///     Register SetChartMessageAsCustomMessage as a dependency property.
@@ -56,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
         ///     Register Offset as a dependency property.
         /// </summary>
         public static readonly DependencyProperty OffsetProperty =
-            mtucz<PointDoubleXY, CustomMessageOptions>("Offset", null, new PropertyChangedCallback(OnOffsetChanged), null, null);
+            RegisterDependencyProperty<PointDoubleXY, CustomMessageOptions>("Offset", null, new PropertyChangedCallback(OnOffsetChanged), null, null);
 
         /// <summary>
         ///     The default font size for custom messages.
@@ -94,13 +96,13 @@ namespace ElvaRo.WinForms.Charting
         ///     Rendering font derived from the font.
         /// </summary>
         [NonSerialized]
-        internal jjkol m_renderFont;
+        internal SharedFont m_renderFont;
 
         /// <summary>
         ///     Default font size.
         /// </summary>
         [NonSerialized]
-        internal jjktj m_defaultFontSize = jjktj.mtunf;
+        internal FontUsage m_defaultFontSize = FontUsage.Default;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="CustomMessageOptions" /> class.
@@ -126,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
             this.InitializeFont();
             // This runs after every field is set. The property metadata defaults (Black, White,
             // true) differ from these fields, so each SetCurrentValue fires a changed callback.
-            // The field already holds the new value, so the callback returns early and mtvhe is
+            // The field already holds the new value, so the callback returns early and InvalidateChart is
             // not called during construction.
             this.ApplyValues();
         }
@@ -167,7 +169,7 @@ namespace ElvaRo.WinForms.Charting
             // The render font is derived here because the Font callback returns early when
             // ApplyValues sets this same non-null object. That early return means the callback
             // would never derive it.
-            this.m_renderFont = jjkrh.mttmd(m_font);
+            this.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_font);
             this._SetChartMessageAsCustomMessage = auto;
             this._customMessageSeverity = severity;
             this.m_offset = offset;
@@ -180,8 +182,8 @@ namespace ElvaRo.WinForms.Charting
         private void InitializeFont()
         {
             // The render font comes first because m_font is derived from it.
-            this.m_renderFont = jjktk.mttta(this.m_defaultFontSize);
-            this.m_font = jjkrh.mtqrg(this.m_renderFont, this);
+            this.m_renderFont = DefaultFonts.Create(this.m_defaultFontSize);
+            this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(this.m_renderFont, this);
             this.SetCurrentValue(FontProperty, m_font);
         }
 
@@ -204,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
         private static void OnForegroundColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // Each field mirrors its dependency property. The equal-value return below is what
-            // keeps ApplyValues from reaching mtvhe.
+            // keeps ApplyValues from reaching InvalidateChart.
             var options = (CustomMessageOptions)d;
             var newValue = (Color)e.NewValue;
 
@@ -256,7 +258,7 @@ namespace ElvaRo.WinForms.Charting
             // previous font.
             if (options.m_font != null)
             {
-                options.m_renderFont = jjkrh.mttmd(options.m_font);
+                options.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(options.m_font);
             }
 
             options.InvalidateChart(0U, null);
@@ -294,7 +296,7 @@ namespace ElvaRo.WinForms.Charting
                 return;
             }
 
-            // Unlike the other handlers, no mtvhe call follows a severity change.
+            // Unlike the other handlers, no InvalidateChart call follows a severity change.
             options._customMessageSeverity = newValue;
         }
 

@@ -46,7 +46,7 @@ namespace ElvaRo.WinForms.Charting {
 			// the fill again and the colour would drift.
 			ColorRD eclNormalBrush = legendBox.m_fill.m_color; //store current normal brush color.
 			ColorRD eclNormalBrush2 = legendBox.m_fill.m_colorGradient; //store current normal brush color.
-			if(Highlight.Off != legendBox.m_eInteraction)
+			if(UserInteractiveObject.InteractionState.Idle != legendBox.m_eInteraction)
 			{
 				//to overwrite current normal brush color
 				//if highlighting is enabled.
@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting {
 				{
 					// A stepped palette, a single step or the first step gives a solid colour,
 					// because there is no previous step to blend from.
-					if(ValueRangePaletteType.Stepped == palette.m_type ||
+					if(PaletteType.Uniform == palette.m_type ||
 						2 > paletteSteps.Count ||
 						0 == stepIndex)
 					{
@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting {
 					fgFill.m_dGradientDirection = 0;
 				fgFill.m_enumGradientFillType = GradientFill.Linear;
 			}
-			else if(SurfaceFillStyle.NoSurface == fillStyle)
+			else if(SurfaceFillStyle.None == fillStyle)
 			{
 				fgFill.m_enumStyle = RectFillStyle.None;
 			}
@@ -512,20 +512,20 @@ namespace ElvaRo.WinForms.Charting {
 
 			bool bAntiAliasingBeforeDrawing = 11 == this.m_rd.GetDirectX();
 
-			if(m_viewPie3D.wsnvr())
-				m_viewPie3D.wsnvp();
-			this.m_viewPie3D.wsnvn();
+			if(m_viewPie3D.UpdateValueCount())
+				m_viewPie3D.FreePieImages();
+			this.m_viewPie3D.UpdateValuesSum();
 			int aLength = this.m_viewPie3D.m_iPieItemCount;
 			// When there are no items or the total is not positive, drawing stops early. This also
 			// prevents the division by the total below.
-			if(1 > aLength || 0 >= this.m_viewPie3D.nattx)
+			if(1 > aLength || 0 >= this.m_viewPie3D.m_dValuesSum)
 			{
 				// No share has positive value.
 				return;
 			}
 
 			// Container of slices and lazy-loaded metrics.
-			List<global::gtazv> slices = new List<global::gtazv>(aLength);
+			List<ElvaRo.PieGraphicData> slices = new List<ElvaRo.PieGraphicData>(aLength);
 			double fdPieWidth = m_viewPie3D.m_dimensions.m_dWidth;
 			double iHeight = m_viewPie3D.m_dimensions.m_dHeight;
 			double fdPieDepth = m_viewPie3D.m_dimensions.m_dDepth;
@@ -566,21 +566,21 @@ namespace ElvaRo.WinForms.Charting {
 					// A NaN result keeps the previous angle, so the slice has zero width and does
 					// not corrupt the later slices.
 					fdAngle = 2.0 * Math.PI * fdPartsSum /
-						m_viewPie3D.nattx + fdStartAngle;
+						m_viewPie3D.m_dValuesSum + fdStartAngle;
 
 					//Verify that not NaN
 					if(double.IsNaN(fdAngle))
 						fdAngle = fdLastAngle;
 
 					//Update slice geometry
-					if(slice.nattt)
-						slice.syedl(fdLastAngle, fdAngle, fdPieWidth,
+					if(slice.m_bPropertiesChanged)
+						slice.SetDistanceAndAngles(fdLastAngle, fdAngle, fdPieWidth,
 							iHeight, fdPieDepth);
 
 					//Update camera metrics.
-					slice.natts.dmnsj(m_viewPie3D.m_camera.relativeViewPos);
+					slice.m_pieGraphicData.CalculateZDistance(m_viewPie3D.m_camera.relativeViewPos);
 
-					slices.Add(slice.natts);
+					slices.Add(slice.m_pieGraphicData);
 
 					fdLastAngle = fdAngle;
 				}
@@ -588,7 +588,7 @@ namespace ElvaRo.WinForms.Charting {
 
 			// Slices are sorted by how much they face the camera, then by the third key, and drawn
 			// from the last to the first, so the later draws end on top.
-			Comparison<global::gtazv> compareParts = this.ComparePieItems;
+			Comparison<ElvaRo.PieGraphicData> compareParts = this.ComparePieItems;
 
 			slices.Sort(compareParts);
 
@@ -604,9 +604,9 @@ namespace ElvaRo.WinForms.Charting {
 			SharpDX.Matrix matExplodeTranslation = m_mtxIdentity;
 			for(int i = count - 1; i >= 0; i-- )
 			{
-				global::gtazv slice = slices[i];
+				ElvaRo.PieGraphicData slice = slices[i];
 				
-				PieSlice part = slice.lfyyp;
+				PieSlice part = slice.PieSlice;
 
 				//Update pie-part translation by exploding it.
 				if(part.m_bExplode)
@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting {
 				}
 
 				m_rd.SetMaterial(shape);
-				m_rd.DrawWith3DDrawData(slice.lfyyk);
+				m_rd.DrawWith3DDrawData(slice._VertexBuffer);
 				shape.m_emissiveColor = belandPirayaPurple;
 			}
 
@@ -723,7 +723,7 @@ namespace ElvaRo.WinForms.Charting {
 					{
 						// For example, a value of 25 with a total of 200 gives 12.5 before
 						// formatting.
-						double percentValue = item.m_dValue / this.m_viewPie3D.nattx * 100.0;
+						double percentValue = item.m_dValue / this.m_viewPie3D.m_dValuesSum * 100.0;
 						item.m_title.m_strTitleText = percentValue.ToString(
 							this.m_viewPie3D.m_strTitlesNumberFormat) + global::gtbbp.ljpln(84791);
 					}
@@ -740,17 +740,17 @@ namespace ElvaRo.WinForms.Charting {
 		/// <summary>
 		/// Orders pie items for drawing by their facing towards the camera.
 		/// </summary>
-		private int ComparePieItems(global::gtazv first, global::gtazv second)
+		private int ComparePieItems(ElvaRo.PieGraphicData first, ElvaRo.PieGraphicData second)
 		{
 			// for camera view direction.
-			float fdot1 = SharpDX.Vector3.Dot(first.lfyym,
+			float fdot1 = SharpDX.Vector3.Dot(first._ShapeTopCenter,
 				m_viewPie3D.m_camera.relativeViewPos);
-			float fdot2 = SharpDX.Vector3.Dot(second.lfyym,
+			float fdot2 = SharpDX.Vector3.Dot(second._ShapeTopCenter,
 				this.m_viewPie3D.m_camera.relativeViewPos);
-			float fdot3 = SharpDX.Vector3.Dot(first.lfyyn,
+			float fdot3 = SharpDX.Vector3.Dot(first._ShapeSideCenter,
 				this.m_viewPie3D.m_camera.relativeViewPos);
 			float fdot4 = SharpDX.Vector3.Dot(
-				second.lfyyn,
+				second._ShapeSideCenter,
 				this.m_viewPie3D.m_camera.relativeViewPos);
 
 			// Each slice counts how many of its two vectors point along the camera direction,
@@ -769,11 +769,11 @@ namespace ElvaRo.WinForms.Charting {
 			{
 				return 1;
 			}
-			if(first.lfyyo < second.lfyyo)
+			if(first._CalculatedZDistance < second._CalculatedZDistance)
 			{
 				return -1;
 			}
-			else if(second.lfyyo < first.lfyyo)
+			else if(second._CalculatedZDistance < first._CalculatedZDistance)
 			{
 				return 1;
 			}

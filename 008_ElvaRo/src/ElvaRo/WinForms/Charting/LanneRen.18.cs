@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_viewSmith.ChangeParentChartNode(this);
            
-            m_viewSmith.SetCalculateLevel1();
+            m_viewSmith.MakePreRenderChecks();
             // The second calculation level is needed only when the grid type includes the
             // perimeter axis cursor.
             if(m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
@@ -237,7 +237,7 @@ namespace ElvaRo.WinForms.Charting
            // Measurement mode is on only for an anti-alias level above 1. It is switched off again
            // after the try block, so a failed draw cannot leave it on.
            m_rd.EnableAntiAlias(m_renderOptions.m_uiAntiAliasLevel > 1);
-            if (m_viewSmith.DoNotPaintWholeIamge())
+            if (m_viewSmith.UpdateViewItemCount())
             {
                 m_viewSmith.FreeAllLegendBoxIconData();
             }
@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // The clipping area is saved here and restored after the drawing steps, which may
                 // change it.
-                RectangleRD rectangle = m_viewSmith.GetSmithClippingArea();
+                RectangleRD rectangle = m_viewSmith.SetMarginClipping();
                 this.DrawImage_ViewRound_FillGraph(m_viewSmith);
                 // The axis-line method is called both before and after the series. It draws only
                 // on the pass that matches the grid visibility order.
@@ -283,7 +283,7 @@ namespace ElvaRo.WinForms.Charting
                 this.DrawImage_AddEventMakers();
 
 
-                m_viewSmith.SetSmithClippingArea( rectangle);
+                m_viewSmith.SetMarginClipping(rectangle);
                 m_viewSmith.DrawMarginEdge();
                 this.DrawImage_ViewSmith_Annotations();
 
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                 }
-                m_viewSmith.CalculateScalesOutside();
+                m_viewSmith.MarkDrawn();
             }
             catch (Exception x)
             {

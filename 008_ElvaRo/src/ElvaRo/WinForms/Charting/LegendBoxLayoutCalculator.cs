@@ -270,22 +270,22 @@ namespace ElvaRo.WinForms.Charting
 				return false;
 			}
 
-			List<gtayq> groups = view.wsnvz(viewIndex);
+			List<LegendItemGroup> groups = view.wsnvz(viewIndex);
 			if (groups == null || groups.Count < 1)
 			{
 				return false;
 			}
 
 			SharedFont font = legendBox.nvjip;
-			float fontHeight = measureText.Invoke(gtatr.leyis, font).Height;
+			float fontHeight = global::LegendBoxLayout.MeasureTextHeight(font, measureText);
 			SharedFont categoryFont = legendBox.natmm;
 			// The row height starts from the text height of the item font. It then grows to fit
 			// the category font, the checkbox and the icon, so every row in the grid has the same
 			// height.
 			float rowHeight = fontHeight;
-			if (legendBox.xycil() != 0)
+			if (legendBox.LegendBoxCategorizationIsShown())
 			{
-				rowHeight = Math.Max(rowHeight, measureText.Invoke(gtatr.leyis, categoryFont).Height);
+				rowHeight = Math.Max(rowHeight, global::LegendBoxLayout.MeasureTextHeight(categoryFont, measureText));
 			}
 			if (legendBox.m_bShowCheckboxes)
 			{
@@ -302,9 +302,9 @@ namespace ElvaRo.WinForms.Charting
 			List<ILegendBoxItem> scaleItems = new List<ILegendBoxItem>();
 			float itemWidth = 0f;
 
-			foreach (gtayq group in groups)
+			foreach (LegendItemGroup group in groups)
 			{
-				foreach (ILegendBoxItem item in group.xvyos)
+				foreach (ILegendBoxItem item in group.Items)
 				{
 					// Items drawn with a color scale are measured separately, and only while the
 					// surfaces settings are visible. Otherwise they are measured as plain text
@@ -532,22 +532,22 @@ namespace ElvaRo.WinForms.Charting
 		/// Horizontal layouts put all items in a single row unless RowSpan wraps them. Vertical
 		/// layouts use one column unless ColumnSpan splits them.
 		/// </summary>
-		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<gtayq> groups, LightningChart.dgjsu measureText, float itemWidth, SharedFont font, SharedFont categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
+		private void CalculateColumnsAndRows(LegendBoxBase legendBox, ViewBase view, int maxWidth, int maxHeight, List<LegendItemGroup> groups, LightningChart.dgjsu measureText, float itemWidth, SharedFont font, SharedFont categoryFont, float rowHeight, int viewIndex, int gap, ref int columns, ref int rows, ref float columnWidth)
 		{
 			int itemCount = 0;
 			float totalHeight = 0f;
 			float maxCategoryWidth = 0f;
-			foreach (gtayq group in groups)
+			foreach (LegendItemGroup group in groups)
 			{
-				foreach (ILegendBoxItem item in group.xvyos)
+				foreach (ILegendBoxItem item in group.Items)
 				{
 					itemCount++;
 					totalHeight += rowHeight;
 				}
-				if (group.xvyoq != 0)
+				if (group.Kind != 0)
 				{
 					itemCount++;
-					RectangleRD categoryRect = measureText.Invoke(group.xvyor, legendBox.natmm);
+					RectangleRD categoryRect = measureText.Invoke(group.Title, legendBox.natmm);
 					totalHeight += rowHeight;
 					float categoryWidth = categoryRect.Width;
 					if (categoryWidth > maxCategoryWidth)
@@ -1352,7 +1352,7 @@ namespace ElvaRo.WinForms.Charting
 						case AxisValueType.MapCoordsDegNESW:
 						case AxisValueType.MapCoordsDegMinSecNESW:
 						case AxisValueType.MapCoordsDegPadMinSecNESW:
-							text = AxisBase.nnmex(value, format, AxisDimension.Y, 1e-300, valueType);
+							text = AxisBase.FormatValueToMapCoordinate(value, format, AxisDimension.Y, 1e-300, valueType);
 							break;
 					}
 				}

@@ -496,7 +496,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			// Throwing skips the custom-message queueing below.
-			if ((m_chartOptions != null && m_chartOptions.m_bThrowOnError && severity > MessageSeverity.Error) || throwException || severity == MessageSeverity.Critical)
+			if ((m_chartOptions != null && m_chartOptions.m_bThrowOnError && severity > MessageSeverity.RecoverableError) || throwException || severity == MessageSeverity.Critical)
 			{
 				ChartMessageInfo messageInfo = new ChartMessageInfo
 				{
@@ -575,9 +575,9 @@ namespace ElvaRo.WinForms.Charting
 			{
 				return;
 			}
-			// Disabled is not passed on as it is. It is raised as a Warning, with a note added to
-			// the details.
-			if (severity == MessageSeverity.Disabled)
+			// NoMinimumLevel (the core's "not for ChartMessage events" level) is not passed on as it
+			// is. It is raised as a Warning, with a note added to the details.
+			if (severity == MessageSeverity.NoMinimumLevel)
 			{
 				severity = MessageSeverity.Warning;
 				details += " (Message severityND corrected to Warning.)";

@@ -4423,6 +4423,146 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // from 016 LightningChart.38.cs:608 (MakeClipAreasDrawDataGDI), under the name the first-commit GDI passes call (ibjbf: LightningChart.22
+        // bars, LightningChartWin bands; its engine twin is LanneRen.21 ibitv). 016 → 008: CombineClipAreas / m_aCombinedClipAreas = DetermineClipAreas /
+        // naukf, the series' m_axisX / m_axisY = natkp / natkq, AxisX.ValuesToCoordsNonDPI = ValuesToCoordsPx (011 AxisX:1296), AxisY.ValuesToCoords
+        // = CreateCoordinates (AxisY:888, same four parameters), VerifyCoord = ibitw (LanneRen.21:270), the view's m_drawRoundGraphRect = natrb.
+        private ElvaRo.RenderingEngines.Gdi.DrawDataGdi ibjbf(SeriesBaseXY series,
+            double xMin, double xMax, float graphSegmentTop, float graphSegmentHeight)
+        {
+            series.DetermineClipAreas();
+            if (series.naukf == null ||
+                series.natkp == null ||
+                series.natkq == null)
+            {
+                return null;
+            }
+            ClipArea[] aClipAreas = series.naukf.ToArray();
+
+            int iCount = aClipAreas.Length;
+            if (iCount == 0)
+            {
+                return null;
+            }
+
+            double yMin = series.natkq.m_dMinimum;
+            double yMax = series.natkq.m_dMaximum;
+
+            ElvaRo.RenderingEngines.Gdi.DrawDataGdi dd = new ElvaRo.RenderingEngines.Gdi.DrawDataGdi(ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.RectList);
+
+            double[] aValuesX = new double[iCount * 2];
+            double[] aValuesY = new double[iCount * 2];
+            int iValueX = 0;
+            int iValueY = 0;
+            for (int i = 0; i < iCount; i++)
+            {
+                double dBegin = aClipAreas[i].m_Begin;
+                double dEnd = aClipAreas[i].m_End;
+                ClipDirection enClipDir = aClipAreas[i].m_ClipDirection;
+
+                if (enClipDir == ClipDirection.X)
+                {
+                    // An area lying entirely beyond one end of the visible range is left out.
+                    if (dBegin < xMin && dEnd < xMin)
+                    {
+                        continue;
+                    }
+                    if (dBegin > xMax && dEnd > xMax)
+                    {
+                        continue;
+                    }
+                    aValuesX[iValueX++] = dBegin;
+                    aValuesX[iValueX++] = dEnd;
+                }
+                else if (enClipDir == ClipDirection.Y)
+                {
+                    if (dBegin < yMin && dEnd < yMin)
+                    {
+                        continue;
+                    }
+                    if (dBegin > yMax && dEnd > yMax)
+                    {
+                        continue;
+                    }
+                    aValuesY[iValueY++] = dBegin;
+                    aValuesY[iValueY++] = dEnd;
+                }
+            }
+
+            float[] aCoordsX = null;
+            float[] aCoordsY = null;
+
+            // Each kept area gives two corner points, so the counts are always even.
+            ElvaRo.RenderingDefinitions.PointFloat[] v = new ElvaRo.RenderingDefinitions.PointFloat[(iValueX + iValueY) / 2 * 2];
+            int vi = 0;
+
+            if (iValueX > 0)
+            {
+                if (iValueX != iCount * 2)
+                {
+                    Array.Resize(ref aValuesX, iValueX);
+                }
+                aCoordsX = series.natkp.ValuesToCoordsPx(aValuesX, xMin, xMax);
+
+                float left, right;
+                for (int xi = 0; xi < iValueX; xi += 2)
+                {
+                    // Begin and end may come in either order, so the smaller coordinate is the near edge.
+                    if (aCoordsX[xi] < aCoordsX[xi + 1])
+                    {
+                        left = aCoordsX[xi];
+                        right = aCoordsX[xi + 1];
+                    }
+                    else
+                    {
+                        left = aCoordsX[xi + 1];
+                        right = aCoordsX[xi];
+                    }
+                    ibitw(ref left, ref right);
+                    v[vi].X = left;
+                    // X areas reach one pixel past the top and bottom so no edge row is left uncovered.
+                    v[vi++].Y = m_viewXY.natrb.Top - 1;
+                    v[vi].X = right;
+                    v[vi++].Y = m_viewXY.natrb.Bottom + 1;
+                }
+            }
+
+            if (iValueY > 0)
+            {
+                if (iValueY != iCount * 2)
+                {
+                    Array.Resize(ref aValuesY, iValueY);
+                }
+                // Y values are mapped inside the series' own segment.
+                aCoordsY = series.natkq.CreateCoordinates(aValuesY, graphSegmentTop, graphSegmentHeight, false);
+
+                float top, bottom;
+                for (int yi = 0; yi < iValueY; yi += 2)
+                {
+                    if (aCoordsY[yi] < aCoordsY[yi + 1])
+                    {
+                        top = aCoordsY[yi];
+                        bottom = aCoordsY[yi + 1];
+                    }
+                    else
+                    {
+                        top = aCoordsY[yi + 1];
+                        bottom = aCoordsY[yi];
+                    }
+                    ibitw(ref top, ref bottom);
+                    v[vi].X = m_viewXY.natrb.Left - 1;
+                    v[vi++].Y = top;
+                    v[vi].X = m_viewXY.natrb.Right + 1;
+                    v[vi++].Y = bottom;
+                }
+            }
+
+            dd.m_points = new List<ElvaRo.RenderingDefinitions.PointFloat>(v);
+            dd.m_brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
+
+            return dd;
+        }
+
         // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it, G39)
         internal static float m_fTriangleEdgeInc = 1.0f;
 

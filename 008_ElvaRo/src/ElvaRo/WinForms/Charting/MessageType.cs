@@ -314,6 +314,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
-        DisposedObjectUsage = DisposedObjectAction
+        DisposedObjectUsage = DisposedObjectAction,
+        /// <summary>Alias (ChartNode.2's invalid-reference report; 011 ChartNode reports the null case as a null-reference error).</summary>
+        InvalidReference = NullReference
     }
 }

@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting
             m_bitmapImage = bitmapImage;
             // Converts the new image into the rendering bitmap; the size fields are only updated
             // when an image is given.
-            this.m_bitmapImageRd = ChartTools.ToBitmapRD(m_bitmapImage);
+            this.m_bitmapImageRd = ChartExtensions.ToImageResource(m_bitmapImage);
             if (m_bitmapImage != null)
             {
                 m_iBitmapImageWidth = m_bitmapImage.Width;
@@ -253,7 +253,7 @@ namespace ElvaRo.WinForms.Charting
             ReleaseGraphicsResources();
             if (m_bitmapImage != null)
             {
-                m_bitmapImageRd = ChartTools.ToBitmapRD(m_bitmapImage);
+                m_bitmapImageRd = ChartExtensions.ToImageResource(m_bitmapImage);
                 // Get bitmap size.
                 RD.SizeFloat size = m_bitmapImageRd.GetSize();
                 // The size comes from the converted bitmap; fractional sizes are truncated, so
@@ -282,11 +282,11 @@ namespace ElvaRo.WinForms.Charting
                 // by ref so it can reset it.
                 if (0 <= m_iTextureResourceImage)
                 {
-                    ChartTools.ReleaseColorResource(PointChart, ref m_iTextureResourceImage);
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iTextureResourceImage);
                 }
                 if (0 <= m_iTextureResourceTransparent)
                 {
-                    ChartTools.ReleaseColorResource(PointChart, ref m_iTextureResourceTransparent);
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iTextureResourceTransparent);
                 }
             }
         }
@@ -346,9 +346,9 @@ namespace ElvaRo.WinForms.Charting
             m_color1 = ChartExtensions.ColorToRD(m_color1UI);
             m_color2 = ChartExtensions.ColorToRD(m_color2UI);
             m_color3 = ChartExtensions.ColorToRD(m_color3UI);
-            // The tint uses FixColor on its own non-serialized field rather than converting from
-            // m_colorBitmapImageTintUI.
-            m_colorBitmapImageTint = ChartTools.FixColor(m_colorBitmapImageTint);
+            // The tint is rebuilt from its serialized UI colour like the four above (ChartTools.FixColor,
+            // declared nowhere, was read on this non-serialized field, which is empty after deserialization).
+            m_colorBitmapImageTint = ChartExtensions.ColorToRD(m_colorBitmapImageTintUI);
             m_bAreColorResourcesValid = true;
             // Texture handles belong to the old session; -1 makes them be created again.
             m_iTextureResourceImage = -1;
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // A change releases only the image texture, so it is rebuilt with the new alpha;
             // setting the same value does not notify.
-            set { if (value != m_iBitmapAlphaLevel) { m_iBitmapAlphaLevel = value; if (0 <= m_iTextureResourceImage) ChartTools.ReleaseColorResource(PointChart, ref m_iTextureResourceImage); ExecPropertyChanged(this, this, 0, null); } }
+            set { if (value != m_iBitmapAlphaLevel) { m_iBitmapAlphaLevel = value; if (0 <= m_iTextureResourceImage) ChartExtensions.ReleaseRendererObject(m_Chart, ref m_iTextureResourceImage); ExecPropertyChanged(this, this, 0, null); } }
             get { return m_iBitmapAlphaLevel; }
         }
 

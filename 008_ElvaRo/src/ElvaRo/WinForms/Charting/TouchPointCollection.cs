@@ -44,11 +44,11 @@ namespace ElvaRo.WinForms.Charting
       // An update keeps the pointer's original place in the order.
       if (m_points.ContainsKey(pointerId))
       {
-        DebugLogger.Write(String.Format(StringTable.Get(1430), pointerId, position));
+        Diag.DbgOut.Log(String.Format(StringTable.Get(1430), pointerId, position));
         m_points[pointerId] = position;
         return true;
       }
-      DebugLogger.Write(String.Format(StringTable.Get(1532), pointerId, position));
+      Diag.DbgOut.Log(String.Format(StringTable.Get(1532), pointerId, position));
       m_points.Add(pointerId, position);
       m_pointerIds.Add(pointerId);
       return false;
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
 
     public void Clear()
     {
-      DebugLogger.WriteFormat(StringTable.Get(1479), new object[] { DateTime.Now.ToString(StringTable.Get(1327)) });
+      Diag.DbgOut.LogFormat(StringTable.Get(1479), new object[] { DateTime.Now.ToString(StringTable.Get(1327)) });
       m_points.Clear();
       m_pointerIds.Clear();
     }

@@ -307,123 +307,20 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// Rebuilds the cached render fonts on whichever known parent type owns this font and drops
-        /// size-dependent layout so it is computed again. Parents of other types, or no parent, are
-        /// left untouched.
+        /// Rebuilds the cached render font on the parent that owns this font and has it measured and
+        /// drawn again (016 WpfFont.UpdateParentFonts). In this flavour only the axes hold a WpfFont
+        /// (titles, legends, annotation text, data cursors and result tables keep a
+        /// System.Drawing.Font), so 016's branches for those are left out. Parents of other types,
+        /// or no parent, are left untouched.
         /// </summary>
         static private void UpdateParentFonts(WpfFont x)
         {
-            if (x.m_Parent is Titles.TitleBase)
-            {
-                Titles.TitleBase title = x.m_Parent as ElvaRo.WinForms.Charting.Titles.TitleBase;
-                title.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(title.m_fontRef);
-                // -1 marks the height as unknown so it is measured again.
-                title.m_fHeight = -1f;  // undefined
-
-                // An empty rectangle forces the title bounds to be laid out again.
-                title.m_rect = RenderingDefinitions.RectangleRD.Empty;
-
-                if (title.m_Parent is SeriesXY.BarSeries)
-                {
-                    SeriesXY.BarSeries barseries = title.m_Parent as SeriesXY.BarSeries;
-                    if (barseries.m_aValues != null)
-                    {
-                        var iLength = barseries.m_aValues.Length;
-
-                        for (var iIndx = 0; iIndx < iLength; iIndx++)
-                        {
-                            // Every bar label rectangle depends on the font, so all are cleared; a
-                            // null value array is skipped.
-                            barseries.m_aValues[iIndx].m_labelRect = RenderingDefinitions.RectangleRD.Empty;
-                        }
-                    }
-                }
-                else if (title is Titles.ChartTitle)
-                {
-                    if ((title as Titles.ChartTitle).m_Parent is LightningChart)
-                    {
-                        LightningChart chart = (title as Titles.ChartTitle).m_Parent as LightningChart;
-                        // Dropping the cached bitmap makes the axes, titles and ticks render again
-                        // with the new font.
-                        chart.m_spBitmapAxesTitlesTicks = null;
-                    }
-                }
-            }
-            else if (x.m_Parent is Axes.AxisBase)
+            if (x.m_Parent is Axes.AxisBase)
             {
                 Axes.AxisBase axis = x.m_Parent as ElvaRo.WinForms.Charting.Axes.AxisBase;
                 axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
-                // -1 marks the scale height as unknown so it is measured again.
-                axis.m_fHeightScale = -1f;
-            }
-            else if (x.m_Parent is Axes.AxisPolarBase)
-            {
-                Axes.AxisPolarBase axis = x.m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase;
-                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
-
-                if (axis.m_Parent is Views.ViewPolar.ViewPolar)
-                {
-                    Views.ViewPolar.ViewPolar polargraph = axis.m_Parent as ElvaRo.WinForms.Charting.Views.ViewPolar.ViewPolar;
-                    // Runs in this order: layout, resize, static redraw, then invalidation from
-                    // the tooltip and cursor stage.
-                    polargraph.CalculateLayout();
-                    polargraph.OnResize();
-                    polargraph.DrawStaticTransparent(false);
-                    polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
-                }
-            }
-            else if (x.m_Parent is Annotations.AnnotationTextStyle)
-            {
-                Annotations.AnnotationTextStyle textstyle = x.m_Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationTextStyle;
-                textstyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_fontRef);
-                // The annotation's cached draw data is freed so its text is measured and drawn
-                // again.
-                if (textstyle.m_Parent is Annotations.AnnotationBase)
-                {
-                    (textstyle.m_Parent as ElvaRo.WinForms.Charting.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
-                }
-            }
-            else if (x.m_Parent is Views.LegendBoxBase)
-            {
-                Views.LegendBoxBase legend = x.m_Parent as ElvaRo.WinForms.Charting.Views.LegendBoxBase;
-
-                // The legend cannot tell which of its fonts changed, so every legend font is
-                // rebuilt.
-                legend.m_fontSeriesTitle = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontSeriesTitleRef);
-                legend.m_fontUnitsText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontUnitsTextRef);
-                legend.m_fontValueText = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend.m_fontValueTextRef);
-                if (x.m_Parent is Views.ViewXY.LegendBoxXY)
-                {
-                    Views.ViewXY.LegendBoxXY legend2D = x.m_Parent as Views.ViewXY.LegendBoxXY;
-                    legend2D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend2D.m_fontCategoryRef);
-                }
-                else if (x.m_Parent is Views.View3D.LegendBox3D)
-                {
-                    Views.View3D.LegendBox3D legend3D = x.m_Parent as Views.View3D.LegendBox3D;
-                    legend3D.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legend3D.m_fontCategoryRef);
-                }
-                else if (x.m_Parent is Views.ViewPolar.LegendBoxPolar)
-                {
-                    Views.ViewPolar.LegendBoxPolar legendPolar = x.m_Parent as Views.ViewPolar.LegendBoxPolar;
-                    legendPolar.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
-                }
-
-                if (legend.m_Parent is Views.ViewBase)
-                {
-                    (legend.m_Parent as Views.ViewBase).OnResize();
-                }
-            }
-            else if (x.m_Parent is DataCursor.ResultTable)
-            {
-                DataCursor.ResultTable table = x.m_Parent as ElvaRo.WinForms.Charting.DataCursor.ResultTable;
-                // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
-                table.m_dataRowFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
-            }
-            else if (x.m_Parent is DataCursor.DataCursor)
-            {
-                DataCursor.DataCursor cursor = x.m_Parent as ElvaRo.WinForms.Charting.DataCursor.DataCursor;
-                cursor.m_labelFont33 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
+                // The axis is measured and drawn again with the new labels font.
+                axis.InvalidateChart(0u);
             }
         }
 

@@ -1306,9 +1306,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             // The change flag is set only when the hit part, the drag mode or the interaction
             // state differs from the values at entry. That flag drives the redraw request, and the
             // return value also reports a state that differs from mtwlx.
-            m_bRefreshDraw = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
-            m_bNeedsRedraw = m_bRefreshDraw;
-            return m_bRefreshDraw || m_eInteraction != m_eInteractionPrev;
+            m_bFireUserInteractiveEvent = previousHitPart != m_hitPart || previousDragMode != m_dragMode || previousState != m_eInteraction;
+            m_bNeedsRedraw = m_bFireUserInteractiveEvent;
+            return m_bFireUserInteractiveEvent || m_eInteraction != m_eInteractionPrev;
         }
 
         /// <summary>

@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             if (m_mouseOverStateCurrent != m_mouseOverState)
             {
-                m_bRefreshDraw = true;
+                m_bFireUserInteractiveEvent = true;
             }
 
             if (m_eInteraction == InteractionState.Selecting)
@@ -640,7 +640,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                             break;
                     }
                     
-                    m_bRefreshDraw = true;
+                    m_bFireUserInteractiveEvent = true;
                     return true;
                 }
                 else if(enumEventType == UserInteractiveDeviceEventType.Moved)
@@ -690,7 +690,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         }
                         break;
                 }
-                m_bRefreshDraw = true;
+                m_bFireUserInteractiveEvent = true;
                 return true;
             }
             if (m_eInteraction != InteractionState.Release)

@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting.Axes
     {
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool navdt; // m_bCachedTopAndHeight
+        [NonSerialized] internal float navdy; // the forced-fit minimum label width LanneRen.22 reads (015 AxisY m_fLabelWidthMinimum; set by no surface, stays 0)
         // The label time and number formats in use (Construct_ starts them from the label formats).
         [NonSerialized] internal string nauzd;
         [NonSerialized] internal string nauzc;
@@ -1643,7 +1644,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                         PointInt target = new PointInt((this._viewXY.natrb.Left + this._viewXY.natrb.Left + this._viewXY.natrb.Width) / 2f, (float)MathRoutines.RoundToInt(topY + height / 2f));
                         double newMax = (height - 2f * marginPixels) / height;
                         _viewXY.Zoom(target, newMax, false, true, true, false);
-                        _viewXY.ysdbk();
+                        _viewXY.StopUserInteraction();
                     }
                 }
                 else
@@ -1979,7 +1980,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             double[] values = new double[count];
             // DIP input coordinates are multiplied by the chart's factor to get device pixels
             // before mapping.
-            float dipFactor = useDIP ? m_Chart.lmtfz : 1f;
+            float dipFactor = useDIP ? m_Chart.m_fDPIYCoeff : 1f;
 
             if (m_scaleType == ScaleType.Linear)
             {

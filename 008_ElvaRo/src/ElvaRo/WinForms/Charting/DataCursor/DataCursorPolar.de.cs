@@ -738,8 +738,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 if (intengrd != null)
                 {
 
-                    e.PrimaryDataIndex = intengrd.naufq;
-                    e.SecondaryDataIndex = intengrd.naufr;
+                    e.PrimaryDataIndex = intengrd.m_refDxAngleDataIndexHit;
+                    e.SecondaryDataIndex = intengrd.m_refDxAmplitudeDataIndexHit;
                 }
                 else
                 {

@@ -159,7 +159,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         [NonSerialized()]
         internal ElvaRo.RenderingDefinitions.PointFloat[][] naupi;
         [NonSerialized()]
-        internal PointFloat[] naupj;
+        internal ElvaRo.RenderingDefinitions.PointFloat[] naupj;
         [NonSerialized()]
         internal double[] naupk;
         [NonSerialized()]
@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             CheckItemCount(reader, daPointAmount, sizeof(int));
 
             naupi = new ElvaRo.RenderingDefinitions.PointFloat[daPointAmount][];
-            naupj = new PointFloat[daPointAmount];
+            naupj = new ElvaRo.RenderingDefinitions.PointFloat[daPointAmount];
             naupk = new double[daPointAmount];
 
             float x = 0; float y = 0;
@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         x = naupi[i][halfOfPoints].X;
                         y = naupi[i][halfOfPoints].Y;
                     }
-                    naupj[i] = new PointFloat(x, y);
+                    naupj[i] = new ElvaRo.RenderingDefinitions.PointFloat(x, y);
                     naupk[i] = MathRoutines.LeastSquareApproxLineAngle(naupi[i], false);
                 }
             }

@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             {
                 if (m_resourceHandleMask >= 0)
                 {
-                    _Call.chartMapBackgroundDestroy(m_mapHandle, ref m_resourceHandleMask);
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_resourceHandleMask); // the chart's texture release, as LightningChart.12 releases it
                 }
             }
 
@@ -120,7 +120,6 @@ namespace ElvaRo.WinForms.Charting.Maps
                 // Re-read on every change, so m_owner follows the current Owner rather than the
                 // cached one.
                 m_owner = this.m_owner as Map;
-                m_owner.ApplyBackgrounds(false);
 
                 base.ExecPropertyChanged(this, sender2, flags, propertyStr);
             }
@@ -212,7 +211,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             background.m_imageData = new BitmapFrameImageData(background.m_image);
             if (background.m_resourceHandleMask != -1)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
+                ChartExtensions.ReleaseRendererObject(background.m_Chart, ref background.m_resourceHandleMask);
             }
             background.ExecPropertyChanged(background, background, 16384u, null);
         }
@@ -229,7 +228,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             // A new alpha also releases the native resource, the same way an image change does.
             if (background.m_resourceHandleMask >= 0)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapHandle, ref background.m_resourceHandleMask);
+                ChartExtensions.ReleaseRendererObject(background.m_Chart, ref background.m_resourceHandleMask);
             }
             background.ExecPropertyChanged(background, background, 16384u, null);
         }

@@ -50,6 +50,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		[ NonSerialized ]
 		internal bool	m_bValid = false;
 		internal Material3D m_material = null;
+		internal bool b_defaultConstruction = true; // declared nowhere; value as 016's SeriesBase3D.cs:802 behaves (a null material is replaced by a new default)
 
 		internal Axis3DBinding m_xAxisBinding = Axis3DBinding.Primary;
 		internal Axis3DBinding m_yAxisBinding = Axis3DBinding.Primary;

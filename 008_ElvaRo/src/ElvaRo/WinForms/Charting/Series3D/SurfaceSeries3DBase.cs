@@ -60,6 +60,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal bool m_bPrimarySurfaceSideLit = true;
         internal bool m_bSuppressLighting;
         internal bool m_bDisableZTest;
+        internal bool b_attached = true; // declared nowhere (016 has no _onRemoveSeries, and nothing calls it): the series counts as attached while its owner is a View3D, the test beside it
         internal double m_dColorSaturation = 80;
         internal double m_dContourLineWidth = 1;
         internal double m_dFadeAway;

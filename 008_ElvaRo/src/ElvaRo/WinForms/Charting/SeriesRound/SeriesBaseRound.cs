@@ -82,6 +82,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 		/// How to draw the connection between points.
 		/// </summary>
 		internal LineStyle m_lineStyle;
+		internal bool m_bRecreateDefaults = true; // declared nowhere; value as 016's SeriesBaseRound.cs:219 behaves (a null style/point/title is replaced by a new default)
 
 		/// <summary>
 		/// Turn on/off lines connecting the points.

@@ -1054,10 +1054,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
 
             // A state change forces a redraw even when the values did not change (016 sets
-            // m_bRefreshDraw at this test).
+            // m_bRefreshDraw at this test, which is 008 UserInteractiveObject's m_bFireUserInteractiveEvent).
             if (m_eInteractionPrev != m_eInteraction)
             {
-                m_bRefreshDraw = true;
+                m_bFireUserInteractiveEvent = true;
             }
 
             return ret;

@@ -1001,7 +1001,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public override bool SaveToCSV(string file, SeparatorCSV separator)
         {
             bool bRes = false;
-            ChartTools.PrepareFileForWriting(file);
+            ChartTools.SaveFileCreateFolder(file);
             using (StreamWriter writer = File.CreateText(file))
             {
                 if (m_aValues != null)

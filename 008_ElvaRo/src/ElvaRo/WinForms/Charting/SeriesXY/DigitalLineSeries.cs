@@ -1160,7 +1160,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					}
 				}
 			}
-			nauce = natkp.navbt.vuomg;
+			nauce = natkp.m_activeFormatInfo.wpasf;
 			if (natkp.m_bReversed)
 			{
 				nauce = -nauce;

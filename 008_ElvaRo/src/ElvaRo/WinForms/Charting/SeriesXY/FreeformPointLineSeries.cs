@@ -22,9 +22,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	public class FreeformPointLineSeries : PointLineSeriesBase, IPerPointColoredSeries, IDataCursor<PointDouble2D>
 	{
 		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm; // m_ddErrorBarsX0
-		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn; // m_ddErrorBarsX1
-		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo; // m_ddErrorBarsY0
+		// The four error-bar draw-data lists start empty, as in 016 (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is
+		// declared here by Session 9 (G38): LanneRen.31 reads it beside naudo, as 016 has m_ddErrorBarsY1 after m_ddErrorBarsY0.
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0
+		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1
 		#region Public properties
 		/// <summary>
 		/// Series points.
@@ -141,7 +144,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized]
 		private List<int[]> m_pointCoordinatesSourceIndices;
 		[NonSerialized]
-		internal CustomLineStyle m_customLineStyle;
+		internal ElvaRo.RenderingDefinitions.LineStyleDrawDataInfo m_customLineStyle;
 		/// <summary> Points data. </summary>
 		internal SeriesPoint [] m_aPoints = new SeriesPoint [0];
 		/// <summary> Points data. </summary>
@@ -1489,7 +1492,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 x = DpiHelper.DipToPx(x, true);
 
             // Coordinates outside the breaking margin return an empty result.
-            if (!this.InsideBreakingMargin((int)x, this.m_iPointCount, this.m_dataBreaking, false))
+            if (!this.CheckXAxisRenderingRequirements((int)x, this.m_iPointCount, this.m_dataBreaking, false))
             {
                 return resultList;
             }

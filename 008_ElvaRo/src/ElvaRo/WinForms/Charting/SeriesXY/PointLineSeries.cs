@@ -560,7 +560,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
         internal override void ImplDispose(ChartNode prop)
         {
-            if (OwnerAlive
+            if (m_bDisposeCompleted
                 && m_Parent.Chart != null
                 && m_Parent.Chart.m_viewXY.m_listPointLineSeries != null)
             {
@@ -1597,7 +1597,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         public bool SolveNearestDataPointByValue(double xValue, double yValue, out double nearestPointXValue,
             out double nearestPointYValue, out int nearestIndex)
         {
-            return SolveNearestDataPointByValue(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
+            return FindNearestPointByValue(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
                 out nearestIndex, m_pointsType, m_points, m_pointsWithErrors);
         }
 
@@ -2433,9 +2433,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // 40 with 2 breaks gives 100 - 40 + 1 + 4 = 65 slots. The buffer is trimmed to the
                 // real count after the loop.
                 int iArrayLen = m_iPointsArrayUsedSize - iStartIndex + 1;
-                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_aScaleBreaks != null && 0 < m_axisX.m_aScaleBreaks.Count)
+                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
                 {
-                    iArrayLen += m_axisX.m_aScaleBreaks.Count * 2;
+                    iArrayLen += m_axisX.m_listScaleBreaks.Count * 2;
                 }
                 aPtFu = new PointFloat[iArrayLen];
                 pointColors = new int[iArrayLen];
@@ -2952,7 +2952,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             int iIndex;
             if (SolveNearestDataPointByCoord(clientX, clientY, out dX, out dY, out iIndex))
             {
-                coordinates.X = m_axisX.ValueToCoord(dX, false, null);
+                coordinates.X = m_axisX.ValueToCoordF(dX, false, null);
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }

@@ -30,6 +30,7 @@ namespace ElvaRo.WinForms.Charting.Views
         internal int m_iUpdateOnResizeTimeInterval = 1000;
         internal int m_iRemoteDesktopVendorId = 0;
         internal RenderOptionsViewXY m_renderOptionsViewXY;
+        internal bool m_bDesigning = false; // declared nowhere; a designer flag that 016's RenderOptionsCommon never tests (no designer runs here)
         internal RendererDeviceType m_deviceType;
         private bool m_bHeadlessMode = false;
         /// <summary>

@@ -274,8 +274,6 @@ namespace ElvaRo.WinForms.Charting.Views
 
         [NonSerialized]
         internal UserInteractiveObjectInt m_mibMouseButtonDownMovedOrButtonClickedOverGraph = new UserInteractiveObjectInt();
-        [NonSerialized]
-        internal List<UserInteractionInfoRequest> m_listUserInteractionInfoRequests = new List<UserInteractionInfoRequest>(50);
 
         internal bool m_chartMessageAdded;
 
@@ -341,8 +339,8 @@ namespace ElvaRo.WinForms.Charting.Views
                 // are cleared in both paths.
                 if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph != null)
                     this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Dispose();
-                if (this.m_listUserInteractionInfoRequests != null)
-                    ExtensionsClass.DisposeAllAndClear(this.m_listUserInteractionInfoRequests);
+                if (this.m_listSeriesTitles != null)
+                    ExtensionsClass.DisposeAllAndClear(this.m_listSeriesTitles);
                 if (this.m_tbMarginBorder != null)
                     this.m_tbMarginBorder.Dispose();
                 if (this.m_marginBorderPolygon != null)
@@ -350,7 +348,7 @@ namespace ElvaRo.WinForms.Charting.Views
             }
 
             this.m_tbMarginBorder = null;
-            this.m_listUserInteractionInfoRequests = null;
+            this.m_listSeriesTitles = null;
             this.m_mouseOverUserInteractiveObject_Current = null;
             this.m_mouseOverUserInteractiveObject_Temp = null;
             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph = null;
@@ -395,7 +393,7 @@ namespace ElvaRo.WinForms.Charting.Views
             // rebuilt here; the rectangles get their values again from the next margin
             // calculation.
             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph = new UserInteractiveObjectInt();
-            this.m_listUserInteractionInfoRequests = new List<UserInteractionInfoRequest>(50);
+            this.m_listSeriesTitles = new List<BatchTextDrawItem>(50);
             this.m_ptControlSize = new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f);
             this.MarginsRect = default(RectangleRD);
             this.m_rectViewArea = default(RectangleRD);
@@ -468,9 +466,9 @@ namespace ElvaRo.WinForms.Charting.Views
             if (this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph != null)
                 this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.Dispose();
             this.m_mibMouseButtonDownMovedOrButtonClickedOverGraph = new UserInteractiveObjectInt();
-            if (this.m_listUserInteractionInfoRequests != null)
-                ExtensionsClass.DisposeAllAndClear(this.m_listUserInteractionInfoRequests);
-            this.m_listUserInteractionInfoRequests = new List<UserInteractionInfoRequest>(50);
+            if (this.m_listSeriesTitles != null)
+                ExtensionsClass.DisposeAllAndClear(this.m_listSeriesTitles);
+            this.m_listSeriesTitles = new List<BatchTextDrawItem>(50);
         }
 
         internal virtual void SetControlSize(int width, int height)

@@ -1216,7 +1216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 else
                 {
-                    SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+                    SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
                     SharpDX.Vector3 startPoint;
                     m_dragPlane.Intersects(ref startRay, out startPoint);
                     SharpDX.Vector3 currentPoint;
@@ -1322,7 +1322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// </summary>
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
+            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
             m_dragPlane.Intersects(ref startRay, out var startPoint);
             m_dragPlane.Intersects(ref ray, out var currentPoint);
             double coord = 0.0;
@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             currentValue = 0.0;
             // The start ray comes from mtwmb/mtwmc, not m_iDragStartX/Y. CalculateDragValues swaps
             // those fields for this reason.
-            SharpDX.Ray startRay = view.mtzip(new SharpDX.Vector2(m_iMouseDownX, m_iMouseDownY));
+            SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iMouseDownX, m_iMouseDownY));
             SharpDX.Vector3 startPoint;
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
@@ -1441,7 +1441,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             m_iMouseY = mouseY;
             m_dDragStartMinimum = startMinimum;
             m_dDragStartMaximum = startMaximum;
-            SharpDX.Ray ray = m_chart.m_activeView3D.mtzip(new SharpDX.Vector2(mouseX, mouseY));
+            SharpDX.Ray ray = m_chart.m_activeView3D.CreatePickRay(new SharpDX.Vector2(mouseX, mouseY));
             GetDragValues(ref ray, m_chart.m_activeView3D, out startValue, out currentValue);
             m_iMouseDownX = savedDownX;
             m_iMouseDownY = savedDownY;

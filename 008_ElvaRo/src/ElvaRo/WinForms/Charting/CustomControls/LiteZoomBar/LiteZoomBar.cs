@@ -788,8 +788,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             // scaled by DPI or unscaled, gives a size closer to the bitmap's is used. At 1.5 scale
             // a 400-wide rectangle in a 600-wide bitmap scores 0 when scaled and 200 when not, so
             // the 1.5 factor is used.
-            double sx = chart.DpiScaleX;
-            double sy = chart.DpiScaleY;
+            double sx = chart.m_fDPIXCoeff;
+            double sy = chart.m_fDPIYCoeff;
             double bboxScore = Math.Abs(marginsRect.Width - imageWidth) + Math.Abs(marginsRect.Height - imageHeight);
             double internalScore = Math.Abs(marginsRect.Width * sx - imageWidth) + Math.Abs(marginsRect.Height * sy - imageHeight);
             double colA = internalScore < bboxScore ? sx : 1.0;

@@ -43,6 +43,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 		internal Color m_colorCategoryUI;
 
 		internal LegendBoxSurfaces m_legendBoxSurfaceScale;
+		internal bool m_isCreatedByContructor = true; // declared nowhere; value as 016's LegendBox3D.cs:122 behaves (a null surface scale is replaced by a new default)
 
 		// EVENT HANDLERS ***********************************************
 		[NonSerialized()]

@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 				// the old position, before the assignment.
 				if (this.m_position == LegendBoxPosition.Manual)
 				{
-					this.m_bLocationAndSizeDefined = false;
+					this.m_bDraggedByUser = false;
 				}
 				this.m_position = value;
 				this.ExecPropertyChanged(this, this, 16, "");

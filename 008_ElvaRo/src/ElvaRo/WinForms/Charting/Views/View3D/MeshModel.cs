@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized] internal ColorRD m_colorWireframe = ColorRD.Black;
         internal Cull m_cull = Cull.Clockwise;
         internal ShadeMode m_shadeMode = ShadeMode.Gouraud;
-        internal System.Windows.Media.Color m_colorWireframeUI;
+        internal System.Drawing.Color m_colorWireframeUI;
         /// <summary>
         /// The double.MinValue start values make the first comparison in UpdateGeometry always
         /// differ, so the first rebuild with a handler attached raises GeometryConstructed.
@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal static void WireframeLineColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MeshModel m = (MeshModel)(object)d;
-            System.Windows.Media.Color o = (System.Windows.Media.Color)e.NewValue;
+            System.Drawing.Color o = (System.Drawing.Color)e.NewValue;
             if (m.m_colorWireframeUI == o) return;
             ChartTools.AssignColorUI(ref m.m_colorWireframeUI, o, ref m.m_colorWireframe);
             // The flag must be set before the call, because UpdateWireframeWithSingleColor returns
@@ -427,9 +427,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// This is a dependency property.
         /// </summary>
         [Description("Wireframe color. This is a dependency property.")]
-        public System.Windows.Media.Color WireframeLineColor
+        public System.Drawing.Color WireframeLineColor
         {
-            get { return (System.Windows.Media.Color)GetValue(WireframeLineColorProperty); }
+            get { return (System.Drawing.Color)GetValue(WireframeLineColorProperty); }
             set { SetValue(WireframeLineColorProperty, value); }
         }
 
@@ -586,9 +586,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         public static readonly DependencyProperty WireframeLineColorProperty = DependencyProperty.Register(
             "WireframeLineColor",
-            typeof(System.Windows.Media.Color),
+            typeof(System.Drawing.Color),
             typeof(MeshModel),
-            new PropertyMetadata(System.Windows.Media.Colors.Black, new PropertyChangedCallback(WireframeLineColorChanged)));
+            new PropertyMetadata(System.Drawing.Color.Black, new PropertyChangedCallback(WireframeLineColorChanged)));
 
         /// <summary>
         /// Identifies the CullingProperty dependency property.
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_zAxisBinding = zAxis;
             // The UI color is derived from the non-serialized ColorRD field here. After
             // deserialization the direction is reversed in OnDeserialized.
-            m_colorWireframeUI = m_colorWireframe.ToPlatColor();
+            m_colorWireframeUI = m_colorWireframe.ToColor();
             this.Construct();
 
             // The fields are assigned first, so the change callbacks triggered by SetCurrentValue
@@ -999,7 +999,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="colors">Color of triangle formed from each three positions.</param>
         /// <param name="normals">Normal of each triangle.</param>
         /// <returns>True if the process succeeded, false if failed.</returns>
-        public MeshModel.CreateReturnCode CreateFromTriangles(PointFloat3D[] positions, System.Windows.Media.Color[] colors, PointFloat3D[] normals = null)
+        public MeshModel.CreateReturnCode CreateFromTriangles(PointFloat3D[] positions, System.Drawing.Color[] colors, PointFloat3D[] normals = null)
         {
             if (positions == null)
                 return CreateReturnCode.NoVertices;

@@ -4,6 +4,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Media;
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour (lead decision, session 9)
 using System.Windows;
 using System;
 
@@ -23,7 +24,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
            typeof(Color),
            typeof(OrientationArrowsOptions3D),
            new PropertyMetadata(
-               System.Windows.Media.Colors.Red,
+               System.Drawing.Color.Red,
                OnColorArrowX
                ));
 
@@ -35,7 +36,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
            typeof(Color),
            typeof(OrientationArrowsOptions3D),
            new PropertyMetadata(
-               System.Windows.Media.Colors.Green,
+               System.Drawing.Color.Green,
                OnColorArrowY
                ));
 
@@ -47,7 +48,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
            typeof(Color),
            typeof(OrientationArrowsOptions3D),
            new PropertyMetadata(
-               System.Windows.Media.Colors.Blue,
+               System.Drawing.Color.Blue,
                OnColorArrowZ
                ));
 
@@ -221,9 +222,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         public OrientationArrowsOptions3D(IChartNode owner) : base(owner)
         {
-            m_colorArrowXUI = ColorRD.Red.ToWPFColor();
-            m_colorArrowYUI = ColorRD.Green.ToWPFColor();
-            m_colorArrowZUI = ColorRD.Blue.ToWPFColor();
+            m_colorArrowXUI = ColorRD.Red.ToColor();
+            m_colorArrowYUI = ColorRD.Green.ToColor();
+            m_colorArrowZUI = ColorRD.Blue.ToColor();
             SetCurrentValue(ColorArrowXProperty, m_colorArrowXUI);
             SetCurrentValue(ColorArrowYProperty, m_colorArrowYUI);
             SetCurrentValue(ColorArrowZProperty, m_colorArrowZUI);
@@ -283,7 +284,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
+            ChartTools.AssignColorUI(ref val.m_colorArrowXUI, newValue, ref val.m_colorArrowX);
             val.InvalidateChart(0u);
         }
         /// <summary>
@@ -298,7 +299,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
+            ChartTools.AssignColorUI(ref val.m_colorArrowYUI, newValue, ref val.m_colorArrowY);
             val.InvalidateChart(0u);
         }
         /// <summary>
@@ -313,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 return;
             }
 
-            ChartTools.CopyWPFColorToRDColor(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
+            ChartTools.AssignColorUI(ref val.m_colorArrowZUI, newValue, ref val.m_colorArrowZ);
             val.InvalidateChart(0u);
         }
         /// <summary>

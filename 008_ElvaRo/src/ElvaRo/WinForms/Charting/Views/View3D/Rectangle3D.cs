@@ -17,6 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal PointDoubleXYZ m_center = null;
         internal PointDoubleXYZ m_rotation = null;        
         internal RectangleFill m_rectangleFill = null;
+        internal bool m_bCreateDefaultOnNull = true; // declared nowhere; value as 016's Rectangle3D.cs:260 behaves (a null sub-node is replaced by a new default)
         internal SizeDoubleXY m_size = null;
         internal Axis3DBinding m_xAxisBinding = Axis3DBinding.Primary;
         internal Axis3DBinding m_yAxisBinding = Axis3DBinding.Primary;
@@ -293,7 +294,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal override void ImplDispose(ChartNode node)
         {
             View3D owner = m_Parent as View3D;
-            if (m_bRemoveFromOwnerListOnClear && owner != null && owner.m_listRectangles != null)
+            if (m_bDisposeCompleted && owner != null && owner.m_listRectangles != null)
             {
                 // The node is cast to Rectangle3D, so this throws if a node of another type is
                 // passed in.
@@ -691,6 +692,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal int m_idMaterialID = -1;
         #endregion NONSERIALIZED
         internal Material3D m_material = null;
+        internal bool m_bCreateDefaultOnNull = true; // declared nowhere; value as 016's RectangleFill.cs:156 behaves (a null material is replaced by a new default)
         internal FillLayout m_enumLayout;
         internal bool m_bUseImage = false;
         internal System.Drawing.Image m_image = null;

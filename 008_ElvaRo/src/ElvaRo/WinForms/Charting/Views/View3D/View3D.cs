@@ -55,6 +55,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal bool m_bUseFlatShading;
 
         internal bool m_bClipDrawingOnAxesRange;
+        internal bool m_bInitComponents = true; // declared nowhere; value as 016's View3D.2.cs:38 behaves (a null axis/option is replaced by a new default)
 
         internal OrientationArrowsOptions3D m_orientationArrowsOptions;
         internal BarViewOptions3D m_barViewOptions;
@@ -464,8 +465,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 // next call can hand it to Dim2. Together the two calls swap the back wall's Dim1
                 // and Dim2 grid line colours. Reversing the order would give both dimensions the
                 // same colour.
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallBack.m_colorWallGridDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
+                ChartTools.AssignColor(ref m_wallBack.m_colorWallGridDim1, m_wallBack.m_colorWallGridDim2, ref m_wallBack.m_colorWallGridDim1UI);
+                ChartTools.AssignColor(ref m_wallBack.m_colorWallGridDim2, temp, ref m_wallBack.m_colorWallGridDim2UI);
                 m_wallBack.m_wallGridStrips = WallGridStrip.Dim2;
                 m_listWallsInWalls1D.Add(m_wallBack);
             }
@@ -487,8 +488,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 temp = m_wallFront.m_colorWallGridDim1;
                 // Same two-step swap as for the back wall: Dim1 takes Dim2's colour, then Dim2
                 // takes the saved Dim1.
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
-                ChartTools.SetColorAndUpdateColorWPF(ref m_wallFront.m_colorWallGridDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
+                ChartTools.AssignColor(ref m_wallFront.m_colorWallGridDim1, m_wallFront.m_colorWallGridDim2, ref m_wallFront.m_colorWallGridDim1UI);
+                ChartTools.AssignColor(ref m_wallFront.m_colorWallGridDim2, temp, ref m_wallFront.m_colorWallGridDim2UI);
                 m_wallFront.m_wallGridStrips = WallGridStrip.Dim2;
                 m_listWallsInWalls1D.Add(m_wallFront);
             }

@@ -1,5 +1,5 @@
 // WallBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/WallBase.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-using Color = System.Windows.Media.Color;
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour (lead decision, session 9)
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using SharpDX;
@@ -70,8 +70,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             UpdateDefaultMaterial();
             m_bUserInteraction = false;
             // Updating wall grid strip color from color to wpf color because of serialization problem
-            m_colorWallGridDim1UI = m_colorWallGridDim1.GetWpfColor();
-            m_colorWallGridDim2UI = m_colorWallGridDim2.GetWpfColor();
+            m_colorWallGridDim1UI = m_colorWallGridDim1.ToColor();
+            m_colorWallGridDim2UI = m_colorWallGridDim2.ToColor();
             SetWallNormal();
         }
         // Setting normal vector
@@ -2236,7 +2236,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor1()
         {
-            return m_colorWallGridDim1.GetWpfColor();
+            return m_colorWallGridDim1.ToColor();
         }
 
         /// <summary>
@@ -2245,7 +2245,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <returns><see cref="Color"/></returns>
         public Color GetGridStripColor2()
         {
-            return m_colorWallGridDim2.GetWpfColor();
+            return m_colorWallGridDim2.ToColor();
         }
 
         /// <summary>

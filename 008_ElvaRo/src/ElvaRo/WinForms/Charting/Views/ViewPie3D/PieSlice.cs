@@ -26,6 +26,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         /// Pie slice title.
         /// </summary>
         internal SeriesTitle3D m_title;
+        internal bool NeedsDispose = true; // declared nowhere; value as 016's ViewPie3D_PieSlice.cs:621 behaves (a null title is replaced by a new default)
 
         /// <summary>
         /// Pie name alignment.

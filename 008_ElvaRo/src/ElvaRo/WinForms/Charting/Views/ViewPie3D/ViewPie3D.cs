@@ -280,7 +280,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				this.m_material.ChangeParentChartNode(this);
 			}
-			else if (m_bIsAlive)
+			else if (m_bReferenceValidOpenForUse)
 			{
 				CreateMaterial();
 			}
@@ -308,7 +308,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			{
 				this.m_zoomPanOptions.ChangeParentChartNode(this);
 			}
-			else if (m_bIsAlive)
+			else if (m_bReferenceValidOpenForUse)
 			{
 				CreateZoomPanOptions();
 			}

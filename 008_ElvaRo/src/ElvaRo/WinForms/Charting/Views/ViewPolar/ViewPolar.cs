@@ -33,6 +33,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 
         internal bool m_bAxisAutoPlacement = true;
         internal AxisPolarList m_listAxesPolar = new AxisPolarList();
+        internal bool isDeserializing = false; // declared nowhere; a deserialising flag that 016's AxesChanged (ViewPolar.cs:1472) never tests
 
         internal DataCursorPolar m_dataCursor;
 

@@ -30,6 +30,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		internal virtual void UpdateEventMarkers() { }
 
 		internal PointUnitCircle m_pucZoomCenter;
+		internal bool m_bLoading = false; // declared nowhere; a loading flag that 016's SettbMarginBorder (ViewRoundBase.cs:208) never tests
 
 		internal double m_dZoomScale = 1.0;
 

@@ -156,6 +156,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         // m_iChartEventMarkerCount, m_iCursorCount.
         internal int natrg;
         internal int natrh;
+        // natri (Session 9, G38): 015 ViewXY keeps a bool in this slot (rbluv, between the X-axis count and the pan flag rbluw = natrj): its
+        // FreeAxesDrawData twin skips the Y axes while it is set, and 015 LanneRen.15 sets it only around a scale-break page refresh. 008's
+        // renderer (joined from 016, which has no such flag) never sets it, so ClearAllPersistencyAreas frees the Y axes as 016 does.
+        [NonSerialized] internal bool natri;
         internal bool natrj;
         internal int natrk;
         internal int natrl;
