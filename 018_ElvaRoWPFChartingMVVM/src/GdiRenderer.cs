@@ -26,6 +26,7 @@ using SizeFloat = ElvaRo.RenderingDefinitions.SizeFloat;
 using tasio = ElvaRo.RenderingDefinitions.GradientFillPoint;
 using tasip = ElvaRo.RenderingDefinitions.Shape;
 using tasjr = ElvaRo.RenderingDefinitions.PointFloatColored;
+using tasil = ElvaRo.RenderingDefinitions.Direction; // the rectangles' gradient direction (016 RenderDeviceGDIPlus MakeRectListDrawData gradientDirection)
 using taslp = ElvaRo.SvgNet.SvgGraphics; // the SVG writer: the core's SvgGraphics (016 RenderDeviceGDIPlus m_graphicsSVG, the same calls)
 using Cull = ElvaRo.WPF.ChartingMVVM.Cull;
 using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
@@ -348,7 +349,7 @@ internal class GdiRenderer : IDisposable
         }
 
         // By this point the temporary metafile is closed, so it can be converted and then deleted.
-        tasms.amvzc(m_settings.Chart.Handle, m_tempFilePath, m_outputPath);
+        ElvaRo.RenderingEngines.Gdi.ClipboardMetafileHelper.EMFtoWMF(m_settings.Chart.Handle, m_tempFilePath, m_outputPath);
         ChartTools.TryDelete(m_tempFilePath);
         return;
 
@@ -1990,7 +1991,7 @@ internal class GdiRenderer : IDisposable
         }
 
         shapes.Kind = RenderPrimitive.PrimitiveKind.Bitmap;
-        shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.amwji(style.m_bitmapImage));
+        shapes.Picture = ChartTools.ConvertImageToFormat32bppArgb(ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(style.m_bitmapImage));
         shapes.Thickness = (float)style.m_dAngle;
         shapes.ScaleX = (float)style.m_dWidth;
         shapes.ScaleY = (float)style.m_dHeight;
@@ -2553,7 +2554,7 @@ internal class GdiRenderer : IDisposable
       m_graphics.Transform = new Matrix();
       m_graphics.RotateTransform((float)(-style.m_dAngle));
       m_graphics.TranslateTransform(x + offsetX, y + offsetY, MatrixOrder.Append);
-      m_graphics.DrawImage(tasnz.amwnc(style.m_bitmapImage), 0, 0, style.m_iBitmapImageWidth, style.m_iBitmapImageHeight);
+      m_graphics.DrawImage(ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(style.m_bitmapImage), 0, 0, style.m_iBitmapImageWidth, style.m_iBitmapImageHeight);
       m_graphics.Transform = saved;
       return;
     }

@@ -470,9 +470,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Create a region.
             if (0 < listRegions.Count) {
                 if (bRendererRegion) {
-                    return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.None, 0f, ColorRD.White);
+                    return m_rd.MakeRectListDrawData(listRegions.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
                 }
-                return m_rdGDI.CreateRectangles(listRegions.ToArray(), ColorRD.White, ColorRD.White, tasil.None, 0f, ColorRD.White);
+                return m_rdGDI.CreateRectangles(listRegions.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
             }
             return null;
         }

@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             shadowRects[l].Height = barRect.Height;
                         }
 
-                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, tasil.None, 0f, series.m_shadow.m_color);
+                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, series.m_shadow.m_color, series.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0f, series.m_shadow.m_color);
                         RectangleRD shadowClip;
                         // Shadows use the segment clip only in Stacked layout; the bars below also
                         // use it in Segmented layout.

@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                                 shadowRects[rectIndex].Width = 0.0f;
                         }
-                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, global::tasil.None, 0.0f, barSeries.m_shadow.m_color);
+                        RenderPrimitive shadowGeometry = m_rdGDI.CreateRectangles(shadowRects, barSeries.m_shadow.m_color, barSeries.m_shadow.m_color, ElvaRo.RenderingDefinitions.Direction.None, 0.0f, barSeries.m_shadow.m_color);
                         // The segment rectangle replaces the graph rectangle only when the series
                         // limits Y to its segment and the Y axes are Stacked or Segmented.
                         if (barSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))

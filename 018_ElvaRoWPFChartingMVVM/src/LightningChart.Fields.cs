@@ -268,6 +268,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         // 016 LightningChart.46.cs: the render device and rendering states (NotCreated: LanneRen.cs's name for DeviceNotCreated).
         internal enum DeviceState { DeviceNotCreated, DeviceAvailable, DeviceAvailableOccluded, DeviceNotAvailableDrawError, DeviceNotAvailableWaitingCreationOnTimer, DeviceNotAvailableSessionValid, DeviceNotAvailableSessionInvalid, NotCreated = DeviceNotCreated }
         internal enum RenderingState { DrawingEnabled, DrawingDisabled, DrawingDisabledByResize, Drawing };
+        // 016 LightningChart.46.cs LineSeriesShaderIndex under the names this flavour's palette-shader setup (LightningChart.WPF.ChartingMVVM.2
+        // SetPaletteShaderParameters) uses; the value goes to the shader as its transformation type (016 "ShaderIndex").
+        internal enum PaletteAxisScale { LinearAscending, LinearDescending, LogAscending, LogDescending, StepsAscending, StepsDescending }
         // 016 LightningChart.Fields.cs ImageDrawnHandler / ImageDrawnOnChart: here the event TransformChanged
         // (LightningChart.cs) over its delegate field amxdm, raised when a frame is drawn.
         internal delegate void TransformChangedEvent();

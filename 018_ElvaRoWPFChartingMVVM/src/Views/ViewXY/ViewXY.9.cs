@@ -234,10 +234,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				{
 					AnnotationXY ann = owner as AnnotationXY;
 
-					// Flag bit 8192 sends the named property to anacm. Any other annotation change
+					// Flag bit 8192 sends the named property to ChangeAnnotationOrder. Any other annotation change
 					// frees its draw data with PropertyChanged.
 					if ((flags & 8192U) == 8192U)
-						anacm(ann, propertyName, this);
+						ChangeAnnotationOrder(ann, propertyName, this);
 					else
 						ann.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.PropertyChanged);
 				}
@@ -727,6 +727,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		// SetAxisMinMaxAfterSuccessfullPan(lists), SetAxisMinMaxFromPan and HandleAfterZoomChartUpdate, the 5th-7th internal/private
 		// members of 016 ViewXY.7 (DoZoom = anaol ... then 016 ViewXY.8's nine, then ViewXY.ViewXY's DoZoomByFactor = anapb, as
 		// 018 ViewXY.7 declares it); ViewXY.5 reverts the pan through anaop, ViewXY.6 balances BeginUpdateChange with anaor.
+		// ananl: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (first commit) UpdatePanStartAxisMinMax, the
+		// member after StartPanning (= anank, F22's SetPanStartReference) and before ViewXY.5's CalculateZoomingInformation (= ananm,
+		// four int parameters as 018 ViewXY.6 calls it); 018 ViewXY.5 calls it between the BeforePan and Panning states.
+		internal void ananl()
+		{
+			// Update pan start min & max.
+			if (m_listXAxes != null)
+				foreach (var axCur in m_listXAxes)
+				{
+					// The current range of each axis becomes the new pan reference. Later pan offsets
+					// are then measured from here and not from the original press.
+					axCur.m_dPanStartMin = axCur.m_dMinimum;
+					axCur.m_dPanStartMax = axCur.m_dMaximum;
+				}
+			if (m_listYAxes != null)
+				foreach (var axCur in m_listYAxes)
+				{
+					axCur.m_dPanStartMin = axCur.m_dMinimum;
+					axCur.m_dPanStartMax = axCur.m_dMaximum;
+				}
+		}
+
 		// anaon/anaoo (016 ViewXY.7 SetAxisMinMaxAfterSuccessfullZoom / SetAxisMinMaxFromZoom: ViewXY.7 calls anaon(x axes, y axes)
 		// after RaiseBeforeZoomingEvents where 016 ViewXY.11 :593 calls SetAxisMinMaxAfterSuccessfullZoom) and anaot (016 ViewXY.8
 		// InitializeBeforeZoomValuesOnAxes, the member after TouchZoom; same two list parameters): joined from 016's first commit.

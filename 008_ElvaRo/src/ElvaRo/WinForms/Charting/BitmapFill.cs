@@ -132,8 +132,8 @@ namespace ElvaRo.WinForms.Charting
 				m_img = img;
 				if(m_img != null)
 				{
-                    m_IImageFileRef = ChartTools.CreateImageFileRef(m_img);
-                    SizeFloat s = m_IImageFileRef.GetImageDimensions();
+                    m_IImageFileRef = ChartExtensions.ToImageResource(m_img);
+                    SizeFloat s = m_IImageFileRef.GetSize();
                     // Dimensions are truncated to int, for example a width of 99.7 gives 99.
                     m_iImageWidth = (int)s.Width;
                     m_iImageHeight = (int)s.Height;					

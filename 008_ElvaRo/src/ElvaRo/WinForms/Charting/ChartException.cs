@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="message">Error message.</param>
 		/// <param name="getDetails">Get exception details.</param>
 		internal ChartException(object src, ChartMessageInfo message, bool getDetails) :
-			base(EnumUtils.ConvertEnumToString<MessageType>(message.MessageType) +
+			base(message.MessageType.ToString() +
 			" - " + message.Details, message.InternalError)
 		{
 			// ExceptionInfo is always created, so the ExceptionInfo property is non-null for these
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="message">Error message.</param>
         /// <param name="getDetails">Get exception details.</param>
 		internal ChartException(object src, MessageType messageType, string message, bool getDetails) :
-			base(EnumUtils.ConvertEnumToString<MessageType>(messageType) + " - " + message)
+			base(messageType.ToString() + " - " + message)
 		{
 			m_ei = new ExceptionInfo();
 			m_ei.ChartMessageInfo = new ChartMessageInfo();
@@ -98,14 +98,14 @@ namespace ElvaRo.WinForms.Charting
 			if(lc != null)
 			{
 				gathering = ChartTools.GatherDataOptions.GetSystemInfo | ChartTools.GatherDataOptions.GetChartInfo;
-				// GetDataForException returns the record to keep, so m_ei is replaced rather than
+				// GatherApplicationInformation returns the record to keep, so m_ei is replaced rather than
 				// filled in place.
-				m_ei =ChartTools.GetDataForException(m_ei,gathering , lc);
+				m_ei =ChartTools.GatherApplicationInformation(m_ei,gathering , lc);
 			}
 			else
 			{
 				gathering = ChartTools.GatherDataOptions.GetSystemInfo;
-				m_ei = ChartTools.GetDataForException(m_ei,gathering, null);
+				m_ei = ChartTools.GatherApplicationInformation(m_ei,gathering, null);
 			}
 		}
 	}

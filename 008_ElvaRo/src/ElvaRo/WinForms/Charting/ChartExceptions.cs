@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
     /// <returns>A detailed string output of the info.</returns>
     public override string ToString()
     {
-      return ChartTools.ReflectionPropertiesToString(Environment.NewLine + "ChartMessageInfo", this);
+      return ChartTools.GetAllProperties(Environment.NewLine + "ChartMessageInfo", this);
     }
   }
 
@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting
     /// <returns>Definitive string of the object.</returns>
     public override string ToString()
     {
-      return ChartTools.ReflectionPropertiesToString(Environment.NewLine + "SystemInfo", this);
+      return ChartTools.GetAllProperties(Environment.NewLine + "SystemInfo", this);
     }
     #endregion
   }
@@ -655,7 +655,7 @@ namespace ElvaRo.WinForms.Charting
     /// <returns>Definitive string of the object.</returns>
     public override string ToString()
     {
-      return ChartTools.ReflectionPropertiesToString(Environment.NewLine + "ChartInfo", this);
+      return ChartTools.GetAllProperties(Environment.NewLine + "ChartInfo", this);
     }
     #endregion
   }

@@ -1,4 +1,4 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Its WPF colours are System.Drawing.Color here (lead decision), converted as 015 ChartTools' same methods do (ToArgb) or with ChartExtensions.ColorToRD/ToColor.
 using Color = System.Drawing.Color;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
@@ -304,7 +304,8 @@ namespace ElvaRo.WinForms.Charting
             // Removing before adding keeps repeated calls from stacking several subscriptions.
             chart.BeforeRendering -= Chart_BeforeRenderingZoomToFit;
             chart.BeforeRendering += Chart_BeforeRenderingZoomToFit;
-            chart.InvalidateVisual();
+            // The WinForms control's repaint request (the WPF copy's InvalidateVisual).
+            chart.Invalidate();
         }
 
         private static void Chart_BeforeRenderingZoomToFit(object sender, BeforeRenderingEventArgs e)
@@ -494,16 +495,16 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        internal static void SetColorAndUpdateColorRD(ref System.Windows.Media.Color wpfColor, System.Windows.Media.Color colorToSet, ref ColorRD colorRD)
+        internal static void SetColorAndUpdateColorRD(ref System.Drawing.Color wpfColor, System.Drawing.Color colorToSet, ref ColorRD colorRD)
         {
             wpfColor = colorToSet;
-            colorRD = wpfColor.ConvertWpfColorToFormat();
+            colorRD = wpfColor.ColorToRD();
         }
 
-        internal static void SetColorAndUpdateColorWPF(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
+        internal static void SetColorAndUpdateColorWPF(ref ColorRD colorRD, ColorRD colorToSet, ref System.Drawing.Color wpfColor)
         {
             colorRD = colorToSet;
-            wpfColor = colorRD.ConvertFormatToWpfColor();
+            wpfColor = colorRD.ToColor();
         }
 
         internal static void AssignColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Drawing.Color color)
@@ -689,9 +690,9 @@ namespace ElvaRo.WinForms.Charting
         /// <param name="colorToSet"></param>
         /// <param name="wpfColor"></param>
         /// <returns></returns>
-        internal ColorRD UpdateColor(ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
+        internal ColorRD UpdateColor(ColorRD colorToSet, ref System.Drawing.Color wpfColor)
         {
-            wpfColor = colorToSet.ConvertFormatToWpfColor();
+            wpfColor = colorToSet.ToColor();
             return colorToSet;
         }
 
@@ -1759,7 +1760,7 @@ namespace ElvaRo.WinForms.Charting
             // converting System.Windows.Media.Color to BGRA integer
             for (int i = 0; i < paletteStepsCount; i++)
             {
-                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ConvertWpfToFormat32Uint();
+                paletteStepsAlsoNeededColors[i] = paletteStepColors[i].ToArgb();
             }
             int colorBlack = paletteStepsAlsoNeededColors[0];
             int colorWhite = paletteStepsAlsoNeededColors[paletteStepsCount - 1];
@@ -2157,7 +2158,7 @@ namespace ElvaRo.WinForms.Charting
 
         internal static string ColorToValueLine(Color color)
         {
-            return (color.ConvertWpfToFormat32Uint()).ToString();
+            return (color.ToArgb()).ToString();
         }
 
         /// <summary>

@@ -49,8 +49,8 @@ namespace ElvaRo.WinForms.Charting
         {
             LightningChart ownr = this.m_Parent as LightningChart;
             // The scroll bar is removed from the owner list only when the owner is a
-            // LightningChart and the chart is attached.
-            if (this.ChartIsAttached && ownr != null && ownr.m_listHorizontalScrollBars != null)
+            // LightningChart and the bar is being disposed explicitly (016 VerticalScrollBar.ImplDispose tests m_bIsDisposedByOwner = 008 m_bDisposeCompleted).
+            if (this.m_bDisposeCompleted && ownr != null && ownr.m_listHorizontalScrollBars != null)
             {
                 ownr.m_listHorizontalScrollBars.Remove((HorizontalScrollBar)node);
             }

@@ -36,6 +36,9 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [NonSerialized]
         internal ValueRangePalette oResultPalette;
+        // Declared nowhere; value as 016's PaletteStep behaves (016 never takes a disposed step out of its palette's list, and
+        // ValueRangePalette.ResetToDefaultSteps disposes the steps while it iterates that list).
+        [NonSerialized] internal bool ownerPlaced = false;
         internal Color m_colorUI;
         /// <summary>
         /// Not serialized. Rebuilt from m_colorUI after deserialization, so m_colorUI is the stored
@@ -131,7 +134,7 @@ namespace ElvaRo.WinForms.Charting
             oResultPalette = owner;
             m_bIsCreatedByUserCode = true;
             // With no colour given, the step starts light grey in both forms.
-            m_colorUI = m_colorRD.ToWinForms();
+            m_colorUI = m_colorRD.ToColor();
         }
 
         #region constructor with parameters
@@ -148,8 +151,8 @@ namespace ElvaRo.WinForms.Charting
             oResultPalette = owner;
             setColor(color);
             m_dMaxValue = value;
-            // The owner must not be null here, since refreshSmartSteps is called on it.
-            oResultPalette.refreshSmartSteps();
+            // The owner must not be null here, since UpdateStepsActual is called on it.
+            oResultPalette.UpdateStepsActual();
         }
         #endregion
    
@@ -173,7 +176,7 @@ namespace ElvaRo.WinForms.Charting
             this.m_dMaxValue = param_value;
             oResultPalette = param_owner;
             // The owner must not be null here.
-            oResultPalette.refreshSmartSteps();
+            oResultPalette.UpdateStepsActual();
         }
         #endregion
         /// <summary>
@@ -183,7 +186,7 @@ namespace ElvaRo.WinForms.Charting
         internal void setColor(Color param_color)
         {
             m_colorUI = param_color;
-            m_colorRD = m_colorUI.ToRdColor();
+            m_colorRD = m_colorUI.ColorToRD();
         }
 
         protected override void Dispose(bool disposing)
@@ -199,7 +202,7 @@ namespace ElvaRo.WinForms.Charting
             bool bRet= base.ChangeParentChartNode(param_node);
 
             // Becomes null when the parent is not a ValueRangePalette.
-            oResultPalette = base.parent as ElvaRo.WinForms.Charting.ValueRangePalette;
+            oResultPalette = base.m_Parent as ElvaRo.WinForms.Charting.ValueRangePalette;
 
             return bRet;
         }

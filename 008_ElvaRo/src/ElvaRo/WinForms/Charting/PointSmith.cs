@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
         /// Full copy, including the normalized flag, so a normalized point stays normalized in the
         /// copy.
         /// </summary>
-        public PointSmith(PointSmith src) : this(src.m_X, src.m_Y, src.m_bNormalized, src.Owner as IChartNode) { }
+        public PointSmith(PointSmith src) : this(src.m_X, src.m_Y, src.m_bNormalized, src.m_Parent as IChartNode) { }
         public PointSmith(double Real, double Img, IChartNode Owner = null) : this(Real, Img, false, Owner) { }
         internal PointSmith(double RealValue_, double ImgValue_, bool IsNormalized_, IChartNode Owner_ = null)
             : base(RealValue_, ImgValue_, Owner_)

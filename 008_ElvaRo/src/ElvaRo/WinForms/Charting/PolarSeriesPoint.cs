@@ -1,10 +1,12 @@
-// PolarSeriesPoint: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// PolarSeriesPoint: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. Colour: System.Drawing.Color; 017 mttmc = ChartExtensions.ToColor.
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Media;
 using System.Windows;
 using System;
+// The WinForms flavour's UI colour (lead decision, session 9).
+using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -89,8 +91,16 @@ namespace ElvaRo.WinForms.Charting
 			// The color exists only as the int in m_iColor, so every read and write goes through
 			// that int form. Because this is a struct, setting PointColor on a copy, such as an
 			// element read from a List, leaves the stored element unchanged.
-			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).mttmc();  }
+			get { return ElvaRo.RenderingDefinitions.ColorRD.FromArgb( m_iColor ).ToColor();  }
 			set { m_iColor = value.ToArgb(); }
+		}
+		/// <summary>
+		/// IColoredPoint takes the colour as a WPF colour; the same packed ARGB value (as SeriesPoint).
+		/// </summary>
+		System.Windows.Media.Color IColoredPoint.PointColor
+		{
+			get { Color c = PointColor; return System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B); }
+			set { PointColor = Color.FromArgb(value.A, value.R, value.G, value.B); }
 		}
 		/// <summary>
 		/// Hands out the stored int as it is, without the conversion PointColor applies on read.

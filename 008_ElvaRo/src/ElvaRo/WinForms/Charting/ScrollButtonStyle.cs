@@ -31,6 +31,8 @@ namespace ElvaRo.WinForms.Charting
         /// Oval shape.
         /// </summary>
         [Description("Oval shape.")]
-        Oval
+        Oval,
+        /// <summary>Alias (ScrollThumbOptions.SetStyle's normal thumb, drawn as a rectangle).</summary>
+        ScrollThumbStyleNormal = Rectangle
     }
 }

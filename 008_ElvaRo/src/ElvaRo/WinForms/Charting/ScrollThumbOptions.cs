@@ -167,17 +167,17 @@ namespace ElvaRo.WinForms.Charting
         #region Overrides
 
         /// <summary>
-        /// Picks up the owning scroll bar from ownerNode on every notification, because the field
+        /// Picks up the owning scroll bar from m_Parent on every notification, because the field
         /// is not serialized.
         /// </summary>
         internal override bool ChangeParentChartNode(IChartNodeInt child)
         {
             bool bOwnerDataModified = base.ChangeParentChartNode(child);
 
-            ownerScrollBar = ownerNode as ScrollBarBase;
+            ownerScrollBar = m_Parent as ScrollBarBase;
 
             bool bIsVertical = false;
-            if (ownerNode is VerticalScrollBar)
+            if (m_Parent is VerticalScrollBar)
             {
                 bIsVertical = true;
             }

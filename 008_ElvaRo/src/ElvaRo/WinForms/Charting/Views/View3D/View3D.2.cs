@@ -62,15 +62,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D {
             /// FRAME BOX
 
 
-            if(m_frameBoxInt.m_style == FrameBox.FrameBoxStyle.AllEdges) {
+            if(m_frameBoxInt.StyleInt == FrameBox.FrameBoxStyle.AllEdges) {
 
                 // With FrameBoxStyle.AllEdges, the frame box corners cover the full width, height
                 // and depth box at the default origin.
                 SizeFloat3D sizeF = new SizeFloat3D( ( float )m_dimensions.m_dWidth, ( float )m_dimensions.m_dHeight, ( float )m_dimensions.m_dDepth );
-                cubemodel frameBox = new cubemodel( default(PointFloat3D), sizeF );
-                for(int i = 0; i < frameBox.Points.Length; i++) {
+                RectFloat3D frameBox = new RectFloat3D( default(ElvaRo.RenderingDefinitions.PointFloat3D), sizeF ); // 016 RectFloat3D.Corners
+                for(int i = 0; i < frameBox.Corners.Length; i++) {
 
-                    preMarginCornerPoints.Add( new Vector3( frameBox.Points[ i ].X, frameBox.Points[ i ].Y, frameBox.Points[ i ].Z ) );
+                    preMarginCornerPoints.Add( new Vector3( frameBox.Corners[ i ].X, frameBox.Corners[ i ].Y, frameBox.Corners[ i ].Z ) );
                 }
             }
             

@@ -327,27 +327,27 @@ using ElvaRo.Common.InternalEnums;
     /// <returns>Converted points.</returns>
     public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
     {
-      aebql c = new aebql();
-      c.fkfpo = coordsW;
+      ScreenCoordProjector c = new ScreenCoordProjector();
+      c.Points = coordsW;
       // Null input gives null. An empty array gives an empty result, because Parallel.For with a
       // count of 0 runs no iterations.
-      if (c.fkfpo == null)
+      if (c.Points == null)
       {
         return null;
       }
 
-      int coordsCount = c.fkfpo.Length;
-      c.fkfps = new PointInt[coordsCount];
+      int coordsCount = c.Points.Length;
+      c.ScreenPoints = new PointInt[coordsCount];
 
       RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
-      c.fkfpq = b3dModelRectangle.Width;
-      c.fkfpt = b3dModelRectangle.Height;
-      c.fkfpr = b3dModelRectangle.Left;
-      c.fkfpu = b3dModelRectangle.Top;
-      c.fkfpp = this.m_camera.matViewProjection;
-      Parallel.For(0, coordsCount, global::ElvaRo.SM.DefaultParallelOptions, c.cdfic);
+      c.Width = b3dModelRectangle.Width;
+      c.Height = b3dModelRectangle.Height;
+      c.Left = b3dModelRectangle.Left;
+      c.Top = b3dModelRectangle.Top;
+      c.Transform = this.m_camera.matViewProjection;
+      Parallel.For(0, coordsCount, global::ElvaRo.SM.DefaultParallelOptions, c.ProjectPoint);
 
-      return c.fkfps;
+      return c.ScreenPoints;
     }
 
     /// <summary>
@@ -357,26 +357,26 @@ using ElvaRo.Common.InternalEnums;
     /// <returns>Converted points.</returns>
     internal PointWithIndex[] dgndy(PointFloat3DWithIndex[] points)
     {
-      aebqm b = new aebqm();
-      b.hyyuj = points;
+      IndexedPointProjector b = new IndexedPointProjector();
+      b.Points = points;
       // Null input gives null. An empty array gives an empty result.
-      if (b.hyyuj == null)
+      if (b.Points == null)
       {
         return null;
       }
 
-      int pointCount = b.hyyuj.Length;
-      b.hyyun = new PointWithIndex[pointCount];
+      int pointCount = b.Points.Length;
+      b.ScreenPoints = new PointWithIndex[pointCount];
 
       RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
-      b.hyyul = b3dModelRectangle.Width;
-      b.hyyuo = b3dModelRectangle.Height;
-      b.hyyum = b3dModelRectangle.Left;
-      b.hyyup = b3dModelRectangle.Top;
-      b.hyyuk = this.m_camera.matViewProjection;
+      b.Width = b3dModelRectangle.Width;
+      b.Height = b3dModelRectangle.Height;
+      b.Left = b3dModelRectangle.Left;
+      b.Top = b3dModelRectangle.Top;
+      b.Transform = this.m_camera.matViewProjection;
       Parallel.For(0, pointCount, global::ElvaRo.SM.DefaultParallelOptions,
-      b.imqoz);
-      return b.hyyun;
+      b.ProjectPoint);
+      return b.ScreenPoints;
     }
 
     /// <summary>
@@ -405,40 +405,40 @@ using ElvaRo.Common.InternalEnums;
         return null;
       }
 
-      aebqn b = new aebqn();
-      b.xywln = points;
-      b.xywlw = b.xywln.GetLength(0);
-      b.xywlv = b.xywln.GetLength(1);
-      b.xywlt = (AxisY3D)series.m_YAxis;
-      b.xywlu = this.m_dimensions.m_dHeight;
-      b.xywlr = b.xywlt.m_dMinimum;
+      SurfaceValueMapper b = new SurfaceValueMapper();
+      b.Data = points;
+      b.RowCount = b.Data.GetLength(0);
+      b.ColumnCount = b.Data.GetLength(1);
+      b.Axis = (AxisY3D)series.m_YAxis;
+      b.Dimension = this.m_dimensions.m_dHeight;
+      b.Minimum = b.Axis.m_dMinimum;
       // Only the Y axis is mapped here. A zero Y range gives scale 0, which avoids a division by
       // zero.
-      b.xywls = (b.xywlt.m_dMaximum - b.xywlt.m_dMinimum) != 0 ? this.m_dimensions.m_dHeight / (b.xywlt.m_dMaximum - b.xywlt.m_dMinimum) : 0;
-      b.xywlp = b.xywlt.m_scaleType == ScaleType.Linear;
-      b.xywlo = new float[b.xywlw, b.xywlv];
+      b.Scale = (b.Axis.m_dMaximum - b.Axis.m_dMinimum) != 0 ? this.m_dimensions.m_dHeight / (b.Axis.m_dMaximum - b.Axis.m_dMinimum) : 0;
+      b.IsLinear = b.Axis.m_scaleType == ScaleType.Linear;
+      b.Values = new float[b.RowCount, b.ColumnCount];
 
       // A reversed axis is handled by negating both the height and the scale, so the mapping
-      // mirrors around the center. xywlq is taken after the negation and so carries the sign.
-      if (b.xywlt.m_bReversed)
+      // mirrors around the center. Offset is taken after the negation and so carries the sign.
+      if (b.Axis.m_bReversed)
       {
-        b.xywlu = -b.xywlu;
-        b.xywls = -b.xywls;
+        b.Dimension = -b.Dimension;
+        b.Scale = -b.Scale;
       }
 
-      b.xywlq = b.xywlu / 2;
-      // The loop runs over whichever dimension is not larger. mebtn loops over dimension 0 and
-      // mebto over dimension 1.
-      if(b.xywlw <= b.xywlv)
+      b.Offset = b.Dimension / 2;
+      // The loop runs over whichever dimension is not larger. MapRow loops over dimension 0 and
+      // MapColumn over dimension 1.
+      if(b.RowCount <= b.ColumnCount)
       {
-            Parallel.For(0, b.xywlw, global::ElvaRo.SM.DefaultParallelOptions, b.mebtn);
+            Parallel.For(0, b.RowCount, global::ElvaRo.SM.DefaultParallelOptions, b.MapRow);
       }
       else
       {
-            Parallel.For(0, b.xywlv, global::ElvaRo.SM.DefaultParallelOptions, b.mebto);
+            Parallel.For(0, b.ColumnCount, global::ElvaRo.SM.DefaultParallelOptions, b.MapColumn);
       }
 
-      return b.xywlo;
+      return b.Values;
     }
 
     /// <summary>

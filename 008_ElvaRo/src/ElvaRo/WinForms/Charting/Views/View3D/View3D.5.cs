@@ -1053,7 +1053,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_ptSeriesBoundingBoxMax = new PointDouble3D();
 
             // The click test routine is rebuilt with this view and the restored frame box.
-            m_3dClickTestRoutine = new _3dClickTest((IChartNode)this, m_frameBoxInt);
+            natxx = new ElvaRo.WinForms.Charting.Components.ViewFrameBox((IChartNode)this, m_frameBoxInt);
 
             // All six walls are dereferenced without a null check, so a deserialized view must
             // contain every wall.
@@ -1149,9 +1149,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 bAnyNewElements |= m_wallBack.ChangeParentChartNode(this);
             }
 
-            if (m_3dClickTestRoutine != null)
+            if (natxx != null)
             {
-                bAnyNewElements |= m_3dClickTestRoutine.ChangeParentChartNode(this);
+                bAnyNewElements |= natxx.ChangeParentChartNode(this);
             }
 
             List<Series3D.SeriesBase3D> seriesBase3Ds = GetAll3DSeries();

@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 m_frameBoxInt = value;
                 // natxx is kept in step with the cached frame box. Assigning a new value requires
                 // natxx to be non-null.
-                natxx.m_frameBoxGraphic3D = value;
+                natxx.UiSettings = value; // 016 m_frameBoxObject.Settings
             }
         }
 
@@ -631,7 +631,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // Depth sorting of natxx is invalidated before the base marks sorting as dirty.
             if (natxx != null)
             {
-                natxx.InvalidateSorting();
+                natxx.m_UiSettingsUpdate = true; // 016 m_frameBoxObject.SetDirty()
             }
             base.SortingDirty();
         }

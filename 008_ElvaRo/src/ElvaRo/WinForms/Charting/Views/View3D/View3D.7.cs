@@ -630,13 +630,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             get
             {
-                return m_frameBox;
+                return FrameBoxGraphic3D; // 016 m_frameBox (the settings, m_frameBoxInt)
             }
             // This setter only stores the value. It does not set the parent, refresh, or replace
             // null, so a change here shows only after some later redraw.
             set
             {
-                m_frameBox = value;
+                FrameBoxGraphic3D = value;
             }
         }
 

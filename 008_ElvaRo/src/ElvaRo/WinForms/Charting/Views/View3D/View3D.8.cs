@@ -253,42 +253,6 @@ internal void MapRowLinear(int index)
 			}
 		}
 
-		private sealed class SeriesHitTester
-		{
-			public int X;
-
-			public int Y;
-
-			public SharpDX.Ray Ray;
-
-			public UserInteractiveDeviceEventArgs EventArgs;
-
-			public object SyncRoot;
-
-			public List<gtayl> Hits;
-
-			public SeriesHitTester()
-			{
-			}
-
-			internal void TestSeries(ElvaRo.WinForms.Charting.Series3D.SeriesBase3D series)
-			{
-				// Set before the visibility check, so hidden series are marked too.
-				series.nauoc = true;
-				float single;
-				if (series.m_bVisible && series.IsPositionOver(this.X, this.Y, this.Ray, out single, false))
-				{
-					gtayl _gtayl = View3D.dgnen(this.EventArgs, single, series);
-					// Only the shared list is locked. The hit test itself runs outside the lock,
-					// so hits arrive in completion order.
-					lock (this.SyncRoot)
-					{
-						this.Hits.Add(_gtayl);
-					}
-				}
-			}
-		}
-
 		[Description("Delegate for CameraViewChanged event.")]
 		public delegate void CameraViewChangedHandler(Camera3D newCameraViewPoint, ElvaRo.WinForms.Charting.Views.View3D.View3D view, LightningChart chart);
 

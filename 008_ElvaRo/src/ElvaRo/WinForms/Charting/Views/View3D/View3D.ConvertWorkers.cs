@@ -1,9 +1,9 @@
-// Written from the callers: the per-call worker objects of View3D.3's parallel screen converters (dgndw<TPoint>,
-// Convert3DWorldCoordsToScreenCoords, dgndy, dgnea), declared in no part (008 names them aebqk/aebql/aebqm/aebqn;
-// 011 View3D.3 writes the same loops as lambdas). Fields are the ones the callers set; the loop bodies are those of
-// 016 View3D.3 at the same statements: ConvertSeriesPointsToScreenCoordsInner, Convert3DWorldCoordsToScreenCoords
-// (CoordXYZ[] and PointFloat3DWithIndex[] forms) and ValuesToCoordsW. The point caller keeps no Y axis (only its
-// minimum and scale), so a logarithmic Y value is placed from them as 011's twin does.
+// Written from the caller: the per-call worker object of View3D.3's parallel point converter dgndw<TPoint> (aebqk),
+// declared in no part. Its three sibling workers stand in the first commit's View3D.8 under plain names
+// (ScreenCoordProjector, IndexedPointProjector, SurfaceValueMapper; View3D.3 now names them); this one has no such
+// twin (011 View3D.3 writes the loop as a lambda). Fields are the ones dgndw sets; the loop body is that of 016 View3D.3
+// ConvertSeriesPointsToScreenCoordsInner (data-break marker int.MinValue, rounding away from zero as ScreenCoordProjector
+// does). dgndw keeps no Y axis (only its minimum and scale), so a logarithmic Y value is placed from them as 011's twin does.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WinForms.Charting.Axes;
@@ -72,70 +72,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 ProjectToScreen(tibxi, x, y, z, tibxj, tibxl, tibxk, tibxm, out vx, out vy);
                 tibwq[i].X = RoundAway(vx);
                 tibwq[i].Y = RoundAway(vy);
-            }
-        }
-
-        private sealed class aebql
-        {
-            internal CoordXYZ[] fkfpo;
-            internal Matrix fkfpp;
-            internal float fkfpq, fkfpr, fkfpt, fkfpu;
-            internal ElvaRo.WinForms.Charting.PointInt[] fkfps;
-
-            internal void cdfic(int i)
-            {
-                float vx, vy;
-                ProjectToScreen(fkfpp, fkfpo[i].X, fkfpo[i].Y, fkfpo[i].Z, fkfpq, fkfpt, fkfpr, fkfpu, out vx, out vy);
-                fkfps[i].X = RoundAway(vx);
-                fkfps[i].Y = RoundAway(vy);
-            }
-        }
-
-        private sealed class aebqm
-        {
-            internal ElvaRo.RenderingDefinitions.PointFloat3DWithIndex[] hyyuj;
-            internal Matrix hyyuk;
-            internal float hyyul, hyyum, hyyuo, hyyup;
-            internal PointWithIndex[] hyyun;
-
-            internal void imqoz(int i)
-            {
-                float vx, vy;
-                ProjectToScreen(hyyuk, hyyuj[i].X, hyyuj[i].Y, hyyuj[i].Z, hyyul, hyyuo, hyyum, hyyup, out vx, out vy);
-                // Shifted by half away from zero but not truncated, as 016 does for the indexed form.
-                hyyun[i].X = vx < 0 ? vx - 0.5f : vx + 0.5f;
-                hyyun[i].Y = vy < 0 ? vy - 0.5f : vy + 0.5f;
-                hyyun[i].Index = hyyuj[i].Index;
-            }
-        }
-
-        private sealed class aebqn
-        {
-            internal SurfacePoint[,] xywln;
-            internal float[,] xywlo;
-            internal bool xywlp;
-            internal double xywlq, xywlr, xywls, xywlu;
-            internal AxisY3D xywlt;
-            internal int xywlv, xywlw;
-
-            private float Coord(int r, int c)
-            {
-                double v = xywln[r, c].Y;
-                return xywlp ? (float)(-xywlq + (v - xywlr) * xywls) : xywlt.LogAxisValueToCoord(v, xywlu);
-            }
-
-            // One row (dimension 0) per task.
-            internal void mebtn(int r)
-            {
-                for (int c = 0; c < xywlv; c++)
-                    xywlo[r, c] = Coord(r, c);
-            }
-
-            // One column (dimension 1) per task.
-            internal void mebto(int c)
-            {
-                for (int r = 0; r < xywlw; r++)
-                    xywlo[r, c] = Coord(r, c);
             }
         }
     }

@@ -31,6 +31,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // (016 View3D.4 FreeDrawData(reason)) and passed on to the annotations and the data cursor; declared in no 008 piece.
         [NonSerialized]
         internal ElvaRo.Common.InternalEnums.FreeDrawDataReason natol;
+        // natxx: the frame-box node (016 View3D m_frameBoxObject), freed by View3D.3, re-set and marked dirty by View3D.6,
+        // created by View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine); declared in no 008 piece.
+        [NonSerialized]
+        internal ElvaRo.WinForms.Charting.Components.ViewFrameBox natxx;
         // CompareObjectDistances: the nearest-first order ViewPie3D sorts its ray-cast hits in (first-commit ViewPie3D names
         // View3D.CompareObjectDistances, declared in no 008 piece); joined from 016 View3D.6 CompareMousedObjectsNearestHitInfo.
         internal static int CompareObjectDistances(ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance first, ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance second)

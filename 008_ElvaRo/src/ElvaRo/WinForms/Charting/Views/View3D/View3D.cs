@@ -528,14 +528,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         private void View3D_ConstructFromEmpty_FrameBox()
         {
-            if (m_frameBox != null)
+            if (natxx != null)
             {
-                m_frameBox.m_owner = this;
+                natxx.m_Parent = this;
             }
             else
             {
                 m_frameBoxInt = new FrameBox();
-                m_frameBox = new ElvaRo.WinForms.Charting.Components.ViewFrameBox(this, m_frameBoxInt);
+                natxx = new ElvaRo.WinForms.Charting.Components.ViewFrameBox(this, m_frameBoxInt);
             }
         }     
 
@@ -642,9 +642,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 {
                     m_zoomPanOptions.Dispose();
                 }
-                if (m_frameBox != null)
+                if (natxx != null)
                 {
-                    m_frameBox.Dispose();
+                    natxx.Dispose();
                 }
                 // The wall lists are disposed and cleared after the individual wall fields have
                 // been disposed.
@@ -715,7 +715,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             m_listSurfaceMeshSeries3D = null;
             m_listWallsInWalls1D = null;
             m_listWallsInWalls2D = null;
-            m_frameBox = null;
+            natxx = null;
             m_frameBoxInt = null;
             m_dataCursor = null;
 
@@ -1245,8 +1245,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized] private SharpDX.Ray m_rayInteraction;
         [NonSerialized] private float m_fInteractionDistance;
         [NonSerialized] private SharpDX.Vector3 m_vec3InteractionStart;
-
-        [NonSerialized] private FrameBox m_frameBox;
 
         [NonSerialized] CameraViewChangedHandler m_cameraViewChangedHandler;
         [NonSerialized] DimensionsChangedHandler m_dimensionsChangedHandler;

@@ -49,7 +49,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			// margins.
 			ViewBase.MarginsProperty.OverrideMetadata(typeof(ViewRoundBase), new PropertyMetadata(
 				new Thickness(10d, 30d, 10d, 10d),
-				new PropertyChangedCallback(ViewBase.mtxnz),
+				new PropertyChangedCallback(ViewBase.ChangeMargins),
 				new CoerceValueCallback(new ChartNode.CoerceValueDelegate(ViewBase.CoerceMargins).Invoke)));
 		}
 
@@ -589,13 +589,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		}
 
 		/// <summary>
-		/// This converts a pixel position to a unit-circle center, using mtxne as the origin and
+		/// This converts a pixel position to a unit-circle center, using m_pfMarginCenter as the origin and
 		/// mtyiw as the pixels per unit. The Y value is negated because screen Y grows downward.
-		/// Example: mtxne=(200,150), coord=(150,150), mtyiw=100 gives (0.5, 0).
+		/// Example: m_pfMarginCenter=(200,150), coord=(150,150), mtyiw=100 gives (0.5, 0).
 		/// </summary>
 		private PointUnitCircle CoordToZoomCenter(RD_DX::PointFloat coord)
 		{
-			RD_DX::PointFloat ptMouseCurrent=(this.mtxne - coord) / this.mtyiw;
+			RD_DX::PointFloat ptMouseCurrent=(this.m_pfMarginCenter - coord) / this.mtyiw;
 			return new PointUnitCircle((double)ptMouseCurrent.X, (double)(-ptMouseCurrent.Y), (IChartNode)null);
 		}
 
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		private RD_DX::PointFloat ZoomCenterToCoord(PointUnitCircle center)
 		{
-			RD_DX::PointFloat point=this.mtxne;
+			RD_DX::PointFloat point=this.m_pfMarginCenter;
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)center.X, (float)(-center.Y));
 			return point - pointFloat * this.mtyiw;
 		}
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				factor=0.001;
 			}
-			RD_DX::PointFloat graphSize=this.mtxoc;
+			RD_DX::PointFloat graphSize=this.ViewSize;
 			RD_DX::PointFloat point=new RD_DX::PointFloat(coord.X, coord.Y);
 			RD_DX::PointFloat relative=point / graphSize;
 			RD_DX::PointFloat scaledSize=graphSize / (float)factor;
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		internal void mtyjo(RectangleXYF rect)
 		{
 			MathRoutines.MakeRectPositive(ref rect);
-			RD_DX::PointFloat graphSize=this.mtxoc;
+			RD_DX::PointFloat graphSize=this.ViewSize;
 			RD_DX::PointFloat rectSize=ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(rect);
 			RD_DX::PointFloat center=ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(rect) + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * rectSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * rectSize / 2f;
 			PointUnitCircle pointUnitCircle=this.CoordsToUCValue(center, false);
@@ -938,7 +938,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRou=(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)sender;
 				if ((flags & 8192) == 8192)
 				{
-					this.mtxnv(annotationRou, propertyName, this);
+					this.ChangeAnnotationOrder(annotationRou, propertyName, this);
 				}
 				else
 				{
@@ -2000,7 +2000,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected void FixAspectRatio(ref RectangleXYF rect, bool center=false)
 		{
-			RD_DX::PointFloat mtoxc=this.mtxoc;
+			RD_DX::PointFloat mtoxc=this.ViewSize;
 			float single=mtoxc.X / mtoxc.Y;
 			float width=rect.Width / rect.Height;
 			if (single > System.Math.Abs(width))
@@ -2337,7 +2337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					// An unrecognised area value is reported as a warning and the zoom is left
 					// unchanged.
-					this.mtucv(MessageSeverity.Warning, MessageType.MissingImplementation, "Unknown enumeration ZoomAreaPolar.", null, false, null, null);
+					this.HandleChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, "Unknown enumeration ZoomAreaPolar.", null, false, null, null);
 					break;
 				}
 			}
