@@ -174,10 +174,3 @@ internal class ListArrayEnumerator<T> : ListArrayEnumerator, IEnumerator<T>, IDi
         }
     }
 }
-
-internal class CapacityCollection : CapacityCollectionBase
-{
-    public CapacityCollection(int size) : base(size)
-    {
-    }
-}

@@ -9,5 +9,7 @@ namespace ElvaRo.WinForms.Charting
 		internal static string PTFW150 { get { return "Resources#PTFW150"; } }
 		internal static string FOR { get { return "Resources#FOR"; } }
 		internal static string COMMA { get { return "Resources#COMMA"; } }
+		internal static string StringPolarView { get { return "Resources#StringPolarView"; } }
+		internal static string ExceptionPolarPointlineSeriesExpected { get { return "Resources#ExceptionPolarPointlineSeriesExpected"; } }
 	}
 }

@@ -14,7 +14,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using PointD = ElvaRo.RenderingDefinitions.PointFloat;
-using Point3D = ElvaRo.RenderingDefinitions.Point3DFloat;
+using Point3D = ElvaRo.RenderingDefinitions.PointFloat3D;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using System.Xml.Serialization;

@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="e">Event.</param>
         protected override void OnManipulationStarting(ManipulationStartingEventArgs e)
         {
-            tasre.amzuo("OnManipulationStarting ({0})", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
+            DebugStats.LogTime("OnManipulationStarting ({0})", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
             // Manipulation deltas are then reported relative to the chart's own coordinates.
             e.ManipulationContainer = this;
             base.OnManipulationStarting(e);
@@ -619,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected override void OnManipulationStarted(ManipulationStartedEventArgs e)
         {
             base.OnManipulationStarted(e);
-            tasre.amzuo("OnManipulationStarted ({0})", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
+            DebugStats.LogTime("OnManipulationStarted ({0})", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
             // Per-gesture state is reset before the first delta arrives.
             this.isRunningRender3D_lockedState =
                 true;
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat[] touch = GetTouchPoints(e);
             for (int i = 0; i < touch.Length; i++)
             {
-                tasre.amzuo("OnMStarted {0} [{1}] ({2})", new object[] { DateTime.Now.ToString(), i, touch[i] });
+                DebugStats.LogTime("OnMStarted {0} [{1}] ({2})", new object[] { DateTime.Now.ToString(), i, touch[i] });
             }
             this.m_bManipulationRunning = false;
             // m_viewXY must be non-null whenever the XY view is active.
@@ -678,18 +678,18 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         protected override void OnManipulationCompleted(ManipulationCompletedEventArgs e)
         {
-            tasre.amzuo("OnManipulationCompleted {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
+            DebugStats.LogTime("OnManipulationCompleted {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
             UpdateIndicators();
             // When amxhp was never set, the completion is cancelled and the base handling is
             // skipped. amxpc runs in both cases.
             if (!this.m_bManipulationHandled)
             {
-                tasre.amzuo("OnManipulationCompleted (CANCELLED) {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
+                DebugStats.LogTime("OnManipulationCompleted (CANCELLED) {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
                 e.Cancel();
             }
             else
             {
-                tasre.amzuo("OnManipulationCompleted (NOT CANCELLED) {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
+                DebugStats.LogTime("OnManipulationCompleted (NOT CANCELLED) {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:ffffff") });
                 base.OnManipulationCompleted(e);
             }
             amxpc(this, this, 0, "");
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         void OnInertiaStarting(object sender, ManipulationInertiaStartingEventArgs e)
         {
-            tasre.amzuo("OnManipulationInertiaStarting {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") });
+            DebugStats.LogTime("OnManipulationInertiaStarting {0}", new object[] { DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss") });
 
             // Inertia is only allowed for gestures that set amxhp.
             if (

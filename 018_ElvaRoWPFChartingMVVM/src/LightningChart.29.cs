@@ -306,7 +306,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Only the title under the mouse, with highlighting other than Off, gets the
                     // color from amxwu.
-                    titleGeom.m_color = this.amxwu(title);
+                    titleGeom.m_color = this.GetHighlightColor(title);
                 }
             }
 

@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         /// <param name="eventDelegate">Event delegate.</param>
         /// <param name="arguments">arguments.</param>
-        internal bool RaiseEvent(Delegate eventDelegate, object[] arguments)
+        internal bool RaiseEvent(Delegate eventDelegate, params object[] arguments)
         {
             // Returns false and raises nothing when there is no delegate or amwya is null.
             if (eventDelegate == null || m_activeView == null)

@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Collections.Generic.List<float> m_listYAxisWidth = new System.Collections.Generic.List<float>();
         internal System.Lazy<uint> m_maxAntiAliasLevel;
         internal bool m_mouseEventArgsAtLeave;
-        internal InteractiveDeviceButtonState m_mouseStateAtLeave;
+        internal MouseEventIdentifier m_mouseStateAtLeave;
         internal object m_objTimeredErrorSender;
         internal System.Drawing.Printing.PageSettings m_pageSettings;
         internal System.IntPtr m_parentHwnd;

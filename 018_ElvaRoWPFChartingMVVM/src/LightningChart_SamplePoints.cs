@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // when highlighting is enabled.
             if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
             {
-                titleText.m_color = this.amxwu(title);
+                titleText.m_color = this.GetHighlightColor(title);
             }
             // Shadow texts enter the list before the title text.
             list.AddRange(title.m_shadow.CreateShadowTexts(titleText));

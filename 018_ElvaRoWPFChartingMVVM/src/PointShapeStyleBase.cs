@@ -529,12 +529,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if(0 <= m_iBitmapResourceIndex)
                 {
-                    m_chart.DisposeTexture(ref m_iBitmapResourceIndex);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_iBitmapResourceIndex);
                 }
 
                 if(0 <= m_iBitmapResourceIndex2)
                 {
-                    m_chart.DisposeTexture(ref m_iBitmapResourceIndex2);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_iBitmapResourceIndex2);
                 }
             }
         }
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // new alpha. The second slot is left as is.
             if(0 <= _this.m_iBitmapResourceIndex)
             {
-                _this.m_chart.DisposeTexture(ref _this.m_iBitmapResourceIndex);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(_this.m_chart, ref _this.m_iBitmapResourceIndex);
             }
 
             _this.InvalidateChart();

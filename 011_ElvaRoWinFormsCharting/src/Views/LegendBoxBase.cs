@@ -44,6 +44,8 @@ namespace ElvaRo.WinForms.Charting.Views
         internal Fill m_fill;
         internal Shadow m_shadow;
         internal int m_iBorderWidth = 1;
+        // declared nowhere (read by LegendBoxLayoutCalculator, LanneRen.13/.16); value as 016's LegendBoxLayoutCalculator:191 behaves (the box grows by its border width on each side)
+        [NonSerialized] internal ElvaRo.WinForms.Charting.BorderType m_borderType = ElvaRo.WinForms.Charting.BorderType.Outer;
         internal bool m_bMoveFromSeriesTitle = true;
         internal bool m_bShowIcons = true;
         internal bool m_bHighlightSeriesWhenMouseOverTitle = true;

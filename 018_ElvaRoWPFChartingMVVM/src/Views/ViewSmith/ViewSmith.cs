@@ -133,6 +133,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 		}
 
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmith.cs (first commit): ViewBase's abstract FreeAxesDrawData,
+		// which 018 ViewSmith did not implement; the Smith view frees its one axis.
+		internal override void FreeAxesDrawData()
+		{
+			if (m_Axis != null)
+			{
+				m_Axis.FreeDrawData();
+			}
+		}
+
 		internal override bool SetSubNodeOwners(IChartNodeInt parent)
 		{
 			LightningChart oldParentChart = m_chart;

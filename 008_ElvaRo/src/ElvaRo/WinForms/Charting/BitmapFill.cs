@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
 				if(m_img != null)
 				{
                     m_IImageFileRef = ChartExtensions.ToImageResource(m_img);
-                    SizeFloat s = m_IImageFileRef.GetSize();
+                    RenderingDefinitions.SizeFloat s = m_IImageFileRef.GetSize();
                     // Dimensions are truncated to int, for example a width of 99.7 gives 99.
                     m_iImageWidth = (int)s.Width;
                     m_iImageHeight = (int)s.Height;					

@@ -126,7 +126,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 m_ShowHints = value;
                 // Hints are refreshed at once only when a chart is attached.
-                if (m_Chart != null) m_Chart.HandleHints();
+                if (m_Chart != null) m_Chart.UpdateHintAndStatisticsCollection();
                 ExecPropertyChanged(this, this, 0, null);
             }
         }
@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting
                 // Turning interaction off also releases the XY view's current mouse-move device,
                 // if there is one.
                 if (!m_bAllowUserInteractionWithInteractionDevice && m_Chart != null && m_Chart.m_viewXY != null && m_Chart.m_viewXY.m_map != null)
-                    m_Chart.m_viewXY.m_map.m_mouseMoveDevice = null;
+                    m_Chart.m_viewXY.m_map.nvkjn = null;
                 ExecPropertyChanged(this, this, 0, null);
             }
         }

@@ -515,7 +515,8 @@ namespace ElvaRo.WinForms.Charting
 
         internal static void AssignColor(ref ColorRD colorRD, ColorRD colorToSet, ref System.Windows.Media.Color wpfColor)
         {
-            SetColorAndUpdateColorWPF(ref colorRD, colorToSet, ref wpfColor);
+            colorRD = colorToSet;
+            wpfColor = System.Windows.Media.Color.FromArgb(colorToSet.A, colorToSet.R, colorToSet.G, colorToSet.B);
         }
 
         internal static void AssignColorUI(ref System.Drawing.Color color, System.Drawing.Color colorToSet, ref ColorRD colorRD)

@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             // A Band uses its own X axis only when bound to X values; otherwise
                             // the first X axis of the view is used.
-                            if ((s as Band).m_enumBinding == Band.Binding.XValues)
+                            if ((s as Band).m_enumBinding == AxisBinding.XAxis)
                                 valueAxisX = s.m_axisX;
                             valueAxisY = s.m_axisY;
                         }
@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting
                     if (this.m_Parent is AxisPolar)
                         p = this.m_Parent as AxisPolar;
                     else if (this.m_Parent is RoundItemBase)
-                        p = (this.m_Parent as RoundItemBase).m_ownerPolarAxis;
+                        p = (this.m_Parent as RoundItemBase).m_axisPolar;
                     else if (this.m_Parent is Sector)
                         p = (this.m_Parent as Sector).m_ownerPolarAxis;
 
@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting
                             y -= pst.m_pointOffset.m_iY;
                         }
 
-                        p.tjbpv(x, y, radius, out valX, out valY, false);
+                        p.CoordToValue(x, y, radius, out valX, out valY, false);
 
                         if (this.m_Parent is Sector)
                         {

@@ -88,11 +88,11 @@ namespace ElvaRo.WinForms.Charting
         internal override void ExecPropertyChanged(object sender, object node, uint chng, string info)
         {
 
-			// A polar axis owner drops its cached parameters on any grid change, so they are
-			// recomputed on the next use.
+			// A polar axis owner marks its grid draw data dirty on any grid change, so it is
+			// rebuilt on the next draw.
 			if (m_Parent != null && m_Parent is ElvaRo.WinForms.Charting.Axes.AxisPolarBase)
 			{
-				(m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).ClearParameters();
+				(m_Parent as ElvaRo.WinForms.Charting.Axes.AxisPolarBase).m_bIsGridDrawDataDirty = true; // 016 GridOptions:94 (same statement)
 			}
 		
 			base.ExecPropertyChanged(this, node, chng, info);

@@ -1,4 +1,4 @@
-// ImageLayer: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ImageLayer.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// ImageLayer: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ImageLayer.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. 017 LayerImageData.m_regHolder.GetTextureSize() = 008 LayerImageData.m_texture.GetSize() (first commit).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.SeriesXY;
@@ -52,7 +52,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Only the first image's texture width is used. An empty array throws here, as does an
             // image with no registered texture.
-            float w = images[0].m_regHolder.GetTextureSize().Width;
+            float w = images[0].m_texture.GetSize().Width;
             // The step is the x range per texture pixel. For example, a range of 0 to 100 with a
             // width of 200 px gives 0.5.
             m_averageStepX = (m_maxx - m_minx) / w;
@@ -70,7 +70,7 @@ namespace ElvaRo.WinForms.Charting
             // array overload recomputes it on every call.
             if(m_averageStepX == double.MaxValue)
             {
-                float w = image.m_regHolder.GetTextureSize().Width;
+                float w = image.m_texture.GetSize().Width;
                 m_averageStepX = (m_maxx - m_minx) / w;
             }
             return;

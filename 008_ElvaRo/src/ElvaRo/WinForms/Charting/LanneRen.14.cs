@@ -654,7 +654,7 @@ namespace ElvaRo.WinForms.Charting
                 // measured width.
                 if (rc.Width < rctTextDims.Width)
                 {
-                    ibiyv(ref text, gflTextFont, lmtgu, ref rc, ix);
+                    TruncateTextToFit(ref text, gflTextFont, lmtgu, ref rc, ix);
                 }
                 textLabels.Add(new BatchTextDrawItem(legendBox, null, text, new ElvaRo.RenderingDefinitions.PointFloat(ix, iy), gflTextFont, clrText, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref rc));
             }

@@ -57,13 +57,13 @@ namespace ElvaRo.WinForms.Charting
                     var titleItemRect = new ElvaRo.RenderingDefinitions.RectangleRD(left, top, titleItemSize.Width, titleItemSize.Height);
                     // Only lines accepted by ibiqq are laid out, and ibiqq may shrink
                     // titleItemRect; a rejected line adds no marker and no height.
-                    if (this.ibiqq(legendBox, ref titleItemRect, isSurface))
+                    if (ibiqq(legendBox, ref titleItemRect, isSurface))
                     {
                         // If the accepted rectangle is narrower than the measured text, the text
                         // is cut down to fit before it is stored.
                         if (titleItemRect.Width < titleItemSize.Width)
                         {
-                            this.ibiyv(ref text, titleFont, this.lmtgu, ref titleItemRect, left);
+                            this.TruncateTextToFit(ref text, titleFont, this.lmtgu, ref titleItemRect, left);
                         }
                         // The text item is added before the marker so nameTextItemList[i] exists
                         // when its field is passed by ref; this pairs item i with line i only

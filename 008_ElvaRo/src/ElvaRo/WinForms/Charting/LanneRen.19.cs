@@ -532,9 +532,9 @@ namespace ElvaRo.WinForms.Charting
 					// The cached range list is disposed and then rebuilt over the full double
 					// range.
 					axisX.navcc = axisX.GetExtraScaleBreaks(double.MinValue, double.MaxValue, out value, out value, true);
-					if (axisX.navca != null)
+					if (axisX.m_listLabelWidths != null)
 					{
-						axisX.navca.Clear();
+						axisX.m_listLabelWidths.Clear();
 					}
 					if (axisX.navcf != null)
 					{

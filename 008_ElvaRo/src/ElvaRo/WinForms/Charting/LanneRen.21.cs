@@ -187,7 +187,7 @@ namespace ElvaRo.WinForms.Charting
 					Array.Resize(ref xValues, xCount);
 					Array.Resize(ref xMargins, xCount);
 				}
-				xCoords = series.natkp.xqrni(xValues, minimum, maximum);
+				xCoords = series.natkp.ValuesToCoordsPx(xValues, minimum, maximum);
 				for (int j = 0; j < xCount; j += 2) {
 					float margin = xMargins[j];
 					float fLeft;

@@ -39,12 +39,12 @@ namespace ElvaRo.WinForms.Charting {
                 if (xaxis.m_bVisible) {
                     // A stored size of zero or less means it isn't known yet, so it is measured
                     // again. Measuring happens too whenever lmtfo is set.
-                    if (lmtfo || xaxis.navcb <= 0f) {
-                        xaxis.navcb = -1f;
+                    if (lmtfo || xaxis.m_clientSize <= 0f) {
+                        xaxis.m_clientSize = -1f;
                         xaxis.nauyw = -1f;
-                        lmtku.Add(xaxis.xqrnn(layout, i, xaxis.m_dMinimum, xaxis.m_dMaximum, lmtgt, ibitf()));
+                        lmtku.Add(xaxis.GetClientSize(layout, i, xaxis.m_dMinimum, xaxis.m_dMaximum, lmtgt, ibitf()));
                     } else {
-                        lmtku.Add(xaxis.navcb);
+                        lmtku.Add(xaxis.m_clientSize);
                     }
                     result |= xaxis.navbp;
                 }
@@ -208,7 +208,7 @@ namespace ElvaRo.WinForms.Charting {
                         bool labelFlag;
                         string strBeyondMaxValues = yAxis.DoFormatLabelValue(yAxis.m_dMaximum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
                         string strBehindMinValues = yAxis.DoFormatLabelValue(yAxis.m_dMinimum, timeFormat, yAxis.m_strLabelsNumberFormat, out labelFlag);
-                        SharedFont labelFont = yAxis.nauzl;
+                        ElvaRo.RenderingDefinitions.SharedFont labelFont = yAxis.nauzl;
                         if (yAxis.m_bReversed) {
                             labelsTop = Math.Max(labelsTop, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBehindMinValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
                             labelsBottom = Math.Max(labelsBottom, ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(strBeyondMaxValues, labelFont, yAxis.m_dLabelsAngle, lmtgt).Height);
@@ -277,10 +277,10 @@ namespace ElvaRo.WinForms.Charting {
             int right = 0;
             for (int i = 0; i < axisCount; i++) {
                 Axes.AxisX xaxis = lmtkt[i];
-                int lineWidth = (int)MathRoutines.npnzw<float>(xaxis.navca);
+                int lineWidth = (int)MathRoutines.npnzw<float>(xaxis.m_listLabelWidths);
                 if (xaxis.m_bVisible) {
-                    int minLabelWidth = (xaxis.xqrmx(xaxis.m_dMinimum)).Item1;
-                    int maxLabelWidth = (xaxis.xqrmx(xaxis.m_dMaximum)).Item1;
+                    int minLabelWidth = (xaxis.MeasureMaxWidthLabelSizeInPixel(xaxis.m_dMinimum)).Item1;
+                    int maxLabelWidth = (xaxis.MeasureMaxWidthLabelSizeInPixel(xaxis.m_dMaximum)).Item1;
                     // A reversed axis shows its maximum at the left, so the end labels swap sides.
                     if (xaxis.m_bReversed) {
                         left = Math.Max(left, (maxLabelWidth / 2) + 1);
@@ -602,7 +602,7 @@ namespace ElvaRo.WinForms.Charting {
                 if (((autoMargins && (m_title != null)) && ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.LeftCenter)) || ((m_title.m_bVisible && (m_title.m_enumAlign == ChartTitleAlignment.RightCenter)))))) {
                     float titleWidth = 0f;
                     if (((m_title != null) && m_title.m_bVisible) && !m_title.m_bDraggedByUser) {
-                        m_title.natzw.Width = ChartTools.whyow(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt);
+                        m_title.natzw.Width = ElvaRo.WinForms.Charting.Axes.AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, lmtgt).Width;
                     }
                     titleWidth = m_title.natzw.Width;
                     if (m_title.m_enumAlign == ChartTitleAlignment.LeftCenter) {
@@ -775,7 +775,7 @@ namespace ElvaRo.WinForms.Charting {
             ElvaRo.WinForms.Charting.Alignment alignment = ElvaRo.WinForms.Charting.Alignment.Center;
             bool hasAlignment = axis.m_majorTickStyle != null;
             if (layout.m_YAxisAutoPlacement != YAxisAutoPlacement.Off) {
-                alignment = placeRight ? ElvaRo.WinForms.Charting.Alignment.Left : ElvaRo.WinForms.Charting.Alignment.Right;
+                alignment = placeRight ? ElvaRo.WinForms.Charting.Alignment.Far : ElvaRo.WinForms.Charting.Alignment.Near;
                 if (hasAlignment) {
                     axis.m_majorTickStyle.m_enumAlignment = alignment;
                 }

@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                         float firstPosition = 0.0f;
                         float secondPosition = 0.0f;
-                        axisX.xqrny(ref firstBreak, ref secondBreak, ref firstPosition, ref secondPosition);
+                        axisX.CalculateExtraScaleBreaks(ref firstBreak, ref secondBreak, ref firstPosition, ref secondPosition);
                         if (null != firstBreak)
                         {
                             // Interrupted breaks get no separate break drawing here.

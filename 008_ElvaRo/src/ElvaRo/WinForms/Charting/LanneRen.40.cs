@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
                 float areaBottom = graphArea.Bottom;
 
                 // OrderBy is a stable sort, so series with equal m_iIndex keep their list order.
-                foreach (BarSeries series in m_viewXY.m_bApplyZIndex ? seriesList.OrderBy((BarSeries s) => s.m_iIndex).ToList() : seriesList)
+                foreach (BarSeries series in m_viewXY.m_bApplyZIndex ? seriesList.OrderBy((BarSeries s) => s.m_iZIndex).ToList() : seriesList)
                 {
                     int rectCount = series.nauan.fbhix.Count;
                     series.natkq.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Charting
                 List<RectangleRD> deferredClips = new List<RectangleRD>();
                 List<bool> deferredRestoreClip = new List<bool>();
 
-                foreach (BarSeries series in m_viewXY.m_bApplyZIndex ? seriesList.OrderBy((BarSeries s) => s.m_iIndex).ToList() : seriesList)
+                foreach (BarSeries series in m_viewXY.m_bApplyZIndex ? seriesList.OrderBy((BarSeries s) => s.m_iZIndex).ToList() : seriesList)
                 {
                     float seriesTop;
                     // In this pass segmentTop still holds the value from the shadow pass. Every
@@ -477,7 +477,7 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             bool atBarStart;
-                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarViewStacking.None)
+                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
                             {
                                 // Without stacking, BarLeft means the bar start unless the axis is
                                 // reversed or the value is negative. If exactly one of those

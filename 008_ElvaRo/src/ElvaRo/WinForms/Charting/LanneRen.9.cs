@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
                     barGroups[groupIndex].FirstIndex = MathRoutines.RoundToInt(axisY.faozf(barGroups[groupIndex].Position));
                 }
             }
-            else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexBarsEquidistant)
+            else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
             {
                 if (groupCount > 0)
                 {
@@ -673,9 +673,9 @@ namespace ElvaRo.WinForms.Charting
         {
             // Only gtaqm devices produce results; every other device, or none, yields an empty
             // array.
-            if (m_rd is RenderingEngine11 device)
+            if (m_rd is ElvaRo.RenderingEngine11.RenderingEngine11 device)
             {
-                return ChartExtensions.ToTypedArray<object>(device.ceihr());
+                return ChartExtensions.ToTypedArray<object>(device.GetAndResetMappingMeasData());
             }
 
             return new object[0];
@@ -1082,12 +1082,12 @@ namespace ElvaRo.WinForms.Charting
 			isHardwareAvailableByAdapterInfo = DeviceTypeFlags.None;
 			// DX11 and DX9 are probed independently, so both flags can be set. The result is true
 			// when either is present.
-			if (RenderingEngine11.ceihu(false))
+			if (ElvaRo.RenderingEngine11.RenderingEngine11.IsHardwareRenderingSupported(false))
             {
                 isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX11;
 			}
 
-			if (gtaos.xwywu(false))
+			if (ElvaRo.RenderingEngine9.RenderingEngine9.IsHardwareRenderingSupported(false))
 			{
 				isHardwareAvailableByAdapterInfo |= DeviceTypeFlags.DX9;
 			}

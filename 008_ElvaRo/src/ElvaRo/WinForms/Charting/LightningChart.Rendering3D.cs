@@ -338,10 +338,10 @@ namespace ElvaRo.WinForms.Charting
 
             m_view3D.ChangeParentChartNode(this);
 
-            if (m_view3D.natok.HasFlag(global::gtawx.ovbef))
+            if (m_view3D.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
             {
-                m_view3D.ykdpl();
-                m_view3D.natok &= ~global::gtawx.ovbef;
+                m_view3D.PendingFreeLegendBoxIconData();
+                m_view3D.m_enumFreeDrawDataTypeTarget &= ~ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
             }
 
             int legendOffset = ibihg();
@@ -355,7 +355,7 @@ namespace ElvaRo.WinForms.Charting
             ElvaRo.RenderingDefinitions.RectangleRD previousViewport = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
             m_rd.SetClipRect(previousViewport);
             ibiis();
-            m_rd.qodov(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
+            m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
             ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.m_rectfMarginArea;
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             m_view3D.CalcCameraProjectionScaling();
-            m_view3D.myxmo();
+            m_view3D.ProcessMarginsChanged();
             RenderCustomMessage(m_view3D);
         }
 
@@ -637,13 +637,13 @@ namespace ElvaRo.WinForms.Charting
             AddVisibleWall3D(walls, m_view3D.m_wallLeft);
             AddVisibleWall3D(walls, m_view3D.m_wallRight);
 
-            m_view3D.natwz = GetVisibleWallsSorted(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
+            m_view3D.m_listWallsInWalls2D = GetVisibleWallsSorted(walls, m_view3D.m_fSeriesBoundingBoxClosestDistanceSq);
             m_view3D.m_bSortingDirty = false;
         }
 
         /// <summary>
         /// Hidden or null walls are left out of ordering and drawing. Visible walls are prepared
-        /// first, then natsc triggers an extra update.
+        /// first, then m_bRecalculateRequired triggers a rebuild.
         /// </summary>
         private void AddVisibleWall3D(List<ElvaRo.WinForms.Charting.Views.View3D.WallBase> walls, ElvaRo.WinForms.Charting.Views.View3D.WallBase wall)
         {
@@ -654,9 +654,9 @@ namespace ElvaRo.WinForms.Charting
 
             wall.ChangeParentChartNode(m_view3D);
             walls.Add(wall);
-            if (wall.natsc)
+            if (wall.m_bRecalculateRequired)
             {
-                wall.ymfrl();
+                wall.Resources_Rebuild();
             }
         }
 

@@ -364,8 +364,8 @@ namespace ElvaRo.WinForms.Charting
 			// The position is taken from natiy, not from pievent.
 			Double2 position = this.m_Chart.lmtfd;
 
-			int x = MathRoutines.npnxo(position.X);
-			int y = MathRoutines.npnxo(position.Y);
+			int x = MathRoutines.RoundToInt(position.X);
+			int y = MathRoutines.RoundToInt(position.Y);
 
 			this.m_bFireUserInteractiveEvent = false;
 
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting
 				if(this is HighlightingItemBase)
 				{
 					HighlightingItemBase item = (HighlightingItemBase)this;
-					return (item.Highlight != default(HighlightStateCmd));
+					return (item.Highlight != default(Highlight));
 				}
 				return true;
 			}

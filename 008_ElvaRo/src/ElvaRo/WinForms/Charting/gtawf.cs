@@ -19,6 +19,8 @@ using gtate = ElvaRo.RenderingDefinitions.DrawColumnForArea;
 
 namespace ElvaRo.WinForms.Charting
 {
+// Shape here is the core point shape (RenderingDefinitions, as the first commit bound it); the WinForms public Shape joined later has no Hexagon.
+	using Shape = ElvaRo.RenderingDefinitions.Shape;
 	internal class gtawf : IDisposable
 	{
 		private gtawb m_owner;

@@ -177,6 +177,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int m_iPointsHitMapWidth;
 
 		[NonSerialized] internal double m_dCursorValueY;
+		[NonSerialized] internal float m_cursorCoordX; // declared nowhere; the cursor's render X that GetSeriesColor reads, stored with m_dCursorValueY
 
 		[NonSerialized] internal int[] m_aiCustomColors;
 		[NonSerialized] internal int[] m_aiCustomPointIndices;
@@ -277,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			m_palette = new ValueRangePalette(this);
 			m_palette.m_dMinValue = 0;
 			int iAlpha = 255;
-			m_palette.ClearSteps();
+			m_palette.ResetToDefaultSteps();
 
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Blue)), 0));
 			m_palette.m_listSteps.Add(new PaletteStep(m_palette, ChartExtensions.ToColor(ColorRD.FromArgb(iAlpha, ColorRD.Teal)), 10));
@@ -308,7 +309,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 					m_lineStyle.Dispose();
 
 				if (m_pointsTexture != null && ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null)
-					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
+					FreeResource(ref m_pointsTexture);
 
 				if (m_pointStyle != null)
 					m_pointStyle.Dispose();
@@ -572,6 +573,16 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
+		/// <summary>
+		/// Declared in no engine of any part (015's IRenderingEngine names FreeResource(ref object), no engine implements it);
+		/// written from its two callers here: the points texture is disposed and the reference cleared.
+		/// </summary>
+		private static void FreeResource(ref object resource)
+		{
+			(resource as IDisposable)?.Dispose();
+			resource = null;
+		}
+
 		internal virtual void OnDrawDataFreed()
 		{
 		}
@@ -684,7 +695,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_palette != null)
 			{
 				m_palette.ChangeParentChartNode(this);
-				m_palette.UpdateSteps();
+				m_palette.UpdateStepsActual();
 			}
 			else
 			{
@@ -692,7 +703,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				{
 					CreatePalette();
 					if (m_palette != null)
-						m_palette.UpdateSteps();
+						m_palette.UpdateStepsActual();
 				}
 			}
 		}
@@ -742,7 +753,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			RenderPrimitive.Free(ref this.m_pointsGeometry);
 
 			if (m_pointStyle != null)
-				m_pointStyle.FreeBitmap();
+				m_pointStyle.ReleaseGraphicsResources();
 
 			m_dLastRenderedValue = double.MinValue;
 			m_fScrollOffset = 0;
@@ -768,7 +779,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (m_pointsTexture != null)
 			{
 				if (ChartExtensions.IsValid(m_Chart, false) && m_Chart.m_rd != null)
-					m_Chart.m_rd.FreeResource(ref m_pointsTexture);
+					FreeResource(ref m_pointsTexture);
 				m_pointsTexture = null;
 			}
 
@@ -1017,7 +1028,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				for (int i = 0; i < m_listLineHitGeometries.Count; i++)
 				{
-					if (m_Chart.m_rd.HitTest(m_listLineHitGeometries[i], x, y))
+					if (m_Chart.m_rd.IsMouseOverDrawData(m_listLineHitGeometries[i], x, y))
 						return true;
 				}
 			}
@@ -1051,7 +1062,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 					for (int i = 0; i < m_listPointHitGeometries.Count; i++)
 					{
-						if (m_Chart.m_rd.HitTest(m_listPointHitGeometries[i], x, y))
+						if (m_Chart.m_rd.IsMouseOverDrawData(m_listPointHitGeometries[i], x, y))
 							return true;
 					}
 				}
@@ -1667,9 +1678,25 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				return ChartExtensions.ColorToRD(color);
 			}
 			ColorRD colorIndividualCheck;
-			if (this.IsCustomColoringAndShapingUsed() && ChartTools.TryGetColorAtCoord(this.m_aCustomCoords, this.m_aiCustomColors, this.m_cursorCoordX, out colorIndividualCheck))
+			if (this.IsCustomColoringAndShapingUsed() && TryGetColorAtCoord(this.m_aCustomCoords, this.m_aiCustomColors, this.m_cursorCoordX, out colorIndividualCheck))
 				return colorIndividualCheck;
 			return m_lineStyle.natja;
+		}
+
+		/// <summary>
+		/// Declared nowhere; written from its caller above (GetSeriesColor): the custom color of the
+		/// last custom-colored coordinate at or left of the cursor X. False without custom colors.
+		/// </summary>
+		private static bool TryGetColorAtCoord(PointFloat[] coords, int[] colors, float x, out ColorRD color)
+		{
+			color = default(ColorRD);
+			if (coords == null || colors == null || coords.Length == 0 || colors.Length < coords.Length)
+				return false;
+			int index = 0;
+			while (index < coords.Length - 1 && coords[index + 1].X <= x)
+				index++;
+			color = ColorRD.FromArgb(colors[index]);
+			return true;
 		}
 
 		/// <summary>
@@ -1731,7 +1758,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (bOverGap)
 			{
 				ClipArea _referencingClipArea;
-				if (this.IsOutsideClipArea(pFoundPoint, out _referencingClipArea))
+				if (this.IsPointInClipArea(pFoundPoint.PointToPointRD(), out _referencingClipArea))
 				{
 					pFoundPoint.X = float.NaN;
 					pFoundPoint.Y = float.NaN;
@@ -1752,7 +1779,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 				double _dRangeMin;
 				double _dRangeMax;
-				List<ScaleBreak> scaleBreaks = m_xAxis.GetScaleBreaksInRange(_dMin, _dMax, out _dRangeMin, out _dRangeMax, false);
+				List<ScaleBreak> scaleBreaks = m_xAxis.GetExtraScaleBreaks(_dMin, _dMax, out _dRangeMin, out _dRangeMax, false);
 				if (scaleBreaks != null && 0 < scaleBreaks.Count)
 				{
 					ScaleBreak sb = scaleBreaks[0];
@@ -1811,12 +1838,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (cursor.m_bSnapToNearestDataPoint || !this.m_bLineVisible)
 			{
 				PointDouble2D _result = this.SolveNearestDataPoint((int)MouseLocation.X, (int)MouseLocation.Y, out foundPoint);
-				fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
+				fDistance = foundPoint.PointToPointRD().IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
 				return _result;
 			}
 
 			PointDouble2D result = SolveCursorPointOnLine(MouseLocation, cursor, out foundPoint);
-			fDistance = foundPoint.IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
+			fDistance = foundPoint.PointToPointRD().IsNaN ? float.MaxValue : MathRoutines.DistanceOfPoints(foundPoint, MouseLocation);
 			return result;
 		}
 
@@ -1850,7 +1877,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			PointFloat ptMouse = new PointFloat(input.MouseLocation.X, input.MouseLocation.Y);
 
-			state.SegmentArea = m_xAxis.GetSegmentAreaAt((int)input.MouseLocation.X, 0, state.PageIndex, true);
+			state.SegmentArea = m_xAxis.GetWhichAxisAreaContainThisPoint((int)input.MouseLocation.X, 0, state.PageIndex, true);
 
 			state.SearchBounds = RectangleRD.Empty;
 
@@ -1881,7 +1908,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 						PointFloat pCoord_;
 						float fT;
-						if (!float.IsNaN(MathRoutines.ProjectToSegment(p1_, p2_, input.MouseLocation, out pCoord_, out fT)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(p1_, p2_, input.MouseLocation, out pCoord_, out fT)))
 						{
 							state.FoundPoint = pCoord_;
 							bOverGap = true;
@@ -1912,7 +1939,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 						PointFloat pRenderPoint_;
 						float t_;
-						if (!float.IsNaN(MathRoutines.ProjectToSegment(p1_, p2_, input.MouseLocation, out pRenderPoint_, out t_)))
+						if (!float.IsNaN(MathRoutines.PointDistanceFromLine(p1_, p2_, input.MouseLocation, out pRenderPoint_, out t_)))
 						{
 							state.FoundPoint = pRenderPoint_;
 							bOverGap = true;
@@ -2017,6 +2044,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 			// Stored so GetCursorColor can color the cursor from the palette at this Y.
 			this.m_dCursorValueY = pP;
+			this.m_cursorCoordX = state.FoundPoint.X;
 			pRenderPoint = state.FoundPoint;
 			return new PointDouble2D(pX, pP);
 		}
@@ -2321,22 +2349,24 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				}
 			}
 
-			List<PointFloat> list = new List<PointFloat>(state.SegmentPoints.Length);
+			List<RenderingDefinitions.PointFloat> list = new List<RenderingDefinitions.PointFloat>(state.SegmentPoints.Length);
 			for (int i = 0; i < nCount; i += 2)
 			{
 				PointFloat p1 = state.SegmentPoints[i];
 				PointFloat p2 = state.SegmentPoints[i + 1];
-				List<PointFloat> points = this.ClipSegmentToArea(p1, p2, state.SearchBounds, state.SegmentArea, state.PageIndex);
+				List<RenderingDefinitions.PointFloat> points = this.DetermineUsableLineSegments(p1.PointToPointRD(), p2.PointToPointRD(), state.SearchBounds, state.SegmentArea, state.PageIndex);
 				if (points != null && 0 < points.Count)
 				{
 					list.AddRange(points);
 				}
 			}
 
-			List<bool> arrInner = this.GetInnerPointFlags(list, state.SegmentPoints);
+			List<bool> arrInner = this.MatchPointsToSegments(list, state.SegmentPoints.ToRenderPoints());
 
 			long nFound = -1;
-			this.FindClosestPoint(list, arrInner, pData1.X, pData1.FirstDataIndex, pData1.PointCount, pData2.X, pData2.FirstDataIndex, pData2.PointCount, input.MouseLocation, ref state.FoundPoint, ref nFound, ref state.FoundOffset, ref state.MinSquaredDistance);
+			RenderingDefinitions.PointFloat foundPoint = state.FoundPoint.PointToPointRD(); // NearestObject works on engine points
+			this.NearestObject(list, arrInner, pData1.X, pData1.FirstDataIndex, pData1.PointCount, pData2.X, pData2.FirstDataIndex, pData2.PointCount, input.MouseLocation.PointToPointRD(), ref foundPoint, ref nFound, ref state.FoundOffset, ref state.MinSquaredDistance);
+			state.FoundPoint = foundPoint.PointRDToPoint();
 
 			if (0 <= nFound)
 			{
@@ -2508,7 +2538,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		protected void OnDeserialized(StreamingContext context)
 		{
 			this.m_iPointCount = 0;
-			m_pointStyle.InitAfterDeserialization();
+			m_pointStyle.UpdateRDColors();
 
 			this.m_currentColumn = default(PixelColumn);
 			this.InitializeNonSerializedFields();

@@ -515,11 +515,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
             snapXDistance = float.MaxValue;
             m_iCursorPointIndex = -1;
-            coordPoint = new RenderingDefinitions.PointFloat(float.NaN, float.NaN);
+            coordPoint = new ElvaRo.WinForms.Charting.PointFloat(float.NaN, float.NaN);
 
             // A NaN point means the series gives no cursor value. snapXDistance stays at
             // float.MaxValue and the cursor index stays -1.
-            if (!m_bEnableCursorTracking || !m_bVisible || m_nSeriesPointCount < 1)
+            if (!m_bEnableCursorTracking || !m_bVisible || natwq < 1)
                 return new PointDouble2D(Double.NaN, Double.NaN);
             
             if (dataCursor.m_bSnapToNearestDataPoint == true)
@@ -527,12 +527,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // Snapping uses DIP coordinates, whereas the paths below work in raw pixels.
                 int x = (int)DpiHelper.PxToDip(MouseLocation.X, true);
                 int y = (int)DpiHelper.PxToDip(MouseLocation.Y, false);
-                return DataCursorGetPoint(x, y, out coordPoint);
+                return SolveNearestDataPoint(x, y, out coordPoint);
             }
 
             if (this.m_aClipAreas != null)
             {
-                return DataCursorGetPointFromClipAreas(MouseLocation, dataCursor, out coordPoint);
+                return SolveCursorPointOnLine(MouseLocation, dataCursor, out coordPoint);
             }
             else
             {
@@ -541,28 +541,28 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (solveRes.SolveStatus == LineSeriesSolveStatus.OK)
                 {
                     float xCoord = MouseLocation.X;
-                    int segmentIndex = m_axisX.SolveSegment(xCoord);
+                    int segmentIndex = m_axisX.GetAreaIndexOfCoordF(xCoord);
 
-                    IndexBlock blockToUse = null;
-                    blockToUse = m_axisX.GetIndexBlockAtCoord((int)xCoord, (int)MouseLocation.Y, segmentIndex, allowIncompleteResult: true);
+                    Lcal blockToUse = null;
+                    blockToUse = m_axisX.GetWhichAxisAreaContainThisPoint((int)xCoord, (int)MouseLocation.Y, segmentIndex, true);
                     if (blockToUse != null)
                     {
-                        int start = blockToUse.StartIndex;
-                        int end = blockToUse.EndIndex;
+                        double start = blockToUse.oqoio;
+                        double end = blockToUse.oqoip;
 
                         m_iCursorPointIndex = solveRes.MinIndex;
                         if (m_bLineVisible)
                         {
-                            int useXAlwaysForIndex = SolveBlockIndex(ref xCoord, false, solveRes,
+                            int useXAlwaysForIndex = SolveNearestPointYValueY(ref xCoord, false, solveRes,
                                                     new DigitalLineSeriesCoordinateSolveResult(), true, start, end, blockToUse);
                             // A line-derived position is used only if it lies within 2 pixels of
                             // the mouse X and is a usable integer. Otherwise the result falls
                             // through to NaN.
                             if (Math.Abs(xCoord - MouseLocation.X) <= 2 && useXAlwaysForIndex < Int32.MaxValue && useXAlwaysForIndex > Int32.MinValue)
                             {
-                                coordPoint = new RenderingDefinitions.PointFloat(xCoord, useXAlwaysForIndex);
-                                m_axisX.TransformPixelAxisToValue((int)xCoord, out double usingVal, convertDIPtoPx: false);
-                                m_axisY.TransformPixelAxisToValue(useXAlwaysForIndex, out double usingValY);
+                                coordPoint = new ElvaRo.WinForms.Charting.PointFloat(xCoord, useXAlwaysForIndex);
+                                m_axisX.CoordToValuePx((int)xCoord, out double usingVal, false);
+                                m_axisY.CoordToValue(useXAlwaysForIndex, out double usingValY);
                                 ret = new PointDouble2D(usingVal, usingValY);
                                 m_dCursorValueY = ret.Y;
                                 return ret;
@@ -574,9 +574,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             // is reported, so the value follows the visible end of a vertical run.
                             float useYVal = (Math.Abs(MouseLocation.Y - solveRes.CoordTop) < Math.Abs(MouseLocation.Y - solveRes.CoordBottom)) ?
                                 solveRes.CoordTop : solveRes.CoordBottom;
-                            coordPoint = new RenderingDefinitions.PointFloat(solveRes.NearestX, useYVal);
-                            m_axisX.TransformPixelAxisToValue((int)solveRes.NearestX, out double newXVal, convertDIPtoPx: false);
-                            m_axisY.TransformPixelAxisToValue(useYVal, out double newYVal);
+                            coordPoint = new ElvaRo.WinForms.Charting.PointFloat(solveRes.NearestX, useYVal);
+                            m_axisX.CoordToValuePx((int)solveRes.NearestX, out double newXVal, false);
+                            m_axisY.CoordToValue(useYVal, out double newYVal);
                             ret = new PointDouble2D(newXVal, newYVal);
                             m_dCursorValueY = ret.Y;
                             return ret;

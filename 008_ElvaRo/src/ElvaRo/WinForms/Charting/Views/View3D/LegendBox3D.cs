@@ -108,11 +108,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			return this.m_legendBoxSurfaceScale;
 		}
 
-		internal GDILegendBox FinalTest_GetMainLegendBox()
-		{
-			return ChartUtils.CreateGDILegendBox3DObject(this.m_enumCategorization);
-		}
-
 		/// <summary>
 		/// Called when legend box is disposed or finalized. Disposes local IDisposable members.
 		/// </summary>

@@ -304,7 +304,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 			}
 			set
 			{
-				ChartTools.AssignFirstObject(ref m_ambientColorUI, value, ref m_ambientColorRD);
+				ChartTools.AssignColorUI(ref m_ambientColorUI, value, ref m_ambientColorRD);
                 this.ExecPropertyChanged(this, this, 0, "");
 			}
 		}
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                ChartTools.AssignFirstObject(ref m_diffuseColorUI, value, ref m_diffuseColorRD); 
+                ChartTools.AssignColorUI(ref m_diffuseColorUI, value, ref m_diffuseColorRD); 
                 this.ExecPropertyChanged(this, this, 0, "");
             }
         }
@@ -338,7 +338,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             set
             {
-                ChartTools.AssignFirstObject(ref m_specularColorUI, value, ref m_specularColorRD);
+                ChartTools.AssignColorUI(ref m_specularColorUI, value, ref m_specularColorRD);
                 this.ExecPropertyChanged(this, this, 0, "");
             }
         }

@@ -714,17 +714,6 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return m_dataCursor;
         }
 
-        /// <summary>
-        /// Passes the call on only when a data cursor exists, so a view without one skips this step
-        /// silently.
-        /// </summary>
-        void SetParentViewSlotDataCursorPlottablesSeries(bool bAtInitialization)
-        {
-            if (m_dataCursor != null)
-            {
-                m_dataCursor.SetParentViewSlotDataCursorPlottablesSeries(bAtInitialization);
-            }
-        }
         #endregion
 
     }

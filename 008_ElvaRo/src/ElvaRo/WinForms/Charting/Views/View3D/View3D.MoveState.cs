@@ -35,6 +35,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // created by View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine); declared in no 008 piece.
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.Components.ViewFrameBox natxx;
+
+        // Called by Dispose(bool) (View3D.cs) and declared nowhere; joined from 016 View3D.DisposeDataCursorItemsDD (same
+        // statement of Dispose): the cursor's items go through DataCursor.FreeResources, 008/011's name for 016's
+        // DisposeDataCursorItems (011 DataCursorSmith.FreeResources has its body).
+        private void ReleaseUnmanagedResources(bool disposing)
+        {
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.FreeResources(disposing);
+            }
+        }
         // CompareObjectDistances: the nearest-first order ViewPie3D sorts its ray-cast hits in (first-commit ViewPie3D names
         // View3D.CompareObjectDistances, declared in no 008 piece); joined from 016 View3D.6 CompareMousedObjectsNearestHitInfo.
         internal static int CompareObjectDistances(ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance first, ElvaRo.WinForms.Charting.Views.ViewPie3D.ObjectDistance second)

@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             View3D_ConstructFromEmpty_LegendBox();
             View3D_ConstructFromEmpty_ZoomPanOptions();
             View3D_ConstructFromEmpty_FrameBox();
-            UpdateAfterConstruct();
+            CreateDataCursor(); // 016 Construct: CreateDataCursor after CreateFrameBox
         }
 
         /// <summary>
@@ -549,8 +549,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (disposing)
             {
-                // The cross-thread manager is released before any owned part is disposed.
-                GetCrossThreadManager().Release();
+                // All 3D series are disposed before any other owned part (016 GetAll3DSeriesML().TryDisposeAndClearLists()).
+                GetAll3DSeries().DisposeAllAndClear();
                 // Dispose of any managed resources
                 // Call Dispose(bool disposing) for all owned objects.
                 if (m_listMeshModels != null)

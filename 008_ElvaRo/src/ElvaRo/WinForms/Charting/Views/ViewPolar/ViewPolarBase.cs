@@ -449,7 +449,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 		internal override IEnumerator<RoundEventMarkerBase> GetEventMarkers(bool reverse = false)
 		{
             if (m_listEventMarkers != null)
-                return new MultiListEnumerator<RoundEventMarkerBase>(m_listEventMarkers, reverse);
+                return new ListArrayEnumerator<RoundEventMarkerBase>(m_listEventMarkers, reverse);
             return null;
 		}
 
@@ -688,7 +688,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// </summary>
         internal override IEnumerator enumSeries()
         {
-            return new MultiListEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
+            return new ListArrayEnumerator(new IList[] { m_listPolarLineSeries, m_listAreaSeriesPolar, m_listSectors, m_listIntensityGridSeries }, false);
         }
 
         // ZOOMING IMMPLEMENTATIONS

@@ -2350,6 +2350,48 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         [Description("The delegate to use for handlers that receive the Zoomed event.")]
         public delegate void ZoomedEventHandler(object sender, ZoomedRoundEventArgs e);
 
+        // Pre-render steps of the polar and Smith passes (LanneRen.16/.18, first commit ixkxl/ykdpm/…, declared nowhere):
+        // joined from 016 ViewRoundBase (:1909 MakePreRenderChecks, :1934 MarkDrawn, :1999 UpdateViewItemCount,
+        // :2096/:2106 SetMarginClipping), which 016's DrawPolarChart/DrawSmithChart call at the same steps.
+        internal bool MakePreRenderChecks()
+        {
+            // Sizing work that was deferred is applied once before rendering; true tells the caller that layout changed.
+            if (m_bSizingDirty)
+            {
+                HandleViewChanged();
+                m_bSizingDirty = false;
+                return true;
+            }
+            return false;
+        }
+
+        internal virtual void MarkDrawn()
+        {
+            // Clears the dirty flags that a redraw consumes.
+            m_bZoomScaleDirty = false;
+            m_bViewDirty = false;
+        }
+
+        internal virtual bool UpdateViewItemCount()
+        {
+            return false;
+        }
+
+        internal RectangleRD SetMarginClipping()
+        {
+            if (m_Chart == null || m_Chart.m_rd == null) { return RectangleRD.Empty; }
+            // Returns the previous clip rectangle so the caller can restore it with the overload below.
+            RectangleRD previous = m_Chart.m_rd.GetClipRect();
+            m_Chart.m_rd.SetClipRect(m_rectfMarginArea);
+            return previous;
+        }
+
+        internal void SetMarginClipping(RectangleRD rect)
+        {
+            if (m_Chart == null || m_Chart.m_rd == null) { return; }
+            m_Chart.m_rd.SetClipRect(rect);
+        }
+
         /// <summary>
         /// One zoom-history entry. The level is stored as float, so comparisons against the double
         /// scale use a float cast.

@@ -173,7 +173,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             {
                 return null;
             }
-            return new MultiListEnumerator<SmithEventMarker>(m_listEventMarkers, bRemoveNulls);
+            return new ListArrayEnumerator<SmithEventMarker>(m_listEventMarkers, bRemoveNulls);
         }
 
 
@@ -408,7 +408,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
         internal override System.Collections.IEnumerator enumSeries()
         {
-            return new MultiListEnumerator(
+            return new ListArrayEnumerator(
                 new System.Collections.IList[] { m_listSmithLineSeries }, false);
         }
 

@@ -19,18 +19,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 	public class LegendBoxXY : LegendBoxBase
 	{
 		/// <summary>
-		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels.
+		/// Where SetPositionRelativeToGraph places the box and the size the box uses, in pixels: the first commit's names (declared
+		/// nowhere) for the box layout natnk (016 m_renderingSpecs iX/iY/iW/iH = MarginLeft/MarginTop/MarginRight/MarginBottom, which
+		/// LegendBoxLayoutCalculator sets and LanneRen.13 draws at).
 		/// </summary>
-		internal struct ActualPosition
+		internal class ActualPosition
 		{
-			internal int xPixels;
-			internal int yPixels;
-			internal int xPixelsUsed;
-			internal int yPixelsUsed;
+			internal LegendBoxLayout m_layout;
+			internal int xPixels { get { return m_layout.MarginLeft; } set { m_layout.MarginLeft = value; } }
+			internal int yPixels { get { return m_layout.MarginTop; } set { m_layout.MarginTop = value; } }
+			internal int xPixelsUsed { get { return m_layout.MarginRight; } set { m_layout.MarginRight = value; } }
+			internal int yPixelsUsed { get { return m_layout.MarginBottom; } set { m_layout.MarginBottom = value; } }
 		}
 
-		[NonSerialized]
-		internal ActualPosition m_actualPosition;
+		internal ActualPosition m_actualPosition { get { return new ActualPosition { m_layout = natnk }; } }
+		internal ActualPosition m_actualPositionStored { get { return m_actualPosition; } }
 
 		#region Enumerations
 
@@ -57,6 +60,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		internal Font m_fontCategoryRef;
 		[NonSerialized] internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 		internal LegendBoxSurfaces m_legendBoxIntensityScale;
+		// declared nowhere; value as 016's LegendBoxXY.cs:264-265 (SetIntensityScales) behaves: null is always replaced by a default set.
+		[NonSerialized] internal bool m_bCreatedFromAPSX = true;
 
 		/// <summary>
 		/// LegendBox Segment index.
@@ -443,7 +448,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			// When not exporting, the gap is converted from DIPs to pixels and then halved with
 			// integer division. For example, a gap of 10 at 150 % scaling gives 15 px, and 15 / 2
 			// gives 7. When exporting, the full raw gap is used.
-			int segmentGap = passLegendBox.bExportingContent() ? passViewXY.m_axisLayout.m_iSegmentsGap : (int) DpiHelper.DipToPx( passViewXY.m_axisLayout.m_iSegmentsGap, true ) / 2;
+			int segmentGap = passViewXY.m_Chart.lmtfo ? passViewXY.m_axisLayout.m_iSegmentsGap : (int) DpiHelper.DipToPx( passViewXY.m_axisLayout.m_iSegmentsGap, true ) / 2;
 
 			passLegendBox.m_actualPosition.yPixels = (int) passGraphSegmentInfo.SegmentTops[passSegmentIndex];
 
@@ -486,7 +491,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
 			if (passMarginAutoSizeIsOn) //if autoResize is on
 			{
-				int segmentGap = passLegendBox.bExportingContent() ? passViewXY.m_axisLayout.m_iSegmentsGap : (int) DpiHelper.DipToPx( passViewXY.m_axisLayout.m_iSegmentsGap, true ) / 2;
+				int segmentGap = passViewXY.m_Chart.lmtfo ? passViewXY.m_axisLayout.m_iSegmentsGap : (int) DpiHelper.DipToPx( passViewXY.m_axisLayout.m_iSegmentsGap, true ) / 2;
 				// The gap is computed the same way as in PositionAboveSegment. When not exporting
 				// it is half the DIP gap converted to pixels.
 				passLegendBox.m_actualPosition.yPixels += segmentGap;
@@ -606,7 +611,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			ViewXY viewXY = this.m_Parent as ViewXY;
 
 			//if RemoveLegendBox is called after RemoveLegendBoxXY
-			if (this.m_bMemoryEntityInDLL && viewXY != null && viewXY.m_listLegendBoxes != null)
+			if (this.m_bDisposeCompleted && viewXY != null && viewXY.m_listLegendBoxes != null)
 			{
 				// The box is removed from the owner view's list only when m_bMemoryEntityInDLL is
 				// set and the owner is a ViewXY.

@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         {
             // The enumerator walks the lists in this order without building a combined list. The
             // kind order matches GetAll2DSeries up to the image layers.
-            return new MultiListEnumerator<SeriesBaseXY>(new System.Collections.IList[] {
+            return new ListArrayEnumerator<SeriesBaseXY>(new System.Collections.IList[] {
                 m_listFreeformPointLineSeries,
                 m_listPointLineSeries,
                 m_listSampleDataSeries, 

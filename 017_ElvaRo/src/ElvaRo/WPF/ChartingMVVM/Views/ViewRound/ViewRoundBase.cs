@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
 				this.mtybf(jjkru.mttnt);
-				this.mtvef();
+				this.FreeAxesDrawData();
 			}
 			else if ((flags & 1) == 1)
 			{
@@ -1003,7 +1003,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		internal override void SizeChanged(int width, int height)
 		{
-			this.mtvef();
+			this.FreeAxesDrawData();
 			this.FreeAllSeriesDrawData(false);
 			base.SizeChanged(width, height);
 		}
@@ -1844,8 +1844,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					RD_DX::PointFloat[] crossPoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(left, bottom) };
 					RD_DX::PointFloat[] framePoints=new RD_DX::PointFloat[] { new RD_DX::PointFloat(left, top), new RD_DX::PointFloat(right, top), new RD_DX::PointFloat(right, bottom), new RD_DX::PointFloat(left, bottom), new RD_DX::PointFloat(left, top) };
 					this.FreeZoomDrawData();
-					this.anabe=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
-					this.anabd=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.mtssf(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.anabe=this.m_chart.m_rd.MakeLineDrawData(crossPoints, true, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
+					this.anabd=this.m_chart.m_rd.MakeLineDrawData(framePoints, false, (float)zoomPanOptions.m_zoomOutRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomOutRectLine.m_enumPattern), zoomPanOptions.m_zoomOutRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zoomPanOptions.m_zoomOutRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomOutRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomOutRectLine.m_lineState, true, false, true);
 					this.anabb=RD_DX::RectangleRD.Empty;
 					this.anabc=new RD_DX::RectangleRD(framePoints[0].X, System.Math.Min(crossPoints[0].Y, crossPoints[1].Y), crossPoints[1].X - crossPoints[0].X, System.Math.Abs(crossPoints[1].Y - crossPoints[0].Y));
 				}
@@ -1854,7 +1854,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					global::ElvaRo.RenderingEngine.DrawData.Dispose(this.anabd);
 					this.anabb=new RD_DX::RectangleRD(left, top, right - left, bottom - top);
 					this.anabc=RD_DX::RectangleRD.Empty;
-					this.anabd=this.m_chart.m_rd.MakeBorderRectDrawData(this.anabb, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
+					this.anabd=this.m_chart.m_rd.MakeBorderRectDrawData(this.anabb, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
 				}
 				((IChartNodeInt)this.m_chart).OnPropertyChanged(this, this, 0u, "");
 				return true;
