@@ -851,19 +851,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (!marker.m_bClipInsideGraph)
                         {
                             m_rdGDI.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-                            this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref unclippedMarkers, false);
+                            this.drawSingleEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref unclippedMarkers, false);
                             if (drawSecond)
                             {
-                                this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY2, marker, pass, ref unclippedMarkers, false);
+                                this.drawSingleEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY2, marker, pass, ref unclippedMarkers, false);
                             }
                         }
                         else
                         {
                             m_rdGDI.SetClipRect(graphClip);
-                            this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref clippedMarkers, false);
+                            this.drawSingleEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY, marker, pass, ref clippedMarkers, false);
                             if (drawSecond)
                             {
-                                this.amybd<SeriesMarkerPointShapeStyle>(markerX, markerY2, marker, pass, ref clippedMarkers, false);
+                                this.drawSingleEventMarker<SeriesMarkerPointShapeStyle>(markerX, markerY2, marker, pass, ref clippedMarkers, false);
                             }
                         }
                     }

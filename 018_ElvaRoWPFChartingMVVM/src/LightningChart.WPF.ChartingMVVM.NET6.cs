@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				RectangleRD firstSeparatorRect = new RectangleRD(startX + stepWidth, startY, separatorWidth, scaleHeight);
 				Fill firstSeparatorFill = new Fill((IChartNode)null);
-				firstSeparatorFill.m_color = this.GetNominalColor(series, steps, 0);
+				firstSeparatorFill.m_color = GetNominalColor(series, steps, 0);
 				firstSeparatorFill.m_enumGradientFillType = GradientFill.Solid;
 				firstSeparatorFill.m_enumStyle = RectFillStyle.ColorOnly;
 				separatorRects.Add(firstSeparatorRect);
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					RectangleRD separatorRect = new RectangleRD(left + offsetX + stepWidth, startY, separatorWidth, scaleHeight);
 					Fill separatorFill = new Fill((IChartNode)null);
-					separatorFill.m_color = this.GetNominalColor(series, steps, i);
+					separatorFill.m_color = GetNominalColor(series, steps, i);
 					separatorFill.m_enumGradientFillType = GradientFill.Solid;
 					separatorFill.m_enumStyle = RectFillStyle.ColorOnly;
 					separatorRects.Add(separatorRect);

@@ -566,7 +566,7 @@ public class RenderOptionsCommon : ChartNode
             if (m_chart.ActiveView is View2D && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
                 (m_chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType2D == LineAntiAliasingType.QLAA;
-                m_chart.RequestRedraw();
+                m_chart._MessageCountDeploymentKeyUpdate();
             }
         }
     }
@@ -592,7 +592,7 @@ public class RenderOptionsCommon : ChartNode
             if (!(m_chart.ActiveView is View2D) && m_chart.m_rd != null && m_chart.m_rd.GetDirectX() == 11)
             {
                 (m_chart.m_rd as ElvaRo.RenderingEngine11.RenderingEngine11).QLAA = m_LineAAType3D == LineAntiAliasingType.QLAA;
-                m_chart.RequestRedraw();
+                m_chart._MessageCountDeploymentKeyUpdate();
             }
         }
     }
@@ -618,7 +618,7 @@ public class RenderOptionsCommon : ChartNode
                 // The offset is converted into the renderer's vector form before use. The default
                 // of (0.5, 0.5) is a half-pixel offset on each axis.
                 renderer.LineOffset = ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(m_LineOffset);
-                m_chart.RequestRedraw();
+                m_chart._MessageCountDeploymentKeyUpdate();
             }
         }
     }
@@ -644,7 +644,7 @@ public class RenderOptionsCommon : ChartNode
             // presented under a mix of the old and new settings.
             m_chart.InitInteract();
             m_chart.m_rd.SetVSync(m_bVSync);
-            m_chart.RequestRedraw();
+            m_chart._MessageCountDeploymentKeyUpdate();
         }
     }
 
@@ -723,7 +723,7 @@ public class RenderOptionsCommon : ChartNode
 
         if (mustRedraw)
         {
-            m_chart.RequestRedraw();
+            m_chart._MessageCountDeploymentKeyUpdate();
         }
 
         // Unlike the other apply methods, this one marks settings as applied. ApplyToNode will

@@ -203,7 +203,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // An active map takes priority. The view is fitted to the map's own bounds and series
             // data is not used. Animation is suppressed for this fit.
-            if( m_map != null && m_map.m_mapType != MapType.NoMap )
+            if( m_map != null && m_map.m_mapType != Map.MapType.Off )
             {
                 double xMin = m_map.m_dMinLongitude;
                 double xMax = m_map.m_dMaxLongitude;
@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             axisY.SetSubNodeOwners(this);
                         }
-                        axisY.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm,false, IgnoreZerosInLogFit,false,0,0);
+                        axisY.FitInternal(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm,false, IgnoreZerosInLogFit,false,0,0);
 
                     }
                 }
@@ -254,7 +254,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // the ranges stay as they are. The label locator update is skipped in that case.
                 if (aro.m_iXAxisIndex < 0 || ((m_listXAxes != null ? m_listXAxes.Count : 0) <= aro.m_iXAxisIndex) || aro.m_iYAxisIndex < 0 || ((m_listYAxes != null ? m_listYAxes.Count : 0) <= aro.m_iYAxisIndex))
                 {
-                    this.m_chart.Refresh(true);
+                    this.m_chart.EndUpdateChange(true);
                     return;
                 }
                 AxisX axisX = m_listXAxes != null ? m_listXAxes[aro.m_iXAxisIndex] : null;
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Both axes are fitted first. Their fitted ranges are then widened below so that
                 // one data unit has the same screen length on X and Y, scaled by the chosen ratio.
                 axisX.Fit(out dm, true);
-                axisY.Fit(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm, true, IgnoreZerosInLogFit,false,0,0);
+                axisY.FitInternal(true, 0, m_zoomPanOptions.m_iViewFitYMarginPixels, out dm, true, IgnoreZerosInLogFit,false,0,0);
                 double axisYmid = (axisY.m_dMaximum + axisY.m_dMinimum) / 2;
                 
                 // Physical width-to-height ratio of the plot area in pixels. Example: 800 wide by
@@ -279,7 +279,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else if (viewAspectRatio == ViewAspectRatio.AutoLatitude)
                 {
-                    aPhysical = Map.AutoLatitudeCorrectAspectRatio(aPhysical, axisYmid);
+                    aPhysical = Map.NormalizeByLatitude(aPhysical, axisYmid);
                 }
                 // Ranges only ever grow from the fitted ones, so all data stays visible. Example:
                 // X range 10, Y range 10 with ratio 2 gives X 20 and Y 10.
@@ -317,9 +317,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (m_autoLabelLocator != null)
             {
-                m_autoLabelLocator.UpdateIfCanChangeBibTitles();
+                m_autoLabelLocator.FullRecalculatePositions();
             }
-            this.m_chart.Refresh(true);
+            this.m_chart.EndUpdateChange(true);
         }
 
         public IList<AxisY> GetYAxesInSegment(int segmentIndex)

@@ -2733,6 +2733,28 @@ namespace ElvaRo.WinForms.Charting
 
 
 
+        // Joined from 016 ChartTools.SaveFileCreateFolder (016 BarSeries.SaveToCSV calls it at the same line as 008's).
+        /// <summary>
+        /// Creates the folder of the file if it does not exist yet.
+        /// </summary>
+        internal static void SaveFileCreateFolder(string file)
+        {
+            string folder = Path.GetDirectoryName(Path.GetFullPath(file));
+            if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+        }
+
+        // Joined from 016 ChartTools.FixDoubleValueToRange (AxisBase's coerce callbacks call it, as 016 AxisBase's do).
+        internal static void FixDoubleValueToRange(ref double value, double min, double max)
+        {
+            if (value < min)
+                value = min;
+            else if (value > max)
+                value = max;
+        }
+
         // Joined from 016 ChartTools.DeleteFile (016 LightningChart.4 calls it at the same SaveToFile/EMF sites).
         internal static void DeleteFile(string fileName)
         {

@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (useAlternate)
                 {
-                    layout.Location = this.ibjbl(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
+                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
                 }
                 else
                 {

@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
-					pointFloat = this.ibjbl(title, ref align, ref horizAlign);
+					pointFloat = this.GetDataPositionedTitleLocation(title, ref align, ref horizAlign);
 				}
 			}
 			if (useDataPosition)
@@ -382,7 +382,7 @@ namespace ElvaRo.WinForms.Charting
 				else
 				{
 					title.m_rectText = this.lmtgt(title.m_strTitleText, title.m_font);
-					pointFloat = this.ibjbl(title, ref align, ref alignment);
+					pointFloat = this.GetDataPositionedTitleLocation(title, ref align, ref alignment);
 				}
 			}
 			if (useDataPosition)

@@ -102,7 +102,7 @@ namespace ElvaRo.WinForms.Charting
                 m_view3D.InvalidateDrawData(false);
 
             if (m_viewPie3D != null)
-                m_viewPie3D.wsnvp();
+                m_viewPie3D.FreePieImages();
 
             if (m_viewXY != null)
                 m_viewXY.InvalidateDrawData(false);

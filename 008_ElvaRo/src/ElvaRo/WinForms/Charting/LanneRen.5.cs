@@ -43,14 +43,14 @@ namespace ElvaRo.WinForms.Charting
 			if (lmtez == null)
 				lmtez = gtaxq.uwaha(gtaxp.mytmn);
 
-			PointFloat textPosition;
+			RenderingDefinitions.PointFloat textPosition;
 			// With no _evaluationNag the text is placed at the control center. Otherwise it uses the
 			// notice's X and its Y plus half its height.
 			if (_evaluationNag == null)
-				textPosition = new PointFloat(lmtct / 2f, lmtcs / 2f);
+				textPosition = new RenderingDefinitions.PointFloat(lmtct / 2f, lmtcs / 2f);
 			else
 			{
-				textPosition = new PointFloat(
+				textPosition = new RenderingDefinitions.PointFloat(
 						(float)_evaluationNag._label.m_pnLocation.m_dX,
 						(float)(_evaluationNag._label.m_pnLocation.m_dY +
 						(_evaluationNag._label.Size.Height) / 2D));
@@ -154,7 +154,7 @@ namespace ElvaRo.WinForms.Charting
 					+ newLine + lmtbt.m_DebugString;
 			}
 
-			var textPosition = new PointFloat(2.0f, 0.0f);
+			var textPosition = new RenderingDefinitions.PointFloat(2.0f, 0.0f);
 
 			var textColor = ColorRD.FromArgb(220, ColorRD.LightGreen);
 

@@ -314,6 +314,12 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         [Description("Requested operation was not finished.")]
         CantCompleteOperation,
+        /// <summary>
+        /// The engine's D3DImageInitFailed (LanneRen.2's engine-message switch); as in 017's first-commit copy of this enum
+        /// (LCEnums.cs), the member after CantCompleteOperation, value 48.
+        /// </summary>
+        [Description("Problems initializing D3DImage.")]
+        D3DImageInitFailed = 48,
         DisposedObjectUsage = DisposedObjectAction,
         /// <summary>Alias (ChartNode.2's invalid-reference report; 011 ChartNode reports the null case as a null-reference error).</summary>
         InvalidReference = NullReference

@@ -20,6 +20,12 @@ namespace ElvaRo.WinForms.Charting
         [Description("Find nearest.")]
         Nearest = 1,
         [Description("Find nearest smaller.")]
-        NearestSmaller = 2
+        NearestSmaller = 2,
+        /// <summary> CalculateUserFriendlyScaleRange returns its decade-scaled range for it before the 1-2-5 step selection (as 016's copy of this enum). </summary>
+        [Description("Enlarge.")]
+        Enlarge = 3,
+        /// <summary> As Enlarge: the decade-scaled range, before the 1-2-5 step selection. </summary>
+        [Description("Shrink.")]
+        Shrink = 4
     }
 }

@@ -19,8 +19,6 @@ using gtate = ElvaRo.RenderingDefinitions.DrawColumnForArea;
 
 namespace ElvaRo.WinForms.Charting
 {
-// Shape here is the core point shape (RenderingDefinitions, as the first commit bound it); the WinForms public Shape joined later has no Hexagon.
-	using Shape = ElvaRo.RenderingDefinitions.Shape;
 	internal class gtawf : IDisposable
 	{
 		private gtawb m_owner;
@@ -2664,7 +2662,7 @@ namespace ElvaRo.WinForms.Charting
 					geometry.m_fPointHeight = (float)shape.m_dHeight;
 					geometry.AddPoints(points);
 					break;
-				case Shape.Hexagon:
+				case (Shape)ElvaRo.RenderingDefinitions.Shape.Hexagon: // the core point shape (the WinForms Shape mirrors its values and has no hexagon)
 					this.CreateHexagons(points, color1, color2, borderColor, shape, geometry, hasPointColors);
 					break;
 				default:

@@ -1767,7 +1767,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			// Determine what to draw
 			if (m_mouseOverStateCurrent != m_mouseOverState)
 			{
-				m_bRefreshDraw = true;
+				m_bFireUserInteractiveEvent = true;
 			}
 
 			#region calcs
@@ -1835,7 +1835,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 							m_eInteraction = InteractionState.IdleOver;
 							break;
 					}
-					m_bRefreshDraw = true;
+					m_bFireUserInteractiveEvent = true;
 					return true;
 				}
 				else if (eventType == UserInteractiveDeviceEventType.Moved)
@@ -1919,7 +1919,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 					case CursorState.None:
 						break;
 				}
-				m_bRefreshDraw = true;
+				m_bFireUserInteractiveEvent = true;
 				return true;
 			}
 			if (m_eInteraction == InteractionState.Release)

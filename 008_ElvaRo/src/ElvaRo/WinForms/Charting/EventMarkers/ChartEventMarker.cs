@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                 if (m_bVisible)
                 {
                     bRet = true;
-                    m_bRefreshDraw = true;
+                    m_bFireUserInteractiveEvent = true;
 
                     if (PositionChanged != null)
                     {
@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
             // Drawing data is rebuilt only after a property change, and this includes changes made
             // before this call.
-            if (m_bRefreshDraw)
+            if (m_bFireUserInteractiveEvent)
                 FreeDrawData(false);
 
             return bRet;

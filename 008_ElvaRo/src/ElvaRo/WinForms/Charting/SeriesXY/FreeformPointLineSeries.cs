@@ -323,6 +323,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         internal void p_CreateErrorPriceBandDataPoints() { }
 
+        // Declared nowhere; written from its three callers (end of the AddPoints/limit paths). 017 FreeformPointLineSeries.AddPoints holds
+        // at this step only SetValue(PointCountProperty/PointsProperty), the WPF property sync; the WinForms series keeps its fields as
+        // the store, so there is nothing to push.
+        internal void p_OnPointDataChanged() { }
+
         /// <summary> Gets the last added point. </summary>
         /// <returns> Point. </returns>
         public SeriesPoint GetLastPoint()

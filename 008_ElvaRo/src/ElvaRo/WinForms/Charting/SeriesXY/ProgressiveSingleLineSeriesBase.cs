@@ -8,6 +8,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    // The data cursor asks series for IDataCursor<PointDouble2D> with the chart's public point (DataCursorXY); the core's one is internal.
+    using PointDouble2D = ElvaRo.WinForms.Charting.PointDouble2D;
 
     [Serializable]
     [System.ComponentModel.Description("Base class for single line series which are progressive by X-value.")]

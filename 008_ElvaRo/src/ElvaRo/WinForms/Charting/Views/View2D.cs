@@ -161,11 +161,8 @@ namespace ElvaRo.WinForms.Charting.Views
 			ChartTools.AssignColorUI( ref m_fillGraph.m_colorUI, DefaultColors.GraphBackground, ref m_fillGraph.m_color );
 			ChartTools.AssignColorUI( ref m_fillGraph.m_colorGradientUI, DefaultColors.GraphBackgroundGradient, ref m_fillGraph.m_colorGradient );
 			m_fillGraph.m_enumGradientFillType = GradientFill.Linear;
-			// Pushes the defaults into the fill's dependency properties with SetCurrentValue so
-			// that existing bindings are not overwritten.
-			m_fillGraph.SetCurrentValue( Fill.ColorProperty, m_fillGraph.m_colorUI );
-			m_fillGraph.SetCurrentValue( Fill.GradientColorProperty, m_fillGraph.m_colorGradientUI );
-			m_fillGraph.SetCurrentValue( Fill.GradientFillProperty, m_fillGraph.m_enumGradientFillType );
+			// (The WPF copy mirrors these into the fill's dependency properties; the WinForms Fill has
+			// none and keeps the values in the fields set above.)
 			// SetCurrentValue triggers OnGraphBackgroundChanged, but SetGraphBackground returns at
 			// once because the field already holds this fill.
 			SetCurrentValue( GraphBackgroundProperty, m_fillGraph );

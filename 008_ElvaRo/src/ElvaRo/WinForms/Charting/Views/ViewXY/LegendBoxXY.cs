@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// </summary>
 		internal class ActualPosition
 		{
-			internal LegendBoxLayout m_layout;
+			internal global::LegendBoxLayout m_layout;
 			internal int xPixels { get { return m_layout.MarginLeft; } set { m_layout.MarginLeft = value; } }
 			internal int yPixels { get { return m_layout.MarginTop; } set { m_layout.MarginTop = value; } }
 			internal int xPixelsUsed { get { return m_layout.MarginRight; } set { m_layout.MarginRight = value; } }

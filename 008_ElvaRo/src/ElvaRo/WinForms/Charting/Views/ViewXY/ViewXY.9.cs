@@ -842,12 +842,6 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             natrb = anabg();
             this.natqo = true;
         }
-        protected virtual void HandlePaddingChange()
-        {
-            CalculateGraphRectangleCornerCoordinates(false);
-            InitDataRangesAndZoomRanges();
-            CalcMarginEffects();
-        }
 
         /// <summary>
         /// Zooms in by factor.

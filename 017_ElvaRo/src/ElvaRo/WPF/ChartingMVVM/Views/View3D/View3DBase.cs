@@ -942,7 +942,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (OwnerChart == null)
                 return;
             // A refresh is requested only when the view has an owner chart.
-            OwnerChart.RequestRefresh();
+            OwnerChart._DrawImmediatelyFromLicensingThread();
         }
 
         /// <summary>

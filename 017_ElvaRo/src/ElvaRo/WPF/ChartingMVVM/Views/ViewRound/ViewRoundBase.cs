@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_chart.DoDrawChart();
+				this.m_chart._MessageCountDeploymentKeyUpdate();
 			}
 		}
 
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_chart.DoDrawChart();
+				this.m_chart._MessageCountDeploymentKeyUpdate();
 			}
 		}
 
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			if (this.m_chart.m_iBeginEndUpdateCount==0 && this.m_bViewDirty)
 			{
-				this.m_chart.DoDrawChart();
+				this.m_chart._MessageCountDeploymentKeyUpdate();
 			}
 		}
 
