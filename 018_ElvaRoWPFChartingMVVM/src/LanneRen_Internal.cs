@@ -284,15 +284,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_annotationMapPowered.m_strText = strContent;
                 if (m_annotationMapPowered != null)
                 {
-                    if (m_annotationMapPowered.m_textStyle.m_font != null)
+                    if (m_annotationMapPowered.m_textStyle.FontRef != null)
                     {
                         // The previous font is disposed before a new one is created on each call,
                         // so repeated renders do not pile up font objects.
-                        m_annotationMapPowered.m_textStyle.m_font.Dispose();
+                        m_annotationMapPowered.m_textStyle.FontRef.Dispose();
                     }
                     System.Drawing.FontStyle fs = System.Drawing.FontStyle.Italic;
-                    m_annotationMapPowered.m_textStyle.m_fontStyle = DefaultFonts.MapFontStyle(fs);
-                    m_annotationMapPowered.m_textStyle.m_font = GraphicsConverter.GetFontSafe(m_annotationMapPowered.m_textStyle.m_font, m_annotationMapPowered.m_textStyle);
+                    m_annotationMapPowered.m_textStyle.m_fontIndexer = DefaultFonts.Create(FontUsage.AnnotationMapPowered);
+                    m_annotationMapPowered.m_textStyle.FontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_annotationMapPowered.m_textStyle.m_fontIndexer, null);
                     m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
                     m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
 
@@ -308,7 +308,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
                     m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
                 }
-                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
+                ElvaRo.RenderingDefinitions.RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_fontIndexer);
                 // 5 pixels of padding are added to the measured text size.
                 m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
                 // Example: with amwza 800, m_iMarginRight 10 and a 100 pixel wide box, the

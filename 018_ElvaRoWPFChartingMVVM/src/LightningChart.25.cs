@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // after drawing writes back the saved colours.
                                     series.m_barRenderingData.m_fills[f].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.m_imageTintColor = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     series.m_barRenderingData.m_fills[f].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     series.m_barRenderingData.m_fills[f].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    series.m_barRenderingData.m_fills[f].m_bitmapFill.m_imageTintColor = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     series.m_barRenderingData.m_fills[f].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 series.m_barRenderingData.m_fills[f].m_color = fillColor;
                                 series.m_barRenderingData.m_fills[f].m_colorGradient = gradientColor;
-                                series.m_barRenderingData.m_fills[f].m_bitmapFill.amylq = bitmapTint;
+                                series.m_barRenderingData.m_fills[f].m_bitmapFill.m_imageTintColor = bitmapTint;
                             }
                         }
                     }

@@ -235,7 +235,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // Blink blends every per-bar colour halfway toward m_colorBlinkGradient.
                                     barSeries.m_barRenderingData.m_fills[k].m_color = fillColor.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor.CalculateGradient(m_colorBlinkGradient, 50.0);
-                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.m_imageTintColor = bitmapTint.CalculateGradient(m_colorBlinkGradient, 50.0);
                                     barSeries.m_barRenderingData.m_fills[k].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // colour.
                                     barSeries.m_barRenderingData.m_fills[k].m_color = fillColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
-                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                                    barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.m_imageTintColor = bitmapTint.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     barSeries.m_barRenderingData.m_fills[k].m_enumGradientFillType = gradientType;
                                 }
                             }
@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 barSeries.m_barRenderingData.m_fills[k].m_color = fillColor;
                                 barSeries.m_barRenderingData.m_fills[k].m_colorGradient = gradientColor;
-                                barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.amylq = bitmapTint;
+                                barSeries.m_barRenderingData.m_fills[k].m_bitmapFill.m_imageTintColor = bitmapTint;
                             }
                         }
                     }

@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Truncating to whole pixels keeps rows and the one-pixel outline offsets on the pixel
             // grid.
             ElvaRo.RenderingDefinitions.PointFloat origin = new ElvaRo.RenderingDefinitions.PointFloat((int) location.X, (int) location.Y);
-            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_font;
+            global::ElvaRo.RenderingDefinitions.SharedFont font = annotation.m_textStyle.m_fontIndexer;
             annotation.MeasureAnnotation(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;

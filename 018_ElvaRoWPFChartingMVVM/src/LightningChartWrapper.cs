@@ -332,13 +332,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         foreach (var fill in currentBarSeries.m_barRenderingData.m_fills)
                         {
 
-                            if (fill.amyxr != null)
+                            if (fill.m_ddFill != null)
                             {
-                                fill.amyxr.MarkVertexDataDirty();
+                                fill.m_ddFill.MarkVertexDataDirty();
                             }
-                            if (fill.amyxt != null)
+                            if (fill.m_ddStencil != null)
                             {
-                                fill.amyxt.MarkVertexDataDirty();
+                                fill.m_ddStencil.MarkVertexDataDirty();
                             }
 
                         }
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // colors are replaced while the series is highlighted.
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_color = color.CalculateGradient(m_colorBlinkGradient, 50);
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2.CalculateGradient(m_colorBlinkGradient, 50);
-                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(m_colorBlinkGradient, 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.m_imageTintColor = colorInImageFill.CalculateGradient(m_colorBlinkGradient, 50);
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_color = color.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
-                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
+                                    currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.m_imageTintColor = colorInImageFill.CalculateGradient(ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient), 50);
                                     currentBarSeries.m_barRenderingData.m_fills[j].m_enumGradientFillType = enumGradientFillType;
                                 }
                             }
@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 currentBarSeries.m_barRenderingData.m_fills[j].m_color = color;
                                 currentBarSeries.m_barRenderingData.m_fills[j].m_colorGradient = Color2;
-                                currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.amylq = colorInImageFill;
+                                currentBarSeries.m_barRenderingData.m_fills[j].m_bitmapFill.m_imageTintColor = colorInImageFill;
                             }
                         }
                     }

@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
             {
                 Annotations.AnnotationTextStyle textstyle = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationTextStyle;
-                textstyle.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.m_font);
+                textstyle.m_fontIndexer = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(textstyle.FontRef);
                 // The annotation's cached draw data is freed so its text is measured and drawn
                 // again.
                 if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)

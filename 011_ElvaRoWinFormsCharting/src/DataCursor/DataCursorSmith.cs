@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 ((SeriesBaseSmith)mData.dnoel).ValueRangePalette.GetColorByValue(mData.dnofa.Y, out Color c);
                 m_cPointColor = ChartExtensions.ColorToRD(c);
             }
-            else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.Single)
+            else if (((SeriesBaseSmith)mData.dnoel).ColorStyle == PolarColorStyle.LineStyle)
             {
                 m_cPointColor = ChartExtensions.ColorToRD(((SeriesBaseSmith)mData.dnoel).LineStyle.Color);
             }

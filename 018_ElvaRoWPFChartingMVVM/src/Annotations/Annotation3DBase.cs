@@ -338,7 +338,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // empty. Text is measured only when it is visible and amtbt.m_rd exists.
                     if( m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.m_rd != null )
                     {
-                        m_rectText = m_chart.amxcp( m_strText, m_font.m_font );
+                        m_rectText = m_chart.amxcp( m_strText, m_textStyle.m_fontIndexer );
                     }
                     if ( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     // measured even when the text style is hidden.
                     if( m_rectText.IsEmpty && m_chart.m_rd != null )
                     {
-                        m_rectText = m_chart.amxcp( m_strText, m_font.m_font );
+                        m_rectText = m_chart.amxcp( m_strText, m_textStyle.m_fontIndexer );
                     }
                     if( m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow )
                     {

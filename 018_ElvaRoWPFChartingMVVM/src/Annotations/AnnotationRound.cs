@@ -110,9 +110,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Text is measured only when the cached size is empty, so any change to the text
                 // or font has to clear m_textSize to get a new measurement.
-                if (m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.MeasureText != null)
+                if (m_textStyle.m_bVisible && m_rectText.IsEmpty && m_chart.amxcp != null)
                 {
-                    m_rectText = m_chart.MeasureText(m_strText, m_font.RenderFont);
+                    m_rectText = m_chart.amxcp(m_strText, m_textStyle.m_fontIndexer);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)
@@ -160,10 +160,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_sizing == AnnotationRoundSizing.Automatic)
             {
-                // This checks m_rd, not MeasureText, before calling MeasureText.
+                // This checks m_rd, not amxcp, before calling amxcp.
                 if (m_rectText.IsEmpty && m_chart.m_rd != null)
                 {
-                    m_rectText = m_chart.MeasureText(m_strText, m_font.RenderFont);
+                    m_rectText = m_chart.amxcp(m_strText, m_textStyle.m_fontIndexer);
                 }
 
                 if (m_style == AnnotationStyle.Triangle || m_style == AnnotationStyle.TriangleArrow)

@@ -6,6 +6,9 @@ using System.ComponentModel;
 
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.RenderingDefinitions;
+// The engine font of the style (016 AnnotationTextStyle m_font: DefaultFonts.Create / ToPlatFont / ToSharedFont at the same steps).
+using FontIndexer = ElvaRo.RenderingDefinitions.SharedFont;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
@@ -90,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // dependency property.
             SetDefaultFont();
             CreateDefaultShadow();
-            SetColor(ChartUtils.ToColor(ColorRD.Black));
+            SetColor(ColorRD.Black.ToPlatColor());
             // The field is set first, so the callback finds the same color and returns early.
             SetCurrentValue(ColorProperty, m_colorUI);
         }
@@ -125,12 +128,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         private void SetDefaultFont()//set font to standard
         {
             //get data (about font) for standard config
-            m_fontIndexer = FontDefaults.GetFont(m_fontKind);
+            m_fontIndexer = DefaultFonts.Create(m_fontKind);
 
             // The old font is disposed before the default replaces it.
             if (FontRef != null) FontRef.Dispose();
 
-            FontRef = ChartUtils.CreateFont(m_fontIndexer, this);
+            FontRef = m_fontIndexer.ToPlatFont(this);
             // Re-enters OnFontChanged with the same instance, which then only checks the link and
             // returns.
             SetCurrentValue(FontProperty, FontRef);//Reflect the change to bindings
@@ -197,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Rebuilds the fields that are not serialized from the values that are.
             m_colorRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
             // The indexer is derived from the deserialized font, not from the font kind.
-            m_fontIndexer = ChartUtils.ToFontIndexer(FontRef);
+            m_fontIndexer = FontRef.ToSharedFont();
         }        
         #endregion
 
@@ -277,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // The new font is linked here; the old one is neither disposed nor unlinked.
             if (newValue != null) newValue.SetSubNodeOwners(AddThis);
             AddThis.FontRef = newValue;
-            AddThis.m_fontIndexer = ChartUtils.ToFontIndexer(AddThis.FontRef);
+            AddThis.m_fontIndexer = AddThis.FontRef.ToSharedFont();
             AddThis.InvalidateChart(0, null);
         }
 

@@ -216,8 +216,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 new PointFloat(m_iMarginLeft, m_chart.m_iClientSizeH - m_iMarginBottom - 1),
                 new PointFloat(m_iMarginLeft, m_chart.m_iClientSizeH - m_iMarginBottom - 1),
                 new PointFloat(m_iMarginLeft, m_iMarginTop)
-            }, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None,
-                    m_tbMarginBorder.m_Color.ToArgb(), LineJointMitering.Mitered, false, false);
+            }, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
+                    m_tbMarginBorder.anaba.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
                 m_chart.m_rd.DrawWithDrawData(drawLines);
                 drawLines.Dispose();
                 m_chart.m_rd.EnableAntiAlias(true);

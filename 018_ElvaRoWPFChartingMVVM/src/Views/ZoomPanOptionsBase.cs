@@ -155,11 +155,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		}
 
 		/// <summary>
-		/// Handle theme changes on request.
+		/// Frees the draw data of the two zoom rectangle fills (016 ZoomPanOptionsBase.FreeDrawData; ViewXY.FreeDrawData calls it).
 		/// </summary>
-		internal void HandleThemeChange()
+		internal void FreeDrawData()
 		{
-			// Only the two fills are told about theme changes. The line styles keep their colors.
 			if (m_zoomOutRectFill != null) { m_zoomOutRectFill.FreeDrawData(); }
 			if (m_zoomRectFill != null) { m_zoomRectFill.FreeDrawData(); }
 		}
@@ -241,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			ViewXY.ViewXY viewXY = this.m_owner as ViewXY.ViewXY;
 			// The sweeping check runs only when the owner is a ViewXY, the chart is available and
 			// the X axis list exists. Otherwise the action is stored without any check.
-			if (viewXY != null && NodeTools.IsChartAvailable(this.m_chart, false) && viewXY.m_listXAxes != null)
+			if (viewXY != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(this.m_chart, false) && viewXY.m_listXAxes != null)
 			{
 				// Only Zoom is restricted. Every other action is always stored.
 				if (action == UserInteractiveDeviceButtonAction.Zoom)
@@ -260,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 					if (bSweeping)
 					{
 						action = storeAction;
-						this.m_chart.AddMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
+						this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, "Sweeping is used in zoom disallowing mode.", "", true, null);
 						return;
 					}
 				}
@@ -355,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			{
 				SetZoomRectFill(value);
 				// The fill setters notify with dirty level 0.
-				OnValueChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 		/// <summary>
@@ -388,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			set
 			{
 				SetZoomOutRectFill(value);
-				OnValueChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 		}
 		/// <summary>

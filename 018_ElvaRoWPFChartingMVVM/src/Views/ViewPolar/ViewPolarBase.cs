@@ -12,6 +12,7 @@ using ElvaRo.WPF.ChartingMVVM.SeriesPolar;
 using ElvaRo.WPF.ChartingMVVM.SeriesRound;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
+using ElvaRo.WPF.ChartingMVVM.Extensions;
 
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar

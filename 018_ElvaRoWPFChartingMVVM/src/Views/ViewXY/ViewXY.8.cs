@@ -413,10 +413,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal override void FreeDrawData()
         {
             FreeBarSeriesDrawData();
-            // Chart event marker resources, and persistent layers, are freed only while the zoom
-            // rectangle size changes during a mouse drag.
-            FreeAllSeriesDrawData(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
-            FreeAnnotationDrawData(this.m_modifiedGDIZoomRectStatus);
+            // Chart event marker resources, and the data cursor items, are freed only when the
+            // engine changed.
+            FreeAllSeriesDrawData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+            FreeAnnotationDrawData(m_freeDrawDataReason);
             if (m_listLegendBoxes != null)
             {
                 foreach (LegendBoxXY box in m_listLegendBoxes)
@@ -444,9 +444,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (this.m_dataCursor != null)
             {
-                this.m_dataCursor.FreeDrawData(this.m_modifiedGDIZoomRectStatus);
+                this.m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
-            this.FreeAndClearPersistentSeriesRenderingModificationLayers(this.m_modifiedGDIZoomRectStatus == ModifiedGDIZoomRectangleStatus.ModifiedSizeWhileMouseDrag);
+            this.FreeAndClearPersistentSeriesRenderingModificationLayers(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
             base.FreeDrawData();
         }
 
@@ -548,13 +548,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // The shared chart event rectangles are released only when the caller asks for
                 // marker data to be included. Freeing the individual markers does not release
                 // them.
-                SafeRelease(ref m_ddMultiSeriesSampleDataBlockSeries);
-                SafeRelease(ref m_ddMultiSeriesLiteLineSeries);
-                SafeRelease(ref m_ddMultiSeriesFreeformLiteLineSeries);
-                SafeRelease(ref m_ddLiteDigitalLineSeries);
+                DrawData.DisposeAndNull(ref m_ddMultiSeriesSampleDataBlockSeries);
+                DrawData.DisposeAndNull(ref m_ddMultiSeriesLiteLineSeries);
+                DrawData.DisposeAndNull(ref m_ddMultiSeriesFreeformLiteLineSeries);
+                DrawData.DisposeAndNull(ref m_ddLiteDigitalLineSeries);
             }
         }
-        internal void FreeAnnotationDrawData(ModifiedGDIZoomRectangleStatus status)
+        internal void FreeAnnotationDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason status)
         {
             if (m_listAnnotations != null)
             {

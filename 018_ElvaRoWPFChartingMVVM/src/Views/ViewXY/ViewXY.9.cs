@@ -960,6 +960,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				ChildPropertyChanged(this, this, 0, "");
 			}
 		}
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.12.cs (first commit) DisposeDataCursorItemsDD under the
+		// callers' name (ViewXY.8 FreeDrawData and Dispose call it where 016 ViewXY.9 :590 / ViewXY.10 :129 call DisposeDataCursorItemsDD);
+		// 016 DataCursor.DisposeDataCursorItems is this flavour's DataCursor.UpdateTrackingState(bool) (same slot, DataCursor3D/Smith override it).
+		private void FreeAndClearPersistentSeriesRenderingModificationLayers(bool disposing)
+		{
+			if (m_dataCursor != null)
+			{
+				m_dataCursor.UpdateTrackingState(disposing);
+			}
+		}
 		#endregion
 	}
 }

@@ -28,5 +28,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[DescriptionAttribute("Draw diagonal line up: /")]
 		DiagonalLineUp,
+		/// <summary>Alias of None ("Empty space."; LanneRen.41's style test, where 016 LanneRen.21:134 tests None).</summary>
+		Empty = None,
 	}
 }

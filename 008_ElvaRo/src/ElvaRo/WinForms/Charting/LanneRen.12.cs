@@ -474,7 +474,7 @@ namespace ElvaRo.WinForms.Charting
 							series.natjj = true;
 							highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 						}
-						pmat.m_emissiveColor = pmat.m_emissiveColor.ivhfx(highlightColor, 50.0);
+						pmat.m_emissiveColor = pmat.m_emissiveColor.CalculateGradient(highlightColor, 50.0);
 					}
 					else
 					{

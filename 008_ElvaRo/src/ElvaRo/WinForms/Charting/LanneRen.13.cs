@@ -787,7 +787,7 @@ namespace ElvaRo.WinForms.Charting
 
             int left = legendBox.natnk.MarginLeft;
             int top = legendBox.natnk.MarginTop;
-            List<gtayq> groups =
+            List<LegendItemGroup> groups =
                 view.wsnvz(index);
             // With no groups, even the box background is not drawn.
             if (groups == null || groups.Count == 0)
@@ -799,25 +799,25 @@ namespace ElvaRo.WinForms.Charting
             List<ILegendBoxItem> items = new List<ILegendBoxItem>();
             bool renderWithScale = false;
             int groupTitleCount = 0;
-            foreach (gtayq current in groups)
+            foreach (LegendItemGroup current in groups)
             {
-                if (current.xvyos.Count < 1)
+                if (current.Items.Count < 1)
                 {
                     continue;
                 }
 
                 // A group title is added only when xvyoq is non-zero. Title entries are listed
                 // ahead of their group's items.
-                if (current.xvyoq != 0)
+                if (current.Kind != 0)
                 {
-                    titleEntries.Add(new gtayc(current.xvyor,
+                    titleEntries.Add(new gtayc(current.Title,
                         RectangleRD.Empty, true));
                     groupTitleCount++;
                 }
 
-                for (int i = 0; i < current.xvyos.Count; i++)
+                for (int i = 0; i < current.Items.Count; i++)
                 {
-                    ILegendBoxItem legendItem = current.xvyos[i];
+                    ILegendBoxItem legendItem = current.Items[i];
                     // Scale rendering applies only when an item asks for it and the legend's scale
                     // is visible.
                     renderWithScale |= legendItem.RenderWithScale && legendBox.GetLegendBoxIntensityScales().m_bVisible;

@@ -618,7 +618,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.SetClipRect(rcCheckBox);
 
                     //Draw checkbox
-                    m_rd.xwzcq(x, y, iBoxDim, iBoxBorderDim, item.IsVisible, legendBox.nvjhn, legendBox.nvjho, legendBox.m_checkMarkStyle);
+                    m_rd.DrawCheckBox(x, y, iBoxDim, iBoxBorderDim, item.IsVisible, legendBox.nvjhn, legendBox.nvjho);
 
                     m_rd.SetClipRect(rectClipping);
                 }

@@ -206,11 +206,11 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (useAlternate)
                 {
-                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
+                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign).PointToPointRD();
                 }
                 else
                 {
-                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign);
+                    layout.Location = this.GetDataPositionedTitleLocation(this.m_title, ref layout.TextVertAlign, ref layout.TextHorizAlign).PointToPointRD();
                 }
                 return layout;
             }

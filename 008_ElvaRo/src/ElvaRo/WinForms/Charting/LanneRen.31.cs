@@ -417,11 +417,11 @@ namespace ElvaRo.WinForms.Charting
 						SeriesErrorPoint[] errorPoints = null;
 						if (pointLineSeries != null)
 						{
-							errorPoints = pointLineSeries.uqrxo(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, pass, reference, index);
+							errorPoints = pointLineSeries.GetErrorDrawData(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, pass, reference, index);
 						}
 						else if (freeformPointLineSeries != null)
 						{
-							errorPoints = freeformPointLineSeries.uqrxo(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, pass, reference, index);
+							errorPoints = freeformPointLineSeries.p_exportAsScreenCoordinatesForError(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, pass, reference, index);
 						}
 						int pointCount = 0;
 						if (errorPoints != null)

@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting
 				float coordX = cursorCoordX;
 				PointDouble2D point;
 				LineSeriesCoordinateSolveResult solveResult = new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-				DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+				SeriesXY.DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new SeriesXY.DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 				// A direct value solve is tried only when the series has no tracked index yet
 				// (naucr < 0) or snapping is off. In every other case, or when this solve fails,
 				// the coordinate solve below is used as the fallback.
@@ -33,12 +33,12 @@ namespace ElvaRo.WinForms.Charting
 					DigitalLineSeries digitalSeries = series as DigitalLineSeries;
 					if (digitalSeries != null)
 					{
-						DigitalLineSeriesValueSolveResult digitalValue = digitalSeries.SolveYValueAtXValue(cursor.m_dXValue);
+						SeriesXY.DigitalLineSeriesValueSolveResult digitalValue = digitalSeries.SolveYValueAtXValue(cursor.m_dXValue);
 						if (digitalValue.SolveStatus == LineSeriesSolveStatus.OK)
 						{
 							// The nearest index is stored back on the series before any coordinate
 							// is computed, so the next pass can see that a tracked index exists.
-							digitalSeries.thayl = digitalValue.NearestDataPointIndex;
+							digitalSeries.m_lLastBitOut = digitalValue.NearestDataPointIndex;
 							if (cursor.m_bSnapToPoints)
 							{
 								digitalSolveResult.MinIndex = digitalValue.NearestDataPointIndex;
@@ -61,13 +61,13 @@ namespace ElvaRo.WinForms.Charting
 							digitalSolveResult.PointCount = 1;
 							int segmentIndex = digitalSeries.nauar;
 							int pointIndex = digitalSeries.naucj[segmentIndex];
-							bool limits = digitalSeries.m_eLimitYToSegment != SegmentLimitMode.NoLimit || digitalSeries.m_bLimitYToStackSegment;
+							bool limits = digitalSeries.m_eLimitYToSegment != LimitYToSegment.None || digitalSeries.m_bLimitYToStackSegment;
 							// When the index stayed on the nearest point, the solved YMin is used
 							// for Y. Otherwise Y comes from the earlier point that was just looked
 							// up.
 							if (digitalSolveResult.MinIndex == digitalValue.NearestDataPointIndex)
 							{
-								bool isNotInSingleSeg = digitalSeries.dijyb(digitalSolveResult.MinIndex, ref segmentIndex, ref pointIndex, out point, limits);
+								bool isNotInSingleSeg = digitalSeries.TryGetPoint(digitalSolveResult.MinIndex, ref segmentIndex, ref pointIndex, out point, limits);
 								if (isNotInSingleSeg)
 								{
 									digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digitalSeries.natkq.faozf(digitalValue.YMin + digitalSeries.m_dOffset);
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
 							else
 							{
 								PointDouble2D previousPoint;
-								bool isNotInSingleSeg = digitalSeries.dijyb(digitalSolveResult.MinIndex, ref segmentIndex, ref pointIndex, out previousPoint, limits);
+								bool isNotInSingleSeg = digitalSeries.TryGetPoint(digitalSolveResult.MinIndex, ref segmentIndex, ref pointIndex, out previousPoint, limits);
 								if (isNotInSingleSeg)
 								{
 									digitalSolveResult.CoordTop = digitalSolveResult.CoordBottom = digitalSeries.natkq.faozf(previousPoint.m_Y + digitalSeries.m_dOffset);
@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (series is DigitalLineSeries)
 					{
-						digitalSolveResult = (series as DigitalLineSeries).dijyj(cursorCoordX, false);
+						digitalSolveResult = (series as DigitalLineSeries).SolveNearestCoordinate(cursorCoordX, false);
 					}
 					else
 					{
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		private void DrawSeriesCursorTrack(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<PointInt> trackPoints, ref bool nearestFound, ref double nearestX, double cursorX,
-			ref double nearestDistance, SeriesBaseXY series, ColorRD seriesColor, ref float coordX, ref LineSeriesCoordinateSolveResult solveResult, ref DigitalLineSeriesCoordinateSolveResult digitalSolveResult, bool useRenderer = true)
+			ref double nearestDistance, SeriesBaseXY series, ColorRD seriesColor, ref float coordX, ref LineSeriesCoordinateSolveResult solveResult, ref SeriesXY.DigitalLineSeriesCoordinateSolveResult digitalSolveResult, bool useRenderer = true)
 		{
 			bool isDigital = series is DigitalLineSeries;
 			if (isDigital && digitalSolveResult.SolveStatus != LineSeriesSolveStatus.OK)
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Charting
 					// sample at or before the cursor. The pixel comparison below then picks
 					// between it and the next sample.
 					long sampleIndex = (long)((cursor.m_dXValue - digitalSeries.m_dFirstSampleTimeStamp) * digitalSeries.m_dSamplingFrequency);
-					if (0 <= sampleIndex && sampleIndex < digitalSeries.thaxw)
+					if (0 <= sampleIndex && sampleIndex < digitalSeries.m_lBitCount)
 					{
 						float coordCurrent = (float)Math.Round(axisX.xqrng(sampleIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, minimum, maximum));
 						float coordNext = (float)Math.Round(axisX.xqrng((sampleIndex + 1) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, minimum, maximum));

@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting
 					if (ChartTools.IsNaN(cursorCoord) == true
 						&& cursor.m_axisX.IsBrokenScale(segmentIndex) == true)
 					{ 
-						var scaleBreak = cursor.m_axisX.xqroa(cursor.m_dXValue);
+						var scaleBreak = cursor.m_axisX.GetScaleBreakByAxisValue(cursor.m_dXValue);
 						if (scaleBreak != null)
 						{
 							if (Math.Abs(scaleBreak.m_dBegin - cursor.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - cursor.m_dXValue))
@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 							// above.
 							pointFound = true;
 
-							var digitalResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+							var digitalResult = new SeriesXY.DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 							this.DrawSeriesCursorTrack(axisX, rangeMin, rangeMax, cursor, trackPoints, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, lineSeries, lineSeries.m_lineStyle.natja, ref trackCoord, ref solveResult, ref digitalResult, true);
 						} // each ViewXY LineSeries
 
@@ -516,7 +516,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							// Markers bound to another axis, or rejected by xqrog, are skipped
 							// before any position work.
-							if (marker.m_axisX != axisX || ElvaRo.WinForms.Charting.Axes.AxisX.xqrog(axisX, 0, marker.m_dXValue, marker.m_bClipInsideXRange) == false)
+							if (marker.m_axisX != axisX || ElvaRo.WinForms.Charting.Axes.AxisX.IsValueInMainArea(axisX, 0, marker.m_dXValue, marker.m_bClipInsideXRange) == false)
 								continue;
 
 							markerX = axisX.xqrng(marker.m_dXValue, rangeMin, rangeMax);
@@ -684,11 +684,11 @@ namespace ElvaRo.WinForms.Charting
 						this.lmtcq++;
 						highlightColor = this.lmtby;
 					}
-					symbol.ifikk = symbol.ifikk.ivhfx(highlightColor, 50);
-					symbol.m_color2 = symbol.m_color2.ivhfx(highlightColor, 50);
-					symbol.m_color3 = symbol.m_color3.ivhfx(highlightColor, 50);
-					symbol.m_colorBorder = symbol.m_colorBorder.ivhfx(highlightColor, 50);
-					symbol.ifikz = symbol.ifikz.ivhfx(highlightColor, 50);
+					symbol.ifikk = symbol.ifikk.CalculateGradient(highlightColor, 50);
+					symbol.m_color2 = symbol.m_color2.CalculateGradient(highlightColor, 50);
+					symbol.m_color3 = symbol.m_color3.CalculateGradient(highlightColor, 50);
+					symbol.m_colorBorder = symbol.m_colorBorder.CalculateGradient(highlightColor, 50);
+					symbol.ifikz = symbol.ifikz.CalculateGradient(highlightColor, 50);
 
 					this.lmtlq.dyclr(symbol, symbolX, MathRoutines.RoundToInt(y));
 

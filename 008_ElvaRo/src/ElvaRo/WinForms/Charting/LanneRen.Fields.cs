@@ -17,6 +17,13 @@ namespace ElvaRo.WinForms.Charting
         internal AxisYList lmtlf = new AxisYList();
         internal List<float> lmtlg = new List<float>();
 
+        // Declared nowhere in any part; written from their uses: lmted is the lock that the licence messages (LanneRen.3) and the
+        // deployment/custom-data callbacks (LanneRenWinForms) take; lmtep/lmteq/lmter take the frame's stopwatch ticks (LanneRen.3).
+        internal readonly object lmted = new object();
+        internal long lmtep;
+        internal long lmteq;
+        internal long lmter;
+
         // Declared nowhere in any part; written from its callers (LanneRen.6 colour themes: `(ColorRD)SetColorAlpha(c.ToColor(), alpha)`):
         // the colour with its alpha replaced, as an ARGB value that ColorRD takes.
         internal static int SetColorAlpha(System.Drawing.Color color, int alpha)

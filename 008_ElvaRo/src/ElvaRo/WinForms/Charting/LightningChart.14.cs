@@ -30,7 +30,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// This call pairs with the one at the end of the method. Any new early return placed
 			// after this line would skip the closing call.
-			state.pwndr.xqroi(gtbbp.ljpln(85886));
+			state.pwndr.UpdateLabelFormat(gtbbp.ljpln(85886));
 			if (hardwareRendering)
 			{
 				// The cull mode is set only for the hardware renderer. The software path has no
@@ -1313,7 +1313,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 			}
 			// This closes the pairing started at the top of the method.
-			state.pwndr.xqroi(gtbbp.ljpln(85842));
+			state.pwndr.UpdateLabelFormat(gtbbp.ljpln(85842));
 		}
 	}
 }

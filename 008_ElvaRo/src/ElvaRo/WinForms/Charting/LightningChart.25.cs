@@ -741,7 +741,7 @@ namespace ElvaRo.WinForms.Charting
                 // has both axis references set, and is bound to this X axis.
                 if (((series.m_bVisible && (series.m_iAssignXAxisIndex >= 0)) && ((series.m_iAssignYAxisIndex >= 0) && (series.natkq != null))) && ((series.natkp != null) && (series.natkp == this.myjkj)))
                 {
-                    series.RefreshRenderingData(this.myjkk, this.myjkl, this.myjkm, this.myjkn);
+                    series.PrepareDrawData(this.myjkk, this.myjkl, this.myjkm, this.myjkn);
                 }
             }
         }

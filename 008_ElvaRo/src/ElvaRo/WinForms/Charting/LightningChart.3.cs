@@ -115,7 +115,7 @@ namespace ElvaRo.WinForms.Charting
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
 				DrawData.Dispose(scrollBar.rdoMesh);
-				scrollBar.rdoMesh = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
+				scrollBar.rdoMesh = m_rd.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
 					lockowidth + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth, 
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
 					lfBorderExtent  = (float)scrollBar.m_border.m_dWidth;
 				}
 				DrawData.Dispose(scrollBar.rdoMesh);
-				scrollBar.rdoMesh = m_rd.qodke(new ElvaRo.RenderingDefinitions.RectangleRD(
+				scrollBar.rdoMesh = m_rd.MakeBorderRectDrawData(new ElvaRo.RenderingDefinitions.RectangleRD(
 					iX - lfOffset,
 					iY - lfOffset, 
 					lockowidth + 2 * lfBorderExtent + (float)scrollBar.m_lineStyle.m_dWidth, 
@@ -439,7 +439,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					text = view.m_customMessages[0];
 				}
-				PointInt ltpti = ibilq(text, lmtgw.natjd);
+				PointInt ltpti = ibilq(text, lmtgw.m_renderFont);
 				float x = rect.Left;
 				float y = rect.Top;
 				if (lmtgw.m_offset != null)
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
 				// The box is padded by 6 px on each side. For example, 100x20 text gives a 112x32
 				// box, with the text drawn at x+6, y+6.
 				int num = 6;
-				m_rd.DrawRotatedRectBordered(new PointFloat(0f, 0f), new PointFloat(x, y), new SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), BoxSurfaceType.Flat, 0.0, PointColoringTarget.Off, 1f, ColorRD.DimGray, ColorRD.DimGray);
-				m_rd.DrawString(text, new PointFloat(x + num, y + num), lmtgw.natjd, ChartExtensions.ColorToRD(lmtgw.ForegroundColor), TextAlignment.Near, TextAlignment.Near);
+				m_rd.DrawRotatedRectBordered(new PointFloat(0f, 0f), new PointFloat(x, y), new SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), Direction.None, 0.0, BorderType.None, 1f, ColorRD.DimGray, ColorRD.DimGray);
+				m_rd.DrawString(text, new PointFloat(x + num, y + num), lmtgw.m_renderFont, ChartExtensions.ColorToRD(lmtgw.ForegroundColor), Alignment.Near, Alignment.Near);
 			}
 			finally
 			{
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
 			// one, it is stored, and Critical or higher always throws.
 			if (ChartMessage != null)
 			{
-				RaiseChartMessage(severity, type, gtazj.ekhtl<MessageType>(type), details, stackTrace, this, source, DateTime.Now, internalError);
+				RaiseChartMessage(severity, type, ElvaRo.WPF.BindableCharting.SharedExtensions.ToString<MessageType>(type), details, stackTrace, this, source, DateTime.Now, internalError);
 			}
 			else
 			{
@@ -502,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					MessageSeverity = severity,
 					MessageType = type,
-					Description = gtazj.ekhtl<MessageType>(type),
+					Description = ElvaRo.WPF.BindableCharting.SharedExtensions.ToString<MessageType>(type),
 					Details = details,
 					Chart = this,
 					Source = source,
@@ -519,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
 					item.m_chartMessageAdded = true;
 					// Only format arguments 0, 2, 4 and 6 are used: the type description, details,
 					// source and time.
-					item.m_customMessages.Add(string.Format("{0}" + Environment.NewLine + "{2}" + Environment.NewLine + "{4}" + Environment.NewLine + "{6}", gtazj.ekhtl<MessageType>(type), Environment.NewLine, details, Environment.NewLine, source, Environment.NewLine, DateTime.Now));
+					item.m_customMessages.Add(string.Format("{0}" + Environment.NewLine + "{2}" + Environment.NewLine + "{4}" + Environment.NewLine + "{6}", ElvaRo.WPF.BindableCharting.SharedExtensions.ToString<MessageType>(type), Environment.NewLine, details, Environment.NewLine, source, Environment.NewLine, DateTime.Now));
 					// The 10000 ms timer is created and started only when ChartTools.whyos returns
 					// false for it. Each tick then removes one message per view.
 					if (!ChartTools.IsTimerEnabled(m_SetChartMessageAsCustomMessageTimer))
@@ -536,7 +536,7 @@ namespace ElvaRo.WinForms.Charting
 			// stay as they are.
 			if (!lmtgw._SetChartMessageAsCustomMessage)
 			{
-				ibika(ref m_SetChartMessageAsCustomMessageTimer, new EventHandler(CustomMessageTimer_Tick), false);
+				DeleteTimer(ref m_SetChartMessageAsCustomMessageTimer, new EventHandler(CustomMessageTimer_Tick), false);
 				return;
 			}
 			int num = 0;
@@ -566,7 +566,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (num == 0)
 			{
-				ibika(ref m_SetChartMessageAsCustomMessageTimer, new EventHandler(CustomMessageTimer_Tick), false);
+				DeleteTimer(ref m_SetChartMessageAsCustomMessageTimer, new EventHandler(CustomMessageTimer_Tick), false);
 			}
 		}
 		private void RaiseChartMessage(MessageSeverity severity, MessageType type, string description, string details, string stackTrace, LightningChart chart, object source, DateTime timeStamp, Exception internalError = null)

@@ -199,7 +199,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_rd.EnableAntiAlias(false);
 
-            this.m_viewXY.nihrd(lmtct);
+            this.m_viewXY.FitLegendBoxToTop(lmtct);
             int drawIndex = ibihg();
             for (int index = 0; index < this.m_viewXY.m_listLegendBoxes.Count; index++)
             {

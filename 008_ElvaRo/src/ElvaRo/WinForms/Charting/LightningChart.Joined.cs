@@ -4697,6 +4697,17 @@ namespace ElvaRo.WinForms.Charting
             return rectClip;
         }
 
+        // from 016 LightningChart.6.cs (MeasureTextInternal), under the name LightningChart.3's RenderCustomMessage calls (ibilq)
+        internal PointInt ibilq(string text, ElvaRo.RenderingDefinitions.SharedFont font)
+        {
+            if (lmtgt == null)
+                return new PointInt(0, 0);
+            ElvaRo.RenderingDefinitions.RectangleRD rRes = lmtgt(text, font);
+            // This path uses the measure delegate directly, without the device or readiness checks
+            // and without DPI scaling.
+            return new PointInt((int)rRes.Width, (int)rRes.Height);
+        }
+
         // from 016 LightningChart.6.cs (IsDesignMode)
         internal bool IsDesignMode()
         {

@@ -1149,9 +1149,9 @@ namespace ElvaRo.WinForms.Charting
 			if (m_chartType == ActiveView.ViewXY)
 				m_viewXY.CheckMouseConditionsBeforeMotion(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.View3D)
-				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
+				m_view3D.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 			else if (m_chartType == ActiveView.ViewPie3D)
-				m_viewPie3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
+				m_viewPie3D.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
 
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 				horizontalScrollBar.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Down);
@@ -1222,9 +1222,9 @@ namespace ElvaRo.WinForms.Charting
 			if (m_chartType == ActiveView.ViewXY)
 				m_viewXY.CheckMouseConditionsBeforeMotion(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.View3D)
-				m_view3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
+				m_view3D.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 			else if (m_chartType == ActiveView.ViewPie3D)
-				m_viewPie3D.ysdbd(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
+				m_viewPie3D.KeyStateChanged(key, modifiers, ElvaRo.Common.InternalEnums.KeyEventType.Up);
 
 			if (m_listHorizontalScrollBars != null)
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
@@ -1333,7 +1333,7 @@ namespace ElvaRo.WinForms.Charting
 
 			//Cancel the tracking of UIE events
 			if (lmtbt != null)
-				lmtbt.ysdbk();
+				lmtbt.StopUserInteraction();
 
 			//Update the control
 			ibihh();
@@ -1379,7 +1379,7 @@ namespace ElvaRo.WinForms.Charting
 				else
 				{
 					ibijs();
-					global::gtazn.clrfj(global::gtbbp.ljpln(47630)/* "mouse mode changed from Smooth to Discrete, KeyboardCommands.MouseDragZoomToolPosition set to MinValue, 0 pixels" */);
+					Diag.DbgOut.Log(global::gtbbp.ljpln(47630)/* "mouse mode changed from Smooth to Discrete, KeyboardCommands.MouseDragZoomToolPosition set to MinValue, 0 pixels" */);
 				}
 			}
 		}

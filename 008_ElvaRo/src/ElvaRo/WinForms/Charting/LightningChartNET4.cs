@@ -494,7 +494,7 @@ namespace ElvaRo.WinForms.Charting {
             // draws it later, so no shadows or fill are drawn in this call.
             if (autoPlace && !m_title.m_bDraggedByUser) {
                 if (bDraw) {
-                    this.m_viewXY.m_autoLabelLocator.wuetl(new gtazy(titleText));
+                    this.m_viewXY.m_autoLabelLocator.AddSeriesTitle(new SeriesTitleLocation(titleText));
                 }
             } else {
                 if (bDraw) {

@@ -68,6 +68,10 @@ namespace ElvaRo.WinForms.Charting.Annotations
         {
             Initialize();
         }
+        // declared nowhere (018 neither) and created by no part, so it stays null and Initialize enables no nib;
+        // 016's AnnotationRound has no such step.
+        internal bool[] m_abResizeNibsEnabled;
+
         private void Initialize()
         {
             // Enables resize nib 0 by default; the array is null-checked because it is created by

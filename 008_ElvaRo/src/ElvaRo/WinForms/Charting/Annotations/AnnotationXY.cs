@@ -1602,9 +1602,7 @@ namespace ElvaRo.WinForms.Charting.Annotations
             if (ag.m_sizing == sz)
                 return;
             ag.m_sizing = sz;
-            // The rotation settings are coerced again because they depend on the sizing mode.
-            ag.CoerceValue(RotateAngleProperty);
-            ag.CoerceValue(AllowRotateProperty);
+            // (The WPF copies coerce the rotation dependency properties here; the WinForms annotation declares none.)
             ag.amxoy(0, null);
         }
 

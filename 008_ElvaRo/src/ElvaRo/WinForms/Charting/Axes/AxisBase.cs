@@ -505,12 +505,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (oldValue != null)
             {
                 oldValue.Owner.Target = null;
-                oldValue.UnsubscribeFromCollectionChanged();
+                oldValue.UnHookCollectionChangedHandler();
             }
             if (newValue != null)
             {
                 newValue.Owner.Target = axis;
-                newValue.SubscribeToCollectionChanged();
+                newValue.HookCollectionChangedHandler();
                 // Each tick gets this axis as owner so its changes reach ChildPropertyChanged.
                 foreach (CustomAxisTick i in newValue)
                 {
@@ -1837,7 +1837,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (axis is AxisY)
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).CalculateMaxLabelHeight(true);
+                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).CalculateAxisGap(true).Item2; // 016 AxisY.CalculateMaxLabelHeight = first-commit CalculateAxisGap (same cache test and fallback); Item2 = the label height
                 }
                 else
                 {

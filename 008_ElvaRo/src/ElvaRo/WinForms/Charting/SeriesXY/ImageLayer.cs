@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 if (m_listLayerInfo[iRenderingLayer].m_state == ImageLayerDataManager.ImageLayerState.Converting ||
                     m_listLayerInfo[iRenderingLayer].m_state == ImageLayerDataManager.ImageLayerState.ImagesAdded)
                 {
-                    m_bRefreshDraw = false;
+                    m_bFireUserInteractiveEvent = false;
                     ImageLayerDataManager ili = m_listLayerInfo[iRenderingLayer];
                     List<LayerImageData> litd = ili.m_images;
                     int iCountLeft = litd.Count;
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             base.Construct();
             m_bVisible = true;
             m_renderingOrder = ImageLayerRenderingOrder.AfterAxisGrid;
-            m_bRefreshDraw = true;
+            m_bFireUserInteractiveEvent = true;
             m_listLayerInfo = new List<ImageLayerDataManager>();
         }
 

@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int m_iRegressionOldestPoint;
         internal int m_iVisibleRangeStartIndex;
         internal int m_iVisibleRangeStartIndexSecond;
-        internal ElvaRo.WinForms.Charting.PointFloat m_pendingFirstPoint;
+        internal ElvaRo.RenderingDefinitions.PointFloat m_pendingFirstPoint; // engine point: GetRenderData's points go to the engine
         /// <summary>Lock under which the points array and its used count are swapped; declared in no copy.</summary>
         [NonSerialized]
         internal object m_lockAxisTransformValues = new object();
@@ -1085,7 +1085,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     m_stat.PointCount = m_iPointsArrayUsedSize;
                     // The drop length is passed as a negative offset, so the cached draw data is
                     // shifted to match the new array positions.
-                    DropFromDrawData(-iDropLen);
+                    OffsetDataPointIndices(-iDropLen);
                     if (m_iPointsArrayUsedSize > 0)
                     {
                         m_stat.XMin = m_points[0].X;
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     m_pointsWithErrors = aPoints;
                     m_iPointsArrayUsedSize -= iDropLen;
                     m_stat.PointCount = m_iPointsArrayUsedSize;
-                    DropFromDrawData(-iDropLen);
+                    OffsetDataPointIndices(-iDropLen);
                     if (m_iPointsArrayUsedSize > 0)
                     {
                         m_stat.XMin = m_pointsWithErrors[0].X;
@@ -1197,11 +1197,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 if (bReversed)
                 {
-                    m_Chart.m_rd.TrimGeometryReversed(geometries[i], fCoord);
+                    m_Chart.m_rd.DeleteRenderingDataAfterX(geometries[i], fCoord);
                 }
                 else
                 {
-                    m_Chart.m_rd.TrimGeometry(geometries[i], fCoord);
+                    m_Chart.m_rd.DeleteRenderingDataBeforeX(geometries[i], fCoord);
                 }
             }
         }
@@ -2235,7 +2235,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// </summary>
         private static unsafe bool UpdatePixelColumnStatus(int iFirstIndex, int iCapacity, float fPixelX, double dPixelY,
             double dValue, ref double dMin, ref double dMax, int iIndex, ref int iStatusIndex,
-            ref PixelColumnStatus* pStatus, PixelColumnStatus* pStatuses)
+            ref PixelColumn* pStatus, PixelColumn* pStatuses)
         {
             // The first point always opens a new status entry. After that, a new entry opens only
             // when the pixel X changes, so each entry covers a single column.
@@ -2246,11 +2246,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return false;
                 }
                 pStatus = &pStatuses[iStatusIndex];
-                pStatus->m_iOrgPixelVal = fPixelX;
-                pStatus->m_dActualMaxPixelVal = (float)dPixelY;
-                pStatus->m_iDataSetIndex = iIndex;
+                pStatus->X = fPixelX;
+                pStatus->YFirst = (float)dPixelY;
+                pStatus->FirstDataIndex = iIndex;
             }
-            else if (fPixelX != pStatus->m_iOrgPixelVal)
+            else if (fPixelX != pStatus->X)
             {
                 iStatusIndex++;
                 if (iStatusIndex >= iCapacity)
@@ -2258,19 +2258,19 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     return false;
                 }
                 pStatus = &pStatuses[iStatusIndex];
-                pStatus->m_iOrgPixelVal = fPixelX;
-                pStatus->m_dActualMaxPixelVal = (float)dPixelY;
-                pStatus->m_iDataSetIndex = iIndex;
+                pStatus->X = fPixelX;
+                pStatus->YFirst = (float)dPixelY;
+                pStatus->FirstDataIndex = iIndex;
             }
-            pStatus->m_iCount++;
-            pStatus->m_dActualMinPixelVal = (float)dPixelY;
-            if (dPixelY < pStatus->m_dMinPixelVal)
+            pStatus->PointCount++;
+            pStatus->YLast = (float)dPixelY;
+            if (dPixelY < pStatus->YTop)
             {
-                pStatus->m_dMinPixelVal = (float)dPixelY;
+                pStatus->YTop = (float)dPixelY;
             }
-            if (dPixelY > pStatus->m_dMaxPixelVal)
+            if (dPixelY > pStatus->YBottom)
             {
-                pStatus->m_dMaxPixelVal = (float)dPixelY;
+                pStatus->YBottom = (float)dPixelY;
             }
             if (dValue < dMin)
             {
@@ -2347,7 +2347,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 endView = m_axisX.m_activeSegment.oqoip;
             }
             int iStartIndex = -1;
-            PointFloat[] aPtFu = null;
+            RenderingDefinitions.PointFloat[] aPtFu = null;
             bool bColored = m_eColoringSource != PointColoringTarget.Off;
             lock (m_lockAxisTransformValues)
             {
@@ -2437,14 +2437,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     iArrayLen += m_axisX.m_listScaleBreaks.Count * 2;
                 }
-                aPtFu = new PointFloat[iArrayLen];
+                aPtFu = new RenderingDefinitions.PointFloat[iArrayLen];
                 pointColors = new int[iArrayLen];
-                List<PixelColumnStatus> aStatuses = new List<PixelColumnStatus>();
+                List<PixelColumn> aStatuses = new List<PixelColumn>();
                 int iCount = 0;
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
                 // The visible Y range is seeded through this helper before any points are scanned.
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateStatisticsFromReader(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
                 double dY = 0;
                 double dX = 0;
                 int iVisibleCount = 0;
@@ -2659,35 +2659,35 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (!m_bLineVisible)
                     {
                         int iLastStatus = aStatuses.Count - 1;
-                        if (iLastStatus < 0 || aPtFu[iCount].X != aStatuses[iLastStatus].m_iOrgPixelVal)
+                        if (iLastStatus < 0 || aPtFu[iCount].X != aStatuses[iLastStatus].X)
                         {
-                            PixelColumnStatus newStatus = new PixelColumnStatus()
+                            PixelColumn newStatus = new PixelColumn()
                             {
-                                m_dActualMaxPixelVal = aPtFu[iCount].Y,
-                                m_dActualMinPixelVal = aPtFu[iCount].Y,
-                                m_dMinPixelVal = aPtFu[iCount].Y,
-                                m_dMaxPixelVal = aPtFu[iCount].Y,
-                                m_iOrgPixelVal = aPtFu[iCount].X,
-                                m_iCount = 1,
-                                m_iDataSetIndex = i,
+                                YFirst = aPtFu[iCount].Y,
+                                YLast = aPtFu[iCount].Y,
+                                YTop = aPtFu[iCount].Y,
+                                YBottom = aPtFu[iCount].Y,
+                                X = aPtFu[iCount].X,
+                                PointCount = 1,
+                                FirstDataIndex = i,
                             };
                             aStatuses.Add(newStatus);
                         }
                         else
                         {
-                            // PixelColumnStatus is copied out of the list, changed, and written
+                            // PixelColumn is copied out of the list, changed, and written
                             // back. A change made only to the copy would otherwise be lost.
-                            PixelColumnStatus lastStatus = aStatuses[iLastStatus];
-                            lastStatus.m_dActualMinPixelVal = aPtFu[iCount].Y;
-                            if (aPtFu[iCount].Y < lastStatus.m_dMinPixelVal)
+                            PixelColumn lastStatus = aStatuses[iLastStatus];
+                            lastStatus.YLast = aPtFu[iCount].Y;
+                            if (aPtFu[iCount].Y < lastStatus.YTop)
                             {
-                                lastStatus.m_dMinPixelVal = aPtFu[iCount].Y;
+                                lastStatus.YTop = aPtFu[iCount].Y;
                             }
-                            if (lastStatus.m_dMaxPixelVal < aPtFu[iCount].Y)
+                            if (lastStatus.YBottom < aPtFu[iCount].Y)
                             {
-                                lastStatus.m_dMaxPixelVal = aPtFu[iCount].Y;
+                                lastStatus.YBottom = aPtFu[iCount].Y;
                             }
-                            lastStatus.m_iCount++;
+                            lastStatus.PointCount++;
                             aStatuses[iLastStatus] = lastStatus;
                         }
                     }
@@ -2716,22 +2716,22 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 System.Array.Resize(ref aPtFu, iCount);
                 if (!m_bLineVisible)
                 {
-                    PixelColumnStatus[] aStatusArray = aStatuses.ToArray();
+                    PixelColumn[] aStatusArray = aStatuses.ToArray();
                     // The status set is shared with the cursor resolver, so it is added under that
                     // resolver's lock.
                     lock (m_lockCursorResolverData)
                     {
-                        PixelColumnStatusSet<PixelColumnStatus> statusSet = new PixelColumnStatusSet<PixelColumnStatus>();
-                        statusSet.m_aStatuses = aStatusArray;
-                        statusSet.m_fMinX = (float)dChartXPos_Min;
-                        statusSet.m_fMaxX = (float)dChartXPos_Max;
+                        ColumnGroup<PixelColumn> statusSet = new ColumnGroup<PixelColumn>();
+                        statusSet.Items = aStatusArray;
+                        statusSet.Left = (float)dChartXPos_Min;
+                        statusSet.Right = (float)dChartXPos_Max;
                         if (callId == 1)
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValueSecondIndex.Add(statusSet);
+                            m_listSweepColumnGroups.Add(statusSet);
                         }
                         else
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValue.Add(statusSet);
+                            m_listColumnGroups.Add(statusSet);
                         }
                     }
                 }
@@ -2841,7 +2841,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 aResult = new SeriesErrorPoint[m_iPointsArrayUsedSize - iStartIndex + 1];
                 double dVisibleYMin = double.MaxValue;
                 double dVisibleYMax = double.MinValue;
-                UpdateMinAndMaxWhenYIsVeryNearZero(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
+                UpdateStatisticsFromReader(this, ref dVisibleYMin, ref dVisibleYMax, m_iPointsArrayUsedSize - 1);
                 float fXCoord = 0f;
                 int iCount = 0;
                 int iVisibleCount = 0;

@@ -3035,6 +3035,54 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         #endregion
 
+        // CheckXAxisRenderingRequirements: first commit, moved back from SeriesBaseXY.Uncalled.cs (FreeformPointLineSeries calls it; = 015 CoordOfPointIsInRange).
+        /// <summary>
+        /// Checks is the render call ok to be started.
+        /// </summary>
+        /// <param name="x">X pixel coordinate.</param>
+        /// <param name="dataCount">Amount of data points.</param>
+        /// <param name="advise">Warnings to the user about bad values.</param>
+        /// <returns>False if rendering has not met the correct conditions.</returns>
+        internal bool CheckXAxisRenderingRequirements(float x, int dataCount, DataBreakingOptions advise, bool Disregarding_requirements = false)
+        {
+            if (chart == null)
+            {
+                return false;
+            }
+
+            if (Disregarding_requirements == false && ChartTools.IsNaN(x))
+            {
+                chart.ReportChartMessage(MessageSeverity.Warning, MessageType.RequirementsNotMet, this, "", "", false, null);
+                return false;
+            }
+
+            if (xAxis == null || yAxis == null)
+            {
+                chart.ReportChartMessage(MessageSeverity.Warning, MessageType.NullReference, this, "Not assigned axis x or y or both.", "", false, null);
+                return false;
+            }
+
+            if (dataCount < 1)
+            {
+                chart.ReportChartMessage(MessageSeverity.Information, MessageType.RequirementsNotMet, this, "", "", false, null);
+                return false;
+            }
+
+            // On a scale break, rendering stops unless the series draws continuously over breaks.
+            if (Disregarding_requirements == false && xAxis.HasScales())
+            {
+                xAxis.CoordToValuePx(MathRoutines.RoundToInt(x), out double memory1, false); // 015 CoordToValueWithBreaks' body (011 AxisX has no 1-arg form)
+
+                // Checks results.
+                if (xAxis.GetScaleBreakByAxisValue(memory1) != null && m_bContinuousOverScaleBreak == false)
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
         #region Structures
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal void MeasureAnnotation(bool force = false)
         {
-            SharedFont txtstyle = m_textStyle.m_font;
+            SharedFont txtstyle = m_textStyle.m_fontIndexer;
             if (m_owner == null || (force && m_chart.m_rdGDI == null) || (!force && m_chart.m_rd == null))
                 return;
             int iRowBackup = m_iRowCount;

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal global::ElvaRo.RenderingEngine.DrawData mtypq;
         
         [NonSerialized]
-        internal jjkuu m_barRenderingData;
+        internal XYBarRenderingData m_barRenderingData;
         
         [NonSerialized]
         private List<RectangleRD> m_listHitRects = new List<ElvaRo.RenderingDefinitions.RectangleRD>();
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             base.Construct();
 
-            m_barRenderingData = new jjkuu(this);
+            m_barRenderingData = new XYBarRenderingData(this);
 
             m_colorBorderUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(mtwny);
             SetCurrentValue(BarSeries.BorderColorProperty, m_colorBorderUI);
@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_barRenderingData = new jjkuu(this);
+            m_barRenderingData = new XYBarRenderingData(this);
             m_listHitRects = new List<RectangleRD>();
 
             m_bValuesCreatedByDesignerRandomizer = false;
@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (null != m_title)
                 m_title.FreeDrawData();
             if (null != m_barRenderingData)
-                m_barRenderingData.mtsre();
+                m_barRenderingData.Clear();
             if (null != m_listHitRects)
                 m_listHitRects.Clear();
             
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// </summary>
         internal void mtzpn(RectangleRD clipRect)
         {
-            if (null == m_barRenderingData || null == m_barRenderingData.mtwys)
+            if (null == m_barRenderingData || null == m_barRenderingData.m_rectangles)
                 return;
 
-            foreach (RectangleRD rr in m_barRenderingData.mtwys)
+            foreach (RectangleRD rr in m_barRenderingData.m_rectangles)
             {
                 if (0 < clipRect.Width)
                     rr.GetVisibleXSegment(clipRect);
@@ -527,18 +527,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (useDIP)
                 UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             
-            // mtwyv maps a rectangle index to the index of its value in the series, so the
+            // m_dataIndexs maps a rectangle index to the index of its value in the series, so the
             // returned valueIndex is a data index and not a rectangle index. The first rectangle
             // that contains the point wins.
             int i = 0;
             if (null != m_barRenderingData)
-                for (int j = 0; j < m_barRenderingData.mtwys.Count; ++j)
+                for (int j = 0; j < m_barRenderingData.m_rectangles.Count; ++j)
                 {
-                    RectangleRD rr = m_barRenderingData.mtwys[j];
+                    RectangleRD rr = m_barRenderingData.m_rectangles[j];
 
                     if (x >= rr.X && x <= rr.Right && y >= rr.Y && y <= rr.Bottom)
                     {
-                        valueIndex = m_barRenderingData.mtwyv[j];
+                        valueIndex = m_barRenderingData.m_dataIndexs[j];
                         return true;
                     }
                     ++i;
@@ -554,9 +554,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Coordinates are truncated to int. The method returns null when mtzpf does not exist.
             if (null != m_barRenderingData)
             {
-                RectangleXY[] temp = new RectangleXY[m_barRenderingData.mtwys.Count];
+                RectangleXY[] temp = new RectangleXY[m_barRenderingData.m_rectangles.Count];
                 for (int i = 0; i < temp.Length; ++i)
-                    temp[i] = new RectangleXY((int)m_barRenderingData.mtwys[i].X, (int)m_barRenderingData.mtwys[i].Y, (int)m_barRenderingData.mtwys[i].Width, (int)m_barRenderingData.mtwys[i].Height);
+                    temp[i] = new RectangleXY((int)m_barRenderingData.m_rectangles[i].X, (int)m_barRenderingData.m_rectangles[i].Y, (int)m_barRenderingData.m_rectangles[i].Width, (int)m_barRenderingData.m_rectangles[i].Height);
                 
                 return temp;
             }
@@ -1079,9 +1079,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int yBarRectIdx = -1;
             // Only bars whose cross-axis span contains the cursor are considered. Among those, the
             // bar end nearest to the cursor in pixels wins, comparing squared distances.
-            for (int i = 0; i < m_barRenderingData.mtwys.Count; ++i)
+            for (int i = 0; i < m_barRenderingData.m_rectangles.Count; ++i)
             {
-                RectangleRD barRect = m_barRenderingData.mtwys[i];
+                RectangleRD barRect = m_barRenderingData.m_rectangles[i];
 
                 if (barsAreHorizontal)
                 {

@@ -994,9 +994,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if (yAxisIndex == 0)
                 {
-                    // A buffer flagged by mttro is dropped and not reused, so a new one is created
+                    // A disposed buffer (DrawData.Disposed) is dropped and not reused, so a new one is created
                     // by mudwc.
-                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
+                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.Disposed)
                     {
                         m_bufContextStrokeHighlightOff = null;
                     }
@@ -1018,7 +1018,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
+                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.Disposed)
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }
@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.IsDisposed)
+                    if (m_bufContextStrokeHighlightOff != null && m_bufContextStrokeHighlightOff.Disposed)
                     {
                         m_bufContextStrokeHighlightOff = null;
                     }
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 else
                 {
-                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.IsDisposed)
+                    if (m_bufContextStrokeHighlightOn != null && m_bufContextStrokeHighlightOn.Disposed)
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }

@@ -810,8 +810,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			// survive if the legend doesn't claim the pointer again.
 			if (m_legendBox3DPie != null)
 			{
-				m_legendBox3DPie.m_nearestItemLegend = null;
-				m_legendBox3DPie.m_pointerOverLegendBoxItem = null;
+				m_legendBox3DPie.nvjhw = null; // 016 m_seriesVisibleStateChanged (ViewBase clears the same pair)
+				m_legendBox3DPie.nvjhx = null; // 016 m_seriesTitleMouseStateChanged
 			}
 			#endregion
 

@@ -268,7 +268,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 		{ // This removes the current margins plus paddings.
 			if( m_bAutoAdjustMargins != value )
 			{
-				m_Chart.LicenseOk( false );
+				m_Chart.FreeAllDrawData( false );
 				if( value )
 				{
 					m_Chart.m_viewXY.m_iPaddingLeft = m_Chart.m_viewXY.m_Padding.Left; // Less paddings.

@@ -842,6 +842,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             natrb = anabg();
             this.natqo = true;
         }
+        protected virtual void HandlePaddingChange()
+        {
+            CalculateGraphRectangleCornerCoordinates(false);
+            InitDataRangesAndZoomRanges();
+            CalcMarginEffects();
+        }
 
         /// <summary>
         /// Zooms in by factor.
@@ -849,7 +855,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         [Description("Zooms in by factor.")]
         public void ZoomByFactor(PointInt zoomCenterCoord, double zoomFactor, bool zoomX, bool zoomY, bool UseDIP = true)
         {
-            if (LicenseResControl.CheckLicense(m_Chart, false)) m_Chart.GetSoftwareLicense();
+            // 016/018 ZoomByFactor begin the update here when the chart is valid, and end it after the zoom (below).
+            if (ChartExtensions.IsValid(m_Chart, false)) m_Chart.ibigs();
             // Converts DIP to device pixels. With a scale of 1.5, (100, 40) becomes (150, 60), and
             // fractions are truncated.
             if (UseDIP)
@@ -860,7 +867,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             Zoom(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
             // After the zoom the view is in the zoomed state (016 ViewXY.8 ZoomByFactor: ZoomPanState2D.Zoomed) and the chart is rendered.
             anabi = View2D.trkou.anabm;
-            Render2();
+            m_Chart.ibigt(true);
         }
 
     }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using RD_DX=ElvaRo.RenderingDefinitions;
 using System.Collections;
 using ElvaRo.RenderingDefinitions;
+using FreeDrawDataReason = ElvaRo.Common.InternalEnums.FreeDrawDataReason; // 017 jjkru (its members by declaration order: mttnp None, mttnq EngineChanged, mttnt PropertyChanged, mttnw Resize)
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 {
@@ -299,7 +300,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			base.Dispose(disposing);
 		}
 
-		internal void mtuov(jjkru freeMode)
+		internal void mtuov(FreeDrawDataReason freeMode)
 		{
 			this.m_freeDrawDataReason=freeMode;
 			this.FreeDrawData();
@@ -314,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			this.FreeMarkersDrawData(false);
 			this.FreeZoomDrawData();
-			this.mtybf(this.mtxnh);
+			this.mtybf(this.m_freeDrawDataReason);
 			if (this.m_legendBox!=null)
 			{
 				this.m_legendBox.FreeDrawData();
@@ -344,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// The freeMode value is passed to each annotation unchanged. When called without an
 		/// argument, it uses the mttnt mode.
 		/// </summary>
-		internal void mtybf(jjkru freeMode=jjkru.mttnt)
+		internal void mtybf(FreeDrawDataReason freeMode=FreeDrawDataReason.PropertyChanged)
 		{
 			MultiList<ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound> annotations=this.GetAnnotations(false);
 			if (annotations != null)
@@ -919,7 +920,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							continue;
 						}
-						annotationRound.FreeDrawData(jjkru.mtrbe);
+						annotationRound.FreeDrawData(FreeDrawDataReason.None);
 					}
 					foreach (SeriesBaseRound series in this.GetAllSeries())
 					{
@@ -942,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				}
 				else
 				{
-					annotationRou.FreeDrawData(jjkru.mtrbe);
+					annotationRou.FreeDrawData(FreeDrawDataReason.None);
 				}
 			}
 			// Flag 1024 covers everything flag 1 does, and also frees the annotations and the
@@ -951,7 +952,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				this.FreeAllLegendBoxIconData();
 				this.FreeAllSeriesDrawData(false);
-				this.mtybf(jjkru.mttnt);
+				this.mtybf(FreeDrawDataReason.PropertyChanged);
 				this.FreeAxesDrawData();
 			}
 			else if ((flags & 1) == 1)
@@ -986,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// </summary>
 		protected virtual void HandleViewChanged()
 		{
-			this.mtybf(jjkru.mttnt);
+			this.mtybf(FreeDrawDataReason.PropertyChanged);
 			this.FreeMarkersDrawData(false);
 			if (this.m_pucZoomCenter!=null)
 			{
@@ -1513,7 +1514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								continue;
 							}
 							other.mtwlz=false;
-							other.FreeDrawData(jjkru.mtrbe);
+							other.FreeDrawData(FreeDrawDataReason.None);
 							deselected=true;
 						}
 						if (deselected)
