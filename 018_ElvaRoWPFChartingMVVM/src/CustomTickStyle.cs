@@ -26,5 +26,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         [Description("Grid line only.")]
         Grid,
+        // Declared nowhere; AxisY reads it beside Tick (016 CustomTickStyle declares Both = TickAndGrid the same way).
+        [Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
+        Both = TickAndGrid,
     }
 }

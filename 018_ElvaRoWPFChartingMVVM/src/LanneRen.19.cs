@@ -172,13 +172,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The max label overwrites the incoming ref values instead of comparing with them.
                 // Later labels only raise them.
                 maxTextLength = text.Length;
-                maxTextHeight = (int)System.Math.Ceiling((double)tasrb.amzsk(amxcp(text, font), axis.m_dLabelsAngle, direction));
+                maxTextHeight = (int)System.Math.Ceiling((double)RenderUtility3D.RectMaxExtent(amxcp(text, font), axis.m_dLabelsAngle, direction));
             }
 
             text = axis.FormatAxisValue(min, format, customFormat, true);
             if (!string.IsNullOrEmpty(text))
             {
-                int _height = (int)(System.Math.Ceiling((double)tasrb.amzsk(amxcp(text, font), axis.m_dLabelsAngle, direction)));
+                int _height = (int)(System.Math.Ceiling((double)RenderUtility3D.RectMaxExtent(amxcp(text, font), axis.m_dLabelsAngle, direction)));
                 int maxh = System.Math.Max(maxTextHeight, (int)(_height));
                 if (maxTextHeight < maxh)
                 {
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         maxTextLength = text.Length;
                     }
-                    int _height = (int)(System.Math.Ceiling((double)tasrb.amzsk(measureText.Invoke(text, font), axis.m_dLabelsAngle, direction)));
+                    int _height = (int)(System.Math.Ceiling((double)RenderUtility3D.RectMaxExtent(measureText.Invoke(text, font), axis.m_dLabelsAngle, direction)));
                     if (maxTextHeight < _height)
                     {
                         maxTextHeight = _height;

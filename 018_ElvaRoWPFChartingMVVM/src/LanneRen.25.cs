@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> liSoVi;
 
 
-			dcneh chartObjectHelper = null;
+			CoordinateSolveHandler chartObjectHelper = null;
 			bool bIsChartObjectBasedSeriesIsAffectedByScrollbar = false;
 			// Only these series families supply markers; any other series gets an empty list.
 			// StockSeries always leaves the scrollbar flag false.
@@ -282,11 +282,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
 				{
-					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).SolveYCoordAtXCoord);
+					chartObjectHelper = new CoordinateSolveHandler((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).SolveYCoordAtXCoord);
 				}
 				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
 				{
-					chartObjectHelper = new dcneh((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
+					chartObjectHelper = new CoordinateSolveHandler((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
 				}
 				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
 			}
@@ -306,11 +306,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.SampleDataBlockSeries ||
 					ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteLineSeries)
 				{
-					chartObjectHelper = new dcneh(ls.inhwc);
+					chartObjectHelper = new CoordinateSolveHandler(ls.inhwc);
 				}
 				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteFreeformLineSeries)
 				{
-					chartObjectHelper = new dcneh(ls.inhwc);
+					chartObjectHelper = new CoordinateSolveHandler(ls.inhwc);
 				}
 				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.m_bPointsAddedSinceCursorResolverFullUpdate;
 			}
@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					liSoVi = new List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
 				}
-				chartObjectHelper = new dcneh(ls.SolveYCoordAtXCoord);
+				chartObjectHelper = new CoordinateSolveHandler(ls.SolveYCoordAtXCoord);
 			}
 			else
 			{

@@ -768,7 +768,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> unclippedMarkers = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> clippedMarkers = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> markers = new System.Collections.Generic.List<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>();
-            LightningChart.dcneh resolver = null;
+            LightningChart.CoordinateSolveHandler resolver = null;
             bool seriesOption = false;
             ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase pointLineSeries;
             System.Collections.Generic.IList<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker> markerList;
@@ -786,11 +786,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // series. Other point-line series pass null to the marker.
                 if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
                 {
-                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).SolveYCoordAtXCoord);
+                    resolver = new LightningChart.CoordinateSolveHandler(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).SolveYCoordAtXCoord);
                 }
                 else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
                 {
-                    resolver = new LightningChart.dcneh(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)).SolveYCoordAtXCoord);
+                    resolver = new LightningChart.CoordinateSolveHandler(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)).SolveYCoordAtXCoord);
                 }
                 seriesOption = pointLineSeries.ancdh;
             }
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     markerList = blockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
                 }
-                resolver = new LightningChart.dcneh(blockSeries.ancdo);
+                resolver = new LightningChart.CoordinateSolveHandler(blockSeries.ancdo);
                 seriesOption = blockSeries.m_bPointsAddedSinceCursorResolverFullUpdate;
             }
             else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     markerList = stockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
                 }
-                resolver = new LightningChart.dcneh(stockSeries.SolveYCoordAtXCoord);
+                resolver = new LightningChart.CoordinateSolveHandler(stockSeries.SolveYCoordAtXCoord);
             }
             if (markers.Count > 0)
             {

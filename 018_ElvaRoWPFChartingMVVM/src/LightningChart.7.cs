@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     legendBoxSurfaceScale = m_legendBox3D.m_legendBoxSurfaceScale;
                 }
                 palette = s3D.m_palette;
-                useDefaultText = global::tasrh.amzyx(palette);
+                useDefaultText = LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(palette);
             }
 
 
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Rect_textWidth goes to amzyv by ref before the height pass below reads its
                     // Width.
-                    global::tasrh.amzyv(m_legendBox3D, legendBoxSurfaceScale, IsFlatShadingEnabled, sidesMargin, Delegate_GetRectOfString, ref max_TextX, series, palette, title, ref Rect_textWidth);
+                    LegendBoxLayoutUtils.UpdateIntensityItemWidth(m_legendBox3D, legendBoxSurfaceScale, IsFlatShadingEnabled, sidesMargin, Delegate_GetRectOfString, ref max_TextX, series, palette, title, ref Rect_textWidth);
                 }
                 else
                 {
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (legendBoxSurfaceScale != null)
                 {
-                    global::tasrh.amzyv(m_legendBox3D, legendBoxSurfaceScale, IsFlatShadingEnabled, sidesMargin, Delegate_GetRectOfString, ref max_TextX, series, palette, title, ref Rect_textWidth);
+                    LegendBoxLayoutUtils.UpdateIntensityItemWidth(m_legendBox3D, legendBoxSurfaceScale, IsFlatShadingEnabled, sidesMargin, Delegate_GetRectOfString, ref max_TextX, series, palette, title, ref Rect_textWidth);
                 }
                 else
                 {
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     string text;
                     #region Calculate min and max value text and size
 
-                    text = global::tasrh.amzyy(series, ValueRangePalette, -1);
+                    text = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, ValueRangePalette, -1);
 
                     RectangleRD rect_minWidth = Delegate_GetRectOfString(text, Font);
 
@@ -651,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (0 < iStepCount)
                     {
-                        text = global::tasrh.amzyy(series, ValueRangePalette, iStepCount - 1);
+                        text = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, ValueRangePalette, iStepCount - 1);
                         rect_minWidth = Delegate_GetRectOfString(text, Font);
                         if (max_valuePartX < rect_minWidth.Width)
                         {
@@ -664,7 +664,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         for (int i = 0; i < iStepCount; ++i)
                         {
-                            text = global::tasrh.amzyy(series, ValueRangePalette, i);
+                            text = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, ValueRangePalette, i);
                             rect_minWidth = Delegate_GetRectOfString(text, Font);
 
                             if (max_stepValueWidth < rect_minWidth.Width)

@@ -32,7 +32,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
   {
     if (barSeries.Count < 1)
       return;
-    List<global::tasqa>? list = null;
+    List<Series3D.BarGroupData3D>? list = null;
     this.m_view3D.m_barViewOptions.m_iBarSeriesVisibleCount = 0;
     this.m_view3D.m_barViewOptions.m_iBarSeriesMaxValueCount = 0;
     this.m_view3D.m_barViewOptions.m_dBarSeriesTotalWidth = 0.0;
@@ -60,9 +60,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         for (int index1 = 0; index1 < list.Count; ++index1)
         {
           double num = 0.0;
-          for (int index2 = 0; index2 < list[index1].amzkb.Count; ++index2)
+          for (int index2 = 0; index2 < list[index1].m_listSeriesValues.Count; ++index2)
           {
-            BarSeriesValue3D barSeriesValue3D = list[index1].amzkb[index2];
+            BarSeriesValue3D barSeriesValue3D = list[index1].m_listSeriesValues[index2];
             // Each stacked bar starts where the earlier values in the same group end. E.g. Y
             // values 3, 4, 2 get bases 0, 3 and 7. A negative value lowers the base of the bars
             // after it.
@@ -80,16 +80,16 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           double num = 0.0;
           // Each group of n bars adds n - 1 gaps. E.g. groups of 3 and 2 bars add 3.
-          this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (double) (list[index1].amzkb.Count - 1);
-          for (int index3 = list[index1].amzkb.Count - 1; index3 >= 0; --index3)
+          this.m_view3D.m_barViewOptions.m_dBarSeriesTotalBarGapCount += (double) (list[index1].m_listSeriesValues.Count - 1);
+          for (int index3 = list[index1].m_listSeriesValues.Count - 1; index3 >= 0; --index3)
           {
-            num += list[index1].amzka;
+            num += list[index1].m_dX;
             // Grouped bars stand side by side, so the slot is the index within the group and the
             // stacking base is zero.
-            list[index1].amzkb[index3].m_dDrawGroupIndex = (double) index3;
-            list[index1].amzkb[index3].m_dDrawStartY = 0.0;
+            list[index1].m_listSeriesValues[index3].m_dDrawGroupIndex = (double) index3;
+            list[index1].m_listSeriesValues[index3].m_dDrawStartY = 0.0;
           }
-          list[index1].amzka = num / (double) list[index1].amzkb.Count;
+          list[index1].m_dX = num / (double) list[index1].m_listSeriesValues.Count;
         }
         break;
       case BarViewGrouping3D.StackedStretchedToSum:
@@ -97,9 +97,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         for (int index1 = 0; index1 < list.Count; ++index1)
         {
           double num = 0.0;
-          for (int index2 = 0; index2 < list[index1].amzkb.Count; ++index2)
+          for (int index2 = 0; index2 < list[index1].m_listSeriesValues.Count; ++index2)
           {
-            BarSeriesValue3D barSeriesValue3D = list[index1].amzkb[index2];
+            BarSeriesValue3D barSeriesValue3D = list[index1].m_listSeriesValues[index2];
             // Same stacking base as the other stacked modes, but amziu is not reset here.
             barSeriesValue3D.m_dDrawStartY = num;
             num += barSeriesValue3D.Y;
@@ -124,10 +124,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
   /// ByXValue modes, and links each value back to its group through amzix. Any other grouping mode
   /// returns an empty list.
   /// </summary>
-  internal List<global::tasqa> CreateBarGroups3D(
+  internal List<Series3D.BarGroupData3D> CreateBarGroups3D(
     List<BarSeries3D> barSeries)
   {
-    List<global::tasqa> list = new List<global::tasqa>();
+    List<Series3D.BarGroupData3D> list = new List<Series3D.BarGroupData3D>();
     // Longest value array among the visible series; indexed grouping walks this many positions.
     int length = 0;
     foreach (BarSeries3D barSeries3D in barSeries)
@@ -146,26 +146,26 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         int num = 0;
         for (; index1 < length; ++index1)
         {
-          global::tasqa group = new global::tasqa();
+          Series3D.BarGroupData3D group = new Series3D.BarGroupData3D();
           for (int index2 = 0; index2 < barSeries.Count; ++index2)
           {
             if (barSeries[index2].m_bVisible && index1 < barSeries[index2].m_iActualPointCount)
             {
               // amzka is the group's ordinal among non-empty groups, so an index where no visible
               // series has a point leaves no gap.
-              group.amzka = (double) num;
+              group.m_dX = (double) num;
               // amziv is the running width offset within the group. E.g. bar widths 1, 2, 1 give
               // offsets 0, 1 and 3, and amzkd becomes 4.
               barSeries[index2].m_aValues[index1].m_dDrawCumulativeGroupWidth = d;
               group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
-              group.amzkb.Add(barSeries[index2].m_aValues[index1]);
-              group.amzkd += barSeries[index2].m_dBarWidth;
+              group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
+              group.m_dBarWidthSum += barSeries[index2].m_dBarWidth;
               barSeries[index2].m_aValues[index1].m_barGroupData = group;
               d += barSeries[index2].m_dBarWidth;
             }
           }
           // An index with no visible point adds no group and does not advance the ordinal.
-          if (0 < group.amzkb.Count)
+          if (0 < group.m_listSeriesValues.Count)
           {
             list.Add(group);
             ++num;
@@ -183,34 +183,34 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             for (index1 = 0; index1 < barSeries[index2].m_iActualPointCount; ++index1)
             {
               bool flag = false;
-              foreach (global::tasqa group in list)
+              foreach (Series3D.BarGroupData3D group in list)
               {
                 // Groups are matched by exact floating-point equality of X, so values that differ
                 // only by rounding land in separate groups. The lookup is linear in the number of
                 // groups.
-                if (group.amzka == barSeries[index2].m_aValues[index1].X)
+                if (group.m_dX == barSeries[index2].m_aValues[index1].X)
                 {
                   flag = true;
                   group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
                   // The slot is the number of values already in the group, so slots follow series
                   // order, then point order.
-                  barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = (double) group.amzkb.Count;
+                  barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = (double) group.m_listSeriesValues.Count;
                   barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
-                  group.amzkb.Add(barSeries[index2].m_aValues[index1]);
-                  group.amzkd += barSeries[index2].m_dBarWidth;
+                  group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
+                  group.m_dBarWidthSum += barSeries[index2].m_dBarWidth;
                   barSeries[index2].m_aValues[index1].m_barGroupData = group;
                   break;
                 }
               }
               if (!flag)
               {
-                global::tasqa group = new global::tasqa();
+                Series3D.BarGroupData3D group = new Series3D.BarGroupData3D();
                 barSeries[index2].m_aValues[index1].m_dDrawGroupIndex = 0.0;
                 barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
-                group.amzka = barSeries[index2].m_aValues[index1].X;
+                group.m_dX = barSeries[index2].m_aValues[index1].X;
                 group.m_dYAbsValuesSum = Math.Abs(barSeries[index2].m_aValues[index1].Y);
-                group.amzkb.Add(barSeries[index2].m_aValues[index1]);
-                group.amzkd = barSeries[index2].m_dBarWidth;
+                group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
+                group.m_dBarWidthSum = barSeries[index2].m_dBarWidth;
                 barSeries[index2].m_aValues[index1].m_barGroupData = group;
                 list.Add(group);
               }
@@ -222,12 +222,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         int count = list.Count;
         for (index3 = 0; index3 < count; ++index3)
         {
-          global::tasqa group = list[index3];
+          Series3D.BarGroupData3D group = list[index3];
           d = 0.0;
-          for (int index2 = 0; index2 < group.amzkb.Count; ++index2)
+          for (int index2 = 0; index2 < group.m_listSeriesValues.Count; ++index2)
           {
-            group.amzkb[index2].amziv = d;
-            d += group.amzkb[index2].amziy.m_dBarWidth;
+            group.m_listSeriesValues[index2].m_dDrawCumulativeGroupWidth = d;
+            d += group.m_listSeriesValues[index2].amziy.m_dBarWidth;
           }
         }
         break;

@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				string text = palette.m_dMinValue.ToString(valueFormat);
 				if (0 < i)
 				{
-					text = tasrh.amzyy(series, palette, i - 1);
+					text = Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i - 1);
 					stepRange = steps[i].m_dMaxValue - steps[i - 1].m_dMaxValue;
 					stepWidth = (float)(stepRange * scaleWidth / valueRange);
 				}
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (i == count - 1)
 				{
-					string lastText = tasrh.amzyy(series, palette, count - 1);
+					string lastText = Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 					RectangleRD lastTextRect = this.amxcp(lastText, font);
 					lastTextRect.Location = new PointFloat((float)((int)(textX + stepWidth + separatorWidth)), (float)((int)textY));
 					// The last step's left-boundary label needs the last step's flag to be set and
@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// rectangle.
 			if (steps[count - 1].m_bShowLegendLabel)
 			{
-				string maxText = tasrh.amzyy(series, palette, count - 1);
+				string maxText = Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 				RectangleRD maxTextRect = this.amxcp(maxText, font);
 				labelAreas.Add(new TextWithDimensions(maxText, RectangleRD.Empty, false));
 				global::ElvaRo.RenderingDefinitions.BatchTextDrawItem maxLabel = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(settings, null, maxText, new PointFloat(left + offsetX - maxTextRect.Width / 2f, top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset).RDConv(), font, textColor, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref labelAreas[labelAreas.Count - 1].m_rectTextMeasured)

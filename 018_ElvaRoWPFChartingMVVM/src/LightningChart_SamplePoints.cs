@@ -162,13 +162,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 labelMaxLength = text.Length;
                 // Height is amzsk of the measured size, the label angle and a horizontal
                 // direction, rounded up to whole pixels.
-                labelMaxHeight = (int)Math.Ceiling(global::tasrb.amzsk(measureString(text, font), axisX.m_dLabelsAngle, direction));
+                labelMaxHeight = (int)Math.Ceiling(RenderUtility3D.RectMaxExtent(measureString(text, font), axisX.m_dLabelsAngle, direction));
                 hasLabels = true;
             }
             text = axisX.FormatAxisValue(startValue, tickFormatXFractional, tickFormatXBase, true);
             if (string.IsNullOrEmpty(text) == false)
             {
-                int height = Math.Max(labelMaxHeight, (int)Math.Ceiling(global::tasrb.amzsk(measureString(text, font), axisX.m_dLabelsAngle, direction)));
+                int height = Math.Max(labelMaxHeight, (int)Math.Ceiling(RenderUtility3D.RectMaxExtent(measureString(text, font), axisX.m_dLabelsAngle, direction)));
                 if (labelMaxHeight < height)
                 {
                     labelMaxHeight = height;
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         labelMaxLength = text.Length;
                     }
-                    int labelHeight = (int)Math.Ceiling(global::tasrb.amzsk(measureString(text, font), axisX.m_dLabelsAngle, direction));
+                    int labelHeight = (int)Math.Ceiling(RenderUtility3D.RectMaxExtent(measureString(text, font), axisX.m_dLabelsAngle, direction));
                     if (labelMaxHeight < labelHeight)
                     {
                         labelMaxHeight = labelHeight;

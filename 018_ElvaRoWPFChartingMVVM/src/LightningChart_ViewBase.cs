@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (axisX != null)
                     {
                         // Ticks are snapped to whole pixels.
-                        float helpTick = MathRoutines.RoundToInt((float)axisX.GetScreenPos(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
+                        float helpTick = MathRoutines.RoundToInt((float)axisX.muddv(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
                         tickPoints[count].X = helpTick;
                         tickPoints[count].Y = lvlStart;
                         tickPoints[count + 1].X = helpTick;
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        float helpTick = MathRoutines.RoundToInt(axisY.GetScreenPos(valueTick));
+                        float helpTick = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(valueTick));
                         tickPoints[count].X = lvlStart;
                         tickPoints[count].Y = helpTick;
                         tickPoints[count + 1].X = lvlEnd;
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double valueTick = tick1 - diffTicks * i;
                 if (axisX != null)
                 {
-                    float helpTick = MathRoutines.RoundToInt((float)axisX.GetScreenPos(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
+                    float helpTick = MathRoutines.RoundToInt((float)axisX.muddv(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
                     // Ticks extrapolated below the first major tick are kept only while they stay
                     // inside the plot edge.
                     if (!bReversed && helpTick >= start || bReversed && helpTick <= start)
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    float helpTick = MathRoutines.RoundToInt(axisY.GetScreenPos(valueTick));
+                    float helpTick = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(valueTick));
                     // The Y test uses end where the X test uses start, so it matches the downward
                     // screen Y of WPF.
                     if (!bReversed && helpTick <= end || bReversed && helpTick >= end)
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 double valueTick = lastTick + diffTicks * i;
                 if (axisX != null)
                 {
-                    float helpTick = MathRoutines.RoundToInt((float)axisX.GetScreenPos(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
+                    float helpTick = MathRoutines.RoundToInt((float)axisX.muddv(xAxis, 0, 0, valueTick, startXAxis, startYAxis, startx, endx));
                     if (!bReversed && helpTick <= end || bReversed && end <= helpTick)
                     {
                         tickPoints[count].X = helpTick;
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    float helpTick = MathRoutines.RoundToInt(axisY.GetScreenPos(valueTick));
+                    float helpTick = MathRoutines.RoundToInt(axisY.ValueToCoordNonDPI(valueTick));
                     if (helpTick >= start && !bReversed || helpTick <= start &bReversed)
                     {
                         tickPoints[count].X = lvlStart;

@@ -173,6 +173,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized]
         internal float navce;
         internal int m_iScaleBreaksCount;
+        // navcf: the occupied tick-label rectangles of the overlap test (LightningChart.14 adds/reads them, LanneRen.19 clears them per frame); declared nowhere.
+        [NonSerialized] internal List<RectangleRD> navcf = new List<RectangleRD>();
         [NonSerialized]
         internal double navcs;
         [NonSerialized]
@@ -597,6 +599,47 @@ namespace ElvaRo.WinForms.Charting.Axes
                 bounds = m_Chart.lmtgt.Invoke(text, m_labelsFont);
             }
             return (int)Math.Ceiling((double)Tools3D.MaxProjectedExtent(bounds, m_dLabelsAngle, direction));
+        }
+
+        // MeasureMaxWidthLabelSizeInPixel: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Axes/AxisX.cs (first commit; 011 holds no twin, the
+        // chart's LanneRen.22 calls it at 015's statement): 015 rbqbz/rbqby (the page-0 time/number formats) = m_measureInfo.vumtb.wpasd/wpasc,
+        // m_Chart.rbjbe = m_Chart.lmtgt (the label measurer), Tools3D.CalculateRectProjectionOnVector = Tools3D.MaxProjectedExtent.
+        /// <summary>
+        /// Returns the pixel size of one formatted label after rotation, rounded up. If no chart or
+        /// renderer is attached yet, it returns a placeholder of 20 by 20, and it returns 0 by 0
+        /// for an empty label.
+        /// </summary>
+        internal (int, int) MeasureMaxWidthLabelSizeInPixel(double value)
+        {
+            string formatLabel;
+            if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime || m_valueType == AxisValueType.Number)
+            {
+                formatLabel = FormatAxisValue(value, m_measureInfo.vumtb.wpasd, m_measureInfo.vumtb.wpasc, true);
+            }
+            else
+            {
+                formatLabel = AxisBase.FormatValueToMapCoordinate(value, m_measureInfo.vumtb.wpasc, AxisDimension.X, m_cdDIT, m_valueType);
+            }
+
+            if (m_Chart == null)
+            {
+                return (20, 20);
+            }
+            if (m_Chart.m_rd == null)
+            {
+                return (20, 20);
+            }
+
+            if (!String.IsNullOrEmpty(formatLabel))
+            {
+                RectangleRD rr = m_Chart.lmtgt.Invoke(formatLabel, m_labelsFont);
+                // The width and height come from the rotated bounds, projected onto the x and y
+                // unit vectors.
+                float w = Tools3D.MaxProjectedExtent(rr, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
+                float h = Tools3D.MaxProjectedExtent(rr, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+                return ((int)Math.Ceiling((double)w), (int)Math.Ceiling((double)h));
+            }
+            return (0, 0);
         }
 
         /// <summary>

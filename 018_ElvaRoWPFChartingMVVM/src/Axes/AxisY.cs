@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[global::System.NonSerialized]
 		internal global::System.Collections.Generic.List<BarGroupData> m_stackGroups = null;
 		[global::System.NonSerialized]
-		private global::tastb m_savedPlacement;
+		private AxisPositioningSettings m_savedPlacement;
 		[global::System.NonSerialized]
 		internal float m_fArrangedSegmentTop = -1f;
 		[global::System.NonSerialized]
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		[global::System.NonSerialized]
 		private int m_iCachedFontStyle = -1;
 		[global::System.NonSerialized]
-		private global::taski m_cachedFontWeight;
+		private global::ElvaRo.RenderingDefinitions.SharedFontStyle m_cachedFontWeight;
 		/// <summary>
 		/// DateTime and double.MaxValue are start values that make the first cache comparison in
 		/// GetMaxLabelsWidth fail.
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_iCachedLabelsWidth = -1;
 			m_fCachedFontSize = -1f;
 			m_iCachedFontStyle = -1;
-			m_cachedFontWeight = global::taski.amsyx;
+			m_cachedFontWeight = global::ElvaRo.RenderingDefinitions.SharedFontStyle.Normal;
 
 			m_cachedValueType = global::ElvaRo.WPF.ChartingMVVM.AxisValueType.DateTime;
 			m_dCachedLabelsAngle = double.MaxValue;
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					sampleString = strFormatLower;
 				}
-				float tmp = global::tasrb.amzsk(
+				float tmp = RenderUtility3D.RectMaxExtent(
 					m_chart.amxcp(sampleString, m_labelsFont), m_dLabelsAngle, direction);
 				m_iCachedLabelsWidth = (int)System.Math.Ceiling((double)tmp);
 			}
@@ -768,12 +768,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				float tmp = (float)0;
 				if (rectMin.Height < rectMax.Height)
 				{
-					tmp = global::tasrb.amzsk(rectMax, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
+					tmp = RenderUtility3D.RectMaxExtent(rectMax, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
 					m_iLabelsDimensionsOnAxis = (int)System.Math.Ceiling((double)tmp);
 				}
 				else
 				{
-					tmp = global::tasrb.amzsk(rectMin, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
+					tmp = RenderUtility3D.RectMaxExtent(rectMin, m_dLabelsAngle, new SharpDX.Vector2(0.0f, 1.0f));
 				}
 				m_iLabelsDimensionsOnAxis = (int)System.Math.Ceiling((double)tmp);
 			}
@@ -1295,7 +1295,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			// Ranges must already be sized to seriesCount before this runs. Each iteration writes
 			// only its own Ranges slot, so the parallel loop needs no locking.
-			System.Threading.Tasks.Parallel.For(0, seriesCount, global::tasei.amsvv,
+			System.Threading.Tasks.Parallel.For(0, seriesCount, global::ElvaRo.SM.DefaultParallelOptions,
 				new System.Action<int>(collector.CollectRange));
 
 			#endregion
@@ -2245,7 +2245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				size_AxisTitle = m_title.m_iDistanceFromAxis;
 				m_fTitleWidth = m_title.m_fAxisTitleSize;
 
-				horT0 = ElvaRo.Common.InternalExtensions.InternalExtensions.amwhy(m_title.m_enumHorizAlign);
+				horT0 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToAlign(m_title.m_enumHorizAlign);
 			}
 
 			m_fUnitsWidth = 0;
@@ -2269,7 +2269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				size_AxisUnits = m_units.m_iDistanceFromAxis;
 				m_fUnitsWidth = m_units.m_fAxisTitleSize;
 
-				horT1 = ElvaRo.Common.InternalExtensions.InternalExtensions.amwhy(m_units.m_enumHorizAlign);
+				horT1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToAlign(m_units.m_enumHorizAlign);
 			}
 			#endregion
 
@@ -2595,7 +2595,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				#region Custom ticks or custom tick styles
 
-				global::ElvaRo.WPF.ChartingMVVM.CustomAxisTickCollection customTicks =
+				global::ElvaRo.WPF.ChartingMVVM.Axes.CustomAxisTickCollection customTicks =
 					this.m_listSortedCustomTicks;
 				int max = customTicks.Count;
 				double[] values = new double[max];
@@ -2906,7 +2906,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					#region CASE ticks
 
-					System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.CustomAxisTick> customTicks = this.m_listSortedCustomAxisTicks;
+					System.Collections.Generic.IList<global::ElvaRo.WPF.ChartingMVVM.Axes.CustomAxisTick> customTicks = this.m_listSortedCustomAxisTicks;
 					int max = customTicks.Count;
 					double[] values = new double[max];
 					lengths = new double[max];
@@ -2937,7 +2937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									values[count++] = dValue;
 									// Each kept tick takes two color entries, the same color
 									// twice.
-									colors[pos] = customTicks[i].m_color.amvqd();
+									colors[pos] = customTicks[i].m_colorTextGL.ToArgb();
 									colors[pos + 1] = colors[pos];
 									pos += 2;
 								}
@@ -2960,7 +2960,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					#region CASE gridlines
 
-					global::ElvaRo.WPF.ChartingMVVM.CustomAxisTickCollection customTicks =
+					global::ElvaRo.WPF.ChartingMVVM.Axes.CustomAxisTickCollection customTicks =
 						this.m_listSortedCustomGrids;
 					int max = customTicks.Count;
 					double[] values = new double[max];
@@ -2989,7 +2989,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								if (customTicks[i].m_style == global::ElvaRo.WPF.ChartingMVVM.CustomTickStyle.Both
 									|| customTicks[i].m_style == global::ElvaRo.WPF.ChartingMVVM.CustomTickStyle.Grid)
 								{
-									colors[count] = customTicks[i].m_color.amvqd();
+									colors[count] = customTicks[i].m_colorTextGL.ToArgb();
 								}
 							}
 							values[count++] = customTicks[i].m_dValue;
@@ -3141,18 +3141,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			#endregion
 		} // GetGridLineColors
 
-		private global::tastb CapturePlacement()
+		private AxisPositioningSettings CapturePlacement()
 		{
-			return new global::tastb
+			return new AxisPositioningSettings
 			{
-				anfor = m_title != null ?
+				TitleHAlign = m_title != null ?
 				m_title.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Left,
-				anfos = m_units != null ?
+				UnitsHAlign = m_units != null ?
 				m_units.m_enumHorizAlign : YAxisTitleAlignmentHorizontal.Left,
-				anfot = this.m_enumAlignment,
-				anfou = this.m_majorTickStyle.m_enumAlignment,
-				anfov = this.m_minorTickStyle.m_enumAlignment,
-				anfow = this.m_dPositionInPercents
+				AxisHAlign = this.m_enumAlignment,
+				MajorTickAlign = this.m_majorTickStyle.m_enumAlignment,
+				MinorTickAlign = this.m_minorTickStyle.m_enumAlignment,
+				position = this.m_dPositionInPercents
 			};
 		} // CapturePlacement
 
@@ -3173,26 +3173,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_bCanSavePlacement = true;
 		}
 
-		private void ApplyPlacement(global::tastb placement)
+		private void ApplyPlacement(AxisPositioningSettings placement)
 		{
 			if (m_title != null)
 			{
-				m_title.m_enumHorizAlign = placement.anfor;
+				m_title.m_enumHorizAlign = placement.TitleHAlign;
 			}
 			if (m_units != null)
 			{
-				m_units.m_enumHorizAlign = placement.anfos;
+				m_units.m_enumHorizAlign = placement.UnitsHAlign;
 			}
 			if (m_majorTickStyle != null)
 			{
-				m_majorTickStyle.m_enumAlignment = placement.anfou;
+				m_majorTickStyle.m_enumAlignment = placement.MajorTickAlign;
 			}
 			if (m_minorTickStyle != null)
 			{
-				m_minorTickStyle.m_enumAlignment = placement.anfov;
+				m_minorTickStyle.m_enumAlignment = placement.MinorTickAlign;
 			}
-			m_dPositionInPercents = placement.anfow;
-			this.m_enumAlignment = placement.anfot;
+			m_dPositionInPercents = placement.position;
+			this.m_enumAlignment = placement.AxisHAlign;
 		} // ApplyPlacement
 
 		#endregion

@@ -857,7 +857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
     /// value) rejected by ChartTools.amyov, lies outside the segment, or cannot be snapped. The
     /// outputs start at float.MinValue, so callers can tell that no value was set.
     /// </summary>
-    internal bool aneln(dcneh solveCoordinate, ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view,
+    internal bool aneln(LightningChart.CoordinateSolveHandler solveCoordinate, ElvaRo.WPF.ChartingMVVM.Views.ViewXY.ViewXY view,
       SeriesBaseXY series, AxisX xAxis, double xMin,
       double xMax, int segmentIndex, int segmentCount, int sweepPage,
       float graphLeft, float graphRight, float graphTop, float graphHeight,

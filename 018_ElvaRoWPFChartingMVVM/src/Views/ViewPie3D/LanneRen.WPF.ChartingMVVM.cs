@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         {
             this.m_materialData.m_diffuseColor = RenderingDefinitions.ColorRD.White;
             this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
-            this.m_materialData.amvoj = this.m_ambientColor;
+            this.m_materialData.m_ambientColor = this.m_ambientColor;
             this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
             this.m_materialData.m_emissiveColor = this.m_emissiveColor;
             this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         protected void OnDeserialized(StreamingContext context)
         {
             this.m_materialData.m_diffuseColor = RenderingDefinitions.ColorRD.White;
-            this.m_materialData.amvoj = this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
+            this.m_materialData.m_ambientColor = this.m_ambientColor = RenderingDefinitions.ColorRD.Black;
             this.m_materialData.m_emissiveColor = this.m_emissiveColor = RenderingDefinitions.ColorRD.Black;
             this.m_materialData.m_specularColor = this.m_specularColor = RenderingDefinitions.ColorRD.LightGray;
             this.m_power = 5;
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         private void SetAmbientColor(RenderingDefinitions.ColorRD color)
         {
             this.m_ambientColor = color;
-            this.m_materialData.amvoj = this.m_ambientColor;
+            this.m_materialData.m_ambientColor = this.m_ambientColor;
         }
         private void SetEmissiveColor(RenderingDefinitions.ColorRD color)
         {

@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting
 
             var texts = new List<BatchTextDrawItem>();
 
-            PointFloat textPosition = new PointFloat(position.X, position.Y);
+            RenderingDefinitions.PointFloat textPosition = new RenderingDefinitions.PointFloat(position.X, position.Y);
             // natzp is passed by ref, so the text entry works on the cached size rather than a
             // copy.
             BatchTextDrawItem text = new BatchTextDrawItem(title, title,

@@ -62,7 +62,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (series is HighLowSeriesBase)
                 {
-                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).atntf);
+                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).privGetValueYatScreenX);
                 }
                 else
                 {
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 if (series is HighLowSeriesBase)
                 {
-                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).atntf);
+                    valueResolver = new LightningChart.dgjti((series as HighLowSeriesBase).privGetValueYatScreenX);
                 }
                 else if (series is ProgressiveSingleLineSeriesBase)
                 {
@@ -412,12 +412,12 @@ namespace ElvaRo.WinForms.Charting
             this.lmtlq.dycjy(rectangle);
         }
 
-        private void AddMaskGeometries(List<Geometry> geometries)
+        private void AddMaskGeometries(List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi> geometries)
         {
             this.lmtlq.dycjz(geometries);
         }
 
-        private void AddMaskGeometry(Geometry geometry)
+        private void AddMaskGeometry(ElvaRo.RenderingEngines.Gdi.DrawDataGdi geometry)
         {
             this.lmtlq.dyckc(geometry);
         }

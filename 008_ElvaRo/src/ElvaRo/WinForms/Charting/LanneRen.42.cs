@@ -663,12 +663,12 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // The 3D zoom steps by the zoom factor to the power 0.7. Its direction
                         // comes only from the rate: below 1 zooms with -1.
-                        m_view3D.ysdav(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
+                        m_view3D.ZoomCameraDistance(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
                         paint_enabled = true;
                     }
                     else if (m_chartType == ActiveView.ViewPie3D)
                     {
-                        m_viewPie3D.ysdav(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
+                        m_viewPie3D.ZoomCameraDistance(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), _rate < 1 ? -1 : 1);
                         paint_enabled = true;
                     }
                     else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)

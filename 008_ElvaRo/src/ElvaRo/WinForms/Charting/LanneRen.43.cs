@@ -169,14 +169,14 @@ namespace ElvaRo.WinForms.Charting
                     m_chartManager = value;
                     if (m_chartManager != null)
                     {
-                        m_chartManager.pwstd(this);
+                        m_chartManager.AddChart(this);
                     }
                 }
                 else 
                 {
                     if (m_chartManager != null)
                     {
-                        m_chartManager.pwste(this);
+                        m_chartManager.RemoveChart(this);
                     }
                     m_chartManager = null;
                 }
@@ -645,17 +645,17 @@ namespace ElvaRo.WinForms.Charting
                             {
                                 // zoom > 1.0 zoom out
                                 if (zoom < 0.99)
-                                    m_view3D.ysdav(Math.Sqrt(m_view3D.m_zoomPanOptions.m_dZoomFactor), -1);
+                                    m_view3D.ZoomCameraDistance(Math.Sqrt(m_view3D.m_zoomPanOptions.m_dZoomFactor), -1);
                                 else if (zoom > 1.01)
-                                    m_view3D.ysdav(Math.Sqrt(m_view3D.m_zoomPanOptions.m_dZoomFactor), 1);
+                                    m_view3D.ZoomCameraDistance(Math.Sqrt(m_view3D.m_zoomPanOptions.m_dZoomFactor), 1);
                             }
                             else if (global::ElvaRo.WinForms.Charting.ActiveView.ViewPie3D == m_chartType)
                             {
                                 // zoom > 1.0 zoom out
                                 if (zoom < 0.99)
-                                    m_viewPie3D.ysdav(Math.Sqrt(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor), -1);
+                                    m_viewPie3D.ZoomCameraDistance(Math.Sqrt(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor), -1);
                                 else if (zoom > 1.01)
-                                    m_viewPie3D.ysdav(Math.Sqrt(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor), 1);
+                                    m_viewPie3D.ZoomCameraDistance(Math.Sqrt(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor), 1);
                             }
                             m_dLastZoomFactor3DView = zoom;
 
@@ -747,7 +747,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // The caller's options are copied into a new object, so the capture never
                     // receives the caller's instance.
-                    var localantialias = new BitmapAntialiasOptions();
+                    var localantialias = new ElvaRo.WPF.BindableCharting.BitmapAntialiasOptions();
                     localantialias.ActualPixelWeight = aaOptions.ActualPixelWeight;
                     localantialias.BlurRadius = aaOptions.BlurRadius;
                     localantialias.ResolutionDivider = aaOptions.ResolutionDivider;

@@ -25,7 +25,7 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized]
 		private bool m_bAllowPaint = true;
 		[NonSerialized]
-		internal ColorRD m_colorBlinkGradientStart = ColorConversion.ToColorRD(DefaultColors.BlinkGradientStart);
+		internal ColorRD m_colorBlinkGradientStart = ChartExtensions.ColorToRD(DefaultColors.BlinkGradientStart);
 		/// <summary>
 		/// An alpha of 128 out of 255 gives about 50% opacity over white.
 		/// </summary>

@@ -124,7 +124,7 @@ namespace ElvaRo.WinForms.Charting
 					(float)scrollBar.m_lineStyle.m_dWidth,
 					ChartExtensions.ToLineDash(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
-					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
+					(ElvaRo.RenderingDefinitions.LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
 					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
 					(float)scrollBar.m_lineStyle.m_dWidth,
 					ChartExtensions.ToLineDash(scrollBar.m_lineStyle.m_enumPattern),
 					scrollBar.m_lineStyle.m_iPatternScale,
-					(LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
+					(ElvaRo.RenderingDefinitions.LineAntialias)scrollBar.m_lineStyle.m_enumAntiAliasing,
 					scrollBar.m_lineStyle.natja.ToArgb(),
 					scrollBar.m_lineStyle.natjn);
 			}
@@ -451,8 +451,8 @@ namespace ElvaRo.WinForms.Charting
 				// The box is padded by 6 px on each side. For example, 100x20 text gives a 112x32
 				// box, with the text drawn at x+6, y+6.
 				int num = 6;
-				m_rd.DrawRotatedRectBordered(new PointFloat(0f, 0f), new PointFloat(x, y), new SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), Direction.None, 0.0, BorderType.None, 1f, ColorRD.DimGray, ColorRD.DimGray);
-				m_rd.DrawString(text, new PointFloat(x + num, y + num), lmtgw.m_renderFont, ChartExtensions.ColorToRD(lmtgw.ForegroundColor), Alignment.Near, Alignment.Near);
+				m_rd.DrawRotatedRectBordered(new ElvaRo.RenderingDefinitions.PointFloat(0f, 0f), new ElvaRo.RenderingDefinitions.PointFloat(x, y), new ElvaRo.RenderingDefinitions.SizeFloat(ltpti.X + 2 * num, ltpti.Y + 2 * num), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ChartExtensions.ColorToRD(lmtgw.BackgroundColor), ElvaRo.RenderingDefinitions.Direction.None, 0.0, ElvaRo.RenderingDefinitions.BorderType.None, 1f, ColorRD.DimGray, ColorRD.DimGray);
+				m_rd.DrawString(text, new ElvaRo.RenderingDefinitions.PointFloat(x + num, y + num), lmtgw.m_renderFont, ChartExtensions.ColorToRD(lmtgw.ForegroundColor), ElvaRo.RenderingDefinitions.Alignment.Near, ElvaRo.RenderingDefinitions.Alignment.Near);
 			}
 			finally
 			{

@@ -18,7 +18,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	/// current pass. pass 0 uses the axis's navbl rectangle, any other pass uses navbm. The clip
 	/// state is always left at clipRect on return, because the final step resets it.
 	/// </summary>
-	private void DrawHorizontalBand(Band band, bool renderDirect, AxisX axisX, gtawr axisData, double minimum, double maximum, int pass, RectangleRD clipRect, Lcal scaleBreak, bool clipFirst, AxisY axisY, RectangleRD graphRect)
+	private void DrawHorizontalBand(Band band, bool renderDirect, AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter axisData, double minimum, double maximum, int pass, RectangleRD clipRect, Lcal scaleBreak, bool clipFirst, AxisY axisY, RectangleRD graphRect)
 	{
 		band.natkq.GetGraphSegmentTopAndHeight(out var top, out var height);
 		float bandBottom;
@@ -287,7 +287,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	/// or over the stack segment when the band is limited to it. It returns early, after releasing
 	/// the title's auto-placement slot, when the band lies outside the margins or has no area.
 	/// </summary>
-	private void DrawVerticalBand(Band band, bool renderDirect, AxisX axisX, gtawr axisData, double minimum, double maximum, int pass, RectangleRD clipRect, Lcal scaleBreak, bool clipFirst, RectangleRD graphRect)
+	private void DrawVerticalBand(Band band, bool renderDirect, AxisX axisX, ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter axisData, double minimum, double maximum, int pass, RectangleRD clipRect, Lcal scaleBreak, bool clipFirst, RectangleRD graphRect)
 	{
 		double axisScale = axisX.navbq.yxkhp.vuomg;
 		int width = ibitf();

@@ -16,9 +16,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	public class PointLineSeries : ProgressiveSingleLineSeriesBase, ITrackable, ILevelTriggable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader
 	{
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm; // m_ddErrorBarsX0
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn; // m_ddErrorBarsX1
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo; // m_ddErrorBarsY0
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0 (016 initialises it; LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (016 initialises it; LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (016 initialises it; LightningChart.15 reads .Count)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (016 PointLineSeries; LanneRen.31 reads it beside naudo, as on FreeformPointLineSeries)
         [NonSerialized] internal double nauhs; // m_dEBPreviousUpdateLastPointX
         [NonSerialized] internal double nauhu; // m_dEBXAxisMaxPreviousRound
         #region Variables
@@ -2146,6 +2147,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         #endregion
 
         #region Regression
+        // OnPointsChanged: called by the joined 017 lines (points set, added, dropped) and declared in no part's first commit; written from
+        // those callers, as 015's PointLineSeries has it: changed points make the regression coefficients be calculated again when next read.
+        internal void OnPointsChanged()
+        {
+            m_bRegressionDataMustBeCalculated = true;
+        }
         internal void CreateRegressionCoefficients()
         {
             double[] dTPoints;
@@ -2336,12 +2343,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 dYConversion = dYPixelRange / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.navbq != null)
             {
                 bScaleBreaksActive = true;
                 dChartXPos_Min = m_axisX.m_activeSegment.oqoit.Left;
                 dChartXPos_Max = m_axisX.m_activeSegment.oqoit.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
+                dXConversion = m_axisX.navbq.vumtb.wpasf;
                 dChartWidth = m_axisX.m_activeSegment.oqoit.Width;
                 beginView = m_axisX.m_activeSegment.oqoio;
                 endView = m_axisX.m_activeSegment.oqoip;
@@ -2392,7 +2399,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // When the axis asks for a reseek, the stored progress is discarded and the search
                 // starts again from the view begin. It starts one point earlier so that a point
                 // landing exactly on the boundary is kept.
-                if (m_axisX.NeedsRangeReseek(callId))
+                if (m_axisX.IsBrokenScale(callId))
                 {
                     iStartIndex = SeekVisibleRangeStartPointIndex(beginView, 0 < iStartIndex ? iStartIndex - 1 : 0);
                 }
@@ -2515,13 +2522,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // kept as pending for the next pass.
                         if (m_bContinuousOverScaleBreak && endView < dX)
                         {
-                            int iNextSegment = m_axisX.m_iActiveSegmentIndex + 1;
-                            if (m_axisX.m_scaleBreakLayout != null && iNextSegment < m_axisX.m_scaleBreakLayout.m_aSegments.Count)
+                            int iNextSegment = m_axisX.navbn + 1;
+                            if (m_axisX.navbq != null && iNextSegment < m_axisX.navbq.vumsz.Count)
                             {
-                                ScaleBreakSegment nextSegment = m_axisX.m_scaleBreakLayout.m_aSegments[iNextSegment];
+                                Lcal nextSegment = m_axisX.navbq.vumsz[iNextSegment];
                                 double dSavedBeginView = beginView;
                                 double dSavedX = dX;
-                                beginView = nextSegment.m_dMin;
+                                beginView = nextSegment.oqoio;
                                 int iNextIndex = SeekVisibleRangeStartPointIndex(beginView, i);
                                 if (i <= iNextIndex)
                                 {
@@ -2529,10 +2536,10 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                     double dSavedXPosMin = dChartXPos_Min;
                                     double dSavedXPosMax = dChartXPos_Max;
                                     double dSavedWidth = dChartWidth;
-                                    endView = nextSegment.m_dMax;
-                                    dChartXPos_Min = nextSegment.m_screenRect.Left;
-                                    dChartXPos_Max = nextSegment.m_screenRect.Right;
-                                    dChartWidth = nextSegment.m_screenRect.Width;
+                                    endView = nextSegment.oqoip;
+                                    dChartXPos_Min = nextSegment.oqoit.Left;
+                                    dChartXPos_Max = nextSegment.oqoit.Right;
+                                    dChartWidth = nextSegment.oqoit.Width;
                                     if (m_pointsType == PointsType.Points)
                                     {
                                         dX = m_points[iNextIndex].X;
@@ -2543,7 +2550,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                                         dX = m_pointsWithErrors[iNextIndex].X;
                                         dY = m_pointsWithErrors[iNextIndex].Y;
                                     }
-                                    int iX = (int)Math.Floor(m_axisX.ValueToCoordInSegment(beginView, beginView, endView, dX,
+                                    int iX = (int)Math.Floor(m_axisX.ValueToCoordConversion(beginView, beginView, endView, dX,
                                         dXConversion, dChartWidth, dChartXPos_Min, dChartXPos_Max));
                                     float fY = m_axisY.ValueToCoord(dY);
                                     aPtFu[iCount].X = iX;
@@ -2778,11 +2785,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             {
                 dYConversion = (fPoHe - 1f) / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeSegment != null && m_axisX.navbq != null)
             {
                 dChartXPos_Min = m_axisX.m_activeSegment.oqoit.Left;
                 dChartXPos_Max = m_axisX.m_activeSegment.oqoit.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
+                dXConversion = m_axisX.navbq.vumtb.wpasf;
                 dChartWidth = m_axisX.m_activeSegment.oqoit.Width;
                 beginView = m_axisX.m_activeSegment.oqoio;
                 endView = m_axisX.m_activeSegment.oqoip;

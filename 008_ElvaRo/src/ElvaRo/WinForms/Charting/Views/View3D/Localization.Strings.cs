@@ -25,5 +25,7 @@ namespace ElvaRo.WinForms.Charting.Localization
         internal static string PolarSector_DefaultTitle { get { return "Sector"; } }
         internal static string PolarView_IndexError { get { return "Invalid polar axis index"; } }
         internal static string AxisX_DefaultTitle { get { return "X-Axis"; } }
+        // The pie slice's default title (PieSlice.Init_PieSlice; 016 ViewPie3D_PieSlice.CreateTitle sets "PieSlice" there).
+        internal static string PieSliceTitle { get { return "PieSlice"; } }
     }
 }

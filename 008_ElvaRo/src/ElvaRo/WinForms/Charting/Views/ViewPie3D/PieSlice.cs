@@ -349,8 +349,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             // The default title uses resource text "PieSliceTitle" with white text and starts out
             // visible.
-            m_title = new SeriesTitle3D(this, TitleAlignmentY.Center);
-            m_title.m_strTitleText = LightningChart.ChartUtil.ResStr("PieSliceTitle");
+            m_title = new SeriesTitle3D(this); // TitleAlignmentY.Center dropped: no declared constructor takes it (016 passes a font preset gtaxp lacks)
+            m_title.m_strTitleText = Localization.Strings.PieSliceTitle;
             ChartTools.AssignColor(ref m_title.m_color, RenderingDefinitions.ColorRD.White, ref m_title.m_colorUI);
             m_title.m_bVisible = true;
         }
@@ -593,7 +593,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
             m_bPropertiesChanged = true;
 
             if (m_ownerDevice != null)
-                m_ownerDevice.SetPropertiesChanged();
+                m_ownerDevice.FreePieImages(); // 016 m_ownerAsViewPie3D.FreeAllDrawData()
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
 
                 m_iLineColorInt = value;
-                _updateOwner();
+                NotifyListeners();
             }
         }
 
@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     return;
 
                 m_eStyleInt = value;
-                _updateOwner();
+                NotifyListeners();
             }
         }
 
@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// White, matching the LineColorProperty default. Change callbacks do not run for defaults,
         /// so the packed value must already agree before any colour is set.
         /// </summary>
-        private int m_iLineColorInt = ElvaRo.RenderingDefinitions.ColorRD.White.ToIntColor();
+        private int m_iLineColorInt = ElvaRo.RenderingDefinitions.ColorRD.White.ToArgb();
 
         private FrameBoxStyle m_eStyleInt = c_eStyleDefault;
         /// <summary>

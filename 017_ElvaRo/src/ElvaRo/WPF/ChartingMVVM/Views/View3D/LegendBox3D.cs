@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Not serialized. It is rebuilt from m_colorCategoryUI in onDeserialized.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorCategory = DefaultColors.BackgroundMain.ToLeviathanColor();
+        internal ColorRD m_colorCategory = DefaultColors.LegendBoxCategory.ToColorRD();
 
         /// <summary>
         /// Not serialized. The category texts are reset to empty after deserialization.
@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The shadow field is set before SetCurrentValue. This makes the change callback's
             // equality check return early, so no dirty flag is raised during construction.
-            m_colorCategoryUI = m_colorCategory.ToWPF();
+            m_colorCategoryUI = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_colorCategory);
             SetCurrentValue(LegendBox3D.CategoryColorProperty, m_colorCategoryUI);
 
         }
@@ -459,7 +459,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// This is a dependency property.
         /// </summary>
         public static readonly DependencyProperty CategoryColorProperty =
-            DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBox3D), new PropertyMetadata(DefaultColors.BackgroundMain, CategoryColorPropertyChangedCallback));
+            DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBox3D), new PropertyMetadata(DefaultColors.LegendBoxCategory, CategoryColorPropertyChangedCallback));
 
         #endregion
 

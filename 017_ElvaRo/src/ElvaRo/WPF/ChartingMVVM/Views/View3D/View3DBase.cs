@@ -1728,8 +1728,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_rectZoomPadArea = new RectangleRD(
                     (float)(m_margins.Left + options.m_ppZoomPadding.Left),
                     (float)(m_margins.Top + options.m_ppZoomPadding.Top),
-                    (float)(m_renderSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
-                    (float)(m_renderSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
+                    (float)(ViewSize.X - m_margins.Right - m_margins.Left - options.m_ppZoomPadding.Left - options.m_ppZoomPadding.Right),
+                    (float)(ViewSize.Y - m_margins.Bottom - m_margins.Top - options.m_ppZoomPadding.Top - options.m_ppZoomPadding.Bottom));
             }
         }
 
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (view3DBase.m_dimensions == newValue)
                 return;
             view3DBase.SetDimensions(newValue);
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.InvalidateChart(1024u, null);
         }
 
         internal static void BorderPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1839,7 +1839,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return;
             view3DBase.SetMarginBorder(newValue);
             // A border change marks the same dirtiness as a dimension change.
-            view3DBase.SetDirtySource(1024u, null);
+            view3DBase.InvalidateChart(1024u, null);
         }
 
         internal static void CameraPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1849,7 +1849,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (view3DBase.m_camera == newValue)
                 return;
             view3DBase.SetCamera((Camera3D)e.NewValue);
-            view3DBase.SetDirtySource(0u, null);
+            view3DBase.InvalidateChart(0u, null);
         }
 
         private static void AutoSizeMarginsPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -1864,7 +1864,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 view3DBase.HandleMarginsChanged();
                 dirtiness = 1024u;
             }
-            view3DBase.SetDirtySource(dirtiness, null);
+            view3DBase.InvalidateChart(dirtiness, null);
         }
 
         #endregion

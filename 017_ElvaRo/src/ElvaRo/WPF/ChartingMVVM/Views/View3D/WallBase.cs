@@ -1274,7 +1274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int gridColor2 = m_colorWallGridDim2.ToArgb();
             // The blend of the two strip colors marks cells where strips of both dimensions
             // overlap.
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb();
             int determinedColor = 0;
 
             // Each cell is two triangles of three vertices, so a 3 by 4 strip grid needs 72
@@ -1371,7 +1371,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int meshColor = m_material.m_material.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb();
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];
@@ -1464,7 +1464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             int meshColor = m_material.m_material.m_diffuseColor.ToArgb();
             int gridColor1 = m_colorWallGridDim1.ToArgb();
             int gridColor2 = m_colorWallGridDim2.ToArgb();
-            int gridColor1and2 = m_colorWallGridDim1.Blend(m_colorWallGridDim2, 50.0d).ToArgb();
+            int gridColor1and2 = m_colorWallGridDim1.CalculateGradient(m_colorWallGridDim2, 50.0d).ToArgb();
             int determinedColor = 0;
 
             PointFloat3DNormal[] points = new PointFloat3DNormal[lCount * wCount * 6];

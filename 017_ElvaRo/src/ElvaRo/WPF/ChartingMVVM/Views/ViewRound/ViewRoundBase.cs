@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				foreach (object annotation in this.GetAnnotations(false))
 				{
 					ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound annotationRound=(ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound)annotation;
-					annotationRound.Disposing();
+					annotationRound.Dispose();
 				}
 				if (this.mtyjg!=null)
 				{
@@ -343,7 +343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 
 		/// <summary>
 		/// The freeMode value is passed to each annotation unchanged. When called without an
-		/// argument, it uses the mttnt mode.
+		/// argument, it uses PropertyChanged.
 		/// </summary>
 		internal void mtybf(FreeDrawDataReason freeMode=FreeDrawDataReason.PropertyChanged)
 		{
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			RD_DX::PointFloat pointFloat=new RD_DX::PointFloat((float)coord.X, (float)coord.Y);
 			double num=this.m_dOuterRadSq;
-			return pointFloat.mtsmx(this.DrawingCenter) < num;
+			return pointFloat.DistanceCbSquareTo(this.DrawingCenter) < num;
 		}
 
 		/// <summary>
