@@ -66,12 +66,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Near ends the tick at the right edge, Center centres it between left and right,
                 // and any other alignment starts it at left. For example, left 10, right 30,
                 // length 8 and Center give X from 16 to 24.
-                if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.Charting.Alignment.Near)
+                if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WPF.ChartingMVVM.Alignment.Near)
                 {
                     points[pointIndex].X = right - (float)tickLengths[tickIndex];
                     points[(pointIndex + 1)].X = right;
                 }
-                else if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.Charting.Alignment.Center)
+                else if (axis.m_majorTickStyle.m_enumAlignment == ElvaRo.WPF.ChartingMVVM.Alignment.Center)
                 {
                     var centerX = ((float)right + (float)left) / 2;
                     points[pointIndex].X = centerX - ((float)tickLengths[tickIndex] / 2);
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (yAxis.m_miniScale.m_bShowX)
             {
-                if (xAxis.m_scaleType == Charting.ScaleType.Logarithmic)
+                if (xAxis.m_scaleType == ElvaRo.WPF.ChartingMVVM.ScaleType.Logarithmic)
                 {
                     HandleChartMessage(MessageSeverity.Information, MessageType.InvalidLogAxisOperation, this,
                         tastd.anfys(77896), "", false);
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void amxxg(Axes.AxisX axis)
         {
-            if (null == axis.m_triggering.amzsn)
+            if (null == axis.m_triggering.m_ddMinorGrid)
             {
                 int lineCount = (int)(axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount * axis.m_triggering.m_staticXGridMinorOptions.m_uiDivCount) + 1;
                 // if only one line, not needed
@@ -638,8 +638,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzsn, CreateLines(points, true,
-                    axis.m_triggering.m_staticXGridMinorOptions),
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_ddMinorGrid, CreateLines(points, true,
+                    axis.m_triggering.m_staticXGridMinorOptions).ToRenderingType(),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(),
                     global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            m_rd.DrawWithDrawData(axis.m_triggering.amzsn);
+            m_rd.DrawWithDrawData(axis.m_triggering.m_ddMinorGrid);
             if (stripsRendered)
             {
                 m_rd.DisableStencil();
@@ -673,7 +673,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void amxxh(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)
         {
-            if (null == axis.m_triggering.amzso)
+            if (null == axis.m_triggering.m_ddMajorGrid)
             {
                 int lineCount = (int)axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount + 1;
                 // if only one line, not needed
@@ -694,15 +694,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.amzso, CreateLines(points, true,
-                    axis.m_triggering.m_staticXGridMajorOptions),
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_ddMajorGrid, CreateLines(points, true,
+                    axis.m_triggering.m_staticXGridMajorOptions).ToRenderingType(),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(),
                     global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
             }
 
 
-            m_rd.DrawWithDrawData(axis.m_triggering.amzso);
+            m_rd.DrawWithDrawData(axis.m_triggering.m_ddMajorGrid);
         }
 
         private void amxxi()

@@ -199,17 +199,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// When amzco is set, the position comes from amycl and all margin, axis and legend
 		/// adjustments below are skipped.
 		/// </summary>
-		tasqb CalculateTitlePosition( ViewBase viewBase )
+		ChartTitlePosition CalculateTitlePosition( ViewBase viewBase )
 		{
-			tasqb oTitleSize = new tasqb();
+			ChartTitlePosition oTitleSize = new ChartTitlePosition();
 			if( m_title.m_bDraggedByUser )
 			{
 				m_title.m_rectTextMeasured = amxcp.Invoke( m_title.m_strTitleText, m_title.m_font );
-				oTitleSize.amwkk = CalculateTitlePosition( m_title, ref oTitleSize.amzke, ref oTitleSize.amzkf );
+				oTitleSize.Location = CalculateTitlePosition( m_title, ref oTitleSize.TextVertAlign, ref oTitleSize.TextHorizAlign ).ToRenderingType();
 				return oTitleSize;
 			}
 
-			oTitleSize.amzke = Alignment.Center;
+			oTitleSize.TextVertAlign = Alignment.Center;
 			float fMarginTop = 0;
 			float fMarginBottom = 0;
 			float fMarginLeft = 0;
@@ -396,65 +396,65 @@ namespace ElvaRo.WPF.ChartingMVVM
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					// Left positions use Far, right positions use Near and centered ones use
 					// Center for amzkf, whatever the vertical alignment.
-					oTitleSize.amzkf = Alignment.Far;
+					oTitleSize.TextHorizAlign = Alignment.Far;
 					break;
 				case ChartTitleAlignment.BottomLeft:
 					fTemp = m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Far;
+					oTitleSize.TextHorizAlign = Alignment.Far;
 					break;
 				case ChartTitleAlignment.TopLeftMargin:
 					fTemp = fMarginLeft + m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Far;
+					oTitleSize.TextHorizAlign = Alignment.Far;
 					break;
 				case ChartTitleAlignment.BottomLeftMargin:
 					fTemp = fMarginLeft + m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Far;
+					oTitleSize.TextHorizAlign = Alignment.Far;
 					break;
 				case ChartTitleAlignment.TopCenter:
 					// For example, with amwza 800 and an X offset of 0 the title is centered at
 					// 400.
 					fTemp = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Center;
+					oTitleSize.TextHorizAlign = Alignment.Center;
 					break;
 
 				case ChartTitleAlignment.BottomCenter:
 					fTemp = m_iClientSizeW / 2f + m_title.m_offset.m_iX;
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Center;
+					oTitleSize.TextHorizAlign = Alignment.Center;
 					break;
 				case ChartTitleAlignment.TopRightMargin:
 					fTemp = m_iClientSizeW - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Near;
+					oTitleSize.TextHorizAlign = Alignment.Near;
 					break;
 				case ChartTitleAlignment.BottomRightMargin:
 					fTemp = m_iClientSizeW - fMarginRight + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Near;
+					oTitleSize.TextHorizAlign = Alignment.Near;
 					break;
 				case ChartTitleAlignment.TopRight:
 					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += fBorderWidth + m_title.m_offset.m_iY + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Near;
+					oTitleSize.TextHorizAlign = Alignment.Near;
 					break;
 				case ChartTitleAlignment.BottomRight:
 					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
-					oTitleSize.amzkf = Alignment.Near;
+					oTitleSize.TextHorizAlign = Alignment.Near;
 					break;
 				case ChartTitleAlignment.LeftCenter:
 					fTemp = m_title.m_offset.m_iX + ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY;
-					oTitleSize.amzkf = Alignment.Far;
+					oTitleSize.TextHorizAlign = Alignment.Far;
 					break;
 				case ChartTitleAlignment.RightCenter:
 					fTemp = m_iClientSizeW + m_title.m_offset.m_iX - ( m_title.m_border.m_style == BorderType.Outer ? fBorderWidth : 0 );
 					fGap += m_title.m_offset.m_iY;
-					oTitleSize.amzkf = Alignment.Near;
+					oTitleSize.TextHorizAlign = Alignment.Near;
 					break;
 			}
 			// The vertical position is clamped to the range from half the title height to amwyz
@@ -468,8 +468,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				fGap = m_iClientSizeH - fInTemp;
 
 			// Both coordinates are truncated toward zero by the int cast, so 12.9 becomes 12.
-			oTitleSize.amwkk.X = ( int )fTemp;
-			oTitleSize.amwkk.Y = ( int )( fGap );
+			oTitleSize.Location.X = ( int )fTemp;
+			oTitleSize.Location.Y = ( int )( fGap );
 			return oTitleSize;
 		}
 

@@ -309,5 +309,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ActiveObjects = d9info.rendererActiveObjects
             };
         }
+			// passTypeface (first commit; called by nothing, its FontRendering type declared in no part)
+        internal PointInt passTypeface(string text, FontRendering type)
+        {
+            // Uses the amxcp delegate directly, with no renderer check, warning or scaling.
+            if (amxcp == null)
+                return new PointInt(0, 0);
+            ElvaRo.RenderingDefinitions.RectangleRD rect = amxcp(text, type);
+            return new PointInt((int)(rect.Width), (int)(rect.Height));
+        }
 }
 }

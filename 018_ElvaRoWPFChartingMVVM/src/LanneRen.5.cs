@@ -433,9 +433,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         }
 
-        internal ChartModifierKeys getKeyboardModifiers()
+        internal ElvaRo.Common.InternalEnums.ModKeys getKeyboardModifiers()
         {
-            return TypeConverters.ConvertModifierKeys(Keyboard.Modifiers);
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.ToModKeys(Keyboard.Modifiers);
         }
 
         /// <summary>
@@ -676,15 +676,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Unlike MeasureTextPX, the size is divided by amxbu and amxbv and truncated. Example:
             // width 101.5 with amxbu 1.25 gives 81.2, reported as 81.
             return new PointInt((int)(rect.Width / amxbu), (int)(rect.Height / m_fDPIYCoeff));
-        }
-
-        internal PointInt passTypeface(string text, FontRendering type)
-        {
-            // Uses the amxcp delegate directly, with no renderer check, warning or scaling.
-            if (amxcp == null)
-                return new PointInt(0, 0);
-            ElvaRo.RenderingDefinitions.RectangleRD rect = amxcp(text, type);
-            return new PointInt((int)(rect.Width), (int)(rect.Height));
         }
 
         internal bool DesignMode()

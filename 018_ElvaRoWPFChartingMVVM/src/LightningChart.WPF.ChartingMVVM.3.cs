@@ -194,20 +194,20 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 		{
 			m_rdGDI.SetClipRect(GDIRectFEmpty);
 			// This copy of amxab is taken before drawing and put back as amxab at the end.
-			tasqb nextPlacement = new tasqb();
+			ChartTitlePosition nextPlacement = new ChartTitlePosition();
 			if (m_titlePosition == null)
 			{
 				m_titlePosition = CalculateTitlePosition(view);
 			}
-			nextPlacement.amwkk = new RenderingDefinitions.PointFloat(m_titlePosition.amwkk.X, m_titlePosition.amwkk.Y);
-			nextPlacement.amzkf = m_titlePosition.amzkf;
-			nextPlacement.amzke = m_titlePosition.amzke;
+			nextPlacement.Location = new RenderingDefinitions.PointFloat(m_titlePosition.Location.X, m_titlePosition.Location.Y);
+			nextPlacement.TextHorizAlign = m_titlePosition.TextHorizAlign;
+			nextPlacement.TextVertAlign = m_titlePosition.TextVertAlign;
 			System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> textItems = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 			global::ElvaRo.RenderingDefinitions.SharedFont font = new global::ElvaRo.RenderingDefinitions.SharedFont(m_title.m_font, m_title.m_font.Size * 0.9f);
 			// amvlr is temporarily set to the measured text size and restored after drawing.
 			RenderingDefinitions.RectangleRD savedRect = m_title.m_rectTextMeasured;
 			m_title.m_rectTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
-			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+			global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = GetLabelPosition(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);

@@ -51,7 +51,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			m_title.m_rectTextMeasured = amxcp(m_title.m_strTitleText, font);
 		}
-		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.amwkk, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzkf, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.amzke, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
+		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
 		PointFloat point = GetLabelPosition(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.m_rectTextMeasured.Width / 2f, point.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
@@ -84,8 +84,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			if (axisX != null && axisY != null)
 			{
 				// The centre is the placement point plus half the rounded size.
-				axisX.muddw((int)(m_titlePosition.amwkk.X + m_title.m_rectDraw.Width / 2f), out x, false);
-				axisY.CoordToValue(m_titlePosition.amwkk.Y + m_title.m_rectDraw.Height / 2f, out y);
+				axisX.muddw((int)(m_titlePosition.Location.X + m_title.m_rectDraw.Width / 2f), out x, false);
+				axisY.CoordToValue(m_titlePosition.Location.Y + m_title.m_rectDraw.Height / 2f, out y);
 				m_title.m_pointMouseMoveValuePosition = new PointDouble2D(x, y);
 			}
 		}
@@ -231,15 +231,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 	}
 
-	private global::tasqb CalculateTitlePlacement(ViewBase view, TextMeasureHandler measureText)
+	private ChartTitlePosition CalculateTitlePlacement(ViewBase view, TextMeasureHandler measureText)
 	{
-		global::tasqb placement = new global::tasqb();
+		ChartTitlePosition placement = new ChartTitlePosition();
 		// A null view or title yields a default placement.
 		if (view == null || m_title == null)
 		{
 			return placement;
 		}
-		placement.amzke = Alignment.Center;
+		placement.TextVertAlign = Alignment.Center;
 		float marginTop = 0f;
 		float marginBottom = 0f;
 		float marginLeft = 0f;
@@ -462,62 +462,62 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			// by a second one. Bottom positions move only for Outer borders.
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
 			// Left positions set amzkf to Far, centred ones to Center and right ones to Near.
-			placement.amzkf = Alignment.Far;
+			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.BottomLeft:
 			titleX = (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Far;
+			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.TopLeftMargin:
 			titleX = marginLeft + (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Far;
+			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.BottomLeftMargin:
 			titleX = marginLeft + (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Far;
+			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.TopCenter:
 			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Center;
+			placement.TextHorizAlign = Alignment.Center;
 			break;
 		case ChartTitleAlignment.BottomCenter:
 			titleX = (float)m_iClientSizeW / 2f + (float)m_title.m_offset.m_iX;
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Center;
+			placement.TextHorizAlign = Alignment.Center;
 			break;
 		case ChartTitleAlignment.TopRightMargin:
 			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Near;
+			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRightMargin:
 			titleX = (float)m_iClientSizeW - marginRight + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Near;
+			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.TopRight:
 			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += borderWidth + (float)m_title.m_offset.m_iY + ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Near;
+			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.BottomRight:
 			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY - ((style == BorderType.Outer) ? borderWidth : 0f);
-			placement.amzkf = Alignment.Near;
+			placement.TextHorizAlign = Alignment.Near;
 			break;
 		case ChartTitleAlignment.LeftCenter:
 			titleX = (float)m_title.m_offset.m_iX + ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY;
-			placement.amzkf = Alignment.Far;
+			placement.TextHorizAlign = Alignment.Far;
 			break;
 		case ChartTitleAlignment.RightCenter:
 			titleX = (float)m_iClientSizeW + (float)m_title.m_offset.m_iX - ((style == BorderType.Outer) ? borderWidth : 0f);
 			titleY += (float)m_title.m_offset.m_iY;
-			placement.amzkf = Alignment.Near;
+			placement.TextHorizAlign = Alignment.Near;
 			break;
 		}
 		// Clamps the centre so the whole title stays inside the height amwyz. With amwyz 400 and a
@@ -532,15 +532,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			titleY = (float)m_iClientSizeH - halfTitleHeight;
 		}
 		// The final position is truncated to whole pixels.
-		placement.amwkk.X = (int)titleX;
-		placement.amwkk.Y = (int)titleY;
+		placement.Location.X = (int)titleX;
+		placement.Location.Y = (int)titleY;
 		// When amzco is set, amxxp replaces the computed position and may change both alignments
 		// through ref.
 		if (m_title.m_bDraggedByUser)
 		{
-			PointFloat pointFloat = amxxp(m_title, ref placement.amzke, ref placement.amzkf);
-			placement.amwkk.X = pointFloat.X;
-			placement.amwkk.Y = pointFloat.Y;
+			PointFloat pointFloat = amxxp(m_title, ref placement.TextVertAlign, ref placement.TextHorizAlign);
+			placement.Location.X = pointFloat.X;
+			placement.Location.Y = pointFloat.Y;
 		}
 		return placement;
 	}

@@ -217,7 +217,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (!isX)
                     {
-                        helpCoord = (float)(helpAxisY.GetScreenPos(tickStep, start, end - start));
+                        helpCoord = (float)(helpAxisY.ValueToCoordInternal(tickStep, start, end - start));
                         // Lines outside start..end are dropped. This expects start <= end.
                         if (start <= helpCoord && helpCoord <= end)
                         {
@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else
                     {
-                        helpCoord = (float)(helpAxisX.GetScreenPos(tickStep, false));
+                        helpCoord = (float)(helpAxisX.mtyav(tickStep, false));
                         if (start <= helpCoord && helpCoord <= end)
                         {
                             tickPoints[count].X = helpCoord;
@@ -256,7 +256,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (!isX)
                 {
-                    helpCoord = (float)(helpAxisY.GetScreenPos(tick1, start, end - start));
+                    helpCoord = (float)(helpAxisY.ValueToCoordInternal(tick1, start, end - start));
                     if (start <= helpCoord && helpCoord <= end)
                     {
                         tickPoints[count].X = lvlStart;
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    helpCoord = (float)(helpAxisX.GetScreenPos(tick1, false));
+                    helpCoord = (float)(helpAxisX.mtyav(tick1, false));
                     if (start <= helpCoord && helpCoord <= end)
                     {
                         tickPoints[count].X = helpCoord;
@@ -292,7 +292,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (!isX)
                 {
-                    helpCoord = (float)(helpAxisY.GetScreenPos(tick1, start, end - start));
+                    helpCoord = (float)(helpAxisY.ValueToCoordInternal(tick1, start, end - start));
                     if (start <= helpCoord && helpCoord <= end)
                     {
                         tickPoints[count].X = lvlStart;
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    helpCoord = (float)(helpAxisX.GetScreenPos(tick1, false));
+                    helpCoord = (float)(helpAxisX.mtyav(tick1, false));
                     if (start <= helpCoord && helpCoord <= end)
                     {
                         tickPoints[count].X = helpCoord;

@@ -419,14 +419,14 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             Ray ray = m_view3D.CreatePickRay(new Vector2(ptDevice.X, ptDevice.Y));
 
             List<SeriesBase3D> seriesList = m_view3D.GetAll3DSeries();
-            List<NodeHitInfo> hittingNodeList = new List<NodeHitInfo>();
+            List<_MouseOverDistance> hittingNodeList = new List<_MouseOverDistance>(); // 016 UserInteractiveObjectHitInfo3D list
             UserInteractiveDeviceEventArgs hitSearch = new UserInteractiveDeviceEventArgs(
                 UserInteractiveDeviceButton.None,
                 UserInteractiveDeviceButtonState.Pressed, 
                 new CoordXY(ptDevice.X, ptDevice.Y), 0, 
                 UserInteractiveDeviceEventType.Moved);
 
-            m_view3D.GetNodesWithHitTest(seriesList, hittingNodeList, (int) ptDevice.X, (int) ptDevice.Y, ray, hitSearch);
+            m_view3D.HitTestSeries(seriesList, hittingNodeList, (int) ptDevice.X, (int) ptDevice.Y, ray, hitSearch);
 
             List<IDataCursor<PointDouble3D>> dataCursorList = new List<IDataCursor<PointDouble3D>>();
 

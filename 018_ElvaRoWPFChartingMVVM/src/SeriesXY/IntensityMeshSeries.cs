@@ -13,7 +13,6 @@ using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Titles;
-using ElvaRo.DirectXInit.RenderingEngineBase;
 using System.Threading.Tasks;
 
 using AxisRange = global::tasqq; // this flavour's AxisRange
@@ -135,20 +134,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// Maps the public intensity fill style to the renderer's surface fill style. Paletted
         /// becomes PalettedByY, and None or any unlisted value yields None.
         /// </summary>
-        internal static ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
+        internal static ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle GetSurfaceMeshFillStyle(IntensitySeriesBase surfaceSeries)
         {
-            ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle eStyle =
-                ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.None;
+            ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle eStyle =
+                ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.None;
             switch (surfaceSeries.m_fillStyle)
             {
                 case IntensityFillStyle.FromSurfacePoints:
-                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.FromSurfacePoints;
                     break;
                 case IntensityFillStyle.Paletted:
-                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.PalettedByY;
                     break;
                 case IntensityFillStyle.Toned:
-                    eStyle = ElvaRo.DirectXInit.RenderingEngineBase.SurfaceFillStyle.Toned;
+                    eStyle = ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle.Toned;
                     break;
                 case IntensityFillStyle.None:
                     break;
@@ -158,6 +157,20 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         #endregion
 
+        /// <summary>
+        /// Barycentric weights of point p in the triangle (x1,y1), (x2,y2), (x3,y3): p = w0*P1 + w1*P2 + w2*P3,
+        /// all three non-negative when p lies inside or on the triangle (joined from 015's IntensityMeshSeries, via 016's copy).
+        /// </summary>
+        private static void CalculateBarycentricWeights(RenderingDefinitions.PointFloat p,
+            double x1, double y1, double x2, double y2, double x3, double y3,
+            out double w0, out double w1, out double w2)
+        {
+            double det = (y2 - y3) * (x1 - x3) + (x3 - x2) * (y1 - y3);
+            w0 = ((y2 - y3) * (p.X - x3) + (x3 - x2) * (p.Y - y3)) / det;
+            w1 = ((y3 - y1) * (p.X - x3) + (x1 - x3) * (p.Y - y3)) / det;
+            w2 = 1 - w0 - w1;
+        }
+
         #region IDataCursor<PointDouble2D> Members
         /// <summary>
         /// Finds the cursor value in one of two modes. Snap mode picks the nearest grid vertex on
@@ -165,7 +178,16 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// projected onto the grid's outer edge when the cursor is outside the mesh. Every early
         /// exit returns NaN coordinates and float.MaxValue distance.
         /// </summary>
-        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(
+        // IDataCursor takes this flavour's PointFloat; the search (FindNearestSourcePointRD) works on the engine's (as 016's copy).
+        PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(ElvaRo.WPF.ChartingMVVM.PointFloat position, DataCursor.DataCursor cursor, out ElvaRo.WPF.ChartingMVVM.PointFloat nearest, out float score)
+        {
+            RenderingDefinitions.PointFloat nearestRD;
+            PointDouble2D result = FindNearestSourcePointRD(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(position), cursor, out nearestRD, out score);
+            nearest = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(nearestRD);
+            return result;
+        }
+
+        private PointDouble2D FindNearestSourcePointRD(
             RenderingDefinitions.PointFloat refPos, DataCursor.DataCursor cursor, out RenderingDefinitions.PointFloat screenCoordinates, out float closestDistance)
         {
             closestDistance = float.MaxValue;
@@ -178,8 +200,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return closestValue;
             }
 
-            ElvaRo.DirectXInit.RenderingEngineBase.ClipArea iClipArea = new ElvaRo.DirectXInit.RenderingEngineBase.ClipArea();
-            if (IsClipAreaOverlapping(refPos, out iClipArea))
+            ClipArea iClipArea = new ClipArea();
+            if (IsClipAreaOverlapping(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(refPos), out iClipArea))
             {
                 return closestValue;
             }

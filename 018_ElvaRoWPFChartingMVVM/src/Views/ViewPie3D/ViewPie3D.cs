@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         [NonSerialized]
         private object m_lockObject;
         [NonSerialized]
-        private List<PIE_POSITION_ALL_PIES_INFO_ID> m_listPositionInPie;
+        private List<View3D.UserInteractiveObjectHitInfo3D> m_listPositionInPie;
         [NonSerialized]
         private CameraViewChangedHandler m_cameraViewChanged;
         [NonSerialized]
@@ -950,7 +950,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 for (int i = 1; i < count; i++)
                 {
-                    ViewBase.SetInteractiveObjectToIdle(m_listPositionInPie[i].m_pie as UserInteractiveObject);
+                    ViewBase.SetInteractiveObjectToIdle(m_listPositionInPie[i].UserInteractiveObject as UserInteractiveObject);
                 }
             }
             return flag;
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             object result = null;
             if (m_listPositionInPie == null)
             {
-                m_listPositionInPie = new List<PIE_POSITION_ALL_PIES_INFO_ID>(10);
+                m_listPositionInPie = new List<View3D.UserInteractiveObjectHitInfo3D>(10);
             }
             else
             {
@@ -1062,23 +1062,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 {
                     if (item.IsPositionOver(iScreenX, iScreenY, graphicsHitTestRay, out sourceDistance))
                     {
-                        PIE_POSITION_ALL_PIES_INFO_ID item2 = default(PIE_POSITION_ALL_PIES_INFO_ID);
-                        item2.m_pie = item;
-                        item2.m_distance = sourceDistance;
+                        View3D.UserInteractiveObjectHitInfo3D item2 = default(View3D.UserInteractiveObjectHitInfo3D);
+                        item2.UserInteractiveObject = item;
+                        item2.HitDistance = sourceDistance;
                         // The button state is stored with each hit for use by the sort comparison
                         // and later handling.
-                        item2.m_buttonState = buttonState;
+                        item2.ButtonStates = buttonState;
                         m_listPositionInPie.Add(item2);
                     }
                 }
             }
             if (m_listPositionInPie.Count > 0)
             {
-                Comparison<PIE_POSITION_ALL_PIES_INFO_ID> comparison = View3D.View3D.Pie3DMovementProcessingToFront;
+                Comparison<View3D.UserInteractiveObjectHitInfo3D> comparison = View3D.View3D.ComparisonOfCastedRays;
                 // Sorting uses the shared front-to-back comparison, so entry 0 is the slice
                 // nearest the viewer along the hit-test ray.
                 m_listPositionInPie.Sort(comparison);
-                result = m_listPositionInPie[ 0 ].m_pie;
+                result = m_listPositionInPie[ 0 ].UserInteractiveObject;
             }
             else
             {

@@ -239,7 +239,7 @@ namespace ElvaRo.WinForms.Charting
             ColorRD textColor = legendBox.natmk;
             SharedFont labelFont = ChartExtensions.CloneFont(legendBox.natns);
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
-            float dpiFactor = legendBox.bmtbz() ? DpiHelper.DpiXFactor : 1.0f;
+            float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1.0f;
             // The contour width is rounded to a whole number. For example, 1.4 becomes 1 and 1.5
             // becomes 2.
             float contourWidth = (int)(item.ContourLineWidth + 0.5);
@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
                         new PointFloat(frameLeft, frameBottom),
                         new PointFloat(frameLeft + borderWidth, frameTop + borderWidth),
                         new PointFloat(frameLeft, frameTop)
-                    },
+                    }.ToRenderPoints(),
                     surfaces.m_scaleBorderColor.ToArgb());
 
                 m_rd.DrawWithDrawData(frameGeometry);

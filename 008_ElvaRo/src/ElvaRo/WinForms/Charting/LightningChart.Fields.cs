@@ -247,6 +247,12 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iChartWidthPx;
 		internal int m_iIndendedNextTick;
 		internal bool isPrinting;
+		// Print state PrintProvider sets (declared in no part; written from its callers as 018 PrintAsyncUtil's m_printerSettings /
+		// m_pageSettings / m_bBufferAreaModified at the same statements): the printer settings handed to the print document (null keeps
+		// the document's own), the page being printed as vector output, and the static-render flag of a print pass.
+		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
+		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
+		internal bool isStatic;
 		internal ElvaRo.RenderingDefinitions.Double2 m_d2MousePosition;
 		// The last press and release (016: m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
 		internal System.Windows.Forms.MouseEventArgs LastMouseDown, LastMouseUp;

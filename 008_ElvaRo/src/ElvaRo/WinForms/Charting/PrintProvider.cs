@@ -307,7 +307,7 @@ namespace ElvaRo.WinForms.Charting
                     // CompletePrint, so the page is finished only when CompletePrint is called
                     // again after updateView. If the resize reports false, the method ends without
                     // a render.
-                    if(m_chart.setRenderSizeDontRebackup(tempViewWidth * 2d, tempViewHeight * 2d, false))
+                    if(m_chart.OnResizeInner(tempViewWidth * 2d, tempViewHeight * 2d, false))
                     {
                         m_chart.updateView();
                         // CompletePrint is not called here. The page stays unfinished until the
@@ -371,7 +371,7 @@ namespace ElvaRo.WinForms.Charting
             m_chart.ibigs();
 
             //restore graph-area + background
-            if(fillGraphTemp != null && ! fillGraphTemp.IsEmpty)
+            if(fillGraphTemp != null && ! fillGraphTemp.m_bIsDisposed)
             {
                 ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(m_chart.m_viewXY.m_fillGraph != fillGraphTemp, StringTable.Get(57049));
 
@@ -383,7 +383,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.m_viewXY.m_fillGraph = fillGraphTemp;
                 fillGraphTemp = null;
             }
-            if(fillBackgroundTemp != null && ! fillBackgroundTemp.IsEmpty)
+            if(fillBackgroundTemp != null && ! fillBackgroundTemp.m_bIsDisposed)
             {
                 ElvaRo.RenderingEngine11.Diag.Asserts.IsTrue(m_chart.m_fillBackground != fillBackgroundTemp, StringTable.Get(57049));
 
@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.ibigt(true);
                 if(HighResolutionActive)
                 {
-                    m_chart.restoreAfterPrinting((int)tempViewWidth, (int)tempViewHeight, m_chart.lmtbt.Margins, chartUpdateType, mbReturnToStaticModeEnabled);
+                    m_chart.ibiiy((int)tempViewWidth, (int)tempViewHeight, m_chart.lmtbt.Margins, chartUpdateType, mbReturnToStaticModeEnabled);
                 }
             }
             else if(!RasterExport)
@@ -410,7 +410,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.lastRenderWidth = -1d;
                 m_chart.lastRenderHeight = -1d;
                 m_chart.invalidateRenderSize();
-                m_chart.setRenderSizeDontRebackup(tempViewWidth, tempViewHeight, false);
+                m_chart.OnResizeInner(tempViewWidth, tempViewHeight, false);
                 m_chart.restoreSizeAxis(false);
                 m_chart.ibigt(true);
             }
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if(m_chart.lOwnerWidth != tempViewWidth || m_chart.lOwnerHeight != tempViewHeight)
                 {
-                    m_chart.setRenderSizeDontRebackup(tempViewWidth, tempViewHeight, false);
+                    m_chart.OnResizeInner(tempViewWidth, tempViewHeight, false);
                 }
                 m_chart.restoreSizeAxis(false);
                 m_chart.ibigt(true);

@@ -985,7 +985,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 axisLength = m_Chart.lmtct;
             }
-            float labelLength = jjkvf.bukpc(labelRect, m_dLabelsAngle, start - end);
+            float labelLength = global::Tools3D.MaxProjectedExtent(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
             {
                 labelLength = labelRect.Width;

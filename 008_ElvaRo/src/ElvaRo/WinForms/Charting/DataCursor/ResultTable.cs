@@ -94,6 +94,11 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         [NonSerialized]
         internal List<SeriesEntry> m_entries;
 
+        // nauwr: the custom result rows (series, text) that DataCursorPolar.de's ChangeResultContent pass adds and clears (first-commit
+        // name; 015 ResultTable m_textRows, List<Tuple<ChartNode, string>>); declared in no 008/011 piece.
+        [NonSerialized]
+        internal List<Tuple<ChartNode, string>> nauwr = new List<Tuple<ChartNode, string>>();
+
         /// <summary>
         /// Result of MeasureSize; only valid after the last change to entries, fonts or padding has
         /// been measured.

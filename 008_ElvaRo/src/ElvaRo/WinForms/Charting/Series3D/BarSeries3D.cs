@@ -450,7 +450,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         private void CreateValueLabelStyle()
         {
-            m_valueLabelStyle = new ValueTitle3DBar(this, global::taspf.amyvw);
+            m_valueLabelStyle = new ValueTitle3DBar(this); // 018 taspf.amyvw (016 FontUsage.BarSeries3DLabels): this ctor takes the flavour's bar-label preset gtaxp.mytni
             // The shadow is attached to m_title, which at construction time is still null because
             // CreateTitle runs after this method in Initialize.
             m_valueLabelStyle.m_shadow.ChangeParentChartNode(m_title);
@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         /// </summary>
         private void CreateTitle()
         {
-            m_title = new SeriesTitle3DBar(this, global::taspf.amyvx);
+            m_title = new SeriesTitle3DBar(this); // 018 taspf.amyvx (016 FontUsage.BarSeries3DTitle): gtaxp has no bar-title preset; this ctor takes the title default
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0.0;
             ChartTools.AssignColor(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);

@@ -51,6 +51,15 @@ namespace ElvaRo.WinForms.Charting.Series3D
 		internal bool	m_bValid = false;
 		internal Material3D m_material = null;
 		internal bool b_defaultConstruction = true; // declared nowhere; value as 016's SeriesBase3D.cs:802 behaves (a null material is replaced by a new default)
+		// Declared nowhere (only the CursorTrackEnabled setter calls it); written from that caller, smallest form: stores the
+		// value and tells whether it changed (016's CursorTrackEnabledChanged makes the same test).
+		private static bool SetVariableValue<T>(ref T field, T value)
+		{
+			if (System.Collections.Generic.EqualityComparer<T>.Default.Equals(field, value))
+				return false;
+			field = value;
+			return true;
+		}
 
 		internal Axis3DBinding m_xAxisBinding = Axis3DBinding.Primary;
 		internal Axis3DBinding m_yAxisBinding = Axis3DBinding.Primary;

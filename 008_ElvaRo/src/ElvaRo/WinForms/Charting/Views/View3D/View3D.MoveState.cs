@@ -35,6 +35,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // created by View3D.cs/View3D.5 (there named m_frameBox / m_3dClickTestRoutine); declared in no 008 piece.
         [NonSerialized]
         internal ElvaRo.WinForms.Charting.Components.ViewFrameBox natxx;
+        // declared nowhere (read by View3D.5's WheelScrolled); a "wheel already handled" flag that 016's WheelScrolled never tests, so false
+        [NonSerialized] internal bool m_mouseWheelEventHandled = false;
 
         // Called by Dispose(bool) (View3D.cs) and declared nowhere; joined from 016 View3D.DisposeDataCursorItemsDD (same
         // statement of Dispose): the cursor's items go through DataCursor.FreeResources, 008/011's name for 016's

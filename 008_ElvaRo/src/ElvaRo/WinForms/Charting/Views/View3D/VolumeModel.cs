@@ -285,7 +285,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             if (img != null)
             {
-                ElvaRo.RenderingDefinitions.SizeFloat size = img.GetSize();
+                var size = img.GetSize(); // only Width/Height are read (BytesBitmap.GetSize returns the flavour's SizeFloat)
                 LoadFromBytes(img.GetBytes(false), (int)size.Width, (int)size.Height, AmountOfSlices);
             }
             else

@@ -1122,7 +1122,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			#region Process LegendBox 3D Pie
 			if (m_legendBox3DPie != null)
 			{
-				if (DeviceMovedCheckAgainstLegendBoxes(mouseX, mouseY, m_legendBox3DPie, m_listPieItems.Cast<LegendBoxObject>().ToList().GetEnumerator(), eventArguments, eventType, isOverMarginArea))
+				if (HandleMouseButtonClickedOnLegend(mouseX, mouseY, m_legendBox3DPie, m_listPieItems.Cast<LegendBoxObject>().ToList().GetEnumerator(), eventArguments, eventType, isOverMarginArea))
 				{
 					return true;
 				}
