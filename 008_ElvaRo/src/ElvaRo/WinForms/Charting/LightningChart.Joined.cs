@@ -1536,8 +1536,8 @@ namespace ElvaRo.WinForms.Charting
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers
         // (LightningChart.19), DrawLicensingNag = AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList =
         // ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries / LiteFreeformToBlockSeries. DrawBands / DrawConstantLines /
-        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb / ibitr (their first-commit bodies, on names no part
-        // declares, are in LightningChart.18.Uncalled.cs / LanneRen.21.Uncalled.cs); DrawPolygonSeries, DrawLineCollections,
+        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb (LightningChart.18) / ibitr (its first-commit body,
+        // on names no part declares, is in LanneRen.21.Uncalled.cs); DrawPolygonSeries, DrawLineCollections,
         // DrawPolygonSeriesTitle (first-commit GDI bodies in LightningChart.23.Uncalled.cs) and DrawBlockSeries keep 016's names: not
         // joined yet (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,

@@ -1,7 +1,0 @@
-// Written from its callers (LegendBox3D.cs): declared nowhere in any part; only what they use.
-namespace ElvaRo.WinForms.Charting.Views.View3D
-{
-    internal class GDILegendBox
-    {
-    }
-}

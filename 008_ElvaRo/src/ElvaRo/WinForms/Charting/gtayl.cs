@@ -1,4 +1,0 @@
-// Written from its callers: declared nowhere in any part; only what they use.
-internal class gtayl
-{
-}
