@@ -2604,7 +2604,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             {
                 if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
                 {
-                    CustomAxisTickCollection listCustomTicks = m_listSortedCustomTicks;
+                    List<CustomAxisTick> listCustomTicks = m_listSortedCustomTicks;
                     int customTicksCount = listCustomTicks.Count;
                     double[] valArray = new double[customTicksCount];
                     int valueCount = 0;
@@ -2855,7 +2855,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 int colorIndex = 0;
                 if (ticks)
                 {
-                    CustomAxisTickCollection tickList = m_listSortedCustomTicks;
+                    List<CustomAxisTick> tickList = m_listSortedCustomTicks;
                     int count = tickList.Count;
                     double[] values = new double[count];
                     visible = new bool[count];
@@ -2891,7 +2891,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    CustomAxisTickCollection gridList = m_listSortedCustomGrids;
+                    List<CustomAxisTick> gridList = m_listSortedCustomGrids;
                     int count2 = gridList.Count;
                     lengths = new double[count2];
                     double[] values2 = new double[count2];

@@ -11,13 +11,13 @@ namespace ElvaRo.WinForms.Charting
         /// sorted becomes a new list of source's ticks in ascending value order (NaN values last). The ticks stay owned by
         /// source.
         /// </summary>
-        internal static void SortCustomAxisTicks(CustomAxisTickCollection source, ref CustomAxisTickCollection sorted)
+        internal static void SortCustomAxisTicks(CustomAxisTickList source, ref CustomAxisTickList sorted)
         {
             List<CustomAxisTick> list = new List<CustomAxisTick>(source);
             list.Sort((tick1, tick2) =>
                 double.IsNaN(tick1.m_dValue) ? (double.IsNaN(tick2.m_dValue) ? 0 : 1)
                 : double.IsNaN(tick2.m_dValue) ? -1 : tick1.m_dValue.CompareTo(tick2.m_dValue));
-            sorted = new CustomAxisTickCollection();
+            sorted = new CustomAxisTickList();
             foreach (CustomAxisTick tick in list)
             {
                 sorted.Add(tick);
@@ -27,7 +27,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// The ticks of the sorted list that draw a tick mark (style TickAndGrid or Tick), in the same order.
         /// </summary>
-        internal static CustomAxisTickCollection CheckValidityOfTicks(CustomAxisTickCollection sorted)
+        internal static CustomAxisTickList CheckValidityOfTicks(CustomAxisTickList sorted)
         {
             return FilterCustomAxisTicks(sorted, CustomTickStyle.Tick);
         }
@@ -35,14 +35,14 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// The ticks of the sorted list that draw a grid line (style TickAndGrid or Grid), in the same order.
         /// </summary>
-        internal static CustomAxisTickCollection CheckValidityOfGrids(CustomAxisTickCollection sorted)
+        internal static CustomAxisTickList CheckValidityOfGrids(CustomAxisTickList sorted)
         {
             return FilterCustomAxisTicks(sorted, CustomTickStyle.Grid);
         }
 
-        private static CustomAxisTickCollection FilterCustomAxisTicks(CustomAxisTickCollection sorted, CustomTickStyle style)
+        private static CustomAxisTickList FilterCustomAxisTicks(CustomAxisTickList sorted, CustomTickStyle style)
         {
-            CustomAxisTickCollection list = new CustomAxisTickCollection();
+            CustomAxisTickList list = new CustomAxisTickList();
             foreach (CustomAxisTick tick in sorted)
             {
                 if (tick.m_style == CustomTickStyle.TickAndGrid || tick.m_style == style)

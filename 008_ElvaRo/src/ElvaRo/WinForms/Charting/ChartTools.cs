@@ -563,7 +563,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="sourceMainchart">The sourcemainchart.</param>
         /// <param name="destinationCopy">The destinationcopy.</param>
-        internal static void AxisCustomTickCollection_SortCopyListItems(CustomAxisTickCollection sourceMainchart, ref IList<CustomAxisTick> destinationCopy)
+        internal static void AxisCustomTickCollection_SortCopyListItems(CustomAxisTickList sourceMainchart, ref IList<CustomAxisTick> destinationCopy)
         {
             if (destinationCopy == null)
             {
@@ -601,9 +601,9 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         /// <param name="source">The source.</param>
         /// <returns></returns>
-        internal static CustomAxisTickCollection AxisCustomTickCollection_Optimize(IList<CustomAxisTick> source)
+        internal static CustomAxisTickList AxisCustomTickCollection_Optimize(IList<CustomAxisTick> source)
         {
-            CustomAxisTickCollection copy = new CustomAxisTickCollection();
+            CustomAxisTickList copy = new CustomAxisTickList();
             copy.AddRange(source);
             // Drops invisible ticks, Grid-only ticks and duplicates of the same value and
             // visibility whose styles match or are a Tick/None pair. RemoveAt(i--) re-checks the
@@ -632,9 +632,9 @@ namespace ElvaRo.WinForms.Charting
             return copy;
         }
 
-        internal static CustomAxisTickCollection AxisCustomTickCollection_GridOptimize(IList<CustomAxisTick> source)
+        internal static CustomAxisTickList AxisCustomTickCollection_GridOptimize(IList<CustomAxisTick> source)
         {
-            CustomAxisTickCollection copy = new CustomAxisTickCollection();
+            CustomAxisTickList copy = new CustomAxisTickList();
             copy.AddRange(source);
             // Mirror of the tick version with the roles swapped: Tick-only entries are dropped and
             // a Grid/None pair counts as a duplicate.
@@ -660,9 +660,9 @@ namespace ElvaRo.WinForms.Charting
             return copy;
         }
 
-        internal static CustomAxisTickCollection AxisCustomTickCollection_OptimizedLabels(CustomAxisTickCollection src)
+        internal static CustomAxisTickList AxisCustomTickCollection_OptimizedLabels(CustomAxisTickList src)
         {
-            CustomAxisTickCollection copy = new CustomAxisTickCollection();
+            CustomAxisTickList copy = new CustomAxisTickList();
             copy.AddRange(src);
             // For labels only visibility and exact duplicates matter. Style is compared only to
             // detect duplicates.

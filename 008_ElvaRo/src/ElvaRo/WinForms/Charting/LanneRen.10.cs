@@ -30,11 +30,11 @@ namespace ElvaRo.WinForms.Charting
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 				m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 				RenderingEngineBase.Material material = default(RenderingEngineBase.Material);
-				material.m_diffuseColor = this.m_view3D.m_zoomPanOptions.natzj;
+				material.m_diffuseColor = this.m_view3D.m_zoomPanOptions.m_colorZoomBoxRD;
 				this.m_rd.SetMaterial(material);
 				// The fill is drawn only when its colour has some opacity. The outline geometry is
 				// drawn in either case.
-				if (0 < this.m_view3D.m_zoomPanOptions.natzj.A)
+				if (0 < this.m_view3D.m_zoomPanOptions.m_colorZoomBoxRD.A)
 				{
 					this.m_rd.DrawWith3DDrawData(this.m_view3D.natxj);
 				}
@@ -545,14 +545,14 @@ namespace ElvaRo.WinForms.Charting
 
 		private void RenderWalls(bool frontWalls)
 		{
-			if (this.m_view3D.m_listWallsSorted == null || this.m_view3D.m_listWallsSorted.Count < 1)
+			if (this.m_view3D.m_listWallsInWalls2D == null || this.m_view3D.m_listWallsInWalls2D.Count < 1)
 			{
 				return;
 			}
 			RDLight3DList lightList = LightningChart.CreateLightList(this.m_view3D);
 			this.m_rd.SetLighting(lightList, this.m_view3D.m_camera.relativeViewPos);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
-			foreach (WallBase wallBase in this.m_view3D.m_listWallsSorted)
+			foreach (WallBase wallBase in this.m_view3D.m_listWallsInWalls2D)
 			{
 				if (frontWalls)
 				{
@@ -574,7 +574,7 @@ namespace ElvaRo.WinForms.Charting
 			this.m_rd.SetMaterial(this.m_view3D.m_materialDefault);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
 			this.m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
-			using (List<WallBase>.Enumerator enumerator = this.m_view3D.m_listWallsSorted.GetEnumerator())
+			using (List<WallBase>.Enumerator enumerator = this.m_view3D.m_listWallsInWalls2D.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{

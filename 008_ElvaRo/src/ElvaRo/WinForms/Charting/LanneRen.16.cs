@@ -229,12 +229,12 @@ namespace ElvaRo.WinForms.Charting {
 				// legend box is marked for redraw whenever one changes.
 				foreach(LegendBoxObject lbo_Series in items)
 				{
-					HighlightingItemBase seriesXY = lbo_Series.xncoq
+					HighlightingItemBase seriesXY = lbo_Series.m_objSeries
 						as HighlightingItemBase;
 					if(null != seriesXY &&
 						false == seriesXY.m_functionHighlightBool)
 					{
-						((IHighlightingItemInt)seriesXY).iuxwl(false);
+						((IHighlightingItemInt)seriesXY).SetHighlighted(false);
 						legendBox.m_bFireUserInteractiveEvent = true;
 					}
 				}
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting {
 				// The polar legend lists both round items and sectors, so the first pass keeps the
 				// state and the second resets it.
 				this.ClearLegendHighlighting(this.m_viewPolar.m_legendBox,
-					ChartExtensions.ToLegendBoxObjects<RoundItemBase>(this.m_viewPolar.ykdph()),
+					ChartExtensions.ToLegendBoxObjects<RoundItemBase>(this.m_viewPolar.GetRoundSeries()),
 					false);
 				this.ClearLegendHighlighting(this.m_viewPolar.m_legendBox,
 					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewPolar.m_listSectors), true);
@@ -613,7 +613,7 @@ namespace ElvaRo.WinForms.Charting {
 				{
 					// Exploded slices are moved by their explode offset, and all other slices use
 					// the identity matrix.
-					matExplodeTranslation = SharpDX.Matrix.Translation(part.nattn);
+					matExplodeTranslation = SharpDX.Matrix.Translation(part.m_vertexExplodeCenter);
 				}
 				else
 				{
@@ -681,12 +681,12 @@ namespace ElvaRo.WinForms.Charting {
 					{
 						case AlignmentPie3DTitle.Center:
 						{
-							dockPosition = item.natto;
+							dockPosition = item.m_vertexDonutCenter;
 							break;
 						}
 						case AlignmentPie3DTitle.Outside:
 						{
-							dockPosition = item.nattp;
+							dockPosition = item.m_vertexGroundCenter;
 							break;
 						}
 					}

@@ -934,7 +934,7 @@ namespace ElvaRo.WinForms.Charting
 			get
 			{
 				string sRelease, sVersion;
-				ChartTools.whyns(this, out sRelease, out sVersion);
+				ChartTools.GetAssemblyInfo(this, out sRelease, out sVersion);
 				return string.Format(SLT(3476), sRelease, sVersion);
 			}
 		}

@@ -384,7 +384,7 @@ namespace ElvaRo.WinForms.Charting {
             YAxisAutoPlacement enumYAxisAutoPlacement = YAxisAutoPlacement.Off;
             YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
             if (layout != null) {
-                segmented = layout.jnbvv();
+                segmented = layout.SegmentedYAxesOk();
                 enumYAxisAutoPlacement = layout.m_YAxisAutoPlacement;
                 enumYAxesLayout = layout.m_YAxesLayout;
             }
@@ -721,7 +721,7 @@ namespace ElvaRo.WinForms.Charting {
             bool segmented = false;
             if (layout != null) {
                 enumYAxisAutoPlacement = layout.m_YAxisAutoPlacement;
-                segmented = layout.jnbvv();
+                segmented = layout.SegmentedYAxesOk();
             }
             if (yAxesLayout == YAxesLayout.Segmented) {
                 if (segmented) {

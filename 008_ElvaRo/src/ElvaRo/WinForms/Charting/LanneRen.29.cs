@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting {
 			for (i = 0; i < listIntensityGridSeries.Count; i++) {
 				ElvaRo.WinForms.Charting.SeriesXY.IntensitySeriesBase intensityGridSeries = listIntensityGridSeries[i];
 				if (intensityGridSeries.m_bVisible) {
-					ElvaRo.WinForms.Charting.Palettes.ValueRangePalette cValueRangePalette = intensityGridSeries.m_palette;
+					ElvaRo.WinForms.Charting.ValueRangePalette cValueRangePalette = intensityGridSeries.m_palette;
 
 					if (cValueRangePalette != null && cValueRangePalette.m_listSteps != null) {
 						int iDataValueCount = cValueRangePalette.m_listSteps.Count;

@@ -472,7 +472,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
 
                                 m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
-                                m_reGDI.PrintOffset = new PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
+                                m_reGDI.PrintOffset = new ElvaRo.RenderingDefinitions.PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
                                 if (m_bTriggerGDIRender)
                                 {
                                     m_reGDI.ReInit();

@@ -457,7 +457,7 @@ namespace ElvaRo.WinForms.Charting
 								xPoints[i * 6 + 5].X = (float)((double)px + errorPoints[i].ErrorXPlus);
 								xPoints[i * 6 + 5].Y = xPoints[i * 6 + 3].Y;
 							}
-							ColorRD xColor = errorBarSettings.natoz;
+							ColorRD xColor = errorBarSettings.a_clrXErrorBarColor;
 							if (series.IsHighlighted())
 							{
 								// Blink highlighting counts into lmtcq and blends with lmtby at
@@ -466,12 +466,12 @@ namespace ElvaRo.WinForms.Charting
 								{
 									series.natjj = true;
 									this.lmtcq++;
-									xColor = errorBarSettings.natoz.ivhfx(this.lmtby, 50.0);
+									xColor = errorBarSettings.a_clrXErrorBarColor.ivhfx(this.lmtby, 50.0);
 								}
 								else
 								{
 									series.natjj = true;
-									xColor = errorBarSettings.natoz.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+									xColor = errorBarSettings.a_clrXErrorBarColor.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
 							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));
@@ -503,7 +503,7 @@ namespace ElvaRo.WinForms.Charting
 								yPoints[j * 6 + 5].X = yPoints[j * 6 + 3].X;
 								yPoints[j * 6 + 5].Y = (float)((double)py + errorPoints[j].ErrorYMinus);
 							}
-							ColorRD yColor = errorBarSettings.natpa;
+							ColorRD yColor = errorBarSettings.a_clrYErrorBarColor;
 							if (series.IsHighlighted())
 							{
 								if (series.m_mouseHighlight == Highlight.Blink)

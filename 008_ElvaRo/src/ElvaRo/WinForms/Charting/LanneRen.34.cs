@@ -15,7 +15,7 @@ namespace ElvaRo.WinForms.Charting
 	{
 		#region Private methods
 
-		private void TrackSeriesCursor(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<PointInt> trackPoints, float cursorCoordX, ref bool nearestFound, ref double nearestX,
+		private void TrackSeriesCursor(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<RenderingDefinitions.PointInt> trackPoints, float cursorCoordX, ref bool nearestFound, ref double nearestX,
 			double cursorX, ref double nearestDistance, BlockSeriesBase series, bool useRenderer = true)
 		{
 			if (series.m_bVisible && series.m_bEnableCursorTracking &&
@@ -136,7 +136,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void DrawSeriesCursorTrack(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<PointInt> trackPoints, ref bool nearestFound, ref double nearestX, double cursorX,
+		private void DrawSeriesCursorTrack(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<RenderingDefinitions.PointInt> trackPoints, ref bool nearestFound, ref double nearestX, double cursorX,
 			ref double nearestDistance, SeriesBaseXY series, ColorRD seriesColor, ref float coordX, ref LineSeriesCoordinateSolveResult solveResult, ref SeriesXY.DigitalLineSeriesCoordinateSolveResult digitalSolveResult, bool useRenderer = true)
 		{
 			bool isDigital = series is DigitalLineSeries;
@@ -410,9 +410,9 @@ namespace ElvaRo.WinForms.Charting
 					coordBottom = solveResult.CoordBottom;
 				}
 
-				// uqrxp may move coordX, so coordX is passed by reference and must be read only
+				// SolveNearestPointYValueY may move coordX, so coordX is passed by reference and must be read only
 				// after this call.
-				trackedCoord = series.uqrxp(ref coordX, isDigital, solveResult, digitalSolveResult, useTrackedCoord, minimum, maximum);
+				trackedCoord = series.SolveNearestPointYValueY(ref coordX, isDigital, solveResult, digitalSolveResult, useTrackedCoord, minimum, maximum);
 
 				if (cursor.m_enumStyle == CursorStyle.HairCrossTracking)
 				{
@@ -470,12 +470,12 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (cursor.m_enumStyle == CursorStyle.PointTracking)
 				{
-					trackPoints.Add(new PointInt((int)coordX, trackedCoord));
+					trackPoints.Add(new RenderingDefinitions.PointInt((int)coordX, trackedCoord));
 				}
 			}
 			else
 			{
-				int trackedCoord = series.uqrxp(ref coordX, isDigital, solveResult, digitalSolveResult, true, minimum, maximum);
+				int trackedCoord = series.SolveNearestPointYValueY(ref coordX, isDigital, solveResult, digitalSolveResult, true, minimum, maximum);
 				// Int32.MinValue means no tracked coordinate could be produced, so nothing is
 				// drawn for this series.
 				if (trackedCoord == Int32.MinValue)
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else if (cursor.m_enumStyle == CursorStyle.PointTracking)
 				{
-					trackPoints.Add(new PointInt((int)coordX, trackedCoord));
+					trackPoints.Add(new RenderingDefinitions.PointInt((int)coordX, trackedCoord));
 				}
 			}
 		}

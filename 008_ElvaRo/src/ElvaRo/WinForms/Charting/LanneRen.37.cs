@@ -213,8 +213,8 @@ namespace ElvaRo.WinForms.Charting
 							float singleBottom = 0.0f;
 							float singleTop = 0.0f;
 
-							// atnsw may change trackCoord and fills singleBottom and singleTop.
-							highLowSeries.atnsw(ref trackCoord, solveResult, singlePoint, ref singleBottom, ref singleTop, rangeMin, rangeMax);
+							// SetUpSensibleCoordsForTransition may change trackCoord and fills singleBottom and singleTop.
+							highLowSeries.SetUpSensibleCoordsForTransition(ref trackCoord, solveResult, singlePoint, ref singleBottom, ref singleTop, rangeMin, rangeMax);
 
 							if (cursor.m_enumStyle == CursorStyle.HairCrossTracking)
 							{
@@ -575,7 +575,7 @@ namespace ElvaRo.WinForms.Charting
 								{
 									// The offset is subtracted here and added back below. The net
 									// X is natkb + natkd + natzm, and Y works the same way.
-									markerX = marker.m_iStartItemPaddleXPos + marker.m_iMouseXDiffer - marker.m_offset.m_iX + marker.natzm;
+									markerX = marker.m_iStartItemPaddleXPos + marker.m_iMouseXDiffer - marker.m_offset.m_iX + marker.m_iDraggedOffsetStartX;
 								}
 								var yAxis = marker.m_axisY;
 								if (yAxis != null)
@@ -584,7 +584,7 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else
 								{
-									markerY = marker.m_iStartItemPaddleYPos + marker.m_iMouseYDiffer - marker.m_offset.m_iY + marker.natzn;
+									markerY = marker.m_iStartItemPaddleYPos + marker.m_iMouseYDiffer - marker.m_offset.m_iY + marker.m_iDraggedOffsetStartY;
 								}
 							}
 						}

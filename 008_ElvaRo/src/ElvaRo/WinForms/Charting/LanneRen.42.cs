@@ -235,7 +235,7 @@ namespace ElvaRo.WinForms.Charting
                 Charting.SeriesXY.IntensitySeriesBase intensitySeries = listIntensitySelection[i];
                 highlights[i] = intensitySeries.m_mouseHighlight;
                 intensitySeries.m_mouseHighlight = Highlight.None;
-                intensitySeries.m_axisY.m_bCachedTopAndHeight = false;
+                intensitySeries.m_axisY.m_bCachedGraphSegmentTopHeight = false;
             }
 
             DrawIntensitySeriesOfAxisX(axisX, dX, dY, iIntensityPoint, dIntensity, iIValueIndex, bDrawIntensityMarker);
@@ -493,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
                 if (m_chartType == ActiveView.ViewXY)
                 {
                     m_viewXY.ResetAnchorsXY();
-                    m_viewXY.ResetUserInteraction();
+                    m_viewXY.StopUserInteraction();
                 }
 
                 ibjcd(_inputs);
@@ -523,12 +523,12 @@ namespace ElvaRo.WinForms.Charting
                 {
                     ibigb();
                     if (lmtbs != null)
-                        lmtbs.ResetUserInteraction();
+                        lmtbs.StopUserInteraction();
 
                     if (m_chartType == ActiveView.ViewXY)
                     {
                         m_viewXY.ResetAnchorsXY();
-                        m_viewXY.ResetUserInteraction();
+                        m_viewXY.StopUserInteraction();
                     }
                 }
 

@@ -463,7 +463,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Border
-                ChartTools.AssignColor(ref model.m_tbMarginBorder.natny, graphBorder, ref model.m_tbMarginBorder.m_ColorUI);
+                ChartTools.AssignColor(ref model.m_tbMarginBorder.anaba, graphBorder, ref model.m_tbMarginBorder.m_ColorUI);
 
                 // Each zoom element is checked separately, so a missing line or fill skips only
                 // that element.
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColorUI(ref tmpAxis.m_majorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D25), ref tmpAxis.m_majorGrid.m_color);
                     ChartTools.AssignColorUI(ref tmpAxis.m_minorGrid.m_colorUI, ChartExtensions.ToColor(axisTick3D12), ref tmpAxis.m_minorGrid.m_color);
                     ChartTools.AssignColorUI(ref tmpAxis.m_labelsFontColorUI, ChartExtensions.ToColor(axisLabels), ref tmpAxis.m_labelsFontColor);
-                    ChartTools.AssignColorUI(ref tmpAxis.m_axisDragNib.m_colorUI, ChartExtensions.ToColor(axisNib3D), ref tmpAxis.m_axisDragNib.natja);
+                    ChartTools.AssignColorUI(ref tmpAxis.m_axisDragNib.m_colorUI, ChartExtensions.ToColor(axisNib3D), ref tmpAxis.m_axisDragNib.m_colorFill);
                 }
 
                 // The 3D annotation list and m_legendBox3D below are used without null checks, so
@@ -761,7 +761,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Zoom pad
-                ZoomPanOptionsRound zoomPanOptions = model.ysdbl();
+                ZoomPanOptionsRound zoomPanOptions = model.GetZoomPanOptionsView();
                 // ysdbl() may return null, and each zoom element inside it is checked on its own
                 // as well.
                 if (zoomPanOptions != null)
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Zoom pad
-                ZoomPanOptionsRound zoomPanOptions = model.ysdbl();
+                ZoomPanOptionsRound zoomPanOptions = model.GetZoomPanOptionsView();
                 if (zoomPanOptions != null)
                 {
                     if (zoomPanOptions.m_zoomRectLine != null)
@@ -960,11 +960,11 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (bDarkMode)
                         {
-                            ChartTools.AssignColor(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0), ref pieItem.m_colorPieUI);
+                            ChartTools.AssignColor(ref pieItem.mt_colorPie, DefaultSeriesColors[index % DefaultSeriesColors.Length].CalculateGradient(dataCursorTableBorder, 50.0), ref pieItem.m_colorPieUI);
                         }
                         else
                         {
-                            ChartTools.AssignColor(ref pieItem.nattj, DefaultSeriesColors[index % DefaultSeriesColors.Length], ref pieItem.m_colorPieUI);
+                            ChartTools.AssignColor(ref pieItem.mt_colorPie, DefaultSeriesColors[index % DefaultSeriesColors.Length], ref pieItem.m_colorPieUI);
                         }
 
                         index++;

@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColorUI(ref axes[i].m_majorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), majorTickAlpha), ref axes[i].m_majorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_minorTickStyle.m_colorUI, WithAlpha(tickColor.ToColor(), minorTickAlpha), ref axes[i].m_minorTickStyle.m_colorRD);
                     ChartTools.AssignColorUI(ref axes[i].m_labelsFontColorUI, labelColor.ToColor(), ref axes[i].m_labelsFontColor);
-                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.natja);
+                    ChartTools.AssignColorUI(ref axes[i].m_axisDragNib.m_colorUI, lineColor.CalculateGradient(ColorRD.White, 30.0).ToColor(), ref axes[i].m_axisDragNib.m_colorFill);
                     ChartTools.AssignColorUI(ref axes[i].m_majorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), majorGridAlpha), ref axes[i].m_majorGrid.m_color);
                     ChartTools.AssignColorUI(ref axes[i].m_minorGrid.m_colorUI, WithAlpha(tickColor.ToColor(), minorGridAlpha), ref axes[i].m_minorGrid.m_color);
                 }

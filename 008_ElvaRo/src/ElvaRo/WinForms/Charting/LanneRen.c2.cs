@@ -142,8 +142,8 @@ namespace ElvaRo.WinForms.Charting
 			List<WallBase> list = new List<WallBase>();
 			foreach (WallBase wallBase2 in walls)
 			{
-				// Walls for which ymfsa returns true for the camera position are left out.
-				if (!wallBase2.ymfsa(np))
+				// Walls for which WallHideTest returns true for the camera position are left out.
+				if (!wallBase2.WallHideTest(np))
 				{
 					list.Add(wallBase2);
 				}
@@ -188,9 +188,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						volumeModel.ChangeParentChartNode(m_view3D);
 					}
-					// A model is rebuilt when natsc is set or natyu is null, and any rebuild
+					// A model is rebuilt when m_modelMatrixOutOfDate is set or m_shader is null, and any rebuild
 					// forces viewChanged below.
-					if (volumeModel.natsc || volumeModel.m_shader == null)
+					if (volumeModel.m_modelMatrixOutOfDate || volumeModel.m_shader == null)
 					{
 						rebuilt = true;
 						volumeModel.HandleImageData();
@@ -442,7 +442,7 @@ namespace ElvaRo.WinForms.Charting
                 SetShaderSwitch(false);
             }
             // Bar series are drawn after all other 3D series.
-            list2 = m_view3D.dgndb();
+            list2 = m_view3D.GetAllBarSeries3D();
             if (list2.Count > 0)
             {
                 if (lmtji)

@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtel;
 		internal ElvaRo.RenderingDefinitions.RectangleRD lmtem;
 		internal System.Diagnostics.Stopwatch lmten;
-		internal int lmtes;
+		internal long lmtes; // long: LanneRen.3:1031 stores lmten.ElapsedTicks (like lmtep/lmteq/lmter)
 		internal bool lmtfh;
 		internal bool lmtfi;
 		internal bool lmtfj;
@@ -91,7 +91,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtgz;
 		internal gtawn lmtha;
 		internal int lmthb;
-		internal int lmthc;
+		internal static int lmthc; // static: its one reader is the static __embed_get_m_iChartCount (LanneRen.cs:660)
 		// 016 GCF.LanneRen.cs m_iCreatedChartsCount / m_iTotalChartCount: static (LanneRen.2 ibifk reads lmthd statically).
 		internal static int lmthd;
 		internal static int lmthe;
@@ -144,7 +144,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtkr;
 		internal int lmtks;
 		internal System.Collections.Generic.List<Axes.AxisX> lmtkt;
-		internal float[] lmtku;
+		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.22 does Clear/Add/index (015 twin rbjfc is the same List<float>)
 		internal int lmtlb;
 		internal float[] lmtlc;
 		internal bool lmtld;
@@ -253,7 +253,6 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
 		internal bool isStatic;
-		internal ElvaRo.RenderingDefinitions.Double2 m_d2MousePosition;
 		// The last press and release (016: m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
 		internal System.Windows.Forms.MouseEventArgs LastMouseDown, LastMouseUp;
 		// The licence notices (016's names; 008's pieces create and draw them, see Nags/).

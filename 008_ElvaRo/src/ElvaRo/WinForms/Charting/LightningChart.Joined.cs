@@ -1536,8 +1536,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers
         // (LightningChart.19), DrawLicensingNag = AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList =
         // ChartExtensions SampleDataToBlockSeries / LiteLineToBlockSeries / LiteFreeformToBlockSeries. DrawBands / DrawConstantLines /
-        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb (LightningChart.18) / ibitr (its first-commit body,
-        // on names no part declares, is in LanneRen.21.Uncalled.cs); DrawPolygonSeries, DrawLineCollections,
+        // DrawDigitalLineSeries are called under this flavour's names ibiyc / ibiyb (LightningChart.18) / ibitr (LanneRen.21); DrawPolygonSeries, DrawLineCollections,
         // DrawPolygonSeriesTitle (first-commit GDI bodies in LightningChart.23.Uncalled.cs) and DrawBlockSeries keep 016's names: not
         // joined yet (README open list).
         private void RenderSweepPages(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
@@ -4568,6 +4567,38 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below)
         internal List<string> m_listMapPoweredLinks = new List<string>();
+
+        // from 011 LightningChart.15.cs:371-399 (onMapCopyrightTextClick / openPage, the WinForms twin of 016 LightningChart.19:320
+        // m_annotationMapPowered_MouseClick), under the name ViewXY.3:245 calls; oapkk = m_listMapPoweredLinks: opens the map
+        // copyright annotation's links when it is clicked
+        internal void OnAnnotationInteracted(object sender, UserInteractiveDeviceEventArgs e)
+        {
+            foreach (string url in m_listMapPoweredLinks)
+            {
+                if (!string.IsNullOrEmpty(url))
+                    openPage(url);
+            }
+        }
+
+        private static void openPage(string page)
+        {
+            try
+            {
+                // On .NET 6, UseShellExecute defaults to false and must be true for a URL to open
+                // in its registered handler.
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo{FileName = page, UseShellExecute = true});
+            }
+            catch (System.ComponentModel.Win32Exception winErr)
+            {
+                // Only this error code shows a message. Other Win32 errors are not reported.
+                if (winErr.ErrorCode == -2147467259)
+                    MessageBox.Show(winErr.Message);
+            }
+            catch (Exception generalErr)
+            {
+                MessageBox.Show(generalErr.Message);
+            }
+        }
 
         // from 016 LightningChart.19.cs (DrawMapPoweredByText); text style m_fontRef / m_color = this flavour's FontReference /
         // m_colorRD, SharedFont.ToPlatFont = ChartExtensions.ToFont, annotation m_aIsDrawDataDirty = navfi (per sweep page),

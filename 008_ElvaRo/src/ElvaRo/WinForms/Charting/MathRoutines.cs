@@ -1454,7 +1454,7 @@ namespace ElvaRo.WinForms.Charting
           return false;
         }
 
-        internal static double LeastSquareApproxLineAngle(PointFloat[] pointFloat, bool reversedYValues)
+        internal static double LeastSquareApproxLineAngle(RenderingDefinitions.PointFloat[] pointFloat, bool reversedYValues)
         {
           int n = pointFloat.Length;
           double xc = n, xsum = 0, x0sq = 0, ay0x0sum = 0, ay0sum = 0, sm;
@@ -1866,6 +1866,32 @@ namespace ElvaRo.WinForms.Charting
           // The curve is not normalized. Its peak is 1 at the mean, and it falls to about 0.607
           // one deviation away.
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
+        }
+
+        // The value limited to min..max. Declared in no part: written from its callers (LanneRen.8:618/623, LanneRen.9:102/125
+        // keep bar ends within -50..size+50 pixels); the name is the first commit's call.
+        internal static T npnzx<T>(T value, T min, T max) where T : IComparable<T>
+        {
+          if (value.CompareTo(min) < 0)
+            return min;
+          if (value.CompareTo(max) > 0)
+            return max;
+          return value;
+        }
+
+        // The largest value of the list (default for an empty list). Declared in no part: written from its caller
+        // (LanneRen.22:280, the widest measured X label); the name is the first commit's call.
+        internal static T npnzw<T>(IEnumerable<T> values) where T : IComparable<T>
+        {
+          T max = default(T);
+          bool first = true;
+          foreach (T value in values)
+          {
+            if (first || value.CompareTo(max) > 0)
+              max = value;
+            first = false;
+          }
+          return max;
         }
   } 
 }

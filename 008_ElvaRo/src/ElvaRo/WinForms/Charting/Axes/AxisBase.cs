@@ -147,20 +147,20 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Filtered copies of m_listSortedCustomAxisTicks, rebuilt by
         /// UpdateSortedCustomAxisTickList: one list for ticks and one for grids.
         /// </summary>
-        internal CustomAxisTickCollection m_listSortedCustomTicks = new CustomAxisTickCollection();
-        internal CustomAxisTickCollection nauye { get { return m_listSortedCustomTicks; } set { m_listSortedCustomTicks = value; } }
+        internal CustomAxisTickList m_listSortedCustomTicks = new CustomAxisTickList();
+        internal CustomAxisTickList nauye { get { return m_listSortedCustomTicks; } set { m_listSortedCustomTicks = value; } }
 
-        internal CustomAxisTickCollection m_listSortedCustomGrids = new CustomAxisTickCollection();
-        internal CustomAxisTickCollection nauyf { get { return m_listSortedCustomGrids; } set { m_listSortedCustomGrids = value; } }
+        internal CustomAxisTickList m_listSortedCustomGrids = new CustomAxisTickList();
+        internal CustomAxisTickList nauyf { get { return m_listSortedCustomGrids; } set { m_listSortedCustomGrids = value; } }
 
         /// <summary>
         /// The custom ticks sorted by value. FormatAxisValue and GetCustomTickIndexBelowOrAt search
         /// it.
         /// </summary>
-        internal CustomAxisTickCollection m_listSortedCustomAxisTicks = new CustomAxisTickCollection();
-        internal CustomAxisTickCollection nauyg { get { return m_listSortedCustomAxisTicks; } set { m_listSortedCustomAxisTicks = value; } }
+        internal CustomAxisTickList m_listSortedCustomAxisTicks = new CustomAxisTickList();
+        internal CustomAxisTickList nauyg { get { return m_listSortedCustomAxisTicks; } set { m_listSortedCustomAxisTicks = value; } }
 
-        internal CustomAxisTickCollection m_listCustomAxisTicks;
+        internal CustomAxisTickList m_listCustomAxisTicks;
 
         internal bool m_bCustomTicksEnabled;
 
@@ -273,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.UpdateDateOrigin();
             this.SetAxisColor(ChartExtensions.ToColor(m_axisColor));
             this.SetLabelsFontColor(m_labelsFontColor.ToPlatColor());
-            this.CustomTicks = new CustomAxisTickCollection();
+            this.CustomTicks = new CustomAxisTickList();
             DateTime minTime = new DateTime(this.m_lTicksDateOrigin);
             this.SetCurrentValue(MinimumDateTimeProperty, minTime);
             this.SetCurrentValue(MaximumDateTimeProperty, new DateTime(this.m_iDateOriginYears, this.m_iDateOriginMonths, this.m_iDateOriginDay, 0, 0, 10));
@@ -372,9 +372,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             SetAxisColor(m_axisColorUI);
             this.SetLabelsFontColor(this.m_labelsFontColorUI);
 
-            this.m_listSortedCustomAxisTicks = new CustomAxisTickCollection();
-            this.m_listSortedCustomTicks = new CustomAxisTickCollection();
-            this.m_listSortedCustomGrids = new CustomAxisTickCollection();
+            this.m_listSortedCustomAxisTicks = new CustomAxisTickList();
+            this.m_listSortedCustomTicks = new CustomAxisTickList();
+            this.m_listSortedCustomGrids = new CustomAxisTickList();
         }
 
         /// <summary>
@@ -476,41 +476,33 @@ namespace ElvaRo.WinForms.Charting.Axes
         #region CustomTicks
         /// <summary>Implementation of CustomTicks dependency property.</summary>
         public static readonly DependencyProperty CustomTicksProperty =
-            DependencyProperty.Register("CustomTicks", typeof(CustomAxisTickCollection), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) CustomTicksChanged));
+            DependencyProperty.Register("CustomTicks", typeof(CustomAxisTickList), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) CustomTicksChanged));
 
         /// <summary>
         /// Gets or sets custom axis ticks. Allows uneven major division spacing and label text setting. This is a dependency property.
         /// </summary>
         [Description("Gets or sets custom axis ticks. Allows uneven major division spacing and label text setting. This is a dependency property.")]
-        public CustomAxisTickCollection CustomTicks
+        public CustomAxisTickList CustomTicks
         {
-            get { return GetValue(CustomTicksProperty) as CustomAxisTickCollection; }
+            get { return GetValue(CustomTicksProperty) as CustomAxisTickList; }
             set { SetValue(CustomTicksProperty, value); }
         }
 
         /// <summary>
-        /// The old collection is detached (owner cleared, change events dropped) before the new one
-        /// is attached, so edits to the old list no longer reach this axis.
+        /// The new list becomes this axis' custom ticks; each of its ticks gets this axis as owner.
         /// </summary>
         internal static void CustomTicksChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             AxisBase axis = d as AxisBase;
-            CustomAxisTickCollection newValue = e.NewValue as CustomAxisTickCollection;
-            CustomAxisTickCollection oldValue = e.OldValue as CustomAxisTickCollection;
+            CustomAxisTickList newValue = e.NewValue as CustomAxisTickList;
+            CustomAxisTickList oldValue = e.OldValue as CustomAxisTickList;
 
             if (oldValue == newValue) return;
             axis.m_fValueLabelMaxSize = 0;
             axis.m_listCustomAxisTicks = newValue;
 
-            if (oldValue != null)
-            {
-                oldValue.Owner.Target = null;
-                oldValue.UnHookCollectionChangedHandler();
-            }
             if (newValue != null)
             {
-                newValue.Owner.Target = axis;
-                newValue.HookCollectionChangedHandler();
                 // Each tick gets this axis as owner so its changes reach ChildPropertyChanged.
                 foreach (CustomAxisTick i in newValue)
                 {
@@ -2764,7 +2756,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// Binary search for the last tick whose AxisValue is at or below value. It returns 0 when
         /// value is below every tick. The list must be non-empty and sorted ascending.
         /// </summary>
-        internal int GetCustomTickIndexBelowOrAt(double value, CustomAxisTickCollection listSortedCustomAxisTicks)
+        internal int GetCustomTickIndexBelowOrAt(double value, CustomAxisTickList listSortedCustomAxisTicks)
         {
             int minIndex = 0;
             int maxIndex = listSortedCustomAxisTicks.Count - 1;
@@ -3923,7 +3915,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             // normal formatting.
             if (m_bCustomTicksEnabled == true && m_bAutoFormatLabels == false && m_listCustomAxisTicks != null)
             {
-                CustomAxisTickCollection ticks = m_listSortedCustomTicks;
+                CustomAxisTickList ticks = m_listSortedCustomTicks;
                 // An empty sorted list is rebuilt once from the custom tick collection before
                 // searching.
                 if (ticks == null || ticks.Count < 1)

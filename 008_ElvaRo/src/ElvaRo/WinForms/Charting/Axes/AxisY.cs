@@ -2332,7 +2332,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             else if (m_bCustomTicksEnabled)
             {
-                CustomAxisTickCollection customTicks = nauye;
+                List<CustomAxisTick> customTicks = nauye;
                 int count = customTicks.Count;
                 double[] tickValues = new double[count];
                 int found = 0;
@@ -2577,7 +2577,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 }
                 else
                 {
-                    CustomAxisTickCollection customTicks = nauyf;
+                    List<CustomAxisTick> customTicks = nauyf;
                     int count = customTicks.Count;
                     double[] gridValues = new double[count];
                     lengths = new double[count];

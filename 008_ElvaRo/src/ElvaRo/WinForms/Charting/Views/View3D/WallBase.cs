@@ -2025,7 +2025,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="catIndex">Next index to write.</param>
         /// <param name="value">Custom tick value.</param>
         /// <param name="list">Custom ticks.</param>
-        protected void UpdateCustomTickIndex(int[] aCatDimIndex, ref int catIndex, double value, CustomAxisTickCollection list)
+        protected void UpdateCustomTickIndex(int[] aCatDimIndex, ref int catIndex, double value, CustomAxisTickList list)
         {
             // The index of the first visible tick with a matching value is written; duplicate
             // values are skipped, and writes stop once the array is full.
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Gets an array of custom ticks.
         /// </summary>
         /// <param name="axis">The axis to get AxisTicks from.</param>
-        internal double[] GetValsFromCustomTicksList(CustomAxisTickCollection axis)
+        internal double[] GetValsFromCustomTicksList(CustomAxisTickList axis)
         {
             List<double> list = new List<double>();
 

@@ -7,6 +7,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
     {
         internal MouseTrackingState m_zoomingInfo;
 
+        // declared nowhere; ViewBase.cs:778 sets it when a visible data cursor takes the mouse move; no part reads it (016 has no such statement), so false.
+        internal bool m_bMouseHandledByCrosshair;
+
         /// <summary>
         /// Phase of an interactive zoom. Idle is the first member, so it is also the default value
         /// of a ZoomState field.
