@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Trader
         private void chart_AxesLayoutCalculated(object sender, EventArgs e)
         {
             _chart.BeginUpdate();
-            ToggleZoomAndPan(true);
+            SetZoomAndPanSettings(true);
             updateIndicatorPositions = false;
             updateDataCursor = true;
             updateIndicatorAppearance = true;
@@ -561,7 +561,7 @@ namespace ElvaRo.WinForms.Trader
                 {
                     updatePanAmount = false;
                     SetChartLabelWidth();
-                    ToggleZoomAndPan(true);
+                    SetZoomAndPanSettings(true);
                     UpdateIndicators(_indicators.ToList<Indicator>(), IndicatorUpdateFlags.Appearance);
                     foreach (Indicator indicator in Indicators)
                     {

@@ -60,7 +60,7 @@ namespace ElvaRo.WinForms.Trader
                 }
             }
             UpdateIndicators(_indicators.ToList(), IndicatorUpdateFlags.Appearance);
-            UpdateTimeLabels();
+            UpdateTimeScaleBins();
 
             // In logarithmic mode the price axes are not rescaled here.
             if (!_logarithmicMainPriceScale) SetYAxesRanges();
@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void XAxisValueRangeChanged(object sender, RangeChangedEventArgs e)
         {
-            UpdateTimeLabels();
+            UpdateTimeScaleBins();
             if (PriceAxisType == AxisType.Percentage && !_skipPercentageAxisFormattedUpdate)
             {
                 SetYAxesToPercentage(true);
@@ -393,7 +393,7 @@ namespace ElvaRo.WinForms.Trader
 
         private void FormattedRangeChanged(object sender, RangeChangedEventArgs e)
         {
-            UpdateTimeLabels();
+            UpdateTimeScaleBins();
             if (PriceAxisType == AxisType.Percentage && !_skipPercentageAxisFormattedUpdate)
             {
                 SetYAxesToPercentage(true);

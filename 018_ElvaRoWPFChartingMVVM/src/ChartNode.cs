@@ -342,5 +342,32 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_chart.HandleChartMessage(severity, type, source, details, stackTrace, forceThrow, exception);
             return true;
         }
+    
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs PrevOwnerCheck, under the name its caller uses
+        // (018 Maps/Tile.cs IsCallFromChild): warns through the chart when a node that has a parent is given another.
+        private static string m_sParentChangedErrorMsg = "Chart objects parent changed. This could indicate sharing chart's object between multiple parents, and that is not supported";
+
+        internal static bool ChangeOwner(IChartNodeInt target, IChartNodeInt NewParent)
+        {
+            if (target != null && NewParent != null)
+            {
+                IChartNodeInt prevoiusOwner = target.Parent;
+                if (prevoiusOwner != NewParent && prevoiusOwner != null)
+                {
+                    LightningChart obj = null;
+                    if (obj == null)
+                        obj = target.Chart;
+                    if (obj == null)
+                        obj = NewParent.Chart;
+                    if (obj != null)
+                    {
+                        obj.HandleChartMessage(MessageSeverity.Warning, MessageType.ParentSharingError, target, m_sParentChangedErrorMsg + " - Parent type changed from " + prevoiusOwner.GetType().Name + " to " + NewParent.GetType().Name);
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
     }
 }

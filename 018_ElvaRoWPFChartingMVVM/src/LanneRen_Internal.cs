@@ -532,9 +532,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                             WriteMapRegion(map, layer, bFilled, bDrawHatching, false, (regions[iIndex1] as ElvaRo.WPF.ChartingMVVM.Maps.Region));
                         }
                     }
-                    else if (bDrawHatching && m_viewXY.m_mapLines != null && m_viewXY.m_mapLines[iIx] != null)
+                    else if (bDrawHatching && m_viewXY.m_aMapLines != null && m_viewXY.m_aMapLines[iIx] != null)
                     {
-                        ElvaRo.WPF.ChartingMVVM.Maps.Line[] lines = m_viewXY.m_mapLines[iIx];
+                        ElvaRo.WPF.ChartingMVVM.Maps.Line[] lines = m_viewXY.m_aMapLines[iIx];
                         ElvaRo.WPF.ChartingMVVM.Maps.LineLayer lineLayer = layer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer;
                         if (lines != null)
                         {

@@ -237,10 +237,10 @@ namespace ElvaRo.WPF.ChartingMVVM {
             Map map = m_viewXY.m_map;
             // Resources are released once per new variant data, and clearing the flag stops a
             // repeat on the next update.
-            if (null != map && map.m_bFreeAllDrawDataCalled)
+            if (null != map && map.m_bRecreateRequested)
             {
-                map.ReleaseMapResources();
-                map.m_bFreeAllDrawDataCalled = false;
+                map.FreeResources();
+                map.m_bRecreateRequested = false;
             }
         }
 
@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             Map map = m_viewXY.m_map;
             if (null != map)
-                map.UpdateMapSeries(m_viewXY);
+                map.SetSubNodeOwners(m_viewXY);
 
             if (null == map || Map.MapType.Off == map.m_mapType)
             {
@@ -270,14 +270,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // All title and rendering containers are emptied before any early return below. A
             // failed axis or item check therefore leaves no map rendering data.
             this.m_viewXY.m_aaDrawMapAreas = null;
-            map.m_mapVariantData = null;
+            map.m_mouseOverItem = null;
             m_listMapItemNames.DisposeAllAndClear();
             m_listMapItemNameRectangles.Clear();
             this.m_listMapItemNameRectangleAngles.Clear();
             this.m_listMapItemNameShadows.DisposeAllAndClear();
             m_listMapItemNameRectangleLayers.Clear();
-            amxfs.DisposeAllAndClear();
-            amxft.Clear();
+            m_listCityShapeDrawData.DisposeAllAndClear();
+            m_listMapItemTitles.Clear();
             int nXAxesCount = m_viewXY.m_listXAxes == null ? 0 : m_viewXY.m_listXAxes.Count;
             int nYAxesCount = m_viewXY.m_listYAxes == null ? 0 : m_viewXY.m_listYAxes.Count;
             // Both axis indices must fall inside their axis lists; otherwise the method returns
@@ -291,24 +291,23 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // get the top and height of the segment range from the axis definition we just found
             float graphSegementTop, graphSegmentHeight;
             axisYS.GetGraphSegmentTopAndHeight(out graphSegementTop, out graphSegmentHeight);
-            if (m_viewXY.m_eViewState != ViewState.Idle)
+            if (m_viewXY.ZoomPanState != Views.View2D.ZoomPanState2D.Panning)
             {
-                map.SetAxesMargin(true);
+                map.LoadMap(true);
             }
 
             // The handler index is passed by ref, so Global.SetAxisScreenScaleChange can replace
             // it.
-            if (0 <= map.m_nOwnXAxieScreenScaleEvHandler)
+            if (0 <= map.m_iWindowProcIndex)
             {
-                m_listAxesPolar.SetAxisScreenScaleChange(this,
-                                                ref map.m_nOwnXAxieScreenScaleEvHandler);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_iWindowProcIndex);
             }
 
             // store old axis settings that we check in case of refresh
-            map.m_dOldXMaximum = map.m_axisX.m_dMaximum;
-            map.m_dOldXMinimum = map.m_axisX.m_dMinimum;
-            map.m_dOldYMinimum = axisYS.m_dMinimum;
-            map.m_dOldYMaximum = axisYS.m_dMaximum;
+            map.m_dViewMaxLongitude = map.m_axisX.m_dMaximum;
+            map.m_dViewMinLongitude = map.m_axisX.m_dMinimum;
+            map.m_dViewMinLatitude = axisYS.m_dMinimum;
+            map.m_dViewMaxLatitude = axisYS.m_dMaximum;
 
             AxisX axisX = map.m_axisX;
             double dMinimum = axisX.m_dMinimum;
@@ -325,7 +324,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             int MapItemsesLength = mapItemses.Length;
 
             m_viewXY.m_aaDrawMapAreas = new MapItem[MapItemsesLength][];
-            m_viewXY.m_lineRenderingDataVec = new Line[MapItemsesLength][];
+            m_viewXY.m_aMapLines = new Line[MapItemsesLength][];
             City[][] cityVecs = new City[MapItemsesLength][];
             int nPopulationCategories = map.m_cityOptions.m_listPopulationCategories.Count;
 
@@ -372,22 +371,22 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     }
 
                     this.m_viewXY.m_aaDrawMapAreas[mapIdx] = regionVec.ToArray();
-                    this.m_viewXY.m_lineRenderingDataVec[mapIdx] = this.TestLines(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum, dMaximum,
+                    this.m_viewXY.m_aMapLines[mapIdx] = this.TestLines(mapIdx, map, axisYS, graphSegementTop, graphSegmentHeight, dMinimum, dMaximum,
                         dYAxisMinimum, dYAxisMaximum, lineVec, ref bDontDrawDueToOutsideVisibleMap);
 
                     if (CityOptions.CityType.Off != map.m_cityOptions.m_cityType && 0 < cityVec.Count)
                     {
                         int nCityCount = cityVec.Count;
                         // Sort cities by their population.
-                        cityVec.Sort(map.SortByCityPopulation);
+                        cityVec.Sort(map.CompareCitiesByPopulation);
 
                         PointFloat[] vecTempPointFloat = new PointFloat[nCityCount];
                         for (int i = 0; i < nCityCount; i++)
-                            vecTempPointFloat[i] = m_listAxesPolar.LongTupleToPointFloat(cityVec[i].Location);
+                            vecTempPointFloat[i] = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(cityVec[i].Location);
 
                         // This conversion runs after the sort, so cityPointVec[i] belongs to
                         // cityVec[i].
-                        var cityPointVec = this.m_viewXY.ChartPointToScreen(vecTempPointFloat,
+                        var cityPointVec = this.m_viewXY.anapd(vecTempPointFloat,
                                                                  graphSegementTop, graphSegmentHeight,
                                                                  dMinimum,
                                                                  dMaximum, axisX, axisYS);
@@ -395,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         var popCategories = map.m_cityOptions.m_listPopulationCategories;
 
                         // For later updating the city point style data. (After rendering cities)
-                        map.m_CityMapItems = cityVec.ToArray();
+                        map.m_aCities = cityVec.ToArray();
 
                         for (int i = 0; i < nCityCount; i++)
                         {
@@ -420,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                 if (popCategories[j].MinPopulation <= city.Population)
                                 {
                                     divStyle = popCategories[j].m_cityTitle;
-                                    divStyle.TestIntentStyle(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[j]);
+                                    divStyle.SetSubNodeOwners(this.m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[j]);
                                     break;
                                 }
                             }
@@ -437,12 +436,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
                                 viewY < m_viewXY.m_drawRoundGraphRectInside.Top || m_viewXY.m_drawRoundGraphRectInside.Bottom < viewY)
                                 continue;
 
-                            TextFormatting textFormatting = divStyle.m_tf;
+                            SharedFont textFormatting = divStyle.m_font;
 
-                            MapObjectTitle mapItemTitle = new MapObjectTitle(city, divStyle, city.m_strName,
-                                        new PointFloat(viewX, viewY),
-                                        textFormatting, divStyle.m_fontColorRD,
-                                        AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
+                            BatchTextDrawItem mapItemTitle = new BatchTextDrawItem(city, divStyle, city.m_strName,
+                                        new PointFloat(viewX, viewY).ToRenderingType(),
+                                        textFormatting, divStyle.m_color,
+                                        Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
                                         divStyle.m_dAngle,
                                         ref city.m_rectSize);
                             // Text bounds are measured once per city, then reused until
@@ -452,20 +451,20 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             if (city.m_bAnchorUpdate)
                             {
                                 city.m_bAnchorUpdate = false;
-                                city.m_rectSize = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
+                                city.m_rectSize = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_font);
                                 if (divStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
                                 {
                                     city.m_rectSize.Size = new SizeFloat(
                                         city.m_rectSize.Width + Math.Abs(divStyle.m_shadow.m_offset.m_iX),
-                                        city.m_rectSize.Height + Math.Abs(divStyle.m_shadow.m_offset.m_iY));
+                                        city.m_rectSize.Height + Math.Abs(divStyle.m_shadow.m_offset.m_iY)).ToRenderingType();
                                 }
                                 else if (divStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
                                 {
                                     city.m_rectSize.Size = new SizeFloat(
                                         city.m_rectSize.Width + 2,
-                                        city.m_rectSize.Height + 2);
+                                        city.m_rectSize.Height + 2).ToRenderingType();
                                 }
-                                mapItemTitle.m_sizeSrcRect = city.m_rectSize;
+                                mapItemTitle.m_rectFTextMeasured = city.m_rectSize;
                             }
 
                             city.m_rectSize.Location = new RenderingDefinitions.PointFloat(0, 0);
@@ -477,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                             // Moving the anchor up by half the height puts it at the box's
                             // vertical centre: 50 - 6 = 44.
-                            mapItemTitle.m_anchorPointPred.Y -= city.m_rectSize.Height / 2;
+                            mapItemTitle.m_pnLocation.Y -= city.m_rectSize.Height / 2;
 
                             // All of these containers has related indices.
                             m_listMapItemNames.Add(mapItemTitle);
@@ -489,7 +488,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             // Point coordinates are truncated to whole pixels.
                             cityPointFloatVecs[j].Add(new PointFloat((int)viewX, (int)viewY));
 
-                            this.amxft.Add(divStyle);
+                            this.m_listMapItemTitles.Add(divStyle);
                         }
                         cityVecs[mapIdx] = cityVec.ToArray();
                     }
@@ -498,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
             if (CityOptions.CityType.Off != map.m_cityOptions.m_cityType)
             {
-                m_viewXY.m_map.m_iCityPointVecs = cityPointFloatVecs;
+                m_viewXY.m_map.m_listCityShapeLocations = cityPointFloatVecs;
 
                 for (int i = 0; i < nPopulationCategories; i++)
                 {
@@ -506,11 +505,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                     if (0 < cityPointFloatVecs[i].Count)
                     {
-                        GPoint3DList gPointList = null;
-                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray(), m_listAxesPolar.convt(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                        DrawData gPointList = null;
+                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray().ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
                         // Only non-empty categories add a list, so amxfs indices do not line up
                         // with category indices.
-                        this.amxfs.Add(gPointList);
+                        this.m_listCityShapeDrawData.Add(gPointList);
                     }
                 }
             }

@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_rd.CurrentEffectSetTechnique("MultiplyAlpha");
                 foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
                 {
-                    if (tileLayer.m_bVisible && tileLayer.m_bAboveVectorMap == bAbove && tileLayer.HasLicenseData())
+                    if (tileLayer.m_bVisible && tileLayer.m_bAboveVectorMap == bAbove && tileLayer.IsValidRef())
                     {
                         bool bUseAlpha = tileLayer.m_iAlphaLevel < 255;
                         if (bUseAlpha)

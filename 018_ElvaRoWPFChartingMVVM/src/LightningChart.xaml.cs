@@ -483,10 +483,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // on before.
         bool flag = m_rd.AntiAliasActive();
         m_rd.EnableAntiAlias(b_smooth: false);
-        int count = amxfs.Count;
+        int count = m_listCityShapeDrawData.Count;
         for (int d = 0; d < count; d++)
         {
-            m_rd.DrawWithDrawData(amxfs[d]);
+            m_rd.DrawWithDrawData(m_listCityShapeDrawData[d]);
         }
 
         if (flag)

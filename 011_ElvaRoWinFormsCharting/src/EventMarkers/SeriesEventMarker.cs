@@ -1150,7 +1150,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
                             if (xySeries is HighLowSeriesBase)
                             {
-                                (xySeries as HighLowSeriesBase).GetActualCoordinateAtCursor(ref nearestY, solveResult, true, ref coordY, ref coordY2, xMin, xMax);
+                                (xySeries as HighLowSeriesBase).SetUpSensibleCoordsForTransition(ref nearestY, solveResult, true, ref coordY, ref coordY2, xMin, xMax);
                                 coordY = coordY2;
                                 showTooltip = coordY2 != coordY;
                             }

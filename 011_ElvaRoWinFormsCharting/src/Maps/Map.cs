@@ -64,7 +64,9 @@ namespace ElvaRo.WinForms.Charting.Maps
 			string str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
 			// The default map folder is under the shared application data folder. The load code
 			// appends a further "Map Files" part to it.
-			this.m_strPath = str + @"\LightningChart\" + Maps.Version + @"\" + ConfigurationMethods.Suffix + @"Map Files\";
+			// Maps.Version and ConfigurationMethods.Suffix are declared in no part (the twins build this path from a hidden string): the version
+			// folder is this assembly's version, and the unknown configuration suffix is left out.
+			this.m_strPath = str + @"\LightningChart\" + typeof(Map).Assembly.GetName().Version + @"\" + @"Map Files\";
 			// Headers are read only for a map type other than Off. In a new instance the type is
 			// still Off, so this gives null.
 			this.naupp = this.ReadMapHeaders();
@@ -1719,9 +1721,9 @@ namespace ElvaRo.WinForms.Charting.Maps
                 ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataAreaCombined);
                 region.m_ddDrawDataBorders = null;
                 region.m_ddDrawDataArea = null;
+                region.m_ddDrawDataAreaCombined = null;
                 region.m_aTrianglePoints = null;
                 region.m_borderPoints = null;
-                region.nvkkn = null;
                 region.m_listADrawBorderCoords.Clear();
                 region.m_dictValues.Clear();
             }

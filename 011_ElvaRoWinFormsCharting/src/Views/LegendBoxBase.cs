@@ -34,6 +34,14 @@ namespace ElvaRo.WinForms.Charting.Views
         internal virtual LegendBoxSurfaces GetLegendBoxIntensityScales() { return default; }
         internal virtual bool LegendBoxCategorizationIsShown() { return false; }
         internal virtual bool IsPositionBottomSideOfView() { return false; }
+        // Declared in no part; written from its callers (008 ViewBase's legend press/click/release handlers: false before the
+        // visibility test, true once the pointer is inside the box): the pointer-over state, and on entering, the per-event item
+        // marks cleared as 016 ViewRoundBase/ViewXY.3 do at that step (m_seriesVisibleStateChanged/m_seriesTitleMouseStateChanged).
+        internal void MouseMvedOverMe(bool bOver)
+        {
+            m_bMouseOverItem = bOver;
+            if (bOver) { nvjhw = null; nvjhx = null; }
+        }
 
         #region --- Internal Variables ---
         internal LegendBoxPosition m_position = LegendBoxPosition.BottomRight;

@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 LineCollection lines = new LineCollection(_view, _xAxisBound, _segmentYAxis);
                 lines.Tag = this;
-                lines.Highlight = Highlight.FromChart;
+                lines.Highlight = ElvaRo.WinForms.Charting.Highlight.Simple;
                 lines.Behind = true;
                 lines.LimitYToStackSegment = LimitYToStackSegment;
                 lines.LineStyle.Color = seriesColor;

@@ -20,7 +20,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 	public class Map : ElvaRo.WPF.ChartingMVVM.ChartNode
 	{
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Map.cs: fields this class reads and never declared.
-		internal bool m_bFreeAllDrawDataCalled;
 		internal bool m_bLayerFillVisible;
 		internal bool m_bLayerLineVisible;
 		internal bool m_bRefreshDrawData;
@@ -2054,6 +2053,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 		}
 
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Map.cs:2305 (the HERE copyright request base that HERECopyrightReader reads).
+		internal static string MapHttpRequestPrefix = "https://image.maps.hereapi.com";
+
 		/// <summary>
 		/// Returns a tuple of (names; urls; attributions) of the tile sources.
 		/// </summary>
@@ -2063,29 +2065,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				// Sources are deduplicated by name and keep first-seen order. Sources with no name
 				// are skipped.
-				List<global::xtpdw> sources = new List<global::xtpdw>();
+				List<HEREProvider> sources = new List<HEREProvider>();
 				List<string> names = new List<string>();
 				
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					foreach(global::xtpdw source in tileLayer.rjvlq())
-						if(!String.IsNullOrEmpty(source.rjnbp) && !names.Contains(source.rjnbp)) 
+					foreach(HEREProvider source in tileLayer.GetCopyright())
+						if(!String.IsNullOrEmpty(source.Name) && !names.Contains(source.Name)) 
 						{
 							sources.Add(source);
-							names.Add(source.rjnbp);
+							names.Add(source.Name);
 						}
 
 				if(0 < sources.Count)
 				{
 					// The first source starts each text. The others are appended with separators,
 					// and empty attributions are not added.
-					String nameText = StringTable.Get(43983) + sources[0].rjnbp;
-					String urlText = sources[0].rjuwk;
-					String attributionText = sources[0].rjuwl;
+					String nameText = StringTable.Get(43983) + sources[0].Name;
+					String urlText = sources[0].Link;
+					String attributionText = sources[0].Text;
 					for(int index = 1; index < sources.Count; index++)
 					{
-						nameText = nameText + StringTable.Get(43571) + sources[index].rjnbp;
-						urlText = urlText + StringTable.Get(43573) + sources[index].rjuwk;
-						if(!String.IsNullOrEmpty(sources[index].rjuwl)) attributionText = attributionText + StringTable.Get(43578) + sources[index].rjuwl;
+						nameText = nameText + StringTable.Get(43571) + sources[index].Name;
+						urlText = urlText + StringTable.Get(43573) + sources[index].Link;
+						if(!String.IsNullOrEmpty(sources[index].Text)) attributionText = attributionText + StringTable.Get(43578) + sources[index].Text;
 					}
 					return new Tuple<string, string, string>(nameText, urlText, attributionText);
 				}
@@ -2138,7 +2140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				bool loading = false;
 			if(m_listTileLayers!=null)
 				foreach(TileLayer tileLayer in m_listTileLayers)
-					loading |= (tileLayer.m_eState == TileLayer.State.rjvmq || tileLayer.m_eState == TileLayer.State.rjvmp || 0 < tileLayer.m_iFetchCount);
+					loading |= (tileLayer.m_eState == TileLayer.State.Fetching || tileLayer.m_eState == TileLayer.State.FetchPending || 0 < tileLayer.m_iFetchCount);
 				return loading;
 			}
 		}

@@ -18,6 +18,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+// TileBitmap/TileBitmapReader (declared nowhere) are the engine bitmap and its stream reader that 016 Tile uses at the same statements.
+using TileBitmap = ElvaRo.RenderingDefinitions.IBitmapData;
+using TileBitmapReader = ElvaRo.RenderingEngine.BitmapDataWpf;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -29,12 +32,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     [Description("Map tile.")]
     internal class Tile : IChartNode, IDisposable, IChartNodeInt, IDDContainer
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Tile.cs: fields this class reads and never declared.
-        internal bool m_bRefreshTexture = true;
-        internal int m_iTileProviderIndex;
-        internal int m_iTileX;
-        internal int m_iTileY;
-        internal DateTime m_timeStampFetch;
         /// <summary>
         /// Download state of a tile. It is changed both from the request thread and from the
         /// response callback.
@@ -293,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 LightningChart rcOwner = m_tileLayer != null ? m_tileLayer.m_chart : null;
                 if (rcOwner != null)
-                    ChartHelper.FreeBitmap(rcOwner, ref m_bitmapId);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(rcOwner, ref m_bitmapId);
             }
         }
 
@@ -536,10 +533,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private CoreString GetMapUrl(TileCacheWriter writerCache, TileLayer.LayerType mapProvider, CoreString sResourceUri)
         {
-            int cachePortNumber = (writerCache.m_randomPortNumber % 4) + 1;
+            int cachePortNumber = (writerCache.m_iPriority % 4) + 1;
 
             //MAP
-            if (mapProvider == TileLayer.LayerType.Roadmap)
+            if (mapProvider == TileLayer.LayerType.Street)
             {
                 sResourceUri = string.Format(Constantes.tileServerString, cachePortNumber, m_zoom, m_tileIndex_X, m_tileIndex_Y, m_tileLayer.m_strHEREApiKey);
             }
@@ -570,9 +567,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 {
                     sResourceUri = GetMapUrl(writerCache, mapType, sResourceUri);
 
-                    writerCache.m_randomPortNumber++;
-                    if (4 < writerCache.m_randomPortNumber)
-                        writerCache.m_randomPortNumber = 1;
+                    writerCache.m_iPriority++;
+                    if (4 < writerCache.m_iPriority)
+                        writerCache.m_iPriority = 1;
                 }
 
                 ist = new ItState();
@@ -990,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         void IChartNodeInt.OnChartObjectPropertyChanged(object aOwner, object value, uint flags, CoreString aProperty)
         {
             if (m_tileOwner != null)
-                m_tileOwner.ChildChanged(aOwner, value, flags, aProperty);
+                m_tileOwner.OnChartObjectPropertyChanged(aOwner, value, flags, aProperty);
         }
         bool IChartNodeInt.IsCallFromChild(IChartNodeInt owner)
         {

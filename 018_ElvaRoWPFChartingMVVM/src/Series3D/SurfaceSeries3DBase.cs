@@ -273,6 +273,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         }
 
         /// <summary>
+        /// Rescales the palette to the Y axis and frees the contour line draw data (016
+        /// UpdatePaletteRange with its FreeContourLineDrawData, under the name View3D calls).
+        /// </summary>
+        internal void InvalidateSurfaceRenderObjects()
+        {
+            if (m_palette != null)
+                m_palette.rblhk();
+            if (rbofi != null)
+            {
+                foreach (ElvaRo.RenderingEngine.DrawData dd in rbofi)
+                    if (dd != null) dd.Dispose();
+                rbofi = null;
+            }
+            rbofk = null;
+            m_bIsDrawDataDirty = true;
+        }
+
+        /// <summary>
         /// Drops the draw data so the chart builds it again.
         /// </summary>
         internal void ResetDrawingData()

@@ -270,10 +270,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The old list stops pointing at this view before its events are removed, so
 					// it cannot report its changes here after the swap.
-					oldList.m_owner.Target = null;
+					oldList.Owner.Target = null;
 					// Without this step a collection that was swapped out would still raise events
 					// into this view.
-					oldList.DetachEvents();
+					oldList.UnHookCollectionChangedHandler();
 				}
 				// A null value simply leaves the view with no volume models. The redraw below
 				// still runs.
@@ -281,8 +281,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				{
 					// The collection's owner is set before events are attached, so a handler that
 					// fires during attachment finds its owner.
-					newList.m_owner.Target = view;
-					newList.AttachEvents();
+					newList.Owner.Target = view;
+					newList.HookCollectionChangedHandler();
 					// Each model already in the list is given its owner here. Models added later
 					// are presumably handled through the events attached above. Models in the old
 					// list keep whatever owner they had.
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				}
 				// One redraw covers removing the old models and adding the new ones. It runs after
 				// both lists have been handled, so it renders the final state.
-				view.UpdateView(0u, null);
+				view.InvalidateChart(0u, null);
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			// The getter returns the backing field m_frameBox, not GetValue. The value read back
 			// is whatever that field holds, which can differ from the dependency property's stored
 			// value.
-			get { return m_frameBox; }
+			get { return FrameBoxInternal; }
 		}
 
 		/// <summary>
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			View3D View3D_ = sourceFreezable as View3D;
 			// Plain assignment. For value types this copies the value; for a reference type both
 			// views would share one instance.
-			m_nHoldedB = View3D_.m_nHoldedB;
+			m_bRotationInProgress = View3D_.m_bRotationInProgress;
 			m_iAnnotationCount = View3D_.m_iAnnotationCount;
 			m_iCountOfOnMouseMoveCoordOnSameLocation = View3D_.m_iCountOfOnMouseMoveCoordOnSameLocation;
 			// The legend box is cloned, not shared. Later edits to one view's legend therefore do

@@ -110,15 +110,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private int _dimensionsChangeCount;
         /// <summary>This is fully private.</summary>
         [NonSerialized]
-        internal InteractionState3D _transform = null;
-        /// <summary>This is fully private.</summary>
-        [NonSerialized]
-        internal InteractionState3D _mouseRotateView = null;
-        /// <summary>This is fully private.</summary>
-        [NonSerialized]
-        internal InteractionHelper3D _mousePanView = null;
-        /// <summary>This is fully private.</summary>
-        [NonSerialized]
         private Vector3 _lastMouseMovePosition;
         /// <summary>This is fully private.</summary>
         [NonSerialized]
@@ -178,9 +169,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal PointDouble3D _preparedMousePointInverse;
         #endregion mouse preparation
         #region keep visibility of remaining collection members
-        /// <summary>This is fully private.</summary>
-        [NonSerialized]
-        private List<DimensionsCollection> _dimensionListCopy;
         #endregion for keep visibility of remaining collection members
         #endregion
         #region --- public fields ---
@@ -236,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Views3DInitLegendBox();
             Views3DInitZoomPanOptions();
             InitFrameBox();
-            InitRemainingOptions();
+            CreateDataCursor();
 
             // The public collection properties get fresh, empty instances after all the view parts
             // exist.
@@ -759,6 +747,96 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         /// </summary>
 
+        /// <summary>This is fully private.</summary>
+        /// <param name="value">This is fully private.</param>
+        private void ValidateXAxisYPrimary(AxisX3D value)
+        {
+            // The old axis is disposed only when a different instance replaces it. Assigning the
+            // same axis again keeps it alive.
+            if (m_XAxisPrimary3D != null && m_XAxisPrimary3D != value)
+            {
+                m_XAxisPrimary3D.Dispose();
+            }
+            // After a null assignment, this field is immediately rebuilt with the default primary
+            // X axis, so it never stays null here.
+            m_XAxisPrimary3D = value;
+            if (m_XAxisPrimary3D != null)
+            {
+                // The new axis is attached to this view as its owner node.
+                m_XAxisPrimary3D.SetSubNodeOwners(this);
+            }
+            else
+            {
+                Views3DInitXAxisPrimary();
+            }
+            // Visibility and flat-shading state are revalidated after every axis swap, because
+            // they depend on the current axes.
+            AxesSwitched();
+            FreeAxesDrawData();
+        }
+        /// <param name="value">This is fully private.</param>
+        private void ValidateXAxisYSecondary(AxisX3D value)
+        {
+            // The same replacement rules apply to the secondary X axis: dispose only a different
+            // old instance, and rebuild the defaults on null.
+            if (m_XAxisSecondary3D != null && m_XAxisSecondary3D != value)
+            {
+                m_XAxisSecondary3D.Dispose();
+            }
+            m_XAxisSecondary3D = value;
+            if (m_XAxisSecondary3D != null)
+            {
+                m_XAxisSecondary3D.SetSubNodeOwners(this);
+            }
+            else
+            {
+                Views3DInitXAxisSecondary();
+            }
+            AxesSwitched();
+            FreeAxesDrawData();
+        }
+        /// <param name="value">This is fully private.</param>
+        private void ValidateYAxisYPrimary(AxisY3D value)
+        {
+            // The same replacement rules apply to the primary Y axis. A null value rebuilds it as
+            // visible at the front left.
+            if (m_YAxisPrimary3D != null && m_YAxisPrimary3D != value)
+            {
+                m_YAxisPrimary3D.Dispose();
+            }
+            m_YAxisPrimary3D = value;
+            if (m_YAxisPrimary3D != null)
+            {
+                m_YAxisPrimary3D.SetSubNodeOwners(this);
+            }
+            else
+            {
+                Views3DInitYAxisPrimary();
+            }
+            AxesSwitched();
+            FreeAxesDrawData();
+        }
+        /// <param name="value">This is fully private.</param>
+        private void ValidateYAxisYSecondary(AxisY3D value)
+        {
+            // The same replacement rules apply to the secondary Y axis. A null value rebuilds it
+            // hidden at the back right.
+            if (m_YAxisSecondary3D != null && m_YAxisSecondary3D != value)
+            {
+                m_YAxisSecondary3D.Dispose();
+            }
+            m_YAxisSecondary3D = value;
+            if (m_YAxisSecondary3D != null)
+            {
+                m_YAxisSecondary3D.SetSubNodeOwners(this);
+            }
+            else
+            {
+                Views3DInitYAxisSecondary();
+            }
+            AxesSwitched();
+            FreeAxesDrawData();
+        }
         #endregion axes
         #endregion
         #endregion

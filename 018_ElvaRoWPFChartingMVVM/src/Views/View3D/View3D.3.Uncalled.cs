@@ -67,17 +67,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 	
         /// <summary>
-        /// Frees buffers of MeshModels.
-        /// </summary>
-        internal void FreeDrawDataOfMeshModels2()
-        {
-                if (m_listMeshModels != null)
-                    foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
-                    {
-                        meshModel.FreeMeshDrawData();
-                    }
-        }
-        /// <summary>
         /// Frees buffers of VolumeModels.
         /// </summary>
         internal void FreeDrawDataOfVolumeModels()
@@ -109,18 +98,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         volumeModel.OnImageRerender();
                     }
-        }
-        /// <summary>
-        /// Frees buffers of all polygons.
-        /// </summary>
-        internal void FreeDrawDataOfPolygons()
-        {
-            // Array.
-            if (m_listPolygons != null)
-                foreach (Polygon3D polygon in m_listPolygons ?? Enumerable.Empty<Polygon3D>())
-                {
-                    polygon.FreeAllDrawData();
-                }
         }
 }
 }

@@ -671,6 +671,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 
         /// <summary>
+        /// Frees buffers of MeshModels.
+        /// </summary>
+        internal void FreeDrawDataOfMeshModels2()
+        {
+                if (m_listMeshModels != null)
+                    foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
+                    {
+                        meshModel.FreeDrawData();
+                    }
+        }
+        /// <summary>
         /// Updates colors.
         /// </summary>
         internal override void UpdateColors()
@@ -682,6 +693,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
 
+        /// <summary>
+        /// Frees buffers of all polygons.
+        /// </summary>
+        internal void FreeDrawDataOfPolygons()
+        {
+            // Array.
+            if (m_listPolygons != null)
+                foreach (Polygon3D polygon in m_listPolygons ?? Enumerable.Empty<Polygon3D>())
+                {
+                    polygon.mtuov();
+                }
+        }
         /// <summary>
         /// Frees buffers of all rectangles.
         /// </summary>

@@ -19,52 +19,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 	public partial class View3D
 	{
 		/// <summary>
-		/// Clears cached drawing for every series and annotation that scales against the axis, so
-		/// the next draw rebuilds it with the new axis settings.
-		/// </summary>
-		private void Free3DSeriesOfAxis(Axes.Axis3DBase axis)
-		{
-			List<Series3D.SeriesBase3D> r_3DSeriesOfAxis = this.Get3DSeriesOfAxis(axis);
-			foreach (Series3D.SeriesBase3D series in r_3DSeriesOfAxis)
-			{
-				if (series != null)
-				{
-					if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
-						series.AddView3D(this);
-
-					// series is using scaling axes given as parameter
-					if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
-						// Invalidates the series, so that it regenerates drawing information the next time when it is drawn.
-						series.FreeDrawData();
-
-					// Intensity grid values are built from the Y axis alone (see
-					// CalculateIntensityGrid), so only a Y-dimension axis clears them; X or Z axis
-					// changes keep the cached grid.
-					if ((series is Series3D.SurfaceSeries3DBase) && (axis.m_dimension == AxisDimension3D.Y))
-					{
-						((Series3D.SurfaceSeries3DBase)series).FreeIntensityGridValues();
-					}
-				}
-			}
-
-			// m_listAnnotations must be non-null here; foreach over null throws.
-			foreach (Annotations.Annotation3D annotation in m_listAnnotations)
-			{
-				if (annotation != null)
-				{
-					if (annotation.m_axisX == null || annotation.m_axisY == null || annotation.m_axisZ == null)
-						annotation.AddView3D(this);
-
-					// Annotation is using scaling axes given as a parameter
-					if (annotation.m_axisX == axis || annotation.m_axisY == axis || annotation.m_axisZ == axis)
-					{
-						// Invalidates the annotation, so that it regenerates drawing information the next time when it is drawn.
-						annotation.FreeDrawData(DrawDataFlags.All);
-					}
-				}
-			}
-		}
-		/// <summary>
 		/// Returns one row per X index of the input grid, with the same zero-range and reversal
 		/// handling as CalculateIntensityGrid applied to all three axes.
 		/// </summary>
@@ -197,14 +151,52 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return local.arrayOfValue;
 		}
 
-		/// <summary>
-		/// Recomputes where major grid lines start on every wall belonging to the axis.
-		/// </summary>
-		private void UpdateGridWalls(Axes.Axis3DBase axis)
+		// First-commit bodies of the two Convert3DWorldCoordsToScreenCoords overloads (View3D.4.cs holds
+		// 016's bodies now; these run on closure classes declared nowhere).
+		public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
 		{
-			List<WallBase> gridWalls = axis.GetGridWalls();
-			foreach (WallBase wall in gridWalls)
-				wall.UpdateMajorStart();
+			Convert3DWorldCoordsToScreenCoordsClassLocalCopy local = new Convert3DWorldCoordsToScreenCoordsClassLocalCopy();
+
+			local.arr_PointXYZ = coordsW;
+
+			// A null input returns null; an empty array yields an empty result because the loop
+			// runs zero times.
+			if (local.arr_PointXYZ == null)
+				return null;
+
+			int arrayLength = local.arr_PointXYZ.Length;
+			local.arrayOfPointInt = new PointInt[arrayLength];
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			local.width = rect.Width;
+			local.height = rect.Height;
+			local.left = rect.Left;
+			local.top = rect.Top;
+			local.viewProj = m_camera.m_viewAndProjMtx;
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arrayOfPointInt;
+		}
+		internal PointWithIndex[] Convert3DWorldCoordsToScreenCoords(ElvaRo.RenderingDefinitions.PointFloat3DWithIndex[] fpnts)
+		{
+			ConvertPointsWithIndexToScreenCoordsClassLocalCopy local = new ConvertPointsWithIndexToScreenCoordsClassLocalCopy();
+
+			local.arr_Point3DWithIndex = fpnts;
+
+			// A null input returns null; an empty array yields an empty result.
+			if (local.arr_Point3DWithIndex == null)
+				return null;
+
+			int arrayLength = local.arr_Point3DWithIndex.Length;
+			local.arrayOfPointWithIndex = new PointWithIndex[arrayLength];
+
+			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			local.width = rect.Width;
+			local.height = rect.Height;
+			local.left = rect.Left;
+			local.top = rect.Top;
+			local.viewProj = m_camera.m_viewAndProjMtx;
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arrayOfPointWithIndex;
 		}
 }
 }

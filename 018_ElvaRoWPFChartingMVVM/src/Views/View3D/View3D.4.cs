@@ -108,7 +108,62 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		#endregion
 
 		#region Private Methods
+		/// <summary>
+		/// Clears cached drawing for every series and annotation that scales against the axis, so
+		/// the next draw rebuilds it with the new axis settings.
+		/// </summary>
+		private void Free3DSeriesOfAxis(Axes.Axis3DBase axis)
+		{
+			List<Series3D.SeriesBase3D> r_3DSeriesOfAxis = this.Get3DSeriesOfAxis(axis);
+			foreach (Series3D.SeriesBase3D series in r_3DSeriesOfAxis)
+			{
+				if (series != null)
+				{
+					if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+						series.SetSubNodeOwners(this);
 
+					// series is using scaling axes given as parameter
+					if (series.m_axisX == axis || series.m_axisY == axis || series.m_axisZ == axis)
+						// Invalidates the series, so that it regenerates drawing information the next time when it is drawn.
+						series.FreeDrawData();
+
+					// Intensity grid values are built from the Y axis alone (see
+					// CalculateIntensityGrid), so only a Y-dimension axis clears them; X or Z axis
+					// changes keep the cached grid.
+					if ((series is Series3D.SurfaceSeries3DBase) && (axis.m_dimension == AxisDimension3D.Y))
+					{
+						((Series3D.SurfaceSeries3DBase)series).InvalidateSurfaceRenderObjects();
+					}
+				}
+			}
+
+			// m_listAnnotations must be non-null here; foreach over null throws.
+			foreach (Annotations.Annotation3D annotation in m_listAnnotations)
+			{
+				if (annotation != null)
+				{
+					if (annotation.m_xAxis3D == null || annotation.m_yAxis3D == null || annotation.m_zAxis3D == null)
+						annotation.SetSubNodeOwners(this);
+
+					// Annotation is using scaling axes given as a parameter
+					if (annotation.m_xAxis3D == axis || annotation.m_yAxis3D == axis || annotation.m_zAxis3D == axis)
+					{
+						// Invalidates the annotation, so that it regenerates drawing information the next time when it is drawn.
+						annotation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Recomputes where major grid lines start on every wall belonging to the axis.
+		/// </summary>
+		private void UpdateGridWalls(Axes.Axis3DBase axis)
+		{
+			List<WallBase> gridWalls = axis.GetGridWalls();
+			foreach (WallBase wall in gridWalls)
+				wall.FreeAllDrawData();
+		}
 		internal Vector3 Point3DToCoordW(double x, double y, double z, Series3D.SeriesBase3D series3D)
 		{
 			// Retrieve scaling
@@ -566,28 +621,46 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		#endregion
 
 		#region Convert3DWorldCoordsToScreenCoords
+		// Body joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.3.cs (first commit,
+		// same method): the first-commit body runs on a closure class declared nowhere and is kept
+		// verbatim in View3D.4.Uncalled.cs. 016's m_rectfMarginArea is the 018 body's Rect3D.
 		public PointInt[] Convert3DWorldCoordsToScreenCoords(CoordXYZ[] coordsW)
 		{
-			Convert3DWorldCoordsToScreenCoordsClassLocalCopy local = new Convert3DWorldCoordsToScreenCoordsClassLocalCopy();
-
-			local.arr_PointXYZ = coordsW;
-
-			// A null input returns null; an empty array yields an empty result because the loop
-			// runs zero times.
-			if (local.arr_PointXYZ == null)
+			if (coordsW == null)
 				return null;
 
-			int arrayLength = local.arr_PointXYZ.Length;
-			local.arrayOfPointInt = new PointInt[arrayLength];
+			int pointsCount = coordsW.Length;
+			PointInt[] convertedCoords = new PointInt[pointsCount];
 
-			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
-			local.width = rect.Width;
-			local.height = rect.Height;
-			local.left = rect.Left;
-			local.top = rect.Top;
-			local.viewProj = m_camera.m_viewAndProjMtx;
-			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
-			return local.arrayOfPointInt;
+			ElvaRo.RenderingDefinitions.RectangleRD rect = m_rectfMarginArea;
+			float w = rect.Width;
+			float h = rect.Height;
+			float offsetX = rect.Left;
+			float offsetY = rect.Top;
+
+			SharpDX.Matrix viewAndProjMtx = m_camera.m_viewAndProjMtx;
+			for (int i = 0; i < pointsCount; i++)
+			{
+				float Vx, Vy;
+				SharpDX.Vector3 seriesCoordWInScreenSpace = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(coordsW[i].X, coordsW[i].Y, coordsW[i].Z), viewAndProjMtx);
+
+				Vx = w / 2f * seriesCoordWInScreenSpace.X + offsetX + w / 2f;
+
+				convertedCoords[i].X = (int)(Vx + 0.5f); // rounding away from zero
+				if (Vx < 0)
+				{
+					convertedCoords[i].X = (int)(Vx - 0.5f); // rounding away from zero
+				}
+
+				Vy = h / 2f + offsetY - seriesCoordWInScreenSpace.Y * h / 2f;
+
+				convertedCoords[i].Y = (int)(Vy + 0.5f); // rounding away from zero
+				if (Vy < 0)
+				{
+					convertedCoords[i].Y = (int)(Vy - 0.5f); // rounding away from zero
+				}
+			}
+			return convertedCoords;
 		}
 		#endregion
 
@@ -597,27 +670,54 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// Same projection as the CoordXYZ overload, with each point's index carried into the
 		/// result.
 		/// </summary>
+		// Body joined from 016 View3D.3.cs (first commit, same method), as the overload above.
 		internal PointWithIndex[] Convert3DWorldCoordsToScreenCoords(ElvaRo.RenderingDefinitions.PointFloat3DWithIndex[] fpnts)
 		{
-			ConvertPointsWithIndexToScreenCoordsClassLocalCopy local = new ConvertPointsWithIndexToScreenCoordsClassLocalCopy();
-
-			local.arr_Point3DWithIndex = fpnts;
-
-			// A null input returns null; an empty array yields an empty result.
-			if (local.arr_Point3DWithIndex == null)
+			if (fpnts == null)
 				return null;
 
-			int arrayLength = local.arr_Point3DWithIndex.Length;
-			local.arrayOfPointWithIndex = new PointWithIndex[arrayLength];
+			int pointsCount = fpnts.Length;
+			PointWithIndex[] convertedCoords = new PointWithIndex[pointsCount];
 
-			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
-			local.width = rect.Width;
-			local.height = rect.Height;
-			local.left = rect.Left;
-			local.top = rect.Top;
-			local.viewProj = m_camera.m_viewAndProjMtx;
-			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
-			return local.arrayOfPointWithIndex;
+			ElvaRo.RenderingDefinitions.RectangleRD rect = m_rectfMarginArea;
+			float w = rect.Width;
+			float h = rect.Height;
+			float offsetX = rect.Left;
+			float offsetY = rect.Top;
+
+			SharpDX.Matrix viewAndProjMtx = m_camera.m_viewAndProjMtx;
+			for (int i = 0; i < pointsCount; i++)
+			{
+				float Vx, Vy;
+				SharpDX.Vector3 seriesCoordWInScreenSpace = SharpDX.Vector3.TransformCoordinate(new SharpDX.Vector3(fpnts[i].X, fpnts[i].Y, fpnts[i].Z), viewAndProjMtx);
+
+				Vx = w / 2f * seriesCoordWInScreenSpace.X + offsetX + w / 2f;
+
+				// rounding away from zero
+				if (Vx < 0)
+				{
+					convertedCoords[i].X = Vx - 0.5f;
+				}
+				else
+				{
+					convertedCoords[i].X = Vx + 0.5f;
+				}
+
+				Vy = h / 2f + offsetY - seriesCoordWInScreenSpace.Y * h / 2f;
+
+				// rounding away from zero
+				if (Vy < 0)
+				{
+					convertedCoords[i].Y = Vy - 0.5f;
+				}
+				else
+				{
+					convertedCoords[i].Y = Vy + 0.5f;
+				}
+
+				convertedCoords[i].Index = fpnts[i].Index;
+			}
+			return convertedCoords;
 		}
 		#endregion
 

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 float y = yAxis3D.AxisValueToCoord(startPoint.Y, m_dimensions.m_dHeight);
                 float z = zAxis3D.AxisValueToCoord(startPoint.Z, m_dimensions.m_dDepth);
                 SharpDX.Vector3 position3D = new SharpDX.Vector3(x, y, z);
-                PointInt screenCoordinate = ScreenCoordinate(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
+                PointInt screenCoordinate = ConvertSeriesValueToScreenCoord(axisBinding, startPoint.X, startPoint.Y, startPoint.Z);
                 m_rayOnMovePoint = CreatePickRay(new SharpDX.Vector2(screenCoordinate.X, screenCoordinate.Y));
 
                 // Make the direction vector longer to ensure the intersection
@@ -196,12 +196,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if ((propertyFlags & (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOf3DAxis) == (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOf3DAxis
                     || (propertyFlags & (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOfAxis) == (uint)ChildPropertyChangedFlags.FreeAllSeriesDrawDataOfAxis)
                 {
-                    InvalidateRenderObjectsUsingAxis((Axis3DBase)sender);
+                    Free3DSeriesOfAxis((Axis3DBase)sender);
                     InvalidateRenderObjectsUsingPolygonModels((Axis3DBase)sender);
                     InvalidateRenderObjectsUsingMeshModels((Axis3DBase)sender);
                     InvalidateRenderObjectsUsingVolumeModels((Axis3DBase)sender);
                 }
-                InvalidateAxisRenderObjects((Axis3DBase)sender);
+                UpdateGridWalls((Axis3DBase)sender);
                 bView3DNeedsRepositioning = true;
             }
             if (sender is Series3D.SeriesBase3D && (propertyFlags & (uint)ChildPropertyChangedFlags.FreeSeriesDrawData) == (uint)ChildPropertyChangedFlags.FreeSeriesDrawData)
@@ -240,10 +240,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 FreeAxesDrawData();
                 InvalidateRenderObjectsUsingWalls();
                 FreeAllSeriesDrawData(false);
-                InvalidateAxisScroll3D();
+                FreeDrawDataOfMeshModels2();
                 FreeAnnotationsDrawData(FreeDrawDataReason.PropertyChanged);
-                InvalidateHorizontalAxisBarSeriesPositions();
-                InvalidateBarSpacingRenderObjects();
+                FreeDrawDataOfPolygons();
+                FreeDrawDataOfRectangles();
                 foreach (SeriesBase3D series in GetAll3DSeries())
                 {
                     if (series is Series3D.SurfaceSeries3DBase)
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             // The legend is invalidated whenever it is visible and its appearance or position will
             // change, whichever child raised the change.
-            if (m_legendBox3D != null && m_legendBox3D.m_bVisible && WillLegendBoxAppearanceOrPositionChange())
+            if (m_legendBox3D != null && m_legendBox3D.m_bVisible && Initialize3DTypeSeriesCounts())
             {
                 FreeAllLegendBoxIconData();
             }
@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             InvalidateRenderObjectsUsingWalls();
             FreeAllLegendBoxIconData();
             PendingFreeLegendBoxIconData();
-            InvalidateAxisScroll3D();
+            FreeDrawDataOfMeshModels2();
             FreeAllSeriesDrawData(false);
-            InvalidateHorizontalAxisBarSeriesPositions();
-            InvalidateBarSpacingRenderObjects();
-            FreeSkyboxRenderObjects(m_freeDrawDataReason);
+            FreeDrawDataOfPolygons();
+            FreeDrawDataOfRectangles();
+            FreeAnnotationsDrawData(m_freeDrawDataReason);
             if (_directXVolumeShaderTexture != null)
             {
                 _directXVolumeShaderTexture.FreeDrawData();
@@ -372,6 +372,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
             base.FreeDrawData();
+        }
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.2.cs (first commit:
+        // ResetRotationAndZoomStateOf3DTransparencyItems), under the name ChildPropertyChanged above
+        // calls at 016's same step (018's SurfacesIncludeTransparencyToRenderMode, in
+        // View3D.3.Uncalled.cs, resets the surfaces and point lines only). 016's volume-model loop is
+        // left out: this flavour's VolumeModel (HighlightingItemBase) has no triangle-ordering state.
+        internal void NotifyCameraRotationAndOrZoomChanged()
+        {
+            foreach (SeriesBase3D current in GetAll3DSeries())
+                current.m_bRequireOrderingOfTriangles = current.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            foreach (MeshModel current in m_listMeshModels)
+                current.m_bRequireOrderingOfTriangles = current.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            foreach (Polygon3D current in m_listPolygons)
+                current.m_bRequireOrderingOfTriangles = current.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
+            foreach (Rectangle3D current in m_listRectangles)
+                current.m_bRequireOrderingOfTriangles = current.m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;
         }
 
         /// <summary>
@@ -579,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The relative DIP position is converted to absolute pixels. Points outside the
             // margins are rejected before any ray is cast, with the margin edges themselves still
             // inside.
-            PointInt p = Util.TransformRelativeDIPPointToAbsolutePixelCoordinate(new Double2(coord.X, coord.Y), RenderingDeviceTypeImplementationBase.XImplementation);
+            PointInt p = new PointInt((int)coord.X, (int)coord.Y);
             int x = p.X;
             int y = p.Y;
 
@@ -599,15 +616,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The ray is tested against the three centre planes of the box. A hit inside any one
             // cross-section counts, and the first match returns.
-            if (RayIntersectsWithPlaneXY(ref ray, out v3) && -xMidPoint <= v3.X && v3.X <= xMidPoint && -yMidPoint <= v3.Y && v3.Y <= yMidPoint)
+            if (CalcUI3DHoverRayXY(ref ray, out v3) && -xMidPoint <= v3.X && v3.X <= xMidPoint && -yMidPoint <= v3.Y && v3.Y <= yMidPoint)
             {
                 return true;
             }
-            if (RayIntersectsWithPlaneXZ(ref ray, out v3) && -xMidPoint <= v3.X && v3.X <= xMidPoint && -zMidPoint <= v3.Z && v3.Z <= zMidPoint)
+            if (CalcUI3DHoverRayXZ(ref ray, out v3) && -xMidPoint <= v3.X && v3.X <= xMidPoint && -zMidPoint <= v3.Z && v3.Z <= zMidPoint)
             {
                 return true;
             }
-            if (RayIntersectsWithPlaneYZ(ref ray, out v3) && -yMidPoint <= v3.Y && v3.Y <= yMidPoint && -zMidPoint <= v3.Z && v3.Z <= zMidPoint)
+            if (CalcUI3DHoverRayYZ(ref ray, out v3) && -yMidPoint <= v3.Y && v3.Y <= yMidPoint && -zMidPoint <= v3.Z && v3.Z <= zMidPoint)
             {
                 return true;
             }
@@ -636,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_chart.m_title.m_bVisible && m_chart.m_title.m_bUserInteraction)
             {
                 m_chart.m_title.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, true, bUserInteractive, false);
-                if (m_chart.m_title.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
+                if (m_chart.m_title.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_chart.m_title;
                     return true;
@@ -692,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
 
                 m_legendBox3D.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
-                if (m_legendBox3D.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
+                if (m_legendBox3D.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = m_legendBox3D;
                     return true;
@@ -705,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 Annotations.Annotation3D ann = m_listAnnotations[iCore];
                 ann.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
-                if (ann.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
+                if (ann.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = ann;
                     #region Single Annotation Selecting Mode
@@ -738,11 +755,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Title test
-            var axisTitles = GetAllAxesTitles(null);
+            var axisTitles = GetVisibleAndUserInputableTitles(null);
             foreach (Titles.AxisTitle3D axisTitle in axisTitles)
             {
                 axisTitle.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Unknown, false, bUserInteractive, false);
-                if (axisTitle.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
+                if (axisTitle.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = axisTitle;
                     return true;
@@ -752,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // 3D objects are picked only after every 2D overlay element has declined the press.
             // The ray is kept in m_rayCasted.
             m_pickRay = CreatePickRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
-            UserInteractiveObject objectAt = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
+            UserInteractiveObject objectAt = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
             if (objectAt != null)
             {
                 if (objectAt is Axis3DBase)
@@ -785,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 }
                 // The handler's return value is ignored here. The action status decides whether
                 // the object claims the press.
-                if (objectAt.m_interactionState != UserInteractiveObject.DeviceActionStatus.None)
+                if (objectAt.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                 {
                     m_mousedObject.Item = objectAt;
                     return true;
@@ -816,7 +833,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 switch (m_eZoomBoxStyle)
                 {
-                    case ZoomBoxStyle.DragAxis:
+                    case ZoomBoxStyle.In:
                         // Math.Min and Math.Max order the drag corners, so the resulting range
                         // does not depend on drag direction. Example: start X 40 and stop X -20
                         // give the same pixel pair (-20, 40) as the reverse drag. The value at the
@@ -846,7 +863,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         m_ZAxisSecondary3D.SetRange(dMaximumZ, dMinimumZ);
 
                         break;
-                    case ZoomBoxStyle.ZoomOut:
+                    case ZoomBoxStyle.Out:
                         if (m_userInteractiveDeviceActionStart == UserInteractiveDeviceButtonAction3D.ZoomXY)
                         {
                             ZoomOut(m_XAxisPrimary3D, m_zoomPanOptions.m_dAxisZoomOutFactor);
@@ -946,7 +963,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                                 if (hitLightning)
                                 {
-                                    RefreshBarSeriesLayout();
+                                    FreeDrawDataOfMeshModels();
                                 }
 
                                 // A legend entry hit ends the release. Annotations, titles and 3D
@@ -979,7 +996,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bFoundObjectForDevice, m_listAnnotations[iCore]);
                 }
             }
-            var axisTitles = GetAllAxesTitles(null);
+            var axisTitles = GetVisibleAndUserInputableTitles(null);
             foreach (Titles.AxisTitle3D axisTitle in axisTitles)
             {
                 // Each title gets a fresh flag, so one title's result does not carry into the
@@ -995,7 +1012,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             m_pickRay = CreatePickRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
-            UserInteractiveObject foundObject = PositionObjectFinder3D(eventArguments, m_pickRay) as UserInteractiveObject;
+            UserInteractiveObject foundObject = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
 
             m_camera.UpdateViewMatrix();
             bool bIsInteractive = false;

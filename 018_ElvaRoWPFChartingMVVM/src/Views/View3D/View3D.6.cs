@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             foreach (var wall in GetWalls())
             {
                 // A wall is not hittable while the camera is below its plane.
-                if (wall.m_bVisible && wall.WallIsUserInteractionHit(x, y, deviceRay, out distance) && !wall.IsCameraBelowPlane(m_camera.m_vLocation))
+                if (wall.m_bVisible && wall.WallIsUserInteractionHit(x, y, deviceRay, out distance) && !wall.WallHideTest(m_camera.m_vLocation))
                 {
                     var newCast = CreateNewCast(eventArgs, distance, wall);
                     m_listNearestMousedObjects.Add(newCast);
@@ -696,12 +696,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             foreach (var axis in GetAxes())
             {
-                Axis3DBase.EnumAxisSegment hitAxisSegment = Axis3DBase.EnumAxisSegment.Body;
+                Axis3DBase.HitPart hitAxisSegment = Axis3DBase.HitPart.None;
                 if (axis.m_bVisible)
                 {
                     // An axis counts as hit either on its body or segment, or inside its rectangle
                     // area. The hit segment itself is not used here.
-                    if (axis.CalculateRayCast(x, y, deviceRay, out distance, out hitAxisSegment) || axis.OnRectAreaTest(deviceRay, out distance))
+                    if (axis.HitTest(x, y, deviceRay, out distance, out hitAxisSegment) || axis.HitTestAxisLine(deviceRay, out distance))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, axis);
                         m_listNearestMousedObjects.Add(newCast);
@@ -728,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 foreach (var polygon in polygons ?? Enumerable.Empty<Polygon3D>())
                 {
                     Vector3 aboveWhichPoint;
-                    if (polygon.m_bVisible && polygon.CalculateRayCast(x, y, deviceRay, out distance, out aboveWhichPoint))
+                    if (polygon.m_bVisible && polygon.IsPositionOver(x, y, deviceRay, out distance, out aboveWhichPoint))
                     {
                         var newCast = CreateNewCast(eventArgs, distance, polygon);
                         m_listNearestMousedObjects.Add(newCast);

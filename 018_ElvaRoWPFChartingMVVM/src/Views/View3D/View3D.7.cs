@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // Check if the series is under the mouse, however test others first. So if any other object is over the given location it does not matter if this one is as well.
-            UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_pickRay) as UserInteractiveObject;
+            UserInteractiveObject uiObjectOver = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
             if (uiObjectOver != null)
             {
                 if (HandleDeviceMoveAction(eventArguments, eventType, uiObjectOver, ElvaRo.Common.InternalEnums.PositionOverStatus.IsOver))
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 int x = (int)mouseLocation.X;
                 int y = (int)mouseLocation.Y;
                 m_pickRay = CreatePickRay(new SharpDX.Vector2((float)x, (float)y));
-                UserInteractiveObject uiObjectOver = GetUIObjectInsideRenderingArea(eventArguments, m_pickRay) as UserInteractiveObject;
+                UserInteractiveObject uiObjectOver = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
                 if (uiObjectOver != null)
                 {
                     if (uiObjectOver is Axis3DBase)
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
                             else if (m_zoomPanOptions.m_mouseWheelAction == AxisWheelAction.Zoom)
                             {
-                                WheelZoomForAxis(bWheelDirAddition, axis, axis.GetValueAt(m_pickRay));
+                                WheelZoomForAxis(bWheelDirAddition, axis, axis.RayToCoord(m_pickRay));
                                 m_mousedObject.Item = axis;
                                 return true;
                             }
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             {
                                 // Both axes zoom around the value read from the hovered axis, even
                                 // if the other axis has a different range.
-                                double valueAt = axis.GetValueAt(m_pickRay);
+                                double valueAt = axis.RayToCoord(m_pickRay);
                                 if (axis is AxisX3D)
                                 {
                                     WheelZoomForAxis(bWheelDirAddition, m_XAxisPrimary3D, valueAt);
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // multiplies it. For example, with span 100 and factor 2, forward gives 50 and
                 // backward gives 200. A factor of 1 leaves the span unchanged.
                 double deltaRange = (isWheelDirectionAddition) ? origRange / zoomFactor : origRange * zoomFactor;
-                double realStart = axis.GetLocationFor(valueAt, magnitude);
+                double realStart = axis.CoordToAxisValue(valueAt, magnitude);
                 // On a reversed axis the offsets swap sides, so start ends up above end.
                 if (axis.m_bReversed)
                 {
@@ -747,8 +747,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 double magRange = magnitude * range;
                 double startRange = valueAt - (1 - valueCenter) * magRange;
                 double endRange = startRange + magRange;
-                start = axis.GetLocationFor(startRange, magnitude);
-                end = axis.GetLocationFor(endRange, magnitude);
+                start = axis.CoordToAxisValue(startRange, magnitude);
+                end = axis.CoordToAxisValue(endRange, magnitude);
                 lock (m_chart.m_renderingStateLock)
                 {
                     m_chart.m_iBeginEndUpdateCount++;
@@ -782,7 +782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             m_listWallsSorted = new List<WallBase>();
             m_listWalls = new List<WallBase>();
-            m_eZoomBoxStyle = ScreenCoordinateMode.None;
+            m_eZoomBoxStyle = ZoomBoxStyle.None;
             m_v3FrontTopLeft = new SharpDX.Vector3();
             m_v3BackBottomRight = new SharpDX.Vector3();
             m_zoomPlaneForSingleAxis = UserInteractiveDeviceButtonAction3D.None;
@@ -971,10 +971,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 if (m_legendBox3D != null && m_legendBox3D.m_bVisible)
                 {
-                    FillLegendBoxScrollBarRange();
-                    FillLegendBoxFitItemSizes();
+                    FreeAllLegendBoxIconData();
+                    PendingFreeLegendBoxIconData();
                 }
-                LegendBoxPositionSet(false);
+                FreeAllSeriesDrawData(false);
                 m_listPreviousSeriesCount = seriesCountCurrent;
             }
             return isDefaultChanged;
@@ -1043,10 +1043,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_iRectanglesCount = recCount;
             }
             int lightCount = (m_listLights != null ? m_listLights.Count : 0);
-            if (m_lightsCountPrevious != lightCount)
+            if (m_iLightCount != lightCount)
             {
                 bInitializationNeeded = true;
-                m_lightsCountPrevious = lightCount;
+                m_iLightCount = lightCount;
             }
             return bInitializationNeeded;
         }

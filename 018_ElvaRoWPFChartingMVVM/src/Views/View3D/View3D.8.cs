@@ -600,7 +600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The plane is flipped to the opposite face when the angle between the reversed anbmj
             // direction and the normal is over 90 degrees. The hover point is then taken on
             // whichever of the two faces the normal test picks.
-            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
+            double angle = ElvaRo.RenderingEngine.RenderingEngineBase.CalcAngleBetweenVectors(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // Same face choice as for XY. The top face (+height/2) is used unless the reversed
             // anbmj direction makes more than 90 degrees with its normal, in which case the bottom
             // face is used.
-            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
+            double angle = ElvaRo.RenderingEngine.RenderingEngineBase.CalcAngleBetweenVectors(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Same face choice, between the -width/2 and +width/2 faces. The plane point also
             // carries -depth/2 in Z, but that does not move a plane whose normal lies along X.
-            double angle = VectorHelper.AngleBetween(-m_rayMouseDown.Direction, plane.Normal);
+            double angle = ElvaRo.RenderingEngine.RenderingEngineBase.CalcAngleBetweenVectors(-m_rayMouseDown.Direction, plane.Normal);
             if (Math.PI / 2.0 < angle)
             {
                 plane = new SharpDX.Plane(
@@ -675,16 +675,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             base.SizeChanged(widthInt, heightInt);
 
             /// Draw background
-            DrawViewBackground();
+            CalcCameraProjectionScaling();
 
             /// Calculate 3D transform
-            CalcTransform3D(false);
+            FreeAllSeriesDrawData(false);
 
-            UpdateAxesLayout();
+            InvalidateRenderObjectsUsingWalls();
 
-            CalcTransform3DAxes();
+            FreeAxesDrawData();
 
-            UpdateSeriesLayout();
+            FreeDrawDataOfPolygons();
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisX3D axis = (AxisX3D)e.NewValue;
 			if (instance.m_XAxisPrimary3D == axis)
 				return;
-			instance.m_XAxisPrimaryThreeChanged(axis);
+			instance.ValidateXAxisYPrimary(axis);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisX3D axis = (AxisX3D)e.NewValue;
 			if (instance.m_XAxisSecondary3D == axis)
 				return;
-			instance.m_XAxisSecondary3DChanged(axis);
+			instance.ValidateXAxisYSecondary(axis);
 			instance.InvalidateChart(0u, null);
 		}
 
@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisY3D axis = (AxisY3D)e.NewValue;
 			if (instance.m_YAxisPrimary3D == axis)
 				return;
-			instance.m_YAxisPrimary3DChanged(axis);
+			instance.ValidateYAxisYPrimary(axis);
 			instance.InvalidateChart(0u, null);
 
 		}
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			AxisY3D axis = (AxisY3D)e.NewValue;
 			if (instance.m_YAxisSecondary3D == axis)
 				return;
-			instance.m_YAxisSecondary3DChanged(axis);
+			instance.ValidateYAxisYSecondary(axis);
 			instance.InvalidateChart(0u, null);
 		}
 
@@ -214,9 +214,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			FrameBox seriesCollection = (FrameBox)e.NewValue;
 			// Objects are compared by reference. Replacing the frame box stores it without
 			// requesting a redraw.
-			if ((object)instance.m_frameBox5 == (object)seriesCollection)
+			if ((object)instance.FrameBoxInternal == (object)seriesCollection)
 				return;
-			instance.m_frameBox5 = seriesCollection;
+			instance.FrameBoxInternal = seriesCollection;
 		}
 
 		static void s_OnSurfaceMesh3DSeriesChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)

@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
         this.licenseStatus = chart.LicenseStatus;
         #endregion
         #region NagText
-        this.m_nagText = chart.NagText;
+        this.m_nagText = chart.GetLicenceNagTexts(); // 016 ErrorHandlingClasses:378, same statement
         #endregion
         #region try to get render device
         try
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting
         this.renderOptions = chart.m_renderOptions;
         #endregion
         #region get last error handled
-        this.m_LastErrorHandled = chart.IsLastErrorHandled;
+        this.m_LastErrorHandled = chart.WasMessageHandled();
         #endregion
         #region get chart options throw exceptions
         this.m_ThrowChartErrorsEnabled = chart.m_chartOptions.ThrowChartExceptions;

@@ -29,6 +29,14 @@ namespace ElvaRo.WinForms.Charting
             return color;
             }
 
+        // Written from its callers (CaptureToByteArray, GetLastOutputStreamFormat): the engines' capture format at the
+        // chart's public boundary. Both engines hand 32-bit rows in B,G,R,A byte order (Direct3D 9 A8R8G8B8, Direct3D 11
+        // BGRA), which is System.Drawing's Format32bppArgb; None is Undefined.
+        internal static System.Drawing.Imaging.PixelFormat ToImagingPixelFormat(this ElvaRo.WPF.BindableCharting.PixelFormat format)
+            {
+            return format == ElvaRo.WPF.BindableCharting.PixelFormat.None ? System.Drawing.Imaging.PixelFormat.Undefined : System.Drawing.Imaging.PixelFormat.Format32bppArgb;
+            }
+
         internal static RenderingDefinitions.PointFloat CoordToPointRD(this CoordXY coord)
             {
             // The double coordinates are narrowed to float, so precision beyond float range is

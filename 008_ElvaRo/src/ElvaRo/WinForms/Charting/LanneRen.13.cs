@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting
                 }
             }
 
-            int fontHeight = ibihg();
+            int fontHeight = GetScaledPadding();
 
             DrawLegendBox(legendBox, left, top, legendBox.natnk.MarginRight, legendBox.natnk.MarginBottom,
                 fontHeight, useSecondaryRenderer);

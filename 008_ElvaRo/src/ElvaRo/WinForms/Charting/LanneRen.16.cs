@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting {
 					if(null != lb)
 					{
 						this.ClearLegendHighlighting(lb,
-							ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewXY.GetAll2DSeries()),
+							ChartExtensions.ToLegendBoxObjects<SeriesXY.SeriesBaseXY>(this.m_viewXY.GetAll2DSeries()),
 							true);
 					}
 				}
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting {
 			if(null != this.m_viewSmith.m_legendBox)
 			{
 				this.ClearLegendHighlighting(this.m_viewSmith.m_legendBox,
-					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewSmith.ykdpr()), true);
+					ChartExtensions.ToTypedArray<LegendBoxObject>(this.m_viewSmith.GetSeriesPalAndTitle()), true);
 			}
 		}
 
@@ -448,7 +448,7 @@ namespace ElvaRo.WinForms.Charting {
 			m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 			// The legend item count must be known before the legend box is set up and the axes
 			// rectangle is laid out, because both use it for sizing.
-			int aLegendItemCount = this.ibihg();
+			int aLegendItemCount = this.GetScaledPadding();
 			//Setup legendbox
 			//Before calling DrawLegendBox2(), legendbox must
 			//have been initialized
@@ -491,7 +491,7 @@ namespace ElvaRo.WinForms.Charting {
 				this.m_viewPie3D.m_legendBox3DPie,
 				aLegendItemCount);
 			this.m_viewPie3D.DrawMarginEdge();
-			this.ibipd(rd);
+			this.RenderAnnotations3D(rd);
 			m_rd.InitializeXYDraw();
 			this.ibiqp(m_viewPie3D.m_legendBox3DPie, m_viewPie3D, 0, false);
 
@@ -818,7 +818,7 @@ namespace ElvaRo.WinForms.Charting {
 			try
 			{
 				this.m_viewPolar.m_vecElementItems.Clear();
-				int aLegendItemCount = this.ibihg();
+				int aLegendItemCount = this.GetScaledPadding();
 
 				//Setup legendbox
 				//Before calling DrawLegendBox2(), legendbox must
@@ -911,6 +911,10 @@ namespace ElvaRo.WinForms.Charting {
 			this.lmtjo = this.m_viewPolar.Diameter;
 		}
 
+		// lmtjo: the polar view's diameter kept for the frame; declared in no 008 piece (016 LightningChart.Fields.cs:143
+		// m_dPolarAvailableDiameterPx, written at the same statement, 016 LanneRen.10:606).
+		internal double lmtjo;
+
 		/// <summary>
 		/// Draws the grids of the polar axes.
 		/// </summary>
@@ -974,9 +978,9 @@ namespace ElvaRo.WinForms.Charting {
 					}
 
 					//Axis tick marks.
-					if(null != axisPolar.natlz)
+					if(null != axisPolar.m_ddMajorGrid)
 					{
-						foreach(global::ElvaRo.RenderingEngine.DrawData lineRD in axisPolar.natlz)
+						foreach(global::ElvaRo.RenderingEngine.DrawData lineRD in axisPolar.m_ddMajorGrid)
 						{
 							this.m_rd.DrawWithDrawData(lineRD);
 						}

@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							this.m_rd.DrawWithDrawData(seriesPolar.m_areaData);
 						}
-						palColorsEnabled &= seriesPolar.ColorStyle != SeriesColorStyle.SeriesColorStyleNone;
+						palColorsEnabled &= seriesPolar.ColorStyle != PolarColorStyle.LineStyle;
 					}
 
 					ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar iGrid = item as ElvaRo.WinForms.Charting.SeriesPolar.IntensityGridSeriesPolar;
@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
 
 						// The heatmap shader is used only on the DX2DGPU driver for intensity
 						// grids; every other case falls back to the PolarPalette effect.
-						if (m_rd.GetDirectX() == RenderingDefinitions.GraphicsDriverType.DX2DGPU && iGrid != null)
+						if (m_rd.GetDirectX() == 11 && iGrid != null)
                         {
 							m_rd.CurrentEffectSetTechnique("PolarHeatmap");
 							// Style codes are 0 for gradient and 1 otherwise in the heatmap
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
 							// colour at the weight of 50, not only the line colour.
 							if (bHighlight)
 								col = col.CalculateGradient(colorItemHightlightBlink, 50);
-							m_rd.CurrentEffectSetValue("Value" + step + "Color", ElvaRo.Core.Extensions.CoreExtensions.asgdw(col));
+							m_rd.CurrentEffectSetValue("Value" + step + "Color", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(col));
 						}
 
 						m_rd.CurrentEffectCommitChanges(); // apply
@@ -568,7 +568,7 @@ namespace ElvaRo.WinForms.Charting
 					if (sector.natsc || sector.m_bFireUserInteractiveEvent || bItemNeededRedraw)
 					{
 						// Update animation
-						sector.tmmte();
+						sector.DrawSectorData();
 					}
 					// Draw item fill
 					if (sector.naumt != null)
@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
 						// whole.
 						List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> listTexts = this.m_viewPolar.m_vecElementItems;
 
-						ElvaRo.WinForms.Charting.Fonts.FontProperies titleFont = title.m_font;
+						ElvaRo.RenderingDefinitions.SharedFont titleFont = title.m_font;
 						
 						if (title.m_rectText == ElvaRo.RenderingDefinitions.RectangleRD.Empty)
 						{
@@ -669,9 +669,9 @@ namespace ElvaRo.WinForms.Charting
 						// draw.
 						if (title.m_bDraggedByUser)
 						{
-							sector.naumr = axPolar.yqngu(title);
+							sector.m_pointFloatTitleCorner = axPolar.GetTitlePosition(title).ToChartPoint();
 						}
-						ElvaRo.RenderingDefinitions.BatchTextDrawItem textHandle1 = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.naumr, titleFont, title.m_color, ElvaRo.RenderingDefinitions.PointFloat.Empty, ElvaRo.RenderingDefinitions.PointFloat.Empty, title.m_dAngle, ref title.m_rectText);
+						ElvaRo.RenderingDefinitions.BatchTextDrawItem textHandle1 = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(sector, title, title.m_strTitleText, sector.m_pointFloatTitleCorner.ToRenderPoint(), titleFont, title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, title.m_dAngle, ref title.m_rectText);
 
 						if (this.m_viewPolar.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem == title && title.m_mouseHighlight != Highlight.None)
 						{
@@ -743,14 +743,14 @@ namespace ElvaRo.WinForms.Charting
 				double pointCenterX, pointCenterY;
 				axPolar.GetValueToCoordConversionValues(out pointCenterX, out pointCenterY);
 				float pointEventMarkerX, pointEventMarkerY;
-				axPolar.ValueToCoord(ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(marker.oqqvo), marker.m_dAmplitude, pointCenterX, pointCenterY, out pointEventMarkerX, out pointEventMarkerY, false);
+				axPolar.ValueToCoord(ElvaRo.WinForms.Charting.Extensions.Extensions.RadToDeg(marker.m_dAngleRad), marker.m_dAmplitude, pointCenterX, pointCenterY, out pointEventMarkerX, out pointEventMarkerY, false);
 				pointText.X = pointEventMarkerX;
 				pointText.Y = pointEventMarkerY;
 				// The offset is added after mapping to screen; the graph clip test uses the offset
 				// point, the amplitude tests the raw amplitude.
 				ElvaRo.RenderingDefinitions.PointFloat offExtra = ChartExtensions.IntPointToRenderPoint(marker.m_offset);
 				ElvaRo.RenderingDefinitions.PointFloat pointEvent = pointText + offExtra;
-				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent, false).ToPF().SqSum() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
+				if ((!marker.ClipInsideGraph || !(axPolar.m_ViewBase.CoordsToUCValue(pointEvent.ToChartPoint(), false).ToPF().SqSum() > 1.0)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dMinAmplitude)) && (marker.m_CenterClipping != CenterClipping.InnerCircle || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude < axPolar.m_dAxisDiameter / 2.0 / -pointCenterY + axPolar.m_dMaxAmplitude)) && (marker.m_CenterClipping != CenterClipping.Center || !axPolar.m_bAmplitudeReversed || !(marker.m_dAmplitude > axPolar.m_dAxisDiameter / 2.0 / pointCenterY + axPolar.m_dMinAmplitude)))
 				{
 					this.RenderMarkerShape<PointShapeStyle>(pointEvent.X, pointEvent.Y, marker, 0, ref listTexts, false, true, null);
 					// The drawn position is stored in whole pixels.

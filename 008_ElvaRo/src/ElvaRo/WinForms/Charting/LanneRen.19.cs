@@ -56,7 +56,7 @@ namespace ElvaRo.WinForms.Charting
 			AxisLayout axisLayout;
 			bool bAutoAdjustMargins;
 			bool wasAutomatic;
-			int maxYAxisCount = ibihg();
+			int maxYAxisCount = GetScaledPadding();
 			// ibitd returns recalculateStuff, which goes true when axes, series, visibility or the
 			// data cursor changed since the last frame.
 			ibitd(ref anyLogarithmic, ref recalculateStuff, previousXAxisCount, previousYAxisCount, maxYAxisCount, false, out gridLayout, out axisLayout, out bAutoAdjustMargins, out wasAutomatic);

@@ -101,7 +101,7 @@ namespace ElvaRo.WinForms.Charting
 
             lmtgw = new CustomMessageOptions();
             lmtgw.ChangeParentChartNode(this);
-            lmthw = ibihc;
+            lmthw = OnLicenseManagerCustomDataReceived;
             CustomWeakEventAggregator.Subscribe(lmthw);
 
             lmtfw = DpiHelper.CheckIsProcessDPIAware();
@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
             lmtcl.Start();
 
             lmtdg = Environment.ProcessorCount;
-            int iCPUOverride = ibifi();
+            int iCPUOverride = __embed_GetLogicalProcessorCount();
             // The worker count is the processor count, lowered by a positive override but never
             // raised above it.
             if (iCPUOverride > 0 && iCPUOverride < lmtdg)
@@ -261,7 +261,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (axis.m_Parent != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
-                    if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
+                    if (axis.m_bVisible && axis.m_scalingContinuation != AxisXYBase.ScalingContinuation.None)
                         axis.ScaleContinuation();
                 }
             }
@@ -272,7 +272,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     if (axis.m_Parent != m_viewXY)
                         axis.ChangeParentChartNode(m_viewXY);
-                    if (axis.m_bVisible && axis.m_scalingContinuation != ElvaRo.WinForms.Charting.Scaling.ScalingContinuation.None)
+                    if (axis.m_bVisible && axis.m_scalingContinuation != AxisXYBase.ScalingContinuation.None)
                         axis.ScaleContinuation();
                 }
             }
@@ -1021,5 +1021,12 @@ namespace ElvaRo.WinForms.Charting
                 m_title.natzw = new ElvaRo.RenderingDefinitions.SizeFloat(-1, -1);
             }
         }
+
+        // lmthw: the licence-data handler (OnLicenseManagerCustomDataReceived) that CustomWeakEventAggregator holds only by weak
+        // reference, kept alive by this field; declared in no part, typed from Subscribe. lmtin: milliseconds BeginUpdate may hold
+        // rendering before the mismatch warning; declared in no part, 4000 as 016 GCF.LanneRen.cs:119 / 018 LightningChart.Fields.cs:85
+        // (m_iMaxRenderingGap, read at the same statement).
+        internal System.Action<object, CustomDataEventArgs> lmthw;
+        internal static readonly int lmtin = 4000;
     }
 }

@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     axisX.ChangeParentChartNode(m_viewXY);
                 }
-                bool bIsAXLVisible = axisX.hadfp(m_viewXY);
+                bool bIsAXLVisible = axisX.AllowMouseScaling(m_viewXY);
                 // Sweeping mode draws one background range, or two ranges while the scroll
                 // position is inside the sweeping gap.
                 if (axisX.m_enumScrollMode == XAxisScrollMode.Sweeping)
@@ -334,7 +334,7 @@ namespace ElvaRo.WinForms.Charting
                         if (null != firstBreak)
                         {
                             // Interrupted breaks get no separate break drawing here.
-                            if (BreakStyle.Interrupted != firstBreak.m_style)
+                            if (AxisRangeGapStyle.None != firstBreak.m_style)
                             {
                                 if (useRenderingEngine)
                                 {

@@ -96,7 +96,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_chartType == ActiveView.View2D)
             {
-                ibilf();
+                RefreshAutoFitTimerStatusForViewXY();
             }
         }
 

@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // Area 0 uses the buffer chosen by mdmek(). Area 1 always takes the first entry of
                 // nauir or nauiv.
-                int bufferIndex = series.mdmek();
+                int bufferIndex = series.GetSpatialIndexSlot();
                 if ((series.m_bVisible | bRenderingLegendItem) && series.m_bLineVisible)
                 {
                     if (areaIndex == 0)

@@ -241,7 +241,7 @@ namespace ElvaRo.WinForms.Charting
 					loadedFromStream = true;
 					using (MemoryStream memoryStream = new MemoryStream())
 					{
-						layer.m_memCanvas.ujcms(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
+						layer.m_memCanvas.Save(memoryStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Png);
 						memoryStream.Position = 0L;
 						this.m_rd.UpdateTextureFromStream(target, memoryStream);
 					}
@@ -466,12 +466,12 @@ namespace ElvaRo.WinForms.Charting
 								{
 									series.natjj = true;
 									this.lmtcq++;
-									xColor = errorBarSettings.a_clrXErrorBarColor.ivhfx(this.lmtby, 50.0);
+									xColor = errorBarSettings.a_clrXErrorBarColor.CalculateGradient(this.lmtby, 50.0);
 								}
 								else
 								{
 									series.natjj = true;
-									xColor = errorBarSettings.a_clrXErrorBarColor.ivhfx(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+									xColor = errorBarSettings.a_clrXErrorBarColor.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
 								}
 							}
 							xErrorGeometries.Add(this.m_rd.MakeLineDrawData(xPoints, true, (float)errorBarSettings.m_iXThickness, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, xColor.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, true));

@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting
 
 										if (dxsxy)
 										{
-											s.rknua(dxsxx);
+											s.ReduceBarRectangles(dxsxx);
 
 											s.nauan.fbhix.Clear();
 											s.nauan.fbhja.Clear();
@@ -180,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 
 				foreach (BarSeries serie in sorted_BarSeries)
 				{
-					serie.rknua(dxsxx);
+					serie.ReduceBarRectangles(dxsxx);
 
 					DrawData serieClipArea = null;
 					bool AreaClipHolder = serie.m_aClipAreas != null;
@@ -558,7 +558,7 @@ namespace ElvaRo.WinForms.Charting
 									float b;
 									float rotation = SharpDX.MathUtil.DegreesToRadians((float)serie.m_labelStyle.m_dAngle);
 
-									RenderingEngineBase.hnqdh(MeasuredRectangle.Width, MeasuredRectangle.Height, rotation, out l, out r, out t, out b);
+									RenderingEngineBase.RotateRect(MeasuredRectangle.Width, MeasuredRectangle.Height, rotation, out l, out r, out t, out b);
 
 									MeasuredRectangle.Width = l - r;
 									MeasuredRectangle.Height = t - b;

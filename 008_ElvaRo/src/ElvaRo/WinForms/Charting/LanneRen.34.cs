@@ -24,7 +24,7 @@ namespace ElvaRo.WinForms.Charting
 				float coordX = cursorCoordX;
 				PointDouble2D point;
 				LineSeriesCoordinateSolveResult solveResult = new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
-				SeriesXY.DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new SeriesXY.DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+				DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 				// A direct value solve is tried only when the series has no tracked index yet
 				// (naucr < 0) or snapping is off. In every other case, or when this solve fails,
 				// the coordinate solve below is used as the fallback.
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
 		}
 
 		private void DrawSeriesCursorTrack(AxisX axisX, double minimum, double maximum, LineSeriesCursor cursor, List<RenderingDefinitions.PointInt> trackPoints, ref bool nearestFound, ref double nearestX, double cursorX,
-			ref double nearestDistance, SeriesBaseXY series, ColorRD seriesColor, ref float coordX, ref LineSeriesCoordinateSolveResult solveResult, ref SeriesXY.DigitalLineSeriesCoordinateSolveResult digitalSolveResult, bool useRenderer = true)
+			ref double nearestDistance, SeriesBaseXY series, ColorRD seriesColor, ref float coordX, ref LineSeriesCoordinateSolveResult solveResult, ref DigitalLineSeriesCoordinateSolveResult digitalSolveResult, bool useRenderer = true)
 		{
 			bool isDigital = series is DigitalLineSeries;
 			if (isDigital && digitalSolveResult.SolveStatus != LineSeriesSolveStatus.OK)

@@ -147,7 +147,7 @@ namespace ElvaRo.WinForms.Charting
 							// above.
 							pointFound = true;
 
-							var digitalResult = new SeriesXY.DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+							var digitalResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
 							this.DrawSeriesCursorTrack(axisX, rangeMin, rangeMax, cursor, trackPoints, ref nearestFound, ref nearestValue, cursorValue, ref nearestDistance, lineSeries, lineSeries.m_lineStyle.natja, ref trackCoord, ref solveResult, ref digitalResult, true);
 						} // each ViewXY LineSeries
 
@@ -646,7 +646,7 @@ namespace ElvaRo.WinForms.Charting
 			if (ChartTools.IsNaN(x) || ChartTools.IsNaN(y))
 				return;
 
-			var symbol = marker.srxrz;
+			var symbol = marker.UniformData;
 			var bodyThickness = (float)symbol.m_dBodyThickness;
 
 			// Only the symbol drawing is limited to the horizontal range. The hover rectangle and
@@ -668,15 +668,15 @@ namespace ElvaRo.WinForms.Charting
 						bitmapFill, (float)symbol.m_dAngle, 0f);
 					bitmapFill.Dispose();
 				}
-				else if (marker.m_eInteraction != ElvaRo.WinForms.Charting.LightningChart.DrawDataMultiSeriesGdi.cmgoz)
+				else if (marker.m_eInteraction != ElvaRo.WinForms.Charting.UserInteractiveObject.InteractionState.Idle)
 				{
 					// Symbol colors are mixed 50% with the highlight color for drawing, and
 					// restored once the series marker part is drawn too.
-					var savedColor1 = symbol.ifikk;
+					var savedColor1 = symbol.m_color1;
 					var savedColor2 = symbol.m_color2;
 					var savedColor3 = symbol.m_color3;
 					var savedColor4 = symbol.m_colorBorder;
-					var savedColor5 = symbol.ifikz;
+					var savedColor5 = symbol.m_colorBitmapImageTint;
 
 					var highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 					if (marker.m_mouseHighlight == Highlight.Blink)
@@ -684,25 +684,25 @@ namespace ElvaRo.WinForms.Charting
 						this.lmtcq++;
 						highlightColor = this.lmtby;
 					}
-					symbol.ifikk = symbol.ifikk.CalculateGradient(highlightColor, 50);
+					symbol.m_color1 = symbol.m_color1.CalculateGradient(highlightColor, 50);
 					symbol.m_color2 = symbol.m_color2.CalculateGradient(highlightColor, 50);
 					symbol.m_color3 = symbol.m_color3.CalculateGradient(highlightColor, 50);
 					symbol.m_colorBorder = symbol.m_colorBorder.CalculateGradient(highlightColor, 50);
-					symbol.ifikz = symbol.ifikz.CalculateGradient(highlightColor, 50);
+					symbol.m_colorBitmapImageTint = symbol.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50);
 
 					this.lmtlq.dyclr(symbol, symbolX, MathRoutines.RoundToInt(y));
 
 					var seriesMarker = (object)marker as ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker;
 					if (seriesMarker != null)
 					{
-						this.ibjah(seriesMarker, symbol, marker.m_axisY, symbolX);
+						this.DrawSeriesEventMarker(seriesMarker, symbol, marker.m_axisY, symbolX);
 					}
 
-					symbol.ifikk = savedColor1;
+					symbol.m_color1 = savedColor1;
 					symbol.m_color2 = savedColor2;
 					symbol.m_color3 = savedColor3;
 					symbol.m_colorBorder = savedColor4;
-					symbol.ifikz = savedColor5;
+					symbol.m_colorBitmapImageTint = savedColor5;
 				}
 				else
 				{
@@ -711,7 +711,7 @@ namespace ElvaRo.WinForms.Charting
 					var seriesMarker = (object)marker as ElvaRo.WinForms.Charting.EventMarkers.SeriesEventMarker;
 					if (seriesMarker != null)
 					{
-						this.ibjah(seriesMarker, symbol, marker.m_axisY, symbolX);
+						this.DrawSeriesEventMarker(seriesMarker, symbol, marker.m_axisY, symbolX);
 					}
 				}
 			}

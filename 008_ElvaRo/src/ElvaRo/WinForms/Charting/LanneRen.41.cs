@@ -21,7 +21,8 @@ using System.Drawing.Text;
 using MessageSeverity = ElvaRo.WPF.BindableCharting.MessageSeverity;
 using BarRD = global::Lcal;
 using RoutinesBase = ElvaRo.RenderingEngine.DrawData;
-using Routines2D = ElvaRo.RenderingEngine.DrawData;
+using Routines2D = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+using AntiAliasing = ElvaRo.RenderingDefinitions.LineAntialias;
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -96,7 +97,7 @@ namespace ElvaRo.WinForms.Charting
                 float y1 = (float)(margTop - delr_sb.m_dGap);
                 // There are two points per line, one line per spacing step, plus one extra line. A
                 // zero or negative spacing would give an invalid count here.
-                PointFloat[] points = new PointFloat[(int)((margBottom - y1) / spacing + 1) * 2];
+                ElvaRo.RenderingDefinitions.PointFloat[] points = new ElvaRo.RenderingDefinitions.PointFloat[(int)((margBottom - y1) / spacing + 1) * 2];
                 // The vertical drop of each line equals the gap width, which gives 45-degree
                 // hatching.
                 float lineSlope = barWidth;
@@ -113,11 +114,11 @@ namespace ElvaRo.WinForms.Charting
                         points[i * 2 + 1].Y = y1 - lineSlope;
                     y1 += spacing;
                 }
-                Routines2D r2d = lmtlq.DrawPolyLine(
+                Routines2D r2d = lmtlq.dycko(
                     points,
                     true,
                     (float)delr_sb.m_lineStyle.m_dWidth,
-                    ExtensionsElvaRo.ToPenAlignment(delr_sb.m_lineStyle.m_enumPattern),
+                    ChartExtensions.ToLineDash(delr_sb.m_lineStyle.m_enumPattern),
                     delr_sb.m_lineStyle.m_iPatternScale,
                     (AntiAliasing)delr_sb.m_lineStyle.m_enumAntiAliasing,
                     delr_sb.m_lineStyle.natjm,
@@ -129,11 +130,11 @@ namespace ElvaRo.WinForms.Charting
                 if (m_viewXY.natrb.Right < barRight) barRight = m_viewXY.natrb.Right;
                 if (barLeft < m_viewXY.natrb.Left) barLeft = m_viewXY.natrb.Left;
                 if (barLeft < barRight) {
-                    RectangleRD rr = lmtlq.ClipRegion_GetClipRectangle();
-                    lmtlq.ClipRegion_SetClipRectangle(new RectangleRD(barLeft, margTop, barRight - barLeft, margBottom - margTop - 1));
-                    lmtlq.DrawRegion(r2d, true);
+                    RectangleRD rr = lmtlq.dyckz();
+                    lmtlq.dycla(new RectangleRD(barLeft, margTop, barRight - barLeft, margBottom - margTop - 1));
+                    lmtlq.dyckj(r2d, true);
                     r2d.Dispose();
-                    lmtlq.ClipRegion_SetClipRectangle(rr);
+                    lmtlq.dycla(rr);
                 }
                 else {
                     r2d.Dispose();
@@ -141,7 +142,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (delr_sb.m_style != AxisRangeGapStyle.Empty) {
                 // Any other style except Empty is reported as an information message, not thrown.
-                ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(Display.s23(3547), delr_sb.m_style), "", false, null);
+                ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, string.Format(gtbbp.ljpln(3547), delr_sb.m_style), "", false, null);
             }
         }
         #endregion

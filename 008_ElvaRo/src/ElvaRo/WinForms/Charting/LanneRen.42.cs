@@ -564,8 +564,8 @@ namespace ElvaRo.WinForms.Charting
                 bool paint_enabled = false;
 
                 Double _angle = MathRoutines.RadiansAsDegrees(MathRoutines.CalcAngleOfLineVectorDouble(
-                                                                    globalTouchIntPoints[0].PointFToPointD(),
-                                                                    globalTouchIntPoints[1].PointFToPointD()));
+                                                                    globalTouchIntPoints[0],
+                                                                    globalTouchIntPoints[1]));
 
                 // For a NaN angle the points are only taken as the new base, and no zoom or pan
                 // runs.
@@ -692,13 +692,13 @@ namespace ElvaRo.WinForms.Charting
                                 // The first pinch frame stores the finger distance and the current
                                 // scale. Later frames scale from them. Starting at 100 px and
                                 // scale 1, a 150 px spread gives scale 1.5.
-                                m_fMultiTouchStartingDistance = (float)Math.Sqrt(pVector[0].MagSquared(
+                                m_fMultiTouchStartingDistance = (float)Math.Sqrt(pVector[0].DistanceSquareTo(
                                                     pVector[1]));
                                 m_fMultiTouchStartingZoomScale = (float)_view.m_dZoomScale;
                             }
                             else
                             {
-                                float fMultiTouchDistance = (float)Math.Sqrt(pVector[0].MagSquared(
+                                float fMultiTouchDistance = (float)Math.Sqrt(pVector[0].DistanceSquareTo(
                                                                 pVector[1]));
 
                                 var threshold = 2;
@@ -715,8 +715,8 @@ namespace ElvaRo.WinForms.Charting
 
                         if (!Single.IsNaN(_newScale) && _view != null)
                         {
-                            _view.SetZoomScale(_newScalingRefferencePoint, _newScale);
-                            _view.m_lastScaleActionToRecalculateGeometry = Views.View2D.GeometryRecalcActions.ZoomingDone;
+                            _view.HandleZoomToScale(_newScalingRefferencePoint, _newScale);
+                            _view.anabi = Views.View2D.trkou.anabm;
                             paint_enabled = true;
                         }
                     }

@@ -24,6 +24,12 @@ namespace ElvaRo.WinForms.Charting
         internal long lmteq;
         internal long lmter;
 
+        // Licence result codes that LanneRen.3 and LanneRenWinForms set and compare, declared in no 008/011 piece; values as 015/016
+        // LightningChart.Fields declare them: 21 = this flavour's AlfErrorLevel.AsyncOperStarted (the temporary code while a deployment
+        // check runs), WM_PAINT 0x000F = AlfErrorLevel.MonkeyBusiness (the error the frame loop forces after 4000 ms). No key passes.
+        private const int FeatureNumberTraderPro = 21;
+        private const int WM_PAINT = 0x000F;
+
         // Declared nowhere in any part; written from its callers (LanneRen.6 colour themes: `(ColorRD)SetColorAlpha(c.ToColor(), alpha)`):
         // the colour with its alpha replaced, as an ARGB value that ColorRD takes.
         internal static int SetColorAlpha(System.Drawing.Color color, int alpha)

@@ -20,6 +20,11 @@ namespace ElvaRo.WinForms.Charting
         private const int WM_TOUCHDOWN = 0x0241;
         private const int WM_TOUCHUP = 0x0242;
         private const int WM_DPICHANGED = 0x02E0;
+        // WM_UNKNOWN1/2 (LanneRen.42 WndProc: mark the device for re-creation and redraw, ibjcl): first-commit names, no value in any
+        // part; the twins' window hooks (016 LanneRen.30:458, 017 LightningChart.32:495, 018 LightningChart.34:304) run that step on
+        // WM_DISPLAYCHANGE alone, so both take its Win32 value (no second message is guessed).
+        private const int WM_UNKNOWN1 = 0x007E;
+        private const int WM_UNKNOWN2 = 0x007E;
         private const uint GC_ALLGESTURES = 0x00000001;
 
         internal PointFloat[] globalTouchIntPointsPrev = new PointFloat[2];

@@ -647,10 +647,10 @@ namespace ElvaRo.WinForms.Charting
 		/// <returns>Object where pointer is over, though may return null. Use <c>object.GetType()</c> method to see actual chart object under pointer.</returns>
 		public object GetActiveUserInteractiveDeviceOverObject()
 		{
-			// Returns null when there is no lmtbt instance, as well as when m_objOver itself is
+			// Returns null when there is no lmtbt instance, as well as when the object itself is
 			// null. Callers must null-check before casting.
 			if (lmtbt != null)
-				return lmtbt.m_objOver;
+				return lmtbt.m_mouseOverUserInteractiveObject_LastTime;
 			return null;
 		}
 

@@ -30,8 +30,8 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         public static int GpuUpdateType
         {
-            get { return GpuUpdateSettings.UpdateType; }
-            set { GpuUpdateSettings.UpdateType = value;  }
+            get { return ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType; }
+            set { ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType = value;  }
         }
 
         #endregion
@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
                 try
                 {
                     string fileName, failReason;
-                    Assembly executingAssembly = ChartTools.GetExecutingAssembly(this, out fileName, out failReason);
+                    Assembly executingAssembly = ChartTools.GetAssemblyInfo(this, out fileName, out failReason);
                     Type type = GetType();
                     // The resource name depends on the control's namespace, so renaming the
                     // namespace changes which embedded resource is looked up.
@@ -105,14 +105,14 @@ namespace ElvaRo.WinForms.Charting
                 {
                     deploymentKeyValueToUse = DeploymentKey;
                 }
-                bool deploymentEnabled = IsDeploymentEnabled();
+                bool deploymentEnabled = IsDesignMode();
                 lmthp = ElvaRo.Licensing.LicenseChecker.Validate(GetType(), new ElvaRo.Licensing.LicenseInstance(this, deploymentKeyValueToUse, deploymentEnabled), customData, out lastLicResult, out dateEvalEnds, ref _featureNumbers, new ElvaRo.Licensing.DeploymentHandler(OnLicenseManagerDeploymentUpdate), false);
 
                 // Reset on every validation, so an expired state from an earlier key does not
                 // carry over.
                 lmtgr = false;
                 // Compared against local time. This is only flagged when deployment is enabled.
-                if (IsDeploymentEnabled() && dateEvalEnds < System.DateTime.Now)
+                if (IsDesignMode() && dateEvalEnds < System.DateTime.Now)
                 {
                     lmtgr = true;
                 }
@@ -148,7 +148,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtee = true;
 
-                m_iLicenseWaitStarted = GetTimestampMillis();
+                m_iLicenseWaitStarted = ibihj();
                 lmtec = FeatureNumberTraderPro;
             }
             else if (info.Type == ElvaRo.Licensing.DeploymentEventType.NotActivated)
@@ -212,11 +212,21 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (this.Created)
                         {
-                            UpdateCachedFrame();
+                            ibihh();
                         }
                     }
                 }
             }
+        }
+
+        // Joined from 011 LanneRen.6.cs:879 (GetUpdateType; = 016 LightningChart.6 CurrentChartUpdateType), under the name
+        // CheckNonActivatedHandling calls; no 008 piece holds it.
+        private ChartUpdateTypes UpdateChartUpdateType()
+        {
+            if (m_renderOptions == null)
+                return ChartUpdateTypes.Sync;
+
+            return m_renderOptions.UpdateType;
         }
 
         /// <summary>
@@ -306,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
             }
 
             // License acquisition result which happens in worker thread (LicenseManager delegate thread).
-            BeginInvoke(new Action(LMAUpdate));
+            BeginInvoke(new Action(CheckNonActivatedHandling));
         }
 
         private void OnLicenseServerPingStarted(object sender, System.EventArgs e)
@@ -315,7 +325,7 @@ namespace ElvaRo.WinForms.Charting
             // cleared.
             lmtbp.Stop();
             lmtfn = false;
-            UpdateCachedFrame();
+            ibihh();
         }
 
         private void DoPlaceBeginInvoke()
@@ -330,7 +340,7 @@ namespace ElvaRo.WinForms.Charting
 
             if (lmthh == null)
             {
-                lmthh = new Action(UpdateCachedFrame);
+                lmthh = new Action(ibihh);
             }
 
             if (System.IntPtr.Zero != this.Handle)
@@ -358,26 +368,26 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (HorizontalScrollBar scrollbar in m_listHorizontalScrollBars)
                     {
-                        AlignScrollBarToBar(scrollbar);
+                        RenderHorizontalScrollBar(scrollbar);
                     }
                 }
                 if (m_listVerticalScrollBars != null)
                 {
                     foreach (VerticalScrollBar scrollbar in m_listVerticalScrollBars)
                     {
-                        AlignScrollBarToBar(scrollbar);
+                        RenderVerticalScrollBar(scrollbar);
                     }
                 }
                 // Scroll bars are realigned and completion tasks reset only when the caller asks
                 // for a cache reset.
-                ResetRenderingCompletionTasks(lmtbt);
+                ibivr(lmtbt);
             }
 
             m_rd.ZoomRectEnabled = false;
 
             if (m_chartOptions.m_bShowDebugData)
             {
-                DebugPrint();
+                ibiim();
             }
 
             bool isAcademicLmKey = (lmthp != null && lmthp.IsAcademic);
@@ -385,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
             switch (lic)
             {
                 case 0:
-                    PrintWarningMessageToView(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
+                    ibiio(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
                     break;
                 case 1:
                     System.Text.StringBuilder strValue = null;
@@ -416,25 +426,25 @@ namespace ElvaRo.WinForms.Charting
                     {
                         if (strValue == null) {  strValue = new System.Text.StringBuilder();  }
                         else { strValue.AppendLine(); }
-                        strValue.Append(lmtbo);
+                        strValue.Append(m_strLimitedFrameRate);
                     }
                     // The evaluation-expired or academic message is shown only when no other text
                     // was composed, and an expired evaluation takes precedence.
                     if (strValue != null)
                     {
-                        PrintWarningMessageToView(strValue.ToString());
+                        ibiio(strValue.ToString());
                     }
                     else
                     {
                         if (lmtgr)
                         {
-                            ShowEvaluationExpiredMessage();
+                            ibiir();
                         }
                         else
                         {
                             if (isAcademicLmKey)
                             {
-                                ShowAcademicVersionMessage();
+                                ibiip();
                             }
                         }
                     }
@@ -442,16 +452,16 @@ namespace ElvaRo.WinForms.Charting
                 case 2:
                     if (licfeat > 0)
                     {
-                        PrintWarningMessageToView(getFailStringFromAE((AlfErrorLevel)licfeat));
+                        ibiio(getFailStringFromAE((AlfErrorLevel)licfeat));
                     }
                     else
                     {
-                        RemoveWarningMessageFromView();
-                        int nowmillis = GetTimestampMillis();
+                        ibiin();
+                        int nowmillis = ibihj();
 
                         // Remaining days are fetched at most once per 43,200,000 ms (12 hours). A
                         // zero lmtek forces the first fetch.
-                        if (43200000 < GetElapsedMillis(nowmillis, lmtek) || lmtek == 0)
+                        if (43200000 < ibihk(nowmillis, lmtek) || lmtek == 0)
                         {
                             lmtek = nowmillis;
                             ElvaRo.Licensing.LicenseHandler licenseHandler = new ElvaRo.Licensing.LicenseHandler();
@@ -462,20 +472,20 @@ namespace ElvaRo.WinForms.Charting
                         // example, 5 remaining days gives "will expire in 5 days!".
                         if (lmtel <= 5)
                         {
-                            UpdateReminderMesssagePrinting(string.Format("Reminder: License will expire in {0} days!", lmtel), true);
+                            ibiiq(string.Format("Reminder: License will expire in {0} days!", lmtel), true);
                         }
                         else
                         {
-                            UpdateReminderMesssagePrinting(string.Format("This application is created using non-activated Trader Pro version and will expire in {0} days.", lmtel), false);
+                            ibiiq(string.Format("This application is created using non-activated Trader Pro version and will expire in {0} days.", lmtel), false);
                         }
                     }
                     break;
                 default:
-                RemoveWarningMessageFromView();
+                ibiin();
                 break;
             }
             // Runs for every lic value, after the message has been updated.
-            EndAllNonHidden_RelatedToRendering();
+            ibiil();
         }
 
         internal int GetScaledPadding()

@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting
 
                     ElvaRo.RenderingDefinitions.PointFloat bitmapDrawLocation = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
 
-                    ibihv(rect, bitmapDrawLocation, 0.00000, fill, true, false, useAxisSharing);
+                    DrawColoredFillGDI(rect, bitmapDrawLocation, 0.00000, fill, true);
 
                     //restore clipping area
                     if (clipToGraph)

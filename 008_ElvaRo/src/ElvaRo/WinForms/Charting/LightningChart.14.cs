@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
 				var pointIndex = 0;
 				// The per-tick cache is rebuilt whenever its count no longer matches the number of
 				// ticks.
-				if (state.pwndr.navca == null || state.pwndr.navca.Count != tickCount)
+				if (state.pwndr.m_listLabelWidths == null || state.pwndr.m_listLabelWidths.Count != tickCount)
 				{
 					state.pwndr.xqroh(tickValues, tickCache);
 				}
@@ -406,7 +406,7 @@ namespace ElvaRo.WinForms.Charting
 											labelRect = new RenderingDefinitions.RectangleRD(labelState.txyvy, textSize.Size);
 											foreach (var occupied in state.pwndr.navcf)
 											{
-												if (occupied.cqfdc(labelRect))
+												if (occupied.IntersectsWith(labelRect))
 												{
 													drawLabel = false;
 													break;

@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_annotationMapPowered.Dispose();
                 }
-                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
+                Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
                 FreeAllDrawData(engineChanging: false);
                 if (m_chartManager != null)
                 {
@@ -502,10 +502,10 @@ namespace ElvaRo.WinForms.Charting
                 if (m_OrgEngine != null)
                 {
                     FreeAllDrawData(engineChanging: false);
-                    FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                    Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                     m_rd = m_OrgEngine;
                 }
-                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 FreeAllDrawData(engineChanging: true);
                 DrawData.DisposeAndNull(ref lmtke);
                 DrawData.DisposeAndNull(ref lmtkf);

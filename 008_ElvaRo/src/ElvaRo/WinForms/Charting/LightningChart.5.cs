@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		public PixelFormat GetLastOutputStreamFormat()
 		{
-			return m_lastOutputStreamFormat;
+			return m_lastOutputStreamFormat.ToImagingPixelFormat();
 		}
 
 		/// <summary>

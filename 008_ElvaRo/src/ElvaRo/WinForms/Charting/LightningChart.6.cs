@@ -37,8 +37,8 @@ namespace ElvaRo.WinForms.Charting
             // Within each group of the result, entries keep this order.
             if (m_view3D.m_XAxisPrimary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_XAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
-                // ibipi may leave any of its outputs null, so each one is checked before it is
+                RenderAxis3D(m_view3D.m_XAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                // RenderAxis3D may leave any of its outputs null, so each one is checked before it is
                 // merged.
                 if (list2 != null)
                     list1.AddRange(list2);
@@ -58,7 +58,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_view3D.m_XAxisSecondary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_XAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                RenderAxis3D(m_view3D.m_XAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
                 if (list2 != null)
                     list1.AddRange(list2);
 
@@ -74,7 +74,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_view3D.m_YAxisPrimary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_YAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                RenderAxis3D(m_view3D.m_YAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
                 if (list2 != null)
                     list1.AddRange(list2);
 
@@ -90,7 +90,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_view3D.m_YAxisSecondary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_YAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                RenderAxis3D(m_view3D.m_YAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
                 if (list2 != null)
                     list1.AddRange(list2);
 
@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_view3D.m_ZAxisPrimary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_ZAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                RenderAxis3D(m_view3D.m_ZAxisPrimary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
                 if (list2 != null)
                     list1.AddRange(list2);
 
@@ -122,7 +122,7 @@ namespace ElvaRo.WinForms.Charting
             }
             if (m_view3D.m_ZAxisSecondary3D.m_bVisible)
             {
-                ibipi(m_view3D.m_ZAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
+                RenderAxis3D(m_view3D.m_ZAxisSecondary3D, out list2, out slAxis, out textLists, out slCrosshair, out crosshairTextLists);
                 if (list2 != null)
                     list1.AddRange(list2);
 

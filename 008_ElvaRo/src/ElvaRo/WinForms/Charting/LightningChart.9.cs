@@ -146,7 +146,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (textRect.Width < textSize.Width)
                 {
-                    ibiyv(ref text, font, lmtgt, ref textRect, textX);
+                    TruncateTextToFit(ref text, font, lmtgt, ref textRect, textX);
                 }
 
                 texts.Add(new BatchTextDrawItem(

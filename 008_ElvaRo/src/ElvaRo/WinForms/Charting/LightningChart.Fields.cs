@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_lClientWidth;
 		internal ushort m_lastArguments;
 		internal MessageType m_lastMessageType;
-		internal System.Drawing.Imaging.PixelFormat m_lastOutputStreamFormat;
+		internal ElvaRo.WPF.BindableCharting.PixelFormat m_lastOutputStreamFormat;
 		internal System.Windows.Forms.Control m_parentKeeper;
 		internal ElvaRo.RenderingEngine.IRenderingEngine m_rd;
 		internal ElvaRo.RenderingDefinitions.RectangleRD m_rectGraph;
@@ -253,6 +253,12 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
 		internal bool isStatic;
+		// PrintProvider's two size steps (declared in no part; written from its callers, following 018 PrintAsyncUtil, which at the
+		// same statements resizes the render target back to the control's pixel size and updates it, and resets the render size):
+		// the render target back at the control's size, drawn again when render is true; and the stored render-target size made
+		// unknown, so the next resize sees a change (as PrintProvider sets the last resize size to -1 beside it).
+		internal void restoreSizeAxis(bool render) { ResizeOnDrawChartMain(ClientSize.Width, ClientSize.Height); if (render) CheckNonActivatedHandling(); }
+		internal void invalidateRenderSize() { m_clientWidth = -1; m_clientHeight = -1; }
 		// The last press and release (016: m_eventArgsForPointerPressed/Released), set by OnMouseDown/OnMouseUp.
 		internal System.Windows.Forms.MouseEventArgs LastMouseDown, LastMouseUp;
 		// The licence notices (016's names; 008's pieces create and draw them, see Nags/).

@@ -1336,6 +1336,70 @@ namespace ElvaRo.WinForms.Charting
         {
         }
 
+        // from 016 LanneRen.25.cs (DrawXAxisGridsInBatchGDI) and LightningChart.36.cs (DrawXGridGDI): the GDI twin of LanneRen.21 ibits and the
+        // Joined DrawXGrid. m_rdGDI.SetClipRect = lmtlq.dycla, GDIRectFEmpty = RectangleRD.Empty (016 sets it so each GDI frame),
+        // MakeInitialClippingRectangleForXAxis = ibitt, m_drawRoundGsdi = natqy, m_rectClipSweepPage0 = navbl, m_drawingSettings.ListVisibleRangePage0
+        // = navbq.yxkhn, m_iVisibleRangeIndex0 = navbn, AxisRange Minimum/Maximum = Lcal oqoio/oqoip (the names ibits uses at the same steps);
+        // DrawXAxisGDI = ibiwl with hardwareRendering false (the first-commit X-axis drawer's device flag), m_drawRoundGraphRect = natrb.
+        private void DrawXAxisGridsInBatchGDI(int axisCount)
+        {
+            for (int xAxisIndex = 0; xAxisIndex < axisCount; xAxisIndex++)
+            {
+                AxisX axisX = m_viewXY.m_listXAxes[xAxisIndex];
+
+                int gridSegmentIndex = axisX.m_iGridSegmentIndex;
+                bool bDrewSegment = false;
+
+                lmtlq.dycla(RectangleRD.Empty);
+
+                if (0 <= gridSegmentIndex && gridSegmentIndex < m_viewXY.natqy.SegmentCount)
+                {
+                    axisX.navbl = ibitt(axisX);
+                    RectangleRD rectGridSegmentClip = new RectangleRD(
+                                                                axisX.navbl.Left,
+                                                                m_viewXY.natqy.SegmentTops[gridSegmentIndex],
+                                                                axisX.navbl.Width,
+                                                                m_viewXY.natqy.SegmentBottoms[gridSegmentIndex] - m_viewXY.natqy.SegmentTops[gridSegmentIndex]);
+                    lmtlq.dycla(rectGridSegmentClip);
+                    bDrewSegment = true;
+                }
+                if (axisX.navbq.yxkhn != null && 0 <= axisX.navbq.yxkhn.Count)
+                {
+                    for (int i = 0; i < axisX.navbq.yxkhn.Count; i++)
+                    {
+                        axisX.navbn = i;
+                        var page0 = axisX.navbq.yxkhn;
+                        DrawXGridGDI(axisX, 0, 1, page0[i].oqoio, page0[i].oqoip, xAxisIndex, page0[i]);
+                    }
+                }
+                else
+                {
+                    axisX.navbn = 0;
+                    DrawXGridGDI(axisX, 0, 1, axisX.m_dMinimum, axisX.m_dMaximum, xAxisIndex, null);
+                }
+                if (bDrewSegment)
+                {
+                    lmtlq.dycla(RectangleRD.Empty);
+                }
+            }
+        }
+
+        private void DrawXGridGDI(AxisX axisX, int sweepPageIndex, int sweepPageCount, double xAxisMin, double xAxisMax,
+            int axisIndex, Lcal axisRange)
+        {
+            if (axisX.m_majorGrid == null || !axisX.m_majorGrid.m_bVisible)
+            {
+                return;
+            }
+
+            List<BatchTextDrawItem> arrThin = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> arrLabel = new List<BatchTextDrawItem>();
+            List<BatchTextDrawItem> arrBorder = new List<BatchTextDrawItem>();
+            ibiwl(axisX, sweepPageIndex, sweepPageCount, m_viewXY.m_iMarginTop, m_viewXY.natrb.Height,
+                0, xAxisMin, xAxisMax, false, false, false, true, false,
+                ref arrThin, ref arrLabel, ref arrBorder, false, axisRange);
+        }
+
         // from 016 LanneRen.25.cs (DrawChartGdiNagAndFinalization), LanneRen.2.cs (ResetTitlePosition), LanneRen.25.cs
         // (ClearMarginSourceObjectData): DrawLicensingNagGdi = ibiio (LanneRen.5), UpdateEngineDelegates = ibigr, RenderDeviceGDIPlus.Flush =
         // gtawf.dycjw, m_destinationGDI = lmtcg, ViewXY.FreeAllSeriesDrawData(false) = InvalidateDrawData(false) (the view call
@@ -1712,12 +1776,14 @@ namespace ElvaRo.WinForms.Charting
                 // Normal series
                 DrawLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
 
+                // The first-commit block pass (LanneRen.38 DrawBlockSeries: its own caches, no draw-data argument; drawIndex/rangeMode =
+                // the page index/count it hands to the view's preparation as 016 does).
                 DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(),
-                     ref m_viewXY.natqk, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(),
-                     ref m_viewXY.natql, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(),
-                     ref m_viewXY.natqm, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                     axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
 
 
@@ -2117,7 +2183,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_rd != null)		//if device exists
                 {
-                    FreeDeviceRecreateDirectXObjects(FreeDrawDataReason.Resize);
+                    Dispose3DSeriesGpuResources(FreeDrawDataReason.Resize);
 
                     try
                     {

@@ -204,7 +204,7 @@ namespace ElvaRo.WinForms.Charting
 			if (metafile == null)
 				return false;
 
-			global::gtawa.agtyd(this.Handle, metafile);
+			ElvaRo.Win32Clipboard.SetClipboardEnhMetafile(this.Handle, metafile);
 
 			// Image.FromFile keeps the file open until the image is disposed, so the dispose has
 			// to come before the file is passed to ChartTools.DeleteFile.
@@ -701,10 +701,10 @@ namespace ElvaRo.WinForms.Charting
 			// is PixelFormat.Undefined, and null is returned.
 			if(CheckDrawingReady() && m_rd!= null)
 			{ 
-				PixelFormat pixelFormat;
+				ElvaRo.WPF.BindableCharting.PixelFormat pixelFormat;
 				var data = m_rd.CaptureToByteArray(out width, out height, out pixelFormat);
 				//Assign to out variable
-				format = pixelFormat;
+				format = pixelFormat.ToImagingPixelFormat();
 				return data;
 			}
 			else

@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting {
             return null;
         }
         private void ibiyj(AnnotationBase annotation, RenderingDefinitions.PointFloat location, RenderingDefinitions.PointFloat anchor) {
-            SharedFont textFormat = annotation.m_textStyle.natjb;
+            SharedFont textFormat = annotation.m_textStyle.m_font;
 
             RenderingDefinitions.PointFloat origin = new RenderingDefinitions.PointFloat((int)location.X, (int)location.Y);
             // This null check sits after annotation has already been dereferenced above, so a null
@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting {
             }
             annotation.pablk(false);
 
-            RectangleRD bounds = annotation.m_rectText;
+            RectangleRD bounds = annotation.natzp;
             // Anchor (0,0) shifts the text centre by +half the size and (1,1) by -half; (0.5,0.5)
             // leaves the location as the centre. Example: width 80, anchor.X 0 gives offset.X +40.
             RenderingDefinitions.PointFloat offset = new RenderingDefinitions.PointFloat((float)bounds.Width * (0.5f - anchor.X), (float)bounds.Height * (0.5f - anchor.Y));
@@ -186,7 +186,7 @@ namespace ElvaRo.WinForms.Charting {
                         if (annotation.m_dAngle % 360.0 != 0.0) {
                             // Rows rotate around the unrotated origin, not their own centre, so
                             // multi-line text turns as one block.
-                            AxisRoundBase.tyttr(origin, ref rowPoint, angleRad);
+                            AxisRoundBase.RotatePoint(origin, ref rowPoint, angleRad);
                         }
 
                         if (annotation.m_textStyle.m_shadow.m_style != 0) {
@@ -267,7 +267,7 @@ namespace ElvaRo.WinForms.Charting {
                 rowY += rect.Height;
                 if (!string.IsNullOrWhiteSpace(text2)) {
                     if (annotation.m_dAngle % 360.0 != 0.0) {
-                        AxisRoundBase.tyttr(origin, ref point, angleRad);
+                        AxisRoundBase.RotatePoint(origin, ref point, angleRad);
                     }
 
                     if (annotation.m_bLayerGrouping) {
@@ -494,14 +494,14 @@ namespace ElvaRo.WinForms.Charting {
             // draws it later, so no shadows or fill are drawn in this call.
             if (autoPlace && !m_title.m_bDraggedByUser) {
                 if (bDraw) {
-                    this.m_viewXY.m_autoLabelLocator.AddSeriesTitle(new SeriesTitleLocation(titleText));
+                    this.m_viewXY.m_autoLabelLocator.AddSeriesTitle(new Views.ViewXY.SeriesTitleLocation(titleText));
                 }
             } else {
                 if (bDraw) {
                     this.m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(m_title);
                 }
 
-                List<BatchTextDrawItem> shadowTexts = m_title.m_shadow.CreateShadowStackItems(titleText);
+                BatchTextDrawItem[] shadowTexts = m_title.m_shadow.CreateShadowStackItems(titleText);
                 texts.AddRange(shadowTexts);
                 texts.Add(titleText);
                 if (bDraw) {
@@ -585,7 +585,7 @@ namespace ElvaRo.WinForms.Charting {
 
             switch (this.m_viewXY.BarViewOptions.m_orientation) {
                 case BarsOrientation.Horizontal:
-                    this.ibiyq(xAxis, area, draw, segment);
+                    this.DrawBars(xAxis, area, draw, segment);
                     return;
                 case BarsOrientation.Vertical:
                     this.ibiyp(xAxis, area, draw, segment);

@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
                     // a render.
                     if(m_chart.OnResizeInner(tempViewWidth * 2d, tempViewHeight * 2d, false))
                     {
-                        m_chart.updateView();
+                        m_chart.CheckNonActivatedHandling();
                         // CompletePrint is not called here. The page stays unfinished until the
                         // render completes and CompletePrint is invoked.
                         return;
@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 else
                 {
-                    m_chart.updateView();
+                    m_chart.CheckNonActivatedHandling();
                     return;
                 }
             }
@@ -326,7 +326,7 @@ namespace ElvaRo.WinForms.Charting
                 // On a cached repeat, only vector output needs the printing flag during the
                 // update. Raster output draws the cached bitmap.
                 m_chart.isPrinting = !RasterExport;
-                m_chart.updateView();
+                m_chart.CheckNonActivatedHandling();
                 CompletePrint();
             }
         }
@@ -407,8 +407,8 @@ namespace ElvaRo.WinForms.Charting
             {
                 // Setting the last size to -1 makes the next size check see a change, so the
                 // on-screen size is applied again after vector printing.
-                m_chart.lastRenderWidth = -1d;
-                m_chart.lastRenderHeight = -1d;
+                m_chart.m_dV_width = -1d;
+                m_chart.m_dV_height = -1d;
                 m_chart.invalidateRenderSize();
                 m_chart.OnResizeInner(tempViewWidth, tempViewHeight, false);
                 m_chart.restoreSizeAxis(false);
@@ -416,7 +416,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else
             {
-                if(m_chart.lOwnerWidth != tempViewWidth || m_chart.lOwnerHeight != tempViewHeight)
+                if(m_chart.m_lClientWidth != tempViewWidth || m_chart.m_lClientHeight != tempViewHeight)
                 {
                     m_chart.OnResizeInner(tempViewWidth, tempViewHeight, false);
                 }

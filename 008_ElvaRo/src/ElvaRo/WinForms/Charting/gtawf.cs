@@ -2183,8 +2183,8 @@ namespace ElvaRo.WinForms.Charting
 		{
 			DrawDataGdi geometry = new DrawDataGdi(DrawDataGdi.DDType.Points);
 			geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor(shape.m_color1));
-			gtaqu<ColorRD> fillColors = (gtaqu<ColorRD>)shape.m_color1;
-			gtaqu<ColorRD> borderColors = (gtaqu<ColorRD>)shape.m_colorBorder;
+			SingleItemArrayConverter<ColorRD> fillColors = (SingleItemArrayConverter<ColorRD>)shape.m_color1;
+			SingleItemArrayConverter<ColorRD> borderColors = (SingleItemArrayConverter<ColorRD>)shape.m_colorBorder;
 			bool isHollowShape = false;
 			// Per-point colours apply only when a target is chosen and there is at least one
 			// colour; the conversion runs in parallel because each index writes only its own slot.
@@ -2196,10 +2196,10 @@ namespace ElvaRo.WinForms.Charting
 				switch (coloringTarget)
 				{
 				case PointColoringTarget.Color1:
-					fillColors = (gtaqu<ColorRD>)pointColors;
+					fillColors = (SingleItemArrayConverter<ColorRD>)pointColors;
 					break;
 				case PointColoringTarget.BorderColor:
-					borderColors = (gtaqu<ColorRD>)pointColors;
+					borderColors = (SingleItemArrayConverter<ColorRD>)pointColors;
 					break;
 				}
 			}
@@ -2570,7 +2570,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else
 			{
-				if (!fillColors.qpgwu)
+				if (!fillColors.IsArray)
 				{
 					geometry.m_brush = new SolidBrush(ChartExtensions.ToDrawingColor((ColorRD)fillColors));
 				}
@@ -2669,7 +2669,7 @@ namespace ElvaRo.WinForms.Charting
 					geometry.m_ddType = DrawDataGdi.DDType.Points;
 					geometry.m_fPointWidth = (float)shape.m_dWidth;
 					geometry.m_fPointHeight = (float)shape.m_dHeight;
-					if (fillColors.qpgwu)
+					if (fillColors.IsArray)
 					{
 						geometry.AddPoints(points, (ColorRD[])fillColors);
 					}

@@ -238,7 +238,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The WinForms axis colour is a System.Drawing.Color: the first-commit AxisY/AxisX Construct and the theme code assign Drawing colours to it, and 014 sets AxisColor from its System.Drawing settings.
         internal System.Drawing.Color m_axisColorUI;
 
-        internal System.Windows.Media.Color m_labelsFontColorUI;
+        // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.6/.7 assigns Drawing colours to it).
+        internal System.Drawing.Color m_labelsFontColorUI;
 
         internal WpfFont m_labelsFontRef;
 
@@ -272,7 +273,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.CreateMinorGrid();
             this.UpdateDateOrigin();
             this.SetAxisColor(ChartExtensions.ToColor(m_axisColor));
-            this.SetLabelsFontColor(m_labelsFontColor.ToPlatColor());
+            this.SetLabelsFontColor(ChartExtensions.ToColor(m_labelsFontColor));
             this.CustomTicks = new CustomAxisTickList();
             DateTime minTime = new DateTime(this.m_lTicksDateOrigin);
             this.SetCurrentValue(MinimumDateTimeProperty, minTime);
@@ -345,10 +346,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             this.SetCurrentValue(MinorGridProperty, m_minorGrid);
         }
 
-        private void SetLabelsFontColor(System.Windows.Media.Color color)
+        private void SetLabelsFontColor(System.Drawing.Color color)
         {
             m_labelsFontColorUI = color;
-            m_labelsFontColor = (ElvaRo.RenderingDefinitions.ColorRD)this.m_labelsFontColorUI;
+            m_labelsFontColor = ChartExtensions.ColorToRD(this.m_labelsFontColorUI);
         }
 
         [OnDeserialized]
@@ -1874,22 +1875,22 @@ namespace ElvaRo.WinForms.Charting.Axes
         #region LabelsColor
         /// <summary>Implementation of LabelsColor dependency property.</summary>
         public static readonly DependencyProperty LabelsColorProperty =
-            DependencyProperty.Register("LabelsColor", typeof(System.Windows.Media.Color), typeof(AxisBase), new PropertyMetadata(DefaultColors.AxisLabels, (PropertyChangedCallback) LabelsColorChanged));
+            DependencyProperty.Register("LabelsColor", typeof(System.Drawing.Color), typeof(AxisBase), new PropertyMetadata(DefaultColors.AxisLabels, (PropertyChangedCallback) LabelsColorChanged));
 
         /// <summary>
         /// Gets or sets labels color. This is a dependency property.
         /// </summary>
         [Description("Gets or sets labels color. This is a dependency property.")]
-        public System.Windows.Media.Color LabelsColor
+        public System.Drawing.Color LabelsColor
         {
-            get { return (System.Windows.Media.Color)GetValue(LabelsColorProperty); }
+            get { return (System.Drawing.Color)GetValue(LabelsColorProperty); }
             set { SetValue(LabelsColorProperty, value); }
         }
 
         internal static void LabelsColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             AxisBase axis = (AxisBase)d;
-            var newValue = (System.Windows.Media.Color)e.NewValue;
+            var newValue = (System.Drawing.Color)e.NewValue;
             if (axis.m_labelsFontColorUI == newValue)
             {
                 return;

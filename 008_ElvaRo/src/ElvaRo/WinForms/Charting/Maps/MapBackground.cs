@@ -1,8 +1,9 @@
 // MapBackground: joined from 018_ElvaRoWPFChartingMVVM/src/Maps/MapBackground.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// WinForms form: the image is a System.Drawing.Image (011 LanneRen.30's first-commit map-background pass clones it as one) and its texture data
+// the chart's ToImageResource; the WPF dependency properties became plain CLR properties with the callbacks' bodies.
 using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
-using System.Windows.Media.Imaging;
-using System.Windows;
+using System.Drawing;
 using System;
 using ImageDataBase = ElvaRo.RenderingDefinitions.IBitmapData;
 
@@ -11,7 +12,7 @@ namespace ElvaRo.WinForms.Charting.Maps
     /// <summary>
     /// Serializable map background. Native-side state (image data, layer index, handles, owner) is
     /// marked NonSerialized and is not carried through serialization. Bounds, alpha, visibility and
-    /// image are kept in fields that mirror the dependency properties.
+    /// image are kept in the fields behind the properties.
     /// </summary>
     [Serializable]
     [TypeConverter(typeof(GeneralTypeConverter))]
@@ -26,7 +27,7 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal int m_mapBackgroundHandle;
         [NonSerialized]
         internal Map m_owner;
-        internal BitmapFrame m_image;
+        internal Image m_image;
         internal double m_dLongitudeMin = -180d;
         internal double m_dLongitudeMax = 180d;
         internal double m_dLatitudeMin = -90d;
@@ -144,228 +145,151 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         #endregion Events
 
-        #region PropertyChangedCallbacks
-
-        internal static void OnLongitudeMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            double newValue = (double)e.NewValue;
-            // Each callback compares against its mirror field and returns early when the value is
-            // equal, so setting the same value raises no redraw.
-            if (background.m_dLongitudeMin == newValue)
-            {
-                return;
-            }
-            background.m_dLongitudeMin = newValue;
-            // 16384u is the same value MapBackgroundCollection uses as its event mask.
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnLongitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            double newValue = (double)e.NewValue;
-            if (background.m_dLongitudeMax == newValue)
-            {
-                return;
-            }
-            background.m_dLongitudeMax = newValue;
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnLatitudeMinChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            double newValue = (double)e.NewValue;
-            if (background.m_dLatitudeMin == newValue)
-            {
-                return;
-            }
-            background.m_dLatitudeMin = newValue;
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnLatitudeMaxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            double newValue = (double)e.NewValue;
-            if (background.m_dLatitudeMax == newValue)
-            {
-                return;
-            }
-            background.m_dLatitudeMax = newValue;
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnImageChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            BitmapFrame newValue = (BitmapFrame)e.NewValue;
-            if (background.m_image == newValue)
-            {
-                return;
-            }
-            background.m_image = newValue;
-            // The image data is rebuilt from the new frame before the native resource is released,
-            // so no resource built from the old image is kept.
-            background.m_imageData = new BitmapFrameImageData(background.m_image);
-            if (background.m_resourceHandleMask != -1)
-            {
-                ChartExtensions.ReleaseRendererObject(background.m_Chart, ref background.m_resourceHandleMask);
-            }
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnImageAlphaChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            int newValue = (int)e.NewValue;
-            if (background.m_iImageAlpha == newValue)
-            {
-                return;
-            }
-            background.m_iImageAlpha = newValue;
-            // A new alpha also releases the native resource, the same way an image change does.
-            if (background.m_resourceHandleMask >= 0)
-            {
-                ChartExtensions.ReleaseRendererObject(background.m_Chart, ref background.m_resourceHandleMask);
-            }
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static void OnVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            MapBackground background = (MapBackground)d;
-            bool newValue = (bool)e.NewValue;
-            if (background.m_bVisible == newValue)
-            {
-                return;
-            }
-            background.m_bVisible = newValue;
-            background.ExecPropertyChanged(background, background, 16384u, null);
-        }
-
-        internal static object CoerceLongitudeMin(DependencyObject d, object baseValue)
-        {
-            MapBackground background = (MapBackground)d;
-            double value = (double)baseValue;
-            if (background.m_dLongitudeMax < value)
-            {
-                value = background.m_dLongitudeMax;
-            }
-            return value;
-        }
-
-        #endregion PropertyChangedCallbacks
-
         #region Properties
 
+        // Plain CLR properties, as the WinForms flavour's first-commit nodes have them (no dependency properties): each setter stores the
+        // value and notifies the owner, with the bodies of 018's property-changed callbacks. 16384u is the same value
+        // MapBackgroundCollection uses as its event mask; setting the same value again raises no redraw.
+
         /// <summary>
-        /// Gets or sets min longitude. This is a dependency property.
+        /// Gets or sets min longitude.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets min longitude. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets min longitude.")]
         public double LongitudeMin
         {
-            get { return (double)GetValue(LongitudeMinProperty); }
-            set { SetValue(LongitudeMinProperty, value); }
+            get { return m_dLongitudeMin; }
+            set
+            {
+                if (m_dLongitudeMin == value)
+                {
+                    return;
+                }
+                m_dLongitudeMin = value;
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets max longitude. This is a dependency property.
+        /// Gets or sets max longitude.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets max longitude. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets max longitude.")]
         public double LongitudeMax
         {
-            get { return (double)GetValue(LongitudeMaxProperty); }
-            set { SetValue(LongitudeMaxProperty, value); }
+            get { return m_dLongitudeMax; }
+            set
+            {
+                if (m_dLongitudeMax == value)
+                {
+                    return;
+                }
+                m_dLongitudeMax = value;
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets min latitude. This is a dependency property.
+        /// Gets or sets min latitude.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets min latitude. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets min latitude.")]
         public double LatitudeMin
         {
-            get { return (double)GetValue(LatitudeMinProperty); }
-            set { SetValue(LatitudeMinProperty, value); }
+            get { return m_dLatitudeMin; }
+            set
+            {
+                if (m_dLatitudeMin == value)
+                {
+                    return;
+                }
+                m_dLatitudeMin = value;
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets max latitude. This is a dependency property.
+        /// Gets or sets max latitude.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets max latitude. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets max latitude.")]
         public double LatitudeMax
         {
-            get { return (double)GetValue(LatitudeMaxProperty); }
-            set { SetValue(LatitudeMaxProperty, value); }
+            get { return m_dLatitudeMax; }
+            set
+            {
+                if (m_dLatitudeMax == value)
+                {
+                    return;
+                }
+                m_dLatitudeMax = value;
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets image object. This is a dependency property.
+        /// Gets or sets image object.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets image object. This is a dependency property.")]
-        public BitmapFrame Image
+        [System.ComponentModel.DescriptionAttribute("Gets or sets image object.")]
+        public Image Image
         {
-            get { return (BitmapFrame)GetValue(ImageProperty); }
-            set { SetValue(ImageProperty, value); }
+            get { return m_image; }
+            set
+            {
+                if (m_image == value)
+                {
+                    return;
+                }
+                m_image = value;
+                // The image data is rebuilt from the new image before the native resource is released,
+                // so no resource built from the old image is kept.
+                m_imageData = m_image == null ? null : m_image.ToImageResource();
+                if (m_resourceHandleMask != -1)
+                {
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_resourceHandleMask);
+                }
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets image alpha. 0 is transparent, 255 fully visible. This is a dependency property.
+        /// Gets or sets image alpha. 0 is transparent, 255 fully visible.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets image alpha. 0 is transparent, 255 fully visible. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets image alpha. 0 is transparent, 255 fully visible.")]
         public int ImageAlpha
         {
-            get { return (int)GetValue(ImageAlphaProperty); }
-            set { SetValue(ImageAlphaProperty, value); }
+            get { return m_iImageAlpha; }
+            set
+            {
+                if (m_iImageAlpha == value)
+                {
+                    return;
+                }
+                m_iImageAlpha = value;
+                // A new alpha also releases the native resource, the same way an image change does.
+                if (m_resourceHandleMask >= 0)
+                {
+                    ChartExtensions.ReleaseRendererObject(m_Chart, ref m_resourceHandleMask);
+                }
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         /// <summary>
-        /// Gets or sets if background is visible. This is a dependency property.
+        /// Gets or sets if background is visible.
         /// </summary>
-        [System.ComponentModel.DescriptionAttribute("Gets or sets if background is visible. This is a dependency property.")]
+        [System.ComponentModel.DescriptionAttribute("Gets or sets if background is visible.")]
         [System.ComponentModel.DefaultValueAttribute(true)]
         public bool Visible
         {
-            get { return (bool)GetValue(VisibleProperty); }
-            set { SetValue(VisibleProperty, value); }
+            get { return m_bVisible; }
+            set
+            {
+                if (m_bVisible == value)
+                {
+                    return;
+                }
+                m_bVisible = value;
+                ExecPropertyChanged(this, this, 16384u, null);
+            }
         }
 
         #endregion Properties
-
-        #region DependencyProperties
-
-        /// <summary>
-        /// Registered property names come from the hidden string table (gtbbp stand-in) by numeric id.
-        /// </summary>
-        public static readonly DependencyProperty LongitudeMinProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40061), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMinChanged)));
-
-        public static readonly DependencyProperty LongitudeMaxProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40047), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLongitudeMaxChanged)));
-
-        public static readonly DependencyProperty LatitudeMinProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40348), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMinChanged)));
-
-        public static readonly DependencyProperty LatitudeMaxProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40320), typeof(double), typeof(MapBackground),
-            new PropertyMetadata(0d, new PropertyChangedCallback(OnLatitudeMaxChanged)));
-
-        public static readonly DependencyProperty ImageProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40372), typeof(BitmapFrame), typeof(MapBackground),
-            new PropertyMetadata(null, new PropertyChangedCallback(OnImageChanged)));
-
-        public static readonly DependencyProperty ImageAlphaProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40370), typeof(int), typeof(MapBackground),
-            new PropertyMetadata(255, new PropertyChangedCallback(OnImageAlphaChanged)));
-
-        public static readonly DependencyProperty VisibleProperty = DependencyProperty.Register(
-            global::gtbbp.ljpln(40357), typeof(bool), typeof(MapBackground),
-            new PropertyMetadata(true, new PropertyChangedCallback(OnVisibleChanged)));
-
-        #endregion DependencyProperties
     }
 }

@@ -2004,7 +2004,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 						}
 						
 						if (lc.m_dcGDI.botgm == Destination.FileSVG) {
-							if (lc.m_bAllowBitmapSaveOnSVG && lc.lmtlq.hjsza != null) {
+							if (lc.lmtfi && lc.lmtlq.hjsza != null) {
 								lc.lmtlq.hjsza.DrawImage(b, rectTarget.ToRectangle());
 							}
 						}

@@ -411,8 +411,8 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (m_fill != null)
                 m_fill.Dispose();
             m_fill = new Fill(this);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
-            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, DevicesDependentGraphics.GetGradientColorBrushColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorUI, ChartExtensions.ToColor(ColorRD.FromArgb(200, 253, 178, 76)), ref m_fill.m_color);
+            ChartTools.SetColorAndUpdateColorRD(ref m_fill.m_colorGradientUI, ChartExtensions.ToColor(ColorRD.FromArgb(150, ColorRD.Gray)), ref m_fill.m_colorGradient);
             m_fill.m_enumGradientFillType = GradientFill.Solid;
         }
 
@@ -1007,7 +1007,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             {
                 if (m_fillLegendIcon != null)
                     m_fillLegendIcon.Dispose();
-                m_fillLegendIcon = Fill.GetFillSimple(m_fill, true);
+                m_fillLegendIcon = Fill.HandleFill(m_fill, true);
                 
                 if (m_fillLegendIcon.m_enumStyle == RectFillStyle.Bitmap)
                     m_fillLegendIcon.m_bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
@@ -1016,10 +1016,10 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             RectangleRD rec = new RectangleRD(x1, y1 - height / 2, width, height);
 
 
-            if (LightningChart.TranslateCoordinates(legendBase, ref rec, false))
+            if (LightningChart.ibiqq(legendBase, ref rec, false))
             {
                 // The icon rectangle is inset by 3 pixels on each side horizontally.
-                m_Chart.Rendering_DrawBrushRectangle(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);
+                m_Chart.ibivn(new RectangleRD(x1 + 3, (int)rec.Y, width - 6, height), m_fillLegendIcon, true, rec, false, false);
             }
         }
         void ILegendBoxItem.whdey(int x1, int y1, int width, int height, gtawf halign, LegendBoxBase legendBase)
@@ -1235,7 +1235,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         {
             get { return m_iLegendBoxOrderIndex; }
             // Reordering requires an attached view, because the legend box is modified through it.
-            set { m_iLegendBoxOrderIndex = value; m_Chart.m_viewPolar.m_legendBox.Modify(); ExecPropertyChanged(this, this, Repaint.Series, ""); }
+            set { m_iLegendBoxOrderIndex = value; m_Chart.m_viewPolar.m_legendBox.xychl(); ExecPropertyChanged(this, this, Repaint.Series, ""); }
         }
 
 

@@ -27,6 +27,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
     {
         // Hooks that the subclasses override; the base does nothing.
         internal virtual ColorRD ManipulateLineColorForColorStyle() { return default; }
+        [NonSerialized] internal RenderingDefinitions.PointFloat naukk; // the cursor's last tracking point, written by DataCursorPolar.de (first commit); declared nowhere, read by nothing (016 has no such write)
         internal int m_iNearestIndex; // index of the last nearest-point search (declared as in 015 SeriesBasePolar; written by the searches below)
 
         /// <summary>

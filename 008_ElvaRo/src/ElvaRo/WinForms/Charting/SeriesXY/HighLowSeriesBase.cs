@@ -1943,6 +1943,17 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             }
         }
 
+        // InvalidatePointDrawData: declared in no part (015's and 017's first commits call an undeclared method at the same step of DeletePointsBeforeX;
+        // 016 none). Written from its one caller and its name: after the point array shrank, the point-shape draw data built on the old
+        // point indices is released, so the next pass builds it again.
+        internal void InvalidatePointDrawData()
+        {
+            ExtensionsClass.DisposeAllAndClear(m_highPointSegments);
+            ExtensionsClass.DisposeAllAndClear(m_highPointSegmentsClipped);
+            ExtensionsClass.DisposeAllAndClear(m_lowPointSegments);
+            ExtensionsClass.DisposeAllAndClear(m_lowPointSegmentsClipped);
+        }
+
         public void DeletePointsBeforeX(double xValue)
         {
             lock (m_lockPointsChanged)

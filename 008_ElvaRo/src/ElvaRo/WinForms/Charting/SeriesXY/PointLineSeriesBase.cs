@@ -632,7 +632,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		/// <summary>
 		/// The old style is disposed only when a different instance replaces it, so assigning the
-		/// same object again is harmless. Null restores a default style, but only when licensed,
+		/// same object again is harmless. Null restores a default style, but only while the node is open for use,
 		/// and otherwise leaves the field null.
 		/// </summary>
 		private void SetLineStyle(LineStyle pLineStyle)
@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_lineStyle.ChangeParentChartNode(this);
 			else
 			{
-				if (m_bLicensed)
+				if (m_bReferenceValidOpenForUse)
 					CreateLineStyle();
 			}
 		}
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				this.m_pointStyle.ChangeParentChartNode(this);
 			else
 			{
-				if (this.m_bLicensed)
+				if (this.m_bReferenceValidOpenForUse)
 					CreatePointStyle();
 			}
 		}
@@ -699,7 +699,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				if (m_bLicensed)
+				if (m_bReferenceValidOpenForUse)
 				{
 					CreatePalette();
 					if (m_palette != null)
@@ -725,7 +725,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_dataBreaking.ChangeParentChartNode(this);
 			else
 			{
-				if (m_bLicensed)
+				if (m_bReferenceValidOpenForUse)
 					CreateDataBreaking();
 			}
 		}

@@ -8,6 +8,26 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 abstract public partial class SeriesBaseXY : HighlightingItemBase, ILegendBoxObjectContainer, IVisible, ILegendBoxItem
 {
 // --- moved members end ---
+// ExecPropertyChanged, branch `else if (origin == this)`: the first-commit body below tests PointLineSeriesBase.pointShapesDirty and IsPointShapeDirty(),
+// declared in no part and set by nothing; SeriesBaseXY.cs runs 016 SeriesBaseXY.ChildPropertyChanged's statement for that branch in its place.
+        private void ExecPropertyChanged_OriginIsThis(ref uint changes)
+        {
+                    bool shapeDirty = false;
+                    var plss = this as PointLineSeriesBase;
+
+                    if (plss != null)
+                    {
+                        // The dirty flag is consumed here so the same shape change is not reported
+                        // twice.
+                        shapeDirty = plss.pointShapesDirty || plss.IsPointShapeDirty();
+                        plss.pointShapesDirty = false;
+                    }
+
+                    if (shapeDirty)
+                    {
+                        changes |= (uint)NotifyPropertyFlags.InvalidateData;
+                    }
+        }
         private bool UpdateXAxisIndex(AxisX axisX, ref int index)
         {
             int temp = index;

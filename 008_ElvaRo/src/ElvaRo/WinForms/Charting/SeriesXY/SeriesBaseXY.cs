@@ -1825,21 +1825,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 }
                 else if (origin == this)
                 {
-                    bool shapeDirty = false;
-                    var plss = this as PointLineSeriesBase;
-
-                    if (plss != null)
-                    {
-                        // The dirty flag is consumed here so the same shape change is not reported
-                        // twice.
-                        shapeDirty = plss.pointShapesDirty || plss.IsPointShapeDirty();
-                        plss.pointShapesDirty = false;
-                    }
-
-                    if (shapeDirty)
-                    {
-                        changes |= (uint)NotifyPropertyFlags.InvalidateData;
-                    }
+                    // 016 SeriesBaseXY.ChildPropertyChanged:962 (015/017 the same): a change of the series itself always invalidates its data.
+                    // The first-commit test on PointLineSeriesBase.pointShapesDirty / IsPointShapeDirty() (declared in no part) is in SeriesBaseXY.Uncalled.cs.
+                    changes |= (uint)NotifyPropertyFlags.InvalidateData;
                 }
 
                 var barSeries = this as BarSeries;

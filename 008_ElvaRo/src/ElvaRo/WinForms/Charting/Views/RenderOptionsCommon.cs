@@ -100,7 +100,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				if (uiOldLevel != this.m_uiAntiAliasLevel && ChartExtensions.IsValid(this.m_Chart, false) && this.m_Chart.m_rd != null)
 				{
 					this.m_Chart.FreeAllDrawData(false);
-					this.m_Chart.ResetChart(ChartResetType.Full);
+					this.m_Chart.Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged); // ResetChart(Full) = 016 FreeDeviceRecreateDirectXObjects(EngineChanged)
 					this.m_Chart.m_rd.SetAntiAliasFactor(ref this.m_uiAntiAliasLevel);
 					this.m_Chart.Invalidate();
 				}
@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     // Checks are ordered so the first mismatch is enough; any of them means the
                     // device has to be reset, which then applies all of them together.
-                    if (!m_deviceType.IsSameDeviceGeneration(m_Chart.m_deviceType))
+                    if (!m_deviceType.IsCompatibleDevice(m_Chart.lmtgp))
                         deviceResetRequired = true;
                     else if (m_Chart.m_rd.AntiAliasFactor() != m_uiAntiAliasLevel)
                         deviceResetRequired = true;
@@ -573,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Views
             set
             {
                 this.m_bHeadlessMode = value;
-                this.m_Chart?.SetHeadlessMode(value);
+                this.m_Chart?.ibims(value);
                 EnableHeadlessMode();
                 ExecPropertyChanged(this, this, 0u, "");
             }

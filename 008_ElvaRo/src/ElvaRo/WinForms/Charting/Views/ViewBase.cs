@@ -2239,5 +2239,41 @@ namespace ElvaRo.WinForms.Charting.Views
             this.m_margins = new System.Windows.Forms.Padding(this.m_iMarginLeft, this.m_iMarginTop, this.m_iMarginRight, this.m_iMarginBottom);
             HandleMarginsChanged();
         }
+
+        // wsnvz: declared in no part; written from its callers (LanneRen.13 ibiqp draws, LegendBoxLayoutCalculator.MeasureLegendBox
+        // measures the item groups of the view's legend box number legendBoxIndex; a group of Kind 0 has no category title). Each view
+        // hands its lists in its legend's order (016 LanneRen.11/LegendBoxLayoutCalculator), in the form of View3D's first-commit
+        // GetLegendBoxLayouts: uncategorised, one untitled group of every shown item in LegendBoxOrderIndex order; categorised, one
+        // titled group per list that has a shown item. The base view has no legend items.
+        internal virtual List<LegendItemGroup> wsnvz(int legendBoxIndex) { return null; }
+
+        internal static List<LegendItemGroup> MakeLegendItemGroups(int legendBoxIndex, gtaxf kind, params Tuple<IEnumerable<ILegendBoxItem>, string>[] lists)
+        {
+            List<LegendItemGroup> groups = new List<LegendItemGroup>();
+            LegendItemGroup all = new LegendItemGroup();
+            foreach (Tuple<IEnumerable<ILegendBoxItem>, string> list in lists)
+            {
+                if (list.Item1 == null)
+                    continue;
+                LegendItemGroup group = kind == 0 ? all : new LegendItemGroup() { Kind = kind, Title = list.Item2 };
+                foreach (ILegendBoxItem item in list.Item1)
+                {
+                    if (item != null && item.IsShownInLegendBox && item.LegendBoxIndex == legendBoxIndex)
+                        group.Items.Add(item);
+                }
+                if (kind != 0 && 0 < group.Items.Count)
+                    groups.Add(group);
+            }
+            if (0 < all.Items.Count)
+                groups.Add(all);
+            foreach (LegendItemGroup group in groups)
+                group.Items = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(group.Items, item => item.LegendBoxOrderIndex)); // stable
+            return groups;
+        }
+
+        internal static Tuple<IEnumerable<ILegendBoxItem>, string> LegendList(IEnumerable<ILegendBoxItem> items, string title)
+        {
+            return Tuple.Create(items, title);
+        }
     }
 }

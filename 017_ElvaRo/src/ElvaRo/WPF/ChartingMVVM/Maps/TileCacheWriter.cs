@@ -242,7 +242,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			int iCounter = 0;
 			for(int zl = startZoomLevel; zl <= endZoomLevel; zl++)
 			{
-				int iTmp = Tile.GetTileTotalCount(zl);
+				int iTmp = Tile.GetMapWidth_Tiles(zl);
 				iCounter += (iTmp * iTmp);
 			}
 
@@ -256,12 +256,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		/// </summary>
 		private void UpdateProcTileValues(bool bInitialize)
 		{
-			PointInt ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-			PointInt ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
+			PointInt ptUpper = Tile.GetTileIndexs(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
+			PointInt ptLower = Tile.GetTileIndexs(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
 
 			// Tile indices run 0..count-1. The lower corner is clamped so that a longitude of 180
 			// does not produce an index one past the grid.
-			int iLimit = Tile.GetTileTotalCount(this.m_iZoomLevelCurrent) - 1;
+			int iLimit = Tile.GetMapWidth_Tiles(this.m_iZoomLevelCurrent) - 1;
 			if(iLimit < ptLower.X)
 				ptLower.X = iLimit;
 			if(iLimit < ptLower.Y)
@@ -304,11 +304,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					this.m_iZoomLevelCurrent++;
 					if(this.m_iZoomLevelCurrent <= this.m_iZoomLevelTo)
 					{
-						ptUpper = Tile.GetTileCoordinate(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
-						ptLower = Tile.GetTileCoordinate(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
+						ptUpper = Tile.GetTileIndexs(this.m_dXLon, this.m_dYLatTo, this.m_iZoomLevelCurrent);
+						ptLower = Tile.GetTileIndexs(this.m_dXLonTo, this.m_dYLat, this.m_iZoomLevelCurrent);
 						this.m_iProcTileX = ptUpper.X;
 						this.m_iProcTileY = ptUpper.Y;
-						iLimit = Tile.GetTileTotalCount(this.m_iZoomLevelCurrent) - 1;
+						iLimit = Tile.GetMapWidth_Tiles(this.m_iZoomLevelCurrent) - 1;
 						if(iLimit < ptLower.X)
 							ptLower.X = iLimit;
 						if(iLimit < ptLower.Y)
@@ -413,12 +413,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					Tile tile = aTilesTemp[i];
 					// Removing the handler before adding it keeps one subscription per tile when a
 					// tile is seen in several passes.
-					tile.ReadyToLoad -= new Tile.ReadyToLoadEvent(OnReadyToLoad);
+					tile.TileDataReady -= new Tile.TileDataReadyHandler(OnReadyToLoad);
 					// Tiles already on disk count as done without a fetch. This is what makes a
 					// rerun skip existing files.
 					if(CheckTileCache(tile))
 					{
-						tile.Status = Tile.TileStatus.Done;
+						tile.MapState = Tile.TileState.DownloadComplete;
 						this.m_iDownloadedTiles++;
 
 						aWaitingTiles = this.m_aWaitingTiles;
@@ -429,10 +429,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					}
 					else
 					{
-						tile.ReadyToLoad += new Tile.ReadyToLoadEvent(OnReadyToLoad);
+						tile.TileDataReady += new Tile.TileDataReadyHandler(OnReadyToLoad);
 						// Each tile gets a queue position 2000 apart from its neighbour, starting
 						// at m_iQueueIndex. For example, i = 3 gives 7000.
-						tile.StartLoading(this, this.m_iQueueIndex + i * 2000, this.m_eLayerType);
+						tile.GetMapAsync(this, this.m_iQueueIndex + i * 2000, this.m_eLayerType);
 					}
 				}
 
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			return File.Exists(this.GetCacheFileName(tile));
 		}
 
-		internal void OnReadyToLoad(object sender, SunstealerEventArgs e)
+		internal void OnReadyToLoad(object sender, TileDataReadyHandlerArgs e)
 		{
 			// Each tile event pushes the timer back, so the next batch starts only after 5 s
 			// without activity or when the list empties.
@@ -472,17 +472,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 			if(this.m_bProcRunning == false)
 			{
-				e.Tile.ReadyToLoad -= new Tile.ReadyToLoadEvent(OnReadyToLoad);
+				e.m_tcMap.TileDataReady -= new Tile.TileDataReadyHandler(OnReadyToLoad);
 				return;
 			}
 
-			if(e.Tile.Status != Tile.TileStatus.Read)
+			if(e.m_tcMap.MapState != Tile.TileState.Error)
 			{
-				e.Tile.Status = Tile.TileStatus.Done;
+				e.m_tcMap.MapState = Tile.TileState.DownloadComplete;
 				lock(this.m_aWaitingTiles)
 				{
-					if(this.m_aWaitingTiles.Contains(e.Tile))
-						this.m_aWaitingTiles.Remove(e.Tile);
+					if(this.m_aWaitingTiles.Contains(e.m_tcMap))
+						this.m_aWaitingTiles.Remove(e.m_tcMap);
 					if(this.m_aWaitingTiles.Count == 0)
 						this.ProcTimer_CallBack();
 					else
@@ -492,16 +492,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			else
 				StartProcTimer();
 
-			this.WriteFile(e.Tile);
+			this.WriteFile(e.m_tcMap);
 		}
 
 		private void WriteFile(Tile tile)
 		{
 			if(tile == null)
 				return;
-			if(tile.ptBitmap == null)
+			if(tile.m_bitmap == null)
 				return;
-			if(tile.Status != Tile.TileStatus.Done)
+			if(tile.MapState != Tile.TileState.DownloadComplete)
 				return;
 
 			string tileFileName = this.GetCacheFileName(tile);
@@ -511,9 +511,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				// The bitmap is checked again under the tile's lock, because it can change between
 				// the first check and here.
-				lock(tile.mExchangeData)
+				lock(tile.m_syncBitmap)
 				{
-					if(tile.ptBitmap == null)
+					if(tile.m_bitmap == null)
 						return;
 
 					// After a write fails, m_sLastLayerFolder equals m_sLayerFolder and later
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 						if(fileStream == null)
 							throw new FileNotFoundException("Unable to write tile into cache folder.");
 
-						tile.ptBitmap.Save(fileStream, global::System.Drawing.Imaging.ImageFormat.Jpeg);
+						tile.m_bitmap.Save(fileStream, ElvaRo.RenderingDefinitions.BitmapSaveFormat.Jpg);
 						fileStream.Close();
 						fileStream = null;
 						this.m_sLastLayerFolder = null;
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			// Layout is layer folder, level, then "x_y.jpg". For example, level 5, x 12, y 7 gives
 			// "...\5\12_7.jpg".
-			return this.m_sLayerFolder + tile.m_iZoomLevel.ToString() + @"\" + tile.m_iTileY.ToString() + @"_" + tile.m_iTileX.ToString() + @".jpg";
+			return this.m_sLayerFolder + tile.m_zoom.ToString() + @"\" + tile.m_tileIndex_Y.ToString() + @"_" + tile.m_tileIndex_X.ToString() + @".jpg";
 		}
 
 		#region IChartNodeInt Members

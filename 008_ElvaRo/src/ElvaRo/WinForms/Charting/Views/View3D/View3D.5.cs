@@ -868,7 +868,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
 
             axis.SetRange(dChange, dChange + nStep);
-            axis.RaiseRangeChangedByScroll(m_dMinimum_OnWheelScrollStart, m_dMaximum_OnWheelScrollStart);
+            axis.CheckAndRestoreAxisRangeOnPan(m_dMinimum_OnWheelScrollStart, m_dMaximum_OnWheelScrollStart); // 016 View3D.7 MouseWheelPanOnAxis, same step
             viewInfo = m_Chart.m_renderingStateLock;
             _lockAcquired = false;
             try

@@ -261,9 +261,21 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 this.m_bClipDrawingOnAxesRange = value;
                 // Dependent series are updated before the refresh, so the next redraw uses the new
                 // clipping flag.
-                this.UpdateDependantSeries();
+                this.FreeAllPointLinedData(); // UpdateDependantSeries declared nowhere; 015 View3D.6 ClipContents frees the point-line draw data here
                 this.ExecPropertyChanged(this, this, 0u, "");
             }
+        }
+
+        // The legend's item groups (ViewBase.wsnvz): the first-commit GetLegendBoxLayouts (View3D.7.Uncalled.cs, on a layout type
+        // declared nowhere) on the declared LegendItemGroup — every shown 3D series in one untitled group, or one titled group per series type.
+        internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
+        {
+            if (m_legendBox3D == null)
+                return null;
+            return MakeLegendItemGroups(legendBoxIndex, m_legendBox3D.m_enumCategorization.ToLegendGrouping3D(),
+                LegendList(m_listPointLineSeries3D, Strings.LegendBox3DSeriesType_PointLine3D), LegendList(m_listBarSeries3D, Strings.LegendBox3DSeriesType_Bar3D),
+                LegendList(m_listSurfaceGridSeries3D, Strings.LegendBox3DSeriesType_SurfaceGrid3D), LegendList(m_listSurfaceMeshSeries3D, Strings.LegendBox3DSeriesType_SurfaceMesh3D),
+                LegendList(m_listWaterfallSeries3D, Strings.LegendBox3DSeriesType_Waterfall3D));
         }
 
         #region List

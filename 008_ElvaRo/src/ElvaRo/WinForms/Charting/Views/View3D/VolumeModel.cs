@@ -1,4 +1,5 @@
 // VolumeModel: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/VolumeModel.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// Its slice images are System.Drawing bitmaps here (018: WPF BitmapFrame), read through ChartTools.VolumeSlices (018's loaders).
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Numerics;
@@ -66,7 +67,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
         /// <param name="chart"></param>
         /// <param name="imgs"></param>
-        public VolumeModel(LightningChart chart, System.Windows.Media.Imaging.BitmapFrame[] imgs)
+        public VolumeModel(LightningChart chart, System.Drawing.Bitmap[] imgs)
         {
             this.m_Chart = chart;
 
@@ -78,7 +79,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="chart"></param>
         /// <param name="img"></param>
         /// <param name="amountOfSlices"></param>
-        public VolumeModel(LightningChart chart, System.Windows.Media.Imaging.BitmapFrame img, int amountOfSlices)
+        public VolumeModel(LightningChart chart, System.Drawing.Bitmap img, int amountOfSlices)
         {
             this.m_Chart = chart;
 
@@ -105,13 +106,13 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// A null frame is ignored without error. Any other frame is converted to BGRA first, so
         /// the stride is always width * 4.
         /// </summary>
-        public void LoadFromSliceMap(System.Windows.Media.Imaging.BitmapFrame img, int AmountOfSlices)
+        public void LoadFromSliceMap(System.Drawing.Bitmap img, int AmountOfSlices)
         {
             if (img != null)
             {
-                byte[] arr = new byte[img.PixelWidth * img.PixelHeight * 4];
-                ChartTools.BitmapFrameTo32BGRA(img).CopyPixels(arr, img.PixelWidth * 4, 0);
-                LoadFromBytes(arr, img.PixelWidth, img.PixelHeight, AmountOfSlices);
+                // The bitmap's 32-bit BGRA bytes (018 took them from its WPF frame converted to Bgra32).
+                byte[] arr = new ElvaRo.RenderingEngine.BitmapDataWinForms(img, true).GetData(false);
+                LoadFromBytes(arr, img.Width, img.Height, AmountOfSlices);
             }
         }
 
@@ -159,7 +160,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             // reported through m_chart.
             try
             {
-                ChartTools.BytesBitmap bytesBitmap = ChartTools.LoadImgAt32BGRABytesFrame(filePath);
+                ElvaRo.RenderingDefinitions.IBitmapData bytesBitmap = ChartTools.LoadMap(filePath);
 
                 this.LoadFromBytesBitmap(bytesBitmap, amountOfSlices);
             }
@@ -184,17 +185,17 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// The frames are stored before conversion, so Data returns them even when conversion
         /// fails. It returns false when conversion yields null, and then nothing is loaded.
         /// </summary>
-        public bool LoadFromSlices(System.Windows.Media.Imaging.BitmapFrame[] imgs)
+        public bool LoadFromSlices(System.Drawing.Bitmap[] imgs)
         {
             m_imgFrames = imgs;
 
-            ChartTools.BytesBitmap[] ret = ChartTools.BitmapFrametoBytesBitmaps(m_imgFrames);
+            ElvaRo.RenderingDefinitions.IBitmapData[] ret = ChartTools.GetBaseProviders(m_imgFrames);
 
             if (ret != null)
             {
                 // Slices are stitched into one slice map. The number of input frames becomes the
                 // slice count.
-                LoadFromBytesBitmap(ChartTools.CreateMap(ret, true), ret.Length);
+                LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(ret, true), ret.Length);
             }
 
             return ret != null;
@@ -209,11 +210,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         {
             try
             {
-                ChartTools.BytesBitmap[] slices = ChartTools.LoadBytesBitmapsFromPath(folderPath);
+                ElvaRo.RenderingDefinitions.IBitmapData[] slices = ChartTools.GetBaseProvidersFromFolder(folderPath);
 
                 if (slices != null)
                 {
-                    LoadFromBytesBitmap(ChartTools.CreateMap(slices, true), slices.Length);
+                    LoadFromBytesBitmap(ChartTools.CreateMapForBaseProvider(slices, true), slices.Length);
                 }
                 else
                 {
@@ -281,12 +282,12 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// A null stitched image throws, and callers on the folder path turn that into a warning.
         /// Size is truncated from float to int for the byte-length check.
         /// </summary>
-        private void LoadFromBytesBitmap(ChartTools.BytesBitmap img, int AmountOfSlices)
+        private void LoadFromBytesBitmap(ElvaRo.RenderingDefinitions.IBitmapData img, int AmountOfSlices)
         {
             if (img != null)
             {
-                var size = img.GetSize(); // only Width/Height are read (BytesBitmap.GetSize returns the flavour's SizeFloat)
-                LoadFromBytes(img.GetBytes(false), (int)size.Width, (int)size.Height, AmountOfSlices);
+                ElvaRo.RenderingDefinitions.SizeFloat size = img.GetSize();
+                LoadFromBytes(img.GetData(false), (int)size.Width, (int)size.Height, AmountOfSlices);
             }
             else
             {
@@ -682,7 +683,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// </summary>
         [Description("Gets or sets model file name. This is a dependency property.")]
         [DefaultValue("")]
-        public System.Windows.Media.Imaging.BitmapFrame[] Data
+        public System.Drawing.Bitmap[] Data
         {
             get
             {
@@ -1205,7 +1206,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Reloads only when the new frames differ from the stored ones in count or in any
         /// element's Equals. Assigning the same frames again keeps the loaded texture.
         /// </summary>
-        private void AddData(System.Windows.Media.Imaging.BitmapFrame[] imgs)
+        private void AddData(System.Drawing.Bitmap[] imgs)
         {
             if (m_imgFrames == null)
             {
@@ -1232,7 +1233,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
 
         [NonSerialized]
-        internal System.Windows.Media.Imaging.BitmapFrame[] m_imgFrames;
+        internal System.Drawing.Bitmap[] m_imgFrames;
         internal byte[] m_imgData;
 
         internal int m_width;

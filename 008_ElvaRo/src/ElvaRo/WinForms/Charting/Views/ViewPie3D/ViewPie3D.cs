@@ -728,6 +728,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
 			FreeDrawData();
 		}
 
+		// The legend's item groups (ViewBase.wsnvz): the first-commit GetLegendBoxItemGroups (ViewPie3D.Uncalled.cs, on a group kind
+		// declared nowhere) on the declared LegendItemGroup — the shown slices in one untitled group.
+		internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
+		{
+			return m_legendBox3DPie == null ? null : MakeLegendItemGroups(legendBoxIndex, 0, LegendList(m_listPieItems, string.Empty));
+		}
+
 		internal override void FreeDrawData()
 		{
 			FreePieImages();

@@ -207,6 +207,23 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             base.FreeMarkersDrawData(creatingDeviceOrDisposing);
         }
 
+        // The legend's item groups (ViewBase.wsnvz), as 016 LanneRen.11 DrawLegendBoxViewPolar lists them: by series type the area,
+        // line, sector and intensity lists under 016 LegendBoxPolar's category titles; by axis one group per axis under its title with
+        // that axis' series and sectors; otherwise the series, then the sectors, in one untitled group.
+        internal override List<LegendItemGroup> wsnvz(int legendBoxIndex)
+        {
+            if (m_legendBox == null)
+                return null;
+            gtaxf kind = m_legendBox.m_enumCategorization.PolarToLegendGrouping();
+            if (kind == gtaxf.yhsbq)
+                return MakeLegendItemGroups(legendBoxIndex, kind, (m_listAxesPolar ?? new AxisPolarList()).Select(axis => LegendList(GetRoundSeries().Where(item => item.m_axisPolar == axis).Cast<ILegendBoxItem>()
+                    .Concat(m_listSectors.Where(sector => sector.m_axisPolar == axis)), axis.m_title != null ? axis.m_title.m_strTitleText : string.Empty)).ToArray());
+            if (kind == 0)
+                return MakeLegendItemGroups(legendBoxIndex, kind, LegendList(GetRoundSeries(), string.Empty), LegendList(m_listSectors, string.Empty));
+            return MakeLegendItemGroups(legendBoxIndex, kind, LegendList(m_listAreaSeriesPolar, "Area series"), LegendList(m_listPolarLineSeries, "Line lines"),
+                LegendList(m_listSectors, "Sectors"), LegendList(m_listIntensityGridSeries, "Intensity series"));
+        }
+
         internal override bool RefreshInternalDataStructures()
         {
             bool bChange = false;
@@ -221,9 +238,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 bChange = true;
             }
-            if (m_diRender != null)
+            // The hint refresh, as 016 ViewPolar.UpdateViewItemCount/OnAxisCountChanged do at these steps (m_chart.UpdateHintText()).
+            if (m_Chart != null)
             {
-                m_diRender.UnscreenDataStructures();
+                m_Chart.UpdateHintAndStatisticsCollection();
             }
             return bChange;
         }
@@ -236,9 +254,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         /// </returns>
         private bool HandleDisplayInvalidation()
         {
-            if (m_diRender != null)
+            if (m_Chart != null)
             {
-                m_diRender.UnscreenDataStructures();
+                m_Chart.UpdateHintAndStatisticsCollection();
             }
             UnscreenAxes();
             // The legend is only rebuilt when shown, because legend grouping by axis depends on
@@ -1018,7 +1036,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
         {
             if (m_dataCursor != null)
             {
-                m_dataCursor.MouseEventHandled(bFull);
+                // The cursor's release hook, as ViewXY.16 UpdateDataCursorState at the same steps (ViewXY.11 dispose/free).
+                m_dataCursor.yweea(bFull);
             }
         }
 
@@ -1070,9 +1089,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                 {
                     BuildAxesPolarList();
                 }
-                if (m_diRender != null)
+                if (m_Chart != null)
                 {
-                    m_diRender.UnscreenDataStructures();
+                    m_Chart.UpdateHintAndStatisticsCollection();
                 }
                 ExecPropertyChanged(this, this, 0, "");
             }

@@ -22,7 +22,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 	public abstract class ViewPolarBase : ViewRoundBase
 	{
 		// Hooks that the subclasses override; the base does nothing.
-		internal virtual bool RefreshInternalDataStructures() { return false; }
+		// One virtual under three names: ViewPolar.RefreshInternalDataStructures, this class' CheckSizeChange and the draw pass'
+		// UpdateViewItemCount (LanneRen.16) are 016 ViewPolar/ViewPolarBase/ViewRoundBase.UpdateViewItemCount, each calling the base's.
+		internal virtual bool RefreshInternalDataStructures() { return CheckSizeChange(); }
+		internal override bool UpdateViewItemCount() { return RefreshInternalDataStructures(); }
 		internal virtual void CreateDataCursorPolar() { }
 		internal virtual void InvalidateImages() { }
 

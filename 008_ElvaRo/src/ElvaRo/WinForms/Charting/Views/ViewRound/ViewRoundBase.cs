@@ -1422,7 +1422,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (m_legendBox != null)
             {
                 // Prepares the series list before the legend reads it through enumSeries.
-                ChartExtensions.PrepareList<RoundItemBase>(GetSeriesPalAndTitle());
+                ChartExtensions.ToLegendBoxObjects<RoundItemBase>(GetSeriesPalAndTitle()); // PrepareList declared nowhere: the legend-list builder the next line uses
                 if (HandleMouseButtonDownOnLegend(coordX, coordY, m_legendBox, ChartExtensions.ToLegendBoxObjects(GetSeriesPalAndTitle()).GetEnumerator(), eventArguments, eventType, bIsOutsideGraphArea))
                 {
                     return true;

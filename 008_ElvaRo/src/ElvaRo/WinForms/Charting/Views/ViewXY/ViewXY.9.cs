@@ -849,6 +849,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             CalcMarginEffects();
         }
 
+        // CalculateGraphRectangleCornerCoordinates / InitDataRangesAndZoomRanges: declared in no part (AutoPadding and this handler are 008's
+        // alone, no twin). Written from HandlePaddingChange with the steps HandleMarginsChanged takes after a margin change: the graph
+        // rectangle in pixels (natrb; the one call passes false, pixels, as GetMarginsRect(false)) and its segment info (natqy) are taken
+        // again, and natqo marks the Y axes' ranges for the next layout pass (as the AutoSpaceLegendBoxes setter does before its 1024u change).
+        private void CalculateGraphRectangleCornerCoordinates(bool useDIP)
+        {
+            natrb = anabg();
+            natqy = GetGraphSegmentInfo();
+        }
+
+        private void InitDataRangesAndZoomRanges()
+        {
+            natqo = true;
+        }
+
         /// <summary>
         /// Zooms in by factor.
         /// </summary>

@@ -1,0 +1,16 @@
+// HEREArea: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREArea.cs (first commit; no 017/018 file declares it), with this flavour's namespace.
+using System.Collections.Generic;
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM.Maps
+{
+	internal struct HEREArea
+	{
+		// Member vars.
+		public string Name;
+		/// <summary>
+		/// In a default struct this list is null, not empty. Check before enumerating.
+		/// </summary>
+		public List<RectangleRD> GeoRects;
+	}
+}

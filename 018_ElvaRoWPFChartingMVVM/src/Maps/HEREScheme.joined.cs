@@ -1,0 +1,17 @@
+// HEREScheme: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/HEREScheme.cs (first commit; no 017/018 file declares it), with this flavour's namespace.
+using ElvaRo.RenderingDefinitions;
+
+namespace ElvaRo.WPF.ChartingMVVM.Maps
+{
+	internal struct HEREScheme
+	{
+		// Member vars.
+		public string Area;
+		public string ProviderText;
+		/// <summary>
+		/// Plain fields; nothing here keeps ZoomMin at or below ZoomMax.
+		/// </summary>
+		public float ZoomMin;
+		public float ZoomMax;
+	}
+}
