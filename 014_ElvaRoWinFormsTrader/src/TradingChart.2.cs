@@ -446,7 +446,6 @@ namespace ElvaRo.WinForms.Trader
                 // runs before ThemeColorChanged is hooked, so that handler does not fire for it.
                 SetAppearance(Appearance.Blue);
                 _chart.ThemeColorChanged += chart_ColorThemeChanged;
-                _chart.BeforeRendering += Chart_RenderingStarted;
                 _chart.AfterRendering += Chart_Rendered;
 
                 _viewXY.MarginsChanged += Chart_MarginsChanged;

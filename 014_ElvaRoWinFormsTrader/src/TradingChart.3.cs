@@ -501,10 +501,6 @@ namespace ElvaRo.WinForms.Trader
                 _highLowSeries.Clear();
                 _stockSeries.Clear();
                 _lineSeries.Clear();
-                low = null;
-                high = null;
-                open = null;
-                close = null;
                 _ohlcData = null;
                 // The shared Definitions.cachedData is cleared along with the instance copy, so both
                 // stay in step.
@@ -517,13 +513,6 @@ namespace ElvaRo.WinForms.Trader
                 {
                     DisposeAllDrawingTools();
                 }
-            }
-        }
-        private void Chart_RenderingStarted(object sender, BeforeRenderingEventArgs e)
-        {
-            foreach (UpdateIndicators oi in AudioChart2)
-            {
-                oi.SoundChange();
             }
         }
         private void Chart_Rendered(object sender, AfterRenderingEventArgs e)
@@ -662,7 +651,6 @@ namespace ElvaRo.WinForms.Trader
             // applied.
             _xAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
             _timeScaleAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
-            axisX3.AxisColor = Color.FromArgb(0, 255, 255, 255);
             switch (e.Theme)
             {
                 case ColorTheme.TurquoiseHexagon:
@@ -929,6 +917,21 @@ namespace ElvaRo.WinForms.Trader
                 _searchBarVisible = false;
                 _symbolSearch.Visible = false;
             }
+        }
+
+        // declared nowhere; no part holds a body (README). Called by the resize pass and the pan pass in Chart_Rendered.
+        private void SetXAxisInterlaced()
+        {
+        }
+
+        // declared nowhere; no part holds a body (README). Called by XAxisRangeChanged unless the price axis is logarithmic.
+        private void SetYAxesRanges()
+        {
+        }
+
+        // declared nowhere; no part holds a body (README). Called by the AxisOnRight setter after the axes are placed.
+        private void AdjustChartMargins()
+        {
         }
     }
 }

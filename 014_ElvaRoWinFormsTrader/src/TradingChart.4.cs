@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Trader
             UpdateTimeScaleBins();
 
             // In logarithmic mode the price axes are not rescaled here.
-            if (!_logarithmicMainPriceScale) SetYAxesRanges();
+            if (PriceAxisType != AxisType.Logarithmic) SetYAxesRanges();
             _timeScaleAxis.SetRange(Min, Max);
             // While a pan gesture is active, rebuilding the bins and moving the cursor are
             // deferred. ReturnOriginalMousePanning clears the flag.
@@ -75,16 +75,6 @@ namespace ElvaRo.WinForms.Trader
             if (PriceAxisType == AxisType.Percentage && !_skipPercentageAxisFormattedUpdate)
             {
                 SetYAxesToPercentage(true);
-            }
-            if (_ohlcData == null || _ohlcData.Length < 1)
-            {
-                // Sentinel values are reset so the next auto-scale pass can lower the minimum or
-                // raise the maxima from scratch.
-                symbolAutoMin.Set(double.MaxValue);
-            }
-            foreach (OhlcAndClosePriceData item in ymax)
-            {
-                item.Set(double.MinValue);
             }
 
             _chart.EndUpdate();

@@ -923,10 +923,6 @@ namespace ElvaRo.WinForms.Trader
                 tool.LabelColor = settings.AxisLabelsColor;
             }
 
-            // The custom price series palette is taken from GetCandlePalette after the candle
-            // colours above have been assigned.
-            _customPriceSeries.SetPalette(GetCandlePalette());
-
             foreach (ChartEventMarker marker in _viewXY.ChartEventMarkers)
             {
                 // Only markers whose Tag holds a bool are themed. Markers tagged any other way, or

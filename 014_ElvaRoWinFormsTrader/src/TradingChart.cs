@@ -262,8 +262,6 @@ namespace ElvaRo.WinForms.Trader
 		private DateTime _undefinedDateTime;
 		// Declared nowhere: nothing sets it, so the pan pass in Chart_Rendered always re-runs SetXAxisInterlaced.
 		private bool timeScaleWasClicked;
-		// Declared nowhere: ClearData resets them and nothing reads them (the passes take the values from _ohlcData).
-		private double[] low, high, open, close;
 
 		#endregion Private Fields
 

@@ -1026,7 +1026,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (imageList != null && imageList.Length > 0)
             {
                 // pixel format bgra, 4 bytes per pixel
-                SizeFloat size = imageList[0].GetSize();
+                RenderingDefinitions.SizeFloat size = imageList[0].GetSize();
                 int widthOriginal = (int)size.Width;
                 int heightOriginal = (int)size.Height;
                 int colorImagesInRow = (int)Math.Ceiling(Math.Sqrt(imageList.Length));

@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     #region Calculations
                     // The title anchor is a 3D world offset projected to the screen, so the title
                     // follows the surface as the camera moves.
-                    Vector2 vec = m_view3D.Convert3DWorldCoordToScreenCoord(new Vector3((float)series.m_title.m_worldOffset.X,
+                    Vector2 vec = m_view3D.Convert3DWorldCoordToScreenCoordVector(new Vector3((float)series.m_title.m_worldOffset.X,
                                                                 (float)series.m_title.m_worldOffset.Y,
                                                                 (float)series.m_title.m_worldOffset.Z), false);
 

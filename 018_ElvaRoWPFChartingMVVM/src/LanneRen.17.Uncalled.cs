@@ -366,5 +366,25 @@ namespace ElvaRo.WPF.ChartingMVVM
 				visibleRegions.Add(region);
 			}
 		}
+		// OffsetShapes / OffsetShape (first commit; called only by the first-commit CreateRegionShapes above; ShapeRD and IRenderingEngine.OffsetShape are declared nowhere)
+		/// <summary>
+		/// A null array is ignored. Null entries, or a missing m_rd, are skipped by OffsetShape.
+		/// </summary>
+		private void OffsetShapes(ShapeRD[] shapes, float left, float top)
+		{
+			if (shapes == null)
+				return;
+			int count = shapes.Length;
+			for (int i = 0; i < count; i++)
+				OffsetShape(shapes[i], left, top);
+		}
+
+		private void OffsetShape(ShapeRD shape, float left, float top)
+		{
+			if (shape == null || m_rd == null)
+				return;
+			m_rd.OffsetShape(shape, left, top);
+		}
+
 }
 }

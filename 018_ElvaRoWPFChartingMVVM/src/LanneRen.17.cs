@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // while resizing, with GDI rendering, when the region was partly hidden last time or
             // has no cached lines, with AutoLatitude aspect, or when the map sets its flag.
             // Otherwise the cached renderables are only shifted by the map's offset.
-            var bUpdateRegion = ((m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming) || (m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.m_bBecameVisible) || (region.m_ddDrawDataBorders == null) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.m_bRefreshDrawData));
+            var bUpdateRegion = ((m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming) || (m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Panning) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.m_bPartlyOutside) || (region.m_ddDrawDataBorders == null) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.m_bRefreshDrawData));
             global::System.Boolean bChanges = false;
             if (bUpdateRegion)
             {
@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bShowTitle)
             {
                 global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.m_center) };
-                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.ValuesToCoordsNonDPI(centerPoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.anapd(centerPoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY)[0].ToRenderingType();
                 global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.m_rectText);
                 // A title flagged by its region forces a new measurement even when the caller
                 // passed false. The flag is passed back through the ref parameter, so later
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = linePoints[0];
                             // A path is kept when its first point is inside the visible range or
                             // any of its segments reaches the range.
-                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || IsMapPathInsideRange(linePoints, firstPoint, xMin, yMax, xMax, yMin))
+                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || PolylineIntersectsRect(linePoints.ToChartType(), firstPoint.ToChartType(), xMin, yMax, xMax, yMin))
                             {
                                 global::ElvaRo.RenderingDefinitions.PointFloat[] screenPoints = null;
                                 // Screen points are computed only when no cached lines exist.
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // bChanges without adding a renderable.
                                 if (region.m_ddDrawDataBorders == null)
                                 {
-                                    screenPoints = m_viewXY.ValuesToCoordsNonDPI(linePoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY);
+                                    screenPoints = m_viewXY.anapd(linePoints.ToChartType(), projectionX, projectionY, minX, maxX, map.m_axisX, axisY).ToRenderingType();
                                     // The bounds are taken after the renderer adjusts the points,
                                     // so they match what is drawn.
                                     screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = polygon[0];
                         if (!(xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax))
                         {
-                            if (!IsMapPathInsideRange(polygon, firstPoint, xMin, yMax, xMax, yMin))
+                            if (!PolylineIntersectsRect(polygon.ToChartType(), firstPoint.ToChartType(), xMin, yMax, xMax, yMin))
                             {
                                 // The polygon is outside the visible range. The region is marked
                                 // so the next call rebuilds it, because the polygon may come into
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         fMinY = global::System.Single.MaxValue;
                         fMaxX = global::System.Single.MinValue;
                         fMaxY = global::System.Single.MinValue;
-                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.ValuesToCoordsNonDPI(polygon.ToChartType(), projectionX, projectionY, minX, maxX, axisX, axisY);
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.anapd(polygon.ToChartType(), projectionX, projectionY, minX, maxX, axisX, axisY).ToRenderingType();
                         var screenPolygonLength = screenPolygon.Length;
                         for (var pointIndex = 0; pointIndex < screenPolygonLength; pointIndex++)
                         {
@@ -349,12 +349,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             holeFlags.Add(bIsHole);
                             // The border path is taken from the line array with the same index as
                             // the polygon. The two arrays are expected to be parallel.
-                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.ValuesToCoordsNonDPI(region.m_borderPoints[polygonIndex], projectionX, projectionY, minX, maxX, axisX, axisY);
+                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.anapd(region.m_borderPoints[polygonIndex], projectionX, projectionY, minX, maxX, axisX, axisY).ToRenderingType();
                             region.m_listADrawBorderCoords.Add(screenBorder.ToChartType());
                         }
                     }
                 }
-                region.m_bBecameVisible = bPartlyHidden;
+                region.m_bPartlyOutside = bPartlyHidden;
                 // When no polygon is visible, the previous fill arrays are left unchanged. They
                 // were nulled above only if bUpdateRegion was set at the start.
                 if (0 < fillRenderables.Count)
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // In the shift path, the fills, their bounds and the draw extents are all moved by
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
-                PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
+                deleteMapRec(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
                 System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
                 region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
                 fillList.Clear();
@@ -399,25 +399,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 visibleRegions.Add(region);
             }
         }
-
-		/// <summary>
-		/// A null array is ignored. Null entries, or a missing m_rd, are skipped by OffsetShape.
-		/// </summary>
-		private void OffsetShapes(ShapeRD[] shapes, float left, float top)
-		{
-			if (shapes == null)
-				return;
-			int count = shapes.Length;
-			for (int i = 0; i < count; i++)
-				OffsetShape(shapes[i], left, top);
-		}
-
-		private void OffsetShape(ShapeRD shape, float left, float top)
-		{
-			if (shape == null || m_rd == null)
-				return;
-			m_rd.OffsetShape(shape, left, top);
-		}
 
 		/// <summary>
 		/// Lake and Land layers must be RegionLayer, and River and Road must be LineLayer.
@@ -814,7 +795,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				return;
 			}
-			PrepareMapShapes(map);
+			amxwj(map);
 			amxwi(map, 0, (map.m_aLayers.Length - 1));
 			RenderHighlightedArea(map);
 		}
@@ -839,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					this.RenderHighlightedArea(map);
 					return;
 				}
-				RenderRoutines.DisposeBackBuffer(this, ref map.m_surfaceGeometry);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_surfaceGeometry);
 				return;
 			}
 			map.m_surfaceGeometry = this.m_rd.CreateNewRenderTarget(m_iClientSizeW, m_iClientSizeH);
@@ -855,14 +836,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_drawRoundGraphRect = new RectangleRD(m_viewXY.m_drawRoundGraphRect.X - 1f, m_viewXY.m_drawRoundGraphRect.Y - 1f, m_viewXY.m_drawRoundGraphRect.Width, m_viewXY.m_drawRoundGraphRect.Height);
 			DrawGraphBackground();
 			m_viewXY.m_drawRoundGraphRect = quantityArea;
-			PrepareMapShapes(map);
+			amxwj(map);
 			m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRect);
 			amxwi(map, firstLayerIndex, lastLayerIndex);
 			// Intensity series are drawn into the buffer only in CombinedLayers mode with index
 			// -1.
 			if ((map.m_drawOptimization == Map.RenderingOptimization.CombinedLayers && map.m_iRenderIntensitySeriesBeforeLayerIndex == -1))
 			{
-				RenderIntensitySeries(map);
+				amxwm(map);
 			}
 			// Queued drawing is flushed before switching targets so it lands in the buffer.
 			m_rd.EnableAntiAlias(false);
@@ -872,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RenderHighlightedArea(map);
 				return;
 			}
-			RenderRoutines.DisposeBackBuffer(this, ref map.m_surfaceGeometry);
+			ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(this, ref map.m_surfaceGeometry);
 		}
 
 		private void RenderHighlightedArea(Map map)
@@ -893,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						m_fillBlinkOnMap.Color = map.m_colorSimpleHighlight;
 					}
-					this.RenderRegion(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverMapItem as Region);
+					this.amxwk(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverMapItem as Region);
 					return;
 				}
 				if (map.m_mouseOverMapItem is Line)
@@ -905,14 +886,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 					Line line = map.m_mouseOverMapItem as Line;
 					// Line shapes take amwyt's current colour.
 					int highlightColor = m_fillBlinkOnMap.Color.ToArgb();
-					int shapeCount = line.m_ddDrawData.Length;
+					int shapeCount = line.m_drawData.Length;
 					for (int i = 0; i < shapeCount; i++)
 					{
 						// Each shape is recoloured only for this draw. Its original colour is
 						// restored so the cached shape keeps its normal look.
-						int originalColor = m_rd.ChangeVerticeColors2D(line.m_ddDrawData[i], highlightColor);
-						m_rd.DrawWithDrawData(line.m_ddDrawData[i]);
-						m_rd.ChangeVerticeColors2D(line.m_ddDrawData[i], originalColor);
+						int originalColor = m_rd.ChangeVerticeColors2D(line.m_drawData[i], highlightColor);
+						m_rd.DrawWithDrawData(line.m_drawData[i]);
+						m_rd.ChangeVerticeColors2D(line.m_drawData[i], originalColor);
 					}
 				}
 			}

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           RectangleRD clipRect = new RectangleRD((float)(titleX), (float)(titleY), lineSize.Width, lineSize.Height);
           // Lines that AltLegendBoxXY_CalcIntersectedRect rejects are skipped and add nothing to the title size. Lines cut
           // short on the right are shortened by amxzr first.
-          if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
+          if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
               AppendCategIfTextLength(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
@@ -181,7 +181,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
           string line = titleLines[lineIndex];
           RectangleRD lineSize = amxcp.Invoke(line, titleFont);
           RectangleRD clipRect = new RectangleRD((float)(titleX), (float)(titleY), lineSize.Width, lineSize.Height);
-          if (this.AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
+          if (AltLegendBoxXY_CalcIntersectedRect(legend, ref clipRect, false)) {
             if (clipRect.Width < lineSize.Width) {
               AppendCategIfTextLength(ref line, titleFont, amxcp, ref clipRect, titleX);
             }
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
       ColorRD valueColor = legend.amzvb;
-      global::ElvaRo.RenderingDefinitions.SharedFont valueFont = ElvaRo.Common.InternalExtensions.InternalExtensions.amwik(legend.m_fontValueText);
+      global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legend.m_fontValueText;
       SizeDoubleXY gridSize = scale.m_sizeGrid;
       float scaleTop = scaleOffset.Y + gap;
       float separatorHeight = 0f;

@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         // iteration, so the loop bodies do not conflict.
                                                                         if (colors.Length > 100000)
                                                                         {
-                                                                            Parallel.For(0, colors.Length, SM.DefaultParallelOptions, i => {
+                                                                            System.Threading.Tasks.Parallel.For(0, colors.Length, SM.DefaultParallelOptions, i => {
                                                                                 colors[i] = InternalExtensions.CalculateGradientColor(colors[i], c1, 50);
                                                                             });
                                                                         }

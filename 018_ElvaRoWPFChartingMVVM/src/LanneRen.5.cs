@@ -709,8 +709,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ps = new PageSettings();
             }
             
-            ChartPrintDocument printDocument = new ChartPrintDocument(null, null, this, ps, new PrintDocument(), header, footer, getUpdateType(), isScreenCaptureTimerEnabled());
-            ChartPrintCaptured += new ChartPrintCapturedHandler(printDocument.OnChartPrintCaptured);
+            PrintAsyncUtil printDocument = new PrintAsyncUtil(null, null, this, ps, new PrintDocument(), header, footer, getUpdateType(), isScreenCaptureTimerEnabled());
+            TransformChanged += new TransformChangedEvent(printDocument.PrintRenderedPage);
 
             // Only non-negative margins override the page settings, so Thickness(-1) keeps them
             // all. Values are truncated, e.g. 25.7 becomes 25.
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ps.Margins.Top = (int)margins.Top;
 
             printDocument.Print(type, backgroundFill, graphFill, doubleRasterResolution, header, footer, keepAspectRatio, ps);
-            ChartPrintCaptured -= new ChartPrintCapturedHandler(printDocument.OnChartPrintCaptured);
+            TransformChanged -= new TransformChangedEvent(printDocument.PrintRenderedPage);
         }
         #endregion
 

@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbBorderColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbBorderColor);
             ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor1 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbColor1);
             ElvaRo.RenderingDefinitions.ColorRD scrollBarThumbColor2 = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.ScrollBarThumbColor2);
-            ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorText);
+            ElvaRo.RenderingDefinitions.ColorRD dataCursorTextColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableText);
             // Used only for the polar area series fill. It is the same for every non-preset theme.
             int areaSeriesAlpha = 160;
             // False by default, so seriesBlendColor has no effect unless one of the two light

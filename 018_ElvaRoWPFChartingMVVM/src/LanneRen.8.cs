@@ -182,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         fitBarWidth = (groupWidth - (barCount - 1) * m_viewXY.m_barViewOptions.m_iBarSpacing) / barCount;
                         group.m_iBarsThicknessSum = fitBarWidth * barCount;
                     }
-                    if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Adjacent)
+                    if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
                     {
                         if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
                         {
@@ -501,14 +501,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double scaleFactor = xAxis.m_drawingSettings.amznp.amznz;
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].Location, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
+                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].m_dLocation, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));
                     }
                 }
                 else
                 {
                     for (int index = 0; index < groupCount; index++)
                     {
-                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].Location, false, null));
+                        groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.mtyav(groups[index].m_dLocation, false, null));
                     }
                 }
             }

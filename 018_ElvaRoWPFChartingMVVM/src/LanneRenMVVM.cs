@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			this.m_viewXY.m_listSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
 			if (this.m_viewXY.m_listYAxes != null)
 			{
-				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? EmptyList<AxisY>.Value)
+				foreach (AxisY axisY in this.m_viewXY.m_listYAxes ?? global::tasph<AxisY>.amsyy)
 				{
 					IList<SeriesBaseXY> seriesOfAxisY = this.m_viewXY.GetSeriesOfAxisY(axisY);
 					float num3;
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								if (renderTitleState == RenderTitleState.MovedByUser)
 								{
-									pointFloat2 = this.CalculateDraggedTitleLocation(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
+									pointFloat2 = this.CalculateTitlePosition(borderedFilledTitle, ref stringAlignmentBasedVert, ref stringAlignmentBasedHor);
 									new PointFloat(pointFloat2.X + (float)borderedFilledTitle.m_shadow.m_offset.m_iX, pointFloat2.Y + (float)borderedFilledTitle.m_shadow.m_offset.m_iY);
 								}
 								else if (renderTitleState == RenderTitleState.AutolabelLocked)
@@ -548,11 +548,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									RectangleRD clipRect = new RectangleRD(this.m_viewXY.m_drawRoundGraphRectInside.X, num3, this.m_viewXY.m_drawRoundGraphRectInside.Width, num4);
 									if (seriesBaseXY.m_bLimitYToStackSegment)
 									{
-										m_PaintRectangle(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										m_PaintRectangle(rectangleRD, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, true, clipRect, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									else
 									{
-										m_PaintRectangle(rectangleRD, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
+										m_PaintRectangle(rectangleRD, new PointFloat(0.5f, 0.5f), borderedFilledTitle.m_fill, limitTitleToinsideGraphMargins, this.m_viewXY.m_drawRoundGraphRectInside, borderedFilledTitle.m_dAngle, borderedFilledTitle.m_border.m_style, (float)borderedFilledTitle.m_border.m_dWidth, borderedFilledTitle.m_border.m_color1, borderedFilledTitle.m_border.m_color2, false);
 									}
 									if (borderedFilledTitle == this.m_viewXY.m_mousedObject.Item && borderedFilledTitle.m_mouseHighlight != MouseHighlightStyle.None)
 									{

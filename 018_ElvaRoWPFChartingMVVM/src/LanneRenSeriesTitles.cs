@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 if (placement == RenderTitleState.MovedByUser)
                                 {
-                                    position = CalculateTitlePosition(title, ref vertAlign, ref horizAlign);
+                                    position = CalculateTitlePosition(title, ref vertAlign, ref horizAlign).ToRenderingType();
                                 }
                                 else if (placement == RenderTitleState.AutolabelLocked)
                                 {
@@ -513,11 +513,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         m_rdGDI.SetClipRect(new RenderingDefinitions.RectangleRD(clip.X, segmentTop, clip.Width, segmentHeight));
                                     }
-                                    DrawRectangle(bounds, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.m_drawRoundGraphRectInside, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+                                    DrawRectangle(bounds, new PointFloat(0.5f, 0.5f), title.m_fill, limitInsideMargins, m_viewXY.m_drawRoundGraphRectInside, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
                                     // When this title is the one held in m_viewXY.anaby.amuyx and
                                     // it has a mouse highlight, its text's amvlw is replaced with
                                     // the result of amxwu.
-                                    if (ReferenceEquals(title, m_viewXY.m_mousedObject.Item) && title.m_mouseHighlight != MouseOverHighlight.None)
+                                    if (ReferenceEquals(title, m_viewXY.m_mousedObject.Item) && title.m_mouseHighlight != Highlight.None)
                                     {
                                         titleText.m_color = GetHighlightColor(title);
                                     }

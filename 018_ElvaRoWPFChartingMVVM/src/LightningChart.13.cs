@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // All title and rendering containers are emptied before any early return below. A
             // failed axis or item check therefore leaves no map rendering data.
             this.m_viewXY.m_aaDrawMapAreas = null;
-            map.m_mouseOverItem = null;
+            map.m_mouseOverMapItem = null;
             m_listMapItemNames.DisposeAllAndClear();
             m_listMapItemNameRectangles.Clear();
             this.m_listMapItemNameRectangleAngles.Clear();
@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (0 < cityPointFloatVecs[i].Count)
                     {
                         DrawData gPointList = null;
-                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray().ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false, null, PointColoringTarget.Off);
+                        m_rd.MakeShapeListDrawData(ref gPointList, cityPointFloatVecs[i].ToArray().ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointStyle), !m_viewXY.m_map.m_bMouseInteraction, false);
                         // Only non-empty categories add a list, so amxfs indices do not line up
                         // with category indices.
                         this.m_listCityShapeDrawData.Add(gPointList);
@@ -548,17 +548,17 @@ namespace ElvaRo.WPF.ChartingMVVM {
             ViewAspectRatio aspectRatioSetting = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
             // DoNotDraw returns before any line is touched, so cached m_rec and name labels are
             // left as they were.
-            if (lineLayerSrc.m_lineDrawStyle == Map.DrawStyle.DoNotDraw) return null;
+            if (lineLayerSrc.m_lineDrawStyle == Map.DrawStyle.Off) return null;
 
             // Zooming, panning, resizing, GDI rendering, AutoLatitude aspect ratio or a forced
             // recreate rebuild every line's point sets.
-            bool bRecreate = this.m_viewXY.m_eViewState == ViewState.Zooming ||
-                this.m_viewXY.m_eViewState == ViewState.Panning ||
+            bool bRecreate = this.m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming ||
+                this.m_viewXY.ZoomPanState == Views.View2D.ZoomPanState2D.Panning ||
                 m_viewXY.m_bResizing ||
                 true == m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering ||
                 this.m_bTriggerGDIRender ||
                 aspectRatioSetting == ViewAspectRatio.AutoLatitude ||
-                map.m_bForceRecreate;
+                map.m_bRefreshDrawData;
 
             // Aspect ratio of the entire map, in the map's local min-max format.
             double aspectRatioY = (double) m_viewXY.m_drawRoundGraphRectInside.Width / (double)m_viewXY.m_drawRoundGraphRectInside.Height;
@@ -580,11 +580,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 Line line = lineVec[i];
                 // A line is also rebuilt when it has no cached point set or was partly outside
                 // last time.
-                bool bRecreateLine = bRecreate || null == line.m_ddDrawData || line.m_bPartlyOutside;
+                bool bRecreateLine = bRecreate || null == line.m_drawData || line.m_bPartlyOutside;
                 if (bRecreateLine)
                 {
                     // Invalidate old pointset.
-                    line.m_ddDrawData = null;
+                    line.m_drawData = null;
                 }
 
                 bool bDontDrawLine;
@@ -608,9 +608,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         // the part's name is skipped as well.
                         if (fLeft <= screenPixelLocation.X && screenPixelLocation.X <= fRight &&
                             fBottom <= screenPixelLocation.Y && screenPixelLocation.Y <= fTop ||
-                            this.ShouldCrop(pointFloatVec, screenPixelLocation, fLeft, fTop, fRight, fBottom))
+                            PolylineIntersectsRect(pointFloatVec, screenPixelLocation, fLeft, fTop, fRight, fBottom))
                         {
-                            PointFloat[] screenPixelLocations = m_viewXY.ChartPointToScreen(line.m_polylines[j],
+                            PointFloat[] screenPixelLocations = m_viewXY.anapd(line.m_polylines[j],
                                                                            top, height, dMinimum, dMaximum,
                                                                            axisX, axisYS);
                             screenCoordVec.Add(screenPixelLocations);
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     }
 
                     // Names are placed on every call, even when the point sets are not rebuilt.
-                    TextFormatting textFormatting = null;
+                    SharedFont textFormatting = null;
                     ColorRD textColor = ColorRD.Black;
                     MapItemTitle nameStyle = null;
                     bool bNameVisible = true;
@@ -641,14 +641,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     if (null != nameStyle)
                     {
                         bNameVisible = nameStyle.m_bVisible;
-                        textFormatting = nameStyle.m_tf;
-                        textColor = nameStyle.m_fontColorRD;
+                        textFormatting = nameStyle.m_font;
+                        textColor = nameStyle.m_color;
                     }
 
                     if (bNameVisible && line.Name != null && 0 < line.Name.Length)
                     {
                         PointFloat[] namePoints = new PointFloat[] { line.m_polylineLabelPoints[j] };
-                        PointFloat namePoint = m_viewXY.ChartPointToScreen(namePoints, top, height, dMinimum, dMaximum, axisX, axisYS)[0];
+                        PointFloat namePoint = m_viewXY.anapd(namePoints, top, height, dMinimum, dMaximum, axisX, axisYS)[0];
                         namePoint.X = (int)namePoint.X;
                         namePoint.Y = (int)namePoint.Y;
                         double dAngle = line.m_polylineLengths[j];
@@ -668,9 +668,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                             }
                         }
 
-                        MapObjectTitle mapItemTitle = new MapObjectTitle(line, null, line.m_strName, namePoint,
+                        BatchTextDrawItem mapItemTitle = new BatchTextDrawItem(line, null, line.m_strName, namePoint.ToRenderingType(),
                                     textFormatting, textColor,
-                                    AnchorPoint.AnchorRelated.Absolute, AnchorPoint.AnchorRelated.Absolute,
+                                    Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(),
                                     dAngle,
                                     ref line.m_boundingRect);
                         // Once the flag is true it stays true for the rest of the layer, so every
@@ -679,8 +679,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         if (bDontDrawDueToOutsideVisibleMap)
                         {
                             line.m_dataChanged = false;
-                            line.m_boundingRect = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_tf);
-                            mapItemTitle.m_sizeSrcRect = line.m_boundingRect;
+                            line.m_boundingRect = this.amxcp.Invoke(mapItemTitle.m_strText, mapItemTitle.m_font);
+                            mapItemTitle.m_rectFTextMeasured = line.m_boundingRect;
                         }
 
                         line.m_boundingRect.Location = new RenderingDefinitions.PointFloat(0, 0);
@@ -701,7 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 if (bRecreateLine && 0 < screenCoordVec.Count)
                 {
                     // There could be more than 1 coord.
-                    line.m_ddDrawData = new GPoint3DList[screenCoordVec.Count];
+                    line.m_drawData = new DrawData[screenCoordVec.Count];
 
                     LineStyle lineStyle = null;
 
@@ -789,14 +789,14 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     int screenCoordCount = screenCoordVec.Count; // Reuse
                     for (int j = 0; j < screenCoordCount; j++)
                     {
-                        line.m_ddDrawData[j] = m_rd.MakeLineDrawData(
-                            screenCoordVec[j], false,
+                        line.m_drawData[j] = m_rd.MakeLineDrawData(
+                            screenCoordVec[j].ToRenderingType(), false,
                             (float)lineStyle.m_dWidth,
-                            (EPattern)lineStyle.m_enumPattern,
+                            ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern),
                             lineStyle.m_iPatternScale,
-                            (EAntialiasing)lineStyle.m_enumAntiAliasing,
-                            lineStyle.m_color.Get_RD(),
-                            lineStyle.m_textureImage,
+                            (ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
+                            lineStyle.m_color.ToArgb(),
+                            (ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.m_enumJointMitering,
                             true,
                             false);
                     }
@@ -807,15 +807,31 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 {
                     // A line that is not rebuilt keeps its cached m_rec, which is passed to
                     // deleteMapRec with the world data offsets.
-                    if (null != line.m_ddDrawData)
+                    if (null != line.m_drawData)
                     {
-                        this.deleteMapRec(line.m_ddDrawData, (float)map.m_lWorldDataXPosOffset, (float)map.m_lWorldDataYPosOffset);
+                        this.deleteMapRec(line.m_drawData, (float)map.m_iPanningAmountX, (float)map.m_iPanningAmountY);
                     }
                 }
             }
 
             // All lines of the layer are returned, including those not drawn this time.
             return lineVec.ToArray();
+        }
+
+        // deleteMapRec (declared nowhere; the line pass above and the region pass in LanneRen.17 shift a layer's cached draw data
+        // with it by the map's panning amount): the body of 016's PanMapDrawData (016 LightningChart.RefreshRegion.cs), which the
+        // same two passes call there.
+        private void deleteMapRec(DrawData[] renderables, float dX, float dY)
+        {
+            if (renderables == null || m_rd == null)
+            {
+                return;
+            }
+            for (var index = 0; index < renderables.Length; index++)
+            {
+                if (renderables[index] != null)
+                    m_rd.PanDrawData(renderables[index], dX, dY);
+            }
         }
         #endregion
     }

@@ -323,7 +323,7 @@ namespace ElvaRo.WPF.ChartingMVVM
               // A texture is created only when an image exists and the current handle is negative
               // or already disposed. A texture that is still valid is reused.
               if (barSeries.m_fill.m_bitmapFill.m_image != null && !(barSeries.m_fill.m_bitmapFill.m_iResourceId >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.m_iResourceId)))
-                barSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.m_bitmapData,
+                barSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.m_imageSource,
                   barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
             }
 

@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 bool alignToLeftEdge;
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == FlatBarsStacking.BarOnBar)
+                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
                                 {
                                     // With BarOnBar, the edge depends on the value's sign as well
                                     // as the axis reversal. Example: BarLeft, not reversed, value
@@ -561,7 +561,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             series.m_labelStyle.m_rectTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, null, series.m_aValues[valueIndex].Text, new PointFloat(labelX, labelY).RDConv(), labelFont, series.m_labelStyle.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlign, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlign, series.m_labelStyle.m_dAngle, ref series.m_labelStyle.m_rectTextMeasured);
                             label.m_rectFTextMeasured = amxcp(series.m_aValues[valueIndex].Text, labelFont);
-                            PointFloat labelCenter = GetLabelPosition(label, amxcp);
+                            PointFloat labelCenter = GetLabelPosition(label, amxcp).ToChartType();
                             // Centred on the computed label centre. Example: centre (50, 20), size
                             // 30×10 gives (35, 15, 30, 10).
                             RectangleRD labelRect = new RectangleRD(labelCenter.X - series.m_labelStyle.m_rectTextMeasured.Width / 2f, labelCenter.Y - series.m_labelStyle.m_rectTextMeasured.Height / 2f, series.m_labelStyle.m_rectTextMeasured.Width, series.m_labelStyle.m_rectTextMeasured.Height);

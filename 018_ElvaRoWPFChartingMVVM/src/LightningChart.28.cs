@@ -240,7 +240,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // This replaces the aligned position, and the user offset with it.
             if (band.m_title.m_bDraggedByUser)
             {
-                titlePosition = amycl(band.m_title, ref verticalAlignment, ref horizontalAlignment);
+                titlePosition = CalculateTitlePosition(band.m_title, ref verticalAlignment, ref horizontalAlignment).ToRenderingType();
             }
 
             // The title is drawn at 90% of its font size.
@@ -257,7 +257,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             items.Add(titleItem);
             titleCenter = GetLabelPosition(titleItem, amxcp);
             titleRect = new ElvaRo.RenderingDefinitions.RectangleRD(((float) (titleCenter.X - (band.m_title.m_rectTextMeasured.Width / 2))), ((float) (titleCenter.Y - (band.m_title.m_rectTextMeasured.Height / 2))), band.m_title.m_rectTextMeasured.Width, band.m_title.m_rectTextMeasured.Height);
-            DrawRectangle(titleRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
+            DrawRectangle(titleRect, new PointFloat(0.5f, 0.5f),
                 band.m_title.m_fill, band.m_title.m_bLimitInsideGraphMargins, m_viewXY.m_drawRoundGraphRectInside,
                  band.m_title.m_dAngle, band.m_title.m_border.m_style, ((float) band.m_title.m_border.m_dWidth), band.m_title.m_border.m_color1, band.m_title.m_border.m_color2);
             // The current clip is saved here and restored after drawing, so the band clip does not

@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 bandY += bandHeight;
             }
             // End draw the thin band
-            labelText = Series3DBase.amzyy(series, palette, -1);
+            labelText = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, -1);
             labelRect = amxcp(labelText, font);
             float labelX = scaleX + scaleWidth + margin + borderWidth;
             float labelY = offsetY + scaleTop + scaleHeight + borderWidth;
@@ -202,14 +202,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 labelY = offsetY + scaleTop + borderWidth;
             }
-            labelRect.Location = new PointFloat((int)labelX, (int)labelY);
+            labelRect.Location = new PointFloat((int)labelX, (int)labelY).RDConv();
             if (palette.m_bShowMinValueLegendLabel)
             {
                 labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                 // The assembled label takes a ref to the amvlr field of the entry just added, so
                 // that entry must go into labelRects first.
-                labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, AxisTickStyle.Both,
-                    TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured));
+                labels.Add(new BatchTextDrawItem(legendBoxSurfaces, null, labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, ElvaRo.RenderingDefinitions.Alignment.Far,
+                    ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured));
             }
             // End Label 0
 
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Label i-1 is the boundary value between band i-1 and band i. When not reversed,
                 // stepY moves from the top of the gap above band i to the middle of the gap below
                 // it. When reversed, it is placed just under the top edge of band i.
-                labelText = Series3DBase.amzyy(series, palette, i - 1);
+                labelText = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, i - 1);
                 labelRect = amxcp(labelText, font);
                 if (!reversed)
                 {
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     stepY += -bandHeight + bandGap / 2f;
                 }
-                labelRect.Location = new PointFloat((int)labelX, (int)stepY);
+                labelRect.Location = new PointFloat((int)labelX, (int)stepY).RDConv();
                 // A boundary label is added only when amvlm gives false for it against the labels
                 // already placed and its step allows a legend label.
                 if (i < count - 1 && !Intersect(labelRects, labelRect))
@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                         BatchTextDrawItem labelInfo = new BatchTextDrawItem(legendBoxSurfaces, null,
-                            labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                            labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                         labelInfo.m_rectFTextMeasured = amxcp(labelText, font);
                         labels.Add(labelInfo);
                     }
@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // position tested here for the maximum label, which is near the top of the
                     // scale and offset by half the label height. previousLabel is a one-item list
                     // so amvlm tests that pair alone.
-                    string lastLabelText = Series3DBase.amzyy(series, palette, count - 1);
+                    string lastLabelText = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
                     RectangleRD lastLabelRect = amxcp(lastLabelText, font);
                     float lastLabelY = offsetY + scaleTop + margin;
                     if (reversed)
@@ -327,7 +327,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         lastLabelY -= lastLabelRect.Height / 2f;
                     }
-                    lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY);
+                    lastLabelRect.Location = new PointFloat((int)labelX, (int)lastLabelY).RDConv();
                     if (steps[count - 1].m_bShowLegendLabel && !Intersect(labelRects, labelRect))
                     {
                         List<TextWithDimensions> previousLabel = new List<TextWithDimensions>();
@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             labelRects.Add(new TextWithDimensions(labelText, labelRect, false));
                             BatchTextDrawItem labelInfo2 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                                labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                                labelText, new PointFloat(labelX, stepY).RDConv(), font, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                             labelInfo2.m_rectFTextMeasured = amxcp(labelText, font);
                             labels.Add(labelInfo2);
                         }
@@ -366,11 +366,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             // holds an empty rectangle, so it records no area for later tests.
             if (steps[count - 1].m_bShowLegendLabel)
             {
-                labelText = Series3DBase.amzyy(series, palette, count - 1);
+                labelText = LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
                 labelRect = amxcp(labelText, font);
                 labelRects.Add(new TextWithDimensions(labelText, RectangleRD.Empty, false));
                 BatchTextDrawItem labelInfo3 = new BatchTextDrawItem(legendBoxSurfaces, null,
-                    labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, AxisTickStyle.Both, TickDirection.Outwards, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
+                    labelText, new PointFloat(labelX, labelY).RDConv(), font, textColor, ElvaRo.RenderingDefinitions.Alignment.Far, ElvaRo.RenderingDefinitions.Alignment.Center, 0.0, ref labelRects[labelRects.Count - 1].m_rectTextMeasured);
                 labelInfo3.m_rectFTextMeasured = amxcp(labelText, font);
                 labels.Add(labelInfo3);
             }
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 };
                 RectangleRD frameOldClip = m_rdGDI.GetClipRect();
                 m_rdGDI.SetClipRect(clipRect);
-                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false), checkLineVisibility: true);
+                m_rdGDI.DrawPrimitive(m_rdGDI.CreateLine(points.RDConv(), true, lineStyle, false), true);
                 m_rdGDI.SetClipRect(frameOldClip);
                 lineStyle.Dispose();
             }
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (PolygonFillObject3D item in list)
                 {
-                    m_rdGDI.DrawPrimitive(item, checkLineVisibility: true);
+                    m_rdGDI.DrawPrimitive(item, true);
                 }
             }
         }
@@ -531,14 +531,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 case SurfaceWireframeType3D.Dots:
                     // Dot previews get the width less half a grid step. Plain dots never use
                     // palette colours.
-                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, polyDefinedColors: false, reversed);
+                    list = amydp(false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, false, reversed);
                     break;
                 case SurfaceWireframeType3D.DotsPalettedByY:
                 case SurfaceWireframeType3D.DotsPalettedByValue:
-                    list = amydp(diagonal: false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, reversed);
+                    list = amydp(false, x, bottom - height, gridWidth, gridHeight, width - gridWidth / 2f, height, wireframeType, lineStyle.m_color, steps, stepIndex, gradient, reversed);
                     break;
                 case SurfaceWireframeType3D.DotsSourcePointColored:
-                    list = amydo(diagonal: false, x, bottom - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
+                    list = amydo(false, x, bottom - height, width - gridWidth / 2f, height, gridWidth, gridHeight);
                     break;
                 case SurfaceWireframeType3D.Wireframe:
                 case SurfaceWireframeType3D.WireframePalettedByY:
@@ -628,7 +628,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                 lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                 lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle, checkLineVisibility: false));
+                list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }.RDConv(), true, lineStyle, false));
                 lineStyle.Dispose();
             }
             float lineY = bottom;
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     lineStyle2.m_enumPattern = wireframeLineStyle.m_enumPattern;
                     lineStyle2.m_dWidth = wireframeLineStyle.m_dWidth;
                     lineStyle2.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                    list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(new PointFloat[2] { point, point2 }.RDConv(), true, lineStyle2, false));
                     lineStyle2.Dispose();
                 }
                 lineY -= stepY;
@@ -741,7 +741,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
                         lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
                         lineStyle.m_iPatternScale = wireframeLineStyle.m_iPatternScale;
-                        list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle, checkLineVisibility: false));
+                        list.Add(m_rdGDI.CreateLine(points.RDConv(), true, lineStyle, false));
                         lineIndex += 1.0;
                         lineStyle.Dispose();
                     }
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     points[0] = new PointFloat(lineX, bottom);
                     points[1] = new PointFloat(lineX, bottom - height);
-                    list.Add(m_rdGDI.CreateLine(points, polygon: true, wireframeLineStyle, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(points.RDConv(), true, wireframeLineStyle, false));
                 }
             }
             lineIndex = 0.0;
@@ -770,13 +770,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     double rowPercent = 100.0 * lineIndex / lineCount;
 
                     lineStyle2.m_color = bottomColor.CalculateGradient(topColor, rowPercent);
-                    list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(points.RDConv(), true, lineStyle2, false));
                     lineIndex += 1.0;
                 }
                 else
                 {
                     lineStyle2.m_color = wireframeLineStyle.m_color;
-                    list.Add(m_rdGDI.CreateLine(points, polygon: true, lineStyle2, checkLineVisibility: false));
+                    list.Add(m_rdGDI.CreateLine(points.RDConv(), true, lineStyle2, false));
                 }
                 lineStyle2.Dispose();
             }

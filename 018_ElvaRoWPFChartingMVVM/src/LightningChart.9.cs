@@ -140,8 +140,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		                // clipped here.
 		                if ( clipInGraph == true )
 		                {
-		                    m_viewPolar.MarkContentMaskDirty();
-		                    DrawData ddStencil = ViewPolar.GetContentAreaMask( axis, true, false );
+		                    m_viewPolar.mtyjw();
+		                    DrawData ddStencil = m_viewPolar.mtyjy( axis, true, false );
 
                             m_rd.ClearStencil( m_colorStencilClear, 0 );
 		                    m_rd.DrawDataAsStencil( ddStencil );
@@ -174,9 +174,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		                // With graph clipping, the title is shown only if the relevant amplitude
 		                // edge lies within the unit circle (squared length ≤ 1). That edge is min
 		                // on a normal axis and max on a reversed one.
-		                if ( !sectorItem.ClipInsideGraph || axis.m_bAmplitudeReversed || axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMinAngle, tMinAmplitude ), false ).ToPF().SqSum() <= (double)1 )
+		                if ( !sectorItem.ClipInsideGraph || axis.m_bAmplitudeReversed || ElvaRo.Common.InternalExtensions.InternalExtensions.SqSum( axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMinAngle, tMinAmplitude ), false ).ToPointFloat_Internal() ) <= (double)1 )
 		                {
-		                    if ( !sectorItem.ClipInsideGraph || !( axis.m_bAmplitudeReversed ) || axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMaxAngle, tMaxAmplitude ), false ).ToPF().SqSum() <= (double)1 )
+		                    if ( !sectorItem.ClipInsideGraph || !( axis.m_bAmplitudeReversed ) || ElvaRo.Common.InternalExtensions.InternalExtensions.SqSum( axis.m_ViewBase.CoordsToUCValue( new PointFloat( tMaxAngle, tMaxAmplitude ), false ).ToPointFloat_Internal() ) <= (double)1 )
 		                    {
 		                        if ( sectorItem.CenterClipping != CenterClipping.InnerCircle || axis.m_bAmplitudeReversed || sectorItem.m_dMaxAmplitude >= axis.m_dMinAmplitude )
 		                        {
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		                                {
 		                                    if ( sectorItem.CenterClipping != CenterClipping.Center || !( axis.m_bAmplitudeReversed ) || sectorItem.m_dMinAmplitude <= ( ( axis.m_dGridDiameterMax / 2 / dScaleValueToCoordY ) + axis.m_dMinAmplitude ) )
 		                                    {
-		                                        List<BatchTextDrawItem> labelDrawList = m_viewPolar.m_listRoundSeriesTitles;
+		                                        List<BatchTextDrawItem> labelDrawList = m_viewPolar.mtyjg;
 		                                        // Insert shadow first
 
 		                                        SharedFont font = title.m_font;
@@ -294,17 +294,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //calculate marker pos
                 PointFloat newbie;
                 double pRadians, rgAngleRange;
-                axPolar.GetAngleInterval(out pRadians, out rgAngleRange);
+                axPolar.GetValueToCoordConversionValues(out pRadians, out rgAngleRange);
                 float newX, newY;
-                axPolar.ValueToCoord(Extensions.Extensions.RadToDeg(x.m_Angle), x.m_dAmplitude, pRadians, rgAngleRange, out newX, out newY, false);
+                axPolar.ValueToCoord(Extensions.Extensions.RadToDeg(x.m_angleRad), x.m_dAmplitude, pRadians, rgAngleRange, out newX, out newY, false);
                 newbie.X = newX;
                 newbie.Y = newY;
-                PointFloat interim = newbie + x.m_offset.ToPointFloat();
+                ElvaRo.RenderingDefinitions.PointFloat interim = newbie.ToRenderingType() + ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(x.m_offset);
 
                 if (x.ClipInsideGraph)
                 {
                     var p = axPolar.m_ViewBase.CoordsToUCValue(interim, false);
-                    if (p.ToPointFloat_Internal().SqSum() > 1.0)
+                    if (ElvaRo.Common.InternalExtensions.InternalExtensions.SqSum(p.ToPointFloat_Internal()) > 1.0)
                     {
                         // Any early return leaves the hot spot from the previous draw in place.
                         return;
@@ -327,11 +327,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     return;
                 }
 
-                RenderPointShape<PointShapeStyle>(interim.X, interim.Y, x, 0, ref destinationAppendTo, false, true, null);
+                RenderEventMarker<PointShapeStyle>(interim.X, interim.Y, x, 0, ref destinationAppendTo, false, true, null);
                 // The hot spot must be read after RenderPointShape. It is truncated toward zero to
                 // whole pixels.
-                x.m_screenHotSpotXCS = (int)x.m_pfScreenCSpos.X;
-                x.m_screenHotSpotYCS = (int)x.m_pfScreenCSpos.Y;
+                x.m_iX = (int)x.m_rectSymbolPage0.X;
+                x.m_iY = (int)x.m_rectSymbolPage0.Y;
             }
         }
 
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (ann.Visible && ann.m_axisPolar != null)
                 {
-                    RenderAnnotations(ann, ref vertexBuffers);
+                    Impl_DrawAnno(ann, ref vertexBuffers);
                 }
             }
 
@@ -706,26 +706,26 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void RenderZoom(ViewRoundBase viewRound)
         {
-            if (viewRound.m_currentMouseOperation == MouseOperation.RectangleZoom)
+            if (viewRound.ZoomPanState == Views.View2D.ZoomPanState2D.Zooming)
             {
                 ZoomPanOptionsRound options = viewRound.GetZoomPanOptions();
-                if (viewRound.m_zoomRect != RectangleRD.Empty)
+                if (viewRound.anabb != RectangleRD.Empty)
                 {
                     if (options.m_zoomRectFill.m_enumStyle != RectFillStyle.None)
                     {
-                        RenderFill(viewRound.m_zoomRect, options.m_zoomRectFill, false, RectangleRD.Empty);
+                        amxwp(viewRound.anabb, options.m_zoomRectFill, false, RectangleRD.Empty);
                     }
-                    m_rd.DrawWithDrawData(viewRound.m_zoomRectGeometry);
+                    m_rd.DrawWithDrawData(viewRound.anabd);
                 }
-                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off && (viewRound.m_zoomOutRect != RectangleRD.Empty))
+                if (options.m_rightToLeftZoomAction != RightToLeftZoomActionRound.Off && (viewRound.anabc != RectangleRD.Empty))
                 {
                     if (options.m_zoomOutRectFill.m_enumStyle != RectFillStyle.None)
                     {
-                        RenderFill(viewRound.m_zoomOutRect, options.m_zoomOutRectFill,
+                        amxwp(viewRound.anabc, options.m_zoomOutRectFill,
                                         false, RectangleRD.Empty);
                     }
-                    m_rd.DrawWithDrawData(viewRound.m_zoomRectGeometry);
-                    m_rd.DrawWithDrawData(viewRound.m_zoomOutGeometry);
+                    m_rd.DrawWithDrawData(viewRound.anabd);
+                    m_rd.DrawWithDrawData(viewRound.anabe);
                 }
             }
         }
@@ -736,12 +736,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            PointFloat graphCenter = viewBase.PGraphCenter;
-            float graphDiameter = viewBase.m_fGraphDiameter;
+            PointFloat graphCenter = viewBase.DrawingCenter.ToChartType();
+            float graphDiameter = viewBase.mtykh;
 
             // The circle clip is set up only when PtInPolygon, given the center and radius against
             // the (0,0)-(amwza,amwyz) rectangle, returns false.
-            bool clipGraphCircle = !MathRoutines.PtInPolygon(new PointFloat[] { new PointFloat(0, 0), new PointFloat(m_iClientSizeW, 0), new PointFloat(m_iClientSizeW, m_iClientSizeH), new PointFloat(0, m_iClientSizeH) }, graphCenter, graphDiameter / 2.0f);
+            bool clipGraphCircle = !MathRoutines.PointsInsideCircle(new PointFloat[] { new PointFloat(0, 0), new PointFloat(m_iClientSizeW, 0), new PointFloat(m_iClientSizeW, m_iClientSizeH), new PointFloat(0, m_iClientSizeH) }.ToRenderingType(), graphCenter.ToRenderingType(), graphDiameter / 2.0f);
 
             if (clipGraphCircle)
             {
@@ -753,7 +753,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 (float)(graphCenter.Y - graphDiameter / 2),
                                                 (float)graphDiameter,
                                                 (float)graphDiameter);
-            RenderFill(rec, viewBase.m_fillGraph, false, viewBase.m_graphClipRect);
+            amxwp(rec, viewBase.m_fillGraph, false, viewBase.m_rectfMarginArea);
             if (clipGraphCircle)
             {
                 m_rd.DisableStencil();
@@ -762,8 +762,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private BatchTextDrawItem RenderSingleAxisTitle(ViewRoundBase viewBase, AxisRoundBase axis, RoundAxisTitle title, PointFloat position, double roundDiameter, double angleRad, double centerPercent, ref List<BatchTextDrawItem> destinationAppendTo)
         {
-            TextAlignment wratiotemp = TextAlignment.Center;
-            TextAlignment vratiotemp = TextAlignment.Center;
+            ElvaRo.RenderingDefinitions.Alignment wratiotemp = ElvaRo.RenderingDefinitions.Alignment.Center;
+            ElvaRo.RenderingDefinitions.Alignment vratiotemp = ElvaRo.RenderingDefinitions.Alignment.Center;
             float offsetX = position.X;
             float offsetY = position.Y;
 
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             PointFloat finalPoint = new PointFloat(offsetX, offsetY);
             // The point is rotated about position by the axis angle. After that, the angle is
             // converted to degrees for the text.
-            AxisRoundBase.RotatePoint(position, ref finalPoint, titleAngleRad);
+            AxisRoundBase.PointToOriginalRotation(position, ref finalPoint, titleAngleRad);
             titleAngleRad = MathRoutines.RadiansAsDegrees(titleAngleRad);
 
             // The title's own angle is subtracted on a reversed axis so it turns with the axis
@@ -837,20 +837,20 @@ namespace ElvaRo.WPF.ChartingMVVM
             // A cached position replaces the computed one entirely.
             if (title.m_bDraggedByUser)
             {
-                offsetPoint = axis.GetCachedTitlePosition(title);
+                offsetPoint = axis.GetTitlePosition(title).ToChartType();
             }
 
-            VertexBufferLRD vertexBuffer = new VertexBufferLRD(title, title, title.m_strTitleText, offsetPoint,
+            BatchTextDrawItem vertexBuffer = new BatchTextDrawItem(title, title, title.m_strTitleText, offsetPoint.ToRenderingType(),
                                             title.m_font,
                                             title.m_color, vratiotemp, wratiotemp,
                                             titleAngleRad, ref title.m_rectTextMeasured);
 
-            if ((viewBase.MouseController.ObjectUnderMouse == (object)title) && (title.m_mouseHighlight != Highlight.None))
+            if ((viewBase.m_mousedObject.Item == (object)title) && (title.m_mouseHighlight != Highlight.None))
             {
                 vertexBuffer.m_color = GetHighlightColor(title);
             }
             // Shadows go before the text so the text draws on top.
-            destinationAppendTo.AddRange(title.m_shadow.CreateShadowBuffers(vertexBuffer));
+            destinationAppendTo.AddRange(title.m_shadow.CreateShadowTexts(vertexBuffer));
             destinationAppendTo.Add(vertexBuffer);
 
             // The returned buffer is the same one already appended to destinationAppendTo.

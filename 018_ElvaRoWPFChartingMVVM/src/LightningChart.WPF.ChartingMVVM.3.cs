@@ -211,7 +211,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 			titleText.m_rectFTextMeasured = amxcp.Invoke(m_title.m_strTitleText, font);
 			RenderingDefinitions.PointFloat center = GetLabelPosition(titleText, amxcp);
 			RenderingDefinitions.RectangleRD titleRect = new RenderingDefinitions.RectangleRD(center.X - m_title.m_rectTextMeasured.Width / 2f, center.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
-			DrawRectangle(titleRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), m_title.m_fill, useClip: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
+			DrawRectangle(titleRect, new PointFloat(0.5f, 0.5f), m_title.m_fill, useClip: false, RenderingDefinitions.RectangleRD.Empty, m_title.m_dAngle, m_title.m_border.m_style, (float)m_title.m_border.m_dWidth, m_title.m_border.m_color1, m_title.m_border.m_color2);
 			textItems.AddRange(m_title.m_shadow.CreateShadowTexts(titleText));
 			textItems.Add(titleText);
 			m_rdGDI.DrawTexts(textItems);

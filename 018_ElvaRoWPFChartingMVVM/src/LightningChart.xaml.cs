@@ -167,7 +167,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 for (int num8 = 0; num8 < num7; num8++)
                 {
                     ElvaRo.WPF.ChartingMVVM.Maps.Line line = array3[num8];
-                    if (line.m_ddDrawData == null)
+                    if (line.m_drawData == null)
                     {
                         continue;
                     }
@@ -178,10 +178,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                         m_rd.EnableAntiAlias(lineStyle.m_enumAntiAliasing == LineAntialias.Normal);
                     }
 
-                    int num9 = line.m_ddDrawData.Length;
+                    int num9 = line.m_drawData.Length;
                     for (int num10 = 0; num10 < num9; num10++)
                     {
-                        m_rd.DrawWithDrawData(line.m_ddDrawData[num10]);
+                        m_rd.DrawWithDrawData(line.m_drawData[num10]);
                     }
                 }
 

@@ -202,7 +202,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Memory is treated as bytes and divided by 1024 * 1024 with integer division, so
 				// 1,572,864 prints as 1 MB. A value of 0 or less leaves the line out; the 1024L
 				// operands keep the arithmetic in long.
-				if( 0 < Memory ) s += "\r\nGraphics Memory: " + ( Memory / ( 1024L * 1024L ) ).ToString( CultureInfo.InvariantCulture ) + " MB";
+				if( 0 < Memory ) s += "\r\nGraphics Memory: " + ( Memory / ( 1024L * 1024L ) ).ToString( System.Globalization.CultureInfo.InvariantCulture ) + " MB";
 				s += "\r\n\r\nAdapters: " + this.AllGPUs;
 				s += "\r\nChart:\r\n" + this.ActiveObjects;
 				return s;

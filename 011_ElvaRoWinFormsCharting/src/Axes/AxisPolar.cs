@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				}
 			}
 
-			var currVR = m_View.m_rectfMarginArea;
+			var currVR = m_View.MarginsRect;
 
 			if (((this.m_majorTickStyle != null && this.m_majorTickStyle.m_bVisible == true) ||
 				this.m_bAmplitudeLabelsVisible == true))

@@ -351,6 +351,24 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			base.Dispose(disposing);
 		}
+		// RadiusAsRelAmplitudeRange: declared in no part under this name (Sector.cs:780 calls it); joined from 016 AxisRoundBase.UpdateRadius (016 Sector
+		// makes the same call with the same five arguments at the same step). The view's radius is ViewRoundBase.m_fScreenToUnitCircle (= 016 m_fRadius:
+		// ViewRoundBase divides by it where 016 divides by m_fRadius).
+		internal void RadiusAsRelAmplitudeRange(out double first, out double second, double firstValue, double secondValue, bool limitToView)
+		{
+			if (limitToView)
+			{
+				var limit = m_ViewBase.m_fScreenToUnitCircle;
+				second = Math.Min(secondValue, limit);
+				first = Math.Min(firstValue, limit);
+			}
+			else
+			{
+				second = secondValue;
+				first = firstValue;
+			}
+		}
+
 		/// <summary>
 		/// Frees the rendering buffers of this axis.
 		/// </summary>
@@ -1451,7 +1469,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			if (render.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
 			{
-				RectangleRD viewRect = m_ViewBase.m_rectfMarginArea;
+				RectangleRD viewRect = m_ViewBase.MarginsRect;
 
 			    bool bTmp = true;
 				for (int i = 0; i < circumference; i++)

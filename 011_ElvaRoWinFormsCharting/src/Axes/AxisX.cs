@@ -89,6 +89,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The chart sets the area being drawn under the name navbn and reads the measure info as navbq.
         internal int navbn { get { return m_layerIndex; } set { m_layerIndex = value; } }
         internal TextMeasureInfo navbq { get { return m_measureInfo; } }
+        // LightningChart.14 (first commit) derives a missing label format from nauyq with CalculateAutolabelsFormat: the main layer's division spacing
+        // (vumtb.wpase, which GetDivLabelValues sets and hands to CalculateTicksFromMinStep — the same call it makes; = 016 PageSettings0.MinStep).
+        internal double nauyq { get { return m_measureInfo.vumtb.wpase; } }
         // The area being drawn (navbn of the measured areas; the main area when navbn is out of
         // range), which the series read as m_currentSegmentRect and m_currentSegment.
         internal Lcal m_currentSegmentRect

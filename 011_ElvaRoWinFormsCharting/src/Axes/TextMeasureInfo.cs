@@ -1,6 +1,8 @@
 // TextMeasureInfo: the X axis's measured layout, declared in no part. Written from its callers in
 // AxisX.cs (and 011 LanneRen.23, which reads it as nvkuc): the axis areas of the main layer and of a
 // split axis's second layer, the label format of each layer, and the pan state across scale breaks.
+// 008's chart (LightningChart.14, first commit) names the label-format type gtayv.
+global using gtayv = ElvaRo.WinForms.Charting.Axes.TextMeasureInfo.MeasGroupFormatInfo;
 using System.Collections.Generic;
 
 namespace ElvaRo.WinForms.Charting.Axes
@@ -15,6 +17,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         // 008's chart reads the two lists as yxkhn and yxkho.
         internal List<Lcal> yxkhn { get { return vumsz; } }
         internal List<Lcal> yxkho { get { return vumta; } }
+        // ... and the main layer's label format as yxkhp (the member after the two lists; = 016 m_drawingSettings.PageSettings0).
+        internal MeasGroupFormatInfo yxkhp { get { return vumtb; } }
 
         /// <summary>Label format of the main layer.</summary>
         internal MeasGroupFormatInfo vumtb = new MeasGroupFormatInfo();
@@ -61,6 +65,8 @@ namespace ElvaRo.WinForms.Charting.Axes
 
             /// <summary>Pixels per axis value.</summary>
             internal double wpasf;
+            // 008's chart reads the pixels per value as vuomg (LightningChart.14 hands it to ValueToCoordConversion; = 016 PageSettings0.XFactor).
+            internal double vuomg { get { return wpasf; } }
         }
     }
 }

@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
             renderingEngine.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
 
-            RectangleRD rectRD = m_view3D.m_rectfMarginArea;
+            RectangleRD rectRD = m_view3D.MarginsRect;
             renderingEngine.SetViewPort(rectRD);
             renderingEngine.SetClipRect(rectRD);
             m_view3D.CalcCameraProjectionScaling();

@@ -375,7 +375,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             engine.MakeTriangleDrawData(ref m_poindicator_TEST, new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat() { X = coordsbb[0].X, Y = coordsbb[0].Y }, new ElvaRo.RenderingDefinitions.PointFloat() { X = coordsbb[3].X, Y = coordsbb[3].Y }, new ElvaRo.RenderingDefinitions.PointFloat() { X = mImgLabelCoord_2.X, Y = mImgLabelCoord_2.Y } }, m_Configure.m_ImgLabelBorderColor, true);
             engine.MakeArcSectorDrawData(angleLocationTrans, 0, 2 * Math.PI, 0f, 0f, radius_default / 2.0f, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.natja, m_Configure.m_ImgLineStyle.m_dWidth, false, (ElvaRo.RenderingDefinitions.LinePattern)m_Configure.m_ImgLineStyle.m_enumPattern, m_Configure.m_ImgLineStyle.m_iPatternScale, ref pointList, ref boundingArea, ref m_pImgLine);
 
-            var boundingArea_2 = m_Chart.m_viewSmith.m_rectfMarginArea;
+            var boundingArea_2 = m_Chart.m_viewSmith.MarginsRect;
             TextPicture rFnt = null;
             double drawScale = 0.0f;
             ElvaRo.RenderingDefinitions.PointFloat drawOrigin = default;

@@ -128,6 +128,7 @@ namespace ElvaRo.WinForms.Charting.Views
         // set by the chart's legend measuring (008 LanneRen.13) and read by its drawing and layout (LanneRen.14, LightningChart.9,
         // LegendBoxLayoutCalculator, Droplets); declared in no part (016 draws with the unscaled sizes).
         [NonSerialized] internal int natmf;
+        internal double m_dVerticalTitlesGapUI = 0; // declared nowhere: the row gap LanneRen.13 scales into natmf; 0 as 016 behaves (016 LegendBoxLayoutCalculator:515 stacks rows with no gap)
         [NonSerialized] internal int natmp;
         [NonSerialized] internal int natms;
         [NonSerialized] internal int natmt;

@@ -30,13 +30,13 @@ public class ZoomBarOptions
 
     #region events code
 
-    internal event EventHandler<PropertyChangedInOptions> OptionsPropertyChanged;
+    internal event EventHandler<PropertyChangedInOptions> ZoombarProperyChanged;
     protected internal void OnPropertyChanged(PropertyChangedInOptions e)
     {
         // The handler is invoked with a null sender, so subscribers can only tell which option
         // changed from the event args.
-        if (OptionsPropertyChanged != null)
-            OptionsPropertyChanged(null, e);
+        if (ZoombarProperyChanged != null)
+            ZoombarProperyChanged(null, e);
     }
 
     public class PropertyChangedInOptions : EventArgs
@@ -53,7 +53,7 @@ public class ZoomBarOptions
     #endregion
 
     /// <summary>
-    /// Setting the properties through their setters raises OptionsPropertyChanged, but no handler
+    /// Setting the properties through their setters raises ZoombarProperyChanged, but no handler
     /// can be attached yet while the constructor runs.
     /// </summary>
     public ZoomBarOptions()

@@ -567,10 +567,10 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 // argument.
                 if(engine is ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI) {
 
-                    m_chart.DrawRectangle(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
+                    m_chart.DrawRectangle(rendPos, rotationOrigin.ToChartType(), m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2);
                 } else {
-                    m_chart.m_PaintRectangle(rendPos, rotationOrigin, m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
+                    m_chart.m_PaintRectangle(rendPos, rotationOrigin.ToChartType(), m_results.m_backGround, false, RectangleRD.Empty, aRotationAngle,
                         m_results.m_border.m_style, w, m_results.m_border.m_color1, m_results.m_border.m_color2, false);
                 }
 

@@ -792,6 +792,13 @@ namespace ElvaRo.Common.InternalExtensions
             return Math.Pow(a.m_X - b.m_X, 2.0) + Math.Pow(a.m_Y - b.m_Y, 2.0);
         }
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs: the squared length of one engine
+        // point (the polar sector pass tests a unit-circle point against 1 with it).
+        static internal double SqSum(this RDPoint a)
+        {
+            return (double)a.X * a.X + (double)a.Y * a.Y;
+        }
+
 
         #endregion SeriesPoint
 

@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 return;
             }
-            parent.Redraw(1 << 14, null);
+            parent.InvalidateChart(1 << 14, null);
 
         }
     }

@@ -1658,7 +1658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 				for(int index = 0; index < count; index++)
 				{
 					City city = new City(pointLayer, m_iMapItemId++);
-					city.Import(reader);
+					city.Load(reader);
 					cities[index] = city;
 				}
 				pointLayer.m_aMapItems = cities;
@@ -1731,10 +1731,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// an item spanning longitudes 170..185 is visible in a view of -180..180. Edges that
 			// only touch count as visible.
 			mapItem.m_bInView = !(mapItem.m_dLonMax < m_dViewMinLongitude || mapItem.m_dLatMax < m_dViewMinLatitude || m_dViewMaxLongitude < mapItem.m_dLonMin || m_dViewMaxLatitude < mapItem.m_dLatMin);
-			// rjvcn is sticky. It is set when an item becomes visible and is never cleared here,
+			// m_bPartlyOutside is sticky. It is set when an item becomes visible and is never cleared here,
 			// and m_bNeedsUpdate picks it up.
-			mapItem.rjvcn |= (mapItem.m_bInView && !wasVisible);
-			m_bNeedsUpdate |= mapItem.rjvcn;
+			mapItem.m_bPartlyOutside |= (mapItem.m_bInView && !wasVisible);
+			m_bNeedsUpdate |= mapItem.m_bPartlyOutside;
 			return mapItem.m_bInView;
 		}
 
@@ -1822,8 +1822,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 					foreach(List<ElvaRo.RenderingDefinitions.PointFloat> item in m_aPointLists)
 						item.Clear();
 				
-				if(m_aCities != null) global::xtoyp.rjlbt(m_aCities);
-				global::xtoyp.rjlbt(m_aLayers);
+				if(m_aCities != null) sealed_namespace.Library.Free(m_aCities);
+				sealed_namespace.Library.Free(m_aLayers);
                 m_aLayers = new MapLayer[0];
 
 				if(m_cityOptions != null) m_cityOptions.Dispose();
@@ -1894,8 +1894,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			bool closeStreams=m_bCloseStreams;
             if (0 <= m_iWindowProcIndex)
                 m_chart.DisposeTexture(ref m_iWindowProcIndex);
-            global::xtoyp.rjolc<MapLayer>(m_aLayers);
-			global::xtoyp.rjolc<TileLayer>(m_listTileLayers);
+            sealed_namespace.Library.FreeEx<MapLayer>(m_aLayers);
+			sealed_namespace.Library.FreeEx<TileLayer>(m_listTileLayers?.ToArray());
 			if (m_landOptions != null) m_landOptions.rbivg();
 			if(m_lakeOptions != null) m_lakeOptions.rbivg();
 			if(m_otherOptions != null) m_otherOptions.rbivg();
@@ -1993,8 +1993,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			{
 				((Line)mapItem).m_polylines = null; ((Line)mapItem).m_polylineLabelPoints = null; ((Line)mapItem).m_polylineLengths = null;
 				Line line = mapItem as Line;
-				line.m_ddDrawData.DisposeAll();
-				line.m_ddDrawData = null;
+				line.m_drawData.DisposeAll();
+				line.m_drawData = null;
 			}
 			else if(mapItem is City) 
 				((City)mapItem).m_dictValues.Clear();

@@ -31,6 +31,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             get { return (m_strName); }
             set { m_strName = value; }
         }
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapItem.cs: the Name dependency property that City.Load, Line and
+        // Region push the name read from map data into (SetCurrentValue(MapItem.NameProperty, ...)); it keeps m_strName in step.
+        public static readonly System.Windows.DependencyProperty NameProperty =
+            RegisterDependencyProperty<String, MapItem>("Name", null, NameChanged);
+        internal static void NameChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            ((MapItem)d).m_strName = (String)e.NewValue;
+        }
 
         #endregion
         #region Internal properties
@@ -42,6 +50,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         [ NonSerialized ]
         internal Boolean m_bInView = false;
+        // Declared nowhere; Map's view test sets it when the item comes into view (first commit: rjvcn), the map passes
+        // (LightningChart.13 TestLines, LanneRen.17 CreateRegionShapes) when part of it lay outside the view; either way its draw
+        // data is rebuilt next time (016 MapItem m_bBecameVisible, the same field).
+        [ NonSerialized ]
+        internal Boolean m_bPartlyOutside = false;
 
         #endregion
         #region Fields

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 SetCityTitle( value );
-                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
+                ChildPropertyChanged( this, this, 0u, "" );
             }
         }
 
@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 SetPointStyle( value );
-                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
+                ChildPropertyChanged( this, this, 0u, "" );
             }
         }
 
@@ -61,7 +61,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             set
             {
                 m_uiMinPopulation = value;
-                OnPropertyChanged( this, this, FontUsage.NodeFlags.MA, "" );
+                ChildPropertyChanged( this, this, 0u, "" );
             }
         }
 

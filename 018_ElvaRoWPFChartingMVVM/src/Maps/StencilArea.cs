@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             area.m_bIgnoreHoles = newValue;
 
             //Make visual changes
-            area.OnChanged(16384u, null);
+            area.InvalidateChart(16384u, null);
         }
 
         /// <summary>
@@ -84,13 +84,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 area.m_listMapLayers = newValue;
 
                 if (oldValue != null)
-                    oldValue.m_ownerReference.Target = null;
+                    oldValue.m_wrParent.Target = null;
                 if (newValue != null)
-                    newValue.m_ownerReference.Target = area;
+                    newValue.m_wrParent.Target = area;
             }
 
             //Make visual changes
-            area.OnChanged(16384u, null);
+            area.InvalidateChart(16384u, null);
         }
 
         /// <summary>

@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         // then is changed to world units with worldPerPixel.
                         double num7 = m_aValues[valueIndex].m_barGroupData.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
-                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
+                        groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
                         x = m_axisX.m_dMinimum + groupOffset + num7 * worldPerPixel;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         // Bars sharing an X value are centred on that X: shift left by half the
                         // total group width, then right to this bar's own slot.
-                        double num2 = ((0.0 - (m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].amziv + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
+                        double num2 = ((0.0 - (m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
                         x += num2;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;

@@ -442,7 +442,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // are swapped before lookup.
                 int             i = m_iCursoredCol;
                 int             k = m_iCursoredRow;
-                if (ancnm == IntensityGridValuesDataOrder.RowsColumns)
+                if (m_fastDataOrder == IntensityGridValuesDataOrder.RowsColumns)
                 {
                     i = m_iCursoredRow;
                     k = m_iCursoredCol;

@@ -923,7 +923,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 bool bContinueSetCursor = false;
 
                 // The modifier keys are read now. The zoom and pan cursors depend on them.
-                ModKeys _modKeysWhenDragStarted = m_chart.GetModifierKeys();
+                ModKeys _modKeysWhenDragStarted = m_chart.getKeyboardModifiers();
 
                 if (viewXY.ZoomPanState == View2D.ZoomPanState2D.Zooming ||
                     (_isZoomButton && mousedObjectItem == null))

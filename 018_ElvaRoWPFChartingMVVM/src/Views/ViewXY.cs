@@ -17,7 +17,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.cs: fields this class reads and never declared.
             internal MapItem[][] m_aaDrawMapAreas;
-            internal ElvaRo.WPF.ChartingMVVM.Maps.Line[][] m_mapLines; // 016 ViewXY m_aaLines (the map lines per layer, indexed as m_aaDrawMapAreas); read by the GDI map pass, written by no part
             internal bool m_bAllowRenderingAfterZoomEvent = true;
             internal bool m_bCancelPanning;
             internal bool m_bCancelZooming;
@@ -47,7 +46,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             bool m_bXAxisZoomInitialized, m_bYAxisZoomInitialized;
             internal AxisX m_zoomedXAxis;
             internal AxisY m_zoomedYAxis;
-            ViewXY.ZoomingInfo m_zoomingInfo;
         // anaoe: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.6.cs (first commit) GetItemUnderMouse, the last
         // private member of 016 ViewXY.6, right before ViewXYPrivate.Pan's PanTouch (= anaof) in 018's declaration order; 018's
         // DeviceButtonClicked/DeviceButtonDown call it where 016 calls GetItemUnderMouse (016 ViewXY.2 :956, ViewXY.3 :438).
@@ -68,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             if (mouseX < m_iMarginLeft || m_chart.m_iClientSizeW - m_iMarginRight < mouseX || mouseY < m_iMarginTop || m_chart.m_iClientSizeH - m_iMarginBottom < mouseY)
                 return false;
             // With no map (Off) nothing is hit-tested here. Lines and areas share the layer
-            // index i, so m_mapLines is indexed alongside m_aaDrawMapAreas.
+            // index i, so m_aMapLines is indexed alongside m_aaDrawMapAreas.
             if (m_map.m_mapType != Map.MapType.Off && this.m_aaDrawMapAreas != null)
             {
                 float floatX = mouseX;
@@ -77,25 +75,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     // Lines are tested before areas within each layer, so a line drawn over a
                     // region takes the hover.
-                    if (this.m_aaDrawMapAreas[i] != null || this.m_mapLines[i] != null)
+                    if (this.m_aaDrawMapAreas[i] != null || this.m_aMapLines[i] != null)
                     {
-                        if (this.m_mapLines[i] != null)
+                        if (this.m_aMapLines[i] != null)
                         {
-                            for (int m = this.m_mapLines[i].Length, j = 0; j < m; j++)
+                            for (int m = this.m_aMapLines[i].Length, j = 0; j < m; j++)
                             {
-                                if (this.m_mapLines[i][j] != null)
+                                if (this.m_aMapLines[i][j] != null)
                                 {
-                                    Line line = this.m_mapLines[i][j];
-                                    if (line.m_ddDrawData != null)
+                                    Line line = this.m_aMapLines[i][j];
+                                    if (line.m_drawData != null)
                                     {
-                                        for (int n = line.m_ddDrawData.Length, k = 0; k < n; k++)
+                                        for (int n = line.m_drawData.Length, k = 0; k < n; k++)
                                         {
                                             // The hit only counts if the layer at that index
                                             // exists, because its type decides the highlight
                                             // style.
-                                            if (this.m_chart.m_rd.IsMouseOverDrawData(line.m_ddDrawData[k], floatX, floatY) && this.m_map.m_aLayers[i] != null)
+                                            if (this.m_chart.m_rd.IsMouseOverDrawData(line.m_drawData[k], floatX, floatY) && this.m_map.m_aLayers[i] != null)
                                             {
-                                                this.m_map.m_mouseOverMapItem = this.m_mapLines[i][j];
+                                                this.m_map.m_mouseOverMapItem = this.m_aMapLines[i][j];
                                                 this.m_map.m_iMouseOverMapItemLayer = i;
                                                 this.m_map.m_mouseOverLayer = this.m_map.m_aLayers[i];
                                                 bool bShowArea = false;
@@ -621,7 +619,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // The after-zoom work runs only when no before-zoom handler set Cancel.
                     if (!m_bCancelZooming)
                     {
-                        this.CollectValuePOIsOnZoomChange(xAxisList, yAxisList);
+                        this.anaon(xAxisList, yAxisList);
                         this.RaiseAfterZoomingEvents();
                     }
                     lock (m_chart.m_renderingStateLock)
@@ -884,7 +882,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // The segment layout and the selection conversion ratio depend on the margins, so
                 // both are recomputed after the base class has handled the change.
                 m_drawRoundGsdi = GetGraphSegmentInfo();
-                m_drawRoundGraphRect = RecalculateAxisSelectionConversionRatio();
+                m_drawRoundGraphRect = anabg();
             }
 
             /// <summary>
@@ -905,8 +903,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_fDPIXCoeff);
                     zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_fDPIYCoeff);
                 }
-                ZoomByFactorOnAxes(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
-                m_zoomPanChangeReason = View2D.ReasonForZoomPanChange.WheelZoom;
+                anapb(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);
+                ZoomPanState = ZoomPanState2D.Zoomed;
                 UnlockChartIfLockedByThisView();
             }
         }

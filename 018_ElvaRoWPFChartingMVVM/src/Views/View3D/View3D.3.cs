@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // Hidden axes add no points, so they do not widen the fitted view.
                 if (axis.Visible)
                 {
-                    foreach (Vector3 point in axis.BoundingBox.GetCorners())
+                    foreach (Vector3 point in axis.m_axisBounds.GetCorners())
                     {
                         arrPoints.Add(point);
                     }
@@ -315,9 +315,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // starts at the origin and spans the current width, height and depth; a view
                     // of 100 by 50 by 80 adds corners up to (100, 50, 80).
                     SizeFloat3D size = new SizeFloat3D((float)m_dimensions.m_dWidth, (float)m_dimensions.m_dHeight, (float)m_dimensions.m_dDepth);
-                    CuboidFloat cuboidFloat = new CuboidFloat(new PointFloat3D(), size);
-                    for (int i = 0; i < cuboidFloat.ArrPoints.Length; i++)
-                        arrPoints.Add(new Vector3(cuboidFloat.ArrPoints[i].X, cuboidFloat.ArrPoints[i].Y, cuboidFloat.ArrPoints[i].Z));
+                    RectFloat3D cuboidFloat = new RectFloat3D(new PointFloat3D(), size);
+                    for (int i = 0; i < cuboidFloat.Corners.Length; i++)
+                        arrPoints.Add(new Vector3(cuboidFloat.Corners[i].X, cuboidFloat.Corners[i].Y, cuboidFloat.Corners[i].Z));
                 }
                 
                 // SeriesBase3D points.
@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // changes alone do nothing more in that case.
             if (m_chart != null)
             {
-                ApplyZoomPanOptions();
+                CalcCameraProjectionScaling();
             }
         }
 

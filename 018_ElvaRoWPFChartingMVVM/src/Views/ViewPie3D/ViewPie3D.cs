@@ -318,12 +318,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 foreach (PieSlice pieItem in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                 {
-                    pieItem.m_bDrawFill = true;
+                    pieItem.m_mustUpdateMesh = true;
                     global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref pieItem.m_ddLegendIcon);
                     pieItem.m_ddLegendIcon = null;
-                    if (pieItem.m_fill != null)
+                    if (pieItem.m_vp != null)
                     {
-                        pieItem.m_fill.FreeDrawData();
+                        pieItem.m_vp.ReleaseGeometry();
                     }
                 }
             }

@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bKeepCurrentState)
                                 {
                                     annot.m_bKeepCurrentState = false;
-                                    annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
+                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (current != null && current.m_bVisible)
                 {
                     current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, mouseCursorOverGraph, false);
-                    if (current.anfle != AxisXYBase.iidxf.amwme)
+                    if (current.m_eOverlapState != AxisXYBase.OverlapState.NotOver)
                     {
                         anyScrollbarInvolved = true;
                         m_mousedObject.Item = current;
@@ -737,7 +737,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // True only while nothing has taken the interaction. It is passed by reference to
             // anang.
             bool pointerInInteractiveZone = m_mousedObject.Item == null;
-            anyScrollbarInvolved |= anang(eventArguments, eventType, mouseCursorOverGraph, ref pointerInInteractiveZone, seriesList);
+            anyScrollbarInvolved |= DeviceButtonUpOverSeries(eventArguments, eventType, mouseCursorOverGraph, ref pointerInInteractiveZone, (List<SeriesBaseXY>)seriesList);
 
             if (anyScrollbarInvolved)
                 return true;
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 if (annot != annotation && annot.m_bKeepCurrentState)
                                 {
                                     annot.m_bKeepCurrentState = false;
-                                    annot.FreeAllDrawData(FreeDrawDataReason.MouseEvent);
+                                    annot.FreeDrawData(FreeDrawDataReason.MouseEvent);
                                     broughtToTop = true;
                                 }
                             }
@@ -817,7 +817,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // Map items react only to the primary button, and only when andth is set.
             if (m_map != null && m_map.m_mouseOverMapItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
-                m_map.anduq(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
 
             return false;
         }

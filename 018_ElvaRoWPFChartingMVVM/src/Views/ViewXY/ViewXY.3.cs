@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                                     if (seriesXY is SeriesXY.BarSeries)
                                                     {
-                                                        PreCalculateBarSeries();
+                                                        anapl();
                                                     }
                                                     seriesXY.FreeDrawData(false);
                                                     // A checkbox, premarker or label hit ends handling
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     m_seriesDragged = null;
                 }
 
-                var listSeriesOver = GetSeriesOverListSortedByYRange();
+                var listSeriesOver = anaps();
 
                 // Y axes come first, so index i below is a Y axis index only while i is below the
                 // Y axis count.
@@ -535,12 +535,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     m_seriesDragged.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData();
                                     m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
-                                    ((IChartNodeInt)m_chart).ChildPropertyChanged(this, m_seriesDragged, 1, "");
+                                    ((IChartNodeInt)m_chart).OnChartObjectPropertyChanged(this, m_seriesDragged, 1, "");
                                 }
 
                                 if (m_chart.m_chartManager != null)
                                 {
-                                    m_chart.m_chartManager.NodeEventForView(m_chart, this, m_seriesDragged);
+                                    m_chart.m_chartManager.ChartManager_OnSeriesDragFinished(m_chart, this, m_seriesDragged);
                                 }
 
                                 m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // and is handled as the focus holder below.
                     if (m_chart.m_chartManager != null)
                     {
-                        m_chart.m_chartManager.NodeEventForViewProduct(m_chart, this, m_seriesDragged as SeriesBaseXY, new PointFloatXY(iX, iY));
+                        m_chart.m_chartManager.ChartManager_OnSeriesDragFinished(m_chart, this, m_seriesDragged as SeriesBaseXY, new PointFloatXY(iX, iY));
                         m_seriesDragged = null;
                     }
 
@@ -666,8 +666,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 // These resets run whether or not a zoom happened, so the next press starts with
                 // no rectangle and in state amwmd.
-                m_rctRectangle = RectangleRD.Empty;
-                m_rctRectanglePrevious = RectangleRD.Empty;
+                anabb = RectangleRD.Empty;
+                anabc = RectangleRD.Empty;
 
                 ZoomPanState = ZoomPanState2D.Idle;
                 analn.anasa();
@@ -676,7 +676,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 if (m_map != null)
                 {
-                    m_map.SetDragPanStop();
+                    m_map.ResetPanning();
                 }
 
                 ZoomPanState = ZoomPanState2D.Idle;

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxoj(eventArguments, false), global::tasnn.amutx);
+            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxoj(eventArguments, false), ElvaRo.Common.InternalEnums.RoundingType.Direct);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
             m_chart.m_d2UserInteractiveDeviceEventCoord = new Double2(position.X, position.Y);
@@ -148,12 +148,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // Rest handled by base class:
             base.WheelScrolled(eventArguments, chart);
             // Zoom shift/ctrl.
-            ElvaRo.Common.InternalEnums.ModKeys modifierKeys = m_chart.GetModifierKeys();
+            ElvaRo.Common.InternalEnums.ModKeys modifierKeys = m_chart.getKeyboardModifiers();
             UpdateZoomCursor(modifierKeys);
             bool aspectRatioLocked = m_zoomPanOptions.m_aspectRatio.m_aspectRatio != ViewAspectRatio.Off;
             // Modifier keys pressed with mouse wheel.
-            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
-            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
+            bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+            bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
             // Any wheel zooming enabled.
             if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.amwzt == null && eventArguments.Delta != 0)
             {
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     zoomVertical = false;
                 }
-                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.m_d2UserInteractiveDeviceEventCoord, global::tasnn.amutx);
+                PointInt zoomCenter = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.m_d2UserInteractiveDeviceEventCoord, ElvaRo.Common.InternalEnums.RoundingType.Direct);
                 // A locked aspect ratio overrides the modifier keys and the zoom setting, so both
                 // directions always zoom together.
                 if (aspectRatioLocked)

@@ -146,13 +146,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 return;
             // The drag coordinates are stored here; the rectangle values read later come from this
             // stored state, not from the parameters.
-            this.ananm(startX, startY, stopX, stopY);
+            this.getAxisMinMaxValues(startX, startY, stopX, stopY);
             IList<AxisX> xAxisList;
             IList<AxisY> yAxisList;
             //------------------------------------------
             // Right to Left Zoom action
             //------------------------------------------
-            if (analn.anarx == luxvq.anarr && m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Nothing)
+            if (analn.anarx == luxvq.anarr && m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.Off)
             {
                 //----- Pop from zoom stack -----
                 if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.PopFromZoomStack)
@@ -183,8 +183,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // Shift and Ctrl count only when enabled in the options; with neither held
                     // both directions zoom out, Shift limits it to the horizontal axes, Ctrl to
                     // the vertical ones.
-                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
-                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
+                    bool shiftDown = m_zoomPanOptions.m_bShiftEnabled && (this.m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
+                    bool ctrlDown = m_zoomPanOptions.m_bCtrlEnabled && (this.m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
                     if (!shiftDown && !ctrlDown)
                     {
                         left = true;
@@ -285,7 +285,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 YAxesLayout y_axes_layout = m_axisLayout.m_YAxesLayout;
                         // Free aspect ratio zooms each axis on its own; otherwise only the
                         // configured X/Y pair is zoomed.
-                        if (this.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == AxisRatio.Free)
+                        if (this.m_zoomPanOptions.m_aspectRatio.m_aspectRatio == ViewAspectRatio.Off)
                         {
                             bool axisXZoomed = false, axisYZoomed = false;
                             if (zoomMode == RectangleZoomMode.Horizontal
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             }
                                         }
                                         //crossed over each other...
-                                        ChartTools.amyph<Double>(currentMin, currentMax, out x_axis.m_dBeforeZoomMin, out x_axis.m_dBeforeZoomMax);
+                                        ChartTools.SortPair<Double>(currentMin, currentMax, out x_axis.m_dBeforeZoomMin, out x_axis.m_dBeforeZoomMax);
                                     }
                             }
                                     // Y-axes.
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                                     //-------------------
                                                  
                                                 }
-                                                ChartTools.amyph<Double>(currentMin, currentMax, out y_axis.m_dBeforeZoomMin, out y_axis.m_dBeforeZoomMax);
+                                                ChartTools.SortPair<Double>(currentMin, currentMax, out y_axis.m_dBeforeZoomMin, out y_axis.m_dBeforeZoomMax);
                                             }
                                         }
                                     }

@@ -184,9 +184,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     bool bAllAxesZoomed = false;
                     // All Y axes are zoomed together only when the m_bAltEnabled option is off or
-                    // the Alt bit of GetModifierKeys() is clear. Otherwise, only the segment under
+                    // the Alt bit of getKeyboardModifiers() is clear. Otherwise, only the segment under
                     // the cursor is zoomed.
-                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Alt) != 0) == false)
+                    if ((m_zoomPanOptions.m_bAltEnabled && (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Alt) != 0) == false)
                     {
                         if (m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                         {
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             double dbXScale = 0.0;
             double dbYScale = 0.0;
-            tasqp viewXYDataPart = axisX.m_activePageSettings;
+            AxisPageSettings viewXYDataPart = axisX.m_activePageSettings;
 
             double value = maxX - minX;
             float startPointX = 0;
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // A scale from anfif takes precedence over the one computed from minX and maxX.
             if (viewXYDataPart != null)
             {
-                dbXScale = viewXYDataPart.amznz;
+                dbXScale = viewXYDataPart.XFactor;
             }
             else if (value != 0)
             {

@@ -625,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Capacity is set to the series estimate plus 4 to avoid growing the list during
             // collection.
-            List<SeriesBaseXY> seriesGot = new ( m_iSeriesCapacityEstimate + 4 );
+            List<SeriesBaseXY> seriesGot = new ( m_iPreviousSeriesCount + 4 );
             IList<SeriesBaseXY> seriesList = this.GetAll2DSeries();
             foreach (SeriesBaseXY series in seriesList)
             {
@@ -677,7 +677,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             if (disposing)
             {
-                m_zoomPanGDIDrawData = null;
+                m_drawRoundGsdi = null;
                 if (this.m_listBands != null)
                 {
                     m_listBands.DisposeAllAndClear();
@@ -825,9 +825,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     m_listPolygonSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
-                if (m_lineMarkTickSegmentAreaDelimiters != null)
+                if (m_listSeriesTitles != null)
                 {
-                    m_lineMarkTickSegmentAreaDelimiters.DisposeAllAndClear<BatchTextDrawItem>();
+                    m_listSeriesTitles.DisposeAllAndClear<BatchTextDrawItem>();
                 }
                 if (m_ddMultiSeriesSampleDataBlockSeries != null)
                 {
@@ -860,14 +860,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_autoLabelLocator = null;
             this.m_axisLayout = null;
             this.m_barViewOptions = null;
-            this.m_flagSegment = null;
-            this.m_cachedSegmentData = null;
-            this.m_cachedLayoutData = null;
+            this.m_seriesDragged = null;
+            this.m_zoomedXAxis = null;
+            this.m_zoomedYAxis = null;
             this.m_listLegendBoxes = null;
             this.m_map = null;
             this.m_zoomPanOptions = null;
-            this.m_graphicsStructPool = null;
-            this.m_lineMarkTickSegmentAreaDelimiters = null;
+            this.analn = null;
+            this.m_listSeriesTitles = null;
             this.m_ddMultiSeriesSampleDataBlockSeries = null;
             this.m_ddMultiSeriesLiteLineSeries = null;
             this.m_ddMultiSeriesFreeformLiteLineSeries = null;
@@ -892,9 +892,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_listMousedXAxisTitles = new List<BatchTextDrawItem>(50);
             this.m_listPolygonSeriesTitles = new List<BatchTextDrawItem>(50);
             this.m_listBandTitles = new List<BatchTextDrawItem>(50);
-            this.m_bDeserialized = true;
-            this.m_graphicsStructPool = new ViewXY.GraphicsStructPool();
-            this.m_rangeChangeHistory = new Stack<List<RangeChangeInfo>>(10);
+            this.m_bAllowRenderingAfterZoomEvent = true;
+            this.analn = new luxvr();
+            this.m_stackOfZoomAxisRanges = new Stack<List<RangeChangeInfo>>(10);
         }
         #endregion
     }

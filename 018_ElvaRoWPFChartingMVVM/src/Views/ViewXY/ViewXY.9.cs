@@ -723,6 +723,494 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
+		// anaoh: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXYPrivate.Pan.cs (first commit) DoPan, the
+		// member between PanTouch (= anaof) and ZoomNoRefresh (= anaok) in 018's declaration order (F27's finding); ViewXY.5's
+		// Pan/PanByTouch call it with the same five arguments. 016 names mapped: PixelRangeToValueRange = anapi, the Y axis'
+		// 3-argument ValueToCoord/CoordToValue = ValueToCoordInternal/CoordToValueInternal, the chart's touch-down anchor
+		// m_fTouchDownX = amxdc (LanneRen.34 UpdateGestureCenter), AxisScaleType = ScaleType.
+		internal void anaoh(int deltaX, int deltaY, List<AxisX> listXAxes, List<AxisY> listYAxes, bool useTouch = false)
+		{
+			if (m_chart == null)
+				return;
+
+			lock (m_chart.m_renderingStateLock)
+				m_chart.m_iBeginEndUpdateCount++;
+			bool bPanHor = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
+			bool bPanVer = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Vertical;
+
+			if (bPanHor && deltaX != 0)
+			{
+				foreach (AxisX xAxis in listXAxes)
+				{
+					if (xAxis.m_bPanningEnabled)
+					{
+						xAxis.m_bDontUpdateOnPan = false;
+						double dStart = xAxis.m_dMinimum;
+						double dStop = xAxis.m_dMaximum;
+						double dRange = dStop - dStart;
+
+						if (xAxis.m_scaleType == ScaleType.Linear)
+						{
+							if (useTouch)
+							{
+								int iTouchDownX = (int)m_chart.amxdc;
+								xAxis.PanLinear(this, deltaX, ref iTouchDownX, (int)m_chart.m_fTouchMoveX, (int)m_chart.m_fTouchMoveX, ref dStart, ref dStop, dRange);
+								m_chart.amxdc = iTouchDownX;
+							}
+							else
+							{
+								ElvaRo.RenderingDefinitions.Double2 touchDownCoords = m_chart.m_d2UserInteractiveDeviceDownEventCoord;
+								int iTouchDownX = (int)touchDownCoords.X;
+								ElvaRo.RenderingDefinitions.Double2 touchMoveCoords = m_chart.m_d2UserInteractiveDeviceEventCoord;
+								int iTouchMoveX = (int)touchMoveCoords.X;
+								int iTouchMoveY = (int)touchMoveCoords.Y;
+								xAxis.PanLinear(this, deltaX, ref iTouchDownX, iTouchMoveX, iTouchMoveY, ref dStart, ref dStop, dRange);
+								m_chart.m_d2UserInteractiveDeviceDownEventCoord = new ElvaRo.RenderingDefinitions.Double2(iTouchDownX, touchDownCoords.Y);
+							}
+						}
+						else
+						{
+							float fMinimumCoord = xAxis.ValueToCoord(xAxis.m_dPanStartMin, true);
+							float fMaximumCoord = xAxis.ValueToCoord(xAxis.m_dPanStartMax, true);
+							dStart = 0;
+							dStop = 0;
+
+							xAxis.CoordToValue((int)fMinimumCoord + deltaX, out dStart, false, true);
+							xAxis.CoordToValue((int)fMaximumCoord + deltaX, out dStop, false, true);
+
+							if (double.IsInfinity(dStop) || double.IsInfinity(dStart))
+							{
+								xAxis.CoordToValue((int)fMinimumCoord + xAxis.m_iLastValidDiff, out dStart, false, true);
+								xAxis.CoordToValue((int)fMaximumCoord + xAxis.m_iLastValidDiff, out dStop, false, true);
+
+								if (double.IsInfinity(dStart) || double.IsInfinity(dStop))
+								{
+									dStart = xAxis.m_dBeforePanMin;
+									dStop = xAxis.m_dBeforePanMax;
+								}
+							}
+							else
+								xAxis.m_iLastValidDiff = deltaX;
+
+							if (dStart < xAxis.m_dZeroLogClamp)
+							{
+								dStart = xAxis.m_dZeroLogClamp;
+								float fStartPosCoord = xAxis.ValueToCoord(dStart, true);
+
+								int iDiffXTotal = m_chart.m_iClientSizeW - this.m_iMarginRight - this.m_iMarginLeft;
+
+								xAxis.CoordToValue((int)(fStartPosCoord + iDiffXTotal), out dStop, false, true);
+
+								if (xAxis.m_dMinimum <= xAxis.m_dZeroLogClamp)
+									xAxis.m_bDontUpdateOnPan = true;
+							}
+						}
+
+						xAxis.m_dBeforePanMin = dStart;
+						xAxis.m_dBeforePanMax = dStop;
+					}
+				}
+			}
+			else if (deltaX == 0)
+			{
+				foreach (AxisX ax in listXAxes)
+				{
+					ax.m_dBeforePanMin = ax.m_dMinimum;
+					ax.m_dBeforePanMax = ax.m_dMaximum;
+				}
+			}
+
+			if (bPanVer && deltaY != 0)
+			{
+				foreach (AxisY yAxis in listYAxes ?? new List<AxisY>())
+				{
+					if (yAxis.m_bPanningEnabled)
+					{
+						yAxis.m_fValueLabelMaxSize = 0;
+						yAxis.m_bDontUpdateOnPan = false;
+
+						if (yAxis.m_scaleType == ScaleType.Linear)
+						{
+							double dDiff = anapi(yAxis, 0, deltaY, -1, -1);
+							double dStart = yAxis.m_dPanStartMin;
+							double dRange = yAxis.m_dMaximum - yAxis.m_dMinimum;
+
+							yAxis.m_dBeforePanMin = dStart + dDiff;
+							yAxis.m_dBeforePanMax = dStart + dDiff + dRange;
+						}
+						else
+						{
+							float fMinimumCoord, fMaximumCoord;
+							yAxis.GetGraphSegmentTopAndHeight(out fMinimumCoord, out fMaximumCoord);
+							float fStartCoord = yAxis.ValueToCoordInternal(yAxis.m_dPanStartMin, fMinimumCoord, fMaximumCoord);
+							float fEndCoord = yAxis.ValueToCoordInternal(yAxis.m_dPanStartMax, fMinimumCoord, fMaximumCoord);
+
+							double dStart = yAxis.CoordToValueInternal(fStartCoord - deltaY, fMinimumCoord, fMaximumCoord);
+							double dStop = yAxis.CoordToValueInternal(fEndCoord - deltaY, fMinimumCoord, fMaximumCoord);
+
+							if (double.IsInfinity(dStop) || double.IsInfinity(dStart))
+							{
+								dStart = yAxis.CoordToValueInternal((int)fStartCoord - yAxis.m_iLastValidDiff, fMinimumCoord, fMaximumCoord);
+								dStop = yAxis.CoordToValueInternal((int)fEndCoord - yAxis.m_iLastValidDiff, fMinimumCoord, fMaximumCoord);
+							}
+							else
+								yAxis.m_iLastValidDiff = deltaY;
+
+							if (dStart < yAxis.m_dZeroLogClamp)
+							{
+								dStart = yAxis.m_dZeroLogClamp;
+								float fStartPosCoord = yAxis.ValueToCoordNonDPI(dStart);
+
+								int iDiffYTotal = m_chart.m_iClientSizeH - this.m_iMarginBottom - this.m_iMarginTop;
+
+								if (yAxis.m_bReversed)
+									dStop = yAxis.CoordToValueInternal(fStartPosCoord + iDiffYTotal, fMinimumCoord, fMaximumCoord);
+								else
+									dStop = yAxis.CoordToValueInternal(fStartPosCoord - iDiffYTotal, fMinimumCoord, fMaximumCoord);
+
+								if (yAxis.m_dMinimum <= yAxis.m_dZeroLogClamp)
+									yAxis.m_bDontUpdateOnPan = true;
+							}
+
+							if (!yAxis.m_bDontUpdateOnPan)
+							{
+								yAxis.m_dBeforePanMin = dStart;
+								yAxis.m_dBeforePanMax = dStop;
+							}
+						}
+					}
+				}
+			}
+			else if (deltaY == 0)
+			{
+				foreach (AxisY ay in listYAxes ?? new List<AxisY>())
+				{
+					ay.m_dBeforePanMin = ay.m_dMinimum;
+					ay.m_dBeforePanMax = ay.m_dMaximum;
+				}
+			}
+			FreeAllSeriesDrawData(false);
+
+			if (m_autoLabelLocator != null)
+			{
+				bool bUseSeriesTitles = m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm;
+				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = false;
+				m_autoLabelLocator.FullRecalculatePositions();
+				m_autoLabelLocator.m_bUseSeriesTitleLocationsFromForm = bUseSeriesTitles;
+			}
+
+			lock (m_chart.m_renderingStateLock)
+				m_chart.m_iBeginEndUpdateCount--;
+		}
+
+		// GetMinMaxValuesForAllAxes (getAxisMinMaxValues' aspect-ratio step; declared nowhere): joined from
+		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.8.cs (first commit) CalculateZoomRectValuesForAspectRatio, which
+		// 016 CalculateZoomingInformation calls at the same step with the same eleven arguments. 016 names mapped: the zooming
+		// info's ZoomStart/ZoomCurrent = analn.anaru/anarv (set from the press and current points in getAxisMinMaxValues), the X
+		// axis' ValueToCoordNonDPI(v, false, null) = 017 AxisX mtyav(v, false), CoordToValueNonDPI = CoordToValue(.., useDIP false);
+		// 016's discarded GetMarginsRectNonDPI() call (a getter) is left out.
+		private void GetMinMaxValuesForAllAxes(int minX, int minY, int maxX, int maxY, out double dYMin, out double dYMax, out double dXMin, out double dXMax, bool zoomOut, out AxisX xAxis, out AxisY yAxis)
+		{
+			xAxis = m_listXAxes != null ? m_listXAxes[m_zoomPanOptions.m_aspectRatio.m_iXAxisIndex] : null;
+			yAxis = m_listYAxes != null ? m_listYAxes[m_zoomPanOptions.m_aspectRatio.m_iYAxisIndex] : null;
+
+			// Without an axis pair, all outputs are zero.
+			if (xAxis == null || yAxis == null)
+			{
+				dYMin = 0;
+				dYMax = 0;
+				dXMin = 0;
+				dXMax = 0;
+				return;
+			}
+            // Keeps the rectangle at least 2 px wide and high, so the aspect ratio below never
+            // divides by zero height.
+            if (maxX - 1 <= minX)
+				maxX = minX + 2;
+            if (maxY - 1 <= minY)
+				maxY = minY + 2;
+
+			RectangleZoomMode rectZoomMode = m_zoomPanOptions.m_rectangleZoomMode;
+			bool bLimitInsideScreen = m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph;
+
+			// Plot size inside the margins, less 2 px for the border, e.g. 1000 - 60 - 40 - 2 =
+			// 898.
+			double iClientWidth = m_chart.m_iClientSizeW - m_iMarginLeft - m_iMarginRight - 2;
+			double iClientHeight = m_chart.m_iClientSizeH - m_iMarginTop - m_iMarginBottom - 2;
+			double clientAspectRatio = iClientWidth / iClientHeight;
+
+			double width = maxX - minX;
+			double height = maxY - minY;
+
+            // Zooming around the origin reflects the drag about the origin coordinate. With the
+            // origin at 300 and the cursor at 380, maxX is 380, the width is 2 * 80 and minX is
+            // 220.
+            if (m_zoomPanOptions.IsZoomingAroundOrigin())
+            {
+                if (rectZoomMode != RectangleZoomMode.AboutYAxisZoomOrigin)
+                {
+                    float origCoord = xAxis.mtyav(xAxis.m_dZoomOrigin, false);
+                    if (origCoord < analn.anarv.X)
+                    {
+                        maxX = (int)analn.anarv.X;
+                    }
+                    else
+                    {
+                        maxX = (int)origCoord;
+                    }
+                    int iWidth = (int)(origCoord - analn.anarv.X);
+                    if (iWidth < 0)
+                        iWidth = -iWidth;
+
+                    minX = maxX - 2 * iWidth;
+                    width = maxX - minX;
+                }
+
+                if (rectZoomMode != RectangleZoomMode.AboutXAxisZoomOrigin)
+                {
+                    float origCoord = yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin);
+                    if (origCoord < analn.anarv.Y)
+                    {
+                        maxY = (int)analn.anarv.Y;
+                    }
+                    else
+                    {
+                        maxY = (int)origCoord;
+                    }
+                    int iHeight = (int)(analn.anarv.Y - origCoord);
+                    if (iHeight < 0)
+						iHeight = -iHeight;
+
+                    minY = maxY - 2 * iHeight;
+                    height = maxY - minY;
+                }
+            }
+
+			// Grows the shorter side to match the plot's ratio, never shrinks it. For an 800x400
+			// plot (ratio 2), a 100x100 drag becomes 200x100.
+			if (width < height * clientAspectRatio)
+			{
+				width = height * clientAspectRatio;
+			}
+			else
+			{
+				height = width / clientAspectRatio;
+			}
+
+			// Scales both sides by the same factor so the rectangle fits the plot without losing
+			// the ratio, e.g. width 1000 on an 898 px plot scales by 0.898.
+			if (bLimitInsideScreen)
+			{
+				if (iClientWidth < width)
+				{
+					double multi = iClientWidth / width;
+					width = iClientWidth;
+					height *= multi;
+				}
+				if (iClientHeight < height)
+				{
+					double multi = iClientHeight / height;
+					height = iClientHeight;
+					width *= multi;
+				}
+			}
+
+			// For non-origin modes the rectangle is anchored at the drag start and extends toward
+			// the current point. The origin modes center it on the axis zoom origin instead.
+			switch (rectZoomMode)
+			{
+				case RectangleZoomMode.Horizontal:
+				{
+					if (analn.anaru.X < analn.anarv.X)
+					{
+						minX = (int)analn.anaru.X;
+						maxX = minX + (int)width;
+					}
+					else
+					{
+						maxX = (int)analn.anaru.X;
+						minX = maxX - (int)width;
+					}
+					if (analn.anaru.Y < analn.anarv.Y)
+					{
+						minY = (int)analn.anaru.Y;
+						maxY = minY + (int)height;
+					}
+					else
+					{
+						maxY = (int)analn.anaru.Y;
+						minY = maxY - (int)height;
+					}
+					break;
+				}
+				case RectangleZoomMode.Vertical:
+				{
+					if (analn.anaru.X < analn.anarv.X)
+					{
+						minX = (int)analn.anaru.X;
+						maxX = minX + (int)width;
+					}
+					else
+					{
+						maxX = (int)analn.anaru.X;
+						minX = maxX - (int)width;
+					}
+					if (analn.anaru.Y < analn.anarv.Y)
+					{
+						minY = (int)analn.anaru.Y;
+						maxY = minY + (int)height;
+					}
+					else
+					{
+						maxY = (int)analn.anaru.Y;
+						minY = maxY - (int)height;
+					}
+					break;
+				}
+				case RectangleZoomMode.HorizontalAndVertical:
+				{
+					if (analn.anaru.X < analn.anarv.X)
+					{
+						minX = (int)analn.anaru.X;
+						maxX = minX + (int)width;
+					}
+					else
+					{
+						maxX = (int)analn.anaru.X;
+						minX = maxX - (int)width;
+					}
+					if (analn.anaru.Y < analn.anarv.Y)
+					{
+						minY = (int)analn.anaru.Y;
+						maxY = minY + (int)height;
+					}
+					else
+					{
+						maxY = (int)analn.anaru.Y;
+						minY = maxY - (int)height;
+					}
+					break;
+				}
+				case RectangleZoomMode.AboutXAxisZoomOrigin:
+				{
+					minX = (int)(xAxis.mtyav(xAxis.m_dZoomOrigin, false) - width / 2);
+					maxX = minX + (int)width;
+					if (analn.anarv.Y < analn.anaru.Y)
+					{
+						maxY = (int)analn.anaru.Y;
+						minY = maxY - (int)height;
+					}
+					else
+					{
+						minY = (int)analn.anaru.Y;
+						maxY = minY + (int)height;
+					}
+					break;
+				}
+				case RectangleZoomMode.AboutYAxisZoomOrigin:
+				{
+					minY = (int)(yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin) - height / 2);
+					maxY = minY + (int)height;
+					if (analn.anarv.X < analn.anaru.X)
+					{
+						maxX = (int)analn.anaru.X;
+						minX = maxX - (int)width;
+					}
+					else
+					{
+						minX = (int)analn.anaru.X;
+						maxX = minX + (int)width;
+					}
+					break;
+				}
+				case RectangleZoomMode.AboutXYZoomOrigin:
+				{
+					minX = (int)(xAxis.mtyav(xAxis.m_dZoomOrigin, false) - width / 2);
+					maxX = minX + (int)width;
+					minY = (int)(yAxis.ValueToCoordNonDPI(yAxis.m_dZoomOrigin) - height / 2);
+					maxY = minY + (int)height;
+					break;
+				}
+			}
+
+			// Shifts the rectangle back inside the plot while keeping its size. Right and bottom
+			// are checked last, so they win if it is larger than the plot.
+			if (bLimitInsideScreen)
+			{
+				if (minX < m_iMarginLeft - 1)
+				{
+					minX = m_iMarginLeft - 1;
+					maxX = minX + (int)width;
+				}
+				if (minY < m_iMarginTop + 1)
+				{
+					minY = m_iMarginTop + 1;
+					maxY = minY + (int)height;
+				}
+				if (m_chart.m_iClientSizeW - m_iMarginRight - 1 < maxX)
+				{
+					maxX = m_chart.m_iClientSizeW - m_iMarginRight - 1;
+					minX = maxX - (int)width;
+				}
+				if (m_chart.m_iClientSizeH - m_iMarginBottom - 1 < maxY)
+				{
+					maxY = m_chart.m_iClientSizeH - m_iMarginBottom - 1;
+					minY = maxY - (int)height;
+				}
+			}
+
+			// The pixel min and max map to the axis values. dYMin comes from the smaller screen Y,
+			// so its value depends on the Y axis direction.
+			xAxis.CoordToValue(minX, out dXMin, false, false);
+			yAxis.CoordToValue(minY, out dYMin, false);
+
+			xAxis.CoordToValue(maxX, out dXMax, false, false);
+			yAxis.CoordToValue(maxY, out dYMax, false);
+		}
+
+		// ProcessRectangleZoomLimiting and HandleDeviceButtonUpActionZoom (ViewXY.3's rectangle-zoom release; declared nowhere):
+		// the first joined from 017 ViewXY.5 ClampToGraphArea (017's twin of this view; 016 ViewXY.5 AdjustMouseCoordinatesInsideGraph
+		// is the same body), the second from 016 ViewXYPrivate.Pan ZoomNoRefresh (016 ViewXYPart3 :692-696 calls the two at the
+		// same steps); 016's DoZoom is this view's ZoomRectangle (ViewXY.6, same eight parameters).
+		private void ProcessRectangleZoomLimiting(ref int x, ref int y, out bool clampedLeft, out bool clampedRight, out bool clampedTop, out bool clampedBottom)
+		{
+			clampedLeft = (clampedRight = (clampedTop = (clampedBottom = false)));
+			if (x < m_iMarginLeft + 1)
+			{
+				x = m_iMarginLeft + 1;
+				clampedLeft = true;
+			}
+			if (y < m_iMarginTop + 1)
+			{
+				y = m_iMarginTop + 1;
+				clampedTop = true;
+			}
+			int graphRight = m_chart.m_iClientSizeW - m_iMarginRight;
+			int graphBottom = m_chart.m_iClientSizeH - m_iMarginBottom;
+			if (graphRight - 1 < x)
+			{
+				x = graphRight - 1;
+				clampedRight = true;
+			}
+			if (graphBottom - 1 < y)
+			{
+				y = graphBottom - 1;
+				clampedBottom = true;
+			}
+		}
+
+		internal void HandleDeviceButtonUpActionZoom(int startX, int startY, int stopX, int stopY, bool limitLeft, bool limitRight, bool limitTop, bool limitBottom)
+		{
+			lock (m_chart.m_renderingStateLock)
+				m_chart.m_iBeginEndUpdateCount++;
+
+			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
+				ZoomRectangle(startX, startY, stopX, stopY, limitLeft, limitRight, limitTop, limitBottom);
+
+			lock (m_chart.m_renderingStateLock)
+				m_chart.m_iBeginEndUpdateCount--;
+		}
+
 		// anaop/anaoq/anaor: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit):
 		// SetAxisMinMaxAfterSuccessfullPan(lists), SetAxisMinMaxFromPan and HandleAfterZoomChartUpdate, the 5th-7th internal/private
 		// members of 016 ViewXY.7 (DoZoom = anaol ... then 016 ViewXY.8's nine, then ViewXY.ViewXY's DoZoomByFactor = anapb, as

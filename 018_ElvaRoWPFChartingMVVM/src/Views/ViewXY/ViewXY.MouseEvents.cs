@@ -486,7 +486,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // if handled series is in special state "Selecting" ==> set it selected internally
                         if (series.m_interactionState == UserInteractiveObject.InteractionState.Selecting &&
                             m_chart.m_chartManager != null)
-                            m_chart.m_chartManager.aneuu(m_chart, this, series);
+                            m_chart.m_chartManager.ChartManager_OnSeriesDragStarted(m_chart, this, series);
 
                         // register it
                         if (series != handledSeries && series != handledBand)
@@ -575,11 +575,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool bRightDown = eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Secondary);
             // shift button down is legal and shift button down
             bool bShift = m_zoomPanOptions.m_bShiftEnabled &&
-                (m_chart.GetModifierKeys() &
+                (m_chart.getKeyboardModifiers() &
                  ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             // ctrl button down is legal and ctrl button down
             bool bControl = m_zoomPanOptions.m_bCtrlEnabled &&
-                (m_chart.GetModifierKeys() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
+                (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
             // Runs before the map and zoom checks whatever button is down.
             anaoe(eventArguments);
@@ -589,7 +589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // With the left button down over a map item, that item and its layer are handed on
                 // before any zoom starts.
-                m_map.anduq(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
             }
 
             // first attention on cursor zoom combination with ctrl and/or shift keys
@@ -726,7 +726,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     // The map gets the same start point, so it pans in step with the axes.
                     if (m_map != null)
-                        m_map.anavm(m_pointPanStart);
+                        m_map.SetPanningStart(m_pointPanStart);
 
                     // Presses outside the margins fall through and return false, leaving them
                     // unhandled.

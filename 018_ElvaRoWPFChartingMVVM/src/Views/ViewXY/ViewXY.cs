@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal PointInt m_pointMouseZoomCurrent;
         internal int m_iPreviousTimerRoundYAxisCount;
         internal int m_iPreviousTimerRoundXAxisCount;
-        internal PointInt m_pointPanStart;
+        internal ElvaRo.WPF.ChartingMVVM.PointInt m_pointPanStart;
         #endregion base variables
 
         #region objects

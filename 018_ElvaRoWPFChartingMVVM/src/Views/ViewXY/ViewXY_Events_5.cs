@@ -97,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // the axis scroll and divider checks are skipped.
                                 if (m_chart.m_chartManager != null && m_seriesDragged != null)
                                 {
-                                    m_chart.m_chartManager.ManagerChartPositionChanged(m_chart, this, series, new PointInt(iMouseX, iMouseY));
+                                    m_chart.m_chartManager.ChartManager_OnAppropriateDragPositionAssigned(m_chart, this, series, new PointInt(iMouseX, iMouseY));
                                     return true;
                                 }
                                 else if (!HandleDeviceMoveActionForAxisScroll(eventArguments, eventType, bMouseOverView))
@@ -717,7 +717,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 // The event type is set to Zooming before the threshold test, so it stays Zooming
                 // even when a move is too short to draw.
-                m_zoomingInfo.m_eventType = ViewXY.Zooming;
+                analn.anarx = luxvq.anarq;
                 switch (m_zoomPanOptions.m_rectangleZoomMode)
                 {
                     case RectangleZoomMode.HorizontalAndVertical:
@@ -745,27 +745,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         break;
                 }
 
-                this.SetRectangleZoomRectangle(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
+                this.getAxisMinMaxValues(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iMouseX, iMouseY);
                 // If SetRectangleZoomRectangle leaves the event type Idle, nothing is drawn and
                 // the move is still consumed.
-                if (m_zoomingInfo.m_eventType == ViewXY.Idle)
+                if (analn.anarx == luxvq.amwmd)
                 {
                     return true;
                 }
 
                 // The corners come from the zoom definition, not from the raw mouse-down and
                 // pointer positions.
-                int x1 = m_zoomingInfo.m_iX1;
-                int x2 = m_zoomingInfo.m_iX2;
-                int y1 = m_zoomingInfo.m_iY1;
-                int y2 = m_zoomingInfo.m_iY2;
+                int x1 = analn.amzjq;
+                int x2 = analn.amzjr;
+                int y1 = analn.anars;
+                int y2 = analn.anart;
 
                 m_pointMouseZoomCurrent.X = iMouseX;
                 m_pointMouseZoomCurrent.Y = iMouseY;
                 // A right-to-left drag draws the zoom-out shape unless the right-to-left action is
                 // set to zoom in.
                 if (m_zoomPanOptions.m_rightToLeftZoomAction != RightToLeftZoomActionXY.RectangleZoomIn &&
-                    m_zoomingInfo.m_eventType == ViewXY.ZoomingRightToLeft)
+                    analn.anarx == luxvq.anarr)
                 {
                     // The four points are the end points of the two diagonals: (x1,y1)-(x2,y2),
                     // then (x1,y2)-(x2,y1).
@@ -824,7 +824,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         m_zoomPanOptions.m_zoomRectLine.m_color.ToArgb(),
                         m_zoomPanOptions.m_zoomRectLine.m_enumJointMitering);
                 }
-                (m_chart as IChartNodeInt).ChildPropertyChanged(this, this, 0, "");
+                (m_chart as IChartNodeInt).OnChartObjectPropertyChanged(this, this, 0, "");
                 return true;
             }
 

@@ -1,5 +1,7 @@
 // ChartNode.RegisterDependencyProperty: joined from 016_ElvaRo/src/WPF/BindableCharting/ChartNode.cs (the
 // 016 flavour's copy), with InvalidateChart; 008's nodes call both and no 008/011 piece holds them on ChartNode.
+using System;
+using System.Collections.Generic;
 using System.Windows;
 
 namespace ElvaRo.WinForms.Charting
@@ -31,6 +33,49 @@ namespace ElvaRo.WinForms.Charting
             else
                 dp = DependencyProperty.Register(name, typeof(TYPE), typeof(OWNERTYPE), new PropertyMetadata(defaultValue, propertyChangedCallback.Invoke));
             return dp;
+        }
+
+        /// <summary>
+        /// The nodes' property values. The WinForms flavour has no WPF property system (Mono's
+        /// WindowsBase stores values but runs no coerce or change callback, and has no
+        /// SetCurrentValue), so the nodes joined from the WPF flavours keep their values here, and
+        /// every set runs the registered coerce, validate and change callbacks, as those flavours'
+        /// nodes behave.
+        /// </summary>
+        [NonSerialized]
+        private Dictionary<DependencyProperty, object> m_propertyValues;
+
+        internal new object GetValue(DependencyProperty dp)
+        {
+            object value;
+            if (m_propertyValues != null && m_propertyValues.TryGetValue(dp, out value))
+                return value;
+            return dp.GetMetadata(GetType()).DefaultValue;
+        }
+
+        internal new void SetValue(DependencyProperty dp, object value)
+        {
+            SetCurrentValue(dp, value);
+        }
+
+        internal new void SetCurrentValue(DependencyProperty dp, object value)
+        {
+            PropertyMetadata metadata = dp.GetMetadata(GetType());
+            if (metadata.CoerceValueCallback != null)
+                value = metadata.CoerceValueCallback(this, value);
+            if (dp.ValidateValueCallback != null && !dp.ValidateValueCallback(value))
+                throw new ArgumentException(dp.Name);
+            object oldValue = GetValue(dp);
+            if (m_propertyValues == null)
+                m_propertyValues = new Dictionary<DependencyProperty, object>();
+            m_propertyValues[dp] = value;
+            if (!Equals(oldValue, value) && metadata.PropertyChangedCallback != null)
+                metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, value));
+        }
+
+        internal new void CoerceValue(DependencyProperty dp)
+        {
+            SetCurrentValue(dp, GetValue(dp));
         }
 
         /// <summary>

@@ -1,5 +1,5 @@
 // IColoredPoint: joined from 018_ElvaRoWPFChartingMVVM/src/IColoredPoint.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using System.Windows.Media;
+// Its colour is System.Drawing.Color, the WinForms flavour's UI colour, as the first-commit SeriesPoint/SeriesErrorPoint that implement it declare.
 
 namespace ElvaRo.WinForms.Charting
 {
@@ -11,6 +11,6 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Point color.
         /// </summary>
-        Color PointColor { get; set; }
+        System.Drawing.Color PointColor { get; set; }
     }
 }

@@ -150,7 +150,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				rectangle.Update(m_view3D);
 				bool stateChanged = false;
-				PrepareTransparency3D(rectangle, ref stateChanged, new DrawData[] { rectangle.natpf }, true);
+				PrepareTransparency3D(rectangle, ref stateChanged, new DrawData[] { rectangle.m_model }, true);
 				m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, rectangle.m_matWorld);
 				RectangleFill rectangleFill = rectangle.m_rectangleFill;
 				int alpha = 255;
@@ -216,7 +216,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.SetMaterial(rectangleFill.m_material.m_3DMaterial);
 					rectangleFill.m_material.m_3DMaterial.m_diffuseColor = diffuseColor;
 				}
-				m_rd.DrawWith3DDrawData(rectangle.natpf);
+				m_rd.DrawWith3DDrawData(rectangle.m_model);
 				// Filtering is put back to None after each textured rectangle, so the next
 				// rectangle or pass starts without the Linear filter set above.
 				if (rectangleFill.m_bUseImage)
@@ -672,7 +672,7 @@ namespace ElvaRo.WinForms.Charting
 						// The crosshair is drawn inside the view's own rectangle, then the
 						// viewport and camera projection are restored for the annotation drawing
 						// that follows.
-						RectangleRD viewRectangle = view.m_rectfMarginArea;
+						RectangleRD viewRectangle = view.MarginsRect;
 						view.CalcCameraProjectionScaling();
 						this.m_rd.PrepareFor3D(false);
 						this.m_rd.SetViewAndProjectionMatrix(view.m_camera.matViewProjection);

@@ -98,8 +98,8 @@ namespace ElvaRo.WinForms.Charting
 							// natyr's material is used as it is.
 							if (series.m_bIndividualPointColors && series.m_pointsType != PointsType3D.CompactPoints)
 							{
-								m_view3D.natyr.cwyho = pc_material.m_specularColor;
-								m_rd.SetMaterial(m_view3D.natyr);
+								m_view3D.m_materialDiffuse.m_specularColor = pc_material.m_specularColor;
+								m_rd.SetMaterial(m_view3D.m_materialDiffuse);
 							}
 							else
 							{
@@ -417,9 +417,9 @@ namespace ElvaRo.WinForms.Charting
 					{
 						if (item != null)
 							item.ChangeParentChartNode(m_view3D);
-						item.uvkbn();
+						item.anbbk();
 					}
-					allBars.AddRange(item.naumx);
+					allBars.AddRange(item.andcf);
 				}
 			}
 
@@ -441,7 +441,7 @@ namespace ElvaRo.WinForms.Charting
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			m_view3D.CalcCameraProjectionScaling();
-			var lastRect = m_view3D.m_rectfMarginArea;
+			var lastRect = m_view3D.MarginsRect;
 			// The view is set up once here; lastRect is what each bar restores.
 			m_rd.SetClipRect(lastRect);
 			foreach (var item in allBars)
@@ -571,7 +571,7 @@ namespace ElvaRo.WinForms.Charting
 		//3D Models
 		private void RenderMeshModels(MeshModelRenderingOrder rendOrder) //MeshModelRenderingOrder
 		{
-			var models = m_view3D.dgndc();
+			var models = m_view3D.GetAllMeshModels();
 			var renderedCount = 0;
 			foreach (var item in models)
 			{
@@ -641,16 +641,16 @@ namespace ElvaRo.WinForms.Charting
 							// These are saved so they can be written back once xwzcu has drawn
 							// with highlightMaterialColor. An Empty value means there is nothing
 							// to write back.
-							fillColorM = item.natwd.Material.iljyg.cwyhm;
-							fillColorO = item.natwd.Material.iljyg.cwyho;
-							fillColorL = item.natwd.Material.iljyg.cwyhl;
+							fillColorM = item.natwd.Material.material.m_diffuseColor;
+							fillColorO = item.natwd.Material.material.m_specularColor;
+							fillColorL = item.natwd.Material.material.m_ambientColor;
 						}
 
 						if (item.m_bRenderWireframe)
 						{
 							item.rydhp();
 							if (item.natwe != null)
-								wireColorM = item.natwe.Material.iljyg.cwyhm;
+								wireColorM = item.natwe.Material.material.m_diffuseColor;
 						}
 
 						if (item.IsHighlighted())
@@ -664,7 +664,7 @@ namespace ElvaRo.WinForms.Charting
 								highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 
 							if (item.natwd != null)
-								highlightMaterialColor = item.natwd.Material.iljyg.cwyhm.ivhfx(highlightColor, 25.0);
+								highlightMaterialColor = item.natwd.Material.material.m_diffuseColor.CalculateGradient(highlightColor, 25.0);
 						}
 						if (bShaderMode)
 						{
@@ -713,10 +713,10 @@ namespace ElvaRo.WinForms.Charting
 						{
 							m_rd.DrawEngineMesh(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
 							if (!fillColorM.IsEmpty)
-								item.natwd.Material.iljyg.cwyhm = fillColorM;
+								item.natwd.Material.material.m_diffuseColor = fillColorM;
 						}
 						if (!wireColorM.IsEmpty && item.natwe != null)
-							item.natwe.Material.iljyg.cwyhm = wireColorM;
+							item.natwe.Material.material.m_diffuseColor = wireColorM;
 						FinishTransparency3D(prevFillState);
 					}
 				}
@@ -739,10 +739,10 @@ namespace ElvaRo.WinForms.Charting
 		{
 			var texList = new List<DrawData>();
 
-			for (gtaoa mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.Next)
+			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.Next)
 				if (mesh.DrawData != null)
 					texList.Add(mesh.DrawData);
-			for (gtaoa mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.Next)
+			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.Next)
 				if (mesh.DrawData != null)
 					texList.Add(mesh.DrawData);
 			return texList.ToArray();

@@ -36,7 +36,7 @@ namespace ElvaRo.WinForms.Charting
                 legendBox.m_bHighlightSeriesWhenMouseOverTitle ||
                 series.IsHighlighted
                 ? legendBox.nvjhm
-                : legendBox.m_bUseSeriesTitlesColors ? ibihx(series, legendBox.nvjhp) : legendBox.nvjhp;
+                : legendBox.m_bUseSeriesTitlesColors ? GetSeriesColor(series, legendBox.nvjhp) : legendBox.nvjhp;
 
             // top and left start inside the legend box by the surface margin; both branches below
             // move from this origin.

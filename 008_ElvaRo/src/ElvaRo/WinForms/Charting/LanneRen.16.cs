@@ -471,7 +471,7 @@ namespace ElvaRo.WinForms.Charting {
 				m_viewPie3D.ChangeParentChartNode(this);
 			}
 
-			RectangleRD rdlegend = this.m_viewPie3D.m_rectfMarginArea;
+			RectangleRD rdlegend = this.m_viewPie3D.MarginsRect;
 			rd = m_rd.SetViewPort(rdlegend);
 
 			m_rd.SetClipRect(rdlegend);

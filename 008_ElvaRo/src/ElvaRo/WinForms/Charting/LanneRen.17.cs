@@ -475,7 +475,7 @@ namespace ElvaRo.WinForms.Charting
 					if (item.ClipInsideGraph || item.m_centerClipping == CenterClipping.InnerCircle)
 					{
 						// Clear clipping
-						this.m_rd.DisableLights();
+						this.m_rd.DisableStencil();
 					}
 					// m_bRenderDataDirty keeps whether the item was highlighted this frame, so the frame after
 					// a highlight ends still forces one animation update.
@@ -606,7 +606,7 @@ namespace ElvaRo.WinForms.Charting
 								this.ibivn(sector.naumq, this.lmtcn, false, outerRect, false, false);
 							}
 							
-							this.m_rd.DisableLights();
+							this.m_rd.DisableStencil();
 						}
 					}
 					if (sector.naumu != null)
@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting
 						if (bClipInside)
 						{
 							// Clear clipping
-							this.m_rd.DisableLights();
+							this.m_rd.DisableStencil();
 						}
 						this.m_rd.EnableAntiAlias(false);
 					}

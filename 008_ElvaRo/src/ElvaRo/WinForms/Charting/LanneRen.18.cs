@@ -41,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
                 PushStencilCircle(new PointFloat(pointCenter.X, pointCenter.Y), fDiameter / 2f, 0d, Math.PI * 2.0);
             }
             RectangleRD rectangleGraph = new RectangleRD(pointCenter.X - fDiameter / 2f, pointCenter.Y - fDiameter / 2f, fDiameter, fDiameter);
-            ibivn(rectangleGraph, viewRound.m_fillGraph, false, viewRound.m_rectfMarginArea, false, false);
+            ibivn(rectangleGraph, viewRound.m_fillGraph, false, viewRound.MarginsRect, false, false);
             // The pop is guarded by the same flag as the push, so the stencil stack stays
             // balanced.
             if (bExceedsView == true)
@@ -155,7 +155,7 @@ namespace ElvaRo.WinForms.Charting
         {
             PointFloat pointItem = item.m_pointTemp;
             // Position with NaN coordinates
-            if (item.m_pointTemp != item.m_pointTemp) { return; }
+            if (item.m_pointTemp.X != item.m_pointTemp.X || item.m_pointTemp.Y != item.m_pointTemp.Y) { return; }
 
             RoundSeriesTitle title = item.m_title;
             ViewRoundBase viewRound = axis.m_ViewBase;
@@ -251,7 +251,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The legend is first drawn in the measurement mode of the view, so its size is
                 // known before the title margins are set.
-                int measurementModeView = CheckLegendModeViewSamelevel();
+                int measurementModeView = GetScaledPadding();
                 ibiqo(m_viewSmith.m_legendBox, m_viewSmith, measurementModeView, 0, false);
 
                 m_viewSmith.CalcAutoMargins(m_title, m_viewSmith.m_legendBox, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
@@ -317,8 +317,12 @@ namespace ElvaRo.WinForms.Charting
 
         private void DrawViewSmith_CalculateDiameterAngle()
         {
-            lmtju = m_viewSmith.DiameterAngle;
+            lmtju = m_viewSmith.Diameter;
         }
+
+        // lmtju: the Smith view's diameter kept for the frame; declared in no 008 piece (016 LanneRen.12.cs:96 m_dSmithAvailableDiameter,
+        // written at the same step by DrawSmithInit; the polar twin lmtjo reads ViewRoundBase.Diameter so).
+        internal double lmtju;
 
         /// <summary>
         /// Draws the grid and axis lines on one of the two passes around the series.
@@ -534,7 +538,7 @@ namespace ElvaRo.WinForms.Charting
                             default: 
                             case Highlight.Simple: 
                                     m_viewSmith.m_listSmithLineSeries[i1].natjj = true; 
-                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.CalculateGradient(DefaultColors.SimpleHighlightGradient.GradientLerpGetFirst(), 50.0);
+                                    m_viewSmith.m_listSmithLineSeries[i1].m_lineStyle.natja = lighterColour.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
                                     break;
                         }
                     }

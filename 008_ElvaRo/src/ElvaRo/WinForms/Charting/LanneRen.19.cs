@@ -127,7 +127,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			ibivm();
 			RectangleRD bounds = m_viewXY.natrb;
-			m_viewXY.m_rectfMarginArea = bounds;
+			m_viewXY.MarginsRect = bounds;
 			m_viewXY.DrawMarginEdge();
 			// The same check is repeated later for the map. If it is true here, the frame is ended
 			// before any data is drawn.

@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting
 			if (lmtge && m_rd != m_reGDI && m_rd != null)
 			{
 				dgjsy eOldState = lmtfk;
-                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 FreeAllDrawData(true);
 
                 m_OrgEngine = m_rd;
@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting
 						RestoreRenderingProperties();
 					m_reGDI.destination = ElvaRo.Common.InternalEnums.Destination.Form;
 				}
-                FreeDeviceRecreateDirectXObjects(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
+                Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
                 FreeAllDrawData(true);
 
                 m_rd = m_OrgEngine;

@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
 						m_rd.SetClipRect(clippingBounds);
 						m_rd.EnableAntiAlias(false);
 						if (series.m_aClipAreas != null) {
-							m_rd.DisableLights();
+							m_rd.DisableStencil();
 						}
 					}
 					if (bSecondary) {

@@ -535,7 +535,7 @@ namespace ElvaRo.WinForms.Charting {
 										foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugf[iIndx].paodn) {
 											this.m_rd.DrawWithDrawData(cList);
 										}
-										m_rd.DisableLights();
+										m_rd.DisableStencil();
 										// After the contour lines, the stencil masks are applied
 										// again before the labels are drawn. The flag tells xwzdc
 										// whether a mask is in place.
@@ -595,7 +595,7 @@ namespace ElvaRo.WinForms.Charting {
 									foreach (global::ElvaRo.RenderingEngine.DrawData cList in intensityGridSeries.naugg) {
 										this.m_rd.DrawWithDrawData(cList);
 									}
-									m_rd.DisableLights();
+									m_rd.DisableStencil();
 									if (intensityGridSeries.m_contourLabelsOptions.m_bVisible && intensityGridSeries.nauha != null) {
 										bool bFirstMaskingHasBeenDone = false;
 										if (( intensityGridSeries.m_intensitySeriesStencil != null ) &&
@@ -633,7 +633,7 @@ namespace ElvaRo.WinForms.Charting {
 									this.m_rd.EnableAntiAlias(false);
 								}
 								// Closes the drawing of this series before the next one starts.
-								this.m_rd.DisableLights();
+								this.m_rd.DisableStencil();
 							}
 						}
 					}

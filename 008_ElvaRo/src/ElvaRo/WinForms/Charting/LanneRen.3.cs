@@ -828,7 +828,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 m_rd.qodpm(m_renderOptions.m_bUseShaderForLinePattern);
                 lmtfh = false;
-                m_rd.DisableLights();
+                m_rd.DisableStencil();
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
                 lmtik = true;
                 m_rd.StartDrawingFrame(true);
@@ -994,7 +994,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     m_rd.InitializeXYDraw();
 
-                    RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
+                    UpdateCachedFrame(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
                 }
 
                 beginSceneSucceeded = true;
@@ -1024,7 +1024,7 @@ namespace ElvaRo.WinForms.Charting
                     m_rd.EnableAntiAlias(false);
                     RenderCachedView3D();
 
-                    RenderCommonFinalObjects(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
+                    UpdateCachedFrame(drawResultsignInRenderingLoop, dwLicensed, state, licensingLine, runCustomDirectXRendererFirst);
 
                     kind = m_rd.EndDrawingFrame(m_bTweakPresentsDisabled, false );
                     lmten.Stop();
@@ -1310,7 +1310,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 lmtbv = false;
                 // After the first software D11 frame (lmtht still 0) a repaint is requested once.
-                if (lmtgn == false && lmtgp == RendererDeviceType.SoftwareOnlyD11 && lmtht == 0)
+                if (lmtgn == false && m_rendererDeviceType == RendererDeviceType.SoftwareOnlyD11 && lmtht == 0)
                 {
                     Invalidate();
                 }
@@ -1415,6 +1415,12 @@ namespace ElvaRo.WinForms.Charting
                 ibihn();
             }
         }
+
+        // lmtbm/lmtbn: the failed engine-start count and the text ibihm (= 016 CheckVisualErrorReport) shows past the limit; declared in
+        // no 008 piece, joined from 016 LightningChart.Fields.cs:156 m_iEngineInitFailCount (the first commit counts it nowhere, as 016's)
+        // and GCF.LanneRen.cs:54 m_strEngineErrorMsg.
+        internal int lmtbm;
+        private static readonly string lmtbn = "LanneRen(tm) could not initialize any of the requested rendering devices.";
 
         /// <summary>
         /// Disposes the failure label and clears it so a later failure creates a new one.

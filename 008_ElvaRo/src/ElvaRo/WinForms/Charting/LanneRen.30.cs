@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting
                 DrawSeriesEventMarkers(xMin, xMax, series, areaIndex, layer);
                 if (series.m_aClipAreas != null)
                 {
-                    m_rd.DisableLights();
+                    m_rd.DisableStencil();
                 }
             }
         }

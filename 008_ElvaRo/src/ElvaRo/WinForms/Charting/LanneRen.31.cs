@@ -722,7 +722,7 @@ namespace ElvaRo.WinForms.Charting
 					this.ibiya(pass, stockSeries3, seriesRect);
 					if (stockSeries3.m_aClipAreas != null)
 					{
-						this.m_rd.DisableLights();
+						this.m_rd.DisableStencil();
 					}
 					// ibiys gets clipRect, which stays the full graph rectangle unless the series
 					// is limited to its stack segment. The sub-rectangle applies only to ibiya.

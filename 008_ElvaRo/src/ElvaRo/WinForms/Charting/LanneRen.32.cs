@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
 					// above.
 					if (AreaClipHolder)
 					{
-						m_rd.DisableLights();
+						m_rd.DisableStencil();
 					}
 
 
@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (AreaClipHolder)
 						{
-							m_rd.DisableLights();
+							m_rd.DisableStencil();
 						}
 
 						// Restore original gradient directions
@@ -988,7 +988,7 @@ namespace ElvaRo.WinForms.Charting
 
 						if (AreaClipHolder)
 						{
-							m_rd.DisableLights();
+							m_rd.DisableStencil();
 						}
 					}
 				}

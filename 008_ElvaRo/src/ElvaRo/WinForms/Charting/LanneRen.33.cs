@@ -1,3 +1,12 @@
+// DrawBars: the kept signature of the first commit (its 4th parameter typed as the axis segment its caller, LightningChartNET4 ibiyo, passes;
+// the first commit named a session-written WindowXYAxisesMinMax there) with the body joined from 016 LightningChart.29.cs
+// DrawBarSeriesHorizontal (016's parameters axisX/clipRect/hasOverlappingScaleBreak/axisRange = axis_x/paneR_inner/bPrepareCoords/
+// windowXYaxisesMinMax); the first-commit body is in LanneRen.33.Uncalled.cs. 016 names mapped to this flavour's as the vertical twin
+// ibiyp (LanneRen.32 = 016 DrawBarSeriesVertical) and the GDI twin ibjat (LanneRen.40 = 016 DrawBarSeriesHorizontalGDI) use them:
+// ibiml/ibimk/ibimj (group building, width, layout), nauan.fbhix/fbhja/fbhiz (rectangles, value indexes, fills), ReduceBarRectangles,
+// ibitv (clip areas), nauam (shadows), ibiyk (filled rectangle list), DrawRect (label background), ibimb (text centre), lmtgt (measure),
+// axis_x.navbj/navbk (first/last group), 011 AxisX.ValueToCoordF (= 016 ValueToCoordNonDPI), the segment's oqoio/oqoip/oqoit;
+// 016's BarsTitleVerticalAlign.Legacy is its alias of BarTop, written BarTop here (this flavour's enum has no Legacy).
 using System;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
@@ -18,1053 +27,894 @@ namespace ElvaRo.WinForms.Charting
     /// </summary>
     public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
     {
-        // Draw bars
-        private void DrawBars(AxisX axis_x, RectangleRD paneR_inner, Boolean bPrepareCoords, WindowXYAxisesMinMax windowXYaxisesMinMax = null)
+        private void DrawBars(AxisX axis_x, RectangleRD paneR_inner, Boolean bPrepareCoords, Lcal windowXYaxisesMinMax = null)
+    {
+      double dMin = axis_x.m_dMinimum;
+      double dMax = axis_x.m_dMaximum;
+
+      // A supplied axis range overrides the axis minimum and maximum. These limits only feed the
+      // clip-area geometry. The label culling further down uses the range's DrawRectangle instead
+      // of the view margins.
+      if (windowXYaxisesMinMax != null)
+      {
+        dMin = windowXYaxisesMinMax.oqoio;
+        dMax = windowXYaxisesMinMax.oqoip;
+      }
+
+      // When no axis layout object is set, the layout counts as Layered. With Layered, the
+      // stack-segment limiting below falls back to the plain clip rectangle.
+      YAxesLayout enumAxesLayout = YAxesLayout.Layered;
+      if (m_viewXY.m_axisLayout != null)
+        enumAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+      int iCount = m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0;
+      for (int iAxis = 0; iAxis < iCount; iAxis++)
+      {
+        AxisY axisY = m_viewXY.m_listYAxes[iAxis];
+
+        var arrayBarSeries = new List<BarSeries>();
+
+        float dAxisTop;
+        float dAxisHeight;
+        axisY.GetGraphSegmentTopAndHeight(out dAxisTop, out dAxisHeight);
+
+        int iMaxValueCount = 0;
+        // Screen X of value 0 is the base that the horizontal bars grow from. It is computed once
+        // and shared by every Y axis in this pass.
+        float fZeroLinePos = axis_x.ValueToCoordF(0, false);
+        bool dummy_bIsBreak = false;
+        int iBarSeriesCount = m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0;
+        for (int iSeries = 0; iSeries < iBarSeriesCount; iSeries++)
         {
-            // X Axis
-            double xmin = axis_x.m_dMinimum;
-            // The X range comes from the axis unless windowXYaxisesMinMax supplies its own. It is
-            // used only when clip areas are prepared.
-            double xmax = axis_x.m_dMaximum;
-            if (windowXYaxisesMinMax != null)
+            BarSeries barSeries = m_viewXY.m_listBarSeries[iSeries];
+
+            // This reads m_bVisible before the null test on the next line. A null entry in the
+            // list would therefore throw here and not be skipped.
+            if (!barSeries.m_bVisible)
+                continue;
+
+            if (barSeries != null)
+                barSeries.ChangeParentChartNode(m_viewXY);
+
+            // Axis binding is checked before the series is filtered by axis. A series with a bad
+            // X-axis index throws even when it would not belong to this axis.
+            if (!m_viewXY.ContainsXAxisIndex(barSeries))
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for BarSeries in when trying to draw.", false);
+
+            if (barSeries.natkp != axis_x)
+                continue;
+
+            if (!m_viewXY.ContainsYAxisIndex(barSeries))
+                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for BarSeries in when trying to draw.", false);
+
+            if (barSeries.natkq != axisY)
+                continue;
+            if (barSeries.m_aValues == null)
+                continue;
+
+            // A handler can set the flag to skip the series for this frame. The flag is never
+            // reset inside the loop, so once one series sets it, every later series on this Y axis
+            // is skipped as well.
+            barSeries.opjyy(ref dummy_bIsBreak);
+            if (dummy_bIsBreak)
+              continue;
+
+            arrayBarSeries.Add(barSeries);
+            // The rectangles are cleared right after they are copied. Without this they would be
+            // added to the mouse rects again when the same data is drawn a second time, for
+            // example with offset data under a scale break.
+            if (bPrepareCoords)
             {
-                xmin = windowXYaxisesMinMax.m_minX;
-                xmax = windowXYaxisesMinMax.m_maxX;
+              //Copy the rendering rects to MouseRects so that the user can hit test even if an overlay is drawn above this series.
+              barSeries.ReduceBarRectangles(paneR_inner);
+
+              //Clear the rectangles after copy since they are used more than once (often twice if the data is offset)
+              if (barSeries.nauan != null)
+              {
+                barSeries.nauan.fbhix.Clear();
+                barSeries.nauan.fbhja.Clear();
+              }
             }
 
-            // Stacking mode
-            YAxesLayout yAxesLayout = YAxesLayout.Layered;
-            // Without an axis layout object the Y axes count as Layered, so segment clipping never
-            // applies.
-            if (m_viewXY.m_axisLayout != null)
-            {
-                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-            }
-
-            // Loop Y Axes 
-            Int32 iAxisCount = (m_viewXY.m_listYAxes != null ? m_viewXY.m_listYAxes.Count : 0);
-            // Each Y axis is handled on its own: select its series, position auto series, draw
-            // shadows, then bars with their immediate labels, then the deferred labels. When
-            // m_bApplyZIndex is set, both series passes sort by ZIndex. OrderBy is stable, so
-            // series with equal ZIndex keep their list order, and shadows and bars come out in the
-            // same order.
-            for (Int32 iAxisIdx = 0; iAxisIdx < iAxisCount; iAxisIdx++)
-            {
-                // Loop axis scales
-                AxisY axis_y = m_viewXY.m_listYAxes[iAxisIdx];
-
-                // Collect all BarSeries that refers to x-axis and y-axis
-                List<BarSeries> allSelectedSeries = new List<BarSeries>();
-
-                // Get segment top and height 
-                Single ftop_y, fHeightAxis;
-                axis_y.GetGraphSegmentTopAndHeight(out ftop_y, out fHeightAxis);
-
-                // Calculate y parameters for each axis separately based on the portion of the pane height allocated for the axis
-                // Maximum number of bars per any BarSeries linked to this axis (in case when no arguments)
-                Int32 iSeriesMaxBarCount = 0; // Max. bar count in bar series
-                // This is the screen position of value 0 on the X axis, taken without a range
-                // check, so it may lie outside the pane when 0 is outside the axis range.
-                Single yBaseLine = axis_x.getScreenForValue_NoRangeCheck(0.0d, false, null);
-
-                // Get list of BarSeries which refers to restricted x-axis and y-axis
-                Boolean bDataCleared = false;
-                // With no bar series list the count is 0 and nothing is selected for this axis.
-                Int32 iBarSeriesCount = (m_viewXY.m_listBarSeries != null ? m_viewXY.m_listBarSeries.Count : 0);
-                for (Int32 iBarSeriesIdx = 0; iBarSeriesIdx < iBarSeriesCount; iBarSeriesIdx++)
-                {
-                    BarSeries agent = m_viewXY.m_listBarSeries[iBarSeriesIdx];
-                    if (agent.m_bVisible)
-                    {
-                        if (agent != null)
-                            agent.Check_VolatilePreComputedVariablesAndProperties(m_viewXY);
-
-                        // The X axis check runs for every visible series before the axis filter. A
-                        // series whose X axis is not attached therefore aborts drawing even when
-                        // it belongs to another axis pair. The Y axis is checked only for series
-                        // on this X axis.
-                        if (!m_viewXY.IsSeriesXAxisValid(agent))
-                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid X Axis for Series. Series should use X Axes attached to the Chart", false);
-                        if (agent.AxisXInternal == axis_x)
-                        {
-                            if (!m_viewXY.IsSeriesYAxisValid(agent))
-                                throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid Y Axis for Series. Series should use Y Axes attached to the Chart", false);
-                            if (agent.AxisYInternal == axis_y)
-                            {
-                                if (agent.m_aValues != null)
-                                {
-                                    // bDataCleared is shared by all series of this Y axis and is
-                                    // not reset between them here.
-                                    agent.CheckDataCleared(ref bDataCleared);
-                                    if (!bDataCleared)
-                                    {
-                                        allSelectedSeries.Add(agent);
-
-                                        // With bPrepareCoords set, the prepared rectangles and
-                                        // indices are emptied here. The shadow pass below prepares
-                                        // coordinates again for every selected series.
-                                        if (bPrepareCoords)
-                                        {
-                                            agent.PrepareBarCoordinates(paneR_inner);
-                                            // Reset prepared bar data
-                                            if (agent.BarData != null)
-                                            {
-                                                agent.BarData.Rectangles.Clear();
-                                                agent.BarData.DataIndices.Clear();
-                                            }
-                                        }
-
-                                        // Keep track of the max. bar count in any axis.
-                                        Int32 barCount = agent.m_aValues.Length;
-                                        if (barCount > iSeriesMaxBarCount)
-                                            iSeriesMaxBarCount = barCount;
-                                    }
-                                }
-                            } // if y-axis
-                        } // if x-axis
-                    } // if visible
-                } // for all bar series
-
-                // Bar series, one value set, No arguments
-                // Validate properties
-                List<YPosRefs> yPosValNoArgs = new List<YPosRefs>();
-                Int32 iAutoSeriesCount = ParameterCheck_AutoSeries(allSelectedSeries, iSeriesMaxBarCount, ref yPosValNoArgs);
-
-                // Calculate auto scaling -> axis range parameters
-                axis_x.FirstBarPosRefs = null;
-                axis_x.LastBarPosRefs = null;
-                // Auto positioning runs only when some selected series qualifies, and its first
-                // and last positions are stored on the X axis. These are reset for every Y axis,
-                // so after the loop they hold the values from the last Y axis, or null if that
-                // axis had none.
-                if (0 < iAutoSeriesCount)
-                {
-                    axis_y.m_listYPosRefs = yPosValNoArgs;
-                    // The visible height is lmtcs less the bottom margin. It limits the spacing
-                    // computed for auto series.
-                    int visiblePaneHeight = lmtcs - m_viewXY.m_iMarginBottom;
-                    Int32 deltaY = GetYDelta_Series(axis_y, iAutoSeriesCount, yPosValNoArgs, visiblePaneHeight);
-                    CalculateYData_Series(axis_x, axis_y, iAutoSeriesCount, yBaseLine, yPosValNoArgs, deltaY, windowXYaxisesMinMax);
-
-                    axis_x.FirstBarPosRefs = yPosValNoArgs[0];
-                    axis_x.LastBarPosRefs = yPosValNoArgs[yPosValNoArgs.Count - 1];
-                }
-
-                // Graph top, bottom, left, right
-                Single fLeft = paneR_inner.Left;
-                Single fRight = paneR_inner.Right;
-                Single fBottom = paneR_inner.Top;
-                Single fTop2 = paneR_inner.Bottom;
-
-                // PREPARE RECTANGLES
-                foreach (BarSeries agent in
-                    (m_viewXY.m_bApplyZIndex ?
-                        // Sort bar series by zIndex before rendering
-                        allSelectedSeries.OrderBy(
-                            a => a.ZIndexInternal
-                            ).ToList()
-                        :
-                        allSelectedSeries
-                    )
-                    )
-                {
-                    // Prpare coords for bars
-                    agent.PrepareBarCoordinates(paneR_inner);
-                    if (agent.BarData == null) return;
-
-                    Int32 iBarCount = agent.BarData.Rectangles.Count;
-                    // The segment is read again from the series' own Y axis, which the selection
-                    // above makes equal to axis_y.
-                    agent.AxisYInternal.GetGraphSegmentTopAndHeight(out ftop_y, out fHeightAxis);
-
-                    // Prepare clip areas
-                    GraphicsTempState graphicsState = null;
-                    // bQualityChanged is true exactly when the series has clip areas. In that case
-                    // graphicsState is created here, applied through the clip mask, released by
-                    // RestoreClipMask, and disposed at the end of this series' pass.
-                    Boolean bQualityChanged = agent.m_aClipAreas != null;
-                    if (bQualityChanged)
-                    {
-                        graphicsState = this.PrepareClipAreas(agent, xmin, xmax, ftop_y, fHeightAxis);
-                    }
-                    else
-                    {
-                        agent.ClipAreaData = null;
-                    }
-
-                    // Shadow
-                    if (agent.m_shadow.m_bVisible)
-                    {
-                        // The clip rectangle in force before the shadows is saved and put back
-                        // after they are drawn, so shadow clipping does not carry over into the
-                        // bar pass.
-                        RectangleRD rd_clipArea_shadow = m_rd.GetClipRect();
-                        m_rd.SetClipRect(paneR_inner);
-
-                        // Copy shadows
-                        RectangleRD[] shadowRect = new RectangleRD[iBarCount];
-                        for (Int32 c = 0; c < iBarCount; c++)
-                        {
-                            RectangleRD rdr_temp = agent.BarData.Rectangles[c];
-                            // A shadow entry is kept when the span of the bar together with its
-                            // offset copy overlaps the pane. For example, a bar from X 10 to 30
-                            // with an X offset of -5 spans 5..30 and is kept while fLeft is at
-                            // most 30. Otherwise width 0 marks the entry as empty, and the array
-                            // stays iBarCount long so entries line up with the bars.
-                            if (
-                                !(
-                                    (
-                                        Math.Max(rdr_temp.Right + agent.m_shadow.m_offset.m_iX, rdr_temp.Right) < fLeft
-                                    ||
-                                        fRight < Math.Min(rdr_temp.Left, rdr_temp.Left + agent.m_shadow.m_offset.m_iX)
-                                    )
-                                    ||
-                                    (
-                                        Math.Max(rdr_temp.Bottom, rdr_temp.Bottom + agent.m_shadow.m_offset.m_iY) < fBottom
-                                    ||
-                                        fTop2 < Math.Min(rdr_temp.Top, rdr_temp.Top + agent.m_shadow.m_offset.m_iY)
-                                    )
-                                )
-                            )
-                            {
-                                shadowRect[c].X = rdr_temp.X + agent.m_shadow.m_offset.m_iX;
-                                shadowRect[c].Y = rdr_temp.Y + agent.m_shadow.m_offset.m_iY;
-                                shadowRect[c].Width = rdr_temp.Width;
-                                shadowRect[c].Height = rdr_temp.Height;
-                            }
-                            else
-                            {
-                                shadowRect[c].Width = 0.0f;
-                            }
-                        }
-
-                        // The previous shadow batch is disposed before a new one replaces it on
-                        // every draw. When shadows are off, the reference is simply cleared.
-                        GraphicsTempState.SafeDispose(agent.ShadowData);
-                        agent.ShadowData = m_rd.CreateRectangleBatch(shadowRect, agent.m_shadow.ColorInternal, agent.m_shadow.ColorInternal,
-                            GradientTypes.Linear, 0.0f, agent.m_shadow.ColorInternal);
-
-                        if (agent.m_bLimitYToStackSegment)
-                        {
-                            // In Stacked or Segmented Y layouts each axis owns a vertical segment.
-                            // A series limited to it is clipped to that segment cut to the pane.
-                            // Every other case clips to the whole pane.
-                            if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRect(temp);
-
-                                // The white batch only marks where drawing may show through the
-                                // clip mask. It is disposed right after being applied.
-                                if (bQualityChanged)
-                                {
-                                    // Clip all to the current bounds
-                                    GraphicsTempState gf1 = m_rd.CreateRectangleBatch(new RectangleRD[] { temp }, ColorRD.White, ColorRD.White, GradientTypes.Linear, 0,
-                                        ColorRD.White);
-                                    m_rd.DrawToClipMask(gf1);
-                                    m_rd.ApplyClipMask(graphicsState);
-
-                                    GraphicsTempState.SafeDispose(gf1);
-                                }
-                            }
-                            else
-                            {
-                                m_rd.SetClipRect(paneR_inner);
-
-                                if (bQualityChanged)
-                                {
-                                    // Clip all to the current bounds
-                                    GraphicsTempState gf1 = m_rd.CreateRectangleBatch(new RectangleRD[] { paneR_inner }, ColorRD.White, ColorRD.White, GradientTypes.Linear, 0,
-                                        ColorRD.White);
-                                    m_rd.DrawToClipMask(gf1);
-                                    m_rd.ApplyClipMask(graphicsState);
-
-                                    GraphicsTempState.SafeDispose(gf1);
-                                }
-                            }
-                        }
-                        else
-                        {
-                            m_rd.SetClipRect(paneR_inner);
-
-                            if (bQualityChanged)
-                            {
-                                // Clip all to the current bounds
-                                GraphicsTempState gf1 = m_rd.CreateRectangleBatch(new RectangleRD[] { paneR_inner }, ColorRD.White, ColorRD.White, GradientTypes.Linear, 0,
-                                    ColorRD.White);
-                                m_rd.DrawToClipMask(gf1);
-                                m_rd.ApplyClipMask(graphicsState);
-
-                                GraphicsTempState.SafeDispose(gf1);
-                            }
-                        }
-                        m_rd.DrawRectangleBatch(agent.ShadowData);
-                        m_rd.SetClipRect(rd_clipArea_shadow);
-                    }
-                    else
-                    {
-                        agent.ShadowData = null;
-                    }
-
-                    // Drawing restore
-                    if (bQualityChanged)
-                    {
-                        m_rd.RestoreClipMask();
-                    }
-
-                    GraphicsTempState.SafeDispose(graphicsState);
-                } //for
-
-                // Draw bars and labels
-                List<List<TextPointer>> listLabels = new List<List<TextPointer>>();
-                // These five lists run in parallel: entry j of each one describes the same
-                // deferred label. They must always be appended together and read by the same
-                // index.
-                List<BarSeries> listLabeledBars = new List<BarSeries>();
-                List<RectangleRD> listLabelRects = new List<RectangleRD>();
-                List<RectangleRD> listLabelClipRects = new List<RectangleRD>();
-                List<Boolean> listLabelRestoreClip = new List<Boolean>();
-
-                foreach (BarSeries agent in
-                    (m_viewXY.m_bApplyZIndex ?
-                        // Sort bar series by zIndex before rendering
-                        allSelectedSeries.OrderBy(
-                            a => a.ZIndexInternal
-                            ).ToList()
-                        :
-                        allSelectedSeries
-                    )
-                    )
-                {
-                    // Segment top and height
-                    Single fTop_Y;
-                    agent.AxisYInternal.GetGraphSegmentTopAndHeight(out fTop_Y, out fHeightAxis);
-
-                    // Prepare clip areas
-                    GraphicsTempState graphicsState = null;
-                    Boolean bQualityChanged = agent.m_aClipAreas != null;
-                    if (bQualityChanged)
-                    {
-                        graphicsState = this.PrepareClipAreas(agent, xmin, xmax, fTop_Y, fHeightAxis);
-                    }
-                    else
-                    {
-                        agent.ClipAreaData = null;
-                    }
-
-                    // This is the clip rectangle in force before this series. It is put back after
-                    // the series' labels.
-                    RectangleRD rd_clipArea_currBarseries = m_rd.GetClipRect();
-                    // Highlight state is read once per series and stored on it, so all fills in
-                    // this pass agree.
-                    Boolean bSeriesHighlighted = agent.IsHighlighted();
-                    if (bSeriesHighlighted)
-                    {
-                        agent.BorderColorInternal.BlendWith(ColorRD.Black, 50.0d);
-                    }
-                    agent.HighlightedInternal = bSeriesHighlighted;
-
-                    Int32 iBarCount = agent.BarData.Rectangles.Count;
-                    if (0 < iBarCount)
-                    {
-                        // Regenerate gradients from settings
-                        ColorRD seriesFillColor = ColorRD.White;
-                        if ((agent.m_fill.m_enumStyle == RectFillStyle.Bitmap ||
-                            agent.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && agent.m_fill.m_bitmapFill != null)
-                        {
-                            seriesFillColor = agent.m_fill.m_bitmapFill.OverlayColorInternal;
-
-                            if (agent.m_fill.m_bitmapFill.BitmapInternal != null)
-                            {
-                                // A texture is created when none exists yet (negative id) or when
-                                // the renderer reports that it must be reloaded. Otherwise the
-                                // stored id is reused.
-                                if (agent.m_fill.m_bitmapFill.TextureId < 0 ||
-                                    m_rd.IsTextureReloadNeeded(agent.m_fill.m_bitmapFill.TextureId))
-                                {
-                                    agent.m_fill.m_bitmapFill.TextureId = m_rd.CreateTexture(agent.m_fill.m_bitmapFill.BitmapData, agent.m_fill.m_bitmapFill.m_iImageAlpha);
-                                }
-                            }
-                        }
-
-                        // Fills are kept one per bar rectangle. Missing fills are copies of the
-                        // series fill, and fills beyond the rectangle count are removed, so
-                        // Fills[j] pairs with Rectangles[j] in DrawIndexedBars and in the
-                        // highlight loops.
-                        while (agent.BarData.Fills.Count < iBarCount)
-                        {
-                            agent.BarData.Fills.Add(
-                                Fill.CreateCopy(agent.m_fill, true));
-                        }
-
-                        if (agent.BarData.Fills.Count > agent.BarData.Rectangles.Count)
-                        {
-                            for (Int32 j = agent.BarData.Rectangles.Count; j < agent.BarData.Fills.Count; j++)
-                            {
-                                agent.RemoveExtraFills(agent.BarData.Rectangles.Count,
-                                    agent.BarData.Fills.Count - agent.BarData.Rectangles.Count);
-                            }
-                        }
-
-                        Int32 iFillCount = agent.BarData.Fills.Count;
-
-                        ColorRD c1 = agent.m_fill.ColorInternal;
-                        ColorRD c2 = agent.m_fill.GradientColorInternal;
-                        GradientFill high_fillType = agent.m_fill.m_enumGradientFillType;
-                        // Only Blink and Simple change the fills. Each per-bar fill, and its
-                        // bitmap overlay for bitmap styles, is blended 50 with the highlight
-                        // colour and keeps the series gradient type.
-                        if (bSeriesHighlighted)
-                        {
-                            if (agent.m_mouseHighlight == Highlight.Blink)
-                            {
-                                lmtcq++;
-                                for (Int32 j = 0; j < iFillCount; j++)
-                                {
-                                    agent.BarData.Fills[j].ColorInternal = c1.BlendWith(lmtby, 50.0d); // ** Highlight Transparency
-                                    agent.BarData.Fills[j].GradientColorInternal = c2.BlendWith(lmtby, 50.0d); // ** Highlight Transparency
-
-                                    if (agent.m_fill.m_enumStyle == RectFillStyle.Bitmap ||
-                                        agent.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-                                    {
-                                        agent.BarData.Fills[j].m_bitmapFill.OverlayColorInternal = seriesFillColor.BlendWith(lmtby, 50.0d); // ** Highlight Transparency
-                                    }
-
-                                    agent.BarData.Fills[j].m_enumGradientFillType = high_fillType;
-                                }
-                            }
-                            else if (agent.m_mouseHighlight == Highlight.Simple)
-                            {
-                                ColorRD hl = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
-                                for (Int32 j = 0; j < iFillCount; j++)
-                                {
-                                    agent.BarData.Fills[j].ColorInternal = c1.BlendWith(hl, 50.0d); // ** Highlight Transparency
-                                    agent.BarData.Fills[j].GradientColorInternal = c2.BlendWith(hl, 50.0d); // ** Highlight Transparency
-
-                                    if (agent.m_fill.m_enumStyle == RectFillStyle.Bitmap ||
-                                        agent.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-                                    {
-                                        agent.BarData.Fills[j].m_bitmapFill.OverlayColorInternal = seriesFillColor.BlendWith(hl, 50.0d); // ** Highlight Transparency
-                                    }
-
-                                    agent.BarData.Fills[j].m_enumGradientFillType = high_fillType;
-                                }
-                            }
-                        }
-
-                        // Bars are clipped to the pane by default. A segment clip replaces this
-                        // only for series limited to their stack segment in a Stacked or Segmented
-                        // layout.
-                        m_rd.SetClipRect(paneR_inner);
-
-                        if (agent.m_bLimitYToStackSegment)
-                        {
-                            if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRect(temp);
-
-                                // Before the bars are drawn the mask is cleared and rebuilt from
-                                // the bar rectangles themselves, including the border width, and
-                                // is then applied with graphicsState.
-                                if (bQualityChanged)
-                                {
-                                    m_rd.ClearClipMask(lmtfs, 0);
-
-                                    // Clip all to the current bounds
-                                    GraphicsTempState gf1 = m_rd.CreateRectangleBatch(agent.BarData.Rectangles.ToArray(), ColorRD.White, ColorRD.White, GradientTypes.Linear, 
-                                        (Single)agent.m_dBorderWidth, ColorRD.White);
-                                    m_rd.DrawToClipMask(gf1);
-                                    m_rd.ApplyClipMask(graphicsState);
-
-                                    GraphicsTempState.SafeDispose(gf1);
-                                }
-                            }
-                            else
-                            {
-                                m_rd.SetClipRect(paneR_inner);
-
-                                if (bQualityChanged)
-                                {
-                                    m_rd.ClearClipMask(lmtfs, 0);
-
-                                    // Clip all to the current bounds
-                                    GraphicsTempState gf1 = m_rd.CreateRectangleBatch(agent.BarData.Rectangles.ToArray(), ColorRD.White, ColorRD.White, GradientTypes.Linear, 
-                                        (Single)agent.m_dBorderWidth, ColorRD.White);
-                                    m_rd.DrawToClipMask(gf1);
-                                    m_rd.ApplyClipMask(graphicsState);
-
-                                    GraphicsTempState.SafeDispose(gf1);
-                                }
-                            }
-                        }
-                        else
-                        {
-                            m_rd.SetClipRect(paneR_inner);
-
-                            if (bQualityChanged)
-                            {
-                                m_rd.ClearClipMask(lmtfs, 0);
-
-                            // Clip all to the current bounds
-                            GraphicsTempState gf1 = m_rd.CreateRectangleBatch(agent.BarData.Rectangles.ToArray(), ColorRD.White, ColorRD.White, GradientTypes.Linear, 
-                                (Single)agent.m_dBorderWidth, ColorRD.White);
-                                m_rd.DrawToClipMask(gf1);
-                                m_rd.ApplyClipMask(graphicsState);
-
-                                GraphicsTempState.SafeDispose(gf1);
-                            }
-                        }
-
-                        // Draw bars
-                        DrawIndexedBars(agent.BarData.Rectangles, agent.BarData.Fills, 0.0d, (Single)agent.m_dBorderWidth, agent.BorderColorInternal, bQualityChanged, BorderType.Inner);
-
-                        if (bQualityChanged)
-                        {
-                            m_rd.RestoreClipMask();
-                        }
-
-                        // The unblended colours are put back once the bars are drawn, so the
-                        // highlight lasts only for this draw. The series fill itself also gets c1
-                        // and c2 back. This must stay after DrawIndexedBars, otherwise the
-                        // highlight never shows.
-                        if (bSeriesHighlighted)
-                        {
-                            agent.m_fill.ColorInternal = c1;
-                            agent.m_fill.GradientColorInternal = c2;
-                            for (Int32 i = 0; i < iFillCount; i++)
-                            {
-                                agent.BarData.Fills[i].ColorInternal = c1;
-                                agent.BarData.Fills[i].GradientColorInternal = c2;
-
-                                agent.BarData.Fills[i].m_bitmapFill.OverlayColorInternal = seriesFillColor;
-                            }
-                        }
-                    } // if count
-
-                    GraphicsTempState.SafeDispose(graphicsState);
-
-
-                    // LABELS
-                    for (Int32 i = 0; i < iBarCount; i++)
-                    {
-                        RectangleRD bar = agent.BarData.Rectangles[i];
-                        Int32 iDataIndex = agent.BarData.DataIndices[i];
-                        // A negative data index means no source value was recorded for the bar, so
-                        // the bar's own position i is used. This requires m_aValues to have at
-                        // least iBarCount entries.
-                        if (iDataIndex < 0)
-                        {
-                            iDataIndex = i;
-                        }
-
-                        // Check for empty strings using "Length" because it is faster than string comparison
-                        if (agent.m_labelStyle.m_bVisible && agent.m_aValues[iDataIndex].Text != null && agent.m_aValues[iDataIndex].Text.Length > 0)
-                        {
-                            Double valueWorld = agent.m_aValues[iDataIndex].Value;
-                            Alignment valueAlign = Alignment.Center;
-                            Alignment aiVertAlignment = Alignment.Center;
-                            Int32 barMarkerPointXInt = 0;
-                            Single barMarkerPointYFloat = 0.0f;
-                            Boolean bYAreaInGraphRectangle = false;
-
-                            // Example for BarTop: bar.Y = 50.6, distance 3, an Outer border of
-                            // width 1.5. Outside placement gives 51 - 3 - 1.5 = 46.5 with Near
-                            // alignment. Inside placement gives 51 + 3 + 1.5 = 55.5 with Far
-                            // alignment.
-                            if (agent.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop)
-                            {
-                                barMarkerPointYFloat = MathRoutines.RoundToInt(bar.Y);
-                                if (agent.m_labelStyle.m_bOutside)
-                                {
-                                    aiVertAlignment = Alignment.Near;
-                                    barMarkerPointYFloat -= agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat -= (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    aiVertAlignment = Alignment.Far;
-                                    barMarkerPointYFloat += agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat += (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if (agent.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
-                            {
-                                barMarkerPointYFloat = MathRoutines.RoundToInt(bar.Y + bar.Height / 2.0f);
-                                aiVertAlignment = Alignment.Center;
-                            }
-                            else if (agent.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
-                            {
-                                barMarkerPointYFloat = MathRoutines.RoundToInt(bar.Y + bar.Height);
-                                if (agent.m_labelStyle.m_bOutside)
-                                {
-                                    aiVertAlignment = Alignment.Far;
-                                    barMarkerPointYFloat += agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat += (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    aiVertAlignment = Alignment.Near;
-                                    barMarkerPointYFloat -= agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat -= (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if (agent.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
-                            {
-                                // Segment alignments anchor to the Y axis segment instead of the
-                                // bar. They set bYAreaInGraphRectangle, so the clip rectangle is
-                                // swapped for RectangleRD.Empty while this label is handled and is
-                                // put back afterwards.
-                                bYAreaInGraphRectangle = true;
-                                barMarkerPointYFloat = ftop_y;
-                                if (agent.m_labelStyle.m_bOutside)
-                                {
-                                    aiVertAlignment = Alignment.Near;
-                                    barMarkerPointYFloat -= agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat -= (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    aiVertAlignment = Alignment.Far;
-                                    barMarkerPointYFloat += agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat += (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-                            else if (agent.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
-                            {
-                                bYAreaInGraphRectangle = true;
-                                // Example: a segment top of 200 and a height of 150 put the anchor
-                                // at 350 before the distance and border are applied.
-                                barMarkerPointYFloat = ftop_y + fHeightAxis;
-                                if (agent.m_labelStyle.m_bOutside)
-                                {
-                                    aiVertAlignment = Alignment.Far;
-                                    barMarkerPointYFloat += agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat += (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                                else
-                                {
-                                    aiVertAlignment = Alignment.Near;
-                                    barMarkerPointYFloat -= agent.m_labelStyle.m_iDistance;
-                                    if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                    {
-                                        barMarkerPointYFloat -= (Single)agent.m_labelStyle.m_border.m_dWidth;
-                                    }
-                                }
-                            }
-
-                            Boolean bXAreaInGraphRectangle = false;
-                            if (agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
-                            {
-                                barMarkerPointXInt = MathRoutines.RoundToInt(bar.X + bar.Width / 2.0f);
-                                valueAlign = Alignment.Center;
-                            }
-                            else
-                            {
-                                Boolean bAlignLeft = false;
-
-                                // With Overlap stacking the side depends on the bar's direction.
-                                // For values of 0 or more, BarLeft takes the left edge on a normal
-                                // X axis and the right edge on a reversed one, and BarRight does
-                                // the opposite. A negative value swaps the side, so BarLeft with a
-                                // value of -3 on a normal axis goes to the right edge.
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarStacking.Overlap)
-                                {
-                                    // If alignment is LEFT, place bar left, if RIGHT, place bar right
-                                    if (
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
-                                            !agent.AxisXInternal.m_bReversed &&
-                                            0.0d <= valueWorld
-                                        )
-                                        ||
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
-                                            agent.AxisXInternal.m_bReversed &&
-                                            valueWorld < 0.0d
-                                        )
-                                        ||
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight &&
-                                            agent.AxisXInternal.m_bReversed &&
-                                            0.0d <= valueWorld
-                                        )
-                                        ||
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight &&
-                                            !agent.AxisXInternal.m_bReversed &&
-                                            valueWorld < 0.0d
-                                        )
-                                    )
-                                    {
-                                        bAlignLeft = true;
-                                    }
-                                    else
-                                    {
-                                        bAlignLeft = false;
-                                    }
-                                }
-                                else
-                                {
-                                    // Without Overlap the sign of the value is ignored. The label
-                                    // takes the left edge for BarLeft on a normal axis or BarRight
-                                    // on a reversed one. These labels are also marked for deferred
-                                    // drawing.
-                                    if (
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft &&
-                                            !agent.AxisXInternal.m_bReversed
-                                        )
-                                        ||
-                                        (
-                                            agent.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight &&
-                                            agent.AxisXInternal.m_bReversed
-                                        )
-                                    )
-                                    {
-                                        bAlignLeft = true;
-                                    }
-                                    else
-                                    {
-                                        bAlignLeft = false;
-                                    }
-
-                                    bXAreaInGraphRectangle = true;
-                                }
-
-                                // Example: bar.X = 100.4, distance 4, an Outer border of width
-                                // 2.7, outside placement gives 100 - 4 - 2 = 94. The border width
-                                // is truncated to an integer for X, while the Y placement keeps it
-                                // as Single.
-                                if (bAlignLeft)
-                                {
-                                    barMarkerPointXInt = MathRoutines.RoundToInt(bar.X);
-                                    if (agent.m_labelStyle.m_bOutside)
-                                    {
-                                        valueAlign = Alignment.Near;
-                                        barMarkerPointXInt -= agent.m_labelStyle.m_iDistance;
-                                        if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            barMarkerPointXInt -= (Int32)agent.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        valueAlign = Alignment.Far;
-                                        barMarkerPointXInt += agent.m_labelStyle.m_iDistance;
-                                        if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            barMarkerPointXInt += (Int32)agent.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                }
-                                else
-                                {
-                                    barMarkerPointXInt = MathRoutines.RoundToInt(bar.X + bar.Width);
-                                    if (agent.m_labelStyle.m_bOutside)
-                                    {
-                                        valueAlign = Alignment.Far;
-                                        barMarkerPointXInt += agent.m_labelStyle.m_iDistance;
-                                        if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            barMarkerPointXInt += (Int32)agent.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        valueAlign = Alignment.Near;
-                                        barMarkerPointXInt -= agent.m_labelStyle.m_iDistance;
-                                        if (agent.m_labelStyle.m_border.m_style == BorderType.Outer)
-                                        {
-                                            barMarkerPointXInt -= (Int32)agent.m_labelStyle.m_border.m_dWidth;
-                                        }
-                                    }
-                                }
-                            }
-
-                            // The user offset is added last, after alignment, distance and border,
-                            // so it shifts the label the same way for every placement.
-                            barMarkerPointXInt += agent.m_labelStyle.m_offset.m_iX;
-                            barMarkerPointYFloat += agent.m_labelStyle.m_offset.m_iY;
-
-                            // Drawing label
-                            // Take out label clip area if bars are clipped in stack segment
-                            RectangleRD oldClipRectBeforeLabels = RectangleRD.Empty;
-                            // For segment-anchored labels the current clip is saved and replaced.
-                            // All other labels are clipped to the pane while their position is
-                            // checked.
-                            if (bYAreaInGraphRectangle)
-                            {
-                                oldClipRectBeforeLabels = m_rd.GetClipRect();
-                                m_rd.SetClipRect(RectangleRD.Empty);
-                            }
-                            else
-                            {
-                                m_rd.SetClipRect(paneR_inner);
-                            }
-
-                            List<TextPointer> listLabelTextLines = new List<TextPointer>();
-                            LabelStyle labelStyle = agent.m_labelStyle.FontInternal;
-
-                            // If text has not been measured at all
-                            // Or if font is changed - remeasure text size.
-                            if (
-                                agent.m_aValues[iDataIndex].CachedTextRect == RectangleRD.Empty
-                                ||
-                                agent.m_aValues[iDataIndex].CachedFontHash != labelStyle.FontHash
-                                )
-                            {
-                                // Text size is cached on each value together with the hash of the
-                                // font it was measured with. Measuring happens only when no size
-                                // is cached or the font hash differs.
-                                agent.m_aValues[iDataIndex].CachedTextRect = lmtgt(agent.m_aValues[iDataIndex].Text, labelStyle);
-                                agent.m_aValues[iDataIndex].CachedFontHash = labelStyle.FontHash;
-                            }
-
-                            RectangleRD textRect = agent.m_aValues[iDataIndex].CachedTextRect;
-
-                            TextPointer labelTextPointer = new TextPointer(agent, null, agent.m_aValues[iDataIndex].Text, new PointFloat(barMarkerPointXInt, barMarkerPointYFloat),
-                                labelStyle, agent.m_labelStyle.ColorInternal, (TextAlignment)valueAlign,
-                                (TextAlignment)aiVertAlignment, agent.m_labelStyle.m_dAngle, ref textRect, false);
-
-                            PointFloat fPoint = GetRealLabelPosition(labelTextPointer, lmtgt);
-                            // The draw box is centred on the point returned by
-                            // GetRealLabelPosition. Example: a point of (120, 40) with a 30 x 12
-                            // text gives a box from (105, 34) to (135, 46).
-                            RectangleRD textDrawBox = new RectangleRD(
-                                fPoint.X - textRect.Width / 2, fPoint.Y - textRect.Height / 2, textRect.Width, textRect.Height);
-                            // Horizontal culling bounds default to the left margin and lmtct. They
-                            // are replaced by the window bounds when windowXYaxisesMinMax is
-                            // given.
-                            Single paneClippingStart = m_viewXY.m_iMarginLeft;
-                            Single paneClippingEnd = lmtct;
-
-                            if (windowXYaxisesMinMax != null)
-                            {
-                                paneClippingStart = windowXYaxisesMinMax.m_windowBounds.Left;
-                                paneClippingEnd = windowXYaxisesMinMax.m_windowBounds.Right;
-                            }
-
-                            // A label is skipped when its box lies outside the horizontal clipping
-                            // range or vertically outside the pane. On a normal X axis a box that
-                            // starts before paneClippingStart is dropped. On a reversed axis only
-                            // a box that ends before it is dropped. With a start of 50, a box
-                            // spanning 40..80 is dropped on a normal axis but kept on a reversed
-                            // one.
-                            Boolean bDrawPolygons = false;
-                            if (axis_x.m_bReversed)
-                            {
-                                bDrawPolygons =
-                                    (textDrawBox.Right < 0.0f || paneClippingEnd < textDrawBox.Left || textDrawBox.Right < paneClippingStart
-                                        || textDrawBox.Bottom < fBottom || fTop2 < textDrawBox.Top);
-                            }
-                            else
-                            {
-                                bDrawPolygons =
-                                    (textDrawBox.Right < 0.0f || paneClippingEnd < textDrawBox.Left || textDrawBox.Left < paneClippingStart
-                                        || textDrawBox.Bottom < fBottom || fTop2 < textDrawBox.Top);
-                            }
-
-                            if (!bDrawPolygons)
-                            {
-                                //
-                                // DEVNOTE: For some reason we must draw labels groups one-by-one.
-                                //          Cannot collect everything to single list and remove repeated clipping/cull and all.
-                                //
-                                if (bXAreaInGraphRectangle)
-                                {
-                                    // DEVNOTE: Delay drawing the labels closer to end, must draw all repeated bars first.
-                                    listLabeledBars.Add(agent);
-                                    // Labels marked by bXAreaInGraphRectangle are queued with
-                                    // their box, the saved clip and the restore flag instead of
-                                    // being drawn now.
-                                    listLabelRects.Add(textDrawBox);
-                                    listLabelClipRects.Add(oldClipRectBeforeLabels);
-                                    listLabelRestoreClip.Add(bYAreaInGraphRectangle);
-                                }
-                                else
-                                {
-                                    // Set clipping
-                                    if (agent.m_bLimitYToStackSegment)
-                                    {
-                                        if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                                        {
-                                            // An immediate label background limited to the stack
-                                            // segment is clipped to the segment cut to the label's
-                                            // own box. Its text below uses the segment cut to the
-                                            // pane.
-                                            RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                            temp.IntersectWith(textDrawBox);
-                                            m_rd.SetClipRect(temp);
-                                        }
-                                        else
-                                        {
-                                            m_rd.SetClipRect(paneR_inner);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        m_rd.SetClipRect(paneR_inner);
-                                    }
-
-                                    this.DrawLabelBackground(textDrawBox, new PointFloat(0.5f, 0.5f), agent.m_labelStyle.m_fill, !agent.m_labelStyle.m_bOutside,
-                                        m_viewXY.RenderOptionsInternal, agent.m_labelStyle.m_dAngle,
-                                        agent.m_labelStyle.m_border.m_style, (Single)agent.m_labelStyle.m_border.m_dWidth,
-                                        agent.m_labelStyle.m_border.ColorInternal, agent.m_labelStyle.m_border.GradientColorInternal, 
-                                        false,
-                                        false);
-                                }
-
-                                // Put label shadow before text
-                                if (agent.m_labelStyle.m_shadow != null)
-                                {
-                                    // Shadow texts go in before the label text, so one DrawTexts
-                                    // call draws them underneath it.
-                                    listLabelTextLines.AddRange(agent.m_labelStyle.m_shadow.CreateShadowTexts(labelTextPointer));
-                                }
-                                listLabelTextLines.Add(labelTextPointer);
-
-                                // The queued text lines pair with the entries added above under
-                                // the same condition, so the indices stay aligned.
-                                if (bXAreaInGraphRectangle)
-                                {
-                                    // DEVNOTE: Delay drawing the labels closer to end, must draw all repeated bars first.
-                                    listLabels.Add(listLabelTextLines);
-                                }
-                                else
-                                {
-                                    // Set clipping
-                                    if (agent.m_bLimitYToStackSegment)
-                                    {
-                                        if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                                        {
-                                            RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                            temp.IntersectWith(paneR_inner);
-                                            m_rd.SetClipRect(temp);
-                                        }
-                                        else
-                                        {
-                                            m_rd.SetClipRect(paneR_inner);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        m_rd.SetClipRect(paneR_inner);
-                                    }
-
-                                    m_rd.DrawTexts(listLabelTextLines, false);
-                                }
-                            }
-
-                            // Restore clip area after labels
-                            if (bYAreaInGraphRectangle)
-                            {
-                                // The clip saved for a segment-anchored label is restored before
-                                // the next bar is handled.
-                                m_rd.SetClipRect(oldClipRectBeforeLabels);
-                            }
-                        } // if label visible
-                    } // for i
-
-                    // The clip rectangle saved before this series is restored, so the next series
-                    // starts from the same state.
-                    m_rd.SetClipRect(rd_clipArea_currBarseries);
-                } // for
-
-                // draw bar series labels
-                if (0 < listLabeledBars.Count)
-                {
-                    // Deferred labels are drawn only after every series on this Y axis has drawn
-                    // its bars, so bars of later series cannot cover them. Each label first draws
-                    // its background, clipped to its own box (cut to the stack segment when the
-                    // series is limited to it in a Stacked or Segmented layout), and then its
-                    // text, clipped to the pane or to the segment.
-                    for (Int32 i = listLabeledBars.Count, j = 0; j < i; j++)
-                    {
-                        BarSeries ds = listLabeledBars[j];
-                        RectangleRD drr = listLabelRects[j];
-                        List<TextPointer> ldd = listLabels[j];
-                        Boolean bRestoreClip = listLabelRestoreClip[j];
-                        RectangleRD rdycf = listLabelClipRects[j];
-
-                        // Set clipping
-                        if (ds.m_bLimitYToStackSegment)
-                        {
-                            if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                temp.IntersectWith(drr);
-                                m_rd.SetClipRect(temp);
-                            }
-                            else
-                            {
-                                m_rd.SetClipRect(drr);
-                            }
-                        }
-                        else
-                        {
-                            m_rd.SetClipRect(drr);
-                        }
-
-                        this.DrawLabelBackground(drr, new PointFloat(0.5f, 0.5f), ds.m_labelStyle.m_fill, !ds.m_labelStyle.m_bOutside,
-                            m_viewXY.RenderOptionsInternal, ds.m_labelStyle.m_dAngle,
-                            ds.m_labelStyle.m_border.m_style, (Single)ds.m_labelStyle.m_border.m_dWidth,
-                            ds.m_labelStyle.m_border.ColorInternal, ds.m_labelStyle.m_border.GradientColorInternal,
-                            false,
-                            false);
-
-                        // Set clipping
-                        if (ds.m_bLimitYToStackSegment)
-                        {
-                            if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
-                            {
-                                RectangleRD temp = new RectangleRD(paneR_inner.Left, ftop_y, paneR_inner.Width, fHeightAxis);
-                                temp.IntersectWith(paneR_inner);
-                                m_rd.SetClipRect(temp);
-                            }
-                            else
-                            {
-                                m_rd.SetClipRect(paneR_inner);
-                            }
-                        }
-                        else
-                        {
-                            m_rd.SetClipRect(paneR_inner);
-                        }
-
-                        m_rd.DrawTexts(ldd, false);
-
-                        if (bRestoreClip)
-                        {
-                            m_rd.SetClipRect(rdycf);
-                        }
-                    }
-                }
-            } // YAxis Loop
+            // The group count is sized by the longest value list. Example: series with 5, 8 and 3
+            // values give iMaxValueCount = 8.
+            int iValueCount = barSeries.m_aValues.Length;
+            if (iValueCount > iMaxValueCount)
+              iMaxValueCount = iValueCount;
         }
+
+        var barSeriesGroups = new List<BarGroup>();
+        int iGroupCount = ibiml(arrayBarSeries, iMaxValueCount, ref barSeriesGroups);
+        // The groups are stored on the Y axis and the first and last groups on the X axis, where
+        // code outside this method reads them. They are reset to null when there are no groups, so
+        // stale groups from an earlier frame are never left behind.
+        axisY.navde = barSeriesGroups;
+
+        // The bar area ends at the bottom margin of the client area. This bottom edge is passed to
+        // the group width calculation.
+        int nBarBottom = lmtcs - m_viewXY.m_iMarginBottom;
+        int iGroupWidth0 = ibimk(axisY, iGroupCount, barSeriesGroups, nBarBottom);
+
+        ibimj(axis_x, axisY, iGroupCount, fZeroLinePos, barSeriesGroups, iGroupWidth0, windowXYaxisesMinMax);
+
+        axis_x.navbj = null;
+        axis_x.navbk = null;
+        if (barSeriesGroups.Count > 0)
+        {
+          axis_x.navbj = barSeriesGroups[0];
+          axis_x.navbk = barSeriesGroups[barSeriesGroups.Count - 1];
+        }
+
+        double dLimitLeft = paneR_inner.Left;
+        double dLimitRight = paneR_inner.Right;
+        double dLimitTop = paneR_inner.Top;
+        double dLimitBottom = paneR_inner.Bottom;
+
+        int iArrayBarSeriesCount = arrayBarSeries.Count;
+        for (int iBar = 0; iBar < iArrayBarSeriesCount; iBar++)
+        {
+          BarSeries barSeries = arrayBarSeries[iBar];
+
+          // The rendering rects are always copied to the mouse container before drawing, so hit
+          // testing matches what is drawn this frame.
+          barSeries.ReduceBarRectangles(paneR_inner);
+
+          if (barSeries.nauan == null)
+            return;
+
+          int iRectangleCount = barSeries.nauan.fbhix.Count;
+
+          // The axis top and height are refreshed from the series' own Y axis. Later steps that
+          // clip to the stack segment, and labels aligned to the segment, depend on these values.
+          barSeries.natkq.GetGraphSegmentTopAndHeight(out dAxisTop, out dAxisHeight);
+
+          #region Clipping area definition
+          DrawData ddClip = null;
+
+          bool hasClipArea = barSeries.m_aClipAreas != null;
+          if (hasClipArea)
+          {
+            // The clip area geometry is rebuilt here and disposed again at the end of this
+            // iteration. It is built once more in the bar pass, so a pass never reuses the other
+            // pass's DrawData.
+            ddClip = ibitv(barSeries, dMin, dMax, dAxisTop, dAxisHeight);
+          }else
+            barSeries.naukf = null;
+          #endregion
+
+          #region barSeries.m_shadow.m_bVisible
+          if (barSeries.m_shadow.m_bVisible)
+          {
+            RectangleRD rectClipSaved = m_rd.GetClipRect();
+            m_rd.SetClipRect(paneR_inner);
+
+            var shadowRects = new RectangleRD[iRectangleCount];
+
+            // One shadow entry is made per bar rectangle so the indices stay aligned. A shadow is
+            // culled only when both the bar and the bar shifted by the offset lie outside the clip
+            // limits. A culled entry keeps Width 0 rather than being removed.
+            for (int iRect = 0; iRect < iRectangleCount; iRect++)
+            {
+              RectangleRD rectangle = barSeries.nauan.fbhix[iRect];
+
+              if (Math.Max(rectangle.Right + barSeries.m_shadow.m_offset.m_iX, rectangle.Right) < dLimitLeft ||
+                dLimitRight < Math.Min(rectangle.Left, rectangle.Left + barSeries.m_shadow.m_offset.m_iX) ||
+                Math.Max(rectangle.Bottom, rectangle.Bottom + barSeries.m_shadow.m_offset.m_iY) < dLimitTop ||
+                dLimitBottom < Math.Min(rectangle.Top, rectangle.Top + barSeries.m_shadow.m_offset.m_iY)
+                )
+              {
+                shadowRects[iRect].Width = 0;
+              }
+              else
+              {
+                shadowRects[iRect].X = rectangle.X + barSeries.m_shadow.m_offset.m_iX;
+                shadowRects[iRect].Y = rectangle.Y + barSeries.m_shadow.m_offset.m_iY;
+                shadowRects[iRect].Width = rectangle.Width;
+                shadowRects[iRect].Height = rectangle.Height;
+              }
+            }
+            
+            // The previous frame's shadow DrawData is released before it is replaced, so GPU
+            // resources are not left behind each frame.
+            DrawData.Dispose(barSeries.nauam);
+            barSeries.nauam = m_rd.MakeRectListDrawData(shadowRects, barSeries.m_shadow.color, barSeries.m_shadow.color,
+              ElvaRo.RenderingDefinitions.Direction.None, 0.0f, barSeries.m_shadow.color);
+
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                // With Stacked or Segmented layouts, the shadows are confined to this series' own
+                // vertical segment, intersected with the graph clip area.
+                var rect1 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                rect1.Intersect(paneR_inner);
+                m_rd.SetClipRect(rect1);
+
+                if (hasClipArea)
+                {
+                  DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { rect1 },
+                  ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f,
+                  ColorRD.White);
+                  // The stencil is written with the allowed area first, and then the clip areas
+                  // are cut out of it. If the two steps are swapped, the clip areas are
+                  // overwritten and nothing is hidden.
+                  m_rd.DrawDataAsStencil(ddAxisStencil);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(ddAxisStencil);
+                }
+              }
+              else
+              {
+                m_rd.SetClipRect(paneR_inner);
+                if (hasClipArea)
+                {
+                  DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { paneR_inner },
+                  ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f,
+                  ColorRD.White);
+                  m_rd.DrawDataAsStencil(ddAxisStencil);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(ddAxisStencil);
+                }
+              }
+              m_rd.DrawWithDrawData(barSeries.nauam);
+            }
+            else
+            {
+              m_rd.SetClipRect(paneR_inner);
+              if (hasClipArea)
+              {
+                DrawData ddAxisStencil = m_rd.MakeRectListDrawData(new RectangleRD[1] { paneR_inner },
+                  ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0.0f,
+                  ColorRD.White);
+                m_rd.DrawDataAsStencil(ddAxisStencil);
+                m_rd.ClearDataFromStencil(ddClip);
+                DrawData.Dispose(ddAxisStencil);
+              }
+              m_rd.DrawWithDrawData(barSeries.nauam);
+            }
+
+            // The caller's clip rectangle is restored so later drawing is not limited by the
+            // segment clip.
+            m_rd.SetClipRect(rectClipSaved);
+          }else
+            barSeries.nauam = null;
+          #endregion
+
+          if (hasClipArea)
+          {
+            m_rd.DisableStencil();
+          }
+
+          DrawData.Dispose(ddClip);
+        }
+
+        var batchTextDrawItemList = new List<List<BatchTextDrawItem>>();
+        var listBarSeries = new List<BarSeries>();
+        var listLabelRect = new List<RectangleRD>();
+        var listStencilClipRect = new List<RectangleRD>();
+        var listNeedsAxisStencil = new List<bool>();
+        for (int iBar = 0; iBar < iArrayBarSeriesCount; iBar++)
+        {
+          BarSeries barSeries = arrayBarSeries[iBar];
+          float dYBarAxisTop;
+          barSeries.natkq.GetGraphSegmentTopAndHeight(out dYBarAxisTop, out dAxisHeight);
+
+          #region Clipping area definition
+          DrawData ddClip = null;
+          bool hasClipArea = barSeries.m_aClipAreas != null;
+          if (hasClipArea)
+          {
+            ddClip = ibitv(barSeries, dMin, dMax, dYBarAxisTop, dAxisHeight);
+          }
+          else
+            barSeries.naukf = null;
+          #endregion
+
+          #region Draw Bars
+
+          RectangleRD rectClipSaved = m_rd.GetClipRect();
+
+          bool isHighlighted = barSeries.IsHighlighted();
+
+          // Records whether this frame was drawn highlighted, so the drawn state can be compared
+          // later without calling IsHighlighted again.
+          barSeries.natjj = isHighlighted;
+          int iBarCount = barSeries.nauan.fbhix.Count;
+          if (0 < iBarCount)
+          {
+            ColorRD colorTint = ColorRD.White;
+            if ((barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap) && barSeries.m_fill.m_bitmapFill != null)
+            {
+              colorTint = barSeries.m_fill.m_bitmapFill.m_imageTintColor;
+              // A texture is created only when an image exists and the current handle is negative
+              // or already disposed. A texture that is still valid is reused.
+              if (barSeries.m_fill.m_bitmapFill.m_img != null && !(barSeries.m_fill.m_bitmapFill.m_iImageSurfaceIx >= 0 && !m_rd.IsTextureDisposed(barSeries.m_fill.m_bitmapFill.m_iImageSurfaceIx)))
+                barSeries.m_fill.m_bitmapFill.m_iImageSurfaceIx = m_rd.CreateTexture(barSeries.m_fill.m_bitmapFill.m_IImageFileRef,
+                  barSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+            }
+
+            #region Prepare Fills
+            // Keeps exactly one fill per bar rectangle. Missing fills are cloned from the series
+            // fill, and extra fills past the rectangle count are removed.
+            while (barSeries.nauan.fbhiz.Count < iBarCount)
+            {
+              barSeries.nauan.fbhiz.Add(Fill.HandleFill(barSeries.m_fill, true));
+            }
+            
+            if (barSeries.nauan.fbhiz.Count > barSeries.nauan.fbhix.Count)
+            {
+              for (int i = barSeries.nauan.fbhix.Count; i < barSeries.nauan.fbhiz.Count; i++)
+              {
+                // This call already removes every excess fill in one go. After the first pass the
+                // loop's condition is based on the old count, so later iterations ask to remove a
+                // zero or negative number of fills.
+                barSeries.rknub(barSeries.nauan.fbhix.Count, barSeries.nauan.fbhiz.Count - barSeries.nauan.fbhix.Count);
+              }
+            }
+
+            //Highlight
+            int iFillCount = barSeries.nauan.fbhiz.Count;
+            // The base colors are saved before the highlight overwrites the per-bar fills, so the
+            // bars can be put back after drawing.
+            ColorRD color = barSeries.m_fill.m_color;
+            ColorRD colorGradient = barSeries.m_fill.m_colorGradient;
+            GradientFill gradFillType = barSeries.m_fill.m_enumGradientFillType;
+            if (isHighlighted)
+            {
+              if (barSeries.m_mouseHighlight == Highlight.Blink)
+              {
+                // Each blinking series adds to the count of active effects this frame.
+                lmtcq++;
+                for (int i = 0; i < iFillCount; i++)
+                {
+                    // Highlighting blends the fill color, the gradient color and the bitmap tint
+                    // halfway toward the highlight color, using the argument 50.
+                    barSeries.nauan.fbhiz[i].m_color = color.CalculateGradient(lmtby, 50);
+                  barSeries.nauan.fbhiz[i].m_colorGradient = colorGradient.CalculateGradient(lmtby, 50);
+
+                  if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+                  {
+                    barSeries.nauan.fbhiz[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(lmtby, 50);
+                  }
+
+                  barSeries.nauan.fbhiz[i].m_enumGradientFillType = gradFillType;
+                }
+              }
+              else if (barSeries.m_mouseHighlight == Highlight.Simple)
+              {
+                for (int i = 0; i < iFillCount; i++)
+                {
+                    barSeries.nauan.fbhiz[i].m_color = color.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+                  barSeries.nauan.fbhiz[i].m_colorGradient = colorGradient.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+
+                  if (barSeries.m_fill.m_enumStyle == RectFillStyle.Bitmap || barSeries.m_fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
+                  {
+                    barSeries.nauan.fbhiz[i].m_bitmapFill.m_imageTintColor = colorTint.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50);
+                  }
+
+                  barSeries.nauan.fbhiz[i].m_enumGradientFillType = gradFillType;
+                }
+              }
+            }
+
+            #endregion
+
+            m_rd.SetClipRect(paneR_inner);
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect1 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                rect1.Intersect(paneR_inner);
+                m_rd.SetClipRect(rect1);
+
+                if (hasClipArea)
+                {
+                  // The stencil is cleared, the bar rectangles including their border width are
+                  // written to it, and then the clip areas are removed. After this only bar pixels
+                  // outside the clip areas pass.
+                  m_rd.ClearStencil(lmtfs);
+
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.nauan.fbhix.ToArray(),
+                    ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)barSeries.m_dBorderWidth,
+                    ColorRD.White);
+                  m_rd.DrawDataAsStencil(dd);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(dd);
+                }
+              }
+              else
+              {
+                m_rd.SetClipRect(paneR_inner);
+                if (hasClipArea)
+                {
+                  m_rd.ClearStencil(lmtfs);
+
+                  DrawData dd = m_rd.MakeRectListDrawData(barSeries.nauan.fbhix.ToArray(),
+                    ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)barSeries.m_dBorderWidth,
+                    ColorRD.White);
+                  m_rd.DrawDataAsStencil(dd);
+                  m_rd.ClearDataFromStencil(ddClip);
+                  DrawData.Dispose(dd);
+                }
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(paneR_inner);
+              if (hasClipArea)
+              {
+                m_rd.ClearStencil(lmtfs);
+
+                DrawData dd = m_rd.MakeRectListDrawData(barSeries.nauan.fbhix.ToArray(),
+                ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, (float)barSeries.m_dBorderWidth,
+                ColorRD.White);
+                m_rd.DrawDataAsStencil(dd);
+                m_rd.ClearDataFromStencil(ddClip);
+                DrawData.Dispose(dd);
+              }
+            }
+
+            // The hasClipArea flag tells the fill routine to test against the stencil prepared
+            // above.
+            ibiyk(barSeries.nauan.fbhix,
+              barSeries.nauan.fbhiz,
+              0, (float)barSeries.m_dBorderWidth,
+              barSeries.m_clrBorderBuffered, hasClipArea);
+
+            if (hasClipArea)
+            {
+              m_rd.DisableStencil();
+            }
+
+            // The highlight colors are undone after drawing. This keeps the series fill free of
+            // the highlight tint from frame to frame. The tint is restored on every fill, so this
+            // step requires each fill to have a non-null m_bitmapFill.
+            if (isHighlighted)
+            {
+              barSeries.m_fill.m_color = color;
+              barSeries.m_fill.m_colorGradient = colorGradient;
+              for (int i = 0; i < iFillCount; i++)
+              {
+                barSeries.nauan.fbhiz[i].m_color = color;
+                barSeries.nauan.fbhiz[i].m_colorGradient = colorGradient;
+                barSeries.nauan.fbhiz[i].m_bitmapFill.m_imageTintColor = colorTint;
+              }
+            }
+          }
+
+          DrawData.Dispose(ddClip);
+
+          #endregion
+
+          // Label loop. iBarCount is set only in this block. A data index below zero maps the
+          // rectangle to the value at the same position.
+          for (int iRectangle = 0; iRectangle < iBarCount; iRectangle++)
+          {
+            RectangleRD rectangle = barSeries.nauan.fbhix[iRectangle];
+
+            int iValueIndex = barSeries.nauan.fbhja[iRectangle];
+            if (iValueIndex < 0)
+            {
+              iValueIndex = iRectangle;
+            }
+
+            #region Draw Bar labels
+            if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[iValueIndex].Text != null && barSeries.m_aValues[iValueIndex].Text.Length > 0)
+            {
+              double dX = barSeries.m_aValues[iValueIndex].Value;
+              Alignment enumAlignX;
+              Alignment enumAlignY = Alignment.Center;
+
+              int iCenterX = 0;
+              float iCenterY = 0;
+              bool specialVAlign = false;
+
+              if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop)
+              {
+                // Legacy alignment places the label against the bar's top edge. Outside shifts it
+                // up by the distance, plus the border width when the border is Outer. Inside
+                // shifts it down by the same amount.
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y);
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarCenter)
+              {
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y + rectangle.Height / 2);
+                enumAlignY = Alignment.Center;
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarBottom)
+              {
+                iCenterY = MathRoutines.RoundToInt(rectangle.Y + rectangle.Height);
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentTop)
+              {
+                specialVAlign = true;
+                // Aligning to the stack segment places the label at the Y axis segment edge, not
+                // at the bar. This mode turns off the clip rectangle for that label and restores
+                // the saved clip afterwards.
+                iCenterY = dAxisTop;
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+              else if (barSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.StackSegmentBottom)
+              {
+                specialVAlign = true;
+                iCenterY = dAxisTop + dAxisHeight;
+                if (barSeries.m_labelStyle.m_bOutside)
+                {
+                  enumAlignY = Alignment.Far;
+                  iCenterY += barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY += (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+                else
+                {
+                  enumAlignY = Alignment.Near;
+                  iCenterY -= barSeries.m_labelStyle.m_iDistance;
+                  if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                    iCenterY -= (float)barSeries.m_labelStyle.m_border.m_dWidth;
+                }
+              }
+
+              bool bPartitionedLabel = false;
+              if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarCenter)
+              {
+                iCenterX = MathRoutines.RoundToInt(rectangle.X + rectangle.Width / 2);
+                enumAlignX = Alignment.Center;
+              }
+              else
+              {
+                bool bLeft = false;
+                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None)
+                {
+                  // With Side stacking, bar side depends on the sign of the value and on axis
+                  // reversal. Example: BarLeft on a non-reversed axis with a value of -3 uses the
+                  // right edge of the rectangle, because negative bars grow toward the left.
+                  if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.natkp.m_bReversed == false && 0 <= dX ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.natkp.m_bReversed && dX < 0 ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.natkp.m_bReversed && 0 <= dX ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.natkp.m_bReversed == false && dX < 0)
+                  {
+                    bLeft = true;
+                  }else
+                    bLeft = false;
+                }else
+                {
+                  if (barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarLeft && barSeries.natkp.m_bReversed == false ||
+                      barSeries.m_labelStyle.m_enumHorizAlign == BarsTitleHorizontalAlign.BarRight && barSeries.natkp.m_bReversed)
+                  {
+                    bLeft = true;
+                  }
+                  else
+                    bLeft = false;
+                  // With any stacking other than Side, an edge-aligned label is partitioned. Its
+                  // box and text are deferred until every series' bars have been drawn, so bars
+                  // drawn later cannot cover it.
+                  bPartitionedLabel = true;
+                }
+
+                if (bLeft)
+                {
+                  iCenterX = MathRoutines.RoundToInt(rectangle.X);
+                  if (barSeries.m_labelStyle.m_bOutside)
+                  {
+                    enumAlignX = Alignment.Near;
+                    iCenterX -= barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                  else
+                  {
+                    enumAlignX = Alignment.Far;
+                    iCenterX += barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                }
+                else
+                {
+                  iCenterX = MathRoutines.RoundToInt(rectangle.X + rectangle.Width);
+                  if (barSeries.m_labelStyle.m_bOutside)
+                  {
+                    enumAlignX = Alignment.Far;
+                    iCenterX += barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX += (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                  else
+                  {
+                    enumAlignX = Alignment.Near;
+                    iCenterX -= barSeries.m_labelStyle.m_iDistance;
+                    if (barSeries.m_labelStyle.m_border.m_style == BorderType.Outer)
+                      iCenterX -= (int)barSeries.m_labelStyle.m_border.m_dWidth;
+                  }
+                }
+              }
+
+              iCenterX += barSeries.m_labelStyle.m_offset.m_iX;
+              iCenterY += barSeries.m_labelStyle.m_offset.m_iY;
+
+              RectangleRD stencilClipRect = RectangleRD.Empty;
+              if (specialVAlign)
+              {
+                stencilClipRect = m_rd.GetClipRect();
+                m_rd.SetClipRect(RectangleRD.Empty);
+              }
+              else
+              {
+                m_rd.SetClipRect(paneR_inner);
+              }
+
+              var arrayDrawItem = new List<BatchTextDrawItem>();
+
+              SharedFont font =barSeries.m_labelStyle.m_font;
+              // Measuring the text is skipped when a size is cached and the font size has not
+              // changed since it was measured. Any other font change does not trigger a new
+              // measurement.
+              if (barSeries.m_aValues[iValueIndex].uuoqx == RectangleRD.Empty ||
+                  barSeries.m_aValues[iValueIndex].uuoqy != font.Size)
+              {
+                barSeries.m_aValues[iValueIndex].uuoqx = lmtgt(barSeries.m_aValues[iValueIndex].Text, font);
+                barSeries.m_aValues[iValueIndex].uuoqy = font.Size;
+              }
+
+              RectangleRD rectText = barSeries.m_aValues[iValueIndex].uuoqx;
+
+              var textDrawItem = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[iValueIndex].Text,
+                new ElvaRo.RenderingDefinitions.PointFloat(iCenterX, iCenterY),
+                font, barSeries.m_labelStyle.m_color,
+                (ElvaRo.RenderingDefinitions.Alignment)enumAlignX, (ElvaRo.RenderingDefinitions.Alignment)enumAlignY,
+                barSeries.m_labelStyle.m_dAngle, ref rectText);
+
+              ElvaRo.RenderingDefinitions.PointFloat dCenter = ibimb(textDrawItem, lmtgt);
+              // The culling box is the unrotated text size centered on the rotated anchor's
+              // center. It is not the true rotated outline.
+              RectangleRD centerRect = new RectangleRD(dCenter.X - rectText.Width / 2, dCenter.Y - rectText.Height / 2, rectText.Width, rectText.Height);
+
+              float right = lmtct;
+              float left = m_viewXY.m_iMarginLeft;
+              if (windowXYaxisesMinMax != null)
+              {
+                left = windowXYaxisesMinMax.oqoit.Left;
+                right = windowXYaxisesMinMax.oqoit.Right;
+              }
+
+              bool breakOut = false;
+              // On a reversed axis, the label's right edge is tested against the left limit.
+              // Otherwise its left edge is tested, so a label that starts left of the plot area is
+              // dropped even if part of it would be visible.
+              if (axis_x.m_bReversed)
+              {
+                breakOut = centerRect.Right < 0 || right < centerRect.Left ||
+                                                            centerRect.Right < left || centerRect.Bottom < dLimitTop ||
+                                                            dLimitBottom < centerRect.Top;
+              }
+              else
+              {
+                breakOut = centerRect.Right < 0 || right < centerRect.Left ||
+                                                            centerRect.Left < left || centerRect.Bottom < dLimitTop ||
+                                                            dLimitBottom < centerRect.Top;
+              }
+
+              if (!breakOut)
+              {
+                if (bPartitionedLabel)
+                {
+                    // The four lists are appended to in step, together with batchTextDrawItemList
+                    // further down, so index i refers to the same label in every list.
+                    listBarSeries.Add(barSeries);
+                    listLabelRect.Add(centerRect);
+                    listStencilClipRect.Add(stencilClipRect);
+                    listNeedsAxisStencil.Add(specialVAlign);
+                  }
+                  else
+                  {
+                  #region Use clipping for axis if applicable
+                  if (barSeries.m_bLimitYToStackSegment)
+                  {
+                    if (enumAxesLayout == YAxesLayout.Stacked ||
+                        enumAxesLayout == YAxesLayout.Segmented)
+                    {
+                      var rect1 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                      // The segment strip here is intersected with the label box itself, not with
+                      // the graph clip area, which limits the label box to its segment.
+                      rect1.Intersect(centerRect);
+
+                      m_rd.SetClipRect(rect1);
+                    }
+                    else
+                    {
+                      m_rd.SetClipRect(paneR_inner);
+                    }
+                  }
+                  else
+                  {
+                    m_rd.SetClipRect(paneR_inner);
+                  }
+                  #endregion
+
+                  DrawRect(centerRect,
+                    new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
+                    barSeries.m_labelStyle.m_fill,
+                    !barSeries.m_labelStyle.m_bOutside,
+                    m_viewXY.natrc,
+                    barSeries.m_labelStyle.m_dAngle,
+                    barSeries.m_labelStyle.m_border.m_style,
+                    (float)barSeries.m_labelStyle.m_border.m_dWidth,
+                    barSeries.m_labelStyle.m_border.m_color1,
+                    barSeries.m_labelStyle.m_border.m_color2,
+                    false, false);
+                }
+
+                if (barSeries.m_labelStyle.m_shadow != null)
+                  arrayDrawItem.AddRange(barSeries.m_labelStyle.m_shadow.CreateShadowStackItems(textDrawItem));
+                    
+                arrayDrawItem.Add(textDrawItem);
+
+                if (bPartitionedLabel)
+                {
+                  batchTextDrawItemList.Add(arrayDrawItem);
+                }
+                else
+                {
+                  #region Use clipping for axis if applicable
+                  if (barSeries.m_bLimitYToStackSegment)
+                  {
+                    if (enumAxesLayout == YAxesLayout.Stacked ||
+                        enumAxesLayout == YAxesLayout.Segmented)
+                    {
+                      var rect2 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                      rect2.Intersect(paneR_inner);
+
+                      m_rd.SetClipRect(rect2);
+                    }
+                    else
+                    {
+                      m_rd.SetClipRect(paneR_inner);
+                    }
+                  }
+                  else
+                  {
+                    m_rd.SetClipRect(paneR_inner);
+                  }
+                  #endregion
+
+                  m_rd.DrawRotatedStringBatch(arrayDrawItem, false);
+                    }
+              }
+
+              // Restores the clip that was saved for a stack-segment-aligned label.
+              if (specialVAlign)
+              {
+                m_rd.SetClipRect(stencilClipRect);
+              }
+            }
+            #endregion
+          }
+          m_rd.SetClipRect(rectClipSaved);
+        }
+        // Deferred partitioned labels are drawn here, after all bars on this Y axis, each clipped
+        // to its own label box. dAxisTop and dAxisHeight still hold the values for the last series
+        // processed, not the values for the series whose label is being drawn.
+        if (0 < listBarSeries.Count)
+        {
+          int count = listBarSeries.Count;
+          for (int i = 0; i < count; i++)
+          {
+            BarSeries barSeries = listBarSeries[i];
+            RectangleRD centerRect = listLabelRect[i];
+            var arrayDrawItem = batchTextDrawItemList[i];
+            bool specialVAlign = listNeedsAxisStencil[i];
+            var stencilClipRect = listStencilClipRect[i];
+            #region Use clipping for axis if applicable
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect2 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                rect2.Intersect(centerRect);
+
+                m_rd.SetClipRect(rect2);
+              }
+              else
+              {
+                m_rd.SetClipRect(centerRect);
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(centerRect);
+            }
+            #endregion
+
+            DrawRect(centerRect,
+                        new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f),
+                        barSeries.m_labelStyle.m_fill,
+                        !barSeries.m_labelStyle.m_bOutside,
+                        m_viewXY.natrc,
+                        barSeries.m_labelStyle.m_dAngle,
+                        barSeries.m_labelStyle.m_border.m_style,
+                        (float)barSeries.m_labelStyle.m_border.m_dWidth,
+                        barSeries.m_labelStyle.m_border.m_color1,
+                        barSeries.m_labelStyle.m_border.m_color2,
+                        false, false);
+
+            #region Use clipping for axis if applicable
+            if (barSeries.m_bLimitYToStackSegment)
+            {
+              if (enumAxesLayout == YAxesLayout.Stacked ||
+                  enumAxesLayout == YAxesLayout.Segmented)
+              {
+                var rect2 = new RectangleRD(paneR_inner.Left, dAxisTop, paneR_inner.Width, dAxisHeight);
+                rect2.Intersect(paneR_inner);
+
+                m_rd.SetClipRect(rect2);
+              }
+              else
+              {
+                m_rd.SetClipRect(paneR_inner);
+              }
+            }
+            else
+            {
+              m_rd.SetClipRect(paneR_inner);
+            }
+            #endregion
+
+            m_rd.DrawRotatedStringBatch(arrayDrawItem, false);
+
+            if (specialVAlign)
+            {
+              m_rd.SetClipRect(stencilClipRect);
+            }
+          }
+        }
+      }
+    }
+
     }
     #endregion
 }

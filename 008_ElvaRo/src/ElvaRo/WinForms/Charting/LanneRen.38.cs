@@ -13,6 +13,9 @@ using ElvaRo.WinForms.Charting.Titles;
 using ElvaRo.WinForms.Charting.Annotations;
 using ElvaRo.WinForms.Charting.SeriesXY;
 using PointColoringTarget = ElvaRo.WPF.BindableCharting.PointColoringTarget;
+using DrawData = ElvaRo.RenderingEngine.DrawData;
+using DrawDataGdi = ElvaRo.RenderingEngines.Gdi.DrawDataGdi;
+using MultiSeriesCommonProperties = ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties;
 
 
 namespace ElvaRo.WinForms.Charting
@@ -28,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
 			// Reset to a sentinel first so a marker that is not drawn (no Y axis or the check
 			// fails) never keeps the axis index from an earlier pass.
 			marker.sqdeb = -1000;
-			if ( axisY != null && marker.kypgx() )
+			if ( axisY != null && marker.rspvp() )
 			{
 				marker.sqdeb = axisIndex;
 				float top;
@@ -40,13 +43,13 @@ namespace ElvaRo.WinForms.Charting
                 // the per-point colored call, which fills path by ref.
                 if( colorIndices != null && colorIndices.Length == 1 )
                 {
-                    path = this.lmtlq.dycko( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false );
+                    path = this.lmtlq.dycko( points, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, colorIndices[ 0 ], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false );
                 }
                 else
                 {
                     // This branch indexes colorIndices[0] directly, so colorIndices must be
                     // non-null and non-empty whenever it is not exactly one element long.
-                    this.lmtlq.dyckp( points, true, 1.0f, LinePattern.Solid, 1, LineAntialias.None, colorIndices[ 0 ], ElvaRo.Common.InternalEnums.LineJointMitering.Mitered, false, false, colorIndices, ref path );
+                    this.lmtlq.dyckp( points, true, 1.0f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, colorIndices[ 0 ], ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, colorIndices, ref path );
                 }
 			    // The current clip is saved here and put back after the path is drawn, so later
 			    // drawing is not limited to this marker's band.
@@ -98,7 +101,7 @@ namespace ElvaRo.WinForms.Charting
 			{
 				neSecondaryClipRegion = axisX.navbm;
 			}
-			bool neClipped = axisX.xqrnb( drawIndex );
+			bool neClipped = axisX.IsBrokenScale( drawIndex );
             // This GDI region is built from the secondary clip and is later combined with each
             // series' clip areas.
             DrawDataGdi neClipGdiRegion = this.lmtlq.dyckt( neSecondaryClipRegion, 0d, ElvaRo.RenderingDefinitions.ColorRD.White, ElvaRo.RenderingDefinitions.ColorRD.White, 0d );
@@ -143,7 +146,7 @@ namespace ElvaRo.WinForms.Charting
 					(object) neSeries.natkp == (object) axisX && 
 					neSeries.natkq != (ElvaRo.WinForms.Charting.Axes.AxisY) null &&
 					neSeries.m_bBehindLineSeries == behindLineSeries &&
-                    neSeries.naukq != SeriesStackingMode.Stack )
+                    neSeries.naukq != 0 )
 				{
                     // With no Y axis list the index is -1 and the series is skipped, unless the
                     // layout is Layered.
@@ -279,7 +282,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The optimized candlestick draws its body with a fixed
                                         // border style and zero width, whatever the series border
                                         // settings are.
-                                        DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, BorderType.bvpmd, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
+                                        DrawRectFillRotatedBorderedGDI(pc.Range, pfBody, fillBody, false, m_viewXY.natrc, 0d, ElvaRo.RenderingDefinitions.BorderType.None, 0f, neSeries.m_border.m_color1, neSeries.m_border.m_color2);
                                     }
                                     fillBody.m_color = fillBodyColor;
                                     fillBody.m_colorGradient = fillBodyBrushColor;
@@ -377,9 +380,9 @@ namespace ElvaRo.WinForms.Charting
                     {
                         series.ChangeParentChartNode( this.m_viewXY );
                     }
-                    if ( m_viewXY.nihrq( series ) == false )
+                    if ( m_viewXY.ContainsXAxisIndex( series ) == false )
                         throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(88128), false );
-                    if ( m_viewXY.nihrr( series ) == false )
+                    if ( m_viewXY.ContainsYAxisIndex( series ) == false )
                         throw new ChartException( this, MessageType.InvalidAxisIndexForSeries, gtbbp.ljpln(88966), false );
 
                     if ( series.natkp != null )
@@ -490,7 +493,7 @@ namespace ElvaRo.WinForms.Charting
 							if ( series.m_bLineVisible && ( series.natwq > 0 ) )
 							{
 								// Save these values, as they are restored after line drawing.
-								bool isSecondaryXAxis = axisX.xqrnb( drawIndex );
+								bool isSecondaryXAxis = axisX.IsBrokenScale( drawIndex );
 								// Two series fields, plus naudg on freeform series, are overridden
 								// for line generation and restored after each cluster is drawn.
 								double maxRangeOriginal = series.nauiy;
@@ -498,8 +501,8 @@ namespace ElvaRo.WinForms.Charting
 								int ignoreErrorBars = 0;
 								if(freefromSeries != null)
 								{
-									ignoreErrorBars = freefromSeries.naudg;
-									freefromSeries.naudg = 0;
+									ignoreErrorBars = freefromSeries.m_iLineStartIndex0;
+									freefromSeries.m_iLineStartIndex0 = 0;
 								}
 								// Use raw Y-values.
 								series.nauci = -1;
@@ -516,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
 										dataIndexOffset = (int) 1;
 									}
 								}
-								bool optimizationWasApplied = series.mdmcw() && ( ( series is FreeformPointLineSeries ) || ( series is PointLineSeries ) || ( series is SampleDataSeries ) );
+								bool optimizationWasApplied = series.HasCustomColoringHandler() && ( ( series is FreeformPointLineSeries ) || ( series is PointLineSeries ) || ( series is SampleDataSeries ) );
                                 List<int[]> base2dOperationalIndexMapping = null;
                                 List<int[]> base2dColorIndexMapping = null;
 								List<ElvaRo.RenderingDefinitions.PointFloat[]> neLineSource = series.uqrxm( minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, drawIndex, rangeOffset, dataIndexOffset, 0.0, optimizationWasApplied, out base2dOperationalIndexMapping, out base2dColorIndexMapping, true );
@@ -586,12 +589,12 @@ namespace ElvaRo.WinForms.Charting
 
                                         // A non-null result means the cluster needs the per-index
                                         // path call; null means a plain line path.
-                                        int[] isNanEtc = series.mdmcx(ref newClusterSource, drawIndex, forceOff, forceOn, ref inputIndices, ref inputColorIndices);
+                                        int[] isNanEtc = series.ApplyCustomColoringAndShaping(ref newClusterSource, drawIndex, forceOff, forceOn, ref inputIndices, ref inputColorIndices);
                                         DrawDataGdi neNewWLPath = null;
 										if(isNanEtc != null)
 										{
 											bool intoNonClearPath = false;
-											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : Tools2D.SegmentsToLines(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, LineAntialias.Normal, series.m_lineStyle.natjm, ElvaRo.Common.InternalEnums.LineJointMitering.Rounded, false, false, intoNonClearPath ? isNanEtc : Tools2D.IndicesToLines(isNanEtc), ref neNewWLPath);
+											this.lmtlq.dyckp(intoNonClearPath ? newClusterSource : Tools2D.SegmentsToLines(newClusterSource), false, (float)series.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, ElvaRo.RenderingDefinitions.LineAntialias.Normal, series.m_lineStyle.natjm, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, false, false, intoNonClearPath ? isNanEtc : Tools2D.IndicesToLines(isNanEtc), ref neNewWLPath);
 										}
 										else
 										{
@@ -612,7 +615,7 @@ namespace ElvaRo.WinForms.Charting
 											series.nauci = useLog10Y;
 											if(freefromSeries != null)
 											{
-												freefromSeries.naudg = ignoreErrorBars;
+												freefromSeries.m_iLineStartIndex0 = ignoreErrorBars;
 											}
 										}
                                     }
@@ -636,12 +639,12 @@ namespace ElvaRo.WinForms.Charting
 								// Ignore first segment on primary axis, as to also allow showing point if start ends exactly to minimum.
 								if(series is FreeformPointLineSeries)
 								{
-									(series as FreeformPointLineSeries).naudi = 0;
+									(series as FreeformPointLineSeries).m_iPointStartIndex0 = 0;
 								}
 								int[] newPointsInsideAxis = null;
 								// Point generation uses a data index offset of 1, unlike the line,
 								// and reports which points are inside the axis.
-								ElvaRo.RenderingDefinitions.PointFloat[] pointsSource = series.uqrxn(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, minimum, 1, (double)series.nauja, out newPointsInsideAxis);
+								ElvaRo.RenderingDefinitions.PointFloat[] pointsSource = series.GetRenderData(minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, 0, minimum, 1, (double)series.nauja, out newPointsInsideAxis);
 
 								//Set clipping
 								if(clipAfter)
@@ -706,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
             long neBlockCount;
             // Stops when the view reports nothing to draw; it also sets whether this frame
             // initializes rendering elements and the block count.
-            if ( this.m_viewXY.nihrj<BlockSeriesBase>( minimum, maximum, this.lmtlq, drawIndex, rangeMode, seriesList, out needToInitializeRenderingElements, out neBlockCount ) == false )
+            if ( this.m_viewXY.UpdateXYSeries<BlockSeriesBase>( minimum, maximum, this.lmtlq, drawIndex, rangeMode, seriesList, out needToInitializeRenderingElements, out neBlockCount ) == false )
             {
                 return;
             }
@@ -890,7 +893,7 @@ namespace ElvaRo.WinForms.Charting
 										// The region is released here only on the initializing
 										// path; otherwise it is kept in the cache for the final
 										// batched draw.
-										DrawData.cfdul(ref clippingRegionToRelease);
+										DrawData.DisposeAndNull(ref clippingRegionToRelease);
 									}
 								}
 								if ( needToInitializeRenderingElements && !clipAfter )
@@ -923,12 +926,12 @@ namespace ElvaRo.WinForms.Charting
 								}
 								else //store values for rendering after all series are processed
 								{
-									this.lmtll.npywj[ neIndex ] = flclip;
+									this.lmtll.ClipRects[ neIndex ] = flclip;
 									this.lmtll.ClipAreas[ neIndex ] = neClippingRegion;
 									// In the deferred case the clip and region for each series are
 									// stored so the final single render call can apply them.
 									this.lmtll.Fill = this.lmtke;
-									this.lmtll.npywp = this.lmtfs;
+									this.lmtll.StencilClearColor = this.lmtfs;
 								}
 
 								if ( ser.m_aClipAreas != null )

@@ -17,6 +17,173 @@ namespace ElvaRo.WinForms.Charting
     public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt, IDisposable
     {
         /// <summary>
+        /// Builds error bar geometries for PointLineSeries and FreeformPointLineSeries only. Any
+        /// other series gets an empty list. X-error geometries come before Y-error geometries in
+        /// the result.
+        /// </summary>
+        private List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi> CreateErrorBarGeometries(PointLineSeriesBase series, double xMin, double xMax, int segmentIndex, double xOffset, int segmentCount)
+        {
+            List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi> geometries = new List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+            if (series is PointLineSeries || series is FreeformPointLineSeries)
+            {
+                PointLineSeries pointLineSeries = series as PointLineSeries;
+                FreeformPointLineSeries freeformPointLineSeries = series as FreeformPointLineSeries;
+                ErrorBarSettings errorBarSettings = null;
+                List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi> xErrorGeometries = new List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi> yErrorGeometries = new List<ElvaRo.RenderingEngines.Gdi.DrawDataGdi>();
+                bool hasErrorPoints = false;
+                if (pointLineSeries != null)
+                {
+                    errorBarSettings = pointLineSeries.m_errorBarSettings;
+                    hasErrorPoints = (pointLineSeries.m_pointsType == PointsType.ErrorPoints);
+                }
+                else
+                {
+                    if (freeformPointLineSeries != null)
+                    {
+                        errorBarSettings = freeformPointLineSeries.m_errorBarSettings;
+                        hasErrorPoints = (freeformPointLineSeries.m_pointsType == PointsType.ErrorPoints);
+                    }
+                }
+                // Nothing is built unless the series holds error points and at least one error
+                // direction is shown.
+                if (errorBarSettings != null && hasErrorPoints && (errorBarSettings.m_bShowXError || errorBarSettings.m_bShowYError))
+                {
+                    int iEndLength = errorBarSettings.m_iEndLength;
+                    SeriesErrorPoint[] errorPoints = null;
+                    if (pointLineSeries != null)
+                    {
+                        // These three fields are set to 0, -1 and xMin only for the uqrxo call and
+                        // are then put back, so the series keeps its own values once the error
+                        // points have been read.
+                        int savedFirstIndex = pointLineSeries.nauhr;
+                        int savedLastIndex = pointLineSeries.nauht;
+                        double savedStartValue = pointLineSeries.nauhs;
+                        pointLineSeries.nauhr = 0;
+                        pointLineSeries.nauht = -1;
+                        pointLineSeries.nauhs = xMin;
+                        errorPoints = pointLineSeries.GetErrorDrawData(xMin, xMax, lmtct, m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, xOffset, segmentCount);
+                        pointLineSeries.nauhr = savedFirstIndex;
+                        pointLineSeries.nauht = savedLastIndex;
+                        pointLineSeries.nauhs = savedStartValue;
+                    }
+                    else
+                    {
+                        // This field is zeroed for the uqrxo call and then restored, matching the
+                        // save-and-restore used for PointLineSeries.
+                        int savedFreeformIndex = freeformPointLineSeries.m_iErrorStartIndex0;
+                        freeformPointLineSeries.m_iErrorStartIndex0 = 0;
+                        errorPoints = freeformPointLineSeries.p_exportAsScreenCoordinatesForError(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, segmentIndex, xOffset, segmentCount);
+                        freeformPointLineSeries.m_iErrorStartIndex0 = savedFreeformIndex;
+                    }
+                    // A null result counts as zero points, so neither direction draws.
+                    int pointCount = 0;
+                    if (errorPoints != null)
+                    {
+                        pointCount = errorPoints.Length;
+                    }
+                    if (errorBarSettings.m_bShowXError && pointCount > 0)
+                    {
+                        // Each point takes six vertices: the bar and then the minus-side and
+                        // plus-side caps. The bar ends are pulled in by half the thickness. With X
+                        // 100, errors 10 and thickness 4, the bar runs from 92 to 108 and the caps
+                        // sit at 90 and 110.
+                        ElvaRo.RenderingDefinitions.PointFloat[] xErrorPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
+                        float halfThickness = (float)errorBarSettings.m_iXThickness / 2f;
+                        for (int i = 0; i < pointCount; i++)
+                        {
+                            float xcoord = (float)errorPoints[i].X;
+                            float ycoord = (float)errorPoints[i].Y;
+                            xErrorPoints[i * 6].X = (float)((double)xcoord - errorPoints[i].ErrorXMinus + halfThickness);
+                            xErrorPoints[i * 6].Y = ycoord;
+                            xErrorPoints[i * 6 + 1].X = (float)((double)xcoord + errorPoints[i].ErrorXPlus - halfThickness);
+                            xErrorPoints[i * 6 + 1].Y = ycoord;
+                            xErrorPoints[i * 6 + 2].X = (float)((double)xcoord - errorPoints[i].ErrorXMinus);
+                            // iEndLength / 2 is integer division. An end length of 5 gives 2, so
+                            // the cap runs from Y-2 to Y+3.
+                            xErrorPoints[i * 6 + 2].Y = ycoord - iEndLength / 2;
+                            xErrorPoints[i * 6 + 3].X = (float)((double)xcoord - errorPoints[i].ErrorXMinus);
+                            xErrorPoints[i * 6 + 3].Y = xErrorPoints[i * 6 + 2].Y + (float)iEndLength;
+                            xErrorPoints[i * 6 + 4].X = (float)((double)xcoord + errorPoints[i].ErrorXPlus);
+                            xErrorPoints[i * 6 + 4].Y = xErrorPoints[i * 6 + 2].Y;
+                            xErrorPoints[i * 6 + 5].X = (float)((double)xcoord + errorPoints[i].ErrorXPlus);
+                            xErrorPoints[i * 6 + 5].Y = xErrorPoints[i * 6 + 3].Y;
+                        }
+                        LineStyle lineStyle = new LineStyle((IChartNode)null);
+                        lineStyle.m_dWidth = (double)errorBarSettings.m_iXThickness;
+                        lineStyle.natja = errorBarSettings.a_clrXErrorBarColor;
+                        if (series.IsHighlighted())
+                        {
+                            if (series.m_mouseHighlight == Highlight.Blink)
+                            {
+                                // lmtcq is incremented once per blinking direction, so a series
+                                // showing both X and Y errors increments it twice per call.
+                                this.lmtcq++;
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(this.lmtby, 50.0);
+                            }
+                            else
+                            {
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                            }
+                        }
+                        xErrorGeometries.Add(this.lmtlq.dyckn(xErrorPoints, true, lineStyle, true));
+                        lineStyle.Dispose();
+                    }
+                    if (errorBarSettings.m_bShowYError && errorPoints != null && 0 < pointCount)
+                    {
+                        ElvaRo.RenderingDefinitions.PointFloat[] yErrorPoints = new ElvaRo.RenderingDefinitions.PointFloat[pointCount * 6];
+                        float halfThickness = (float)errorBarSettings.m_iYThickness / 2f;
+                        // On a reversed Y axis the inset sign flips, so the bar ends move by half
+                        // the thickness in the opposite screen direction.
+                        if (series.natkq.m_bReversed)
+                        {
+                            halfThickness = -halfThickness;
+                        }
+                        for (int j = 0; j < pointCount; j++)
+                        {
+                            float xcoord2 = (float)errorPoints[j].X;
+                            float ycoord2 = (float)errorPoints[j].Y;
+                            yErrorPoints[j * 6].X = xcoord2;
+                            yErrorPoints[j * 6].Y = (float)((double)ycoord2 + errorPoints[j].ErrorYPlus - halfThickness);
+                            yErrorPoints[j * 6 + 1].X = xcoord2;
+                            yErrorPoints[j * 6 + 1].Y = (float)((double)ycoord2 - errorPoints[j].ErrorYMinus + halfThickness);
+                            // Same integer halving as the X caps. An end length of 6 spans X-3 to
+                            // X+3, and 5 spans X-2 to X+3.
+                            yErrorPoints[j * 6 + 2].X = xcoord2 - iEndLength / 2;
+                            yErrorPoints[j * 6 + 2].Y = (float)((double)ycoord2 + errorPoints[j].ErrorYPlus);
+                            yErrorPoints[j * 6 + 3].X = yErrorPoints[j * 6 + 2].X + (float)iEndLength;
+                            yErrorPoints[j * 6 + 3].Y = (float)((double)ycoord2 + errorPoints[j].ErrorYPlus);
+                            yErrorPoints[j * 6 + 4].X = yErrorPoints[j * 6 + 2].X;
+                            yErrorPoints[j * 6 + 4].Y = (float)((double)ycoord2 - errorPoints[j].ErrorYMinus);
+                            yErrorPoints[j * 6 + 5].X = yErrorPoints[j * 6 + 3].X;
+                            yErrorPoints[j * 6 + 5].Y = (float)((double)ycoord2 - errorPoints[j].ErrorYMinus);
+                        }
+                        LineStyle lineStyle = new LineStyle((IChartNode)null);
+                        lineStyle.m_dWidth = (double)errorBarSettings.m_iYThickness;
+                        lineStyle.natja = errorBarSettings.a_clrYErrorBarColor;
+                        if (series.IsHighlighted())
+                        {
+                            if (series.m_mouseHighlight == Highlight.Blink)
+                            {
+                                this.lmtcq++;
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(this.lmtby, 50.0);
+                            }
+                            else
+                            {
+                                lineStyle.natja = lineStyle.natja.CalculateGradient(ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient), 50.0);
+                            }
+                        }
+                        yErrorGeometries.Add(this.lmtlq.dyckn(yErrorPoints, true, lineStyle, true));
+                        lineStyle.Dispose();
+                    }
+                }
+                geometries.AddRange(xErrorGeometries);
+                geometries.AddRange(yErrorGeometries);
+            }
+            return geometries;
+        }
+
+        /// <summary>
         /// Draws a series' event markers. An axis check that fails throws ChartException, and a
         /// missing X or Y axis draws nothing. Only PointLineSeriesBase, BlockSeriesBase and
         /// StockSeries supply markers; other series keep an empty list and return.

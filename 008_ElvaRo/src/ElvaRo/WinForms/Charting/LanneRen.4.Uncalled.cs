@@ -1,5 +1,5 @@
 // Uncalled members of LanneRen.4.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// they run on names no part declares (the background-rendering thread and disposal states BGRenderingThreadState/BGDisposalState, bg_lock, StopBGRenderingThread, WaitForBackgroundRenderingInactive, DisposeChartResources, CompleteDisposal, m_backgroundResource, m_gpuDisposalState, the View3D members dgndg/dgndh/dgnew; for the
+// they run on names no part declares (the background-rendering thread and disposal states BGRenderingThreadState/BGDisposalState, bg_lock, StopBGRenderingThread, WaitForBackgroundRenderingInactive, DisposeChartResources, CompleteDisposal, m_backgroundResource; for the
 // resize helpers: BaseControl, UpdateChartArea, m_overlayRenderer, the legend-dragging snapshot type gtays and its list m_legendBoxDraggingInfos).
 // Added by G29 (session 8): Set_ChartSize_ProportionsToDataRatio, SetDpiValues (m_iDpiAwareness, dpi_x, DpiHelper.yhukn), both DrawGradient
 // overloads (m_overlayRenderer, FillStyle, m_opacity, MathRoutines.npnzb) and ClearSeriesData (the views' wsnvw): called in no part, no twin in any part.
@@ -31,89 +31,6 @@ namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart
     {
-        /// <summary>
-        /// Frees GPU-bound drawing data in every view. For the two result codes in reinitResources,
-        /// event marker resources are released fully; otherwise they are only reset.
-        /// </summary>
-        internal void Dispose3DSeriesGpuResources(global::gtawy renderResult)
-        {
-            if (m_rd != null)
-            {
-                ChartExtensions.ReleaseRendererObject(this, ref m_gpuDisposalState);
-
-                bool reinitResources = (renderResult == global::gtawy.jhwrh || renderResult == global::gtawy.jhwri);
-                if (m_viewXY != null)
-                {
-                    m_viewXY.pjpjq();
-                    m_viewXY.wsnvx(reinitResources);
-                    m_viewXY.FreeDrawData(renderResult);
-                    if (m_viewXY.m_listChartEventMarkers != null)
-                    {
-                        foreach (ChartEventMarker evtMark in m_viewXY.m_listChartEventMarkers)
-                        {
-                            if (reinitResources)
-                            {
-                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref evtMark.natpf);
-                            }
-                            else
-                            {
-                                if (evtMark.natpf != null)
-                                {
-                                    evtMark.natpf.MarkVertexDataDirty();
-                                }
-                            }
-                        }
-                    }
-                }
-                if (m_view3D != null)
-                {
-                    m_view3D.dgndg();
-                    m_view3D.dgnew();
-
-                    if (reinitResources)
-                    {
-                        m_view3D.dgndh();
-                    }
-                }
-                if (m_viewPie3D != null)
-                {
-                    m_viewPie3D.wsnvs();
-                }
-                if (m_viewPolar != null)
-                {
-                    m_viewPolar.pjpjq();
-                    m_viewPolar.wsnvx(reinitResources);
-                }
-                if (m_viewSmith != null)
-                {
-                    m_viewSmith.pjpjq();
-                    m_viewSmith.wsnvx(reinitResources);
-                    m_viewSmith.FreeMarkersDrawData(reinitResources);
-                }
-                if (m_cachedBrush1 != null)
-                {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_cachedBrush1);
-                }
-                if (m_cachedBrush2 != null)
-                {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_cachedBrush2);
-                }
-            }
-
-            // Background fill and resource are freed even when no rendering engine exists.
-            if (m_fillBackground != null)
-            {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brush);
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brushGradient);
-            }
-
-            if (m_backgroundResource != null)
-            {
-                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_backgroundResource);
-            }
-
-        }
-
         /// <summary>
         /// Returns early if already disposed or disposing, or when the dispatcher check says so. A
         /// temporary engine is swapped out so chart resources are freed against the original engine

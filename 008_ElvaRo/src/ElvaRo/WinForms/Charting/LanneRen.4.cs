@@ -38,7 +38,7 @@ namespace ElvaRo.WinForms.Charting
                 && m_renderOptions.m_fontsQuality == FontsRenderingQuality.High
                 && m_fillBackground != null
                 && m_fillBackground.m_color.A == 0
-                && m_iDirectXVersion == 11)
+                && m_iRenderEngine == 11)
             {
                 // Reported once per conflicting state; the flag is cleared in the else branch so
                 // the warning can appear again if the conflict returns after being resolved.
@@ -112,6 +112,95 @@ namespace ElvaRo.WinForms.Charting
 
             if (m_viewSmith != null)
                 m_viewSmith.InvalidateDrawData(false);
+        }
+
+        // Back from LanneRen.4.Uncalled.cs (session 10): the first commit's ibiia, = 016 LanneRen.4:285 FreeDeviceRecreateDirectXObjects step for
+        // step. Names mapped: gtawy -> the core FreeDrawDataReason (jhwrh EngineChanged, jhwri Disposing), m_gpuDisposalState -> lmtds (the
+        // enhanced-AA target), wsnvx -> InvalidateDrawData (016 FreeAllSeriesDrawData), ChartEventMarker.natpf -> m_drawPoints, View3D dgndg/dgndh
+        // -> FreeAllVolumeModelBuffers/FreeAllMeshModelsData (016 FreeVolumeModelsDrawData/ResetMeshModels), pie wsnvs -> ResetAnnotationHitTest
+        // (016 FreeAllBitmapFillTextures), m_cachedBrush1/2 -> lmtke/lmtkf (016 m_ddFillChartStencil/m_ddFillWholeArea), m_backgroundResource
+        // -> m_ddBGRoundStencil (LanneRen.18).
+        /// <summary>
+        /// Frees GPU-bound drawing data in every view. For the two result codes in reinitResources,
+        /// event marker resources are released fully; otherwise they are only reset.
+        /// </summary>
+        internal void Dispose3DSeriesGpuResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason renderResult)
+        {
+            if (m_rd != null)
+            {
+                ChartExtensions.ReleaseRendererObject(this, ref lmtds);
+
+                bool reinitResources = (renderResult == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged || renderResult == ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
+                if (m_viewXY != null)
+                {
+                    m_viewXY.pjpjq();
+                    m_viewXY.InvalidateDrawData(reinitResources);
+                    m_viewXY.FreeDrawData(renderResult);
+                    if (m_viewXY.m_listChartEventMarkers != null)
+                    {
+                        foreach (ChartEventMarker evtMark in m_viewXY.m_listChartEventMarkers)
+                        {
+                            if (reinitResources)
+                            {
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref evtMark.m_drawPoints);
+                            }
+                            else
+                            {
+                                if (evtMark.m_drawPoints != null)
+                                {
+                                    evtMark.m_drawPoints.MarkVertexDataDirty();
+                                }
+                            }
+                        }
+                    }
+                }
+                if (m_view3D != null)
+                {
+                    m_view3D.FreeAllVolumeModelBuffers();
+                    m_view3D.dgnew();
+
+                    if (reinitResources)
+                    {
+                        m_view3D.FreeAllMeshModelsData();
+                    }
+                }
+                if (m_viewPie3D != null)
+                {
+                    m_viewPie3D.ResetAnnotationHitTest();
+                }
+                if (m_viewPolar != null)
+                {
+                    m_viewPolar.pjpjq();
+                    m_viewPolar.InvalidateDrawData(reinitResources);
+                }
+                if (m_viewSmith != null)
+                {
+                    m_viewSmith.pjpjq();
+                    m_viewSmith.InvalidateDrawData(reinitResources);
+                    m_viewSmith.FreeMarkersDrawData(reinitResources);
+                }
+                if (lmtke != null)
+                {
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtke);
+                }
+                if (lmtkf != null)
+                {
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref lmtkf);
+                }
+            }
+
+            // Background fill and resource are freed even when no rendering engine exists.
+            if (m_fillBackground != null)
+            {
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brush);
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_fillBackground.m_brushGradient);
+            }
+
+            if (m_ddBGRoundStencil != null)
+            {
+                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddBGRoundStencil);
+            }
+
         }
 
         /// <summary>
@@ -191,7 +280,7 @@ namespace ElvaRo.WinForms.Charting
             _licensingNag._label.m_strText = strText;
             _licensingNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _licensingNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            AddLogicalToRenderingList(_licensingNag._label);
+            ibjbv(_licensingNag._label);
         }
 
         void AddMemoryUsageNoticeToCollection()
@@ -212,7 +301,7 @@ namespace ElvaRo.WinForms.Charting
                 _evaluationNag._label.m_fill.Bitmap.m_iImageWidth = _evaluationNag._label.m_fill.Bitmap.m_iImageWidth / 2;
             }
 
-            AddLogicalToRenderingList(_evaluationNag._label);
+            ibjbv(_evaluationNag._label);
         }
 
         void AddStatisticsOverlayToCollection(string strTextStatisticsHeader, bool bUsePerfChart)
@@ -227,7 +316,7 @@ namespace ElvaRo.WinForms.Charting
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - lmtbt.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - lmtbt.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
 
-            AddLogicalToRenderingList(_trialTimeAllmostOverNag._label);
+            ibjbv(_trialTimeAllmostOverNag._label);
         }
 
         void AddPrerelease3DSupportNoticeToCollection()
@@ -238,7 +327,7 @@ namespace ElvaRo.WinForms.Charting
             }
             _academicNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _academicNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            AddLogicalToRenderingList(_academicNag._label);
+            ibjbv(_academicNag._label);
         }
 
         private void AddLicenseNoticeToCollection()
@@ -250,7 +339,7 @@ namespace ElvaRo.WinForms.Charting
             // Anchored so the notice's bottom-right corner meets the chart's bottom-right corner.
             _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iChartWidth - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
             _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iChartHeight - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
-            AddLogicalToRenderingList(_subscriptionExpiredNag._label);
+            ibjbv(_subscriptionExpiredNag._label);
         }
 
         private void GetD2DDriverDescription()

@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting
 					BorderType.None, 0.0f,
 					ColorRD.Transparent, ColorRD.Transparent, true, false);
 
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 				m_rd.EnableAntiAlias(false);
 				shadowFill.Dispose();
 			}
@@ -309,7 +309,7 @@ namespace ElvaRo.WinForms.Charting
 					m_rd.DrawWithDrawData(arrowEndPath);
 
 				if (drawFill)
-					m_rd.DisableLights();
+					m_rd.DisableStencil();
 
 				if (arrowAntialiased)
 					m_rd.EnableAntiAlias(false);
@@ -388,7 +388,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 				}
 
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 			}
 
 			if (drawBorder)
@@ -446,7 +446,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				m_rd.DrawWithDrawData(path);
 				if (clipPath != null)
-					m_rd.DisableLights();
+					m_rd.DisableStencil();
 			}
 			else
 			{
@@ -468,7 +468,7 @@ namespace ElvaRo.WinForms.Charting
 					BorderType.None, 0.0f, ColorRD.Transparent,
 					ColorRD.Transparent, true, false);
 
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 			}
 		}
 
@@ -629,13 +629,13 @@ namespace ElvaRo.WinForms.Charting
 					{
 						foreach (var axisY in m_viewXY.m_listYAxes)
 							axisY.m_title.m_iDistanceFromAxis =
-								axisY.m_title.natzk;
+								axisY.m_title.m_iDistanceFromAxisDefault;
 					}
 					if (m_viewXY.m_listXAxes != null)
 					{
 						foreach (var axisX in m_viewXY.m_listXAxes)
 							axisX.m_title.m_iDistanceFromAxis =
-								axisX.m_title.natzk;
+								axisX.m_title.m_iDistanceFromAxisDefault;
 					}
 					break;
 
@@ -788,12 +788,12 @@ namespace ElvaRo.WinForms.Charting
 				if (m_viewXY.m_listYAxes != null)
 				{
 					foreach (var axisY in m_viewXY.m_listYAxes)
-						axisY.m_title.natzk = axisY.m_title.m_iDistanceFromAxis;
+						axisY.m_title.m_iDistanceFromAxisDefault = axisY.m_title.m_iDistanceFromAxis;
 				}
 				if (m_viewXY.m_listXAxes != null)
 				{
 					foreach (var axisX in m_viewXY.m_listXAxes)
-						axisX.m_title.natzk = axisX.m_title.m_iDistanceFromAxis;
+						axisX.m_title.m_iDistanceFromAxisDefault = axisX.m_title.m_iDistanceFromAxis;
 				}
 			}
 			lmtbu = true;

@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ApplyTheme(ThemeBasics theme)
         {
-            // Returns without changing anything, including m_themeKind, in these cases: the
+            // Returns without changing anything, including m_colorTheme, in these cases: the
             // control is disposing or disposed, no theme is given, or the background fill or its
             // bitmap fill is missing. The bitmap fill is written below without a further check.
             if (m_bDisposing || m_bDisposed || theme == null || m_fillBackground == null || m_fillBackground.m_bitmapFill == null)
@@ -1102,7 +1102,7 @@ namespace ElvaRo.WinForms.Charting
             }
             // Recorded last, so it changes only once a theme has been applied in full. The early
             // return leaves the previous value in place.
-            m_themeKind = theme.ThemeKind;
+            m_colorTheme = theme.Theme;
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace ElvaRo.WinForms.Charting
 
                         if (axisSegment is not null)
                         {
-                            bar_y = (float)axisX.LogClamp(amin_value, axisSegment.oqoiq, axisSegment.oqoir, bar_y_value, axisX.navbt.vuomg, axisSegment.oqoit.Width, axisSegment.oqoit.Left, axisSegment.oqoit.Right);
+                            bar_y = (float)axisX.ValueToCoordConversion(amin_value, axisSegment.oqoiq, axisSegment.oqoir, bar_y_value, axisX.navbq.yxkhp.vuomg, axisSegment.oqoit.Width, axisSegment.oqoit.Left, axisSegment.oqoit.Right);
                         }
                         else
                             bar_y = axisX.xqrne(bar_y_value, false);
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WinForms.Charting
             var oldDevice = m_rd; 
             // Without force, the device is rebuilt only when ChartExtensions.IsCompatibleDevice rejects the configured
             // device type together with lmtgp.
-            if (force || !ChartExtensions.IsCompatibleDevice(m_renderOptions.m_deviceType, lmtgp))
+            if (force || !ChartExtensions.IsCompatibleDevice(m_renderOptions.m_deviceType, m_rendererDeviceType))
                 FinishDrawChartMain();
 
 
@@ -1057,7 +1057,7 @@ namespace ElvaRo.WinForms.Charting
         {
             int lastOutputW = 0;
             int lastOutputH = 0;
-            PixelFormat lastOutputFormat = PixelFormat.None;
+            ElvaRo.WPF.BindableCharting.PixelFormat lastOutputFormat = ElvaRo.WPF.BindableCharting.PixelFormat.None;
             // A frame is written only when ibill() holds, a device exists and the stream is
             // writable.
             if (CheckDrawingReady() && m_rd is not null && m_streamOutput is not null && m_streamOutput.CanWrite)
@@ -1128,6 +1128,10 @@ namespace ElvaRo.WinForms.Charting
             // Returns a copy, so callers can change the list without affecting lmtho.
             return new List<EngineInitResult>(lmtho);
         }
+
+        // lmtho: the results of the last engine starts; declared in no 008 piece (016 LightningChart.Fields.cs:226 m_listEngineInitResults,
+        // which 016 LanneRen.8:258 copies out at the same statement).
+        internal List<EngineInitResult> lmtho = new List<EngineInitResult>();
 
         /// <summary>
         /// Make a string out of the initalization list

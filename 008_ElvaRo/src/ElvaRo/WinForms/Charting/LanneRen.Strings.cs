@@ -1,5 +1,5 @@
-// Stand-in for the chart's hidden string lookup SL (the first commit's LanneRen.2 calls SL(id) for its message and request texts;
-// declared in no part): it decodes nothing and returns a token made from the id, unique per id.
+// Stand-in for the chart's hidden string lookups SL and SLT (the first commit's LanneRen.2 calls SL(id) for its message and request
+// texts and SLT(id) for the Version format; declared in no part): they decode nothing and return a token made from the id, unique per id.
 namespace ElvaRo.WinForms.Charting
 {
     public sealed partial class LightningChart
@@ -7,6 +7,11 @@ namespace ElvaRo.WinForms.Charting
         private static string SL(int id)
         {
             return "SL#" + id;
+        }
+
+        private static string SLT(int id)
+        {
+            return "SLT#" + id;
         }
     }
 }

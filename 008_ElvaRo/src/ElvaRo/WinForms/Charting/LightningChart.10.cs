@@ -356,7 +356,7 @@ namespace ElvaRo.WinForms.Charting
                 return null;
             }
 
-            bool dataUpdateRequired = m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updated || m_viewXY.m_dynamicAspectRatioMode == View2D.ViewMapAspectRatio.Updating || m_viewXY.m_bResizing || m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || lAspectRatio == ViewAspectRatio.AutoLatitude || map.nvkjh;
+            bool dataUpdateRequired = m_viewXY.anabi == View2D.trkou.anabk || m_viewXY.anabi == View2D.trkou.anabo || m_viewXY.m_bResizing || m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering || m_bTriggerGDIRender || lAspectRatio == ViewAspectRatio.AutoLatitude || map.nvkjh;
 
             // Ratio of data spans over ratio of pixel sides. Example: X span 360 and Y span 180
             // give 2; an 800 by 800 area gives 1, so the coefficient 2 turns a 45 degree label

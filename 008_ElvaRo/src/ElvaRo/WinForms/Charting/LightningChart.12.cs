@@ -380,13 +380,13 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Line
-                m_rd.DisableLights();
+                m_rd.DisableStencil();
             }
 
             //More points - note - This is after drawing the region filling.
             if (lineVisible && region.naurj.Length != 0)
             {
-                this.m_rd.DisableLights();
+                this.m_rd.DisableStencil();
                 // Non-region layers stop here, after xwzck has been called.
                 if (!(mapLayer is ElvaRo.WinForms.Charting.Maps.RegionLayer))
                 {

@@ -696,7 +696,7 @@ namespace ElvaRo.WinForms.Charting
 						{
 							if (hardwareRendering)
 							{
-								m_rd.DisableLights();
+								m_rd.DisableStencil();
 							}
 							else
 							{
@@ -749,7 +749,7 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.DrawWithDrawData(state.pwndr.navbg);
 								if (segment != null)
 								{
-									m_rd.DisableLights();
+									m_rd.DisableStencil();
 								}
 							}
 							else
@@ -805,7 +805,7 @@ namespace ElvaRo.WinForms.Charting
 								m_rd.DrawWithDrawData(state.pwndr.navbi);
 								if (segment != null)
 								{
-									m_rd.DisableLights();
+									m_rd.DisableStencil();
 								}
 							}
 							else
@@ -1031,7 +1031,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (hardwareRendering)
 					{
-						m_rd.DisableLights();
+						m_rd.DisableStencil();
 					}
 					else
 					{

@@ -106,7 +106,7 @@ namespace ElvaRo.WinForms.Charting
             if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling && xAxis.ScrollPosition != 0)
                 this.m_rd.ChangeGeometryShader();
 
-            int bufferIndex = series.mdmek();
+            int bufferIndex = series.GetSpatialIndexSlot();
             // An empty cache for a visible line or point layer must be rebuilt even without new
             // points, otherwise nothing would draw after a free or a buffer swap.
             if ((series.m_bLineVisible && series.nauiq != null && series.nauiq[bufferIndex].paodn.Count == 0)
@@ -668,7 +668,7 @@ namespace ElvaRo.WinForms.Charting
                     RenderingDefinitions.PointFloat[] pointsToDraw = series.uqrxn(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, pointInitMode, pixelOffset, out pointColors);
 
                     // The buffer index is read again because uqrxn may have switched buffers.
-                    bufferIndex = series.mdmek();
+                    bufferIndex = series.GetSpatialIndexSlot();
                     pointsUpdated = (series.nauii != previousPointIndex);
 
                     if (series is FreeformPointLineSeries)

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (areaOrLineGradient)
                                 {
-                                    m_rd.DisableLights();
+                                    m_rd.DisableStencil();
                                 }
 
                                 // LOWER LINES
@@ -354,7 +354,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (areaOrLineGradient)
                                 {
-                                    m_rd.DisableLights();
+                                    m_rd.DisableStencil();
                                 }
 
                                 // Draw LINES.
@@ -412,7 +412,7 @@ namespace ElvaRo.WinForms.Charting
                                         }
                                         if (clip != null)
                                         {
-                                            m_rd.DisableLights();
+                                            m_rd.DisableStencil();
                                         }
                                     }
                                     else
@@ -530,7 +530,7 @@ namespace ElvaRo.WinForms.Charting
 
                                         if (clip != null)
                                         {
-                                            m_rd.DisableLights();
+                                            m_rd.DisableStencil();
                                         }
                                     }
                                 }
@@ -617,7 +617,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (clip != null)
                                     {
-                                        m_rd.DisableLights();
+                                        m_rd.DisableStencil();
                                     }
                                 }
 
@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 // This always closes the mask opened for the fill, even when no
                                 // fill geometry was built.
-                                m_rd.DisableLights();
+                                m_rd.DisableStencil();
 
                                 if (series.m_bLineVisible && 0 < series.nauec.Count || series.m_bLineVisibleLow && 0 < series.nauea.Count)
                                 {
@@ -709,7 +709,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.DisableLights();
+                                        m_rd.DisableStencil();
                                     }
                                 }
 
@@ -743,7 +743,7 @@ namespace ElvaRo.WinForms.Charting
 
                                     if (lineAnimationClipGeometry != null)
                                     {
-                                        m_rd.DisableLights();
+                                        m_rd.DisableStencil();
                                     }
                                 }
                                 DrawData.Dispose(lineAnimationClipGeometry);

@@ -488,7 +488,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The copy takes the bitmap image, its width and height and the bitmap handle
                                         // natip from the base style, so it draws with the same
                                         // bitmap.
-                                        highlightStyleHigh.natkz = false;
+                                        highlightStyleHigh.m_bAreColorResourcesValid = false;
                                         highlightStyleHigh.m_bitmapImage = pstyleHigh.m_bitmapImage;
                                         highlightStyleHigh.m_iBitmapImageWidth = pstyleHigh.m_iBitmapImageWidth;
                                         highlightStyleHigh.m_iBitmapImageHeight = pstyleHigh.m_iBitmapImageHeight;
@@ -517,7 +517,7 @@ namespace ElvaRo.WinForms.Charting
                                                 }
                                             }
                                         }
-                                        highlightStyleLow.natkz = false;
+                                        highlightStyleLow.m_bAreColorResourcesValid = false;
                                         highlightStyleLow.m_bitmapImage = pstyleLow.m_bitmapImage;
                                         highlightStyleLow.m_iBitmapImageWidth = pstyleLow.m_iBitmapImageWidth;
                                         highlightStyleLow.m_iBitmapImageHeight = pstyleLow.m_iBitmapImageHeight;
@@ -679,7 +679,7 @@ namespace ElvaRo.WinForms.Charting
         {
             if ((layer.m_texture < 0 || m_rd.IsTextureDisposed(layer.m_texture)))
             {
-                layer.jiaec();
+                layer.RecreateTexture();
             }
             // Nothing is bound or cleared unless xwzfi holds.
             if (m_rd.IsUsingHardwareRendering())

@@ -566,7 +566,7 @@ public sealed partial class LightningChart : UserControl
 			m_rd.DrawWithDrawData(line.m_lineDrawData);
 			if (line.m_aClipAreas != null)
 			{
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 			}
 			// When the axis forces a rebuild, the geometry is used for this draw only and
 			// recreated on the next one.

@@ -320,10 +320,10 @@ namespace ElvaRo.WinForms.Charting
 					markerRender.ChangeParentChartNode(series);
 
 					float x, y, yTwo;
-					// kyphc decides whether the marker is shown and computes its position. When
+					// rspvu decides whether the marker is shown and computes its position. When
 					// poorDrawingTwo is set, the shape is drawn a second time at yTwo in the same
 					// column.
-					if (markerRender.kyphc(ratioValue, m_viewXY, series, clipAroundThis, minimum, maximum, renderPass, index, graphWidth, clipX, clipY, height, yPosition, markerAreaX, min, max, useIndexRange, ref hovering, ref problemFound, out poorDrawingTwo, out x, out y, out yTwo))
+					if (markerRender.rspvu(ratioValue, m_viewXY, series, clipAroundThis, minimum, maximum, renderPass, index, graphWidth, clipX, clipY, height, yPosition, markerAreaX, min, max, useIndexRange, ref hovering, ref problemFound, out poorDrawingTwo, out x, out y, out yTwo))
 					{
 						if (markerRender.m_bClipInsideGraph == false)
 						{
@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
 
 			// Prepare shape and render it.
 
-			global::MarkerSymbolData style = marker.srxrz;
+			MarkerSymbolData style = marker.UniformData;
 			float lineWidth = (float)style.m_dBodyThickness;
 			m_rd.EnableAntiAlias(style.m_bAntialiasing);
 			Shape shape = style.m_enumShape;
@@ -421,11 +421,11 @@ namespace ElvaRo.WinForms.Charting
 				
 				if (marker.IsHighlighted())
 				{
-					ColorRD savedColor1 = style.ifikk;
+					ColorRD savedColor1 = style.m_color1;
 					ColorRD savedColor2 = style.m_color2;
 					ColorRD savedColor3 = style.m_color3;
 					ColorRD savedColor4 = style.m_colorBorder;
-					ColorRD savedColor5 = style.ifikz;
+					ColorRD savedColor5 = style.m_colorBitmapImageTint;
 					// Blink counts each highlighted draw in lmtcq and blends with lmtby instead of
 					// the default highlight gradient.
 					ColorRD highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
@@ -434,12 +434,12 @@ namespace ElvaRo.WinForms.Charting
 						lmtcq++;
 						highlightColor = lmtby;
 					}
-					style.ifikk = style.ifikk.ivhfx(highlightColor, 50);
-					style.m_color2 = style.m_color2.ivhfx(highlightColor, 50);
-					style.m_color3 = style.m_color3.ivhfx(highlightColor, 50);
-					style.m_colorBorder = style.m_colorBorder.ivhfx(highlightColor, 50);
-					style.ifikz = style.ifikz.ivhfx(highlightColor, 50);
-					global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
+					style.m_color1 = style.m_color1.CalculateGradient(highlightColor, 50);
+					style.m_color2 = style.m_color2.CalculateGradient(highlightColor, 50);
+					style.m_color3 = style.m_color3.CalculateGradient(highlightColor, 50);
+					style.m_colorBorder = style.m_colorBorder.CalculateGradient(highlightColor, 50);
+					style.m_colorBitmapImageTint = style.m_colorBitmapImageTint.CalculateGradient(highlightColor, 50);
+					ElvaRo.RenderingDefinitions.PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, shape, marker.srxsa);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_drawPoints, pixelX, pixelY, shapeData);
 					marker.m_iSymbolX = pixelX;
 					marker.m_iSymbolY = pixelY;
@@ -458,16 +458,16 @@ namespace ElvaRo.WinForms.Charting
 					// Restore the five colors and rebuild natpf with them, so that the cached
 					// shape does not keep the highlight blend into later frames where the marker
 					// is not highlighted.
-					style.ifikk = savedColor1;
+					style.m_color1 = savedColor1;
 					style.m_color2 = savedColor2;
 					style.m_color3 = savedColor3;
 					style.m_colorBorder = savedColor4;
-					style.ifikz = savedColor5;
-					shapeData.wrnwx = savedColor1.ToArgb();
-					shapeData.wrnwy = savedColor2.ToArgb();
-					shapeData.wrnwz = savedColor3.ToArgb();
-					shapeData.wrnxd = savedColor4.ToArgb();
-					shapeData.wrnxf = savedColor5.ToArgb();
+					style.m_colorBitmapImageTint = savedColor5;
+					shapeData.color1 = savedColor1.ToArgb();
+					shapeData.color2 = savedColor2.ToArgb();
+					shapeData.color3 = savedColor3.ToArgb();
+					shapeData.colorBorder = savedColor4.ToArgb();
+					shapeData.colorBitmapTint = savedColor5.ToArgb();
 					m_rd.UpdatePointShapeDrawData(ref marker.m_drawPoints, pixelX, pixelY, shapeData);
 				}
 				else
@@ -477,13 +477,13 @@ namespace ElvaRo.WinForms.Charting
 					if (marker.m_drawPoints == null || marker.m_drawPoints.VertexDataDirty || marker.m_iSymbolX != pixelX || marker.m_iSymbolY != pixelY)
 					{
 						// update the vertices for the shape
-						global::PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, (global::Shape)shape, marker.srxsa);
+						ElvaRo.RenderingDefinitions.PointShapeData shapeData = ChartExtensions.ShapeSettingsFrom(style, shape, marker.srxsa);
 						// Reuse the previous anchor only when the shape data matches the cached
 						// nautt and the old position lies within ±10,000,000 pixels. Otherwise the
 						// shape is anchored at the new pixel.
 						if (shapeData.Equals(marker.m_symbolDrawData) && marker.m_drawPoints != null && marker.m_iSymbolY > -10000000 && marker.m_iSymbolY < 10000000 && marker.m_iSymbolX > -10000000 && marker.m_iSymbolX < 10000000)
 						{
-							shapeData.wrnxp = true;
+							shapeData.OnlyPositionChanged = true;
 							shapeData.position2D.X = marker.m_iSymbolX;
 							shapeData.position2D.Y = marker.m_iSymbolY;
 						}
@@ -680,7 +680,7 @@ namespace ElvaRo.WinForms.Charting
 		{
 			// sqdeb stays -1000 when no line is drawn and holds the pixel column when one is.
 			marker.sqdeb = -1000;
-			if (yAxis != null && marker.kypgx())
+			if (yAxis != null && marker.rspvp())
 			{
 				marker.sqdeb = x;
 				float top, height;

@@ -422,8 +422,8 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 			ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY viewXY = view as ElvaRo.WinForms.Charting.Views.ViewXY.ViewXY; 
-			// ViewXY views use natrc as the message area, and other views use natoh.
-			RectangleRD rect = viewXY != null ? viewXY.natrc : view.natoh; 
+			// ViewXY views use natrc as the message area, and other views use m_rectViewArea.
+			RectangleRD rect = viewXY != null ? viewXY.natrc : view.m_rectViewArea; 
 			RectangleRD rt = m_rd.GetClipRect();
 			try
 			{

@@ -1540,7 +1540,7 @@ namespace ElvaRo.WinForms.Charting
                 // after the loop.
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
+                    m_rd.SetViewPort(m_view3D.MarginsRect);
 
                     m_view3D.CalcCameraProjectionScaling();
 
@@ -1741,7 +1741,7 @@ namespace ElvaRo.WinForms.Charting
 
                 if (0 < lAxisCoordinateCount)
                 {
-                    m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
+                    m_rd.SetViewPort(m_view3D.MarginsRect);
 
                     m_view3D.CalcCameraProjectionScaling();
 

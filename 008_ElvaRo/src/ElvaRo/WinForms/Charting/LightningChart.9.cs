@@ -75,7 +75,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void ibiqs(LegendBoxBase legendBox, ILegendBoxItem item, string text, ColorRD color, int itemIndex, int checkBoxX, int checkBoxY, int iconX, int iconY, int textX, int textY, ref List<BatchTextDrawItem> texts, bool export = false)
         {
-            SharedFont font = legendBox.natnr;
+            SharedFont font = legendBox.nvjip;
             int iconWidth = legendBox.natms;
             // The icon is one unit shorter than the stored icon height.
             int iconHeight = legendBox.natmt - 1;
@@ -236,8 +236,8 @@ namespace ElvaRo.WinForms.Charting
             ValueRangePalette palette = item.Palette;
             LegendBoxSurfaces surfaces = legendBox.GetLegendBoxIntensityScales();
             PointInt offset = legendBox.natnk.ItemOffset;
-            ColorRD textColor = legendBox.natmk;
-            SharedFont labelFont = ChartExtensions.CloneFont(legendBox.natns);
+            ColorRD textColor = legendBox.nvjhq;
+            SharedFont labelFont = ChartExtensions.CloneFont(legendBox.nvjiq);
             SizeDoubleXY gridSize = surfaces.m_sizeGrid;
             float dpiFactor = legendBox.IsChartMasterSlave() ? DpiHelper.DpiXFactor : 1.0f;
             // The contour width is rounded to a whole number. For example, 1.4 becomes 1 and 1.5

@@ -253,6 +253,10 @@ namespace ElvaRo.WinForms.Charting
 		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
 		internal bool isStatic;
+		// The mouse buttons held when the pointer left the control (016 m_mouseStateAtLeave; LightningChart.cs ibijt/ibiju/ibijv; declared in no part).
+		internal global::gtayt lmtiz;
+		// Declared in no part; PointLineSeries.AddPoints (017 join) reads it; Off, set by nothing (015 LightningChart.Fields.cs:90 the same).
+		internal SeriesXY.StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
 		// PrintProvider's two size steps (declared in no part; written from its callers, following 018 PrintAsyncUtil, which at the
 		// same statements resizes the render target back to the control's pixel size and updates it, and resets the render size):
 		// the render target back at the control's size, drawn again when render is true; and the stored render-target size made

@@ -1384,6 +1384,214 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
+        // from 016 LightningChart.6.cs (GetRenderDeviceInfoFromEngine, GetRenderDeviceInfo; 011 LanneRen.6:441 is the WinForms twin, same steps)
+        // and 016 LanneRen.8.cs (GetLicenceNagTexts); ChartExceptions and LanneRen.4 call them. 016 -> 008: m_maxAntiAliasLevel = the engine's
+        // MaxAntiAliasLevel() (016 caches that call at engine creation and nulls it without an engine), m_deviceTypeCurrent = m_rendererDeviceType
+        // (the chart's current device type LanneRen.9 and RenderOptionsCommon read), m_bIsDPIAware = lmtfw (handed to DpiHelper.DpiAware).
+        private RenderDeviceInfo GetRenderDeviceInfoFromEngine()
+        {
+            ElvaRo.RenderingDefinitions.RenderDeviceInfo info = m_rd.GetRenderDeviceInfo();
+            return new RenderDeviceInfo()
+            {
+                AntiAliasingSupported = info.AntiAliasingSupported,
+                Created = info.Created,
+                Description = info.Description,
+                FastVertexFormat = info.FastVertexFormat,
+                HardwareVertexProcessing = info.HardwareVertexProcessing,
+                IndexBufferMaxSize = info.IndexBufferMaxSize,
+                IndexBuffers32Bit = info.IndexBuffers32Bit,
+                PureDevice = info.PureDevice,
+                ShaderModel3 = info.ShaderModel3,
+                TextureMaxHeight = info.TextureMaxHeight,
+                TextureMaxWidth = info.TextureMaxWidth,
+                TexturesSizesNonPowerOf2 = info.TexturesSizesNonPowerOf2,
+                VendorID = info.VendorID,
+                RenderDeviceFeatureLevel = (DXFeatureLevel)info.RenderDeviceFeatureLevel,
+                D2Dv11Supported = info.D2Dv11Supported,
+                D3DImageUsed = info.D3DImageUsed,
+                Memory = info.Memory,
+                AllGPUs = info.AllGPUs,
+                ActiveObjects = info.ActiveObjects
+            };
+        }
+
+        /// <summary>
+        /// Gets the render device info: the engine's device details while an engine exists, and the chart's
+        /// anti-aliasing level, device type and DPI settings.
+        /// </summary>
+        public RenderDeviceInfo GetRenderDeviceInfo()
+        {
+            RenderDeviceInfo info = new RenderDeviceInfo();
+
+            if (m_rd != null)
+            {
+                info = GetRenderDeviceInfoFromEngine();
+            }
+
+            info.MaxAntiAliasLevel = m_rd != null ? m_rd.MaxAntiAliasLevel() : null;
+            info.RendererDeviceType = m_rendererDeviceType;
+            info.EngineName = info.RendererDeviceType.ToLongString();
+            info.EngineNameShort = info.RendererDeviceType.ToShortString();
+            info.DpiAware = lmtfw;
+            info.DpiXFactor = DpiHelper.DpiXFactor;
+            info.DpiYFactor = DpiHelper.DpiYFactor;
+            info.DpiX = (int)(DpiHelper.SystemDPIReal.X);
+            info.DpiY = (int)(DpiHelper.SystemDPIReal.Y);
+
+            return info;
+        }
+
+        internal string GetLicenceNagTexts()
+        {
+            return ""
+                +(_evaluationNag != null ? _evaluationNag._label.m_strText.ToString() : "")
+                +(_academicNag != null ? _academicNag._label.m_strText.ToString() : "")
+                +(_subscriptionExpiredNag != null ? _subscriptionExpiredNag._label.m_strText.ToString() : "")
+                +(_licensingNag != null ? _licensingNag._label.m_strText.ToString() : "")
+                +(_trialTimeAllmostOverNag != null ? _trialTimeAllmostOverNag._label.m_strText.ToString() : "");
+        }
+
+        // from 016 LanneRen.14.cs (CalculateAutomaticMarginsForViewXY) under the name the first-commit LanneRen.19 calls (ibitl, the same six ints;
+        // LanneRen.20's DrawWithZAxis is the first commit's rewrite of it on names declared nowhere, with the same shape). Its seventh argument is
+        // the bool the first-commit margin pass ibiua (LanneRen.21:442, = 016 StoreAndUpdateViewXYMarginsFromAxes: same checks, margin snapshot and
+        // 5 px gap default) takes where 016 passes the Y-axes layout (ibiua reads the layout itself). 016 -> 008: m_iVisibleXAxisCount /
+        // m_iVisibleYAxisCount = lmtlb / lmtlh, ViewXY.FreeAxesDrawData = ClearAllPersistencyAreas (as the joined FreeAxesDrawData maps it), UpdateYAxisTopAndHeight =
+        // PreUpdateMargins, FreeAllSeriesDrawData(false) = InvalidateDrawData(false), m_bAutoSpaceLegendBoxes = m_bAutoSizeMargins (ViewXY.16),
+        // CalculateMarginsAndGaps = UpdateLegendMargins(view), m_bUpdateAutomaticMargins = lmtbx, m_drawRoundGsdi = natqy.
+        private void ibitl(int iVisibleXAxisPrevCount, int iVisibleYAxisPrevCount, int iMarginL, int iMarginR, int iMarginT, int iMarginB, bool recalculate)
+        {
+            ibiua(recalculate);
+
+            if ((lmtlb != iVisibleXAxisPrevCount) || (lmtlh != iVisibleYAxisPrevCount) ||
+                (iMarginL != m_viewXY.m_iMarginLeft) ||
+                (iMarginT != m_viewXY.m_iMarginTop) ||
+                (iMarginR != m_viewXY.m_iMarginRight) ||
+                (iMarginB != m_viewXY.m_iMarginBottom))
+            {
+                m_viewXY.ClearAllPersistencyAreas();
+                bool freeDrawDataForSeries = m_viewXY.PreUpdateMargins();
+                if (freeDrawDataForSeries)
+                {
+                    m_viewXY.InvalidateDrawData(false);
+                    lmtbx = true;
+                }
+
+                if (m_viewXY.m_bAutoSizeMargins)
+                {
+                    m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
+                    lmtbx = true;
+                }
+            }
+
+            if (lmtbx)
+            {
+                m_viewXY.ClearAllPersistencyAreas();
+                m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+
+                ibiua(recalculate);
+
+                m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
+
+                lmtbx = false;
+            }
+        }
+
+        // from 016 LightningChart.31.cs (DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI): the GDI twin of LightningChart.12 ibivl (011
+        // LanneRen.30:859 draws the cities so on its GDI device). m_rdGDI = lmtlq: SetClipRect / MakeShapeListDrawData / DrawWithDrawData(dd, true) /
+        // DrawRotatedStringBatch = dycla / dycld / dyckj / dyckv; the map's m_xAxis / m_aLayers / m_listCityShapeLocations / m_listNonOverlapping(Shadow)
+        // = natwa / naupq / nvkji / nauql (nauqm); the chart's map-name lists m_listMapItemNames / …Rectangles / …RectangleAngles / …RectangleLayers /
+        // m_listMapItemNameShadows = lmtjw / lmtjx / lmtjy / lmtka / lmtjz and m_bMapDataDirty = lmtjv (ibivl's names at the same steps);
+        // ToMarkerSymbolData = ChartExtensions.ToShapeStyleData, MakeShadowBatchTextDrawItems = CreateShadowStackItems; m_drawRoundGraphRectInside = natrc.
+        private void DrawMapPointsGDI(AxisX axisX)
+        {
+            Map map = m_viewXY.m_map;
+            if (map.m_mapType == Map.MapType.Off || map.m_drawOptimization != Map.RenderingOptimization.None)
+            {
+                if (map.m_iRenderIntensitySeriesBeforeLayerIndex == -1)
+                    return;
+            }
+
+            if (map.natwa == axisX)
+                DrawMapPointsToCurrentSurfaceGDI(map);
+        }
+
+        private void DrawMapPointsToCurrentSurfaceGDI(Map map)
+        {
+            lmtlq.dycla(this.m_viewXY.natrc);
+
+            int iFlags = m_viewXY.m_map.m_cityOptions.m_listPopulationCategories.Count;
+            if (m_viewXY.m_map.nvkji == null)
+                iFlags = 0;
+
+            for (int i = 0; i < iFlags; i++)
+            {
+                DrawDataGdi ddg = lmtlq.dycld(m_viewXY.m_map.nvkji[i].ToArray(),
+                    ChartExtensions.ToShapeStyleData(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle),
+                    ElvaRo.WPF.BindableCharting.PointColoringTarget.Off, null);
+                lmtlq.dyckj(ddg, true);
+            }
+
+            int iLabelCount = lmtjw.Count;
+
+            if (!map.m_bOverlapLabels)
+            {
+                if (lmtjv)
+                {
+                    map.nauql = new List<BatchTextDrawItem>(iLabelCount);
+                    map.nauqm = new List<BatchTextDrawItem>(iLabelCount * 8);
+
+                    List<RectangleRD> listRectsToBeDrawn = new List<RectangleRD>(iLabelCount);
+                    List<double> listAnglesToBeDrawn = new List<double>(iLabelCount);
+                    int iCount = 0;
+
+                    for (int i = 0; i < iLabelCount; i++)
+                    {
+                        BatchTextDrawItem textToDraw = lmtjw[i];
+                        RectangleRD rectMeasured = lmtjx[i];
+                        double dAngle = lmtjy[i];
+
+                        bool bIntersect = false;
+                        for (int j = 0; j < iCount; j++)
+                        {
+                            RectangleRD rt2 = listRectsToBeDrawn[j];
+                            double dA2 = listAnglesToBeDrawn[j];
+                            if (MathRoutines.RectangleIntersect(rt2, dA2, rectMeasured, dAngle))
+                            {
+                                bIntersect = true;
+                                break;
+                            }
+                        }
+
+                        if (!bIntersect)
+                        {
+                            map.nauql.Add(textToDraw);
+                            listRectsToBeDrawn.Add(rectMeasured);
+                            listAnglesToBeDrawn.Add(dAngle);
+                            map.nauqm.AddRange(lmtjz[i].CreateShadowStackItems(textToDraw));
+                            iCount++;
+                        }
+                    }
+                }
+
+                if (map.nauqm != null && map.nauqm.Count > 0)
+                    lmtlq.dyckv(map.nauqm);
+                if (map.nauql != null)
+                    lmtlq.dyckv(map.nauql);
+            }
+            else
+            {
+                List<BatchTextDrawItem> listAll = new List<BatchTextDrawItem>(iLabelCount * 8);
+                for (int i = 0; i < iLabelCount; i++)
+                {
+                    listAll.AddRange(lmtjz[i].CreateShadowStackItems(lmtjw[i]));
+                }
+
+                if (0 < listAll.Count)
+                    lmtlq.dyckv(listAll);
+                lmtlq.dyckv(lmtjw);
+            }
+        }
+
         private void DrawXGridGDI(AxisX axisX, int sweepPageIndex, int sweepPageCount, double xAxisMin, double xAxisMax,
             int axisIndex, Lcal axisRange)
         {
@@ -2808,181 +3016,19 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs:286 (LanneRen.2 raises it; 008 declares its delegate, LightningChart.25:80)
         public event DPIChangedHandler OnDPIChanged;
 
-        // from 016 LanneRen.2.cs (RenderCommonFinalObjects)
-        private void RenderCommonFinalObjects(bool licenseOk, int licenseStatus, int alfErrorLevel, string licenseFeatureError, bool frameRateLicenseLimited)
-        {
-
-            // draw the chart if license was ok
-            if (licenseOk)
-            {
-                if (this.m_listHorizontalScrollBars != null)
-                {
-                    foreach (HorizontalScrollBar scroll in this.m_listHorizontalScrollBars)
-                    {
-                        this.RenderHorizontalScrollBar(scroll);
-                    }
-                }
-                if (this.m_listVerticalScrollBars != null)
-                {
-                    foreach (VerticalScrollBar scroll in this.m_listVerticalScrollBars)
-                    {
-                        this.RenderVerticalScrollBar(scroll);
-                    }
-                }
-
-                this.ibivr(this.lmtbt);
-            }
-
-            // Zoom-rectangle drawing is turned off before the overlays, whatever the licence
-            // result.
-            this.m_rd.ZoomRectEnabled = false;
-
-            if (this.m_chartOptions.m_bShowDebugData)
-            {
-                this.ibiim();
-            }
-
-            bool academicLicense = (this.lmthp != null) ? (this.lmthp.IsAcademic) : (false);
-
-            // The status is compared as an int, so any value outside the known cases falls to
-            // default and shows the evaluation notice.
-            switch (licenseStatus)
-            {
-                case 0: // 016 LicenseStatus.NoLicense (no licence object: lmthp == null passes 0)
-                    this.ibiio(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
-                    break;
-
-                case 1: // 016 LicenseStatus.ValidLicense
-
-                    StringBuilder strbld = null;
-
-                    if (alfErrorLevel > 0)
-                    {
-                        // A Debugger level is suppressed only when the licence explicitly waives
-                        // the debugger restriction. Every other positive level is shown.
-                        if (alfErrorLevel != (int)AlfErrorLevel.Debugger ||
-                           (this.lmthp == null ||
-                            !this.lmthp.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense))
-                        {
-                            strbld = new StringBuilder();
-                            strbld.Append(getFailStringFromAE((AlfErrorLevel)alfErrorLevel));
-                        }
-                    }
-
-                    // The messages are joined with a line break, in this order: error level,
-                    // feature error, frame-rate limit. All of them share one notice.
-                    if (licenseFeatureError != null)
-                    {
-                        if (strbld == null)
-                        {
-                            strbld = new StringBuilder();
-                            strbld.Append(licenseFeatureError);
-                        }
-                        else
-                        {
-                            strbld.AppendLine();
-                            strbld.Append(licenseFeatureError);
-                        }
-                    }
-
-                    if (frameRateLicenseLimited)
-                    {
-                        if (strbld == null)
-                        {
-                            strbld = new StringBuilder();
-                        }
-                        else
-                        {
-                            strbld.AppendLine();
-                        }
-                        strbld.Append(LightningChart.m_strLimitedFrameRate);
-                    }
-
-                    // Only one notice is drawn. A combined licence message takes priority over
-                    // subscription-ended, which takes priority over academic.
-                    if (strbld != null)
-                    {
-                        //if any of the above is drawn
-                        this.ibiio(strbld.ToString());
-                    }
-                    else if (this.lmtgr)
-                    {
-                        this.ibiir();
-                    }
-                    else if (academicLicense)
-                    {
-                        this.ibiin();
-                    }
-
-                    break;
-
-                case -1: // 016 LicenseStatus.LicensedToEvaluation
-                    if (alfErrorLevel > 0)
-                    {
-                        // show license information for any error level
-                        this.ibiio(getFailStringFromAE((AlfErrorLevel)alfErrorLevel));
-                    }
-                    else
-                    {
-                        this.ibiip();
-
-                        // query evaluation license remaining time every 12 hours to reduce DLL calls
-                        int iTickCount = ibihj();
-
-                        // 3600000 * 12 is 43,200,000 ms, i.e. 12 hours. A zero last tick count
-                        // means the remaining days have never been read, so the first evaluation
-                        // frame always queries them.
-                        if (3600000 * 12 < ibihk(iTickCount, this.m_iLastTickCountForEvalLicense) ||
-                            this.m_iLastTickCountForEvalLicense == 0)
-                        {
-                            this.m_iLastTickCountForEvalLicense = iTickCount;
-                            ElvaRo.Licensing.LicenseHandler lh = new ElvaRo.Licensing.LicenseHandler();
-                            m_iLastRemainingUsageDaysForEvalLicense = lh.GetLicenseInfo().RemainingUsageDays;
-                        }
-
-                        // At 5 or fewer remaining days, the more urgent notice variant is used.
-                        if (this.m_iLastRemainingUsageDaysForEvalLicense <= 5)
-                        {
-                            this.ibiiq(
-                                String.Format("Trial expiring in {0} days. Please click this or go to https://portal.chartvendor.example/ to get a license.", this.m_iLastRemainingUsageDaysForEvalLicense)
-                                , true);
-                        }
-                        else
-                        {
-                            this.ibiiq(
-                                String.Format("Trial period left {0} days. Please click this or contact LanneRen tech support if you have any question.", this.m_iLastRemainingUsageDaysForEvalLicense)
-                                , false);
-                        }
-                    }
-
-                    break;
-
-                default:
-                    this.ibiip();
-                    break;
-            }
-
-            this.ibiil();
-        }
-
-        // from 016 LightningChart.6.cs (MeasureText)
+        // from 011 LanneRen.6.cs:1051 (MeasureText(string, Font): the WinForms flavour's public form, which 014's trader calls; 016
+        // LightningChart.6 holds the WPF-font twin): HasRenderDevice = CheckDrawingReady, GetTextSize(text, SDFontConvert(font)) =
+        // m_rd.MeasureString(text, font.ToFontInfo()).
         /// <summary>
-        /// Measures text. Works from UI thread.
+        /// Used to measure text string.
         /// </summary>
-        /// <param name="text">Text to be measured</param>
-        /// <param name="font">WpfFont where to measure</param>
-        /// <returns>Resulting PointInt</returns>
-        public PointInt MeasureText(string text, WpfFont font)
+        public PointInt MeasureText(string text, System.Drawing.Font font)
         {
-            if (m_rd == null || lmtgt == null || !CheckDrawingReady())
+            if (m_rd == null || !CheckDrawingReady())
                 return new PointInt(0, 0);
 
-            ElvaRo.RenderingDefinitions.RectangleRD rRes =
-                m_rd.MeasureString(text, ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(font));
-            // Divides device pixels by the DPI coefficients to get device-independent units, e.g.
-            // a width of 150 px at a coefficient of 1.5 gives 100; the result is truncated toward
-            // zero.
-            return new PointInt((int)(rRes.Width / m_fDPIXCoeff), (int)(rRes.Height / m_fDPIYCoeff));
+            ElvaRo.RenderingDefinitions.RectangleRD size = m_rd.MeasureString(text, font.ToFontInfo());
+            return new PointInt((int)size.Width, (int)size.Height);
         }
 
         // from 016 GCF.LanneRen.cs (DeploymentKeyLock)
@@ -4921,7 +4967,7 @@ namespace ElvaRo.WinForms.Charting
                     enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
-                CalculateAutomaticMarginsForViewXY(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, enumYAxesLayout);
+                ibitl(lmtlb, lmtlh, iMarginLeft, iMarginRight, iMarginTop, iMarginBottom, true); // 016 CalculateAutomaticMarginsForViewXY (its layout argument is the first-commit pass's flag, as LanneRen.19 passes)
 
                 this.lmtbx = true;
 

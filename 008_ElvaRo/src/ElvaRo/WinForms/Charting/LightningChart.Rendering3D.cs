@@ -358,7 +358,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetMargins(m_view3D.m_iMarginLeft, m_view3D.m_iMarginTop, m_view3D.m_iMarginRight, m_view3D.m_iMarginBottom);
             m_rd.SetRenderState<ElvaRo.RenderingDefinitions.ZBufferType>(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
 
-            ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.m_rectfMarginArea;
+            ElvaRo.RenderingDefinitions.RectangleRD viewRect = m_view3D.MarginsRect;
             previousViewport = m_rd.SetViewPort(viewRect);
             m_rd.SetClipRect(viewRect);
             m_view3D.CalcCameraProjectionScaling();

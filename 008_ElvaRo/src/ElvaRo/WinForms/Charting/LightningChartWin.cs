@@ -264,7 +264,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			if (renderDirect)
 			{
 				m_rd.ClearStencil(lmtfs, 0);
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 			}
 			else
 			{
@@ -466,7 +466,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		if (renderDirect)
 		{
 			m_rd.ClearStencil(lmtfs, 0);
-			m_rd.DisableLights();
+			m_rd.DisableStencil();
 		}
 		else
 		{
@@ -507,7 +507,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 	{
 		if (bodyRegion != null || clipRegion != null)
 		{
-			m_rd.DisableLights();
+			m_rd.DisableStencil();
 		}
 	}
 
@@ -667,7 +667,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 			fill.m_color = annotation.m_shadow.color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			DrawRect(shadowRect, annotation.navgn, fill, false, RectangleRD.Empty, annotation.m_dAngle, BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent, true, false);
-			m_rd.DisableLights();
+			m_rd.DisableStencil();
 			m_rd.EnableAntiAlias(false);
 			fill.Dispose();
 		}
@@ -799,7 +799,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					m_fill.m_enumStyle = enumStyle;
 				}
-				m_rd.DisableLights();
+				m_rd.DisableStencil();
 			}
 			if (annotation.m_bBorderVisible && annotation.m_style != AnnotationStyle.Arrow && borderGeometry != null)
 			{
@@ -817,7 +817,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				ibiyj(annotation, textStart, textEnd);
 				if (textClipped)
 				{
-					m_rd.DisableLights();
+					m_rd.DisableStencil();
 				}
 			}
 			if (annotation.m_bSelected || annotation.navfn != AnnotationBase.shtrr.ludnk)
@@ -837,7 +837,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				}
 				if (handlesClipped)
 				{
-					m_rd.DisableLights();
+					m_rd.DisableStencil();
 				}
 				m_rd.EnableAntiAlias(false);
 			}

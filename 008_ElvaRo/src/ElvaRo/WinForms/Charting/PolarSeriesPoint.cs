@@ -95,14 +95,6 @@ namespace ElvaRo.WinForms.Charting
 			set { m_iColor = value.ToArgb(); }
 		}
 		/// <summary>
-		/// IColoredPoint takes the colour as a WPF colour; the same packed ARGB value (as SeriesPoint).
-		/// </summary>
-		System.Windows.Media.Color IColoredPoint.PointColor
-		{
-			get { Color c = PointColor; return System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B); }
-			set { PointColor = Color.FromArgb(value.A, value.R, value.G, value.B); }
-		}
-		/// <summary>
 		/// Hands out the stored int as it is, without the conversion PointColor applies on read.
 		/// </summary>
 		int IColorPointInt.ColorInt

@@ -75,15 +75,6 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// IColoredPoint takes the colour as a WPF colour; the same packed ARGB value.
-        /// </summary>
-        System.Windows.Media.Color IColoredPoint.PointColor
-        {
-            get { Color c = PointColor; return System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B); }
-            set { PointColor = Color.FromArgb(value.A, value.R, value.G, value.B); }
-        }
-
-        /// <summary>
         /// Gives renderers the packed colour without converting through System.Drawing.Color.
         /// </summary>
         int IColorPointInt.ColorInt { get { return m_iColor; } }

@@ -4391,7 +4391,7 @@ namespace ElvaRo.WinForms.Charting
 					DrawDataGdi line = new DrawDataGdi(DrawDataGdi.DDType.LineStrip);
 					if (sampleData[j] != null)
 					{
-						PointFloat[] samplePoints = new PointFloat[layout.PointCount[j]];
+						PointFloatRD[] samplePoints = new PointFloatRD[layout.PointCount[j]];
 						int pointIndex = 0;
 						int chunkIndex = layout.AllStartIndex[j];
 						int chunkCapacity = sampleData[j].GetLength(0);
@@ -4468,7 +4468,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 		}
 
-		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloat[] samplePoints)
+		private void SetSampleSeriesLine(MultiSeriesCommonProperties layout, GDIMultiseriesProperties mapping, DrawDataMultiSeriesGdi segments, int seriesCount, int seriesIndex, DrawDataGdi line, PointFloatRD[] samplePoints)
 		{
 			float segmentTop = mapping.SegmentTop[seriesIndex];
 			float segmentHeight = mapping.SegmentHeight[seriesIndex];

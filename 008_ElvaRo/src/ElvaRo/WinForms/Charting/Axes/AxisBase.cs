@@ -3200,6 +3200,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         // The axes and series read the clamped logarithm as nnmeo and GetLogValue too.
         internal double nnmeo(double value) { return LogClamp(value); }
         internal double GetLogValue(double value) { return LogClamp(value); }
+        // LightningChart.14 (first commit) asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat
+        // (016 AxisBase declares it seven methods before LogClamp = nnmeo; same meaning).
+        internal bool nnmeg() { return IsLabelTimeFormat(); }
 
         internal double LogClamp(double value)
         {

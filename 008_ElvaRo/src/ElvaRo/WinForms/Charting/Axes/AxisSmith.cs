@@ -189,7 +189,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 			var testSize = m_Chart.lmtgt.Invoke("M555M", this.m_labelsFont);
 			var constraint = this.m_View.ControlSize;
-			var vr = this.m_ViewBase.m_rectfMarginArea;
+			var vr = this.m_ViewBase.MarginsRect;
 
 			// Below one pixel nothing is built, but the dirty flags stay set so a later call
 			// rebuilds.

@@ -5,6 +5,8 @@ using System;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
+	// The WinForms tick colour is a System.Drawing.Color, as in AxisTickStyle and this flavour's other styles (lead decision, session 9).
+	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Custom axis tick
 	/// </summary>
@@ -56,7 +58,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         #region Constructor
 
         /// <summary>
-        /// The text color starts as the white rendering color converted to a WPF color. SetColor
+        /// The text color starts as the white rendering color converted to a UI color. SetColor
         /// keeps both color fields in step.
         /// </summary>
         public CustomAxisTick(AxisBase owner, double axisValue, string labelText)
@@ -64,7 +66,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		{
 			m_strText = labelText;
 			m_dValue = axisValue;
-			SetColor(m_colorUI = (Color)m_colorTextGL);
+			SetColor(m_colorUI = ChartExtensions.ToColor(m_colorTextGL));
 
             # region Dependency Property
 
@@ -81,14 +83,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
 
 		// The form 014's trading chart constructs (no flavour declares it; written from those callers): the style stays
-		// at its default, as the three-argument form leaves it. 014 passes both the axis' tick colour and its own System.Drawing colours.
+		// at its default, as the three-argument form leaves it. 014 passes the axis' tick colour and its own System.Drawing colours.
 		public CustomAxisTick(AxisBase owner, double axisValue, string labelText, int tickLength, bool visible, Color color)
 			: this(owner, axisValue, labelText, tickLength, visible, color, default(CustomTickStyle))
-		{
-		}
-
-		public CustomAxisTick(AxisBase owner, double axisValue, string labelText, int tickLength, bool visible, System.Drawing.Color color)
-			: this(owner, axisValue, labelText, tickLength, visible, Color.FromArgb(color.A, color.R, color.G, color.B), default(CustomTickStyle))
 		{
 		}
 
@@ -133,7 +130,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorTextGL = (ElvaRo.RenderingDefinitions.ColorRD)m_colorUI;
+			m_colorTextGL = ChartExtensions.ColorToRD(m_colorUI);
 		}
 
 		#endregion
@@ -262,10 +259,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 
         public static readonly DependencyProperty ColorProperty =
             DependencyProperty.Register("Color", typeof(Color), typeof(CustomAxisTick),
-                new PropertyMetadata(Colors.White, OnColorChanged));
+                new PropertyMetadata(Color.White, OnColorChanged));
 
         /// <summary>
-        /// Goes through SetColor so the rendering color follows the WPF color.
+        /// Goes through SetColor so the rendering color follows the UI color.
         /// </summary>
         internal static void OnColorChanged(DependencyObject dependencyObject,
             DependencyPropertyChangedEventArgs e)

@@ -12,6 +12,8 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 {
     // The WinForms result table takes System.Drawing colours and fonts, as the data cursor (m_labelFont) and Border/Fill of this flavour do.
     using Color = System.Drawing.Color;
+    // Its padding is the WinForms Padding (System.Windows.Forms), as the views' margins in this flavour (ViewBase.m_margins); WPF's Thickness is PresentationFramework's.
+    using Thickness = System.Windows.Forms.Padding;
     /// <summary>
     /// Result table showing information about the closest data value to the mouse cursor.
     /// </summary>

@@ -151,6 +151,19 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 
         #endregion
 
+        // The marker's symbol data that LanneRen.37 (GDI) and LightningChart.19 (D3D) draw from (first commit srxrz); EventMarkerCommonBase returns
+        // null. Joined from 016 ChartEventMarker.SymbolData (:324: created once, refilled from the symbol on every read) in the form of 011
+        // RoundEventMarkerBase.UniformData (same symbol type, PointShapeStyle).
+        internal override ElvaRo.WinForms.Charting.MarkerSymbolData UniformData
+        {
+            get
+            {
+                if (m_uniformData == null) { m_uniformData = new ElvaRo.WinForms.Charting.MarkerSymbolData(); }
+                if (m_symbol != null) { ChartExtensions.CopyTo(m_symbol, ref m_uniformData); }
+                return m_uniformData;
+            }
+        }
+
         #region internal override int Index
 
         internal override int Index

@@ -2,6 +2,7 @@
 // Its shape-file reader and configuration (MapConversion, LccXmlParser, LccXmlLayerDesc, XmlParserColumns/PolyLines/Polygons, declared in no part)
 // are 016's ShapefileReader and Maps.Configuration classes, joined beside it: BuildRepresentation = ReadFiles, Read_SHP = ReadFileAsync, the point/
 // line/area items = SHPPoint/LineRecord/AreaRecord (Name, Keys, ValuesRaw), their shapes = Polygon/PolyLine (BoundingBox, NumParts, Parts).
+// The encoder's unused owner is a WinForms Control here (017's is WPF's ContentControl, PresentationFramework).
 using ElvaRo.WinForms.Charting.Maps.Configuration;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +11,6 @@ using System.IO.Compression;
 using System.IO;
 using System.Text;
 using System.Threading;
-using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Xml;
 using System;
@@ -740,7 +740,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             Encoder(null, outFileStream, encodingName, session.m_aPoints, session.m_aAreas, session.m_aLines, session.m_aLayerTypes, session.m_aLayerNames, session.m_aPopulationField, session.m_aPointCountryFieldIndex, new float[] { session.m_fAreaMinY, session.m_fAreaMaxY, session.m_fAreaMinX, session.m_fAreaMaxX }, encodings);
         }
 
-        internal bool Encoder(ContentControl owner, Stream outFileStream, string encodingName, ShapefileReader.SHPPoint[][] points, ShapefileReader.AreaRecord[][] polygons, ShapefileReader.LineRecord[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
+        internal bool Encoder(Control owner, Stream outFileStream, string encodingName, ShapefileReader.SHPPoint[][] points, ShapefileReader.AreaRecord[][] polygons, ShapefileReader.LineRecord[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
         {
             // With no data arrays at all, nothing is written, the result is SHPFileEmpty and false
             // is returned.

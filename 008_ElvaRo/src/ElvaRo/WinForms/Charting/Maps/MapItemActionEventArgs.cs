@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using System;

@@ -1,4 +1,5 @@
 // BarSeries3D: joined from 018_ElvaRoWPFChartingMVVM/src/Series3D/BarSeries3D.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
+// Its draw items are the flavour's BarItemDrawData (Views/View3D, which the chart's bar pass sorts and draws; 018's tasrn names mapped member by member).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.DataCursor;
 using ElvaRo.WinForms.Charting.Titles;
@@ -21,7 +22,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal int nauna; // m_iDrawIndex
         [NonSerialized]
-        internal List<global::tasrn> andcf;
+        internal List<Views.View3D.BarItemDrawData> andcf;
 
         internal BarSeriesValue3D[] m_aValues;
 
@@ -438,7 +439,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
         private void Initialize()
         {
-            andcf = new List<global::tasrn>();
+            andcf = new List<Views.View3D.BarItemDrawData>();
             CreateValueLabelStyle();
             CreateTitle();
         }
@@ -733,19 +734,19 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             float num = float.MaxValue;
             int num2 = -1;
-            foreach (global::tasrn item in andcf)
+            foreach (Views.View3D.BarItemDrawData item in andcf)
             {
-                if (!ray.Intersects(ref item.anbcx, out SharpDX.Vector3 intersection))
+                if (!ray.Intersects(ref item.m_boundingBox, out SharpDX.Vector3 intersection))
                 {
                     continue;
                 }
                 float num3 = SharpDX.Vector3.Distance(ray.Position, intersection);
                 // Only Bar items compete for nearest, so a closer label box cannot hide the bar
                 // behind it.
-                if (num3 < num && item.anbda == BarDrawItemType3D.Bar)
+                if (num3 < num && item.m_enumType == BarDrawItemType3D.Bar)
                 {
                     num = num3;
-                    num2 = item.anbcz;
+                    num2 = item.m_iBarIndex;
                 }
             }
             if (num < float.MaxValue)
@@ -865,9 +866,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             }
             ChartExtensions.SafeDispose(natwd as IDisposable);
             natwd = null;
-            foreach (global::tasrn item2 in andcf)
+            foreach (Views.View3D.BarItemDrawData item2 in andcf)
             {
-                ElvaRo.RenderingEngine.DrawData.Dispose(item2.naupl);
+                ElvaRo.RenderingEngine.DrawData.Dispose(item2.m_ddDrawData);
             }
             andcf.Clear();
             if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
@@ -903,38 +904,38 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                     case BarViewGrouping3D.Manhattan:
                         {
-                            global::tasrn barDrawData3D4 = new global::tasrn(this, BarDrawItemType3D.Title);
+                            Views.View3D.BarItemDrawData barDrawData3D4 = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Title);
                             SharpDX.Vector3 vector5 = view3D.Point3DToCoordW(m_XAxis.m_dMaximum, m_dBaseLevel, m_ZAxis.m_dMinimum + num8 / 2.0 + (double)andci * num8, this);
                             SharpDX.Vector3 position = new SharpDX.Vector3((float)(vector5.X + m_title.m_worldOffset.X), (float)(vector5.Y + m_title.m_worldOffset.Y), (float)(vector5.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D4.anbcx.Minimum = position;
-                            barDrawData3D4.anbcx.Maximum = position;
-                            barDrawData3D4.anbcu = m_title;
+                            barDrawData3D4.m_boundingBox.Minimum = position;
+                            barDrawData3D4.m_boundingBox.Maximum = position;
+                            barDrawData3D4.m_title = m_title;
                             andcf.Add(barDrawData3D4);
                             break;
                         }
                     case BarViewGrouping3D.StackedIndexed:
                     case BarViewGrouping3D.StackedByXValue:
                         {
-                            global::tasrn barDrawData3D3 = new global::tasrn(this, BarDrawItemType3D.Title);
+                            Views.View3D.BarItemDrawData barDrawData3D3 = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Title);
                             // Stacked titles are placed at the middle height of the first bar, so
                             // this needs at least one value and a non-null first entry.
                             SharpDX.Vector3 vector4 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, m_dBaseLevel + m_aValues[0].m_dDrawStartY + m_aValues[0].Y / 2.0, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position2 = new SharpDX.Vector3((float)(vector4.X + m_title.m_worldOffset.X), (float)(vector4.Y + m_title.m_worldOffset.Y), (float)(vector4.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D3.anbcx.Minimum = position2;
-                            barDrawData3D3.anbcx.Maximum = position2;
-                            barDrawData3D3.anbcu = m_title;
+                            barDrawData3D3.m_boundingBox.Minimum = position2;
+                            barDrawData3D3.m_boundingBox.Maximum = position2;
+                            barDrawData3D3.m_title = m_title;
                             andcf.Add(barDrawData3D3);
                             break;
                         }
                     case BarViewGrouping3D.StackedStretchedToSum:
                         {
-                            global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Title);
+                            Views.View3D.BarItemDrawData barDrawData3D = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Title);
                             double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.vxcvm + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.vxcvm / 2.0;
                             SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_XAxis.m_dMinimum, num13, m_ZAxis.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
-                            barDrawData3D.anbcx.Minimum = position3;
-                            barDrawData3D.anbcx.Maximum = position3;
-                            barDrawData3D.anbcu = m_title;
+                            barDrawData3D.m_boundingBox.Minimum = position3;
+                            barDrawData3D.m_boundingBox.Maximum = position3;
+                            barDrawData3D.m_title = m_title;
                             andcf.Add(barDrawData3D);
                             break;
                         }
@@ -956,41 +957,41 @@ namespace ElvaRo.WinForms.Charting.Series3D
                     BarViewGrouping3D grouping = view3D.m_barViewOptions.m_enumViewGrouping;
                     if (grouping == BarViewGrouping3D.GroupedByXValue || grouping == BarViewGrouping3D.GroupedIndexed || grouping == BarViewGrouping3D.GroupedIndexedFitWidth)
                     {
-                        global::tasrn barDrawData3D5 = new global::tasrn(this, BarDrawItemType3D.Title, i);
+                        Views.View3D.BarItemDrawData barDrawData3D5 = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Title, i);
                         SharpDX.Vector3 vector6 = view3D.Point3DToCoordW(x, m_YAxis.m_dMinimum, m_ZAxis.m_dMinimum, this);
                         SharpDX.Vector3 position4 = new SharpDX.Vector3((float)(vector6.X + m_title.m_worldOffset.X), (float)(vector6.Y + m_title.m_worldOffset.Y), (float)(vector6.Z + m_title.m_worldOffset.Z));
-                        barDrawData3D5.anbcx.Minimum = position4;
-                        barDrawData3D5.anbcx.Maximum = position4;
-                        barDrawData3D5.anbcu = m_title;
+                        barDrawData3D5.m_boundingBox.Minimum = position4;
+                        barDrawData3D5.m_boundingBox.Maximum = position4;
+                        barDrawData3D5.m_title = m_title;
                         andcf.Add(barDrawData3D5);
                     }
                 }
-                global::tasrn barDrawData3D = new global::tasrn(this, BarDrawItemType3D.Bar, i);
+                Views.View3D.BarItemDrawData barDrawData3D = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Bar, i);
                 switch (m_shape)
                 {
                     case BarShape3D.Simple:
-                        barDrawData3D.naupl = CreateSimpleBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreateSimpleBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Cone:
-                        barDrawData3D.naupl = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.ReversedCone:
-                        barDrawData3D.naupl = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
+                        barDrawData3D.m_ddDrawData = CreateConeBar(y, baseY, num4, num5, m_iDetailLevel, reversed: true);
                         break;
                     case BarShape3D.Cylinder:
-                        barDrawData3D.naupl = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
+                        barDrawData3D.m_ddDrawData = CreateCylinderBar(y, baseY, num4, num5, m_iDetailLevel);
                         break;
                     case BarShape3D.Beveled:
-                        barDrawData3D.naupl = CreateBeveledBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreateBeveledBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.Pyramid:
-                        barDrawData3D.naupl = CreatePyramidBar(y, baseY, num4, num5);
+                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5);
                         break;
                     case BarShape3D.ReversedPyramid:
-                        barDrawData3D.naupl = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
+                        barDrawData3D.m_ddDrawData = CreatePyramidBar(y, baseY, num4, num5, reversed: true);
                         break;
                     case BarShape3D.RoundedCylinder:
-                        barDrawData3D.naupl = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
+                        barDrawData3D.m_ddDrawData = CreateRoundedCylinderBar(y, baseY, num4, num5, m_iDetailLevel, m_iDetailLevel / 4);
                         break;
                     case BarShape3D.Ellipsoid:
                         {
@@ -1003,17 +1004,17 @@ namespace ElvaRo.WinForms.Charting.Series3D
                             float x1 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
                             float z1 = m_ZAxis.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                             SharpDX.Vector3 vector7 = new SharpDX.Vector3(x1, num14, z1);
-                            barDrawData3D.anbcx.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.anbcx.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
-                            barDrawData3D.naupl = m_Chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
-                            m_Chart.m_rd.ChangeVerticeColors3D(barDrawData3D.naupl, ChartExtensions.ColorToRD(m_material.DiffuseColor));
+                            barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3(num4 / 2f, 0f, num5 / 2f);
+                            barDrawData3D.m_ddDrawData = m_Chart.m_rd.CreateSphere(num / 2f, m_iDetailLevel / 2, m_iDetailLevel / 2);
+                            m_Chart.m_rd.ChangeVerticeColors3D(barDrawData3D.m_ddDrawData, ChartExtensions.ColorToRD(m_material.DiffuseColor));
                             // The scale is applied to the mesh itself, and the stored scale matrix
                             // is then reset to identity so it is not applied a second time.
                             float num15 = (float)Math.Abs(num17 - num16);
-                            barDrawData3D.anbcw = SharpDX.Matrix.Scaling(num4, num15, num5);
-                            m_Chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.naupl, ref barDrawData3D.anbcw);
-                            barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector7);
-                            barDrawData3D.anbcw = SharpDX.Matrix.Identity;
+                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Scaling(num4, num15, num5);
+                            m_Chart.m_rd.Transform3DDrawDataPositions(barDrawData3D.m_ddDrawData, ref barDrawData3D.m_scaleMatrix);
+                            barDrawData3D.m_worldTransformMatrix = SharpDX.Matrix.Translation(vector7);
+                            barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
                             break;
                         }
                 }
@@ -1023,27 +1024,27 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 {
                     // The bounding box spans base to top and half the bar size each way in X and
                     // Z; hit testing uses this box, not the mesh.
-                    barDrawData3D.anbcx.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
-                    barDrawData3D.anbcx.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.m_boundingBox.Minimum = view3D.Point3DToCoordW(x, baseY, z, this) - new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
+                    barDrawData3D.m_boundingBox.Maximum = view3D.Point3DToCoordW(x, y + baseY, z, this) + new SharpDX.Vector3((float)num4 / 2f, 0f, (float)num5 / 2f);
                     double num18 = m_YAxis.AxisValueToCoord(baseY, view3D.m_dimensions.m_dHeight);
                     float num19 = (float)(num18 + (m_YAxis.AxisValueToCoord(y + baseY, view3D.m_dimensions.m_dHeight) - num18) / 2.0);
                     float x2 = m_XAxis.AxisValueToCoord(x, view3D.m_dimensions.m_dWidth);
                     float z2 = m_ZAxis.AxisValueToCoord(z, view3D.m_dimensions.m_dDepth);
                     SharpDX.Vector3 vector8 = new SharpDX.Vector3(x2, (float)num19, z2);
-                    barDrawData3D.anbcv = SharpDX.Matrix.Translation(vector8);
-                    barDrawData3D.anbcw = SharpDX.Matrix.Identity;
+                    barDrawData3D.m_worldTransformMatrix = SharpDX.Matrix.Translation(vector8);
+                    barDrawData3D.m_scaleMatrix = SharpDX.Matrix.Identity;
                 }
                 andcf.Add(barDrawData3D);
                 if (!m_valueLabelStyle.m_bVisible)
                 {
                     continue;
                 }
-                global::tasrn barDrawData3D2 = new global::tasrn(this, BarDrawItemType3D.Value, i);
+                Views.View3D.BarItemDrawData barDrawData3D2 = new Views.View3D.BarItemDrawData(this, BarDrawItemType3D.Value, i);
                 SharpDX.Vector3 vector9 = view3D.Point3DToCoordW(x, y + baseY, z, this);
                 SharpDX.Vector3 position5 = new SharpDX.Vector3((float)(vector9.X + m_valueLabelStyle.m_worldOffset.X), (float)(vector9.Y + m_valueLabelStyle.m_worldOffset.Y), (float)(vector9.Z + m_valueLabelStyle.m_worldOffset.Z));
-                barDrawData3D2.anbcx.Minimum = position5;
-                barDrawData3D2.anbcx.Maximum = position5;
-                barDrawData3D2.anbcy = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
+                barDrawData3D2.m_boundingBox.Minimum = position5;
+                barDrawData3D2.m_boundingBox.Maximum = position5;
+                barDrawData3D2.m_bValueStringHasShadow = m_valueLabelStyle.m_shadow.m_style != TextShadowStyle.Off;
                 // The label's cached rectangle is cleared so its size is remeasured for the new
                 // text.
                 m_valueLabelStyle.m_rectText = RectangleRD.Empty; // TitleBase's cached text rectangle (016 m_rectTextMeasured)
@@ -1053,7 +1054,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
                 // Label text comes from the SupplyCustomValueString handler when one is attached,
                 // otherwise from the Y value's default ToString.
                 ValueToString(this, supplyCustomValueStringEventArgs);
-                barDrawData3D2.anbct = supplyCustomValueStringEventArgs.ValueAsString;
+                barDrawData3D2.m_valueAsString = supplyCustomValueStringEventArgs.ValueAsString;
                 andcf.Add(barDrawData3D2);
             }
             // Marks draw data as current; FreeDrawData, Clear and AddValues set it back.
@@ -1127,7 +1128,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
-            andcf = new List<global::tasrn>();
+            andcf = new List<Views.View3D.BarItemDrawData>();
             m_lock = new object();
             andcg = -1;
         }
@@ -1160,9 +1161,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natsc = true;
             andcj = 0.0;
             m_bDataMinMaxValid = false;
-            foreach (global::tasrn item in andcf)
+            foreach (Views.View3D.BarItemDrawData item in andcf)
             {
-                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);
+                ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
             }
             if (m_title != null)
             {
@@ -1186,9 +1187,9 @@ namespace ElvaRo.WinForms.Charting.Series3D
         {
             if (disposing)
             {
-                foreach (global::tasrn item in andcf)
+                foreach (Views.View3D.BarItemDrawData item in andcf)
                 {
-                    ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.naupl);
+                    ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref item.m_ddDrawData);
                 }
                 andcf.Clear();
                 ChartExtensions.SafeDispose(natwd as IDisposable);

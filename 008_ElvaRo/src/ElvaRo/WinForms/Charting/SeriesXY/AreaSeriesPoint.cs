@@ -1,47 +1,37 @@
 // AreaSeriesPoint: joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/AreaSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
-using System.Windows.Media;
-using System.Windows;
+// In this WinForms flavour it is a struct with plain fields, as HighLowSeriesPoint and 008 SeriesPoint: the first-commit 008 ZoomBar fills a new array in
+// place (data[j].X = ...), and 011 AreaSeries.GetPoint hands one out; its colour is System.Drawing.Color (IColoredPoint). 016's Freezable/dependency-property
+// form is not taken (the WinForms flavour has no dependency properties).
+using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
-  public class AreaSeriesPoint : Freezable, IColorPointInt, IColoredPoint
+  public struct AreaSeriesPoint : IColorPointInt, IColoredPoint
   {
-    public static readonly DependencyProperty XProperty =
-DependencyProperty.Register("X",
-typeof(double),
-typeof(AreaSeriesPoint),
-new PropertyMetadata(0.0));
+    public double X;
 
-    public static readonly DependencyProperty YProperty =
-    DependencyProperty.Register("Y",
-    typeof(double),
-    typeof(AreaSeriesPoint),
-    new PropertyMetadata(0.0));
+    public double Y;
 
-    public static readonly DependencyProperty TagProperty =
-      DependencyProperty.Register("Tag",
-      typeof(object),
-      typeof(AreaSeriesPoint),
-      new PropertyMetadata(null));
+    public object Tag;
 
-    public static readonly DependencyProperty PointColorProperty =
-      DependencyProperty.Register("PointColor",
-      typeof(Color),
-      typeof(AreaSeriesPoint),
-      new PropertyMetadata(PointColorChanged));
+    /// <summary>
+    /// Packed ARGB colour; 0 (transparent black) until PointColor is set.
+    /// </summary>
+    private int m_iColor;
 
-    private int m_iColor = 0;
-
-    public AreaSeriesPoint()
+    // The form 014's SecondarySymbol constructs (no flavour's first commit declares it; written from that caller, as 015's copy has it).
+    public AreaSeriesPoint(double x, double y)
     {
+      this.X = x;
+      this.Y = y;
+      this.Tag = null;
+      this.m_iColor = 0;
     }
 
     public AreaSeriesPoint(AreaSeriesPoint source)
     {
-      this.Tag = source.Tag;
-      this.X = source.X;
-      this.Y = source.Y;
-      this.PointColor = source.PointColor;
+      // Tag is assigned, not cloned, so both points refer to the same tag object.
+      this = source;
     }
 
     /// <summary>
@@ -76,21 +66,12 @@ new PropertyMetadata(0.0));
     }
 
     /// <summary>
-    /// Freezable uses this to create the new instance when cloning.
+    /// The colour is kept as an ARGB int so ColorInt reads a field.
     /// </summary>
-    protected override Freezable CreateInstanceCore()
+    public Color PointColor
     {
-      return new AreaSeriesPoint();
-    }
-
-    /// <summary>
-    /// Caches the colour as an ARGB int so ColorInt reads a field. It runs only on change, so an
-    /// unset colour leaves the field at 0.
-    /// </summary>
-    private static void PointColorChanged(DependencyObject d,
-       DependencyPropertyChangedEventArgs e)
-    {
-      Color c = (Color)e.NewValue; (d as AreaSeriesPoint).m_iColor = (c.A << 24) | (c.R << 16) | (c.G << 8) | c.B;
+      get { return Color.FromArgb(m_iColor); }
+      set { m_iColor = value.ToArgb(); }
     }
 
     int IColorPointInt.ColorInt
@@ -99,30 +80,6 @@ new PropertyMetadata(0.0));
       {
         return m_iColor;
       }
-    }
-
-    public double X
-    {
-      get { return (double)GetValue(XProperty); }
-      set { SetValue(XProperty, value); }
-    }
-
-    public double Y
-    {
-      get { return (double)GetValue(YProperty); }
-      set { SetValue(YProperty, value); }
-    }
-
-    public object Tag
-    {
-      get { return GetValue(TagProperty); }
-      set { SetValue(TagProperty, value); }
-    }
-
-    public Color PointColor
-    {
-      get { return (Color)GetValue(PointColorProperty); }
-      set { SetValue(PointColorProperty, value); }
     }
   }
 }

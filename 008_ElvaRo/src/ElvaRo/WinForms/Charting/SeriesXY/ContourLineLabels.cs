@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting
         /// change.
         /// </summary>
         internal bool m_bVisible;
-        internal System.Windows.Media.Color m_colorUI;
+        internal System.Drawing.Color m_colorUI; // the WinForms UI colour (lead decision, session 9)
         [System.NonSerialized()]
         internal ElvaRo.RenderingDefinitions.SharedFont m_font;
         internal WpfFont m_fontRef;
@@ -37,7 +37,7 @@ namespace ElvaRo.WinForms.Charting
             // replacing a binding or local value. Because m_colorUI already holds the new colour,
             // ColorChanged returns early.
             this.CreateFont();
-            this.SetColor(ElvaRo.RenderingDefinitions.ColorRD.Black.ToPlatColor());
+            this.SetColor(ChartExtensions.ToColor(ElvaRo.RenderingDefinitions.ColorRD.Black));
             this.SetCurrentValue(ColorProperty, this.m_colorUI);
         }
 
@@ -88,10 +88,10 @@ namespace ElvaRo.WinForms.Charting
                 this.CreateFont(); //Use default instead.
             }
         }
-        private void SetColor(System.Windows.Media.Color color)
+        private void SetColor(System.Drawing.Color color)
         {
             this.m_colorUI = color;
-            this.m_color = this.m_colorUI.ToColorRD();
+            this.m_color = ChartExtensions.ColorToRD(this.m_colorUI);
         }
 
         [System.Runtime.Serialization.OnDeserialized()]
@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting
         internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
-            System.Windows.Media.Color value = (System.Windows.Media.Color)e.NewValue;
+            System.Drawing.Color value = (System.Drawing.Color)e.NewValue;
             if (x.m_colorUI == value) return;
             x.SetColor(value);
             x.InvalidateChart(0u);
@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting
 
         static public readonly System.Windows.DependencyProperty VisibleProperty = System.Windows.DependencyProperty.Register("Visible", typeof(bool), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(false, VisibleChanged));
         static public readonly System.Windows.DependencyProperty FontProperty = System.Windows.DependencyProperty.Register("Font", typeof(WpfFont), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(null, FontChanged));
-        static public readonly System.Windows.DependencyProperty ColorProperty = System.Windows.DependencyProperty.Register("Color", typeof(System.Windows.Media.Color), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(System.Windows.Media.Colors.Black, ColorChanged));
+        static public readonly System.Windows.DependencyProperty ColorProperty = System.Windows.DependencyProperty.Register("Color", typeof(System.Drawing.Color), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(System.Drawing.Color.Black, ColorChanged));
         static public readonly System.Windows.DependencyProperty LabelsNumberFormatProperty = System.Windows.DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(ContourLineLabels), new System.Windows.PropertyMetadata("0.0", LabelsNumberFormatChanged));
 
         [System.ComponentModel.Description("Gets or sets text visibility. This is a dependency property.")]
@@ -172,9 +172,9 @@ namespace ElvaRo.WinForms.Charting
             set { this.SetValue(FontProperty, value); }
         }
         [System.ComponentModel.Description("Gets or sets color. This is a dependency property.")]
-        public System.Windows.Media.Color Color
+        public System.Drawing.Color Color
         {
-            get { return (System.Windows.Media.Color)this.GetValue(ColorProperty); }
+            get { return (System.Drawing.Color)this.GetValue(ColorProperty); }
             set { this.SetValue(ColorProperty, value); }
         }
         [System.ComponentModel.Description("Gets or sets labels number format. This is a dependency property.")]

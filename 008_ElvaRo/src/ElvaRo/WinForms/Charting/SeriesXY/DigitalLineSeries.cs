@@ -2089,17 +2089,4 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		public LineSeriesSolveStatus SolveStatus { get; set; }
 		public long NearestDataPointIndex { get; set; }
 	}
-	[Serializable]
-	public struct DigitalLineSeriesCoordinateSolveResult
-	{
-		public float NearestX { get; set; }
-		public float CoordTop { get; set; }
-		public float CoordBottom { get; set; }
-		public long PointCount { get; set; }
-		/// <summary>
-		/// Describes the result of solving calculation.
-		/// </summary>
-		public LineSeriesSolveStatus SolveStatus { get; set; }
-		public long MinIndex { get; set; }
-	}
 }

@@ -1,6 +1,6 @@
 // HighLowSeriesPoint: members joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/HighLowSeriesPoint.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
 // In this WinForms flavour it is a struct with plain fields, as 008 SeriesPoint: 008 ZoomBar and 014's trading chart fill new arrays in place (data[j].X = ...).
-using System.Windows.Media;
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour (IColoredPoint)
 
 namespace ElvaRo.WinForms.Charting.SeriesXY
 {
@@ -67,8 +67,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
         public Color PointColor
         {
-            get { return Color.FromArgb((byte)(m_iColor >> 24), (byte)(m_iColor >> 16), (byte)(m_iColor >> 8), (byte)m_iColor); }
-            set { m_iColor = (value.A << 24) | (value.R << 16) | (value.G << 8) | value.B; }
+            get { return Color.FromArgb(m_iColor); }
+            set { m_iColor = value.ToArgb(); }
         }
 
         int IColorPointInt.ColorInt

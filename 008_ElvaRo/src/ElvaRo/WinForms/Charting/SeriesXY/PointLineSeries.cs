@@ -20,7 +20,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1 (016 initialises it; LightningChart.15 reads .Count)
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0 (016 initialises it; LightningChart.15 reads .Count)
         [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudp = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY1 (016 PointLineSeries; LanneRen.31 reads it beside naudo, as on FreeformPointLineSeries)
+        [NonSerialized] internal int nauhr; // m_iEBLastRangeSeekStartPointIndex0 (016 LightningChart.33 AddErrorBarsDrawDataGDI; LanneRen.39 saves/zeroes/restores it)
         [NonSerialized] internal double nauhs; // m_dEBPreviousUpdateLastPointX
+        [NonSerialized] internal int nauht; // m_iEBPreviousUpdateLastSampleIndex (the same statements)
         [NonSerialized] internal double nauhu; // m_dEBXAxisMaxPreviousRound
         #region Variables
 

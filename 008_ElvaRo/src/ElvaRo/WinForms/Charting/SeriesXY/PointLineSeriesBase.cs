@@ -83,13 +83,14 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		// The chart's drawing state on the series (LightningChart.15/.17, LanneRen.19/.30/.38), declared
 		// nowhere. Pass 0 is the axis's main page, pass 1 the sweeping page.
 		/// <summary>Line geometry per X-axis area (pass 0), and of pass 1.</summary>
-		[NonSerialized] internal List<gtayy> nauiq = new List<gtayy>();
+		// nauiq/nauiu read the first-commit spatial-index lists (m_listLineSpatialIndexes/m_listPointSpatialIndexes = 016 m_ddLineList0/m_ddPointsList0, filled by GetSpatialIndexSlot).
+		internal List<gtayy> nauiq { get { return m_listLineSpatialIndexes; } }
 		[NonSerialized] internal List<DrawData> nauir = new List<DrawData>();
 		/// <summary>Line and point geometry being built, handed to the engine by reference.</summary>
 		[NonSerialized] internal DrawData nauis;
 		[NonSerialized] internal DrawData nauit;
 		/// <summary>Point geometry per X-axis area (pass 0), and of pass 1.</summary>
-		[NonSerialized] internal List<gtayy> nauiu = new List<gtayy>();
+		internal List<gtayy> nauiu { get { return m_listPointSpatialIndexes; } }
 		[NonSerialized] internal List<DrawData> nauiv = new List<DrawData>();
 		/// <summary>Vertex buffer of the first line block for the sweeping gap, and its vertex size.</summary>
 		[NonSerialized] internal object naujd;
@@ -182,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int[] m_aiCustomColors;
 		[NonSerialized] internal int[] m_aiCustomPointIndices;
 
-		[NonSerialized] internal PointFloat[] m_aCustomCoords;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.PointFloat[] m_aCustomCoords;
 		[NonSerialized] internal bool m_bCustomColoringApplied;
 		[NonSerialized] private CustomLinePointColoringAndShapingEventHandler m_customLinePointColoringAndShaping;
 
@@ -1105,7 +1106,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>
 		/// Only coloring is supported for modification.
 		/// </summary>
-		internal int[] ApplyCustomColoringAndShaping(ref PointFloat[] aPoints, int nSweepPageIndex, bool bCanModifyCoords, bool bCanModifyColors, ref int[] dataPointIndices, ref int[] dataPointIndiceCount)
+		internal int[] ApplyCustomColoringAndShaping(ref ElvaRo.RenderingDefinitions.PointFloat[] aPoints, int nSweepPageIndex, bool bCanModifyCoords, bool bCanModifyColors, ref int[] dataPointIndices, ref int[] dataPointIndiceCount)
 		{
 			if (aPoints == null || aPoints.Length == 0)
 				return null;
@@ -1148,7 +1149,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				// is replaced, not reused, when that length differs.
 				int nNewCoordCount = _coords.Length;
 				if (aPoints.Length != nNewCoordCount)
-					aPoints = new PointFloat[nNewCoordCount];
+					aPoints = new ElvaRo.RenderingDefinitions.PointFloat[nNewCoordCount];
 
 				for (int i = 0; i < nNewCoordCount; ++i)
 				{
@@ -1687,7 +1688,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// Declared nowhere; written from its caller above (GetSeriesColor): the custom color of the
 		/// last custom-colored coordinate at or left of the cursor X. False without custom colors.
 		/// </summary>
-		private static bool TryGetColorAtCoord(PointFloat[] coords, int[] colors, float x, out ColorRD color)
+		private static bool TryGetColorAtCoord(ElvaRo.RenderingDefinitions.PointFloat[] coords, int[] colors, float x, out ColorRD color)
 		{
 			color = default(ColorRD);
 			if (coords == null || colors == null || coords.Length == 0 || colors.Length < coords.Length)

@@ -392,7 +392,7 @@ namespace ElvaRo.WinForms.Charting.Views
 
                     // Checks are ordered so the first mismatch is enough; any of them means the
                     // device has to be reset, which then applies all of them together.
-                    if (!m_deviceType.IsCompatibleDevice(m_Chart.lmtgp))
+                    if (!m_deviceType.IsCompatibleDevice(m_Chart.m_rendererDeviceType))
                         deviceResetRequired = true;
                     else if (m_Chart.m_rd.AntiAliasFactor() != m_uiAntiAliasLevel)
                         deviceResetRequired = true;

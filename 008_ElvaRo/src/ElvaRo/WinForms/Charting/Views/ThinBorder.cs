@@ -17,6 +17,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		internal virtual bool IsRenderedBehindSeries() { return false; }
 
 		internal System.Drawing.Color m_ColorUI;
+		internal int m_iWidth = 1; // declared nowhere (LightningChart.24 DrawMarginBorder reads the width); value as 016 LightningChart.41:682 behaves (the margin border is 1 px wide)
 		
 
 

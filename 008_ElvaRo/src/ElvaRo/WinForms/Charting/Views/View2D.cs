@@ -210,9 +210,9 @@ namespace ElvaRo.WinForms.Charting.Views
 		}
 
 		[Description( "Gets a rectangle defining the area inside margins in DIPs." )]
-		public System.Windows.Rect GetMarginsRect( bool useDIP = true )
+		public Drawing.Rectangle GetMarginsRect( bool useDIP = true ) // the WinForms flavour's rectangle (014's callers read int Width/Right/Bottom)
 		{
-			Rect rect = new Rect();
+			Drawing.Rectangle rect = new Drawing.Rectangle();
 			if ( useDIP )
 			{
 				// Without a usable amtbt only the origin is known, so the rectangle keeps zero
@@ -231,7 +231,7 @@ namespace ElvaRo.WinForms.Charting.Views
 				else
 				{
 					// Falls back to the system DPI factors for the origin only.
-					rect = new Rect(  (int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0 );
+					rect = new Drawing.Rectangle(  (int)(m_iMarginLeft / DpiHelper.DpiXFactor), (int)(m_iMarginTop / DpiHelper.DpiYFactor), 0, 0 );
 				}
 			}
 			else

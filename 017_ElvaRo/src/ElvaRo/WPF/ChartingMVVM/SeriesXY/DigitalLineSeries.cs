@@ -1846,7 +1846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (TryGetPoint(i, ref dataArrayIndex, ref precedingSamples, out dataPoint, clampYtoStackedSegments, false) == false)
                         break;
 
-                    PointFloat pixels = view.mtyav(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, m_axisX, m_axisY);
+                    PointFloat pixels = HighlightUtils.RDConv(view.ValueToCoordNonDPI(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, m_axisX, m_axisY));
                     float tempdist = MathRoutines.DistanceOfPoints(pixels, pointPixels);
                     if (tempdist < mindist)
                     {
@@ -1892,7 +1892,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (lastIndex <= startIndex)
                     {
                         // Last sample only: snap to it when the cursor is near enough.
-                        PointFloat pixels = view.mtyav(lastValX, lastValY, viewTop, viewHeight, m_axisX, m_axisY);
+                        PointFloat pixels = HighlightUtils.RDConv(view.ValueToCoordNonDPI(lastValX, lastValY, viewTop, viewHeight, m_axisX, m_axisY));
                         if (Math.Abs(xPixels - pixels.X) < 2f)
                         {
                             float dy = pointPixels.Y - pixels.Y;

@@ -1062,7 +1062,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					if (m_bMouseIsOver && Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) <= 5)
 					{
 						m_interactionState = eventType == UserInteractiveDeviceEventType.ButtonClicked ?
-							UserInteractiveObject.InteractionState.Click : UserInteractiveObject.InteractionState.DoubleClick;
+							UserInteractiveObject.InteractionState.Selected : UserInteractiveObject.InteractionState.Open;
 					}
 					else if (!m_bMouseIsOver)
 					{
@@ -1270,7 +1270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			var view = m_owner as Views.ViewXY.ViewXY;
 			if (view != null)
 			{
-				view.mtybr(this);
+				view.GetXAxisLocation(this);
 				// IndexOf returns -1 if the axis is no longer in the view's list.
 				index = view.m_listXAxes.IndexOf(m_axisX);
 			}
@@ -1283,7 +1283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			var view = m_owner as Views.ViewXY.ViewXY;
 			if (view != null)
 			{
-				view.mtybs(this);
+				view.GetYAxisLocation(this);
 				index = view.m_listYAxes.IndexOf(m_axisY);
 			}
 			return oldIdx != index;

@@ -783,9 +783,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             imageHeight = image.Height;
 
             // Locate the plot area inside the captured bitmap
-            // GetMarginsRect (View2D) gives a System.Windows.Rect of whole units; taken over as the Rectangle used below.
-            System.Windows.Rect marginsRectDip = chart.ViewXY.GetMarginsRect(true);
-            Rectangle marginsRect = new Rectangle((int)marginsRectDip.X, (int)marginsRectDip.Y, (int)marginsRectDip.Width, (int)marginsRectDip.Height);
+            Rectangle marginsRect = chart.ViewXY.GetMarginsRect(true);
             // The margins rectangle may be in logical or in device pixels. Whichever reading,
             // scaled by DPI or unscaled, gives a size closer to the bitmap's is used. At 1.5 scale
             // a 400-wide rectangle in a 600-wide bitmap scores 0 when scaled and 200 when not, so

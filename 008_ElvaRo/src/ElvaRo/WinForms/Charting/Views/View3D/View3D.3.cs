@@ -113,7 +113,7 @@ using ElvaRo.Common.InternalEnums;
         series.PullNodesViewInL();
       }
 
-      RectangleRD r = this.m_rectfMarginArea;
+      RectangleRD r = this.MarginsRect;
       float width = r.Width;
       float height = r.Height;
       var vectorTransformed = Vector3.TransformCoordinate(new Vector3(series.m_XAxis.AxisValueToCoord(x, this.m_dimensions.m_dWidth),
@@ -152,7 +152,7 @@ using ElvaRo.Common.InternalEnums;
         axisZ = this.m_ZAxisSecondary3D;
       }
 
-      RectangleRD r = this.m_rectfMarginArea;
+      RectangleRD r = this.MarginsRect;
       float width = r.Width;
       float height = r.Height;
       float left = r.Left;
@@ -207,7 +207,7 @@ using ElvaRo.Common.InternalEnums;
       int pointCount = points.Count;
       b.tibwq = new PointInt[pointCount];
 
-      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
+      RectangleRD b3dModelRectangle = this.MarginsRect;
       b.tibxj = b3dModelRectangle.Width;
       b.tibxl = b3dModelRectangle.Height;
       b.tibxk = b3dModelRectangle.Left;
@@ -339,7 +339,7 @@ using ElvaRo.Common.InternalEnums;
       int coordsCount = c.Points.Length;
       c.ScreenPoints = new PointInt[coordsCount];
 
-      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
+      RectangleRD b3dModelRectangle = this.MarginsRect;
       c.Width = b3dModelRectangle.Width;
       c.Height = b3dModelRectangle.Height;
       c.Left = b3dModelRectangle.Left;
@@ -368,7 +368,7 @@ using ElvaRo.Common.InternalEnums;
       int pointCount = b.Points.Length;
       b.ScreenPoints = new PointWithIndex[pointCount];
 
-      RectangleRD b3dModelRectangle = this.m_rectfMarginArea;
+      RectangleRD b3dModelRectangle = this.MarginsRect;
       b.Width = b3dModelRectangle.Width;
       b.Height = b3dModelRectangle.Height;
       b.Left = b3dModelRectangle.Left;

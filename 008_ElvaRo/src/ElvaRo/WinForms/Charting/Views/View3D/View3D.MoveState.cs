@@ -61,5 +61,49 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         // Set by the wall setters after a wall is replaced and read nowhere (015 View3D rbmym, the same sets); declared in no 008 piece.
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;
+
+        // dgnew: the device-texture release that the chart's device reset calls (LanneRen.4 Dispose3DSeriesGpuResources, first
+        // commit), declared in no 008/011 piece: 016 View3D.8:443 FreeAllDeviceRelatedTextures joined under the caller's name, on this
+        // flavour's members (016 DisposeTexture = BitmapFill/BitmapFill3D.ReleaseImage, Fill.FreeDrawData = Fill.DisposeBrushes;
+        // this flavour's RectangleFill holds its image as bits, not as a device texture, so 016's rectangle step has nothing to free).
+        internal void dgnew()
+        {
+            foreach (Axes.Axis3DBase axis in new Axes.Axis3DBase[] { m_XAxisPrimary3D, m_XAxisSecondary3D, m_YAxisPrimary3D, m_YAxisSecondary3D, m_ZAxisPrimary3D, m_ZAxisSecondary3D })
+            {
+                if (axis != null && axis.m_title != null && axis.m_title.m_fill != null)
+                {
+                    if (axis.m_title.m_fill.m_bitmapFill != null)
+                        axis.m_title.m_fill.m_bitmapFill.ReleaseImage();
+                    // Fill draw data is freed whether or not a bitmap fill exists.
+                    axis.m_title.m_fill.DisposeBrushes();
+                }
+            }
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotations.Annotation3D annotation in m_listAnnotations)
+                {
+                    if (annotation.m_fill != null)
+                    {
+                        if (annotation.m_fill.m_bitmapFill != null)
+                            annotation.m_fill.m_bitmapFill.ReleaseImage();
+                        annotation.m_fill.DisposeBrushes();
+                    }
+                }
+            }
+            foreach (Series3D.SurfaceSeries3DBase surface in System.Linq.Enumerable.Concat<Series3D.SurfaceSeries3DBase>(m_listSurfaceGridSeries3D, m_listSurfaceMeshSeries3D))
+            {
+                if (surface.m_bitmapFill != null)
+                    surface.m_bitmapFill.ReleaseImage();
+            }
+            // Mesh textures are released only while the chart reference is valid.
+            if (ChartExtensions.IsValid(m_Chart, false) && m_listMeshModels != null)
+            {
+                foreach (MeshModel meshModel in m_listMeshModels)
+                {
+                    if (meshModel.m_mesh != null)
+                        meshModel.m_mesh.DisposeTextures();
+                }
+            }
+        }
     }
 }

@@ -27,7 +27,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void SetViewAxisInitialized() { }
 		internal virtual bool CheckSizeChange() { return false; }
-		internal virtual void UpdateEventMarkers() { }
+		// The marker update (ViewSmithBase's first-commit override recalculates the positions, then calls this) ends by clearing the
+		// flag that AxisLayoutDirty reports, as 016 ViewRoundBase.UpdateEventMarkerPositions does (= first-commit ClearAxisLayoutDirty).
+		internal virtual void UpdateEventMarkers() { ClearAxisLayoutDirty(); }
 
 		internal PointUnitCircle m_pucZoomCenter;
 		internal bool m_bLoading = false; // declared nowhere; a loading flag that 016's SettbMarginBorder (ViewRoundBase.cs:208) never tests
@@ -2382,7 +2384,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             if (m_Chart == null || m_Chart.m_rd == null) { return RectangleRD.Empty; }
             // Returns the previous clip rectangle so the caller can restore it with the overload below.
             RectangleRD previous = m_Chart.m_rd.GetClipRect();
-            m_Chart.m_rd.SetClipRect(m_rectfMarginArea);
+            m_Chart.m_rd.SetClipRect(MarginsRect); // 016 m_rectfMarginArea = the first-commit MarginsRect (CalcMarginEffects)
             return previous;
         }
 

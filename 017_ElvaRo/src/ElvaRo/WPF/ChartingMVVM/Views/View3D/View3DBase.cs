@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_camera != null)
                 m_camera.Dispose();
             m_camera = new Camera3D(this);
-            m_camera.ResetToLegacy3DPreset(PredefinedCamera.Default);
+            m_camera.UpdateViewParameters(PredefinedCamera.Default);
             SetCurrentValue(CameraProperty, m_camera);
         }
 
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 if (m_rectZoomPadArea.Height > 0f)
                     fGridScreenAspectRatio = m_rectZoomPadArea.Width / m_rectZoomPadArea.Height;
 
-                m_camera.CalcCameraProjectionScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
+                m_camera.SetViewportScaling(fRenderControlAspectRatio, fAreaBackAspectRatio, fGridScreenAspectRatio);
             }
         }
 

@@ -1857,7 +1857,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.anabc=RD_DX::RectangleRD.Empty;
 					this.anabd=this.m_chart.m_rd.MakeBorderRectDrawData(this.anabb, false, (float)zoomPanOptions.m_zoomRectLine.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(zoomPanOptions.m_zoomRectLine.m_enumPattern), zoomPanOptions.m_zoomRectLine.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)zoomPanOptions.m_zoomRectLine.m_enumAntiAliasing, zoomPanOptions.m_zoomRectLine.m_color.ToArgb(), zoomPanOptions.m_zoomRectLine.m_lineState);
 				}
-				((IChartNodeInt)this.m_chart).OnPropertyChanged(this, this, 0u, "");
+				((IChartNodeInt)this.m_chart).OnChartObjectPropertyChanged(this, this, 0u, "");
 				return true;
 			}
 			// The pan starts only after the cursor has moved at least the pan threshold on either
