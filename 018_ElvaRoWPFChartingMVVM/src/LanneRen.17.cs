@@ -858,10 +858,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void RenderHighlightedArea(Map map)
 		{
-			if (map.m_mouseOverMapItem != null)
+			if (map.m_mouseOverItem != null)
 			{
 				m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-				if (map.m_mouseOverMapItem is Region)
+				if (map.m_mouseOverItem is Region)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
@@ -874,16 +874,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 					{
 						m_fillBlinkOnMap.Color = map.m_colorSimpleHighlight;
 					}
-					this.amxwk(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverMapItem as Region);
+					this.amxwk(map, map.m_mouseOverLayer, false, map.m_bLayerLineVisible, true, map.m_mouseOverItem as Region);
 					return;
 				}
-				if (map.m_mouseOverMapItem is Line)
+				if (map.m_mouseOverItem is Line)
 				{
 					if (map.m_mouseOverHighLight == Highlight.Blink)
 					{
 						m_iActiveEffectCount++;
 					}
-					Line line = map.m_mouseOverMapItem as Line;
+					Line line = map.m_mouseOverItem as Line;
 					// Line shapes take amwyt's current colour.
 					int highlightColor = m_fillBlinkOnMap.Color.ToArgb();
 					int shapeCount = line.m_drawData.Length;

@@ -491,11 +491,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!verifyCanUseScreenCaptureFeatures())
                 return;
             ChartPrintPreview preview = new ChartPrintPreview(this, null, null, false, getUpdateType(), isScreenCaptureTimerEnabled());
-            ChartPrintCaptured += new ChartPrintCapturedHandler(preview.OnChartPrintCaptured);
+            TransformChanged += new TransformChangedEvent(preview.OnChartPrintCaptured);
             preview.ShowDialog();
             // A new delegate instance still removes the handler, because delegates compare equal
             // on target and method. It stays subscribed only while the modal dialog is open.
-            ChartPrintCaptured -= new ChartPrintCapturedHandler(preview.OnChartPrintCaptured);
+            TransformChanged -= new TransformChangedEvent(preview.OnChartPrintCaptured);
             preview.Dispose();
         }
 
@@ -511,9 +511,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (!verifyCanUseScreenCaptureFeatures())
                 return;
             ChartPrintPreview preview = new ChartPrintPreview(this, header, footer, autoCloseAfterPrint, getUpdateType(), isScreenCaptureTimerEnabled());
-            ChartPrintCaptured += new ChartPrintCapturedHandler(preview.OnChartPrintCaptured);
+            TransformChanged += new TransformChangedEvent(preview.OnChartPrintCaptured);
             preview.ShowDialog();
-            ChartPrintCaptured -= new ChartPrintCapturedHandler(preview.OnChartPrintCaptured);
+            TransformChanged -= new TransformChangedEvent(preview.OnChartPrintCaptured);
             preview.Dispose();
         }
 

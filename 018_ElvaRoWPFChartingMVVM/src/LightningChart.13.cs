@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // All title and rendering containers are emptied before any early return below. A
             // failed axis or item check therefore leaves no map rendering data.
             this.m_viewXY.m_aaDrawMapAreas = null;
-            map.m_mouseOverMapItem = null;
+            map.m_mouseOverItem = null;
             m_listMapItemNames.DisposeAllAndClear();
             m_listMapItemNameRectangles.Clear();
             this.m_listMapItemNameRectangleAngles.Clear();
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
             // get the top and height of the segment range from the axis definition we just found
             float graphSegementTop, graphSegmentHeight;
             axisYS.GetGraphSegmentTopAndHeight(out graphSegementTop, out graphSegmentHeight);
-            if (m_viewXY.ZoomPanState != Views.View2D.ZoomPanState2D.Panning)
+            if (m_viewXY.ZoomPanState != Views.View2D.ZoomPanState2D.Idle)
             {
                 map.LoadMap(true);
             }

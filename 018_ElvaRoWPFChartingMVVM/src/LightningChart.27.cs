@@ -340,13 +340,13 @@ namespace ElvaRo.WPF.ChartingMVVM {
 										drawNow = true;
 									}
 									if (drawNow) {
-										tasqp axisScale;
+										AxisPageSettings axisScale;
 										if (partIndex == 0) {
 											axisScale = xAxis.m_drawingSettings.amznp;
 										} else {
 											axisScale = xAxis.m_drawingSettings.amznq;
 										}
-										double scaleValue = axisScale.amznz;
+										double scaleValue = axisScale.XFactor;
 										int widthPixels = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
 										float leftX = m_iMarginLeft, rightX = m_iClientSizeW - m_iMarginRight;
 										if (section != null) {

@@ -117,11 +117,5 @@ namespace ElvaRo.WPF.ChartingMVVM
             else
                 amxcp = null;
         }
-
-        // The keyboard's modifier keys, which the views' mouse handlers read (016 LightningChart.6 GetModifierKeys).
-        internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
-        {
-            return ElvaRo.Common.InternalExtensions.InternalExtensions.ToModKeys(System.Windows.Input.Keyboard.Modifiers);
-        }
     }
 }

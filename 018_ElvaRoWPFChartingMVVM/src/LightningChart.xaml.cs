@@ -144,12 +144,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 continue;
             }
 
-            if (!flag || m_viewXY.anami == null || m_viewXY.anami[num4] == null)
+            if (!flag || m_viewXY.m_aMapLines == null || m_viewXY.m_aMapLines[num4] == null)
             {
                 continue;
             }
 
-            ElvaRo.WPF.ChartingMVVM.Maps.Line[] array3 = m_viewXY.anami[num4];
+            ElvaRo.WPF.ChartingMVVM.Maps.Line[] array3 = m_viewXY.m_aMapLines[num4];
             ElvaRo.WPF.ChartingMVVM.Maps.LineLayer lineLayer = mapLayer as ElvaRo.WPF.ChartingMVVM.Maps.LineLayer;
             if (array3 != null)
             {
@@ -272,7 +272,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     {
         // The fill block also runs for the region under the mouse (map.andth) when the fill is
         // hidden, so the highlight can still be painted.
-        if ((fillVisible || (map.m_mouseOverMapItem != null && region == map.m_mouseOverMapItem)) && region.m_ddDrawDataAreaCombined != null)
+        if ((fillVisible || (map.m_mouseOverItem != null && region == map.m_mouseOverItem)) && region.m_ddDrawDataAreaCombined != null)
         {
             ElvaRo.WPF.ChartingMVVM.Fill fill = null;
             bool b_bAntialiasFill = false;
@@ -304,7 +304,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     if (region.m_drawDataAreaIsHole[m])
                     {
-                        int item = region.andzk[m];
+                        global::ElvaRo.RenderingEngine.DrawData item = region.m_ddDrawDataArea[m];
                         m_rd.ClearDataFromStencil(item);
                     }
                 }
@@ -368,7 +368,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
 
             // Drawn only when the caller asks; the call in amxwi passes false.
-            if (map.m_mouseOverMapItem == region && map.m_mouseOverHighLight != 0 && drawHighlight)
+            if (map.m_mouseOverItem == region && map.m_mouseOverHighLight != 0 && drawHighlight)
             {
                 amxwp(regionRect, m_fillBlinkOnMap, clip: false, ElvaRo.RenderingDefinitions.RectangleRD.Empty);
             }
@@ -427,7 +427,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // and Other it is the layer's option line colour; otherwise it is the highlight colour.
         // angeh returns the previous colour, which is put back after each draw when it differed,
         // so the line objects keep their own colour.
-        if (map.m_mouseOverMapItem == region && map.m_mouseOverHighLight != 0)
+        if (map.m_mouseOverItem == region && map.m_mouseOverHighLight != 0)
         {
             int num7 = m_fillBlinkOnMap.m_color.ToArgb();
             if (layer.m_layerType == ElvaRo.WPF.ChartingMVVM.Maps.MapLayer.LayerType.Lake)
@@ -482,7 +482,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // amxfs objects are drawn without smoothing. Smoothing is switched back on only if it was
         // on before.
         bool flag = m_rd.AntiAliasActive();
-        m_rd.EnableAntiAlias(b_smooth: false);
+        m_rd.EnableAntiAlias(false);
         int count = m_listCityShapeDrawData.Count;
         for (int d = 0; d < count; d++)
         {
@@ -491,7 +491,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         if (flag)
         {
-            m_rd.EnableAntiAlias(b_smooth: true);
+            m_rd.EnableAntiAlias(true);
         }
 
         count = m_listMapItemNames.Count;
@@ -552,10 +552,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 {
                     // The amzru items are drawn before the labels themselves, so the labels end up
                     // on top.
-                    m_rd.DrawRotatedStringBatch(map.andtm, b_Cull: false);
+                    m_rd.DrawRotatedStringBatch(map.m_listNonOverlappingShadow, false);
                 }
 
-                m_rd.DrawRotatedStringBatch(map.andtl, b_Cull: false);
+                m_rd.DrawRotatedStringBatch(map.m_listNonOverlapping, false);
             }
         }
         else
@@ -571,20 +571,20 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
             if (0 < list3.Count)
             {
-                m_rd.DrawRotatedStringBatch(list3, b_Cull: false);
+                m_rd.DrawRotatedStringBatch(list3, false);
             }
 
-            m_rd.DrawRotatedStringBatch(amxfn, b_Cull: false);
+            m_rd.DrawRotatedStringBatch(m_listMapItemNames, false);
         }
 
-        if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.m_mouseOverMapItem != null)
+        if (m_viewXY.m_map.m_mouseOverHighLight == Highlight.Blink && m_viewXY.m_map.m_mouseOverItem != null)
         {
             // Counts frames while a blinking highlight has a target.
             m_iActiveEffectCount++;
         }
 
         // Smoothing is left off on exit, whatever its state on entry.
-        m_rd.EnableAntiAlias(b_smooth: false);
+        m_rd.EnableAntiAlias(false);
     }
 
     private void amxwn()
@@ -624,7 +624,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right - num, m_viewXY.m_drawRoundGraphRect.Top),
             new ElvaRo.RenderingDefinitions.PointFloat(m_viewXY.m_drawRoundGraphRect.Right - num, m_viewXY.m_drawRoundGraphRect.Bottom - num)
         };
-        m_rd.EnableAntiAlias(b_smooth: false);
+        m_rd.EnableAntiAlias(false);
 
         global::ElvaRo.RenderingEngine.DrawData r = m_rd.MakeLineDrawData(array, true, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, m_viewXY.m_tbMarginBorder.anaba.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
         m_rd.DrawWithDrawData(r);
@@ -660,7 +660,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // lies over the image. Every other style draws the colour pass first.
         if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
         {
-            amxky(rect, 0.0, fill, whuqn: true, clip);
+            amxky(rect, 0.0, fill, true, clip);
         }
 
         if (clip)
@@ -681,7 +681,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             // or amuoj returns true for it.
             if (fill.m_bitmapFill.m_iResourceId < 0 || m_rd.IsTextureDisposed(fill.m_bitmapFill.m_iResourceId))
             {
-                fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fill.m_bitmapFill.m_bitmapData, fill.m_bitmapFill.m_iImageAlpha);
+                fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fill.m_bitmapFill.m_imageSource, fill.m_bitmapFill.m_iImageAlpha);
             }
 
             ElvaRo.RenderingDefinitions.RectangleRD m_Rectangle = new ElvaRo.RenderingDefinitions.RectangleRD((int)rect.Left, (int)rect.Top, (int)rect.Width, (int)rect.Height);
@@ -692,7 +692,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.MagFilter, (ElvaRo.RenderingDefinitions.TextureFilter)fill.m_bitmapSmoothingFilter);
             }
 
-            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_iResourceId, (tasiv)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0.0, 0f);
+            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(m_Rectangle, rect, fill.m_bitmapFill.m_iResourceId, (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout, fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight, fill.m_bitmapFill.m_imageTintColor, 0.0, 0f);
 
             // Filters are reset to None after the bitmap, so later textures are not sampled with
             // this fill's filter.
@@ -710,7 +710,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
         if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
         {
-            amxky(rect, 0.0, fill, whuqn: true, clip);
+            amxky(rect, 0.0, fill, true, clip);
         }
     }
 }

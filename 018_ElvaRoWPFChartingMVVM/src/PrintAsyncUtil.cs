@@ -146,7 +146,7 @@ internal class PrintAsyncUtil : IDisposable
   private double m_dActualHeight;
 
   // Dialog shown while printing
-  private PrintProgressDialog m_pPrintDialog;
+  private ChartPrintPreview m_pPrintDialog;
 
   /// <summary>
   /// Both values are passed on to RestoreChartSize when the chart returns from double-size
@@ -155,7 +155,7 @@ internal class PrintAsyncUtil : IDisposable
   private bool m_bUpdateParameters;
   private ChartUpdateTypes m_chartUpdateType = ChartUpdateTypes.Async;
 
-  internal PrintAsyncUtil(PrintProgressDialog printDialog,
+  internal PrintAsyncUtil(ChartPrintPreview printDialog,
               PrintPreviewControl previewControl,
               LightningChart chart,
               System.Drawing.Printing.PageSettings pageSettings,
@@ -205,12 +205,12 @@ internal class PrintAsyncUtil : IDisposable
   {
     // The asserts check that every swapped background was given back in PrintRenderedPage. If one
     // is still held here, the chart still shows a white fill.
-    DebugTools.Assert(m_fillChart == null, tastd.anfys(88646));
-    DebugTools.Assert(m_fillGraph == null, tastd.anfys(88646));
+    System.Diagnostics.Debug.Assert(m_fillChart == null, tastd.anfys(88646));
+    System.Diagnostics.Debug.Assert(m_fillGraph == null, tastd.anfys(88646));
     if(bDisposing == true)
     {
-      GraphicsTools.DisposeObject(m_fillChart);
-      GraphicsTools.DisposeObject(m_fillGraph);
+      ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_fillChart);
+      ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_fillGraph);
 
       if(m_fontHeader != null)
         m_fontHeader.Dispose();
@@ -284,8 +284,8 @@ internal class PrintAsyncUtil : IDisposable
     if(m_graphics != null && m_graphics != ev.Graphics)
     {
       m_graphics.Dispose();
-      if(m_chart.m_chartTemp != null)
-        m_chart.m_chartTemp = null;
+      if(m_chart.m_destinationGraphicsPrintGDI != null)
+        m_chart.m_destinationGraphicsPrintGDI = null;
     }
 
     // get page dimensions
@@ -327,29 +327,29 @@ internal class PrintAsyncUtil : IDisposable
     if(m_bRaster == false
       && (m_chart.m_chartType == ActiveView.ViewXY || m_chart.m_chartType == ActiveView.ViewPolar || m_chart.m_chartType == ActiveView.ViewSmith))
     {
-      if(m_chart.m_chartTemp != m_graphics && m_chart.m_chartTemp != null)
-        m_chart.m_chartTemp.Dispose();
+      if(m_chart.m_destinationGraphicsPrintGDI != m_graphics && m_chart.m_destinationGraphicsPrintGDI != null)
+        m_chart.m_destinationGraphicsPrintGDI.Dispose();
 
-      m_chart.m_chartTemp = m_graphics;
+      m_chart.m_destinationGraphicsPrintGDI = m_graphics;
       m_chart.m_bTriggerGDIRender = true;
-      m_chart.m_gdiType = ChartGDIType.PrintAsync;
-      m_chart.m_rectGDIPlus = RectGraphicsSrc();
+      m_chart.m_destinationGDI = ElvaRo.Common.InternalEnums.Destination.Print;
+      m_chart.m_rectForVectorPrint = RectGraphicsSrc();
       m_chart.m_pageSettings = ev.PageSettings;
     }
-    else if(m_chart.m_chartTemp != m_graphics && m_chart.m_chartTemp != null)
+    else if(m_chart.m_destinationGraphicsPrintGDI != m_graphics && m_chart.m_destinationGraphicsPrintGDI != null)
     {
-      m_chart.m_chartTemp.Dispose();
-      m_chart.m_chartTemp = null;
+      m_chart.m_destinationGraphicsPrintGDI.Dispose();
+      m_chart.m_destinationGraphicsPrintGDI = null;
     }
 
     // On the first pass, or when the buffer is stale, this sets up the render and returns.
     // PrintRenderedPage then completes the page later, after the chart has rendered.
     if(m_bRefreshBuffer || m_bitmapRasterDrawingBuffer == null)
     {
-      DebugTools.Assert(m_fillGraph == null, tastd.anfys(89028));
-      DebugTools.Assert(m_fillChart == null, tastd.anfys(89028));
+      System.Diagnostics.Debug.Assert(m_fillGraph == null, tastd.anfys(89028));
+      System.Diagnostics.Debug.Assert(m_fillChart == null, tastd.anfys(89028));
 
-      m_chart.UpdateDataStructures();
+      m_chart.BeginUpdateChange();
 
       // Backgrounds that are not printed are replaced with white fills. 
       // Originals are backed up and set back after the page is rendered.
@@ -382,22 +382,22 @@ internal class PrintAsyncUtil : IDisposable
         m_chart.m_viewXY.SetCurrentValue(View2D.GraphBackgroundProperty, whiteFill);
       }
       // make axis update (get pens initialized) and labeling, so that actual size is known
-      int iOldExport = m_chart.m_iInExport;
-      m_chart.m_iInExport = 1;
-      m_chart.UpdatePensLabelsTickers(true);
-      m_chart.m_iInExport = iOldExport;
+      int iOldExport = m_chart.m_iActiveEffectCount;
+      m_chart.m_iActiveEffectCount = 1;
+      m_chart.EndUpdateChange(true);
+      m_chart.m_iActiveEffectCount = iOldExport;
 
-      m_chart.m_bBufferAreaModified = true;
-      m_chart.m_bPrintRendering = true;
+      m_chart.m_bCaptureImage = true;
+      m_chart.m_bExporting = true;
 
       if(m_bRaster == false
         && (m_chart.m_chartType == ActiveView.ViewXY || m_chart.m_chartType == ActiveView.ViewPolar || m_chart.m_chartType == ActiveView.ViewSmith))
       {
-        m_chart.m_bPrintRendering = true;
+        m_chart.m_bExporting = true;
         m_graphics.ResetTransform();
         m_chart.m_bTriggerGDIRender = true;
-        m_chart.m_gdiType = ChartGDIType.PrintAsync;
-        m_chart.m_rectGDIPlus = RectGraphicsSrc();
+        m_chart.m_destinationGDI = ElvaRo.Common.InternalEnums.Destination.Print;
+        m_chart.m_rectForVectorPrint = RectGraphicsSrc();
         m_chart.m_pageSettings = ev.PageSettings;
       }
 
@@ -410,21 +410,21 @@ internal class PrintAsyncUtil : IDisposable
         m_dActualHeight = m_chart.ActualHeight;
         // Rendering at twice the width and height gives a sharper bitmap when it is scaled onto
         // the printer page. The original size is saved so it can be restored afterwards.
-        m_chart.SetRenderSize(m_dActualWidth * 2, m_dActualHeight * 2, true);
+        m_chart.updateViewsize_internal(m_dActualWidth * 2, m_dActualHeight * 2, true);
         return;
       }
 
       m_dActualWidth = m_chart.ActualWidth;
       m_dActualHeight = m_chart.ActualHeight;
-      m_chart.PrepareForSkipRendering();
+      m_chart._DrawImmediatelyFromLicensingThread();
       return;
     }
 
     // buffered once - just render it
     m_dActualWidth = m_chart.ActualWidth;
     m_dActualHeight = m_chart.ActualHeight;
-    m_chart.m_bPrintRendering = !m_bRaster;
-    m_chart.PrepareForSkipRendering();
+    m_chart.m_bExporting = !m_bRaster;
+    m_chart._DrawImmediatelyFromLicensingThread();
     PrintRenderedPage();
   }
 
@@ -433,8 +433,8 @@ internal class PrintAsyncUtil : IDisposable
   /// </summary>
   internal void PrintRenderedPage()
   {
-    m_chart.m_bBufferAreaModified = false;
-    m_chart.m_bPrintRendering = false;
+    m_chart.m_bCaptureImage = false;
+    m_chart.m_bExporting = false;
 
     if(m_bRefreshBuffer || m_bitmapRasterDrawingBuffer == null)
     {
@@ -446,7 +446,7 @@ internal class PrintAsyncUtil : IDisposable
 
         if(m_chart.m_rd != null)
         {
-          bitmap = GraphicsTools.ConvertIBitmapToBitmap(m_chart.m_rd.BitmapGetFromCurrentTarget(null));
+          bitmap = ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmap(m_chart.m_rd.CaptureToBitmap(null));
           // The bitmap is copied and the temporary one disposed, so the buffer holds no tie to the
           // render target.
           m_bitmapRasterDrawingBuffer = new System.Drawing.Bitmap(bitmap);
@@ -454,31 +454,31 @@ internal class PrintAsyncUtil : IDisposable
           bitmap = null;
         }
         else
-          m_bitmapRasterDrawingBuffer = new System.Drawing.Bitmap(m_chart.PixelsWidth, m_chart.PixelsHeight);
+          m_bitmapRasterDrawingBuffer = new System.Drawing.Bitmap(m_chart.m_iClientSizeW, m_chart.m_iClientSizeH);
 
         m_bRefreshBuffer = false;
       }
     }
 
-    m_chart.UpdateDataStructures();
+    m_chart.BeginUpdateChange();
 
     // set back original backgrounds
     if(m_fillGraph != null && m_fillGraph.IsDisposed == false)
     {
-      DebugTools.Assert(m_chart.m_viewXY.m_fillGraph != m_fillGraph, tastd.anfys(88921));
+      System.Diagnostics.Debug.Assert(m_chart.m_viewXY.m_fillGraph != m_fillGraph, tastd.anfys(88921));
       Fill fillReplaced = m_chart.m_viewXY.m_fillGraph != m_fillGraph ? m_chart.m_viewXY.m_fillGraph : null;
       m_chart.m_viewXY.m_fillGraph = null;
-      GraphicsTools.DisposeObject(fillReplaced);
+      ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(fillReplaced);
       m_chart.m_viewXY.m_fillGraph = m_fillGraph;
       m_chart.m_viewXY.SetCurrentValue(View2D.GraphBackgroundProperty, m_fillGraph);
       m_fillGraph = null;
     }
     if(m_fillChart != null && m_fillChart.IsDisposed == false)
     {
-      DebugTools.Assert(m_chart.m_fillBackground != m_fillChart, tastd.anfys(88921));
+      System.Diagnostics.Debug.Assert(m_chart.m_fillBackground != m_fillChart, tastd.anfys(88921));
       Fill fillReplaced = m_chart.m_fillBackground != m_fillChart ? m_chart.m_fillBackground : null;
       m_chart.m_fillBackground = null;
-      GraphicsTools.DisposeObject(fillReplaced);
+      ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(fillReplaced);
       m_chart.m_fillBackground = m_fillChart;
       m_chart.SetCurrentValue(LightningChart.ChartBackgroundProperty, m_fillChart);
       m_fillChart = null;
@@ -488,9 +488,9 @@ internal class PrintAsyncUtil : IDisposable
     {
       // After the print render, the target is set back to on-screen pixel size, because a
       // double-size render enlarged it.
-      m_chart.m_rd.ResizeTarget(m_chart.PixelsWidth, m_chart.PixelsHeight, m_chart.m_antialiasing);
-      m_chart.UpdateRenderTarget(false);
-      m_chart.UpdatePensLabelsTickers(true);
+      m_chart.m_rd.RecreateGraphicsDevice(m_chart.m_iClientSizeW, m_chart.m_iClientSizeH, m_chart.m_bIsXP);
+      m_chart.ReleaseAssets(false);
+      m_chart.EndUpdateChange(true);
       if(m_bHighResolutionActive)
       {
         // return to original size
@@ -500,25 +500,25 @@ internal class PrintAsyncUtil : IDisposable
         switch(m_chart.m_chartType)
         {
           case ActiveView.ViewXY:
-            m_chart.RestoreChartSize((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewXY.Margins, m_chartUpdateType, m_bUpdateParameters);
+            m_chart.RestoreAfterExport((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewXY.Margins, m_chartUpdateType, m_bUpdateParameters);
             break;
           case ActiveView.ViewPolar:
-            m_chart.RestoreChartSize((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewPolar.Margins, m_chartUpdateType, m_bUpdateParameters);
+            m_chart.RestoreAfterExport((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewPolar.Margins, m_chartUpdateType, m_bUpdateParameters);
             break;
           case ActiveView.ViewSmith:
-            m_chart.RestoreChartSize((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewSmith.Margins, m_chartUpdateType, m_bUpdateParameters);
+            m_chart.RestoreAfterExport((int)m_dActualWidth, (int)m_dActualHeight, m_chart.m_viewSmith.Margins, m_chartUpdateType, m_bUpdateParameters);
             break;
           case ActiveView.View3D:
           case ActiveView.ViewPie3D:
-            m_chart.RestoreChartSize((int)m_dActualWidth, (int)m_dActualHeight, default(System.Windows.Thickness), m_chartUpdateType, m_bUpdateParameters);
+            m_chart.RestoreAfterExport((int)m_dActualWidth, (int)m_dActualHeight, default(System.Windows.Thickness), m_chartUpdateType, m_bUpdateParameters);
             break;
         }
       }
     }
     else
     {
-      m_chart.ResetRenderSize(m_dActualWidth, m_dActualHeight, true);
-      m_chart.UpdatePensLabelsTickers(true);
+      m_chart.OnResizeInternal(m_dActualWidth, m_dActualHeight, true);
+      m_chart.EndUpdateChange(true);
     }
 
     m_graphics.ResetTransform();
@@ -532,7 +532,7 @@ internal class PrintAsyncUtil : IDisposable
       // Bicubic resampling keeps the scaled bitmap smooth, whether it is scaled up or down to the
       // target rectangle.
       m_graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
-      m_graphics.DrawImage(m_bitmapRasterDrawingBuffer, GraphicsTools.ConvertRectangleRdToRectangle(rectSrc), 0, 0, m_bitmapRasterDrawingBuffer.Width, m_bitmapRasterDrawingBuffer.Height, GraphicsUnit.Pixel);
+      m_graphics.DrawImage(m_bitmapRasterDrawingBuffer, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(rectSrc), 0, 0, m_bitmapRasterDrawingBuffer.Width, m_bitmapRasterDrawingBuffer.Height, GraphicsUnit.Pixel);
     }
 
     // if there is text effect for footer, print it
@@ -599,7 +599,7 @@ internal class PrintAsyncUtil : IDisposable
       // For vector round views, aspect ratio is handled during drawing, so the full area is used.
       if(m_bRaster || !(m_chart.m_activeView is ViewRoundBase))
       {
-        double dRatio = (double)m_chart.PixelsWidth / (double)m_chart.PixelsHeight;
+        double dRatio = (double)m_chart.m_iClientSizeW / (double)m_chart.m_iClientSizeH;
         dFinalH = dFinalW / dRatio;
         // dFinalW is always equal to dWidth here, so only the height check can take effect.
         if(dWidth < dFinalW)

@@ -93,6 +93,11 @@ namespace ElvaRo.WPF.BindableCharting
         SharpDXError,
 
         [Description("Error with concurrency control.")]
-        LockError
+        LockError,
+
+        // OK follows LockError, as in 017's first-commit copy of this enum (LCEnums.cs: OK = 25);
+        // 008's engine-message handler and 015's engines report a successful device init with it.
+        [Description("All ok.")]
+        OK
     }
 }

@@ -989,6 +989,24 @@ namespace ElvaRo.Common.InternalExtensions
             return new PointIntXY((int)point.X, (int)point.Y);
         }
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Extensions/InternalExtensions.cs:1056 (itself from 015's
+        // InternalExtensions): the views turn their Double2 device event positions into points with it.
+        /// <summary>
+        /// Only Closest and Direct are supported, and any other rounding type throws.
+        /// </summary>
+        internal static PointInt ToPointInt(this Double2 src, RoundingType roundType = RoundingType.Direct)
+        {
+            switch (roundType)
+            {
+                case RoundingType.Closest:
+                    return new PointInt((int)Math.Round(src.X), (int)Math.Round(src.Y));
+                case RoundingType.Direct:
+                    return new PointInt((int)src.X, (int)src.Y);
+                default:
+                    throw new NotImplementedException("Double2.ToPointInt Does not support requested RoundingType.");
+            }
+        }
+
         internal static Vector3 ToVector3(this PointFloatXYZ src)
         {
             return new Vector3(src.m_fX, src.m_fY, src.m_fZ);

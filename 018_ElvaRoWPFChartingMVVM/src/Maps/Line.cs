@@ -16,8 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 	]
 	[Description("Line.")]
 	public class Line : MapItem {
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/Line.cs: fields this class reads and never declared.
-		internal global::ElvaRo.RenderingEngine.DrawData[] m_ddDrawData = null;
 		/// <summary>
 		/// Line style. This is a dependency property.
 		/// </summary>

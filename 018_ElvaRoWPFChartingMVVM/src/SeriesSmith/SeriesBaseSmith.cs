@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using ElvaRo.RenderingDefinitions;
+using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ns = ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;

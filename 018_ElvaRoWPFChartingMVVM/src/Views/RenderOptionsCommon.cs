@@ -336,7 +336,7 @@ public class RenderOptionsCommon : ChartNode
             // SetValue goes through coercion and HeadlessModeChanged. SetDirty then marks this
             // node so the change is picked up on the next pass.
             SetValue(HeadlessModeProperty, value);
-            SetDirty(this);
+            ChildPropertyChanged(this, this, 0, "");
         }
     }
     #endregion
@@ -531,7 +531,7 @@ public class RenderOptionsCommon : ChartNode
         // Anti-aliasing needs the device to be reset. This happens only when the level really
         // changed and the device is allowed to be recreated. Otherwise the new level stays stored
         // and ApplyToNode later finds the mismatch.
-        if (oldAntiAliasLevel != m_uiAntiAliasLevel && Graphics11Device.CanRecreateDevice(m_chart, false) && m_chart.m_rd != null)
+        if (oldAntiAliasLevel != m_uiAntiAliasLevel && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_rd != null)
         {
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.

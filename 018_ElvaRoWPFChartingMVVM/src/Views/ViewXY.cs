@@ -279,13 +279,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 {
                     if (m_bAllowRenderingAfterZoomEvent)
                     {
-                        m_chart.SetDrawing(true);
+                        m_chart.EndUpdateChange(true);
                         return;
                     }
                     this.m_chart.m_iBeginEndUpdateCount--;
-                    if (this.m_chart.m_eLockedOwner == OgldHandler.Owner.View)
+                    if (this.m_chart.m_renderingState == LightningChart.RenderingState.DrawingDisabled)
                     {
-                        this.m_chart.m_eLockedOwner = OgldHandler.Owner.None;
+                        this.m_chart.m_renderingState = LightningChart.RenderingState.DrawingEnabled;
                     }
                 }
             }

@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // starts at the origin and spans the current width, height and depth; a view
                     // of 100 by 50 by 80 adds corners up to (100, 50, 80).
                     SizeFloat3D size = new SizeFloat3D((float)m_dimensions.m_dWidth, (float)m_dimensions.m_dHeight, (float)m_dimensions.m_dDepth);
-                    RectFloat3D cuboidFloat = new RectFloat3D(new PointFloat3D(), size);
+                    RectFloat3D cuboidFloat = new RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(), size);
                     for (int i = 0; i < cuboidFloat.Corners.Length; i++)
                         arrPoints.Add(new Vector3(cuboidFloat.Corners[i].X, cuboidFloat.Corners[i].Y, cuboidFloat.Corners[i].Z));
                 }

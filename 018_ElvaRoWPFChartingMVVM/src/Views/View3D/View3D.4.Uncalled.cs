@@ -198,5 +198,102 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
 			return local.arrayOfPointWithIndex;
 		}
+		// First-commit body of ConvertSeriesPointsTo3DWorldCoords<T> (View3D.4.cs holds 016's body now; this one runs on a closure
+		// class declared nowhere).
+		private CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords<T>(Series3D.SeriesBase3D series, T[] points)
+		{
+			// All inputs for the parallel worker are gathered into this object before the loop
+			// starts.
+			ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T> local = new ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T>();// used to make local copies.
+
+			// Null or empty input returns null, not an empty array; callers must handle null.
+			if (points == null || points.Length <= 0)
+				return null;
+			int arrayLength = points.Length;
+
+			local.arr = new CoordXYZ[arrayLength];
+
+			// Retrieve scaling
+			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
+				series.UpdateAxis();
+			local.xAxis = series.m_axisX;
+			local.yAxis = series.m_axisY;
+			local.zAxis = series.m_axisZ;
+			local.view3DWidth = m_dimensions.m_dWidth;
+			local.view3DHeight = m_dimensions.m_dHeight;
+			local.view3dDepth = m_dimensions.m_dDepth;
+
+			local.xMin = local.xAxis.m_dMinimum;
+			double xMax = local.xAxis.m_dMaximum;
+			local.yMin = local.yAxis.m_dMinimum;
+			double yMax = local.yAxis.m_dMaximum;
+			local.zMin = local.zAxis.m_dMinimum;
+			double zMax = local.zAxis.m_dMaximum;
+
+			local.xScale = 0.0;
+			// A zero-range axis gets scale 0 instead of a division by zero. Example: width 200
+			// over min 0, max 50 gives 4 world units per value unit.
+			if (xMax - local.xMin != 0.0)
+			{
+				local.xScale = (local.view3DWidth) / (xMax - local.xMin);
+			}
+			local.yScale = 0.0;
+			if (yMax - local.yMin != 0.0)
+			{
+				local.yScale = (local.view3DHeight) / (yMax - local.yMin);
+			}
+			local.zScale = 0.0;
+			if (zMax - local.zMin != 0.0)
+			{
+				local.zScale = (local.view3dDepth) / (zMax - local.zMin);
+			}
+
+			local.xReverse = local.xAxis.m_bReversed;
+			local.yReverse = local.yAxis.m_bReversed;
+			local.zReverse = local.zAxis.m_bReversed;
+
+			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
+			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
+			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+
+			local.alg = null;
+			local.compAlg = null;
+			local.cmpColoredAlg = null;
+			// Exactly one of the three arrays is set for a supported element type. Any other T
+			// leaves all three null.
+			if (points is SeriesPoint3D[])
+			{
+				local.alg = points as SeriesPoint3D[];
+			}
+			else if (points is SeriesPointCompact3D[])
+			{
+				local.compAlg = points as SeriesPointCompact3D[];
+			}
+			else if (points is SeriesPointCompactColored3D[])
+			{
+				local.cmpColoredAlg = points as SeriesPointCompactColored3D[];
+			}
+
+			local.isDataBreakingEnabled = false;
+			local.isDataBreakingXAxis = false;
+			local.dataBreaking_Value = 0.0;
+			// Data breaking is read only from PointLineSeries3D and only when enabled; every other
+			// case keeps the false/0 defaults set above.
+			if (series is PointLineSeries3D)
+			{
+				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
+				local.isDataBreakingEnabled = pointLineSeries.DataBreakingEnabled();
+				if (local.isDataBreakingEnabled)
+				{
+					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
+					local.dataBreaking_Value = pointLineSeries.m_dataBreaking.m_dValue;
+				}
+			}
+
+			// Each iteration writes only its own index of the preallocated array, so output order
+			// matches input order.
+			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			return local.arr;
+		}
 }
 }

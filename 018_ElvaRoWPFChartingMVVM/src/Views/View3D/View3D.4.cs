@@ -264,100 +264,169 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// <param name="series">A 3D series, which points' coordinate values are wanted to be converted.</param>
 		/// <param name="points">Coordinate values of the points.</param>
 		/// <returns>3D world coordinates of the points after conversion.</returns>
+		// Body joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.3.cs (first commit)
+		// ConvertSeriesPointsTo3DWorldCoordsInternal, the same method under 016's name; the first-commit body (on a closure class
+		// declared nowhere) is kept verbatim in View3D.4.Uncalled.cs. 016 names mapped: m_xAxis.. = m_axisX.., UpdateAxesFromOwner =
+		// UpdateAxis, IsDataBreakingEnabled = DataBreakingEnabled, LogAxisValueToCoordW = 017 Axis3DBase.LogAxisValueToCoord.
 		private CoordXYZ[] ConvertSeriesPointsTo3DWorldCoords<T>(Series3D.SeriesBase3D series, T[] points)
 		{
-			// All inputs for the parallel worker are gathered into this object before the loop
-			// starts.
-			ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T> local = new ConvertSeriesPointsTo3DWorldCoordsClassLocalCopy<T>();// used to make local copies.
-
-			// Null or empty input returns null, not an empty array; callers must handle null.
-			if (points == null || points.Length <= 0)
+			int pointsCount = points == null ? 0 : points.Length;
+			if (pointsCount <= 0 || points == null)
 				return null;
-			int arrayLength = points.Length;
 
-			local.arr = new CoordXYZ[arrayLength];
-
-			// Retrieve scaling
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 				series.UpdateAxis();
-			local.xAxis = series.m_axisX;
-			local.yAxis = series.m_axisY;
-			local.zAxis = series.m_axisZ;
-			local.view3DWidth = m_dimensions.m_dWidth;
-			local.view3DHeight = m_dimensions.m_dHeight;
-			local.view3dDepth = m_dimensions.m_dDepth;
 
-			local.xMin = local.xAxis.m_dMinimum;
-			double xMax = local.xAxis.m_dMaximum;
-			local.yMin = local.yAxis.m_dMinimum;
-			double yMax = local.yAxis.m_dMaximum;
-			local.zMin = local.zAxis.m_dMinimum;
-			double zMax = local.zAxis.m_dMaximum;
+			CoordXYZ[] convertedPoints = new CoordXYZ[pointsCount];
+			Axes.Axis3DBase axisX = series.m_axisX;
+			Axes.Axis3DBase axisY = series.m_axisY;
+			Axes.Axis3DBase axisZ = series.m_axisZ;
+			double w = m_dimensions.m_dWidth;
+			double h = m_dimensions.m_dHeight;
+			double d = m_dimensions.m_dDepth;
+			double minX = axisX.m_dMinimum;
+			double maxX = axisX.m_dMaximum;
+			double minY = axisY.m_dMinimum;
+			double maxY = axisY.m_dMaximum;
+			double minZ = axisZ.m_dMinimum;
+			double maxZ = axisZ.m_dMaximum;
+			double coeffX = 0;
+			if (maxX - minX != 0)
+				coeffX = w / (maxX - minX);
+			double coeffY = 0;
+			if (maxY - minY != 0)
+				coeffY = h / (maxY - minY);
+			double coeffZ = 0;
+			if (maxZ - minZ != 0)
+				coeffZ = d / (maxZ - minZ);
 
-			local.xScale = 0.0;
-			// A zero-range axis gets scale 0 instead of a division by zero. Example: width 200
-			// over min 0, max 50 gives 4 world units per value unit.
-			if (xMax - local.xMin != 0.0)
-			{
-				local.xScale = (local.view3DWidth) / (xMax - local.xMin);
-			}
-			local.yScale = 0.0;
-			if (yMax - local.yMin != 0.0)
-			{
-				local.yScale = (local.view3DHeight) / (yMax - local.yMin);
-			}
-			local.zScale = 0.0;
-			if (zMax - local.zMin != 0.0)
-			{
-				local.zScale = (local.view3dDepth) / (zMax - local.zMin);
-			}
+			bool reversedX = axisX.m_bReversed;
+			bool reversedY = axisY.m_bReversed;
+			bool reversedZ = axisZ.m_bReversed;
 
-			local.xReverse = local.xAxis.m_bReversed;
-			local.yReverse = local.yAxis.m_bReversed;
-			local.zReverse = local.zAxis.m_bReversed;
+			bool isLinearX = axisX.m_scaleType == ScaleType.Linear;
+			bool isLinearY = axisY.m_scaleType == ScaleType.Linear;
+			bool isLinearZ = axisZ.m_scaleType == ScaleType.Linear;
 
-			local.isXLinear = local.xAxis.m_scaleType == ScaleType.Linear;
-			local.isYLinear = local.yAxis.m_scaleType == ScaleType.Linear;
-			local.isZLinear = local.zAxis.m_scaleType == ScaleType.Linear;
+			SeriesPoint3D[] points3D = (object)points as SeriesPoint3D[];
+			SeriesPointCompact3D[] pointsCompact3D = (object)points as SeriesPointCompact3D[];
+			SeriesPointCompactColored3D[] pointsCompactClr3D = (object)points as SeriesPointCompactColored3D[];
 
-			local.alg = null;
-			local.compAlg = null;
-			local.cmpColoredAlg = null;
-			// Exactly one of the three arrays is set for a supported element type. Any other T
-			// leaves all three null.
-			if (points is SeriesPoint3D[])
-			{
-				local.alg = points as SeriesPoint3D[];
-			}
-			else if (points is SeriesPointCompact3D[])
-			{
-				local.compAlg = points as SeriesPointCompact3D[];
-			}
-			else if (points is SeriesPointCompactColored3D[])
-			{
-				local.cmpColoredAlg = points as SeriesPointCompactColored3D[];
-			}
+			bool dbEnabled = false;
+			bool dbIsNaN = false;
+			double dbValue = 0;
 
-			local.isDataBreakingEnabled = false;
-			local.isDataBreakingXAxis = false;
-			local.dataBreaking_Value = 0.0;
-			// Data breaking is read only from PointLineSeries3D and only when enabled; every other
-			// case keeps the false/0 defaults set above.
-			if (series is PointLineSeries3D)
+			PointLineSeries3D pls = series as PointLineSeries3D;
+			if (pls != null)
 			{
-				PointLineSeries3D pointLineSeries = series as PointLineSeries3D;
-				local.isDataBreakingEnabled = pointLineSeries.DataBreakingEnabled();
-				if (local.isDataBreakingEnabled)
+				dbEnabled = pls.DataBreakingEnabled();
+				if (dbEnabled)
 				{
-					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
-					local.dataBreaking_Value = pointLineSeries.m_dataBreaking.m_dValue;
+					dbIsNaN = pls.m_dataBreaking.m_bValueIsNaN;
+					dbValue = pls.m_dataBreaking.m_dValue;
 				}
 			}
 
-			// Each iteration writes only its own index of the preallocated array, so output order
-			// matches input order.
-			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
-			return local.arr;
+			int n = pointsCount;
+			double[] arrDXCP3D = new double[n];
+			double[] arrDYCP3D = new double[n];
+			double[] arrDZCP3D = new double[n];
+
+			for (int i = 0; i < n; i++)
+			{
+				if (points3D != null)
+				{
+					arrDXCP3D[i] = points3D[i].X;
+					arrDYCP3D[i] = points3D[i].Y;
+					arrDZCP3D[i] = points3D[i].Z;
+				}
+				else if (pointsCompact3D != null)
+				{
+					arrDXCP3D[i] = pointsCompact3D[i].X;
+					arrDYCP3D[i] = pointsCompact3D[i].Y;
+					arrDZCP3D[i] = pointsCompact3D[i].Z;
+				}
+				else if (pointsCompactClr3D != null)
+				{
+					arrDXCP3D[i] = pointsCompactClr3D[i].X;
+					arrDYCP3D[i] = pointsCompactClr3D[i].Y;
+					arrDZCP3D[i] = pointsCompactClr3D[i].Z;
+				}
+			}
+
+			for (int i = 0; i < pointsCount; i++)
+			{
+				double dX = arrDXCP3D[i];
+				double dY = arrDYCP3D[i];
+				double dZ = arrDZCP3D[i];
+
+				if (dbEnabled)
+				{
+					bool isInvalid = false;
+					if (dbIsNaN)
+					{
+						if (double.IsNaN(dX) || double.IsNaN(dY) || double.IsNaN(dZ))
+							isInvalid = true;
+					}
+					else
+					{
+						if ((dX == dbValue) || (dY == dbValue) || (dZ == dbValue))
+							isInvalid = true;
+					}
+
+					if (isInvalid)
+					{
+						convertedPoints[i].X = float.NaN;
+						convertedPoints[i].Y = float.NaN;
+						convertedPoints[i].Z = float.NaN;
+						continue;
+					}
+				}
+
+				float convX;
+				if (isLinearX)
+				{
+					if (reversedX)
+						convX = (float)(w / 2 - (arrDXCP3D[i] - minX) * coeffX);
+					else
+						convX = (float)(-w / 2 + (arrDXCP3D[i] - minX) * coeffX);
+				}
+				else
+				{
+					convX = axisX.LogAxisValueToCoord(arrDXCP3D[i], w);
+				}
+
+				float convY;
+				if (isLinearY)
+				{
+					if (reversedY)
+						convY = (float)(h / 2 - (arrDYCP3D[i] - minY) * coeffY);
+					else
+						convY = (float)(-h / 2 + (arrDYCP3D[i] - minY) * coeffY);
+				}
+				else
+				{
+					convY = axisY.LogAxisValueToCoord(arrDYCP3D[i], h);
+				}
+
+				float convZ;
+				if (isLinearZ)
+				{
+					if (reversedZ)
+						convZ = (float)(d / 2 - (arrDZCP3D[i] - minZ) * coeffZ);
+					else
+						convZ = (float)(-d / 2 + (arrDZCP3D[i] - minZ) * coeffZ);
+				}
+				else
+				{
+					convZ = axisZ.LogAxisValueToCoord(arrDZCP3D[i], d);
+				}
+
+				convertedPoints[i].X = convX;
+				convertedPoints[i].Y = convY;
+				convertedPoints[i].Z = convZ;
+			}
+			return convertedPoints;
 		}
 		#endregion
 

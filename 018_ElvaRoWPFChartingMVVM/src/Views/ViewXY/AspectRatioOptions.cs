@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             if (m_owner != null)
                 viewxy = m_owner.m_owner as ViewXY;
             if (viewxy != null && viewxy.m_zoomPanOptions != null)
-                viewxy.m_zoomPanOptions.SetZPODefaultAndLimitValues();
+                viewxy.m_zoomPanOptions.CheckAspectRatioAndZoomModeForConflicts();
             if (viewxy != null && oldval != m_aspectRatio)
             {
                 if (m_aspectRatio == ViewAspectRatio.Manual)
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // reverts to Off.
                     if (viewxy.m_axisLayout.m_YAxesLayout == YAxesLayout.Stacked || viewxy.m_axisLayout.m_YAxesLayout == YAxesLayout.Segmented)
                     {
-                        viewxy.m_baseaccess.Send_ErrorMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, 
+                        viewxy.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.InvalidPropertySetting, this, 
                             "ViewXY AxisLayout is set as YAxesLayout.Stacked or YAxesLayout.Segmented, but AspectRatio is " + ar.ToString() + " only supported with Normal and Overlaid YAxesLayout.",
                             "Aspect ratio set off.", false, null);
                         // Setting the field before SetCurrentValue makes the re-entered changed

@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             // Each tick only notifies the owner with code 8; the rescaling itself happens in the
             // owner.
-            this.ChangeNotifyOwner(this, this, 8, "");
+            this.ChildPropertyChanged(this, this, 8, "");
         }
 
         public override string ToString()

@@ -204,7 +204,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     this.anapb(m_pnMouseDownCoord, 1 / m_zoomPanOptions.m_dZoomFactor, left, bottom, false, false);
                     //---------- Fire zoom event -------
                     this.ZoomPanState = View2D.ZoomPanState2D.Zoomed;
-                    this.anaor();
+                    this.UnlockChartIfLockedByThisView();
                 }
                 //--------- Revert Axis Ranges --------
                 else if (m_zoomPanOptions.m_rightToLeftZoomAction == RightToLeftZoomActionXY.RevertAxisRanges)
@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         ApplyZoomedRanges(ListRevertedXAxes, ListRevertedYAxes);
                         RaiseAfterZoomingEvents();
                     }
-                    this.anaor();
+                    this.UnlockChartIfLockedByThisView();
                 }
                 // Only RectangleZoomIn falls through to the rectangle code; every other action
                 // stops here.

@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							// allows auto fit on its own.
 							if (m_zoomPanOptions.m_autoYFit.m_bTargetAllYAxes || axisY.m_bAllowAutoYFit)
 							{
-								axisY.anfnx(false, m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 0, out _, m_zoomPanOptions.m_autoYFit.m_bThorough, m_zoomPanOptions.m_bIgnoreZerosInLogFit, false, 0d, 0d);
+								axisY.FitInternal(false, m_zoomPanOptions.m_autoYFit.m_dMarginPercent, 0, out _, m_zoomPanOptions.m_autoYFit.m_bThorough, m_zoomPanOptions.m_bIgnoreZerosInLogFit, false, 0d, 0d);
 							}
 						}
 
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 					// A title placed by hand is handed to anafp.
 					if (!st.m_bAutoPlacement)
-						m_autoLabelLocator.onTitleChange(st);
+						m_autoLabelLocator.RemoveTitle(st);
 				}
 
 				// Flag bit 32 frees draw data by series type. Bar series rebuild through anapl,
@@ -298,14 +298,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 					SeriesTitle title = child as SeriesTitle;
 
-					if (title is object) m_autoLabelLocator.anafq(title);
+					if (title is object) m_autoLabelLocator.UpdateItemProperties(title);
 				}
 
 				// The visible count is stored on every pass, so the next call only compares
 				// against the latest state.
 				m_iCountVisibleSeries = vcCount;
 
-				if (bVrKickJavaUpdates) m_autoLabelLocator.anaej();
+				if (bVrKickJavaUpdates) m_autoLabelLocator.ClearItems();
 			}
 
 			// When the segment count differs from the cached anali, the cache is updated and
@@ -1168,6 +1168,41 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			yAxis.CoordToValue(maxY, out dYMax, false);
 		}
 
+		// ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph (ViewXY_Events_5's pan step; declared nowhere): joined from
+		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit) SetAxisMinMaxAfterSuccessfullPan(), which 016
+		// ViewXY.4 :865 calls at the same step (after the before-pan event, unless cancelled); SetAxisMinMaxFromPan = anaoq.
+		private void ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph()
+		{
+			if (m_listXAxes != null)
+				foreach (AxisX axis in m_listXAxes)
+				{
+					anaoq(axis);
+				}
+
+			if (m_listYAxes != null)
+				foreach (AxisY axis in m_listYAxes)
+				{
+					anaoq(axis);
+				}
+		}
+
+		// anapj (the Resize override's last step): joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs
+		// (first commit) FreeStaticXGridDrawData, the member before FreeAxisDrawData (= anapk) in 018's declaration order (F27's
+		// finding; 016 ViewXY.11 Resize ends with the same call); the Triggering grid fields are F29's join of 016's.
+		internal void anapj()
+		{
+			if (m_listXAxes == null)
+				return;
+			foreach (AxisX itemX in m_listXAxes)
+			{
+				if (itemX.m_triggering != null)
+				{
+					ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref itemX.m_triggering.m_ddMajorGrid);
+					ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref itemX.m_triggering.m_ddMinorGrid);
+				}
+			}
+		}
+
 		// ProcessRectangleZoomLimiting and HandleDeviceButtonUpActionZoom (ViewXY.3's rectangle-zoom release; declared nowhere):
 		// the first joined from 017 ViewXY.5 ClampToGraphArea (017's twin of this view; 016 ViewXY.5 AdjustMouseCoordinatesInsideGraph
 		// is the same body), the second from 016 ViewXYPrivate.Pan ZoomNoRefresh (016 ViewXYPart3 :692-696 calls the two at the
@@ -1211,10 +1246,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				m_chart.m_iBeginEndUpdateCount--;
 		}
 
-		// anaop/anaoq/anaor: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit):
-		// SetAxisMinMaxAfterSuccessfullPan(lists), SetAxisMinMaxFromPan and HandleAfterZoomChartUpdate, the 5th-7th internal/private
+		// anaop/anaoq: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit):
+		// SetAxisMinMaxAfterSuccessfullPan(lists) and SetAxisMinMaxFromPan, the 5th-6th internal/private
 		// members of 016 ViewXY.7 (DoZoom = anaol ... then 016 ViewXY.8's nine, then ViewXY.ViewXY's DoZoomByFactor = anapb, as
-		// 018 ViewXY.7 declares it); ViewXY.5 reverts the pan through anaop, ViewXY.6 balances BeginUpdateChange with anaor.
+		// 018 ViewXY.7 declares it); ViewXY.5 reverts the pan through anaop. (016 HandleAfterZoomChartUpdate, the 7th, is the
+		// first-commit UnlockChartIfLockedByThisView in Views/ViewXY.cs, which ViewXY.6 calls to balance BeginUpdateChange.)
 		// ananl: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (first commit) UpdatePanStartAxisMinMax, the
 		// member after StartPanning (= anank, F22's SetPanStartReference) and before ViewXY.5's CalculateZoomingInformation (= ananm,
 		// four int parameters as 018 ViewXY.6 calls it); 018 ViewXY.5 calls it between the BeforePan and Panning states.
@@ -1344,27 +1380,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 
 				axis.SetRange(axis.m_dBeforePanMin, axis.m_dBeforePanMax);
-			}
-		}
-
-		private void anaor()
-		{
-			// Every zoom-out and revert path calls this after BeginUpdateChange to balance the
-			// update count.
-			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
-			{
-				if (m_bAllowRenderingAfterZoomEvent)
-				{
-					m_chart.EndUpdateChange(true);
-				}
-				else
-				{
-					m_chart.m_iBeginEndUpdateCount--;
-
-					// Painting is turned back on.
-					if (m_chart.m_renderingState == LightningChart.RenderingState.DrawingDisabled)
-						m_chart.m_renderingState = LightningChart.RenderingState.DrawingEnabled;
-				}
 			}
 		}
 

@@ -16,5 +16,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal List<BarSeriesWpf> m_bufPointOffsetValues = new List<BarSeriesWpf>(50);
         [NonSerialized]
         internal List<BarSeriesWpf> m_bufAnomalyDefinitions = new List<BarSeriesWpf>(50);
+        // ViewXY/ViewXY.cs fields on TimerExtended (declared nowhere), read by no file.
+        [NonSerialized] internal TimerExtended m_timerRoundXAxisSubdiv;
+        [NonSerialized] internal TimerExtended m_timerRoundYAxisSubdiv;
+        [NonSerialized] internal TimerExtended m_timerZoom;
+        [NonSerialized] internal TimerExtended m_timerPan;
 	}
 }

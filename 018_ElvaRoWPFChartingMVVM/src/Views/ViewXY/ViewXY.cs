@@ -55,10 +55,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         [NonSerialized] bool m_bAxisYDirty = false;
         internal int m_iCountVisibleSeries;
         [NonSerialized] internal Int32 m_iAxisViewYDirty;
-        [NonSerialized] internal TimerExtended m_timerRoundXAxisSubdiv;
-        [NonSerialized] internal TimerExtended m_timerRoundYAxisSubdiv;
-        [NonSerialized] internal TimerExtended m_timerZoom;
-        [NonSerialized] internal TimerExtended m_timerPan;
         internal ZoomPanOptions m_zoomPanOptions;
         [NonSerialized] ZoomHistory m_zoomHistory;
         [NonSerialized] internal bool m_bActualMouseEnter, m_bActualMouseLeave;

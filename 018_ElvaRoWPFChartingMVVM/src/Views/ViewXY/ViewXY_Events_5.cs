@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // null list stays null.
                     List<AxisX> panAx = (m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null;
                     List<AxisY> panAy = (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null;
-                    this.PanAxesAndGraph(nDifferenceX, nDifferenceY, panAx, panAy, false);
+                    this.anaoh(nDifferenceX, nDifferenceY, panAx, panAy, false);
 
                     // The map is told which directions the pan option allows.
                     bool bPanX = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
@@ -871,7 +871,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     FireBeforePanning();
                     // While fast panning is active, the containing rectangles and axis number
                     // formats are not recomputed on each move.
-                    if (!m_pointsFastPanningIsActive)
+                    if (!m_bCancelPanning)
                     {
                         ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph();
                         FirePanned();
@@ -886,7 +886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Series, Band is a little "special" as it can detect mouse events on it's fill-area as well as only either upper or lower "line", therefore the detect process is kept separate
-            List<SeriesBaseXY> seriesList = CreateSeriesCheckOrder();
+            List<SeriesBaseXY> seriesList = anaps();
             bool bSeriesDeviceMoveDetected = false;
             List<SeriesBaseXY> seriesInactive = new List<SeriesBaseXY>(seriesList.Count);
             Band bandToBeActivated = null;

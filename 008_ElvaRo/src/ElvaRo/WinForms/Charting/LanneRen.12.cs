@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (series != null)
 						series.ChangeParentChartNode(m_view3D);
-					series.illcs();
+					series.PrepareForGraphics();
 					// Clearing the cached title rectangle makes it be measured again at 272 after
 					// the series is rebuilt.
 					series.m_title.m_rectText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
@@ -134,7 +134,7 @@ namespace ElvaRo.WinForms.Charting
 					else //3D
 					{
 						m_rd.SetLighting(CreateRELightsList(m_view3D), m_view3D.m_camera.relativeViewPos);
-						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.naunj);
+						m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, series.m_bTransparentPoints);
 						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState<ElvaRo.RenderingDefinitions.Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 					}
@@ -578,10 +578,10 @@ namespace ElvaRo.WinForms.Charting
 				if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder)
 				{
 					// Rebuilt when flagged, or when the mesh or its sclmz is missing.
-					if (item.natsc || item.natwd == null || item.natwd.DrawData == null)
+					if (item.m_bIsDrawDataDirty || item.m_mesh == null || item.m_mesh.DrawData == null)
 					{
 						item.ChangeParentChartNode(m_view3D);
-						item.rydhl();
+						item.RebuildDrawData();
 					}
 					renderedCount++;
 				}
@@ -620,7 +620,7 @@ namespace ElvaRo.WinForms.Charting
 				foreach (var item in models)
 				{
 					// natwd is checked again because a rebuild may still leave it null.
-					if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder && item.natwd != null)
+					if (item != null && item.m_bVisible && item.m_meshModelRenderingOrder == rendOrder && item.m_mesh != null)
 					{
 						ApplySectionClipPlanes3D(item);
 
@@ -631,26 +631,26 @@ namespace ElvaRo.WinForms.Charting
 						var highlightMaterialColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
 						var highlightColor = ElvaRo.RenderingDefinitions.ColorRD.Empty;
 
-						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (TextureAddress)item.natvw);
-						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (TextureAddress)item.natvw);
-						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (TextureAddress)item.natvw);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressU, (TextureAddress)item.m_textureWrapMode);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressV, (TextureAddress)item.m_textureWrapMode);
+						m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.AddressW, (TextureAddress)item.m_textureWrapMode);
 						m_rd.SetRenderState<Cull>(ElvaRo.RenderingDefinitions.RenderState.CullMode, item.m_cull);
 
-						if (item.m_bRenderFill && item.natwd != null)
+						if (item.m_bRenderFill && item.m_mesh != null)
 						{
 							// These are saved so they can be written back once xwzcu has drawn
 							// with highlightMaterialColor. An Empty value means there is nothing
 							// to write back.
-							fillColorM = item.natwd.Material.material.m_diffuseColor;
-							fillColorO = item.natwd.Material.material.m_specularColor;
-							fillColorL = item.natwd.Material.material.m_ambientColor;
+							fillColorM = item.m_mesh.Material.material.m_diffuseColor;
+							fillColorO = item.m_mesh.Material.material.m_specularColor;
+							fillColorL = item.m_mesh.Material.material.m_ambientColor;
 						}
 
 						if (item.m_bRenderWireframe)
 						{
-							item.rydhp();
-							if (item.natwe != null)
-								wireColorM = item.natwe.Material.material.m_diffuseColor;
+							item.CreateWireframeData();
+							if (item.m_meshWireframe != null)
+								wireColorM = item.m_meshWireframe.Material.material.m_diffuseColor;
 						}
 
 						if (item.IsHighlighted())
@@ -663,14 +663,14 @@ namespace ElvaRo.WinForms.Charting
 							else
 								highlightColor = ChartExtensions.ColorToRD(DefaultColors.SimpleHighlightGradient);
 
-							if (item.natwd != null)
-								highlightMaterialColor = item.natwd.Material.material.m_diffuseColor.CalculateGradient(highlightColor, 25.0);
+							if (item.m_mesh != null)
+								highlightMaterialColor = item.m_mesh.Material.material.m_diffuseColor.CalculateGradient(highlightColor, 25.0);
 						}
 						if (bShaderMode)
 						{
 							// Only models with natiq use the effect; the rest draw with it
 							// detached.
-							if (item.natiq != null)
+							if (item.m_bitmapData != null)
 							{
 								if (!m_rd.CurrentEffectLoaded())
 								{
@@ -702,21 +702,21 @@ namespace ElvaRo.WinForms.Charting
 							}
 						}
 
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.natwi);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, item.m_worldTransformMatrice);
 
 						bool prevFillState = false;
 						// Textures come from both the fill chain and the wireframe chain.
 						PrepareTransparency3D(item, ref prevFillState, GetMeshModelTextures(item), true);
 
 						//render the mesh
-						if (item.natwd != null)
+						if (item.m_mesh != null)
 						{
-							m_rd.DrawEngineMesh(item.natwd, item.natwe, item.m_bRenderFill, item.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
+							m_rd.DrawEngineMesh(item.m_mesh, item.m_meshWireframe, item.m_bRenderFill, item.m_bRenderWireframe, (ElvaRo.RenderingDefinitions.Cull)item.m_cull, ChartExtensions.ToShading(item.m_shadeMode), highlightMaterialColor);
 							if (!fillColorM.IsEmpty)
-								item.natwd.Material.material.m_diffuseColor = fillColorM;
+								item.m_mesh.Material.material.m_diffuseColor = fillColorM;
 						}
-						if (!wireColorM.IsEmpty && item.natwe != null)
-							item.natwe.Material.material.m_diffuseColor = wireColorM;
+						if (!wireColorM.IsEmpty && item.m_meshWireframe != null)
+							item.m_meshWireframe.Material.material.m_diffuseColor = wireColorM;
 						FinishTransparency3D(prevFillState);
 					}
 				}
@@ -739,10 +739,10 @@ namespace ElvaRo.WinForms.Charting
 		{
 			var texList = new List<DrawData>();
 
-			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.natwd : null; mesh != null; mesh = mesh.Next)
+			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.m_mesh : null; mesh != null; mesh = mesh.Next)
 				if (mesh.DrawData != null)
 					texList.Add(mesh.DrawData);
-			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.natwe : null; mesh != null; mesh = mesh.Next)
+			for (ElvaRo.RenderingEngine.EngineMesh mesh = item != null ? item.m_meshWireframe : null; mesh != null; mesh = mesh.Next)
 				if (mesh.DrawData != null)
 					texList.Add(mesh.DrawData);
 			return texList.ToArray();

@@ -798,7 +798,7 @@ namespace ElvaRo.WinForms.Charting {
 			this.m_viewPolar.ChangeParentChartNode(this);
 
 			//Update RDAngleInterval from AngleInterval().
-			this.m_viewPolar.MakePreRenderChecks();
+			this.m_viewPolar.ProcessSizingDirty();
 
 			//Update container for all sectors.
 			if(this.m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
@@ -883,7 +883,7 @@ namespace ElvaRo.WinForms.Charting {
 					this.RenderDataCursor(this.m_viewPolar.m_dataCursor, actual, false);
 				}
 
-				this.m_viewPolar.MarkDrawn();
+				this.m_viewPolar.ClearZoomScaleDirty();
 			}
 			catch(System.Exception e)
 			{
@@ -937,9 +937,9 @@ namespace ElvaRo.WinForms.Charting {
 					GridVisibilityOrder.FrontOfSeries ==
 						axisPolar.GridVisibilityOrder != bBehindSeries)
 				{
-					if(axisPolar.navaq)
+					if(axisPolar.m_bLayoutDirty)
 					{ //refresh metrics in case of axis zoom reset
-						axisPolar.yqngt();
+						axisPolar.UpdateLabelHeight();
 					}
 					if(axisPolar.m_bIsGridDrawDataDirty)
 					{ //refresh metrics in case of axis zoom reset

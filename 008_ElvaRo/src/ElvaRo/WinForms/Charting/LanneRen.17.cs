@@ -94,7 +94,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					// The handle geometry is refreshed only when some form of mouse interaction is
 					// enabled.
-					if (axPolar.m_bIsAxisDrawDataDirty || axPolar.m_bAllowMouseScaling || axPolar.navaq)
+					if (axPolar.m_bIsAxisDrawDataDirty || axPolar.m_bAllowMouseScaling || axPolar.m_bLayoutDirty)
 					{
 						axPolar.CreateAngularAxis();
 					}

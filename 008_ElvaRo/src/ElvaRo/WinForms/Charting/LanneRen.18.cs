@@ -226,7 +226,7 @@ namespace ElvaRo.WinForms.Charting
 
             m_viewSmith.ChangeParentChartNode(this);
            
-            m_viewSmith.MakePreRenderChecks();
+            m_viewSmith.ProcessSizingDirty();
             // The second calculation level is needed only when the grid type includes the
             // perimeter axis cursor.
             if(m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Charting
                         }
                     }
                 }
-                m_viewSmith.MarkDrawn();
+                m_viewSmith.ClearZoomScaleDirty();
             }
             catch (Exception x)
             {
@@ -621,7 +621,7 @@ namespace ElvaRo.WinForms.Charting
 
 
             // The series point list is rebuilt before the markers are positioned.
-            if (m_viewSmith.EventMarkerPositionsDirty == true) { m_viewSmith.UpdateEventMarkers();   }
+            if (m_viewSmith.AxisLayoutDirty == true) { m_viewSmith.UpdateEventMarkers();   }
 
 
             for (int i1 = 0; i1 < m_viewSmith.m_listEventMarkers.Count; i1++)

@@ -384,12 +384,12 @@ namespace ElvaRo.WinForms.Charting
             if (m_chartType == ActiveView.ViewXY)
             {
                 if (m_viewXY != null)
-                    m_viewXY.wsnvv();
+                    m_viewXY.ResetUserInteraction();
             }
             else if (m_chartType == ActiveView.View3D || m_chartType == ActiveView.ViewPie3D)
             {
                 if (lmtbs != null)
-                    lmtbs.wsnvv();
+                    lmtbs.ResetUserInteraction();
             }
         }
 

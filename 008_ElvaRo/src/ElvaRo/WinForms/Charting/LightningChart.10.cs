@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             if (
-                                !isLine_Intersected_By_Stencil_Rect( curRawLine, pntMap, draw_MapMinX, draw_MapMaxY,
+                                !IsMapPathInsideRange( curRawLine, pntMap, draw_MapMinX, draw_MapMaxY,
                                                                      draw_MapMaxX, draw_MapMinY ) )
                             {
                                 hasReducedData = true;

@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Charting
 					state.pwndr.xqroh(tickValues, tickCache);
 				}
 				var halfLabelWidth = 0;
-				var checkOverlap = state.pwndr.xqrnc();
+				var checkOverlap = state.pwndr.HasScales();
 				var labelRect = new RenderingDefinitions.RectangleRD();
 				var lastLabelRect = new RenderingDefinitions.RectangleRD();
 				for (var tickIndex = 0; tickIndex < tickCount; tickIndex++)

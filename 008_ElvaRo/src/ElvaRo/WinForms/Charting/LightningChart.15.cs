@@ -299,7 +299,7 @@ namespace ElvaRo.WinForms.Charting
                 bool connectToPrevious = (previousIndex > 0 || series.nauci == -2);
                 bool redrawWhenFlagged = series.IsDataBreakingEnabled();
 
-                bool splitSegments = series.mdmcw() && (series is FreeformPointLineSeries || series is PointLineSeries || series is SampleDataSeries);
+                bool splitSegments = series.HasCustomColoringHandler() && (series is FreeformPointLineSeries || series is PointLineSeries || series is SampleDataSeries);
 
                 if ((side == 0 && updateMain) || (side == 1 && updateSecondary))
                 {
@@ -417,7 +417,7 @@ namespace ElvaRo.WinForms.Charting
                                     // mdmcx may replace the points array and split it at data
                                     // breaks; the returned gap indices and starts are kept on the
                                     // series for later use.
-                                    int[] gapIndices = series.mdmcx(ref points, side, clipStart, clipEnd, ref starts, ref ends);
+                                    int[] gapIndices = series.ApplyCustomColoringAndShaping(ref points, side, clipStart, clipEnd, ref starts, ref ends);
 
                                     bool fixLines = true;
                                     if (gapIndices != null)
@@ -665,9 +665,9 @@ namespace ElvaRo.WinForms.Charting
                     }
 
 
-                    RenderingDefinitions.PointFloat[] pointsToDraw = series.uqrxn(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, pointInitMode, pixelOffset, out pointColors);
+                    RenderingDefinitions.PointFloat[] pointsToDraw = series.GetRenderData(xMin, xMax, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, side, sweepX, pointInitMode, pixelOffset, out pointColors);
 
-                    // The buffer index is read again because uqrxn may have switched buffers.
+                    // The buffer index is read again because GetRenderData may have switched buffers.
                     bufferIndex = series.GetSpatialIndexSlot();
                     pointsUpdated = (series.nauii != previousPointIndex);
 
@@ -772,7 +772,7 @@ namespace ElvaRo.WinForms.Charting
                                     // on the far edge fall inside the bitmap.
                                     area.Width += 1;
                                     area.Height += 1;
-                                    series.nauji = this.m_rd.qodfm(pointsToDraw, side, area);
+                                    series.nauji = this.m_rd.CoordsToOnOffPixels(pointsToDraw, side, area);
 
                                     // The previous bitmap is released first so each redraw does
                                     // not leak a texture.

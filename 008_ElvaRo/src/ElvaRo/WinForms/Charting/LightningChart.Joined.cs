@@ -24,7 +24,9 @@ using Vector3 = SharpDX.Vector3;
 using StackTrace = System.Diagnostics.StackTrace;
 using StringBuilder = System.Text.StringBuilder;
 using GraphicsPath = System.Drawing.Drawing2D.GraphicsPath;
+using ElvaRo.WinForms.Charting.Maps;
 using Map = ElvaRo.WinForms.Charting.Maps.Map;
+using Region = ElvaRo.WinForms.Charting.Maps.Region;
 using TileLayer = ElvaRo.WinForms.Charting.Maps.TileLayer;
 using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
 
@@ -1495,6 +1497,1231 @@ namespace ElvaRo.WinForms.Charting
                 lmtbx = false;
             }
         }
+
+        // from 016 LanneRen.25.cs (DrawMapGeometryGDI, DrawMapBackgroundGDI), LightningChart.31.cs (DrawMapToCurrentSurfaceGDI under the first-commit
+        // name LightningChart.21 calls, ibizw — same (map, first, last layer) shape; DrawRegionGDI), LightningChart.MapLineStyle.cs (GetLayerLineStyle)
+        // and LightningChart.39.cs (MakePolygonAreaGDI, OptimizePolygon): the GDI twins of LightningChart.12 ibivi/ibivh/ibivj. The GDI device
+        // m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil dyckd,
+        // AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt);
+        // Map m_aLayers / m_xAxis / m_yAxis = naupq / natwa / natwb, the view's m_aaDrawMapAreas / m_aaLines / m_drawRoundGraphRectInside =
+        // natrm / natrn / natrc (the names ibivh and UpdateMapData use), Line m_aaLinePoints = naupi, ViewXY.ValuesToCoordsNonDPI =
+        // LocationToValueCoord (same seven parameters, value to pixel), m_iClientSizeW/H = lmtct/lmtcs, m_pageSettingsForVectorPrint =
+        // PrintPageSettings_AmIPrinting (PrintProvider sets it where 018 sets m_pageSettings), m_dcGDI.m_destination = botgm,
+        // DrawRectFillGDI(rect, fill, false) = ibivn(rect, fill, false, default, false, true) (its GDI branch, = 016 DrawRectFillGDI),
+        // ToWinFormsColor = ToDrawingColor, the border coordinates and the engine points converted with ToRenderPoints; the background image
+        // goes into the bitmap fill as the WinForms Image (016 wraps it in a WPF BitmapFrame).
+        private void DrawMapGeometryGDI()
+        {
+            // Nothing is drawn when there is no view or no active GDI renderer.
+            if (m_viewXY == null || lmtlq == null)
+            {
+                return;
+            }
+            Map map = m_viewXY.m_map;
+            if (map.naupq == null)
+            {
+                return;
+            }
+
+            DrawMapBackgroundGDI(map);
+
+            lmtlq.dycla(m_viewXY.natrc);
+
+            // All layers are drawn from index 0 to the last, after the background images, so the
+            // vector map sits over them.
+            ibizw(map, 0, map.naupq.Length - 1);
+
+            DrawMapPointsToCurrentSurfaceGDI(map);
+        }
+
+        private void DrawMapBackgroundGDI(Map map)
+        {
+            AxisX xAxis = map.natwa;
+
+            int count2 = map.m_listBackground.Count;
+            for (int i = 0; i < count2; i++)
+            {
+                MapBackground background = map.m_listBackground[i];
+                if (background != null && background.m_bVisible && background.m_image != null)
+                {
+                    // Longitude is converted through the X axis and latitude through the map's Y
+                    // axis.
+                    float left = xAxis.ValueToCoord(background.m_dLongitudeMin, true);
+                    float right = xAxis.ValueToCoord(background.m_dLongitudeMax, true);
+                    float top = map.natwb.ValueToCoordNonDPI(background.m_dLatitudeMin);
+                    float bottom = map.natwb.ValueToCoordNonDPI(background.m_dLatitudeMax);
+                    // Screen Y grows downward, so top and bottom are swapped when needed, leaving
+                    // top as the larger value and a height of top - bottom that is never negative.
+                    if (top < bottom)
+                    {
+                        float temp = top;
+                        top = bottom;
+                        bottom = temp;
+                    }
+                    // The anchor at (0.5, 0.5) places the image by its center, which is why the
+                    // location below is the center of the rectangle.
+                    RenderingDefinitions.PointFloat location = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
+
+                    RenderingDefinitions.PointFloat pnLocation = new RenderingDefinitions.PointFloat((left + right) / 2, (top + bottom) / 2);
+
+                    RenderingDefinitions.SizeFloat dims = new RenderingDefinitions.SizeFloat(right - left, top - bottom);
+                    // A new bitmap fill and image conversion are built for each background on
+                    // every render, and the fill is disposed right after it is drawn.
+                    BitmapFill bitmapFill = new BitmapFill(null);
+                    Bitmap bmp = BitmapDataWinForms.GetImage(background.m_imageData);
+
+                    bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
+                    bitmapFill.m_imageTintColor = ColorRD.White;
+                    bitmapFill.m_img = bmp;
+                    lmtlq.dycla(m_viewXY.natrc);
+                    lmtlq.dyclt(location, pnLocation, dims, bitmapFill, 0, 0f);
+                    bitmapFill.Dispose();
+                }
+            }
+        }
+
+		private void ibizw(Map map, int startLayer, int endLayer)
+			{
+			if (endLayer < startLayer)
+				return;
+			if (m_viewXY == null)
+				return;
+			if (m_viewXY.natrm == null)
+				return;
+
+			#region Clip
+
+			lmtlq.dycla(this.m_viewXY.natrc);
+
+			#endregion Clip
+
+			#region Order
+
+			int iLayerCount = map.naupq.Length;
+
+			// Sort layers by priority
+			List<int> listPriorities = new List<int>(iLayerCount);
+			for (int i = 0; i < iLayerCount; i++)
+				if (map.naupq[i] != null)
+					listPriorities.Add(map.naupq[i].m_iPriority);
+			// The sort fills the array from the end, so the lowest priority goes to the last slot
+			// and index 0 holds the highest priority. Layers with equal priority are placed in the
+			// same pass, the later layer index going to the earlier slot.
+			int iArrayIndex = iLayerCount - 1;
+			int[] aLayersSortedByPriority = new int[iLayerCount];
+
+			// Each pass takes the smallest remaining priority, places every layer with that
+			// priority, and keeps only the larger priorities for the next pass. The loop ends when
+			// no larger priority is left. For example, priorities {5, 1, 5} give the sorted
+			// indices [2, 0, 1].
+			while (listPriorities.Count > 0)
+				{
+				int iMinPrio = Int32.MaxValue;
+				for (int a = 0; a < listPriorities.Count; a++)
+					if (listPriorities[a] < iMinPrio)
+						iMinPrio = listPriorities[a];
+
+				// ReSharper disable once UnusedVariable
+				List<int> listReducePriorities = new List<int>(listPriorities.Count - 1);
+				// The list is rebuilt in the loop below, so it must be cleared before that loop
+				// runs.
+				listPriorities.Clear();
+
+				for (int i = 0; i < map.naupq.Length; i++)
+					if (map.naupq[i] != null)
+						{
+						int iLayerPriority = map.naupq[i].m_iPriority;
+						if (iLayerPriority == iMinPrio)
+							aLayersSortedByPriority[iArrayIndex--] = i;
+						else if (iMinPrio < iLayerPriority)
+							listPriorities.Add(iLayerPriority);
+						}
+				}
+
+			#endregion Order
+			#region Draw
+
+			// Positions startLayer..endLayer index the priority-sorted order, not map.naupq,
+			// so a caller can split drawing at a sorted position and draw intensity data between
+			// the two halves.
+			for (int iIteratedLayer = startLayer; iIteratedLayer <= endLayer; iIteratedLayer++)
+				{
+				int iLayer = aLayersSortedByPriority[iIteratedLayer];
+
+				if (map.naupq[iLayer] != null && map.naupq[iLayer].m_bVisible)
+					{
+					MapLayer layer = map.naupq[iLayer];
+
+					bool bLayerFillVisible = false;
+					bool bLayerLineVisible = false;
+					LineStyle layerLineStyle = null;
+
+					switch (layer.m_layerType)
+						{
+						case MapLayer.LayerType.Lake:
+							bLayerFillVisible = map.m_lakeOptions.m_bFillVisible;
+							bLayerLineVisible = map.m_lakeOptions.m_bShowLine;
+							layerLineStyle = map.m_lakeOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Land:
+							bLayerFillVisible = map.m_landOptions.m_bFillVisible;
+							bLayerLineVisible = map.m_landOptions.m_bShowLine;
+							layerLineStyle = map.m_landOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.River:
+							bLayerLineVisible = (layer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
+							layerLineStyle = map.m_riverOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Road:
+							bLayerLineVisible = (layer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
+							layerLineStyle = map.m_roadOptions.m_lineStyle;
+							break;
+						case MapLayer.LayerType.Other:
+							bLayerFillVisible = map.m_otherOptions.m_bFillVisible;
+							bLayerLineVisible = map.m_otherOptions.m_bShowLine;
+							layerLineStyle = map.m_otherOptions.m_lineStyle;
+							break;
+						}
+
+					// With the Individual draw style the line is always drawn. The shared style is
+					// dropped because each item supplies its own style.
+					if (layer is RegionLayer)
+						if ((layer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
+							{
+							layerLineStyle = null;
+							bLayerLineVisible = true;
+							}
+
+					if (layer is LineLayer)
+						if ((layer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
+							{
+							layerLineStyle = null;
+							bLayerLineVisible = true;
+							}
+
+					MapItem[] aMapItems = m_viewXY.natrm[iLayer];
+
+					// The first item decides the item type for the whole layer. Region layers are
+					// drawn as filled polygons, and all other layers are drawn from the line
+					// arrays.
+					if (aMapItems != null && aMapItems.Length > 0 && aMapItems[0] is Region)
+						for (int i = aMapItems.Length, j = 0; j < i; j++)
+							DrawRegionGDI(map, layer, bLayerFillVisible, bLayerLineVisible, false, aMapItems[j] as Region);
+					else // Draw lines
+						if (bLayerLineVisible && m_viewXY.natrn != null && m_viewXY.natrn[iLayer] != null)
+							{
+							Line[] lines = m_viewXY.natrn[iLayer];
+
+							LineLayer lineLayer = layer as LineLayer;
+
+							if (lines != null)
+								for (int k = lines.Length, l = 0; l < k; l++)
+									{
+									Line line = lines[l];
+
+									// Individual lines
+									if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+										layerLineStyle = line.m_lineStyle;
+
+									float fAdjustedWidth = (float)lineLayer.m_dLineWidthCoeff;
+
+									// Auto adjust line width
+									if (lineLayer.m_bAutoAdjustLineWidth)
+										{
+										double dXRange = map.natwb.m_dMaximum;
+										double dYRange = map.natwb.m_dMinimum;
+
+										double dRangeMax = map.natwa.m_dMaximum
+															 - map.natwa.m_dMinimum;
+
+										if (dRangeMax < dXRange - dYRange)
+											dRangeMax = dXRange - dYRange;
+
+										// The width is scaled inversely to the largest visible
+										// axis span and then clamped to 0.5..10. For example, a
+										// span of 3.6 gives 18 / 3.6 = 5, and a span of 36 gives
+										// 0.5.
+										fAdjustedWidth = 18f / (float)dRangeMax;
+
+										if (fAdjustedWidth < 0.5f)
+											fAdjustedWidth = 0.5f;
+										else if (fAdjustedWidth > 10.0f)
+											fAdjustedWidth = 10.0f;
+
+
+										}
+
+									// layerLineStyle can be the map-wide options object that other
+									// lines and layers also use. Its width is changed only for
+									// this line and is restored after the line's point runs are
+									// drawn.
+									float fTempWidthBackup = (float)layerLineStyle.m_dWidth;
+									float fLineWidth = (float)(line.m_lineStyle.m_dWidth * fAdjustedWidth);
+									// A line with zero width still gets the layer coefficient as
+									// its width, so it never disappears. Any width over 10 is
+									// capped, even after scaling.
+									if (fLineWidth == 0)
+										fLineWidth = fAdjustedWidth;
+									if (fLineWidth > 10f)
+										fLineWidth = 10f;
+									layerLineStyle.m_dWidth = fLineWidth;
+
+									float top = 0;
+									float h = 0;
+									map.natwb.GetGraphSegmentTopAndHeight(out top, out h);
+
+									// A line can have several separate point runs. Each run is
+									// converted to screen coordinates and drawn on its own.
+									for (int i = line.naupi.Length, j = 0; j < i; j++)
+										{
+										RenderingDefinitions.PointFloat[] acp = m_viewXY.LocationToValueCoord(line.naupi[j], top, h, map.natwa.m_dMinimum, map.natwa.m_dMaximum, map.natwa, map.natwb);
+
+										lmtlq.dyckj(lmtlq.dyckn(acp, false, layerLineStyle, true), true);
+
+										}
+									layerLineStyle.m_dWidth = fTempWidthBackup;
+									}
+							}
+					}
+				}
+
+			#endregion Draw
+			}
+
+		private void DrawRegionGDI(Map map, MapLayer layer, bool bLayerFillVisible, bool bLayerLineVisible, bool enableHighLight, Region region)
+			{
+			if (region.m_listADrawBorderCoords == null || region.m_listADrawBorderCoords.Count == 0)
+				return;
+
+			lmtlq.dycla(m_viewXY.natrc);
+
+			float top = 0;
+			float h = 0;
+			map.natwb.GetGraphSegmentTopAndHeight(out top, out h);
+
+			if (bLayerFillVisible)
+				{
+				Fill layerFill = null;
+
+				switch (layer.m_layerType)
+					{
+					case MapLayer.LayerType.Lake:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_lakeOptions.m_fill;
+						break;
+					case MapLayer.LayerType.Land:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_landOptions.m_fill;
+						break;
+					case MapLayer.LayerType.Other:
+						if ((layer as RegionLayer).m_drawStyleRegion == Map.DrawStyle.Options)
+							layerFill = map.m_otherOptions.m_fill;
+						break;
+					}
+
+				if (layerFill == null)
+					layerFill = region.m_fillArea;
+
+				// The fill is done with a stencil. Outer polygons are added, then the four margin
+				// strips and the holes are excluded, and finally only the region's bounding
+				// rectangle is filled. The fill is therefore clipped to the polygon, stays out of
+				// the holes, and does not spill into the chart margins.
+				lmtlq.dyckd();
+
+				// Erase the surroundings of the graph
+
+				float left = -m_rectForVectorPrint.Left;
+				float top2 = -m_rectForVectorPrint.Top;
+
+				// For printing
+				float right = lmtct;
+				float bottom = lmtcs;
+				
+				// When printing, the erased strips must cover the whole paper, so the page size is
+				// used as the far edge. In landscape the width and height are swapped.
+				if (PrintPageSettings_AmIPrinting != null)
+					{
+					right = PrintPageSettings_AmIPrinting.PaperSize.Width;
+					bottom = PrintPageSettings_AmIPrinting.PaperSize.Height;
+
+					if (PrintPageSettings_AmIPrinting.Landscape)
+						{
+						// Swap
+						float fTemp = right;
+						right = bottom;
+						bottom = fTemp;
+						}
+					}
+				else
+					{
+					left = m_viewXY.m_iMarginLeft;
+					top2 = m_viewXY.m_iMarginTop;
+					}
+
+				// These four strips cover everything outside the graph margins, one pixel into the
+				// margin, and they are excluded from the stencil together with the holes.
+				RectangleRD rectTopBackground = new RectangleRD(left, top2, right, -top2 + m_viewXY.m_iMarginTop + 1);
+				RectangleRD rectBottomBackground = new RectangleRD(left, lmtcs - m_viewXY.m_iMarginBottom - 1, right, bottom + top2 - m_viewXY.m_iMarginBottom + 1);
+				RectangleRD rectLeftBackground = new RectangleRD(left, top2, -left + m_viewXY.m_iMarginLeft + 1, bottom);
+				RectangleRD rectRightBackground = new RectangleRD(lmtct - m_viewXY.m_iMarginRight - 1, top2, right + left - m_viewXY.m_iMarginRight + 1, bottom);
+
+				List<DrawDataGdi> ddgListToStencil = new List<DrawDataGdi>();
+
+				ddgListToStencil.Add(lmtlq.dyckt(rectTopBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(lmtlq.dyckt(rectBottomBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(lmtlq.dyckt(rectLeftBackground, 0, ColorRD.White, ColorRD.White, 0));
+				ddgListToStencil.Add(lmtlq.dyckt(rectRightBackground, 0, ColorRD.White, ColorRD.White, 0));
+
+				Fill fillWhite = new Fill((IChartNode)null);
+				fillWhite.m_color = ColorRD.White;
+				fillWhite.m_enumStyle = RectFillStyle.ColorOnly;
+
+				int iDrawDataCount = region.m_listADrawBorderCoords.Count;
+				DrawDataGdi wireFrameDrawData = null;
+				List<DrawDataGdi> forVectorDestinationUse = new List<DrawDataGdi>(iDrawDataCount);
+
+				for (int i = 0; i < iDrawDataCount; i++)
+					{
+
+					wireFrameDrawData = MakePolygonAreaGDI(region.m_listADrawBorderCoords[i].ToRenderPoints(), fillWhite);
+					// SVG output does not use the stencil exclusion. The polygons are kept here
+					// and filled directly with the region color, and holes are not cut out.
+					if (m_dcGDI.botgm == Destination.FileSVG) 
+						{
+						forVectorDestinationUse.Add(wireFrameDrawData); // Store for later
+						}
+					// Non-hole polygons widen the drawable area. Holes are queued to be excluded
+					// after all the outer polygons are added.
+					if (!region.m_drawDataAreaIsHole[i])
+						lmtlq.dyckc(wireFrameDrawData);
+					else
+						{
+						ddgListToStencil.Add(wireFrameDrawData); // Exlucde holes
+						}
+					}
+
+				// For vector destinations exclude holes from drawing area
+				if (m_dcGDI.botgm == Destination.FileSVG)
+					{
+					// Apply polygon area to filter
+					lmtlq.dycke();
+					// Draw polygon area
+					System.Drawing.Brush stencilPattern = wireFrameDrawData.m_brush = new SolidBrush(region.m_fillArea.m_color.ToDrawingColor());
+					foreach (DrawDataGdi ddgExt in forVectorDestinationUse)
+						{
+						ddgExt.m_brush = stencilPattern;
+						lmtlq.dyckj(ddgExt, true);
+						} 
+					}
+				else
+					{	
+						
+					// Exclude holes
+					int iExclude = ddgListToStencil.Count;
+					for (int i = 0; i < iExclude; i++)
+					
+					{
+						lmtlq.dyckf(ddgListToStencil[i]);
+					}
+				
+
+				// Filled area
+				lmtlq.dycke();
+				// The filter should be applied to this area
+				RectangleRD rd = new RectangleRD((float)region.DrawMinX,
+												(float)region.DrawMinY,
+												(float)(region.DrawMaxX - region.DrawMinX),
+												(float)(region.DrawMaxY - region.DrawMinY));
+				// A region with zero width or height has nothing to fill. In that case the fill is
+				// skipped and the stencil is not cleared here.
+				if (rd.Width > 0 && rd.Height > 0)
+					{
+					ibivn(rd, layerFill, false, default(RectangleRD), false, true);
+
+					// Clear
+					lmtlq.dyckd();
+					}
+				}
+
+				fillWhite.Dispose();
+				// The clip is reset because the stencil work above can leave a different clip in
+				// place.
+				lmtlq.dycla(m_viewXY.natrc);
+				}
+			bool bIndividualLineStyle = false;
+			LineStyle lineStyle = null;
+
+			GetLayerLineStyle(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
+
+			// Border lines are drawn here only when the layer shows them (GetLayerLineStyle), and only
+			// for region layers.
+			if (bIndividualLineStyle)
+				{
+				if (!(layer is RegionLayer))
+					return;
+				for (int i = region.m_listADrawBorderCoords.Count, j = 0; j < i; j++)
+					lmtlq.dyckj(
+						lmtlq.dyckn(region.m_listADrawBorderCoords[j].ToRenderPoints(), false, lineStyle, true), true);
+				}
+			}
+
+        /// <summary>
+        /// Checks if layer type is Region, Land, Lake etc.. Checks also what are the drawing settings of those.
+        /// </summary>
+        /// <param name="map">Map that holds the layer options.</param>
+        /// <param name="region">Region whose own border line is used with individual drawing.</param>
+        /// <param name="layer">Layer of the region.</param>
+        /// <param name="bShowLine">Should we be drawing region border lines?</param>
+        /// <param name="lineStyle">Region border line settings.</param>
+        private static void GetLayerLineStyle(Map map, Region region, MapLayer layer, ref bool bShowLine, ref LineStyle lineStyle)
+        {
+            if (layer != null)
+            {
+                switch (layer.m_layerType)
+                {
+                    case MapLayer.LayerType.Lake:
+                        // For lakes and lands, showing the line depends on the layer options,
+                        // while the line's style depends on the layer's draw style. The casts
+                        // assume these layer types are always RegionLayer.
+                        bShowLine = map.m_lakeOptions.m_bShowLine;
+                        {
+                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_lakeOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.Land:
+                        bShowLine = map.m_landOptions.m_bShowLine;
+                        {
+                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_landOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.River:
+                        // Rivers and roads are shown whenever their draw style is anything but
+                        // Off. The casts assume a LineLayer.
+                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
+                        {
+                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_riverOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.Road:
+                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
+                        {
+                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                            {
+                                lineStyle = map.m_roadOptions.m_lineStyle;
+                            }
+                        }
+                        break;
+                    case MapLayer.LayerType.Other:
+                        bShowLine = map.m_otherOptions.m_bShowLine;
+                        if (layer is LineLayer && ((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                        {
+                            lineStyle = map.m_otherOptions.m_lineStyle;
+                        }
+                        else if (layer is RegionLayer && ((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
+                        {
+                            lineStyle = map.m_otherOptions.m_lineStyle;
+                        }
+                        break;
+                    default:
+                        break;
+                }
+            }
+            var lineLayer = layer as LineLayer;
+            var regionLayer = layer as RegionLayer;
+            // Individual draw style overrides any style chosen above with the region's own border
+            // style. This applies to every layer type.
+            if (lineLayer != null && lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+            {
+                lineStyle = region.m_lineStyleBorder;
+            }
+            else if (regionLayer != null && regionLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+            {
+                lineStyle = region.m_lineStyleBorder;
+            }
+        }
+
+        /////////////////////////////////////////////////////////////////////
+        // Method	:	DrawDataGdi MakePolygonAreaGDI(ElvaRo.RenderingDefinitions.PointFloat[] pointFloat, Fill fill)
+        // Purpose	:	Make a to draw.
+        // Parameters:	ElvaRo.RenderingDefinitions.PointFloat[] pointFloat	= Convert from points.
+        //				Fill fill												= Fill. 
+        // Returns	:	DrawData.
+        /////////////////////////////////////////////////////////////////////
+        private DrawDataGdi MakePolygonAreaGDI(ElvaRo.RenderingDefinitions.PointFloat[] pointFloat, Fill fill)
+        {
+            // A null or empty point array gives null, so callers must check the result before
+            // drawing.
+            if ((pointFloat == null) || (pointFloat.Length < 1))
+                return (null);
+
+            DrawDataGdi dDataGDI = new DrawDataGdi(DrawDataGdi.DDType.Polygon);
+            // Points outside the plot area are reduced before the polygon is stored.
+            ElvaRo.RenderingDefinitions.PointFloat[] fpts = OptimizePolygon(pointFloat);
+
+            dDataGDI.AddPoints(fpts);
+            // The brush is solid with the fill's color only.
+            dDataGDI.m_brush = new System.Drawing.SolidBrush(fill.m_color.ToDrawingColor());
+            return (dDataGDI);
+        }
+
+        /// <summary>
+        /// Optimize polygon
+        /// </summary>
+        private ElvaRo.RenderingDefinitions.PointFloat[] OptimizePolygon(ElvaRo.RenderingDefinitions.PointFloat[] points)
+        {
+            // len is the last index. The last point is the starting "previous" point, so the
+            // polygon is treated as closed. The main loop reads points up to len, but only indices
+            // below len are taken as the current point.
+            int len = points.Length - 1;
+
+            ElvaRo.RenderingDefinitions.PointFloat prevPoint = points[len];
+            List<ElvaRo.RenderingDefinitions.PointFloat> points2 = new List<ElvaRo.RenderingDefinitions.PointFloat>(len + 1);
+            
+            int iAddedPointCount = 0;
+            // Plot area limits are in pixels, taken from the client size minus the view margins.
+            float iClipLeft = m_viewXY.m_iMarginLeft;
+            float iClipTop = m_viewXY.m_iMarginTop;
+            float iClipRight = lmtct - m_viewXY.m_iMarginRight;
+            float iClipBottom = lmtcs - m_viewXY.m_iMarginBottom;
+            bool previousXisValid = true;
+            ElvaRo.RenderingDefinitions.PointFloat point, nextPoint;
+            for (int ii = 0; ii < len; ii++)
+            {
+                bool noAdd = false;
+                point = points[ii];
+                int jj = ii + 1;
+                nextPoint = points[jj];
+
+                if (point.X < iClipLeft)
+                {
+                    noAdd = false;
+                    // Advance jj past a run of neighbours that lie outside on the same side. jj
+                    // stops at the first point back inside, or at len.
+                    while (nextPoint.X < iClipLeft && jj < len)
+                    {
+                        jj++;
+                        nextPoint = points[jj];
+                        noAdd = true;
+                    }
+                    if (previousXisValid)
+                    {
+                        bool prevChanged = false;
+                        // A run outside the same edge can wrap past the end of the array. Walk len
+                        // back over those trailing points so they are not visited again.
+                        while ((prevPoint.X < iClipLeft) && (0 < len))
+                        {
+                            prevPoint = points[len--];
+                            prevChanged = true;
+                        }
+                        if (prevChanged)
+                        {
+                            // After walking back, len is moved forward by three and then capped at
+                            // the last index. For example, with 10 points and len walked from 9 to
+                            // 6, len returns to 9.
+                            len += 3;
+                        }
+                        if (points.Length <= len)
+                            len = points.Length - 1;
+
+                        previousXisValid = false;
+                    }
+                }
+                else if (point.Y < iClipTop)
+                {
+                    noAdd = false;
+                    while (nextPoint.Y < iClipTop && jj < len)
+                    {
+                        jj++;
+                        nextPoint = points[jj];
+                        noAdd = true;
+                    }
+                    if (previousXisValid)
+                    {
+                        bool prevChanged = false;
+                        while ((prevPoint.Y < iClipTop) && (0 < len))
+                        {
+                            prevPoint = points[len--];
+                            prevChanged = true;
+                        }
+                        if (prevChanged)
+                        {
+                            len += 3;
+                        }
+                        if (points.Length <= len)
+                            len = points.Length - 1;
+
+                        previousXisValid = false;
+                    }
+                }
+                else if (point.X > iClipRight)
+                {
+                    noAdd = false;
+                    while (nextPoint.X > iClipRight && jj < len)
+                    {
+                        jj++;
+                        nextPoint = points[jj];
+                        noAdd = true;
+                    }
+                    if (previousXisValid)
+                    {
+                        bool prevChanged = false;
+                        while ((prevPoint.X > iClipRight) && (0 < len))
+                        {
+                            prevPoint = points[len--];
+                            prevChanged = true;
+                        }
+                        if (prevChanged)
+                        {
+                            len += 3;
+                        }
+                        if (points.Length <= len)
+                            len = points.Length - 1;
+
+                        previousXisValid = false;
+                    }
+                }
+                else if (point.Y > iClipBottom)
+                {
+                    noAdd = false;
+                    while (nextPoint.Y > iClipBottom && jj < len)
+                    {
+                        jj++;
+                        nextPoint = points[jj];
+                        noAdd = true;
+                    }
+                    if (previousXisValid)
+                    {
+                        bool prevChanged = false;
+                        while ((prevPoint.Y > iClipBottom) && (0 < len))
+                        {
+                            prevPoint = points[len--];
+                            prevChanged = true;
+                        }
+                        if (prevChanged)
+                        {
+                            len += 3;
+                        }
+                        if (points.Length <= len)
+                            len = points.Length - 1;
+
+                        previousXisValid = false;
+                    }
+                }
+                else
+                {
+                    // A point inside the area is kept as it is.
+                    if ((iAddedPointCount == 0) ||
+                        ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
+                    {
+                        points2.Add(point);
+                    }
+                    previousXisValid = false;
+                    continue;
+                }
+
+                if (noAdd)
+                {
+                    // Step back to the last point of the outside run, so that point is kept as the
+                    // edge of the skipped stretch.
+                    jj--;
+                }
+                // When points were skipped, keep the first and last outside points of the run.
+                // This lets the polygon edge cross the plot border instead of jumping.
+                if (ii != jj)
+                {
+                    if ((iAddedPointCount == 0) || ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
+                    {
+                        points2.Add(point);
+                    }
+                    if ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != points[jj].X) || (points2[iAddedPointCount - 1].Y != points[jj].Y)))
+                    {
+                        points2.Add(points[jj]);
+                    }
+                    // Set ii so that the loop increment continues from jj.
+                    ii = jj - 1;
+                }
+            }
+            
+            // The result holds only the points kept by the rules above, and can be empty.
+            return (points2.ToArray());
+        }
+
+        // from 016 LightningChart.RefreshRegion.cs (RefreshRegionDrawData under the name the first-commit UpdateMapData (LightningChart.10)
+        // calls, HEREmapMeat98t2 — same twelve parameters; and its path-in-range test IsMapPathInsideRange, which LightningChart.10's line
+        // pass calls as isLine_Intersected_By_Stencil_Rect with the same six). The first-commit rewrite LightningChart.11 CreateMapRegion stays
+        // out with its file. 016 -> 008: the region's draw-data fields are the same names here (Region.cs); ValuesToCoordsNonDPI =
+        // ViewXY.LocationToValueCoord (value to pixel, engine points; region border/triangle points converted with ToRenderPoints and back
+        // with ToChartPoint into m_listADrawBorderCoords), Map m_xAxis / m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq /
+        // nvkjv/nvkjw (LightningChart.10 pans the lines by them at 016's statement) / nvkjh, the map's owner view = m_viewXY (UpdateMapData
+        // parents the map to it and reads its zoom options so), ZoomPanState Zooming/Panning = anabi trkou.anabk/anabo, the view's
+        // m_drawRoundGraphRectInside = natrc, the chart's map-name lists = lmtjw/lmtjx/lmtjy/lmtka/lmtjz, m_measureString = lmtgt,
+        // LineStyle m_color / m_enumJointMitering = natja / natjn.
+        /// <summary>
+        /// Prepares the title, border lines and fill of a map region for drawing.
+        /// </summary>
+        /// <param name="iLayerIndex">Index of the layer the region belongs to.</param>
+        /// <param name="map">Used map.</param>
+        /// <param name="axisY">Y axis of the map.</param>
+        /// <param name="renderDimensionX">Horizontal rendering dimension used in coordinate conversion.</param>
+        /// <param name="renderDimensionY">Vertical rendering dimension used in coordinate conversion.</param>
+        /// <param name="dX1">Visible X minimum value.</param>
+        /// <param name="dX2">Visible X maximum value.</param>
+        /// <param name="dY1">Visible Y minimum value.</param>
+        /// <param name="dY2">Visible Y maximum value.</param>
+        /// <param name="drawnRegions">List of drawn regions. The region is added when it is drawn.</param>
+        /// <param name="bTitlesChanged">Have the titles changed? When true, the title area is measured again.</param>
+        /// <param name="region">Region to be handled.</param>
+        private void HEREmapMeat98t2(int iLayerIndex, Maps.Map map, Axes.AxisY axisY, global::System.Single renderDimensionX, global::System.Single renderDimensionY, global::System.Double dX1, global::System.Double dX2, global::System.Double dY1, global::System.Double dY2, System.Collections.Generic.List<Maps.Region> drawnRegions, ref global::System.Boolean bTitlesChanged, Maps.Region region)
+        {
+            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> lineRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(200);
+            global::System.Single minX = global::System.Single.MaxValue;
+            global::System.Single minY = global::System.Single.MaxValue;
+            global::System.Single maxX = global::System.Single.MinValue;
+            global::System.Single maxY = global::System.Single.MinValue;
+            Maps.MapLayer layer = map.naupq[iLayerIndex];
+            Axes.AxisX axisX = map.natwa;
+            ViewAspectRatio aspectRatio = ViewAspectRatio.Off;
+            if (m_viewXY.m_zoomPanOptions != null)
+            {
+                aspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
+            }
+            // The cached line and fill renderables are rebuilt when the view state asks for it,
+            // while resizing, with GDI rendering, when the region was partly hidden last time or
+            // has no cached lines, with AutoLatitude aspect, or when the map sets its flag.
+            // Otherwise the cached renderables are only shifted by the map's offset.
+            var bUpdateRegion = ((m_viewXY.anabi == Views.View2D.trkou.anabk) || (m_viewXY.anabi == Views.View2D.trkou.anabo) || (m_viewXY.m_bResizing) || (m_renderOptions.m_renderOptionsViewXY.m_bGDIRendering) || (m_bTriggerGDIRender) || (region.m_bBecameVisible) || (region.m_ddDrawDataBorders == null) || (aspectRatio == ViewAspectRatio.AutoLatitude) || (map.nvkjh));
+            global::System.Boolean bChanges = false;
+            if (bUpdateRegion)
+            {
+                // Cached renderables are disposed before the references are cleared so their
+                // resources are released. The cached bounds are dropped too, which forces the fill
+                // to be rebuilt later.
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataArea);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataAreaCombined);
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataBorders);
+                region.m_ddDrawDataArea = null;
+                region.m_ddDrawDataAreaCombined = null;
+                region.m_ddDrawDataBorders = null;
+                region.m_rectVisualBoundingBox = null;
+            }
+            global::ElvaRo.RenderingDefinitions.SharedFont titleFont = null;
+            global::ElvaRo.RenderingDefinitions.ColorRD titleColor = global::ElvaRo.RenderingDefinitions.ColorRD.Black;
+            global::System.Double titleAngle = 0.0f;
+            Maps.MapItemTitle titleStyle = null;
+            global::System.Boolean bShowTitle = true;
+            if (layer.m_layerType == Maps.MapLayer.LayerType.Lake)
+            {
+                titleStyle = map.m_lakeOptions.m_itemNameTextStyle;
+                bShowTitle = titleStyle.m_bVisible;
+                titleFont = titleStyle.m_font;
+                titleColor = titleStyle.m_color;
+                titleAngle = titleStyle.m_dAngle;
+            }
+            else if (layer.m_layerType == Maps.MapLayer.LayerType.Land)
+            {
+                titleStyle = map.m_landOptions.m_itemNameTextStyle;
+                bShowTitle = titleStyle.m_bVisible;
+                titleFont = titleStyle.m_font;
+                titleColor = titleStyle.m_color;
+                titleAngle = titleStyle.m_dAngle;
+            }
+            else if (layer.m_layerType == Maps.MapLayer.LayerType.Other)
+            {
+                if (layer is Maps.RegionLayer)
+                {
+                    titleStyle = map.m_otherOptions.m_itemNameTextStyle;
+                    bShowTitle = titleStyle.m_bVisible;
+                    titleFont = titleStyle.m_font;
+                    titleColor = titleStyle.m_color;
+                    titleAngle = titleStyle.m_dAngle;
+                }
+                else
+                {
+                    bShowTitle = false;
+                }
+            }
+            else
+            {
+                bShowTitle = false;
+            }
+            if (bShowTitle)
+            {
+                global::ElvaRo.RenderingDefinitions.PointFloat[] centerPoints = new global::ElvaRo.RenderingDefinitions.PointFloat[1] { global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloatRD(region.m_center) };
+                global::ElvaRo.RenderingDefinitions.PointFloat titlePosition = m_viewXY.LocationToValueCoord(centerPoints, renderDimensionX, renderDimensionY, dX1, dX2, map.natwa, axisY)[0];
+                global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(region, null, region.m_strName, titlePosition, titleFont, titleColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, titleAngle, ref region.m_rectText);
+                // A title flagged by its region forces a new measurement even when the caller
+                // passed false. The flag is passed back through the ref parameter, so later
+                // regions are measured again as well.
+                bTitlesChanged |= region.m_bInvalidateNameTextRectangle;
+                if (bTitlesChanged)
+                {
+                    region.m_bInvalidateNameTextRectangle = false;
+                    region.m_rectText = lmtgt(titleItem.m_strText, titleItem.m_font);
+                    titleItem.m_rectFTextMeasured = region.m_rectText;
+                }
+                // The location is reset first so that the shift below is measured from the origin.
+                // The title rectangle ends up centered on the title position: with a 40 by 10 size
+                // at (100, 50), the corner lands at (80, 45).
+                region.m_rectText.Location = new global::ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+                region.m_rectText.Translate(titlePosition.X - (region.m_rectText.Width / 2f), titlePosition.Y - (region.m_rectText.Height / 2f));
+                // These five lists are filled in step, one entry per drawn title. They must stay
+                // the same length.
+                lmtjw.Add(titleItem);
+                lmtjx.Add(region.m_rectText);
+                lmtjy.Add(titleAngle);
+                lmtjz.Add(titleStyle.m_shadow);
+                lmtka.Add(iLayerIndex);
+                bChanges |= true;
+            }
+            var bShowLine = false;
+            LineStyle lineStyle = null;
+            // lineStyle stays null when the layer's draw style is neither Options nor Individual.
+            // In that case no border lines are built even if bShowLine is true.
+            GetLayerLineStyle(map, region, layer, ref bShowLine, ref lineStyle);
+            Maps.RegionLayer regionLayer = layer as Maps.RegionLayer;
+            // The list of screen paths is rebuilt on every call. It is cleared again below when
+            // the fill is rebuilt.
+            region.m_listADrawBorderCoords.Clear();
+            if (bUpdateRegion)
+            {
+                if (bShowLine)
+                {
+                    if (lineStyle != null)
+                    {
+                        var lineCount = region.m_borderPoints.Length;
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] linePoints = null;
+                        minX = global::System.Single.MaxValue;
+                        minY = global::System.Single.MaxValue;
+                        maxX = global::System.Single.MinValue;
+                        maxY = global::System.Single.MinValue;
+                        for (var lineIndex = 0; lineIndex < lineCount; lineIndex++)
+                        {
+                            linePoints = region.m_borderPoints[lineIndex].ToRenderPoints();
+                            // A path needs two points to form a segment. Empty or single-point
+                            // paths are skipped.
+                            if ((linePoints == null) || (linePoints.Length < 2))
+                            {
+                                continue;
+                            }
+                            var xMin = (global::System.Single)dX1;
+                            var yMax = (global::System.Single)dY2;
+                            var xMax = (global::System.Single)dX2;
+                            var yMin = (global::System.Single)dY1;
+                            global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = linePoints[0];
+                            // A path is kept when its first point is inside the visible range or
+                            // any of its segments reaches the range.
+                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || IsMapPathInsideRange(linePoints, firstPoint, xMin, yMax, xMax, yMin))
+                            {
+                                global::ElvaRo.RenderingDefinitions.PointFloat[] screenPoints = null;
+                                // Screen points are computed only when no cached lines exist.
+                                // Otherwise screenPoints stays null, and the path only sets
+                                // bChanges without adding a renderable.
+                                if (region.m_ddDrawDataBorders == null)
+                                {
+                                    screenPoints = m_viewXY.LocationToValueCoord(linePoints, renderDimensionX, renderDimensionY, dX1, dX2, map.natwa, axisY);
+                                    // The bounds are taken after the renderer adjusts the points,
+                                    // so they match what is drawn.
+                                    screenPoints = m_rd.RemoveSubsequentDuplicatePoints(screenPoints);
+                                    var pointCount = screenPoints.Length;
+                                    for (var pointIndex = 0; pointIndex < pointCount; pointIndex++)
+                                    {
+                                        if (screenPoints[pointIndex].X < minX)
+                                        {
+                                            minX = screenPoints[pointIndex].X;
+                                        }
+                                        if (screenPoints[pointIndex].X > maxX)
+                                        {
+                                            maxX = screenPoints[pointIndex].X;
+                                        }
+                                        if (screenPoints[pointIndex].Y < minY)
+                                        {
+                                            minY = screenPoints[pointIndex].Y;
+                                        }
+                                        if (screenPoints[pointIndex].Y > maxY)
+                                        {
+                                            maxY = screenPoints[pointIndex].Y;
+                                        }
+                                    }
+                                }
+                                // The min and max values gather over all paths of the region, not
+                                // just the current one. This test therefore checks the union of
+                                // the paths so far against the graph area.
+                                if (!(maxX < m_viewXY.natrc.Left || m_viewXY.natrc.Right < minX || maxY < m_viewXY.natrc.Top || m_viewXY.natrc.Bottom < minY))
+                                {
+                                    if (screenPoints != null)
+                                    {
+                                        lineRenderables.Add(m_rd.MakeLineDrawData(screenPoints, false, (global::System.Single)lineStyle.m_dWidth, global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(lineStyle.m_enumPattern), lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing, lineStyle.natja.ToArgb(), (global::ElvaRo.RenderingDefinitions.LineJointMitering)lineStyle.natjn, true, false));
+                                        region.m_listADrawBorderCoords.Add(Array.ConvertAll(screenPoints, point => point.ToChartPoint()));
+                                    }
+                                    bChanges |= true;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // The condition reduces to "no cache, or rebuild requested", because lineRenderables
+            // is never null. The array may be empty, and an empty array still counts as cached.
+            if ((region.m_ddDrawDataBorders == null && lineRenderables != null) || (bUpdateRegion && lineRenderables != null))
+            {
+                global::ElvaRo.RenderingEngine.DrawData.Dispose(region.m_ddDrawDataBorders);
+                region.m_ddDrawDataBorders = lineRenderables.ToArray();
+            }
+            else
+            {
+                // When the cache is reused, the cached lines are moved by the map's pixel shift
+                // instead of being converted again.
+                global::System.Single shiftX = map.nvkjv;
+                global::System.Single shiftY = map.nvkjw;
+                var lineRenderableCount = region.m_ddDrawDataBorders.Length;
+                for (var index = 0; index < lineRenderableCount; index++)
+                {
+                    if (region.m_ddDrawDataBorders[index] != null) m_rd.PanDrawData(region.m_ddDrawDataBorders[index], shiftX, shiftY);
+                }
+            }
+            // A missing fill, combined fill or bounds array forces the fill to be rebuilt, even
+            // when nothing else changed.
+            bUpdateRegion |= (((region.m_ddDrawDataArea == null) || (region.m_ddDrawDataAreaCombined == null)) || (region.m_rectVisualBoundingBox == null));
+            var bShowFill = (regionLayer != null && (regionLayer.m_drawStyleRegion != Maps.Map.DrawStyle.Off) && (bUpdateRegion));
+            if (bShowFill)
+            {
+                var polygonCount = region.m_aTrianglePoints.Length;
+                global::ElvaRo.RenderingDefinitions.PointFloat[][] polygons = Array.ConvertAll(region.m_aTrianglePoints, p => p.ToRenderPoints());
+                region.m_listADrawBorderCoords.Clear();
+                // int.MaxValue and int.MinValue act as sentinels. If no polygon is visible, they
+                // are left in place.
+                region.DrawMinX = int.MaxValue;
+                region.DrawMinY = int.MaxValue;
+                region.DrawMaxX = int.MinValue;
+                region.DrawMaxY = int.MinValue;
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillRenderables = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(polygonCount);
+                System.Collections.Generic.List<global::System.Boolean> holeFlags = new System.Collections.Generic.List<global::System.Boolean>(polygonCount);
+                System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD> bounds = new System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.RectangleRD>(polygonCount);
+                global::System.Boolean bPartlyHidden = false;
+                for (var polygonIndex = 0; polygonIndex < polygonCount; polygonIndex++)
+                {
+                    global::ElvaRo.RenderingDefinitions.PointFloat[] polygon = polygons[polygonIndex];
+                    // Polygons with fewer than three points cannot be filled and are skipped
+                    // without marking the region partly hidden.
+                    if (polygon.Length >= 3)
+                    {
+                        var xMin = (global::System.Single)dX1;
+                        var yMax = (global::System.Single)dY2;
+                        var xMax = (global::System.Single)dX2;
+                        var yMin = (global::System.Single)dY1;
+                        global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = polygon[0];
+                        if (!(xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax))
+                        {
+                            if (!IsMapPathInsideRange(polygon, firstPoint, xMin, yMax, xMax, yMin))
+                            {
+                                // The polygon is outside the visible range. The region is marked
+                                // so the next call rebuilds it, because the polygon may come into
+                                // view.
+                                bPartlyHidden = true;
+                                continue;
+                            }
+                        }
+                        minX = global::System.Single.MaxValue;
+                        minY = global::System.Single.MaxValue;
+                        maxX = global::System.Single.MinValue;
+                        maxY = global::System.Single.MinValue;
+                        global::ElvaRo.RenderingDefinitions.PointFloat[] screenPolygon = m_viewXY.LocationToValueCoord(polygon, renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
+                        var screenPolygonLength = screenPolygon.Length;
+                        for (var pointIndex = 0; pointIndex < screenPolygonLength; pointIndex++)
+                        {
+                            var pointX = screenPolygon[pointIndex].X;
+                            var pointY = screenPolygon[pointIndex].Y;
+                            if (pointX < minX)
+                            {
+                                minX = pointX;
+                            }
+                            if (pointX > maxX)
+                            {
+                                maxX = pointX;
+                            }
+                            if (pointY < minY)
+                            {
+                                minY = pointY;
+                            }
+                            if (pointY > maxY)
+                            {
+                                maxY = pointY;
+                            }
+                        }
+                        if (maxX < m_viewXY.natrc.Left || m_viewXY.natrc.Right < minX || maxY < m_viewXY.natrc.Top || m_viewXY.natrc.Bottom < minY)
+                        {
+                            // The polygon lies off the graph area in screen pixels. It is treated
+                            // like a polygon outside the visible range.
+                            bPartlyHidden = true;
+                        }
+                        else
+                        {
+                            var bIsHole = false;
+                            if (region.m_aHoleIndexes != null)
+                            {
+                                // The scan does not stop at the first match. Duplicate entries in
+                                // the hole list give the same result.
+                                for (var holeIndex = 0; holeIndex < region.m_aHoleIndexes.Length; holeIndex++)
+                                {
+                                    if (region.m_aHoleIndexes[holeIndex] == polygonIndex)
+                                    {
+                                        bIsHole = true;
+                                    }
+                                }
+                            }
+                            // The bounds, fills and hole flags grow in step, one entry per visible
+                            // polygon, so equal indexes refer to the same polygon.
+                            bounds.Add(new global::ElvaRo.RenderingDefinitions.RectangleRD(minX, minY, maxX - minX, maxY - minY));
+                            if (region.DrawMaxX < maxX)
+                            {
+                                // The float bounds are truncated toward zero when stored as int.
+                                // For example, 12.7 becomes 12.
+                                region.DrawMaxX = (int)maxX;
+                            }
+                            if (region.DrawMaxY < maxY)
+                            {
+                                region.DrawMaxY = (int)maxY;
+                            }
+                            if (minX < region.DrawMinX)
+                            {
+                                region.DrawMinX = (int)minX;
+                            }
+                            if (minY < region.DrawMinY)
+                            {
+                                region.DrawMinY = (int)minY;
+                            }
+                            global::ElvaRo.RenderingEngine.DrawData fillRenderable = null;
+                            // When exactly one of the two axes is reversed, the winding order is
+                            // flipped. With two reversed axes the flips cancel out.
+                            m_rd.MakeTriangleDrawData(ref fillRenderable, screenPolygon, global::ElvaRo.RenderingDefinitions.ColorRD.Beige, axisX.m_bReversed ^ axisY.m_bReversed);
+                            fillRenderables.Add(fillRenderable);
+                            holeFlags.Add(bIsHole);
+                            // The border path is taken from the line array with the same index as
+                            // the polygon. The two arrays are expected to be parallel.
+                            global::ElvaRo.RenderingDefinitions.PointFloat[] screenBorder = m_viewXY.LocationToValueCoord(region.m_borderPoints[polygonIndex].ToRenderPoints(), renderDimensionX, renderDimensionY, dX1, dX2, axisX, axisY);
+                            region.m_listADrawBorderCoords.Add(Array.ConvertAll(screenBorder, point => point.ToChartPoint()));
+                        }
+                    }
+                }
+                region.m_bBecameVisible = bPartlyHidden;
+                // When no polygon is visible, the previous fill arrays are left unchanged. They
+                // were nulled above only if bUpdateRegion was set at the start.
+                if (0 < fillRenderables.Count)
+                {
+                    bChanges |= true;
+                    region.m_ddDrawDataArea = fillRenderables.ToArray();
+                    region.m_drawDataAreaIsHole = holeFlags.ToArray();
+                    if (region.m_ddDrawDataAreaCombined != null)
+                    {
+                        // The old combined fill is released before it is replaced.
+                        global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.m_ddDrawDataAreaCombined);
+                    }
+                    region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillRenderables, false, false);
+                    region.m_rectVisualBoundingBox = bounds.ToArray();
+                }
+                if (bChanges)
+                {
+                    drawnRegions.Add(region);
+                }
+            }
+            else
+            {
+                // In the shift path, the fills, their bounds and the draw extents are all moved by
+                // the same offset. The combined fill is rebuilt from the moved fills, and the
+                // region is always reported as drawn.
+                PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.nvkjv, (global::System.Single)map.nvkjw);
+                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
+                region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
+                fillList.Clear();
+                if (region.m_rectVisualBoundingBox != null)
+                {
+                    var boundsLength = region.m_rectVisualBoundingBox.Length;
+                    for (var index = 0; index < boundsLength; index++)
+                    {
+                        region.m_rectVisualBoundingBox[index].Translate(map.nvkjv, map.nvkjw);
+                    }
+                }
+                region.DrawMaxX = region.DrawMaxX + map.nvkjv;
+                region.DrawMaxY = region.DrawMaxY + map.nvkjw;
+                region.DrawMinX = region.DrawMinX + map.nvkjv;
+                region.DrawMinY = region.DrawMinY + map.nvkjw;
+                drawnRegions.Add(region);
+            }
+        }
+
+        /// <summary>
+        /// Checks whether the region's path is within the graph's renderable area.
+        /// </summary>
+        /// <param name="points2D">Region's points.</param>
+        /// <param name="prevPoint">Start point.</param>
+        /// <param name="xMin">Visible X axis minimum.</param>
+        /// <param name="yMax">Visible Y axis maximum.</param>
+        /// <param name="xMax">Visible X axis maximum.</param>
+        /// <param name="yMin">Visible Y axis minimum.</param>
+        /// <returns>Whether the region is seen or not.</returns>
+        private static global::System.Boolean IsMapPathInsideRange(global::ElvaRo.RenderingDefinitions.PointFloat[] points2D, global::ElvaRo.RenderingDefinitions.PointFloat prevPoint, global::System.Single xMin, global::System.Single yMax, global::System.Single xMax, global::System.Single yMin)
+        {
+            var intersect = false;
+            var p1 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMin, yMax);
+            var p2 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMax, yMax);
+            var p3 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMin, yMin);
+            var p4 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMax, yMin);
+            // A segment whose two ends lie beyond the same edge of the visible rectangle cannot
+            // cross it, so the four edge intersection tests are skipped for it.
+            PointFloat cross;
+            // The start point is tested by the caller, so the scan begins at the second point.
+            // Each segment runs from prevPoint to the current point.
+            for (var i = 1; i < points2D.Length && !intersect; i++)
+            {
+                global::ElvaRo.RenderingDefinitions.PointFloat point = points2D[i];
+                if (xMin <= point.X && point.X <= xMax && yMin <= point.Y && point.Y <= yMax)
+                {
+                    // One vertex inside the visible rectangle is enough for the path to be seen;
+                    // no edge test is needed.
+                    return true;
+                }
+                if (prevPoint.X <= xMin && point.X <= xMin || xMax <= prevPoint.X && xMax <= point.X || prevPoint.Y <= yMin && point.Y <= yMin || yMax <= prevPoint.Y && yMax <= point.Y)
+                {
+                    prevPoint = point;
+                    continue;
+                }
+                // The four edges are tested in turn: top (p1 to p2), right (p2 to p4), bottom (p3
+                // to p4) and left (p1 to p3). The first hit ends the scan.
+                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p1.ToChartPoint(), p2.ToChartPoint(), out cross);
+                if (intersect)
+                {
+                    break;
+                }
+                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p2.ToChartPoint(), p4.ToChartPoint(), out cross);
+                if (intersect)
+                {
+                    break;
+                }
+                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p3.ToChartPoint(), p4.ToChartPoint(), out cross);
+                if (intersect)
+                {
+                    break;
+                }
+                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p1.ToChartPoint(), p3.ToChartPoint(), out cross);
+                if (intersect)
+                {
+                    break;
+                }
+                prevPoint = point;
+            }
+            // False when the path has fewer than two points, because the loop body never runs.
+            return intersect;
+        }
+
 
         // from 016 LightningChart.31.cs (DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI): the GDI twin of LightningChart.12 ibivl (011
         // LanneRen.30:859 draws the cities so on its GDI device). m_rdGDI = lmtlq: SetClipRect / MakeShapeListDrawData / DrawWithDrawData(dd, true) /

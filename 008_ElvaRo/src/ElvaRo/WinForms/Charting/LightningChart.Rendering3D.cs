@@ -363,7 +363,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.SetClipRect(viewRect);
             m_view3D.CalcCameraProjectionScaling();
 
-            m_view3D.m_camera.kaymj();
+            m_view3D.m_camera.UpdateViewWithFov();
             m_rd.PrepareFor3D(m_view3D.m_bUseFlatShading);
             m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
             m_rd.EnableAntiAlias(true);

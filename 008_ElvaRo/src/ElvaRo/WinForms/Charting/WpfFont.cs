@@ -318,7 +318,7 @@ namespace ElvaRo.WinForms.Charting
             if (x.m_Parent is Axes.AxisBase)
             {
                 Axes.AxisBase axis = x.m_Parent as ElvaRo.WinForms.Charting.Axes.AxisBase;
-                axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
+                axis.m_labelsFont = ChartExtensions.ToFontInfo(axis.m_labelsFontRef);
                 // The axis is measured and drawn again with the new labels font.
                 axis.InvalidateChart(0u);
             }

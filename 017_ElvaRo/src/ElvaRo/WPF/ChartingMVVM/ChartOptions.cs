@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (options.m_chart.m_viewXY != null)
                     {
                         if (options.m_chart.m_viewXY.m_map != null)
-                            options.m_chart.m_viewXY.m_map.m_mouseOverMapItem = null;
+                            options.m_chart.m_viewXY.m_map.m_mouseOverItem = null;
                     }
                 }
             }

@@ -241,7 +241,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         // Like m_axisColorUI a System.Drawing.Color (the WinForms UI colour; the theme code in LanneRen.6/.7 assigns Drawing colours to it).
         internal System.Drawing.Color m_labelsFontColorUI;
 
-        internal WpfFont m_labelsFontRef;
+        // The WinForms labels font is a System.Drawing.Font, as 011's first-commit AxisRoundBase.LabelsFont and 014's readers (.Name/.Size) have it.
+        internal System.Drawing.Font m_labelsFontRef;
 
         private string m_strDateTimeRange = "2011-01-01T00:00:00.0000000-00:00;2011-01-01T00:00:10.0000000-00:00";
 
@@ -285,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         protected virtual void CreateLabelsFont()
         {
             m_labelsFont = DefaultFonts.Create(FontUsage.AxisBaseLabels);
-            m_labelsFontRef = m_labelsFont.ToPlatFont(this);
+            m_labelsFontRef = ChartExtensions.ToFont(m_labelsFont, this);
             this.SetCurrentValue(LabelsFontProperty, m_labelsFontRef);
         }
 
@@ -368,7 +369,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_dLogMinimum = 1;
             m_lTicksDateOrigin = new DateTime(this.m_iDateOriginYears, this.m_iDateOriginMonths, this.m_iDateOriginDay).Ticks;
 
-            m_labelsFont = m_labelsFontRef.ToSharedFont();
+            m_labelsFont = ChartExtensions.ToFontInfo(m_labelsFontRef);
 
             SetAxisColor(m_axisColorUI);
             this.SetLabelsFontColor(this.m_labelsFontColorUI);
@@ -1790,15 +1791,15 @@ namespace ElvaRo.WinForms.Charting.Axes
         #region LabelsFont
         /// <summary>Implementation of LabelsFont dependency property.</summary>
         public static readonly DependencyProperty LabelsFontProperty =
-            DependencyProperty.Register("LabelsFont", typeof(WpfFont), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) LabelsFontChanged));
+            DependencyProperty.Register("LabelsFont", typeof(System.Drawing.Font), typeof(AxisBase), new PropertyMetadata(null, (PropertyChangedCallback) LabelsFontChanged));
 
         /// <summary>
         /// Gets or sets labels font. This is a dependency property.
         /// </summary>
         [Description("Gets or sets labels font. This is a dependency property.")]
-        public WpfFont LabelsFont
+        public System.Drawing.Font LabelsFont
         {
-            get { return (WpfFont)GetValue(LabelsFontProperty); }
+            get { return (System.Drawing.Font)GetValue(LabelsFontProperty); }
             set { SetValue(LabelsFontProperty, value); }
         }
 
@@ -1809,7 +1810,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal static void LabelsFontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var axis = (AxisBase)d;
-            var newValue = (WpfFont)e.NewValue;
+            var newValue = (System.Drawing.Font)e.NewValue;
             if (axis.m_labelsFontRef == newValue && newValue != null)
             {
                 return;
@@ -1823,7 +1824,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             axis.m_labelsFontRef = newValue;
 
-            axis.m_labelsFont = axis.m_labelsFontRef.ToSharedFont();
+            axis.m_labelsFont = ChartExtensions.ToFontInfo(axis.m_labelsFontRef);
             // Label extent is measured only while a chart with a measuring delegate exists. AxisY
             // uses its largest label height; other axes use the height of the test string.
             if (axis.m_Chart.IsValidRef() && axis.m_Chart.lmtgt != null && axis.m_labelsFontRef != null)

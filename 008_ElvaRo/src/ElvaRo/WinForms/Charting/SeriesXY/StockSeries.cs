@@ -400,6 +400,41 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
+		/// <summary>
+		/// The item under the mouse position the series last received (within half the wider of ItemWidth and StickWidth of its X,
+		/// and between its low and high): declared in no part's first commit; written from its callers (014 and 021 DataCursor), as
+		/// 016's copy of this class has it, on this class's members.
+		/// </summary>
+		/// <param name="item">The item found, or an empty item.</param>
+		/// <returns>True when an item is under the position.</returns>
+		public bool GetItemOnUserInteractiveDeviceLocation(out StockSeriesData item)
+		{
+			item = new StockSeriesData();
+			Axes.AxisX axisX = natkp;
+			Axes.AxisY axisY = natkq;
+			if (axisX == null || axisY == null)
+			{
+				return false;
+			}
+			float halfWidth = Math.Max(m_iItemWidth, m_iStickWidth) / 2f;
+			for (int i = 0; i < naukq; i++)
+			{
+				float x = axisX.ValueToCoord(ItemX(i), false);
+				if (Math.Abs(x - m_iMouseX) > halfWidth)
+				{
+					continue;
+				}
+				float yHigh = axisY.ValueToCoord(m_aDataPoints[i].High, false);
+				float yLow = axisY.ValueToCoord(m_aDataPoints[i].Low, false);
+				if (Math.Min(yHigh, yLow) <= m_iMouseY && m_iMouseY <= Math.Max(yHigh, yLow))
+				{
+					item = m_aDataPoints[i];
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public override void Clear()
 		{
 			m_aDataPoints = new StockSeriesData[0];

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             bool handled = base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, suppressCursor, outsideGraphMargins, passThrough);
 
-            bool constrain = (m_chart.GetModifierKeys() & global::jjkrp.mttmz) != 0;
+            bool constrain = (m_chart.getKeyboardModifiers() & global::jjkrp.mttmz) != 0;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
             bool anyButtonPressed = args.IsAnyButtonPressed();
 

@@ -1,4 +1,5 @@
 // MeshModel: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/MeshModel.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// Its bitmaps are System.Drawing bitmaps (the WinForms flavour's image type), read through the core's BitmapDataWinForms (016: WPF BitmapFrame / BitmapDataWpf).
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.RenderingDefinitions;
@@ -10,7 +11,6 @@ using SharpDX;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
-using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Windows;
 using System;
@@ -877,7 +877,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="textureWrapMode">Texture wrap mode.</param>
         /// <param name="indices">Indices.</param>
         /// <returns>True if the process succeeded, false if failed.</returns>
-        public MeshModel.CreateReturnCode Create(PointFloat3D[] positions, PointFloat3D[] normals, PointFloat[] textureCoordinates, System.Windows.Media.Imaging.BitmapFrame bitmap, TextureWrapMode textureWrapMode, int[] indices = null)
+        public MeshModel.CreateReturnCode Create(PointFloat3D[] positions, PointFloat3D[] normals, PointFloat[] textureCoordinates, System.Drawing.Bitmap bitmap, TextureWrapMode textureWrapMode, int[] indices = null)
         {
             // Stream bytes are cleared before validation, so even a rejected call leaves the model
             // without its stream source.
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             }
             else m_aTextureCoordinates = null;
             if (bitmap != null)
-                m_bitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+                m_bitmapData = (IBitmapData)new BitmapDataWinForms(bitmap, false);
             else
                 m_bitmapData = null;
             m_textureWrapMode = textureWrapMode;
@@ -941,7 +941,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public MeshModel.CreateReturnCode Create(
             PointFloat3D[] positions,
             PointFloat[] textureCoordinates,
-            System.Windows.Media.Imaging.BitmapFrame bitmap,
+            System.Drawing.Bitmap bitmap,
             TextureWrapMode textureWrapMode,
             int[] indices = null)
         {
@@ -1258,7 +1258,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     var str2 = path.Replace("\"", "").Replace("\r", "").Replace("..", "").Replace("\\\\", "\\");
                     fileName1 = ObjectFileDataBase.RemoveSpaces(str2 + fileName1);
                 }
-                System.Windows.Media.Imaging.BitmapFrame frame = null;
+                System.Drawing.Bitmap frame = null;
                 if (System.IO.File.Exists(fileName1))
                 {
                     // A file that cannot be read or decoded yields no texture instead of an
@@ -1267,7 +1267,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         using (var objStream = new FileStream(fileName1, FileMode.Open, FileAccess.Read))
                         {
-                            frame = System.Windows.Media.Imaging.BitmapFrame.Create(objStream);
+                            frame = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(objStream)); // a copy: the stream closes below
                         }
                     }
                     catch
@@ -1286,11 +1286,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     {
                         if (stream != null)
                         {
-                            frame = System.Windows.Media.Imaging.BitmapFrame.Create(stream);
+                            frame = new System.Drawing.Bitmap(System.Drawing.Image.FromStream(stream));
                         }
                     }
                 }
-                return frame == null ? null : (IBitmapData)new BitmapDataWpf(frame, false);
+                return frame == null ? null : (IBitmapData)new BitmapDataWinForms(frame, false);
             }
             return null;
         }
@@ -1352,10 +1352,10 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// Changes mesh bitmap.
         /// </summary>
         /// <param name="bitmap">Bitmap.</param>
-        public void UpdateFillBitmap(System.Windows.Media.Imaging.BitmapFrame bitmap)
+        public void UpdateFillBitmap(System.Drawing.Bitmap bitmap)
         {
             IBitmapData updateBitmapData = null;
-            if (bitmap != null) updateBitmapData = (IBitmapData)new BitmapDataWpf(bitmap, false);
+            if (bitmap != null) updateBitmapData = (IBitmapData)new BitmapDataWinForms(bitmap, false);
             // The new bitmap is accepted only when a bitmap already exists and both have the same
             // width and height. A null bitmap, a first bitmap or a different size is ignored
             // without notice.

@@ -62,6 +62,52 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         [NonSerialized]
         internal bool m_bForcePreRenderComplete;
 
+        // dgnex: the frame-box draw of the 3D pass (LanneRen.10 RefreshView3D, first commit; declared in no 008/011 piece): 016 View3D.8:537
+        // DrawFrameBox joined under the caller's name, on this flavour's frame-box node natxx (ViewFrameBox = 016 m_frameBoxObject) and
+        // default material (m_materialDefault = 016 m_materialNone); 016's chart SuppressLightningFromEffect(true/false) around the draw is
+        // written inline (its body: the effect's "SpecularEnabled" value while an effect is loaded).
+        internal void dgnex()
+        {
+            if (m_Chart == null)
+                return;
+            // A missing frame box node means the view is used after disposal, so this throws instead of drawing nothing.
+            if (natxx == null)
+                throw new Exception("using null object that should be always usable. Using disposed object?");
+            ElvaRo.RenderingEngine.IRenderingEngine rd = m_Chart.m_rd;
+            if (rd == null)
+                return;
+            rd.DisableLights();
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
+            rd.SetMaterial(m_materialDefault);
+            rd.EnableAntiAlias(true);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperationAlpha, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.BlendOperation, ElvaRo.RenderingDefinitions.BlendOperation.Add);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlendAlpha, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SourceBlend, ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+            rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.Lighting, false);
+            if (rd.CurrentEffectLoaded())
+                rd.CurrentEffectSetValue("SpecularEnabled", false);
+            natxx.Draw(rd);
+            if (rd.CurrentEffectLoaded())
+                rd.CurrentEffectSetValue("SpecularEnabled", true);
+        }
+
+        // The frame box edges as one hairline draw data (016 View3D.8:618 MakeBoxBordersDrawData): the two faces 0-3 and 4-7, then
+        // the four joining edges.
+        internal ElvaRo.RenderingEngine.DrawData MakeBoxBordersDrawData(ElvaRo.RenderingDefinitions.RectFloat3D rect, int color)
+        {
+            ElvaRo.RenderingDefinitions.PointFloat3D[] corners = rect.Corners;
+            Vector3[] c = new Vector3[8];
+            for (int i = 0; i < corners.Length; i++)
+                c[i] = new Vector3(corners[i].X, corners[i].Y, corners[i].Z);
+            Vector3[] vertex = new[] { c[0], c[1], c[1], c[2], c[2], c[3], c[3], c[0], c[4], c[5], c[5], c[6], c[6], c[7], c[7], c[4], c[0], c[4], c[1], c[5], c[2], c[6], c[3], c[7] };
+            return m_Chart.m_rd.MakeLineDrawData3D(vertex, true, 1F, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+                ElvaRo.RenderingDefinitions.LineAntialias.Normal, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(color), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
+        }
+
         // dgnew: the device-texture release that the chart's device reset calls (LanneRen.4 Dispose3DSeriesGpuResources, first
         // commit), declared in no 008/011 piece: 016 View3D.8:443 FreeAllDeviceRelatedTextures joined under the caller's name, on this
         // flavour's members (016 DisposeTexture = BitmapFill/BitmapFill3D.ReleaseImage, Fill.FreeDrawData = Fill.DisposeBrushes;

@@ -2353,27 +2353,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         public delegate void ZoomedEventHandler(object sender, ZoomedRoundEventArgs e);
 
         // Pre-render steps of the polar and Smith passes (LanneRen.16/.18, first commit ixkxl/ykdpm/…, declared nowhere):
-        // joined from 016 ViewRoundBase (:1909 MakePreRenderChecks, :1934 MarkDrawn, :1999 UpdateViewItemCount,
-        // :2096/:2106 SetMarginClipping), which 016's DrawPolarChart/DrawSmithChart call at the same steps.
-        internal bool MakePreRenderChecks()
-        {
-            // Sizing work that was deferred is applied once before rendering; true tells the caller that layout changed.
-            if (m_bSizingDirty)
-            {
-                HandleViewChanged();
-                m_bSizingDirty = false;
-                return true;
-            }
-            return false;
-        }
-
-        internal virtual void MarkDrawn()
-        {
-            // Clears the dirty flags that a redraw consumes.
-            m_bZoomScaleDirty = false;
-            m_bViewDirty = false;
-        }
-
+        // joined from 016 ViewRoundBase (:1999 UpdateViewItemCount, :2096/:2106 SetMarginClipping), which 016's
+        // DrawPolarChart/DrawSmithChart call at the same steps (016's MakePreRenderChecks/MarkDrawn are the first-commit
+        // ProcessSizingDirty/ClearZoomScaleDirty above).
         internal virtual bool UpdateViewItemCount()
         {
             return false;

@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 double value = (double)e.NewValue;
                 zoomPanOptionsObj.m_dAxisZoomOutFactor = value;
-            }, ZoomPanOptions3DBase.mtzme, null);
+            }, ZoomPanOptions3DBase.CoerceAtLeastOne, null);
 
         internal double m_dAxisZoomOutFactor = 2.0;
 
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // When no series exist, these zero points are returned together with false.
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
-            List<SeriesBase3D> listSeries = m_owner.muehz();
+            List<SeriesBase3D> listSeries = (m_owner as View3DBase).GetAllSeries();
             if (0 < listSeries.Count)
             {
                 // The accumulators start inverted so that the first series reporting values sets

@@ -220,17 +220,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>
         /// Gets or sets pan sensitivity. 1 = normal sensitivity. This is a dependency property.
         /// </summary>
-        public static readonly DependencyProperty PanSensitivityProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75389), 1d, new PropertyChangedCallback(OnPanSensitivityChanged), new cxqgz(CoercePanSensitivity), null);
+        public static readonly DependencyProperty PanSensitivityProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75389), 1d, new PropertyChangedCallback(OnPanSensitivityChanged), new ChartNode.CoerceValueDelegate(CoercePanSensitivity), null);
 
         /// <summary>
         /// Gets or sets rotation sensitivity. 1 = normal sensitivity. This is a dependency property.
         /// </summary>
-        public static readonly DependencyProperty RotationSensitivityProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75340), 1d, new PropertyChangedCallback(OnRotationSensitivityChanged), new cxqgz(CoerceRotationSensitivity), null);
+        public static readonly DependencyProperty RotationSensitivityProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75340), 1d, new PropertyChangedCallback(OnRotationSensitivityChanged), new ChartNode.CoerceValueDelegate(CoerceRotationSensitivity), null);
 
         /// <summary>
         /// Gets or sets user interactive device wheel zoom factor. This is a dependency property.
         /// </summary>
-        public static readonly DependencyProperty WheelZoomFactorProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75344), 1.1, new PropertyChangedCallback(OnWheelZoomFactorChanged), new cxqgz(CoerceWheelZoomFactor), null);
+        public static readonly DependencyProperty WheelZoomFactorProperty = ChartNode.RegisterDependencyProperty<double, ZoomPanOptions3DBase>(jjkxj.mudtt(75344), 1.1, new PropertyChangedCallback(OnWheelZoomFactorChanged), new ChartNode.CoerceValueDelegate(CoerceWheelZoomFactor), null);
 
         /// <summary>
         /// Gets or sets if allow zoom in / out with user interactive device wheel. This is a dependency property.

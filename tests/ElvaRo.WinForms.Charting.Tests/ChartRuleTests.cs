@@ -1,0 +1,148 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using ElvaRo.WinForms.Charting;
+using ElvaRo.WinForms.Charting.Axes;
+using ElvaRo.WinForms.Charting.SeriesXY;
+using ElvaRo.WinForms.Charting.Views.ViewXY;
+using Xunit;
+
+namespace ElvaRo.WinForms.Charting.Tests
+{
+	// The rules the jobs rest on: axis scaling and value-to-pixel conversion, zoom and pan ranges,
+	// series data and bounds, export format choice and the licence's unlicensed path.
+	public class ChartRuleTests
+	{
+		// An XY chart 600 px wide with fixed margins 50/20/50/30: the graph spans x 50..549.
+		private static LightningChart NewXYChart()
+		{
+			LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewXY);
+			chart.ViewXY.AxisLayout.AutoAdjustMargins = false;
+			chart.ViewXY.Margins = new Padding(50, 20, 50, 30);
+			return chart;
+		}
+
+		[Theory]
+		// Linear, logarithmic (the geometric mean sits mid-graph) and reversed scales.
+		[InlineData(ScaleType.Linear, false, 0, 100, 50, 299.5)]
+		[InlineData(ScaleType.Logarithmic, false, 1, 10000, 100, 299.5)]
+		[InlineData(ScaleType.Linear, true, 0, 100, 0, 549)]
+		public void XAxis_ValueToCoord_AcrossTheGraph(ScaleType scale, bool reversed, double min, double max, double value, double coord)
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				AxisX x = chart.ViewXY.XAxes[0];
+				x.ScaleType = scale;
+				x.Reversed = reversed;
+				x.SetRange(min, max);
+
+				Assert.Equal(coord, x.ValueToCoordD(value, false), 3);
+				Assert.True(x.CoordToValue((int)Math.Round(coord), out double back, true, false));
+				Assert.Equal(value, back, 0);
+			}
+		}
+
+		[Fact]
+		public void Axis_SetRange_OrdersSwappedEnds()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				AxisY y = chart.ViewXY.YAxes[0];
+				y.SetRange(40, -10);
+				Assert.Equal(-10, y.Minimum);
+				Assert.Equal(40, y.Maximum);
+			}
+		}
+
+		[Fact]
+		public void Zoom_ByFactor_NarrowsTheRangeAroundThePointer()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				AxisX x = chart.ViewXY.XAxes[0];
+				x.SetRange(0, 100);
+				// The pointer at the middle of the graph; factor 2 halves the range around it.
+				chart.ViewXY.ZoomByFactor(new PointInt(300, 200), 2, true, false, false);
+				Assert.Equal(50, x.Maximum - x.Minimum, 0);
+				Assert.Equal(50, (x.Minimum + x.Maximum) / 2, 0);
+			}
+		}
+
+		[Fact]
+		public void Pan_ShiftsTheRangeByThePixelsMoved()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				AxisX x = chart.ViewXY.XAxes[0];
+				x.SetRange(0, 499);
+				// One value a pixel: panning 100 px moves both ends by 100, the width stays.
+				chart.ViewXY.Pan(100, 0);
+				Assert.Equal(499, x.Maximum - x.Minimum, 6);
+				Assert.Equal(100, Math.Abs(x.Minimum), 6);
+			}
+		}
+
+		[Fact]
+		public void SampleDataSeries_XBounds_FromTimeStampAndFrequency()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				SampleDataSeries series = new SampleDataSeries(view, view.XAxes[0], view.YAxes[0]) { FirstSampleTimeStamp = 2, SamplingFrequency = 4 };
+				series.AddSamples(new double[] { 1, 7, -3, 2, 0, 0, 0, 0, 5 }, false);
+
+				Assert.True(series.GetXMinMax(out double xMin, out double xMax));
+				Assert.Equal(2, xMin);
+				Assert.Equal(4, xMax);
+				// Samples at x 2.25 .. 2.75 are 7, -3, 2.
+				Assert.True(series.GetMinMaxFromXRange(out double yMin, out double yMax, 2.2, 2.8, false));
+				Assert.Equal(-3, yMin);
+				Assert.Equal(7, yMax);
+			}
+		}
+
+		[Fact]
+		public void PointLineSeries_AddPoints_AppendsAndBoundsFollow()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				PointLineSeries series = new PointLineSeries(view, view.XAxes[0], view.YAxes[0]);
+				series.Points = new[] { new SeriesPoint(0, 1), new SeriesPoint(1, 5) };
+				series.AddPoints(new[] { 2.0, 3.0 }, new[] { -4.0, 2.0 }, false);
+
+				Assert.Equal(new[] { 0.0, 1, 2, 3 }, series.GetXValues());
+				Assert.True(series.GetXMinMax(out double xMin, out double xMax));
+				Assert.Equal(0, xMin);
+				Assert.Equal(3, xMax);
+				Assert.True(series.GetMinMaxFromXRange(out double yMin, out double yMax, 0.5, 3, false));
+				Assert.Equal(-4, yMin);
+				Assert.Equal(5, yMax);
+			}
+		}
+
+		[Fact]
+		public void Export_VectorFormatsOnlyForXYSmithAndPolar()
+		{
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewPie3D))
+			{
+				form.Controls.Add(chart);
+				form.Show();
+				Application.DoEvents();
+				using (MemoryStream stream = new MemoryStream())
+				{
+					Assert.False(chart.SaveToStream(stream, TargetImageFormat.Svg));
+					Assert.Equal(0, stream.Length);
+				}
+			}
+		}
+
+		[Fact]
+		public void Licence_NoDeploymentKeyPasses()
+		{
+			Assert.Throws<ArgumentException>(() => LightningChart.SetDeploymentKey("ANY-KEY"));
+		}
+	}
+}
