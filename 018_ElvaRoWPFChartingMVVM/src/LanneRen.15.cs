@@ -179,9 +179,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_viewPolar.mtyju();
 
 
-            if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(DirtyFlags.amwkx))
+            if (m_viewPolar.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
             {
-                m_viewPolar.angma();
+                m_viewPolar.PendingFreeLegendBoxIconData();
             }
 
             m_rd.EnableAntiAlias(1u < m_renderOptions.m_uiAntiAliasLevel);

@@ -33,11 +33,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// While either scroll bar is being scrolled, icon positions move every frame, so
 				// the cached icon paths below are rebuilt each time.
 				bool bScrolling = false;
-				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_interactionState != ScrollBarBase.None)
+				if (p_legendBox.m_horizontalScrollBar != null && p_legendBox.m_horizontalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					bScrolling = true;
 				}
-				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_interactionState != ScrollBarBase.None)
+				if (p_legendBox.m_verticalScrollBar != null && p_legendBox.m_verticalScrollBar.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 				{
 					bScrolling = true;
 				}
@@ -51,10 +51,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The cached path is rebuilt when it does not exist yet, when the legend
 						// column layout changed, or while scrolling. Otherwise the previous path
 						// is reused.
-						if ((seriesBaseRound.m_ddLegendIconArea == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconArea == null || viewRoundBase.m_legendBox.m_bDraggedByUser) | bScrolling)
 						{
 							// Area icon
-							m_rd.SetPolyPath1(new PointFloat(.5f, .5f), new PointFloat(iconX + iconWidth / 2, iconCenterY), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_fillColor, (o as AreaSeriesPolar).m_fillColor, ref seriesBaseRound.m_ddLegendIconArea);
+							m_rd.MakeRectangle(new PointFloat(.5f, .5f).ToRenderingType(), new PointFloat(iconX + iconWidth / 2, iconCenterY).ToRenderingType(), (float)iconWidth, (float)iconHeight, 0f, (o as AreaSeriesPolar).m_fillColor, (o as AreaSeriesPolar).m_fillColor, ref seriesBaseRound.m_ddLegendIconArea);
 						}
 
 						// Area icon rectangle:
@@ -72,11 +72,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (seriesBaseRound.m_bLineVisible)
 					{
-						if ((seriesBaseRound.m_ddLegendIconLine == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconLine == null || viewRoundBase.m_legendBox.m_bDraggedByUser) | bScrolling)
 						{
 							// Line icon
 							DrawData.DisposeAndNull(ref seriesBaseRound.m_ddLegendIconLine);
-							seriesBaseRound.m_ddLegendIconLine = m_rd.MakeLineDrawData(new PointFloat[] { new PointFloat(iconX, iconCenterY), new PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), ArrowStyle.Mitered, true, false);
+							seriesBaseRound.m_ddLegendIconLine = m_rd.MakeLineDrawData(new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY), new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY) }, false, (float)seriesBaseRound.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)seriesBaseRound.m_lineStyle.m_enumPattern, seriesBaseRound.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)seriesBaseRound.m_lineStyle.m_enumAntiAliasing, seriesBaseRound.m_lineStyle.m_color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 						}
 						// line icon rectangle:
 						RectangleRD rectangleLineIcon = new RectangleRD((float)iconX, (float)(iconCenterY - iconHeight / 2), (float)iconWidth, (float)iconHeight);
@@ -97,11 +97,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex < 0 || m_rd.IsTextureDisposed(seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex))
 							{
-								seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(seriesBaseRound.m_pointStyle.m_bitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
+								seriesBaseRound.m_pointStyle.m_iBitmapResourceIndex = m_rd.CreateTexture(seriesBaseRound.m_pointStyle.m_renderingBitmap, seriesBaseRound.m_pointStyle.m_iBitmapAlphaLevel);
 							}
 						}
 
-						if ((seriesBaseRound.m_ddLegendIconPoint == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+						if ((seriesBaseRound.m_ddLegendIconPoint == null || viewRoundBase.m_legendBox.m_bDraggedByUser) | bScrolling)
 						{
 							float fw = (float)seriesBaseRound.m_pointStyle.m_dWidth;
 							float fh = (float)seriesBaseRound.m_pointStyle.m_dHeight;
@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							seriesBaseRound.m_pointStyle.m_dWidth = 2d * iconWidth / 3d;
 							seriesBaseRound.m_pointStyle.m_dHeight = 2d * iconHeight / 3d;
 							// Point icon
-							m_rd.MakeShapeListDrawData(ref seriesBaseRound.m_ddLegendIconPoint, new PointFloat[1] { new PointFloat(iconX + iconWidth / 2, iconCenterY) }, PointStyleConverter.GetPointStyleParams(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false, null, PointColoringTarget.Off);
+							m_rd.MakeShapeListDrawData(ref seriesBaseRound.m_ddLegendIconPoint, new global::ElvaRo.RenderingDefinitions.PointFloat[1] { new global::ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth / 2, iconCenterY) }, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(seriesBaseRound.m_pointStyle), !seriesBaseRound.m_bUserInteraction, false);
 							seriesBaseRound.m_pointStyle.m_dWidth = fw;
 							seriesBaseRound.m_pointStyle.m_dHeight = fh;
 						}
@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else if (o is Sector)
 				{
 					Sector sector = o as Sector;
-					if ((sector.m_fillLegendIcon == null || viewRoundBase.m_legendBox.m_bColumnChanged) | bScrolling)
+					if ((sector.m_fillLegendIcon == null || viewRoundBase.m_legendBox.m_bDraggedByUser) | bScrolling)
 					{
 						// The old icon fill copy is disposed before a new copy replaces it.
 						if (sector.m_fillLegendIcon != null)
@@ -192,19 +192,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// narrower than the text.
 				if (rectText.Width < actualSize.Width)
 				{
-					TrimText(ref strTitleText, font, amxcp, ref rectText, textX);
+					AppendCategIfTextLength(ref strTitleText, font, amxcp, ref rectText, textX);
 				}
 				// --- Push coords to series object: ---
 				if (o is SeriesBaseRound)
 				{
-					(o as SeriesBaseRound).m_lbMouseObject.TitleRect = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
+					(o as SeriesBaseRound).m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
 				}
 				else if (o is Sector)
 				{
 					(o as Sector).m_lbMouseObject.m_rectLegendBoxTitleText = new RectangleRD((float)(int)rectText.X, (float)(int)rectText.Y, (float)(int)rectText.Width, (float)(int)rectText.Height);
 				}
 
-				localItemLinkColl.Add(new ItemLinkColl(p_legendBox, null, strTitleText, new PointFloat(textX, textY), font, backColor, DrawAlignment.Left, DrawAlignment.Left, 0d, ref rectText));
+				localItemLinkColl.Add(new BatchTextDrawItem(p_legendBox, null, strTitleText, new PointFloat(textX, textY).ToRenderingType(), font, backColor, Alignment.Far.ToRenderingType(), Alignment.Far.ToRenderingType(), 0d, ref rectText));
 			}
 			else
 			{
@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// earlier frame remains on it.
 				if (o is SeriesBaseRound)
 				{
-					(o as SeriesBaseRound).m_lbMouseObject.TitleRect = RectangleRD.Empty;
+					(o as SeriesBaseRound).m_legendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
 				}
 				else if (o is Sector)
 				{
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					bVisible = (o as SeriesBaseRound).m_bVisible;
 
-					(o as SeriesBaseRound).m_lbMouseObject.CheckBoxRect = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
+					(o as SeriesBaseRound).m_legendBoxObject.m_rectLegendCheckBox = new RectangleRD((float)checkBoxX, (float)checkBoxY, (float)checkBoxSize, (float)checkBoxSize);
 				}
 				else if (o is Sector)
 				{
@@ -253,8 +253,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void DrawColour_LegendBoxRound_m_dcolColourDraw(AxisRoundBase p_this_axis, SeriesBaseRound p_seriesBaseRound)
 		{
-			PointFloat pointFrom = p_seriesBaseRound.m_titleAnchorPoint;
-			if (p_seriesBaseRound.m_titleAnchorPoint != p_seriesBaseRound.m_titleAnchorPoint)
+			PointFloat pointFrom = p_seriesBaseRound.m_lastPointFloat.ToChartType();
+			if (p_seriesBaseRound.m_lastPointFloat != p_seriesBaseRound.m_lastPointFloat)
 				return;
 
 			RoundSeriesTitle acd = p_seriesBaseRound.m_title;
@@ -274,35 +274,35 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			Alignment drawPositionHorAlignment = Alignment.Center;
 			Alignment drawPositionVerAlignment = Alignment.Center;
-			if (acd.m_bLegendBoxText)
+			if (acd.m_bDraggedByUser)
 			{
 				// A title placed in the legend box takes the axis's legend position instead of the
 				// anchor plus offset.
-				points = p_this_axis.GetTitlePointForLegend(acd);
+				points = p_this_axis.GetTitlePosition(acd).ToChartType();
 			}
-			ItemLinkColl localItem = new ItemLinkColl(acd, acd, acd.m_strTitleText, points, acd.m_font, acd.m_color, drawPositionHorAlignment, drawPositionVerAlignment, acd.m_dAngle, ref acd.m_textSize);
-			if (ReferenceEquals(viewRoundBase.InteractionInfo.HighlightedObject, acd) && acd.m_mouseHighlight != Highlight.None)
+			BatchTextDrawItem localItem = new BatchTextDrawItem(acd, acd, acd.m_strTitleText, points.ToRenderingType(), acd.m_font, acd.m_color, drawPositionHorAlignment.ToRenderingType(), drawPositionVerAlignment.ToRenderingType(), acd.m_dAngle, ref acd.m_rectTextMeasured);
+			if (ReferenceEquals(viewRoundBase.m_mousedObject.Item, acd) && acd.m_mouseHighlight != Highlight.None)
 			{
 				localItem.m_color = GetHighlightColor(acd);
 			}
 			// Shadow items are added to the list ahead of the title text itself.
-			localItemLinkColl.AddRange(acd.m_shadow.CreateShadowItems(localItem));
+			localItemLinkColl.AddRange(acd.m_shadow.CreateShadowTexts(localItem));
 			localItemLinkColl.Add(localItem);
 
-			PointFloat pt = GetAlignedTextCenter(localItem, amxcp);
+			PointFloat pt = GetLabelPosition(localItem, amxcp).ToChartType();
 			// The rectangle is centered on the aligned text center. A 40 x 12 text centered at
 			// (100, 50) gives (80, 44, 40, 12).
 			RectangleRD rFinalTextTotal = new RectangleRD(pt.X - acd.m_rectTextMeasured.Width / 2f, pt.Y - acd.m_rectTextMeasured.Height / 2f, acd.m_rectTextMeasured.Width, acd.m_rectTextMeasured.Height);
 			// --- Push adjusted coords to title object: ---
 			acd.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
-			acd.CalculateRect();
+			acd.UpdateDrawRectWPF();
 
 			// Rendering
 			// =================================================================
-			DrawRectWithFillBorder(rFinalTextTotal, new PointFloat(.5f, .5f), acd.m_fill, false, RectangleRD.Empty, acd.m_dAngle,
+			m_PaintRectangle(rFinalTextTotal, new PointFloat(.5f, .5f), acd.m_fill, false, RectangleRD.Empty, acd.m_dAngle,
 				acd.m_border.m_style, (float)acd.m_border.m_dWidth,
 				acd.m_border.m_color1, acd.m_border.m_color2, false);
-			viewRoundBase.TitleItems.AddRange(localItemLinkColl);
+			viewRoundBase.mtyjg.AddRange(localItemLinkColl);
 
 			// String rendering
 			m_rd.DrawRotatedStringBatch(localItemLinkColl, false);
@@ -330,10 +330,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_viewSmith == null)
 				return;
 
-			m_viewSmith.CalculateRect(this);
-			m_viewSmith.SaveDynamics();
+			m_viewSmith.SetSubNodeOwners(this);
+			m_viewSmith.mtyju();
 
-			if (m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(SmithChartMode.ShowMarginLines))
+			if (m_viewSmith.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon))
 			{
 				m_viewSmith.PendingFreeLegendBoxIconData();
 			}
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// again after the try block, including after a caught exception.
 			m_rd.EnableAntiAlias(1 < m_renderOptions.m_uiAntiAliasLevel);
 
-			if (m_viewSmith.CheckInputBuffers())
+			if (m_viewSmith.mtzeg())
 				m_viewSmith.FreeAllLegendBoxIconData();
 
 			//Draw Chart Grid and Axis
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					RectangleRD rectStretch = new RectangleRD(0f, 0f, m_viewSmith.ViewSize.X, m_viewSmith.ViewSize.Y);
 					m_rd.SetClipRect(rectStretch);
 				}
-				DrawBackground();
+				DrawBackgroundFill();
 
 				// --- Smith part BUFFER 1 ---
 				CircleRD circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
@@ -364,7 +364,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// The original rectangle is saved here and restored after the series, grid and
 				// image layers, which may change it.
-				RectangleRD circleTemp = m_viewSmith.GetOriginalRect();
+				RectangleRD circleTemp = m_viewSmith.mtyjz();
 				RenderRoundGraphArea(m_viewSmith);
 				// --- Grid Draw ---
 				Implim_DrawGridRound(true);
@@ -374,16 +374,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				RenderZoom(m_viewSmith);
 				Impl_DrawImg();
 				renderSmithEventMarkers();
-				m_viewSmith.SetOriginalRect(circleTemp);
+				m_viewSmith.mtyjz(circleTemp);
 				// For Smith datacursor:
-				m_viewSmith.AssignXYValues();
-				Impl_DrawUserGraphics();
+				m_viewSmith.DrawMarginEdge();
+				renderSmithAnnotations();
 				renderSmithLegendBox(circleMeasureBuffer1);
 
 				if (m_rd != null && m_rd.IsValidDevice() && m_viewSmith != null && m_viewSmith.m_dataCursor != null && m_viewSmith.m_dataCursor.m_bVisible && m_bMouseIsOver)
 				{
 					PointFloat pointMouse = new PointFloat((float)m_d2UserInteractiveDeviceEventCoord.X, (float)m_d2UserInteractiveDeviceEventCoord.Y);
-					m_viewSmith.m_dataCursor.CalculateRect(m_viewSmith);
+					m_viewSmith.m_dataCursor.SetSubNodeOwners(m_viewSmith);
 					UpdateDataCursor(m_viewSmith.m_dataCursor, pointMouse, false);
 				}
 				m_viewSmith.mtqyw();
@@ -392,11 +392,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Drawing failures are reported as a warning and not rethrown, so antialiasing
 				// reset and ExportProperties below still run.
-				ReportInformationMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, exc.ToString(), exc.StackTrace, false, exc);
+				HandleChartMessage(MessageSeverity.Warning, MessageType.DrawingOfImageFailed, this, exc.ToString(), exc.StackTrace, false, exc);
 			}
 
 			m_rd.EnableAntiAlias(false);
-			m_viewSmith.ExportProperties();
+			m_viewSmith.FireMarginChangeEvent();
 		}
 
 		private void Impl_ShowMargins()
@@ -417,9 +417,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			DrawSingleLine(new PointFloat(drawingSize.Left, drawingSize.Top), new PointFloat(drawingSize.Right, drawingSize.Top), ColorRD.Red);
 			DrawSingleLine(new PointFloat(drawingSize.Left, drawingSize.Bottom), new PointFloat(drawingSize.Right, drawingSize.Bottom), ColorRD.Red);
 			DrawSingleLine(new PointFloat(drawingSize.Right, drawingSize.Top), new PointFloat(drawingSize.Right, drawingSize.Bottom), ColorRD.Red);
-			if (ViewSmith.m_marginLinePaths != null)
+			if (ViewSmith.mtyjd != null)
 			{
-				foreach (DrawData len in ViewSmith.m_marginLinePaths)
+				foreach (DrawData len in ViewSmith.mtyjd)
 				{
 					m_rd.DrawWithDrawData(len);
 				}
@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void Impl_SetImgTime()
 		{
-			amxfl = m_viewSmith.m_imgTime;
+			amxfl = m_viewSmith.mtyiu;
 		}
 
 		private void Implim_DrawGridRound(bool bBehindSeries)
@@ -471,10 +471,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// zero point line
 			if (axis.m_vertexBufferCircle != null)
 				m_rd.DrawWithDrawData(axis.m_vertexBufferCircle);
-			if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible && axis.polyGridRadialCircularPerpendicular != null)
-				m_rd.DrawWithDrawData(axis.polyGridRadialCircularPerpendicular);
-			if (axis.polyTicksCircularPerpendicular != null)
-				m_rd.DrawWithDrawData(axis.polyTicksCircularPerpendicular);
+			if (axis.m_gridOptionsAngular != null && axis.m_gridOptionsAngular.m_bVisible && axis.m_vertexBufferAngularGrid != null)
+				m_rd.DrawWithDrawData(axis.m_vertexBufferAngularGrid);
+			if (axis.m_vertexBufferTickMarks != null)
+				m_rd.DrawWithDrawData(axis.m_vertexBufferTickMarks);
 			if (axis.m_tickTextDataAngular != null)
 				m_rd.DrawRotatedStringBatch(axis.m_tickTextDataAngular, false);
 		}
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			PointFloat[] points = new PointFloat[2] { minPoint, maxPoint };
 			// A temporary 5 px line path is built per call and disposed right after drawing.
-			DrawData polyLine = m_rd.MakeLineDrawData(points, false, 5f, LinePattern.Hardware, 1, LineAntialias.Normal, color.ToArgb(), ArrowStyle.Mitered, false, false);
+			DrawData polyLine = m_rd.MakeLineDrawData(points.ToRenderingType(), false, 5f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.Normal.ToRenderingType(), color.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
 			m_rd.DrawWithDrawData(polyLine);
 			polyLine.Dispose();
 		}
@@ -498,19 +498,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// A hidden axis draws nothing but clears its annotation list.
 			if (!axis.Visible)
 			{
-				axis.ListColourTimeAnnotation.Clear();
+				axis.m_listRealLabels.Clear();
 				return;
 			}
-			PointFloat pointCenter = viewSmith.m_ptfCenter;
-			double radius = viewSmith.m_smithAxisRadius;
+			PointFloat pointCenter = viewSmith.DrawingCenter.ToChartType();
+			double radius = viewSmith.mtykh;
 
 			// Both angles start at 0, so angleNow is 0 and the title and units are drawn at their
 			// own m_dAngle.
 			double dPolarAngle = 0;
 			double dRollOffAngle = 0;
 
-			axis.CalculateRect(viewSmith);
-			viewSmith.ColourTimeAnnotations.Clear();
+			axis.SetSubNodeOwners(viewSmith);
+			viewSmith.m_listRoundAxisTitles.Clear();
 
 			List<BatchTextDrawItem> localItemLinkColl = new List<BatchTextDrawItem>();
 			double dPolarRotationAngleCumulative = dPolarAngle;
@@ -527,20 +527,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				BatchTextDrawItem itemTitle = RenderSingleAxisTitle(viewSmith, axis, axis.m_title, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
-				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
+				viewSmith.m_listRoundAxisTitles.AddRange(localItemLinkColl);
 
-				PointFloat pointStored = GetAlignedTextCenter(itemTitle, amxcp);
+				PointFloat pointStored = GetLabelPosition(itemTitle, amxcp).ToChartType();
 				RectangleRD rFinalTextTotal = new RectangleRD(pointStored.X - axis.m_title.m_rectTextMeasured.Width / 2f,
 					pointStored.Y - axis.m_title.m_rectTextMeasured.Height / 2f,
 					axis.m_title.m_rectTextMeasured.Width, axis.m_title.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
 				axis.m_title.m_rectDraw = new RectangleRD((float)(int)rFinalTextTotal.Left, (float)(int)rFinalTextTotal.Top, (float)(int)rFinalTextTotal.Width, (float)(int)rFinalTextTotal.Height);
-				axis.m_title.CalculateRect();
+				axis.m_title.UpdateDrawRectWPF();
 
 				double dTextAngle = axis.m_title.m_dAngle;
 				dTextAngle += MathRoutines.RadiansAsDegrees(angleNow);
 
-				DrawRectWithFillBorder(rFinalTextTotal, new PointFloat(.5f, .5f), axis.m_title.m_fill, false, RectangleRD.Empty, dTextAngle,
+				m_PaintRectangle(rFinalTextTotal, new PointFloat(.5f, .5f), axis.m_title.m_fill, false, RectangleRD.Empty, dTextAngle,
 					axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth,
 					axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
 
@@ -555,17 +555,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 
 				BatchTextDrawItem itemUnits = RenderSingleAxisTitle(viewSmith, axis, axis.m_units, pointCenter, radius, angleNow, 0d, ref localItemLinkColl);
-				viewSmith.ColourTimeAnnotations.AddRange(localItemLinkColl);
+				viewSmith.m_listRoundAxisTitles.AddRange(localItemLinkColl);
 
-				PointFloat pointStoredUnits = GetAlignedTextCenter(itemUnits, amxcp);
+				PointFloat pointStoredUnits = GetLabelPosition(itemUnits, amxcp).ToChartType();
 				RectangleRD rFinalTextUnits = new RectangleRD(pointStoredUnits.X - axis.m_units.m_rectTextMeasured.Width / 2f,
 					pointStoredUnits.Y - axis.m_units.m_rectTextMeasured.Height / 2f,
 					axis.m_units.m_rectTextMeasured.Width, axis.m_units.m_rectTextMeasured.Height);
 				// --- Push adjusted coords to axis object: ---
 				axis.m_units.m_rectDraw = new RectangleRD((float)(int)rFinalTextUnits.Left, (float)(int)rFinalTextUnits.Top, (float)(int)rFinalTextUnits.Width, (float)(int)rFinalTextUnits.Height);
-				axis.m_units.CalculateRect();
+				axis.m_units.UpdateDrawRectWPF();
 				double dTextAngle = axis.m_units.m_dAngle + MathRoutines.RadiansAsDegrees(angleNow);
-				DrawRectWithFillBorder(rFinalTextUnits, new PointFloat(.5f, .5f), axis.m_units.m_fill, false, RectangleRD.Empty, dTextAngle,
+				m_PaintRectangle(rFinalTextUnits, new PointFloat(.5f, .5f), axis.m_units.m_fill, false, RectangleRD.Empty, dTextAngle,
 					axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth,
 					axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
 
@@ -620,8 +620,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				else
 					col2 = axis.m_axisColor.CalculateGradient(ColorRD.Black, 50d);
 
-				m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col2, col2, GradientFill.None,
-					axis.AmplitudeAxisRenderedAngle, MovementType.Movable, 0f, axis.m_axisColor, axis.m_axisColor);
+				m_rd.DrawRotatedRectBordered(boxPoint.ToRenderingType(), boxSize.ToRenderingType(), sizeUsed.ToRenderingType(), col2, col2, Direction.None.ToRenderingType(),
+					axis.AmplitudeAxisRenderedAngle, BorderType.Outer.ToRenderingType(), 0f, axis.m_axisColor, axis.m_axisColor);
 
 				// --- Scaling grip ---
 				if (axis.m_bAllowMouseScaling)
@@ -645,8 +645,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						col1 = axis.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50d);
 
 					sizeUsed = new SizeFloat(axis.m_rectNibMax.Size.Width, axis.m_rectNibMax.Size.Height);
-					m_rd.DrawBoxCircle(boxPoint, boxSize, sizeUsed, col1, col1, GradientFill.None,
-						axis.m_dAngleScaleNib, MovementType.Movable, 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
+					m_rd.DrawRotatedRectBordered(boxPoint.ToRenderingType(), boxSize.ToRenderingType(), sizeUsed.ToRenderingType(), col1, col1, Direction.None.ToRenderingType(),
+						axis.m_dAngleScaleNib, BorderType.Outer.ToRenderingType(), 1f, axis.m_scaleNib.m_colorRD, axis.m_scaleNib.m_colorRD);
 				}
 			}
 

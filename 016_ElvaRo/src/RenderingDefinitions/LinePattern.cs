@@ -15,10 +15,12 @@ namespace ElvaRo.RenderingDefinitions
         Solid = -1,
         [Description("Dot line.")]
         Dot = 0x0F0F0F0F,
+        SparseDot = 0x11111111,
         [Description("Dash line.")]
         Dash = 0x0000FFFF,
         [Description("Dash-dot line.")]
         DashDot = 0x03FFC030,
+        DashDotDot = 0x33C678CF,
         [Description("Small dot line.")]
         SmallDot = 0x55555555
     }

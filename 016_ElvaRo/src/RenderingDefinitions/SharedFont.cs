@@ -52,6 +52,15 @@ namespace ElvaRo.RenderingDefinitions
 			get;
 		}
 
+		/// <summary>Ascent at Size, cached by the WinForms GDI device's metric pass (0 until measured).</summary>
+		internal float Ascent;
+
+		/// <summary>Descent at Size, cached beside Ascent (0 until measured).</summary>
+		internal float Descent;
+
+		/// <summary>Set when the cached Ascent and Descent must be measured again.</summary>
+		internal bool MetricsStale;
+
 		public SharedFont(string family, float size, SharedFontStyle style, SharedFontWeight weight, float height)
 		{
 			Family = family;

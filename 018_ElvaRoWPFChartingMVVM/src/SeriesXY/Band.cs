@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // place.
             m_axisX = axisX;
             m_axisY = axisY;
-            UpdateAxisIndexes(owner);
+            muans(owner);
             Construct();
         }
 

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            opjyn(owner);
+            muans(owner);
             Construct();
         }
         protected override void Construct()
@@ -1813,7 +1813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
-        public override String GetTitleText()
+        internal override String GetTitleText()
         {
             if (m_title == null)
             {
@@ -1859,7 +1859,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 bool b2 = FindPointBlock(i, ref blockIndex, ref nLastCA, out val2);
                 if (b & b2)
                 {
-                    if (edge == TriggeringEdge.Positive)
+                    if (edge == TriggeringEdge.Raising)
                     {
                         if (val1 < level && level <= val2)
                         {

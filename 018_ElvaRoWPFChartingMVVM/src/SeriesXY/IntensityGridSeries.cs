@@ -103,7 +103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_axisY = axisY;
             m_axisX = axisX;
             // --- attach to data point owner ---
-            ancwr(owner);
+            muans(owner);
 
             Construct();
 

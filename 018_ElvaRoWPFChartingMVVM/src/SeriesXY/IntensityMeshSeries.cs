@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // owner view.
             m_axisY = axisY;
             m_axisX = axisX;
-            UpdateAxisIndexes(owner);
+            muans(owner);
             Construct();
         }
         #endregion

@@ -1523,8 +1523,8 @@ namespace ElvaRo.WinForms.Charting
                 {
                 case LinePattern.Solid: return ElvaRo.RenderingDefinitions.LinePattern.Solid;
                 case LinePattern.Dash: return ElvaRo.RenderingDefinitions.LinePattern.Dot;
-                case LinePattern.DashDot: return ElvaRo.RenderingDefinitions.LinePattern.wsovz;
-                case LinePattern.Dot: return ElvaRo.RenderingDefinitions.LinePattern.wsovw;
+                case LinePattern.DashDot: return ElvaRo.RenderingDefinitions.LinePattern.DashDotDot;
+                case LinePattern.Dot: return ElvaRo.RenderingDefinitions.LinePattern.SparseDot;
                 case LinePattern.SmallDot: return ElvaRo.RenderingDefinitions.LinePattern.SmallDot;
                 }
             // This maps patterns to a different set of dash members than ToLineDash; choose the

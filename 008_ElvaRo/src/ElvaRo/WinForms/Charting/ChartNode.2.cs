@@ -429,7 +429,10 @@ namespace ElvaRo.WinForms.Charting
 
         internal bool IsChartMasterSlave()
         {
-            return m_Chart != null && m_Chart.m_chartAccessor != null && m_Chart.m_chartAccessor.m_chartAccessorMode == RenderingEngine.ChartAccessorMode.MasterSlave;
+            // The first-commit body (ChartNode.2.Uncalled.cs) reads a chart accessor and
+            // ChartAccessorMode that no part declares; with no accessor there is nothing to be
+            // master/slave, and 016's same statements take the not-master/slave branch.
+            return false;
         }
         #endregion Properties
 

@@ -2715,7 +2715,7 @@ namespace ElvaRo.WinForms.Charting
 			PointFloatColored[] fillVertices;
 			PointFloatColored[] borderVertices;
 			uint[] borderIndices;
-			fillVertices = this.CreateHexagonGeometry(new PointFloatRD(0f, 0f), (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, 1, 2, (float)shape.m_dBorderWidth, 0, (GradientFillPoint)shape.m_enumGradientFill, (Direction)shape.m_enumLinearGradientDirection, out fillIndices, out borderVertices, out borderIndices);
+			fillVertices = this.CreateHexagonGeometry(new PointFloatRD(0f, 0f), (float)shape.m_dWidth, (float)shape.m_dHeight, (float)shape.m_dAngle, 1, 2, (float)shape.m_dBorderWidth, 0, (ElvaRo.RenderingDefinitions.GradientFillPoint)shape.m_enumGradientFill, (ElvaRo.RenderingDefinitions.Direction)shape.m_enumLinearGradientDirection, out fillIndices, out borderVertices, out borderIndices);
 			PointFloatColored[] fillTriangles = this.Triangulate(fillVertices, fillIndices);
 			PointFloatColored[] borderTriangles = this.Triangulate(borderVertices, borderIndices);
 			PointFloatColored[] template = new PointFloatColored[fillTriangles.Length + borderTriangles.Length];
@@ -2819,7 +2819,7 @@ namespace ElvaRo.WinForms.Charting
 			return result;
 		}
 
-		private PointFloatColored[] CreateHexagonGeometry(PointFloatRD center, float width, float height, float angle, int fillColorIndex, int edgeColorIndex, float borderWidth, int borderColorIndex, GradientFillPoint gradient, Direction direction, out uint[] fillIndices, out PointFloatColored[] borderVertices, out uint[] borderIndices)
+		private PointFloatColored[] CreateHexagonGeometry(PointFloatRD center, float width, float height, float angle, int fillColorIndex, int edgeColorIndex, float borderWidth, int borderColorIndex, ElvaRo.RenderingDefinitions.GradientFillPoint gradient, ElvaRo.RenderingDefinitions.Direction direction, out uint[] fillIndices, out PointFloatColored[] borderVertices, out uint[] borderIndices)
 		{
 			float halfWidth = width / 2f;
 			float quarterWidth = width / 4f;
@@ -2833,7 +2833,7 @@ namespace ElvaRo.WinForms.Charting
 			int extraColor1 = 0;
 			int rightColor = 0;
 			int extraColor2 = 0;
-			RenderingEngineBase.hnqfj(gradient, direction, centerColor, centerColor, ref centerColor, ref leftColor, ref extraColor1, ref rightColor, ref extraColor2, ref topLeftColor, ref topRightColor, ref bottomRightColor, ref bottomLeftColor);
+			RenderingEngineBase.ResolveGradientColors(gradient, direction, centerColor, centerColor, ref centerColor, ref leftColor, ref extraColor1, ref rightColor, ref extraColor2, ref topLeftColor, ref topRightColor, ref bottomRightColor, ref bottomLeftColor);
 			// Fill vertices exist whenever the fill slot is not 0; slot 0 would mean border colour
 			// only.
 			PointFloatColored[] fillVertices = (fillColorIndex != 0 || fillColorIndex != 0) ? new PointFloatColored[7] : null;
@@ -2856,7 +2856,7 @@ namespace ElvaRo.WinForms.Charting
 				float quarterHeight = height / 4f;
 				PointFloatRD cornerOffset;
 				PointFloatRD sideOffset;
-				RenderingEngineBase.hnqfk(width, height, borderWidth, halfWidth, quarterWidth, halfHeight, quarterHeight, out cornerOffset, out sideOffset);
+				RenderingEngineBase.CalculateBorderPoints(width, height, borderWidth, halfWidth, quarterWidth, halfHeight, quarterHeight, out cornerOffset, out sideOffset);
 				int borderColor = borderColorIndex;
 				borderVertices = new PointFloatColored[12];
 				borderVertices[0] = new PointFloatColored(sideOffset.X, 0f, borderColor);
@@ -2873,10 +2873,10 @@ namespace ElvaRo.WinForms.Charting
 				borderVertices[11] = new PointFloatColored(cornerOffset.X, -cornerOffset.Y, borderColor);
 				borderIndices = RenderingEngineBase.m_aBorderIndex;
 			}
-			RenderingEngineBase.hnqfm<PointFloatColored>(fillVertices, center, angle);
+			RenderingEngineBase.RotateAndMoveVertices<PointFloatColored>(fillVertices, center, angle);
 			if (borderVertices != null)
 			{
-				RenderingEngineBase.hnqfm<PointFloatColored>(borderVertices, center, angle);
+				RenderingEngineBase.RotateAndMoveVertices<PointFloatColored>(borderVertices, center, angle);
 			}
 			return fillVertices;
 		}
@@ -4539,16 +4539,16 @@ namespace ElvaRo.WinForms.Charting
 			{
 				// Metrics are computed only when marked stale or not yet set, then cached on the
 				// font.
-				if (font.nwruv || font.hhwhy == 0f || font.hhwhz == 0f)
+				if (font.MetricsStale || font.Ascent == 0f || font.Descent == 0f)
 				{
 					Font drawFont = ChartExtensions.ToScaledFont(font, 1f);
 					int emHeight = drawFont.FontFamily.GetEmHeight(drawFont.Style);
 					float size = drawFont.Size;
 					int cellAscent = drawFont.FontFamily.GetCellAscent(drawFont.Style);
 					int cellDescent = drawFont.FontFamily.GetCellDescent(drawFont.Style);
-					font.hhwhy = size * (float)cellAscent / (float)emHeight;
-					font.hhwhz = size * (float)cellDescent / (float)emHeight;
-					font.nwruv = false;
+					font.Ascent = size * (float)cellAscent / (float)emHeight;
+					font.Descent = size * (float)cellDescent / (float)emHeight;
+					font.MetricsStale = false;
 				}
 			}
 		}

@@ -629,11 +629,21 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		#endregion
 
+		/// <summary>
+		/// Declared nowhere in any part; the series counts as licensed when its chart holds a licence
+		/// (the chart's licence status above 0, as the chart's own checks test it). With no licence the
+		/// setters below leave a null style null.
+		/// </summary>
+		internal bool m_bLicensed
+		{
+			get { return m_Chart != null && m_Chart.LicenseStatus > 0; }
+		}
+
 		#region SetLineStyle(...)
 
 		/// <summary>
 		/// The old style is disposed only when a different instance replaces it, so assigning the
-		/// same object again is harmless. Null restores a default style, but only while the node is open for use,
+		/// same object again is harmless. Null restores a default style, but only when licensed,
 		/// and otherwise leaves the field null.
 		/// </summary>
 		private void SetLineStyle(LineStyle pLineStyle)
@@ -646,7 +656,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_lineStyle.ChangeParentChartNode(this);
 			else
 			{
-				if (m_bReferenceValidOpenForUse)
+				if (m_bLicensed)
 					CreateLineStyle();
 			}
 		}
@@ -665,7 +675,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				this.m_pointStyle.ChangeParentChartNode(this);
 			else
 			{
-				if (this.m_bReferenceValidOpenForUse)
+				if (this.m_bLicensed)
 					CreatePointStyle();
 			}
 		}
@@ -700,7 +710,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 			else
 			{
-				if (m_bReferenceValidOpenForUse)
+				if (m_bLicensed)
 				{
 					CreatePalette();
 					if (m_palette != null)
@@ -726,7 +736,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 				m_dataBreaking.ChangeParentChartNode(this);
 			else
 			{
-				if (m_bReferenceValidOpenForUse)
+				if (m_bLicensed)
 					CreateDataBreaking();
 			}
 		}
