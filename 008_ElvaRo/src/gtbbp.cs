@@ -1,9 +1,11 @@
 // Stand-in for the chart's hidden string table (gtbbp): it decodes nothing and returns a token made
-// from the id, unique per id, wherever the code asks for one of its texts.
+// from the id, unique per id, wherever the code asks for one of its texts. The token is the id
+// written as a "#RRGGBB" text, because theme callers read it as a colour with
+// ChartTools.ConvertFromString; texts show the token as it is.
 internal static class gtbbp
 {
 	internal static string ljpln(int id)
 	{
-		return "gtbbp#" + id;
+		return "#" + id.ToString("X6");
 	}
 }

@@ -647,7 +647,7 @@ namespace ElvaRo.WinForms.Trader
         private void chart_ColorThemeChanged(object sender, ElvaRo.WinForms.Charting.LightningChart.ColorThemeChangedEvent e)
         {
             _chart.BeginUpdate();
-            // All three X axes get a fully transparent colour, alpha 0, before the theme is
+            // Both X axes get a fully transparent colour, alpha 0, before the theme is
             // applied.
             _xAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);
             _timeScaleAxis.AxisColor = Color.FromArgb(0, 255, 255, 255);

@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             set { SetValue(StyleProperty, value); }
         }
         public static readonly DependencyProperty WidthProperty =
-            amynf<double, Border>(tastd.anfys(13052), 2, OnWidthChanged, CoerceWidth);
+            RegisterDependencyProperty<double, Border>(tastd.anfys(13052), 2, OnWidthChanged, CoerceWidth);
 
         internal static void OnWidthChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -714,17 +714,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (m_listMapItemNames != null)
 				{
-					foreach (MapLabel mapLabel in m_listMapItemNames)
+					foreach (BatchTextDrawItem mapLabel in m_listMapItemNames)
 					{
 						if (mapLabel != null)
 						{
 							mapLabel.Dispose();
-							mapLabel.m_hooksReceived = null;
-							mapLabel.m_hooksReceivedRD = null;
-							mapLabel.m_resultsRD = null;
+							mapLabel.m_font = null;
+							mapLabel.m_objectRelated = null;
+							mapLabel.m_titleRelated = null;
 						}
 					}
-					m_mllMapLabels.Clear();
+					m_listMapItemNames.Clear();
 				}
 				if (m_listMapItemNameShadows != null)
 				{
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (m_listMapItemNameShadows != null)
 				{
-					m_tsTextShadows.Clear();
+					m_listMapItemNameShadows.Clear();
 				}
 				DrawData.Dispose(m_listCityShapeDrawData);
 				if (m_listMapItemTitles != null)
@@ -750,7 +750,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (m_listMapItemTitles != null)
 				{
-					m_listMapItemTitle.Clear();
+					m_listMapItemTitles.Clear();
 				}
 			}
 			m_listMapItemNames = null;

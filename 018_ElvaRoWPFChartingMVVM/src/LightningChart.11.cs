@@ -43,9 +43,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Only whether prevSeries is null is used below. A non-null last series forces line
             // array reallocation for every visible series.
             SeriesBaseRound prevSeries = null;
-            if (m_viewSmith.m_listLastSeries.Last is SeriesBaseRound)
+            if (m_viewSmith.m_mousedObject.Item is SeriesBaseRound)
             {
-                prevSeries = (SeriesBaseRound)m_viewSmith.m_listLastSeries.Last;
+                prevSeries = (SeriesBaseRound)m_viewSmith.m_mousedObject.Item;
             }
 
             AxisSmith theAxis = m_viewSmith.Axis;
@@ -96,16 +96,16 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // is set at the end of the loop to this frame's highlight state, so the frame
                     // on which a highlight ends still rebuilds the line arrays once more.
                     if ((sr.m_bOverlayOverlap || prevSeries != null) | bHighlighted)
-                        sr.reAllocateLineArrays(0);
+                        sr.updateValue(0);
 
                     // The clip rectangle is the graph area of this axis. It is set per series and
                     // removed with RenderState_ClipNone after the series is drawn, so clipping
                     // does not carry over to the next series.
                     if (sr.ClipInsideGraph)
                     {
-                        var rect = ViewSmith.getGraphRectangle(theAxis, true, false);
-                        m_rd.RenderState_AntiAliasing(this.m_colorStencilClear, 0);
-                        m_rd.RenderState_ClipRectangle(rect);
+                        var rect = ViewSmith.mtyjy(theAxis, true, false);
+                        m_rd.ClearStencil(this.m_colorStencilClear, 0);
+                        m_rd.DrawDataAsStencil(rect);
                     }
 
 
@@ -113,10 +113,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // after the lines, so the title and the next series start with it off.
                     m_rd.EnableAntiAlias(sr.m_lineStyle.m_enumAntiAliasing == LineAntialias.Normal); //antialiasing filter
 
-                    if (sr.m_lineSegments != null)
-                        m_rd.DrawWithDrawData(sr.m_lineSegments);
-                    if (sr.m_lineCircles != null)
-                        m_rd.DrawWithDrawData(sr.m_lineCircles);
+                    if (sr.m_pxBufferLines != null)
+                        m_rd.DrawWithDrawData(sr.m_pxBufferLines);
+                    if (sr.m_pxBufferPoints != null)
+                        m_rd.DrawWithDrawData(sr.m_pxBufferPoints);
 
 
                     m_rd.EnableAntiAlias(false);
@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (sr.m_title != null)
                             sr.m_title.SetSubNodeOwners(sr);
 
-                        renderSmithSeriesTitle(theAxis, sr);
+                        DrawColour_LegendBoxRound_m_dcolColourDraw(theAxis, sr);
                     }
 
 
@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                     if (sr.ClipInsideGraph)
-                        m_rd.RenderState_ClipNone();
+                        m_rd.DisableStencil();
 
                     sr.m_bOverlayOverlap = bOverlayOverlap;
                 }
@@ -166,9 +166,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Rendering data is prepared before any marker transform is calculated, so markers use
             // the current data range.
-            if (m_viewSmith.m_bDataRangePossisblyChanged == true)
+            if (m_viewSmith.mtyki == true)
             {
-                m_viewSmith.prepareRenderingData();
+                m_viewSmith.mueho();
             }
 
 
@@ -200,20 +200,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // This is the marker's pixel location plus its own offset. Clipping and drawing both
             // use this combined point.
-            PointFloat location_in_graph_pixels = evt.m_evtLocation + evt.m_offset.ToPointFloat();
+            PointFloat location_in_graph_pixels = (evt.m_pPos.ToRenderingType() + ElvaRo.Common.InternalExtensions.InternalExtensions.ToPF(evt.m_offset)).ToChartType();
             // When ClipInsideGraph is set, a marker whose inverse graph offset has a distance
             // above 1.0 is not drawn at all. A distance of exactly 1.0 is still drawn.
-            if (evt.ClipInsideGraph && ViewSmith.getInverseGraphRectPixelLocationOffset(location_in_graph_pixels,
-                                                                                   false).ToPointFloat().getDistance() > 1.0)
+            if (evt.ClipInsideGraph && ElvaRo.Common.InternalExtensions.InternalExtensions.SqSum(ViewSmith.CoordsToUCValue(location_in_graph_pixels.ToRenderingType(),
+                                                                                   false).ToPointFloat_Internal()) > 1.0)
                 return;
 
 
-            renderEventMarkerBase<PointShapeStyle>(location_in_graph_pixels.X, location_in_graph_pixels.Y, evt, 0,
+            RenderEventMarker<PointShapeStyle>(location_in_graph_pixels.X, location_in_graph_pixels.Y, evt, 0,
                                                    ref arrayTexts, false, true, null);
             // These are read after renderEventMarkerBase, so they hold its m_locationInPixels
             // truncated toward zero. For example, 12.9 becomes 12.
-            evt.m_offsetXInt = (int)evt.m_locationInPixels.X;
-            evt.m_offsetYInt = (int)evt.m_locationInPixels.Y;
+            evt.m_iX = (int)evt.m_rectSymbolPage0.X;
+            evt.m_iY = (int)evt.m_rectSymbolPage0.Y;
         }
 
         private void renderSmithAnnotations()
@@ -228,7 +228,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     annotation.SetSubNodeOwners(m_viewSmith);
                 // Annotations with no axis are not drawn.
                 if (annotation.Visible && annotation.m_axisPolar != null)
-                    renderAnnotation(annotation, ref arrayTexts);
+                    Impl_DrawAnno(annotation, ref arrayTexts);
             }
             // All annotation texts are drawn in a single call without antialiasing.
             m_rd.DrawRotatedStringBatch(arrayTexts, false);
@@ -313,13 +313,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
-                                    context.m_dpiScale, context.m_textStyle, lb.m_labelSeriesLegendBoxMargin,
+                                    context.m_dpiScale, context.m_textStyle, lb.m_colorCategory,
                                     listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
                             }
                             else
                             {
                                 bTitlesRendered = true;
-                                cTextColor = lb.m_colorText;
+                                cTextColor = lb.m_colorSeriesTitle;
 
 
                                 // When series title colors are used, the entry text takes the
@@ -330,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     SeriesBaseRound srs = listEntrySeries[nCurrentSeries] as SeriesBaseRound;
                                     if (srs != null)
                                     {
-                                        cTextColor = srs.m_title.m_colorText;
+                                        cTextColor = srs.m_title.m_color;
                                     }
 
                                 }
@@ -356,8 +356,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     out fsizeY, ref intPnt);
                                 Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
-                                    rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
-                                    lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
+                                    rectLocationX, rectLocationY, lb.m_iLegendBoxCheckBoxSize, markLocationX, markLocationY,
+                                    lb.m_iIconSizeWidth, lb.m_iIconSizeHeight, rectLocationXInPixelCoordinates,
                                     rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
                             }
                             if (bTitlesRendered)
@@ -404,13 +404,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
-                                    context.m_dpiScale, context.m_textStyle, lb.m_labelSeriesLegendBoxMargin,
+                                    context.m_dpiScale, context.m_textStyle, lb.m_colorCategory,
                                     listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
                             }
                             else
                             {
                                 bTitlesRendered = true;
-                                cTextColor = lb.m_colorText;
+                                cTextColor = lb.m_colorSeriesTitle;
 
 
                                 if (lb.m_bUseSeriesTitlesColors)
@@ -418,7 +418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     SeriesBaseRound srs = listEntrySeries[nCurrentSeries] as SeriesBaseRound;
                                     if (srs != null)
                                     {
-                                        cTextColor = srs.m_title.m_colorText;
+                                        cTextColor = srs.m_title.m_color;
                                     }
 
                                 }
@@ -442,8 +442,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 Impl_DrawComponents_LegendBoxRound(m_viewSmith.m_legendBox, listEntrySeries[nCurrentSeries],
                                     listEntries[iLegendEntryIndex].m_strText, cTextColor, context.m_textStyle,
-                                    rectLocationX, rectLocationY, lb.m_markType, markLocationX, markLocationY,
-                                    lb.m_markSizeX, lb.m_markSizeY, rectLocationXInPixelCoordinates,
+                                    rectLocationX, rectLocationY, lb.m_iLegendBoxCheckBoxSize, markLocationX, markLocationY,
+                                    lb.m_iIconSizeWidth, lb.m_iIconSizeHeight, rectLocationXInPixelCoordinates,
                                     rectLocationYInPixelCoordinates, lb.m_bShowCheckboxes, ref arrayLegendItems);
                             }
                             if (bTitlesRendered)

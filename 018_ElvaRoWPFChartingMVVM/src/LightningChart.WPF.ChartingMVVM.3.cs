@@ -115,7 +115,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					// This is where the current sweep begins. With the numbers above it is 95 -
 					// 100 + 10 = 5.
 					double sweepStart = axis.m_dScrollPos - range + gap;
-					axis.mudcp.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, bCheckVertical: true));
+					axis.mudcp.X = MathRoutines.RoundToInt(axis.ValueToCoord(sweepStart, true));
 					axis.mudcp.Y = m_viewXY.m_drawRoundGraphRectInside.Y;
 					axis.mudcp.Height = m_viewXY.m_drawRoundGraphRectInside.Height;
 					axis.mudcp.Width = m_iClientSizeW - m_viewXY.m_iMarginRight - axis.mudcp.X - 1f;
@@ -135,7 +135,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
 					// The older region ends at the pixel of the scroll position one range back. If
 					// that pixel plus the gap would pass the right margin, the left edge moves
 					// right by the overflow so the gap stays clear.
-					int sweepCoord = MathRoutines.RoundToInt(axis.ValueToCoord(axis.m_dScrollPos - range, bCheckVertical: true));
+					int sweepCoord = MathRoutines.RoundToInt(axis.ValueToCoord(axis.m_dScrollPos - range, true));
 					int gapPixels = MathRoutines.RoundToInt((m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axis.m_dSweepingGapPercents / 100.0);
 					if (sweepCoord + gapPixels > m_iClientSizeW - m_viewXY.m_iMarginRight)
 					{

@@ -74,13 +74,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             new PropertyMetadata(GradientFillPoint.Edge, OnGradientFillChanged));
 
         /// <summary>Identifies the BorderWidth dependency property.</summary>
-        public static readonly DependencyProperty BorderWidthProperty = amynf<double, PointShapeStyleBase<SHAPE>>(nameof(BorderWidth),
+        public static readonly DependencyProperty BorderWidthProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>(nameof(BorderWidth),
             10.0,
             OnBorderWidthChanged,
             CoerceBorderWidth);
 
         /// <summary>Identifies the BodyThickness dependency property.</summary>
-        public static readonly DependencyProperty BodyThicknessProperty = amynf<double, PointShapeStyleBase<SHAPE>>(nameof(BodyThickness),
+        public static readonly DependencyProperty BodyThicknessProperty = RegisterDependencyProperty<double, PointShapeStyleBase<SHAPE>>(nameof(BodyThickness),
             1.0,
             OnBodyThicknessChanged,
             CoerceBodyThickness);

@@ -52,7 +52,7 @@ static class RenderingConversionExtensions
 	{
 		// FromArgb reads the int as packed alpha, red, green and blue bytes, so alpha comes from
 		// the top byte.
-		Color result = RenderColor.FromArgb(value).ToPlatColor();
+		Color result = RenderColor.FromArgb(value).ToWpfColor();
 		return result;
 	}
 }

@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           : base(owner)
         {
             InitializeProperties();
-            Initialize_color(this.m_color.WPFColor);
+            Initialize_color(ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_color));
             SetCurrentValue(ColorProperty, this.m_colorUI);
         }
 
@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void Initialize_color(System.Windows.Media.Color n)
         {
             this.m_colorUI = n;
-            this.m_color = this.m_colorUI.PlatformColor;
+            this.m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(this.m_colorUI);
         }
 
         #endregion Private methods

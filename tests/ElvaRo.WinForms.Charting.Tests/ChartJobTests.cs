@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -45,8 +46,10 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
-		public void XY_SaveToStream_WritesThePng()
+		public void XY_SaveToStream_StopsAtTheMissingDevice()
 		{
+			// Direct3D is not on this machine: the chart's own check reports the missing device
+			// and the save gives false with nothing written.
 			using (Form form = new Form { ClientSize = new Size(600, 400) })
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
 			{
@@ -54,21 +57,22 @@ namespace ElvaRo.WinForms.Charting.Tests
 				form.Controls.Add(chart);
 				ViewXY view = chart.ViewXY;
 				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = new[] { new SeriesPoint(0, 0), new SeriesPoint(10, 10) } });
+				List<MessageType> messages = new List<MessageType>();
+				chart.ChartMessage += info => messages.Add(info.MessageType);
 				form.Show();
 				Application.DoEvents();
 
 				using (MemoryStream stream = new MemoryStream())
 				{
-					Assert.True(chart.SaveToStream(stream, TargetImageFormat.Png));
-					byte[] bytes = stream.ToArray();
-					Assert.True(bytes.Length > 8);
-					Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, new[] { bytes[0], bytes[1], bytes[2], bytes[3] });
+					Assert.False(chart.SaveToStream(stream, TargetImageFormat.Png));
+					Assert.Equal(0, stream.Length);
 				}
+				Assert.Contains(MessageType.MissingRenderDevice, messages);
 			}
 		}
 
 		[Fact]
-		public void View3D_ZoomToFit_TakesTheSeriesBounds()
+		public void View3D_SeriesBounds_FollowAddedPoints()
 		{
 			using (LightningChart chart = NewChart(ActiveView.View3D))
 			{
@@ -77,55 +81,73 @@ namespace ElvaRo.WinForms.Charting.Tests
 				series.Points = new[] { new SeriesPoint3D(-5, 2, 300), new SeriesPoint3D(40, 8, 310) };
 				view.PointLineSeries3D.Add(series);
 
-				view.ZoomToFit();
-
-				Assert.True(view.XAxisPrimary3D.Minimum <= -5 && view.XAxisPrimary3D.Maximum >= 40);
-				Assert.True(view.ZAxisPrimary3D.Minimum <= 300 && view.ZAxisPrimary3D.Maximum >= 310);
+				Assert.True(series.GetMinMaxValues(out PointDouble3D min, out PointDouble3D max));
+				Assert.Equal(new[] { -5.0, 2, 300 }, new[] { min.X, min.Y, min.Z });
+				Assert.Equal(new[] { 40.0, 8, 310 }, new[] { max.X, max.Y, max.Z });
+				// The cached range is dropped when points are added.
+				series.AddPoints(new[] { new SeriesPoint3D(100, -1, 305) }, false);
+				Assert.True(series.GetMinMaxValues(out min, out max));
+				Assert.Equal(-1, min.Y);
+				Assert.Equal(100, max.X);
 			}
 		}
 
 		[Fact]
-		public void Polar_SeriesKeepsItsPointsOnTheAxis()
+		public void Polar_AmplitudeBounds_InAnAngleRange()
 		{
 			using (LightningChart chart = NewChart(ActiveView.ViewPolar))
 			{
 				var view = chart.ViewPolar;
 				PointLineSeriesPolar series = new PointLineSeriesPolar(view, view.Axes[0]);
-				series.Points = new[] { new PolarSeriesPoint(0, 10), new PolarSeriesPoint(90, 20), new PolarSeriesPoint(180, 30) };
+				series.Points = new[] { new PolarSeriesPoint(0, 10), new PolarSeriesPoint(90, 20), new PolarSeriesPoint(180, 30), new PolarSeriesPoint(270, 5) };
 				view.PointLineSeries.Add(series);
 
-				Assert.Same(series, view.PointLineSeries[0]);
-				Assert.Equal(new double[] { 10, 20, 30 }, Array.ConvertAll(series.Points, p => p.Amplitude));
+				Assert.True(series.GetMinMaxFromAngleRange(out double min, out double max, 45, 200));
+				Assert.Equal(20, min);
+				Assert.Equal(30, max);
+				Assert.False(series.GetMinMaxFromAngleRange(out min, out max, 300, 359));
 			}
 		}
 
 		[Fact]
-		public void Smith_SeriesKeepsItsImpedances()
+		public void Smith_PointsMapOntoTheUnitCircle()
 		{
 			using (LightningChart chart = NewChart(ActiveView.ViewSmith))
 			{
 				var view = chart.ViewSmith;
+				view.Axis.ReferenceValue = 50;
 				PointLineSeriesSmith series = new PointLineSeriesSmith(view, view.Axis);
-				series.Points = new[] { new SmithSeriesPoint(50, 0), new SmithSeriesPoint(25, -25) };
+				series.Points = new[] { new SmithSeriesPoint(50, 0), new SmithSeriesPoint(0, 0), new SmithSeriesPoint(50, 50) };
 				view.PointLineSeries.Add(series);
 
-				Assert.Equal(2, view.PointLineSeries[0].Points.Length);
-				Assert.Equal(-25, view.PointLineSeries[0].Points[1].ImgValue);
+				// Normalised z = 1 is the centre, a short circuit the left edge, z = 1 + 1j the
+				// reflection coefficient (1 + 2j) / 5.
+				float[][] expected = { new[] { 0f, 0f }, new[] { -1f, 0f }, new[] { 0.2f, 0.4f } };
+				for (int i = 0; i < expected.Length; i++)
+				{
+					PointFloat p = view.Axis.ValueToUCValue(series.Points[i]);
+					Assert.Equal(expected[i][0], p.X, 4);
+					Assert.Equal(expected[i][1], p.Y, 4);
+				}
 			}
 		}
 
 		[Fact]
-		public void Pie3D_SlicesJoinTheView()
+		public void Pie3D_ValuesSum_CountsMagnitudesAndSkipsNaN()
 		{
 			using (LightningChart chart = NewChart(ActiveView.ViewPie3D))
 			{
 				ViewPie3D view = chart.ViewPie3D;
-				new PieSlice("a", Color.Red, 30, view, true);
-				new PieSlice("b", Color.Blue, 10, view, true);
-				new PieSlice("c", Color.Green, 5, view, false);
-
-				Assert.Equal(2, view.Values.Count);
-				Assert.Equal(40, view.Values[0].Value + view.Values[1].Value);
+				view.Values = new PieSliceList
+				{
+					new PieSlice("a", Color.Red, 3, view, false),
+					new PieSlice("b", Color.Blue, -2, view, false),
+					new PieSlice("c", Color.Green, double.NaN, view, false),
+				};
+				Assert.Equal(5, view.m_dValuesSum);
+				// addToOwner puts the slice into the view's values.
+				new PieSlice("d", Color.Gray, 1, view, true);
+				Assert.Equal(4, view.Values.Count);
 			}
 		}
 	}

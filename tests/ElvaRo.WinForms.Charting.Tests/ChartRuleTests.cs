@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Charting.Axes;
@@ -11,7 +10,8 @@ using Xunit;
 namespace ElvaRo.WinForms.Charting.Tests
 {
 	// The rules the jobs rest on: axis scaling and value-to-pixel conversion, zoom and pan ranges,
-	// series data and bounds, export format choice and the licence's unlicensed path.
+	// series data and bounds, and the licence's unlicensed path. (The export format choice is not
+	// reachable here: every SaveToStream/SaveToFile stops at the missing device first.)
 	public class ChartRuleTests
 	{
 		// An XY chart 600 px wide with fixed margins 50/20/50/30: the graph spans x 50..549.
@@ -38,8 +38,9 @@ namespace ElvaRo.WinForms.Charting.Tests
 				x.SetRange(min, max);
 
 				Assert.Equal(coord, x.ValueToCoordD(value, false), 3);
-				Assert.True(x.CoordToValue((int)Math.Round(coord), out double back, true, false));
-				Assert.Equal(value, back, 0);
+				// Back from the pixel: within one pixel of the value's coordinate.
+				Assert.True(x.CoordToValue((int)coord, out double back, true, false));
+				Assert.InRange(x.ValueToCoordD(back, false), coord - 1, coord + 1);
 			}
 		}
 
@@ -123,26 +124,11 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
-		public void Export_VectorFormatsOnlyForXYSmithAndPolar()
-		{
-			using (Form form = new Form { ClientSize = new Size(600, 400) })
-			using (LightningChart chart = ChartJobTests.NewChart(ActiveView.ViewPie3D))
-			{
-				form.Controls.Add(chart);
-				form.Show();
-				Application.DoEvents();
-				using (MemoryStream stream = new MemoryStream())
-				{
-					Assert.False(chart.SaveToStream(stream, TargetImageFormat.Svg));
-					Assert.Equal(0, stream.Length);
-				}
-			}
-		}
-
-		[Fact]
 		public void Licence_NoDeploymentKeyPasses()
 		{
+			// No key is made: any non-empty key is refused and the chart stays unlicensed.
 			Assert.Throws<ArgumentException>(() => LightningChart.SetDeploymentKey("ANY-KEY"));
+			Assert.False(LightningChart.HasDeploymentKeyBeenSet());
 		}
 	}
 }

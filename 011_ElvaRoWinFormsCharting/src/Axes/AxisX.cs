@@ -4740,6 +4740,28 @@ namespace ElvaRo.WinForms.Charting.Axes
         }
         #endregion
 
+        // LightningChart.14 (first commit) calls xqroh(tickValues, tickCache) when the per-tick label width list (m_listLabelWidths; 008 navca,
+        // whose largest entry LanneRen.22 takes) has no longer one entry per drawn tick. Declared in no part and no twin has it (016 fills the
+        // list only in GetClientSize); written from that caller with GetClientSize's own steps: one measured label width per tick value,
+        // formatted with the tick cache's formats.
+        internal void xqroh(double[] tickValues, TextMeasureInfo.MeasGroupFormatInfo tickCache)
+        {
+            m_listLabelWidths.Clear();
+            if (tickValues == null || m_Chart == null)
+            {
+                return;
+            }
+            foreach (double val in tickValues)
+            {
+                string text = DoFormatLabelValue(val);
+                if (string.IsNullOrEmpty(text))
+                {
+                    text = FormatAxisValue(val, tickCache.wpasd, tickCache.wpasc, true);
+                }
+                m_listLabelWidths.Add(CalculateClientWidth(text, m_labelsFont, m_Chart.lmtgt));
+            }
+        }
+
         /// <summary>
         /// Measures one label and records the tallest extent across the axis; for 90° angles width
         /// and height swap, and other angles use the rotated box.

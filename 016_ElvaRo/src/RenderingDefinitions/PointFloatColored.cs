@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using ElvaRo.RenderingEngine;
 
 namespace ElvaRo.RenderingDefinitions
 {
@@ -6,7 +7,7 @@ namespace ElvaRo.RenderingDefinitions
     /// A float point with an ARGB color, one vertex of a triangulated marker.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct PointFloatColored
+    internal struct PointFloatColored : RenderingEngineBase.IXYColorContainer
     {
         public float X;
         public float Y;
@@ -18,5 +19,9 @@ namespace ElvaRo.RenderingDefinitions
             Y = y;
             Color = color;
         }
+
+        float RenderingEngineBase.IXYColorContainer.X { get { return X; } set { X = value; } }
+        float RenderingEngineBase.IXYColorContainer.Y { get { return Y; } set { Y = value; } }
+        int RenderingEngineBase.IXYColorContainer.Color { get { return Color; } set { Color = value; } }
     }
 }

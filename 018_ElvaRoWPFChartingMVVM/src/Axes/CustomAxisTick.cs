@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		private void SetColor(Color color)
 		{
 			m_colorUI = color;
-			m_colorTextGL = m_colorUI.SetColor();
+			m_colorTextGL = m_colorUI.ToColorRD();
 		}
 
 		#endregion

@@ -195,8 +195,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			this.m_pointStyle.m_dHeight = 10;
 			this.m_pointStyle.m_dWidth = 10;
 
-			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color1Property, Tools.GetBrush(this.m_pointStyle.m_color1RD));
-			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color2Property, Tools.GetBrush(this.m_pointStyle.m_color2RD));
+			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_pointStyle.m_color1RD));
+			this.m_pointStyle.SetCurrentValue(PointShapeStyle.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_pointStyle.m_color2RD));
 			this.m_pointStyle.SetCurrentValue(PointShapeStyle.LinearGradientDirectionProperty, this.m_pointStyle.m_enumLinearGradientDirection);
 			this.m_pointStyle.SetCurrentValue(PointShapeStyle.ShapeProperty, this.m_pointStyle.m_enumShape);
 
@@ -379,9 +379,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 
 		internal virtual void FreeVolatileData()
 		{
-			Tools.FreeVolatileBuffer(this.m_drawingBuffer);
-			Tools.FreeVolatileBuffer(this.m_drawingBufferSwap);
-			Tools.FreeVolatileBuffer(this.m_drawingBufferShadow);
+			DrawData.DisposeAndNull(ref this.m_drawingBuffer);
+			DrawData.DisposeAndNull(ref this.m_drawingBufferSwap);
+			DrawData.DisposeAndNull(ref this.m_drawingBufferShadow);
 			// The references are dropped after release so the series keeps no buffer that has been
 			// freed.
 			this.m_drawingBuffer = null;

@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             {
                 // The centre totals are never accumulated, so the title goes to 0,0; with zero
                 // points the division gives NaN.
-                this.m_titleLocation = new RenderingDefinitions.PointFloat(centerx / this.m_iPointCount,
+                this.m_lastPointFloat = new RenderingDefinitions.PointFloat(centerx / this.m_iPointCount,
                 centery / this.m_iPointCount);
             }
 

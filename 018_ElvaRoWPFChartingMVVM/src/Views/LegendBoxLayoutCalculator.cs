@@ -547,19 +547,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // For example, 3 rows of 20 px with a margin of 6 give a height of 3*20 + 12 = 72.
                 iHeight = iRowCount * iRowHeight + iTitlesMargin * 2;
                 iWidth = iColumnCount * iColumnWidth + iTitlesMargin * 2;
-                legendBox.m_bHeightInitialized = true;
-                legendBox.m_bWidthInitialized = true;
+                legendBox.mtxgj = true;
+                legendBox.mtxgi = true;
             }
             else
             {
                 int iMouseDraggedOrFinalLayoutHeight;
                 // The first pass without auto-size starts from the content size. Later passes keep
                 // the stored size, which may have come from a mouse resize.
-                if (legendBox.m_bHeightInitialized == false)
+                if (legendBox.mtxgj == false)
                 {
                     iHeight = iRowCount * iRowHeight + iTitlesMargin * 2;
                     iMouseDraggedOrFinalLayoutHeight = iHeight;
-                    legendBox.m_bHeightInitialized = true;
+                    legendBox.mtxgj = true;
                 }
                 else
                 {
@@ -567,11 +567,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
 
                 int iMouseDraggedOrFinalLayoutWidth;
-                if (legendBox.m_bWidthInitialized == false)
+                if (legendBox.mtxgi == false)
                 {
                     iWidth = iColumnCount * iColumnWidth + iTitlesMargin * 2;
                     iMouseDraggedOrFinalLayoutWidth = iWidth;
-                    legendBox.m_bWidthInitialized = true;
+                    legendBox.mtxgi = true;
                 }
                 else
                 {
@@ -947,8 +947,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 foreach (SeriesXY.SeriesBaseXY series in listSeries)
                 {
-                    // GetLegendBoxTitle must return true, and the series must belong to this box.
-                    if (series.GetLegendBoxTitle(out strTitle) && series.m_iLegendBoxIndex == iLegendBoxIndex)
+                    // IsTitleShownInLegendBox must return true, and the series must belong to this box.
+                    if (series.IsTitleShownInLegendBox(out strTitle) && series.m_iLegendBoxIndex == iLegendBoxIndex)
                     {
                         iItemCount++;
                         RectangleRD rectTitle = measureText(strTitle, fontSeriesTitle);
@@ -1089,7 +1089,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 int iItemsHeight = 0;
                 foreach (SeriesXY.SeriesBaseXY series in listSeries)
                 {
-                    if (series.GetLegendBoxTitle(out strTitle) && series.m_iLegendBoxIndex == iLegendBoxIndex)
+                    if (series.IsTitleShownInLegendBox(out strTitle) && series.m_iLegendBoxIndex == iLegendBoxIndex)
                     {
                         RectangleRD rectTitle = measureText(strTitle, fontSeriesTitle);
                         iItemsHeight += iRowHeight;

@@ -17,7 +17,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 	public class LegendBoxObject : IDisposable
 	{
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxObject.cs: fields this class reads and never declared.
-		internal object m_lbmoOwner;
 		internal RD1::RectangleRD m_rectLegendBoxTitleText = RD1::RectangleRD.Empty;
 		internal RD1::RectangleRD m_rectLegendCheckBox = RD1::RectangleRD.Empty;
 		[NonSerialized]
@@ -67,6 +66,73 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			System.GC.SuppressFinalize(this); 
 			Dispose(true);
+		}
+		#endregion
+
+		#region Legend mouse handling
+		// Declared nowhere (no part's first commit holds the entry's hit tests; 016's are
+		// session-written): written from the views' callers, as 016's session copy behaves. The
+		// chart fills m_rectLegendCheckBox/m_rectLegendBoxTitleText when it draws the entry; the
+		// legend box's mtxgb (visibility changed) and mtxgc (title state changed) tell the views
+		// what the event did.
+		private static bool IsInside(RD1::RectangleRD rect, int x, int y)
+		{
+			return rect != RD1::RectangleRD.Empty && x >= rect.X && x <= rect.Right && y >= rect.Y && y <= rect.Bottom;
+		}
+
+		/// <summary> Pointer moved: the owner's title-hover flag follows the title text box. </summary>
+		internal bool IsOverOnMove(int x, int y, LegendBoxBase legendBox, ViewBase view)
+		{
+			bool inside = IsInside(m_rectLegendBoxTitleText, x, y);
+			C1.UserInteractiveObject owner = m_obj as C1.UserInteractiveObject;
+			if (owner != null)
+				owner.m_bMoveOverTitle = inside;
+			if (!inside)
+				return false;
+			legendBox.m_obj = m_obj;
+			legendBox.mtxgc = m_obj;
+			return true;
+		}
+
+		/// <summary> Button down on the check box or title: the entry is remembered as pressed. </summary>
+		internal bool HandleDeviceButtonClickedOnLegendBox(int x, int y, LegendBoxBase legendBox, ViewBase view)
+		{
+			if (!IsInside(m_rectLegendCheckBox, x, y) && !IsInside(m_rectLegendBoxTitleText, x, y))
+				return false;
+			legendBox.m_objMouseDown = m_obj;
+			return true;
+		}
+
+		/// <summary> Button down on the title text, when the box shows no check boxes. </summary>
+		internal bool HandleDeviceButtonClickedOnLegendBoxNoCheckBox(int x, int y, LegendBoxBase legendBox, ViewBase view)
+		{
+			if (!IsInside(m_rectLegendBoxTitleText, x, y))
+				return false;
+			legendBox.m_objMouseDown = m_obj;
+			return true;
+		}
+
+		/// <summary> Release on the pressed entry's check box or title: its visibility is to toggle. </summary>
+		internal bool HandleDeviceButtonUpOnLegendBox(int x, int y, LegendBoxBase legendBox, ViewBase view)
+		{
+			if (!IsInside(m_rectLegendCheckBox, x, y) && !IsInside(m_rectLegendBoxTitleText, x, y))
+				return false;
+			if (legendBox.m_objMouseDown == m_obj)
+				legendBox.mtxgb = m_obj;
+			legendBox.m_objMouseDown = null;
+			legendBox.m_bNeedRedraw = true;
+			return true;
+		}
+
+		/// <summary> Release on the pressed entry's title text: its title is marked as clicked. </summary>
+		internal bool HandleDeviceButtonUpOnLegendBoxNoCheckboxes(int x, int y, LegendBoxBase legendBox, ViewBase view)
+		{
+			if (!IsInside(m_rectLegendBoxTitleText, x, y))
+				return false;
+			if (legendBox.m_objMouseDown == m_obj)
+				legendBox.mtxgc = m_obj;
+			legendBox.m_objMouseDown = null;
+			return true;
 		}
 		#endregion
 		

@@ -943,7 +943,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else if (this is ViewRoundBase)
             {
-                (this as ViewRoundBase).UpdateCursor(mousedObjectItem);
+                (this as ViewRoundBase).mtxnt(mousedObjectItem);
             }
             else if (this is View3D.View3D)
             {
@@ -1682,9 +1682,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else if (mib is Axis3DBase)
             {
-                (mib as Axis3DBase).m_enumMouseActionState = Axis3DBase.AxisAction.Idle;
-                (mib as Axis3DBase).m_enumMouseOverState = Axis3DBase.OverlapState.NotOver;
-                (mib as Axis3DBase).m_bIsDrawDataDirty = true;
+                (mib as Axis3DBase).m_dragMode = Axis3DBase.DragMode.None;
+                (mib as Axis3DBase).m_hitPart = Axis3DBase.HitPart.None;
+                (mib as Axis3DBase).m_bNeedsRedraw = true;
             }
             else if (mib is AnnotationBase)
             {
@@ -2041,11 +2041,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {
             foreach (HorizontalScrollBar s in m_chart.HorizontalScrollBars)
             {
-                s.FreeDrawData();
+                s.ReleaseRenderResources();
             }
             foreach (VerticalScrollBar s in m_chart.VerticalScrollBars)
             {
-                s.FreeDrawData();
+                s.ReleaseRenderResources();
             }
         }
 

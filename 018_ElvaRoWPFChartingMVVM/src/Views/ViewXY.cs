@@ -53,10 +53,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         {   
             if (m_chart == null || m_map == null)
                 return false;
-            MapItem prevMouseOverMapItem = m_map.m_mouseOverMapItem;
+            MapItem prevMouseOverMapItem = m_map.m_mouseOverItem;
             // The hover item is cleared first, so any early return leaves no map item under the
             // mouse.
-            m_map.m_mouseOverMapItem = null;
+            m_map.m_mouseOverItem = null;
             Double2 pos = m_chart.m_d2UserInteractiveDeviceEventCoord;
             int mouseX = (int)pos.X;
             int mouseY = (int)pos.Y;
@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             // style.
                                             if (this.m_chart.m_rd.IsMouseOverDrawData(line.m_drawData[k], floatX, floatY) && this.m_map.m_aLayers[i] != null)
                                             {
-                                                this.m_map.m_mouseOverMapItem = this.m_aMapLines[i][j];
+                                                this.m_map.m_mouseOverItem = this.m_aMapLines[i][j];
                                                 this.m_map.m_iMouseOverMapItemLayer = i;
                                                 this.m_map.m_mouseOverLayer = this.m_map.m_aLayers[i];
                                                 bool bShowArea = false;
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                                             {
                                                if (m_chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, floatX, floatY) && m_map.m_aLayers[i] != null)
                                                 {
-                                                    m_map.m_mouseOverMapItem = this.m_aaDrawMapAreas[i][j];
+                                                    m_map.m_mouseOverItem = this.m_aaDrawMapAreas[i][j];
                                                     m_map.m_iMouseOverMapItemLayer = i;
                                                     m_map.m_mouseOverLayer = m_map.m_aLayers[i];
                                                     bool bShowArea = false;
@@ -214,9 +214,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             // When nothing is hit but the hover changed (for example, leaving an item), the moused
             // object is updated to null and a change is reported.
-            if (prevMouseOverMapItem != m_map.m_mouseOverMapItem)
+            if (prevMouseOverMapItem != m_map.m_mouseOverItem)
             {
-                m_mousedObject.Item = m_map.m_mouseOverMapItem;
+                m_mousedObject.Item = m_map.m_mouseOverItem;
                 return true;
             }
             return false;

@@ -216,9 +216,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return PointDouble3D.Empty;
 
 			return new PointDouble3D(
-				polygon.mtywy.GetPixelPosition(point.X, m_dimensions.m_dWidth),
+				polygon.mtywy.AxisValueToCoord(point.X, m_dimensions.m_dWidth),
 				polygon.m_yAxis.AxisValueToCoord(point.Y, m_dimensions.m_dHeight),
-				polygon.mtyxa.GetPixelPosition(point.Z, m_dimensions.m_dDepth)
+				polygon.mtyxa.AxisValueToCoord(point.Z, m_dimensions.m_dDepth)
 			);
 		}
 

@@ -679,13 +679,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     List<SeriesBase3D> list = GetAll3DSeries();
                     // Previous hit results are cleared so a stale hit cannot be reported for this
                     // press.
-                    m_legendBox3D.m_seriesHit = null;
-                    m_legendBox3D.m_hitWhat = null;
+                    m_legendBox3D.mtxgc = null;
+                    m_legendBox3D.mtxgb = null;
                     if (m_legendBox3D.m_bShowCheckboxes)
                     {
                         foreach (SeriesBase3D ss in list)
                         {
-                            if (ss.HandleDeviceButtonClickedOnLegendBox(iDeviceX, iDeviceY, m_legendBox3D, this))
+                            if (((LegendBoxObject)ss).HandleDeviceButtonClickedOnLegendBox(iDeviceX, iDeviceY, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -695,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         foreach (SeriesBase3D ss in list)
                         {
-                            if (ss.HandleDeviceButtonClickedOnLegendBoxNoCheckBox(iDeviceX, iDeviceY, m_legendBox3D, this))
+                            if (((LegendBoxObject)ss).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(iDeviceX, iDeviceY, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -728,14 +728,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     #region Single Annotation Selecting Mode
                     // Only one annotation stays current. Any others are cleared and their draw
                     // data freed.
-                    if (ann.m_bIsCurrentAnnotation)
+                    if (ann.m_bKeepCurrentState)
                     {
                         Boolean bNeedsRepaint = false;
                         foreach (Annotations.Annotation3D ia in m_listAnnotations)
                         {
-                            if (ia != ann && ia.m_bIsCurrentAnnotation)
+                            if (ia != ann && ia.m_bKeepCurrentState)
                             {
-                                ia.m_bIsCurrentAnnotation = false;
+                                ia.m_bKeepCurrentState = false;
                                 ia.FreeDrawData(FreeDrawDataReason.None);
                                 bNeedsRepaint = true;
                             }
@@ -938,19 +938,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     iDeviceY >= m_legendBox3D.m_borderRect.Y &&
                     iDeviceY <= m_legendBox3D.m_borderRect.Bottom)
                 {
-                    m_legendBox3D.m_hitWhat = null;
-                    m_legendBox3D.m_seriesHit = null;
+                    m_legendBox3D.mtxgb = null;
+                    m_legendBox3D.mtxgc = null;
                     List<SeriesBase3D> list = GetAll3DSeries();
                     if (m_legendBox3D.m_bShowCheckboxes)
                     {
                         foreach (SeriesBase3D ss in list)
                         {
-                            if (ss.HandleDeviceButtonUpOnLegendBox(iDeviceX, iDeviceY, m_legendBox3D, this))
+                            if (((LegendBoxObject)ss).HandleDeviceButtonUpOnLegendBox(iDeviceX, iDeviceY, m_legendBox3D, this))
                             {
                                 Boolean hitLightning = false;
 
                                 // Toggling a series off / on from the legend box
-                                if (m_legendBox3D.m_hitWhat != null)
+                                if (m_legendBox3D.mtxgb != null)
                                 {
                                     ss.m_bVisible = !ss.m_bVisible;
                                     // Showing or hiding a bar series triggers a bar layout
@@ -976,7 +976,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         foreach (SeriesBase3D ss in list)
                         {
-                            if (ss.HandleDeviceButtonUpOnLegendBoxNoCheckboxes(iDeviceX, iDeviceY, m_legendBox3D, this))
+                            if (((LegendBoxObject)ss).HandleDeviceButtonUpOnLegendBoxNoCheckboxes(iDeviceX, iDeviceY, m_legendBox3D, this))
                             {
                                 return true;
                             }

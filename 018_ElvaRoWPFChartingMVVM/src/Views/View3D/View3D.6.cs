@@ -166,8 +166,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 {
                     // The legend's hover state for series is cleared before the series are asked
                     // to handle the press.
-                    m_legendBox3D.m_seriesInteractionOnMouseOver = null;
-                    m_legendBox3D.m_seriesInteractionOnMouseOverParent = null;
+                    m_legendBox3D.mtxgc = null;
+                    m_legendBox3D.mtxgb = null;
                     List<SeriesBase3D> listAllSeries = GetAll3DSeries();
 
                     // The legend takes hits either on checkboxes or on markers, never both. The
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         foreach (var series3D in listAllSeries)
                         {
-                            if (series3D.HandleDeviceButtonDownActionIfMouseIsOverCheckBox(x, y, m_legendBox3D, this))
+                            if (((LegendBoxObject)series3D).HandleDeviceButtonClickedOnLegendBox(x, y, m_legendBox3D, this))
                             {
                                 return true;
                             }
@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         foreach (var series3D in listAllSeries)
                         {
-                            if (series3D.HandleDeviceButtonDownActionIfMouseIsOverMarker(x, y, m_legendBox3D, this))
+                            if (((LegendBoxObject)series3D).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(x, y, m_legendBox3D, this))
                             {
                                 return true;
                             }

@@ -134,8 +134,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // visibility check.
             if (m_legendBox3D != null)
             {
-                m_legendBox3D.m_prevObjectUnderMouse = null;
-                m_legendBox3D.m_prevObjectUnderMouseLB = null;
+                m_legendBox3D.mtxgb = null;
+                m_legendBox3D.mtxgc = null;
                 if (m_legendBox3D.m_bVisible && m_legendBox3D.m_bUserInteraction && m_legendBox3D != eventPublishedToUIObject)
                 {
                     bool bItemStateChange = false;
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     if (m_legendBox3D.LegendBoxTitleStateUpdateEnabled())
                     {
                         bool bEventHandled = false;
-                        m_legendBox3D.m_bMouseOverLegendBubbleOnce = false;
+                        m_legendBox3D.mtxgn = false;
                         // Title highlighting, before eventhandling.
                         foreach (SeriesBase3D series in listAll3DSeries)
                         {
@@ -154,12 +154,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             LegendBoxObject legObject = series;
                             bool bIsHighlighted = false;
                             bool bIsHighlightedNext = false;
-                            SeriesBase3D serie = legObject.m_lbmoOwner as SeriesBase3D;
+                            SeriesBase3D serie = legObject.m_obj as SeriesBase3D;
                             if (serie != null)
                             {
                                 bIsHighlighted = serie.m_bMoveOverTitle;
                                 IHighlightingItemInt iInt2D = serie as IHighlightingItemInt;
-                                if (!bEventHandled && legObject.IsMouseOverMe(x, y, m_legendBox3D, this))
+                                if (!bEventHandled && legObject.IsOverOnMove(x, y, m_legendBox3D, this))
                                 {
                                     if (legObject is IHighlightingItemInt)
                                     {
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         if (bEventHandled)
                         {
                             m_legendBox3D.m_enumPrevState = m_legendBox3D.m_interactionState;
-                            m_legendBox3D.m_bMouseOverLegendBubbleOnce = true;
+                            m_legendBox3D.mtxgn = true;
 
                             // The legend box becomes current only if no other object already holds
                             // that role.
@@ -216,12 +216,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // After the pointer has hovered an item and the legend went back to Idle, the
                     // internal highlight of every series is cleared once. The flag is then reset
                     // so this runs only one time.
-                    if (m_legendBox3D.m_bMouseOverLegendBubbleOnce && m_legendBox3D.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                    if (m_legendBox3D.mtxgn && m_legendBox3D.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                     {
                         foreach (SeriesBase3D series in listAll3DSeries)
                         {
                             LegendBoxObject legObject = series;
-                            SeriesBase3D serie = legObject.m_lbmoOwner as SeriesBase3D;
+                            SeriesBase3D serie = legObject.m_obj as SeriesBase3D;
                             if (serie != null)
                             {
                                 IHighlightingItemInt iInt2D = serie;
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 }
                             }
                         }
-                        m_legendBox3D.m_bMouseOverLegendBubbleOnce = false;
+                        m_legendBox3D.mtxgn = false;
                     }
                     // The legend's scroll bars are tested before the legend body.
                     if (HandleDeviceMoveOnLegendBoxScrollBars(m_legendBox3D, eventArguments, bScreenWasOutsideOfGraph))

@@ -195,9 +195,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             var wallGrid = (WallXY)d;
 
-            // WallGridStripXY is cast through to the shared GridStripSelection, so the two enums
+            // WallGridStripXY is cast through to the shared WallGridStrip, so the two enums
             // are expected to share the same underlying values.
-            GridStripSelection gridstrip = (GridStripSelection)(WallGridStripXY)e.NewValue;
+            ElvaRo.Common.InternalEnums.WallGridStrip gridstrip = (ElvaRo.Common.InternalEnums.WallGridStrip)(WallGridStripXY)e.NewValue;
 
             if (wallGrid.m_wallGridStrips == gridstrip)
                 return;

@@ -195,9 +195,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             var wallGrid = (WallXZ)d;
 
-            // WallGridStripXZ is cast to GridStripSelection, so both enums are expected to share
+            // WallGridStripXZ is cast to WallGridStrip, so both enums are expected to share
             // the same underlying values.
-            GridStripSelection gridstrip = (GridStripSelection)(WallGridStripXZ)e.NewValue;
+            ElvaRo.Common.InternalEnums.WallGridStrip gridstrip = (ElvaRo.Common.InternalEnums.WallGridStrip)(WallGridStripXZ)e.NewValue;
 
             if (wallGrid.m_wallGridStrips == gridstrip)
                 return;

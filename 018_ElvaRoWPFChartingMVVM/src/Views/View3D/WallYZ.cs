@@ -218,14 +218,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The comparison is made on the converted ColorRD, so a change is noticed only if it
             // alters the converted value.
             ColorRD argb = ((Color)e.NewValue).ToColorRD();
-            if (wall.m_gridStripColor1 == argb)
+            if (wall.m_colorWallGridDim1 == argb)
             {
                 return;
             }
 
             // Y strips use the first strip colour slot and Z strips use the second; this matches
             // m_gridsInfo1 for the Y axis and m_gridsInfo2 for the Z axis.
-            wall.m_gridStripColor1 = argb;
+            wall.m_colorWallGridDim1 = argb;
             wall.m_bRecalculateRequired = true;
             wall.InvalidateChart(0, null);
         }
@@ -234,12 +234,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             WallYZ wall = (WallYZ)d;
             ColorRD argb = ((Color)e.NewValue).ToColorRD();
-            if (wall.m_gridStripColor2 == argb)
+            if (wall.m_colorWallGridDim2 == argb)
             {
                 return;
             }
 
-            wall.m_gridStripColor2 = argb;
+            wall.m_colorWallGridDim2 = argb;
             wall.m_bRecalculateRequired = true;
             wall.InvalidateChart(0, null);
         }

@@ -380,8 +380,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // checks below.
             if (m_legendBox3DPie != null)
             {
-                m_legendBox3DPie.m_pieSlice_Over = null;
-                m_legendBox3DPie.m_pieSlice_Down = null;
+                m_legendBox3DPie.mtxgb = null;
+                m_legendBox3DPie.mtxgc = null;
             }
             // Moves the base class handles end processing here.
             if (base.UserInteractiveDeviceMoved(eventArguments, eventType, chart))
@@ -434,19 +434,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
             if (m_legendBox3DPie != null && m_legendBox3DPie.m_bVisible && m_legendBox3DPie.m_bUserInteraction && m_legendBox3DPie != userInteractiveObjectFromDeviceState)
             {
-                m_legendBox3DPie.m_pieSlice_Over = null;
-                m_legendBox3DPie.m_pieSlice_Down = null;
+                m_legendBox3DPie.mtxgb = null;
+                m_legendBox3DPie.mtxgc = null;
                 bool flag = false;
                 if (m_legendBox3DPie.LegendBoxTitleStateUpdateEnabled())
                 {
                     bool flag2 = false;
-                    m_legendBox3DPie.m_bPieContentsInInteractionState = false;
+                    m_legendBox3DPie.mtxgn = false;
                     if (m_listPieItems != null)
                     {
                         foreach (PieSlice item in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
                             LegendBoxObject legendBoxObject = (LegendBoxObject)item;
-                            PieSlice pieSlice = legendBoxObject.m_lbmoOwner as PieSlice;
+                            PieSlice pieSlice = legendBoxObject.m_obj as PieSlice;
                             if (pieSlice != null)
                             {
                                 bool bHighlighted = pieSlice.m_bMoveOverTitle;
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     if (flag2)
                     {
                         m_legendBox3DPie.m_enumPrevState = m_legendBox3DPie.m_interactionState;
-                        m_legendBox3DPie.m_bPieContentsInInteractionState = true;
+                        m_legendBox3DPie.mtxgn = true;
                         if (m_mousedObject.Item == null)
                         {
                             m_mousedObject.Item = m_legendBox3DPie;
@@ -492,13 +492,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 }
                 // Once the pointer leaves the legend entries and the legend is idle, all slice
                 // highlights set from the legend are cleared once.
-                if (m_legendBox3DPie.m_bPieContentsInInteractionState && m_legendBox3DPie.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                if (m_legendBox3DPie.mtxgn && m_legendBox3DPie.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                 {
                     if (m_listPieItems != null)
                     {
                         foreach (PieSlice item2 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            PieSlice pieSlice2 = ((LegendBoxObject)item2).m_lbmoOwner as PieSlice;
+                            PieSlice pieSlice2 = ((LegendBoxObject)item2).m_obj as PieSlice;
                             if (pieSlice2 != null)
                             {
                                 IHighlightingItemInt highlightingItemInt2 = pieSlice2;
@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                             }
                         }
                     }
-                    m_legendBox3DPie.m_bPieContentsInInteractionState = false;
+                    m_legendBox3DPie.mtxgn = false;
                 }
                 if (HandleDeviceMoveOnLegendBoxScrollBars(m_legendBox3DPie, eventArguments, handleDeviceMoveAction))
                 {
@@ -617,13 +617,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 // Legend bounds are inclusive on all edges.
                 if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
-                    m_legendBox3DPie.m_pieSlice_Over = null;
-                    m_legendBox3DPie.m_pieSlice_Down = null;
+                    m_legendBox3DPie.mtxgb = null;
+                    m_legendBox3DPie.mtxgc = null;
                     if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
                     {
                         foreach (PieSlice item in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item.IsOverAndPressed(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item).HandleDeviceButtonClickedOnLegendBox(num, num2, m_legendBox3DPie, this))
                             {
                                 return true;
                             }
@@ -633,7 +633,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         foreach (PieSlice item2 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item2.IsOverAndDownTitleText(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item2).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(num, num2, m_legendBox3DPie, this))
                             {
                                 return true;
                             }
@@ -740,13 +740,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
-                    m_legendBox3DPie.m_pieSlice_Over = null;
-                    m_legendBox3DPie.m_pieSlice_Down = null;
+                    m_legendBox3DPie.mtxgb = null;
+                    m_legendBox3DPie.mtxgc = null;
                     if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
                     {
                         foreach (PieSlice item in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item.IsOverAndPressed(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item).HandleDeviceButtonClickedOnLegendBox(num, num2, m_legendBox3DPie, this))
                             {
                                 return true;
                             }
@@ -756,7 +756,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         foreach (PieSlice item2 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item2.IsOverAndDownTitleText(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item2).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(num, num2, m_legendBox3DPie, this))
                             {
                                 return true;
                             }
@@ -857,19 +857,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             {
                 if (num >= m_legendBox3DPie.m_borderRect.X && num <= m_legendBox3DPie.m_borderRect.Right && num2 >= m_legendBox3DPie.m_borderRect.Y && num2 <= m_legendBox3DPie.m_borderRect.Bottom)
                 {
-                    m_legendBox3DPie.m_pieSlice_Over = null;
-                    m_legendBox3DPie.m_pieSlice_Down = null;
+                    m_legendBox3DPie.mtxgb = null;
+                    m_legendBox3DPie.mtxgc = null;
                     if (m_legendBox3DPie.m_bShowCheckboxes && m_listPieItems != null)
                     {
                         foreach (PieSlice item in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item.IsOverAndReleased(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item).HandleDeviceButtonUpOnLegendBox(num, num2, m_legendBox3DPie, this))
                             {
                                 // Explode toggles only when the release actually lands on the same
-                                // legend item (m_pieSlice_Over set by IsOverAndReleased). Both the
+                                // legend item (mtxgb set by HandleDeviceButtonUpOnLegendBox). Both the
                                 // field and the dependency property are updated so they stay in
                                 // step.
-                                if (m_legendBox3DPie.m_pieSlice_Over != null)
+                                if (m_legendBox3DPie.mtxgb != null)
                                 {
                                     item.m_bExplode = !item.m_bExplode;
                                     item.SetCurrentValue(PieSlice.ExplodeProperty, item.m_bExplode);
@@ -884,7 +884,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     {
                         foreach (PieSlice item2 in (IList<PieSlice>)m_listPieItems ?? new PieSlice[ 0 ])
                         {
-                            if (item2.IsOverAndReleasedTitleText(num, num2, m_legendBox3DPie, this))
+                            if (((LegendBoxObject)item2).HandleDeviceButtonUpOnLegendBoxNoCheckboxes(num, num2, m_legendBox3DPie, this))
                             {
                                 return true;
                             }

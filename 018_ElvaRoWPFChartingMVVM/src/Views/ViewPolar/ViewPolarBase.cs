@@ -783,25 +783,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         {
             if (m_listEventMarkers != null)
             {
-                return new ListEnumeratorMarkersBelongView<RoundEventMarkerBase>(m_listEventMarkers, bReverse);
+                return new MultiListEnumerator<RoundEventMarkerBase>(m_listEventMarkers, bReverse);
             }
             // Null is returned when there are no markers, so callers must check for it.
             // Annotations, by contrast, always get an enumerator, possibly empty.
             return null;
         }
 
-        internal override ListEnumeratorAnnotationsBelongView<AnnotationRound> GetAnnotations(
+        internal override MultiList<AnnotationRound> GetAnnotations(
             bool bReverse = false)
         {
-            ListEnumeratorAnnotationsBelongView<AnnotationRound> enm;
+            MultiList<AnnotationRound> enm;
             if (m_listAnnotations != null)
             {
-                enm = new ListEnumeratorAnnotationsBelongView<AnnotationRound>(m_listAnnotations);
-                enm.m_bReverse = bReverse;
+                enm = new MultiList<AnnotationRound>(m_listAnnotations);
+                enm.ReverseOrder = bReverse;
             }
             else
             {
-                enm = new ListEnumeratorAnnotationsBelongView<AnnotationRound>();
+                enm = new MultiList<AnnotationRound>();
             }
             return enm;
         }
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         {
             // Line series, area series and sectors are enumerated in this order, one after
             // another.
-            return new ListEnumeratorTypeChain(new IList[]
+            return new MultiListEnumerator(new IList[]
             {
                 m_listPolarLineSeries, m_listAreaSeriesPolar,   m_listSectors
             }, false);

@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                 
 
-                IRenderingEngine re = GetRenderingEngineFromOwner();
+                IRenderingEngine re = (m_chart != null) ? m_chart.m_rd : null;
                 if (re != null)
                 {
                     m_iOffscreenTexture = re.CreateRenderTargetTexture(m_iWidth, m_iHeight);
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                     }
 
-					// Append, AppendSeriesData and CompleteAppend run in this order, even when no
+					// Append, amxym and CompleteAppend run in this order, even when no
 					// series matched the X axis.
 					m_ownerViewXY.m_chart.Append(this);
 					List<PointLineSeriesBase> rendered = new List<PointLineSeriesBase>();
@@ -222,7 +222,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                     }
 
-                    m_ownerViewXY.m_chart.AppendSeriesData(rendered, m_xAxis);
+                    m_ownerViewXY.m_chart.amxym(rendered, m_xAxis);
 					m_ownerViewXY.m_chart.CompleteAppend(this);
                     RequestRendering();
 					return ret;
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         {
             if (m_chart.IsValidRef(false))
             {
-                m_chart.RequestRendering();
+                m_chart._MessageCountDeploymentKeyUpdate();
             }
         }
 		#endregion
@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			view.m_bAntiAliasing = newValue;
 
             // Only requests a redraw. The layer's textures are kept.
-            if (ChartContainment.ContainedAndEnabled(view.m_chart, false))
+            if (view.m_chart.IsValidRef(false))
             {
-                view.m_chart.RequestRendering();
+                view.m_chart._MessageCountDeploymentKeyUpdate();
             }
 
         }

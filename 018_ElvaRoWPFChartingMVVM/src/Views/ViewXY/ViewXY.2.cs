@@ -280,14 +280,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         legendBox.mtxgc = null;
 
                         // With checkboxes shown, every series gets the checkbox hit test.
-                        // Otherwise series get amzzf only when m_bMoveFromSeriesTitle is false.
+                        // Otherwise series get the title test only when m_bMoveFromSeriesTitle is false.
                         // The first series in GetAll2DSeries order that reports a hit ends
                         // processing.
                         if (legendBox.m_bShowCheckboxes)
                         {
                             foreach (SeriesBaseXY xy in all2dSeries)
                             {
-                                if (xy.amzze(mousePositionX_pixels, mousePositionY_pixels, legendBox, this))
+                                if (((LegendBoxObject)xy).HandleDeviceButtonClickedOnLegendBox(mousePositionX_pixels, mousePositionY_pixels, legendBox, this))
                                 {
                                     return true;
                                 }
@@ -298,7 +298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             foreach (SeriesBaseXY xy in all2dSeries)
                             {
-                                if (xy.amzzf(mousePositionX_pixels, mousePositionY_pixels, legendBox, this))
+                                if (((LegendBoxObject)xy).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(mousePositionX_pixels, mousePositionY_pixels, legendBox, this))
                                 {
                                     return true;
                                 }
@@ -816,8 +816,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anaoe(eventArguments);
 
             // Map items react only to the primary button, and only when andth is set.
-            if (m_map != null && m_map.m_mouseOverMapItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
-                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+            if (m_map != null && m_map.m_mouseOverItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))
+                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverItem, m_map.m_iMouseOverMapItemLayer);
 
             return false;
         }

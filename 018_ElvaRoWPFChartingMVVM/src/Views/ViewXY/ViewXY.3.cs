@@ -252,20 +252,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         IList<SeriesBaseXY> tempSeriesList = GetAll2DSeries();
 
                                         // premarker stuff needs to be reset and possibly set again on which series are behind.
-                                        itemLegendBox.m_seriesTitleToMoveSeriesUnder = null;
-                                        itemLegendBox.m_seriesTitleToMoveBefore = null;
+                                        itemLegendBox.mtxgc = null;
+                                        itemLegendBox.mtxgb = null;
 
                                         if (itemLegendBox.m_bShowCheckboxes)
                                         {
                                             foreach (SeriesBaseXY seriesXY in tempSeriesList)
                                             {
-                                                if (seriesXY.ClickCheckboxAndPremarkerOrLabel(iX, iY, itemLegendBox, this))
+                                                if (((LegendBoxObject)seriesXY).HandleDeviceButtonUpOnLegendBox(iX, iY, itemLegendBox, this))
                                                 {
                                                     // Visibility is toggled only when the click left
-                                                    // m_seriesTitleToMoveBefore set. The field is
+                                                    // mtxgb set. The field is
                                                     // written back through SetCurrentValue so the
                                                     // dependency property matches it.
-                                                    if (itemLegendBox.m_seriesTitleToMoveBefore != null)
+                                                    if (itemLegendBox.mtxgb != null)
                                                     {
                                                         seriesXY.m_bVisible = !seriesXY.m_bVisible;
 
@@ -291,7 +291,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             {
                                                 foreach (SeriesBaseXY seriesXY in tempSeriesList)
                                                 {
-                                                    if (seriesXY.ClickOnNamePremarkersForLegend(iX, iY, itemLegendBox, this))
+                                                    if (((LegendBoxObject)seriesXY).HandleDeviceButtonUpOnLegendBoxNoCheckboxes(iX, iY, itemLegendBox, this))
                                                     {
                                                         return true;
                                                     }

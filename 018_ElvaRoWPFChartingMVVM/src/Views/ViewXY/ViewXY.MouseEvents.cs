@@ -104,7 +104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // first series that accepts it ends the search.
                                 foreach (SeriesBaseXY chartSeries in listSeries)
                                 {
-                                    if (chartSeries.amzze(devicePointX, devicePointY,
+                                    if (((LegendBoxObject)chartSeries).HandleDeviceButtonClickedOnLegendBox(devicePointX, devicePointY,
                                         legendBox, this))
                                         return true;
                                 }
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // that item's series.
                                 foreach (SeriesBaseXY chartSeries in listSeries)
                                 {
-                                    if (chartSeries.amzzf(devicePointX, devicePointY,
+                                    if (((LegendBoxObject)chartSeries).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(devicePointX, devicePointY,
                                         legendBox, this))
                                         return true;
                                 }
@@ -585,11 +585,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             anaoe(eventArguments);
 
             // first, attend map
-            if (m_map != null && m_map.m_mouseOverMapItem != null && bLeftDown)
+            if (m_map != null && m_map.m_mouseOverItem != null && bLeftDown)
             {
                 // With the left button down over a map item, that item and its layer are handed on
                 // before any zoom starts.
-                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                m_map.OnButtonDownOnMapItem(m_map.m_mouseOverItem, m_map.m_iMouseOverMapItemLayer);
             }
 
             // first attention on cursor zoom combination with ctrl and/or shift keys

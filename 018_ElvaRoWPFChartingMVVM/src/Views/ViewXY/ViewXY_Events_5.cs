@@ -202,8 +202,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             // The thread rectangles are reset for every non-null legend box on
                             // each move, including hidden boxes, before any hit test.
-                            lb.m_verticalScrollBarThreadRectangle = null;
-                            lb.m_horizontalScrollBarThreadRectangle = null;
+                            lb.mtxgb = null;
+                            lb.mtxgc = null;
 
                             if (lb.m_bVisible && lb.m_bUserInteraction && subjectInteractiveObject != lb)
                             {
@@ -221,17 +221,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     // The current legend box chart series is -1 during the scan
                                     // and is restored afterwards.
                                     m_chart.m_iBeginEndUpdateCount = -1;
-                                    lb.m_bLegendBoxTitleMouseOver = false;
+                                    lb.mtxgn = false;
                                     foreach (SeriesBaseXY series in allSeries)
                                     {
                                         LegendBoxObject lbo = (LegendBoxObject)series;
                                         bool bEngaged = false;
                                         bool bEngagedNew = false;
-                                        SeriesBaseXY lboSeries = lbo.m_lbmoOwner as SeriesBaseXY;
+                                        SeriesBaseXY lboSeries = lbo.m_obj as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
                                             bEngaged = lboSeries.m_bMoveOverTitle;
-                                            if (!bItemHighlighted && lbo.CheckLegendBoxObjectMouseOver(iMouseX, iMouseY, lb, this))
+                                            if (!bItemHighlighted && lbo.IsOverOnMove(iMouseX, iMouseY, lb, this))
                                             {
                                                 // Highlight the LB item:
                                                 ((IHighlightingItemInt)lboSeries).EngageSeriesChart(true);
@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         // actually flipped during this scan.
                                         if (bEngaged != bEngagedNew)
                                         {
-                                            ReportSeriesEngagedChange(bEngagedNew, lboSeries);
+                                            ShowAxisValuesAtLegendBox(bEngagedNew, lboSeries);
                                         }
                                     }
                                     m_chart.m_iBeginEndUpdateCount = iChartSeries;
@@ -263,7 +263,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     if (bItemHighlighted)
                                     {
                                         lb.m_enumPrevState = lb.m_interactionState;
-                                        lb.m_bLegendBoxTitleMouseOver = true;
+                                        lb.mtxgn = true;
                                         if (m_mousedObject.Item == null)
                                         {
                                             m_mousedObject.Item = lb;
@@ -275,17 +275,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // When the title mouse-over flag is still set and the box has gone
                                 // Idle, every series highlight is released and the flag is
                                 // cleared.
-                                if (lb.m_bLegendBoxTitleMouseOver && lb.m_interactionState == UserInteractiveObject.InteractionState.Idle)
+                                if (lb.mtxgn && lb.m_interactionState == UserInteractiveObject.InteractionState.Idle)
                                 {
                                     foreach (SeriesBaseXY series in this.GetAll2DSeries())
                                     {
-                                        SeriesBaseXY lboSeries = ((LegendBoxObject)series).m_lbmoOwner as SeriesBaseXY;
+                                        SeriesBaseXY lboSeries = ((LegendBoxObject)series).m_obj as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
                                             ((IHighlightingItemInt)lboSeries).EngageSeriesChart(false);
                                         }
                                     }
-                                    lb.m_bLegendBoxTitleMouseOver = false;
+                                    lb.mtxgn = false;
                                 }
 
                                 if (HandleDeviceMoveOnLegendBoxScrollBars(lb, eventArguments, bMouseOverView))
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (m_map != null)
                     {
                         // Map hover is cleared while panning.
-                        m_map.m_mouseOverMapItem = null;
+                        m_map.m_mouseOverItem = null;
                     }
                     return true;
                 }
@@ -1003,26 +1003,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Check for map events
-            MapItem prevMapItem = (m_map != null) ? m_map.m_mouseOverMapItem : null;
+            MapItem prevMapItem = (m_map != null) ? m_map.m_mouseOverItem : null;
             bool bNonMapResult = NonMapOnGraphDeviceMoveDetected(eventArguments);
             if (m_map != null)
             {
                 // Check for map data mouse events
-                if (m_map.m_mouseOverMapItem != null)
+                if (m_map.m_mouseOverItem != null)
                 {
                     // The hover moved between items, so a leave is reported for the old item and a
                     // move for the new one. Both reports use the current layer index.
-                    if (prevMapItem != null && prevMapItem != m_map.m_mouseOverMapItem)
+                    if (prevMapItem != null && prevMapItem != m_map.m_mouseOverItem)
                     {
                         // Handle remove mouse move event from previous item, and then mouse move for new item
                         m_map.OnOverOffMapItem(prevMapItem, m_map.m_iMouseOverMapItemLayer);
-                        m_map.OnOverOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.OnOverOnMapItem(m_map.m_mouseOverItem, m_map.m_iMouseOverMapItemLayer);
                         // Non map result not returned as map has preference
                         return bNonMapResult;
                     }
                     else if (prevMapItem == null)
                     {
-                        m_map.OnOverOnMapItem(m_map.m_mouseOverMapItem, m_map.m_iMouseOverMapItemLayer);
+                        m_map.OnOverOnMapItem(m_map.m_mouseOverItem, m_map.m_iMouseOverMapItemLayer);
                         // Non map result not returned as map has preference
                         return bNonMapResult;
                     }

@@ -1651,15 +1651,6 @@ namespace ElvaRo.WinForms.Charting
         }
 
         /// <summary>
-        /// The same blend on WPF colours.
-        /// </summary>
-        public static System.Windows.Media.Color CalcGradient(System.Windows.Media.Color colorFrom, System.Windows.Media.Color colorTo, double positionPercents)
-        {
-            Color ret = CalcGradient(Color.FromArgb(colorFrom.A, colorFrom.R, colorFrom.G, colorFrom.B), Color.FromArgb(colorTo.A, colorTo.R, colorTo.G, colorTo.B), positionPercents);
-            return System.Windows.Media.Color.FromArgb(ret.A, ret.R, ret.G, ret.B);
-        }
-
-        /// <summary>
         /// Same blend on packed ARGB ints. Example: 0xFF000000 to 0xFFFFFFFF at 50 % gives
         /// 0xFF7F7F7F.
         /// </summary>

@@ -1,4 +1,5 @@
 // CustomMessageOptions: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/ChartApplicationPalettes.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none. 017 helper names go to the plain ones as in 015 CustomMessageOptions.cs (mtucz = ChartNode.RegisterDependencyProperty, jjkrh.mttmd/mtqrg = InternalExtensions.ToSharedFont/ToPlatFont, jjktk.mttta = DefaultFonts.Create, jjkol = SharedFont, jjktj = FontUsage); colours are System.Drawing.Color (lead decision, session 9).
+// Its font is the WinForms flavour's System.Drawing.Font (as 011 TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); 017's WPF font type does not load under Mono.
 using ColorConverter = System.Windows.Media.ColorConverter;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting;
@@ -40,7 +41,7 @@ namespace ElvaRo.WinForms.Charting
         ///     Register Font as a dependency property.
         /// </summary>
         public static readonly DependencyProperty FontProperty =
-            RegisterDependencyProperty<WpfFont, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
+            RegisterDependencyProperty<System.Drawing.Font, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
 
         /// <summary>
         ///     Register SetChartMessageAsCustomMessage as a dependency property.
@@ -75,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         ///     Fonts
         /// </summary>
-        internal WpfFont m_font;
+        internal System.Drawing.Font m_font;
 
         /// <summary>
         ///     Gets or sets a value indicating whether set chart message as custom message.
@@ -157,7 +158,7 @@ namespace ElvaRo.WinForms.Charting
         public CustomMessageOptions(
             Color foregroundColor,
             Color backgroundColor,
-            WpfFont font,
+            System.Drawing.Font font,
             bool auto,
             MessageSeverity severity,
             PointDoubleXY offset)
@@ -169,7 +170,7 @@ namespace ElvaRo.WinForms.Charting
             // The render font is derived here because the Font callback returns early when
             // ApplyValues sets this same non-null object. That early return means the callback
             // would never derive it.
-            this.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_font);
+            this.m_renderFont = ChartExtensions.ToFontInfo(m_font);
             this._SetChartMessageAsCustomMessage = auto;
             this._customMessageSeverity = severity;
             this.m_offset = offset;
@@ -183,7 +184,7 @@ namespace ElvaRo.WinForms.Charting
         {
             // The render font comes first because m_font is derived from it.
             this.m_renderFont = DefaultFonts.Create(this.m_defaultFontSize);
-            this.m_font = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(this.m_renderFont, this);
+            this.m_font = ChartExtensions.ToFont(this.m_renderFont, this);
             this.SetCurrentValue(FontProperty, m_font);
         }
 
@@ -244,7 +245,7 @@ namespace ElvaRo.WinForms.Charting
         private static void OnFontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var options = (CustomMessageOptions)d;
-            var newValue = (WpfFont)e.NewValue;
+            var newValue = (System.Drawing.Font)e.NewValue;
 
             // Same object
             if ((options.m_font != null) && (options.m_font == newValue))
@@ -258,7 +259,7 @@ namespace ElvaRo.WinForms.Charting
             // previous font.
             if (options.m_font != null)
             {
-                options.m_renderFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(options.m_font);
+                options.m_renderFont = ChartExtensions.ToFontInfo(options.m_font);
             }
 
             options.InvalidateChart(0U, null);
@@ -353,11 +354,11 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         ///     Gets or sets font for custom messages.
         /// </summary>
-        public WpfFont Font
+        public System.Drawing.Font Font
         {
             get
             {
-                return (WpfFont)this.GetValue(FontProperty);
+                return (System.Drawing.Font)this.GetValue(FontProperty);
             }
 
             set

@@ -47,7 +47,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
                 if (series.natsc || (series.nauoh == null && series.m_fillStyle != SurfaceFillStyle.NoFill))
                 {
                     series.ChangeParentChartNode(m_view3D);
-                    series.RebuildDrawData();
+                    series._generateOglZValues();
                     // Emptying the cached title size makes the title be measured again after a
                     // rebuild.
                     series.m_title.m_rectText = RectangleRD.Empty;

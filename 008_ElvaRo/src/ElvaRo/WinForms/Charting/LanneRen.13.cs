@@ -737,13 +737,6 @@ namespace ElvaRo.WinForms.Charting
                 lmtlq.dycmk(legendBox.nvjir);
                 lmtlq.dycmk(legendBox.nvjiq);
             }
-            else
-            {
-                m_rd.xwzkh(legendBox.natmm);
-                m_rd.xwzkh(legendBox.nvjip);
-                m_rd.xwzkh(legendBox.nvjir);
-                m_rd.xwzkh(legendBox.nvjiq);
-            }
 
             // The layout object is created only once, on first use. Later calls reuse it, even if
             // the font width changes.

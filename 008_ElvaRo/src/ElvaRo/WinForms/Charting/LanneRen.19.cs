@@ -26,7 +26,6 @@ namespace ElvaRo.WinForms.Charting
 			// Renderer state is prepared before any early return, so a frame with no view or no
 			// axes still starts from the same renderer setup.
 			m_rd.InitializeXYDraw();
-			m_rd.qodpo(m_renderOptions.m_bUseStencilForLineRendering);
 			ibiis();
 			// If no ViewXY, no render at all.
 			if (m_viewXY == null)

@@ -95,6 +95,16 @@ namespace ElvaRo.WinForms.Charting
                 Invalidate();
         }
 
+        // ibile (the constructor's first step) and ibilg (the tick of the constructor's 1000 ms timer lmtbl): declared nowhere; no part
+        // holds a body (011's twins qbtxa/qbtxc at the same statements of 011 InitializeChart are declared nowhere either) (README).
+        private void ibile()
+        {
+        }
+
+        private void ibilg(object sender, EventArgs e)
+        {
+        }
+
         private void ibifn(RenderingSettings settings)
         {
             ibile();
@@ -170,7 +180,7 @@ namespace ElvaRo.WinForms.Charting
 
             ibifw();
 
-            FinishDrawChartMain();
+            ibila();
 
             lmtfq = false;
             if (m_rd != null)

@@ -138,7 +138,7 @@ namespace ElvaRo.WinForms.Charting
             // then forces the DPI and size refresh that follows.
             if (lmtfq || lmtfr == dgjsz.phltj)
             {
-                FinishDrawChartMain();
+                ibila();
                 lmtfx = true;
             }
             if (lmtfx)
@@ -370,7 +370,7 @@ namespace ElvaRo.WinForms.Charting
                                 float dpiY_cachedX2 = DpiHelper.DpiYFactor;
                                 try
                                 {
-                                    ibihs();
+                                    SaveLegendBoxDraggingInfoBeforeOnSize();
                                     DrawXYChartGDI(m_dcGDI);
                                 }
                                 catch (Exception e)
@@ -418,7 +418,7 @@ namespace ElvaRo.WinForms.Charting
                                 }
                                 finally
                                 {
-                                    ibiht();
+                                    UpdateLegendBoxDraggingInfoAfterOnSize();
                                     DpiHelper.DpiXFactor = dpiX_cachedX2;
                                     DpiHelper.DpiYFactor = dpiY_cachedX2;
 
@@ -716,7 +716,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (m_rd == null)
                     {
-                        FinishDrawChartMain();
+                        ibila();
                     }
                     if (rendererType == global::ElvaRo.Common.InternalEnums.Destination.Print)
                     {
@@ -826,7 +826,6 @@ namespace ElvaRo.WinForms.Charting
                     RecreateRenderDeviceWithTimer();
                     return true;
                 }
-                m_rd.qodpm(m_renderOptions.m_bUseShaderForLinePattern);
                 lmtfh = false;
                 m_rd.DisableStencil();
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);

@@ -1,6 +1,6 @@
 // Uncalled members of LanneRen.4.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // they run on names no part declares (the background-rendering thread and disposal states BGRenderingThreadState/BGDisposalState, bg_lock, StopBGRenderingThread, WaitForBackgroundRenderingInactive, DisposeChartResources, CompleteDisposal, m_backgroundResource; for the
-// resize helpers: BaseControl, UpdateChartArea, m_overlayRenderer, the legend-dragging snapshot type gtays and its list m_legendBoxDraggingInfos).
+// resize helpers: BaseControl, UpdateChartArea, m_overlayRenderer).
 // Added by G29 (session 8): Set_ChartSize_ProportionsToDataRatio, SetDpiValues (m_iDpiAwareness, dpi_x, DpiHelper.yhukn), both DrawGradient
 // overloads (m_overlayRenderer, FillStyle, m_opacity, MathRoutines.npnzb) and ClearSeriesData (the views' wsnvw): called in no part, no twin in any part.
 using System;
@@ -99,52 +99,6 @@ namespace ElvaRo.WinForms.Charting
             m_iChartWidthPx = m_iChartWidth;
             m_iChartHeightPx = m_iChartHeight;
             UpdateChartArea();
-        }
-
-        /// <summary>
-        /// Captures one entry per XY legend box so dragged positions can be restored after the
-        /// control resizes; leaves the saved list null when there is no XY view or legend list,
-        /// which makes the restore a no-op.
-        /// </summary>
-        void SaveLegendBoxDraggingInfoBeforeOnSize()
-        {
-            m_legendBoxDraggingInfos = null;
-
-            if (m_viewXY == null || m_viewXY.m_listLegendBoxes == null) return;
-
-            m_legendBoxDraggingInfos = new global::System.Collections.Generic.List<global::gtays>(m_viewXY.m_listLegendBoxes.Count);
-
-            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
-            {
-                global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
-                m_legendBoxDraggingInfos.Add(new global::gtays(legendBoxXY));
-            }
-        }
-
-        /// <summary>
-        /// Must run after a matching save; with no saved list it returns immediately.
-        /// </summary>
-        void UpdateLegendBoxDraggingInfoAfterOnSize()
-        {
-            if (m_legendBoxDraggingInfos == null) return;
-
-            if (m_viewXY != null && m_viewXY.m_listLegendBoxes != null)
-            {
-                // Legend boxes may have been added or removed between save and restore, so only
-                // the index range present in both lists is restored, matched by position rather
-                // than identity.
-                int numLegendboxes = Math.Min(m_legendBoxDraggingInfos.Count, m_viewXY.m_listLegendBoxes.Count);
-
-                for (int i = 0; i < numLegendboxes; i++)
-                {
-                    global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
-                    m_legendBoxDraggingInfos[i].dwixb(legendBoxXY);
-                }
-            }
-
-            // The saved infos are applied once per resize; clearing them stops a later call
-            // without a fresh save from reapplying stale positions.
-            m_legendBoxDraggingInfos = null; //it has served its purpose so nullifying it
         }
 
         void SetMarginLeftTopRightBottom()

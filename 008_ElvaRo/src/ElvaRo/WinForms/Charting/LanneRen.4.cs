@@ -62,6 +62,58 @@ namespace ElvaRo.WinForms.Charting
             m_rectGraph = new ElvaRo.RenderingDefinitions.RectangleRD(((float)m_viewXY.m_iMarginLeft), ((float)m_viewXY.m_iMarginTop), ((float)(m_iChartWidth - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft)), ((float)(m_iChartHeight - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom)));
         }
 
+        // SaveLegendBoxDraggingInfoBeforeOnSize / UpdateLegendBoxDraggingInfoAfterOnSize (first commit; LanneRen.3 calls them as ibihs/ibiht
+        // around the GDI chart pass) are back from LanneRen.4.Uncalled.cs: their snapshot type gtays is the first-commit LegendBoxState
+        // (Droplets.cs, global namespace like gtays; ctor(legend box) saves layout, size, offset and column/row counts, dwixb = Restore(legend
+        // box) writes them back; called by no one else). m_legendBoxDraggingInfos is declared nowhere: declared here with that type.
+        global::System.Collections.Generic.List<global::LegendBoxState> m_legendBoxDraggingInfos;
+
+        /// <summary>
+        /// Captures one entry per XY legend box so dragged positions can be restored after the
+        /// control resizes; leaves the saved list null when there is no XY view or legend list,
+        /// which makes the restore a no-op.
+        /// </summary>
+        void SaveLegendBoxDraggingInfoBeforeOnSize()
+        {
+            m_legendBoxDraggingInfos = null;
+
+            if (m_viewXY == null || m_viewXY.m_listLegendBoxes == null) return;
+
+            m_legendBoxDraggingInfos = new global::System.Collections.Generic.List<global::LegendBoxState>(m_viewXY.m_listLegendBoxes.Count);
+
+            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+            {
+                global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
+                m_legendBoxDraggingInfos.Add(new global::LegendBoxState(legendBoxXY));
+            }
+        }
+
+        /// <summary>
+        /// Must run after a matching save; with no saved list it returns immediately.
+        /// </summary>
+        void UpdateLegendBoxDraggingInfoAfterOnSize()
+        {
+            if (m_legendBoxDraggingInfos == null) return;
+
+            if (m_viewXY != null && m_viewXY.m_listLegendBoxes != null)
+            {
+                // Legend boxes may have been added or removed between save and restore, so only
+                // the index range present in both lists is restored, matched by position rather
+                // than identity.
+                int numLegendboxes = Math.Min(m_legendBoxDraggingInfos.Count, m_viewXY.m_listLegendBoxes.Count);
+
+                for (int i = 0; i < numLegendboxes; i++)
+                {
+                    global::ElvaRo.WinForms.Charting.Views.ViewXY.LegendBoxXY legendBoxXY = m_viewXY.m_listLegendBoxes[i];
+                    m_legendBoxDraggingInfos[i].Restore(legendBoxXY);
+                }
+            }
+
+            // The saved infos are applied once per resize; clearing them stops a later call
+            // without a fresh save from reapplying stale positions.
+            m_legendBoxDraggingInfos = null; //it has served its purpose so nullifying it
+        }
+
         /// <summary>
         /// Returns the title colour for known series types, the XY series colour for XY series, and
         /// defColor for anything else, including null.

@@ -76,9 +76,9 @@ namespace ElvaRo.WinForms.Charting
             float yPlotAreaHeight;
             axisY.GetGraphSegmentTopAndHeight( out yPlotAreaTop, out yPlotAreaHeight );
 
-            if ( m_viewXY.m_dynamicAspectRatioMode != View2D.ViewMapAspectRatio.Off )
+            if ( m_viewXY.anabi != View2D.trkou.anabo )
             {
-                map.HEREupdateStencilMapBG( true );
+                map.sqrze( true );
             }
 
             if ( 0 <= map.naupo )

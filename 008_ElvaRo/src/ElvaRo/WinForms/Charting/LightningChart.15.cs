@@ -462,9 +462,6 @@ namespace ElvaRo.WinForms.Charting
 
                                     this.m_rd.MakeLineDrawData(ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref series.nauis, fixLines ? points : Tools2D.SegmentsToLines(points), false, lineWidth, ChartExtensions.ToLineDash(series.m_lineStyle.m_enumPattern), series.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)series.m_lineStyle.m_enumAntiAliasing, lineColor, series.m_lineStyle.natjn, false, connectToPrevious, fixLines ? gapIndices : Tools2D.IndicesToLines(gapIndices));
 
-                                    // The palette flag is true only when palette use is on and at
-                                    // least one palette entry exists.
-                                    series.nauis.apfjy = series.m_bUsePalette && series.m_palette != null && series.m_palette.m_listSortedScaledPaletteSteps != null && 0 < series.m_palette.m_listSortedScaledPaletteSteps.Count;
                                     if (side == 0)
                                         series.nauiq[bufferIndex].jdtsm(series.nauis);
                                     else

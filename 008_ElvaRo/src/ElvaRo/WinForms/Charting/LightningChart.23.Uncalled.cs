@@ -1,7 +1,8 @@
 // Uncalled members of LightningChart.23.cs, moved here verbatim (kept out of the build): nothing in any part calls DrawPolygonSeries,
 // CreateClipPolygon, DrawPolygonSeriesTitle, DrawLineCollections or CreateAxisYTitleInstance, and they run on names no part declares
 // (PolygonSeries.ros_validGeomList/m_aFillPolygone, gtawf.SetScissorRectangle/CreateRectanglePrimitive/FillStencil, gtawb.m_eRenderer, ...).
-// The WPF copy's same pass (016 LanneRen.14 RenderPage → DrawPolygonSeries/DrawLineCollections) has no twin in this flavour yet.
+// The WPF copy's same pass (016 LanneRen.14 RenderPage → DrawPolygonSeries/DrawLineCollections): DrawLineCollections is joined at method level
+// from 016 in LightningChart.Joined.cs, and so is DrawPolygonSeries (their first-commit bodies stay here, verbatim).
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -200,7 +200,7 @@ namespace ElvaRo.WinForms.Charting
             m_rd.EnableAntiAlias(false);
 
             this.m_viewXY.FitLegendBoxToTop(lmtct);
-            int drawIndex = ibihg();
+            int drawIndex = GetScaledPadding();
             for (int index = 0; index < this.m_viewXY.m_listLegendBoxes.Count; index++)
             {
                 // Every box gets the same draw index before it is laid out.

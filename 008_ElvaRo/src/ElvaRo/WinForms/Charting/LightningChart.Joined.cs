@@ -4240,6 +4240,681 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Engine.cs (RenderingEngineChanged; 008 declares its delegate, LightningChart.25:225)
         public event RenderingEngineChangedHandler RenderingEngineChanged;
 
+        // ibila (first commit LanneRen.2:171 constructor, LanneRen.3:170 "rebuilds the engine", LanneRen.3:748 `if (m_rd == null)`,
+        // LanneRen.9:1046 InitializeRenderingDevice; declared in no 008 piece) creates the chart's engine: joined from 016
+        // LightningChart.Engine.cs RecreateRenderDevice + GetDeviceCandidates (on the core engine API; 016 LanneRen.3:117 calls it at the
+        // same step; the WinForms twin 011 LanneRen.6:145 CreateRenderDevice runs the same per-device loop on its own engine API, and its
+        // two closing steps are taken here: the device state becomes available with an engine (011 EngineState.EngineActive at the same
+        // step) and the recreate-pending flag stays set only without one (011 m_bRenderDeviceNeedsRecreate = m_rd == null)).
+        // 016 -> 008: m_deviceTypeCurrent = m_rendererDeviceType, m_listEngineInitResults = lmtho, GenEngineInitSettings = ibimx,
+        // UpdateEngineDelegates = ibigr, m_iEngineInitFailCount = lmtbm, HandleChartMessage = ReportChartMessage, m_deviceState/
+        // DeviceState.DeviceAvailable = lmtfr/dgjsz.phltk, m_bDeviceCreatePending = lmtfq; 016's m_maxAntiAliasLevel cache is not kept
+        // (008's GetRenderDeviceInfo asks the engine).
+        // DrawPolygonSeries (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
+        // a rewrite on names no part declares: ros_validGeomList, m_aFillPolygone, gtawf.SetScissorRectangle/FillStencil, DrawMethod) is replaced
+        // at method level by 016 LightningChart.19:353 DrawPolygonSeries (lead, session 7). 016 -> 008: PolygonSeries' page lists and page-1
+        // data pair alphabetically as in 016 (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border",
+        // m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 = naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible =
+        // naujz, m_pnCenterOfGravity = nauka, m_colorSimpleHighlight = naudu, RebuildDrawData = oswrq (same six parameters), GetActivePageIndex =
+        // oswsa, OwnerAndChartValidAndAxesNotNull = opjyo (LanneRen.30's same statement); m_fillBlinkOnPolygon / m_colorBlinkOnSeriesXY /
+        // m_iActiveEffectCount = lmtco / lmtcd / lmtcq (LanneRen.23's first-commit polygon pass, same statements); DrawRectFill = ibivn;
+        // CalculateDraggedTitleLocation = LanneRen.28 GetDataPositionedTitleLocation (same steps); CalcCenterPointOfBatchTextDrawItem = ibimb;
+        // AutoLabelLocator AddItem(new AutoLabelItem(t)) / RemoveTitle = AddSeriesTitle(new SeriesTitleLocation(t)) / HandleBorderedFilledTitleRemove
+        // (same body); title m_rectTextMeasured = m_rectText; the rest as DrawLineCollections below.
+        private void DrawPolygonSeries(AxisX axisX,
+            SeriesDrawingOrderFilter filter,
+    double xMinimum,
+    double xMaximum,
+    int sweepPageIndex,
+    RectangleRD clipRect,
+    bool hasOverlappingScaleBreak)
+        {
+            if (filter == SeriesDrawingOrderFilter.Default)
+                m_viewXY.m_listPolygonSeriesTitles.Clear();
+            int iCount = (m_viewXY.m_listPolygonSeries != null ? m_viewXY.m_listPolygonSeries.Count : 0);
+            if (iCount < 1)
+                return;
+
+            m_rd.SetClipRect(clipRect);
+            bool bAntialiasEnabled = m_rd.AntiAliasActive();
+
+            RectangleRD rectWithoutScaleBreak = new RectangleRD(clipRect.X, clipRect.Y, clipRect.Width, clipRect.Height);
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            m_rd.SetRenderState(RenderState.CullMode, Cull.None);
+
+            for (int i = 0; i < iCount; i++)
+            {
+                // Draw polygon
+                PolygonSeries polygonSeries = m_viewXY.m_listPolygonSeries[i];
+                if (polygonSeries.natwq == 0)
+                    continue;
+                if (polygonSeries.m_iAssignXAxisIndex < 0 || polygonSeries.m_iAssignYAxisIndex < 0)
+                    continue;
+
+                // ensure polygon series has proper axis references
+                if (!polygonSeries.opjyo(m_viewXY))
+                    polygonSeries.ChangeParentChartNode(m_viewXY);
+
+                if (!m_viewXY.ContainsXAxisIndex(polygonSeries))
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for polygon in when trying to draw.", false);
+                if (!m_viewXY.ContainsYAxisIndex(polygonSeries))
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for polygon in when trying to draw.", false);
+
+                if (polygonSeries.m_axisX != null && polygonSeries.m_axisY != null)
+                {
+                    if (filter == SeriesDrawingOrderFilter.Default && polygonSeries.m_bBehind == false)
+                        continue;
+                    else if (filter != SeriesDrawingOrderFilter.Default && polygonSeries.m_bBehind != false)
+                        continue;
+                    if (!polygonSeries.m_bVisible)
+                    {
+                        m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                        continue;
+                    }
+
+                    bool bCustomOrDefault = false;
+                    polygonSeries.opjyy(ref bCustomOrDefault);
+                    if (polygonSeries.m_axisX != axisX || bCustomOrDefault)
+                        continue;
+
+                    // get pixel coordinates of current y-axis
+                    float fTopY, fSegmentHeightY;
+                    polygonSeries.m_axisY.GetGraphSegmentTopAndHeight(out fTopY, out fSegmentHeightY);
+
+                    // do not use full graph area, but graph segment of the current y-axis
+                    clipRect = rectWithoutScaleBreak;
+                    if (polygonSeries.m_bLimitYToStackSegment)
+                    {
+                        if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
+                        {
+                            // clip stacked axis so that it doesn't render outside stacked axis area
+                            clipRect = new RectangleRD(rectWithoutScaleBreak.Left, fTopY, rectWithoutScaleBreak.Width, fSegmentHeightY);
+                            clipRect.Intersect(rectWithoutScaleBreak);
+                        }
+                    }
+
+                    m_rd.SetClipRect(clipRect);
+                    m_rd.EnableAntiAlias(polygonSeries.m_bAntialias);
+
+                    bool bPolygonBlinked = false;
+                    if (polygonSeries.IsHighlighted() && lmtco != null)
+                    {
+                        if (polygonSeries.m_mouseHighlight == Highlight.Blink)
+                        {
+                            polygonSeries.natjj = true;
+                            lmtco.m_color = lmtcd;
+                            lmtcq++;
+                            bPolygonBlinked = true;
+                        }
+                        else
+                        {
+                            polygonSeries.natjj = true;
+                            lmtco.m_color = polygonSeries.naudu;
+                        }
+                    }
+                    else
+                        polygonSeries.natjj = false;
+
+                    // Rebuild data buffers if necessary
+                    bool bRebuild = bPolygonBlinked || polygonSeries.m_bRefreshDraw || axisX.m_enumScrollMode != XAxisScrollMode.None
+                        || (sweepPageIndex == 0 && polygonSeries.naujr.Count < 1)
+                        || (sweepPageIndex == 1 && polygonSeries.naujs == null);
+
+                    if (!bRebuild && hasOverlappingScaleBreak && sweepPageIndex == 0 && 0 <= axisX.navbn)
+                        //When VisibleRange0 is used and there is overlapping Scalebreak all renderings are split in two parts and
+                        //must be rebuild on both passes. Otherwise DrawData may overlap causing rendering error on some graphic cards in 3D mode
+                        bRebuild = true;
+
+                    if (bRebuild)
+                        polygonSeries.oswrq(fTopY, fSegmentHeightY, xMinimum, xMaximum, sweepPageIndex, clipRect);
+
+                    if (polygonSeries.naujz)
+                    {
+                        int index = polygonSeries.oswsa();
+
+                        m_rd.ClearStencil(lmtfs, 0);
+                        bool bThisSeriesIsHighlighted = polygonSeries.IsHighlighted();
+                        DrawData dd = null;
+                        if (polygonSeries.m_aClipAreas != null)
+                        {
+                            dd = ibitv(polygonSeries, xMinimum, xMaximum, fTopY, fSegmentHeightY);
+                        }
+                        else
+                            polygonSeries.naukf = null;
+
+                        {
+                            if (sweepPageIndex == 0)
+                            {
+                                if (0 <= index)
+                                {
+                                    if (polygonSeries.naujr != null && polygonSeries.naujr.Count > 0 && polygonSeries.naujr[index].paodn.Count > 0)
+                                        m_rd.DrawDataAsStencil(polygonSeries.naujr[index].paodn[0]);
+                                    if (polygonSeries.naujv != null && polygonSeries.naujv.Count > 0 && polygonSeries.naujv[index].paodn.Count > 0)
+                                        m_rd.DrawDataAsStencil(polygonSeries.naujv[index].paodn[0]);
+
+                                    if (dd != null)
+                                        m_rd.ClearDataFromStencil(dd);
+                                    
+
+                                    ibivn(polygonSeries.naujx[index], polygonSeries.m_fill, false, clipRect);
+                                    // Blink on?
+                                    if (bThisSeriesIsHighlighted == true)
+                                        ibivn(polygonSeries.naujx[index], lmtco, false, clipRect);
+                                }
+                            }
+                            else
+                                if (polygonSeries.naujs != null)
+                            {
+                                m_rd.DrawDataAsStencil(polygonSeries.naujs);
+                                m_rd.DrawDataAsStencil(polygonSeries.naujw);
+
+                                // Cut holes in stencil on areas defined by clip areas
+                                if (dd != null)
+                                    m_rd.ClearDataFromStencil(dd);
+
+                                ibivn(polygonSeries.naujy, polygonSeries.m_fill, false, clipRect);
+                                // Blink on?
+                                if (bThisSeriesIsHighlighted)
+                                    ibivn(polygonSeries.naujy, lmtco, false, clipRect);
+                            }
+                        }
+                        DrawData.DisposeAndNull(ref dd);
+
+                        polygonSeries.natjj = bThisSeriesIsHighlighted;
+                        {
+                            DrawData dataBorder = null;
+                            if (sweepPageIndex == 0)
+                            {
+                                if (polygonSeries.naujt != null && polygonSeries.naujt.Count > 0 && polygonSeries.naujt[index].paodn.Count > 0)
+                                    dataBorder = polygonSeries.naujt[index].paodn[0];
+                            }
+                            else
+                                if (sweepPageIndex == 1 && polygonSeries.nauju != null)
+                                dataBorder = polygonSeries.nauju;
+
+                            if (dataBorder != null)
+                            {
+                                m_rd.EnableAntiAlias(polygonSeries.m_lineStyle.m_enumAntiAliasing != LineAntialias.None);
+                                m_rd.DrawWithDrawData(dataBorder);
+                            }
+                            m_rd.DisableStencil();
+                        }
+
+                        {
+                            if (polygonSeries.naujz && polygonSeries.m_title.m_bVisible)
+                            {
+                                bool bTitleAddedToAL0 = polygonSeries.m_title.m_bAutoPlacement &&
+                                    m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
+
+                                #region Get pointscreen coordinates and assign values to variables
+
+                                PolygonSeriesTitle polyTitle = polygonSeries.m_title;
+                                Alignment alignVertNew = Alignment.Center;
+                                Alignment alignHorNew = Alignment.Center;
+
+                                bool bInsetForBorderWidth = polyTitle.m_border.m_style == BorderType.Outer;
+                                float fInsetWidth = (float)polyTitle.m_border.m_dWidth;
+                                SharedFont font = polyTitle.m_font;
+
+                                if (polyTitle.m_rectText == RectangleRD.Empty)
+                                    polyTitle.m_rectText = lmtgt(polyTitle.m_strTitleText, font);
+
+                                float fX = 0, fY = 0;
+                                RectangleRD rectFill = polygonSeries.naujx[index];
+
+                                if (sweepPageIndex == 1)
+                                    rectFill = polygonSeries.naujy;
+                                if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Left)
+                                {
+                                    fX = rectFill.Left;
+                                    if (bInsetForBorderWidth)
+                                        fX += fInsetWidth;
+                                }
+                                else
+                                    if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Right)
+                                {
+                                    fX = rectFill.Left + rectFill.Width;
+                                    if (bInsetForBorderWidth)
+                                        fX -= fInsetWidth;
+                                }
+                                else if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Center)
+                                {
+                                    fX = rectFill.Left + rectFill.Width / 2;
+                                    alignHorNew = Alignment.Center;
+                                }
+                                else if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
+                                {
+                                    fX = polygonSeries.nauka.X;
+                                    alignHorNew = Alignment.Center;
+                                }
+
+                                if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
+                                {
+                                    fY = rectFill.Top;
+                                    if (bInsetForBorderWidth)
+                                        fY += fInsetWidth;
+
+                                    if (polygonSeries.m_bLimitYToStackSegment && fY < fTopY) //Check that title isn't drawn outside of the stack segment 
+                                        fY = fTopY + polyTitle.m_rectText.Height / 2f;
+
+                                    alignVertNew = Alignment.Far;
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
+                                {
+                                    fY = rectFill.Top + rectFill.Height;
+                                    if (bInsetForBorderWidth)
+                                        fY -= fInsetWidth;
+
+                                    if (polygonSeries.m_bLimitYToStackSegment && fTopY + fSegmentHeightY < fY) //Check that title isn't drawn outside of the stack segment 
+                                        fY = fTopY + fSegmentHeightY - polyTitle.m_rectText.Height / 2f;
+
+                                    alignVertNew = Alignment.Near;
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Center)
+                                {
+                                    fY = rectFill.Top + rectFill.Height / 2;
+                                    if (polygonSeries.m_bLimitYToStackSegment)
+                                    {
+                                        //Check that title isn't drawn outside of the stack segment
+                                        float s = polyTitle.m_rectText.Height / 2f;
+                                        if (fY < fTopY + s)
+                                            fY = fTopY + s;
+                                        else if (fTopY + fSegmentHeightY - s < fY)
+                                            fY = fTopY + fSegmentHeightY - s;
+                                    }
+                                    alignVertNew = Alignment.Center;
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.CenterOfGravity)
+                                {
+                                    fY = polygonSeries.nauka.Y;
+                                    alignVertNew = Alignment.Center;
+                                }
+
+                                fX += polyTitle.m_offset.m_iX;
+                                fY += polyTitle.m_offset.m_iY;
+
+                                ElvaRo.RenderingDefinitions.PointFloat pnTitleCenter = new ElvaRo.RenderingDefinitions.PointFloat(fX, fY);
+
+                                if (polyTitle.m_bDraggedByUser)
+                                {
+                                    pnTitleCenter = GetDataPositionedTitleLocation(polyTitle,
+                                            ref alignVertNew, ref alignHorNew).ToRenderPoint();
+                                }
+
+                                #endregion Get pointscreen coordinates and assign values to variables
+
+                                BatchTextDrawItem bti_Temp = new BatchTextDrawItem(
+                         polygonSeries,
+                         polyTitle,
+                         polyTitle.m_strTitleText,
+                         pnTitleCenter,
+                         font,
+                         polyTitle.m_color,
+                         (ElvaRo.RenderingDefinitions.Alignment)alignHorNew,
+                         (ElvaRo.RenderingDefinitions.Alignment)alignVertNew,
+                         polyTitle.m_dAngle,
+                         ref polyTitle.m_rectText
+                         );
+
+                                ElvaRo.RenderingDefinitions.PointFloat pnTitleCenter2 = ibimb(bti_Temp, lmtgt);
+
+                                RectangleRD rectTitle = new RectangleRD(
+                         pnTitleCenter2.X - polyTitle.m_rectText.Width / 2, pnTitleCenter2.Y - polyTitle.m_rectText.Height / 2,
+                         polyTitle.m_rectText.Width, polyTitle.m_rectText.Height);
+
+                                polyTitle.m_rectDraw = new RectangleRD((float)(int)rectTitle.Left, (float)(int)rectTitle.Top,
+                                    (float)(int)rectTitle.Width, (float)(int)rectTitle.Height);
+                                polyTitle.m_rectDrawDX = polyTitle.m_rectDraw;
+                                polyTitle.UpdateDrawRectWPF();
+                                if (bTitleAddedToAL0 && (polyTitle.m_bDraggedByUser == false))
+                                    m_viewXY.m_autoLabelLocator.AddSeriesTitle(new SeriesTitleLocation(bti_Temp));
+                                else	// Not drawn using the autoplacement, renders always near design time position:
+                                {
+                                    m_viewXY.m_listPolygonSeriesTitles.Add(bti_Temp);
+                                }
+                            }
+                            else
+                                m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                        }
+                    }
+                    else
+                        m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                }
+            }
+            m_rd.EnableAntiAlias(bAntialiasEnabled);
+        }
+
+        // DrawLineCollections (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
+        // a rewrite on a device API no part declares: RenderPrimitive, SetScissorRectangle/CutStencil/DrawPrimitive, m_primitiveInternal) is
+        // replaced at method level by 016 LanneRen.17:136 DrawLineCollections (lead, session 7), same seven parameters. 016 -> 008 (LineCollection's
+        // fields follow 016's in the same order and types): m_ddLines0 / m_ddLines1 = muafu / m_bsMarkerData (the same dispose and hit-test
+        // statements), m_bDrawDataDirty0/1 = muaga/muagb, RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains =
+        // jdtso, ListDrawData = paodn), SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
+        // RaiseBeforeSeriesRenderingEvent = opjyy, m_bIsDrawnHighlighted = natjj, m_iActiveEffectCount = lmtcq (the first-commit body's blink
+        // count), AxisX m_iVisibleRangeIndex0 / m_activeAxisRange = navbn / navbu, m_colorStencilClear / m_ddFillChartStencil = lmtfs / lmtke,
+        // MakeClipAreasDrawData = ibitv (LanneRen.21), m_aCombinedClipAreas = naukf.
+        private void DrawLineCollections(AxisX axisX,
+                    double xMinimum, double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect,
+                    bool behind, bool hasOverlappingScaleBreak)
+        {
+            var listCount = m_viewXY.m_listLineCollections != null ? m_viewXY.m_listLineCollections.Count : 0;
+            if (listCount < 1)
+            {
+                return;
+            }
+            bool skipThisAxisX = false;
+            RectangleRD origClipRect = new RectangleRD(clipRect.X, clipRect.Y, clipRect.Width, clipRect.Height);
+
+            YAxesLayout yAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            for (int j = 0; j < listCount; ++j)
+            {
+                var lineCollections = m_viewXY.m_listLineCollections[j];
+                if (lineCollections == null || lineCollections.m_bBehind != behind)
+                {
+                    continue;
+                }
+                if (!lineCollections.m_bVisible)
+                {
+                    continue;
+                }
+                lineCollections.ChangeParentChartNode(m_viewXY);
+
+                // A negative axis index marks a collection that is not assigned to an axis. It is
+                // skipped silently, whereas an index that fails the check below throws.
+                if ((lineCollections.m_iAssignXAxisIndex < 0) || (lineCollections.m_iAssignYAxisIndex < 0))
+                {
+                    continue;
+                }
+
+                if (!m_viewXY.ContainsXAxisIndex(lineCollections))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for LineCollection in when trying to draw.");
+                }
+
+                if (!m_viewXY.ContainsYAxisIndex(lineCollections))
+                {
+                    throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for LineCollection in when trying to draw.");
+                }
+
+                if (lineCollections.m_axisX == null || lineCollections.m_axisY == null)
+                {
+                    lineCollections.ChangeParentChartNode(m_viewXY);
+                }
+
+                if (lineCollections.m_axisX != axisX) // draw only those lineCollections that are already assigned with current axisX
+                {
+                    continue;
+                }
+
+                // Once a handler has set skipThisAxisX, every later collection on this axis is
+                // skipped as well, not only the one that raised the event.
+                if (skipThisAxisX)
+                {
+                    continue;
+                }
+
+                AxisY axisY = lineCollections.m_axisY;
+                if (axisY == null)
+                {
+                    continue;
+                }
+                lineCollections.opjyy(ref skipThisAxisX);
+                // The before-rendering event may change the clip, so every collection starts again
+                // from the saved original rectangle. Without this, one collection's segment clip
+                // would carry over to the next one.
+                clipRect = origClipRect; //It is necessary here because before event getting changed this clip can too
+
+                float segmentTop, segmentHeight;
+                axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
+                if (lineCollections.m_bLimitYToStackSegment)
+                {
+                    if ((yAxesLayout == YAxesLayout.Stacked) || (yAxesLayout == YAxesLayout.Segmented))
+                    {
+                        // The segment band is intersected with the original clip so the result
+                        // never reaches outside the area the caller allowed. This narrowing
+                        // applies only to stacked and segmented layouts. In a layered layout every
+                        // axis shares the full height.
+                        clipRect = new RectangleRD(origClipRect.Left, segmentTop, origClipRect.Width, segmentHeight);
+                        clipRect.Intersect(origClipRect);
+                    }
+                }
+                m_rd.SetClipRect(clipRect);
+
+                if (lineCollections.IsHighlighted())
+                {
+                    if (lineCollections.m_mouseHighlight == Highlight.Blink)
+                    {
+                        // Blinking highlight frees the draw data so it is rebuilt on every frame.
+                        // The active effect count keeps frames coming while the effect runs.
+                        lineCollections.mtuov(sweepPageIndex);
+                        ++lmtcq;
+                    }
+                    lineCollections.natjj = true;
+                }
+                else
+                {
+                    lineCollections.natjj = false;
+                }
+
+                bool rebuildDD = false;
+                if (hasOverlappingScaleBreak && sweepPageIndex == 0 &&
+                    0 <= axisX.navbn) // use DD0 if there is new DD0 coming or we should draw from the scaleBreak
+                {
+                    rebuildDD = true;
+                }
+
+                // produce new DrawData if necessary
+                if (sweepPageIndex == 0 && lineCollections.muaga || rebuildDD)
+                {
+                    lineCollections.mtyqa(xMinimum, xMaximum, sweepPageIndex);
+                }
+                else if (sweepPageIndex == 1 && lineCollections.muagb)
+                {
+                    lineCollections.mtyqa(xMinimum, xMaximum, sweepPageIndex);
+                }
+
+                if (lineCollections.m_stat.StatDataValid)
+                {
+                    // The visible-range statistics are used only when valid. A collection is
+                    // skipped when it lies fully left or right of the X range, or, when limited to
+                    // its segment, fully above or below the Y axis range.
+                    if (lineCollections.m_stat.VisibleXMax < xMinimum
+                    || lineCollections.m_stat.VisibleXMin > xMaximum
+                    || (lineCollections.m_bLimitYToStackSegment &&
+                        (lineCollections.m_stat.VisibleYMax < axisY.m_dMinimum
+                        || lineCollections.m_stat.VisibleYMin > axisY.m_dMaximum)))
+                    {
+                        continue;
+                    }
+                }
+
+                ElvaRo.RenderingEngine.DrawData ddList = null;
+                if (sweepPageIndex == 0)
+                {
+                    if (lineCollections.muafu != null)
+                    {
+                        // With overlapping scale breaks, only the page that contains the axis's
+                        // active range is drawn. Otherwise the first page is used.
+                        foreach (global::gtayy drawData in lineCollections.muafu)
+                        {
+                            if (hasOverlappingScaleBreak && !drawData.jdtso(lineCollections.m_axisX.navbu))
+                            {
+                                continue;
+                            }
+                            ddList = drawData.paodn[0];
+                            break;
+                        }
+                    }
+                }
+                else if (sweepPageIndex == 1)
+                {
+                    if (lineCollections.m_bsMarkerData != null)
+                    {
+                        ddList = lineCollections.m_bsMarkerData;
+                    }
+                }
+
+                if (ddList == null)
+                {
+                    continue;
+                }
+                // draw lineCollection
+
+                m_rd.EnableAntiAlias(lineCollections.m_lineStyle.m_enumAntiAliasing != LineAntialias.None);
+
+                // Stencil sequence: clear it, mark the whole chart area, then erase everything
+                // outside the clip areas so that lines are drawn only inside them. The stencil is
+                // disabled again after drawing so later drawing is not masked.
+                if (lineCollections.m_aClipAreas != null)
+                {
+                    // prepare stencil buffer: clear stencil
+                    m_rd.ClearStencil(lmtfs);
+
+                    // fill the viewRectangle into stencil
+                    m_rd.DrawDataAsStencil(lmtke);
+
+                    // remove the outside of the clip area
+                    DrawData ddClipArea = this.ibitv(lineCollections, xMinimum, xMaximum, segmentTop, segmentHeight);
+                    m_rd.ClearDataFromStencil(ddClipArea);
+                    DrawData.Dispose(ddClipArea);
+                }
+                else
+                {
+                    // The combined clip areas are cleared here because draw data that is not dirty
+                    // can still carry the clip areas from an earlier call.
+                    lineCollections.naukf = null; // it may be not null if last call we get clip areaas and now we do not have any byt draw data is not dirty
+                }
+
+                // DRAW!
+                m_rd.DrawWithDrawData(ddList);
+
+                if (lineCollections.m_aClipAreas != null)
+                {
+                    m_rd.DisableStencil();
+                }
+            }
+        }
+
+        // The legend-box pass of the joined GDI XY frame (016 DrawXYChartGDI calls LegendBoxLayoutCalculator.CalculateLegendBoxesLayouts
+        // there: size every box, margins, place every box, margins again). 008's calculator has no such orchestrator; the first commit runs
+        // the same steps itself in LanneRen.19 (ibitd's ibiqo per box with the scaled padding, UpdateLegendMargins, UpdatePosition +
+        // SetPositionRelativeToGraph per box), here with ibiqo's secondary-renderer flag, as this frame draws on the GDI device lmtlq.
+        private void CalculateLegendBoxesLayoutsGDI()
+        {
+            int padding = GetScaledPadding();
+            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+            {
+                ibiqo(m_viewXY.m_listLegendBoxes[i], m_viewXY, padding, i, true);
+            }
+            m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
+            for (int i = 0; i < m_viewXY.m_listLegendBoxes.Count; i++)
+            {
+                LegendBoxXY legendBox = m_viewXY.m_listLegendBoxes[i];
+                m_legendBoxLayoutCalculator.UpdatePosition(this, legendBox, padding);
+                legendBox.SetPositionRelativeToGraph(padding);
+            }
+            m_legendBoxLayoutCalculator.UpdateLegendMargins(m_viewXY);
+        }
+
+        private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
+        {
+            switch (requested)
+            {
+                case RendererDeviceType.Auto:
+                case RendererDeviceType.AutoPreferD11:
+                    return new[] { RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11, RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9 };
+                case RendererDeviceType.AutoPreferD9:
+                    return new[] { RendererDeviceType.HardwareOnlyD9, RendererDeviceType.SoftwareOnlyD9, RendererDeviceType.HardwareOnlyD11, RendererDeviceType.SoftwareOnlyD11 };
+                case RendererDeviceType.None:
+                    return new RendererDeviceType[0];
+                default:
+                    return new[] { requested };
+            }
+        }
+
+        private void ibila()
+        {
+            if (m_renderOptions == null)
+            {
+                return;
+            }
+            if (m_rd != null)
+            {
+                IRenderingEngine previous = m_rd;
+                m_rd = null;
+                m_OrgEngine = null;
+                previous.Dispose();
+            }
+            m_rendererDeviceType = RendererDeviceType.None;
+            m_iRenderEngine = -1;
+            lmtho = new List<EngineInitResult>();
+
+            ElvaRo.RenderingDefinitions.EngineInitSettings settings = ibimx();
+
+            RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
+            foreach (RendererDeviceType candidate in candidates)
+            {
+                bool d11 = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.SoftwareOnlyD11;
+                bool hardware = candidate == RendererDeviceType.HardwareOnlyD11 || candidate == RendererDeviceType.HardwareOnlyD9;
+                IRenderingEngine engine = null;
+                bool inited = false;
+                List<Exception> exceptions = new List<Exception>();
+                try
+                {
+                    engine = d11 ? (IRenderingEngine)new global::ElvaRo.RenderingEngine11.RenderingEngine11() : new global::ElvaRo.RenderingEngine9.RenderingEngine9();
+                    settings.deviceType = hardware ? ElvaRo.RenderingDefinitions.DeviceType.Hardware : ElvaRo.RenderingDefinitions.DeviceType.Software;
+                    inited = engine.Initialize(this, settings);
+                }
+                catch (Exception ex)
+                {
+                    exceptions.Add(ex);
+                    inited = false;
+                }
+                if (engine != null && engine.GetInitException() != null)
+                {
+                    exceptions.AddRange(engine.GetInitException());
+                }
+                lmtho.Add(new EngineInitResult(candidate, inited, exceptions, new List<ElvaRo.WPF.BindableCharting.EngineWarning>()));
+                if (inited)
+                {
+                    m_rd = engine;
+                    m_rendererDeviceType = candidate;
+                    m_iRenderEngine = d11 ? 11 : 9;
+                    // The string measurer is bound to one engine instance (LanneRen.2's engine swap rebinds it too).
+                    ibigr(null);
+                    break;
+                }
+                if (engine != null)
+                {
+                    engine.Dispose();
+                }
+            }
+
+            if (m_rd != null && RenderingEngineChanged != null)
+            {
+                RenderingEngineChanged(m_rendererDeviceType, GetRenderDeviceInfo(), this, DateTime.Now);
+            }
+            // The failed-start count ibihm compares with its limit before it shows the engine error text; a started engine clears it.
+            lmtbm = m_rd == null ? lmtbm + 1 : 0;
+            if (m_rd == null && candidates.Length > 0)
+            {
+                ReportChartMessage(MessageSeverity.RecoverableError, MessageType.RenderDeviceCreateFailed, this, EngineInitResultsToString(lmtho), "");
+            }
+            if (m_rd != null)
+            {
+                lmtfr = dgjsz.phltk;
+            }
+            lmtfq = m_rd == null;
+        }
+
         // from 016 LightningChart.Fields.cs:286 (LanneRen.2 raises it; 008 declares its delegate, LightningChart.25:80)
         public event DPIChangedHandler OnDPIChanged;
 
@@ -6177,7 +6852,7 @@ namespace ElvaRo.WinForms.Charting
                 // below. The second pass runs after automatic margins are known.
                 m_viewXY.StartBuildingRectAnglesYOffsetsScaleFactorsY(lmtgt);
 
-                this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
+                CalculateLegendBoxesLayoutsGDI();
 
 
                 m_viewXY.natqy = m_viewXY.GetGraphSegmentInfo();
@@ -6333,7 +7008,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     foreach (AxisX axisX in m_viewXY.m_listXAxes ?? Enumerable.Empty<AxisX>())
                     {
-                        axisX.CalculateRenderSettingsAndVisibleStencil(lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
+                        axisX.CalculateAreas(lmtct, lmtcs, lmtkp, lmtkq, lmtkr, lmtks);
                         if (axisX.navbq.vumsz != null && 0 < axisX.navbq.vumsz.Count)
                             bVisibleDrawingData = true;
                     }
@@ -6518,7 +7193,7 @@ namespace ElvaRo.WinForms.Charting
                 {
                     // The legend layout is computed again, because the series drawing may have
                     // changed legend content.
-                    this.m_legendBoxLayoutCalculator.CalculateLegendBoxesLayouts(m_viewXY, lmtgt, this.lmtct, this.lmtcs, 5, this.m_fDPIXCoeff);
+                    CalculateLegendBoxesLayoutsGDI();
                     ibiqt(true);
 
                     RenderChartTitle(m_viewXY);

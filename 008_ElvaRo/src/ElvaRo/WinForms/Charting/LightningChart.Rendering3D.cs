@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting
                 m_view3D.m_enumFreeDrawDataTypeTarget &= ~ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
             }
 
-            int legendOffset = ibihg();
+            int legendOffset = GetScaledPadding();
             ibiqo(m_view3D.m_legendBox3D, m_view3D, legendOffset, 0, false);
             m_view3D.CalcAutoMargins(m_title, m_view3D.m_legendBox3D, ref lmtkp, ref lmtkq, ref lmtkr, ref lmtks);
             m_legendBoxLayoutCalculator.UpdatePosition(this, m_view3D.m_legendBox3D, legendOffset);

@@ -489,7 +489,7 @@ namespace ElvaRo.WinForms.Charting {
             // Coordinates are truncated to whole pixels for the stored title rect, which serves as
             // hit and layout area.
             m_title.m_rectDraw = new RectangleRD((float)(int)titleRect.Location.X, (float)(int)titleRect.Location.Y, (float)(int)titleRect.Size.Width, (float)(int)titleRect.Size.Height);
-            m_title.natzx = m_title.m_rectDraw;
+            m_title.m_rectDrawDX = m_title.m_rectDraw;
             // When auto placement is on, the auto label locator only takes the title here and
             // draws it later, so no shadows or fill are drawn in this call.
             if (autoPlace && !m_title.m_bDraggedByUser) {

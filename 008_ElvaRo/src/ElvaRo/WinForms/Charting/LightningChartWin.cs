@@ -717,7 +717,7 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 		}
 		m_rd.SetClipRect(clipRect);
 		// With scale-break clipping, the body is drawn only when navhm is set.
-		if (!clipOnScaleBreak || annotation.navhm)
+		if (!clipOnScaleBreak || annotation.anfxe)
 		{
 			if (bodyRegion != null)
 			{

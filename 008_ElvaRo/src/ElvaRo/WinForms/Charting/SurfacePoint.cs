@@ -1,8 +1,9 @@
 // SurfacePoint: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/VisualObjects.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
+// Color is System.Drawing's here (the WinForms flavour's UI colour, as IntensityPoint).
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Windows.Media;
+using System.Drawing;
 using System.Windows;
 using System;
 

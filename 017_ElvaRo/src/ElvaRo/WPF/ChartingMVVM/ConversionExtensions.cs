@@ -60,6 +60,17 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return converted;
 		}
 
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/ExtensionsClass.cs (ToWpfColor, as an extension the way
+		// 015 ExtensionsClass.joined.cs takes it): called here (AsColor) and by 018 RenderingConversionExtensions,
+		// declared in no 017/018 file.
+		/// <summary>
+		/// The System.Drawing color as a WPF color, channel by channel.
+		/// </summary>
+		internal static System.Windows.Media.Color ToWpfColor(this System.Drawing.Color color)
+		{
+			return System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
+		}
+
 		//
 		// Converts the given ARGB integer value into a WPF Color 
 		// and returns the result.

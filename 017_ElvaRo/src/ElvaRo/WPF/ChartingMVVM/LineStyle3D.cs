@@ -42,7 +42,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// DefaultColors.mtulo[0], and OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_color = (DefaultColors.SeriesForBlackBackground[0]).mttis();
+        internal ColorRD m_color = (DefaultColors.SeriesForBlackBackground[0]).ToColorRD();
 
         [NonSerialized]
         internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.SeriesForBlackBackground[0]);

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// with DefaultColors.mtulo[0].
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_color = (DefaultColors.ZoomRectangle).mttis();
+        internal ColorRD m_color = (DefaultColors.ZoomRectangle).ToColorRD();
 
         [NonSerialized]
         internal int m_iColor = ExtensionsClass.ToArgb(DefaultColors.ZoomRectangle);

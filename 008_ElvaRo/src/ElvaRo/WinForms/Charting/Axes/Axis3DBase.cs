@@ -1702,7 +1702,8 @@ namespace ElvaRo.WinForms.Charting.Axes
             AllowScrollingProperty = DependencyProperty.Register("AllowScrolling", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(true, OnAllowScrollingChanged));
             DragSnapToDivProperty = DependencyProperty.Register("DragSnapToDiv", typeof(bool), typeof(Axis3DBase), new PropertyMetadata(false, OnDragSnapToDivChanged));
             LabelTicksGapProperty = ChartNode.RegisterDependencyProperty<double, Axis3DBase>("LabelTicksGap", 0.5, AxisBase.LabelTicksGapChanged, AxisBase.CoerceLabelTicksGap, AxisBase.ValidateLabelTicksGap);
-            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new FrameworkPropertyMetadata(100.0, FrameworkPropertyMetadataOptions.AffectsRender, AxisBase.MaximumChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceMaximum).Invoke));
+            // PropertyMetadata (WindowsBase): the WPF layout option AffectsRender means nothing here, and PresentationFramework is absent under Mono.
+            MaximumProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(100.0, AxisBase.MaximumChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceMaximum).Invoke));
             AxisThicknessProperty.OverrideMetadata(typeof(Axis3DBase), new PropertyMetadata(0.5, AxisBase.AxisThicknessChanged, new ChartNode.CoerceValueDelegate(AxisBase.CoerceAxisThickness).Invoke));
         }
 

@@ -3204,6 +3204,11 @@ namespace ElvaRo.WinForms.Charting.Axes
         // LightningChart.14 (first commit) asks nnmeg() which format slot the X labels take: true = the time format (navcr). = IsLabelTimeFormat
         // (016 AxisBase declares it seven methods before LogClamp = nnmeo; same meaning).
         internal bool nnmeg() { return IsLabelTimeFormat(); }
+        // The XY frame (LanneRen.19, first commit) ORs nnmdr() into its margin relayout test and calls nnmds() after the frame, beside
+        // natsc = false. Declared in no part and no twin has the step (016/011 test no per-axis term there); written from those callers:
+        // no axis member records a layout change, so nnmdr reports none (the relayout runs on 016's terms) and nnmds has nothing to reset.
+        internal bool nnmdr() { return false; }
+        internal void nnmds() { }
 
         internal double LogClamp(double value)
         {

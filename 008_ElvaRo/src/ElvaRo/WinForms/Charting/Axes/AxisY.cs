@@ -32,6 +32,10 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized] internal string navdw;
         // The bar groups of the chart's last bar layout on this axis.
         [NonSerialized] internal List<BarGroup> navde;
+        // The Y grid-strip anchor value and strip colour of the chart's Y-axis pass (016 AxisXYBase.m_dGridFillStartValue, 016 AxisY.m_colorGrid;
+        // the X twins are AxisX navcs/navcu); declared in no 008/011 piece. No property sets the colour (016 the same).
+        [NonSerialized] internal double m_dGridFillStartValue;
+        [NonSerialized] internal ColorRD m_colorGrid;
         #region Public properties
 
         /// <summary>
@@ -2608,6 +2612,81 @@ namespace ElvaRo.WinForms.Charting.Axes
             return values;
         }
 
+        // Joined from 016 AxisY.CalculateGridColors (same body; named as the X twin AxisX.GetGridLineColors): the per-line colours of
+        // custom-tick major grid lines that the chart's Y-axis pass reads (011 umqep); declared in no 008/011 piece.
+        internal int[] GetGridLineColors(ElvaRo.RenderingDefinitions.PointFloat[] tickPoints, int[] aCustomTickColor, bool[] aVisible, Views.ViewXY.ViewXY viewXY, int iClientSizeH, int iClientSizeW, GridOptions gridOptions)
+        {
+            int[] gridPixelsColorInts = null;
+            // Colours are produced only when there is one colour per point pair and the client
+            // area is not empty.
+            if (null != tickPoints && null != aCustomTickColor && 0 < iClientSizeW && 0 < iClientSizeH && tickPoints.Length / 2 == aCustomTickColor.Length)
+            {
+                int n = tickPoints.Length;
+                int ncolor = 0;
+
+                float Cleft = 0;
+                float Cright = 0;
+                Cleft = viewXY.m_iMarginLeft;
+                Cright = iClientSizeW - viewXY.m_iMarginRight;
+                int Puls = 1;
+                int Nplus = 5;
+                int loop = 1;
+                if (gridOptions.m_enumPattern == LinePattern.Dash)
+                {
+                    Puls = 1;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    // The line is cut into pattern cells, and each cell needs its own colour pair.
+                    // Example: a 500-pixel width with a dash scale of 1 gives cells of 5 and a
+                    // loop of 100.
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.Dot)
+                {
+                    Puls = 1;
+                    Nplus = 4;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.DashDot)
+                {
+                    Puls = 2;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else if (gridOptions.m_enumPattern == LinePattern.SmallDot)
+                {
+                    Puls = 1;
+                    Nplus = 2;
+                    Nplus *= gridOptions.m_iPatternScale;
+                    loop = (int)Math.Ceiling((Cright - Cleft) / Nplus);
+                }
+                else
+                {
+                    loop = 1;
+                    Puls = 1;
+                }
+
+                // Each grid line repeats its colour for every pattern piece, two entries per
+                // piece. Example: a loop of 100 with Puls 1 gives 200 entries per line.
+                int iNumColors = loop * Puls;
+                int RealPointCount = n / 2;
+                if (0 < RealPointCount && 0 < (RealPointCount * iNumColors * 2))
+                {
+                    gridPixelsColorInts = new int[RealPointCount * iNumColors * 2];
+                    int CLR = 0;
+                    for (int i = 0; i < RealPointCount; i++)
+                    {
+                        CLR = aCustomTickColor[i];
+                        for (int j = 0; j < iNumColors * 2; j++)
+                        {
+                            gridPixelsColorInts[ncolor++] = CLR;
+                        }
+                    }
+                }
+            }
+            return gridPixelsColorInts;
+        }
+
         private void PositionSet(double value)
         {
             this.m_dPositionInPercents = value;
@@ -2756,7 +2835,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         [NonSerialized()]
         internal string strSelectedAutoFormat;
         [NonSerialized()]
-        internal PointFloat[] customTickSymbol;
+        internal ElvaRo.RenderingDefinitions.PointFloat[] customTickSymbol;
         [NonSerialized()]
         internal float labelsOffset;
 

@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	/// </summary>
 	public static readonly DependencyProperty LineLengthProperty =
             DependencyProperty.Register("LineLength", typeof(int), typeof(CustomAxisTick),
-                new UIPropertyMetadata(5, OnLineLengthChanged, CoerceLineLength), ValidateLineLength);
+                new PropertyMetadata(5, OnLineLengthChanged, CoerceLineLength), ValidateLineLength); // WindowsBase metadata (no PresentationCore under Mono)
 
         /// <summary>
         /// m_iLength mirrors LineLength. The chart is notified only when the length differs.

@@ -91,7 +91,39 @@ namespace ElvaRo.WinForms.Charting.Series3D
             FreeDrawData();
         }
 
-        internal override void FreeDrawData() { }
+        // Joined from 016 SurfaceSeries3DBase.FreeDrawData (016 names: m_ddSurface = nauoh, m_ddWireframe = nauoi,
+        // m_bIsDrawDataDirty = natsc): the surface, cache and wireframe draw data, the contour lines and the static buffers go.
+        internal override void FreeDrawData()
+        {
+            if (nauoh != null) { nauoh.Dispose(); nauoh = null; }
+            if (m_ddSurfaceCache != null) { m_ddSurfaceCache.Dispose(); m_ddSurfaceCache = null; }
+            if (nauoi != null) { nauoi.Dispose(); nauoi = null; }
+            FreeContourLineDrawData();
+            DisposeStaticBuffers(true, true, true);
+            natsc = true;
+        }
+
+        // Joined from 016 SurfaceSeries3DBase.DisposeStaticBuffers (m_vbStaticWireframe = nauot): releases the static vertex
+        // and index buffers that the engine keeps for the surface.
+        internal void DisposeStaticBuffers(bool surfaceVertices, bool surfaceIndices, bool wireframeVertices)
+        {
+            ElvaRo.RenderingEngine.IRenderingEngine rd = m_Chart != null ? m_Chart.m_rd : null;
+            if (surfaceVertices && m_vbStaticSurface != null)
+            {
+                if (rd != null) rd.DisposeVertexBuffer(ref m_vbStaticSurface);
+                m_vbStaticSurface = null;
+            }
+            if (surfaceIndices && m_ibStaticSurface != null)
+            {
+                if (rd != null) rd.DisposeIndexBuffer(ref m_ibStaticSurface);
+                m_ibStaticSurface = null;
+            }
+            if (wireframeVertices && nauot != null)
+            {
+                if (rd != null) rd.DisposeVertexBuffer(ref nauot);
+                nauot = null;
+            }
+        }
 
         // Joined from 016 SurfaceSeries3DBase.FreeContourLineDrawData (SurfaceGridSeries3D's contour-line setters call it
         // where 016's callbacks do): the contour-line draw data (nauoj = 016 m_ddContourLines) and the label matrices are freed.
@@ -164,7 +196,59 @@ namespace ElvaRo.WinForms.Charting.Series3D
         internal virtual string GetTitle() { return GetTitleText(); }
 
         internal virtual void _onRemoveSeries(ChartNode sender) { }
-        internal virtual void _generateOglZValues() { }
+        // The surface rebuild (the chart's surface pass calls it when natsc is set or no fill exists yet; the first-commit
+        // SurfaceGridSeries3D overrides it to refresh X/Z first, as 016 SurfaceGridSeries3D.RebuildDrawData does). Joined from
+        // 016 SurfaceSeries3DBase.RebuildDrawData, 016 names mapped: m_owner = m_Parent, UpdateAxesFromOwner = PullNodesViewInL,
+        // m_bMinMaxCalculated = m_bDataMinMaxValid, SurfacePoints3DToCoordsW = View3D.dgneb, m_bitmapData = m_colorTexture,
+        // IsSmoothShading = hasSmoothEnabled, IsWireframeSourcePointColoring = hasVertexPointColors, LineStyle3D m_color = m_iARGB.
+        internal virtual void _generateOglZValues()
+        {
+            DisposeStaticBuffers(true, true, true);
+            View3D view = m_Parent as View3D;
+            if (m_Chart == null || view == null || m_data == null || m_data.GetLength(0) < 2 || m_data.GetLength(1) < 2)
+                return;
+            if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
+                PullNodesViewInL();
+            m_bDataMinMaxValid = false;
+
+            int cols = m_data.GetLength(0);
+            int rows = m_data.GetLength(1);
+            m_iSizeX = cols;
+            m_iSizeZ = rows;
+            SharpDX.Vector3[][] coords = view.dgneb(m_data, this);
+            int[] colors = new int[cols * rows];
+            float[,] values = new float[cols, rows];
+            for (int c = 0; c < cols; c++)
+            {
+                for (int r = 0; r < rows; r++)
+                {
+                    SurfacePoint p = m_data[c, r];
+                    colors[r * cols + c] = p.Color.ToArgb();
+                    values[c, r] = (float)p.Value;
+                }
+            }
+            ElvaRo.RenderingDefinitions.IBitmapData image = m_bitmapFill != null ? m_bitmapFill.m_colorTexture : null;
+            int alpha = m_bitmapFill != null ? m_bitmapFill.m_iImageAlpha : 255;
+            bool flipH = m_bitmapFill != null && m_bitmapFill.m_bMirrorHorizontal;
+            bool flipV = m_bitmapFill != null && m_bitmapFill.m_bMirrorVertical;
+            bool useGpu = CheckSurfaceSizeForGPU(cols, rows);
+            m_Chart.m_rd.MakeSurfaceSeriesDrawData3D(ref nauoh, ref m_ddSurfaceCache, (ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle)m_fillStyle,
+                cols * rows, m_baseColor, image, alpha, flipH, flipV, cols, rows, ref coords, ref colors, null,
+                (cols - 1) * (rows - 1) * 2, useGpu, ref m_iCacheSurfaceSizeX, ref m_iCacheSurfaceSizeZ, ref m_iSizeX, ref m_iSizeZ,
+                m_bPrimarySurfaceSideLit, m_ZAxis.m_bReversed, m_bSuppressLighting, useGpu, hasSmoothEnabled(),
+                ref m_vbStaticSurface, ref m_ibStaticSurface, ref m_staticSurfaceDrawDataType, values);
+
+            if (m_wireframeType != SurfaceWireframeType3D.None)
+            {
+                SharpDX.Vector3 offset = new SharpDX.Vector3((float)m_wireframeOffset.m_dX, (float)m_wireframeOffset.m_dY, (float)m_wireframeOffset.m_dZ);
+                m_Chart.m_rd.MakeSurfaceSeriesWireFrameDrawData3D(cols, rows, ref nauoi, ref coords, ref colors,
+                    (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyleWireframe.m_enumLineOptimization, m_lineStyleWireframe.m_iARGB,
+                    (float)m_lineStyleWireframe.m_dWidth, (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleWireframe.m_enumPattern,
+                    m_lineStyleWireframe.m_iPatternScale, offset, hasVertexPointColors(),
+                    m_wireframeType == SurfaceWireframeType3D.WireframePalettedByValue || m_wireframeType == SurfaceWireframeType3D.DotsPalettedByValue, values);
+            }
+            natsc = false;
+        }
         internal virtual void UpdateStaticPosBuffersAll() { }
         protected virtual void CreatePalette() { }
         protected virtual void CreateTitle()

@@ -148,6 +148,61 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             dValueNextOut = dValueNextTopOut = p2.Value;
         }
+
+        // The waterfall's rebuild (the chart's surface pass calls it through SurfaceSeries3DBase). Joined from 016
+        // WaterfallSeries3D.RebuildDrawData (first commit there), 016 names mapped: m_chart = m_Chart, m_owner = m_Parent,
+        // the axes from the owning view = PullNodesViewInL, m_data[column][row] = m_data[column, row], m_bMinMaxCalculated =
+        // m_bDataMinMaxValid, SurfacePoints3DToCoordsW = View3D.dgneb, m_ddSurface/m_ddWireframe = nauoh/nauoi,
+        // IsRegularWireframeStyle/IsWireframeSourcePointColoring = AreWireframesUsed/AreSourcePointsUsed, LineStyle3D m_color =
+        // m_iARGB, m_bIsDrawDataDirty = natsc.
+        internal override void _generateOglZValues()
+        {
+            DisposeStaticBuffers(true, true, true);
+            if (m_Chart == null)
+                return;
+            if (m_XAxis == null || m_YAxis == null || m_ZAxis == null)
+                PullNodesViewInL();
+            if (m_data == null || m_data.GetLength(0) == 0 || m_data.GetLength(1) == 0)
+                return;
+
+            int iColumns = m_data.GetLength(0);
+            int iRows = m_data.GetLength(1);
+            m_bDataMinMaxValid = false;
+            int iSurfaceCoordsSize = iColumns - 1;
+            if (iSurfaceCoordsSize < 1)
+                return;
+
+            View3D v = m_Parent as View3D;
+            Vector3[][] vSurfaceCoords = v.dgneb(m_data, this);
+            // The base level replaces Y only, so the lower edge follows the same bent X/Z path as the data.
+            SurfacePoint[,] bottomData = new SurfacePoint[iColumns, iRows];
+            ElvaRo.RenderingDefinitions.PointDouble3DColored[,] caller_pointer = new ElvaRo.RenderingDefinitions.PointDouble3DColored[iColumns, iRows];
+            for (int iRow = 0; iRow < iRows; iRow++)
+            {
+                for (int iColumn = 0; iColumn < iColumns; iColumn++)
+                {
+                    SurfacePoint col = m_data[iColumn, iRow];
+                    bottomData[iColumn, iRow].X = col.X;
+                    bottomData[iColumn, iRow].Y = m_dBaseLevel;
+                    bottomData[iColumn, iRow].Z = col.Z;
+                    caller_pointer[iColumn, iRow].X = col.X;
+                    caller_pointer[iColumn, iRow].Y = col.Y;
+                    caller_pointer[iColumn, iRow].Z = col.Z;
+                    caller_pointer[iColumn, iRow].Color = col.Color.ToArgb();
+                }
+            }
+            Vector3[][] vBottomCoords = v.dgneb(bottomData, this);
+            Vector3 vWfOffsetColor = new Vector3((float)m_wireframeOffset.m_dX, (float)m_wireframeOffset.m_dY, (float)m_wireframeOffset.m_dZ);
+            m_Chart.m_rd.MakeWaterfallSeriesDrawData3D(ref nauoh, ref m_ddSurfaceCache, ref nauoi,
+                (ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle)m_fillStyle,
+                (ElvaRo.RenderingDefinitions.WaterfallWireframeType)m_wireframeStyle,
+                AreWireframesUsed(), AreSourcePointsUsed(), m_lineStyleWireframe.m_iARGB, (float)m_lineStyleWireframe.m_dWidth,
+                (ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleWireframe.m_enumPattern, m_lineStyleWireframe.m_iPatternScale,
+                vWfOffsetColor, (ElvaRo.RenderingDefinitions.LineOptimization)m_lineStyleWireframe.m_enumLineOptimization,
+                iSurfaceCoordsSize, iRows, ref vSurfaceCoords, ref vBottomCoords, ref caller_pointer, m_dBaseLevel, m_baseColor,
+                m_bPrimarySurfaceSideLit, m_bSuppressLighting, ref m_vbStaticSurface, ref m_ibStaticSurface, ref m_staticSurfaceDrawDataType);
+            natsc = false;
+        }
         #region override ToString()
 
         /// <summary>

@@ -1606,6 +1606,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			}
 		}
 
+		// LightningChart.15 (first commit) calls mdmdf(bufferIndex, shiftPixels) right after it shifts or merges that page's line geometry
+		// by shiftPixels in scrolling mode; declared in no part, no twin statement (016 keeps no pixel columns). The stored columns of the page
+		// (the cursor's search data) move with the geometry: OffsetColumnCoordinates, the one (page, offset) member of the series classes.
+		internal void mdmdf(int nAxis, float fOffset) { OffsetColumnCoordinates(nAxis, fOffset); }
+
 		/// <summary>
 		/// Shifts the data point indices of the stored columns and drops columns whose index becomes negative.
 		/// </summary>

@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Restores the render color dropped by serialization from the stored UI color, which
             // carries the alpha too.
-            m_color = m_colorUI.ToColorRD();
+            m_color = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_colorUI);
         }
 
         /// <summary>

@@ -650,8 +650,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (!string.IsNullOrEmpty(text))
 			{
 				RectangleRD rectangleRD = m_chart.amxcp(text, m_labelsFont);
-				float num = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
-				float num2 = jjkvf.mtxdd(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
+				float num = RenderUtility3D.RectMaxExtent(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(1f, 0f));
+				float num2 = RenderUtility3D.RectMaxExtent(rectangleRD, m_dLabelsAngle, new SharpDX.Vector2(0f, 1f));
 				return (width: (int)Math.Ceiling(num), height: (int)Math.Ceiling(num2));
 			}
 
@@ -954,7 +954,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				int num = coords.Length;
 				float scale = m_chart.amxbu;
-				Parallel.For(0, num, jjkim.mtpwk, delegate (int index)
+				Parallel.For(0, num, global::ElvaRo.SM.DefaultParallelOptions, delegate (int index)
 				{
 					float num2 = scale * (float)coords[index];
 					if (num2 < 0f)
@@ -1490,7 +1490,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			object rangeLock = new object();
 			// Each series writes only its own slot in ranges, so the parallel loop needs no lock
 			// for them. The shared bar bounds are updated under rangeLock.
-			Parallel.For(0, count, jjkim.mtpwk, delegate (int index)
+			Parallel.For(0, count, global::ElvaRo.SM.DefaultParallelOptions, delegate (int index)
 			{
 				SeriesBaseXY series = seriesList[index];
 				if (!series.m_bVisible || !series.m_bIncludeInAutoFit)
@@ -2796,7 +2796,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (minimum <= dValue && dValue <= maximum)
 							{
 								array[num++] = dValue;
-								colors[num2] = customTicks[i].m_color.mtssf();
+								colors[num2] = customTicks[i].m_colorTextGL.ToArgb();
 								colors[num2 + 1] = colors[num2];
 								num2 += 2;
 							}
@@ -2831,7 +2831,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (customGrids[j].m_style == CustomTickStyle.TickAndGrid || customGrids[j].m_style == CustomTickStyle.Grid)
 						{
-							colors[num3] = customGrids[j].m_color.mtssf();
+							colors[num3] = customGrids[j].m_colorTextGL.ToArgb();
 							double dValue2 = customGrids[j].m_dValue;
 							if (minimum <= dValue2 && dValue2 <= maximum)
 							{

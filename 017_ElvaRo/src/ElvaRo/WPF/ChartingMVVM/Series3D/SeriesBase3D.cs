@@ -715,7 +715,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region internal abstract PointDouble3D GetPoint(int index)
 
-        internal abstract PointDouble3D GetPoint(int index);
+        // 016 SeriesBase3D.cs:387's form (first commit): series whose GetPointCount stays 0 (surfaces,
+        // waterfall) need no override.
+        internal virtual PointDouble3D GetPoint(int index)
+        {
+            throw new NotImplementedException();
+        }
         #endregion //internal abstract PointDouble3D GetPoint(int index)
 
         //////////////////////////////

@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 			// m_iPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
-				m_titleLocation = new ElvaRo.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
+				m_lastPointFloat = new ElvaRo.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
 
 			// After the loop i equals m_iPointCount, which is the extra slot reserved above
 			// for a closed line.

@@ -1804,7 +1804,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             distance = float.MaxValue;
             if (m_bEnableCursorTracking == false || m_bVisible == false || m_lActualBitCount < 1)
             {
-                outPointPixels = new PointFloat(float.NaN, float.NaN);
+                outPointPixels = new ElvaRo.WPF.ChartingMVVM.PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
@@ -1813,7 +1813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int segmentIndex = m_axisX.muddq(xPixels);
             if (segmentIndex < 0)
             {
-                outPointPixels = new PointFloat(float.NaN, float.NaN);
+                outPointPixels = new ElvaRo.WPF.ChartingMVVM.PointFloat(float.NaN, float.NaN);
                 return new PointDouble2D(double.NaN, double.NaN);
             }
 
@@ -1847,7 +1847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         break;
 
                     PointFloat pixels = HighlightUtils.RDConv(view.ValueToCoordNonDPI(dataPoint.m_X, dataPoint.m_Y, viewTop, viewHeight, m_axisX, m_axisY));
-                    float tempdist = MathRoutines.DistanceOfPoints(pixels, pointPixels);
+                    float tempdist = MathRoutines.DistanceOfPoints(pixels, HighlightUtils.RDConv(pointPixels));
                     if (tempdist < mindist)
                     {
                         mindist = tempdist;
@@ -1873,7 +1873,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 Osa yVis = m_axisX.mudej((int)xPixels, (int)pointPixels.Y, segmentIndex, false);
                 if (yVis == null || m_lActualBitCount < 1)
                 {
-                    outPointPixels = new PointFloat(float.NaN, float.NaN);
+                    outPointPixels = new ElvaRo.WPF.ChartingMVVM.PointFloat(float.NaN, float.NaN);
                     return new PointDouble2D(double.NaN, double.NaN);
                 }
 
@@ -1978,7 +1978,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 outPoint.Y = m_axisY.ValueToCoordNonDPI(myRetPnt.m_Y);
 
             }
-            outPointPixels = outPoint;
+            outPointPixels = HighlightUtils.RDConv(outPoint);
             return myRetPnt;
         }
 

@@ -49,6 +49,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             Both = 3
         }
 
+        /// <summary>Check mark style of the legend box check boxes (declared nowhere; written from its
+        /// callers: CheckMarkStyleProperty's default is its only member that built code names).</summary>
+        public enum CheckmarkStyle
+        {
+            /// <summary>The default check mark</summary>
+            Normal
+        }
+
         /// <summary>Constant defining minimum width</summary>
         internal static readonly int MinWidth = 50; // pixel
         /// <summary>Constant defining minimum height</summary>
@@ -784,6 +792,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/LegendBoxBase.cs:125/127 (LegendBoxObject reads them; declared nowhere here):
         // series under the pointer, and whether the box must be drawn again.
         [NonSerialized] internal object m_obj;
+        // The entry pressed last (declared nowhere; written from LegendBoxObject's legend hit tests, as 016's session copy behaves).
+        [NonSerialized] internal object m_objMouseDown;
         [NonSerialized] internal bool m_bNeedRedraw;
         /// <summary>Rendered bounds of the legend box.</summary>
         [NonSerialized] internal RectangleXY mtxgd;

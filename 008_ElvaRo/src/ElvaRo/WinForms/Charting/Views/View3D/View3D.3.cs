@@ -442,6 +442,96 @@ using ElvaRo.Common.InternalEnums;
     }
 
     /// <summary>
+    /// Converts Surface points to screen space vector matrix.
+    /// </summary>
+    /// <param name="points">Points.</param>
+    /// <param name="series">Series.</param>
+    /// <returns>Converted point array.</returns>
+    internal Vector3[][] dgneb(SurfacePoint[,] points, SeriesBase3D series)
+    {
+      // Returns null while natiw is unset.
+      if (this.m_Parent == null)
+      {
+        return null;
+      }
+
+      if (series.m_XAxis == null || series.m_YAxis == null || series.m_ZAxis == null)
+      {
+        series.PullNodesViewInL();
+      }
+
+      SurfaceCoordMapper b = new SurfaceCoordMapper();
+      b.Data = points;
+      b.AxisX = series.m_XAxis;
+      b.AxisY = series.m_YAxis;
+      b.AxisZ = series.m_ZAxis;
+      b.ScaleX = 0;
+      b.ScaleY = 0;
+      b.ScaleZ = 0;
+      if (b.AxisX.m_dMaximum - b.AxisX.m_dMinimum != 0)
+      {
+        b.ScaleX = this.m_dimensions.m_dWidth / (b.AxisX.m_dMaximum - b.AxisX.m_dMinimum);
+      }
+
+      if (b.AxisY.m_dMaximum - b.AxisY.m_dMinimum != 0)
+      {
+        b.ScaleY = this.m_dimensions.m_dHeight / (b.AxisY.m_dMaximum - b.AxisY.m_dMinimum);
+      }
+
+      if (b.AxisZ.m_dMaximum - b.AxisZ.m_dMinimum != 0)
+      {
+        b.ScaleZ = this.m_dimensions.m_dDepth / (b.AxisZ.m_dMaximum - b.AxisZ.m_dMinimum);
+      }
+
+      int xTicks = b.Data.GetLength(0);
+      b.Count = b.Data.GetLength(1);
+      bool bXReversed = b.AxisX.m_bReversed;
+      bool bYReversed = b.AxisY.m_bReversed;
+      bool bZReversed = b.AxisZ.m_bReversed;
+      b.LinearX = b.AxisX.m_scaleType == ScaleType.Linear;
+      b.LinearY = b.AxisY.m_scaleType == ScaleType.Linear;
+      b.LinearZ = b.AxisZ.m_scaleType == ScaleType.Linear;
+      b.Width = this.m_dimensions.m_dWidth;
+      b.Height = this.m_dimensions.m_dHeight;
+      b.Depth = this.m_dimensions.m_dDepth;
+      b.MinX = b.AxisX.m_dMinimum;
+      b.MinY = b.AxisY.m_dMinimum;
+      b.MinZ = b.AxisZ.m_dMinimum;
+      b.Result = new SharpDX.Vector3[xTicks][];
+      // As in dgnea, reversing negates both the extent and the scale of that axis.
+      if (bXReversed)
+      {
+        b.Width = -b.Width;
+        b.ScaleX = -b.ScaleX;
+      }
+
+      if (bYReversed)
+      {
+        b.Height = -b.Height;
+        b.ScaleY = -b.ScaleY;
+      }
+
+      if (bZReversed)
+      {
+        b.Depth = -b.Depth;
+        b.ScaleZ = -b.ScaleZ;
+      }
+
+      // The all-linear case uses MapRowLinear. Any logarithmic axis sends every row through MapRow. The
+      // result has one array per dimension-0 index.
+      if (b.LinearX & b.LinearY & b.LinearZ)
+      {
+        Parallel.For(0, xTicks, global::ElvaRo.SM.DefaultParallelOptions, b.MapRowLinear);
+      }
+      else
+      {
+        Parallel.For(0, xTicks, global::ElvaRo.SM.DefaultParallelOptions, b.MapRow);
+      }
+
+      return b.Result;
+    }
+
+    /// <summary>
     /// Moves a screen space point to the other screen space position
     /// </summary>
     /// <param name="axisBinding">View3DAxisBinding</param>

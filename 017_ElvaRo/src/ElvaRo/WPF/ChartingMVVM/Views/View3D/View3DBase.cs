@@ -979,7 +979,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>Mouse wheel scrolled handler.</summary>
         public override bool WheelScrolled(UserInteractiveDeviceEventArgs eventArguments, LightningChart chart)
         {
-            if (ChartReference == null) //Invalid chart ref
+            if (m_owner == null) //Invalid chart ref
                 return false;
 
             bool bAllowHandling = false;
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             Vector3 vPointRight, vPointLeft, vPointTop, vPointBottom;
             Thickness zoomPadding = GetZoomPadding();
-            PointFloat zoomMarginsF = Utils.ThicknessSums(zoomPadding);
+            ElvaRo.RenderingDefinitions.PointFloat zoomMarginsF = zoomPadding.SizeAsRDPF();
             if (zoomMarginsF.X > 0 || zoomMarginsF.Y > 0)
             {
                 // Padding is applied in pixels. The extreme point is projected to the screen,
@@ -1491,7 +1491,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         protected override bool PositionOverGraph(CoordXY coord)
         {
-            if (ChartReference == null)
+            if (m_owner == null)
                 return false;
             // Bounds are inclusive, so a position on the chart edge counts as over the graph.
             return 0d <= coord.X && coord.X <= OwnerChart.m_iClientSizeW && 0d <= coord.Y && coord.Y <= OwnerChart.m_iClientSizeH;

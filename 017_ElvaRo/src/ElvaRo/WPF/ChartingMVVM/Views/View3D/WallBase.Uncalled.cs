@@ -323,60 +323,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        /// <summary>
-        /// Gets custom tick indexes and grid start points of both wall dimensions.
-        /// </summary>
-        internal virtual void GetGridCatDimIndex(out int[] gridDim1CatIndex, out int[] gridDim2CatIndex,
-            out Vector3[] startMajorPoints1, out Vector3[] startMinorPoints1,
-            out Vector3[] startMajorPoints2, out Vector3[] startMinorPoints2)
-        {
-            gridDim1CatIndex = null;
-            gridDim2CatIndex = null;
-            startMajorPoints1 = null;
-            startMinorPoints1 = null;
-            startMajorPoints2 = null;
-            startMinorPoints2 = null;
-        }
-
-        /// <summary>
-        /// Builds custom label grid strip color data.
-        /// Removes colors for custom ticks that are not shown.
-        /// </summary>
-        /// <param name="axis">The axis when building the walls.</param>
-        internal ColorRD[] GetGridCatDimColors(Axis3DBase axis)
-        {           
-            var list = axis.m_listSortedCustomGrids;
-            int gridDimCount = list.Count;
-            // Each kept tick contributes its color twice, once per line endpoint, in the same
-            // order as the line positions.
-            ColorRD[] customAxisTicks = new ColorRD[gridDimCount * 2];
-
-            // Without custom ticks the array keeps its full length with default colors.
-            if (axis.m_bCustomTicksEnabled)
-            {
-                int count = 0;
-                for (int i = 0; i < gridDimCount; i++)
-                {
-                    if (list[i].m_bVisible)
-                    {
-                        double prev = list[i].m_dValue;
-                        if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
-                        {
-                            customAxisTicks[count++] = list[i].m_color;
-                            customAxisTicks[count] = customAxisTicks[count - 1];
-                            count++;
-                        }
-                    }
-                }
-
-                if (count != gridDimCount * 2)
-                {
-                    Array.Resize(ref customAxisTicks, count);
-                }
-            }
-
-            return customAxisTicks;
-        }
         // WallBase.cs fields and the 7-parameter CreateMesh on DriverResource (declared nowhere), read/called by no file.
         [field: NonSerialized] internal DriverResource m_drWallMesh;
         [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;

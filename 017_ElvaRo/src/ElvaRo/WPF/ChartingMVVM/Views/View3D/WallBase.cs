@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             DrawData.DisposeAndNull(ref m_ddMinorGridDim2);
             DrawData.DisposeAndNull(ref m_ddWall);
 
-            m_bIsDrawDataDirty = true;
+            m_bRecalculateRequired = true;
         }
 
         // Body: 016's RebuildDrawData (WallBase.cs, same parameters and call shape), made to this flavour; the first-commit
@@ -343,10 +343,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     int[] aCatDimIndex1, aCatDimIndex2;
 
                     SharpDX.Vector3[] aDim1MajorLineEnds, aDim1MinorLineEnds, aDim2MajorLineEnds, aDim2MinorLineEnds;
-                    // The base CalcWallGrids returns all nulls. Only derived walls supply grid
+                    // The base GetGridCatDimIndex returns all nulls. Only derived walls supply grid
                     // line ends and custom tick indices, and with nulls the wall is drawn with one
                     // plain strip and no grid lines.
-                    CalcWallGrids(out aCatDimIndex1, out aCatDimIndex2, out aDim1MajorLineEnds, out aDim1MinorLineEnds, out aDim2MajorLineEnds, out aDim2MinorLineEnds);
+                    GetGridCatDimIndex(out aCatDimIndex1, out aCatDimIndex2, out aDim1MajorLineEnds, out aDim1MinorLineEnds, out aDim2MajorLineEnds, out aDim2MinorLineEnds);
                     // The wall is built from the unshifted major line ends, so the strip borders
                     // lie on the wall plane itself. Any line shift has to happen after this call.
                     this.m_ddWall = this.MakeWallDrawData(fSizeH, fSizeV, fSizeD, this.m_vOffset,
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
-                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim1Axis),
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, GetGridCatDimColors(dim1Axis),
                                     ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
-                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, CalculateCustomGridColors(dim2Axis),
+                                    ElvaRo.RenderingDefinitions.LineAntialias.Normal, GetGridCatDimColors(dim2Axis),
                                     ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
                             }
                             else
@@ -435,7 +435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 				// The dirty flag is only cleared when the rebuild finishes. An early return or a
 				// caught exception leaves it set, so the next render tries again.
-				m_bIsDrawDataDirty = false;
+				m_bRecalculateRequired = false;
 			}
 			catch(Exception ex)
 			{
@@ -455,6 +455,63 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             { 
                 boundingBoxPoints.Add(v);
             }
+        }
+
+        // GetGridCatDimIndex and GetGridCatDimColors: first-commit members (back from WallBase.Uncalled.cs; = 016 CalcWallGrids and
+        // CalculateCustomGridColors, same shapes and bodies), called by the rebuild below.
+        /// <summary>
+        /// Gets custom tick indexes and grid start points of both wall dimensions.
+        /// </summary>
+        internal virtual void GetGridCatDimIndex(out int[] gridDim1CatIndex, out int[] gridDim2CatIndex,
+            out Vector3[] startMajorPoints1, out Vector3[] startMinorPoints1,
+            out Vector3[] startMajorPoints2, out Vector3[] startMinorPoints2)
+        {
+            gridDim1CatIndex = null;
+            gridDim2CatIndex = null;
+            startMajorPoints1 = null;
+            startMinorPoints1 = null;
+            startMajorPoints2 = null;
+            startMinorPoints2 = null;
+        }
+
+        /// <summary>
+        /// Builds custom label grid strip color data.
+        /// Removes colors for custom ticks that are not shown.
+        /// </summary>
+        /// <param name="axis">The axis when building the walls.</param>
+        internal ColorRD[] GetGridCatDimColors(Axis3DBase axis)
+        {           
+            var list = axis.m_listSortedCustomGrids;
+            int gridDimCount = list.Count;
+            // Each kept tick contributes its color twice, once per line endpoint, in the same
+            // order as the line positions.
+            ColorRD[] customAxisTicks = new ColorRD[gridDimCount * 2];
+
+            // Without custom ticks the array keeps its full length with default colors.
+            if (axis.m_bCustomTicksEnabled)
+            {
+                int count = 0;
+                for (int i = 0; i < gridDimCount; i++)
+                {
+                    if (list[i].m_bVisible)
+                    {
+                        double prev = list[i].m_dValue;
+                        if (axis.m_dMinimum <= prev && prev <= axis.m_dMaximum)
+                        {
+                            customAxisTicks[count++] = list[i].m_colorTextGL;
+                            customAxisTicks[count] = customAxisTicks[count - 1];
+                            count++;
+                        }
+                    }
+                }
+
+                if (count != gridDimCount * 2)
+                {
+                    Array.Resize(ref customAxisTicks, count);
+                }
+            }
+
+            return customAxisTicks;
         }
 
         /// <summary>

@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 }
 
                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_mesh);
-                m_vp.FreeDrawData();
+                m_vp.ReleaseGeometry();
             }
 
             m_viewPie = null;
@@ -387,13 +387,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
 
             // The previous vertex buffer is released before either branch below replaces it.
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vp.m_ddDrawData);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vp.Geometry);
 
             switch (m_viewPie.m_enumPieStyle)
             {
                 case PieStyle3D.Pie:
                     int vertexCountPie = (int)(edgeSize * 4) + 2;
-                    m_vp.m_ddDrawData = m_chart.m_rd.MakePieSliceDrawData3D(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.Geometry = m_chart.m_rd.MakePieSliceDrawData3D(rx, height, edgeSize, nSlices, vertexCountPie, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.ReferencePoint, out m_vp.SecondaryPoint, out m_vp.TertiaryPoint);
                     break;
 
                 case PieStyle3D.Donut:
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                     // has no such cap.
                     edgeSize = System.Math.Min(edgeSize, donutInnerHeight);
                     int vertexCountDonut = (int)(edgeSize * 4) + 2;
-                    m_vp.m_ddDrawData = m_chart.m_rd.MakePieSliceDrawData3DTorus(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.m_pointCenter, out m_vp.m_indicesTranslucent, out m_vp.m_ptrBlockCommon);
+                    m_vp.Geometry = m_chart.m_rd.MakePieSliceDrawData3DTorus(rx, donutInnerRadius, height, edgeSize, nSlices, vertexCountDonut, m_dAngleFrom, m_dAngleTo, new Vector3(0, 0, 0), m_colorPie, out m_vp.ReferencePoint, out m_vp.SecondaryPoint, out m_vp.TertiaryPoint);
                     break;
             }
         }
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return false;
             }
 
-            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.m_ddDrawData, ref ray1, m_viewPie.m_camera.m_vLocation, out m_vPickedPosition, out m_fMouseCollisionDistance);
+            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.Geometry, ref ray1, m_viewPie.m_camera.m_vLocation, out m_vPickedPosition, out m_fMouseCollisionDistance);
 
             // A result of float.MaxValue means no hit. Any smaller value is the hit distance.
             if (flag < float.MaxValue)

@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						foreach (RoundItemBase roundItemBase in roundItemBases)
 						{
-							if (!((LegendBoxObject)roundItemBase).mtxkl(x, y, this.m_legendBox, this))
+							if (!((LegendBoxObject)roundItemBase).HandleDeviceButtonClickedOnLegendBox(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						foreach (RoundItemBase roundItemBase1 in roundItemBases)
 						{
-							if (!((LegendBoxObject)roundItemBase1).mtxkm(x, y, this.m_legendBox, this))
+							if (!((LegendBoxObject)roundItemBase1).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1236,7 +1236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					foreach (RoundItemBase roundItemBase in this.GetAllSeries())
 					{
-						if (!((LegendBoxObject)roundItemBase).mtxkn(x, y, this.m_legendBox, this))
+						if (!((LegendBoxObject)roundItemBase).HandleDeviceButtonUpOnLegendBox(x, y, this.m_legendBox, this))
 						{
 							continue;
 						}
@@ -1255,7 +1255,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				{
 					foreach (RoundItemBase roundItemBase1 in this.GetAllSeries())
 					{
-						if (!((LegendBoxObject)roundItemBase1).mtxko(x, y, this.m_legendBox, this))
+						if (!((LegendBoxObject)roundItemBase1).HandleDeviceButtonUpOnLegendBoxNoCheckboxes(x, y, this.m_legendBox, this))
 						{
 							continue;
 						}
@@ -1467,7 +1467,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					{
 						while (enumerator.MoveNext())
 						{
-							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkl(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().HandleDeviceButtonClickedOnLegendBox(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1477,7 +1477,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					else if (!this.m_legendBox.m_bMoveFromSeriesTitle)
 					{
 						while (enumerator.MoveNext()) {
-							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().mtxkm(x, y, this.m_legendBox, this))
+							if (!((ILegendBoxObjectContainer)enumerator.Current).getLegendBoxObject().HandleDeviceButtonClickedOnLegendBoxNoCheckBox(x, y, this.m_legendBox, this))
 							{
 								continue;
 							}
@@ -1684,7 +1684,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								if (interactiveItem!=null && legendBoxObject!=null)
 								{
 									bool highlightedBefore=interactiveItem.m_bMoveOverTitle;
-									if (!itemFound && legendBoxObject.mtxkk(x, y, this.m_legendBox, this))
+									if (!itemFound && legendBoxObject.IsOverOnMove(x, y, this.m_legendBox, this))
 									{
 										if (highlightingItem!=null)
 										{

@@ -19,6 +19,7 @@ using System.Reflection.Emit;
 using ElvaRo.WPF.ChartingMVVM.SeriesSmith;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith;
+using ElvaRo.Common.InternalExtensions;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 {
@@ -197,20 +198,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		#endregion
 
 		#region Annotations
-		internal override AnnotationEnumerator<AnnotationRound> GetAnnotations(bool reversed = false)
+		internal override MultiList<AnnotationRound> GetAnnotations(bool reversed = false)
 		{
-			AnnotationEnumerator<AnnotationRound> aec;
+			MultiList<AnnotationRound> aec;
 
 			// With no annotations this returns an empty enumerator, never null, unlike
 			// GetEventMarkers.
 			if (m_listAnnotations != null)
 			{
-				aec = new AnnotationEnumerator<AnnotationRound>( m_listAnnotations );
-				aec.m_bReversed = reversed;
+				aec = new MultiList<AnnotationRound>( m_listAnnotations );
+				aec.ReverseOrder = reversed;
 			}
 			else
 			{
-				aec = new AnnotationEnumerator<AnnotationRound>();
+				aec = new MultiList<AnnotationRound>();
 			}
 			return aec;
 		}
@@ -338,11 +339,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// With clipping on, a point counts only when its unit-circle value lies within 1
 				// of the origin, that is, inside the chart circle. screenTransformedMousePos is
 				// always (0,0).
-				if (clipInsideGraph) proceed = screenTransformedMousePos.DistanceTo(ucVal.ToPointF()) < 1;
+				if (clipInsideGraph) proceed = screenTransformedMousePos.DistanceTo(ucVal.ToRD()) < 1;
 
 				if (proceed)
 				{
-					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
+					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToRD();
 					double xyDist = mousePos.DistanceTo(pOfsetted);
 
 					// minDist is shared across threads and read without locking, so the bag may
@@ -410,11 +411,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				bool proceed = true;
 				PointFloat ucVal = series.m_axisSmith.ValueToUCValue(point);
 
-				if (clipInsideGraph) proceed = screenTransformedMousePos.DistanceTo(ucVal.ToPointF()) < 1;
+				if (clipInsideGraph) proceed = screenTransformedMousePos.DistanceTo(ucVal.ToRD()) < 1;
 
 				if (proceed)
 				{
-					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToPointF();
+					ElvaRo.RenderingDefinitions.PointFloat pOfsetted = series.m_axisSmith.m_View.UCValueToCoord(ucVal, false).ToRD();
 					double xyDist = mousePos.DistanceTo(pOfsetted);
 
 					// Reads and writes minDist from many threads. A candidate that passes a stale
