@@ -55,5 +55,10 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Highlight style and from its current highlighted state.
         /// </summary>
         void SetHighlightingAllowed(bool allowHighlighting);
+
+        // The legend box's highlight calls, which 017's first-commit HighlightingItemBase implements
+        // on this interface and the views call.
+        void SetLegendBoxHighlight(bool highlight);
+        void SetLegendBoxPermanentHighlight(bool highlight);
     }
 }

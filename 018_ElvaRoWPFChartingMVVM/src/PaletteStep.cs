@@ -173,7 +173,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             SetColor(color);
             this.m_dMaxValue = value;
             // Needs a non-null owner, because it is called through immediately.
-            m_ownerVRP.UpdateSortedScaledPalette();
+            m_ownerVRP.rblhk();
             // Fields are set before the properties, so the change callbacks find equal values and
             // skip InvalidateChart.
             this.SetCurrentValue(PaletteStep.MaxValueProperty, this.m_dMaxValue);
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_dMaxValue = value;
             // Must come before the next line, which calls through m_ownerVRP.
             this.m_ownerVRP = owner;
-            m_ownerVRP.UpdateSortedScaledPalette();
+            m_ownerVRP.rblhk();
             this.SetCurrentValue(PaletteStep.MaxValueProperty, this.m_dMaxValue);
             this.SetCurrentValue(ColorProperty, m_colorUI);
         }

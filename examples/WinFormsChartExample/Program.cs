@@ -19,7 +19,7 @@ namespace WinFormsChartExample
 {
     /// <summary>
     /// A form holding one LightningChart. The job picks the view and its series:
-    /// xy (default), 3d, polar, smith, pie3d, map &lt;tile folder | shape file&gt;;
+    /// xy (default), 3d, polar, smith, pie3d, map &lt;tile folder | shape file [configuration file]&gt;;
     /// save &lt;file&gt; [job [argument]] shows the job's chart, writes it with SaveToStream in the
     /// format of the file's extension and exits (0 when the chart wrote the file).
     /// </summary>
@@ -27,7 +27,7 @@ namespace WinFormsChartExample
     {
         private readonly LightningChart chart = new LightningChart();
 
-        public MainForm(string job, string argument)
+        public MainForm(string job, string argument, string configFile = null)
         {
             Text = "ElvaRo WinForms chart example: " + job;
             ClientSize = new Size(900, 600);
@@ -41,13 +41,11 @@ namespace WinFormsChartExample
                 case "polar": ShowPolar(); break;
                 case "smith": ShowSmith(); break;
                 case "pie3d": ShowPie3D(); break;
-                case "map": ShowMap(argument); break;
+                case "map": ShowMap(argument, configFile); break;
                 default: ShowXY(); break;
             }
             chart.EndUpdate();
         }
-
-        public LightningChart Chart { get { return chart; } }
 
         private void ShowXY()
         {
@@ -163,8 +161,9 @@ namespace WinFormsChartExample
         }
 
         /// <summary>A folder gives a street tile layer read from that tile cache folder
-        /// (&lt;zoom&gt;\_tilecache_&lt;y&gt;_&lt;x&gt;.png); a file is imported as a shape file layer.</summary>
-        private void ShowMap(string path)
+        /// (&lt;zoom&gt;\_tilecache_&lt;y&gt;_&lt;x&gt;.png); a file is imported as a shape file layer,
+        /// through the conversion wizard or, with a configuration file, without it.</summary>
+        private void ShowMap(string path, string configFile)
         {
             chart.ActiveView = ActiveView.ViewXY;
             Map map = chart.ViewXY.Maps;
@@ -174,7 +173,7 @@ namespace WinFormsChartExample
                 map.TileLayers.Add(new TileLayer(map) { Type = TileLayer.LayerType.Street, CacheImages = true });
             }
             else if (path != null)
-                Console.WriteLine("Shape file import: " + map.ImportNewLayer(path, 0));
+                Console.WriteLine("Shape file import: " + (configFile == null ? map.ImportNewLayer(path, 0) : map.ImportNewLayer(path, 0, configFile)));
             map.Fit();
         }
 
@@ -206,15 +205,15 @@ namespace WinFormsChartExample
             string job = args.Length > 0 ? args[0] : "xy";
             if (job != "save")
             {
-                Application.Run(new MainForm(job, args.Length > 1 ? args[1] : null));
+                Application.Run(new MainForm(job, args.Length > 1 ? args[1] : null, args.Length > 2 ? args[2] : null));
                 return 0;
             }
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: WinFormsChartExample save <file> [xy|3d|polar|smith|pie3d|map [argument]]");
+                Console.Error.WriteLine("usage: WinFormsChartExample save <file> [xy|3d|polar|smith|pie3d|map <folder|shape file> [configuration]]");
                 return 2;
             }
-            MainForm form = new MainForm(args.Length > 2 ? args[2] : "xy", args.Length > 3 ? args[3] : null);
+            MainForm form = new MainForm(args.Length > 2 ? args[2] : "xy", args.Length > 3 ? args[3] : null, args.Length > 4 ? args[4] : null);
             bool saved = false;
             form.Shown += (s, e) =>
             {

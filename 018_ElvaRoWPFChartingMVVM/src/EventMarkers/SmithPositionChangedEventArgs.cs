@@ -21,9 +21,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
 					// Without a marker or its converter the position falls back to real 0 and
 					// imaginary 0.
-					if (Marker != null && Marker.m_axisPolar != null)
+					if (Marker != null && Marker.m_axisSmith != null)
 					{
-						Marker.m_axisPolar.CoordToValue(Marker.anelq.X, Marker.anelq.Y, out real, out img, false);
+						Marker.m_axisSmith.CoordToValue(Marker.m_pPos.X, Marker.m_pPos.Y, out real, out img, false);
 
 						Marker.m_dReal = real;
 						Marker.m_dImg = img;

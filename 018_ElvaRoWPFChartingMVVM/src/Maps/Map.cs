@@ -27,7 +27,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		internal global::System.Collections.Generic.List<global::ElvaRo.WPF.ChartingMVVM.PointFloat>[] m_listCityShapeLocations;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listNonOverlapping;
 		internal global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> m_listNonOverlappingShadow;
-		internal MapItem m_mouseOverMapItem;
 		internal int m_surfaceGeometry = -1;
 		#region  fields
 

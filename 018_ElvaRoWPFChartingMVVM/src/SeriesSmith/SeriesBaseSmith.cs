@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
         internal override void updateValue(double value2DUNDAngle = 0)
         {
             // m_View is read before the null checks, so a series without a view throws here.
-            double diameter = m_View.m_dContentDiameter;
+            double diameter = m_View.mtyiv;
 
             if (m_axisSmith == null || m_lineStyle == null || m_pointStyle == null ||
                 this.m_title == null)
@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             // when the point count changes.
             if (m_PreCalculatedPF == null || m_PreCalculatedPF.Length != m_iPointCount)
             {
-                m_PreCalculatedPF = new ElvaRo.RenderingDefinitions.PointFloat[m_iPointCount];
+                m_PreCalculatedPF = new PointFloat[m_iPointCount];
                 
             }
 

@@ -219,7 +219,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return closestValue;
             }
 
-            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(pgAxisRange, ref refPos);
+            // The base class limits a chart point; the search keeps the engine point (converted both ways).
+            ElvaRo.WPF.ChartingMVVM.PointFloat refPosChart = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(refPos);
+            GetGrapAreaAndLimitPosOnYStackSegmentIfNecessary(pgAxisRange, ref refPosChart);
+            refPos = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(refPosChart);
 
 
             int iCols = m_iSizeX;

@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (!IsInside(m_rectLegendCheckBox, x, y) && !IsInside(m_rectLegendBoxTitleText, x, y))
 				return false;
-			if (legendBox.m_objMouseDown == m_obj)
-				legendBox.mtxgb = m_obj;
+			// Set only for the entry that was pressed; cleared otherwise (the polar view tests it without clearing first).
+			legendBox.mtxgb = (legendBox.m_objMouseDown == m_obj) ? m_obj : null;
 			legendBox.m_objMouseDown = null;
 			legendBox.m_bNeedRedraw = true;
 			return true;
@@ -129,8 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		{
 			if (!IsInside(m_rectLegendBoxTitleText, x, y))
 				return false;
-			if (legendBox.m_objMouseDown == m_obj)
-				legendBox.mtxgc = m_obj;
+			legendBox.mtxgc = (legendBox.m_objMouseDown == m_obj) ? m_obj : null;
 			legendBox.m_objMouseDown = null;
 			return true;
 		}

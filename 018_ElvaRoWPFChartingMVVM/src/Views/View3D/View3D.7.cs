@@ -163,11 +163,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 {
                                     if (legObject is IHighlightingItemInt)
                                     {
-                                        (legObject as IHighlightingItemInt).SetHighlightState(true);
+                                        (legObject as IHighlightingItemInt).SetLegendBoxHighlight(true);
                                     }
                                     if (iInt2D != null)
                                     {
-                                        iInt2D.SetHighlightStateInt(true);
+                                        iInt2D.SetLegendBoxPermanentHighlight(true);
                                     }
                                     bItemStateChange = true;
                                     bEventHandled = true;
@@ -176,11 +176,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 {
                                     if (legObject is IHighlightingItemInt)
                                     {
-                                        (legObject as IHighlightingItemInt).SetHighlightState(false);
+                                        (legObject as IHighlightingItemInt).SetLegendBoxHighlight(false);
                                     }
                                     if (iInt2D != null)
                                     {
-                                        iInt2D.SetHighlightStateInt(false);
+                                        iInt2D.SetLegendBoxPermanentHighlight(false);
                                     }
                                     if (bIsHighlighted != serie.m_bMoveOverTitle)
                                     {
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                                 IHighlightingItemInt iInt2D = serie;
                                 if (iInt2D != null)
                                 {
-                                    iInt2D.SetHighlightStateInt(false);
+                                    iInt2D.SetLegendBoxPermanentHighlight(false);
                                 }
                             }
                         }

@@ -457,14 +457,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                                 {
                                     if (highlightingItemInt != null)
                                     {
-                                        highlightingItemInt.SetHighlighted(highlighted: true);
+                                        highlightingItemInt.SetLegendBoxPermanentHighlight(true);
                                     }
                                     flag = true;
                                     flag2 = true;
                                 }
                                 else if (highlightingItemInt != null)
                                 {
-                                    highlightingItemInt.SetHighlighted(highlighted: false);
+                                    highlightingItemInt.SetLegendBoxPermanentHighlight(false);
                                 }
                                 // The legend state is updated only for slices whose highlight
                                 // actually changed.
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                                 IHighlightingItemInt highlightingItemInt2 = pieSlice2;
                                 if (highlightingItemInt2 != null)
                                 {
-                                    highlightingItemInt2.SetHighlighted(highlighted: false);
+                                    highlightingItemInt2.SetLegendBoxPermanentHighlight(false);
                                 }
                             }
                         }

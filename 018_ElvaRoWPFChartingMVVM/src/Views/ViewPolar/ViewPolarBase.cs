@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                                                               typeof (LegendBoxPolar), typeof (ViewPolarBase),
                                                                               new PropertyMetadata(null,
                                                                                                    ViewRoundBase.
-                                                                                                       OnLegendBoxChanged));
+                                                                                                       mtykd));
 
         /// <summary>
         /// Defines a dependency property for Zoom, Pan and AutoFit options
@@ -345,7 +345,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 FreeAllSeriesDrawData(false);
 
                 if (m_legendBox != null && m_legendBox.m_bVisible)
-                    OnLegendBoxChanged();
+                    FreeAllLegendBoxIconData();
 
                 m_iPreviousTimerSectorCount = m_listSectors.Count;
             }
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         {
                             foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
                             {
-                                if (sector.InvertMouseButtonDeviceDownLogic(X_Mouse, Y_Mouse, m_legendBox, this))
+                                if (((LegendBoxObject)sector).HandleDeviceButtonClickedOnLegendBox(X_Mouse, Y_Mouse, m_legendBox, this))
                                 {
                                     // this point / section / item / surface / etc was found
                                     return true;
@@ -577,7 +577,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         {
                             foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
                             {
-                                if (sector.TitleMouseButtonDeviceDownLogic(X_Mouse, Y_Mouse, m_legendBox, this))
+                                if (((LegendBoxObject)sector).HandleDeviceButtonClickedOnLegendBoxNoCheckBox(X_Mouse, Y_Mouse, m_legendBox, this))
                                 {
                                     // this point / section / item / surface / etc was found
                                     return true;
@@ -622,11 +622,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         {
                             // The first sector whose legend entry is hit ends the loop and stops
                             // base handling, so one click toggles at most one sector.
-                            if (sector.InvertMouseButtonDeviceUpLogic(X_Mouse, Y_Mouse, m_legendBox, this))
+                            if (((LegendBoxObject)sector).HandleDeviceButtonUpOnLegendBox(X_Mouse, Y_Mouse, m_legendBox, this))
                             {
-                                // Visibility is toggled only when a check-box image exists. The
+                                // Visibility is toggled only when the release set mtxgb (the entry pressed and released). The
                                 // labels are cleared and the event is consumed in both cases.
-                                if (m_legendBox.m_recCheckBoxesImage != null)
+                                if (m_legendBox.mtxgb != null)
                                 {
                                     sector.m_bVisible = !sector.m_bVisible;
                                     // SetCurrentValue keeps the dependency property consistent
@@ -648,7 +648,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         foreach (Sector sector in (IList<Sector>)m_listSectors ?? new Sector[] { })
                         {
-                            if (sector.TitleMouseButtonDeviceUpLogic(X_Mouse, Y_Mouse, m_legendBox, this))
+                            if (((LegendBoxObject)sector).HandleDeviceButtonUpOnLegendBoxNoCheckboxes(X_Mouse, Y_Mouse, m_legendBox, this))
                             {
                                 bExit = true;
                                 bContinueBaseHandling = false;
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             var polarCenterCoord = DrawingCenter;
             // The clip limit is kept squared so that it can be compared with DistanceSquared
             // without taking a square root.
-            var clipRadius = Math.Pow(clipDiameterF / 2, 2);
+            var clipRadius = Math.Pow(mtyiv / 2, 2);
 
             // Line series come first and area series after them, both through one index. j minus
             // the line count gives the index into the area list.
@@ -958,7 +958,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             int count = seriesPolar.Points.Length;
 
             var polarCenterCoord = DrawingCenter;
-            var clipRadius = clipRadiusF;
+            var clipRadius = mtyiw;
 
 
             bool ClipInsideGraph = series.ClipInsideGraph;
@@ -1002,7 +1002,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             int count = seriesPolar.m_iItemCount;
             var mouseF = locationInWCS;
             var polarCenterCoord = DrawingCenter;
-            var clipRadius = clipRadiusF;
+            var clipRadius = mtyiw;
 
 
             bool ClipInsideGraph = series.ClipInsideGraph;

@@ -1657,11 +1657,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 				float top, height;
 				lineCollection.m_axisY.GetGraphSegmentTopAndHeight(out top, out height);
-				ElvaRo.RenderingDefinitions.PointFloat[] aCoords = null;
+				PointFloat[] aCoords = null;
 				// LineCollection values are converted as endpoint pairs. Entries 2k and 2k+1 are
 				// one segment, so consumers step by 2.
 				m_chart.m_viewXY.anapf(0, aValues, top, height, lineCollection.m_axisX.m_dMinimum, lineCollection.m_axisX.m_dMaximum, lineCollection.m_axisX, lineCollection.m_axisY, ref aCoords);
-				return aCoords.ToChartType();
+				return aCoords;
 			}
 
 			// Series bound to a Y axis that is not in this view get no data and hence no

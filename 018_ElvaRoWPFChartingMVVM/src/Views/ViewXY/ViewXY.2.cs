@@ -573,9 +573,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
 
-            // A drag cursor that is not the captured object is kept in anabz.
+            // A drag cursor that is not the captured object is kept in m_prevMousedObject.
             if (dragTrgtCursor != null && dragTrgtCursor != m_mousedObject.Item)
-                anabz = dragTrgtCursor;
+                m_prevMousedObject = dragTrgtCursor;
 
 
             IList<SeriesBaseXY> seriesList = anaps();
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 
             if (dragTrgtCursor != null && dragTrgtCursor != m_mousedObject.Item)
-                anabz = dragTrgtCursor;
+                m_prevMousedObject = dragTrgtCursor;
 
             if (anyScrollbarInvolved)
                 return true;

@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						m_chart.m_titlePosition = null;
 				}
 			}
-			// Flag bit 16 adds amwkx to anabw with OR, so flags set earlier are kept.
-			if ((flags & 16U) == 16U) m_enumFreeDrawDataTypeTarget |= tasno.amwkx;
+			// Flag bit 16 adds LegendBoxIcon to m_enumFreeDrawDataTypeTarget with OR, so flags set earlier are kept.
+			if ((flags & 16U) == 16U) m_enumFreeDrawDataTypeTarget |= ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon;
 
 
 			if (owner is SeriesBaseXY)
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				m_iSegmentCount = m_axisLayout.m_listYAxisSegments.Count;
 
-				if (m_chart.IsValidRef(false)) m_chart.FreeDrawData(false);
+				if (m_chart.IsValidRef(false)) m_chart.ReleaseAssets(false);
 			}
 
 			if ((flags & 16384U) == 16384U && m_chart.IsValidRef(false))

@@ -64,6 +64,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
         //for preprocessing: these can be calculated in any order, and not in order of lists
         [NonSerialized] internal IList<SeriesBaseXY> m_listVisibleSeriesSorted;
+        // 016 ViewXY.cs:156 m_listAllSeries under the name Dispose (ViewXY.8) clears; declared in no 017/018 piece.
+        [NonSerialized] internal IList<SeriesBaseXY> m_renderDataCache;
         [NonSerialized]
         internal int m_iListVisibleSeriesSortedCount, m_iListVisibleSeriesSortedCountFirstAxisY;
         [NonSerialized] internal bool m_bFirstDraw;

@@ -234,14 +234,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                             if (!bItemHighlighted && lbo.IsOverOnMove(iMouseX, iMouseY, lb, this))
                                             {
                                                 // Highlight the LB item:
-                                                ((IHighlightingItemInt)lboSeries).EngageSeriesChart(true);
+                                                ((IHighlightingItemInt)lboSeries).SetLegendBoxPermanentHighlight(true);
                                                 bLBreDraw = true;
                                                 bItemHighlighted = true;
                                             }
                                             else
                                             {
                                                 // Release the LB item if previously highlighted:
-                                                ((IHighlightingItemInt)lboSeries).EngageSeriesChart(false);
+                                                ((IHighlightingItemInt)lboSeries).SetLegendBoxPermanentHighlight(false);
                                                 if (bEngaged != lboSeries.m_bMoveOverTitle)
                                                 {
                                                     bLBreDraw = true;
@@ -282,7 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                         SeriesBaseXY lboSeries = ((LegendBoxObject)series).m_obj as SeriesBaseXY;
                                         if (lboSeries != null)
                                         {
-                                            ((IHighlightingItemInt)lboSeries).EngageSeriesChart(false);
+                                            ((IHighlightingItemInt)lboSeries).SetLegendBoxPermanentHighlight(false);
                                         }
                                     }
                                     lb.mtxgn = false;

@@ -1,5 +1,6 @@
 // Joined from 015_ElvaRo/src/ElvaRo/Common/InternalExtensions/InternalExtensions.cs (this flavour holds no copy), adapted to ElvaRo.WinForms.Charting:
-// its aliases point at this flavour's types, and the members that do not fit this flavour are left out.
+// its aliases point at this flavour's types, and the members that do not fit this flavour are left out (also the uncalled ones on WPF
+// Thickness/MouseButton/Color, which Mono's runtime cannot load).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1057,13 +1058,6 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion
 
         #region tool tips block
-        /// <summary>
-        /// The thickness counts as empty only when all four sides are exactly zero.
-        /// </summary>
-        internal static bool IsEmpty(System.Windows.Thickness src)
-        {
-            return src.Left == 0 && src.Right == 0 && src.Top == 0 && src.Bottom == 0;
-        }
         #endregion
 
         #region Direct X
@@ -1071,14 +1065,6 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion
 
         #region SizeRD
-        static internal RDPoint SizeAsRDPF(this System.Windows.Thickness src)
-        {
-            // The result is the total horizontal and vertical thickness, e.g. Left 2 + Right 3
-            // gives X=5.
-            return new RDPoint((float)src.Left + (float)src.Right, 
-                               (float)src.Top + (float)src.Bottom);
-        }
-
         static internal float GetAspectRatio(this RectangleRD rect)
         {
             // The aspect ratio is width over height. A zero height gives Infinity or NaN under
@@ -1347,19 +1333,6 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion
 
         #region Events
-        static internal UserInteractiveDeviceButton ToUserDeviceButton(this MouseButton source)
-        {
-            switch (source)
-            {
-                case MouseButton.Left: return UserInteractiveDeviceButton.Primary;                    
-                case MouseButton.Middle: return UserInteractiveDeviceButton.Tertiary;
-                case MouseButton.Right: return UserInteractiveDeviceButton.Secondary;
-                case MouseButton.XButton1: return UserInteractiveDeviceButton.Other1;
-                case MouseButton.XButton2: return UserInteractiveDeviceButton.Other2;                
-                default: return UserInteractiveDeviceButton.None;
-            }
-        }
-
         static internal CoordXY ToCoordXY(this Point source, bool dipToPixels = false)
         {
             // When dipToPixels is set, the X and Y axes are scaled separately by the horizontal
@@ -1390,11 +1363,6 @@ namespace ElvaRo.Common.InternalExtensions
         {
             // The channels are copied one to one, so alpha is kept.
             return ColorPlat.FromArgb(color.A, color.R, color.G, color.B);
-        }
-
-        internal static System.Windows.Media.Color ToPlatColor(this ColorRD color)
-        {
-            return System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
 
         internal static SharedFont ToSharedFont(this Platform.Font font)

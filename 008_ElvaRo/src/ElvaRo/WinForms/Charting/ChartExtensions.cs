@@ -1147,16 +1147,15 @@ namespace ElvaRo.WinForms.Charting
             data.m_iBitmapAlphaLevel = style.m_iBitmapAlphaLevel;
             data.m_bUseImageSize = style.m_bUseImageSize;
             data.m_color1 = style.m_color1;
-            // The core marker keeps its UI colours as WPF colours: each is the ColorRD beside it (AssignColor sets the pair together), converted.
-            data.m_color1UI = style.m_color1.ToPlatColor();
+            data.m_color1UI = style.m_color1UI;
             data.m_color2 = style.m_color2;
-            data.m_color2UI = style.m_color2.ToPlatColor();
+            data.m_color2UI = style.m_color2UI;
             data.m_color3 = style.m_color3;
-            data.m_color3UI = style.m_color3.ToPlatColor();
+            data.m_color3UI = style.m_color3UI;
             data.m_colorBitmapImageTint = style.m_colorBitmapImageTint;
-            data.m_colorBitmapImageTintUI = style.m_colorBitmapImageTint.ToPlatColor();
+            data.m_colorBitmapImageTintUI = style.m_colorBitmapImageTintUI;
             data.m_colorBorder = style.m_colorBorder;
-            data.m_colorBorderUI = style.m_colorBorder.ToPlatColor();
+            data.m_colorBorderUI = style.m_colorBorderUI;
             data.m_enumGradientFill = style.m_enumGradientFill;
             data.m_enumLinearGradientDirection = style.m_enumLinearGradientDirection;
             data.m_enumShape = style.m_enumShape;

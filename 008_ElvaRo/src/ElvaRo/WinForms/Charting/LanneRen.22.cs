@@ -79,7 +79,7 @@ namespace ElvaRo.WinForms.Charting {
                 case XAxisAutoPlacement.Off:
                     for (int i = 0; i < lmtlb; i++) {
                         Axes.AxisX axis = lmtkt[i];
-                        float graphHeight = m_viewXY.m_rectfMarginArea.Height;
+                        float graphHeight = m_viewXY.MarginsRect.Height;
                         // When the percentage position leaves no distance from the top, the offset
                         // is forced to 0; for example, Position 25 on a 400-pixel graph gives 400
                         // - 100 = 300.

@@ -50,7 +50,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtek;
 		internal int lmtel;
 		internal ElvaRo.RenderingDefinitions.RectangleRD lmtem;
-		internal System.Diagnostics.Stopwatch lmten;
+		internal System.Diagnostics.Stopwatch lmten = new System.Diagnostics.Stopwatch(); // the frame timer RenderFrameCore restarts; created here as 011 LanneRen.2:265 creates its render stopwatch
 		internal long lmtes; // long: LanneRen.3:1031 stores lmten.ElapsedTicks (like lmtep/lmteq/lmter)
 		internal bool lmtfh;
 		internal bool lmtfi;

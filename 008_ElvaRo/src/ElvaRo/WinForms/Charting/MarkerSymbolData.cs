@@ -1,10 +1,11 @@
 // MarkerSymbolData: joined from 016_ElvaRo/src/WPF/BindableCharting/MarkerSymbolData.cs (the 016_ElvaRo flavour's copy); 008 and 011 hold none.
+// Its UI colours are System.Drawing.Color here (lead colour rule: the WinForms flavour's UI colour), from ColorRD through ChartExtensions.ToColor.
 using ElvaRo.Common.InternalExtensions;
 using ElvaRo.Common;
 using ElvaRo.RenderingDefinitions;
 using System.Security.Permissions;
 using System.Windows.Controls;
-using System.Windows.Media;
+using Color = System.Drawing.Color;
 using System;
 
 namespace ElvaRo.WinForms.Charting
@@ -20,9 +21,9 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		public MarkerSymbolData()
 		{
-			m_color1UI = m_color1.ToPlatColor();
-			m_color2UI = m_color2.ToPlatColor();
-			m_color3UI = m_color3.ToPlatColor();
+			m_color1UI = m_color1.ToColor();
+			m_color2UI = m_color2.ToColor();
+			m_color3UI = m_color3.ToColor();
 		}
 
 		/// <summary>

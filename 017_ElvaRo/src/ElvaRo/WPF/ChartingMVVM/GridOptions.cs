@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The default ColorRD is converted into m_colorUI first. The SetCurrentValue below
             // then finds m_colorUI already equal in ColorPropertyChanged and raises no change
             // notification.
-            ChartTools.ConvertFromNetColor(ref m_color, m_color, ref m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_color, m_color, ref m_colorUI);
             SetCurrentValue(GridOptions.ColorProperty, m_colorUI);
 
         }

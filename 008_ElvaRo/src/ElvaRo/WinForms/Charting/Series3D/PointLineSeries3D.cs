@@ -2347,7 +2347,7 @@ namespace ElvaRo.WinForms.Charting.Series3D
         default:
           if (this.m_bIndividualPointColors && m_points != null && 0 <= m_iCursorIndex)
           {
-            return RenderingDefinitions.ColorRD.FromArgb(ChartTools.ColorToInt(this.m_points[this.m_iCursorIndex].Color)); // the point colour is a WPF Color (016 FromArgb(A, R, G, B))
+            return RenderingDefinitions.ColorRD.FromArgb(ChartTools.ColorToInt(this.m_points[this.m_iCursorIndex].Color)); // the point colour (System.Drawing.Color) packed as ARGB
           }
           if (this.m_pointStyle.m_shapeType == ShapeType.Shape2D)
           {

@@ -1,5 +1,6 @@
 // ContourLineLabels: joined from 016_ElvaRo/src/WPF/BindableCharting/ContourLineLabels.cs (the 016 flavour's copy; 008 and 011 hold none): the
 // intensity series' contour label settings (IntensitySeriesBase.m_contourLabelsOptions, read by the intensity pass). On 008's ChartNode: SetSubNodeOwners = ChangeParentChartNode, m_owner = m_Parent, InvalidateChart() = InvalidateChart(0u).
+// Its font is the WinForms flavour's System.Drawing.Font (as 011 TitleBase's m_fontRef: SharedFont through ChartExtensions.ToFontInfo/ToFont); 016's WPF font type does not load under Mono.
 using ElvaRo.Common.InternalExtensions;
 using static ElvaRo.RenderingDefinitions.MediaColorExtensions;
 namespace ElvaRo.WinForms.Charting
@@ -21,7 +22,7 @@ namespace ElvaRo.WinForms.Charting
         internal System.Drawing.Color m_colorUI; // the WinForms UI colour (lead decision, session 9)
         [System.NonSerialized()]
         internal ElvaRo.RenderingDefinitions.SharedFont m_font;
-        internal WpfFont m_fontRef;
+        internal System.Drawing.Font m_fontRef;
         internal string m_strLabelsNumberFormat = "0.0"; // Default format.
         [System.NonSerialized()]
         internal ElvaRo.RenderingDefinitions.ColorRD m_color = ElvaRo.RenderingDefinitions.ColorRD.Black;
@@ -69,19 +70,19 @@ namespace ElvaRo.WinForms.Charting
                 this.m_fontRef.Dispose();
             }
             this.m_font = DefaultFonts.Create(FontUsage.ContourLineTextStyle);
-            this.m_fontRef = this.m_font.ToPlatFont(this); // DefaultFonts's font is equal for all charts using default.. caused font garbage after deleting this chart if not creating new instance for this chart 
+            this.m_fontRef = ChartExtensions.ToFont(this.m_font, this); // DefaultFonts's font is equal for all charts using default.. caused font garbage after deleting this chart if not creating new instance for this chart 
             // This triggers FontChanged. That callback assigns an owner and then returns early,
             // because m_fontRef is already this value.
             this.SetCurrentValue(FontProperty, this.m_fontRef);
         }
-        private void SetFont(WpfFont value)
+        private void SetFont(System.Drawing.Font value)
         {
             if (this.m_fontRef != null && this.m_fontRef != value)
             {
                 this.m_fontRef.Dispose();
             }
             this.m_fontRef = value;
-            this.m_font = this.m_fontRef.ToSharedFont();
+            this.m_font = ChartExtensions.ToFontInfo(this.m_fontRef);
             // If the given font yields no shared font, this falls back to a fresh default.
             if (this.m_font == null)
             {
@@ -118,20 +119,10 @@ namespace ElvaRo.WinForms.Charting
         internal static void FontChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
-            WpfFont value = (WpfFont)e.NewValue;
-            // The owner is assigned before the early return below, so a font set through
-            // SetCurrentValue also gets one.
-            if (x.m_fontRef != null && x.m_fontRef.m_Parent == null)
-            {
-                x.m_fontRef.ChangeParentChartNode(x); //Allows WPF trigger properly, if defined default font.
-            }
+            System.Drawing.Font value = (System.Drawing.Font)e.NewValue;
             if (x.m_fontRef == value && value != null) return; // in this case value was set by code, value not changed.
-            if (value != null)
-            {
-                value.ChangeParentChartNode(x); //Allows WPF trigger properly, if defined default font.
-            }
             x.m_fontRef = value;
-            x.m_font = x.m_fontRef.ToSharedFont();
+            x.m_font = ChartExtensions.ToFontInfo(x.m_fontRef);
             x.InvalidateChart(0u);
         }
         internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
@@ -155,7 +146,7 @@ namespace ElvaRo.WinForms.Charting
 
 
         static public readonly System.Windows.DependencyProperty VisibleProperty = System.Windows.DependencyProperty.Register("Visible", typeof(bool), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(false, VisibleChanged));
-        static public readonly System.Windows.DependencyProperty FontProperty = System.Windows.DependencyProperty.Register("Font", typeof(WpfFont), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(null, FontChanged));
+        static public readonly System.Windows.DependencyProperty FontProperty = System.Windows.DependencyProperty.Register("Font", typeof(System.Drawing.Font), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(null, FontChanged));
         static public readonly System.Windows.DependencyProperty ColorProperty = System.Windows.DependencyProperty.Register("Color", typeof(System.Drawing.Color), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(System.Drawing.Color.Black, ColorChanged));
         static public readonly System.Windows.DependencyProperty LabelsNumberFormatProperty = System.Windows.DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(ContourLineLabels), new System.Windows.PropertyMetadata("0.0", LabelsNumberFormatChanged));
 
@@ -166,9 +157,9 @@ namespace ElvaRo.WinForms.Charting
             set { this.SetValue(VisibleProperty, value); }
         }
         [System.ComponentModel.Description("Gets or sets title font. This is a dependency property.")]
-        public WpfFont Font
+        public System.Drawing.Font Font
         {
-            get { return (WpfFont)this.GetValue(FontProperty); }
+            get { return (System.Drawing.Font)this.GetValue(FontProperty); }
             set { this.SetValue(FontProperty, value); }
         }
         [System.ComponentModel.Description("Gets or sets color. This is a dependency property.")]

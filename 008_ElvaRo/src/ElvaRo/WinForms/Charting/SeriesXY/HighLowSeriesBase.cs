@@ -980,6 +980,224 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return highPoints;
         }
 
+        // The chart's high-low area/line pass (LightningChart.17, first commit) calls atnta(...) and reads its runs as afpuv (rvxpk, rvxpl);
+        // declared in no part. Joined from 016 HighLowSeriesBase.PointsToColumns / DrawColumnContainer (016 LanneRenClass.cs:182 makes the
+        // same 9-argument call at the same step, with the same snapshot of the line state before and the same test after); 016's body is
+        // itself written from its callers. 016 names mapped to this class: m_iLinePreviousUpdateLastSampleIndex/m_dLinePreviousUpdateLastPointX/
+        // m_fLinePreviousUpdateCoordX/m_dLineXAxisMaxPreviousRound = nauci/nauiy/naucq/nauig (the line state the chart reads), m_axisX/m_axisY/
+        // m_iActualPointCount/m_lockDataPoints = axisXRef/axisYRef/m_iPointCount/m_lockPointsChanged, the scroll segment and the coordinate
+        // mapping as GetDrawGraphArray (this class's point pass) has them, the seek hints m_iDrawStartIndex(Secondary) (read only), and the
+        // cursor pages m_aCursorResolverDataPage0/1 = m_Drawarr_coordNearestValue/m_Drawarr2_coordNearestValue (lock m_lock_access_to_coords)
+        // with CoordinateEntry Y0..Y3 = fHighMaxY, fHighMinY, fLowMaxY, fLowMinY and Direction = iReverseCount (ApplyCoordinateEntry reads
+        // them where 016 SetLineSeriesSolveOK reads those column fields).
+        internal struct afpuv
+        {
+            internal RenderingDefinitions.DrawColumnForArea[] rvxpk;
+            internal bool rvxpl;
+
+            internal afpuv(RenderingDefinitions.DrawColumnForArea[] columns, bool startAfterBreak)
+            {
+                rvxpk = columns;
+                rvxpl = startAfterBreak;
+            }
+        }
+
+        internal List<afpuv> atnta(double xAxisMin, double xAxisMax, int chartWidth, int graphMarginLeft, int graphMarginRight,
+            int sweepPageIndex, double firstValueToDraw, int seekStartPointsRewind, double oldShiftError = 0)
+        {
+            List<afpuv> containers = new List<afpuv>();
+            if (axisYRef == null || axisXRef == null || m_ptrRefToOldOrOwnerGraphics == null || m_iPointCount < 1)
+                return containers;
+            nauig = xAxisMax;
+
+            float graphTop, graphHeight;
+            axisYRef.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
+            bool reverseX = axisXRef.m_bReversed;
+            bool reverseY = axisYRef.m_bReversed;
+            double leftEdge = graphMarginLeft;
+            double rightEdge = chartWidth - graphMarginRight;
+            if (reverseX)
+                rightEdge--;
+            double drawWidth = chartWidth - leftEdge - graphMarginRight;
+            double minY = axisYRef.m_dMinimum;
+            double maxY = axisYRef.m_dMaximum;
+            bool yLog = (axisYRef.m_scaleType == ScaleType.Logarithmic);
+            bool xLog = (axisXRef.m_scaleType == ScaleType.Logarithmic);
+            double scaleX = 1;
+            double scaleY = 1;
+            if (xAxisMax - xAxisMin != 0)
+                scaleX = (chartWidth - 1 - graphMarginLeft - graphMarginRight) / (xAxisMax - xAxisMin);
+            if (maxY - minY != 0)
+                scaleY = (graphHeight - 1f) / (maxY - minY);
+            if (sweepPageIndex == 0 && axisXRef.m_currentSegmentRect != null && axisXRef.navbq != null)
+            {
+                leftEdge = axisXRef.m_currentSegmentRect.m_rectBounds.Left;
+                rightEdge = axisXRef.m_currentSegmentRect.m_rectBounds.Right;
+                scaleX = axisXRef.navbq.vumtb.wpasf;
+                drawWidth = axisXRef.m_currentSegmentRect.m_rectBounds.Width;
+                xAxisMin = axisXRef.m_currentSegmentRect.oqoio;
+                xAxisMax = axisXRef.m_currentSegmentRect.oqoip;
+            }
+            double transformedMinX = axisXRef.LogClamp(xAxisMin);
+            double transformedMaxX = axisXRef.LogClamp(xAxisMax);
+            double yPixelSpan = graphHeight - 1d;
+
+            // The Y mapping of GetDrawGraphArray, for the high and the low alike.
+            Func<double, float> valueToCoordY = value =>
+            {
+                if (yLog)
+                {
+                    double offset = (axisYRef.LogClamp(value) - axisYRef.m_dLogMinimum) * yPixelSpan / (axisYRef.m_dLogMaximum - axisYRef.m_dLogMinimum);
+                    return reverseY ? graphTop + (float)offset : graphTop + graphHeight - 1f - (float)offset;
+                }
+                return reverseY ? graphTop - (float)((value - minY) * -scaleY) : graphTop + graphHeight - 1f - (float)((value - minY) * scaleY);
+            };
+
+            lock (m_lockPointsChanged)
+            {
+                double startX = Math.Max(xAxisMin, firstValueToDraw);
+                if (m_points[m_iPointCount - 1].X < startX)
+                    return containers;
+
+                int pointIndex;
+                if (nauci < 0)
+                {
+                    startX = Math.Max(startX, nauiy);
+                    pointIndex = SeekVisibleRangeStartPointIndex(startX, sweepPageIndex == 1 ? m_iDrawStartIndexSecondary : m_iDrawStartIndex);
+                }
+                else
+                {
+                    pointIndex = nauci + 1;
+                }
+                pointIndex = pointIndex < seekStartPointsRewind ? 0 : pointIndex - seekStartPointsRewind;
+                if (axisXRef.IsBrokenScale(sweepPageIndex))
+                    pointIndex = SeekVisibleRangeStartPointIndex(xAxisMin, 0 < pointIndex ? pointIndex - 1 : 0);
+                if (pointIndex < 0)
+                    return containers;
+
+                bool isHighLowSeries = this is HighLowSeries;
+                double baseValue = isHighLowSeries ? 0 : ((AreaSeries)this).m_dBaseValue;
+                bool dataBreakingActive = IsDataBreakingEnabled();
+                bool breakOnNaN = dataBreakingActive && m_dataBreaking.m_bNaNValue;
+                List<RenderingDefinitions.DrawColumnForArea> columns = new List<RenderingDefinitions.DrawColumnForArea>();
+                bool startAfterBreak = false;
+                bool stoppedAtMaxX = false;
+                float lastCoordX = 0;
+
+                for (int i = pointIndex; i < m_iPointCount; i++)
+                {
+                    double x = m_points[i].X;
+                    double yHigh = m_points[i].YHigh;
+                    double yLow = isHighLowSeries ? m_points[i].YLow : baseValue;
+
+                    // A data break ends the current run; the next run starts after the break.
+                    if (dataBreakingActive
+                        && ((breakOnNaN && (ChartTools.IsNaN(x) || ChartTools.IsNaN(yHigh) || (isHighLowSeries && ChartTools.IsNaN(yLow))))
+                            || x == m_dataBreaking.m_dValue || yHigh == m_dataBreaking.m_dValue || (yLow == m_dataBreaking.m_dValue && yLow != baseValue)))
+                    {
+                        if (0 < columns.Count)
+                        {
+                            containers.Add(new afpuv(columns.ToArray(), startAfterBreak));
+                            columns.Clear();
+                        }
+                        startAfterBreak = true;
+                        continue;
+                    }
+
+                    // As in GetDrawGraphArray, the first point at or past the axis maximum is still taken.
+                    if (i > 0 && m_points[i - 1].X >= xAxisMax)
+                    {
+                        nauiy = m_points[i - 1].X;
+                        naucq = lastCoordX;
+                        nauci = i - 1;
+                        stoppedAtMaxX = true;
+                        break;
+                    }
+
+                    double coordX;
+                    if (xLog)
+                    {
+                        double offset = (axisXRef.LogClamp(x) - transformedMinX) * (drawWidth - 1d) / (transformedMaxX - transformedMinX);
+                        coordX = reverseX ? rightEdge - offset : leftEdge + offset;
+                    }
+                    else
+                    {
+                        coordX = reverseX ? rightEdge - (x - xAxisMin) * scaleX : leftEdge + (x - xAxisMin) * scaleX;
+                    }
+                    double shifted = coordX + oldShiftError;
+                    int pixelX = shifted < 0 ? (int)(shifted - 0.5) : (int)(shifted + 0.5);
+                    float highY = valueToCoordY(yHigh);
+                    float lowY = valueToCoordY(yLow);
+                    int reverse = yLow > yHigh ? 1 : -1;
+
+                    // Points on the same X pixel merge into one column.
+                    int last = columns.Count - 1;
+                    if (0 <= last && columns[last].iX == pixelX)
+                    {
+                        RenderingDefinitions.DrawColumnForArea c = columns[last];
+                        c.iPointsInColumn++;
+                        c.iReverseCount += reverse;
+                        c.fLastHighY = highY;
+                        c.fLastLowY = lowY;
+                        c.fHighMinY = Math.Min(c.fHighMinY, highY);
+                        c.fHighMaxY = Math.Max(c.fHighMaxY, highY);
+                        c.fLowMinY = Math.Min(c.fLowMinY, lowY);
+                        c.fLowMaxY = Math.Max(c.fLowMaxY, lowY);
+                        columns[last] = c;
+                    }
+                    else
+                    {
+                        RenderingDefinitions.DrawColumnForArea c = new RenderingDefinitions.DrawColumnForArea();
+                        c.iX = pixelX;
+                        c.iPointsInColumn = 1;
+                        c.iMinIndex = i;
+                        c.iReverseCount = reverse;
+                        c.fFirstHighY = c.fLastHighY = c.fHighMinY = c.fHighMaxY = highY;
+                        c.fFirstLowY = c.fLastLowY = c.fLowMinY = c.fLowMaxY = lowY;
+                        columns.Add(c);
+                    }
+                    lastCoordX = (float)coordX;
+                }
+
+                if (!stoppedAtMaxX)
+                {
+                    nauiy = m_points[m_iPointCount - 1].X;
+                    naucq = lastCoordX;
+                    nauci = m_iPointCount - 1;
+                }
+                if (0 < columns.Count)
+                    containers.Add(new afpuv(columns.ToArray(), startAfterBreak));
+            }
+
+            // Each run is also the cursor's search data of its page.
+            lock (m_lock_access_to_coords)
+            {
+                List<CoordinateBlock<CoordinateEntry>> page = sweepPageIndex == 1 ? m_Drawarr2_coordNearestValue : m_Drawarr_coordNearestValue;
+                foreach (afpuv container in containers)
+                {
+                    RenderingDefinitions.DrawColumnForArea[] cols = container.rvxpk;
+                    CoordinateEntry[] entries = new CoordinateEntry[cols.Length];
+                    for (int k = 0; k < cols.Length; k++)
+                    {
+                        entries[k].X = cols[k].iX;
+                        entries[k].Y0 = cols[k].fHighMaxY;
+                        entries[k].Y1 = cols[k].fHighMinY;
+                        entries[k].Y2 = cols[k].fLowMaxY;
+                        entries[k].Y3 = cols[k].fLowMinY;
+                        entries[k].Direction = cols[k].iReverseCount;
+                        entries[k].MinIndex = cols[k].iMinIndex;
+                        entries[k].PointCount = cols[k].iPointsInColumn;
+                    }
+                    CoordinateBlock<CoordinateEntry> block = new CoordinateBlock<CoordinateEntry>();
+                    block.Entries = entries;
+                    block.StartX = Math.Min(cols[0].iX, cols[cols.Length - 1].iX);
+                    block.EndX = Math.Max(cols[0].iX, cols[cols.Length - 1].iX);
+                    page.Add(block);
+                }
+            }
+            return containers;
+        }
+
         /// <summary>
         /// Gets the leftmost (or rightmost for a reversed axis) coordinate covered by the series draw data.
         /// </summary>

@@ -292,8 +292,6 @@ namespace ElvaRo.WinForms.Charting.Views
         internal ElvaRo.RenderingDefinitions.PointFloat ptMarginsRectCenter;
         [NonSerialized]
         internal RectangleRD m_rectMargins;
-
-        internal RectangleRD m_rectfMarginArea;
         [NonSerialized]
         internal RenderingStatus m_MibRenderStatus;
         [NonSerialized]

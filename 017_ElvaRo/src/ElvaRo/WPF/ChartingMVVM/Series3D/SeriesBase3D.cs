@@ -543,7 +543,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return false;
             }
 
-            this.mtwma = (UserInteractiveDeviceEventArgs)eventArgs;
+            this.m_userInteractiveDeviceEventArgs = (UserInteractiveDeviceEventArgs)eventArgs;
             m_userInteractiveDeviceEventType = eventType;
 
             // The mouse position is truncated to whole pixels.
@@ -1293,7 +1293,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         /// CursorTrackEnabled dependency property. This is a dependency property. 
         /// </summary>
         public static readonly DependencyProperty CursorTrackEnabledProperty =
-            mtucz<bool, PointLineSeries3D>(jjkxj.mudtt(70878), true,
+            RegisterDependencyProperty<bool, PointLineSeries3D>(jjkxj.mudtt(70878), true,
             UserInteractiveObject.EnableCursorTrackingChanged);
 
         /// <summary>

@@ -1048,7 +1048,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         foreach (Rectangle3D rectangle in view3D.m_listRectangles)
                         {
                             rectangle.m_size.SetValues(rectangle.m_size.m_dWidth * scaleFactor, rectangle.m_size.m_dHeight * scaleFactor);
-                            rectangle.m_bSizeChanged = true;
+                            rectangle.m_rectangleFillNeesUpdate = true;
                         }
                     }
                 }
@@ -1071,7 +1071,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         {
                             rectangle.m_size.m_dWidth /= scaleFactor;
                             rectangle.m_size.m_dHeight /= scaleFactor;
-                            rectangle.m_bSizeChanged = true;
+                            rectangle.m_rectangleFillNeesUpdate = true;
                         }
                     }
                 }
@@ -1372,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (m_activeMousedObject != null && m_activeMousedObject is Annotation3DBase && this is View3D)
             {
                 Annotation3DBase anno = m_activeMousedObject as Annotation3DBase;
-                if (anno.m_bShown)
+                if (anno.m_bKeepCurrentState)
                 {
                     // Only a shown annotation that is hovered or selected is moved in Z.
                     if (anno.m_interactionState == UserInteractiveObject.InteractionState.IdleOver || anno.m_interactionState == UserInteractiveObject.InteractionState.Selected)
@@ -1507,7 +1507,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             bool bHandled = base.DeviceButtonDoubleClicked(eventArguments, eventType, chart);
             // The zoom-to-fit double click applies only when the base handler did not consume the
             // event and the primary button was used.
-            if (!bHandled && eventArguments.IsButton(UserInteractiveDeviceButton.Primary))
+            if (!bHandled && eventArguments.IsAnyButtonDown(UserInteractiveDeviceButton.Primary))
             {
                 ZoomPanOptions3DBase options = GetZoomPanOptions();
                 if (options != null && options.m_leftDoubleClickAction == DoubleClickAction3D.ZoomToDataAndLabelsArea)

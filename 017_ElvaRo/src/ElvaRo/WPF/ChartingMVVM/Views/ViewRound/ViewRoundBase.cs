@@ -1171,8 +1171,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						startZoom=false;
 					}
 					annotationXY.m_bUserInteraction=false;
-					annotationXY.mtwlz=false;
-					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.lbsgh.mttov;
+					annotationXY.m_bKeepCurrentState=false;
+					annotationXY.m_eSelectedState=ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase.SelectedState.Idle;
 				}
 				if (startZoom)
 				{
@@ -1504,16 +1504,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.m_mousedObject.Item=annotationRound;
 					// Selecting an annotation deselects every other selected annotation. When at
 					// least one was deselected, a change notification is raised once for the view.
-					if (annotationRound.mtwlz)
+					if (annotationRound.m_bKeepCurrentState)
 					{
 						bool deselected=false;
 						foreach (ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationRound other in this.GetAnnotations(false))
 						{
-							if (other==annotationRound || !other.mtwlz)
+							if (other==annotationRound || !other.m_bKeepCurrentState)
 							{
 								continue;
 							}
-							other.mtwlz=false;
+							other.m_bKeepCurrentState=false;
 							other.FreeDrawData(FreeDrawDataReason.None);
 							deselected=true;
 						}
@@ -1688,14 +1688,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 									{
 										if (highlightingItem!=null)
 										{
-											highlightingItem.SetInternalHL(true);
+											highlightingItem.SetLegendBoxPermanentHighlight(true);
 										}
 										legendChanged=true;
 										itemFound=true;
 									}
 									else if (highlightingItem!=null)
 									{
-										highlightingItem.SetInternalHL(false);
+										highlightingItem.SetLegendBoxPermanentHighlight(false);
 									}
 									highlightedAfter=interactiveItem.m_bMoveOverTitle;
 									if (highlightedBefore!=highlightedAfter)
@@ -1729,7 +1729,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 								{
 									continue;
 								}
-								highlightingItem1.SetInternalHL(false);
+								highlightingItem1.SetLegendBoxPermanentHighlight(false);
 							}
 							this.m_legendBox.mtxgn=false;
 						}

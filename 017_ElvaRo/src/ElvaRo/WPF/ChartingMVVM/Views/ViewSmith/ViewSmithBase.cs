@@ -660,7 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// </summary>
 		public static readonly DependencyProperty LegendBoxProperty =
 			DependencyProperty.Register("LegendBox", typeof(LegendBoxSmith),
-				typeof(ViewSmithBase), new PropertyMetadata(null, new PropertyChangedCallback(ViewRoundBase.LegendBoxPropertyChanged)));
+				typeof(ViewSmithBase), new PropertyMetadata(null, new PropertyChangedCallback(ViewRoundBase.mtykd)));
 		#endregion
 		#endregion
 
