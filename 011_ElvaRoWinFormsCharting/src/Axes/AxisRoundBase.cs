@@ -626,7 +626,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		}
 		// Joined from 016 AxisRoundBase.DiamAxisLineVisibleChanged (008 AxisSmithBase's RealAxisLineVisible
 		// registers it); 016's InvalidateChart(1024u, null) is this flavour's ExecPropertyChanged(this, this, 0x400, null).
-		internal static void DiamAxisLineVisibleChanged(System.Windows.DependencyObject dependencyObject, System.Windows.DependencyPropertyChangedEventArgs e)
+		internal static void DiamAxisLineVisibleChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
 		{
 			AxisRoundBase axisObj = (AxisRoundBase)dependencyObject;
 			bool diamAxisLineVisible = (bool)e.NewValue;

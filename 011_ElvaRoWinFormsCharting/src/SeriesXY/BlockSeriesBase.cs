@@ -27,14 +27,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal virtual void CalculateTransform(double xMin, double xMax, bool reversed, out float offset, out float scale, bool unused) { offset = default; scale = default; }
         internal virtual int GetBlockDataLength(double[,] data) { return default; }
         internal virtual int CalculatePointsToDelete(double xValue) { return default; }
-        internal virtual int uwnvy(double[,] data) { return default; }
         internal virtual int uwnvz(double x) { return default; }
         internal virtual void UpdateStatXMax() { }
-        internal virtual int uwnvy(uint[] data) { return default; }
         internal virtual void UpdatePointCountProperty() { }
         internal virtual void CreateBlockStorage() { }
         internal virtual void RefreshRenderingData(double minimum, double maximum, int sweepPageIndex, int sweepPageCount, ref ElvaRo.RenderingDefinitions.ColorRD[] aColors, ref float[][] aaOffsetAndFactor, ref double[][,] aaResampledDoubleData, ref float[][][] aaaSeriesOrigDataFloatSampleBlocks, ref float[][][,] aaaSeriesOrigDataFloatPointBlocks, ref double[][][,] aaaSeriesOrigDataDoublePointBlocks, int availableWidth, bool xReversed, ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties properties, bool isGdi, int seriesIndex) { }
-        internal virtual int GetBlockLength(float[] data) { return default; }
 
         [NonSerialized]
         internal BLOCKDATATYPE[] lockedBlocks;
@@ -129,6 +126,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
         }
         #endregion
+
+        // The length of one block, which each series overrides for its block type (008's series override uwnvy(double[,]) / uwnvy(uint[]);
+        // 016 BlockSeriesBase.GetBlockLength(BLOCKDATATYPE), which AddBlockData calls at the same two steps as AddBlock here). A type no
+        // series handles still ends in GetPointCount's "unknown block data type".
+        internal virtual int uwnvy(BLOCKDATATYPE data) { return GetPointCount(data); }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         internal virtual int GetPointCount(BLOCKDATATYPE block)
@@ -237,7 +239,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 throw new ObjectDisposedException("BlockXYSeries", "Series has been diposed.");
             }
             // A null or empty block changes nothing and returns the current total sample count.
-            if (block == null || GetPointCount(block) == 0)
+            if (block == null || uwnvy(block) == 0)
             {
                 return natwq;
             }
@@ -337,7 +339,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 {
                     Console.WriteLine($"{DateTime.Now} BlockSeriesBase.AddBlock: resized = {resized}, next block = {nauas}, first block = {nauar}, blocks with data = {nauat}, block capacity = {nauaq}");
                 }
-                natwq += GetPointCount(block);
+                natwq += uwnvy(block);
                 UpdateValueRectangles();
                 // Both stored ranges and the data are marked stale so the next render recomputes
                 // them.

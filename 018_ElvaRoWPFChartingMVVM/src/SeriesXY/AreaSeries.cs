@@ -161,9 +161,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         }
                         catch (System.OutOfMemoryException e)
                         {
-                            if (nvjeq != null)
+                            if (m_chart != null)
                             {
-                                nvjeq.qbtwo(MessageSeverity.RecoverableError,
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError,
                                     MessageType.MemoryAllocationError, this,
                                     "Out of memory while copying Points arrays: ", e.StackTrace, false, e);
                             }
@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 bool scrollCorrect = false;
-                if (nvjeq != null && m_axisX != null)
+                if (m_chart != null && m_axisX != null)
                 {
                     scrollCorrect = m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
                                && m_axisX.m_dScrollPos > m_axisX.m_dMaximum;

@@ -20,7 +20,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// </summary>
     [Serializable]
     [System.ComponentModel.Description("Base class for block series.")]
-    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>, ILegendBoxItem
+    public abstract class BlockSeriesBase : SeriesBaseXY, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs: fields this class reads and never declared.
         internal bool m_bAddedPointsWithoutInvalidatingChart = false;
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                if (dwjyh)
+                if (!IsDisposed && (m_chart == null || !m_chart.m_bDisposing))
                 {
                     CreateTitle();
                 }
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 }
                 double dVal, dMinVal, dMaxVal;
-                m_axisX.xqrnh(MathRoutines.RoundToInt(x), out dVal, false);
+                m_axisX.muddw(MathRoutines.RoundToInt(x), out dVal, false);
                 int min = m_iStartBlockIndexForAllData;
                 int nMin = 0, max;
                 int nResult = FindBlockForX(dVal, out min, out nMin);
@@ -374,7 +374,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return false;
                     }
                     nextmin = m_aSampleIndex[min];
-                    float dWidth = (float)m_chart.ibitf();
+                    float dWidth = (float)m_chart.GetChartAreaHeight;
                     ComputeRenderStartX(m_axisX.m_dMinimum, m_axisX.m_dMaximum, dWidth);
                     float dDistance = (float)(m_dLineWidth / 2 + 2);
                     if (useDIP)
@@ -733,7 +733,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             yValue = double.NaN;
             if (index < m_iActualPointCount)
             {
-                PointDouble2D pt = uqrxl(index);
+                PointDouble2D pt = GetSeriesDataPointFromIndex(index);
                 yValue = pt.Y;
                 return true;
             }
@@ -1054,7 +1054,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.navbp && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.m_bScrollingNow && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
@@ -1275,7 +1275,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 if (refreshLevel == 0)
                 {
                     ComputeRenderStartX(minX, maxX, graphWidth);
-                    m_dXFactor = m_axisX.navbt.vuomg;
+                    m_dXFactor = m_axisX.m_activePageSettings.XFactor;
                 }
                 m_axisY.GetGraphSegmentTopAndHeight(out var yTop, out var yHeight);
                 m_dYFactor = yHeight / (m_axisY.m_dMaximum - m_axisY.m_dMinimum);
@@ -1344,8 +1344,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     if (m_mouseHighlight == Highlight.Blink)
                     {
-                        m_chart.lmtcq++;
-                        colors[seriesIndex] = m_chart.lmtby;
+                        m_chart.m_iActiveEffectCount++;
+                        colors[seriesIndex] = m_chart.m_colorBlinkGradient;
                     }
                     else
                     {
@@ -1739,7 +1739,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool grabVisible, out float offsetX, out float scaleX)
         {
             offsetX = 0;
-            float widthRatio = (float)m_chart.ibitf() / (float)m_chart.m_iClientSizeW;
+            float widthRatio = (float)m_chart.GetChartAreaHeight / (float)m_chart.m_iClientSizeW;
             if (!m_bRenderingDataPacked)
             {
                 scaleX = uwnvn(widthRatio, maxX - minX, m_chart.m_iClientSizeW);
@@ -1904,8 +1904,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
-                m_axisX.xqrnh((int)pointFloat.X, out double nn, false);
-                m_axisY.faoyy(pointFloat.Y, out double nn2);
+                m_axisX.muddw((int)pointFloat.X, out double nn, false);
+                m_axisY.CoordToValueInternal(pointFloat.Y, out double nn2);
                 value = new PointDouble2D(nn, nn2);
                 return pointFloat;
             }
@@ -2020,71 +2020,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal SeriesTitle m_title;
         internal System.Windows.Media.Color m_colorRef;
 
-        #region --- ILegendBoxItem ---
-
-        BorderedFilledTitle ILegendBoxItem.Title
-        {
-            get
-            {
-                return m_title;
-            }
-        }
-
-        void ILegendBoxItem.whdex(int x, int y, int width, int height,
-            bool rebuild, IRenderingEngine engine, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_owner is ViewXY)) return;
-            if (m_bVisible)
-            {
-                if (m_ddLegendIconLine == null || rebuild)
-                {
-                    gtanv.cfdum(ref m_ddLegendIconLine);
-                    m_ddLegendIconLine = engine.xwzgf(width, new PointFloat[2]
-                    {
-                        new PointFloat(x, y),
-                        new PointFloat(x + width, y)
-                    }, false, (float)m_dLineWidth, gtarz.wsovu, gtasa.bvrat, m_color.ivhfw(), gtasd.nkutr, true, false);
-                }
-                RectangleRD clientRD = LightningChart.GetLegendBoxContentRect(legendBox, false);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = engine.xwzea();
-                    engine.xwzic(clientRD);
-                    engine.xwzdk(m_ddLegendIconLine);
-                    engine.xwzic(previousClip);
-                }
-            }
-        }
-        void ILegendBoxItem.whdey(int x, int y, int width, int height,
-            ElvaRo.RenderingEngines.Gdi.RenderDeviceGDIPlus graphics, Views.LegendBoxBase legendBox)
-        {
-            if (!(m_owner is ViewXY)) return;
-            if (m_bVisible)
-            {
-                LineStyle lineStyle = new LineStyle((IChartNode)null);
-                lineStyle.Width = m_dLineWidth;
-                lineStyle.Pattern = LinePattern.Solid;
-                lineStyle.Color = (System.Drawing.Color)m_color;
-                lineStyle.AntiAliasing = LineAntialias.Normal;
-                lineStyle.natjn = gtasd.nkutr;
-                ElvaRo.RenderingEngines.Gdi.DrawDataGdi line = graphics.MakeLegendIconLineDrawData(width, new PointFloat[2]
-                {
-                    new PointFloat(x, y),
-                    new PointFloat(x + width, y)
-                }, lineStyle);
-                RectangleRD clientRD = LightningChart.GetLegendBoxContentRect(legendBox, true);
-                if (0 < clientRD.Width && 0 < clientRD.Height)
-                {
-                    RectangleRD previousClip = graphics.GetClipRect();
-                    graphics.SetClipRect(clientRD);
-                    graphics.DrawWithDrawData(line, true);
-                    graphics.SetClipRect(previousClip);
-                }
-                lineStyle.Dispose();
-                line.Dispose();
-            }
-        }
-        #endregion
         #endregion
 
         #region --- IDataCursor ---
@@ -2107,7 +2042,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             double xValue;
             // Rounding up on a reversed axis makes truncation pick the pixel on the same side as
             // on a normal axis.
-            m_axisX.xqrnh(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
+            m_axisX.muddw(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
             ViewXY viewXY = this.m_owner as ViewXY;
             int segmentIndex = this.m_axisX.xqrmz(x);
             if (segmentIndex < 0)
@@ -2136,8 +2071,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 while (this.TryGetPoint(i, ref minIndex, ref nextminnext, out var pt))
                 {
                     pt.Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.Contains(ptCoordDataPoint))
+                    var ptCoordDataPoint = viewXY.ValueToCoordNonDPI(pt.X, pt.Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
+                    if (!area.Contains(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(ptCoordDataPoint)))
                     {
                         i += 1;
                         continue;
@@ -2164,10 +2099,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 while (0 <= iBack)
                 {
-                    var pt = this.uqrxl(iBack);
+                    var pt = this.GetSeriesDataPointFromIndex(iBack);
                     pt.m_Y += m_dOffset;
-                    var ptCoordDataPoint = viewXY.nihqp(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
-                    if (!area.Contains(ptCoordDataPoint))
+                    var ptCoordDataPoint = viewXY.ValueToCoordNonDPI(pt.m_X, pt.m_Y, segmentTop, segmentHeight, this.m_axisX, this.m_axisY);
+                    if (!area.Contains(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(ptCoordDataPoint)))
                     {
                         iBack -= 1;
                         continue;

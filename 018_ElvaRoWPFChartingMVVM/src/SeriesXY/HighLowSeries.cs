@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
             m_title.SetCurrentValue(TitleBase.FontProperty, m_title.m_fontRef);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_title.m_color));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_title.m_color));
 
             // Published only after all title fields and their dependency values are set.
             SetCurrentValue(TitleProperty, m_title); // Calls dependency object's SetCurrentValue.
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Set current value to constructed attribs
             m_lineStyleLow.SetCurrentValue(LineStyle.WidthProperty, m_lineStyleLow.m_dWidth);
             m_lineStyleLow.SetCurrentValue(LineStyle.AntiAliasingProperty, m_lineStyleLow.m_enumAntiAliasing);
-            m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ChartControl.ConvertColorToWPFSolidColorBrush(m_lineStyleLow.m_color));
+            m_lineStyleLow.SetCurrentValue(LineStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_lineStyleLow.m_color));
 
             // Set current value of dependency property LineStyleLow too
             SetCurrentValue(LineStyleLowProperty, m_lineStyleLow);
@@ -406,7 +406,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
 
                 sweepingPastMaximum = false;
-                if (ChartControl.IsValid(m_chart, false) && m_axisX != null)
+                if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_axisX != null)
                 {
                     // In sweeping scroll mode with the scroll position past the axis maximum, flag
                     // 0 is left false. Flag 1 and m_bPointsChanged are set on every change.

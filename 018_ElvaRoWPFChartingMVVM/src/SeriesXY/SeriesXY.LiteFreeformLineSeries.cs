@@ -722,7 +722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			if (useDIP)
 			{
-				y = (int)DpiHelper.DipToPx((float)y, useVerticalDpi: false);
+				y = (int)DpiHelper.DipToPx((float)y, useXDirection: true);
 			}
 			if (m_chart != null && m_axisX != null && m_axisY != null && m_axisX.CoordToValue(x, out var value, false, useDIP) && 1 < m_iActualPointCount)
 			{
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			DropOldData(double.NaN, m_iActualPointCount - m_iPointCountLimit, true);
 		}
 
-		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat mousePosition, DataCursor cursor, out PointFloat nearestCoord, out float distance)
+		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat mousePosition, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
 		{
 			distance = float.MaxValue;
 			if (m_bEnableCursorTracking && m_bVisible && m_iActualPointCount >= 1)
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// Y limiting is applied when either the segment limit mode or the stack segment
 				// flag asks for it.
 				bool limitY = m_eLimitYToSegment != LimitYToSegment.None || m_bLimitYToStackSegment;
-				ViewXY view = m_ownerNode as ViewXY;
+				ViewXY view = m_owner as ViewXY;
 				float nearestDistance = float.MaxValue;
 				PointDouble2D result = new PointDouble2D(double.NaN, double.NaN);
 				PointFloat resultCoord = new PointFloat(float.NaN, float.NaN);

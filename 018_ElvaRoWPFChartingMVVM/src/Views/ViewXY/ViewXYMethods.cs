@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             base.SizeChanged(_iWidth, _iHeight);
             // Only a width change marks these series dirty. A height-only change just updates the
             // stored size.
-            if (m_rectSize.Width != _iWidth)
+            if (m_rectAllSeriesRangePixelsForVerticalTitles.Width != _iWidth)
             {
                 if (m_listLiteFreeformLineSeries != null)
                 {
@@ -508,8 +508,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                 }
             }
-            m_rectSize.Width = _iWidth;
-            m_rectSize.Height = _iHeight;
+            m_rectAllSeriesRangePixelsForVerticalTitles.Width = _iWidth;
+            m_rectAllSeriesRangePixelsForVerticalTitles.Height = _iHeight;
         }
         protected override Thickness GetZoomPadding()
         {

@@ -13,7 +13,7 @@ namespace ElvaRo.WinForms.Charting
     [Serializable]
     [TypeConverter(typeof(ExpandableObjectConverter))]
     [Description("Chart base node")]
-    public partial class ChartNode : System.Windows.Freezable, IChartNode, IDisposable, IChartNodeInt
+    public partial class ChartNode : Freezable, IChartNode, IDisposable, IChartNodeInt
     {
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace ElvaRo.WinForms.Charting
         /// <summary>
         /// Freezable: a clone starts as a plain node.
         /// </summary>
-        protected override System.Windows.Freezable CreateInstanceCore()
+        protected override Freezable CreateInstanceCore()
         {
             return new ChartNode();
         }

@@ -73,6 +73,12 @@ namespace ElvaRo.WinForms.Charting
                 metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, value));
         }
 
+        protected override void CloneCore(Freezable source)
+        {
+            Dictionary<DependencyProperty, object> values = ((ChartNode)source).m_propertyValues;
+            m_propertyValues = values == null ? null : new Dictionary<DependencyProperty, object>(values);
+        }
+
         internal new void CoerceValue(DependencyProperty dp)
         {
             SetCurrentValue(dp, GetValue(dp));

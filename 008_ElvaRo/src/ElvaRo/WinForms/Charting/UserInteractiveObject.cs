@@ -242,14 +242,14 @@ namespace ElvaRo.WinForms.Charting
 
 		// The dependency-property callbacks that LineCollection/PointLineSeries register (CursorTrackEnabled, ReadOnly), joined from
 		// 016 UserInteractiveObject.cs (UpdateValue = 008 ChartNode.SetWhenVDiffers, InvalidateChart() = InvalidateChart(0)).
-		internal static void CursorTrackEnabledChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		internal static void CursorTrackEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			UserInteractiveObject obj = d as UserInteractiveObject;
 			if (ChartNode.SetWhenVDiffers<bool>(ref obj.m_bEnableCursorTracking, (bool)e.NewValue))
 				obj.InvalidateChart(0);
 		}
 
-		internal static void ReadOnlyChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		internal static void ReadOnlyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			// Read-only is no more relevant property. The basic algorithm is that whenever
 			// there is user interaction possibility, the user is free to change things.

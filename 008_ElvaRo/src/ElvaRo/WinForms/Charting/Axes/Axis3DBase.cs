@@ -1765,7 +1765,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			}
 		}
 
-        internal static void OnScaleNibsChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void OnScaleNibsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Axis3DBase axis3DBase = (Axis3DBase)d;
             AxisDragNib3D dragNib = (AxisDragNib3D)e.NewValue;
@@ -1776,7 +1776,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
         }
 
-        internal static void OnAllowScalingChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void OnAllowScalingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Axis3DBase axis3DBase = (Axis3DBase)d;
             bool flag = (bool)e.NewValue;
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
         }
 
-        internal static void OnAllowScrollingChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void OnAllowScrollingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Axis3DBase axis3DBase = (Axis3DBase)d;
             bool flag = (bool)e.NewValue;
@@ -1798,7 +1798,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
         }
 
-        internal static void OnDragSnapToDivChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void OnDragSnapToDivChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Axis3DBase axis3DBase = (Axis3DBase)d;
             bool flag = (bool)e.NewValue;

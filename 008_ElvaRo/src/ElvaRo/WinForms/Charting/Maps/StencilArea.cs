@@ -27,13 +27,13 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// <summary>
         /// The WPF property for <see cref="IgnoreHoles"/>.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty IgnoreHolesProperty = System.Windows.DependencyProperty.Register("IgnoreHoles", typeof(bool), typeof(StencilArea), new System.Windows.PropertyMetadata((bool)(false), new System.Windows.PropertyChangedCallback(IgnoreHoles_Changed)));
+        public static readonly DependencyProperty IgnoreHolesProperty = DependencyProperty.Register("IgnoreHoles", typeof(bool), typeof(StencilArea), new PropertyMetadata((bool)(false), new PropertyChangedCallback(IgnoreHoles_Changed)));
 
         /// <summary>
         /// Skips the redraw when the cached field already holds the new value, so setting the same
         /// value twice raises no change notification.
         /// </summary>
-        static void IgnoreHoles_Changed(System.Windows.DependencyObject obj, System.Windows.DependencyPropertyChangedEventArgs args)
+        static void IgnoreHoles_Changed(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             StencilArea area = (StencilArea) obj;
 
@@ -70,14 +70,14 @@ namespace ElvaRo.WinForms.Charting.Maps
         /// <summary>
         /// The WPF property for <see cref="MapLayers"/>.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty MapLayersProperty = System.Windows.DependencyProperty.Register("MapLayers", typeof(Int32ObservableCollection), typeof(StencilArea), new System.Windows.PropertyMetadata((Int32ObservableCollection)(null), new System.Windows.PropertyChangedCallback(MapLayers_Changed)));
+        public static readonly DependencyProperty MapLayersProperty = DependencyProperty.Register("MapLayers", typeof(Int32ObservableCollection), typeof(StencilArea), new PropertyMetadata((Int32ObservableCollection)(null), new PropertyChangedCallback(MapLayers_Changed)));
 
         /// <summary>
         /// Moves ownership from the old collection to the new one: the old collection's owner
         /// reference is cleared so its edits no longer reach this area, and the new one points back
         /// here.
         /// </summary>
-        static void MapLayers_Changed(System.Windows.DependencyObject obj, System.Windows.DependencyPropertyChangedEventArgs args)
+        static void MapLayers_Changed(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             StencilArea area = obj as StencilArea;
             Int32ObservableCollection oldValue = args.OldValue as Int32ObservableCollection;

@@ -108,7 +108,7 @@ namespace ElvaRo.WinForms.Charting
         }
 
 
-        internal static void VisibleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void VisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
             bool value = (bool)e.NewValue;
@@ -116,7 +116,7 @@ namespace ElvaRo.WinForms.Charting
             x.m_bVisible = value;
             x.InvalidateChart(0u);
         }
-        internal static void FontChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void FontChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
             System.Drawing.Font value = (System.Drawing.Font)e.NewValue;
@@ -125,7 +125,7 @@ namespace ElvaRo.WinForms.Charting
             x.m_font = ChartExtensions.ToFontInfo(x.m_fontRef);
             x.InvalidateChart(0u);
         }
-        internal static void ColorChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void ColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
             System.Drawing.Color value = (System.Drawing.Color)e.NewValue;
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
             x.SetColor(value);
             x.InvalidateChart(0u);
         }
-        internal static void LabelsNumberFormatChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        internal static void LabelsNumberFormatChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContourLineLabels x = (ContourLineLabels)d;
             string value = (string)e.NewValue;
@@ -145,10 +145,10 @@ namespace ElvaRo.WinForms.Charting
 
 
 
-        static public readonly System.Windows.DependencyProperty VisibleProperty = System.Windows.DependencyProperty.Register("Visible", typeof(bool), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(false, VisibleChanged));
-        static public readonly System.Windows.DependencyProperty FontProperty = System.Windows.DependencyProperty.Register("Font", typeof(System.Drawing.Font), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(null, FontChanged));
-        static public readonly System.Windows.DependencyProperty ColorProperty = System.Windows.DependencyProperty.Register("Color", typeof(System.Drawing.Color), typeof(ContourLineLabels), new System.Windows.PropertyMetadata(System.Drawing.Color.Black, ColorChanged));
-        static public readonly System.Windows.DependencyProperty LabelsNumberFormatProperty = System.Windows.DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(ContourLineLabels), new System.Windows.PropertyMetadata("0.0", LabelsNumberFormatChanged));
+        static public readonly DependencyProperty VisibleProperty = DependencyProperty.Register("Visible", typeof(bool), typeof(ContourLineLabels), new PropertyMetadata(false, VisibleChanged));
+        static public readonly DependencyProperty FontProperty = DependencyProperty.Register("Font", typeof(System.Drawing.Font), typeof(ContourLineLabels), new PropertyMetadata(null, FontChanged));
+        static public readonly DependencyProperty ColorProperty = DependencyProperty.Register("Color", typeof(System.Drawing.Color), typeof(ContourLineLabels), new PropertyMetadata(System.Drawing.Color.Black, ColorChanged));
+        static public readonly DependencyProperty LabelsNumberFormatProperty = DependencyProperty.Register("LabelsNumberFormat", typeof(string), typeof(ContourLineLabels), new PropertyMetadata("0.0", LabelsNumberFormatChanged));
 
         [System.ComponentModel.Description("Gets or sets text visibility. This is a dependency property.")]
         public bool Visible

@@ -259,6 +259,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         protected override void Construct()
         {
             base.Construct();
+            // The title is created here as the sibling bases do (BlockSeriesBase/PointLineSeriesBase Construct): IntensityGridSeries'
+            // and IntensityMeshSeries' Construct set its text right after this (016's copy has the same gap and would throw there).
+            CreateTitle();
             m_palette = new ValueRangePalette(this);
             m_lineStyleWireframe = new LineStyle(this);
             m_contourLineStyle = new LineStyle(this);

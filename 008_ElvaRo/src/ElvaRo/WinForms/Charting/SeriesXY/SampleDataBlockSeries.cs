@@ -310,7 +310,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        internal override int GetBlockLength(float[] data)
+        internal override int uwnvy(float[] data) // the block length (016 GetBlockLength); BlockSeriesBase.AddBlock calls it
         {
             // A null block counts as zero samples, so adding null is harmless for length
             // accounting.

@@ -1394,9 +1394,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         internal override void FreeDrawData()
         {
-            ChartExtensions.FreeResource(m_lineDrawData as IDisposable);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_lineDrawData as IDisposable);
             m_lineDrawData = null;
-            ChartExtensions.FreeResource(m_pointModelData as IDisposable);
+            ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_pointModelData as IDisposable);
             m_pointModelData = null;
             DrawData.DisposeAndNull(ref m_lineRenderData);
             DrawData.DisposeAndNull(ref m_pointDrawData);
@@ -1432,7 +1432,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 if (m_lineDrawData != null)
                 {
-                    ChartExtensions.FreeResource(m_lineDrawData as IDisposable);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_lineDrawData as IDisposable);
                     m_lineDrawData = null;
                 }
 
@@ -2461,7 +2461,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 {
                     if (m_instanceModels[j] != null)
                     {
-                        ChartExtensions.FreeResource(m_instanceModels[j] as IDisposable);
+                        ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_instanceModels[j] as IDisposable);
                         m_instanceModels[j] = null;
                     }
                 }

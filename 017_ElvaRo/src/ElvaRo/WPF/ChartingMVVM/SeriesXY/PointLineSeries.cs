@@ -550,7 +550,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             m_axisY = axisY;
             m_axisX = axisX;
-            SetOwner(owner);
+            muans(owner);
             Construct();
         }
         internal override void muegk(ChartNode prop)
@@ -637,7 +637,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_errorBarSettings = pErrorBars;
             if (m_errorBarSettings != null)
             {
-                m_errorBarSettings.SetOwner(this);
+                m_errorBarSettings.SetSubNodeOwners(this);
             }
             else
             {
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             CommitChangesToPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
             return m_iPointCount;
         }
@@ -855,7 +855,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             CommitChangesToErrorPoints();
             if (invalidateChart)
             {
-                InvalidateSeriesData(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
             }
             return m_iPointCount;
         }
@@ -1132,10 +1132,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // by the dropped count. Each index is clamped to its own sentinel so that it never
                 // points before the new start. The draw-data start uses -2 and the other two use
                 // -1.
-                m_iDrawDataStartIndex -= iDropLen;
-                if (m_iDrawDataStartIndex < -1)
+                m_iLinePreviousUpdateLastSampleIndex -= iDropLen;
+                if (m_iLinePreviousUpdateLastSampleIndex < -1)
                 {
-                    m_iDrawDataStartIndex = -2;
+                    m_iLinePreviousUpdateLastSampleIndex = -2;
                 }
                 m_iPointsPreviousUpdateLastSampleIndex -= iDropLen;
                 if (m_iPointsPreviousUpdateLastSampleIndex < -1)
@@ -1351,7 +1351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_iShowFromPointIndex_XMinIndexSecond = 0;
             base.Clear();
             CleanUpGeometryLists();
-            InvalidateSeriesData(this, this, 0, "");
+            ChildPropertyChanged(this, this, 0, "");
         }
         /// <summary>
         /// Finds the first point index at or after startXValue. The search walks outward from the
@@ -2117,8 +2117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return false;
                     }
                     SeriesPoint pt = new SeriesPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = ParseCsvDouble(a[0]);
+                    pt.Y = ParseCsvDouble(a[1]);
                     aPtList.Add(pt);
                     return true;
                 };
@@ -2133,8 +2133,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         return false;
                     }
                     SeriesErrorPoint pt = new SeriesErrorPoint();
-                    pt.X = MathD.Value(a[0]);
-                    pt.Y = MathD.Value(a[1]);
+                    pt.X = ParseCsvDouble(a[0]);
+                    pt.Y = ParseCsvDouble(a[1]);
                     aPtList2.Add(pt);
                     return true;
                 };

@@ -66,14 +66,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public static readonly DependencyProperty SnapEnabledProperty = DependencyProperty.Register(
             "SnapEnabled",
             typeof(bool), typeof(UserInteractionRotateSnappingOptions),
-            new System.Windows.PropertyMetadata(
+            new PropertyMetadata(
                 m_bDefaultSnapEnabled,
                 OnSnapEnabled));
 
         public static readonly DependencyProperty SnapToleranceProperty = DependencyProperty.Register(
             "SnapTolerance",
             typeof(double), typeof(UserInteractionRotateSnappingOptions),
-            new System.Windows.PropertyMetadata(
+            new PropertyMetadata(
                 m_dDefaultSnapTolerance,
                 OnSnapTolerance));
 
@@ -85,14 +85,14 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         public static readonly DependencyProperty SnapToVertAngle0Property = DependencyProperty.Register(
              "SnapToVertAngle0",
              typeof(bool), typeof(UserInteractionRotateSnappingOptions),
-             new System.Windows.PropertyMetadata(
+             new PropertyMetadata(
                  false,
                  OnSnapToAngleChanged));
 
         public static readonly DependencyProperty SnapToVertAngle45Property = DependencyProperty.Register(
              "SnapToVertAngle45",
              typeof(bool), typeof(UserInteractionRotateSnappingOptions),
-             new System.Windows.PropertyMetadata(
+             new PropertyMetadata(
                  false,
                  OnSnapToAngleChanged));
 

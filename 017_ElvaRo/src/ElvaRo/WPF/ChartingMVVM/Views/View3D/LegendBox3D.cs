@@ -206,7 +206,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (newValue != null)
             {
                 // The font reports its changes to this legend box.
-                newValue.SetOwner(source);
+                newValue.SetSubNodeOwners(source);
             }
 
             // The rendering font is always derived from the current WPF font, so the two stay in
@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_legendBoxSurfaceScale != null)
             {
-                m_legendBoxSurfaceScale.SetOwner(this);
+                m_legendBoxSurfaceScale.SetSubNodeOwners(this);
             }
             else
             {
