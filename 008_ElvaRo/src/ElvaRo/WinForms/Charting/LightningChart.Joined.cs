@@ -7260,5 +7260,1007 @@ namespace ElvaRo.WinForms.Charting
                 return m_CustomDynamicTheme;
             }
         }
+
+        // from 016 LightningChart.39.cs:41 (DrawLineCollectionsGDI), the GDI twin of the joined DrawLineCollections (names as there). 016 -> 008:
+        // m_rdGDI = lmtlq with gtawf's member order (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData
+        // dyckj, DisableStencil dyckg: 016 RenderDeviceGDIPlus' ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg),
+        // GDIRectFEmpty = RectangleRD.Empty, m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI =
+        // muagh, m_ddLines0GDI/m_ddLines1GDI = muafx/muafy (G57's field map), m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
+        private void DrawLineCollectionsGDI(AxisX axisX, double xMinimum,
+			double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect, 
+			bool behind, bool hasOverlappingScaleBreak)
+		{
+            // With no collection list or an empty one, there is nothing to draw.
+            int n = (m_viewXY.m_listLineCollections != null) ? (m_viewXY.m_listLineCollections.Count) : (0);
+            if (n < 1)
+                return;
+
+			bool bOverlappingScaleBreak = false;
+
+            // Keep an unchanged copy of the incoming clip, because clipRect is reassigned per
+            // collection.
+            ElvaRo.RenderingDefinitions.RectangleRD clipRect0 = new ElvaRo.RenderingDefinitions.RectangleRD(clipRect.Location, clipRect.Size);
+            YAxesLayout layout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+                layout = m_viewXY.m_axisLayout.m_YAxesLayout;
+
+            //draw directly to image file if chart destination is image
+            bool drawToImage = (m_dcGDI.botgm != Destination.FileSVG) ? true : false;
+
+            // Clear any clip left from earlier drawing so only the per-collection rectangle set
+            // below limits these lines.
+            lmtlq.dycla(RectangleRD.Empty);
+            for (int i = 0; i < n; i++)
+			{
+                LineCollection lines = (LineCollection)(m_viewXY.m_listLineCollections[i]);
+                if (lines != null)
+                    lines.ChangeParentChartNode(m_viewXY);
+				
+				// Collections drawn behind and in front of other objects are handled in separate
+				// calls. This keeps only the ones for the requested side.
+				if (lines.m_bBehind == behind)
+				{
+					// Set X axis for LineCollection and check if the x axis index is OK.
+					if (!m_viewXY.ContainsXAxisIndex(lines))
+						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for LineCollection in when trying to draw.", false);
+
+					// Set Y axis for LineCollection and check if the y axis index is OK.
+					if (!m_viewXY.ContainsYAxisIndex(lines))
+						throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for LineCollection in when trying to draw.", false);
+
+					if (lines.m_bVisible  && lines.m_iAssignXAxisIndex >= 0 && lines.m_iAssignYAxisIndex >= 0)
+					{
+                        if (lines.m_axisX == null || lines.m_axisY == null)
+                            lines.ChangeParentChartNode(m_viewXY);
+
+                        // Only collections bound to the X axis being drawn are handled in this
+                        // pass.
+                        if ((lines.m_axisX == axisX) && (bOverlappingScaleBreak == false))
+                        {
+                            AxisY axisY = lines.m_axisY;
+                            if (axisY != null)
+                            {
+                                // Start again from the full clip for each collection, because an
+                                // earlier one may have narrowed clipRect to its own segment.
+                                clipRect = clipRect0;
+                                float yTop, yHeight;
+                                axisY.GetGraphSegmentTopAndHeight(out yTop, out yHeight);
+                                if (lines.m_bLimitYToStackSegment)
+                                {
+                                    if (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented)
+                                    {
+                                        // In stacked or segmented layouts, limit Y to this axis
+                                        // segment. For example, a plot clip from 0 to 400 with a
+                                        // segment at top 100, height 150 gives a clip band from
+                                        // 100 to 250.
+                                        clipRect = new ElvaRo.RenderingDefinitions.RectangleRD(clipRect0.Left, yTop, clipRect0.Width, yHeight);
+                                        // Intersect so the segment band never reaches past the
+                                        // plot clip.
+                                        clipRect.Intersect(clipRect0);
+                                    }
+                                }
+
+                                // A blinking highlight frees the draw data so it is rebuilt this
+                                // frame. The effect counter records that an animation is still
+                                // running.
+                                if (lines.IsHighlighted() && lines.m_mouseHighlight == Highlight.Blink)
+                                {
+                                    lines.mtuov(sweepPageIndex, false);
+                                    lmtcq++;
+                                }
+
+                                // Only page 0 (double buffering) and page 1 (sweeping) rebuild
+                                // draw data. Any other index draws nothing.
+                                if (sweepPageIndex == 0)		// DoubleBuffering.
+                                    lines.muagh(xMinimum, xMaximum, 0);
+                                else if (sweepPageIndex == 1)	// SweepingBuffering.
+                                    lines.muagh(xMinimum, xMaximum, 1);
+
+                                //SpeedLine data visibility check
+                                bool notVisible = false;
+                                // When the statistics are not valid, the collection is always
+                                // drawn.
+                                if (lines.m_stat.StatDataValid)
+                                {
+                                    // Skip the collection when its cached data bounds lie fully
+                                    // outside the X range or the Y axis range. For example,
+                                    // VisibleXMax 5 with xMinimum 10 means nothing would show, so
+                                    // the draw is skipped.
+                                    if ((lines.m_stat.VisibleXMax < xMinimum || lines.m_stat.VisibleXMin > xMaximum) ||
+                                        (lines.m_stat.VisibleYMax < axisY.m_dMinimum || lines.m_stat.VisibleYMin > axisY.m_dMaximum))
+                                        notVisible = true;
+                                }
+                                if (!notVisible)
+                                {
+
+                                    ElvaRo.RenderingEngines.Gdi.DrawDataGdi dDataGDI = null;
+                                    // Use the draw data that matches the page just rebuilt. When
+                                    // it is null, nothing is drawn.
+                                    if (sweepPageIndex == 0 && lines.muafx != null)             // Drawing with buffering
+                                        dDataGDI = lines.muafx;
+                                    else if (sweepPageIndex == 1 && lines.muafy != null)        // Drawing to the SweepingSurface and to the normal surface
+                                        dDataGDI = lines.muafy;
+                                    if (dDataGDI != null)
+                                    {
+                                        // Order matters: for raster output the clip rectangle is
+                                        // set before the exclusion stencil is built, and for SVG
+                                        // only after it. The same clip then applies to the draw
+                                        // call in both cases.
+                                        if (drawToImage)
+                                            lmtlq.dycla(clipRect);
+                                        // Exclusion areas are cut out of the stencil in pixels of
+                                        // this Y axis segment, so lines never appear inside them.
+                                        if (lines.m_aClipAreas != null)
+                                        {
+                                            float yTop2, yHeight2;
+                                            lines.m_axisY.GetGraphSegmentTopAndHeight(out yTop2, out yHeight2);
+                                            ElvaRo.RenderingEngines.Gdi.DrawDataGdi clipDData = ibjbf(lines, xMinimum, xMaximum, yTop2, yHeight2);
+                                            lmtlq.dyckf(clipDData);
+                                            lmtlq.dycke();
+                                        }
+                                        // SVG output gets its clip rectangle here, after the
+                                        // stencil has been applied.
+                                        if (!drawToImage)
+                                            lmtlq.dycla(clipRect);
+                                        lmtlq.dyckj(dDataGDI,true);
+                                        if (lines.m_aClipAreas != null)
+                                        {
+                                            // Turn the stencil off right after drawing so its
+                                            // exclusion areas do not mask the next collection or
+                                            // later chart objects.
+                                            lmtlq.dyckg();
+                                        }
+                                    }
+                                }
+                            }
+						}
+					}
+				}
+			}
+		}
+
+        // from 016 LightningChart5NET.FileFormatVersion1.cs:241 (DrawIntensitySeriesGDI): the intensity series are drawn by the engine pass into
+        // an offscreen bitmap that is copied onto the GDI target. 016 -> 008: m_iClientSizeW/H = lmtct/lmtcs, AxisY m_bCachedTopAndHeight = navdt
+        // (AxisY.cs:26 names it so), DrawIntensitySeries = DrawIntensitySeriesOfAxisX (LanneRen.29, as the joined RenderPage calls it),
+        // m_dcGDI.m_destination = botgm, m_rdGDI.m_graphicsSVG / m_graphics = lmtlq.hjsza / hjsyz (as in DrawMapTileLayersGDI above).
+        void DrawIntensitySeriesGDI(
+            Axes.AxisX axisX,
+            double xAxisMin,
+            double xAxisMax,
+            int sweepPageIndex,
+            double firstValueToDraw,
+            int pageCount,
+            bool hasOverlappingExcludeRange
+            )
+        {
+            // The GPU renderer and the XY view are both needed to make the offscreen image, so
+            // nothing is drawn without them.
+            if (m_rd == null || m_viewXY == null)
+                return;
+
+            // Only sweep page 0 or 1 is accepted. Any other index draws nothing.
+            if (sweepPageIndex < 0 || sweepPageIndex > 1)
+                return;
+
+            IList<SeriesXY.IntensitySeriesBase> listIntensitySelection = m_viewXY.GetIntensitySeriesOfAxisX(axisX);
+            if (listIntensitySelection.Count < 1)
+                return;
+
+            // If every series on this X axis is hidden, the code returns here, before any render
+            // target is made or client size changed.
+            bool bHasVisibleSeries = false;
+            foreach (SeriesXY.IntensitySeriesBase intensitySeries in listIntensitySelection)
+            {
+                if (intensitySeries.m_bVisible == true)
+                {
+                    bHasVisibleSeries = true;
+                    break;
+                }
+            }
+            if (bHasVisibleSeries == false)
+                return;
+
+            // The current target and its surface size are kept. The surface size becomes the
+            // offscreen drawing size, and the target is set back at the end.
+            int iCurrentRenderTarget = m_rd.GetRenderTarget();
+            ElvaRo.RenderingDefinitions.PointInt pnSizeSavedRenderingBounds = m_rd.GetSurfaceSize(iCurrentRenderTarget);
+
+            // Create temporary render target.
+            int rtid = m_rd.CreateRenderTargetTexture(lmtct, lmtcs);
+
+            // The RenderingEngine11 renderer must be inside its own WPF render and frame scope to
+            // draw. The begin and end calls are paired around the drawing.
+            bool bIsRD11 = m_rd is ElvaRo.RenderingEngine11.RenderingEngine11;
+            if (bIsRD11)
+            {
+                m_rd.BeginRenderWPF(pnSizeSavedRenderingBounds.X, pnSizeSavedRenderingBounds.Y);
+                m_rd.StartDrawingFrame(false);
+            }
+
+            // All later drawing goes to the temporary texture. It is cleared to transparent so
+            // that only the series pixels are kept.
+            m_rd.SetRenderTarget(0, ref rtid, true);
+            ElvaRo.RenderingDefinitions.ColorRD transparentColor = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
+            m_rd.Clear(transparentColor, 0, 0);
+
+            foreach (IntensitySeriesBase intensitySeries in listIntensitySelection)
+            {
+                // Cached geometry is freed so it is built again for the new client size set below.
+                intensitySeries.FreeDrawData(false);
+            }
+
+            // Save clientsize.
+            int iSavedClientSizeW = lmtct;
+            int iSavedClientSizeH = lmtcs;
+            // Set temporary bitmap size.
+            lmtct = pnSizeSavedRenderingBounds.X;
+            lmtcs = pnSizeSavedRenderingBounds.Y;
+
+            int iSeriesCount = listIntensitySelection.Count;
+            // Mouse highlight is switched off while drawing so it does not show up in exported or
+            // printed output. The values are saved by index and put back after the draw. The Y
+            // axis top and height cache is reset so it is worked out again at the swapped size.
+            Highlight[] highlights = new Highlight[iSeriesCount];
+            for (int i = 0; i < iSeriesCount; i++)
+            {
+                SeriesXY.IntensitySeriesBase intensitySeries = listIntensitySelection[i];
+                highlights[i] = intensitySeries.m_mouseHighlight;
+                intensitySeries.m_mouseHighlight = Highlight.None;
+                intensitySeries.m_axisY.navdt = false;
+            }
+
+
+            DrawIntensitySeriesOfAxisX(
+                axisX,
+                xAxisMin,
+                xAxisMax,
+                sweepPageIndex,
+                firstValueToDraw,
+                pageCount,
+                hasOverlappingExcludeRange
+                );
+
+
+            // The highlights are put back by index, so the series list must not change during the
+            // draw.
+            for (int i = 0; i < iSeriesCount; i++)
+            {
+                listIntensitySelection[i].m_mouseHighlight = highlights[i];
+            }
+
+            if (bIsRD11)
+            {
+                // The frame is closed before the capture, so the texture holds the finished image.
+                m_rd.EndDrawingFrame(true, false);
+                m_rd.EndRenderWPF();
+            }
+
+            // bitmap to get items from
+            System.Drawing.Bitmap drawingBitmap = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(m_rd.CaptureRenderTargetToBitmap(rtid));
+            // The clear color is turned into GDI transparency. Because alpha is dropped, any
+            // series pixel whose RGB matches the clear color also turns transparent.
+            drawingBitmap.MakeTransparent(System.Drawing.Color.FromArgb(transparentColor.R, transparentColor.G, transparentColor.B));
+
+            // Calculate graphRectangles
+
+            // Find a large rectangle
+            RectangleRD rdSource = new RectangleRD
+                (
+                m_viewXY.m_iMarginLeft + 1,
+                m_viewXY.m_iMarginTop + 1,
+                lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
+                lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2
+                );
+            // The source is the graph area of the offscreen image, and the destination is the same
+            // area at the saved client size. This lets the image scale when the two sizes differ.
+            // The one-pixel inset on each side (hence the minus 2) stops the copy from covering
+            // the graph border.
+            RectangleRD rdDest = new RectangleRD
+                (
+                m_viewXY.m_iMarginLeft + 1,
+                m_viewXY.m_iMarginTop + 1,
+                iSavedClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight - 2,
+                iSavedClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom - 2
+                );
+
+            // When printing, a wider source is taken, starting one pixel outside the margins, and
+            // mapped to a destination that begins at the top margin.
+            if (m_dcGDI.botgm == ElvaRo.Common.InternalEnums.Destination.Print)
+            {
+                rdSource = new RectangleRD
+                (
+                m_viewXY.m_iMarginLeft - 1,
+                m_viewXY.m_iMarginTop - 1,
+                lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight + 1,
+                lmtcs - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom + 1
+                );
+                rdDest = new RectangleRD
+                (
+                m_viewXY.m_iMarginLeft - 1,
+                m_viewXY.m_iMarginTop,
+                iSavedClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight,
+                iSavedClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom
+                );
+            }
+
+            // SVG export has its own graphics object. All other destinations draw on the GDI
+            // graphics in pixel units.
+            if (m_dcGDI.botgm == ElvaRo.Common.InternalEnums.Destination.FileSVG)
+                lmtlq.hjsza.DrawBitmap
+                    (
+                    drawingBitmap,
+                    rdDest.ToRectangle(),
+                    rdSource.ToRectangle()
+                    );
+            else
+                lmtlq.hjsyz.DrawImage(
+                    drawingBitmap,
+                    rdDest.ToRectangle(),
+                    rdSource.ToRectangle(),
+                    System.Drawing.GraphicsUnit.Pixel
+                    );
+
+            drawingBitmap.Dispose();
+
+            // Restore clientsize.
+            lmtct = iSavedClientSizeW;
+            lmtcs = iSavedClientSizeH;
+
+            // Set back the rendertarget
+            m_rd.SetRenderTarget(
+                0,
+                ref iCurrentRenderTarget,
+                bIsRD11
+                );
+        }
+
+        // from 016 LanneRen.28.cs:505 (DrawConstantLinesGDI), the GDI twin of the first-commit engine pass ibiyb (LightningChart.18), whose names
+        // it takes at the same statements: OwnerAndChartValidAndAxesNotNull = opjyo, SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/
+        // YAxis = ContainsX/YAxisIndex, RaiseBeforeSeriesRenderingEvent = opjyy, AxisX m_activeAxisRange (.ScaleBreakIndex, .DrawRectangle) = navbu
+        // (.oqois, .oqoit), m_listScaleBreaks = navcc, m_rectClipSweepPage0/1 = navbl/navbm, HasOverlappingEnabledScaleBreaks = IsBrokenScale,
+        // AxisY ValueToCoord = GetValueToCoordinatesConversionResult, ConstantLine m_bFirstRender / m_fLastRenderRectEndX / m_rectDraw /
+        // m_bIsDrawnHighlighted / m_ddLine = nauag / nauah / m_lineRect / natjj / m_lineDrawData, LineStyle m_color / m_enumJointMitering =
+        // natja / natjn, pattern and anti-alias as ibiyb converts them, m_colorBlinkGradient / m_iActiveEffectCount = lmtby / lmtcq,
+        // m_iOrigMarginLeft/Right = lmtde/lmtdf, m_iMarginLeft/Right / m_iClientSizeW = lmtkp/lmtkr/lmtct; GDI device m_rdGDI = lmtlq:
+        // MakeLineDrawData (10 parameters) = dycko, ClearStencil dyckd, DrawDataAsStencil(rect) dyckb, ExcludeDrawDataFromStencil dyckf,
+        // ApplyStencil dycke, SetClipRect dycla, DrawWithDrawData dyckj, DisableStencil dyckg; MakeClipAreasDrawDataGDI = ibjbf.
+        void DrawConstantLinesGDI(Axes.AxisX axisX, SeriesDrawingOrderFilter seriesDrawingOrderFilter, int sweepPageIndex, RectangleRD clipRect)
+        {
+            if (m_viewXY.m_listConstantLineSeries == null || m_viewXY.m_listConstantLineSeries.Count <= 0)
+                return;
+            // These stay at zero if no line is drawn. They also carry the last line's segment into
+            // the clip-area call.
+            float yGraphTop = 0.0f, yGraphHeight = 0.0f;
+            float yValueCoord;
+            // This flag is shared by all lines in the loop. Once a handler cancels one line, every
+            // later line in the same call is skipped as well.
+            bool bIsCancelled = false;
+            YAxesLayout enumSecondaryYAxisLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                enumSecondaryYAxisLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+            foreach (ConstantLine constantLineSeries in m_viewXY.m_listConstantLineSeries)
+            {
+                if (constantLineSeries.m_iAssignXAxisIndex >= 0 && constantLineSeries.m_iAssignYAxisIndex >= 0 && constantLineSeries.m_bVisible)
+                {
+                    // A line with a lost owner or null axes is re-attached before its axes are
+                    // checked.
+                    if (!constantLineSeries.opjyo(m_viewXY))
+                    {
+                        constantLineSeries.ChangeParentChartNode(m_viewXY);
+                    }
+                    if (!m_viewXY.ContainsXAxisIndex(constantLineSeries))
+                    {
+                        throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid x-axis or index for ConstantLine when trying to draw.", false);
+                    }
+                    if (constantLineSeries.m_axisX == axisX)
+                    {
+                        if (!m_viewXY.ContainsYAxisIndex(constantLineSeries))
+                        {
+                            throw new ChartException(this, MessageType.InvalidAxisIndexForSeries, "Invalid y-axis or index for ConstantLine when trying to draw.", false);
+                        }
+
+                        AxisY axisYuse = constantLineSeries.m_axisY;
+
+                        if (constantLineSeries.m_bIsBehind && seriesDrawingOrderFilter == SeriesDrawingOrderFilter.Behind ||
+                            (!constantLineSeries.m_bIsBehind) && seriesDrawingOrderFilter == SeriesDrawingOrderFilter.OnFront)
+                        {
+                            AxisY axisY = constantLineSeries.m_axisY;
+                            axisY.GetGraphSegmentTopAndHeight(out yGraphTop, out yGraphHeight);
+
+
+
+                            constantLineSeries.opjyy(ref bIsCancelled);
+                            if (!bIsCancelled)
+                            {
+                                float? ndClipLeft = null;
+                                float? ndClipRight = null;
+
+                                // The value -1 stands for "no scale break". A line is drawn across
+                                // one range, and when breaks overlap each range continues where
+                                // the previous one ended.
+                                float scaleBreakWidth = -1f;
+                                bool reversed = axisX.m_bReversed;
+                                if (0 <= axisX.navbu.oqois)
+                                {
+                                    scaleBreakWidth = (float)axisX.navcc[axisX.navbu.oqois].m_dGap;
+                                }
+
+                                // By default the horizontal clip is the sweep page's own clip for
+                                // the line's x-axis.
+                                ndClipLeft = sweepPageIndex == 0 ? constantLineSeries.m_axisX.navbl.Left : constantLineSeries.m_axisX.navbm.Left;
+                                ndClipRight = sweepPageIndex == 0 ? constantLineSeries.m_axisX.navbl.Right : constantLineSeries.m_axisX.navbm.Right;
+
+                                bool bItHasScaleBreaksOverlap = axisX.IsBrokenScale(sweepPageIndex);
+
+
+                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi DD = null;
+
+                                yValueCoord = (float)axisYuse.GetValueToCoordinatesConversionResult(constantLineSeries.m_dValue, yGraphTop, yGraphHeight);
+
+                                if (axisX.navbu != null)
+                                {
+                                    // With overlapping breaks, each range's clip starts at the end
+                                    // X stored by the previous range's draw (skipped on the very
+                                    // first render). It then stores its own far edge for the next
+                                    // range. On a reversed axis, left and right swap roles.
+                                    if (bItHasScaleBreaksOverlap)
+                                    {
+                                        if (reversed)
+                                        {
+                                            if (!constantLineSeries.nauag)
+                                                ndClipRight = constantLineSeries.nauah;
+                                            ndClipLeft = (int)(axisX.navbu.oqoit.Left - scaleBreakWidth);
+                                            constantLineSeries.nauah = (float)ndClipLeft;
+                                        }
+                                        else
+                                        {
+                                            if (!constantLineSeries.nauag)
+                                                ndClipLeft = constantLineSeries.nauah;
+
+                                            ndClipRight = axisX.navbu.oqoit.Right + scaleBreakWidth;
+                                            constantLineSeries.nauah = (int)ndClipRight;
+                                        }
+                                    }
+                                }
+
+
+
+
+
+                                // Both branches build the same rectangle. Its height is the
+                                // truncated line width, centred on the value: width 3 at y 50
+                                // gives top 48 and height 3.
+                                if (sweepPageIndex == 0)
+                                {
+                                    constantLineSeries.m_lineRect = new RectangleRD(lmtde, (int)(yValueCoord - constantLineSeries.m_lineStyle.m_dWidth / 2),
+                                         lmtct - lmtde - lmtdf,
+                                         (int)constantLineSeries.m_lineStyle.m_dWidth);
+                                }
+                                else
+                                {
+                                    constantLineSeries.m_lineRect = new RectangleRD(lmtde, (int)(yValueCoord - constantLineSeries.m_lineStyle.m_dWidth / 2),
+                                         (lmtct - lmtde - lmtdf),
+                                         (int)constantLineSeries.m_lineStyle.m_dWidth);
+                                }
+
+                                // Highlighted lines are drawn 2 px wider, in a colour halfway
+                                // (50%) between the line colour and the highlight gradient colour.
+                                if (constantLineSeries.IsHighlighted())
+                                {
+                                    float fHighlightWidthExtra = 0.0f;
+                                    ColorRD colorRDHighlightEnd = (DefaultColors.SimpleHighlightGradient).ToColorRD();
+
+                                    if (constantLineSeries.m_mouseHighlight == Highlight.Blink)
+                                    {
+                                        constantLineSeries.natjj = true;
+                                        colorRDHighlightEnd = lmtby;
+                                        // Every blinking line drawn adds to the active-effect
+                                        // count, so the view knows effects are running.
+                                        lmtcq++;
+                                        fHighlightWidthExtra = 2.0f;
+                                    }
+                                    else
+                                    {
+                                        constantLineSeries.natjj = true;
+                                        colorRDHighlightEnd = (DefaultColors.SimpleHighlightGradient).ToColorRD();
+                                        fHighlightWidthExtra = 2.0f;
+                                    }
+
+                                    DD = lmtlq.dycko(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(lmtkp, yValueCoord), 
+                                                           new ElvaRo.RenderingDefinitions.PointFloat(lmtct-lmtkr, yValueCoord) },
+                                            false, (float)(constantLineSeries.m_lineStyle.m_dWidth + fHighlightWidthExtra),
+                                            ChartExtensions.ToLineDash(constantLineSeries.m_lineStyle.m_enumPattern),
+                                            constantLineSeries.m_lineStyle.m_iPatternScale,
+                                            (ElvaRo.RenderingDefinitions.LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                            constantLineSeries.m_lineStyle.natja.CalculateGradient(colorRDHighlightEnd, (50.0)).ToArgb(),
+                                            constantLineSeries.m_lineStyle.natjn,
+                                            true, false);
+                                }
+                                else
+                                {
+                                    constantLineSeries.natjj = false;
+                                    DD = lmtlq.dycko(new ElvaRo.RenderingDefinitions.PointFloat[] { new ElvaRo.RenderingDefinitions.PointFloat(lmtkp, yValueCoord), 
+                                                           new ElvaRo.RenderingDefinitions.PointFloat(lmtct-lmtkr, yValueCoord) },
+                                            false, (float)constantLineSeries.m_lineStyle.m_dWidth,
+                                            ChartExtensions.ToLineDash(constantLineSeries.m_lineStyle.m_enumPattern),
+                                            constantLineSeries.m_lineStyle.m_iPatternScale,
+                                            (ElvaRo.RenderingDefinitions.LineAntialias)constantLineSeries.m_lineStyle.m_enumAntiAliasing,
+                                            constantLineSeries.m_lineStyle.natja.ToArgb(),
+                                            constantLineSeries.m_lineStyle.natjn,
+                                            true, false);
+                                }
+
+                                RectangleRD drawClip = clipRect;
+                                // The page clip's vertical extent is kept, and only its horizontal
+                                // span is replaced by the computed left and right.
+                                drawClip.X = ndClipLeft.GetValueOrDefault();
+                                drawClip.Width = (ndClipRight.GetValueOrDefault()) - (ndClipLeft.GetValueOrDefault());
+                                // Cleared only after the clip was computed, so the first render
+                                // still uses the page clip's left or right edge.
+                                constantLineSeries.nauag = false;
+
+                                RectangleRD finalClipRect;
+
+                                if (constantLineSeries.m_bLimitYToStackSegment)
+                                {
+                                    // In Stacked or Segmented layout, the line is also limited to
+                                    // its y-axis segment when it asks for it.
+                                    if (enumSecondaryYAxisLayout == YAxesLayout.Stacked || enumSecondaryYAxisLayout == YAxesLayout.Segmented)
+                                    {
+                                        RectangleRD rectToTest = new RectangleRD(drawClip.Left, yGraphTop,
+                                                                              drawClip.Width, yGraphHeight);
+                                        rectToTest.Intersect(clipRect);
+                                        finalClipRect = rectToTest;
+                                    }
+                                    else
+                                        finalClipRect = drawClip;
+                                }
+                                else
+                                    finalClipRect = drawClip;
+
+
+                                // Clip areas are cut out of the horizontal clip by the stencil.
+                                // The stencil is disabled again right after the line is drawn.
+                                if (constantLineSeries.m_aClipAreas != null)
+                                {
+                                    lmtlq.dyckd();
+                                    lmtlq.dyckb(drawClip);
+                                    ElvaRo.RenderingEngines.Gdi.DrawDataGdi DDClipArea = ibjbf(constantLineSeries, axisX.m_dMinimum, axisX.m_dMaximum, yGraphTop, yGraphHeight);
+                                    lmtlq.dyckf(DDClipArea);
+                                    lmtlq.dycke();
+                                    DrawData.Dispose(DDClipArea);
+                                }
+                                lmtlq.dycla(finalClipRect);
+                                lmtlq.dyckj(DD, true);
+                                if (constantLineSeries.m_aClipAreas != null)
+                                {
+                                    lmtlq.dyckg();
+                                }
+
+
+                                // The line draw data is created on every frame and released here.
+                                // Any cached line data is dropped as well.
+                                DD.Dispose();
+                                DrawData.DisposeAndNull(ref constantLineSeries.m_lineDrawData);
+                            }
+
+                        }
+                    }
+                }
+            }
+
+        }
+    
+
+        // from 016 LightningChart.38.cs:278 (DrawPolygonSeriesGDI), the GDI twin of the joined DrawPolygonSeries (names as there: opjyo,
+        // ChangeParentChartNode, ContainsX/YAxisIndex, HandleBorderedFilledTitleRemove, opjyy, oswrq, natrc, oswsa, naujz, naujx, nauka,
+        // naukc = m_aCoordsEdges, ibjbf, ibimb); CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition
+        // (same steps); GDI device MakeRectangle dyckt, ClearStencil dyckd, AddDrawDataToStencil dyckc, MakeLineDrawData dyckn;
+        // m_fontGDIModified = PolygonSeriesTitle.m_scaledFont (the first commit's name, LightningChart.23.Uncalled.cs).
+        private void DrawPolygonSeriesGDI(AxisX axisX, SeriesDrawingOrderFilter filter,
+            double xMinimum, double xMaximum, int sweepPageIndex, RectangleRD clipRect)
+        {
+            // The background pass runs first in each frame, so clearing here resets the titles
+            // queued in the previous frame exactly once per frame.
+            if (filter == SeriesDrawingOrderFilter.OnlyBackgroundObjects)
+            {
+                // Only on the first time.
+                m_viewXY.m_listPolygonSeriesTitles.Clear();
+            }
+
+            int iCount = m_viewXY.m_listPolygonSeries == null ? 0 : m_viewXY.m_listPolygonSeries.Count;
+            if (iCount < 1)
+            {
+                return;
+            }
+
+            // A copy of the incoming clip is kept, because clipRect is reassigned for each series
+            // and each one has to start from the full area.
+            RectangleRD rdSeriesSegment = new RectangleRD(clipRect.Location, clipRect.Size);
+
+            YAxesLayout enumYAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                enumYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            for (int axisIndex = 0; axisIndex < iCount; axisIndex++)
+            {
+                PolygonSeries polygonSeries = m_viewXY.m_listPolygonSeries[axisIndex];
+
+                // Series with a negative axis index are skipped without raising an error.
+                if (polygonSeries.m_iAssignXAxisIndex >= 0 && polygonSeries.m_iAssignYAxisIndex >= 0)
+                {
+
+                    // Owners are re-linked before the axis check, so a series that was detached or
+                    // moved between charts can still resolve its axes.
+                    if (!polygonSeries.opjyo(m_viewXY))
+                    {
+                        polygonSeries.ChangeParentChartNode(m_viewXY);
+                    }
+
+
+                    if (!m_viewXY.ContainsXAxisIndex(polygonSeries))
+                    {
+                        throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
+                            "Invalid x-axis or index for PolygonSeries in when trying to draw.", false);
+                    }
+
+                    if (!m_viewXY.ContainsYAxisIndex(polygonSeries))
+                    {
+                        throw new ChartException(this, MessageType.InvalidAxisIndexForSeries,
+                            "Invalid y-axis or index for PolygonSeries in when trying to draw.", false);
+                    }
+
+                    if (polygonSeries.m_axisX != null && polygonSeries.m_axisY != null)
+                    {
+                        // This series was already drawn with filter (User's doing).
+                        if (filter == SeriesDrawingOrderFilter.OnlyBackgroundObjects && polygonSeries.m_bBehind == false
+                            || filter != SeriesDrawingOrderFilter.OnlyBackgroundObjects && polygonSeries.m_bBehind)
+                        {
+                            continue;
+                        }
+
+                        if (polygonSeries.m_bVisible == false)
+                        {
+                            // The title of a hidden series is taken off the locator, so its old
+                            // slot is not kept during overlap placement.
+                            m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                            continue;
+                        }
+                        bool bUserCanceled = false;
+                        polygonSeries.opjyy(ref bUserCanceled);
+                        // The event is raised before the axis test, so handlers are called even
+                        // for series that are drawn on another x-axis.
+                        if (polygonSeries.m_axisX != axisX || bUserCanceled == true)
+                        {
+                            // This series is not assigned to the given axis.
+                            continue;
+                        }
+
+                        float graphSegmentTop, graphSegmentHeight;
+                        AxisY ayG = polygonSeries.m_axisY;
+
+                        clipRect = rdSeriesSegment;
+                        ayG.GetGraphSegmentTopAndHeight(out graphSegmentTop, out graphSegmentHeight);
+                        // Stacked and segmented layouts give each y-axis its own band, and this
+                        // option keeps the series inside that band. It is intersected with the
+                        // full area so the band never goes outside it.
+                        if (polygonSeries.m_bLimitYToStackSegment)
+                        {
+                            if (enumYAxesLayout == YAxesLayout.Stacked ||
+                                enumYAxesLayout == YAxesLayout.Segmented)
+                            {
+                                // Position and size of the current YAxis segment.
+                                clipRect = new RectangleRD(rdSeriesSegment.Left,
+                                    (int)graphSegmentTop,
+                                    rdSeriesSegment.Width,
+                                    (int)graphSegmentHeight);
+                                clipRect.Intersect(rdSeriesSegment);
+                            }
+                        }
+
+                        // The draw data is rebuilt every frame from the current segment and
+                        // x-range, because the coordinates depend on both.
+                        polygonSeries.oswrq(graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, 0,
+                            m_viewXY.natrc);
+                        polygonSeries.m_bRefreshDraw = true;
+
+                        int iPageIndex = polygonSeries.oswsa();
+
+                        if (polygonSeries.naujz)
+                        {
+
+                            // Without SVG output the clip is set before the stencil work. For SVG
+                            // it is set only after the stencil has been applied.
+                            bool bClipIsSet = m_dcGDI.botgm != Destination.FileSVG;
+
+                            if (bClipIsSet)
+                            {
+                                lmtlq.dycla(clipRect);
+                            }
+                            if (polygonSeries.m_aClipAreas != null)
+                            {
+                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddClipContent = ibjbf(polygonSeries,
+                                    xMinimum, xMaximum,
+                                    graphSegmentTop, graphSegmentHeight);
+
+                                // The stencil starts as the whole client area, and the clip-area
+                                // rectangles are cut out of it, so the fill and border are hidden
+                                // inside the clip areas.
+                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddStencil = lmtlq.dyckt(
+                                    new RectangleRD(0, 0, lmtct, lmtcs), 0,
+                                    ColorRD.White, ColorRD.White, 0);
+                                lmtlq.dyckd();
+                                lmtlq.dyckc(ddStencil);
+                                lmtlq.dyckf(ddClipContent);
+                                lmtlq.dycke();
+                            }
+
+                            if (!bClipIsSet)
+                            {
+                                lmtlq.dycla(clipRect);
+                            }
+
+                            // A series with no edge coordinates draws nothing, although its title
+                            // is still placed.
+                            if (polygonSeries.naukc != null && polygonSeries.naukc.Length != 0)
+                            {
+                                ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddFill = new ElvaRo.RenderingEngines.Gdi.DrawDataGdi(ElvaRo.RenderingEngines.Gdi.DrawDataGdi.DDType.Polygon);
+                                ddFill.AddPoints(polygonSeries.naukc);
+                                ddFill.m_brush = new System.Drawing.SolidBrush(
+                                    polygonSeries.m_fill.m_color.ToDrawingColor());
+                                lmtlq.dyckj(ddFill);
+                                if (polygonSeries.m_bBorderVisible)
+                                {
+                                    ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddBorder = lmtlq.dyckn(polygonSeries.naukc,
+                                        false, polygonSeries.m_lineStyle, true);
+                                    lmtlq.dyckj(ddBorder);
+                                    ddBorder.Dispose();
+                                }
+                                ddFill.Dispose();
+                            }
+
+                            // The stencil is cleared only when it was set, so the next series or
+                            // the title is not masked.
+                            if (polygonSeries.m_aClipAreas != null)
+                            {
+                                lmtlq.dyckd();
+                            }
+
+                            if (polygonSeries.m_title.m_bVisible)
+                            {
+                                // Overlap prevention needs both the title setting and the
+                                // locator's global switch. A dragged title never goes through the
+                                // locator.
+                                bool bOverlapPrevention = polygonSeries.m_title.m_bAutoPlacement &&
+                                                          m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
+
+                                PolygonSeriesTitle polySeriesTitle = polygonSeries.m_title;
+                                Alignment enumLoVertAlign = Alignment.Center;
+                                Alignment enumLoHorizAlign = Alignment.Center;
+                                ElvaRo.RenderingDefinitions.PointFloat pnLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+
+                                bool bSeriesBorder = polySeriesTitle.m_border.m_style == BorderType.Outer;
+                                float fBorderOffset = (float)polySeriesTitle.m_border.m_dWidth;
+                                float fX = 0;
+                                float fY = 0;
+                                // Positions come from the fill bounds of the active page. An outer
+                                // border pulls an edge-aligned title inward by the border width so
+                                // it stays inside the frame.
+                                if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Left)
+                                {
+                                    fX = polygonSeries.naujx[iPageIndex].Left;
+                                    if (bSeriesBorder)
+                                    {
+                                        fX += fBorderOffset;
+                                    }
+                                }
+                                else if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Right)
+                                {
+                                    fX = polygonSeries.naujx[iPageIndex].Left +
+                                         polygonSeries.naujx[iPageIndex].Width;
+                                    if (bSeriesBorder)
+                                    {
+                                        fX -= fBorderOffset;
+                                    }
+                                }
+                                else if (polygonSeries.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Center)
+                                {
+                                    fX = polygonSeries.naujx[iPageIndex].Left +
+                                         polygonSeries.naujx[iPageIndex].Width / 2;
+                                    enumLoHorizAlign = Alignment.Center;
+                                }
+                                else if (polygonSeries.m_title.m_enumHorizAlign ==
+                                         PolygonTitleAlignmentHorizontal.CenterOfGravity)
+                                {
+                                    fX = polygonSeries.nauka.X;
+                                    enumLoHorizAlign = Alignment.Center;
+                                }
+
+                                if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
+                                {
+                                    fY = polygonSeries.naujx[iPageIndex].Top;
+                                    if (bSeriesBorder)
+                                    {
+                                        fY += fBorderOffset;
+                                    }
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
+                                {
+                                    fY = polygonSeries.naujx[iPageIndex].Top +
+                                         polygonSeries.naujx[iPageIndex].Height;
+                                    if (bSeriesBorder)
+                                    {
+                                        fY -= fBorderOffset;
+                                    }
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Center)
+                                {
+                                    fY = polygonSeries.naujx[iPageIndex].Top +
+                                         polygonSeries.naujx[iPageIndex].Height / 2;
+                                    enumLoVertAlign = Alignment.Center;
+                                }
+                                else if (polygonSeries.m_title.m_enumVertAlign ==
+                                         PolygonTitleAlignmentVertical.CenterOfGravity)
+                                {
+                                    fY = polygonSeries.nauka.Y;
+                                    enumLoVertAlign = Alignment.Center;
+                                }
+                                fX += polySeriesTitle.m_offset.m_iX;
+                                fY += polySeriesTitle.m_offset.m_iY;
+                                pnLocation = new ElvaRo.RenderingDefinitions.PointFloat(fX,
+                                    fY);
+
+
+                                SharedFont textFont = polySeriesTitle.m_font;
+                                // The text is measured only when no measurement is cached. The
+                                // result is overwritten a few lines later with the reduced font in
+                                // any case.
+                                if (polySeriesTitle.m_rectText == RectangleRD.Empty)
+                                {
+                                    polySeriesTitle.m_rectText = lmtgt(
+                                        polySeriesTitle.m_strTitleText, textFont);
+                                }
+
+                                if (polySeriesTitle.m_bDraggedByUser)
+                                {
+                                    pnLocation = CalculateTitlePosition(polySeriesTitle, ref enumLoVertAlign, ref enumLoHorizAlign);
+                                }
+
+                                // Titles are drawn at 90% of the set font size. The reduced font
+                                // is stored on the title so the later title drawing uses the same
+                                // size.
+                                SharedFont modifiedFont = new SharedFont(textFont, textFont.Size * 0.9f);
+                                polySeriesTitle.m_scaledFont = modifiedFont;
+                                polySeriesTitle.m_rectText = lmtgt(polySeriesTitle.m_strTitleText, modifiedFont);
+                                BatchTextDrawItem batchTextDrawItem = new BatchTextDrawItem(
+                                    polygonSeries,
+                                    polySeriesTitle, polySeriesTitle.m_strTitleText,
+                                    pnLocation,
+                                    modifiedFont,
+                                    polySeriesTitle.m_color,
+                                    (ElvaRo.RenderingDefinitions.Alignment)enumLoHorizAlign,
+                                    (ElvaRo.RenderingDefinitions.Alignment)enumLoVertAlign,
+                                    polySeriesTitle.m_dAngle, ref polySeriesTitle.m_rectText);
+
+                                batchTextDrawItem.m_rectFTextMeasured = lmtgt(
+                                    polySeriesTitle.m_strTitleText, modifiedFont);
+
+                                ElvaRo.RenderingDefinitions.PointFloat pnCenterOfMeasure = ibimb(batchTextDrawItem, lmtgt);
+                                // The screen rectangle is centred on the computed centre of the
+                                // text item, whatever the alignment, and then truncated to
+                                // integers for hit testing and the locator.
+                                RectangleRD rdTitleRectScreen = new RectangleRD(pnCenterOfMeasure.X - polySeriesTitle.m_rectText.Width / 2,
+                                                                                pnCenterOfMeasure.Y - polySeriesTitle.m_rectText.Height / 2,
+                                                                                polySeriesTitle.m_rectText.Width,
+                                                                                polySeriesTitle.m_rectText.Height);
+                                polySeriesTitle.m_rectDraw = new RectangleRD((int)rdTitleRectScreen.Left, (int)rdTitleRectScreen.Top, (int)rdTitleRectScreen.Width, (int)rdTitleRectScreen.Height);
+
+                                if (bOverlapPrevention && polySeriesTitle.m_bDraggedByUser == false)
+                                {
+                                    m_viewXY.m_autoLabelLocator.AddSeriesTitle(new SeriesTitleLocation(batchTextDrawItem));
+                                }
+                                else
+                                {
+                                    m_viewXY.m_listPolygonSeriesTitles.Add(batchTextDrawItem);
+                                }
+                            }
+                            else
+                            {
+                                m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                            }
+                        }
+                        else
+                        {
+                            // Data invisible.
+                            m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(polygonSeries.m_title);
+                        }
+                    }
+                }
+                
+            }
+        }
+
+        // from 016 LightningChart.38.cs:765 (DrawPolygonSeriesTitleGDI): draws the titles queued by DrawPolygonSeriesGDI with their
+        // GDI font (PolygonSeriesTitle.m_scaledFont), names as in DrawPolygonSeriesGDI above.
+        private void DrawPolygonSeriesTitleGDI(RectangleRD clipRect,
+            BatchTextDrawItem btdiText)
+        {
+
+            List<BatchTextDrawItem> titlesAndUnits = new List<BatchTextDrawItem>(9);
+
+            PolygonSeries polygonSeries = btdiText.m_objectRelated as PolygonSeries;
+            RenderingDefinitions.PointFloat pnLocation = btdiText.m_pnLocation;
+            PolygonSeriesTitle title = polygonSeries.m_title;
+            ElvaRo.RenderingDefinitions.Alignment enumLoVertAlign = btdiText.m_enumVerticalAlign;
+            ElvaRo.RenderingDefinitions.Alignment enumLoHorizAlign = btdiText.m_enumHorizontalAlign;
+
+            // m_rectDraw was worked out when the title was placed, so the fill box matches the
+            // measured area of the reduced font.
+            RectangleRD rectTextMeasured = title.m_rectDraw;
+            // Center of text to draw.
+            float fX = pnLocation.X;
+            float fY = pnLocation.Y;
+            SharedFont fontModified = title.m_scaledFont;
+            
+            DrawRectFillRotatedBorderedGDI(rectTextMeasured, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, false, clipRect,
+                title.m_dAngle, title.m_border.m_style.ToBorderKind(),
+                (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+
+            if (title.m_shadow.m_style == TextShadowStyle.DropShadow)
+            {
+                RenderingDefinitions.PointFloat pnShadow = new RenderingDefinitions.PointFloat(fX + title.m_shadow.m_offset.m_iX,
+                    fY + title.m_shadow.m_offset.m_iY);
+                // The drop-shadow position is built from pnLocation both here and above, so a
+                // dragged title gives the same result.
+                if (title.m_bDraggedByUser)
+                {
+                    pnShadow = new RenderingDefinitions.PointFloat(pnLocation.X + title.m_shadow.m_offset.m_iX, pnLocation.Y + title.m_shadow.m_offset.m_iY);
+                }
+
+                RectangleRD rectTmeasured = RectangleRD.Empty;
+                BatchTextDrawItem batchShadow = new BatchTextDrawItem(
+                    polygonSeries,
+                    title, title.m_strTitleText,
+                    pnShadow, fontModified, title.m_color,
+                    enumLoHorizAlign, enumLoVertAlign, title.m_dAngle, ref rectTmeasured);
+                batchShadow.m_rectFTextMeasured = lmtgt(title.m_strTitleText, fontModified);
+                titlesAndUnits.Add(batchShadow);
+            }
+            else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
+            {
+                RectangleRD rectTmeasured = new RectangleRD();
+                if (title.m_bDraggedByUser)
+                {
+                    fX = pnLocation.X;
+                    fY = pnLocation.Y;
+                }
+                // The eight neighbouring pixel offsets go round the text clockwise starting at the
+                // upper right. Drawing the contrast colour at each gives a one-pixel outline.
+                int[] aDx = new int[] { 1, 1, 1, 0, -1, -1, -1, 0 };
+                int[] aDy = new int[] { -1, 0, 1, 1, 1, 0, -1, -1 };
+                for (int sh = 0; sh < 8; sh++)
+                {
+                    RenderingDefinitions.PointFloat pnShadow = new RenderingDefinitions.PointFloat(fX + aDx[sh], fY + aDy[sh]);
+                    BatchTextDrawItem batchShadow = new BatchTextDrawItem(
+                        polygonSeries,
+                        title, title.m_strTitleText,
+                        pnShadow, fontModified, title.m_shadow.m_contrastColor,
+                        enumLoHorizAlign, enumLoVertAlign, title.m_dAngle, ref rectTmeasured);
+                    batchShadow.m_rectFTextMeasured = lmtgt(title.m_strTitleText, fontModified);
+                    titlesAndUnits.Add(batchShadow);
+                }
+            }
+
+            titlesAndUnits.Add(btdiText);
+
+            lmtlq.dyckv(titlesAndUnits);
+            // The cached measurement is reset so the next frame measures the text again with the
+            // current text and font.
+            title.m_rectText = RectangleRD.Empty;
+        }
     }
 }

@@ -34,6 +34,9 @@ namespace ElvaRo.WinForms.Charting.Titles
 		internal ElvaRo.WinForms.Charting.Views.ViewXY.SeriesTitleLocation m_autoLabelItem;
 		internal PolygonTitleAlignmentVertical m_enumVertAlign = PolygonTitleAlignmentVertical.CenterOfGravity;
 		internal PolygonTitleAlignmentHorizontal m_enumHorizAlign = PolygonTitleAlignmentHorizontal.CenterOfGravity;
+		/// <summary>The GDI title font (90 % of m_font) that the GDI polygon pass stores and the GDI title pass draws with (016 m_fontGDIModified).</summary>
+		[NonSerialized]
+		internal ElvaRo.RenderingDefinitions.SharedFont m_scaledFont;
 
 		#endregion
 
