@@ -203,7 +203,6 @@ namespace ElvaRo.WinForms.Trader
     {
         Appearance = 1 << 0,
         Data = 1 << 1,
-        AnalysisDataAffected = Data, // alias: 014 SwingIndex/TradeVolumeIndex Update after a parameter change
     }
 
     public enum LinearRegressionChannelType

@@ -596,7 +596,7 @@ namespace ElvaRo.WinForms.Trader
                 indicator is ParabolicSAR || indicator is PrimeNumberBands ||
                 indicator is SecondarySymbol || indicator is StandardErrorBands ||
                 indicator is StollerAverageRangeChannel || indicator is SuperTrend ||
-                indicator is TypicalPrice || indicator is WeightedClose) return _priceAxis;
+                indicator is TypicalPrice || indicator is WeightedClose || indicator is CustomOverlay) return _priceAxis;
             else if (indicator is DrawingTool) return _priceAxis;
             else return null;
         }

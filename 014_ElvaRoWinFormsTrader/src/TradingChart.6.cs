@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Trader
             {
                 // A fresh load resets the downsampling state to the full source data with a count
                 // of 1 before the axis origin is set.
-                _downsampled_Source = data;
+                _visibleOhlcData = data;
                 _downsampleCount = 1;
                 _timeScaleBinsCount = 0;
 
@@ -839,7 +839,7 @@ namespace ElvaRo.WinForms.Trader
 
             if (!updateFromBegin)
             {
-                _downsampled_Source = this._ohlcData;
+                _visibleOhlcData = this._ohlcData;
                 _downsampleCount = 1;
                 _timeScaleBinsCount = 0;
                 _xAxis.SetDateOrigin(_originDate);

@@ -251,7 +251,6 @@ namespace ElvaRo.WinForms.Trader
 		private const string notUsed = " ";
 		// Set by SetData / YourData_Process / AddData, read nowhere.
 		private bool _legendMode_ExternalData;
-		private OhlcData[] _downsampled_Source;
 		private int _downsampleCount;
 		// SetAppearance's flag: raised on the theme-only path so the next call (chart_ColorThemeChanged's) takes the full pass; that handler clears it.
 		private bool isUpdatingColors;

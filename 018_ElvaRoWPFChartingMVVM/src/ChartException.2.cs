@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// The message is the message-type text, a separator and the details. InternalError becomes
         /// the inner exception.
         /// </summary>
-        internal ChartException(object sender, ChartMessageInfo messageInfo, bool gatherInfo): base(tasrc.amzue(messageInfo.MessageType) + tastd.anfys(12336) + messageInfo.Details, messageInfo.InternalError)
+        internal ChartException(object sender, ChartMessageInfo messageInfo, bool gatherInfo): base(messageInfo.MessageType.ToString("g") + tastd.anfys(12336) + messageInfo.Details, messageInfo.InternalError)
         {
             m_exceptionInfo.ChartMessageInfo = messageInfo;
             if (gatherInfo)
@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Builds its own message info stamped with local time. There is no inner exception.
         /// </summary>
-        internal ChartException(object sender, MessageType messageType, string details, bool gatherInfo) : base(tasrc.amzue(messageType) + tastd.anfys(12326) + details)
+        internal ChartException(object sender, MessageType messageType, string details, bool gatherInfo) : base(messageType.ToString("g") + tastd.anfys(12326) + details)
         {
             m_exceptionInfo.ChartMessageInfo = new ChartMessageInfo { MessageType = messageType, Details = details, TimeStamp = DateTime.Now };
             if (gatherInfo)

@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_fontRef != null)
                 m_fontRef.Dispose();
 
-            m_fontSource = DefaultFonts.Create(FontUsage.amywy);
+            m_fontSource = DefaultFonts.Create(FontUsage.ContourLineTextStyle);
             m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontSource, this);
 
             // -- dependency prop. current value -- //

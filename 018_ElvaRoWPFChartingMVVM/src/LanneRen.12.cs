@@ -487,7 +487,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (ann.m_eTargetCrosshair != TargetCrossHair.Off && ann.m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 				{
 					if (ann.m_ddTargetProjection == null)
-						ann.angpr();
+						ann.UpdateTargetCrosshair();
 
 					// On always shows the crosshair. Auto shows it while dragging, selected or
 					// released, and while idle-over only if m_bShowCrosshairOnIdle is set.

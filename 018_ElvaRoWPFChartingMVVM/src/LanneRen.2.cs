@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
     /// </summary>
     private void amxlh(int left, int top, int gap, object series, bool topToBottom, double contourLineWidth, ColorRD baseColor, SurfaceFillStyle fillStyle, ValueRangePalette palette, ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legend, PointInt scaleOffset, List<TextWithDimensions> textParts, System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> renderers) {
       ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces scale = amxli(legend);
-      ColorRD valueColor = legend.amzvb;
+      ColorRD valueColor = legend.mtxfv;
       global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legend.m_fontValueText;
       SizeDoubleXY gridSize = scale.m_sizeGrid;
       float scaleTop = scaleOffset.Y + gap;

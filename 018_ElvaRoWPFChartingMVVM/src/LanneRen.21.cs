@@ -188,13 +188,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 pageSettings = xAxis.m_drawingSettings.PageSettings0;
                 if (!xAxis.m_bCustomTicksEnabled)
-                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.mudcr].MajorTicks;
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage0[xAxis.mudcr].mtwyq;
             }
             else
             {
                 pageSettings = xAxis.m_drawingSettings.PageSettings1;
                 if (!xAxis.m_bCustomTicksEnabled && xAxis.m_drawingSettings.ListVisibleRangePage1.Count > 0)
-                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage1[xAxis.mudcs].MajorTicks;
+                    majorDivTicks = xAxis.m_drawingSettings.ListVisibleRangePage1[xAxis.mudcs].mtwyq;
             }
 
             strTickTextFormat = pageSettings.TickTextFormat;

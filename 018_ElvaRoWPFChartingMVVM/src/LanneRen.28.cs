@@ -250,7 +250,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         xAxis.VisualizationArea_Set(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
 
-                        if (xAxis.m_drawingSettings.m_timeStampsX != null && 0 < xAxis.m_drawingSettings.m_timeStampsX.Count)
+                        if (xAxis.m_drawingSettings.ListVisibleRangePage0 != null && 0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                         {
                             hasValueRangeOfData = true;
                         }
@@ -538,11 +538,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (annotationsPass == true)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.m_timeStampsX, false, false);
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.m_timeStampsX);
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.ListVisibleRangePage0);
                     }
                     return;
                 }
@@ -639,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // !annotationsPass makes this draw annotations flagged to render behind axes.
                 if ((annotationsPass == true) || (xAxis.mudcp.Width <= 0f))
                 {
-                    DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_drawingSettings.m_timeStampsX, false, !annotationsPass);
+                    DoRenderingJobs_Annotations_Render(xAxis, 0, 2, xAxis.m_drawingSettings.ListVisibleRangePage0, false, !annotationsPass);
                 }
                 else
                 {
@@ -649,7 +649,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                           gridRenderedSeparately,
                                           axisIndex,
                                           xAxis,
-                                          xAxis.m_drawingSettings.m_timeStampsX);
+                                          xAxis.m_drawingSettings.ListVisibleRangePage0);
                 }
                 // After part 0, the first area is widened to the full chart height.
                 xAxis.mudcp.Y = 0;
@@ -675,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (annotationsPass == true || xAxis.mudcq.Width <= 0f)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_drawingSettings.m_seriesValuesY, false,
+                        DoRenderingJobs_Annotations_Render(xAxis, 1, 2, xAxis.m_drawingSettings.ListVisibleRangePage1, false,
                                                            !annotationsPass);
                     }
                     else
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                               gridRenderedSeparately,
                                               axisIndex,
                                               xAxis,
-                                              xAxis.m_drawingSettings.m_seriesValuesY);
+                                              xAxis.m_drawingSettings.ListVisibleRangePage1);
                     }
                     xAxis.mudcq.Height = m_iClientSizeH;
                     m_rdGDI.SetClipRect(RectangleRD.Empty);
@@ -708,8 +708,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rdGDI.SetClipRect(xAxis.mudcp);
                 }
-                if (xAxis.m_drawingSettings.m_timeStampsX != null &&
-                    0 < xAxis.m_drawingSettings.m_timeStampsX.Count)
+                if (xAxis.m_drawingSettings.ListVisibleRangePage0 != null &&
+                    0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                 {
                     // Apply and Calculate change the margins. The originals are put back after
                     // drawing so the next axis starts from the frame's margins.
@@ -723,11 +723,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (annotationsPass == true)
                     {
-                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.m_timeStampsX, false, false);
+                        DoRenderingJobs_Annotations_Render(xAxis, 0, 1, xAxis.m_drawingSettings.ListVisibleRangePage0, false, false);
                     }
                     else
                     {
-                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.m_timeStampsX);
+                        DoRenderingJobs_Conditional_GridDraw(0, 1, renderIntensitySeriesBefore, gridRenderedSeparately, axisIndex, xAxis, xAxis.m_drawingSettings.ListVisibleRangePage0);
                     }
 
                     m_iMarginLeft = marginLeftOriginal;

@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			float scaleHeight = (float)legendBoxSurfaces.m_iScaleSizeDim2;
 			float posX = (float)origin.X + borderWidth;
 			float posY = (float)origin.Y + borderWidth;
-			ColorRD textColor = legendBox.amzvb;
+			ColorRD textColor = legendBox.mtxfv;
 			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			SizeDoubleXY gridSize = legendBoxSurfaces.m_sizeGrid;
 			float scaleLeft = (float)x + posX;

@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             float scaleThickness = (float)surfaceLegend.m_iScaleSizeDim2;
             float offsetX = (float)offset.X;
             float offsetY = (float)offset.Y;
-            ColorRD valueColor = legendBox.amzvb;
+            ColorRD valueColor = legendBox.mtxfv;
             global::ElvaRo.RenderingDefinitions.SharedFont valueFont = legendBox.m_fontValueText;
             SizeDoubleXY gridSize = surfaceLegend.m_sizeGrid;
             float left = (float)(x + offsetX);

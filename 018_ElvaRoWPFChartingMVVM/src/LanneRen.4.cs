@@ -43,36 +43,36 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			// Key-up goes to the active view only for XY, 3D and pie 3D, then to every scroll bar.
 			// Missing scroll bar lists are skipped.
-			CommonKey key = InputUtils.WPFKey2LCKey(e.Key);
+			CommonKey key = ElvaRo.Common.InternalExtensions.InternalExtensions.ToCommonKey(e.Key);
 			if (m_bDisposed)
 			{
 				return;
 			}
-			UserInteractiveDeviceButtons buttonState = GetCurrentButtonStates();
+			ModKeys buttonState = getKeyboardModifiers();
 			if (m_chartType == ActiveView.ViewXY)
 			{
-				m_viewXY.KeyUp(key, buttonState, KeyEventType.Up);
+				m_viewXY.UpdateCursorOnInputEvent(key, buttonState, KeyEventType.Up);
 			}
 			else if (m_chartType == ActiveView.View3D)
 			{
-				m_view3D.KeyUp(key, buttonState, KeyEventType.Up);
+				m_view3D.KeyStateChanged(key, buttonState, KeyEventType.Up);
 			}
 			else if (m_chartType == ActiveView.ViewPie3D)
 			{
-				m_viewPie3D.KeyUp(key, buttonState, KeyEventType.Up);
+				m_viewPie3D.KeyStateChanged(key, buttonState, KeyEventType.Up);
 			}
 			if (m_listHorizontalScrollBars != null)
 			{
 				foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 				{
-					horizontalScrollBar.KeyUp(key, buttonState, KeyEventType.Up);
+					horizontalScrollBar.HandleKey(key, KeyEventType.Up, buttonState);
 				}
 			}
 			if (m_listVerticalScrollBars != null)
 			{
 				foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
 				{
-					verticalScrollBar.KeyUp(key, buttonState, KeyEventType.Up);
+					verticalScrollBar.HandleKey(key, KeyEventType.Up, buttonState);
 				}
 			}
 		}

@@ -498,7 +498,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 groups.Sort(comparison);
                 if (segment != null)
                 {
-                    double scaleFactor = xAxis.m_drawingSettings.amznp.amznz;
+                    double scaleFactor = xAxis.m_drawingSettings.PageSettings0.XFactor;
                     for (int index = 0; index < groupCount; index++)
                     {
                         groups[index].m_iCenterCoord = MathRoutines.RoundToInt(xAxis.muddv(segment.Minimum, xAxis.LogClamp(segment.Minimum), xAxis.LogClamp(segment.Maximum), groups[index].m_dLocation, scaleFactor, segment.DrawRectangle.Width, segment.DrawRectangle.Left, segment.DrawRectangle.Right));

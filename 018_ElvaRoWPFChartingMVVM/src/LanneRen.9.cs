@@ -60,7 +60,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     barGroupData.m_iBarsThicknessSum = barW * barSeriesCount;
                 }
 
-                if( ( int )m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.Normal )
+                if( ( int )m_viewXY.m_barViewOptions.m_enumStacking == ( int )BarsStacking.None )
                 {
                     //Normal
                     //-------

@@ -1272,28 +1272,28 @@ namespace ElvaRo.WPF.ChartingMVVM
             CommonKey key = ElvaRo.Common.InternalExtensions.InternalExtensions.ToCommonKey(e.Key);
 
             if (m_bDisposed) return;
-            KeyboardModifiers keyboardModifiers = getKeyboardModifiers();
+            ModKeys keyboardModifiers = getKeyboardModifiers();
 
             switch (m_chartType)
             {
                 case ActiveView.ViewXY:
-                    m_viewXY.onKeyDown(key, keyboardModifiers, MouseImitationMode.Local);
+                    m_viewXY.UpdateCursorOnInputEvent(key, keyboardModifiers, KeyEventType.Down);
                     break;
                 case ActiveView.View3D:
-                    m_view3D.onKeyDown(key, keyboardModifiers, MouseImitationMode.Local);
+                    m_view3D.KeyStateChanged(key, keyboardModifiers, KeyEventType.Down);
                     break;
                 case ActiveView.ViewPie3D:
-                    m_viewPie3D.onKeyDown(key, keyboardModifiers, MouseImitationMode.Local);
+                    m_viewPie3D.KeyStateChanged(key, keyboardModifiers, KeyEventType.Down);
                     break;
             }
 
             foreach (HorizontalScrollBar hsb in m_listHorizontalScrollBars)
             {
-                hsb.onKeyDown(key, keyboardModifiers, MouseImitationMode.Local);
+                hsb.HandleKey(key, KeyEventType.Down, keyboardModifiers);
             }
             foreach (VerticalScrollBar vsb in m_listVerticalScrollBars)
             {
-                vsb.onKeyDown(key, keyboardModifiers, MouseImitationMode.Local);
+                vsb.HandleKey(key, KeyEventType.Down, keyboardModifiers);
             }
         }
 

@@ -54,12 +54,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 
                 // Each break range is written separately with its own begin and end, and
                 // m_iBreakIndex is set to that break before each call.
-                if (axisX.m_drawingSettings.m_listBreaks != null)
+                if (axisX.m_drawingSettings.ListVisibleRangePage0 != null)
                 {
-                    for (int iBreak = 0; iBreak < axisX.m_drawingSettings.m_listBreaks.Count; iBreak++)
+                    for (int iBreak = 0; iBreak < axisX.m_drawingSettings.ListVisibleRangePage0.Count; iBreak++)
                     {
                         axisX.mudcr = iBreak;
-                        amybz(axisX, 0, 1, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dBegin, axisX.m_drawingSettings.m_listBreaks[iBreak].m_dEnd, iXIndex, axisX.m_drawingSettings.m_listBreaks[iBreak]);
+                        amybz(axisX, 0, 1, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Minimum, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak].Maximum, iXIndex, axisX.m_drawingSettings.ListVisibleRangePage0[iBreak]);
                     }
                 }
                 else

@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				else if (Owner.Target is LightningChart)
 				{
-					((LightningChart)Owner.Target).NotifyChart(flags);
+					((LightningChart)Owner.Target).InvalidateWithRefreshCount(flags);
 				}
 			}
 		}
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			else if (chartOwner != null)
 			{
-				chartOwner.NotifyChart();
+				chartOwner.InvalidateWithRefreshCount(0u);
 			}
 		}
 

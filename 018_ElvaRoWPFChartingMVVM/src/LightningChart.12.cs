@@ -876,11 +876,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (glow == true || x.mudcq.Width <= 0)
                     {
-                        this.amxux(x, 1, 2, x.m_drawingSettings.amzno, false, !glow);//Glow
+                        this.amxux(x, 1, 2, x.m_drawingSettings.ListVisibleRangePage1, false, !glow);//Glow
                     }
                     else if (x.mudcq.Width > 0)
                     {
-                        this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.amzno);
+                        this.amxva(1, 2, _bGroupRendered, _bLayeredAxesLayout, i, x, x.m_drawingSettings.ListVisibleRangePage1);
                     }
 
                     x.mudcq.Height = m_iClientSizeH;

@@ -48,7 +48,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
         else
         {
-          stackedInfo = axisX.m_drawingSettings.amzno[stackIndex];
+          stackedInfo = axisX.m_drawingSettings.ListVisibleRangePage1[stackIndex];
         }
       }
       YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -496,9 +496,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (draw == true)
                     {
-                      var miscParameters = viewIndex == 0 ? axisX.m_drawingSettings.amznp : axisX.m_drawingSettings.amznq;
+                      var miscParameters = viewIndex == 0 ? axisX.m_drawingSettings.PageSettings0 : axisX.m_drawingSettings.PageSettings1;
 
-                      double dMaxValue = miscParameters.amznz;
+                      double dMaxValue = miscParameters.XFactor;
 
                       int nPlotWidth = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
 

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             anchor.MeasureAnnotation(false);
 
-            RectangleRD oBaseBB = annotation.m_rectTextMeasured;
+            RectangleRD oBaseBB = annotation.m_rectText;
 
             // An alignment of 0.5 leaves the box centred on the anchor. For example, with width
             // 120, alignment X 0 shifts the centre right by 60, which puts the left edge on the

@@ -66,7 +66,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             }
         }
 
-        if (band.m_enumBinding == AxisBinding.XAxis1)
+        if (band.m_enumBinding == AxisBinding.XAxis)
         {
             var segments = xSegmentIndex == 0 ? band.m_rectBorderPage0 : band.m_rectBorderPage1;
             // The widest segment holds the title. A later segment of equal width does not replace
@@ -267,12 +267,12 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             {
                 var graphClip = m_viewXY.m_drawRoundGraphRect;
                 // X-bound titles are clipped to the horizontal extent of their own X segment.
-                if (band.m_enumBinding == AxisBinding.XAxis1)
+                if (band.m_enumBinding == AxisBinding.XAxis)
                     m_rd.SetClipRect(new RectangleRD(segmentBounds.X, graphClip.Y, segmentBounds.Width, graphClip.Height));
                 else
                     m_rd.SetClipRect(graphClip);
             }
-            else if (band.m_enumBinding == AxisBinding.XAxis1)
+            else if (band.m_enumBinding == AxisBinding.XAxis)
             {
                 m_rd.SetClipRect(new RectangleRD(segmentBounds.X, 0, segmentBounds.Width, m_iClientSizeH));
             }

@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				if (partIndex == 0) {
 					section = xAxis.m_drawingSettings.ListVisibleRangePage0[sectionIndex];
 				} else {
-					section = xAxis.m_drawingSettings.amzno[sectionIndex];
+					section = xAxis.m_drawingSettings.ListVisibleRangePage1[sectionIndex];
 				}
 			}
 			YAxesLayout yAxesLayout = YAxesLayout.Layered;
@@ -342,9 +342,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									if (drawNow) {
 										AxisPageSettings axisScale;
 										if (partIndex == 0) {
-											axisScale = xAxis.m_drawingSettings.amznp;
+											axisScale = xAxis.m_drawingSettings.PageSettings0;
 										} else {
-											axisScale = xAxis.m_drawingSettings.amznq;
+											axisScale = xAxis.m_drawingSettings.PageSettings1;
 										}
 										double scaleValue = axisScale.XFactor;
 										int widthPixels = m_iClientSizeW - m_iMarginLeft - m_iMarginRight;
@@ -511,15 +511,15 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 			ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 			if (partIndex == 0) {
-				anchor = annotation.anfsk;
-				size = annotation.anfsm;
-				textLocation = annotation.anfrz;
-				textOrigin = annotation.anfsb;
+				anchor = annotation.m_pnRenderLocationCoord0.ToRenderingType();
+				size = annotation.m_renderFillSize0.ToRenderingType();
+				textLocation = annotation.m_pnTextLocation0.ToRenderingType();
+				textOrigin = annotation.m_pnTextAnchor0.ToRenderingType();
 			} else {
-				anchor = annotation.anfsl;
-				size = annotation.anfsn;
-				textLocation = annotation.anfsa;
-				textOrigin = annotation.anfsc;
+				anchor = annotation.m_pnRenderLocationCoord1.ToRenderingType();
+				size = annotation.m_renderFillSize1.ToRenderingType();
+				textLocation = annotation.m_pnTextLocation1.ToRenderingType();
+				textOrigin = annotation.m_pnTextAnchor1.ToRenderingType();
 			}
 			// Arrows get no shadow. The shadow is centred on the anchor and shifted by the offset.
 			// Example: anchor (100,50), size 40x20 and offset (3,3) give (83,43,40,20).
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					shadowFill.Dispose();
 				}
 			}
-			if (annotation.anfrc != null) {
+			if (annotation.m_ddGDIArrowLineDrawData != null) {
 				m_rdGDI.SetClipRect(fillClipRect);
 				if (annotation.IsFilledStyle() && annotation.m_ddGDIFillStencil != null) {
 					m_rdGDI.ResetClipPaths(m_colorStencilClear);
@@ -555,12 +555,12 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				} else {
 					amybw(annotation, clipGeometry);
 				}
-				m_rdGDI.DrawPrimitive(annotation.anfrc);
+				m_rdGDI.DrawPrimitives(annotation.m_ddGDIArrowLineDrawData);
 				if (annotation.m_ddGDIArrowBeginTip != null) {
-					m_rdGDI.DrawPrimitive(annotation.anfrd);
+					m_rdGDI.DrawPrimitives(annotation.m_ddGDIArrowBeginTip);
 				}
-				if (annotation.anfre != null) {
-					m_rdGDI.DrawPrimitive(annotation.anfre);
+				if (annotation.m_ddGDIArrowEndTip != null) {
+					m_rdGDI.DrawPrimitives(annotation.m_ddGDIArrowEndTip);
 				}
 				amybv(annotation.m_ddGDIFillStencil, clipGeometry);
 			}
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					}
 				}
 			}
-			annotation.m_rectTextMeasured = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
+			annotation.m_rectText = ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 			if (clipGeometry != null) {
 				clipGeometry.Dispose();
 			}

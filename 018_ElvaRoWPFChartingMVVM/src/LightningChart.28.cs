@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             annotation.MeasureAnnotation(true);
             ElvaRo.RenderingDefinitions.PointFloat rowPoint;
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem textItem;
-            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.m_rectTextMeasured;
+            ElvaRo.RenderingDefinitions.RectangleRD textRect = annotation.m_rectText;
             // Alignment (0,0) moves the centre right and down by half the text size, so the text's
             // top-left corner sits at the origin; (1,1) puts its bottom-right corner there.
             // Example: width 100, alignment.X 0 gives offset.X 50, centre origin.X+50, left edge

@@ -174,7 +174,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     this.m_rdGDI.SetClipRect(origClip);
                 }
             }
-            else if (breakRange.m_style != AxisRangeGapStyle.NoGap)
+            else if (breakRange.m_style != AxisRangeGapStyle.None)
             {
                 // Any other style except NoGap only reports an informational message, and nothing
                 // is drawn for it.

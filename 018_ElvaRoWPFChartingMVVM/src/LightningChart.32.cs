@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             ValueRangePalette palette, LegendBoxBase legendBox, PointInt position, List<TextWithDimensions> labelRects, List<BatchTextDrawItem> labels)
         {
             LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
-            ColorRD textColor = legendBox.amzvb;
+            ColorRD textColor = legendBox.mtxfv;
             FontSettings font = legendBox.m_fontValueText;
             int scaleBorderWidth = legendBoxSurfaces.m_iScaleBorderWidth;
             SizeDoubleXY sizeGrid = legendBoxSurfaces.m_sizeGrid;
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 palette.rblhk();
             }
-            List<PaletteStep> steps = palette.amztk;
+            List<PaletteStep> steps = palette.rblhf;
             int count = steps.Count;
             // An empty palette draws nothing: no band, label or frame. This return comes before
             // any Fill is created, so nothing needs disposing.

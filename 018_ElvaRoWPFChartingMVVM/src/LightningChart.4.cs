@@ -253,7 +253,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             array[1].Y = 200f;
             array[2].X = 202f;
             array[2].Y = 202f;
-            m_rd.DrawPolyLine(array, 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, ColorRD.Black.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
+            m_rd.DrawPolyLine(array.RDConv(), 1f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, ColorRD.Black.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded);
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_fontHintText == null)
             {
-                m_fontHintText = global::DefaultFonts.Create(FontUsage.ChartHint);
+                m_fontHintText = DefaultFonts.Create(FontUsage.ChartHint);
             }
             PointFloat location;
             if (_evaluationNag == null)
@@ -455,7 +455,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_fontRenderType == null)
             {
-                m_fontRenderType = global::DefaultFonts.Create(FontUsage.amyut);
+                m_fontRenderType = DefaultFonts.Create(FontUsage.RenderingDebugInfo);
             }
             // The first column is left-aligned in 42 characters and the second right-aligned in 9.
             string format = "{0,-" + 42 + "} {1," + 9 + "}";

@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (ValueRangePalette != null)
             {
-                if (ValueRangePalette.amztk.Count > 0)
+                if (ValueRangePalette.rblhf.Count > 0)
                 {
                     string text;
                     #region Calculate min and max value text and size
@@ -647,7 +647,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     #endregion
-                    int iStepCount = ValueRangePalette.amztk.Count;
+                    int iStepCount = ValueRangePalette.rblhf.Count;
 
                     if (0 < iStepCount)
                     {

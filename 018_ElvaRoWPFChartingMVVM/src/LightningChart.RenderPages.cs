@@ -329,11 +329,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if(sweepPageIndex == 0)
             {
-                axisX.m_activePageSettings = axisX.m_drawingSettings.amznp;
+                axisX.m_activePageSettings = axisX.m_drawingSettings.PageSettings0;
             }
             else
             {
-                axisX.m_activePageSettings = axisX.m_drawingSettings.amznq;
+                axisX.m_activePageSettings = axisX.m_drawingSettings.PageSettings1;
             }
 
             if(0 <= rangeIndex)
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 else
                 {
-                    activeAxisRange = axisX.m_drawingSettings.amzno[rangeIndex];
+                    activeAxisRange = axisX.m_drawingSettings.ListVisibleRangePage1[rangeIndex];
                 }
             }
 

@@ -17,7 +17,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			ElvaRo.WPF.ChartingMVVM.Views.LegendBoxSurfaces settings = this.amxli(legendBox);
 			float separatorWidth = (float)lineWidth;
 			float scaleHeight = (float)settings.m_iScaleSizeDim2;
-			ColorRD textColor = legendBox.amzvb;
+			ColorRD textColor = legendBox.mtxfv;
 			global::ElvaRo.RenderingDefinitions.SharedFont font = legendBox.m_fontValueText;
 			int borderOffset = settings.m_iScaleBorderWidth * 2;
 			if (!(series is WaterfallSeries3D))

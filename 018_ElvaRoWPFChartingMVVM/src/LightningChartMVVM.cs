@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal void amxky(RectangleRD rect, PointFloat origin, double angle, Fill fill, bool rectangular, bool useMask)
 		{
 			// Null fills and style None draw nothing, not even the mask.
-			if (fill == null || fill.m_enumStyle == FillStyle.None)
+			if (fill == null || fill.m_enumStyle == RectFillStyle.None)
 			{
 				return;
 			}
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		internal void amxky(RectangleRD rect, double angle, Fill fill, bool rectangular, bool useMask)
 		{
-			if (fill == null || fill.m_enumStyle == FillStyle.None)
+			if (fill == null || fill.m_enumStyle == RectFillStyle.None)
 			{
 				return;
 			}

@@ -3,6 +3,7 @@ using System.Windows.Media;
 
 using RenderPointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RenderColor = System.Drawing.Color;
+using RendererBorderType = ElvaRo.RenderingDefinitions.BorderType; // the core border type (declared under this name nowhere)
 using RenderingDefinitions = ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM;
 

@@ -120,9 +120,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_symbol.m_dHeight = 10;
             this.m_symbol.m_dWidth = this.m_dWidth;
 
-            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, this.m_symbol.m_color1RD.WPFColor);
-            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, this.m_symbol.m_color2RD.WPFColor);
-            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color3Property, this.m_symbol.m_color3.WPFColor);
+            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_symbol.m_color1RD));
+            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_symbol.m_color2RD));
+            this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.Color3Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_symbol.m_color3RD));
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.LinearGradientDirectionProperty, this.m_symbol.m_enumLinearGradientDirection);
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.GradientFillProperty, this.m_symbol.m_enumGradientFill);
             this.m_symbol.SetCurrentValue(PointShapeStyleBase<Shape>.ShapeProperty, this.m_symbol.m_enumShape);

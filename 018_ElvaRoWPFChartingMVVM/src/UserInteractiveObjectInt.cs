@@ -59,14 +59,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The previous item is unhighlighted before the field changes, so at most one item
                 // is ever in hover state through this wrapper.
                 if (m_oItem is IHighlightingItemInt)
-                    (Item as IHighlightingItemInt).SetHover(false);
+                    (Item as IHighlightingItemInt).SetLegendBoxHighlight(false);
 
                 m_oItem = value;
 
                 // Only items implementing IHighlightingItemInt are highlighted; other objects are
                 // stored silently.
                 if (m_oItem is IHighlightingItemInt)
-                    (Item as IHighlightingItemInt).SetHover(true);
+                    (Item as IHighlightingItemInt).SetLegendBoxHighlight(true);
             }
         }
 

@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				// on, and the old value stays.
 				if (m_LegendLabelShowMode == LegendLabelShowMode.ValueDependedLogarithmical
 					&& value <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(40991), StringTable.Get(40999), "", false, null );
+					HandleChartMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(40991), StringTable.Get(40999) );
 				} else {
 					m_dMinValue = value;
 					UpdateSortedSteps();
@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			get { return m_LegendLabelShowMode; }
 			set {
 				if (value == LegendLabelShowMode.ValueDependedLogarithmical && m_dMinValue <= 0) {
-					rbemg.rbikp( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(49051), StringTable.Get(48994), "", false, null );
+					HandleChartMessage( MessageSeverity.Warning, MessageType.InvalidPropertySetting, StringTable.Get(49051), StringTable.Get(48994) );
 				} else {
 					m_LegendLabelShowMode = value;
 					ChildPropertyChanged(this, this, 0, "");

@@ -72,6 +72,26 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
+		public void Theme_Dark_GivesTheLineSeriesThePaletteForABlackBackground()
+		{
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				ViewXY view = chart.ViewXY;
+				PointLineSeries first = new PointLineSeries(view, view.XAxes[0], view.YAxes[0]);
+				PointLineSeries second = new PointLineSeries(view, view.XAxes[0], view.YAxes[0]);
+				view.PointLineSeries.Add(first);
+				view.PointLineSeries.Add(second);
+
+				chart.ColorTheme = ColorTheme.LightGray;
+				chart.ColorTheme = ColorTheme.Dark;
+
+				// One palette entry a series, in the order the series stand.
+				Assert.Equal(DefaultColors.SeriesForBlackBackground[0].ToArgb(), first.LineStyle.Color.ToArgb());
+				Assert.Equal(DefaultColors.SeriesForBlackBackground[1].ToArgb(), second.LineStyle.Color.ToArgb());
+			}
+		}
+
+		[Fact]
 		public void View3D_SeriesBounds_FollowAddedPoints()
 		{
 			using (LightningChart chart = NewChart(ActiveView.View3D))

@@ -63,6 +63,17 @@ namespace ElvaRo.WinForms.Trader.Tests
         }
 
         [Fact]
+        public void SchaffTrendCycleSignalRunsTwoStochasticsOverTheMacdSignal()
+        {
+            // MACD(1, 2) = half of each step: 0, 10, 1, 9, 2, 8, 3; its 2-bar signal alternates
+            // 5, 5.5, …; each 2-bar stochastic then gives 100 on a rise and 0 on a fall.
+            double[] v = { 0, 0, 20, 22, 40, 44, 60, 66 };
+            var sma = MovingAverageType.SimpleMovingAverage;
+            Near(new double[] { 0, 100, 0, 100 }, TechnicalAnalysisRoutines.CalculateSchaffTrendCycleSignal(
+                v, v, v, 1, 2, 2, 2, 1, 1, 2, 1, 1, sma, sma, sma, sma, sma, sma, sma));
+        }
+
+        [Fact]
         public void StochasticOscillatorPlacesTheCloseInTheWindowsRange()
         {
             TechnicalAnalysisRoutines.CalculateStochasticOscillator(

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class AxisDragNib : ChartNode
 	{
 		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
-		[NonSerialized] internal ElvaRo.RenderingDefinitions.ColorRD natja; // m_color
+		internal ref ElvaRo.RenderingDefinitions.ColorRD natja => ref m_colorFill; // m_color: the nib colour the X-axis pass draws with (CreateColor keeps it with m_colorUI)
 		public AxisDragNib() : this(null as IChartNode)
 		{ }
 
@@ -162,6 +162,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class AxisDragNib3D : ChartNode
 	{
 		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
+		internal ref ColorRD natja => ref m_colorFill; // m_color: the nib's engine colour (CreateColor keeps it with m_colorUI); read by the 3D axis pass
 		public AxisDragNib3D() : this(null as Axis3DBase)
 		{ }
 		/// <summary>

@@ -644,7 +644,7 @@ namespace ElvaRo.WinForms.Charting.Views
         {
             if (m_fill != null)
             {
-                m_fill.Dispose();
+                m_fill.DisposeBrushes();
             }
         }
 

@@ -3323,7 +3323,7 @@ namespace ElvaRo.WinForms.Trader.Routines
             double[] macdResult, firstResult, resultValues, temp;
 
             // This variant feeds the MACD signal line, not the MACD line, into the stochastics.
-            CalculateMACD(closeValues, macdShortPeriods, macdLongPeriods, macdSignalPeriods, macdShortMA, macdLongMA, macdSignalMA, out temp, out macdResult, out temp);
+            CalculateMACD(closeValues, macdShortPeriods, macdLongPeriods, macdSignalPeriods, macdShortMA, macdLongMA, macdSignalMA, out temp, out macdResult, out _);
             if (macdResult == null)
                 return null;
 

@@ -230,13 +230,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // With no data, the controller receives Double.MaxValue as a placeholder value.
                 _limitYController.SetValueLabelPositionAndText(Double.MaxValue);
             }
-            // Other indicators are notified before this indicator's own update, so anything fed
+            // Other indicators are notified before this indicator's axis is fitted, so anything fed
             // from this one can recompute from the new values.
             foreach (Indicator i in _owner.Indicators)
             {
                 i.OnSourceUpdated(this);
             }
-            Update(IndicatorUpdateFlags.AnalysisDataAffected);
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType plotterType)

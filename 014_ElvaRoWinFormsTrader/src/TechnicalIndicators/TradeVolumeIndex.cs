@@ -229,13 +229,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // With no data, Double.MaxValue is sent as a placeholder value.
                 _limitYController.SetValueLabelPositionAndText(Double.MaxValue);
             }
-            // Dependent indicators are notified before this indicator's own update so they can
+            // Dependent indicators are notified before this indicator's axis is fitted so they can
             // recompute from the new output.
             foreach (Indicator i in _owner.Indicators)
             {
                 i.OnSourceUpdated(this);
             }
-            Update(IndicatorUpdateFlags.AnalysisDataAffected);
+            FitSegmentYAxis();
         }
 
         internal override void ApplyValueLabelStyle(ValueLabelType plotterType)

@@ -48,7 +48,15 @@ namespace ElvaRo.WPF.BindableCharting
 
         public static bool CheckIsProcessDPIAware()
         {
-            return IsProcessDPIAware();
+            try
+            {
+                return IsProcessDPIAware();
+            }
+            catch (System.EntryPointNotFoundException)
+            {
+                // A user32 without the entry point (Mono's, Windows XP's) knows no DPI awareness.
+                return false;
+            }
         }
 
         public static float DipToPx(float dip, bool useXDirection)

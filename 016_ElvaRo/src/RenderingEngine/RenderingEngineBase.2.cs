@@ -323,9 +323,9 @@ namespace ElvaRo.RenderingEngine
             {
                 // Unsubscribing first keeps the handler from being attached twice when the same
                 // image is re-added.
-                m_d3dImageWPF.IsFrontBufferAvailableChanged -= OnIsFrontBufferAvailableChanged;
+                ((D3DImageCopy)m_d3dImageWPF).IsFrontBufferAvailableChanged -= OnIsFrontBufferAvailableChanged;
                 //should be the only one
-                m_d3dImageWPF.IsFrontBufferAvailableChanged += OnIsFrontBufferAvailableChanged;
+                ((D3DImageCopy)m_d3dImageWPF).IsFrontBufferAvailableChanged += OnIsFrontBufferAvailableChanged;
                 // The current state is read right away because the event only fires on later
                 // changes.
                 FrontBufferAvailable = m_d3dImageWPF.IsFrontBufferAvailable;
@@ -340,7 +340,7 @@ namespace ElvaRo.RenderingEngine
         {
             if (m_d3dImageWPF != null)
             {
-                m_d3dImageWPF.IsFrontBufferAvailableChanged -= OnIsFrontBufferAvailableChanged;
+                ((D3DImageCopy)m_d3dImageWPF).IsFrontBufferAvailableChanged -= OnIsFrontBufferAvailableChanged;
             }
             FrontBufferAvailable = false;
         }
@@ -414,14 +414,19 @@ namespace ElvaRo.RenderingEngine
                 if (m_TextureUVContainer != null)
                     m_TextureUVContainer.Dispose();
 
-                // Passing null detaches the image handlers and releases its back buffer.
-                SetWPFImage(null);
+                // Passing null detaches the image handlers and releases its back buffer. Only an
+                // engine holding an image calls it: its body names WPF types, which Mono (no
+                // PresentationCore) cannot compile, and with no image it returns at once anyway.
+                if (m_d3dImageWPF != null)
+                    SetWPFImage(null);
             }
             m_TextureUVContainer = null;
 
             // Explicitly release dynamic link library to specially prevent memory errors,
             // when trying to use same DLL for second time in same process
-            FreeLibrary(m_pToLibraryUser32);
+            // A zero handle was never loaded (under Mono, whose kernel32 has no FreeLibrary, it stays zero).
+            if (m_pToLibraryUser32 != IntPtr.Zero)
+                FreeLibrary(m_pToLibraryUser32);
             m_pToLibraryUser32 = IntPtr.Zero;
             m_d3dImageWPF = null;
         }

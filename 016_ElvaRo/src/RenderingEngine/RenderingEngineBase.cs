@@ -721,7 +721,7 @@ namespace ElvaRo.RenderingEngine
 		/// </summary>
 		protected internal bool m_bFrontBufferAvailable = false;
 		[NonSerialized]
-		protected D3DImageCopy m_d3dImageWPF = null;
+		protected dynamic m_d3dImageWPF = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (D3DImageCopy)
 		/// <summary>
 		/// True if GPU supports reusing each instance of multisampling texture as Render Target
 		/// </summary>

@@ -72,17 +72,17 @@ namespace ElvaRo.RenderingEngine11
         private System.Windows.Int32Rect m_rectDirtyWPF = new System.Windows.Int32Rect();
 
         [NonSerialized]
-        internal System.Windows.Interop.HwndSource m_hWindowWPF = null;
+        internal dynamic m_hWindowWPF = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (HwndSource)
 
         [NonSerialized]
-        private System.Windows.Controls.Image m_imageNew = null;
+        private dynamic m_imageNew = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (Image)
 
         private bool m_bD3DImageUsed = false;
 
         internal long m_lMemoryDedicated = 0;
 
         [NonSerialized]
-        private System.Windows.Controls.ContentControl m_parentControl = null;
+        private dynamic m_parentControl = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (ContentControl)
 
         [NonSerialized]
         ElvaRo.Common.FPSTracker m_fpsTracker = null;
@@ -453,7 +453,7 @@ namespace ElvaRo.RenderingEngine11
 
         private DrawData11 m_ddDrawRotatedTexturedRect = null;
 
-        private System.Windows.Media.Imaging.WriteableBitmap m_writableBitmap = null;
+        private dynamic m_writableBitmap = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (WriteableBitmap)
 
         private SharpDX.DXGI.Adapter m_adapterCurrent = null;
 

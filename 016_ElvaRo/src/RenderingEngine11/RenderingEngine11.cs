@@ -45,7 +45,14 @@ namespace ElvaRo.RenderingEngine11
                 // Signal only after m_UpkeepDispatcher is assigned, so the constructor never
                 // continues with a null dispatcher.
                 dispatcherReadyEvent.Set();
-                Dispatcher.Run();
+                try
+                {
+                    Dispatcher.Run();
+                }
+                catch (InvalidOperationException)
+                {
+                    // Mono's WindowsBase runs one shared frame: a second engine's upkeep thread gets "already running" and no loop.
+                }
             }))
             {
                 // Background thread so a dispatcher that never shuts down does not keep the
@@ -205,9 +212,17 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // Shutdown is queued on the worker's own dispatcher, then polled every 10 ms
                     // until finished or until c_DMT milliseconds have elapsed.
-                    m_UpkeepDispatcher.BeginInvokeShutdown(DispatcherPriority.Render);
+                    try
+                    {
+                        m_UpkeepDispatcher.BeginInvokeShutdown(DispatcherPriority.Render);
+                    }
+                    catch (NotImplementedException)
+                    {
+                        // Mono's WindowsBase has no BeginInvokeShutdown: nothing to wait for (the upkeep thread is a background thread).
+                        m_UpkeepDispatcher = null;
+                    }
                     int tStart = Environment.TickCount;
-                    while (!m_UpkeepDispatcher.HasShutdownFinished)
+                    while (m_UpkeepDispatcher != null && !m_UpkeepDispatcher.HasShutdownFinished)
                     {
                         System.Threading.Thread.Sleep(10);
                         // On timeout a warning is emitted and disposal continues rather than

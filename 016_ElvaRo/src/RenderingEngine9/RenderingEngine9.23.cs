@@ -866,11 +866,7 @@ namespace ElvaRo.RenderingEngine9
             // Zero the image source for our D3D image - must be done on WPF D3D image before resetting d3d device!
             if (zeroImage && m_d3dImageWPF != null)
             {
-                // WPF D3DImage requires Lock and Unlock around SetBackBuffer. Passing zero
-                // detaches the surface.
-                m_d3dImageWPF.Lock();
-                m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
-                m_d3dImageWPF.Unlock();
+                ZeroWpfImageBackBuffer();
             }
 
             // Destroy back buffer surface
@@ -882,6 +878,20 @@ namespace ElvaRo.RenderingEngine9
             
             // Releasing the back buffer always releases the auxiliary surfaces as well.
             ReleaseAuxSurface();
+        }
+
+        /// <summary>
+        /// ReleaseBackBuffer's WPF image step, in a method of its own: it names a WPF type
+        /// (D3DResourceType), which Mono (no PresentationCore) cannot compile, and a WinForms
+        /// engine, which holds no image, never calls it.
+        /// </summary>
+        private void ZeroWpfImageBackBuffer()
+        {
+                // WPF D3DImage requires Lock and Unlock around SetBackBuffer. Passing zero
+                // detaches the surface.
+                m_d3dImageWPF.Lock();
+                m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
+                m_d3dImageWPF.Unlock();
         }
 
         private void ReleaseAuxSurface()

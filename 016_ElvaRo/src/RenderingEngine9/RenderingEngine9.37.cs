@@ -33,9 +33,9 @@ namespace ElvaRo.RenderingEngine9
         UserControl m_parentControlWinForms = null;
 
         [NonSerialized]
-        System.Windows.Controls.ContentControl m_parentControlWPF = null;
+        dynamic m_parentControlWPF = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (ContentControl)
 
-        Image m_imageNew = null;
+        dynamic m_imageNew = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (Image)
 
         /// <summary>
         /// This flag is static and shared by every engine instance in the process.
@@ -196,7 +196,7 @@ namespace ElvaRo.RenderingEngine9
 
         int m_multiColorLineEffectTableAllocCount = 0;
 
-        HwndSource m_hWindowWPF = null;
+        dynamic m_hWindowWPF = null; // dynamic: under Mono, which has no PresentationCore, a field of a WPF type makes the engine class unloadable (HwndSource)
 
         /// <summary>
         /// The dirty rectangle starts as a single pixel at the origin.

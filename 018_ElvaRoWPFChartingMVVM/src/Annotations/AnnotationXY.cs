@@ -724,11 +724,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             int nDisplayBlockIndexLast = 0;
             double range = m_axisX.m_activePageSettings.XFactor;
             if (sweepPageIndex <= 0) nDisplayBlockIndexLast = m_axisX.m_drawingSettings.ListVisibleRangePage0.Count - 1;
-            else nDisplayBlockIndexLast = m_axisX.m_drawingSettings.amzno.Count - 1;
+            else nDisplayBlockIndexLast = m_axisX.m_drawingSettings.ListVisibleRangePage1.Count - 1;
 
-            ScaleBreak atSB = m_axisX.GetScaleBreakAtValue(value);
+            ScaleBreak atSB = m_axisX.mudek(value);
 
-            bool visibleAtSB = atSB != null ? atSB.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
+            bool visibleAtSB = atSB != null ? atSB.IsWithin(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
 
             // One loop scans blocks from the start for the first block starting at or after the
             // value, and from the end for the last block ending at or before it.
@@ -736,7 +736,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 tasqq e
                     = sweepPageIndex <= 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0[i] :
-                    m_axisX.m_drawingSettings.amzno[i];
+                    m_axisX.m_drawingSettings.ListVisibleRangePage1[i];
 
                 // A value inside a block maps directly, but only when it is not in a scale break.
                 if (atSB == null && e.Minimum <= value && value <= e.Maximum)
@@ -752,7 +752,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (eAtMax == null)
                 {
                     e = sweepPageIndex <= 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0[nDisplayBlockIndexLast - i] :
-                        m_axisX.m_drawingSettings.amzno[nDisplayBlockIndexLast - i];
+                        m_axisX.m_drawingSettings.ListVisibleRangePage1[nDisplayBlockIndexLast - i];
                     if (e.Maximum <= value)
                         eAtMax = e;
                 }
@@ -922,8 +922,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 SetSubNodeOwners(m_chart.ViewXY);
             if (m_owner == null)
                 return false;
-            float a = m_owner.m_iMarginLeft, b = m_owner.m_iMarginTop,
-                c = m_chart.m_iClientSizeW - m_owner.m_iMarginRight, d = m_chart.m_iClientSizeH - m_owner.m_iMarginBottom;
+            float a = m_ownerView.m_iMarginLeft, b = m_ownerView.m_iMarginTop,
+                c = m_chart.m_iClientSizeW - m_ownerView.m_iMarginRight, d = m_chart.m_iClientSizeH - m_ownerView.m_iMarginBottom;
             if (clipMode == 2)
             {
                 if (m_axisX == null)
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             PointFloat[] abs = new PointFloat[4];
             PointFloat apn = GetLocationCoordinate(p, q, sweepPageIndex);
             SizeFloat octf = GetSizeInScreenCoordinates(p, q, sweepPageIndex);
-            anful(apn, octf, r, abs, out SharpDX.Vector2 x0,
+            CalculateShapeRenderingParameters(apn, octf, r, abs, out SharpDX.Vector2 x0,
                 out SharpDX.Matrix x2, out SharpDX.Vector2 x3, out SharpDX.Vector2 x4,
                 out SharpDX.Vector2 x5);
             RectangleRD e;
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
             RectangleRD t;
-            t = MathRoutines.amzaz(abs);
+            t = MathRoutines.BoundingRectagle(abs.RDConv());
             for (int i = 0; i < avs.Length; i++)
             {
                 if (t.Contains(avs[i].RDConv()))
@@ -1047,7 +1047,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 avs[7].X = avs[0].X; avs[7].Y = avs[0].Y;
             }
             // Last test: whether the line from the box to the target crosses the area edges.
-            return MathRoutines.amzag(apn, apn2, avs);
+            return MathRoutines.IntersectsWithAnyLineSegment(apn.RDConv(), apn2.RDConv(), avs.RDConv());
         }
 
         /// <summary>
@@ -1131,9 +1131,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             delta.X = 0;
             delta.Y = 0;
             if (sweepPageIndex <= 0)
-                delta = anfrr;
+                delta = m_pnRenderLocationCoordOnMouseDown0;
             else if (sweepPageIndex == 1)
-                delta = anfrs;
+                delta = m_pnRenderLocationCoordOnMouseDown1;
             if (m_axisX.muddw(m_iMouseMoveOffsetFromDownX + (int)delta.X, out d, false) == true)
                 m_locationAxisValues.m_dX = d;
             if (m_axisY.CoordToValueInternal(m_iMouseMoveOffsetFromDownY + delta.Y, out d) == true)
@@ -1149,7 +1149,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             int index = -1;
             if (m_axisX != null)
             {
-                index = m_axisX.anfiv(x);
+                index = m_axisX.muddp(x);
                 if (index == -1 && m_bLimitInsideGraphMargins == false)
                     index = 0;
             }
@@ -1263,11 +1263,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             m_bLocationInsideXRange = false;
             tasqq blockAtMin = null;
             tasqq blockAtMax = null;
-            ScaleBreak breakAtMin = m_axisX.GetScaleBreakAtValue(m_boundsAxisValues.m_dXMin);
-            ScaleBreak breakAtMax = m_axisX.GetScaleBreakAtValue(m_boundsAxisValues.m_dXMax);
-            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
-            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.Inside(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
-            List<tasqq> blocks = sweepPageIndex == 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.amzno;
+            ScaleBreak breakAtMin = m_axisX.mudek(m_boundsAxisValues.m_dXMin);
+            ScaleBreak breakAtMax = m_axisX.mudek(m_boundsAxisValues.m_dXMax);
+            bool breakAtMinVisible = breakAtMin != null ? breakAtMin.IsWithin(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
+            bool breakAtMaxVisible = breakAtMax != null ? breakAtMax.IsWithin(m_axisX.m_dMinimum, m_axisX.m_dMaximum) : false;
+            List<tasqq> blocks = sweepPageIndex == 0 ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.ListVisibleRangePage1;
 
             // Blocks are searched only for edges outside breaks. Max is searched from the end and
             // min from the start, so a value between blocks takes the closest block on its side.
@@ -1356,7 +1356,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 BuildDrawData(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
                 return;
             }
-            anfuu(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
+            BuildDrawData(sweepPageIndex, firstFlag, secondFlag, target, center, size, renderSize);
         }
 
         private bool IsPointInsideBlock(tasqq block, PointFloat point)

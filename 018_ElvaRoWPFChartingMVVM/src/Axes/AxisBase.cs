@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// The custom ticks sorted by value. FormatAxisValue and GetCustomTickIndexBelowOrAt search
         /// it.
         /// </summary>
-        internal CustomAxisTickCollection m_listSortedCustomAxisTicks = new CustomAxisTickCollection();
+        internal IList<CustomAxisTick> m_listSortedCustomAxisTicks = new CustomAxisTickCollection();
 
         internal CustomAxisTickCollection m_listCustomAxisTicks;
 
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 }
                 if (m_listCustomAxisTicks != null)
                 {
-                    m_listCustomAxisTicks.DisposeAllAndClear<CustomAxisTick>();
+                    m_listCustomAxisTicks.DisposeAllAndClear();
                 }
                 if (m_listSortedCustomAxisTicks != null)
                 {
@@ -487,13 +487,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             if (oldValue != null)
             {
-                oldValue.m_ownerWeakReference.Target = null;
-                oldValue.UnsubscribeFromCollectionChanged();
+                oldValue.Owner.Target = null;
+                oldValue.UnHookCollectionChangedHandler();
             }
             if (newValue != null)
             {
-                newValue.m_ownerWeakReference.Target = axis;
-                newValue.SubscribeToCollectionChanged();
+                newValue.Owner.Target = axis;
+                newValue.HookCollectionChangedHandler();
                 // Each tick gets this axis as owner so its changes reach angla.
                 foreach (CustomAxisTick i in newValue)
                 {
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 axis.InvalidateChart(flags, null);
                 if (newValue > axis.m_dMinimum)
                 {
-                    ((AxisX)axis).DropOldData();
+                    ((AxisX)axis).muddx();
                 }
             }
             else if (axis is AxisY)
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // For AxisX, a changed maximum above the minimum also calls DropOldData.
                 if (newValue > axis.m_dMinimum)
                 {
-                    ((AxisX)axis).DropOldData();
+                    ((AxisX)axis).muddx();
                 }
             }
             else if (axis is AxisY)
@@ -1821,7 +1821,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 if (axis is AxisY)
                 {
-                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).CalculateMaxLabelHeight(true);
+                    axis.m_iLabelsDimensionsOnAxis = (axis as AxisY).GetMaxLabelsWidth(true);
                 }
                 else
                 {
@@ -2259,7 +2259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 this.ChildPropertyChanged(this, this, flags, "");
                 if (dropOldData)
                 {
-                    ((AxisX)this).DropOldData();
+                    ((AxisX)this).muddx();
                 }
             }
             else if (this is AxisY)
@@ -2748,7 +2748,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Binary search for the last tick whose AxisValue is at or below value. It returns 0 when
         /// value is below every tick. The list must be non-empty and sorted ascending.
         /// </summary>
-        internal int GetCustomTickIndexBelowOrAt(double value, CustomAxisTickCollection listSortedCustomAxisTicks)
+        internal int GetCustomTickIndexBelowOrAt(double value, IList<CustomAxisTick> listSortedCustomAxisTicks)
         {
             int minIndex = 0;
             int maxIndex = listSortedCustomAxisTicks.Count - 1;
@@ -3858,9 +3858,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             if (m_listCustomAxisTicks != null)
             {
-                ChartTools.SortCustomAxisTicks(m_listCustomAxisTicks, ref m_listSortedCustomAxisTicks);
-                m_listSortedCustomTicks = ChartTools.CheckValidityOfTicks(m_listSortedCustomAxisTicks);
-                m_listSortedCustomGrids = ChartTools.CheckValidityOfGrids(m_listSortedCustomAxisTicks);
+                ChartTools.AxisCustomTickCollection_SortCopyListItems(m_listCustomAxisTicks, ref m_listSortedCustomAxisTicks);
+                m_listSortedCustomTicks = ChartTools.AxisCustomTickCollection_Optimize(m_listSortedCustomAxisTicks);
+                m_listSortedCustomGrids = ChartTools.AxisCustomTickCollection_GridOptimize(m_listSortedCustomAxisTicks);
                 m_bCustomTicksSortPending = false;
             }
         }

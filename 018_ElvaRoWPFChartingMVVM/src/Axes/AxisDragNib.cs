@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Not serialized; OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRD = RenderingColors.DarkOrange;
+        internal ColorRD m_colorRD = ColorRD.DarkOrange;
         internal bool m_bReversed;
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         private void SetColorReferences(System.Windows.Media.Color colorUI)
         {
             m_colorUI = colorUI;
-            m_colorRD = m_colorUI.ToRD();
+            m_colorRD = InternalExtensions.ToColorRD(m_colorUI);
         }
 
         /// <summary>
@@ -282,11 +282,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// <summary>
         /// Dependency property identifier of Size.
         /// </summary>
-        public static readonly DependencyProperty SizeProperty = ChartNode.Register<SizeDoubleXY, AxisDragNib>(
+        public static readonly DependencyProperty SizeProperty = ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged),
-            new CoerceValueCallback(CoerceSize),
+            CoerceSize,
             null);
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Not serialized; OnDeserialized rebuilds it from m_colorUI.
         /// </summary>
         [NonSerialized]
-        internal ColorRD m_colorRD = RenderingColors.DarkOrange;
+        internal ColorRD m_colorRD = ColorRD.DarkOrange;
         internal bool m_bReversed;
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         private void SetColorReferences(System.Windows.Media.Color colorUI)
         {
             m_colorUI = colorUI;
-            m_colorRD = m_colorUI.ToRD();
+            m_colorRD = InternalExtensions.ToColorRD(m_colorUI);
         }
 
         #region --- Construct_AxisDragNib3D_Properties ---
@@ -284,11 +284,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// Dependency property identifier of Size.
         /// </summary>
         public static readonly DependencyProperty SizeProperty =
-            ChartNode.Register<SizeDoubleXY, AxisDragNib3D>(
+            ChartNode.RegisterDependencyProperty<SizeDoubleXY, AxisDragNib3D>(
             "Size",
             null,
             new PropertyChangedCallback(OnSizeChanged),
-            new CoerceValueCallback(CoerceSize),
+            CoerceSize,
             null);
 
         /// <summary>

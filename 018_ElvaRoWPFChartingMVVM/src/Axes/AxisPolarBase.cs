@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// Amplitude axis line visibility. This is a dependency property.
 		/// </summary>
 		public static readonly DependencyProperty AmplitudeAxisLineVisibleProperty = DependencyProperty.Register("AmplitudeAxisLineVisible",
-			typeof(bool), typeof(AxisPolarBase), new PropertyMetadata(true, DiamAxisLineVisibleChanged));
+			typeof(bool), typeof(AxisPolarBase), new PropertyMetadata(true, OnDiamAxisLineVisibleChanged));
 
 		/// <summary>
 		/// Amplitude labels visibility. This is a dependency property.
@@ -928,7 +928,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal override void FreeDrawData()
 		{
 			DrawData.DisposeAndNull(ref m_ddMinorTicks);
-			DrawData.DisposeAndNull(ref m_ddGridAngular);
+			DrawData.DisposeAndNull(ref m_vertexBufferAngularGrid);
 			DrawData.DisposeAndNull(ref m_ddMajorAxisTicks);
 
 			DrawData.Dispose(m_ddMajorGrid);
@@ -940,7 +940,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_ddMajorGrid = null;
 			m_ddMinorGrid = null;
 
-			m_rectTextMeasured = new RectangleRD();
+			m_rectTickText = new RectangleRD();
 
 			m_textList.DisposeAllAndClear();
 			m_textList = new List<BatchTextDrawItem>();
@@ -975,14 +975,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// π/6 and delta π/4 give an angular axis at 2π/3. The amplitude axis is then at 11π/12
 			// in relative mode or π/4 in absolute mode.
 			int reversedFactor = (m_bReversed) ? -1 : 1;
-			AngularAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart;
+			AngularAxisAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart;
 			if (m_eAmplitudeAxisAngleType.Equals(AxisAngleType.Absolute))
 			{
-				AmplitudeAxisRenderedAngleRad = reversedFactor * m_dAmplitudeAxisDeltaAngle;
+				AmplitudeAxisAngleRad = reversedFactor * m_dAmplitudeAxisDeltaAngle;
 			}
 			else
 			{
-				AmplitudeAxisRenderedAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart + m_dAmplitudeAxisDeltaAngle;
+				AmplitudeAxisAngleRad = reversedFactor * m_dAngleOrigin + m_dAngleAxisStart + m_dAmplitudeAxisDeltaAngle;
 			}
 		}
 
@@ -1001,7 +1001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.mtyjv();
 			}
 
 			return true;
@@ -1232,8 +1232,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			// Angular tick draw data is always dropped, even when the same style is set again.
-			m_ddAngularTicks.NullSafeDispose();
-			m_ddAngularTicks = null;
+			m_vertexBufferTickMarks.NullSafeDispose();
+			m_vertexBufferTickMarks = null;
 		}
 		private void SetMinorTickStyle(AxisTickStyleRound value)
 		{
@@ -1286,7 +1286,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// The axis diameter affects view sizing, so the view has to re-lay out.
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.mtyjv();
 			}
 
 			return true;
@@ -1305,7 +1305,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// redone.
 			if (m_ViewBase != null)
 			{
-				m_ViewBase.MarkSizingDirty();
+				m_ViewBase.mtyjv();
 			}
 
 			m_bIsAngularGridDirty = true;
@@ -1751,19 +1751,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// Scale nibs are tested before the axis line and the circumference, so they win
 				// where the areas overlap.
-				if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectNibMin, eventArgs))
+				if (m_bAllowMouseScaling && IsInsideScaleNibs2D(m_rectNibMin, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.OverScaleNibMin;
 				}
-				else if (m_bAllowMouseScaling && DevicePositionOverScaleNib(m_rectNibMax, eventArgs))
+				else if (m_bAllowMouseScaling && IsInsideScaleNibs2D(m_rectNibMax, eventArgs))
 				{
 					m_mouseOverState = MouseOverState.OverScaleNibMax;
 				}
-				else if (m_bDiamAxisLineVisible && PositionOverlapAxis(m_iMouseX, m_iMouseY))
+				else if (m_bDiamAxisLineVisible && IsInsideAmplitudeAxisDragArea(m_iMouseX, m_iMouseY))
 				{
 					m_mouseOverState = MouseOverState.OverAxis;
 				}
-				else if (m_bAngularAxisCircleVisible && PositionOverlapCircumference(m_iMouseX, m_iMouseY))
+				else if (m_bAngularAxisCircleVisible && IsInsideAngularAxisDragArea(m_iMouseX, m_iMouseY))
 				{
 					m_mouseOverState = MouseOverState.OverCircumference;
 				}
@@ -2084,7 +2084,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			PointPolar result = new PointPolar();
 			double angle, amplitude;
 			CoordToValue(Coord.X, Coord.Y, m_dGridDiameterMax / 2.0, out angle, out amplitude, UseDip);
-			result.AngleRad = angle;
+			result.m_RadianAngle = angle;
 			result.Amplitude = amplitude;
 			return result;
 		}
@@ -2174,8 +2174,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 
 			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
-			value.X += title.m_iDraggedOffsetStartX;
-			value.Y += title.m_iDraggedOffsetStartY;
+			value.X += title.anbyn;
+			value.Y += title.anbyo;
 
 			if (sector != null)
 			{
@@ -2192,11 +2192,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return new AngularGridSettings()
 			{
 				TicksVisible = m_bAngularTicksVisible,
-				TickMarkWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
+				TickLineWidth = m_majorTickStyle != null ? m_majorTickStyle.TickMarkWidth : 1,
 				TickColor = m_majorTickStyle != null ? m_majorTickStyle.m_colorRD.ToArgb() : 0,
 				TickLength = m_majorTickStyle != null ? m_majorTickStyle.m_iLineLength : 5,
-				InnerCircleRadiusFactor = m_innerCircleRadiusPercentage / 200f,
-				AllowAngularLabelRepositioning = true,
+				RadiusMultiplier = m_innerCircleRadiusPercentage / 200f,
+				AutoHideLabels = true,
 				TickAlignment = Alignment.Near
 			};
 		}

@@ -868,9 +868,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			axisObj.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axisObj.m_labelsFontRef);
 			// Tick text height is re-measured only when a renderer and MeasureText are available.
 			// Otherwise the previous height is kept.
-			if (ChartTools.HasRenderer(axisObj.m_chart, false) && axisObj.m_chart.MeasureText != null && axisObj.m_labelsFont != null)
+			if (axisObj.m_chart.m_rd != null && axisObj.m_chart.amxcp != null && axisObj.m_labelsFont != null)
 			{
-				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.MeasureText(
+				axisObj.m_iTicktextHeight = (int)axisObj.m_chart.amxcp(
 					StringTable.Get(97708),
 					axisObj.m_labelsFont)
 				.Height;
@@ -1050,6 +1050,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal abstract PointFloatRD GetTitlePosition(BorderedFilledTitle title);
 		public abstract PointFloat ValueToCoord(IPointRound value, bool useDIP = true);
 		internal abstract AngularGridSettings GetSettingsForAngularGrid();
+		internal abstract int GetTickLineLengthPx(); // declared in no first commit; the Polar (016) and Smith (first-commit angpo) axes override it, 016 AxisRoundBase declares it here
 		protected abstract void SetGridDivCount(int NewCount);
 
 		/// <summary>
@@ -1339,7 +1340,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_title?.Dispose();
 
 			// create
-			m_title = new RoundAxisTitle(this, RoundTitleLocation.Outside);
+			m_title = new RoundAxisTitle(this);
 
 			// apply defaults
 			m_title.m_strTitleText = StringTable.Get(97444);
@@ -1371,7 +1372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_units?.Dispose();
 
 			// create
-			m_units = new RoundAxisTitle(this, RoundTitleLocation.Inside);
+			m_units = new RoundAxisTitle(this);
 
 			// apply defaults
 			m_units.m_strTitleText = StringTable.Get(97455);
@@ -1637,9 +1638,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// Calculate height of ticks
 				if (m_labelsFont != null
 					&& m_chart.m_rd != null
-					&& m_chart.MeasureText != null)
+					&& m_chart.amxcp != null)
 				{
-					m_rectTickText = m_chart.MeasureText(
+					m_rectTickText = m_chart.amxcp(
 					StringTable.Get(97501),
 					m_labelsFont);
 				}
@@ -1704,7 +1705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal void MeasureTickTextHeight()
 		{
-			m_iTicktextHeight = (int)m_chart.MeasureText(
+			m_iTicktextHeight = (int)m_chart.amxcp(
 				StringTable.Get(97487),
 				m_labelsFont)
 			.Height;
@@ -1840,7 +1841,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			double magicScaler = 1;
 			SharedFont labelsFont = m_labelsFont;
-			m_rectTickText = m_chart.MeasureText(
+			m_rectTickText = m_chart.amxcp(
 				StringTable.Get(97507),
 				labelsFont);
 			// The drag ring used for hit-testing lies inside the circle for Inside ticks and

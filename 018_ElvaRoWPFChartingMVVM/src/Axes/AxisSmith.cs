@@ -27,7 +27,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		#region Private fields
 
 		[NonSerialized]
-		Views.ViewSmith.GridLineTree m_GridLineTree;
+		global::axis_smith_grid_system m_GridLineTree;
 
 		private static double m_limitFactor;
 		private static double m_limitInc;
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The tree is rebuilt here and again after deserialization because the field is
 			// NonSerialized and is null on a deserialized instance.
-			m_GridLineTree = new Views.ViewSmith.GridLineTree(this, double.NaN);
+			m_GridLineTree = new global::axis_smith_grid_system(this, double.NaN);
 			// These limits are static, so every AxisSmith shares them and each construction writes
 			// them again.
 			m_limitFactor = 2;
@@ -64,8 +64,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.Construct();
 			// The grid options must exist before their custom line lists can be linked, so this
 			// runs after base.Construct.
-			this.m_GridLineTree.CustomLineSettings[Views.ViewSmith.GridLineType.Img.Int()] = this.m_GridOptionsImg.CustomGridLines;
-			this.m_GridLineTree.CustomLineSettings[Views.ViewSmith.GridLineType.Real.Int()] = this.m_GridOptionsReal.CustomGridLines;
+			this.m_GridLineTree.ExtraLines[Views.ViewSmith.GridLineType.Img.Int()] = this.m_GridOptionsImg.CustomGridLines;
+			this.m_GridLineTree.ExtraLines[Views.ViewSmith.GridLineType.Real.Int()] = this.m_GridOptionsReal.CustomGridLines;
 		}
 
 
@@ -74,9 +74,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             // This mirrors Construct; the custom line lists must be linked again or custom grid
             // lines are lost after deserialization.
-            m_GridLineTree = new Views.ViewSmith.GridLineTree(this, double.NaN);
-			this.m_GridLineTree.CustomLineSettings[Views.ViewSmith.GridLineType.Img.Int()] = this.m_GridOptionsImg.CustomGridLines;
-			this.m_GridLineTree.CustomLineSettings[Views.ViewSmith.GridLineType.Real.Int()] = this.m_GridOptionsReal.CustomGridLines;
+            m_GridLineTree = new global::axis_smith_grid_system(this, double.NaN);
+			this.m_GridLineTree.ExtraLines[Views.ViewSmith.GridLineType.Img.Int()] = this.m_GridOptionsImg.CustomGridLines;
+			this.m_GridLineTree.ExtraLines[Views.ViewSmith.GridLineType.Real.Int()] = this.m_GridOptionsReal.CustomGridLines;
         }
 
 		protected override void Dispose(bool disposing)
@@ -130,14 +130,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					bool bFirstHalf = i <= iHalfSteps;
 					// The previous ring value is mapped to a radius on a unit circle, so the
 					// spacing is computed in radius space and then mapped back to a norm real.
-					double offset = NormRealToRad(preNRad, 1d);
+					double offset = anfgt(preNRad, 1d);
 					double p = offset, n = iHalfSteps * 2 + 1 - i + 1;
 					// In the first half the radius is reduced by 0.5 and the divisor by
 					// iHalfSteps, so rings in the first half are spaced differently from those in
 					// the second half.
 					if (bFirstHalf) { p -= 0.5; n -= iHalfSteps; }
 					double x = (p / n);
-					double nextN = RadToNormReal(offset - x, 1d);
+					double nextN = anfgv(offset - x, 1d);
 
 					double mult = 0d;
 					// The divisor picks the rounding step per decade. Example: nextN = 0.37 gives
@@ -244,21 +244,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					#endregion Grid Img preparation
 
 					var ct = this.m_GridLineTree;
-					ct.Rad = dViewRadius;
-					ct.RefValue = this.m_dRefValue;
-					ct.LimitDistance = this.GridDivSpacing;
-					ct.LimitFactor = m_limitFactor;
-					ct.LimitInc = m_limitInc;
-					ct.LimitSkip = (int)m_limitSkip;
+					ct.Radius = dViewRadius;
+					ct.ReferenceImpedance = this.m_dRefValue;
+					ct.GridSpacing = this.GridDivSpacing;
+					ct.SpacingDivisor = m_limitFactor;
+					ct.SpacingMargin = m_limitInc;
+					ct.LevelDistance = (int)m_limitSkip;
 
 					// Clipping to the circle is the inverse of the draw-outside option.
-					ct.ClipToCircle = !this.m_bDrawGridOutside;
-					ct.NormedValues = !this.ShowAbsoluteValues;
+					ct.ClipToArea = !this.m_bDrawGridOutside;
+					ct.NormalizedValues = !this.ShowAbsoluteValues;
 
-					ct.AllowViewOptimization = true;
+					ct.ArrangeEnabled = true;
 					// The tree must be updated with the margin area before its Lines or custom
 					// lines are read.
-					ct.UpdateLines(vr);
+					ct.Arrange(vr);
 
 					var gridLinesToDraw = new MultiList();
 
@@ -267,12 +267,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// Index 0 of the tree lines holds the real lines and index 1 the imaginary
 						// lines.
 						if (this.m_GridOptionsReal.Source.HasFlag(GridLineSource.Normal)) { gridLinesToDraw.Add(ct.Lines[0]); }
-						if (this.m_GridOptionsReal.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.Add(ct.GetCustomGridLines(Views.ViewSmith.GridLineType.Real, vr)); }
+						if (this.m_GridOptionsReal.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.Add(ct.GetExtraLines(Views.ViewSmith.GridLineType.Real, vr)); }
 					}
 					if (this.m_GridOptionsImg.Visible)
 					{
 						if (this.m_GridOptionsImg.Source.HasFlag(GridLineSource.Normal)) { gridLinesToDraw.Add(ct.Lines[1]); }
-						if (this.m_GridOptionsImg.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.Add(ct.GetCustomGridLines(Views.ViewSmith.GridLineType.Img, vr)); }
+						if (this.m_GridOptionsImg.Source.HasFlag(GridLineSource.Custom)) { gridLinesToDraw.Add(ct.GetExtraLines(Views.ViewSmith.GridLineType.Img, vr)); }
 					}
 					DrawData ddGridLine = null;
 					BatchTextDrawItem labelGridLine = null;
@@ -284,20 +284,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					int cCount = 0, rCount = 0;
 					GridOptionsSmith gOptions = null;
 
-					foreach (Views.ViewSmith.GridLine line in gridLinesToDraw)
+					foreach (global::axis_smith_grid line in gridLinesToDraw)
 						{
-						if (!line.Visible)
+						if (!line.IsVisible)
 							continue;
 
-						gOptions = (line.Type == Views.ViewSmith.GridLineType.Img ? this.m_GridOptionsImg : this.m_GridOptionsReal);
-						if (line.Type == Views.ViewSmith.GridLineType.Img) { cCount++; }
-						if (line.Type == Views.ViewSmith.GridLineType.Real) { rCount++; }
+						gOptions = (line.LineType == Views.ViewSmith.GridLineType.Img ? this.m_GridOptionsImg : this.m_GridOptionsReal);
+						if (line.LineType == Views.ViewSmith.GridLineType.Img) { cCount++; }
+						if (line.LineType == Views.ViewSmith.GridLineType.Real) { rCount++; }
 
 						LineStyle ls;
 						ColorRD colLabel;
-						if (line.CustomOptions != null)
+						if (line.Options != null)
                         {
-							var custom = line.CustomOptions;
+							var custom = line.Options;
 							ls = new LineStyle(null)
 							{
 								m_color = custom.m_color,
@@ -306,11 +306,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								m_iPatternScale = custom.m_iPatternScale,
 								m_dWidth = custom.m_dLineWidth
 							};
-							colLabel = line.CustomOptions.m_colLabelColor;
+							colLabel = line.Options.m_colLabelColor;
 						}
 						else
                         {
-							ls = (line.Type == Views.ViewSmith.GridLineType.Img ? gridStyleImg : gridStyleReal);
+							ls = (line.LineType == Views.ViewSmith.GridLineType.Img ? gridStyleImg : gridStyleReal);
 							colLabel = gOptions.m_colLabelColor;
                         }
 
@@ -331,7 +331,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						// Only styles made per line are disposed here; the shared Real and Img
 						// styles are disposed once after the loop.
-						if (line.CustomOptions != null)
+						if (line.Options != null)
 						{
 							ls.Dispose();
                         }
@@ -414,18 +414,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_bIsAngularGridDirty = false;
 		}
 
-		internal DrawData MakeArcDrawData(Views.ViewSmith.GridLine line, LineStyle lineStyle)
+		internal DrawData MakeArcDrawData(global::axis_smith_grid line, LineStyle lineStyle)
 		{
-			var halfRad = m_View.UCValueToCoord(line.Arc.Center.RDConv(), false).RDConv();
+			var halfRad = m_View.UCValueToCoord(line.Geometry.Center.RDConv(), false).RDConv();
 			PointFloatRD[] points = null;
 			RectangleRD areaReal = default(RectangleRD);
 			DrawData dd = null;
 			// The arc radius is stored relative to the tree radius and is scaled to pixels here; a
 			// negative result is made positive by Math.Abs.
-			var rad = line.Arc.Rad * line.Tree.Rad;
-			this.m_chart.m_rd.MakeArcSectorDrawData(halfRad.ToRenderingType(),
-				line.Arc.StartAngle.DegToRad(),
-				line.Arc.EndAngle.DegToRad(),
+			var rad = line.Geometry.Rad * line.Owner.Radius;
+			this.m_chart.m_rd.MakeArcSectorDrawData(halfRad,
+				line.Geometry.StartAngle.DegToRad(),
+				line.Geometry.EndAngle.DegToRad(),
 				0,
 				0,
 				Math.Abs(rad),
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			GridOptionsSmith gridOptions;
 			if (axisDirection == AxisDirection.Real)
 			{
-				fRadiusVal = NormRealToRad(Value, URad);
+				fRadiusVal = anfgt(Value, URad);
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
 				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad - fRadiusVal), (float)m_pointCenter.Y);
@@ -566,7 +566,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				fRadiusVal = (NormImgToRad(Value, 1d) * URad);
+				fRadiusVal = (anfgs(Value, 1d) * URad);
 				// Img circles are centered on the vertical line through the rightmost point,
 				// offset by their signed radius, so negative values lie on the other side.
 				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad), (float)(m_pointCenter.Y - fRadiusVal));
@@ -780,21 +780,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return true;
 		}
 
-		BatchTextDrawItem MakeGridLineLabel(Views.ViewSmith.GridLine line, SharedFont labelsFont, ColorRD colorFont, RectangleRD ViewRect)
+		BatchTextDrawItem MakeGridLineLabel(global::axis_smith_grid line, SharedFont labelsFont, ColorRD colorFont, RectangleRD ViewRect)
 		{
 			//Visibility
-			if (line.Visible == false)
+			if (line.IsVisible == false)
 				return null;
 
 			//Check if input is valid
-			if (double.IsInfinity(line.Tree.Rad) || double.IsNaN(line.Tree.Rad))
+			if (double.IsInfinity(line.Owner.Radius) || double.IsNaN(line.Owner.Radius))
 			{
 				return null;
 			}
 			var val = line.Value;
 			if (double.IsNaN(val))
 				return null;
-			var labelText = line.ValueStr;
+			var labelText = line.Title;
 
 			var val2 = m_bShowAbsValues ? (AbsReal(val)) : val;
 			// A line without its own text shows its value with up to 15 significant digits.
@@ -803,7 +803,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (this.m_bAutoFormatLabels == false)
 			{
-				if (line.Type == Views.ViewSmith.GridLineType.Img)
+				if (line.LineType == Views.ViewSmith.GridLineType.Img)
 				{
 					var eventArgs = new Axes.SupplyCustomImgStringEventArgs(val2, this) { ImgValueAsString = labelText };
 					this.AxisEventToString(this, eventArgs);
@@ -819,10 +819,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 
 
-			double fRadiusVal = line.Tree.Rad;
-			double rad = line.Arc.Rad * fRadiusVal;
-			PointFloatRD lineReal = this.m_View.UCValueToCoord(line.LabelPoint, false);
-			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Arc.Center, false).ToRenderingType();
+			double fRadiusVal = line.Owner.Radius;
+			double rad = line.Geometry.Rad * fRadiusVal;
+			PointFloatRD lineReal = this.m_View.UCValueToCoord(line.OppositePoint, false);
+			PointFloatRD realCenter = this.m_View.UCValueToCoord(line.Geometry.Center, false);
 			PointFloatRD grid2Center = this.m_pointCenter;
 			bool bDrawLabel = true;
 			BatchTextDrawItem label = null;
@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			double fLblBaselineAngle;
 			double fTotalAngle;
 			var tmpSize = this.m_chart.amxcp.Invoke(labelText, labelsFont);
-			if (line.Type == Views.ViewSmith.GridLineType.Real)
+			if (line.LineType == Views.ViewSmith.GridLineType.Real)
 			{
 				// for real{ vertical}
 				measures = new RectangleRD(lineReal.X - tmpSize.Height / 2,
@@ -849,7 +849,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				var extension = (measures.SizeToPF() / 2).Length();
 				// The push direction depends on which side of the real axis the circle point lies,
 				// so labels move outward on both halves.
-				var mult = line.CirclePoint.Y < 0 ? 1 : -1;
+				var mult = line.EdgePoint.Y < 0 ? 1 : -1;
 				lineReal.X += (float)(extension * Math.Sin(fLblBaselineAngle.DegToRad()) * mult);
 				lineReal.Y += (float)(extension * Math.Cos(fLblBaselineAngle.DegToRad()) * mult);
 

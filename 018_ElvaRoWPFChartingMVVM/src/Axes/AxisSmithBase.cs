@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             set { SetValue(RealAxisLineVisibleProperty, value); }
         }
         public static readonly DependencyProperty RealAxisLineVisibleProperty =
-            DependencyProperty.Register("RealAxisLineVisible", typeof(bool), typeof(AxisRoundBase), new PropertyMetadata(true, AxisRoundBase.anfev));
+            DependencyProperty.Register("RealAxisLineVisible", typeof(bool), typeof(AxisRoundBase), new PropertyMetadata(true, AxisRoundBase.OnDiamAxisLineVisibleChanged));
 
         protected bool m_bDrawGridOutside = false;
 
@@ -338,8 +338,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             global::ElvaRo.RenderingEngine.DrawData.Dispose(anfgf);
             anfge = null;
             anfgf = null;
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdm);
-            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref anfdp);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vertexBufferAngularGrid);
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_vertexBufferAxisLine);
             base.FreeDrawData();
             return;
         }
@@ -352,8 +352,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (changedObject == m_AngularTickStyle) 
             { 
                 m_bIsAxisDirty = true; 
-                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(anfdn); 
-                anfdn = null; 
+                ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_vertexBufferTickMarks); 
+                m_vertexBufferTickMarks = null; 
             } 
             if (sender == m_scaleNib) { m_bIsAxisDirty = true; }
             base.ChildPropertyChanged(this, changedObject, changeFlags, propertyName);
@@ -377,9 +377,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                         {
                             // m_AngularTickStyle is dereferenced without a null check, so this
                             // requires the tick style to exist.
-                            if ((m_AngularTickStyle.Visible == false) || (anfdn != null))
+                            if ((m_AngularTickStyle.Visible == false) || (m_vertexBufferTickMarks != null))
                             {
-                                return (m_bAngularLabelsVisible == true) && (anfdm == null);
+                                return (m_bAngularLabelsVisible == true) && (m_vertexBufferAngularGrid == null);
                             }
                         }
                     }
@@ -582,15 +582,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             if (!bOutside)
             {
-                if ((m_bAllowMouseScaling) && (anfek(anfdu, e)))
+                if ((m_bAllowMouseScaling) && (IsInsideScaleNibs2D(m_rectNibMax, e)))
                 {
                     m_mouseOverState = MouseOverState.ScaleNibMax;
                 }
-                else if ((m_bDiamAxisLineVisible) && (anfel(m_iMouseX, m_iMouseY)))
+                else if ((m_bDiamAxisLineVisible) && (IsInsideAmplitudeAxisDragArea(m_iMouseX, m_iMouseY)))
                 {
                     m_mouseOverState = MouseOverState.AmplitudeAxis;
                 }
-                else if ((m_bAngularAxisCircleVisible) && (anfem(m_iMouseX, m_iMouseY)))
+                else if ((m_bAngularAxisCircleVisible) && (IsInsideAngularAxisDragArea(m_iMouseX, m_iMouseY)))
                 {
                     m_mouseOverState = MouseOverState.AngularAxis;
                 }
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
             // The point is converted to normalized form using the current reference and then
             // mapped. The temporary is disposed once its coordinates have been taken.
-            var point = value.Normalized(m_dRefValue);
+            var point = value.GetNormalized_Internal(m_dRefValue);
             var result = NormValueToUCValue(point);
             m_View.UCValueToCoord(ref result, useDIP);
             point.Dispose();
@@ -811,8 +811,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         public void CoordToValue(float x, float y, out double real, out double imaginary, bool useDIP = true)
         {
             var point = CoordToValue(new PointFloat(x, y), useDIP);
-            real = point.m_Real;
-            imaginary = point.m_Img;
+            real = point.RealValue_Internal;
+            imaginary = point.ImgValue_Internal;
 
             return;
         }
@@ -875,7 +875,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 // of other IPointSmith types are copied and then converted with Normalize_Internal.
                 if(p.m_bNormalized) 
                 {
-                    p = p.Normalized(m_dRefValue);
+                    p = p.GetNormalized_Internal(m_dRefValue);
                 }
             }
             else
@@ -889,7 +889,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
         internal PointFloat NormValueToUCValue(PointSmith point)
         {          
-            return NormValueToUCValue(new PointDouble(point.m_Real, point.m_Img));
+            return NormValueToUCValue(new PointDouble(point.RealValue_Internal, point.ImgValue_Internal));
         }
 
         internal PointFloat NormValueToUCValue(PointDouble point)
@@ -946,28 +946,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         /// <summary> 
         /// STRING RENDERING:
         /// </summary>
-        internal override PointFloat angpm(BorderedFilledTitle title)
+        internal override ElvaRo.RenderingDefinitions.PointFloat GetTitlePosition(BorderedFilledTitle title)
         {
             // The title position is treated as a Smith value and converted in pixels, not DIPs.
-            return ElvaRo.Common.InternalExtensions.InternalExtensions.amwgn(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
+            return ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(ValueToCoord(new PointSmith(title.m_pointMouseMoveValuePosition.X, title.m_pointMouseMoveValuePosition.Y), false));
         }
         
-        internal override AngularGridSettings angpn()
+        internal override AngularGridSettings GetSettingsForAngularGrid()
         {
             return new AngularGridSettings()
             {
                 TicksVisible = m_AngularTickStyle != null && m_AngularTickStyle.m_bVisible,
-                TickMarkWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
-                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_color.amvqd() : 0,
+                TickLineWidth = m_AngularTickStyle != null ? m_AngularTickStyle.TickMarkWidth : 1,
+                TickColor = m_AngularTickStyle != null ? m_AngularTickStyle.m_colorRD.ToArgb() : 0,
                 TickLength = m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 5,
-                anffm = 0,
-                anffn = false,
+                RadiusMultiplier = 0,
+                AutoHideLabels = false,
                 TickAlignment = m_AngularTickStyle != null ? m_AngularTickStyle.m_enumAlignment : Alignment.Near
             };
         }
 
 
-        internal override int angpo()
+        internal override int GetTickLineLengthPx()
         {
             return m_AngularTickStyle != null ? m_AngularTickStyle.m_iLineLength : 0;
         }
@@ -1013,7 +1013,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         {
             // RangeChanged fires only while aneyd is set. It carries the reference value that was
             // just stored.
-            if ((aneyd) && (m_rangeChanged != null)) { m_rangeChanged(this, new RangeChangedSmithEventArgs(this, m_dRefValue)); }
+            if ((m_bAllowRangeChangedEvent) && (m_rangeChanged != null)) { m_rangeChanged(this, new RangeChangedSmithEventArgs(this, m_dRefValue)); }
         }
 
         protected override System.Windows.Freezable CreateInstanceCore()

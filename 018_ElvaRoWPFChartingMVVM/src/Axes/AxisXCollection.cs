@@ -10,13 +10,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         public AxisXCollection()
         {
             // Removed axes keep their resources for up to 1024 frames.
-            m_framesToRetainAfterRemove = 1024;
+            m_updateType = 1024;
         }
         internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Read the owning view before the base call, so the layout can still be refreshed once
             // the axis is closed.
-            var viewXY = m_owner.Target as ViewXY;
+            var viewXY = Owner.Target as ViewXY;
             base.OnCollectionChanged(sender, e);
             viewXY.UpdateViewLayout();
         }

@@ -226,13 +226,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         [NonSerialized]
         internal float m_fUnitsHeight;
 
-        /// <summary>
-        /// X axis drawing state: the visible ranges and page settings of the two sweep pages, the
-        /// clip rectangle of each page, and the range and page being drawn, set by the chart.
-        /// </summary>
-        [NonSerialized]
-        internal XAxisDrawingSettings m_drawingSettings = new XAxisDrawingSettings();
-
         [NonSerialized]
         internal AxisPageSettings m_activePageSettings;
 

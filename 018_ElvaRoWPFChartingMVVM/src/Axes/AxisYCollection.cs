@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		public AxisYCollection()
 			: base()
 		{
-			m_stageLimit = 0x400;
+			m_updateType = 0x400;
 		}
 
 		#region NotifyCollection
@@ -22,7 +22,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		/// </summary>
 		internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
 		{
-			ViewXY viewXY = m_owner.Target as ViewXY;
+			ViewXY viewXY = Owner.Target as ViewXY;
 			base.OnCollectionChanged(sender, e);
 			viewXY.SetAxisPositioningIndexs();
 			viewXY.OnAxisLocationChanged();

@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 			EventMarkerFill evdFill = new EventMarkerFill(source.m_owner as IChartNode);
 			if (source.m_bitmapFill != null)
 			{
-				evdFill.m_bitmapFill = BitmapFill.amylz(source.m_bitmapFill, copyFlag);
+				evdFill.m_bitmapFill = BitmapFill.Copy(source.m_bitmapFill, copyFlag);
 			}
 			ChartTools.SetColorAndUpdateColorWPF(ref evdFill.m_color, source.m_color, ref evdFill.m_colorUI);
 			// The gradient render colour is rebuilt from the source's UI colour rather than

@@ -485,9 +485,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
           {
             rec = m_axisX.m_drawingSettings.ListVisibleRangePage0[0];
           }
-          else if (iCheckRec == 1 && 0 < m_axisX.m_drawingSettings.amzno.Count)
+          else if (iCheckRec == 1 && 0 < m_axisX.m_drawingSettings.ListVisibleRangePage1.Count)
           {
-            rec = m_axisX.m_drawingSettings.amzno[0];
+            rec = m_axisX.m_drawingSettings.ListVisibleRangePage1[0];
           }
         }
         if (rec == null)

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             // Every new collection starts with this flag value; the base class reads
             // CollectionFlags, so changing it changes collection behavior.
-            CollectionFlags = 2048u;
+            m_updateType = 2048u;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
+using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Views.View3D;
@@ -162,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             // Calculate X and Z for surface
             CalcRange();
             m_bIsDrawDataDirty = true;
-            InvalidateChart(this, this, RefreshTargets.InvalidateViews, "");
+            ChildPropertyChanged(this, this, RefreshTargets.InvalidateViews, "");
         }
 
 
@@ -181,7 +182,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool suppressOwnLighting = isLightingAvailable;
             // The lit mesh can only be updated in place if it was built for exactly this grid size
             // and lighting data exists.
-            bool directUpdate = rbofn != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
+            bool directUpdate = rbofn != null && m_iCacheSurfaceSizeX == m_iSizeX && m_iCacheSurfaceSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
 
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -194,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             //Ensure axes exist
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
-                PrepareNewDrawData();
+                UpdateAxis();
 
             // Before scrolling, store x range min/max to right axis
             m_axisX.m_dMinimum = newXAxisMin;
@@ -262,10 +263,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     mesh = rbofn;
             if (mesh != null)
             {
-                m_axisY.GetInfoAndFloatArrays(columnValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
+                m_axisY.AxisValuesToCoords(columnValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
                 // Both the new column and the full grid are converted to render heights, because
                 // the engine may rebuild rather than append.
-                m_axisY.GetInfoAndFloatArrays(m_data, view3D.m_dimensions.m_dHeight, ref m_floatDataToRenderY);
+                m_axisY.AxisValuesToCoords(m_data, view3D.m_dimensions.m_dHeight, ref m_floatDataToRenderY);
 
                 // By default the winding is reversed when the bottom side is lit. A reversed Z
                 // axis mirrors the geometry, so it flips the winding back again.
@@ -273,8 +274,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if (m_axisZ.m_bReversed)
                     reverseWinding = !reverseWinding;
                 
-                rbofq = DrawDataType3D.CounterClockwise;
-                m_renderer2.m_rd.InsertColumnBackAndPrepare(ref mesh, ref rbofg, ref rbofn, ref rbofl, ref rbofm, ref m_floatColumnValuesToRenderY, ref rbofq, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
+                rbofq = DrawDataType3D.TriangleListPrimitives;
+                m_chart.m_rd.UpdateSurfaceGridSeries3DDrawData(ref mesh, ref rbofg, ref rbofn, ref rbofl, ref rbofm, ref m_floatColumnValuesToRenderY, ref rbofq, ref m_floatDataToRenderY, sizeX, sizeZ, maxZarrayLen, this.m_bSuppressLighting, reverseWinding, suppressOwnLighting, directUpdate);
 
                 // The engine may replace the mesh, so the result is stored back into whichever
                 // field it came from.
@@ -282,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             // The mesh was updated in place, so a full bitmap recreation is not requested.
             m_bIsDrawDataDirty = false;
-            m_renderer2.Invalidate();
+            m_chart._MessageCountDeploymentKeyUpdate();
             return SurfaceGridInsertResult.OK;
         }
 
@@ -301,7 +302,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool suppressOwnLighting = isLightingAvailable;
             // Same in-place condition as for columns: the lit mesh size must equal the grid size,
             // lighting data must exist, and lighting must be available.
-            bool directUpdate = rbofn != null && m_litSurfaceMeshSizeX == m_iSizeX && m_litSurfaceMeshSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
+            bool directUpdate = rbofn != null && m_iCacheSurfaceSizeX == m_iSizeX && m_iCacheSurfaceSizeZ == m_iSizeZ && rbofm != null && isLightingAvailable;
             
             if (m_data == null)
                 return SurfaceGridInsertResult.NoData;
@@ -312,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             //Ensure axes exist
             if (m_axisX == null || m_axisY == null || m_axisZ == null)
-                PrepareNewDrawData();
+                UpdateAxis();
 
             // Before scrolling, store z range min/max to right axis
             m_axisZ.m_dMinimum = newZAxisMin;
@@ -364,11 +365,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             View3D view3D = m_owner as View3D;
             // As with columns, m_data has already scrolled when this returns NoData.
-            if (view3D == null || m_chart == null || m_renderer2.m_rd == null)
+            if (view3D == null || m_chart == null || m_chart.m_rd == null)
                 return SurfaceGridInsertResult.NoData;
 
             // Update data to renderer - also update draw data...
-            IRenderingEngine rdEngine = m_renderer2.m_rd;
+            IRenderingEngine rdEngine = m_chart.m_rd;
             DrawData mesh = null;
             if (rbofg != null)
                 mesh = rbofg;
@@ -387,7 +388,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 if (rdEngine.DrawData3DContainsPrimitiveVerticesWithNormals(mesh))
                 {
                     // Write new data to GPU array
-                    m_axisY.GetInfoAndFloatArrays(rowValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
+                    m_axisY.AxisValuesToCoords(rowValuesY, view3D.m_dimensions.m_dHeight, ref m_floatColumnValuesToRenderY);
 
                     if (rdEngine.IsDrawData3DIndexed(mesh))
                     {
@@ -405,14 +406,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         if (suppressOwnLighting)
                         {
                             // Clear old lighting data
-                            rbofl = m_renderer2.m_rd.ClearNormalData(rbofl, mesh, false);
+                            rbofl = m_chart.m_rd.StoreVertexBufferDataFrom3DVertices(rbofl, mesh, false);
                             
                             if(!directUpdate)
-                                rbofm = m_renderer2.m_rd.ClearLightingData(rbofm, mesh, false);
-                            if (rdEngine.Get3DDDType(mesh) == DrawDataType3D.Clockwise)
-                                rbofq = DrawDataType3D.Clockwise;
+                                rbofm = m_chart.m_rd.StoreIndexBufferDataFromIndices(rbofm, mesh, false);
+                            if (rdEngine.Get3DDDType(mesh) == DrawDataType3D.TexturedTriangleListPrimitives)
+                                rbofq = DrawDataType3D.TexturedTriangleListPrimitives;
                             else
-                                rbofq = DrawDataType3D.CounterClockwise;
+                                rbofq = DrawDataType3D.TriangleListPrimitives;
 
                             // The unlit mesh reference is dropped here, so the assignment below
                             // stores the mesh as m_litSurfaceMesh.
@@ -427,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         // restitch the edge between the old row and the new one.
                         float[] tempfloatColumnValuesToRenderY = new float[sizeX];
                         for (int i = 0; i < sizeX; i++)
-                            tempfloatColumnValuesToRenderY[i] = m_axisY.GetInfoPosition(m_data[i, sizeXm2].Y, view3D.m_dimensions.m_dHeight);
+                            tempfloatColumnValuesToRenderY[i] = m_axisY.AxisValueToCoord(m_data[i, sizeXm2].Y, view3D.m_dimensions.m_dHeight);
                         rdEngine.InsertRowBackAndScrollToSurfaceGrid3DTriangleDrawData(mesh, sizeX, sizeZ, maxZarrayLen, m_bSuppressLighting, reverseWinding, sizeXm2, tempfloatColumnValuesToRenderY, ref m_floatColumnValuesToRenderY);
                     }
                 }
@@ -437,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             // The mesh was updated in place, so no bitmap rebuild is requested.
             m_bIsDrawDataDirty = false;
-            m_renderer2.Invalidate();
+            m_chart._MessageCountDeploymentKeyUpdate();
             return SurfaceGridInsertResult.OK;
         }
 
@@ -847,7 +848,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
             instance.m_dContourLineWidth = newValue;
             // Width changes affect bitmap-filled contour rendering, so that bitmap is invalidated.
-            instance.InvalidateBitmapFillRendering();
+            instance.FreeContourLineDrawData();
             instance.InvalidateChart(RefreshTargets.InvalidateViews, null);
         }
         #endregion ContourLineWidth
@@ -879,7 +880,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 return;
             }
             instance.m_contourLineType = newValue;
-            instance.InvalidateBitmapFillRendering();
+            instance.FreeContourLineDrawData();
             // The contour type changes which geometry is built, so the data is rebuilt, not just
             // redrawn.
             instance.InvalidateChart(RefreshTargets.RebuildData, null);

@@ -325,12 +325,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			// Both flags must be set before re-rendering so that min/max and geometry are
 			// recomputed from the shifted grid.
 			this.m_bMinMaxCalculated = false;
-			this.m_bDataInvalidated = true;
+			this.m_bIsDrawDataDirty = true;
 			// Re-rendering is requested only when this check on the owner passes. Otherwise only
 			// the flags record the change.
-			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_owner, false))
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				this.m_owner.ReRenderSeries();
+				this.m_chart._MessageCountDeploymentKeyUpdate();
 			}
 			return true;
 		}
@@ -370,10 +370,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 				base.SetCurrentValue(SurfaceMeshSeries3D.DataProperty, this.m_data);
 			}
 			this.m_bMinMaxCalculated = false;
-			this.m_bDataInvalidated = true;
-			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_owner, false))
+			this.m_bIsDrawDataDirty = true;
+			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
 			{
-				this.m_owner.ReRenderSeries();
+				this.m_chart._MessageCountDeploymentKeyUpdate();
 			}
 			return true;
 		}
@@ -443,11 +443,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 			// Each callback compares the new value with its cached field first, so setting the
 			// same value raises no NotifyChange. The fields also let the Has* queries run without
 			// GetValue.
-			if (s.m_bLightingFromTop == bTop)
+			if (s.m_bSurfaceLightedFromTop == bTop)
 			{
 				return;
 			}
-			s.m_bLightingFromTop = bTop;
+			s.m_bSurfaceLightedFromTop = bTop;
 			s.InvalidateChart(32u, null);
 		}
 

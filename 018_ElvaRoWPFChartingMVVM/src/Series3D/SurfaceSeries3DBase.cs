@@ -24,6 +24,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs: fields this class reads and never declared.
         internal ColorRD m_colorContourLine = ColorRD.Black;
+
+        /// <summary>
+        /// Surface data dependency property: SurfaceGridSeries3D and SurfaceMeshSeries3D set it to the
+        /// data array after changing the array in place (declared nowhere; written from those callers).
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty DataProperty = System.Windows.DependencyProperty.Register("Data", typeof(SurfacePoint[,]), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null));
+
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs (ContourPaletteProperty and
+        // OnContourPaletteChanged; UpdatePaletteRange -> InvalidateSurfaceRenderObjects, its name here; the rebuild flag is
+        // RefreshTargets.InvalidateViews): the chart's theme code (LanneRen.7) sets the surfaces' palette through it.
+        /// <summary> Contour palette dependency property. </summary>
+        public static readonly System.Windows.DependencyProperty ContourPaletteProperty = System.Windows.DependencyProperty.Register("ContourPalette", typeof(ValueRangePalette), typeof(SurfaceSeries3DBase), new System.Windows.PropertyMetadata(null, OnContourPaletteChanged));
+
+        internal static void OnContourPaletteChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            SurfaceSeries3DBase series = (SurfaceSeries3DBase)d;
+            ValueRangePalette palette = (ValueRangePalette)e.NewValue;
+            if (series.m_palette == palette)
+                return;
+            if (series.m_palette != null)
+                series.m_palette.Dispose();
+            series.m_palette = palette;
+            if (palette != null)
+                palette.SetSubNodeOwners(series);
+            series.InvalidateSurfaceRenderObjects();
+            series.InvalidateChart(RefreshTargets.InvalidateViews, null);
+        }
         #region Fields
 
         /// <summary>
@@ -95,6 +122,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal object rbofj;
         [NonSerialized]
         internal Matrix[][] rbofk;
+        // Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/Series3D/SurfaceSeries3DBase.cs (the source of this file):
+        /// <summary>Grid size the cached surface (rbofn) and its static index buffer (rbofm) were built for; the scrolling
+        /// inserts reuse the index buffer only at this size (016 SurfaceSeries3DBase m_iCacheSurfaceSizeX/Z).</summary>
+        [NonSerialized]
+        internal int m_iCacheSurfaceSizeX;
+        [NonSerialized]
+        internal int m_iCacheSurfaceSizeZ;
+
+        /// <summary> The largest vertex count that one static surface buffer takes (16-bit index space). </summary>
+        private const int MaxSurfaceVerticesForGPU = 65536;
+
+        /// <summary>
+        /// True when a surface of this size fits one static vertex buffer, so the GPU can shade it
+        /// (the Bindable flavour's SurfaceSeries3DBase.CheckSurfaceSizeForGPU, written from the same callers).
+        /// </summary>
+        internal static bool CheckSurfaceSizeForGPU(int sizeX, int sizeZ)
+        {
+            return (long)sizeX * sizeZ <= MaxSurfaceVerticesForGPU;
+        }
 
         /// <summary>Maps the waterfall's IntensityFillStyle onto the surface fill styles (016
         /// GetSurfaceFillStyle); Paletted colours by Y.</summary>
@@ -280,6 +326,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             if (m_palette != null)
                 m_palette.rblhk();
+            FreeContourLineDrawData();
+        }
+
+        /// <summary>
+        /// Frees the contour line draw data (016 SurfaceSeries3DBase.FreeContourLineDrawData); the contour
+        /// line width and type callbacks call it.
+        /// </summary>
+        internal void FreeContourLineDrawData()
+        {
             if (rbofi != null)
             {
                 foreach (ElvaRo.RenderingEngine.DrawData dd in rbofi)

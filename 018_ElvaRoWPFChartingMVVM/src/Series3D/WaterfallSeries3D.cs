@@ -275,9 +275,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             bool isFrontSurfaceLit = (LightedSide)e.NewValue == LightedSide.Front;
 
-            if (view.m_LightedSurface == isFrontSurfaceLit) return;
+            if (view.m_bSurfaceLightedFromTop == isFrontSurfaceLit) return;
 
-            view.m_LightedSurface = isFrontSurfaceLit;
+            view.m_bSurfaceLightedFromTop = isFrontSurfaceLit;
 
             view.InvalidateChart(32u, null);
         }
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             WaterfallSeries3D view = (WaterfallSeries3D)d;
 
-            SurfaceFillStyle value = InternalToFillStyle((IntensityFillStyle)e.NewValue);
+            SurfaceFillStyle value = rbogl((IntensityFillStyle)e.NewValue);
 
             if (view.m_fillStyle == value) return;
 

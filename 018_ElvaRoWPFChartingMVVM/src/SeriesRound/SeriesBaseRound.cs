@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		{
 			// The default title is hidden, red and placed at the inner top. Its drop shadow is
 			// black at alpha 200, offset by 1 pixel in X and Y.
-			this.m_title = new RoundSeriesTitle(this, RTitlePosition.InnerTop);
+			this.m_title = new RoundSeriesTitle(this, FontUsage.SeriesBaseRoundTitle);
 			this.m_title.m_bVisible = false;
 			this.m_title.m_strTitleText = "Series name";
 			this.m_title.m_dAngle = 0;
@@ -391,8 +391,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 			// These rectangles referred to the drawing just released, so they are reset to Empty.
 			if (this.m_legendBoxObject != null)
 			{
-				this.m_legendBoxObject.m_leftBottomLegendPointRD = RectangleRD.Empty;
-				this.m_legendBoxObject.m_lastDataPointOfSeriesRD = RectangleRD.Empty;
+				this.m_legendBoxObject.m_rectLegendBoxTitleText = RectangleRD.Empty;
+				this.m_legendBoxObject.m_rectLegendCheckBox = RectangleRD.Empty;
 			}
 		}
 

@@ -243,10 +243,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                 dataSeriesSmith.m_iPointCount = dataSeriesSmith.m_aPoints != null ? dataSeriesSmith.m_aPoints.Length : 0;
                 dataSeriesSmith.SetCurrentValue(PointCountProperty, dataSeriesSmith.m_iPointCount);
             }
-            dataSeriesSmith.PrivnProp(32u, null);
+            dataSeriesSmith.InvalidateChart(32u, null);
         }
         public static readonly DependencyProperty PointCountProperty =
-            DependencyProperty.Register("PointCount", typeof(int), typeof(SeriesBaseSmith), new PropertyMetadata(0, ObjPCountChanged));
+            DependencyProperty.Register("PointCount", typeof(int), typeof(SeriesBaseSmith), new PropertyMetadata(0, Series3D.PointLineSeries3D.OnPointCountPropertyChanged));
 
 
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[] { };
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             if (vi != null)
             {
                 double Result = 0;
-                vi.PrivGetNearestDataPoint(new PointFloat((float)xCoordinate, (float)yCoordinate), this, out Result, out nearestRealComponent, out nearestImaginaryComponent);
+                vi.muehq(new ElvaRo.RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out Result, out nearestRealComponent, out nearestImaginaryComponent);
                 // A NaN distance from the view means no point was found.
                 return !double.IsNaN(Result);
             }

@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         private void SetTitle(Titles.SeriesTitle value)
         {
-            SetTitle(ref m_title, value);
+            mtvbr(ref m_title, value);
         }
 
         private void SetFill(Fill value)

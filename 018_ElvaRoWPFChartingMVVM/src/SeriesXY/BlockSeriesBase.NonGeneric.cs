@@ -253,11 +253,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     segmentIndex = m_axisX.xqrmz(x);
                 }
-                List<gtayw> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_drawingSettings.yxkhn : m_axisX.m_drawingSettings.yxkho;
-                gtayw axisSegmentX = null;
+                List<tasqq> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.ListVisibleRangePage1;
+                tasqq axisSegmentX = null;
                 for (int nn = 0; nn < listSegmentsX.Count; nn++)
                 {
-                    if (listSegmentsX[nn].oqoit.Left <= x && x <= listSegmentsX[nn].oqoit.Right)
+                    if (listSegmentsX[nn].DrawRectangle.Left <= x && x <= listSegmentsX[nn].DrawRectangle.Right)
                     {
                         axisSegmentX = listSegmentsX[nn];
                         break;
@@ -1886,21 +1886,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// candidate nearest the cursor; its values come from converting the pixel position back
         /// through the axes. NaN is returned when there is no candidate.
         /// </summary>
-        internal PointFloat inhwn(PointFloat point1, PointFloat point2, gtayw segment,
+        internal PointFloat inhwn(PointFloat point1, PointFloat point2, tasqq segment,
             RectangleRD area, int segmentIndex, long index1, long index2, PointFloat cursorPoint, ref float distance, out PointDouble2D value)
         {
             List<PointFloat> list0 = new List<PointFloat>(2);
-            var list = opjze(point1, point2, area, segment, segmentIndex);
+            var list = muaoh(point1, point2, area, segment, segmentIndex);
             if (list != null && 0 < list.Count)
             {
                 list0.AddRange(list);
             }
             PointFloat[] array = new PointFloat[] { point1, point2 };
-            List<bool> list2 = opjzf(list0, array);
+            List<bool> list2 = muaoi(list0, array);
             PointFloat pointFloat = new PointFloat();
             int bestIntersectionIndex = 0;
             long bestCA = -1;
-            this.opjzd(list0, list2, point1.X, index1, 1,
+            this.muaog(list0, list2, point1.X, index1, 1,
                 point2.X, index2, 1, cursorPoint, ref pointFloat, ref bestCA, ref bestIntersectionIndex, ref distance);
             if (0 <= bestCA)
             {
@@ -2053,7 +2053,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float segmentTop;
             float segmentHeight;
             this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            RectangleRD area = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).oqoit;
+            RectangleRD area = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).DrawRectangle;
             bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
@@ -2128,7 +2128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                gtayw valueRange = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                tasqq valueRange = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2154,7 +2154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         x1Value = this.m_aBinPoints[index, BIN_X0];
                         y1Value = this.m_aBinPoints[index, BIN_Y0] + m_dOffset;
-                        opjzg(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
+                        muaoj(cursorPoint, ref minDistance, ref ptClosestSnappedDataPoint, ref result, x1Value, y1Value, x1Value, y1Value, valueRange, bClampY, out _, true);
                         snappedPoint = ptClosestSnappedDataPoint;
                         return new PointDouble2D(x1Value, y1Value);
                     }
@@ -2215,7 +2215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             x2Value = pair.X;
                             y2Value = pair.Y + m_dOffset;
                         }
-                        if (valueRange.oqoip < x1Value)
+                        if (valueRange.Maximum < x1Value)
                         {
                             break;
                         }

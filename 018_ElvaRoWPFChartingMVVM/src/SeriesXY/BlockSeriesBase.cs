@@ -823,7 +823,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_title.m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_title.m_shadow.m_style);
             m_title.SetCurrentValue(SeriesTitle.HorizontalAlignProperty, m_title.m_enumHorizAlign);
             m_title.SetCurrentValue(SeriesTitle.VerticalAlignProperty, m_title.m_enumVertAlign);
-            m_title.SetCurrentValue(TitleBase.ColorProperty, m_chart.CalcColor(m_title.m_color));
+            m_title.SetCurrentValue(TitleBase.ColorProperty, ChartTools.CalcColor(m_title.m_color));
             SetCurrentValue(TitleProperty, m_title);
         }
 
@@ -865,7 +865,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_bUpdateDIP = true;
             // The render color is derived again from the UI color after deserialization, and the
             // position is marked for recalculation.
-            m_title.m_color = m_chart.GetRDColor(m_title.m_colorUI);
+            m_title.m_color = ChartTools.CalcColor(m_title.m_colorUI);
         }
 
         /// <summary>
@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 {
                     code |= 32768u;
                 }
-                SignalViewUpdate(code, null);
+                InvalidateChart(code, null);
             }
         }
         #endregion
@@ -1048,7 +1048,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (useDIP)
             {
                 // Pixel coordinates are converted to DIP first, because m_rect is kept in DIP.
-                UserInteractiveObject.ConvertPixelDIP(ref x, ref y);
+                UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
             }
             return m_rect.Contains(x, y);
         }
@@ -1061,7 +1061,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             base.SetItemDragStartPosition();
             // Stores how far the line was from the grab point, so the line keeps that offset while
             // dragging instead of jumping to the cursor.
-            m_iOffset = (int)(m_rect.Y - m_iMouseStartY);
+            m_iOffset = (int)(m_rect.Y - m_iMouseDownY);
         }
 
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // A drag starts only after the mouse moves more than 5 units from the press point,
                 // measured as the sum of the X and Y distances. Smaller moves stay as selection.
-                if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iMouseStartX - m_iMouseX) + Math.Abs(m_iMouseStartY - m_iMouseY) > 5))
+                if (enumEvent == UserInteractiveDeviceEventType.Moved && (Math.Abs(m_iMouseDownX - m_iMouseX) + Math.Abs(m_iMouseDownY - m_iMouseY) > 5))
                 {   // Drag it up !!!
                     m_interactionState = UserInteractiveObject.InteractionState.Drag;
                     SetItemDragStartPosition();
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // The mouse Y plus the grab offset, half the line width and one more unit is
                     // converted to an axis value. Example: width 4, mouse 200, offset -3 gives
                     // position 200.
-                    if (m_axisY.CalcCoordInverse(m_iMouseY + m_iOffset + lineThickness + 1, out dValue))
+                    if (m_axisY.CoordToValueInternal(m_iMouseY + m_iOffset + lineThickness + 1, out dValue))
                     {
                         Value = dValue;
                     }
@@ -1197,7 +1197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.SetTitle(value);
-            series.SignalViewUpdate(0u, null);
+            series.InvalidateChart(0u, null);
         }
 
         /// <summary>
@@ -1237,7 +1237,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return;
             }
             series.SetLineStyle(value);
-            series.SignalViewUpdate(64u, null);
+            series.InvalidateChart(64u, null);
         }
 
         /// <summary>
@@ -1319,7 +1319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             series.m_bIsBehind = newValue;
             // View code 64 is sent for drawing order changes, the same code used for line style
             // changes.
-            series.SignalViewUpdate(64u, null);
+            series.InvalidateChart(64u, null);
         }
 
         /// <summary>

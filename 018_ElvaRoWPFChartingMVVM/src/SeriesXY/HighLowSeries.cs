@@ -90,7 +90,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 m_title.m_fontRef.Dispose();
             }
             m_title.m_font = DefaultFonts.Create(FontUsage.HighLowSeriesTitle);
-            m_title.m_fontRef = ChartControl.CreateFontRef(m_title.m_font, m_title);
+            m_title.m_fontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_title.m_font, m_title);
 
             ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Black, ref m_title.m_colorUI);
 
@@ -419,7 +419,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
             // Raised after the lock is released, so DataChanged handlers run without holding
             // m_oLockPoints.
-            RaiseDataChanged(this, this, 0u, "");
+            ChildPropertyChanged(this, this, 0u, "");
         }
 
         #region I/O
@@ -442,21 +442,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             ChartTools.SeparatorCSV_GetValuesForSeries(separator, out separatorChar, out separatorCharCSV);
 
             #region Local Function
-            ChartTools.CSVLineParser readPoint = s =>
+            ChartTools.CsvLineReader readPoint = s =>
             {
                 // StringSplitOptions.None keeps empty fields. With ';' as separator, "1;;2" splits
                 // into three fields with an empty middle one and passes the count check. A
                 // trailing separator, as in "1;2;3;", gives four fields and the row is rejected.
-                var p = s.Split(separatorChar, StringSplitOptions.None);
+                var p = s.Split(separatorChar);
 
                 if (p.Length != 3)
                     return false;
 
                 HighLowSeriesPoint hlp = new HighLowSeriesPoint();
 
-                hlp.X = StringToFloat(p[0]);
-                hlp.YHigh = StringToFloat(p[1]);
-                hlp.YLow = StringToFloat(p[2]);
+                hlp.X = ParseCsvDouble(p[0]);
+                hlp.YHigh = ParseCsvDouble(p[1]);
+                hlp.YLow = ParseCsvDouble(p[2]);
 
                 csvPoints.Add(hlp);
 
@@ -464,7 +464,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             };
             #endregion
 
-            var readme = ChartTools.ReadCSV(file, separator, readPoint);
+            var readme = ChartTools.ReadCsvFile(file, separator, readPoint);
 
             // Points are replaced only when the whole read reports success; otherwise the current
             // data stays. Assigning Points goes through PointsChanged, so the loaded rows replace
@@ -489,7 +489,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             bool bSuccessful = false;
 
             // File.CreateText below overwrites any existing file at this path.
-            ChartTools.PrepareFilepathForCSVWrite(file);
+            ChartTools.TryDelete(file);
 
             // Open file
             using (StreamWriter writer = File.CreateText(file))
@@ -520,9 +520,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         string szRow = string.Format("{0}" + separatorChar +
                                                      "{1}" + separatorChar +
                                                      "{2}",
-                                                     ChartTools.FloatToCSV(point.X, separatorCharCSV),
-                                                     ChartTools.FloatToCSV(point.YHigh, separatorCharCSV),
-                                                     ChartTools.FloatToCSV(point.YLow, separatorCharCSV));
+                                                     ChartTools.DoubleValueToLineCSV(point.X, separatorCharCSV),
+                                                     ChartTools.DoubleValueToLineCSV(point.YHigh, separatorCharCSV),
+                                                     ChartTools.DoubleValueToLineCSV(point.YLow, separatorCharCSV));
 
                         // Write row.
                         writer.WriteLine(szRow);

@@ -133,13 +133,13 @@ DependencyProperty.Register("PointColor", typeof(Color), typeof(HighLowSeriesPoi
     {        
         public HighLowSeriesPointCollection()
         {
-            m_uiFlagsForCollectionChange =
+            m_updateType =
                 32u;
         }
 
         internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            (m_ownerWeakReference.Target as HighLowSeries).m_iActualPointCount = Count;
+            (Owner.Target as HighLowSeries).m_iPointCount = Count;
             base.OnCollectionChanged(sender, e);
         }
 

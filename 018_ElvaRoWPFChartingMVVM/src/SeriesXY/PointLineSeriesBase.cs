@@ -355,6 +355,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ChildPropertyChanged(this, this, (uint)ModifyFlags.Misc, "");
 			}
 		}
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs :294: the Title dependency
+		// property that HighLowSeries and HighLowSeriesBase set with SetCurrentValue.
+		/// <summary> Title as a dependency property (HighLowSeries(Base) set it with SetCurrentValue; BlockSeriesBase's form). </summary>
+		public static readonly System.Windows.DependencyProperty TitleProperty =
+			System.Windows.DependencyProperty.Register("Title", typeof(SeriesTitle), typeof(PointLineSeriesBase), new System.Windows.PropertyMetadata((SeriesTitle)null, TitleChanged));
+		internal static void TitleChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			var series = (PointLineSeriesBase)d;
+			series.SetTitle((SeriesTitle)e.NewValue);
+			series.InvalidateChart((uint)ModifyFlags.Misc);
+		}
 		///<Summary>
 		/// Series event markers.
 		///</Summary>
@@ -664,7 +675,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		void SetTitle(SeriesTitle title)
 		{
-			SetTitle(ref m_title, title);
+			mtvbr(ref m_title, title);
 		}
 
 		/// <summary>
@@ -835,9 +846,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			return false;
 		}
 
-		internal override void ReleaseRenderObjects()
+		internal virtual void ReleaseRenderObjects()
 		{
-			base.ReleaseRenderObjects();
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_lineObject);
 			global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_pointsObject);
 		}
@@ -1074,7 +1084,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		{
 			// The point count is reset to zero after deserialization.
 			m_iPointCount = 0;
-			m_pointStyle.OnBeforeRebuild();
 			m_lastDrawPoint = new DrawPoint();
 			InitializeNonSerializedFields();
 		}
@@ -1207,7 +1216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					pointsT[i].X = points[i].X / fDpiXFactor;
 					pointsT[i].Y = points[i].Y / fDpiYFactor;
-					colorsT[i] = this.LineStyle.ColorArgb;
+					colorsT[i] = this.LineStyle.m_color.ToArgb();
 				}
 
 				var eventData = new CustomLinePointColoringAndShapingEventArgs();
@@ -1529,7 +1538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				Color color;
 				m_palette.GetColorByValue(m_dLastCursorY, out color);
-				return ChartUtils.ToColorRD(color);
+				return ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(color);
 			}
 			if (IsCustomColoringActive() && m_aCustomColorIndices != null)
 			{
@@ -1664,18 +1673,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			for (int i = 0; i < pCount; i += 2)
 			{
 				PointFloat flpA = HLinternals.Coords[i + 0], flpB = HLinternals.Coords[i + 1];
-				List<PointFloat> vertHoriSegResults = GetCrossingPoints(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
+				List<PointFloat> vertHoriSegResults = muaoh(flpA, flpB, HLinternals.Area, HLinternals.Segment, HLinternals.SheetIndex);
 				if (vertHoriSegResults != null && 0 < vertHoriSegResults.Count)
 				{
 					extraPointsList.AddRange(vertHoriSegResults);
 				}
 			}
 
-			List<bool> isExtraPointInGraph = GetPointsInsideFlags(extraPointsList, HLinternals.Coords);
+			List<bool> isExtraPointInGraph = muaoi(extraPointsList, HLinternals.Coords);
 			long tmpSegmCrossingAt = -1;
 			// FindBestCrossing updates the best point and distance and may report the data index
 			// of a crossing. That index becomes the highlighted point used for snapping.
-			FindBestCrossing(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
+			muaog(extraPointsList, isExtraPointInGraph, p1.X, p1.DataIndex, p1.LineIndex, p2.X, p2.DataIndex, p2.LineIndex, HLparams.Point, ref HLinternals.BestPoint, ref tmpSegmCrossingAt, ref HLinternals.ValidPointCount, ref HLinternals.BestDistance);
 			if (0L <= tmpSegmCrossingAt)
 			{
 				muanp = (int)tmpSegmCrossingAt;
@@ -1817,7 +1826,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// xMinD ≤ xMaxD for the range query.
 				if (m_axisX.m_bReversed)
 				{
-					GeneralTools.Swap(ref xMinD, ref xMaxD);
+					global::ElvaRo.RenderingEngine.Tools.Swap(ref xMinD, ref xMaxD);
 				}
 
 				double xDistDelta, yDistDelta;

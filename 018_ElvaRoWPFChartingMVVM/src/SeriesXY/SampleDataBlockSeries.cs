@@ -1238,21 +1238,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // A file that cannot be opened returns false before any state changes.
-            if (!ChartTools.FileReadyForAccess(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
 
             char cValueSepar;
             char cfloatPoint;
-            ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+            ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
             double dFirstX = Double.NegativeInfinity;
             bool bFirstSet = false;
             double dLastX = 0;
 
             var listPointsSingle = new List<float>();
-            ChartTools.CSVLoadHelperMethod helperMethod = (line) =>
+            ChartTools.CsvLineReader helperMethod = (line) =>
             {
                 var parts = line.Split(cValueSepar);
                 // Only lines with exactly two fields are taken. A header or wider line makes the
@@ -1262,8 +1262,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     return false;
                 }
 
-                double x = ParseDouble(parts[0]);
-                double y = ParseDouble(parts[1]);
+                double x = ParseCsvDouble(parts[0]);
+                double y = ParseCsvDouble(parts[1]);
 
                 dLastX = x;
 
@@ -1277,7 +1277,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 return true;
             };
 
-            bool bLoadSuccess = ChartTools.LoadFromCSVHelper(file, separator, helperMethod).Item1;
+            bool bLoadSuccess = ChartTools.ReadCsvFile(file, separator, helperMethod).Item1;
 
             if (bLoadSuccess)
             {
@@ -1319,7 +1319,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 char cValueSepar;
                 char cfloatPoint;
-                ChartTools.GetCSVSeparatorChars(separator, out cValueSepar, out cfloatPoint);
+                ChartTools.SeparatorCSV_GetValuesForSeries(separator, out cValueSepar, out cfloatPoint);
 
                 if (m_iActualPointCount > 0)
                 {

@@ -15,6 +15,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Titles/BorderedFilledTitle.cs: fields this class reads and never declared.
         internal PointDouble m_pointLockedValuePosition = new PointDouble(double.NaN, double.NaN);
+        // The drag start offset the titles read under the scrambled names anbyn/anbyo (SeriesTitle, PolygonSeriesTitle,
+        // the chart's title placement): declared for no title; EventMarkerCommonBase declares the same pair, 016 UserInteractiveObject
+        // holds it as m_iDraggedOffsetStartX/Y.
+        [NonSerialized] internal int anbyn;
+        [NonSerialized] internal int anbyo;
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =

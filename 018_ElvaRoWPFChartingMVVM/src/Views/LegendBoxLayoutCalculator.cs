@@ -830,7 +830,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             double dDockingY;
             // The top-left pixel position is converted to axis values, so the box can later be
             // docked in data coordinates.
-            dockingXAxis.CoordToValueInternal(iLegendBoxX, out dDockingX, false);
+            dockingXAxis.muddw(iLegendBoxX, out dDockingX, false);
             dockingYAxis.CoordToValueInternal((float)iLegendBoxY, out dDockingY);
             legendBox.m_pointMouseMoveValuePosition = new PointDouble2D(dDockingX, dDockingY);
 

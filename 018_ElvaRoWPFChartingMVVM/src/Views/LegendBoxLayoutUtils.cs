@@ -1075,7 +1075,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 double dValue = iIndex < 0 ? palette.m_dMinValue : palette.rblhg[iIndex].m_dMaxValue;
                 if (series is SurfaceSeries3DBase)
                 {
-                    AxisBase valueAxis = (series as SurfaceSeries3DBase).m_valueAxis;
+                    AxisBase valueAxis = (series as SurfaceSeries3DBase).ValueAxis;
                     strResult = valueAxis.FormatValueCustom(dValue);
                     if (strResult == null || strResult.Length == 0)
                     {

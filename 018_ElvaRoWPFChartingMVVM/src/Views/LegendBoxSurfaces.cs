@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 		/// <summary>
 		/// Scale border color.
 		/// </summary>
-		public static readonly DependencyProperty ScaleBorderColorProperty =  DependencyProperty.Register("ScaleBorderColor", typeof(Color), typeof(LegendBoxSurfaces), new PropertyMetadata(DefaultColors.ScaleBorderColor, new PropertyChangedCallback(OnScaleBorderColorChanged)));
+		public static readonly DependencyProperty ScaleBorderColorProperty =  DependencyProperty.Register("ScaleBorderColor", typeof(Color), typeof(LegendBoxSurfaces), new PropertyMetadata(Colors.Black, new PropertyChangedCallback(OnScaleBorderColorChanged)));
 		/// <summary>
 		/// Scale border color.
 		/// </summary>
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 			m_scaleBorderColorUI = value;
 			// Every color change goes through here so the WPF color and the chart color never
 			// differ.
-			m_scaleBorderColor = m_scaleBorderColorUI.SetColor();
+			m_scaleBorderColor = ChartTools.CalcColor(m_scaleBorderColorUI);
 		}
 		[System.Runtime.Serialization.OnDeserialized()]
 		protected void OnDeserialized(System.Runtime.Serialization.StreamingContext context)

@@ -9,6 +9,7 @@ using SharpDX;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using static ElvaRo.WPF.ChartingMVVM.Extensions.Extensions;
+using VectorExtensions = ElvaRo.Common.InternalExtensions.InternalExtensions; // declared nowhere: the vector helpers 016 Camera3D calls there (ToNormalVector3, Normalized, ToVector3)
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -1454,7 +1455,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     {
                         // In ZXY_Extrinsic, the horizontal drag axis is derived from the up column
                         // of the current view.
-                        var vectorUp_interm = MathRoutines.SolveNearestUnitAxis(VectorExtensions.ToNormalizedVector3(relV.Column2));
+                        var vectorUp_interm = MathRoutines.SolveNearestUnitAxis(VectorExtensions.ToNormalVector3(relV.Column2));
                         this.vectorUpView = vectorUp_interm;
                         return;
                     }
@@ -1510,7 +1511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     string.Format("Camera distance to target must be at least {0}, was {1}. Target will be moved accordingly.", m_dMinViewDist, distance),
                     null, false, null, null);
                 distance = (float)m_dMinViewDist;
-                target = location + VectorExtensions.ToNormalized(direction) * distance;
+                target = location + VectorExtensions.Normalized(direction) * distance;
                 m_target.SetValues(target.X, target.Y, target.Z);
             }
             m_dViewDistance = distance;
@@ -1524,7 +1525,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // up column of the view.
             if (up.IsZero)
             {
-                up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : VectorExtensions.ToNormalizedVector3(matView.Column2);
+                up = m_eOrientationMode == OrientationModes.XYZ_Mixed ? vectorUpView : VectorExtensions.ToNormalVector3(matView.Column2);
             }
             double[] angles = MathRoutines.CameraVectorsToAngles(m_eOrientationMode, direction, up);
             m_dRotationX = angles[0].RadToDeg();
@@ -1580,7 +1581,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // The fallback up is perpendicular to both the Z axis and the view direction. Its
                 // sign flips when the Y rotation, reduced to one full turn, is beyond 180 degrees.
-                Vector3 camUp = VectorExtensions.ToNormalized(Vector3.Cross(
+                Vector3 camUp = VectorExtensions.Normalized(Vector3.Cross(
                     (float)(MathRoutines.AngleRadInFirstFullCircle(rotY) > Math.PI ? -1 : 1) * Vector3.UnitZ, dirVec));
                 matView = Matrix.LookAtLH(relativeViewPos, target, camUp);
                 RaiseBadRotationRecoveryMessage("Camera inside up vector's non-zero radius. Up vector changed.");
@@ -1605,13 +1606,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Reported once per run of bad orientations, and only when the camera is attached to a
             // tree root.
-            if (!anglesWereAssignedOverLimitsWarningGiven && this.TreeRoot != null)
+            if (!anglesWereAssignedOverLimitsWarningGiven && this.m_chart != null)
             {
                 string str = ((m_eOrientationMode != OrientationModes.XYZ_Mixed) ? ", will automatically turn to ZXY_Extrinsic mode" : "");
                 string message = string.Format(
                     "Automatic rotation angle changed to avoid a singularity in vertical axis {0},{1},{2}{3}. \r\n{4}",
                     new object[] { m_dRotationX, m_dRotationY, m_dRotationZ, str, extraInfo });
-                this.TreeRoot.ReportMessage(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, message, null, false, null);
+                this.m_chart.HandleChartMessage(MessageSeverity.Warning, MessageType.ProblematicCameraOrientation, this, message, null, false, null);
                 anglesWereAssignedOverLimitsWarningGiven = true;
             }
         }

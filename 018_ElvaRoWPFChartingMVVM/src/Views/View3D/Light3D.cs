@@ -186,7 +186,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             set { SetValue(AttenuationConstantProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationConstantProperty = ChartNode.RegisterDependencyPropertyNumber<double,Light3D>("AttenuationConstant",
+        public static readonly DependencyProperty AttenuationConstantProperty = ChartNode.RegisterDependencyProperty<double,Light3D>("AttenuationConstant",
             0.5,
             (target, e) =>
             {
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             set { SetValue(AttenuationLinearProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationLinearProperty = ChartNode.RegisterDependencyPropertyNumber<double, Light3D>("AttenuationLinear",
+        public static readonly DependencyProperty AttenuationLinearProperty = ChartNode.RegisterDependencyProperty<double, Light3D>("AttenuationLinear",
             0.1,
             (target, e) =>
             {
@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             set { SetValue(AttenuationQuadraticProperty, value); }
         }
 
-        public static readonly DependencyProperty AttenuationQuadraticProperty = ChartNode.RegisterDependencyPropertyNumber<double, Light3D>("AttenuationQuadratic",
+        public static readonly DependencyProperty AttenuationQuadraticProperty = ChartNode.RegisterDependencyProperty<double, Light3D>("AttenuationQuadratic",
             0.05,
             (target, e) =>
             {

@@ -117,8 +117,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_material = new Material3D(this);
 
             // Sets the render-side and UI-side color fields together so they start in agreement.
-            ColorToColor(ref m_material.m_material.m_diffuseColor, ColorRD.Green, ref m_material.m_diffuseColorUI);
-            ColorToColor(ref m_material.m_material.m_specularColor, ColorRD.DarkGray, ref m_material.m_specularColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_material.m_material.m_diffuseColor, ColorRD.Green, ref m_material.m_diffuseColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_material.m_material.m_specularColor, ColorRD.DarkGray, ref m_material.m_specularColorUI);
             m_material.m_dSpecularPowerUI = 20;
             // Shininess mirrors the specular power as a float, so both start at 20.
             m_material.m_material.m_fSpecularPower = (float)m_material.m_dSpecularPowerUI;

@@ -234,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_owner != null)
             {
-                (m_owner as Rectangle3D).m_bIsDrawDataDirty |= m_bIsDrawDataDirty;
+                (m_owner as Rectangle3D).m_rectangleFillNeesUpdate |= m_bIsDrawDataDirty;
                 base.ChildPropertyChanged(this, source, flags, param);
                 // Cleared only after the relay, because the owner now carries the dirty state.
                 m_bIsDrawDataDirty = false;

@@ -26,7 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// Not serialized. OnDeserialized rebuilds it from m_fontCategoryRef.
         /// </summary>
         [NonSerialized]
-        internal FontData m_fontFamilyCategoryRef;
+        internal ElvaRo.RenderingDefinitions.SharedFont m_fontFamilyCategoryRef;
         internal WpfFont m_fontCategoryRef;
         /// <summary>
         /// Deserialization runs neither constructors nor field initializers, so these
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         [OnDeserialized()]
         protected void OnDeserialized(StreamingContext context)
         {
-            m_fontFamilyCategoryRef = FontTools.ToFontData(m_fontCategoryRef);
+            m_fontFamilyCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
             s_namespaceName = "LightningChart.UI.WPF.ChartingMVVM.Views.ViewRect";
             s_className = "LegendBoxPolar";
             s_dllName = "LightningChart.WPF.ChartingMVVM.dll";
@@ -84,8 +84,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
         private void InitializeFontCategory()
         {
-            m_fontFamilyCategoryRef = FontDataFactory.Create(FontPresets.LegendCategory);
-            m_fontCategoryRef = FontTools.CreateWpfFont(m_fontFamilyCategoryRef, this);
+            m_fontFamilyCategoryRef = DefaultFonts.Create(FontUsage.LegendBoxPolarCategory);
+            m_fontCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontFamilyCategoryRef, this);
             // OnCategoryFontChanged returns early here, because m_fontCategoryRef already holds
             // this same non-null font, so the new font is not disposed.
             this.SetCurrentValue(LegendBoxPolar.CategoryFontProperty, m_fontCategoryRef);
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             this.m_scale = scale;
             if (m_scale != null)
             {
-                this.m_scale.SetChild(this);
+                this.m_scale.SetSubNodeOwners(this);
             }
             else
             {
@@ -221,7 +221,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             
             legendBoxCore.m_fontCategoryRef = value;
-            legendBoxCore.m_fontFamilyCategoryRef = FontTools.ToFontData(legendBoxCore.m_fontCategoryRef);
+            legendBoxCore.m_fontFamilyCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBoxCore.m_fontCategoryRef);
 
             legendBoxCore.InvalidateChart(16u, null);
         }

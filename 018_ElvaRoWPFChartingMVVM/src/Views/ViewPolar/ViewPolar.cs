@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 if (m_listAxesPolar != null)
                 {
-                    Global.Clear(m_listAxesPolar);
+                    m_listAxesPolar.DisposeAllAndClear();
                 }
                 if (m_dataCursor != null)
                 {
@@ -713,7 +713,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         #region DATA CURSOR
         /// <summary> Data cursor dependency property. </summary>
         public static readonly DependencyProperty DataCursorProperty =
-            ChartNode.RegisterChildProperty<DataCursorPolar, ViewPolar>("DataCursor", null,
+            ChartNode.RegisterDependencyProperty<DataCursorPolar, ViewPolar>("DataCursor", null,
             new PropertyChangedCallback(DataCursorPropertyChangedCallback), null, null);
         /// <summary>
         /// Data cursor of the view. This is a dependency property.
@@ -912,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
             leftTopCorner = axisPolar.CoordToValue(new PointFloat(0f, 0f), false);
             // These are the values under the top-left and bottom-right pixels of the view.
-            rightBottomCorner = axisPolar.CoordToValue(new PointFloat(m_viewSizePx), false);
+            rightBottomCorner = axisPolar.CoordToValue(ElvaRo.Common.InternalExtensions.InternalExtensions.ToChart(ViewSize), false);
         }
         public void GetViewCornerValues(int AxisIndex, out PointPolar leftTopCorner, out PointPolar rightTopCorner, out PointPolar rightBottomCorner, out PointPolar leftBottomCorner)
         {
@@ -926,7 +926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
 
             ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar = m_listAxesPolar[AxisIndex];
-            PointFloat rightMarginF = m_listAxesPolar.FloatMaxXY(m_viewSizePx);
+            PointFloat rightMarginF = ElvaRo.Common.InternalExtensions.InternalExtensions.ToChart(ViewSize);
             leftTopCorner = axisPolar.CoordToValue(new PointFloat(0f, 0f), false);
             rightTopCorner = axisPolar.CoordToValue(new PointFloat(rightMarginF.X, 0f), false);
             rightBottomCorner = axisPolar.CoordToValue(rightMarginF, false);

@@ -724,12 +724,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     var itm = m_listSectors[i];
                     if (itm.m_bIsBehind != front)
                     {
-                        itm.InteractiveDeviceStateChanged(eventArguments, eventType, DeviceDefaults.None, false, bIsOutsideGraphArea, false);
+                        itm.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                         // A sector counts as hit when its move test found a cursor type. It is
                         // then recorded as the surface device point and the search stops.
-                        if (itm.m_interactionState != UserInteractiveObject.NONE)
+                        if (itm.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                         {
-                            SurfaceDevicePoint.Sector = itm;
+                            m_mousedObject.Item = itm;
                             return true;
                         }
                     }

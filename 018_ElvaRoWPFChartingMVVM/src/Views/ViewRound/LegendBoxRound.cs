@@ -41,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		/// Defaults to BottomRight and uses the shared base callback, so a change goes through
 		/// LegendBoxBase.PositionChanged.
 		/// </summary>
-		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(LegendBoxPosition), typeof(LegendBoxRound), new PropertyMetadata(LegendBoxPosition.BottomRight, LegendBoxBase.PositionChanged));
+		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(LegendBoxPosition), typeof(LegendBoxRound), new PropertyMetadata(LegendBoxPosition.BottomRight, LegendBoxBase.mtxhi));
 
 		// Category settings
 		internal PolarLegendBoxCategorization m_enumCategorization;

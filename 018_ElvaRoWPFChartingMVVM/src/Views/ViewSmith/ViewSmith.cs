@@ -44,7 +44,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		/// The data cursor dependency property.
 		/// </summary>
 		public static readonly DependencyProperty DataCursorProperty =
-			ChartNode.DependencyPropertyMethod<DataCursorSmith, ViewSmith>(nameof(DataCursor), null,
+			ChartNode.RegisterDependencyProperty<DataCursorSmith, ViewSmith>(nameof(DataCursor), null,
 			DataCursorChangedCallback, null, null);
 
 		#endregion
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				}
 				if (m_dataCursor != null)
 					m_dataCursor.Dispose();
-				ChartUtils.SafeDispose(startingZoomCenterSmith);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(startingZoomCenterSmith);
 			}
 			startingZoomCenterSmith = null;
 			m_Axis = null;
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				{
 					// Series points are cached in pixel space and go stale with any change of
 					// diameter or center.
-					series.m_bIsDrawDataDirty = true;
+					series.invalidateDrawData();
 				}
 			}
 		}
@@ -283,14 +283,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			// Pixel (0,0) and the draw size give the corners of the visible area; these methods
 			// assume an axis is present.
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
-			rightBottomCorner = m_Axis.CoordToValue(new PointFloat(ViewSize), false);
+			rightBottomCorner = m_Axis.CoordToValue(ViewSize.ToChart(), false);
 		}
 		/// <summary>
 		/// Gets left top, right top, right bottom, left bottom corners of current view in smith units.
 		/// </summary>
 		public void GetViewCornerValues(out PointSmith leftTopCorner, out PointSmith rightTopCorner, out PointSmith rightBottomCorner, out PointSmith leftBottomCorner)
 		{
-			PointFloat dsize = ChartUtils.SizeToPointFloat(ViewSize);
+			PointFloat dsize = ViewSize.ToChart();
 			leftTopCorner = m_Axis.CoordToValue(new PointFloat(0, 0), false);
 			rightTopCorner = m_Axis.CoordToValue(new PointFloat(dsize.X, 0), false);
 			rightBottomCorner = m_Axis.CoordToValue(dsize, false);

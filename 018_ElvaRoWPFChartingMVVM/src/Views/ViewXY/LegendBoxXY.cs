@@ -21,7 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		internal Color m_colorCategoryUI;
 
 		[NonSerialized]
-		internal RenderingDefinitions.ColorRD m_colorCategory = ChartTools.CalcColor(DefaultColors.m_color0);
+		internal RenderingDefinitions.ColorRD m_colorCategory = ChartTools.CalcColor(DefaultColors.LegendBoxCategory);
 
 		internal LegendBoxSurfaces m_legendBoxIntensityScale;
 
@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		internal WpfFont m_fontCategoryRef;
 
-		internal FontBase m_fontCategory;
+		internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 
 		/// <summary>
 		/// The delegate to use for handlers that receive the SeriesTitleMouseMoveOverOff event. 
@@ -227,13 +227,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 		public static readonly DependencyProperty CategoryFontProperty = DependencyProperty.Register("CategoryFont", typeof(WpfFont), typeof(LegendBoxXY), new PropertyMetadata(null, LegendBoxXY.CategoryFontChanged));
 
-		public static readonly DependencyProperty CategoryColorProperty = DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBoxXY), new PropertyMetadata(DefaultColors.m_color0, LegendBoxXY.CategoryColorChanged));
+		public static readonly DependencyProperty CategoryColorProperty = DependencyProperty.Register("CategoryColor", typeof(Color), typeof(LegendBoxXY), new PropertyMetadata(DefaultColors.LegendBoxCategory, LegendBoxXY.CategoryColorChanged));
 
 		public static readonly DependencyProperty IntensityScalesProperty = DependencyProperty.Register("IntensityScales", typeof(LegendBoxSurfaces), typeof(LegendBoxXY), new PropertyMetadata(null, LegendBoxXY.IntensityScalesChanged));
 
 		public static readonly DependencyProperty SegmentIndexProperty = DependencyProperty.Register("SegmentIndex", typeof(int), typeof(LegendBoxXY), new PropertyMetadata(0, LegendBoxXY.SegmentIndexChanged));
 
-		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(LegendBoxPositionXY), typeof(LegendBoxXY), new PropertyMetadata(LegendBoxPositionXY.BottomRight, LegendBoxBase.PositionChanged));
+		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(LegendBoxPositionXY), typeof(LegendBoxXY), new PropertyMetadata(LegendBoxPositionXY.BottomRight, LegendBoxBase.mtxhi));
 
 		public static readonly DependencyProperty AlignmentInSegmentGapProperty = DependencyProperty.Register("AlignmentInSegmentGap", typeof(AlignmentInSegmentGap), typeof(LegendBoxXY), new PropertyMetadata(ElvaRo.WPF.ChartingMVVM.AlignmentInSegmentGap.Near, LegendBoxXY.AlignmentInSegmentGapChanged));
 
@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				m_fontCategoryRef.Dispose();
 			}
-			m_fontCategoryRef = ChartTools.ToPlatFont(m_fontCategory, this);
+			m_fontCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontCategory, this);
 			SetCurrentValue(CategoryFontProperty, m_fontCategoryRef);
 		}
 
@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		{
 			base.mtyxj(position);
 			m_bSkipDependencyPropertyChangedCallback = true;
-			SetCurrentValue(PositionProperty, ChartTools.Convert(position));
+			SetCurrentValue(PositionProperty, ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToLegendBoxPositionXY(position));
 			m_bSkipDependencyPropertyChangedCallback = false;
 		}
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			if (legendBoxXY.m_fontCategoryRef != wpfFont || wpfFont == null)
 			{
 				legendBoxXY.m_fontCategoryRef = wpfFont;
-				legendBoxXY.m_fontCategory = ChartTools.Convert(legendBoxXY.m_fontCategoryRef);
+				legendBoxXY.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendBoxXY.m_fontCategoryRef);
 				if (legendBoxXY.m_fontCategory == null)
 				{
 					// The conversion gave no font, so a default category font is created and
@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		private void OnDeserialized(StreamingContext context)
 		{
 			m_colorCategory = ChartTools.CalcColor(m_colorCategoryUI);
-			m_fontCategory = ChartTools.Convert(m_fontCategoryRef);
+			m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(m_fontCategoryRef);
 		}
 
 		/// <summary>

@@ -120,7 +120,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // the same instance and returns early, without signalling the owner during
             // construction.
             this.m_lineStyle = new LineStyle(this);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_lineStyle.m_color, DefaultColors.LineSeriesCursor.Cursor, ref this.m_lineStyle.m_colorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_lineStyle.m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.LineSeriesCursor), ref this.m_lineStyle.m_colorUI);
             this.m_lineStyle.m_dWidth = 5;
             this.m_lineStyle.SetCurrentValue(LineStyle.ColorProperty, this.m_lineStyle.m_colorUI);
             this.m_lineStyle.SetCurrentValue(LineStyle.WidthProperty, this.m_lineStyle.m_dWidth);
@@ -139,8 +139,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             this.m_pointStyle.m_dWidth = 16;
             // Alpha 150 of 255 gives semi-transparent black and white colours for the two parts of
             // the tracking marker.
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color1RD, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
-            ChartTools.CalculateColorsForPrimitive(ref this.m_pointStyle.m_color2RD, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color1RD, ColorRD.FromArgb(150, ColorRD.Black), ref this.m_pointStyle.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref this.m_pointStyle.m_color2RD, ColorRD.FromArgb(150, ColorRD.White), ref this.m_pointStyle.m_color2UI);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.ShapeProperty, this.m_pointStyle.m_enumShape);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.AngleProperty, this.m_pointStyle.m_dAngle);
             this.m_pointStyle.SetCurrentValue(PointShapeStyleBase<Shape>.BorderWidthProperty, this.m_pointStyle.m_dBorderWidth);

@@ -53,11 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public static readonly DependencyProperty RectangleZoomUnitsLinkYAxesProperty =
             DependencyProperty.Register("RectangleZoomUnitsLinkYAxes", typeof(bool), typeof(ZoomPanOptionsBase), new PropertyMetadata(false, RectangleZoomUnitsLinkYAxesChanged));
 
-        /// <summary>
-        /// Values pass through ZoomPanOptionsBase.CoerceViewFitYMarginPixels before the change
-        /// callback stores them.
-        /// </summary>
-        public static readonly DependencyProperty ViewFitYMarginPixelsProperty = ChartNode.RegisterDependencyProperty<int, ZoomPanOptionsBase>("ViewFitYMarginPixels", 0, ViewFitYMarginPixelsChanged, ZoomPanOptionsBase.CoerceViewFitYMarginPixels);
+        public static readonly DependencyProperty ViewFitYMarginPixelsProperty = ChartNode.RegisterDependencyProperty<int, ZoomPanOptionsBase>("ViewFitYMarginPixels", 0, ViewFitYMarginPixelsChanged);
         public static readonly DependencyProperty RectangleZoomLimitInsideGraphProperty =
             DependencyProperty.Register("RectangleZoomLimitInsideGraph", typeof(bool), typeof(ZoomPanOptionsBase), new PropertyMetadata(false, RectangleZoomLimitInsideGraphChanged));
 

@@ -228,7 +228,7 @@ namespace ElvaRo.WinForms.Charting
         /// Starts as (ColorRD)(-1), and the constructor derives the initial UI label colour from
         /// it.
         /// </summary>
-        [NonSerialized]internal ColorRD m_colLabelColor = (ColorRD)(-1);
+        [NonSerialized]internal ColorRD m_colLabelColor = ColorRD.FromArgb(-1);
         #endregion
         #endregion
 

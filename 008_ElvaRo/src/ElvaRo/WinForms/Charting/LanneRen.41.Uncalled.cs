@@ -1,5 +1,9 @@
-// Uncalled members of LanneRen.41.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
-// they run on names no part declares (the GDI device's clip-region and GPU calls ClipRegion_Begin/Add/Subtract/SetClipRectangle/GetClipRectangle/Restore/End, GPU_SetRenderingMethod, GPU_SetGeometryColor, FillRegion, DrawRegion, DrawPolyLine, TextOut; TextRendering, EnumTextRenderingReason, AntiAliasing, StatusConstants, Display, ExtensionsElvaRo; ConstantLine nauag/nauah, AnnotationXY members); ibjay, ibjaz, ibjba and ibjbb are called only from ibjax. The chart draws constant lines, annotations and grids through its other passes.
+// First-commit members of LanneRen.41.cs kept out of the build, verbatim: they run on names no part declares (the GDI device's clip-region and
+// GPU calls ClipRegion_Begin/Add/Subtract/SetClipRectangle/GetClipRectangle/Restore/End, GPU_SetRenderingMethod, GPU_SetGeometryColor, FillRegion,
+// DrawRegion, DrawPolyLine, TextOut; TextRendering, EnumTextRenderingReason, AntiAliasing, StatusConstants, Display, ExtensionsElvaRo; ConstantLine
+// nauag/nauah, AnnotationXY members). The GDI annotation pass ibjax (with ibjay, ibjaz, ibjba and ibjbb, called only from ibjax) is built in
+// LightningChart.Joined.cs under these names from 016's DrawAnnotationGDI and helpers (method-level join); ibjaw is not called (the GDI page pass
+// draws constant lines through the joined DrawConstantLinesGDI).
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting
 
             //Original Themes
 
-            ColorRD[] DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.SeriesForBlackBackground);
+            ColorRD[] DefaultSeriesColors = ChartExtensions.ToTypedArray(DefaultColors.SeriesForBlackBackground);
 
             // These defaults stay in effect for any theme other than SkyBlue and LightGray that
             // reaches this point. The two branches below overwrite them field by field, and
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
             // or it will keep the default value.
             if (theme == ColorTheme.SkyBlue)
             {
-                DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.Series);
+                DefaultSeriesColors = ChartExtensions.ToTypedArray(DefaultColors.Series);
 
                 chartBackground = ColorRD.White;
 
@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Charting
             }
             else if (theme == ColorTheme.LightGray)
             {
-                DefaultSeriesColors = ChartExtensions.ToTypedArray<ColorRD>(DefaultColors.Series);
+                DefaultSeriesColors = ChartExtensions.ToTypedArray(DefaultColors.Series);
 
                 chartBackground = ColorRD.White;
 
@@ -804,7 +804,7 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref axis.m_units.m_color, axisSerieColor, ref axis.m_units.m_colorUI);
 
                     // Angular grid
-                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref axis.m_gridOptionsAngular.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_color, ColorRD.FromArgb(SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2)), ref axis.m_gridOptionsAngular.m_colorUI);
                     ChartTools.AssignColor(ref axis.m_gridOptionsAngular.m_colLabelColor, axisLabelsColor, ref axis.m_gridOptionsAngular.m_colLabelColorUI);
                     ChartTools.AssignColor(ref axis.m_title.m_color, axisTitle, ref axis.m_title.m_colorUI);
                     // The scale nib is the axis color with White at 30 rather than the axisNib
@@ -814,10 +814,10 @@ namespace ElvaRo.WinForms.Charting
                     ChartTools.AssignColor(ref axis.m_minorGrid.m_colLabelColor, axisLabelsColor, ref axis.m_minorGrid.m_colLabelColorUI);
                     // The major and minor ticks and grids start from the 2D tick shades and are
                     // then passed through SetColorAlpha with the fixed polar alpha values above.
-                    ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, (ColorRD)SetColorAlpha(axisTick2D.ToColor(), gridAngularAlpha), ref axis.m_majorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, (ColorRD)SetColorAlpha(axisTick2D50.ToColor(), gridAngularAlpha2), ref axis.m_minorTickStyle.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_majorGrid.m_color, (ColorRD)SetColorAlpha(axisTick2D25.ToColor(), gridAngularAlpha2), ref axis.m_majorGrid.m_colorUI);
-                    ChartTools.AssignColor(ref axis.m_minorGrid.m_color, (ColorRD)SetColorAlpha(axisTick2D12.ToColor(), gridAngularAlpha4), ref axis.m_minorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorTickStyle.natja, ColorRD.FromArgb(SetColorAlpha(axisTick2D.ToColor(), gridAngularAlpha)), ref axis.m_majorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorTickStyle.natja, ColorRD.FromArgb(SetColorAlpha(axisTick2D50.ToColor(), gridAngularAlpha2)), ref axis.m_minorTickStyle.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_majorGrid.m_color, ColorRD.FromArgb(SetColorAlpha(axisTick2D25.ToColor(), gridAngularAlpha2)), ref axis.m_majorGrid.m_colorUI);
+                    ChartTools.AssignColor(ref axis.m_minorGrid.m_color, ColorRD.FromArgb(SetColorAlpha(axisTick2D12.ToColor(), gridAngularAlpha4)), ref axis.m_minorGrid.m_colorUI);
                 }
 
                 //Line beries
@@ -845,7 +845,7 @@ namespace ElvaRo.WinForms.Charting
                 // and the line is the palette entry with White at 30.
                 for (int i = 0; i < tmpArSeries.Count; i++)
                 {
-                    ChartTools.AssignColor(ref tmpArSeries[i].naumd, (ColorRD)SetColorAlpha(DefaultSeriesColors[i % DefaultSeriesColors.Length].ToColor(), AlphaValue), ref tmpArSeries[i].m_fillColorUI);
+                    ChartTools.AssignColor(ref tmpArSeries[i].naumd, ColorRD.FromArgb(SetColorAlpha(DefaultSeriesColors[i % DefaultSeriesColors.Length].ToColor(), AlphaValue)), ref tmpArSeries[i].m_fillColorUI);
                     ChartTools.AssignColor(ref tmpArSeries[i].m_lineStyle.natja, DefaultSeriesColors[i % DefaultSeriesColors.Length].CalculateGradient(ColorRD.White, 30), ref tmpArSeries[i].m_lineStyle.m_colorUI);
                 }
 
@@ -899,16 +899,16 @@ namespace ElvaRo.WinForms.Charting
                 }
 
                 //Axis
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_color, ColorRD.FromArgb(SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2)), ref model.m_Axis.m_GridOptionsReal.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_color, ColorRD.FromArgb(SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2)), ref model.m_Axis.m_gridOptionsAngular.m_colorUI);
 
                 ChartTools.AssignColor(ref model.m_Axis.m_gridOptionsAngular.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_gridOptionsAngular.m_colLabelColorUI);
                 // Angular ticks use the full 160 alpha, while the real, angular and imaginary
                 // grids use 80.
-                ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_AngularTickStyle.natja, ColorRD.FromArgb(SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha)), ref model.m_Axis.m_AngularTickStyle.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsReal.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_GridOptionsReal.m_colLabelColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_colLabelColor, axisLabelsColor, ref model.m_Axis.m_GridOptionsImg.m_colLabelColorUI);
-                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, (ColorRD)SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
+                ChartTools.AssignColor(ref model.m_Axis.m_GridOptionsImg.m_color, ColorRD.FromArgb(SetColorAlpha(gridAngular.ToColor(), gridAngularAlpha2)), ref model.m_Axis.m_GridOptionsImg.m_colorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_axisColor, axisSerieColor, ref model.m_Axis.m_axisColorUI);
                 ChartTools.AssignColor(ref model.m_Axis.m_units.m_color, axisSerieColor, ref model.m_Axis.m_units.m_colorUI);
 

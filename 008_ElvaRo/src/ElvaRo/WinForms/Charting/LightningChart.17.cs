@@ -459,7 +459,7 @@ namespace ElvaRo.WinForms.Charting
                                         // The highlight marker is 2 larger in width and height.
                                         // Its fill colours are blended 50 with the highlight
                                         // colour, and its border colour and geometry are kept.
-                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, ChartExtensions.ToColor(pstyleHigh.m_color1.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.m_color2.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleHigh.m_color3.CalculateGradient((ColorRD)highlightColor, 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
+                                        highlightStyleHigh = new PointShapeStyle(null, pstyleHigh.m_enumShape, ChartExtensions.ToColor(pstyleHigh.m_color1.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), ChartExtensions.ToColor(pstyleHigh.m_color2.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), ChartExtensions.ToColor(pstyleHigh.m_color3.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), pstyleHigh.BorderColor, pstyleHigh.m_dWidth + 2d, pstyleHigh.m_dHeight + 2d, pstyleHigh.m_dBorderWidth, pstyleHigh.m_dAngle, pstyleHigh.m_dBodyThickness, pstyleHigh.m_enumGradientFill, pstyleHigh.m_enumLinearGradientDirection, null);
                                         // lsouc and lsoud both refer to pointsMeta, so the colour
                                         // updates below change pointsMeta in place. lsouc is set
                                         // only when a high style exists, and otherwise stays null
@@ -493,13 +493,13 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleHigh.m_iBitmapImageWidth = pstyleHigh.m_iBitmapImageWidth;
                                         highlightStyleHigh.m_iBitmapImageHeight = pstyleHigh.m_iBitmapImageHeight;
                                         highlightStyleHigh.m_iTextureResourceImage = ((PointShapeStyle)pstyleHigh).m_iTextureResourceImage;
-                                        highlightStyleHigh.m_colorBitmapImageTint = pstyleHigh.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
+                                        highlightStyleHigh.m_colorBitmapImageTint = pstyleHigh.m_colorBitmapImageTint.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d);
                                     }
                                     pointColors.lsoud = pointsMeta;
                                     PointShapeStyle highlightStyleLow = null;
                                     if (pstyleLow != null)
                                     {
-                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, ChartExtensions.ToColor(pstyleLow.m_color1.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.m_color2.CalculateGradient((ColorRD)highlightColor, 50d)), ChartExtensions.ToColor(pstyleLow.m_color3.CalculateGradient((ColorRD)highlightColor, 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
+                                        highlightStyleLow = new PointShapeStyle(null, pstyleLow.m_enumShape, ChartExtensions.ToColor(pstyleLow.m_color1.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), ChartExtensions.ToColor(pstyleLow.m_color2.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), ChartExtensions.ToColor(pstyleLow.m_color3.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d)), pstyleLow.BorderColor, (float)(pstyleLow.m_dWidth + 2d), (float)(pstyleLow.m_dHeight + 2d), (float)pstyleLow.m_dBorderWidth, (float)pstyleLow.m_dAngle, (float)pstyleLow.m_dBodyThickness, pstyleLow.m_enumGradientFill, pstyleLow.m_enumLinearGradientDirection, null);
                                         if (enumPointColoringType != PointColoringTarget.Off)
                                         {
                                             dgjtu lowColorUpdater = new dgjtu();
@@ -522,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
                                         highlightStyleLow.m_iBitmapImageWidth = pstyleLow.m_iBitmapImageWidth;
                                         highlightStyleLow.m_iBitmapImageHeight = pstyleLow.m_iBitmapImageHeight;
                                         highlightStyleLow.m_iTextureResourceImage = ((PointShapeStyle)pstyleLow).m_iTextureResourceImage;
-                                        highlightStyleLow.m_colorBitmapImageTint = pstyleLow.m_colorBitmapImageTint.CalculateGradient((ColorRD)highlightColor, 50d);
+                                        highlightStyleLow.m_colorBitmapImageTint = pstyleLow.m_colorBitmapImageTint.CalculateGradient(ColorRD.FromArgb(highlightColor), 50d);
                                     }
                                     if (drawDataIndex == 0)
                                     {

@@ -69,7 +69,7 @@ namespace ElvaRo.WinForms.Charting
             if (forceRedraw)
             {
                 // The box corners are read once and reused by every location branch below.
-                global::gtayd lCorners = lmtbs.ysdas();
+                Views.View3D.BoundBox3D lCorners = lmtbs.GetViewBoundBox();
 
                 // The title and units are cleared here and recreated only inside their visibility
                 // blocks further down. A hidden title or hidden units therefore stay null, and the
@@ -115,12 +115,12 @@ namespace ElvaRo.WinForms.Charting
                 // unless nauxu is opbvw or opbvv. Because of the else, X wins over Y.
                 if (bHighLightXYZ)
                 {
-                    var matchedX = axis.nauxt == Axis3DBase.enqnq.snmja ||
-                                   axis.nauxu == Axis3DBase.enqnr.opbvv;
-                    var matchedY = axis.nauxt == Axis3DBase.enqnq.snmjb ||
-                                   axis.nauxu == Axis3DBase.enqnr.opbvw;
-                    var matchedZ = axis.nauxt == Axis3DBase.enqnq.snmiz ||
-                                   axis.nauxu == Axis3DBase.enqnr.opbvu;
+                    var matchedX = axis.m_hitPart == Axis3DBase.HitPart.MinimumNib ||
+                                   axis.m_dragMode == Axis3DBase.DragMode.ScaleMinimum;
+                    var matchedY = axis.m_hitPart == Axis3DBase.HitPart.MaximumNib ||
+                                   axis.m_dragMode == Axis3DBase.DragMode.ScaleMaximum;
+                    var matchedZ = axis.m_hitPart == Axis3DBase.HitPart.Line ||
+                                   axis.m_dragMode == Axis3DBase.DragMode.Scroll;
 
                     if (axis.m_mouseHighlight == Highlight.Blink)
                     {
@@ -128,22 +128,22 @@ namespace ElvaRo.WinForms.Charting
                         // every call while the axis blinks.
                         lmtcq++;
 
-                        if (matchedX && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor2 = lmtby.ToArgb();
-                        else if (matchedY && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor3 = lmtby.ToArgb();
+                        if (matchedX && axis.m_dragMode != Axis3DBase.DragMode.Scroll) lAxisColor2 = lmtby.ToArgb();
+                        else if (matchedY && axis.m_dragMode != Axis3DBase.DragMode.Scroll) lAxisColor3 = lmtby.ToArgb();
 
-                        if (matchedZ && (axis.nauxu != Axis3DBase.enqnr.opbvw
-                                         && axis.nauxu != Axis3DBase.enqnr.opbvv))
+                        if (matchedZ && (axis.m_dragMode != Axis3DBase.DragMode.ScaleMaximum
+                                         && axis.m_dragMode != Axis3DBase.DragMode.ScaleMinimum))
                         { lAxisColor1 = lmtby.ToArgb(); }
                     }
                     else
                     {
                         // A steady highlight uses the fixed highlight gradient colour instead of
                         // lmtby.
-                        if (matchedX && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor2 = DefaultColors.SimpleHighlightGradient.ToArgb();
-                        else if (matchedY && axis.nauxu != Axis3DBase.enqnr.opbvu) lAxisColor3 = DefaultColors.SimpleHighlightGradient.ToArgb();
+                        if (matchedX && axis.m_dragMode != Axis3DBase.DragMode.Scroll) lAxisColor2 = DefaultColors.SimpleHighlightGradient.ToArgb();
+                        else if (matchedY && axis.m_dragMode != Axis3DBase.DragMode.Scroll) lAxisColor3 = DefaultColors.SimpleHighlightGradient.ToArgb();
 
-                        if (matchedZ && (axis.nauxu != Axis3DBase.enqnr.opbvw
-                                         && axis.nauxu != Axis3DBase.enqnr.opbvv))
+                        if (matchedZ && (axis.m_dragMode != Axis3DBase.DragMode.ScaleMaximum
+                                         && axis.m_dragMode != Axis3DBase.DragMode.ScaleMinimum))
                         { lAxisColor1 = DefaultColors.SimpleHighlightGradient.ToArgb(); }
                     }
                 }
@@ -246,7 +246,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftY = lCorners.fkryy.Y;
                         lShiftZ = lCorners.fkryy.Z;
 
-                        if (tmpX.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpX.m_orientationPlane == PlaneXAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -330,7 +330,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftY = lCorners.fkrzc.Y;
                         lShiftZ = lCorners.fkrzc.Z;
 
-                        if (tmpX.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpX.m_orientationPlane == PlaneXAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftY = lCorners.fkrze.Y;
                         lShiftZ = lCorners.fkrze.Z;
 
-                        if (tmpX.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpX.m_orientationPlane == PlaneXAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -480,7 +480,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftY = lCorners.fkrza.Y;
                         lShiftZ = lCorners.fkrza.Z;
 
-                        if (tmpX.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpX.m_orientationPlane == PlaneXAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -563,7 +563,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkryy.X;
                         lShiftZ = lCorners.fkryy.Z;
 
-                        if (tmpY.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpY.m_orientationPlane == PlaneYAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -638,7 +638,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkryz.X;
                         lShiftZ = lCorners.fkryz.Z;
 
-                        if (tmpY.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpY.m_orientationPlane == PlaneYAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -713,7 +713,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkrzc.X;
                         lShiftZ = lCorners.fkrzc.Z;
 
-                        if (tmpY.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpY.m_orientationPlane == PlaneYAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -788,7 +788,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkrzd.X;
                         lShiftZ = lCorners.fkrzd.Z;
 
-                        if (tmpY.m_orientationPlane == TickOrientationPlane.XY)
+                        if (tmpY.m_orientationPlane == PlaneYAxis3D.XY)
                         {
                             startplane = Plane3D.XY;
 
@@ -872,7 +872,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkryy.X;
                         lShiftY = lCorners.fkryy.Y;
 
-                        if (tmpZ.m_orientationPlane == TickOrientationPlane.XZ)
+                        if (tmpZ.m_orientationPlane == PlaneZAxis3D.XZ)
                         {
                             startplane = Plane3D.XZ;
 
@@ -947,7 +947,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkryz.X;
                         lShiftY = lCorners.fkryz.Y;
 
-                        if (tmpZ.m_orientationPlane == TickOrientationPlane.XZ)
+                        if (tmpZ.m_orientationPlane == PlaneZAxis3D.XZ)
                         {
                             startplane = Plane3D.XZ;
 
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkrza.X;
                         lShiftY = lCorners.fkrza.Y;
 
-                        if (tmpZ.m_orientationPlane == TickOrientationPlane.XZ)
+                        if (tmpZ.m_orientationPlane == PlaneZAxis3D.XZ)
                         {
                             startplane = Plane3D.XZ;
 
@@ -1097,7 +1097,7 @@ namespace ElvaRo.WinForms.Charting
                         lShiftX = lCorners.fkrzb.X;
                         lShiftY = lCorners.fkrzb.Y;
 
-                        if (tmpZ.m_orientationPlane == TickOrientationPlane.XZ)
+                        if (tmpZ.m_orientationPlane == PlaneZAxis3D.XZ)
                         {
                             startplane = Plane3D.XZ;
 
@@ -1195,7 +1195,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // SharpDX BoundingBox takes the minimum and then the maximum, so this box is only
                 // meaningful when corner 1 is componentwise below corner 4.
-                axis.natzd = new SharpDX.BoundingBox(lAxisCorner1, lAxisCorner4);
+                axis.m_axisDrawData = new SharpDX.BoundingBox(lAxisCorner1, lAxisCorner4);
 
                 axis.nauxk = new SharpDX.BoundingBox(lBoundsMin, lBoundsMax);
 
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WinForms.Charting
                 if (axis is AxisX3D)
                 {
                     AxisX3D tmp = axis as AxisX3D;
-                    rangecentering1 = tmp.m_orientationPlane == TickOrientationPlane.XY ? new SharpDX.Vector3(0, 0, 1) : new SharpDX.Vector3(0, 1, 0);
+                    rangecentering1 = tmp.m_orientationPlane == PlaneXAxis3D.XY ? new SharpDX.Vector3(0, 0, 1) : new SharpDX.Vector3(0, 1, 0);
                     switch (tmp.m_location)
                     {
                         case AxisXLocation3D.BottomBack:
@@ -1281,7 +1281,7 @@ namespace ElvaRo.WinForms.Charting
                 else if (axis is AxisY3D)
                 {
                     AxisY3D tmp = axis as AxisY3D;
-                    rangecentering1 = tmp.m_orientationPlane == TickOrientationPlane.XY ? new SharpDX.Vector3(0, 0, 1) : new SharpDX.Vector3(1, 0, 0);
+                    rangecentering1 = tmp.m_orientationPlane == PlaneYAxis3D.XY ? new SharpDX.Vector3(0, 0, 1) : new SharpDX.Vector3(1, 0, 0);
                     switch (tmp.m_location)
                     {
                         case AxisYLocation3D.FrontLeft:
@@ -1309,7 +1309,7 @@ namespace ElvaRo.WinForms.Charting
                 else if (axis is AxisZ3D)
                 {
                     AxisZ3D tmp = axis as AxisZ3D;
-                    rangecentering1 = tmp.m_orientationPlane == TickOrientationPlane.XZ ? new SharpDX.Vector3(0, 1, 0) : new SharpDX.Vector3(1, 0, 0);
+                    rangecentering1 = tmp.m_orientationPlane == PlaneZAxis3D.XZ ? new SharpDX.Vector3(0, 1, 0) : new SharpDX.Vector3(1, 0, 0);
                     switch (tmp.m_location)
                     {
                         case AxisZLocation3D.BottomRight:
@@ -1506,7 +1506,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // nauwx is sized for lrfclength vertices. lrftcount below counts only the vertices
                 // actually written.
-                m_rd.Initialize3DVertices(lrfclength, global::gtary.epdqy, ref axis.nauwx);
+                m_rd.Initialize3DVertices(lrfclength, ElvaRo.RenderingDefinitions.DrawDataType3D.LineListPrimitives, ref axis.nauwx);
 
                 int lrftcount = 0;
 
@@ -1599,7 +1599,7 @@ namespace ElvaRo.WinForms.Charting
                                 lheltc = lheTick[linti];
                             }
 
-                            if (lheltc != null && (lheltc.m_style == CustomTickStyle.Line ||
+                            if (lheltc != null && (lheltc.m_style == CustomTickStyle.TickAndGrid ||
                                    lheltc.m_style == CustomTickStyle.Tick || lheltc.m_style == CustomTickStyle.Grid))
                             {
                                 // The custom length replaces the major length on one end. Example
@@ -1701,7 +1701,7 @@ namespace ElvaRo.WinForms.Charting
                                 btrans1 = (float)axis.m_dLabelTickGap * btrans1;
                             }
 
-                            PointFloat pnt1;
+                            RenderingDefinitions.PointFloat pnt1;
 
                             if (lbbb == true)
                             {
@@ -1723,18 +1723,18 @@ namespace ElvaRo.WinForms.Charting
                               lstrTimeFormat, lstrFormat,
                               out bool nullify);
 
-                            PointFloat pnt2 = new PointFloat(bpnt2.X, bpnt2.Y);
+                            RenderingDefinitions.PointFloat pnt2 = new RenderingDefinitions.PointFloat(bpnt2.X, bpnt2.Y);
 
                             RectangleRD Sizeii = lmtgt.Invoke(lstrCurrLabel, lfntLabelsFont);
 
                             // ibiqm places the label using four inputs: the screen point beyond
                             // the tick, the opposite tick end as anchor, the measured size, and
                             // the angle in radians.
-                            PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
+                            RenderingDefinitions.PointFloat labelcenter = ibiqm(pnt2, pnt1, Sizeii, larratan);
 
                             axis.nauwz.Add(new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis, null, lstrCurrLabel,
                                 labelcenter, lfntLabelsFont, axis.m_labelsFontColor, ElvaRo.RenderingDefinitions.Alignment.Center,
-                                ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref Size, false));
+                                ElvaRo.RenderingDefinitions.Alignment.Center, axis.m_dLabelsAngle, ref Size));
                         }
                     }
                 }
@@ -1764,9 +1764,9 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.MakeLineDrawData3D(ldrfDivPositionsLvl3, true,
-                            1f, global::gtasb.gnode, ElvaRo.RenderingDefinitions.LinePattern.Solid,
+                            1f, ElvaRo.RenderingDefinitions.LineOptimization.Hairline, ElvaRo.RenderingDefinitions.LinePattern.Solid,
                             1, ElvaRo.RenderingDefinitions.LineAntialias.Normal,
-                            tmppixcolors, ElvaRo.Common.InternalEnums.LineJointMitering.Mitered);
+                            tmppixcolors, ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
 
                     ChartExtensions.SafeDispose(axis.nauwx);
 
@@ -1785,7 +1785,7 @@ namespace ElvaRo.WinForms.Charting
                     lArrayIndex = axis.nauxb.Length;
                     lrfclength = lArrayIndex * 2;
 
-                    m_rd.Initialize3DVertices(lrfclength, global::gtary.epdqy, ref axis.nauwy);
+                    m_rd.Initialize3DVertices(lrfclength, ElvaRo.RenderingDefinitions.DrawDataType3D.LineListPrimitives, ref axis.nauwy);
 
                     double temp;
 
@@ -1840,8 +1840,8 @@ namespace ElvaRo.WinForms.Charting
 
                     // The npnys result is converted to degrees and negated, then the title's own
                     // angle is added. Example: π/2 from npnys and a title angle of 10 give -80.
-                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
-                            new PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_title.m_dAngle;
+                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new RenderingDefinitions.PointFloat(lfirstpointref.X, lfirstpointref.Y),
+                            new RenderingDefinitions.PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_title.m_dAngle;
 
                     // Keeps the text upright. A single +360 brings the angle into 0..360, which is
                     // enough for angles above -360. Anything strictly between 90 and 270 is then
@@ -1887,12 +1887,12 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisTitleStartCorner, false);
-                    PointFloat lcenter = new PointFloat(center.X, center.Y);
+                    RenderingDefinitions.PointFloat lcenter = new RenderingDefinitions.PointFloat(center.X, center.Y);
                     axis.nauxc = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_title, axis.m_title, axis.m_title.m_strTitleText,
                       lcenter, axis.m_title.m_font, axis.m_title.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
-                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.m_rectText, false);
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_title.m_rectText);
 
-                    axis.m_title.natzl = angle;
+                    axis.m_title.nvjtr = angle;
 
                     // natzv is the integer rectangle centred on the projected anchor. Example:
                     // centre (200, 150) with size 80 x 20 gives (160, 140, 80, 20). The int cast
@@ -1909,7 +1909,7 @@ namespace ElvaRo.WinForms.Charting
                     // next rebuild.
                     axis.nauxe = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                    axis.nauxe.AddRange(axis.m_title.m_shadow.pchmz(axis.nauxc));
+                    axis.nauxe.AddRange(axis.m_title.m_shadow.CreateShadowStackItems(axis.nauxc));
                 }
                 if (axis.m_units != null && axis.m_units.m_bVisible)
                 {
@@ -1921,8 +1921,8 @@ namespace ElvaRo.WinForms.Charting
                     SharpDX.Vector2 lfirstpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lfirstpoint, false);
                     SharpDX.Vector2 lsecondpointref = lmtbs.Convert3DWorldCoordToScreenCoord(lsecondpoint, false);
 
-                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new PointFloat(lfirstpointref.X, lfirstpointref.Y),
-                     new PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_units.m_dAngle;
+                    double angle = (-180 * MathRoutines.CalcAngleOfLineVectorFloat(new RenderingDefinitions.PointFloat(lfirstpointref.X, lfirstpointref.Y),
+                     new RenderingDefinitions.PointFloat(lsecondpointref.X, lsecondpointref.Y)) / Math.PI) + axis.m_units.m_dAngle;
 
                     // The units always get the upright-angle folding. The title applies it only
                     // when upside-down text is not allowed.
@@ -1960,13 +1960,13 @@ namespace ElvaRo.WinForms.Charting
                     }
 
                     SharpDX.Vector2 center = lmtbs.Convert3DWorldCoordToScreenCoord(lAxisUnitsStartCorner, false);
-                    PointFloat lcenter = new PointFloat(center.X, center.Y);
+                    RenderingDefinitions.PointFloat lcenter = new RenderingDefinitions.PointFloat(center.X, center.Y);
                     axis.nauxd = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(axis.m_units, axis.m_units, axis.m_units.m_strTitleText,
                       lcenter, axis.m_units.m_font, axis.m_units.m_color, ElvaRo.RenderingDefinitions.Alignment.Center,
-                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.m_rectText, false);
+                      ElvaRo.RenderingDefinitions.Alignment.Center, angle, ref axis.m_units.m_rectText);
                     axis.nauxf = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
-                    axis.nauxf.AddRange(axis.m_units.m_shadow.pchmz(axis.nauxd));
+                    axis.nauxf.AddRange(axis.m_units.m_shadow.CreateShadowStackItems(axis.nauxd));
                 }
 
                 // Clearing natsc lets the next call reuse the cache unless another trigger is set.
@@ -2061,7 +2061,7 @@ namespace ElvaRo.WinForms.Charting
                     axis.m_title.m_rectText.Height / 2f,
                     axis.m_title.m_rectText.Width, axis.m_title.m_rectText.Height);
 
-                DrawRect(h, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
+                DrawRect(h, new RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false,
                     RectangleRD.Empty, axis.nauxc.m_dAngle, axis.m_title.m_border.m_style,
                     (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1,
                     axis.m_title.m_border.m_color2, false, false);
@@ -2079,7 +2079,7 @@ namespace ElvaRo.WinForms.Charting
                 RectangleRD h = new RectangleRD(axis.nauxd.m_pnLocation.X - axis.m_units.m_rectText.Width / 2f, axis.nauxd.m_pnLocation.Y -
                     axis.m_units.m_rectText.Height / 2f, axis.m_units.m_rectText.Width, axis.m_units.m_rectText.Height);
 
-                DrawRect(h, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
+                DrawRect(h, new RenderingDefinitions.PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false,
                     RectangleRD.Empty, axis.nauxd.m_dAngle, axis.m_units.m_border.m_style,
                     (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1,
                     axis.m_units.m_border.m_color2, false, false);
@@ -2106,5 +2106,44 @@ namespace ElvaRo.WinForms.Charting
             _rectsAxisUnitsShadows = axis.nauxf;
         }
         #endregion
+
+        // ibiqm: moved from LanneRen.13.Uncalled.cs (first commit, LanneRen.13) beside its caller; mended: the engine point
+        // (session-7 rule), euocf -> MathRoutines.Rotate, npnze -> CalcEllipseClosestPointToLine (016 CalculateLabelEllipseAlignedCenter,
+        // LanneRen.10:41, same statements).
+        /// <summary> Zero threshold of ibiqm's angle test, declared nowhere; value as 016's chart constant cdDIT (AxisBase.m_cdDIT is the same). </summary>
+        private const double cdDIT = 1e-301;
+
+        /// <summary>
+        /// Returns the point where the line from center toward target meets the edge of rect,
+        /// taking the rectangle's rotation into account.
+        /// </summary>
+        private RenderingDefinitions.PointFloat ibiqm(RenderingDefinitions.PointFloat center,
+            RenderingDefinitions.PointFloat target, RectangleRD rect,
+            double angle)
+        {
+            // Angles that are a whole number of turns, within cdDIT, count as unrotated and skip
+            // both rotations.
+            bool isRotated = Math.Abs(angle % 6.283185307179586) > cdDIT;
+
+            RenderingDefinitions.PointFloat direction = target - center;
+            if (isRotated)
+            {
+                // The direction is rotated into the rectangle's own frame, and the result is
+                // rotated back at line 593.
+                direction = MathRoutines.Rotate(direction, (float) angle);
+            }
+
+            // This is a float division, so a zero direction.Y gives infinity or NaN rather than an
+            // exception.
+            RenderingDefinitions.PointFloat edgeOffset = MathRoutines.CalcEllipseClosestPointToLine(rect.Width / 2f,
+                rect.Height / 2f, (-direction.X) / direction.Y) *
+                                    (float) (direction.Y < 0f ? -1 : 1);
+            if (isRotated)
+            {
+                edgeOffset = MathRoutines.Rotate(edgeOffset, -(float) angle);
+            }
+
+            return center - edgeOffset;
+        }
     }
 }

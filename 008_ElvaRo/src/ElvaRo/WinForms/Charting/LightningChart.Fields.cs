@@ -143,7 +143,7 @@ namespace ElvaRo.WinForms.Charting
 		internal int lmtkq; // top margin: int like lmtkp/lmtkr/lmtks (016 m_iMarginTop; LanneRen.21 reads it as int)
 		internal int lmtkr;
 		internal int lmtks;
-		internal System.Collections.Generic.List<Axes.AxisX> lmtkt;
+		internal System.Collections.Generic.List<Axes.AxisX> lmtkt = new System.Collections.Generic.List<Axes.AxisX>(); // the visible X axes LanneRen.21 clears and fills each layout pass: created with the chart as 016 m_listVisibleXAxes (LightningChart.Fields:159)
 		internal System.Collections.Generic.List<float> lmtku = new System.Collections.Generic.List<float>(); // LanneRen.22 does Clear/Add/index (015 twin rbjfc is the same List<float>)
 		internal int lmtlb;
 		internal float[] lmtlc;

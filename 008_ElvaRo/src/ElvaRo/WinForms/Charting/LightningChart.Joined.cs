@@ -6653,6 +6653,9 @@ namespace ElvaRo.WinForms.Charting
                 if (!string.IsNullOrEmpty(copyrightInformation.Item3))
                     m_listMapPoweredLinks.AddRange(copyrightInformation.Item3.Split('\n'));
 
+                // No part creates the credit annotation elsewhere: it is made on the first frame that shows licensed tiles (as 016's).
+                if (m_annotationMapPowered == null)
+                    m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strMapPowered;
 
                 if (m_annotationMapPowered != null)
@@ -8066,6 +8069,2142 @@ namespace ElvaRo.WinForms.Charting
             // The cached measurement is reset so the next frame measures the text again with the
             // current text and font.
             title.m_rectText = RectangleRD.Empty;
+        }
+
+        // ibjax/ibjay/ibjaz/ibjba/ibjbb: the GDI annotation pass (first-commit bodies in LanneRen.41.Uncalled.cs, written on a
+        // GDI device API no part declares: ClipRegion_*, GPU_*, FillRegion, DrawRegion, TextOut, TextRendering) joined at method
+        // level from 016 LightningChart.36.cs:33-493 (DrawAnnotationGDI, DrawAnnotationBorderGDI, DisableAnnotationStencilGDI,
+        // ApplyStencilOnAnnotationGDI, DrawAnnotationTitleAndShadowGDI: the same five methods in the same order, with the same
+        // parameters; the first-commit names are kept, 016's parameter names). Names pointed at this flavour's (as the first-commit
+        // bodies and the engine pass DrawAnnotationXY read them): OwnerAndChartValid / SetSubNodeOwners / SetXAxisIndex /
+        // SetYAxisIndex / IsInsideGraph = pabli / ChangeParentChartNode / ancwu / ancwt / anfxm; RebuildDrawData(ar, page, true) /
+        // RebuildDrawDataGDI = anbbk / pablz; m_aIsDrawDataDirty = navfi; m_axisX = natkp; AxisRange Minimum/Maximum = Lcal oqoio/oqoip;
+        // HasOverlappingEnabledScaleBreaks = IsBrokenScale; m_rectClipSweepPage0 = navbl; PrepareAnnotationXYClipping = ibiyi;
+        // m_pnRenderLocationCoord0/1, m_renderFillSize0/1, m_pnTextLocation0/1, m_pnTextAnchor0/1, m_pnRenderFillAnchor = navgj/navgk,
+        // navgl/navgm, navfy/navfz, navga/navgb, navgn; m_ddGDIArrowLineDrawData/ArrowBeginTip/ArrowEndTip/Border/FillStencil/
+        // ShadowFillStencil = navfb/navfc/navfd/navfe/navff/navfg (AnnotationBase, 016's order); IsFilledStyle = pablr;
+        // m_bLocationInsideXRange = anfxe; m_rectTextMeasured = natzp; m_rectBorder0/1 = navge/navgf; MeasureAnnotation = pablk;
+        // m_listBatchTexts = navgu; RotateAround = AxisRoundBase.RotatePoint; text colour m_color = m_colorRD; m_iClientSizeW/H =
+        // lmtct/lmtcs; LineStyle m_color = natja; TextShadowStyle.None = Off; m_colorStencilClear = lmtfs; m_rdGDI = lmtlq (gtawf): GetClipRect/SetClipRect dyckz/dycla, ClearStencil()/(color)
+        // dyckd/dycmc, AddDrawDataToStencil(dd) dyckc, ClearDataFromStencil dycmd, ApplyStencil dycke, DisableStencil dyckg,
+        // DrawDataAsStencil(dd) dycka, DrawWithDrawData(list)/(dd, disposeAfter) dycjx/dyckj, DrawRotatedString dyckx.
+        private RectangleRD ibjax(
+            double xAxisMin, double xAxisMax, int sweepPageIndex, int sweepPageCount,
+            RectangleRD rectClip, AnnotationXY annotation, Lcal ar = null)
+        {
+            // Owner links and axis assignments are restored before IsInsideGraph and the rebuild
+            // below, because both read the annotation's axes.
+            if (!annotation.pabli(m_viewXY)) { annotation.ChangeParentChartNode(m_viewXY); }
+            if (annotation.m_textStyle != null) { annotation.m_textStyle.ChangeParentChartNode(annotation); }
+            if (annotation.natkp == null) { annotation.ancwu(annotation.m_iAssignXAxisIndex); }
+            if (annotation.natkq == null) { annotation.ancwt(annotation.m_iAssignYAxisIndex); }
+            // An annotation outside the graph for this sweep page draws nothing and returns Empty
+            // instead of the incoming clip rectangle.
+            if (!annotation.anfxm(sweepPageIndex, sweepPageCount, ar)) { return RectangleRD.Empty; }
+
+            if (ar != null)
+            {
+                // With AxisValuesBoundaries sizing, the draw data is rebuilt from the whole
+                // AxisRange. Other sizings need only its minimum and maximum.
+                if (annotation.m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
+                { annotation.anbbk(ar, sweepPageIndex, true); }
+                else
+                { annotation.pablz(ar.oqoio, ar.oqoip, sweepPageIndex); }
+            }
+            else
+            {
+                annotation.pablz(xAxisMin, xAxisMax, sweepPageIndex);
+            }
+            // The data just built is GDI specific, so the page's draw data is flagged dirty and
+            // gets rebuilt before any other use.
+            annotation.navfi[sweepPageIndex] = true;
+
+            AxisX ax = null;     // AxisX spacing index
+            Boolean bClipOnX = false;   // Clip border anntoation by X
+            XAxisScrollMode eScrolling = XAxisScrollMode.None;
+            if (annotation.natkp != null)
+            {
+                ax = annotation.natkp;
+                eScrolling = ax.m_enumScrollMode;
+                // Clipping on X applies only when all four hold: the axis has overlapping enabled
+                // scale breaks, the annotation asks for it, this is the first sweep page, and the
+                // axis does not scroll.
+                bClipOnX = ax.IsBrokenScale(sweepPageIndex) &&
+                           annotation.m_bClipOnScaleBreak &&
+                           (sweepPageIndex == 0) &&
+                           annotation.natkp.m_enumScrollMode == XAxisScrollMode.None;
+            }
+
+            RectangleRD rectClipVisible = new RectangleRD(0f, 0f, lmtct, lmtcs);
+            RectangleRD rectClipOver = rectClipVisible;
+
+            ElvaRo.RenderingEngine.DrawData ddClear = null;
+            if (ax != null)
+            {
+                if (  eScrolling == XAxisScrollMode.None
+                    || eScrolling == XAxisScrollMode.Scrolling)
+                {
+                    // This path uses the first page's clip rectangle and leaves ddClear null, so
+                    // none of the stencil steps below remove scale-break areas.
+                    if (!bClipOnX && annotation.m_bLimitInsideGraphMargins) { rectClipVisible = ax.navbl; rectClipOver = rectClipVisible; }
+                    else
+                    {
+                        ddClear = ibiyi(
+                            sweepPageIndex, sweepPageCount, annotation, ar,
+                            bClipOnX, ref rectClipVisible, ref rectClipOver, false);
+                    }
+                }
+                else
+                {
+                    ddClear = ibiyi(
+                        sweepPageIndex, sweepPageCount, annotation, ar,
+                        bClipOnX, ref rectClipVisible, ref rectClipOver, false);
+                }
+            }
+            else
+            {
+                ddClear = ibiyi(
+                    sweepPageIndex, sweepPageCount, annotation, ar,
+                    bClipOnX, ref rectClipVisible, ref rectClipOver, false);
+            }
+
+            RenderingDefinitions.PointFloat pnLocatCoord;
+            RenderingDefinitions.SizeFloat SizeFill;
+            RenderingDefinitions.PointFloat pnTextLoc;
+            RenderingDefinitions.PointFloat pnTextAnchor;
+            // The current clip is saved here and restored just before returning, so callers keep
+            // their own clip.
+            RectangleRD rectClipPrev = lmtlq.dyckz();
+            // Sweep page 0 uses the first set of cached geometry. Every other page index uses the
+            // second set.
+            if (sweepPageIndex == 0)
+            {
+                pnLocatCoord = annotation.navgj;
+                SizeFill = annotation.navgl;
+                pnTextLoc = annotation.navfy;
+                pnTextAnchor = annotation.navga;
+            }
+            else
+            {
+                pnLocatCoord = annotation.navgk;
+                SizeFill = annotation.navgm;
+                pnTextLoc = annotation.navfz;
+                pnTextAnchor = annotation.navgb;
+            }
+
+            if (annotation.m_style != AnnotationStyle.Arrow)
+            {
+                if (annotation.m_shadow.m_bVisible && annotation.navfg != null)
+                {
+                    // The shadow rectangle is the fill rectangle centred on the location, moved by
+                    // the shadow offset. For example, centre (100, 50), size 40x20 and offset (3,
+                    // 3) give (83, 43, 40, 20).
+                    RectangleRD rectShadow = new RectangleRD(
+                        pnLocatCoord.X - SizeFill.Width / 2f + annotation.m_shadow.m_offset.m_iX,
+                        pnLocatCoord.Y - SizeFill.Height / 2f + annotation.m_shadow.m_offset.m_iY,
+                        SizeFill.Width, SizeFill.Height);
+                    lmtlq.dycla(rectClipVisible);
+                    lmtlq.dyckd();
+                    lmtlq.dyckc(annotation.navfg);
+                    // Areas in ddClear are cut out of the stencil, so the shadow is not painted
+                    // over them.
+                    lmtlq.dycmd(ddClear);
+                    lmtlq.dycke();
+                    Fill fShadow = new Fill((IChartNode)null);
+                    fShadow.m_color = annotation.m_shadow.color;
+                    fShadow.m_enumGradientFillType = GradientFill.Solid;
+
+                    DrawRectFillRotatedBorderedGDI(rectShadow,
+                        annotation.navgn, fShadow,
+                        false, RectangleRD.Empty,
+                        annotation.m_dAngle, RenderingDefinitions.BorderType.None, 0f,
+                        ColorRD.Transparent, ColorRD.Transparent);
+                    // The stencil is switched off right after the shadow, otherwise it would also
+                    // clip the arrow, fill and text drawn next.
+                    lmtlq.dyckg();
+                    fShadow.Dispose();
+                }
+            }
+
+            if (annotation.navfb != null)
+            {
+                lmtlq.dycla(rectClipOver);
+                if (annotation.pablr()
+                    && annotation.navff != null)
+                {
+                    // For filled styles, the stencil is the chart or whole area minus the
+                    // annotation's fill shape and minus ddClear. The arrow line is then drawn only
+                    // outside the fill body.
+                    lmtlq.dycmc(lmtfs);
+
+                    if (annotation.m_bLimitInsideGraphMargins)
+                    { lmtlq.dycka(m_ddFillChartStencilGDI); }
+                    else
+                    { lmtlq.dycka(m_ddFillWholeAreaGDI); }
+
+                    lmtlq.dycmd(annotation.navff);
+                    lmtlq.dycmd(ddClear);
+                    lmtlq.dycke();
+                }
+                else
+                {
+                    ibjba(annotation, ddClear);
+                }
+                lmtlq.dycjx(annotation.navfb);
+                if (annotation.navfc != null)
+                    lmtlq.dycjx(annotation.navfc);
+                if (annotation.navfd != null)
+                    lmtlq.dycjx(annotation.navfd);
+                // This disables the stencil whenever either branch above could have enabled it.
+                ibjaz(annotation.navff, ddClear);
+            }
+            lmtlq.dycla(rectClipVisible);
+            // When clipping on X, the fill, border and text are drawn only if the annotation's
+            // location lies inside the X range.
+            if (!bClipOnX || annotation.anfxe)
+            {
+                if (annotation.navff != null &&
+                        annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.pablr())
+                {
+
+                    lmtlq.dyckd();
+                    lmtlq.dyckc(annotation.navff);
+                    lmtlq.dycmd(ddClear);
+                    lmtlq.dycke();
+                    RectangleRD rectFill = new RectangleRD(pnLocatCoord.X - SizeFill.Width / 2f, pnLocatCoord.Y - SizeFill.Height / 2f, SizeFill.Width, SizeFill.Height);
+
+                    DrawRectFillRotatedBorderedGDI(rectFill,
+                        annotation.navgn, annotation.m_fill,
+                        false, rectClipVisible,
+                        annotation.m_dAngle, RenderingDefinitions.BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent);
+                    lmtlq.dyckg();
+                }
+                
+                if (annotation.m_bBorderVisible && 
+                    annotation.m_style != AnnotationStyle.Arrow && 
+                    annotation.navfe != null)
+                {
+                    ibjay(sweepPageIndex, annotation, annotation.navfe, ddClear);
+                }
+
+                if (annotation.m_textStyle.m_bVisible)
+                {
+                    bool bStencilting = ibjba(annotation, ddClear);
+                    ibjbb(annotation, pnTextLoc, pnTextAnchor);
+                    if (bStencilting)
+                    {
+                        lmtlq.dyckg();
+                    }
+                }
+            }
+            // The measured text rectangle is cleared after drawing. MeasureAnnotation fills it
+            // again on the next text draw.
+            annotation.natzp = RectangleRD.Empty;
+
+            if (ddClear != null)
+            {
+                // This method created ddClear, so it disposes it here.
+                ddClear.Dispose();
+            }
+            lmtlq.dycla(rectClipPrev);
+            // The incoming clip rectangle is passed back unchanged.
+            return rectClip;
+        }
+        private void ibjay(int sweepPageIndex, AnnotationXY annotation, ElvaRo.RenderingEngines.Gdi.DrawDataGdi ddBorder, ElvaRo.RenderingEngine.DrawData ddCleared)
+        {
+            // An opaque border is drawn directly from its draw data. A translucent one takes the
+            // else branch, where the border shape becomes a stencil and its rectangle is filled
+            // once in the line colour.
+            if (annotation.m_lineStyleBorder.natja.A == 255)
+            {
+                if (ddCleared != null)
+                {
+                    lmtlq.dycmc(lmtfs);
+                    lmtlq.dycka(ddBorder);
+                    lmtlq.dycmd(ddCleared);
+                    lmtlq.dycke();
+                }
+                lmtlq.dyckj(ddBorder, true);
+                if (ddCleared != null)
+                {
+                    lmtlq.dyckg();
+                }
+            }
+            else
+            {
+                lmtlq.dycmc(lmtfs);
+                lmtlq.dycka(ddBorder);
+                if (ddCleared != null)
+                {
+                    lmtlq.dycmd(ddCleared);
+                }
+                lmtlq.dycke();
+                RectangleRD rectBorder;
+                if (sweepPageIndex == 0)
+                {
+                    rectBorder = annotation.navge;
+                }
+                else
+                {
+                    rectBorder = annotation.navgf;
+                }
+                // The shared border fill takes the border line's colour before each draw.
+                annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.natja;
+
+                DrawRectFillRotatedBorderedGDI(rectBorder,
+                    new RenderingDefinitions.PointFloat(0.5f, 0.5f), annotation.m_fillBorder, false, RectangleRD.Empty,
+                    0, RenderingDefinitions.BorderType.None, 0f, ColorRD.Transparent, ColorRD.Transparent);
+                
+                lmtlq.dyckg();
+            }
+        }
+
+        private void ibjaz(ElvaRo.RenderingEngine.DrawData ddFillStencil, ElvaRo.RenderingEngine.DrawData ddCleared)
+        {
+            // The stencil was enabled if either a fill stencil or clear data was present.
+            if (ddFillStencil != null ||
+                ddCleared != null)
+            {
+                lmtlq.dyckg();
+            }
+        }
+
+        /// <summary>
+        /// Returns true only when a stencil was applied. The caller must then call DisableStencil.
+        /// </summary>
+        private bool ibjba(AnnotationXY annotation, ElvaRo.RenderingEngine.DrawData ddCleared)
+        {
+            if (ddCleared != null)
+            {
+                lmtlq.dycmc(lmtfs);
+                if (annotation.m_bLimitInsideGraphMargins)
+                { lmtlq.dycka(m_ddFillChartStencilGDI); }
+                else
+                { lmtlq.dycka(m_ddFillWholeAreaGDI); }
+                lmtlq.dycmd(ddCleared);
+                lmtlq.dycke();
+                return true;
+            }
+            return false;
+        }
+
+        private void ibjbb(AnnotationXY annotation, RenderingDefinitions.PointFloat pnTextLoc, RenderingDefinitions.PointFloat pnTextAnchor)
+        {
+            // The text location is truncated to whole pixels, and rows rotate around this
+            // truncated point.
+            RenderingDefinitions.PointFloat pnCenter = new RenderingDefinitions.PointFloat(
+                (int)(pnTextLoc.X),
+                (int)(pnTextLoc.Y));
+            SharedFont font = annotation.m_textStyle.m_font;
+            
+            annotation.pablk(true);
+            RenderingDefinitions.PointFloat pnTL;
+            BatchTextDrawItem batch;
+            // Measure
+            RectangleRD rectnf = annotation.natzp;
+            // The text is moved from its anchor to its centre. For example, width 80 and anchor X
+            // 0 give +40, so the left edge sits at the location. Height 20 and anchor Y 0.5 give
+            // 0.
+            RenderingDefinitions.PointFloat anchorCompensation = new RenderingDefinitions.PointFloat(rectnf.Width * (0.5f - pnTextAnchor.X), rectnf.Height * (0.5f - pnTextAnchor.Y));
+            float x = pnCenter.X + MathRoutines.RoundToInt(anchorCompensation.X);
+            float y = pnCenter.Y + MathRoutines.RoundToInt(anchorCompensation.Y);
+            float halfWidth = rectnf.Width / 2f;
+            // Left and right limits bound the whole text block and are used to align rows of
+            // different widths.
+            float limitLeft = x - halfWidth;
+            float limitRight = x + halfWidth;
+            RenderingDefinitions.PointFloat pnAnchor_RotatedTextAnchor = new RenderingDefinitions.PointFloat(0.5f, 0.5f);
+            float dAngle = SharpDX.MathUtil.DegreesToRadians((float)(annotation.m_dAngle));
+            RectangleRD rectRow = default(RectangleRD);
+
+            // y2 starts at the top edge of the block. The first row then adds half a row height to
+            // reach that row's centre. For example, y = 100, block height 60 and three rows of 20
+            // give row centres 80, 100 and 120.
+            var y2 = y - rectnf.Height / 2f;
+
+            // With no rows, neither shadows nor text are drawn.
+            if (0 < annotation.m_iRowCount)
+            {
+                rectRow.Height = annotation.m_fRowHeight;
+                TextShadow shadowText = annotation.m_textStyle.m_shadow;
+                if (annotation.m_textStyle.m_shadow.m_style != TextShadowStyle.Off)
+                {
+                    for (int r = 0; r < annotation.m_iRowCount; r++)
+                    {
+                        string sRow = annotation.m_sRowStrings[r];
+                        rectRow.Width = annotation.m_fRowWidths[r];
+
+                        if (r == 0)
+                        {
+                            y2 += rectRow.Height / 2f;
+                        }
+
+                        float xR;
+                        if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                        {
+                            // A left-aligned row's centre is half its own width right of the
+                            // block's left limit. Right alignment mirrors this.
+                            xR = limitLeft + rectRow.Width / 2f;
+                        }
+                        else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                        {
+                            xR = limitRight - rectRow.Width / 2f;
+                        }
+                        else
+                        {
+                            xR = x;
+                        }
+
+                        pnTL = new RenderingDefinitions.PointFloat(xR, y2);
+                        y2 += rectRow.Height;
+
+                        // Rotation is skipped for whole turns. Otherwise each row centre turns
+                        // around the text centre, so the rows turn as one block.
+                        if (annotation.m_dAngle % 360 != 0)
+                        {
+                            AxisRoundBase.RotatePoint(pnCenter, ref pnTL, dAngle);
+                        }
+                        if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.DropShadow)
+                        {
+                            RenderingDefinitions.PointFloat pnTL2 = new RenderingDefinitions.PointFloat(pnTL.X + shadowText.m_offset.m_iX, pnTL.Y + shadowText.m_offset.m_iY);
+                            RectangleRD rectRow2 = new RectangleRD(rectRow.Location, rectRow.Size);
+                            if (annotation.m_bLayerGrouping)
+                            {
+                                batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2, font, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rectRow2);
+                                batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                                annotation.navgu.Add(batch);
+                            }
+                            else
+                            { lmtlq.dyckx(sRow, pnTL2, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref rectRow2); }
+
+                        }
+                        else if (annotation.m_textStyle.m_shadow.m_style == TextShadowStyle.HighContrast)
+                        {
+                            // These are the eight neighbouring one-pixel offsets around each row.
+                            // Drawing the row at each of them outlines the text in the contrast
+                            // colour.
+                            int[] pnBlurY = { -1, 0, 1, 1, 1, 0, -1, -1 };
+                            int[] pnBlurX = { 1, 1, 1, 0, -1, -1, -1, 0 };
+                            for (int i = 0; i < 8; i++)
+                            {
+                                RectangleRD rectRowNew = new RectangleRD(rectRow.Location, rectRow.Size);
+                                RenderingDefinitions.PointFloat pnTL2 = new RenderingDefinitions.PointFloat(pnTL.X + pnBlurX[i], pnTL.Y + pnBlurY[i]);
+                                if (annotation.m_bLayerGrouping)
+                                {
+                                    batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2, font, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rectRowNew);
+                                    batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                                    annotation.navgu.Add(batch);
+                                }
+                                else
+                                {
+                                    lmtlq.dyckx(sRow, pnTL2, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref rectRowNew);
+                                }
+                            }
+                        }
+                    }
+                    // y2 is reset to the block top so the main text pass places its rows the same
+                    // way as the shadow pass.
+                    y2 = y - rectnf.Height / 2f;
+                }
+
+                for (int r = 0; r < annotation.m_iRowCount; r++)
+                {
+                    string sRow = annotation.m_sRowStrings[r];
+                    rectRow.Width = annotation.m_fRowWidths[r];
+                    if (r == 0)
+                    {
+                        y2 += rectRow.Height / 2f;
+                    }
+
+                    float xR;
+                    if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Left)
+                    {
+                        xR = limitLeft + rectRow.Width / 2f;
+                    }
+                    else if (annotation.m_textStyle.m_textAlignmentMultiLine == AlignmentHorizontal.Right)
+                    {
+                        xR = limitRight - rectRow.Width / 2f;
+                    }
+                    else
+                    {
+                        xR = x;
+                    }
+                    pnTL = new RenderingDefinitions.PointFloat(xR, y2);
+                    
+                    y2 += rectRow.Height;
+                    
+                    // Blank or whitespace-only rows are not drawn but still move y2 down by a row
+                    // height, so blank lines keep their space.
+                    if (!string.IsNullOrWhiteSpace(sRow))
+                    {
+                        if (annotation.m_dAngle % 360 != 0)
+                        {
+                            AxisRoundBase.RotatePoint(pnCenter, ref pnTL, dAngle);
+                        }
+
+                        if (annotation.m_bLayerGrouping)
+                        {
+                            batch = new BatchTextDrawItem(annotation, null, sRow, pnTL, font, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref rectRow);
+                            batch.m_pnAnchor = pnAnchor_RotatedTextAnchor;
+                            annotation.navgu.Add(batch);
+
+                        }
+                        else
+                        { lmtlq.dyckx(sRow, pnTL, pnAnchor_RotatedTextAnchor, font, annotation.m_textStyle.m_colorRD, annotation.m_dAngle, ref rectRow); }
+                    }
+                }
+            }
+        }
+
+        // from 016 LanneRen.25.cs:41 (RenderAnnotationsGDI, per visible range): names as the joined RenderAnnotations (lmtkp/lmtkr = the chart's
+        // m_iMarginLeft/Right, Lcal oqoit = DrawRectangle, navbn/navbo = m_iVisibleRangeIndex0/1, navbl/navbm = m_rectClipSweepPage0/1, natkp = m_axisX),
+        // HasOverlappingEnabledScaleBreaks = IsBrokenScale, m_rdGDI.GetClipRect/SetClipRect = lmtlq.dyckz/dycla, DrawAnnotationGDI = ibjax.
+        private void RenderAnnotationsGDI(AxisX axisX,
+                                          int sweepPageIndex,
+                                          int sweepPageCount,
+                                          List<global::Lcal> listVisibleRange,
+                                          bool renderBehindSeries,
+                                          bool renderBehindAxes)
+        {
+            // Annotations are drawn once per visible axis range; with no ranges nothing is drawn
+            // and the margins and clip rectangle are left untouched.
+            if (listVisibleRange != null && 0 < listVisibleRange.Count)
+            {
+                // back up margins
+                int marginLeft = lmtkp;
+                int marginRight = lmtkr;
+
+                // viewXY
+                int iViewXYMarginLeft = m_viewXY.m_iMarginLeft;
+                int iViewXYMarginRight = m_viewXY.m_iMarginRight;
+
+                // The clip rectangle in effect on entry is kept so it can be put back after the
+                // per-range clips below have replaced it.
+                RectangleRD rectDrawArea = lmtlq.dyckz();
+
+                bool hasOverlappingScaleBreaks = axisX.IsBrokenScale(sweepPageIndex);
+
+                for (int i = 0; i < listVisibleRange.Count; i++)
+                {
+                    Lcal VisibleRange = listVisibleRange[i];
+
+                    // The chart and view margins are temporarily pointed at this range's draw
+                    // rectangle so coordinate conversion inside the annotation drawing maps onto
+                    // this range only. For example, a range drawn from x=120 to x=480 in a 600
+                    // pixel wide client gives a left margin of 120 and a right margin of 120.
+                    lmtkp = m_viewXY.m_iMarginLeft = (int)VisibleRange.oqoit.Left;
+                    lmtkr = m_viewXY.m_iMarginRight = (int)(lmtct - VisibleRange.oqoit.Right);
+
+                    RectangleRD rectDrawArea2;
+                    // Page 0 and page 1 keep separate visible-range indices and separate clip
+                    // rectangles, so the index written here must match the page being drawn.
+                    if (sweepPageIndex == 0)
+                    {
+                        axisX.navbn = i;
+
+                        if (hasOverlappingScaleBreaks)
+                        {
+                            // create proper clip rect according to scale breaks.
+                            rectDrawArea2 = new RectangleRD((int)VisibleRange.oqoit.X, 
+                                                              (int)axisX.navbl.Y,
+                                                              (int)VisibleRange.oqoit.Width,
+                                                              (int)axisX.navbl.Height);
+                        }
+                        else
+                        {
+                            // Without overlapping scale breaks the precomputed page-0 clip
+                            // rectangle for the whole axis is used as is; with them, each visible
+                            // range gets its own rectangle so drawing stays inside that range's
+                            // horizontal span.
+                            rectDrawArea2 = axisX.navbl;
+                        }
+                    }
+                    else
+                    {
+                        axisX.navbo = i;
+
+                        // When scale breaks overlap, the vertical extent is taken from the page-0
+                        // clip rectangle on page 1 as well, not from the page-1 one.
+                        if (hasOverlappingScaleBreaks)
+                        {
+                            // create proper clip rect according to scale breaks.
+                            rectDrawArea2 = new RectangleRD((int)VisibleRange.oqoit.X,
+                                                              (int)axisX.navbl.Y,
+                                                              (int)VisibleRange.oqoit.Width,
+                                                              (int)axisX.navbl.Height);
+                        }
+                        else
+                        {
+                            rectDrawArea2 = axisX.navbm;
+                        }
+                    }
+
+                    // The range returned here replaces the one read from the list, and that
+                    // returned range is what gets passed to annotations bound to this X axis.
+                    VisibleRange = UpdateAxisSettingsAndActiveAxisRange(
+                                                                        sweepPageIndex,
+                                                                        axisX,
+                                                                        i
+                                                                        );
+
+                    var annotations = m_viewXY.m_listAnnotations;
+                    if (annotations != null)
+                    {
+                        foreach (AnnotationXY annotation in annotations)
+                        {
+                            if (annotation.m_bVisible && annotation.m_bBehind == renderBehindSeries && annotation.m_bRenderBehindAxes == renderBehindAxes)
+                            {
+                                // Annotations bound to another X axis are skipped here; they are
+                                // drawn when that axis is rendered.
+                                if (annotation.natkp != null)
+                                {
+                                    if (annotation.natkp == axisX)
+                                    {
+                                        ibjax(annotation.natkp.m_dMinimum,
+                                                        annotation.natkp.m_dMaximum,
+                                                        sweepPageIndex,
+                                                        sweepPageCount,
+                                                        rectDrawArea2,
+                                                        annotation,
+                                                        VisibleRange);
+                                    }
+                                }
+                                else
+                                {
+                                    // An annotation with no X axis is positioned against the first
+                                    // X axis, so this assumes at least one X axis exists. It is
+                                    // drawn once per visible range and receives no axis range.
+                                    ibjax(m_viewXY.m_listXAxes[0].m_dMinimum,
+                                                        m_viewXY.m_listXAxes[0].m_dMaximum,
+                                                        sweepPageIndex,
+                                                        sweepPageCount,
+                                                        rectDrawArea2,
+                                                        annotation);
+                                }
+                            }
+                        }
+                    }
+                }
+
+
+                // restore back.
+                lmtkp = marginLeft;
+                // Margins are put back only after all ranges, since each iteration overwrites
+                // them.
+                lmtkr = marginRight;
+                m_viewXY.m_iMarginLeft = iViewXYMarginLeft;
+                m_viewXY.m_iMarginRight = iViewXYMarginRight;
+
+                // The clip rectangle captured before the loop is restored, so callers see the same
+                // clip they had on entry.
+                lmtlq.dycla(rectDrawArea);
+            }
+        }
+
+        // from 016 LanneRen.25.cs:538 (RenderAnnotationsGDI, one range; the GDI twin of the engine pass ibitu, LanneRen.21): SetSubNodeOwners =
+        // ChangeParentChartNode, m_axisX = natkp, m_listBatchTexts = navgu, DrawAnnotationGDI = ibjax, m_rdGDI.DrawRotatedStringBatch = lmtlq.dyckv.
+        private void RenderAnnotationsGDI(
+            AxisX axisX,
+            double xMin,
+            double xMax,
+            int sweepPageIndex,
+            int sweepPageCount,
+            RectangleRD clipRectangle,
+            bool behindAxes,
+            bool behindSeries,
+            global::Lcal ar = null
+            )
+        {
+            // Text from annotations that use layer grouping is gathered here and drawn in one
+            // batch after all the annotation bodies, so that text lands on top of every body in
+            // this layer.
+            List<BatchTextDrawItem> unifiedBatchDrawList = new List<BatchTextDrawItem>();
+            foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
+            {
+                // The owner is set only for a non-null entry, but the visibility check on the next
+                // line still reads the entry, so a null entry in the list is not tolerated.
+                if (annotation != null)
+                {
+                    annotation.ChangeParentChartNode(m_viewXY);
+                }
+                // The parameter named behindSeries is compared with the behind flag, and
+                // behindAxes with the render-behind-axes flag.
+                if (annotation.m_bVisible && annotation.natkp == axisX && annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
+                {
+                    // Batch texts are cleared before drawing so that only text from this pass is
+                    // collected.
+                    annotation.navgu.Clear();
+                    // Batch text is collected only when the annotation reported a non-empty drawn
+                    // rectangle.
+                    if (ibjax(xMin,
+                                            xMax,
+                                            sweepPageIndex,
+                                            sweepPageCount,
+                                            clipRectangle,
+                                            annotation,
+                                            ar) != RectangleRD.Empty && annotation.m_bLayerGrouping)
+                    {
+                        unifiedBatchDrawList.AddRange(annotation.navgu);
+                    }
+                }
+            }
+
+            lmtlq.dyckv(unifiedBatchDrawList);
+        }
+
+        // from 016 LanneRen.25.cs:672 (DrawMapPoweredByTextGDI; its first-commit WinForms twin is 011 LanneRen.30:245 qbuim, the same
+        // steps): the map credit on the GDI export surface, as the joined engine DrawMapPoweredByText with the device transform saved
+        // and restored around it. m_dcGDI.m_destination = m_dcGDI.botgm, m_rdGDI.m_graphicsSVG / m_graphics = lmtlq.hjsza / hjsyz,
+        // GetCopyrightForAllLayers = Map.sqsaa, text style m_fontRef / m_color = FontReference / m_colorRD, SharedFont.ToPlatFont =
+        // ChartExtensions.ToFont, arrow line m_color = natja, SetSubNodeOwners = ChangeParentChartNode, m_measureString = lmtgt,
+        // m_iClientSizeW/H = lmtct/lmtcs, m_aIsDrawDataDirty = navfi, DrawAnnotationGDI = ibjax.
+        private void DrawMapPoweredByTextGDI()
+        {
+            // The transform is saved here because annotation drawing may change it; it is restored
+            // at the end whether or not any credit text is drawn.
+            System.Drawing.Drawing2D.Matrix transform = null;
+            if (m_dcGDI.botgm == Destination.FileSVG)
+            {
+                transform = lmtlq.hjsza.Transform;
+            }
+            else
+            {
+                transform = lmtlq.hjsyz.Transform;
+            }
+
+            bool bSatelliteTileLayer = false;
+            bool bStreetEtcTileLayer = false;
+            // Only visible layers count. Satellite layers and street-map layers each set their own
+            // flag, which selects the credit wording below.
+            if (m_viewXY != null && m_viewXY.m_map != null && 0 < m_viewXY.m_map.m_listTileLayers.Count)
+            {
+                foreach (TileLayer tileLayer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (tileLayer.m_bVisible)
+                    {
+                        if (tileLayer.m_layerType == TileLayer.LayerType.Satellite)
+                        {
+                            bSatelliteTileLayer = true;
+                        }
+                        else if (tileLayer.m_layerType == TileLayer.LayerType.Street)
+                        {
+                            bStreetEtcTileLayer = true;
+                        }
+                    }
+                }
+            }
+            if (bSatelliteTileLayer | bStreetEtcTileLayer)
+            {
+                // draw wrapping rectangle and copyright
+
+                string strPoweredBy = "";
+
+                // The credit text uses only the first item of the returned pair.
+                var walyer_copyrights = m_viewXY.m_map.sqsaa();
+
+                string copyrights = walyer_copyrights.Item1;
+                if (bSatelliteTileLayer && !bStreetEtcTileLayer)
+                {
+                    strPoweredBy = "Satellite data " + copyrights;
+                }
+                if (bStreetEtcTileLayer)
+                {
+                    if (bSatelliteTileLayer)
+                    {
+                        strPoweredBy = "Street/Satellite data " + copyrights;
+                    }
+                    else
+                    {
+                        strPoweredBy = "Street data " + copyrights;
+                    }
+                }
+
+                // The credit annotation is made on first use, as in DrawMapPoweredByText (no part creates it elsewhere).
+                if (m_annotationMapPowered == null)
+                    m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
+                m_annotationMapPowered.m_strText = strPoweredBy;
+
+                // init
+                if (m_annotationMapPowered != null)
+                {
+
+                    // The previous platform font is disposed before a new one is created, so each
+                    // render does not leave a font handle behind.
+                    if (m_annotationMapPowered.m_textStyle.FontReference != null)
+                    {
+                        // delete old
+                        m_annotationMapPowered.m_textStyle.FontReference.Dispose();
+                    }
+
+                    m_annotationMapPowered.m_textStyle.m_font = DefaultFonts.Create(FontUsage.AnnotationMapPowered);
+                    m_annotationMapPowered.m_textStyle.FontReference = m_annotationMapPowered.m_textStyle.m_font.ToFont(m_annotationMapPowered.m_textStyle);
+                    m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+                    m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+                    m_annotationMapPowered.m_shadow.m_bVisible = false;
+                    m_annotationMapPowered.m_textStyle.m_colorRD = ElvaRo.RenderingDefinitions.ColorRD.Black;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+                    m_annotationMapPowered.m_textStyle.m_shadow.m_contrastColor = ElvaRo.RenderingDefinitions.ColorRD.FromArgb(100, 255, 255, 255);
+                    m_annotationMapPowered.m_bAllowDragging = false;
+                    m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
+                    m_annotationMapPowered.m_bBorderVisible = false;
+                    m_annotationMapPowered.m_lineStyleArrow.natja = ElvaRo.RenderingDefinitions.ColorRD.Transparent;
+                    m_annotationMapPowered.ChangeParentChartNode(m_viewXY);
+                }
+
+                // set size
+                RectangleRD textSize = lmtgt(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_font);
+                // Five pixels of padding are added to the measured text size in each direction.
+                m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered, textSize.Width + 5, textSize.Height + 5);
+
+                // set location
+                float fLocationX = (float)(lmtct - m_viewXY.m_iMarginRight - (m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2) - 5);
+                float fLocationY = (float)(lmtcs - m_viewXY.m_iMarginBottom - (textSize.Height / 2) - 5);
+                m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, fLocationX, fLocationY);
+
+                // The draw data is marked dirty so the new text, size and location are applied on
+                // this draw.
+                m_annotationMapPowered.navfi[0] = true;
+
+                // draw
+                ibjax(m_annotationMapPowered.m_axisX.m_dMinimum,
+                                  m_annotationMapPowered.m_axisX.m_dMaximum,
+                                  0,
+                                  1,
+                                  RectangleRD.Empty,
+                                  m_annotationMapPowered);
+
+            }
+            // set transform back
+            if (m_dcGDI.botgm == Destination.FileSVG)
+            {
+                lmtlq.hjsza.Transform = transform;
+            }
+            else
+            {
+                lmtlq.hjsyz.Transform = transform;
+            }
+        }
+
+        // from 016 LightningChartWPFdotNET4.cs:465 (RenderPagesGDI; first-commit WinForms twin 011 LightningChart.31:402 qbuic, same 6 parameters):
+        // m_rectClipSweepPage0/1 = navbl/navbm, m_drawRoundGraphRectInside / m_drawRoundGsdi = natrc / natqy, m_iClientSizeW/H = lmtct/lmtcs,
+        // RenderBehindSeriesEnabled = IsRenderedBehindSeries, ValueToCoordNonDPI(v, byScale, range) = ValueToCoordF, m_drawingSettings
+        // ListVisibleRangePage0/1 = navbq.vumsz/vumta, m_iVisibleRangeIndex0 = navbn, MakeInitialClippingRectangleForXAxis = ibitt,
+        // the chart's m_iMarginLeft/Right = lmtkp/lmtkr, FreeAllSeriesDrawData = ClearMarkerData, m_rdGDI.SetClipRect = lmtlq.dycla.
+        private void RenderPagesGDI(
+            bool bDrawIntensitySeries,
+            bool bDrawAllXGridsInBackgroundOrFront,
+            int iXIndex,
+            AxisX axisX,
+            bool bSweep,
+            bool justRenderAnnotationsOnFront = false)
+        {
+            int iPages = 1;
+            if (bSweep)
+            {
+                double width = axisX.m_dMaximum - axisX.m_dMinimum;
+                double gap = axisX.m_dSweepingGapPercents * width / 100.0;
+
+                // Example of the sweep test: with min 0, max 100 and a 10 % gap, gap = 10. A
+                // scroll position of 95 is past 90, so the view splits into page 0 (new data) and
+                // page 1 (old data beyond the gap).
+                if (axisX.m_dScrollPos > axisX.m_dMaximum - gap)
+                    iPages = 2;
+
+                if (iPages == 1)
+                {
+                    // A single page fills the inside graph area. This is a struct copy, so the
+                    // inflation below does not change natrc.
+                    axisX.navbl = m_viewXY.natrc;
+
+                    // With the margin border drawn behind series, the clip grows by one pixel on
+                    // each side, so series can cover the border line.
+                    if (m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
+                    {
+                        axisX.navbl.X -= 1.0f;
+                        axisX.navbl.Y -= 1.0f;
+                        axisX.navbl.Width += 2.0f;
+                        axisX.navbl.Height += 2.0f;
+                    }
+
+                    int iGridSegmentIndex = axisX.m_iGridSegmentIndex;
+                    // If the axis is bound to a valid graph segment, the clip is narrowed
+                    // vertically to that segment's top and bottom. Otherwise the whole page
+                    // rectangle is used.
+                    if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount)
+                    {
+                        RectangleRD newClipRect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
+                        lmtlq.dycla(newClipRect);
+                    }
+                    else
+                    {
+                        lmtlq.dycla(axisX.navbl);
+                    }
+
+                    if (justRenderAnnotationsOnFront)
+                        RenderAnnotationsGDI(axisX, 0, 1, axisX.navbq.vumsz, false, false);
+                    else
+                        RenderSweepPagesGDI(0, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
+                }
+                else
+                {
+                    // chartMin is the value at the left edge of page 0. Example: scroll 95, width
+                    // 100, gap 10 gives 5, so page 0 runs from the coordinate of 5 to the right
+                    // margin.
+                    double chartMin = axisX.m_dScrollPos - width + gap;
+                    axisX.navbl.X = MathRoutines.RoundToInt(axisX.ValueToCoord(chartMin, false));
+                    axisX.navbl.Y = m_viewXY.natrc.Y;
+                    axisX.navbl.Height = m_viewXY.natrc.Height;
+                    // The width ends one pixel before the right margin edge, so page 0 does not
+                    // draw over the frame.
+                    axisX.navbl.Width = lmtct - m_viewXY.m_iMarginRight - axisX.navbl.X - 1.0f;
+
+                    // On a reversed axis, page 0 lies to the left instead, from the graph's left
+                    // edge up to the coordinate of chartMin, again minus one pixel.
+                    if (axisX.m_bReversed)
+                    {
+                        int iLeft = (int)m_viewXY.natrc.X;
+                        axisX.navbl.X = iLeft;
+                        axisX.navbl.Width = MathRoutines.RoundToInt(axisX.ValueToCoord(chartMin, false)) - iLeft - 1;
+                    }
+
+                    axisX.navbl.Y = m_viewXY.natrc.Y;
+                    axisX.navbl.Height = m_viewXY.natrc.Height;
+
+                    if (m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
+                    {
+                        axisX.navbl.Y -= 1.0f;
+                        axisX.navbl.Height += 2.0f;
+                        axisX.navbl.Width += 1.0f;
+                    }
+
+                    RectangleRD rectInterPageGap = m_viewXY.natrc;
+                    // The gap in pixels is taken from the full plot width between the margins, not
+                    // from the axis values. Example: width 600 with a 10 % gap gives 60 px.
+                    int iGap = MathRoutines.RoundToInt((lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight) * axisX.m_dSweepingGapPercents / 100.0);
+
+                    if (axisX.m_bReversed)
+                    {
+                        // Reversed case: page 1 starts at the coordinate of (scroll - width). If
+                        // that would leave less than the gap to the left edge, the width is
+                        // reduced by the gap instead.
+                        int iLeft = MathRoutines.RoundToInt(axisX.ValueToCoordF(axisX.m_dScrollPos - width, false, null));
+                        axisX.navbm.X = iLeft;
+                        if (iLeft - iGap < rectInterPageGap.Left)
+                            axisX.navbm.Width = rectInterPageGap.Right - rectInterPageGap.Left - iGap;
+                        else
+                            axisX.navbm.Width = rectInterPageGap.Right - iLeft;
+                    }
+                    else
+                    {
+                        // Normal case: page 1 ends at the coordinate of (scroll - width). If that
+                        // end plus the gap would pass the right margin, the start moves right by
+                        // the overflow, so the gap stays visible.
+                        int iRight = MathRoutines.RoundToInt(axisX.ValueToCoordF(axisX.m_dScrollPos - width, false, null));
+                        axisX.navbm.X = rectInterPageGap.X;
+                        if (iRight + iGap > lmtct - m_viewXY.m_iMarginRight)
+                            axisX.navbm.X += iRight + iGap - (lmtct - m_viewXY.m_iMarginRight);
+                        // The width can come out zero or negative here. Page 1 is then skipped by
+                        // the width check below.
+                        axisX.navbm.Width = iRight - axisX.navbm.X;
+                    }
+
+                    axisX.navbm.Y = rectInterPageGap.Y;
+                    axisX.navbm.Height = rectInterPageGap.Height;
+
+                    if (m_viewXY.m_tbMarginBorder.IsRenderedBehindSeries())
+                    {
+                        axisX.navbm.X -= 1.0f;
+                        axisX.navbm.Y -= 1.0f;
+                        axisX.navbm.Height += 2.0f;
+                        axisX.navbm.Width += 1.0f;
+                    }
+
+                    int iGridSegmentIndex = axisX.m_iGridSegmentIndex;
+                    if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount)
+                    {
+                        RectangleRD newClipRect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
+                        lmtlq.dycla(newClipRect);
+                    }
+                    else
+                    {
+                        lmtlq.dycla(axisX.navbl);
+                    }
+
+                    // Drawing restarts from the first visible range entry for each frame.
+                    axisX.navbn = 0;
+                    // If page 0 has no width, only annotations are passed through. The final
+                    // argument tells the annotation pass whether it runs in place of the series
+                    // pass.
+                    if (justRenderAnnotationsOnFront || axisX.navbl.Width <= 0.0f)
+                        RenderAnnotationsGDI(axisX, 0, 2, axisX.navbq.vumsz, false, !justRenderAnnotationsOnFront);
+                    else
+                        RenderSweepPagesGDI(0, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
+
+                    // After page 0 is drawn, its stored clip is stretched to the full client
+                    // height, and the device clip is cleared before page 1 sets its own clip.
+                    axisX.navbl.Y = 0.0f;
+                    axisX.navbl.Height = lmtcs;
+                    lmtlq.dycla(RectangleRD.Empty);
+
+                    if (axisX.navbm.Width > 0.0f)
+                    {
+                        int iGridSegIndex = axisX.m_iGridSegmentIndex;
+                        if (iGridSegIndex >= 0 && iGridSegIndex < m_viewXY.natqy.SegmentCount)
+                        {
+                            RectangleRD newClipRect = new RectangleRD(axisX.navbm.Left, m_viewXY.natqy.SegmentTops[iGridSegIndex], axisX.navbm.Width, m_viewXY.natqy.SegmentBottoms[iGridSegIndex] - m_viewXY.natqy.SegmentTops[iGridSegIndex]);
+                            lmtlq.dycla(newClipRect);
+                        }
+                        else
+                        {
+                            lmtlq.dycla(axisX.navbm);
+                        }
+
+                        // Because of the width check above, this branch is reached here only for
+                        // annotation-only passes.
+                        if (justRenderAnnotationsOnFront || axisX.navbm.Width <= 0.0f)
+                            RenderAnnotationsGDI(axisX, 1, 2, axisX.navbq.vumta, false, !justRenderAnnotationsOnFront);
+                        else
+                            RenderSweepPagesGDI(1, 2, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumta);
+
+                        axisX.navbm.Height = lmtcs;
+                        lmtlq.dycla(RectangleRD.Empty);
+                    }
+                }
+            }
+            else
+            {
+                // Non-sweeping axes use a clip rectangle derived from the axis itself.
+                axisX.navbl = ibitt(axisX);
+
+                int iGridSegmentIndex = axisX.m_iGridSegmentIndex;
+                if (iGridSegmentIndex >= 0 && iGridSegmentIndex < m_viewXY.natqy.SegmentCount)
+                {
+                    RectangleRD newClipRect = new RectangleRD(axisX.navbl.Left, m_viewXY.natqy.SegmentTops[iGridSegmentIndex], axisX.navbl.Width, m_viewXY.natqy.SegmentBottoms[iGridSegmentIndex] - m_viewXY.natqy.SegmentTops[iGridSegmentIndex]);
+                    lmtlq.dycla(newClipRect);
+                }
+                else
+                {
+                    lmtlq.dycla(axisX.navbl);
+                }
+
+                if (axisX.navbq.vumsz != null && 0 < axisX.navbq.vumsz.Count)
+                {
+                    // Drawing the pages may change the margin fields, so they are saved and
+                    // restored afterwards. That keeps later axes and passes in this frame working
+                    // from the same margins.
+                    int iOrigLeft = lmtkp;
+                    int iOrigRight = lmtkr;
+                    int iOrigLeftAll = m_viewXY.m_iMarginLeft;
+                    int iOrigRightAll = m_viewXY.m_iMarginRight;
+
+                    // Cached draw data for series and axes is freed before each axis is drawn, so
+                    // it is rebuilt against this axis's clip and range.
+                    ClearMarkerData();
+                    FreeAxesDrawData();
+
+                    if (justRenderAnnotationsOnFront)
+                        RenderAnnotationsGDI(axisX, 0, 1, axisX.navbq.vumsz, false, false);
+                    else
+                        RenderSweepPagesGDI(0, 1, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, axisX, axisX.navbq.vumsz);
+
+                    lmtkp = iOrigLeft;
+                    lmtkr = iOrigRight;
+                    m_viewXY.m_iMarginLeft = iOrigLeftAll;
+                    m_viewXY.m_iMarginRight = iOrigRightAll;
+                }
+            }
+        }
+
+        // from 016 LanneRen.25.cs:191 (RenderSweepPagesGDI); names as the joined RenderSweepPages (016 HasOverlappingEnabledScaleBreaks = IsBrokenScale,
+        // FreeAllSeriesDrawData = ClearMarkerData, UpdateYAxisTopAndHeight = PreUpdateMargins, Lcal oqoit/oqoio/oqoip = DrawRectangle/Minimum/Maximum,
+        // m_rectClipSweepPage0/1 = navbl/navbm, m_iVisibleRangeIndex0/1 = navbn/navbo, m_iMarginLeft/Right/m_iClientSizeW = lmtkp/lmtkr/lmtct).
+        private void RenderSweepPagesGDI(int sweepPageIndex, int sweepPageCount, bool bDrawIntensitySeries, bool bDrawAllXGridsInBackgroundOrFront, int iXIndex, AxisX axisX,
+            List<Lcal> listVisibleRange)
+        {
+            if (listVisibleRange != null && 0 < listVisibleRange.Count)
+            {
+                int marginLeftBackup = lmtkp;
+                int marginRightBackup = lmtkr;
+                int iViewXYMarginLeftBackup = m_viewXY.m_iMarginLeft;
+                int iViewXYMarginRightBackup = m_viewXY.m_iMarginRight;
+
+                bool hasOverlappingEnabledScaleBreaks = axisX.IsBrokenScale(sweepPageIndex);
+
+                FreeAxesDrawData();
+                ClearMarkerData();
+                m_viewXY.PreUpdateMargins();
+
+                for (int i = 0; i < listVisibleRange.Count; i++)
+                {
+                    Lcal VisibleRange = listVisibleRange[i];
+
+                    lmtkp = m_viewXY.m_iMarginLeft = (int)VisibleRange.oqoit.Left;
+                    lmtkr = m_viewXY.m_iMarginRight = (int)(lmtct - VisibleRange.oqoit.Right);
+
+                    RectangleRD rectClipPage;
+                    if (sweepPageIndex == 0)
+                    {
+                        axisX.navbn = i;
+                        if (hasOverlappingEnabledScaleBreaks)
+                            rectClipPage = new RectangleRD((int)VisibleRange.oqoit.X, (int)axisX.navbl.Y, (int)VisibleRange.oqoit.Width, (int)axisX.navbl.Height);
+                        else
+                            rectClipPage = axisX.navbl;
+                    }
+                    else
+                    {
+                        axisX.navbo = i;
+                        if (hasOverlappingEnabledScaleBreaks)
+                            rectClipPage = new RectangleRD((int)VisibleRange.oqoit.X, (int)axisX.navbl.Y, (int)VisibleRange.oqoit.Width, (int)axisX.navbl.Height);
+                        else
+                            rectClipPage = axisX.navbm;
+                    }
+
+                    RenderPageGDI(sweepPageIndex, sweepPageCount, bDrawIntensitySeries, bDrawAllXGridsInBackgroundOrFront, iXIndex, VisibleRange.oqoio, VisibleRange.oqoip, VisibleRange.oqoio, rectClipPage, axisX, i);
+                }
+
+                lmtkp = marginLeftBackup;
+                lmtkr = marginRightBackup;
+                m_viewXY.m_iMarginLeft = iViewXYMarginLeftBackup;
+                m_viewXY.m_iMarginRight = iViewXYMarginRightBackup;
+            }
+        }
+
+        // from 016 LanneRen.25.cs:277 (RenderPageGDI). GDI passes by their first-commit twins (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only),
+        // DrawBands(false, …) = ibiyc(false, …), DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries /
+        // DrawBlockSeries (GDI device only, G52), DrawDigitalLineSeries(…, true) = ibitr(…, true), DrawMapPointsGDI (joined), ToBlockSeriesList = the
+        // ChartExtensions converters the engine page uses, DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf,
+        // DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI
+        // as joined; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the first-commit GDI high-low pass, same 7 parameters; G64).
+        private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
+            double minimum, double maximum, double firstValueToDraw, RectangleRD rectClipPage, AxisX axisX, int rangeIndex)
+        {
+            int iClientSizeWCache = lmtct;
+            int marginLeftBackup = lmtkp;
+            int marginRightBackup = lmtkr;
+
+            bool hasOverlappingEnabledScaleBreaks = axisX.IsBrokenScale(sweepPageIndex);
+
+            Lcal axisRange = UpdateAxisSettingsAndActiveAxisRange(sweepPageIndex, axisX, rangeIndex);
+
+            if (!drawAllXGridsInBackgroundOrFront)
+            {
+                DrawXGridGDI(axisX, sweepPageIndex, sweepPageCount, minimum, maximum, xAxisIndex, axisRange);
+                lmtlq.dycla(rectClipPage);
+            }
+
+            RenderAnnotationsGDI(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, true, axisRange);
+
+            if (rectClipPage.Width < 1)
+            {
+                lmtct = iClientSizeWCache;
+                lmtkp = marginLeftBackup;
+                lmtkr = marginRightBackup;
+                m_viewXY.m_iMarginLeft = lmtkp;
+                m_viewXY.m_iMarginRight = lmtkr;
+                return;
+            }
+
+            RenderAnnotationsGDI(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, false, true, axisRange);
+
+            if (_featureNumbers[8] > 0)
+            {
+                lmtlq.dycla(rectClipPage);
+                ibjae(axisX, minimum, maximum, true, sweepPageIndex);
+
+                lmtlq.dycla(rectClipPage);
+                DrawPolygonSeriesGDI(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
+                ibiyc(false, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawConstantLinesGDI(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
+                DrawLineCollectionsGDI(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, hasOverlappingEnabledScaleBreaks);
+
+                if (sweepPageIndex != 1 && sweepPageCount != 2)
+                    DrawBarSeries(axisX, rectClipPage, axisRange);
+            }
+
+            lmtlq.dycla(rectClipPage);
+            if (drawIntensitySeries)
+            {
+                if (_featureNumbers[8] > 0)
+                    ibjbw(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, hasOverlappingEnabledScaleBreaks);
+                if (_featureNumbers[9] > 0)
+                    DrawMapPointsGDI(axisX);
+                if (sweepPageIndex != 1 && sweepPageCount != 2)
+                    lmtlq.dycla(rectClipPage);
+            }
+
+            if (_featureNumbers[8] > 0)
+            {
+                DrawHighLowSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
+
+                DrawStockSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, true);
+                DrawLineSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount);
+                DrawBlockSeries(m_viewXY.m_listSampleDataBlockSeries.SampleDataToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                DrawBlockSeries(m_viewXY.m_listLiteLineSeries.LiteLineToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                DrawBlockSeries(m_viewXY.m_listLiteFreeformLineSeries.LiteFreeformToBlockSeries(), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                ibitr(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, true);
+                DrawStockSeries(axisX, minimum, maximum, sweepPageIndex, firstValueToDraw, sweepPageCount, false);
+                DrawLineCollectionsGDI(axisX, minimum, maximum, sweepPageIndex, rectClipPage, false, hasOverlappingEnabledScaleBreaks);
+                DrawConstantLinesGDI(axisX, SeriesDrawingOrderFilter.OnFront, sweepPageIndex, rectClipPage);
+
+                RectangleRD rectClipPageNoSegmentHeight = new RectangleRD(rectClipPage.X, 0, rectClipPage.Width, lmtcs);
+
+                lmtlq.dycla(rectClipPage);
+                ibiyc(false, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
+                DrawPolygonSeriesGDI(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage);
+
+                foreach (BatchTextDrawItem p in m_viewXY.m_listPolygonSeriesTitles)
+                    DrawPolygonSeriesTitleGDI(rectClipPage, p);
+                lmtlq.dycla(rectClipPageNoSegmentHeight);
+                ibjaf(axisX, minimum, maximum, sweepPageIndex);
+                lmtlq.dycla(rectClipPageNoSegmentHeight);
+                ibjae(axisX, minimum, maximum, false, sweepPageIndex);
+
+                RenderAnnotationsGDI(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, axisRange);
+            }
+
+            lmtlq.dycla(RectangleRD.Empty);
+
+            lmtct = iClientSizeWCache;
+            lmtkp = marginLeftBackup;
+            lmtkr = marginRightBackup;
+            m_viewXY.m_iMarginLeft = lmtkp;
+            m_viewXY.m_iMarginRight = lmtkr;
+        }
+    }
+}
+
+// G64 (session 11): DrawSeriesTitlesGDI, from 016 LightningChart.32.cs:41 (DrawSeriesTitlesGDI), the GDI series-title pass the joined
+// DrawXYChartGDI calls. 008's first-commit twin is LanneRen.36 LocateSeriesTitles() (same three lists, same per-type branches, same
+// 90 % font, same stack-segment/graph-margin clipping and auto-label bookkeeping), but it is written on names no part declares
+// (GraphicElement, CachedFont, AutoLabelPlacementDegree, TwoDObstacle, lmtlq.GetRenderingBounds/SetRenderingBounds/RenderLocalNonStacked/
+// RenderTitleText, m_focusTracker, m_customObstacles, …), so LanneRen.36.cs stays out and 016's body is joined here.
+// 016 -> 008 as the joined DirectX twin DrawSeriesTitles (016 LightningChart.20) maps them: OwnerAndChartValidAndAxesNotNull / SetSubNodeOwners
+// / CheckAndUpdateSeriesX/YAxis = opjyo / ChangeParentChartNode / ContainsX/YAxisIndex; RenderTitleState DoNotRender/MovedByUser/
+// AutolabelLocked/AutolabelFree/Location = _AutoPlacementStatus NORM/NORMAUTO/LOCKED/ON/OFF; m_iClientSizeW/H = lmtct/lmtcs; AxisY.ValueToCoord
+// = GetValueToCoordinatesConversionResult, AxisX.ValueToCoordNonDPI = ValueToCoordF; m_rectTextMeasured = m_rectText, m_measureString = lmtgt;
+// RemoveTitle = HandleBorderedFilledTitleRemove; m_pointLockedValuePosition = natzo; CalcCenterPointOfBatchTextDrawItem = ibimb;
+// m_mousedObject.Item = m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem, MouseOverEffect.None = Highlight.None,
+// MouseTitleHighlightColor = ibivs; MakeShadowBatchTextDrawItems = CreateShadowStackItems; AutoLabelItem = SeriesTitleLocation (m_drawItem /
+// m_locationFormAsValues / m_aAvailableLocations = m_titleBorderedFilled / m_pointfAnchorCoord / m_pfLocationCandidates), AddItem =
+// AddSeriesTitle, AddNonMovableTitle = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
+// CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition (G62: same steps; returns the engine point).
+// GDI device m_rdGDI = lmtlq (gtawf, 016 RenderDeviceGDIPlus order): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv,
+// DrawRotatedString(text, location, anchor, font, color, angle, ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.38/.40).
+namespace ElvaRo.WinForms.Charting
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Forms;
+    using ElvaRo.RenderingDefinitions;
+    using ElvaRo.WinForms.Charting.Axes;
+    using ElvaRo.WinForms.Charting.SeriesXY;
+    using ElvaRo.WinForms.Charting.Titles;
+    using ElvaRo.WinForms.Charting.Views.ViewXY;
+
+    public sealed partial class LightningChart : UserControl, IChartNode, IChartNodeInt
+    {
+        /// <summary>
+        /// Draws the titles of all visible series of the XY view with the GDI engine. Titles go
+        /// into three lists. Plain titles are drawn in one batch. Titles limited to the stack
+        /// segment are clipped one at a time to their own Y-axis segment. Titles limited to the
+        /// graph are clipped to the rounded graph rectangle. Titles under free auto placement are
+        /// not drawn here; they are only handed to the auto label locator.
+        /// </summary>
+        private void DrawSeriesTitlesGDI()
+        {
+            // Filled per Y axis by GetGraphSegmentTopAndHeight and shared by every series of that
+            // axis when it computes alignment positions and segment clipping.
+            float _yTop = 0, _ySegHeight = 0;
+            // The anchors carry over from one series to the next. A branch that does not set them,
+            // such as a dragged title before CalculateDraggedTitleLocationGDI or a polygon with a
+            // Location state, keeps the values left by the previous title.
+            Alignment anchorY = Alignment.Center, anchorX = Alignment.Center;
+
+            // Like the anchors, this location is kept across series. Only the Location, dragged
+            // and locked branches overwrite it.
+            RenderingDefinitions.PointFloat pnLocation = new RenderingDefinitions.PointFloat();
+
+            List<RenderingDefinitions.BatchTextDrawItem> list = new List<RenderingDefinitions.BatchTextDrawItem>();
+            List<RenderingDefinitions.BatchTextDrawItem> markedInsideGraph = new List<RenderingDefinitions.BatchTextDrawItem>();
+            List<RenderingDefinitions.BatchTextDrawItem> segmentLimited = new List<RenderingDefinitions.BatchTextDrawItem>();
+            // Points to whichever list the current series chose. Polygon and Band series never set
+            // it, so their items would go to the last list chosen; they are never drawn here,
+            // though, because isPolygon skips the draw path.
+            List<RenderingDefinitions.BatchTextDrawItem> targetList = list;
+
+            {
+                if (m_viewXY.m_listYAxes != null)
+                {
+                    foreach (AxisY axisY in m_viewXY.m_listYAxes ?? Enumerable.Empty<AxisY>())
+                    {
+
+
+                        IList<SeriesBaseXY> serieses = m_viewXY.GetSeriesOfAxisY(axisY);
+
+                        // The segment bounds belong to the axis and not to each series, so they
+                        // are read once per axis before its series are walked.
+                        axisY.GetGraphSegmentTopAndHeight(out _yTop, out _ySegHeight);
+
+                        foreach (SeriesBaseXY series in serieses)
+                        {
+                            BorderedFilledTitle title = null;
+
+                            // The default is true. The border fill is therefore limited to the
+                            // graph unless a Location-placed title or a constant line title turns
+                            // it off.
+                            bool limitToGraph = true;
+
+                            if (series.m_bVisible)
+                            {
+
+                                #region should update subnodes or not
+                                // Owners and axes are repaired before any axis lookup below.
+                                // Without this, the axis checks could see a series that is
+                                // detached from the view.
+                                if (!series.opjyo(this.m_viewXY))
+                                {
+                                    series.ChangeParentChartNode(m_viewXY);
+                                }
+                                // A series whose X or Y axis can't be resolved aborts the whole
+                                // title pass with an exception, rather than drawing titles at a
+                                // wrong position.
+                                if (!this.m_viewXY.ContainsXAxisIndex(series))
+                                {
+                                    throw new ChartException(
+                                        this, 
+                                        MessageType.InvalidAxisIndexForSeries,
+                                        "Invalid x-axis or index for series when trying to draw titles.",
+                                        false
+                                        );
+                                }
+                                if (!this.m_viewXY.ContainsYAxisIndex(series))
+                                {
+                                    throw new ChartException(
+                                        this,
+                                        MessageType.InvalidAxisIndexForSeries,
+                                        "Invalid y-axis or index for series when trying to draw titles.",
+                                        false
+                                        );
+                                }
+                                #endregion
+
+                                bool isPolygon = false;
+                                // Stays DoNotRender for series types that none of the branches
+                                // below handle. Those have no title, so they skip drawing.
+                                _AutoPlacementStatus renderTitleState = _AutoPlacementStatus.NORM;
+
+                                if (series is PointLineSeriesBase
+                                    || series is BarSeries
+                                    || series is StockSeries
+                                    || series is IntensitySeriesBase
+                                    || series is LineCollection
+                                    || series is BlockSeriesBase
+                                    )
+                                {
+                                    SeriesTitle seriesTitle = null;
+
+                                    if (series is PointLineSeriesBase)
+                                    {
+                                        seriesTitle = ((PointLineSeriesBase)series).m_title;
+                                    }
+                                    else if (series is BarSeries)
+                                    {
+                                        seriesTitle = ((BarSeries)series).m_title;
+                                    }
+                                    else if (series is StockSeries)
+                                    {
+                                        seriesTitle = ((StockSeries)series).m_title;
+                                    }
+                                    else if (series is IntensitySeriesBase)
+                                    {
+                                        seriesTitle = ((IntensitySeriesBase)series).m_title;
+                                    }
+                                    else if (series is LineCollection)
+                                    {
+                                        seriesTitle = ((LineCollection)series).m_title;
+                                    }
+                                    else if (series is BlockSeriesBase)
+                                    {
+                                        seriesTitle = ((BlockSeriesBase)series).m_title;
+                                    }
+
+
+                                    // Stack-segment limiting takes precedence over
+                                    // LimitInsideGraphMargins. A series with both set is clipped
+                                    // only to its segment.
+                                    if (series.m_bLimitYToStackSegment)
+                                    {
+                                        targetList = segmentLimited;
+                                    }
+                                    else if (seriesTitle.m_bLimitInsideGraphMargins)
+                                    {
+                                        targetList = markedInsideGraph;
+                                    }
+                                    else
+                                    {
+                                        targetList = list;
+                                    }
+
+                                    // A hidden title still donates its series' points to the auto
+                                    // label locator when auto placement is on. This lets other
+                                    // titles be placed so they avoid this series' data.
+                                    if (seriesTitle.m_bVisible == false)
+                                    {
+                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                        {
+                                            if (series is PointLineSeriesBase)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
+                                            }
+                                            else if (series is LineCollection)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
+                                            }
+                                            else if (series is BlockSeriesBase)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
+                                            }
+                                        }
+                                        continue;
+                                    }
+
+                                    title = seriesTitle;
+
+                                    // Priority is: a drag by the user overrides auto placement,
+                                    // and auto placement only applies when the view-wide switch
+                                    // and the title's own flag are both on. In every other case
+                                    // the title uses its alignment and offset.
+                                    if (seriesTitle.m_bDraggedByUser)
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.NORMAUTO;
+                                    }
+                                    else
+                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                    {
+                                        if (seriesTitle.m_bAutoPlacement)
+                                        {
+                                            if (seriesTitle.m_bLockAutoPosition)
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.LOCKED;
+                                            }
+                                            else
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.ON;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            renderTitleState = _AutoPlacementStatus.OFF;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.OFF;
+                                    }
+
+                                    if (renderTitleState == _AutoPlacementStatus.OFF)
+                                    {
+
+                                     
+                                        // An outer border is drawn outside the text rectangle. The
+                                        // anchor point is pushed inward by the border width so the
+                                        // border is not cut off at the graph edge. For example,
+                                        // with a left margin of 50 and a border of 2, x = 51 + 2 =
+                                        // 53.
+                                        bool titleOutside = seriesTitle.m_border.m_style == BorderType.Outer;
+
+                                        float borderWidth = (float)seriesTitle.m_border.m_dWidth;
+
+                                        limitToGraph = seriesTitle.m_bLimitInsideGraphMargins;
+
+                                        float x = 0, y = 0;
+                                        // The anchor is the side of the text that touches the
+                                        // point. A left-aligned title anchors Far, so its text
+                                        // grows rightward into the graph. A right-aligned title
+                                        // anchors Near, so its text grows leftward.
+                                        if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
+                                        {
+                                            // The +1 and -1 keep the title one pixel inside the
+                                            // graph margins. The cast to int snaps the position to
+                                            // whole pixels.
+                                            x = (int)(m_viewXY.m_iMarginLeft + 1);
+                                            if (titleOutside)
+                                            {
+                                                x += borderWidth;
+                                            }
+                                            anchorX = Alignment.Far;
+                                        }
+                                        else if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
+                                        {
+                                            // Horizontal center of the graph area. For example,
+                                            // with margins of 50 and 30 and a client width of 800,
+                                            // x = (50 + 800 - 30) / 2 = 410.
+                                            x = (int)((m_viewXY.m_iMarginLeft + lmtct - m_viewXY.m_iMarginRight) / 2);
+                                            anchorX = Alignment.Center;
+                                        }
+                                        else
+                                        {
+                                            x = (int)(lmtct - m_viewXY.m_iMarginRight - 1);
+                                            if (titleOutside)
+                                            {
+                                                x -= borderWidth;
+                                            }
+                                            anchorX = Alignment.Near;
+                                        }
+
+                                        if (seriesTitle.m_enumVertAlign == AlignmentVertical.Top)
+                                        {
+                                            y = _yTop;
+                                            if (titleOutside)
+                                            {
+                                                y += borderWidth;
+                                            }
+                                            anchorY = Alignment.Far;
+                                        }
+                                        else if (seriesTitle.m_enumVertAlign == AlignmentVertical.Center)
+                                        {
+                                            // A polygon series with centered horizontal alignment
+                                            // leaves y at 0 here. This branch is only reached for
+                                            // the series types listed above, so the condition
+                                            // always holds in this branch.
+                                            if (!(series is PolygonSeries) || seriesTitle.m_enumHorizAlign != AlignmentHorizontal.Center)
+                                            {
+                                                // Middle of this axis' segment. For example, with
+                                                // top = 40 and height = 200, y = 140.
+                                                y = (_yTop + _yTop + _ySegHeight) / 2;
+                                            }
+                                            anchorY = Alignment.Center;
+                                        }
+                                        else
+                                        {
+                                            y = _yTop + _ySegHeight;
+                                            if (titleOutside)
+                                            {
+                                                y -= borderWidth;
+                                            }
+                                            anchorY = Alignment.Near;
+                                        }
+
+                                        // The user offset is added after alignment and border
+                                        // adjustment, so it moves the title relative to the
+                                        // aligned point.
+                                        x += seriesTitle.m_offset.m_iX;
+                                        y += seriesTitle.m_offset.m_iY;
+
+                                        pnLocation = new RenderingDefinitions.PointFloat(x, y);
+                                    }
+                                }
+
+                                else if (series is PolygonSeries)
+                                {
+                                    // isPolygon makes the drawing step below skip these titles.
+                                    // Only their auto label bookkeeping runs.
+                                    isPolygon = true;
+
+                                    renderTitleState = _AutoPlacementStatus.NORM;
+
+                                    // A Location state here computes no location. pnLocation keeps
+                                    // its value from an earlier series.
+                                    PolygonSeriesTitle polygonTitle = (series as PolygonSeries).m_title;
+
+                                    if (polygonTitle.m_bVisible == false)
+                                    {
+                                        continue;
+                                    }
+
+                                    title = polygonTitle;
+
+                                    if (polygonTitle.m_bDraggedByUser)
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.NORMAUTO;
+                                    }
+                                    else
+                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                    {
+                                        if (polygonTitle.m_bAutoPlacement)
+                                        {
+                                            if (polygonTitle.m_bLockAutoPosition)
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.LOCKED;
+                                            }
+                                            else
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.ON;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            renderTitleState = _AutoPlacementStatus.OFF;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.OFF;
+                                    }
+                                }
+                                else if (series is ConstantLine)
+                                {
+                                    ConstantLine constantLine = series as ConstantLine;
+                                    SeriesTitle seriesTitle = constantLine.m_title;
+
+
+                                    if (seriesTitle.m_bVisible == false)
+                                    {
+                                        continue;
+                                    }
+                                    // Unlike the series types above, a constant line checks target
+                                    // list selection only after its visibility test. A hidden
+                                    // constant line title therefore never feeds the auto label
+                                    // locator.
+                                    if (series.m_bLimitYToStackSegment)
+                                    {
+                                        targetList = segmentLimited;
+                                    }
+                                    else if (seriesTitle.m_bLimitInsideGraphMargins)
+                                    {
+                                        targetList = markedInsideGraph;
+                                    }
+                                    else
+                                    {
+                                        targetList = list;
+                                    }
+
+                                    title = seriesTitle;
+
+                                    limitToGraph = seriesTitle.m_bLimitInsideGraphMargins;
+
+                                    if (seriesTitle.m_bDraggedByUser)
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.NORMAUTO;
+                                    }
+                                    else
+                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                    {
+                                        if (seriesTitle.m_bAutoPlacement)
+                                        {
+                                            if (seriesTitle.m_bLockAutoPosition)
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.LOCKED;
+                                            }
+                                            else
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.ON;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            renderTitleState = _AutoPlacementStatus.OFF;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.OFF;
+                                    }
+
+                                    if (renderTitleState == _AutoPlacementStatus.OFF)
+                                    {
+
+                                        float x = 0, y = 0;
+
+                                        if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Left)
+                                        {
+                                            x = (int)(m_viewXY.m_iMarginLeft + 1);
+                                            if (seriesTitle.m_border.m_style == BorderType.Outer)
+                                            {
+                                                x += (float)seriesTitle.m_border.m_dWidth;
+                                            }
+                                            anchorX = Alignment.Far;
+                                        }
+                                        else if (seriesTitle.m_enumHorizAlign == AlignmentHorizontal.Center)
+                                        {
+                                            x = (int)((m_viewXY.m_iMarginLeft + lmtct - m_viewXY.m_iMarginRight) / 2);
+                                            anchorX = Alignment.Center;
+                                        }
+                                        else
+                                        {
+                                            x = (int)(lmtct - m_viewXY.m_iMarginRight - 1);
+                                            if (seriesTitle.m_border.m_style == BorderType.Outer)
+                                            {
+                                                x -= (float)seriesTitle.m_border.m_dWidth;
+                                            }
+                                            anchorX = Alignment.Near;
+                                        }
+
+                                        {
+                                            // The title follows the constant line's value on its Y
+                                            // axis, rounded to whole pixels. The vertical
+                                            // alignment only picks which side of the line the text
+                                            // sits on.
+                                            y = MathRoutines.RoundToInt(constantLine.m_axisY.GetValueToCoordinatesConversionResult(constantLine.m_dValue, _yTop, _ySegHeight));
+                                            if (seriesTitle.m_enumVertAlign == AlignmentVertical.Top)
+                                            {
+                                                // The anchors are the reverse of plot-edge
+                                                // alignment. Top anchors Near, so the text sits
+                                                // above the line. Bottom anchors Far, so the text
+                                                // sits below it.
+                                                anchorY = Alignment.Near;
+                                                if (seriesTitle.m_border.m_style == BorderType.Outer)
+                                                {
+                                                    // The doubled semicolon is an empty statement and
+                                                    // does nothing.
+                                                    y += (float)seriesTitle.m_border.m_dWidth; ;
+                                                }
+                                            }
+                                            else if (seriesTitle.m_enumVertAlign == AlignmentVertical.Center)
+                                            {
+                                                anchorY = Alignment.Center;
+                                            }
+                                            else
+                                            {
+                                                anchorY = Alignment.Far;
+                                                if (seriesTitle.m_border.m_style == BorderType.Outer)
+                                                {
+                                                    y -= (float)seriesTitle.m_border.m_dWidth;
+                                                }
+                                            }
+
+                                            // When the line is limited to its stack segment, its
+                                            // title is dropped once the line lies more than half a
+                                            // text height outside the segment. For example, with
+                                            // top = 40, height = 200 and a text height of 16, only
+                                            // y values from 32 to 248 are drawn.
+                                            if (constantLine.m_bLimitYToStackSegment)
+                                            {
+                                                SharedFont sharedFont = title.m_font;
+
+                                                // Measurement is cached in m_rectText. Only
+                                                // an empty rectangle triggers a new measure with the
+                                                // full-size font.
+                                                if (title.m_rectText == RenderingDefinitions.RectangleRD.Empty)
+                                                {
+                                                    title.m_rectText = this.lmtgt(title.m_strTitleText, sharedFont);
+                                                }
+
+                                                float halfHeight = title.m_rectText.Height / 2;
+
+                                                if (y < _yTop - halfHeight || _yTop + _ySegHeight + halfHeight < y)
+                                                {
+                                                    // Skips the title completely. No drawing and no auto
+                                                    // label registration happen for this series.
+                                                    continue;
+                                                }
+                                            }
+
+                                            x += seriesTitle.m_offset.m_iX;
+                                            y += seriesTitle.m_offset.m_iY;
+
+                                            pnLocation = new RenderingDefinitions.PointFloat(x, y);
+                                        }
+                                    }
+                                }
+
+                                else if (series is Band)
+                                {
+                                    // A Band is treated like a polygon. Its title is never drawn
+                                    // by this method, and no Location is computed for it.
+                                    isPolygon = true;
+                                    
+                                    SeriesTitle seriesTitle = ((series as Band).m_title);
+
+                                    if (seriesTitle.m_bVisible == false)
+                                    {
+                                        continue;
+                                    }
+
+                                    title = seriesTitle;
+
+                                    if(seriesTitle.m_bDraggedByUser)
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.NORMAUTO;
+                                    }
+                                    else
+                                        if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                    {
+                                        if (seriesTitle.m_bAutoPlacement)
+                                        {
+                                            if (seriesTitle.m_bLockAutoPosition)
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.LOCKED;
+                                            }
+                                            else
+                                            {
+                                                renderTitleState = _AutoPlacementStatus.ON;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            renderTitleState = _AutoPlacementStatus.OFF;
+                                        }
+                                    }
+                                    else
+                                    {
+                                        renderTitleState = _AutoPlacementStatus.OFF;
+                                    }
+                                }
+
+                                // title is null for series types that no branch handles, and for
+                                // Polygon, ConstantLine and Band titles whose visibility check
+                                // failed.
+                                if (title != null)
+                                {
+                                    if (title.m_bVisible == true)
+                                    {
+
+                                        // A dragged title leaves auto placement. It is removed
+                                        // from the locator, and its series' points are added so
+                                        // the titles still placed automatically avoid its data.
+                                        if (renderTitleState == _AutoPlacementStatus.NORMAUTO && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement)
+                                        {
+                                            m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(title);
+                                            if (series is PointLineSeriesBase)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as PointLineSeriesBase);
+                                            }
+                                            else if (series is LineCollection)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as LineCollection);
+                                            }
+                                            else if (series is BlockSeriesBase)
+                                            {
+                                                m_viewXY.m_autoLabelLocator.AddSeriesPoints(series as BlockSeriesBase);
+                                            }
+                                        }
+                                        // Titles are drawn at 90 % of the configured font size.
+                                        // For example, a 10 pt font is drawn at 9 pt.
+                                        SharedFont sharedFont = new SharedFont(title.m_font, title.m_font.Size * 0.9f);
+
+                                        // The cached measurement is swapped out for the
+                                        // reduced-font size only while this title is being drawn.
+                                        // It is restored below, so the constant line segment test
+                                        // above keeps using its own cache.
+                                        RectangleRD prevRect = title.m_rectText;
+                                        title.m_rectText = lmtgt(title.m_strTitleText, sharedFont);
+
+
+                                        if (renderTitleState == _AutoPlacementStatus.NORMAUTO)
+                                        {
+                                            // The dragged branch sets both the anchors and the
+                                            // location itself, replacing whatever the alignment
+                                            // code produced.
+                                            pnLocation = CalculateTitlePosition(title, ref anchorY, ref anchorX);
+                                        }
+                                        else if (renderTitleState == _AutoPlacementStatus.LOCKED)
+                                        {
+                                            // A locked auto label keeps its position in axis
+                                            // values and is converted back to pixels on each pass.
+                                            // It therefore follows zooming and panning, centered
+                                            // on that point.
+                                            pnLocation.X = (int)series.m_axisX.ValueToCoordF(title.natzo.X, false, null);
+                                            pnLocation.Y = (int)series.m_axisY.GetValueToCoordinatesConversionResult(title.natzo.Y, _yTop, _ySegHeight);
+                                            anchorX = Alignment.Center;
+                                            anchorY = Alignment.Center;
+                                        }
+
+                                        ElvaRo.RenderingDefinitions.BatchTextDrawItem titleDrawItem = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(series, title, title.m_strTitleText, pnLocation, sharedFont, title.m_color, (ElvaRo.RenderingDefinitions.Alignment)anchorX, (ElvaRo.RenderingDefinitions.Alignment)anchorY, title.m_dAngle, ref title.m_rectText);
+
+                                        // The text size is measured again into the draw item,
+                                        // because the constructor receives m_rectText by
+                                        // reference and may use it differently.
+                                        titleDrawItem.m_rectFTextMeasured = lmtgt(title.m_strTitleText, sharedFont);
+
+                                        // The anchor-based location is turned into the text
+                                        // center, so the rectangle below can be centered on it
+                                        // whatever the anchors are.
+                                        RenderingDefinitions.PointFloat dNewLocation = ibimb(titleDrawItem, lmtgt);
+
+                                        RenderingDefinitions.RectangleRD drawRect = new RenderingDefinitions.RectangleRD(dNewLocation.X - title.m_rectText.Width / 2, dNewLocation.Y - title.m_rectText.Height / 2, title.m_rectText.Width, title.m_rectText.Height);
+                                        // The draw rectangle is kept on the title in whole pixels.
+                                        // It is used for hit testing and is also the size handed
+                                        // to the auto label item.
+                                        title.m_rectDraw = new RenderingDefinitions.RectangleRD((int)drawRect.Left, (int)drawRect.Top, (int)drawRect.Width, (int)drawRect.Height);
+
+                                        RectangleRD rectClip;
+                                        // Polygon and Band titles, and titles that are free for
+                                        // auto placement, are not drawn here. The locator places
+                                        // and draws those later.
+                                        if (!isPolygon && renderTitleState != _AutoPlacementStatus.ON)
+                                        {
+                                            // The clip is narrowed to the segment only while the
+                                            // border fill is drawn, then restored. Text clipping
+                                            // for these titles happens later, in the
+                                            // segmentLimited loop.
+                                            rectClip = lmtlq.dyckz();
+                                            if (series.m_bLimitYToStackSegment == true)
+                                            {
+                                                lmtlq.dycla(new RenderingDefinitions.RectangleRD(rectClip.X, _yTop, rectClip.Width, _ySegHeight));
+                                            }
+
+                                            // The border and fill are drawn right away. The text
+                                            // is only queued, so every fill lies under every title
+                                            // text drawn in the batches below.
+                                            DrawRectFillRotatedBorderedGDI(drawRect, new RenderingDefinitions.PointFloat(0.5f, 0.5f), title.m_fill, limitToGraph, m_viewXY.natrc, title.m_dAngle, ChartExtensions.ToBorderKind(title.m_border.m_style), (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2);
+
+                                            // The highlight color is set on the draw item and not
+                                            // on the title. Shadow items are created after this,
+                                            // so they copy the highlighted color.
+                                            if (title == m_viewXY.m_mibMouseButtonDownMovedOrButtonClickedOverGraph.HighlightedItem && title.m_mouseHighlight != Highlight.None)
+                                            {
+                                                titleDrawItem.m_color = ibivs(title);
+                                            }
+
+                                            if (series.m_bLimitYToStackSegment == true)
+                                            {
+                                                lmtlq.dycla(rectClip);
+                                            }
+
+                                            // Shadows are added before the text so that the text
+                                            // draws on top of them in the same list.
+                                            targetList.AddRange(title.m_shadow.CreateShadowStackItems(titleDrawItem));
+                                            targetList.Add(titleDrawItem);
+                                        }
+                                        else
+                                        {
+                                            // A null draw item means the auto label branch below
+                                            // registers no non-movable title for this series.
+                                            titleDrawItem = null;
+                                        }
+                                    
+                                        title.m_rectText = prevRect;
+                                        {
+                                            SeriesTitleLocation autoLabelItem = null;
+                                            RectangleRD titleMeasureRect = new RectangleRD(title.m_rectDraw.Location, title.m_rectDraw.Size);
+
+                                            if (series is PointLineSeriesBase
+                                            || series is BarSeries
+                                            || series is StockSeries
+                                            || series is IntensitySeriesBase
+                                            || series is LineCollection
+                                            || series is BlockSeriesBase
+                                            )
+                                            {
+                                                SeriesTitle seriesTitle = null;
+
+                                                if (series is PointLineSeriesBase)
+                                                {
+                                                    seriesTitle = ((PointLineSeriesBase)series).m_title;
+                                                }
+                                                else if (series is BarSeries)
+                                                {
+                                                    seriesTitle = ((BarSeries)series).m_title;
+                                                }
+                                                else if (series is StockSeries)
+                                                {
+                                                    seriesTitle = ((StockSeries)series).m_title;
+                                                }
+                                                else if (series is IntensitySeriesBase)
+                                                {
+                                                    seriesTitle = ((IntensitySeriesBase)series).m_title;
+                                                }
+                                                else if (series is LineCollection)
+                                                {
+                                                    seriesTitle = ((LineCollection)series).m_title;
+                                                }
+                                                else if (series is BlockSeriesBase)
+                                                {
+                                                    seriesTitle = ((BlockSeriesBase)series).m_title;
+                                                }
+
+                                                if (renderTitleState == _AutoPlacementStatus.ON || renderTitleState == _AutoPlacementStatus.LOCKED)
+                                                {
+                                                    // The auto label item is created once and kept on
+                                                    // the title, then refreshed on later passes. A free,
+                                                    // unlocked title has its solved position and
+                                                    // candidate locations cleared, so the locator places
+                                                    // it again. A locked one keeps its stored value
+                                                    // position.
+                                                    if (seriesTitle.m_autoLabelItem == null)
+                                                    {
+                                                        seriesTitle.m_autoLabelItem = new SeriesTitleLocation(
+                                                                 new RenderingDefinitions.BatchTextDrawItem(
+                                                                  series, seriesTitle,
+                                                                  seriesTitle.m_strTitleText,
+                                                                  new RenderingDefinitions.PointFloat(),
+                                                                  sharedFont,
+                                                                  seriesTitle.m_color,
+                                                                  RenderingDefinitions.Alignment.Center,
+                                                                  RenderingDefinitions.Alignment.Center,
+                                                                  seriesTitle.m_dAngle, ref titleMeasureRect)
+                                                               );
+                                                    }
+                                                    else
+                                                    {
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_color = seriesTitle.m_color;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_dAngle = seriesTitle.m_dAngle;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_font = sharedFont;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_objectRelated = series;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_strText = seriesTitle.m_strTitleText;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_titleRelated = seriesTitle;
+
+                                                        if (!seriesTitle.m_bLockAutoPosition)
+                                                        {
+                                                            seriesTitle.m_autoLabelItem.m_pointfAnchorCoord = new PointDouble2D(double.NaN, double.NaN, null);
+                                                            seriesTitle.m_autoLabelItem.m_pfLocationCandidates = null;
+                                                        }
+                                                    }
+
+                                                    autoLabelItem = seriesTitle.m_autoLabelItem;
+                                                }
+                                            }
+                                            else if (series is ConstantLine)
+                                            {
+                                                SeriesTitle seriesTitle = (series as ConstantLine).m_title;
+
+                                                if (renderTitleState == _AutoPlacementStatus.ON || renderTitleState == _AutoPlacementStatus.LOCKED)
+                                                {
+                                                    if (seriesTitle.m_autoLabelItem == null)
+                                                    {
+                                                        seriesTitle.m_autoLabelItem = new SeriesTitleLocation(
+                                                                 new RenderingDefinitions.BatchTextDrawItem(
+                                                                  series, seriesTitle,
+                                                                  seriesTitle.m_strTitleText,
+                                                                  new RenderingDefinitions.PointFloat(),
+                                                                  sharedFont,
+                                                                  seriesTitle.m_color,
+                                                                  RenderingDefinitions.Alignment.Center,
+                                                                  RenderingDefinitions.Alignment.Center,
+                                                                  seriesTitle.m_dAngle, ref titleMeasureRect)
+                                                               );
+                                                    }
+                                                    else
+                                                    {
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_color = seriesTitle.m_color;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_dAngle = seriesTitle.m_dAngle;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_font = sharedFont;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_objectRelated = series;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_strText = seriesTitle.m_strTitleText;
+                                                        seriesTitle.m_autoLabelItem.m_titleBorderedFilled.m_titleRelated = seriesTitle;
+
+                                                        if (!seriesTitle.m_bLockAutoPosition)
+                                                        {
+                                                            seriesTitle.m_autoLabelItem.m_pointfAnchorCoord = new PointDouble2D(double.NaN, double.NaN, null);
+                                                            seriesTitle.m_autoLabelItem.m_pfLocationCandidates = null;
+                                                        }
+                                                    }
+
+                                                    autoLabelItem = seriesTitle.m_autoLabelItem;
+                                                }
+                                            }
+
+                                            // Free titles are given to the locator to be placed.
+                                            // Every title drawn here is registered as a fixed
+                                            // obstacle that the free titles must avoid.
+                                            if (renderTitleState == _AutoPlacementStatus.ON)
+                                            {
+                                                if (autoLabelItem != null)
+                                                {
+                                                    m_viewXY.m_autoLabelLocator.AddSeriesTitle(autoLabelItem);
+                                                }
+                                            }
+                                            else
+                                            {
+                                                if (titleDrawItem != null)
+                                                {
+                                                    m_viewXY.m_autoLabelLocator.AddNonMovableItems(titleDrawItem);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // An invisible series takes its title out of the auto label
+                                // locator, so it neither takes a place nor blocks other titles.
+                                BorderedFilledTitle titleAdv = null;
+
+                                if (series is PointLineSeriesBase)
+                                {
+                                    titleAdv = ((PointLineSeriesBase)series).m_title;
+                                }
+                                else if (series is BarSeries)
+                                {
+                                    titleAdv = ((BarSeries)series).m_title;
+                                }
+                                else if (series is StockSeries)
+                                {
+                                    titleAdv = ((StockSeries)series).m_title;
+                                }
+                                else if (series is IntensitySeriesBase)
+                                {
+                                    titleAdv = ((IntensitySeriesBase)series).m_title;
+                                }
+                                else if (series is ConstantLine)
+                                {
+                                    titleAdv = (series as ConstantLine).m_title;
+                                }
+                                else if (series is Band)
+                                {
+                                    titleAdv = (series as Band).m_title;
+                                }
+                                else if (series is PolygonSeries)
+                                {
+                                    titleAdv = (series as PolygonSeries).m_title;
+                                }
+                                else if (series is LineCollection)
+                                {
+                                    titleAdv = (series as LineCollection).m_title;
+                                }
+                                else if (series is BlockSeriesBase)
+                                {
+                                    titleAdv = (series as BlockSeriesBase).m_title;
+                                }
+
+                                if (titleAdv != null)
+                                {
+                                    m_viewXY.m_autoLabelLocator.HandleBorderedFilledTitleRemove(titleAdv);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            // Titles with no clipping need are drawn together under the current clip.
+            if (list.Count > 0)
+            {
+                lmtlq.dyckv(list);
+            }
+
+            if (segmentLimited.Count > 0)
+            {
+                RenderingDefinitions.RectangleRD rectClip = lmtlq.dyckz();
+
+                // Each item is clipped to the graph's horizontal extent and to its own series' Y
+                // segment. A series with no Y axis falls back to the full height between the top
+                // and bottom margins.
+                foreach (BatchTextDrawItem bti in segmentLimited)
+                {
+                    SeriesBaseXY concSeries = bti.m_objectRelated as SeriesBaseXY;
+                    if (concSeries != null)
+                    {
+                        float yTop = m_viewXY.m_iMarginTop;
+                        float ySegHeight = (lmtcs - yTop - m_viewXY.m_iMarginBottom);
+
+                        if (concSeries.m_axisY != null)
+                        {
+                            concSeries.m_axisY.GetGraphSegmentTopAndHeight(out yTop, out ySegHeight);
+                        }
+
+                        lmtlq.dycla(new RenderingDefinitions.RectangleRD(m_viewXY.natrc.X, yTop, m_viewXY.natrc.Width, ySegHeight));
+                        lmtlq.dyckx(bti.m_strText, bti.m_pnLocation, bti.m_pnAnchor, bti.m_font, bti.m_color, bti.m_dAngle, ref bti.m_rectFTextMeasured);
+                    }
+                }
+
+                // Restores the caller's clip so later drawing is not limited to the last segment.
+                lmtlq.dycla(rectClip);
+            }
+
+            if (markedInsideGraph.Count > 0)
+            {
+                RenderingDefinitions.RectangleRD rectClip = lmtlq.dyckz();
+                // Titles marked to stay inside the graph margins are clipped to the rounded graph
+                // rectangle, and then the previous clip is restored.
+                lmtlq.dycla(m_viewXY.natrb);
+
+                lmtlq.dyckv(markedInsideGraph);
+
+                lmtlq.dycla(rectClip);
+            }
         }
     }
 }

@@ -2727,7 +2727,7 @@ namespace ElvaRo.WinForms.Charting
 			for (int i = 0; i < placed.Length; i++)
 			{
 				vertices[i] = new PointFloatRD(placed[i].X, placed[i].Y);
-				colors[i] = (ColorRD)placed[i].Color;
+				colors[i] = ColorRD.FromArgb(placed[i].Color);
 			}
 			geometry.AddPoints(vertices, colors);
 		}

@@ -923,7 +923,7 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
             if (dd.m_colors != null)
             {
                 for (int i = 0; i < dd.m_colors.Count; i++)
-                    dd.m_colors[i] = (ColorRD)colorHighlight;
+                    dd.m_colors[i] = ColorRD.FromArgb(colorHighlight);
             }
             return iRet;
         }

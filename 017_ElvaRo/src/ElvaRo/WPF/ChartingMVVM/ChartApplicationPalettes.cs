@@ -39,7 +39,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         ///     Register Font as a dependency property.
         /// </summary>
         public static readonly DependencyProperty FontProperty =
-            mtucz<WpfFont, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
+            RegisterDependencyProperty<WpfFont, CustomMessageOptions>("Font", null, new PropertyChangedCallback(OnFontChanged), null, null);
 
         /// <summary>
         ///     Register SetChartMessageAsCustomMessage as a dependency property.
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         ///     Register Offset as a dependency property.
         /// </summary>
         public static readonly DependencyProperty OffsetProperty =
-            mtucz<PointDoubleXY, CustomMessageOptions>("Offset", null, new PropertyChangedCallback(OnOffsetChanged), null, null);
+            RegisterDependencyProperty<PointDoubleXY, CustomMessageOptions>("Offset", null, new PropertyChangedCallback(OnOffsetChanged), null, null);
 
         /// <summary>
         ///     The default font size for custom messages.
@@ -101,7 +101,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         ///     Default font size.
         /// </summary>
         [NonSerialized]
-        internal FontUsage m_defaultFontSize = FontUsage.mtunf;
+        internal FontUsage m_defaultFontSize = FontUsage.Default;
 
         /// <summary>
         ///     Initializes a new instance of the <see cref="CustomMessageOptions" /> class.

@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // grid or mark it dirty.
                 if (oldVals != null)
                 {
-                    oldVals.m_ownerNode.Target = null;
-                    oldVals.DisableNotifications();
+                    oldVals.Owner.Target = null;
+                    oldVals.UnHookCollectionChangedHandler();
                 }
 
                 gos.m_CustomGridVals = newVals;
@@ -176,9 +176,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (newVals != null)
                 {
                     // The owner must be set before notifications are enabled. The collection's
-                    // OnCollectionChanged dereferences m_ownerNode.Target as a GridOptionsSmith.
-                    newVals.m_ownerNode.Target = gos;
-                    newVals.EnableNotifications();
+                    // OnCollectionChanged dereferences Owner.Target as a GridOptionsSmith.
+                    newVals.Owner.Target = gos;
+                    newVals.HookCollectionChangedHandler();
                     foreach (GridOptionsSmithExtraLine val in newVals)
                     {
                         // Each line is checked against this grid right after attaching.

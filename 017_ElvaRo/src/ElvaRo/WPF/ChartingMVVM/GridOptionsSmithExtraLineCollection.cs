@@ -13,12 +13,12 @@ namespace ElvaRo.WPF.ChartingMVVM
         #endregion
 
         /// <summary>
-        /// Requires m_ownerNode.Target to be a GridOptionsSmith; the grid's CustomGridLines
+        /// Requires Owner.Target to be a GridOptionsSmith; the grid's CustomGridLines
         /// callback sets it before enabling notifications.
         /// </summary>
         internal override void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            (this.m_ownerNode.Target as GridOptionsSmith).m_bIsGridlineSettingsDirty = true;
+            (this.Owner.Target as GridOptionsSmith).m_bIsGridlineSettingsDirty = true;
             base.OnCollectionChanged(sender, e);
         }
     }

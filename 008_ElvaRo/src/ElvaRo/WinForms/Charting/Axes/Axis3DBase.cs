@@ -14,7 +14,7 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Windows;
 using System;
-using jjkoa = ElvaRo.RenderingEngine.DrawData;
+using jjkoa = ElvaRo.RenderingDefinitions.BatchTextDrawItem; // 017's text item (the labels, title and units lists below)
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
@@ -26,23 +26,30 @@ namespace ElvaRo.WinForms.Charting.Axes
 	public class Axis3DBase : AxisBase
     {
         #region Fields
-		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_drawObject1;
+		// Named as the first-commit 3D axis pass (LightningChart.8 RenderAxis3D) reads them; the 017 copy declares the same fields in
+		// the same order as m_drawObject1-5 (nauwu/nauwv nib draw data, nauww axis line, nauwx/nauwy major/minor ticks), m_drawItems
+		// (nauwz labels), m_cachedValues (nauxb minor tick values), m_drawItem1/2 (nauxc title, nauxd units), m_drawItemsA/B (nauxe/nauxf
+		// their shadows), the nib and pick boxes (nauxi, nauxj, nauxk) and the axis plane (nauxr); cakwe/cakwf are its label-width and
+		// division helpers. nauyi is the pass's name for AxisBase's custom-tick sort flag.
+		internal bool nauyi { get { return m_bCustomTicksSortPending; } }
 
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_drawObject2;
+		internal ElvaRo.RenderingEngine.DrawData nauwu;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_drawObject3;
+		internal ElvaRo.RenderingEngine.DrawData nauwv;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_drawObject4;
+		internal ElvaRo.RenderingEngine.DrawData nauww;
 
 		[NonSerialized]
-		internal ElvaRo.RenderingEngine.DrawData m_drawObject5;
+		internal ElvaRo.RenderingEngine.DrawData nauwx;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItems;
+		internal ElvaRo.RenderingEngine.DrawData nauwy;
+
+		[NonSerialized]
+		internal List<jjkoa> nauwz;
 
 		[NonSerialized]
 		internal bool m_bNeedsRedraw = true;
@@ -53,19 +60,19 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal AxisDimension3D m_dimension;
 
 		[NonSerialized]
-		internal double[] m_aTickValuesMinor;
+		internal double[] nauxb;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem1;
+		internal jjkoa nauxc;
 
 		[NonSerialized]
-		internal jjkoa m_drawItem2;
+		internal jjkoa nauxd;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsA;
+		internal List<jjkoa> nauxe;
 
 		[NonSerialized]
-		internal List<jjkoa> m_drawItemsB;
+		internal List<jjkoa> nauxf;
 
 		[NonSerialized]
 		internal bool m_bSwitchGridFillOnAxisLast;
@@ -80,13 +87,13 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal SharpDX.BoundingBox m_axisDrawData;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_minimumNibBounds;
+		internal SharpDX.BoundingBox nauxi;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_maximumNibBounds;
+		internal SharpDX.BoundingBox nauxj;
 
 		[NonSerialized]
-		internal SharpDX.BoundingBox m_axisPickBounds;
+		internal SharpDX.BoundingBox nauxk;
 
 		[NonSerialized]
 		private int m_iDragStartX;
@@ -107,7 +114,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 		private double m_dDragStartLogMaximum;
 
 		[NonSerialized]
-		internal SharpDX.Plane m_dragPlane;
+		internal SharpDX.Plane nauxr;
 
 		[NonSerialized]
 		internal float m_fHitDistance;
@@ -367,48 +374,48 @@ namespace ElvaRo.WinForms.Charting.Axes
 				{
 					m_axisDragNib.Dispose();
 				}
-				if (m_drawItem1 != null)
+				if (nauxc != null)
 				{
-					m_drawItem1.Dispose();
+					nauxc.Dispose();
 				}
-				if (m_drawItem2 != null)
+				if (nauxd != null)
 				{
-					m_drawItem2.Dispose();
+					nauxd.Dispose();
 				}
-				if (m_drawItems != null)
+				if (nauwz != null)
 				{
-					m_drawItems.DisposeAllAndClear();
+					nauwz.DisposeAllAndClear();
 				}
-				if (m_drawItemsA != null)
+				if (nauxe != null)
 				{
-					m_drawItemsA.DisposeAllAndClear();
+					nauxe.DisposeAllAndClear();
 				}
-				if (m_drawItemsB != null)
+				if (nauxf != null)
 				{
-					m_drawItemsB.DisposeAllAndClear();
+					nauxf.DisposeAllAndClear();
 				}
 				if (m_material != null)
 				{
 					m_material.Dispose();
 				}
-				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject3);
-				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject1);
-				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject2);
-				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject4);
-				ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject5);
+				ElvaRo.RenderingEngine.DrawData.Dispose(nauww);
+				ElvaRo.RenderingEngine.DrawData.Dispose(nauwu);
+				ElvaRo.RenderingEngine.DrawData.Dispose(nauwv);
+				ElvaRo.RenderingEngine.DrawData.Dispose(nauwx);
+				ElvaRo.RenderingEngine.DrawData.Dispose(nauwy);
 			}
-			m_drawObject3 = null;
-			m_drawObject1 = null;
-			m_drawObject2 = null;
-			m_drawObject4 = null;
-			m_drawObject5 = null;
-			m_aTickValuesMinor = null;
+			nauww = null;
+			nauwu = null;
+			nauwv = null;
+			nauwx = null;
+			nauwy = null;
+			nauxb = null;
 			m_axisDragNib = null;
-			m_drawItem1 = null;
-			m_drawItem2 = null;
-			m_drawItems = null;
-			m_drawItemsA = null;
-			m_drawItemsB = null;
+			nauxc = null;
+			nauxd = null;
+			nauwz = null;
+			nauxe = null;
+			nauxf = null;
 			m_material = null;
 			m_title = null;
 			m_units = null;
@@ -527,18 +534,18 @@ namespace ElvaRo.WinForms.Charting.Axes
 		internal override void FreeDrawData()
 		{
 			base.FreeDrawData();
-			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject3);
-			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject1);
-			ElvaRo.RenderingEngine.DrawData.Dispose(m_drawObject2);
-			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject5);
-			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawObject4);
-			m_drawObject3 = null;
-			m_drawObject1 = null;
-			m_drawObject2 = null;
-			m_drawItem1 = null;
-			m_drawItemsA = null;
-			m_drawItem2 = null;
-			m_drawItemsB = null;
+			ElvaRo.RenderingEngine.DrawData.Dispose(nauww);
+			ElvaRo.RenderingEngine.DrawData.Dispose(nauwu);
+			ElvaRo.RenderingEngine.DrawData.Dispose(nauwv);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nauwy);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref nauwx);
+			nauww = null;
+			nauwu = null;
+			nauwv = null;
+			nauxc = null;
+			nauxe = null;
+			nauxd = null;
+			nauxf = null;
 			m_bNeedsRedraw = true;
 		}
 
@@ -549,12 +556,12 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[OnDeserialized]
 		protected void OnDeserialized(StreamingContext context)
 		{
-			m_dragPlane = default(SharpDX.Plane);
+			nauxr = default(SharpDX.Plane);
 			m_hitPart = HitPart.None;
 			m_dragMode = DragMode.None;
 			m_bNeedsRedraw = true;
 			m_bCreateAtStart = true;
-			m_drawItems = new List<jjkoa>();
+			nauwz = new List<jjkoa>();
 		}
 
 		private void SetTitle(AxisTitle3D title)
@@ -844,7 +851,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         /// values are seconds turned into DateTime ticks. If that conversion throws, the result
         /// stays at DateTime.MaxValue, so the formatting still produces text.
         /// </summary>
-        internal string FormatMaximumValue()
+        internal string cakwe()
         {
             string text = m_dMaximum.ToString("0.000");
             if (m_valueType == AxisValueType.Number)
@@ -951,10 +958,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             return text;
         }
 
-        internal double[] CalculateDivisions(Vector2 start, Vector2 end, out string error)
+        internal double[] cakwf(Vector2 start, Vector2 end, out string error)
         {
             int divCount = 1;
-            string value = FormatMaximumValue();
+            string value = cakwe();
             Rectangle labelRect = m_Chart.lmtgt(value, m_labelsFont);
             double divSpacing = CalculateDivSpacing(start, end, out divCount, labelRect);
             if (double.IsNaN(divSpacing))
@@ -1216,9 +1223,9 @@ namespace ElvaRo.WinForms.Charting.Axes
                 {
                     SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
                     SharpDX.Vector3 startPoint;
-                    m_dragPlane.Intersects(ref startRay, out startPoint);
+                    nauxr.Intersects(ref startRay, out startPoint);
                     SharpDX.Vector3 currentPoint;
-                    m_dragPlane.Intersects(ref ray, out currentPoint);
+                    nauxr.Intersects(ref ray, out currentPoint);
                     double size = 0.0;
                     float shift = 0f;
                     if (this is AxisX3D)
@@ -1321,8 +1328,8 @@ namespace ElvaRo.WinForms.Charting.Axes
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
             SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
-            m_dragPlane.Intersects(ref startRay, out SharpDX.Vector3 startPoint);
-            m_dragPlane.Intersects(ref ray, out SharpDX.Vector3 currentPoint);
+            nauxr.Intersects(ref startRay, out SharpDX.Vector3 startPoint);
+            nauxr.Intersects(ref ray, out SharpDX.Vector3 currentPoint);
             double coord = 0.0;
             double size = 0.0;
             double savedMinimum = m_dMinimum;
@@ -1381,10 +1388,10 @@ namespace ElvaRo.WinForms.Charting.Axes
             startPoint = default(SharpDX.Vector3);
             SharpDX.Vector3 currentPoint;
             currentPoint = default(SharpDX.Vector3);
-            if (m_dragPlane.Normal != SharpDX.Vector3.Zero)
+            if (nauxr.Normal != SharpDX.Vector3.Zero)
             {
-                m_dragPlane.Intersects(ref startRay, out startPoint);
-                m_dragPlane.Intersects(ref ray, out currentPoint);
+                nauxr.Intersects(ref startRay, out startPoint);
+                nauxr.Intersects(ref ray, out currentPoint);
             }
             double startCoord = 0.0;
             double currentCoord = 0.0;
@@ -1522,7 +1529,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
             SharpDX.Vector3 hitPoint;
             hitPoint = default(SharpDX.Vector3);
-            if (ray.Intersects(ref m_minimumNibBounds, out hitPoint))
+            if (ray.Intersects(ref nauxi, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
                 part = HitPart.MinimumNib;
@@ -1530,7 +1537,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                 m_fHitDistance = distance;
                 return true;
             }
-            if (ray.Intersects(ref m_maximumNibBounds, out hitPoint))
+            if (ray.Intersects(ref nauxj, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
                 part = HitPart.MaximumNib;
@@ -1543,7 +1550,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             bool hit = ray.Intersects(ref m_axisDrawData, out hitPoint);
             if (!hit)
             {
-                hit = ray.Intersects(ref m_axisPickBounds, out hitPoint);
+                hit = ray.Intersects(ref nauxk, out hitPoint);
             }
             if (hit)
             {
@@ -1561,7 +1568,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             distance = float.MaxValue;
             m_lastRay = ray;
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref nauxk, out hitPoint))
             {
                 distance = SharpDX.Vector3.Distance(ray.Position, hitPoint);
                 return true;
@@ -1599,7 +1606,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal double RayToAxisValue(SharpDX.Ray ray)
         {
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref nauxk, out hitPoint))
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
@@ -1620,7 +1627,7 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal float RayToCoord(SharpDX.Ray ray)
         {
             SharpDX.Vector3 hitPoint;
-            if (ray.Intersects(ref m_axisPickBounds, out hitPoint))
+            if (ray.Intersects(ref nauxk, out hitPoint))
             {
                 if (m_dimension == AxisDimension3D.X)
                 {
@@ -1656,9 +1663,9 @@ namespace ElvaRo.WinForms.Charting.Axes
         internal override bool ChangeParentChartNode(IChartNodeInt owner)
         {
             bool flag = base.ChangeParentChartNode(owner);
-            if (m_drawItems == null)
+            if (nauwz == null)
             {
-                m_drawItems = new List<jjkoa>();
+                nauwz = new List<jjkoa>();
             }
             if (m_material != null)
             {
@@ -1840,7 +1847,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             SetCurrentValue(AxisBase.MinimumProperty, m_dMinimum);
             SetCurrentValue(AxisBase.MaximumProperty, m_dMaximum);
             SetCurrentValue(LabelTicksGapProperty, m_dLabelTickGap);
-			m_drawItems = new List<jjkoa>();
+			nauwz = new List<jjkoa>();
 		}
 
         internal enum HitPart

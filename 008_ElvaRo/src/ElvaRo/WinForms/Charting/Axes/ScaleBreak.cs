@@ -158,7 +158,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             if (copy.m_fill != null) copy.m_fill.Dispose();
             copy.m_fill = Fill.HandleFill(m_fill, true);
             if (copy.m_lineStyle != null) copy.m_lineStyle.Dispose();
-            copy.m_lineStyle = (LineStyle)m_lineStyle.Clone();
+            copy.m_lineStyle = m_lineStyle.kwket();
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.

@@ -639,7 +639,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                 m_bitmapData = null;
                 if (stream != null)
                 {
-                    m_bitmapData = new BitmapDataWpf(stream);
+                    m_bitmapData = new BitmapDataWinForms(stream);
                     // Size and refresh flag change under the bitmap lock, so a reader never sees
                     // the new bitmap with a stale size.
                     lock (m_bitmapLock)

@@ -263,7 +263,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 								tile.m_bRefreshTexture = true;
 							}
 
-						    tile.m_bitmapData = new BitmapDataWpf(fileStream);
+						    tile.m_bitmapData = new BitmapDataWinForms(fileStream);
 
 						    fileStream.Close();
 						    fileStream = null;

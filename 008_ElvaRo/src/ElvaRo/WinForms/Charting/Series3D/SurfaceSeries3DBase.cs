@@ -250,7 +250,13 @@ namespace ElvaRo.WinForms.Charting.Series3D
             natsc = false;
         }
         internal virtual void UpdateStaticPosBuffersAll() { }
-        protected virtual void CreatePalette() { }
+        // As 016 SurfaceSeries3DBase.CreatePalette (the overrides, e.g. WaterfallSeries3D, set the new palette's type).
+        protected virtual void CreatePalette()
+        {
+            if (m_palette != null)
+                m_palette.Dispose();
+            m_palette = new ValueRangePalette(this);
+        }
         protected virtual void CreateTitle()
         {
             if (m_title != null)

@@ -627,7 +627,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 				if( m_aFastValuesData != null ) {
 					if( m_fillStyle == IntensityFillStyle.FromSurfacePoints ) {
 						if( m_aFastColorsData != null )
-							m_colorCursored = (ColorRD)m_aFastColorsData[col][row];
+							m_colorCursored = ColorRD.FromArgb(m_aFastColorsData[col][row]);
 					} else {
 						m_dCursoredValue = m_aFastValuesData[col][row].Value;
 						m_colorCursored = ChartExtensions.ColorToRD(m_aFastValuesData[col][row].Color);
@@ -636,7 +636,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY {
 					m_dCursoredValue = m_data[col, row].Value;
 					m_colorCursored = ChartExtensions.ColorToRD(m_data[col, row].Color);
 				} else if( m_aFastColorsData != null )
-					m_colorCursored = (ColorRD)m_aFastColorsData[col][row];
+					m_colorCursored = ColorRD.FromArgb(m_aFastColorsData[col][row]);
 				return;
 			} // Pixel rendering ends.
 

@@ -239,6 +239,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             get { return m_title; }
         }
 
+        internal override SeriesTitle GetSeriesTitle()
+        {
+            return m_title;
+        }
+
         /// <summary>
         /// Constructor.
         /// </summary>

@@ -1,7 +1,7 @@
 // The legend-box members of SeriesBaseXY that ILegendBoxItem names and that only some of its subclasses
 // implement: declared nowhere for the base (the subclasses re-implement them explicitly). Written from
-// the interface and the base's own defaults (no palette, not paletted): an item without a title,
-// units, wireframe or icon of its own.
+// the interface and the base's own defaults (no palette, not paletted): an item without
+// units, wireframe or icon of its own; its title is the series' own (GetTitle).
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WinForms.Charting.Titles;
@@ -13,7 +13,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	{
 		BorderedFilledTitle ILegendBoxItem.Title
 		{
-			get { return null; }
+			// The series' own title (GetTitle = the first-commit GetSeriesTitle the subclasses override; 011's ConstantLine
+			// overrides it as GetTitle). A null here threw in the legend-box layout for stock, intensity and constant-line series.
+			get { return GetTitle(); }
 		}
 
 		BorderedFilledTitle ILegendBoxItem.YAxisUnits

@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Hooks that the subclasses override; the base does nothing.
         internal virtual bool IsShownInLegendBox(out string title) { title = null; return false; }
         internal virtual ColorRD GetMainColor() { return default; }
-        internal virtual SeriesTitle GetTitle() { return null; }
+        internal virtual SeriesTitle GetTitle() { return GetSeriesTitle(); } // one method under two first-commit names: 011 ConstantLine overrides and AutoLabelLocator calls GetTitle, 008's PointLineSeriesBase overrode it where the base declares GetSeriesTitle
         internal virtual void FreeLegendDrawData() { }
         internal virtual void FreeRenderResources() { }
         internal virtual void DisposeDataStatistics() { }

@@ -442,6 +442,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			FreeDrawData(false);
 		}
 
+		internal override SeriesTitle GetSeriesTitle()
+		{
+			return m_title;
+		}
+
 		internal override bool GetSeriesName(out string title)
 		{
 			title = m_title.m_strTitleText;

@@ -1,5 +1,6 @@
 using System;
 using ElvaRo.Common.InternalEnums;
+using ElvaRo.Common.InternalExtensions;
 using SharpDX;
 using ElvaRo.RenderingEngine;
 using ElvaRo.RenderingDefinitions;
@@ -8,6 +9,8 @@ using ElvaRo.WPF.ChartingMVVM.Views;
 
 namespace ElvaRo.WPF.ChartingMVVM.Annotations
 {
+    using LineAntialias = ElvaRo.RenderingDefinitions.LineAntialias;
+    using ArrowStyle = ElvaRo.RenderingDefinitions.ArrowStyle;
     /// <summary>
     ///     Annotation base class.
     /// </summary>
@@ -61,12 +64,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_aIsDrawDataDirty[1] = true;
                 m_bRefreshDraw = true;
             }
-            m_labelCache0 = null;
-            m_labelCache1 = null;
-            m_arrowCache0 = null;
-            m_arrowCache1 = null;
-            m_shapeCache0 = null;
-            m_shapeCache1 = null;
+            m_ddGDIFillStencil = null;
+            m_ddGDIShadowFillStencil = null;
+            m_ddGDIArrowLineDrawData = null;
+            m_ddGDIArrowBeginTip = null;
+            m_ddGDIArrowEndTip = null;
+            m_ddGDIBorder = null;
         }
 
         /// <summary>
@@ -81,7 +84,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     MessageType.InvalidOwnerViewForItem, Environment.NewLine +
                     "View mismatch: Updated view instance is different than owner of the item.",
                     true);
-            return (m_owner != null && view != null && m_owner == view && m_chart.IsAlive(m_owner, false));
+            return (m_owner != null && view != null && m_owner == view && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false));
         }
 
         /// <summary>
@@ -127,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Forced measurement takes the row height from a sample string that has capitals
                 // and a descender.
-                m_fRowHeight = m_chart.m_rdGDI.MeasureString("AYZ", txtstyle).Height;
+                m_fRowHeight = m_chart.m_rdGDI.MeasureText("AYZ", txtstyle).Height;
             }
             else
             {
@@ -204,21 +207,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // A head length of zero becomes the square root of the aspect ratio, for example 4
                 // → 2. The result is stored, so later builds reuse it.
-                if (m_dArrowHeadLength == 0d)
-                    m_dArrowHeadLength = Math.Sqrt(m_dArrowEndAspectRatio);
+                if (m_dArrowEndSqrtAspectRatio == 0d)
+                    m_dArrowEndSqrtAspectRatio = Math.Sqrt(m_dArrowEndAspectRatio);
                 // The arrow runs from the shape location to the target. Shaft and caps are passed
                 // by ref so the renderer can update the existing items.
-                m_chart.m_rd.CreateArrowGeometry(
+                m_chart.m_rd.MakeLineAndArrowTips(
                     new PointFloat[] {
                         new PointFloat(pntLocation.X, pntLocation.Y),
                         new PointFloat(pntTarget.X, pntTarget.Y)
-                    }, (float)m_lineStyleArrow.m_dWidth,
-                        RenderHelpers.ToRenderPattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
+                    }.RDConv(), (float)m_lineStyleArrow.m_dWidth,
+                        InternalExtensions.ToRDLinePattern(m_lineStyleArrow.m_enumPattern), m_lineStyleArrow.m_iPatternScale,
                         (LineAntialias)m_lineStyleArrow.m_enumAntiAliasing, m_lineStyleArrow.m_enumJointMitering,
                         m_lineStyleArrow.m_color.ToArgb(),
-                        (ArrowStyle)m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator,
-                        (ArrowStyle)m_arrowStyleEnd, m_fArrowEndWidthMultiplicator,
-                        (float)m_dArrowHeadLength,
+                        (ArrowStyle)m_arrowStyleBegin,
+                        (ArrowStyle)m_arrowStyleEnd,
+                        (float)m_dArrowEndSqrtAspectRatio,
                         ref m_auxBufferA, ref m_auxBufferB, ref m_auxBufferC);
             }
             else if (m_auxBufferA != null || m_auxBufferB != null || m_auxBufferC != null)
@@ -245,13 +248,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (iSeriesIndex == 0)
             {
                 fillItem = m_ddFillStencil0;
-                borderItem = m_borderItem0;
+                borderItem = m_ddBorder0;
                 roundedItem = m_ddBorderFill0;
             }
             else
             {
                 fillItem = m_ddFillStencil1;
-                borderItem = m_borderItem1;
+                borderItem = m_ddBorder1;
                 roundedItem = m_ddBorderFill1;
             }
 
@@ -339,7 +342,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 float fShadowOffsetX = m_shadow.m_offset.m_iX;
                 float fShadowOffsetY = m_shadow.m_offset.m_iY;
-                shadowItem = m_chart.m_rd.CreateShadow(fillItem, fShadowOffsetX, fShadowOffsetY);
+                shadowItem = m_chart.m_rd.ShiftDrawData2D(fillItem, fShadowOffsetX, fShadowOffsetY);
             }
 
             AlignmentHorizontal alignHoriz = m_textStyle.m_enumHorizAlign;
@@ -365,36 +368,36 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Without user interaction all hit items stay null, so the stored ones are released
             // and cleared below.
             if (m_bUserInteraction)
-                BuildInteractionGeometry(drawPts, pntLocation, pntTarget,
+                MakeSelectedStateNibsDrawData(drawPts, pntLocation.RDConv(), pntTarget.RDConv(),
                     out hitItems, out hitShape, out hitBorder, out hitArrow);
 
             if (iSeriesIndex == 0)
             {
                 m_ddArrowLineDrawData0 = m_auxBufferA;
-                m_arrowBeginCap0 = m_auxBufferB;
-                m_arrowEndCap0 = m_auxBufferC;
+                m_ddArrowBeginTip0 = m_auxBufferB;
+                m_ddArrowEndTip0 = m_auxBufferC;
 
-                m_targetPoint0 = pntTarget;
-                m_location0 = pntLocation;
-                m_shapeSize0 = szShape;
+                m_pnRenderTargetCoord0 = pntTarget;
+                m_pnRenderLocationCoord0 = pntLocation;
+                m_renderSizeBox0 = szShape;
                 // Only view 0 publishes its size to SizeProperty. SetCurrentValue sets the value
                 // without replacing any binding on the property.
-                this.SetCurrentValue(SizeProperty, RenderHelpers.ToSize(m_shapeSize0));
-                m_outerSize0 = szOuter;
-                m_cornerPoints0 = cornerPts;
-                m_drawPoint0 = pntDrawPointF;
+                this.SetCurrentValue(SizeProperty, m_renderSizeBox0);
+                m_renderFillSize0 = szOuter;
+                m_bodyCorners = cornerPts.RDConv();
+                m_pnRenderBoxCenter0 = pntDrawPointF;
 
                 m_ddFillStencil0 = fillItem;
                 // The previous border item is released only when a different instance replaced it,
                 // because builders may return the same item they were given.
-                if (borderItem != m_borderItem0)
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_borderItem0);
-                m_borderItem0 = borderItem;
+                if (borderItem != m_ddBorder0)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddBorder0);
+                m_ddBorder0 = borderItem;
                 m_ddBorderFill0 = roundedItem;
                 m_rectBorder0 = m_layoutState;
-                if (shadowItem != m_shadowItem0)
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_shadowItem0);
-                m_shadowItem0 = shadowItem;
+                if (shadowItem != m_ddShadowFillStencil0)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddShadowFillStencil0);
+                m_ddShadowFillStencil0 = shadowItem;
                 m_pnTextLocation0 = pntTextPosition;
                 m_pnTextAnchor0 = pntTextOrigin;
 
@@ -432,18 +435,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_pnRenderLocationCoord1 = pntLocation;
                 m_renderSizeBox1 = szShape;
                 m_renderFillSize1 = szOuter;
-                m_bodyCornersRotated = cornerPts;
+                m_bodyCornersRotated = cornerPts.RDConv();
                 m_pnRenderBoxCenter1 = pntDrawPointF;
 
                 m_ddFillStencil1 = fillItem;
-                if (borderItem != m_borderItem1)
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_borderItem1);
-                m_borderItem1 = borderItem;
+                if (borderItem != m_ddBorder1)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddBorder1);
+                m_ddBorder1 = borderItem;
                 m_ddBorderFill1 = roundedItem;
                 m_rectBorder1 = m_layoutState;
-                if (shadowItem != m_shadowItem1)
-                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_shadowItem1);
-                m_shadowItem1 = shadowItem;
+                if (shadowItem != m_ddShadowFillStencil1)
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_ddShadowFillStencil1);
+                m_ddShadowFillStencil1 = shadowItem;
                 m_pnTextLocation1 = pntTextPosition;
                 m_pnTextAnchor1 = pntTextOrigin;
 
@@ -580,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             // Arrow never has a fill, whatever fill style is set.
             return m_style != AnnotationStyle.Arrow
-                && m_fill.m_enumStyle != FillStyle.NoFill;
+                && m_fill.m_enumStyle != RectFillStyle.None;
         }
 
         /// <summary>
@@ -609,7 +612,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[0].X, drawPts[0].Y),
                         new PointFloat(drawPts[1].X, drawPts[1].Y)
                     };
-                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter.RDConv(), pntAnchor.RDConv(), points.RDConv()))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -623,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[2].X, drawPts[2].Y),
                         new PointFloat(drawPts[3].X, drawPts[3].Y)
                     };
-                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter.RDConv(), pntAnchor.RDConv(), points.RDConv()))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -637,7 +640,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[0].X, drawPts[0].Y),
                         new PointFloat(drawPts[2].X, drawPts[2].Y)
                     };
-                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter.RDConv(), pntAnchor.RDConv(), points.RDConv()))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -651,7 +654,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         new PointFloat(drawPts[1].X, drawPts[1].Y),
                         new PointFloat(drawPts[3].X, drawPts[3].Y)
                     };
-                    if (MathRoutines.SegmentIntersects(pntCenter, pntAnchor, points))
+                    if (MathRoutines.IntersectsWithAnyLineSegment(pntCenter.RDConv(), pntAnchor.RDConv(), points.RDConv()))
                     {
                         tooltipLineLeft = points[0];
                         tooltipLineRight = points[1];
@@ -662,9 +665,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 if (intersectRight || intersectLeft || intersectTop || intersectBottom)
                 {
                     //change tooltip lines position
-                    PointFloat pntFirst = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.25f);
-                    PointFloat pntSecond = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.5f);
-                    PointFloat pntThird = ChartTools.Interpolate(tooltipLineLeft, tooltipLineRight, 0.75f);
+                    PointFloat pntFirst = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft.RDConv(), tooltipLineRight.RDConv(), 0.25f).RDConv();
+                    PointFloat pntSecond = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft.RDConv(), tooltipLineRight.RDConv(), 0.5f).RDConv();
+                    PointFloat pntThird = ChartTools.SolvePointBetweenPointsSimple(tooltipLineLeft.RDConv(), tooltipLineRight.RDConv(), 0.75f).RDConv();
                     float dDist1 = ((pntAnchor.X - pntFirst.X) * (pntAnchor.X - pntFirst.X)) + ((pntAnchor.Y - pntFirst.Y) * (pntAnchor.Y - pntFirst.Y));
                     float dDist2 = ((pntAnchor.X - pntThird.X) * (pntAnchor.X - pntThird.X)) + ((pntAnchor.Y - pntThird.Y) * (pntAnchor.Y - pntThird.Y));
                     if (dDist1 < dDist2)
@@ -721,8 +724,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             m_chart.m_rd.MakeTriangleListDrawData(
                 ref gLineItem,
-                pnts,
-                m_fillData);
+                pnts.RDConv(),
+                m_iSelectionColor);
 
             if (m_bBorderVisible)
             {
@@ -784,12 +787,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts2[jp++].Y = drawPts[0].Y;
 
                 m_chart.m_rd.MakeLineDrawData(
-                    RenderBrushType.Solid,
+                    LineDrawDataType.Undefined,
                     ref gBorderItem,
-                    pnts2,
+                    pnts2.RDConv(),
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
+                    InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_color.ToArgb(),
@@ -860,8 +863,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             m_chart.m_rd.MakeTriangleListDrawData(
                 ref gLineItem,
-                pnts2,
-                m_fillData);
+                pnts2.RDConv(),
+                m_iSelectionColor);
 
             if (m_bBorderVisible)
             {
@@ -876,12 +879,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 pnts3[iq].X = allPts[0].X;
                 pnts3[iq++].Y = allPts[0].Y;
                 m_chart.m_rd.MakeLineDrawData(
-                    RenderBrushType.Solid,
+                    LineDrawDataType.Undefined,
                     ref gBorderItem,
-                    pnts3,
+                    pnts3.RDConv(),
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
+                    InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_color.ToArgb(),
@@ -913,10 +916,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             pnts2[1].Y = pnts1[1].Y;
             pnts2[2].X = pnts1[2].X;
             pnts2[2].Y = pnts1[2].Y;
-            m_chart.m_rd.CreateFillTriangles(
+            m_chart.m_rd.MakeTriangleDrawData(
                 ref gLineItem,
-                pnts2,
-                m_fillData,
+                pnts2.RDConv(),
+                m_iSelectionColor,
                 true
                 );
 
@@ -934,10 +937,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // This overload returns a new item instead of updating one by ref. BuildDrawData
                 // then releases the previous border item because the instance differs.
                 gBorderItem = m_chart.m_rd.MakeLineDrawData(
-                    pnts3,
+                    pnts3.RDConv(),
                     false,
                     (float)m_lineStyleBorder.m_dWidth,
-                    RenderHelpers.ToRenderPattern(m_lineStyleBorder.m_enumPattern),
+                    InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
                     m_lineStyleBorder.m_iPatternScale,
                     (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing,
                     m_lineStyleBorder.m_color.ToArgb(),

@@ -613,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // Otherwise borderContainer and mudne keep whatever they held before.
             if (m_bBorderVisible)
             {
-                borderContainer = m_chart.m_rd.MakeLineDrawData(outline, false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_lineState, true, false, true);
+                borderContainer = m_chart.m_rd.MakeLineDrawData(outline.RDConv(), false, (float)m_lineStyleBorder.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern), m_lineStyleBorder.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_lineState, true, false, true);
                 MakeBorderFillRectangle(outline);
             }
         }
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
             }
             float width = (float)m_lineStyleBorder.m_dWidth;
-            mudne = new RectangleRD(minX - width, minY - width, maxX - minX + width * 2, maxY - minY + width * 2);
+            m_layoutState = new RectangleRD(minX - width, minY - width, maxX - minX + width * 2, maxY - minY + width * 2);
         }
         /// <summary>
         /// This places one of the two locations, chosen by locationIndex, for the given values. It
@@ -662,12 +662,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 return;
             }
-            mudpc(locationIndex, true);
+            FreeDrawDataSet(locationIndex, true);
             if (m_chart.m_rdGDI != null)
             {
                 MeasureAnnotation(true);
             }
-            muelq(out var drawArrow, out var drawShape, valueX, valueY, locationIndex);
+            CalculateDrawArrowAndMainBoxFlags(out var drawArrow, out var drawShape, valueX, valueY, locationIndex);
             PointFloat pnLocation;
             PointFloat point = default(PointFloat);
             PointFloat axisPoint = default(PointFloat);
@@ -719,7 +719,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         internal void BuildDrawDataGDI(int locationIndex, bool drawArrow, bool drawShape, PointFloat targetPoint, PointFloat boxPoint, SizeFloat size, SizeFloat renderedSize)
         {
-            FreeDrawDataGDI(true);
+            FreeCachedViewportData(true);
             if (m_chart == null || m_chart.m_rdGDI == null)
             {
                 return;
@@ -746,15 +746,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // The arrow aspect value is computed once and then cached. A value of zero means
                 // it has not been computed yet.
-                if (mudnz == 0.0)
+                if (m_dArrowEndSqrtAspectRatio == 0.0)
                 {
-                    mudnz = (float)Math.Sqrt(m_dArrowEndAspectRatio);
+                    m_dArrowEndSqrtAspectRatio = (float)Math.Sqrt(m_dArrowEndAspectRatio);
                 }
-                m_chart.m_rdGDI.MakeLineAndArrowTips(new PointFloat[2]
+                m_chart.m_rdGDI.CreateArrowLine(new PointFloat[2]
                 {
                     new PointFloat(boxPoint.X, boxPoint.Y),
                     new PointFloat(targetPoint.X, targetPoint.Y)
-                }, m_lineStyleArrow, m_arrowStyleBegin, m_fArrowBeginWidthMultiplicator, m_arrowStyleEnd, m_fArrowEndWidthMultiplicator, mudnz, out m_ddGDIArrowBeginTip, out mudma, out mudmb);
+                }.RDConv(), m_lineStyleArrow, m_arrowStyleBegin, m_arrowStyleEnd, out m_ddGDIArrowLineDrawData, out m_ddGDIArrowBeginTip, out m_ddGDIArrowEndTip);
             }
             SharpDX.Vector2 origin = default(SharpDX.Vector2);
             origin.X = 0f;
@@ -932,8 +932,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     }
                 }
                 global::ElvaRo.RenderingEngine.DrawData shadowContainer = null;
-                m_chart.m_rdGDI.MakeTriangleDrawData(ref shadowContainer, shadowPoints, ColorRD.FromArgb(m_iSelectionColor), false);
-                m_ddGDIShadowFillStencil = shadowContainer as jjkqy;               
+                m_chart.m_rdGDI.CreateTriangles(ref shadowContainer, shadowPoints.RDConv(), ColorRD.FromArgb(m_iSelectionColor), false);
+                m_ddGDIShadowFillStencil = shadowContainer as global::RenderPrimitive;               
             }
             // The text position is derived from the unexpanded size and the configured anchor, not
             // from the callout growth. The text therefore stays placed relative to the original

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 fillPoints[index++].Y = tipEnd.Y;
             }
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            this.m_chart.m_rdGDI.CreateTriangles(ref fill, fillPoints.RDConv(), ColorRD.FromArgb(m_iSelectionColor), false);
             fillElement = fill as global::RenderPrimitive;
             if (this.m_bBorderVisible == true)
             {
@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first corner is repeated to close the outline.
                 borderPoints[borderIndex].X = corners[0].X;
                 borderPoints[borderIndex++].Y = corners[0].Y;
-                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.CreateLine(borderPoints.RDConv(), false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            this.m_chart.m_rdGDI.CreateTriangles(ref fill, fillPoints.RDConv(), ColorRD.FromArgb(m_iSelectionColor), false);
             fillElement = fill as global::RenderPrimitive;
             // 
             if (this.m_bBorderVisible == true)
@@ -800,7 +800,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // the tail start.
                 borderPoints[borderIndex].X = borderPoints[0].X;
                 borderPoints[borderIndex++].Y = borderPoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.CreateLine(borderPoints.RDConv(), false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             //
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            this.m_chart.m_rdGDI.CreateTriangles(ref fill, fillPoints.RDConv(), ColorRD.FromArgb(m_iSelectionColor), false);
             fillElement = fill as global::RenderPrimitive;
             // 
             if (this.m_bBorderVisible == true)
@@ -883,7 +883,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 }
                 borderPoints[borderIndex].X = ellipsePoints[0].X;
                 borderPoints[borderIndex++].Y = ellipsePoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.CreateLine(borderPoints.RDConv(), false, this.m_lineStyleBorder, true);
             }
         }
 
@@ -916,7 +916,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             fillPoints[2].X = trianglePoints[2].X;
             fillPoints[2].Y = trianglePoints[2].Y;
             global::ElvaRo.RenderingEngine.DrawData fill = null;
-            this.m_chart.m_rdGDI.MakeTriangleDrawData(ref fill, fillPoints, ColorRD.FromArgb(m_iSelectionColor), false);
+            this.m_chart.m_rdGDI.CreateTriangles(ref fill, fillPoints.RDConv(), ColorRD.FromArgb(m_iSelectionColor), false);
             fillElement = fill as global::RenderPrimitive;
             //
             if (this.m_bBorderVisible == true)
@@ -931,7 +931,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // The first vertex is repeated to close the outline.
                 borderPoints[borderIndex].X = trianglePoints[0].X;
                 borderPoints[borderIndex++].Y = trianglePoints[0].Y;
-                borderElement = this.m_chart.m_rdGDI.MakeLineDrawData(borderPoints, false, this.m_lineStyleBorder, true);
+                borderElement = this.m_chart.m_rdGDI.CreateLine(borderPoints.RDConv(), false, this.m_lineStyleBorder, true);
             }
         }
         #endregion

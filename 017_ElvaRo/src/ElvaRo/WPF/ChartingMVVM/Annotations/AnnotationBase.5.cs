@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     engine.MakeShapeListDrawData(ref resizeNibs[i],
                         new global::ElvaRo.RenderingDefinitions.PointFloat[] { cornerPoints[i] },
-                        cornerStyle, false, false, null, PointColoringTarget.Off);
+                        cornerStyle, false, false);
                 }
 
                 global::ElvaRo.RenderingDefinitions.PointShapeData sideStyle = new global::ElvaRo.RenderingDefinitions.PointShapeData(global::ElvaRo.RenderingDefinitions.Shape.Rectangle,
@@ -97,16 +97,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                 engine.MakeShapeListDrawData(ref resizeNibs[4],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
-                    sideStyle, false, false, null, PointColoringTarget.Off);
+                    sideStyle, false, false);
                 engine.MakeShapeListDrawData(ref resizeNibs[5],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { rightCenter },
-                    sideStyle, false, false, null, PointColoringTarget.Off);
+                    sideStyle, false, false);
                 engine.MakeShapeListDrawData(ref resizeNibs[6],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { bottomCenter },
-                    sideStyle, false, false, null, PointColoringTarget.Off);
+                    sideStyle, false, false);
                 engine.MakeShapeListDrawData(ref resizeNibs[7],
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { leftCenter },
-                    sideStyle, false, false, null, PointColoringTarget.Off);
+                    sideStyle, false, false);
             }
 
             if (m_bAllowRotateByMouse)
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), darkColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref rotateNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { topCenter },
-                    rotateStyle, false, false, null, PointColoringTarget.Off);
+                    rotateStyle, false, false);
             }
 
             if (m_bAllowAnchorAdjustByMouse)
@@ -130,7 +130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, (float)m_dAngle, 1.0f);
                 engine.MakeShapeListDrawData(ref anchorNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(anchorPoint.X, anchorPoint.Y) },
-                    anchorStyle, false, false, null, PointColoringTarget.Off);
+                    anchorStyle, false, false);
             }
 
             if (m_bAllowTargetMoveByMouse)
@@ -144,7 +144,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     width, height, nibColor.ToArgb(), darkColor.ToArgb(), global::ElvaRo.RenderingDefinitions.ColorRD.Transparent.ToArgb(), halfColor.ToArgb(), 1.0f, 0.0f, 3.0f);
                 engine.MakeShapeListDrawData(ref targetNib,
                     new global::ElvaRo.RenderingDefinitions.PointFloat[] { new global::ElvaRo.RenderingDefinitions.PointFloat(targetPoint.X, targetPoint.Y) },
-                    targetStyle, false, false, null, PointColoringTarget.Off);
+                    targetStyle, false, false);
             }
         }
 
@@ -384,15 +384,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
                     if (sweepPageIndex == 0)
                     {
-                        renderCenter = m_pnRenderLocationCoordOnMouseDown0;
-                        targetCenter = m_pnTargetCoordOnMouseDown0;
-                        resizeCenter = m_pnRenderBoxCenterMouseDown0;
+                        renderCenter = m_pnRenderLocationCoordOnMouseDown0.ToRenderingType();
+                        targetCenter = m_pnTargetCoordOnMouseDown0.ToRenderingType();
+                        resizeCenter = m_pnRenderBoxCenterMouseDown0.ToRenderingType();
                     }
                     else if (sweepPageIndex == 1)
                     {
-                        renderCenter = m_pnRenderLocationCoordOnMouseDown1;
-                        targetCenter = m_pnTargetCoordOnMouseDown1;
-                        resizeCenter = m_pnRenderBoxCenterMouseDown1;
+                        renderCenter = m_pnRenderLocationCoordOnMouseDown1.ToRenderingType();
+                        targetCenter = m_pnTargetCoordOnMouseDown1.ToRenderingType();
+                        resizeCenter = m_pnRenderBoxCenterMouseDown1.ToRenderingType();
                     }
 
                     if (m_eSelectedState == SelectedState.Rotating)
@@ -588,10 +588,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // The frozen snapshot for the current page is passed so the new shape is
                         // always rebuilt from press-time geometry plus the deltas.
                         if (sweepPageIndex == 0)
-                            angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
+                            angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners.ToChartType(), m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
                                 top, right, bottom, left, true);
                         else if (sweepPageIndex == 1)
-                            angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
+                            angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated.ToChartType(), m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
                                 top, right, bottom, left, true);
                     }
                     else if ((m_eSelectedState == SelectedState.AdjustingAnchor) && sweepPageIndex != -1)
@@ -741,10 +741,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                             // to the right gives left -5 and right +5, so both vertical edges
                             // shift right by 5.
                             if (sweepPageIndex == 0)
-                                angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners, m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
+                                angpy(m_pnRenderLocationCoordOnMouseDown0, m_textCorners.ToChartType(), m_renderSizeBoxMouseDown0, m_pnRenderBoxCenterMouseDown0, m_pnRenderLocationCoordOnMouseDown0,
                                     -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                             else if (sweepPageIndex == 1)
-                                angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated, m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
+                                angpy(m_pnRenderLocationCoordOnMouseDown1, m_textCornersRotated.ToChartType(), m_renderSizeBoxMouseDown1, m_pnRenderBoxCenterMouseDown1, m_pnRenderLocationCoordOnMouseDown1,
                                     -m_iMouseMoveOffsetFromDownY, m_iMouseMoveOffsetFromDownX, m_iMouseMoveOffsetFromDownY, -m_iMouseMoveOffsetFromDownX, false);
                         }
                         else

@@ -27,7 +27,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal DrawData m_ddBorder1;
 	    internal DrawData m_ddBorderFill1;
 	    internal DrawData m_ddFillStencil1;
+	    internal List<DrawDataGdi> m_ddGDIArrowLineDrawData;
 	    internal List<DrawDataGdi> m_ddGDIArrowBeginTip;
+	    internal List<DrawDataGdi> m_ddGDIArrowEndTip;
 	    internal DrawDataGdi m_ddGDIBorder;
 	    internal DrawDataGdi m_ddGDIFillStencil;
 	    internal DrawDataGdi m_ddGDIShadowFillStencil;
@@ -75,6 +77,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal DrawData m_ddSelectedStateRotationNib0;
 	    internal DrawData m_ddSelectedStateTargetNib0;
 	    internal DrawData m_ddShadowFillStencil0;
+	    internal DrawData m_ddShadowFillStencil1;
+	    internal RectangleRD m_layoutState; // 016: m_rectBorderTemp (the border bounds MakeBorderFillRectangle writes)
 	    internal MouseOverState m_eMouseOverState;
 	    internal SelectedState m_eSelectedState;
 	    internal List<BatchTextDrawItem> m_listBatchTexts = new List<BatchTextDrawItem>();
@@ -724,7 +728,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // into the offset's properties.
             m_shadow.m_offset.m_iX = 3;
             m_shadow.m_offset.m_iY = 3;
-            m_shadow.m_offset.UpdateProperties();
+            m_shadow.m_offset.updatePropertyValues();
             SetCurrentValue(ShadowProperty, m_shadow);
         }
 

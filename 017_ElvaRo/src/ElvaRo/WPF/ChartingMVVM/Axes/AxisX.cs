@@ -82,16 +82,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal List<global::ElvaRo.RenderingEngine.DrawData> mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 
 		[NonSerialized]
-		internal global::jjkur m_drawingSettings = new global::jjkur();
+		internal XAxisDrawingSettings m_drawingSettings = new XAxisDrawingSettings();
 
 		[NonSerialized]
 		internal List<RectangleRD> mudcv = new List<RectangleRD>();
 
 		[NonSerialized]
-		internal global::jjkur mudcw = new global::jjkur();
+		internal XAxisDrawingSettings mudcw = new XAxisDrawingSettings();
 
 		[NonSerialized]
-		internal global::jjkus mudcx;
+		internal AxisPageSettings mudcx;
 
 		[NonSerialized]
 		internal global::tasqq m_activeAxisRange;
@@ -197,20 +197,20 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mucrp = m_strLabelsTimeFormat;
 			if (!string.IsNullOrEmpty(m_strLabelsNumberFormat))
 			{
-				m_drawingSettings.mtwyb.mtwyh = m_strLabelsNumberFormat;
+				m_drawingSettings.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
 			}
 			else
 			{
-				m_drawingSettings.mtwyb.mtwyh = "0.###";
+				m_drawingSettings.PageSettings0.TickTextFormat = "0.###";
 			}
 
 			if (!string.IsNullOrEmpty(m_strLabelsTimeFormat))
 			{
-				m_drawingSettings.mtwyb.mtwyi = m_strLabelsTimeFormat;
+				m_drawingSettings.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
 			}
 			else
 			{
-				m_drawingSettings.mtwyb.mtwyi = "";
+				m_drawingSettings.PageSettings0.TimeFormat = "";
 			}
 		}
 
@@ -276,7 +276,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			base.CreateScaleNib();
 			m_scaleNib.m_size.m_dHeight = 3.0;
 			m_scaleNib.m_size.m_dWidth = 8.0;
-			m_scaleNib.m_size.mtucq();
+			m_scaleNib.m_size.RaiseDependenciesInternally();
 		}
 
 		private void CreateTriggering()
@@ -309,14 +309,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			mudch = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			mudci = new List<global::ElvaRo.RenderingEngine.DrawData>();
 			mudde = new List<float>();
-			m_drawingSettings = new global::jjkur();
+			m_drawingSettings = new XAxisDrawingSettings();
 			mudcv = new List<RectangleRD>();
 			mudcp = default(RectangleRD);
 			mudcq = default(RectangleRD);
 			mudcr = -1;
 			mudcs = -1;
 			muddf = -1f;
-			mudcw = new global::jjkur();
+			mudcw = new XAxisDrawingSettings();
 		}
 
 		private void SetTriggering(Triggering triggering)
@@ -382,19 +382,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		internal double[] mucqi(int graphWidth, out string format, double minimum, double maximum)
 		{
-			global::jjkus labelInfo = m_drawingSettings.mtwyb;
+			AxisPageSettings labelInfo = m_drawingSettings.PageSettings0;
 			if (m_bAutoDivSpacing)
 			{
-				labelInfo.mtwyj = CalculateAutoDivSpacing(graphWidth, minimum, maximum);
+				labelInfo.MinStep = CalculateAutoDivSpacing(graphWidth, minimum, maximum);
 			}
 			else
 			{
 				int labelWidth;
-				labelInfo.mtwyj = CalculateTickSpace(minimum, maximum, graphWidth, out labelWidth);
+				labelInfo.MinStep = CalculateTickSpace(minimum, maximum, graphWidth, out labelWidth);
 			}
 
-			double[] result = CalculateTicksFromMinStep(labelInfo.mtwyj, minimum, maximum, out format);
-			labelInfo.mtwyg = format;
+			double[] result = CalculateTicksFromMinStep(labelInfo.MinStep, minimum, maximum, out format);
+			labelInfo.AutoLabelsFormat = format;
 			return result;
 		}
 
@@ -838,11 +838,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				List<global::tasqq> list = null;
 				if (sweepIndex == 0)
 				{
-					list = m_drawingSettings.mtwxz;
+					list = m_drawingSettings.ListVisibleRangePage0;
 				}
 				else
 				{
-					list = m_drawingSettings.mtwya;
+					list = m_drawingSettings.ListVisibleRangePage1;
 				}
 
 				if (list != null && 0 < list.Count)
@@ -1169,18 +1169,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (segment != null)
 				{
-					num = m_drawingSettings.mtwyb.mtwyk;
+					num = m_drawingSettings.PageSettings0.XFactor;
 					num2 = segment.DrawRectangle.Width;
 					return (float)muddv(segment.Minimum, segment.LogMinimum, segment.LogMaximum, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
 
 				// The first segment whose value span contains the value wins. A value on a shared
 				// boundary maps into the earlier segment.
-				foreach (global::tasqq current in m_drawingSettings.mtwxz)
+				foreach (global::tasqq current in m_drawingSettings.ListVisibleRangePage0)
 				{
 					if (current.Minimum <= value && value <= current.Maximum)
 					{
-						num = m_drawingSettings.mtwyb.mtwyk;
+						num = m_drawingSettings.PageSettings0.XFactor;
 						num2 = current.DrawRectangle.Width;
 						return (float)muddv(current.Minimum, current.LogMinimum, current.LogMaximum, value, num, num2, current.DrawRectangle.Left, current.DrawRectangle.Right);
 					}
@@ -1207,9 +1207,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					if (allowInBreak)
 					{
 						int num3 = -1;
-						for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
+						for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
 						{
-							global::tasqq current2 = m_drawingSettings.mtwxz[i];
+							global::tasqq current2 = m_drawingSettings.ListVisibleRangePage0[i];
 							if (0 <= current2.ScaleBreakIndex && current2.ScaleBreakIndex == scaleBreak.m_iGapRenderingIndex)
 							{
 								num3 = i - 1;
@@ -1219,7 +1219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						if (0 <= num3)
 						{
-							global::tasqq previous = m_drawingSettings.mtwxz[num3];
+							global::tasqq previous = m_drawingSettings.ListVisibleRangePage0[num3];
 							ScaleBreak scaleBreak2 = muddg[previous.ScaleBreakIndex];
 							// Position inside the gap. For example, a break from 50 to 60 with a
 							// 20 px gap puts value 55 at 10 px past the previous segment's edge.
@@ -1232,7 +1232,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							return (float)((double)previous.DrawRectangle.Right + (double)num4);
 						}
 
-						global::tasqq first = m_drawingSettings.mtwxz[0];
+						global::tasqq first = m_drawingSettings.ListVisibleRangePage0[0];
 						if (m_bReversed)
 						{
 							float num5 = (float)((first.Maximum - value) * scaleBreak.m_dGap / (scaleBreak.m_dEnd - scaleBreak.m_dBegin));
@@ -1253,7 +1253,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (segment != null)
 				{
-					num = m_drawingSettings.mtwyb.mtwyk;
+					num = m_drawingSettings.PageSettings0.XFactor;
 					num2 = segment.DrawRectangle.Width;
 					return (float)muddv(segment.Minimum, segment.LogMinimum, segment.LogMaximum, value, num, num2, segment.DrawRectangle.Left, segment.DrawRectangle.Right);
 				}
@@ -1370,11 +1370,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				double num3;
 				if (flag)
 				{
-					double pixelsPerUnit = m_drawingSettings.mtwyb.mtwyk;
+					double pixelsPerUnit = m_drawingSettings.PageSettings0.XFactor;
 					for (int i = 0; i < num; i++)
 					{
 						double value = values[i];
-						foreach (global::tasqq segment in m_drawingSettings.mtwxz)
+						foreach (global::tasqq segment in m_drawingSettings.ListVisibleRangePage0)
 						{
 							if (segment.Minimum <= value && value <= segment.Maximum)
 							{
@@ -1426,11 +1426,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (flag)
 			{
-				double pixelsPerUnit2 = m_drawingSettings.mtwyb.mtwyk;
+				double pixelsPerUnit2 = m_drawingSettings.PageSettings0.XFactor;
 				for (int k = 0; k < num; k++)
 				{
 					double value2 = values[k];
-					foreach (global::tasqq segment2 in m_drawingSettings.mtwxz)
+					foreach (global::tasqq segment2 in m_drawingSettings.ListVisibleRangePage0)
 					{
 						if (segment2.Minimum <= value2 && value2 <= segment2.Maximum)
 						{
@@ -1725,7 +1725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (yAxis.m_minEdgeBarGroup != null)
 							{
 								int num3 = 0;
-								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_minEdgeBarGroup.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num3 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_minEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_minEdgeBarGroup.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num3 > num)
 								{
 									num = num3;
@@ -1735,7 +1735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							if (yAxis.m_maxEdgeBarGroup != null)
 							{
 								int num4 = 0;
-								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_maxEdgeBarGroup.mtwub.Count - 1) * barViewOptions.m_iBarSpacing));
+								num4 = ((barViewOptions.m_enumStacking != BarsStacking.None) ? yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum : (yAxis.m_maxEdgeBarGroup.m_iBarsThicknessSum + (yAxis.m_maxEdgeBarGroup.m_listValues.Count - 1) * barViewOptions.m_iBarSpacing));
 								if (num4 > num2)
 								{
 									num2 = num4;
@@ -1931,7 +1931,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					ChartEventMarker chartEventMarker = m_chart.m_viewXY.m_listChartEventMarkers[num];
 					if (chartEventMarker.m_axisX == this && chartEventMarker.m_dXValue < minimum)
 					{
-						m_chart.m_viewXY.m_listChartEventMarkers.RemoveAndDispose(num);
+						m_chart.m_viewXY.m_listChartEventMarkers[num].Dispose();
+						m_chart.m_viewXY.m_listChartEventMarkers.RemoveAt(num);
 					}
 				}
 			}
@@ -2352,21 +2353,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						CalculateAutolabelsFormat(num, ref format, ref x, double.NaN);
 						if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
 						{
-							m_drawingSettings.mtwyb.mtwyi = format;
+							m_drawingSettings.PageSettings0.TimeFormat = format;
 							mudgh = format;
 						}
 						else
 						{
-							m_drawingSettings.mtwyb.mtwyh = format;
+							m_drawingSettings.PageSettings0.TickTextFormat = format;
 							mudgg = format;
 						}
 
-						m_drawingSettings.mtwyb.mtwyj = num;
+						m_drawingSettings.PageSettings0.MinStep = num;
 					}
 					else
 					{
-						m_drawingSettings.mtwyb.mtwyi = m_strLabelsTimeFormat;
-						m_drawingSettings.mtwyb.mtwyh = m_strLabelsNumberFormat;
+						m_drawingSettings.PageSettings0.TimeFormat = m_strLabelsTimeFormat;
+						m_drawingSettings.PageSettings0.TickTextFormat = m_strLabelsNumberFormat;
 						mudgh = m_strLabelsTimeFormat;
 						mudgg = m_strLabelsNumberFormat;
 					}
@@ -2379,7 +2380,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						for (int i = 0; i < num2; i++)
 						{
 							double gridValue = m_aMajorGrid[i];
-							string text = FormatAxisValue(gridValue, m_drawingSettings.mtwyb.mtwyi, m_drawingSettings.mtwyb.mtwyh, out var _);
+							string text = FormatAxisValue(gridValue, m_drawingSettings.PageSettings0.TimeFormat, m_drawingSettings.PageSettings0.TickTextFormat, out var _);
 							if (!string.IsNullOrEmpty(text))
 							{
 								mudde.Add(MeasureLabel(text, measureText, labelsFont));
@@ -2390,13 +2391,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							// End-point labels use the number format picked for the minimum for
 							// both ends, so both ends get the same format.
-							string text2 = FormatAxisValue(minimum, m_drawingSettings.mtwyb.mtwyi, GetAxisEndPointLabelFormat(minimum), out var _);
+							string text2 = FormatAxisValue(minimum, m_drawingSettings.PageSettings0.TimeFormat, GetAxisEndPointLabelFormat(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Insert(0, MeasureLabel(text2, measureText, labelsFont));
 							}
 
-							text2 = FormatAxisValue(maximum, m_drawingSettings.mtwyb.mtwyi, GetAxisEndPointLabelFormat(minimum), out var _);
+							text2 = FormatAxisValue(maximum, m_drawingSettings.PageSettings0.TimeFormat, GetAxisEndPointLabelFormat(minimum), out var _);
 							if (!string.IsNullOrEmpty(text2))
 							{
 								mudde.Add(MeasureLabel(text2, measureText, labelsFont));
@@ -2420,7 +2421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (m_title.mtznu.Width < 0f)
 				{
-					m_title.mtznu = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText);
+					m_title.mtznu = AxisBase.CalculateSizeOfString(m_title.m_strTitleText, m_title.m_font, m_title.m_dAngle, measureText).ToRenderingType();
 				}
 
 				muddb = m_title.mtznu.Height;
@@ -2434,7 +2435,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				if (m_units.mtznu.Width < 0f)
 				{
-					m_units.mtznu = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText);
+					m_units.mtznu = AxisBase.CalculateSizeOfString(m_units.m_strTitleText, m_units.m_font, m_units.m_dAngle, measureText).ToRenderingType();
 				}
 
 				muddc = m_units.mtznu.Height;
@@ -2574,12 +2575,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			bool flag = m_scaleType == ScaleType.Logarithmic;
 			double[] array = null;
-			global::jjkus labelInfo = m_drawingSettings.mtwyb;
+			AxisPageSettings labelInfo = m_drawingSettings.PageSettings0;
 			// Automatic spacing applies only to linear axes without custom ticks. Custom ticks
 			// keep only values inside the range, and an empty result gives null.
 			if (m_bAutoDivSpacing && !flag && !m_bCustomTicksEnabled)
 			{
-				array = mucqi(graphWidth, out labelInfo.mtwyg, minimum, maximum);
+				array = mucqi(graphWidth, out labelInfo.AutoLabelsFormat, minimum, maximum);
 			}
 			else if (m_bCustomTicksEnabled && 0 < m_listSortedCustomAxisTicks.Count)
 			{
@@ -2622,7 +2623,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (m_bZoomingEnabled)
 			{
-				mudha();
+				TouchZoomStart();
 				float num;
 				if (muddt())
 				{
@@ -2721,7 +2722,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (m_dBeforeZoomMax == m_dBeforeZoomMin)
 			{
-				AxisBase.mucsx(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
+				AxisBase.FixMinMaxValues(ref m_dBeforeZoomMin, ref m_dBeforeZoomMax, true);
 			}
 		}
 
@@ -2857,13 +2858,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (m_drawingSettings == null)
 			{
-				m_drawingSettings = new global::jjkur();
+				m_drawingSettings = new XAxisDrawingSettings();
 			}
 			else
 			{
 				// The layout state is rebuilt on every call. A non-positive range leaves no
 				// segments and mudcr at -1.
-				m_drawingSettings.mtsre();
+				m_drawingSettings.Clear();
 			}
 
 			mudcv.Clear();
@@ -2894,26 +2895,26 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				m_drawingSettings.mtwxz.Clear();
+				m_drawingSettings.ListVisibleRangePage0.Clear();
 				global::tasqq item = new global::tasqq();
 				item.Minimum = m_dMinimum;
 				item.Maximum = m_dMaximum;
 				item.DrawRectangle = new RectangleRD(marginLeft, marginTop, num3, num4);
 				item.LogMinimum = LogClamp(item.Minimum);
 				item.LogMaximum = LogClamp(item.Maximum);
-				m_drawingSettings.mtwxz.Add(item);
+				m_drawingSettings.ListVisibleRangePage0.Add(item);
 				mudcv.Add(item.DrawRectangle);
-				m_drawingSettings.mtwyb.mtwyh = mucsm;
-				m_drawingSettings.mtwyb.mtwyi = mucsn;
+				m_drawingSettings.PageSettings0.TickTextFormat = mucsm;
+				m_drawingSettings.PageSettings0.TimeFormat = mucsn;
 				if (m_bAutoFormatLabels)
 				{
 					if (IsLabelTimeFormat())
 					{
-						m_drawingSettings.mtwyb.mtwyg = mucsn;
+						m_drawingSettings.PageSettings0.AutoLabelsFormat = mucsn;
 					}
 					else
 					{
-						m_drawingSettings.mtwyb.mtwyg = mucsm;
+						m_drawingSettings.PageSettings0.AutoLabelsFormat = mucsm;
 					}
 				}
 
@@ -2926,12 +2927,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					item.mtwyq = mudea(m_dMinimum, m_dMaximum, (int)item.DrawRectangle.Width);
 				}
 
-				mucsm = m_drawingSettings.mtwyb.mtwyh;
-				mucsn = m_drawingSettings.mtwyb.mtwyi;
+				mucsm = m_drawingSettings.PageSettings0.TickTextFormat;
+				mucsn = m_drawingSettings.PageSettings0.TimeFormat;
 				// Pixels per value unit over the plot width. The "- 1" makes the last pixel column
 				// match Maximum. For example, width 500, margins 50 + 50 and range 100 give 399 /
 				// 100 = 3.99 px per unit.
-				m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / num;
+				m_drawingSettings.PageSettings0.XFactor = (double)(width - 1 - marginLeft - marginRight) / num;
 				if (num2 == 2)
 				{
 					global::tasqq sweepSegment = new global::tasqq();
@@ -2944,7 +2945,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					sweepSegment.LogMinimum = LogClamp(sweepSegment.Minimum);
 					sweepSegment.LogMaximum = LogClamp(sweepSegment.Maximum);
 					sweepSegment.mtwyp = true;
-					m_drawingSettings.mtwya.Add(sweepSegment);
+					m_drawingSettings.ListVisibleRangePage1.Add(sweepSegment);
 					mudcv.Add(sweepSegment.DrawRectangle);
 					sweepSegment.mtwyq = mudea(sweepSegment.Minimum, sweepSegment.Maximum, (int)sweepSegment.DrawRectangle.Width);
 				}
@@ -2953,7 +2954,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					item.mtwyp = true;
 				}
 
-				mudcx = m_drawingSettings.mtwyb;
+				mudcx = m_drawingSettings.PageSettings0;
 				m_activeAxisRange = item;
 				return;
 			}
@@ -2969,8 +2970,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			List<ScaleBreak> breaks = null;
 			double valueRange = num;
 			double gapSum = 0.0;
-			m_drawingSettings.mtwxz = CreateSegments(m_dMinimum, m_dMaximum, out breaks, out valueRange, out gapSum);
-			if (m_drawingSettings.mtwxz == null || m_drawingSettings.mtwxz.Count < 1)
+			m_drawingSettings.ListVisibleRangePage0 = CreateSegments(m_dMinimum, m_dMaximum, out breaks, out valueRange, out gapSum);
+			if (m_drawingSettings.ListVisibleRangePage0 == null || m_drawingSettings.ListVisibleRangePage0.Count < 1)
 			{
 				if (breaks != null)
 				{
@@ -2984,14 +2985,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// The screen space taken by break gaps is removed before scaling, so only the
 				// segments share the remaining pixels.
-				m_drawingSettings.mtwyb.mtwyk = (width - 1 - gapSum - marginLeft - marginRight) / valueRange;
+				m_drawingSettings.PageSettings0.XFactor = (width - 1 - gapSum - marginLeft - marginRight) / valueRange;
 			}
 			else
 			{
 				valueRange = m_dMaximum - m_dMinimum;
 				if (valueRange != 0.0)
 				{
-					m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - marginLeft - marginRight) / valueRange;
+					m_drawingSettings.PageSettings0.XFactor = (double)(width - 1 - marginLeft - marginRight) / valueRange;
 				}
 
 				if (breaks != null)
@@ -3002,18 +3003,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return;
 			}
 
-			if (breaks != null && m_drawingSettings.mtwxz != null)
+			if (breaks != null && m_drawingSettings.ListVisibleRangePage0 != null)
 			{
 				float startGap = 0f;
 				float endGap = 0f;
 				// The same factor is recomputed with the gap total, including the partial gaps at
 				// both ends. The first value is replaced here whenever breaks are present.
 				float totalGap = CalculateBreakGaps(m_dMinimum, m_dMaximum, breaks, out startGap, out endGap);
-				m_drawingSettings.mtwyb.mtwyj = double.MinValue;
-				m_drawingSettings.mtwyb.mtwyk = 0.0;
+				m_drawingSettings.PageSettings0.MinStep = double.MinValue;
+				m_drawingSettings.PageSettings0.XFactor = 0.0;
 				if (valueRange != 0.0)
 				{
-					m_drawingSettings.mtwyb.mtwyk = (double)(width - 1 - totalGap - marginLeft - marginRight) / valueRange;
+					m_drawingSettings.PageSettings0.XFactor = (double)(width - 1 - totalGap - marginLeft - marginRight) / valueRange;
 				}
 
 				float left = startGap + (float)marginLeft;
@@ -3027,17 +3028,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// A leading piece that lies before the first break is placed first. LayoutSegments
 				// then carries on from firstIndex, with left or right moved past that piece and
 				// its gap.
-				LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_drawingSettings.mtwyb.mtwyk, m_drawingSettings.mtwxz);
+				LayoutFirstSegment(width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, ref logStart, logEnd, ref firstIndex, m_drawingSettings.PageSettings0.XFactor, m_drawingSettings.ListVisibleRangePage0);
 				width = (int)(right - left);
-				LayoutSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, m_drawingSettings.mtwyb.mtwyk, m_drawingSettings.mtwxz);
+				LayoutSegments(ref width, ref left, ref right, segmentHeight, segmentTop, ref segmentStart, logStart, logEnd, firstIndex, m_drawingSettings.PageSettings0.XFactor, m_drawingSettings.ListVisibleRangePage0);
 				global::tasqq widestSegment = null;
 				// The widest segment is measured first so that its tick spacing and label size set
 				// the shared label layout. The other segments are then measured one by one, with
 				// the cached size cleared each time.
 				if (!m_bCustomTicksEnabled)
 				{
-					m_drawingSettings.mtwyb.mtwyj = double.MinValue;
-					foreach (global::tasqq item2 in m_drawingSettings.mtwxz)
+					m_drawingSettings.PageSettings0.MinStep = double.MinValue;
+					foreach (global::tasqq item2 in m_drawingSettings.ListVisibleRangePage0)
 					{
 						if (widestSegment == null || widestSegment.DrawRectangle.Width <= item2.DrawRectangle.Width)
 						{
@@ -3052,7 +3053,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), widestSegment.Minimum, widestSegment.Maximum, m_chart.amxcp, (int)widestSegment.DrawRectangle.Width);
 				}
 
-				foreach (global::tasqq item3 in m_drawingSettings.mtwxz)
+				foreach (global::tasqq item3 in m_drawingSettings.ListVisibleRangePage0)
 				{
 					mudcv.Add(item3.DrawRectangle);
 					if (!(item3 == widestSegment))
@@ -3074,7 +3075,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			}
 			else
 			{
-				m_drawingSettings.mtwxz.Clear();
+				m_drawingSettings.ListVisibleRangePage0.Clear();
 				global::tasqq singleSegment = new global::tasqq();
 				singleSegment.Minimum = m_dMinimum;
 				singleSegment.Maximum = m_dMaximum;
@@ -3102,7 +3103,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				muddz(m_chart.m_viewXY.m_axisLayout, m_chart.m_viewXY.m_listXAxes.IndexOf(this), m_dMinimum, m_dMaximum, m_chart.amxcp, (int)singleSegment.DrawRectangle.Width);
 				mucsm = numberFormat;
 				mucsn = timeFormat;
-				m_drawingSettings.mtwxz.Add(singleSegment);
+				m_drawingSettings.ListVisibleRangePage0.Add(singleSegment);
 			}
 
 			if (breaks != null)
@@ -3421,7 +3422,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 					// Works on copies (mtubs) so that merging overlaps never changes the user's
 					// break objects.
-					scaleBreakList.Add(obj.mtubs());
+					scaleBreakList.Add(obj.CreateCopy());
 				}
 
 				if (0 < scaleBreakList.Count)
@@ -3532,7 +3533,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (m_drawingSettings != null)
 			{
-				List<global::tasqq> list = ((sweepIndex == 0) ? m_drawingSettings.mtwxz : m_drawingSettings.mtwya);
+				List<global::tasqq> list = ((sweepIndex == 0) ? m_drawingSettings.ListVisibleRangePage0 : m_drawingSettings.ListVisibleRangePage1);
 				if (list != null)
 				{
 					foreach (global::tasqq item in list)
@@ -3574,8 +3575,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal override void StartPanning(ViewXY view, int coordX, int coordY)
 		{
 			base.StartPanning(view, coordX, coordY);
-			m_drawingSettings.mtwyc = false;
-			m_drawingSettings.mtwyd = false;
+			m_drawingSettings.PanningOverMinGap = false;
+			m_drawingSettings.PanningOverMaxGap = false;
 		}
 
 		internal override void PanLinear(ViewXY view, int delta, ref int panStart, int coord, int unused, ref double newMinimum, ref double newMaximum, double range)
@@ -3607,9 +3608,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					// offset. Later moves convert pixel travel through the break's value-per-gap
 					// ratio (mudkc / gap), so dragging through a gap moves the range by the hidden
 					// span.
-					if (!m_drawingSettings.mtwyc)
+					if (!m_drawingSettings.PanningOverMinGap)
 					{
-						m_drawingSettings.mtwyc = true;
+						m_drawingSettings.PanningOverMinGap = true;
 						newMinimum = m_dPanStartMin + num2;
 						if (m_bMouseDragSnapToDiv)
 						{
@@ -3617,19 +3618,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						}
 
 						newMaximum = newMinimum + (m_dMaximum - m_dMinimum);
-						m_drawingSettings.mtwye = coord;
+						m_drawingSettings.MouseXOnMinForPanStart = coord;
 						mudcz = num2;
 						if (scaleBreak2 != null)
 						{
-							m_drawingSettings.mtwyd = true;
-							m_drawingSettings.mtwyf = coord;
+							m_drawingSettings.PanningOverMaxGap = true;
+							m_drawingSettings.MouseXOnMaxForPanStart = coord;
 							mudda = num2;
 						}
 
 						return;
 					}
 
-					float num3 = m_drawingSettings.mtwye - coord;
+					float num3 = m_drawingSettings.MouseXOnMinForPanStart - coord;
 					if (m_bReversed)
 					{
 						num3 = 0f - num3;
@@ -3655,13 +3656,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							m_dPanStartMax = newMaximum;
 							mudcz = num2;
 							view.m_pointPanStart.X = (panStart = coord);
-							m_drawingSettings.mtwyc = false;
+							m_drawingSettings.PanningOverMinGap = false;
 						}
 
 						return;
 					}
 				}
-				else if (m_drawingSettings.mtwyc)
+				else if (m_drawingSettings.PanningOverMinGap)
 				{
 					newMinimum = m_dMinimum;
 					newMaximum = m_dMaximum;
@@ -3669,7 +3670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					m_dPanStartMax = newMaximum;
 					mudcz = num2;
 					view.m_pointPanStart.X = (panStart = coord);
-					m_drawingSettings.mtwyc = false;
+					m_drawingSettings.PanningOverMinGap = false;
 					if (scaleBreak2 == null)
 					{
 						return;
@@ -3678,9 +3679,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 				if (scaleBreak2 != null)
 				{
-					if (!m_drawingSettings.mtwyd)
+					if (!m_drawingSettings.PanningOverMaxGap)
 					{
-						m_drawingSettings.mtwyd = true;
+						m_drawingSettings.PanningOverMaxGap = true;
 						if (!flag)
 						{
 							newMinimum = m_dPanStartMin + num2;
@@ -3692,12 +3693,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							newMaximum = ChartTools.RoundToNearestInterval(newMaximum, m_dMajorDivMagnitude);
 						}
 
-						m_drawingSettings.mtwyf = coord;
+						m_drawingSettings.MouseXOnMaxForPanStart = coord;
 						mudda = num2;
 						return;
 					}
 
-					float num5 = m_drawingSettings.mtwyf - coord;
+					float num5 = m_drawingSettings.MouseXOnMaxForPanStart - coord;
 					if (m_bReversed)
 					{
 						num5 = 0f - num5;
@@ -3729,19 +3730,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							m_dPanStartMax = newMaximum;
 							mudda = num2;
 							view.m_pointPanStart.X = (panStart = coord);
-							m_drawingSettings.mtwyd = false;
+							m_drawingSettings.PanningOverMaxGap = false;
 						}
 
 						return;
 					}
 				}
-				else if (m_drawingSettings.mtwyd)
+				else if (m_drawingSettings.PanningOverMaxGap)
 				{
 					m_dPanStartMin = m_dMinimum;
 					m_dPanStartMax = m_dMaximum;
 					panStart = coord;
 					view.m_pointPanStart.X = coord;
-					m_drawingSettings.mtwyd = false;
+					m_drawingSettings.PanningOverMaxGap = false;
 					if (scaleBreak == null)
 					{
 						return;
@@ -3756,8 +3757,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (scaleBreak == null && scaleBreak2 == null)
 			{
-				m_drawingSettings.mtwyc = false;
-				m_drawingSettings.mtwyd = false;
+				m_drawingSettings.PanningOverMinGap = false;
+				m_drawingSettings.PanningOverMaxGap = false;
 				newMinimum = m_dPanStartMin + num2;
 				if (m_bMouseDragSnapToDiv)
 				{
@@ -3836,15 +3837,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// margin.
 			int num = m_chart.m_iMarginLeft + 1;
 			int num2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
-			double num3 = m_drawingSettings.mtwyb.mtwyk;
+			double num3 = m_drawingSettings.PageSettings0.XFactor;
 			int num4 = -1;
 			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
 				segment = null;
-				for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
+				for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
 				{
-					global::tasqq current = m_drawingSettings.mtwxz[i];
+					global::tasqq current = m_drawingSettings.ListVisibleRangePage0[i];
 					if ((float)coord < current.DrawRectangle.X)
 					{
 						num4 = current.ScaleBreakIndex - 1;
@@ -3859,7 +3860,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						return current.Minimum + ((double)coord - (double)current.DrawRectangle.X) / num3;
 					}
 
-					if (current.DrawRectangle.Right < (float)coord && (i == m_drawingSettings.mtwxz.Count - 1 || (i < m_drawingSettings.mtwxz.Count - 1 && (float)coord < m_drawingSettings.mtwxz[i + 1].DrawRectangle.X)))
+					if (current.DrawRectangle.Right < (float)coord && (i == m_drawingSettings.ListVisibleRangePage0.Count - 1 || (i < m_drawingSettings.ListVisibleRangePage0.Count - 1 && (float)coord < m_drawingSettings.ListVisibleRangePage0[i + 1].DrawRectangle.X)))
 					{
 						num4 = current.ScaleBreakIndex;
 						segment = current;
@@ -3878,12 +3879,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					return scaleBreak.m_dBegin + ((double)coord - (double)segment.DrawRectangle.Right) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 				}
 
-				return m_drawingSettings.mtwxz[0].Minimum - (double)(m_drawingSettings.mtwxz[0].DrawRectangle.X - (float)coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
+				return m_drawingSettings.ListVisibleRangePage0[0].Minimum - (double)(m_drawingSettings.ListVisibleRangePage0[0].DrawRectangle.X - (float)coord) * scaleBreak.m_dRange / scaleBreak.m_dGap;
 			}
 
 			if (coord < num)
 			{
-				segment = m_drawingSettings.mtwxz[0];
+				segment = m_drawingSettings.ListVisibleRangePage0[0];
 				num4 = segment.ScaleBreakIndex - 1;
 				if (num4 < 0)
 				{
@@ -3940,7 +3941,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return scaleBreak.m_dBegin - (num6 - (double)coord) / num3;
 			}
 
-			segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
+			segment = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
 			num4 = segment.ScaleBreakIndex;
 			if (num4 < 0)
 			{
@@ -4002,14 +4003,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			int num = m_chart.m_iMarginLeft + 1;
 			int num2 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight - 1;
-			double num3 = m_drawingSettings.mtwyb.mtwyk;
+			double num3 = m_drawingSettings.PageSettings0.XFactor;
 			int num4 = -1;
 			global::tasqq segment;
 			if (num <= coord && coord <= num2)
 			{
-				for (int i = 0; i < m_drawingSettings.mtwxz.Count; i++)
+				for (int i = 0; i < m_drawingSettings.ListVisibleRangePage0.Count; i++)
 				{
-					global::tasqq current = m_drawingSettings.mtwxz[i];
+					global::tasqq current = m_drawingSettings.ListVisibleRangePage0[i];
 					if (current.DrawRectangle.X <= (float)coord && (float)coord <= current.DrawRectangle.Right)
 					{
 						return current.Minimum + ((double)current.DrawRectangle.Right - (double)coord) / num3;
@@ -4035,7 +4036,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 				}
 
-				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
+				segment = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
 				num4 = segment.ScaleBreakIndex;
 				if (num4 < 0)
 				{
@@ -4048,7 +4049,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 			if (coord < num)
 			{
-				segment = m_drawingSettings.mtwxz[m_drawingSettings.mtwxz.Count - 1];
+				segment = m_drawingSettings.ListVisibleRangePage0[m_drawingSettings.ListVisibleRangePage0.Count - 1];
 				num4 = segment.ScaleBreakIndex;
 				double num6 = segment.DrawRectangle.X;
 				if (num4 < 0)
@@ -4101,7 +4102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return scaleBreak2.m_dEnd + (num6 - (double)coord) / num3;
 			}
 
-			segment = m_drawingSettings.mtwxz[0];
+			segment = m_drawingSettings.ListVisibleRangePage0[0];
 			num4 = -1;
 			if (0 <= segment.ScaleBreakIndex)
 			{
@@ -4163,7 +4164,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			if (axis.mudds(sweepIndex))
 			{
-				foreach (global::tasqq segment in axis.m_drawingSettings.mtwxz)
+				foreach (global::tasqq segment in axis.m_drawingSettings.ListVisibleRangePage0)
 				{
 					// With breaks, a value in any segment other than the main one (mudcy) counts
 					// as not drawable in the main segment.
@@ -4187,7 +4188,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return true;
 		}
 
-		internal void muder(double[] values, global::jjkus labelInfo)
+		internal void muder(double[] values, AxisPageSettings labelInfo)
 		{
 			mudde.Clear();
 			if (!m_bLabelsVisible || values == null || values.Length == 0)
@@ -4215,7 +4216,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				for (int k = 0; k < values.Length; k++)
 				{
-					string text = FormatAxisValue(values[k], labelInfo.mtwyi, labelInfo.mtwyh, out var _);
+					string text = FormatAxisValue(values[k], labelInfo.TimeFormat, labelInfo.TickTextFormat, out var _);
 					mudde.Add(m_chart.amxcp(text, m_labelsFont).Width);
 				}
 			}
@@ -4348,7 +4349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							// derived from the new Maximum, not set on its own.
 							axisX.m_dMaximum = axisX.m_dScrollPos + num4;
 							axisX.m_dMinimum = axisX.m_dMaximum - num3;
-							axisX.mucwj();
+							axisX.UpdateMinAndMaxProperties();
 							axisX.muddx();
 							bool aggregatedEventData12 = false;
 							axisX.RaiseRangeChangedEvent(ref aggregatedEventData12);
@@ -4364,7 +4365,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							axisX.m_dMinimum = axisX.m_dScrollPos - num4;
 							axisX.m_dMaximum = axisX.m_dMinimum + num3;
-							axisX.mucwj();
+							axisX.UpdateMinAndMaxProperties();
 							bool aggregatedEventData13 = false;
 							axisX.RaiseRangeChangedEvent(ref aggregatedEventData13);
 							if (aggregatedEventData13)
@@ -4398,7 +4399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 
 							axisX.m_dMinimum = axisX.m_dMaximum - num6;
-							axisX.mucwj();
+							axisX.UpdateMinAndMaxProperties();
 							axisX.muddx();
 							bool aggregatedEventData10 = false;
 							axisX.RaiseRangeChangedEvent(ref aggregatedEventData10);
@@ -4414,7 +4415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						{
 							axisX.m_dMinimum -= axisX.m_dSteppingInterval;
 							axisX.m_dMaximum = axisX.m_dMinimum + num6;
-							axisX.mucwj();
+							axisX.UpdateMinAndMaxProperties();
 							bool aggregatedEventData11 = false;
 							axisX.RaiseRangeChangedEvent(ref aggregatedEventData11);
 							if (aggregatedEventData11)
@@ -4444,7 +4445,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							int num9 = (int)((axisX.m_dScrollPos - axisX.m_dMaximum) / num8);
 							axisX.m_dMaximum += num8 * (double)num9;
 							axisX.m_dMinimum += num8 * (double)num9;
-							axisX.mucwj();
+							axisX.UpdateMinAndMaxProperties();
 							axisX.muddx();
 							bool aggregatedEventData9 = false;
 							axisX.RaiseRangeChangedEvent(ref aggregatedEventData9);
@@ -4475,7 +4476,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double num11 = axisX.m_dMaximum - axisX.m_dMinimum;
 						axisX.m_dMaximum = axisX.m_dScrollPos;
 						axisX.m_dMinimum = axisX.m_dMaximum - num11;
-						axisX.mucwj();
+						axisX.UpdateMinAndMaxProperties();
 						axisX.muddx();
 						num10 |= 0x80u;
 						bool aggregatedEventData = false;
@@ -4514,7 +4515,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				{
 					axisX.m_dMaximum = axisX.m_dScrollPos + num2 * axisX.m_dScrollingGapPercents / 100.0;
 					axisX.m_dMinimum = axisX.m_dMaximum - num2;
-					axisX.mucwj();
+					axisX.UpdateMinAndMaxProperties();
 					return;
 				}
 			}
@@ -4630,14 +4631,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				// The old collection is detached from this axis before the new one is attached, so
 				// that change notifications from the old one no longer reach this axis.
-				scaleBreaksCollection2.mtugn.Target = null;
-				scaleBreaksCollection2.muegp();
+				scaleBreaksCollection2.Owner.Target = null;
+				scaleBreaksCollection2.UnHookCollectionChangedHandler();
 			}
 
 			if (scaleBreaksCollection != null)
 			{
-				scaleBreaksCollection.mtugn.Target = axisX;
-				scaleBreaksCollection.muego();
+				scaleBreaksCollection.Owner.Target = axisX;
+				scaleBreaksCollection.HookCollectionChangedHandler();
 				foreach (ScaleBreak item in scaleBreaksCollection)
 				{
 					item.SetSubNodeOwners(axisX);

@@ -247,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 					for (int _iYAxes = 0; _iYAxes < _iYAxesCount; _iYAxes++)
 					{
 						AxisY _axisY = _viewXYTarget.m_listYAxes[_iYAxes];
-						if (_axisY.AllowSeriesDragDrop == true)
+						if (_axisY.m_bAllowSeriesDragDrop == true)
 						{
 							// Y axes are tested before X axes, so a point over both a Y and an X
 							// axis binds the series to the Y axis.
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 					for (int _iXAxes = 0; _iXAxes < iXAxesCount; _iXAxes++)
 					{
 						AxisX _axisX = _viewXYTarget.m_listXAxes[_iXAxes];
-						if (_axisX.AllowSeriesDragDrop == true)
+						if (_axisX.m_bAllowSeriesDragDrop == true)
 						{
 							if (_axisX.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
 								_axisX.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
                     { 
 						foreach (AxisY _axisY in _viewXYTarget.m_listYAxes)
 						{
-							if (_axisY.AllowSeriesDragDrop == true)
+							if (_axisY.m_bAllowSeriesDragDrop == true)
 							{
 								if (_axisY.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
 									_axisY.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
@@ -586,7 +586,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
                     { 
 						foreach (AxisX _axisX in _viewXYTarget.m_listXAxes)
 						{
-							if (_axisX.AllowSeriesDragDrop == true)
+							if (_axisX.m_bAllowSeriesDragDrop == true)
 							{
 								if (_axisX.IsCoordOverAxis((int)_targetChartPos.X, (int)_targetChartPos.Y) == true ||
 									_axisX.IsPositionOverActiveArea((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)

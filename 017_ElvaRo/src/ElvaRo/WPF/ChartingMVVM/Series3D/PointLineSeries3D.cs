@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         private void _ConstructTitle()
         {
-            m_title = new SeriesTitle3D(this, Chart3D.BillBoardOrientation.Shapes_2D_Screen);
+            m_title = new SeriesTitle3D(this);
             m_title.m_bVisible = false;
             m_title.m_dAngle = 0;
             ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_color, ColorRD.Red, ref m_title.m_colorUI);
@@ -420,7 +420,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal static void OnTransparencyRenderModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var typedThing = (PointLineSeries3D)d;
-            if (typedThing._SetTransparencyRenderMode((TransparencyRenderMode)e.NewValue))
+            if (typedThing.SetTransparencyRenderMode((TransparencyRenderMode)e.NewValue))
             {
                 typedThing.ChildPropertyChanged(typedThing, typedThing, 0, "");
             }
@@ -1039,7 +1039,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 // is any NaN coordinate; otherwise it is any coordinate equal to m_dValue. The
                 // index advances until a non-gap point is found or the count is reached. Past the
                 // end, GetPointInternal returns NaN for every coordinate.
-                while (indexToBreaking < GetPointCount() && ((m_dataBreaking.m_bUseBreakingPoint && (Double.IsNaN(p.X) || Double.IsNaN(p.Y) || Double.IsNaN(p.Z))) || (!m_dataBreaking.m_bUseBreakingPoint && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
+                while (indexToBreaking < GetPointCount() && ((m_dataBreaking.m_bValueIsNaN && (Double.IsNaN(p.X) || Double.IsNaN(p.Y) || Double.IsNaN(p.Z))) || (!m_dataBreaking.m_bValueIsNaN && (p.X == m_dataBreaking.m_dValue || p.Y == m_dataBreaking.m_dValue || p.Z == m_dataBreaking.m_dValue))))
                 {
                     p = GetPoint(++indexToBreaking);
                 }
@@ -1387,7 +1387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         internal override void FreeLegendBoxIconData()
         {
             base.FreeLegendBoxIconData();
-            DrawData.DisposeAndNull(ref m_dataBufferGraphics);
+            DrawData.DisposeAndNull(ref m_ddLegendIcon);
             DrawData.DisposeAndNull(ref m_pcbPointInstance);
             DrawData.DisposeAndNull(ref m_pscbGraphics);
         }
@@ -1834,7 +1834,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         #region Area methods
         internal void SortPointsByCameraDistance(View3D view)
         {
-            m_CameraPos2D_3D = view.m_camera.m_viewpoint;
+            m_CameraPos2D_3D = view.m_camera.m_vLocation;
 
             if (m_pointsInScreenCoord2D_3D == null)
                 m_pointsInScreenCoord2D_3D = new List<m_PointIndex3D2DCoord_mpitc>(nPointCount);
@@ -2113,7 +2113,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
             bool bRetVal = true;
-            if (!ChartTools.GetFileInfo(file))
+            if (!ChartTools.FileExists(file))
             {
                 bRetVal = false;
                 return bRetVal;
@@ -2249,7 +2249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             bool bRetVal = false;
             try
             {
-                ChartTools.DeleteExistingFile(file);
+                ChartTools.TryDelete(file);
                 using (StreamWriter writer = File.CreateText(file))
                 {
                     char charApplied, charLoc;
@@ -2267,7 +2267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                                 SeriesPoint3D p = m_points[i];
                                 // The size factor is always written with the invariant culture, so
                                 // the decimal mark does not depend on the machine's locale.
-                                line = String.Format("{0}" + charApplied + "{1}" + charApplied +  "{2}" + charApplied + "{3}" + charApplied + "{4}", ChartTools.DoubleValueToLineCSV(p.X, charLoc), ChartTools.DoubleValueToLineCSV(p.Y, charLoc), ChartTools.DoubleValueToLineCSV(p.Z, charLoc), ChartTools.ConvertColorToString(p.Color), p.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                                line = String.Format("{0}" + charApplied + "{1}" + charApplied +  "{2}" + charApplied + "{3}" + charApplied + "{4}", ChartTools.DoubleValueToLineCSV(p.X, charLoc), ChartTools.DoubleValueToLineCSV(p.Y, charLoc), ChartTools.DoubleValueToLineCSV(p.Z, charLoc), ChartTools.ColorToValueLine(p.Color), p.SizeFactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                 writer.WriteLine(line);
                             }
                             bRetVal = true;
@@ -2589,7 +2589,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 return m_material.m_diffuseColorUI.ToColorRD();
             }
-            return m_pointStyle.m_shape2D.m_color;
+            return m_pointStyle.m_shape2D.m_color1RD;
         }
 
         #region Non-Serialized members

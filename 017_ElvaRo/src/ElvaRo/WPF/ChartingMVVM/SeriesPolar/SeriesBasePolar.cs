@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 			if (isArea)
 			{
-				m_pxBufferAreaSeriesArea = m_chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.DrawCenter, pf, ((AreaSeriesPolar)(this)).m_fillColor, m_axisPolar.m_bReversed);
+				m_pxBufferAreaSeriesArea = m_chart.m_rd.MakeCenteredTriangleDrawData(m_axisPolar.m_pointCenter, pf, ((AreaSeriesPolar)(this)).m_fillColor, m_axisPolar.m_bReversed);
 			}
 			float fExtraDrawSize = 0;
 			if (IsHighlighted())
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     for(int i = 0; i < m_iPointCount; i++)
                     {
                         p = m_aPoints[i];
-                        string line = string.Format("{0}" + separator1.ToString() + "{1}", p.Angle.ChartToIndependentString(separator2), p.Amplitude.ChartToIndependentString(separator2));
+                        string line = string.Format("{0}" + separator1.ToString() + "{1}", ChartTools.DoubleValueToLineCSV(p.Angle, separator2), ChartTools.DoubleValueToLineCSV(p.Amplitude, separator2));
                         writer.WriteLine(line);
                     }
                 }
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         {
                             if(m_chart != null)
                             {
-                                m_chart.InvokeMessageEvent(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
+                                m_chart.HandleChartMessage(MessageSeverity.RecoverableError, MessageType.MemoryAllocationError, this, "Out of memory, additional points could not be stored.", e.StackTrace, false, e);
                             }
                             // On failure, the existing points are kept and the error is reported
                             // as a chart message instead of an exception.
@@ -679,7 +679,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
             // The change is raised outside the lock, so handlers do not run while it is held.
             if(invalidateChart)
-                OnSeriesBaseChanged(this, this, 0, "");
+                ChildPropertyChanged(this, this, 0, "");
 
             return m_iPointCount;
         }
@@ -897,7 +897,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 typeof(int),
                 typeof(SeriesBasePolar),
                 new PropertyMetadata(0,
-                new PropertyChangedCallback(UserInteractiveObject.OnPointCountPropertyChanged)));
+                new PropertyChangedCallback(Series3D.PointLineSeries3D.OnPointCountPropertyChanged)));
         // ==============
 
 
@@ -946,7 +946,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 {
                     // A change notification fires only when the resolved axis reference actually
                     // changed.
-                    polarseries.OnSeriesBaseChanged(96u, null);
+                    polarseries.InvalidateChart(96u, null);
                 }
             }
             return;
@@ -971,7 +971,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         {
             if((d as SeriesBasePolar).SetCenterClipping((CenterClipping)e.NewValue))
             {
-                (d as SeriesBasePolar).OnSeriesBaseChanged(0u, null);
+                (d as SeriesBasePolar).InvalidateChart(0u, null);
             }
         }
 
@@ -1021,7 +1021,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             }
 
             // The notification is raised outside the data lock.
-            series.OnSeriesBaseChanged(32u, null);
+            series.InvalidateChart(32u, null);
         }
 
         [Description("Gets point count stored in the Points array. This is a dependency property.")]

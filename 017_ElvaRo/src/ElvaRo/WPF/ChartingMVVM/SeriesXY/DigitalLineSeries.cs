@@ -1184,7 +1184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // mtzrj, mtzqz, mtzrk and mtzra map X and Y values to pixels. The X scale and origin
             // flip to the right edge when X is reversed. The Y scale is negative so that larger
             // values go up, and the origin moves to the bottom unless Y is reversed.
-            m_dXFactor = m_axisX.mudcx.mtwyk;
+            m_dXFactor = m_axisX.mudcx.XFactor;
             if (m_axisX.m_bReversed == true)
             {
                 m_dXFactor = -m_dXFactor;
@@ -1551,7 +1551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 // The plot segment under the pixel is looked for in one bounds list first, then in
                 // the second list.
-                var masterBounds = m_axisX.m_drawingSettings.mtwya;
+                var masterBounds = m_axisX.m_drawingSettings.ListVisibleRangePage1;
                 Osa osa = null;
                 // Find the segment under the coordinate.
                 for (int i = 0; i < masterBounds.Count; i++)
@@ -1564,7 +1564,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 }
                 if (osa == null)
                 {
-                    masterBounds = m_axisX.m_drawingSettings.mtwxz;
+                    masterBounds = m_axisX.m_drawingSettings.ListVisibleRangePage0;
 
                     for (int i = 0; i < masterBounds.Count; i++)
                     {

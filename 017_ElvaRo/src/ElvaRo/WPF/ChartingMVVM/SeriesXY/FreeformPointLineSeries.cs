@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				typeof(FreeformPointLineSeries), // Owner class type
 				new PropertyMetadata(
 						0, // Default value
-						new PropertyChangedCallback(UserInteractiveObject.mtwms) // Callback
+						new PropertyChangedCallback(Views.ViewBase.ReadOnlyChanged) // Callback
 					)
 			);
 
@@ -194,7 +194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		[NonSerialized] internal int m_iReservedState;
 		internal PointColoringTarget m_eColoringSource;
-		[NonSerialized] internal global::jjkuf m_linePen;
+		[NonSerialized] internal ElvaRo.RenderingDefinitions.LineStyleDrawDataInfo m_linePen;
 		#endregion
 
 		#region Constructors
@@ -2083,7 +2083,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				mustUseManualScrolling = true;
 				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
 				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+				xLengthMult = m_axisX.m_drawingSettings.PageSettings0.XFactor;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
 				xRangeMax = m_axisX.m_activeAxisRange.Maximum;
@@ -2509,7 +2509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
 					horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-					xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+					xLengthMult = m_axisX.m_drawingSettings.PageSettings0.XFactor;
 					horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 					xRangeMin = m_axisX.m_activeAxisRange.Minimum;
 					xRangeMax = m_axisX.m_activeAxisRange.Maximum;
@@ -2594,7 +2594,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				if (!IsDataBreakingEnabled())
 				{
 					// No line breaking: convert all points in parallel
-					Parallel.For(0, pointCount, global::jjkim.mtpwk, index =>
+					Parallel.For(0, pointCount, ElvaRo.SM.DefaultParallelOptions, index =>
 					{
 						int orbitIndex = (index + chunkStartIndex) % m_iPointCount;
 						double xValue, yValue;
@@ -2794,7 +2794,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				horizontalMin = m_axisX.m_activeAxisRange.DrawRectangle.Left;
 				horizontalSpan = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-				xLengthMult = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+				xLengthMult = m_axisX.m_drawingSettings.PageSettings0.XFactor;
 				horizontalAreaWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
 				xRangeMin = m_axisX.m_activeAxisRange.Minimum;
 				xRangeMax = m_axisX.m_activeAxisRange.Maximum;

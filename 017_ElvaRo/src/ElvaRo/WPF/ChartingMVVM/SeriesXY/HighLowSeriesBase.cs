@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 left = m_axisX.m_activeAxisRange.DrawRectangle.Left;
                 right = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-                xScale = m_axisX.m_drawingSettings.mtwyb.mtwyk;
+                xScale = m_axisX.m_drawingSettings.PageSettings0.XFactor;
                 width = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 minX = m_axisX.m_activeAxisRange.Minimum;
                 maxX = m_axisX.m_activeAxisRange.Maximum;

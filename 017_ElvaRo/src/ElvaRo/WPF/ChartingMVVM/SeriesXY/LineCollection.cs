@@ -20,10 +20,10 @@ using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
 using VariableBufferGroup = global::ElvaRo.WPF.ChartingMVVM.PagedDrawData;
 using SegmentMarkerCollection = global::jjkqy;
 using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
-using Pattern = global::jjkmw;
-using AntiAliasing = global::LineAntialias;
+using Pattern = ElvaRo.RenderingDefinitions.LinePattern;
+using AntiAliasing = ElvaRo.RenderingDefinitions.LineAntialias;
 using AxisSegmentRange = global::tasqq;
-using ParallelSettings = global::jjkim;
+using ParallelSettings = ElvaRo.SM;
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
@@ -116,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public static readonly DependencyProperty StatisticsProperty =
             DependencyProperty.Register("Statistics", typeof(LineSeriesStat), typeof(LineCollection),
             new PropertyMetadata(default(LineSeriesStat),
-            new PropertyChangedCallback(UserInteractiveObject.mtwms)));
+            new PropertyChangedCallback(Views.ViewBase.ReadOnlyChanged)));
 
         /// <summary>
         /// Gets statistics of the series. This is a dependency property.
@@ -1157,7 +1157,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                Parallel.For(0, count, ParallelSettings.mtpwk, () =>
+                Parallel.For(0, count, ParallelSettings.DefaultParallelOptions, () =>
                 {
                     return (new List<int>());
                 }, (i, loop, hits) =>

@@ -2220,7 +2220,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return bRet;
         }
 
-        double IDataReader.GetValueX(int index)
+        double IDataReader.getX(int index)
         {
             if (m_pointsType == PointsType.Points)
             {
@@ -2238,7 +2238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             return m_pointsWithErrors[index].X;
         }
-        double IDataReader.GetValueY(int index)
+        double IDataReader.getY(int index)
         {
             if (m_pointsType == PointsType.Points)
             {
@@ -3130,7 +3130,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             int iIndex;
             if (SolveNearestDataPointByCoord(clientX, clientY, out dX, out dY, out iIndex))
             {
-                coordinates.X = m_axisX.ValueToCoord(dX, false, null);
+                coordinates.X = m_axisX.ValueToCoord(dX, false);
                 coordinates.Y = m_axisY.ValueToCoord(dY);
                 return new PointDouble2D(dX, dY);
             }

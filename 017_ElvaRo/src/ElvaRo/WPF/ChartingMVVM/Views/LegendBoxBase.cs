@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         public static readonly DependencyProperty MoveFromSeriesTitleProperty = DependencyProperty.Register(global::jjkxj.mudtt(35641), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhz)));
         public static readonly DependencyProperty ShowIconsProperty = DependencyProperty.Register(global::jjkxj.mudtt(35703), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxia)));
         public static readonly DependencyProperty HighlightSeriesOnTitleProperty = DependencyProperty.Register(global::jjkxj.mudtt(35649), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxib)));
-        public static readonly DependencyProperty HighlightSeriesTitleColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35827), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.mtukc, new PropertyChangedCallback(mtxic)));
+        public static readonly DependencyProperty HighlightSeriesTitleColorProperty = DependencyProperty.Register(global::jjkxj.mudtt(35827), typeof(Color), typeof(LegendBoxBase), new PropertyMetadata(DefaultColors.LegendBoxCategory, new PropertyChangedCallback(mtxic)));
         public static readonly DependencyProperty AllowResizeProperty = DependencyProperty.Register(global::jjkxj.mudtt(35805), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtxhf)));
         public static readonly DependencyProperty AutoSizeProperty = DependencyProperty.Register(global::jjkxj.mudtt(35369), typeof(bool), typeof(LegendBoxBase), new PropertyMetadata(true, new PropertyChangedCallback(mtwsn)));
         /// <summary>
@@ -2217,7 +2217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
                 global::ElvaRo.RenderingEngine.DrawData.Dispose(m_verticalScrollBar.m_focusGeometry);
 
-                m_verticalScrollBar.m_focusGeometry = engine.MakeBorderRectDrawData(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (global::LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.ToArgb(), m_verticalScrollBar.m_lineStyle.m_lineState);
+                m_verticalScrollBar.m_focusGeometry = engine.MakeBorderRectDrawData(new RectangleRD(xpos - centerCorrectionX, ypos - centerCorrectionX, (float)(dWidth + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth), (float)(dY + 2d * borderWidthOffset + m_verticalScrollBar.m_lineStyle.m_dWidth)), true, (float)m_verticalScrollBar.m_lineStyle.m_dWidth, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_verticalScrollBar.m_lineStyle.m_enumPattern), m_verticalScrollBar.m_lineStyle.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)m_verticalScrollBar.m_lineStyle.m_enumAntiAliasing, m_verticalScrollBar.m_lineStyle.m_color.ToArgb(), m_verticalScrollBar.m_lineStyle.m_lineState);
             }
 
             //////////////////////////////
@@ -2956,7 +2956,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         /// </summary>
         private void WPFSeriesTitleFont()
         {
-            m_fontSeriesTitle = global::jjktk.mttta(FontUsage.mtunf);
+            m_fontSeriesTitle = DefaultFonts.Create(FontUsage.Default);
 
             if (m_fontSeriesTitleRef != null)
             {
@@ -2969,7 +2969,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFUnitsFont()
         {
-            m_fontUnitsText = global::jjktk.mttta(FontUsage.mtung);
+            m_fontUnitsText = DefaultFonts.Create(FontUsage.Default);
 
             if (m_fontUnitsTextRef != null)
             {
@@ -2982,7 +2982,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
         private void WPFValueFont()
         {
-            m_fontValueText = global::jjktk.mttta(FontUsage.mtunh);
+            m_fontValueText = DefaultFonts.Create(FontUsage.Default);
 
             if (m_fontValueTextRef != null)
             {

@@ -13,5 +13,15 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         internal Vector3 RightBottomFar;
         internal Vector3 RightTopNear;
         internal Vector3 RightTopFar;
+        // The first-commit 3D axis pass (LightningChart.8 RenderAxis3D) reads the corners under these names, in the order
+        // View3DBase.GetViewBoundBox sets them (its axis-location branches confirm each: TopFront X runs fkryy-fkryz, ...).
+        internal Vector3 fkryy => LeftTopNear;
+        internal Vector3 fkryz => RightTopNear;
+        internal Vector3 fkrza => LeftBottomNear;
+        internal Vector3 fkrzb => RightBottomNear;
+        internal Vector3 fkrzc => LeftTopFar;
+        internal Vector3 fkrzd => RightTopFar;
+        internal Vector3 fkrze => LeftBottomFar;
+        internal Vector3 fkrzf => RightBottomFar;
     }
 }

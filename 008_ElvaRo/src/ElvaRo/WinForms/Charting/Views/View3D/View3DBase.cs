@@ -831,6 +831,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return point + tVector * distance;
         }
 
+        /// <summary>The first-commit 3D axis pass's name (LightningChart.8) for MoveTowardsCamera (016: ShiftTowardsCameraRemoveZFight).</summary>
+        internal Vector3 ysdap(Vector3 point, float distance) { return MoveTowardsCamera(point, distance); }
+
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
         {
@@ -914,6 +917,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
             return vScreenPoint;
         }
+
+        /// <summary>Converts 3D world coordinate to 2D screen coordinate (016's overload of this name; the first-commit 3D axis pass calls it).</summary>
+        internal Vector2 Convert3DWorldCoordToScreenCoord(Vector3 vPosition, bool bToDip) { return Convert3DWorldCoordToScreenCoordVector(vPosition, bToDip); }
 
         /// <summary>
         /// Converts 3D world coordinate to 2D coordinate of the whole chart area.

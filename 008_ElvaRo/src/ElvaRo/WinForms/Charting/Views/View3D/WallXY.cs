@@ -267,9 +267,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Minor lines are built only when major ticks exist too, because this sits inside
                 // the major block. A null minor array leaves minorLineEndsDim1 null.
-                if (xa.m_aTickValuesMinor != null)
+                if (xa.nauxb != null)
                 {
-                    int numMinorTicks = xa.m_aTickValuesMinor.Length;
+                    int numMinorTicks = xa.nauxb.Length;
 
                     verticalMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     // pos is reused for the minor array, so it must be reset here. Leaving it
@@ -278,7 +278,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double dMinorTick = xa.m_aTickValuesMinor[i];
+                        double dMinorTick = xa.nauxb[i];
 
                         if (xa.m_dMinimum <= dMinorTick && dMinorTick <= xa.m_dMaximum)
                         {
@@ -357,16 +357,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 }
 
                 // Minor Y lines reuse the horizontal span and zPos of the major lines.
-                if (ya.m_aTickValuesMinor != null)
+                if (ya.nauxb != null)
                 {
-                    int numMinorTicks = ya.m_aTickValuesMinor.Length;
+                    int numMinorTicks = ya.nauxb.Length;
 
                     horizontalMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     pos = 0;
 
                     for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double dMinorTick = ya.m_aTickValuesMinor[i];
+                        double dMinorTick = ya.nauxb[i];
 
                         if (ya.m_dMinimum <= dMinorTick && dMinorTick <= ya.m_dMaximum)
                         {

@@ -246,9 +246,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                 // Minor lines are built only inside the major block. A null minor array leaves
                 // minorLineEndsDim1 null.
-                if (xa.m_aTickValuesMinor != null)
+                if (xa.nauxb != null)
                 {
-                    int numMinorTicks = xa.m_aTickValuesMinor.Length;
+                    int numMinorTicks = xa.nauxb.Length;
 
                     hMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     // pos must be reset because the new minor array is filled from index 0.
@@ -256,7 +256,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
 
                     for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double dMinorTick = xa.m_aTickValuesMinor[i];
+                        double dMinorTick = xa.nauxb[i];
 
                         if (xa.m_dMinimum <= dMinorTick && dMinorTick <= xa.m_dMaximum)
                         {
@@ -323,16 +323,16 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     Array.Resize<int>(ref aCatDimIndex2, tickIdx);
                 }
 
-                if (za.m_aTickValuesMinor != null)
+                if (za.nauxb != null)
                 {
-                    int numMinorTicks = za.m_aTickValuesMinor.Length;
+                    int numMinorTicks = za.nauxb.Length;
 
                     dMinorLineEnds = new SharpDX.Vector3[numMinorTicks * 2];
                     pos = 0;
 
                     for (int i = 0; i < numMinorTicks; i++)
                     {
-                        double dMinorTick = za.m_aTickValuesMinor[i];
+                        double dMinorTick = za.nauxb[i];
 
                         if (za.m_dMinimum <= dMinorTick && dMinorTick <= za.m_dMaximum)
                         {

@@ -326,11 +326,11 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         System.Array.Resize<int>(ref aCatDimIndex1, catDimIndex1Counter);
 
                     // Minor lines.
-                    if (axisDim1.m_aTickValuesMinor != null)
+                    if (axisDim1.nauxb != null)
                     {
                         // Minor ticks are filtered to the axis range in the same way as major
                         // ticks but do not record category indices.
-                        int minorTickValueCount = axisDim1.m_aTickValuesMinor.Length;
+                        int minorTickValueCount = axisDim1.nauxb.Length;
 
                         // Array for grid line ends.
                         minorLineEndsDim1_temp = new SharpDX.Vector3[minorTickValueCount * 2];
@@ -342,7 +342,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         for (int i = 0; i < minorTickValueCount; i++)
                         {
                             // Tick value.
-                            double val = axisDim1.m_aTickValuesMinor[i];
+                            double val = axisDim1.nauxb[i];
 
                             // Only draw the value inside axis range.
                             if (axisDim1.m_dMinimum <= val && val <= axisDim1.m_dMaximum)
@@ -446,9 +446,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         System.Array.Resize<int>(ref aCatDimIndex2, catDimIndex2Counter);
 
                     // Minor lines.
-                    if (axisDim2.m_aTickValuesMinor != null)
+                    if (axisDim2.nauxb != null)
                     {
-                        int minorTickValueCount = axisDim2.m_aTickValuesMinor.Length;
+                        int minorTickValueCount = axisDim2.nauxb.Length;
 
                         // Array for grid line ends.
                         minorLineEndsDim2_temp = new SharpDX.Vector3[minorTickValueCount * 2];
@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                         for (int i = 0; i < minorTickValueCount; i++)
                         {
                             // Tick value.
-                            double val = axisDim2.m_aTickValuesMinor[i];
+                            double val = axisDim2.nauxb[i];
 
                             // Only draw the value inside axis range.
                             if (axisDim2.m_dMinimum <= val && val <= axisDim2.m_dMaximum)

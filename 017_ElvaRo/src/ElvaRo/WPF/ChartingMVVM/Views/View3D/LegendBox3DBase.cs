@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// This is a dependency property.
         /// </summary>
         public new static readonly DependencyProperty PositionProperty =
-            DependencyProperty.Register("Position", typeof(LegendBoxPosition), typeof(LegendBox3DBase), new PropertyMetadata(LegendBoxPosition.BottomRight, LegendBoxBase.PositionPropertyChangedCallback));
+            DependencyProperty.Register("Position", typeof(LegendBoxPosition), typeof(LegendBox3DBase), new PropertyMetadata(LegendBoxPosition.BottomRight, LegendBoxBase.mtxhi));
 
         #endregion
     }

@@ -391,5 +391,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_bRotationInProgress = false;
         }
 
+
+        /// <summary>Returns the point moved towards the camera by the given distance.</summary>
+        internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
+        {
+            Vector3 tVector = m_camera.m_vLocation - Utils.ToVector3(point);
+            tVector.Normalize();
+            return point + Utils.ToPointFloat3D(tVector * distance);
+        }
 }
 }

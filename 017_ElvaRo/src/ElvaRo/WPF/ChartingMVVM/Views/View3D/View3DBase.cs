@@ -514,7 +514,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // Each iteration writes only result[pointIndex]. The axis factors are computed once
             // before the loop, so the lambda only reads shared state.
-            Parallel.For(0, iMaxCount, ParallelSettings.Options, pointIndex =>
+            Parallel.For(0, iMaxCount, ElvaRo.SM.DefaultParallelOptions, pointIndex =>
             {
                 //X
                 if (xAxis.m_scaleType == ScaleType.Linear)
@@ -566,14 +566,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 tVector = m_camera.m_vLocation - point;
             tVector.Normalize();
             return point + tVector * distance;
-        }
-
-        /// <summary>Returns the point moved towards the camera by the given distance.</summary>
-        internal PointFloat3D MoveTowardsCamera(PointFloat3D point, float distance)
-        {
-            Vector3 tVector = m_camera.m_vLocation - Utils.ToVector3(point);
-            tVector.Normalize();
-            return point + Utils.ToPointFloat3D(tVector * distance);
         }
 
         /// <summary>Returns the points moved towards the camera by the given distance.</summary>
@@ -1366,6 +1358,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         #endregion
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3DBase.cs (KeyStateChanged; m_bRotatingCamera ->
+        // this class's m_bRotationInProgress): the chart forwards key presses to the 3D and pie views with it. The
+        // first-commit HandleDeviceWheelInput (View3DBase.Uncalled.cs) is the same step on undeclared device types.
+        internal void KeyStateChanged(ElvaRo.Common.InternalEnums.CommonKey keyCode, ElvaRo.Common.InternalEnums.ModKeys modifiers, ElvaRo.Common.InternalEnums.KeyEventType eventType)
+        {
+            // Keyboard nudges are ignored while the camera is rotating.
+            if (m_bRotationInProgress)
+                return;
+
+            if (modifiers == ElvaRo.Common.InternalEnums.ModKeys.Shift)
+            {
+                if (keyCode == ElvaRo.Common.InternalEnums.CommonKey.Up)
+                {
+                    AdjustSelectedAnnotationTargetZ(1);
+                }
+                else if (keyCode == ElvaRo.Common.InternalEnums.CommonKey.Down)
+                {
+                    AdjustSelectedAnnotationTargetZ(-1);
+                }
+            }
+        }
 
         protected void AdjustSelectedAnnotationTargetZ(int zChange)
         {

@@ -105,11 +105,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
             m_title.m_bVisible = false;
             m_title.m_strTitleText = GetType().Name;
             m_title.m_dAngle = 0.0;
-			ChartTools.SetColorHelper(ref m_title.m_colorUI, Colors.Red, ref m_title.m_color);
+			ChartTools.SetColorAndUpdateColorRD(ref m_title.m_colorUI, Colors.Red, ref m_title.m_color);
 			// The argument order is reversed compared with the line above, so the drop colour
 			// lands in m_colorOrig first and is copied to m_colorUI, which is what the
 			// DropColorProperty push below reads.
-			ChartTools.SetColorHelper(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_title.m_shadow.m_color, ColorRD.FromArgb(200, ColorRD.Black), ref m_title.m_shadow.m_colorUI);
 			m_title.m_shadow.m_style = TextShadowStyle.DropShadow;
 			m_title.m_shadow.m_offset.m_iX = 1;
 			m_title.m_shadow.m_offset.m_iY = 1;

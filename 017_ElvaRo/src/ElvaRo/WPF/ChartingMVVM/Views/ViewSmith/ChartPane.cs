@@ -7,6 +7,7 @@ using ElvaRo.WPF.ChartingMVVM.Extensions;
 using Axes = ElvaRo.WPF.ChartingMVVM.Axes;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using ChartPointFloat = ElvaRo.WPF.ChartingMVVM.PointFloat;
+using ElvaRo.WPF.ChartingMVVM.Views.ViewSmith; // GridLineType, ArcDef (the grid tree below names them under scrambled names)
 using ElvaRo.Common.InternalExtensions; // DistanceTo/AngleToPoint (018 Extensions/InternalExtensions.cs)
 
 /// <summary>
@@ -18,11 +19,11 @@ internal class axis_smith_grid
     public static int InstanceCount;
     public int Id;
 
-    public axis_smith_grid_line LineType;
+    public GridLineType LineType;
     public axis_smith_grid_system Owner;
 
     public axis_smith_grid Parent;
-    public geometry_info_smith_line_circle Geometry;
+    public ArcDef Geometry;
 
     public bool IsVisible = true;
     public string Title = "";
@@ -82,7 +83,7 @@ internal class axis_smith_grid
     private bool m_pointsDirty = true;
 
     #region internal methods
-    internal axis_smith_grid(axis_smith_grid_system owner, axis_smith_grid_line lineType, axis_smith_grid parent, double value, int level)
+    internal axis_smith_grid(axis_smith_grid_system owner, GridLineType lineType, axis_smith_grid parent, double value, int level)
     {
         this.Id = InstanceCount++;
         Owner = owner;
@@ -97,7 +98,7 @@ internal class axis_smith_grid
             this.AnchorPoint = new PointFloat(1, 0);
         }
     }
-    internal axis_smith_grid(axis_smith_grid_system owner, axis_smith_grid_line lineType, axis_smith_grid parent = null, double value = double.NaN) : this(owner, lineType, parent, value, -1)
+    internal axis_smith_grid(axis_smith_grid_system owner, GridLineType lineType, axis_smith_grid parent = null, double value = double.NaN) : this(owner, lineType, parent, value, -1)
     { }
 
     /// <summary>
@@ -123,7 +124,7 @@ internal class axis_smith_grid
     {
         // Only lines of the second kind (the ones whose circle centers lie off the real axis) can
         // be mirrored. Any other kind throws.
-        if (line.LineType != axis_smith_grid_line.mtylb)
+        if (line.LineType != GridLineType.Img)
         {
             throw new ArgumentException(jjkxj.mudtt(46183));
         }
@@ -140,11 +141,11 @@ internal class axis_smith_grid
     internal void Mirror()
     {
         this.Value *= -1;
-        this.Geometry.mtyld = 360 - this.Geometry.mtyld;
-        this.Geometry.mtylf = 360 - this.Geometry.mtylf;
+        this.Geometry.InitialStartAngle = 360 - this.Geometry.InitialStartAngle;
+        this.Geometry.InitialEndAngle = 360 - this.Geometry.InitialEndAngle;
 
-        this.Geometry.mtsix.Y *= -1;
-        this.Geometry.mtylg *= -1;
+        this.Geometry.Center.Y *= -1;
+        this.Geometry.Rad *= -1;
 
         this.BaseStartPoint.Y *= -1;
         this.BaseEndPoint.Y *= -1;
@@ -155,8 +156,8 @@ internal class axis_smith_grid
         this.LabelAngle = 360 - this.LabelAngle;
         // The working angles and points are reset from the mirrored base ones, so an Arrange call
         // that has not yet run sees values that agree with the mirror.
-        this.Geometry.mtylc = this.Geometry.mtyld;
-        this.Geometry.mtyle = this.Geometry.mtylf;
+        this.Geometry.StartAngle = this.Geometry.InitialStartAngle;
+        this.Geometry.EndAngle = this.Geometry.InitialEndAngle;
         this.StartPoint = this.BaseStartPoint;
         this.EndPoint = this.BaseEndPoint;
     }
@@ -170,38 +171,38 @@ internal class axis_smith_grid
             return;
         }
 
-        this.Geometry = new geometry_info_smith_line_circle
+        this.Geometry = new ArcDef
         {
-            mtylg = GetRadius(),
-            mtylc = 0,
-            mtyle = 0,
+            Rad = GetRadius(),
+            StartAngle = 0,
+            EndAngle = 0,
         };
-        this.Geometry.mtsix = GetCenter();
+        this.Geometry.Center = GetCenter();
     }
     internal double GetRadius()
     {
-        if (this.LineType == axis_smith_grid_line.mtyla)
+        if (this.LineType == GridLineType.Real)
         {
-            return Axes.AxisSmithBase.mudbl(this.Value, 1);
+            return Axes.AxisSmithBase.anfgt(this.Value, 1);
         }
         else
         {
-            return Axes.AxisSmithBase.mudbk(this.Value, 1);
+            return Axes.AxisSmithBase.anfgs(this.Value, 1);
         }
     }
     internal PointFloat GetCenter()
     {
-        if (this.LineType == axis_smith_grid_line.mtyla)
+        if (this.LineType == GridLineType.Real)
         {
             // The circles of the first kind touch the point (1, 0), so each center sits one radius
             // to the left of it on the real axis.
-            return new PointFloat((float)(1 - this.Geometry.mtylg), 0);
+            return new PointFloat((float)(1 - this.Geometry.Rad), 0);
         }
         else
         {
             // The circles of the second kind have their centers on the vertical line x = 1, with a
             // signed radius that places them above or below the axis.
-            return new PointFloat(1, (float)this.Geometry.mtylg);
+            return new PointFloat(1, (float)this.Geometry.Rad);
         }
     }
 
@@ -209,9 +210,9 @@ internal class axis_smith_grid
     {
         PointFloat cicenter = this.AnchorPoint;
 
-        if (this.LineType == axis_smith_grid_line.mtylb)
+        if (this.LineType == GridLineType.Img)
         {
-            this.EdgePoint = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.Owner.Axis.mudbo(new PointDouble(0, this.Value)));
+            this.EdgePoint = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(this.Owner.Axis.NormValueToUCValue(new PointDouble(0, this.Value)));
             if (cicenter.IsNaN)
             {
                 cicenter = new PointFloat(1, 0);
@@ -245,25 +246,25 @@ internal class axis_smith_grid
     }
     private void UpdateAngles()
     {
-        this.Geometry.mtylc = this.Geometry.mtsix.mtsmz(this.BaseStartPoint, true).RadToDeg();
-        this.Geometry.mtyle = this.Geometry.mtsix.mtsmz(this.BaseEndPoint, true).RadToDeg();
+        this.Geometry.StartAngle = this.Geometry.Center.AngleToPoint(this.BaseStartPoint, true).RadToDeg();
+        this.Geometry.EndAngle = this.Geometry.Center.AngleToPoint(this.BaseEndPoint, true).RadToDeg();
 
         // Equal start and end angles would give an empty arc, so the end angle is moved on by 360
         // to draw a full circle.
-        if (this.Geometry.mtylc == this.Geometry.mtyle)
+        if (this.Geometry.StartAngle == this.Geometry.EndAngle)
         {
-            this.Geometry.mtyle += 360;
+            this.Geometry.EndAngle += 360;
         }
         if (this.EdgePoint.Y > this.AnchorPoint.Y)
         {
-            this.LabelAngle = this.Geometry.mtylc;
+            this.LabelAngle = this.Geometry.StartAngle;
         }
         else
         {
-            this.LabelAngle = this.Geometry.mtyle;
+            this.LabelAngle = this.Geometry.EndAngle;
         }
-        this.Geometry.mtyld = this.Geometry.mtylc;
-        this.Geometry.mtylf = this.Geometry.mtyle;
+        this.Geometry.InitialStartAngle = this.Geometry.StartAngle;
+        this.Geometry.InitialEndAngle = this.Geometry.EndAngle;
     }
 
     /// <summary>
@@ -274,18 +275,18 @@ internal class axis_smith_grid
     {
         // For circles of the first kind this is the point diametrically opposite (1, 0): x = 1 -
         // 2r. For example, r = 0.25 gives 0.5.
-        this.OppositePoint = (this.LineType == axis_smith_grid_line.mtyla) ? new PointFloat(-2f * (float)this.Geometry.mtylg + 1f, 0) : this.EdgePoint;
+        this.OppositePoint = (this.LineType == GridLineType.Real) ? new PointFloat(-2f * (float)this.Geometry.Rad + 1f, 0) : this.EdgePoint;
         if (area.Width > 0 && area.Height > 0)
         {
-            PointFloat _tfrom = this.Owner.Axis.m_View.UCValueToCoord(this.Geometry.mtsix, false);
+            PointFloat _tfrom = this.Owner.Axis.m_View.UCValueToCoord(this.Geometry.Center, false);
             PointFloat _t = this.Owner.Axis.m_View.UCValueToCoord(this.OppositePoint, false);
 
-            double radius = Math.Abs(this.Owner.Radius * this.Geometry.mtylg);
+            double radius = Math.Abs(this.Owner.Radius * this.Geometry.Rad);
 
             // Arrange always starts again from the base angles and points, so calling it
             // repeatedly never builds on a previous clip.
-            this.Geometry.mtylc = this.Geometry.mtyld;
-            this.Geometry.mtyle = this.Geometry.mtylf;
+            this.Geometry.StartAngle = this.Geometry.InitialStartAngle;
+            this.Geometry.EndAngle = this.Geometry.InitialEndAngle;
 
             this.StartPoint = this.BaseStartPoint;
             this.EndPoint = this.BaseEndPoint;
@@ -295,26 +296,26 @@ internal class axis_smith_grid
 
             if (this.Owner.ClipToArea == false)
             {
-                if (this.LineType == axis_smith_grid_line.mtylb)
+                if (this.LineType == GridLineType.Img)
                 {
                     PointFloat originScreen = this.Owner.Axis.m_View.UCValueToCoord(new PointFloat(1, 0), false);
 
-                    if (this.Geometry.mtsix.Y > 0)
+                    if (this.Geometry.Center.Y > 0)
                     {
                         startScreen = originScreen;
-                        this.Geometry.mtylc = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
-                        if (this.Geometry.mtylc > this.Geometry.mtyle)
+                        this.Geometry.StartAngle = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
+                        if (this.Geometry.StartAngle > this.Geometry.EndAngle)
                         {
-                            this.Geometry.mtylc -= 360;
+                            this.Geometry.StartAngle -= 360;
                         }
                     }
                     else
                     {
                         stopScreen = originScreen;
-                        this.Geometry.mtyle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
-                        if (this.Geometry.mtylc > this.Geometry.mtyle)
+                        this.Geometry.EndAngle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
+                        if (this.Geometry.StartAngle > this.Geometry.EndAngle)
                         {
-                            this.Geometry.mtyle += 360;
+                            this.Geometry.EndAngle += 360;
                         }
                     }
                 }
@@ -335,7 +336,7 @@ internal class axis_smith_grid
             {
                 if (isstartinside == false || isstopinside == false || iscenterinside == false)
                 {
-                    List<PointFloat> intersections = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(area, _tfrom, radius, this.Geometry.mtylc, this.Geometry.mtyle);
+                    List<PointFloat> intersections = ElvaRo.Common.InternalExtensions.InternalExtensions.CircleIntersections(area, _tfrom, radius, this.Geometry.StartAngle, this.Geometry.EndAngle);
                     if (isstartinside == false || isstopinside == false)
                     {
                         // Without any crossing, an end point outside the area means the whole arc
@@ -349,12 +350,12 @@ internal class axis_smith_grid
                             if (isstartinside)
                             {
                                 stopScreen = intersections[0];
-                                this.Geometry.mtyle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
+                                this.Geometry.EndAngle = 360 - _tfrom.AngleToPoint(stopScreen, true).RadToDeg();
                             }
                             else
                             {
                                 startScreen = intersections[0];
-                                this.Geometry.mtylc = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
+                                this.Geometry.StartAngle = 360 - _tfrom.AngleToPoint(startScreen, true).RadToDeg();
                             }
                         }
                         else if (intersections.Count == 2)
@@ -369,16 +370,16 @@ internal class axis_smith_grid
                                 startScreen = intersections[0];
                                 stopScreen = intersections[1];
 
-                                this.Geometry.mtylc = distance1;
-                                this.Geometry.mtyle = distance2;
+                                this.Geometry.StartAngle = distance1;
+                                this.Geometry.EndAngle = distance2;
                             }
                             else
                             {
                                 stopScreen = intersections[0];
                                 startScreen = intersections[1];
 
-                                this.Geometry.mtyle = distance1;
-                                this.Geometry.mtylc = distance2;
+                                this.Geometry.EndAngle = distance1;
+                                this.Geometry.StartAngle = distance2;
                             }
                         }
 
@@ -395,11 +396,11 @@ internal class axis_smith_grid
         // because clipping may have moved the angles.
         if (this.EdgePoint.Y > this.AnchorPoint.Y)
         {
-            this.LabelAngle = this.Geometry.mtylc;
+            this.LabelAngle = this.Geometry.StartAngle;
         }
         else
         {
-            this.LabelAngle = this.Geometry.mtyle;
+            this.LabelAngle = this.Geometry.EndAngle;
         }
         this.IsArranged = true;
     }
@@ -441,7 +442,7 @@ internal class axis_smith_grid
     {
         // The first kind holds its own value fixed as the real part and takes the argument as the
         // imaginary part. The other kind does the reverse.
-        if (this.LineType == axis_smith_grid_line.mtyla)
+        if (this.LineType == GridLineType.Real)
         {
             using (PointSmith p = new PointSmith(this.Value, value, true, (IChartNode)null))
             {
@@ -535,7 +536,7 @@ internal class axis_smith_grid_system
         {
             if (this.RootLines[cc] == null)
             {
-                this.RootLines[cc] = new axis_smith_grid(this, (cc == 0) ? axis_smith_grid_line.mtyla : axis_smith_grid_line.mtylb, null, double.NaN, 0);
+                this.RootLines[cc] = new axis_smith_grid(this, (cc == 0) ? GridLineType.Real : GridLineType.Img, null, double.NaN, 0);
             }
         }
         this.Lines[0].Add(this.RootLines[0]); //RESISTANCE CIRCLES
@@ -658,7 +659,7 @@ internal class axis_smith_grid_system
     }
     #endregion
 
-    #region List<axis_smith_grid> GetExtraLines(axis_smith_grid_line lineType, RectangleRD area)
+    #region List<axis_smith_grid> GetExtraLines(GridLineType lineType, RectangleRD area)
 
     /// <summary>
     /// Converts the custom lines of the provided type to the grid lines
@@ -666,7 +667,7 @@ internal class axis_smith_grid_system
     /// <param name="lineType">The type of grid line to fetch</param>
     /// <param name="area">The area the lines are arranged in</param>
     /// <returns></returns>
-    internal List<axis_smith_grid> GetExtraLines(axis_smith_grid_line lineType, RectangleRD area)
+    internal List<axis_smith_grid> GetExtraLines(GridLineType lineType, RectangleRD area)
     {
         List<axis_smith_grid> gridLines = new List<axis_smith_grid>();
 
@@ -708,7 +709,7 @@ internal class axis_smith_grid_system
 
         // Both lists are treated as one index range. Each line updates and arranges only its own
         // state, while the lists themselves do not change during the loop.
-        Parallel.For(0, count1, jjkim.mtpwk, (i) =>
+        Parallel.For(0, count1, ElvaRo.SM.DefaultParallelOptions, (i) =>
         {
             axis_smith_grid gridline = i < count0 ? this.Lines[0][i] : this.Lines[1][i - count0];
             if (grid_invalidated)
@@ -731,7 +732,7 @@ internal class axis_smith_grid_system
         #region Determine the image value of the origin
         // Picks the first rounded value about one third of a grid spacing in from the rim,
         // converted back to the normalized scale, and uses it as the origin for the root lines.
-        double nOrigin = this.Axis.NormReal(Math.Round(this.Axis.AbsReal(Axes.AxisSmithBase.mudbn((this.m_gridSpacing * 1 / 3), m_radius))));
+        double nOrigin = this.Axis.NormReal(Math.Round(this.Axis.AbsReal(Axes.AxisSmithBase.anfgv((this.m_gridSpacing * 1 / 3), m_radius))));
         #endregion
 
         // Reset clears every list before the loop appends to it, so a rebuild never keeps lines
@@ -831,7 +832,7 @@ internal class axis_smith_grid_system
 
                 // A child of a line of the first kind also gets a mirrored twin. The new line must
                 // be updated first, because CreateMirrored copies its geometry and points.
-                if (wii.LineType == axis_smith_grid_line.mtyla)
+                if (wii.LineType == GridLineType.Real)
                 {
                     _new.Update();
                     wii.AddMirroredChild(_new);
@@ -863,9 +864,9 @@ internal class axis_smith_grid_system
         // The candidate is one grid spacing further on in radial terms. It is then moved further,
         // if needed, so that it clears the last reactance label by one spacing along its label
         // angle.
-        double next = Axes.AxisSmithBase.mudbn(Axes.AxisSmithBase.mudbl(value, m_radius) + m_gridSpacing, m_radius);
+        double next = Axes.AxisSmithBase.anfgv(Axes.AxisSmithBase.anfgt(value, m_radius) + m_gridSpacing, m_radius);
         axis_smith_grid lastResistance = this.Lines[1][Math.Max(this.Lines[1].Count - 1, 0)];
-        PointFloat direction = PointFloat.mtsms(lastResistance.LabelAngle.DegToRad(), m_gridSpacing);
+        PointFloat direction = PointFloat.FromAngle(lastResistance.LabelAngle.DegToRad(), m_gridSpacing);
         // The Y direction is flipped because screen Y grows downward while the angle is measured
         // in chart coordinates.
         direction.Y *= -1;
@@ -893,7 +894,7 @@ internal class axis_smith_grid_system
     {
         double rounded = double.NaN;
 
-        double zoomedResistance = Axes.AxisSmithBase.mudbn(Axes.AxisSmithBase.mudbl(resistance, m_radius) + 0.5 * m_gridSpacing, m_radius);
+        double zoomedResistance = Axes.AxisSmithBase.anfgv(Axes.AxisSmithBase.anfgt(resistance, m_radius) + 0.5 * m_gridSpacing, m_radius);
 
         double v1 = resistance;
         double v2 = zoomedResistance;

@@ -193,7 +193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			// must check for null.
 			if (m_listEventMarkers == null) return null;
 
-			return new EventMarkerEnumerator<SmithEventMarker>(m_listEventMarkers, reversed);
+			return new MultiListEnumerator<SmithEventMarker>(m_listEventMarkers, reversed);
 		}
 		#endregion
 
@@ -294,10 +294,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 					for (index = count - 1; 0 <= index; index--)
 					{
 						SeriesBaseRound series = m_listSmithLineSeries[index];
-						series.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Default, false, bIsOutsideGraphArea, false);
-						if (series.m_interactionState != ElvaRo.WPF.ChartingMVVM.ActionMode.None)
+						series.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
+						if (series.m_interactionState != UserInteractiveObject.InteractionState.Idle)
 						{
-							m_deviceInteraction.ClickedObject = series;
+							m_mousedObject.Item = series;
 							return true;
 						}
 					}
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			try
 			{
-				System.Threading.Tasks.Parallel.For(0, count, ChartParallelism.Options, calcClosestPointHandler);
+				System.Threading.Tasks.Parallel.For(0, count, ElvaRo.SM.DefaultParallelOptions, calcClosestPointHandler);
 			}
 			catch (Exception)
 			{
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			// Unlike FindClosestPoint, an exception from the parallel loop is not caught here
 			// and reaches the caller.
-			System.Threading.Tasks.Parallel.For(0, count, ChartParallelism.Options, clolsIndexHandler);
+			System.Threading.Tasks.Parallel.For(0, count, ElvaRo.SM.DefaultParallelOptions, clolsIndexHandler);
 
 			minDist = double.MaxValue;
 			int minPoint = -1;
@@ -463,7 +463,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		internal override System.Collections.IEnumerator GetLegedBoxObjectContainersIterator()
 		{
 			// Only the line series are listed. Markers and annotations are enumerated separately.
-			return new CombinedListEnumerator(new System.Collections.IList[] { m_listSmithLineSeries }, false);
+			return new MultiListEnumerator(new System.Collections.IList[] { m_listSmithLineSeries }, false);
 		}
 		#endregion
 		#region GetZoomPanOptions

@@ -1,0 +1,37 @@
+// XAxisDrawingSettings: joined from 016_ElvaRo/src/WPF/BindableCharting/XAxisDrawingSettings.cs (first commit);
+// 017 AxisX holds it under the scrambled names jjkur (the class) and jjkus (its page settings, this
+// flavour's AxisPageSettings), and the chart reads it as AxisX.m_drawingSettings. 016's Clone is left
+// out: nothing here calls it (and this flavour's AxisRange, tasqq, has no Clone).
+using System.Collections.Generic;
+
+using AxisRange = global::tasqq; // this flavour's AxisRange
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    internal class XAxisDrawingSettings
+    {
+        public List<AxisRange> ListVisibleRangePage0;
+        public List<AxisRange> ListVisibleRangePage1;
+        public AxisPageSettings PageSettings0, PageSettings1;
+        public bool PanningOverMinGap, PanningOverMaxGap;
+        public float MouseXOnMinForPanStart, MouseXOnMaxForPanStart;
+
+        /// <summary>
+        /// Clear assigns new lists and page settings instead of emptying the old ones, so a
+        /// reference taken before Clear keeps its contents. The panning flags and mouse positions
+        /// keep their values.
+        /// </summary>
+        public void Clear()
+        {
+            this.ListVisibleRangePage0 = new List<AxisRange>();
+            this.ListVisibleRangePage1 = new List<AxisRange>();
+
+            this.PageSettings0 = new AxisPageSettings();
+            this.PageSettings1 = new AxisPageSettings();
+        }
+
+        public XAxisDrawingSettings()
+        {
+            Clear();
+        }
+    }
+}
