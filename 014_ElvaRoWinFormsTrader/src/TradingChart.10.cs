@@ -273,8 +273,9 @@ namespace ElvaRo.WinForms.Trader
             {
                 _timeStamps[i] = data[i].DateTime;
                 _aggregatedOhlcData[i] = data[i];
-                // The open price of each sample is kept as the single value for that time.
-                _values[i] = data[i].Open;
+                // The bar's X: seconds from the date origin (_originDate, which YourData_Process sets before this call and gives
+                // the X axis), the time axis' value for the date the stock series places the bar at.
+                _values[i] = (data[i].DateTime - _originDate).TotalSeconds;
             });
         }
 

@@ -817,7 +817,7 @@ namespace ElvaRo.WinForms.Trader
                          ref OhlcData refDataPoint = ref _aggregatedOhlcData[i];
                          refDataPoint = allData[i];
                          _timeStamps[i] = refDataPoint.DateTime;
-                         _values[i] = refDataPoint.Volume;
+                         _values[i] = (refDataPoint.DateTime - _originDate).TotalSeconds;
                      });
 
                     // Only the new batch is passed on; YourData_Update reads the matching tail of

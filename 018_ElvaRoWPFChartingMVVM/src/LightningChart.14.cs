@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <summary>
         /// Builds new X and Y error-bar geometry for PointLineSeries and FreeformPointLineSeries.
         /// Any other series kind is left untouched, and nothing is built unless the points type is
-        /// ErrorPoints. Index 0 uses the ancgf/ancgh lists and any other index uses ancgg/ancgi.
+        /// ErrorPoints. Index 0 uses the m_ddErrorBarsX0/Y0 lists and any other index uses m_ddErrorBarsX1/Y1.
         /// </summary>
         private void amxys(ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase series, double xMin, double xMax, int axisIndex, double origin, int extraIndex, int option)
         {
@@ -332,15 +332,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     bCheckErrorBars = plSerie.m_pointsType == PointsType.ErrorPoints;
                     error_bar_settings = plSerie.m_errorBarSettings;
-                    x_bar_list = (axisIndex == 0) ? plSerie.ancgf : plSerie.ancgg;
-                    y_bar_list = (axisIndex == 0) ? plSerie.ancgh : plSerie.ancgi;
+                    x_bar_list = (axisIndex == 0) ? plSerie.m_ddErrorBarsX0 : plSerie.m_ddErrorBarsX1;
+                    y_bar_list = (axisIndex == 0) ? plSerie.m_ddErrorBarsY0 : plSerie.m_ddErrorBarsY1;
                 }
                 else if (fplSerie != null)
                 {
                     bCheckErrorBars = fplSerie.m_pointsType == PointsType.ErrorPoints;
                     error_bar_settings = fplSerie.m_errorBarSettings;
-                    x_bar_list = (axisIndex == 0) ? fplSerie.ancgf : fplSerie.ancgg;
-                    y_bar_list = (axisIndex == 0) ? fplSerie.ancgh : fplSerie.ancgi;
+                    x_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsX0 : fplSerie.m_ddErrorBarsX1;
+                    y_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsY0 : fplSerie.m_ddErrorBarsY1;
                 }
 
                 if ((error_bar_settings != null) && (bCheckErrorBars))
@@ -543,8 +543,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SeriesXY.PointLineSeries plSerie = series as SeriesXY.PointLineSeries;
                 
-                x_bar_list = (axisIndex == 0) ? plSerie.ancgf : plSerie.ancgg;
-                y_bar_list = (axisIndex == 0) ? plSerie.ancgh : plSerie.ancgi;
+                x_bar_list = (axisIndex == 0) ? plSerie.m_ddErrorBarsX0 : plSerie.m_ddErrorBarsX1;
+                y_bar_list = (axisIndex == 0) ? plSerie.m_ddErrorBarsY0 : plSerie.m_ddErrorBarsY1;
 
                 error_bar_settings = plSerie.m_errorBarSettings;
             }
@@ -552,8 +552,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SeriesXY.FreeformPointLineSeries fplSerie = series as SeriesXY.FreeformPointLineSeries;
                 
-                x_bar_list = (axisIndex == 0) ? fplSerie.ancgf : fplSerie.ancgg;
-                y_bar_list = (axisIndex == 0) ? fplSerie.ancgh : fplSerie.ancgi;
+                x_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsX0 : fplSerie.m_ddErrorBarsX1;
+                y_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsY0 : fplSerie.m_ddErrorBarsY1;
 
                 error_bar_settings = fplSerie.m_errorBarSettings;
             }

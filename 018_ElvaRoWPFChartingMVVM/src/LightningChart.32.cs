@@ -497,7 +497,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 }
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
-                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkboxRect, doOffset: true))
+                if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkboxRect, true))
                 {
                     RectangleRD oldClip = m_rdGDI.GetClipRect();
                     m_rdGDI.SetClipRect(checkboxRect);

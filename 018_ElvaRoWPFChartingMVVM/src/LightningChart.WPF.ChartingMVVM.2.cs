@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // dataIndex picks the entry in ancsw and ancta for graph 0. Graph 1
                             // uses ancsx and anctb, which are not indexed by it.
-                            int dataIndex = series.anckg();
+                            int dataIndex = series.GetActivePageIndex();
                             if (series.m_bVisible | renderToCache)
                             {
                                 if (series.m_bLineVisible)
@@ -444,19 +444,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // set.
                                         if (axisX.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                         {
-                                            if (series.ancsw[dataIndex].amzoq.Count > 0)
-                                                m_rd.DrawWithDrawData(series.ancsw[dataIndex].amzoq[0]);
+                                            if (series.m_ddLineList0[dataIndex].ListDrawData.Count > 0)
+                                                m_rd.DrawWithDrawData(series.m_ddLineList0[dataIndex].ListDrawData[0]);
                                         }
                                         else
                                         {
                                             global::ElvaRo.RenderingEngine.DrawData caLineIndex = null;
-                                            if (series.ancsw[dataIndex].amzoq.Count > 0)
-                                              caLineIndex  = series.ancsw[dataIndex].amzoq[0];
+                                            if (series.m_ddLineList0[dataIndex].ListDrawData.Count > 0)
+                                              caLineIndex  = series.m_ddLineList0[dataIndex].ListDrawData[0];
                                             if (caLineIndex != null)
                                             {
-                                                if (series.anctj != null)
+                                                if (series.m_vbPage0 != null)
                                                 {
-                                                    m_rd.DrawWithVertexBufferData(series.anctj, caLineIndex, series.ancnf);
+                                                    m_rd.DrawWithVertexBufferData(series.m_vbPage0, caLineIndex, series.m_iVertexStrideSize);
                                                 } else
                                                     m_rd.DrawWithDrawData(caLineIndex);
                                             }
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     // A non-negative ancth draws the points from that texture over
                                     // the graph area. A negative one draws point geometry instead.
-                                    if (0 <= series.ancth)
+                                    if (0 <= series.m_texturePointsPixels)
                                     {
                                         RectangleRD rdYAxe;
                                         if (graphIndex == 0)
@@ -497,12 +497,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         series.m_pointTextureTopLeft = new PointFloat(rdYAxe.X, rdYAxe.Y);
 
-                                        m_bContainsBitmaps = !m_rd.IsTextureDisposed(series.ancth);
+                                        m_bContainsBitmaps = !m_rd.IsTextureDisposed(series.m_texturePointsPixels);
                                         // When amxck is 9 the rectangle is used as is; otherwise
                                         // each dimension grows by one pixel after truncation. For
                                         // example a width of 400.6 becomes 401.
-                                        if (m_iRenderEngine == 9) { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
-                                        else { m_rd.DrawTexture(series.ancth, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width + 1, (int)rdYAxe.Height + 1); }
+                                        if (m_iRenderEngine == 9) { m_rd.DrawTexture(series.m_texturePointsPixels, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width, (int)rdYAxe.Height); }
+                                        else { m_rd.DrawTexture(series.m_texturePointsPixels, (int)rdYAxe.Left, (int)rdYAxe.Top, (int)rdYAxe.Width + 1, (int)rdYAxe.Height + 1); }
                                     }
                                     else
                                     {
@@ -512,8 +512,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // Render points
                                         if (graphIndex == 0)
                                         {
-                                            if (series.ancta[dataIndex].amzoq.Count > 0)
-                                                m_rd.DrawWithDrawData(series.ancta[dataIndex].amzoq[0]);
+                                            if (series.m_ddPointsList0[dataIndex].ListDrawData.Count > 0)
+                                                m_rd.DrawWithDrawData(series.m_ddPointsList0[dataIndex].ListDrawData[0]);
                                         }
                                         else
                                         {

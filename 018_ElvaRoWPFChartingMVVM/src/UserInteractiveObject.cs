@@ -116,6 +116,13 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal float _itemDragOffsetX0 = float.NaN;
         [NonSerialized]
         internal float _itemDragOffsetY0 = float.NaN;
+        // Declared nowhere; the chart's title placement writes and reads them under these names (LightningChart_SamplePoints,
+        // LightningChart.30): the dragged title sits in the left / right margin (016 UserInteractiveObject m_bMouseXAtLeftOfGraph /
+        // m_bMouseXAtRightOfGraph; _itemDragOffsetX0 holds the fraction of that margin).
+        [NonSerialized]
+        internal bool amzcc;
+        [NonSerialized]
+        internal bool amzcd;
 
         /// <summary>
         /// Mouse has been moved over object.

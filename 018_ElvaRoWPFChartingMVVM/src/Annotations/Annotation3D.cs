@@ -275,10 +275,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             if (m_locationCoordSystem == CoordinateSystem.AxisValues)
             {
-                m_pnLocationAxisValues.m_dX = m_locationAxisValues.m_dX;
-                m_pnLocationAxisValues.m_dY = m_locationAxisValues.m_dY;
-                m_pnLocationAxisValues.m_dZ = m_locationAxisValues.m_dZ;
-                m_pnLocationAxisValues.FireCoordinateChangedEvent();
+                m_pnResizeStartValues.m_dX = m_locationAxisValues.m_dX;
+                m_pnResizeStartValues.m_dY = m_locationAxisValues.m_dY;
+                m_pnResizeStartValues.m_dZ = m_locationAxisValues.m_dZ;
+                m_pnResizeStartValues.updatePropertyValues();
             }
 
         }
@@ -292,14 +292,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         {
             if (eventType == UserInteractiveDeviceEventType.WheelScrolled)
             {
-                m_dWheelState = change < 0 ? -m_dWheelChangeStep : m_dWheelChangeStep;
+                m_dWheelValue = change < 0 ? -m_dWheelChangeStep : m_dWheelChangeStep;
 
                 ApplyWheelChangeOnTarget();
             }
         }
 
         /// <summary>
-        /// Moves the target along the pick ray under the current mouse position by m_dWheelState
+        /// Moves the target along the pick ray under the current mouse position by m_dWheelValue
         /// world units, so the target goes toward or away from the camera. For example, a step of 5
         /// along a unit ray direction (0, 0, 1) adds 5 to the world Z only.
         /// </summary>
@@ -320,11 +320,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             camTargetDir = new Vector3(pickRay.Direction.X, pickRay.Direction.Y, pickRay.Direction.Z);
             camTargetDir.Normalize();
 
-            // The ray direction is normalized first, so the move length equals m_dWheelState
+            // The ray direction is normalized first, so the move length equals m_dWheelValue
             // regardless of ray length.
-            float dimXMov = (float)(camTargetDir.X * m_dWheelState);
-            float dimYMov = (float)(camTargetDir.Y * m_dWheelState);
-            float dimZMov = (float)(camTargetDir.Z * m_dWheelState);
+            float dimXMov = (float)(camTargetDir.X * m_dWheelValue);
+            float dimYMov = (float)(camTargetDir.Y * m_dWheelValue);
+            float dimZMov = (float)(camTargetDir.Z * m_dWheelValue);
 
             m_pnTargetAxisValues.m_dX = m_xAxis3D.Get2DLocation(preProductX + dimXMov, ownerView.m_dimensions.m_dWidth);
             m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(preProductY + dimYMov, ownerView.m_dimensions.m_dHeight);
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         protected override void ResetWheelState()
         {
-            m_dWheelState = 0;
+            m_dWheelValue = 0;
         }
 
 

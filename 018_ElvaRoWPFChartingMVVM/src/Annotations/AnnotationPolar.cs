@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // Resolves a pending index once the chart is loaded; the index is not range checked
             // here, so an index past the end of the axis list throws.
-            if (m_axisPolar == null && m_chart.IsLoaded(false) && m_iAssignPolarAxisIndex >= 0)
+            if (m_axisPolar == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_iAssignPolarAxisIndex >= 0)
             {
                 m_axisPolar = m_chart.m_viewPolar.m_listAxesPolar[m_iAssignPolarAxisIndex];
                 bAxisAssigned = true;
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             // When the axis was already held, the stored index is refreshed from its current place
             // in the list, so removing or reordering axes keeps the index accurate; it becomes -1
             // if the axis is gone.
-            if (!bAxisAssigned && m_axisPolar != null && m_chart.IsLoaded(false))
+            if (!bAxisAssigned && m_axisPolar != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 m_iAssignPolarAxisIndex = m_chart.m_viewPolar.m_listAxesPolar.IndexOf(m_axisPolar);
             }
@@ -354,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// </summary>
         private bool AssignPolarAxis(int index)
         {
-            if (m_chart.IsLoaded(false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 AxisPolar previousAxis = m_axisPolar;
                 if (index == -1)
@@ -434,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // screen coordinate.
                 m_targetScreenCoord.m_dX = x;
                 m_targetScreenCoord.m_dY = y;
-                m_targetScreenCoord.NotifyValueChanged();
+                m_targetScreenCoord.UpdateDPValues();
             }
         }
 
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;
                 // The field is switched before SetCurrentValue, so OnChange_Sizing sees an equal
                 // value and does not request another update.
-                m_sizeScreenCoords.NotifyValueChanged();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
                 SetCurrentValue(AnnotationRound.SizingProperty, m_sizing);
             }
         }

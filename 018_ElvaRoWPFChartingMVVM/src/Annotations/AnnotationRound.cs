@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 m_sizeScreenCoords.m_dWidth = iWidth;
                 m_sizeScreenCoords.m_dHeight = iHeight;
-                m_sizeScreenCoords.NotifyValueChanged();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
                 SharpDX.Vector2 offset = new SharpDX.Vector2();
                 // The anchor fraction decides how much of each edge's movement shifts the
                 // location. Example: anchor X 0.5 with deltaRight 10 shifts X by 5.
@@ -240,13 +240,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     m_pnLocationScreenCoords.m_dX = locationScreenCoord.X + offset.X;
                     m_pnLocationScreenCoords.m_dY = locationScreenCoord.Y + offset.Y;
-                    m_pnLocationScreenCoords.NotifyValueChanged();
+                    m_pnLocationScreenCoords.UpdateDPValues();
                 }
                 else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
                 {
                     m_pnLocationRelativeOffset.m_dX = m_targetScreenCoord.X + offset.X;
                     m_pnLocationRelativeOffset.m_dY = m_targetScreenCoord.Y + offset.Y;
-                    m_pnLocationRelativeOffset.NotifyValueChanged();
+                    m_pnLocationRelativeOffset.UpdateDPValues();
                 }
             }
 

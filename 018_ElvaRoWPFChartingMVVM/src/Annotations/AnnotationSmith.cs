@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // Resolves the axis lazily for annotations created without one, so the coordinate
             // conversions have something to use.
-            if (m_axisSmith == null && m_chart.IsChartValid(m_chart, false))
+            if (m_axisSmith == null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 m_axisSmith = m_chart.m_viewSmith.Axis;
             }
@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_targetScreenCoord.m_dY = y;
                 // Screen coordinates are written to the fields directly, so bindings are refreshed
                 // explicitly.
-                m_targetScreenCoord.UpdateBindings();
+                m_targetScreenCoord.UpdateDPValues();
             }
         }
 
@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // From here on the size is fixed in screen coordinates and no longer follows the
                 // content.
                 m_sizing = AnnotationRoundSizing.ScreenCoordinates;
-                m_sizeScreenCoords.UpdateBindings();
+                m_sizeScreenCoords.RaiseDependenciesInternally();
 
                 // Reflects the changed sizing mode to bindings without removing them.
                 SetCurrentValue(AnnotationRound.SizingProperty, m_sizing);

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
             // the axis, with the point index stored as the third component.
             if (distanceMin < float.MaxValue)
             {
-                PointSmith pointSmith = m_axisSmith.CoordToValue(nearestCoord.ToPointFloat(), false);
+                PointSmith pointSmith = m_axisSmith.CoordToValue(nearestCoord, false);
                 result = new PointDouble3D(pointSmith.RealValue, pointSmith.ImgValue, index);
             }
             return result;

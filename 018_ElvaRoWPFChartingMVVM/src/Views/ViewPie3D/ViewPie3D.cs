@@ -1111,7 +1111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             m_dimensions.m_dHeight *= num;
             // The cached bounding box depends on the dimensions just changed, so it must be reset
             // before the change notification.
-            m_dimensions.UpdateDPValues();
+            m_dimensions.RaiseDependenciesInternally();
             ChildPropertyChanged(this, this, 1024u);
         }
         /// <summary>

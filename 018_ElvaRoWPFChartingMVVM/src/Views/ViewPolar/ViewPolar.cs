@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     if (annotation.m_axisPolar == axis)
                     {
-                        annotation.FreeDrawData(DrawDataState.Changed);
+                        annotation.FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.None);
                     }
                 }
             }
@@ -576,11 +576,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreeDrawData(m_drawDataState);
+                m_dataCursor.FreeDrawData(m_freeDrawDataReason);
             }
             // This frees the data cursor's persistent data. The argument is true only while draw
             // data is being disposed.
-            FreePersistentData(m_drawDataState == DrawDataState.Disposing);
+            FreePersistentData(m_freeDrawDataReason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.Disposing);
         }
         #endregion
 

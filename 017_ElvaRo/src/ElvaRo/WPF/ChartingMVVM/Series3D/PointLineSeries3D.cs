@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             DrawData.DisposeAndNull(ref m_pointDrawData);
             DrawData.DisposeAndNull(ref m_instanceBuffer);
             if (m_pointStyle != null && m_pointStyle.m_shape2D != null && m_pointStyle.m_shape2D.m_iBitmapResourceIndex >= 0)
-                m_chart.DisposeTexture(ref m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_pointStyle.m_shape2D.m_iBitmapResourceIndex);
 
             m_bIsDrawDataDirty = true;
             m_bMinMaxCalculated = false;
@@ -1456,10 +1456,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         #region User interactivity
 
-        internal override bool UserInteractiveUpdate(UserInteractiveDeviceEventArgs devArgs, UserInteractiveDeviceEventType eventType, Ray ray, MouseButtons button)
-        {
-            return base.UserInteractiveUpdate(devArgs, eventType, ray, button);
-        }
 
         /// <summary>
         /// Basic HitTest implementation. Primarily intended for internal use, but can be called from outside too.

@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             double result = double.NaN;
             try
             {
-                ChartTools.mtuej(text, separator, out result);
+                ChartTools.TextToDoubleNumber(text, separator, out result);
             }
             catch
             {
@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             float result = float.NaN;
             try
             {
-                ChartTools.mtuej(text, separator, out result);
+                ChartTools.TextToFloatNumber(text, separator, out result);
             }
             catch
             {

@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             // the vertex index, or -1 after a segment projection.
             if(fMinTotalDistance < float.MaxValue)
             {
-                var cdc = m_axisPolar.CoordToValue(ptNearestPixelLocation.ToPointFloat(), false);
+                var cdc = m_axisPolar.CoordToValue(ElvaRo.Common.InternalExtensions.InternalExtensions.ToChart(ptNearestPixelLocation), false);
                 xyzNearestData = new PointDouble3D(cdc.Angle, cdc.Amplitude, iPointIndex);
             }
 

@@ -25,7 +25,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal LegendBoxSurfaces m_legendBoxSurfaceScale;
 
         internal WpfFont m_fontCategoryRef;
-        internal FontRD m_fontCategory;
+        internal ElvaRo.RenderingDefinitions.SharedFont m_fontCategory;
 
         /// <summary>
         /// Not serialized. It is rebuilt from m_colorCategoryUI in onDeserialized.
@@ -264,11 +264,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void _initFonts()
         {
             // Works on a clone of the default font, not on the shared instance.
-            m_fontCategory = DefaultFonts.DefaultContentFont.Clone();
+            m_fontCategory = DefaultFonts.Create(FontUsage.LegendBox3DCategory);
             // Any previous WPF font is disposed before being replaced.
             if (m_fontCategoryRef != null)
                 m_fontCategoryRef.Dispose();
-            m_fontCategoryRef = m_fontCategory.ToWPF(this);
+            m_fontCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_fontCategory, this);
             // The field already holds this instance, so the change callback returns early.
             SetCurrentValue(LegendBox3D.CategoryFontProperty, m_fontCategoryRef);
         }

@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		/// FreeDrawData.
 		/// </summary>
 		[NonSerialized]
-		internal DeviceBuffers m_drawData;
+		internal ElvaRo.RenderingEngine.DrawData m_drawData;
 
 		#endregion
 
@@ -605,14 +605,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// Buffers and texture are released only while the view's renderer exists; otherwise
 			// the method returns with nothing freed.
-			DeviceBuffers.Release(ref m_drawData);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawData);
 
 			m_rectangleFillNeesUpdate = true;
 
 			// A negative index means no cached texture. The index is passed by ref so the free
 			// call can update it.
 			if (m_rectangleFill.m_texture >= 0)
-				RenderingEngine.FreeTextureCache(m_chart, ref m_rectangleFill.m_texture);
+				ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_rectangleFill.m_texture);
 		}
 		#endregion
 
@@ -633,13 +633,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				UpdateAxisBindings();
 
 			// release previous draw data if present
-			DeviceBuffers.Release(ref m_drawData);
+			ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drawData);
 
 			// Width and height are passed raw and are not mapped through any axis, so the size is
 			// in scene units while the center is in axis values. Layout.Original maps to Original
 			// tiling, and every other layout maps to Tiled.
 			view.m_chart.m_rd.MakeRectangleDrawData3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha,
-			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Layout.Original ? TilingType.Original : TilingType.Tiled,
+			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ElvaRo.RenderingDefinitions.BitmapFillLayout.Stretch : ElvaRo.RenderingDefinitions.BitmapFillLayout.Tile,
 			m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_bitmapData, m_rectangleFill.m_iTileCountWidth,
 			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_vLocation, ref m_rectangleFill.m_texture, ref m_drawData);
 
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 			// The ray is built in device pixels, so DIP input is converted first.
 			if (useDIP)
-				UserInteractiveObject.ConvertDipToPixels(ref x, ref y);
+				UserInteractiveObject.ConvertDIPsToPixels(ref x, ref y);
 			Ray ray = m_chart.m_view3D.CreatePickRay(new Vector2(x, y));
 
 			float pDistance;

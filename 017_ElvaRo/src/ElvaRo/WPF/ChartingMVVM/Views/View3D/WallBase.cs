@@ -91,7 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         private void UpdateDefaultMaterial()
         {
             m_material = new Material3D(this);
-            m_material.SetMaterial(DefaultColors.Walls);
+            m_material.SetDiffuseColorUI(DefaultColors.Walls);
             SetCurrentValue(WallBase.MaterialProperty, m_material);
         }
 
@@ -1457,7 +1457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </remarks>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)
         {
-            if (!(m_owner is View3D) || m_drawingLayers == null || m_drawingLayers.m_rd == null)
+            if (!(m_owner is View3D) || m_chart == null || m_chart.m_rd == null)
             {
                 return false;
             }
@@ -1466,7 +1466,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (useDIP)
             {
-                ConvertRelativePixelToAbsolutePixel(ref x, ref y);
+                ConvertDIPsToPixels(ref x, ref y);
             }
 
             return WallIsUserInteractionHit(x, y, m_userInteractionPointerRay, out fDistance);
