@@ -386,7 +386,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         [Description("Find nearest.")]
         Nearest = 1,
         [Description("Find nearest smaller.")]
-        NearestSmaller = 2
+        NearestSmaller = 2,
+        Enlarge = 3, // declared in no first-commit enum; 016's values
+        Shrink = 4 // declared in no first-commit enum; 016's values
     }
     /// <summary>
     /// Flags enum: each member is a separate bit, so several buttons combine with bitwise OR, for

@@ -492,14 +492,14 @@ namespace ElvaRo.WPF.ChartingMVVM
       // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
       // world-to-pixel scale.
       float toleranceStep = 10.0f;
-      global::SharpDX.Vector2 v0l = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X - toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
-      global::SharpDX.Vector2 v0r = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X + toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v0l = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X - toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v0r = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X + toleranceStep / 2, farWorldFixed.Y, farWorldFixed.Z), false);
 
-      global::SharpDX.Vector2 v1d = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y - toleranceStep / 2, farWorldFixed.Z), false);
-      global::SharpDX.Vector2 v1u = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y + toleranceStep / 2, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v1d = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X, farWorldFixed.Y - toleranceStep / 2, farWorldFixed.Z), false);
+      global::SharpDX.Vector2 v1u = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X, farWorldFixed.Y + toleranceStep / 2, farWorldFixed.Z), false);
 
-      global::SharpDX.Vector2 v2b = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z - toleranceStep / 2), false);
-      global::SharpDX.Vector2 v2u = this.m_activeView3D.anbtv(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z + toleranceStep / 2), false);
+      global::SharpDX.Vector2 v2b = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z - toleranceStep / 2), false);
+      global::SharpDX.Vector2 v2u = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(new Vector3(farWorldFixed.X, farWorldFixed.Y, farWorldFixed.Z + toleranceStep / 2), false);
 
       double distX = (v0r.X - v0l.X) * (v0r.X - v0l.X) + (v0r.Y - v0l.Y) * (v0r.Y - v0l.Y);
       double distY = (v1u.X - v1d.X) * (v1u.X - v1d.X) + (v1u.Y - v1d.Y) * (v1u.Y - v1d.Y);

@@ -286,9 +286,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             amxff = m_viewPolar.anavs;
         }
 
-        private void ClipToPieArea(PointFloat midVPPoint, float outerRadP, double innerRadPCurrent, double innerRadPOuter)
+        private void ClipToPieArea(ElvaRo.RenderingDefinitions.PointFloat midVPPoint, float outerRadP, double innerRadPCurrent, double innerRadPOuter)
         {
-            // The clip path is cached in amxfg. It is rebuilt only when there is no path yet or
+            // The clip path is cached in m_ddBGRoundStencil. It is rebuilt only when there is no path yet or
             // when the centre or any radius differs from the previous call. The comparisons are
             // exact, so any change in these float or double values triggers a rebuild.
             if (m_ddBGRoundStencil == null || m_BGLastCenter != midVPPoint
@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                               || m_BGLastStartAngle != innerRadPCurrent ||
                               m_BGLastEndAngle != innerRadPOuter)
             {
-                PointFloat[] points = null;
+                ElvaRo.RenderingDefinitions.PointFloat[] points = null;
                 RectangleRD realBounds;
                 realBounds = new RectangleRD();
 
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     0,
                     outerRadP,
                     ColorRD.White, ColorRD.White,
-                    outerRadP, ref points, ref realBounds, ref amxfg);
+                    outerRadP, ref points, ref realBounds, ref m_ddBGRoundStencil);
 
 
                 m_BGLastCenter = midVPPoint;
@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            // The build may leave amxfg null; in that case the clip is not changed.
+            // The build may leave m_ddBGRoundStencil null; in that case the clip is not changed.
             if (m_ddBGRoundStencil != null)
             {
                 m_rd.ClearStencil(m_colorStencilClear, 0);

@@ -154,12 +154,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_viewXY.m_iPreviousSeriesCount = sc;
             this.m_viewXY.m_iCountVisibleSeries = VisibleSeriesCount;
 
-            if (this.m_viewXY.anamb != null &&
-                this.m_viewXY.anamb.Count == all.Count)
+            if (this.m_viewXY.m_renderDataCache != null &&
+                this.m_viewXY.m_renderDataCache.Count == all.Count)
             {
-                for (int i = 0; i < this.m_viewXY.anamb.Count; i++)
+                for (int i = 0; i < this.m_viewXY.m_renderDataCache.Count; i++)
                 {
-                    if (!object.ReferenceEquals(this.m_viewXY.anamb[i], all[i]))
+                    if (!object.ReferenceEquals(this.m_viewXY.m_renderDataCache[i], all[i]))
                     {
                         rebuild = true;
                         break;
@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            this.m_viewXY.anamb = all;
+            this.m_viewXY.m_renderDataCache = all;
 
             if (this.m_viewXY.m_enumFreeDrawDataTypeTarget.HasFlag(ElvaRo.Common.InternalEnums.FreeDrawDataTypeTarget.LegendBoxIcon) | rebuild)
             {

@@ -339,8 +339,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     bCheckErrorBars = fplSerie.m_pointsType == PointsType.ErrorPoints;
                     error_bar_settings = fplSerie.m_errorBarSettings;
-                    x_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsX0 : fplSerie.m_ddErrorBarsX1;
-                    y_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsY0 : fplSerie.m_ddErrorBarsY1;
+                    x_bar_list = (axisIndex == 0) ? fplSerie.m_errorDrawDataMain : fplSerie.m_errorDrawDataOther;
+                    y_bar_list = (axisIndex == 0) ? fplSerie.m_errorLineDataMain : fplSerie.m_errorLineDataOther;
                 }
 
                 if ((error_bar_settings != null) && (bCheckErrorBars))
@@ -552,8 +552,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 SeriesXY.FreeformPointLineSeries fplSerie = series as SeriesXY.FreeformPointLineSeries;
                 
-                x_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsX0 : fplSerie.m_ddErrorBarsX1;
-                y_bar_list = (axisIndex == 0) ? fplSerie.m_ddErrorBarsY0 : fplSerie.m_ddErrorBarsY1;
+                x_bar_list = (axisIndex == 0) ? fplSerie.m_errorDrawDataMain : fplSerie.m_errorDrawDataOther;
+                y_bar_list = (axisIndex == 0) ? fplSerie.m_errorLineDataMain : fplSerie.m_errorLineDataOther;
 
                 error_bar_settings = fplSerie.m_errorBarSettings;
             }

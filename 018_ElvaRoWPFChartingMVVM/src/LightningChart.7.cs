@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (legendState.amzmy)
                     {
-                        listBoxData.Add(new BoxData(m_legendBox3D.anbgr, RectangleRD.Empty, true));
+                        listBoxData.Add(new BoxData(m_legendBox3D.m_categoryText3, RectangleRD.Empty, true));
                     }
                     if (m_view3D.m_listPointLineSeries3D != null && m_view3D.m_listPointLineSeries3D.Count > 0)
                     {
@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (legendState.amzmn)
                     {
-                        listBoxData.Add(new BoxData(m_legendBox3D.anbgq, RectangleRD.Empty, true));
+                        listBoxData.Add(new BoxData(m_legendBox3D.m_categoryText2, RectangleRD.Empty, true));
                     }
 
                     #region Bar series
@@ -105,7 +105,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     
                     if (legendState.amzmz)
                     {
-                        listBoxData.Add(new BoxData(m_legendBox3D.anbgp, RectangleRD.Empty, true));
+                        listBoxData.Add(new BoxData(m_legendBox3D.m_categoryText1, RectangleRD.Empty, true));
                     }
 
                     #region WaterfallSeries
@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (legendState.amzna)
                     {
-                        listBoxData.Add(new BoxData(m_legendBox3D.anbgs, RectangleRD.Empty, true));
+                        listBoxData.Add(new BoxData(m_legendBox3D.m_categoryText4, RectangleRD.Empty, true));
                     }
                     #region SurfaceGridSeries
                     foreach (SurfaceGridSeries3D item in m_view3D.m_listSurfaceGridSeries3D)
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (legendState.amznb)
                     {
-                        listBoxData.Add(new BoxData(m_legendBox3D.anbgt, RectangleRD.Empty, true));
+                        listBoxData.Add(new BoxData(m_legendBox3D.m_categoryText5, RectangleRD.Empty, true));
                     }
                     #region SurfaceMeshSeries
                     foreach (SurfaceMeshSeries3D item in m_view3D.m_listSurfaceMeshSeries3D)
@@ -839,13 +839,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //point
                         if (ser3d.m_bPointsVisible)
                         {
-                            if (ser3d.m_ddLegendIconPoint == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
+                            if (ser3d.m_pcbPointInstance == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
                                 // The old point icon goes through global::ElvaRo.RenderingEngine.DrawData.Dispose before being
                                 // replaced. The line icon below goes through amwon by ref in the
                                 // same way.
-                                global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.m_ddLegendIconPoint);
-                                ser3d.m_ddLegendIconPoint = m_rd.MakeShapeDrawData(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.m_diffuseColor);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.m_pcbPointInstance);
+                                ser3d.m_pcbPointInstance = m_rd.MakeShapeDrawData(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.m_diffuseColor);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
@@ -853,7 +853,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
-                                m_rd.DrawWithDrawData(ser3d.m_ddLegendIconPoint);
+                                m_rd.DrawWithDrawData(ser3d.m_pcbPointInstance);
                                 m_rd.SetClipRect(oldRect);
                             }
                         }
@@ -861,10 +861,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //line
                         if (ser3d.m_bLineVisible)
                         {
-                            if (ser3d.m_ddLegendIconLine == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
+                            if (ser3d.m_pscbGraphics == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.m_ddLegendIconLine);
-                                ser3d.m_ddLegendIconLine = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
+                                global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.m_pscbGraphics);
+                                ser3d.m_pscbGraphics = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
                                     (global::ElvaRo.RenderingDefinitions.LinePattern)ser3d.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
                             }
 
@@ -873,7 +873,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 RectangleRD oldRect = m_rd.GetClipRect();
                                 m_rd.SetClipRect(rect);
-                                m_rd.DrawWithDrawData(ser3d.m_ddLegendIconLine);
+                                m_rd.DrawWithDrawData(ser3d.m_pscbGraphics);
                                 m_rd.SetClipRect(oldRect);
                             }
                         }

@@ -745,7 +745,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (clipGraphCircle)
             {
-                ClipToPieArea(new PointFloat(graphCenter.X, graphCenter.Y), (float)graphDiameter / 2, 0.0, Math.PI * 2.0);
+                ClipToPieArea(new ElvaRo.RenderingDefinitions.PointFloat(graphCenter.X, graphCenter.Y), (float)graphDiameter / 2, 0.0, Math.PI * 2.0);
             }
             // This is the square bounding the circle. For example, center (200,150) and diameter
             // 100 give (150,100,100,100).

@@ -205,7 +205,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int _iAlfUpdateErrorLevel;
         private const double cdDIT = 1e-301;
         internal System.Action m_ActionDrawChart;
-        internal PointFloat m_BGLastCenter;
+        internal ElvaRo.RenderingDefinitions.PointFloat m_BGLastCenter;
         internal double m_BGLastEndAngle;
         internal float m_BGLastRadius;
         internal double m_BGLastStartAngle;

@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (((IChartNodeInt)x).Parent is Views.ViewPolar.LegendBoxPolar)
                 {
                     Views.ViewPolar.LegendBoxPolar legendPolar = ((IChartNodeInt)x).Parent as Views.ViewPolar.LegendBoxPolar;
-                    legendPolar.m_fontCategory = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
+                    legendPolar.m_fontFamilyCategoryRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(legendPolar.m_fontCategoryRef);
                 }
 
                 if (((IChartNodeInt)legend).Parent is Views.ViewBase)

@@ -105,6 +105,11 @@ namespace ElvaRo.WinForms.Trader.Tests
 
                 sma.RemoveIndicator();
                 Assert.DoesNotContain(sma._series, chart._viewXY.PointLineSeries);
+
+                // An overlay goes on the price axis.
+                var overlay = new CustomOverlay();
+                overlay.AttachToChart(chart);
+                Assert.Same(chart._priceAxis, overlay._label.axisY);
             }
         }
 

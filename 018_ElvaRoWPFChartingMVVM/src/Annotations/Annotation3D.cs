@@ -235,13 +235,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // camTargetDir is scaled to 1.5 times the camera-to-target distance here but is
                 // normalized again before its next use in ApplyWheelChangeOnTarget, so this length
                 // does not affect the wheel step.
-                var distance = Vector3.Distance(previousLocation, ownerView.m_camera.Position);
+                var distance = Vector3.Distance(previousLocation, ownerView.m_camera.m_vLocation);
                 camTargetDir.Normalize();
                 camTargetDir.X *= (distance * 1.5f);
                 camTargetDir.Y *= (distance * 1.5f);
                 camTargetDir.Z *= (distance * 1.5f);
 
-                var camToChartPosition = previousLocation - ownerView.m_camera.Position;
+                var camToChartPosition = previousLocation - ownerView.m_camera.m_vLocation;
                 camTargetPlane = new Plane(previousLocation, camToChartPosition);
 
                 // The drag keeps the target's distance from the camera: the pick ray is cut by a
@@ -250,11 +250,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // (parallel to it), the target stays where it was and no change event fires.
                 if (camTargetPlane.Intersects(ref pickRay, out Vector3 intersectPoint))
                 {
-                    // Get2DLocation converts world coordinates back to axis values per axis, the
+                    // CoordToAxisValue converts world coordinates back to axis values per axis, the
                     // inverse of Get3DLocation, so the stored target stays in axis units.
-                    m_pnTargetAxisValues.m_dX = m_xAxis3D.Get2DLocation(intersectPoint.X, ownerView.m_dimensions.m_dWidth);
-                    m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(intersectPoint.Y, ownerView.m_dimensions.m_dHeight);
-                    m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(intersectPoint.Z, ownerView.m_dimensions.m_dDepth);
+                    m_pnTargetAxisValues.m_dX = m_xAxis3D.CoordToAxisValue(intersectPoint.X, ownerView.m_dimensions.m_dWidth);
+                    m_pnTargetAxisValues.m_dY = m_yAxis3D.CoordToAxisValue(intersectPoint.Y, ownerView.m_dimensions.m_dHeight);
+                    m_pnTargetAxisValues.m_dZ = m_zAxis3D.CoordToAxisValue(intersectPoint.Z, ownerView.m_dimensions.m_dDepth);
 
                     m_pnTargetAxisValues.updatePropertyValues();
                 }
@@ -326,9 +326,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             float dimYMov = (float)(camTargetDir.Y * m_dWheelValue);
             float dimZMov = (float)(camTargetDir.Z * m_dWheelValue);
 
-            m_pnTargetAxisValues.m_dX = m_xAxis3D.Get2DLocation(preProductX + dimXMov, ownerView.m_dimensions.m_dWidth);
-            m_pnTargetAxisValues.m_dY = m_yAxis3D.Get2DLocation(preProductY + dimYMov, ownerView.m_dimensions.m_dHeight);
-            m_pnTargetAxisValues.m_dZ = m_zAxis3D.Get2DLocation(preProductZ + dimZMov, ownerView.m_dimensions.m_dDepth);
+            m_pnTargetAxisValues.m_dX = m_xAxis3D.CoordToAxisValue(preProductX + dimXMov, ownerView.m_dimensions.m_dWidth);
+            m_pnTargetAxisValues.m_dY = m_yAxis3D.CoordToAxisValue(preProductY + dimYMov, ownerView.m_dimensions.m_dHeight);
+            m_pnTargetAxisValues.m_dZ = m_zAxis3D.CoordToAxisValue(preProductZ + dimZMov, ownerView.m_dimensions.m_dDepth);
 
             m_pnTargetAxisValues.updatePropertyValues();          
 
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 var targetAxisPosY = m_yAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dY, ownerView.m_dimensions.m_dHeight);
                 var targetAxisPosZ = m_zAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
-                var targetScreenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
+                var targetScreenCoord = ownerView.Convert3DWorldCoordToScreenCoordVector(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
                 return new ElvaRo.RenderingDefinitions.PointFloat(targetScreenCoord.X, targetScreenCoord.Y);
             }
             else
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 var locationYVal = m_yAxis3D.AxisValueToCoord(m_locationAxisValues.Y, ownerView.m_dimensions.m_dHeight);
                 var locationZVal = m_zAxis3D.AxisValueToCoord(m_locationAxisValues.Z, ownerView.m_dimensions.m_dDepth);
 
-                var screenCoord = ownerView.Convert3DWorldCoordToScreenCoord(new Vector3(locationXVal, locationYVal, locationZVal));
+                var screenCoord = ownerView.Convert3DWorldCoordToScreenCoordVector(new Vector3(locationXVal, locationYVal, locationZVal));
                 m_pnLocationScreenCoords.m_dX = screenCoord.X;
                 m_pnLocationScreenCoords.m_dY = screenCoord.Y;
 

@@ -171,7 +171,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// The grid is sized from the view content diameter, so the view must be measured
 			// before this runs.
-			if (double.IsNaN(m_View.m_dContentDiameter))
+			if (double.IsNaN(m_View.mtyiv))
 			{
 				throw new ArgumentException("Content diameter not calculated yet! Can not rebuild grid!");
 			}
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				return;
 			}
-			double dViewDiameter = m_View.m_dContentDiameter;
+			double dViewDiameter = m_View.mtyiv;
 			double dViewRadius = dViewDiameter / 2;
 
 			int iTickLength = 0;
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			PointFloatRD tmpArcCenter;
 			double fRadiusVal;
 			PointFloatRD ptRealCenter;
-			ElvaRo.WPF.ChartingMVVM.PointFloat ptRealCenter2;
+			PointFloatRD ptRealCenter2;
 			double fAngleStart = 0.0;
 			double fAngleEnd = 360;
 			GridOptionsSmith gridOptions;
@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				// Real circles all touch the rightmost point of the chart, so each center lies its
 				// radius to the left of that point.
 				tmpArcCenter = new PointFloatRD((float)(m_pointCenter.X + URad - fRadiusVal), (float)m_pointCenter.Y);
-				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)) * (float)URad;
+				ptRealCenter2 = NormValueToUCValue(new PointSmith(Value, 0, false, null)).RDConv() * (float)URad;
 
 				CircleRad = fRadiusVal;
 				CircleCenter = tmpArcCenter;
@@ -580,7 +580,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				CircleCenter = tmpArcCenter;
-				ptRealCenter2 = NormValueToUCValue(new PointSmith(0, -Value, null)) * (float)URad;
+				ptRealCenter2 = NormValueToUCValue(new PointSmith(0, -Value, null)).RDConv() * (float)URad;
 				if (!this.m_bDrawGridOutside)
 				{
 					// When clipping, only the part of the arc inside the chart circle is kept. The
@@ -615,7 +615,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			RectangleRD measures = default(RectangleRD);
 			if (bDrawLabel)
 			{
-				ptRealCenter = ptRealCenter2.ToPointFloatRD() + m_pointCenter;
+				ptRealCenter = ptRealCenter2 + m_pointCenter;
 				double fLblBaselineAngle = 0;
 				var color = lineStyle.m_color.ToArgb();
 				labelCenter = ptRealCenter;

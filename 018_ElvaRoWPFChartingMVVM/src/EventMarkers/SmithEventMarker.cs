@@ -261,7 +261,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
                 // Non-short-circuit OR; the final drop always updates, even when the point did not
                 // move since the last intermediate step.
-                if (m_pPos != rD | finalPosition) 
+                if (m_pPos.RDConv() != rD.RDConv() | finalPosition) 
                 {
                     //Actually position changed:
                     m_bPositionNeedsUpdating = true;

@@ -370,7 +370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         void SetSampleCount(int count)
         {
             m_iSampleCount = count;
-            m_iActualPointCount = count;
+            m_iPointCount = count;
             m_stat.PointCount = count;
             UpdateStatX();
         }
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             return new PointDouble2D(GetSampleX(index), GetSampleY(index));
         }
 
-        internal override double GetYValue(int index)
+        internal double GetYValue(int index)
         {
             if (index < 0 || index >= m_iSampleCount)
             {

@@ -521,12 +521,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             // change does not start another layout.
             if (legendBox.m_interactionState == UserInteractiveObject.InteractionState.Drag)
             {
-                legendBox.ChangePositionIfMouseMoved(LegendBoxPosition.Manual);
+                legendBox.mtyxj(LegendBoxPosition.Manual);
             }
             else if (legendBox.m_bAllowMouseResize && legendBox.m_interactionState == UserInteractiveObject.InteractionState.Resize && legendBox.m_bAutoSize)
             {
                 legendBox.m_bAutoSize = false;
-                legendBox.InvalidateBackground();
+                legendBox.mtxgr();
                 if (legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
                     legendBox.m_layout = LegendBoxLayout.Horizontal;

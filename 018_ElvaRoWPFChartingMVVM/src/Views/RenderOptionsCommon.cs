@@ -667,7 +667,7 @@ public class RenderOptionsCommon : ChartNode
         {
             // The conflict check runs before the new quality is set on the device.
             m_chart.HighqualityFontConflictCheck();
-            m_chart.m_rd.SetFontsQuality((RendererFontsQuality)m_fontsQuality);
+            m_chart.m_rd.SetFontsQuality((ElvaRo.RenderingDefinitions.FontsRenderingQuality)m_fontsQuality);
 
             // Force all properties to materialize so that texts are recalculated.
             var processedObjs = new List<object>(100000);

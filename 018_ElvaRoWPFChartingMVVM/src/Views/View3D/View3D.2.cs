@@ -559,6 +559,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             _frameBoxHandler = new FrameBoxHandler(this, m_frameBoxInt);
             this.SetCurrentValue(FrameBoxProperty, m_frameBoxInt);
         }
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.cs :629 (first commit) DisposeDataCursorItemsDD under
+        // the caller's name (Dispose calls it where 016's View3D.Dispose :769 does); 016 DataCursor.DisposeDataCursorItems is this
+        // flavour's DataCursor.UpdateTrackingState(bool), as ViewXY.9's join of the same method reads it.
+        private void DisposeBaseResources(bool disposing)
+        {
+            if (m_dataCursor != null)
+            {
+                m_dataCursor.UpdateTrackingState(disposing);
+            }
+        }
         /// <summary>
         /// This is fully private.
         /// </summary>
@@ -569,7 +579,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 // Graphics resources are released first, before the models and series that use
                 // them are disposed.
-                GetGraphicsManager3D().DisposeResources();
+                GetAll3DSeriesCollectionCached().TryDisposeAndClearLists();
 
                 if (m_listMeshModels != null)
                 {

@@ -452,7 +452,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// Collects series of type <see cref="SeriesBase3D"/> into a collection.
         /// </summary>
         /// <returns>Collection.</returns>
-        internal CachedCollection<SeriesBase3D> GetAll3DSeriesCollectionCached()
+        internal MultiList<SeriesBase3D> GetAll3DSeriesCollectionCached()
         {
 
             // Order matters: non-interpolated surfaces come first, then waterfall and point line
@@ -460,32 +460,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // GetAll3DSeries and every loop built on it sees the series in this order. Each
             // surface list is split by its m_Interpolate flag, so every surface appears exactly
             // once.
-            CachedCollection<SeriesBase3D> arrTypes = new CachedCollection<SeriesBase3D>();
+            MultiList<SeriesBase3D> arrTypes = new MultiList<SeriesBase3D>();
 
             // 3D Surface Series Grid
-            arrTypes.AddRange(
+            arrTypes.Add(
                 m_listSurfaceGridSeries3D?.Where(surface => surface.m_Interpolate == false).ToList());
 
             // 3D Surface Series Mesh
-            arrTypes.AddRange(
+            arrTypes.Add(
                 m_listSurfaceMeshSeries3D?.Where(surface => surface.m_Interpolate == false).ToList());
 
             // Waterfall Series.
-            arrTypes.AddRange(m_listWaterfallSeries3D);
+            arrTypes.Add(m_listWaterfallSeries3D);
 
             // PointLineSeries 3Ds.
-            arrTypes.AddRange(m_listPointLineSeries3D);
+            arrTypes.Add(m_listPointLineSeries3D);
 
             // 3D Surface Series Grid
-            arrTypes.AddRange(
+            arrTypes.Add(
                 m_listSurfaceGridSeries3D?.Where(surface => surface.m_Interpolate == true).ToList());
 
             // 3D Surface Series Mesh
-            arrTypes.AddRange(
+            arrTypes.Add(
                 m_listSurfaceMeshSeries3D?.Where(surface => surface.m_Interpolate == true).ToList());
 
             // Bar Series.
-            arrTypes.AddRange(m_listBarSeries3D);
+            arrTypes.Add(m_listBarSeries3D);
 
             return arrTypes;
         }

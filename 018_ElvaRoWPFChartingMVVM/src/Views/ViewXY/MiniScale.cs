@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         /// Identifies the Thickness dependency property.
         /// </summary>
         public static readonly DependencyProperty ThicknessProperty =
-            MakeDependencyProperty<int, MiniScale>("Thickness", 4, OnThicknessPropertyChanged,
+            RegisterDependencyProperty<int, MiniScale>("Thickness", 4, OnThicknessPropertyChanged,
             delegate(DependencyObject d, object v) // OnCoerce.
             {
                 int value = (int)v;

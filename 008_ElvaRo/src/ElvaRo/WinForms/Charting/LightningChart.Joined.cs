@@ -4359,7 +4359,7 @@ namespace ElvaRo.WinForms.Charting
                         polygonSeries.natjj = false;
 
                     // Rebuild data buffers if necessary
-                    bool bRebuild = bPolygonBlinked || polygonSeries.m_bRefreshDraw || axisX.m_enumScrollMode != XAxisScrollMode.None
+                    bool bRebuild = bPolygonBlinked || polygonSeries.m_bFireUserInteractiveEvent || axisX.m_enumScrollMode != XAxisScrollMode.None
                         || (sweepPageIndex == 0 && polygonSeries.naujr.Count < 1)
                         || (sweepPageIndex == 1 && polygonSeries.naujs == null);
 
@@ -7774,7 +7774,7 @@ namespace ElvaRo.WinForms.Charting
                         // x-range, because the coordinates depend on both.
                         polygonSeries.oswrq(graphSegmentTop, graphSegmentHeight, xMinimum, xMaximum, 0,
                             m_viewXY.natrc);
-                        polygonSeries.m_bRefreshDraw = true;
+                        polygonSeries.m_bFireUserInteractiveEvent = true;
 
                         int iPageIndex = polygonSeries.oswsa();
 

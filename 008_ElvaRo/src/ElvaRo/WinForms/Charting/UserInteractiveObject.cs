@@ -177,8 +177,7 @@ namespace ElvaRo.WinForms.Charting
 		[NonSerialized]
 		internal int m_iStartItemPaddleYPos;
 		// Joined from 016 UserInteractiveObject (read by the joined polar/Smith axis interaction, ChartEventMarker's drag and the dragged-title position):
-		// the redraw request and the drag's start offset.
-		[NonSerialized] internal bool m_bRefreshDraw = true;
+		// the drag's start offset (016's redraw request m_bRefreshDraw is this class's m_bFireUserInteractiveEvent).
 		[NonSerialized] internal int m_iDraggedOffsetStartX;
 		[NonSerialized] internal int m_iDraggedOffsetStartY;
 		// The dragged title's place in a side margin (016 UserInteractiveObject:76/78/135/137): written by the chart's title drag

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		{
 			// Default crosshair color is yellow at alpha 150 of 255. SetCurrentValue pushes it to
 			// the UI without replacing a local value or binding.
-			ChartTools.SetEditableColor(ref m_lineStyleTargetCrosshair.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow), ref m_lineStyleTargetCrosshair.m_colorUI);
+			ChartTools.SetColorAndUpdateColorWPF(ref m_lineStyleTargetCrosshair.m_color, ElvaRo.RenderingDefinitions.ColorRD.FromArgb(150, ElvaRo.RenderingDefinitions.ColorRD.Yellow), ref m_lineStyleTargetCrosshair.m_colorUI);
 			m_lineStyleTargetCrosshair.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleTargetCrosshair.m_colorUI);
 		}
 
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				}
 				// Axis-value targets are projected on every call, so the marker follows camera
 				// changes.
-				var vPxl = (m_owner as View3DBase).ValuesToPixels(new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
+				var vPxl = (m_owner as View3DBase).Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
 				return new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			ElvaRo.RenderingDefinitions.PointFloat[] vtxData = new ElvaRo.RenderingDefinitions.PointFloat[vertCount];
 			for (int i = 0; i < vertCount; ++i)
 			{
-				var vPxl = ow.ValuesToPixels(axisVals[i], false);
+				var vPxl = ow.Convert3DWorldCoordToScreenCoordVector(axisVals[i], false);
 				vtxData[i] = new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
@@ -243,7 +243,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			{
 				// Only the sign of the wheel delta counts; every notch moves by exactly
 				// m_dWheelChangeStep. A delta of -120 gives -step, while 120 or 0 gives +step.
-				m_dWheelChange = change < 0 ? -m_dWheelChangeStep : m_dWheelChangeStep;
+				m_dWheelValue = change < 0 ? -m_dWheelChangeStep : m_dWheelChangeStep;
 
 				ApplyWheelChangeOnTarget();
 			}
@@ -277,16 +277,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			_wheelMoveDir.X = vRay.Direction.X;
 			_wheelMoveDir.Y = vRay.Direction.Y;
 			_wheelMoveDir.Z = vRay.Direction.Z;
-			// Normalizing makes one step move the target by |m_dWheelChange| value units, whatever
+			// Normalizing makes one step move the target by |m_dWheelValue| value units, whatever
 			// the ray's length.
 			_wheelMoveDir.Normalize();
-			m_pnTargetAxisValues.m_dX += _wheelMoveDir.X * m_dWheelChange;
-			m_pnTargetAxisValues.m_dY += _wheelMoveDir.Y * m_dWheelChange;
-			m_pnTargetAxisValues.m_dZ += _wheelMoveDir.Z * m_dWheelChange;
+			m_pnTargetAxisValues.m_dX += _wheelMoveDir.X * m_dWheelValue;
+			m_pnTargetAxisValues.m_dY += _wheelMoveDir.Y * m_dWheelValue;
+			m_pnTargetAxisValues.m_dZ += _wheelMoveDir.Z * m_dWheelValue;
 			m_pnTargetAxisValues.updatePropertyValues();
 
 			// Listeners are notified only after all three coordinates have been updated.
-			SendUserInteractiveDeviceEvent(this, this, 0, "");
+			ChildPropertyChanged(this, this, 0, "");
 		}
 
 
@@ -294,7 +294,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		{
 			if (this.m_ddTargetProjection != null)
 			{
-				ElvaRo.Helpers.RenderingHelperRD.DisposeComObject(ref this.m_ddTargetProjection);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref this.m_ddTargetProjection);
 			}
 			// The crosshair geometry is released before the base frees its own draw data.
 			base.FreeDrawData(drawType);

@@ -171,9 +171,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             bool handled = base.InteractiveDeviceStateChanged(args, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, suppressCursor, outsideGraphMargins, passThrough);
 
-            bool constrain = (m_chart.getKeyboardModifiers() & global::jjkrp.mttmz) != 0;
+            bool constrain = (m_chart.getKeyboardModifiers() & global::ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             bool primaryPressed = args.IsButtonPressed(UserInteractiveDeviceButton.Primary);
-            bool anyButtonPressed = args.IsAnyButtonPressed();
+            bool anyButtonPressed = args.IsStateDown();
 
             // While another object owns the pointer, the event is reported as handled and nothing
             // here changes.

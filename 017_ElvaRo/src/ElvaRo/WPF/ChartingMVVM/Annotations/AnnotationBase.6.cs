@@ -86,7 +86,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			float fTextHeight = 0;
 			for(int i = 0; i < iRows; i++)
 			{
-				RectangleRD rc = DrawingSupport.getTextSize(this.m_sRowStrings[i], m_textStyle.TextStyle);
+				RectangleRD rc = m_chart.amxcp(this.m_sRowStrings[i], m_textStyle.m_fontIndexer);
 				// This is overwritten for each row, so after the loop it holds the last row's
 				// height. The centred score below also weighs the earlier best row with the
 				// current row's height.

@@ -607,7 +607,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             (
                 file,
                 separator,
-                new ChartTools.aaqfk
+                new ChartTools.CsvLineReader
                 (
                     data =>
                     {
