@@ -239,18 +239,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 // Iterate through all feasible intervals
 
-                for (int i = 0; i < xAxis.m_drawingSettings.m_intervalsOf0.Count; i++)
+                for (int i = 0; i < xAxis.m_drawingSettings.ListVisibleRangePage0.Count; i++)
                 {
-                    SegmentIntervalXAxis interval = xAxis.m_drawingSettings.m_intervalsOf0[i];
-                    if (ann.IsInDisplayRange(0, runFlag, interval))
+                    global::tasqq interval = xAxis.m_drawingSettings.ListVisibleRangePage0[i];
+                    if (ann.anfxm(0, runFlag, interval))
                     {
                         return true;
                     }
                 }
-                for (int i = 0; runFlag > 1 && i < xAxis.m_drawingSettings.m_intervalsOf1.Count; i++)
+                for (int i = 0; runFlag > 1 && i < xAxis.m_drawingSettings.ListVisibleRangePage1.Count; i++)
                 {
-                    SegmentIntervalXAxis interval = xAxis.m_drawingSettings.m_intervalsOf1[i];
-                    if (ann.IsInDisplayRange(1, runFlag, interval))
+                    global::tasqq interval = xAxis.m_drawingSettings.ListVisibleRangePage1[i];
+                    if (ann.anfxm(1, runFlag, interval))
                     {
                         return true;
                     }
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else
             {
                 // Simple X-axis, no skipped sweeping segments to worry about
-                if (ann.IsInDisplayRange(-1, -1, null))
+                if (ann.anfxm(-1, -1, null))
                 {
                     return true;
                 }
@@ -427,32 +427,32 @@ namespace ElvaRo.WPF.ChartingMVVM
             // keep their incoming values.
             if (xAxis.m_scaleType == ScaleType.Logarithmic)
             {
-                log2start = xAxis.TransformToInternalLogValue(xStart);
-                log2end = xAxis.TransformToInternalLogValue(xEnd);
+                log2start = xAxis.LogClamp(xStart);
+                log2end = xAxis.LogClamp(xEnd);
             }
 
-            IAxisXAxisMeasurements measurements = null;
+            AxisPageSettings measurements = null;
             // Only 0 selects the first measurement set; any other runFlag, including -1, selects
             // the second.
             if (runFlag == 0)
             {
-                measurements = xAxis.m_drawingSettings.m_axisOfInterest0;
+                measurements = xAxis.m_drawingSettings.PageSettings0;
             }
             else
             {
-                measurements = xAxis.m_drawingSettings.m_axisOfInterest1;
+                measurements = xAxis.m_drawingSettings.PageSettings1;
             }
             // If no current value range is set, left, right and width are returned as passed in.
-            if (xAxis.currentValueRange != null)
+            if (xAxis.m_activeAxisRange != null)
             {
-                left = (int)xAxis.currentValueRange.m_rectOuter.Left;
+                left = (int)xAxis.m_activeAxisRange.DrawRectangle.Left;
                 // Right is kept when it lies inside the outer rectangle. Otherwise it becomes the
                 // outer right plus 0.5, truncated. For example, right 800 and outer right 640.3
                 // give 640, and width becomes right minus left.
-                right = (int)(right < xAxis.currentValueRange.m_rectOuter.Right ? right : xAxis.currentValueRange.m_rectOuter.Right + 0.5f);
+                right = (int)(right < xAxis.m_activeAxisRange.DrawRectangle.Right ? right : xAxis.m_activeAxisRange.DrawRectangle.Right + 0.5f);
                 width = (int)(right - left);
             }
-            xAxisPosValue = measurements.m_axisPosValue;
+            xAxisPosValue = measurements.XFactor;
         }
 
         /// <summary>
@@ -499,11 +499,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 return;
             }
-            // The order matters: the array is prepared from the series indices first, then
-            // positions are computed with the offset, then rendering values are derived from those
-            // positions.
-            cursor.PrepareArray(cursor.SeriesIndices);
-            cursor.UpdatePositionsForCursors(m_rd, offset);
+            // The order matters: owners are set first (a cursor without an owner takes the chart),
+            // then the tracked position is computed from the offset, then the cursor is drawn.
+            cursor.SetSubNodeOwners(cursor.m_owner ?? this);
+            cursor.TrackPosition(m_rd, offset.ToRenderingType());
             cursor.Render(m_rd);
         }
 
@@ -731,7 +730,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void RenderContent()
         {
             m_view3D.DrawMarginEdge();
-            m_view3D.RenderBackgroundAndSeries();
+            m_view3D.CalcCameraProjectionScaling();
 
             m_rd.SetClipRect(m_rectClipWithMarginsForView3D);
             if (m_listSeriesTitlesForView3D != null)
@@ -740,14 +739,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             m_rd.DrawRotatedStringBatch(m_listAxisBtdisForView3D, false);
             m_listSeriesTitlesForView3D.DisposeAllAndClear();
-            m_view3D.RenderBackgroundAndSeries();
+            m_view3D.CalcCameraProjectionScaling();
             m_rd.SetClipRect(RectangleRD.Empty);
             WriteAnnotationsOfAxis(m_rectOrigViewPortForView3D);
-            m_view3D.RenderBackgroundAndSeries();
+            m_view3D.CalcCameraProjectionScaling();
             // Entry 10 of the feature numbers gates this step; zero or a negative value skips it.
             if (_featureNumbers[10] > 0)
             {
-                RenderReasonsAfterSetting(m_legendBoxRenderingSpecsForView3D);
+                _3dRenderInternal_Delegate_LegendBox3D(m_legendBoxRenderingSpecsForView3D);
             }
 
             // The data cursor is refreshed only when the output goes to the screen and amxet is

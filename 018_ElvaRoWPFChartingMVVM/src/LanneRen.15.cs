@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            amxff = m_viewPolar.anavs;
+            amxff = m_viewPolar.mtykh;
         }
 
         private void ClipToPieArea(ElvaRo.RenderingDefinitions.PointFloat midVPPoint, float outerRadP, double innerRadPCurrent, double innerRadPOuter)
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             ViewPolar viewPolar = m_viewPolar;
-            PointFloat pointFloat = viewPolar.anavr;
+            PointFloat pointFloat = viewPolar.DrawingCenter.ToChartType();
             // Title and unit texts are collected again on every frame.
             viewPolar.m_listRoundAxisTitles.Clear();
 

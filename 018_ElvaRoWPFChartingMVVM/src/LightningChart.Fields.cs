@@ -278,5 +278,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         // Smith frame's available diameter (LightningChart.10 Impl_SetImgTime writes it); declared nowhere, 016's chart
         // declares it as LanneRen.12 m_dSmithAvailableDiameter (written at the same step, read by no 016 code either).
         internal double amxfl;
+        // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter); declared nowhere,
+        // 016's chart declares it as m_dPolarAvailableDiameterPx (LanneRen.10 DrawPolarInit, the same step; read by no 016 code either).
+        internal double amxff;
 }
 }

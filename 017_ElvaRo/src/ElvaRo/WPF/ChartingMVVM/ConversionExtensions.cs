@@ -86,6 +86,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 			// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.cs: the flavour's points, sizes and enums handed to the
 		// engine as the rendering core's types of the same names (enum pairs share members and values), and engine points back.
+		// The platform size of the flavour's SizeInt (GetLastOutputStreamSize); 016's same ConversionExtensions holds it.
+		internal static System.Windows.Size ToPlatSize(this SizeInt size)
+		{
+			return new System.Windows.Size(size.Width, size.Height);
+		}
 		internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
 		{
 			return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
