@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         public System.Windows.Media.PixelFormat GetLastOutputStreamFormat()
         {
-            return m_lastOutputStreamFormat;
+            return m_lastOutputStreamFormat.ToMediaPixelFormat();
         }
 
         /// <summary>

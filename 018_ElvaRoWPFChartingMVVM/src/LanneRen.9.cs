@@ -1183,10 +1183,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private void writeStreamOutput()
 		{
 			int imageWidth = 0, imageHeight = 0;
-			PixelFormat imageFormat = PixelFormat.None;
-			if (isStreamingAsClient() && m_rd != null && m_streamOutput != null && m_streamOutput.CanWrite)
+			ElvaRo.WPF.BindableCharting.PixelFormat imageFormat = ElvaRo.WPF.BindableCharting.PixelFormat.None;
+			if (verifyCanUseScreenCaptureFeatures() && m_rd != null && m_streamOutput != null && m_streamOutput.CanWrite)
 			{
-				byte[] array = m_rd.getRenderingResults(out imageWidth, out imageHeight, out imageFormat);
+				byte[] array = m_rd.CaptureToByteArray(out imageWidth, out imageHeight, out imageFormat);
 				m_streamOutput.Write(array, 0, array.Length);
 			}
 			// Size and format are recorded even when nothing is written, then as zero size and

@@ -877,10 +877,10 @@ namespace ElvaRo.WPF.ChartingMVVM
             // the format is None and the result is null.
             if (verifyCanUseScreenCaptureFeatures() && m_rd != null)
             {
-                PixelFormat tempFormat;
+                ElvaRo.WPF.BindableCharting.PixelFormat tempFormat;
                 byte[] bytes = m_rd.CaptureToByteArray(out width, out height, out tempFormat);
 
-                format = tempFormat;
+                format = (PixelFormat)tempFormat;
                 return bytes;
             }
             format = PixelFormat.None;

@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             //Apply scale breaks before margins.
-            this.m_viewXY.anaqd(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
-            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
+            this.m_viewXY.CalculateXAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
+            this.m_viewXY.CalculateYAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
 
             //Try to fit x labels into fixed margin
             m_legendBoxLayoutCalculator.CalculateLayout(this.m_viewXY, this.amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             //Check for all the Y-axes, has none given an invalid segment index that is out of bounds
-            int segmentIndex = this.m_viewXY.anaqa();
+            int segmentIndex = this.m_viewXY.UpdateYAxesSegments();
             if (segmentIndex >= 0)
             {
                 throw new ChartException(this, ElvaRo.WPF.ChartingMVVM.MessageType.InvalidSegmentForYAxis, "id=" + segmentIndex);
@@ -247,9 +247,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            this.m_viewXY.anaqe(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
+            this.m_viewXY.CalculateYAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight, this.amxcp);
 
-            this.m_viewXY.anaqc();
+            this.m_viewXY.CalculateAxesXYBounds();
 
             this.m_rd.SetMargins(this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginTop, this.m_viewXY.m_iMarginRight, this.m_viewXY.m_iMarginBottom);
 
@@ -320,25 +320,25 @@ namespace ElvaRo.WPF.ChartingMVVM
             //AxisY/segmentation changes can cause relayout
             bool changed = false;
             int nYAxes = this.m_viewXY.m_listYAxes != null ? this.m_viewXY.m_listYAxes.Count : 0;
-            if (this.m_viewXY.anamc != nYAxes)
+            if (this.m_viewXY.m_iLastYAxisCount != nYAxes)
             {
                 if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
                 {
-                    this.m_viewXY.anamc = nYAxes;
+                    this.m_viewXY.m_iLastYAxisCount = nYAxes;
                     changed = true;
                 }
             }
 
             {//Segmentation changes can cause relayout
                 int nSeg = this.m_viewXY.m_listXAxes != null ? this.m_viewXY.m_listXAxes.Count : 0;
-                if (this.m_viewXY.anamd != nSeg)
+                if (this.m_viewXY.m_iLastXAxisCount != nSeg)
                 {
-                    this.m_viewXY.anamd = nSeg;
+                    this.m_viewXY.m_iLastXAxisCount = nSeg;
                     changed = true;
                 }
             }
 
-            if (this.m_viewXY.anaqf() == true)
+            if (this.m_viewXY.internal_CalculateXAxesWidths() == true)
             {
                 changed = true;
             }

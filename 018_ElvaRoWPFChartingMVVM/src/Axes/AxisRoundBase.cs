@@ -1481,7 +1481,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			m_iMarginOuter = marginOuter;
 			m_bIsAxisDirty = true;
 			m_bIsAngularDirty = true;
-			m_ViewBase?.ReArrangeAxes();
+			m_ViewBase?.mtyjv();
 			return true;
 		}
 		/// <summary>
@@ -1513,7 +1513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			if (m_tickMarkLocation != tickMarkLocation)
 			{
 				m_tickMarkLocation = tickMarkLocation;
-				m_ViewBase?.ReArrangeAxes();
+				m_ViewBase?.mtyjv();
 				m_bIsAngularDirty = true;
 				return true;
 			}
@@ -1529,7 +1529,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				return false;
 			}
 			m_iAxisThickness = thickness;
-			m_ViewBase?.ReArrangeAxes();
+			m_ViewBase?.mtyjv();
 			m_bIsAngularDirty = true;
 			return true;
 		}
@@ -1837,7 +1837,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			int divMajorThickness = settings.TickLength;
 			// Half the horizontal slack between the view width and the circle. AutoHideLabels uses
 			// it to let labels extend past the view rectangle into that slack.
-			float dFromBorderOrigin = (float)(((m_ViewBase?.ViewWidth ?? 0) - m_diameter) / 2);
+			float dFromBorderOrigin = (float)(((m_ViewBase != null ? m_ViewBase.ViewSize.X : 0) - m_diameter) / 2);
 
 			double magicScaler = 1;
 			SharedFont labelsFont = m_labelsFont;
@@ -2010,7 +2010,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			// hidden, no labels are produced either, even if AngularLabelsVisible is true.
 			if (settings.TicksVisible || (m_gridOptionsAngular != null && m_gridOptionsAngular.m_bVisible))
 			{
-				RectangleRD rectDisplayed = m_ViewBase.m_rectViewLocation;
+				RectangleRD rectDisplayed = new RectangleRD(0, 0, m_ViewBase.ViewSize.X, m_ViewBase.ViewSize.Y);
 				bool correctSize = true;
 
 				for (int i = 0; i < magicScaler; i++)
@@ -2098,8 +2098,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 							}
 						}
 
-						RectangleRD size = OwnerChart.MeasureText(tickText, labelsFont);
-						SizeFloat sizeTextSize = size.Size;
+						RectangleRD size = m_chart.amxcp(tickText, labelsFont);
+						ElvaRo.RenderingDefinitions.SizeFloat sizeTextSize = size.Size;
 						RectangleRD rect2 = m_chart.m_rd.CalcRotatedRectBoundsRect(
 							sizeTextSize,
 							tickTextAngle,
@@ -2110,8 +2110,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						double tickTextC = labelRadius;
 						if (customFormat)
 						{
-							PointFloatRD requestedSize = ChartTools.SizeAsPoint(size);
-							double height = requestedSize.Length() / 2;
+							PointFloatRD requestedSize = new PointFloatRD(size.Width, size.Height);
+							double height = System.Math.Sqrt(requestedSize.X * requestedSize.X + requestedSize.Y * requestedSize.Y) / 2;
 							// rotate the rect to match tickTextAngle
 							double rotation = ((sectionBaseAngle % global::System.Math.PI) - System.Math.Abs(tickTextAngle.DegToRad()) - requestedSize.Angle);
 							double tgDiff = height * System.Math.Abs(System.Math.Cos(rotation));
@@ -2123,7 +2123,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 						// Check boundaries, don't draw outside axisrect
 						if (settings.AutoHideLabels)
 						{
-							RectangleRD rectAutoHide = RenderTools.Inflate(rectDisplayed, (double)dFromBorderOrigin);
+							RectangleRD rectAutoHide = new RectangleRD(rectDisplayed.X - dFromBorderOrigin, rectDisplayed.Y - dFromBorderOrigin, rectDisplayed.Width + 2 * dFromBorderOrigin, rectDisplayed.Height + 2 * dFromBorderOrigin);
 							if (!rectAutoHide.Contains(rect2))
 							{
 								rectAutoHide = new RectangleRD(
@@ -2133,9 +2133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									rectAutoHide.Height - rect2.Height);
 								if (!rectAutoHide.Contains(diamEndDivs))
 								{
-									diamEndDivs = ChartTools.IntersectionOrPoint(
-										ChartTools.IntersectWithRect(rectAutoHide, m_pointCenter, diamEndDivs),
-										diamEndDivs);
+									diamEndDivs = IntersectWithRect(rectAutoHide, m_pointCenter, diamEndDivs);
 
 									correctSize = (diamEndDivs.DistanceSquared(m_pointCenter) > System.Math.Pow(minMaxMarginedChainRadius, 2));
 								}
@@ -2150,10 +2148,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								null,
 								tickText,
 								diamEndDivs,
-								ChartTools.ToTextFont(labelsFont),
+								labelsFont,
 								gridcol,
-								TextAlignmentRD.Center,
-								TextAlignmentRD.Center,
+								ElvaRo.RenderingDefinitions.Alignment.Center,
+								ElvaRo.RenderingDefinitions.Alignment.Center,
 								tickTextAngle,
 								ref size);
 							m_tickTextDataAngular.Add(textData);
@@ -2170,11 +2168,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				pointArr,
 				true,
 				settings.TickLineWidth,
-				LinePatternRD.Solid,
+				ElvaRo.RenderingDefinitions.LinePattern.Solid,
 				1,
-				VertBufElementSnap.Near,
+				ElvaRo.RenderingDefinitions.LineAntialias.None,
 				settings.TickColor,
-				MouseInteraction.Transparent,
+				ElvaRo.RenderingDefinitions.LineJointMitering.Mitered,
 				true,
 				false);
 				m_vertexBufferTickMarks = buff;
@@ -2185,17 +2183,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				pointLinesArr,
 				true,
 				(float)m_gridOptionsAngular.m_dLineWidth,
-				(LinePatternRD)m_gridOptionsAngular.m_enumPattern,
+				(ElvaRo.RenderingDefinitions.LinePattern)m_gridOptionsAngular.m_enumPattern,
 				m_gridOptionsAngular.m_iPatternScale,
-				VertBufElementSnap.Near,
+				ElvaRo.RenderingDefinitions.LineAntialias.None,
 				m_gridOptionsAngular.m_color.ToArgb(),
-				MouseInteraction.Transparent,
+				ElvaRo.RenderingDefinitions.LineJointMitering.Mitered,
 				true,
 				false);
 			}
 
 			// Update flags
 			m_bIsAngularGridDirty = false;
+		}
+
+		// Written from its caller (RebuildAngularGrid's label auto-hide, which called ChartTools.IntersectionOrPoint/IntersectWithRect,
+		// declared nowhere): where the line from 'from' (inside the rectangle) to 'to' leaves the rectangle; 'to' itself when it
+		// does not. 016's AxisRoundBase holds the same helper for the same statement.
+		private static PointFloatRD IntersectWithRect(RectangleRD rect, PointFloatRD from, PointFloatRD to)
+		{
+			double dx = to.X - from.X, dy = to.Y - from.Y;
+			double t = 1.0;
+			if (dx > 0) t = System.Math.Min(t, (rect.X + rect.Width - from.X) / dx);
+			else if (dx < 0) t = System.Math.Min(t, (rect.X - from.X) / dx);
+			if (dy > 0) t = System.Math.Min(t, (rect.Y + rect.Height - from.Y) / dy);
+			else if (dy < 0) t = System.Math.Min(t, (rect.Y - from.Y) / dy);
+			if (t < 0 || t >= 1.0) return to;
+			return new PointFloatRD((float)(from.X + dx * t), (float)(from.Y + dy * t));
 		}
 		#endregion
 	}

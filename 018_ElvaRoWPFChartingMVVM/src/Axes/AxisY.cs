@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				int segmentCount = m_ownerView.m_axisLayout != null ?
 					m_ownerView.m_axisLayout.m_listYAxisSegments.Count : 0;
 				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.YAxesLayout.Segmented
+					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.ChartingMVVM.YAxesLayout.Segmented
 					&& 0 < segmentCount)
 				{
 					int iSegmentIndex = m_iSegmentIndex;
@@ -1033,11 +1033,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				}
 
 				// if not segmented get segment bounds info from the arrangement
-				global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.GraphSegmentInfo info = m_ownerView.m_drawRoundGsdi;
+				global::ElvaRo.WPF.ChartingMVVM.GraphSegmentInfo info = m_ownerView.m_drawRoundGsdi;
 				if (info == null) { return false; }
 				int index = 0;
 				if (m_ownerView.m_axisLayout != null
-					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.ChartingMVVM.Views.ViewXY.YAxesLayout.Stacked)
+					&& m_ownerView.m_axisLayout.m_YAxesLayout == global::ElvaRo.WPF.ChartingMVVM.YAxesLayout.Stacked)
 				{
 					// In stacked layout the axis's position in m_listYAxes selects its slice. An
 					// axis not in the list gets -1 and the call fails. Any other layout uses index
@@ -1383,7 +1383,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 									// Concentric stacking adds one bar spacing per extra bar in
 									// the edge group on top of the group's own extent.
 									int curMinConcentMargin = 0;
-									if (bvo.m_enumStacking == BarsStacking.Concentric)
+									if (bvo.m_enumStacking == BarsStacking.None)
 									{
 										curMinConcentMargin = axisX.mudcn.m_iBarsThicknessSum
 											+ (axisX.mudcn.m_listValues.Count - 1) * bvo.m_iBarSpacing;
@@ -1400,7 +1400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 								if (axisX.mudco != null)
 								{
 									int curMaxConcentMargin = 0;
-									if (bvo.m_enumStacking == BarsStacking.Concentric)
+									if (bvo.m_enumStacking == BarsStacking.None)
 									{
 										curMaxConcentMargin = axisX.mudco.m_iBarsThicknessSum
 											+ (axisX.mudco.m_listValues.Count - 1) * bvo.m_iBarSpacing;
@@ -1712,7 +1712,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				totalMin = 0;
 				totalMax = m_ownerView.m_barViewOptions.m_dStackSum;
 			} // end of StackStretchToSum
-			else if (m_ownerView.m_barViewOptions.m_enumStacking == BarsStacking.Concentric)
+			else if (m_ownerView.m_barViewOptions.m_enumStacking == BarsStacking.None)
 			{
 				using (global::System.Collections.Generic.IEnumerator<
 					global::ElvaRo.WPF.ChartingMVVM.SeriesXY.SeriesBaseXY>

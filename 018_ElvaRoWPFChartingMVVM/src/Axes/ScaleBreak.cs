@@ -33,7 +33,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             typeof(bool),
             typeof(ScaleBreak),
             new PropertyMetadata(true, OnEnabledChanged));
-        public static readonly DependencyProperty GapProperty = amynf<double, ScaleBreak>(
+        public static readonly DependencyProperty GapProperty = RegisterDependencyProperty<double, ScaleBreak>(
                 "Gap",
                 10d,
                 OnGapChanged,
@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             typeof(Fill),
             typeof(ScaleBreak),
             new PropertyMetadata(null, OnFillChanged));
-        public static readonly DependencyProperty DiagonalLineSpacingProperty = amynf<double, ScaleBreak>(
+        public static readonly DependencyProperty DiagonalLineSpacingProperty = RegisterDependencyProperty<double, ScaleBreak>(
                 "DiagonalLineSpacing",
                 10d,
                 OnDiagonalLineSpacingChanged,
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             if (copy.m_fill != null) copy.m_fill.Dispose();
             copy.m_fill = Fill.Clone(m_fill, true);
             if (copy.m_lineStyle != null) copy.m_lineStyle.Dispose();
-            copy.m_lineStyle = m_lineStyle.amylz();
+            copy.m_lineStyle = m_lineStyle.CreateCopy();
             copy.m_style = m_style;
             copy.m_iIndex = m_iIndex;
             // The copy is attached to the same parent as this break.
@@ -495,12 +495,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
     {
         public ScaleBreaksCollection()
         {
-            amyql = 1024u;
+            m_updateType = 1024u;
         }
 
         internal override void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            AxisX dXAxis = amyqj.Target as AxisX;
+            AxisX dXAxis = Owner.Target as AxisX;
             // Only additions are checked; removals and resets pass through.
             if (e.NewItems != null && 0 < e.NewItems.Count)
             {

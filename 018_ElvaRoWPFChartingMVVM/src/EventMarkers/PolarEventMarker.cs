@@ -72,8 +72,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             m_angleRad = MathRoutines.DegreesAsRadians(angleValue);
             m_dAmplitude = amplitude;
 
-            setLabelStyle(label);
-            setSymbolStyle(symbol);
+            anekw(label);
+            anekx(symbol);
             
             m_offset.m_iX = offset.X;
             m_offset.m_iY = offset.Y;
@@ -110,7 +110,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             bool bInvalidate = base.SetSubNodeOwners(owner);
             // The axis is restored only when a chart is attached and at least one polar axis
             // exists; otherwise m_axis stays as it was.
-            if (m_chart.IsValidRef(m_chart, false))
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 if (m_chart.m_viewPolar.m_listAxesPolar.Count > 0)
                 {

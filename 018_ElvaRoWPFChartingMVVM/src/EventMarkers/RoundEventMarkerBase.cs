@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // Reference comparison, so setting the same style instance again does not recalculate.
             if (that.m_symbol != e1)
             {
-                that.setSymbolStyle(e1);
+                that.anekx(e1);
                 that.InvalidateChart(0, null);
             }
         }

@@ -142,8 +142,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             m_axisSmith = axis;
             CommonEventMarkerInit();
 
-            SetEventMarkerLabel(label);
-            SetEventMarkerSymbol(symbol);
+            anekw(label);
+            anekx(symbol);
             // Offset is written to the fields first and then pushed to the dependency properties
             // below, so the fields and the properties start out equal.
             m_offset.m_iX = offset.X;

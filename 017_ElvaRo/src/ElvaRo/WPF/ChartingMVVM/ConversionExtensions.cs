@@ -91,6 +91,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			return new System.Windows.Size(size.Width, size.Height);
 		}
+		// Written from its caller (GetLastOutputStreamFormat): the engines' capture format at the chart's public boundary. Both
+		// engines hand 32-bit rows in B,G,R,A byte order, which is Bgra32; None is Default.
+		internal static System.Windows.Media.PixelFormat ToMediaPixelFormat(this ElvaRo.WPF.BindableCharting.PixelFormat format)
+		{
+			return format == ElvaRo.WPF.BindableCharting.PixelFormat.None ? System.Windows.Media.PixelFormats.Default : System.Windows.Media.PixelFormats.Bgra32;
+		}
 		internal static ElvaRo.RenderingDefinitions.PointFloat ToRenderingType(this PointFloat value)
 		{
 			return new ElvaRo.RenderingDefinitions.PointFloat(value.X, value.Y);
