@@ -398,9 +398,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem firstLabel = firstIndex >= 0 ? labelState.amykh[firstIndex] : null;
 										axisContext.amykm(axisMin, firstLabel, firstIndex, axisContext.amykk, ref axisState, ref labelState);
 									}
-									// tickValues[^1] is the last tick. The last label, if any, is
+									// tickValues[tickValues.Length - 1] is the last tick. The last label, if any, is
 									// handed over so amykm can relate the end-point label to it.
-									if (labelCount == 0 || axisMax > tickValues[^1])
+									if (labelCount == 0 || axisMax > tickValues[tickValues.Length - 1])
 									{
 										int lastIndex = labelState.amykh.Count - 1;
 										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem lastLabel = lastIndex >= 0 ? labelState.amykh[lastIndex] : null;

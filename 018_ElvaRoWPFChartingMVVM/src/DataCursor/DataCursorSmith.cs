@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
                 (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ValueRangePalette.GetColorByValue(m_dataCursorItems.ClosestDataPoint.Y, out Color);
                 BackGroundColor = Color;
             }
-            else if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.Single)
+            else if ((m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).ColorStyle == PolarColorStyle.LineStyle)
             {
                 BackGroundColor = GetIndicatorColor(seriesTest);
             }
@@ -269,7 +269,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
 
             // The real label sits where the real value lies on the horizontal axis (imaginary part
             // 0). If that position cannot be mapped, nothing further is updated for this point.
-            pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).ToPointFloatRD();
+            pfRealTextLocation = axis.ValueToCoord(new PointSmith(x, 0, null), false).RDConv();
 
             if (pfRealTextLocation.IsNaN) return;
             PointSmith zeroZeroValue = (m_dataCursorItems.m_refAttachedSeries as SeriesBaseSmith).m_axisSmith.CoordToValue((new PointFloat(axis.m_pointCenter.X, axis.m_pointCenter.Y)).ToChartType(), false);
@@ -290,7 +290,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // This is the right edge of the grid on the horizontal line through the center,
             // measured without any label alignment offset.
             PointFloat m_WithoutPAC = new PointFloat(axis.m_pointCenter.X + (float)axis.m_dGridDiameterMax / 2, axis.m_pointCenter.Y); //without preceding alignment correction
-            PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.m_Img, null), false).ToPointFloatRD();
+            PointFloat m_PointTest = axis.ValueToCoord(new PointSmith(x, zeroZeroValue.ImgValue_Internal, null), false).RDConv();
             // r is the pixel distance from the real value's point to the right grid edge, which is
             // the diameter of the guide circle for that real value.
             double r = GetDistanceTwoPoints(m_PointTest, m_WithoutPAC);
@@ -299,7 +299,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointFloat[] unUsedPoints = null;
             RectangleRD BloomingBoxUnused = new RectangleRD();
             PointSmith pstest = axis.CoordToValue((new PointFloat(m_PointTest.X, axis.m_pointCenter.X - (axis.m_pointCenter.X - m_PointTest.X))).ToChartType(), false);
-            axis.ValueToCoord(pstest, false).ToPointFloatRD();
+            axis.ValueToCoord(pstest, false).RDConv();
             // This is the midpoint between the real label position and the right grid edge, used
             // as the circle center. For example, with the label at X 600 and the edge at X 700,
             // the center is 600 - (600 - 700) / 2 = 650, and for r = 100 the radius r/2 = 50 spans
@@ -316,9 +316,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // This finds the imaginary-axis value for a point far beyond the right grid edge: 400
             // px plus half the label width. ImgTextSize here still holds the size measured on the
             // previous update, and is zero on the first one.
-            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_pointCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_pointCenter.Y)).ToChartType(), false).m_Img,  y, null);
-            pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
-            PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).ToPointFloatRD();
+            PointSmith imgTextPosPSmith = new PointSmith(axis.CoordToValue((new PointFloat( axis.m_pointCenter.X + (float)maxDiameter + 400 + (ImgTextSize.Width/2), axis.m_pointCenter.Y)).ToChartType(), false).ImgValue_Internal,  y, null);
+            pfImgTextLocation = axis.ValueToCoord(imgTextPosPSmith, false).RDConv();
+            PointFloat pfImg = axis.ValueToCoord(imgTextPosPSmith, false).RDConv();
 
 
             string text2;
@@ -335,15 +335,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             RectangleRD measuredSizeImg = m_chart.amxcp(text2, GetFont());
             ImgTextSize = measuredSizeImg.Size;
-            imgTextPosPSmith.Normalize(m_chart.ViewSmith.m_Axis.m_dRefValue);
+            imgTextPosPSmith.Normalize_Internal(m_chart.ViewSmith.m_Axis.m_dRefValue);
             // This is the label's angle around the grid center in degrees. Y is negated because
             // screen Y grows downward, so an angle of 90 points up.
-            ImgCorrected = ChartExtensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_pointCenter.Y)), (pfImgTextLocation.X - axis.m_pointCenter.X)));
+            ImgCorrected = Extensions.Extensions.RadToDeg(Math.Atan2(((float)(-1.0f) * (pfImgTextLocation.Y - axis.m_pointCenter.Y)), (pfImgTextLocation.X - axis.m_pointCenter.X)));
             // The label is pushed further out along that angle by 40 px plus half its width. For
             // example, a 60 px wide text moves 70 px outward from the grid point.
             double calulcatedDistance = 40 + (float)(measuredSizeImg.Size.Width / 2);
-            pfImgTextLocation.X += (float)(calulcatedDistance * Math.Cos(ChartExtensions.DegToRad(ImgCorrected)));
-            pfImgTextLocation.Y -= (float)(calulcatedDistance * Math.Sin(ChartExtensions.DegToRad(ImgCorrected)));
+            pfImgTextLocation.X += (float)(calulcatedDistance * Math.Cos(Extensions.Extensions.DegToRad(ImgCorrected)));
+            pfImgTextLocation.Y -= (float)(calulcatedDistance * Math.Sin(Extensions.Extensions.DegToRad(ImgCorrected)));
             // Angles from 90 to 180 and from -180 to -90 are turned by 180 degrees so the text
             // never reads upside down. For example, 135 is drawn at -45.
             ImgText = new BatchTextDrawItem(this, null, text2, pfImgTextLocation, GetFont(),
@@ -382,7 +382,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // The out parameter replaces m_ddSmithAxisLineImg built above, so the imaginary line
             // drawn in Render is the grid arc for the normalised imaginary value. The text item,
             // angle and point outputs are not used.
-            axis.MakeGridDrawDataint(imgTextPosPSmith.m_Img, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
+            axis.MakeGridDrawDataint(imgTextPosPSmith.ImgValue_Internal, AxisSmith.AxisDirection.Img, m_Configure.m_ImgLineStyle, new SharedFont("comic saints", 12), (ColorRD)Color.FromArgb(255, 255, 255, 255), rectangleRD, maxDiameter, out m_ddSmithAxisLineImg, out batchTextDrawItem, ref rotationAngle, out PointFloat pftest);
             #endregion
 
         }

@@ -424,15 +424,15 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             m_border = new Border(this);
             m_border.m_dWidth = 2;
             m_border.m_style = BorderType.None;
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyrx), ref m_border.m_color1UI);
-            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyry), ref m_border.m_color2UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableBorder), ref m_border.m_color1UI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SemiTransparentYellow), ref m_border.m_color2UI);
             m_padding = new Thickness(2);
-            m_titleFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
+            m_titleFontRD = DefaultFonts.Create(FontUsage.DataCursorResultTableTitle);
             m_titleFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_titleFontRD, this);
-            m_dataRowFontRD = global::DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
+            m_dataRowFontRD = DefaultFonts.Create(FontUsage.DataCursorResultTableRow);
             m_dataRowFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_dataRowFontRD, this);
             m_entries = new List<SeriesEntry>();
-            ChartTools.SetColorAndUpdateColorWPF(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.amyse), ref m_textColorUI);
+            ChartTools.SetColorAndUpdateColorWPF(ref m_textColor, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.DataCursorTableText), ref m_textColorUI);
             // Done last, because the change callbacks compare against the fields set above and
             // return early when they already match, so nothing is disposed or rebuilt here.
             UpdateDependencyProperties();
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         /// Identifies the TextColor dependency property.
         /// </summary>
         public readonly static DependencyProperty TextColorProperty =
-            ChartNode.RegisterDependencyProperty<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.amyse, new PropertyChangedCallback(OnTextColorChanged), null, null);
+            ChartNode.RegisterDependencyProperty<Color, ResultTable>(global::tastd.anfys(34094), DefaultColors.DataCursorTableText, new PropertyChangedCallback(OnTextColorChanged), null, null);
 
 
         #endregion

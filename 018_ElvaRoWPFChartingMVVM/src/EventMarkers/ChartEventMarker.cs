@@ -86,9 +86,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          // to it.
          if(m_symbol != null) m_symbol.Dispose();
          m_symbol = new PointShapeStyle(this);
-         ChartTools.CalcColor(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1);
-         ChartTools.CalcColor(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2);
-         ChartTools.CalcColor(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3);
+         ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color1UI, Colors.Red, ref m_symbol.m_color1RD);
+         ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color2UI, Colors.Black, ref m_symbol.m_color2RD);
+         ChartTools.SetColorAndUpdateColorRD(ref m_symbol.m_color3UI, Colors.Yellow, ref m_symbol.m_color3RD);
          m_symbol.m_enumLinearGradientDirection = Direction.Right;
          m_symbol.m_enumShape = Shape.Rectangle;
          m_symbol.m_dHeight = 10.0;
@@ -118,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             }
             if(m_symbol != null)
             {
-               ElvaRo.Common.InternalExtensions.InternalExtensions.amwit((IChartNode)m_symbol, ref m_symbolData);
+               ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(m_symbol, ref m_symbolData);
             }
             return m_symbolData;
          }
@@ -163,8 +163,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
          }
          // The offset runs from the mouse to the symbol centre, so dragging keeps the grab point
          // fixed. With a start X of 100, width 10 and a mouse X of 103, the offset is 2.
-         m_lMouseOffsetX = (int)(m_dStartPosX + m_symbol.Width / 2.0) - m_iDragStartItemPositionX;
-         m_lMouseOffsetY = (int)(m_dStartPosY + m_symbol.Height / 2.0) - m_iDragStartItemPositionY;
+         anbyn = (int)(m_iX + m_symbol.Width / 2.0) - m_iDragStartItemPositionX;
+         anbyo = (int)(m_iY + m_symbol.Height / 2.0) - m_iDragStartItemPositionY;
       }
       /// <exclude />
       protected override void SetItemDragPosition(int x, int y, bool FinalPosition)
@@ -190,9 +190,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                if(axisY != null)
                {
                   double dDummyX;
-                  axisX.mouseToValue(x + m_lMouseOffsetX, out dDummyX, m_bClipInsideGraph || m_bClipInsideXRange);
+                  axisX.muddw(x + anbyn, out dDummyX, m_bClipInsideGraph || m_bClipInsideXRange);
                   double dDummyY;
-                  double ytemp = (double)(y + m_lMouseOffsetY - m_offset.m_iY);
+                  double ytemp = (double)(y + anbyo - m_offset.m_iY);
                   // Y is clamped between the top margin and the view height minus the bottom
                   // margin. With a height of 400 and a bottom margin of 30, any Y above 370
                   // becomes 370.
@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         ytemp = (double)base.m_chart.m_iClientSizeH - base.m_chart.m_viewXY.m_iMarginBottom;
                      }
                   }
-                  axisY.mouseToValue((float)ytemp, out dDummyY);
+                  axisY.CoordToValue((float)ytemp, out dDummyY, false);
                   m_pointMouseMoveValuePosition = new PointDouble2D(dDummyX, dDummyY);
                }
             }
@@ -238,7 +238,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                // A bound marker turns the mouse position into an axis value and stores it in
                // XValue.
-               m_axisX.mouseToValue(m_iMouseDownX + m_lMouseOffsetX + m_iMouseMoveOffsetFromDownX, out m_dXValue, m_bClipInsideGraph);
+               m_axisX.muddw(m_iMouseDownX + anbyn + m_iMouseMoveOffsetFromDownX, out m_dXValue, m_bClipInsideGraph);
                SetCurrentValue(XValueProperty, m_dXValue);
             }
          }

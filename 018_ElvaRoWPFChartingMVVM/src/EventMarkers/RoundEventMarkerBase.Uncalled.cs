@@ -1,5 +1,7 @@
-// Uncalled member of RoundEventMarkerBase (018 EventMarkers/RoundEventMarkerBase.cs), kept out of the build: nothing reads
-// XorGdiBufferFlow, it overrides no base member, and its type FlowUncheckedBufferEx is declared by no part. Moved here verbatim.
+// Uncalled members of RoundEventMarkerBase (018 EventMarkers/RoundEventMarkerBase.cs), kept out of the build: nothing reads
+// XorGdiBufferFlow, it overrides no base member, and its type FlowUncheckedBufferEx is declared by no part. FireUserInputEvent
+// overrides no base member either (no part declares it; its PointIntInternal is declared nowhere) and only calls the base.
+// Moved here verbatim.
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -29,6 +31,13 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 m_chart.InitUpdateXorFlowBuffer(m_symbol, ref m_XorGdiBufferFlow);
                 return m_XorGdiBufferFlow;
             }
+        }
+        internal override bool FireUserInputEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, PointIntInternal ptMouseLocation, bool ctrlKeyDown, bool shiftDown, bool altDown)
+        {
+
+            return base.FireUserInputEvent(e, type, ptMouseLocation, ctrlKeyDown, shiftDown, altDown);
+
+
         }
     }
 }

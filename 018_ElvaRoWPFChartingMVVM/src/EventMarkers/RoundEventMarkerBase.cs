@@ -189,14 +189,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                 if (bEmitPositionChanged)
                     if (EmitPositionChanged())
                         flags = flags | 32768;
-            InvalidateNode(this, this, flags, ""); 
-        }
-        internal override bool FireUserInputEvent(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType type, PointIntInternal ptMouseLocation, bool ctrlKeyDown, bool shiftDown, bool altDown)
-        {
-
-            return base.FireUserInputEvent(e, type, ptMouseLocation, ctrlKeyDown, shiftDown, altDown);
-
-
+            ChildPropertyChanged(this, this, flags, ""); 
         }
 
 

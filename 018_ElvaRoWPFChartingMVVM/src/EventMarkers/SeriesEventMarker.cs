@@ -200,9 +200,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         m_symbolData.m_color2UI = m_symbol.m_color2UI;
         m_symbolData.m_color3 = m_symbol.m_color3RD;
         m_symbolData.m_color3UI = m_symbol.m_color3UI;
-        m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTint;
+        m_symbolData.m_colorBitmapImageTint = m_symbol.m_colorBitmapImageTintRD;
         m_symbolData.m_colorBitmapImageTintUI = m_symbol.m_colorBitmapImageTintUI;
-        m_symbolData.m_colorBorder = m_symbol.m_colorBorder;
+        m_symbolData.m_colorBorder = m_symbol.m_colorBorderRD;
         m_symbolData.m_colorBorderUI = m_symbol.m_colorBorderUI;
         m_symbolData.m_enumGradientFill = m_symbol.m_enumGradientFill;
         m_symbolData.m_enumLinearGradientDirection = m_symbol.m_enumLinearGradientDirection;
@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         m_symbolData.m_dBorderWidth = m_symbol.m_dBorderWidth;
         m_symbolData.m_dHeight = m_symbol.m_dHeight;
         m_symbolData.m_dWidth = m_symbol.m_dWidth;
-        m_symbolData.m_iBitmapImageWidth = m_symbol.m_iBitmapImageWidth;
-        m_symbolData.m_iBitmapImageHeight = m_symbol.m_iBitmapImageHeight;
+        m_symbolData.m_iBitmapImageWidth = m_symbol.m_iBitmapWidth;
+        m_symbolData.m_iBitmapImageHeight = m_symbol.m_iBitmapHeight;
         m_symbolData.m_enumShape = angox();
         return m_symbolData;
       }
@@ -477,9 +477,9 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         // code falls back to the first record of the chosen set, and only if that set is
         // non-empty.
         int iCheckRec = (m_axisX.m_enumScrollMode == XAxisScrollMode.Sweeping
-        ? m_axisX.anfiv(x) : 0);
+        ? m_axisX.muddp(x) : 0);
         tasqq rec;
-        if (!m_axisX.anfix(x, iCheckRec, out rec))
+        if (!m_axisX.muddr(x, iCheckRec, out rec))
         {
           if (iCheckRec == 0 && 0 < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count)
           {
@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             // lies strictly closer. For example, with X = 2.6, samples at 2 and 3, and index
             // pointing at 2: |2.6 - 3| = 0.4 is less than 0.6, so the index becomes the one at 3.
             // On a tie, the lower index is kept.
-            index = sampleseries.ancwg(m_pointMouseMoveValuePosition.X);
+            index = sampleseries.GetSampleIndex(m_pointMouseMoveValuePosition.X);
             if (index + 1 < sampleseries.m_iPointCount)
             {
               double x1 = series.getX(index + 1);
@@ -697,7 +697,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
         x = (int)series.m_axisX.mtyav(m_dXValue, rangeMin, rangeMax);
         y = (int)series.m_axisY.ValueToCoord(m_dYValue, false);
       }
-      if (series.ancgs(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
+      if (series.SolveNearestDataPointByCoordInternal(x, y, out dxn, out dyn, out nearestIndex, false, getAbove))
       {
         res.CoordBottom = res.CoordTop = series.m_axisY.ValueToCoord(dyn, false);
         res.MinIndex = nearestIndex;
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
       {
         return false;
       }
-      if (!AxisX.anfjz(xAxis, segmentIndex, m_dXValue, m_bClipInsideGraph))
+      if (!AxisX.mudeq(xAxis, segmentIndex, m_dXValue, m_bClipInsideGraph))
       {
         return false;
       }
@@ -911,7 +911,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             if (m_owner is SampleDataSeries)
             {
               SampleDataSeries sampleseries = m_owner as SampleDataSeries;
-              index = sampleseries.ancwg(m_dXValue);
+              index = sampleseries.GetSampleIndex(m_dXValue);
 
               if (index + 1 < sampleseries.m_iPointCount)
               {

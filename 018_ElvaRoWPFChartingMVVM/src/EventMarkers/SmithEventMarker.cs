@@ -234,14 +234,14 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 // Drag offsets keep the grab point relative to the marker; snapping below looks up
                 // the raw cursor x and y, not this shifted point.
-                PointFloat rD = new PointFloat(x + DragOffsetX,y + DragOffsetY);
+                ElvaRo.RenderingDefinitions.PointFloat rD = new ElvaRo.RenderingDefinitions.PointFloat(x + anbyn, y + anbyo);
 
                 switch (SnapToClosestPoint)
                 {
                     case RoundEventMarkerBase.MarkerSnapToType.None: break;
                     //=================================
                     case RoundEventMarkerBase.MarkerSnapToType.All:  //All
-                        m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), ref rD);
+                        m_axisSmith.m_ViewBase.FindClosestPoint(new ElvaRo.RenderingDefinitions.PointFloat(x, y), ref rD);
                         break;
                     //====
                     default:
@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                             double value;
                             // A NaN result means no data point was found, in which case the
                             // unsnapped drag position is kept.
-                            PointFloat newPos = m_axisSmith.m_ViewBase.AdaptMarkerPositionToClosestPoint(new PointFloat(x, y), series, out value);// adapt x&y to closest data point
+                            ElvaRo.RenderingDefinitions.PointFloat newPos = m_axisSmith.m_ViewBase.FindClosestPoint(new ElvaRo.RenderingDefinitions.PointFloat(x, y), series, out value);// adapt x&y to closest data point
                             if (!newPos.IsNaN)
                                 rD = newPos;
                         }
@@ -261,11 +261,11 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
                 // Non-short-circuit OR; the final drop always updates, even when the point did not
                 // move since the last intermediate step.
-                if (m_pPos.RDConv() != rD.RDConv() | finalPosition) 
+                if (m_pPos.RDConv() != rD | finalPosition) 
                 {
                     //Actually position changed:
                     m_bPositionNeedsUpdating = true;
-                    m_pPos = rD;
+                    m_pPos = rD.RDConv();
 
                     if (finalPosition)
                     {
@@ -321,7 +321,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                     m_pPos = new PointFloat(x,y);
                 }
 
-                EmitChanged(reallyChanged);
+                invalidate(reallyChanged);
             }
         }
 

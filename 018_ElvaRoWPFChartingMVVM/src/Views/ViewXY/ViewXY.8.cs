@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 for (int i = 0; i < info.SegmentCount; i++)
                 {
                     info.SegmentTops[i] = m_listYAxes[i].m_fCachedTop;
-                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
+                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_fCachedHeight;
                 }
             }
             else if( ( (layout == YAxesLayout.Segmented) && (iYASegInAxisLayout <= 1) ) || 
@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // The bottom is measured from FirstSegmentTop, which is still the margin-based
                 // default at this point. It is not measured from the top chosen just above, and it
                 // uses the first axis height in both cases.
-                info.SegmentBottoms = new float[] { info.FirstSegmentTop + m_listYAxes[0].m_iHeight };
+                info.SegmentBottoms = new float[] { info.FirstSegmentTop + m_listYAxes[0].m_fCachedHeight };
             }
             else if (layout == YAxesLayout.Stacked)
             {
@@ -158,7 +158,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 for (int i = 0; i <= info.SegmentCount - 1; i++)
                 {
                     info.SegmentTops[i] = m_listYAxes[i].m_fCachedTop;
-                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_iHeight;
+                    info.SegmentBottoms[i] = info.SegmentTops[i] + m_listYAxes[i].m_fCachedHeight;
                 }
             }
             else if (layout == YAxesLayout.Segmented)

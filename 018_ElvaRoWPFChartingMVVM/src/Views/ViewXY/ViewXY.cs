@@ -66,6 +66,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         [NonSerialized] internal IList<SeriesBaseXY> m_listVisibleSeriesSorted;
         // 016 ViewXY.cs:156 m_listAllSeries under the name Dispose (ViewXY.8) clears; declared in no 017/018 piece.
         [NonSerialized] internal IList<SeriesBaseXY> m_renderDataCache;
+        // 016 ViewXY.cs:159/:162, the next two fields after m_listAllSeries (018 scrambles anamc/anamd); read and written only by the chart; declared in no 017/018 piece.
+        [NonSerialized] internal int m_iLastYAxisCount, m_iLastXAxisCount;
         [NonSerialized]
         internal int m_iListVisibleSeriesSortedCount, m_iListVisibleSeriesSortedCountFirstAxisY;
         [NonSerialized] internal bool m_bFirstDraw;

@@ -248,11 +248,14 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iIndendedNextTick;
 		internal bool isPrinting;
 		// Print state PrintProvider sets (declared in no part; written from its callers as 018 PrintAsyncUtil's m_printerSettings /
-		// m_pageSettings / m_bBufferAreaModified at the same statements): the printer settings handed to the print document (null keeps
-		// the document's own), the page being printed as vector output, and the static-render flag of a print pass.
+		// m_pageSettings at the same statements): the printer settings handed to the print document (null keeps the document's own)
+		// and the page being printed as vector output. The static-render flag of a print pass is lmtbu (016 Printer sets
+		// m_bCaptureImage at the same statements), so the drawn frame raises ImageDrawnOnChart and the page is completed.
 		internal System.Drawing.Printing.PrinterSettings PrinterSettings_;
 		internal System.Drawing.Printing.PageSettings PrintPageSettings_AmIPrinting;
-		internal bool isStatic;
+		// The page settings the public Print takes a copy of and PrintWithPageSetup stores (011 LanneRen.6 m_pageSettings; declared
+		// in no 008/011 part; 016 LightningChart.Fields.cs:249).
+		internal System.Drawing.Printing.PageSettings m_pageSettings;
 		// The mouse buttons held when the pointer left the control (016 m_mouseStateAtLeave; LightningChart.cs ibijt/ibiju/ibijv; declared in no part).
 		internal global::gtayt lmtiz;
 		// Declared in no part; PointLineSeries.AddPoints (017 join) reads it; Off, set by nothing (015 LightningChart.Fields.cs:90 the same).

@@ -10208,3 +10208,195 @@ namespace ElvaRo.WinForms.Charting
         }
     }
 }
+
+// The chart's public print members: joined at method level from 011_ElvaRoWinFormsCharting/src/LanneRen.6.cs:890-1118
+// (PrintPreview(), PrintPreview(header, footer, autoCloseAfterPrint), Print(), PrintWithPageSetup, PrintWithPrinterSelection,
+// ResetPageSettings, Print(8 arguments); that file, the chart half whose class piece 008's LanneRen.6.cs holds, stays out of
+// the build; 016 LightningChart.6.cs has the same steps). Names pointed at this flavour's: HasRenderDevice = CheckDrawingReady
+// (the same three checks), GetUpdateType = UpdateChartUpdateType (joined from it earlier), IsRenderingRunning() = the draw
+// timer's state ChartTools.IsTimerEnabled(lmtbp) (016 IsDrawTimerEnabled; the flag PrintProvider hands to ibiiy's timer
+// restart), PrintPreviewDialogWithHeaderAndFooter = Printing.Preview (the same constructor: chart, header, footer,
+// close-after-print, update type, timer state), PrintingService = PrintProvider (its 6th argument is the settings store the
+// preview also reads, where 011 passed the two texts; DoPrint sets the texts), PrintWithSelectedMethod = DoPrint,
+// PrintRequest/PrintRequestHandler = ImageDrawnOnChart/ImageDrawnHandler (raised when a captured frame is drawn),
+// OnPrintRequest of the print service = PrintProvider.CompletePrint, m_printerSettings = PrinterSettings_.
+namespace ElvaRo.WinForms.Charting
+{
+    using System.Drawing.Printing;
+    using System.Windows.Forms;
+
+    public sealed partial class LightningChart
+    {
+		/// <summary>
+		/// Show pringint dialog and print chart.
+		/// </summary>
+		public void PrintPreview()
+		{
+			if (!CheckDrawingReady())
+			{
+				return;
+			}
+
+			Charting.Printing.Preview dialog =
+				new Charting.Printing.Preview(this, null, null, false, UpdateChartUpdateType(), ChartTools.IsTimerEnabled(lmtbp));
+
+			// Subscribed only for the life of the modal dialog. Removing a new delegate instance
+			// works because delegates with the same target and method compare equal.
+			ImageDrawnOnChart += new ImageDrawnHandler(dialog.OnPrintRequest);
+			dialog.ShowDialog();
+			ImageDrawnOnChart -= new ImageDrawnHandler(dialog.OnPrintRequest);
+
+			dialog.Dispose();
+		}
+
+		public void PrintPreview(string header, string footer, bool autoCloseAfterPrint)
+		{
+			if (!CheckDrawingReady())
+			{
+				return;
+			}
+
+			Charting.Printing.Preview dialog = new Charting.Printing.Preview(this, header, footer, autoCloseAfterPrint, UpdateChartUpdateType(), ChartTools.IsTimerEnabled(lmtbp));
+
+			ImageDrawnOnChart += new ImageDrawnHandler(dialog.OnPrintRequest);
+			dialog.ShowDialog();
+			ImageDrawnOnChart -= new ImageDrawnHandler(dialog.OnPrintRequest);
+
+			dialog.Dispose();
+		}
+
+		/// <summary>
+		/// Print chart
+		/// </summary>
+		public void Print()
+		{
+			// Padding(-1) makes every margin negative, so the page settings keep their own
+			// margins.
+			Print(ImageType.Raster, false, false, false, null, null, true, new Padding(-1));
+		}
+
+		/// <summary>
+		/// Print with printer settings dialog.
+		/// </summary>
+		public void PrintWithPageSetup(bool reset, bool print)
+		{
+			if (!CheckDrawingReady())
+			{
+				return;
+			}
+
+			PageSetupDialog pageSetupDialog = new PageSetupDialog();
+
+			if (reset)
+				pageSetupDialog.Reset();
+
+			PrintDocument pDoc = new PrintDocument();
+			// Stored printer settings are passed as they are; without them, a clone of a new
+			// document's settings is used.
+			pageSetupDialog.PrinterSettings = PrinterSettings_ != null ? PrinterSettings_ : (PrinterSettings)pDoc.PrinterSettings.Clone();
+
+			// A reset, or the absence of stored settings, starts from a fresh PageSettings.
+			if (reset || m_pageSettings == null)
+				pageSetupDialog.PageSettings = new PageSettings();
+			else
+				pageSetupDialog.PageSettings = (PageSettings)m_pageSettings.Clone();
+
+			pageSetupDialog.AllowPrinter = true;
+			pageSetupDialog.EnableMetric = true;
+			pageSetupDialog.ShowNetwork = true;
+
+			if (DialogResult.OK == pageSetupDialog.ShowDialog())
+			{
+				// On OK only the page settings are kept, and the optional Print uses them. Printer
+				// settings chosen in this dialog are not stored.
+				m_pageSettings = (PageSettings)pageSetupDialog.PageSettings.Clone();
+				if (print)
+					Print();
+			}
+		}
+
+		/// <summary>
+		/// Print with printer selection dialog ONLY.
+		/// </summary>
+		public void PrintWithPrinterSelection()
+		{
+			if (!CheckDrawingReady())
+			{
+				return;
+			}
+
+			PrintDialog printDialog = new PrintDialog();
+			printDialog.Document = new PrintDocument();
+			printDialog.PrinterSettings = PrinterSettings_ != null ? PrinterSettings_ : new PrinterSettings();
+
+			printDialog.UseEXDialog = true;
+			printDialog.AllowCurrentPage = true;
+			printDialog.AllowPrintToFile = true;
+			printDialog.AllowSelection = true;
+			printDialog.AllowSomePages = true;
+			printDialog.ShowHelp = true;
+			printDialog.ShowNetwork = true;
+
+
+			if (DialogResult.OK == printDialog.ShowDialog())
+			{
+				// Stored as a clone so that later dialog changes do not alter it.
+				PrinterSettings_ = (PrinterSettings)printDialog.PrinterSettings.Clone();
+				Print();
+			}
+		}
+
+		/// <summary>
+		/// Reset page settings to orginal printing.
+		/// </summary>
+		public void ResetPageSettings()
+		{
+			// The next Print starts from a new PageSettings.
+			m_pageSettings = null;
+		}
+
+		/// <summary>
+		/// Print with printing margins.
+		/// </summary>
+		/// <param name="type">type of print</param>
+		/// <param name="backgroundFill">is background drawn</param>
+		/// <param name="graphFill">is graph drawn background as well</param>
+		/// <param name="doubleRasterResolution">in raster type</param>
+		public void Print(ImageType type, bool backgroundFill, bool graphFill, bool doubleRasterResolution, string header, string footer, bool keepAspectRatio, Padding margins)
+		{
+			if (!CheckDrawingReady())
+			{
+				return;
+			}
+
+			// Make new page settings for print operation.
+			PageSettings pageSettings = null;
+			// Works on a clone, so the margin overrides below never change the stored page
+			// settings.
+			if (m_pageSettings != null)
+				pageSettings = (PageSettings)m_pageSettings.Clone();
+			else
+				pageSettings = new PageSettings();
+
+			PrintProvider printingService = new PrintProvider(null, null, this, pageSettings, new PrintDocument(), new Charting.Printing.PrintSettingsStore(), UpdateChartUpdateType(), ChartTools.IsTimerEnabled(lmtbp));
+
+			// Subscribed only for the duration of this print call.
+			this.ImageDrawnOnChart += new ImageDrawnHandler(printingService.CompletePrint);
+
+			// A negative side keeps the margin from the page settings, while zero or more replaces
+			// it. PageSettings margins are in hundredths of an inch, so 50 is half an inch.
+			if (0 <= margins.Bottom)
+				pageSettings.Margins.Bottom = margins.Bottom;
+			if (0 <= margins.Left)
+				pageSettings.Margins.Left = margins.Left;
+			if (0 <= margins.Right)
+				pageSettings.Margins.Right = margins.Right;
+			if (0 <= margins.Top)
+				pageSettings.Margins.Top = margins.Top;
+
+			printingService.DoPrint(type, backgroundFill, graphFill, doubleRasterResolution, header, footer, keepAspectRatio, pageSettings);
+
+			this.ImageDrawnOnChart -= new ImageDrawnHandler(printingService.CompletePrint);
+		}
+    }
+}

@@ -279,7 +279,7 @@ namespace ElvaRo.WinForms.Charting
                 m_chart.ibigt(true);
                 m_chart.lmtcq = oldValue;
 
-                m_chart.isStatic = true;
+                m_chart.lmtbu = true;
                 m_chart.isPrinting = true;
 
                 if(!RasterExport)
@@ -336,7 +336,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         internal void CompletePrint()
         {
-            m_chart.isStatic = false;
+            m_chart.lmtbu = false;
             m_chart.isPrinting = false;
 
             if(mbForceUpdate || bmp == null)

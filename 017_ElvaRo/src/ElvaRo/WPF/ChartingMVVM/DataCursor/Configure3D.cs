@@ -87,9 +87,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             this.SetCurrentValue(YAxisArrowUseSeriesColorProperty, m_bYAxisArrowUseSeriesColor);
             this.SetCurrentValue(ZAxisArrowUseSeriesColorProperty, m_bZAxisArrowUseSeriesColor);
             // ColorRD values are converted to WPF Color for the Color-typed properties.
-            this.SetCurrentValue(XAxisArrowBackgroundProperty, InternalUtils.ToColor(m_XAxisArrowBackground));
-            this.SetCurrentValue(YAxisArrowBackgroundProperty, InternalUtils.ToColor(m_YAxisArrowBackground));
-            this.SetCurrentValue(ZAxisArrowBackgroundProperty, InternalUtils.ToColor(m_ZAxisArrowBackground));
+            this.SetCurrentValue(XAxisArrowBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_XAxisArrowBackground));
+            this.SetCurrentValue(YAxisArrowBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisArrowBackground));
+            this.SetCurrentValue(ZAxisArrowBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ZAxisArrowBackground));
         }
 
         internal void Render(RenderContext3D context)

@@ -405,12 +405,12 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
       SetCurrentValue(XAxisLabelVisibleProperty, m_bXAxisLabelVisible);
       SetCurrentValue(XAxisLabelUseSeriesColorProperty, m_bXAxisLabelUseSeriesColor);
       SetCurrentValue(YAxisLabelUseSeriesColorProperty, m_bYAxisLabelUseSeriesColor);
-      SetCurrentValue(YAxisLabelBorderColorProperty, Converters.colorRD2mediaColor(m_YAxisLabelBorderColor));
-      SetCurrentValue(XAxisLabelBorderColorProperty, Converters.colorRD2mediaColor(m_XAxisLabelBorderColor));
-      SetCurrentValue(XAxisLabelBackgroundProperty, Converters.colorRD2mediaColor(m_XAxisLabelBackground));
-      SetCurrentValue(YAxisLabelBackgroundProperty, Converters.colorRD2mediaColor(m_YAxisLabelBackground));
-      SetCurrentValue(YAxisLabelForegroundProperty, Converters.colorRD2mediaColor(m_YAxisLabelForeground));
-      SetCurrentValue(XAxisLabelForegroundProperty, Converters.colorRD2mediaColor(m_XAxisLabelForeground));
+      SetCurrentValue(YAxisLabelBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisLabelBorderColor));
+      SetCurrentValue(XAxisLabelBorderColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_XAxisLabelBorderColor));
+      SetCurrentValue(XAxisLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_XAxisLabelBackground));
+      SetCurrentValue(YAxisLabelBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisLabelBackground));
+      SetCurrentValue(YAxisLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_YAxisLabelForeground));
+      SetCurrentValue(XAxisLabelForegroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_XAxisLabelForeground));
     }
 
     internal void cloneMembers_6oy(ConfigureXY src_) {
