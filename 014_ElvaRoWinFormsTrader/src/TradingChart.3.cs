@@ -865,6 +865,10 @@ namespace ElvaRo.WinForms.Trader
                 chartButton = true;
                 _startTime = startTime;
                 _endTime = endTime;
+                // The fetched bars are shown between _rangeStart and _rangeEnd (setStockData), as
+                // the range buttons set them before their fetch.
+                _rangeStart = startTime;
+                _rangeEnd = endTime;
                 foreach (ToggleButton btn in GetAllRangeButtons())
                 {
                     btn.IsChecked = false;

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     public static readonly Color ScrollBar_ButtonOptions_Color1WPF = Color.FromArgb(ScrollBarButtonColor1.A, ScrollBarButtonColor1.R, ScrollBarButtonColor1.G, ScrollBarButtonColor1.B);
     public static readonly Color ScrollBar_ButtonOptions_Color2WPF = Color.FromArgb(ScrollBarButtonColor2.A, ScrollBarButtonColor2.R, ScrollBarButtonColor2.G, ScrollBarButtonColor2.B);
 
-    public static readonly Color ScrollBar_ButtonOptions_Icon_BorderColorWPF = Color.FromArgb(ScrollBar_ButtonOptions_Icon_BorderColorWPF.A, ScrollBar_ButtonOptions_Icon_BorderColorWPF.R, ScrollBar_ButtonOptions_Icon_BorderColorWPF.G, ScrollBar_ButtonOptions_Icon_BorderColorWPF.B);
+    public static readonly Color ScrollBar_ButtonOptions_Icon_BorderColorWPF = Color.FromArgb(ScrollBarButtonDownBorderColor.A, ScrollBarButtonDownBorderColor.R, ScrollBarButtonDownBorderColor.G, ScrollBarButtonDownBorderColor.B);
     public static readonly Color ScrollBar_ButtonOptions_Icon_Color1WPF = Color.FromArgb(ScrollBarButtonIconColor1.A, ScrollBarButtonIconColor1.R, ScrollBarButtonIconColor1.G, ScrollBarButtonIconColor1.B);
     public static readonly Color ScrollBar_ButtonOptions_Icon_Color2WPF = Color.FromArgb(ScrollBarButtonIconColor2.A, ScrollBarButtonIconColor2.R, ScrollBarButtonIconColor2.G, ScrollBarButtonIconColor2.B);
 

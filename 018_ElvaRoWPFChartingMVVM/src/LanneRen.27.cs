@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             if (0 < hlList.Count) {
-                this.amxya(hlList, iIndex, dPosition, iSide, dMinX, dMaxX);
+                this.ProcessHighLowSeriesList(hlList, iIndex, dPosition, iSide, dMinX, dMaxX);
             }
         }
 

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     if (high_low_series_list.Count > 0)
                     {
-                        amxya(high_low_series_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
+                        ProcessHighLowSeriesList(high_low_series_list, 1, axisX.m_dMinimum, 0, axisX.m_dMinimum, axisX.m_dMaximum);
                         RenderBars(high_low_series_list, 0, axisX, axisX.m_dMinimum, axisX.m_dMaximum, true, 1);
                     }
                     if (others_list.Count > 0)
@@ -653,7 +653,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            amxyb(stockStickSeries, extraIndex, origin, axisIndex, axisX, xMin, xMax);
+            ProcessStockSeriesList(stockStickSeries, extraIndex, origin, axisIndex, axisX, xMin, xMax);
 
             RectangleRD axisX_graphics_clientarea;
 
@@ -748,7 +748,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // body below is drawn with the segment clip.
                     m_rd.SetClipRect(segmentRectangle);
 
-                    amxzm(xMin, xMax, stockseries, axisIndex, extraIndex);
+                    RenderSeriesEventMarkers(xMin, xMax, stockseries, axisIndex, extraIndex);
                 }
             }
 
@@ -788,7 +788,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             bool shouldUpdate = series.m_aHasPointsChangedSinceLastDrawdataUpdate[axisIndex];
 
-            int arIndex = series.ancoi();
+            int arIndex = series.GetAndAddActivePageIndex();
 
             if (axisIndex == 0)
             {
@@ -798,8 +798,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     (series.m_ddLineDown0[arIndex].ListDrawData.Count + series.m_ddLineUp0[arIndex].ListDrawData.Count < 1) || (
                     ((0 < series.m_ddLineDown0[arIndex].ListDrawData.Count) && (series.m_ddLineDown0[arIndex].ListDrawData[0] == null))
                     || ((0 < series.m_ddLineUp0[arIndex].ListDrawData.Count) && (series.m_ddLineUp0[arIndex].ListDrawData[0] == null))
-                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
-                    || ((series.ancyy) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
+                    || ((series.m_bFixedDrawData) && (series.m_style == StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
+                    || ((series.m_bFixedDrawData) && (series.m_style != StockStyle.OptimizedCandleStick) && ((series.m_ddOptimizedFill0[arIndex].ListDrawData.Count < 1) || (series.m_ddOptimizedFill0[arIndex].ListDrawData[0] == null)))
                     ))
                 {
                     shouldUpdate = true;
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             else if (
                     (series.m_ddLineDown1.Count + series.m_ddLineUp1.Count < 1)
-                    || ((series.ancyy) && (series.m_style == StockStyle.OptimizedCandleStick) && (series.m_ddOptimizedFill1.Count < 1))
+                    || ((series.m_bFixedDrawData) && (series.m_style == StockStyle.OptimizedCandleStick) && (series.m_ddOptimizedFill1.Count < 1))
                 )
             {
                 shouldUpdate = true;
@@ -832,7 +832,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (shouldUpdate || backFillRequired)
             {
-                series.ancyz = origin;
+                series.m_dFirstValueToDraw = origin;
 
                 // Clearing the flag means the next call only shifts the geometry, unless something
                 // sets the flag again.
@@ -915,7 +915,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         toSend3 = m_rd.ShiftDataX(series.m_ddOptimizedFill0[arIndex].ListDrawData, fMove);
                         positions = series.m_aCandleStickCoords0[arIndex][0];
                         series.m_aCandleStickCoords0.Clear();
-                        series.anczu(ref positions, fMove);
+                        series.ShiftXData(ref positions, fMove);
                     }
                     else
                     {

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				m_rd.SetClipRect(clipRect);
 			}
-			int dataIndex = series.ancoi();
+			int dataIndex = series.GetAndAddActivePageIndex();
 			if (pass == 0)
 			{
 				if (0 < series.m_ddLineUp0.Count && 0 < series.m_ddLineUp0[dataIndex].ListDrawData.Count)
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.DrawWithDrawData(series.m_ddLineDown1[0]);
 				}
 			}
-			if (series.ancyy)
+			if (series.m_bFixedDrawData)
 			{
 				if (series.m_style == StockStyle.CandleStick)
 				{
@@ -98,8 +98,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						Fill fill = (point.CloseAboveOpen ? series.m_fillUp : series.m_fillDown);
 						ColorRD oldColor = fill.m_color;
 						ColorRD oldGradientColor = fill.m_colorGradient;
-						fill.m_color = (point.CloseAboveOpen ? series.ancyq : series.ancys);
-						fill.m_colorGradient = (point.CloseAboveOpen ? series.ancyr : series.ancyt);
+						fill.m_color = (point.CloseAboveOpen ? series.m_colorFillUpCS : series.m_colorFillDownCS);
+						fill.m_colorGradient = (point.CloseAboveOpen ? series.m_colorFillUpCSG : series.m_colorFillDownCSG);
 						this.m_PaintRectangle(point.Range, origin, fill, true, clipRect, 0.0, series.m_border.Style, (float)series.m_border.m_dWidth, series.m_border.m_color1, series.m_border.m_color2, series.m_aClipAreas != null);
 						fill.m_color = oldColor;
 						fill.m_colorGradient = oldGradientColor;
@@ -152,13 +152,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 					range.Width = series.m_aCustomItemWidths[j];
 					if (point.CloseAboveOpen)
 					{
-						fill.m_color = ColorRD.FromArgb(series.anczd[j]);
-						fill.m_colorGradient = ColorRD.FromArgb(series.ancze[j]);
+						fill.m_color = ColorRD.FromArgb(series.m_aCustomColorFillUp[j]);
+						fill.m_colorGradient = ColorRD.FromArgb(series.m_aCustomColorFillUpGradient[j]);
 					}
 					else
 					{
-						fill.m_color = ColorRD.FromArgb(series.anczf[j]);
-						fill.m_colorGradient = ColorRD.FromArgb(series.anczg[j]);
+						fill.m_color = ColorRD.FromArgb(series.m_aCustomColorFillDown[j]);
+						fill.m_colorGradient = ColorRD.FromArgb(series.m_aCustomColorFillDownGradient[j]);
 					}
 					if (series.IsHighlighted())
 					{
@@ -245,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					continue;
 				}
-				if ((line.m_interactionState != ConstantLine.Selection.None && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted())
+				if ((line.m_interactionState != UserInteractiveObject.InteractionState.Idle && line.m_mouseHighlight != Highlight.None) || line.m_interactionState != line.m_enumPrevState || line.IsHighlighted())
 				{
 					global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref line.m_ddLine);
 				}
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
-						}, bContinuous: false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).amvqd(), line.m_lineStyle.m_lineState, true, false);
+						}.ToRenderingType(), false, (float)((double)extraWidth + line.m_lineStyle.m_dWidth), line.m_lineStyle.m_enumPattern.ToRenderingType(), line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing.ToRenderingType(), line.m_lineStyle.m_color.CalculateGradient(highlightColor, 50.0).ToArgb(), line.m_lineStyle.m_lineState, true, false);
 					}
 					else
 					{
@@ -329,7 +329,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							new PointFloat(m_iMarginLeft, lineY),
 							new PointFloat(m_iClientSizeW - m_iMarginRight, lineY)
-						}, bContinuous: false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern, line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing, line.m_lineStyle.m_color.amvqd(), line.m_lineStyle.m_lineState, true, false);
+						}.ToRenderingType(), false, (float)line.m_lineStyle.m_dWidth, line.m_lineStyle.m_enumPattern.ToRenderingType(), line.m_lineStyle.m_iPatternScale, line.m_lineStyle.m_enumAntiAliasing.ToRenderingType(), line.m_lineStyle.m_color.ToArgb(), line.m_lineStyle.m_lineState, true, false);
 					}
 				}
 				RectangleRD rectangle = clipRect;

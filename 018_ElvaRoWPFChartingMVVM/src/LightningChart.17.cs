@@ -568,7 +568,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // before the text items.
                                     if (annotation.m_bLayerGrouping) {
                                         global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptDSOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextDS);
-                                        oTDO.amvmd = ptAlignmentCenter;
+                                        oTDO.m_pnAnchor = ptAlignmentCenter.RDConv();
                                         annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                     } else {
                                         m_rd.DrawRotatedString(sText, fptDSOriginAdjusted.RDConv(), ptAlignmentCenter.RDConv(), oFS, annotation.m_textStyle.m_shadow.m_color, annotation.m_dAngle, ref oRectTextDS);
@@ -606,10 +606,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         PointFloat fptHCSOriginStatic = new PointFloat(oPtTextOriginAdjusted.X + iaOffsetX[iii], oPtTextOriginAdjusted.Y + iaOffsetY[iii]);
                                         if (annotation.m_bLayerGrouping) {
                                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, fptHCSOriginStatic.RDConv(), oFS, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectTextHCS);
-                                            oTDO.amvmd = ptAlignmentCenter;
+                                            oTDO.m_pnAnchor = ptAlignmentCenter.RDConv();
                                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                                         } else {
-                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic, ptAlignmentCenter, oFS, annotation.m_textStyle.m_shadow.amzrs, annotation.m_dAngle, ref oRectTextHCS);
+                                            m_rd.DrawRotatedString(sText, fptHCSOriginStatic.RDConv(), ptAlignmentCenter.RDConv(), oFS, annotation.m_textStyle.m_shadow.m_contrastColor, annotation.m_dAngle, ref oRectTextHCS);
                                         }
                                     }
                                 }
@@ -646,10 +646,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (annotation.m_bLayerGrouping) {
                             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem oTDO = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, sText, oPtTextOriginAdjusted.RDConv(), oFS, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref oRectText);
-                            oTDO.amvmd = ptAlignmentCenter;
+                            oTDO.m_pnAnchor = ptAlignmentCenter.RDConv();
                             annotation.m_listBatchTexts.Add(oTDO); // Delayed drawing to save time
                         } else {
-                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted, ptAlignmentCenter, oFS, annotation.m_textStyle.m_colorRD, annotation.m_dAngle, ref oRectText);
+                            m_rd.DrawRotatedString(sText, oPtTextOriginAdjusted.RDConv(), ptAlignmentCenter.RDConv(), oFS, annotation.m_textStyle.m_colorRD, annotation.m_dAngle, ref oRectText);
                         }
                     }
                 }

@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 RenderPrimitive e = this.m_rdGDI.CreateLine(lineGeometry, true,
                     (float)breakRange.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)breakRange.m_lineStyle.m_enumPattern,
                     breakRange.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)breakRange.m_lineStyle.m_enumAntiAliasing,
-                    breakRange.m_lineStyle.amyyw, breakRange.m_lineStyle.m_lineState, false, false);
+                    breakRange.m_lineStyle.m_iColor, breakRange.m_lineStyle.m_lineState, false, false);
 
                 // Right edge over graph.
                 if (this.m_viewXY.m_drawRoundGraphRect.Right < xEnd)

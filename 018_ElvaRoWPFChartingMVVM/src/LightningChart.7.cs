@@ -37,7 +37,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // condition.
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Gouraud));
             }
             List<SurfaceSeries3DBase> all3DSurfaceSeries = m_view3D.GetAll3DSurfaceSeries();
             List<SeriesBase3D> all3DSeries = m_view3D.GetAll3DSeries();
@@ -180,14 +180,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
                 #endregion
 
-                List<RectUpdateArguments3D> listToolTipAreas = new List<RectUpdateArguments3D>();
+                List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listToolTipAreas = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
 
                 //update positions and values of boxes, evaluate box bounds
                 int nBox = 0;
-                // Auto and HorizontalRowSpan fill the grid row by row, columns inner. Every other
+                // Horizontal and HorizontalRowSpan fill the grid row by row, columns inner. Every other
                 // layout, below, fills it column by column. The entry order stays the same, and
                 // only its placement in the grid changes.
-                if (m_legendBox3D.m_layout == LegendBoxLayout.Auto || m_legendBox3D.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                if (m_legendBox3D.m_layout == LegendBoxLayout.Horizontal || m_legendBox3D.m_layout == LegendBoxLayout.HorizontalRowSpan)
                 {
                     int x = (m_legendBox3D.m_horizontalScrollBar != null) ? ((int)m_legendBox3D.m_horizontalScrollBar.Value) : (0);
                     // Without a vertical scroll bar, iStartFromIndex is -2. Without a horizontal
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
                                     amxlg(surfaceX, surfaceY, checkBoxX, checkBoxY, surfaceSeries, legendState.amzlx,
-                                        surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
+                                        surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.m_toneColor,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette,
                                         (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null)),
                                         4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     SurfaceSeries3DBase surfaceSeries = listLegendBoxSeries[iSeries] as SurfaceSeries3DBase;
                                     amxlf(surfaceX, surfaceY, surfaceSeries, legendState.amzlx, legendState.amzln, surfaceSeries.m_axisY.m_bReversed, checkBoxX, checkBoxY,
-                                        surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.ancmn,
+                                        surfaceSeries.m_bVisible, surfaceSeries.m_bShowInLegendBox, surfaceSeries.m_dContourLineWidth, surfaceSeries.m_toneColor,
                                         surfaceSeries.m_fillStyle, surfaceSeries.m_title, surfaceSeries.m_palette, (((surfaceSeries.m_axisY.m_units != null) ? (surfaceSeries.m_axisY.m_units.m_strTitleText) : null))
                                         , 4, legendState.amzll, ref legendState.amzma, ref legendState.amzmb, ref legendState.amzmc, listBoxData, listToolTipAreas, m_legendBox3D);
                                 }
@@ -376,7 +376,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (m_view3D.m_bUseFlatShading)
             {
-                m_rd.SetRenderState<ArgbShaderDataRD>(ConfigShaderRD.amvab, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
+                m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ShadeMode, ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineShadeMode(ShadeMode.Flat));
             }
             // The rectangle is reset to Empty before amwcm(true), so legend clipping state does
             // not carry over into later drawing.
@@ -401,7 +401,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             bool bSurfaceScale;
             // Row-major layouts use the scale's m_iScaleSizeDim2, and all others use
             // m_iScaleSizeDim1.
-            if (m_legendBox3D.m_layout == LegendBoxLayout.Auto || m_legendBox3D.m_layout == LegendBoxLayout.HorizontalRowSpan)
+            if (m_legendBox3D.m_layout == LegendBoxLayout.Horizontal || m_legendBox3D.m_layout == LegendBoxLayout.HorizontalRowSpan)
             {
                 bSurfaceScale = true;
             }
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // An interpolated palette shades cell i from step i-1 to step i. With steps
                     // blue, green, red, i = 2 runs green to red. Cell 0, one-step palettes and
                     // stepped palettes use step i's color solid.
-                    if (palette.m_type == ValueRangePaletteType.Interpolated
+                    if (palette.m_type == PaletteType.Gradient
                     && 1 < step_palette.Count
                     && 0 != i)
                     {
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int x, int y, int iCheckBoxSize,
             int x_rect, int y_rect, int iRectWidth, int iRectHeight,
             int x_text, int linesY_Value, bool IsLegendBoxUsingCheckBoxes,
-            ref List<RectUpdateArguments3D> listToolTipAreas)
+            ref List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listToolTipAreas)
         {
             // series3D must be a SeriesBase3D. The title section dereferences the cast without a
             // null check.
@@ -814,9 +814,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // The bar icon is centred with float division (width 15 gives +7.5),
                             // while the point icon below uses integer division (+7).
-                            seriesForDrawingIcon.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new PointFloat(x_rect + iRectWidth / 2f, y_rect),
+                            seriesForDrawingIcon.m_ddLegendIcon = m_rd.Make3DBarShape2DDrawData(new ElvaRo.RenderingDefinitions.PointFloat(x_rect + iRectWidth / 2f, y_rect),
                                 new ElvaRo.RenderingDefinitions.SizeFloat(iRectWidth, iRectHeight),
-                                (global::tasik)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,
+                                (global::ElvaRo.RenderingDefinitions.BarShape3D)(series3D as ElvaRo.WPF.ChartingMVVM.Series3D.BarSeries3D).m_shape,
                                 seriesForDrawingIcon.m_material.m_material.m_diffuseColor);
                         }
 
@@ -845,7 +845,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // replaced. The line icon below goes through amwon by ref in the
                                 // same way.
                                 global::ElvaRo.RenderingEngine.DrawData.Dispose(ser3d.m_pcbPointInstance);
-                                ser3d.m_pcbPointInstance = m_rd.MakeShapeDrawData(new PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::tasij)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.m_diffuseColor);
+                                ser3d.m_pcbPointInstance = m_rd.MakeShapeDrawData(new ElvaRo.RenderingDefinitions.PointFloat(x_rect + iRectWidth / 2, y_rect), iRectWidth, iRectHeight, (global::ElvaRo.RenderingDefinitions.PointShape3D)ser3d.m_pointStyle.m_shape, ser3d.m_material.m_material.m_diffuseColor);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
@@ -864,8 +864,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (ser3d.m_pscbGraphics == null || m_legendBox3D.m_bDraggedByUser || scaleChanged)
                             {
                                 global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ser3d.m_pscbGraphics);
-                                ser3d.m_pscbGraphics = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }, false, (float)ser3d.m_lineStyle.m_dWidth,
-                                    (global::ElvaRo.RenderingDefinitions.LinePattern)ser3d.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.amyyw, ConfigLineSetRD.amvim, true, false);
+                                ser3d.m_pscbGraphics = m_rd.MakeLegendIconLineDrawData(iRectWidth, new PointFloat[] { new PointFloat(x_rect, y_rect), new PointFloat(x_rect + iRectWidth, y_rect) }.ToRenderingType(), false, (float)ser3d.m_lineStyle.m_dWidth,
+                                    (global::ElvaRo.RenderingDefinitions.LinePattern)ser3d.m_lineStyle.m_enumPattern, (global::ElvaRo.RenderingDefinitions.LineAntialias)ser3d.m_lineStyle.m_enumAntiAliasing, ser3d.m_lineStyle.m_iColor, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
                             }
 
                             RectangleRD rect = new RectangleRD(x_rect, y_rect - iRectWidth / 2, iRectWidth, iRectHeight);
@@ -920,7 +920,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // Titles are not drawn here. They are queued in listToolTipAreas, which the caller
                 // hands to m_rd.amwbs after all entries are placed.
-                listToolTipAreas.Add(new RectUpdateArguments3D(m_legendBox3D, null, text, new PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref emptyToolTip));
+                listToolTipAreas.Add(new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_legendBox3D, null, text, new global::ElvaRo.RenderingDefinitions.PointFloat(x_text, linesY_Value), fontSeriesTitle, colorSeriesTitle, global::ElvaRo.RenderingDefinitions.Alignment.Far, global::ElvaRo.RenderingDefinitions.Alignment.Far, 0, ref emptyToolTip));
                 series.m_legendBoxObject.m_rectLegendBoxTitleText = new RectangleRD((int)checkBoxRect.X, (int)checkBoxRect.Y, (int)checkBoxRect.Width, (int)checkBoxRect.Height);
             }
             else

@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal Fill m_fillBlinkOnPolarSector;
         internal SharedFont m_fontHintText;
         internal SharedFont m_fontRenderType;
-        internal System.Windows.Rect m_formPadding;
+        internal ElvaRo.RenderingDefinitions.RectangleRD m_formPadding;
         internal int m_iEnabledDirectionalLightCount;
         internal int m_iEnabledPointLightCount;
         internal int m_iIndendedNextTick;
@@ -281,5 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         // Polar frame's available diameter (LanneRen.15 UpdateLastSumPieWidth writes the view's diameter); declared nowhere,
         // 016's chart declares it as m_dPolarAvailableDiameterPx (LanneRen.10 DrawPolarInit, the same step; read by no 016 code either).
         internal double amxff;
+        // The chart's id, read by ChartInfo.GatherChartInfo (017 jjkuw.cs); declared nowhere, 016's chart declares it as m_iID.
+        internal int m_id;
 }
 }

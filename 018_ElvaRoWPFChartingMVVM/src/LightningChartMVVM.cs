@@ -38,7 +38,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// right after this call.
 			m_iResizeWidth = m_iClientSizeW;
 			m_iResizeHeight = m_iClientSizeH;
-			amxou();
+			NotifySizeChanged();
 		}
 
 		private void amxkw()
@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				m_rdGDI.SetClipRect(RectangleRD.Empty);
 			}
-			amxou();
+			NotifySizeChanged();
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						PointFloat[] maskPoints = null;
+						ElvaRo.RenderingDefinitions.PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
 						m_rd.MakeCircleSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
@@ -231,7 +231,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							PointFloat[] points = null;
+							ElvaRo.RenderingDefinitions.PointFloat[] points = null;
 							RectangleRD bounds = default;
 							m_rd.MakeCircleSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					}
 					else
 					{
-						PointFloat[] maskPoints = null;
+						ElvaRo.RenderingDefinitions.PointFloat[] maskPoints = null;
 						RectangleRD maskBounds = default;
 						m_rd.MakeCircleSectorDrawData(maskCenter.RDConv(), 0d, 6.283185307179586d, 0d, 0d, maskDiameter / 2f, fill.m_color, fill.m_colorGradient, maskDiameter / 2f + 1f, ref maskPoints, ref maskBounds, ref fill.m_ddStencil);
 					}
@@ -380,7 +380,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							PointFloat[] points = null;
+							ElvaRo.RenderingDefinitions.PointFloat[] points = null;
 							RectangleRD bounds = default;
 							m_rd.MakeCircleSectorDrawData(center.RDConv(), 0d, 6.283185307179586d, 0d, 0d, diameter / 2f, fill.m_color, fill.m_colorGradient, diameter / 2f + 1f, ref points, ref bounds, ref fill.m_ddFill);
 						}
@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				legendBox.m_layoutResult.m_iY++;
 			}
 			// This tests the unclamped m_iSegmentIndex, not segmentIndex.
-			if (legendBox.m_alignmentInSegmentGap == Alignment.Near && layout != YAxesLayout.Layered)
+			if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near && layout != YAxesLayout.Layered)
 			{
 				legendBox.m_layoutResult.m_iY += legendBox.m_iBorderWidth;
 				if (0 < legendBox.m_iSegmentIndex)
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				legendBox.m_layoutResult.m_iY += m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 				if (layout != YAxesLayout.Layered)
 				{
-					if (legendBox.m_alignmentInSegmentGap == Alignment.Near)
+					if (legendBox.m_alignmentInSegmentGap == AlignmentInSegmentGap.Near)
 					{
 						legendBox.m_layoutResult.m_iY -= m_viewXY.m_axisLayout.m_iSegmentsGap / 2 + legendBox.m_iBorderWidth;
 					}
@@ -648,9 +648,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		private static void amxld(ElvaRo.WPF.ChartingMVVM.Views.LegendBoxBase legendBox, int x, int y, int padding, int scrollX, int scrollY, int row, int column, int rowHeight, int columnWidth, int itemHeight, bool skipOffset, bool iconHidden, out int textX, out int textY, out int checkboxX, out int checkboxY, out int iconX, out int iconY, out int cellX, out int cellY, ref PointInt offset)
 		{
 			checkboxX = x + padding + column * columnWidth - scrollX;
-			if (legendBox.angls())
+			if (legendBox.muegx())
 			{
-				// When angls() is true, content shifts 8 px right. offset.X gets the same 8 below.
+				// When muegx() (categorized) is true, content shifts 8 px right. offset.X gets the same 8 below.
 				checkboxX += 8;
 			}
 			iconX = checkboxX;
@@ -709,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					offset = new PointInt(padding, padding);
 				}
-				if (legendBox.angls())
+				if (legendBox.muegx())
 				{
 					offset.X += 8;
 				}
@@ -724,7 +724,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			bool showIcons = legendBox.m_bShowIcons && !iconHidden;
 			checkboxX = x + padding + column * columnWidth - scrollX;
-			if (legendBox.angls())
+			if (legendBox.muegx())
 			{
 				checkboxX += 8;
 			}
@@ -769,7 +769,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					offset = new PointInt(8, padding);
 				}
-				if (legendBox.angls())
+				if (legendBox.muegx())
 				{
 					offset.X += 8;
 				}

@@ -62,6 +62,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             OperatingSystem os = Environment.OSVersion;
             m_bIsXP = os.Version.Major == 5 && (os.Version.Minor == 1 || os.Version.Minor == 2);
 
+            m_id = m_iTotalChartCount; // the chart's id (ChartInfo reads it): 016's constructor sets m_iID from the count here
             SetTotalChartCount(m_iTotalChartCount = m_iTotalChartCount + 1, false);
             m_iCreatedChartsCount++;
 

@@ -10,9 +10,10 @@ using Xunit;
 namespace ElvaRo.WinForms.Charting.Tests
 {
 	// The rules the jobs rest on: axis scaling and value-to-pixel conversion, series data and
-	// bounds, and the licence's unlicensed path. (The export format choice is not reachable here:
-	// every SaveToStream/SaveToFile stops at the missing device first; zoom and pan ranges need the
-	// graph area that only a drawn frame lays out.)
+	// bounds, legend layout, and the licence's unlicensed path. (The export format choice is not
+	// reachable here: SaveToFile takes the format from the extension only after the device check,
+	// and matches it against hidden strings (LanneRen.5 ibijf); zoom and pan ranges need the graph
+	// area and axis widths that only a drawn frame lays out.)
 	public class ChartRuleTests
 	{
 		// An XY chart 600 px wide with fixed margins 50/20/50/30: the graph spans x 50..549.
@@ -97,6 +98,81 @@ namespace ElvaRo.WinForms.Charting.Tests
 				Assert.True(series.GetMinMaxFromXRange(out double yMin, out double yMax, 0.5, 3, false));
 				Assert.Equal(-4, yMin);
 				Assert.Equal(5, yMax);
+			}
+		}
+
+		// Legend layout as the chart's GDI frame runs it (DrawXYChartGDI → CalculateLegendBoxesLayoutsGDI):
+		// the chart's GDI device measures the texts (gtawf.dyclq, the measurer ibigr hands on), the box
+		// gets its layout record as LanneRen.13 ibiqo makes it, and the calculator sizes the box, places
+		// it and collects the view's legend margins. The frame runs only for a licensed chart (LanneRen.3
+		// tests lmthp.Status), so the test takes its steps behind that gate. Four series; a checkbox of
+		// checkBoxSize px sets the row height, so the grid does not hang on the fonts installed.
+		private const int LegendGap = 4; // GetScaledPadding() at a DPI factor of 1
+
+		private static LegendBoxXY MeasureLegend(LightningChart chart, LegendBoxLayout layout, int checkBoxSize)
+		{
+			ViewXY view = chart.ViewXY;
+			for (int i = 0; i < 4; i++)
+				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]));
+			LegendBoxXY box = view.LegendBoxes[0];
+			box.Layout = layout;
+			box.ShowIcons = false;
+			box.CheckBoxSize = checkBoxSize;
+			box.Shadow.Visible = false;
+
+			var device = new gtawf(new global::gtawb(chart, default, null), chart);
+			var measure = (LightningChart.dgjsu)Delegate.CreateDelegate(typeof(LightningChart.dgjsu), device, "dyclq");
+			box.natnk = new global::LegendBoxLayout(box, LegendGap, measure, -1);
+			Assert.True(chart.m_legendBoxLayoutCalculator.MeasureLegendBox(measure, chart.lmtct, chart.lmtcs, LegendGap, view, box, 0));
+			return box;
+		}
+
+		[Theory]
+		// 200 px rows, each column wider than a quarter of the 600 x 400 chart: the span layouts wrap
+		// into a 2 x 2 grid, the plain ones keep one row or one column.
+		[InlineData(LegendBoxLayout.Vertical, 1, 4)]
+		[InlineData(LegendBoxLayout.Horizontal, 4, 1)]
+		[InlineData(LegendBoxLayout.HorizontalRowSpan, 2, 2)]
+		[InlineData(LegendBoxLayout.VerticalColumnSpan, 2, 2)]
+		public void Legend_Measure_GridFollowsTheLayout(LegendBoxLayout layout, int columns, int rows)
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				LegendBoxXY box = MeasureLegend(chart, layout, 200);
+
+				Assert.Equal(columns, box.natnk.ColumnSpacing);
+				Assert.Equal(rows, box.natnk.ItemSpacing);
+				// The cells, a gap between cells and on the outer sides, the border on both sides.
+				int border = 2 * box.BorderWidth;
+				Assert.Equal(2 * LegendGap + rows * 200 + border, box.Height);
+				Assert.InRange(box.Width - (2 * LegendGap + columns * box.natnk.TitleSpacing + (columns - 1) * LegendGap + border), -columns, columns);
+			}
+		}
+
+		[Theory]
+		[InlineData(LegendBoxPositionXY.TopRight)]
+		[InlineData(LegendBoxPositionXY.BottomLeft)]
+		[InlineData(LegendBoxPositionXY.RightCenter)]
+		[InlineData(LegendBoxPositionXY.Manual)]
+		public void Legend_DockedBox_SitsAtItsSideAndReservesItsMargin(LegendBoxPositionXY position)
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				chart.ViewXY.AutoSpaceLegendBoxes = true;
+				LegendBoxXY box = MeasureLegend(chart, LegendBoxLayout.Vertical, 40);
+				box.Position = position;
+				var calculator = chart.m_legendBoxLayoutCalculator;
+				calculator.UpdatePosition(chart, box, LegendGap);
+				calculator.UpdateLegendMargins(chart.ViewXY);
+
+				// Position x, y, then the margins top, right, bottom, left; a manual box reserves none.
+				int w = box.Width, h = box.Height, b = box.BorderWidth;
+				int[] expected =
+					position == LegendBoxPositionXY.TopRight ? new[] { 600 - w, 0, h + 2 * b, 0, 0, 0 } :
+					position == LegendBoxPositionXY.BottomLeft ? new[] { 0, 400 - h, 0, 0, h + 2 * b, 0 } :
+					position == LegendBoxPositionXY.RightCenter ? new[] { 600 - w, 200 - h / 2, 0, w, 0, 0 } :
+					new[] { 0, 0, 0, 0, 0, 0 };
+				Assert.Equal(expected, new[] { box.natnk.MarginLeft, box.natnk.MarginTop, (int)calculator.LegendMarginTop, (int)calculator.LegendMarginRight, (int)calculator.LegendMarginBottom, (int)calculator.LegendMarginLeft });
 			}
 		}
 

@@ -14,7 +14,8 @@ namespace ElvaRo.WinForms.Trader.Tests
     /// TradingChart's jobs as the program drives them: the CSV load, SetData, AddData,
     /// UpdateLastDataPoint, the price chart types on the chart's stock series; indicators, drawing
     /// tools and the heatmap started behind the licence gate (no key is set, so the gate itself
-    /// rejects them); the appearance themes.
+    /// rejects them), removing an oscillator's pane; the appearance themes, the data cursor, the
+    /// image export at the missing device and OpenSymbol through a data provider.
     /// </summary>
     public class TradingChartJobTests
     {
@@ -155,6 +156,107 @@ namespace ElvaRo.WinForms.Trader.Tests
                 Assert.Same(dark, Definitions.AppearanceSettings);
                 Assert.Equal(dark.CandleUpColor, chart._stockSeries.ColorStickUp);
                 Assert.Equal(dark.BackgroundColor, chart.GetInternalChart().Background.Color);
+            }
+        }
+
+        [Fact]
+        public void RemovingAnOscillatorTakesItsPaneAway()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                int segments = chart._viewXY.AxisLayout.Segments.Count, yAxes = chart._viewXY.YAxes.Count;
+                var rsi = new RelativeStrengthIndex();
+                rsi.AttachToChart(chart);
+                Assert.Equal(segments + 1, chart._viewXY.AxisLayout.Segments.Count);
+
+                // What the pane's remove button does.
+                rsi.RemoveIndicator();
+                Assert.Equal(segments, chart._viewXY.AxisLayout.Segments.Count);
+                Assert.Equal(yAxes, chart._viewXY.YAxes.Count);
+                Assert.DoesNotContain(rsi._removeButton, chart._viewXY.Annotations);
+                Assert.DoesNotContain(rsi._sizeLine, chart._viewXY.ConstantLines);
+            }
+        }
+
+        [Fact]
+        public void DataCursorShowsTheDateAndPriceOfTheBarUnderThePointer()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                var bar = new DateTime(2020, 1, 11);
+                var pointer = new System.Drawing.Point((int)chart._xAxis.ValueToCoord(chart.DateTimeToXValue(bar), true), (int)chart._priceAxis.ValueToCoord(21, true));
+
+                chart._dataCursor.SetEnabled(true);
+                chart._dataCursor.SetPositionFromPoint(pointer);
+                Assert.Equal(bar.ToShortDateString(), chart._dataCursor._xLabel.Text);
+                Assert.Equal(21, chart._dataCursor._yLine.Value);
+                Assert.True(chart._dataCursor._yLine.Visible);
+
+                chart._dataCursor.SetEnabled(false);
+                Assert.False(chart._dataCursor._xLabel.Visible);
+                Assert.False(chart._dataCursor._yLine.Visible);
+            }
+        }
+
+        [Fact]
+        public void SaveToFileAndSaveToStreamStopAtTheMissingDevice()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            using (var chart = new TradingChart())
+            using (var stream = new MemoryStream())
+            {
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 10));
+                Assert.False(chart.SaveToFile(file, 800, 600));
+                Assert.False(File.Exists(file));
+                Assert.False(chart.SaveToStream(stream, TargetImageFormat.Png, 800, 600));
+                Assert.Equal(0, stream.Length);
+            }
+        }
+
+        [Fact]
+        public void OpenSymbolShowsTheProvidersBarsForTheRange()
+        {
+            string folder = Path.Combine(Path.GetDirectoryName(typeof(TradingChartJobTests).Assembly.Location), "Data");
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            DataRequestType savedRequestType = Definitions.dataRequestType;
+            string savedUrl = Definitions.AlphaVantageUrl;
+            try
+            {
+                using (var server = new PriceDataServer.PriceDataServer(folder, port))
+                using (var form = new System.Windows.Forms.Form())
+                using (var chart = new TradingChart())
+                {
+                    server.Start();
+                    Definitions.AlphaVantageUrl = server.Url;
+                    Definitions.dataRequestType = DataRequestType.Csv;
+                    // The fetched bars come back through Invoke, so the chart needs a window and a pump.
+                    form.Controls.Add(chart);
+                    form.Show();
+                    chart.DataProvider = DataProvider.AlphaVantage;
+                    chart.Symbol = "MSFT";
+
+                    chart.OpenSymbol(new DateTime(2020, 1, 1), new DateTime(2020, 3, 31));
+                    DateTime giveUp = DateTime.Now.AddSeconds(20);
+                    while (chart.GetOhlcData() == null && DateTime.Now < giveUp)
+                    {
+                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
+                    }
+
+                    Assert.Equal(4, chart.GetOhlcData().Length);
+                    Assert.Equal(4, chart._stockSeries.DataPoints.Length);
+                    Assert.Equal(10.8, chart._stockSeries.DataPoints[3].Close);
+                }
+            }
+            finally
+            {
+                Definitions.dataRequestType = savedRequestType;
+                Definitions.AlphaVantageUrl = savedUrl;
             }
         }
     }

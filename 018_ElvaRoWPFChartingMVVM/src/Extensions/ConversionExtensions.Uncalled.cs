@@ -489,5 +489,107 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 				this_.Style != FontStyleRD.Normal ? System.Drawing.FontStyle.Italic : System.Drawing.FontStyle.Regular);
 		}
 
-	}
+	
+		internal static RectangleRD Normalized(this RectangleRD @this)
+		{
+			MathRoutines.NormalizeRect(ref @this);
+			return @this;
+		}
+
+		/// <summary>
+		/// Moves the rectangle so that its center is at the given point.
+		/// </summary>
+		internal static RectangleRDD CenterAtDouble(this RectangleRDD @this, PointDoubleRD center)
+		{
+			// Example: a 4x2 rectangle centered at (10,10) gets its top-left at (8,9). The
+			// caller's rectangle is not changed.
+			PointDoubleRD topLeft = center - SizeVectorDouble(@this) / 2d;
+			@this.X = topLeft.X;
+			@this.Y = topLeft.Y;
+			return @this;
+		}
+
+		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r)
+		{
+			return MathRoutines.IntersectionsCircumferences(point, r, @this);
+		}
+
+		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r1, double r2,
+			double angleInRad)
+		{
+			return MathRoutines.IntersectionsCircumferences(point, r1, @this, r2, angleInRad);
+		}
+
+		internal static List<PointRD> LineIntersections(this RectangleRD @this, PointRD p1, PointRD p2)
+		{
+			return MathRoutines.GetIntersection(@this, p1, p2);
+		}
+
+		internal static double AngleInDegrees(this Vector3 left, Vector3 right)
+		{
+			return Extensions.RadToDeg(MathRoutines.Angle(left, right));
+		}
+
+		internal static double AngleInRad(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.Angle(left, right);
+		}
+
+		internal static bool IsEqualTo(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.AreEqual(left, right);
+		}
+
+		internal static Vector3 CrossProduct(this Vector3 left, Vector3 right)
+		{
+			return MathRoutines.Cross(left, right);
+		}
+
+		internal static void Increase(this LightningChart @this)
+		{
+			// A null instance is ignored, so callers do not need to check before counting.
+			if(@this != null)
+				@this.m_iReferenceCounter++;
+		}
+
+		internal static void Decrease(this LightningChart @this)
+		{
+			if(@this != null)
+				@this.m_iReferenceCounter--;
+		}
+
+		/// <summary>
+		/// Releases the renderer resource with the given key and resets the key.
+		/// </summary>
+		internal static void ReleaseResource(this LightningChart @this, ref int key)
+		{
+			// Negative keys mean that no resource is held. The key is reset to -1 even when
+			// nothing is released, so a second call does nothing.
+			if(0 <= key && @this != null && @this.m_rd != null)
+				@this.m_rd.ReleaseResource(key);
+			key = -1;
+		}
+
+		/// <summary>
+		/// Copies the list into a typed array, converting each item; large lists are converted in parallel.
+		/// </summary>
+		internal static T[] ToTypedArray<T>(this IList @this)
+		{
+			if(@this == null)
+				return new T[0];
+
+			int count = @this.Count;
+			var result = new T[count];
+			if(count > 1000000)
+			{
+				Parallel.For(0, count, ParallelSettings.Options, i => result[i] = (T)(dynamic)@this[i]);
+			}
+			else
+			{
+				for(int i = 0; i < count; i++)
+					result[i] = (T)(dynamic)@this[i];
+			}
+			return result;
+		}
+}
 }

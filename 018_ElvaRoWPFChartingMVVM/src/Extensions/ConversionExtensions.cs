@@ -278,11 +278,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return new PointDoubleRD(@this.Width / 2d + @this.Left, @this.Height / 2d + @this.Top);
 		}
 
-		internal static RectangleRD Normalized(this RectangleRD @this)
-		{
-			MathRoutines.NormalizeRect(ref @this);
-			return @this;
-		}
 
 		internal static PointRD SizeVector(this RectangleRD @this)
 		{
@@ -320,18 +315,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return new RectangleRDD(@this.X + dx, @this.Y + dy, @this.Width - 2d * dx, @this.Height - 2d * dy);
 		}
 
-		/// <summary>
-		/// Moves the rectangle so that its center is at the given point.
-		/// </summary>
-		internal static RectangleRDD CenterAtDouble(this RectangleRDD @this, PointDoubleRD center)
-		{
-			// Example: a 4x2 rectangle centered at (10,10) gets its top-left at (8,9). The
-			// caller's rectangle is not changed.
-			PointDoubleRD topLeft = center - SizeVectorDouble(@this) / 2d;
-			@this.X = topLeft.X;
-			@this.Y = topLeft.Y;
-			return @this;
-		}
 
 		internal static PointDoubleWpf ToWpf(this PointDoubleRD @this)
 		{
@@ -459,21 +442,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return new RectangleRD(@this.X - size, @this.Y - size, pointSize, pointSize);
 		}
 
-		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r)
-		{
-			return MathRoutines.IntersectionsCircumferences(point, r, @this);
-		}
 
-		internal static List<PointRD> Intersections(this RectangleRD @this, PointRD point, double r1, double r2,
-			double angleInRad)
-		{
-			return MathRoutines.IntersectionsCircumferences(point, r1, @this, r2, angleInRad);
-		}
 
-		internal static List<PointRD> LineIntersections(this RectangleRD @this, PointRD p1, PointRD p2)
-		{
-			return MathRoutines.GetIntersection(@this, p1, p2);
-		}
 
 		/// <summary>
 		/// Returns the element of the list closest to the given point.
@@ -488,10 +458,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			{
 				result = @this[0];
 				double distance;
-				double minDistanceSq = point.SquaredDistanceTo(result);
+				double minDistanceSq = point.DistanceSquared(result);
 				for(int i = 1; i < count; ++i)
 				{
-					distance = point.SquaredDistanceTo(@this[i]);
+					distance = point.DistanceSquared(@this[i]);
 					if(distance < minDistanceSq)
 					{
 						minDistanceSq = distance;
@@ -526,25 +496,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return position;
 		}
 
-		internal static double AngleInDegrees(this Vector3 left, Vector3 right)
-		{
-			return Extensions.RadToDeg(MathRoutines.Angle(left, right));
-		}
 
-		internal static double AngleInRad(this Vector3 left, Vector3 right)
-		{
-			return MathRoutines.Angle(left, right);
-		}
 
-		internal static bool IsEqualTo(this Vector3 left, Vector3 right)
-		{
-			return MathRoutines.AreEqual(left, right);
-		}
 
-		internal static Vector3 CrossProduct(this Vector3 left, Vector3 right)
-		{
-			return MathRoutines.Cross(left, right);
-		}
 
 		internal static bool AssertAA(this LightningChart @this, bool logOnlyOnce = false)
 		{
@@ -562,18 +516,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return new PointRD(@this.X, @this.Y);
 		}
 
-		internal static void Increase(this LightningChart @this)
-		{
-			// A null instance is ignored, so callers do not need to check before counting.
-			if(@this != null)
-				@this.m_iReferenceCounter++;
-		}
 
-		internal static void Decrease(this LightningChart @this)
-		{
-			if(@this != null)
-				@this.m_iReferenceCounter--;
-		}
 
 		/// <summary>
 		/// Tests element rather than array container for null handling.
@@ -589,17 +532,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return false;
 		}
 
-		/// <summary>
-		/// Releases the renderer resource with the given key and resets the key.
-		/// </summary>
-		internal static void ReleaseResource(this LightningChart @this, ref int key)
-		{
-			// Negative keys mean that no resource is held. The key is reset to -1 even when
-			// nothing is released, so a second call does nothing.
-			if(0 <= key && @this != null && @this.m_rd != null)
-				@this.m_rd.ReleaseResource(key);
-			key = -1;
-		}
 
 		/// <summary>
 		/// See if the container has duplicate elements.
@@ -762,27 +694,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			return Math.Pow(@this.X - other.X, 2) + Math.Pow(@this.Y - other.Y, 2);
 		}
 
-		/// <summary>
-		/// Copies the list into a typed array, converting each item; large lists are converted in parallel.
-		/// </summary>
-		internal static T[] ToTypedArray<T>(this IList @this)
-		{
-			if(@this == null)
-				return new T[0];
-
-			int count = @this.Count;
-			var result = new T[count];
-			if(count > 1000000)
-			{
-				Parallel.For(0, count, ParallelSettings.Options, i => result[i] = (T)(dynamic)@this[i]);
-			}
-			else
-			{
-				for(int i = 0; i < count; i++)
-					result[i] = (T)(dynamic)@this[i];
-			}
-			return result;
-		}
 
 		/// <summary>
 		/// Device types 0 to 2 are compatible with any type except None. Types 3 to 7 are
@@ -1095,7 +1006,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			CoordXY point = this_.GetPosition(inputelement).ToCoordXY(true);
 			return new UserInteractiveDeviceEventArgs(state, point, delta, args_type, 0u, this_.Handled)
 			{
-				InputArgs = this_
+				mouseEventArgs = this_
 			};
 		}
 
@@ -1108,7 +1019,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			CoordXY point = this_.GetPosition(inputelement).ToCoordXY(true);
 			return new UserInteractiveDeviceEventArgs(state, point, 0d, args_type, 0u, this_.Handled)
 			{
-				InputArgs = this_
+				mouseEventArgs = this_
 			};
 		}
 

@@ -35,7 +35,7 @@ using PointDouble3D = ElvaRo.WPF.ChartingMVVM.PointDouble3D;
 using RDSize = ElvaRo.RenderingDefinitions.SizeFloat;
 using SizeFloat = ElvaRo.WPF.ChartingMVVM.SizeFloat;
 
-using PointDouble2D = ElvaRo.WPF.ChartingMVVM.SeriesXY.PointDouble2D;
+using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
 using RDPoint3D = ElvaRo.RenderingDefinitions.PointFloat3D;
 using PointFloat3D = ElvaRo.RenderingDefinitions.PointFloat3D;
 using RDLinePattern = ElvaRo.RenderingDefinitions.LinePattern;
@@ -572,7 +572,7 @@ namespace ElvaRo.Common.InternalExtensions
                 // is thrown.
                 if (chart.m_iBeginEndUpdateCount < 0)
                 {
-                    throw new ChartException(chart, MessageType.BeginUpdateEndUpdateCallCountMismatch,
+                    throw new ElvaRo.WPF.ChartingMVVM.ChartException(chart, MessageType.BeginUpdateEndUpdateCallCountMismatch,
                         "EndUpdate() called more often than BeginUpdate()", true);
                 }
             }
@@ -835,29 +835,6 @@ namespace ElvaRo.Common.InternalExtensions
         #endregion DrawDataStructures
 
         #region SupportLevelExt
-        static internal bool IsIncluded(this RendererDeviceType src, RendererDeviceType devicetype)
-        {
-            switch (src)
-            {
-                // None, Auto and Any all act as wildcards that accept any real device type except
-                // None itself. The explicit device types only match themselves.
-                case RendererDeviceType.None:
-                case RendererDeviceType.Auto:
-                case RendererDeviceType.Any:
-                    return devicetype != RendererDeviceType.None;
-                case RendererDeviceType.HardwareOnlyD9:
-                case RendererDeviceType.SoftwareOnlyD9:
-                case RendererDeviceType.HardwareOnlyD11:
-                case RendererDeviceType.Direct3D12:
-                case RendererDeviceType.Direct3D11_Unsupported:
-                    return devicetype == src;
-                // Enum values added later must be listed here, otherwise the check throws instead
-                // of returning false.
-                default:
-                    throw new ArgumentException("Unrecognized RendererDeviceType.");
-            }
-        }
-
         static internal EngineWarning[] ToPlatArray(this List<EngineWarning> list)
         {
             if (list == null) return new EngineWarning[0];
@@ -877,11 +854,11 @@ namespace ElvaRo.Common.InternalExtensions
         {
             var res = new EngineInitSettings()
             {
-                antiAliasFactor = renderOptions.AntiAliasLevel,
+                antiAliasFactor = (uint)renderOptions.AntiAliasLevel,
                 D2DEnabled = renderOptions.m_bD2DEnabled,
                 fontQuality = (FontsRenderingQuality)renderOptions.m_fontsQuality,                
                 forceDeviceCreateOnResize = renderOptions.m_bForceDeviceCreateOnResize,
-                gpuPreference = renderOptions.m_gpuPreference,
+                gpuPreference = (ElvaRo.WPF.BindableCharting.GPUPreference)renderOptions.m_gpuPreference,
                 HeadlessMode = renderOptions.HeadlessMode,                
                 waitForVSync = renderOptions.m_bVSync,                
             };
@@ -1239,7 +1216,7 @@ namespace ElvaRo.Common.InternalExtensions
             if(msd == null) msd = new MarkerSymbolData();
 
             msd.m_bAntialiasing = pss.m_bAntialiasing;
-            msd.m_bitmapImage = pss.m_bitmapData;
+            msd.m_bitmapImage = pss.m_renderingBitmap;
             msd.m_iBitmapAlphaLevel = pss.m_iBitmapAlphaLevel;
             msd.m_bUseImageSize = pss.m_bUseImageSize;
             msd.m_color1 = pss.m_color1RD;

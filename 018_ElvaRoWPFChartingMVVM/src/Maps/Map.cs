@@ -1105,7 +1105,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			// The shapefile is converted once here only to validate it and learn the configuration
 			// file. The real conversion runs again when the import is applied.
 			MapConverter converter = new MapConverter(true);
-			MapConverter.ConversionResult result = converter.rjvbq(shpFilename, targetLayerIndex);
+			MapConverter.ConversionResult result = converter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
 			if(result != MapConverter.ConversionResult.OK) 
 				return result;
 
@@ -1120,8 +1120,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			import.Mode = ImportMode.New;
 			import.FileName = shpFilename;
 			import.LayerIndex = targetLayerIndex;
-			import.ConfigFile = converter.rjvbk;
-			import.DeleteConfigFile = converter.rjvbl;
+			import.ConfigFile = converter.mConfigFile;
+			import.DeleteConfigFile = converter.mCleanFile;
 			// The import is only queued. It takes effect on the next successful LoadMap or when
 			// the map is attached to an owner, in ProcessPendingImports.
 			m_listPendingImports.Add(import);
@@ -1151,7 +1151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			}
 
 			MapConverter converter = new MapConverter(true);
-			converter.rjvbr(shpFilename, configFile);
+			converter.UseConfiguration(shpFilename, configFile);
 			// The converted stream is checked only for emptiness. The using block releases it
 			// whether or not the check fails.
 			using (FileStream stream = converter.GetConvertedMap())
@@ -1194,7 +1194,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
 
 			MapConverter converter = new MapConverter(true);
-			converter.rjvbr(shpFilename, configFile);
+			converter.UseConfiguration(shpFilename, configFile);
 			FileStream convertedMap = converter.GetConvertedMap();
 			if(convertedMap.Length < 1)
 			{
@@ -1230,7 +1230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
 
 			MapConverter converter = new MapConverter(true);
-			MapConverter.ConversionResult result = converter.rjvbq(shpFilename, targetLayerIndex);
+			MapConverter.ConversionResult result = converter.ConvertWithUserInterface(shpFilename, targetLayerIndex);
 			if(result != MapConverter.ConversionResult.OK) 
 			{
 				return result;
@@ -1258,8 +1258,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			import.Mode = ImportMode.Replace;
 			import.FileName = shpFilename;
 			import.LayerIndex = targetLayerIndex;
-			import.ConfigFile = converter.rjvbk;
-			import.DeleteConfigFile = converter.rjvbl;
+			import.ConfigFile = converter.mConfigFile;
+			import.DeleteConfigFile = converter.mCleanFile;
 			m_listPendingImports.Add(import);
 
 			return MapConverter.ConversionResult.OK;
@@ -1296,11 +1296,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			MapConverter.ConversionResult result = MapConverter.ConversionResult.OK;
 			// With no configuration file, the converter derives one from the shapefile. Otherwise
 			// the given attribute configuration drives the conversion.
-			if(configFile == null) result = converter.rjvbq(fileName, layerIndex);
+			if(configFile == null) result = converter.ConvertWithUserInterface(fileName, layerIndex);
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
-				result = converter.rjvbi;
+				result = converter.mFinalResult;
 			}
 			if(result != MapConverter.ConversionResult.OK) 
 			{
@@ -1393,11 +1393,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			MapConverter converter = new MapConverter(true);
 			
 			MapConverter.ConversionResult result = MapConverter.ConversionResult.OK;
-			if(configFile == null) result = converter.rjvbq(fileName, layerIndex);
+			if(configFile == null) result = converter.ConvertWithUserInterface(fileName, layerIndex);
 			else
 			{
 				converter.ConvertFromFile(fileName, configFile);
-				result = converter.rjvbi;
+				result = converter.mFinalResult;
 			}
 			if(result != MapConverter.ConversionResult.OK) 
 			{

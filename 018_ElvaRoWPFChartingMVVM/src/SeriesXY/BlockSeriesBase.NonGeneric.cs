@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (segmentIndex < 0)
                 {
-                    segmentIndex = m_axisX.xqrmz(x);
+                    segmentIndex = m_axisX.muddq(x);
                 }
                 List<tasqq> listSegmentsX = (segmentIndex == 0) ? m_axisX.m_drawingSettings.ListVisibleRangePage0 : m_axisX.m_drawingSettings.ListVisibleRangePage1;
                 tasqq axisSegmentX = null;
@@ -2044,7 +2044,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // on a normal axis.
             m_axisX.muddw(bReversed ? ((int)(x + 1.0)) : ((int)x), out xValue, false);
             ViewXY viewXY = this.m_owner as ViewXY;
-            int segmentIndex = this.m_axisX.xqrmz(x);
+            int segmentIndex = this.m_axisX.muddq(x);
             if (segmentIndex < 0)
             {
                 snappedPoint = new PointFloat(float.NaN, float.NaN);
@@ -2053,7 +2053,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             float segmentTop;
             float segmentHeight;
             this.m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
-            RectangleRD area = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true).DrawRectangle;
+            RectangleRD area = this.m_axisX.mudej((int)x, (int)cursorPoint.Y, segmentIndex, true).DrawRectangle;
             bool bClampY = this.m_eLimitYToSegment != LimitYToSegment.None;
             if (bClampY)
             {
@@ -2128,7 +2128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
             else
             {
-                tasqq valueRange = this.m_axisX.xqrnz((int)x, (int)cursorPoint.Y, segmentIndex, true);
+                tasqq valueRange = this.m_axisX.mudej((int)x, (int)cursorPoint.Y, segmentIndex, true);
                 if (valueRange == null)
                 {
                     snappedPoint = new PointFloat(float.NaN, float.NaN);

@@ -207,14 +207,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             // A negative sweep page index means the X coordinate lies on no page of the X axis.
-            int iOfPage = m_axisX.GetSweepPageIndexFromCoordinate(refPos.X);
+            int iOfPage = m_axisX.muddq(refPos.X);
             if (iOfPage < 0)
             {
                 return closestValue;
             }
 
             AxisRange pgAxisRange;
-            if (!GetAxisRange(refPos.X, iOfPage, out pgAxisRange))
+            if (!muaok(refPos.X, iOfPage, out pgAxisRange))
             {
                 return closestValue;
             }

@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 // The page lookup and both scans run under the resolver lock so the range lists
                 // cannot be rebuilt while they are being read.
-                pageIndex = m_axisX.GetSweepPageIndexFromCoordinate(x);
+                pageIndex = m_axisX.muddq(x);
                 if (pageIndex < 0)
                     return new LineSeriesCoordinateSolveResult { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
                 // On page 1 only containment counts; a coordinate outside every page-1 range gets
@@ -547,8 +547,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (ret.SolveStatus == LineSeriesSolveStatus.OK)
             {
                 float valueX = refPos.X;
-                int page = m_axisX.GetSweepPageIndexFromCoordinate(valueX);
-                AxisRange ar = m_axisX.GetAxisRangeOnPoint((int)valueX, (int)refPos.Y, page);
+                int page = m_axisX.muddq(valueX);
+                AxisRange ar = m_axisX.mudej((int)valueX, (int)refPos.Y, page);
                 if (ar != null)
                 {
                     muanp = ret.MinIndex;

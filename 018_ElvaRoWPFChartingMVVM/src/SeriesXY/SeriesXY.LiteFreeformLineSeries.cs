@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			if (invalidateChart)
 			{
-				NotifyChanged(this, this, 0u, "");
+				ChildPropertyChanged(this, this, 0u, "");
 			}
 			return m_iActualPointCount;
 		}
@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				return;
 			}
-			series.SetDataBlocks(blocks, false);
+			series.SetBlockArray(blocks, false);
 			if (blocks != null)
 			{
 				// The X range is taken from the first X of the first block and the last X of the
@@ -306,9 +306,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		internal override double ComputeRenderStartX(double xMin, double xMax, float width)
 		{
-			// The start X is pinned one unit before the end X, whatever X range is passed in.
-			m_dRenderStartX = m_dRenderEndX - 1d;
-			return m_dRenderStartX;
+			// Freeform data is never packed: points per pixel stays one below the packing threshold, whatever X range is passed in.
+			m_iPointsPerPixel = m_iMinPointPerPixelCountForColumnPacking - 1;
+			return m_iPointsPerPixel;
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -363,7 +363,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					return;
 				}
-				RenderHelper.ApplyHighlightColor(DefaultColors.Highlight);
+				ChartTools.CalcColor(DefaultColors.SimpleHighlightGradient);
 			}
 		}
 
@@ -459,12 +459,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 
-		internal override void FillRenderBuffers(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, SeriesRenderData renderData, bool highlighted, int slot)
+		internal override void RefreshRenderingData(double xMin, double xMax, int firstIndex, int lastIndex, ref ColorRD[] colors, ref float[][] values, ref double[][,] points, ref float[][][] valueBlocks, ref float[][][,] floatPointBlocks, ref double[][][,] doublePointBlocks, int segment, bool reversed, MultiSeriesCommonProperties renderData, bool highlighted, int slot)
 		{
-			base.FillRenderBuffers(xMin, xMax, firstIndex, lastIndex, ref colors, ref values, ref points, ref valueBlocks, ref floatPointBlocks, ref doublePointBlocks, segment, reversed, renderData, highlighted, slot);
+			base.RefreshRenderingData(xMin, xMax, firstIndex, lastIndex, ref colors, ref values, ref points, ref valueBlocks, ref floatPointBlocks, ref doublePointBlocks, segment, reversed, renderData, highlighted, slot);
 			// Only one data path is kept per slot, so the renderer does not pick up stale buffers
 			// from the other mode.
-			if (m_bRenderFromCoordinates)
+			if (m_bRenderingDataPacked)
 			{
 				valueBlocks[slot] = null;
 				floatPointBlocks[slot] = null;
@@ -479,8 +479,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				// the renderer where the ring starts.
 				doublePointBlocks[slot] = m_blocks;
 			}
-			renderData.FirstBlockIndices[slot] = m_iStartBlockIndexForAllData;
-			renderData.Offsets[slot, 0] = m_dRenderOffset;
+			renderData.AllStartIndex[slot] = m_iStartBlockIndexForAllData;
+			renderData.AxisFactor[slot, 0] = m_dXFactor;
 		}
 
 		public override bool GetXMinMax(out double xMin, out double xMax)
@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <returns></returns>
 		public LineSeriesCoordinateSolveResult SolveYCoordAtXCoord(float x, bool useDIP = false)
 		{
-			return SolveYCoordAtXCoordCore(x, -1, useDIP);
+			return muahw(x, -1, useDIP);
 		}
 
 		/// <summary>
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// while they are being read.
 			lock (m_lockDataPoints)
 			{
-				if (m_bCustomDataMode)
+				if (m_bModifyingDataPoints)
 				{
 					throw new Exception("not implemented!: " + m_strUsingDataPointLastUpdate);
 				}
@@ -730,9 +730,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				int index = 0;
 				m_axisY.CoordToValue(y, out var value2, useDIP);
 				m_axisY.GetGraphSegmentTopAndHeight(out var top, out var height);
-				PointFloat mousePoint = RenderHelper.RoundToPixels(m_chart.m_viewXY.ValueToCoordNonDPI(value, value2, top, height, m_axisX, m_axisY));
-				m_axisX.CoordToValueRaw(0, out var xAtStart, false);
-				m_axisX.CoordToValueRaw((int)m_dLineWidth + 2, out var xAtLineWidth, false);
+				PointFloat mousePoint = m_chart.m_viewXY.ValueToCoordNonDPI(value, value2, top, height, m_axisX, m_axisY);
+				m_axisX.muddw(0, out var xAtStart, false);
+				m_axisX.muddw((int)m_dLineWidth + 2, out var xAtLineWidth, false);
 				// The tolerance is the line width plus 2 pixels, converted to X value units. It is
 				// made positive so that reversed axes work too.
 				double xTolerance = xAtLineWidth - xAtStart;
@@ -740,8 +740,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				{
 					xTolerance = 0.0 - xTolerance;
 				}
-				m_axisY.CoordToValueRaw(0f, out var yAtStart);
-				m_axisY.CoordToValueRaw((float)((int)m_dLineWidth + 2), out var yAtLineWidth);
+				m_axisY.CoordToValueInternal(0f, out var yAtStart);
+				m_axisY.CoordToValueInternal((float)((int)m_dLineWidth + 2), out var yAtLineWidth);
 				// The same pixel tolerance is converted to Y value units.
 				double yTolerance = yAtLineWidth - yAtStart;
 				if (yTolerance < 0.0)
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						double maxY = current.Y;
 						if (maxX < minX)
 						{
-							ValueUtils.Swap(ref minX, ref maxX);
+							global::ElvaRo.RenderingEngine.Tools.Swap(ref minX, ref maxX);
 						}
 						// A cheap bounding-box check in value space, widened by the tolerance,
 						// filters segments before the exact pixel distance test.
@@ -779,14 +779,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 						{
 							if (maxY < minY)
 							{
-								ValueUtils.Swap(ref minY, ref maxY);
+								global::ElvaRo.RenderingEngine.Tools.Swap(ref minY, ref maxY);
 							}
 							if (minY - yTolerance + m_dOffset <= value2 && value2 <= maxY + yTolerance + m_dOffset)
 							{
 								PointFloat currentCoord = m_chart.m_viewXY.ValueToCoordNonDPI(current.X, current.Y + m_dOffset, top, height, m_axisX, m_axisY);
 								// The position is over the line when it lies within half the line
-								// width of the segment, measured in rounded pixels.
-								if (MathRoutines.PointDistanceFromLineSegment(RenderHelper.RoundToPixels(previousCoord), RenderHelper.RoundToPixels(currentCoord), mousePoint) < m_dLineWidth / 2.0)
+								// width of the segment, measured in pixels.
+								if (MathRoutines.PointDistanceFromLineSegment(previousCoord, currentCoord, mousePoint) < m_dLineWidth / 2.0)
 								{
 									return true;
 								}
@@ -810,7 +810,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			// The drop count is the overshoot: with 12000 points and a limit of 10000, 2000 old
 			// points are requested for removal. Because data is stored in whole blocks, more
 			// points than the limit may remain.
-			DropOldData(double.NaN, m_iActualPointCount - m_iPointCountLimit, true);
+			RemoveMany(double.NaN, m_iActualPointCount - m_iPointCountLimit, true);
 		}
 
 		PointDouble2D IDataCursor<PointDouble2D>.findNearestSourcePoint(PointFloat mousePosition, DataCursor.DataCursor cursor, out PointFloat nearestCoord, out float distance)
@@ -820,7 +820,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				// A position outside every X graph segment yields a NaN point and a NaN
 				// coordinate.
-				int segmentIndex = m_axisX.GetGraphSegmentIndex(mousePosition.X);
+				int segmentIndex = m_axisX.muddq(mousePosition.X);
 				if (segmentIndex < 0)
 				{
 					nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -856,7 +856,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 				else
 				{
-					AxisSegmentArea area = m_axisX.GetSegmentArea((int)mousePosition.X, (int)mousePosition.Y, segmentIndex, pbFullX: false);
+					global::tasqq area = m_axisX.mudej((int)mousePosition.X, (int)mousePosition.Y, segmentIndex, false);
 					if (area == null || m_iActualPointCount < 1)
 					{
 						nearestCoord = new PointFloat(float.NaN, float.NaN);
@@ -879,7 +879,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 							}
 							double currentX = current.X;
 							double currentY = current.Y;
-							UpdateNearestOnSegment(mousePosition, ref nearestDistance, ref resultCoord, ref result, pdXValue, pdYValue, currentX, currentY, area, useYLimiting: limitY, out var _, useSnapX: false);
+							muaoj(mousePosition, ref nearestDistance, ref resultCoord, ref result, pdXValue, pdYValue, currentX, currentY, area, limitY, out var _, false);
 							pdXValue = currentX;
 							pdYValue = currentY;
 						}

@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 bAxChanged = true;
             }
             if (m_chart != null)
-                chart2D.ClearCache();
+                m_chart.UpdateHintText();
 
             return bAxChanged;
         }
@@ -643,7 +643,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         bool PolarAxisCollectionChanged()
         {
             if (m_chart != null)
-                chart2D.ClearCache();
+                m_chart.UpdateHintText();
 
             FreeAxesDrawData();
             if (m_legendBox != null && m_legendBox.m_bVisible)
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 angleRad = -2.0 * Math.PI / (double)m_listAxesPolar.Count;
             foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in m_listAxesPolar)
             {
-                axisPolar.M_AngularAxisAuto = firstAxAngleRad;
+                axisPolar.AngleAxisStart = firstAxAngleRad;
                 // Subtracting the negative step makes the angle increase from one axis to the
                 // next.
                 firstAxAngleRad -= angleRad;
@@ -821,10 +821,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 // px.
                 double dMinimumDimension = m_fDiameterNaturalPx * m_dZoomScale;
                 double m_fArenaWidth = m_fDiameterNaturalPx * m_dZoomScale;//set width
-                m_fArenaWidthSaved = m_fArenaWidth;
+                mtyiu = m_fArenaWidth;
                 // Without a render device, text cannot be measured, so sizing stops here. The base
                 // view update then does not run either.
-                if (m_chart == null || chart2D.m_rd == null)
+                if (m_chart == null || m_chart.m_rd == null)
                     return;
                 bool setDiamOnFirst = true;
                 double prevLabelsOutwardH = 0.0;
@@ -833,29 +833,29 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     axisPolar.PointCenter = originalCenterPoint;
                     if (!axisPolar.UsePreviousAxisDiameter)
                         dMinimumDimension -= prevLabelsOutwardH;
-                    double currentAxisDiamHeight = axisPolar.CalculateMaximumAxisDiameter(dMinimumDimension);
+                    double currentAxisDiamHeight = axisPolar.ApplyMinMaxMargin(dMinimumDimension);
                     axisPolar.m_dGridDiameterMax = currentAxisDiamHeight;
                     if (setDiamOnFirst)
                     {
                         // The first axis sets the saved arena height and so the arena radius.
                         // Inner axes do not change it.
-                        m_fArenaHeightSaved = axisPolar.m_dGridDiameterMax;
+                        mtyiv = axisPolar.m_dGridDiameterMax;
                         setDiamOnFirst = false;
                     }
-                    axisPolar.m_bAfterAutofit = true;
+                    axisPolar.m_bIsAxisDirty = true;
                     // A sample string with tall and descending letters gives the full line height
                     // of the label font.
-                    RectangleD labelsRectSize = chart2D.m_funcStringSize("Aagj69", axisPolar.m_labelsFont);
-                    axisPolar.SetLabelsOutwardHeight(labelsRectSize.Height);
+                    RectangleD labelsRectSize = m_chart.amxcp("Aagj69", axisPolar.m_labelsFont);
+                    axisPolar.mucwm(labelsRectSize.Height);
                     prevLabelsOutwardH = axisPolar.m_dDiameterInc;
-                    axisPolar.m_bAfterAutofit = true;
-                    axisPolar.m_bAfterAutofitAxisOrigin = true;
+                    axisPolar.m_bIsAxisDirty = true;
+                    axisPolar.m_bIsAngularGridDirty = true;
                 }
-                float newargarenaWidth = (float)(m_fArenaHeightSaved / 2.0);
-                m_fArenaRadius = newargarenaWidth;
+                float newargarenaWidth = (float)(mtyiv / 2.0);
+                mtyiw = newargarenaWidth;
                 // m_dOuterRadSq holds the square of half the unshrunk arena width. For example, a
                 // width of 400 gives 200² = 40000.
-                m_dOuterRadSq = Math.Pow(m_fArenaWidthSaved / 2.0, 2.0);
+                m_dOuterRadSq = Math.Pow(mtyiu / 2.0, 2.0);
                 //refresh transient sectors as well
                 if (m_listSectors != null)
                 {
@@ -883,14 +883,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.PointLineSeriesPolar pointLine in m_listPolarLineSeries)
                 {
-                    pointLine.HandleViewChanged();
+                    pointLine.InvalidateData();
                 }
             }
             if (m_listAreaSeriesPolar != null)
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.AreaSeriesPolar areaSeries in m_listAreaSeriesPolar)
                 {
-                    areaSeries.HandleViewChanged();
+                    areaSeries.InvalidateData();
                 }
             }
         }
@@ -952,7 +952,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // The aspect ratio is fixed before the rectangle is applied, so the polar view stays
             // circular.
             FixAspectRatio(ref outerRect, true);
-            SetViewRectangle(outerRect);
+            mtyjo(outerRect);
         }
         #endregion
 

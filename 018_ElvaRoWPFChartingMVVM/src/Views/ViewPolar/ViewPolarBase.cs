@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         zero = series.m_axisPolar.ValueToCoord(point, false);
                         // Points outside the clip circle are skipped only for series that clip
                         // inside the graph, so they never widen the auto-fit bounds.
-                        if (series.ClipInsideGraph && (ChartExtensions.DistanceSquared(zero, polarCenterCoord) > clipRadius))
+                        if (series.ClipInsideGraph && (ConversionExtensions.DistanceSquared(zero, polarCenterCoord) > clipRadius))
                             continue;
 
                         // The first accepted point seeds both min and max. If no point is
@@ -937,7 +937,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             }
             
             // Here zero is reused to hold the size of the bounds.
-            zero = max - min;
+            zero = (max.ToRD() - min.ToRD()).ToWpf();
             return new RectangleXYF(min.X, min.Y, zero.X, zero.Y);
         }
 
@@ -1078,9 +1078,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         /// <param name="iCoordY">Mouse Y coordinate</param>
         protected void WheelZoomOnAxis(bool zoomIn, AxisPolar axis, int iCoordX, int iCoordY)
         {
-            var outerCircleX = axis.CenterPoint.X;
-            var outerCircleY = axis.CenterPoint.Y;
-            var outerCircleRadius = axis.m_dAxDiameter / 2;
+            var outerCircleX = axis.PointCenter.X;
+            var outerCircleY = axis.PointCenter.Y;
+            var outerCircleRadius = axis.m_dGridDiameterMax / 2;
 
             // The inner circle radius is a percentage of the outer radius, e.g. 20 % of a 200 px
             // radius gives 40 px.

@@ -15,7 +15,7 @@ using ElvaRo.WPF.ChartingMVVM.EventMarkers;
 using System.ComponentModel;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
 using ElvaRo.Common.InternalExtensions;
-using View2D = ElvaRo.WPF.ChartingMVVM.Internal.ViewType;
+using View2D = ElvaRo.WPF.ChartingMVVM.Views.View2D;
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 {
@@ -212,10 +212,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// The natural diameter scaled by the current zoom; the axis derives the graph
 				// diameter from it, e.g. 400 px at zoom 1.5 gives 600 px.
 				double diameterPx = m_fDiameterNaturalPx * m_dZoomScale;
-				double graphDiameter = axis.CalcGraphDiameter(diameterPx);
+				double graphDiameter = axis.ApplyMinMaxMargin(diameterPx);
 				mtyiv = graphDiameter;
 				mtyiw = (float)(mtyiv / 2);
-				axis.m_dGraphDiameter = graphDiameter;
+				axis.m_dGridDiameterMax = graphDiameter;
 				// An infinite diameter would make every coordinate mapping meaningless, so it is
 				// rejected before it reaches layout.
 				if (double.IsInfinity(mtyiv))
@@ -224,19 +224,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// Squared outer radius, kept for distance tests without a square root; 600 px
 				// gives 300² = 90000.
 				m_dOuterRadSq = Math.Pow(mtyiu / 2, 2);
-				m_Axis.m_bDrawDiamAxisLine = m_Axis.m_bDiamAxisLineVisible;
-				m_Axis.m_bLayoutDirty = true;
+				m_Axis.m_bIsAxisDirty = m_Axis.m_bDiamAxisLineVisible;
+				m_Axis.m_bIsAngularGridDirty = true;
 				m_bContentMaskDirty = true;
 			}
 
 			base.HandleViewChanged();
-			UpdateViewLayout();
+			mueho();
 
 			if (m_Axis != null)
 			{
 				// The axis center can only be set after UpdateViewLayout has placed the plot
 				// center.
-				m_Axis.m_ptCenter = DrawingCenter;
+				m_Axis.PointCenter = DrawingCenter;
 			}
 
 			if (m_listSmithLineSeries != null)
@@ -270,7 +270,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			// Corners from a drag rarely match the circular plot's aspect ratio, so the rectangle
 			// is corrected before it is applied.
 			FixAspectRatio(ref graphDataView, true);
-			SetGraphDataView(graphDataView);
+			mtyjo(graphDataView);
 		}
 
 		/// <summary>
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 				// moving the view.
 				if (newCenter.m_bDefaultState)
 				{
-					newCenter.SetValue(startingZoomCenterSmith.RealValue, startingZoomCenterSmith.ImgValue);
+					newCenter.Init(startingZoomCenterSmith.RealValue, startingZoomCenterSmith.ImgValue);
 				}
 				else
 				{
@@ -349,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
             // The copy is converted so the axis reference value is applied before mapping to the
             // unit circle; skipping this maps the center to the wrong unit-circle point whenever
             // the reference value is not the one the unit space assumes.
-            pts.ToUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
+            pts.Normalize_Internal(m_Axis.m_dRefValue); //!This is extremely important.
 
             //! Map point to unit circle.
             PointUnitCircle puc = new PointUnitCircle(m_Axis.NormValueToUCValue(pts));
@@ -389,16 +389,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			if(m_Axis == null)
 				throw new ArgumentException(StringTable.Get(60952));
 			//! Convert puc zoom center to point smith.
-			PointSmith val = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(unitCenter.GetDataPoint()));
+			PointSmith val = m_Axis.anfgx(unitCenter.ToPointFloat_Internal().ToChart());
             // Inverse of the conversion in SetZoomCenterStarting: the unit-circle value is moved
             // back into the axis reference space before it is written to the public zoom center.
-            val.FromUnitReference(m_Axis.m_dRefValue); //!This is extremely important.
+            val.Denormalize_Internal(m_Axis.m_dRefValue); //!This is extremely important.
 
             //! If point is not identical to the starting zoom center we assign the new
             //! point coordinate to the default smith starting zoom center property.
             if (!ReferenceEquals(val, center))
             {
-                center.SetValue(val.RealValue, val.ImgValue);
+                center.Init(val.RealValue, val.ImgValue);
             }
         }
 
@@ -605,7 +605,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
             if (base.DeviceButtonClickCheck(type, eventArguments, eventType, bIsOutsideGraphArea, Front)) return true;
             if (type == View2D.ObjectType.Axis)
             {
-                m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, PositionOverStatus.Click, false, bIsOutsideGraphArea, false);
+                m_Axis.InteractiveDeviceStateChanged(eventArguments, eventType, ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false);
                 if (m_Axis.m_interactionState != AxisBase.InteractionState.Idle)
                 {
                     // The axis captures the device while a legend-box interaction is in progress.
@@ -624,8 +624,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (BeforePanning != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempNewCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(newCenter.GetDataPoint()));
-				tempNewCenter.FromUnitReference(m_Axis.m_dRefValue);
+				PointSmith tempNewCenter = m_Axis.anfgx(newCenter.ToPointFloat_Internal().ToChart());
+				tempNewCenter.Denormalize_Internal(m_Axis.m_dRefValue);
 
 				BeforePanningSmithEventArgs args = new BeforePanningSmithEventArgs();
 				args.Cancel = false;
@@ -645,8 +645,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			bool bIntervene = (Panned != null && m_Axis != null);
 			if (bIntervene)
 			{
-				PointSmith tempOldCenter = m_Axis.UnitCoordToValue(ChartUtils.ToPointFloat(oldCenter.GetDataPoint()));
-				tempOldCenter.FromUnitReference(m_Axis.m_dRefValue);
+				PointSmith tempOldCenter = m_Axis.anfgx(oldCenter.ToPointFloat_Internal().ToChart());
+				tempOldCenter.Denormalize_Internal(m_Axis.m_dRefValue);
 
 				PannedSmithEventArgs args = new PannedSmithEventArgs();
 				args.CancelRendering = false;
@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			bool bFirst = true;
 
-			PointFloat zoomCenter = plotMainLogicalCenter;
+			PointFloat zoomCenter = DrawingCenter.ToChart();
 			// Squared plot radius, compared with squared distances so points outside the circle
 			// can be skipped without a square root.
 			double radSquare = Math.Pow(mtyiv / 2, 2);
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 			}
 
 			// With no included points the bounds stay an empty rectangle at the default point.
-			PointFloat size = max - min;
+			PointFloat size = (max.RDConv() - min.RDConv()).ToChart();
 			RectangleXYF bounds = new RectangleXYF(min.X, min.Y, size.X, size.Y);
 
 			return bounds;

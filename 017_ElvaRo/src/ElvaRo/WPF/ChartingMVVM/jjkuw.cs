@@ -13,93 +13,6 @@ using ElvaRo.RenderingDefinitions;
 namespace ElvaRo.WPF.ChartingMVVM
 {
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
-    /// <summary>
-    /// Internal data of a point shape style.
-    /// </summary>
-    internal class PointShapeStyleData
-    {
-        /// <summary>
-        /// The WPF Color fields mirror the ColorRD fields. Only the parameterless constructor fills
-        /// them in. The other constructors leave them at default(Color) and do not sync them with
-        /// the RD values.
-        /// </summary>
-        internal Color m_color1;
-        internal Color m_color2;
-        internal Color m_color3;
-        internal double m_angle;
-        internal double m_borderWidth;
-        internal Color m_shadowColor;
-        internal Shape m_shape;
-        [NonSerialized]
-        internal TextureHolder m_bitmapHolder;
-        internal Color m_bitmapTintColor;
-        internal int m_bitmapWidth;
-        internal int m_bitmapHeight;
-        /// <summary>
-        /// Default size is 5 by 5 when a constructor does not supply one.
-        /// </summary>
-        internal double m_width = 5d;
-        internal double m_height = 5d;
-        [NonSerialized]
-        internal ColorRD m_color1RD = ColorRD.White;
-        [NonSerialized]
-        internal ColorRD m_color2RD = ColorRD.Gray;
-        [NonSerialized]
-        internal ColorRD m_color3RD = ColorRD.Black;
-        internal Direction m_gradientDirection = Direction.Down;
-        internal GradientFillPoint m_gradientFill = GradientFillPoint.Edge;
-        [NonSerialized]
-        internal ColorRD m_shadowColorRD = ColorRD.FromArgb(128, ColorRD.Black);
-        internal int m_bitmapAlpha = 255;
-        [NonSerialized]
-        internal ColorRD m_bitmapTintColorRD = ColorRD.White;
-        internal bool m_showBorder = true;
-        internal bool m_antialiasing = true;
-        internal double m_sizeScale = 1d;
-
-        public PointShapeStyleData()
-        {
-            m_color1 = ColorTools.ToWpfColor(m_color1RD);
-            m_color2 = ColorTools.ToWpfColor(m_color2RD);
-            m_color3 = ColorTools.ToWpfColor(m_color3RD);
-        }
-
-        public PointShapeStyleData(double width, double height, ColorRD color1, ColorRD color2, ColorRD color3, double angle,
-            Direction gradientDirection, GradientFillPoint gradientFill, double borderWidth, ColorRD shadowColor, Shape shape,
-            TextureHolder bitmapHolder, int bitmapAlpha, ColorRD bitmapTintColor, bool showBorder, bool antialiasing, double sizeScale)
-        {
-            m_width = width;
-            m_height = height;
-            m_color1RD = color1;
-            m_color2RD = color2;
-            m_color3RD = color3;
-            m_angle = angle;
-            m_gradientDirection = gradientDirection;
-            m_gradientFill = gradientFill;
-            m_borderWidth = borderWidth;
-            m_shadowColorRD = shadowColor;
-            m_shape = shape;
-            m_bitmapHolder = bitmapHolder;
-            m_bitmapAlpha = bitmapAlpha;
-            m_bitmapTintColorRD = bitmapTintColor;
-            m_showBorder = showBorder;
-            m_antialiasing = antialiasing;
-            m_sizeScale = sizeScale;
-        }
-
-        /// <summary>
-        /// Values not passed here keep the field initializers: white, gray and black colors, border
-        /// shown, antialiasing on, and scale 1.
-        /// </summary>
-        public PointShapeStyleData(ColorRD color1, GradientFillPoint gradientFill, Shape shape, double width, double height)
-        {
-            m_color1RD = color1;
-            m_gradientFill = gradientFill;
-            m_shape = shape;
-            m_width = width;
-            m_height = height;
-        }
-    }
 
     /// <summary>
     /// Used in Exception Reporting.
@@ -200,7 +113,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Formats the struct itself through FormatInvariant, so the output does not depend on
             // the current culture.
-            return ChartTools.FormatInvariant(Environment.NewLine + "Message: {0}", this);
+            return ChartTools.GetAllProperties(Environment.NewLine + "Message: {0}", this);
         }
     }
 
@@ -417,7 +330,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>String presentation of the object.</returns>
         public override string ToString()
         {
-            return ChartTools.FormatInvariant(Environment.NewLine + "SystemInfo: {0}",this);
+            return ChartTools.GetAllProperties(Environment.NewLine + "SystemInfo: {0}",this);
         }
 
 
@@ -668,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_chartLeakCounter = CreatedCount - AliveCount - DisposedCount;
             m_debuggerAttached = System.Diagnostics.Debugger.IsAttached;
             m_isDPIAware = DpiHelper.CheckIsProcessDPIAware();
-            m_deploymentKeyChanged = LightningChart.IsDeploymentKeyChanged();
+            m_deploymentKeyChanged = LightningChart.HasDeploymentKeyNeverChanged();
             // With a null chart, only the process-wide fields are filled. The rest keep their
             // default values.
             if(chart != null)
@@ -677,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // The second version output is discarded.
                 chart.GetVersion(out m_version, out string _);
                 m_chartLisenceStatus = chart.GetLicenseStatus();
-                m_nagText = chart.GetNagText();
+                m_nagText = chart.GetReasonToHideChart();
                 // If getting the device info throws, a record marked as not created is stored so
                 // the report can still be built.
                 try
@@ -697,11 +610,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_actualHeight = chart.ActualHeight;
                 // Maps the chart origin (0,0) to screen coordinates to record where the chart sits
                 // on screen.
-                PointFloatXY p = chart.PatientCoords2Screen(new PointFloatXY(0, 0));
+                PointFloatXY p = chart.TranslateToScreenPoint(new PointFloatXY(0, 0));
                 m_chartScreenPosition = new PointDouble(p.X, p.Y);
-                m_isPixelAlignmentOn = chart.IsPixelAlignmentOn();
+                m_isPixelAlignmentOn = chart.IsOutsideDirectXViews();
                 m_isPixelAlignmentOK = chart.IsPixelAlignmentOK();
-                m_pixelAlignmentOffsetIsFinal = chart.PixelAlignmentOffsetIsFinal();
+                m_pixelAlignmentOffsetIsFinal = chart.Are3DCalculationsDisabled();
                 m_pixelAlignmentOffset = chart.PixelAlignmentOffset();
             }
         }
@@ -712,7 +625,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>Format into string and return that string.</returns>
         public override string ToString()
         {
-            return ChartTools.FormatInvariant(Environment.NewLine + "ChartInfo: {0}",this);
+            return ChartTools.GetAllProperties(Environment.NewLine + "ChartInfo: {0}",this);
         }
     }
 

@@ -231,11 +231,11 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 
 			// The drop point arrives relative to the owner chart; converting it to absolute lets
 			// each target chart map it back into its own coordinates.
-			PointFloatXY _dropPos = ownerChart.GetPosAbsolute(dropPos);
+			PointFloatXY _dropPos = ownerChart.TranslateToScreenPoint(dropPos);
 			
 			foreach (LightningChart _targetChart in m_listCharts)
 			{
-				PointIntXY _targetChartPos = Operators.FloatXYIntXY(_targetChart.GetPosRelative(_dropPos));
+				PointIntXY _targetChartPos = ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToPointInt(_targetChart.TranslateFromScreenPoint(_dropPos));
 				// Only XY views take part; a drop on any other view type moves nothing and raises
 				// no finished event.
 				if (viewBase is ViewXY)
@@ -272,13 +272,13 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 									else
 										series.AssignXAxisIndex = 0;
 
-									((IChartNodeInt)ownerChart).AutoFormat(this, this, 16u, "");
+									((IChartNodeInt)ownerChart).OnChartObjectPropertyChanged(this, this, 16u, "");
 									// The finished event is raised only after a successful move,
 									// once per drop, and the method returns so no second chart
 									// receives the series.
 									ChartManager_OnSeriesDragFinished(ownerChart, ownerChart.m_viewXY, series);
 
-									((IChartNodeInt)_targetChart).AutoFormat(this, this, 16u, "");
+									((IChartNodeInt)_targetChart).OnChartObjectPropertyChanged(this, this, 16u, "");
 									return;
 								}
 							}
@@ -308,10 +308,10 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 									else
 										series.AssignYAxisIndex = 0;
 									
-									((IChartNodeInt)ownerChart).AutoFormat(this, this, 16u, "");
+									((IChartNodeInt)ownerChart).OnChartObjectPropertyChanged(this, this, 16u, "");
 									ChartManager_OnSeriesDragFinished(ownerChart, ownerChart.m_viewXY, series);
 
-									((IChartNodeInt)_targetChart).AutoFormat(this, this, 16u, "");
+									((IChartNodeInt)_targetChart).OnChartObjectPropertyChanged(this, this, 16u, "");
 									return;
 								}
 							}
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 		internal void ChartManager_OnSeriesDragFinished(LightningChart ownerChart, ViewBase viewBase, SeriesBaseXY series)
 		{
 			if (SeriesDragFinished != null)
-				SeriesDragFinished(series, ownerChart, series.ownerView.ownerChart, series.m_axisY);
+				SeriesDragFinished(series, ownerChart, series.m_chart, series.m_axisY);
 		}
 
 		/// <summary>
@@ -535,8 +535,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 			{
 				// The mouse position arrives relative to the owner chart and is converted to
 				// absolute once per target chart.
-				PointFloatXY _absMousePos = ownerChart.GetPosAbsolute(new PointFloatXY((float)absolutePosMouse.X, (float)absolutePosMouse.Y));
-				PointIntXY _targetChartPos = Operators.FloatXYIntXY(_targetChart.GetPosRelative(_absMousePos));
+				PointFloatXY _absMousePos = ownerChart.TranslateToScreenPoint(new PointFloatXY((float)absolutePosMouse.X, (float)absolutePosMouse.Y));
+				PointIntXY _targetChartPos = ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToPointInt(_targetChart.TranslateFromScreenPoint(_absMousePos));
 
 				if (_targetChart.IsPositionOver((int)_targetChartPos.X, (int)_targetChartPos.Y) == true)
 				{
@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 
                 // Non-XY charts give a null view, so their axes are skipped but they still count
                 // as the chart under the mouse.
-                viewBase = _targetChart.m_chartType == ChartType.XY ? _targetChart.m_viewXY : null;
+                viewBase = _targetChart.m_chartType == ActiveView.ViewXY ? _targetChart.m_viewXY : null;
 				if (viewBase is ViewXY)
 				{
 					ViewXY _viewXYTarget	= (ViewXY)viewBase;

@@ -1482,7 +1482,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             }
 
 
-            Ray ray = m_chart.m_view3D.CalculateRayUsingForwardProjection(new Vector2(x, y));
+            Ray ray = m_chart.m_view3D.CreatePickRay(new Vector2(x, y));
 
             float hitDistance;
             var prevInteraction = m_bUserInteraction;

@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
 		internal void UpdateGeometry()
 		{
-			this.m_center = this.m_axisPolar.muczq;
+			this.m_center = this.m_axisPolar.PointCenter;
 			this.m_dRadius = (double)this.m_axisPolar.m_dGridDiameterMax / 2.0;
 			double beginAngle;
 			double endAngle;
@@ -216,15 +216,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			// leads to at most one rebuild.
 			this.mtyin = false;
 			// The previous render object is released before its replacement is created.
-			global::jjkli.mtrdm(this.m_renderData);
+			this.m_renderData.NullSafeDispose();
 			this.m_renderData = null;
-			this.m_chart.m_rd.muebx(ref this.m_renderData, this.m_aData);
+			this.m_chart.m_rd.UpdateIntensityPolarDrawData(ref this.m_renderData, this.m_aData);
 		}
 
 		internal override void FreeDrawData(bool disposing = false)
 		{
 			base.FreeDrawData(disposing);
-			global::jjkli.mtrdm(this.m_renderData);
+			this.m_renderData.NullSafeDispose();
 			this.m_renderData = null;
 			// Setting mtyin makes the next mtyqa call rebuild from m_aData.
 			this.mtyin = true;
@@ -305,11 +305,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			{
 				return result;
 			}
-			PointPolar pointPolar = this.m_axisPolar.CoordToValue(global::jjkrh.mtrcw(coord), false);
+			PointPolar pointPolar = this.m_axisPolar.CoordToValue(coord.ToChart(), false);
 			// The axis gives the angle in degrees; it is converted to radians to compare with the
 			// stored range.
-			double angle = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.DegToRad(pointPolar.mtwnt);
-			double amplitude = pointPolar.mtwns;
+			double angle = ElvaRo.WPF.ChartingMVVM.Extensions.Extensions.DegToRad(pointPolar.Angle);
+			double amplitude = pointPolar.Amplitude;
 			bool inside = this.m_dBeginAngleRad <= angle && angle <= this.m_dEndAngleRad && this.m_dMinAmplitude <= amplitude && amplitude <= this.m_dMaxAmplitude;
 			if (inside)
 			{

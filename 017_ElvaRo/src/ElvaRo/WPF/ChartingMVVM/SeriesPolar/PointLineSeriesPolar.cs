@@ -120,9 +120,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					{
 						coords[i].X = points[i].X / dpiXFactor;
 						coords[i].Y = points[i].Y / dpiYFactor;
-						// Every point starts with LineStyle.mtwiz, so a handler that changes no
+						// Every point starts with LineStyle.m_iColor, so a handler that changes no
 						// colours gets a uniform line.
-						colors[i] = LineStyle.mtwiz;
+						colors[i] = LineStyle.m_iColor;
 					}
 					CustomLinePointColoringAndShapingPolarEventArgs custLinePointCologingAndShaping
 					= new CustomLinePointColoringAndShapingPolarEventArgs();

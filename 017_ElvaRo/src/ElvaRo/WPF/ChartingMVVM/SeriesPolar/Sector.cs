@@ -1169,7 +1169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             if (m_axisPolar.m_dGridDiameterMax < 1)
                 return;
 
-            m_pointCenter = m_axisPolar.muczq;
+            m_pointCenter = m_axisPolar.PointCenter;
             m_dAxisRadius = m_axisPolar.m_dGridDiameterMax / 2;
 
             double minAmplitude = 0;
@@ -1294,18 +1294,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 end = copy;
             }
 
-            PointFloat[] ptsBorder = null;
+            ElvaRo.RenderingDefinitions.PointFloat[] ptsBorder = null;
             var colorAct = m_fill.m_color;
             // While the pointer interacts with the sector, the fill color is replaced. Blink takes
-            // the owner's shared color and advances mtuqz on every rebuild. Simple uses a fixed
+            // the owner's shared color and advances the chart's m_iActiveEffectCount on every rebuild. Simple uses a fixed
             // default color.
             if (m_interactionState != InteractionState.Idle)
             {
                 switch (m_mouseHighlight)
                 {
                     case Highlight.Blink:
-                        m_chart.mtuqz++;
-                        colorAct = m_chart.mtuqh;
+                        m_chart.m_iActiveEffectCount++;
+                        colorAct = m_chart.m_colorBlinkGradient;
                         break;
                     case Highlight.Simple:
                         colorAct = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
@@ -1332,13 +1332,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                 if (m_bClipInsideGraph && rad2 != m_dOuterRadius)
                 {
                     RectangleRD r = new RectangleRD();
-                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, m_dOuterRadius, colorAct, colorAct, (m_dOuterRadius - m_dInnerRadius), ref ptsBorder, ref r, ref muatb);
-                    PointFloat[] ptsOver = null;
-                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsOver, ref muasy, ref muatb);
+                    m_chart.m_rd.MakeCircleSectorDrawData(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, m_dOuterRadius, colorAct, colorAct, (m_dOuterRadius - m_dInnerRadius), ref ptsBorder, ref r, ref muatb);
+                    ElvaRo.RenderingDefinitions.PointFloat[] ptsOver = null;
+                    m_chart.m_rd.MakeCircleSectorDrawData(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsOver, ref muasy, ref muatb);
                 }
                 else
                 {
-                    m_chart.m_rd.mudxx(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsBorder, ref muasy, ref muatb);
+                    m_chart.m_rd.MakeCircleSectorDrawData(m_pointCenter, begin, end, rotateBeginBorder, rotateEndBorder, rad2, colorAct, colorAct, (radDiff), ref ptsBorder, ref muasy, ref muatb);
                 }
             }
 
@@ -1349,7 +1349,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     if (!m_axisPolar.m_bAmplitudeReversed || m_dMinAmplitude <= minAmplitude)
                     {
                         muatc = m_chart.m_rd.MakeLineDrawData(ptsBorder, false, (float)width, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDLinePattern(m_lineStyleBorder.m_enumPattern),
-                            m_lineStyleBorder.m_iPatternScale, (LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.mtssf(), m_lineStyleBorder.m_lineState, true, false, true);
+                            m_lineStyleBorder.m_iPatternScale, (ElvaRo.RenderingDefinitions.LineAntialias)this.m_lineStyleBorder.m_enumAntiAliasing, m_lineStyleBorder.m_color.ToArgb(), m_lineStyleBorder.m_lineState, true, false, true);
                     }
                     else
                     {

@@ -246,8 +246,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					indicesForPalettedColoring[i] = (float)pt.Value;
 			}
 
-			m_bPointsPrecalculated = true;
-
 			// m_iPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
 				m_lastPointFloat = new ElvaRo.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
@@ -409,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
                 double errAngle;
 
-                m_iNearestIndex = polarView.QueryNearestPolarDataPointIndex(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
+                m_iNearestIndex = polarView.muehq(new RenderingDefinitions.PointFloat((float)xCoordinate, (float)yCoordinate), this, out errAmplitude, out errAngle, out nearestAmplitudeValue);
 
                 // The view's angle output is returned as the nearest angle value.
                 nearestAngleValue = errAngle;

@@ -1003,14 +1003,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // Only the first group reuses the buffer kept in muafv. Other groups always
                     // get a fresh buffer.
                     VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
-                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
+                    m_chart.m_rd.MakeLineSegmentsDrawData(ref first, RenderHelper.RDConv(aPointsCoords), angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
                       m_lineStyle.m_color.ToArgb());
 
-                    m_listPointsCacheHighlightOff[index].mtwyz(first);
+                    m_listPointsCacheHighlightOff[index].AddDrawData(first);
                     if (index == 0)
                     {
                         m_bufContextStrokeHighlightOff = first;
@@ -1022,7 +1022,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }
-                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
+                    m_chart.m_rd.MakeLineSegmentsDrawData(ref m_bufContextStrokeHighlightOn, RenderHelper.RDConv(aPointsCoords), angele,
                       (float)(m_lineStyle.m_dWidth + dx),
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1039,14 +1039,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         m_bufContextStrokeHighlightOff = null;
                     }
                     VariableBuffer first = (index == 0) ? m_bufContextStrokeHighlightOff : null;
-                    m_chart.m_rd.PointStroke(ref first, aPointsCoords, angele,
+                    m_chart.m_rd.MakeLineSegmentsDrawData(ref first, RenderHelper.RDConv(aPointsCoords), angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
                       (AntiAliasing)m_lineStyle.m_enumAntiAliasing,
                       m_lineStyle.m_color.ToArgb());
 
-                    m_listPointsCacheHighlightOff[index].mtwyz(first);
+                    m_listPointsCacheHighlightOff[index].AddDrawData(first);
                     if (index == 0)
                     {
                         m_bufContextStrokeHighlightOff = first;
@@ -1058,7 +1058,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     {
                         m_bufContextStrokeHighlightOn = null;
                     }
-                    m_chart.m_rd.PointStroke(ref m_bufContextStrokeHighlightOn, aPointsCoords, angele,
+                    m_chart.m_rd.MakeLineSegmentsDrawData(ref m_bufContextStrokeHighlightOn, RenderHelper.RDConv(aPointsCoords), angele,
                       (float)m_lineStyle.m_dWidth,
                       (Pattern)m_lineStyle.m_enumPattern,
                       m_lineStyle.m_iPatternScale,
@@ -1235,13 +1235,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     else
                     {
-                        angels[i] = ChartTools.mtufi((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
+                        angels[i] = ChartTools.fxAtan2((float)(m_aLineSegments[index].BY - m_aLineSegments[index].AY),
                           (float)(m_aLineSegments[index].BX - m_aLineSegments[index].AX));
                     }
                 }
                 else
                 {
-                    angels[i] = ChartTools.mtufi(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
+                    angels[i] = ChartTools.fxAtan2(aPoints[i * 2 + 1].Y - aPoints[i * 2].Y,
                       aPoints[i * 2 + 1].X - aPoints[i * 2].X);
                 }
             }

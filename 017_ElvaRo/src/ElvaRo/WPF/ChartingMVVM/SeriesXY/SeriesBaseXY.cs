@@ -1618,7 +1618,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				PointFloat p1 = points[i];
 				PointFloat p2 = points[i + 1];
 
-				if (p1 != p2)
+				if (p1.RDConv() != p2.RDConv())
 				{
 					#region Line
 
@@ -1760,7 +1760,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal List<PointFloat> muaoh(PointFloat start, PointFloat end, RectangleRD rect, global::tasqq dataRange, int firstIndex)
 		{
 			List<PointFloat> retVal = new List<PointFloat>();
-			if (start == end)
+			if (start.RDConv() == end.RDConv())
 			{
 				retVal.Add(start);
 				retVal.Add(end);
@@ -1787,7 +1787,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			{
 				#region if not both inside, test clip
 
-				var p = MathRoutines.mtwju(rect, ps.Start, ps.End);
+				var p = MathRoutines.AlignedRectLineIntersections(rect, ps.Start.RDConv(), ps.End.RDConv()).ConvertAll(q => q.ToChart());
 
 				switch (p.Count)
 				{
@@ -2193,7 +2193,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					for (int j = 0; j < segments.Length; j += 2)
 					{
 						PointFloat cmp1 = segments[j], cmp2 = segments[j + 1];
-						if (points[i] == cmp1 || points[i] == cmp2)
+						if (points[i].RDConv() == cmp1.RDConv() || points[i].RDConv() == cmp2.RDConv())
 						{
 							match = true;
 							break;
@@ -2219,7 +2219,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			segment.EndInside = rect.Contains(end.RDConv());
 			if (!(segment.StartInside && segment.EndInside))
 			{
-				List<PointFloat> p = MathRoutines.mtwju(rect, start, end);
+				List<PointFloat> p = MathRoutines.AlignedRectLineIntersections(rect, start.RDConv(), end.RDConv()).ConvertAll(q => q.ToChart());
 				switch (p.Count)
 				{
 				case 0:
@@ -2234,7 +2234,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 					{
 						start = p[0];
 					}
-					if (start == end)
+					if (start.RDConv() == end.RDConv())
 					{
 						changed = true;
 						return false;

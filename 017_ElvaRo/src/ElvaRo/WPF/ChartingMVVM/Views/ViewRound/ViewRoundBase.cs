@@ -1358,7 +1358,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							continue;
 						}
-						seriesBasePolar.muarw();
+						seriesBasePolar.InvalidateData();
 					}
 					return true;
 				}
@@ -1378,7 +1378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 						{
 							continue;
 						}
-						seriesBasePolar1.muarw();
+						seriesBasePolar1.InvalidateData();
 					}
 					return true;
 				}
@@ -2378,7 +2378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		protected double CalcRadius(double zoomFactor, AxisRoundBase axis)
 		{
 			double mFDiameterNaturalPx=this.m_fDiameterNaturalPx * zoomFactor;
-			return axis.mucyy(mFDiameterNaturalPx) / 2;
+			return axis.ApplyMinMaxMargin(mFDiameterNaturalPx) / 2;
 		}
 
 		[Category("Chart"), Description("Zooming is about to start.")]
