@@ -392,7 +392,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// max_TextY is overwritten with this series' text height whenever no surface scale
         /// applies, and is raised to the surface height otherwise.
         /// </summary>
-        internal static void amxsf(LegendBox3D m_legendBox3D, RectangleRD_TextResource Delegate_GetRectOfString, bool IsFlatShadingEnabled,
+        internal static void amxsf(LegendBox3D m_legendBox3D, LightningChart.TextMeasureHandler Delegate_GetRectOfString, bool IsFlatShadingEnabled,
             ref float max_TextX, ref int max_TextY, ref int max_textWidth, ref int max_textSpan, ref int max_valuePartWidth, ref int max_valuePartX, ref int max_stepValueWidth, ref int max_valuePartY,
             SeriesBase3D series, ref RectangleRD Rect_textWidth)
         {
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// max_stepValueWidth, and all of them raise max_valuePartY. A null palette or one with no
         /// steps leaves every value untouched.
         /// </summary>
-        private static void CalculateValueTextSizes(ValueRangePalette ValueRangePalette, object series, RectangleRD_TextResource Delegate_GetRectOfString, global::ElvaRo.RenderingDefinitions.SharedFont Font,
+        private static void CalculateValueTextSizes(ValueRangePalette ValueRangePalette, object series, LightningChart.TextMeasureHandler Delegate_GetRectOfString, global::ElvaRo.RenderingDefinitions.SharedFont Font,
             ref int max_valuePartWidth, ref int max_valuePartX, ref int max_stepValueWidth, ref int max_valuePartY)
         {
             if (ValueRangePalette != null)
