@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Markers bound to another X axis are skipped, so each marker is drawn
                         // only in the pass for its own axis. Markers whose X value falls outside
                         // the current range are skipped as well.
-                        if ((chartEventMarker.m_axisX != pAxisX) || !AxisX.IsValueValidOnCurrentAxisRange(pAxisX, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
+                        if ((chartEventMarker.m_axisX != pAxisX) || !AxisX.mudeq(pAxisX, 0, chartEventMarker.m_dXValue, chartEventMarker.m_bClipInsideXRange))
                         {
                             continue;
                         }
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // The pixel drag position has the marker offset taken away because
                                 // the offset is added back below for every marker.
-                                markerX = ((chartEventMarker.m_iDragStartItemPositionX + chartEventMarker.m_iMouseMoveOffsetFromDownX) - chartEventMarker.m_offset.m_iX) + chartEventMarker.m_iDraggedOffsetStartX;
+                                markerX = ((chartEventMarker.m_iDragStartItemPositionX + chartEventMarker.m_iMouseMoveOffsetFromDownX) - chartEventMarker.m_offset.m_iX) + chartEventMarker.anbyn;
                             }
                             AxisY markerAxisY = chartEventMarker.m_axisY;
                             if (markerAxisY != null)
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else
                             {
-                                markerY = ((chartEventMarker.m_iDragStartItemPositionY + chartEventMarker.m_iMouseMoveOffsetFromDownY) - chartEventMarker.m_offset.m_iY) + chartEventMarker.m_iDraggedOffsetStartY;
+                                markerY = ((chartEventMarker.m_iDragStartItemPositionY + chartEventMarker.m_iMouseMoveOffsetFromDownY) - chartEventMarker.m_offset.m_iY) + chartEventMarker.anbyo;
                             }
                         }
                     }
@@ -211,7 +211,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if ((symbolData.m_enumShape == Shape.Bitmap) && (symbolData.m_bitmapImage != null))
                 {
                     var bitmapFill = new BitmapFill(null);
-                    bitmapFill.m_bitmapData = symbolData.m_bitmapImage;
+                    bitmapFill.m_imageSource = symbolData.m_bitmapImage;
                     bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     bitmapFill.m_imageTintColor = ColorRD.White;
                     m_rdGDI.DrawRotatedTexturedRect((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(X, Y)).ToRenderingType(), (new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight)).ToRenderingType(), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
@@ -386,11 +386,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // point builds the draw data.
                 if (lineColors != null && lineColors.Length == 1)
                 {
-                    drawDataGdi = m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false);
+                    drawDataGdi = m_rdGDI.CreateLine(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false);
                 }
                 else
                 {
-                    m_rdGDI.MakeLineDrawData(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
+                    m_rdGDI.CreateLine(pointFloatArray, true, 1.0f, LinePattern.Solid.ToRenderingType(), 1, LineAntialias.None.ToRenderingType(), lineColors[0], LineJointMitering.Mitered, false, false, lineColors, ref drawDataGdi);
                 }
                 var clipRect = m_rdGDI.GetClipRect();
                 // Cursor ticks are clipped to the plot width minus 1 pixel each side, or to the X
@@ -515,7 +515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Up or down is picked per point, so one series mixes both colors.
                         lineStyle.m_color = stockSeriesPointCoordinatesArray[i].CloseAboveOpen ? colorStickUp : colorStickDown;
                         lineStyle.m_dWidth = stockSeries.m_iStickWidth;
-                        RenderPrimitive lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }).ToRenderingType(), true, lineStyle, false);
+                        RenderPrimitive lineDrawData = m_rdGDI.CreateLine((new PointFloat[] { stockSeriesPointCoordinate.High.ToChartType(), stockSeriesPointCoordinate.Low.ToChartType() }).ToRenderingType(), true, lineStyle, false);
                         if (preventClippingForSVG)
                         {
                             m_rdGDI.SetClipRect(clipRect);
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 openStart.X = stockSeriesPointCoordinate.Range.Right;
                             }
                             PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
-                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
+                            lineDrawData = m_rdGDI.CreateLine((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawPrimitive(lineDrawData, true);
                             PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Top);
                             PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Top);
@@ -572,7 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 closeEnd.X = stockSeriesPointCoordinate.Range.Left;
                             }
-                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
+                            lineDrawData = m_rdGDI.CreateLine((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawPrimitive(lineDrawData, true);
                         }
                         else
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 openStart.X = stockSeriesPointCoordinate.Range.Right;
                             }
                             PointFloat openEnd = new PointFloat(stockSeriesPointCoordinate.High.X, stockSeriesPointCoordinate.Range.Top);
-                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
+                            lineDrawData = m_rdGDI.CreateLine((new PointFloat[] { openStart, openEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawPrimitive(lineDrawData, true);
                             PointFloat closeStart = new PointFloat(stockSeriesPointCoordinate.Low.X, stockSeriesPointCoordinate.Range.Bottom);
                             PointFloat closeEnd = new PointFloat(stockSeriesPointCoordinate.Range.Right, stockSeriesPointCoordinate.Range.Bottom);
@@ -593,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 closeEnd.X = stockSeriesPointCoordinate.Range.Left;
                             }
-                            lineDrawData = m_rdGDI.MakeLineDrawData((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
+                            lineDrawData = m_rdGDI.CreateLine((new PointFloat[] { closeStart, closeEnd }).ToRenderingType(), true, lineStyle, false);
                             m_rdGDI.DrawPrimitive(lineDrawData, true);
                         }
                     }

@@ -272,7 +272,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // A negative amtqi means the texture has not been created yet. Once
                             // created, its handle is stored back so later draws reuse it.
                             if (fillArea.m_bitmapFill.m_iResourceId < 0) {
-                                fillArea.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fillArea.m_bitmapFill.m_bitmapData, fillArea.m_bitmapFill.m_iImageAlpha);
+                                fillArea.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fillArea.m_bitmapFill.m_imageSource, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
                             m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_iResourceId, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
                                 fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);

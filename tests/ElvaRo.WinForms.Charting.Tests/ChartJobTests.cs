@@ -72,6 +72,29 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
+		public void Print_And_PrintPreview_StopAtTheMissingDevice()
+		{
+			// Direct3D is not on this machine: the chart's print members run its own device check,
+			// which reports the missing device once a call, and return without a dialog or a page.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				List<MessageType> messages = new List<MessageType>();
+				chart.ChartMessage += info => messages.Add(info.MessageType);
+				form.Show();
+				Application.DoEvents();
+				messages.Clear();
+
+				chart.PrintPreview();
+				chart.Print();
+
+				Assert.Equal(2, messages.FindAll(type => type == MessageType.MissingRenderDevice).Count);
+			}
+		}
+
+		[Fact]
 		public void Theme_Dark_GivesTheLineSeriesThePaletteForABlackBackground()
 		{
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))

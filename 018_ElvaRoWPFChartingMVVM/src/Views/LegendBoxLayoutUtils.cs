@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 if (series is SurfaceSeries3DBase)
                 {
                     AxisBase valueAxis = (series as SurfaceSeries3DBase).ValueAxis;
-                    strResult = valueAxis.FormatValueCustom(dValue);
+                    strResult = valueAxis.DoFormatLabelValue(dValue);
                     if (strResult == null || strResult.Length == 0)
                     {
                         strResult = valueAxis.FormatAxisValue(dValue, valueAxis.m_strLabelsTimeFormat, valueAxis.m_strLabelsNumberFormat, true);
@@ -1136,7 +1136,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         case AxisValueType.MapCoordsDegNESW:
                         case AxisValueType.MapCoordsDegMinSecNESW:
                         case AxisValueType.MapCoordsDegPadMinSecNESW:
-                            strResult = AxisBase.FormatMapCoordinate(dValue, strFormat, AxisDimension.Y, 1e-300, valueType);
+                            strResult = AxisBase.FormatValueToMapCoordinate(dValue, strFormat, AxisDimension.Y, 1e-300, valueType);
                             break;
 
                         default:

@@ -604,7 +604,7 @@ public class RenderOptionsCommon : ChartNode
     /// <param name="force">Apply even if the value didn't change.</param>
     private void ApplyLineOffset(PointDouble lineOffset, bool force = false)
     {
-        if (m_LineOffset != lineOffset || force)
+        if (!m_LineOffset.Equals(lineOffset) || force)
         {
             m_LineOffset = lineOffset;
             if (m_chart == null || m_chart.m_rd == null)
@@ -1032,7 +1032,7 @@ public class RenderOptionsCommon : ChartNode
         RenderOptionsCommon ro = (RenderOptionsCommon)d;
         var newVal = (PointDouble)e.NewValue;
 
-        if (ro.m_LineOffset == newVal)
+        if (ro.m_LineOffset.Equals(newVal))
         {
             return;
         }

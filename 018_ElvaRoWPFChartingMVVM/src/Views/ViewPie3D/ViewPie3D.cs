@@ -1962,6 +1962,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             }
         }
         #endregion
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs :1754 FreeAllBitmapFillTextures under the
+        // chart's name for it (018 LightningChart.4 m_viewPie3D.anbcg(); View2D's anbcg is the same step, and ViewPie3D does not
+        // derive from View2D); a bitmap fill's texture is freed with BitmapFill.FreeResources, as View2D.anbcg does.
+        internal void anbcg()
+        {
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotations.Annotation3DPie annotation in m_listAnnotations)
+                {
+                    if (annotation.m_fill != null && annotation.m_fill.m_bitmapFill != null)
+                    {
+                        annotation.m_fill.m_bitmapFill.FreeResources();
+                    }
+                }
+            }
+        }
+
         protected override Freezable CreateInstanceCore()
         {
             return new ViewPie3D();

@@ -902,7 +902,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         zero = series.m_axisPolar.ValueToCoord(point, false);
                         // Points outside the clip circle are skipped only for series that clip
                         // inside the graph, so they never widen the auto-fit bounds.
-                        if (series.ClipInsideGraph && (ConversionExtensions.DistanceSquared(zero, polarCenterCoord) > clipRadius))
+                        if (series.ClipInsideGraph && (ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.DistanceSquared(zero, polarCenterCoord) > clipRadius))
                             continue;
 
                         // The first accepted point seeds both min and max. If no point is

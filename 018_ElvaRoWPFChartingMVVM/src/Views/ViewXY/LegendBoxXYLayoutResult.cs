@@ -30,6 +30,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			m_rectCaptionSampleDataBlocks, m_rectCaptionConstantLines, m_rectCaptionBars, m_rectCaptionBands,
 			m_rectCaptionAreas, m_rectCaptionHighLows, m_rectCaptionIntensityGrids, m_rectCaptionIntensityMeshes,
 			m_rectCaptionPolygons, m_rectCaptionStock, m_rectCaptionLineCollections, m_rectCaptionPersistenceLayers;
+		/// <summary>
+		/// Category headers the chart's legend pass shows (LightningChart.20): set where the calculator measures the
+		/// category caption (016 sets specs.bShow&lt;Type&gt;Category at the same steps); each layout result starts empty.
+		/// </summary>
+		internal bool m_bUseFreeformPointLineSerieses { get { return !m_rectCaptionFreeformLines.IsEmpty; } }
+		internal bool m_bUsePointLineSerieses { get { return !m_rectCaptionPointLines.IsEmpty; } }
+		internal bool m_bUseSampleDataSerieses { get { return !m_rectCaptionSampleData.IsEmpty; } }
+		internal bool m_bUseSampleDataBlockSerieses { get { return !m_rectCaptionSampleDataBlocks.IsEmpty; } }
+		internal bool m_bUseConstantLineSerieses { get { return !m_rectCaptionConstantLines.IsEmpty; } }
+		internal bool m_bUseBarSerieses { get { return !m_rectCaptionBars.IsEmpty; } }
+		internal bool m_bUseBands { get { return !m_rectCaptionBands.IsEmpty; } }
+		internal bool m_bUseAreaSerieses { get { return !m_rectCaptionAreas.IsEmpty; } }
+		internal bool m_bUseHighLowSerieses { get { return !m_rectCaptionHighLows.IsEmpty; } }
+		internal bool m_bUseIntensityGridSerieses { get { return !m_rectCaptionIntensityGrids.IsEmpty; } }
+		internal bool m_bUseIntensityMeshSerieses { get { return !m_rectCaptionIntensityMeshes.IsEmpty; } }
+		internal bool m_bUsePolygonSerieses { get { return !m_rectCaptionPolygons.IsEmpty; } }
+		internal bool m_bUseStockStickSerieses { get { return !m_rectCaptionStock.IsEmpty; } }
+		internal bool m_bUseLineCollections { get { return !m_rectCaptionLineCollections.IsEmpty; } }
+		internal bool m_bUsePersistentLayers { get { return !m_rectCaptionPersistenceLayers.IsEmpty; } }
 		internal SharedFont m_fontCategory;
 		internal SharedFont m_fontSeriesTitle;
 		internal PointInt m_ptTitlePos;

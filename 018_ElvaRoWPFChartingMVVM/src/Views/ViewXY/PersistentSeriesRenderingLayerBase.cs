@@ -140,7 +140,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // engine.
             if (0 <= m_iOffscreenTexture && m_chart.IsValidRef(false) && null != m_chart.m_rd)
             {
-                m_renderTextureHandleCreatedByDriver = m_chart.m_rd.PullTexture(m_iOffscreenTexture);
+                m_renderTextureHandleCreatedByDriver = m_chart.m_rd.CaptureRenderTargetToBitmap(m_iOffscreenTexture);
             }
         }
 		#endregion
@@ -288,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         [NonSerialized]
         internal AxisX m_xAxis;
         [NonSerialized]
-        internal RenderTextureHandle m_renderTextureHandleCreatedByDriver;
+        internal ElvaRo.RenderingDefinitions.IBitmapData m_renderTextureHandleCreatedByDriver;
         internal new bool m_bAntiAliasing;
         [NonSerialized]
         internal ColorRD m_clearColorRD = ColorRD.Transparent;

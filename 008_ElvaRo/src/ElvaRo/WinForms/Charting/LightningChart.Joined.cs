@@ -6579,15 +6579,16 @@ namespace ElvaRo.WinForms.Charting
         // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it, G39)
         internal static float m_fTriangleEdgeInc = 1.0f;
 
-        // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below)
-        internal List<string> m_listMapPoweredLinks = new List<string>();
+        // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below), under the first commit's name (LanneRen.23's
+        // ClickOnAttributionText opens them when the map credit is clicked)
+        internal List<string> lmtln = new List<string>();
 
         // from 011 LightningChart.15.cs:371-399 (onMapCopyrightTextClick / openPage, the WinForms twin of 016 LightningChart.19:320
-        // m_annotationMapPowered_MouseClick), under the name ViewXY.3:245 calls; oapkk = m_listMapPoweredLinks: opens the map
+        // m_annotationMapPowered_MouseClick), under the name ViewXY.3:245 calls; oapkk = lmtln: opens the map
         // copyright annotation's links when it is clicked
         internal void OnAnnotationInteracted(object sender, UserInteractiveDeviceEventArgs e)
         {
-            foreach (string url in m_listMapPoweredLinks)
+            foreach (string url in lmtln)
             {
                 if (!string.IsNullOrEmpty(url))
                     openPage(url);
@@ -6649,9 +6650,9 @@ namespace ElvaRo.WinForms.Charting
                         strMapPowered = "Street data " + copyrightInformation.Item1;
                 }
 
-                m_listMapPoweredLinks.Clear();
+                lmtln.Clear();
                 if (!string.IsNullOrEmpty(copyrightInformation.Item3))
-                    m_listMapPoweredLinks.AddRange(copyrightInformation.Item3.Split('\n'));
+                    lmtln.AddRange(copyrightInformation.Item3.Split('\n'));
 
                 // No part creates the credit annotation elsewhere: it is made on the first frame that shows licensed tiles (as 016's).
                 if (m_annotationMapPowered == null)

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml;
 using System.IO.Compression;
+using ElvaRo.WPF.ChartingMVVM.Maps.Configuration;
  
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -341,19 +342,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 // if has read succesfully
                 if (xReader.Read())
                 {
-                    LccXmlParser XmlParser = new LccXmlParser();
-                    XmlParser.XmlFile = fileName;
+                    MapConfiguration XmlParser = new MapConfiguration();
+                    XmlParser.m_strFileName = fileName;
 
                     xReader.ReadToFollowing("Metadata");
                     // int.Parse throws when the attribute is missing or not a number. That is not
                     // an XmlException, so it isn't mapped to SHPConfigurationMismatch.
-                    XmlParser.MetadataValue = int.Parse(xReader.GetAttribute(StringTable.Get(68007)));
+                    XmlParser.m_iVersion = int.Parse(xReader.GetAttribute(StringTable.Get(68007)));
 
                     // NumberOfLayers
-                    XmlParser.MapLayerCount = MapConverter_ReadIntContent(xReader, "NumberOfLayers");
+                    XmlParser.m_iBaseLayerIndex = MapConverter_ReadIntContent(xReader, "NumberOfLayers");
 
                     // Encoding type
-                    XmlParser.EncodingName = MapConverter_ReadStringContent(xReader, "EncodingType");
+                    XmlParser.m_strDescription = MapConverter_ReadStringContent(xReader, "EncodingType");
 
                     xReader.Read();
                     xReader.Read();
@@ -367,25 +368,25 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                         while (xReaderSubTree != null)
                         {
-                            LccXmlLayerDesc cXmlLayerDesc = new LccXmlLayerDesc();
-                            XmlParser.XmlParserLayers.Add(cXmlLayerDesc);
-                            cXmlLayerDesc.XColumn = MapConverter_ReadStringContent(xReaderSubTree, "XColumn");
-                            cXmlLayerDesc.YColumn = MapConverter_ReadStringContent(xReaderSubTree, "YColumn");
+                            LayerConfiguration cXmlLayerDesc = new LayerConfiguration();
+                            XmlParser.m_listLayers.Add(cXmlLayerDesc);
+                            cXmlLayerDesc.m_strFilename = MapConverter_ReadStringContent(xReaderSubTree, "XColumn");
+                            cXmlLayerDesc.m_strName = MapConverter_ReadStringContent(xReaderSubTree, "YColumn");
 
                             xReaderSubTree.ReadToFollowing("LayerType");
                             // Layer type names are matched case-insensitively. An unknown name
                             // throws ArgumentException, which leaves this method.
-                            cXmlLayerDesc.LayerType = (MapLayer.LayerType)(System.Enum.Parse(typeof(MapLayer.LayerType), xReaderSubTree.ReadString(), true));
+                            cXmlLayerDesc.m_layerType = (MapLayer.LayerType)(System.Enum.Parse(typeof(MapLayer.LayerType), xReaderSubTree.ReadString(), true));
 
-                            cXmlLayerDesc.Encoding = GetEncoding(MapConverter_ReadStringContent(xReaderSubTree, "Encoding"));
+                            cXmlLayerDesc.m_encoding = GetEncoding(MapConverter_ReadStringContent(xReaderSubTree, "Encoding"));
                    
                             xReaderSubTree.Read();
 
 
-                            // The layer type decides which block is read: Point reads Columns,
+                            // The layer type decides which block is read: City (point data) reads Columns,
                             // River and Road read Lines, Land and Lake read Polygons. Any other
                             // type uses the name of the next element.
-                            if (MapLayer.LayerType.Point == cXmlLayerDesc.LayerType)
+                            if (MapLayer.LayerType.City == cXmlLayerDesc.m_layerType)
                             {
                                 xReaderSubTree.ReadToFollowing("Columns");
                                 if (xReaderSubTree.NodeType == XmlNodeType.Element)
@@ -393,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     ReadColumnXml(xReaderSubTree, cXmlLayerDesc);
                                 }
                             }
-                            else if (cXmlLayerDesc.LayerType == MapLayer.LayerType.River || cXmlLayerDesc.LayerType == MapLayer.LayerType.Road)
+                            else if (cXmlLayerDesc.m_layerType == MapLayer.LayerType.River || cXmlLayerDesc.m_layerType == MapLayer.LayerType.Road)
                             {
                                 xReaderSubTree.ReadToFollowing("Lines");
                                 if (xReaderSubTree.NodeType == XmlNodeType.Element)
@@ -401,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                     ReadPolyLineXml(xReaderSubTree, cXmlLayerDesc);
                                 }
                             }
-                            else if (cXmlLayerDesc.LayerType == MapLayer.LayerType.Land || cXmlLayerDesc.LayerType == MapLayer.LayerType.Lake)
+                            else if (cXmlLayerDesc.m_layerType == MapLayer.LayerType.Land || cXmlLayerDesc.m_layerType == MapLayer.LayerType.Lake)
                             {
                                 xReaderSubTree.ReadToFollowing("Polygons");
 
@@ -489,34 +490,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             reader.ReadToFollowing(tagName);
             return reader.ReadString();
         }
-        private static void ReadColumnXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadColumnXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderColumn = xReaderSubTree.ReadSubtree();
-            XmlParserColumns XmlParser = new XmlParserColumns();
-            XmlParser.Read_Config_XML(xReaderColumn);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            PointConfiguration XmlParser = new PointConfiguration();
+            XmlParser.ReadFromXml(xReaderColumn);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderColumn.Close();
         }
 
-        private static void ReadPolyLineXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadPolyLineXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderPolyLine = xReaderSubTree.ReadSubtree();
-            XmlParserPolyLines XmlParser = new XmlParserPolyLines();
-            XmlParser.Read_Config_XML(xReaderPolyLine);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            LineConfiguration XmlParser = new LineConfiguration();
+            XmlParser.ReadFromXml(xReaderPolyLine);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderPolyLine.Close();
         }
 
-        private static void ReadPolygonXml(System.Xml.XmlReader xReaderSubTree, LccXmlLayerDesc cXmlLayerDesc)
+        private static void ReadPolygonXml(System.Xml.XmlReader xReaderSubTree, LayerConfiguration cXmlLayerDesc)
         {
             System.Xml.XmlReader xReaderPolygon = xReaderSubTree.ReadSubtree();
-            XmlParserPolygons XmlParser = new XmlParserPolygons();
-            XmlParser.Read_Config_XML(xReaderPolygon);
-            cXmlLayerDesc.LayerParser = XmlParser;
+            PolygonConfiguration XmlParser = new PolygonConfiguration();
+            XmlParser.ReadFromXml(xReaderPolygon);
+            cXmlLayerDesc.m_layerData = XmlParser;
             xReaderPolygon.Close();
         }
 
-        private void ConversionDispatcher( LccXmlParser XmlParser )
+        private void ConversionDispatcher( MapConfiguration XmlParser )
         {
             // The parsed configuration is handed to the worker thread. Join runs only when the
             // caller asked for a synchronous conversion.
@@ -598,14 +599,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private void ConvertLayers(object conversionArguments)
         {
-            MapConversion session = null;
+            ShapeFileReader session = null;
             ConversionArguments arguments = (ConversionArguments)conversionArguments;
 
             try
             {
                 // build XY-representation for each selected layer
-                session = new MapConversion();
-                session.BuildRepresentation(arguments.FileNames, arguments.LayerNames, arguments.LayerTypes, null, arguments.EncodingSelectionIndex, arguments.ConfigurationWriter);
+                session = new ShapeFileReader();
+                session.ReadFiles(arguments.FileNames, arguments.LayerNames, arguments.LayerTypes, null, arguments.EncodingSelectionIndex, arguments.ConfigurationWriter);
 
                 if (ConversionStateChanged != null)
                 {
@@ -633,8 +634,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 ChartTools.ShowMessageBox(null, StringTable.Get(67818) + e.Message, StringTable.Get(68210), MessageButtons.OK, MessageIcon.Error);
 
-                if (session.OutFile != null)
-                    session.OutFile.Close();
+                if (session.binaryReader != null)
+                    session.binaryReader.Close();
 
                 // Failures are reported as Done too. The message box above is the only error
                 // report from this path.
@@ -666,14 +667,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             try
             {
-                LccXmlParser XParser = (LccXmlParser)XmlParser;
-                MapConversion mapConv = new MapConversion();
+                MapConfiguration XParser = (MapConfiguration)XmlParser;
+                ShapeFileReader mapConv = new ShapeFileReader();
 
                 mFinalResult = ConversionResult.OK;
                 mErrorMessage = "";
 
                 // read the shape files
-                if (!mapConv.Read_SHP(XParser))
+                if (!mapConv.ReadCachedShp(XParser))
                 {
                     // With no shape data, no events are raised and no output file is created.
                     mFinalResult = ConversionResult.SHPFileEmpty;
@@ -694,7 +695,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 mStreamFileName = Path.GetTempFileName();
                 using (Stream outS = File.Create(mStreamFileName))
                 {
-                    Encoder(mapConv, outS, XParser.EncodingName);
+                    Encoder(mapConv, outS, XParser.m_strDescription);
 
                     // status event
                     if ( ConversionStateChanged != null )
@@ -720,22 +721,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             }
         }
 
-        private void Encoder(MapConversion session, Stream outFileStream, string encodingName)
+        private void Encoder(ShapeFileReader session, Stream outFileStream, string encodingName)
         {
             // One entry per layer, all set to the session's single encoding.
-            System.Text.Encoding[] encodings = new System.Text.Encoding[session.LayerNames.Length];
+            System.Text.Encoding[] encodings = new System.Text.Encoding[session.layerNames.Length];
             for (int i = 0; i < encodings.Length; i++)
             {
                 // only one encoding allowed
-                encodings[i] = session.Encoding;
+                encodings[i] = session.encodingToUse;
             }
 
             // The bounds are passed as YMin, YMax, XMin, XMax, and the binary header keeps this
             // order.
-            Encoder(null, outFileStream, encodingName, session.XYArrArr, session.PolygonsArrArr, session.PolylinesArrArr, session.LayerTypes, session.LayerNames, session.IDColumnIndexArr, session.PlotIDIndexArr, new float[] { session.YMin, session.YMax, session.XMin, session.XMax }, encodings);
+            Encoder(null, outFileStream, encodingName, session.pointLayers, session.polygonLayers, session.polylineLayers, session.layerTypes, session.layerNames, session.attributeIndices, session.itemNameIndices, new float[] { session.latitudeMin, session.latitudeMax, session.longitudeMin, session.longitudeMax }, encodings);
         }
 
-        internal bool Encoder(ContentControl owner, Stream outFileStream, string encodingName, MapConversion.PointItem[][] points, MapConversion.PolygonItem[][] polygons, MapConversion.PolyLineItem[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
+        internal bool Encoder(ContentControl owner, Stream outFileStream, string encodingName, ShapeFileReader.PointItem[][] points, ShapeFileReader.PolygonItem[][] polygons, ShapeFileReader.PolylineItem[][] polyLines, MapLayer.LayerType[] layerTypes, string[] layerNames, int[] idColumnIndexes, int[] plotIdColumnIndexes, float[] bounding, System.Text.Encoding[] encodings)
         {
             // With no data arrays at all, nothing is written, the result is SHPFileEmpty and false
             // is returned.
@@ -833,15 +834,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                                 for ( int j = 0; j < pointCount; j++ )
                                 {
-                                    MapConversion.PointItem point = points[i][j];
-                                    binWriter.Write( point.Name );                                                // id of each point
+                                    ShapeFileReader.PointItem point = points[i][j];
+                                    binWriter.Write( point.itemName );                                                // id of each point
 
                                     string plotID = "";
                                     // A negative column index means the layer has no such column.
                                     // An empty string is written, so the record size stays the
                                     // same.
                                     if (0 <= plotIDColumnIndex)
-                                        plotID = encodings[i].GetString(point.RecordValues[plotIDColumnIndex]).Trim();
+                                        plotID = encodings[i].GetString(point.bytesRecords[plotIDColumnIndex]).Trim();
                                     binWriter.Write(plotID);
 
                                     // bitmap id from the id column
@@ -852,24 +853,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                         // Invariant culture with no sign allowed. A value that
                                         // doesn't parse leaves 0, and the cast truncates, so
                                         // "1,234.9" becomes 1234.
-                                        double.TryParse(encodings[i].GetString(point.RecordValues[IDColumnIndex]).Trim(), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out idValue);
+                                        double.TryParse(encodings[i].GetString(point.bytesRecords[IDColumnIndex]).Trim(), System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out idValue);
                                         idata = (UInt32)idValue;
                                     }
                                     binWriter.Write(idata);
 
                                     // coordinates of each point
-                                    binWriter.Write((float)point.Location.m_X);
-                                    binWriter.Write((float)point.Location.m_Y);
+                                    binWriter.Write((float)point.location.m_X);
+                                    binWriter.Write((float)point.location.m_Y);
 
                                     // Column id k is paired with RecordValues[k], so RecordValues
                                     // must hold at least ColumnIds.Count entries.
-                                    binWriter.Write(point.ColumnIds.Count);
+                                    binWriter.Write(point.rows.Count);
 
-                                    for (int k = 0; k < point.ColumnIds.Count; k++)
+                                    for (int k = 0; k < point.rows.Count; k++)
                                     {
-                                        binWriter.Write(point.ColumnIds[k]);
+                                        binWriter.Write(point.rows[k]);
                                         // write ID value
-                                        string ID = encodings[i].GetString(point.RecordValues[k]).Trim();
+                                        string ID = encodings[i].GetString(point.bytesRecords[k]).Trim();
                                         binWriter.Write(ID);
                                     }
                                 }
@@ -880,18 +881,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                 binWriter.Write( polyLines[i].Length );                                           // line count
                                 for ( int j = 0; j < polyLines[i].Length; j++ )
                                 {
-                                    MapConversion.PolyLineItem polyLine = polyLines[i][j];
-                                    binWriter.Write(polyLine.Name);                                               // line id
+                                    ShapeFileReader.PolylineItem polyLine = polyLines[i][j];
+                                    binWriter.Write(polyLine.itemName);                                               // line id
 
                                     // x/y minimum /maximum of the line
-                                    binWriter.Write((float)polyLine.Shape.Bounds[0]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[1]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[2]);
-                                    binWriter.Write((float)polyLine.Shape.Bounds[3]);
+                                    binWriter.Write((float)polyLine.polyline.bounds[0]);
+                                    binWriter.Write((float)polyLine.polyline.bounds[1]);
+                                    binWriter.Write((float)polyLine.polyline.bounds[2]);
+                                    binWriter.Write((float)polyLine.polyline.bounds[3]);
 
                                     // Only line records carry this value, between the bounds and
                                     // the part data.
-                                    binWriter.Write(polyLine.Value);
+                                    binWriter.Write(polyLine.value);
 
                                     WritePolyLine(binWriter, encodings[i], polyLine);
                                 }
@@ -904,14 +905,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                 
                                 for ( int j = 0; j < polygons[i].Length; j++ )
                                 {
-                                    MapConversion.PolygonItem polygon = polygons[i][j];
-                                    binWriter.Write(polygon.Name);                                    // area name
+                                    ShapeFileReader.PolygonItem polygon = polygons[i][j];
+                                    binWriter.Write(polygon.itemName);                                    // area name
 
                                     // x/y minimum /maximum of the area
-                                    binWriter.Write((float)polygon.Shape.Bounds[0]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[1]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[2]);
-                                    binWriter.Write((float)polygon.Shape.Bounds[3]);
+                                    binWriter.Write((float)polygon.polygon.bounds[0]);
+                                    binWriter.Write((float)polygon.polygon.bounds[1]);
+                                    binWriter.Write((float)polygon.polygon.bounds[2]);
+                                    binWriter.Write((float)polygon.polygon.bounds[3]);
 
                                     WritePolygon(binWriter, encodings[i], polygon);
                                 }
@@ -1056,22 +1057,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             outFileStream.Write(data, 0, data.Length);
         }
 
-        private void WritePolyLine(BinaryWriter binWriter, System.Text.Encoding encoding, MapConversion.PolyLineItem polyLine)
+        private void WritePolyLine(BinaryWriter binWriter, System.Text.Encoding encoding, ShapeFileReader.PolylineItem polyLine)
         {
-            MapConversion.PolyLineShape shape = polyLine.Shape;
-            int partCount = shape.PartCount;
+            ShapeFileReader.PolylineShape shape = polyLine.polyline;
+            int partCount = shape.partCount;
 
             PointDouble2D[][] parts = new PointDouble2D[partCount][];
 
             // Line record layout: part count, column count, each part's point count and points,
             // then the column id and value pairs.
             binWriter.Write(partCount);
-            binWriter.Write(polyLine.ColumnIds.Count);
+            binWriter.Write(polyLine.rows.Count);
 
             for (int i = 0; i < partCount; i++)
             {
                 // filter each polyline...
-                PointDouble2D[] points = shape.Parts[i];
+                PointDouble2D[] points = shape.parts[i];
                 // Parts are filtered before writing, so the counts written are the filtered
                 // lengths. A null part is written as count 0.
                 parts[i] = FilterSamePoints(points);
@@ -1094,22 +1095,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
             // Column id i is paired with RecordValues[i]. The value bytes are decoded with the
             // layer encoding and trimmed.
-            for (int i = 0; i < polyLine.ColumnIds.Count; i++)
+            for (int i = 0; i < polyLine.rows.Count; i++)
             {
                 // polyline id number
-                binWriter.Write(polyLine.ColumnIds[i]);
+                binWriter.Write(polyLine.rows[i]);
 
                 // write ID value
-                string ID = encoding.GetString(polyLine.RecordValues[i]).Trim();
+                string ID = encoding.GetString(polyLine.bytesRecords[i]).Trim();
 
                 binWriter.Write(ID);
             }
         }
 
-        private void WritePolygon(BinaryWriter binWriter, System.Text.Encoding encoding, MapConversion.PolygonItem polygon)
+        private void WritePolygon(BinaryWriter binWriter, System.Text.Encoding encoding, ShapeFileReader.PolygonItem polygon)
         {
-            MapConversion.PolygonShape shape = polygon.Shape;
-            int partCount = shape.PartCount;
+            ShapeFileReader.PolygonShape shape = polygon.polygon;
+            int partCount = shape.partCount;
 
             PointDouble2D[][] parts = new PointDouble2D[partCount][];
             PointDouble2D[][] triangles = new PointDouble2D[partCount][];
@@ -1132,7 +1133,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 double yMin = double.MaxValue;
                 double yMax = double.MinValue;
 
-                PointDouble2D[] points = shape.Parts[i];
+                PointDouble2D[] points = shape.parts[i];
                 int pointCount = points.Length;
 
                 for (int j = pointCount - 1; 0 <= j; j--)
@@ -1187,32 +1188,32 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // clockwise part count, column count, label x/y, each part's points, each part's
             // triangles, the clockwise part indices, then the column id and value pairs.
             binWriter.Write(clockwiseParts.Count);
-            binWriter.Write(polygon.ColumnIds.Count);
+            binWriter.Write(polygon.rows.Count);
 
             // fixed label positions for some areas
-            if (polygon.Name == StringTable.Get(79774))
+            if (polygon.itemName == StringTable.Get(79774))
             {
                 // These names get fixed label positions instead of the computed centre. The order
                 // is x then y, the same as the computed branch.
                 binWriter.Write(8.5f);
                 binWriter.Write(61.5f);
             }
-            else if (polygon.Name == StringTable.Get(80214))
+            else if (polygon.itemName == StringTable.Get(80214))
             {
                 binWriter.Write(102.5f);
                 binWriter.Write(20f);
             }
-            else if (polygon.Name == StringTable.Get(80299))
+            else if (polygon.itemName == StringTable.Get(80299))
             {
                 binWriter.Write(105f);
                 binWriter.Write(21.8f);
             }
-            else if (polygon.Name == StringTable.Get(80313))
+            else if (polygon.itemName == StringTable.Get(80313))
             {
                 binWriter.Write(17f);
                 binWriter.Write(45.6f);
             }
-            else if (polygon.Name == StringTable.Get(80258))
+            else if (polygon.itemName == StringTable.Get(80258))
             {
                 binWriter.Write(34.8f);
                 binWriter.Write(31.1f);
@@ -1259,13 +1260,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             for (int i = 0; i < clockwiseParts.Count; i++)
                 binWriter.Write(clockwiseParts[i]);
 
-            for (int i = 0; i < polygon.ColumnIds.Count; i++)
+            for (int i = 0; i < polygon.rows.Count; i++)
             {
                 // polygon id number
-                binWriter.Write(polygon.ColumnIds[i]);
+                binWriter.Write(polygon.rows[i]);
 
                 // write ID value
-                string ID = encoding.GetString(polygon.RecordValues[i]).Trim();
+                string ID = encoding.GetString(polygon.bytesRecords[i]).Trim();
                 binWriter.Write(ID);
             }
         }
