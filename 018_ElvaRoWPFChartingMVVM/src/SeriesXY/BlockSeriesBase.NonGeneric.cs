@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     throw new ObjectDisposedException(StringTable.Get(13076), StringTable.Get(13060));
                 }
                 // Clamps the keep level to 1..100.
-                ChartTools.whyoe<int>(1, 100, ref value, ref value);
+                ChartTools.NarrowRange<int>(1, 100, ref value, ref value);
                 m_iScrollModePointsKeepLevel = value;
             }
         }
@@ -2247,7 +2247,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     result.Y = y1Value;
                                 }
                             }
-                            if (!snappedPoint.IsNaN)
+                            if (!ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(snappedPoint).IsNaN)
                             {
                                 return result;
                             }

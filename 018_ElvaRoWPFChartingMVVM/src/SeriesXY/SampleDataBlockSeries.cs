@@ -66,7 +66,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // 4.995. Zero points give first minus one interval. A zero rate yields an infinite or
             // NaN XMax here, since nothing rejects it.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // XMax moves by the same offset as the first time stamp. Example: first 1, 100 points,
             // 10 Hz gives 1 + 99/10 = 10.9.
             sds.m_stat.XMax = sds.m_dFirstSampleTimeStamp + (sds.m_iActualPointCount - 1) / sds.m_dSamplingFrequency;
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // SetCurrentValue keeps any binding on PointCount in place while publishing the new
             // count.
             sds.SetCurrentValue(PointCountProperty, sds.m_iActualPointCount);
-            sds.InvalidateChart((int)ViewXYInvalidationFlags.DetailLevel);
+            sds.InvalidateChart((int)InvalidateFlags.RefreshView);
         }
 
         /// <summary>
