@@ -25,7 +25,7 @@ using Size = System.Windows.Size;
 using UserControl = System.Windows.Controls.ContentControl;
 using DirtyFlags = tasno;
 using GraphicsFont = global::ElvaRo.RenderingDefinitions.SharedFont;
-using PieLegendLayoutData = tasqm;
+using PieLegendLayoutData = ElvaRo.WPF.ChartingMVVM.LegendBoxLayoutInfo;
 using PieText = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
 using TextAlignment = global::ElvaRo.RenderingDefinitions.Alignment;
 

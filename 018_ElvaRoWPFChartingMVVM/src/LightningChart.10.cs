@@ -357,7 +357,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				DrawBackgroundFill();
 
 				// --- Smith part BUFFER 1 ---
-				CircleRD circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
+				LegendBoxLayoutContext circleMeasureBuffer1 = m_viewSmith.DrawImgBuffers(amxbu, amxcp);
 
 				m_rd.SetMargins(m_viewSmith.m_iMarginLeft, m_viewSmith.m_iMarginTop, m_viewSmith.m_iMarginRight, m_viewSmith.m_iMarginBottom);
 				Impl_SetImgTime();

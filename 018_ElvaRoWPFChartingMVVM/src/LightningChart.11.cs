@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LegendBoxRound lb = m_viewSmith.m_legendBox;
             if (lb != null)
                 lb.SetSubNodeOwners(m_viewSmith);
-            renderLegendBox(lb, context.m_position, context.m_size, context.m_borderStyle, context.m_borderWidth, context.m_dpiScale, false);
+            MakeLegendBox(lb, context.m_position, context.m_size, context.m_borderStyle, context.m_borderWidth, context.m_dpiScale, false);
 
             // Two separate indexes are kept. iLegendEntryIndex walks every cell entry, while
             // nCurrentSeries indexes listEntrySeries and advances only when bTitlesRendered is
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (listEntries[iLegendEntryIndex].m_bCategoryTitle)
                             {
-                                renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
+                                DrawLegendEntryText(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
                                     context.m_dpiScale, context.m_textStyle, lb.m_colorCategory,
                                     listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
@@ -347,7 +347,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Both false flags are passed unchanged to the metrics call. The
                                 // metrics call returns the cell, mark and text positions that the
                                 // color mark call below uses.
-                                renderSmithLegendBoxEntryMetrics(lb, context.m_position, context.m_size, context.m_dpiScale,
+                                amxld(lb, context.m_position, context.m_size, context.m_dpiScale,
                                     hScrollBarValue, vScrollBarValue, iRow, iCol,
                                     context.m_nCellHeight, context.m_nCellWidth, context.m_nMarkSize, false, false,
                                     out rectLocationXInPixelCoordinates,
@@ -402,7 +402,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (listEntries[iLegendEntryIndex].m_bCategoryTitle)
                             {
-                                renderLegendBoxLabelEntry(lb, context.m_position, context.m_size, iCol, iRow,
+                                DrawLegendEntryText(lb, context.m_position, context.m_size, iCol, iRow,
                                     context.m_nCellWidth, context.m_nCellHeight, hScrollBarValue, vScrollBarValue,
                                     context.m_dpiScale, context.m_textStyle, lb.m_colorCategory,
                                     listEntries, iLegendEntryIndex, out bTitlesRendered, arrayLegendItems);
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     fsizeX,
                                     fsizeY;
 
-                                renderSmithLegendBoxEntryMetricsVertical(lb, context.m_position, context.m_size, context.m_dpiScale,
+                                amxle(lb, context.m_position, context.m_size, context.m_dpiScale,
                                     hScrollBarValue, vScrollBarValue, iRow, iCol,
                                     context.m_nCellHeight, context.m_nCellWidth, context.m_nMarkSize, false, false,
                                     out rectLocationXInPixelCoordinates,

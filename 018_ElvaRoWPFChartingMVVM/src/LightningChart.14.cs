@@ -113,13 +113,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (layer is Views.ViewXY.PersistentSeriesRenderingIntensityLayer)
                 {
                     Views.ViewXY.PersistentSeriesRenderingIntensityLayer psril = (Views.ViewXY.PersistentSeriesRenderingIntensityLayer)layer;
-                    useDecode = psril.m_bUseDecodeEffect && (psril.anajy >= 0);
+                    useDecode = psril.m_bUseDecodeEffect && (psril.m_renderTargetTextureSeriesLines >= 0);
                 }
 
                 int width = layer.m_iWidth;
                 int height = layer.m_iHeight;
 
-                int textureId = layer.m_texture;
+                int textureId = layer.m_iOffscreenTexture;
 
                 // When decoding and anti-aliasing are both on, the decoded result goes into the
                 // layer's own buffer (anajz) first. That buffer is then drawn through the blur
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         //clear intensity result buffer
                         m_rd.SetRenderTarget(0, ref psril.m_renderTargetTextureCombined, false);
-                        m_rd.Clear(psril.anako, 0.0f, 0);
+                        m_rd.Clear(psril.m_clearColorRD, 0.0f, 0);
                     }
 
                     // paletteSize is the maximum over all layers (amxyn), not this layer's own
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 foreach (Views.ViewXY.PersistentSeriesRenderingLayerBase psrlb in m_viewXY.m_listPersistentRenderingLayers)
                 {
-                    psrlb.anakq();
+                    psrlb.CreateNonserializableData();
                 }
             }
         }

@@ -641,7 +641,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             int textY;
             int endX;
             int endY;
-            this.amxld(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index3, index4, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
+            amxld(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index3, index4, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
             this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
             ++index2;
             ++num2;
@@ -677,7 +677,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             int textY;
             int endX;
             int endY;
-            this.amxle(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index4, index3, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
+            amxle(legendBox, layout.amvmf, layout.amzlc, layout.amzlf, scrollX, scrollY, index4, index3, layout.amzlh, layout.amzlj, layout.amzlk, false, false, out itemX, out itemY, out iconX, out iconY, out textX, out textY, out endX, out endY, ref A);
             this.drawPieLegItem(pieSliceList[index2], textX, textY, layout.amzmd, layout.amzme, iconX, iconY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_fontSeriesTitle, itemX, itemY, copyFrom, ref titleTexts);
             ++index2;
             ++num2;

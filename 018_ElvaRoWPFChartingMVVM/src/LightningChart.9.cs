@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             List<SeriesBasePolar> listRealSeries = m_viewPolar.GetAllSeries();
 
             //this acts like method to situate legend box
-            PositionLegendBox(legend, layout.LegendArea, layout.ContentSize, layout.TotalWidth, layout.TotalHeight, margin, false);
+            MakeLegendBox(legend, layout.LegendArea, layout.ContentSize, layout.TotalWidth, layout.TotalHeight, margin, false);
 
             // With no series and no sectors, no items are built, but the clip is still cleared at
             // the end.
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // RenderLegendBoxHeader reports through nextItem_ whether this
                                 // slot also advances iItemIndex, so the header/item pairing
                                 // depends on that method.
-                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
+                                DrawLegendEntryText(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
                             }
                             else
                             {
@@ -540,7 +540,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 int interim8, interim9, interim10, interim11;
                                 int squareSize, squareOffsetX, squareOffsetY, iSquareYpos;
 
-                                ColorRD seriesTitleColor = legend.m_colorItemText;
+                                ColorRD seriesTitleColor = legend.m_colorSeriesTitle;
                                 if (legend.m_bUseSeriesTitlesColors)
                                 {
                                     var actual = series as SeriesBasePolar;
@@ -568,13 +568,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                 // The scroll offsets shift the item. CurrentOffset is shared by
                                 // ref and accumulates across items.
-                                GetHorizontalLegendItemLayout(legend, layout.LegendArea, layout.ContentSize, margin, hori, vert, j, k, layout.ColumnWidth, layout.RowHeight, layout.ItemHeight,
+                                amxld(legend, layout.LegendArea, layout.ContentSize, margin, hori, vert, j, k, layout.ColumnWidth, layout.RowHeight, layout.ItemHeight,
                                     layout.CheckBoxOffset, false, out interim8, out interim9, out interim10, out interim11,
                                     out squareSize, out squareOffsetX, out squareOffsetY, out iSquareYpos, ref layout.CurrentOffset);
 
                                 if (drawSpectrum)
                                 {
-                                    RenderPaletteLegendItemHorizontal(squareOffsetY, iSquareYpos, interim10, interim11, (PointLineSeriesPolar)series,
+                                    amxlg(squareOffsetY, iSquareYpos, interim10, interim11, (PointLineSeriesPolar)series,
                                                 layout.ItemTextStyle, (series as PointLineSeriesPolar).m_bVisible, (series as PointLineSeriesPolar).m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                                 SurfaceFillStyle.PalettedByValue, (series as PointLineSeriesPolar).m_title,
                                                 (series as PointLineSeriesPolar).m_palette,
@@ -584,7 +584,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim10, interim11, legend.m_iLegendBoxCheckBoxSize, squareSize, squareOffsetX,
-                                        legend.m_iLegendBoxCheckBoxPadding, legend.m_iLegendBoxTextIndent, interim8, interim9, legend.m_bShowCheckboxes,
+                                        legend.m_iIconSizeWidth, legend.m_iIconSizeHeight, interim8, interim9, legend.m_bShowCheckboxes,
                                         ref header);
                                 }
                             }
@@ -627,7 +627,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             bool nextItem_ = false;
                             if (listItems[iBoxesAlreadyUsed].m_bCategoryTitle)
                             {
-                                RenderLegendBoxHeader(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
+                                DrawLegendEntryText(legend, layout.LegendArea, layout.ContentSize, k, j, layout.RowHeight, layout.ColumnWidth, hori, vert, margin, layout.HeaderHeight, legend.m_colorCategory, listItems, iBoxesAlreadyUsed, out nextItem_, header);
                             }
                             else
                             {
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 int interim12, interim13, interim14, interim15;
                                 int squareSize, squareOffsetX, squareOffsetY, iSquareYpos;
 
-                                ColorRD seriesTitleColor = legend.m_colorItemText;
+                                ColorRD seriesTitleColor = legend.m_colorSeriesTitle;
                                 if (legend.m_bUseSeriesTitlesColors)
                                 {
                                     var actual = series as SeriesBasePolar;
@@ -660,12 +660,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                              (series as PointLineSeriesPolar).m_palette.m_listSteps.Count > 0));
 
 
-                                GetVerticalLegendItemLayout(legend, layout.LegendArea, layout.ContentSize, margin, hori, vert, j, k, layout.ColumnWidth, layout.RowHeight, layout.ItemHeight, layout.CheckBoxOffset, layout.ColumnSpacing,
+                                amxle(legend, layout.LegendArea, layout.ContentSize, margin, hori, vert, j, k, layout.ColumnWidth, layout.RowHeight, layout.ItemHeight, layout.CheckBoxOffset, layout.ColumnSpacing,
                                     out interim12, out interim13, out interim14, out interim15, out squareSize, out squareOffsetX, out squareOffsetY, out iSquareYpos, ref layout.CurrentOffset);
 
                                 if (drawSpectrum)
                                 {
-                                    RenderPaletteLegendItemVertical(squareOffsetY, iSquareYpos, (PointLineSeriesPolar)series,
+                                    amxlf(squareOffsetY, iSquareYpos, (PointLineSeriesPolar)series,
                                                 layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, (series as PointLineSeriesPolar).m_bVisible, (series as PointLineSeriesPolar).m_bShowInLegendBox, 0.0, ColorRD.Transparent,
                                                 SurfaceFillStyle.PalettedByValue, (series as PointLineSeriesPolar).m_title, (series as PointLineSeriesPolar).m_palette,
                                                 (series as PointLineSeriesPolar).m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 else
                                 {
                                     Impl_DrawComponents_LegendBoxRound(m_viewPolar.m_legendBox, listSeriesEtc[iItemIndex], listItems[iBoxesAlreadyUsed].m_strText, seriesTitleColor, layout.ItemTextStyle, interim14, interim15, legend.m_iLegendBoxCheckBoxSize,
-                                        squareSize, squareOffsetX, legend.m_iLegendBoxCheckBoxPadding, legend.m_iLegendBoxTextIndent, interim12, interim13,
+                                        squareSize, squareOffsetX, legend.m_iIconSizeWidth, legend.m_iIconSizeHeight, interim12, interim13,
                                         legend.m_bShowCheckboxes, ref header);
                                 }
                             }

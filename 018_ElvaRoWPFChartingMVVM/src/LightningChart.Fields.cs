@@ -96,7 +96,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         // The client size at the last aspect-ratio pass (016 LightningChart.Fields.cs; LightningChart.MapLayers amxvn keeps it).
         internal int m_iLastWidthOnAspectRatio;
         internal int m_iLastHeightOnAspectRatio;
-        internal LegendBox3DRenderingSpecs m_legendBoxRenderingSpecsForView3D;
+        internal global::tasqk m_legendBoxRenderingSpecsForView3D;
         internal ElvaRo.Licensing.CustomLicense m_license;
         internal List<RenderingDefinitions.BatchTextDrawItem> m_listAxisBtdisForView3D;
         internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> m_listCityShapeDrawData = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>();

@@ -1619,6 +1619,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		}
 
 		/// <summary>
+		/// When limited to the view, both results are clamped to the view's perpendicular distance;
+		/// otherwise the inputs pass through unchanged.
+		/// Joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Axes/AxisRoundBase.cs mucyw (first commit; 016 UpdateRadius),
+		/// under its caller's name (017 Sector); the view's clip radius is 017 ViewRoundBase.mtyiw (016 m_fRadius).
+		/// </summary>
+		internal void mucyw(out double minResult, out double maxResult, double minValue, double maxValue, bool limitToView)
+		{
+			if (limitToView)
+			{
+				var maxPerpendicularAngleDistance = m_ViewBase.mtyiw;
+				maxResult = Math.Min(maxValue, maxPerpendicularAngleDistance);
+				minResult = Math.Min(minValue, maxPerpendicularAngleDistance);
+			}
+			else
+			{
+				maxResult = maxValue;
+				minResult = minValue;
+			}
+		}
+
+		/// <summary>
 		/// Shrinks an available length by the outer margin and axis thickness on both sides, then
 		/// by the tick label height on both sides for Outside ticks. Example: 400 with margin 5 and
 		/// thickness 4 gives 382. With Outside ticks and a label height of 12 it gives 358. A

@@ -19,6 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal double[] m_aCreatedMajorGrid;
 		internal bool m_bCachedTopAndHeight;
 		internal float m_fAxisWidth = -1;
+		internal float m_fCachedHeight;
 		internal float m_fCachedTop;
 		#region Dependency Property base references
 		/// <summary>  

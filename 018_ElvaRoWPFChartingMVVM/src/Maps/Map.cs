@@ -1946,22 +1946,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 			
 			if(m_listItemLabels != null)
 			{
-				foreach(global::xtovi label in m_listItemLabels)
+				foreach(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label in m_listItemLabels)
 				{
 					// Labels are detached from their content and font before the lists are
 					// cleared.
-					label.rjnox = null;
-					label.rjnbb = null;
+					label.m_objectRelated = null;
+					label.m_font = null;
 				}
 				m_listItemLabels.Clear();
 			}
 			
 			if(m_listCityLabels != null)
 			{
-				foreach(global::xtovi label in m_listCityLabels)
+				foreach(global::ElvaRo.RenderingDefinitions.BatchTextDrawItem label in m_listCityLabels)
 				{
-					label.rjnox = null;
-					label.rjnbb = null;
+					label.m_objectRelated = null;
+					label.m_font = null;
 				}
 				m_listCityLabels.Clear();
 			}

@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     public class MapBackground : ChartNode
     {
         [NonSerialized]
-        internal ImageDataBase m_imageData;
+        internal ElvaRo.RenderingDefinitions.IBitmapData m_imageData;
         [NonSerialized]
         internal int m_layerIndex;
         [NonSerialized]
@@ -74,7 +74,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             {
                 if (m_resourceHandleMask >= 0)
                 {
-                    _Call.chartMapBackgroundDestroy(m_mapHandle, ref m_resourceHandleMask);
+                    ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref m_resourceHandleMask);
                 }
             }
 
@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             background.m_image = newValue;
             // The image data is rebuilt from the new frame before the native resource is released,
             // so no resource built from the old image is kept.
-            background.m_imageData = new BitmapFrameImageData(background.m_image);
+            background.m_imageData = (background.m_image != null ? new ElvaRo.RenderingEngine.BitmapDataWpf(background.m_image) : null);
             if (background.m_resourceHandleMask != -1)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapBackgroundHandle, ref background.m_resourceHandleMask);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(background.m_chart, ref background.m_resourceHandleMask);
             }
             background.InvalidateChart(16384u, null);
         }
@@ -248,7 +248,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             // A new alpha also releases the native resource, the same way an image change does.
             if (background.m_resourceHandleMask >= 0)
             {
-                _Call.chartMapBackgroundDestroy(background.m_mapBackgroundHandle, ref background.m_resourceHandleMask);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(background.m_chart, ref background.m_resourceHandleMask);
             }
             background.InvalidateChart(16384u, null);
         }
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         public MapBackgroundCollection()
         {
             // This is the same flag value that every MapBackground change passes to InvokeChanged.
-            m_evtMask = 16384u;
+            m_updateType = 16384u;
         }
     }
 }

@@ -67,6 +67,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             ChartTools.SetColorAndUpdateColorWPF( ref m_color, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD( DefaultColors.MapItemTitle ), ref m_colorUI );
         }
 
+
+        /// <summary>
+        /// Gives the title the font (CityOptions sets each default population category's title font with it; declared in no
+        /// part's first commit: written from that caller, as 016's copy of this class has it).
+        /// </summary>
+        internal void SetFont( ElvaRo.RenderingDefinitions.SharedFont font )
+        {
+            m_ioCreateFont( font );
+        }
+
         #endregion
     }
 }

@@ -18,6 +18,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     ]
     public class PopulationCategory : ChartNode
     {
+        /// <summary>
+        /// CityOptions sets the default categories' point styles through this dependency property (declared in no part's first
+        /// commit; written from that caller, as 016's copy of this class has it): a change runs the PointStyle setter's steps.
+        /// </summary>
+        public static readonly System.Windows.DependencyProperty PointStyleProperty = System.Windows.DependencyProperty.Register( "PointStyle",
+            typeof( PointShapeStyle ), typeof( PopulationCategory ), new System.Windows.PropertyMetadata( null, OnPointStyleChanged ) );
+
+        internal static void OnPointStyleChanged( System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e )
+        {
+            PopulationCategory category = (PopulationCategory)d;
+            PointShapeStyle style = (PointShapeStyle)e.NewValue;
+            if( category.m_pointStyle == style && style != null )
+                return;
+            category.PointStyle = style;
+        }
+
         #region Public properties
 
         /// <summary>

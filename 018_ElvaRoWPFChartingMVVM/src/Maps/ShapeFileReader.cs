@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 using ElvaRo.WPF.ChartingMVVM.TypeConverters;
+using ElvaRo.WPF.ChartingMVVM.Maps.Configuration;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps
 {
@@ -120,15 +121,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 string filePath = filePaths[num3];
                 this.binaryReader = new BinaryReader(File.Open(filePath, FileMode.Open, FileAccess.Read));
                 int shpRecordType = GetEnabledShpFileRecordType(readShxDbfData: true, num3);
-                ChartTools.CloseStream(ref binaryReader);
+                ChartTools.DisposeAndNull(ref binaryReader);
                 int attributeIndex = -1;
-                ShapeFileDBF shapeFileDBF = new ShapeFileDBF(filePath, layerNames[num3]);
-                if (shapeFileDBF.HasAttributes())
+                RecordEncodingSelector shapeFileDBF = new RecordEncodingSelector(filePath, layerNames[num3]);
+                if (shapeFileDBF.DataOK())
                 {
                     if (shapeFileDBF.ShowDialog() == DialogResult.OK)
                     {
                         encodingToUse = shapeFileDBF.GetEncoding();
-                        attributeIndex = shapeFileDBF.GetAttributeIndex();
+                        attributeIndex = shapeFileDBF.GetNameFieldIndex();
                     }
                     else
                     {
@@ -137,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     List<Row> dbfTable = GetDbfTable(filePath.Substring(0, filePath.LastIndexOf("shp")) + "dbf");
                     if (0 <= attributeIndex)
                     {
-                        List<string> list = shapeFileDBF.GetExcludedValues();
+                        List<string> list = shapeFileDBF.GetSelectedNames();
                         if (0 < list.Count)
                         {
                             foreach (string db in list)
@@ -152,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                             }
                         }
                     }
-                    ChartTools.CloseStream(ref binaryReader);
+                    ChartTools.DisposeAndNull(ref binaryReader);
                     if (dbfTable != null)
                     {
                         if (_methodLogXmlWriter != null)
@@ -179,7 +180,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                         {
                             _methodLogXmlWriter.WriteEndElement();
                         }
-                        ChartTools.CloseStream(ref binaryReader);
+                        ChartTools.DisposeAndNull(ref binaryReader);
                         if (!isSuccess)
                         {
                             return false;
@@ -190,28 +191,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             SetBoundaries();
             return true;
         }
-        internal bool ReadCachedShp(InitCachedShp config)
+        internal bool ReadCachedShp(MapConfiguration config)
         {
             polygonLayers = null;
             points = null;
             polylineLayers = null;
             layerOffsets = null;
-            gridCellSize = config.GridCellSize;
+            gridCellSize = config.m_iBaseLayerIndex;
             _methodLogXmlWriter = null;
-            int num = config.CachedLayers.Count;
+            int num = config.m_listLayers.Count;
             if (num == 0)
             {
                 return false;
             }
-            int num2 = config.CachedLayers.Count;
+            int num2 = config.m_listLayers.Count;
             if (0 < num2)
             {
                 layerNames = new string[num2];
                 layerTypes = new MapLayer.LayerType[num2];
                 for (int i = 0; i < num2; i++)
                 {
-                    layerNames[i] = config.CachedLayers[i].DataName;
-                    layerTypes[i] = config.CachedLayers[i].LayerType;
+                    layerNames[i] = config.m_listLayers[i].m_strName;
+                    layerTypes[i] = config.m_listLayers[i].m_layerType;
                 }
             }
             polygonLayers = new PolygonItem[num][];
@@ -222,11 +223,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             for (int num3 = num - 1; 0 <= num3; num3--)
             {
                 bool isSuccess = false;
-                binaryReader = new BinaryReader(File.Open(config.FilePath, FileMode.Open));
+                binaryReader = new BinaryReader(File.Open(config.m_strFileName, FileMode.Open));
                 int shpRecordType = GetEnabledShpFileRecordType(readShxDbfData: true, num3);
-                encodingToUse = config.CachedLayers[num3].Encoding;
+                encodingToUse = config.m_listLayers[num3].m_encoding;
                 int attributeIndex = -1;
-                List<Row> dbfTable = GetDbfTable(config.FilePath);
+                List<Row> dbfTable = GetDbfTable(config.m_strFileName);
                 if (dbfTable == null)
                 {
                     binaryReader?.Dispose();
@@ -243,15 +244,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     switch (shpRecordType)
                     {
                         case 1:
-                            isSuccess = ReadPointLayer(dbfTable, config.FilePath, num3, attributeIndex);
+                            isSuccess = ReadPointLayer(dbfTable, config.m_strFileName, num3, attributeIndex);
                             break;
                         case 3:
-                            SHPRecordTypeXYData item2 = config.CachedLayers[num3].Attributes as SHPRecordTypeXYData;
-                            isSuccess = ReadPolylines(dbfTable, num3, item2.LegendSourceIndex, item2.Indices, list2, ref item2.ValueIndex, item2.IndexOfAttribute);
+                            LineConfiguration item2 = config.m_listLayers[num3].m_layerData as LineConfiguration;
+                            isSuccess = ReadPolylines(dbfTable, num3, item2.m_iNameFieldIndex, item2.m_listFields, list2, ref item2.m_iLineStrokeWidthField, item2.m_iColor);
                             break;
                         case 5:
-                            SHPRecordTypeData item = config.CachedLayers[num3].Attributes as SHPRecordTypeData;
-                            isSuccess = ReadPolygons(dbfTable, num3, item.LegendSourceIndex, item.Indices, list2, item.IndexOfAttribute);
+                            PolygonConfiguration item = config.m_listLayers[num3].m_layerData as PolygonConfiguration;
+                            isSuccess = ReadPolygons(dbfTable, num3, item.m_iNameFieldIndex, item.m_listFields, list2, item.m_iColor1);
                             break;
                     }
                     binaryReader?.Dispose();
@@ -364,24 +365,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private bool ReadPolygonLayer(List<Row> dbfTable, string shpPath, int layerIndex, int attributeIndex)
         {
-            ShapefileFormatVector shapefileFormatVector = new ShapefileFormatVector(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
+            global::Maps_WPF_2D_CS.layerform shapefileFormatVector = new global::Maps_WPF_2D_CS.layerform(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
             shapefileFormatVector.Text = "Map Layer " + layerNames[layerIndex];
-            shapefileFormatVector.SetPolygonAttributes(dbfTable);
+            shapefileFormatVector.SetAndFillLayerListData(dbfTable);
             if (shapefileFormatVector.ShowDialog() != DialogResult.OK)
             {
                 return false;
             }
-            int num = shapefileFormatVector.GetLegendSourceIndex();
+            int num = shapefileFormatVector.GetSelectedLayerIndex();
             if (num == -1)
             {
                 return false;
             }
-            List<int> indicesToDisplay = shapefileFormatVector.GetIndicesToDisplay();
-            List<int> itemsToRead = shapefileFormatVector.GetItemsToRead();
-            attributeIndices[layerIndex] = shapefileFormatVector.GetAttributeSourceIndex();
-            int num2 = shapefileFormatVector.GetLineWidth();
-            int num3 = shapefileFormatVector.GetOpacity();
-            int num4 = shapefileFormatVector.GetValueMin();
+            List<int> indicesToDisplay = shapefileFormatVector.GetSelectedItemIndices();
+            List<int> itemsToRead = shapefileFormatVector.GetSelectedDescriptios();
+            attributeIndices[layerIndex] = shapefileFormatVector.GetSelectedAreaItem();
+            int num2 = shapefileFormatVector.GetLineColorByArgb();
+            int num3 = shapefileFormatVector.GetFillColorByArgb();
+            int num4 = shapefileFormatVector.GetFillColorForNullAreaByArgb();
             if (_methodLogXmlWriter != null)
             {
                 _methodLogXmlWriter.WriteStartElement("PolygonStyle");
@@ -461,23 +462,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private bool ReadPointLayer(List<Row> dbfTable, string shpPath, int layerIndex, int attributeIndex)
         {
-            ShapefileFormatVector shapefileFormatVector = new ShapefileFormatVector(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
+            global::Maps_WPF_2D_CS.layerform shapefileFormatVector = new global::Maps_WPF_2D_CS.layerform(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
             shapefileFormatVector.Text = "Graticule Layer " + layerNames[layerIndex];
-            shapefileFormatVector.SetPolygonAttributes(dbfTable);
+            shapefileFormatVector.SetAndFillLayerListData(dbfTable);
             if (shapefileFormatVector.ShowDialog() != DialogResult.OK)
             {
                 return false;
             }
-            int num = shapefileFormatVector.GetLegendSourceIndex();
+            int num = shapefileFormatVector.GetSelectedLayerIndex();
             if (num == -1)
             {
                 return false;
             }
-            List<int> indicesToDisplay = shapefileFormatVector.GetIndicesToDisplay();
-            List<int> itemsToRead = shapefileFormatVector.GetItemsToRead();
-            attributeIndices[layerIndex] = shapefileFormatVector.GetAttributeSourceIndex();
-            itemNameIndices[layerIndex] = shapefileFormatVector.GetAttributeSourceIndex2();
-            int lineWidth = shapefileFormatVector.GetLineWidth();
+            List<int> indicesToDisplay = shapefileFormatVector.GetSelectedItemIndices();
+            List<int> itemsToRead = shapefileFormatVector.GetSelectedDescriptios();
+            attributeIndices[layerIndex] = shapefileFormatVector.GetSelectedAreaItem();
+            itemNameIndices[layerIndex] = shapefileFormatVector.GetSelectedAreaColor();
+            int lineWidth = shapefileFormatVector.GetLineColorByArgb();
             int count = 0;
             if (_methodLogXmlWriter != null)
             {
@@ -563,24 +564,24 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// </summary>
         private bool ReadPolylineLayer(List<Row> dbfTable, string shpPath, int layerIndex, int attributeIndex)
         {
-            ShapefileFormatVector shapefileFormatVector = new ShapefileFormatVector(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
+            global::Maps_WPF_2D_CS.layerform shapefileFormatVector = new global::Maps_WPF_2D_CS.layerform(layerTypes[layerIndex], shpPath, layerNames[layerIndex], attributeIndex);
             shapefileFormatVector.Text = "Datapoints Layer " + layerNames[layerIndex];
-            shapefileFormatVector.SetPolygonAttributes(dbfTable);
+            shapefileFormatVector.SetAndFillLayerListData(dbfTable);
             if (shapefileFormatVector.ShowDialog() != DialogResult.OK)
             {
                 return false;
             }
-            int num = shapefileFormatVector.GetLegendSourceIndex();
+            int num = shapefileFormatVector.GetSelectedLayerIndex();
             if (num == -1)
             {
                 return false;
             }
-            List<int> indicesToDisplay = shapefileFormatVector.GetIndicesToDisplay();
-            List<int> itemsToRead = shapefileFormatVector.GetItemsToRead();
-            attributeIndices[layerIndex] = shapefileFormatVector.GetAttributeSourceIndex();
-            itemNameIndices[layerIndex] = shapefileFormatVector.GetAttributeSourceIndex2();
-            int valueIndex = shapefileFormatVector.GetValueIndex();
-            int num2 = shapefileFormatVector.GetLineWidth();
+            List<int> indicesToDisplay = shapefileFormatVector.GetSelectedItemIndices();
+            List<int> itemsToRead = shapefileFormatVector.GetSelectedDescriptios();
+            attributeIndices[layerIndex] = shapefileFormatVector.GetSelectedAreaItem();
+            itemNameIndices[layerIndex] = shapefileFormatVector.GetSelectedAreaColor();
+            int valueIndex = shapefileFormatVector.GetSelectedRowWidth();
+            int num2 = shapefileFormatVector.GetLineColorByArgb();
             if (_methodLogXmlWriter != null)
             {
                 _methodLogXmlWriter.WriteStartElement("PointStyle");
@@ -806,8 +807,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 double num7 = ReadDoubleLittleEndian();
                 if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
                 {
-                    double num8 = ChartTools.CalculateXOffsetDegrees(layerOffsets[layerIndex].X, num7);
-                    double num9 = ChartTools.CalculateYOffsetDegrees(layerOffsets[layerIndex].Y);
+                    double num8 = ChartTools.ChangeLatitudeToDeg(layerOffsets[layerIndex].X, num7);
+                    double num9 = ChartTools.ChangeLongitudeToDeg(layerOffsets[layerIndex].Y);
                     num6 += num8;
                     num7 += num9;
                 }
@@ -820,8 +821,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     num7 = ReadDoubleLittleEndian();
                     if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
                     {
-                        double num11 = ChartTools.CalculateXOffsetDegrees(layerOffsets[layerIndex].X, num7);
-                        double num12 = ChartTools.CalculateYOffsetDegrees(layerOffsets[layerIndex].Y);
+                        double num11 = ChartTools.ChangeLatitudeToDeg(layerOffsets[layerIndex].X, num7);
+                        double num12 = ChartTools.ChangeLongitudeToDeg(layerOffsets[layerIndex].Y);
                         num6 += num11;
                         num7 += num12;
                     }
@@ -864,8 +865,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 float num3 = (float)ReadDoubleLittleEndian();
                 if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
                 {
-                    num2 += (float)ChartTools.CalculateXOffsetDegrees(layerOffsets[layerIndex].X, num3);
-                    num3 += (float)ChartTools.CalculateYOffsetDegrees(layerOffsets[layerIndex].Y);
+                    num2 += (float)ChartTools.ChangeLatitudeToDeg(layerOffsets[layerIndex].X, num3);
+                    num3 += (float)ChartTools.ChangeLongitudeToDeg(layerOffsets[layerIndex].Y);
                 }
                 list.Add(new PointItem(num2, num3));
             }
@@ -943,8 +944,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 pointDouble.Y = ReadDoubleLittleEndian();
                 if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
                 {
-                    double num6 = ChartTools.CalculateXOffsetDegrees(layerOffsets[layerIndex].X, pointDouble.Y);
-                    double num7 = ChartTools.CalculateYOffsetDegrees(layerOffsets[layerIndex].Y);
+                    double num6 = ChartTools.ChangeLatitudeToDeg(layerOffsets[layerIndex].X, pointDouble.Y);
+                    double num7 = ChartTools.ChangeLongitudeToDeg(layerOffsets[layerIndex].Y);
                     pointDouble = new PointDouble2D(pointDouble.X + num6, pointDouble.Y + num7);
                 }
                 PointDouble2D[] array2 = new PointDouble2D[num5];
@@ -959,8 +960,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     pointDouble.Y = ReadDoubleLittleEndian();
                     if (layerOffsets != null && (layerOffsets[layerIndex].X != 0.0 || layerOffsets[layerIndex].Y != 0.0))
                     {
-                        double num9 = ChartTools.CalculateXOffsetDegrees(layerOffsets[layerIndex].X, pointDouble.Y);
-                        double num10 = ChartTools.CalculateYOffsetDegrees(layerOffsets[layerIndex].Y);
+                        double num9 = ChartTools.ChangeLatitudeToDeg(layerOffsets[layerIndex].X, pointDouble.Y);
+                        double num10 = ChartTools.ChangeLongitudeToDeg(layerOffsets[layerIndex].Y);
                         pointDouble = new PointDouble2D(pointDouble.X + num9, pointDouble.Y + num10);
                     }
                     if (pointDouble.X != array2[num8].X || pointDouble.Y != array2[num8].Y)
@@ -994,7 +995,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 binaryReader = null;
             }
             position = 0;
-            string path2 = path.Substring(0, path.LastIndexOf("dbf")) + "dbf";
+            string path2 = path.Substring(0, path.LastIndexOf(".") + 1) + "dbf";    // the .shp or the .dbf path (ReadCachedShp hands the .shp), as 016 ReadDBFData
             binaryReader = new BinaryReader(File.Open(path2, FileMode.Open));
             binaryReader.ReadByte();
             binaryReader.ReadByte();
@@ -1257,6 +1258,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             internal List<string> rows = new List<string>();
             internal List<string> fieldTypes = new List<string>();
             internal List<byte[]> bytesRecords = new List<byte[]>();
+            internal int indexOfAttribute;    // the layer colour the readers set on each item (016 SHPRecord.Color)
         }
         internal class PointItem : Row
         {

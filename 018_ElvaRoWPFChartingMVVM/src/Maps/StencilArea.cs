@@ -220,9 +220,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             LightningChart lanneRen = null;
             Map map = null;
 
-            if (m_intensityStencil != null && m_intensityStencil.m_parentSeries != null && ChartHelper.IsChartValid(m_intensityStencil.m_parentSeries.m_lanneRen, false))
+            if (m_intensityStencil != null && m_intensityStencil.m_owner != null && ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_intensityStencil.m_owner.m_chart, false))
             {
-                lanneRen = m_intensityStencil.m_parentSeries.m_lanneRen;
+                lanneRen = m_intensityStencil.m_owner.m_chart;
                 if (lanneRen.m_viewXY != null)
                     map = lanneRen.m_viewXY.m_map;
             }
@@ -265,14 +265,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                                             // The region's cached points are copied, so
                                             // ClearStencil can free the stencil arrays without
                                             // touching the region's own cache.
-                                            m_chart.m_rd.CopyArray(ref regionItem.m_ddDrawDataArea, ref points);
+                                            m_chart.m_rd.UpdateMapStencilAreaDrawData(ref regionItem.m_ddDrawDataArea, ref points);
 
                                             //Add item
                                             m_listStencil.Add(points);
                                             // m_listStencil and m_listbClockwise are kept
                                             // parallel: every entry added to one has a matching
                                             // entry at the same position in the other.
-                                            m_listbClockwise.Add(regionItem.IsClockwise);
+                                            m_listbClockwise.Add(regionItem.m_drawDataAreaIsHole);
                                         }
                                     }
                                 }
@@ -321,10 +321,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                         ElvaRo.RenderingDefinitions.PointFloat[] arPointsScreen = null;
 
-                        lanneRen.m_viewXY.PointConvert_UserCoordinatesToScreen(0, m_listPolygons[iCounter],
+                        lanneRen.m_viewXY.anapf(0, m_listPolygons[iCounter],
                             screenTop, screenHeight, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref arPointsScreen);
 
-                        lanneRen.m_rd.CreateBorderData(ref arc[iCounter], arPointsScreen, ColorRD.White, bClock ^ ali);
+                        lanneRen.m_rd.MakeTriangleDrawData(ref arc[iCounter], arPointsScreen, ColorRD.White, bClock ^ ali);
 
                         arbClockwise[iCounter] = bClock;
                     }
@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         {
             var pC = new MapConverter(true);
             List<PointDouble2D> pointsD = new List<PointDouble2D>(aPoints.Length);
-            pC.ConvertPoints(aPoints, pointsD, out bool clockwise);
+            pC.Triangulate(aPoints, pointsD, out bool clockwise);
 
             m_listPolygons.Add(pointsD.ToArray());
             m_listbPolyClockwise.Add(clockwise);
@@ -378,7 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 pointsFF[iC] = new PointDouble2D(aPoints[iC].X, aPoints[iC].Y);
             }
 
-            pC.ConvertPoints(pointsFF, pointsD, out bool clockwise);
+            pC.Triangulate(pointsFF, pointsD, out bool clockwise);
 
             m_listPolygons.Add(pointsD.ToArray());
             m_listbPolyClockwise.Add(clockwise);
@@ -409,7 +409,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         internal void ClearStencil()
         {
             //Free
-            DrawData.FreeArrayOfBorderDataArrays(m_listStencil);
+            DrawData.Dispose(m_listStencil);
 
             //Clear
             m_listStencil.Clear();

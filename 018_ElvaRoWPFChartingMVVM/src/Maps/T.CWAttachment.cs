@@ -411,13 +411,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
 				if( pcColOld != null )
 				{
-					pcColOld.m_cityOptions.Target = null;
-					pcColOld.RemoveAllChildren();
+					pcColOld.Owner.Target = null;
+					pcColOld.UnHookCollectionChangedHandler();
 				}
 				if( pcColNew != null )
 				{
-					pcColNew.m_cityOptions.Target = cityOpts;
-					pcColNew.AddToPopulationCategoryList();
+					pcColNew.Owner.Target = cityOpts;
+					pcColNew.HookCollectionChangedHandler();
 					foreach( PopulationCategory pc in pcColNew ) pc.SetSubNodeOwners( cityOpts );
 				}
 				cityOpts.InvalidateChart( 0, null );

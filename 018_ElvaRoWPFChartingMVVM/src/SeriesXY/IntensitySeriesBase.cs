@@ -263,9 +263,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			if (m_intensitySeriesStencil == null)
 				return;
 			foreach (var area in m_intensitySeriesStencil.m_listAdditiveStencilData)
-				area.RefreshDrawData();
+				area.ProcessStencil();
 			foreach (var area in m_intensitySeriesStencil.m_listSubtractiveStencilData)
-				area.RefreshDrawData();
+				area.ProcessStencil();
 		}
 
 		/// <summary>

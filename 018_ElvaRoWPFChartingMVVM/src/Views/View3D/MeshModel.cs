@@ -1530,7 +1530,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The ray starts at the camera and passes through the pointer position of the active
             // 3D view.
-            var pickRay = m_chart.m_activeView3D.CreatePickRay(refPos.ToVector2());
+            var pickRay = m_chart.m_activeView3D.CreatePickRay(new SharpDX.Vector2(refPos.X, refPos.Y));
 
             var r = this.IsPositionOver(
                 (int)refPos.X,

@@ -296,7 +296,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             var newShape = (PointShape3D)e.NewValue;
             // The owner is notified only on a real change. A shape change does not re-sync the
             // current size; equalization happens on the next size-component change.
-            if (SetAndDetectChange(ref target.m_shape, newShape))
+            if (UpdateValue(ref target.m_shape, newShape))
             {
                 target.InvalidateChart(0, null);
             }

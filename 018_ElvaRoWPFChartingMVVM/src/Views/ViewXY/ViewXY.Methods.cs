@@ -187,7 +187,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // These run even when the new collection is null, so they must tolerate a view
                 // with no Y axes.
                 view.CheckAndUpdateSeriesYAxis();
-                view.anaqb();
+                view.UpdateAnnotationsAxisYValues();
                 view.InvalidateChart(0, null);
             }
         }

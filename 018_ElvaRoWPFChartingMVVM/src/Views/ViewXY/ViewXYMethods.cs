@@ -46,7 +46,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // Copies of the axis lists are passed, so the range correction works on a
                         // snapshot rather than the live collections.
-                        UpdateAndCorrectAxesRanges(
+                        ApplyZoomedRanges(
                             (m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null,
                             (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null);
                         RaiseAfterZoomingEvents();
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                     if (!m_bCancelZooming && m_bAllowRenderingAfterZoomEvent)
                     {
-                        ChildPropertyChanged(this, this, UserInteractiveObject.OverAxes, "");
+                        ChildPropertyChanged(this, this, InvalidateFlags.None, "");
                     }
                 }
             }
@@ -279,6 +279,45 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             return iFirstUnmatched;
         }
 
+        /// <summary>
+        /// Update the current <see cref="ViewXY.m_listAnnotations"/>'s <see cref="AxisY"/> instances based on 
+        /// current <see cref="ViewXY.m_listYAxes"/>.
+        /// This ensures that annotation instance's assigned Y axis index in
+        /// <see cref="AnnotationXY"/> instances corresponds the same marked axis within 
+        /// <see cref="ViewXY.m_listYAxes"/>. This functionality comes in handy when some Axis 
+        /// instances are added or removed from <see cref="ViewXY.m_listYAxes"/>. 
+        /// </summary>
+        internal void UpdateAnnotationsAxisYValues()
+        {
+            IList<AxisY> listY = this.m_listYAxes;
+            if (listY != null)
+            {
+                if (listY.Count > 0)
+                {
+                    // An annotation axis is resolved purely by its stored index, so adding or
+                    // removing Y axes moves the annotation onto whichever axis now holds that
+                    // position.
+                    foreach (AnnotationXY annotation in ((System.Collections.Generic.IList<AnnotationXY>)m_listAnnotations) ?? Array.Empty<AnnotationXY>())
+                    {
+                        int iIndex = annotation.m_iAssignYAxisIndex;
+                        if (0 <= iIndex && iIndex < listY.Count)
+                            annotation.m_axisY = listY[iIndex];
+                        else
+                            annotation.m_axisY = null; // force require re-acquire
+                    }
+                }
+                // otherwise: view has been modified 
+                // to not to have _any_ axes
+                else
+
+                    foreach (AnnotationXY annotation in ((System.Collections.Generic.IList<AnnotationXY>)m_listAnnotations) ?? Array.Empty<AnnotationXY>())
+                        annotation.m_axisY = null; // force require re-acquire
+            }
+            else
+                foreach (AnnotationXY annotation in ((System.Collections.Generic.IList<AnnotationXY>)m_listAnnotations) ?? Array.Empty<AnnotationXY>())
+                    annotation.m_axisY = null; // force require re-acquire
+        }
+
 
 
         /// <summary>
@@ -300,9 +339,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         #endregion
 
         #region Internal helper methods
-        internal override void internal_OnRender()
+        internal override void anbcg()
         {
-            base.internal_OnRender();
+            base.anbcg();
             // A non-negative value means a logo texture is held. The texture is reset after each
             // render so that it is recreated later.
             if (m_chart != null && m_map != null && m_map.m_surfaceGeometry >= 0)
@@ -319,8 +358,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // The native point buffers are freed and the point count is set to -1, so
                         // the intensity grid data is rebuilt on the next use.
-                        TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap0);
-                        TceNative.AssureFreeBuffers(ref ig.m_ddPixelMap1);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ig.m_ddPixelMap0);
+                        global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ig.m_ddPixelMap1);
                         ig.m_iLastTexture = -1;
                     }
                 }
@@ -368,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (marker.m_symbol != null)
                 {
                     // notify event marker symbols to re-acquire texture control id if necessary
-                    marker.m_symbol.DisposeTextures();
+                    marker.m_symbol.DeleteBitmaps();
                 }
             }
             foreach (AreaSeries area in ((System.Collections.Generic.IList<AreaSeries>)m_listAreaSeries) ?? Array.Empty<AreaSeries>())
@@ -474,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (data.m_title != null && data.m_title.m_fill != null 
                     && data.m_title.m_fill.m_bitmapFill != null)
                 {
-                    data.m_title.m_fill.m_bitmapFill.AssureTextureIsUpdatedAndSynced();
+                    data.m_title.m_fill.m_bitmapFill.FreeResources();
                 }
             }
         }

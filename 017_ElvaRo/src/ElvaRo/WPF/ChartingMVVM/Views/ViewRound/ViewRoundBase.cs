@@ -1337,9 +1337,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			}
 			base.WheelScrolled(eventArguments, chart);
 			double zoomFactor=zoomPanOptions.m_dZoomFactor;
-			if (zoomPanOptions.m_mouseWheelZooming && this.m_chart.mturx==null && eventArguments.Delta!=0)
+			if (zoomPanOptions.m_mouseWheelZooming && this.m_chart.m_scrollBarUnderDragging==null && eventArguments.Delta!=0)
 			{
-				PointInt position=jjkrh.mttld(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), jjkrs.mtrvz);
+				PointInt position=ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new RD_DX::Double2(eventArguments.Position.X, eventArguments.Position.Y), ElvaRo.Common.InternalEnums.RoundingType.Direct);
 				if (eventArguments.Delta > 0)
 				{
 					double factorIn=1 + zoomFactor * (double)eventArguments.Delta / 1000;
@@ -1402,7 +1402,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			{
 				bExit = bExit | this.m_mousedObject.Item==item;
 				AxisPolarBase axisPolarBase=item as AxisPolarBase;
-				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=UserInteractiveObject.MouseOverState.mteuj)
+				if (axisPolarBase.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, bIsOutsideGraphArea, false) && axisPolarBase.m_mouseOverState!=AxisRoundBase.MouseOverState.Free)
 				{
 					if (!bMousedObjectFirst)
 					{
