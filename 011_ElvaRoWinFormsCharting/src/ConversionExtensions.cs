@@ -952,7 +952,7 @@ internal static class ConversionExtensions
 			return other == deviceType;
 		default:
 			// Any device type not listed above throws.
-			throw new ArgumentException(tcxcn.ljpln(2796));
+			throw new ArgumentException(tcxcn.pwimw(2796));
 		}
 	}
 
@@ -1127,7 +1127,7 @@ internal static class ConversionExtensions
 		{
 			return new PointInt((int)Math.Round(value.X), (int)Math.Round(value.Y));
 		}
-		throw new NotImplementedException(tcxcn.ljpln(2934));
+		throw new NotImplementedException(tcxcn.pwimw(2934));
 	}
 
 	[DebuggerStepThrough]
@@ -1383,7 +1383,7 @@ internal static class ConversionExtensions
 		if (bytes.Length != 4)
 		{
 			// Any length other than four throws, rather than packing part of the array.
-			throw new ArgumentException(tcxcn.ljpln(2970));
+			throw new ArgumentException(tcxcn.pwimw(2970));
 		}
 		return bytes[0] | (bytes[1] << 8) | (bytes[2] << 16) | (bytes[3] << 24);
 	}

@@ -822,65 +822,65 @@ internal class LegendBoxXYLayout
 		{
 			if (HasSeriesInLegendBox(view.m_listFreeformPointLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44301), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvj, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44301), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvj, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listPointLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44412), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvk, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44412), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvk, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listSampleDataSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44392), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvl, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44392), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvl, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listSampleDataBlockSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44388), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvm, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44388), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvm, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listConstantLineSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44362), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvn, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44362), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvn, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listBarSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44357), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvo, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44357), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvo, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listBands, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44478), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvp, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44478), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvp, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listAreaSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44464), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvq, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44464), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvq, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listHighLowSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44458), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvr, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44458), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvr, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listIntensityGridSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44449), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvs, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44449), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvs, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listIntensityMeshSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44433), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvt, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44433), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvt, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listPolygonSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44422), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvu, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44422), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvu, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listStockStickSeries, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44543), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvv, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44543), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvv, ref itemCount);
 			}
 			if (HasSeriesInLegendBox(view.m_listLineCollections, legendBoxIndex))
 			{
-				ViewBase.sdrly(measureText, tcxcn.ljpln(44529), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvy, ref itemCount);
+				ViewBase.sdrly(measureText, tcxcn.pwimw(44529), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvy, ref itemCount);
 			}
 			foreach (PersistentSeriesRenderingLayerBase layerBase in view.nvjmb)
 			{
 				if (layerBase is PersistentSeriesRenderingIntensityLayer && (layerBase as PersistentSeriesRenderingIntensityLayer).m_bShowTextInLegendBox)
 				{
-					ViewBase.sdrly(measureText, tcxcn.ljpln(44513), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvw, ref itemCount);
+					ViewBase.sdrly(measureText, tcxcn.pwimw(44513), legendBox.m_renderingVariables, ref legendBox.m_renderingVariables.ixmvw, ref itemCount);
 					// All persistent intensity layers share one heading, so only the first one
 					// with text adds it.
 					break;
@@ -2187,7 +2187,7 @@ internal class LegendBoxXYLayout
 			else
 			{
 				AxisValueType valueType = AxisValueType.Number;
-				string format = tcxcn.ljpln(40615);
+				string format = tcxcn.pwimw(40615);
 				if (series is IntensitySeriesBase)
 				{
 					IntensitySeriesBase intensitySeries = series as IntensitySeriesBase;
@@ -2216,7 +2216,7 @@ internal class LegendBoxXYLayout
 					// DateTime cannot hold negative ticks.
 					if (value < 0.0)
 					{
-						text = tcxcn.ljpln(40584);
+						text = tcxcn.pwimw(40584);
 						value = -value;
 					}
 					// The value is seconds from DateTime's minimum. Example: 90 gives 00:01:30 on
@@ -2244,7 +2244,7 @@ internal class LegendBoxXYLayout
 		}
 		catch (Exception)
 		{
-			text = tcxcn.ljpln(40590);
+			text = tcxcn.pwimw(40590);
 		}
 		return text;
 	}

@@ -66,7 +66,7 @@ using System.Runtime.InteropServices;
         }
 
         public override void ydrnv() {
-            throw new Exception(tcxcn.ljpln(11682));
+            throw new Exception(tcxcn.pwimw(11682));
         }
 
         public override void ydrny() {

@@ -8,11 +8,11 @@ using System;
                 object target = base.Target;
                 if (target == null) return null;
                 T typed = target as T;
-                if (typed == null) throw new Exception(tcxcn.ljpln(11769));
+                if (typed == null) throw new Exception(tcxcn.pwimw(11769));
                 return typed;
             }
             set {
-                if (value != null && value == null) throw new Exception(tcxcn.ljpln(11734));
+                if (value != null && value == null) throw new Exception(tcxcn.pwimw(11734));
                 base.Target =  value;
             }
         }

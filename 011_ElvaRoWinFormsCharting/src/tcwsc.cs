@@ -28,23 +28,23 @@ using System.Windows.Forms;
             public override string ToString() {
                 string text = "";
                 if (!string.IsNullOrEmpty(this.ItemName)) {
-                    text = this.ItemName + tcxcn.ljpln(11695);
+                    text = this.ItemName + tcxcn.pwimw(11695);
                 }
                 else {
-                    text = this.TypeName + tcxcn.ljpln(4239);
+                    text = this.TypeName + tcxcn.pwimw(4239);
                 }
 
                 if (this.Null) {
-                    text = text + tcxcn.ljpln(4996);
+                    text = text + tcxcn.pwimw(4996);
                 }
                 else if (this.Skipped) {
-                    text = text + tcxcn.ljpln(5113);
+                    text = text + tcxcn.pwimw(5113);
                 }
                 else if (this.BinDump != null) {
-                    text = text + (tcxcn.ljpln(5080) + this.BinDump.Length.ToString() + tcxcn.ljpln(5072));
+                    text = text + (tcxcn.pwimw(5080) + this.BinDump.Length.ToString() + tcxcn.pwimw(5072));
                 }
                 else if (this.Collection) {
-                    text = text + (tcxcn.ljpln(5069) + this.Childs.Length.ToString() + tcxcn.ljpln(5171));
+                    text = text + (tcxcn.pwimw(5069) + this.Childs.Length.ToString() + tcxcn.pwimw(5171));
                 }
                 return text;
             }
@@ -79,7 +79,7 @@ using System.Windows.Forms;
         [NonSerialized]
         public int waqjp = 0;
         [NonSerialized]
-        private static string logFilePath = tcxcn.ljpln(4128);
+        private static string logFilePath = tcxcn.pwimw(4128);
         static int instanceCount = 0;
         public tcwsc() : this(0) { }
         public ivbtz waqjs = ivbtz.epdbu;

@@ -118,7 +118,7 @@ using ElvaRo.RenderingDefinitions;
             if (destinationType == typeof(InstanceDescriptor)) {
                 MemberInfo member = null;
                 object[] arguments = null;
-                member = typeof(ColorRD).GetMethod(tcxcn.ljpln(5154), new Type[] { typeof(int), typeof(int), typeof(int), typeof(int) });
+                member = typeof(ColorRD).GetMethod(tcxcn.pwimw(5154), new Type[] { typeof(int), typeof(int), typeof(int), typeof(int) });
                 arguments = new object[] { color.A, color.R, color.G, color.B };
 
                 return new InstanceDescriptor(member, arguments);

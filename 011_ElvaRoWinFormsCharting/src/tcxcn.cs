@@ -2,7 +2,7 @@
 // from the id, unique per id, wherever the code asks for one of its texts.
 internal static class tcxcn
 {
-	internal static string ljpln(int id)
+	internal static string pwimw(int id)
 	{
 		return "tcxcn#" + id;
 	}

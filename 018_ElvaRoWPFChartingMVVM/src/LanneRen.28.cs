@@ -64,9 +64,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 // The layout width is the chart width minus both margins. For example, 800 - 60 -
                 // 40 = 700.
-                m_viewXY.YAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.CalculateXAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 amxcp);
-                m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.CalculateYAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 amxcp);
 
                 m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, m_fDPIXCoeff);
@@ -130,9 +130,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                m_viewXY.XAxesReCalculateLayout(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
+                m_viewXY.CalculateYAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 amxcp);
-                m_viewXY.VisualizeAxisArea();
+                m_viewXY.CalculateAxesXYBounds();
 
                 m_viewXY.m_drawRoundGraphRectInside = m_viewXY.anabg();
 
@@ -868,7 +868,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 LinkChartEvents();
                 InitInteract();
-                m_viewXY.VisualizeAxisArea();
+                m_viewXY.CalculateAxesXYBounds();
 
                 for (int i = 0; i < ranges.Count; i++)
                 {

@@ -4,7 +4,7 @@
 // LegendBoxPie3DRenderingSpecs.cs and LegendBoxPolarRenderingSpecs.cs (016's classes at the same statements:
 // 016 LanneRen.9 DrawLegendBox3D, LanneRen.10 pie legend, LanneRen.11 DrawLegendBoxViewPolar,
 // LightningChart.SmithView), under the names the 018 chart reads (016's name beside each member);
-// only the members the chart passes read, and 016's constructor.
+// only the members the chart passes read or the views write, and 016's constructor.
 using System;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WPF.ChartingMVVM.Views;
@@ -28,10 +28,18 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal SharedFont amzlw, amzlx; // fontCategory, fontSeriesTitle
         internal PointInt amzma, amzmb, amzmc; // pointTitleStartOffset, pointScaleBoxStartOffset, pointUnitTextStartOffset
         internal int amzmd, amzme; // iLegendBoxIconWidth, iLegendBoxIconHeight
+        /// <summary> Sizes the views measure while laying the box out (016's names; ViewBase, ViewPie3D, View3D.8). </summary>
+        internal float fSeriesLBWidth;
+        internal int iSeriesLBHeight;
+        internal int iCategoryWidthMax;
+        internal int iTitleBoxMinWidth, iUnitBoxMinWidth, iUnitBoxMinHeight;
+        internal SharedFont fontUnitsText, fontValueText;
 
         internal LegendBoxRenderingSpecsBase(LegendBoxBase legendBox, LightningChart.TextMeasureHandler measureString, float dpiCoeff, int itemTextHeight)
         {
             amzlx = legendBox.m_fontSeriesTitle;
+            fontUnitsText = legendBox.m_fontUnitsText;
+            fontValueText = legendBox.m_fontValueText;
             amzlw = legendBox.m_fontSeriesTitle;
             amzlk = itemTextHeight;
             amzmd = (int)Math.Round(legendBox.m_iIconSizeWidth * dpiCoeff);

@@ -138,7 +138,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 sizeRectText = annotation.m_renderFillSize1;
                 coordinateText = annotation.m_pnTextLocation1;
                 coordinateTextAlignment = annotation.m_pnTextAnchor1;
-                rgnShadow = annotation.anfqt;
+                rgnShadow = annotation.m_ddShadowFillStencil1;
                 rgnLine = annotation.m_ddArrowLineDrawData1;
                 rgnArea_OLD = annotation.m_ddArrowBeginTip1;
                 rgnLineBorder = annotation.m_ddArrowEndTip1;
@@ -274,13 +274,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (fillArea.m_bitmapFill.m_iResourceId < 0) {
                                 fillArea.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fillArea.m_bitmapFill.m_imageSource, fillArea.m_bitmapFill.m_iImageAlpha);
                             }
-                            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_iResourceId, (tasiv)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
+                            m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(oBBAABBpxRD, oBBAABBpx, fillArea.m_bitmapFill.m_iResourceId, (global::ElvaRo.RenderingDefinitions.BitmapFillLayout)(fillArea.m_bitmapFill.m_enumLayout), fillArea.m_bitmapFill.m_iImageWidth,
                                 fillArea.m_bitmapFill.m_iImageHeight, fillArea.m_bitmapFill.m_imageTintColor, annotation.m_dAngle, 0f);
                         }
                         fillArea.m_enumStyle = styleFillOriginal; // Restore enumStyle after changing it.
 
                         // Rectangle area mouse hightlight effect overlay.
-                        if ((annotation.m_interactionState != SeriesDragMode.None && annotation.m_bKeepCurrentState || annotation.amyyt) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
+                        if ((annotation.m_interactionState != UserInteractiveObject.InteractionState.Idle && annotation.m_bKeepCurrentState || annotation.m_bUserSetHighlight) && (annotation.m_mouseHighlight == Highlight.Blink || annotation.m_mouseHighlight == Highlight.Simple)) {
                             ColorRD aColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.SimpleHighlightGradient);
                             if (annotation.m_mouseHighlight == Highlight.Blink) {
                                 aColor = m_colorBlinkGradient;
@@ -311,7 +311,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // Anti-aliasing follows the border line style here and is switched off
                         // afterwards only if it was switched on.
                         m_rd.EnableAntiAlias(bUseAntiAliasing);
-                        this.amxmy(iSideIndex, annotation, rgnLineMouseHighlight, rgnBase);
+                        this.DrawAnnotationBorder(iSideIndex, annotation, rgnLineMouseHighlight, rgnBase);
                         if (bUseAntiAliasing) {
                             m_rd.EnableAntiAlias(false);
                         }
@@ -337,11 +337,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bool bDirectAntiAliasingSwitch = this.amxyz(annotation, rgnBase);
                     m_rd.SetClipRect(areaXGraphMargins);
                     if (rgnArea != null) {
-                        amxna(annotation, ref rgnArea, 50d);
+                        DrawEndDragHighlight(annotation, ref rgnArea, 50d);
                     }
                     m_rd.SetClipRect(areaXGraphMargins);
                     DrawHandlesDragHighlight(annotation, ref rgnBorder, auxiliaryLineArrows, 50d);
-                    if (auxiliaryCricleMarker != null) amxnb(annotation, ref auxiliaryCricleMarker, 50d);
+                    if (auxiliaryCricleMarker != null) DrawStartDragHighlight(annotation, ref auxiliaryCricleMarker, 50d);
                     if (bDirectAntiAliasingSwitch) {
                         m_rd.DisableStencil();
                     }

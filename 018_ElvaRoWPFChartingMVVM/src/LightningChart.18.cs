@@ -33,9 +33,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         var autoPlace = title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
         var x = 0;
         var y = 0;
-        var verticalAlignment = AlignmentHorizontal.ToLegendBoxPositionXY(AlignmentVertical.Top);
-        var horizontalAlignment = AlignmentHorizontal.ToLegendBoxPositionXY(AlignmentHorizontal.Right);
-        PointFloat position;
+        var verticalAlignment = Extensions.ConversionExtensions.ToAlignment(AlignmentVertical.Top);
+        var horizontalAlignment = Extensions.ConversionExtensions.ToAlignment(AlignmentHorizontal.Right);
+        global::ElvaRo.RenderingDefinitions.PointFloat position;
         var area = RectangleRD.Empty;
         var axisY = band.m_axisY;
         var segmentTop = 0f;
@@ -103,11 +103,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (band.m_title.m_bLimitInsideGraphMargins || band.m_enumBinding == AxisBinding.YAxis)
                     x = MathRoutines.RoundToInt(area.X + borderOffset);
                 else if (band.m_axisX.m_bReversed)
-                    x = MathRoutines.RoundToInt(band.m_axisX.ValueToCoord(Math.Max(band.m_dValueBegin, band.m_dValueEnd),
-                        band.m_axisX.GetCoordinateRange(), null) + borderOffset);
+                    x = MathRoutines.RoundToInt(band.m_axisX.mtyav(Math.Max(band.m_dValueBegin, band.m_dValueEnd),
+                        band.m_axisX.muddt()) + borderOffset);
                 else
-                    x = MathRoutines.RoundToInt(band.m_axisX.ValueToCoord(Math.Min(band.m_dValueBegin, band.m_dValueEnd),
-                        band.m_axisX.GetCoordinateRange(), null) + borderOffset);
+                    x = MathRoutines.RoundToInt(band.m_axisX.mtyav(Math.Min(band.m_dValueBegin, band.m_dValueEnd),
+                        band.m_axisX.muddt()) + borderOffset);
                 // Steps one pixel into the band. The Right case mirrors this with its -1 on the
                 // area path.
                 x++;
@@ -123,11 +123,11 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 if (band.m_title.m_bLimitInsideGraphMargins || band.m_enumBinding == AxisBinding.YAxis)
                     x = MathRoutines.RoundToInt(area.X + area.Width - borderOffset) - 1;
                 else if (band.m_axisX.m_bReversed)
-                    x = MathRoutines.RoundToInt(band.m_axisX.ValueToCoord(Math.Min(band.m_dValueBegin, band.m_dValueEnd),
-                                                        band.m_axisX.GetCoordinateRange(), null) + 0.5 - borderOffset);
+                    x = MathRoutines.RoundToInt(band.m_axisX.mtyav(Math.Min(band.m_dValueBegin, band.m_dValueEnd),
+                                                        band.m_axisX.muddt()) + 0.5 - borderOffset);
                 else
-                    x = MathRoutines.RoundToInt(band.m_axisX.ValueToCoord(Math.Max(band.m_dValueBegin, band.m_dValueEnd),
-                                                        band.m_axisX.GetCoordinateRange(), null) + 0.5 - borderOffset);
+                    x = MathRoutines.RoundToInt(band.m_axisX.mtyav(Math.Max(band.m_dValueBegin, band.m_dValueEnd),
+                                                        band.m_axisX.muddt()) + 0.5 - borderOffset);
                 horizontalAlignment = Alignment.Near;
                 break;
         }
@@ -209,7 +209,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // those limits.
         x += title.m_offset.m_iX;
         y += title.m_offset.m_iY;
-        position = new PointFloat(x, y);
+        position = new global::ElvaRo.RenderingDefinitions.PointFloat(x, y);
         var font = title.m_font;
         // The text is measured only while the cached size is Empty. After that the cached size is
         // reused.
@@ -220,21 +220,21 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
             PointFloat fittedPosition;
             // Auto-fit replaces the computed position and may also change both alignments through
             // ref.
-            fittedPosition = GetAutoFitTitlePosition(title, ref verticalAlignment, ref horizontalAlignment);
+            fittedPosition = CalculateTitlePosition(title, ref verticalAlignment, ref horizontalAlignment);
             position.X = fittedPosition.X;
             position.Y = fittedPosition.Y;
         }
 
         var titlePrimitives = new List<BatchTextDrawItem>();
-        var titleText = new TextPrimitive(band, title, title.m_strTitleText, position, font, title.m_color,
-            (TextAnchorAlignment)horizontalAlignment, (TextAnchorAlignment)verticalAlignment,
+        var titleText = new BatchTextDrawItem(band, title, title.m_strTitleText, position, font, title.m_color,
+            (global::ElvaRo.RenderingDefinitions.Alignment)horizontalAlignment, (global::ElvaRo.RenderingDefinitions.Alignment)verticalAlignment,
             title.m_dAngle, ref title.m_rectTextMeasured);
 
         // The highlight brush applies only to the title under the cursor, and only if its
         // highlight mode is not None.
-        if (title == m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != TitleMouseHighlight.None)
-            titleText.m_brush = GetHighlightedTitleBrush(title);
-        var center = GetTextCenterPoint(titleText, amxcp);
+        if (title == m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None)
+            titleText.m_color = GetHighlightColor(title);
+        var center = GetLabelPosition(titleText, amxcp);
         var textBounds = new RectangleRD(center.X - title.m_rectTextMeasured.Width / 2f,
             center.Y - title.m_rectTextMeasured.Height / 2f,
             title.m_rectTextMeasured.Width, title.m_rectTextMeasured.Height);
@@ -248,15 +248,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // drawn here. All other titles are drawn now and registered as already placed.
         if (autoPlace && !title.m_bDraggedByUser)
         {
-            m_viewXY.m_autoLabelLocator.AddItem(new ItemSeriesTitle(titleText));
+            m_viewXY.m_autoLabelLocator.AddItem(new AutoLabelItem(titleText));
         }
         else
         {
             m_viewXY.m_autoLabelLocator.RemoveTitle(title);
             // Shadow primitives go in before the text, so the shadow renders underneath.
-            titlePrimitives.AddRange(title.m_shadow.CreateShadowPrimitives(titleText));
+            titlePrimitives.AddRange(title.m_shadow.CreateShadowTexts(titleText));
             titlePrimitives.Add(titleText);
-            RenderTitleBorderFill(textBounds, new PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins,
+            m_PaintRectangle(textBounds, new PointFloat(0.5f, 0.5f), title.m_fill, title.m_bLimitInsideGraphMargins,
                 m_viewXY.m_drawRoundGraphRectInside,
                 title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1,
                 title.m_border.m_color2, false);
@@ -287,20 +287,6 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         }
 
         ExtensionsClass.DisposeAllAndClear(titlePrimitives);
-    }
-
-    private static int CompareAscending(SortItem first, SortItem second)
-    {
-        if (first.Position < second.Position) return -1;
-        if (first.Position == second.Position) return 0;
-        return 1;
-    }
-
-    private static int CompareDescending(SortItem first, SortItem second)
-    {
-        if (first.Position > second.Position) return -1;
-        if (first.Position == second.Position) return 0;
-        return 1;
     }
 
     private void RenderBarSeries(AxisX axisX, RectangleRD bounds, bool renderLabels, global::tasqq measurer = null)

@@ -776,7 +776,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 #region Draw highlight fill
 
-                if ((an.m_interactionState != 0 && an.m_bKeepCurrentState) || an.amyyt)
+                if ((an.m_interactionState != 0 && an.m_bKeepCurrentState) || an.m_bUserSetHighlight)
                 {
                     if (an.m_mouseHighlight == Highlight.Blink
                         || an.m_mouseHighlight == Highlight.Simple)
@@ -1009,7 +1009,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Annotation drag highlight.
             global::ElvaRo.RenderingEngine.DrawData prarc = null;
             // Same pattern as the start marker: the highlighted copy is released and parc is kept.
-            if (an.m_eSelectedState == AnnotationBase.SelectedState.AdjustingAnchor || an.m_eMouseOverState == AnnotationBase.MouseOverState.AnchorNib)
+            if (an.m_eSelectedState == AnnotationBase.SelectedState.MovingTarget || an.m_eMouseOverState == AnnotationBase.MouseOverState.TargetNib)
             {
                 if (an.m_mouseHighlight == Highlight.Simple)
                 {

@@ -97,6 +97,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int m_iLastWidthOnAspectRatio;
         internal int m_iLastHeightOnAspectRatio;
         internal global::tasqk m_legendBoxRenderingSpecsForView3D;
+        /// <summary> The chart size when the dragged legend boxes were last placed (LegendBoxLayoutUtils.UpdateMouseActivePosition); declared nowhere; value as 016's LegendBoxLayoutCalculator :49-50 (m_dChartPreviousHeight/Width) behaves: double.MinValue until then. </summary>
+        internal double m_dLastActualHeight = double.MinValue;
+        internal double m_dLastActualWidth = double.MinValue;
         internal ElvaRo.Licensing.CustomLicense m_license;
         internal List<RenderingDefinitions.BatchTextDrawItem> m_listAxisBtdisForView3D;
         internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> m_listCityShapeDrawData = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>();

@@ -114,7 +114,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_viewXY.FreeBarSeriesDrawData();
                 }
 
-                m_viewXY.VisualizeAxisArea();
+                m_viewXY.CalculateAxesXYBounds();
 
                 for(int r = 0; r < listVisibleRange.Count; r++)
                 {
@@ -192,7 +192,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.SetClipRect(rectClipPage);
 
-                DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
+                Draw2DPolygons(axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage);
                 amxyy(true, axisX, SeriesDrawingOrderFilter.Behind, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
                 amxyx(axisX, SeriesDrawingOrderFilter.Behind, sweepPageIndex, rectClipPage);
                 UpdateDataAndLabels(axisX, minimum, maximum, sweepPageIndex, rectClipPage, true, scaleBreakEnabled);
@@ -235,12 +235,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 RenderLineSeriesOfAxisX(axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
 
-                DrawBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries),
-                     ref m_viewXY.m_ddMultiSeriesSampleDataBlockSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
-                DrawBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteLineSeries),
-                     ref m_viewXY.m_ddMultiSeriesLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
-                DrawBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries),
-                     ref m_viewXY.m_ddMultiSeriesFreeformLiteLineSeries, axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listSampleDataBlockSeries), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteLineSeries), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
+                RenderBlockSeries(SeriesListConverter.ToSeriesList(m_viewXY.m_listLiteFreeformLineSeries), axisX, minimum, maximum, sweepPageIndex, sweepPageCount);
                 DoRenderingJobs_Series_Basic_Render(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, false);
 
                 if (m_viewXY.m_listStockStickSeries.Count > 0)
@@ -260,10 +257,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 amxyy(true, axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, rangeIndex);
 
-                DrawPolygonSeries(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage, scaleBreakEnabled);
+                Draw2DPolygons(axisX, SeriesDrawingOrderFilter.OnFront, minimum, maximum, sweepPageIndex, rectClipPage);
                 foreach(BatchTextDrawItem item in m_viewXY.m_listPolygonSeriesTitles)
                 {
-                    DrawPolygonSeriesTitle(rectClipPage, item);
+                    Draw2DPolygonTitle(rectClipPage, item);
                 }
 
                 m_rd.SetClipRect(rectFullHeight);

@@ -105,7 +105,8 @@ namespace ElvaRo.WinForms.Charting.Tests
 		// the chart's GDI device measures the texts (gtawf.dyclq, the measurer ibigr hands on), the box
 		// gets its layout record as LanneRen.13 ibiqo makes it, and the calculator sizes the box, places
 		// it and collects the view's legend margins. The frame runs only for a licensed chart (LanneRen.3
-		// tests lmthp.Status), so the test takes its steps behind that gate. Four series; a checkbox of
+		// tests lmthp.Status), so the test takes its steps behind that gate: what is under test is
+		// LegendBoxLayoutCalculator, not ibiqo's scaling or the frame's own calls. Four series; a checkbox of
 		// checkBoxSize px sets the row height, so the grid does not hang on the fonts installed.
 		private const int LegendGap = 4; // GetScaledPadding() at a DPI factor of 1
 

@@ -396,7 +396,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 				if (view == null)
 				{
 					// Only round views may own this axis.
-					throw new ArgumentException(tcxcn.ljpln(49995));
+					throw new ArgumentException(tcxcn.pwimw(49995));
 				}
 				m_ViewBase = view;
 			}
@@ -767,7 +767,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			{
 				if (m_labelsFont != null && m_Chart.m_rd != null && m_Chart.lmtgt != null)
 				{
-					m_rectLabelMeasure = m_Chart.lmtgt(tcxcn.ljpln(50070), m_labelsFont);
+					m_rectLabelMeasure = m_Chart.lmtgt(tcxcn.pwimw(50070), m_labelsFont);
 				}
 				else
 				{
@@ -812,7 +812,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 
 		internal void UpdateLabelHeight()
 		{
-			m_iLabelHeight = (int)m_Chart.lmtgt(tcxcn.ljpln(50068), m_labelsFont).Height;
+			m_iLabelHeight = (int)m_Chart.lmtgt(tcxcn.pwimw(50068), m_labelsFont).Height;
 		}
 
         internal void PosAngularTicks(bool forceAngle = false)
@@ -1311,7 +1311,7 @@ namespace ElvaRo.WinForms.Charting.Axes
 			double circumference = 1;
 
 			SharedFont labelsFont = m_labelsFont;
-			RectangleRD textRect = m_Chart.lmtgt(tcxcn.ljpln(50063), labelsFont);
+			RectangleRD textRect = m_Chart.lmtgt(tcxcn.pwimw(50063), labelsFont);
 			m_rectLabelMeasure = textRect;
 
 			if (m_tickMarkLocation == RoundGridTickmarkLocation.Inside)

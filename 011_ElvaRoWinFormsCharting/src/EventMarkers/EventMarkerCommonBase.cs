@@ -137,7 +137,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallback used when a derived class does not override: reports an informational error and
         /// returns a bitmap shape.
         /// </summary>
-        internal virtual Shape GetShapeShape() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53328), new StackTrace().ToString()); return Shape.Bitmap; }
+        internal virtual Shape GetShapeShape() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53328), new StackTrace().ToString()); return Shape.Bitmap; }
 
         /// <summary>
         /// Backing index; the round marker override stores it on the symbol instead, so this field
@@ -314,9 +314,9 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Fallbacks used when a derived class does not override: each reports an informational
         /// error and returns false or zero.
         /// </summary>
-        internal virtual bool IsUseAmplitudeForScaling() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53415), new StackTrace().ToString()); return false; }
-        internal virtual float GetShapeWidth() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53482), new StackTrace().ToString()); return 0.0f; }
-        internal virtual float GetShapeHeight() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.ljpln(53561), new StackTrace().ToString()); return 0.0f; }
+        internal virtual bool IsUseAmplitudeForScaling() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53415), new StackTrace().ToString()); return false; }
+        internal virtual float GetShapeWidth() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53482), new StackTrace().ToString()); return 0.0f; }
+        internal virtual float GetShapeHeight() { m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.MissingImplementation, this, tcxcn.pwimw(53561), new StackTrace().ToString()); return 0.0f; }
 
         /// <summary>Checks if the given position is over the value or amplitude area of the marker.</summary>
         public override bool IsPositionOver(int x, int y, bool useDIP = false)

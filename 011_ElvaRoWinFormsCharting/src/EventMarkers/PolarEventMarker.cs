@@ -227,7 +227,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     {
                         natkr = view.m_listAxesPolar[value];
                     }
-                    else { throw new System.Exception(tcxcn.ljpln(53516)); }
+                    else { throw new System.Exception(tcxcn.pwimw(53516)); }
                     // Marks the view dirty only when the assigned axis instance changes; -1
                     // unassigns the axis, and values outside the list throw.
                     if (natkr != a) { ExecPropertyChanged(this, this, 96); }

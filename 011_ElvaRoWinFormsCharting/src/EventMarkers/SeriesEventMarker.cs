@@ -1291,7 +1291,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					if(ChartExtensions.IsValid(m_Chart, false))
 					{
                         m_Chart.ReportChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this,
-                            tcxcn.ljpln(53975), "");
+                            tcxcn.pwimw(53975), "");
 					}
                     return;
                 }

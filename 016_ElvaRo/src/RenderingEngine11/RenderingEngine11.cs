@@ -51,7 +51,7 @@ namespace ElvaRo.RenderingEngine11
                 }
                 catch (InvalidOperationException)
                 {
-                    // Mono's WindowsBase runs one shared frame: a second engine's upkeep thread gets "already running" and no loop.
+                    // Mono's WindowsBase runs one shared frame: a second engine's upkeep thread gets "already running", so that engine has no upkeep loop.
                 }
             }))
             {

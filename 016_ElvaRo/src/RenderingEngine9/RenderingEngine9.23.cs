@@ -887,11 +887,11 @@ namespace ElvaRo.RenderingEngine9
         /// </summary>
         private void ZeroWpfImageBackBuffer()
         {
-                // WPF D3DImage requires Lock and Unlock around SetBackBuffer. Passing zero
-                // detaches the surface.
-                m_d3dImageWPF.Lock();
-                m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
-                m_d3dImageWPF.Unlock();
+            // WPF D3DImage requires Lock and Unlock around SetBackBuffer. Passing zero
+            // detaches the surface.
+            m_d3dImageWPF.Lock();
+            m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
+            m_d3dImageWPF.Unlock();
         }
 
         private void ReleaseAuxSurface()

@@ -127,19 +127,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
         #region Events
 
+        // ChildPropertyChanged: joined from 016_ElvaRo/src/WPF/BindableCharting/Maps/MapBackground.cs (the same method); this
+        // file's first-commit body calls Map.ApplyBackgrounds, declared in no part, and stands verbatim in MapBackground.Uncalled.cs.
+        // The map picks up a changed background through the flag 16384 its ChildPropertyChanged adds, the texture the DP callbacks
+        // freed and the chart's per-frame Map.UpdateBackgroundList.
         /// <summary>
-        /// Changes are forwarded only while attached; with no owner, the change is dropped. The
-        /// owner's backgrounds are reapplied before the event goes up the chain, and this
+        /// Changes are forwarded only while attached; with no owner, the change is dropped. This
         /// background is passed on as the sender.
         /// </summary>
         internal override void ChildPropertyChanged(object sender, object sender2, uint flags, string propertyStr)
         {
-            if (m_owner != null)
+            if (base.m_owner != null)
             {
                 // Re-read on every change, so m_owner follows the current Owner rather than the
                 // cached one.
-                m_owner = this.m_owner as Map;
-                m_owner.ApplyBackgrounds(false);
+                m_owner = base.m_owner as Map;
 
                 base.ChildPropertyChanged(this, sender2, flags, propertyStr);
             }

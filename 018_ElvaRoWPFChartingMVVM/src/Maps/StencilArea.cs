@@ -319,12 +319,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     {
                         bool bClock = m_listbPolyClockwise[iCounter];
 
-                        ElvaRo.RenderingDefinitions.PointFloat[] arPointsScreen = null;
+                        PointFloat[] arPointsScreen = null;    // ViewXY.anapf fills the flavour's points; the engine call takes them converted
 
                         lanneRen.m_viewXY.anapf(0, m_listPolygons[iCounter],
                             screenTop, screenHeight, ax.m_dMinimum, ax.m_dMaximum, ax, ay, ref arPointsScreen);
 
-                        lanneRen.m_rd.MakeTriangleDrawData(ref arc[iCounter], arPointsScreen, ColorRD.White, bClock ^ ali);
+                        lanneRen.m_rd.MakeTriangleDrawData(ref arc[iCounter], ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(arPointsScreen), ColorRD.White, bClock ^ ali);
 
                         arbClockwise[iCounter] = bClock;
                     }

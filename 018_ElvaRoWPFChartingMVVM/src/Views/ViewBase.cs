@@ -1925,6 +1925,50 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             captionRect = measureText(text, layout.m_fontCategory);
         }
 
+        // The next two joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewBase.cs :1914/:1943 (the 3D and
+        // pie views' legend layout, anazk, calls them); m_iLegendBoxIconWidth is this flavour's m_iIconSizeWidth.
+        internal static RectangleRD UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(LightningChart.TextMeasureHandler measureString, LegendBoxBase legendBox, LegendBoxRenderingSpecsBase specs, string text)
+        {
+            RectangleRD drawnRect = measureString(text, specs.amzlx);
+
+            // The legend entry width is 4 plus the checkbox with its borders plus 4, plus the icon
+            // plus 4, plus the text plus 4. With a 12 checkbox, border 1, icon 16 and text 50,
+            // that gives 4 + 18 + 20 + 54 = 96.
+            int iSSLBWidth = 4;
+
+            if (legendBox.m_bShowCheckboxes)
+            {
+                iSSLBWidth += legendBox.m_iLegendBoxCheckBoxSize + 2 * legendBox.m_iLegendBoxCheckBoxBorderWidth + 4;
+            }
+
+            if (legendBox.m_bShowIcons)
+            {
+                iSSLBWidth += legendBox.m_iIconSizeWidth + 4;
+            }
+
+            iSSLBWidth += (int)drawnRect.Width + 4;
+
+            // The width only grows, so the widest title among all entries sets it.
+            if (specs.fSeriesLBWidth < iSSLBWidth)
+            {
+                specs.fSeriesLBWidth = iSSLBWidth * 1.0f;
+            }
+            return drawnRect;
+        }
+
+        internal static void UpdateCategoryWidthMax(LightningChart.TextMeasureHandler measureString, string text, LegendBoxRenderingSpecsBase specs, ref bool showCategory, ref int iTextCount)
+        {
+            // The counter is incremented for every call, whether or not the width changes.
+            iTextCount++;
+
+            var drawnRect = measureString(text, specs.amzlw);
+            if (drawnRect.Width > specs.iCategoryWidthMax)
+            {
+                specs.iCategoryWidthMax = (int)drawnRect.Width;
+            }
+            showCategory = true;
+        }
+
         internal void AdjustMarginsByLegendBoxPosition(int lbWidth, int lbHeight, LegendBoxBase legendBox)
         {
             // Each call starts from the margins last set through the Margins property, so a legend

@@ -103,7 +103,7 @@ namespace ElvaRo.PrivateExtensions
         {
             if (line.m_Type != gtazr.dfwxy)
             {
-                throw new ArgumentException(tcxcn.ljpln(39213));
+                throw new ArgumentException(tcxcn.pwimw(39213));
             }
 
             SmithGridLine line_CounterClockWise = new SmithGridLine(line);
@@ -458,7 +458,7 @@ namespace ElvaRo.PrivateExtensions
         {
             if (module.m_Type == m_Type)
             {
-                throw new ArgumentException(tcxcn.ljpln(39275));
+                throw new ArgumentException(tcxcn.pwimw(39275));
             }
 
             module.m_AxisHandler = m_AxisHandler;

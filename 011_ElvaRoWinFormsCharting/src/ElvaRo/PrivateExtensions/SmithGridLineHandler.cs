@@ -281,7 +281,7 @@ namespace ElvaRo.PrivateExtensions
         {
             if (m_Axis == null)
             {
-                throw new Exception(tcxcn.ljpln(39327));
+                throw new Exception(tcxcn.pwimw(39327));
             }
 
             if (!m_gridLineIncrementChangedMargin && !m_gridLineUpdateParametersMargin)
@@ -321,7 +321,7 @@ namespace ElvaRo.PrivateExtensions
                 {
                     if (whileCounter++ > 5)
                     {
-                        throw new Exception(tcxcn.ljpln(39310));
+                        throw new Exception(tcxcn.pwimw(39310));
                     }
                 }
                 deltaIncrement = increment;
@@ -492,16 +492,16 @@ namespace ElvaRo.PrivateExtensions
                         alpha = Pow(10, Floor(elem3)) * 2;
                         addToMargin = Floor(elem1 / alpha) * alpha;
 
-                        comment = tcxcn.ljpln(39443);
+                        comment = tcxcn.pwimw(39443);
                     }
 
-                    comment = comment + tcxcn.ljpln(39438) + diff.ToString() + tcxcn.ljpln(39615) + alpha.ToString();
+                    comment = comment + tcxcn.pwimw(39438) + diff.ToString() + tcxcn.pwimw(39615) + alpha.ToString();
                 }
                 else if (!double.IsNaN(upperLimit))
                 {
                     elem3 = Log10(diff);
                     addToMargin = Round(elem1, (int)Floor(Abs(elem3)) + 1);
-                    comment = tcxcn.ljpln(39438) + diff.ToString() + tcxcn.ljpln(39604) + elem3.ToString();
+                    comment = tcxcn.pwimw(39438) + diff.ToString() + tcxcn.pwimw(39604) + elem3.ToString();
                 }
 
                 if (!m_AxisLog)

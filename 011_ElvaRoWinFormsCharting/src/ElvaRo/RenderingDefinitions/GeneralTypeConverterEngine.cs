@@ -30,7 +30,7 @@ namespace ElvaRo.RenderingDefinitions {
         public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destinationType) {
             if (destinationType == typeof(byte[])) {
                 byte[] data = SerializeObject(context, culture, value, destinationType);
-                if (data == null || data.Length == 0) throw new NotSupportedException(tcxcn.ljpln(5284));
+                if (data == null || data.Length == 0) throw new NotSupportedException(tcxcn.pwimw(5284));
                 return data;//Original object was serialized in binary format.
             }
             else if (value is byte[]) return DeserializeObject(context, culture, value, destinationType);

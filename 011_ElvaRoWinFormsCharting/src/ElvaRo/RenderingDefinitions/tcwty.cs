@@ -68,7 +68,7 @@ namespace ElvaRo.RenderingDefinitions {
        public static Double2 operator /(Double2 src, double scalar) { return new Double2(src.X / scalar, src.Y / scalar); }
 
 
-       public override string ToString() { return string.Format(tcxcn.ljpln(4110), X, Y); }
+       public override string ToString() { return string.Format(tcxcn.pwimw(4110), X, Y); }
    }
       
      

@@ -717,5 +717,421 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
         #endregion
+
+        /// <summary>
+        /// Lays out the legend box for the 3D series (the chart's 3D legend pass draws it). Returns null when the
+        /// owner is not a chart. Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.7.cs :727
+        /// CalculateLegendBoxRenderingSpecs (017's first-commit twin: View3D.8 mtynz, same steps) under the name the
+        /// 018 chart calls; 016's specs members under this flavour's names (iRowH amzlh, iRowCount amzlg, iColumnW amzlj,
+        /// iColumnCount amzli, iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf, iLegendBoxIconHeight amzme,
+        /// fontCategory amzlw, fontSeriesTitle amzlx, bHasOnlySurfaceSeries amzmw, bShowSurfaceScales amznc,
+        /// iTitleBoxMinHeight amzln, iTitleRowMaxCount amzll, title/scale/unit offsets amzma/amzmb/amzmc, category flags
+        /// point-line amzmy, bar amzmn, waterfall amzmz, grid amzna, mesh amznb with their captions m_categoryText3/2/1/4/5
+        /// as the chart's pass pairs them); 016's helpers under this flavour's names: UpdateViewItemCount =
+        /// Initialize3DTypeSeriesCounts, LegendBoxLayoutCalculator.CalculateLegendBoxItemSizesForIntensityAndPersistence /
+        /// CalculateLegendBoxOffsetForTitleScaleAndLabels / VisibleLabelsOnPalette = LegendBoxLayoutUtils.CalculateScaleBarSize /
+        /// CalculateScaleBarLayout / HaveDimColorPaletteLegendBoxTextOrValues, LightningChart.UpdateSeriesItemSizeOnLegendBox3D =
+        /// LightningChart.amxsf, CalculateNonViewXYLegendBoxLocationAndSize = LegendBoxLayoutUtils.UpdateMouseActivePosition;
+        /// surfaceSeries.m_yAxis = m_axisY. 018's first-commit twin (m_dLegendBox3DMarginSize5, on types declared nowhere)
+        /// stays in View3D.9.Uncalled.cs.
+        /// </summary>
+        internal global::tasqk anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
+        {
+            LightningChart chart = m_owner as LightningChart;
+
+            if (chart == null)
+            {
+                return null;
+            }
+
+            List<SeriesBase3D> listSeries = GetAll3DSeries();
+
+            int nMaxSeriesTitleLength = 0;
+
+            bool surfaceSeriesUniformEntries = true;
+            bool bIncludeEntries = false;
+
+            // This pass only finds out whether any series is shown in the legend, and whether all
+            // shown series are surface series. A legend with no shown series still counts as
+            // uniform.
+            foreach (SeriesBase3D series in listSeries)
+            {
+                if (!series.m_bShowInLegendBox)
+                {
+                    continue;
+                }
+
+                bIncludeEntries = true;
+
+                if (!(series is SurfaceSeries3DBase))
+                {
+                    surfaceSeriesUniformEntries = false;
+                }
+            }
+
+            if (bIncludeEntries)
+            {
+                // The title height is measured only when at least one series is shown.
+                // Otherwise it stays 0.
+                int nMaxLegendSeriesTitleLength = LegendBoxRenderingSpecsBase.TextHeight(m_legendBox3D.m_fontSeriesTitle, measureString);
+                if (nMaxSeriesTitleLength < nMaxLegendSeriesTitleLength)
+                {
+                    nMaxSeriesTitleLength = nMaxLegendSeriesTitleLength;
+                }
+            }
+
+            global::tasqk lrs = new global::tasqk(m_legendBox3D, measureString, dpiCoeff, nMaxSeriesTitleLength);
+            lrs.amzmw = surfaceSeriesUniformEntries;
+
+            LegendBox3D legendBox = m_legendBox3D;
+
+            // A category heading needs a row as tall as the category font.
+            if (legendBox.m_enumCategorization != LegendBox3DCategorization.None)
+            {
+                lrs.amzlh = Math.Max(lrs.amzlh, LegendBoxRenderingSpecsBase.TextHeight(lrs.amzlw, measureString));
+            }
+
+            int nMaxSurfaceTitleLength = 0;
+            int nMaxSurfaceRangeAnnouncementLength = 0;
+            int nMaxSurfacePrefixLength = 0;
+            int nMaxSurfaceSuffixLength = 0;
+            int nMaxSurfaceUnitsLength = 0;
+            int nMaxSurfaceExponentLength = 0;
+
+            // The scale border width is counted twice, once for each side.
+            int nScaleBorderWidth = legendBox.m_legendBoxSurfaceScale.m_iScaleBorderWidth * 2;
+
+            bool surfaceApplyOwnStyles = false;
+
+            List<SurfaceSeries3DBase> listSurfaceSeries3D = GetAll3DSurfaceSeries();
+            // The surface scale is laid out only when at least one surface series exists and the
+            // scale is visible.
+            lrs.amznc = (0 < listSurfaceSeries3D.Count && legendBox.m_legendBoxSurfaceScale.m_bVisible);
+
+            foreach (SurfaceSeries3DBase surfaceSeries in listSurfaceSeries3D)
+            {
+                // Surface series that are hidden from the legend, or that have no Y axis, add
+                // nothing to the scale layout.
+                if (!surfaceSeries.m_bShowInLegendBox || surfaceSeries.m_axisY == null)
+                {
+                    continue;
+                }
+
+                ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title = surfaceSeries.m_title;
+                ValueRangePalette palette = surfaceSeries.m_palette;
+                string suffix = "";
+                if (surfaceSeries.m_axisY.m_units != null)
+                {
+                    suffix = surfaceSeries.m_axisY.m_units.m_strTitleText;
+                }
+
+                if (lrs.amznc)
+                {
+                    LegendBoxLayoutUtils.CalculateScaleBarSize(legendBox, legendBox.m_legendBoxSurfaceScale, lrs.amzmw,
+                        legendBox.m_layout, 4, lrs.amzlx, lrs.fontUnitsText, lrs.fontValueText, nScaleBorderWidth, surfaceSeries, palette, title, suffix,
+                        measureString,
+                        ref lrs.iTitleBoxMinWidth, ref lrs.amzln,
+                        ref lrs.iUnitBoxMinWidth, ref lrs.iUnitBoxMinHeight,
+                        ref nMaxSurfaceTitleLength, ref nMaxSurfaceRangeAnnouncementLength, ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength,
+                        ref nMaxSurfaceUnitsLength, ref nMaxSurfaceExponentLength,
+                        ref lrs.fSeriesLBWidth, ref lrs.iSeriesLBHeight, ref lrs.amzll);
+
+                    // The styles flag is sticky. It stays set once any palette has visible labels.
+                    surfaceApplyOwnStyles |= LegendBoxLayoutUtils.HaveDimColorPaletteLegendBoxTextOrValues(palette);
+                }
+                else
+                {
+                    // Without the scale, only the line count of the title matters. For example,
+                    // "A\nB" counts as 2 lines.
+                    string[] titleLines = title.m_strTitleText.Split('\n');
+                    if (lrs.amzll < titleLines.Length)
+                    {
+                        lrs.amzll = titleLines.Length;
+                    }
+                }
+            }
+
+            // Scale sizes are finalized once, after the maximum lengths have been gathered across
+            // all surface series.
+            if (lrs.amznc)
+            {
+                LegendBoxLayoutUtils.CalculateScaleBarLayout(legendBox, legendBox.m_legendBoxSurfaceScale,
+                    lrs.iTitleBoxMinWidth, lrs.amzln, lrs.iUnitBoxMinWidth, lrs.iUnitBoxMinHeight,
+                    nMaxSurfaceTitleLength, nMaxSurfaceRangeAnnouncementLength, nMaxSurfacePrefixLength, nMaxSurfaceSuffixLength,
+                    nMaxSurfaceUnitsLength, nMaxSurfaceExponentLength, lrs.fSeriesLBWidth, lrs.iSeriesLBHeight,
+                    surfaceApplyOwnStyles, lrs.fontUnitsText, nScaleBorderWidth,
+                    measureString,
+                    ref lrs.amzma, ref lrs.amzmb, ref lrs.amzmc);
+            }
+
+            if (listSeries.Count > 0)
+            {
+                if (Initialize3DTypeSeriesCounts())
+                {
+                    FreeAllLegendBoxIconData();
+                    PendingFreeLegendBoxIconData();
+                }
+
+                lrs.amzlg = 1;
+                // The row is at least the title height plus 8, at least the icon height plus the
+                // bounds on both sides, and at least the surface scale item height.
+                lrs.amzlh = Math.Max(lrs.amzlh, nMaxSeriesTitleLength + 8);
+                lrs.amzlh = Math.Max(lrs.amzlh, lrs.amzme + lrs.amzlf * 2);
+                lrs.amzlh = Math.Max(lrs.amzlh, lrs.iSeriesLBHeight);
+                // Starting column width; both layout branches below overwrite it with the larger
+                // of the last measured title width and the header width.
+                lrs.amzlj = (int)lrs.fSeriesLBWidth;
+
+                float titleCalculator = lrs.fSeriesLBWidth;
+
+                int nEntryHeight = 0;
+                int nHeaderWidth = 0;
+                int nExtraWidth = 0;
+                int nExtraHeight = 0;
+                int nEntryNo = 0;
+
+                // SeriesType categorization emits at most one header per series type, which is why
+                // each loop breaks at the first series shown in the legend. nEntryNo counts these
+                // headers.
+                if (legendBox.m_enumCategorization == LegendBox3DCategorization.SeriesType)
+                {
+                    if (m_listPointLineSeries3D != null)
+                    {
+                        foreach (PointLineSeries3D series in m_listPointLineSeries3D)
+                        {
+                            if (series.m_bShowInLegendBox)
+                            {
+                                UpdateCategoryWidthMax(measureString, legendBox.m_categoryText3, lrs, ref lrs.amzmy, ref nEntryNo);
+                                break;
+                            }
+                        }
+                    }
+                    if (m_listBarSeries3D != null)
+                    {
+                        foreach (BarSeries3D series in m_listBarSeries3D)
+                        {
+                            if (series.m_bShowInLegendBox)
+                            {
+                                UpdateCategoryWidthMax(measureString, legendBox.m_categoryText2, lrs, ref lrs.amzmn, ref nEntryNo);
+                                break;
+                            }
+                        }
+                    }
+                    foreach (WaterfallSeries3D series in m_listWaterfallSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_categoryText1, lrs, ref lrs.amzmz, ref nEntryNo);
+                            break;
+                        }
+                    }
+                    foreach (SurfaceGridSeries3D series in m_listSurfaceGridSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_categoryText4, lrs, ref lrs.amzna, ref nEntryNo);
+                            break;
+                        }
+                    }
+                    foreach (SurfaceMeshSeries3D series in m_listSurfaceMeshSeries3D)
+                    {
+                        if (series.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, legendBox.m_categoryText5, lrs, ref lrs.amznb, ref nEntryNo);
+                            break;
+                        }
+                    }
+
+                    // A header width of 8 is added only when some header width was recorded.
+                    if (0 < nHeaderWidth)
+                    {
+                        nHeaderWidth += 8;
+                    }
+                }
+
+                if (legendBox.m_layout == LegendBoxLayout.Horizontal || legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // Every listed series is expected to be a surface, bar or point-line series.
+                    foreach (SeriesBase3D series in listSeries)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Titles.TitleBase seriesTitle = null;
+
+                        if (series is SurfaceSeries3DBase)
+                        {
+                            seriesTitle = ((series as SurfaceSeries3DBase).m_title);
+                        }
+                        else if (series is BarSeries3D)
+                        {
+                            seriesTitle = ((series as BarSeries3D).m_title);
+                        }
+                        else if (series is PointLineSeries3D)
+                        {
+                            seriesTitle = ((series as PointLineSeries3D).m_title);
+                        }
+
+                        if (!series.m_bShowInLegendBox)
+                        {
+                            continue;
+                        }
+
+                        // nEntryNo keeps counting on from any SeriesType headers added above, so
+                        // the entry count covers both headers and series entries.
+                        nEntryNo++;
+
+                        RectangleRD rectTitle = UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, legendBox, lrs, seriesTitle.m_strTitleText);
+
+                        // The title width is reset to the series item width before each entry, so
+                        // only the last measured entry's width is kept after the loop.
+                        titleCalculator = (int)lrs.fSeriesLBWidth;
+                        LightningChart.amxsf(legendBox, measureString, lrs.amzmw, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                            ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceRangeAnnouncementLength,
+                            series, ref rectTitle);
+                    }
+
+                    lrs.amzlj = Math.Max((int)titleCalculator, nHeaderWidth);
+                    lrs.amzli = nEntryNo;
+                    lrs.amzlg = 1;
+
+                    // Row-span wrapping applies only in HorizontalRowSpan layout, and only when the
+                    // combined width of all entries exceeds the client width.
+                    if (lrs.amzlj * nEntryNo > chart.m_iClientSizeW && legendBox.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                    {
+                        // The row count rounds the width ratio up. For example, 5 entries 100 wide
+                        // in a 300 wide chart give ceil(500 / 300) = 2 rows.
+                        lrs.amzlg = (int)Math.Ceiling((double)((float)lrs.amzlj * (float)nEntryNo / chart.m_iClientSizeW));
+
+                        // There can never be more rows than entries.
+                        if (lrs.amzlg > nEntryNo)
+                        {
+                            lrs.amzlg = nEntryNo;
+                        }
+
+                        lrs.amzli = (int)Math.Floor((double)((float)nEntryNo / (float)lrs.amzlg));
+
+                        // Without this guard a zero entries-per-row value would make the loop
+                        // below spin forever.
+                        if (0 < lrs.amzli)
+                        {
+                            while (lrs.amzli * lrs.amzlg < nEntryNo)
+                            {
+                                lrs.amzlg++;
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    int noOfEntriesInSeries = 0;
+
+                    foreach (SeriesBase3D series in listSeries)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Titles.TitleBase seriesTitle = null;
+
+                        if (series is SurfaceSeries3DBase)
+                        {
+                            seriesTitle = ((series as SurfaceSeries3DBase).m_title);
+                        }
+                        else if (series is BarSeries3D)
+                        {
+                            seriesTitle = ((series as BarSeries3D).m_title);
+                        }
+                        else if (series is PointLineSeries3D)
+                        {
+                            seriesTitle = ((series as PointLineSeries3D).m_title);
+                        }
+
+                        if (!series.m_bShowInLegendBox)
+                        {
+                            continue;
+                        }
+
+                        RectangleRD rectTitle = UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, legendBox, lrs, seriesTitle.m_strTitleText);
+
+                        titleCalculator = (int)lrs.fSeriesLBWidth;
+
+                        // Unlike the horizontal branch, nMaxSurfaceUnitsLength is passed in both
+                        // of the last two length slots here.
+                        LightningChart.amxsf(legendBox, measureString, lrs.amzmw, ref titleCalculator, ref nEntryHeight, ref nExtraWidth, ref nExtraHeight,
+                            ref nMaxSurfacePrefixLength, ref nMaxSurfaceSuffixLength, ref nMaxSurfaceUnitsLength, ref nMaxSurfaceUnitsLength,
+                            series, ref rectTitle);
+
+                        // Each entry takes at least the row height; a taller measured entry adds
+                        // its own height instead.
+                        if (nEntryHeight < lrs.amzlh)
+                        {
+                            noOfEntriesInSeries += lrs.amzlh;
+                        }
+                        else
+                        {
+                            noOfEntriesInSeries += nEntryHeight;
+                        }
+                    }
+
+                    int nNoOfScaleEntries = 0;
+
+                    // In SeriesType categorization, each series-type header that was laid out adds
+                    // one row height to the stacked height.
+                    if (legendBox.m_enumCategorization == LegendBox3DCategorization.SeriesType)
+                    {
+                        if (m_listPointLineSeries3D != null && m_listPointLineSeries3D.Count > 0 && lrs.amzmy)
+                        {
+                            nNoOfScaleEntries += lrs.amzlh;
+                        }
+                        if (m_listBarSeries3D != null && m_listBarSeries3D.Count > 0 && lrs.amzmn)
+                        {
+                            nNoOfScaleEntries += lrs.amzlh;
+                        }
+                        if (m_listWaterfallSeries3D.Count > 0 && lrs.amzmz)
+                        {
+                            nNoOfScaleEntries += lrs.amzlh;
+                        }
+                        if (m_listSurfaceGridSeries3D.Count > 0 && lrs.amzna)
+                        {
+                            nNoOfScaleEntries += lrs.amzlh;
+                        }
+                        if (m_listSurfaceMeshSeries3D.Count > 0 && lrs.amznb)
+                        {
+                            nNoOfScaleEntries += lrs.amzlh;
+                        }
+                    }
+
+                    int nWholeHeight = noOfEntriesInSeries + nNoOfScaleEntries;
+
+                    lrs.amzlj = Math.Max((int)titleCalculator, nHeaderWidth);
+
+                    // The initial row count is the stacked height divided by the row height,
+                    // truncated to an integer.
+                    lrs.amzlg = (int)((float)nWholeHeight / (float)lrs.amzlh);
+
+                    // Column spanning applies only in VerticalColumnSpan layout, and only when the
+                    // stacked height exceeds the client height.
+                    if (nWholeHeight > chart.m_iClientSizeH && legendBox.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                    {
+                        // The column count rounds the height ratio up. For example, a stacked
+                        // height of 500 in a 300 high chart gives ceil(500 / 300) = 2 columns.
+                        lrs.amzli = (int)Math.Ceiling((double)((float)nWholeHeight / (float)chart.m_iClientSizeH));
+
+                        lrs.amzlg = (int)((float)nWholeHeight / (float)lrs.amzli / lrs.amzlh);
+
+                        // A zero row count would make the loop below spin forever.
+                        if (0 < lrs.amzlg)
+                        {
+                            while (lrs.amzli * lrs.amzlg < nWholeHeight / lrs.amzlh)
+                            {
+                                lrs.amzli++;
+                            }
+                        }
+                    }
+                }
+            }
+
+            // This runs even when no 3D series exists, using the defaults set by the specs
+            // constructor.
+            LegendBoxLayoutUtils.UpdateMouseActivePosition(chart, legendBox,
+                lrs.amzlj, lrs.amzli, lrs.amzlh, lrs.amzlg,
+                out lrs.amvmf, out lrs.amzlc, out lrs.amzld, out lrs.amzle, lrs.amzlf);
+
+            return lrs;
+        }
     }
 }

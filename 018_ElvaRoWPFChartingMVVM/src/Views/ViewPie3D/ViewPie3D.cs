@@ -1391,6 +1391,153 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
 
 
+        /// <summary>
+        /// Lays out the pie legend box for one frame (the chart's pie pass draws it). Joined from 016_ElvaRo/src/WPF/
+        /// BindableCharting/Views/ViewPie3D.cs :1779 CalculateLegendBoxRenderingSpecs under the name the 018 chart calls;
+        /// 016's specs members under this flavour's names (iRowH amzlh, iRowCount amzlg, iColumnW amzlj, iColumnCount amzli,
+        /// iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf). 018's first-commit twin (_Process3DPieLegendItems, on types
+        /// declared nowhere) stays in ViewPie3D.Uncalled.cs; the box placement is the first-commit
+        /// LegendBoxLayoutUtils.UpdateMouseActivePosition (016 CalculateNonViewXYLegendBoxLocationAndSize).
+        /// </summary>
+        internal global::tasql anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
+        {
+            // Layout needs the owner chart's client size, so with no LanneRen owner no specs are
+            // produced.
+            if (!(m_owner is LightningChart chart)) return null;
+
+            LegendBoxBase lb = m_legendBox3DPie;
+            int iTitleH = 0;
+
+            foreach(PieSlice slice in (IEnumerable<PieSlice>)m_listPieItems ?? Array.Empty<PieSlice>())
+            {
+                // The tallest slice title is measured first, because the specs object needs it at
+                // construction to size the rows.
+                int h = LegendBoxRenderingSpecsBase.TextHeight(m_legendBox3DPie.m_fontSeriesTitle, measureString, slice.m_title.m_strTitleText);
+
+                if(iTitleH < h)
+                {
+                    iTitleH = h;
+                }
+            }
+
+            global::tasql lrs = new global::tasql(m_legendBox3DPie, measureString, dpiCoeff, iTitleH);
+
+            if (lb.m_layout == LegendBoxLayout.Horizontal || lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+            {
+                int nVisibleSeries = 0;
+
+                if (m_listPieItems != null)
+                {
+                    foreach (PieSlice slice in m_listPieItems)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase t = slice.m_title;
+                        if (slice.m_bShowInLegendBox)
+                        {
+                            nVisibleSeries++;
+                            UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(
+                                measureString: measureString,
+                                legendBox: lb,
+                                specs: lrs,
+                                text: t.m_strTitleText);
+                        }
+                    }
+                }
+
+                lrs.amzlj = (int)lrs.fSeriesLBWidth;
+                lrs.amzli = nVisibleSeries;
+                lrs.amzlg = 1;
+
+                if (lrs.amzlj * nVisibleSeries > chart.m_iClientSizeW && lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+                {
+                    // Rows needed to fit the total width into the client width. For example, 5
+                    // titles of 120 px in a 400 px client need 600 / 400, rounded up to 2 rows.
+                    lrs.amzlg = (int)Math.Ceiling(lrs.amzlj * (float)nVisibleSeries / chart.m_iClientSizeW);
+
+                    // With a single column wider than the client, the ceiling can exceed the item
+                    // count; there can never be more rows than items.
+                    if (lrs.amzlg > nVisibleSeries)
+                    {
+                        lrs.amzlg = nVisibleSeries;
+                    }
+
+                    // Columns per row are floored. For example, 5 items in 2 rows give 2 columns,
+                    // and the loop below then grows the rows to 3 so that every item has a cell.
+                    lrs.amzli = (int)Math.Floor((float)nVisibleSeries / lrs.amzlg);
+
+                    // When there are no visible items, the column count is 0 and the loop would
+                    // never end, so it is skipped.
+                    if (0 < lrs.amzli)
+                    {
+                        while (lrs.amzli * lrs.amzlg < nVisibleSeries)
+                        {
+                            lrs.amzlg++;
+                        }
+                    }
+                }
+            }
+            else if (lb.m_layout == LegendBoxLayout.Vertical || lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+            {
+                int iVisibleSeriesHeight = 0;
+
+                if (m_listPieItems != null)
+                {
+                    foreach (PieSlice slice in m_listPieItems)
+                    {
+                        ElvaRo.WPF.ChartingMVVM.Titles.SeriesTitle3DBase t = slice.m_title;
+                        if (slice.m_bShowInLegendBox)
+                        {
+                            UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(
+                                measureString: measureString,
+                                legendBox: lb,
+                                specs: lrs,
+                                text: t.m_strTitleText);
+                            // iRowH is read after each title updates the specs, so the sum uses
+                            // the row height as it stands after that title.
+                            iVisibleSeriesHeight += lrs.amzlh;
+                        }
+                    }
+                }
+
+                if(lb.m_bShowCheckboxes)
+                {
+                    // In vertical layouts the checkbox and its two borders widen every column; the
+                    // horizontal branch does not add this width here.
+                    lrs.fSeriesLBWidth += lb.m_iLegendBoxCheckBoxSize + lb.m_iLegendBoxCheckBoxBorderWidth * 2;
+                }
+
+                int iCategoryAndSeriesAreaH = iVisibleSeriesHeight;
+                lrs.amzlj = Math.Max((int)lrs.fSeriesLBWidth, lrs.iCategoryWidthMax);
+                // Row count is derived from the summed height. Every visible title adds one iRowH,
+                // so this equals the number of visible titles.
+                lrs.amzlg = (int)((float)iVisibleSeriesHeight / lrs.amzlh);
+
+                if (iCategoryAndSeriesAreaH > chart.m_iClientSizeH &&
+                    lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+                {
+                    // Possibly create more columns, where it is not possible to have all in one column.
+                    lrs.amzli = (int)Math.Ceiling((float)iCategoryAndSeriesAreaH / chart.m_iClientSizeH);
+                    lrs.amzlg = (int)(((float)iCategoryAndSeriesAreaH / lrs.amzli) / lrs.amzlh);
+
+                    // When the row height is larger than a column's share, the row count is 0 and
+                    // the growing loop would never end, so it is skipped.
+                    if (0 < lrs.amzlg)
+                    {
+                        while (lrs.amzli * lrs.amzlg < iVisibleSeriesHeight / lrs.amzlh)
+                        {
+                            lrs.amzli++;
+                        }
+                    }
+                }
+            }
+
+            // Creates rectangle, dependant on the position and current columnCount/rowCount.
+            LegendBoxLayoutUtils.UpdateMouseActivePosition(chart, m_legendBox3DPie,
+                lrs.amzlj, lrs.amzli, lrs.amzlh, lrs.amzlg,
+                out lrs.amvmf, out lrs.amzlc, out lrs.amzld, out lrs.amzle, lrs.amzlf);
+
+            return lrs;
+        }
+
         public override string ToString()
         {
             return "ViewPie3D";

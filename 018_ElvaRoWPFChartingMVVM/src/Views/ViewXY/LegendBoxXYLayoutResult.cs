@@ -56,5 +56,18 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		internal PointInt m_ptTextsPos;
 		internal IList<SeriesBaseXY> m_listSeries;
 		internal List<object> m_listIntensityLayers;
+
+		/// <summary>
+		/// A fresh layout for the box (the calculator builds one for every box, hidden or not, and sets the sizes and
+		/// positions itself): the fonts and the item margin from the legend box, as 016's LegendBoxXYRenderingSpecs /
+		/// LegendBoxRenderingSpecsBase constructor takes them (016 LegendBoxLayoutCalculator :303; iBounds = border + 5).
+		/// </summary>
+		internal LegendBoxXYLayoutResult(LegendBoxXY legendBox, LightningChart.TextMeasureHandler measureText, float scaleFactor)
+			: this()
+		{
+			m_fontSeriesTitle = legendBox.m_fontSeriesTitle;
+			m_fontCategory = legendBox.m_fontCategory;
+			m_iTitlesMargin = legendBox.m_iBorderWidth + 5;
+		}
 	}
 }

@@ -6641,13 +6641,13 @@ namespace ElvaRo.WinForms.Charting
                 var copyrightInformation = m_viewXY.m_map.sqsaa();
 
                 if (bSatelliteData && !bStreetData)
-                    strMapPowered = "Satellite data " + copyrightInformation.Item1;
+                    strMapPowered = global::tcxcn.pwimw(43122) + copyrightInformation.Item1;
                 if (bStreetData)
                 {
                     if (bSatelliteData)
-                        strMapPowered = "Street/Satellite data " + copyrightInformation.Item1;
+                        strMapPowered = global::tcxcn.pwimw(43106) + copyrightInformation.Item1;
                     else
-                        strMapPowered = "Street data " + copyrightInformation.Item1;
+                        strMapPowered = global::tcxcn.pwimw(43093) + copyrightInformation.Item1;
                 }
 
                 lmtln.Clear();
@@ -8806,17 +8806,17 @@ namespace ElvaRo.WinForms.Charting
                 string copyrights = walyer_copyrights.Item1;
                 if (bSatelliteTileLayer && !bStreetEtcTileLayer)
                 {
-                    strPoweredBy = "Satellite data " + copyrights;
+                    strPoweredBy = global::tcxcn.pwimw(43122) + copyrights;
                 }
                 if (bStreetEtcTileLayer)
                 {
                     if (bSatelliteTileLayer)
                     {
-                        strPoweredBy = "Street/Satellite data " + copyrights;
+                        strPoweredBy = global::tcxcn.pwimw(43106) + copyrights;
                     }
                     else
                     {
-                        strPoweredBy = "Street data " + copyrights;
+                        strPoweredBy = global::tcxcn.pwimw(43093) + copyrights;
                     }
                 }
 
@@ -8886,7 +8886,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChartWPFdotNET4.cs:465 (RenderPagesGDI; first-commit WinForms twin 011 LightningChart.31:402 qbuic, same 6 parameters):
+        // from 016 LightningChartWPFdotNET4.cs:465 (RenderPagesGDI; first-commit WinForms twin 011 LightningChart.31:402 qbuic, same 6 parameters,
+        // whose body runs on 011's own scrambled members and GDI target, which no 008 piece declares):
         // m_rectClipSweepPage0/1 = navbl/navbm, m_drawRoundGraphRectInside / m_drawRoundGsdi = natrc / natqy, m_iClientSizeW/H = lmtct/lmtcs,
         // RenderBehindSeriesEnabled = IsRenderedBehindSeries, ValueToCoordNonDPI(v, byScale, range) = ValueToCoordF, m_drawingSettings
         // ListVisibleRangePage0/1 = navbq.vumsz/vumta, m_iVisibleRangeIndex0 = navbn, MakeInitialClippingRectangleForXAxis = ibitt,

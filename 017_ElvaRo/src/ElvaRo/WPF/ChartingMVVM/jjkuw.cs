@@ -111,8 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <returns>This object's properties as a string.</returns>
         public override string ToString()
         {
-            // Formats the struct itself through FormatInvariant, so the output does not depend on
-            // the current culture.
+            // Lists the struct's public properties and fields under the message heading.
             return ChartTools.GetAllProperties(Environment.NewLine + "Message: {0}", this);
         }
     }

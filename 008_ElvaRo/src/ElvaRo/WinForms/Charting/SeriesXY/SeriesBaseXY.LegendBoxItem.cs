@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		BorderedFilledTitle ILegendBoxItem.Title
 		{
 			// The series' own title (GetTitle = the first-commit GetSeriesTitle the subclasses override; 011's ConstantLine
-			// overrides it as GetTitle). A null here threw in the legend-box layout for stock, intensity and constant-line series.
+			// overrides it as GetTitle).
 			get { return GetTitle(); }
 		}
 

@@ -616,7 +616,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     ConversionStateChanged(this, args);
                 }
 
-                // The Running event above is raised only after BuildRepresentation, so a failure
+                // The Running event above is raised only after ReadFiles, so a failure
                 // there produces no Running event.
                 Encoder(session, arguments.OutputStream, arguments.EncodingName);
                 if (arguments.ConfigurationWriter != null)
