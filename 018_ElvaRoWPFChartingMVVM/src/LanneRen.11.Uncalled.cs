@@ -1,3 +1,4 @@
+// (also moved here verbatim, uncalled, on names declared nowhere: amxrl)
 // Out of the build: first-commit method bodies of LanneRen.11.cs replaced by 016's (method-level join), kept verbatim.
 // Each is a rewrite on members declared nowhere; the built method of the same name takes 016's body.
 using System;
@@ -211,6 +212,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.DisableLights();
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::tashu.amvea);
+    }
+
+    private void amxrl(RenderingDefinitions.ColorRD color, Vector3 direction)
+    {
+      float length = (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0);
+      float lengthHead = (float)1;
+
+      Vector3[] v = new Vector3[6];
+      v[0] = new Vector3(0, 0, 0);
+      v[1] = direction * length;
+
+      v[2] = new Vector3(0, 0, 0);
+      v[3] = direction * length;
+
+      v[4] = new Vector3(0, 0, 0);
+      v[5] = direction * length;
+
+      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
+        global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
+      this.m_rd.DrawWithDrawData(model);
+
+      global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
     }
 }
 }

@@ -635,28 +635,6 @@ namespace ElvaRo.WPF.ChartingMVVM
       }
     }
 
-    private void amxrl(RenderingDefinitions.ColorRD color, Vector3 direction)
-    {
-      float length = (float)(this.m_view3D.m_dimensions.m_dWidth / 2.0);
-      float lengthHead = (float)1;
-
-      Vector3[] v = new Vector3[6];
-      v[0] = new Vector3(0, 0, 0);
-      v[1] = direction * length;
-
-      v[2] = new Vector3(0, 0, 0);
-      v[3] = direction * length;
-
-      v[4] = new Vector3(0, 0, 0);
-      v[5] = direction * length;
-
-      global::ElvaRo.RenderingEngine.DrawData model = this.m_rd.MakeLineDrawData3D(v, true, lengthHead, global::tasiu.amtyv, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1,
-        global::ElvaRo.RenderingDefinitions.LineAntialias.None, color, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered);
-      this.m_rd.DrawWithDrawData(model);
-
-      global::ElvaRo.RenderingEngine.DrawData.Dispose(model);
-    }
-
     // Body: 016's DrawRectangles3D (LightningChart.9.cs, same parameters and call shape), made to this flavour; the first-commit
     // body (a rewrite on members declared nowhere) is kept verbatim in LanneRen.11.Uncalled.cs.
     private void amxrm()

@@ -321,12 +321,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			handleActions();
 		}
 
-		private bool VerifyNewPosition(ElvaRo.RenderingDefinitions.PointFloat newPos, uint buttonEventNumber)
-		{
-			ElvaRo.RenderingDefinitions.PointFloat pointFloat = default(ElvaRo.RenderingDefinitions.PointFloat);
-			return m_dmDeviceMap.TryTranslateButton(buttonEventNumber, ref pointFloat) && pointFloat == newPos;
-		}
-
 		protected override void OnMouseDown(MouseButtonEventArgs eventArgs)
 		{
 			if (m_bDisposed)
@@ -1100,7 +1094,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_viewXY.FreeAllLegendBoxIconData();
 				m_viewXY.PendingFreeLegendBoxIconData();
 				m_viewXY.FreeAxesDrawData();
-				m_viewXY.internal_OnRender();
+				m_viewXY.anbcg();
 				if (m_viewXY.m_map != null)
 				{
 					m_viewXY.m_map.FreeAllDrawData(true);

@@ -1,3 +1,4 @@
+// (also moved here verbatim, uncalled, on names declared nowhere: multiTouchZoomAtTouchPoint, isRegeditSetTo64Bit, onHeadlessSizeChanged)
 // Out of the build: first-commit method bodies of LanneRen.9.cs replaced by 016's (method-level join), kept verbatim.
 // Each is a rewrite on members declared nowhere; the built method of the same name takes 016's body.
 using System;
@@ -744,6 +745,107 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 			return barDataList.Count;
+		}
+
+		private void multiTouchZoomAtTouchPoint(ref bool _multiTouchDragOngoing, float delta, float distanceScreen)
+		{
+			Views.ViewRound.ViewRoundBase rd = null;
+			switch (m_chartType)
+			{
+				case ActiveView.ViewPolar:
+					{
+						rd = m_viewPolar;
+						break;
+					}
+				case ActiveView.ViewSmith:
+					{
+						rd = m_viewSmith;
+						break;
+					}
+				default:
+					{
+						// View types other than Smith use the polar view.
+						rd = m_viewPolar;
+						break;
+					}
+			}
+
+			#region The multi touch zoom event handling.
+
+			if (_multiTouchDragOngoing == false)
+			{
+				BeginUpdateChange();
+				_multiTouchDragOngoing = true;
+			}
+
+			if (this.isRunningRender3D_lockedState)
+			{
+				rd.setMouseDownPointForRotation(m_fTouchMoveX, m_fTouchMoveY);
+				this.isRunningRender3D_lockedState = false;
+			}
+
+			#endregion
+
+			rd.Pan(delta, distanceScreen);
+		}
+
+		internal static bool isRegeditSetTo64Bit()
+		{
+			bool returnValue = false;
+
+			using (Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser)
+			{
+				Microsoft.Win32.RegistryKey currentUserHkcuSoftware = null;
+				try
+				{
+					if (currentUser != null)
+					{
+						currentUserHkcuSoftware = currentUser.OpenSubKey(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen27, false);
+						// Only a stored integer equal to 1 gives true; a missing value reads as 0.
+						if (currentUserHkcuSoftware != null && ((Int32)currentUserHkcuSoftware.GetValue(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen29, (int)0)) == 1)
+						{
+							returnValue = true;
+						}
+					}
+				}
+				catch
+				{
+				}
+				finally
+				{
+					if (currentUserHkcuSoftware != null)
+					{
+						currentUserHkcuSoftware.Dispose();
+					}
+				}
+			}
+			return returnValue;
+		}
+
+		private static void onHeadlessSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
+		{
+			if (o is LightningChart lc && lc.m_bHeadlessMode)
+			{
+				// Automatic width or height leaves no pixel size to apply, so the change is
+				// ignored.
+				if (double.IsNaN(lc.Width) || double.IsNaN(lc.Height))
+				{
+					return;
+				}
+				if (e.Property == WidthProperty || e.Property == HeightProperty)
+				{
+					// Headless sizes are converted from device-independent units to pixels before
+					// the rendering is resized.
+					lc.OnResizeInternal(
+						DpiHelper.DipToPx(lc.Width, true),
+						DpiHelper.DipToPx(lc.Height, false),
+						false);
+				}
+				else
+				{
+					throw new ArgumentException(Properties.Resources.LanneRen7);
+				}
+			}
 		}
 }
 }

@@ -967,48 +967,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			#endregion
 		}
 
-		private void multiTouchZoomAtTouchPoint(ref bool _multiTouchDragOngoing, float delta, float distanceScreen)
-		{
-			Views.ViewRound.ViewRoundBase rd = null;
-			switch (m_chartType)
-			{
-				case ActiveView.ViewPolar:
-					{
-						rd = m_viewPolar;
-						break;
-					}
-				case ActiveView.ViewSmith:
-					{
-						rd = m_viewSmith;
-						break;
-					}
-				default:
-					{
-						// View types other than Smith use the polar view.
-						rd = m_viewPolar;
-						break;
-					}
-			}
-
-			#region The multi touch zoom event handling.
-
-			if (_multiTouchDragOngoing == false)
-			{
-				BeginUpdateChange();
-				_multiTouchDragOngoing = true;
-			}
-
-			if (this.isRunningRender3D_lockedState)
-			{
-				rd.setMouseDownPointForRotation(m_fTouchMoveX, m_fTouchMoveY);
-				this.isRunningRender3D_lockedState = false;
-			}
-
-			#endregion
-
-			rd.Pan(delta, distanceScreen);
-		}
-
 
 		private void multiTouchSingleTouchInTwoTouches(ref bool _multiTouchDragOngoing, double deltaL, ref bool allowTouchPoints)
 		{
@@ -1142,32 +1100,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 		}
 
-		private static void onHeadlessSizeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
-		{
-			if (o is LightningChart lc && lc.m_bHeadlessMode)
-			{
-				// Automatic width or height leaves no pixel size to apply, so the change is
-				// ignored.
-				if (double.IsNaN(lc.Width) || double.IsNaN(lc.Height))
-				{
-					return;
-				}
-				if (e.Property == WidthProperty || e.Property == HeightProperty)
-				{
-					// Headless sizes are converted from device-independent units to pixels before
-					// the rendering is resized.
-					lc.OnResizeInternal(
-						DpiHelper.DipToPx(lc.Width, true),
-						DpiHelper.DipToPx(lc.Height, false),
-						false);
-				}
-				else
-				{
-					throw new ArgumentException(Properties.Resources.LanneRen7);
-				}
-			}
-		}
-
 		internal void requestUpdate()
 		{
 			// Only the first request sets the flag and invalidates; later ones are dropped while
@@ -1195,37 +1127,5 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_lastOutputStreamFormat = imageFormat;
 		}
 
-		internal static bool isRegeditSetTo64Bit()
-		{
-			bool returnValue = false;
-
-			using (Microsoft.Win32.RegistryKey currentUser = Microsoft.Win32.Registry.CurrentUser)
-			{
-				Microsoft.Win32.RegistryKey currentUserHkcuSoftware = null;
-				try
-				{
-					if (currentUser != null)
-					{
-						currentUserHkcuSoftware = currentUser.OpenSubKey(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen27, false);
-						// Only a stored integer equal to 1 gives true; a missing value reads as 0.
-						if (currentUserHkcuSoftware != null && ((Int32)currentUserHkcuSoftware.GetValue(ElvaRo.WPF.ChartingMVVM.Properties.Resources.LanneRen29, (int)0)) == 1)
-						{
-							returnValue = true;
-						}
-					}
-				}
-				catch
-				{
-				}
-				finally
-				{
-					if (currentUserHkcuSoftware != null)
-					{
-						currentUserHkcuSoftware.Dispose();
-					}
-				}
-			}
-			return returnValue;
-		}
 	}
 }

@@ -554,8 +554,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         [NonSerialized]
         internal bool m_bLayoutDirty = true;
         [NonSerialized]
-        private List<LabelRenderItem> m_listLabels = new List<LabelRenderItem>();
-        [NonSerialized]
         private List<RectangleRD> m_listLabelRects = new List<RectangleRD>();
         [NonSerialized]
         private List<double> m_listLabelValues = new List<double>();
@@ -563,8 +561,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         private List<TextShadow> m_listLabelShadows = new List<TextShadow>();
         [NonSerialized]
         private List<int> m_listLabelIndices = new List<int>();
-        [NonSerialized]
-        private List<TextRenderItem> m_listTextItems = new List<TextRenderItem>();
         [NonSerialized]
         private List<MapItemTitle> m_listMapItemTitles = new List<MapItemTitle>();
         [NonSerialized]
@@ -576,11 +572,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         [NonSerialized]
         private List<AnnotationXY> m_listAnnotationsBehind = new List<AnnotationXY>();
         [NonSerialized]
-        private List<LabelRenderItem> m_listLabelsBehind = new List<LabelRenderItem>();
-        [NonSerialized]
         private List<AnnotationXY> m_listAnnotationsAbove = new List<AnnotationXY>();
-        [NonSerialized]
-        private List<LabelRenderItem> m_listLabelsAbove = new List<LabelRenderItem>();
         [NonSerialized]
         internal AnnotationXY m_annotationTemp = new AnnotationXY();
         [NonSerialized]
@@ -665,16 +657,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
             return iCount;
-        }
-
-        /// <summary>
-        /// Returns null when amwya is null. Otherwise it returns whatever object amwya reports.
-        /// </summary>
-        public object GetActiveUserInteractiveDeviceOverObject()
-        {
-            if (m_activeView != null)
-                return m_activeView.ActiveDeviceOverObject;
-            return null;
         }
 
         internal static int GetCreatedChartCount()

@@ -384,11 +384,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             Application.LoadComponent(this, new Uri(global::tastd.anfys(72972), UriKind.Relative));
         }
 
-        private void RunDeferredUpdate()
-        {
-            amxke();
-        }
-
         private void StartRefreshTimer()
         {
             // Does nothing while the timer is null.
@@ -618,49 +613,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Specular = Color.FromArgb(255, 169, 169, 169);
                 Diffuse = Color.FromArgb(255, 220, 220, 220);
                 SpecularPower = 5d;
-            }
-        }
-
-        private struct RendererChoice
-        {
-            public LightningChart.dcndx DeviceFamily;
-            public bool UseHardware;
-
-            /// <summary>
-            /// The amyfz family reports 9 and amyfy reports FeatureNumberViewPie3D. Any other
-            /// family throws.
-            /// </summary>
-            public int DirectXVersion
-            {
-                get
-                {
-                    if (DeviceFamily == LightningChart.dcndx.amyfz)
-                    {
-                        return 9;
-                    }
-                    if (DeviceFamily == LightningChart.dcndx.amyfy)
-                    {
-                        return FeatureNumberViewPie3D;
-                    }
-                    throw new NotImplementedException(global::tastd.anfys(13742));
-                }
-            }
-
-            /// <summary>
-            /// Maps the device family and the hardware flag to a renderer device type. Any other
-            /// family throws.
-            /// </summary>
-            public RendererDeviceType GetDeviceType()
-            {
-                switch (DeviceFamily)
-                {
-                    case LightningChart.dcndx.amyfz:
-                        return UseHardware ? RendererDeviceType.HardwareOnlyD9 : RendererDeviceType.SoftwareOnlyD9;
-                    case LightningChart.dcndx.amyfy:
-                        return UseHardware ? RendererDeviceType.HardwareOnlyD11 : RendererDeviceType.SoftwareOnlyD11;
-                    default:
-                        throw new NotImplementedException(global::tastd.anfys(13818));
-                }
             }
         }
 

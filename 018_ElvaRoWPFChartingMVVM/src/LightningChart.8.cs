@@ -654,7 +654,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();
           this.m_rd.SetClipRect(rect);
-          this.m_rd.DrawRotatedStringBatch((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
+          this.m_rd.DrawRotatedStringBatch(titleTexts, false);
           this.m_rd.SetClipRect(min);
         }
       }
@@ -688,7 +688,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         {
           ElvaRo.RenderingDefinitions.RectangleRD min = this.m_rd.GetClipRect();
           this.m_rd.SetClipRect(rect);
-          this.m_rd.DrawRotatedStringBatch((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>) titleTexts, false);
+          this.m_rd.DrawRotatedStringBatch(titleTexts, false);
           this.m_rd.SetClipRect(min);
         }
       }

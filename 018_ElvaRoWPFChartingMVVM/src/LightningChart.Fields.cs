@@ -63,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal global::RenderPrimitive m_ddFillChartStencilGDI;
         internal ElvaRo.RenderingEngine.DrawData m_ddFillWholeArea;
         internal global::RenderPrimitive m_ddFillWholeAreaGDI;
-        internal InternalEnums.Destination m_destinationGDI;
+        internal ElvaRo.Common.InternalEnums.Destination m_destinationGDI;
         internal RendererDeviceType m_deviceTypeCurrent;
         internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> m_dictAxisSegments = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
         internal System.Threading.ManualResetEvent m_eventWaitForRenderToFinish;
@@ -126,16 +126,16 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.IntPtr m_parentHwnd;
         internal System.Drawing.Printing.PrinterSettings m_printerSettings;
         internal System.Collections.Generic.Queue<DelegateListEntry> m_qDelegateEventsAfterDraw = new System.Collections.Generic.Queue<DelegateListEntry>();
-        internal Rectangle4F m_rectClipWithMarginsForView3D;
+        internal RectangleRD m_rectClipWithMarginsForView3D;
         internal RectangleRD m_rectForVectorPrint;
         internal RectangleRD m_rectOldClipForPersistence;
-        internal Rectangle4F m_rectOrigViewPortForView3D;
+        internal RectangleRD m_rectOrigViewPortForView3D;
         internal int m_renderTargetTextureEnhancedAA = -1;
         internal RenderingState m_renderingState = RenderingState.DrawingEnabled;
         internal object m_renderingStateLock = new object();
         internal RectangleRD m_resizeEventArgs;
         internal System.Windows.Vector m_scaleProduct = new System.Windows.Vector(1, 1);
-        internal System.Threading.SpinLock m_spinLockAllowRendering = new SpinLock(false);
+        internal System.Threading.SpinLock m_spinLockAllowRendering = new System.Threading.SpinLock(false);
         internal System.Diagnostics.Stopwatch m_stopWatchSaveFrameTimeLimiter;
         internal System.Diagnostics.Stopwatch m_stopWatchUpdateManipulationDeltaInterval = new System.Diagnostics.Stopwatch();
         internal static readonly string m_strEngineErrorMsg = "LanneRen(tm) could not initialize any of the requested rendering devices.";

@@ -52,7 +52,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			m_title.m_rectTextMeasured = amxcp(m_title.m_strTitleText, font);
 		}
 		global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(m_title, m_title, m_title.m_strTitleText, m_titlePosition.Location, font, m_title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextHorizAlign, (global::ElvaRo.RenderingDefinitions.Alignment)m_titlePosition.TextVertAlign, m_title.m_dAngle, ref m_title.m_rectTextMeasured);
-		PointFloat point = GetLabelPosition(titleItem, amxcp);
+		global::ElvaRo.RenderingDefinitions.PointFloat point = GetLabelPosition(titleItem, amxcp);
 		RectangleRD titleRect = new RectangleRD(point.X - m_title.m_rectTextMeasured.Width / 2f, point.Y - m_title.m_rectTextMeasured.Height / 2f, m_title.m_rectTextMeasured.Width, m_title.m_rectTextMeasured.Height);
 		// anbzg keeps a whole-pixel copy of the bounds, while the fill below uses the unrounded
 		// rectangle.
@@ -91,7 +91,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		}
 		items.Add(titleItem);
 		m_rd.SetClipRect(RectangleRD.Empty);
-		m_rd.DrawRotatedStringBatch(items, haveBeenSorted: false);
+		m_rd.DrawRotatedStringBatch(items, false);
 		// The items are disposed as soon as they have been drawn.
 		foreach (global::ElvaRo.RenderingDefinitions.BatchTextDrawItem item in items)
 		{
@@ -173,14 +173,14 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 			fill.m_color = label.m_shadow.m_color;
 			fill.m_enumGradientFillType = GradientFill.Solid;
 			RectangleRD shadowRect = new RectangleRD((float)((double)label.m_pnLocation.X - (double)width / 2.0 + (double)label.m_shadow.m_offset.m_iX), (float)((double)label.m_pnLocation.Y - (double)height / 2.0 + (double)label.m_shadow.m_offset.m_iY), width, height);
-			amxky(shadowRect, anchor, label.m_dAngle, fill, filledCircleOrRectangle: true, filledCircleOrRectangleIsScaled: true);
+			amxky(shadowRect, anchor, label.m_dAngle, fill, true, true);
 			fill.Dispose();
 		}
 		m_rectEvalNag = new RectangleRD((float)((double)label.m_pnLocation.m_dX - (double)width / 2.0), (float)((double)label.m_pnLocation.m_dY - (double)height / 2.0), width, height);
 		m_PaintRectangle(m_rectEvalNag, anchor, label.m_fill, label.m_bLimitInsideGraphMargins, graphArea, label.m_dAngle, label.m_border.m_style, (float)label.m_border.m_dWidth, label.m_border.m_color1, label.m_border.m_color2, bLinePrimitive: false);
 		PointFloat anchorAdjusted = default(PointFloat);
 		PointFloat textStart = default(PointFloat);
-		global::tasra.amzsa(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out anchorAdjusted, out textStart);
+		Tools2D.CalcLabelTextLocationForRotatedRect(new SizeFloat((float)label.m_size.m_dWidth, (float)label.m_size.m_dHeight), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY), anchor, label.m_textStyle.m_enumHorizAlign, label.m_textStyle.m_enumVertAlign, label.m_dAngle, label.m_textStyle.m_iDistance, out anchorAdjusted, out textStart);
 		PointFloat labelAnchor = new PointFloat(textStart.X, textStart.Y);
 		// Edge cutting applies only at angles that are multiples of 90, such as 0 or 180, and
 		// never at 45.
@@ -189,7 +189,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		{
 			if (cutOnEdges)
 			{
-				RectangleRD labelClip = m_rd.CalcRotatedRectBoundsRect(new SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y).RDConv(), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY).RDConv());
+				RectangleRD labelClip = m_rd.CalcRotatedRectBoundsRect(new global::ElvaRo.RenderingDefinitions.SizeFloat(width, height), label.m_dAngle, new PointFloat(anchor.X, anchor.Y).RDConv(), new PointFloat((float)label.m_pnLocation.m_dX, (float)label.m_pnLocation.m_dY).RDConv());
 				if (label.m_bLimitInsideGraphMargins)
 				{
 					// Intersects with the graph-area clip already set, so both limits apply.
@@ -217,7 +217,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 				for (int i = 0; i < 8; i++)
 				{
 					PointFloat contrastPoint = new PointFloat(anchorAdjusted.X + (float)label.m_textStyle.m_offset.m_iX + (float)xOffsets[i], anchorAdjusted.Y + (float)label.m_textStyle.m_offset.m_iY + (float)yOffsets[i]);
-					m_rd.DrawRotatedString(label.m_strText, contrastPoint, labelAnchor, font, label.m_textStyle.m_shadow.amzrs, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
+					m_rd.DrawRotatedString(label.m_strText, contrastPoint.RDConv(), labelAnchor.RDConv(), font, label.m_textStyle.m_shadow.m_contrastColor, label.m_textStyle.m_dAngle + label.m_dAngle, ref outRectangle);
 				}
 			}
 			// The text is rotated by the text style angle plus the label angle.
@@ -538,7 +538,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 		// through ref.
 		if (m_title.m_bDraggedByUser)
 		{
-			PointFloat pointFloat = amxxp(m_title, ref placement.TextVertAlign, ref placement.TextHorizAlign);
+			PointFloat pointFloat = CalculateTitlePosition(m_title, ref placement.TextVertAlign, ref placement.TextHorizAlign);
 			placement.Location.X = pointFloat.X;
 			placement.Location.Y = pointFloat.Y;
 		}

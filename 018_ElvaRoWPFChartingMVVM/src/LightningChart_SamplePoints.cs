@@ -93,7 +93,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Each diagonal line needs two points, so the array holds twice the line
                     // count. Example: top 100, m_dGap 10, bottom 200, spacing 5 gives lineY 90 and
                     // (200 - 90) / 5 + 1 = 23 lines, 46 points.
-                    PointFloat[] points = new PointFloat[(int)((bottom - lineY) / spacing + 1f) * 2];
+                    global::ElvaRo.RenderingDefinitions.PointFloat[] points = new global::ElvaRo.RenderingDefinitions.PointFloat[(int)((bottom - lineY) / spacing + 1f) * 2];
                     if (scaleBreak.m_style == AxisRangeGapStyle.DiagonalLineUp)
                     {
                         // DiagonalLineUp starts gapWidth lower because each of its segments rises
@@ -117,7 +117,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         lineY += spacing;
                     }
-                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.amyyw, scaleBreak.m_lineStyle.m_lineState, false, false);
+                    global::ElvaRo.RenderingEngine.DrawData lines = this.m_rd.MakeLineDrawData(points, true, (float)scaleBreak.m_lineStyle.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)scaleBreak.m_lineStyle.m_enumPattern, scaleBreak.m_lineStyle.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)scaleBreak.m_lineStyle.m_enumAntiAliasing, scaleBreak.m_lineStyle.m_iColor, scaleBreak.m_lineStyle.m_lineState, false, false);
                     // The gap is clamped to the plot area before it becomes the clip rectangle. If
                     // nothing is left, no lines are drawn, but they are still released below.
                     if (this.m_viewXY.m_drawRoundGraphRect.Right < right)

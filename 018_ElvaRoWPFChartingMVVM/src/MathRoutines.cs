@@ -1041,7 +1041,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           // With w = position - p0, the squared distance is (|w|^2 |d|^2 - (w.d)^2) / |d|^2. The
           // direction need not be unit length, because it is divided out.
           Vector3 direction = -searchRay.Direction;
-          Vector3 toPosition = searchRay.Position - p0.ToVector3();
+          Vector3 toPosition = searchRay.Position - ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToVector3(p0);
           float toPositionLength = toPosition.Length();
           float toPositionLengthSq = toPositionLength * toPositionLength;
           float directionLengthSq = direction.Length();
@@ -1065,7 +1065,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           RenderingDefinitions.PointFloat3D p1, out RenderingDefinitions.PointFloat3D closestPoint)
         {
           Vector3 rayDirection = searchRay.Direction;
-          Vector3 segmentDirection = (p1 - p0).ToVector3();
+          Vector3 segmentDirection = ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToVector3(p1 - p0);
           Vector3 normal;
           Vector3.Cross(ref rayDirection, ref segmentDirection, out normal);
           // A zero cross product means the ray and the segment are parallel, or the segment has
@@ -1076,7 +1076,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return float.MaxValue;
           }
           Vector3 rayPosition = searchRay.Position;
-          Vector3 segmentStart = p0.ToVector3();
+          Vector3 segmentStart = ElvaRo.WPF.ChartingMVVM.Extensions.ConversionExtensions.ToVector3(p0);
           Vector3 offset = rayPosition - segmentStart;
           float dot;
           Vector3.Dot(ref normal, ref offset, out dot);

@@ -21,6 +21,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
     [Description("PolarSeries base class.")]
     public abstract class SeriesBaseSmith : SeriesBaseRound, IDisposable, IDataCursor<PointDouble3D>
     {
+        // The Smith pass's rebuild flag (LightningChart.11: rebuild the lines while or just after the series is
+        // highlighted). Declared nowhere; value as 016's RoundItemBase.m_bIsDrawDataDirty (:66), which 016's same pass uses.
+        internal bool m_bOverlayOverlap = true;
         protected SeriesBaseSmith()
             : base()
         {
@@ -378,8 +381,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
                             PointFloat pt0 = m_PreCalculatedPF[i];
                             PointFloat pt1 = m_PreCalculatedPF[i + 1];
                             float lineParam;
-                            PointFloat onLine;
-                            var filteredDist = MathRoutines.PrivnGetDistanceToLine(pt0, pt1, mouseCoord, out onLine, out lineParam);
+                            RenderingDefinitions.PointFloat onLine;
+                            var filteredDist = MathRoutines.RDPointDistanceFromLineSquared(ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(pt0), ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(pt1), ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(mouseCoord), out onLine, out lineParam);
                             // A NaN distance means the perpendicular foot falls outside the
                             // segment, so the endpoints are tested instead.
                             if (!float.IsNaN(filteredDist))

@@ -311,8 +311,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             SharedFont fontUnitsText = legendBox.m_fontUnitsText;
             SharedFont fontValueText = legendBox.m_fontValueText;
 
-            int iTitleTextHeight = LegendBoxTextUtils.GetTextHeight(fontSeriesTitle, measureText);
-            int iCategoryTextHeight = LegendBoxTextUtils.GetTextHeight(fontCategory, measureText);
+            int iTitleTextHeight = LegendBoxRenderingSpecsBase.TextHeight(fontSeriesTitle, measureText);
+            int iCategoryTextHeight = LegendBoxRenderingSpecsBase.TextHeight(fontCategory, measureText);
 
             // The row height is the tallest of the title font, the category font when categories
             // are shown, and the checkbox plus 4 px padding.
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                             continue;
                         }
                         palette = persistenceLayer.m_palette;
-                        titleItem = persistenceLayer.m_titleItem.m_titleRelated;
+                        titleItem = persistenceLayer.m_titleItem.m_titleInternal;
                         strUnitText = persistenceLayer.m_strUnitsText;
                     }
                     else

@@ -348,7 +348,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // When the scale is hidden the title moves up 1 px. Room is made for the scale
                     // move box when it is visible.
                     ptPointLineTitlePos = new PointInt(8, 8 - (!scale.m_bVisible ? 1 : 0));
-                    if (legendBox.ScaleMoveBoxVisible())
+                    if (legendBox.muegx())
                     {
                         ptPointLineTitlePos.X += 8;
                     }
@@ -444,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         ptPointLineTitlePos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                         ptCategoryPos.X += legendBox.m_iLegendBoxCheckBoxSize + 4;
                     }
-                    if (legendBox.ScaleMoveBoxVisible())
+                    if (legendBox.muegx())
                     {
                         ptPointLineTitlePos.X += 12;
                         ptCategoryPos.X += 12;
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
 
                     ptPointLineTitlePos.Y = ptCategoryPos.Y + iLeftOrTopWhenNoSmallerThanScale;
-                    if (legendBox.ScaleMoveBoxVisible())
+                    if (legendBox.muegx())
                     {
                         ptPointLineTitlePos.X += 8;
                         // This change to ptPersistenceTexts is lost, because both branches below
@@ -867,7 +867,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                         }
                         iItemWidth += iMargin;
                     }
-                    if (legendBox.ScaleMoveBoxVisible())
+                    if (legendBox.muegx())
                     {
                         iItemWidth += iMargin * 2;
                     }

@@ -99,5 +99,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         volumeModel.OnImageRerender();
                     }
         }
+        /// <summary>
+        /// Updates colors.
+        /// </summary>
+        internal override void UpdateColors()
+        {
+            foreach (SeriesBase3D series in GetAll3DSeries())
+            {
+                series.FreeDrawData();
+            }
+        }
 }
 }

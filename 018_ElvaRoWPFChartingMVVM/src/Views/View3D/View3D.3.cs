@@ -681,16 +681,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         meshModel.FreeDrawData();
                     }
         }
-        /// <summary>
-        /// Updates colors.
-        /// </summary>
-        internal override void UpdateColors()
-        {
-            foreach (SeriesBase3D series in GetAll3DSeries())
-            {
-                series.FreeDrawData();
-            }
-        }
 
 
         /// <summary>

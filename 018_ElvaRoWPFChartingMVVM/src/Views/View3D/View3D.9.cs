@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Forwards view changes to the cursor, if there is one.
 			if (m_dataCursor != null)
-				m_dataCursor.ViewChanged(parameters);
+				m_dataCursor.UpdateTrackingState(parameters);
 		}
 		#endregion Methods
 

@@ -41,29 +41,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Add a new entry or update an entry.
-        /// </summary>
-        /// <param name="pointerId">Mouse pointerId.</param>
-        /// <param name="coords">Mouse coordinates.</param>
-        /// <returns>True if the position was already known and updated, otherwise false.</returns>
-        public bool AddOrUpdatePosition(uint pointerId, ElvaRo.RenderingDefinitions.PointFloat coords)
-        {
-            if (_dictionary.ContainsKey(pointerId))
-            {
-                ChartDebugTools.DebugLine(string.Format("PointerPositions new position for {0}: {1}", pointerId, coords));
-                _dictionary[pointerId] = coords;
-                return true;
-            }
-
-            ChartDebugTools.DebugLine(string.Format("PointerPositions first position for {0}: {1}", pointerId, coords));
-            _dictionary.Add(pointerId, coords);
-            // Only a pointer's first position records its order. Later updates keep its original
-            // place.
-            _pointerOrder.Add(pointerId);
-            return false;
-        }
-
-        /// <summary>
         /// Remove a poitner if present.
         /// </summary>
         /// <param name="pointerId">Pointer Id to remove.</param>

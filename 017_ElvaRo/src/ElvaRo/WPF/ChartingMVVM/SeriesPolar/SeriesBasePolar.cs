@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                     // Assigning Points replaces the whole data set through the property callback,
                     // which resets the point count.
                     Points = pointsList.ToArray();
-                    AdjustPointXLimits();
+                    invalidateDrawData();
                     return true;
                 }
             }
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 
                 System.Array.Copy(points, 0, m_aPoints, m_iPointCount, points.Length);
                 m_iPointCount += points.Length;
-                AdjustPointXLimits();
+                invalidateDrawData();
 
                 // The same array reference is pushed, so OnPointsPropertyChanged returns early and
                 // does not reset the count.
@@ -813,7 +813,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
                         var p1 = m_PreCalculatedPF[i];
                         var p2 = m_PreCalculatedPF[i + 1];
 
-                        float fDistance = MathRoutines.GetDistanceFromLineToPointAndTouchPointOnLine(p1, p2, ptScreenLocationParam, out RenderingDefinitions.PointFloat correctP, out _);
+                        float fDistance = MathRoutines.RDPointDistanceFromLineSquared(p1, p2, ptScreenLocationParam, out RenderingDefinitions.PointFloat correctP, out _);
 
                         if(!float.IsNaN(fDistance) && fDistance < fMinTotalDistance)
                         {

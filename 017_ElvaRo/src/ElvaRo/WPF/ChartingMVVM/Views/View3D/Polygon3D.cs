@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             MapConverter mapConverter = new MapConverter(true);
             // Z is passed as the 2D Y coordinate and copied back into m_Z, so triangulation works
             // in the X-Z plane. mtyzn is a reused buffer and is emptied both before and after.
-            mapConverter.muamv(points2D, m_listTriangulatedPointsW, out flipped);
+            mapConverter.Triangulate(points2D, m_listTriangulatedPointsW, out flipped);
             int count = m_listTriangulatedPointsW.Count;
             m_aTriangulatedPointsW = new Polygon3DPoint[count];
             for (int i = 0; i < count; i++)

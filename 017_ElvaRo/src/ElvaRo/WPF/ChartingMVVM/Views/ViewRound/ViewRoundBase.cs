@@ -1886,7 +1886,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (item!=null)
 			{
-				this.m_legendBox.mtxtk(highlighted, item);
+				this.m_legendBox.RaiseSeriesTitleDeviceMoveOverOnOff(highlighted, item);
 			}
 		}
 
@@ -1894,7 +1894,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			if (item!=null)
 			{
-				this.m_legendBox.mtxtk(highlighted, item);
+				this.m_legendBox.RaiseSeriesTitleDeviceMoveOverOnOff(highlighted, item);
 			}
 		}
 
