@@ -348,5 +348,318 @@ namespace ElvaRo.WPF.ChartingMVVM
             axisX.m_activeAxisRange = activeAxisRange;
             return activeAxisRange;
         }
+
+        // Joined at method level from 016_ElvaRo/src/WPF/BindableCharting/LanneRen.15.cs DrawDigitalLineSeries (and its
+        // helper CreateClipRectForBlockSeries), under the name that 018 calls (RenderPages above with the Direct3D engine,
+        // LanneRen.28 DoRenderingJobs with isGDI true); no 018 piece holds it, and 017's first-commit twin (LanneRen.19
+        // RenderDigitalLineSeries / GetBlockSeriesScissor) is written on 017 names that this flavour declares nowhere.
+        // Made to fit: 016's names mapped to the ones 018's block-series pass (LightningChart.23 RenderBlockSeries) uses:
+        // PrepareSeriesForRendering = ViewXY.anapt, ToBlockSeriesList = SeriesListConverter.ToSeriesList,
+        // m_rectClipSweepPage0/1 = mudcp/mudcq, m_iVisibleRangeIndex0 = mudcr, AxisRange = tasqq, RefreshRenderingData =
+        // DigitalLineSeries.muahu, IsAtLeastOneSeriesMarkerVisible = BlockSeriesBase.inhwj, MakeClipAreasDrawData = amxvi,
+        // MakeClipAreasDrawDataGDI = CreateClipAreaGeometry, m_aCombinedClipAreas = muanm, m_bIsDrawnHighlighted =
+        // m_bLastTranslation, DrawSeriesEventMarkers = RenderSeriesEventMarkers, m_dcGDI.m_destination = m_dcGDI.Item, and
+        // the GDI device's calls to GdiRenderer's (EnableAntiAlias = SetMultisampling, ClearStencil = ResetClipPaths,
+        // DrawDataAsStencil = SetClipRegion, ExcludeDrawDataFromStencil = AddExcludedRegion, ApplyStencil = ApplyClipPaths,
+        // DisableStencil = RestoreClipRect, RenderRectangles = DrawBarSeries).
+        private void DoRenderingJobs_Series_Basic_Render(AxisX axisX, double minimum, double maximum, int sweepPageIndex, int sweepPageCount, bool isGDI = false)
+        {
+            if (m_viewXY.m_listDigitalLineSeries == null)
+            {
+                return;
+            }
+
+            int iDigitalLineSeriesCount = 0;
+
+            // Count the digital line series that reference the axis
+            for (int i = 0; i < m_viewXY.m_listDigitalLineSeries.Count; i++)
+            {
+                if(m_viewXY.m_listDigitalLineSeries[i].m_axisX == axisX)
+                {
+                    iDigitalLineSeriesCount++;
+                }
+            }
+
+            if (0 == iDigitalLineSeriesCount)
+            {
+                return;
+            }
+            
+            bool _renderDepth = false;
+            if (!m_viewXY.anapt(minimum, maximum, isGDI ? (System.IDisposable)m_rdGDI : (System.IDisposable)m_rd, sweepPageIndex, sweepPageCount, SeriesListConverter.ToSeriesList(m_viewXY.m_listDigitalLineSeries), out _renderDepth))
+            {
+                return;
+            }
+            
+            RectangleRD rectClip = axisX.m_activeAxisRange.DrawRectangle;
+            if (sweepPageIndex == 0)
+                rectClip.Intersect(axisX.mudcp);
+            else
+                rectClip.Intersect(axisX.mudcq);
+
+            YAxesLayout eYAxesLayout = YAxesLayout.Layered;
+            if (m_viewXY.m_axisLayout != null)
+            {
+                eYAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
+            }
+
+            if (isGDI) m_rdGDI.SetMultisampling(true); else m_rd.EnableAntiAlias(true);
+
+
+            // If there were, we'll render them, but first check the SeriesCount..
+            iDigitalLineSeriesCount = m_viewXY.m_listDigitalLineSeries.Count;
+            for(int i = 0; i < iDigitalLineSeriesCount; i++)
+            {
+                SeriesXY.DigitalLineSeries ls = m_viewXY.m_listDigitalLineSeries[i];
+                if(ls.m_bVisible && ls.m_iAssignXAxisIndex >= 0 && ls.m_iAssignYAxisIndex >= 0 &&
+                   ls.m_axisY != null && ls.m_axisX != null && ls.m_axisX == axisX)
+                {
+                    // Refresh the rendering data
+                    ls.muahu(minimum, maximum, sweepPageIndex, sweepPageCount);
+                }
+            }
+            if (!isGDI) m_rd.PrepareRenderRectangles();
+
+            // In batch mode these lists gather one entry per drawn series and are used together
+            // after the loop. In depth mode they hold only the current series and are cleared
+            // after each one.
+            List<double[,]> rectsInSeries = new List<double[,]>(iDigitalLineSeriesCount);
+            List<ColorRD> listColors = new List<ColorRD>(iDigitalLineSeriesCount);
+            List<double[]> rectsProperties = new List<double[]>(iDigitalLineSeriesCount);
+            List<global::ElvaRo.RenderingDefinitions.RectType[]> rectTypes = new List<global::ElvaRo.RenderingDefinitions.RectType[]>(iDigitalLineSeriesCount);
+            List<RectangleRD> clipRects = new List<RectangleRD>(iDigitalLineSeriesCount);
+            List<ElvaRo.RenderingEngine.DrawData> clipAreasDrawDatas = new List<ElvaRo.RenderingEngine.DrawData>(iDigitalLineSeriesCount);
+
+            // For GDI output that is not an SVG file, the clip rect is set before stenciling. For
+            // SVG it is set after the stencil step.
+            bool gdiSkipClip = isGDI && m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
+            for (int i = 0; i < iDigitalLineSeriesCount; i++)
+            {
+                SeriesXY.DigitalLineSeries ls = m_viewXY.m_listDigitalLineSeries[i];
+
+                if (ls.m_bVisible && ls.m_iAssignXAxisIndex >= 0 && ls.m_iAssignYAxisIndex >= 0)
+                {
+                    AxisY axisY = ls.m_axisY;
+                    if (axisY != null && ls.m_axisX != null && ls.m_axisX == axisX)
+                    {
+                        bool bHasSeriesMarkers = ls.inhwj(minimum, maximum);
+                        
+                        if ((ls.m_iBinCountToRender >= 1) || bHasSeriesMarkers)
+                        {
+                            global::tasqq ar = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr];
+                            var iVisibleRange0Count = axisX.m_drawingSettings.ListVisibleRangePage0.Count;
+                            
+                            float fSegmentTop;
+                            float fSegmentHeight;
+                            axisY.GetGraphSegmentTopAndHeight(out fSegmentTop, out fSegmentHeight);
+
+                            RectangleRD rectClipResult = CreateClipRectForBlockSeries(axisX, sweepPageIndex, rectClip, eYAxesLayout, ls, ar, iVisibleRange0Count, fSegmentTop, fSegmentHeight);
+
+                            if (rectClipResult.Width <= 0) continue;
+
+                            if (_renderDepth) {
+                                if (isGDI) m_rdGDI.SetClipRect(rectClipResult);
+                                else m_rd.SetClipRect(rectClipResult);
+                            } else {
+                                clipRects.Add(rectClipResult);
+                            }
+                            
+                            if (_renderDepth && gdiSkipClip) m_rdGDI.SetClipRect(rectClipResult);
+
+                            ElvaRo.RenderingEngine.DrawData ddClipAreaFills = null;
+
+                            // Draw stenciling for clip areas (if any)
+                            if (ls.m_aClipAreas != null)
+                            {
+                                if (isGDI)
+                                {
+                                    ddClipAreaFills = CreateClipAreaGeometry(ls, minimum, maximum, fSegmentTop, fSegmentHeight);
+                                }
+                                else
+                                {
+                                    ddClipAreaFills = amxvi(ls, minimum, maximum, fSegmentTop, fSegmentHeight);
+                                }
+                                if (_renderDepth)
+                                {
+                                    if (isGDI)
+                                    {
+                                        m_rdGDI.ResetClipPaths(m_colorStencilClear);
+                                        // Make stencil around interest areas
+                                        m_rdGDI.SetClipRegion(m_ddFillChartStencilGDI);
+                                        // Exclude each clip area specifically
+                                        m_rdGDI.AddExcludedRegion(ddClipAreaFills as global::RenderPrimitive);
+                                        m_rdGDI.ApplyClipPaths();
+                                        ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ddClipAreaFills);
+                                    }
+                                    else
+                                    {
+                                        m_rd.ClearStencil(m_colorStencilClear, 0);
+                                        // Make stencil around interest areas
+                                        m_rd.DrawDataAsStencil(m_ddFillChartStencil);
+                                        // Exclude each clip area specifically
+                                        m_rd.ClearDataFromStencil(ddClipAreaFills);
+
+                                        ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref ddClipAreaFills);
+                                    }
+                                }
+                                else
+                                {
+                                    clipAreasDrawDatas.Add(ddClipAreaFills);
+                                }
+                            }
+                            else
+                            {
+                                ls.muanm = null;
+                                // Keep the clip area list aligned with the series when there are no clip areas
+                                clipAreasDrawDatas.Add(null);
+                            }
+
+                            if (_renderDepth && !gdiSkipClip)
+                            {
+                                m_rdGDI.SetClipRect(rectClipResult);
+                            }
+
+                            
+                            ColorRD cColor = ls.m_color;
+                            double dLineWidth = ls.m_dLineWidth;
+
+                            if (ls.IsHighlighted())
+                            {
+                                if (ls.m_mouseHighlight == Highlight.Blink)
+                                {
+                                    ls.m_bLastTranslation = true;
+                                    // Counts active blink effects for this frame and marks the
+                                    // series as drawn highlighted.
+                                    m_iActiveEffectCount++;
+                                    cColor = m_colorBlinkOnSeriesXY;
+                                }
+                                else
+                                {
+                                    cColor = ls.m_colorSimpleHighlight;
+                                }
+                                dLineWidth += 2;
+                            }
+
+                            // Add some properties of this rectangle series..
+                            double[] arRectProperties = new double[] { minimum, ls.m_dXFactor, ls.m_fEdgeHorizontal, ls.m_axisY.m_dMinimum - ls.m_dOffset, ls.m_dYFactor, ls.m_fEdgeVertical,
+                                                                       ls.m_iDrawStartIndex, ls.m_iBinCountToRender, dLineWidth };
+
+                            rectsInSeries.Add(ls.m_aBinPoints);
+                            rectsProperties.Add(arRectProperties);
+                            rectTypes.Add(ls.m_aRectTypes);
+                            listColors.Add(cColor);
+
+                            if (_renderDepth)
+                            {
+                                if (isGDI)
+                                {
+                                    m_rdGDI.DrawBarSeries(rectsInSeries, listColors, rectsProperties, rectTypes,
+                                        clipRects, clipAreasDrawDatas, m_colorStencilClear, m_ddFillChartStencilGDI,
+                                        ref m_viewXY.m_ddLiteDigitalLineSeries, gdiSkipClip, i);
+
+                                    // Restore the axis-level clip after each series. Anti-aliasing
+                                    // is switched off after the first drawn series.
+                                    m_rdGDI.SetClipRect(rectClip);
+                                    m_rdGDI.SetMultisampling(false);
+                                    // Finish rendering of this series, discontinue stenciling for clip areas (if any)
+                                    if (ls.m_aClipAreas != null)
+                                    {
+                                        m_rdGDI.RestoreClipRect();
+                                    }
+                                } else
+                                {
+                                    m_rd.RenderRectangles(rectsInSeries, listColors, rectsProperties, rectTypes,
+                                                          clipRects, clipAreasDrawDatas, m_colorStencilClear, m_ddFillChartStencil,
+                                                          ref m_viewXY.m_ddLiteDigitalLineSeries, i);
+
+                                    m_rd.SetClipRect(rectClip);
+                                    m_rd.EnableAntiAlias(false);
+                                    // Finish rendering of this series, discontinue stenciling for clip areas (if any)
+                                    if (ls.m_aClipAreas != null)
+                                    {
+                                        m_rd.DisableStencil();
+                                    }
+                                }
+
+                                RenderSeriesEventMarkers(minimum, maximum, ls, sweepPageIndex);
+                                
+                                rectsInSeries.Clear();
+                                listColors.Clear();
+                                rectsProperties.Clear();
+                                rectTypes.Clear();
+                                clipRects.Clear();
+                                clipAreasDrawDatas.Clear();       
+                            }
+                        }
+                    }
+                }
+            }
+
+            if (!_renderDepth)
+            {
+                if (isGDI)
+                {
+                    m_rdGDI.DrawBarSeries(rectsInSeries, listColors, rectsProperties, rectTypes,
+                        clipRects, clipAreasDrawDatas, m_colorStencilClear, m_ddFillChartStencilGDI,
+                        ref m_viewXY.m_ddLiteDigitalLineSeries, gdiSkipClip, -1);
+                }
+                else
+                {
+                    m_rd.RenderRectangles(rectsInSeries, listColors, rectsProperties, rectTypes,
+                        clipRects, clipAreasDrawDatas, m_colorStencilClear, m_ddFillChartStencil,
+                        ref m_viewXY.m_ddLiteDigitalLineSeries, -1);                
+                }
+            }
+
+            if (isGDI)
+            {
+                m_rdGDI.SetClipRect(RectangleRD.Empty);
+                m_rdGDI.SetMultisampling(false);
+            }
+            else
+            {
+                m_rd.SetClipRect(RectangleRD.Empty);
+                m_rd.EnableAntiAlias(false);
+                m_rd.SetRenderState(RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
+            }
+        }
+
+        private RectangleRD CreateClipRectForBlockSeries(AxisX axisX, int sweepPageIndex, RectangleRD rectClipOrig, YAxesLayout yAxesLayout, SeriesXY.BlockSeriesBase ls,
+                                                         global::tasqq axisRange, int iVisibleRangeCount, float fSegmentTop, float fSegmentHeight)
+        {
+            RectangleRD rectClip = rectClipOrig;
+
+            if (ls.m_eLimitYToSegment == LimitYToSegment.Clip || ls.m_bLimitYToStackSegment)
+            {
+                if (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented)
+                {
+                    RectangleRD rectClipInter;
+
+                    if (!m_viewXY.Border.m_RenderBehindSeries)
+                    {
+                        rectClipInter = new RectangleRD(
+                            m_viewXY.m_drawRoundGraphRectInside.Left, fSegmentTop,
+                            m_viewXY.m_drawRoundGraphRectInside.Width, fSegmentHeight);
+                    }
+                    else
+                    {
+                        rectClipInter = new RectangleRD(axisRange.DrawRectangle.X, fSegmentTop,
+                            axisRange.DrawRectangle.Width, fSegmentHeight);
+                    }
+
+                    rectClipInter.Intersect(rectClipOrig);
+                    rectClip = rectClipInter;
+                }
+            }
+
+            if (sweepPageIndex == 0 && 0 <= axisX.mudcr && axisX.mudcr < iVisibleRangeCount)
+            {
+                RectangleRD rectClipWithVisibleRange = axisRange.DrawRectangle;
+                rectClipWithVisibleRange.Intersect(rectClip);
+                rectClip = rectClipWithVisibleRange;
+            }
+
+            return rectClip;
+        }
     }
 }
