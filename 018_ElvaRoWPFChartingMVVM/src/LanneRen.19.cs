@@ -26,18 +26,10 @@ using SharpDX.Mathematics.Interop;
 
 using Color = System.Windows.Media.Color;
 using Colors = System.Windows.Media.Colors;
-using Point = ElvaRo.RenderingDefinitions.Point;
-using Rectangle = ElvaRo.RenderingDefinitions.Rectangle;
-using Size = ElvaRo.RenderingDefinitions.Size;
-using SizeConverter = ElvaRo.RenderingDefinitions.SizeConverter;
-using Polygon = ElvaRo.WPF.ChartingMVVM.Polygon;
 using SolidColorBrush = System.Windows.Media.SolidColorBrush;
 using PointFloat = ElvaRo.RenderingDefinitions.PointFloat;
 using RectangleF = ElvaRo.RenderingDefinitions.RectangleRD;
-using Label = ElvaRo.WPF.ChartingMVVM.Annotations.Label;
 using Geometry = SharpDX.Direct2D1.Geometry;
-using Font = ElvaRo.WPF.ChartingMVVM.Fonts.Font;
-using Brush = ElvaRo.WPF.ChartingMVVM.Fill.Brush;
 
 
 
@@ -60,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private static void amxxa(int left, int right, double[] tickLengths, ElvaRo.WPF.ChartingMVVM.Axes.AxisY axis, float screenMin, float screenMax, PointFloat[] points, int pointIndex, double value, int tickIndex)
         {
-            points[pointIndex].Y = MathRoutines.RoundToInt(axis.anfco(value, screenMin, screenMax));
+            points[pointIndex].Y = MathRoutines.RoundToInt(axis.ValueToCoordInternal(value, screenMin, screenMax));
             if (axis.m_bCustomTicksEnabled)
             {
                 // Near ends the tick at the right edge, Center centres it between left and right,
@@ -411,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             yLabelCenter.Y - yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2,
                             yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelY.m_rectTextMeasured.Height);
-                        m_PaintRectangle(yLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                        m_PaintRectangle(yLabelRect, new ElvaRo.WPF.ChartingMVVM.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelY.m_fill,
                             false,
                             ElvaRo.RenderingDefinitions.RectangleRD.Empty,
@@ -530,7 +522,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             xLabelCenter.Y - yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2,
                             yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Width,
                             yAxis.m_miniScale.m_labelX.m_rectTextMeasured.Height);
-                        m_PaintRectangle(xLabelRect, new ElvaRo.RenderingDefinitions.PointFloat(.5f, .5f),
+                        m_PaintRectangle(xLabelRect, new ElvaRo.WPF.ChartingMVVM.PointFloat(.5f, .5f),
                             yAxis.m_miniScale.m_labelX.m_fill,
                             false,
                             ElvaRo.RenderingDefinitions.RectangleRD.Empty,
@@ -595,13 +587,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             // ScaleBreakIndex. Nothing is released when strip is null.
             if (strip!=null && 0 <= strip.ScaleBreakIndex)
             {
-                if (null != axis.anfhs)
+                if (null != axis.m_ddMajorGrid0)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.anfhs);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.m_ddMajorGrid0);
                 }
-                if (null != axis.anfhu)
+                if (null != axis.m_ddMajorGrid1)
                 {
-                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.anfhu);
+                    global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axis.m_ddMajorGrid1);
                 }
             }
         }
@@ -1013,11 +1005,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         firstBreak = secondBreak = null;
                         // Only the first scale break found is drawn, and only when its style is
                         // not Invisible.
-                        xAxis.anfjr(ref firstBreak, ref secondBreak, ref breakStartPos, ref breakEndPos);
+                        xAxis.mudei(ref firstBreak, ref secondBreak, ref breakStartPos, ref breakEndPos);
 
-                        if (null != firstBreak && firstBreak.m_style != ScaleBreakStyle.Invisible)
+                        if (null != firstBreak && firstBreak.m_style != AxisRangeGapStyle.None)
                         {
-                            amxxl(xAxis, null, firstBreak);
+                            RenderScaleBreakGap(xAxis, null, firstBreak);
                         }
                     }
                     else

@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         double dValueX = solveResult.MinIndex / fastSampleDataBlockSeries.m_dSamplingFrequency + fastSampleDataBlockSeries.m_dFirstSampleTimeStamp;
                         double dValueY;
-                        fastSampleDataBlockSeries.ancdq(solveResult.MinIndex, out dValueY);
+                        fastSampleDataBlockSeries.mtzsd(solveResult.MinIndex, out dValueY);
                         solveResult.CoordTop = solveResult.CoordBottom = fastSampleDataBlockSeries.m_axisY.ValueToCoord(dValueY + fastSampleDataBlockSeries.m_dOffset, false);
                         solveResult.PointCount = 1;
 
@@ -232,17 +232,17 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // is read again after the call.
                         iFrameSampleCount = liteLineSeries.m_aSampleIndex[iFrameIndex];
                         iPointIndex = solveResult.MinIndex;
-                        liteLineSeries.ancfk(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
+                        liteLineSeries.TryGetPoint(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
                     }
                     else {
                         int iFramePointIndex;
-                        iPointIndex = liteLineSeries.ancfi(cursor.m_dXValue, out iFrameIndex, out iFramePointIndex);
+                        iPointIndex = liteLineSeries.FindBlockForX(cursor.m_dXValue, out iFrameIndex, out iFramePointIndex);
                     }
                     iFrameSampleCount = liteLineSeries.m_aSampleIndex[iFrameIndex];
 
                     if (0 <= iPointIndex && iPointIndex < liteLineSeries.m_iActualPointCount) {
                         if(solveResult.SolveStatus != 0) {
-                            liteLineSeries.ancfk(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
+                            liteLineSeries.TryGetPoint(iPointIndex, ref iFrameIndex, ref iFrameSampleCount, out point);
                         }
 
                         solveResult.CoordTop = solveResult.CoordBottom = liteLineSeries.m_axisY.ValueToCoord(point.Y + liteLineSeries.m_dOffset, false);
@@ -482,14 +482,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// solid overlay while it is highlighted.
         /// </summary>
         private void amyae(HighLowSeriesBase series, bool bLess) {
-            float fTop = series.ancji;
-            float fBottom = series.ancjh;
+            float fTop = series.mtzyz;
+            float fBottom = series.mtzyy;
             int iLeft = (int)this.m_viewXY.m_drawRoundGraphRect.Left;
             int iTop = (int)this.m_viewXY.m_drawRoundGraphRect.Top;
             int iRight = (int)this.m_viewXY.m_drawRoundGraphRect.Right;
             int iBottom = (int)this.m_viewXY.m_drawRoundGraphRect.Bottom;
 
-            ColorRD rgbCurrentColor = series.anceo;
+            ColorRD rgbCurrentColor = series.m_colorSimpleHighlight;
 
             bool bBlink = series.IsHighlighted();
 
@@ -498,14 +498,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             if(bBlink) { //highlight found
                 if(series.m_mouseHighlight == Highlight.Blink) {
                     this.m_iActiveEffectCount++; //blink count start
-                    rgbCurrentColor = this.amwyg;//current color saved
+                    rgbCurrentColor = this.m_colorFillBlinkOnHighLowSeries;//current color saved
                 }
                 else {
-                    rgbCurrentColor = series.anceo;
+                    rgbCurrentColor = series.m_colorSimpleHighlight;
                 }
             }
 
-            series.amyys = bBlink;
+            series.m_bLastTranslation = bBlink;
 
             // The band starts at the smaller of the two coordinates, so top 200 and bottom 150
             // give a rectangle at 150 that is 50 tall.
@@ -549,10 +549,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (float)fBottom,
                             (float)(iRight - iLeft),
                             (float)(iBottom - fBottom) + 1),
-                        series.ancil);
+                        series.m_colorExceed);
 
                     //top limit rectangle
-                    m_rd.DrawRect(new RectangleRD((float)iLeft, (float)iTop, (float)(iRight - iLeft), (float)(fTop - iTop + 0.5f)), series.ancim);
+                    m_rd.DrawRect(new RectangleRD((float)iLeft, (float)iTop, (float)(iRight - iLeft), (float)(fTop - iTop + 0.5f)), series.m_colorDeceed);
                 }
                 else {
                     //top limit rectangle
@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (float)iTop, 
                             (float)(iRight - iLeft), 
                             (float)(fBottom - iTop)),
-                        series.ancil); 
+                        series.m_colorExceed); 
 
                     //bottom limit rectangle
                     m_rd.DrawRect(
@@ -571,7 +571,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             (float)fTop, 
                             (float)(iRight - iLeft), 
                             (float)(iBottom - fTop) + 1), 
-                        series.ancim); 
+                        series.m_colorDeceed); 
                 }
             }
             else {

@@ -123,16 +123,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			eventArgs.Handled = true;
 			foreach (HorizontalScrollBar horizontalScrollBar in m_listHorizontalScrollBars)
 			{
-				horizontalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
-				if (horizontalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				horizontalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
+				if (horizontalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
 				{
 					amxpc(this, horizontalScrollBar, 512u, "");
 				}
 			}
 			foreach (VerticalScrollBar verticalScrollBar in m_listVerticalScrollBars)
 			{
-				verticalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, DeviceButtonFlags.Wheel, true, false, false);
-				if (verticalScrollBar.m_interactionState == ScrollBarBase.ScrollBarState.FixedScrolling)
+				verticalScrollBar.InteractiveDeviceStateChanged(mouseEventArgs, UserInteractiveDeviceEventType.WheelScrolled, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, false, false);
+				if (verticalScrollBar.m_interactionState == UserInteractiveObject.InteractionState.Drag)
 				{
 					amxpc(this, verticalScrollBar, 512u, "");
 				}
@@ -237,23 +237,23 @@ namespace ElvaRo.WPF.ChartingMVVM
 			switch (m_chartType)
 			{
 				case ActiveView.View3D:
-					m_view3D.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					m_view3D.InteractiveDeviceStateChanged(mouseArgs, mouseArgs.EventType, this);
 					return;
 
 				case ActiveView.ViewPie3D:
-					m_viewPie3D.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					m_viewPie3D.InteractiveDeviceStateChanged(mouseArgs, mouseArgs.EventType, this);
 					return;
 
 				case ActiveView.ViewXY:
-					m_viewXY.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					m_viewXY.InteractiveDeviceStateChanged(mouseArgs, mouseArgs.EventType, this);
 					return;
 
 				case ActiveView.ViewPolar:
-					m_viewPolar.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					m_viewPolar.InteractiveDeviceStateChanged(mouseArgs, mouseArgs.EventType, this);
 					return;
 
 				case ActiveView.ViewSmith:
-					m_viewSmith.HandleMouseChartActivity(mouseArgs, mouseArgs.EventType, this);
+					m_viewSmith.InteractiveDeviceStateChanged(mouseArgs, mouseArgs.EventType, this);
 					return;
 
 				default:
@@ -275,14 +275,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			// One move arriving while a window is opening or closing is dropped, and both flags
 			// are cleared so the next move goes through.
-			if (m_bWindowChangingClosing || m_bWindowChangingOpening)
+			if (amxhq || m_bManipulationHandled)
 			{
 				DebugStats.LogTime("OnMouseMove() rejected @ {0}", new object[]
 				{
 					DateTime.Now.ToString()
 				});
-				m_bWindowChangingClosing = false;
-				m_bWindowChangingOpening = false;
+				amxhq = false;
+				m_bManipulationHandled = false;
 				return;
 			}
 			Action handleActions = delegate()

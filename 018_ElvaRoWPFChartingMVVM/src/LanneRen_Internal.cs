@@ -89,13 +89,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 StopCaching("");
             }
-            SetCacheCurrentXY(null);
+            setFontMeasurer(null);
             m_rdGDI.Dispose();
 
             m_rdGDI = null;
             m_destinationGDI = renderState;
             m_viewXY.FreeAllSeriesDrawData(false);
-            ApplyProportionChange();
+            InvalidateTitleLayout();
             ClearPositionOfTitles();
         }
 
@@ -153,7 +153,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (axis.m_bVisible)
                     {
-                        axis.m_title.m_fCalculatedRotation = -1f;
+                        axis.m_title.m_fAxisTitleSize = -1f;
                     }
                 }
             }
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (axis.m_bVisible)
                     {
-                        axis.m_title.m_fCalculatedRotation = -1f;
+                        axis.m_title.m_fAxisTitleSize = -1f;
                     }
                 }
             }
@@ -369,8 +369,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     float left = mapAxisX.ValueToCoord(mapBackground.m_dLongitudeMin, true);
                     float right = mapAxisX.ValueToCoord(mapBackground.m_dLongitudeMax, true);
-                    float top = map.m_axisY.GetCoordinate(mapBackground.m_dLatitudeMin);
-                    float bottom = map.m_axisY.GetCoordinate(mapBackground.m_dLatitudeMax);
+                    float top = map.m_axisY.ValueToCoordNonDPI(mapBackground.m_dLatitudeMin);
+                    float bottom = map.m_axisY.ValueToCoordNonDPI(mapBackground.m_dLatitudeMax);
 
                     // Top and bottom are swapped when needed, so the height is never negative
                     // whichever way the latitude axis runs.
@@ -382,21 +382,21 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bottom = temp;
                     }
 
-                    PointFloat pnScale = new PointFloat(0.5f, 0.5f);
-                    PointFloat pnPosition = new PointFloat((left + right) / 2, (top + bottom) / 2);
-                    SizeFloat size = new SizeFloat(right - left, top - bottom);
+                    ElvaRo.RenderingDefinitions.PointFloat pnScale = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+                    ElvaRo.RenderingDefinitions.PointFloat pnPosition = new ElvaRo.RenderingDefinitions.PointFloat((left + right) / 2, (top + bottom) / 2);
+                    ElvaRo.RenderingDefinitions.SizeFloat size = new ElvaRo.RenderingDefinitions.SizeFloat(right - left, top - bottom);
                     ElvaRo.WPF.ChartingMVVM.BitmapFill fill = new ElvaRo.WPF.ChartingMVVM.BitmapFill(null);
 
                     // The source image is copied for each draw, and the fill is disposed after the
                     // blit.
-                    System.Drawing.Bitmap drawingBitmapFill = GraphicsBitmap.QuickCopyBitmap(mapBackground.m_drawingImage);
+                    System.Drawing.Bitmap drawingBitmapFill = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage(mapBackground.m_imageData);
                     fill.m_enumLayout = ElvaRo.WPF.ChartingMVVM.BitmapFillLayout.Stretch;
-                    fill.m_colorMix = ElvaRo.RenderingDefinitions.ColorRD.White;
-                    GraphicsBitmap gb = new GraphicsBitmap(drawingBitmapFill);
-                    fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(BitmapFrameConverter.DrawingBitmapToBitmapFrame(gb));
+                    fill.m_imageTintColor = ElvaRo.RenderingDefinitions.ColorRD.White;
+                    ElvaRo.RenderingDefinitions.IBitmapData gb = new ElvaRo.RenderingEngine.BitmapDataWinForms(drawingBitmapFill, false);
+                    fill.m_image = System.Windows.Media.Imaging.BitmapFrame.Create(new ElvaRo.RenderingEngine.BitmapDataWpf(gb).GetImage(gb));
 
                     m_rdGDI.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
-                    m_rdGDI.BitBltRect(
+                    m_rdGDI.DrawBitmapFill(
                         pnScale,
                         pnPosition,
                         size,
@@ -764,7 +764,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// skipped and the stencil is not cleared here.
 				if (rd.Width > 0 && rd.Height > 0)
 					{
-					DrawRectFillGDI(rd, layerFill, false);
+					FillRectangle(rd, layerFill, false);
 
 					// Clear
 					m_rdGDI.ResetClipPaths();
@@ -779,7 +779,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool bIndividualLineStyle = false;
 			LineStyle lineStyle = null;
 
-			GetLayerLineStyle(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
+			GetLineDrawingSettings(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
 
 			// Border lines are drawn here only when the layer shows them (GetLayerLineStyle), and only
 			// for region layers.
@@ -825,8 +825,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // city points are drawn.
             for (int i = 0; i < iIndex; i++)
             {
-                GraphicElement geCities = m_rdGDI.MakeShapeListDrawData(m_viewXY.m_map.m_listCityShapeLocations[i].ToArray(), GraphicsConverter.PointStyleToDrawingColor(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), ElvaRo.RenderingDefinitions.PointColoringTarget.Off, null);
-                m_rdGDI.DrawWithDrawData(geCities, true);
+                global::RenderPrimitive geCities = m_rdGDI.CreatePoints(m_viewXY.m_map.m_listCityShapeLocations[i].ToArray().ToRenderingType(), ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(m_viewXY.m_map.m_cityOptions.m_listPopulationCategories[i].m_pointStyle), PointColoringTarget.Off, null);
+                m_rdGDI.DrawPrimitive(geCities, true);
             }
 
             int iAnnotationCount = m_listMapItemNames.Count;
@@ -869,7 +869,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             map.m_listNonOverlapping.Add(element);
                             listBounds.Add(rdBounds);
                             listAzimut.Add(dAzimut);
-                            map.m_listNonOverlappingShadow.AddRange(m_listMapItemNameShadows[i].MakeBufferedCopy(element));
+                            map.m_listNonOverlappingShadow.AddRange(m_listMapItemNameShadows[i].CreateShadowTexts(element));
                             iGenerated++;
                         }
                     }
@@ -895,7 +895,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 for (int i = 0; i < iAnnotationCount; i++)
                 {
                     BatchTextDrawItem element = m_listMapItemNames[i];
-                    listOverlap.AddRange(m_listMapItemNameShadows[i].MakeBufferedCopy(element));
+                    listOverlap.AddRange(m_listMapItemNameShadows[i].CreateShadowTexts(element));
                 }
 
                 if (0 < listOverlap.Count)

@@ -57,14 +57,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The colour or gradient layer goes first for every style except ColorOverBitmap,
             // which paints its colour after the bitmap so the colour lies on top.
             if ((fill.m_enumStyle != RectFillStyle.None) && (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)) 
-                PaintRectangle_LGA_norotation(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
+                amxky(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
 
             #endregion LGA_drawing_Fill
 
             // Bitmap size defaults to the bounds. With an inner border, each side below one pixel
             // is raised to one pixel, so 0.4 x 10 becomes 1 x 10. The border itself still uses the
             // original rcBounds.
-            SizeFloat rcBitmapfillBounds = new SizeFloat(rcBounds.Width, rcBounds.Height);
+            RenderingDefinitions.SizeFloat rcBitmapfillBounds = new RenderingDefinitions.SizeFloat(rcBounds.Width, rcBounds.Height);
 
             if ((enumBorderType != BorderType.None) && (0 < fBorderThickness))
             {
@@ -73,15 +73,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if ((rcBounds.Width < 1) && (rcBounds.Height < 1))
                     {
-                        rcBitmapfillBounds = new SizeFloat(1.0f, 1.0f);
+                        rcBitmapfillBounds = new RenderingDefinitions.SizeFloat(1.0f, 1.0f);
                     }
                     else if (rcBounds.Width < 1)
                     {
-                        rcBitmapfillBounds = new SizeFloat(1.0f, rcBounds.Height);
+                        rcBitmapfillBounds = new RenderingDefinitions.SizeFloat(1.0f, rcBounds.Height);
                     }
                     else if (rcBounds.Height < 1)
                     {
-                        rcBitmapfillBounds = new SizeFloat(rcBounds.Width, 1.0f);
+                        rcBitmapfillBounds = new RenderingDefinitions.SizeFloat(rcBounds.Width, 1.0f);
                     }
                 }
             }
@@ -108,8 +108,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // An index below zero means the image is not registered yet. A dynamic image
                     // is added again on every paint. The new index is stored back into the fill so
                     // the next call can reuse it.
-                    if ((fill.m_bitmapFill.m_iResourceId < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_iResourceId)))
-                        fill.m_bitmapFill.m_iResourceId = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
+                    if ((fill.m_bitmapFill.m_iResourceId < 0) || (m_rd.IsTextureDisposed(fill.m_bitmapFill.m_iResourceId)))
+                        fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(fill.m_bitmapFill.m_imageSource, fill.m_bitmapFill.m_iImageAlpha);
 
 
                     // The smoothing filter applies only while anti-aliasing is on. Otherwise stage
@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // pivot (50, -20). The centre moves by +50 in X and +20 in Y. Y is
                         // subtracted because screen Y grows downwards. The casts truncate each
                         // shift toward zero.
-                        PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
+                        RenderingDefinitions.PointFloat rotationcenter = new RenderingDefinitions.PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
 
                         PointFloat pivot = new PointFloat(((0.5f - pntRotationCenter.X) * rcBounds.Width), ((pntRotationCenter.Y - 0.5f) * rcBounds.Height));
                         PointFloat pivotRotated = MathRoutines.Rotate(new PointFloat(pivot.X, pivot.Y), MathRoutines.DegreesAsRadians(dCounterclockwiseRotationAngleDegrees));
@@ -150,7 +150,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         rotationcenter.Y -= (int)pivotRotated.Y;
 
                     
-                        m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(0.5f, 0.5f), rotationcenter,
+                        m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new RenderingDefinitions.PointFloat(0.5f, 0.5f), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
                             (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
@@ -161,8 +161,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Other layouts pass the relative rotation point straight through together
                         // with the rectangle centre.
-                        PointFloat rotationcenter = new PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
-                       m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
+                        RenderingDefinitions.PointFloat rotationcenter = new RenderingDefinitions.PointFloat(rcBounds.X + rcBounds.Width / 2, rcBounds.Y + rcBounds.Height / 2);
+                       m_bContainsBitmaps=  m_rd.DrawRotatedTexturedRect(new RenderingDefinitions.PointFloat(pntRotationCenter.X, pntRotationCenter.Y), rotationcenter,
                             rcBitmapfillBounds, fill.m_bitmapFill.m_iResourceId,
                             (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
                             fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
@@ -188,7 +188,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The colour is painted after the bitmap here so that it overlays the bitmap.
             if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
             {
-                PaintRectangle_LGA_norotation(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
+                amxky(rcBounds, pntRotationCenter, dCounterclockwiseRotationAngleDegrees, fill, true, !bLinePrimitive);
             }
             #endregion Fill Gradient / Bitmap / ColorOverBitmap
             #region Border
@@ -197,122 +197,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             if ((enumBorderType != BorderType.None) && (0 < fBorderThickness))
             {
                 m_rd.DrawRotatedBorder(rcBounds,
-                    new PointFloat(pntRotationCenter.X, pntRotationCenter.Y),
+                    new RenderingDefinitions.PointFloat(pntRotationCenter.X, pntRotationCenter.Y),
                     dCounterclockwiseRotationAngleDegrees, (ElvaRo.RenderingDefinitions.BorderType)enumBorderType, fBorderThickness,
                     colorBorder, colorShadow);
             }
             #endregion Border
-        }
-
-        /// <summary>
-        /// Integer-position variant for event markers. When bScissor is set, drawing is clipped to
-        /// the axis layout of the XY view.
-        /// </summary>
-        private void PaintRectangle_LGA_norotation(PointInt eventMarkerOrigin, PointFloat rotationCenter,
-            SizeInt eventMarkerSize, EventMarkerFill fill,
-            bool bScissor, double dCounterclockwiseRotationAngleDegrees, BorderType borderType, float borderThickness, ColorRD colorBorder, ColorRD colorShadow)
-        {
-            if (m_rd == null)
-                return;
-
-            if (fill.m_enumStyle == RectFillStyle.None)
-                if (borderType == BorderType.None || borderThickness <= 0)
-                    return;
-
-            RectangleRD scissorRD = RectangleRD.Empty;
-            if (bScissor)
-            {
-                scissorRD = m_rd.GetClipRect();
-                m_rd.SetScissorRectangle(m_viewXY.axisLayout);
-            }
-            ColorRD l_ColorUpLeft = fill.CustomColor1;
-            ColorRD l_ColorDownRight = fill.CustomColor2;
-            Direction l_enumGradientDirection = fill.m_enumGradientDirection;
-
-            // With no fill style only the border remains to be drawn, so the body is made
-            // transparent with no gradient.
-            if (fill.m_enumStyle == RectFillStyle.None)
-            {
-                l_ColorUpLeft = ColorRD.Transparent;
-                l_enumGradientDirection = Direction.None;
-            }
-            PointInt l_PointBitmapFill = new PointInt(eventMarkerOrigin.X, eventMarkerOrigin.Y);
-            SizeInt s_SizeBitmapFill = new SizeInt(eventMarkerSize.Width, eventMarkerSize.Height);
-            PointFloat rotationCenterF = new PointFloat(rotationCenter.X, rotationCenter.Y);
-
-            // For every style except ColorOverBitmap, the colour, gradient and border are drawn in
-            // this single call before any bitmap.
-            if (fill.m_enumStyle != RectFillStyle.ColorOverBitmap)
-            { 
-                m_rd.PaintRectangle(rotationCenterF,
-                    (PointFloat)l_PointBitmapFill,
-                    (SizeFloat)s_SizeBitmapFill,
-                    l_ColorUpLeft, l_ColorDownRight, (ElvaRo.RenderingDefinitions.Direction)(l_enumGradientDirection),
-                    dCounterclockwiseRotationAngleDegrees,
-                    (ElvaRo.RenderingDefinitions.BorderType)(borderType), borderThickness,
-                    colorBorder, colorShadow);
-            }
-
-
-            // The scissor is restored here and set again inside the bitmap block, so each pass
-            // leaves the clip as it found it.
-            if (bScissor)
-            {
-                m_rd.SetClipRect(scissorRD);
-            }
-
-            #region Fill Gradient / Bitmap / ColorOverBitmap
-
-            if (fill.m_enumStyle == RectFillStyle.Bitmap ||
-                fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-            {
-                RectangleRD scissorRD2 = RectangleRD.Empty;
-                if (bScissor)
-                {
-                    scissorRD2 = m_rd.GetClipRect();
-                    m_rd.SetScissorRectangle(m_viewXY.axisLayout);
-                }
-
-                // The image is registered on first use or re-added when it is dynamic, and the
-                // index is cached in the fill.
-                if ((fill.m_bitmapFill.m_iResourceId < 0) || (m_rd.CreateTexture(fill.m_bitmapFill.m_iResourceId)))
-                    fill.m_bitmapFill.m_iResourceId = m_rd.AddImage(fill.m_bitmapFill.m_bitmapFill, fill.m_bitmapFill.m_iImageAlpha);
-
-                float fShadowOffset = 0.0f;
-
-                if (borderType == BorderType.Inner)
-                {
-                    fShadowOffset = borderThickness;
-                }
-
-                m_bContainsBitmaps = m_rd.DrawRotatedTexturedRect(rotationCenterF,
-                    (PointFloat)l_PointBitmapFill,
-                    (SizeFloat)s_SizeBitmapFill,
-                    fill.m_bitmapFill.m_iResourceId,
-                    (ElvaRo.RenderingDefinitions.BitmapFillLayout)fill.m_bitmapFill.m_enumLayout,
-                    fill.m_bitmapFill.m_iImageWidth, fill.m_bitmapFill.m_iImageHeight,
-                    fill.m_bitmapFill.m_imageTintColor,
-                    dCounterclockwiseRotationAngleDegrees, fShadowOffset);
-
-                if (bScissor)
-                {
-                    m_rd.SetClipRect(scissorRD2);
-                }
-            }
-
-            // For ColorOverBitmap, the colour and the border are painted after the bitmap so that
-            // they cover it.
-            if (fill.m_enumStyle == RectFillStyle.ColorOverBitmap)
-            {
-                m_rd.PaintRectangle(rotationCenterF,
-                    (PointFloat)l_PointBitmapFill,
-                    (SizeFloat)s_SizeBitmapFill,
-                    l_ColorUpLeft, l_ColorDownRight, (ElvaRo.RenderingDefinitions.Direction)(l_enumGradientDirection),
-                    dCounterclockwiseRotationAngleDegrees,
-                    (ElvaRo.RenderingDefinitions.BorderType)(borderType), borderThickness,
-                    colorBorder, colorShadow);
-            }
-            #endregion Fill Gradient / Bitmap / ColorOverBitmap
         }
 
         #endregion RenderingRoutines

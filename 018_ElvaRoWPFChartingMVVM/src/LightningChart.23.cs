@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         extraPoints = 1;
                                     }
                                     System.Collections.Generic.List<int[]> segmentIndices = null;
-                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.angof(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true);
+                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.GetLineCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true);
                                     // continue goes straight to the next series. Points, event
                                     // markers, mask release and the VisibleXMin update of this
                                     // series are then skipped for this pass.
@@ -244,10 +244,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 // 300 px span and 1000 points, 300/500 gives 0.6.
                                                 // With 20000 points it gives 0.03, which is raised
                                                 // to 0.05.
-                                                float availableWidth = series.ancss - series.ancsr;
-                                                if (series.ancsu - series.ancst < availableWidth)
+                                                float availableWidth = series.m_fPrintXMax - series.m_fPrintXMin;
+                                                if (series.m_fPrintYMax - series.m_fPrintYMin < availableWidth)
                                                 {
-                                                    availableWidth = series.ancsu - series.ancst;
+                                                    availableWidth = series.m_fPrintYMax - series.m_fPrintYMin;
                                                 }
                                                 series.m_lineStyle.m_dWidth = (availableWidth / ((float)points.Length / 2d));
                                                 if (originalWidth < series.m_lineStyle.m_dWidth)
@@ -307,12 +307,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     series.m_iPointsPreviousUpdateLastSampleIndex = -1;
                                     if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries)
                                     {
-                                        ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries).ancgb = 0;
+                                        ((object)series as ElvaRo.WPF.ChartingMVVM.SeriesXY.FreeformPointLineSeries).m_iPointStartIndexMain = 0;
                                     }
                                     int[] pointIndices = null;
                                     // Points are always extracted as pass 0 with minX as the pass
                                     // start and one extra point, whatever pass this call is for.
-                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.anctg, out pointIndices);
+                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.m_fScrollModeShiftError, out pointIndices);
                                     // Same clip and mask order as for the lines, so points get the
                                     // same clip and mask.
                                     if (clipBeforeMask)
@@ -407,8 +407,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // keep one entry per list index.
             for (int index = 0; index < seriesCount; index++)
             {
-                blockSeries[index].anccz = true;
-                blockSeries[index].ancfo(minX, maxX, pass, passOption, ref colors, ref floatRows, ref valueGrids, ref floatRowSets, ref floatGridSets, ref valueGridSets, graphWidth, reversed, m_multiSeriesCommonProperties, true, index);
+                blockSeries[index].m_bRefreshAllDDFromBlocks = true;
+                blockSeries[index].RefreshRenderingData(minX, maxX, pass, passOption, ref colors, ref floatRows, ref valueGrids, ref floatRowSets, ref floatGridSets, ref valueGridSets, graphWidth, reversed, m_multiSeriesCommonProperties, true, index);
                 float segmentTop, segmentHeight;
                 blockSeries[index].m_axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
                 m_multiSeriesCommonProperties.Color[index] = blockSeries[index].m_color;
@@ -430,7 +430,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series.m_bVisible && series.m_iAssignXAxisIndex >= 0 && series.m_iAssignYAxisIndex >= 0)
                 {
                     // A series goes on when ancbp is at least 1 or amxxw accepts the range.
-                    if (series.ancbp >= 1 || series.amxxw(minX, maxX))
+                    if (series.m_iPointCountToRender >= 1 || series.inhwj(minX, maxX))
                     {
                         ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY = series.m_axisY;
                         if ((object)axisY != null && (object)series.m_axisX != null)
@@ -445,7 +445,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD seriesClip = graphRect;
                             // Clip, mask, Y limits and line width are set up only when ancbp is
                             // above 1.
-                            if (1 < series.ancbp)
+                            if (1 < series.m_iPointCountToRender)
                             {
                                 float top, height;
                                 axisY.GetGraphSegmentTopAndHeight(out top, out height);
@@ -606,23 +606,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // The scan position is saved, reset to the start of the range for
                             // angog, and restored at once, so line and point drawing do not see
                             // this extraction.
-                            int savedStartOffset = pointLineSeries.ancrk;
-                            int savedStartIndex = pointLineSeries.ancrm;
-                            double savedStartX = pointLineSeries.ancrl;
-                            pointLineSeries.ancrk = 0;
-                            pointLineSeries.ancrm = -1;
-                            pointLineSeries.ancrl = minX;
+                            int savedStartOffset = pointLineSeries.m_iShowFromPointIndex_XMinIndex;
+                            int savedStartIndex = pointLineSeries.m_iShowFromPointIndex;
+                            double savedStartX = pointLineSeries.m_dDrawFromMinValue;
+                            pointLineSeries.m_iShowFromPointIndex_XMinIndex = 0;
+                            pointLineSeries.m_iShowFromPointIndex = -1;
+                            pointLineSeries.m_dDrawFromMinValue = minX;
                             errorPoints = pointLineSeries.GetErrorDrawData(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
-                            pointLineSeries.ancrk = savedStartOffset;
-                            pointLineSeries.ancrm = savedStartIndex;
-                            pointLineSeries.ancrl = savedStartX;
+                            pointLineSeries.m_iShowFromPointIndex_XMinIndex = savedStartOffset;
+                            pointLineSeries.m_iShowFromPointIndex = savedStartIndex;
+                            pointLineSeries.m_dDrawFromMinValue = savedStartX;
                         }
                         else
                         {
-                            int savedFreeformIndex = freeformSeries.ancgd;
-                            freeformSeries.ancgd = 0;
+                            int savedFreeformIndex = freeformSeries.m_iErrorStartIndexMain;
+                            freeformSeries.m_iErrorStartIndexMain = 0;
                             errorPoints = freeformSeries.CalculateErrorPointCoords(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, passOption);
-                            freeformSeries.ancgd = savedFreeformIndex;
+                            freeformSeries.m_iErrorStartIndexMain = savedFreeformIndex;
                         }
                         pointCount = 0;
                         if (errorPoints != null)
@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     resolver = new LightningChart.CoordinateSolveHandler(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)).SolveYCoordAtXCoord);
                 }
-                seriesOption = pointLineSeries.ancdh;
+                seriesOption = pointLineSeries.m_bPointsAddedSinceCursorResolverFullUpdate;
             }
             else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase)
             {
@@ -802,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     markerList = blockSeries.m_listSeriesEventMarkers;
                     markers = markerList ?? global::tasph<ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker>.amsyy;
                 }
-                resolver = new LightningChart.CoordinateSolveHandler(blockSeries.ancdo);
+                resolver = new LightningChart.CoordinateSolveHandler(blockSeries.inhwc);
                 seriesOption = blockSeries.m_bPointsAddedSinceCursorResolverFullUpdate;
             }
             else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.StockSeries)

@@ -94,23 +94,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<RenderPrimitive> highLines = new List<RenderPrimitive>();
                 List<RenderPrimitive> lowPoints = new List<RenderPrimitive>();
                 List<RenderPrimitive> highPoints = new List<RenderPrimitive>();
-                List<HighLowSeriesBase.enrvr> segments = series.ancjy(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
+                List<HighLowSeriesBase.jmokf> segments = series.ancjy(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
-                    global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] points = segments[segmentIndex].anckp;
+                    global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] points = segments[segmentIndex].muaag;
                     // A segment with null points adds no fills or lines, but its markers are still
                     // evaluated.
                     if (points != null)
                     {
                         List<RenderPrimitive> segmentReverseFills = null;
-                        List<RenderPrimitive> segmentFills = m_rdGDI.CreateHighLowFill(points, series.ancji, series.ancjh, reversed, series.ancjn || series.ancjo, series.m_fill.m_color, series.m_fillReverse.m_color, out segmentReverseFills);
+                        List<RenderPrimitive> segmentFills = m_rdGDI.CreateHighLowFill(points, series.mtzyz, series.mtzyy, reversed, series.mtzze || series.mtzzf, series.m_fill.m_color, series.m_fillReverse.m_color, out segmentReverseFills);
                         fills.AddRange(segmentFills);
                         reverseFills.AddRange(segmentReverseFills);
                         if (series.m_bLineVisible || series.m_bLineVisibleLow)
                         {
                             bool highLineVisible = series.m_bLineVisible;
                             bool lowLineVisible = series.m_bLineVisibleLow;
-                            List<RenderPrimitive> lines = m_rdGDI.CreateLine(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
+                            List<RenderPrimitive> lines = m_rdGDI.CreateWickLines(points, lowLineVisible, highLineVisible, series.m_lineStyleLow, series.m_lineStyle);
                             if (lines[0] != null)
                             {
                                 lowLines.Add(lines[0]);
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.RenderingDefinitions.PointFloat[] lowPositions = null;
                         int[] colorIndices = null;
-                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.ancka(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
+                        ElvaRo.RenderingDefinitions.PointFloat[] highPositions = series.mtzzr(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minimum, 1, out lowPositions, 0d, out colorIndices);
                         if (highPositions != null)
                         {
                             // An AreaSeries never gets low markers, even when low points are
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // When limitFill is set, each fill group is first collected into a mask between
                 // amwbi and amwbj, together with the series mask if there is one, and only then
                 // painted.
-                bool limitFill = series.ancjo || series.ancjn;
+                bool limitFill = series.mtzzf || series.mtzze;
                 // This flag sets the step order. When it is true, the clip is applied before the
                 // mask and FillHighLowLimits paints through it. When it is false, the clip is
                 // applied after the mask and the fills are redrawn in plain colour.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         m_rdGDI.DrawPrimitives(highPoints);
                     }
                 }
-                amybj(minimum, maximum, series, 0);
+                RenderSeriesEventMarkers(minimum, maximum, series, 0);
             }
             // The clip is reset to the whole control so drawing after this method is not confined
             // to the last series' clipRect.
@@ -327,8 +327,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void FillHighLowLimits(HighLowSeriesBase series, bool reverse)
         {
-            float limitY1 = series.ancji;
-            float limitY2 = series.ancjh;
+            float limitY1 = series.mtzyz;
+            float limitY2 = series.mtzyy;
             int left = (int)m_viewXY.m_drawRoundGraphRect.Left;
             int top = (int)m_viewXY.m_drawRoundGraphRect.Top;
             int right = (int)m_viewXY.m_drawRoundGraphRect.Right;
@@ -341,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (series.m_mouseHighlight == Highlight.Blink)
                 {
                     m_iActiveEffectCount++;
-                    highlightColor = amwyg;
+                    highlightColor = m_colorFillBlinkOnHighLowSeries;
                 }
                 else
                 {

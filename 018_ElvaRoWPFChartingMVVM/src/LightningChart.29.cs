@@ -460,9 +460,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ser.m_bRefreshDraw = true;
 
                     // Check, whether series is visible.
-                    int validIndex = ser.anckg();
+                    int validIndex = ser.GetRenderDataIndex();
 
-                    if (ser.ancvm) // check, whether to draw polygon
+                    if (ser.m_bInsideStackSegment) // check, whether to draw polygon
                     {
                         // Draw only if the series is visible in clip area
 
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (ser.m_aCoordsEdges != null && 0 < ser.m_aCoordsEdges.Length)
                         {
                             RenderPrimitive geom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
-                            geom.AddPoints(ser.ancvp);
+                            geom.AddPoints(ser.m_aCoordsEdges.ToRenderingType());
                             geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(ser.m_fill.m_color));
                             this.m_rdGDI.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // Render outline.
                                 // Default to highlight border width whenever series SemiTransparent and no NonHighlightOutlines
-                                var geomOutline = this.m_rdGDI.CreateLine(ser.ancvp, false, ser.m_lineStyle, true);
+                                var geomOutline = this.m_rdGDI.CreateLine(ser.m_aCoordsEdges.ToRenderingType(), false, ser.m_lineStyle, true);
                                 this.m_rdGDI.DrawPrimitive(geomOutline, true);
                                 geomOutline.Dispose();
                             }
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
                             {
-                                x = ser.ancvn.X;
+                                x = ser.m_centerOfGravity.X;
                                 titleHAlign = Alignment.Center;
                             }
 
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.CenterOfGravity)
                             {
-                                y = ser.ancvn.Y;
+                                y = ser.m_centerOfGravity.Y;
                                 titleVAlign = Alignment.Center;
                             }
 
@@ -636,7 +636,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             titleGeom.m_rectFTextMeasured = this.amxcp(title.m_strTitleText, fScaledFont);
 
                             // Measure release for drop node.
-                            PointFloat rectCenter = this.GetLabelPosition(
+                            ElvaRo.RenderingDefinitions.PointFloat rectCenter = this.GetLabelPosition(
                                 titleGeom, this.amxcp);
                             // A rectangle of amvlr size centered on the point from amxqe. anbzg
                             // keeps it truncated to whole pixels, and Draw2DPolygonTitle draws the
@@ -685,7 +685,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private RenderPrimitive CreateClipAreaGeometry(SeriesBaseXY ser, double xMin, double xMax, float segTop, float segmentHeight)
         {
-            ClipArea[] clipAreas = ser.ancwk;
+            ser.muanx(); ClipArea[] clipAreas = ser.muanm?.ToArray();
             // Returns null when there are no clip areas, when either axis is unassigned, or when
             // the array is empty.
             if (clipAreas == null || ser.m_axisX == null || ser.m_axisY == null)
@@ -757,7 +757,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // even. Example: two X ranges, one out of view, plus one Y range give indexX 2 and
             // indexY 2, so four points and two bands.
             ElvaRo.RenderingDefinitions.PointFloat[] allArea =
-                new PointFloat[((indexX + indexY) / 2) * 2];
+                new ElvaRo.RenderingDefinitions.PointFloat[((indexX + indexY) / 2) * 2];
 
             int allAreaCount = 0;
 
@@ -1263,7 +1263,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // A blinking highlighted collection raises m_iActiveEffectCount by one each time it
                         // passes here.
-                        col.FreeDrawData(depth, false);
+                        col.mtuov(depth, false);
                         this.m_iActiveEffectCount++;
                     }
 
@@ -1271,11 +1271,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // nothing is drawn for them.
                     if (depth == 0)
                     {
-                        col.RebuildDrawDataGDI(xMin, xMax, 0);
+                        col.muagh(xMin, xMax, 0);
                     }
                     else if (depth == 1)
                     {
-                        col.RebuildDrawDataGDI(xMin, xMax, 1);
+                        col.muagh(xMin, xMax, 1);
                     }
 
                     // Check data stat validity.
@@ -1301,13 +1301,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         // Select geometry for the depth.
                         RenderPrimitive geom = null;
-                        if (depth == 0 && col.ancqh != null)
+                        if (depth == 0 && col.m_polyLineHighlightOff != null)
                         {
-                            geom = col.ancqh;
+                            geom = col.m_polyLineHighlightOff;
                         }
-                        else if (depth == 1 && col.ancqi != null)
+                        else if (depth == 1 && col.m_polyLineHighlightOn != null)
                         {
-                            geom = col.ancqi;
+                            geom = col.m_polyLineHighlightOn;
                         }
 
                         if (geom != null)

@@ -336,28 +336,6 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     return false;
   }
 
-  /// <summary>
-  /// A rotation within 0.001 radians of a whole turn counts as none, and both rotations are
-  /// skipped. Otherwise the direction is turned into the ellipse's frame, the edge point is found
-  /// from the half-width, the half-height and the slope -X/Y, and the result is turned back.
-  /// </summary>
-  private ElvaRo.RenderingDefinitions.PointFloat GetEllipseEdgePoint(
-    ElvaRo.RenderingDefinitions.PointFloat center,
-    ElvaRo.RenderingDefinitions.PointFloat point,
-    ElvaRo.RenderingDefinitions.RectangleRD rect,
-    double rotation)
-  {
-    bool flag = Math.Abs(rotation % (2.0 * Math.PI)) > 0.001;
-    ElvaRo.RenderingDefinitions.PointFloat direction = point - center;
-    if (flag)
-      direction.Rotate((float) rotation);
-    // The sign follows direction.Y, so both halves of the ellipse can be reached.
-    ElvaRo.RenderingDefinitions.PointFloat pointFloat = MathRoutines.amzam((float) ((double) rect.Width / 2.0), (float) ((double) rect.Height / 2.0), -direction.X / direction.Y) * ((double) direction.Y < 0.0 ? -1f : 1f);
-    if (flag)
-      pointFloat.Rotate(-(float) rotation);
-    return center - pointFloat;
-  }
-
   private void SetExportRenderStates(bool enabled)
   {
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, enabled);
@@ -461,8 +439,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     // the start. The highest-ranked slices are painted first and lower-ranked ones overdraw them,
     // so the draw loop's direction and the comparer's sign must change together.
     slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
-    List<global::taskd> list = amxrn(this.m_viewPie3D);
-    this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.anbdn);
+    ElvaRo.WPF.BindableCharting.RDLight3DList list = amxrn(this.m_viewPie3D);
+    this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.m_vLocation);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
@@ -533,8 +511,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         titlePosition.Y += (float) (listPieItem.m_title.m_worldOffset.m_dY + this.m_viewPie3D.m_dimensions.m_dHeight / 2.0);
         titlePosition.Z += (float) listPieItem.m_title.m_worldOffset.m_dZ;
         this.m_viewPie3D.CalcCameraProjectionScaling();
-        Vector2 vector2_1 = this.m_activeView3D.anbtu(titlePosition, false);
-        ElvaRo.RenderingDefinitions.PointFloat pointFloat = new ElvaRo.RenderingDefinitions.PointFloat(vector2_1.X, vector2_1.Y);
+        Vector2 vector2_1 = this.m_activeView3D.Convert3DWorldCoordToScreenCoordVector(titlePosition, false);
+        ElvaRo.WPF.ChartingMVVM.PointFloat pointFloat = new ElvaRo.WPF.ChartingMVVM.PointFloat(vector2_1.X, vector2_1.Y);
         string strTitleText = listPieItem.m_title.m_strTitleText;
         // The title text is swapped for the formatted value or percent only while amxtc draws it,
         // then put back, so the title's own text is kept between frames.

@@ -1119,7 +1119,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 Invalidate(InvalidateSeries.AreaSeries);
             if (zoombar.ViewXY.AreaSeries.Count > index)
             {
-                zoombar.ViewXY.AreaSeries[index].InternalInvalidateData(data, false);
+                zoombar.ViewXY.AreaSeries[index].m_ioAddPointsToArray(data, false);
                 if (ZoomChartOptions.AutoScaleForDataAdding)
                     AutoScaleZoombar();
             }
@@ -1135,7 +1135,7 @@ namespace ElvaRo.WPF.ChartingMVVM.CustomControls
                 Invalidate(InvalidateSeries.HighlowSeries);
             if (zoombar.ViewXY.HighLowSeries.Count > index)
             {
-                zoombar.ViewXY.HighLowSeries[index].InternalInvalidateData(data, false);
+                zoombar.ViewXY.HighLowSeries[index].HandlePointsChanged(data, false);
                 if (ZoomChartOptions.AutoScaleForDataAdding)
                     AutoScaleZoombar();
             }

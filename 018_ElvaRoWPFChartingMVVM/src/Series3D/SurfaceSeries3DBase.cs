@@ -22,6 +22,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
     [Description("Base class of the 3D surface series.")]
     public abstract class SurfaceSeries3DBase : SeriesBase3D
     {
+        // Read by View3D.3 GetAll3DSeriesCollectionCached (false: drawn before the point-line series), declared nowhere; value as
+        // 016's same list (View3D.2 :492 GetAll3DSeriesML, m_renderingOrder = BeforePointLineSeries by default) behaves.
+        internal bool m_Interpolate;
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Series3D/SurfaceSeries3DBase.cs: fields this class reads and never declared.
         internal ColorRD m_colorContourLine = ColorRD.Black;
 

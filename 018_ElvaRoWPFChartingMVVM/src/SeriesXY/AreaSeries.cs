@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // position past the axis maximum; the second is always set.
                 m_aHasPointsChangedSinceLastDrawdataUpdate[0] = !scrollCorrect;
                 m_aHasPointsChangedSinceLastDrawdataUpdate[1] = true;
-                nvjwv = true;
+                m_bPointsAddedSinceCursorResolverFullUpdate = true;
             }
             // Send event
             InvalidateChart();

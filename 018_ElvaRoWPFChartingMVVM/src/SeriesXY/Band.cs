@@ -1369,7 +1369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (m_chart.IsValidRef())
             {
                 return m_chart.RaiseEvent(DraggedByUser, this,
-                    m_userInteractiveDeviceEventArgs.OriginalMouseEventArgs);
+                    m_userInteractiveDeviceEventArgs.mouseEventArgs);
             }
             return false;
         }

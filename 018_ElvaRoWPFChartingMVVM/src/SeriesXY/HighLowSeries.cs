@@ -393,7 +393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // Slots past m_pointCount are spare capacity only.
                 Array.Copy(values, 0, m_points, m_iPointCount, values.Length);
                 m_iPointCount += values.Length;
-                UpdateDrawData();
+                UpdateDPValuesOfData();
 
                 // Update point count statistics
                 m_stat.PointCount = m_iPointCount;
@@ -952,6 +952,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
+        // Point count, published after the points are cleared (Clear sets it); declared in no 017/018 file. In the form of
+        // 015's FreeformPointLineSeries.PointCountProperty.
+        public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(HighLowSeries), new PropertyMetadata(0));
         public static readonly DependencyProperty PointsProperty =
             DependencyProperty.Register(
                 "Points",

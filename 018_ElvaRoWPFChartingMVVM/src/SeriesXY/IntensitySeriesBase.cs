@@ -40,6 +40,86 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			set => SetValue(ValueRangePaletteProperty, value);
 		}
 
+		// The public settings and data surface that the first-commit ZoomBar (CustomControls/ZoomBar.xaml.cs :1793-1848; 017's
+		// ZoomBar twin the same) copies from the master chart's intensity series to its own; declared in no 017/018 file.
+		// Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/IntensitySeriesBase.cs (written there from the 023 ZoomBar's
+		// same calls, which raise flag 32) over this class's fields; a change rebuilds the draw data (CachedDataMustBeRecalculated = 32). FullInterpolation,
+		// ShowNodes and Optimization are kept only (no part reads them, as in 015).
+		internal bool m_bFullInterpolation;
+		internal bool m_bShowNodes;
+		internal IntensitySeriesOptimization m_optimization;
+
+		/// <summary>Number of data columns (X).</summary>
+		public int SizeX
+		{
+			get { return m_iSizeX; }
+			set { m_iSizeX = value; }
+		}
+
+		/// <summary>Number of data rows (Y).</summary>
+		public int SizeY
+		{
+			get { return m_iSizeY; }
+			set { m_iSizeY = value; }
+		}
+
+		/// <summary>The data, indexed [column (X), row (Y)]. InvalidateData makes the chart take new values.</summary>
+		public IntensityPoint[,] Data
+		{
+			get { return m_data; }
+			set
+			{
+				m_data = value;
+				if (value != null)
+				{
+					m_iSizeX = value.GetLength(0);
+					m_iSizeY = value.GetLength(1);
+				}
+			}
+		}
+
+		/// <summary>Fill style.</summary>
+		public IntensityFillStyle Fill
+		{
+			get { return m_fillStyle; }
+			set { m_fillStyle = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
+		/// <summary>Wireframe type.</summary>
+		public SurfaceWireframeType WireframeType
+		{
+			get { return m_wireframeType; }
+			set { m_wireframeType = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
+		/// <summary>Contour line type.</summary>
+		public ContourLineTypeXY ContourLineType
+		{
+			get { return m_contourLineType; }
+			set { m_contourLineType = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
+		/// <summary>Full interpolation.</summary>
+		public bool FullInterpolation
+		{
+			get { return m_bFullInterpolation; }
+			set { m_bFullInterpolation = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
+		/// <summary>Show nodes.</summary>
+		public bool ShowNodes
+		{
+			get { return m_bShowNodes; }
+			set { m_bShowNodes = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
+		/// <summary>Performance optimization.</summary>
+		public IntensitySeriesOptimization Optimization
+		{
+			get { return m_optimization; }
+			set { m_optimization = value; InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); }
+		}
+
 		internal static void ValueRangePaletteChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			var series = (IntensitySeriesBase)d;

@@ -1,6 +1,6 @@
 // PixelColumnStatus: joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed; written there by an earlier session from the same callers).
 // Joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/SeriesXY/PixelColumnStatus.cs (namespace changed), the entry only:
-// here PointLineSeries hands each finished X range to the cursor solver as a LineSeriesLineSegment<LineSeriesAxisPoint>.
+// here PointLineSeries hands each finished X range to the cursor solver as a DrawColumnsOnAxisRange<DrawColumn> (ToDrawColumn).
 // PixelColumnStatus: PointLineSeries' points reduced to pixel columns
 // for the cursor resolver when only points are drawn, declared in no part. Written from its
 // writers in PointLineSeries.cs (UpdatePixelColumnStatus, which fills the entries through
@@ -31,5 +31,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 		/// <summary>Data index of the column's first point.</summary>
 		internal int m_iDataSetIndex;
+
+		// The cursor resolver (018 ProgressiveSingleLineSeriesBase, 016's DrawColumnsOnAxisRange<DrawColumn> lists
+		// m_aCursorResolverDataPage0/1) reads the same column as a DrawColumn: same seven values in the same order.
+		internal DrawColumn ToDrawColumn()
+		{
+			return new DrawColumn { iX = m_iOrgPixelVal, fFirstY = m_dActualMaxPixelVal, fLastY = m_dActualMinPixelVal, fMinY = m_dMinPixelVal, fMaxY = m_dMaxPixelVal, iPointsInColumn = m_iCount, iMinIndex = m_iDataSetIndex };
+		}
 	}
 }

@@ -539,7 +539,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // Series with clip areas use the general lookup instead of the column search.
             if (m_aClipAreas != null)
             {
-                return GetNearestDataPoint(refPos, cursor, out screenCoordinates);
+                return SolveIntersectingPoint(refPos, cursor, out screenCoordinates);
             }
 
 

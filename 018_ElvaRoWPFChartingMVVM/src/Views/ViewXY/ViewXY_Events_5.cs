@@ -102,7 +102,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
                                 else if (!HandleDeviceMoveActionForAxisScroll(eventArguments, eventType, bMouseOverView))
                                 {
-                                    CheckMouseOverAxesDividers(eventArguments, eventType, bMouseOverView);
+                                    HandleXAxesMouseInteraction(eventArguments, eventType, bMouseOverView);
                                 }
                             }
                             else if (m_mousedObject.Item is AxisXYBase)

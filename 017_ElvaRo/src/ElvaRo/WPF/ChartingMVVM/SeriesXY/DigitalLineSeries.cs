@@ -11,7 +11,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 
     using Osa = global::tasqq;
-    using PIDV_DigitalLineSeriesDrawType = global::jjknj;
+    using PIDV_DigitalLineSeriesDrawType = ElvaRo.RenderingDefinitions.RectType;
     using StringTable = global::jjkxj;
     using HighlightUtils = ElvaRo.Common.InternalExtensions.InternalExtensions;
     using PointDouble2D = ElvaRo.WPF.ChartingMVVM.PointDouble2D;
@@ -1015,7 +1015,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     m_dLastTransitionX = double.NaN;
                     m_dRunStartX = double.NaN;
                     m_bTransitionPending = false;
-                    m_currentDrawType = PIDV_DigitalLineSeriesDrawType.mtsld;
+                    m_currentDrawType = PIDV_DigitalLineSeriesDrawType.Undefined;
                     m_dLastSampleX = double.NaN;
                     m_bBinDataWrapped = false;
                     m_iBinIndexActive = 0;

@@ -40,6 +40,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <summary> Series points. This is a dependency property. </summary>
         [Description("Gets or sets series points. This is a dependency property.")]
 		public SeriesPoint[] Points { get { return (SeriesPoint[])GetValue(PointsProperty); } set { SetValue(PointsProperty, value); } }
+		// Point count, published after the points change (AddPoints sets it); declared in no 017/018 file. As 015's FreeformPointLineSeries.
+		public static readonly DependencyProperty PointCountProperty = DependencyProperty.Register("PointCount", typeof(int), typeof(FreeformPointLineSeries), new PropertyMetadata(0));
 		public static readonly DependencyProperty PointsProperty = 
 			DependencyProperty.Register(
 				"Points", // Name
@@ -3090,6 +3092,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		}
 
 		internal void UpdateLinePen() => m_linePen = ChartTools.CalcPolyLineStyleDrawDataInfo(m_lineStyle);
+
+		// Declared in no 017/018 file; as 015's FreeformPointLineSeries.OnPointsChanged: no regression or other point-derived
+		// cache in this series, the draw data is invalidated by the property change that follows each call.
+		internal void OnPointsChanged() { }
 		
 		/// <summary>
 		/// Resets every incremental start index to 0, so the next draw converts all points again,

@@ -16,6 +16,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [System.ComponentModel.Description("HighLow series.")]
     public class HighLowSeriesBase : PointLineSeriesBase, ITrackable, IRealtimeShiftable, IPerPointColoredSeries, IDataReader, ISingleLineSeriesSolveResultReturningSeries, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble2D>
     {
+        // Declared in no 017/018 file; as 015's HighLowSeriesBase.OnPointsChanged: no regression or other point-derived cache
+        // in this series, the stored indices are shifted by the caller.
+        internal void OnPointsChanged() { }
+        // Set by HighLowSeries whenever its points change (declared in no 017/018 file; nothing reads it). As 008's HighLowSeriesBase.
+        [NonSerialized] internal bool m_bPointsChanged;
         public HighLowSeriesBase()
         {
         }

@@ -15,6 +15,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 {
 	public partial class PointLineSeries
 	{
+        // m_oCurveFitting (first commit, PointLineSeries.cs variables; CurveFitting is declared in no 017/018 file, only CreateRegressionCoefficients below uses it)
+        [NonSerialized]
+        private CurveFitting m_oCurveFitting;
         internal void CreateRegressionCoefficients()
         {
             double[] dTPoints;

@@ -35,6 +35,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         [NonSerialized]
         internal List<global::ElvaRo.RenderingEngine.DrawData> m_ddErrorBarsY1 = new List<global::ElvaRo.RenderingEngine.DrawData>();
         #region Variables
+        // Fields that this class reads and writes and that no 017/018 file declares (015's PointLineSeries declares the same).
+        internal bool m_bDataRegisterSkipNextDrawdataUpdate;
+        internal bool m_bHasPointsChangedSinceLastRegress;
+        internal int m_iRegressionOldestPoint;
 
         /// <summary>
         /// Initial size of m_point -array in number of points in the array
@@ -46,8 +50,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal int m_iScrollModePointsKeepLevel = 5;
         [NonSerialized]
         private double[] m_aFactors;
-        [NonSerialized]
-        private CurveFitting m_oCurveFitting;
         [NonSerialized]
         private bool m_bRegressionDataMustBeCalculated = true;
         internal PointsType m_pointsType = PointsType.Points;
@@ -1752,7 +1754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public bool SolveNearestDataPointByValue(double xValue, double yValue, out double nearestPointXValue,
             out double nearestPointYValue, out int nearestIndex)
         {
-            return SolveNearestDataPointByValue(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
+            return FindNearestPoint(xValue, yValue, out nearestPointXValue, out nearestPointYValue,
                 out nearestIndex, m_pointsType, m_points, m_pointsWithErrors);
         }
 
@@ -2301,6 +2303,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         #endregion
 
         #region Regression
+        // Declared in no 017/018 file; as 015's PointLineSeries.OnPointsChanged: the points changed, the regression
+        // coefficients are calculated again when next read.
+        internal void OnPointsChanged()
+        {
+            m_bRegressionDataMustBeCalculated = true;
+        }
         /// <summary>
         /// Returns null when fitting is off. Otherwise it returns the last computed factors, which
         /// may be null if no fit has run yet.
@@ -2899,17 +2907,17 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     // resolver's lock.
                     lock (m_lockCursorResolverData)
                     {
-                        PixelColumnStatusSet<PixelColumnStatus> statusSet = new PixelColumnStatusSet<PixelColumnStatus>();
-                        statusSet.m_aStatuses = aStatusArray;
-                        statusSet.m_fMinX = (float)dChartXPos_Min;
-                        statusSet.m_fMaxX = (float)dChartXPos_Max;
+                        DrawColumnsOnAxisRange<DrawColumn> statusSet = new DrawColumnsOnAxisRange<DrawColumn>();
+                        statusSet.DrawColumns = System.Array.ConvertAll(aStatusArray, status => status.ToDrawColumn());
+                        statusSet.MinX = (float)dChartXPos_Min;
+                        statusSet.MaxX = (float)dChartXPos_Max;
                         if (callId == 1)
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValueSecondIndex.Add(statusSet);
+                            m_aCursorResolverDataPage1.Add(statusSet);
                         }
                         else
                         {
-                            m_aGeometrySegmentPixelValuesByXAxisValue.Add(statusSet);
+                            m_aCursorResolverDataPage0.Add(statusSet);
                         }
                     }
                 }

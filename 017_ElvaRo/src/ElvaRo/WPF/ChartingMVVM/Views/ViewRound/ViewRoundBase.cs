@@ -642,6 +642,28 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		}
 
 		/// <summary>
+		/// This is the same calculation as mtyau, but the zoomScale is applied as an absolute scale
+		/// rather than multiplied onto the current one.
+		/// </summary>
+		internal void mtyjn(PointInt coord, double zoomScale)
+		{
+			if (this.m_chart==null)
+			{
+				return;
+			}
+			if (System.Math.Abs(zoomScale) < 0.001)
+			{
+				zoomScale=0.001;
+			}
+			RD_DX::PointFloat graphSize=this.ViewSize;
+			RD_DX::PointFloat point=new RD_DX::PointFloat(coord.X, coord.Y);
+			RD_DX::PointFloat relative=point / graphSize;
+			RD_DX::PointFloat scaledSize=graphSize / (float)zoomScale;
+			RD_DX::PointFloat offset=relative * scaledSize;
+			RD_DX::PointFloat center=point - offset + ElvaRo.Common.InternalExtensions.InternalExtensions.LTC(this.m_rectfMarginArea) / graphSize * scaledSize + ElvaRo.Common.InternalExtensions.InternalExtensions.SizeToPF(this.m_rectfMarginArea) / graphSize * scaledSize / 2f;
+			this.ZoomAbsolute(this.CoordsToUCValue(center, false), zoomScale);
+		}
+		/// <summary>
 		/// This zooms by a relative factor about a pixel position. A factor smaller in magnitude
 		/// than 0.001, including any negative factor, is replaced by 0.001, so graphSize / factor
 		/// stays finite.

@@ -1,0 +1,14 @@
+// StatisticsAutoCalculationLevel: declared in no 017/018 file (PointLineSeries AddPoints compare the chart's
+// m_enumStatAutoCalcLevel with .Off, and nothing sets it in any flavour). Joined from 015_ElvaRo/src/ElvaRo/WPF/Charting/SeriesXY/
+// StatisticsAutoCalculationLevel.cs (written there from the same callers), namespace adapted; the chart's field keeps its default, Off.
+namespace ElvaRo.WPF.ChartingMVVM
+{
+	/// <summary>
+	/// How far the chart calculates series statistics by itself when points are added.
+	/// </summary>
+	internal enum StatisticsAutoCalculationLevel
+	{
+		/// <summary>No automatic statistics: an append that does not invalidate the chart skips the next draw-data update.</summary>
+		Off = 0
+	}
+}
