@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vLocation);
 
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, true);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
 			if (m_view3D.m_listWalls != null) //ORTHO WALLS
 			{
@@ -391,8 +391,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The background material and culling state are restored between the opaque and
 			// transparent wall passes, so amxsp starts from the same state each time.
 			m_rd.SetMaterial(m_view3D.m_materialDefault);
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bCullNone, false);
-			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_fFogEnd, ColorRD.Black.ToArgb());
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, false);
+			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.Ambient, ColorRD.Black.ToArgb());
 			#endregion
 
 
@@ -479,7 +479,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (ann.m_aIsDrawDataDirty[0])
 				{
-					ann.RebuildDrawData();
+					ann.UpdateLocationAndCrosshair();
 				}
 
 				m_rd.SetClipRect(RectangleRD.Empty);
@@ -542,7 +542,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
             m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferReadOnly);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
             m_rd.SetMaterial(m_activeView3D.m_materialDefault);
 
             List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxesAdded = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 listEngineAxesAdded.AddRange((IEnumerable<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>)listEngineAxesBackground);
 
             listEngineAxes = listEngineAxesAdded;
-            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.m_bDepthWrite, eDepthBufferMode.DepthBufferOn);
+            m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.Counterclockwise);
 
         }
 

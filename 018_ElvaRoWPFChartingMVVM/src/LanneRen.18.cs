@@ -905,8 +905,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ColorRD
                                     cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
                                 if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction
-                                        .anexe ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.anfmr)
+                                        .DraggingMaxNib ||
+                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMax)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
@@ -938,8 +938,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
                                 cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
-                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction.anexd ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.anfmq)
+                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction.DraggingMinNib ||
+                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMin)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {

@@ -881,12 +881,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_rd.InitializeXYDraw();
             }
             // Titles use amvfp here, where the other drawing uses amvfq.
-            this.m_rd.SetRenderState<ElvaRo.RenderingEngine.RenderingEngineBase.rsmpz>(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amuzz, RenderingEngineBase.rsmpz.amvfp);
+            this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, global::ElvaRo.RenderingDefinitions.ZBufferType.DontUseZBuffer);
             ElvaRo.RenderingDefinitions.PointFloat mixPoint = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
             // The box is drawn before the texts, so the text lands over the fill.
             this.m_PaintRectangle(rectangleRd, mixPoint.ToChartType(), title.m_fill, false, RectangleRD.Empty, title.m_dAngle, title.m_border.m_style, (float)title.m_border.m_dWidth, title.m_border.m_color1, title.m_border.m_color2, false);
             this.m_rd.DrawRotatedStringBatch(textCreationParamsList, false);
-            this.m_rd.SetRenderState(ElvaRo.RenderingEngine.RenderingEngineBase.DrawingSettings.amvac, true);
+            this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZWriteEnable, true);
             this.m_rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
         }
 
@@ -915,18 +915,18 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amud of 1. Only amua differs: the fade multiplier here, 1 otherwise.
             if (fadeAway)
             {
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amud, 1f);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amua, fadeFactor);
+                this.m_rd.CurrentEffectSetValue("FadeawayZ1", (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue("FadeawayA1", 1f);
+                this.m_rd.CurrentEffectSetValue("FadeawayZ2", (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue("FadeawayA2", fadeFactor);
                 this.m_rd.CurrentEffectCommitChanges();
             }
             else
             {
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvaс, (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amud, 1f);
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amvc, (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
-                this.m_rd.CurrentEffectSetValue(RenderingEngineBase.ShaderVariables.amua, 1f);
+                this.m_rd.CurrentEffectSetValue("FadeawayZ1", (float)(-this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue("FadeawayA1", 1f);
+                this.m_rd.CurrentEffectSetValue("FadeawayZ2", (float)(this.m_view3D.m_dimensions.m_dDepth / 2.0));
+                this.m_rd.CurrentEffectSetValue("FadeawayA2", 1f);
                 this.m_rd.CurrentEffectCommitChanges();
             }
         }

@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     DrawData.Dispose(info);
                 }
 
-                var bandsWithTextToRender = new List<List<TextHelpTransformedRD>>();
+                var bandsWithTextToRender = new List<List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>>();
                 var barsWithLabelsToRender = new List<BarSeries>();
                 var helpRenderRects = new List<RectangleRD>();
                 var zeroPositionRenderRects = new List<RectangleRD>();
@@ -322,7 +322,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             currentBarSeries.m_fill.m_bitmapFill.m_image != null &&
                             (currentBarSeries.m_fill.m_bitmapFill.m_iResourceId < 0 || m_rd.IsTextureDisposed(currentBarSeries.m_fill.m_bitmapFill.m_iResourceId)))
                         {
-                            currentBarSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_bitmapData, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
+                            currentBarSeries.m_fill.m_bitmapFill.m_iResourceId = m_rd.CreateTexture(currentBarSeries.m_fill.m_bitmapFill.m_imageSource, currentBarSeries.m_fill.m_bitmapFill.m_iImageAlpha);
                         }
                         // Ensure there is a fill for each bar.
                         while (currentBarSeries.m_barRenderingData.m_fills.Count < barsInSeriesCount)
@@ -524,15 +524,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             continue;
 
                         // Decide label font for bar, during render
-                        HighLowSeriesTitle labelFont = currentBarSeries.m_labelStyle.m_font;
+                        ElvaRo.RenderingDefinitions.SharedFont labelFont = currentBarSeries.m_labelStyle.m_font;
 
                         // Check what label sizing calc to be used for this bar
                         if (currentBarSeries.m_aValues[valsIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty ||
-                            currentBarSeries.m_aValues[valsIndex].amzit != labelFont.amswc)
+                            currentBarSeries.m_aValues[valsIndex].amzit != labelFont.Size)
                         {
                             //Recalc
                             currentBarSeries.m_aValues[valsIndex].amzis = amxcp(currentBarSeries.m_aValues[valsIndex].Text, labelFont);
-                            currentBarSeries.m_aValues[valsIndex].amzit = labelFont.amswc;
+                            currentBarSeries.m_aValues[valsIndex].amzit = labelFont.Size;
                         }
                         // Get label size
                         RectangleRD labelRect = currentBarSeries.m_aValues[valsIndex].amzis;
@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // For a rotated label, labelRect becomes the bounding box of the
                             // rotated text. At 90 degrees a 40 by 10 label becomes 10 by 40. Only
                             // the BarBottom placement reads this rotated size.
-                            RenderingEngineBase.amwrz(labelRect.Width, labelRect.Height, SharpDX.MathUtil.DegreesToRadians((float)currentBarSeries.m_labelStyle.m_dAngle), out float maxX, out float minX, out float maxY, out float minY);
+                            RenderingEngineBase.RotateRect(labelRect.Width, labelRect.Height, SharpDX.MathUtil.DegreesToRadians((float)currentBarSeries.m_labelStyle.m_dAngle), out float maxX, out float minX, out float maxY, out float minY);
 
                             labelRect.Width = maxX - minX;
                             labelRect.Height = maxY - minY;
@@ -576,7 +576,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // and axis reversal. For example, BarTop on a non-reversed axis with
                             // value -3 gives bTop false, so the label is anchored at the bar's
                             // lower screen edge. Other stacking modes look only at axis reversal.
-                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Points ||
+                            if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None ||
                                 m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                             {
                                 bTop = currentBarSeries.m_labelStyle.m_enumVertAlign == BarsTitleVerticalAlign.BarTop && ((!currentBarSeries.m_axisY.m_bReversed && 0 <= value) || (currentBarSeries.m_axisY.m_bReversed && value < 0))
@@ -590,7 +590,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             // Every stacking mode except Regular defers these labels to the final
                             // pass after all bars on this Y axis.
-                            bOutOfClippingRectTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Points;
+                            bOutOfClippingRectTest = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.None;
 
                             if (bTop)
                             {
@@ -734,14 +734,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                             m_rd.SetClipRect(plottingScreenRect);
                         }
 
-                        List<TextHelpTransformedRD> textForBar = new List<TextHelpTransformedRD>();
+                        List<ElvaRo.RenderingDefinitions.BatchTextDrawItem> textForBar = new List<ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
                         var textToTransform = currentBarSeries.m_aValues[valsIndex].amzis;
                         // textToTransform is passed by ref, and its size after this call, not
                         // labelRect, defines the label rectangle below.
-                        TextHelpTransformedRD textWithTransform = new TextHelpTransformedRD(currentBarSeries,
+                        ElvaRo.RenderingDefinitions.BatchTextDrawItem textWithTransform = new ElvaRo.RenderingDefinitions.BatchTextDrawItem(currentBarSeries,
                             null,
                             currentBarSeries.m_aValues[valsIndex].Text,
-                            new PointFloat(xp, yp),
+                            new ElvaRo.RenderingDefinitions.PointFloat(xp, yp),
                             labelFont,
                             currentBarSeries.m_labelStyle.m_color,
                             (ElvaRo.RenderingDefinitions.Alignment)hAlign,
@@ -751,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                         // Convert to rendererd physical coordinates, to ensure rendering coords match with the clipping test rect.
-                        PointFloat p = GetLabelPosition(textWithTransform, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat p = GetLabelPosition(textWithTransform, amxcp);
 
                         // Transformed label rectangle, also used for the label border
                         RectangleRD r = new(
@@ -773,10 +773,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // The origin is moved to the centre of r with centre alignment, so the
                             // text and its fill and border share one centre.
-                            textWithTransform.pOrigin.X = r.X + r.Width / 2;
-                            textWithTransform.pOrigin.Y = r.Y + r.Height / 2;
-                            textWithTransform.hAlignOrigin = ElvaRo.RenderingDefinitions.Alignment.Center;
-                            textWithTransform.vAlignOrigin = ElvaRo.RenderingDefinitions.Alignment.Center;
+                            textWithTransform.m_pnLocation.X = r.X + r.Width / 2;
+                            textWithTransform.m_pnLocation.Y = r.Y + r.Height / 2;
+                            textWithTransform.m_enumHorizontalAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
+                            textWithTransform.m_enumVerticalAlign = ElvaRo.RenderingDefinitions.Alignment.Center;
 
                             if (bOutOfClippingRectTest)
                             {

@@ -1,6 +1,7 @@
-// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwb (tick segment),
-// ibiwc (ticks inside the segment), ibiwe (label step), ibiwf (mini scale). 008's first commit calls them (LanneRen.19,
-// and the GDI chart pass) but their piece is lost. Joined at method level from the WinForms twin 011_ElvaRoWinFormsCharting/src
+// The chart's Y-axis pass ibivz(drawAxes, drawGrid, useRenderingEngine) and its helpers ibiwe (label step), ibiwf (mini
+// scale). 008's first commit calls them (LanneRen.19, and the GDI chart pass); their first-commit piece is LightningChart.13 (plain
+// names, declaration order ibiwa..ibiwi), whose bodies mostly run on names no part declares; its tick segment FillLinePoints (= 011
+// qbuet) and in-segment filter GetFilteredLinePointsY (= qbueu) are built and called here. Joined at method level from the WinForms twin 011_ElvaRoWinFormsCharting/src
 // LightningChart.18.cs RenderYAxes and LightningChart.19.cs qbuet/qbueu/qbuew/qbuex (first commit; the engine's mini scale qbuex
 // works on 008's first-commit MiniScale cache m_dOld*/m_strOldViewport*, as the GDI twin DrawYAxisMiniScale does): by the chart's declaration
 // order 011 qbuer..qbuex = 008 ibivz..ibiwf (011 qbuez/qbufa/qbufd = 008 ibiwh/ibiwi/ibiwl, same bodies). 011 names are mapped
@@ -302,7 +303,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         tickCount = tickValues.Length;
                     }
-                    // Two points per tick, written by ibiwb at pointIndex and pointIndex+1.
+                    // Two points per tick, written by FillLinePoints at pointIndex and pointIndex+1.
                     // pointIndex advances by 2 for every tick, labelled or not.
                     ElvaRo.RenderingDefinitions.PointFloat[] tickPoints = new ElvaRo.RenderingDefinitions.PointFloat[tickCount * 2];
                     int pointIndex = 0;
@@ -318,7 +319,7 @@ namespace ElvaRo.WinForms.Charting
                     for (int tickIndex = 0; tickIndex < tickCount; tickIndex++)
                     {
                         double tickValue = tickValues[tickIndex];
-                        ibiwb(majorTickStart, majorTickEnd, customTickLengths, axisContext.axisY, segmentTop, segmentHeight, tickPoints, pointIndex, tickValue, tickIndex);
+                        FillLinePoints(majorTickStart, majorTickEnd, customTickLengths, axisContext.axisY, segmentTop, segmentHeight, tickPoints, pointIndex, tickValue, tickIndex);
                         // Labels are only made on the axes pass, for ticks within [minimum,
                         // maximum] inclusive. Out-of-range ticks still get tick points.
                         // visibleLabelCount counts in-range ticks, not labels kept.
@@ -590,7 +591,7 @@ namespace ElvaRo.WinForms.Charting
                             }
                         }
                     }
-                    ElvaRo.RenderingDefinitions.PointFloat[] majorTickLines = ibiwc(tickPoints, segmentTop, segmentTop + segmentHeight);
+                    ElvaRo.RenderingDefinitions.PointFloat[] majorTickLines = GetFilteredLinePointsY(tickPoints, segmentTop, segmentTop + segmentHeight);
                     if (drawGrid)
                     {
                         RectangleRD previousGridClip = GetClipYAxes(useRenderingEngine);
@@ -701,7 +702,7 @@ namespace ElvaRo.WinForms.Charting
                         {
                             if (axisContext.axisY.gridTextRendererFontHash == null || !useRenderingEngine)
                             {
-                                ElvaRo.RenderingDefinitions.PointFloat[] minorTickLines = ibiwc(axisContext.axisY.customTickSymbol, segmentTop, segmentTop + segmentHeight);
+                                ElvaRo.RenderingDefinitions.PointFloat[] minorTickLines = GetFilteredLinePointsY(axisContext.axisY.customTickSymbol, segmentTop, segmentTop + segmentHeight);
                                 DrawLinesYAxes(useRenderingEngine, false, ref axisContext.axisY.gridTextRendererFontHash, minorTickLines, axisContext.axisY.m_minorTickStyle.natja.ToArgb(), null);
                             }
                             else
@@ -989,65 +990,6 @@ namespace ElvaRo.WinForms.Charting
                 // is abandoned.
                 ReportChartMessage(MessageSeverity.Warning, MessageType.Unknown, this, exception.ToString(), exception.StackTrace, false, exception);
             }
-        }
-
-        private static void ibiwb(int left, int right, double[] tickLengths, AxisY axisY, float coordMin, float coordMax, ElvaRo.RenderingDefinitions.PointFloat[] points, int index, double value, int tickIndex)
-        {
-            // The tick is a horizontal segment stored at index and index + 1. The caller must
-            // supply both slots. It must also supply tickLengths[tickIndex] when custom ticks are
-            // on.
-            points[index].Y = MathRoutines.RoundToInt(axisY.GetValueToCoordinatesConversionResult(value, coordMin, coordMax));
-            if (axisY.m_bCustomTicksEnabled)
-            {
-                // Near ends the tick at the right edge, Center centres it, and any other alignment
-                // starts it at the left edge.
-                if (axisY.m_majorTickStyle.m_enumAlignment == Alignment.Near)
-                {
-                    points[index].X = right - (float)tickLengths[tickIndex];
-                    points[index + 1].X = right;
-                }
-                else if (axisY.m_majorTickStyle.m_enumAlignment == Alignment.Center)
-                {
-                    float center = (right + left) / 2f;
-                    points[index].X = center - (float)tickLengths[tickIndex] / 2f;
-                    points[index + 1].X = center + (float)tickLengths[tickIndex] / 2f;
-                }
-                else
-                {
-                    points[index].X = left;
-                    points[index + 1].X = left + (float)tickLengths[tickIndex];
-                }
-            }
-            else
-            {
-                // Without custom ticks the segment spans the full width from left to right.
-                points[index].X = left;
-                points[index + 1].X = right;
-            }
-            // Both ends share one Y, so the segment is always horizontal.
-            points[index + 1].Y = points[index].Y;
-        }
-
-        private ElvaRo.RenderingDefinitions.PointFloat[] ibiwc(ElvaRo.RenderingDefinitions.PointFloat[] points, float min, float max)
-        {
-            if (min > max)
-            {
-                float temp = max;
-                max = min;
-                min = temp;
-            }
-            ElvaRo.RenderingDefinitions.PointFloat[] result = new ElvaRo.RenderingDefinitions.PointFloat[points.Length];
-            int count = points.Length;
-            int resultCount = 0;
-            for (int i = 0; i < count; i++)
-            {
-                if (min <= points[i].Y && points[i].Y <= max)
-                {
-                    result[resultCount++] = points[i];
-                }
-            }
-            System.Array.Resize<ElvaRo.RenderingDefinitions.PointFloat>(ref result, resultCount);
-            return result;
         }
 
         private int ibiwe(AxisBase axis, double minimum, double maximum, string formatSecondary, string formatPrimary, double[] tickValues, int tickCount, SharedFont font, LightningChart.dgjsu measureText, float availableSpace, ref int maxTextLength, ref int maxLabelExtent)

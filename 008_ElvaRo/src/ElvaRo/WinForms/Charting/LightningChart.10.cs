@@ -421,7 +421,7 @@ namespace ElvaRo.WinForms.Charting
                         else
                         {
                             if (
-                                !IsMapPathInsideRange( curRawLine, pntMap, draw_MapMinX, draw_MapMaxY,
+                                !UpdatePathGeometry_GeometryIntersectsWithRectangle( curRawLine, pntMap, draw_MapMinX, draw_MapMaxY,
                                                                      draw_MapMaxX, draw_MapMinY ) )
                             {
                                 hasReducedData = true;

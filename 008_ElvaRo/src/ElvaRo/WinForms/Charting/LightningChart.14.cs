@@ -630,7 +630,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					if (state.pwndr.m_minorGrid != null && state.pwndr.m_minorGrid.m_bVisible && !state.pwndr.m_bCustomTicksEnabled)
 					{
-						var minorGridPoints = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
+						var minorGridPoints = GetFilteredLinePointsX(minorTickPoints, state.pwndv, state.pwndw);
 						// Hardware grid shapes are cached per cache set and built only when null.
 						// The set-0 cache is released first when xqrnb reports it is stale.
 						if (cacheSet == 0)
@@ -708,7 +708,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						// The major grid span is widened by half a pixel on each side so lines at
 						// the exact ends are kept.
-						var majorGridPoints = RemoveTicksOutOfAxisRangeByX(majorTickPoints, state.pwndv - 0.5f, state.pwndw + 0.5f);
+						var majorGridPoints = GetFilteredLinePointsX(majorTickPoints, state.pwndv - 0.5f, state.pwndw + 0.5f);
 						if (cacheSet == 0)
 						{
 							if (hardwareRendering)
@@ -932,7 +932,7 @@ namespace ElvaRo.WinForms.Charting
 						// the clipped points differ from one segment to the next.
 						if (minorTickCache[axisIndex] == null || segment != null)
 						{
-							var points = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
+							var points = GetFilteredLinePointsX(minorTickPoints, state.pwndv, state.pwndw);
 							if (minorTickCache[axisIndex] != null)
 							{
 								DrawData.Dispose(minorTickCache[axisIndex]);
@@ -944,7 +944,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					else
 					{
-						var points = RemoveTicksOutOfAxisRangeByX(minorTickPoints, state.pwndv, state.pwndw);
+						var points = GetFilteredLinePointsX(minorTickPoints, state.pwndv, state.pwndw);
 						var shape = lmtlq.dycko(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None,
 							state.pwndr.m_minorTickStyle.natja.ToArgb(), ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
 						lmtlq.dyckj(shape, true);
@@ -974,7 +974,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 						if (majorTickCache[axisIndex] == null)
 						{
-							var points = RemoveTicksOutOfAxisRangeByX(majorTickPoints, state.pwndv, state.pwndw);
+							var points = GetFilteredLinePointsX(majorTickPoints, state.pwndv, state.pwndw);
 							if (state.pwndr.m_bCustomTicksEnabled)
 							{
 								// Custom-coloured major ticks are built into a temporary shape
@@ -1008,7 +1008,7 @@ namespace ElvaRo.WinForms.Charting
 						tickLineStyle.m_iPatternScale = 1;
 						tickLineStyle.m_dWidth = 1;
 						DrawDataGdi tickShape = null;
-						var points = RemoveTicksOutOfAxisRangeByX(majorTickPoints, lmtkp, lmtct - lmtkr);
+						var points = GetFilteredLinePointsX(majorTickPoints, lmtkp, lmtct - lmtkr);
 						if (state.pwndr.m_bCustomTicksEnabled)
 						{
 							lmtlq.dyckp(points, true, 1f, ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, ElvaRo.RenderingDefinitions.LineAntialias.None, 0, ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, tickColors,

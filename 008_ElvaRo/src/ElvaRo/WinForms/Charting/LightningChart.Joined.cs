@@ -636,35 +636,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_rectForVectorPrint)
         internal RectangleRD m_rectForVectorPrint;
 
-        // from 016 LanneRen.20.cs (RemoveTicksOutOfAxisRangeByX)
-        /// <summary>
-        /// Same as the Y filter but tests X, with bounds in either order and inclusive ends.
-        /// </summary>
-        private RenderingDefinitions.PointFloat[] RemoveTicksOutOfAxisRangeByX(RenderingDefinitions.PointFloat[] ticks, float xMinCoord, float xMaxCoord)
-        {
-            if (xMinCoord > xMaxCoord)
-            {
-                float tmp = xMaxCoord;
-                xMaxCoord = xMinCoord;
-                xMinCoord = tmp;
-            }
-
-            RenderingDefinitions.PointFloat[] newTicks = new RenderingDefinitions.PointFloat[ticks.Length];
-            int ticksCount = ticks.Length;
-            int newTicksCount = 0;
-
-            for (int index = 0; index < ticksCount; index++)
-            {
-                if (xMinCoord <= ticks[index].X && ticks[index].X <= xMaxCoord)
-                {
-                    newTicks[newTicksCount++] = ticks[index];
-                }
-            }
-
-            Array.Resize<RenderingDefinitions.PointFloat>(ref newTicks, newTicksCount);
-            return newTicks;
-        }
-
         // from 016 LightningChart.6.cs (GetModifierKeys)
         internal ElvaRo.Common.InternalEnums.ModKeys GetModifierKeys()
         {
@@ -1499,7 +1470,8 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // from 016 LanneRen.25.cs (DrawMapGeometryGDI, DrawMapBackgroundGDI), LightningChart.31.cs (DrawMapToCurrentSurfaceGDI under the first-commit
-        // name LightningChart.21 calls, ibizw — same (map, first, last layer) shape; DrawRegionGDI), LightningChart.MapLineStyle.cs (GetLayerLineStyle)
+        // name LightningChart.21 calls, ibizw — same (map, first, last layer) shape; DrawRegionGDI), LightningChart.MapLineStyle.cs (GetLayerLineStyle = the first-commit
+        // LightningChart.11 AssignDrawingStyles, which it calls)
         // and LightningChart.39.cs (MakePolygonAreaGDI, OptimizePolygon): the GDI twins of LightningChart.12 ibivi/ibivh/ibivj. The GDI device
         // m_rdGDI = lmtlq with gtawh's member map (SetClipRect dycla, DrawWithDrawData dyckj, MakeLineDrawData dyckn, ClearStencil dyckd,
         // AddDrawDataToStencil dyckc, ApplyStencil dycke, ExcludeDrawDataFromStencil dyckf, MakeRectangle dyckt, DrawRotatedTexturedRect dyclt);
@@ -1951,9 +1923,9 @@ namespace ElvaRo.WinForms.Charting
 			bool bIndividualLineStyle = false;
 			LineStyle lineStyle = null;
 
-			GetLayerLineStyle(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
+			AssignDrawingStyles(map, region, layer, ref bIndividualLineStyle, ref lineStyle);
 
-			// Border lines are drawn here only when the layer shows them (GetLayerLineStyle), and only
+			// Border lines are drawn here only when the layer shows them (AssignDrawingStyles), and only
 			// for region layers.
 			if (bIndividualLineStyle)
 				{
@@ -1964,90 +1936,6 @@ namespace ElvaRo.WinForms.Charting
 						lmtlq.dyckn(region.m_listADrawBorderCoords[j].ToRenderPoints(), false, lineStyle, true), true);
 				}
 			}
-
-        /// <summary>
-        /// Checks if layer type is Region, Land, Lake etc.. Checks also what are the drawing settings of those.
-        /// </summary>
-        /// <param name="map">Map that holds the layer options.</param>
-        /// <param name="region">Region whose own border line is used with individual drawing.</param>
-        /// <param name="layer">Layer of the region.</param>
-        /// <param name="bShowLine">Should we be drawing region border lines?</param>
-        /// <param name="lineStyle">Region border line settings.</param>
-        private static void GetLayerLineStyle(Map map, Region region, MapLayer layer, ref bool bShowLine, ref LineStyle lineStyle)
-        {
-            if (layer != null)
-            {
-                switch (layer.m_layerType)
-                {
-                    case MapLayer.LayerType.Lake:
-                        // For lakes and lands, showing the line depends on the layer options,
-                        // while the line's style depends on the layer's draw style. The casts
-                        // assume these layer types are always RegionLayer.
-                        bShowLine = map.m_lakeOptions.m_bShowLine;
-                        {
-                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                            {
-                                lineStyle = map.m_lakeOptions.m_lineStyle;
-                            }
-                        }
-                        break;
-                    case MapLayer.LayerType.Land:
-                        bShowLine = map.m_landOptions.m_bShowLine;
-                        {
-                            if (((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                            {
-                                lineStyle = map.m_landOptions.m_lineStyle;
-                            }
-                        }
-                        break;
-                    case MapLayer.LayerType.River:
-                        // Rivers and roads are shown whenever their draw style is anything but
-                        // Off. The casts assume a LineLayer.
-                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
-                        {
-                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                            {
-                                lineStyle = map.m_riverOptions.m_lineStyle;
-                            }
-                        }
-                        break;
-                    case MapLayer.LayerType.Road:
-                        bShowLine = ((LineLayer)(layer)).m_lineDrawStyle != Map.DrawStyle.Off;
-                        {
-                            if (((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                            {
-                                lineStyle = map.m_roadOptions.m_lineStyle;
-                            }
-                        }
-                        break;
-                    case MapLayer.LayerType.Other:
-                        bShowLine = map.m_otherOptions.m_bShowLine;
-                        if (layer is LineLayer && ((LineLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                        {
-                            lineStyle = map.m_otherOptions.m_lineStyle;
-                        }
-                        else if (layer is RegionLayer && ((RegionLayer)(layer)).m_lineDrawStyle == Map.DrawStyle.Options)
-                        {
-                            lineStyle = map.m_otherOptions.m_lineStyle;
-                        }
-                        break;
-                    default:
-                        break;
-                }
-            }
-            var lineLayer = layer as LineLayer;
-            var regionLayer = layer as RegionLayer;
-            // Individual draw style overrides any style chosen above with the region's own border
-            // style. This applies to every layer type.
-            if (lineLayer != null && lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
-            {
-                lineStyle = region.m_lineStyleBorder;
-            }
-            else if (regionLayer != null && regionLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
-            {
-                lineStyle = region.m_lineStyleBorder;
-            }
-        }
 
         /////////////////////////////////////////////////////////////////////
         // Method	:	DrawDataGdi MakePolygonAreaGDI(ElvaRo.RenderingDefinitions.PointFloat[] pointFloat, Fill fill)
@@ -2256,9 +2144,9 @@ namespace ElvaRo.WinForms.Charting
         }
 
         // from 016 LightningChart.RefreshRegion.cs (RefreshRegionDrawData under the name the first-commit UpdateMapData (LightningChart.10)
-        // calls, HEREmapMeat98t2 — same twelve parameters; and its path-in-range test IsMapPathInsideRange, which LightningChart.10's line
-        // pass calls as isLine_Intersected_By_Stencil_Rect with the same six). The first-commit rewrite LightningChart.11 CreateMapRegion stays
-        // out with its file. 016 -> 008: the region's draw-data fields are the same names here (Region.cs); ValuesToCoordsNonDPI =
+        // calls, HEREmapMeat98t2 — same twelve parameters; its path-in-range test IsMapPathInsideRange is the first-commit LightningChart.11
+        // UpdatePathGeometry_GeometryIntersectsWithRectangle (same six parameters and steps), which LightningChart.10's line pass calls too). The
+        // first-commit rewrite LightningChart.11 CreateMapRegion stays out (LightningChart.11.Uncalled.cs). 016 -> 008: the region's draw-data fields are the same names here (Region.cs); ValuesToCoordsNonDPI =
         // ViewXY.LocationToValueCoord (value to pixel, engine points; region border/triangle points converted with ToRenderPoints and back
         // with ToChartPoint into m_listADrawBorderCoords), Map m_xAxis / m_aLayers / m_iPanningAmountX/Y / m_bRefreshDrawData = natwa / naupq /
         // nvkjv/nvkjw (LightningChart.10 pans the lines by them at 016's statement) / nvkjh, the map's owner view = m_viewXY (UpdateMapData
@@ -2386,7 +2274,7 @@ namespace ElvaRo.WinForms.Charting
             LineStyle lineStyle = null;
             // lineStyle stays null when the layer's draw style is neither Options nor Individual.
             // In that case no border lines are built even if bShowLine is true.
-            GetLayerLineStyle(map, region, layer, ref bShowLine, ref lineStyle);
+            AssignDrawingStyles(map, region, layer, ref bShowLine, ref lineStyle);
             Maps.RegionLayer regionLayer = layer as Maps.RegionLayer;
             // The list of screen paths is rebuilt on every call. It is cleared again below when
             // the fill is rebuilt.
@@ -2419,7 +2307,7 @@ namespace ElvaRo.WinForms.Charting
                             global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = linePoints[0];
                             // A path is kept when its first point is inside the visible range or
                             // any of its segments reaches the range.
-                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || IsMapPathInsideRange(linePoints, firstPoint, xMin, yMax, xMax, yMin))
+                            if (xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax || UpdatePathGeometry_GeometryIntersectsWithRectangle(linePoints, firstPoint, xMin, yMax, xMax, yMin))
                             {
                                 global::ElvaRo.RenderingDefinitions.PointFloat[] screenPoints = null;
                                 // Screen points are computed only when no cached lines exist.
@@ -2521,7 +2409,7 @@ namespace ElvaRo.WinForms.Charting
                         global::ElvaRo.RenderingDefinitions.PointFloat firstPoint = polygon[0];
                         if (!(xMin <= firstPoint.X && firstPoint.X <= xMax && yMin <= firstPoint.Y && firstPoint.Y <= yMax))
                         {
-                            if (!IsMapPathInsideRange(polygon, firstPoint, xMin, yMax, xMax, yMin))
+                            if (!UpdatePathGeometry_GeometryIntersectsWithRectangle(polygon, firstPoint, xMin, yMax, xMax, yMin))
                             {
                                 // The polygon is outside the visible range. The region is marked
                                 // so the next call rebuilds it, because the polygon may come into
@@ -2657,71 +2545,6 @@ namespace ElvaRo.WinForms.Charting
                 drawnRegions.Add(region);
             }
         }
-
-        /// <summary>
-        /// Checks whether the region's path is within the graph's renderable area.
-        /// </summary>
-        /// <param name="points2D">Region's points.</param>
-        /// <param name="prevPoint">Start point.</param>
-        /// <param name="xMin">Visible X axis minimum.</param>
-        /// <param name="yMax">Visible Y axis maximum.</param>
-        /// <param name="xMax">Visible X axis maximum.</param>
-        /// <param name="yMin">Visible Y axis minimum.</param>
-        /// <returns>Whether the region is seen or not.</returns>
-        private static global::System.Boolean IsMapPathInsideRange(global::ElvaRo.RenderingDefinitions.PointFloat[] points2D, global::ElvaRo.RenderingDefinitions.PointFloat prevPoint, global::System.Single xMin, global::System.Single yMax, global::System.Single xMax, global::System.Single yMin)
-        {
-            var intersect = false;
-            var p1 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMin, yMax);
-            var p2 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMax, yMax);
-            var p3 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMin, yMin);
-            var p4 = new global::ElvaRo.RenderingDefinitions.PointFloat(xMax, yMin);
-            // A segment whose two ends lie beyond the same edge of the visible rectangle cannot
-            // cross it, so the four edge intersection tests are skipped for it.
-            PointFloat cross;
-            // The start point is tested by the caller, so the scan begins at the second point.
-            // Each segment runs from prevPoint to the current point.
-            for (var i = 1; i < points2D.Length && !intersect; i++)
-            {
-                global::ElvaRo.RenderingDefinitions.PointFloat point = points2D[i];
-                if (xMin <= point.X && point.X <= xMax && yMin <= point.Y && point.Y <= yMax)
-                {
-                    // One vertex inside the visible rectangle is enough for the path to be seen;
-                    // no edge test is needed.
-                    return true;
-                }
-                if (prevPoint.X <= xMin && point.X <= xMin || xMax <= prevPoint.X && xMax <= point.X || prevPoint.Y <= yMin && point.Y <= yMin || yMax <= prevPoint.Y && yMax <= point.Y)
-                {
-                    prevPoint = point;
-                    continue;
-                }
-                // The four edges are tested in turn: top (p1 to p2), right (p2 to p4), bottom (p3
-                // to p4) and left (p1 to p3). The first hit ends the scan.
-                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p1.ToChartPoint(), p2.ToChartPoint(), out cross);
-                if (intersect)
-                {
-                    break;
-                }
-                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p2.ToChartPoint(), p4.ToChartPoint(), out cross);
-                if (intersect)
-                {
-                    break;
-                }
-                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p3.ToChartPoint(), p4.ToChartPoint(), out cross);
-                if (intersect)
-                {
-                    break;
-                }
-                intersect = MathRoutines.CalcTwoLinesIntersection(prevPoint.ToChartPoint(), point.ToChartPoint(), p1.ToChartPoint(), p3.ToChartPoint(), out cross);
-                if (intersect)
-                {
-                    break;
-                }
-                prevPoint = point;
-            }
-            // False when the path has fewer than two points, because the loop body never runs.
-            return intersect;
-        }
-
 
         // from 016 LightningChart.31.cs (DrawMapPointsGDI, DrawMapPointsToCurrentSurfaceGDI): the GDI twin of LightningChart.12 ibivl (011
         // LanneRen.30:859 draws the cities so on its GDI device). m_rdGDI = lmtlq: SetClipRect / MakeShapeListDrawData / DrawWithDrawData(dd, true) /
@@ -6582,38 +6405,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below), under the first commit's name (LanneRen.23's
         // ClickOnAttributionText opens them when the map credit is clicked)
         internal List<string> lmtln = new List<string>();
-
-        // from 011 LightningChart.15.cs:371-399 (onMapCopyrightTextClick / openPage, the WinForms twin of 016 LightningChart.19:320
-        // m_annotationMapPowered_MouseClick), under the name ViewXY.3:245 calls; oapkk = lmtln: opens the map
-        // copyright annotation's links when it is clicked
-        internal void OnAnnotationInteracted(object sender, UserInteractiveDeviceEventArgs e)
-        {
-            foreach (string url in lmtln)
-            {
-                if (!string.IsNullOrEmpty(url))
-                    openPage(url);
-            }
-        }
-
-        private static void openPage(string page)
-        {
-            try
-            {
-                // On .NET 6, UseShellExecute defaults to false and must be true for a URL to open
-                // in its registered handler.
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo{FileName = page, UseShellExecute = true});
-            }
-            catch (System.ComponentModel.Win32Exception winErr)
-            {
-                // Only this error code shows a message. Other Win32 errors are not reported.
-                if (winErr.ErrorCode == -2147467259)
-                    MessageBox.Show(winErr.Message);
-            }
-            catch (Exception generalErr)
-            {
-                MessageBox.Show(generalErr.Message);
-            }
-        }
 
         // from 016 LightningChart.19.cs (DrawMapPoweredByText); text style m_fontRef / m_color = this flavour's FontReference /
         // m_colorRD, SharedFont.ToPlatFont = ChartExtensions.ToFont, annotation m_aIsDrawDataDirty = navfi (per sweep page),

@@ -26,7 +26,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/Axis3DBase.cs: fields this class reads and never declared.
         internal bool m_bSwitchGridFillOnAxisLast;
         internal double m_dLastGridFillGridRange;
-        internal AxisAction m_enumMouseActionState;
         #region Fields
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject1;
@@ -940,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else if (m_dimension == AxisDimension3D.X)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             else if (m_dimension == AxisDimension3D.Y)
             {
@@ -948,7 +947,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             else if (m_dimension == AxisDimension3D.Z)
             {
-                text = FormatAxisValue(m_dMaximum, "", "0.000", recalculateDivSpacing: true);
+                text = FormatAxisValue(m_dMaximum, "", "0.000", true);
             }
             return text;
         }
@@ -987,7 +986,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             {
                 axisLength = m_chart.m_iClientSizeW;
             }
-            float labelLength = jjkvf.mtxdd(labelRect, m_dLabelsAngle, start - end);
+            float labelLength = Tools3D.CalculateRectProjectionOnVector(labelRect, m_dLabelsAngle, start - end);
             if (labelLength < labelRect.Width)
             {
                 labelLength = labelRect.Width;
@@ -1323,8 +1322,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         private double GetDraggedLogValue(View3DBase view, SharpDX.Ray ray, double startValue)
         {
             SharpDX.Ray startRay = view.CreatePickRay(new SharpDX.Vector2(m_iDragStartX, m_iDragStartY));
-            m_dragPlane.Intersects(ref startRay, out var startPoint);
-            m_dragPlane.Intersects(ref ray, out var currentPoint);
+            m_dragPlane.Intersects(ref startRay, out SharpDX.Vector3 startPoint);
+            m_dragPlane.Intersects(ref ray, out SharpDX.Vector3 currentPoint);
             double coord = 0.0;
             double size = 0.0;
             double savedMinimum = m_dMinimum;
@@ -1826,7 +1825,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		protected override void Construct()
 		{
 			base.Construct();
-            m_axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.mtujm);
+            m_axisColor = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(DefaultColors.YAxis);
 			m_dAxisThickness = 0.5;
 			m_alignment = AxisAlignment3D.Outside;
 			m_dMinimum = 0.0;

@@ -242,7 +242,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                         false);
                 if (oAnn.m_eInteraction != UserInteractiveObject.InteractionState.Idle)
                 {
-                    m_Chart.OnAnnotationInteracted(oAnn, eventArguments);
+                    m_Chart.ClickOnAttributionText(oAnn, eventArguments);
                 }
                 oAnn.m_bUserInteraction = false;
                 oAnn.m_bSelected = false;
