@@ -1650,7 +1650,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_title.m_rectTextMeasured.Width,
                     axis.m_title.m_rectTextMeasured.Height);
 
-                m_PaintRectangle(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawItem1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
+                m_PaintRectangle(rInflatedRect, new PointFloat(0.5f, 0.5f), axis.m_title.m_fill, false, RectangleRD.Empty, axis.m_drawItem1.m_dAngle, axis.m_title.m_border.m_style, (float)axis.m_title.m_border.m_dWidth, axis.m_title.m_border.m_color1, axis.m_title.m_border.m_color2, false);
             }
 
             if (axis.m_drawItem2 != null && axis.m_units != null)
@@ -1666,7 +1666,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     axis.m_units.m_rectTextMeasured.Width,
                     axis.m_units.m_rectTextMeasured.Height);
 
-                m_PaintRectangle(rInflatedRect, (new PointFloat(0.5f, 0.5f)).ToRenderingType(), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawItem2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
+                m_PaintRectangle(rInflatedRect, new PointFloat(0.5f, 0.5f), axis.m_units.m_fill, false, RectangleRD.Empty, axis.m_drawItem2.m_dAngle, axis.m_units.m_border.m_style, (float)axis.m_units.m_border.m_dWidth, axis.m_units.m_border.m_color1, axis.m_units.m_border.m_color2, false);
             }
 
             // After any 2D background, the 3D view and projection matrices and the z-buffer are

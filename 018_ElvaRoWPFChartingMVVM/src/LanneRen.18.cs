@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         formatLabelsNumber = axisState.amykj.m_strLabelsNumberFormat;
                         iTickLength = 0;
                         iTickMinorLength = 0;
-                        labelState.amyka = axisState.amykj.anexw;
+                        labelState.amyka = axisState.amykj.m_labelsFontColor;
                         double yAxisMin = axisState.amykj.m_dMinimum;
                         double yAxisMax = axisState.amykj.m_dMaximum;
                         axisState.amyjz = axisState.amykj.m_labelsFont;

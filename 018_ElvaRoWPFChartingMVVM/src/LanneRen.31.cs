@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							numberFormat = axisContext.amykj.m_strLabelsNumberFormat;
 							majorTickLength = 0;
 							minorTickLength = 0;
-							labelState.amyka = axisContext.amykj.anexw;
+							labelState.amyka = axisContext.amykj.m_labelsFontColor;
 							axisMin = axisContext.amykj.m_dMinimum;
 							axisMax = axisContext.amykj.m_dMaximum;
 							axisContext.amyjz = axisContext.amykj.m_labelsFont;

@@ -594,7 +594,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // second.
                     twd = MathRoutines.RadiansAsDegrees(
                         MathRoutines.CalcAngleOfLineVectorDouble(
-                        ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(m_aCurrentPoints[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointFloat(m_aCurrentPoints[1])));
+                        m_aCurrentPoints[0], m_aCurrentPoints[1]));
 
                 }
             }

@@ -993,7 +993,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							if (m_rd != null)
 							{
-								m_rd.EndScene(true);
+								m_rd.SetSizeChanged(true);
 							}
 							amxku();
 						}
@@ -1090,14 +1090,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 			if (m_viewXY != null)
 			{
 				m_viewXY.FreeDrawData();
-				m_viewXY.AcquireSeriesExtentsChangedFootprintSlow();
+				m_viewXY.anapj();
 				m_viewXY.FreeAllLegendBoxIconData();
 				m_viewXY.PendingFreeLegendBoxIconData();
 				m_viewXY.FreeAxesDrawData();
 				m_viewXY.anbcg();
 				if (m_viewXY.m_map != null)
 				{
-					m_viewXY.m_map.FreeAllDrawData(true);
+					m_viewXY.m_map.RequestRecreate(true);
 				}
 				m_bMapDataDirty = true;
 				if (m_viewXY.m_listPersistentRenderingLayers != null)
@@ -1170,14 +1170,47 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			double actualWidth = base.ActualWidth;
 			double actualHeight = base.ActualHeight;
-			UpdateControlDimensions(actualWidth, actualHeight);
+			UpdateRenderSize(actualWidth, actualHeight);
 			if (m_viewXY != null)
 			{
-				m_viewXY.Refresh();
+				m_viewXY.anapq();
 			}
 			ReleaseAssets(true);
 			InvalidateTitleLayout();
 			InvalidateChart();
+		}
+
+		// FreeScrollBarDrawData and OnRenderingReleaseOldAccess (ReleaseAssets' calls, declared nowhere): 016's FreeScrollBarDrawData and
+		// FreeAllFillDrawData at the same steps (016 LightningChart.5 :551-552; written there from the same calls, LightningChart.WpfImage.cs).
+		// The scroll bars release as ViewBase.ResetScrollbarsDrawData does; the fills are the chart-held ones this flavour declares.
+		internal void FreeScrollBarDrawData()
+		{
+			if (m_listHorizontalScrollBars != null)
+			{
+				foreach (HorizontalScrollBar s in m_listHorizontalScrollBars)
+				{
+					s.ReleaseRenderResources();
+				}
+			}
+			if (m_listVerticalScrollBars != null)
+			{
+				foreach (VerticalScrollBar s in m_listVerticalScrollBars)
+				{
+					s.ReleaseRenderResources();
+				}
+			}
+		}
+
+		internal void OnRenderingReleaseOldAccess()
+		{
+			Fill[] fills = { m_fillBackground, m_fillBlinkOnMap, m_fillBlinkOnPolarSector };
+			foreach (Fill fill in fills)
+			{
+				if (fill != null)
+				{
+					fill.FreeDrawData();
+				}
+			}
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// (also moved here verbatim, uncalled, on names declared nowhere: multiTouchZoomAtTouchPoint, isRegeditSetTo64Bit, onHeadlessSizeChanged)
+// (also moved here verbatim, uncalled, on names declared nowhere: isRegeditSetTo64Bit, onHeadlessSizeChanged)
 // Out of the build: first-commit method bodies of LanneRen.9.cs replaced by 016's (method-level join), kept verbatim.
 // Each is a rewrite on members declared nowhere; the built method of the same name takes 016's body.
 using System;
@@ -745,48 +745,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 			}
 			return barDataList.Count;
-		}
-
-		private void multiTouchZoomAtTouchPoint(ref bool _multiTouchDragOngoing, float delta, float distanceScreen)
-		{
-			Views.ViewRound.ViewRoundBase rd = null;
-			switch (m_chartType)
-			{
-				case ActiveView.ViewPolar:
-					{
-						rd = m_viewPolar;
-						break;
-					}
-				case ActiveView.ViewSmith:
-					{
-						rd = m_viewSmith;
-						break;
-					}
-				default:
-					{
-						// View types other than Smith use the polar view.
-						rd = m_viewPolar;
-						break;
-					}
-			}
-
-			#region The multi touch zoom event handling.
-
-			if (_multiTouchDragOngoing == false)
-			{
-				BeginUpdateChange();
-				_multiTouchDragOngoing = true;
-			}
-
-			if (this.isRunningRender3D_lockedState)
-			{
-				rd.setMouseDownPointForRotation(m_fTouchMoveX, m_fTouchMoveY);
-				this.isRunningRender3D_lockedState = false;
-			}
-
-			#endregion
-
-			rd.Pan(delta, distanceScreen);
 		}
 
 		internal static bool isRegeditSetTo64Bit()

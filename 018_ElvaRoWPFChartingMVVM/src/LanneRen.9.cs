@@ -968,6 +968,48 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 
+		private void multiTouchZoomAtTouchPoint(ref bool _multiTouchDragOngoing, float delta, float distanceScreen)
+		{
+			Views.ViewRound.ViewRoundBase rd = null;
+			switch (m_chartType)
+			{
+				case ActiveView.ViewPolar:
+					{
+						rd = m_viewPolar;
+						break;
+					}
+				case ActiveView.ViewSmith:
+					{
+						rd = m_viewSmith;
+						break;
+					}
+				default:
+					{
+						// View types other than Smith use the polar view.
+						rd = m_viewPolar;
+						break;
+					}
+			}
+
+			#region The multi touch zoom event handling.
+
+			if (_multiTouchDragOngoing == false)
+			{
+				BeginUpdateChange();
+				_multiTouchDragOngoing = true;
+			}
+
+			if (this.isRunningRender3D_lockedState)
+			{
+				rd.mtykb(m_fTouchMoveX, m_fTouchMoveY);
+				this.isRunningRender3D_lockedState = false;
+			}
+
+			#endregion
+
+			rd.mtykc(delta, distanceScreen);
+		}
+
 		private void multiTouchSingleTouchInTwoTouches(ref bool _multiTouchDragOngoing, double deltaL, ref bool allowTouchPoints)
 		{
 			if (allowTouchPoints == false)

@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // dropped afterwards.
             for (int i = 0; i < walls.Count; i++)
             {
-                m_rd.CalculateWallDistance(walls[i].m_ddWall, ref eye, ref walls[i].anbvk);
+                m_rd.CalculateWallDistance(walls[i].m_ddWall, ref eye, ref walls[i].m_vDistanceCamera);
             }
 
             List<WallBase> toRender = new List<WallBase>();
@@ -175,9 +175,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             // Descending order: larger anbvk comes first. List.Sort is not stable, so walls with
             // equal values can come out in any order.
-            if (first.anbvk > second.anbvk)
+            if (first.m_vDistanceCamera > second.m_vDistanceCamera)
                 return -1;
-            if (first.anbvk == second.anbvk)
+            if (first.m_vDistanceCamera == second.m_vDistanceCamera)
                 return 0;
             return 1;
         }

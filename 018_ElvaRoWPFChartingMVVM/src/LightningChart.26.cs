@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 bool atBarTop = default;
                                 int distance = barSeries.m_labelStyle.m_iDistance;
                                 float borderWidth = (float)barSeries.m_labelStyle.m_border.m_dWidth;
-                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Adjacent || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
+                                if (m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.None || m_viewXY.m_barViewOptions.m_enumStacking == BarsStacking.Stack)
                                 {
                                     // With Adjacent or Stack, the anchor edge depends on the
                                     // alignment, the axis reversal and the sign of the value. For
@@ -394,7 +394,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // Deferred labels are drawn after all series on this Y axis have
                                 // drawn their bars, so a later series cannot paint over an earlier
                                 // series' label.
-                                deferLabel = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.Adjacent;
+                                deferLabel = m_viewXY.m_barViewOptions.m_enumStacking != BarsStacking.None;
                                 if (atBarTop)
                                 {
                                     labelY = MathRoutines.RoundToInt(barRect.Y);

@@ -416,7 +416,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The measured label size gives the background rectangle, centred on the
 						// point amxqe returns for the label.
 						axisY.m_miniScale.m_labelY.m_rectTextMeasured = amxcp(labelText, axisY.m_miniScale.m_labelY.m_font);
-                        PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelY.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelY.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelY.m_dAngle, axisY.m_miniScale.m_labelY.m_border.m_style, (float)axisY.m_miniScale.m_labelY.m_border.m_dWidth, axisY.m_miniScale.m_labelY.m_border.m_color1, axisY.m_miniScale.m_labelY.m_border.m_color2);
 					}
@@ -493,7 +493,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			            renderInfos.AddRange(axisY.m_miniScale.m_labelX.m_shadow.CreateShadowTexts(labelInfo));
 			            renderInfos.Add(labelInfo);
 			            axisY.m_miniScale.m_labelX.m_rectTextMeasured = m_rdGDI.MeasureText(labelText, axisY.m_miniScale.m_labelX.m_font);
-                        PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
+                        ElvaRo.RenderingDefinitions.PointFloat labelCenter = GetLabelPosition(labelInfo, amxcp);
 					    RectangleRD labelRect = new RectangleRD(labelCenter.X - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width / 2, labelCenter.Y - axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height / 2, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Width, axisY.m_miniScale.m_labelX.m_rectTextMeasured.Height);
 					    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), axisY.m_miniScale.m_labelX.m_fill, false, RectangleRD.Empty, axisY.m_miniScale.m_labelX.m_dAngle, axisY.m_miniScale.m_labelX.m_border.m_style, (float)axisY.m_miniScale.m_labelX.m_border.m_dWidth, axisY.m_miniScale.m_labelX.m_border.m_color1, axisY.m_miniScale.m_labelX.m_border.m_color2);
 					}
@@ -587,7 +587,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     rectCenter.Y -= (int)rotatedOffset.Y;
                     m_rdGDI.DrawBitmapFill(new PointFloat(0.5f, 0.5f).RDConv(), 
 					                         rectCenter.RDConv(),
-					                         size,
+					                         size.ToRenderingType(),
                                              fill.m_bitmapFill, angle, borderInset);
 				}
 				else
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                  	PointFloat rectCenter = new PointFloat(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
 					m_rdGDI.DrawBitmapFill(rotationCenter.RDConv(),
 					                     rectCenter.RDConv(),
-					                     size,
+					                     size.ToRenderingType(),
                                          fill.m_bitmapFill,
                                          angle, borderInset); 
 				}
@@ -704,8 +704,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		}
 
 		/// <summary>
-		/// The brush centre is moved the same way as a bitmap with Unchanged layout. BottomToTop
-		/// passes amvlw as both colours, which gives a single-colour brush.
+		/// The brush centre is moved the same way as a bitmap with Unchanged layout. Solid
+		/// passes m_color as both colours, which gives a single-colour brush.
 		/// </summary>
 		private void RenderFill(RectangleRD rect, PointFloat rotationCenter, double angle, Fill fill, bool rotated)
 		{
@@ -730,16 +730,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Other cases get a brush built from the centre and size.
 				if (angle % 90 == 0 && anchor.X == 0.5 && anchor.Y == 0.5)
 				{
-					brush = m_rdGDI.CreateRectangle(rect, angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
+					brush = m_rdGDI.CreateRectangle(rect, angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, totalDirection);
 				}
 				else
 				{
-					brush = m_rdGDI.CreateRectangle(gradientCenter, rectCenter, width, height, (float)angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient);
+					brush = m_rdGDI.CreateRectangle(gradientCenter.ToRenderingType(), rectCenter.ToRenderingType(), width, height, (float)angle, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient);
 				}
 			}
 			else
 			{
-				brush = m_rdGDI.CreateRectangle(rect, 0, fill.m_color, fill.m_enumGradientFillType == GradientFill.BottomToTop ? fill.m_color : fill.m_colorGradient, totalDirection);
+				brush = m_rdGDI.CreateRectangle(rect, 0, fill.m_color, fill.m_enumGradientFillType == GradientFill.Solid ? fill.m_color : fill.m_colorGradient, totalDirection);
 			}
 			m_rdGDI.DrawPrimitive(brush, true);
 		}

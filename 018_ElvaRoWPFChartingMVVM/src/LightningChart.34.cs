@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_fTouchMoveY = (m_aLastPoints[0].Y + m_aLastPoints[1].Y) / 2f;
 
             // amxqq decides whether this delta zooms, pans or does neither.
-            if (!amxqq(ref zoom, ref pan))
+            if (!evaluateMultiTouchZoomAndPanSettings(ref zoom, ref pan))
             {
                 base.OnManipulationDelta(e);
                 return;
@@ -191,12 +191,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (m_bFirstZoomOnManipulationViewRound)
                         {
                             m_bFirstZoomOnManipulationViewRound = false;
-                            m_fFirstZoomOnManipulationViewRoundDistance = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(m_aLastZoomPoints[0], m_aLastZoomPoints[1]));
+                            m_fFirstZoomOnManipulationViewRoundDistance = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceSquareTo(m_aLastZoomPoints[0], m_aLastZoomPoints[1].ToRenderingType()));
                             m_fFirstZoomOnManipulationViewRoundScale = (float)roundView.m_dZoomScale;
                         }
                         else
                         {
-                            float span = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.amwgk(m_aLastZoomPoints[0], m_aLastZoomPoints[1]));
+                            float span = (float)Math.Sqrt(ElvaRo.Common.InternalExtensions.InternalExtensions.DistanceSquareTo(m_aLastZoomPoints[0], m_aLastZoomPoints[1].ToRenderingType()));
                             // Span changes of 2 or less leave zoomScale as NaN, so the zoom is not
                             // touched.
                             if (Math.Abs(span - m_fFirstZoomOnManipulationViewRoundDistance) > 2f)
@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (!float.IsNaN(zoomScale) && roundView != null)
                     {
-                        roundView.anauy(zoomCenter, zoomScale);
+                        roundView.mtyjn(zoomCenter, zoomScale);
                         roundView.ZoomPanState = ElvaRo.WPF.ChartingMVVM.Views.View2D.ZoomPanState2D.Idle;
                     }
                 }
@@ -262,7 +262,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // Views other than XY and 3D get the accumulated translation rather than this
                     // delta's panX/panY.
-                    amxqo(ref changed, m_translationSum.X, m_translationSum.Y);
+                    multiTouchZoomAtTouchPoint(ref changed, (float)m_translationSum.X, (float)m_translationSum.Y);
                 }
             }
 
@@ -328,7 +328,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 options.BlurRadius = aaOptions.BlurRadius;
                 options.ResolutionDivider = aaOptions.ResolutionDivider;
             }
-            return BitmapFrame.Create(global::tasnw.amwnc(m_rd.CaptureToBitmap(options)));
+            ElvaRo.RenderingDefinitions.IBitmapData bitmapData = m_rd.CaptureToBitmap(options);
+            return BitmapFrame.Create(new ElvaRo.RenderingEngine.BitmapDataWpf(bitmapData).GetImage(bitmapData));
         }
 
         /// <summary>
@@ -340,7 +341,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             BitmapFrame frame = CaptureToBitmap(aaOptions);
             BitmapEncoder encoder;
-            switch (amxnj(fileName))
+            switch (imageFileNameToImageFormat(fileName))
             {
                 case TargetImageFormat.Gif:
                     encoder = new GifBitmapEncoder();

@@ -562,7 +562,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // color style and a palette of at least one step. Everything else
                                 // gets a normal item.
                                 bool drawSpectrum = (series is PointLineSeriesPolar &&
-                                                             ((series as PointLineSeriesPolar).m_ColorStyle != SurfaceFillStyle.StraightColorFace &&
+                                                             ((series as PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle &&
                                                              (series as PointLineSeriesPolar).m_palette != null &&
                                                              (series as PointLineSeriesPolar).m_palette.m_listSteps.Count > 0));
 
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
                                 bool drawSpectrum = (series is PointLineSeriesPolar &&
-                                                             ((series as PointLineSeriesPolar).m_ColorStyle != SurfaceFillStyle.StraightColorFace &&
+                                                             ((series as PointLineSeriesPolar).m_ColorStyle != PolarColorStyle.LineStyle &&
                                                              (series as PointLineSeriesPolar).m_palette != null &&
                                                              (series as PointLineSeriesPolar).m_palette.m_listSteps.Count > 0));
 

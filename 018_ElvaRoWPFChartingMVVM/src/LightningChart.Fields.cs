@@ -256,6 +256,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal System.Windows.Controls.TextBlock m_tbEngineError;
         internal System.Windows.Threading.DispatcherTimer m_timerRenderDeviceRecreater;
         internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_eFpsLimitType;
+        // Statistics auto-calculation level the point line series read (017 PointLineSeries AddPoints; declared in no part, as 015 LightningChart.Fields.cs :89): Off, no property sets it.
+        internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
         internal int m_iLastFrameTick;
         internal System.Diagnostics.Stopwatch m_effectStopWatch;
         internal ColorRD m_colorFillBlinkOnHighLowSeries;

@@ -122,7 +122,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				float textY = (float)top + (float)position.Y + (float)labelOffset + scaleHeight + (float)borderOffset;
 				// The rectangle used for the amvlm check is truncated to whole pixels. The label
 				// itself is still placed at the unrounded textX, textY.
-				textRect.Location = new PointFloat((float)((int)textX), (float)((int)textY));
+				textRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((float)((int)textX), (float)((int)textY));
 				if (i < count - 1 && !Intersect(labelAreas, textRect))
 				{
 					// The first boundary is governed by the palette's minimum-label flag, and
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					string lastText = Views.LegendBoxLayoutUtils.DimColorPaletteValueToLegendBoxString(series, palette, count - 1);
 					RectangleRD lastTextRect = this.amxcp(lastText, font);
-					lastTextRect.Location = new PointFloat((float)((int)(textX + stepWidth + separatorWidth)), (float)((int)textY));
+					lastTextRect.Location = new ElvaRo.RenderingDefinitions.PointFloat((float)((int)(textX + stepWidth + separatorWidth)), (float)((int)textY));
 					// The last step's left-boundary label needs the last step's flag to be set and
 					// amvlm to return false twice. One check is against the placed areas, the
 					// other against where the maximum label would sit, one step plus one separator

@@ -11,7 +11,6 @@ namespace ElvaRo.WPF.ChartingMVVM
     using ElvaRo.WPF.ChartingMVVM.SeriesXY;
     using ElvaRo.WPF.ChartingMVVM.Titles;
     using ElvaRo.WPF.ChartingMVVM.Views;
-    using ElvaRo.WPF.ChartingMVVM.Views.ViewXY.AxisLayout;
     using ElvaRo.RenderingDefinitions;
     using System.Collections.Generic;
     using System.Windows;
@@ -404,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return titleText;
         }
 
-        private ElvaRo.RenderingDefinitions.PointFloat GetFloatingTitleLocation(ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ref Alignment vertical, ref Alignment horizontal)
+        private PointFloat GetFloatingTitleLocation(ElvaRo.WPF.ChartingMVVM.Titles.BorderedFilledTitle title, ref Alignment vertical, ref Alignment horizontal)
         {
             PointFloat pointFloat = new PointFloat(title.m_iDragStartItemPositionX + title.m_iMouseMoveOffsetFromDownX, title.m_iDragStartItemPositionY + title.m_iMouseMoveOffsetFromDownY);
             // vertical is always set to Center, whatever the caller passed.

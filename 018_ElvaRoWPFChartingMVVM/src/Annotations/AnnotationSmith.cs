@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal override PointFloat GetTargetCoordinate(double location, double move, int nSweepPageID = 0)
         {
             // Stays (0, 0) when the target is in axis values but no axis is known yet.
-            ElvaRo.RenderingDefinitions.PointFloat mineSpot = default(ElvaRo.RenderingDefinitions.PointFloat);
+            PointFloat mineSpot = default(PointFloat);
 
 
             // target coords
@@ -169,7 +169,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal override PointFloat GetLocationCoordinate(double location, double move, int nSweepPageID = 0)
         {
             // Defaults to (0, 0), which is returned in AxisValues mode while no axis is set.
-            ElvaRo.RenderingDefinitions.PointFloat retLocation;
+            PointFloat retLocation;
             retLocation.X = 0;
             retLocation.Y = 0;
 
@@ -185,7 +185,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
-                ElvaRo.RenderingDefinitions.PointFloat tTarget;
+                PointFloat tTarget;
                 // The arguments are unused by this override, so -1 only fills the signature.
                 tTarget = GetTargetCoordinate(-1, -1);
                 retLocation.X = tTarget.X;

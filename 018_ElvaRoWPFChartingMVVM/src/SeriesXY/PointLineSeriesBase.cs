@@ -73,6 +73,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal PointFloat m_lastPointForContinous;
 		internal int m_iLastPointColor;
 		internal float m_fHighlightedPointFraction;
+		internal int m_iSeriesEventMarkersCountPrevious; // 016 PointLineSeriesBase.Fields :146 (the chart's series-status pass stores the marker count)
 		///<summary>
 		/// Delegate for handlers for CustomLinePointColoringAndShaping-event.
 		///</summary>

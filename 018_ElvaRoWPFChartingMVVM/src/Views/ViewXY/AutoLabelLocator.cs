@@ -933,7 +933,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						// the Y axis's graph segment top and height.
 						iXAxis.CoordToValue((int)pt.X, out xValue, false, true);
 						ap2dLocation[i].m_X = xValue;
-						ap2dLocation[i].m_Y = iYAxis.CoordToValue(pt.Y, top, height);
+						ap2dLocation[i].m_Y = iYAxis.CoordToValueInternal(pt.Y, top, height);
 					}
 					item.m_aAvailableLocationsAsValues = ap2dLocation;
 				}
@@ -1718,7 +1718,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				int[] aIndices = null;
 				// High-low series give a high and a low polyline. The low coordinates are appended
 				// after the high ones, so the result is one array with high points first.
-				aResult = (plsBase as HighLowSeriesBase).PointsToCoords(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, out aCoordsLow, 0.0, out aIndices);
+				// 016's PointsToCoords is 017 HighLowSeriesBase.mtzzr (same 11 parameters; engine points, converted here).
+				ElvaRo.RenderingDefinitions.PointFloat[] aCoordsLowRD;
+				aResult = (plsBase as HighLowSeriesBase).mtzzr(plsBase.m_axisX.m_dMinimum, plsBase.m_axisX.m_dMaximum, m_chart.m_iClientSizeW, m_chart.m_viewXY.m_iMarginLeft, m_chart.m_viewXY.m_iMarginRight, 0, plsBase.m_axisX.m_dMinimum, 1, out aCoordsLowRD, 0.0, out aIndices).ToChartType();
+				aCoordsLow = aCoordsLowRD.ToChartType();
 				if (aCoordsLow != null)
 				{
 					PointFloat[] aCombined = new PointFloat[aResult.Length + aCoordsLow.Length];

@@ -23,7 +23,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             {
                 return false;
             }
-            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.amxoj(eventArguments, false), ElvaRo.Common.InternalEnums.RoundingType.Direct);
+            PointInt position = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(m_chart.PrepareForChartInteraction(eventArguments, false), ElvaRo.Common.InternalEnums.RoundingType.Direct);
             // The converted pointer position is kept in amtbt.amxaz. The zoom center below reads
             // it from there, so it must be stored first.
             m_chart.m_d2UserInteractiveDeviceEventCoord = new Double2(position.X, position.Y);
@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             bool shiftPressed = m_zoomPanOptions.m_bShiftEnabled && (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Shift) != 0;
             bool ctrlPressed = m_zoomPanOptions.m_bCtrlEnabled && (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
             // Any wheel zooming enabled.
-            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.amwzt == null && eventArguments.Delta != 0)
+            if (m_zoomPanOptions.m_mouseWheelZooming != WheelZooming.Off && m_chart.m_scrollBarUnderDragging == null && eventArguments.Delta != 0)
             {
                 // Ctrl alone limits zooming to vertical and Shift alone to horizontal. Both or
                 // neither leave the choice to m_mouseWheelZooming. Each key counts only if its

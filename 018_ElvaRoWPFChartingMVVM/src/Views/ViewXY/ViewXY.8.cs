@@ -496,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // A running label locator job is stopped before its inputs are freed.
                     // Recalculation is then flagged further below.
-                    m_autoLabelLocator.StopLabelLocatorJobThread();
+                    m_autoLabelLocator.ClearItems();
                 }
             }
             // Free mark tick drawing data.

@@ -1474,5 +1474,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 		#endregion
+		// Back from ViewXY.9.Uncalled.cs (first commit): called by ViewXY.Initialize as ResizeInnerBorders (= 016 ViewXY.11 :519 CreateDrawItemLists, which 016 ViewXY :336 Initialize calls at the same step); analq/analp = m_listMousedXAxisTitles/m_listMousedYAxisTitles (016's same statements, same order).
+		/// <summary>
+		/// Each buffer list is disposed before it is replaced, so old items are not left
+		/// undisposed.
+		/// </summary>
+		internal void anapv()
+		{
+			if (m_listBandTitles is object) m_listBandTitles.DisposeAllAndClear();
+			m_listBandTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+
+			if (m_listMousedXAxisTitles is object) m_listMousedXAxisTitles.DisposeAllAndClear();
+			m_listMousedXAxisTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+
+			if (m_listMousedYAxisTitles is object) m_listMousedYAxisTitles.DisposeAllAndClear();
+			m_listMousedYAxisTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+
+			if (m_listPolygonSeriesTitles is object) m_listPolygonSeriesTitles.DisposeAllAndClear();
+			m_listPolygonSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+
+			if (m_listSeriesTitles is object) m_listSeriesTitles.DisposeAllAndClear();
+			m_listSeriesTitles = new List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem>();
+		}
 	}
 }

@@ -472,7 +472,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         // A band takes priority only when it accepts the press, its anbzv flag is
                         // set, and it has left the Idle state. The first such band ends the loop.
                         if (handledBand == null &&
-                            series is Band && ((series as Band).anbzv) && series.m_interactionState !=
+                            series is Band && ((series as Band).m_bMouseOverResizeEdge) && series.m_interactionState !=
                             UserInteractiveObject.InteractionState.Idle)
                         {
                             // After this break, series later in the list are never tested for this

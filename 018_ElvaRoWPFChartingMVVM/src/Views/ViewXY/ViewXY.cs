@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // The base border object is created first, so the inner borders are resized against
             // the object that now exists.
             base.Initialize();
-            ResizeInnerBorders();
+            anapv();
         }
         /// <summary>
         /// Creates a new zoom and pan options.

@@ -67,7 +67,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 		}
 
 		//  Called by Annotation Reset methods and SetByUser ...
-		internal void recalcAutoSize(RectangleRD sizeImage, ref ElvaRo.RenderingDefinitions.SizeFloat szSizeTarget)
+		internal void recalcAutoSize(RectangleRD sizeImage, ref ElvaRo.WPF.ChartingMVVM.SizeFloat szSizeTarget)
 		{
 			int iRows = 0;
 			this.m_sRowStrings = null;

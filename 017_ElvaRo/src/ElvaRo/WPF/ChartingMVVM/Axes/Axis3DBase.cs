@@ -1023,13 +1023,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             }
             List<WallBase> list = new List<WallBase>();
             View3D view3D = m_owner as View3D;
-            foreach (WallBase wall in view3D.mtzam)
+            foreach (WallBase wall in view3D.GetWalls())
             {
-                if ((object)wall.mtzkn() == this)
+                if ((object)wall.GetAxisX() == this)
                 {
                     list.Add(wall);
                 }
-                else if ((object)wall.mtzko() == this)
+                else if ((object)wall.GetAxisY() == this)
                 {
                     list.Add(wall);
                 }

@@ -3288,6 +3288,215 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ///   Points.</summary>
         internal HighLowSeriesPoint[] m_points = new HighLowSeriesPoint[0];
 
+        // Joined from 016 HighLowSeriesBase :2531 PointsToColumns (declared in no 017/018 file) under the
+        // name its first-commit callers use (017 LanneRen.25 :126, LanneRen.32 :441). Map: DrawColumnContainer
+        // = jmokf (Columns = muaag), m_iActualPointCount = m_iPointCount (mtzzr's count at the same step),
+        // AxisX.HasOverlappingEnabledScaleBreaks = mudds (016 PointsToCoords :1119 / 017 mtzzr :775, same statement).
+        internal List<jmokf> mtzzp(double xAxisMin, double xAxisMax, int chartWidth, int graphMarginLeft, int graphMarginRight,
+            int sweepPageIndex, double firstValueToDraw, int seekStartPointsRewind, double oldShiftError = 0)
+        {
+            List<jmokf> containers = new List<jmokf>();
+            if (m_axisY == null || m_axisX == null || m_chart == null || m_iPointCount < 1)
+            {
+                return containers;
+            }
+            m_dLineXAxisMaxPreviousRound = xAxisMax;
+
+            float graphTop;
+            float graphHeight;
+            m_axisY.GetGraphSegmentTopAndHeight(out graphTop, out graphHeight);
+            bool reversedX = m_axisX.m_bReversed;
+            bool reversedY = m_axisY.m_bReversed;
+            double graphMiddle = graphMarginLeft;
+            double graphEnd = chartWidth - graphMarginRight;
+            if (reversedX)
+            {
+                graphEnd--;
+            }
+            double graphSize = chartWidth - graphMiddle - graphMarginRight;
+            double supportMin = m_axisY.m_dMinimum;
+            double supportMax = m_axisY.m_dMaximum;
+            bool logarithmicY = m_axisY.m_scaleType == ScaleType.Logarithmic;
+            bool logarithmicX = m_axisX.m_scaleType == ScaleType.Logarithmic;
+            double valueToCoordFactor = 1;
+            double supportFactor = 1;
+            if (xAxisMax - xAxisMin != 0)
+            {
+                valueToCoordFactor = (chartWidth - 1 - graphMarginLeft - graphMarginRight) / (xAxisMax - xAxisMin);
+            }
+            if (supportMax - supportMin != 0)
+            {
+                supportFactor = (graphHeight - 1) / (supportMax - supportMin);
+            }
+            if (sweepPageIndex == 0 && null != m_axisX.m_activeAxisRange && null != m_axisX.m_drawingSettings)
+            {
+                graphMiddle = m_axisX.m_activeAxisRange.DrawRectangle.Left;
+                graphEnd = m_axisX.m_activeAxisRange.DrawRectangle.Right;
+                valueToCoordFactor = m_axisX.m_drawingSettings.PageSettings0.XFactor;
+                graphSize = m_axisX.m_activeAxisRange.DrawRectangle.Width;
+                xAxisMin = m_axisX.m_activeAxisRange.Minimum;
+                xAxisMax = m_axisX.m_activeAxisRange.Maximum;
+            }
+            double exponentMin = m_axisX.LogClamp(xAxisMin);
+            double exponentMax = m_axisX.LogClamp(xAxisMax);
+            double yFactor = graphHeight - 1;
+
+            // The Y mapping of PointsToCoords, for the high and the low alike.
+            Func<double, float> valueToCoordY = value =>
+            {
+                double offset = logarithmicY
+                    ? (m_axisY.LogClamp(value) - m_axisY.m_dLogMinimum) * yFactor / (m_axisY.m_dLogMaximum - m_axisY.m_dLogMinimum)
+                    : (value - supportMin) * supportFactor;
+                return reversedY ? graphTop + (float)offset : graphTop + graphHeight - 1 - (float)offset;
+            };
+
+            lock (m_lockDataPoints)
+            {
+                double dStartX = System.Math.Max(xAxisMin, firstValueToDraw);
+                if (m_points[m_iPointCount - 1].X < dStartX)
+                {
+                    return containers;
+                }
+
+                int pointIndex;
+                if (m_iLinePreviousUpdateLastSampleIndex < 0)
+                {
+                    dStartX = System.Math.Max(dStartX, m_dLinePreviousUpdateLastPointX);
+                    pointIndex = SeekVisibleRangeStartPointIndex(dStartX, sweepPageIndex == 1 ? m_iLineLastRangeSeekStartPointIndex1 : m_iLineLastRangeSeekStartPointIndex0);
+                }
+                else
+                {
+                    pointIndex = m_iLinePreviousUpdateLastSampleIndex + 1;
+                }
+                pointIndex = pointIndex < seekStartPointsRewind ? 0 : pointIndex - seekStartPointsRewind;
+                if (m_axisX.mudds(sweepPageIndex))
+                {
+                    pointIndex = SeekVisibleRangeStartPointIndex(xAxisMin, (pointIndex > 0) ? pointIndex - 1 : 0);
+                }
+                if (pointIndex < 0)
+                {
+                    return containers;
+                }
+                if (sweepPageIndex == 1)
+                {
+                    m_iLineLastRangeSeekStartPointIndex1 = pointIndex;
+                }
+                else
+                {
+                    m_iLineLastRangeSeekStartPointIndex0 = pointIndex;
+                }
+
+                bool isHighLowSeries = this is HighLowSeries;
+                double dBaseLine = isHighLowSeries ? 0 : ((AreaSeries)this).m_dBaseValue;
+                bool dataBreaking = IsDataBreakingEnabled();
+                bool dataBreakingWithNaN = dataBreaking && m_dataBreaking.m_bValueIsNaN;
+                List<DrawColumnForArea> columns = new List<DrawColumnForArea>();
+                bool startAfterBreak = false;
+                bool drawingLimitReached = false;
+                float lastCoordX = 0;
+
+                for (int index = pointIndex; index < m_iPointCount; ++index)
+                {
+                    double dx = m_points[index].X;
+                    double dyh = m_points[index].YHigh;
+                    double dyl = isHighLowSeries ? m_points[index].YLow : dBaseLine;
+
+                    // The break test of PointsToCoords: X or high (and, for a HighLowSeries, a low other than
+                    // the base line) equal to the break value, or NaN while NaN breaking is on.
+                    if (dataBreaking &&
+                        ((dataBreakingWithNaN && (ChartTools.IsNaN(dx) || ChartTools.IsNaN(dyh) || (isHighLowSeries && ChartTools.IsNaN(dyl)))) ||
+                        dx == m_dataBreaking.m_dValue || dyh == m_dataBreaking.m_dValue || (dyl == m_dataBreaking.m_dValue && dyl != dBaseLine)))
+                    {
+                        if (0 < columns.Count)
+                        {
+                            containers.Add(new jmokf(columns.ToArray(), startAfterBreak));
+                            columns.Clear();
+                        }
+                        startAfterBreak = true;
+                        continue;
+                    }
+
+                    // As in PointsToCoords, the first sample at or past the axis maximum is still taken.
+                    if (index > 0 && m_points[index - 1].X >= xAxisMax)
+                    {
+                        m_dLinePreviousUpdateLastPointX = m_points[index - 1].X;
+                        m_fLinePreviousUpdateCoordX = lastCoordX;
+                        m_iLinePreviousUpdateLastSampleIndex = index - 1;
+                        drawingLimitReached = true;
+                        break;
+                    }
+
+                    double coordX;
+                    if (logarithmicX)
+                    {
+                        double offset = (m_axisX.LogClamp(dx) - exponentMin) * (graphSize - 1) / (exponentMax - exponentMin);
+                        coordX = reversedX ? graphEnd - offset : graphMiddle + offset;
+                    }
+                    else
+                    {
+                        coordX = reversedX ? graphEnd - (dx - xAxisMin) * valueToCoordFactor : graphMiddle + (dx - xAxisMin) * valueToCoordFactor;
+                    }
+                    double shifted = coordX + oldShiftError;
+                    int iX = shifted < 0 ? (int)(shifted - 0.5) : (int)(shifted + 0.5);
+                    float highY = valueToCoordY(dyh);
+                    float lowY = valueToCoordY(dyl);
+                    int reverse = dyl > dyh ? 1 : -1;
+
+                    int last = columns.Count - 1;
+                    if (0 <= last && columns[last].iX == iX)
+                    {
+                        DrawColumnForArea c = columns[last];
+                        c.iPointsInColumn++;
+                        c.iReverseCount += reverse;
+                        c.fLastHighY = highY;
+                        c.fLastLowY = lowY;
+                        c.fHighMinY = System.Math.Min(c.fHighMinY, highY);
+                        c.fHighMaxY = System.Math.Max(c.fHighMaxY, highY);
+                        c.fLowMinY = System.Math.Min(c.fLowMinY, lowY);
+                        c.fLowMaxY = System.Math.Max(c.fLowMaxY, lowY);
+                        columns[last] = c;
+                    }
+                    else
+                    {
+                        DrawColumnForArea c = new DrawColumnForArea();
+                        c.iX = iX;
+                        c.iPointsInColumn = 1;
+                        c.iMinIndex = index;
+                        c.iReverseCount = reverse;
+                        c.fFirstHighY = c.fLastHighY = c.fHighMinY = c.fHighMaxY = highY;
+                        c.fFirstLowY = c.fLastLowY = c.fLowMinY = c.fLowMaxY = lowY;
+                        columns.Add(c);
+                    }
+                    lastCoordX = (float)coordX;
+                }
+
+                if (false == drawingLimitReached)
+                {
+                    m_dLinePreviousUpdateLastPointX = m_points[m_iPointCount - 1].X;
+                    m_fLinePreviousUpdateCoordX = lastCoordX;
+                    m_iLinePreviousUpdateLastSampleIndex = m_iPointCount - 1;
+                }
+                if (0 < columns.Count)
+                {
+                    containers.Add(new jmokf(columns.ToArray(), startAfterBreak));
+                }
+            }
+
+            lock (m_lockCursorResolverData)
+            {
+                List<DrawColumnsOnAxisRange<DrawColumnForArea>> cursorPage = sweepPageIndex == 1 ? m_aCursorResolverDataPage1 : m_aCursorResolverDataPage0;
+                foreach (jmokf container in containers)
+                {
+                    DrawColumnsOnAxisRange<DrawColumnForArea> range = new DrawColumnsOnAxisRange<DrawColumnForArea>();
+                    range.DrawColumns = container.muaag;
+                    range.MinX = System.Math.Min(container.muaag[0].iX, container.muaag[container.muaag.Length - 1].iX);
+                    range.MaxX = System.Math.Max(container.muaag[0].iX, container.muaag[container.muaag.Length - 1].iX);
+                    cursorPage.Add(range);
+                }
+            }
+            return containers;
+        }
+
         internal struct jmokf
         {
             public DrawColumnForArea[] muaag;

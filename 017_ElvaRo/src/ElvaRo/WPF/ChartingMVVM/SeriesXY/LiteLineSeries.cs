@@ -939,7 +939,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
 
-      liteLineSeries.mtzsq(array, append: false);
+      liteLineSeries.SetBlockArray(array, false);
       if (array != null)
       {
         // XMin and XMax read the first and last rows directly. A non-null array therefore needs

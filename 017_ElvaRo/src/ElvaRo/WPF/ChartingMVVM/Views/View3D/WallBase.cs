@@ -51,6 +51,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         internal WallGridStrip m_wallGridStrips = WallGridStrip.Both;
         [field: NonSerialized] internal ColorRD m_colorWallGridDim1 = ChartTools.CalcColor(DefaultColors.WallGridStrip1);
         [field: NonSerialized] internal ColorRD m_colorWallGridDim2 = ChartTools.CalcColor(DefaultColors.WallGridStrip2);
+        // Squared distance of the wall's closest vertex to the camera (016 WallBase m_fClosestVertexDistanceSq; declared in no 017/018 file, read under this name by LanneRen.12).
+        [field: NonSerialized] internal float m_vDistanceCamera = float.MaxValue;
 
         public WallBase(IChartNode owner, WallType type)
             : base(owner)

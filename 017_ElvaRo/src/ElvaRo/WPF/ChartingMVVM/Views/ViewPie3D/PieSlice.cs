@@ -544,7 +544,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
 
             if (m_viewPie != null)
             {
-                m_viewPie.FreeAllDrawData();
+                m_viewPie.FreePieDrawData();
             }
         }
 
