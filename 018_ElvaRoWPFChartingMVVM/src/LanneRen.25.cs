@@ -282,13 +282,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
 				{
-					chartObjectHelper = new CoordinateSolveHandler((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).SolveYCoordAtXCoord);
+					chartObjectHelper = new CoordinateSolveHandler((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase).mtzsb);
 				}
 				else if (ls is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
 				{
 					chartObjectHelper = new CoordinateSolveHandler((ls as ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase).SolveYCoordAtXCoord);
 				}
-				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.ancdh;
+				bIsChartObjectBasedSeriesIsAffectedByScrollbar = ls.m_bPointsAddedSinceCursorResolverFullUpdate;
 			}
 			else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.BlockSeriesBase)
 			{

@@ -142,7 +142,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (s is PointLineSeriesBase plsb)
                 {
-                    plsb.ancsq = plsb.m_listSeriesEventMarkers != null ? plsb.m_listSeriesEventMarkers.Count : 0;
+                    plsb.m_iSeriesEventMarkersCountPrevious = plsb.m_listSeriesEventMarkers != null ? plsb.m_listSeriesEventMarkers.Count : 0;
                 }
             }
 
@@ -423,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
 
-                this.m_viewXY.m_autoLabelLocator.anael();
+                this.m_viewXY.m_autoLabelLocator.ClearNonMovableItems();
 
                 this.m_rd.SetClipRect(this.m_viewXY.m_drawRoundGraphRectInside);
 

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         extraPoints = 1;
                                     }
                                     System.Collections.Generic.List<int[]> segmentIndices = null;
-                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.GetLineCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true);
+                                    System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.GetLineCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true)?.ConvertAll(p => p.ToRenderingType());
                                     // continue goes straight to the next series. Points, event
                                     // markers, mask release and the VisibleXMin update of this
                                     // series are then skipped for this pass.
@@ -312,7 +312,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     int[] pointIndices = null;
                                     // Points are always extracted as pass 0 with minX as the pass
                                     // start and one extra point, whatever pass this call is for.
-                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.m_fScrollModeShiftError, out pointIndices);
+                                    ElvaRo.RenderingDefinitions.PointFloat[] pointCoords = series.GetPointCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, minX, 1, (double)series.m_fScrollModeShiftError, out pointIndices).ToRenderingType();
                                     // Same clip and mask order as for the lines, so points get the
                                     // same clip and mask.
                                     if (clipBeforeMask)
@@ -786,7 +786,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // series. Other point-line series pass null to the marker.
                 if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)
                 {
-                    resolver = new LightningChart.CoordinateSolveHandler(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).SolveYCoordAtXCoord);
+                    resolver = new LightningChart.CoordinateSolveHandler(((series as ElvaRo.WPF.ChartingMVVM.SeriesXY.HighLowSeriesBase)).mtzsb);
                 }
                 else if ((object)series is ElvaRo.WPF.ChartingMVVM.SeriesXY.ProgressiveSingleLineSeriesBase)
                 {

@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 List<RenderPrimitive> highLines = new List<RenderPrimitive>();
                 List<RenderPrimitive> lowPoints = new List<RenderPrimitive>();
                 List<RenderPrimitive> highPoints = new List<RenderPrimitive>();
-                List<HighLowSeriesBase.jmokf> segments = series.ancjy(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
+                List<HighLowSeriesBase.jmokf> segments = series.mtzzp(minimum, maximum, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 0, offset, 1, 0d);
                 for (int segmentIndex = 0; segmentIndex < segments.Count; segmentIndex++)
                 {
                     global::ElvaRo.RenderingDefinitions.DrawColumnForArea[] points = segments[segmentIndex].muaag;

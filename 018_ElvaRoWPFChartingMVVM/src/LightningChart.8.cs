@@ -391,15 +391,15 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     this.m_rd.SetTransform(TransformState.View, this.m_viewPie3D.m_camera.m_viewMtx);
     this.m_rd.SetTransform(TransformState.Projection, this.m_viewPie3D.m_camera.m_projectionMtx);
     bool flag = this.m_rd.GetDirectX() == 11;
-    if (this.m_viewPie3D.anbcf())
+    if (this.m_viewPie3D.FetchPieItemAmount())
       this.m_viewPie3D.FreeDrawData();
-    this.m_viewPie3D.anbcc();
-    int sliceCount = this.m_viewPie3D.m_iPieItemCount;
+    this.m_viewPie3D._UpdatePieSum();
+    int sliceCount = this.m_viewPie3D.m_iPrevPieItemCount;
     // Nothing is drawn when there are no slices or the total is zero or negative. This also keeps
     // the angle and percent divisions below from dividing by zero.
-    if (sliceCount < 1 || this.m_viewPie3D.anbbr <= 0.0)
+    if (sliceCount < 1 || this.m_viewPie3D.m_dPieSum <= 0.0)
       return;
-    List<global::tasrm> slices = new List<global::tasrm>(sliceCount);
+    List<PieSliceDrawData> slices = new List<PieSliceDrawData>(sliceCount);
     double m_dWidth = this.m_viewPie3D.m_dimensions.m_dWidth;
     double m_dHeight = this.m_viewPie3D.m_dimensions.m_dHeight;
     double m_dDepth = this.m_viewPie3D.m_dimensions.m_dDepth;
@@ -422,40 +422,40 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // The end angle comes from the running sum, not from adding per-slice spans, so rounding
         // does not build up across slices. E.g. values 1, 1, 2 with a total of 4 and a start of 0
         // give end angles π/2, π and 2π.
-        double angle2 = 2.0 * Math.PI * d / this.m_viewPie3D.anbbr + angle1;
+        double angle2 = 2.0 * Math.PI * d / this.m_viewPie3D.m_dPieSum + angle1;
         // A NaN end angle collapses the slice to zero width at the previous end angle.
         if (double.IsNaN(angle2))
           angle2 = num;
         // Geometry is rebuilt only when anbbh is set. Otherwise the slice keeps its earlier
         // geometry, which is still added for sorting.
-        if (listPieItem.anbbh)
-          listPieItem.RebuildDrawData(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_drawData.anbav(this.m_viewPie3D.m_camera.m_vLocation);
-        slices.Add(listPieItem.m_drawData);
+        if (listPieItem.m_mustUpdateMesh)
+          listPieItem.UpdateAngles(num, angle2, m_dWidth, m_dHeight, m_dDepth);
+        listPieItem.m_vp.CalculateDistanceToCamera(this.m_viewPie3D.m_camera.m_vLocation);
+        slices.Add(listPieItem.m_vp);
         num = angle2;
       }
     }
     // Slices are ranked by ComparePieSliceDepth and drawn from the end of the sorted list back to
     // the start. The highest-ranked slices are painted first and lower-ranked ones overdraw them,
     // so the draw loop's direction and the comparer's sign must change together.
-    slices.Sort(new Comparison<global::tasrm>(this.ComparePieSliceDepth));
+    slices.Sort(new Comparison<PieSliceDrawData>(this.ComparePieSliceDepth));
     ElvaRo.WPF.BindableCharting.RDLight3DList list = amxrn(this.m_viewPie3D);
     this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.m_vLocation);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
     {
-      global::tasrm sliceGeometry = slices[index];
-      ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice slice = sliceGeometry.anbau;
+      PieSliceDrawData sliceGeometry = slices[index];
+      ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice slice = sliceGeometry.Slice;
       SharpDX.Matrix matrix;
       // An exploded slice is shifted by its anbbb offset through the world matrix; its geometry is
       // not moved.
       if (slice.m_bExplode)
-        matrix = SharpDX.Matrix.Translation(slice.anbbb);
+        matrix = SharpDX.Matrix.Translation(slice.m_vAfterExplode);
       else
         matrix = this.m_mtxIdentity;
       this.m_rd.SetTransform(TransformState.World, matrix);
-      ElvaRo.RenderingEngine.RenderingEngineBase.Material material = this.m_viewPie3D.m_material.m_material;
+      ElvaRo.RenderingEngine.RenderingEngineBase.Material material = this.m_viewPie3D.m_material.m_materialData;
       ElvaRo.RenderingDefinitions.ColorRD originalColor = material.m_emissiveColor;
       if (slice.IsHighlighted())
       {
@@ -473,7 +473,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       else
         slice.m_bLastTranslation = false;
       this.m_rd.SetMaterial(material);
-      this.m_rd.DrawWith3DDrawData(sliceGeometry.m_ddDrawData);
+      this.m_rd.DrawWith3DDrawData(sliceGeometry.Geometry);
       // Restores the base color so the highlight tint applied to this slice does not carry into
       // the next slice's draw.
       material.m_emissiveColor = originalColor;
@@ -499,10 +499,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         switch (listPieItem.m_titleAlign)
         {
           case AlignmentPie3DTitle.Center:
-            titlePosition = listPieItem.anbbc;
+            titlePosition = listPieItem.m_vMidpoint;
             break;
           case AlignmentPie3DTitle.Outside:
-            titlePosition = listPieItem.anbbd;
+            titlePosition = listPieItem.m_vTitle;
             break;
         }
         titlePosition.X += (float) listPieItem.m_title.m_worldOffset.m_dX;
@@ -522,7 +522,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         else if (this.m_viewPie3D.m_titlesStyle == PieTitleStyle.Percents)
         {
           // E.g. a value of 25 with a total of 200 gives 12.5 before formatting.
-          double percent = listPieItem.m_dValue / this.m_viewPie3D.anbbr * 100.0;
+          double percent = listPieItem.m_dValue / this.m_viewPie3D.m_dPieSum * 100.0;
           listPieItem.m_title.m_strTitleText = percent.ToString(this.m_viewPie3D.m_strTitlesNumberFormat) + global::tastd.anfys(83572);
         }
         this.amxtc(pointFloat, listPieItem.m_title);
@@ -540,13 +540,13 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
   /// order for such ties.
   /// </summary>
   private int ComparePieSliceDepth(
-    global::tasrm first,
-    global::tasrm second)
+    PieSliceDrawData first,
+    PieSliceDrawData second)
   {
-    float num1 = Vector3.Dot(first.anbar, this.m_viewPie3D.m_camera.m_vLocation);
-    float num2 = Vector3.Dot(second.anbar, this.m_viewPie3D.m_camera.m_vLocation);
-    float num3 = Vector3.Dot(first.anbas, this.m_viewPie3D.m_camera.m_vLocation);
-    float num4 = Vector3.Dot(second.anbas, this.m_viewPie3D.m_camera.m_vLocation);
+    float num1 = Vector3.Dot(first.SecondaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
+    float num2 = Vector3.Dot(second.SecondaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
+    float num3 = Vector3.Dot(first.TertiaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
+    float num4 = Vector3.Dot(second.TertiaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
     int num5 = 0.0f < (double) num1 ? 1 : 0;
     int num6 = 0.0f < (double) num3 ? num5 + 1 : num5;
     int num7 = 0.0f < (double) num2 ? 1 : 0;
@@ -555,9 +555,9 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       return -1;
     if (num8 < num6)
       return 1;
-    if ((double) first.anbat < (double) second.anbat)
+    if ((double) first.DistanceToCamera < (double) second.DistanceToCamera)
       return -1;
-    return (double) second.anbat < (double) first.anbat ? 1 : 0;
+    return (double) second.DistanceToCamera < (double) first.DistanceToCamera ? 1 : 0;
   }
 
   /// <summary>

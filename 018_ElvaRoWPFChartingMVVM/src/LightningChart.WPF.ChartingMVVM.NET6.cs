@@ -33,20 +33,20 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// type is Wireframe and contour lines are on. With contour lines on
 							// and any other wireframe type it is 1 px, and with no contour lines
 							// it is 0, so no separators are made.
-							separatorWidth = (float)(intensitySeries.m_wireframeType != SurfaceWireframeType.Wireframe || intensitySeries.m_contourLineType == ContourLineType.None ? (intensitySeries.m_contourLineType == ContourLineType.None ? 0 : 1) : 2);
+							separatorWidth = (float)(intensitySeries.m_wireframeType != SurfaceWireframeType.Wireframe || intensitySeries.m_contourLineType == ContourLineTypeXY.None ? (intensitySeries.m_contourLineType == ContourLineTypeXY.None ? 0 : 1) : 2);
 							ElvaRo.WPF.ChartingMVVM.SeriesXY.IntensityMeshSeries.GetSurfaceMeshFillStyle(intensitySeries);
 						}
 					}
 					else
 					{
 						SurfaceMeshSeries3D meshSeries = series as SurfaceMeshSeries3D;
-						separatorWidth = (float)(meshSeries.m_contourLineType == ContourLineType.None ? 0 : lineWidth);
+						separatorWidth = (float)(meshSeries.m_contourLineType == ContourLineType3D.None ? 0 : lineWidth);
 					}
 				}
 				else
 				{
 					SurfaceGridSeries3D gridSeries = series as SurfaceGridSeries3D;
-					separatorWidth = (float)(gridSeries.m_contourLineType == ContourLineType.None ? 0 : lineWidth);
+					separatorWidth = (float)(gridSeries.m_contourLineType == ContourLineType3D.None ? 0 : lineWidth);
 				}
 			}
 			else
@@ -56,11 +56,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			RenderPrimitive gradientShape = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Rectangles);
 			PointFloat[] corners = new PointFloat[] { new PointFloat(scaleRect.Location.X, scaleRect.Location.Y), new PointFloat(scaleRect.Right, scaleRect.Bottom) };
-			gradientShape.amvzu(corners);
+			gradientShape.AddPoints(corners.ToRenderingType());
 			// At least one step is required, because steps[0] and steps[count - 1] are read
 			// unconditionally.
 			int count = steps.Count;
-			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[count - 1].m_color), 0f);
+			LinearGradientBrush gradientBrush = new LinearGradientBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle(scaleRect), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[0].m_color), ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(steps[count - 1].m_color), 0f);
 			gradientBrush.WrapMode = System.Drawing.Drawing2D.WrapMode.TileFlipX;
 			ColorBlend colorBlend = new ColorBlend(count);
 			float offsetX = (float)position.X;
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// The blend is assigned only after the loop has filled every colour and position. It
 			// replaces the two end colours given to the brush constructor.
 			gradientBrush.InterpolationColors = colorBlend;
-			gradientShape.amvzo = gradientBrush;
+			gradientShape.FillBrush = gradientBrush;
 			this.m_rdGDI.DrawPrimitive(gradientShape, true);
 		}
 

@@ -286,8 +286,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_buttonShape.m_dWidth = 10;
             this.m_buttonShape.m_dBorderWidth = 1;
 
-            SetCurrentValue(ScrollThumbOptions.Color1Property, this.m_buttonShape.m_color1RD.WPFColor);
-            SetCurrentValue(ScrollThumbOptions.Color2Property, this.m_buttonShape.m_color2RD.WPFColor);
+            SetCurrentValue(ScrollThumbOptions.Color1Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_buttonShape.m_color1RD));
+            SetCurrentValue(ScrollThumbOptions.Color2Property, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(this.m_buttonShape.m_color2RD));
             SetCurrentValue(ScrollThumbOptions.LinearGradientDirectionProperty, this.m_buttonShape.m_enumLinearGradientDirection);
             SetCurrentValue(ScrollThumbOptions.GradientFillProperty, this.m_buttonShape.m_enumGradientFill);
             // m_style is pushed as it stands. OnStyleChanged compares it with itself and returns,
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static void OnColorChanged1(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
-            ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
+            ColorRD newValue = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
             if (sbtop.m_buttonShape.m_color1RD == newValue)
             {
                 return;
@@ -371,7 +371,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static void OnColorChanged2(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
-            ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
+            ColorRD newValue = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
             if (sbtop.m_buttonShape.m_color2RD == newValue)
             {
                 return;
@@ -417,7 +417,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static void OnBorderColorChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             ScrollThumbOptions sbtop = (ScrollThumbOptions)o;
-            ColorRD newValue = ((System.Windows.Media.Color)e.NewValue).PlatformColor;
+            ColorRD newValue = ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD((System.Windows.Media.Color)e.NewValue);
             if (sbtop.m_buttonShape.m_colorBorderRD == newValue)
             {
                 return;

@@ -126,7 +126,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMajorOptions.m_bVisible = false;
 			// The major grid colour is orange at alpha 160. The minor grid uses alpha 50, so it
 			// draws fainter.
-			ChartTools.CalcGradientColors(
+			ChartTools.SetColorAndUpdateColorWPF(
 				ref m_staticXGridMajorOptions.m_color, ColorRD.FromArgb(160, ColorRD.Orange),
 				ref m_staticXGridMajorOptions.m_colorUI);
 
@@ -137,7 +137,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.PatternProperty, m_staticXGridMajorOptions.m_enumPattern);
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.PatternScaleProperty, m_staticXGridMajorOptions.m_iPatternScale);
 			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.VisibleProperty, m_staticXGridMajorOptions.m_bVisible);
-			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMajorOptions.m_color));
+			m_staticXGridMajorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_staticXGridMajorOptions.m_color));
 
 			// Publishing the new grid runs the change callback. That callback returns early
 			// because the field already holds this instance.
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions.m_enumPattern = LinePattern.Dot;
 			m_staticXGridMinorOptions.m_iPatternScale = 1;
 			m_staticXGridMinorOptions.m_bVisible = false;
-			ChartTools.CalcGradientColors(
+			ChartTools.SetColorAndUpdateColorWPF(
 				ref m_staticXGridMinorOptions.m_color, ColorRD.FromArgb(50, ColorRD.Orange),
 				ref m_staticXGridMinorOptions.m_colorUI);
 
@@ -163,7 +163,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.PatternProperty, m_staticXGridMinorOptions.m_enumPattern);
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.PatternScaleProperty, m_staticXGridMinorOptions.m_iPatternScale);
 			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.VisibleProperty, m_staticXGridMinorOptions.m_bVisible);
-			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ColorConversion.ToColor(m_staticXGridMinorOptions.m_color));
+			m_staticXGridMinorOptions.SetCurrentValue(StaticXGrid.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_staticXGridMinorOptions.m_color));
 
 			SetCurrentValue(StaticMinorXGridOptionsProperty, m_staticXGridMinorOptions);
 		}
@@ -346,8 +346,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				#region Call event
 				// The event fires after Minimum is applied but before Maximum is assigned.
-				this.m_oAxisX.m_oOwnerChart.CallEvent(TriggeringPositionChanged, new object[] { true, 
-					this.m_dTrigLevel, triggeredXPosition, this.m_oTriggerLineSeries, this.m_oAxisX.m_oOwnerChart });
+				this.m_oAxisX.m_chart.RaiseEvent(TriggeringPositionChanged, new object[] { true, 
+					this.m_dTrigLevel, triggeredXPosition, this.m_oTriggerLineSeries, this.m_oAxisX.m_chart });
 				#endregion
 				this.m_oAxisX.Maximum = newMax;
 				return true;
@@ -358,8 +358,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				#region Unsuccessful seeking
 				#region CallEvent(false, this.m_dTrigLevel, trigPos, trigSeries)
 				// A failed search still raises the event, with trigPosFound false and position 0.
-				this.m_oAxisX.m_oOwnerChart.CallEvent(TriggeringPositionChanged, new object[] { false, 
-					this.m_dTrigLevel, triggeredXPosition, this.m_oTriggerLineSeries, this.m_oAxisX.m_oOwnerChart });
+				this.m_oAxisX.m_chart.RaiseEvent(TriggeringPositionChanged, new object[] { false, 
+					this.m_dTrigLevel, triggeredXPosition, this.m_oTriggerLineSeries, this.m_oAxisX.m_chart });
 				#endregion
 				return false;
 				#endregion
