@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A button release after any active state counts as a click. Open and Selected are
             // kept so that a click does not clear them.
-            if (m_enumPrevState != InteractionState.Inactive && eventType == UserInteractiveDeviceEventType.ButtonUp)
+            if (m_enumPrevState != InteractionState.Idle && eventType == UserInteractiveDeviceEventType.ButtonUp)
             // No mouse drag & button release => button click
             {
                 if (m_interactionState != InteractionState.Open && m_interactionState != InteractionState.Selected)

@@ -606,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void amxxg(Axes.AxisX axis)
         {
-            if (null == axis.m_triggering.m_ddMinorGrid)
+            if (null == axis.m_triggering.m_oBmp_GridX_Minor)
             {
                 int lineCount = (int)(axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount * axis.m_triggering.m_staticXGridMinorOptions.m_uiDivCount) + 1;
                 // if only one line, not needed
@@ -630,7 +630,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_ddMinorGrid, CreateLines(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_oBmp_GridX_Minor, CreateLines(points, true,
                     axis.m_triggering.m_staticXGridMinorOptions).ToRenderingType(),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMinorOptions.m_color.ToArgb(),
@@ -652,7 +652,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
             }
 
-            m_rd.DrawWithDrawData(axis.m_triggering.m_ddMinorGrid);
+            m_rd.DrawWithDrawData(axis.m_triggering.m_oBmp_GridX_Minor);
             if (stripsRendered)
             {
                 m_rd.DisableStencil();
@@ -665,7 +665,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         private void amxxh(ElvaRo.WPF.ChartingMVVM.Axes.AxisX axis)
         {
-            if (null == axis.m_triggering.m_ddMajorGrid)
+            if (null == axis.m_triggering.m_oBmp_GridX_Major)
             {
                 int lineCount = (int)axis.m_triggering.m_staticXGridMajorOptions.m_uiDivCount + 1;
                 // if only one line, not needed
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     points[i + 1].X = x;
                 }
 
-                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_ddMajorGrid, CreateLines(points, true,
+                m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axis.m_triggering.m_oBmp_GridX_Major, CreateLines(points, true,
                     axis.m_triggering.m_staticXGridMajorOptions).ToRenderingType(),
                     true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                     axis.m_triggering.m_staticXGridMajorOptions.m_color.ToArgb(),
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            m_rd.DrawWithDrawData(axis.m_triggering.m_ddMajorGrid);
+            m_rd.DrawWithDrawData(axis.m_triggering.m_oBmp_GridX_Major);
         }
 
         private void amxxi()

@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int i = 0; i < walls.Count; i++)
             {
                 // Walls for which anbwe(eye) is true are left out of the result entirely.
-                if (!walls[i].anbwe(eye))
+                if (!walls[i].WallHideTest(eye))
                 {
                     toRender.Add(walls[i]);
                 }
@@ -317,7 +317,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // Parameter names carry the step index and an "i" suffix, e.g. step 2 gives
                 // "fMax2i" and "Col2i". iNumItems tells the shader how many of them apply.
                 m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "i", (float)palette.rblhf[i].m_dMaxValue);
-                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", taskl.amvry(palette.rblhf[i].m_color));
+                m_rd.CurrentEffectSetValue("Col" + i.ToString() + "i", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(palette.rblhf[i].m_color));
                 itemCount++;
             }
             m_rd.CurrentEffectSetValue("iNumItems", itemCount);
@@ -367,7 +367,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The "w" suffix keeps wireframe palette values apart from the fill palette's
                     // "i" values. When the series is not paletted, nothing is written here.
                     m_rd.CurrentEffectSetValue("fMax" + i.ToString() + "w", (float)series.m_palette.rblhf[i].m_dMaxValue);
-                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", taskl.amvry(series.m_palette.rblhf[i].m_color));
+                    m_rd.CurrentEffectSetValue("Col" + i.ToString() + "w", ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(series.m_palette.rblhf[i].m_color));
                     itemCount++;
                 }
                 m_rd.CurrentEffectSetValue("iNumItemsWireframe", itemCount);

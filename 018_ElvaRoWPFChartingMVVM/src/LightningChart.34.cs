@@ -168,11 +168,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The zoom factor is raised to 0.7, which shrinks each step when the factor is
                     // above 1. For example, a factor of 2 becomes about 1.62.
-                    m_view3D.Zoom(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
+                    m_view3D.ZoomCameraDistance(Math.Pow(m_view3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPie3D)
                 {
-                    m_viewPie3D.Zoom(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
+                    m_viewPie3D.ZoomCameraDistance(Math.Pow(m_viewPie3D.m_zoomPanOptions.m_dZoomFactor, 0.7), scale < 1d ? -1 : 1);
                 }
                 else if (m_chartType == ActiveView.ViewPolar || m_chartType == ActiveView.ViewSmith)
                 {

@@ -25,8 +25,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMinorGrid;
 		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_ddMajorGrid;
 		[NonSerialized()] internal AxisX m_oAxisX;
-		[NonSerialized()] internal StaticGridBitmap m_oBmp_GridX_Minor;
-		[NonSerialized()] internal StaticGridBitmap m_oBmp_GridX_Major;
+		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_oBmp_GridX_Minor;
+		[NonSerialized()] internal global::ElvaRo.RenderingEngine.DrawData m_oBmp_GridX_Major;
 		[NonSerialized()] internal ILevelTriggable m_oTriggerLineSeries;
 		internal bool m_bTriggeringActive;
 		internal TriggeringEdge m_enumEdge;

@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 e.Annotation = this;
                 e.CancelRendering = cancelRendering;
                 e.NewSize = new SizeFloat( eatenW, eatenH );
-                e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf( size );
+                e.OldSize = size;
                 e.RadiusValueMax = radiusValueMax;
                 e.RadiusValueMin = radiusValueMin;
                 m_resizedByUser( this, e );

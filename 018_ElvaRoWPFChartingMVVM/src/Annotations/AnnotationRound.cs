@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 e.Annotation = this;
                 e.CancelRendering = cancelRendering;
                 e.NewSize = new SizeFloat(iWidth, iHeight);
-                e.OldSize = oldSize.ToSize();
+                e.OldSize = oldSize;
                 e.RadiusValueMax = dRadiusMax;
                 e.RadiusValueMin = dRadiusMin;
                 ResizedByUser(this, e);

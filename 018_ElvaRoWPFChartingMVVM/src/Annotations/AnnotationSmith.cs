@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Takes the current automatic size as the starting screen size, so the annotation
                 // does not jump when resizing begins.
-                ElvaRo.RenderingDefinitions.SizeFloat currentSizeScreen = GetSizeInScreenCoordinates(-1, -1);//get current size
+                SizeFloat currentSizeScreen = GetSizeInScreenCoordinates(-1, -1);//get current size
                 m_sizeScreenCoords.m_dWidth = currentSizeScreen.Width;
                 m_sizeScreenCoords.m_dHeight = currentSizeScreen.Height;
                 // From here on the size is fixed in screen coordinates and no longer follows the

@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     e.Annotation = this;
                     e.CancelRendering = bCancelRendering;
                     e.NewSize = new SizeFloat(nSizeW, nSizeH);
-                    e.OldSize = ElvaRo.Common.InternalExtensions.InternalExtensions.amwgf(oldSize);
+                    e.OldSize = oldSize;
                     e.RadiusValueMax = upper;
                     e.RadiusValueMin = lower;
                     m_resizedByUser(this, e);
@@ -554,7 +554,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The centre bound is taken from the target in the RelativeCoordinatesToTarget branch,
             // so KeepVisible can later store the clamped position back as an offset from it.
-            PointFloat aCenterBound = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(tmp);
+            PointFloat aCenterBound = tmp;
             m_bLocationInsideXRange = false;
             if (m_sizing == AnnotationXYSizing.AxisValuesBoundaries)
             {
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                     double d10 = m_axisX.m_activePageSettings.XFactor;
                     double d1 = m_chart.m_iClientSizeW;
                     double d2 = m_chart.m_iMarginLeft;
-                    double d3 = m_chart.m_iClientSizeW - m_chart.amxgi;
+                    double d3 = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
                     double d4 = m_axisX.m_dLogMinimum;
                     double d5 = m_axisX.m_dLogMinimum;
                     // When the X axis has a display block, its pixel span and value span replace
@@ -624,7 +624,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             else if (m_locationCoordSystem == CoordinateSystem.RelativeCoordinatesToTarget)
             {
                 tmp = GetTargetCoordinate(minimum, maximum, sweepPageIndex);
-                aCenterBound = ElvaRo.Common.InternalExtensions.InternalExtensions.amubp(tmp);
+                aCenterBound = tmp;
                 tmp.Y += (float)m_pnLocationRelativeOffset.Y;
                 tmp.X += (float)m_pnLocationRelativeOffset.X;
                 m_bLocationInsideXRange = true;

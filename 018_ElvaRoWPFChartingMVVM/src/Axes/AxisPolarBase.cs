@@ -2065,7 +2065,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// Takes radians and converts to degrees for PointPolar. DIPs are off by default here,
 			// unlike the public overloads.
-			return ValueToCoord((IPointPolar)new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip).ToRD();
+			return ElvaRo.Common.InternalExtensions.InternalExtensions.ToRD(ValueToCoord((IPointPolar)new PointPolar(AngleRad.RadToDeg(), Amplitude, null), UseDip));
 		}
 
 		/// <summary>
@@ -2173,7 +2173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 				angle += sector.m_dBeginAngle;
 			}
 
-			PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
+			RenderingDefinitions.PointFloat value = ValueToCoord((IPointPolar)new PointPolar(angle.RadToDeg(), title.m_pointMouseMoveValuePosition.m_Y, null), false).RDConv();
 			value.X += title.anbyn;
 			value.Y += title.anbyo;
 

@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // floor-drawing passes call this with false.
             if (fullSetup)
             {
-                List<global::taskd> pointsForFloor = LightningChart.amxrn(m_view);
+                ElvaRo.WPF.BindableCharting.RDLight3DList pointsForFloor = LightningChart.amxrn(m_view);
                 engine.SetLighting(pointsForFloor, m_view.m_camera.m_vLocation);
             }
 
@@ -680,7 +680,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             {
                 PointFloat pixelPoint;
                 float distanceMetric;
-                PointDouble3D candidateValue = candidate.GetNearestDataPoint(mousePoint, this, out pixelPoint, out distanceMetric);
+                PointDouble3D candidateValue = candidate.findNearestSourcePoint(mousePoint.ToChartType(), this, out ElvaRo.WPF.ChartingMVVM.PointFloat pixelPointChart, out distanceMetric);
+                pixelPoint = pixelPointChart.ToRenderingType();
                 // A candidate that yields NaN in Y has nothing under the mouse and is skipped.
                 // Using <= rather than < lets exact ties reach the equal-value and camera-distance
                 // checks.

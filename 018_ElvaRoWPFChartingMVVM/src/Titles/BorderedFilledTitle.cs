@@ -20,6 +20,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         // holds it as m_iDraggedOffsetStartX/Y.
         [NonSerialized] internal int anbyn;
         [NonSerialized] internal int anbyo;
+        // Written by SetItemDragStartPosition and the Border/Fill callbacks, declared nowhere and read by no part (015 BorderedFilledTitle declares m_bColorCached the same way).
+        [NonSerialized] internal bool m_bColorCached;
+        [NonSerialized] internal int m_iMouseStartX, m_iMouseStartY;
         #region DP
         //BorderProperty
         public static readonly DependencyProperty BorderProperty =

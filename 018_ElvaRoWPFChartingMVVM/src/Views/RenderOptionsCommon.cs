@@ -755,7 +755,7 @@ public class RenderOptionsCommon : ChartNode
                         // Make sure titles are all recalculated, not all of them will be updated otherwise
                         // and get or are empty
                         if(pv is WPF.ChartingMVVM.Titles.TitleBase t)
-                            t.m_RenderRectangle = RectangleRD.Empty;
+                            t.m_rectTextMeasured = RectangleRD.Empty;
 
                         // Making sure we have not already processed this item yet
                         if (processedObjs.Contains(pv))

@@ -13,8 +13,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
     [Description("3D pie view class.")]
     public class ViewPie3D: View3D.View3DBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewPie3D/ViewPie3D.cs: fields this class reads and never declared.
-        internal int m_iPieItemCount = 0;
         /// <summary>
         /// These are the default pie extents: width and depth 150 give a 75 radius, and the height
         /// is 25.

@@ -394,5 +394,53 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // constructor, so clones start without an owner.
             return new AspectRatioOptions();
         }
+
+        // First commit (back from AspectRatioOptions.Uncalled.cs): ViewXY's resize calls it (anady); same body as 016 AspectRatioOptions :304 UpdateAspectRatio,
+        // with the chart's client size (016 m_chart.m_iClientSizeW/H) for m_baseaccess.m_iUserWidthPix/HeightPix and IsValidRef(m_chart) for ChartAccess.EnsureBase (declared nowhere).
+        internal void ViewManualARToCurrentARWH()
+        {
+            ViewXY ownview = null;
+            if (m_owner != null)
+                ownview = m_owner.m_owner as ViewXY;
+
+            // The setter flag is cleared only when AspectRatio goes Off, so a user-set manual
+            // ratio is never overwritten here until then.
+            if (!m_bUpdatedAspectRatioByPropertySetter)
+            {
+                if (m_aspectRatio == ViewAspectRatio.Off)
+                {
+                    if(ownview != null)
+                    {
+                        if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
+                        {
+                            if (0 < m_chart.m_iClientSizeW && 0 < m_chart.m_iClientSizeH)
+                            {
+                                // This runs only while the mode is Off and ManualAspectRatioWH has
+                                // not been set through its setter. It derives the manual ratio
+                                // from the current pixel size and axis spans. For example, 800x400
+                                // pixels gives arWH 2; an x span of 100 and a y span of 50 then
+                                // give 2 * 100 / 50 = 4.
+                                double arWH = (double)m_chart.m_iClientSizeW / m_chart.m_iClientSizeH;
+                                int xcnt = (ownview.m_listXAxes != null) ? ownview.m_listXAxes.Count : 0;
+                                int ycnt = (ownview.m_listYAxes != null) ? ownview.m_listYAxes.Count : 0;
+                                // Empty axis lists and out-of-range or negative indexes leave the
+                                // stored ratio unchanged. Coercion can store -1 when the axis list
+                                // is empty.
+                                if (xcnt < 1 || ycnt < 1 || xcnt <= m_iXAxisIndex || ycnt <= m_iYAxisIndex || m_iXAxisIndex < 0 || m_iYAxisIndex < 0)
+                                    return;
+                                AxisX axisx = ownview.m_listXAxes[m_iXAxisIndex];
+                                AxisY axisy = ownview.m_listYAxes[m_iYAxisIndex];
+                                double spanx = axisx.m_dMaximum - axisx.m_dMinimum;
+                                double spany = axisy.m_dMaximum - axisy.m_dMinimum;
+                                // A zero y span keeps the previous manual ratio rather than
+                                // dividing by zero.
+                                if (spany != 0)
+                                    m_dManualAspectRatioWH = arWH * spanx / spany;
+                            }
+                        }
+                    }
+                }
+            }
+        }
     }
 }

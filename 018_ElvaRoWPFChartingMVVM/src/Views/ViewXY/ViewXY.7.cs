@@ -355,7 +355,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // zoom.
                 if (m_chart.m_iBeginEndUpdateCount == 0)
                 {
-                    m_chart.amxke();
+                    m_chart._MessageCountDeploymentKeyUpdate();
                 }
             }
         }

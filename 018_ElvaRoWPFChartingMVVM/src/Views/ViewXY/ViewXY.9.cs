@@ -509,7 +509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						{
 							if (series is BlockSeriesBase)
 							{
-								if ((series as BlockSeriesBase).amxxw(alX, alY))
+								if ((series as BlockSeriesBase).inhwj(alX, alY))
 								{
 									alHadUpdatesInSurface = true;
 									alResult = true;
@@ -520,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 							// A visible series with angnd() above zero counts as changed even when
 							// amxxw found no surface update.
-							alResult |= series.m_bVisible && series.angnd() > 0;
+							alResult |= series.m_bVisible && series.GetPointCount() > 0;
 							if (series is object) series.SetSubNodeOwners(this);
 						}
 					}
@@ -686,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 			if (m_zoomPanOptions is object)
 				if (m_zoomPanOptions.m_aspectRatio is object)
-					m_zoomPanOptions.m_aspectRatio.anady();
+					m_zoomPanOptions.m_aspectRatio.ViewManualARToCurrentARWH();
 
 			m_drawRoundGsdi = GetGraphSegmentInfo();
 			m_drawRoundGraphRect = anabg();

@@ -167,5 +167,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 		{
 			return new PointInt(value.X, value.Y);
 		}
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/ConversionExtensions.cs :99 (the legend's surface scale passes the engine fill style, LightningChart.20).
+		internal static SurfaceFillStyle ToChartType(this ElvaRo.RenderingEngine.RenderingEngineBase.SurfaceFillStyle value)
+		{
+			return (SurfaceFillStyle)(int)value;
+		}
 	}
 }

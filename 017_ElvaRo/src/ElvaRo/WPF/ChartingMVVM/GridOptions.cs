@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (m_owner != null && m_owner is ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase)
             {
-                (m_owner as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase).mgi = true;
+                (m_owner as ElvaRo.WPF.ChartingMVVM.Axes.AxisPolarBase).m_bIsAngularGridDirty = true;
             }
 
             base.ChildPropertyChanged(this, e, change_type, additionalData);

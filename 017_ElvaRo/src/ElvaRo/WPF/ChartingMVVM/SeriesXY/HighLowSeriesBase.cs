@@ -931,11 +931,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     roundedX = coordX + xShift;
                     if (roundedX < 0)
                     {
-                        roundedX = MathRoutines.mtwlg(roundedX - 0.5);
+                        roundedX = (int)(roundedX - 0.5);
                     }
                     else
                     {
-                        roundedX = MathRoutines.mtwlg(roundedX + 0.5);
+                        roundedX = (int)(roundedX + 0.5);
                     }
 
                     float pixelX = (float)roundedX;

@@ -2522,12 +2522,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dYConversion = dYPixelRange / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_drawingSettings != null)
             {
                 bScaleBreaksActive = true;
                 dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
                 dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
+                dXConversion = m_axisX.m_drawingSettings.PageSettings0.XFactor;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
                 endView = m_axisX.m_activeAxisRange.Maximum;
@@ -2701,13 +2701,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // kept as pending for the next pass.
                         if (m_bContinuousOverScaleBreak && endView < dX)
                         {
-                            int iNextSegment = m_axisX.m_iActiveSegmentIndex + 1;
-                            if (m_axisX.m_scaleBreakLayout != null && iNextSegment < m_axisX.m_scaleBreakLayout.m_aSegments.Count)
+                            int iNextSegment = m_axisX.m_iVisibleRangeIndex0 + 1;
+                            if (m_axisX.m_drawingSettings != null && iNextSegment < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                             {
-                                ScaleBreakSegment nextSegment = m_axisX.m_scaleBreakLayout.m_aSegments[iNextSegment];
+                                global::tasqq nextSegment = m_axisX.m_drawingSettings.ListVisibleRangePage0[iNextSegment];
                                 double dSavedBeginView = beginView;
                                 double dSavedX = dX;
-                                beginView = nextSegment.m_dMin;
+                                beginView = nextSegment.Minimum;
                                 int iNextIndex = SeekVisibleRangeStartPointIndex(beginView, i);
                                 if (i <= iNextIndex)
                                 {
@@ -2715,10 +2715,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                     double dSavedXPosMin = dChartXPos_Min;
                                     double dSavedXPosMax = dChartXPos_Max;
                                     double dSavedWidth = dChartWidth;
-                                    endView = nextSegment.m_dMax;
-                                    dChartXPos_Min = nextSegment.m_screenRect.Left;
-                                    dChartXPos_Max = nextSegment.m_screenRect.Right;
-                                    dChartWidth = nextSegment.m_screenRect.Width;
+                                    endView = nextSegment.Maximum;
+                                    dChartXPos_Min = nextSegment.DrawRectangle.Left;
+                                    dChartXPos_Max = nextSegment.DrawRectangle.Right;
+                                    dChartWidth = nextSegment.DrawRectangle.Width;
                                     if (m_pointsType == PointsType.Points)
                                     {
                                         dX = m_points[iNextIndex].X;
@@ -2964,11 +2964,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 dYConversion = (fPoHe - 1f) / (dYMax - dYMin);
             }
-            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_scaleBreakLayout != null)
+            if (callId == 0 && m_axisX.m_activeAxisRange != null && m_axisX.m_drawingSettings != null)
             {
                 dChartXPos_Min = m_axisX.m_activeAxisRange.DrawRectangle.Left;
                 dChartXPos_Max = m_axisX.m_activeAxisRange.DrawRectangle.Right;
-                dXConversion = m_axisX.m_scaleBreakLayout.m_conversion.m_dValueToPixel;
+                dXConversion = m_axisX.m_drawingSettings.PageSettings0.XFactor;
                 dChartWidth = m_axisX.m_activeAxisRange.DrawRectangle.Width;
                 beginView = m_axisX.m_activeAxisRange.Minimum;
                 endView = m_axisX.m_activeAxisRange.Maximum;
