@@ -1046,7 +1046,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 });
 
                 // Stride is the full map width times 4 bytes.
-                return new SimpleProvider(source, new SizeFloat(widthWithMask, heightWithMask), widthWithMask * 4);
+                return new BitmapDataBase(source, new ElvaRo.RenderingDefinitions.SizeFloat(widthWithMask, heightWithMask), widthWithMask * 4);
             }
             return null;
         }

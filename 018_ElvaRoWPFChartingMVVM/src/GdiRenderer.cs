@@ -3472,7 +3472,7 @@ internal class GdiRenderer : IDisposable
   {
     float segmentTop = layout.m_coordsX[series];
     float segmentHeight = layout.m_coordsY[series];
-    PointFloat[] screenPoints = m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]);
+    PointFloat[] screenPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(m_chart.m_viewXY.anapd(points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series]));
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
     line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);
@@ -3484,8 +3484,9 @@ internal class GdiRenderer : IDisposable
   {
     float segmentTop = layout.m_coordsX[series];
     float segmentHeight = layout.m_coordsY[series];
-    PointFloat[] screenPoints = new PointFloat[points.Length];
-    m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series], ref screenPoints);
+    ChartPointFloat[] chartPoints = new ChartPointFloat[points.Length];
+    m_chart.m_viewXY.anapf(0, points, segmentTop, segmentHeight, layout.m_valuesX[series], layout.m_valuesY[series], layout.m_axesX[series], layout.m_axesY[series], ref chartPoints);
+    PointFloat[] screenPoints = ElvaRo.Common.InternalExtensions.InternalExtensions.RDConv(chartPoints); // anapf fills the chart's point type; the primitive takes the engine's
     ClampToSegment(layout, series, segmentTop, segmentHeight, screenPoints);
     line.AddPoints(screenPoints);
     line.StrokePen = new Pen(Color.FromArgb(data.Color[series].Color), (float)data.LineWidth[series]);

@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_streamOutput != streamOutput)
             {
                 m_streamOutput = streamOutput;
-                PrepareStreamedOutputParameters();
+                writeStreamOutput();
             }
         }
 
@@ -141,7 +141,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             return helper.ToString();
         }
 
-        private RenderingParameters UpdateRenderParametersForThisFrame()
+        private ElvaRo.RenderingDefinitions.EngineInitSettings UpdateRenderParametersForThisFrame()
         {
             // Throws ArgumentException rather than returning defaults when the render options are
             // missing.
@@ -152,11 +152,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // A new parameter set is built from the options every frame, and the fields below are
             // assigned afterwards, so they take precedence over anything the options produced.
-            RenderingParameters retVal = m_renderOptions.ToRenderingParameters();
-            retVal.UseSimpleRendering = m_bIsDPIAware;
-            retVal.CaptureInProgress = amxcj;
-            retVal.DpiFactors = new SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-            retVal.IsOutputStreamed = GetIsStreamingOutput();
+            ElvaRo.RenderingDefinitions.EngineInitSettings retVal = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
+            retVal.DpiAware = m_bIsDPIAware;
+            retVal.wpfControl = true; // amxcj (declared nowhere) = 016 m_bIsWpfControl, always true
+            retVal.sizeDPIFactor = new ElvaRo.RenderingDefinitions.SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
+            retVal.designMode = DesignMode();
             return retVal;
         }
 

@@ -85,7 +85,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       this.m_view3D.CalcCameraProjectionScaling();
 
       rd.PrepareFor3D(this.m_view3D.m_bUseFlatShading);
-      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.matViewProjection);
 
       rd.EnableAntiAlias(true);
 
@@ -181,8 +181,8 @@ namespace ElvaRo.WPF.ChartingMVVM
           if (rd.CurrentEffectLoaded())
           {
             rd.CurrentEffectSetTechnique(global::tastd.anfys(46512));
-            rd.CurrentEffectSetValue(global::tastd.anfys(46500), this.m_view3D.m_camera.m_viewAndProjMtx);
-            rd.CurrentEffectSetValue(global::tastd.anfys(46544), this.m_view3D.m_camera.m_vLocation);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46500), this.m_view3D.m_camera.matViewProjection);
+            rd.CurrentEffectSetValue(global::tastd.anfys(46544), this.m_view3D.m_camera.relativeViewPos);
             
             rd.CurrentEffectSetValue(global::tastd.anfys(46532), 0);
 
@@ -199,8 +199,8 @@ namespace ElvaRo.WPF.ChartingMVVM
           }
         }
 
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, global::tashy.amusn);
-        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, global::tashy.amusm);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.One);
+        rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.Zero);
       }
 
       this.amxrw();
@@ -208,8 +208,8 @@ namespace ElvaRo.WPF.ChartingMVVM
       System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> tjw;
       this.amxrz(out tjw);
 
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvaf, global::tashy.amusq);
-      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.amvag, global::tashy.amusr);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SourceBlend, global::ElvaRo.RenderingDefinitions.BlendOption.SourceAlpha);
+      rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.DestinationBlend, global::ElvaRo.RenderingDefinitions.BlendOption.InverseSourceAlpha);
 
       // The closest wall is recomputed only while anbuj is set, and the flag is cleared at 283.
       // With no points from amxrt the closest distance stays float.MaxValue.
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // This is a squared distance to the camera position anbdn, so it is compared against
           // squared values only.
-          targetSquare = (float)global::SharpDX.Vector3.DistanceSquared(point, this.m_view3D.m_camera.m_vLocation);
+          targetSquare = (float)global::SharpDX.Vector3.DistanceSquared(point, this.m_view3D.m_camera.relativeViewPos);
 
           if (targetSquare < this.m_view3D.m_fSeriesBoundingBoxClosestDistanceSq)
           {
@@ -362,7 +362,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       rd.SetClipRect(chartRectRD);
       this.m_view3D.CalcCameraProjectionScaling();
       
-      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.m_viewAndProjMtx);
+      rd.SetViewAndProjectionMatrix(this.m_view3D.m_camera.matViewProjection);
 
       if (this._featureNumbers[10] > 0)
       {
@@ -454,11 +454,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       // The camera view is replaced with anbdq for the arrows. It and the world transform are
       // restored at 533–534, so an early return in between would leave the camera altered.
-      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
-      global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.m_projectionMtx;
-      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.anbdp);
-      global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.m_viewAndProjMtx;
-      this.m_view3D.m_camera.m_viewAndProjMtx = this.m_view3D.m_camera.anbdq;
+      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
+      global::SharpDX.Matrix savedCameraWorldTransform = this.m_view3D.m_camera.matProjection;
+      rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjectionLegacyOrthographic);
+      global::SharpDX.Matrix savedCameraViewTransform = this.m_view3D.m_camera.matViewProjection;
+      this.m_view3D.m_camera.matViewProjection = this.m_view3D.m_camera.matViewForLegacyOrthographic;
 
       float arrowLength = (float)this.m_view3D.m_orientationArrowsOptions.m_dArrowLength;
       float margin = 10.0f;
@@ -472,10 +472,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       // SharpDX Unproject takes amwza and amwyz as the viewport width and height. Depths 0 and 1
       // give the near and far points of the pick ray through the origin pixel.
       global::SharpDX.Vector3 nearWorld =
-        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f, this.m_view3D.m_camera.m_viewAndProjMtx);
+        global::SharpDX.Vector3.Unproject(vectorWin1, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f, this.m_view3D.m_camera.matViewProjection);
       global::SharpDX.Vector3 farWorld =
         global::SharpDX.Vector3.Unproject(vectorWin2, 0, 0, this.m_iClientSizeW, this.m_iClientSizeH, 0, 1.0f,
-          this.m_view3D.m_camera.m_viewAndProjMtx) -
+          this.m_view3D.m_camera.matViewProjection) -
         nearWorld;
       farWorld.Normalize();
       // The origin is fixed 100 world units along the normalized ray, so the arrows keep the same
@@ -484,9 +484,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       var listDynamic = amxrn(this.m_activeView3D);
 
-      rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.m_vLocation);
+      rd.SetLighting(listDynamic, this.m_activeView3D.m_camera.relativeViewPos);
 
-      this.amxtm(false);
+      this.SetExportRenderStates(false);
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
       // Ten-unit segments along each axis are projected, and the longest on-screen one sets the
@@ -585,7 +585,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
       rd.DisableLights();
       rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, savedCameraWorldTransform);
-      this.m_view3D.m_camera.m_viewAndProjMtx = savedCameraViewTransform;
+      this.m_view3D.m_camera.matViewProjection = savedCameraViewTransform;
       rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, false);
     }
 
@@ -600,10 +600,10 @@ namespace ElvaRo.WPF.ChartingMVVM
       if (this.m_view3D.m_ddZoomBox != null)
       {
         var listDynamic = amxrn(this.m_view3D);
-        this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.m_vLocation);
+        this.m_rd.SetLighting(listDynamic, this.m_view3D.m_camera.relativeViewPos);
 
-        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.m_viewMtx);
-        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.m_projectionMtx);
+        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.View, this.m_view3D.m_camera.matView);
+        this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.Projection, this.m_view3D.m_camera.matProjection);
         this.m_rd.SetTransform(global::ElvaRo.RenderingDefinitions.TransformState.World, global::SharpDX.Matrix.Identity);
 
         this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 						// Owners are set before the rebuild because the rebuilt draw data depends
 						// on the view that holds the rectangle.
-						if (rectangle.m_bIsDrawDataDirty)
+						if (rectangle.m_rectangleFillNeesUpdate)
 						{
 							rectangle.SetSubNodeOwners(m_view3D);
 							rectangle.GenerateDrawData();
@@ -676,10 +676,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			var Lights = amxrn(m_view3D);
-			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.relativeViewPos);
 
-			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 			m_rd.SetRenderState(RenderState.SpecularEnable, true);
 			// Culling is switched off so rectangles show from both sides; it is set back to
@@ -704,8 +704,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				rectangle.UpdateOrientation(m_view3D);
 				bool bOITBlending = false;
-				PrepareItemRenderingMode(rectangle, ref bOITBlending, new [] { rectangle.m_dd }, true);
-				m_rd.SetTransform(TransformState.World, rectangle.m_worldTransformMatrice);
+				PrepareItemRenderingMode(rectangle, ref bOITBlending, new [] { rectangle.m_drawData }, true);
+				m_rd.SetTransform(TransformState.World, rectangle.m_rectangleOrientation);
 			
 				var fill = rectangle.m_rectangleFill;
 				int iImageAlpha = 255;
@@ -780,7 +780,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					fill.m_material.m_material.m_diffuseColor = originalMaterial;
 				}
 
-				m_rd.DrawWith3DDrawData(rectangle.m_dd);
+				m_rd.DrawWith3DDrawData(rectangle.m_drawData);
 
 				if (fill.m_bUseImage)
 				{

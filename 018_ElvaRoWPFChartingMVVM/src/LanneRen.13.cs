@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (axis.m_bUserInteraction && axis.m_mouseHighlight == Highlight.Blink) || 
                 bAxisSharesView)
             {
-                BoxCorners bBox = m_activeView3D.GetViewBoundBox();
+                Views.View3D.BoundBox3D bBox = m_activeView3D.GetViewBoundBox();
 
                 // Cached text is cleared before the rebuild. Title and units are only re-created
                 // when visible, so a hidden title or units is returned as null rather than as a
@@ -244,10 +244,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (axis2.m_location == AxisXLocation3D.TopFront)
                     {
-                        vAxisLeft = bBox.FTL;
-                        vAxisRight = bBox.FTR;
-                        fCoordAxisTopLeftY = bBox.FTL.Y;
-                        fCoordAxisTopLeftZ = bBox.FTL.Z;
+                        vAxisLeft = bBox.LeftTopNear;
+                        vAxisRight = bBox.RightTopNear;
+                        fCoordAxisTopLeftY = bBox.LeftTopNear.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftTopNear.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -294,10 +294,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (axis2.m_location == AxisXLocation3D.TopBack)
                     {
-                        vAxisLeft = bBox.BTL;
-                        vAxisRight = bBox.BTR;
-                        fCoordAxisTopLeftY = bBox.BTL.Y;
-                        fCoordAxisTopLeftZ = bBox.BTL.Z;
+                        vAxisLeft = bBox.LeftTopFar;
+                        vAxisRight = bBox.RightTopFar;
+                        fCoordAxisTopLeftY = bBox.LeftTopFar.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftTopFar.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -344,10 +344,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     else if (axis2.m_location == AxisXLocation3D.BottomFront)
                     {
-                        vAxisLeft = bBox.FBL;
-                        vAxisRight = bBox.FBR;
-                        fCoordAxisTopLeftY = bBox.FBL.Y;
-                        fCoordAxisTopLeftZ = bBox.FBL.Z;
+                        vAxisLeft = bBox.LeftBottomNear;
+                        vAxisRight = bBox.RightBottomNear;
+                        fCoordAxisTopLeftY = bBox.LeftBottomNear.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftBottomNear.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -392,10 +392,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                     else if (axis2.m_location == AxisXLocation3D.BottomBack)
                     {
-                        vAxisLeft = bBox.BBL;
-                        vAxisRight = bBox.BBR;
-                        fCoordAxisTopLeftY = bBox.BBL.Y;
-                        fCoordAxisTopLeftZ = bBox.BBL.Z;
+                        vAxisLeft = bBox.LeftBottomFar;
+                        vAxisRight = bBox.RightBottomFar;
+                        fCoordAxisTopLeftY = bBox.LeftBottomFar.Y;
+                        fCoordAxisTopLeftZ = bBox.LeftBottomFar.Z;
 
                         if (axis2.m_orientationPlane == AxisXOrientationPlane.XY)
                         {
@@ -447,10 +447,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (axis2.m_location == AxisYLocation3D.FrontLeft)
                         {
-                            vAxisLeft = bBox.FBL;
-                            vAxisRight = bBox.FTL;
-                            fCoordAxisLeftX = bBox.FTL.X;
-                            fCoordAxisTopLeftZ = bBox.FTL.Z;
+                            vAxisLeft = bBox.LeftBottomNear;
+                            vAxisRight = bBox.LeftTopNear;
+                            fCoordAxisLeftX = bBox.LeftTopNear.X;
+                            fCoordAxisTopLeftZ = bBox.LeftTopNear.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -495,10 +495,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (axis2.m_location == AxisYLocation3D.FrontRight)
                         {
-                            vAxisLeft = bBox.FBR;
-                            vAxisRight = bBox.FTR;
-                            fCoordAxisLeftX = bBox.FTR.X;
-                            fCoordAxisTopLeftZ = bBox.FTR.Z;
+                            vAxisLeft = bBox.RightBottomNear;
+                            vAxisRight = bBox.RightTopNear;
+                            fCoordAxisLeftX = bBox.RightTopNear.X;
+                            fCoordAxisTopLeftZ = bBox.RightTopNear.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -543,10 +543,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (axis2.m_location == AxisYLocation3D.BackLeft)
                         {
-                            vAxisLeft = bBox.BBL;
-                            vAxisRight = bBox.BTL;
-                            fCoordAxisLeftX = bBox.BTL.X;
-                            fCoordAxisTopLeftZ = bBox.BTL.Z;
+                            vAxisLeft = bBox.LeftBottomFar;
+                            vAxisRight = bBox.LeftTopFar;
+                            fCoordAxisLeftX = bBox.LeftTopFar.X;
+                            fCoordAxisTopLeftZ = bBox.LeftTopFar.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -591,10 +591,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else if (axis2.m_location == AxisYLocation3D.BackRight)
                         {
-                            vAxisLeft = bBox.BBR;
-                            vAxisRight = bBox.BTR;
-                            fCoordAxisLeftX = bBox.BTR.X;
-                            fCoordAxisTopLeftZ = bBox.BTR.Z;
+                            vAxisLeft = bBox.RightBottomFar;
+                            vAxisRight = bBox.RightTopFar;
+                            fCoordAxisLeftX = bBox.RightTopFar.X;
+                            fCoordAxisTopLeftZ = bBox.RightTopFar.Z;
 
                             if (axis2.m_orientationPlane == AxisYOrientationPlane.XY)
                             {
@@ -646,10 +646,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (axis2.m_location == AxisZLocation3D.TopLeft)
                         {
-                            vAxisLeft = bBox.FTL;
-                            vAxisRight = bBox.BTL;
-                            fCoordAxisLeftX = bBox.FTL.X;
-                            fCoordAxisTopLeftY = bBox.FTL.Y;
+                            vAxisLeft = bBox.LeftTopNear;
+                            vAxisRight = bBox.LeftTopFar;
+                            fCoordAxisLeftX = bBox.LeftTopNear.X;
+                            fCoordAxisTopLeftY = bBox.LeftTopNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -696,10 +696,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // branch, so the result is the same.
                         if (axis2.m_location == AxisZLocation3D.TopRight)
                         {
-                            vAxisLeft = bBox.FTR;
-                            vAxisRight = bBox.BTR;
-                            fCoordAxisLeftX = bBox.FTR.X;
-                            fCoordAxisTopLeftY = bBox.FTR.Y;
+                            vAxisLeft = bBox.RightTopNear;
+                            vAxisRight = bBox.RightTopFar;
+                            fCoordAxisLeftX = bBox.RightTopNear.X;
+                            fCoordAxisTopLeftY = bBox.RightTopNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -746,10 +746,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         if (axis2.m_location == AxisZLocation3D.BottomLeft)
                         {
-                            vAxisLeft = bBox.FBL;
-                            vAxisRight = bBox.BBL;
-                            fCoordAxisLeftX = bBox.FBL.X;
-                            fCoordAxisTopLeftY = bBox.FBL.Y;
+                            vAxisLeft = bBox.LeftBottomNear;
+                            vAxisRight = bBox.LeftBottomFar;
+                            fCoordAxisLeftX = bBox.LeftBottomNear.X;
+                            fCoordAxisTopLeftY = bBox.LeftBottomNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -794,10 +794,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         if (axis2.m_location == AxisZLocation3D.BottomRight)
                         {
-                            vAxisLeft = bBox.FBR;
-                            vAxisRight = bBox.BBR;
-                            fCoordAxisLeftX = bBox.FBR.X;
-                            fCoordAxisTopLeftY = bBox.FBR.Y;
+                            vAxisLeft = bBox.RightBottomNear;
+                            vAxisRight = bBox.RightBottomFar;
+                            fCoordAxisLeftX = bBox.RightBottomNear.X;
+                            fCoordAxisTopLeftY = bBox.RightBottomNear.Y;
 
                             if (axis2.m_orientationPlane == AxisZOrientationPlane.XZ)
                             {
@@ -1515,7 +1515,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ref axis.m_title.m_rectTextMeasured);
 
 
-                    axis.m_title.m_dTitleDrawAngle = fAngle;
+                    axis.m_title.anbyg = fAngle;
                     // The draw rectangle is centered on the label point: x 300 with width 80 gives
                     // X 260.
                     axis.m_title.m_rectDraw.X = (int)(drawOffset.X - axis.m_title.m_rectTextMeasured.Width / 2);

@@ -23,7 +23,6 @@ using SharpDX.Mathematics.Interop;
 using Grid = System.Windows.Controls.Grid;
 using Size = System.Windows.Size;
 using UserControl = System.Windows.Controls.ContentControl;
-using DirtyFlags = tasno;
 using GraphicsFont = global::ElvaRo.RenderingDefinitions.SharedFont;
 using PieLegendLayoutData = ElvaRo.WPF.ChartingMVVM.LegendBoxLayoutInfo;
 using PieText = global::ElvaRo.RenderingDefinitions.BatchTextDrawItem;
@@ -79,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetClipRect(rectCheckBox);
 
                     m_rd.DrawCheckBox(iCheckboxX, iCheckboxY, iLegendSquareSize,
-                        m_viewPie3D.m_legendBox3DPie.amzve,
+                        m_viewPie3D.m_legendBox3DPie.m_iLegendBoxCheckBoxBorderWidth,
                         pieSlice.m_bExplode,
                         m_viewPie3D.m_legendBox3DPie.m_colorCheckBox,
                         m_viewPie3D.m_legendBox3DPie.m_colorCheckMark);
@@ -100,10 +99,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // division: start 20 with width 15 gives 27.
                 if (pieSlice.m_ddLegendIcon == null && m_viewPie3D.m_legendBox3DPie.m_bShowIcons)
                 {
-                    m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f),
-                        new PointFloat(iLegendStartX + iLegendItemWidth / 2, iLegendStartY), iLegendItemWidth,
+                    m_rd.MakeRectangle(new PointFloat(0.5f, 0.5f).ToRenderingType(),
+                        new PointFloat(iLegendStartX + iLegendItemWidth / 2, iLegendStartY).ToRenderingType(), iLegendItemWidth,
                         iLegendItemHeight,
-                        0f, pieSlice.anbaw, pieSlice.anbaw, ref pieSlice.m_ddLegendIcon);
+                        0f, pieSlice.m_colorPie, pieSlice.m_colorPie, ref pieSlice.m_ddLegendIcon);
                 }
 
                 // iLegendStartY is the vertical centre, so the top lies half the height above it.
@@ -752,7 +751,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 
                         //clip drawing if necessary
-                        if (((!series.m_bCachedDrawingDataValid || !series.andao || selectedSeriesRearrangeLayerDisabled != null) ||
+                        if (((!series.m_bCachedDrawingDataValid || !series.m_bPointsPrecalculated || selectedSeriesRearrangeLayerDisabled != null) ||
                              bBlink))
                         {
                             series.updateValue(0);
@@ -792,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         //value range gradient.
-                        bool bMultiColoring = series.ColorStyle != PolarColorStyle.In &&
+                        bool bMultiColoring = series.ColorStyle != PolarColorStyle.LineStyle &&
                                               series.m_palette != null && 0 < series.m_palette.Steps.Count;
 
                         // The palette effect covers the series line only. It is switched on here
@@ -837,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
 
 
-                                m_rd.CurrentEffectSetValue(tastd.anfys(83716) + i + tastd.anfys(83738), taskl.amvry(tval));
+                                m_rd.CurrentEffectSetValue(tastd.anfys(83716) + i + tastd.anfys(83738), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(tval));
                             }
 
                             m_rd.CurrentEffectCommitChanges();

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if ( axx.m_bVisible )
 				{
 					m_listVisibleXAxes.Add( axx );
-					m_listXAxisHeight.Add( axx.CalculateAxisXVerticalLength( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, amxcp, m_iClientSizeW - m_iMarginLeft - m_iMarginRight, false ) );
+					m_listXAxisHeight.Add( axx.muddz( axisLayout, i, axx.m_dMinimum, axx.m_dMaximum, amxcp, m_iClientSizeW - m_iMarginLeft - m_iMarginRight ) );
 					m_listXAxisOriginalLabelPos.Add( axx.m_enumLabelsPos );
 
 					if ( axx.m_title != null )
@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_viewXY.m_iMarginTop = newTop;
 			m_viewXY.m_iMarginBottom = newBottom;
 
-			if ( m_viewXY.IsInitialized () )
+			if ( m_viewXY.CalculateAxesXYBounds () )
 			{
 				m_viewXY.FreeAllSeriesDrawData ( false );
 			}
@@ -980,14 +980,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			foreach ( ElvaRo.WPF.ChartingMVVM.Axes.AxisY axisY in m_listVisibleYAxes )
 			{
-				axisY.m_iLabelsDimensionsOnAxis = axisY.CalculateYAxisXAxisLength ( true );
+				axisY.m_iLabelsDimensionsOnAxis = axisY.GetMaxLabelsWidth ( true );
 
 				double value = 0;
 
 				// Going by the formulas below, coeff * force is how far an axis reaches to the
 				// left of its line and (1 - coeff) * force is how far it reaches to the right.
 				// Position is the axis percent turned into a 0..1 fraction of the width.
-				float force = axisY.CalculateForce ( axisLayout, amxcp, out value );
+				float force = axisY.CalculateRequiredWidth ( axisLayout, amxcp, out value );
 				listCoeff.Add ( value );
 				listPos.Add ( force );
 				listValue.Add ( axisY.m_dPositionInPercents / 100.0 );
@@ -1231,9 +1231,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// The first and last label values are reset, then the labels are measured
 						// again for the width left by the Y axis lengths. The outermost label
 						// lengths decide how far labels hang past the plot sides.
-						axisX.m_drawingSettings.m_firstLabel.m_dValue = double.MinValue;
-						axisX.m_drawingSettings.m_lastLabel.m_dValue = double.MinValue;
-						axisX.CalculateAxisXVerticalLength ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, amxcp, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ), true );
+						axisX.m_drawingSettings.PageSettings0.MinStep = double.MinValue;
+						axisX.m_drawingSettings.PageSettings1.MinStep = double.MinValue;
+						axisX.muddz ( axisLayout, i, axisX.m_dMinimum, axisX.m_dMaximum, amxcp, ( int )( m_iClientSizeW - fLeftAutoMargin - fRightAutoMargin ) );
 
 						float fFirstLabel = 0;
 						float fLastLabel = 0;
@@ -1288,8 +1288,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// Side titles are measured again on every pass unless their angle was
 						// changed. Otherwise the stored height is used.
 						m_title.m_fAxisTitleSize =
-							AxisX.MeasureStringHeight ( m_title.m_strTitleText, m_title.m_font,
-							m_title.m_dAngle, amxcp );
+							AxisX.CalculateSizeOfString ( m_title.m_strTitleText, m_title.m_font,
+							m_title.m_dAngle, amxcp ).Width;
 					}
 					maxCurrentHeight = m_title.m_fAxisTitleSize;
 
@@ -1407,7 +1407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		        (iMarginB != m_viewXY.m_iMarginBottom) )
             {
 		        m_viewXY.FreeAxesDrawData();
-		        bool freeDrawDataForSeries = m_viewXY.UpdateYAxisTopAndHeight();
+		        bool freeDrawDataForSeries = m_viewXY.CalculateAxesXYBounds();
                 if (freeDrawDataForSeries)
                 {
                     // Layout of series inside chart has changed. Free drawdata from series.
@@ -1418,7 +1418,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if(m_viewXY.m_bAutoSpaceLegendBoxes)
                 {
-                    m_legendBoxLayoutCalculator.CalculateMarginsAndGaps();
+                    m_legendBoxLayoutCalculator.CalculateLayoutForLegendBoxesAutoSpaced();
 
                     // Legend box spacing changes the margins, so another margin pass is forced.
                     m_bUpdateAutomaticMargins = true;

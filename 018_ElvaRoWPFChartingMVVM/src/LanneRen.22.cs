@@ -1233,7 +1233,7 @@ public partial class LightningChart : IWeakEventListener
 
         foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase plsb in listLineSeries)
         {
-            if (true == plsb.m_bVisible && plsb.HasFiniteData())
+            if (true == plsb.m_bVisible && plsb.HasPoints())
             {
                 lineSeries.Add(plsb);
             }
@@ -1242,18 +1242,18 @@ public partial class LightningChart : IWeakEventListener
                 lineSeries.Add(plsb);
             }
 
-            // The contour renderer is validated for every series of the axis, including those not
+            // Sub-node owners are set for every series of the axis, including those not
             // collected for drawing.
             if (null != plsb)
             {
-                plsb.ValidateContourRenderer(this.m_viewXY);
+                plsb.SetSubNodeOwners(this.m_viewXY);
             }
         }
 
         // Drawing is called only when at least one series was collected.
         if (0 < lineSeries.Count)
         {
-            RenderSeriesXY_PointsLines(lineSeries, iYAxisDataMatrixIndex, dThreeDShiftX, iLayer, dFirstVisibleX, dLastVisibleX, forceUpdateTransformationList);
+            ProcessLineSeriesList(lineSeries, iYAxisDataMatrixIndex, dThreeDShiftX, iLayer, dFirstVisibleX, dLastVisibleX, forceUpdateTransformationList);
         }
     }
         #endregion

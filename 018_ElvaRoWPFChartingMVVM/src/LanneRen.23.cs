@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         }
                                         // Adds error bars for the new samples on top of the
                                         // shifted old ones.
-                                        AddErrorBarsDrawData(series, xMin, xMax, dataIndex, position, seriesYAxisIndex,
+                                        amxys(series, xMin, xMax, dataIndex, position, seriesYAxisIndex,
                                                              badErrorbarPageIndex);
                                 }
                                 else
@@ -529,7 +529,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                 }
 
                                                                 float lwidth = (float)series.m_lineStyle.m_dWidth;
-                                                                Int32 lcol = series.m_lineStyle.m_colorInt;
+                                                                Int32 lcol = series.m_lineStyle.m_color.ToArgb();
                                                                 // A highlighted line is blended halfway (50) toward
                                                                 // the highlight colour and drawn 2 px wider.
                                                                 // Blinking also counts as an active effect, so the

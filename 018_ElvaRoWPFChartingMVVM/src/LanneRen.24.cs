@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bool bLinePositionActuallyPassed = false;
 								
 				// create area and line columns
-				List<HighLowSeriesBase.DrawColumnContainer> columns = series.PointsToColumns(dXMin, dXMax, m_iClientSizeW,
+				List<HighLowSeriesBase.jmokf> columns = series.mtzzp(dXMin, dXMax, m_iClientSizeW,
 					m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, iDataSet, dScale, iPageIndexRecalcsStart, fOldShiftX);
 				// True when the column builder moved the last processed sample index, that is, new
 				// samples entered the view.
@@ -225,7 +225,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					for (int iColumnIndex = 0; iColumnIndex < columns.Count; iColumnIndex++)
 					{
-						var drawcolumns = columns[iColumnIndex].Columns;
+						var drawcolumns = columns[iColumnIndex].muaag;
 
 						// Calculate where coordinate begins for area series, there is not a simple general rule 
 						int nAreaLandmarksFirst = 0;
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						// belonging to an earlier update. It is 0 after a break or on first
 						// drawing, and 1 when continuing from a previous sample without
 						// overlapping breaks.
-						if (columns[iColumnIndex].StartAfterBreak)
+						if (columns[iColumnIndex].muaah)
 						{
 							// not necessary to include when starting after break
 							nAreaLandmarksFirst = 0;
@@ -460,10 +460,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 							nPageIndexStartForRecalcs = 1;
 						}
 
-						PointFloat[] paLowHighPositions = null;
+						global::ElvaRo.RenderingDefinitions.PointFloat[] paLowHighPositions = null;
 
 						int[] aiHighShapeColors = null;
-						var arrayOfCoordinates = series.GetPointCoordinates(dXMin, dXMax, 
+						var arrayOfCoordinates = series.mtzzr(dXMin, dXMax, 
 							m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, 
 							iDataSet, dScale, nPageIndexStartForRecalcs, out paLowHighPositions, fOldShiftX, out aiHighShapeColors);
 						// Points are rebuilt only if PointsToCoords moved the last point sample
@@ -569,7 +569,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// which avoids the parallel overhead.
 											if (100000 < aiHighShapeColors.Length) 
 											{
-												Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
+												System.Threading.Tasks.Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
 												{
 												aiHighShapeColorsHighlighted[i] = aiHighShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
 												});
@@ -622,7 +622,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int iColorTo = iHighlightColorRD;
 											if (100000 < aiHighShapeColors.Length) 
 											{
-												Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
+												System.Threading.Tasks.Parallel.For(0, aiHighShapeColors.Length, SM.DefaultParallelOptions, delegate(int i)
 												{
 													aiLowShapeColorsHighlighted[i] = aiLowShapeColorsHighlighted[i].CalculateGradientColor(iColorTo, 50);
 												});
@@ -655,7 +655,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											// high markers at arrayOfCoordinates. Both come from
 											// PointsToCoords.
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions.ToRenderingType(),
+												paLowHighPositions,
 												pssLowPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates.ToRenderingType(),
+												arrayOfCoordinates,
 												pssHighPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -681,7 +681,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions.ToRenderingType(),
+												paLowHighPositions,
 												pssLowPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -692,7 +692,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates.ToRenderingType(),
+												arrayOfCoordinates,
 												pssHighPointsHighlighted.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiLowShapeColorsHighlighted, enumSeriesColoredPointType);
@@ -721,7 +721,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions.ToRenderingType(),
+												paLowHighPositions,
 												pssLow.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
@@ -734,7 +734,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
+												arrayOfCoordinates, pssHigh.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
@@ -747,7 +747,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesLow = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesLow,
-												paLowHighPositions.ToRenderingType(), pssLow.ToPointShapeData(),
+												paLowHighPositions, pssLow.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
@@ -758,7 +758,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											DrawData ddShapesHigh = null;
 											m_rd.MakeShapeListDrawData(ref ddShapesHigh,
-												arrayOfCoordinates.ToRenderingType(), pssHigh.ToPointShapeData(),
+												arrayOfCoordinates, pssHigh.ToPointShapeData(),
 												series.m_bUserInteraction == false, false,
 												aiHighShapeColors, enumSeriesColoredPointType);
 
@@ -823,12 +823,12 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_rd != null && m_deviceState == DeviceState.DeviceAvailable)
             {
                 // Temporarily disable the custom view if 3D pie is used
-                if (m_rd.GetFeatureNumber() == FeatureNumberViewPie3D)
+                if (m_rd.GetDirectX() == FeatureNumberViewPie3D)
                 {
                     m_rd.StartDrawingFrame(true);
                 }
 
-                m_rectOldClipForPersistence = m_rd.GetViewport();
+                m_rectOldClipForPersistence = m_rd.SetViewPort(RectangleRD.Empty); // returns the viewport it replaces (IRenderingEngine has no getter)
 
                 // The layer draws with an empty viewport until the end call restores amxhe.
                 m_rd.SetViewPort(RectangleRD.Empty);

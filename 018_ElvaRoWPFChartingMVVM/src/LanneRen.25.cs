@@ -141,9 +141,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 						}
 						else
 						{
-							fX = marker.amzbx + marker.m_iMouseMoveOffsetFromDownX + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
+							fX = marker.m_iDragStartItemPositionX + marker.m_iMouseMoveOffsetFromDownX + (float)-marker.m_offset.m_iX + (float)marker.anbyn;
 						}
-						fY = marker.amzby + marker.m_iMouseMoveOffsetFromDownY + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
+						fY = marker.m_iDragStartItemPositionY + marker.m_iMouseMoveOffsetFromDownY + (float)-marker.m_offset.m_iY + (float)marker.anbyo;
 					}
 					else
 					{ // the marker remains at same position relative to values/coords
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_colorBorder = pointShapeStyle.m_colorBorder.CalculateGradient(colorToAddTempFinner, 50);
 					pointShapeStyle.m_colorBitmapImageTint = pointShapeStyle.m_colorBitmapImageTint.CalculateGradient(colorToAddTempFinner, 50);
 
-					global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+					global::ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::ElvaRo.RenderingDefinitions.Shape)pst, marker.SymbolTextureID);
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 
 					marker.aneku = iFX;
@@ -541,11 +541,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					pointShapeStyle.m_color3 = colorTempLabelTextHalo;
 					pointShapeStyle.m_colorBorder = colorTempLabelTextColor;
 					pointShapeStyle.m_colorBitmapImageTint = colorTempLabelTextColorGraphAndToBottom;
-					shapeParams.amvpk = colorTempFinner.ToArgb();
-					shapeParams.amvpl = colorTempOutliner.ToArgb();
-					shapeParams.amvpm = colorTempLabelTextHalo.ToArgb();
-					shapeParams.amvpq = colorTempLabelTextColor.ToArgb();
-					shapeParams.amvps = colorTempLabelTextColorGraphAndToBottom.ToArgb();
+					shapeParams.color1 = colorTempFinner.ToArgb();
+					shapeParams.color2 = colorTempOutliner.ToArgb();
+					shapeParams.color3 = colorTempLabelTextHalo.ToArgb();
+					shapeParams.colorBorder = colorTempLabelTextColor.ToArgb();
+					shapeParams.colorBitmapTint = colorTempLabelTextColorGraphAndToBottom.ToArgb();
 					m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
 				}
 				else
@@ -557,19 +557,19 @@ namespace ElvaRo.WPF.ChartingMVVM
 						marker.aneku != iFX ||
 						marker.anekv != iFY)
 					{
-						global::taskg shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::tasip)pst, marker.SymbolTextureID);
+						global::ElvaRo.RenderingDefinitions.PointShapeData shapeParams = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(pointShapeStyle, (global::ElvaRo.RenderingDefinitions.Shape)pst, marker.SymbolTextureID);
 						// When anekt matches and a shape exists, the previous position goes into
 						// amvpu with amvqb set. anekt is then stored with the new position.
-						if (shapeParams.amsze(marker.anekt) && marker.m_dd != null)
+						if (shapeParams.Equals(marker.anekt) && marker.m_dd != null)
 						{
-							shapeParams.amvqb = true;
-							shapeParams.amvpu.X = marker.aneku;
-							shapeParams.amvpu.Y = marker.anekv;
+							shapeParams.OnlyPositionChanged = true;
+							shapeParams.position2D.X = marker.aneku;
+							shapeParams.position2D.Y = marker.anekv;
 						}
 						else
 						{
-							shapeParams.amvpu.X = iFX;
-							shapeParams.amvpu.Y = iFY;
+							shapeParams.position2D.X = iFX;
+							shapeParams.position2D.Y = iFY;
 						}
 
 						m_rd.UpdatePointShapeDrawData(ref marker.m_dd, iFX, iFY, shapeParams);
@@ -578,8 +578,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						marker.anekv = iFY;
 
 						marker.anekt = shapeParams;
-						marker.anekt.amvpu.X = iFX;
-						marker.anekt.amvpu.Y = iFY;
+						marker.anekt.position2D.X = iFX;
+						marker.anekt.position2D.Y = iFY;
 					}
 
 					if (marker is ElvaRo.WPF.ChartingMVVM.EventMarkers.SeriesEventMarker)
@@ -768,13 +768,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			float fTop, fHeight;
 			int[] arrStripLineIndices;
-			PointFloat[] arrStripLineCoordinates = amxrb(pointShapeStyle, yAxis, x, out fTop, out fHeight, out arrStripLineIndices);
+			global::ElvaRo.RenderingDefinitions.PointFloat[] arrStripLineCoordinates = BuildYAxisTickLocations(pointShapeStyle, yAxis, x, out fTop, out fHeight, out arrStripLineIndices);
 
 			// A single index is passed as a scalar. Otherwise the whole array is passed.
 			if (arrStripLineIndices != null && arrStripLineIndices.Length == 1)
-				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates.ToRenderingType(), true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
+				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, arrStripLineIndices[0], global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false);
 			else
-				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates.ToRenderingType(), true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, arrStripLineIndices);
+				m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref marker.m_ddCursorTicks, arrStripLineCoordinates, true, 1.0f, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, false, false, arrStripLineIndices);
 
 			// crops off the left side of the graph for the stripline
 			RectangleRD rectAtmGraphRect = m_rd.GetClipRect();

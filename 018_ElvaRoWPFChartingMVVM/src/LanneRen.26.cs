@@ -17,7 +17,6 @@ using SharpDX.Direct2D1;
 using SharpDX.DirectWrite;
 using SharpDX.Mathematics.Interop;
 using Factory = SharpDX.DirectWrite.Factory;
-using SweepDirection = ElvaRo.RenderingDefinitions.SweepDirection;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -194,12 +193,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (series is ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection)
                 {
                     ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection lineCollection = series as ElvaRo.WPF.ChartingMVVM.SeriesXY.LineCollection;
-                    if (lineCollection.ancqj == null || legendBox.m_bDraggedByUser || scrollBarVisible)
+                    if (lineCollection.m_ddLegendBoxIcon == null || legendBox.m_bDraggedByUser || scrollBarVisible)
                     {
                         global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = lineCollection.m_lineStyle.m_lineState;
                         lineCollection.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
-                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.ancqj);
-                        lineCollection.ancqj = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
+                        global::ElvaRo.RenderingEngine.DrawData.Dispose(lineCollection.m_ddLegendBoxIcon);
+                        lineCollection.m_ddLegendBoxIcon = m_rd.MakeLegendIconLineDrawData(iconWidth, new ElvaRo.RenderingDefinitions.PointFloat[]
                         {
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX, iconCenterY),
                             new ElvaRo.RenderingDefinitions.PointFloat(iconX + iconWidth, iconCenterY)
@@ -211,7 +210,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rd.GetClipRect();
                         m_rd.SetClipRect(clipRect);
-                        m_rd.DrawWithDrawData(lineCollection.ancqj);
+                        m_rd.DrawWithDrawData(lineCollection.m_ddLegendBoxIcon);
                         m_rd.SetClipRect(previousClip);
                     }
                 }
@@ -716,9 +715,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(fillShape);
                         if (polygonSeries.m_bBorderVisible)
                         {
-                            if (polygonSeries.ancqk == null || legendBox.m_bDraggedByUser)
+                            if (polygonSeries.m_ddLegendBoxIconBorder == null || legendBox.m_bDraggedByUser)
                             {
-                                global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.ancqk);
+                                global::ElvaRo.RenderingEngine.DrawData.Dispose(polygonSeries.m_ddLegendBoxIconBorder);
                                 global::ElvaRo.RenderingDefinitions.LineJointMitering savedMode = polygonSeries.m_lineStyle.m_lineState;
                                 polygonSeries.m_lineStyle.m_lineState = global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
                                 float savedWidth = (float)polygonSeries.m_lineStyle.m_dWidth;
@@ -728,7 +727,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 // The outline is an open path that returns to its first point,
                                 // following the fill's outer edge.
-                                polygonSeries.ancqk = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
+                                polygonSeries.m_ddLegendBoxIconBorder = m_rd.MakeLineDrawData(new ElvaRo.RenderingDefinitions.PointFloat[]
                                 {
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, bottom),
                                     new ElvaRo.RenderingDefinitions.PointFloat(left, upperQuarter),
@@ -746,12 +745,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // again first. Both paths are restored below.
                             if (polygonSeries.m_lineStyle.m_enumAntiAliasing == default)
                             {
-                                m_rd.DrawWithDrawData(polygonSeries.ancqk);
+                                m_rd.DrawWithDrawData(polygonSeries.m_ddLegendBoxIconBorder);
                             }
                             else
                             {
                                 m_rd.EnableAntiAlias(true);
-                                m_rd.DrawWithDrawData(polygonSeries.ancqk);
+                                m_rd.DrawWithDrawData(polygonSeries.m_ddLegendBoxIconBorder);
                             }
                         }
                         m_rd.EnableAntiAlias(previousState);

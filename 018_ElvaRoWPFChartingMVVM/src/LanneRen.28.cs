@@ -37,15 +37,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             try
             {
                 m_rdGDI = new GdiRenderer(updateRequest, this);
-                setFontMeasurer(m_rdGDI);
 
-                DoRenderingJobs_ChartUpdaterInfo_Create_Log(m_rdGDI);
+                setFontMeasurer(m_rdGDI);
                 m_destinationGDI = updateRequest.Item;
 
                 if (m_viewXY.m_autoLabelLocator != null)
                     m_viewXY.m_autoLabelLocator.m_bRecalculate = true;
 
-                m_rdGDI.m_bSaveScreenshot = false;
+                m_rdGDI.m_pending = false;
                 GDIRectFEmpty = RectangleRD.Empty;
                 ClearPositionOfTitles();
                 // A negative relative title size marks the title as not yet measured. Once
@@ -168,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // than 1 x 1 px, so a collapsed control does not log.
                     if ((!m_viewXY.m_axisLayout.m_bAutoAdjustMargins) && (1 < m_iClientSizeW) && (1 < m_iClientSizeH))
                     {
-                        LogToErrorFile(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Graph area is too small, enlarge the chart or tweak margins.", "", false, null);
+                        HandleChartMessage(MessageSeverity.Information, MessageType.InvalidPropertySetting, this, "Graph area is too small, enlarge the chart or tweak margins.", "", false, null);
                     }
 
                     DoRenderingJobs_Y_Horizontal_Flush_Resources();
@@ -235,7 +234,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // A true result means the data is locked, and the frame is abandoned.
-                if (DoRenderingJobs_DataManipulationLock())
+                if (amxvn())
                 {
                     DoRenderingJobs_Y_Horizontal_Flush_Resources();
                     return;
@@ -248,7 +247,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     foreach (var xAxis in m_viewXY.m_listXAxes)
                     {
-                        xAxis.VisualizationArea_Set(m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
+                        xAxis.mudec(m_viewXY, m_iClientSizeW, m_iClientSizeH, m_iMarginLeft, m_iMarginTop, m_iMarginRight, m_iMarginBottom);
 
                         if (xAxis.m_drawingSettings.ListVisibleRangePage0 != null && 0 < xAxis.m_drawingSettings.ListVisibleRangePage0.Count)
                         {
@@ -269,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     UpdateMapData();
 
-                    m_bCheckAxesMinMaxBeforeRendering = true;
+                    m_bMapDataDirty = true;
                     UpdateMapRenderingData();
 
                     WriteMapTiles(false);
@@ -289,7 +288,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     WriteMapTiles(true);
                     WriteLicenseString();
 
-                    m_bCheckAxesMinMaxBeforeRendering = true;
+                    m_bMapDataDirty = true;
                 }
 
                 if (m_dcGDI.Item == Destination.FileSVG)
@@ -460,23 +459,23 @@ namespace ElvaRo.WPF.ChartingMVVM
                     amyay(m_viewXY);
                 }
 
-                if (m_watermark.Status == Watermark.StatusType.Visible)
+                if (m_license.Status == 1)
                 {
                     if (_drawSubscriptionEndedNag)
                     {
-                        DoRenderingJobs_Watermark_TaskbarRegion_Handling();
+                        PaintDisclaimer();
                     }
                     else
                     {
-                        if (m_watermark.IsAcademic)
+                        if (m_license.IsAcademic)
                         {
-                            DoRenderingJobs_Watermark_TaxedText_Layer();
+                            PaintCopyright();
                         }
                     }
                 }
-                else if (m_watermark.Status == Watermark.StatusType.DoNotShow)
+                else if (m_license.Status == 2)
                 {
-                    DoRenderingJobs_Watermark_ShortRegion_Render();
+                    PaintLogo();
                 }
             }
             finally

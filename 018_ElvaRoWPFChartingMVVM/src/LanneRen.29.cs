@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 // Validate ticks
-                bool bUseSlidingLabels = axisX.GetIsLabelsAnimationValid(m_viewXY);
+                bool bUseSlidingLabels = axisX.AllowMouseScaling(m_viewXY);
 
                 // Sweeping mode can split the axis into two view parts. With minimum 0, maximum
                 // 100 and a 10 % gap, the gap is 10 units, so a second part is drawn only once the
@@ -275,15 +275,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // When scale breaks are present, each visible segment is drawn separately with
                     // that break's ends as the range. The zone index is set first so each drawing
                     // call knows which segment it is.
-                    if (axisX.m_drawingSettings?.m_breaksToShowIfShifted != null && 0 < axisX.m_drawingSettings?.m_breaksToShowIfShifted.Count)
+                    if (axisX.m_drawingSettings?.ListVisibleRangePage0 != null && 0 < axisX.m_drawingSettings?.ListVisibleRangePage0.Count)
                     {
-                        for (int iBreakIndex = 0; iBreakIndex < axisX.m_drawingSettings.m_breaksToShowIfShifted.Count; iBreakIndex++)
+                        for (int iBreakIndex = 0; iBreakIndex < axisX.m_drawingSettings.ListVisibleRangePage0.Count; iBreakIndex++)
                         {
-                            var scaleBreakConstant = axisX.m_drawingSettings.m_breaksToShowIfShifted[iBreakIndex];
+                            var scaleBreakConstant = axisX.m_drawingSettings.ListVisibleRangePage0[iBreakIndex];
                             axisX.mudcr = iBreakIndex;
                             DrawAxisX(axisX, 0, 1, fAxisCoordinate, m_viewXY.m_drawRoundGraphRect.Height, 0,
-                            scaleBreakConstant.m_dHigherEnd,
-                            scaleBreakConstant.m_dLowerEnd,
+                            scaleBreakConstant.Minimum,
+                            scaleBreakConstant.Maximum,
                             bCalcEvenPointDistances,
                             bUseSlidingLabels,
                             _bBackgroundLineSeriesAdded, bPreserveUpperGraphics,
@@ -297,7 +297,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         ScaleBreak secondBreak = null;
                         axisX.mudei(ref selectedbreak, ref secondBreak, ref shiftAmount, ref dummy);
 
-                        if (selectedbreak != null && selectedbreak.m_style != ScaleBreakStyleBase.None)
+                        if (selectedbreak != null && selectedbreak.m_style != AxisRangeGapStyle.None)
                         {
                             Draw2DBreaks(axisX, null, selectedbreak);
                         }
@@ -408,7 +408,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // break. When the part is visible, the cursor snaps to the nearer end of
                         // the break. For a break from 10 to 20, a value of 13 snaps to 10 and 17
                         // snaps to 20.
-                        if (ChartTools.IsNaN(fCoord) && (cursor.m_axisX.IsViewPartVisible(nViewPartIndex)))
+                        if (ChartTools.IsNaN(fCoord) && (cursor.m_axisX.mudds(nViewPartIndex)))
                         {
                             // X2CPointX is in scalebreak
                             ScaleBreak breakCoords = cursor.m_axisX.mudek(cursor.m_dXValue);
@@ -507,7 +507,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             blockSeriesList.Add(m_viewXY.m_listDigitalLineSeries);
                             foreach (BlockSeriesBase currentSeries in blockSeriesList)
                             {
-                                SelectPointWithOnePointAgainstCursor(xAxis, dMin, dMax, cursor, scatterPointPositions, fCoord, ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue,
+                                DrawCursorHighlightPointFromBlockSeries(xAxis, dMin, dMax, cursor, scatterPointPositions, fCoord, ref bHasOverlappingPoint, ref dBestMatchSqureDistance, dCursorXValue, ref dBestMatchValue,
                                     currentSeries, false);
                             }
                             IList<HighLowSeriesBase> allHighLowSeries = m_viewXY.GetAllHighLowSeries();
@@ -702,15 +702,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // A temporary line style carries the highlight colour. The cursor's
                             // own style is left unchanged, and the copy is disposed once the line
                             // entity has been created.
-                            LineStyle highlightCursorLineStyle = new LineStyle(null) { m_color = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_colorEllipseBackground = cursor.m_lineStyle.m_colorEllipseBackground, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
+                            LineStyle highlightCursorLineStyle = new LineStyle(null) { m_color = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_enumJointMitering = cursor.m_lineStyle.m_enumJointMitering, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
                             float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
+                            RenderPrimitive drawLine = m_rdGDI.CreateLine(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
-                                }
+                                }.ToRenderingType()
                                 , true, highlightCursorLineStyle, false);
-                            m_rdGDI.DrawWithDrawData(drawLine, true);
+                            m_rdGDI.DrawPrimitive(drawLine, true);
                             highlightCursorLineStyle.Dispose();
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
@@ -738,7 +738,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     cursor.m_pointStyle.m_colorBitmapImageTintRD = ColorRD.Gray;
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
-                                        m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
+                                        m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(cursor.m_pointStyle), eachPointCoord.X, eachPointCoord.Y);
                                     }
                                     cursor.m_pointStyle.m_color1RD = oldPrimary;
                                     cursor.m_pointStyle.m_color2RD = oldPrimaryOutline;
@@ -752,13 +752,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                         {
                             float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
-                            BatchTextDrawItem drawLine = m_rdGDI.DrawLines(
+                            RenderPrimitive drawLine = m_rdGDI.CreateLine(
                                 new PointFloat[] {
                                 new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
                                 new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
-                                }
+                                }.ToRenderingType()
                                 , true, cursor.m_lineStyle, false);
-                            m_rdGDI.DrawWithDrawData(drawLine, true);
+                            m_rdGDI.DrawPrimitive(drawLine, true);
                             if (cursor.m_enumStyle == CursorStyle.PointTracking)
                             {
                                 RectangleRD _scissorsRectOld = m_rdGDI.GetClipRect();
@@ -766,7 +766,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 {
                                     foreach (PointInt eachPointCoord in scatterPointPositions)
                                     {
-                                        m_rdGDI.DrawScatterStyle(cursor.m_pointStyle.ConvertToScatterStyle(), eachPointCoord.X, eachPointCoord.Y);
+                                        m_rdGDI.DrawPointShape(ElvaRo.Common.InternalExtensions.InternalExtensions.ToMarkerSymbolData(cursor.m_pointStyle), eachPointCoord.X, eachPointCoord.Y);
                                     }
                                 }
                                 m_rdGDI.SetClipRect(_scissorsRectOld);

@@ -310,7 +310,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					new PointFloat(frameRight + borderWidth / 2f, frameBottom),
 					new PointFloat(frameLeft, frameBottom),
 					new PointFloat(frameLeft, frameTop)
-				}, true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, legendBoxSurfaces.amzzi.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
+				}.ToRenderingType(), true, borderWidth, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, legendBoxSurfaces.m_scaleBorderColor.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Mitered, true, false);
 				m_rd.SetClipRect(clipRect);
 				m_rd.DrawWithDrawData(brush);
 				global::ElvaRo.RenderingEngine.DrawData.Dispose(brush);
@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				WaterfallSeries3D waterfallSeries = series as WaterfallSeries3D;
 				if (waterfallSeries.m_wireframeStyle != 0)
 				{
-					lines = CreateHorizontalWireframeSample(x, y, width, height, gridWidth, gridHeight, (LineStyle)waterfallSeries.m_lineStyleWireframe, waterfallSeries.m_wireframeStyle, steps, stepIndex, waterfallSeries.m_palette.m_type == PaletteType.Gradient);
+					lines = ShowGridlinesWF(x, y, width, height, gridWidth, gridHeight, (LineStyle)waterfallSeries.m_lineStyleWireframe, waterfallSeries.m_wireframeStyle, steps, stepIndex, waterfallSeries.m_palette.m_type == PaletteType.Gradient);
 				}
 			}
 			else if (series is IntensitySeriesBase)
@@ -375,7 +375,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// An empty list never intersects.
 			foreach (TextWithDimensions item in labels)
 			{
-				if (item.m_rectTextMeasured.amvll(rect))
+				if (item.m_rectTextMeasured.IntersectsWith(rect))
 				{
 					return true;
 				}
@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool isChecked = false;
 			int boxX = x;
 			int boxY = y;
-			RectangleRD boxRect = new RectangleRD(boxX, boxY, legendBox.amzvu, legendBox.amzvu);
+			RectangleRD boxRect = new RectangleRD(boxX, boxY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
 			if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref boxRect, false))
 			{
 				switch (series)
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				RectangleRD scissorRect = m_rd.GetClipRect();
 				m_rd.SetClipRect(boxRect);
-				m_rd.DrawCheckBox(boxX, boxY, legendBox.amzvu, legendBox.amzve, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
+				m_rd.DrawCheckBox(boxX, boxY, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxBorderWidth, isChecked, legendBox.m_colorCheckBox, legendBox.m_colorCheckMark);
 				m_rd.SetClipRect(scissorRect);
 			}
 			else
@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			case SurfaceWireframeType3D.Wireframe:
 			case SurfaceWireframeType3D.WireframePalettedByY:
 			case SurfaceWireframeType3D.WireframePalettedByValue:
-				result = amxlx(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient);
+				result = ShowGridLinesTrans(x, y, width, height, gridWidth, gridHeight, wireframeType, steps, stepIndex, lineStyle, gradient);
 				break;
 			case SurfaceWireframeType3D.WireframeSourcePointColored:
 				result = ShowGridLinesSurfaceWF(x, y, width, height, gridWidth, gridHeight, wireframeType, lineStyle);

@@ -214,7 +214,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     bitmapFill.m_imageSource = symbolData.m_bitmapImage;
                     bitmapFill.m_enumLayout = BitmapFillLayout.Stretch;
                     bitmapFill.m_imageTintColor = ColorRD.White;
-                    m_rdGDI.DrawRotatedTexturedRect((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(X, Y)).ToRenderingType(), (new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight)).ToRenderingType(), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
+                    m_rdGDI.DrawBitmapFill((new PointFloat(0.5f, 0.5f)).ToRenderingType(), (new PointFloat(X, Y)).ToRenderingType(), (new SizeFloat((float)symbolData.m_dWidth, (float)symbolData.m_dHeight)).ToRenderingType(), bitmapFill, (float)symbolData.m_dAngle, 0.0f);
                     // The bitmap fill is made per draw and disposed right after, so it is not kept
                     // between frames.
                     bitmapFill.Dispose();

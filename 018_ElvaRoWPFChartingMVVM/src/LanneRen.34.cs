@@ -438,7 +438,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        void CreateRenderImage()
+        internal void CreateRenderImage()
         {
             if (this.m_rd == null)
             {

@@ -213,7 +213,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_iRenderEngine = -1;
             m_listEngineInitResults = new List<EngineInitResult>();
 
-            EngineInitSettings settings = GenEngineInitSettings();
+            EngineInitSettings settings = UpdateRenderParametersForThisFrame();
 
             RendererDeviceType[] candidates = GetDeviceCandidates(m_renderOptions.m_deviceType);
             foreach (RendererDeviceType candidate in candidates)
@@ -269,9 +269,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
         }
 
-        // The engine candidates for a requested device type (016 LightningChart.Engine.cs GetDeviceCandidates) and the engines'
-        // start settings (016 LanneRen.8 GenEngineInitSettings), which engineInit hands to each candidate. This chart is a WPF
-        // control (016 m_bIsWpfControl, always true), and DesignMode() is this flavour's design-mode test.
+        // The engine candidates for a requested device type (016 LightningChart.Engine.cs GetDeviceCandidates); engineInit hands each
+        // candidate the start settings of LanneRen.10 UpdateRenderParametersForThisFrame (= 016 LanneRen.8 GenEngineInitSettings).
         private static RendererDeviceType[] GetDeviceCandidates(RendererDeviceType requested)
         {
             switch (requested)
@@ -286,19 +285,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                 default:
                     return new[] { requested };
             }
-        }
-
-        private ElvaRo.RenderingDefinitions.EngineInitSettings GenEngineInitSettings()
-        {
-            if (m_renderOptions == null)
-                throw new ArgumentException("Rendering settings not yet initialized.");
-            var settings = ElvaRo.Common.InternalExtensions.InternalExtensions.ToEngineInitSettings(m_renderOptions);
-            settings.DpiAware = m_bIsDPIAware;
-            settings.wpfControl = true;
-            settings.sizeDPIFactor =
-                new ElvaRo.RenderingDefinitions.SizeFloat(DpiHelper.DpiXFactor, DpiHelper.DpiYFactor);
-            settings.designMode = DesignMode();
-            return settings;
         }
 
         public RenderDeviceInfo GetRenderDeviceInfo()

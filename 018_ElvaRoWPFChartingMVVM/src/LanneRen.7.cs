@@ -727,7 +727,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 viewSmith.m_listAnnotations[i].m_fill.SetCurrentValue(Fill.GradientColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationFillGradientColor));
                 viewSmith.m_listAnnotations[i].m_textStyle.SetCurrentValue(AnnotationTextStyle.ColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(annotationTextColor));
             }
-            List<SeriesBaseRound> smithSeriesList = viewSmith.GetAllSeries();
+            List<SeriesBaseRound> smithSeriesList = viewSmith.GetAllSeries().ConvertAll(item => (SeriesBaseRound)item);
             palette = theme.CustomPaletteStepsChanged ? ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxif(theme, smithSeriesList.Count)) : ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<ColorRD>(amxie(theme, smithSeriesList.Count, paletteBaseColor));
             for (int i = 0; i < smithSeriesList.Count; i++)
             {

@@ -701,9 +701,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public object[] GetAndResetMappingSpeedResults()
 		{
-			if (m_rd is MappingSpeedRenderingEngine speedEngine)
+			if (m_rd is global::ElvaRo.RenderingEngine11.RenderingEngine11 speedEngine)
 			{
-				return m_chart.ToArray<object>(speedEngine.GetAndResetMappingSpeedResults());
+				return ElvaRo.Common.InternalExtensions.InternalExtensions.ToArray<object>(speedEngine.GetAndResetMappingMeasData());
 			}
 			// Engines without mapping speed measurement return an empty array.
 			return new object[0];
@@ -921,18 +921,18 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_bStartPanning = false;
 					amxdc = m_fTouchMoveX;
 					amxdd = m_fTouchMoveY;
-					m_viewXY.getAxesList(list1, list2, true, (int)amxdc, (int)amxdd);
+					m_viewXY.StoreAxesIntervals(list1, list2, true, (int)amxdc, (int)amxdd);
 					m_translationSum.X = 0;
 					m_translationSum.Y = 0;
 				}
 				else
 				{
-					m_viewXY.getAxesList(list1, list2, false, 0, 0);
+					m_viewXY.StoreAxesIntervals(list1, list2, false, 0, 0);
 				}
 				// Zero distance change on both diagonals leaves the view untouched.
 				if (distanceScreenDiagonal1 != 0 || distanceScreenDiagonal2 != 0)
 				{
-					m_viewXY.zoomUsingTwoTouches((int)amxdc, (int)amxdd, (int)distanceScreenDiagonal1, (int)distanceScreenDiagonal2, false, list1, list2);
+					m_viewXY.PanByTouch((int)amxdc, (int)amxdd, (int)distanceScreenDiagonal1, (int)distanceScreenDiagonal2, false, list1, list2);
 				}
 
 			}
@@ -961,7 +961,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (isFirst)
 				{
-					m_activeView3D.setMouseRotateBackgroundPoint(currentPoint.X, currentPoint.Y);
+					m_activeView3D.HandlePanZoomMove(currentPoint.X, currentPoint.Y);
 				}
 			}
 			#endregion
@@ -1040,7 +1040,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// Once a fade control is selected on either side this stays false for the rest of the
 			// gesture.
 			allowTouchPoints = allowTouchPoints & (m_viewXY.m_zoomedXAxis == null && m_viewXY.m_zoomedYAxis == null);
-			m_viewXY.hideFadeControlTips();
+			m_viewXY.StoreAxisRanges();
 		}
 
 		/// <summary>
@@ -1120,9 +1120,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			IRenderingEngine rdb = m_rd;
 			// Creation is skipped when the device type forbids it, unless forced.
-			if (force || m_chart.DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, this.hasRenderingDeviceBeenCreated_2) == false)
+			if (force || DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, m_deviceTypeCurrent) == false)
 			{
-				this.setRenderingDevice();
+				this.engineInit();
 			}
 			// True only when a different engine instance now exists.
 			return m_rd != null && !ReferenceEquals(rdb, m_rd);

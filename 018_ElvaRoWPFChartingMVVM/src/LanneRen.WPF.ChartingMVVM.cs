@@ -200,8 +200,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // rebuild below, so the darker colours end up in the rebuilt data.
                         model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
                     }
-                    // Rebuilds when the model is flagged by anbiq or has no anbuq yet.
-                    if (model.m_bIsDrawDataDirty || model.anbuq == null)
+                    // Rebuilds when the model is flagged dirty or has no volume (m_shader) yet.
+                    if (model.m_bIsDrawDataDirty || model.m_shader == null)
                     {
                         modelsUpdated = true;
                         model.SetSubNodeOwners(this.m_view3D);
@@ -218,7 +218,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             model.Darkness = darkness;
                         }
                     }
-                    if (model.anbuq != null)
+                    if (model.m_shader != null)
                     {
                         renderableCount++;
                     }
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (VolumeModel model in models)
                 {
                     m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.World, model.m_modelMatrix);
-                    m_rd.DrawVolume(model.anbuq, forceUpdate);
+                    m_rd.DrawVolume(model.m_shader, forceUpdate);
                 }
                 // Restores the identity world matrix so later drawing is not transformed by the
                 // last model's world matrix.
@@ -481,7 +481,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.CullMode, ElvaRo.RenderingDefinitions.Cull.None);
 				}
 
-				PrepareBarSeriesForDrawing(seriesWithBars);
+				UpdateBarSeriesLayout3D(seriesWithBars);
 				amxsy(seriesWithBars);
 
 				if (m_bClipDrawingOnAxesRange)

@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            dots.Add(m_rd.PlotCenters(vPos, colorA));
+            dots.Add(m_rd.MakePointDrawData(vPos.ToRenderingType(), colorA));
             return dots;
         }
 
@@ -372,7 +372,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
-            dots.Add(m_rd.PlotCenters(vPos, colorA));
+            dots.Add(m_rd.MakePointDrawData(vPos.ToRenderingType(), colorA));
             return dots;
         }
 
@@ -688,7 +688,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
             if (forScreenshot)
             {
-                MakeScreenshotFramedBox(
+                amycy(
                     x, y, iWidth, iHeight, iMinBorderGap,
                     ref legendBox.m_borderRect,
                     legendBox.m_shadow, legendBox.m_iBorderWidth,
@@ -704,7 +704,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            legendBox.InvalidatePreFlushTimeStamp(x, y, iWidth, iHeight);
+            legendBox.mtxhb(x, y, iWidth, iHeight);
             // This restores the fill that was saved before the highlight. It has to run after the
             // framed box is drawn and before returning.
             legendBox.m_fill.m_color = cold;
@@ -726,8 +726,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // screen. Screenshot passes never link events.
             if (!legendBox.m_bAutoSize && !forScreenshot)
             {
-                legendBox.LinkEvents(m_rd);
-                legendBox.InitInteract(m_rd);
+                legendBox.mtxhd(m_rd);
+                legendBox.mtvhc(m_rd);
             }
         }
 
@@ -783,10 +783,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 shadowFill.m_color = shadow.m_color;
                 shadowFill.m_enumStyle = RectFillStyle.ColorOnly;
                 shadowFill.m_enumGradientFillType = GradientFill.Solid;
-                Draw2DRect(new RectangleRD(
+                m_PaintRectangle(new RectangleRD(
                            (float)(x + shadow.m_offset.m_iX),
                            (float)(y + shadow.m_offset.m_iY),
-                           (float)width, (float)height), shadowFill, true, rr);
+                           (float)width, (float)height), new PointFloat(0.5f, 0.5f), shadowFill, true, rr, 0, BorderType.None, 0, shadowFill.m_color, shadowFill.m_color, false); // 016 DrawRectFill: fill only, clipped to rr
                 shadowFill.Dispose();
             }
 
@@ -797,7 +797,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // create border, if necessary
             PointFloat alpha = new PointFloat(0.5f, 0.5f);
             RectangleRD area = new RectangleRD((float)x, (float)y, (float)width, (float)height);
-            Draw2DRectBorder(area, alpha, fill, true,
+            m_PaintRectangle(area, alpha, fill, true,
                 RectangleRD.Empty, 0, BorderType.Inner, borderWidth, borderColor,
                 borderColor, false);
 
@@ -836,7 +836,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (m_view3D != null)
             {
-                m_view3D.InitInteract(false, false);
+                m_view3D.FreeAllSeriesDrawData(false);
             }
             if (m_viewPie3D != null)
             {

@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         [NonSerialized]
         private float m_fLastDpi = float.NaN;
         [NonSerialized]
-        private DeviceState m_deviceState = DeviceState.NotCreated;
+        internal DeviceState m_deviceState = DeviceState.NotCreated;
         /// <summary>
         /// The margins start at -1, a value no real margin takes.
         /// </summary>

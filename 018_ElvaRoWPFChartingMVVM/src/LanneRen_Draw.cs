@@ -108,7 +108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Scale factors are target size over window size, for example 1600/800 = 2 and 600/400
             // = 1.5. Without screen coordinate changes the scale stays 1 and the chart is not
             // resized.
-            this.saveImageDimensions = AllowScreenCoordinateChanges ? new PointFloat((float)width / (float)windowWidth, (float)height / (float)windowHeight) : new PointFloat(1f, 1f);
+            this.m_pointScaleFactor = AllowScreenCoordinateChanges ? new PointFloat((float)width / (float)windowWidth, (float)height / (float)windowHeight) : new PointFloat(1f, 1f);
 
             System.Windows.Thickness threadMargins = new System.Windows.Thickness();
 
@@ -172,8 +172,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void storeRenderOptionsAndStopRendering(out ChartUpdateTypes updateType)
         {
             int renderState;
-            getRenderingState(out renderState);
-            int loopStatus = m_renderLoop != null ? m_renderLoop.Status : 0;
+            _CheckLicense(out renderState);
+            int loopStatus = m_license != null ? m_license.Status : 0;
             updateType = ChartUpdateTypes.Sync;
             long waitTime = 0;
             if (m_renderOptions != null)
@@ -183,18 +183,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // zero.
                 if (updateType == ChartUpdateTypes.LimitedFrameRate)
                 {
-                    waitTime = m_renderOptions.FrameInterval;
+                    waitTime = m_renderOptions.m_iChartCheckIntervalMs;
                 }
                 // When the loop status is 1 and the render state is 2, the wait is raised to at
                 // least m_minimumFrameWait.
                 if (loopStatus == 1 && renderState == 2)
                 {
-                    waitTime = waitTime < m_minimumFrameWait ? m_minimumFrameWait : waitTime;
+                    waitTime = waitTime < m_iLicenseProblemFrameInterval ? m_iLicenseProblemFrameInterval : waitTime;
                 }
             }
             if (0 < waitTime)
             {
-                waitForRendering(waitTime);
+                WaitForFrameTime(waitTime);
             }
             m_renderOptions.UpdateType = ChartUpdateTypes.Sync;
         }
@@ -495,7 +495,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Carries everything restoreAltDimensions needs, so the delayed completion can restore
             // the view once the render finishes.
-            this.delayedSaveToDataContainer = new DelayedSaveToDataContainer() { bufferOpt = bufferOpt, oldWidth = rW, oldHeight = rH, threadMargins = threadMargins, updateType = updateType, AllowScreenModification = AllowScreenModification, bFile = true, isGDIRendering = useGDIRendering, fileName = fileName, antialiasOptions = antialiasOptions };
+            this.m_changedSizeCaptureRestoreValues = new ChangedSizeRenderingOldValues() { amygo = bufferOpt, amuts = rW, amutt = rH, amygp = threadMargins, amygq = updateType, amygr = AllowScreenModification, amygs = true, amygt = useGDIRendering, amygu = fileName, amygv = antialiasOptions };
             return false;
         }
 
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             System.Drawing.Imaging.Metafile metafile = System.Drawing.Image.FromFile(fileName) as System.Drawing.Imaging.Metafile;
             if (metafile == null) return false;
 
-            NativeMethods.PutEnhMetafileOnClipboard(Handle, metafile);
+            global::ClipboardMetafileHelper.PutEnhMetafileOnClipboard(Handle, metafile);
             metafile.Dispose();
             ChartTools.TryDelete(fileName);
             return true;
@@ -1118,7 +1118,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return saveSucceeded;
             }
 
-            delayedSaveToDataContainer = new DelayedSaveToDataContainer() { bufferOpt = bufferOpt, oldWidth = rW, oldHeight = rH, threadMargins = threadMargins, updateType = updateType, AllowScreenModification = bAllowFrameBufferCopyForVectorOutput, bFile = false, isGDIRendering = bUseGDIRenderTarget, fileName = null, antialiasOptions = antialiasOptions };
+            m_changedSizeCaptureRestoreValues = new ChangedSizeRenderingOldValues() { amygo = bufferOpt, amuts = rW, amutt = rH, amygp = threadMargins, amygq = updateType, amygr = bAllowFrameBufferCopyForVectorOutput, amygs = false, amygt = bUseGDIRenderTarget, amygu = null, amygv = antialiasOptions };
             return false;
         }
 
@@ -1193,7 +1193,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 return;
             }
 
-            PointFloat correction = GraphicsTools.AlignWithZero(CalculatePixelAlignmentOffset(true));
+            PointFloat correction = CalculatePixelAlignmentOffset(true);
             // A NaN correction cannot be applied yet, so the pass is deferred.
             if (float.IsNaN(correction.X) || float.IsNaN(correction.Y))
             {
@@ -1207,7 +1207,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             int retries = 0;
             // Repeats until both axes are within 0.001 pixels, recomputing the correction after
             // each adjustment.
-            for (float epsilon = 0.001f; !correction.IsAlmostZero(epsilon); correction = GraphicsTools.AlignWithZero(CalculatePixelAlignmentOffset(false)))
+            for (float epsilon = 0.001f; !correction.IsAlmostZero(epsilon); correction = CalculatePixelAlignmentOffset(false))
             {
                 // The first pass only installs a new transform and stops; the resulting offset is
                 // checked on a later pass.

@@ -78,8 +78,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Order matters here. Caching stops and the cached view is cleared before amxhg is
-        /// disposed, and amxhg is then left null; WriteMap returns early while it is null. The
+        /// Order matters here. With bStopCaching the centred licence nag is painted first (016
+        /// DrawChartGdiNagAndFinalization), then amxhg is disposed and left null; WriteMap returns early while it is null. The
         /// graph is recalculated for the new render state before proportions and title rotations
         /// are reset.
         /// </summary>
@@ -87,7 +87,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (bStopCaching)
             {
-                StopCaching("");
+                PaintCenterText("");
             }
             setFontMeasurer(null);
             m_rdGDI.Dispose();

@@ -483,12 +483,6 @@ internal class IntensityPointCopy
 		Y = ip.Y;
 		Value = ip.Value;
 	}
-	internal IntensityPointCopy(IntensityPointCopyGuaranteed GuaranteedIP )
-	{
-		X = GuaranteedIP.X;
-		Y = GuaranteedIP.Y;
-		Value = GuaranteedIP.Intensity;
-	}
 }
 
 internal class PolarColorGridPoint

@@ -11,6 +11,9 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using StackMode = ElvaRo.Common.InternalEnums.SeriesDrawingOrderFilter;
 using GeometryRD = ElvaRo.RenderingEngine.DrawData;
+// 016 LightningChart.26 DrawBands' AxisRange (this flavour's tasqq) and its GDI clip-area geometry (MakeClipAreasDrawDataGDI = CreateClipAreaGeometry's RenderPrimitive).
+using StackedYInfo = global::tasqq;
+using GeometryForCallback = global::RenderPrimitive;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -60,7 +63,7 @@ namespace ElvaRo.WPF.ChartingMVVM
       // Applies only to callback rendering with amxhf present and not Visible. In that case the
       // plot-band clip is set before the plot-matrix step; otherwise it is set just before the
       // fill.
-      bool bSeparateClip = !bRenderDirect && (m_dcGDI != null) && m_dcGDI.amvzh != SurfaceVisibility.Visible;
+      bool bSeparateClip = !bRenderDirect && (m_dcGDI != null) && m_dcGDI.Item != ElvaRo.Common.InternalEnums.Destination.FileSVG;
       if ((object)m_viewXY.m_listBands != null)
       {
         System.Collections.Generic.IList<Band> listBands = m_viewXY.m_listBands;
@@ -346,7 +349,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                       //update band title position value if auto placement is on
                       if (m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement == true && oBand.m_title.m_bAutoPlacement == true)
                       {
-                        oBand.m_rectDrawWhenBindToYAxis.amvlm(m_viewXY.m_drawRoundGraphRectInside);
+                        oBand.m_rectDrawWhenBindToYAxis.Intersect(m_viewXY.m_drawRoundGraphRectInside);
                       }
 
                       // A separate copy, so amvlm on it with analy leaves anbzu unchanged.
@@ -381,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           m_rd.ClearStencil(m_colorStencilClear, 0);
 
-                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
+                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
 
                           m_rd.DrawDataAsStencil(tempGeometry);
 
@@ -610,7 +613,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                           m_rd.ClearStencil(m_colorStencilClear, 0);
 
-                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, GradientFillRD.Linear, 0f, ColorRD.White);
+                          GeometryRD tempGeometry = m_rd.MakeRectListDrawData(listBandSections.ToArray(), ColorRD.White, ColorRD.White, ElvaRo.RenderingDefinitions.Direction.None, 0f, ColorRD.White);
 
                           m_rd.DrawDataAsStencil(tempGeometry);
 

@@ -33,57 +33,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 	public sealed partial class LightningChart : ContentControl, System.Windows.IWeakEventListener, ElvaRo.WPF.ChartingMVVM.IChartNode, ElvaRo.WPF.ChartingMVVM.IChartNodeInt, System.IDisposable
     {
 
-        private void _DrawPixelAlignmentTest()
-        {
-            var corners = new ElvaRo.RenderingDefinitions.PointFloat[]
-            {
-                new ElvaRo.RenderingDefinitions.PointFloat(100f, 100f),
-                new ElvaRo.RenderingDefinitions.PointFloat(100f, 105f),
-                new ElvaRo.RenderingDefinitions.PointFloat(105f, 105f),
-                new ElvaRo.RenderingDefinitions.PointFloat(105f, 100f)
-            };
-
-            // The outline primitive is created once and reused on every call.
-            if (this.amwyl == null)
-            {
-                // A 5 by 5 outline on whole coordinates, drawn without anti-aliasing, as the
-                // reference.
-                this.amwyl = this.m_rd.CreatePolygonPrimitive(corners, false, 1f, LinePatternRD.Solid, 1, LineJoinRD.Miter, ColorRD.Purple.ToPackedColor(), AntiAliasingRD.None, true, false);
-            }
-            this.m_rd.RenderPrimitive(this.amwyl);
-
-            float x = 110f;
-            float y = 100f;
-            this.m_rd.DrawRect(new RectangleRD(x, y, 5f, 5f), ColorRD.FromArgb(120, ColorRD.Orange));
-
-            // Fractional positions on either side of half a pixel, such as 99.4, 99.5 and 99.6,
-            // show how fills are rounded against that reference.
-            RectangleRD[] testRectangles =
-            {
-                new RectangleRD(99.5f, 109.5f, 5f, 5f),
-                new RectangleRD(100f, 130f, 5f, 5f),
-                new RectangleRD(99.6f, 140f, 5f, 5f),
-                new RectangleRD(99.5f, 150f, 5f, 5f),
-                new RectangleRD(99.4f, 160f, 5f, 5f),
-                new RectangleRD(99.1f, 170f, 5f, 5f),
-                new RectangleRD(0f, 180f, 5f, 5f),
-                new RectangleRD(0.1f, 190f, 5f, 5f),
-                new RectangleRD(0f, 200f, 5f, 5f),
-                new RectangleRD(0f, 210f, 5.2f, 5f),
-                new RectangleRD(0f, 220f, 5.6f, 5f),
-                new RectangleRD(-0.3f, 240f, 5f, 5f),
-                new RectangleRD(0.6f, 250f, 5f, 5f)
-            };
-            foreach (RectangleRD rect in testRectangles)
-            {
-                this.m_rd.DrawRect(rect, ColorRD.FromArgb(120, ColorRD.Red));
-            }
-        }
-
         /// <summary>
         /// For internal use only
         /// </summary>
-        public static int GpuUpdateType { get { return LightningChart_s.GpuUpdateType; } set { LightningChart_s.GpuUpdateType = value; } }
+        public static int GpuUpdateType { get { return ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType; } set { ElvaRo.RenderingEngine11.RenderingEngine11.GpuUpdateType = value; } }
 
         private bool _CheckLicense(out int nFeatureNumber)
         {
@@ -123,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     string text;
                     string text2;
-                    Assembly assembly = ElvaRo.WPF.ChartingMVVM.ChartTools.IsDebugMode(this, out text, out text2);
+                    Assembly assembly = ElvaRo.WPF.ChartingMVVM.ChartTools.GetAssemblyInfo(this, out text, out text2);
                     Type type = this.GetType();
                     using (Stream stream = assembly.GetManifestResourceStream(type.Namespace + ".LightningChart.dlf"))
                     {
@@ -144,7 +97,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 var 
                     key = deploymentKeyChange ? deploymentKey : DeploymentKey;
 
-                bool requireDeploymentKeyForWindowsFormsApp = this._RequireDeploymentKeyForWindowsFormsApp();
+                bool requireDeploymentKeyForWindowsFormsApp = this.DesignMode();
 
                 DateTime LastChecked;
 
@@ -161,14 +114,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxcn is reset on every validation. It is set only when a Windows Forms
                 // deployment key is required and LastChecked is earlier than now.
                 this._drawSubscriptionEndedNag = false;
-                if (this._RequireDeploymentKeyForWindowsFormsApp() && LastChecked < DateTime.Now)
+                if (this.DesignMode() && LastChecked < DateTime.Now)
                 {
                     this._drawSubscriptionEndedNag = true;
                 }
 
                 // amxag is also written by DeploymentHandler and ReceiveWeakEvent, so every write
                 // goes through amxai.
-                lock (this.m_lockDataPoints)
+                lock (this.amxai)
                 {
                     this.amxag = nFeatureNumber;
                 }
@@ -196,7 +149,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // other stored feature number is kept.
                 if (this.amxag == FeatureNumberTraderPro)
                 {
-                    lock (this.m_lockDataPoints)
+                    lock (this.amxai)
                     {
                         this.amxag = deploymentInfo.ErrorCode;
                     }
@@ -230,13 +183,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             // amwym when thread-safe updates are on, or a direct draw.
             if (this.m_iBeginEndUpdateCount >= 0)
             {
-                if (this.GetChartUpdateType() == ChartUpdateTypes.Async)
+                if (this.getUpdateType() == ChartUpdateTypes.Async)
                 {
                     this._AskRenderFrameAsync();
                 }
                 else if (this.m_renderOptions != null && this.m_renderOptions.m_bThreadSafeUpdates)
                 {
-                    this.Dispatcher.Invoke(this.amwym);
+                    this.Dispatcher.Invoke(this.RenderFrame);
                 }
                 else
                 {
@@ -262,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public PointFloat PixelAlignmentOffset()
         {
             // Returns the stored amxby and does not recalculate it.
-            return GeometryRD.SimplifyError(this.amxby);
+            return this.amxby;
         }
 
         /// <summary>
@@ -411,14 +364,14 @@ namespace ElvaRo.WPF.ChartingMVVM
         bool System.Windows.IWeakEventListener.ReceiveWeakEvent(Type type, object sender, EventArgs e)
         {
             ElvaRo.Licensing.CustomDataEventArgs customEvent = e as ElvaRo.Licensing.CustomDataEventArgs;
-            lock (this.m_lockDataPoints)
+            lock (this.amxai)
             {
                 // Returning true tells the weak event manager the event was handled. The resize is
                 // queued on the dispatcher, not run here.
                 this.amxag = customEvent.Data1;
             }
 
-            this.Dispatcher.BeginInvoke(new Action(ImpreciseResize), null);
+            this.Dispatcher.BeginInvoke(new Action(_MessageCountDeploymentKeyUpdate), null);
 
             return true;
         }
@@ -478,7 +431,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     foreach (VerticalScrollBar s in this.m_listVerticalScrollBars)
                         this.HideChild(s);
                 }
-                this.DrawTitle(this.m_activeView);
+                this.RenderChartTitle(this.m_activeView);
             }
             this.m_rd.ZoomRectEnabled = false;
             if (this.m_chartOptions.m_bShowDebugData)
@@ -494,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             switch (eError)
             {
                 case 0:
-                    this._DrawMessage(Code2ErrorChooser(AlfErrorLevel.NoLicenseAvailable));                    
+                    this.RenderCenterText(Code2ErrorChooser(AlfErrorLevel.NoLicenseAvailable));                    
                     break;
                 case 1:
                     StringBuilder sb = null;
@@ -541,24 +494,24 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // academic-licence-required notice. Otherwise nothing is drawn.
                     if (sb != null)
                     {
-                        this._DrawMessage(sb.ToString());
+                        this.RenderCenterText(sb.ToString());
                     }
                     else if (this._drawSubscriptionEndedNag)
                     {
-                        this._DrawMessageAcademicLicense();
+                        this.RenderDisclaimer();
                     }
                     else
                     {
                         if (isAcademic)
                         {
-                            this._DrawMessageAcademicLicenseRequired();
+                            this.RenderCopyright();
                         }
                     }
                     break;
                 case 2:
                     if (iLevel > 0)
                     {
-                        this._DrawMessage(Code2ErrorChooser((AlfErrorLevel)iLevel));
+                        this.RenderCenterText(Code2ErrorChooser((AlfErrorLevel)iLevel));
                     }
                     else
                     {
@@ -567,7 +520,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         var trialMinutes = GetTickCount();
                         // Remaining days are fetched again only when amxap is 0 or more than
                         // 43,200,000 units, as returned by TimeBetween, have passed.
-                        if (this.TimeBetween(trialMinutes, this.m_iLastTickCountForEvalLicense) > 43200000
+                        if (this.GetTickDifference(trialMinutes, this.m_iLastTickCountForEvalLicense) > 43200000
                             || this.m_iLastTickCountForEvalLicense == 0)
                         {
                             this.m_iLastTickCountForEvalLicense = trialMinutes;

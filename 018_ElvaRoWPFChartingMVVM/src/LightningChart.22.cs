@@ -24,6 +24,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		// Body: 016's DrawCursors (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
+		// 016's DigitalLineSeries names here are 017 DigitalLineSeries': m_lLastCursoredDataIndex = muahh, GetPointAtIndex = TryGetPoint, SolveYCoordAtXCoordInt = muahw.
 		private void DrawCursorLine(Axes.AxisX axisX, double viewStart, double viewEnd, bool isBehindSeries, int barRub)
 		{
 			int iCursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
@@ -605,7 +606,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						DigitalLineSeriesValueSolveResult curveSSR = dls.SolveYValueAtXValue( cur.m_dXValue );
 						if ( curveSSR.SolveStatus == LineSeriesSolveStatus.OK )
 						{
-							dls.m_lLastCursoredDataIndex = curveSSR.NearestDataPointIndex;
+							dls.muahh = curveSSR.NearestDataPointIndex;
 
 							// Solve snap to end
 							if ( cur.m_bSnapToPoints )
@@ -638,7 +639,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							if ( ssrDigital.MinIndex == curveSSR.NearestDataPointIndex )
 							{
 								// Snap to this point
-								if ( dls.GetPointAtIndex( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out PointDouble2D, bLimit, false ) )
+								if ( dls.TryGetPoint( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out PointDouble2D, bLimit, false ) )
 								{
 									// The Y value of the point itself comes from YMin plus the
 									// series offset, and top and bottom are the same coordinate.
@@ -650,7 +651,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							{
 								// Snap to the end point
 								PointDouble2D pointEnd;
-								if ( dls.GetPointAtIndex( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out pointEnd, bLimit, false ) )
+								if ( dls.TryGetPoint( ssrDigital.MinIndex, ref iBlockIndex, ref iIndex0, out pointEnd, bLimit, false ) )
 								{
 									ssrDigital.CoordTop = ssrDigital.CoordBottom = dls.m_axisY.ValueToCoordNonDPI( pointEnd.m_Y + dls.m_dOffset );
 									ssrDigital.NearestX = axisX.mtyav( pointEnd.m_X, viewStart, viewEnd );
@@ -708,7 +709,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 					// Get what is in the cursorposition or mere
 					if ( srsxy is DigitalLineSeries )
-						ssrDigital = ( srsxy as DigitalLineSeries ).SolveYCoordAtXCoordInt ( nCoordX, false );
+						ssrDigital = ( srsxy as DigitalLineSeries ).muahw ( nCoordX, false );
 					else
 						ssr = srsxy.muahw ( nCoordX, -1 , false );
 

@@ -340,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (barSeries.m_aValues[valueIndex].amzis == ElvaRo.RenderingDefinitions.RectangleRD.Empty || barSeries.m_aValues[valueIndex].amzit != labelFont.Size)
                             {
                                 barSeries.m_aValues[valueIndex].amzis = amxcp(barSeries.m_aValues[valueIndex].Text, labelFont);
-                                barSeries.m_aValues[valueIndex].amzit = labelFont.amswc;
+                                barSeries.m_aValues[valueIndex].amzit = labelFont.Size;
                             }
                             ElvaRo.RenderingDefinitions.RectangleRD labelSize = barSeries.m_aValues[valueIndex].amzis;
                             // A rotated label is measured by the box around its rotated corners.
@@ -352,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 float minX;
                                 float maxY;
                                 float minY;
-                                ElvaRo.RenderingEngine.RenderingEngineBase.amwrz(labelSize.Width, labelSize.Height, angleRadians, out maxX, out minX, out maxY, out minY);
+                                ElvaRo.RenderingEngine.RenderingEngineBase.RotateRect(labelSize.Width, labelSize.Height, angleRadians, out maxX, out minX, out maxY, out minY);
                                 labelSize.Width = maxX - minX;
                                 labelSize.Height = maxY - minY;
                             }
@@ -560,7 +560,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     else
                                         m_rdGDI.SetClipRect(labelRect);
-                                    DrawRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
+                                    DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), barSeries.m_labelStyle.m_fill, !barSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, barSeries.m_labelStyle.m_dAngle, barSeries.m_labelStyle.m_border.m_style, (float)barSeries.m_labelStyle.m_border.m_dWidth, barSeries.m_labelStyle.m_border.m_color1, barSeries.m_labelStyle.m_border.m_color2);
                                 }
                                 // Shadow texts go into the list ahead of the label text, so amwbs
                                 // receives them first.
@@ -632,7 +632,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else
                             m_rdGDI.SetClipRect(labelRect);
                         global::ElvaRo.RenderingEngine.DrawData.Dispose(seriesClip);
-                        DrawRectangle(labelRect, new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
+                        DrawRectangle(labelRect, new PointFloat(0.5f, 0.5f), labelSeries.m_labelStyle.m_fill, !labelSeries.m_labelStyle.m_bOutside, m_viewXY.m_drawRoundGraphRectInside, labelSeries.m_labelStyle.m_dAngle, labelSeries.m_labelStyle.m_border.m_style, (float)labelSeries.m_labelStyle.m_border.m_dWidth, labelSeries.m_labelStyle.m_border.m_color1, labelSeries.m_labelStyle.m_border.m_color2);
                         if (labelSeries.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                         {
                             ElvaRo.RenderingDefinitions.RectangleRD segmentRect = new ElvaRo.RenderingDefinitions.RectangleRD(graphRect.Left, segmentTop, graphRect.Width, segmentHeight);
@@ -659,7 +659,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             int count = rects.Count;
             ElvaRo.RenderingDefinitions.RectangleRD clipRect = m_rdGDI.GetClipRect();
-            ElvaRo.RenderingDefinitions.PointFloat center = new ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f);
+            PointFloat center = new PointFloat(0.5f, 0.5f);
             for (int index = 0; index < count; ++index)
             {
                 ElvaRo.RenderingDefinitions.RectangleRD rect = rects[index];

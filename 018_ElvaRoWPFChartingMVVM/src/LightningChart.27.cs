@@ -212,7 +212,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 			if (!limitedToGraph) {
 				// amxzc may replace both clip rectangles through ref.
-				clipGeometry = amxzc(partIndex, renderIndex, annotation, section, clipOnScaleBreak, ref clipRect, ref fillClipRect, false);
+				clipGeometry = CreateAnnotationClipRegion(partIndex, renderIndex, annotation, section, clipOnScaleBreak, ref clipRect, ref fillClipRect, false);
 			}
 			ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 			if (partIndex == 0) {
@@ -233,7 +233,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 					ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f + annotation.m_shadow.m_offset.m_iX, anchor.Y - size.Height / 2f + annotation.m_shadow.m_offset.m_iY, size.Width, size.Height);
 					m_rdGDI.SetClipRect(clipRect);
 					m_rdGDI.ResetClipPaths();
-					amybm(annotation.m_ddGDIShadowFillStencil);
+					m_rdGDI.AddClipRegion(annotation.m_ddGDIShadowFillStencil);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					// A new solid fill is built on each draw and disposed after use.
@@ -275,7 +275,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			if (!clipOnScaleBreak || annotation.m_bLocationInsideXRange) {
 				if (annotation.m_ddGDIFillStencil != null && annotation.m_fill.m_enumStyle != RectFillStyle.None && annotation.IsFilledStyle()) {
 					m_rdGDI.ResetClipPaths();
-					amybm(annotation.m_ddGDIFillStencil);
+					m_rdGDI.AddClipRegion(annotation.m_ddGDIFillStencil);
 					m_rdGDI.ExcludeRegion(clipGeometry);
 					m_rdGDI.ApplyClipPaths();
 					ElvaRo.RenderingDefinitions.RectangleRD fillRect = new ElvaRo.RenderingDefinitions.RectangleRD(anchor.X - size.Width / 2f, anchor.Y - size.Height / 2f, size.Width, size.Height);
@@ -334,7 +334,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 				}
 				annotation.m_fillBorder.m_color = annotation.m_lineStyleBorder.m_color;
 				DrawRectangle(borderRect, 
-					new ElvaRo.RenderingDefinitions.PointFloat (0.5f, 0.5f), 
+					new PointFloat (0.5f, 0.5f), 
 					annotation.m_fillBorder, 
 					false, 
 					ElvaRo.RenderingDefinitions.RectangleRD.Empty, 

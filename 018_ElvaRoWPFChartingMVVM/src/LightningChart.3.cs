@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 //Check the license in use  
                 ElvaRo.Common.InternalEnums.Destination licenseToUse;
                 int status;
-                if (!CheckLicense(out status))
+                if (!_CheckLicense(out status))
                 {
                     // The start tick comes from the first failing pass only; later failing passes
                     // do not move it.
@@ -148,7 +148,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (GetTickDifference(GetTickCount(), m_iLicenseDelayedRenderingStarted) > 4000) // if 4s elapsed in counting of unlicensed rendering
                     {
-                        lock (m_lockDataPoints)
+                        lock (amxai)
                         {
                             status = WM_PAINT;
                             HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, _iAlfUpdateErrorLevel), "", false);
@@ -165,7 +165,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // replaced here when amxaj is false and amxah is nonzero.
                 if (!m_bWaitingForLicenseUpdate && status == 0 && _iAlfUpdateErrorLevel != 0)
                 {
-                    lock (m_lockDataPoints)
+                    lock (amxai)
                     {
                         status = WM_PAINT;
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED_DURING_EXECUTION, _iAlfUpdateErrorLevel), "", false);
@@ -176,7 +176,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     if (GetTickDifference(GetTickCount(), m_iLicenseWaitStarted) > 4000)
                     {
-                        lock (m_lockDataPoints)
+                        lock (amxai)
                         {
                             status = WM_PAINT;
                             HandleChartMessage(MessageSeverity.Warning, MessageType.LicensingError, "LightningChart", String.Format(C_LICERR_UNLICENSED, _iAlfUpdateErrorLevel), "", false);
@@ -313,7 +313,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (m_reGDI == null)
                             {
                                 m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, m_strDestinationGDIFilename);
-                                global::tasjn rendererDevice = UpdateRenderParametersForThisFrame();
+                                RenderingParameters rendererDevice = UpdateRenderParametersForThisFrame();
                                 m_reGDI.amwbd(this, rendererDevice);
                                 // Inside this branch amwya is always a ViewRoundBase, so this
                                 // assignment is always false.
@@ -389,7 +389,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (m_renderOptions != null)
                     {
-                        framelimiterChartSide = m_renderOptions.anaay;
+                        framelimiterChartSide = m_renderOptions.m_iChartCheckIntervalMs;
                     }
                     //If running on evaluation, use the evaluation frame limiter:
                     if (m_iRenderingLicensePresent == 1 && status == 2 && !m_license.NoDebugOrDesignerRestrictionWhenDeploymentKeyAndNoDeveloperLicense)
@@ -595,7 +595,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     if (!m_rd.IsFpuPrecisionPreserved())
                     {
-                        global::taspi.amtbj(global::taspi.wktmk.amtbm);
+                        ElvaRo.RenderingEngine9.FPUControl.SetFPUPrecision(ElvaRo.RenderingEngine9.FPUControl.FPUPrecision.Mantissa53);
                     }
 
                     if (m_rd.IsReadyForDrawing()) //Rendering context exists for chart?
@@ -642,7 +642,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             bDrawMissingLic = true;
                             byte[] features = _featureNumbers;
-                            bool bHas3DSeries = (m_view3D.GetAll3DSeries().Count > 0) || m_view3D.anboa().Count > 0;
+                            bool bHas3DSeries = (m_view3D.GetAll3DSeries().Count > 0) || m_view3D.GetAllInteractiveObjects().Count > 0;
                             bool bHasVolumes = m_view3D.m_listVolumeModels.Count > 0;
                             if (m_chartType == ActiveView.View3D)
                             {
@@ -930,7 +930,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         BeginDataRecovery();
                     }
-                    else if (ex is global::tasoq)
+                    else if (ex is ElvaRo.RenderingEngine.RenderEngineException)
                     {
                         HandleChartMessage(MessageSeverity.RecoverableError, MessageType.EngineReinitialization, ex.Source, C_ERROR_REINITIALIZATION + ex.Message, ex.StackTrace, false, ex);
                         BeginDataRecovery();
@@ -972,12 +972,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         bool bDispatcherAccess = base.Dispatcher.CheckAccess();
                         while (m_qDelegateEventsAfterDraw.Count != 0)
                         {
-                            global::taspt removedEvent;
+                            ElvaRo.RenderingDefinitions.DelegateListEntry removedEvent;
                             lock (m_qDelegateEventsAfterDraw)
                             {
                                 removedEvent = m_qDelegateEventsAfterDraw.Dequeue();
                             }
-                            if (removedEvent.amvlo != null)
+                            if (removedEvent.m_deleg != null)
                             {
                                 // On the dispatcher thread, handlers run synchronously in queue
                                 // order. Otherwise they are posted with BeginInvoke, and this pass
@@ -985,19 +985,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 if (bDispatcherAccess)
                                 {
                                     // we are already in STA, send directly
-                                    removedEvent.amvlo.DynamicInvoke(removedEvent.amvlp);
+                                    removedEvent.m_deleg.DynamicInvoke(removedEvent.m_aParams);
                                 }
                                 else
                                 {
-                                    base.Dispatcher.BeginInvoke(removedEvent.amvlo, removedEvent.amvlp);
+                                    base.Dispatcher.BeginInvoke(removedEvent.m_deleg, removedEvent.m_aParams);
                                 }
                                 //Hack for cursor value setter
-                                if (removedEvent.amvlp[0] is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LineSeriesCursor)
+                                if (removedEvent.m_aParams[0] is ElvaRo.WPF.ChartingMVVM.Views.ViewXY.LineSeriesCursor)
                                 {
                                     // When the first argument is a LineSeriesCursor, the second is
                                     // read as PositionChangedEventArgs. The cursor value is
                                     // written through amynh only when it differs from NewValue.
-                                    ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs positionArgs = removedEvent.amvlp[1] as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs;
+                                    ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs positionArgs = removedEvent.m_aParams[1] as ElvaRo.WPF.ChartingMVVM.Views.ViewXY.PositionChangedEventArgs;
                                     if (positionArgs.Cursor.m_dXValue != positionArgs.NewValue)
                                         positionArgs.Cursor.DMXValue(positionArgs.NewValue);
                                 }
@@ -1156,7 +1156,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // amxpl runs for XY views after every pass that reaches the end of the loop,
                 // including passes that broke out early. The returns inside the loop and the early
                 // returns at the top skip it.
-                amxpl();
+                fixDesignViewDocument();
             }
         }
 
@@ -1189,7 +1189,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (m_renderOptions != null)
             {
-                framelimiter = m_renderOptions.anaay;
+                framelimiter = m_renderOptions.m_iChartCheckIntervalMs;
             }
             //If running on evaluation, use the evaluation frame limiter:
             if (license == 1 && device == 2)

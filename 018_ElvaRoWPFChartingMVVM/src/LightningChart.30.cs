@@ -273,8 +273,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				{
 				    axisY.m_miniScale.m_dYGoalValueRange = -axisY.m_miniScale.m_dYGoalValueRange;
 				}
-				axisY.m_miniScale.m_dValueRangeX = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dXGoalValueRange, out axisY.m_miniScale.m_strXValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
-				axisY.m_miniScale.m_dValueRangeY = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dYGoalValueRange, out axisY.m_miniScale.m_strYValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Scale_1_5));
+				axisY.m_miniScale.m_dValueRangeX = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dXGoalValueRange, out axisY.m_miniScale.m_strXValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5));
+				axisY.m_miniScale.m_dValueRangeY = AxisBase.CalculateUserFriendlyScaleRange(axisY.m_miniScale.m_dYGoalValueRange, out axisY.m_miniScale.m_strYValueFormat, UserFriendlyScaleCalcCondition.Nearest, (ScaleMultipleFlags.Allow2 | ScaleMultipleFlags.Allow5));
 			}
 			// The pixel length of a step is the distance between the screen positions of the step
 			// value and zero. For example, if 0 maps to 300 and 10 maps to 250, the height is 50.

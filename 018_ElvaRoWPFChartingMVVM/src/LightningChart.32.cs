@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             LegendBoxSurfaces legendBoxSurfaces = amxli(legendBox);
             ColorRD textColor = legendBox.mtxfv;
-            FontSettings font = legendBox.m_fontValueText;
+            SharedFont font = legendBox.m_fontValueText;
             int scaleBorderWidth = legendBoxSurfaces.m_iScaleBorderWidth;
             SizeDoubleXY sizeGrid = legendBoxSurfaces.m_sizeGrid;
             float scaleTop = (float)(position.Y + margin);
@@ -390,7 +390,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 lineStyle.m_dWidth = borderWidth;
                 lineStyle.m_enumPattern = LinePattern.Solid;
                 lineStyle.m_enumAntiAliasing = LineAntialias.None;
-                lineStyle.m_lineState = MapRenderingPattern.Line;
+                lineStyle.m_lineState = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
 
                 // The four edges are given as point pairs. The horizontal edges run half a border
                 // width past left and right, so the corners are filled where the vertical and
@@ -462,7 +462,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The intensity wireframe type is converted to a SurfaceWireframeType3D with
                     // AmChartUtil.amwhw.
                     list = CreateLegendWireframe(x, bottom, width, height, intensitySeriesBase.m_lineStyleWireframe,
-                        AmChartUtil.amwhw(intensitySeriesBase.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensitySeriesBase.m_palette.m_type == PaletteType.Gradient, reversed);
+                        Extensions.ConversionExtensions.ToWireframeType3D(intensitySeriesBase.m_wireframeType), steps, stepIndex, gridWidth, gridHeight, intensitySeriesBase.m_palette.m_type == PaletteType.Gradient, reversed);
                 }
             }
             if (list != null)
@@ -494,7 +494,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else if (series is SeriesBaseXY)
                 {
                     isChecked = (series as SeriesBaseXY).m_bVisible;
-                    (series as SeriesBaseXY).m_legendBoxObject.amzza = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
+                    (series as SeriesBaseXY).mtyio.m_rectLegendCheckBox = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 }
                 RectangleRD checkboxRect = new RectangleRD(left, top, legendBox.m_iLegendBoxCheckBoxSize, legendBox.m_iLegendBoxCheckBoxSize);
                 if (AltLegendBoxXY_CalcIntersectedRect(legendBox, ref checkboxRect, true))
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
-            lineStyle.m_lineState = MapRenderingPattern.Line;
+            lineStyle.m_lineState = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
             // PalettedByY takes the colour of the band's own step. When stepIndex is out of range,
             // the copied colour stays.
@@ -565,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             LineStyle lineStyle = new LineStyle(null);
             lineStyle.m_color = wireframeLineStyle.m_color;
             lineStyle.m_enumPattern = wireframeLineStyle.m_enumPattern;
-            lineStyle.m_lineState = MapRenderingPattern.Line;
+            lineStyle.m_lineState = ElvaRo.RenderingDefinitions.LineJointMitering.Mitered;
             lineStyle.m_dWidth = wireframeLineStyle.m_dWidth;
             if (wireframeType == WaterfallWireframeType.WireframePalettedByY)
             {

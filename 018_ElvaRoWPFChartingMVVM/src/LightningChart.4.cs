@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_OrgEngine = null;
 
                 // Event references to the old engine need to removed.
-                amxjx(null);
+                setFontMeasurer(null);
 
                 // Release the resource.
                 dispose.Dispose();
@@ -195,7 +195,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 lock (m_qDelegateEventsAfterDraw)
                 {
-                    m_qDelegateEventsAfterDraw.Enqueue(new global::taspt(eventDelegate, arguments));
+                    m_qDelegateEventsAfterDraw.Enqueue(new ElvaRo.RenderingDefinitions.DelegateListEntry(eventDelegate, arguments));
                 }
                 return true;
             }
@@ -834,7 +834,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // anfsv is cleared first so items from an earlier frame are not drawn or grouped
                 // again. grouping must be non-null whenever m_bLayerGrouping is set.
                 an.m_listBatchTexts.Clear();
-                amxzd(an, arrowStartCoord, arrowEndCoord);
+                DrawAnnotationText(an, arrowStartCoord, arrowEndCoord);
                 if (an.m_bLayerGrouping)
                 {
                     grouping.AddRange(an.m_listBatchTexts);
@@ -1095,7 +1095,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     break;
             }
             m_bExporting = false;
-            amxnr(width, height, false);
+            updateViewsize_internal(width, height, false);
             EndUpdateChange(true);
             // The timer restarts only when requested and when one exists.
             if (restartTimer && m_tDrawTimer != null)

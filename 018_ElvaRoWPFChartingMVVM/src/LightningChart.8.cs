@@ -227,7 +227,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
           for (int index2 = 0; index2 < group.m_listSeriesValues.Count; ++index2)
           {
             group.m_listSeriesValues[index2].m_dDrawCumulativeGroupWidth = d;
-            d += group.m_listSeriesValues[index2].amziy.m_dBarWidth;
+            d += group.m_listSeriesValues[index2].m_series.m_dBarWidth;
           }
         }
         break;

@@ -206,6 +206,15 @@ namespace ElvaRo.WPF.ChartingMVVM
         private const int WM_DPICHANGED = 0x02E0;
         private const int WM_PAINT = 0x000F;
         internal int _iAlfUpdateErrorLevel;
+        // 016 _iAlfErrorLevel and _alfErrorLevelLock (LanneRen.2 CheckLicense/LicenseDeployed/ReceiveWeakEvent), under the names
+        // LightningChart.2/.3 read: the last licence error level and the lock its writers take.
+        internal int amxag;
+        internal readonly object amxai = new object();
+        // Message texts LightningChart.3 formats at the licence-timeout, licence-failure and engine-reinitialization reports;
+        // declared nowhere, the texts are 016 LanneRen.3's at the same statements (:163/:182/:865).
+        private const string C_LICERR_UNLICENSED = "Update timeout.";
+        private const string C_LICERR_UNLICENSED_DURING_EXECUTION = "License check has failed with code {0}.";
+        private const string C_ERROR_REINITIALIZATION = "Unhandled error on frame drawing causing engine reinitialization: ";
         private const double cdDIT = 1e-301;
         internal System.Action m_ActionDrawChart;
         internal ElvaRo.RenderingDefinitions.PointFloat m_BGLastCenter;

@@ -7,6 +7,7 @@ using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;
 using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Maps;
+using ElvaRo.WPF.ChartingMVVM.Annotations;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewXY;
 using static ElvaRo.WPF.ChartingMVVM.Views.View2D;
 
@@ -157,6 +158,69 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd.SetSamplerState(0, SamplerState.AddressU, addrU);
                     m_rd.SetSamplerState(0, SamplerState.AddressV, addrV);
                 }
+            }
+        }
+            // amxvp: 016 LightningChart.19 :238 DrawMapPoweredByText (the next member after DrawMapTileLayers, called right after it at
+        // LightningChart.12's statement as in 016 LanneRen.13 :374), in this flavour's form: the texts, tile attribution
+        // (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString (LanneRen_Internal, first
+        // commit); the annotation is drawn with the Direct3D pass DrawAnnotationXY (016 DrawAnnotation, same arguments). As in 016,
+        // the credit annotation is made on the first frame that shows tiles (no part creates it elsewhere).
+        private void amxvp()
+        {
+            bool bSatelliteTilesFound = false;
+            bool bOSMTilesFound = false;
+            if (m_viewXY != null && m_viewXY.m_map != null && 0 < m_viewXY.m_map.m_listTileLayers.Count)
+            {
+                foreach (TileLayer layer in m_viewXY.m_map.m_listTileLayers)
+                {
+                    if (layer.m_bVisible)
+                    {
+                        if (layer.m_layerType == TileLayer.LayerType.Satellite)
+                            bSatelliteTilesFound = true;
+                        else if (layer.m_layerType == TileLayer.LayerType.Street)
+                            bOSMTilesFound = true;
+                    }
+                }
+            }
+            if (bSatelliteTilesFound || bOSMTilesFound)
+            {
+                string strContent = "";
+                string strLicense = m_viewXY.m_map.GetTileAttributions().Item1;
+                if (bSatelliteTilesFound && !bOSMTilesFound)
+                    strContent = "SATELLITE MAP TILES " + strLicense;
+                if (bOSMTilesFound)
+                {
+                    if (bSatelliteTilesFound)
+                        strContent = "MAP TILES " + strLicense;
+                    else
+                        strContent = "OSM TILES " + strLicense;
+                }
+                if (m_annotationMapPowered == null)
+                    m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
+                m_annotationMapPowered.m_strText = strContent;
+                if (m_annotationMapPowered.m_textStyle.FontRef != null)
+                    m_annotationMapPowered.m_textStyle.FontRef.Dispose();
+                m_annotationMapPowered.m_textStyle.m_fontIndexer = DefaultFonts.Create(FontUsage.AnnotationMapPowered);
+                m_annotationMapPowered.m_textStyle.FontRef = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatFont(m_annotationMapPowered.m_textStyle.m_fontIndexer, null);
+                m_annotationMapPowered.m_locationCoordSystem = CoordinateSystem.ScreenCoordinates;
+                m_annotationMapPowered.m_sizing = AnnotationXYSizing.ScreenCoordinates;
+                m_annotationMapPowered.m_shadow.m_bVisible = false;
+                m_annotationMapPowered.m_textStyle.m_colorRD = ColorRD.Black;
+                m_annotationMapPowered.m_textStyle.m_shadow.m_style = TextShadowStyle.HighContrast;
+                m_annotationMapPowered.m_textStyle.m_shadow.m_color = ColorRD.FromArgb(100, 255, 255, 255);
+                m_annotationMapPowered.m_bAllowDragging = false;
+                m_annotationMapPowered.m_fill.m_enumStyle = RectFillStyle.None;
+                m_annotationMapPowered.m_bBorderVisible = false;
+                m_annotationMapPowered.m_lineStyleArrow.m_color = ColorRD.Transparent;
+                m_annotationMapPowered.SetSubNodeOwners(m_viewXY);
+
+                RectangleRD recTextBounds = amxcp(m_annotationMapPowered.m_strText, m_annotationMapPowered.m_textStyle.m_fontIndexer);
+                m_annotationMapPowered.m_sizeScreenCoords = new SizeDoubleXY(m_annotationMapPowered, (double)(recTextBounds.Width + 5), (double)(recTextBounds.Height + 5));
+                float fPixelCoordLeft = (float)(m_iClientSizeW - m_viewXY.m_iMarginRight - m_annotationMapPowered.m_sizeScreenCoords.m_dWidth / 2 - 5);
+                float fPixelCoordBottom = (float)(m_iClientSizeH - m_viewXY.m_iMarginBottom - (recTextBounds.Height) / 2 - 5);
+                m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
+                m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
+                DrawAnnotationXY(m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
             }
         }
     }

@@ -447,11 +447,11 @@ namespace ElvaRo.WPF.ChartingMVVM
         public string RTK(string sProvider)
         {
             int _licenseState = -1;
-            CheckLicense(out _licenseState);
+            _CheckLicense(out _licenseState);
             // Any license state other than 0 returns an empty string without making a request.
             if (_licenseState != 0) { return ""; }
 
-            WebRequest req = System.Net.WebRequest.Create(global::EncodedStrings.Get(9270) + sProvider);
+            WebRequest req = System.Net.WebRequest.Create(StringTable.Get(9270) + sProvider);
             // Timeout is in milliseconds.
             req.Timeout = 3500;
             try
@@ -471,7 +471,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
             }
 
-            return global::EncodedStrings.Get(9341);
+            return StringTable.Get(9341);
 
         }
         #endregion

@@ -10,6 +10,7 @@ using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using ElvaRo.Common.InternalExtensions;
 using Vector3 = SharpDX.Vector3;
+using ElvaRo.WPF.ChartingMVVM.Diag;
 using Ray = SharpDX.Ray;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -1520,7 +1521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
           int count = points.Length;
           for (int i = 0; i < count; i++)
           {
-            points[i].Rotate(Sin, Cos);
+            points[i] = new RenderingDefinitions.PointFloat(points[i].X * Cos - points[i].Y * Sin, points[i].X * Sin + points[i].Y * Cos);
             points[i].X += +Offset.X;
             points[i].Y += +Offset.Y;
           }

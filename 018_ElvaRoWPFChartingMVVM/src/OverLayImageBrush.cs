@@ -6,7 +6,7 @@ using System.Reflection;
 /// <summary>
 ///   OverLayImageBrush
 /// </summary>
-internal class OverLayImageBrush : OverlayToolBase
+internal class OverLayImageBrush : ElvaRo.WPF.ChartingMVVM.Nags.Nag
 {
   private string strNameImage = null;
   ///////////////////////////////////////////////////////////////////////////////
@@ -32,10 +32,10 @@ internal class OverLayImageBrush : OverlayToolBase
     }
     using (imageFile = execAssemblyOverLayImageBrush.GetManifestResourceStream(strNameImage))
       {
-        m_overlay.m_fill.Bitmap.Image = System.Windows.Media.Imaging.BitmapFrame.Create(imageFile);
+        _label.m_fill.Bitmap.Image = System.Windows.Media.Imaging.BitmapFrame.Create(imageFile);
       }
-    m_overlay.m_fill.m_bitmapFill.m_chart = chart;
-    m_overlay.m_fill.Style = RectFillStyle.Bitmap;
+    _label.m_fill.m_bitmapFill.m_chart = chart;
+    _label.m_fill.Style = RectFillStyle.Bitmap;
   }
 
   ///////////////////////////////////////////////////////////////////////////////

@@ -3,14 +3,14 @@ using ElvaRo.RenderingDefinitions;
 /// <summary>
 ///   Overlay that renders text element over view.
 /// </summary>
-internal class OverlayToolSlot : OverlayToolBase
+internal class OverlayToolSlot : ElvaRo.WPF.ChartingMVVM.Nags.Nag
 {
   /// <summary>
   /// Constructor
   /// </summary>
   public OverlayToolSlot()
   {
-    m_overlay.m_textStyle.m_color = ColorRD.Red;
+    _label.m_textStyle.m_color = ColorRD.Red;
   }
 
   ///////////////////////////////////////////////////////////////////////////////

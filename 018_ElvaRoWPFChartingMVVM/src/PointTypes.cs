@@ -41,6 +41,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             return angle;
         }
 
+        /// <summary>True when both coordinates are within eps of zero (016 PointTypes.cs IsZero's body, under the name the
+        /// pixel-alignment loop LanneRen_Draw calls; 016 LightningChart.4 :868 tests IsZero at the same step).</summary>
+        public bool IsAlmostZero(float eps)
+        {
+            return Math.Abs(X) < eps && Math.Abs(Y) < eps;
+        }
+
         /// <summary>Point with both coordinates NaN: "no point".</summary>
         public static PointFloat NaN
         {

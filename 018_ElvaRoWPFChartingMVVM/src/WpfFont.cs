@@ -339,7 +339,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         {
                             // Every bar label rectangle depends on the font, so all are cleared; a
                             // null value array is skipped.
-                            barseries.m_aValues[iIndx].m_rectText = RenderingDefinitions.RectangleRD.Empty;
+                            barseries.m_aValues[iIndx].amzis = RenderingDefinitions.RectangleRD.Empty;
                         }
                     }
                 }
@@ -348,9 +348,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (((IChartNodeInt)(title as Titles.ChartTitle)).Parent is LightningChart)
                     {
                         LightningChart chart = ((IChartNodeInt)(title as Titles.ChartTitle)).Parent as LightningChart;
-                        // Dropping the cached bitmap makes the axes, titles and ticks render again
-                        // with the new font.
-                        chart.m_spBitmapAxesTitlesTicks = null;
+                        // The chart renders its axes, titles and ticks again with the new font
+                        // (it holds no cached axes bitmap).
+                        chart.InvalidateChart();
                     }
                 }
             }
@@ -359,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 Axes.AxisBase axis = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.Axes.AxisBase;
                 axis.m_labelsFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(axis.m_labelsFontRef);
                 // -1 marks the scale height as unknown so it is measured again.
-                axis.m_fHeightScale = -1f;
+                axis.m_fValueLabelMaxSize = -1f;
             }
             else if (((IChartNodeInt)x).Parent is Axes.AxisPolarBase)
             {
@@ -369,12 +369,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (((IChartNodeInt)axis).Parent is Views.ViewPolar.ViewPolar)
                 {
                     Views.ViewPolar.ViewPolar polargraph = ((IChartNodeInt)axis).Parent as ElvaRo.WPF.ChartingMVVM.Views.ViewPolar.ViewPolar;
-                    // Runs in this order: layout, resize, static redraw, then invalidation from
-                    // the tooltip and cursor stage.
+                    // Invalidates the view, frees the axes' draw data so they are drawn again
+                    // with the new font, then invalidates once more.
                     polargraph.InvalidateChart();
                     polargraph.InvalidateChart();
-                    polargraph.DrawStaticTransparent(false);
-                    polargraph.InvalidateVisual(RenderingStage.stage4_tooltips_and_cursors);
+                    polargraph.FreeAxesDrawData();
+                    polargraph.InvalidateChart();
                 }
             }
             else if (((IChartNodeInt)x).Parent is Annotations.AnnotationTextStyle)
@@ -385,7 +385,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // again.
                 if (((IChartNodeInt)textstyle).Parent is Annotations.AnnotationBase)
                 {
-                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).FreeDrawData(RenderingStage.stage7_slowest);
+                    (((IChartNodeInt)textstyle).Parent as ElvaRo.WPF.ChartingMVVM.Annotations.AnnotationBase).FreeDrawData();
                 }
             }
             else if (((IChartNodeInt)x).Parent is Views.LegendBoxBase)
@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (((IChartNodeInt)legend).Parent is Views.ViewBase)
                 {
-                    (((IChartNodeInt)legend).Parent as Views.ViewBase).OnResize();
+                    (((IChartNodeInt)legend).Parent as Views.ViewBase).InvalidateChart();
                 }
             }
             else if (((IChartNodeInt)x).Parent is DataCursor.ResultTable)
@@ -599,7 +599,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Must match SizeProperty's default of 12.0, or the field and the property disagree until
         /// the first size is set.
         /// </summary>
-        double m_dFontSize = 12.0;	// field Size
+        internal double m_dFontSize = 12.0;	// field Size
         internal FontStyle m_fontStyle = FontStyles.Normal;
         /// <summary>
         /// Stays 1 until Construct reads the family's line spacing; it is not serialized, so
@@ -807,7 +807,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             DependencyProperty.Register("Height", typeof(double), typeof(WpfFont), new PropertyMetadata(24.0, new PropertyChangedCallback(OnHeightChanged)));
 
         // Font family. For internal use.
-        private FontFamily m_ffWpfFontFamily;
+        internal FontFamily m_ffWpfFontFamily;
         /// <summary>
         /// Mirrors BoldProperty; the callback compares against it to skip unchanged values.
         /// </summary>

@@ -1142,7 +1142,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			{
 				return;
 			}
-			foreach (RoundItemBase item in m_View.GetSeriesOfAxis(this as AxisPolar))
+			foreach (RoundItemBase item in m_View.GetSeriesCollectionPolar(this as AxisPolar))
 			{
 				SeriesBasePolar seriesBase = (SeriesBasePolar) item;
 			}

@@ -809,17 +809,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DirectX {
         }
     }
 
-    internal interface ICategorizedItem {
-        SettingCategory Category {
-            get;
-            set;
-        }
-        string Description {
-            get;
-            set;
-        }
-    }
-
     internal enum ExportItemKind {
         Item0 = 0,
         Item1 = 1,

@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_dd;
 		 [NonSerialized]
-		internal taskg anekt;
+		internal global::ElvaRo.RenderingDefinitions.PointShapeData anekt;
 		[NonSerialized]
 		internal int aneku;
 		[NonSerialized]

@@ -776,6 +776,11 @@ namespace ElvaRo.Common.InternalExtensions
             return a.X == b.X && a.Y == b.Y;
         }
 
+        static internal bool EqualPosition(this ElvaRo.WPF.ChartingMVVM.PointFloat a, ElvaRo.WPF.ChartingMVVM.PointFloat b)
+        {
+            return a.X == b.X && a.Y == b.Y;
+        }
+
         static internal bool EqualPosition(this PointDouble2D a, PointDouble2D b)
         {
             return a.m_X == b.m_X && a.m_Y == b.m_Y;

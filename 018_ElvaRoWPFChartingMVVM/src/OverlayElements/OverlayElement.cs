@@ -55,20 +55,20 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
     {
       if (m_shadow != null)m_shadow.Dispose();
       m_shadow = new Shadow(this);
-      ChartTools.SetColor(ref m_shadow.m_color, RenderingDefinitions.ColorRD.FromArgb(100, RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_shadow.m_color, RenderingDefinitions.ColorRD.FromArgb(100, RenderingDefinitions.ColorRD.Black), ref m_shadow.m_colorUI);
       m_shadow.m_offset.m_iX = 2;
       m_shadow.m_offset.m_iY = 2;
       m_shadow.m_bVisible = true;
       if (m_fill != null) m_fill.Dispose();
       m_fill = new Fill(this);
       m_fill.m_enumStyle = RectFillStyle.ColorOnly;
-      ChartTools.SetColor(ref m_fill.m_color, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.White), ref m_fill.m_colorUI);
-      ChartTools.SetColor(ref m_fill.m_colorGradient, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_color, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.White), ref m_fill.m_colorUI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_fill.m_colorGradient, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Orange), ref m_fill.m_colorGradientUI);
       m_fill.m_dGradientDirection = 270.0;
       if (m_border != null) m_border.Dispose();
       m_border = new Border(this);
-      ChartTools.SetColor(ref m_border.m_color1, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Gray), ref m_border.m_color1UI);
-      ChartTools.SetColor(ref m_border.m_color2, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Black), ref m_border.m_color2UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color1, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Gray), ref m_border.m_color1UI);
+      ChartTools.SetColorAndUpdateColorWPF(ref m_border.m_color2, RenderingDefinitions.ColorRD.FromArgb(150, RenderingDefinitions.ColorRD.Black), ref m_border.m_color2UI);
       m_border.m_dWidth = 2;
       m_border.m_style = BorderType.None;
       if (m_pnLocation != null) m_pnLocation.Dispose();
@@ -264,7 +264,7 @@ namespace ElvaRo.WPF.ChartingMVVM.OverlayElements
         // drawn again.
         m_fill.FreeDrawData();
         if (m_fill.m_bitmapFill != null)
-          m_fill.m_bitmapFill.DisposeTexture();
+          m_fill.m_bitmapFill.FreeResources();
       }
     }
 

@@ -19,18 +19,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 	/// </summary>
 	[Serializable]
 	[Description("PolarSeries base class.")]
-	public abstract class SeriesBaseRound : DraggableObject, IDisposable, IDDContainer, ILegendBoxObjectContainer
+	public abstract class SeriesBaseRound : RoundItemBase, IDisposable, IDDContainer, ILegendBoxObjectContainer
 	{
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesRound/SeriesBaseRound.cs: fields this class reads and never declared.
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconArea;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
+		internal bool m_bPointsPrecalculated;
 		#region fields
-		/// <summary>
-		/// This is the inverse of ClipInsideGraph. Its default of false matches the property
-		/// default of true, meaning the series is clipped.
-		/// </summary>
-		private bool m_bDrawOutside;
 		[NonSerialized]
 		internal DrawData m_pxBufferAreaSeriesArea;
 		[NonSerialized]
@@ -55,20 +51,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		internal PointShapeStyle m_pointStyle;
 		[NonSerialized]
 		internal int m_iPointCount;
-		internal int m_iAssignPolarAxisIndex;
-		internal RoundSeriesTitle m_title;
-		internal ValueRangePalette m_palette;
 		internal PolarColorStyle m_ColorStyle;
-		internal string m_strUnitsText;
 		[NonSerialized]
 		internal PointFloat m_lastPointFloat;
 		private bool m_bAllowMarkerSnapping = true;
-		private bool m_bIncludeInAutoFit = true;
-		internal bool m_bShowInLegendBox = true;
 		[NonSerialized]
 		internal bool m_bLegendBoxUpdateNeeded = true;
 		internal bool m_bLineVisible = true;
-		internal string m_strLegendBoxValuesFormat = "y1: {Y1:F4}";
 		#endregion
 
 		public abstract bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax);
@@ -365,7 +354,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 		/// Frees draw data and the volatile buffers.
 		/// </summary>
 		/// <param name="bFreeVolatileBuffers">Not used.</param>
-		internal virtual void FreeDrawData(bool bFreeVolatileBuffers = false)
+		internal override void FreeDrawData(bool bFreeVolatileBuffers = false)
 		{
 			// The legend is flagged for update because its anchor rectangles are cleared along
 			// with the volatile buffers.

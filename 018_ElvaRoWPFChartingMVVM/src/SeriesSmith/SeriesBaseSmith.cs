@@ -253,8 +253,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 
 
         internal SmithSeriesPoint[] m_aPoints = new SmithSeriesPoint[] { };
+        // The series' Smith axis (set by the constructor and SetSubNodeOwners). Declared nowhere in the flavour; 016 SeriesBaseSmith :164-165.
+        [NonSerialized]
+        internal AxisSmith m_axisSmith;
         internal PointFloat[] m_PreCalculatedPF = new PointFloat[] {};
        
+        // Joined from 016 SeriesBaseSmith.cs :318-328 (SeriesBaseRound's abstract member; 016's join of 023's body).
+        /// <summary>
+        /// Finds minimum and maximum values from axis X range.
+        /// </summary>
+        public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax)
+        {
+            // Smith series report no range for auto-fit. NaN values with false tell the caller to
+            // skip this series.
+            yMin = double.NaN;
+            yMax = double.NaN;
+            return false;
+        }
 
         /// <summary>
         /// Given coordinates on screen as an argument method searches for Nearest Data Point 

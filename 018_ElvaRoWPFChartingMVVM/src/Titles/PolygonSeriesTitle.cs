@@ -95,12 +95,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         #endregion --- [internal MEMBER VARIABLES] ---
 
         #region --- [private MEMBER VARIABLES] ---
-        /// <summary>
-        /// Excluded from serialization, so after deserialization this holds its type's default
-        /// value.
-        /// </summary>
-        [NonSerialized]
-        internal tasrq anbyv;
         #endregion --- [private MEMBER VARIABLES] ---
 
         #region --- [MISC. FUNCTIONS] ---

@@ -816,7 +816,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // Moves a point the given distance toward the camera location, along the line to the
             // camera. This lifts the point off coplanar geometry to avoid z-fighting.
-            SharpDX.Vector3 dir = m_camera.m_vLocation - sourceVector;
+            SharpDX.Vector3 dir = m_camera.relativeViewPos - sourceVector;
             dir.Normalize();
             return sourceVector + dir * amount;
         }
@@ -828,7 +828,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             SharpDX.Vector3[] retVal = new SharpDX.Vector3[iLenght];
             for (int i = 0; i < iLenght; i++)
             {
-                SharpDX.Vector3 dir = m_camera.m_vLocation - sourceVectors[i];
+                SharpDX.Vector3 dir = m_camera.relativeViewPos - sourceVectors[i];
                 dir.Normalize();
                 retVal[i] = sourceVectors[i] + dir * amount;
             }

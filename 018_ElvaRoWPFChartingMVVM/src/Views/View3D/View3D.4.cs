@@ -506,7 +506,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			if (series.m_axisX == null || series.m_axisY == null || series.m_axisZ == null)
 				series.UpdateAxis();
 
-			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			ElvaRo.RenderingDefinitions.RectangleRD rect = m_rectfMarginArea;
 			float width = rect.Width;
 			float height = rect.Height;
 
@@ -517,7 +517,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			);
 			// TransformCoordinate divides by w, leaving X and Y in normalized device coordinates
 			// from -1 to 1.
-			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_viewAndProjMtx);
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.matViewProjection);
 			// Maps NDC to pixels: X -1..1 spans the rect width from the left margin, and Y is
 			// flipped because NDC Y points up while screen Y points down. Example: width 400,
 			// margin 10, X 0.5 gives 200*0.5 + 200 + 10 = 310.
@@ -549,7 +549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				zAxis = m_ZAxisSecondary3D;
 			}
 
-			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			ElvaRo.RenderingDefinitions.RectangleRD rect = m_rectfMarginArea;
 			float width = rect.Width;
 			float height = rect.Height;
 			float left = rect.Left;
@@ -559,7 +559,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				xAxis.AxisValueToCoord(x, m_dimensions.m_dWidth),
 				yAxis.AxisValueToCoord(y, m_dimensions.m_dHeight),
 				zAxis.AxisValueToCoord(z, m_dimensions.m_dDepth));
-			coordW = Vector3.TransformCoordinate(coordW, m_camera.m_viewAndProjMtx);
+			coordW = Vector3.TransformCoordinate(coordW, m_camera.matViewProjection);
 			return new PointInt(MathRoutines.RoundToInt(width / 2 * coordW.X + width / 2 + left),
 				MathRoutines.RoundToInt(height / 2 + top - coordW.Y * height / 2));
 		}
@@ -580,9 +580,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			{
 				local.psp = points as System.Collections.Generic.IList<SeriesPoint3D>;
 			}
-			else if (points is System.Collections.Generic.IList<PointLineSeries3D.ScreenProcessed3D>)
+			else if (points is System.Collections.Generic.IList<PointLineSeries3D.m_PointIndex3D2DCoord_mpitc>)
 			{
-				local.psp3d = points as System.Collections.Generic.IList<PointLineSeries3D.ScreenProcessed3D>;
+				local.psp3d = points as System.Collections.Generic.IList<PointLineSeries3D.m_PointIndex3D2DCoord_mpitc>;
 			}
 			else if (points is System.Collections.Generic.IList<SeriesPointCompact3D>)
 			{
@@ -596,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			int arrayLength = points.Count;
 			local.arr = new PointInt[arrayLength];
 
-			ElvaRo.RenderingDefinitions.RectangleRD rect = Rect3D;
+			ElvaRo.RenderingDefinitions.RectangleRD rect = m_rectfMarginArea;
 			local.width = rect.Width;
 			local.height = rect.Height;
 			local.left = rect.Left;
@@ -651,16 +651,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				local.isDataBreakingEnabled = pointLineSeries.DataBreakingEnabled();
 				if (local.isDataBreakingEnabled)
 				{
-					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bXAxis;
+					local.isDataBreakingXAxis = pointLineSeries.m_dataBreaking.m_bValueIsNaN;
 					local.dataBreaking_Value = pointLineSeries.m_dataBreaking.m_dValue;
 				}
 			}
 
 			// Matrix is a struct, so this copy keeps every point on the same camera state while
 			// the parallel loop runs.
-			local.viewProj = m_camera.m_viewAndProjMtx;
+			local.viewProj = m_camera.matViewProjection;
 
-			Parallel.For(0, arrayLength, ChartingMVVM.Tools.P.O, local.DoWork);
+			Parallel.For(0, arrayLength, ElvaRo.SM.DefaultParallelOptions, local.DoWork);
 			
 			return local.arr;
 		}
@@ -683,9 +683,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			return ConvertSeriesPointsToScreenCoords<SeriesPoint3D>(series, points);
 		}
 
-		internal PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, List<PointLineSeries3D.ScreenProcessed3D> points)
+		internal PointInt[] ConvertSeriesPointsToScreenCoords(Series3D.SeriesBase3D series, List<PointLineSeries3D.m_PointIndex3D2DCoord_mpitc> points)
 		{
-			return ConvertSeriesPointsToScreenCoords<PointLineSeries3D.ScreenProcessed3D>(series, points);
+			return ConvertSeriesPointsToScreenCoords<PointLineSeries3D.m_PointIndex3D2DCoord_mpitc>(series, points);
 		}
 		#endregion
 
@@ -707,7 +707,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			float offsetX = rect.Left;
 			float offsetY = rect.Top;
 
-			SharpDX.Matrix viewAndProjMtx = m_camera.m_viewAndProjMtx;
+			SharpDX.Matrix viewAndProjMtx = m_camera.matViewProjection;
 			for (int i = 0; i < pointsCount; i++)
 			{
 				float Vx, Vy;
@@ -754,7 +754,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			float offsetX = rect.Left;
 			float offsetY = rect.Top;
 
-			SharpDX.Matrix viewAndProjMtx = m_camera.m_viewAndProjMtx;
+			SharpDX.Matrix viewAndProjMtx = m_camera.matViewProjection;
 			for (int i = 0; i < pointsCount; i++)
 			{
 				float Vx, Vy;

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                 // Make the direction vector longer to ensure the intersection
                 SharpDX.Vector3 rayDirectionUnit = new SharpDX.Vector3(m_rayOnMovePoint.Direction.X, m_rayOnMovePoint.Direction.Y, m_rayOnMovePoint.Direction.Z);
-                m_fDistanceMovePoint = SharpDX.Vector3.Distance(position3D, m_camera.m_vLocation);
+                m_fDistanceMovePoint = SharpDX.Vector3.Distance(position3D, m_camera.relativeViewPos);
                 rayDirectionUnit.Normalize();
                 rayDirectionUnit.X *= m_fDistanceMovePoint * 1.5f;
                 rayDirectionUnit.Y *= m_fDistanceMovePoint * 1.5f;
@@ -77,7 +77,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // The plane passes through the start point, with its normal along the
                 // camera-to-point line, so it faces the camera. A ray through the start point's
                 // own screen position meets it at or next to the start point.
-                SharpDX.Vector3 planeDirection = position3D - m_camera.m_vLocation;
+                SharpDX.Vector3 planeDirection = position3D - m_camera.relativeViewPos;
                 m_planeOnMovePointLast = new SharpDX.Plane(position3D, planeDirection);
                 if (m_planeOnMovePointLast.Intersects(ref m_rayOnMovePoint, out m_pointIntersectStartW))
                 {
@@ -135,8 +135,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // point then stays on a sphere around the camera instead of on the flat plane.
                     // Example: the start point is 100 units from the camera and the plane hit is
                     // 104 units away, so the hit moves 4 units back toward the camera.
-                    float distance = SharpDX.Vector3.Distance(intersectionPoint, m_camera.m_vLocation);
-                    SharpDX.Vector3 intersectionPointDirection = intersectionPoint - m_camera.m_vLocation;
+                    float distance = SharpDX.Vector3.Distance(intersectionPoint, m_camera.relativeViewPos);
+                    SharpDX.Vector3 intersectionPointDirection = intersectionPoint - m_camera.relativeViewPos;
                     intersectionPointDirection.Normalize();
                     intersectionPoint += intersectionPointDirection * (m_fDistanceMovePoint - distance);
                 }

@@ -253,9 +253,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 RotateCamera(overWhichGraphDisplay, eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch = new ElvaRo.WPF.ChartingMVVM.PointInt((int)overWhichGraphDisplay.X, (int)overWhichGraphDisplay.Y);
                 m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-                m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
-                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
+                m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+                m_matPanZoomStartCamRotation = m_camera.matView;
+                m_matPanZoomStartProjection = m_camera.matProjection;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -687,7 +687,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             foreach (var wall in GetWalls())
             {
                 // A wall is not hittable while the camera is below its plane.
-                if (wall.m_bVisible && wall.WallIsUserInteractionHit(x, y, deviceRay, out distance) && !wall.WallHideTest(m_camera.m_vLocation))
+                if (wall.m_bVisible && wall.WallIsUserInteractionHit(x, y, deviceRay, out distance) && !wall.WallHideTest(m_camera.relativeViewPos))
                 {
                     var newCast = CreateNewCast(eventArgs, distance, wall);
                     m_listNearestMousedObjects.Add(newCast);

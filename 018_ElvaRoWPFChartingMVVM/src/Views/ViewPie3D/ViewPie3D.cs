@@ -686,9 +686,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 RotateCamera(new Double2(num, num2), eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-                m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
-                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
+                m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+                m_matPanZoomStartCamRotation = m_camera.matView;
+                m_matPanZoomStartProjection = m_camera.matProjection;
                 m_dCamRotationXOnStart = m_camera.m_dRotationX;
                 m_dCamRotationYOnStart = m_camera.m_dRotationY;
                 m_dCamRotationZOnStart = m_camera.m_dRotationZ;
@@ -700,9 +700,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 m_userInteractiveDeviceAction = UserInteractiveDeviceButtonAction3D.Pan;
                 m_userInteractiveDeviceLastPositionForTouch = new PointInt(num, num2);
                 m_vPanZoomStartCamTarget = new SharpDX.Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-                m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-                m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
-                m_matPanZoomStartProjection = m_camera.m_projectionMtx;
+                m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+                m_matPanZoomStartCamRotation = m_camera.matView;
+                m_matPanZoomStartProjection = m_camera.matProjection;
             }
             // Returns false even after starting a rotate or pan, so the base class still sees the
             // press.

@@ -441,13 +441,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 bool bCan_I_Rotate = m_zoomPanOptions.m_axisRotateAction == PolarAxisRotateAction.Rotate;
                 bool bCan_I_Pan = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Pan;
                 bool bCan_I_Zoom = m_zoomPanOptions.m_axisMouseWheelAction == AxisWheelAction.Zoom;
-                PointInt mousePos = m_listAxesPolar.ViewToChartPxPoint(new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), SizeDimensionUnits.Percentage);
+                PointInt mousePos = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointInt(new ElvaRo.RenderingDefinitions.Double2(eventArguments.Position.X, eventArguments.Position.Y), ElvaRo.Common.InternalEnums.RoundingType.Direct);
                 int mouseX = mousePos.X;
                 int mouseY = mousePos.Y;
                 bool bZoomIn = 0.0 < eventArguments.Delta;
                 foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axis in m_listAxesPolar)
                 {
-                    if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None && axis.IsOnAxisRotationLine(mouseX, mouseY))
+                    if (m_zoomPanOptions.m_axisRotateAction != PolarAxisRotateAction.None && axis.IsInsideAngularAxisDragArea(mouseX, mouseY))
                     {
                         if (bCan_I_Rotate)
                         {
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     }
                     // Pan or zoom applies only while no rotation line has been hit so far in this
                     // pass.
-                    if (!bRotationOccurrence && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None && axis.IsOnAxisBand(mouseX, mouseY))
+                    if (!bRotationOccurrence && m_zoomPanOptions.m_axisMouseWheelAction != AxisWheelAction.None && axis.IsInsideAmplitudeAxisDragArea(mouseX, mouseY))
                     {
                         if (bCan_I_Pan)
                             WheelPanOnAxis(bZoomIn, axis);
@@ -553,7 +553,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     }
                 }
             }
-            List<ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar> allSeries = GetAllSeries();
+            List<ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar> allSeries = GetSeriesCollectionPolar();
             if (allSeries != null)
             {
                 foreach (ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar series in allSeries)
@@ -743,7 +743,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         {
             if (m_dataCursor != null)
             {
-                m_dataCursor.FreePersistentData(disposing);
+                m_dataCursor.UpdateTrackingState(disposing);
             }
         }
         internal void SetDataCursor(DataCursorPolar dataCursor)

@@ -18,41 +18,5 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 {
 	public abstract partial class ViewPolarBase
 	{
-        /// <summary>
-        /// Test if series/item lists have changed.
-        /// </summary>
-        /// <returns></returns>
-        internal override bool ListsHaveChanged()
-        {
-            var bChanged = base.ListsHaveChanged();
-
-            // Each list stores its count when it changes, so a change is reported once per count
-            // change. Same-size content swaps are not detected.
-            if(m_listAreaSeriesPolar != null && m_previousAreaSeriesCount != m_listAreaSeriesPolar.Count)
-            {
-                bChanged = true;
-                m_previousAreaSeriesCount = m_listAreaSeriesPolar.Count;
-            }
-
-            if (m_listPolarLineSeries != null && m_previousPointLineSeriesCount != m_listPolarLineSeries.Count)
-            {
-                bChanged = true;
-                m_previousPointLineSeriesCount = m_listPolarLineSeries.Count;
-            }
-
-            if (m_listSectors != null && m_previousSectorCount != m_listSectors.Count)
-            {
-                bChanged = true;
-                m_previousSectorCount = m_listSectors.Count;
-            }
-
-            return bChanged;
-        }
-        internal override List<SeriesBaseRound> GetSeriesCollection()
-        {
-            // Line series come before area series in the returned list, in the order of
-            // GetSeriesCollectionPolar.
-            return new List<SeriesBaseRound>(GetSeriesCollectionPolar().ToArray());
-        }
 	}
 }

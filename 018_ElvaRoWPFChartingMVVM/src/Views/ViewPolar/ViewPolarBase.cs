@@ -773,6 +773,36 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return "ViewPolar";
         }
 
+        /// <summary>
+        /// Test if series/item lists have changed.
+        /// </summary>
+        /// <returns></returns>
+        internal override bool mtzeg() // 017 ViewRoundBase :2051 (lists changed -> legend icons freed); first commit ListsHaveChanged
+        {
+            var bChanged = base.mtzeg();
+
+            // Each list stores its count when it changes, so a change is reported once per count
+            // change. Same-size content swaps are not detected.
+            if(m_listAreaSeriesPolar != null && m_previousAreaSeriesCount != m_listAreaSeriesPolar.Count)
+            {
+                bChanged = true;
+                m_previousAreaSeriesCount = m_listAreaSeriesPolar.Count;
+            }
+
+            if (m_listPolarLineSeries != null && m_previousPointLineSeriesCount != m_listPolarLineSeries.Count)
+            {
+                bChanged = true;
+                m_previousPointLineSeriesCount = m_listPolarLineSeries.Count;
+            }
+
+            if (m_listSectors != null && m_previousSectorCount != m_listSectors.Count)
+            {
+                bChanged = true;
+                m_previousSectorCount = m_listSectors.Count;
+            }
+
+            return bChanged;
+        }
 
         /// <summary>
         /// Polar view returns collection of markers if such exists
@@ -806,6 +836,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return enm;
         }
 
+        internal override List<RoundItemBase> GetAllSeries() // 017 ViewRoundBase :147; first commit GetSeriesCollection
+        {
+            // Line series come before area series in the returned list, in the order of
+            // GetSeriesCollectionPolar.
+            return new List<RoundItemBase>(GetSeriesCollectionPolar().ToArray());
+        }
 
         #endregion
 
@@ -988,18 +1024,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             return result;
         }
 
-        internal override void FindNearestPointIndex(PointFloat locationInWCS, SeriesBaseRound series,
-            out double distance, out double sampleValueX, out double sampleValueY,
-            out double sampleValueZ)
+        // 017 ViewRoundBase's abstract muehq (the form 017 SeriesBasePolar :410 calls: distance, angle, amplitude, and the
+        // nearest index as the result, -1 when none as 017 ViewSmithBase.muehq); polar points have no Z, so it stays local.
+        internal override int muehq(ElvaRo.RenderingDefinitions.PointFloat locationInWCS, SeriesBaseRound series,
+            out double distance, out double sampleValueX, out double sampleValueY)
         {
-            
+            double sampleValueZ;
             var seriesPolar = series as SeriesBasePolar;
             if (seriesPolar == null)
             {
                 throw new ArgumentException("");
             }
-            // This counts with m_iItemCount, while FindClosestPoint uses Points.Length.
-            int count = seriesPolar.m_iItemCount;
+            // This counts with m_iPointCount, while FindClosestPoint uses Points.Length.
+            int count = seriesPolar.m_iPointCount;
             var mouseF = locationInWCS;
             var polarCenterCoord = DrawingCenter;
             var clipRadius = mtyiw;
@@ -1041,6 +1078,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 sampleValueY = double.NaN;
                 sampleValueZ = double.NaN;
             }
+            return itemIndex;
         }
 
         internal override IEnumerator GetLegedBoxObjectContainersIterator()
@@ -1096,7 +1134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             var axe = axis.m_dMaxAmplitude - axis.m_dMinAmplitude;
             var axeI = (zoomIn) ? (axe / rangeI) : axe * rangeI;
 
-            axis.AmplitudeCoordToValue(iCoordX, iCoordY, outerCircleRadius, out var y, out var amplitudeValue, false);
+            axis.CoordToValue(iCoordX, iCoordY, outerCircleRadius, out var y, out var amplitudeValue, false);
 
             // Drawing is suspended while SetRange runs so that the range change is drawn once. The
             // counter is only changed under syncObject, and every increment here is paired with

@@ -8,6 +8,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
         /// <summary>
         /// The chart series
         /// </summary>
-        public DraggableObject Series;
+        public HighlightingItemBase Series;
     }
 }

@@ -1353,7 +1353,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			float yMax = m_chart.m_iClientSizeH - m_chart.m_viewXY.m_iMarginBottom - fItemHeight;
 			PointFloat candidatePoint = new PointFloat();
 			RectangleRD rectY = polygonSeries.m_axisX.m_activeAxisRange.DrawRectangle;
-			foreach (RectangleRD rect in polygonSeries.m_rectFill0)
+			foreach (RectangleRD rect in polygonSeries.m_rectBB)
 			{
 				rect.Intersect(rectY);
 				if (rect.Width < 1 || rect.Height < 1)
@@ -1377,16 +1377,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						candidatePoint.Y = y;
 						// A spot is accepted only when all four corners of the box are inside the
 						// polygon. The stored candidate is the box centre.
-						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+						if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_apolygonPointsXY))
 						{
 							candidatePoint.X = x + fItemWidth;
-							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+							if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_apolygonPointsXY))
 							{
 								candidatePoint.Y = y + fItemHeight;
-								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+								if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_apolygonPointsXY))
 								{
 									candidatePoint.X = x;
-									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_aCoordsEdges))
+									if (MathRoutines.PointInsidePolygon(candidatePoint, polygonSeries.m_apolygonPointsXY))
 									{
 										listPotentialLocations.Add(new PointFloat(x + fItemWidth / 2, y + fItemHeight / 2));
 									}

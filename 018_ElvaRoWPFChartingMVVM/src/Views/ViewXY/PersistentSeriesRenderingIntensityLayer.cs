@@ -129,7 +129,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
             view.SetValueRangePalette(newValue);
-			view.ChildPropertyChanged((uint)ChangeEventFlagV.GeometryRenderInfo, null);
+			view.InvalidateChart((uint)ChangeEventFlagV.GeometryRenderInfo, null);
 		}
 		/// <summary>
 		/// The old palette is disposed only if its step list differs from the new one and is not
@@ -304,7 +304,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				return;
 			}
 			view.SetTitleItem(newValue);
-			view.ChildPropertyChanged((uint)ChangeEventFlagV.Title, null);
+			view.InvalidateChart((uint)ChangeEventFlagV.Title, null);
 		}
 		/// <summary>
 		/// The previous title is disposed only when a different instance replaces it. Null is
@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_palette.Dispose();
             }
 			m_palette = new ValueRangePalette(this);
-            m_palette.CreateNonserializableData();
+            m_palette.rblhj();
             m_palette.m_dMinValue = 0;
 
             m_palette.m_listSteps.Add(new PaletteStep(m_palette, ColorRD.FromArgb(0, 0, 0, 0).ToPlatColor(), 0));

@@ -89,7 +89,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 
             m_fAlphaFactor = (float)factor;
-            if (null != m_chart && m_chart.m_renderStatus != LightningChart.RenderStatus.Stopped)
+            if (null != m_chart && m_chart.m_deviceState != LightningChart.DeviceState.DeviceAvailable)
             {
                 return;
             }

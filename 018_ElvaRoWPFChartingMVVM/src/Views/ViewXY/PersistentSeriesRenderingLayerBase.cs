@@ -159,9 +159,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal PersistentRenderingResult RenderSeries_Internal(List<PointLineSeriesBase> seriesList)
 		{
 			#region Operation mode check
-			// While the chart's render status is anything but Stopped, calls return Ok without
+			// While the rendering device is not available, calls return Ok without
 			// rendering. The data is dropped, not queued.
-			if(null != m_chart && m_chart.m_renderStatus != LightningChart.RenderStatus.Stopped)
+			if(null != m_chart && m_chart.m_deviceState != LightningChart.DeviceState.DeviceAvailable)
 			{
 				return PersistentRenderingResult.Ok;
 			}
@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         }
                     }
 
-					// Append, amxym and CompleteAppend run in this order, even when no
+					// mBeginPersistentLayerRendering, amxym and mEndPersistentLayerRendering run in this order, even when no
 					// series matched the X axis.
-					m_ownerViewXY.m_chart.Append(this);
+					m_ownerViewXY.m_chart.mBeginPersistentLayerRendering(this);
 					List<PointLineSeriesBase> rendered = new List<PointLineSeriesBase>();
 
 					foreach(PointLineSeriesBase pl in seriesList)
@@ -223,7 +223,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
 
                     m_ownerViewXY.m_chart.amxym(rendered, m_xAxis);
-					m_ownerViewXY.m_chart.CompleteAppend(this);
+					m_ownerViewXY.m_chart.mEndPersistentLayerRendering(this);
                     RequestRendering();
 					return ret;
 				}

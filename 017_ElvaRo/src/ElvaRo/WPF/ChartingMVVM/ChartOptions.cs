@@ -65,15 +65,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 this.m_bFallbackWpfImagePresentation = value;
                 // This is a plain field rather than a dependency property, so it cannot be bound
                 // or styled. Changing it is pushed into the renderer only when one exists and is a
-                // jjknq; other renderer types only keep the flag.
+                // debug-capable engine (IDebugRE); other renderer types only keep the flag.
                 if (this.m_chart != null && this.m_chart.m_rd != null)
                 {
-                    if (this.m_chart.m_rd is global::jjknq)
+                    if (this.m_chart.m_rd is global::ElvaRo.RenderingDefinitions.IDebugRE)
                     {
-                        // When fallback is switched off, mtvya runs before muelz is set to true,
-                        // so that call runs while the renderer still has muelz false.
-                        if (!this.m_bFallbackWpfImagePresentation) this.m_chart.mtvya();
-                        (this.m_chart.m_rd as global::jjknq).muelz = !this.m_bFallbackWpfImagePresentation;
+                        // When fallback is switched off, CreateRenderImage runs before UseD3DImage is
+                        // set to true, so that call runs while the renderer still has it false.
+                        if (!this.m_bFallbackWpfImagePresentation) this.m_chart.CreateRenderImage();
+                        (this.m_chart.m_rd as global::ElvaRo.RenderingDefinitions.IDebugRE).UseD3DImage = !this.m_bFallbackWpfImagePresentation;
                     }
                 }
             }

@@ -42,14 +42,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // null device, which has already thrown above.
                     string ptrResourceObject = (resourceObject.Device != null) ? resourceObject.Device.NativePointer.ToString() : jjkxj.mudtt(271);
                     string prtNativeResource = (nativeResource.Device != null) ? nativeResource.Device.NativePointer.ToString() : jjkxj.mudtt(271);
-                    throw new jjksl(EngineMessageType.ResourceHandlingError, string.Format(jjkxj.mudtt(260), resourceObject.GetType().Name, nativeResource.GetType().Name, ptrResourceObject,
+                    throw new ElvaRo.RenderingEngine.EngineException(ElvaRo.WPF.BindableCharting.EngineMessageType.ResourceHandlingError, string.Format(jjkxj.mudtt(260), resourceObject.GetType().Name, nativeResource.GetType().Name, ptrResourceObject,
                         prtNativeResource), System.DateTime.Now, null);
                 }
             }
             catch (NullReferenceException ex)
             {
                 // The null reference is kept as the inner exception.
-                throw new jjksl(EngineMessageType.ResourceHandlingError, string.Format(jjkxj.mudtt(492)), System.DateTime.Now, ex);
+                throw new ElvaRo.RenderingEngine.EngineException(ElvaRo.WPF.BindableCharting.EngineMessageType.ResourceHandlingError, string.Format(jjkxj.mudtt(492)), System.DateTime.Now, ex);
             };
 
         }

@@ -8,7 +8,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public GridOptionsSmithExtraLineCollection() : base()
         {
             // Edits to the list are reported with Change_Translation.
-            m_change_type = 0u;
+            m_updateType = 0u;
         }
         #endregion
 

@@ -58,8 +58,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// </summary>
         internal override void muegk(ChartNode node)
         {
-            if (m_bIsDisposedByOwner && m_owner != null &&  m_ownerNode.Chart != null &&  m_ownerNode.Chart.m_listHorizontalScrollBars != null)
-                m_ownerNode.Chart.m_listHorizontalScrollBars.Remove(node as HorizontalScrollBar);
+            if (m_bIsDisposedByOwner && m_owner != null &&  m_owner.Chart != null &&  m_owner.Chart.m_listHorizontalScrollBars != null)
+                m_owner.Chart.m_listHorizontalScrollBars.Remove(node as HorizontalScrollBar);
 
         }
 

@@ -7,7 +7,7 @@ using System.ComponentModel.Design;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
-    internal class ImageLayer
+    internal class ImageLayerWrapper
     {
         /// <summary>
         /// List of images.
@@ -30,7 +30,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         internal double m_averageStepX = double.MaxValue;
 
-        public ImageLayer()
+        public ImageLayerWrapper()
         {
             // Preallocated for 10000 images to avoid regrowing the list during bulk loads.
             this.m_images = new List<LayerImageData>(10000);
@@ -52,7 +52,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // Only the first image's texture width is used. An empty array throws here, as does an
             // image with no registered texture.
-            float w = images[0].m_regHolder.GetTextureSize().Width;
+            float w = images[0].m_regHolder.GetSize().Width;
             // The step is the x range per texture pixel. For example, a range of 0 to 100 with a
             // width of 200 px gives 0.5.
             m_averageStepX = (m_maxx - m_minx) / w;
@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // array overload recomputes it on every call.
             if(m_averageStepX == double.MaxValue)
             {
-                float w = image.m_regHolder.GetTextureSize().Width;
+                float w = image.m_regHolder.GetSize().Width;
                 m_averageStepX = (m_maxx - m_minx) / w;
             }
             return;
@@ -82,7 +82,9 @@ namespace ElvaRo.WPF.ChartingMVVM
             OK,
             OutOfMemory,
             NoGraphicsDevice,
-            Failed
+            Failed,
+            // The series' states (SeriesXY/ImageLayer), declared nowhere; by 016 ImageLayerImages.State's order (AddImages sets OK where 016 AddData sets LoadingImages).
+            Adding = OK, Completed = OutOfMemory, Converting = NoGraphicsDevice, Uploaded = Failed,
         }
 
     }

@@ -40,7 +40,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         public BitmapFrame Image;
 
         [NonSerialized]
-        internal TextureHolder m_regHolder;
+        internal ElvaRo.RenderingDefinitions.IBitmapData m_regHolder;
 
         /// <summary>
         /// -1 marks an image that has not yet been registered. The texture holder and id are not

@@ -1,5 +1,5 @@
 // Out of the build: uncalled first-commit members of PointerPositions.cs, kept verbatim (no caller in 017/018; written on names
-// declared in no part): AddOrUpdatePosition.
+// declared in no part): AddOrUpdatePosition, Clear (ChartDebugTools).
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -26,6 +26,16 @@ namespace ElvaRo.WPF.ChartingMVVM
             // place.
             _pointerOrder.Add(pointerId);
             return false;
+        }
+
+        /// <summary>
+        /// Clear entire dictionary
+        /// </summary>
+        public void Clear()
+        {
+            ChartDebugTools.DebugCall("PointerPositions cleared at {0}", new object[] { DateTime.Now.ToString("mm.ss.fffff") });
+            _dictionary.Clear();
+            _pointerOrder.Clear();
         }
     }
 }

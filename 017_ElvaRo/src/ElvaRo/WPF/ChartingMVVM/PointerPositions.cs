@@ -90,15 +90,5 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             return retArray;
         }
-
-        /// <summary>
-        /// Clear entire dictionary
-        /// </summary>
-        public void Clear()
-        {
-            ChartDebugTools.DebugCall("PointerPositions cleared at {0}", new object[] { DateTime.Now.ToString("mm.ss.fffff") });
-            _dictionary.Clear();
-            _pointerOrder.Clear();
-        }
     }
 }

@@ -1,5 +1,6 @@
 // Out of the build: uncalled first-commit members of RenderUtility2D.cs, kept verbatim (no caller in 017/018; written on names
-// declared in no part): Find2DObject, ConvertToPointDouble2D, ConvertToRenderingPointDouble2D.
+// declared in no part): Find2DObject, ConvertToPointDouble2D, ConvertToRenderingPointDouble2D;
+// TriangleSearchIndex (on jjktu; its only caller was Find2DObject).
 
 namespace ElvaRo.WPF.ChartingMVVM
 {
@@ -115,6 +116,40 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			return pf;
+		}
+
+		/// <summary>
+		/// Determines if 3D coordinates are on top of triangle
+		/// </summary>
+		/// <param name="triangles">Triangles to process.</param>
+		/// <param name="pScreen">Point to check.</param>
+		/// <returns>Number of triangle hit, -1 if none</returns>
+		internal static int TriangleSearchIndex(jjktu[] triangles, SharpDX.Vector3 pScreen)
+		{
+			if (triangles == null)
+			{
+				return -1;
+			}
+
+			float x = pScreen.X;
+			float y = pScreen.Y;
+			// Only X is checked for NaN; a NaN Y fails every comparison inside the triangle tests
+			// and so finds no hit.
+			if (float.IsNaN(x))
+			{
+				return -1;
+			}
+
+			int len = triangles.Length;
+			for (int i = 0; i < len; ++i)
+			{
+				if (triangles[i].mtwti(x, y))
+				{
+					return i;
+				}
+			}
+
+			return -1;
 		}
     }
 }

@@ -275,40 +275,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			return TriangleContainsPoint(pp0, pp1, pp2, pScreen);
 		}
 
-		/// <summary>
-		/// Determines if 3D coordinates are on top of triangle
-		/// </summary>
-		/// <param name="triangles">Triangles to process.</param>
-		/// <param name="pScreen">Point to check.</param>
-		/// <returns>Number of triangle hit, -1 if none</returns>
-		internal static int TriangleSearchIndex(jjktu[] triangles, SharpDX.Vector3 pScreen)
-		{
-			if (triangles == null)
-			{
-				return -1;
-			}
-
-			float x = pScreen.X;
-			float y = pScreen.Y;
-			// Only X is checked for NaN; a NaN Y fails every comparison inside the triangle tests
-			// and so finds no hit.
-			if (float.IsNaN(x))
-			{
-				return -1;
-			}
-
-			int len = triangles.Length;
-			for (int i = 0; i < len; ++i)
-			{
-				if (triangles[i].mtwti(x, y))
-				{
-					return i;
-				}
-			}
-
-			return -1;
-		}
-
 		#endregion // Triangles
 
 		/// <summary>

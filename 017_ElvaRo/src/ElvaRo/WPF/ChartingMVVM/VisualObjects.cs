@@ -843,7 +843,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// Status flags of barSeriesValue3D.
 		/// </summary>
 		[NonSerialized]
-		internal jjkud m_status;
+		internal ElvaRo.WPF.ChartingMVVM.Series3D.BarGroupData3D m_status;
 		/// <summary>
 		/// Series this value belongs to.
 		/// </summary>

@@ -1,4 +1,4 @@
-// Tools2D: joined from 016_ElvaRo/src/WPF/BindableCharting/Tools2D.cs (the members AnnotationBase calls, under
+// Tools2D: joined from 016_ElvaRo/src/WPF/BindableCharting/Tools2D.cs (the members AnnotationBase and SeriesBasePolar call, under
 // the scrambled names jjkve / AnnotationGeometry, and their helpers); namespace changed to this flavour's;
 // Triangle2D.IsPointInside is this flavour's Triangle2D.Contains; the point/size types are this flavour's (its callers').
 namespace ElvaRo.WPF.ChartingMVVM {
@@ -286,5 +286,51 @@ namespace ElvaRo.WPF.ChartingMVVM {
         }
         #endregion
         #endregion
+
+        // Joined from 016 Tools2D.cs :287-308 and :328-348 (SeriesBasePolar and the chart's line pass split a polyline into segments).
+        /// <summary>
+        /// Expands a polyline of N points into 2*(N-1) points as independent segment pairs. For
+        /// example, A,B,C becomes A,B,B,C. A single point is returned as one point, not as a pair.
+        /// </summary>
+        internal static LCDefinitions.PointFloat[] SeparatePolylineSegmentCoordinates(LCDefinitions.PointFloat[] coords) {
+            if (coords == null) return null;
+
+            int num = coords.Length;
+            if (num == 0) return new LCDefinitions.PointFloat[0];
+            if (num == 1) return new LCDefinitions.PointFloat[] { coords[0] };
+
+            int numSegments = num - 1;
+            // Every inner point is duplicated so each segment carries both its endpoints.
+            LCDefinitions.PointFloat[] resCoords = new LCDefinitions.PointFloat[2 * numSegments];
+
+            for (int i = 0; i < numSegments; i++) {
+                resCoords[2 * i] = coords[i];
+                resCoords[2 * i + 1] = coords[i + 1];
+            }
+
+            return resCoords;
+        }
+
+        /// <summary>
+        /// Uses the same pairing as SeparatePolylineSegmentCoordinates, so the colors stay
+        /// index-aligned with the separated coordinates.
+        /// </summary>
+        internal static int[] SeparatePolylineSegmentColors(int[] colors) {
+            if (colors == null) return null;
+
+            int num = colors.Length;
+            if (num == 0) return new int[0];
+            if (num == 1) return new int[] { colors[0] };
+
+            int numSegments = num - 1;
+            int[] resColors = new int[2 * numSegments];
+
+            for (int i = 0; i < numSegments; i++) {
+                resColors.SetValue(colors[i], 2 * i);
+                resColors.SetValue(colors[i + 1], 2 * i + 1);
+            }
+
+            return resColors;
+        }
     }
 }

@@ -469,6 +469,90 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			return num4;
 		}
 
+		// Joined from 016 Axes/AxisX.cs :498-578 (018 LanneRen.21 and LanneRen.29.joined call it at 016's statements); the chart's
+		// measure delegate is amxcp (016 m_measureString).
+		/// <summary>
+		/// Measures a sample label built from the axis maximum and returns its extent along the
+		/// horizontal direction at the label angle, rounded up.
+		/// </summary>
+		internal int CalculateLabelWidthAtAxisMax(bool useDip)
+		{
+			string text;
+			if (m_valueType == AxisValueType.Time || m_valueType == AxisValueType.DateTime)
+			{
+				string format = AxisBase.GetTimeFormatByVisibleRange(m_dMaximum - m_dMinimum);
+				// For time axes the maximum in seconds is shown as a DateTime; values that do not
+				// convert fall back to DateTime.MaxValue, so the sample stays as wide as the
+				// widest date.
+				if (m_dMaximum >= 0.0)
+				{
+					DateTime dateTime = DateTime.MaxValue;
+					try
+					{
+						// The check compares against DateTime.MaxValue.Second (0..59), so only
+						// small maximums are converted; anything larger keeps the MaxValue
+						// fallback.
+						if (m_dMaximum <= DateTime.MaxValue.Second)
+						{
+							TimeSpan timeSpan = TimeSpan.FromSeconds(m_dMaximum);
+							dateTime = new DateTime(timeSpan.Ticks);
+						}
+					}
+					catch
+					{
+					}
+					text = dateTime.ToString(format);
+				}
+				else
+				{
+					DateTime dateTime = DateTime.MaxValue;
+					try
+					{
+						// A negative maximum is measured as its absolute value with a leading
+						// prefix string, so the sign adds to the width.
+						if (-m_dMaximum <= DateTime.MaxValue.Second)
+						{
+							dateTime = new DateTime(TimeSpan.FromSeconds(-m_dMaximum).Ticks);
+						}
+					}
+					catch
+					{
+					}
+					text = StringTable.Get(50885) + dateTime.ToString(format);
+				}
+			}
+			else if (m_valueType == AxisValueType.Number)
+			{
+				text = m_dMaximum.ToString(StringTable.Get(50956));
+			}
+			else
+			{
+				text = FormatAxisValue(m_dMaximum, "", StringTable.Get(50945), true);
+			}
+			// With no chart owner or renderer there is nothing to measure with, so a fixed 20 px
+			// height is returned.
+			if (m_chart == null)
+			{
+				return 20;
+			}
+			if (m_chart.m_rd == null)
+			{
+				return 20;
+			}
+			SharpDX.Vector2 direction = new SharpDX.Vector2(1f, 0f);
+			RectangleRD bounds = RectangleRD.Empty;
+			// Both branches make the same call; the DIP choice has no effect here.
+			if (useDip)
+			{
+				bounds = m_chart.amxcp.Invoke(text, m_labelsFont);
+			}
+			else
+			{
+				bounds = m_chart.amxcp.Invoke(text, m_labelsFont);
+			}
+			return (int)Math.Ceiling((double)Tools3D.CalculateRectProjectionOnVector(bounds, m_dLabelsAngle, direction));
+		}
+
 		private double CalculateAutoDivSpacing(int graphWidth, double minimum, double maximum)
 		{
 			double num = maximum - minimum;

@@ -1080,7 +1080,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 // The pixel points are produced under the lock so that appends on another thread
                 // cannot resize the arrays while they are read.
-                m_pointsInPixels = view3d.GetPointsInPixelUnits(this);
+                m_pointsInPixels = view3d.PointAxesValuesObjectToCoordW(this);
 
                 if (m_pointsInPixels == null || m_pointsInPixels.Length < 1)
                 {
@@ -1541,7 +1541,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 }
                 else
                 {
-                    pointsInPixels = m_chart.m_view3D.GetPointsInPixelUnits(this);
+                    pointsInPixels = m_chart.m_view3D.PointAxesValuesObjectToCoordW(this);
                 }
 
                 if (pointsInPixels != null)
@@ -1600,7 +1600,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                             }
                             else if (m_chart != null && m_chart.m_view3D != null)
                             {
-                                pointsInPixels = m_chart.m_view3D.GetPointsInPixelUnits(this);
+                                pointsInPixels = m_chart.m_view3D.PointAxesValuesObjectToCoordW(this);
                             }
                             if (pointsInPixels != null)
                             {
@@ -1932,7 +1932,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (requireDrawing)
             {
-                m_screenPoints = view3d.ConvertToScreenPoints(view3d.GetPointsInPixelUnits(this));
+                m_screenPoints = view3d.ConvertToScreenPoints(view3d.PointAxesValuesObjectToCoordW(this));
                 m_nLastMouseHoveringIndex = -1;
                 m_bRequireDrawing = false;
             }

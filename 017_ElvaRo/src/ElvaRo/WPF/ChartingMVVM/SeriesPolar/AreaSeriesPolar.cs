@@ -8,7 +8,6 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.Titles;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewPolar;
 using ElvaRo.WPF.ChartingMVVM.Views.ViewRound;
-using D2D = ElvaRo.WPF.ChartingMVVM.RenderingDefinitionsExtensionNET2;
 using DObj = System.Windows.DependencyObject;
 namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 {

@@ -246,6 +246,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 					indicesForPalettedColoring[i] = (float)pt.Value;
 			}
 
+			m_bPointsPrecalculated = true; // 016 SeriesBasePolar :241 (the chart's polar pass, 018 LanneRen.15, reads it)
+
 			// m_iPointCount is at least 1 here, so this division cannot be by zero.
 			if (m_title.m_bVisible)
 				m_lastPointFloat = new ElvaRo.RenderingDefinitions.PointFloat(fX / m_iPointCount, fY / m_iPointCount);
@@ -494,7 +496,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
         /// <summary>
         /// Gets the title text and returns whether the series is shown in the legend box.
         /// </summary>
-        internal override bool GetNearestLeftDataPointIndex(out string titleText)
+        internal override bool SetPieSampledRadiusEnd(out string titleText)
         {
             titleText = null;
 

@@ -64,7 +64,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.m_bUseColorPaletteOptimization = val;
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.m_threadPriority = val;
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     /// <summary>
@@ -94,7 +94,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.m_iRenderingLayerValue = val;
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     /// <summary>
@@ -109,7 +109,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.m_renderingOrder = val;
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     /// <summary>
@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.SetTitle(value);
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     /// <summary>
@@ -139,7 +139,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         return;
       }
       node.m_colorIconRectUI = val;
-      node.Refresh(0u, null);
+      node.InvalidateChart(0u, null);
     });
 
     #endregion
@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     internal bool m_bAutomaticalSublayerConversionEnabled;
 
     [NonSerialized]//not all preparation can be serialized and for now its not considered to be important
-    internal RectPainterXYWrapper m_painterIconUI;
+    internal global::ElvaRo.RenderingEngine.DrawData m_painterIconUI;
 
     #endregion
 
@@ -334,11 +334,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="baseColorIndex">Index of the color that will be used as default value in case when no image exists.</param>
     public void EndAddingImages(int subLayerCount, int baseColorIndex = 0)
     {
-      m_listImageLayerWrappers[0].m_wrapperType = ImageLayerWrapper.WrapperType.Completed;
+      m_listImageLayerWrappers[0].m_status = ImageLayerWrapper.Status.Completed;
       m_iColorPaletteOptimizationIndex = baseColorIndex;
       if (ProgressEvent != null)
       {
-        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = 0, LayerImageCount = m_listImageLayerWrappers[0].m_listLayerImages.Count, Finished = true });
+        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = 0, LayerImageCount = m_listImageLayerWrappers[0].m_images.Count, Finished = true });
       }
       if (subLayerCount < 1)
       {
@@ -351,7 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       convertSubLayerThread.Priority = m_threadPriority;
       // The snapshot array lets adding to the live list continue without disturbing the
       // conversion.
-      convertSubLayerThread.Start(new ConvertThreadFuncParams() { dataArray = m_listImageLayerWrappers[0].m_listLayerImages.ToArray(), subLayerCount = subLayerCount });
+      convertSubLayerThread.Start(new ConvertThreadFuncParams() { dataArray = m_listImageLayerWrappers[0].m_images.ToArray(), subLayerCount = subLayerCount });
     }
 
     /// <summary>
@@ -369,8 +369,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="imageData">Image with its position and size.</param>
     public void AddImageData(LayerImageData imageData)
     {
-      imageData.m_bitmapData = ChartTools.ConvertToChartBitmap(imageData.Image);
-      if (imageData.m_bitmapData == null || m_listImageLayerWrappers == null)
+      imageData.m_regHolder = ChartTools.BitmapToBaseProvider(imageData.Image);
+      if (imageData.m_regHolder == null || m_listImageLayerWrappers == null)
       {
         return;
       }
@@ -388,43 +388,43 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         ImageLayerWrapper wrapper;
         if (m_listImageLayerWrappers.Count < 1)
         {
-          wrapper = new ImageLayerWrapper() { m_minX = left, m_maxX = right, m_maxY = top, m_minY = bottom };
+          wrapper = new ImageLayerWrapper() { m_minx = left, m_maxx = right, m_maxy = top, m_miny = bottom };
           m_listImageLayerWrappers.Add(wrapper);
         }
         else
         {
           wrapper = m_listImageLayerWrappers[0];
-          if (left < wrapper.m_minX)
+          if (left < wrapper.m_minx)
           {
-            wrapper.m_minX = left;
+            wrapper.m_minx = left;
           }
-          if (wrapper.m_maxX < right)
+          if (wrapper.m_maxx < right)
           {
-            wrapper.m_maxX = right;
+            wrapper.m_maxx = right;
           }
-          if (bottom < wrapper.m_minY)
+          if (bottom < wrapper.m_miny)
           {
-            wrapper.m_minY = bottom;
+            wrapper.m_miny = bottom;
           }
-          if (wrapper.m_maxY < top)
+          if (wrapper.m_maxy < top)
           {
-            wrapper.m_maxY = top;
+            wrapper.m_maxy = top;
           }
-          wrapper.m_wrapperType = ImageLayerWrapper.WrapperType.Adding;
+          wrapper.m_status = ImageLayerWrapper.Status.Adding;
         }
-        wrapper.AddImage(imageData);
+        wrapper.AddImages(imageData);
       }
-      imageCount = m_listImageLayerWrappers[0].m_listLayerImages.Count;
+      imageCount = m_listImageLayerWrappers[0].m_images.Count;
       // When a progress handler exists it is told about every image, and the redraw is left to it.
       // Otherwise the chart is redrawn every 50 images, to limit render requests.
       if (ProgressEvent != null)
       {
-        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = m_listImageLayerWrappers.Count - 1, LayerImageCount = m_listImageLayerWrappers[0].m_listLayerImages.Count, Finished = false });
+        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = m_listImageLayerWrappers.Count - 1, LayerImageCount = m_listImageLayerWrappers[0].m_images.Count, Finished = false });
         return;
       }
       if (imageCount % 50 == 0)
       {
-        m_chart?.InvalidateRender();
+        m_chart?._MessageCountDeploymentKeyUpdate();
       }
     }
 
@@ -452,9 +452,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         () => new Tuple<double, double, double, double>(double.MaxValue, double.MinValue, double.MinValue, double.MaxValue),
         (i, state, bounds) =>
         {
-          if (imageData[i].m_bitmapData == null)
+          if (imageData[i].m_regHolder == null)
           {
-            imageData[i].m_bitmapData = ChartTools.ConvertToChartBitmap(imageData[i].Image);
+            imageData[i].m_regHolder = ChartTools.BitmapToBaseProvider(imageData[i].Image);
             imageData[i].Image = null;
             imageData[i].m_id = -1;
           }
@@ -517,38 +517,38 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       // The new wrapper is only added when the list is empty. Otherwise it serves just as a
       // working set for building sublayers, while the existing base level's bounds are widened.
-      ImageLayerWrapper wrapper = new ImageLayerWrapper() { m_minX = minX, m_maxY = maxY, m_maxX = maxX, m_minY = minY };
-      wrapper.AddImage(imageData);
+      ImageLayerWrapper wrapper = new ImageLayerWrapper() { m_minx = minX, m_maxy = maxY, m_maxx = maxX, m_miny = minY };
+      wrapper.AddImages(imageData);
       if (m_listImageLayerWrappers.Count < 1)
       {
         m_listImageLayerWrappers.Add(wrapper);
       }
       else
       {
-        if (minX < m_listImageLayerWrappers[0].m_minX)
+        if (minX < m_listImageLayerWrappers[0].m_minx)
         {
-          m_listImageLayerWrappers[0].m_minX = minX;
+          m_listImageLayerWrappers[0].m_minx = minX;
         }
-        if (m_listImageLayerWrappers[0].m_maxX < maxX)
+        if (m_listImageLayerWrappers[0].m_maxx < maxX)
         {
-          m_listImageLayerWrappers[0].m_maxX = maxX;
+          m_listImageLayerWrappers[0].m_maxx = maxX;
         }
-        if (minY < m_listImageLayerWrappers[0].m_minY)
+        if (minY < m_listImageLayerWrappers[0].m_miny)
         {
-          m_listImageLayerWrappers[0].m_minY = minY;
+          m_listImageLayerWrappers[0].m_miny = minY;
         }
-        if (m_listImageLayerWrappers[0].m_maxY < maxY)
+        if (m_listImageLayerWrappers[0].m_maxy < maxY)
         {
-          m_listImageLayerWrappers[0].m_maxY = maxY;
+          m_listImageLayerWrappers[0].m_maxy = maxY;
         }
       }
 
       // Group images into rows by their Y position
-      List<ConversionHelper> rows = new List<ConversionHelper>((int)Math.Sqrt(imageData.Length));
+      List<LayerImageGroup> rows = new List<LayerImageGroup>((int)Math.Sqrt(imageData.Length));
       int rowIndex = -1;
-      for (int i = 0; i < wrapper.m_listLayerImages.Count; i++)
+      for (int i = 0; i < wrapper.m_images.Count; i++)
       {
-        LayerImageData image = wrapper.m_listLayerImages[i];
+        LayerImageData image = wrapper.m_images[i];
         if (image == null)
         {
           continue;
@@ -556,43 +556,43 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         // An image joins the current row when its Y lies within a quarter of its height of that
         // row's Y. Otherwise the existing rows are searched, and a new row is started if none
         // matches.
-        if (rowIndex == -1 || image.SizeY / 4 < Math.Abs(image.PositionY - rows[rowIndex].m_maxY))
+        if (rowIndex == -1 || image.SizeY / 4 < Math.Abs(image.PositionY - rows[rowIndex].Value))
         {
           rowIndex = SearchLayerPosition(rows, image.PositionY, image.SizeY);
           if (rowIndex < 0)
           {
-            rows.Add(new ConversionHelper(10) { m_maxY = image.PositionY });
+            rows.Add(new LayerImageGroup(10) { Value = image.PositionY });
             rowIndex = rows.Count - 1;
           }
         }
-        rows[rowIndex].m_listLayerImages.Add(image);
+        rows[rowIndex].Images.Add(image);
       }
       for (int i = 0; i < rows.Count; i++)
       {
         // Rows are sorted by ascending X and the rows themselves by descending Y. The early breaks
         // in ConvertImageToLowerResolution depend on this order.
-        rows[i].m_listLayerImages.Sort((a, b) => a.PositionX < b.PositionX ? -1 : 1);
+        rows[i].Images.Sort((a, b) => a.PositionX < b.PositionX ? -1 : 1);
       }
       rows.Sort((a, b) =>
       {
-        if (a.m_maxY < b.m_maxY)
+        if (a.Value < b.Value)
         {
           return 1;
         }
-        if (a.m_maxY != b.m_maxY)
+        if (a.Value != b.Value)
         {
           return -1;
         }
         return 0;
       });
 
-      SizeFloat imageSize = wrapper.m_listLayerImages[0].m_bitmap.GetSize();
+      SizeFloat imageSize = wrapper.m_images[0].m_regHolder.GetSize();
       int width = (int)imageSize.Width;
       int height = (int)imageSize.Height;
       // World Y units per image pixel row. For example, a Y range of 4096 with 16 rows of
       // 256-pixel-high images gives 1. FindRenderingLayer compares this value with the screen
       // resolution.
-      wrapper.m_dYsize = (maxY - minY) / height / rows.Count;
+      wrapper.m_averageStepX = (maxY - minY) / height / rows.Count;
 
       int tileCount = rows.Count / 2;
       // The check is made before decrementing, so exactly subLayerCount levels are attempted at
@@ -606,10 +606,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         // Each level is added to the list before conversion, so painting can already see it and
         // show its partial tiles.
-        wrapper = new ImageLayerWrapper() { m_minX = minX, m_maxY = maxY, m_maxX = maxX, m_minY = minY, m_wrapperType = ImageLayerWrapper.WrapperType.Converting };
+        wrapper = new ImageLayerWrapper() { m_minx = minX, m_maxy = maxY, m_maxx = maxX, m_miny = minY, m_status = ImageLayerWrapper.Status.Converting };
         m_listImageLayerWrappers.Add(wrapper);
         ConvertImageToSubLayer(wrapper, minX, maxY, maxX, minY, width, height, rows, tileCount);
-        wrapper.m_dYsize = (maxY - minY) / height / tileCount;
+        wrapper.m_averageStepX = (maxY - minY) / height / tileCount;
         // Next layer down
         tileCount /= 2;
       }
@@ -617,18 +617,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     }
 
     #endregion Public methods
-
-    /// <summary>
-    /// Removes given node from the image layer list of the chart.
-    /// </summary>
-    /// <param name="node">Node to remove.</param>
-    internal override void muegk(ChartNode node)
-    {
-      if (m_bInited && m_history != null && m_history.Chart != null && m_history.Chart.m_viewXY.m_listImageLayers != null)
-      {
-        m_history.Chart.ViewXY.m_listImageLayers.Remove((ImageLayer)node);
-      }
-    }
 
     /// <summary>
     /// Get minimum and maximum image positions of the base layer.
@@ -642,21 +630,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     {
       if (0 < m_listImageLayerWrappers.Count)
       {
-        xMin = m_listImageLayerWrappers[0].m_minX;
-        xMax = m_listImageLayerWrappers[0].m_maxX;
-        yMax = m_listImageLayerWrappers[0].m_maxY;
-        yMin = m_listImageLayerWrappers[0].m_minY;
+        xMin = m_listImageLayerWrappers[0].m_minx;
+        xMax = m_listImageLayerWrappers[0].m_maxx;
+        yMax = m_listImageLayerWrappers[0].m_maxy;
+        yMin = m_listImageLayerWrappers[0].m_miny;
         return true;
       }
       xMin = xMax = yMin = yMax = 0;
       return false;
     }
 
-    private int SearchLayerPosition(List<ConversionHelper> layers, double y, double height)
+    private int SearchLayerPosition(List<LayerImageGroup> layers, double y, double height)
     {
       for (int i = 0; i < layers.Count; i++)
       {
-        if (Math.Abs(y - layers[i].m_maxY) <= height / 4)
+        if (Math.Abs(y - layers[i].Value) <= height / 4)
         {
           return i;
         }
@@ -698,7 +686,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
     private void SetTitle(SeriesTitle xTitle)
     {
-      SetTitle(ref m_title, xTitle);
+      mtvbr(ref m_title, xTitle);
     }
     #endregion
 
@@ -773,7 +761,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// covers 0.5 units. Returns false when conversion is disabled midway, and in that case the
     /// wrapper keeps the Converting state.
     /// </summary>
-    private bool ConvertImageToSubLayer(ImageLayerWrapper wrapper, double left, double top, double right, double bottom, int width, int height, List<ConversionHelper> layers, int tileCount)
+    private bool ConvertImageToSubLayer(ImageLayerWrapper wrapper, double left, double top, double right, double bottom, int width, int height, List<LayerImageGroup> layers, int tileCount)
     {
       #region Get sublayer area to convert
 
@@ -781,11 +769,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // walks X upward and Y downward.
       if (right < left)
       {
-        Algorithms.Swap(ref left, ref right);
+        ElvaRo.RenderingEngine.Tools.Swap(ref left, ref right);
       }
       if (top < bottom)
       {
-        Algorithms.Swap(ref top, ref bottom);
+        ElvaRo.RenderingEngine.Tools.Swap(ref top, ref bottom);
       }
 
       // Calculate scaling factors
@@ -796,7 +784,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       double tileHeight = originalHeight / tileCount;
       #endregion Get sublayer area to convert
 
-      ChartBitmap firstBitmap = layers[0].m_listLayerImages[0].m_bitmap;
+      IBitmapData firstBitmap = layers[0].Images[0].m_regHolder;
       SizeFloat imageSize = firstBitmap.GetSize();
       double imageWidth = imageSize.Width;
       double imageHeight = imageSize.Height;
@@ -814,7 +802,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // Captured once so progress reports carry this level's index. This relies on the wrapper
       // already having been added to the list by the caller.
       int layerIndex = m_listImageLayerWrappers.IndexOf(wrapper);
-      wrapper.m_wrapperType = ImageLayerWrapper.WrapperType.Converting;
+      wrapper.m_status = ImageLayerWrapper.Status.Converting;
 
       // Columns of tiles run in parallel. Each column walks its tiles from top to bottom and
       // reports progress at most about every 500 ms.
@@ -879,7 +867,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 hasPixels = true;
                 if (bytesPerPixel == 4)
                 {
-                  colorValue.UpdateBytes(pixels, dataIndex);
+                  colorValue.WriteToByteArray(pixels, dataIndex);
                 }
               }
               else
@@ -907,13 +895,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           // sublayer images.
           if (hasPixels)
           {
-            PixelBitmap bitmap = new PixelBitmap(pixels, imageSize, width * bytesPerPixel);
-            bitmap.m_colorPalette = palette;
+            IBitmapData bitmap = new BitmapDataBase(pixels, imageSize, width * bytesPerPixel)
+            { m_palette = palette };
             // Sublayer images store the tile's top-left corner in PositionX/PositionY, not its
             // centre. Paint relies on this when rendInterval is not 0.
-            wrapper.AddImage(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, (BitmapFrame)null)
+            wrapper.AddImages(new LayerImageData(tileLeft, tileTop, tileRight - tileLeft, tileTop - tileBottom, (BitmapFrame)null)
             {
-              m_bitmapData = bitmap,
+              m_regHolder = bitmap,
               m_id = -1
             });
             m_bRefreshDraw = true;
@@ -924,7 +912,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           {
             if (ProgressEvent != null)
             {
-              ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = layerIndex, LayerImageCount = wrapper.m_listLayerImages.Count, Finished = false });
+              ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = layerIndex, LayerImageCount = wrapper.m_images.Count, Finished = false });
             }
             stopwatch.Restart();
           }
@@ -937,10 +925,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       }
       // A level only reports success when at least one tile was produced.
       this.m_bRefreshDraw |= (0 < createdCount);
-      wrapper.m_wrapperType = ImageLayerWrapper.WrapperType.Completed;
+      wrapper.m_status = ImageLayerWrapper.Status.Completed;
       if (ProgressEvent != null)
       {
-        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = layerIndex, LayerImageCount = wrapper.m_listLayerImages.Count, Finished = true });
+        ProgressEvent(this, new ImageLayerProgressEventArgs() { LayerIndex = layerIndex, LayerImageCount = wrapper.m_images.Count, Finished = true });
       }
       return 0 < createdCount;
     }
@@ -956,7 +944,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <param name="indexes">Optional color index list to hold</param>
     /// <param name="argbs">Optional argb list to hold if colors</param>
     /// <returns>True if pixel has image in it</returns>
-    private unsafe bool ConvertImageToLowerResolution(List<ConversionHelper> layers, double left, double top, double right, double bottom, List<byte> indexes, List<ColorRD> argbs)
+    private unsafe bool ConvertImageToLowerResolution(List<LayerImageGroup> layers, double left, double top, double right, double bottom, List<byte> indexes, List<ColorRD> argbs)
     {
       // Get index of row on top of the target area
       int firstLayer = -1;
@@ -969,11 +957,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
         // firstLayer ends up as the last row whose top edge is still at or above the target top.
         // The loop breaks at the first row reaching down to the target bottom.
-        if (top <= (layers[i].m_maxY + (layers[i].m_listLayerImages[0].SizeY / 2)))
+        if (top <= (layers[i].Value + (layers[i].Images[0].SizeY / 2)))
         {
           firstLayer = i;
         }
-        if ((layers[i].m_maxY - (layers[i].m_listLayerImages[0].SizeY / 2)) <= bottom)
+        if ((layers[i].Value - (layers[i].Images[0].SizeY / 2)) <= bottom)
         {
           lastLayer = i;
           break;
@@ -987,11 +975,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       for (int j = firstLayer; j <= lastLayer; j++)
       {
-        for (int i = 0; i < layers[j].m_listLayerImages.Count; i++)
+        for (int i = 0; i < layers[j].Images.Count; i++)
         {
-          LayerImageData currData = layers[j].m_listLayerImages[i];
+          LayerImageData currData = layers[j].Images[i];
 
-          if (currData.m_bitmapData == null)
+          if (currData.m_regHolder == null)
           {
             continue;
           }
@@ -1012,8 +1000,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           double lY2 = currData.PositionY + (lsizeY / 2);
           double lY1 = currData.PositionY - (lsizeY / 2);
 
-          ChartBitmap currMl = layers[j].m_listLayerImages[i].m_bitmap;
-          byte[] currMlPixels = currMl.GetPixels(false);
+          IBitmapData currMl = layers[j].Images[i].m_regHolder;
+          byte[] currMlPixels = currMl.GetData(false);
           SizeFloat sourceSize = currMl.GetSize();
           int currMlStride = currMl.GetStride();
           // xs and ys are world units per source pixel. For example, a 128-unit-wide image of 256
@@ -1082,7 +1070,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     /// <summary>
     /// Chooses the level whose world units per row of pixels is closest to the current Y axis units
     /// per screen pixel. For example, a Y range of 1000 over a 500-pixel plot gives 2, so a level
-    /// with m_dYsize 2.1 beats one with 1. With includeNotUploaded false, only levels already on
+    /// with m_averageStepX 2.1 beats one with 1. With includeNotUploaded false, only levels already on
     /// the GPU are considered, and the result falls back to 0.
     /// </summary>
     private int FindRenderingLayer(bool includeNotUploaded = true)
@@ -1106,10 +1094,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       for (int i = 0; i < m_listImageLayerWrappers.Count; i++)
       {
-        double distance = Math.Abs(m_listImageLayerWrappers[i].m_dYsize - pixelResolution);
+        double distance = Math.Abs(m_listImageLayerWrappers[i].m_averageStepX - pixelResolution);
         if (distance < imageLayerSufficientDistance)
         {
-          if (includeNotUploaded || m_listImageLayerWrappers[i].m_wrapperType == ImageLayerWrapper.WrapperType.Uploaded)
+          if (includeNotUploaded || m_listImageLayerWrappers[i].m_status == ImageLayerWrapper.Status.Uploaded)
           {
             imageLayerSufficientDistance = distance;
             imageLayerSufficientIndex = i;
@@ -1129,15 +1117,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       int rendInterval = FindRenderingLayer(true);
       if (0 <= rendInterval && rendInterval < m_listImageLayerWrappers.Count)
       {
-        ImageLayerWrapper.WrapperType wrapperType = m_listImageLayerWrappers[rendInterval].m_wrapperType;
-        if (wrapperType == ImageLayerWrapper.WrapperType.Converting
-            || wrapperType == ImageLayerWrapper.WrapperType.Adding
-            || wrapperType == ImageLayerWrapper.WrapperType.Completed)
+        ImageLayerWrapper.Status wrapperType = m_listImageLayerWrappers[rendInterval].m_status;
+        if (wrapperType == ImageLayerWrapper.Status.Converting
+            || wrapperType == ImageLayerWrapper.Status.Adding
+            || wrapperType == ImageLayerWrapper.Status.Completed)
         {
           m_bRefreshDraw = false;
           // Get list
           ImageLayerWrapper wrapper = m_listImageLayerWrappers[rendInterval];
-          List<LayerImageData> images = wrapper.m_listLayerImages;
+          List<LayerImageData> images = wrapper.m_images;
           int missingbitmapCount = images.Count;
           for (int i = 0; i < images.Count; i++)
           {
@@ -1145,12 +1133,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
               if (images[i].m_id < 0)
               {
-                if (images[i].m_bitmapData != null)
+                if (images[i].m_regHolder != null)
                 {
-                  if (images[i].m_bitmapData.GetPixels(false) != null && 0 < images[i].m_bitmapData.GetSize().Width)
+                  if (images[i].m_regHolder.GetData(false) != null && 0 < images[i].m_regHolder.GetSize().Width)
                   {
                     // 255 is passed as the alpha for the registered bitmap.
-                    wrapper.m_listLayerImages[i].m_index = renderingEngine.RegisterBitmap(wrapper.m_listLayerImages[i].m_bitmap, 255);
+                    wrapper.m_images[i].m_id = renderingEngine.CreateTexture(wrapper.m_images[i].m_regHolder, 255);
                   }
                   // An image with a bitmap counts as handled even when its pixels are empty, so an
                   // empty tile cannot keep the level from reaching Uploaded.
@@ -1165,9 +1153,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           }
           if (missingbitmapCount == 0)
           {
-            if (wrapper.m_wrapperType == ImageLayerWrapper.WrapperType.Completed || wrapper.m_wrapperType == ImageLayerWrapper.WrapperType.Converting)
+            if (wrapper.m_status == ImageLayerWrapper.Status.Completed || wrapper.m_status == ImageLayerWrapper.Status.Converting)
             {
-              wrapper.m_wrapperType = ImageLayerWrapper.WrapperType.Uploaded;
+              wrapper.m_status = ImageLayerWrapper.Status.Uploaded;
             }
           }
         }
@@ -1184,39 +1172,39 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       // best level that is already uploaded, which keeps the previous resolution visible while
       // another loads.
       int rendInterval = FindRenderingLayer(true);
-      if (m_listImageLayerWrappers[rendInterval].m_wrapperType != ImageLayerWrapper.WrapperType.Uploaded)
+      if (m_listImageLayerWrappers[rendInterval].m_status != ImageLayerWrapper.Status.Uploaded)
       {
         RegisterLayerBitmaps(renderingEngine);
       }
       rendInterval = FindRenderingLayer(false);
       // Another frame is requested until the base level is uploaded, so newly added images appear
       // without other input.
-      if (rendInterval == 0 && m_listImageLayerWrappers[0].m_wrapperType != ImageLayerWrapper.WrapperType.Uploaded)
+      if (rendInterval == 0 && m_listImageLayerWrappers[0].m_status != ImageLayerWrapper.Status.Uploaded)
       {
-        m_chart.FrameRequest = 1;
+        m_chart.m_iActiveEffectCount = 1;
       }
 
       // Get correct wrapper
       ImageLayerWrapper wrapper = m_listImageLayerWrappers[rendInterval];
 
       int areaLeft = m_chart.m_iMarginLeft;
-      int areaRight = m_chart.m_iRenderWidth - m_chart.m_iMarginRight;
+      int areaRight = m_chart.m_iClientSizeW - m_chart.m_iMarginRight;
       int areaTop = m_chart.m_iMarginTop;
       int areaBottom = m_chart.m_iClientSizeH - m_chart.m_iMarginBottom;
 
-      bool isDirectX = renderingEngine.GetRenderingType() == RenderingType.DirectX;
+      bool isDirectX = renderingEngine.GetDirectX() == 9;
       if (isDirectX)
       {
         renderingEngine.CurrentEffectSet(renderingEngine.LoadEffect(EffectFlags.BasicEffect, new int[] { 1, 0, 0, 0 }));
-        if (renderingEngine.CurrentEffectBegin())
+        if (renderingEngine.CurrentEffectLoaded())
         {
-          renderingEngine.SetTechnique("ImageTechnique");
-          renderingEngine.SetCurrentToDefault();
+          renderingEngine.CurrentEffectSetTechnique("BasicEffect");
+          renderingEngine.CurrentEffectBegin();
           // Orthographic projection maps the render area to pixel coordinates with Y pointing
           // down, which matches the Value2Pixel results passed to DrawImage.
-          renderingEngine.SetCurrentPSParameter("Projection", SharpDX.Matrix.OrthoOffCenterLH(0f, (float)m_chart.m_iRenderWidth, (float)m_chart.m_iClientSizeH, 0f, 0f, 1f));
-          renderingEngine.SetCurrentPSParameter("SourceBlend", 23);
-          renderingEngine.SetCurrentPSParameter("DestinationBlend", 8);
+          renderingEngine.CurrentEffectSetValue("WorldViewProjection", SharpDX.Matrix.OrthoOffCenterLH(0f, (float)m_chart.m_iClientSizeW, (float)m_chart.m_iClientSizeH, 0f, 0f, 1f));
+          renderingEngine.CurrentEffectSetValue("ShaderIndex", 23);
+          renderingEngine.CurrentEffectSetValue("VSShaderIndex", 8);
         }
       }
       else
@@ -1229,7 +1217,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         renderingEngine.SetSamplerState(1, SamplerState.AddressU, TextureAddress.Clamp);
       }
 
-      List<LayerImageData> imageData = wrapper.m_listLayerImages;
+      List<LayerImageData> imageData = wrapper.m_images;
 
       int iCount = imageData.Count;
 
@@ -1242,9 +1230,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
           // An unregistered image with a real bitmap triggers another frame, so that it gets drawn
           // once registered.
-          if (imageData[iDL].m_bitmapData == null || 0 < imageData[iDL].m_bitmapData.GetSize().Width)
+          if (imageData[iDL].m_regHolder == null || 0 < imageData[iDL].m_regHolder.GetSize().Width)
           {
-            m_chart.FrameRequest = 1;
+            m_chart.m_iActiveEffectCount = 1;
           }
           continue;
         }
@@ -1304,15 +1292,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         if (isDirectX)
         {
-          SizeFloat imageSize = imageData[iDL].m_bitmapData.GetSize();
-          renderingEngine.SetCurrentPSParameter("SizeXY", new PointFloat(imageSize.Width, imageSize.Height));
+          SizeFloat imageSize = imageData[iDL].m_regHolder.GetSize();
+          renderingEngine.CurrentEffectSetValue("Size", new ElvaRo.RenderingDefinitions.PointFloat(imageSize.Width, imageSize.Height));
         }
-        renderingEngine.DrawImage(imageData[iDL].m_id, left, top, width, height);
+        renderingEngine.DrawTexture(imageData[iDL].m_id, left, top, width, height);
       }// End of for loop going trough all images
 
       if (isDirectX)
       {
-        renderingEngine.EndDraw();
+        renderingEngine.CurrentEffectEnd();
       }
       #endregion
     }
@@ -1364,23 +1352,23 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
           {
             // Uploaded levels are moved back to Converting so that the next Paint registers their
             // bitmaps again after the GPU copies are released.
-            if (m_listImageLayerWrappers[i].m_wrapperType == ImageLayerWrapper.WrapperType.Uploaded)
+            if (m_listImageLayerWrappers[i].m_status == ImageLayerWrapper.Status.Uploaded)
             {
-              m_listImageLayerWrappers[i].m_wrapperType = ImageLayerWrapper.WrapperType.Converting;
+              m_listImageLayerWrappers[i].m_status = ImageLayerWrapper.Status.Converting;
             }
-            for (int j = 0; j < m_listImageLayerWrappers[i].m_listLayerImages.Count; j++)
+            for (int j = 0; j < m_listImageLayerWrappers[i].m_images.Count; j++)
             {
-              int bitmapIndex = m_listImageLayerWrappers[i].m_listLayerImages[j].m_index;
+              int bitmapIndex = m_listImageLayerWrappers[i].m_images[j].m_id;
               if (0 <= bitmapIndex)
               {
                 if (m_chart != null)
                 {
-                  m_colorSimpleHighlight.UnregisterBitmap(m_chart, ref bitmapIndex);
+                  ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref bitmapIndex);
                 }
 
                 // An index of -1 marks the image as unregistered, which Paint and
                 // RegisterLayerBitmaps check for.
-                m_listImageLayerWrappers[i].m_listLayerImages[j].m_index = -1;
+                m_listImageLayerWrappers[i].m_images[j].m_id = -1;
               }
             }
           }
@@ -1406,18 +1394,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
           foreach (ImageLayerWrapper imageLayerWrapper in this.m_listImageLayerWrappers)
           {
-            for (int j = 0; j < imageLayerWrapper.m_listLayerImages.Count; j++)
+            for (int j = 0; j < imageLayerWrapper.m_images.Count; j++)
             {
-              imageLayerWrapper.m_listLayerImages[j].Image = null;
-              imageLayerWrapper.m_listLayerImages[j].m_bitmap = null;
-              int bitmapIndex = imageLayerWrapper.m_listLayerImages[j].m_index;
+              imageLayerWrapper.m_images[j].Image = null;
+              imageLayerWrapper.m_images[j].m_regHolder = null;
+              int bitmapIndex = imageLayerWrapper.m_images[j].m_id;
               if (m_chart != null)
               {
-                m_colorSimpleHighlight.UnregisterBitmap(m_chart, ref bitmapIndex);
+                ElvaRo.Common.InternalExtensions.InternalExtensions.DisposeTexture(m_chart, ref bitmapIndex);
               }
-              imageLayerWrapper.m_listLayerImages[j].m_index = -1;
+              imageLayerWrapper.m_images[j].m_id = -1;
             }
-            imageLayerWrapper.m_listLayerImages = null;
+            imageLayerWrapper.m_images = null;
           }
         }
 

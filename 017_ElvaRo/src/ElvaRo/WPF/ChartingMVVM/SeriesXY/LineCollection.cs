@@ -1424,8 +1424,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
         }
 
+        // Legend box icon line, built and drawn by the chart (018 LanneRen.26). Declared nowhere; 016 LineCollection :1359-1365
+        // (the field and its DisposeAndNull in FreeLegendBoxIconData).
+        [NonSerialized]
+        internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendBoxIcon;
+
         internal override void FreeLegendBoxIconData()
         {
+            global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddLegendBoxIcon);
             VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOff);
             VariableBuffer.DisposeAndNull(ref m_bufContextPointHighlightOn);
             base.FreeLegendBoxIconData();

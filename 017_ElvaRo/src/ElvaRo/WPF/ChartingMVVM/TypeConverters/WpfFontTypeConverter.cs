@@ -82,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.TypeConverters
                 WpfFont wpfFont = (value as WpfFont);
                 // Bold is read through the property while italic and size come from fields; the
                 // size is formatted with the invariant culture.
-                return wpfFont.m_ffWpfFontFamily.ToString() + (wpfFont.Bold ? ", Bold" : "") + (wpfFont.m_bItalic ? ", Italic" : "") + ", " + wpfFont.mtxey.ToString(CultureInfo.InvariantCulture);
+                return wpfFont.m_ffWpfFontFamily.ToString() + (wpfFont.Bold ? ", Bold" : "") + (wpfFont.m_bItalic ? ", Italic" : "") + ", " + wpfFont.m_dFontSize.ToString(CultureInfo.InvariantCulture);
             }
             if (value is string && destinationType == typeof(WpfFont))
             {

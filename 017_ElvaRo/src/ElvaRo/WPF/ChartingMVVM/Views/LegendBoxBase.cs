@@ -1444,7 +1444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
             // The position fields follow the displayed rectangle, so a later resize starts from
             // where the box was drawn.
-            mtwmt = new PointDouble2D(dX, dY);
+            m_pointMouseMoveValuePosition = new PointDouble2D(dX, dY);
             mtxgf = (int)mtxfx.X;
             mtxge = (int)mtxfx.Y;
         }

@@ -574,7 +574,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             if (m_ownerView != null && m_ownerView.m_camera != null)
             {
-                m_cameraVector = m_ownerView.m_camera.m_vLocation;
+                m_cameraVector = m_ownerView.m_camera.relativeViewPos;
             }
 
             int colorArgb = m_material.m_material.m_diffuseColor.ToArgb();

@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			view.m_chart.m_rd.MakeRectangleDrawData3D(m_size.m_dWidth, m_size.m_dHeight, m_rectangleFill.m_iImageAlpha,
 			m_rectangleFill.m_bUseImage, m_rectangleFill.m_enumLayout == FillLayout.Stretch ? ElvaRo.RenderingDefinitions.BitmapFillLayout.Stretch : ElvaRo.RenderingDefinitions.BitmapFillLayout.Tile,
 			m_rectangleFill.m_iImageWidth, m_rectangleFill.m_iImageHeight, m_rectangleFill.m_bitmapData, m_rectangleFill.m_iTileCountWidth,
-			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.m_vLocation, ref m_rectangleFill.m_texture, ref m_drawData);
+			m_rectangleFill.m_iTileCountHeight, m_rectangleFill.m_material.m_material, view.m_camera.relativeViewPos, ref m_rectangleFill.m_texture, ref m_drawData);
 
 			// Transparency is requested only in OrderingTriangles mode.
 			m_bRequireOrderingOfTriangles = m_transparencyRenderMode == TransparencyRenderMode.OrderingTriangles;

@@ -377,7 +377,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
         internal void RotateCamera(Double2 delta, uint pointerIntPtr)
         {
-            if (m_camera != null) m_camera.RotateCameraDelta(delta * GetRotationRate(), pointerIntPtr);
+            if (m_camera != null) m_camera.SetHoriz_TargetCoordinate(delta * GetRotationRate(), pointerIntPtr);
             m_bRotationInProgress = true;
         }
 
@@ -421,7 +421,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 return false;
             if (m_camera == null)
                 return false;
-            return (wall.m_bVisible && !wall.WallHideTest(m_camera.m_vLocation));
+            return (wall.m_bVisible && !wall.WallHideTest(m_camera.relativeViewPos));
         }
 
         #region Point/Vector Utilities
@@ -563,7 +563,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             // The result is moved along the unit direction to the camera, so the distance is in
             // world units whatever the camera distance.
-            Vector3 tVector = m_camera.m_vLocation - point;
+            Vector3 tVector = m_camera.relativeViewPos - point;
             tVector.Normalize();
             return point + tVector * distance;
         }
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3[] tVectorArray = new Vector3[iMaxCount];
             for (int i = 0; i < iMaxCount; ++i)
             {
-                Vector3 tVector = m_camera.m_vLocation - points[i];
+                Vector3 tVector = m_camera.relativeViewPos - points[i];
                 tVector.Normalize();
                 tVectorArray[i] = points[i] + tVector * distance;
             }
@@ -626,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             float fGraphAreaHeight = OwnerChart.m_iClientSizeH - m_iMarginTop - m_iMarginBottom;
             float fMarginLeft = m_iMarginLeft;
             float fMarginTop = m_iMarginTop;
-            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.m_viewAndProjMtx);
+            Vector3 transformedWorldPos = Vector3.TransformCoordinate(vPosition, m_camera.matViewProjection);
             float fGraphAreaLeft = fMarginLeft + fGraphAreaWidth / 2f;
             float fGraphAreaTop = fMarginTop + fGraphAreaHeight / 2f;
             // This maps normalized device coordinates in the range -1..1 into the graph area
@@ -650,7 +650,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             Vector2 tVector2f;
             Vector3 vTransformed;
-            Vector3.TransformCoordinate(ref vPosition, ref m_camera.m_viewAndProjMtx, out vTransformed);
+            Vector3.TransformCoordinate(ref vPosition, ref m_camera.matViewProjection, out vTransformed);
             float fHalfWidth = OwnerChart.m_iClientSizeW / 2f;
             float fHalfHeight = OwnerChart.m_iClientSizeH / 2f;
             // Unlike the screen conversion, this ignores the margins and maps onto the whole chart
@@ -1089,10 +1089,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             Vector3 vUnprojectedPointA;
             // Screen depth 0 maps to the near plane and 1 to the far plane. The ray direction
             // below is the near-to-far vector and is not normalized.
-            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_viewAndProjMtx, out vUnprojectedPointA);
+            Vector3.Unproject(ref vPointA, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.matViewProjection, out vUnprojectedPointA);
 
             Vector3 vUnprojectedPointB;
-            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.m_viewAndProjMtx, out vUnprojectedPointB);
+            Vector3.Unproject(ref vPointB, tRectangle.Left, tRectangle.Top, tRectangle.Width, tRectangle.Height, 0, 1, ref m_camera.matViewProjection, out vUnprojectedPointB);
 
             return new Ray(vUnprojectedPointA, vUnprojectedPointB - vUnprojectedPointA);
         }
@@ -1173,7 +1173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             if (CheckIfInvalidRefAndComplain(m_camera))
                 return;
 
-            SharpDX.Matrix viewMtx = m_camera.m_viewMtx;
+            SharpDX.Matrix viewMtx = m_camera.matView;
             var cameraXAxisVector = viewMtx.Column1.ToNormalVector3();
             var cameraYAxisVector = viewMtx.Column2.ToNormalVector3();
             var cameraZAxisVector = viewMtx.Column3.ToNormalVector3();
@@ -1265,12 +1265,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
             // The field of view comes from the projection scale: fov = 2·atan(1/M11). Example: M11
             // = 1 gives 2·45° = 90°.
-            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.m_projectionMtx.M11));
-            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.m_projectionMtx.M22));
+            float fHorizontalFov = (float)(2d * Math.Atan(1f / m_camera.matProjection.M11));
+            float fVerticalFov = (float)(2d * Math.Atan(1f / m_camera.matProjection.M22));
 
-            Vector3 vForward = (Vector3)m_camera.m_viewMtx.Column3;
-            Vector3 vUp = (Vector3)m_camera.m_viewMtx.Column2;
-            Vector3 vRight = (Vector3)m_camera.m_viewMtx.Column1;
+            Vector3 vForward = (Vector3)m_camera.matView.Column3;
+            Vector3 vUp = (Vector3)m_camera.matView.Column2;
+            Vector3 vRight = (Vector3)m_camera.matView.Column1;
 
             Quaternion qLeft = Quaternion.RotationAxis(vUp, -fHorizontalFov / 2f);
             Quaternion qRight = Quaternion.RotationAxis(vUp, fHorizontalFov / 2f);
@@ -1460,9 +1460,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The camera state is captured at drag start. Pan deltas are applied relative to this
             // snapshot, not cumulatively.
             m_vPanZoomStartCamTarget = new Vector3((float)m_camera.m_target.m_dX, (float)m_camera.m_target.m_dY, (float)m_camera.m_target.m_dZ);
-            m_vPanZoomStartCamLocation = m_camera.m_vLocation;
-            m_matPanZoomStartCamRotation = m_camera.m_viewMtx;
-            m_matPanZoomStartProjection = m_camera.m_projectionMtx;
+            m_vPanZoomStartCamLocation = m_camera.relativeViewPos;
+            m_matPanZoomStartCamRotation = m_camera.matView;
+            m_matPanZoomStartProjection = m_camera.matProjection;
         }
 
         /// <summary>
@@ -1549,7 +1549,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // following pan starts from the current point.
             if (m_bRotationInProgress)
             {
-                m_camera.RotateCameraFromDevice(chart.m_d2UserInteractiveDeviceEventCoord * GetRotationRate(), eventArguments.PointerId);
+                m_camera.SetHoriz_TargetCoordinateAfterDrag(chart.m_d2UserInteractiveDeviceEventCoord * GetRotationRate(), eventArguments.PointerId);
                 m_userInteractiveDeviceLastPositionForTouch.X = x;
                 m_userInteractiveDeviceLastPositionForTouch.Y = y;
                 return true;
@@ -1692,7 +1692,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Resize
                     || interactiveObject.m_interactionState == UserInteractiveObject.InteractionState.Rotate)
                 {
-                    interactiveObject.m_bMovedByUser = true;
+                    interactiveObject.m_bRefreshDraw = true;
                 }
                 bHandled = true;
             }
@@ -1702,8 +1702,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
 
             // The first handled object becomes the active one; an existing active object is kept.
-            if (bHandled && m_userInteraction.ActiveObject == null)
-                m_userInteraction.ActiveObject = interactiveObject;
+            if (bHandled && m_mousedObject.Item == null)
+                m_mousedObject.Item = interactiveObject;
 
             return bHandled;
         }

@@ -278,13 +278,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // position, so this must be rebuilt when the camera moves.
                             if ((view3D.m_wallFront != null) &&
                                 view3D.m_wallFront.m_bVisible &&
-                                !view3D.m_wallFront.WallHideTest(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallFront.WallHideTest(view3D.m_camera.relativeViewPos))
                             {
                                 fMin -= (float)view3D.m_wallFront.m_dThickness;
                             }
                             if ((view3D.m_wallBack != null) &&
                                 view3D.m_wallBack.m_bVisible &&
-                                !view3D.m_wallBack.WallHideTest(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallBack.WallHideTest(view3D.m_camera.relativeViewPos))
                             {
                                 fMax += (float)view3D.m_wallBack.m_dThickness;
                             }
@@ -297,13 +297,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 							if ((view3D.m_wallLeft != null) &&
 								view3D.m_wallLeft.m_bVisible &&
-								!view3D.m_wallLeft.WallHideTest(view3D.m_camera.m_vLocation))
+								!view3D.m_wallLeft.WallHideTest(view3D.m_camera.relativeViewPos))
 							{
 								fMin -= (float)view3D.m_wallLeft.m_dThickness;
 							}
 							if ((view3D.m_wallRight != null) &&
 									view3D.m_wallRight.m_bVisible &&
-									!view3D.m_wallRight.WallHideTest(view3D.m_camera.m_vLocation))
+									!view3D.m_wallRight.WallHideTest(view3D.m_camera.relativeViewPos))
 							{
 								fMax += (float)view3D.m_wallRight.m_dThickness;
 							}
@@ -322,13 +322,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             float fMax = fSizeH / 2;
                             if ((view3D.m_wallLeft != null) &&
                                 view3D.m_wallLeft.m_bVisible &&
-                                !view3D.m_wallLeft.WallHideTest(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallLeft.WallHideTest(view3D.m_camera.relativeViewPos))
                             {
                                 fMin -= (float)view3D.m_wallLeft.m_dThickness;
                             }
                             if ((view3D.m_wallRight != null) &&
                                 view3D.m_wallRight.m_bVisible &&
-                                !view3D.m_wallRight.WallHideTest(view3D.m_camera.m_vLocation))
+                                !view3D.m_wallRight.WallHideTest(view3D.m_camera.relativeViewPos))
                             {
                                 fMax += (float)view3D.m_wallRight.m_dThickness;
                             }
@@ -1590,7 +1590,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // moved into view space and compared with the view axis.
                     v2CalibratedCameraNormal = new Vector3(0, 0, -1);
 
-                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.m_viewMtx);
+                    cameraNormal = Vector3.TransformNormal(cameraNormal, view.m_camera.matView);
                 }
                 else
                 {

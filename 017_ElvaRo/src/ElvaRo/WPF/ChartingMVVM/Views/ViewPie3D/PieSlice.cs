@@ -504,7 +504,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
                 return false;
             }
 
-            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.Geometry, ref ray1, m_viewPie.m_camera.m_vLocation, out m_vPickedPosition, out m_fMouseCollisionDistance);
+            float flag = m_chart.m_rd.IsMouseOver3DPieSlice(m_bExplode, m_vAfterExplode, m_vp.Geometry, ref ray1, m_viewPie.m_camera.relativeViewPos, out m_vPickedPosition, out m_fMouseCollisionDistance);
 
             // A result of float.MaxValue means no hit. Any smaller value is the hit distance.
             if (flag < float.MaxValue)

@@ -58,9 +58,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
             m_strUnitsText = "Units";
             m_strLegendBoxValuesFormat = "{0:F1}°";
             m_bChanged = true;
-			// p_axAssignedAxis is [NonSerialized], so this reference is not restored by
+			// m_axisPolar is [NonSerialized], so this reference is not restored by
 			// deserialization.
-			p_axAssignedAxis = axis;
+			m_axisPolar = axis;
 			
 			Init();
 		}
@@ -184,7 +184,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
                 // never null after this method and the call below cannot fail on null.
                 FInitPalette();
             }
-            m_palette.LCIHandleColors();
+            m_palette.rblhk();
         }
         #endregion ValueRangePalette
 
@@ -285,9 +285,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
             }
 
             vrt.FAssignAndOwnValueRangePalette(palette);
-            // A new palette changes colours only, so a restyle is requested rather than a full
-            // data rebuild.
-            vrt.InvalidateChart(RenderEventFlags.RestylingRequired, null);
+            // A new palette changes colours only, so the draw properties are marked changed (the
+            // item's draw data is rebuilt with the new colours) rather than the whole view.
+            vrt.InvalidateChart((uint)ElvaRo.Common.InternalEnums.PropertyApplyFlags.DRAWPROPS_CHANGED, null);
         }
 
         internal static void FOnLegendBoxOrderIndexPropertyChanged(DependencyObject dpObj, DependencyPropertyChangedEventArgs e)
@@ -303,7 +303,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 			item.m_iLegendBoxOrderIndex = new_val;
 			// Only the legend text ordering depends on this index, so only the Text flag is
 			// raised.
-			item.InvalidateChart(RenderEventFlags.Text, null);
+			item.InvalidateChart((uint)ElvaRo.Common.InternalEnums.PropertyApplyFlags.LEGENDBOX_CHANGED, null);
         }
 
 		#endregion Dependency properties... 
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
         internal LegendBoxObject p_lbobj;
         internal int m_iAssignPolarAxisIndex;
         [NonSerialized]
-        internal AxisPolar p_axAssignedAxis;
+        internal AxisPolar m_axisPolar;
         internal RoundSeriesTitle m_title;
         [NonSerialized]
         internal PointFloat p_pfCache;

@@ -1212,7 +1212,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 				this.mtyiy=new RD_DX::PointFloat((float)x, (float)y);
 				// The pan start center is captured only when the chart's debug zoom key is not
 				// active. With that key active, panning keeps the previous start center.
-				if (this.m_chart.mtvhu()!=LightningChart.m_KeyDebugZoom)
+				if (this.m_chart.getKeyboardModifiers()!=LightningChart.m_KeyDebugZoom)
 				{
 					this.m_PanStartZP=this.m_ptCenter;
 				}
@@ -1373,7 +1373,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					this.ZoomPanState=View2D.ZoomPanState2D.Idle;
 					// After a wheel zoom, every polar series on the chart's polar view is told to
 					// update. Other round series are skipped.
-					foreach (RoundItemBase roundItemBase in this.m_chart.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase in this.m_chart.m_viewPolar.GetAllSeries())
 					{
 						ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar seriesBasePolar=roundItemBase as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar==null)
@@ -1393,7 +1393,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 					}
 					this.mtyau(position, factorOut);
 					this.ZoomPanState=View2D.ZoomPanState2D.Idle;
-					foreach (RoundItemBase roundItemBase1 in this.m_chart.m_viewPolar.mtyon())
+					foreach (RoundItemBase roundItemBase1 in this.m_chart.m_viewPolar.GetAllSeries())
 					{
 						ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar seriesBasePolar1=roundItemBase1 as ElvaRo.WPF.ChartingMVVM.SeriesPolar.SeriesBasePolar;
 						if (seriesBasePolar1==null)

@@ -1,0 +1,32 @@
+// LanneRen.9.joined.cs: a chart member joined from 016 (Extensions/InternalExtensions.cs :889 IsIncluded(RendererDeviceType,
+// RendererDeviceType)) under the name its first-commit caller uses (LanneRen.9 InitializeRenderingDevice calls
+// DeviceTypeIsForcingCreation(requested type, current type), declared nowhere; 016 LanneRen.8 :95 tests IsIncluded at the same
+// statement). No 017/018 piece holds it.
+using System;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart
+    {
+        private static bool DeviceTypeIsForcingCreation(RendererDeviceType src, RendererDeviceType devicetype)
+        {
+            switch (src)
+            {
+                // None and the Auto types all act as wildcards that accept any real device type except
+                // None itself. The explicit device types only match themselves.
+                case RendererDeviceType.None:
+                case RendererDeviceType.Auto:
+                case RendererDeviceType.AutoPreferD9:
+                case RendererDeviceType.AutoPreferD11:
+                    return devicetype != RendererDeviceType.None;
+                case RendererDeviceType.HardwareOnlyD9:
+                case RendererDeviceType.SoftwareOnlyD9:
+                case RendererDeviceType.HardwareOnlyD11:
+                case RendererDeviceType.SoftwareOnlyD11:
+                    return devicetype == src;
+                default:
+                    throw new ArgumentException("Unrecognized RendererDeviceType.");
+            }
+        }
+    }
+}

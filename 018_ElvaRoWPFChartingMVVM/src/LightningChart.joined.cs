@@ -1,0 +1,32 @@
+// ChartPropertiesChanged: the Width/Height metadata override that the chart's static constructor (LightningChart.cs) registers;
+// declared in no part of this flavour, joined from 016 LanneRen.8.cs :114 SizePropertyChanged (registered at the same statements,
+// 016 GCF.LanneRen.cs :345-348), with 016's DoResize(width, height, paramsInDips) = this flavour's OnResizeInternal (LanneRen.4,
+// same (double, double, bool) shape and body).
+using System;
+using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
+
+namespace ElvaRo.WPF.ChartingMVVM
+{
+    public sealed partial class LightningChart
+    {
+        static void ChartPropertiesChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            LightningChart instance = d as LightningChart;
+            if (instance != null && instance.m_bHeadlessMode)
+            {
+                // An auto (NaN) width or height has no pixel size, so a headless resize is skipped
+                // until both are set.
+                if (double.IsNaN(instance.Width) || double.IsNaN(instance.Height))
+                    return;
+                if (e.Property == WidthProperty || e.Property == HeightProperty)
+                {
+                    // The size in device-independent units is converted to pixels separately for
+                    // each axis, because the X and Y DPI factors can differ.
+                    instance.OnResizeInternal(DpiHelper.DipToPx(instance.Width, true), DpiHelper.DipToPx(instance.Height, false), false);
+                }
+                else
+                    throw new ArgumentException("Size changed event detected with unidentified source.");
+            }
+        }
+    }
+}
