@@ -53,7 +53,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		protected int m_iMouseDragDistanceTolerance = 5;                // Avoidance of dragend at mouse up by miniature mouse movement.
 
 		[NonSerialized]
-		internal SeriesXY.PointDouble2D m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
+		internal PointDouble2D m_pointMouseMoveValuePosition = new PointDouble2D(double.NaN, double.NaN);
 
 		// references
 		[NonSerialized]
@@ -161,7 +161,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // serialized. Without this reset the tolerance would be 0 and any 1-pixel move would
             // start a drag.
             m_iMouseDragDistanceTolerance = 5;
-		    m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(double.NaN, double.NaN);
+		    m_pointMouseMoveValuePosition = new PointDouble2D(double.NaN, double.NaN);
 		}
 
         internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, PositionOverStatus overStatus, bool dontAllowCursorChange, bool isOutsideGraphArea, bool isCursorInsideResizingMargin)
@@ -230,7 +230,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
 
-            m_bRefreshDraw = GetRefreshDrawState();
+            m_bRefreshDraw = IsInteractionStateChanged();
 
 		    return bNeedsRedraw;
         }
@@ -265,7 +265,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// A band bound to Y leaves axisX null, so it falls back to the first X
 							// axis below.
-							if ((ser as SeriesXY.Band).m_enumBinding == SeriesXY.Band.BandPairBinding.BandToX)
+							if ((ser as SeriesXY.Band).m_enumBinding == AxisBinding.XAxis)
 								axisX = ser.m_axisX;
 							axisY = ser.m_axisY;
 						}
@@ -360,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// This is stored on every call, including when no conversion took place.
-			m_pointMouseMoveValuePosition = new SeriesXY.PointDouble2D(valueX, valueY);
+			m_pointMouseMoveValuePosition = new PointDouble2D(valueX, valueY);
 		}
 
 
@@ -413,7 +413,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         protected virtual bool InvokeDraggedEvent()
         {
 	        // Returns false without raising the event when the chart reference is not valid.
-	        return m_chart.IsValidRef(false) && m_chart.RaiseEvent(DraggedByUser, this, m_userInteractiveDeviceEventArguments.OriginalMouseEventArgs);
+	        return m_chart.IsValidRef(false) && m_chart.RaiseEvent(DraggedByUser, this, m_userInteractiveDeviceEventArgs.mouseEventArgs);
         }
 
         protected virtual bool SetAllowDragging(bool Value)

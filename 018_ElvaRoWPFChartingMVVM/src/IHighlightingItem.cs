@@ -45,16 +45,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// <param name="reason">Reason for changing highlight state.</param>
         bool InvokeHighlightedStateChangedEvent(HighlightStateSource reason);
 
-        /// <summary>
-        /// forceUnhighlight asks for the highlight to be cleared unconditionally rather than left
-        /// to the normal reset rules.
-        /// </summary>
-        void ResetHighlight(bool forceUnhighlight);
-        /// <summary>
-        /// Turns highlighting permission on or off for the item, which is separate from its
-        /// Highlight style and from its current highlighted state.
-        /// </summary>
-        void SetHighlightingAllowed(bool allowHighlighting);
 
         // The legend box's highlight calls, which 017's first-commit HighlightingItemBase implements
         // on this interface and the views call.

@@ -59,10 +59,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				return;
 
 			var Lights = amxrn(m_view3D);
-			m_rd.SetLighting(Lights, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(Lights, m_view3D.m_camera.relativeViewPos);
 
-			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 			m_rd.SetRenderState(RenderState.SpecularEnable, true);
 			m_rd.SetSamplerState(0, SamplerState.AddressU, TextureAddress.Wrap);
@@ -178,8 +178,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
 
-			fD1 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec1);
-			fD2 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec2);
+			fD1 = Vector3.Distance(m_view3D.m_camera.relativeViewPos, vec1);
+			fD2 = Vector3.Distance(m_view3D.m_camera.relativeViewPos, vec2);
 
 			if (fD1 < fD2) return 1;
 			else if (fD1 == fD2) return 0;
@@ -202,8 +202,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			Vector3 vec1 = new Vector3(p1x, p1y, p1z);
 			Vector3 vec2 = new Vector3(p2x, p2y, p2z);
 
-			float fD1 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec1);
-			float fD2 = Vector3.Distance(m_view3D.m_camera.m_vLocation, vec2);
+			float fD1 = Vector3.Distance(m_view3D.m_camera.relativeViewPos, vec1);
+			float fD2 = Vector3.Distance(m_view3D.m_camera.relativeViewPos, vec2);
 
 			if (fD1 < fD2)
 				return 1;
@@ -237,7 +237,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// When the light follows the camera, the eye position replaces the
 							// configured location as the source.
 							if (lgt.m_bLocationFromCamera)
-								vecSource = v3d.m_camera.m_vLocation;
+								vecSource = v3d.m_camera.relativeViewPos;
 							// Direction runs from source to target and is normalised. Example:
 							// source (0,0,10), target (0,0,0) gives (0,0,-1).
 							Vector3 vec = new Vector3((float)lgt.m_target.X - vecSource.X, (float)lgt.m_target.Y - vecSource.Y, (float)lgt.m_target.Z - vecSource.Z);
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								(float)lgt.m_location.m_dZ);
 
 							if (lgt.m_bLocationFromCamera)
-								vecSourcePOL = v3d.m_camera.m_vLocation;
+								vecSourcePOL = v3d.m_camera.relativeViewPos;
 
 							m_rd.CurrentEffectSetValue(tastd.anfys(45695)+ iPOLLight.ToString() + tastd.anfys(45624),vecSourcePOL );
 
@@ -340,10 +340,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_activeView3D.m_ddCamTargetPoint = m_rd.MakeBoxDrawData3D(2.0f, 2.0f, 2.0f, new Vector3((float)m_activeView3D.m_camera.m_target.m_dX, (float)m_activeView3D.m_camera.m_target.m_dY, (float)m_activeView3D.m_camera.m_target.m_dZ), ColorRD.Red);
 
 			ElvaRo.WPF.BindableCharting.RDLight3DList listPol = amxrn(m_activeView3D);
-			m_rd.SetLighting(listPol, m_activeView3D.m_camera.m_vLocation);
+			m_rd.SetLighting(listPol, m_activeView3D.m_camera.relativeViewPos);
 
-			m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
+			m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.matView);
+			m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.matProjection);
 
 
 			m_rd.DrawWith3DDrawData(m_activeView3D.m_ddCamTargetPoint);
@@ -365,7 +365,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			ElvaRo.WPF.BindableCharting.RDLight3DList listPol = amxrn(m_view3D);
 
-			m_rd.SetLighting(listPol, m_view3D.m_camera.m_vLocation);
+			m_rd.SetLighting(listPol, m_view3D.m_camera.relativeViewPos);
 
 			m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 
@@ -502,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						RectangleRD rdOldViewport = v3d.m_rectfMarginArea;
 						v3d.CalcCameraProjectionScaling();
 						m_rd.PrepareFor3D(false);
-						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.matViewProjection);
 						m_rd.SetTransform(TransformState.World, Matrix.Identity);
 						m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.ZEnable, true);
 
@@ -511,7 +511,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_rd.SetViewPort(rdViewportRect);
 
 						v3d.CalcCameraProjectionScaling();
-						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.m_viewAndProjMtx);
+						m_rd.SetViewAndProjectionMatrix(v3d.m_camera.matViewProjection);
 						m_rd.InitializeXYDraw();
 					}
 				}
@@ -539,8 +539,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         private void amxrz(out List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> listEngineAxes)
         {
             m_rd.DisableLights();
-            m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.m_viewMtx);
-            m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.m_projectionMtx);
+            m_rd.SetTransform(TransformState.View, m_activeView3D.m_camera.matView);
+            m_rd.SetTransform(TransformState.Projection, m_activeView3D.m_camera.matProjection);
             // Depth is read-only while axis geometry is gathered and set back on at the end.
             m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, global::ElvaRo.RenderingDefinitions.Cull.None);
             m_rd.SetMaterial(m_activeView3D.m_materialDefault);

@@ -862,7 +862,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 m_rd.Update3DAxisPosition(ref ddAxis, ref iVertices, 
                     ref vMinTickParallel, ref vMaxTickParallel, ref vMinTickNormal, ref vMaxTickNormal,
-                    ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
+                    ref m_activeView3D.m_camera.relativeViewPos, bFacingLeft);
 
                 // Hit boxes for the axis and its wheel area are refreshed from the projected
                 // points on every rebuild.
@@ -874,7 +874,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     iVertices = 0;
                     m_rd.Update3DAxisNibPosition(ref ddDragNibBegin, ref iVertices, ref vNibBegin1,
                         ref vNibBegin2, ref vNibBegin3, ref vNibBegin4, 
-                        ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
+                        ref m_activeView3D.m_camera.relativeViewPos, bFacingLeft);
 
                     // When reversed, the begin and end nib hit boxes swap, so the box named Begin
                     // follows the axis direction rather than the geometry order.
@@ -892,7 +892,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     iVertices = 0;
                     m_rd.Update3DAxisNibPosition(ref ddDragNibEnd, ref iVertices, ref vNibEnd1, ref vNibEnd2,
                         ref vNibEnd3, ref vNibEnd4, 
-                        ref m_activeView3D.m_camera.m_vLocation, bFacingLeft);
+                        ref m_activeView3D.m_camera.relativeViewPos, bFacingLeft);
                 }
 
                 // The half dimensions times the -1/0/1 origin factors, multiplied per component,
@@ -1143,7 +1143,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
                     m_view3D.CalcCameraProjectionScaling();
-                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
                 }
 
                 for (int i = 0; i < aTickValueNumber; i++)
@@ -1391,7 +1391,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // Updating view port back to original
                     m_rd.SetViewPort(m_view3D.m_rectfMarginArea);
                     m_view3D.CalcCameraProjectionScaling();
-                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+                    m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
                 }
 
                 // On this renderer, custom ticks are rebuilt as line draw data with each tick's
@@ -1673,8 +1673,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             // restored for the drawing that follows.
             if (newDrawingAttachedThatShouldBeDonInOtherPipeline)
             {
-                m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
                 m_rd.SetRenderState<ZBufferType>(RenderState.ZEnable, ZBufferType.UseZBuffer);
                 m_rd.SetRenderState(RenderState.ZWriteEnable, true);
             }

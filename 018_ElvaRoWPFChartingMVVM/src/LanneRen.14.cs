@@ -120,9 +120,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // Passing null lights suppresses lighting while still giving the camera position
                 // for specular lighting.
                 if (series.m_bSuppressLighting == false)
-                    m_rd.SetLighting(lr_r3l, m_view3D.m_camera.m_vLocation);
+                    m_rd.SetLighting(lr_r3l, m_view3D.m_camera.relativeViewPos);
                 else
-                    m_rd.SetLighting(null, m_view3D.m_camera.m_vLocation);
+                    m_rd.SetLighting(null, m_view3D.m_camera.relativeViewPos);
 
 
                 m_rd.SetRenderState(RenderState.SpecularEnable, true);
@@ -463,8 +463,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                             m_rd.CurrentEffectSetValue("ParticleSize", (float)series.m_lineStyleWireframe.m_dWidth);
                             m_rd.CurrentEffectSetValue("ParticleColor", series.m_lineStyleWireframe.m_color.ToRawColor4());
-                            m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                            m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                            m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                            m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
                             m_rd.CurrentEffectCommitChanges();
 
                             // Draw-through turns the depth test off so the wireframe shows through
@@ -492,8 +492,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                     }
                     else
                     {
-                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
                         if (series.m_bDrawWireframeThrough == true)
                             m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.DontUseZBuffer);
@@ -523,8 +523,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 
                             m_rd.CurrentEffectSetValue("ParticleSize", (float)series.m_lineStyleWireframe.m_dWidth);
-                            m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                            m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                            m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                            m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
                             m_rd.CurrentEffectCommitChanges();
 
                             if (series.m_bDrawWireframeThrough == true)
@@ -551,11 +551,11 @@ namespace ElvaRo.WPF.ChartingMVVM {
                         // Point-coloured lines then get the scene lights, and the lights are
                         // disabled again after the contours.
                         if (series.m_bSuppressLighting == false)
-                            m_rd.SetLighting(lr_r3l, m_view3D.m_camera.m_vLocation);
+                            m_rd.SetLighting(lr_r3l, m_view3D.m_camera.relativeViewPos);
 
 
-                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
                         if (series.m_bDrawWireframeThrough == true)
                             m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.DontUseZBuffer);
@@ -610,8 +610,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 
 
-                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
                         if (series.m_bDrawWireframeThrough == true)
                             m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.DontUseZBuffer);
 
@@ -678,8 +678,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
 
 
-                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                        m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                        m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
                         if (series.m_bDrawWireframeThrough == true)
                             m_rd.SetRenderState(RenderState.ZEnable, ZBufferType.DontUseZBuffer);
@@ -727,8 +727,8 @@ namespace ElvaRo.WPF.ChartingMVVM {
                 // mode is active.
                 if (series.rbofi != null && (bFastContourZoneLines == true || bPalettedContourLines == true || bRegularContourLines == true))
                 {
-                    m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-                    m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                    m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+                    m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
                     // Contour lines and their marks are drawn unshaded, so lighting does not
                     // change their set colours.

@@ -68,20 +68,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (axis.m_bUsePalette)
                         {
-                            if (axis.amziy != null && axis.amziy.m_palette != null && axis.amziy.m_palette.m_listSteps != null)
+                            if (axis.m_paletteSeries != null && axis.m_paletteSeries.m_palette != null && axis.m_paletteSeries.m_palette.m_listSteps != null)
                             {
-                                var tempPalette = axis.amziy.m_palette;
+                                var tempPalette = axis.m_paletteSeries.m_palette;
                                 if (tempPalette.m_listSteps.Count > 0)
                                 {
                                     // When step and amztj counts differ, amzto runs before
                                     // amztj.Count is read.
-                                    if (tempPalette.m_listSteps.Count != tempPalette.amztj.Count)
+                                    if (tempPalette.m_listSteps.Count != tempPalette.rblhf.Count)
                                     {
-                                        tempPalette.amzto();
+                                        tempPalette.rblhk();
                                     }
-                                    if (maxPaletteCount < tempPalette.amztj.Count)
+                                    if (maxPaletteCount < tempPalette.rblhf.Count)
                                     {
-                                        maxPaletteCount = tempPalette.amztj.Count;
+                                        maxPaletteCount = tempPalette.rblhf.Count;
                                     }
                                     usesPalette = true;
                                 }
@@ -123,7 +123,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         //To refresh the value of property m_AxisTickTextDirection.
                         axisState.amykj.SetSubNodeOwners(m_viewXY);
 
-                        bool bRTLAxis = axisState.amykj.anfmd(m_viewXY);
+                        bool bRTLAxis = axisState.amykj.AllowMouseScaling(m_viewXY);
 
                         labelState.amyjt = axisState.amykj.m_strLabelsTimeFormat;
                         formatLabelsNumber = axisState.amykj.m_strLabelsNumberFormat;
@@ -133,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         double yAxisMin = axisState.amykj.m_dMinimum;
                         double yAxisMax = axisState.amykj.m_dMaximum;
                         axisState.amyjz = axisState.amykj.m_labelsFont;
-                        axisState.amyjx = new PointFloat();
+                        axisState.amyjx = new ElvaRo.RenderingDefinitions.PointFloat();
 
                         if (autoPlacement == YAxisAutoPlacement.Off)
                         {
@@ -154,12 +154,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                         else if (axisState.amykj.m_enumAlignment == AlignmentHorizontal.Center) x -= (int)axisState.amykj.m_dAxisThickness / 2;
                         // Custom ticks are rebuilt by anezj only while anexu is set, before anfjj
                         // reads them.
-                        if (axisState.amykj.m_bCustomTicksEnabled && axisState.amykj.anexu) axisState.amykj.anezj();
+                        if (axisState.amykj.m_bCustomTicksEnabled && axisState.amykj.m_bCustomTicksSortPending) axisState.amykj.UpdateSortedCustomAxisTickList();
 
                         double[] values = null;
                         if (axisState.amykj.m_bCustomTicksEnabled)
                         {
-                            values = axisState.amykj.anfjj(ref bCustomGridLineFlags, ref customValuesDummy, ref customDashStyles,
+                            values = axisState.amykj.GetCustomTickValues(ref bCustomGridLineFlags, ref customValuesDummy, ref customDashStyles,
                                 bUpdateAxisGrid, drawState.amyjr, ref customTickLineLength);
                         }
 
@@ -265,28 +265,28 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // A negative anexy or anexj is treated as unset. anexj is then computed by
                         // anfnv(true), and anexy falls back to it.
-                        if (axisState.amykj.m_fValueLabelMaxSize < 0 || axisState.amykj.anexj < 0) axisState.amykj.anexj = axisState.amykj.anfnv(true);
-                        if (axisState.amykj.m_fValueLabelMaxSize < 0) axisState.amykj.m_fValueLabelMaxSize = axisState.amykj.anexj;
+                        if (axisState.amykj.m_fValueLabelMaxSize < 0 || axisState.amykj.m_iLabelsDimensionsOnAxis < 0) axisState.amykj.m_iLabelsDimensionsOnAxis = axisState.amykj.GetMaxLabelsWidth(true);
+                        if (axisState.amykj.m_fValueLabelMaxSize < 0) axisState.amykj.m_fValueLabelMaxSize = axisState.amykj.m_iLabelsDimensionsOnAxis;
 
                         // When anfno is null, values always come from anfob, including for custom
                         // ticks. The array-mode values apply only without custom ticks, so custom
                         // values from anfjj survive only in array mode.
-                        if (axisState.amykj.anfno == null) //Not in array mode
+                        if (axisState.amykj.m_cachedTickValues == null) //Not in array mode
                         {
-                            values = axisState.amykj.anfob(fHeight, ref formatLabelsNumber, ref labelState.amyjt, ref prefix,
+                            values = axisState.amykj.GetTickValues(fHeight, ref formatLabelsNumber, ref labelState.amyjt, ref prefix,
                                 amxcp);
                         }
                         else if (!axisState.amykj.m_bCustomTicksEnabled) //Array mode.
                         {
-                            values = axisState.amykj.anfno;
-                            labelState.amyjt = axisState.amykj.anfnr;
-                            formatLabelsNumber = axisState.amykj.anfnq;
-                            prefix = axisState.amykj.anfnp;
+                            values = axisState.amykj.m_cachedTickValues;
+                            labelState.amyjt = axisState.amykj.m_strCachedTimeFormat;
+                            formatLabelsNumber = axisState.amykj.m_strCachedNumberFormat;
+                            prefix = axisState.amykj.m_strCachedDivFormat;
                         }
                         // The values and formats used in this pass are stored back on the axis.
-                        axisState.amykj.anexo = values;
-                        axisState.amykj.anexq = labelState.amyjt;
-                        axisState.amykj.anexr = formatLabelsNumber;
+                        axisState.amykj.m_aTickValuesMajor0 = values;
+                        axisState.amykj.m_strTimeFormat = labelState.amyjt;
+                        axisState.amykj.m_strTickTextFormat = formatLabelsNumber;
                         int nGridTicks = 0;
                         if (values != null) nGridTicks = values.Length;
                         // Each tick contributes two points, the start and end of its line, so t
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // anfns is reset every pass. It stays null when neither minor grid nor
                         // minor ticks are visible, or when custom ticks are on, and the minor
                         // drawing below checks for that.
-                        axisState.amykj.anfns = null;
+                        axisState.amykj.m_tickPoints = null;
                         double[] values2 = null;
                         if ((axisState.amykj.m_minorGrid != null && axisState.amykj.m_minorGrid.m_bVisible) ||
                             (axisState.amykj.m_minorTickStyle != null && axisState.amykj.m_minorTickStyle.m_bVisible
@@ -464,26 +464,26 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (bIsCustomAxisLogScale == false)
                                 {
-                                    axisState.amykj.anfns = CreateTicks(values, axisState.amykj, axisState.amykj.m_dMinimum,
+                                    axisState.amykj.m_tickPoints = CreateTicks(values, axisState.amykj, axisState.amykj.m_dMinimum,
                                         axisState.amykj.m_dMaximum, 1, 1, iMinorTickStartYX, iMinorTickEndYX,
-                                        fTop, (fTop + fHeight));
+                                        fTop, (fTop + fHeight)).ToRenderingType();
                                 }
                                 else
                                 {
                                     // Logarithmic minor points come with their values in values2,
                                     // which the log-minor labels below use.
-                                    axisState.amykj.anfns = CreateDivisionLines(gridPoints, values, false,
+                                    axisState.amykj.m_tickPoints = CreateDivisionLines(gridPoints, values, false,
                                         axisState.amykj.m_iMinorDivCount, iMinorTickStartYX, iMinorTickEndYX,
                                         fTop, (fTop + fHeight), axisState.amykj.m_bReversed, axisState.amykj.m_dLogBase, axisState.amykj,
-                                        out values2);
+                                        out values2).ToRenderingType();
                                 }
                             }
                         }
                         //
                         // YAxes_Log_Minor
                         //
-                        if (drawState.amyjr && bIsCustomAxisLogScale && axisState.amykj.anfns != null &&
-                            axisState.amykj.anfns.Length > 0
+                        if (drawState.amyjr && bIsCustomAxisLogScale && axisState.amykj.m_tickPoints != null &&
+                            axisState.amykj.m_tickPoints.Length > 0
                             && labelState.amykh.Count <= axisState.amykj.m_iEndPointMajorTickThreshold &&
                             axisState.amykj.m_bEndPointLabelsVisible)
                         {
@@ -495,10 +495,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                             var iMidAxisThickness = 2;
                             // Dividing by 2 picks the middle minor point. For example, a length of
                             // 9 gives index 4.
-                            axisState.amyjx.Y = axisState.amykj.anfns[axisState.amykj.anfns.Length / iMidAxisThickness].Y;
+                            axisState.amyjx.Y = axisState.amykj.m_tickPoints[axisState.amykj.m_tickPoints.Length / iMidAxisThickness].Y;
                             AddEndPointLabel(labelState.amyjt, axisState.amyjx, axisState.amyjz, labelState.amyka, axisState.amykb,
                                 iMidAxisThickness, gridPoints,
-                                axisState.amykj.anfns, values2, labelState.amykh, axisState.amykj, axisState.amykj.m_title,
+                                axisState.amykj.m_tickPoints.ToChartType(), values2, labelState.amykh, axisState.amykj, axisState.amykj.m_title,
                                 taso, global::ElvaRo.RenderingDefinitions.Alignment.Center);
                         }
 
@@ -541,14 +541,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 {
                                                     var item1 = list[item1Index];
                                                     float item1YPosition =
-                                                        MathRoutines.RoundToInt(axisState.amykj.anfco(item1.m_dValue,
+                                                        MathRoutines.RoundToInt(axisState.amykj.ValueToCoordInternal(item1.m_dValue,
                                                             fMainTop, fHeight));
                                                     item1Index++;
                                                     if (item1Index < listCount)
                                                     {
                                                         var item2 = list[item1Index];
                                                         float item2YPosition = MathRoutines.RoundToInt(
-                                                            axisState.amykj.anfco(item2.m_dValue, fMainTop, fHeight));
+                                                            axisState.amykj.ValueToCoordInternal(item2.m_dValue, fMainTop, fHeight));
                                                         float yRectangleStartValue = 0; //For YValues of the rectangle.
                                                         float yRectangleEndValue = 0; //For YValues of the rectangle.
                                                         bool drawRectangle = false;
@@ -569,14 +569,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         {
                                                             yRectangleStartValue = item1YPosition;
                                                             yRectangleEndValue = MathRoutines.RoundToInt(
-                                                                axisState.amykj.anfco(axisState.amykj.m_dMaximum, fMainTop,
+                                                                axisState.amykj.ValueToCoordInternal(axisState.amykj.m_dMaximum, fMainTop,
                                                                     fHeight));
                                                             drawRectangle = true;
                                                         }
                                                         else if (ElvaRo.Common.InternalExtensions.InternalExtensions.Contains(values, item2.m_dValue))
                                                         {
                                                             yRectangleStartValue = MathRoutines.RoundToInt(
-                                                                axisState.amykj.anfco(axisState.amykj.m_dMinimum, fMainTop, fHeight));
+                                                                axisState.amykj.ValueToCoordInternal(axisState.amykj.m_dMinimum, fMainTop, fHeight));
                                                             yRectangleEndValue = item2YPosition;
                                                             drawRectangle = true;
                                                         }
@@ -603,10 +603,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             // zero, then reset to values[0] or values[1] below.
                                             int valuesIndex = 0;
                                             int extremeCount = values.Length;
-                                            while ((ChartTools.IsNaN(axisState.amykj.anflo) || axisState.amykj.anflo == 0) &&
+                                            while ((ChartTools.IsNaN(axisState.amykj.m_dGridFillStartValue) || axisState.amykj.m_dGridFillStartValue == 0) &&
                                                    valuesIndex < extremeCount)
                                             {
-                                                axisState.amykj.anflo = values[valuesIndex++];
+                                                axisState.amykj.m_dGridFillStartValue = values[valuesIndex++];
                                             }
                                             // fdivideSpace spans two ticks, one full
                                             // strip-plus-gap period. If values[0] is out of phase
@@ -621,14 +621,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                             int foundTwo = 0;
                                             if (fdivideSpace / 8.0 <
                                                 Math.Abs(Math.Abs(values[0] % fdivideSpace) -
-                                                         Math.Abs(axisState.amykj.anflo % fdivideSpace)))
+                                                         Math.Abs(axisState.amykj.m_dGridFillStartValue % fdivideSpace)))
                                             {
-                                                axisState.amykj.anflo = values[1];
+                                                axisState.amykj.m_dGridFillStartValue = values[1];
                                                 foundTwo = 2;
                                             }
                                             else
                                             {
-                                                axisState.amykj.anflo = values[0];
+                                                axisState.amykj.m_dGridFillStartValue = values[0];
                                             }
 
                                             RectangleRD rect;
@@ -712,39 +712,39 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     // The minor grid object is built only while amzsn is null;
                                     // otherwise the one from an earlier pass is drawn as is. The
                                     // same holds for amzso, anfby and the major tick object.
-                                    if (axisState.amykj.amzsn == null)
+                                    if (axisState.amykj.m_drawResource1 == null)
                                     {
-                                        this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzsn,
-                                            CreateLines(axisState.amykj.anfns, false, axisState.amykj.m_minorGrid), true, 1,
-                                            global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_minorGrid.m_color.amvqd(),
+                                        this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource1,
+                                            CreateLines(axisState.amykj.m_tickPoints.ToChartType(), false, axisState.amykj.m_minorGrid).ToRenderingType(), true, 1,
+                                            global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_minorGrid.m_color.ToArgb(),
                                             global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                     }
-                                    this.m_rd.DrawWithDrawData(axisState.amykj.amzsn);
+                                    this.m_rd.DrawWithDrawData(axisState.amykj.m_drawResource1);
                                 }
                                 if (axisState.amykj.m_majorGrid != null && axisState.amykj.m_majorGrid.m_bVisible)
                                 {
-                                    if (axisState.amykj.amzso == null)
+                                    if (axisState.amykj.m_drawResource2 == null)
                                     {
                                         if (axisState.amykj.m_bCustomTicksEnabled)
                                         {
-                                            int[] dashStyles = axisState.amykj.anfod(
-                                                skippedPoints, customDashStyles, bCustomGridLineFlags,
+                                            int[] dashStyles = axisState.amykj.GetGridLineColors(
+                                                skippedPoints.ToRenderingType(), customDashStyles, bCustomGridLineFlags,
                                                 m_viewXY,
                                                 m_iClientSizeH, m_iClientSizeW, axisState.amykj.m_majorGrid);
                                             //For custom ticks, the dash styles of each line are set here. Code flow is little weird so that the whole list is processed before, so that if there is lots of gridlines, it won t skip dashstyles.
-                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
-                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
+                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource2,
+                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid).ToRenderingType(), true, 1,
                                                 global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, 0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, dashStyles);
                                         }
                                         else
                                         {
-                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.amzso,
-                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid), true, 1,
-                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_majorGrid.m_color.amvqd(),
+                                            this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource2,
+                                                CreateLines(skippedPoints, false, axisState.amykj.m_majorGrid).ToRenderingType(), true, 1,
+                                                global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None, axisState.amykj.m_majorGrid.m_color.ToArgb(),
                                                 global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                         }
                                     }
-                                    this.m_rd.DrawWithDrawData(axisState.amykj.amzso);
+                                    this.m_rd.DrawWithDrawData(axisState.amykj.m_drawResource2);
                                 }
                                 this.m_rd.SetClipRect(rectClippingRectState);
                             }
@@ -780,11 +780,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             tempRectangleRD.Width = (float)axisState.amykj.m_dAxisThickness;
                             tempRectangleRD.Y = fTop;
                             tempRectangleRD.Height = fHeight;
-                            axisState.amykj.anfds = tempRectangleRD;
+                            axisState.amykj.m_rectAxisLine = tempRectangleRD;
                             int intervalCount = 0;
-                            if (axisState.amykj.amziy?.m_palette?.m_listSteps != null)
+                            if (axisState.amykj.m_paletteSeries?.m_palette?.m_listSteps != null)
                             {
-                                intervalCount = axisState.amykj.amziy.m_palette.m_listSteps.Count;
+                                intervalCount = axisState.amykj.m_paletteSeries.m_palette.m_listSteps.Count;
                             }
                             // usesPalette is recomputed per axis. The earlier scan only fixed
                             // maxPaletteCount.
@@ -803,12 +803,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     continue;
                                 }
                                 this.m_rd.CurrentEffectSetTechnique(tastd.anfys(77855));
-                                amxyd(axisState.amykj, axisState.amykj.amziy.m_palette);
+                                SetPaletteShaderParameters(axisState.amykj, axisState.amykj.m_paletteSeries.m_palette);
                                 this.m_rd.CurrentEffectBegin();
                                 this.m_rd.CurrentEffectBeginPass(0);
                             }
 
-                            this.m_rd.DrawRect(tempRectangleRD, axisState.amykj.anexv);
+                            this.m_rd.DrawRect(tempRectangleRD, axisState.amykj.m_axisColor);
                             if (axisState.amykj.IsHighlighted())
                             {
                                 if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
-                                        axisState.amykj.anexv.CalculateGradient(
+                                        axisState.amykj.m_axisColor.CalculateGradient(
                                             RenderingDefinitions.ColorRD.White, 50));
                                 }
                                 else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
@@ -827,7 +827,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     this.m_rd.DrawRect(new RectangleRD(tempRectangleRD.X + 1,
                                         tempRectangleRD.Y + 1, tempRectangleRD.Width - 2,
                                         tempRectangleRD.Height - 2),
-                                        axisState.amykj.anexv.CalculateGradient(m_colorBlinkGradient, 50));
+                                        axisState.amykj.m_axisColor.CalculateGradient(m_colorBlinkGradient, 50));
                                 }
                             }
 
@@ -838,20 +838,20 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 m_rd.CurrentEffectEndPass();
                                 m_rd.CurrentEffectEnd();
                             }
-                            if (axisState.amykj.m_minorTickStyle != null && axisState.amykj.anfns != null
-                                && axisState.amykj.anfns.Length > 0 && axisState.amykj.m_minorTickStyle.m_bVisible
+                            if (axisState.amykj.m_minorTickStyle != null && axisState.amykj.m_tickPoints != null
+                                && axisState.amykj.m_tickPoints.Length > 0 && axisState.amykj.m_minorTickStyle.m_bVisible
                                 && !axisState.amykj.m_bCustomTicksEnabled)
                             {
-                                if (axisState.amykj.anfby == null)
+                                if (axisState.amykj.m_drawResource3 == null)
                                 {
                                     PointFloat[] skippedMinorPoints =
-                                        amxxb(axisState.amykj.anfns, fTop, fTop + fHeight);
-                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfby,
-                                        skippedMinorPoints,
+                                        amxxb(axisState.amykj.m_tickPoints.ToChartType(), fTop, fTop + fHeight);
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource3,
+                                        skippedMinorPoints.ToRenderingType(),
                                         true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                                        axisState.amykj.m_minorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                        axisState.amykj.m_minorTickStyle.m_colorRD.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 }
-                                this.m_rd.DrawWithDrawData(axisState.amykj.anfby);
+                                this.m_rd.DrawWithDrawData(axisState.amykj.m_drawResource3);
                             }
 
                             if (axisState.amykj.m_majorTickStyle != null && gridPoints != null &&
@@ -859,19 +859,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (axisState.amykj.m_bCustomTicksEnabled)
                                 {
-                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource4,
+                                        skippedPoints.ToRenderingType(), true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
                                         0, global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false, customDashStyles
                                         );
                                 }
                                 else
                                 {
-                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.anfmx,
-                                        skippedPoints, true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
-                                        axisState.amykj.m_majorTickStyle.m_color.amvqd(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
+                                    this.m_rd.MakeLineDrawData(global::ElvaRo.RenderingDefinitions.LineDrawDataType.Undefined, ref axisState.amykj.m_drawResource4,
+                                        skippedPoints.ToRenderingType(), true, 1, global::ElvaRo.RenderingDefinitions.LinePattern.Solid, 1, global::ElvaRo.RenderingDefinitions.LineAntialias.None,
+                                        axisState.amykj.m_majorTickStyle.m_colorRD.ToArgb(), global::ElvaRo.RenderingDefinitions.LineJointMitering.Rounded, true, false);
                                 }
 
-                                this.m_rd.DrawWithDrawData(axisState.amykj.anfmx);
+                                this.m_rd.DrawWithDrawData(axisState.amykj.m_drawResource4);
                             }
 
                             // Scale nibs are drawn only when anfmd returned true.
@@ -893,69 +893,69 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // m_bReversed swaps which end is anfdu and which is anfdt.
                                 if (axisState.amykj.m_bReversed)
                                 {
-                                    axisState.amykj.anfdu = tempRect2;
+                                    axisState.amykj.m_rectScaleNibMax = tempRect2;
                                 }
                                 else
                                 {
-                                    axisState.amykj.anfdu = tempRect1;
+                                    axisState.amykj.m_rectScaleNibMax = tempRect1;
                                 }
 
-                                this.m_rd.DrawRect(axisState.amykj.anfdu, axisState.amykj.m_scaleNib.m_color);
+                                this.m_rd.DrawRect(axisState.amykj.m_rectScaleNibMax, axisState.amykj.m_scaleNib.m_colorRD);
 
                                 ColorRD
-                                    cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
-                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction
+                                    cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
+                                if (axisState.amykj.m_enumMouseActionState == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction
                                         .DraggingMaxNib ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMax)
+                                    axisState.amykj.m_eOverlapState == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMax)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         m_iActiveEffectCount++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }
 
                                 this.m_rd.DrawRect(
-                                    new RectangleRD(axisState.amykj.anfdu.X + 1,
-                                        axisState.amykj.anfdu.Y + 1, axisState.amykj.anfdu.Width - 2,
-                                        axisState.amykj.anfdu.Height - 2), cj);
+                                    new RectangleRD(axisState.amykj.m_rectScaleNibMax.X + 1,
+                                        axisState.amykj.m_rectScaleNibMax.Y + 1, axisState.amykj.m_rectScaleNibMax.Width - 2,
+                                        axisState.amykj.m_rectScaleNibMax.Height - 2), cj);
 
                                 if (axisState.amykj.m_bReversed)
                                 {
-                                    axisState.amykj.anfdt = tempRect1;
+                                    axisState.amykj.m_rectScaleNibMin = tempRect1;
                                 }
                                 else
                                 {
-                                    axisState.amykj.anfdt = tempRect2;
+                                    axisState.amykj.m_rectScaleNibMin = tempRect2;
                                 }
 
-                                this.m_rd.DrawRect(axisState.amykj.anfdt, axisState.amykj.m_scaleNib.m_color);
+                                this.m_rd.DrawRect(axisState.amykj.m_rectScaleNibMin, axisState.amykj.m_scaleNib.m_colorRD);
 
                                 // The color is reset so a highlight on the first nib does not
                                 // carry over to the second.
-                                cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.Black, 50);
-                                if (axisState.amykj.anewa == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction.DraggingMinNib ||
-                                    axisState.amykj.anfle == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMin)
+                                cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.Black, 50);
+                                if (axisState.amykj.m_enumMouseActionState == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.AxisAction.DraggingMinNib ||
+                                    axisState.amykj.m_eOverlapState == ElvaRo.WPF.ChartingMVVM.Axes.AxisXYBase.OverlapState.NibMin)
                                 {
                                     if (axisState.amykj.m_mouseHighlight == Highlight.Simple)
                                     {
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(ColorRD.White, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(ColorRD.White, 50);
                                     }
                                     else if (axisState.amykj.m_mouseHighlight == Highlight.Blink)
                                     {
                                         m_iActiveEffectCount++;
-                                        cj = axisState.amykj.m_scaleNib.m_color.CalculateGradient(m_colorBlinkGradient, 50);
+                                        cj = axisState.amykj.m_scaleNib.m_colorRD.CalculateGradient(m_colorBlinkGradient, 50);
                                     }
                                 }
 
                                 this.m_rd.DrawRect(
-                                    new RectangleRD(axisState.amykj.anfdt.X + 1,
-                                        axisState.amykj.anfdt.Y + 1, axisState.amykj.anfdt.Width - 2,
-                                        axisState.amykj.anfdt.Height - 2), cj);
+                                    new RectangleRD(axisState.amykj.m_rectScaleNibMin.X + 1,
+                                        axisState.amykj.m_rectScaleNibMin.Y + 1, axisState.amykj.m_rectScaleNibMin.Width - 2,
+                                        axisState.amykj.m_rectScaleNibMin.Height - 2), cj);
                             }
 
                             // + Title
@@ -987,7 +987,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     {
                                         // With custom ticks, the longer of the style length and
                                         // anezr's length is used.
-                                        customTickLength = axisState.amykj.anezr();
+                                        customTickLength = axisState.amykj.GetCustomAxisMaxTickLength();
                                         if (tickLength < customTickLength)
                                         {
                                             tickLength = customTickLength;
@@ -1023,9 +1023,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
                                 // The title size is measured by amxcp only while amvlr is Empty,
                                 // and it is reused afterwards.
-                                if (axisState.amykj.m_title.amvlr == RectangleRD.Empty)
+                                if (axisState.amykj.m_title.m_rectTextMeasured == RectangleRD.Empty)
                                 {
-                                    axisState.amykj.m_title.amvlr =
+                                    axisState.amykj.m_title.m_rectTextMeasured =
                                         amxcp(axisState.amykj.m_title.m_strTitleText, axisState.amykj.m_title.m_font);
                                 }
                                 // The title rectangle is centered on screenPoint. For example, a
@@ -1035,12 +1035,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     rectTitle2 =
                                         new RectangleRD(
                                             screenPoint.X -
-                                            axisState.amykj.m_title.amvlr.Width / 2,
+                                            axisState.amykj.m_title.m_rectTextMeasured.Width / 2,
                                             screenPoint.Y -
-                                            axisState.amykj.m_title.amvlr.Height /
+                                            axisState.amykj.m_title.m_rectTextMeasured.Height /
                                             2,
-                                            axisState.amykj.m_title.amvlr.Width,
-                                            axisState.amykj.m_title.amvlr.Height);
+                                            axisState.amykj.m_title.m_rectTextMeasured.Width,
+                                            axisState.amykj.m_title.m_rectTextMeasured.Height);
 
 
                                 // anbzg keeps the rectangle truncated to whole pixels, while
@@ -1051,7 +1051,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                      (float)(int)rectTitle2.Size.Width,
                                      (float)(int)rectTitle2.Size.Height
                                     );
-                                axisState.amykj.m_title.anbzm();
+                                axisState.amykj.m_title.UpdateDrawRectWPF();
                                 m_PaintRectangle(rectTitle2, new PointFloat(0.5f, 0.5f),
                                     axisState.amykj.m_title.m_fill, false,
                                     RectangleRD.Empty, axisState.amykj.m_title.m_dAngle,
@@ -1114,9 +1114,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 }
                                 var devicePoint = CreateYAxisTitleText(axisState.amykj, axisState.amykj.m_units, fTitleX, fTop, fTop + fHeight, ref listAllNecks, ref listUnionNeck);
                                 axisState.amykj.m_units.m_iDistanceFromAxis = fTitleDistance; // Restore the autoplacement distance.
-                                if (axisState.amykj.m_units.amvlr == RectangleRD.Empty)
+                                if (axisState.amykj.m_units.m_rectTextMeasured == RectangleRD.Empty)
                                 {
-                                    axisState.amykj.m_units.amvlr =
+                                    axisState.amykj.m_units.m_rectTextMeasured =
                                         amxcp(axisState.amykj.m_units.m_strTitleText, axisState.amykj.m_units.m_font);
                                 }
                                 ElvaRo.RenderingDefinitions.PointFloat screenPoint = GetLabelPosition(devicePoint, this.amxcp);
@@ -1125,19 +1125,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 rectTitle2 =
                                 new RectangleRD(
                                     screenPoint.X -
-                                    axisState.amykj.m_units.amvlr.Width / 2,
+                                    axisState.amykj.m_units.m_rectTextMeasured.Width / 2,
                                     screenPoint.Y -
-                                    axisState.amykj.m_units.amvlr.Height /
+                                    axisState.amykj.m_units.m_rectTextMeasured.Height /
                                     2,
-                                    axisState.amykj.m_units.amvlr.Width,
-                                    axisState.amykj.m_units.amvlr.Height);
+                                    axisState.amykj.m_units.m_rectTextMeasured.Width,
+                                    axisState.amykj.m_units.m_rectTextMeasured.Height);
 
                                 axisState.amykj.m_units.m_rectDraw = new RectangleRD(
                                         (float)(int)rectTitle2.Location.X,
                                         (float)(int)rectTitle2.Location.Y,
                                         (float)(int)rectTitle2.Size.Width,
                                         (float)(int)rectTitle2.Size.Height);
-                                axisState.amykj.m_units.anbzm();
+                                axisState.amykj.m_units.UpdateDrawRectWPF();
                                 m_PaintRectangle(rectTitle2, new PointFloat(0.5f, 0.5f),
                                     axisState.amykj.m_units.m_fill, false,
                                     RectangleRD.Empty, axisState.amykj.m_units.m_dAngle,

@@ -1055,7 +1055,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
 
                         // Calc fix of axis-title-to-axis distance values labels are visible
-                        int titleDiffOffset = (int)(Math.Max(xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.m_fTitleHeight);
+                        int titleDiffOffset = (int)(Math.Max(xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.muddb);
                         if (xAxis.m_bLabelsVisible)
                             titleDiffOffset += (int)xAxis.m_fValueLabelMaxSize;
                         // adjust title distance
@@ -1108,7 +1108,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (titleAutoPlacement)
                     {
                         // Calc fix of axis-title-to-axis distance values labels are visible
-                        int titleDiffOffset = (int)(Math.Max((int)xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.m_fUnitsHeight);
+                        int titleDiffOffset = (int)(Math.Max((int)xAxis.m_dAxisThickness, tickLength) + xAxis.m_dLabelTickGap + xAxis.muddc);
                         if (xAxis.m_bLabelsVisible)
                             titleDiffOffset += (int)xAxis.m_fValueLabelMaxSize;
                         // adjust title distance

@@ -1233,7 +1233,7 @@ public partial class LightningChart : IWeakEventListener
 
         foreach (ElvaRo.WPF.ChartingMVVM.SeriesXY.PointLineSeriesBase plsb in listLineSeries)
         {
-            if (true == plsb.m_bVisible && plsb.HasPoints())
+            if (true == plsb.m_bVisible && plsb.IsNeighbourCleaningNeeded())
             {
                 lineSeries.Add(plsb);
             }

@@ -219,7 +219,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pageSettings = axisX.m_drawingSettings.PageSettings0;
                 if (!axisX.m_bCustomTicksEnabled)
                 {
-                    tickMajor = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.m_iVisibleRangeIndex0].mtwyq;
+                    tickMajor = axisX.m_drawingSettings.ListVisibleRangePage0[axisX.mudcr].mtwyq;
                 }
             }
             else
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 pageSettings = axisX.m_drawingSettings.PageSettings1;
                 if (!axisX.m_bCustomTicksEnabled && axisX.m_drawingSettings.ListVisibleRangePage1.Count > 0)
                 {
-                    tickMajor = axisX.m_drawingSettings.ListVisibleRangePage1[axisX.m_iVisibleRangeIndex1].mtwyq;
+                    tickMajor = axisX.m_drawingSettings.ListVisibleRangePage1[axisX.mudcs].mtwyq;
                 }
             }
          
@@ -990,7 +990,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // plus the gap, the title height, and the label height when labels are
                         // shown.
                         int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, (double)temp_tick_length) +
-                            axisX.m_dLabelTickGap + axisX.m_fTitleHeight);
+                            axisX.m_dLabelTickGap + axisX.muddb);
 
                         if (axisX.m_bLabelsVisible)
                         {
@@ -1049,7 +1049,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     if (fAutoTitlePlacement)
                     {
                         int axisDist = (int)(System.Math.Max(axisX.m_dAxisThickness, (double)temp_tick_length) +
-                            axisX.m_dLabelTickGap + axisX.m_fUnitsHeight);
+                            axisX.m_dLabelTickGap + axisX.muddc);
                         if (axisX.m_bLabelsVisible)
                         {
                             axisDist += (int)axisX.m_fValueLabelMaxSize;

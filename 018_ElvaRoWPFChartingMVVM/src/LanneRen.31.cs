@@ -54,7 +54,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> titleLabels = new();
 				global::System.Collections.Generic.List<global::ElvaRo.RenderingDefinitions.BatchTextDrawItem> miniScaleLabels = new();
 				int maxPaletteSteps = 0;
-				AxisLayout layout;
+				Views.ViewXY.AxisLayout layout;
 				XYAxisGridStrips gridStrips;
 				YAxisAutoPlacement autoPlacement;
 				YAxesLayout yAxesLayout;
@@ -66,11 +66,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 					global::System.Collections.Generic.IList<Axes.AxisY> yAxes = m_viewXY.m_listYAxes;
 					foreach (Axes.AxisY yAxis in yAxes ?? global::System.Linq.Enumerable.Empty<Axes.AxisY>())
 					{
-						if (yAxis.m_bUsePalette && yAxis.m_lbmoOwner is not null && yAxis.m_lbmoOwner.m_palette is not null)
+						if (yAxis.m_bUsePalette && yAxis.m_paletteSeries is not null && yAxis.m_paletteSeries.m_palette is not null)
 						{
-							if ((yAxis.m_lbmoOwner.m_palette.m_listSteps is not null ? yAxis.m_lbmoOwner.m_palette.m_listSteps.Count : 0) > 0)
+							if ((yAxis.m_paletteSeries.m_palette.m_listSteps is not null ? yAxis.m_paletteSeries.m_palette.m_listSteps.Count : 0) > 0)
 							{
-								ValueRangePalette palette = yAxis.m_lbmoOwner.m_palette;
+								ValueRangePalette palette = yAxis.m_paletteSeries.m_palette;
 								// The step list and amztj must have equal counts; any mismatch
 								// rebuilds amztj through amzto.
 								if (palette.m_listSteps.Count != palette.rblhf.Count)
@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							double[] tickValues = null;
 							if (axisContext.amykj.m_bCustomTicksEnabled)
 							{
-								tickValues = axisContext.amykj.anfjj(ref customTickFlags, ref customTickLengths, ref customTickStyles, drawGrid, axisState.amyjr, ref customTickMaxLength);
+								tickValues = axisContext.amykj.GetCustomTickValues(ref customTickFlags, ref customTickLengths, ref customTickStyles, drawGrid, axisState.amyjr, ref customTickMaxLength);
 							}
 							if (axisContext.amykj.m_majorTickStyle is not null)
 							{
@@ -228,36 +228,36 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// title, units and mini scale for this axis.
 							if (!(segmentHeight < 1f))
 							{
-								axisContext.amykj.anexj = axisContext.amykj.anfnv(false);
+								axisContext.amykj.m_iLabelsDimensionsOnAxis = axisContext.amykj.GetMaxLabelsWidth(false);
 								// A negative anexy counts as unset and takes the value of anexj.
 								if (axisContext.amykj.m_fValueLabelMaxSize < 0f)
 								{
-									axisContext.amykj.m_fValueLabelMaxSize = axisContext.amykj.anexj;
+									axisContext.amykj.m_fValueLabelMaxSize = axisContext.amykj.m_iLabelsDimensionsOnAxis;
 								}
 								// Ticks are computed only when anfno is null, and anfob then also
 								// updates the formats by ref. Otherwise the cached anfno is used
 								// even with custom ticks enabled, which replaces the array from
 								// anfjj. Custom-tick axes keep the formats from the earlier steps.
-								if (axisContext.amykj.anfno is null)
+								if (axisContext.amykj.m_cachedTickValues is null)
 								{
-									tickValues = axisContext.amykj.anfob(segmentHeight, ref numberFormat, ref labelState.amyjt, ref extraFormat, amxcp);
+									tickValues = axisContext.amykj.GetTickValues(segmentHeight, ref numberFormat, ref labelState.amyjt, ref extraFormat, amxcp);
 								}
 								else
 								{
 									if (!axisContext.amykj.m_bCustomTicksEnabled)
 									{
-										tickValues = axisContext.amykj.anfno;
-										labelState.amyjt = axisContext.amykj.anfnr;
-										numberFormat = axisContext.amykj.anfnq;
-										extraFormat = axisContext.amykj.anfnp;
+										tickValues = axisContext.amykj.m_cachedTickValues;
+										labelState.amyjt = axisContext.amykj.m_strCachedTimeFormat;
+										numberFormat = axisContext.amykj.m_strCachedNumberFormat;
+										extraFormat = axisContext.amykj.m_strCachedDivFormat;
 									}
-									tickValues = axisContext.amykj.anfno;
+									tickValues = axisContext.amykj.m_cachedTickValues;
 								}
 								// The tick values and formats in effect are written back to the
 								// axis.
-								axisContext.amykj.anexo = tickValues;
-								axisContext.amykj.anexq = labelState.amyjt;
-								axisContext.amykj.anexr = numberFormat;
+								axisContext.amykj.m_aTickValuesMajor0 = tickValues;
+								axisContext.amykj.m_strTimeFormat = labelState.amyjt;
+								axisContext.amykj.m_strTickTextFormat = numberFormat;
 								int tickCount = 0;
 								if (tickValues is not null)
 								{
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								for (int tickIndex = 0; tickIndex < tickCount; tickIndex++)
 								{
 									tickValue = tickValues[tickIndex];
-									tickPoints[pointIndex].Y = axisContext.amykj.anfco(tickValue, segmentTop, segmentHeight);
+									tickPoints[pointIndex].Y = axisContext.amykj.ValueToCoordInternal(tickValue, segmentTop, segmentHeight);
 									if (axisContext.amykj.m_bCustomTicksEnabled)
 									{
 										// Near custom ticks are anchored at the tick end nearest
@@ -407,7 +407,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										axisContext.amykm(axisMax, lastLabel, lastIndex, axisContext.amykl, ref axisState, ref labelState);
 									}
 								}
-								axisContext.amykj.anfns = null;
+								axisContext.amykj.m_tickPoints = null;
 								minorTickValues = null;
 								if ((axisContext.amykj.m_minorGrid is not null && axisContext.amykj.m_minorGrid.m_bVisible) || (axisContext.amykj.m_minorTickStyle is not null && axisContext.amykj.m_minorTickStyle.m_bVisible))
 								{
@@ -415,11 +415,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 									{
 										if (!isLogarithmic)
 										{
-											axisContext.amykj.anfns = CreateTicks(tickValues, axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, 1.0, 1.0, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight);
+											axisContext.amykj.m_tickPoints = CreateTicks(tickValues, axisContext.amykj, axisContext.amykj.m_dMinimum, axisContext.amykj.m_dMaximum, 1.0, 1.0, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight).ToRenderingType();
 										}
 										else
 										{
-											axisContext.amykj.anfns = CreateDivisionLines(tickPoints, tickValues, false, axisContext.amykj.m_iMinorDivCount, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight, axisContext.amykj.m_bReversed, axisContext.amykj.m_dLogBase, axisContext.amykj, out minorTickValues);
+											axisContext.amykj.m_tickPoints = CreateDivisionLines(tickPoints.ToChartType(), tickValues, false, axisContext.amykj.m_iMinorDivCount, minorTickStart, minorTickEnd, segmentTop, segmentTop + segmentHeight, axisContext.amykj.m_bReversed, axisContext.amykj.m_dLogBase, axisContext.amykj, out minorTickValues).ToRenderingType();
 										}
 									}
 								}
@@ -427,7 +427,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								// minor ticks. Count covers the labels of every axis handled so
 								// far in this call, not only this one. A negative threshold turns
 								// this off, since Count is never negative.
-								if (axisState.amyjr & isLogarithmic && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && labelState.amykh.Count <= axisContext.amykj.m_iEndPointMajorTickThreshold && axisContext.amykj.m_bEndPointLabelsVisible)
+								if (axisState.amyjr & isLogarithmic && axisContext.amykj.m_tickPoints is not null && axisContext.amykj.m_tickPoints.Length != 0 && labelState.amykh.Count <= axisContext.amykj.m_iEndPointMajorTickThreshold && axisContext.amykj.m_bEndPointLabelsVisible)
 								{
 									global::ElvaRo.RenderingDefinitions.Alignment minorLabelAlignment = global::ElvaRo.RenderingDefinitions.Alignment.Near;
 									if (axisContext.amykj.m_majorTickStyle is not null)
@@ -437,8 +437,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 									int divisor = 2;
 									// The middle minor point is the anchor; with 10 points it is
 									// index 5.
-									axisContext.amyjx.Y = axisContext.amykj.anfns[axisContext.amykj.anfns.Length / divisor].Y;
-									AddEndPointLabel(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints, axisContext.amykj.anfns, minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center);
+									axisContext.amyjx.Y = axisContext.amykj.m_tickPoints[axisContext.amykj.m_tickPoints.Length / divisor].Y;
+									AddEndPointLabel(labelState.amyjt, axisContext.amyjx, axisContext.amyjz, labelState.amyka, axisContext.amykb, divisor, tickPoints.ToChartType(), axisContext.amykj.m_tickPoints.ToChartType(), minorTickValues, labelState.amykh, axisContext.amykj, axisContext.amykj.m_title, minorLabelAlignment, global::ElvaRo.RenderingDefinitions.Alignment.Center);
 								}
 								graphTop = 0f;
 								axisContext.amykj.GetGraphSegmentTopAndHeight(out graphTop, out segmentHeight);
@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											if (axisContext.amykj.m_bCustomTicksEnabled)
 											{
-												int customTickCount = axisContext.amykj.anexs.Count;
+												int customTickCount = axisContext.amykj.m_listSortedCustomAxisTicks.Count;
 												if (customTickCount > 1)
 												{
 													// The index also advances inside the loop, so ticks
@@ -467,13 +467,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 													// minimum. A pair with both ends missing is skipped.
 													for (int customTickIndex = 0; customTickIndex < customTickCount; customTickIndex++)
 													{
-														Axes.CustomAxisTick firstTick = axisContext.amykj.anexs[customTickIndex];
-														float firstTickY = MathRoutines.RoundToInt(axisContext.amykj.anfco(firstTick.m_dValue, graphTop, segmentHeight));
+														Axes.CustomAxisTick firstTick = axisContext.amykj.m_listSortedCustomAxisTicks[customTickIndex];
+														float firstTickY = MathRoutines.RoundToInt(axisContext.amykj.ValueToCoordInternal(firstTick.m_dValue, graphTop, segmentHeight));
 														customTickIndex++;
 														if (customTickIndex < customTickCount)
 														{
-															Axes.CustomAxisTick secondTick = axisContext.amykj.anexs[customTickIndex];
-															float secondTickY = MathRoutines.RoundToInt(axisContext.amykj.anfco(secondTick.m_dValue, graphTop, segmentHeight));
+															Axes.CustomAxisTick secondTick = axisContext.amykj.m_listSortedCustomAxisTicks[customTickIndex];
+															float secondTickY = MathRoutines.RoundToInt(axisContext.amykj.ValueToCoordInternal(secondTick.m_dValue, graphTop, segmentHeight));
 															float stripStart = 0f;
 															float stripEnd = 0f;
 															bool addStrip = false;
@@ -486,12 +486,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 															else if (global::System.Linq.Enumerable.Contains(tickValues, firstTick.m_dValue) && !global::System.Linq.Enumerable.Contains(tickValues, secondTick.m_dValue))
 															{
 																stripStart = firstTickY;
-																stripEnd = MathRoutines.RoundToInt(axisContext.amykj.anfco(axisContext.amykj.m_dMaximum, graphTop, segmentHeight));
+																stripEnd = MathRoutines.RoundToInt(axisContext.amykj.ValueToCoordInternal(axisContext.amykj.m_dMaximum, graphTop, segmentHeight));
 																addStrip = true;
 															}
 															else if (!global::System.Linq.Enumerable.Contains(tickValues, firstTick.m_dValue) && global::System.Linq.Enumerable.Contains(tickValues, secondTick.m_dValue))
 															{
-																stripStart = MathRoutines.RoundToInt(axisContext.amykj.anfco(axisContext.amykj.m_dMinimum, graphTop, segmentHeight));
+																stripStart = MathRoutines.RoundToInt(axisContext.amykj.ValueToCoordInternal(axisContext.amykj.m_dMinimum, graphTop, segmentHeight));
 																stripEnd = secondTickY;
 																addStrip = true;
 															}
@@ -516,9 +516,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// anflo is replaced by the first non-zero tick value
 												// while it is zero or ChartTools.amyov reports true
 												// for it.
-												while ((ChartTools.IsNaN(axisContext.amykj.anflo) || axisContext.amykj.anflo == 0.0) && searchIndex < searchCount)
+												while ((ChartTools.IsNaN(axisContext.amykj.m_dGridFillStartValue) || axisContext.amykj.m_dGridFillStartValue == 0.0) && searchIndex < searchCount)
 												{
-													axisContext.amykj.anflo = tickValues[searchIndex++];
+													axisContext.amykj.m_dGridFillStartValue = tickValues[searchIndex++];
 												}
 												// Strips alternate with a period of two tick steps.
 												// anflo stays on the axis between renders, so if the
@@ -529,14 +529,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// is 2 (the second tick's point).
 												double stripPeriod = (tickValues[1] - tickValues[0]) * 2.0;
 												int startIndex = 0;
-												if (stripPeriod / 8.0 < global::System.Math.Abs(global::System.Math.Abs(tickValues[0] % stripPeriod) - global::System.Math.Abs(axisContext.amykj.anflo % stripPeriod)))
+												if (stripPeriod / 8.0 < global::System.Math.Abs(global::System.Math.Abs(tickValues[0] % stripPeriod) - global::System.Math.Abs(axisContext.amykj.m_dGridFillStartValue % stripPeriod)))
 												{
-													axisContext.amykj.anflo = tickValues[1];
+													axisContext.amykj.m_dGridFillStartValue = tickValues[1];
 													startIndex = 2;
 												}
 												else
 												{
-													axisContext.amykj.anflo = tickValues[0];
+													axisContext.amykj.m_dGridFillStartValue = tickValues[0];
 												}
 												global::ElvaRo.RenderingDefinitions.RectangleRD strip = global::ElvaRo.RenderingDefinitions.RectangleRD.Empty;
 												strip.X = m_iMarginLeft;
@@ -581,7 +581,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										}
 									}
 								}
-								clippedTickPoints = amxxb(tickPoints, segmentTop, segmentTop + segmentHeight);
+								clippedTickPoints = amxxb(tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
 								if (drawGrid)
 								{
 									global::ElvaRo.RenderingDefinitions.RectangleRD gridClip = m_rdGDI.GetClipRect();
@@ -598,7 +598,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										minorGridStyle.m_enumPattern = axisContext.amykj.m_minorGrid.m_enumPattern;
 										minorGridStyle.m_iPatternScale = axisContext.amykj.m_minorGrid.m_iPatternScale;
 										minorGridStyle.m_dWidth = 1.0;
-										RenderPrimitive minorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(axisContext.amykj.anfns, false), true, minorGridStyle, false);
+										RenderPrimitive minorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(axisContext.amykj.m_tickPoints.ToChartType(), false).ToRenderingType(), true, minorGridStyle, false);
 										m_rdGDI.DrawPrimitive(minorGridShape, true);
 										minorGridStyle.Dispose();
 									}
@@ -618,12 +618,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int[] gridStyles = null;
 											// Custom ticks choose a grid style per tick through
 											// anfod.
-											gridStyles = axisContext.amykj.anfod(tickPoints, customTickStyles, customTickFlags, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisContext.amykj.m_majorGrid);
-											majorGridShape = m_rdGDI.CreateColoredLine(CreateFullSpanLinePoints(clippedTickPoints, false), true, majorGridStyle, false, gridStyles);
+											gridStyles = axisContext.amykj.GetGridLineColors(tickPoints, customTickStyles, customTickFlags, m_viewXY, m_iClientSizeH, m_iClientSizeW, axisContext.amykj.m_majorGrid);
+											majorGridShape = m_rdGDI.CreateColoredLine(CreateFullSpanLinePoints(clippedTickPoints.ToChartType(), false).ToRenderingType(), true, majorGridStyle, false, gridStyles);
 										}
 										else
 										{
-											majorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(clippedTickPoints, false), true, majorGridStyle, false);
+											majorGridShape = m_rdGDI.CreateLine(CreateFullSpanLinePoints(clippedTickPoints.ToChartType(), false).ToRenderingType(), true, majorGridStyle, false);
 										}
 										m_rdGDI.DrawPrimitive(majorGridShape, true);
 										majorGridStyle.Dispose();
@@ -658,29 +658,29 @@ namespace ElvaRo.WPF.ChartingMVVM
 									axisRect.Width = (float)axisContext.amykj.m_dAxisThickness;
 									axisRect.Y = segmentTop - 0.5f;
 									axisRect.Height = segmentHeight;
-									axisContext.amykj.anfds = axisRect;
+									axisContext.amykj.m_rectAxisLine = axisRect;
 									int paletteStepCount = 0;
-									if ((axisContext.amykj.amziy is not null && axisContext.amykj.amziy.m_palette is not null) && (axisContext.amykj.amziy.m_palette.m_listSteps is not null))
+									if ((axisContext.amykj.m_paletteSeries is not null && axisContext.amykj.m_paletteSeries.m_palette is not null) && (axisContext.amykj.m_paletteSeries.m_palette.m_listSteps is not null))
 									{
-										paletteStepCount = axisContext.amykj.amziy.m_palette.m_listSteps.Count;
+										paletteStepCount = axisContext.amykj.m_paletteSeries.m_palette.m_listSteps.Count;
 									}
 									bool usesPalette = axisContext.amykj.m_bUsePalette ? (paletteStepCount > 0) : false;
 									// A zero-width or zero-height rectangle is not filled.
 									if (0f < axisRect.Width && 0f < axisRect.Height)
 									{
-										m_rdGDI.FillRectangle(axisRect, axisContext.amykj.anexv);
+										m_rdGDI.FillRectangle(axisRect, axisContext.amykj.m_axisColor);
 									}
-									if (axisContext.amykj.m_minorTickStyle is not null && axisContext.amykj.anfns is not null && axisContext.amykj.anfns.Length != 0 && axisContext.amykj.m_minorTickStyle.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
+									if (axisContext.amykj.m_minorTickStyle is not null && axisContext.amykj.m_tickPoints is not null && axisContext.amykj.m_tickPoints.Length != 0 && axisContext.amykj.m_minorTickStyle.m_bVisible && !axisContext.amykj.m_bCustomTicksEnabled)
 									{
 										LineStyle minorTickLineStyle = new(null)
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										minorTickLineStyle.m_color = axisContext.amykj.m_minorTickStyle.m_color;
+										minorTickLineStyle.m_color = axisContext.amykj.m_minorTickStyle.m_colorRD;
 										minorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										minorTickLineStyle.m_iPatternScale = 1;
 										minorTickLineStyle.m_dWidth = 1.0;
-										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.anfns, segmentTop, segmentTop + segmentHeight);
+										global::ElvaRo.RenderingDefinitions.PointFloat[] minorTickPoints = amxxb(axisContext.amykj.m_tickPoints.ToChartType(), segmentTop, segmentTop + segmentHeight).ToRenderingType();
 										RenderPrimitive minorTickShape = m_rdGDI.CreateLine(minorTickPoints, true, minorTickLineStyle, true);
 										m_rdGDI.DrawPrimitive(minorTickShape, true);
 										minorTickLineStyle.Dispose();
@@ -691,12 +691,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 										{
 											m_enumAntiAliasing = LineAntialias.None
 										};
-										majorTickLineStyle.m_color = axisContext.amykj.m_majorTickStyle.m_color;
+										majorTickLineStyle.m_color = axisContext.amykj.m_majorTickStyle.m_colorRD;
 										majorTickLineStyle.m_enumPattern = LinePattern.Solid;
 										majorTickLineStyle.m_iPatternScale = 1;
 										majorTickLineStyle.m_dWidth = 1.0;
 										RenderPrimitive majorTickShape = null;
-										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.anfmx);
+										global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref axisContext.amykj.m_drawResource4);
 										if (axisContext.amykj.m_bCustomTicksEnabled)
 										{
 											majorTickShape = m_rdGDI.CreateColoredLine(clippedTickPoints, true, majorTickLineStyle, false, customTickStyles);
@@ -723,7 +723,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 											int customTickLength = 0;
 											if (axisContext.amykj.m_bCustomTicksEnabled)
 											{
-												customTickLength = axisContext.amykj.anezr();
+												customTickLength = axisContext.amykj.GetCustomAxisMaxTickLength();
 												if (tickLength < customTickLength)
 												{
 													tickLength = customTickLength;
@@ -754,14 +754,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 										axisContext.amykj.m_title.m_iDistanceFromAxis = titleDistance;
 										titleLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_title.m_strTitleText, axisContext.amykj.m_title.m_font);
 										global::ElvaRo.RenderingDefinitions.PointFloat titleCenter = GetLabelPosition(titleLabel, amxcp);
-										global::ElvaRo.RenderingDefinitions.RectangleRD savedTitleRect = axisContext.amykj.m_title.amvlr;
+										global::ElvaRo.RenderingDefinitions.RectangleRD savedTitleRect = axisContext.amykj.m_title.m_rectTextMeasured;
 										// The title is measured at 90 % of its font size. amvlr is
 										// swapped only for this drawing and then put back.
-										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.m_font, axisContext.amykj.m_title.m_font.amswc * 0.9f);
-										axisContext.amykj.m_title.amvlr = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
-										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.amvlr.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.amvlr.Height / 2f), axisContext.amykj.m_title.amvlr.Width, axisContext.amykj.m_title.amvlr.Height);
-										DrawRectangle(titleRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
-										axisContext.amykj.m_title.amvlr = savedTitleRect;
+										global::ElvaRo.RenderingDefinitions.SharedFont titleFont = new(axisContext.amykj.m_title.m_font, axisContext.amykj.m_title.m_font.Size * 0.9f);
+										axisContext.amykj.m_title.m_rectTextMeasured = amxcp(axisContext.amykj.m_title.m_strTitleText, titleFont);
+										global::ElvaRo.RenderingDefinitions.RectangleRD titleRect = new(titleCenter.X - (axisContext.amykj.m_title.m_rectTextMeasured.Width / 2f), titleCenter.Y - (axisContext.amykj.m_title.m_rectTextMeasured.Height / 2f), axisContext.amykj.m_title.m_rectTextMeasured.Width, axisContext.amykj.m_title.m_rectTextMeasured.Height);
+										DrawRectangle(titleRect, new PointFloat(0.5f, 0.5f), axisContext.amykj.m_title.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_title.m_dAngle, axisContext.amykj.m_title.m_border.m_style, (float)axisContext.amykj.m_title.m_border.m_dWidth, axisContext.amykj.m_title.m_border.m_color1, axisContext.amykj.m_title.m_border.m_color2);
+										axisContext.amykj.m_title.m_rectTextMeasured = savedTitleRect;
 									}
 									if (axisContext.amykj.m_units is not null)
 									{
@@ -798,16 +798,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 											}
 											axisContext.amykj.m_units.m_iDistanceFromAxis = 0;
 										}
-										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.m_font, axisContext.amykj.m_units.m_font.amswc * 0.9f);
+										global::ElvaRo.RenderingDefinitions.SharedFont unitsFont = new(axisContext.amykj.m_units.m_font, axisContext.amykj.m_units.m_font.Size * 0.9f);
 										global::ElvaRo.RenderingDefinitions.BatchTextDrawItem unitsLabel = CreateYAxisTitleRenderInfo(axisContext.amykj, axisContext.amykj.m_units, unitsX, segmentTop, segmentTop + segmentHeight, ref titleLabels);
 										axisContext.amykj.m_units.m_iDistanceFromAxis = unitsDistance;
 										unitsLabel.m_rectFTextMeasured = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
 										global::ElvaRo.RenderingDefinitions.PointFloat unitsCenter = GetLabelPosition(unitsLabel, amxcp);
-										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.amvlr;
-										axisContext.amykj.m_units.amvlr = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
-										global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new(unitsCenter.X - (axisContext.amykj.m_units.amvlr.Width / 2f), unitsCenter.Y - (axisContext.amykj.m_units.amvlr.Height / 2f), axisContext.amykj.m_units.amvlr.Width, axisContext.amykj.m_units.amvlr.Height);
-										DrawRectangle(unitsRect, new global::ElvaRo.RenderingDefinitions.PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.m_color1, axisContext.amykj.m_units.m_border.m_color2);
-										axisContext.amykj.m_units.amvlr = savedUnitsRect;
+										global::ElvaRo.RenderingDefinitions.RectangleRD savedUnitsRect = axisContext.amykj.m_units.m_rectTextMeasured;
+										axisContext.amykj.m_units.m_rectTextMeasured = amxcp(axisContext.amykj.m_units.m_strTitleText, unitsFont);
+										global::ElvaRo.RenderingDefinitions.RectangleRD unitsRect = new(unitsCenter.X - (axisContext.amykj.m_units.m_rectTextMeasured.Width / 2f), unitsCenter.Y - (axisContext.amykj.m_units.m_rectTextMeasured.Height / 2f), axisContext.amykj.m_units.m_rectTextMeasured.Width, axisContext.amykj.m_units.m_rectTextMeasured.Height);
+										DrawRectangle(unitsRect, new PointFloat(0.5f, 0.5f), axisContext.amykj.m_units.m_fill, false, global::ElvaRo.RenderingDefinitions.RectangleRD.Empty, axisContext.amykj.m_units.m_dAngle, axisContext.amykj.m_units.m_border.m_style, (float)axisContext.amykj.m_units.m_border.m_dWidth, axisContext.amykj.m_units.m_border.m_color1, axisContext.amykj.m_units.m_border.m_color2);
+										axisContext.amykj.m_units.m_rectTextMeasured = savedUnitsRect;
 									}
 								}
 								if (axisContext.amykj.m_miniScale is not null & axisState.amyjr && axisContext.amykj.m_miniScale.m_bVisible)

@@ -2,8 +2,13 @@
 // the fuller copy in LightningChart.WPF.ChartingMVVM.cs (bitmap-only nag labels sized from the fill bitmap)
 // stays built, this LanneRen.33.cs copy is kept here verbatim (lead decision 01:35).
 
+// Also out of the build, verbatim from LanneRen.33.cs: two using directives on types declared nowhere (no part declares
+// ToolBarNavigation or RenderingDefinitions.RenderingMode; nothing in the file uses either name) - inside the namespace below.
 namespace ElvaRo.WPF.ChartingMVVM
 {
+    using static ElvaRo.WPF.ChartingMVVM.ToolBarNavigation;
+    using RenderingMode = ElvaRo.RenderingDefinitions.RenderingMode;
+
     public sealed partial class LightningChart
     {
 		void RenderOverlayLabel( OverlayLabel oOveralyLabel )

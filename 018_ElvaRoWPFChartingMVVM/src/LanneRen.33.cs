@@ -26,9 +26,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 	using System.Linq;
     using System.Windows.Interop;
     using ViewBase = ElvaRo.WPF.ChartingMVVM.Views.ViewBase;
-    using static ElvaRo.WPF.ChartingMVVM.ToolBarNavigation;
 
-    using RenderingMode = ElvaRo.RenderingDefinitions.RenderingMode;
     using Image = System.Drawing.Image;
     using Bitmap = global::System.Drawing.Bitmap;
     using Graphics = global::System.Drawing.Graphics;
@@ -76,9 +74,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			int iRenderingMode = m_rd.GetRenderTarget();
             // The x and y shift values are reused below as a temporary view size, and the
             // rendering mode is kept so line 306 can hand it back to amuop.
-            PointInt yShifts = m_rd.angfk( iRenderingMode );
+            ElvaRo.RenderingDefinitions.PointInt yShifts = m_rd.GetSurfaceSize( iRenderingMode );
 			int p_nSrc_height = m_rd.CreateRenderTargetTexture( m_iClientSizeW, m_iClientSizeH );
-            bool bDoingGL = ( m_rd is global::tashf );
+            bool bDoingGL = ( m_rd is ElvaRo.RenderingEngine11.RenderingEngine11 );
             if ( bDoingGL )
 			{
                 // bmpTemp will come upside down so we need a new y-shift
@@ -118,7 +116,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				// Set mouseHighlight to none since this method draws a texture which 
 				// cannot be highlighted in this method.
 				s.m_mouseHighlight = Highlight.None;
-				s.m_axisY.anfnl = false;
+				s.m_axisY.m_bCachedTopAndHeight = false;
 			}
 
             RenderIntensity( viewX, dAxisX_Min, dAxisX_Max, iXAxis_Index, dXAxis_Thickness, p_Margin, bUpper );
@@ -135,7 +133,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// The image is read with the height returned at line 206, before amwhv at line 260 is
 			// passed that height by ref.
-			Bitmap bmpTemp = global::tasnz.amwnc( m_rd.CaptureRenderTargetToBitmap( p_nSrc_height ) );
+			Bitmap bmpTemp = ElvaRo.RenderingEngine.BitmapDataWinForms.GetImage( m_rd.CaptureRenderTargetToBitmap( p_nSrc_height ) );
             // Only RGB is passed, so any pixel whose RGB matches the clear color becomes
             // transparent, whatever its alpha.
             bmpTemp.MakeTransparent( global::System.Drawing.Color.FromArgb( ( int )EmptyColor.R, ( int )EmptyColor.G, ( int )EmptyColor.B ) );
@@ -179,11 +177,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
             if( m_dcGDI.Item == ElvaRo.Common.InternalEnums.Destination.FileSVG )
             {
-                m_rdGDI.m_vectorWriter.DrawBitmap( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ) );
+                m_rdGDI.m_vectorWriter.DrawBitmap( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle( rdArea ) );
             }
             else
             {
-				m_rdGDI.m_graphics.DrawImage( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.amwjd( rdArea ), GraphicsUnit.Pixel );
+				m_rdGDI.m_graphics.DrawImage( bmpTemp, ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle( rdMarginArea ), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRectangle( rdArea ), GraphicsUnit.Pixel );
             }
 			
 			bmpTemp.Dispose();
@@ -273,7 +271,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                         if( viewX.m_enumLabelsPos == Alignment.Near )
                                             iXAxisMargin += ( int )viewX.m_dLabelTickGap + iYAxis_Label;
-                                        else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.anexj / 2 > iXAxisMargin1 )
+                                        else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.m_iLabelsDimensionsOnAxis / 2 > iXAxisMargin1 )
                                         {
                                             // With centered labels, only the part of the half
                                             // label height that reaches beyond the axis and ticks
@@ -342,7 +340,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     if( viewX.m_enumLabelsPos == Alignment.Far )
                                         iXAxisMargin += ( int )viewX.m_dLabelTickGap + iYAxis_Label;
-                                    else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.anexj / 2 > iXAxisMargin1 )
+                                    else if( viewX.m_enumLabelsPos == Alignment.Center && viewX.m_iLabelsDimensionsOnAxis / 2 > iXAxisMargin1 )
                                     {
                                         iXAxisMargin += iYAxis_Label / 2 - iXAxisMargin1;
                                     }

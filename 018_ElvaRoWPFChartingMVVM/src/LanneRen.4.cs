@@ -26,6 +26,7 @@ using global::System.Windows.Markup;
 using global::System.Windows.Media;
 using global::System.Windows.Media.Imaging;
 using global::System.Windows.Threading;
+using global::ElvaRo.WPF.ChartingMVVM.Extensions;
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

@@ -242,6 +242,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (inited)
                 {
                     m_rd = engine;
+                    // The chart hears the engine's messages (LanneRen.4's release unhooks it; 015 LightningChart.Engine hooks it here).
+                    m_rd.EngineMessage += this.EngineMessage;
                     m_deviceTypeCurrent = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
                     // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.

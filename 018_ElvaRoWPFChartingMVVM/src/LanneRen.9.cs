@@ -892,11 +892,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				// Right-to-left layout mirrors X inside the window. Example: width 800, scale
 				// 1.25, touch at 100 gives 800 - 125 = 675.
-				normalizedLocation.X = m_iClientSizeW - p.Position.X * m_fDPIXCoeff;
+				normalizedLocation.X = m_iClientSizeW - p.Position.X * amxbu;
 			}
 			else
 			{
-				normalizedLocation.X = p.Position.X * m_fDPIXCoeff;
+				normalizedLocation.X = p.Position.X * amxbu;
 			}
 			normalizedLocation.Y = p.Position.Y * m_fDPIYCoeff;
 			return normalizedLocation;

@@ -8,7 +8,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 {
     public sealed partial class LightningChart
     {
-        private static bool DeviceTypeIsForcingCreation(RendererDeviceType src, RendererDeviceType devicetype)
+        internal static bool DeviceTypeIsForcingCreation(RendererDeviceType src, RendererDeviceType devicetype)
         {
             switch (src)
             {

@@ -145,7 +145,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         private List<WallBase> SortWalls(List<WallBase> walls, float rotation)
         {
-            Vector3 eye = this.m_view3D.m_camera.m_vLocation;
+            Vector3 eye = this.m_view3D.m_camera.relativeViewPos;
 
             // Each wall's anbvk is written here from the eye position. This must run before the
             // sort below, because the comparison reads it. It runs for every wall, including ones
@@ -201,7 +201,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         model.Darkness = new PointRGB(darkness.R - 0.1f, darkness.G - 0.1f, darkness.B - 0.1f);
                     }
                     // Rebuilds when the model is flagged dirty or has no volume (m_shader) yet.
-                    if (model.m_bIsDrawDataDirty || model.m_shader == null)
+                    if (model.m_modelMatrixOutOfDate || model.m_shader == null)
                     {
                         modelsUpdated = true;
                         model.SetSubNodeOwners(this.m_view3D);
@@ -227,17 +227,17 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (renderableCount > 0)
             {
                 bool forceUpdate = modelsUpdated;
-                m_rd.SetLighting(amxrn(this.m_view3D), this.m_view3D.m_camera.m_vLocation);
+                m_rd.SetLighting(amxrn(this.m_view3D), this.m_view3D.m_camera.relativeViewPos);
 
                 // Matrices are uploaded only when the camera changed since the last call. A change
                 // also forces every model to update.
-                if (this.m_view3D.m_camera.m_viewMtx != this.m_oldView ||
-                     this.m_view3D.m_camera.m_projectionMtx != this.m_oldProjection)
+                if (this.m_view3D.m_camera.matView != this.m_oldView ||
+                     this.m_view3D.m_camera.matProjection != this.m_oldProjection)
                 {
-                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
-                    m_oldView = m_view3D.m_camera.m_viewMtx;
-                    m_oldProjection = m_view3D.m_camera.m_projectionMtx;
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                    m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
+                    m_oldView = m_view3D.m_camera.matView;
+                    m_oldProjection = m_view3D.m_camera.matProjection;
                     forceUpdate = true;
                 }
 
@@ -387,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			foreach (ElvaRo.WPF.ChartingMVVM.Series3D.SeriesBase3D s3d in series3D)
 			{
 				s3d.SetSubNodeOwners(m_view3D);
-				m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
+				m_rd.SetLighting(rdLightList, m_view3D.m_camera.relativeViewPos);
 
 				m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.AlphaBlendEnable, true);
 				if (s3d is ElvaRo.WPF.ChartingMVVM.Series3D.PointLineSeries3D)
@@ -423,8 +423,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 						if (m_rd.CurrentEffectLoaded())
 						{
 							m_rd.CurrentEffectSetTechnique("BasicEffect");
-							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
-							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+							m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.matViewProjection);
+							m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.relativeViewPos);
 							m_rd.CurrentEffectSetValue("ShaderIndex", 0);
 							//Clip planes
 							m_rd.CurrentEffectSetValue("XMin", (float)-m_view3D.m_dimensions.m_dWidth / 2.0f);
@@ -445,9 +445,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (!m_rd.CurrentEffectLoaded())
 					{
 						HandleChartMessage(MessageSeverity.Information, MessageType.ShaderModel3NotSupported, this, "Surface series can't be drawn with all visual effects.", "", false);
-						m_rd.SetLighting(rdLightList, m_view3D.m_camera.m_vLocation);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+						m_rd.SetLighting(rdLightList, m_view3D.m_camera.relativeViewPos);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+						m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 					}
 
 					ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase surfaceSeries = s3d as ElvaRo.WPF.ChartingMVVM.Series3D.SurfaceSeries3DBase;

@@ -42,8 +42,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bool bHasTransformMatricesForPoints = (series.m_pointWMatrices != null && series.m_pointWMatrices.Length > 0);
 
 
-				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.m_viewMtx);
-				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+				m_rd.SetTransform(TransformState.View, m_view3D.m_camera.matView);
+				m_rd.SetTransform(TransformState.Projection, m_view3D.m_camera.matProjection);
 
 
 				// DRAW POINTS
@@ -131,7 +131,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 					if (bIsShape2D == false)
 					{
-						m_rd.SetLighting(amxrn(m_view3D), m_view3D.m_camera.m_vLocation);
+						m_rd.SetLighting(amxrn(m_view3D), m_view3D.m_camera.relativeViewPos);
 						m_rd.SetRenderState(RenderState.AlphaBlendEnable, series.m_bHasTransparentPoints);
 						m_rd.SetTransform(TransformState.World, m_mtxIdentity);
 						m_rd.SetRenderState(RenderState.CullMode, Cull.Counterclockwise);
@@ -399,8 +399,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bool shape2D = series.m_pointStyle.m_shapeType == ShapeType.Shape2D;
 
 				m_rd.CurrentEffectSetTechnique("BasicEffect");
-				m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
-				m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+				m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.matViewProjection);
+				m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.relativeViewPos);
 
 				if (shape2D == true)
 				{
@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			foreach (BarDrawItemData3D b in listBarItemDrawData)
 			{
-				b.CalculateDistanceToCamera(m_view3D.m_camera.m_vLocation);
+				b.CalculateDistanceToCamera(m_view3D.m_camera.relativeViewPos);
 			}
 
 			// most distant bars need to be drawn first
@@ -493,9 +493,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 			listBarItemDrawData.Sort(comparison);
 
 			ElvaRo.WPF.BindableCharting.RDLight3DList rdLight3dlist = amxrn(m_view3D);
-			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.m_vLocation);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+			m_rd.SetLighting(rdLight3dlist, m_view3D.m_camera.relativeViewPos);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+			m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 			m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
 			m_view3D.CalcCameraProjectionScaling();
 			RectangleRD rectMarginArea = m_view3D.m_rectfMarginArea;
@@ -513,7 +513,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				if (item.DrawData != null)
 				{
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 
 
 					// Highlight
@@ -569,14 +569,14 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 					this.amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), bs.m_valueLabelStyle);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					// After the label is drawn, the aspect ratio and the view-projection matrix
 					// are refreshed for the next bar.
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 
 				if (item.Title != null && item.Title.m_bVisible == true)
@@ -587,12 +587,12 @@ namespace ElvaRo.WPF.ChartingMVVM
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Gouraud.ToEngineShadeMode());
 					m_rd.SetViewPort(new RectangleRD(0, 0, this.m_iClientSizeW, this.m_iClientSizeH));
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 					amxtc(new PointFloat(vScreenBar.X, vScreenBar.Y), item.Title);
 					if (m_view3D.m_bUseFlatShading == true) m_rd.SetRenderState(RenderState.ShadeMode, ShadeMode.Flat.ToEngineShadeMode());
 
 					m_view3D.CalcCameraProjectionScaling();
-					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.m_viewAndProjMtx);
+					m_rd.SetViewAndProjectionMatrix(m_view3D.m_camera.matViewProjection);
 				}
 			}
 
@@ -663,10 +663,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else {
                     m_rd.CurrentEffectSet(null);
                 }
-                m_rd.SetLighting(relightList, m_view3D.m_camera.m_vLocation);
+                m_rd.SetLighting(relightList, m_view3D.m_camera.relativeViewPos);
 
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.m_viewMtx);
-                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.m_projectionMtx);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.View, m_view3D.m_camera.matView);
+                m_rd.SetTransform(ElvaRo.RenderingDefinitions.TransformState.Projection, m_view3D.m_camera.matProjection);
 
                 m_rd.SetRenderState(ElvaRo.RenderingDefinitions.RenderState.ZEnable, ElvaRo.RenderingDefinitions.ZBufferType.UseZBuffer);
                 m_rd.SetSamplerState(0, ElvaRo.RenderingDefinitions.SamplerState.BorderColor, 0);
@@ -752,8 +752,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                                     m_rd.CurrentEffectSetValue("DiffuseColor", new_ambient.ToRawColor4());
                                     m_rd.CurrentEffectSetValue("SpecularColor", new_specular.ToRawColor4());
-                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.m_viewAndProjMtx);
-                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.m_vLocation);
+                                    m_rd.CurrentEffectSetValue("WorldViewProjection", m_view3D.m_camera.matViewProjection);
+                                    m_rd.CurrentEffectSetValue("EyePosition", m_view3D.m_camera.relativeViewPos);
 
                                     // The minimum corners are half the view dimensions, negated,
                                     // because the 3D box is centered at the origin; a width of 200
@@ -953,7 +953,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 if (dd != null)
                                 {
-                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.m_vLocation);
+                                    m_rd.Order3DTriangles(dd, this.m_view3D.m_camera.relativeViewPos);
                                 }
                             }
 

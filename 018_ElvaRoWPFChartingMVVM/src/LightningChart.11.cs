@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 // Only visible series bound to this view's axis are drawn. Series on any other
                 // axis object are skipped.
-                if (sr.m_bVisible && sr.m_axis == theAxis)
+                if (sr.m_bVisible && sr.m_axisSmith == theAxis)
                 {
                     if (sr != null)
                         sr.SetSubNodeOwners(m_viewSmith);
@@ -267,7 +267,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             // With no series, no entries are laid out, and only the box frame and the final clip
             // reset take effect.
-            List<SeriesBaseRound> listSeriesLocal = m_viewSmith.getSeriesListForLegendBox();
+            List<SeriesBaseRound> listSeriesLocal = m_viewSmith.GetAllSeries().ConvertAll(item => (SeriesBaseRound)item);
             if (listSeriesLocal.Count > 0)
             {
                 PointInt intPnt;

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using ElvaRo.WPF.ChartingMVVM.SeriesXY;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -242,7 +245,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     ay.m_iLabelsDimensionsOnAxis = -1;
                     if (!ay.m_bCustomTicksEnabled)
                     {
-                        ay.m_aCreatedMajorGrid = null;
+                        ay.m_cachedTickValues = null;
                     }
                 }
             }
@@ -384,6 +387,10 @@ namespace ElvaRo.WPF.ChartingMVVM
                 DoRenderingJobs_Y_Horizontal_Flush_Resources();
                 return;
             }
+
+            // Image layers behind the axis grid (016 LanneRen.13 :342, same gate).
+            if ((m_viewXY.m_listImageLayers != null) && _featureNumbers[8] > 0)
+                RenderImageLayers(ImageLayerRenderingOrder.BeforeAxisGrid);
 
             // Becomes false only when the map asks for the series to be drawn before a given
             // layer. Then amxwl runs per X axis below instead of amxwd.
@@ -557,6 +564,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 this.m_iOrigMarginLeft = m_iMarginLeft;
                 this.m_iOrigMarginRight = m_iMarginRight;
+
+                // Image layers over the axis grid (016 LanneRen.13 :476, same gate).
+                if ((m_viewXY.m_listImageLayers != null) && _featureNumbers[8] > 0)
+                    RenderImageLayers(ImageLayerRenderingOrder.AfterAxisGrid);
 
                 {
                     // First pass over the X axes draws the series. A second pass with glow set
@@ -930,6 +941,41 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.m_rd.SetClipRect(RectangleRD.Empty);//Be sure to disable clipping
         }
         #endregion
+
+        // Moved from 017 LightningChart.10.cs (first commit; the XY image-layer pass = 016 LanneRen.13 DrawImageLayers/DrawImageLayer):
+        // ImageLayer mtyqa/mtztt = RegisterLayerBitmaps/Paint (017 SeriesXY/ImageLayer), engine mttdv = SetClipRect, ViewXY mtxxn =
+        // m_drawRoundGraphRectInside (016 :624-627 same statements), m_iRenderingOrder (declared nowhere) = the series' ZIndex backing m_iZIndex
+        // (017 SeriesBaseXY :85; the other ApplyZIndex passes of 017's chart order by it).
+        private void RenderImageLayers(ImageLayerRenderingOrder imageLayerRenderingOrder)
+        {
+            if (m_viewXY.m_listImageLayers != null)
+            {
+                // With Z-indexing on, layers are drawn in ascending rendering order (OrderBy keeps
+                // list order on ties). Otherwise they are drawn in list order.
+                foreach (ImageLayer layer in m_viewXY.m_bApplyZIndex
+                    ? m_viewXY.m_listImageLayers.OrderBy(imageLayer => imageLayer.m_iZIndex)
+                    : (IEnumerable<ImageLayer>)m_viewXY.m_listImageLayers)
+                {
+                    if ((layer != null) && layer.m_bVisible &&
+                        (layer.m_renderingOrder == imageLayerRenderingOrder))
+                    {
+                        RenderImageLayer(layer);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The layer is drawn clipped to the graph area, and the clip is cleared afterwards so it
+        /// does not leak into later drawing.
+        /// </summary>
+        private void RenderImageLayer(ImageLayer layer)
+        {
+            layer.RegisterLayerBitmaps(m_rd);
+            m_rd.SetClipRect(m_viewXY.m_drawRoundGraphRectInside);
+            layer.Paint(m_rd);
+            m_rd.SetClipRect(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
+        }
     }
 
 }

@@ -28,7 +28,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 			// The scaled checkbox size is set before the visibility check, so hidden boxes also
 			// keep a size that matches the current DPI.
-			legendBoxXY.m_iLegendBoxCheckBoxSize = (int)(legendBoxXY.m_iLegendBoxCheckBoxSizeBase * m_fDPIXCoeff);
+			legendBoxXY.m_iLegendBoxCheckBoxSize = (int)(legendBoxXY.m_iLegendBoxCheckBoxSizeBase * amxbu);
 
 			// Visibility...
 			if( !legendBoxXY.m_bVisible ) return;

@@ -24,7 +24,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		// Body: 016's DrawCursors (LanneRen_Rendering.cs, same parameters and call shape), made to this flavour; the first-commit
 		// body (a rewrite on members declared nowhere) is kept verbatim in LightningChart.22.Uncalled.cs.
-		// 016's DigitalLineSeries names here are 017 DigitalLineSeries': m_lLastCursoredDataIndex = muahh, GetPointAtIndex = TryGetPoint, SolveYCoordAtXCoordInt = muahw.
+		// 016's DigitalLineSeries names here are 017 DigitalLineSeries': m_lLastCursoredDataIndex = muahh, GetPointAtIndex = TryGetPoint, SolveYCoordAtXCoordInt = muahw;
+		// BlockSeriesBase.m_iLastCursoredDataIndex = naucr (008 LanneRen.34 :31/:95 test and store it at the same two statements).
 		private void DrawCursorLine(Axes.AxisX axisX, double viewStart, double viewEnd, bool isBehindSeries, int barRub)
 		{
 			int iCursorCount = m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0;
@@ -592,7 +593,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// When snapping is on and a previous sample index exists, the value solve is
 				// skipped, and the coordinate fallback below is used instead.
-				if ( srsxy.m_iLastCursoredDataIndex >= 0 && cur.m_bSnapToPoints )
+				if ( srsxy.naucr >= 0 && cur.m_bSnapToPoints )
 				{
 					// Cursor must move from a sample to another.
 				}
@@ -667,7 +668,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						LineSeriesValueSolveResult curveSSR = srsxy.SolveYValueAtXValue ( cur.m_dXValue );
 						if ( curveSSR.SolveStatus == LineSeriesSolveStatus.OK )
 						{
-							srsxy.m_iLastCursoredDataIndex = curveSSR.NearestDataPointIndex;
+							srsxy.naucr = curveSSR.NearestDataPointIndex;
 
 							// Solve snap to closest
 							if ( cur.m_dXValue < curveSSR.NearestX )

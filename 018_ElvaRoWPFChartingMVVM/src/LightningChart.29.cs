@@ -499,10 +499,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         // A null or empty point array draws neither fill nor border, but the title
                         // below is still placed.
-                        if (ser.m_aCoordsEdges != null && 0 < ser.m_aCoordsEdges.Length)
+                        if (ser.m_apolygonPointsXY != null && 0 < ser.m_apolygonPointsXY.Length)
                         {
                             RenderPrimitive geom = new RenderPrimitive(RenderPrimitive.PrimitiveKind.Polygon);
-                            geom.AddPoints(ser.m_aCoordsEdges.ToRenderingType());
+                            geom.AddPoints(ser.m_apolygonPointsXY.ToRenderingType());
                             geom.FillBrush = new System.Drawing.SolidBrush(ElvaRo.Common.InternalExtensions.InternalExtensions.ToWinFormsColor(ser.m_fill.m_color));
                             this.m_rdGDI.DrawPrimitive(geom, true);
                             // The border is drawn after the fill, so it stays on top of it.
@@ -510,7 +510,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // Render outline.
                                 // Default to highlight border width whenever series SemiTransparent and no NonHighlightOutlines
-                                var geomOutline = this.m_rdGDI.CreateLine(ser.m_aCoordsEdges.ToRenderingType(), false, ser.m_lineStyle, true);
+                                var geomOutline = this.m_rdGDI.CreateLine(ser.m_apolygonPointsXY.ToRenderingType(), false, ser.m_lineStyle, true);
                                 this.m_rdGDI.DrawPrimitive(geomOutline, true);
                                 geomOutline.Dispose();
                             }
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 // Left, Right, Top and Bottom keep the Center alignment set above.
                                 // Only the anchor point moves to the edge of ancvk[validIndex].
-                                x = ser.m_rectFill0[validIndex].Left;
+                                x = ser.m_rectBB[validIndex].Left;
                                 if (limitTitleInsideFlag)
                                 {
                                     x += borderSize;
@@ -556,7 +556,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Right)
                             {
-                                x = ser.m_rectFill0[validIndex].Left + ser.m_rectFill0[validIndex].Width;
+                                x = ser.m_rectBB[validIndex].Left + ser.m_rectBB[validIndex].Width;
                                 if (limitTitleInsideFlag)
                                 {
                                     x -= borderSize;
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Center)
                             {
-                                x = ser.m_rectFill0[validIndex].Left + ser.m_rectFill0[validIndex].Width / 2;
+                                x = ser.m_rectBB[validIndex].Left + ser.m_rectBB[validIndex].Width / 2;
                                 titleHAlign = Alignment.Center;
                             }
                             else if (ser.m_title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.CenterOfGravity)
@@ -575,7 +575,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                             if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Top)
                             {
-                                y = ser.m_rectFill0[validIndex].Top;
+                                y = ser.m_rectBB[validIndex].Top;
                                 if (limitTitleInsideFlag)
                                 {
                                     y += borderSize;
@@ -583,7 +583,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Bottom)
                             {
-                                y = ser.m_rectFill0[validIndex].Top + ser.m_rectFill0[validIndex].Height;
+                                y = ser.m_rectBB[validIndex].Top + ser.m_rectBB[validIndex].Height;
                                 if (limitTitleInsideFlag)
                                 {
                                     y -= borderSize;
@@ -591,7 +591,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.Center)
                             {
-                                y = ser.m_rectFill0[validIndex].Top + ser.m_rectFill0[validIndex].Height / 2;
+                                y = ser.m_rectBB[validIndex].Top + ser.m_rectBB[validIndex].Height / 2;
                                 titleVAlign = Alignment.Center;
                             }
                             else if (ser.m_title.m_enumVertAlign == PolygonTitleAlignmentVertical.CenterOfGravity)

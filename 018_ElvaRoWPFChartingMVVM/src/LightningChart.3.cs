@@ -313,8 +313,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                             if (m_reGDI == null)
                             {
                                 m_reGDI = new ElvaRo.RenderingEngines.Gdi.RenderingEngineGDI(this, licenseToUse, m_strDestinationGDIFilename);
-                                RenderingParameters rendererDevice = UpdateRenderParametersForThisFrame();
-                                m_reGDI.amwbd(this, rendererDevice);
+                                ElvaRo.RenderingDefinitions.EngineInitSettings rendererDevice = UpdateRenderParametersForThisFrame();
+                                m_reGDI.Initialize(this, rendererDevice);
                                 // Inside this branch amwya is always a ViewRoundBase, so this
                                 // assignment is always false.
                                 m_reGDI.AllowClipOptimization = !(m_activeView is ElvaRo.WPF.ChartingMVVM.Views.ViewRound.ViewRoundBase);
@@ -1081,7 +1081,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         if (!m_changedSizeCaptureRestoreValues.amygt)
                         {
-                            amxel = SaveToFile(m_changedSizeCaptureRestoreValues.amygu, m_changedSizeCaptureRestoreValues.amygv);
+                            saveSucceeded = SaveToFile(m_changedSizeCaptureRestoreValues.amygu, m_changedSizeCaptureRestoreValues.amygv);
                         }
                         else
                         {

@@ -3,7 +3,7 @@
 // members under the names RenderFrame reads, in 016's declaration order (RenderingOptimization = amygo, Width/Height =
 // amuts/amutt, Margin = amygp, UpdateType = amygq, NeedToStartDrawTimer = amygr, SavingToFile = amygs, GDIRendering = amygt,
 // FileName = amygu, AntialiasOptions = amygv; 016 LanneRen.3 :996-1024 reads them at the same statements); internal, as the
-// chart's field of this type is. amxel: 016 LightningChart.Fields.cs m_bSaveFileSuccess (written at the same SaveToFile step).
+// chart's field of this type is. (The save result RenderFrame writes is saveSucceeded, LanneRen_Draw: 016 m_bSaveFileSuccess.)
 // dcnem: written from its callers (LightningChart.3 :1018-1024): the closure 016 LanneRen.3 :947-948 forms over a local
 // ManualResetEvent for `() => mre.Set()` (amykn = the event, amyko = the action that sets it).
 using System.Windows;
@@ -28,8 +28,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             public string amygu;
             public BitmapAntialiasOptions amygv;
         }
-
-        internal bool amxel;
 
         private sealed class dcnem
         {

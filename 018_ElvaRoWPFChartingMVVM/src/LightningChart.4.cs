@@ -266,7 +266,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // 600 canvas centers the text at (400, 300).
             if (_licensingNag == null)
             {
-                _licensingNag = new LicensingNag();
+                _licensingNag = new OverlayToolSlot();
             }
             _licensingNag._label.m_strText = str;
             _licensingNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
@@ -281,7 +281,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (_evaluationNag == null)
             {
-                _evaluationNag = new EvaluationNag(this);
+                _evaluationNag = new OverLayImageGame(this);
             }
             _evaluationNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
             _evaluationNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
@@ -319,7 +319,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (_academicNag == null)
             {
-                _academicNag = new AcademicNag(this);
+                _academicNag = new OverLayImageBrush(this);
             }
             _academicNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
             _academicNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
@@ -548,7 +548,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (_licensingNag == null)
             {
-                _licensingNag = new LicensingNag();
+                _licensingNag = new OverlayToolSlot();
             }
             _licensingNag._label.m_strText = str;
             _licensingNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
@@ -564,7 +564,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // Unlike RenderLogo, this never changes the bitmap size.
             if (_evaluationNag == null)
             {
-                _evaluationNag = new EvaluationNag(this);
+                _evaluationNag = new OverLayImageGame(this);
             }
             _evaluationNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
             _evaluationNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;
@@ -578,7 +578,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
             if (_academicNag == null)
             {
-                _academicNag = new AcademicNag(this);
+                _academicNag = new OverLayImageBrush(this);
             }
             _academicNag._label.m_pnLocation.m_dX = m_iClientSizeW / 2.0;
             _academicNag._label.m_pnLocation.m_dY = m_iClientSizeH / 2.0;

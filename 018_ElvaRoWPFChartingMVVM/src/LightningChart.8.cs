@@ -374,7 +374,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.m_rd.SetClipRect(rectangleRd2);
       this.m_viewPie3D.CalcCameraProjectionScaling();
       this.m_rd.PrepareFor3D(false);
-      this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
+      this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.matViewProjection);
       this.m_rd.EnableAntiAlias(true);
       this.RenderPieSlices();
       this.m_rd.InitializeXYDraw();
@@ -388,8 +388,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
 
   private void RenderPieSlices()
   {
-    this.m_rd.SetTransform(TransformState.View, this.m_viewPie3D.m_camera.m_viewMtx);
-    this.m_rd.SetTransform(TransformState.Projection, this.m_viewPie3D.m_camera.m_projectionMtx);
+    this.m_rd.SetTransform(TransformState.View, this.m_viewPie3D.m_camera.matView);
+    this.m_rd.SetTransform(TransformState.Projection, this.m_viewPie3D.m_camera.matProjection);
     bool flag = this.m_rd.GetDirectX() == 11;
     if (this.m_viewPie3D.FetchPieItemAmount())
       this.m_viewPie3D.FreeDrawData();
@@ -430,7 +430,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         // geometry, which is still added for sorting.
         if (listPieItem.m_mustUpdateMesh)
           listPieItem.UpdateAngles(num, angle2, m_dWidth, m_dHeight, m_dDepth);
-        listPieItem.m_vp.CalculateDistanceToCamera(this.m_viewPie3D.m_camera.m_vLocation);
+        listPieItem.m_vp.CalculateDistanceToCamera(this.m_viewPie3D.m_camera.relativeViewPos);
         slices.Add(listPieItem.m_vp);
         num = angle2;
       }
@@ -440,7 +440,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     // so the draw loop's direction and the comparer's sign must change together.
     slices.Sort(new Comparison<PieSliceDrawData>(this.ComparePieSliceDepth));
     ElvaRo.WPF.BindableCharting.RDLight3DList list = amxrn(this.m_viewPie3D);
-    this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.m_vLocation);
+    this.m_rd.SetLighting(list, this.m_viewPie3D.m_camera.relativeViewPos);
     this.m_rd.SetRenderState(global::ElvaRo.RenderingDefinitions.RenderState.SpecularEnable, true);
     int cl = slices.Count;
     for (int index = cl - 1; 0 <= index; --index)
@@ -489,7 +489,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       this.m_rd.InitializeXYDraw();
     this.m_rd.SetViewPort(new ElvaRo.RenderingDefinitions.RectangleRD(0.0f, 0.0f, (float) this.m_iClientSizeW, (float) this.m_iClientSizeH));
     this.m_viewPie3D.CalcCameraProjectionScaling();
-    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.matViewProjection);
     for (int index = 0; index < sliceCount; ++index)
     {
       ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D.PieSlice listPieItem = this.m_viewPie3D.m_listPieItems[index];
@@ -530,7 +530,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
       }
     }
     this.m_viewPie3D.CalcCameraProjectionScaling();
-    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.m_viewAndProjMtx);
+    this.m_rd.SetViewAndProjectionMatrix(this.m_viewPie3D.m_camera.matViewProjection);
   }
 
   /// <summary>
@@ -543,10 +543,10 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
     PieSliceDrawData first,
     PieSliceDrawData second)
   {
-    float num1 = Vector3.Dot(first.SecondaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
-    float num2 = Vector3.Dot(second.SecondaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
-    float num3 = Vector3.Dot(first.TertiaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
-    float num4 = Vector3.Dot(second.TertiaryPoint, this.m_viewPie3D.m_camera.m_vLocation);
+    float num1 = Vector3.Dot(first.SecondaryPoint, this.m_viewPie3D.m_camera.relativeViewPos);
+    float num2 = Vector3.Dot(second.SecondaryPoint, this.m_viewPie3D.m_camera.relativeViewPos);
+    float num3 = Vector3.Dot(first.TertiaryPoint, this.m_viewPie3D.m_camera.relativeViewPos);
+    float num4 = Vector3.Dot(second.TertiaryPoint, this.m_viewPie3D.m_camera.relativeViewPos);
     int num5 = 0.0f < (double) num1 ? 1 : 0;
     int num6 = 0.0f < (double) num3 ? num5 + 1 : num5;
     int num7 = 0.0f < (double) num2 ? 1 : 0;

@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The same 5 px margin feeds both box positioning and item layout, so the two stay
             // aligned.
             int margin = 5;
-            List<SeriesBasePolar> listRealSeries = m_viewPolar.GetAllSeries();
+            List<SeriesBasePolar> listRealSeries = m_viewPolar.GetSeriesCollectionPolar();
 
             //this acts like method to situate legend box
             MakeLegendBox(legend, layout.LegendArea, layout.ContentSize, layout.TotalWidth, layout.TotalHeight, margin, false);
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     {
                         listItems.Add(new LegendBoxItemSeries(ax.m_title.m_strTitleText, RectangleRD.Empty, true));
 
-                        foreach (var y in m_viewPolar.GetSeriesOfAxis(ax))
+                        foreach (var y in m_viewPolar.GetSeriesCollectionPolar(ax))
                         {
                             if (y.m_bShowInLegendBox)
                             {

@@ -11,10 +11,10 @@ namespace ElvaRo.WPF.ChartingMVVM
     {
         internal RectangleRD GDIRectFEmpty = RectangleRD.Empty;
         internal static readonly double Sqrt2 = System.Math.Sqrt(2d);
-        internal AcademicNag _academicNag;
+        internal OverLayImageBrush _academicNag;
         internal bool _drawSubscriptionEndedNag;
-        internal EvaluationNag _evaluationNag;
-        internal LicensingNag _licensingNag;
+        internal OverLayImageGame _evaluationNag;
+        internal OverlayToolSlot _licensingNag;
         internal SubscriptionEndedNag _subscriptionExpiredNag;
         internal TrialTimeAllmostOverNag _trialTimeAllmostOverNag;
         internal System.Windows.Media.Visual m_VisualRoot;
@@ -197,6 +197,9 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal static readonly int m_iLicenseProblemFrameInterval;
         internal static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_iLicenseProblemLimitType;
         internal static int m_iSetDeploymentKeyCount;
+        // The modifier that keeps the pan start centre in round views (017 ViewRoundBase :1215 compares the pressed modifiers with it);
+        // 016 GCF.LanneRen.cs :46 / 015 LightningChart.Fields :253 declare it as ModKeys, value Alt, which the static constructor sets.
+        internal static ElvaRo.Common.InternalEnums.ModKeys m_KeyDebugZoom;
         internal static int m_iSetUwpDeveloperKeyCount;
         internal static readonly string m_strLimitedFrameRate;
         internal bool m_bMouseIsOver = false;

@@ -164,7 +164,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         // LightningChart.12's statement as in 016 LanneRen.13 :374), in this flavour's form: the texts, tile attribution
         // (Map.GetTileAttributions) and annotation members are those of its GDI twin WriteLicenseString (LanneRen_Internal, first
         // commit); the annotation is drawn with the Direct3D pass DrawAnnotationXY (016 DrawAnnotation, same arguments). As in 016,
-        // the credit annotation is made on the first frame that shows tiles (no part creates it elsewhere).
+        // the credit annotation is made on the first frame that shows tiles (no part creates it elsewhere); the credit links are
+        // collected for amxvq as 016 :268-270 does.
         private void amxvp()
         {
             bool bSatelliteTilesFound = false;
@@ -185,7 +186,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (bSatelliteTilesFound || bOSMTilesFound)
             {
                 string strContent = "";
-                string strLicense = m_viewXY.m_map.GetTileAttributions().Item1;
+                Tuple<string, string, string> attributions = m_viewXY.m_map.GetTileAttributions();
+                string strLicense = attributions.Item1;
                 if (bSatelliteTilesFound && !bOSMTilesFound)
                     strContent = "SATELLITE MAP TILES " + strLicense;
                 if (bOSMTilesFound)
@@ -195,6 +197,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                     else
                         strContent = "OSM TILES " + strLicense;
                 }
+                m_listMapPoweredLinks.Clear();
+                if (!string.IsNullOrEmpty(attributions.Item3))
+                    m_listMapPoweredLinks.AddRange(attributions.Item3.Split('\n'));
                 if (m_annotationMapPowered == null)
                     m_annotationMapPowered = new Annotations.AnnotationXY(m_viewXY, m_viewXY.m_listXAxes != null && m_viewXY.m_listXAxes.Count > 0 ? m_viewXY.m_listXAxes[0] : null, m_viewXY.m_listYAxes != null && m_viewXY.m_listYAxes.Count > 0 ? m_viewXY.m_listYAxes[0] : null);
                 m_annotationMapPowered.m_strText = strContent;
@@ -221,6 +226,41 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_annotationMapPowered.m_pnLocationScreenCoords = new PointDoubleXY(m_annotationMapPowered, (double)fPixelCoordLeft, (double)fPixelCoordBottom);
                 m_annotationMapPowered.m_aIsDrawDataDirty[0] = true;
                 DrawAnnotationXY(m_annotationMapPowered.m_axisX.m_dMinimum, m_annotationMapPowered.m_axisX.m_dMaximum, 0, 1, RectangleRD.Empty, m_annotationMapPowered, null);
+            }
+        }
+            // amxvq: the credit annotation's click handler ViewXY.2 calls (the member after DrawMapPoweredByText in 016's order);
+        // declared in no 017/018 piece. Joined from 016 LightningChart.19 :320 m_annotationMapPowered_MouseClick and :329
+        // OpenDefaultBrowser (m_listMapPoweredLinks: 016 LightningChart.Fields, filled by amxvp).
+        internal System.Collections.Generic.List<string> m_listMapPoweredLinks = new System.Collections.Generic.List<string>();
+
+        internal void amxvq(object sender, UserInteractiveDeviceEventArgs e)
+        {
+            foreach (string link in m_listMapPoweredLinks)
+            {
+                if (!string.IsNullOrEmpty(link))
+                    OpenDefaultBrowser(link);
+            }
+        }
+
+        private static void OpenDefaultBrowser(string target)
+        {
+            try
+            {
+                var startInfo = new System.Diagnostics.ProcessStartInfo()
+                {
+                    FileName = target,
+                    UseShellExecute = true
+                };
+                System.Diagnostics.Process.Start(startInfo);
+            }
+            catch (System.ComponentModel.Win32Exception win32ex)
+            {
+                if (win32ex.ErrorCode == -2147467259)
+                    System.Windows.MessageBox.Show(win32ex.Message);
+            }
+            catch (Exception other_ex) // For anything else, at least show error to the user so that
+            {                           // the issue can be reported to the customer service
+                System.Windows.MessageBox.Show(other_ex.Message);
             }
         }
     }

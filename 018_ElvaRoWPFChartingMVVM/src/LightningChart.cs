@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     static LightningChart()
     {
       LightningChart.LC_NAME = "LightningChartV11_WPF_MVVM";
-      LightningChart.m_KeyDebugZoom = WpfAPI.Keys.F20;
+      LightningChart.m_KeyDebugZoom = ElvaRo.Common.InternalEnums.ModKeys.Alt;
       LightningChart.m_iEngineInitFailCountLimit = 10;
       LightningChart.m_strEngineErrorMsg = "{c51ee76b-aa81-4b32-a2bb-4cc48bf62d91}";
       LightningChart.m_strLimitedFrameRate = "{2825d85d-b13a-41a5-bfd6-cb9d39b49caa}";

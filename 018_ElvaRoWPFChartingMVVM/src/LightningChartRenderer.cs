@@ -417,22 +417,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
-        /// Indicators are added only for the XY view or for 3D/Pie3D through the active 3D view.
-        /// Polar and Smith get none.
-        /// </summary>
-        private void UpdateIndicators()
-        {
-            if (this.m_chartType == ActiveView.ViewXY && m_viewXY != null)
-            {
-                this.m_viewXY.ResetViewPanAndRotateState();
-            }
-            else if (this.m_chartType == ActiveView.View3D || this.m_chartType == ActiveView.ViewPie3D)
-            {
-                this.m_activeView3D?.AddMaxMinIndicators();
-            }
-        }
-
-        /// <summary>
         /// Event handler for version check timer tick.
         /// </summary>
         /// <param name="sender">Object initating the event.</param>

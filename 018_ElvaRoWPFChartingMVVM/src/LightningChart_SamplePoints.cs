@@ -316,7 +316,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             global::ElvaRo.RenderingDefinitions.BatchTextDrawItem titleText = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(title, title, title.m_strTitleText, location.RDConv(), title.m_font, title.m_color, (global::ElvaRo.RenderingDefinitions.Alignment)horizontal, (global::ElvaRo.RenderingDefinitions.Alignment)vertical, title.m_dAngle, ref title.m_rectTextMeasured);
             // The highlight colour replaces amvlw only for the title held in anaby.amuyx, and only
             // when highlighting is enabled.
-            if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != ElvaRo.WPF.ChartingMVVM.TitleMouseHighlight.None)
+            if (title == this.m_viewXY.m_mousedObject.Item && title.m_mouseHighlight != Highlight.None)
             {
                 titleText.m_color = this.GetHighlightColor(title);
             }

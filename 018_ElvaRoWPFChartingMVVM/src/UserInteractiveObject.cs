@@ -19,9 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM
     public class UserInteractiveObject : UserInteractiveObjectInt
     {
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/UserInteractiveObject.cs: fields this class reads and never declared.
-        internal bool m_bMouseOver;
         internal bool m_bMoveOverTitle;
-        internal bool m_bRefreshDraw = true;
         /// <summary>
         /// These fields are serialized, unlike the interaction state below. m_bUserInteraction is
         /// the value ProcessEvent checks and is kept in step with AllowUserInteraction.
@@ -43,7 +41,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         /// Holds the result of the last ProcessEvent call.
         /// </summary>
         [NonSerialized]
-        internal bool m_bCurrentStateChanged;
+        internal bool m_bRefreshDraw = true;
         [NonSerialized]
         internal bool m_bOwnerAvailable;
         [NonSerialized]
@@ -261,11 +259,11 @@ namespace ElvaRo.WPF.ChartingMVVM
             m_userInteractiveDeviceEventType = userInteractiveDeviceEventType;
             // The pointer position comes from the parent, not from the event args, and the cast
             // drops any fraction.
-            Double2 p = this.m_chart.m_position;
+            Double2 p = this.m_chart.m_d2UserInteractiveDeviceEventCoord;
             int x = (int)p.X;
             int y = (int)p.Y;
 
-            m_bCurrentStateChanged = false;
+            m_bRefreshDraw = false;
 
             // On a button press the last position is set to the press position, so the movement
             // measured from the press starts at zero.
@@ -292,13 +290,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_interactionState = InteractionState.Idle;
                 return false;
             }
-            // Read forces the pointer to count as over and ForceOff as outside; any other event
-            // type is decided by hit testing in pixels, since useDIP is left false.
-            if (eventType == EventType.Read)
+            // Take forces the pointer to count as over and NotOver as outside; any other status
+            // is decided by hit testing in pixels, since useDIP is left false.
+            if (eventType == global::ElvaRo.Common.InternalEnums.PositionOverStatus.Take)
             {
                 m_bMouseIsOver = true;
             }
-            else if (eventType == EventType.ForceOff)
+            else if (eventType == global::ElvaRo.Common.InternalEnums.PositionOverStatus.NotOver)
             {
                 m_bMouseIsOver = false;
             }
@@ -314,8 +312,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 HandleNotOver();
             }
 
-            m_bCurrentStateChanged = IsInteractionStateChanged();
-            return m_bCurrentStateChanged;
+            m_bRefreshDraw = IsInteractionStateChanged();
+            return m_bRefreshDraw;
         }
 
 
@@ -502,7 +500,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 if (m_chart.m_chartOptions.m_bAllowInternalMouseCursorChange)
                 {
-                    this.m_chart._SetChartCursor(cursor);
+                    this.m_chart.SetCustomMouseCursor(cursor);
                 }
             }
         }

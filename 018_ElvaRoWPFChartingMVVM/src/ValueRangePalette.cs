@@ -388,6 +388,22 @@ namespace ElvaRo.WPF.ChartingMVVM {
 			}
 		}
 
+		// TypeProperty/OnTypeChanged: joined from 016 ValueRangePalette.cs :390-402 (018/017 WaterfallSeries3D set the palette type
+		// with SetCurrentValue(ValueRangePalette.TypeProperty, m_type) after writing m_type).
+		/// <summary> Palette coloring type as a dependency property: the bindable series set it with SetCurrentValue to keep it
+		/// in step with m_type (WaterfallSeries3D.CreatePalette); a change is taken into m_type and reported like the Type setter. </summary>
+		public static readonly System.Windows.DependencyProperty TypeProperty = System.Windows.DependencyProperty.Register("Type", typeof(PaletteType),
+			typeof(ValueRangePalette), new System.Windows.PropertyMetadata(PaletteType.Gradient, OnTypeChanged));
+
+		private static void OnTypeChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e) {
+			ValueRangePalette palette = (ValueRangePalette)d;
+			PaletteType newType = (PaletteType)e.NewValue;
+			if (palette.m_type == newType)
+				return;
+			palette.m_type = newType;
+			palette.ChildPropertyChanged(palette, palette, 0, "");
+		}
+
 		/// <summary> Palette coloring type. </summary>
 		[Description("Palette coloring type.")]
 		public PaletteType Type {

@@ -422,8 +422,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             {
                 DataCursor.ResultTable table = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.ResultTable;
                 // Both table fonts are rebuilt because the table cannot tell which one changed.
-                table.m_titleFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
-                table.m_dataRowFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
+                table.m_titleFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_titleFont);
+                table.m_dataRowFontRD = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(table.m_dataRowFont);
             }
             else if (((IChartNodeInt)x).Parent is DataCursor.DataCursor)
             {

@@ -235,13 +235,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 // camTargetDir is scaled to 1.5 times the camera-to-target distance here but is
                 // normalized again before its next use in ApplyWheelChangeOnTarget, so this length
                 // does not affect the wheel step.
-                var distance = Vector3.Distance(previousLocation, ownerView.m_camera.m_vLocation);
+                var distance = Vector3.Distance(previousLocation, ownerView.m_camera.relativeViewPos);
                 camTargetDir.Normalize();
                 camTargetDir.X *= (distance * 1.5f);
                 camTargetDir.Y *= (distance * 1.5f);
                 camTargetDir.Z *= (distance * 1.5f);
 
-                var camToChartPosition = previousLocation - ownerView.m_camera.m_vLocation;
+                var camToChartPosition = previousLocation - ownerView.m_camera.relativeViewPos;
                 camTargetPlane = new Plane(previousLocation, camToChartPosition);
 
                 // The drag keeps the target's distance from the camera: the pick ray is cut by a
@@ -393,11 +393,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             if (m_ddTargetProjection != null)
                 ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddTargetProjection);
 
-            m_ddTargetProjection = ownerView.m_internalComponents.m_rd.NewLineStrip3D(points, true, (float)m_lineStyleTargetCrosshair.m_dWidth,
-                WelveLio.INTERNAL_VISUAL_CIRCULAR_Z_INDEX, (enumLinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
-                m_lineStyleTargetCrosshair.m_iPatternScale, (enumAntiAliasing)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
-                m_lineStyleTargetCrosshair.m_semiColor,
-                m_lineStyleTargetCrosshair.m_bMouseInteraction);
+            m_ddTargetProjection = ownerView.m_chart.m_rd.MakeLineDrawData3D(points, true, (float)m_lineStyleTargetCrosshair.m_dWidth,
+                global::ElvaRo.RenderingDefinitions.LineOptimization.Hairline, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern,
+                m_lineStyleTargetCrosshair.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing,
+                m_lineStyleTargetCrosshair.m_color,
+                m_lineStyleTargetCrosshair.m_enumJointMitering);
         }
 
 
@@ -405,12 +405,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// Returns the target position in screen pixels. Without an owner an axis-value target
         /// falls back to (0, 0).
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double x, double y, int customTargetPageIndex = 0)
+        internal override PointFloat GetTargetCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
             if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
             {
                 if (m_owner == null)
-                    return new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+                    return new PointFloat(0, 0);
 
                 View3D ownerView = m_owner as View3D;
                 var targetAxisPosX = m_xAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dX, ownerView.m_dimensions.m_dWidth);
@@ -418,11 +418,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 var targetAxisPosZ = m_zAxis3D.AxisValueToCoord(m_pnTargetAxisValues.m_dZ, ownerView.m_dimensions.m_dDepth);
 
                 var targetScreenCoord = ownerView.Convert3DWorldCoordToScreenCoordVector(new Vector3(targetAxisPosX, targetAxisPosY, targetAxisPosZ));
-                return new ElvaRo.RenderingDefinitions.PointFloat(targetScreenCoord.X, targetScreenCoord.Y);
+                return new PointFloat(targetScreenCoord.X, targetScreenCoord.Y);
             }
             else
             {
-                return new ElvaRo.RenderingDefinitions.PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
+                return new PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
             }
         }
 
@@ -432,12 +432,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         /// m_pnLocationScreenCoords, so a later switch to screen coordinates keeps the label where
         /// it was drawn.
         /// </summary>
-        internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double x, double y, int customTargetPageIndex = 0)
+        internal override PointFloat GetLocationCoordinate(double x, double y, int customTargetPageIndex = 0)
         {
-            ElvaRo.RenderingDefinitions.PointFloat localLocation = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+            PointFloat localLocation = new PointFloat(0, 0);
 
             if (m_owner == null)
-                return default(ElvaRo.RenderingDefinitions.PointFloat);
+                return default(PointFloat);
 
             if (m_locationCoordSystem == CoordinateSystem.AxisValues && m_owner is View3DBase)
             {
@@ -450,7 +450,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_pnLocationScreenCoords.m_dX = screenCoord.X;
                 m_pnLocationScreenCoords.m_dY = screenCoord.Y;
 
-                return new ElvaRo.RenderingDefinitions.PointFloat(screenCoord.X, screenCoord.Y);
+                return new PointFloat(screenCoord.X, screenCoord.Y);
             }
             else if (m_locationCoordSystem == CoordinateSystem.ScreenCoordinates)
             {

@@ -399,7 +399,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         protected override void AdjustLocationAxisValueByUser(int sweepPageIndex)
         {
             PointFloat offset;
-            offset = m_pnLocationRenderOffset;
+            offset = m_pnRenderLocationCoordOnMouseDown0;
 
             if (m_axisPolar != null)
             {

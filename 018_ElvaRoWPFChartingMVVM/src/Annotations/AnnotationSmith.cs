@@ -102,6 +102,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
         #region offset
                 
+        // Declared nowhere; 016 AnnotationSmith.SetSubNodeOwners (:109) never tests a batch flag, so it is false (lead's
+        // init-only flag rule).
+        [NonSerialized]
+        internal bool m_isBatchUpdating;
         internal override bool SetSubNodeOwners(IChartNodeInt sender)
         {
             if (m_isBatchUpdating)
@@ -297,7 +301,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
             // The earlier zero assignments are overwritten; the snap offset comes from the base
             // class.
-            ptSnap = m_snapOffset;
+            ptSnap = m_pnRenderLocationCoordOnMouseDown0.ToRenderingType();
 
 
             //set axis values

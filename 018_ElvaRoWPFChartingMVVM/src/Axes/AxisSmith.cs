@@ -39,6 +39,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 		public AxisSmith(Views.ViewSmith.ViewSmithBase owner) : base(owner) { }
 
+		// Set when the chart creates the axis itself; declared nowhere in the flavour (016 AxisRoundBase :998; AxisXYBase holds
+		// the same flag for the XY axes).
+		internal bool m_bCreatedInternally;
+
 		internal AxisSmith(Views.ViewSmith.ViewSmithBase owner, bool createdInternally) : base(owner)
 		{
 			this.m_bCreatedInternally = true;
@@ -211,7 +215,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 			CircleRadiusesReal = null;
 			CircleCenterPointsImg = null;
 			CircleCenterPointsReal = null;
-			if (GridType == GridTypeSmith.Normal)
+			if (GridType == GridTypeSmith.Distance)
 			{
 				// In Normal mode Real and Img share one tree update, so a change on either side
 				// rebuilds both.

@@ -670,7 +670,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                             // The pixel distance is divided by m_View.anaug to make the drag
                             // independent of chart size. Only the magnitude is used here; the sign
                             // of dMouseDiff picks the branch below.
-                            var dNormalizedMouseDiff = Math.Abs(dMouseDiff / m_View.anaug);
+                            var dNormalizedMouseDiff = Math.Abs(dMouseDiff / m_View.mtyiv);
                             if (dMouseDiff < 0)
                             {         
                                 // Dragging one way shrinks the reference linearly: with a start

@@ -20,6 +20,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal bool m_bCachedTopAndHeight;
 		internal float m_fAxisWidth = -1;
 		internal float m_fCachedHeight;
+		// Grid strip fill colour read by the chart's Y grid-strip pass (first commit anflq); no property sets it, so the strips draw
+		// transparent (016 AxisY :27-29; 017 AxisX :70 holds the same for X).
+		[System.NonSerialized]
+		internal ElvaRo.RenderingDefinitions.ColorRD m_colorGrid;
 		internal float m_fCachedTop;
 		#region Dependency Property base references
 		/// <summary>  
@@ -4049,7 +4053,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 
 						#endregion
 
-						if (polygonSeries.ancqq(out minimum, out maximum,
+						if (polygonSeries.IntegrationCalculateForPolygonSegment(out minimum, out maximum,
 							series.m_axisX.m_dMinimum, series.m_axisX.m_dMaximum, IgnoreZeros))
 						{
 							Ranges[index].Maximum =

@@ -24,8 +24,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			ViewXY viewXY = Owner.Target as ViewXY;
 			base.OnCollectionChanged(sender, e);
-			viewXY.SetAxisPositioningIndexs();
-			viewXY.OnAxisLocationChanged();
+			viewXY.CheckAndUpdateSeriesYAxis();
+			viewXY.UpdateAnnotationsAxisYValues();
 		}
 		#endregion
 	}

@@ -531,7 +531,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
             if(m_bShowTrackingPoint) RenderTrackingPoint(engine);
             if(m_bShowLabels) RenderLabels(engine);
             // The table is skipped when it has no rows, even if ShowResultTable is set.
-            if(m_bShowResultTable && 0 < m_results.m_listSeriesData.Count) {
+            if(m_bShowResultTable && 0 < m_results.m_entries.Count) {
                 float w = (float)m_results.m_border.m_dWidth;
                 RectangleRD anProjectLocationRect = m_resultTableRect;
                 // An outer border moves the box right by w and up by w. Example: w 2 and location
@@ -588,9 +588,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                 var aRelativeRowOrigin = new PointFloat(0.5f, 0.5f);
                 // Holds the fixed left X of the rows. Every title and item row restarts from it.
                 var aRowWidth = aCurrentLocation.X;
-                for(var rkRndCounter = 0; rkRndCounter < m_results.m_listSeriesData.Count; rkRndCounter++) {
-                    var rk = m_results.m_listSeriesData[rkRndCounter];
-                    var anRenderPosition = rk.anesc;
+                for(var rkRndCounter = 0; rkRndCounter < m_results.m_entries.Count; rkRndCounter++) {
+                    var rk = m_results.m_entries[rkRndCounter];
+                    var anRenderPosition = rk.TitleBounds;
                     anRenderPosition.X = aRowWidth;
                     anRenderPosition.Y = aCurrentLocation.Y;
                     anRenderPosition.Width = (float)(anProjectLocationRect.Width - m_results.m_padding.Left-m_results.m_padding.Right);
@@ -600,11 +600,11 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     anRenderPosition.Height = anRenderPosition.Height + 8f;
                     var arrowRndSize = new SizeFloat(anProjectLocationRect.Width, anRenderPosition.Height / 4f);
                     var rkseriesColor = ColorRD.Transparent;
-                    var rkultrathinseriescolor = GetIndicatorColor(rk.amwkw);
+                    var rkultrathinseriescolor = GetIndicatorColor(rk.Series);
                     // The indicator colour always comes from GetIndicatorColor. Title and value
                     // text use either the series title colour or the shared anerh colour.
                     if(m_results.m_bUseSeriesTitleColor) {
-                        rkseriesColor = GetTitleColor(rk.amwkw);
+                        rkseriesColor = GetTitleColor(rk.Series);
                     } else {
                         rkseriesColor = m_results.m_textColor;
                     }
@@ -644,9 +644,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     var aRowCaptionProps = new TextDrawingProperties(
                         this,
                         null,
-                        rk.amvvi,
+                        rk.Title,
                         rotatedBasePoint,
-                        m_results.m_titleFontShared,
+                        m_results.m_titleFontRD,
                         rkseriesColor,
                         CaptionAlignment.Center,
                         CaptionAlignment.Center,
@@ -664,16 +664,16 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     // the column line and the separator are skipped.
                     if(!m_results.EqualsNext(rkRndCounter)) {
                         aCurrentLocation.Y += 2;
-                        var rowKeyWidth = rk.anesd;
+                        var rowKeyWidth = rk.RowTitleWidth;
 
                         var colWidth = aRowWidth;
                         // Within an item, the key starts 4 px right of the row left. Each value
                         // starts ValueOffset + 4 px after the previous start, with no text width
                         // added. Y then moves down by anerz, and X returns to the row left.
-                        foreach(var rowItem in rk.anesb) {
+                        foreach(var rowItem in rk.Rows) {
                             colWidth = aCurrentLocation.X;
                             aCurrentLocation.X = colWidth + 4f;
-                            var rowItemAnRenderPosition = engine.MeasureString(rowItem.anery, m_results.m_dataRowFontShared);
+                            var rowItemAnRenderPosition = engine.MeasureString(rowItem.Title, m_results.m_dataRowFontRD);
                             rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
                             AxisRoundBase.PointToOriginalRotation(finalDisplacement, ref rotatedBasePoint, anRotationAngleR);
                             rotatedBasePoint += aRotationPoint;
@@ -681,9 +681,9 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             var aColKeyCaptionProps = new TextDrawingProperties(
                                 this,
                                 null,
-                                rowItem.anery,
+                                rowItem.Title,
                                 rotatedBasePoint,
-                                m_results.m_dataRowFontShared,
+                                m_results.m_dataRowFontRD,
                                 rkseriesColor,
                                 CaptionAlignment.Center,
                                 CaptionAlignment.Center,
@@ -694,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                             aCurrentLocation.X += rowKeyWidth;
 
                             for(int valueItrK = 0; valueItrK < rowItem.Values.Count; valueItrK++) {
-                                rowItemAnRenderPosition = engine.MeasureString(rowItem.Values[valueItrK], m_results.m_dataRowFontShared);
+                                rowItemAnRenderPosition = engine.MeasureString(rowItem.Values[valueItrK], m_results.m_dataRowFontRD);
                                 aCurrentLocation.X += ResultTable.ValueOffset + 4f;
 
                                 rotatedBasePoint = aCurrentLocation + new PointFloat(rowItemAnRenderPosition.Size.Width / 2f, rowItemAnRenderPosition.Size.Height / 2f);
@@ -706,7 +706,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                                     null,
                                     rowItem.Values[valueItrK],
                                     rotatedBasePoint,
-                                    m_results.m_dataRowFontShared,
+                                    m_results.m_dataRowFontRD,
                                     rkseriesColor,
                                     CaptionAlignment.Center,
                                     CaptionAlignment.Center,
@@ -715,7 +715,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
                                 engine.DrawRotatedString(aValueCaptionProps);
                             }
-                            aCurrentLocation.Y += rowItem.anerz;
+                            aCurrentLocation.Y += rowItem.Height;
                             aCurrentLocation.X = colWidth;
                         }
                         // The vertical line sits at rowKeyWidth + ValueOffset from the row left.
@@ -744,7 +744,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
 
                         // Separators are drawn only between rows, never after the last one. They
                         // span the title row's width.
-                        if(1 < m_results.m_listSeriesData.Count && rkRndCounter < m_results.m_listSeriesData.Count - 1) {
+                        if(1 < m_results.m_entries.Count && rkRndCounter < m_results.m_entries.Count - 1) {
                             var aSeparatorLineStart = new PointFloat(anRenderPosition.X, aCurrentLocation.Y);
                             var aSeparatorLineEnd = new PointFloat(anRenderPosition.Right, aCurrentLocation.Y);
 

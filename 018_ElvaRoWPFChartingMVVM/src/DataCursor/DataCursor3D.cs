@@ -443,7 +443,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             engine.SetClipRect(viewport);
             m_view.CalcCameraProjectionScaling();
             engine.PrepareFor3D(m_view.m_bUseFlatShading);
-            engine.SetViewAndProjectionMatrix(m_view.m_camera.m_viewAndProjMtx);
+            engine.SetViewAndProjectionMatrix(m_view.m_camera.matViewProjection);
             engine.EnableAntiAlias(true);
             engine.SetRenderState<Cull>(global::ElvaRo.RenderingDefinitions.RenderState.CullMode, Cull.None);
             // Floor points are set up only for the full setup used by the tracking point. The
@@ -451,7 +451,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (fullSetup)
             {
                 ElvaRo.WPF.BindableCharting.RDLight3DList pointsForFloor = LightningChart.amxrn(m_view);
-                engine.SetLighting(pointsForFloor, m_view.m_camera.m_vLocation);
+                engine.SetLighting(pointsForFloor, m_view.m_camera.relativeViewPos);
             }
 
             // amtbt and the two render states depend on the same flag, so the full and partial
@@ -570,8 +570,8 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             if (engine.CurrentEffectLoaded())
             {
                 engine.CurrentEffectSetTechnique(global::tastd.anfys(33226));
-                engine.CurrentEffectSetValue(global::tastd.anfys(33278), m_view.m_camera.m_viewAndProjMtx);
-                engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.m_vLocation);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33278), m_view.m_camera.matViewProjection);
+                engine.CurrentEffectSetValue(global::tastd.anfys(33258), m_view.m_camera.relativeViewPos);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33054), 0);
                 engine.CurrentEffectSetValue(global::tastd.anfys(33026), 0);
                 engine.CurrentEffectSetValue<SharpDX.Mathematics.Interop.RawColor4>(global::tastd.anfys(33072), ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.ToRawColor4(color));
@@ -674,7 +674,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             PointDouble3D nearestValue = PointDouble3D.NaN;
             List<IDataCursor<PointDouble3D>> equalMatches = new List<IDataCursor<PointDouble3D>>(10);
             float nearestCameraDistance = float.MaxValue;
-            SharpDX.Vector3 cameraPosition = m_view.m_camera.m_vLocation;
+            SharpDX.Vector3 cameraPosition = m_view.m_camera.relativeViewPos;
 
             foreach (IDataCursor<PointDouble3D> candidate in trackables)
             {

@@ -350,7 +350,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             }
             IList<IDataCursor<PointDouble3D>> cursorSeries = new List<IDataCursor<PointDouble3D>>();
 
-            List<RoundItemBase> seriesList = m_chart.ViewPolar.GetPointLineSeriesRound();
+            List<RoundItemBase> seriesList = m_chart.ViewPolar.GetAllSeries();
             m_results.ClearEntries();
             foreach (RoundItemBase serie in seriesList)
             {

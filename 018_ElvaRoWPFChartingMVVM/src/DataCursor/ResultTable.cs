@@ -22,7 +22,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/ResultTable.cs: fields this class reads and never declared.
         internal SharedFont m_dataRowFontShared;
         internal SharedFont m_titleFontShared;
-        internal List<SeriesData> m_listSeriesData;
         #region PRIVATE DATA
         /// <summary>
         /// Horizontal offset shared by value columns.

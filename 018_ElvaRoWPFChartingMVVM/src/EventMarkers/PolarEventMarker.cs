@@ -143,7 +143,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
             {
                 // The drag offset keeps the grab point fixed relative to the marker, so it does
                 // not jump to the cursor.
-                PointFloat manipulatedP = new PointFloat(x + m_iMouseMoveOffsetFromDownX, y + m_iMouseMoveOffsetFromDownY);
+                ElvaRo.RenderingDefinitions.PointFloat manipulatedP = new ElvaRo.RenderingDefinitions.PointFloat(x + m_iMouseMoveOffsetFromDownX, y + m_iMouseMoveOffsetFromDownY);
                 
                 if (SnapToClosestPoint != MarkerSnapToType.None)
                 {
@@ -152,10 +152,10 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                         // In All mode the first call finds the closest series in the view, the
                         // marker moves to that series' axis, and the call is repeated so the point
                         // is computed on the new axis.
-                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
+                        m_axisPolar.m_ViewBase.FindClosestPoint(new ElvaRo.RenderingDefinitions.PointFloat(x, y), ref manipulatedP);
                         m_iAssignPolarAxisIndex = m_axisPolar.m_ViewBase.seriesFound.m_iAssignPolarAxisIndex;
                         m_axisPolar = m_axisPolar.m_ViewBase.seriesFound.m_axisPolar;
-                        m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), ref manipulatedP);
+                        m_axisPolar.m_ViewBase.FindClosestPoint(new ElvaRo.RenderingDefinitions.PointFloat(x, y), ref manipulatedP);
                     }
                     else
                     {
@@ -170,7 +170,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
                                 
                                 // The snapped point uses the raw cursor position, so the drag
                                 // offset is not applied while snapping.
-                                manipulatedP = m_axisPolar.m_ViewBase.ComputeValueFromDrawingPointX(new PointFloat(x, y), seriesFound, out double dDist2);
+                                manipulatedP = m_axisPolar.m_ViewBase.FindClosestPoint(new ElvaRo.RenderingDefinitions.PointFloat(x, y), seriesFound, out double dDist2);
                             }
                     }
                 }
@@ -179,7 +179,7 @@ namespace ElvaRo.WPF.ChartingMVVM.EventMarkers
 
                 // Half the graph width is used as the radius of the polar area when converting the
                 // point to an angle and amplitude.
-                this.m_axisPolar.CoordToValue(manipulatedP.X, manipulatedP.Y, m_axisPolar.m_dGraphWidth / 2.0, out angleRad, out nuevoAmplitude, false);
+                this.m_axisPolar.CoordToValue(manipulatedP.X, manipulatedP.Y, m_axisPolar.m_dGridDiameterMax / 2.0, out angleRad, out nuevoAmplitude, false);
 
                 // invalidate, and with it the PositionChanged event, runs only when the position
                 // actually changes.

@@ -1010,6 +1010,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Extensions
 			}
 		}
 
+		// IsProcessed: declared nowhere; written from its callers (the chart's mouse handlers, LanneRen.4, test it per button
+		// while ChartOptions.m_bCaptureMouse is set): true when that button's state in the args is Pressed (the map above).
+		internal static bool IsProcessed(this MouseEventArgs this_, UserInteractiveDeviceButton button)
+		{
+			switch(button)
+			{
+				case UserInteractiveDeviceButton.Primary: return this_.LeftButton == MouseButtonState.Pressed;
+				case UserInteractiveDeviceButton.Secondary: return this_.RightButton == MouseButtonState.Pressed;
+				case UserInteractiveDeviceButton.Tertiary: return this_.MiddleButton == MouseButtonState.Pressed;
+				case UserInteractiveDeviceButton.Other1: return this_.XButton1 == MouseButtonState.Pressed;
+				case UserInteractiveDeviceButton.Other2: return this_.XButton2 == MouseButtonState.Pressed;
+				default: return false;
+			}
+		}
+
 		internal static CoordXY ToCoordXY(this System.Windows.Point point, bool toPixels = false)
 		{
 			// With toPixels set, DIP coordinates are scaled to device pixels per axis.

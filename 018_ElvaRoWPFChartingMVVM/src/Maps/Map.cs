@@ -3068,6 +3068,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 		{
 			get { return m_iMouseOverMapItemLayer; }
 		}
+		// Joined from 016 Maps/Map.cs :2657-2663: the views' hover code (018 ViewXY.5, 017 ViewXY.6, first commit) sets the layer index
+		// with SetCurrentValue(UserInteractiveDeviceOverMapItemLayerProperty, layer).
+		/// <summary> The view sets the layer index of the hovered item through this property (ViewXY.6 SetCurrentValue). </summary>
+		public static readonly System.Windows.DependencyProperty UserInteractiveDeviceOverMapItemLayerProperty =
+			System.Windows.DependencyProperty.Register("UserInteractiveDeviceOverMapItemLayer", typeof(int), typeof(Map), new System.Windows.PropertyMetadata(-1, UserInteractiveDeviceOverMapItemLayerChanged));
+		internal static void UserInteractiveDeviceOverMapItemLayerChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			((Map)d).m_iMouseOverMapItemLayer = (int)e.NewValue;
+		}
 		/// <summary>
 		/// Map layers.
 		/// </summary>

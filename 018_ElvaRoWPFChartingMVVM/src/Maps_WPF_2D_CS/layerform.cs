@@ -9,7 +9,7 @@ namespace Maps_WPF_2D_CS
 {
     internal partial class layerform : Form
     {
-        private List<hierarchy> items;
+        private List<ShapeFileReader.Row> items;
         private int selectedLayerIndex = -1;
         [NonSerialized]
         private Encoding encoding = Encoding.UTF8;
@@ -76,7 +76,7 @@ namespace Maps_WPF_2D_CS
             this.cdColorDialog.CustomColors = new int[] { 0x8cc6c6, 0x58abab, 0xff8000, 0xc08000 };
         }
 
-        internal void SetAndFillLayerListData(List<hierarchy> areadata)
+        internal void SetAndFillLayerListData(List<ShapeFileReader.Row> areadata)
         {
             this.items = areadata;
 
@@ -85,7 +85,7 @@ namespace Maps_WPF_2D_CS
             // entry only, so every entry is expected to share that field order.
             if (0 < areadata.Count)
             {
-                string[] strs = areadata[0].fieldnames.ToArray();
+                string[] strs = areadata[0].rows.ToArray();
 
                 this.checklistboxitems.Items.AddRange(strs);
                 this.comboAreaType.Items.AddRange(strs);
@@ -185,9 +185,9 @@ namespace Maps_WPF_2D_CS
 
                 // The name is matched against the first entry's field names, so a name that
                 // appears twice resolves to its first position.
-                for (int i = 0; i < items[0].fieldnames.Count; i++)
+                for (int i = 0; i < items[0].rows.Count; i++)
                 {
-                    if (items[0].fieldnames[i] == selected)
+                    if (items[0].rows[i] == selected)
                     {
                         selectedindex = i;
                         break;
@@ -199,7 +199,7 @@ namespace Maps_WPF_2D_CS
 
                 for (int i = 0; i < items.Count; i++)
                 {
-                    areas.Add(encoding.GetString(items[i].rawareaname[selectedindex]));
+                    areas.Add(encoding.GetString(items[i].bytesRecords[selectedindex]));
                 }
 
                 this.checkedlistboxAreas.Items.Clear();
@@ -253,18 +253,18 @@ namespace Maps_WPF_2D_CS
                     {
                         // The area list index i is used to index items, which holds only while the
                         // area list was built from items in the same order, one row per entry.
-                        for (int j = 0; j < items[i].fieldnames.Count; j++)
+                        for (int j = 0; j < items[i].rows.Count; j++)
                         {
                             if (!switchitem)
                             {
-                                if ((items[i].fieldnames[j] == descriptionname) &&
-                                   (encoding.GetString(items[i].rawareaname[j]) == str))
+                                if ((items[i].rows[j] == descriptionname) &&
+                                   (encoding.GetString(items[i].bytesRecords[j]) == str))
                                     checkedlistboxAreas.SetItemChecked(i, true);
                             }
                             else
                             {
-                                if ((items[i].fieldnames[j] == descriptionname) &&
-                                    (encoding.GetString(items[i].rawareaname[j]) != str))
+                                if ((items[i].rows[j] == descriptionname) &&
+                                    (encoding.GetString(items[i].bytesRecords[j]) != str))
                                     checkedlistboxAreas.SetItemChecked(i, true);
                             }
                         }

@@ -811,10 +811,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         // seriesMaxValueCount - 1 gaps; with one value per series this divides by
                         // zero and gives infinity or NaN.
                         groupSpacing = (view.m_dimensions.m_dWidth - view.m_barViewOptions.m_dBarSeriesTotalWidth) / (seriesMaxValueCount - 1.0);
-                        double num6 = m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
+                        double num6 = m_aValues[valueIndex].m_status.m_dBarWidthSum + (seriesVisibleCount - 1.0) * barSpacing + ((0.0 < seriesVisibleCount) ? groupSpacing : 0.0);
                         // The group's left edge in pixels scales its index by width per group,
                         // then is changed to world units with worldPerPixel.
-                        double num7 = m_aValues[valueIndex].m_barGroupData.amzka * view.m_dimensions.m_dWidth / seriesMaxValueCount;
+                        double num7 = m_aValues[valueIndex].m_status.m_dX * view.m_dimensions.m_dWidth / seriesMaxValueCount;
                         groupStep = num6 * worldPerPixel;
                         groupOffset = (groupSpacing / 2.0 + m_dBarWidth / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing) * worldPerPixel;
                         x = m_axisX.m_dMinimum + groupOffset + num7 * worldPerPixel;
@@ -847,7 +847,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     {
                         // Bars sharing an X value are centred on that X: shift left by half the
                         // total group width, then right to this bar's own slot.
-                        double num2 = ((0.0 - (m_aValues[valueIndex].m_barGroupData.amzkd + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
+                        double num2 = ((0.0 - (m_aValues[valueIndex].m_status.m_dBarWidthSum + (seriesVisibleCount - 1.0) * barSpacing)) / 2.0 + m_aValues[valueIndex].m_dDrawCumulativeGroupWidth + m_aValues[valueIndex].m_dDrawGroupIndex * barSpacing + m_dBarWidth / 2.0) * worldPerPixel;
                         x += num2;
                         barWidth = (float)m_dBarWidth;
                         baseY = m_dBaseLevel;
@@ -865,8 +865,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     // Stretched stacking rescales both offset and height by StackSum divided by
                     // the stored group total, so each stack reaches the same total; a zero total
                     // gives infinity or NaN.
-                    baseY += m_aValues[valueIndex].m_dDrawStartY * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_barGroupData.m_dYAbsValuesSum;
-                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_barGroupData.m_dYAbsValuesSum;
+                    baseY += m_aValues[valueIndex].m_dDrawStartY * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_status.m_dYAbsValuesSum;
+                    y = m_aValues[valueIndex].Y * view.m_barViewOptions.m_dStackSum / m_aValues[valueIndex].m_status.m_dYAbsValuesSum;
                     break;
             }
         }
@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     case BarViewGrouping3D.StackedStretchedToSum:
                         {
                             BarDrawItemData3D barDrawData3D = new BarDrawItemData3D(this, BarDrawItemType3D.Title);
-                            double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_barGroupData.m_dYAbsValuesSum / 2.0;
+                            double num13 = m_dBaseLevel + m_aValues[0].m_dDrawStartY * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.m_dYAbsValuesSum + m_aValues[0].Y * view3D.m_barViewOptions.m_dStackSum / m_aValues[0].m_status.m_dYAbsValuesSum / 2.0;
                             SharpDX.Vector3 vector3 = view3D.Point3DToCoordW(m_axisX.m_dMinimum, num13, m_axisZ.m_dMinimum, this);
                             SharpDX.Vector3 position3 = new SharpDX.Vector3((float)(vector3.X + m_title.m_worldOffset.X), (float)(vector3.Y + m_title.m_worldOffset.Y), (float)(vector3.Z + m_title.m_worldOffset.Z));
                             barDrawData3D.Bounds.Minimum = position3;
@@ -1343,7 +1343,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
         public override bool LoadFromCSV(string file, SeparatorCSV separator)
         {
-            if (!ChartTools.amyox(file))
+            if (!ChartTools.FileExists(file))
             {
                 return false;
             }
@@ -1366,8 +1366,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 list.Add(barSeriesValue3D);
                 return true;
             }
-            ChartTools.rulfc reader = new ChartTools.rulfc(readRow);
-            if (ChartTools.amypa(file, separator, reader).Item1)
+            ChartTools.CsvLineReader reader = new ChartTools.CsvLineReader(readRow);
+            if (ChartTools.ReadCsvFile(file, separator, reader).Item1)
             {
                 // Values are replaced only when the reader reports success; assigning Values sets
                 // the count to the list size and rebuilds draw data.

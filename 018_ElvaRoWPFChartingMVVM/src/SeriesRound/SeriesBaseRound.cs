@@ -326,7 +326,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 
 			// A drag whose pointer is no longer over the series ends on a click, double click or
 			// button-up. The state returns to Idle, a redraw is flagged, and the event is handled.
-			if ((this.m_interactionState == UserInteractiveObject.InteractionState.Drag) && (!this.m_bMouseOver))
+			if ((this.m_interactionState == UserInteractiveObject.InteractionState.Drag) && (!this.m_bMouseIsOver))
 			{
 				if (deviceEventType == UserInteractiveDeviceEventType.ButtonClicked || deviceEventType == UserInteractiveDeviceEventType.ButtonDoubleClicked
                     || deviceEventType == UserInteractiveDeviceEventType.ButtonUp)

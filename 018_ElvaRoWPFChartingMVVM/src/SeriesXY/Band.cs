@@ -667,7 +667,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             if (!m_bVisible || !m_bUserInteraction)
             {
                 m_interactionState = InteractionState.Idle;
-                m_bMouseOver = false;
+                m_bMouseIsOver = false;
                 m_bMouseOverResizeEdge = false;
                 m_bNowResizingBeginEdge = false;
                 m_bNowResizingEndEdge = false;

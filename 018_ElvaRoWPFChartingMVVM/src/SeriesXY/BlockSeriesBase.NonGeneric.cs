@@ -176,6 +176,42 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 ChildPropertyChanged(this, this, 0u, "");
             }
         }
+        // SeriesEventMarkersProperty and its callback joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/BlockSeriesBase.NonGeneric.cs:130-163
+        // (the WPF form of this property; SampleDataBlockSeries sets it with SetCurrentValue).
+        public static readonly System.Windows.DependencyProperty SeriesEventMarkersProperty =
+            System.Windows.DependencyProperty.Register("SeriesEventMarkers", typeof(SeriesEventMarkerList), typeof(BlockSeriesBase), new System.Windows.PropertyMetadata((SeriesEventMarkerList)null, SeriesEventMarkersChanged));
+        internal static void SeriesEventMarkersChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            var impl = (BlockSeriesBase)d;
+            // The outgoing markers are disposed before replacing the list. A null assignment
+            // is stored as an empty list, so the field is never left null.
+            var value = (SeriesEventMarkerList)e.NewValue;
+            if (impl.m_listSeriesEventMarkers == value)
+                return;
+            if (impl.m_listSeriesEventMarkers != null)
+            {
+                foreach (SeriesEventMarker oldMarker in impl.m_listSeriesEventMarkers)
+                {
+                    oldMarker.Dispose();
+                }
+            }
+            impl.m_listSeriesEventMarkers = value;
+            if (impl.m_listSeriesEventMarkers != null)
+            {
+                foreach (SeriesEventMarker eventMarker in impl.m_listSeriesEventMarkers)
+                {
+                    if (eventMarker != null)
+                    {
+                        eventMarker.SetSubNodeOwners(impl);
+                    }
+                }
+            }
+            else
+            {
+                impl.m_listSeriesEventMarkers = new SeriesEventMarkerList();
+            }
+            impl.InvalidateChart(0u, "");
+        }
         /// <summary>
         /// Tells how often the source data is cleared when using X axis scroll mode.
         /// </summary>

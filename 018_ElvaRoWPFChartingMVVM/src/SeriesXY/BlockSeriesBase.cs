@@ -1074,7 +1074,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         /// <param name="showCursorIdle"></param>
         /// <param name="ignoreThisZOrder"></param>
         /// <returns>True: If event was handled.</returns>
-        internal override bool MouseInteractionSeriesRender(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEvent, KeyPressing enumUpDown, bool forcedEventProcessing, bool showCursorIdle, bool ignoreThisZOrder)
+        internal override bool InteractiveDeviceStateChanged(UserInteractiveDeviceEventArgs e, UserInteractiveDeviceEventType enumEvent, global::ElvaRo.Common.InternalEnums.PositionOverStatus enumUpDown, bool forcedEventProcessing, bool showCursorIdle, bool ignoreThisZOrder)
         {
             // Hidden lines, or lines with interaction turned off, never handle mouse events.
             if (!m_bVisible || !m_bUserInteraction)

@@ -42,10 +42,10 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         internal DrawData              m_vboIndicesSecondary;
 
         [NonSerialized]
-        internal OpenGLTessellatorIndexBufferBase              m_indexBuffer;
+        internal global::ElvaRo.RenderingEngine.DrawData              m_indexBuffer;
 
         [NonSerialized]
-        internal OpenGLTessellatorIndexBufferBase              m_indexBufferSecondary;
+        internal global::ElvaRo.RenderingEngine.DrawData              m_indexBufferSecondary;
 
         [NonSerialized]
         internal float                          m_fScaleX;
@@ -409,13 +409,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The primary-view rectangle list is indexed by the X axis value of anfhz; the
                 // list grows by one entry when that index is new, otherwise the slot is
                 // overwritten.
-                if (rcs.Count < m_axisX.anfhz + 1)
+                if (rcs.Count < m_axisX.m_iVisibleRangeIndex0 + 1)
                 {
                     rcs.Add(rc);
                 }
                 else
                 {
-                    rcs[m_axisX.anfhz] = rc;
+                    rcs[m_axisX.m_iVisibleRangeIndex0] = rc;
                 }
             }
             else
@@ -447,7 +447,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     i = m_iCursoredRow;
                     k = m_iCursoredCol;
                 }
-                if (ancmb != null)
+                if (m_aFastValuesData != null)
                 {
                     // With FromSurfacePoints fill only the colour is taken from the colour array;
                     // otherwise only the value is taken, leaving the other output as it was.
@@ -460,7 +460,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     }
                     else
                     {
-                        m_dCursoredValue = ancmb[i][k];
+                        m_dCursoredValue = m_aFastValuesData[i][k];
                     }
                 }
                 else if (m_data != null)
@@ -613,19 +613,19 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             }
 
             ClipArea                    clip;
-            if (angoj(ptCursor, out clip))
+            if (IsClipAreaOverlapping(ptCursor, out clip))
             {
                 return ptResult;
             }
 
             // A negative view index means the cursor is outside every X view part, so no point is
             // reported and the result stays NaN.
-            int             iViewIndex = m_axisX.anfiw(ptCursor.X);
+            int             iViewIndex = m_axisX.muddq(ptCursor.X);
             if (iViewIndex < 0)
                 return ptResult;
 
-            ViewPart        viewPart;
-            if (!ancxi(ptCursor.X, iViewIndex, out viewPart))
+            global::tasqq        viewPart;
+            if (!muaok(ptCursor.X, iViewIndex, out viewPart))
                 return ptResult;
 
             // The cursor is moved into the coordinate frame of the chosen view part before any
@@ -663,7 +663,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // the same way before mapping the cursor to a cell.
                 if (iViewIndex == 1)
                 {
-                    float               shift = m_chart.amyfo;
+                    float               shift = m_chart.GetChartAreaHeight;
                     if (revX)
                     {
                         left += shift;

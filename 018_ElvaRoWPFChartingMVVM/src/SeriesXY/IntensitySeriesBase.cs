@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				return;
 			series.m_palette = newValue;
 			series.m_palette.SetSubNodeOwners(series);
-			series.InvalidateChart((uint)ChartPropertyFlags.OwnerObjPropertyChanged, null);
+			series.InvalidateChart((uint)ChartNodeRenderFlag.CachedDataMustBeRecalculated, null); // 016: ChartPropertyFlags.OwnerObjPropertyChanged, no such enum here; the palette is baked into the cached draw data
 		}
 
 		#endregion
@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		/// <summary>
 		/// Fast data of the pixel rendering: values, and ARGB colours, one list or array a column or row.
 		/// </summary>
-		internal List<List<IntensityPoint>> m_aFastValuesData;
+		internal double[][] m_aFastValuesData; // 015 IntensitySeriesBase :85's type: IntensityGridSeries reads values as [col][row] doubles
 		internal int[][] m_aFastColorsData;
 		internal IntensityGridValuesDataOrder m_fastDataOrder = IntensityGridValuesDataOrder.ColumnsRows;
 		internal int m_iSizeX;

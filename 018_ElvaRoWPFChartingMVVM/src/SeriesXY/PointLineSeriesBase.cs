@@ -418,6 +418,21 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				ChildPropertyChanged(this, this, (uint)ModifyFlags.Draw, "");
 			}
 		}
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PointLineSeriesBase.cs :353: the ValueRangePalette dependency
+		// property that the chart's theme pass (LanneRen.7) sets with SetCurrentValue.
+		/// <summary>
+		/// ValueRangePalette as a dependency property (the chart sets it with SetCurrentValue).
+		/// </summary>
+		public static readonly System.Windows.DependencyProperty ValueRangePaletteProperty =
+			System.Windows.DependencyProperty.Register("ValueRangePalette", typeof(ValueRangePalette), typeof(PointLineSeriesBase),
+				new System.Windows.PropertyMetadata(null, ValueRangePaletteChanged));
+
+		static void ValueRangePaletteChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
+		{
+			var series = (PointLineSeriesBase)d;
+			series.SetPalette((ValueRangePalette)e.NewValue);
+			series.InvalidateChart((uint)ModifyFlags.Draw);
+		}
 		///<summary>
 		/// Use palette for line coloring.
 		///</summary>
@@ -1303,7 +1318,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			bestDist.Distance = float.MaxValue;
 			bestDist.Index = -1;
 
-			listIndex = m_axisX.GetSheetIndex(x);
+			listIndex = m_axisX.muddq(x);
 			if (listIndex == 0)
 			{
 				for (int i = 0; i < m_listBlocksFirstSheet.Count; i++)
@@ -1586,7 +1601,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			public int[] DataIndices;
 			public int[] LineIndices;
 			public RectangleRD Area;
-			public AxisSegment Segment;
+			public global::tasqq Segment;
 			public int SheetIndex;
 			public PointFloat BestPoint;
 			public int ValidPointCount;
@@ -1831,7 +1846,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 				}
 
 				double xDistDelta, yDistDelta;
-				List<ScaleBreak> tmpScaleBreaks = m_axisX.GetScaleBreaksInRange(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
+				List<ScaleBreak> tmpScaleBreaks = m_axisX.mudeh(xMinD, xMaxD, out xDistDelta, out yDistDelta, false);
 				if (tmpScaleBreaks != null && 0 < tmpScaleBreaks.Count)
 				{
 					// Only the first break in the range is used for the interpolation.
@@ -1907,7 +1922,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			HLinternals.BestDistance = float.MaxValue;
 			HLinternals.BestPoint = new PointFloat();
 			PointFloat clickedPoint = new PointFloat(HLparams.Point.X, HLparams.Point.Y);
-			HLinternals.Segment = m_axisX.GetSegmentAt((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
+			HLinternals.Segment = m_axisX.mudej((int)HLparams.Point.X, 0, HLinternals.SheetIndex, true);
 			HLinternals.Area = RectangleRD.Empty;
 			bool bDataBreakingProcessed = false;
 			float xMin = float.NaN;
@@ -1989,7 +2004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 			}
 			else
 			{
-				HLinternals.Area = HLinternals.Segment.Bounds;
+				HLinternals.Area = HLinternals.Segment.DrawRectangle;
 				xMin = float.MinValue;
 				xMax = float.MaxValue;
 			}

@@ -542,5 +542,90 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         }
 
         #endregion
+
+        // Joined from 016 SeriesXY/SampleDataSeries.cs :579-660 (015 SampleDataSeries' scroll-drop and old-data-dropped regions): 017 AxisX's
+        // scroll pass calls them (first commit mtzzs / mtzss / mtzpp), as 016 AxisX :2070-2190 does.
+        #region Scroll drop of draw data
+
+        /// <summary>
+        /// Gets the first drawn X coordinate (the smallest, or the largest on a reversed axis) of
+        /// the line and point draw data. AxisX trims the series when it has scrolled past the
+        /// offscreen limit. Returns false when no draw data gave a coordinate.
+        /// </summary>
+        internal bool GetDrawDataFirstXCoord(AxisX axisX, out float coord)
+        {
+            bool findMinimum = !axisX.m_bReversed;
+            float min = float.MaxValue;
+            float max = float.MinValue;
+            float value;
+            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> list = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
+            // Only the first entry of the page-0 line and point lists is examined.
+            if (m_ddLineList0 != null && 0 < m_ddLineList0.Count && m_ddLineList0[0].ListDrawData != null) list.AddRange(m_ddLineList0[0].ListDrawData);
+            if (m_ddLineList1 != null) list.AddRange(m_ddLineList1);
+            if (m_ddPointsList0 != null && 0 < m_ddPointsList0.Count && m_ddPointsList0[0].ListDrawData != null) list.AddRange(m_ddPointsList0[0].ListDrawData);
+            if (m_ddPointsList1 != null) list.AddRange(m_ddPointsList1);
+            foreach (var item in list)
+            {
+                if (m_chart.m_rd.GetFirstXCoord(item, out value))
+                {
+                    if (findMinimum && value < min) min = value;
+                    else if (!findMinimum && value > max) max = value;
+                }
+            }
+            if (findMinimum)
+            {
+                coord = min;
+                return coord < float.MaxValue;
+            }
+            coord = max;
+            return coord > float.MinValue;
+        }
+
+        /// <summary>
+        /// Deletes the line and point rendering data older than xValue (after it on a reversed axis).
+        /// </summary>
+        internal void FreeDrawDataBeforeX(AxisX axisX, double xValue)
+        {
+            float coord = axisX.mtyav(xValue, false, null); // 017 AxisX.mtyav = 016 ValueToCoordNonDPI(value, allowInBreak, range)
+            System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> list = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>();
+            if (m_ddLineList0 != null) foreach (var paged in m_ddLineList0) list.AddRange(paged.ListDrawData);
+            if (m_ddLineList1 != null) list.AddRange(m_ddLineList1);
+            if (m_ddPointsList0 != null) foreach (var paged in m_ddPointsList0) list.AddRange(paged.ListDrawData);
+            if (m_ddPointsList1 != null) list.AddRange(m_ddPointsList1);
+            foreach (var item in list)
+            {
+                if (axisX.m_bReversed) m_chart.m_rd.DeleteRenderingDataAfterX(item, coord);
+                else m_chart.m_rd.DeleteRenderingDataBeforeX(item, coord);
+            }
+        }
+
+        #endregion
+
+        #region Old data dropped
+
+        /// <summary>The delegate to use for handlers that receive the OldDataDropped event.</summary>
+        [Description("The delegate to use for handlers that receive the OldDataDropped event.")]
+        public delegate void OldDataDroppedEventHandler(Object sender, OldDataDroppedSampleDataSeriesEventArgs e);
+        /// <summary>Occurs when old data has been dropped by the X axis scrolling.</summary>
+        [Description("Occurs when old data has been dropped by the X axis scrolling.")]
+        [field: NonSerialized]
+        public event OldDataDroppedEventHandler OldDataDropped;
+
+        /// <summary>
+        /// Raises OldDataDropped (AxisX calls it after deleting the data before droppedBeforeX).
+        /// </summary>
+        internal void RaiseOldDataDroppedEvent(double existingMinX, double droppedBeforeX)
+        {
+            if (OldDataDropped != null)
+            {
+                var args = new OldDataDroppedSampleDataSeriesEventArgs();
+                args.DroppedBeforeX = droppedBeforeX;
+                args.ExistingDataPointMinX = existingMinX;
+                args.Series = this;
+                OldDataDropped(this, args);
+            }
+        }
+
+        #endregion
     }
 }

@@ -55,7 +55,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
         //Font
         [NonSerialized]
-        internal FontRectD m_fontUI;
+        internal ElvaRo.RenderingDefinitions.SharedFont m_fontUI;
         internal WpfFont m_fontRef = null;
 
         //Colors

@@ -324,9 +324,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
 
                 // The centre is computed in float and truncated toward zero. For example, X 10 and
                 // Width 31 give 10 + 15.5 = 25.5, which is stored as 25.
-                m_iMouseDownX = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
+                m_iDragStartItemPositionX = (int)(m_rectDraw.X + m_rectDraw.Width / 2f);
                 m_iDragStartItemPositionY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2f);
-                m_iMouseDownX = m_iMouseDownX;
+                m_iMouseDownX = m_iDragStartItemPositionX;
                 m_iMouseDownY = m_iDragStartItemPositionY;
 
                 // Recomputes the same centre with the same truncation, so the drag position and

@@ -51,7 +51,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         {
             // amvlw is rebuilt from the deserialized m_colorUI, matching how both are set together
             // in InitializeMembers.
-            m_color = m_colorUI.ToColorRD();
+            m_color = ElvaRo.RenderingDefinitions.MediaColorExtensions.ToColorRD(m_colorUI);
         }
         private void InitializeMembers()
         {
@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
             m_shadow.m_offset.m_iY = 1;
             // Each field set above is mirrored into its dependency property so that the property
             // getters report the same values.
-            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, m_shadow.m_color.amwjl());
+            m_shadow.SetCurrentValue(TextShadow.DropColorProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_shadow.m_color));
             m_shadow.SetCurrentValue(TextShadow.StyleProperty, m_shadow.m_style);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.XProperty, m_shadow.m_offset.m_iX);
             m_shadow.m_offset.SetCurrentValue(PointIntXY.YProperty, m_shadow.m_offset.m_iY);
@@ -156,14 +156,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
                     m_iMouseMoveOffsetFromDownY = 0;
                     // The horizontal centre is shifted one pixel right and truncated by the int
                     // cast. For X 100 and Width 50 this gives 100 + 1 + 25 = 126.
-                    m_iMouseDownX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
+                    m_iDragStartItemPositionX = (int)(m_rectDraw.X + 1 + m_rectDraw.Width / 2);
                     m_iDragStartItemPositionY = (int)(m_rectDraw.Y + m_rectDraw.Height / 2);
                     double y = m_rectDraw.Y + m_rectDraw.Height / 2;
                     // This replaces the truncated value from the line above with a rounded one, so
                     // amzbw, and amzby copied from it, hold the rounded centre. For X 100, Width
                     // 50, Y 20 and Height 16 the locked point is (126, 28).
                     m_iDragStartItemPositionY = (int)Math.Round(y);
-                    m_iMouseDownX = m_iMouseDownX;
+                    m_iMouseDownX = m_iDragStartItemPositionX;
                     m_iMouseDownY = m_iDragStartItemPositionY;
                     // The screen centre is turned into axis values only for XY series. Other
                     // owners leave anbyp unchanged.

@@ -124,7 +124,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Titles
         public PointDoubleXYZ WorldOffset
         {
             get { return m_worldOffset; }
-            set { m_ioSetWorldOffset(value); ysris(this, this); }
+            set { m_ioSetWorldOffset(value); InvalidateChart(0); }
         }
     }
 }

@@ -536,7 +536,7 @@ public class RenderOptionsCommon : ChartNode
             // Rendering is suspended before the device reset so that no frame is drawn against the
             // device while it is being replaced.
             m_chart.ReleaseAssets(false);
-            m_chart.ResetDevice(FreeDrawDataReason.AntiAliasing);
+            m_chart.FreeUnmanagedResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);
             // The level is passed by reference, so the device may adjust it to a value it
             // supports. The property is then written back so it shows the level actually in use.
             m_chart.m_rd.SetAntiAliasFactor(ref m_uiAntiAliasLevel);
@@ -857,7 +857,7 @@ public class RenderOptionsCommon : ChartNode
                 var IsForcedForResize = m_chart.m_rd.ForceRecreateDeviceOnResize();
                 {
                     // Didn't have this kind of renderer.
-                    if (!Graphics11Device.IsEqual(m_deviceType, m_chart.m_deviceTypeCurrent))
+                    if (!LightningChart.DeviceTypeIsForcingCreation(m_deviceType, m_chart.m_deviceTypeCurrent))
                     {
                         MustRebuild = true;
                     }

@@ -21,11 +21,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Camera in 3D view.")]
     public class Camera3D : ChartNode
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/Camera3D.cs: fields this class reads and never declared.
-        internal SharpDX.Matrix m_projectionMtx;
-        internal SharpDX.Vector3 m_vLocation;
-        internal SharpDX.Matrix m_viewAndProjMtx;
-        internal SharpDX.Matrix m_viewMtx;
         #region Fields & properties
 
         // DEFAULTS

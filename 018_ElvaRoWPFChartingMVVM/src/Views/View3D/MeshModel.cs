@@ -1574,7 +1574,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // TriangleTraced fires only on pointer moves while the pointer is over the model and
             // the model is idle-over or selected. The hit data comes from the last IsPositionOver
             // call.
-            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseOver)
+            if (eventType == UserInteractiveDeviceEventType.Moved && m_bUserInteraction && m_bMouseIsOver)
             {
                 if (m_interactionState == InteractionState.IdleOver || m_interactionState == InteractionState.Selected)
                 {

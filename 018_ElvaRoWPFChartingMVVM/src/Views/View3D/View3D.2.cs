@@ -144,6 +144,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// <summary>This is fully private.</summary>
         [NonSerialized]
         private FrameBoxHandler _frameBoxHandler = null;
+        // Declared nowhere; the Lights callback (View3D.9) sets it, nothing reads it (016's LightsChanged has no such statement).
+        [NonSerialized] internal bool m_frameBox11UpToDate;
 
         #endregion for mouse
         #region camera change handler

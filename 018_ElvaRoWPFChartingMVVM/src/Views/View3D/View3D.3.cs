@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // instead of the shared GetPoints.
                             if (series is PointLineSeries3D)
                             {
-                                ((PointLineSeries3D)series).GetZoomToFitPoints(ref arrPoints);
+                                ((PointLineSeries3D)series).GetPointsArr(ref arrPoints);
                             }
                             else
                             {

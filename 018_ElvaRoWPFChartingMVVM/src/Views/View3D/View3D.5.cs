@@ -351,9 +351,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             FreeDrawDataOfPolygons();
             FreeDrawDataOfRectangles();
             FreeAnnotationsDrawData(m_freeDrawDataReason);
-            if (_directXVolumeShaderTexture != null)
+            if (_frameBoxHandler != null)
             {
-                _directXVolumeShaderTexture.FreeDrawData();
+                _frameBoxHandler.FreeDrawData();
             }
             // Shaders are disposed and their fields set to null, so no disposed instance stays
             // referenced.
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 Boolean bAxisTitleActionMode = false;
                 HandleDeviceButtonUpAction(eventArguments, eventType, bUserInteractive, ref bViewNeedsUpdate, ref bAxisTitleActionMode, axisTitle);
                 // A title that was pressed but not dragged stops being the current object.
-                if (m_mousedObject.Item == axisTitle && !axisTitle.m_bMouseOver)
+                if (m_mousedObject.Item == axisTitle && !axisTitle.m_bMouseIsOver)
                 {
                     m_mousedObject.Item = null;
                 }
@@ -1014,7 +1014,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_pickRay = CreatePickRay(new SharpDX.Vector2(iDeviceX, iDeviceY));
             UserInteractiveObject foundObject = FindObjectUnderMouseCursor(eventArguments, m_pickRay) as UserInteractiveObject;
 
-            m_camera.UpdateViewMatrix();
+            m_camera.EndPointerDrag();
             bool bIsInteractive = false;
             if (foundObject != null)
             {

@@ -792,7 +792,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             m_valueZoomStart = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
             m_valueZoomEnd = new ElvaRo.WPF.ChartingMVVM.PointDouble3D();
             // This is created from m_frameBoxInt, which has already been restored.
-            m_frameBoxObject = new FrameBoxDecoration((IChartNode)this, m_frameBoxInt);
+            _frameBoxHandler = new FrameBoxHandler((IChartNode)this, m_frameBoxInt);
             // The walls are listed in the order bottom, top, left, right, back, front.
             m_listWalls.Add(m_wallBottom);
             m_listWalls.Add(m_wallTop);
@@ -872,9 +872,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             {
                 isDefaultChanged |= m_wallBack.SetSubNodeOwners(this);
             }
-            if (m_frameBoxObject != null)
+            if (_frameBoxHandler != null)
             {
-                isDefaultChanged |= m_frameBoxObject.SetSubNodeOwners(this);
+                isDefaultChanged |= _frameBoxHandler.SetSubNodeOwners(this);
             }
             // The series list gathered here is reused for the count comparison below.
             List<SeriesBase3D> series3DList = GetAll3DSeries();

@@ -687,14 +687,112 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             FreeDrawDataOfPolygons();
         }
 
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.8.cs (first commit) DrawFrameBox :537 under the name
+        // the 018 chart calls (LanneRen.12 :358 `m_view3D?.amxrw()`, between the camera-target and wall steps as 016 LightningChart.9
+        // calls DrawFrameBox), and MakeBoxBordersDrawData, which the frame box object builds its lines with. 016's m_frameBoxObject
+        // is this view's _frameBoxHandler, m_materialNone is 017 View3DBase's m_materialDefault (the plain material, first of the
+        // three in both), the chart's SuppressLightningFromEffect is 018 LanneRen.12 amxrs (same call forms).
+        /// <summary>
+        /// Draws the frame box unlit with standard alpha blending. Returns quietly when the chart
+        /// or its rendering engine is missing.
+        /// </summary>
+        internal void amxrw()
+        {
+            if ( m_chart == null )
+            {
+                return;
+            }
+
+            // A missing frame box object means the view is used after disposal, so this throws
+            // instead of drawing nothing.
+            if ( _frameBoxHandler == null )
+            {
+                throw new Exception( "using null object that should be always usable. Using disposed object?" );
+            }
+
+            IRenderingEngine rd = m_chart.m_rd;
+            if ( rd == null )
+            {
+                return;
+            }
+
+            rd.DisableLights();
+            rd.SetRenderState( RenderState.CullMode, Cull.None );
+            rd.SetMaterial( m_materialDefault );
+            rd.EnableAntiAlias( true );
+            // Blend is source * alpha + destination * (1 - alpha) for both color and alpha. For
+            // example, alpha 0.25 keeps 75% of what is already drawn.
+            rd.SetRenderState( RenderState.BlendOperationAlpha, BlendOperation.Add );
+            rd.SetRenderState( RenderState.BlendOperation, BlendOperation.Add );
+            rd.SetRenderState( RenderState.DestinationBlendAlpha, BlendOption.InverseSourceAlpha );
+            rd.SetRenderState( RenderState.DestinationBlend, BlendOption.InverseSourceAlpha );
+            rd.SetRenderState( RenderState.SourceBlendAlpha, BlendOption.SourceAlpha );
+            rd.SetRenderState( RenderState.SourceBlend, BlendOption.SourceAlpha );
+            rd.SetRenderState( RenderState.SpecularEnable, false );
+            rd.SetRenderState( RenderState.Lighting, false );
+
+            // Effect lighting is suppressed only around the frame box draw and is switched back on
+            // right after it.
+            m_chart.amxrs( true );
+            _frameBoxHandler.Draw( rd );
+            m_chart.amxrs( false );
+        }
+
+        /// <summary>
+        /// Builds a line list for the 12 edges of a box, using two vertices per edge, 24 in all.
+        /// </summary>
+        internal DrawData MakeBoxBordersDrawData( RectFloat3D rect, Int32 color )
+        {
+            ColorRD colorBorder = ColorRD.FromArgb( color );
+
+            ElvaRo.RenderingDefinitions.PointFloat3D[] corners = rect.Corners;
+
+            // Exactly eight slots are allocated, so rect.Corners must hold eight points. Corners
+            // 0-3 and 4-7 are taken as the two opposite faces, each in order around its face.
+            SharpDX.Vector3[] vertex3Ds = new SharpDX.Vector3[8];
+            for ( Int32 i = 0; i < corners.Length; i++ )
+            {
+                ElvaRo.RenderingDefinitions.PointFloat3D p = corners[i];
+                vertex3Ds[i] = new SharpDX.Vector3( p.X, p.Y, p.Z );
+            }
+
+            // The first group closes face 0-3, the second closes face 4-7, and the third joins
+            // matching corners (i to i+4).
+            SharpDX.Vector3[] vertex = new[]
+            {
+                vertex3Ds[0], vertex3Ds[1],
+
+                vertex3Ds[1], vertex3Ds[2],
+                vertex3Ds[2], vertex3Ds[3],
+                vertex3Ds[3], vertex3Ds[0],
+
+                vertex3Ds[4], vertex3Ds[5],
+                vertex3Ds[5], vertex3Ds[6],
+                vertex3Ds[6], vertex3Ds[7],
+                vertex3Ds[7], vertex3Ds[4],
+
+                vertex3Ds[0], vertex3Ds[4],
+                vertex3Ds[1], vertex3Ds[5],
+                vertex3Ds[2], vertex3Ds[6],
+                vertex3Ds[3], vertex3Ds[7]
+            };
+
+            // Hairline solid line, width 1, with antialiasing, in the given ARGB color.
+            DrawData drawData = m_chart.m_rd.MakeLineDrawData3D( vertex, true, 1F,
+                                                                 LineOptimization.Hairline.ToRenderingType(), LinePattern.Solid.ToRenderingType(), 1,
+                                                                 LineAntialias.Normal.ToRenderingType(), colorBorder, LineJointMitering.Rounded );
+
+            return drawData;
+        }
+
         /// <summary>
         /// Resets sort index of all 3D elements.
         /// </summary>
         protected override void SortingDirty()
         {
-            if (m_frameBoxObject != null)
+            if (_frameBoxHandler != null)
             {
-                m_frameBoxObject.DirtySorting();
+                _frameBoxHandler.DirtySorting();
             }
         }
 
@@ -705,14 +803,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             private set
             { 
-                // Setting the same instance again is ignored. Otherwise the value is also copied
-                // into anbms so both hold the same frame box.
+                // Setting the same instance again is ignored. Otherwise the value is also handed to
+                // the frame box object so both hold the same frame box.
                 if (value == m_frameBoxInt)
                 {
                     return;
                 }
                 m_frameBoxInt = value;
-                m_frameBoxObject.m_frameBox = value;
+                _frameBoxHandler.Settings = value;
             }
         }
 

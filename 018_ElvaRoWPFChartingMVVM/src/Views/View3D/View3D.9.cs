@@ -193,6 +193,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
 		}
 
+		// Declared nowhere; written from its one caller below, smallest form. 016's same callback (View3D.Callbacks :156) only
+		// stores the flag and invalidates, and the clip is applied at render time (LanneRen.11 :159 hands the view's flag to the
+		// shader every frame), so nothing is left for it to do.
+		internal void m_clipOutsideRangeModified()
+		{
+		}
+
 		static void OnClipDrawingOnAxesRangeChanged(DependencyObject parameters, DependencyPropertyChangedEventArgs e)
 		{
 			View3D instance = (View3D)parameters;

@@ -7,6 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     using System.Windows;
     using Axes;
     using RenderingDefinitions;
+    using VolumeShader = ElvaRo.RenderingEngine.VolumeData; // the volume draw data the core's CreateVolume/UpdateVolume* take (016 VolumeModel m_volume; 008 VolumeModel the same)
 
     [Serializable]
     [TypeConverter(typeof(TypeConverters.GeneralTypeConverter))]
@@ -1310,7 +1311,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     // Otherwise only the cheaper settings updates below run.
                     if (m_imgOutOfDate)
                     {
-                        int maxXYSize = m_chart.m_rd.System3DLimits_Max_XY_Size;
+                        int maxXYSize = m_chart.m_rd.MaxTextureSize();
                         // A slice wider or taller than the engine's limit is reported as a warning
                         // and not uploaded. For example, with a limit of 2048, a 4096x512 slice
                         // map fails this check.
@@ -1369,7 +1370,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 
                     m_chart.m_rd.UpdateVolumeRayFunction(
                         m_shader,
-                        m_rayFunction);
+                        (ElvaRo.WPF.BindableCharting.RayFunction)m_rayFunction); // the engine's enum: same members and values as the chart's
 
                     m_chart.m_rd.UpdateVolumeDarkness(
                         m_shader,
@@ -1567,7 +1568,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     (float)((m_sliceRange.m_max.m_dX - m_sliceRange.m_min.m_dX) * m_size.m_dWidth),
                     (float)((m_sliceRange.m_max.m_dY - m_sliceRange.m_min.m_dY) * m_size.m_dHeight),
                     (float)((m_sliceRange.m_max.m_dZ - m_sliceRange.m_min.m_dZ) * m_size.m_dDepth));
-                Box3D box = new Box3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize);
+                ElvaRo.RenderingDefinitions.RectFloat3D box = new ElvaRo.RenderingDefinitions.RectFloat3D(new ElvaRo.RenderingDefinitions.PointFloat3D(offsetX, offsetY, offsetZ), boxSize);
 
                 // Size is already applied to the box, so only rotation and translation are used
                 // here, in the same order as PerformModelMatrix.

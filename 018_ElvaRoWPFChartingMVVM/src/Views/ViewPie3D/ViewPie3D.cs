@@ -20,6 +20,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
         internal const float PieDimensionsX = 150f;
         internal const float PieDimensionsY = 25f;
         internal const float PieDimensionsZ = 150f;
+        // Declared nowhere; 017 PieSlice.UpdateAngles reads it into a local it never uses (016's slice mesh has no quality factor).
+        [NonSerialized] internal double RenderingQuality = 1.0;
 
         internal PieStyle3D m_enumPieStyle;
         internal PieTitleStyle m_titlesStyle;

@@ -15,7 +15,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
     /// </summary>
     [TypeConverter(typeof(GeneralTypeConverter))]
     [Serializable]
-    public class ViewPolar : ViewPolarBase
+    public partial class ViewPolar : ViewPolarBase
     {
         #region DP
         /// <summary> Axis Polar collection dependency property. </summary>    

@@ -46,6 +46,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                                                                              new PropertyMetadata(null,
                                                                                                   OnSeriesPolarLineChanged));
 
+        // Polar intensity grid series: the DP, property, list, construction and change callback moved from 017
+        // Views/ViewPolar/ViewPolarBase.cs (first commit; the 017 view stays out of the build). The callback's 017 collection calls
+        // are mapped as this view's OnSeriesAreaPolarChanged maps 017's AreaSeries_Change at the same steps (parent.Target =
+        // Owner.Target, ClearUpdateMappingForRemovedItems = UnHookCollectionChangedHandler, UpdateIndices =
+        // HookCollectionChangedHandler, Attach = SetSubNodeOwners, UpdateDescriptions(false) = FreeAllSeriesDrawData(false),
+        // SetUpdateBits(0, null) = InvalidateChart(0u, null)).
+        public static readonly DependencyProperty IntensityGridSeriesPolarProperty =
+            DependencyProperty.Register("IntensityGridSeries", typeof(IntensityGridSeriesPolarCollection), typeof(ViewPolarBase),
+            new PropertyMetadata(null, GridSeries_Change));
+
         /// <summary>
         /// Dependency property for polar area series which are settable directly on main chart.
         /// </summary>
@@ -169,6 +179,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         }
 
         /// <summary>
+        /// Gets or sets polar intensity grid series list. This is a dependency property.
+        /// </summary>
+        [System.ComponentModel.Category("Chart")]
+        [System.ComponentModel.Description("Gets or sets polar intensity grid series list. This is a dependency property.")]
+        public IntensityGridSeriesPolarCollection IntensityGridSeries
+        {
+            get
+            {
+                return (IntensityGridSeriesPolarCollection)GetValue(IntensityGridSeriesPolarProperty);
+            }
+            set
+            {
+                SetValue(IntensityGridSeriesPolarProperty, value);
+            }
+        }
+
+        /// <summary>
         /// Gets or sets pan polar markers. This is a dependency property. 
         /// </summary>
         [Category("Chart")]
@@ -247,6 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         internal PointLineSeriesPolarCollection m_listPolarLineSeries = new PointLineSeriesPolarCollection();
 
         internal AreaSeriesPolarCollection m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
+        internal IntensityGridSeriesPolarCollection m_listIntensityGridSeries = new IntensityGridSeriesPolarCollection();
 
         internal PolarEventMarkerCollection m_listEventMarkers = null;
 
@@ -281,6 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             PointLineSeries = new PointLineSeriesPolarCollection();
             Sectors = new SectorCollection();
             Markers = new PolarEventMarkerCollection();
+            IntensityGridSeries = new IntensityGridSeriesPolarCollection();
             base.Construct();
         }
 
@@ -840,7 +869,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         {
             // Line series come before area series in the returned list, in the order of
             // GetSeriesCollectionPolar.
-            return new List<RoundItemBase>(GetSeriesCollectionPolar().ToArray());
+            List<RoundItemBase> allSeries = new List<RoundItemBase>();
+            // Intensity grids first, as 016 GetAllPolarSeries and 017 GetPointLineSeriesRound list them.
+            if (m_listIntensityGridSeries != null)
+                allSeries.AddRange(m_listIntensityGridSeries);
+            allSeries.AddRange(GetSeriesCollectionPolar());
+            return allSeries;
         }
 
         #endregion
@@ -1257,6 +1291,34 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             // A line-series change refreshes the sector text labels rather than raising a general
             // property change.
             view.InvalidateChart(32u, null);
+        }
+
+        internal static void GridSeries_Change(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            ViewPolarBase instance = (ViewPolarBase)sender;
+            IntensityGridSeriesPolarCollection newValue = (IntensityGridSeriesPolarCollection)e.NewValue;
+            if (instance.m_listIntensityGridSeries == newValue && newValue != null)
+                return;
+
+            if (instance.m_listIntensityGridSeries != null)
+            {
+                instance.m_listIntensityGridSeries.Owner.Target = null;
+                instance.m_listIntensityGridSeries.UnHookCollectionChangedHandler();
+            }
+            instance.m_listIntensityGridSeries = newValue;
+            if (instance.m_listIntensityGridSeries != null)
+            {
+                instance.m_listIntensityGridSeries.Owner.Target = instance;
+                instance.m_listIntensityGridSeries.HookCollectionChangedHandler();
+                foreach (IntensityGridSeriesPolar iBaseSeries in instance.m_listIntensityGridSeries)
+                    iBaseSeries.SetSubNodeOwners(instance);
+            }
+            else
+            {
+                instance.m_listIntensityGridSeries = new IntensityGridSeriesPolarCollection();
+            }
+            instance.FreeAllSeriesDrawData(false);
+            instance.InvalidateChart(0u, null);
         }
 
         internal static void OnSeriesAreaPolarChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

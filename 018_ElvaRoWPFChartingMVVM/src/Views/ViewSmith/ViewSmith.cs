@@ -710,5 +710,125 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 
 			return bounds;
 		}
+		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewSmith/ViewSmith.cs :754 CalculateLegendBoxRenderingSpecs (first
+		// commit) under the name the 018 chart's Smith pass calls (LightningChart.10 :360 `m_viewSmith.DrawImgBuffers(amxbu, amxcp)`).
+		// The layout is worked out on 016's LegendBoxRenderingSpecsBase (this flavour's names: iRowH amzlh, iRowCount amzlg,
+		// iColumnW amzlj, iColumnCount amzli, iX/iY/iW/iH amvmf/amzlc/amzld/amzle, iBounds amzlf, iItemTextH amzlk,
+		// fontSeriesTitle amzlx, as View3D.8 anazk) and handed to the pass in its LegendBoxLayoutContext; 016's
+		// CalculateNonViewXYLegendBoxLocationAndSize is LegendBoxLayoutUtils.UpdateMouseActivePosition (View3D.8 anazk's map).
+		internal LegendBoxLayoutContext DrawImgBuffers(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
+		{
+			LightningChart chart = m_owner as LightningChart;
+			if (chart == null)
+			{
+				return null;
+			}
+
+			var lb = m_legendBox;
+			var series = GetAllSeries();
+			var list = new System.Collections.Generic.List<string>();
+
+			int maxHTitle = 0;
+			// Collect dimension info from titles (series/trace/indicator or surface title).
+			foreach (var title in series)
+			{
+				if (title.IsDisposed || !title.m_bShowInLegendBox)
+				{
+					continue;
+				}
+
+				int h = LegendBoxRenderingSpecsBase.TextHeight(
+					m_legendBox.m_fontSeriesTitle, measureString, title.m_title.m_strTitleText);
+				if (maxHTitle < h)
+					maxHTitle = h;
+
+				list.Add(title.m_title.m_strTitleText);
+			}
+
+			var rs = new LegendBoxRenderingSpecsBase(m_legendBox, measureString, dpiCoeff, maxHTitle);
+
+			if (lb.m_layout == LegendBoxLayout.Horizontal
+				|| lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+			{
+				int col = 0;
+				foreach (string item in list)
+				{
+					col++;
+
+					UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, lb, rs, item);
+				}
+
+				rs.amzlj = (int)rs.fSeriesLBWidth + 4;
+				rs.amzli = col;
+				rs.amzlg = 1;
+
+				if (rs.amzlj * col > chart.m_iClientSizeW
+					&& lb.m_layout == LegendBoxLayout.HorizontalRowSpan)
+				{
+					// When the columns overflow the client width, rows = ceil(total width / client
+					// width), capped at the item count.
+					rs.amzlg = (int)Math.Ceiling((float)rs.amzlj * (float)col / chart.m_iClientSizeW);
+					if (rs.amzlg > col)
+						rs.amzlg = col;
+					rs.amzli = (int)Math.Floor((float)col / (float)rs.amzlg);
+
+					if (0 < rs.amzli)
+					{
+						while (rs.amzli * rs.amzlg < col)
+							rs.amzlg++;
+					}
+				}
+			}
+			else if (
+				lb.m_layout == LegendBoxLayout.Vertical
+				|| lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+			{
+				int rows = 0;
+				foreach (string item in list)
+				{
+					UpdateRenderingSpecsForSeriesLBWidthFromSeriesTitle(measureString, lb, rs, item);
+					rows += rs.amzlh;
+				}
+				const int margin = 0;
+				int bottom = rows + margin;
+
+				rs.amzlj = (int)rs.fSeriesLBWidth + 4;
+				rs.amzli = 1;
+				rs.amzlg = (int)(bottom / (float)rs.amzlh);
+				if (bottom > chart.m_iClientSizeH
+					&& lb.m_layout == LegendBoxLayout.VerticalColumnSpan)
+				{
+					// When the stacked rows are taller than the client height, columns =
+					// ceil(total height / client height).
+					rs.amzli = (int)Math.Ceiling((float)bottom / (float)chart.m_iClientSizeH);
+					rs.amzlg = (int)(bottom / (float)rs.amzli / rs.amzlh);
+					if (0 < rs.amzlg)
+					{
+						while (rs.amzli * rs.amzlg < bottom / rs.amzlh)
+							rs.amzli++;
+					}
+				}
+			}
+
+			LegendBoxLayoutUtils.UpdateMouseActivePosition(
+				chart,
+				lb,
+				rs.amzlj, rs.amzli, rs.amzlh, rs.amzlg,
+				out rs.amvmf, out rs.amzlc, out rs.amzld, out rs.amzle, rs.amzlf);
+
+			LegendBoxLayoutContext context = new LegendBoxLayoutContext(lb, measureString, dpiCoeff, maxHTitle);
+			context.m_position = rs.amvmf;
+			context.m_size = rs.amzlc;
+			context.m_borderStyle = rs.amzld;
+			context.m_borderWidth = rs.amzle;
+			context.m_dpiScale = rs.amzlf;
+			context.m_nRowCount = rs.amzlg;
+			context.m_nCellHeight = rs.amzlh;
+			context.m_nColumnCount = rs.amzli;
+			context.m_nCellWidth = rs.amzlj;
+			context.m_nMarkSize = rs.amzlk;
+			context.m_textStyle = rs.amzlx;
+			return context;
+		}
 	}
 }

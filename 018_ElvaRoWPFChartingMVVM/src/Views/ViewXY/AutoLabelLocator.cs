@@ -1080,8 +1080,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 																								item.m_aAvailableLocations[i].Y - height / 2, width, height);
 					if (m_chart.m_rdGDI != null)
 					{
-						ElvaRo.RenderingEngines.Gdi.DrawDataGdi dataRect = m_chart.m_rdGDI.MakeRectangle(rectItem, 0, color, color, 0);
-						m_chart.m_rdGDI.DrawWithDrawData(dataRect, true);
+						RenderPrimitive dataRect = m_chart.m_rdGDI.CreateRectangle(rectItem, 0, color, color, 0);
+						m_chart.m_rdGDI.DrawPrimitive(dataRect, false);
 						ElvaRo.RenderingEngine.DrawData.Dispose(dataRect);
 					}
 					else
@@ -2372,7 +2372,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							#region shadow
 							// Shadow items go into the batch before the text so they draw behind
 							// it.
-							listBatchTextDrawItem.AddRange(titleBase.m_shadow.MakeShadowBatchTextDrawItems(btdiTemp));
+							listBatchTextDrawItem.AddRange(titleBase.m_shadow.CreateShadowTexts(btdiTemp));
 							#endregion
 							listBatchTextDrawItem.Add(btdiTemp);
 							#endregion
@@ -2395,7 +2395,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 							if (titleBase.m_fill != null)
 								if (titleBase.m_fill.m_enumStyle != FillStyle.None)
 									m_chart.m_PaintRectangle(
-										rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
+										rectDrawText, (new PointFloat(0.5f, 0.5f)),
 										titleBase.m_fill, true, m_chart.m_viewXY.m_drawRoundGraphRectInside,
 										titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 										titleBase.m_border.m_color1, titleBase.m_border.m_color2, false);
@@ -2509,7 +2509,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
 						#region draw batchtext to back
 						#region shadow
-						listBatchTextDrawItem.AddRange(titleBase.m_shadow.MakeShadowBatchTextDrawItems(btdiTemp));
+						listBatchTextDrawItem.AddRange(titleBase.m_shadow.CreateShadowTexts(btdiTemp));
 						#endregion
 						listBatchTextDrawItem.Add(btdiTemp);
 						#endregion
@@ -2525,8 +2525,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						#region draw fill and border
 						if (titleBase.m_fill != null)
 							if (titleBase.m_fill.m_enumStyle != FillStyle.None)
-								m_chart.DrawRectFillRotatedBorderedGDI(
-									rectDrawText, (new PointFloat(0.5f, 0.5f)).ToRenderingType(),
+								m_chart.DrawRectangle(
+									rectDrawText, (new PointFloat(0.5f, 0.5f)),
 									titleBase.m_fill, true, m_chart.m_viewXY.m_drawRoundGraphRectInside,
 									titleBase.m_dAngle, titleBase.m_border.m_style, (float)titleBase.m_border.m_dWidth,
 									titleBase.m_border.m_color1, titleBase.m_border.m_color2);
@@ -2538,7 +2538,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 			}
 
-			m_chart.m_rdGDI.DrawRotatedStringBatch(listBatchTextDrawItem);
+			m_chart.m_rdGDI.DrawTexts(listBatchTextDrawItem);
 			listBatchTextDrawItem.DisposeAllAndClear();
 		}
 

@@ -45,7 +45,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal int m_iLastMouseX;
 
         [NonSerialized]
-        internal Tooltip m_tooltip;
+        internal IDisposable m_tooltip; // Tooltip in the first commit (declared nowhere); only disposed and cleared here, never set
 
         /// <summary>
         /// This mirrors ValueAtXAxis, is written by DMXValue, and is compared against new values to

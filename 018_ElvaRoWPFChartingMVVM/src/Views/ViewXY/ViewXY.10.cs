@@ -5,6 +5,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.WPF.ChartingMVVM.DataCursor;
 using ElvaRo.WPF.ChartingMVVM.Maps;
 using ElvaRo.WPF.ChartingMVVM.SeriesXY;
+using System.ComponentModel; // for the image-layer properties moved from 017 ViewXY.14
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
@@ -555,6 +556,47 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 typeof(ViewXY),
                 new PropertyMetadata(null, new PropertyChangedCallback(anarf)));
         #endregion
+        // XY image layers: moved from 017 Views/ViewXY/ViewXY.14.cs (first commit; the 017 view stays out of the build), 017's
+        // DP helper ChartNode.mtucz = ChartNode.RegisterDependencyProperty (same five arguments).
+        /// <summary>
+        /// ViewXY ImageLayers.
+        /// </summary>
+        public static readonly DependencyProperty ImageLayersProperty = ChartNode.RegisterDependencyProperty<ImageLayerCollection, ViewXY>("ImageLayers", null, new PropertyChangedCallback(mtydj), null, null);
+
+        /// <summary>
+        /// ViewXY ImageLayers.
+        /// </summary>
+        [Category("Chart")]
+        [Description("ViewXY ImageLayers.")]
+        public ImageLayerCollection ImageLayers
+        {
+            // Same helper registration as DigitalLineSeries; the cast must keep matching
+            // ImageLayerCollection in that call.
+            get { return (ImageLayerCollection)GetValue(ViewXY.ImageLayersProperty); }
+            set { SetValue(ViewXY.ImageLayersProperty, value); }
+        }
+
+        /// <summary>
+        /// When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.
+        /// </summary>
+        [Category("Chart")]
+        [Description("When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.")]
+        public static readonly DependencyProperty ApplyZIndexProperty =
+            DependencyProperty.Register("ApplyZIndex", typeof(bool),
+            typeof(ViewXY), new PropertyMetadata(false, new PropertyChangedCallback(mtydk)));
+
+        /// <summary>
+        /// When this is enabled, series ZIndex property indicates rendering order per series type.
+        /// </summary>
+        [Description("When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.")]
+        public bool ApplyZIndex
+        {
+            // Defaults to false, so series ZIndex has no effect on drawing order until this is
+            // set.
+            get { return (bool)GetValue(ViewXY.ApplyZIndexProperty); }
+            set { SetValue(ViewXY.ApplyZIndexProperty, value); }
+        }
+
         #region PolygonSeriesProperty
         public static readonly DependencyProperty PolygonSeriesProperty =
             DependencyProperty.Register(

@@ -90,6 +90,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             for (int i = 0; i < digitalSeriesCount; i++)
                 list.Add(m_listDigitalLineSeries[i]);
 
+            // Image layers last, as 017 ViewXY.cs :247's series iterator and 016 ViewXY.2 :169 list them.
+            int imageLayerCount = m_listImageLayers != null ? m_listImageLayers.Count : 0;
+            for (int i = 0; i < imageLayerCount; i++)
+                list.Add(m_listImageLayers[i]);
+
             return list;
         }
 
@@ -591,7 +596,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 {
                     // A marker with amzcg false is reset to Idle, yet the click still ends here
                     // with true.
-                    if (!current.m_bMouseOver)
+                    if (!current.m_bMouseIsOver)
                     {
                         ViewBase.SetInteractiveObjectToIdle(current);
                     }
@@ -599,7 +604,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     {
                         // When a cursor is being dragged and its amzcg is also true, the cursor
                         // keeps the interaction and the marker goes back to Idle.
-                        if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseOver)
+                        if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseIsOver)
                         {
                             m_mousedObject.Item = dragTrgtCursor;
                             ViewBase.SetInteractiveObjectToIdle(current);
@@ -621,7 +626,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                         {
                             if (current.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                if (!current.m_label.m_bMouseOver)
+                                if (!current.m_label.m_bMouseIsOver)
                                 {
                                     ViewBase.SetInteractiveObjectToIdle(current.m_label);
                                 }
@@ -663,13 +668,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             current.InteractiveDeviceStateChanged(eventArguments, eventType, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, false, mouseCursorOverGraph, false);
                             if (current.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                             {
-                                if (!current.m_bMouseOver)
+                                if (!current.m_bMouseIsOver)
                                 {
                                     ViewBase.SetInteractiveObjectToIdle(current);
                                 }
                                 else
                                 {
-                                    if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseOver)
+                                    if (dragTrgtCursor != null && dragTrgtCursor.m_bMouseIsOver)
                                     {
                                         m_mousedObject.Item = dragTrgtCursor;
                                         ViewBase.SetInteractiveObjectToIdle(current);
@@ -689,7 +694,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     {
                                         if (current.m_label.m_interactionState != UserInteractiveObject.InteractionState.Idle)
                                         {
-                                            if (!current.m_label.m_bMouseOver)
+                                            if (!current.m_label.m_bMouseIsOver)
                                             {
                                                 ViewBase.SetInteractiveObjectToIdle(current.m_label);
                                             }

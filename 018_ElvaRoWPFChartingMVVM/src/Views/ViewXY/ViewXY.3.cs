@@ -128,7 +128,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 }
                                 else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                                 {
-                                    if (objectLastState.m_bMouseOver)
+                                    if (objectLastState.m_bMouseIsOver)
                                     {
                                         SetInteractiveObjectToIdle(firstSerie);
                                     }
@@ -172,7 +172,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
                     else if (objectLastState.m_interactionState == UserInteractiveObject.InteractionState.Drag)
                     {
-                        if (!objectLastState.m_bMouseOver)
+                        if (!objectLastState.m_bMouseIsOver)
                         {
                             SetInteractiveObjectToIdle(objectLastState);
                         }

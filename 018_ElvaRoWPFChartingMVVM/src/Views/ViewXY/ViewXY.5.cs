@@ -337,7 +337,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     int width = m_chart.m_iClientSizeW - m_iMarginRight - m_iMarginLeft;
                     int leftDistance = position - m_iMarginLeft;
                     int rightDistance = m_chart.m_iClientSizeW - m_iMarginRight - position;
-                    if (axis.anfiy(0))
+                    if (axis.mudds(0))
                     {
                         // Horizontal.
                         double newWidth = deltaPositive ? 1d / zoomFactor * width : zoomFactor * width;

@@ -69,7 +69,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                             // conversion fails or gives NaN keeps its range.
                             axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
                             axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
-                            tasqq range = axisX.anfjs(point.X, point.Y, 0, false);
+                            tasqq range = axisX.mudej(point.X, point.Y, 0, false);
                             if (range != null)
                             {
                                 if (axisX.m_scaleType == ScaleType.Linear)

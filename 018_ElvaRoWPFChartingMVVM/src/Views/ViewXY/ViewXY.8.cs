@@ -410,6 +410,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 m_chart.m_bMapDataDirty = true;
             }
         }
+        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs :530 FreeDrawData(FreeDrawDataReason) (first commit):
+        // the chart's device-free pass (018 LightningChart.4 :41) calls it where 016 LanneRen.4 :304 does. 016's layer fields
+        // m_backBufferSurface / m_texture are this flavour's m_iOffscreenTextureRow / m_iOffscreenTexture (018 LanneRen.24 :862 and
+        // PersistentSeriesRenderingLayerBase.RenderSeries_Internal hold them at 016's same statements).
+        internal void FreeDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
+        {
+            m_freeDrawDataReason = reason;
+            FreeDrawData();
+            if (m_chart != null && m_chart.m_rd is RenderingEngineBase && m_listPersistentRenderingLayers != null)
+            {
+                RenderingEngineBase rendEngineBase = m_chart.m_rd as RenderingEngineBase;
+                foreach (PersistentSeriesRenderingLayerBase persLayer in m_listPersistentRenderingLayers)
+                {
+                    if (persLayer.m_iOffscreenTextureRow >= 0)
+                    {
+                        rendEngineBase.DisposeTexture(persLayer.m_iOffscreenTextureRow);
+                        persLayer.m_iOffscreenTextureRow = -1;
+                    }
+                    if (reason == ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged && persLayer.m_iOffscreenTexture >= 0)
+                    {
+                        rendEngineBase.DisposeTexture(persLayer.m_iOffscreenTexture);
+                        persLayer.m_iOffscreenTexture = -1;
+                    }
+                }
+            }
+        }
+
         internal override void FreeDrawData()
         {
             FreeBarSeriesDrawData();
@@ -745,6 +772,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 if (this.m_listStockStickSeries != null)
                 {
                     m_listStockStickSeries.DisposeAllAndClear();
+                }
+                // Moved from 017 ViewXY.9 Dispose (first commit); jjkrh.mttjq<T>(list) = the list's DisposeAllAndClear, as the lines above.
+                if (this.m_listImageLayers != null)
+                {
+                    m_listImageLayers.DisposeAllAndClear();
                 }
                 if (this.m_listXAxes != null)
                 {

@@ -708,6 +708,58 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
+        // Moved from 017 Views/ViewXY/ViewXY.13.cs (first commit): the ImageLayers and ApplyZIndex callbacks. 017's
+        // ChartNode.mtudd (= 016 ChartNode.HandleCollectionChange, declared in no built part) is written out as this view's
+        // other collection callbacks do it (anarg below: set the list, unhook the old, hook the new and own its items,
+        // invalidate); mtvhe = InvalidateChart (View3D.9 :206 the same).
+        internal static void mtydj(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewXY ch = (ViewXY)d;
+
+            ImageLayerCollection newCollection = e.NewValue as ImageLayerCollection;
+            
+            ImageLayerCollection oldCollection = e.OldValue as ImageLayerCollection;
+            
+            if (oldCollection != newCollection)
+            {
+                ch.m_listImageLayers = newCollection;
+                if (oldCollection != null)
+                {
+                    oldCollection.Owner.Target = null;
+                    oldCollection.UnHookCollectionChangedHandler();
+                }
+                if (newCollection != null)
+                {
+                    newCollection.Owner.Target = ch;
+                    newCollection.HookCollectionChangedHandler();
+                    foreach (SeriesXY.ImageLayer item in newCollection)
+                    {
+                        item.SetSubNodeOwners(ch);
+                    }
+                }
+                ch.InvalidateChart(0, null);
+            }
+        }
+
+        /// <summary>
+        /// Uses the same early return on an unchanged value as the multithreading flag.
+        /// </summary>
+        internal static void mtydk(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ViewXY ch = (ViewXY)d;
+
+            bool newValue = (bool)e.NewValue;
+
+            if (ch.m_bApplyZIndex == newValue)
+            {
+                return;
+            }
+
+            ch.m_bApplyZIndex = newValue;
+            
+            ch.InvalidateChart(0x0, null);
+        }
+
         internal static void anarg(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ViewXY view = d as ViewXY;

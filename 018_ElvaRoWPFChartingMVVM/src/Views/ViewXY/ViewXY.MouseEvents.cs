@@ -755,7 +755,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 else
                 {
-                    m_chart.amxay = new Double2(iX, iY);
+                    m_chart.m_d2UserInteractiveDeviceDownEventCoord = new Double2(iX, iY);
                 }
             }
 

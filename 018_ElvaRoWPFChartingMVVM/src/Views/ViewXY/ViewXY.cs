@@ -150,6 +150,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         internal BandCollection m_listBands;
         internal BarSeriesCollection m_listBarSeries;
         internal PolygonSeriesCollection m_listPolygonSeries;
+        // Declared in no 017/018 file (017 ViewXY reads both); m_listImageLayers as 016 ViewXY.cs :125.
+        internal ImageLayerCollection m_listImageLayers;
+        internal bool m_bApplyZIndex;
         internal LineSeriesCursorCollection m_listCursors;
         internal ChartEventMarkerCollection m_listChartEventMarkers;
         internal LegendBoxXYCollection m_listLegendBoxes;

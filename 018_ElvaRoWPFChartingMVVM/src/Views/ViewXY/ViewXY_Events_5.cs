@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // Check for map events
             MapItem prevMapItem = (m_map != null) ? m_map.m_mouseOverItem : null;
-            bool bNonMapResult = NonMapOnGraphDeviceMoveDetected(eventArguments);
+            bool bNonMapResult = anaoe(eventArguments);
             if (m_map != null)
             {
                 // Check for map data mouse events

@@ -150,12 +150,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         protected virtual bool InvokeHighlightedStateChangedEvent(HighlightStateSource source)
         {
-            // Returns false without raising the event when Tools.CheckBackreference rejects
-            // EventManager.
-            if (ChartTools.CheckBackreference(EventManager, false))
+            // Returns false without raising the event when the chart reference is not valid.
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
             {
                 HighlightedStateEventArgs newArgs = new HighlightedStateEventArgs(this, source, IsHighlighted());
-                return EventManager.InvokeEvent(HighlightedStateChanged, new object[] { this, newArgs });
+                return m_chart.RaiseEvent(HighlightedStateChanged, new object[] { this, newArgs });
             }
             else
                 return false;

@@ -328,37 +328,6 @@ namespace ElvaRo.WPF.ChartingMVVM
             return mturc - mtuyw - mtuyy;
         }
 
-        private void RenderImageLayers(ImageLayerRenderingOrder imageLayerRenderingOrder)
-        {
-            if (m_viewXY.m_listImageLayers != null)
-            {
-                // With Z-indexing on, layers are drawn in ascending rendering order (OrderBy keeps
-                // list order on ties). Otherwise they are drawn in list order.
-                foreach (ImageLayer layer in m_viewXY.m_bApplyZIndex
-                    ? m_viewXY.m_listImageLayers.OrderBy(imageLayer => imageLayer.m_iRenderingOrder)
-                    : (IEnumerable<ImageLayer>)m_viewXY.m_listImageLayers)
-                {
-                    if ((layer != null) && layer.m_bVisible &&
-                        (layer.m_renderingOrder == imageLayerRenderingOrder))
-                    {
-                        RenderImageLayer(layer);
-                    }
-                }
-            }
-        }
-
-        /// <summary>
-        /// The layer is drawn clipped to the graph area, and the clip is cleared afterwards so it
-        /// does not leak into later drawing.
-        /// </summary>
-        private void RenderImageLayer(ImageLayer layer)
-        {
-            layer.mtyqa(m_rd);
-            m_rd.mttdv(m_viewXY.mtxxn);
-            layer.mtztt(m_rd);
-            m_rd.mttdv(ElvaRo.RenderingDefinitions.RectangleRD.Empty);
-        }
-
         private void RenderXAxisArea(bool bBehind, bool bBehindAxes, int iLayer, AxisX axisX,
             bool bAutoScroll, bool bAnnotationsOnly = false)
         {

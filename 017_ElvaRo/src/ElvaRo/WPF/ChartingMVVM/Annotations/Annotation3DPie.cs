@@ -76,7 +76,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 			m_lineStyleTargetCrosshair.SetCurrentValue(LineStyle.ColorProperty, m_lineStyleTargetCrosshair.m_colorUI);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetTargetCoordinate(double xy, double yy, int ic = 0)
+		internal override PointFloat GetTargetCoordinate(double xy, double yy, int ic = 0)
 		{
 			if (m_targetCoordSystem == AnnotationTargetCoordinates.AxisValues)
 			{
@@ -84,21 +84,21 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				{
 					// With no owner there is nothing to project against, and the origin is
 					// returned.
-					return new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+					return new PointFloat(0, 0);
 				}
 				// Axis-value targets are projected on every call, so the marker follows camera
 				// changes.
 				var vPxl = (m_owner as View3DBase).Convert3DWorldCoordToScreenCoordVector(new SharpDX.Vector3((float)m_pnTargetAxisValues.X, (float)m_pnTargetAxisValues.Y, (float)m_pnTargetAxisValues.Z), false);
-				return new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
+				return new PointFloat(vPxl.X, vPxl.Y);
 			}
 
-			return new ElvaRo.RenderingDefinitions.PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
+			return new PointFloat((float)m_targetScreenCoord.m_dX, (float)m_targetScreenCoord.m_dY);
 		}
 
-		internal override ElvaRo.RenderingDefinitions.PointFloat GetLocationCoordinate(double xy, double yy, int ic = 0)
+		internal override PointFloat GetLocationCoordinate(double xy, double yy, int ic = 0)
 		{
 			// Any coordinate system other than the two handled here leaves the location at (0, 0).
-			ElvaRo.RenderingDefinitions.PointFloat ptLocationInControl = new ElvaRo.RenderingDefinitions.PointFloat(0, 0);
+			PointFloat ptLocationInControl = new PointFloat(0, 0);
 
 			if (m_locationCoordSystem == CoordinateSystem3DPie.ScreenCoordinates)
 			{
@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				vtxData[i] = new ElvaRo.RenderingDefinitions.PointFloat(vPxl.X, vPxl.Y);
 			}
 
-			m_ddTargetProjection = ow.m_chart.m_rd.MakeLineDrawData(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_bAlphaEnabled, false, false, true);
+			m_ddTargetProjection = ow.m_chart.m_rd.MakeLineDrawData(vtxData, true, (float)m_lineStyleTargetCrosshair.m_dWidth, (global::ElvaRo.RenderingDefinitions.LinePattern)m_lineStyleTargetCrosshair.m_enumPattern, m_lineStyleTargetCrosshair.m_iPatternScale, (global::ElvaRo.RenderingDefinitions.LineAntialias)m_lineStyleTargetCrosshair.m_enumAntiAliasing, m_lineStyleTargetCrosshair.m_color.ToArgb(), m_lineStyleTargetCrosshair.m_enumJointMitering, false, false, true);
 		}
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 				_wheelMoveDir.Normalize();
 
 				// Hit a scene?
-				object oSlice = vpi.FindScene((int)x, (int)y, default(ButtonState), vRay, false);
+				object oSlice = vpi.GetPositionInAllPiesAbsolute((int)x, (int)y, default(ButtonState), vRay, false);
 
 
 				// Is there any scene? - Use the surface pixel.
@@ -202,9 +202,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 				// Not valid yet - hit the thin air. Use the plane.
 				// Find the intersection between the ray and a plane which goes through the Annotation's target and faces the camera.
-				float scrollDist = SharpDX.Vector3.Distance(vPosPrev, vpi.m_camera.m_vLocation);
+				float scrollDist = SharpDX.Vector3.Distance(vPosPrev, vpi.m_camera.relativeViewPos);
 				_wheelMoveDir = _wheelMoveDir * scrollDist * 1.5f;
-				var dirToTarget = vPosPrev - vpi.m_camera.m_vLocation;
+				var dirToTarget = vPosPrev - vpi.m_camera.relativeViewPos;
 
 				_scrollPlane = new SharpDX.Plane(vPosPrev, dirToTarget);
 				// Overwrites the plane offset that the constructor derived from the target point
@@ -251,7 +251,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 
 		internal override void muegk(ChartNode vItem)
 		{
-			if (m_bInitiallyLinked)
+			if (m_bIsDisposedByOwner)
 			{
 				if (this.m_owner != null && this.m_owner.Chart != null)
 				{

@@ -134,7 +134,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             }
             else
             {
-                m_fRowHeight = TextMeasurement.GetRowHeight(txtstyle, m_chart.amxcp);
+                m_fRowHeight = LegendBoxRenderingSpecsBase.TextHeight(txtstyle, m_chart.amxcp);
             }
             // A single row starts with the current text width. The loop below replaces it whenever
             // there is text.

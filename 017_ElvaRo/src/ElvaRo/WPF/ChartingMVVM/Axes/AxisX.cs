@@ -2155,7 +2155,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					else if (series is StockSeries)
 					{
 						StockSeries stockSeries = series as StockSeries;
-						if (0 < stockSeries.muapd && stockSeries.muaoz[0] < m_dMinimum - (m_dMaximum - m_dMinimum) * (double)stockSeries.m_iScrollModePointsKeepLevel / 10.0)
+						if (0 < stockSeries.m_iActualDataCount && DateTimeToAxisValue(stockSeries.m_aDataPoints[0].Date) < m_dMinimum - (m_dMaximum - m_dMinimum) * (double)stockSeries.m_iScrollModePointsKeepLevel / 10.0)
 						{
 							flag = true;
 							flag2 = true;
@@ -2173,7 +2173,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else if (series is SampleDataSeries)
 					{
-						flag3 = ((SampleDataSeries)series).mtzzs(this, out lastCoord);
+						flag3 = ((SampleDataSeries)series).GetDrawDataFirstXCoord(this, out lastCoord);
 					}
 					else if (series is BlockSeriesBase)
 					{
@@ -2205,7 +2205,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 					else if (series is SampleDataSeries)
 					{
-						((SampleDataSeries)series).mtzss(this, minimum);
+						((SampleDataSeries)series).FreeDrawDataBeforeX(this, minimum);
 					}
 					else if (series is HighLowSeriesBase)
 					{
@@ -2298,7 +2298,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					SampleDataSeries sampleDataSeries3 = series as SampleDataSeries;
 					double num2 = sampleDataSeries3.m_dFirstSampleTimeStamp;
 					sampleDataSeries3.DeleteSamplesBeforeX(minimum, false);
-					sampleDataSeries3.mtzpp(num2, minimum);
+					sampleDataSeries3.RaiseOldDataDroppedEvent(num2, minimum);
 				}
 				else if (series is SampleDataBlockSeries)
 				{
@@ -2336,7 +2336,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 					}
 
 					stockSeries.DeletePointsBeforeX(minimum, this, true);
-					stockSeries.mtzpp(num6, minimum);
+					stockSeries.RaiseOldDataDroppedEvent(num6, minimum);
 				}
 			}
 

@@ -444,8 +444,8 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 				{
 					viewTarget.m_listAreaSeries.Add(_seriesArea);
 					viewSource.m_listAreaSeries.Remove(_seriesArea);
-					// The screen position buffers are resized for the new view after the move.
-					_seriesArea.UpdateLengthOfScreenPixelPosBuffers();
+					// Bitmap-fill textures made on the source chart are freed after the move.
+					_seriesArea.mtzzo();
 					return true;
 				}
 			}
@@ -456,7 +456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 				{
 					viewTarget.m_listHighLowSeries.Add(_seriesHighLow);
 					viewSource.m_listHighLowSeries.Remove(_seriesHighLow);
-					_seriesHighLow.UpdateLengthOfScreenPixelPosBuffers();
+					_seriesHighLow.mtzzo();
 					return true;
 				}
 			}
@@ -469,7 +469,7 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 					{
 						viewTarget.m_listPolygonSeries.Add(_seriesPolygon);
 						viewSource.m_listPolygonSeries.Remove(_seriesPolygon);
-						_seriesPolygon.UpdateLengthOfScreenPixelPosBuffers();
+						_seriesPolygon.FreeLightningChartResource();
 						return true;
 					}
 				}

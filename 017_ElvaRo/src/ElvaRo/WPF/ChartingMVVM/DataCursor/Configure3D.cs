@@ -92,10 +92,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             this.SetCurrentValue(ZAxisArrowBackgroundProperty, ElvaRo.Common.InternalExtensions.InternalExtensions.ToPlatColor(m_ZAxisArrowBackground));
         }
 
-        internal void Render(RenderContext3D context)
-        {
-        }
-
         #endregion -- Ctor and Init ---
 
         protected override void Dispose(bool disposing)

@@ -14,7 +14,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
     {
         [NonSerialized] private Encoding encode = System.Text.Encoding.UTF8;
 
-        private List<global::Maps_WPF_2D_CS.hierarchy> records;
+        private List<ShapeFileReader.Row> records;
         private IContainer components = null;
         private System.Windows.Forms.ComboBox comboBoxFields;
         private System.Windows.Forms.Label labelFields;
@@ -31,13 +31,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
         /// Field names come from the first record only. The handler is called directly so the
         /// values list fills without the user picking a field.
         /// </summary>
-        internal void SetRecords(List<global::Maps_WPF_2D_CS.hierarchy> recordList)
+        internal void SetRecords(List<ShapeFileReader.Row> recordList)
         {
             records = recordList;
             if (0 < recordList.Count)
             {
                 List<String> aTemporaryList = new List<string>();
-                aTemporaryList.AddRange(recordList[0].fieldnames);
+                aTemporaryList.AddRange(recordList[0].rows);
 
                 int        iCount  = aTemporaryList.Count;
                 object[] anObjects = new object[iCount];
@@ -77,9 +77,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 string     aField = this.comboBoxFields.SelectedItem.ToString();
 
                 int     iField = -1;
-                for (int i     = 0; i < records[0].fieldnames.Count; i++)
+                for (int i     = 0; i < records[0].rows.Count; i++)
                 {
-                    if (records[0].fieldnames[i] == aField)
+                    if (records[0].rows[i] == aField)
                     {
                         iField = i;
 
@@ -95,7 +95,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                 for (int i = 0; i < iCount; i++)
                 {
                     // Each record's value for the field is decoded from bytes as UTF-8.
-                    aValues.Add(this.encode.GetString(records[i].rawareaname[iField]));
+                    aValues.Add(this.encode.GetString(records[i].bytesRecords[iField]));
                 }
 
                 // Sorting puts equal values next to each other, so the loop below removes

@@ -1235,7 +1235,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     if (edgeCount < 3) edgeCount = 3;
                     m_pointModelData = transformer.CreateSphere(fLineWidthSave, edgeCount, edgeCount);
 
-                    transformer.InitResource(this.m_pointModelData, m_lineStyle.m_color);
+                    transformer.ChangeVerticeColors3D(this.m_pointModelData, m_lineStyle.m_color);
                     if (m_lineWMatrices == null || m_lineWMatrices.Length < iPointCountTemp)
                     {
                         m_lineWMatrices = new SharpDX.Matrix[iPointCountTemp];
@@ -1417,7 +1417,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         #region Free resources (from LC, before plotting disposal)
         internal override void muegk(ChartNode thisObj)
         {
-            if (m_boundResourcesDoneByOtherThread && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPointLineSeries3D != null)
+            if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_view3D.m_listPointLineSeries3D != null)
             {
                 m_owner.Chart.m_view3D.m_listPointLineSeries3D.Remove((PointLineSeries3D)thisObj);
             }
@@ -1681,7 +1681,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
             {
                 m_bRequireDrawing = false;
                 SortPointsByCameraDistance(m_chart.m_view3D);
-                PointInt[] screenCoordinates = m_chart.m_view3D.GetPointsInScreenCoordinates(this, m_pointsInScreenCoord2D_3D);
+                PointInt[] screenCoordinates = m_chart.m_view3D.ConvertSeriesPointsToScreenCoords(this, m_pointsInScreenCoord2D_3D);
                 if (screenCoordinates != null)
                 {
                     Parallel.For(0, screenCoordinates.Length, i =>
@@ -1720,8 +1720,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         {
             distance = float.NaN;
             closestPoint = new Vector3();
-            Vector2 projectedP1 = m_chart.m_view3D.CalculateProjection(point1, useForward);
-            Vector2 projectedP2 = m_chart.m_view3D.CalculateProjection(point2, useForward);
+            Vector2 projectedP1 = m_chart.m_view3D.Convert3DWorldCoordToScreenCoordVector(point1, useForward);
+            Vector2 projectedP2 = m_chart.m_view3D.Convert3DWorldCoordToScreenCoordVector(point2, useForward);
 
             PointFloat projP1 = new PointFloat(projectedP1.X, projectedP1.Y);
             PointFloat projP2 = new PointFloat(projectedP2.X, projectedP2.Y);
@@ -1830,7 +1830,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         #region Area methods
         internal void SortPointsByCameraDistance(View3D view)
         {
-            m_CameraPos2D_3D = view.m_camera.m_vLocation;
+            m_CameraPos2D_3D = view.m_camera.relativeViewPos;
 
             if (m_pointsInScreenCoord2D_3D == null)
                 m_pointsInScreenCoord2D_3D = new List<m_PointIndex3D2DCoord_mpitc>(nPointCount);
@@ -1932,7 +1932,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
 
             if (requireDrawing)
             {
-                m_screenPoints = view3d.ConvertToScreenPoints(view3d.PointAxesValuesObjectToCoordW(this));
+                m_screenPoints = view3d.Convert3DWorldCoordsToScreenCoords(view3d.PointAxesValuesObjectToCoordW(this));
                 m_nLastMouseHoveringIndex = -1;
                 m_bRequireDrawing = false;
             }
@@ -2001,7 +2001,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                         next = m_screenPoints[i];
                         state.SegmentEnd = new PointFloat(next.X, next.Y);
                         float t;
-                        state.Distance = MathRoutines.PointDistanceFromLineSegment(state.SegmentStart, state.SegmentEnd, mousePos, out state.Intersection, out t);
+                        state.Distance = MathRoutines.PointDistanceFromLineSquared(state.SegmentStart, state.SegmentEnd, mousePos, out state.Intersection, out t);
                         // Source indices that are not consecutive mean a data break. The segment
                         // is not used, and only its two end points can match.
                         if (previousIndex + 1 != next.Index)
@@ -2069,8 +2069,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     PointDouble3D nextPoint = GetPoint(state.NearestIndex);
                     SeriesPoint3D[] segment = new SeriesPoint3D[] { new SeriesPoint3D(nearestPoint.X, nearestPoint.Y, nearestPoint.Z), new SeriesPoint3D(nextPoint.X, nextPoint.Y, nextPoint.Z) };
                     CoordXYZ[] worldCoords = view3d.ConvertSeriesPointsTo3DWorldCoords(this, segment);
-                    PointFloat3D worldPoint;
-                    MathRoutines.RayDistanceFromLineSegment(m_chart.m_view3D.CalculateRayUsingForwardProjection(mousePos.ToVector2()), worldCoords[0].ToPointFloat3D(), worldCoords[1].ToPointFloat3D(), out worldPoint);
+                    ElvaRo.RenderingDefinitions.PointFloat3D worldPoint;
+                    MathRoutines.RDLinePointShortestDistanceFromRay(m_chart.m_view3D.CreatePickRay(new Vector2(mousePos.X, mousePos.Y)), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(worldCoords[0]), ElvaRo.Common.InternalExtensions.InternalExtensions.ToRDPointFloat3D(worldCoords[1]), out worldPoint);
                     result = view3d.Convert3DWorldCoordToSeriesValue(this, worldPoint.X, worldPoint.Y, worldPoint.Z);
                 }
             }
@@ -2081,7 +2081,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
         private static void _CheckTrackedSegment(PointFloat mousePos, int index, ref PointFloat nearestCoord, ref float distance, ref bool onLine, ref TrackingState state)
         {
             float t;
-            state.Distance = MathRoutines.PointDistanceFromLineSegment(state.SegmentStart, state.SegmentEnd, mousePos, out state.Intersection, out t);
+            state.Distance = MathRoutines.PointDistanceFromLineSquared(state.SegmentStart, state.SegmentEnd, mousePos, out state.Intersection, out t);
             // The distance returned from the segment test is compared against the squared
             // tolerance. For example, a 3-pixel tolerance gives a bound of 9.
             if (state.Distance < state.ToleranceSquared)

@@ -456,8 +456,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             m_ddLineNewData = null;
             mtzyx = null;
             mtzyw = null;
-            // The resume state is not reset here; only muaje returns to -1.
-            muaje = -1;
+            // The resume state is not reset here; only m_iNextContinuousPointIndex returns to -1.
+            m_iNextContinuousPointIndex = -1;
 
             bool useSeparateDrawing;
             // mtzze records whether the fill needs separate drawing. A palette always turns it off

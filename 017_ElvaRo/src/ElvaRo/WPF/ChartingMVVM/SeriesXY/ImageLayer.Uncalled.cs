@@ -1,5 +1,4 @@
 // Out of the build: first-commit members of ImageLayer.cs, kept verbatim. Uncalled (their names occur in no other line of 014-018/021-023), written on members declared nowhere.
-// LogUndoRedo (first-commit name; a session had renamed it muegk, the base ChartNode hook that removes a disposed node from its owner list) is written on m_bInited/m_history and a ViewXY image-layer list that no built part declares; 016's ImageLayer has no such override (the base's runs).
 
 
 namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
@@ -106,18 +105,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
       colors[i] = setColor;
       points[i++] = new PointFloat(xRight + width, y + height);
-    }
-
-    /// <summary>
-    /// Removes given node from the image layer list of the chart.
-    /// </summary>
-    /// <param name="node">Node to remove.</param>
-    internal override void LogUndoRedo(ChartNode node)
-    {
-      if (m_bInited && m_history != null && m_history.Chart != null && m_history.Chart.m_viewXY.m_listImageLayers != null)
-      {
-        m_history.Chart.ViewXY.m_listImageLayers.Remove((ImageLayer)node);
-      }
     }
 	}
 }

@@ -619,6 +619,18 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     #endregion Public methods
 
     /// <summary>
+    /// Removes given node from the image layer list of the chart.
+    /// </summary>
+    /// <param name="node">Node to remove.</param>
+    internal override void muegk(ChartNode node)
+    {
+      if (m_bIsDisposedByOwner && m_owner != null && m_owner.Chart != null && m_owner.Chart.m_viewXY.m_listImageLayers != null)
+      {
+        m_owner.Chart.ViewXY.m_listImageLayers.Remove((ImageLayer)node);
+      }
+    }
+
+    /// <summary>
     /// Get minimum and maximum image positions of the base layer.
     /// </summary>
     /// <param name="xMin">Minimum image position X.</param>

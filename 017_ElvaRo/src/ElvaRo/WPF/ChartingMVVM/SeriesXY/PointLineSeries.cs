@@ -2578,7 +2578,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // When the axis asks for a reseek, the stored progress is discarded and the search
                 // starts again from the view begin. It starts one point earlier so that a point
                 // landing exactly on the boundary is kept.
-                if (m_axisX.NeedsRangeReseek(callId))
+                if (m_axisX.mudds(callId))
                 {
                     iStartIndex = SeekVisibleRangeStartPointIndex(beginView, 0 < iStartIndex ? iStartIndex - 1 : 0);
                 }
@@ -2729,7 +2729,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         dX = m_pointsWithErrors[iNextIndex].X;
                                         dY = m_pointsWithErrors[iNextIndex].Y;
                                     }
-                                    int iX = (int)Math.Floor(m_axisX.ValueToCoordInSegment(beginView, beginView, endView, dX,
+                                    int iX = (int)Math.Floor(m_axisX.muddv(beginView, beginView, endView, dX,
                                         dXConversion, dChartWidth, dChartXPos_Min, dChartXPos_Max));
                                     float fY = m_axisY.ValueToCoord(dY);
                                     aPtFu[iCount].X = iX;

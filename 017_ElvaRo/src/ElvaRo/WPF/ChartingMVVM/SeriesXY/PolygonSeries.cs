@@ -22,9 +22,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
     [Description("Polygon series. Points must be in clockwise order.")]
     public partial class PolygonSeries : SeriesBaseXY, IDataCursor<PointDouble2D>
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/SeriesXY/PolygonSeries.cs: fields this class reads and never declared.
-        internal PointFloat[] m_aCoordsEdges;
-        internal List<RectangleRD> m_rectFill0 = new List<RectangleRD>();
         #region << Fields and properties >>
 
         /// <summary>

@@ -872,7 +872,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 // square of the distance returned by mtyxx.
                 nearestPosition = position;
                 distanceSquared = distance * distance;
-                PointDouble3D value = owner.mtzdm(mtywy as AxisX3D, m_yAxis as AxisY3D, mtyxa as AxisZ3D, hitPoint);
+                PointDouble3D value = owner.Convert3DWorldCoordToSeriesValue(mtywy as AxisX3D, m_yAxis as AxisY3D, mtyxa as AxisZ3D, hitPoint);
                 return value;
             }
             return new PointDouble3D(double.NaN, double.NaN, double.NaN);

@@ -379,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			// Acts only when removal was ordered. n is cast to Rectangle3D and removed from the
 			// view's rectangle list.
-			if (m_bChildRemovalOrdered && m_owner != null && m_owner.Chart != null && (m_owner.Chart.m_view3D.m_listRectangles != null))
+			if (IsDisposed && m_owner != null && m_owner.Chart != null && (m_owner.Chart.m_view3D.m_listRectangles != null))
 				m_owner.Chart.m_view3D.m_listRectangles.Remove((Rectangle3D)n);
 		}
 
@@ -806,7 +806,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 				return false;
 
 			Vector3 intersection;
-			return (RenderingEngine.UsesMouseInteractivity(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.GetRayHit(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
+			return (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false) && m_chart.m_rd != null && m_chart.m_rd.IsPositionOverDrawData(m_drawData, x, y, RAY, m_pointsCache1R, m_pointsCache2R, out pDistance, out intersection, true));
 		}
 
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/Rectangle3D.cs InteractiveObjectStateChanged (the views call it

@@ -557,6 +557,265 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             return result;
         }
 
+        // Back from View3DBase.Uncalled.cs (first commit): 017 PointLineSeries3D calls it for its points in world coordinates
+        // (F51); IsDataBreakingEnabled/ParallelSettings.Options mapped to DataBreakingEnabled (017 PointLineSeries3D :1024) and
+        // ElvaRo.SM.DefaultParallelOptions (016 View3DBase :395 same Parallel.For).
+        internal PointFloat3DWithIndex[] PointAxesValuesObjectToCoordW(PointLineSeries3D series)
+        {
+            if (series == null)
+                return null; //Series not added to chart --> can't calculate
+
+            Axis3DBase xAxis = series.m_axisX;
+            Axis3DBase yAxis = series.m_axisY;
+            Axis3DBase zAxis = series.m_axisZ;
+
+            bool bIsDataBreaking = series.DataBreakingEnabled();
+            bool bIsDataBreakingModeNan = false;
+            double dDataBreakingValue = 0;
+            if (bIsDataBreaking)
+            {
+                bIsDataBreakingModeNan = series.m_dataBreaking.m_bValueIsNaN;
+                dDataBreakingValue = series.m_dataBreaking.m_dValue;
+            }
+
+            // A series with no points returns null, not an empty array. Callers must handle both
+            // null cases.
+            if (series.PointCount < 1)
+                return null;
+
+            double dXAxisFactor = 0d;
+            if ((xAxis.m_dMaximum - xAxis.m_dMinimum) != 0d)
+                dXAxisFactor = m_dimensions.m_dWidth / (xAxis.m_dMaximum - xAxis.m_dMinimum);
+
+            double dYAxisFactor = 0;
+            if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
+                dYAxisFactor = m_dimensions.m_dHeight / (yAxis.m_dMaximum - yAxis.m_dMinimum);
+
+            double dZAxisFactor = 0;
+            if (zAxis.m_dMaximum - zAxis.m_dMinimum != 0)
+                dZAxisFactor = m_dimensions.m_dDepth / (zAxis.m_dMaximum - zAxis.m_dMinimum);
+
+            int iMaxCount = series.PointCount;
+
+            int iClosedSeriesPointToAdd;
+            if (series.m_bClosedLine && 3 <= iMaxCount)
+                iClosedSeriesPointToAdd = 1;
+            else
+                iClosedSeriesPointToAdd = 0;
+
+            // The array is sized for every point plus one closing point. With data breaking,
+            // skipped points leave unused slots, and those are trimmed at the end.
+            PointFloat3DWithIndex[] result = new PointFloat3DWithIndex[iMaxCount + iClosedSeriesPointToAdd];
+
+            if (bIsDataBreaking)
+            {
+                int iVoroinoiI = 0;
+
+                #region Calc points with data breaking
+                //Loop all points
+                for (int pointIndex = 0; pointIndex < iMaxCount; pointIndex++)
+                {
+                    double dTempX = 0, dTempY = 0, dTempZ = 0;
+
+                    switch (series.m_pointsType)
+                    {
+                        case PointsType3D.Points:
+                            if (series.m_points != null && series.m_points.Length > pointIndex)
+                            {
+                                dTempX = series.m_points[pointIndex].X;
+                                dTempY = series.m_points[pointIndex].Y;
+                                dTempZ = series.m_points[pointIndex].Z;
+                            }
+                            break;
+                        case PointsType3D.CompactPoints:
+                            if (series.m_pointsCompact != null && series.m_pointsCompact.Length > pointIndex)
+                            {
+                                dTempX = series.m_pointsCompact[pointIndex].X;
+                                dTempY = series.m_pointsCompact[pointIndex].Y;
+                                dTempZ = series.m_pointsCompact[pointIndex].Z;
+                            }
+                            break;
+                        case PointsType3D.CompactPointsColor:
+                            if (series.m_pointsCompactColored != null && series.m_pointsCompactColored.Length > pointIndex)
+                            {
+                                dTempX = series.m_pointsCompactColored[pointIndex].X;
+                                dTempY = series.m_pointsCompactColored[pointIndex].Y;
+                                dTempZ = series.m_pointsCompactColored[pointIndex].Z;
+                            }
+                            break;
+                    }
+
+                    if (
+                        ((bIsDataBreakingModeNan && ChartTools.IsNaN(dTempX) == true)
+                        || (bIsDataBreakingModeNan && ChartTools.IsNaN(dTempY) == true)
+                        || (bIsDataBreakingModeNan && ChartTools.IsNaN(dTempZ) == true))
+                        || ((bIsDataBreakingModeNan == false && dTempX == dDataBreakingValue) || (bIsDataBreakingModeNan == false && dTempY == dDataBreakingValue) || (bIsDataBreakingModeNan == false && dTempZ == dDataBreakingValue))
+                        )
+                    {
+                        // The closing point is added only when both the first and last points are
+                        // drawn. If either is a break value, the line strip is open at that end,
+                        // so nothing is appended.
+                        if (0 < iClosedSeriesPointToAdd && (pointIndex == 0 || pointIndex == iMaxCount - 1))
+                            iClosedSeriesPointToAdd = 0; //Do not add anymore index points, because this is the end or origin of linestrip which is breaking data
+                    }
+                    else
+                    {
+                        //X
+                        if (xAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            //Check if axis is reversed 
+                            if (xAxis.m_bReversed)
+                                result[iVoroinoiI].X = (float)(m_dimensions.m_dWidth / 2d - ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                            else
+                                result[iVoroinoiI].X = (float)(-m_dimensions.m_dWidth / 2d + ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
+                        }
+                        //Y
+                        if (yAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            if (yAxis.m_bReversed)
+                                result[iVoroinoiI].Y = (float)(m_dimensions.m_dHeight / 2d - ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                            else
+                                result[iVoroinoiI].Y = (float)(-m_dimensions.m_dHeight / 2d + ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
+                        }
+                        //Z
+                        if (zAxis.m_scaleType == ScaleType.Linear)
+                        {
+                            if (zAxis.m_bReversed)
+                                result[iVoroinoiI].Z = (float)(m_dimensions.m_dDepth / 2d - ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                            else
+                                result[iVoroinoiI].Z = (float)(-m_dimensions.m_dDepth / 2d + ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                        }
+                        else
+                        {
+                            result[iVoroinoiI].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
+                        }
+
+                        result[iVoroinoiI].Index = pointIndex;
+                        iVoroinoiI++;
+                    }
+                }
+
+                if (0 < iClosedSeriesPointToAdd)
+                {
+                    // The closing point copies result[0], the first point that was kept, not
+                    // necessarily source point 0. Closing points carry Index 0 from default
+                    // initialisation.
+                    result[iVoroinoiI].X = result[0].X;
+                    result[iVoroinoiI].Y = result[0].Y;
+                    result[iVoroinoiI].Z = result[0].Z;
+                    iVoroinoiI++;
+                }
+
+                // Example: 5 points, closed line, one break in the middle. The array holds 6
+                // slots, 4 points are kept and 1 closing point is added, so it is resized to 5.
+                if (result.Length != iVoroinoiI)
+                    Array.Resize(ref result, iVoroinoiI);
+
+                return result;
+                #endregion
+            }
+
+            //No data breaking, every point is converted
+            Action<int> calcPoint = pointIndex =>
+            {
+                result[pointIndex].Index = pointIndex;
+
+                double dTempX = 0, dTempY = 0, dTempZ = 0;
+
+                switch (series.m_pointsType)
+                {
+                    case PointsType3D.Points:
+                        if (series.m_points != null && series.m_points.Length > pointIndex)
+                        {
+                            dTempX = series.m_points[pointIndex].X;
+                            dTempY = series.m_points[pointIndex].Y;
+                            dTempZ = series.m_points[pointIndex].Z;
+                        }
+                        break;
+                    case PointsType3D.CompactPoints:
+                        if (series.m_pointsCompact != null && series.m_pointsCompact.Length > pointIndex)
+                        {
+                            dTempX = series.m_pointsCompact[pointIndex].X;
+                            dTempY = series.m_pointsCompact[pointIndex].Y;
+                            dTempZ = series.m_pointsCompact[pointIndex].Z;
+                        }
+                        break;
+                    case PointsType3D.CompactPointsColor:
+                        if (series.m_pointsCompactColored != null && series.m_pointsCompactColored.Length > pointIndex)
+                        {
+                            dTempX = series.m_pointsCompactColored[pointIndex].X;
+                            dTempY = series.m_pointsCompactColored[pointIndex].Y;
+                            dTempZ = series.m_pointsCompactColored[pointIndex].Z;
+                        }
+                        break;
+                }
+
+                //X
+                if (xAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (xAxis.m_bReversed)
+                        result[pointIndex].X = (float)(m_dimensions.m_dWidth / 2d - ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                    else
+                        result[pointIndex].X = (float)(-m_dimensions.m_dWidth / 2d + ((dTempX - xAxis.m_dMinimum) * dXAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].X = xAxis.AxisValueToCoord(dTempX, m_dimensions.m_dWidth);
+                }
+                //Y
+                if (yAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (yAxis.m_bReversed)
+                        result[pointIndex].Y = (float)(m_dimensions.m_dHeight / 2d - ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                    else
+                        result[pointIndex].Y = (float)(-m_dimensions.m_dHeight / 2d + ((dTempY - yAxis.m_dMinimum) * dYAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Y = yAxis.AxisValueToCoord(dTempY, m_dimensions.m_dHeight);
+                }
+                //Z
+                if (zAxis.m_scaleType == ScaleType.Linear)
+                {
+                    if (zAxis.m_bReversed)
+                        result[pointIndex].Z = (float)(m_dimensions.m_dDepth / 2d - ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                    else
+                        result[pointIndex].Z = (float)(-m_dimensions.m_dDepth / 2d + ((dTempZ - zAxis.m_dMinimum) * dZAxisFactor));
+                }
+                else
+                {
+                    result[pointIndex].Z = zAxis.AxisValueToCoord(dTempZ, m_dimensions.m_dDepth);
+                }
+
+                result[pointIndex].Index = pointIndex;
+            };
+
+            // Parallel.For is used only above 100000 points, where the work outweighs thread
+            // scheduling. Each index writes only its own slot, so no locking is needed.
+            if (100000 < iMaxCount)
+                Parallel.For(0, iMaxCount, ElvaRo.SM.DefaultParallelOptions, calcPoint);
+            else
+                for (int i = 0; i < iMaxCount; ++i)
+                    calcPoint.Invoke(i);
+
+            if (0 < iClosedSeriesPointToAdd)
+            {
+                result[result.Length - 1].X = result[0].X;
+                result[result.Length - 1].Y = result[0].Y;
+                result[result.Length - 1].Z = result[0].Z;
+            }
+
+            return result;
+        }
+
 
         /// <summary>Returns the point moved towards the camera by the given distance.</summary>
         internal Vector3 MoveTowardsCamera(Vector3 point, float distance)

@@ -10,6 +10,7 @@ using ElvaRo.WPF.ChartingMVVM.Axes;
 using ElvaRo.Common.InternalEnums;
 using ElvaRo.RenderingEngine;
 using Color = System.Windows.Media.Color;
+using DriverResource = ElvaRo.RenderingEngine.DrawData; // the engine draw data (008 WallBase :12 the same)
 
 namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
@@ -351,7 +352,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     GetGridCatDimIndex(out aCatDimIndex1, out aCatDimIndex2, out aDim1MajorLineEnds, out aDim1MinorLineEnds, out aDim2MajorLineEnds, out aDim2MinorLineEnds);
                     // The wall is built from the unshifted major line ends, so the strip borders
                     // lie on the wall plane itself. Any line shift has to happen after this call.
-                    this.m_ddWall = this.MakeWallDrawData(fSizeH, fSizeV, fSizeD, this.m_vOffset,
+                    this.m_ddWall = this.CreateMesh(fSizeH, fSizeV, fSizeD, this.m_vOffset,
 						m_material.m_material.m_diffuseColor,
                         aDim1MajorLineEnds, aDim2MajorLineEnds);
 
@@ -800,6 +801,516 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             /// </summary>
             [Description("End data.")]
             public float vEnd;
+        }
+
+        // Back from WallBase.Uncalled.cs (first commit): 016 WallBase :1062 MakeWallDrawData's twin (same 7 parameters, same face/strip
+        // steps); RebuildDrawData :354 calls it where 016 :672 calls MakeWallDrawData. DriverResource is the engine DrawData (using alias).
+        /// <summary>
+        /// Creates the wall box mesh together with the grid strip mesh of the wall's inner face.
+        /// </summary>
+        /// <param name="lengthX">Box length in X.</param>
+        /// <param name="lengthY">Box length in Y.</param>
+        /// <param name="lengthZ">Box length in Z.</param>
+        /// <param name="center">Box center.</param>
+        /// <param name="color">Box color.</param>
+        /// <param name="pointsGridX">Grid points of the first dimension.</param>
+        /// <param name="pointsGridY">Grid points of the second dimension.</param>
+        private DriverResource CreateMesh(float lengthX, float lengthY, float lengthZ,
+            Vector3 center, ColorRD color, Vector3[] pointsGridX, Vector3[] pointsGridY)
+        {
+            // The flag for the wall's own type marks the face that is replaced by the strip mesh
+            // instead of a plain solid face.
+            bool bArrowBack = m_wallType == WallType.Back;
+            bool bArrowFront = m_wallType == WallType.Front;
+            bool bArrowRight = m_wallType == WallType.Right;
+            bool bArrowLeft = m_wallType == WallType.Left;
+            bool bArrowBottom = m_wallType == WallType.Bottom;
+            bool bArrowTop = m_wallType == WallType.Top;
+
+            Axis3DBase axis = GetAxisX();
+            Axis3DBase axis2 = GetAxisY();
+
+            int startPoints1Count = 0;
+            int startPoints2Count = 0;
+            float[] startPoints1 = GetWallCatDimPointsFromGrid(pointsGridX, axis);
+            float[] startPoints2 = GetWallCatDimPointsFromGrid(pointsGridY, axis2);
+
+            if (startPoints1 != null)
+            {
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.Dim1)
+                {
+                    startPoints1Count = startPoints1.Length;
+                }
+            }
+
+            if (startPoints2 != null)
+            {
+                if (m_wallGridStrips == WallGridStrip.Both
+                    || m_wallGridStrips == WallGridStrip.Dim2)
+                {
+                    startPoints2Count = startPoints2.Length;
+                }
+            }
+            // N strip boundaries split the face into N + 1 strips; a dimension that does not
+            // alternate gets one strip covering the whole face.
+            int count1 = startPoints1Count + 1;
+            int count2 = startPoints2Count + 1;
+
+            GridCatStrips[] grid1s = new GridCatStrips[count1];
+            GridCatStrips[] grid2s = new GridCatStrips[count2];
+
+            // Five solid faces of two triangles each; the sixth face is always the strip face, so
+            // the array is exactly filled once per wall type.
+            PointFloat3DNormal[] points = new PointFloat3DNormal[5 * (2 * 3)];
+
+            PointFloat3DNormal[] gridPoints = null;
+
+            // The corner names do not match their coordinates: rightBottom corners sit at minimum
+            // X and maximum Y, so any new face has to be wound from these coordinates rather than
+            // the names.
+            Vector3 rightBottomBack = new Vector3(center.X - lengthX / 2, center.Y + lengthY / 2, center.Z - lengthZ / 2);
+            Vector3 leftBottomBack = new Vector3(center.X + lengthX / 2, center.Y + lengthY / 2, center.Z - lengthZ / 2);
+            Vector3 rightTopBack = new Vector3(center.X + lengthX / 2, center.Y - lengthY / 2, center.Z - lengthZ / 2);
+            Vector3 leftTopBack = new Vector3(center.X - lengthX / 2, center.Y - lengthY / 2, center.Z - lengthZ / 2);
+            Vector3 rightBottomFront = new Vector3(center.X - lengthX / 2, center.Y + lengthY / 2, center.Z + lengthZ / 2);
+            Vector3 leftBottomFront = new Vector3(center.X + lengthX / 2, center.Y + lengthY / 2, center.Z + lengthZ / 2);
+            Vector3 rightTopFront = new Vector3(center.X + lengthX / 2, center.Y - lengthY / 2, center.Z + lengthZ / 2);
+            Vector3 leftTopFront = new Vector3(center.X - lengthX / 2, center.Y - lengthY / 2, center.Z + lengthZ / 2);
+
+            Vector3 v1 = new Vector3();
+            Vector3 v2 = new Vector3();
+            Vector3 v3 = new Vector3();
+            Vector3 v4 = new Vector3();
+
+            // The bounding box spans the full box and is the only geometry that pointer hit tests
+            // use.
+            m_wallBoundingBox = new BoundingBox(new Vector3(center.X - lengthX / 2, center.Y - lengthY / 2, center.Z - lengthZ / 2),
+                                                 new Vector3(center.X + lengthX / 2, center.Y + lengthY / 2, center.Z + lengthZ / 2));
+
+            int count = 0;
+
+            int color1 = color.ToArgb();
+
+            // Back face
+            if (!bArrowBack)
+            {
+                points[count].Color = color1;
+                points[count].X = rightBottomBack.X;
+                points[count].Y = rightBottomBack.Y;
+                points[count++].Z = rightBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomBack.X;
+                points[count].Y = leftBottomBack.Y;
+                points[count++].Z = leftBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopBack.X;
+                points[count].Y = leftTopBack.Y;
+                points[count++].Z = leftTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomBack.X;
+                points[count].Y = leftBottomBack.Y;
+                points[count++].Z = leftBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopBack.X;
+                points[count].Y = rightTopBack.Y;
+                points[count++].Z = rightTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopBack.X;
+                points[count].Y = leftTopBack.Y;
+                points[count++].Z = leftTopBack.Z;
+            }
+            else
+            {
+                v1 = rightBottomBack;
+                v2 = leftBottomBack;
+                v3 = rightTopBack;
+                v4 = leftTopBack;
+
+                grid1s[0].vBegin = v1.X;
+                // Without boundaries the first strip spans the face, and the last strip entry is
+                // rewritten below with the same index, so the end value set here is overwritten
+                // whenever count1 is one.
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v2.X);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v1.X);
+                grid1s[count1 - 1].vEnd = v3.X;
+
+                grid2s[0].vBegin = v1.Y;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? startPoints2[0] : v4.Y);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = startPoints2[i - 1];
+                    grid2s[i].vEnd = startPoints2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? startPoints2[startPoints2Count - 1] : v1.Y);
+                grid2s[count2 - 1].vEnd = v4.Y;
+
+                gridPoints = CreateMesh(grid1s, grid2s, v1.Z,
+                    false,
+                    false);
+            }
+
+            // Front face
+            if (!bArrowFront)
+            {
+                points[count].Color = color1;
+                points[count].X = leftBottomFront.X;
+                points[count].Y = leftBottomFront.Y;
+                points[count++].Z = leftBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomFront.X;
+                points[count].Y = rightBottomFront.Y;
+                points[count++].Z = rightBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopFront.X;
+                points[count].Y = rightTopFront.Y;
+                points[count++].Z = rightTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomFront.X;
+                points[count].Y = rightBottomFront.Y;
+                points[count++].Z = rightBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopFront.X;
+                points[count].Y = leftTopFront.Y;
+                points[count++].Z = leftTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopFront.X;
+                points[count].Y = rightTopFront.Y;
+                points[count++].Z = rightTopFront.Z;
+            }
+            else
+            {
+                v1 = leftTopFront;
+                v2 = rightTopFront;
+                v3 = leftBottomFront;
+                v4 = rightBottomFront;
+
+                grid1s[0].vBegin = v1.X;
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v2.X);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v1.X);
+                grid1s[count1 - 1].vEnd = v3.X;
+
+                // The front, right and top faces reverse the second dimension's boundaries so
+                // strips are listed from the face's starting corner.
+                float[] gridTemp2 = new float[startPoints2Count];
+                int count2temp = 0;
+                for (int i = startPoints2Count - 1; i >= 0; i--)
+                {
+                    gridTemp2[count2temp++] = startPoints2[i];
+                }
+
+                grid2s[0].vBegin = v1.Y;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? gridTemp2[0] : v4.Y);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = gridTemp2[i - 1];
+                    grid2s[i].vEnd = gridTemp2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? gridTemp2[startPoints2Count - 1] : v1.Y);
+                grid2s[count2 - 1].vEnd = v4.Y;
+
+                gridPoints = CreateMesh(grid1s, grid2s, v1.Z,
+                    false,
+                    true);
+            }
+
+            // Right face
+            if (!bArrowRight)
+            {
+                points[count].Color = color1;
+                points[count].X = rightBottomFront.X;
+                points[count].Y = rightBottomFront.Y;
+                points[count++].Z = rightBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomBack.X;
+                points[count].Y = rightBottomBack.Y;
+                points[count++].Z = rightBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopFront.X;
+                points[count].Y = leftTopFront.Y;
+                points[count++].Z = leftTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomBack.X;
+                points[count].Y = rightBottomBack.Y;
+                points[count++].Z = rightBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopBack.X;
+                points[count].Y = leftTopBack.Y;
+                points[count++].Z = leftTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopFront.X;
+                points[count].Y = leftTopFront.Y;
+                points[count++].Z = leftTopFront.Z;
+            }
+            else
+            {
+                v1 = rightBottomBack;
+                v2 = rightBottomFront;
+                v3 = leftTopFront;
+                v4 = leftTopBack;
+
+                grid1s[0].vBegin = v1.Y;
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v2.Y);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v1.Y);
+                grid1s[count1 - 1].vEnd = v3.Y;
+
+                float[] gridTemp2 = new float[startPoints2Count];
+                int count2temp = 0;
+                for (int i = startPoints2Count - 1; i >= 0; i--)
+                {
+                    gridTemp2[count2temp++] = startPoints2[i];
+                }
+
+                grid2s[0].vBegin = v1.Z;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? gridTemp2[0] : v2.Z);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = gridTemp2[i - 1];
+                    grid2s[i].vEnd = gridTemp2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? gridTemp2[startPoints2Count - 1] : v1.Z);
+                grid2s[count2 - 1].vEnd = v2.Z;
+
+                gridPoints = CreateMesh2(grid1s, grid2s, v1.X,
+                    false,
+                    true);
+            }
+
+            // Left face
+            if (!bArrowLeft)
+            {
+                points[count].Color = color1;
+                points[count].X = leftBottomBack.X;
+                points[count].Y = leftBottomBack.Y;
+                points[count++].Z = leftBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomFront.X;
+                points[count].Y = leftBottomFront.Y;
+                points[count++].Z = leftBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopBack.X;
+                points[count].Y = rightTopBack.Y;
+                points[count++].Z = rightTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomFront.X;
+                points[count].Y = leftBottomFront.Y;
+                points[count++].Z = leftBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopFront.X;
+                points[count].Y = rightTopFront.Y;
+                points[count++].Z = rightTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopBack.X;
+                points[count].Y = rightTopBack.Y;
+                points[count++].Z = rightTopBack.Z;
+            }
+            else
+            {
+                v1 = rightTopFront;
+                v2 = rightTopBack;
+                v3 = leftBottomBack;
+                v4 = leftBottomFront;
+
+                grid1s[0].vBegin = v4.Y;
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v1.Y);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v4.Y);
+                grid1s[count1 - 1].vEnd = v1.Y;
+
+                grid2s[0].vBegin = v1.Z;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? startPoints2[0] : v3.Z);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = startPoints2[i - 1];
+                    grid2s[i].vEnd = startPoints2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? startPoints2[startPoints2Count - 1] : v1.Z);
+                grid2s[count2 - 1].vEnd = v3.Z;
+
+                gridPoints = CreateMesh2(grid1s, grid2s, v1.X,
+                    false,
+                    false);
+            }
+
+            // Bottom face
+            if (!bArrowBottom)
+            {
+                points[count].Color = color1;
+                points[count].X = rightBottomFront.X;
+                points[count].Y = rightBottomFront.Y;
+                points[count++].Z = rightBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomFront.X;
+                points[count].Y = leftBottomFront.Y;
+                points[count++].Z = leftBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomBack.X;
+                points[count].Y = rightBottomBack.Y;
+                points[count++].Z = rightBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomFront.X;
+                points[count].Y = leftBottomFront.Y;
+                points[count++].Z = leftBottomFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftBottomBack.X;
+                points[count].Y = leftBottomBack.Y;
+                points[count++].Z = leftBottomBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightBottomBack.X;
+                points[count].Y = rightBottomBack.Y;
+                points[count++].Z = rightBottomBack.Z;
+            }
+            else
+            {
+                v1 = rightBottomFront;
+                v2 = leftBottomFront;
+                v3 = leftBottomBack;
+                v4 = rightBottomBack;
+
+                grid1s[0].vBegin = v1.X;
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v3.X);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v1.X);
+                grid1s[count1 - 1].vEnd = v3.X;
+
+                grid2s[0].vBegin = v1.Z;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? startPoints2[0] : v4.Z);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = startPoints2[i - 1];
+                    grid2s[i].vEnd = startPoints2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? startPoints2[startPoints2Count - 1] : v1.Z);
+                grid2s[count2 - 1].vEnd = v4.Z;
+
+                gridPoints = CreateMesh3(grid1s, grid2s, v1.Y,
+                    false,
+                    false);
+            }
+
+            // Top face
+            if (!bArrowTop)
+            {
+                points[count].Color = color1;
+                points[count].X = leftTopBack.X;
+                points[count].Y = leftTopBack.Y;
+                points[count++].Z = leftTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopBack.X;
+                points[count].Y = rightTopBack.Y;
+                points[count++].Z = rightTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopFront.X;
+                points[count].Y = leftTopFront.Y;
+                points[count++].Z = leftTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopBack.X;
+                points[count].Y = rightTopBack.Y;
+                points[count++].Z = rightTopBack.Z;
+
+                points[count].Color = color1;
+                points[count].X = rightTopFront.X;
+                points[count].Y = rightTopFront.Y;
+                points[count++].Z = rightTopFront.Z;
+
+                points[count].Color = color1;
+                points[count].X = leftTopFront.X;
+                points[count].Y = leftTopFront.Y;
+                points[count++].Z = leftTopFront.Z;
+            }
+            else
+            {
+                v1 = rightTopBack;
+                v2 = leftTopBack;
+                v3 = rightTopFront;
+                v4 = leftTopFront;
+
+                grid1s[0].vBegin = v2.X;
+                grid1s[0].vEnd = (startPoints1Count > 0 ? startPoints1[0] : v1.X);
+                for (int i = 1; i < count1 - 1; i++)
+                {
+                    grid1s[i].vBegin = startPoints1[i - 1];
+                    grid1s[i].vEnd = startPoints1[i];
+                }
+                grid1s[count1 - 1].vBegin = (startPoints1Count > 0 ? startPoints1[startPoints1Count - 1] : v2.X);
+                grid1s[count1 - 1].vEnd = v1.X;
+
+                float[] gridTemp2 = new float[startPoints2Count];
+                int count2temp = 0;
+                for (int i = startPoints2Count - 1; i >= 0; i--)
+                {
+                    gridTemp2[count2temp++] = startPoints2[i];
+                }
+
+                grid2s[0].vBegin = v2.Z;
+                grid2s[0].vEnd = (startPoints2Count > 0 ? gridTemp2[0] : v3.Z);
+                for (int i = 1; i < count2 - 1; i++)
+                {
+                    grid2s[i].vBegin = gridTemp2[i - 1];
+                    grid2s[i].vEnd = gridTemp2[i];
+                }
+                grid2s[count2 - 1].vBegin = (startPoints2Count > 0 ? gridTemp2[startPoints2Count - 1] : v2.Z);
+                grid2s[count2 - 1].vEnd = v3.Z;
+
+                gridPoints = CreateMesh3(grid1s, grid2s, v1.Y,
+                    false,
+                    true);
+            }
+
+            // Only one strip mesh is produced because exactly one of the six face flags can be
+            // true for a wall.
+            return m_chart.m_rd.MakeWallDrawDataFromTriangleList(points, gridPoints); // 016 MakeWallDrawData's engine call (008 WallBase :1306 the same)
         }
 
 

@@ -159,7 +159,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPie3D
             // All-zero points are what the caller gets when the view has no series.
             minimum = new PointDouble3D();
             maximum = new PointDouble3D();
-            List<Series3D.SeriesBase3D> ary = m_owner.GetAllSeries();
+            List<Series3D.SeriesBase3D> ary = (m_owner as ElvaRo.WPF.ChartingMVVM.Views.View3D.View3DBase).GetAllSeries();
             if (0 < ary.Count)
             {
                 double dMinX = double.MaxValue;

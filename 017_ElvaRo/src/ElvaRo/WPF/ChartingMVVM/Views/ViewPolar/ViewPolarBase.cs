@@ -39,9 +39,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 		public static readonly DependencyProperty AreaSeriesProperty =
 			DependencyProperty.Register("AreaSeries", typeof(AreaSeriesPolarCollection), typeof(ViewPolarBase),
 			new PropertyMetadata(null, AreaSeries_Change));
-		public static readonly DependencyProperty IntensityGridSeriesPolarProperty =
-			DependencyProperty.Register("IntensityGridSeries", typeof(IntensityGridSeriesPolarCollection), typeof(ViewPolarBase),
-			new PropertyMetadata(null, GridSeries_Change));
 		public static readonly DependencyProperty MarkersProperty =
 			DependencyProperty.Register("Markers", typeof(PolarEventMarkerCollection), typeof(ViewPolarBase),
 			new PropertyMetadata(null, Markers_Change));
@@ -109,23 +106,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 			set
 			{
 				SetValue(AreaSeriesProperty, value);
-			}
-		}
-
-		/// <summary>
-		/// Gets or sets polar intensity grid series list. This is a dependency property.
-		/// </summary>
-		[System.ComponentModel.Category("Chart")]
-		[System.ComponentModel.Description("Gets or sets polar intensity grid series list. This is a dependency property.")]
-		public IntensityGridSeriesPolarCollection IntensityGridSeries
-		{
-			get
-			{
-				return (IntensityGridSeriesPolarCollection)GetValue(IntensityGridSeriesPolarProperty);
-			}
-			set
-			{
-				SetValue(IntensityGridSeriesPolarProperty, value);
 			}
 		}
 
@@ -213,7 +193,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 		internal SectorCollection m_listSectors;
 		internal PointLineSeriesPolarCollection m_listPolarLineSeries = new PointLineSeriesPolarCollection();
 		internal AreaSeriesPolarCollection m_listAreaSeriesPolar = new AreaSeriesPolarCollection();
-		internal IntensityGridSeriesPolarCollection m_listIntensityGridSeries = new IntensityGridSeriesPolarCollection();
 		internal PolarEventMarkerCollection m_listEventMarkers;
 		internal AnnotationPolarCollection m_listAnnotations;
 
@@ -248,7 +227,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 			PointLineSeries = new PointLineSeriesPolarCollection();
 			Sectors = new SectorCollection();
 			Markers = new PolarEventMarkerCollection();
-			IntensityGridSeries = new IntensityGridSeriesPolarCollection();
 			base.Construct();
 		}
 
@@ -1049,33 +1027,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 			instance.SetUpdateBits(0, null);
 		}
 		
-		internal static void GridSeries_Change(DependencyObject sender, DependencyPropertyChangedEventArgs e)
-		{
-			ViewPolarBase instance = (ViewPolarBase)sender;
-			IntensityGridSeriesPolarCollection newValue = (IntensityGridSeriesPolarCollection)e.NewValue;
-			if (instance.m_listIntensityGridSeries == newValue && newValue != null)
-				return;
-
-			if (instance.m_listIntensityGridSeries != null)
-			{
-				instance.m_listIntensityGridSeries.parent.Target = null;
-				instance.m_listIntensityGridSeries.ClearUpdateMappingForRemovedItems();
-			}
-			instance.m_listIntensityGridSeries = newValue;
-			if (instance.m_listIntensityGridSeries != null)
-			{
-				instance.m_listIntensityGridSeries.parent.Target = instance;
-				instance.m_listIntensityGridSeries.UpdateIndices();
-				foreach (IntensityGridSeriesPolar iBaseSeries in instance.m_listIntensityGridSeries)
-					iBaseSeries.Attach(instance);
-			}
-			else
-			{
-				instance.m_listIntensityGridSeries = new IntensityGridSeriesPolarCollection();
-			}
-			instance.UpdateDescriptions(false);
-			instance.SetUpdateBits(0, null);
-		}
 			
 		internal static void Markers_Change(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{

@@ -734,35 +734,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 ch.mtvhe(0x0, null);
             }
 
-            internal static void mtydj(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            {
-                ViewXY ch = (ViewXY)d;
-
-                ImageLayerCollection newCollection = e.NewValue as ImageLayerCollection;
-                
-                ImageLayerCollection oldCollection = e.OldValue as ImageLayerCollection;
-                
-                ChartNode.mtudd<ImageLayerCollection, ImageLayer>(ch, newCollection, oldCollection, ref ch.m_listImageLayers, true);
-            }
-
-            /// <summary>
-            /// Uses the same early return on an unchanged value as the multithreading flag.
-            /// </summary>
-            internal static void mtydk(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            {
-                ViewXY ch = (ViewXY)d;
-
-                bool newValue = (bool)e.NewValue;
-
-                if (ch.m_bApplyZIndex == newValue)
-                {
-                    return;
-                }
-
-                ch.m_bApplyZIndex = newValue;
-                
-                ch.mtvhe(0x0, null);
-            }
 
 
 

@@ -86,27 +86,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		}
 
 		/// <summary>
-		/// When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.
-		/// </summary>
-		[Category("Chart")]
-		[Description("When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.")]
-		public static readonly DependencyProperty ApplyZIndexProperty =
-			DependencyProperty.Register("ApplyZIndex", typeof(bool),
-			typeof(ViewXY), new PropertyMetadata(false, new PropertyChangedCallback(mtydk)));
-
-		/// <summary>
-		/// When this is enabled, series ZIndex property indicates rendering order per series type.
-		/// </summary>
-		[Description("When this is enabled, series ZIndex property indicates rendering order per series type. This is a dependency property.")]
-		public bool ApplyZIndex
-		{
-			// Defaults to false, so series ZIndex has no effect on drawing order until this is
-			// set.
-			get { return (bool)GetValue(ViewXY.ApplyZIndexProperty); }
-			set { SetValue(ViewXY.ApplyZIndexProperty, value); }
-		}
-
-		/// <summary>
 		/// Gets or sets axis layout.
 		/// This is a dependency property.
 		/// </summary>
@@ -697,23 +676,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			set { SetValue(ViewXY.DataCursorProperty, value); }
 		}
 
-		/// <summary>
-		/// ViewXY ImageLayers.
-		/// </summary>
-		public static readonly DependencyProperty ImageLayersProperty = ChartNode.mtucz<ImageLayerCollection, ViewXY>("ImageLayers", null, new PropertyChangedCallback(mtydj), null, null);
-
-		/// <summary>
-		/// ViewXY ImageLayers.
-		/// </summary>
-		[Category("Chart")]
-		[Description("ViewXY ImageLayers.")]
-		public ImageLayerCollection ImageLayers
-		{
-			// Same helper registration as DigitalLineSeries; the cast must keep matching
-			// ImageLayerCollection in that call.
-			get { return (ImageLayerCollection)GetValue(ViewXY.ImageLayersProperty); }
-			set { SetValue(ViewXY.ImageLayersProperty, value); }
-		}
 		#endregion
 
 		#region CloneObject

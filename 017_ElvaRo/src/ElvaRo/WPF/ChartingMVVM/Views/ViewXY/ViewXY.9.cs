@@ -668,10 +668,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					jjkrh.mttjq<StockSeries>(m_listStockStickSeries);
 				}
 
-				if (this.m_listImageLayers != null)
-				{
-					jjkrh.mttjq<ImageLayer>(m_listImageLayers);
-				}
 
 				if (this.m_listXAxes != null)
 				{

@@ -8,18 +8,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     // #AUTOGENERATION_START
 
     /// <summary>
-    /// Strongly typed collection for ImageLayer.
-    /// </summary>
-    public class ImageLayerCollection : ChildObjectCollection<ElvaRo.WPF.ChartingMVVM.SeriesXY.ImageLayer>
-    {
-        /// <summary>
-        /// A public parameterless constructor is needed for XAML creation; items are restricted to
-        /// ImageLayer.
-        /// </summary>
-        public ImageLayerCollection() { }
-    }
-
-    /// <summary>
     /// Strongly typed collection for LiteFreeformLineSeries.
     /// </summary>
     public class LiteFreeformLineSeriesCollection : ChildObjectCollection<ElvaRo.WPF.ChartingMVVM.SeriesXY.LiteFreeformLineSeries>
