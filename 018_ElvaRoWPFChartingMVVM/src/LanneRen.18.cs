@@ -683,8 +683,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         {
                                             RectangleRD rectClippingRectState = this.m_rd.GetClipRect();
                                             this.m_rd.SetClipRect(axisArea);
-                                            global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.MakeRectListDrawData(this.amxfy.ToArray(), axisState.amykj.anflq,
-                                                axisState.amykj.anflq, Direction.None, 0, axisState.amykj.anflq); // draw gridlines
+                                            global::ElvaRo.RenderingEngine.DrawData taso = this.m_rd.MakeRectListDrawData(this.amxfy.ToArray(), axisState.amykj.m_colorGrid,
+                                                axisState.amykj.m_colorGrid, global::ElvaRo.RenderingDefinitions.Direction.None, 0, axisState.amykj.m_colorGrid); // draw gridlines
                                             this.m_rd.DrawWithDrawData(taso);
                                             global::ElvaRo.RenderingEngine.DrawData.Dispose(taso);
                                             this.m_rd.SetClipRect(rectClippingRectState);

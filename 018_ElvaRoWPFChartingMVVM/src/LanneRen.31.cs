@@ -573,7 +573,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 												// earlier clip is restored afterwards.
 												global::ElvaRo.RenderingDefinitions.RectangleRD previousClip = m_rdGDI.GetClipRect();
 												m_rdGDI.SetClipRect(graphRect);
-												RenderPrimitive stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.anflq, axisContext.amykj.anflq, Direction.None, 0f, axisContext.amykj.anflq);
+												RenderPrimitive stripShape = m_rdGDI.CreateRectangles(amxfy.ToArray(), axisContext.amykj.m_colorGrid, axisContext.amykj.m_colorGrid, global::ElvaRo.RenderingDefinitions.Direction.None, 0f, axisContext.amykj.m_colorGrid);
 												m_rdGDI.DrawPrimitive(stripShape, true);
 												global::ElvaRo.RenderingEngine.DrawData.Dispose(stripShape);
 												m_rdGDI.SetClipRect(previousClip);

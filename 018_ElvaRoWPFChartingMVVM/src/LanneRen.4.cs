@@ -982,7 +982,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					FreeUnmanagedResources(FreeDrawDataReason.Resize);
 					try
 					{
-						// A false result from Configure unloads the engine without falling back;
+						// A false result from ResetDevice unloads the engine without falling back;
 						// thrown errors also switch over to the fallback path and count as a
 						// failed rebuild.
 						if (!m_rd.ResetDevice(wControl, hControl, m_bIsXP))
@@ -1020,7 +1020,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				}
 				if (m_reGDI != null)
 				{
-					m_reGDI.Configure(wControl, hControl, m_bIsXP);
+					m_reGDI.ResetDevice(wControl, hControl, m_bIsXP);
 				}
 				InvalidateTitleLayout();
 				if (m_viewXY != null)

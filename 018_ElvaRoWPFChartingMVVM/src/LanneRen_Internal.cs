@@ -79,7 +79,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>
         /// Order matters here. With bStopCaching the centred licence nag is painted first (016
-        /// DrawChartGdiNagAndFinalization), then amxhg is disposed and left null; WriteMap returns early while it is null. The
+        /// DrawChartGdiNagAndFinalization), then amxhg ends its drawing (the file target is written) and is disposed and left
+        /// null; WriteMap returns early while it is null. The
         /// graph is recalculated for the new render state before proportions and title rotations
         /// are reset.
         /// </summary>
@@ -90,6 +91,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 PaintCenterText("");
             }
             setFontMeasurer(null);
+            m_rdGDI.EndDrawing(); // 016 Flushes the GDI device here: a file target's image, EMF/WMF or SVG is written before release
             m_rdGDI.Dispose();
 
             m_rdGDI = null;

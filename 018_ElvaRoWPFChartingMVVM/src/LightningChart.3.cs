@@ -322,13 +322,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                             else
                             {
                                 m_reGDI.fileName = m_strDestinationGDIFilename;
-                                m_reGDI.amwes = licenseToUse;
+                                m_reGDI.destination = licenseToUse;
                             }
-                            m_reGDI.amwet = m_iColorRenderDeviceClear;
-                            m_reGDI.amweu = new ElvaRo.RenderingDefinitions.PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
+                            m_reGDI.ClearingColor = m_iColorRenderDeviceClear;
+                            m_reGDI.PrintOffset = new ElvaRo.RenderingDefinitions.PointFloat(m_rectForVectorPrint.X, m_rectForVectorPrint.Y);
                             if (m_bTriggerGDIRender)
                             {
-                                m_reGDI.amwbe();
+                                m_reGDI.ReInit();
                             }
                             // This throw is outside the device try block, so the exception leaves
                             // RenderFrame.

@@ -64,12 +64,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // View3D
                 if (m_view3D != null)
                 {
-                    m_view3D.anboh();
+                    m_view3D.FreeDrawDataOfVolumeModels();
                     m_view3D.anbps();
                     // anboi runs for View3D only when the device is lost.
                     if (bDeviceLost)
                     {
-                        m_view3D.anboi();
+                        m_view3D.OnMeshModelRerender();
                     }
                 }
                 // ViewPie3D

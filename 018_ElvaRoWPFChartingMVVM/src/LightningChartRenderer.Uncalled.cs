@@ -4,8 +4,7 @@
 // UpdateDataBoundaries (016 UpdateEngineDelegates, written on m_dataBoundaries/DataBoundaries/DeviceSize, declared nowhere): its two
 // callers in EnableOrDisableGDI (016 CheckGDIEngine) call the declared twin setFontMeasurer(null) (LightningChart.Node.cs). The rest:
 // Nothing calls or subscribes it, and it switches on IApplicationMessage / RenderingEngineBase.EngineMessageType,
-// which no part declares; the engine-message path of 016 (LanneRen.cs m_rd_OnEngineMessage) has no 018 hook. UpdateIndicators (first-commit
-// text): no caller in 017/018 (016 has no twin); it calls ViewXY/View3DBase.AddMaxMinIndicators, declared nowhere.
+// which no part declares; the engine-message path of 016 (LanneRen.cs m_rd_OnEngineMessage) has no 018 hook.
 namespace ElvaRo.WPF.ChartingMVVM
 {
     using DpiHelper = ElvaRo.WPF.BindableCharting.DpiHelper;
@@ -303,22 +302,6 @@ namespace ElvaRo.WPF.ChartingMVVM
                      appMessage.m_messageType != RenderingEngine.RenderingEngineBase.EngineMessageType.ShaderLoadingFailed)
             {
                 RestartRendering();
-            }
-        }
-
-        /// <summary>
-        /// Indicators are added only for the XY view or for 3D/Pie3D through the active 3D view.
-        /// Polar and Smith get none.
-        /// </summary>
-        private void UpdateIndicators()
-        {
-            if (this.m_chartType == ActiveView.ViewXY && m_viewXY != null)
-            {
-                this.m_viewXY.AddMaxMinIndicators();
-            }
-            else if (this.m_chartType == ActiveView.View3D || this.m_chartType == ActiveView.ViewPie3D)
-            {
-                this.m_activeView3D?.AddMaxMinIndicators();
             }
         }
     }

@@ -417,6 +417,22 @@ namespace ElvaRo.WPF.ChartingMVVM
         }
 
         /// <summary>
+        /// Indicators are added only for the XY view or for 3D/Pie3D through the active 3D view.
+        /// Polar and Smith get none.
+        /// </summary>
+        private void UpdateIndicators()
+        {
+            if (this.m_chartType == ActiveView.ViewXY && m_viewXY != null)
+            {
+                this.m_viewXY.ResetViewPanAndRotateState();
+            }
+            else if (this.m_chartType == ActiveView.View3D || this.m_chartType == ActiveView.ViewPie3D)
+            {
+                this.m_activeView3D?.ResetViewPanAndRotateState();
+            }
+        }
+
+        /// <summary>
         /// Event handler for version check timer tick.
         /// </summary>
         /// <param name="sender">Object initating the event.</param>
@@ -939,15 +955,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // GDI.
                 if (!m_bUseGDI && m_OrgEngine != null)
                 {
-                    // Any pending close request on the GDI engine is honoured first: the device is
-                    // reinitialised if requested, then the request is marked Closed.
-                    if (m_reGDI.m_eDevReqClose != ElvaRo.RenderingEngine.DeviceReqClose.None)
+                    // A GDI engine retargeted away from the form is set back to it first; after a
+                    // print pass the saved rendering properties are restored (016 CheckGDIEngine).
+                    if (m_reGDI.destination != ElvaRo.Common.InternalEnums.Destination.Form)
                     {
-                        if (m_reGDI.m_eDevReqClose == ElvaRo.RenderingEngine.DeviceReqClose.Reinitialize)
+                        if (m_reGDI.destination == ElvaRo.Common.InternalEnums.Destination.Print)
                         {
-                            ReInitDevice();
+                            amxkx();
                         }
-                        m_reGDI.m_eDevReqClose = ElvaRo.RenderingEngine.DeviceReqClose.Closed;
+                        m_reGDI.destination = ElvaRo.Common.InternalEnums.Destination.Form;
                     }
 
                     FreeUnmanagedResources(ElvaRo.Common.InternalEnums.FreeDrawDataReason.EngineChanged);

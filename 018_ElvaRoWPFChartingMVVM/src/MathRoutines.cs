@@ -1867,5 +1867,21 @@ namespace ElvaRo.WPF.ChartingMVVM
           // one deviation away.
           return 1 * Math.Exp(-(input - mean) * (input - mean) / (2 * std * std));
         }
+
+        // mtwlf: declared nowhere; written from its callers (017 AxisX :2493 and LanneRen.Methods :911 take the widest measured
+        // label width from the list; 015 AxisX :2535 calls its rblfm<float>(m_listLabelWidths) at the same step, 015 MathRoutines
+        // :1887 the same body): the largest value of the list, the type's default for an empty list.
+        internal static T mtwlf<T>(IEnumerable<T> values) where T : IComparable<T>
+        {
+          T max = default(T);
+          bool first = true;
+          foreach (T value in values)
+          {
+            if (first || value.CompareTo(max) > 0)
+              max = value;
+            first = false;
+          }
+          return max;
+        }
   } 
 }

@@ -428,7 +428,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             else if (((IChartNodeInt)x).Parent is DataCursor.DataCursor)
             {
                 DataCursor.DataCursor cursor = ((IChartNodeInt)x).Parent as ElvaRo.WPF.ChartingMVVM.DataCursor.DataCursor;
-                cursor.m_labelFontShared = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
+                cursor.m_labelEngineFont = ElvaRo.Common.InternalExtensions.InternalExtensions.ToSharedFont(cursor.m_labelFont);
             }
         }
 

@@ -1181,7 +1181,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
             // Written back through the reference so the next call can fall back to this format.
             format = labelFormat;
             text = axis.FormatAxisValue(value, labelFormat, labelFormat, true);
-            textBounds = engine.MeasureString(text, m_labelFontShared);
+            textBounds = engine.MeasureString(text, m_labelEngineFont);
         }
 
         /// <summary>

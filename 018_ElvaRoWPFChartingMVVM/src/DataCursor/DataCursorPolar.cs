@@ -70,7 +70,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
         // m_polarFont, built on LabelFontInfo/m_chartContext that no part declares.
         internal SharedFont GetFont()
         {
-            return new SharedFont(m_labelFontShared.Family, m_labelFontShared.Size, m_labelFont.Bold, m_labelFont.Italic);
+            return new SharedFont(m_labelEngineFont.Family, m_labelEngineFont.Size, m_labelFont.Bold, m_labelFont.Italic);
         }
         #endregion
 

@@ -19,9 +19,6 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor
     [System.ComponentModel.Description("Result table showing information about the closest data value to the mouse cursor.")]
     public class ResultTable : ChartNode
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/DataCursor/ResultTable.cs: fields this class reads and never declared.
-        internal SharedFont m_dataRowFontShared;
-        internal SharedFont m_titleFontShared;
         #region PRIVATE DATA
         /// <summary>
         /// Horizontal offset shared by value columns.

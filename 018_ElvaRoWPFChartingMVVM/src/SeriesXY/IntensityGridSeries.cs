@@ -56,6 +56,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
         [NonSerialized]
         private byte[]                          m_pixelBuffer = null;
+        // Paletted pixel-map value range, set by anclb and handed to the shader by the chart (015 IntensityGridSeries :43-44).
+        internal float m_fPixelMapMinValue;
+        internal float m_fPixelMapMaxValue;
         
         [NonSerialized]
         internal RectangleRD                    m_secondaryViewRectangle;
@@ -304,6 +307,291 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // after the rebuild so the coordinate refresh runs exactly once per switch.
             UpdateDataArea(fViewSizeX, fViewSizeY, dWindowMinX, dWindowMaxX, viewIndex);
             m_bPixelRenderingChanged = false;
+        }
+
+        // anclb, the pixel-rendering build RebuildDrawData calls (first commit; declared nowhere): joined from 015
+        // SeriesXY/ElvaRo.WPF.Charting.SeriesXY.IntensityGridSeries.cs :209-349 (rbnmd, on the same double[][] fast data; = 016
+        // RebuildPixelsDrawData), 015 names mapped to this flavour's (texture flags, pixel buffer, draw slots m_ddPixelMap0/1,
+        // data order, tone colour; AxisX.muddv/mudcx = 015 ValueToCoordInSegment/m_activePageSettings); its palette filler is the
+        // first-commit FillColorIndices below (= 015 FillPalettedPixels), moved back from IntensityGridSeries.Uncalled.cs.
+        internal unsafe void anclb(double positionX, double positionY, int drawIndex, float offsetX, float offsetY)
+        {
+            if (m_data == null && m_aFastValuesData == null && m_aFastColorsData == null || m_data != null && m_data.Length == 0 || (m_aFastValuesData != null && m_aFastValuesData.Length == 0 || m_aFastColorsData != null && m_aFastColorsData.Length == 0) || (m_chart == null || m_chart.m_rd == null || m_chart.m_viewXY == null))
+                return;
+            int textureId = m_iLastTexture;
+            bool swapDimensions = m_bLastTransponedBitmapData;
+            int existingTextureId = textureId;
+            // The texture is rebuilt only when m_bPixelDDNeedUpdate is set or no texture id is cached yet.
+            // FreeDrawData, Dispose and interpolated drawing all reset m_iLastTexture to -1 to force a
+            // rebuild.
+            if (m_bPixelDDNeedUpdate || textureId < 0)
+            {
+                m_bPixelDDNeedUpdate = false;
+                int sizeX = m_iSizeX;
+                int sizeY = m_iSizeY;
+                // Each cell takes four bytes, so a 200 x 100 grid needs 80000 bytes. The buffer is
+                // reallocated only when that size changes; otherwise it is overwritten in place.
+                int byteCount = 4 * sizeY * sizeX;
+                if (m_pixelBuffer == null || m_pixelBuffer.Length != byteCount)
+                    m_pixelBuffer = new byte[byteCount];
+                if (m_fillStyle == IntensityFillStyle.FromSurfacePoints)
+                {
+                    if (m_aFastColorsData != null)
+                    {
+                        if (m_fastDataOrder == IntensityGridValuesDataOrder.ColumnsRows)
+                        {
+                            // In ColumnsRows order each m_aFastColorsData[column] is copied whole into one
+                            // contiguous block at byte 4·sizeY·column. The buffer is then
+                            // column-major, so the texture is sized sizeY by sizeX and
+                            // swapDimensions is set.
+                            System.Threading.Tasks.Parallel.For(0, sizeX, global::ElvaRo.SM.DefaultParallelOptions, column =>
+                            {
+                                fixed (byte* pixelPtr = m_pixelBuffer)
+                                    System.Runtime.InteropServices.Marshal.Copy(m_aFastColorsData[column], 0, new IntPtr(pixelPtr + 4 * (sizeY * column)), sizeY);
+                            });
+                            swapDimensions = true;
+                        }
+                        else
+                        {
+                            System.Threading.Tasks.Parallel.For(0, sizeY, global::ElvaRo.SM.DefaultParallelOptions, row =>
+                            {
+                                fixed (byte* pixelPtr = m_pixelBuffer)
+                                    System.Runtime.InteropServices.Marshal.Copy(m_aFastColorsData[row], 0, new IntPtr(pixelPtr + 4 * (sizeX * row)), sizeX);
+                            });
+                            swapDimensions = false;
+                        }
+                    }
+                    else
+                    {
+                        // Per-point colours are written row-major at offset 4·(row·sizeX +
+                        // column). Each parallel body pins the buffer itself, because a fixed
+                        // pointer is only valid inside its own block.
+                        System.Threading.Tasks.Parallel.For(0, sizeX, global::ElvaRo.SM.DefaultParallelOptions, column =>
+                        {
+                            fixed (byte* pixelPtr = m_pixelBuffer)
+                            {
+                                for (int row = 0; row < sizeY; ++row)
+                                {
+                                    int offset = 4 * (row * sizeX + column);
+                                    *(int*)(pixelPtr + offset) = global::ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(m_data[column, row].Color).ToArgb();
+                                }
+                            }
+                        });
+                    }
+                }
+                else if (m_fillStyle == IntensityFillStyle.Paletted && m_palette.rblhf.Count > 0)
+                {
+                    // The paletted range runs from the first palette step's m_dMaxValue to the
+                    // last one's. Values are scaled into 0..maxColorValue. With steps at 0 and
+                    // 100, a value of 50 gives 50 x 167772.15, truncated to 8388607.
+                    m_fPixelMapMinValue = (float)m_palette.rblhf[0].m_dMaxValue;
+                    m_fPixelMapMaxValue = (float)m_palette.rblhf[m_palette.rblhf.Count - 1].m_dMaxValue;
+                    float maxColorValue = 16777215f;
+                    FillColorIndices(m_pixelBuffer, m_fPixelMapMinValue, m_fPixelMapMaxValue, maxColorValue, sizeX, sizeY);
+                }
+                else if (m_fillStyle == IntensityFillStyle.Toned)
+                {
+                    fixed (byte* pixelPtr = m_pixelBuffer)
+                    {
+                        int toneColor = m_toneColor.ToArgb();
+                        for (int offset = 0; offset < byteCount; offset += 4)
+                            *(int*)(pixelPtr + offset) = toneColor;
+                    }
+                }
+                if (drawIndex == 0)
+                {
+                    if (swapDimensions)
+                        m_chart.m_rd.UpdateIntensityGridPixelTexture(m_ddPixelMap0, out existingTextureId, sizeY, sizeX);
+                    else
+                        m_chart.m_rd.UpdateIntensityGridPixelTexture(m_ddPixelMap0, out existingTextureId, sizeX, sizeY);
+                }
+                else if (swapDimensions)
+                    m_chart.m_rd.UpdateIntensityGridPixelTexture(m_ddPixelMap1, out existingTextureId, sizeY, sizeX);
+                else
+                    m_chart.m_rd.UpdateIntensityGridPixelTexture(m_ddPixelMap1, out existingTextureId, sizeX, sizeY);
+                // A non-negative id from rbrdi means an existing texture is refilled in place.
+                // Otherwise a new texture is created and its id cached in m_iLastTexture together with the
+                // orientation.
+                if (0 <= existingTextureId)
+                {
+                    if (swapDimensions)
+                        m_chart.m_rd.SetTextureBytes(existingTextureId, m_pixelBuffer, sizeY, sizeX);
+                    else
+                        m_chart.m_rd.SetTextureBytes(existingTextureId, m_pixelBuffer, sizeX, sizeY);
+                    textureId = existingTextureId;
+                }
+                else
+                    textureId = swapDimensions ? m_chart.m_rd.CreateTexture(m_pixelBuffer, sizeY, sizeX) : m_chart.m_rd.CreateTexture(m_pixelBuffer, sizeX, sizeY);
+                m_iLastTexture = textureId;
+                m_bLastTransponedBitmapData = swapDimensions;
+            }
+            if (m_axisX != null && m_axisY != null && (m_axisX.mudcx != null && m_axisX.m_activeAxisRange != null))
+            {
+                // Edges are rounded to the nearest pixel with floor(x + 0.5), so 12.5 becomes 13
+                // and 12.4 becomes 12. LightningChart.m_fTriangleEdgeInc is then added to the right and bottom edges,
+                // or to the left or top edge when that axis is reversed.
+                float left = (float)Math.Floor(m_axisX.muddv(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMin, m_axisX.mudcx.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
+                float right = (float)Math.Floor(m_axisX.muddv(positionX, m_axisX.m_activeAxisRange.LogMinimum, m_axisX.m_activeAxisRange.LogMaximum, m_dXMax, m_axisX.mudcx.XFactor, m_axisX.m_activeAxisRange.DrawRectangle.Width, m_axisX.m_activeAxisRange.DrawRectangle.Left, m_axisX.m_activeAxisRange.DrawRectangle.Right) + 0.5);
+                float bottom = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMin) + 0.5f);
+                float top = (float)Math.Floor(m_axisY.ValueToCoordNonDPI(m_dYMax) + 0.5f);
+                if (m_axisX.m_bReversed)
+                    left += LightningChart.m_fTriangleEdgeInc;
+                else
+                    right += LightningChart.m_fTriangleEdgeInc;
+                if (m_axisY.m_bReversed)
+                    top += LightningChart.m_fTriangleEdgeInc;
+                else
+                    bottom += LightningChart.m_fTriangleEdgeInc;
+                if (drawIndex == 0)
+                    m_chart.m_rd.MakeRectangleTextureDrawData(ref m_ddPixelMap0, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+                else
+                    m_chart.m_rd.MakeRectangleTextureDrawData(ref m_ddPixelMap1, textureId, left, right, bottom, top, m_axisX.m_bReversed, m_axisY.m_bReversed, swapDimensions);
+            }
+            // Only a texture created during this call is disposed here. When the cached id was
+            // reused, existingTextureId is non-negative and this is skipped.
+            if (0 <= textureId && existingTextureId < 0)
+                m_chart.m_rd.DisposeTexture(textureId);
+            // Clears this draw slot's rbnem flag. The RangeMaxX setter sets both flags.
+            m_aHasPointsChangedSinceLastDrawdataUpdate[drawIndex] = false;
+        }
+
+        private unsafe void FillColorIndices(
+            byte[]                      ucByteArray,
+            float                       fMinValue,
+            float                       fMaxValue,
+            float                       fColorScale,
+            int                         iSizeX,
+            int                         iSizeY)
+        {
+            // Nothing is written while the series has no owner.
+            if (m_chart == null)
+            {
+                return;
+            }
+
+            // Maps the value range onto 0..fColorScale. Example: min 0, max 50, scale 255 gives a
+            // factor of 5.1, so a value of 10 becomes index 51.
+            float                       fNormalizationFactor = fColorScale / (fMaxValue - fMinValue);
+
+            if (m_aFastValuesData != null)
+            {
+                // Index written for values at or above the maximum; capped at fColorScale so
+                // rounding of the factor cannot push it past the top of the palette.
+                int                     iClippedValue = (int)((fMaxValue - fMinValue) * fNormalizationFactor);
+                if (fColorScale < iClippedValue) iClippedValue = (int)fColorScale;
+
+                // With ColumnsRows order each jagged row holds one X column of iSizeY values, so
+                // writes stride by iSizeX through the output; with the other order each jagged row
+                // is one output row and is written contiguously.
+                if (m_fastDataOrder == IntensityGridValuesDataOrder.ColumnsRows)
+                {
+                    for (int m = 0; m < iSizeX; m++)
+                    {
+                        // The buffer is pinned inside the loop so the raw int stores stay valid
+                        // while the garbage collector could otherwise move the array.
+                        fixed (byte*    b = ucByteArray)
+                        {
+                            fixed (double*  d = m_aFastValuesData[m])
+                            {
+                                double*     t = d;
+                                for (int i = 0; i < iSizeY; i++)
+                                {
+                                    float       value = (float)(*(t++));
+                                    // Each cell takes 4 bytes in the buffer and holds an int
+                                    // palette index, laid out row by row with X varying fastest.
+                                    // Example: iSizeX 10, i 2, m 3 gives byte offset 4 * 23 = 92.
+                                    int         iIndex = 4 * (i * iSizeX + m);
+                                    if (fMaxValue <= value)
+                                    {
+                                        *((int*)(b + iIndex)) = iClippedValue;
+
+                                    }
+                                    else if(value <= fMinValue)
+                                    {
+                                        *((int*)(b + iIndex)) = 0;
+                                    }
+                                    else
+                                    {
+                                        value -= fMinValue;
+                                        value *= fNormalizationFactor;
+                                        if (fColorScale < value) value = fColorScale;      // cutting excessive value for display, although keeping it raw for HitTest
+
+                                        *((int*)(b + iIndex)) = (int)value;
+                                    }
+                                }
+                            }
+                        }
+
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < iSizeY; i++)
+                    {
+                        fixed (byte*    b = ucByteArray)
+                        {
+                            int         iIndex = 4 * i * iSizeX;
+                            fixed (double*  d = m_aFastValuesData[i])
+                            {
+                                double*     t = d;
+                                for (int m = 0; m < iSizeX; m++)
+                                {
+                                    float       value = (float)(*(t++));
+                                    if (fMaxValue <= value)
+                                    {
+                                        *((int*)(b + iIndex + 4 * m)) = iClippedValue;
+
+                                    }
+                                    else if(value <= fMinValue)
+                                    {
+                                        *((int*)(b + iIndex + 4 * m)) = 0;
+                                    }
+                                    else
+                                    {
+                                        value -= fMinValue;
+                                        value *= fNormalizationFactor;
+                                        if (fColorScale < value) value = fColorScale;      // cutting excessive value for display, although keeping it raw for HitTest
+
+                                        *((int*)(b + iIndex + 4 * m)) = (int)value;
+                                    }
+                                }
+                            }
+                        }
+
+                    }
+                }
+            }
+            else
+            {
+                // Without the raw value arrays the grid points are read; values are clamped into
+                // [min, max] first, so out-of-range points get the end colours.
+                for (int i = 0; i < iSizeX; i++)
+                {
+                    fixed (byte* b = ucByteArray)
+                    {
+                        for (int m = 0; m < iSizeY; m++)
+                        {
+                            float       fValue = (float)m_data[i, m].Value;
+                            int         iIndex = 4 * (m * iSizeX + i);
+                            if (fValue > fMaxValue)
+                            {
+                                fValue = fMaxValue;
+                            }
+                            else if (fValue < fMinValue)
+                            {
+                                fValue = fMinValue;
+                            }
+
+                            float iColor = (fValue - fMinValue) * fNormalizationFactor;
+                            if (iColor > fColorScale)
+                            {
+                                iColor = fColorScale;
+                            }
+                            *((int*)(b + iIndex)) = (int)iColor;
+                        }
+                    }
+                }
+            }
         }
 
         protected override void Dispose(bool disposing)

@@ -2132,7 +2132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 return;
             }
 
-            float fCoeffX = vb.m_chart != null ? vb.m_chart.m_fDPIXCoeff : 1f;
+            float fCoeffX = vb.m_chart != null ? vb.m_chart.amxbu : 1f;
             float fCoeffY = vb.m_chart != null ? vb.m_chart.m_fDPIYCoeff : 1f;
             // The incoming margins are in DIPs and are scaled by the chart's DPI coefficients, so
             // with a coefficient of 1.5 a left margin of 80 becomes 120 pixels. Without a chart

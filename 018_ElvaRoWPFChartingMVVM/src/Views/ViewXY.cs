@@ -46,181 +46,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             bool m_bXAxisZoomInitialized, m_bYAxisZoomInitialized;
             internal AxisX m_zoomedXAxis;
             internal AxisY m_zoomedYAxis;
-        // anaoe: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.6.cs (first commit) GetItemUnderMouse, the last
-        // private member of 016 ViewXY.6, right before ViewXYPrivate.Pan's PanTouch (= anaof) in 018's declaration order; 018's
-        // DeviceButtonClicked/DeviceButtonDown call it where 016 calls GetItemUnderMouse (016 ViewXY.2 :956, ViewXY.3 :438).
-        private bool anaoe(UserInteractiveDeviceEventArgs eventArguments)
-        {   
-            if (m_chart == null || m_map == null)
-                return false;
-            MapItem prevMouseOverMapItem = m_map.m_mouseOverItem;
-            // The hover item is cleared first, so any early return leaves no map item under the
-            // mouse.
-            m_map.m_mouseOverItem = null;
-            Double2 pos = m_chart.m_d2UserInteractiveDeviceEventCoord;
-            int mouseX = (int)pos.X;
-            int mouseY = (int)pos.Y;
-            if (!m_map.m_bMouseInteraction)
-                return false;
-            // Only pointers inside the margins of the plot area are hit-tested.
-            if (mouseX < m_iMarginLeft || m_chart.m_iClientSizeW - m_iMarginRight < mouseX || mouseY < m_iMarginTop || m_chart.m_iClientSizeH - m_iMarginBottom < mouseY)
-                return false;
-            // With no map (Off) nothing is hit-tested here. Lines and areas share the layer
-            // index i, so m_aMapLines is indexed alongside m_aaDrawMapAreas.
-            if (m_map.m_mapType != Map.MapType.Off && this.m_aaDrawMapAreas != null)
-            {
-                float floatX = mouseX;
-                float floatY = mouseY;
-                for (int i = 0; i < this.m_aaDrawMapAreas.Length; i++)
-                {
-                    // Lines are tested before areas within each layer, so a line drawn over a
-                    // region takes the hover.
-                    if (this.m_aaDrawMapAreas[i] != null || this.m_aMapLines[i] != null)
-                    {
-                        if (this.m_aMapLines[i] != null)
-                        {
-                            for (int m = this.m_aMapLines[i].Length, j = 0; j < m; j++)
-                            {
-                                if (this.m_aMapLines[i][j] != null)
-                                {
-                                    Line line = this.m_aMapLines[i][j];
-                                    if (line.m_drawData != null)
-                                    {
-                                        for (int n = line.m_drawData.Length, k = 0; k < n; k++)
-                                        {
-                                            // The hit only counts if the layer at that index
-                                            // exists, because its type decides the highlight
-                                            // style.
-                                            if (this.m_chart.m_rd.IsMouseOverDrawData(line.m_drawData[k], floatX, floatY) && this.m_map.m_aLayers[i] != null)
-                                            {
-                                                this.m_map.m_mouseOverItem = this.m_aMapLines[i][j];
-                                                this.m_map.m_iMouseOverMapItemLayer = i;
-                                                this.m_map.m_mouseOverLayer = this.m_map.m_aLayers[i];
-                                                bool bShowArea = false;
-                                                bool bShowLine = false;
-                                                switch (this.m_map.m_mouseOverLayer.m_layerType)
-                                                {
-                                                case MapLayer.LayerType.Lake:
-                                                    bShowArea = this.m_map.m_lakeOptions.m_bFillVisible;
-                                                    bShowLine = this.m_map.m_lakeOptions.m_bShowLine;
-                                                    break;
-                                                case MapLayer.LayerType.Land:
-                                                    bShowArea = this.m_map.m_landOptions.m_bFillVisible;
-                                                    bShowLine = this.m_map.m_landOptions.m_bShowLine;
-                                                    break;
-                                                case MapLayer.LayerType.River:
-                                                    // River and road layers have no fill, so only the
-                                                    // line visibility is taken from the layer's draw
-                                                    // style.
-                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
-                                                    break;
-                                                case MapLayer.LayerType.Road:
-                                                    bShowLine = (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off;
-                                                    break;
-                                                case MapLayer.LayerType.Other:
-                                                    bShowArea = this.m_map.m_otherOptions.m_bFillVisible;
-                                                    bShowLine = this.m_map.m_otherOptions.m_bShowLine;
-                                                    break;
-                                                }
-                                                // Individual line drawing always highlights the
-                                                // outline, whatever the type options say.
-                                                if (this.m_map.m_mouseOverLayer is RegionLayer)
-                                                {
-                                                    if ((this.m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                    {
-                                                        bShowLine = true;
-                                                    }
-                                                }
-                                                else if (this.m_map.m_mouseOverLayer is LineLayer && (this.m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                {
-                                                    bShowLine = true;
-                                                }
-                                                this.m_map.m_bLayerFillVisible = bShowArea;
-                                                this.m_map.m_bLayerLineVisible = bShowLine;
-                                                this.m_mousedObject.Item = line;
-                                                return true;
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                        if (this.m_aaDrawMapAreas[i] != null)
-                        {
-                            for (int m = this.m_aaDrawMapAreas[i].Length, j = 0; j < m; j++)
-                            {
-                                if (this.m_aaDrawMapAreas[i][j] is Region)
-                                {
-                                    Region region = this.m_aaDrawMapAreas[i][j] as Region;
-                                    // The cheap tests come first: the overall draw bounds, then
-                                    // each visual bounding box. The exact draw-data hit test runs
-                                    // only inside one of these boxes.
-                                    if (region.DrawMinX <= floatX && floatX <= region.DrawMaxX && region.DrawMinY <= floatY && floatY <= region.DrawMaxY
-                                        && region.m_rectVisualBoundingBox != null)
-                                    {
-                                        for (int f = 0; f < region.m_rectVisualBoundingBox.Length; f++)
-                                        {
-                                            RectangleRD rect = region.m_rectVisualBoundingBox[f];
-                                            if (rect.Left <= floatX && floatX <= rect.Right && rect.Top <= floatY && floatY <= rect.Bottom)
-                                            {
-                                               if (m_chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, floatX, floatY) && m_map.m_aLayers[i] != null)
-                                                {
-                                                    m_map.m_mouseOverItem = this.m_aaDrawMapAreas[i][j];
-                                                    m_map.m_iMouseOverMapItemLayer = i;
-                                                    m_map.m_mouseOverLayer = m_map.m_aLayers[i];
-                                                    bool bShowArea = false;
-                                                    bool bShowLine = false;
-                                                    switch (m_map.m_mouseOverLayer.m_layerType)
-                                                    {
-                                                        case MapLayer.LayerType.Lake:
-                                                            bShowArea = m_map.m_lakeOptions.m_bFillVisible;
-                                                            bShowLine = m_map.m_lakeOptions.m_bShowLine;
-                                                            break;
-                                                        case MapLayer.LayerType.Land:
-                                                            bShowArea = m_map.m_landOptions.m_bFillVisible;
-                                                            bShowLine = m_map.m_landOptions.m_bShowLine;
-                                                            break;
-                                                        case MapLayer.LayerType.Other:
-                                                            bShowArea = m_map.m_otherOptions.m_bFillVisible;
-                                                            bShowLine = m_map.m_otherOptions.m_bShowLine;
-                                                            break;
-                                                        default:
-                                                            break;
-                                                    }
-                                                    if (m_map.m_mouseOverLayer is RegionLayer)
-                                                    {
-                                                        if ((m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                        {
-                                                            bShowLine = true;
-                                                        }
-                                                    }
-                                                    else if (m_map.m_mouseOverLayer is LineLayer && (m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual)
-                                                    {
-                                                        bShowLine = true;
-                                                    }
-                                                    m_map.m_bLayerFillVisible = bShowArea;
-                                                    m_map.m_bLayerLineVisible = bShowLine;
-                                                    this.m_mousedObject.Item = region;
-                                                    return true;
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-            }
-            // When nothing is hit but the hover changed (for example, leaving an item), the moused
-            // object is updated to null and a change is reported.
-            if (prevMouseOverMapItem != m_map.m_mouseOverItem)
-            {
-                m_mousedObject.Item = m_map.m_mouseOverItem;
-                return true;
-            }
-            return false;
-        }
 
             private void RestoreDefaultRanges()
             {
@@ -351,8 +176,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // into view coordinates.
                     if (m_zoomedXAxis == null && m_zoomedYAxis == null)
                     {
-                        if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.m_fDPIXCoeff), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
-                            !this.IsPositionOverGraphArea((int)(end.X / m_chart.m_fDPIXCoeff), (int)(end.Y / m_chart.m_fDPIYCoeff)))
+                        if (!this.IsPositionOverGraphArea((int)(start.X / m_chart.amxbu), (int)(start.Y / m_chart.m_fDPIYCoeff)) ||
+                            !this.IsPositionOverGraphArea((int)(end.X / m_chart.amxbu), (int)(end.Y / m_chart.m_fDPIYCoeff)))
                         {
                             return;
                         }
@@ -619,7 +444,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     // The after-zoom work runs only when no before-zoom handler set Cancel.
                     if (!m_bCancelZooming)
                     {
-                        this.anaon(xAxisList, yAxisList);
+                        this.ApplyZoomedRanges(xAxisList, yAxisList);
                         this.RaiseAfterZoomingEvents();
                     }
                     lock (m_chart.m_renderingStateLock)
@@ -900,7 +725,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 // get device pixels. For example, 100 at a scale of 1.5 becomes 150.
                 if (UseDIP)
                 {
-                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.m_fDPIXCoeff);
+                    zoomCenterCoord.X = (int)(zoomCenterCoord.X * m_chart.amxbu);
                     zoomCenterCoord.Y = (int)(zoomCenterCoord.Y * m_chart.m_fDPIYCoeff);
                 }
                 anapb(zoomCenterCoord, zoomFactor, zoomX, zoomY, false, false);

@@ -1,3 +1,17 @@
+// RenderingEngineGDI: joined from 016_ElvaRo/src/RenderingEngines/Gdi/RenderingEngineGDI.cs (the core's GDI engine, IRenderingEngine, which
+// takes the 016 chart class, so the core does not build it) for this flavour, as 015's RenderingEngineGDI.joined.cs was: the chart's GDI
+// engine m_reGDI (round-view, print and file frames). 017's jjkrd.cs stays out (written on types no part declares). Adapted: the chart-side
+// types (LightningChart, LineStyle, LineAntialias, LinePattern, BitmapFill, Shape, GradientFillPoint, Direction, PointShapeStyle,
+// MarkerSymbolData) are this flavour's; the device is this flavour's first-commit GdiRenderer (016's RenderDeviceGDIPlus under other names,
+// mapped by body and declaration order: ReInit = BeginDrawing, Flush = EndDrawing, Clear, ClearStencil = ResetClipPaths, ApplyStencil =
+// ApplyClipPaths, AddDrawDataToStencil = AddClipRegion, ExcludeDrawDataFromStencil = AddExcludedRegion, DisableStencil = RestoreClipRect,
+// DisposeDD = ReleasePrimitive, DrawWithDrawData = DrawPrimitive, DrawRotatedBorder = DrawBorder (the flavour's BorderType),
+// DrawRotatedTexturedRect = DrawBitmapFill, DrawRotatedString(Batch) = DrawText(s), MakeRectangle = CreateRectangle, MakeLineDrawData =
+// CreateLine, MakeLineAndArrowTips = CreateArrowLine, MakeShapeListDrawData = CreatePoints (the flavour's PointColoringTarget, same
+// members), MakeTriangleDrawData = CreateTriangles, MeasureString = MeasureText, m_graphicsSVG = m_vectorWriter, m_bAllowClipOptimization =
+// m_active); DeviceContext = ChartItemBinding (m_destination = Item, m_filename = Text); DrawDataGdi = RenderPrimitive (m_points = Points,
+// m_colors = Colors, m_pen = StrokePen, m_brush = FillBrush, m_bitmap = Picture, m_fBitmapAngle = Thickness, m_fPointWidth/Height =
+// ScaleX/Y, SetValues = SetPoint; DDType TriangleList/RectList/Texture/LineList = PrimitiveKind Triangles/Rectangles/Bitmap/Lines).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -117,7 +131,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 m_bAllowClipOptimization = value;
 
                 if (m_Device != null)
-                    m_Device.m_bAllowClipOptimization = value;
+                    m_Device.m_active = value;
             }
         }
 
@@ -135,14 +149,14 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         public string fileName
         {
-            get { return m_Context.m_filename; }
+            get { return m_Context.Text; }
             set
             {
-                if (m_Context.m_filename != value)
+                if (m_Context.Text != value)
                 {
-                    m_Context.m_filename = value;
+                    m_Context.Text = value;
 
-                    m_Device.ReInit();
+                    m_Device.BeginDrawing();
                 }
             }
         }
@@ -152,18 +166,18 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         internal ElvaRo.Common.InternalEnums.Destination destination
         {
-            get { return m_Context.m_destination; }
+            get { return m_Context.Item; }
             set
             {
                 // Print is the one destination that is re-initialised even when the same value is
                 // assigned again.
-                if (m_Context.m_destination != value
+                if (m_Context.Item != value
                     ||                                                      //Do this also when re-asigning the same destination as Print rendering requires it. #1248
-                    m_Context.m_destination == Destination.Print)
+                    m_Context.Item == Destination.Print)
                 {
-                    m_Context.m_destination = value;
+                    m_Context.Item = value;
 
-                    m_Device.ReInit();
+                    m_Device.BeginDrawing();
 
                     UpdateOffsets();
                 }
@@ -324,7 +338,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         private void UpdateOffsets()
         {
-            if (m_Context.m_destination == Destination.Print)
+            if (m_Context.Item == Destination.Print)
             {
                 if (m_Device.m_graphics != null)
                 {
@@ -333,16 +347,16 @@ namespace ElvaRo.RenderingEngines.Gdi
                     m_Device.m_graphics.Transform = new System.Drawing.Drawing2D.Matrix();
                     m_Device.m_graphics.TranslateTransform(m_pfPrintOffset.X, m_pfPrintOffset.Y);
                 }
-                if (m_Device.m_graphicsSVG != null)
-                    m_Device.m_graphicsSVG.TranslateTransform(m_pfPrintOffset.X, m_pfPrintOffset.Y);
+                if (m_Device.m_vectorWriter != null)
+                    m_Device.m_vectorWriter.TranslateTransform(m_pfPrintOffset.X, m_pfPrintOffset.Y);
             }
             else
             {
                 m_Device.Clear(m_iClearingColor);
                 if (m_Device.m_graphics != null)
                     m_Device.m_graphics.ResetTransform();
-                if (m_Device.m_graphicsSVG != null)
-                    m_Device.m_graphicsSVG.ResetTransform();
+                if (m_Device.m_vectorWriter != null)
+                    m_Device.m_vectorWriter.ResetTransform();
             }
         }
 
@@ -352,7 +366,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         internal void ReInit()
         {
-            m_Device.ReInit();
+            m_Device.BeginDrawing();
             UpdateOffsets();
         }
 
@@ -409,13 +423,13 @@ namespace ElvaRo.RenderingEngines.Gdi
             // exception.
             if (dddgdi == null)
                 throw new ArgumentException("Wrong type of DrawData given.");
-            m_Device.ExcludeDrawDataFromStencil(dddgdi);
-            m_Device.ApplyStencil();
+            m_Device.AddExcludedRegion(dddgdi);
+            m_Device.ApplyClipPaths();
         }
 
         public void ClearStencil(ColorRD color, int stencil = 0)
         {
-            m_Device.ClearStencil();
+            m_Device.ResetClipPaths();
         }
 
         public void DeleteRenderingDataAfterX(DrawData ddSource, float xLimit)
@@ -448,7 +462,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
             global::RenderPrimitive dd = data as global::RenderPrimitive;
             if (dd != null)
-                m_Device.DisposeDD(dd);
+                m_Device.ReleasePrimitive(dd);
         }
 
         public void DisposeMesh(ref object mesh)
@@ -482,7 +496,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         public EnumEndDrawingFrameResult EndDrawingFrame(bool skipRendering, bool errorState = false)
         {
             m_uiFrameCount++;
-            m_Device.Flush();
+            m_Device.EndDrawing();
             m_bFlushedSinceStart = true;
             return ElvaRo.RenderingDefinitions.EnumEndDrawingFrameResult.OK;
         }
@@ -517,7 +531,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public void DisableStencil()
         {
-            m_Device.DisableStencil();
+            m_Device.RestoreClipRect();
         }
 
         public void DrawCheckBox(int x, int y, int size, int borderWidth, bool isChecked, ColorRD colorCheckBox, ColorRD colorCheckMark)
@@ -552,11 +566,11 @@ namespace ElvaRo.RenderingEngines.Gdi
                 global::RenderPrimitive dddgdi = dd as global::RenderPrimitive;
                 if (dddgdi == null)
                     throw new ArgumentException("Wrong type of DrawData given.");
-                m_Device.AddDrawDataToStencil(dddgdi);
+                m_Device.AddClipRegion(dddgdi);
             }
 
             if (Apply)
-                m_Device.ApplyStencil();
+                m_Device.ApplyClipPaths();
         }
 
         public void DrawMesh(object mesh)
@@ -577,7 +591,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public RectangleRD DrawRotatedBorder(RectangleRD rect, PointFloat anchor, double angle, BorderType borderStyle, float borderW, ColorRD colorBorderStart, ColorRD colorBorderStop)
         {
-            return m_Device.DrawRotatedBorder(rect, anchor, angle, borderStyle, borderW, colorBorderStart, colorBorderStop);
+            return m_Device.DrawBorder(rect, anchor, angle, (ElvaRo.WPF.ChartingMVVM.BorderType)borderStyle, borderW, colorBorderStart, colorBorderStop);
         }
 
         /// <summary>
@@ -587,7 +601,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         public RectangleRD DrawRotatedRectBordered(PointFloat anchor, PointFloat location, SizeFloat size, ColorRD colorStart, ColorRD colorStop, Direction fillDirection, double angle, BorderType borderStyle, float borderW, ColorRD colorBorderStart, ColorRD colorBorderStop)
         {
             var txt = new ElvaRo.WPF.ChartingMVVM.BitmapFill();
-            m_Device.DrawRotatedTexturedRect(anchor, location, size, txt, angle, 0f);
+            m_Device.DrawBitmapFill(anchor, location, size, txt, angle, 0f);
             return new RectangleRD(location.X, location.Y, size.Width, size.Height);
         }
 
@@ -609,7 +623,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         public void DrawRotatedString(BatchTextDrawItem btdi)
         {
             BatchTextDrawItem[] batch = new BatchTextDrawItem[] { btdi };
-            m_Device.DrawRotatedStringBatch(batch);
+            m_Device.DrawTexts(batch);
         }
 
         /// <summary>
@@ -624,12 +638,12 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// <param name="rectTextMeasured">The pre-measured rectangle with zeroed relative coordinate. If given, not measured again.</param>
         public void DrawRotatedString(string text, PointFloat location, PointFloat anchor, SharedFont font, ColorRD color, double angle, ref RectangleRD rectTextMeasured)
         {
-            m_Device.DrawRotatedString(text, location, anchor, font, color, angle, ref rectTextMeasured);
+            m_Device.DrawText(text, location, anchor, font, color, angle, ref rectTextMeasured);
         }
 
         public void DrawRotatedStringBatch(List<BatchTextDrawItem> listItems, bool bRecreateStencilState = false)
         {
-            m_Device.DrawRotatedStringBatch(listItems);
+            m_Device.DrawTexts(listItems);
         }
 
         /// <summary>
@@ -638,7 +652,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         public void DrawRotatedContourStringBatch(List<BatchTextDrawItem> listItems, bool bRecreateStencilState = false)
         {
-            m_Device.DrawRotatedStringBatch(listItems);
+            m_Device.DrawTexts(listItems);
         }
 
         public bool DrawRotatedTexturedRect(PointFloat anchor, PointFloat location, SizeFloat size, int texture, BitmapFillLayout layout, int srcImageWidth, int srcImageHeight, ColorRD bitmapTintColor, double angle, float borderInset)
@@ -690,7 +704,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             if (dddgdi == null)
                 throw new ArgumentException("Requested GDI Engine to draw some other engines DrawData");
 
-            m_Device.DrawWithDrawData(dddgdi, false);
+            m_Device.DrawPrimitive(dddgdi, false);
         }
         public void UpdatePaletteBuffers(float[] values, int[] color)
         {
@@ -909,14 +923,14 @@ namespace ElvaRo.RenderingEngines.Gdi
             global::RenderPrimitive dd = drawData as global::RenderPrimitive;
             if (dd == null)
                 return 0;
-            int iRet = dd.m_pen.Color.ToArgb();
+            int iRet = dd.StrokePen.Color.ToArgb();
 
             //Not very optimized!
-            dd.m_pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(colorHighlight));
-            if (dd.m_colors != null)
+            dd.StrokePen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(colorHighlight));
+            if (dd.Colors != null)
             {
-                for (int i = 0; i < dd.m_colors.Count; i++)
-                    dd.m_colors[i] = (ColorRD)colorHighlight;
+                for (int i = 0; i < dd.Colors.Count; i++)
+                    dd.Colors[i] = (ColorRD)colorHighlight;
             }
             return iRet;
         }
@@ -950,12 +964,12 @@ namespace ElvaRo.RenderingEngines.Gdi
             {
                 global::RenderPrimitive tempDD2D = listDD[i] as global::RenderPrimitive;
 
-                combinedDD.AddPoints(tempDD2D.m_points);
+                combinedDD.AddPoints(tempDD2D.Points);
 
                 // Colors are appended only when the source has any, so point and color counts can
                 // differ if some inputs had no colors.
-                if (tempDD2D.m_colors != null && 0 < tempDD2D.m_colors.Count)
-                    combinedDD.m_colors.AddRange(tempDD2D.m_colors);
+                if (tempDD2D.Colors != null && 0 < tempDD2D.Colors.Count)
+                    combinedDD.Colors.AddRange(tempDD2D.Colors);
             }
 
             return combinedDD;
@@ -1296,7 +1310,7 @@ namespace ElvaRo.RenderingEngines.Gdi
                 if (dd != null)
                     dd.Dispose();
 
-            m_Device.DisposeDD(dddgdi);
+            m_Device.ReleasePrimitive(dddgdi);
             // The point-shape data is rebuilt from a single point at (x, y).
             PointFloat[] points = new[] { new PointFloat(x, y) };
             MakeShapeListDrawData(ref dd, points, shapeData, false, false);
@@ -1434,7 +1448,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public DrawData MakeBorderRectDrawData(RectangleRD rect, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering jointMetering)
         {
-            return m_Device.MakeRectangle(rect, 0.0, ColorRD.FromArgb(color), ColorRD.FromArgb(color), 0.0);
+            return m_Device.CreateRectangle(rect, 0.0, ColorRD.FromArgb(color), ColorRD.FromArgb(color), 0.0);
         }
 
         /// <summary>
@@ -1457,7 +1471,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         /// </summary>
         public DrawData MakeCenteredTriangleDrawData(PointFloat center, PointFloat[] pf, ColorRD color, bool clockwise)
         {
-            var dd = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.TriangleList);
+            var dd = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.Triangles);
 
             int iVertexCount = pf.Length;
             dd.SetCapacity(iVertexCount);
@@ -1466,18 +1480,18 @@ namespace ElvaRo.RenderingEngines.Gdi
             {
                 for (int i = 0; i < iVertexCount - 1; i++)
                 {
-                    dd.SetValues(i * 3 + 0, center, color);
-                    dd.SetValues(i * 3 + 1, pf[i], color);
-                    dd.SetValues(i * 3 + 2, pf[i + 1], color);
+                    dd.SetPoint(i * 3 + 0, center, color);
+                    dd.SetPoint(i * 3 + 1, pf[i], color);
+                    dd.SetPoint(i * 3 + 2, pf[i + 1], color);
                 }
             }
             else
             {
                 for (int i = 0; i < iVertexCount - 1; i++)
                 {
-                    dd.SetValues(i * 3 + 0, center, color);
-                    dd.SetValues(i * 3 + 1, pf[i + 1], color);
-                    dd.SetValues(i * 3 + 2, pf[i], color);
+                    dd.SetPoint(i * 3 + 0, center, color);
+                    dd.SetPoint(i * 3 + 1, pf[i + 1], color);
+                    dd.SetPoint(i * 3 + 2, pf[i], color);
                 }
             }
             return dd;
@@ -1529,10 +1543,10 @@ namespace ElvaRo.RenderingEngines.Gdi
                 if (drawData != null)
                     throw new ArgumentException("Given DrawData of wrong type. The DD belongs to some other rendering engine!");
 
-                dd2D = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.TriangleList);
+                dd2D = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.Triangles);
                 drawData = dd2D;
 
-                dd2D.m_brush = new SolidBrush(System.Drawing.Color.FromArgb(colorInner.ToArgb()));
+                dd2D.FillBrush = new SolidBrush(System.Drawing.Color.FromArgb(colorInner.ToArgb()));
             }
 
             // Below one pixel the draw data is disposed and set to null, even when the caller
@@ -1593,19 +1607,19 @@ namespace ElvaRo.RenderingEngines.Gdi
 
             // Buffers are reused when they are already large enough or smaller. Only a larger old
             // buffer is cleared, so that it shrinks to exactly vertexCount.
-            if (dd2D.m_points.Count > vertexCount)
+            if (dd2D.Points.Count > vertexCount)
             {
-                dd2D.m_points.Clear();
-                dd2D.m_colors.Clear();
+                dd2D.Points.Clear();
+                dd2D.Colors.Clear();
             }
 
-            dd2D.m_points.Capacity = vertexCount;
-            dd2D.m_colors.Capacity = vertexCount;
+            dd2D.Points.Capacity = vertexCount;
+            dd2D.Colors.Capacity = vertexCount;
 
-            for (int i = dd2D.m_points.Count; i < vertexCount; i++)
+            for (int i = dd2D.Points.Count; i < vertexCount; i++)
             {
-                dd2D.m_points.Add(default(PointFloat));
-                dd2D.m_colors.Add(default(ColorRD));
+                dd2D.Points.Add(default(PointFloat));
+                dd2D.Colors.Add(default(ColorRD));
             }
 
             // The border holds the inner edge forward (slots 0 to arcSteps), the outer edge
@@ -1656,23 +1670,23 @@ namespace ElvaRo.RenderingEngines.Gdi
                 xc4 = fCX + (float)(Math.Cos(angleInner) * radiusInner); //Inner corner
                 yc4 = fCY - (float)(Math.Sin(angleInner) * radiusInner);
 
-                dd2D.m_points[i * 6 + 0] = new PointFloat(xc2, yc2);
-                dd2D.m_colors[i * 6 + 0] = colorInner;
+                dd2D.Points[i * 6 + 0] = new PointFloat(xc2, yc2);
+                dd2D.Colors[i * 6 + 0] = colorInner;
 
-                dd2D.m_points[i * 6 + 1] = new PointFloat(xc4, yc4);
-                dd2D.m_colors[i * 6 + 1] = colorInner;
+                dd2D.Points[i * 6 + 1] = new PointFloat(xc4, yc4);
+                dd2D.Colors[i * 6 + 1] = colorInner;
 
-                dd2D.m_points[i * 6 + 2] = new PointFloat(xc, yc);
-                dd2D.m_colors[i * 6 + 2] = colorOuter;
+                dd2D.Points[i * 6 + 2] = new PointFloat(xc, yc);
+                dd2D.Colors[i * 6 + 2] = colorOuter;
 
-                dd2D.m_points[i * 6 + 3] = new PointFloat(xc4, yc4);
-                dd2D.m_colors[i * 6 + 3] = colorInner;
+                dd2D.Points[i * 6 + 3] = new PointFloat(xc4, yc4);
+                dd2D.Colors[i * 6 + 3] = colorInner;
 
-                dd2D.m_points[i * 6 + 4] = new PointFloat(xc3, yc3);
-                dd2D.m_colors[i * 6 + 4] = colorOuter;
+                dd2D.Points[i * 6 + 4] = new PointFloat(xc3, yc3);
+                dd2D.Colors[i * 6 + 4] = colorOuter;
 
-                dd2D.m_points[i * 6 + 5] = new PointFloat(xc, yc);
-                dd2D.m_colors[i * 6 + 5] = colorOuter;
+                dd2D.Points[i * 6 + 5] = new PointFloat(xc, yc);
+                dd2D.Colors[i * 6 + 5] = colorOuter;
 
                 drawDataBorderLinePoints[i].X = xc2;
                 drawDataBorderLinePoints[i].Y = yc2;
@@ -1786,11 +1800,11 @@ namespace ElvaRo.RenderingEngines.Gdi
             global::RenderPrimitive dddgdi = ddSource as global::RenderPrimitive;
             if (dddgdi != null)
             {
-                int iVertexCount = dddgdi.m_points.Count;
-                PointFloat[] aPoints = new PointFloat[dddgdi.m_points.Count];
+                int iVertexCount = dddgdi.Points.Count;
+                PointFloat[] aPoints = new PointFloat[dddgdi.Points.Count];
                 for (int i = 0; i < iVertexCount; i++)
                 {
-                    aPoints[i] = new PointFloat((float)dddgdi.m_points[i].X, (float)dddgdi.m_points[i].Y);
+                    aPoints[i] = new PointFloat((float)dddgdi.Points[i].X, (float)dddgdi.Points[i].Y);
                 }
 
                 // The highlight rebuilds the source's own triangle points in the highlight color.
@@ -1839,7 +1853,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             List<global::RenderPrimitive> endTip;
             List<global::RenderPrimitive> startTip;
             List<global::RenderPrimitive> listLine;
-            m_Device.MakeLineAndArrowTips(coords, lineStyle, (ElvaRo.WPF.ChartingMVVM.ArrowStyle)beginArrowTip, (ElvaRo.WPF.ChartingMVVM.ArrowStyle)endArrowTip, out listLine, out startTip, out endTip);
+            m_Device.CreateArrowLine(coords, lineStyle, (ElvaRo.WPF.ChartingMVVM.ArrowStyle)beginArrowTip, (ElvaRo.WPF.ChartingMVVM.ArrowStyle)endArrowTip, out listLine, out startTip, out endTip);
 
             DrawData.DisposeAndNull(ref ddLineDrawData);
             DrawData.DisposeAndNull(ref ddBeginArrowTip);
@@ -1871,7 +1885,7 @@ namespace ElvaRo.RenderingEngines.Gdi
             var ls = CreateChartLineStyle(aa, color, linePattern, patternScale, width);
             // Only Rounded joints change GDI+ output. Every other mitering value draws the same
             // way.
-            global::RenderPrimitive dd = m_Device.MakeLineDrawData(p1, separateLines, ls, lineJointMetering == LineJointMitering.Rounded);
+            global::RenderPrimitive dd = m_Device.CreateLine(p1, separateLines, ls, lineJointMetering == LineJointMitering.Rounded);
             drawData = dd;
             return LineDrawDataType.Undefined;
         }
@@ -1900,7 +1914,7 @@ namespace ElvaRo.RenderingEngines.Gdi
         public DrawData MakeLineDrawData(PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int color, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint)
         {
             var ls = CreateChartLineStyle(aa, color, linePattern, patternScale, width);
-            return m_Device.MakeLineDrawData(points, separateLines, ls, lineJointMetering == LineJointMitering.Rounded);
+            return m_Device.CreateLine(points, separateLines, ls, lineJointMetering == LineJointMitering.Rounded);
         }
 
         // GDI draws patterns with its pens, so the shader flag changes nothing here.
@@ -2075,14 +2089,14 @@ namespace ElvaRo.RenderingEngines.Gdi
             var hh = -height / 2 + ay;
 
             RectangleRD r = new RectangleRD(center.X + hw, center.Y + hh, width, height);
-            drawData = m_Device.MakeRectangle(r, angle, colorLeft, colorRight, 0.0);
+            drawData = m_Device.CreateRectangle(r, angle, colorLeft, colorRight, 0.0);
         }
 
         public void MakeRectangle(RectangleRD rectF, double angle, ColorRD colorLeft, ColorRD colorRight, ref DrawData drawData)
         {
             if (drawData != null)
                 drawData.Dispose();
-            drawData = m_Device.MakeRectangle(rectF, angle, colorLeft, colorRight, 0.0);
+            drawData = m_Device.CreateRectangle(rectF, angle, colorLeft, colorRight, 0.0);
         }
 
         public DrawData MakeRectangleDrawData(StockSeriesPointCoordinates[] points, ColorRD colorFillUp, ColorRD colorFillUpG, ColorRD colorFillDown, ColorRD colorFillDownG, GradientFill gradientFillTypeUp, GradientFill gradientFillTypeDown)
@@ -2149,19 +2163,19 @@ namespace ElvaRo.RenderingEngines.Gdi
                     pointShape.borderWidth, ColorRD.FromArgb(pointShape.colorBorder),
                     (ElvaRo.WPF.ChartingMVVM.Shape)pointShape.shape, null, 255, ColorRD.White,
                     false, false, pointShape.bodyThickness);
-                ref_dd = m_Device.MakeShapeListDrawData(centerPoints, msd, colorsSelector, colors);
+                ref_dd = m_Device.CreatePoints(centerPoints, msd, (ElvaRo.WPF.ChartingMVVM.PointColoringTarget)colorsSelector, colors);
                 return;
             }
 
             // Texture - TextureGdi contains its own bitmap.
-            global::RenderPrimitive dd = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.Texture);
+            global::RenderPrimitive dd = new global::RenderPrimitive(global::RenderPrimitive.PrimitiveKind.Bitmap);
             dd.AddPoints(centerPoints);
 
-            dd.m_fPointWidth = (float)ss.m_dWidth;
-            dd.m_fPointHeight = (float)ss.m_dHeight;
+            dd.ScaleX = (float)ss.m_dWidth;
+            dd.ScaleY = (float)ss.m_dHeight;
             // textureID must be an id returned by CreateTexture. The bitmap is shared with the
             // container, not copied.
-            dd.m_bitmap = m_TextureUVContainer.GetItem(pointShape.textureID).m_bitmap;
+            dd.Picture = m_TextureUVContainer.GetItem(pointShape.textureID).m_bitmap;
             ref_dd = dd;
         }
 
@@ -2233,7 +2247,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public void MakeTriangleDrawData(ref DrawData ddRef, PointFloat[] pf, int color, bool clockwise)
         {
-            ddRef = m_Device.MakeTriangleDrawData(pf, ColorRD.FromArgb(color), true);
+            ddRef = m_Device.CreateTriangles(pf, ColorRD.FromArgb(color), true);
         }
 
         /// <summary>
@@ -2300,12 +2314,12 @@ namespace ElvaRo.RenderingEngines.Gdi
 
         public RectangleRD MeasureStringTight(string text, SharedFont font)
         {
-            return m_Device.MeasureString(text, font);
+            return m_Device.MeasureText(text, font);
         }
 
         public RectangleRD MeasureString(string text, SharedFont font)
         {
-            return m_Device.MeasureString(text, font);
+            return m_Device.MeasureText(text, font);
         }
 
         public bool MeshIntersects(object mesh, ref Ray ray, out float distance)
@@ -2380,7 +2394,7 @@ namespace ElvaRo.RenderingEngines.Gdi
 
             if (changed)
             {
-                m_Device.ReInit();
+                m_Device.BeginDrawing();
                 UpdateOffsets();
             }
             return false;
@@ -2573,9 +2587,9 @@ namespace ElvaRo.RenderingEngines.Gdi
             {
                 if (shiftX != 0 || shiftY != 0)
                 {
-                    for (int i = 0; i < ddd.m_points.Count; i++)
+                    for (int i = 0; i < ddd.Points.Count; i++)
                     {
-                        ddd.m_points[i] = new PointFloat(ddd.m_points[i].X + shiftX, ddd.m_points[i].Y + shiftY);
+                        ddd.Points[i] = new PointFloat(ddd.Points[i].X + shiftX, ddd.Points[i].Y + shiftY);
                     }
                 }
             }

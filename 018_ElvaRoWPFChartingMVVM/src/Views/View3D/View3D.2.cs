@@ -571,31 +571,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 m_dataCursor.UpdateTrackingState(disposing);
             }
         }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.2.cs :670 FreeVolumeModelsDrawData under the chart's name
-        // for it (018 LightningChart.4 FreeDrawData calls anboh, = 016 LanneRen.4); 016 VolumeModel.FreeDrawData is this flavour's
-        // VolumeModel.DisposeVolume (same steps: dispose the GPU volume, mark the image out of date).
-        internal void anboh()
-        {
-            if (m_listVolumeModels != null)
-            {
-                foreach (VolumeModel current in m_listVolumeModels)
-                {
-                    current.DisposeVolume();
-                }
-            }
-        }
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.2.cs :681 ResetMeshModels under the chart's name for it
-        // (018 LightningChart.4 FreeDrawData calls anboi when the device is lost, = 016 LanneRen.4; declared in no 017/018 piece).
-        internal void anboi()
-        {
-            if (m_listMeshModels != null)
-            {
-                foreach (MeshModel current in m_listMeshModels)
-                {
-                    current.Reset();
-                }
-            }
-        }
         /// <summary>
         /// This is fully private.
         /// </summary>

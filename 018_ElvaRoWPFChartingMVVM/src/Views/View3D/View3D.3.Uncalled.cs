@@ -67,28 +67,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 	
         /// <summary>
-        /// Frees buffers of VolumeModels.
-        /// </summary>
-        internal void FreeDrawDataOfVolumeModels()
-        {
-                if (m_listVolumeModels != null)
-                    foreach (VolumeModel volumeModel in m_listVolumeModels ?? Enumerable.Empty<VolumeModel>())
-                    {
-                        volumeModel.FreeVolumeModelDrawData();
-                    }
-        }
-        /// <summary>
-        /// Rerender MeshModel.
-        /// </summary>
-        internal void OnMeshModelRerender()
-        {
-            if (m_listMeshModels != null)
-                foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
-                {
-                    meshModel.OnImageRerender();
-                }
-        }
-        /// <summary>
         /// Rerender VolumeModel.
         /// </summary>
         internal void OnVolumeModelRerender()

@@ -681,6 +681,33 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                         meshModel.FreeDrawData();
                     }
         }
+        // Back from View3D.3.Uncalled.cs (first commit): the chart called them anboh / anboi (LightningChart.4 :63/:68; the
+        // internal members of View3D.3 in order: GetAllBar3DSeries = anboc, GetAllMeshModelSeries = anbod, GetAllVolumeModelSeries =
+        // anboe (the chart's first-commit calls), FreeDrawDataOfMeshModels = anbof, ...2 = anbog, then these two) = 016
+        // FreeVolumeModelsDrawData / ResetMeshModels at the same steps of 016 LanneRen.4; VolumeModel.FreeVolumeModelDrawData /
+        // MeshModel.OnImageRerender (declared nowhere) = DisposeVolume / Reset, the members 016's same statements call.
+        /// <summary>
+        /// Frees buffers of VolumeModels.
+        /// </summary>
+        internal void FreeDrawDataOfVolumeModels()
+        {
+                if (m_listVolumeModels != null)
+                    foreach (VolumeModel volumeModel in m_listVolumeModels ?? Enumerable.Empty<VolumeModel>())
+                    {
+                        volumeModel.DisposeVolume();
+                    }
+        }
+        /// <summary>
+        /// Rerender MeshModel.
+        /// </summary>
+        internal void OnMeshModelRerender()
+        {
+            if (m_listMeshModels != null)
+                foreach (MeshModel meshModel in m_listMeshModels ?? Enumerable.Empty<MeshModel>())
+                {
+                    meshModel.Reset();
+                }
+        }
 
 
         /// <summary>

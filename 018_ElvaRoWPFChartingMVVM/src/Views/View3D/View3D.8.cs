@@ -658,6 +658,106 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             return plane.Intersects(ref hoverRay, out v3DGlobalPos);
         }
+        // Back from View3D.8.Uncalled.cs (first commit, its place between the hover-ray helpers and SizeChanged): the chart calls
+        // it as anbps (LightningChart.4 FreeDrawData) = 016 View3D.8 :443 FreeAllDeviceRelatedTextures (same six steps in the same
+        // order; the session had joined that copy as anbps, now dropped). Names declared nowhere -> 016's same statements:
+        // BitmapFill.DisposeBitmap -> FreeResources, BitmapFill3D.DisposeBitmap -> Destroy_HolderID (016 DisposeTexture),
+        // Fill.Dispose -> FreeDrawData (016's call; ChartNode.Dispose would detach the user's fill from its owner),
+        // annoX3D.m_drawData -> m_fill (the fill tested one line up), LicenseManager.IsValidLicense -> IsValidRef (016 m_chart.IsValidRef).
+        /// <summary>
+        /// Despite the name, this frees device-related bitmaps so they can be rebuilt. Axis title and
+        /// annotation fills have their bitmap resources and draw data freed; rectangle, surface and
+        /// (while the chart reference is valid) mesh model textures are released.
+        /// </summary>
+        internal void SetAxisTitlesToBitmaps()
+        {
+            List<Axis3DBase> listAxes = new List<Axis3DBase>();
+            listAxes.Add(m_XAxisPrimary3D);
+            listAxes.Add(m_XAxisSecondary3D);
+            listAxes.Add(m_YAxisPrimary3D);
+            listAxes.Add(m_YAxisSecondary3D);
+            listAxes.Add(m_ZAxisPrimary3D);
+            listAxes.Add(m_ZAxisSecondary3D);
+            // The secondary axes may be null, and those entries are skipped.
+            foreach (Axis3DBase axis3D in listAxes)
+            {
+                /// If using gradient fill, disable it
+                if (axis3D != null && axis3D.m_title != null && axis3D.m_title.m_fill != null)
+                {
+                    if (axis3D.m_title.m_fill.m_bitmapFill != null)
+                    {
+                        axis3D.m_title.m_fill.m_bitmapFill.FreeResources();
+                    }
+
+                    axis3D.m_title.m_fill.FreeDrawData();
+                }
+            }
+
+            if (m_listAnnotations != null)
+            {
+                foreach (Annotation3D annoX3D in m_listAnnotations)
+                {
+                    /// If using gradient fill, disable it
+                    if (annoX3D.m_fill != null)
+                    {
+                        if (annoX3D.m_fill.m_bitmapFill != null)
+                        {
+                            annoX3D.m_fill.m_bitmapFill.FreeResources();
+                        }
+
+                        annoX3D.m_fill.FreeDrawData();
+                    }
+                }
+            }
+
+            if (m_listRectangles != null)
+            {
+                foreach (Rectangle3D rect3D in m_listRectangles)
+                {
+                    if (rect3D.m_rectangleFill != null)
+                    {
+                        rect3D.m_rectangleFill.DisposeTexture();
+                    }
+                }
+            }
+
+            if (m_listSurfaceGridSeries3D != null)
+            {
+                foreach (SurfaceGridSeries3D grid3D in m_listSurfaceGridSeries3D)
+                {
+                    if (grid3D.m_bitmapFill != null)
+                    {
+                        grid3D.m_bitmapFill.Destroy_HolderID();
+                    }
+                }
+            }
+
+            if (m_listSurfaceMeshSeries3D != null)
+            {
+                foreach (SurfaceMeshSeries3D mesh3D in m_listSurfaceMeshSeries3D)
+                {
+                    if (mesh3D.m_bitmapFill != null)
+                    {
+                        mesh3D.m_bitmapFill.Destroy_HolderID();
+                    }
+                }
+            }
+
+            // Mesh model textures are only released when the license check passes.
+            if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false))
+            {
+                if (m_listMeshModels != null)
+                {
+                    foreach (MeshModel mm in m_listMeshModels)
+                    {
+                        if (mm.m_mesh != null)
+                        {
+                            mm.m_mesh.DrawData.DisposeTextures();
+                        }
+                    }
+                }
+            }
+        }
 
 
         #endregion

@@ -12,24 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 {
 	public partial class LineSeriesCursor
 	{
-        /// <summary>
-        /// Instead of calling listeners now, this queues one UI task that carries the delegate list
-        /// as it is at this moment. Delegates are immutable, so handlers added later are not
-        /// included. CancelRendering is not read back here.
-        /// </summary>
-        internal void AddPositionChangedCallback(Queue<ElvaRo.Tasking.UITask> uiTaskQueue, double newValue)
-        {
-            if (this.m_aPositionChangedListeners != null) // If event has subscribers
-            {
-                PositionChangedEventArgs ev = new PositionChangedEventArgs();
-                ev.CancelRendering = false;
-                ev.NewValue = newValue;
-                ev.Cursor = this;
-                ElvaRo.Tasking.UITask t = new Tasking.UITask(this.m_aPositionChangedListeners, this, ev);
-                uiTaskQueue.Enqueue(t);
-            }
-        }
-	
         internal override bool ProcessMouseEvents(UserInteractiveDeviceEventArgs eventArgs, UserInteractiveDeviceEventType eventType, GraphicsCore graphicsCore, bool isIdleMove, bool isDeviceOver, bool mouseButtonsPressed)
         {
             // A hidden or non-interactive cursor, or one without a view, does not take mouse

@@ -457,6 +457,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
 
+        // Back from LineSeriesCursor.Uncalled.cs (first commit, its place before ToString): the chart's D3D cursor pass calls it as
+        // SetGpuDrawOperation (LightningChart.22; = 016 AddToEventList, same statements). Tasking.UITask (declared nowhere) is the
+        // chart's after-draw queue entry DelegateListEntry (listeners + argument array), the queue m_qDelegateEventsAfterDraw holds.
+        /// <summary>
+        /// Instead of calling listeners now, this queues one UI task that carries the delegate list
+        /// as it is at this moment. Delegates are immutable, so handlers added later are not
+        /// included. CancelRendering is not read back here.
+        /// </summary>
+        internal void AddPositionChangedCallback(System.Collections.Generic.Queue<DelegateListEntry> uiTaskQueue, double newValue)
+        {
+            if (this.m_aPositionChangedListeners != null) // If event has subscribers
+            {
+                PositionChangedEventArgs ev = new PositionChangedEventArgs();
+                ev.CancelRendering = false;
+                ev.NewValue = newValue;
+                ev.Cursor = this;
+                DelegateListEntry t = new DelegateListEntry(this.m_aPositionChangedListeners, new object[] { this, ev });
+                uiTaskQueue.Enqueue(t);
+            }
+        }
+
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs (AddToEventList), under the name
         // the chart's D3D cursor pass calls (LightningChart.22: SetGpuDrawOperation(m_qDelegateEventsAfterDraw, newX)):
         // queues one after-draw PositionChanged entry with the listeners as they are now.

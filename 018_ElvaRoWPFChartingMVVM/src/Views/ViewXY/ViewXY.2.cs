@@ -818,7 +818,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // Reached only when no element handled the click.
-            anaoe(eventArguments);
+            HandleMapMouseMove(eventArguments);
 
             // Map items react only to the primary button, and only when andth is set.
             if (m_map != null && m_map.m_mouseOverItem != null && eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary))

@@ -274,7 +274,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                                                     if (seriesXY is SeriesXY.BarSeries)
                                                     {
-                                                        anapl();
+                                                        FreeBarSeriesDrawData();
                                                     }
                                                     seriesXY.FreeDrawData(false);
                                                     // A checkbox, premarker or label hit ends handling
@@ -651,12 +651,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     if (m_zoomPanOptions.m_bRectangleZoomLimitInsideGraph)
                     {
                         // limit outside the graph
-                        ProcessRectangleZoomLimiting(ref iX, ref iY,
+                        SetupDrawAreaRestrictions(ref iX, ref iY,
                                 out bLimitedX, out bIsLimitedX1, out bLimitedY, out bIsLimitedY1);
                     }
 
                     // Zooms the rectangle spanned by the press position and the release position.
-                    HandleDeviceButtonUpActionZoom(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iX, iY,
+                    ZoomByMouse(m_pnMouseDownCoord.X, m_pnMouseDownCoord.Y, iX, iY,
                             bLimitedX, bIsLimitedX1, bLimitedY, bIsLimitedY1);
 
                     SetInteractiveObjectToIdle(m_mousedObject.Item as UserInteractiveObject);

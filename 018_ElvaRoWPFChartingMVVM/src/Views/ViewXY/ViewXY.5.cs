@@ -465,6 +465,208 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
             }
         }
+        // Back from ViewXY.5.Uncalled.cs (first commit): the map hover test the views call as anaoe (its scrambled name: the
+        // private member right before PanByTouch = anaof); = 016 ViewXY.6 GetItemUnderMouse. anamh/anami = m_aaDrawMapAreas/m_aMapLines,
+        // Map.m_mouseOverMapItem = m_mouseOverItem, Line.m_ddDrawData = m_drawData (the names the rest of the flavour reads).
+        /// <summary>
+        /// Calls MouseMove on map items if mouse is over them.
+        /// </summary>
+        /// <returns>
+        /// If any redrawing needed true is returned.
+        /// </returns>
+        private bool HandleMapMouseMove(UserInteractiveDeviceEventArgs eventArguments)
+        {
+            if (m_chart == null || m_map == null)
+            {
+                return false;
+            }
+            MapItem previousItem = m_map.m_mouseOverItem;
+            // The hovered item is cleared before the checks below. An early return therefore
+            // leaves no hovered item without asking for a redraw.
+            m_map.m_mouseOverItem = null;
+            // Get position.
+            Double2 position = m_chart.m_d2UserInteractiveDeviceEventCoord;
+            int x = (int)position.X;
+            int y = (int)position.Y;
+            // Map mouse interaction.
+            if (!m_map.m_bMouseInteraction)
+            {
+                return false;
+            }
+            // Check if position is over the whole graph area.
+            if (x < m_iMarginLeft ||
+                x > m_chart.m_iClientSizeW - m_iMarginRight ||
+                y < m_iMarginTop ||
+                y > m_chart.m_iClientSizeH - m_iMarginBottom)
+            {
+                return false;
+            }
+            // Check lines and regions.
+            if (m_map.m_mapType != Map.MapType.Off && m_aaDrawMapAreas != null)
+            {
+                float fx = (float)x;
+                float fy = (float)y;
+                // Iterate through map layers.
+                for (int layer = 0; layer < m_aaDrawMapAreas.Length; layer++)
+                {
+                    // m_aMapLines is indexed within the bounds of m_aaDrawMapAreas, so it must be at least as long.
+                    // Lower layers win, and within a layer lines are tested before regions. The
+                    // first hit ends the search.
+                    if (m_aaDrawMapAreas[layer] != null || m_aMapLines[layer] != null)
+                    {
+                        if (m_aMapLines[layer] != null)
+                        {
+                            for (int lineCount = m_aMapLines[layer].Length, lineIndex = 0; lineIndex < lineCount; lineIndex++)
+                            {
+                                if (m_aMapLines[layer][lineIndex] != null)
+                                {
+                                    Line line = m_aMapLines[layer][lineIndex];
+                                    // Make sure there are parts of polyline.
+                                    if (line.m_drawData != null)
+                                    {
+                                        // Iterate through line segments.
+                                        for (int segmentCount = line.m_drawData.Length, segment = 0; segment < segmentCount; segment++)
+                                        {
+                                            // Check for each line segment individually because segments can be overlapping.
+                                            if (m_chart.m_rd.IsMouseOverDrawData(line.m_drawData[segment], fx, fy))
+                                            {
+                                                // A hit on a layer whose entry in m_map.andsr is
+                                                // null is ignored, and the search goes on.
+                                                if (m_map.m_aLayers[layer] != null)
+                                                {
+                                                    m_map.m_mouseOverItem = line;
+                                                    m_map.m_iMouseOverMapItemLayer = layer;
+                                                    m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
+                                                    // Refresh last mouse over draw data.
+                                                    m_map.m_mouseOverLayer = m_map.m_aLayers[layer];
+                                                    bool fillVisible = false; bool showLine = false;
+                                                    switch (m_map.m_mouseOverLayer.m_layerType)
+                                                    {
+                                                        case MapLayer.LayerType.Lake:
+                                                            fillVisible = m_map.m_lakeOptions.m_bFillVisible;
+                                                            showLine = m_map.m_lakeOptions.m_bShowLine; break;
+                                                        case MapLayer.LayerType.Land:
+                                                            fillVisible = m_map.m_landOptions.m_bFillVisible;
+                                                            showLine = m_map.m_landOptions.m_bShowLine; break;
+                                                        case MapLayer.LayerType.River:
+                                                            showLine = (m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off; break;
+                                                        case MapLayer.LayerType.Road:
+                                                            showLine = (m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle != Map.DrawStyle.Off; break;
+                                                        case MapLayer.LayerType.Other:
+                                                            fillVisible = m_map.m_otherOptions.m_bFillVisible;
+                                                            showLine = m_map.m_otherOptions.m_bShowLine; break;
+                                                    }
+                                                    // The Individual line draw style turns showLine on,
+                                                    // whatever the switch set.
+                                                    if (m_map.m_mouseOverLayer is RegionLayer)
+                                                    {
+                                                        if (((m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                        {
+                                                            showLine = true;
+                                                        }
+                                                    }
+                                                    else if (m_map.m_mouseOverLayer is LineLayer && ((m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                    {
+                                                        showLine = true;
+                                                    }
+                                                    m_map.m_bLayerFillVisible = fillVisible;
+                                                    m_map.m_bLayerLineVisible = showLine;
+                                                    // Return which ever object in map is currently under mouse.
+                                                    m_mousedObject.Item = line;
+                                                    // Map segment hit return true for redraw.
+                                                    return true;
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        if (m_aaDrawMapAreas[layer] != null)
+                        {
+                            for (int regionCount = m_aaDrawMapAreas[layer].Length, regionIndex = 0; regionIndex < regionCount; regionIndex++)
+                            {
+                                Region region = m_aaDrawMapAreas[layer][regionIndex] as Region;
+                                if (region != null)
+                                {
+                                    // Check if mouse was over region's bounding box first
+                                    if (region.DrawMinX <= fx && fx <= region.DrawMaxX && region.DrawMinY <= fy && fy <= region.DrawMaxY)
+                                    {
+                                        // Check for each RectangleF and optionally Region.
+                                        if (region.m_rectVisualBoundingBox != null)
+                                        {
+                                            // The rectangle tests come first. The exact test on
+                                            // andzm runs only for a point inside one of the
+                                            // rectangles in andzo.
+                                            for (int rectIndex = 0; rectIndex < region.m_rectVisualBoundingBox.Length; rectIndex++)
+                                            {
+                                                RectangleRD rect = region.m_rectVisualBoundingBox[rectIndex];
+                                                if (rect.Left <= fx && fx <= rect.Right && rect.Top <= fy && fy <= rect.Bottom)
+                                                {
+                                                    if (m_chart.m_rd.IsMouseOverDrawData(region.m_ddDrawDataAreaCombined, fx, fy))
+                                                    {
+                                                        if (m_map.m_aLayers[layer] != null)
+                                                        {
+                                                            m_map.m_mouseOverItem = region;
+                                                            m_map.m_iMouseOverMapItemLayer = layer;
+                                                            m_map.SetCurrentValue(Map.UserInteractiveDeviceOverMapItemLayerProperty, layer);
+                                                            // Refresh last mouse over draw data.
+                                                            m_map.m_mouseOverLayer = m_map.m_aLayers[layer];
+                                                            bool fillVisible = false; bool showLine = false;
+                                                            // River and Road are not listed here. For those
+                                                            // layers, showLine is set only by the Individual
+                                                            // draw style below, and fill stays off.
+                                                            switch (m_map.m_mouseOverLayer.m_layerType)
+                                                            {
+                                                                case MapLayer.LayerType.Lake:
+                                                                    fillVisible = m_map.m_lakeOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_lakeOptions.m_bShowLine; break;
+                                                                case MapLayer.LayerType.Land:
+                                                                    fillVisible = m_map.m_landOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_landOptions.m_bShowLine; break;
+                                                                case MapLayer.LayerType.Other:
+                                                                    fillVisible = m_map.m_otherOptions.m_bFillVisible;
+                                                                    showLine = m_map.m_otherOptions.m_bShowLine; break;
+                                                            }
+                                                            if (m_map.m_mouseOverLayer is RegionLayer)
+                                                            {
+                                                                if (((m_map.m_mouseOverLayer as RegionLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                                {
+                                                                    showLine = true;
+                                                                }
+                                                            }
+                                                            else if (m_map.m_mouseOverLayer is LineLayer && ((m_map.m_mouseOverLayer as LineLayer).m_lineDrawStyle == Map.DrawStyle.Individual))
+                                                            {
+                                                                showLine = true;
+                                                            }
+                                                            m_map.m_bLayerFillVisible = fillVisible;
+                                                            m_map.m_bLayerLineVisible = showLine;
+                                                            // Return which ever object in map is currently under mouse.
+                                                            m_mousedObject.Item = region;
+                                                            // Map segment hit return true for redraw.
+                                                            return true;
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // If nothing was hit but something was hovered before, the hover target is cleared and
+            // a redraw is requested. Moving between empty places asks for no redraw.
+            if (previousItem != m_map.m_mouseOverItem)
+            {
+                // Return which ever object in map is currently under mouse.
+                m_mousedObject.Item = m_map.m_mouseOverItem;
+                return true;
+            }
+            return false;
+        }
         /// <summary>
         /// Returns true if ViewXY is in any way locked and requires legit InitializeAxes... call.
         /// </summary>
@@ -494,14 +696,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             // intervals.
             StoreAxesIntervals(lax, lay, false);
             ZoomPanState = ZoomPanState2D.BeforePan;
-            ananl();
+            StoreAxisRanges();
             ZoomPanState = ZoomPanState2D.Panning;
             anaoh(deltaX, deltaY, lax, lay, false);
             FireBeforePanning();
             if (!m_bCancelPanning)
             {
                 // anaop gets copies of the lists. It runs only when analu is false.
-                anaop(new List<AxisX>(lax), new List<AxisY>(lay));
+                RestoreDefaultRanges(new List<AxisX>(lax), new List<AxisY>(lay));
                 ZoomPanState = ZoomPanState2D.Panned;
                 FirePanned();
             }
@@ -533,7 +735,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             FireBeforePanning();
             if (!m_bCancelPanning)
             {
-                anaop(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
+                RestoreDefaultRanges(new List<AxisX>(xAxes), new List<AxisY>(yAxes));
                 ZoomPanState = ZoomPanState2D.Panned;
                 FirePanned();
             }

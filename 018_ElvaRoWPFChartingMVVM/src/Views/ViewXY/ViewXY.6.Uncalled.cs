@@ -248,20 +248,5 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 this.m_chart.m_iBeginEndUpdateCount -= 1;
             }
         }
-	
-        internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
-			// Same counter pairing as in panning; ZoomRectangle runs inside it.
-			lock(this.m_chart.amxbh) {
-                this.m_chart.m_iBeginEndUpdateCount += 1;
-            }
-            // Holding Escape when the mouse is released aborts the zoom while still releasing the
-            // counter.
-            if(Keyboard.IsKeyDown(Key.Escape) == false) {
-                ZoomRectangle(startX, startY, stopX, stopY, clippedLeft, clippedRight, clippedTop, clippedBottom);
-            }
-                lock(this.m_chart.amxbh) {
-                this.m_chart.m_iBeginEndUpdateCount -= 1;
-            }
-        }
 }
 }

@@ -114,6 +114,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
         #endregion
         #region Zoom
+        // Back from ViewXY.6.Uncalled.cs (first commit, its place at the head of the Zoom region): ViewXY.3's rectangle-zoom release
+        // called it as HandleDeviceButtonUpActionZoom (= 016 ViewXYPrivate.Pan ZoomNoRefresh, same steps; the session had joined that
+        // copy under the call name, now dropped). The chart's lock amxbh is m_renderingStateLock (the lock every other counter step takes).
+        internal void ZoomByMouse(int startX, int startY, int stopX, int stopY, bool clippedLeft, bool clippedRight, bool clippedTop, bool clippedBottom) {
+			// Same counter pairing as in panning; ZoomRectangle runs inside it.
+			lock(this.m_chart.m_renderingStateLock) {
+                this.m_chart.m_iBeginEndUpdateCount += 1;
+            }
+            // Holding Escape when the mouse is released aborts the zoom while still releasing the
+            // counter.
+            if(Keyboard.IsKeyDown(Key.Escape) == false) {
+                ZoomRectangle(startX, startY, stopX, stopY, clippedLeft, clippedRight, clippedTop, clippedBottom);
+            }
+                lock(this.m_chart.m_renderingStateLock) {
+                this.m_chart.m_iBeginEndUpdateCount -= 1;
+            }
+        }
 
         /// <summary>
         /// Zoom the chart in or out. The input parameters in screen coordinates (pixels).
@@ -696,9 +713,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 }
                 axis.FreeDrawData();
                 if (axis is AxisY) {
-                    anapn(axis as AxisY);
+                    FreeAxisDrawData(axis as AxisY);
                 } else if (axis is AxisX) {
-                    anapo(axis as AxisX, false);
+                    FreeAxisDrawData(axis as AxisX, false);
                 }
                 //If the zoomed axis is Map visible axis, set the Map for redraw process.
                 if (this.m_map != null) {

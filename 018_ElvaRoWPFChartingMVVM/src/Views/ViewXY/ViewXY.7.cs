@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
             // Copies of the axis lists are passed, so the callee does not enumerate the live
             // collections.
-            anaot(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
+            ClearAxisSelections(m_listXAxes != null ? new List<AxisX>(m_listXAxes) : null, m_listYAxes != null ? new List<AxisY>(m_listYAxes) : null);
             // The bounds are strict, so a point on a margin line does nothing. The busy counter is
             // not touched and no redraw is requested.
             if (point.X > m_iMarginLeft && point.X < m_chart.m_iClientSizeW - m_iMarginRight &&
@@ -335,7 +335,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
                     if (m_bCancelZooming == false)
                     {
-                        anaon(m_listXAxes, m_listYAxes);
+                        ApplyZoomedRanges(m_listXAxes, m_listYAxes);
                         RaiseAfterZoomingEvents();
                     }
 

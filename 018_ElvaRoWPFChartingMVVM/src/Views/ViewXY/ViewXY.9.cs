@@ -68,12 +68,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					if (m_axisLayout is object && m_axisLayout.m_bAutoAdjustMargins)
 					{
 
-						// Each Y axis is also passed to anapn after its draw data is freed, so
+						// Each Y axis is also passed to FreeAxisDrawData after its draw data is freed, so
 						// per-axis work reruns for the whole Y axis list.
 						foreach (AxisY axisY in m_listYAxes ?? Enumerable.Empty<AxisY>())
 						{
 							axisY.FreeDrawData();
-							anapn(axisY);
+							FreeAxisDrawData(axisY);
 						}
 					}
 				}
@@ -151,7 +151,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 						m_autoLabelLocator.RemoveTitle(st);
 				}
 
-				// Flag bit 32 frees draw data by series type. Bar series rebuild through anapl,
+				// Flag bit 32 frees draw data by series type. Bar series rebuild through FreeBarSeriesDrawData,
 				// which covers all bars, not one series. Types not listed here free nothing.
 				if ((flags & 32U) == 32U)
 				{
@@ -160,7 +160,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 					else if (owner is ConstantLine)
 						(owner as ConstantLine).FreeDrawData(false);
 					else if (owner is BarSeries)
-						anapl();
+						FreeBarSeriesDrawData();
 					else if (owner is Band)
 						(owner as Band).FreeDrawData(false);
 					else if (owner is IntensitySeriesBase)
@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			{
 				if (owner is AxisY)
 				{
-					if ((flags & 128U) == 128U) anapn(owner as AxisY);
+					if ((flags & 128U) == 128U) FreeAxisDrawData(owner as AxisY);
 
 					// Flag bit 131072 frees only the annotations bound to this Y axis through
 					// amzcq; the X axis branch below does the same through amzcp.
@@ -201,11 +201,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 				else if (owner is AxisX)
 				{
-					// Flag bit 128 calls anapo with false and flag bit 262144 calls it with true;
+					// Flag bit 128 calls FreeAxisDrawData(AxisX, bool) with false and flag bit 262144 calls it with true;
 					// both run when both bits are set.
-					if ((flags & 128U) == 128U) anapo(owner as AxisX, false);
+					if ((flags & 128U) == 128U) FreeAxisDrawData(owner as AxisX, false);
 
-					if ((flags & 262144U) == 262144U) anapo(owner as AxisX, true);
+					if ((flags & 262144U) == 262144U) FreeAxisDrawData(owner as AxisX, true);
 
 					if ((flags & 131072U) == 131072U)
 					{
@@ -224,7 +224,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 				}
 				else if (owner is BarViewOptions)
 				{
-					anapl();
+					FreeBarSeriesDrawData();
 				}
 				else if (owner is LegendBoxBase)
 				{
@@ -695,10 +695,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			// follow.
 			FreeAxesDrawData();
 			anapu();
-			anapl();
+			FreeBarSeriesDrawData();
 			FreeAllLegendBoxIconData();
 			FreeAllSeriesDrawData(false);
-			anapm(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
+			FreeAnnotationDrawData(ElvaRo.Common.InternalEnums.FreeDrawDataReason.Resize);
 			anapj();
 		}
 		#endregion
@@ -1168,24 +1168,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			yAxis.CoordToValue(maxY, out dYMax, false);
 		}
 
-		// ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph (ViewXY_Events_5's pan step; declared nowhere): joined from
-		// 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit) SetAxisMinMaxAfterSuccessfullPan(), which 016
-		// ViewXY.4 :865 calls at the same step (after the before-pan event, unless cancelled); SetAxisMinMaxFromPan = anaoq.
-		private void ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph()
-		{
-			if (m_listXAxes != null)
-				foreach (AxisX axis in m_listXAxes)
-				{
-					anaoq(axis);
-				}
-
-			if (m_listYAxes != null)
-				foreach (AxisY axis in m_listYAxes)
-				{
-					anaoq(axis);
-				}
-		}
-
 		// anapj (the Resize override's last step): joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs
 		// (first commit) FreeStaticXGridDrawData, the member before FreeAxisDrawData (= anapk) in 018's declaration order (F27's
 		// finding; 016 ViewXY.11 Resize ends with the same call); the Triggering grid fields are F29's join of 016's.
@@ -1203,250 +1185,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 			}
 		}
 
-		// ProcessRectangleZoomLimiting and HandleDeviceButtonUpActionZoom (ViewXY.3's rectangle-zoom release; declared nowhere):
-		// the first joined from 017 ViewXY.5 ClampToGraphArea (017's twin of this view; 016 ViewXY.5 AdjustMouseCoordinatesInsideGraph
-		// is the same body), the second from 016 ViewXYPrivate.Pan ZoomNoRefresh (016 ViewXYPart3 :692-696 calls the two at the
-		// same steps); 016's DoZoom is this view's ZoomRectangle (ViewXY.6, same eight parameters).
-		private void ProcessRectangleZoomLimiting(ref int x, ref int y, out bool clampedLeft, out bool clampedRight, out bool clampedTop, out bool clampedBottom)
-		{
-			clampedLeft = (clampedRight = (clampedTop = (clampedBottom = false)));
-			if (x < m_iMarginLeft + 1)
-			{
-				x = m_iMarginLeft + 1;
-				clampedLeft = true;
-			}
-			if (y < m_iMarginTop + 1)
-			{
-				y = m_iMarginTop + 1;
-				clampedTop = true;
-			}
-			int graphRight = m_chart.m_iClientSizeW - m_iMarginRight;
-			int graphBottom = m_chart.m_iClientSizeH - m_iMarginBottom;
-			if (graphRight - 1 < x)
-			{
-				x = graphRight - 1;
-				clampedRight = true;
-			}
-			if (graphBottom - 1 < y)
-			{
-				y = graphBottom - 1;
-				clampedBottom = true;
-			}
-		}
-
-		internal void HandleDeviceButtonUpActionZoom(int startX, int startY, int stopX, int stopY, bool limitLeft, bool limitRight, bool limitTop, bool limitBottom)
-		{
-			lock (m_chart.m_renderingStateLock)
-				m_chart.m_iBeginEndUpdateCount++;
-
-			if (!System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.Key.Escape))
-				ZoomRectangle(startX, startY, stopX, stopY, limitLeft, limitRight, limitTop, limitBottom);
-
-			lock (m_chart.m_renderingStateLock)
-				m_chart.m_iBeginEndUpdateCount--;
-		}
-
-		// anaop/anaoq: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.7.cs (first commit):
-		// SetAxisMinMaxAfterSuccessfullPan(lists) and SetAxisMinMaxFromPan, the 5th-6th internal/private
-		// members of 016 ViewXY.7 (DoZoom = anaol ... then 016 ViewXY.8's nine, then ViewXY.ViewXY's DoZoomByFactor = anapb, as
-		// 018 ViewXY.7 declares it); ViewXY.5 reverts the pan through anaop. (016 HandleAfterZoomChartUpdate, the 7th, is the
-		// first-commit UnlockChartIfLockedByThisView in Views/ViewXY.cs, which ViewXY.6 calls to balance BeginUpdateChange.)
-		// ananl: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.3.cs (first commit) UpdatePanStartAxisMinMax, the
-		// member after StartPanning (= anank, F22's SetPanStartReference) and before ViewXY.5's CalculateZoomingInformation (= ananm,
-		// four int parameters as 018 ViewXY.6 calls it); 018 ViewXY.5 calls it between the BeforePan and Panning states.
-		internal void ananl()
-		{
-			// Update pan start min & max.
-			if (m_listXAxes != null)
-				foreach (var axCur in m_listXAxes)
-				{
-					// The current range of each axis becomes the new pan reference. Later pan offsets
-					// are then measured from here and not from the original press.
-					axCur.m_dPanStartMin = axCur.m_dMinimum;
-					axCur.m_dPanStartMax = axCur.m_dMaximum;
-				}
-			if (m_listYAxes != null)
-				foreach (var axCur in m_listYAxes)
-				{
-					axCur.m_dPanStartMin = axCur.m_dMinimum;
-					axCur.m_dPanStartMax = axCur.m_dMaximum;
-				}
-		}
-
-		// anaon/anaoo (016 ViewXY.7 SetAxisMinMaxAfterSuccessfullZoom / SetAxisMinMaxFromZoom: ViewXY.7 calls anaon(x axes, y axes)
-		// after RaiseBeforeZoomingEvents where 016 ViewXY.11 :593 calls SetAxisMinMaxAfterSuccessfullZoom) and anaot (016 ViewXY.8
-		// InitializeBeforeZoomValuesOnAxes, the member after TouchZoom; same two list parameters): joined from 016's first commit.
-		private void anaon(IList<AxisX> listXAxes, IList<AxisY> listYAxes)
-		{
-			if (listXAxes != null)
-				foreach (AxisX axis in listXAxes)
-				{
-					//Set world rect defined by zooming
-					anaoo(axis);
-				}
-
-			if (listYAxes != null)
-				foreach (AxisY axis in listYAxes)
-				{
-					//Set world rect defined by zooming
-					anaoo(axis);
-				}
-		}
-
-		private void anaoo(AxisXYBase axis)
-		{
-			if (axis.m_bZoomingEnabled)
-			{
-				// When the range is unchanged, the method returns early, so no draw data is torn
-				// down and SetRange is not called.
-				if (axis.m_dMinimum == axis.m_dBeforeZoomMin
-					&& axis.m_dMaximum == axis.m_dBeforeZoomMax)
-				{
-					return; //No zooming
-				}
-
-				//Tear down drawdata of the axis, and the series that are linked to it
-				axis.FreeDrawData();
-
-				if (axis is AxisY)
-				{
-					anapn(axis as AxisY);
-				}
-				else if (axis is AxisX)
-				{
-					anapo(axis as AxisX, false);
-				}
-
-				//Tear down map's image cache
-				if (m_map != null)
-				{
-					if (m_map.m_axisX == axis || m_map.m_axisY == axis)
-					{
-						// The map caches its image for its own axes, so the cache must be
-						// refreshed when either of those axes changes.
-						m_map.m_bRefreshDrawData = true;
-					}
-				}
-
-				//Finally, set the min-max to generated min-max values
-				axis.SetRange(axis.m_dBeforeZoomMin, axis.m_dBeforeZoomMax);
-			}
-		}
-
-		private static void anaot(List<AxisX> listZoomedXAxis, List<AxisY> listZoomedYAxis)
-		{
-			foreach (AxisX axisX in listZoomedXAxis)
-			{
-				if (axisX.m_bZoomingEnabled)
-				{
-					axisX.m_dBeforeZoomMin = axisX.m_dMinimum;
-					axisX.m_dBeforeZoomMax = axisX.m_dMaximum;
-				}
-			}
-
-			if (listZoomedYAxis != null)
-				foreach (AxisY y in listZoomedYAxis)
-				{
-					if (y.m_bZoomingEnabled)
-					{
-						y.m_dBeforeZoomMin = y.m_dMinimum;
-						y.m_dBeforeZoomMax = y.m_dMaximum;
-					}
-				}
-		}
-
-		private void anaop(List<AxisX> listXAxes, List<AxisY> listYAxes)
-		{
-			foreach (AxisX axis in listXAxes)
-			{
-				anaoq(axis);
-			}
-
-			if (listYAxes != null)
-				foreach (AxisY axis in listYAxes)
-				{
-					anaoq(axis);
-				}
-		}
-
-		private void anaoq(AxisXYBase axis)
-		{
-			if (axis.m_bPanningEnabled)
-			{
-				if (axis.m_dMinimum == axis.m_dBeforePanMin
-					 && axis.m_dMaximum == axis.m_dBeforePanMax)
-				{
-					return; //No panning
-				}
-
-				axis.SetRange(axis.m_dBeforePanMin, axis.m_dBeforePanMax);
-			}
-		}
-
-		// anapl/anapm/anapn/anapo: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs (first commit), whose
-		// FreeAllBarSeriesDrawData, FreeAnnotationsDrawData, FreeSeriesDrawDataOfAxisY and FreeSeriesDrawDataOfAxisX are the
-		// members declared there between PixelRangeToValueRange (= anapi) and GetValidZoomDirection, in the order the scrambled
-		// names follow; the callers here (Resize amwle, ChildPropertyChanged, ViewXY.6) call them with 016's arguments.
-		internal void anapl()
-		{
-			if (m_listBarSeries != null)
-			{
-				foreach (BarSeries itemX in m_listBarSeries)
-				{
-					itemX.FreeDrawData(false);
-				}
-			}
-
-			if (m_autoLabelLocator != null)
-			{
-				m_autoLabelLocator.m_bRecalculate = true;
-			}
-		}
-
-		internal void anapm(ElvaRo.Common.InternalEnums.FreeDrawDataReason reason)
-		{
-			if (m_listAnnotations != null)
-			{
-				foreach (AnnotationXY itemX in m_listAnnotations)
-				{
-					itemX.FreeDrawData(reason);
-				}
-			}
-		}
-
-		private void anapn(AxisY axisY)
-		{
-			foreach (SeriesBaseXY itemX in GetSeriesOfAxisY(axisY))
-			{
-				itemX.FreeDrawData(false);
-			}
-
-			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false)) m_chart.m_bMapDataDirty = true;
-
-			if (m_autoLabelLocator != null)
-			{
-				m_autoLabelLocator.m_bRecalculate = true;
-			}
-		}
-
-		private void anapo(AxisX axisX, bool bKeepRealtimeShiftable)
-		{
-			foreach (SeriesBaseXY itemX in GetSeriesOfAxisX(axisX))
-			{
-				// With bKeepRealtimeShiftable set, series implementing IRealtimeShiftable keep their
-				// draw data. This lets them be scrolled instead of rebuilt.
-				if (!(itemX is IRealtimeShiftable && bKeepRealtimeShiftable))
-					itemX.FreeDrawData(false);
-			}
-
-			if (ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef(m_chart, false)) m_chart.m_bMapDataDirty = true;
-
-			if (m_autoLabelLocator != null)
-			{
-				m_autoLabelLocator.m_bRecalculate = true;
-			}
-		}
-
+		// 016 ViewXY.7's SetAxisMinMaxAfterSuccessfullZoom / SetAxisMinMaxFromZoom / SetAxisMinMaxAfterSuccessfullPan (both forms) /
+		// SetAxisMinMaxFromPan and 016 ViewXY.8's InitializeBeforeZoomValuesOnAxes are the first-commit ApplyZoomedRanges /
+		// ApplyZoomedRange (ViewXY.6), the three RestoreDefaultRanges and ClearAxisSelections (Views/ViewXY.cs); 016's
+		// HandleAfterZoomChartUpdate is the first-commit UnlockChartIfLockedByThisView. 016 ViewXY.9's FreeAllBarSeriesDrawData /
+		// FreeAnnotationsDrawData / FreeSeriesDrawDataOfAxisY / FreeSeriesDrawDataOfAxisX are ViewXY.8's FreeBarSeriesDrawData /
+		// FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool); 016 AdjustMouseCoordinatesInsideGraph and
+		// ZoomNoRefresh are ViewXY.4's SetupDrawAreaRestrictions and ViewXY.6's ZoomByMouse (session joins of these dropped).
 
 		/// <summary>
 		/// Cancels the ongoing rectangle zooming.

@@ -582,7 +582,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 (m_chart.getKeyboardModifiers() & ElvaRo.Common.InternalEnums.ModKeys.Control) != 0;
 
             // Runs before the map and zoom checks whatever button is down.
-            anaoe(eventArguments);
+            HandleMapMouseMove(eventArguments);
 
             // first, attend map
             if (m_map != null && m_map.m_mouseOverItem != null && bLeftDown)

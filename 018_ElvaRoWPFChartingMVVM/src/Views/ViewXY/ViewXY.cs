@@ -621,7 +621,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // Multiplying by the inverse DPI factors rescales the input, and the int cast
                 // truncates toward zero. With an inverse factor of 0.8, x = 101 becomes 80.8 and
                 // then 80. Without a chart the coordinates are used unchanged.
-                x = (int)(x * m_chart.m_fDPIXCoeff);
+                x = (int)(x * m_chart.amxbu);
                 y = (int)(y * m_chart.m_fDPIYCoeff);
 
             }

@@ -869,11 +869,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     }
 
                     FireBeforePanning();
-                    // While fast panning is active, the containing rectangles and axis number
-                    // formats are not recomputed on each move.
+                    // A cancel from a before-panning handler skips setting the axis ranges from the
+                    // pan and the Panned event (016 ViewXY.4 :858-864).
                     if (!m_bCancelPanning)
                     {
-                        ComputeContainingRectangleForXYSeriesAfterDraggingTheGraph();
+                        RestoreDefaultRanges();
                         FirePanned();
                     }
                     if (m_map != null)
@@ -1004,7 +1004,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 
             // Check for map events
             MapItem prevMapItem = (m_map != null) ? m_map.m_mouseOverItem : null;
-            bool bNonMapResult = anaoe(eventArguments);
+            bool bNonMapResult = HandleMapMouseMove(eventArguments);
             if (m_map != null)
             {
                 // Check for map data mouse events

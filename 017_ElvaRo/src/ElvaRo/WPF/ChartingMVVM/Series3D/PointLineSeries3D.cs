@@ -1184,22 +1184,22 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                     }
 
 
-                    var pp = m_pointStyle.ToPointShapeData();
+                    var pp = ElvaRo.Common.InternalExtensions.InternalExtensions.ToPointShapeData(m_pointStyle);
                     // Check shape2d bitmap resource
                     if (m_pointStyle.m_shapeType == ShapeType.Shape3D)
                     {
-                        pp.ConstFillColor = m_material.m_material.m_diffuseColor.ToArgb();
+                        pp.color1 = m_material.m_material.m_diffuseColor.ToArgb();
                     }
                     else if (m_pointStyle.m_shape2D != null)
                     {
                         if (m_pointStyle.m_shape2D.m_enumShape == Shape.Bitmap)
                         {
-                            pp.DownSampledTextureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_renderingBitmap, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
-                            m_pointStyle.m_shape2D.m_iBitmapResourceIndex = pp.DownSampledTextureID;
+                            pp.textureID = m_chart.m_rd.CreateTexture(m_pointStyle.m_shape2D.m_renderingBitmap, m_pointStyle.m_shape2D.m_iBitmapAlphaLevel);
+                            m_pointStyle.m_shape2D.m_iBitmapResourceIndex = pp.textureID;
                         }
                     }
 
-                    m_chart.m_rd.MakePointDrawData3D(ref m_pointDrawData, pointsXYZ, pointColors, pointsXY, pointsXYZScales, pp, useSpriteExpansion: m_bUseGSForPixelRendering);
+                    m_chart.m_rd.MakePointDrawData3D(ref m_pointDrawData, pointsXYZ, pointColors, pointsXY, pointsXYZScales, pp, m_bUseGSForPixelRendering);
                 }
 
                 if (m_bUserInteraction && m_pointStyle.m_shapeType == ShapeType.Shape3D)
@@ -1218,7 +1218,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Series3D
                 bool bChangeToPixels = false;
 
                     // Standard line is rendered too thin with image based chart rendering (iterable)
-                if (m_chart.m_rd.GetDirectX() == RenderingQueueType.Iterable && m_chart.m_bRenderChartToImage == true && m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
+                if (m_chart.m_rd.GetDirectX() == 9 && m_chart.m_bClipDrawingOnAxesRange == true && m_lineStyle.m_enumLineOptimization == LineOptimization.Normal)
                 {
                     bChangeToPixels = true;
                     m_lineStyle.m_dWidth = -m_lineStyle.m_dWidth;

@@ -1926,7 +1926,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             {
                                 PointFloat p1 = new PointFloat(lastPixels, m_axisY.ValueToCoordNonDPI(lastValY));
                                 PointFloat p2 = new PointFloat(currentPixels, p1.Y);
-                                outPointPixels = inhwn(p1, p2, yVis, bounds, segmentIndex, i - 1, i, pointPixels, ref mindist, out myRetPnt);
+                                outPointPixels = inhwn(p1.ToChartType(), p2.ToChartType(), yVis, bounds, segmentIndex, i - 1, i, pointPixels, ref mindist, out myRetPnt);
 
                                 // Not within segment.
                                 if (double.IsNaN(myRetPnt.m_X))

@@ -18,7 +18,7 @@ using System.Threading.Tasks;
 
 using VariableBuffer = global::ElvaRo.RenderingEngine.DrawData;
 using VariableBufferGroup = global::ElvaRo.WPF.ChartingMVVM.PagedDrawData;
-using SegmentMarkerCollection = global::jjkqy;
+using SegmentMarkerCollection = global::RenderPrimitive;
 using RenderHelper = ElvaRo.Common.InternalExtensions.InternalExtensions;
 using Pattern = ElvaRo.RenderingDefinitions.LinePattern;
 using AntiAliasing = ElvaRo.RenderingDefinitions.LineAntialias;
@@ -1325,13 +1325,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.MakeLineDrawData(
-                      aPointsCoords, true, highlight, true);
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.CreateLine(
+                      aPointsCoords.ToRenderingType(), true, highlight, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.MakeLineDrawData(
-                      aPointsCoords, true, highlight, true);
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.CreateLine(
+                      aPointsCoords.ToRenderingType(), true, highlight, true);
                 }
                 // The temporary style is owned here and disposed once the markers are built.
                 highlight.Dispose();
@@ -1340,13 +1340,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             {
                 if (yAxisIndex == 0)
                 {
-                    m_polyLineHighlightOff = m_chart.m_rdGDI.MakeLineDrawData(
-                      aPointsCoords, true, m_lineStyle, true);
+                    m_polyLineHighlightOff = m_chart.m_rdGDI.CreateLine(
+                      aPointsCoords.ToRenderingType(), true, m_lineStyle, true);
                 }
                 else
                 {
-                    m_polyLineHighlightOn = m_chart.m_rdGDI.MakeLineDrawData(
-                      aPointsCoords, true, m_lineStyle, true);
+                    m_polyLineHighlightOn = m_chart.m_rdGDI.CreateLine(
+                      aPointsCoords.ToRenderingType(), true, m_lineStyle, true);
                 }
             }
         }

@@ -772,9 +772,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
       return startIndex != index;
     }
 
-    internal override void muahu(Double xMin, Double xMax, Int32 firstIndex, Int32 lastIndex, ref ColorRD[] colors, ref float[][] coordinates, ref Double[][,] points, ref float[][][] blockCoordinates, ref float[][][,] blockPointCoordinates, ref double[][][,] blockPoints, Int32 pointCount, Boolean fullUpdate, jjkod renderData, Boolean highlighted, Int32 seriesIndex, Boolean visible)
+    internal override void RefreshRenderingData(Double xMin, Double xMax, Int32 firstIndex, Int32 lastIndex, ref ColorRD[] colors, ref float[][] coordinates, ref Double[][,] points, ref float[][][] blockCoordinates, ref float[][][,] blockPointCoordinates, ref double[][][,] blockPoints, Int32 pointCount, Boolean fullUpdate, global::ElvaRo.RenderingDefinitions.MultiSeriesCommonProperties renderData, Boolean highlighted, Int32 seriesIndex)
     {
-      base.muahu(xMin, xMax, firstIndex, lastIndex, ref colors, ref coordinates, ref points, ref blockCoordinates, ref blockPointCoordinates, ref blockPoints, pointCount, fullUpdate, renderData, highlighted, seriesIndex, visible);
+      base.RefreshRenderingData(xMin, xMax, firstIndex, lastIndex, ref colors, ref coordinates, ref points, ref blockCoordinates, ref blockPointCoordinates, ref blockPoints, pointCount, fullUpdate, renderData, highlighted, seriesIndex);
       // When mtzrm is set, the blocks are not handed over. Otherwise the block array itself is
       // passed for drawing, and the flat point array is cleared.
       if (this.m_bRenderingDataPacked)
@@ -791,7 +791,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         blockPoints[seriesIndex] = this.m_blocks;
       }
 
-      renderData.mtsou[seriesIndex, 0] = this.m_dXFactor;
+      renderData.AxisFactor[seriesIndex, 0] = this.m_dXFactor;
     }
 
     /// <summary>Gets minimum and maximum y values of the points within the given x range.</summary>
