@@ -198,7 +198,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 										// that runs these delegates after drawing.
 										lock ( m_qDelegateEventsAfterDraw )
 										{
-											cursor.SetGpuDrawOperation( m_qDelegateEventsAfterDraw, dCursorPositionXNew );
+											cursor.AddPositionChangedCallback( m_qDelegateEventsAfterDraw, dCursorPositionXNew );
 										}
 									}
 								}

@@ -65,7 +65,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (m_view3D != null)
                 {
                     m_view3D.FreeDrawDataOfVolumeModels();
-                    m_view3D.anbps();
+                    m_view3D.SetAxisTitlesToBitmaps();
                     // anboi runs for View3D only when the device is lost.
                     if (bDeviceLost)
                     {

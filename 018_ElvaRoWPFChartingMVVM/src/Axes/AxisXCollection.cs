@@ -18,7 +18,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
             // the axis is closed.
             var viewXY = Owner.Target as ViewXY;
             base.OnCollectionChanged(sender, e);
-            viewXY.UpdateViewLayout();
+            viewXY.CheckAndUpdateSeriesXAxis();
         }
     }
 }

@@ -658,7 +658,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
             return plane.Intersects(ref hoverRay, out v3DGlobalPos);
         }
-        // Back from View3D.8.Uncalled.cs (first commit, its place between the hover-ray helpers and SizeChanged): the chart calls
+        // Back from View3D.8.Uncalled.cs (first commit, its place between the hover-ray helpers and SizeChanged): the chart called
         // it as anbps (LightningChart.4 FreeDrawData) = 016 View3D.8 :443 FreeAllDeviceRelatedTextures (same six steps in the same
         // order; the session had joined that copy as anbps, now dropped). Names declared nowhere -> 016's same statements:
         // BitmapFill.DisposeBitmap -> FreeResources, BitmapFill3D.DisposeBitmap -> Destroy_HolderID (016 DisposeTexture),
@@ -915,103 +915,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
         #endregion
-
-        /// <summary>
-        /// Frees the textures that belong to the rendering device (axis-title fills, annotation fills, rectangle fills,
-        /// surface bitmap fills, mesh textures); the chart calls it when the device changes (LightningChart.4).
-        /// Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/View3D.8.cs :443 FreeAllDeviceRelatedTextures
-        /// under the name the 018 chart calls; BitmapFill.DisposeTexture is this flavour's BitmapFill.FreeResources and
-        /// BitmapFill3D.DisposeTexture its Destroy_HolderID (same bodies).
-        /// </summary>
-        internal void anbps()
-        {
-            // Primary and secondary axes are gathered so that one loop handles all six.
-            List<Axis3DBase> listAxes = new List<Axis3DBase>();
-            listAxes.Add( m_XAxisPrimary3D );
-            listAxes.Add( m_XAxisSecondary3D );
-            listAxes.Add( m_YAxisPrimary3D );
-            listAxes.Add( m_YAxisSecondary3D );
-            listAxes.Add( m_ZAxisPrimary3D );
-            listAxes.Add( m_ZAxisSecondary3D );
-            foreach ( Axis3DBase axis in listAxes )
-            {
-                if ( axis != null )
-                {
-                    if ( axis.m_title != null )
-                    {
-                        if ( axis.m_title.m_fill != null )
-                        {
-                            if ( axis.m_title.m_fill.m_bitmapFill != null )
-                            {
-                                axis.m_title.m_fill.m_bitmapFill.FreeResources();
-                            }
-                            // Fill draw data is freed whether or not a bitmap fill exists.
-                            axis.m_title.m_fill.FreeDrawData();
-                        }
-                    }
-                }
-            }
-
-            if ( m_listAnnotations != null )
-            {
-                foreach ( Annotation3D annotation in m_listAnnotations )
-                {
-                    if ( annotation.m_fill != null )
-                    {
-                        if ( annotation.m_fill.m_bitmapFill != null )
-                        {
-                            annotation.m_fill.m_bitmapFill.FreeResources();
-                        }
-                        annotation.m_fill.FreeDrawData();
-                    }
-                }
-            }
-
-            if ( m_listRectangles != null )
-            {
-                foreach ( Rectangle3D rectangle in m_listRectangles )
-                {
-                    if ( rectangle.m_rectangleFill != null )
-                    {
-                        rectangle.m_rectangleFill.DisposeTexture();
-                    }
-                }
-            }
-
-            if ( m_listSurfaceGridSeries3D != null )
-            {
-                foreach ( SurfaceGridSeries3D surfaceGridSeries3D in m_listSurfaceGridSeries3D )
-                {
-                    if ( surfaceGridSeries3D.m_bitmapFill != null )
-                    {
-                        surfaceGridSeries3D.m_bitmapFill.Destroy_HolderID();
-                    }
-                }
-            }
-
-            if ( m_listSurfaceMeshSeries3D != null )
-            {
-                foreach ( SurfaceMeshSeries3D surfaceMeshSeries3D in m_listSurfaceMeshSeries3D )
-                {
-                    if ( surfaceMeshSeries3D.m_bitmapFill != null )
-                    {
-                        surfaceMeshSeries3D.m_bitmapFill.Destroy_HolderID();
-                    }
-                }
-            }
-
-            // Mesh textures are released only while the chart reference is valid.
-            if ( ElvaRo.Common.InternalExtensions.InternalExtensions.IsValidRef( m_chart, false ) && ( m_listMeshModels != null ) )
-            {
-                foreach ( MeshModel meshModel in m_listMeshModels )
-                {
-                    if ( meshModel.m_mesh != null )
-                    {
-                        meshModel.m_mesh.DrawData.DisposeTextures();
-                    }
-                }
-            }
-        }
 
         /// <summary>
         /// Lays out the legend box for the 3D series (the chart's 3D legend pass draws it). Returns null when the

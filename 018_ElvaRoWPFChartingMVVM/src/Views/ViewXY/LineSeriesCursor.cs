@@ -457,7 +457,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         }
 
 
-        // Back from LineSeriesCursor.Uncalled.cs (first commit, its place before ToString): the chart's D3D cursor pass calls it as
+        // Back from LineSeriesCursor.Uncalled.cs (first commit, its place before ToString): the chart's D3D cursor pass called it
         // SetGpuDrawOperation (LightningChart.22; = 016 AddToEventList, same statements). Tasking.UITask (declared nowhere) is the
         // chart's after-draw queue entry DelegateListEntry (listeners + argument array), the queue m_qDelegateEventsAfterDraw holds.
         /// <summary>
@@ -475,21 +475,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 ev.Cursor = this;
                 DelegateListEntry t = new DelegateListEntry(this.m_aPositionChangedListeners, new object[] { this, ev });
                 uiTaskQueue.Enqueue(t);
-            }
-        }
-
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs (AddToEventList), under the name
-        // the chart's D3D cursor pass calls (LightningChart.22: SetGpuDrawOperation(m_qDelegateEventsAfterDraw, newX)):
-        // queues one after-draw PositionChanged entry with the listeners as they are now.
-        internal void SetGpuDrawOperation(System.Collections.Generic.Queue<DelegateListEntry> uiTaskQueue, double newValue)
-        {
-            if (this.m_aPositionChangedListeners != null) // If event has subscribers
-            {
-                PositionChangedEventArgs ev = new PositionChangedEventArgs();
-                ev.CancelRendering = false;
-                ev.NewValue = newValue;
-                ev.Cursor = this;
-                uiTaskQueue.Enqueue(new DelegateListEntry(this.m_aPositionChangedListeners, new object[] { this, ev }));
             }
         }
 

@@ -971,6 +971,186 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
         }
 
+        // Back from ViewXY.4.Uncalled.cs (first commit, its place after SetupDrawAreaRestrictions): ViewXY_Events_5 called it as
+        // HandleDeviceMoveActionForBand (= 016 ViewXY.5 :934 HandleBandResize, same steps; the session had joined that copy under the
+        // call name, now dropped). Names declared nowhere -> 016's same statements: m_userInteraction.m_UserInteractedObject =
+        // m_mousedObject.Item, m_eInteractionState = m_interactionState, bBandSelected = m_bMouseOverResizeEdge,
+        // m_UserInteractiveObjectForChartDrag = m_prevMousedObject, m_eSelectionState = m_enumPrevState.
+        /// <summary>
+        /// Sets series to idle and makes the given band the user interacted object.
+        /// </summary>
+        /// <param name="seriesList"></param>
+        /// <param name="bandToBeSelected"></param>
+        /// <param name="seriesToBeSelected"></param>
+        /// <param name="SelectedStateForSeries"></param>
+        private void SetUserInteractiveSeriesToIdle(List<SeriesBaseXY> seriesList, Band bandToBeSelected, SeriesBaseXY seriesToBeSelected, UserInteractiveObject.InteractionState SelectedStateForSeries)
+        {
+            // The band becomes the interacted object when nothing is interacted with yet, or when
+            // the band is resizing or selected. In the second and third cases bandToBeSelected
+            // must be non-null.
+            if (m_mousedObject.Item == null ||
+                bandToBeSelected.m_interactionState == UserInteractiveObject.InteractionState.Resize ||
+                bandToBeSelected.m_bMouseOverResizeEdge)
+            {
+                if (m_mousedObject.Item != bandToBeSelected)
+                {
+                    // A previously interacted series is added to seriesList, which belongs to the
+                    // caller, so the loop below idles it too.
+                    if (m_mousedObject.Item is SeriesBaseXY && !seriesList.Contains(m_mousedObject.Item as SeriesBaseXY))
+                        seriesList.Add(m_mousedObject.Item as SeriesBaseXY);
+                }
+                m_mousedObject.Item = bandToBeSelected;
+            }
+
+            foreach (SeriesBaseXY series in seriesList)
+            {
+                // The object being chart-dragged is left alone so its drag state survives.
+                if (series != m_prevMousedObject)
+                {
+                    ViewBase.SetInteractiveObjectToIdle(series);
+                    if (series is Band)
+                    {
+                        (series as Band).m_bMouseOverResizeEdge = false;
+                    }
+                }
+            }
+
+            // Precondition: seriesToBeSelected is non-null whenever it differs from the band and
+            // from the drag object. The selection state is overwritten only if it is still not
+            // Idle after the reset.
+            if (seriesToBeSelected != bandToBeSelected && seriesToBeSelected != m_prevMousedObject)
+            {
+                ViewBase.SetInteractiveObjectToIdle(seriesToBeSelected);
+                if (seriesToBeSelected.m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
+                    seriesToBeSelected.m_enumPrevState = SelectedStateForSeries;
+            }
+        }
+        // Back from ViewXY.4.Uncalled.cs (first commit, its place after SetUserInteractiveSeriesToIdle): ViewXY_Events_5 called it as
+        // HandleDeviceMoveActionForAxisScroll (= 016 ViewXY.6 CheckMouseMoveYAxis, same steps; the session had joined that copy under
+        // the call name, now dropped). Names declared nowhere -> the names the built first-commit X twin HandleXAxesMouseInteraction
+        // (ViewXY.5) uses at the same statements (= 016's): m_UserInteractiveObjectForChartDrag = m_prevMousedObject,
+        // m_eInteractionState = m_interactionState, m_userInteraction.m_UserInteractedObject = m_mousedObject.Item, the axis'
+        // ProcessAxisUserInteraction(.., AxisInteractionContext.Default, ..) = InteractiveDeviceStateChanged(.., PositionOverStatus.Unknown, ..),
+        // m_ePositionInViewXY == AxisPosition.Left = m_eOverlapState == OverlapState.RectLine, m_destinationAxis = m_axisY,
+        // m_eMap != FormXYMap.No = m_enumMouseActionState != AxisAction.None, Map.bMapWillRender = m_bRefreshDrawData,
+        // pnlGraphics.LocationOnUIComponent/IsPositionOver/Cursor = the chart's m_d2UserInteractiveDeviceEventCoord/IsPositionOver/Cursor.
+        private bool ProcessAxesUserInteraction(UserInteractiveDeviceEventArgs args, UserInteractiveDeviceEventType mouseInteraction, bool setInteractiveObject)
+        {
+            // Without a graphics panel no axis can be hit-tested, so the event is reported as not
+            // handled.
+            if (m_chart == null)
+            {
+                return false;
+            }
+
+            bool retVal = false;
+            bool isSeriesDragging = false;
+            bool newIsChartDragging = false;
+
+            IList<AxisY> yAxes = m_listYAxes;
+            foreach (AxisY axisForGraphSegment in yAxes ?? Array.Empty<AxisY>())
+            {
+                // An axis that is the current chart-drag object is skipped unless it is already in
+                // an active state.
+                if ((m_prevMousedObject != axisForGraphSegment || axisForGraphSegment.m_interactionState != UserInteractiveObject.InteractionState.Idle))
+                {
+                    axisForGraphSegment.InteractiveDeviceStateChanged(args, mouseInteraction, global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, setInteractiveObject, false);
+
+                    if (m_mousedObject.Item is SeriesBaseXY)
+                    {
+                        SeriesBaseXY baseXY = m_mousedObject.Item as SeriesBaseXY;
+
+                        if (baseXY.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            // A series drag counts only over a left-positioned axis that allows
+                            // drag and drop and is not already the series' destination. Any other
+                            // drag is treated as a chart drag.
+                            if (axisForGraphSegment.m_bAllowSeriesDragDrop && axisForGraphSegment.m_eOverlapState == AxisXYBase.OverlapState.RectLine && axisForGraphSegment != baseXY.m_axisY)
+                            {
+                                isSeriesDragging = true;
+                            }
+                            else
+                            {
+                                newIsChartDragging = true;
+                            }
+                        }
+                    }
+
+                    if (axisForGraphSegment.m_interactionState != UserInteractiveObject.InteractionState.Idle)
+                    {
+                        // Every non-idle axis becomes the interacted object, so the last non-idle
+                        // axis in the list wins.
+                        m_mousedObject.Item = axisForGraphSegment;
+
+                        retVal = true;
+
+                        // The map is asked to re-render when the axis is mapped or being dragged.
+                        if (axisForGraphSegment.m_enumMouseActionState != AxisXYBase.AxisAction.None || axisForGraphSegment.m_interactionState == UserInteractiveObject.InteractionState.Drag)
+                        {
+                            if (m_map != null)
+                            {
+                                m_map.m_bRefreshDrawData = true;
+                            }
+                        }
+                    }
+                }
+            }
+
+            // Series dragging takes priority over chart-drag cursors and always reports the event
+            // as handled.
+            if (isSeriesDragging)
+            {
+                SetChartCursor(MouseCursors.Hand);
+                retVal = true;
+            }
+            else
+            {
+                if (newIsChartDragging)
+                {
+                    Double2 loc = m_chart.m_d2UserInteractiveDeviceEventCoord;
+
+                    int userInteractivename = (int)loc.X;
+                    int UserInteractiveValue = (int)loc.Y;
+
+                    if (m_mousedObject.Item is ConstantLine)
+                    {
+                        if (m_chart.IsPositionOver(userInteractivename, UserInteractiveValue))
+                        {
+                            SetChartCursor(MouseCursors.HSplit);
+                        }
+                    }
+                    else if (m_mousedObject.Item is Band)
+                    {
+                        if (m_chart.IsPositionOver(userInteractivename, UserInteractiveValue))
+                            (m_mousedObject.Item as Band).SetProperCursor();
+                    }
+                    else
+                    {
+                        UserInteractiveObject userInetractive = m_mousedObject.Item as UserInteractiveObject;
+
+                        // A No cursor that is already set is left in place. Non-series objects and
+                        // series with dragging disabled get the No cursor.
+                        if (userInetractive != null && userInetractive.m_interactionState == UserInteractiveObject.InteractionState.Drag &&
+                            m_chart.Cursor != MouseCursors.No)
+                        {
+                            if (userInetractive is SeriesBaseXY)
+                            {
+                                if ((userInetractive as SeriesBaseXY).m_bDisableDragging)
+                                {
+                                    SetChartCursor(MouseCursors.No);
+                                }
+                            }
+                            else
+                            {
+                                SetChartCursor(MouseCursors.No);
+                            }
+                        }
+                    }
+                }
+            }
+            return retVal;
+        }
+
 
     }
 }

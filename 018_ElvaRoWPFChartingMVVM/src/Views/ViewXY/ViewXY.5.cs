@@ -698,7 +698,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ZoomPanState = ZoomPanState2D.BeforePan;
             StoreAxisRanges();
             ZoomPanState = ZoomPanState2D.Panning;
-            anaoh(deltaX, deltaY, lax, lay, false);
+            PanAxesByPixels(deltaX, deltaY, lax, lay, false);
             FireBeforePanning();
             if (!m_bCancelPanning)
             {
@@ -731,7 +731,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             ZoomPanState = ZoomPanState2D.BeforePan;
             ZoomPanState = ZoomPanState2D.Panning;
             // Unlike Pan, the caller supplies the axis lists, and no intervals are collected here.
-            anaoh(deltaX, deltaY, xAxes, yAxes, true);
+            PanAxesByPixels(deltaX, deltaY, xAxes, yAxes, true);
             FireBeforePanning();
             if (!m_bCancelPanning)
             {
@@ -816,148 +816,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     yAxes.Add(axisY);
                 }
             }
-        }
-
-        // HandleDeviceMoveActionForBand: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.5.cs :934
-        // HandleBandResize (first commit there; 016 ViewXY.4 :930 calls it at the same step of UserInteractiveDeviceMoved).
-        // 018's first-commit twin SetUserInteractiveSeriesToIdle (ViewXY.4.Uncalled.cs, same four parameters) is written on
-        // members declared nowhere (m_userInteraction, bBandSelected, m_UserInteractiveObjectForChartDrag, m_eSelectionState).
-        private void HandleDeviceMoveActionForBand(List<SeriesBaseXY> listHitSeries, Band bandResize, SeriesBaseXY seriesFirst, UserInteractiveObject.InteractionState nonIdleState)
-        {
-            if (m_mousedObject.Item == null || bandResize.m_interactionState == UserInteractiveObject.InteractionState.Resize || bandResize.m_bMouseOverResizeEdge)
-            {
-                // The series that was moused before is put back in the hit list so that it is also
-                // set to Idle below.
-                if (m_mousedObject.Item != (object)bandResize && m_mousedObject.Item is SeriesBaseXY && !listHitSeries.Contains(m_mousedObject.Item as SeriesBaseXY))
-                {
-                    listHitSeries.Add(m_mousedObject.Item as SeriesBaseXY);
-                }
-                m_mousedObject.Item = bandResize;
-            }
-
-            foreach (SeriesBaseXY series in listHitSeries)
-            {
-                if (series != m_prevMousedObject)
-                {
-                    SetInteractiveObjectToIdle(series);
-                    if (series is Band)
-                        (series as Band).m_bMouseOverResizeEdge = false;
-                }
-            }
-
-            if (seriesFirst != bandResize && seriesFirst != m_prevMousedObject)
-            {
-                SetInteractiveObjectToIdle(seriesFirst);
-                // A non-idle previous state is replaced with nonIdleState.
-                if (seriesFirst.m_enumPrevState != UserInteractiveObject.InteractionState.Idle)
-                    seriesFirst.m_enumPrevState = nonIdleState;
-            }
-        }
-
-        // HandleDeviceMoveActionForAxisScroll: joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.6.cs
-        // CheckMouseMoveYAxis (first commit there; UserInteractiveDeviceMoved calls it before the X-axis pass, as 016 :107).
-        // 018's first-commit twin ProcessAxesUserInteraction (ViewXY.4.Uncalled.cs) is written on members declared nowhere
-        // (m_userInteraction, m_eInteractionState, ProcessAxisUserInteraction, pnlGraphics). Names mapped as this flavour's
-        // first-commit X twin HandleXAxesMouseInteraction: InteractionState.Inactive = Idle, the core's PositionOverStatus.
-        private bool HandleDeviceMoveActionForAxisScroll(UserInteractiveDeviceEventArgs eventArguments, UserInteractiveDeviceEventType eventType, bool bIsOutsideGraphArea)
-        {
-            if (m_chart == null)
-                return false;
-            bool bInteractionChanged = false;
-            bool bSeriesDragging = false;
-            bool bNotSeriesDragging = false;
-            IList<AxisY> yaxes = m_listYAxes;
-            if (yaxes != null)
-            {
-                foreach (var axis in yaxes)
-                {
-                    // Skip an axis only when it was already the moused object last time and is
-                    // idle. Any axis that is active, or newly under the pointer, must get the
-                    // event.
-                    if (m_prevMousedObject != axis || axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
-                    {
-                        axis.InteractiveDeviceStateChanged(eventArguments, eventType,
-                            global::ElvaRo.Common.InternalEnums.PositionOverStatus.Unknown, true, bIsOutsideGraphArea, false /*bDrillResult*/);
-                        // While a series is dragged, each axis reports whether it can accept a
-                        // drop. It must allow series drag-drop, overlap the pointer on its rect
-                        // line, and not be the series' current Y axis.
-                        if (m_mousedObject.Item is SeriesBaseXY)
-                        {
-                            SeriesBaseXY series = m_mousedObject.Item as SeriesBaseXY;
-                            if (series.m_interactionState == UserInteractiveObject.InteractionState.Drag)
-                            {
-                                if (axis.m_bAllowSeriesDragDrop && axis.m_eOverlapState == AxisXYBase.OverlapState.RectLine &&
-                                    axis != series.m_axisY)
-                                    bSeriesDragging = true;
-                                else
-                                    bNotSeriesDragging = true;
-                            }
-                        }
-                        // An active axis takes over as the moused object. Any later active axis in
-                        // the list overrides earlier ones.
-                        if (axis.m_interactionState != UserInteractiveObject.InteractionState.Idle)
-                        {
-                            m_mousedObject.Item = axis;
-                            bInteractionChanged = true;
-                            if (axis.m_enumMouseActionState != AxisXYBase.AxisAction.None ||
-                                axis.m_interactionState == UserInteractiveObject.InteractionState.Drag)
-                            {
-                                // Axis zooming or dragging changes the coordinate mapping, so the
-                                // map draw data must be rebuilt.
-                                if (m_map != null)
-                                    m_map.m_bRefreshDrawData = true;
-                            }
-                        }
-                    }
-                }
-            }
-            // One valid drop target anywhere wins over the axes that reject the drop.
-            if (bSeriesDragging)
-            {
-                SetChartCursor(MouseCursors.Hand);
-                bInteractionChanged = true;
-            }
-            else if (bNotSeriesDragging)
-            {
-                Double2 pos = m_chart.m_d2UserInteractiveDeviceEventCoord;
-                int iCoordX = (int)pos.X;
-                int iCoordY = (int)pos.Y;
-                if (m_mousedObject.Item is ConstantLine)
-                {
-                    if (m_chart.IsPositionOver(iCoordX, iCoordY))
-                        SetChartCursor(MouseCursors.HSplit);
-                }
-                else if (m_mousedObject.Item is Band)
-                {
-                    if (m_chart.IsPositionOver(iCoordX, iCoordY))
-                    {
-                        Band band = m_mousedObject.Item as Band;
-                        band.SetProperCursor();
-                    }
-                }
-                else
-                {
-                    UserInteractiveObject uo = m_mousedObject.Item as UserInteractiveObject;
-                    // The check against the No cursor avoids setting it again on every move. The
-                    // X-axis path does not make this check.
-                    if (uo != null && uo.m_interactionState == UserInteractiveObject.InteractionState.Drag
-                        && m_chart.Cursor != MouseCursors.No)
-                    {
-                        if (uo is SeriesBaseXY)
-                        {
-                            if ((uo as SeriesBaseXY).m_bDisableDragging)
-                            {
-                                SetChartCursor(MouseCursors.No);
-                            }
-                        }
-                        else
-                        {
-                            SetChartCursor(MouseCursors.No);
-                        }
-                    }
-                }
-            }
-            return bInteractionChanged;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                     m_chart.m_chartManager.ChartManager_OnAppropriateDragPositionAssigned(m_chart, this, series, new PointInt(iMouseX, iMouseY));
                                     return true;
                                 }
-                                else if (!HandleDeviceMoveActionForAxisScroll(eventArguments, eventType, bMouseOverView))
+                                else if (!ProcessAxesUserInteraction(eventArguments, eventType, bMouseOverView))
                                 {
                                     HandleXAxesMouseInteraction(eventArguments, eventType, bMouseOverView);
                                 }
@@ -858,7 +858,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // null list stays null.
                     List<AxisX> panAx = (m_listXAxes != null) ? new List<AxisX>(m_listXAxes) : null;
                     List<AxisY> panAy = (m_listYAxes != null) ? new List<AxisY>(m_listYAxes) : null;
-                    this.anaoh(nDifferenceX, nDifferenceY, panAx, panAy, false);
+                    this.PanAxesByPixels(nDifferenceX, nDifferenceY, panAx, panAy, false);
 
                     // The map is told which directions the pan option allows.
                     bool bPanX = m_zoomPanOptions.m_panDirection == PanDirection.Both || m_zoomPanOptions.m_panDirection == PanDirection.Horizontal;
@@ -928,10 +928,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
             }
 
             // A band takes precedence over the first series hit. Idling the other series is left
-            // to HandleDeviceMoveActionForBand with IdleOver.
+            // to SetUserInteractiveSeriesToIdle with IdleOver.
             if (bandToBeActivated != null)
             {
-                HandleDeviceMoveActionForBand(seriesInactive, bandToBeActivated, firstSeries, UserInteractiveObject.InteractionState.IdleOver);
+                SetUserInteractiveSeriesToIdle(seriesInactive, bandToBeActivated, firstSeries, UserInteractiveObject.InteractionState.IdleOver);
                 return true;
             }
 

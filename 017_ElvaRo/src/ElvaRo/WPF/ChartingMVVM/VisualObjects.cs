@@ -840,7 +840,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		internal double m_dDrawStartY;
 
 		/// <summary>
-		/// Status flags of barSeriesValue3D.
+		/// Bar group of this value (the chart's 3D bar pass sets it; 015's same field holds its BarGroup3D).
 		/// </summary>
 		[NonSerialized]
 		internal ElvaRo.WPF.ChartingMVVM.Series3D.BarGroupData3D m_status;
