@@ -68,7 +68,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_viewXY.CalculateYAxesWidths(m_iClientSizeW - m_iMarginLeft - m_iMarginRight,
                                                 amxcp);
 
-                m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, m_fDPIXCoeff);
+                m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
                 // Segment info is fetched again after each layout change: here, after Y layout,
                 // and once the graph area is known.
                 m_viewXY.m_drawRoundGsdi = m_viewXY.GetGraphSegmentInfo();
@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         yAxis.m_bCachedTopAndHeight = false;
                         yAxis.m_iLabelsDimensionsOnAxis = -1;
                         if (yAxis.m_bCustomTicksEnabled == false)
-                            yAxis.m_aCreatedMajorGrid = null;
+                            yAxis.m_cachedTickValues = null;
                     }
                 }
 
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 {
                     // The label locator is attached again after everything is drawn, with the same
                     // arguments as during layout, and then updated.
-                    m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, m_fDPIXCoeff);
+                    m_legendBoxLayoutCalculator.CalculateLayout(m_viewXY, amxcp, m_iClientSizeW, m_iClientSizeH, 5, amxbu);
                     DrawLegendBoxes();
                     amyay(m_viewXY);
                 }

@@ -616,7 +616,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                 {
                     rangePalette.m_listSteps.Add(CopyPaletteStep(theme.CustomPalette.m_listSteps[step]));
                 }
-                polarLineSeries[i].SetCurrentValue(SeriesBaseRound.PaletteProperty, rangePalette);
+                polarLineSeries[i].SetCurrentValue(SeriesBaseRound.ValueRangePaletteProperty, rangePalette);
             }
             PolarEventMarkerCollection polarEventMarkers = viewPolar.m_listEventMarkers;
             // The palette is built even when MultiColorSeries is off; each marker then uses

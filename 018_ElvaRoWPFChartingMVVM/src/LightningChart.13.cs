@@ -127,7 +127,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 
                 bool rebuildDD = false;
                 if (useVisible && yIndex == 0 &&
-                    0 <= axisX0.m_iVisibleRangeIndex0) // use DD0 if there is new DD0 coming or we should draw from the scaleBreak
+                    0 <= axisX0.mudcr) // use DD0 if there is new DD0 coming or we should draw from the scaleBreak
                 {
                     rebuildDD = true;
                 }

@@ -160,7 +160,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
               group.m_dYAbsValuesSum += Math.Abs(barSeries[index2].m_aValues[index1].Y);
               group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
               group.m_dBarWidthSum += barSeries[index2].m_dBarWidth;
-              barSeries[index2].m_aValues[index1].m_barGroupData = group;
+              barSeries[index2].m_aValues[index1].m_status = group;
               d += barSeries[index2].m_dBarWidth;
             }
           }
@@ -198,7 +198,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                   barSeries[index2].m_aValues[index1].m_series = barSeries[index2];
                   group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
                   group.m_dBarWidthSum += barSeries[index2].m_dBarWidth;
-                  barSeries[index2].m_aValues[index1].m_barGroupData = group;
+                  barSeries[index2].m_aValues[index1].m_status = group;
                   break;
                 }
               }
@@ -211,7 +211,7 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
                 group.m_dYAbsValuesSum = Math.Abs(barSeries[index2].m_aValues[index1].Y);
                 group.m_listSeriesValues.Add(barSeries[index2].m_aValues[index1]);
                 group.m_dBarWidthSum = barSeries[index2].m_dBarWidth;
-                barSeries[index2].m_aValues[index1].m_barGroupData = group;
+                barSeries[index2].m_aValues[index1].m_status = group;
                 list.Add(group);
               }
             }

@@ -67,7 +67,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal RendererDeviceType m_deviceTypeCurrent;
         internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> m_dictAxisSegments = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
         internal System.Threading.ManualResetEvent m_eventWaitForRenderToFinish;
-        internal float m_fDPIXCoeff = 1f;
         internal float m_fFirstZoomOnManipulationViewRoundDistance;
         internal float m_fFirstZoomOnManipulationViewRoundScale;
         internal float m_fTotalHeightOfXAxesOnTop;

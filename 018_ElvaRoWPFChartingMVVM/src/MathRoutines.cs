@@ -10,7 +10,7 @@ using ElvaRo.RenderingDefinitions;
 using SharpDX;
 using ElvaRo.Common.InternalExtensions;
 using Vector3 = SharpDX.Vector3;
-using ElvaRo.WPF.ChartingMVVM.Diag;
+using Asserts = ElvaRo.WPF.ChartingMVVM.Debug.Assert; // the first-commit 017 Debug/Assert (016 MathRoutines calls its Diag.Asserts twin)
 using Ray = SharpDX.Ray;
 
 namespace ElvaRo.WPF.ChartingMVVM
@@ -357,8 +357,8 @@ namespace ElvaRo.WPF.ChartingMVVM
         {
           // Orders below 1 yield null without building a regression.
           if (order < 1) return null;
-          Mathematics.PolynomialRegression pf = new ElvaRo.WPF.ChartingMVVM.Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
-          return pf.Fit(xValuesToFit);
+          Maps.PolynomialFit pf = new ElvaRo.WPF.ChartingMVVM.Maps.PolynomialFit(xInFactorization, yInFactorization, order);
+          return pf.CalcInterpolationValue(xValuesToFit);
         }
 
         public static double[] PolynomialRegression(double[] xInFactorization, double[] yInFactorization, double[] xValuesToFit, int order, out double[] factors)
@@ -366,9 +366,9 @@ namespace ElvaRo.WPF.ChartingMVVM
           // factors stays null whenever null is returned early.
           factors = null;
           if (order < 1) return null;
-          Mathematics.PolynomialRegression pf = new ElvaRo.WPF.ChartingMVVM.Mathematics.PolynomialRegression(xInFactorization, yInFactorization, order);
-          factors = pf.Factors;
-          return pf.Fit(xValuesToFit);
+          Maps.PolynomialFit pf = new ElvaRo.WPF.ChartingMVVM.Maps.PolynomialFit(xInFactorization, yInFactorization, order);
+          factors = pf.MK;
+          return pf.CalcInterpolationValue(xValuesToFit);
         }
 
         public static double StandardDeviation(double[] values)

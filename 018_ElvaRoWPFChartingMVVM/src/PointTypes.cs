@@ -43,7 +43,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
         /// <summary>True when both coordinates are within eps of zero (016 PointTypes.cs IsZero's body, under the name the
         /// pixel-alignment loop LanneRen_Draw calls; 016 LightningChart.4 :868 tests IsZero at the same step).</summary>
-        public bool IsAlmostZero(float eps)
+        internal bool IsAlmostZero(float eps)
         {
             return Math.Abs(X) < eps && Math.Abs(Y) < eps;
         }

@@ -2104,7 +2104,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		{
 			// according to the selected measurement units set the factor
 
-			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_chart.m_fDPIXCoeff, m_chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
+			PointFloat unitsfactor = (UseDip) ? new PointFloat(m_chart.amxbu, m_chart.m_fDPIYCoeff) : new PointFloat(1.0f, 1.0f);
 
 			// table all needed variables
 			double fLengthX = x * unitsfactor.X - m_pointCenter.X;

@@ -232,8 +232,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         [NonSerialized]
         internal global::tasqq m_activeAxisRange; // 016's AxisRange is tasqq in this flavour
 
-        [NonSerialized]
-        internal int m_iVisibleRangeIndex0;
 
         [NonSerialized]
         internal int m_iVisibleRangeIndex1;

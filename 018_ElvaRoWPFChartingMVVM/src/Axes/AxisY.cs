@@ -16,7 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		: AxisXYBase
 	{
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisY.cs: fields this class reads and never declared.
-		internal double[] m_aCreatedMajorGrid;
 		internal bool m_bCachedTopAndHeight;
 		internal float m_fAxisWidth = -1;
 		internal float m_fCachedHeight;

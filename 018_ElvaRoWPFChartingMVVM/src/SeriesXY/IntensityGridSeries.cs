@@ -697,13 +697,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // The primary-view rectangle list is indexed by the X axis value of anfhz; the
                 // list grows by one entry when that index is new, otherwise the slot is
                 // overwritten.
-                if (rcs.Count < m_axisX.m_iVisibleRangeIndex0 + 1)
+                if (rcs.Count < m_axisX.mudcr + 1)
                 {
                     rcs.Add(rc);
                 }
                 else
                 {
-                    rcs[m_axisX.m_iVisibleRangeIndex0] = rc;
+                    rcs[m_axisX.mudcr] = rc;
                 }
             }
             else

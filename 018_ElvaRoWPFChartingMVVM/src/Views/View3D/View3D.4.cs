@@ -614,6 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			local.xMin = local.xAxis.m_dMinimum;
 			double xMax = local.xAxis.m_dMaximum;
 			local.yMin = yAxis.m_dMinimum;
+			local.yAxis = yAxis;
 			double yMax = yAxis.m_dMaximum;
 			local.zMin = local.zAxis.m_dMinimum;
 			double zMax = local.zAxis.m_dMaximum;

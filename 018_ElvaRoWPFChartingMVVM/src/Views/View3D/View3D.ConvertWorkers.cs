@@ -2,8 +2,7 @@
 // part (the first commit sets these fields and runs DoWork in Parallel.For). DoWork is the loop body of the twin
 // 016_ElvaRo View3D.3 ConvertSeriesPointsToScreenCoordsInner<T>, with the compact point lists the caller also hands in
 // (015 View3D.ConvertWorkers.cs does the same for its flavour). isDataBreakingXAxis carries
-// DataBreakingOptions.m_bValueIsNaN, which 016 reads at the same statement. The caller hands no Y axis, so a
-// logarithmic Y value is placed from yMin and yScale as 015's worker does.
+// DataBreakingOptions.m_bValueIsNaN, which 016 reads at the same statement.
 using System;
 using System.Collections.Generic;
 using ElvaRo.WPF.ChartingMVVM.Series3D;
@@ -20,6 +19,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		internal PointInt[] arr;
 		internal float width, height, left, top;
 		internal Axes.AxisX3D xAxis;
+		internal Axes.AxisY3D yAxis;
 		internal Axes.AxisZ3D zAxis;
 		internal double view3DWidth, view3DHeight, view3dDepth;
 		internal double xMin, yMin, zMin;
@@ -74,8 +74,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			else
 				x = xAxis.LogAxisValueToCoord(dCX, view3DWidth);
 
-			double dy = isYLinear ? (dCY - yMin) * yScale : (Math.Log10(dCY) - Math.Log10(yMin)) * yScale;
-			y = yReverse ? (float)(view3DHeight / 2 - dy) : (float)(-view3DHeight / 2 + dy);
+			if (isYLinear)
+				y = yReverse ? (float)(view3DHeight / 2 - (dCY - yMin) * yScale) : (float)(-view3DHeight / 2 + (dCY - yMin) * yScale);
+			else
+				y = yAxis.LogAxisValueToCoord(dCY, view3DHeight);
 
 			if (isZLinear)
 				z = zReverse ? (float)(view3dDepth / 2 - (dCZ - zMin) * zScale) : (float)(-view3dDepth / 2 + (dCZ - zMin) * zScale);

@@ -825,10 +825,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// </summary>
 		[NonSerialized]
 		internal double m_limitedAmplitude;
-		// Joined from 016 Series3D/BarSeriesValue3D.cs (018 BarSeries3D lays the bar groups out through them).
-		/// <summary>Group of bars at the same location that this value is drawn in.</summary>
-		[NonSerialized]
-		internal ElvaRo.WPF.ChartingMVVM.Series3D.BarGroupData3D m_barGroupData;
+		// Joined from 016 Series3D/BarSeriesValue3D.cs (018 BarSeries3D lays the bar groups out through them; the group itself is m_status).
 		/// <summary>Width of the bars placed before this one in its group.</summary>
 		[NonSerialized]
 		internal double m_dDrawCumulativeGroupWidth;

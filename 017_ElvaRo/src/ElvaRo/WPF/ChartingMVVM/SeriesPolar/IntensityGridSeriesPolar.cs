@@ -7,7 +7,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 	/// </summary>
 	[global::System.Serializable]
 	[Description("Intensity grid series for polar chart.")]
-	public class IntensityGridSeriesPolar : ElvaRo.WPF.ChartingMVVM.Views.ViewRound.RoundItemBase, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>
+	public partial class IntensityGridSeriesPolar : ElvaRo.WPF.ChartingMVVM.Views.ViewRound.RoundItemBase, ElvaRo.WPF.ChartingMVVM.DataCursor.IDataCursor<PointDouble3D>
 	{
 		/// <summary>
 		/// Cached degree and amplitude values mirrored from the dependency properties. Their
@@ -132,8 +132,6 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
 			}
 		}
 
-		[global::System.NonSerialized]
-		internal ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar m_axisPolar;
 
 		/// <summary>
 		/// Returns amplitude start and end by angle.

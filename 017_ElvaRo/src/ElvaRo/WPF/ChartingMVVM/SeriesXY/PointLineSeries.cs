@@ -2701,7 +2701,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // kept as pending for the next pass.
                         if (m_bContinuousOverScaleBreak && endView < dX)
                         {
-                            int iNextSegment = m_axisX.m_iVisibleRangeIndex0 + 1;
+                            int iNextSegment = m_axisX.mudcr + 1;
                             if (m_axisX.m_drawingSettings != null && iNextSegment < m_axisX.m_drawingSettings.ListVisibleRangePage0.Count)
                             {
                                 global::tasqq nextSegment = m_axisX.m_drawingSettings.ListVisibleRangePage0[iNextSegment];
