@@ -21,8 +21,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 (ElvaRo.RenderingDefinitions.LinePattern)lineStyle.m_enumPattern, lineStyle.m_iPatternScale,
                 (ElvaRo.RenderingDefinitions.LineAntialias)lineStyle.m_enumAntiAliasing,
                 lineStyle.m_lineState);
-            // The flavour's RenderingDefinitions.cs holds its own copy of the struct (same two counts), which the caller's field takes.
-            return new ElvaRo.RenderingDefinitions.LineStyleDrawDataInfo { primitiveCountLine = info.PrimitiveCountForLine, primitiveCountJoint = info.PrimitiveCountForJoint };
+            return info;
         }
     }
 }

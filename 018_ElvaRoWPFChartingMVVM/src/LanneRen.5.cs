@@ -209,7 +209,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 m_OrgEngine = null;
                 previous.Dispose();
             }
-            m_deviceTypeCurrent = RendererDeviceType.None;
+            m_rendererDeviceType = RendererDeviceType.None;
             m_iRenderEngine = -1;
             m_listEngineInitResults = new List<EngineInitResult>();
 
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     m_rd = engine;
                     // The chart hears the engine's messages (LanneRen.4's release unhooks it; 015 LightningChart.Engine hooks it here).
                     m_rd.EngineMessage += this.EngineMessage;
-                    m_deviceTypeCurrent = candidate;
+                    m_rendererDeviceType = candidate;
                     m_iRenderEngine = d11 ? 11 : 9;
                     // GetRenderDeviceInfo's MaxAntiAliasLevel (set nowhere else): the started engine's, as 018 LanneRen.5 keeps it here.
                     m_maxAntiAliasLevel = engine.MaxAntiAliasLevel();
@@ -260,7 +260,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
             if (m_rd != null && RenderingEngineChanged != null)
             {
-                RenderingEngineChanged(m_deviceTypeCurrent, GetRenderDeviceInfo(), this, DateTime.Now);
+                RenderingEngineChanged(m_rendererDeviceType, GetRenderDeviceInfo(), this, DateTime.Now);
             }
             // The failed-start count that CheckVisualErrorReport (LightningChart.cs) compares with m_iEngineInitFailCountLimit before it
             // shows the engine error text (the device timer retries every 500 ms); a started engine clears it, so the text goes.
@@ -307,7 +307,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             info.MaxAntiAliasLevel = m_maxAntiAliasLevel;
-            info.RendererDeviceType = m_deviceTypeCurrent;
+            info.RendererDeviceType = m_rendererDeviceType;
             info.EngineName = info.RendererDeviceType.ToLongString();
             info.EngineNameShort = info.RendererDeviceType.ToShortString();
             info.DpiAware = m_bIsDPIAware;

@@ -1120,7 +1120,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 			IRenderingEngine rdb = m_rd;
 			// Creation is skipped when the device type forbids it, unless forced.
-			if (force || DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, m_deviceTypeCurrent) == false)
+			if (force || DeviceTypeIsForcingCreation(m_renderOptions.m_deviceType, m_rendererDeviceType) == false)
 			{
 				this.engineInit();
 			}

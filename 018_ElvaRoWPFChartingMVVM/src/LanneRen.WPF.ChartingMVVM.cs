@@ -152,7 +152,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // dropped afterwards.
             for (int i = 0; i < walls.Count; i++)
             {
-                m_rd.CalculateWallDistance(walls[i].m_ddWall, ref eye, ref walls[i].m_vDistanceCamera);
+                m_rd.CalculateWallDistance(walls[i].m_drWallMesh, ref eye, ref walls[i].m_vDistanceCamera);
             }
 
             List<WallBase> toRender = new List<WallBase>();
@@ -268,7 +268,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 }
 
                 m_rd.SetMaterial(wall.m_material.m_material);
-                m_rd.DrawWith3DDrawData(wall.m_ddWall);
+                m_rd.DrawWith3DDrawData(wall.m_drWallMesh);
             }
         }
 
@@ -288,14 +288,14 @@ namespace ElvaRo.WPF.ChartingMVVM
             }
 
             // Each of the four grid line sets is optional and drawn only if it exists.
-            if (wall.m_ddMinorGridDim1 != null)
-                m_rd.DrawWith3DDrawData(wall.m_ddMinorGridDim1);
-            if (wall.m_ddMinorGridDim2 != null)
-                m_rd.DrawWith3DDrawData(wall.m_ddMinorGridDim2);
-            if (wall.m_ddMajorGridDim1 != null)
-                m_rd.DrawWith3DDrawData(wall.m_ddMajorGridDim1);
-            if (wall.m_ddMajorGridDim2 != null)
-                m_rd.DrawWith3DDrawData(wall.m_ddMajorGridDim2);
+            if (wall.m_drWallXMinorGrid != null)
+                m_rd.DrawWith3DDrawData(wall.m_drWallXMinorGrid);
+            if (wall.m_drWallYMinorGrid != null)
+                m_rd.DrawWith3DDrawData(wall.m_drWallYMinorGrid);
+            if (wall.m_drWallXMajorGrid != null)
+                m_rd.DrawWith3DDrawData(wall.m_drWallXMajorGrid);
+            if (wall.m_drWallYMajorGrid != null)
+                m_rd.DrawWith3DDrawData(wall.m_drWallYMajorGrid);
         }
 
         private void SetPaletteParameters(ValueRangePalette palette)

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal int PaletteWidth; // iTitleRowMaxCount
         internal int PaletteHeight; // iTitleBoxMinWidth
         internal bool CheckBoxOffset, ColumnSpacing; // bDrawPaletteScale, bHasOnlyPaletteSeries
-        internal bool HasAreaSeries, HasLineSeries, HasSectors; // bShowAreaSeriesCategory, bShowLineSeriesCategory, bShowSectorsCategory
+        internal bool HasAreaSeries, HasLineSeries, HasSectors, HasIntensitySeries; // bShowAreaSeriesCategory, bShowLineSeriesCategory, bShowSectorsCategory, bShowIntensitySeriesCategory
         internal SharedFont HeaderHeight, ItemTextStyle; // fontCategory, fontSeriesTitle
         internal PointInt CurrentOffset, PaletteOffsetX, PaletteOffsetY; // pointTitleStartOffset, pointScaleBoxStartOffset, pointUnitTextStartOffset
 

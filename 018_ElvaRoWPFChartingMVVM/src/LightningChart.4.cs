@@ -948,7 +948,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // The handle index num is matched against anfrm, so with anfwv only the
                     // dragged handle is highlighted. With anfrk equal to anfwq every handle is
                     // highlighted.
-                    if (an.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (an.m_iMouseOverResizeNibIndex == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib))
+                    if (an.m_eSelectedState == AnnotationBase.SelectedState.Resizing || (an.m_iHoveredNibIndex == num && an.m_eMouseOverState == AnnotationBase.MouseOverState.ResizeNib))
                     {
                         if (an.m_mouseHighlight == Highlight.Simple)
                         {

@@ -384,7 +384,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             // The same 5 px margin feeds both box positioning and item layout, so the two stay
             // aligned.
             int margin = 5;
-            List<SeriesBasePolar> listRealSeries = m_viewPolar.GetSeriesCollectionPolar();
+            List<RoundItemBase> listRealSeries = m_viewPolar.GetAllSeries(); // 016 LanneRen.11 :173 GetAllPolarSeries (intensity grids first)
 
             //this acts like method to situate legend box
             MakeLegendBox(legend, layout.LegendArea, layout.ContentSize, layout.TotalWidth, layout.TotalHeight, margin, false);
@@ -447,6 +447,19 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
                         }
                     }
+                    // 016 LanneRen.11 :221-230: the intensity grids' category and items.
+                    if (layout.HasIntensitySeries)
+                    {
+                        listItems.Add(new LegendBoxItemSeries(legend.IntensitySeriesHeader, RectangleRD.Empty, true));
+                    }
+                    foreach (IntensityGridSeriesPolar x in m_viewPolar.m_listIntensityGridSeries)
+                    {
+                        if (x.m_bShowInLegendBox)
+                        {
+                            listItems.Add(new LegendBoxItemSeries(x.m_title.m_strTitleText, RectangleRD.Empty, false));
+                            listSeriesEtc.Add(x);
+                        }
+                    }
                 }
                 else if (legend.m_enumCategorization == PolarLegendBoxCategorization.Axes)
                 {
@@ -459,6 +472,15 @@ namespace ElvaRo.WPF.ChartingMVVM
                         foreach (var y in m_viewPolar.GetSeriesCollectionPolar(ax))
                         {
                             if (y.m_bShowInLegendBox)
+                            {
+                                listItems.Add(new LegendBoxItemSeries(y.m_title.m_strTitleText, RectangleRD.Empty, false));
+                                listSeriesEtc.Add(y);
+                            }
+                        }
+                        // 016 LanneRen.11 :240 GetSeriesOfAxis (016 ViewPolarBase :430): then the axis' intensity grids.
+                        foreach (IntensityGridSeriesPolar y in m_viewPolar.m_listIntensityGridSeries)
+                        {
+                            if (y.m_axisPolar == ax && y.m_bShowInLegendBox)
                             {
                                 listItems.Add(new LegendBoxItemSeries(y.m_title.m_strTitleText, RectangleRD.Empty, false));
                                 listSeriesEtc.Add(y);
@@ -480,7 +502,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 else
                 {//PolarLegendBoxItemCategorization.AllSeries
                     // Series keep GetAllSeries order, and sectors always come after them.
-                    foreach (SeriesBasePolar x in listRealSeries)
+                    foreach (RoundItemBase x in listRealSeries)
                     {
                         if (x.m_bShowInLegendBox)
                         {
@@ -543,7 +565,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ColorRD seriesTitleColor = legend.m_colorSeriesTitle;
                                 if (legend.m_bUseSeriesTitlesColors)
                                 {
-                                    var actual = series as SeriesBasePolar;
+                                    var actual = series as RoundItemBase;
                                     if (actual != null)
                                     {
                                         seriesTitleColor = actual.m_title.m_color;
@@ -580,6 +602,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 (series as PointLineSeriesPolar).m_palette,
                                                 (series as PointLineSeriesPolar).m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
                                                 listItems, header, legend);
+                                }
+                                else if (series is IntensityGridSeriesPolar && (series as RoundItemBase).m_palette != null && (series as RoundItemBase).m_palette.m_listSteps.Count > 0)
+                                {
+                                    // 016 LanneRen.11 :321/:336: an intensity grid with palette steps is drawn as a palette scale.
+                                    RoundItemBase grid = series as RoundItemBase;
+                                    amxlg(squareOffsetY, iSquareYpos, interim10, interim11, grid, layout.ItemTextStyle, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
+                                        SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
+                                        listItems, header, legend);
                                 }
                                 else
                                 {
@@ -639,7 +669,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ColorRD seriesTitleColor = legend.m_colorSeriesTitle;
                                 if (legend.m_bUseSeriesTitlesColors)
                                 {
-                                    var actual = series as SeriesBasePolar;
+                                    var actual = series as RoundItemBase;
                                     if (actual != null)
                                     {
                                         seriesTitleColor = actual.m_title.m_color;
@@ -670,6 +700,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 SurfaceFillStyle.PalettedByValue, (series as PointLineSeriesPolar).m_title, (series as PointLineSeriesPolar).m_palette,
                                                 (series as PointLineSeriesPolar).m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
                                                 listItems, header, legend);
+                                }
+                                else if (series is IntensityGridSeriesPolar && (series as RoundItemBase).m_palette != null && (series as RoundItemBase).m_palette.m_listSteps.Count > 0)
+                                {
+                                    // 016 LanneRen.11 :418/:434: an intensity grid with palette steps is drawn as a palette scale.
+                                    RoundItemBase grid = series as RoundItemBase;
+                                    amxlf(squareOffsetY, iSquareYpos, grid, layout.ItemTextStyle, layout.PaletteHeight, false, interim14, interim15, grid.m_bVisible, grid.m_bShowInLegendBox, 0.0, ColorRD.Transparent,
+                                        SurfaceFillStyle.PalettedByValue, grid.m_title, grid.m_palette, grid.m_strUnitsText, 4, layout.PaletteWidth, ref layout.CurrentOffset, ref layout.PaletteOffsetX, ref layout.PaletteOffsetY,
+                                        listItems, header, legend);
                                 }
                                 else
                                 {

@@ -64,7 +64,6 @@ namespace ElvaRo.WPF.ChartingMVVM
         internal ElvaRo.RenderingEngine.DrawData m_ddFillWholeArea;
         internal global::RenderPrimitive m_ddFillWholeAreaGDI;
         internal ElvaRo.Common.InternalEnums.Destination m_destinationGDI;
-        internal RendererDeviceType m_deviceTypeCurrent;
         internal System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>> m_dictAxisSegments = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>();
         internal System.Threading.ManualResetEvent m_eventWaitForRenderToFinish;
         internal float m_fFirstZoomOnManipulationViewRoundDistance;

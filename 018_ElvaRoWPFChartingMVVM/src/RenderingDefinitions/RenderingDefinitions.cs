@@ -2,22 +2,6 @@ using System.ComponentModel;
 
 namespace ElvaRo.RenderingDefinitions {
     /// <summary>
-    /// Line style draw data info.
-    /// </summary>
-    [Description("Line style draw data info.")]
-    internal struct LineStyleDrawDataInfo {
-        /// <summary>
-        /// Primitive count for line.
-        /// </summary>
-        [Description("Primitive count for line.")]
-        public int primitiveCountLine;
-        /// <summary>
-        /// Primitive count for joint.
-        /// </summary>
-        [Description("Primitive count for joint.")]
-        public int primitiveCountJoint;
-    }
-    /// <summary>
     /// Intensity point structure for rendering data constuction purposes
     /// </summary>
     [Description("Intensity point structure for rendering data constuction purposes")]

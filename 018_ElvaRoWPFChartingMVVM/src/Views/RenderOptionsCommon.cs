@@ -857,7 +857,7 @@ public class RenderOptionsCommon : ChartNode
                 var IsForcedForResize = m_chart.m_rd.ForceRecreateDeviceOnResize();
                 {
                     // Didn't have this kind of renderer.
-                    if (!LightningChart.DeviceTypeIsForcingCreation(m_deviceType, m_chart.m_deviceTypeCurrent))
+                    if (!LightningChart.DeviceTypeIsForcingCreation(m_deviceType, m_chart.m_rendererDeviceType))
                     {
                         MustRebuild = true;
                     }

@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 		{
 			List<WallBase> gridWalls = axis.GetGridWalls();
 			foreach (WallBase wall in gridWalls)
-				wall.FreeAllDrawData();
+				wall.Resources_Dispose();
 		}
 		internal Vector3 Point3DToCoordW(double x, double y, double z, Series3D.SeriesBase3D series3D)
 		{

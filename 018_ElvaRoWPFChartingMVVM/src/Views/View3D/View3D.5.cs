@@ -503,27 +503,27 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         {
             if (m_wallBack != null)
             {
-                m_wallBack.FreeAllDrawData();
+                m_wallBack.Resources_Dispose();
             }
             if (m_wallFront != null)
             {
-                m_wallFront.FreeAllDrawData();
+                m_wallFront.Resources_Dispose();
             }
             if (m_wallLeft != null)
             {
-                m_wallLeft.FreeAllDrawData();
+                m_wallLeft.Resources_Dispose();
             }
             if (m_wallRight != null)
             {
-                m_wallRight.FreeAllDrawData();
+                m_wallRight.Resources_Dispose();
             }
             if (m_wallTop != null)
             {
-                m_wallTop.FreeAllDrawData();
+                m_wallTop.Resources_Dispose();
             }
             if (m_wallBottom != null)
             {
-                m_wallBottom.FreeAllDrawData();
+                m_wallBottom.Resources_Dispose();
             }
             // Resets the MovePoint cache key, so the next move recomputes its plane.
             m_movePointLast = new PointDouble3D(double.MinValue, double.MinValue, double.MinValue);

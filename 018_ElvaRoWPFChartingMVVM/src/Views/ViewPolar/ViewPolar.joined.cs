@@ -24,9 +24,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
         // / CalculateLegendBoxItemWidthForIntensityOrSurfaceSeries / CalculateNonViewXYLegendBoxLocationAndSize = LegendBoxLayoutUtils
         // CalculateScaleBarSize / CalculateScaleBarLayout / HaveDimColorPaletteLegendBoxTextOrValues / UpdateIntensityItemWidth /
         // UpdateMouseActivePosition (View3D.8's map), the category captions m_str*CategoryTitle = LegendBoxPolar AreaSeriesHeader /
-        // LineSeriesHeader / SectorsHeader, m_iLegendBoxIconWidth = m_iIconSizeWidth, SeriesBasePolar.IsTitleShownInLegendBox = the
-        // helper below. 016's two m_listIntensityGridSeries category blocks are left out: the chart's polar legend pass shows no
-        // intensity-grid category (LegendBoxPolar has no caption for it, LegendBoxLayoutInfo no flag).
+        // LineSeriesHeader / SectorsHeader / IntensitySeriesHeader, m_iLegendBoxIconWidth = m_iIconSizeWidth,
+        // SeriesBasePolar.IsTitleShownInLegendBox = the helper below; bShowIntensitySeriesCategory = LegendBoxLayoutInfo.HasIntensitySeries.
         internal LegendBoxLayoutInfo anazk(float dpiCoeff, LightningChart.TextMeasureHandler measureString)
         {
             var chart = m_owner as LightningChart;
@@ -83,7 +82,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
             LegendBoxRenderingSpecsBase lbPolarSpecs = new LegendBoxRenderingSpecsBase(lbPolar, measureString, dpiCoeff, iTitleRowHeight);
             lbPolarSpecs.amzlw = lbPolar.m_fontFamilyCategoryRef;
-            bool bShowAreaSeriesCategory = false, bShowLineSeriesCategory = false, bShowSectorsCategory = false;
+            bool bShowAreaSeriesCategory = false, bShowLineSeriesCategory = false, bShowSectorsCategory = false, bShowIntensitySeriesCategory = false;
 
             // A hidden palette scale turns off scale drawing, even when a series has a palette.
             if (lbPolar.m_scale != null)
@@ -268,6 +267,19 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                         if (sector.m_bShowInLegendBox)
                         {
                             UpdateCategoryWidthMax(measureString, lbPolar.SectorsHeader, lbPolarSpecs, ref bShowSectorsCategory, ref numItems);
+                            break;
+                        }
+                    }
+                }
+
+                // 016 ViewPolar.cs :1222: the intensity-grid category.
+                if (m_listIntensityGridSeries != null)
+                {
+                    foreach (IntensityGridSeriesPolar intensityGridSeries in m_listIntensityGridSeries ?? System.Linq.Enumerable.Empty<IntensityGridSeriesPolar>())
+                    {
+                        if (intensityGridSeries.m_bShowInLegendBox)
+                        {
+                            UpdateCategoryWidthMax(measureString, lbPolar.IntensitySeriesHeader, lbPolarSpecs, ref bShowIntensitySeriesCategory, ref numItems);
                             break;
                         }
                     }
@@ -458,6 +470,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                     {
                         iCategoryTotalHeight += lbPolarSpecs.amzlh;
                     }
+                    // 016 ViewPolar.cs :1418.
+                    if (m_listIntensityGridSeries != null && m_listIntensityGridSeries.Count > 0)
+                    {
+                        iCategoryTotalHeight += lbPolarSpecs.amzlh;
+                    }
                 }
                 else if (lbPolar.m_enumCategorization == ElvaRo.WPF.ChartingMVVM.PolarLegendBoxCategorization.Axes)
                 {
@@ -510,6 +527,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             layout.HasAreaSeries = bShowAreaSeriesCategory;
             layout.HasLineSeries = bShowLineSeriesCategory;
             layout.HasSectors = bShowSectorsCategory;
+            layout.HasIntensitySeries = bShowIntensitySeriesCategory;
             layout.HeaderHeight = lbPolarSpecs.amzlw;
             layout.ItemTextStyle = lbPolarSpecs.amzlx;
             layout.CurrentOffset = lbPolarSpecs.amzma;

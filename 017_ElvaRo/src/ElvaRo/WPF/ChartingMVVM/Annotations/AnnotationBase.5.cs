@@ -471,9 +471,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         }
                         ChildPropertyChanged(this, this, modifiedSettings, "");
                     }
-                    else if ((m_eSelectedState == SelectedState.Resizing) && (m_iMouseOverResizeNibIndexMouseDown >= 0) && sweepPageIndex != -1)
+                    else if ((m_eSelectedState == SelectedState.Resizing) && (m_iDraggedNibIndex >= 0) && sweepPageIndex != -1)
                     {
-                        // This branch runs only when a resize nib was captured at press (m_iMouseOverResizeNibIndexMouseDown >=
+                        // This branch runs only when a resize nib was captured at press (m_iDraggedNibIndex >=
                         // 0). Each delta stays 0 unless the chosen case sets it.
                         float left = 0.0f, right = 0.0f, top = 0.0f, bottom = 0.0f;
 
@@ -492,7 +492,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                         // Case numbers match the nib slots: 0 to 3 are corners, each moving its
                         // two adjoining edges, and 4 to 7 are top, right, bottom and left. A
                         // positive delta moves an edge outward from the frozen centre.
-                        switch (m_iMouseOverResizeNibIndexMouseDown)
+                        switch (m_iDraggedNibIndex)
                         {
                             case 0:
                                 if (constrain)
@@ -705,7 +705,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 // Releasing the button clears both nib indices and the active mode, so the next
                 // drag must capture them again.
-                m_iMouseOverResizeNibIndex = m_iMouseOverResizeNibIndexMouseDown = -1;
+                m_iHoveredNibIndex = m_iDraggedNibIndex = -1;
 
                 m_eSelectedState = SelectedState.Idle;
 
@@ -838,7 +838,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
             {
                 SetChartCursor(MouseCursors.Hand);
             }
-            else if ((m_eMouseOverState == MouseOverState.ResizeNib) || (m_eSelectedState == SelectedState.Resizing && m_iMouseOverResizeNibIndex >= 0))
+            else if ((m_eMouseOverState == MouseOverState.ResizeNib) || (m_eSelectedState == SelectedState.Resizing && m_iHoveredNibIndex >= 0))
             {
                 SetChartCursor(MouseCursors.SizeAll);
             }
@@ -977,13 +977,13 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 {
                     if (engine.IsMouseOverDrawData(resizeNibs[i], x, y))
                     {
-                        m_iMouseOverResizeNibIndex = i;
-                        // m_iMouseOverResizeNibIndex follows whichever resize nib is hovered. m_iMouseOverResizeNibIndexMouseDown is written only on
+                        m_iHoveredNibIndex = i;
+                        // m_iHoveredNibIndex follows whichever resize nib is hovered. m_iDraggedNibIndex is written only on
                         // a button press, so the nib grabbed at press stays the one being resized
                         // while the pointer wanders during the drag.
                         if (m_userInteractiveDeviceEventType == UserInteractiveDeviceEventType.ButtonDown)
                         {
-                            m_iMouseOverResizeNibIndexMouseDown = i;
+                            m_iDraggedNibIndex = i;
                         }
                         m_eMouseOverState = MouseOverState.ResizeNib;
                         return;

@@ -36,8 +36,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
 	    internal DrawData m_ddSelectedStateAnchorNib1;
 	    internal DrawData m_ddSelectedStateRotationNib1;
 	    internal DrawData m_ddSelectedStateTargetNib1;
-	    internal int m_iMouseOverResizeNibIndex = -1;
-	    private int m_iMouseOverResizeNibIndexMouseDown = -1;
 	    internal PointFloat m_pnAnchorOnMouseDown;
 	    internal PointDoubleXY m_pnLocationAsAxisValueForGDI;
 	    internal PointFloat m_pnMouseDownCoord;
@@ -101,7 +99,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
         internal int m_iDraggedNibIndex = -1;
 
         [NonSerialized]
-        int m_iHoveredNibIndex = -1;
+        internal int m_iHoveredNibIndex = -1;
 
         [NonSerialized]
         internal ViewBase m_ownerView;

@@ -16,23 +16,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 {
 	public partial class WallBase
 	{
-        /// <summary>
-        /// Releasing the resources forces a rebuild on the next render pass.
-        /// </summary>
-        internal void Resources_Dispose()
-        {
-            RenderAPIDriver.DisposeResource(m_drWallXMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallXMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMajorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallYMinorGrid);
-            RenderAPIDriver.DisposeResource(m_drWallMesh);
-            m_drWallXMajorGrid = null;
-            m_drWallXMinorGrid = null;
-            m_drWallYMajorGrid = null;
-            m_drWallYMinorGrid = null;
-            m_drWallMesh = null;
-            m_bRecalculateRequired = true;
-        }
 			// Resources_Rebuild (first commit)
         internal void Resources_Rebuild()
         {
@@ -323,11 +306,5 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             }
         }
 
-        // WallBase.cs fields on DriverResource (declared nowhere), read by no file.
-        [field: NonSerialized] internal DriverResource m_drWallMesh;
-        [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
-        [field: NonSerialized] internal DriverResource m_drWallXMinorGrid;
-        [field: NonSerialized] internal DriverResource m_drWallYMajorGrid;
-        [field: NonSerialized] internal DriverResource m_drWallYMinorGrid;
 }
 }

@@ -21,12 +21,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
     [Description("Wall base class.")]
     public class WallBase : UserInteractiveObject
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallBase.cs: fields this class reads and never declared.
-        internal DrawData m_ddMajorGridDim1;
-        internal DrawData m_ddMajorGridDim2;
-        internal DrawData m_ddMinorGridDim1;
-        internal DrawData m_ddMinorGridDim2;
-        internal DrawData m_ddWall;
+        // Back from WallBase.Uncalled.cs (first commit); DriverResource is the engine DrawData (using alias). Dim1 = X, Dim2 = Y.
+        [field: NonSerialized] internal DriverResource m_drWallMesh;
+        [field: NonSerialized] internal DriverResource m_drWallXMajorGrid;
+        [field: NonSerialized] internal DriverResource m_drWallXMinorGrid;
+        [field: NonSerialized] internal DriverResource m_drWallYMajorGrid;
+        [field: NonSerialized] internal DriverResource m_drWallYMinorGrid;
         [field: NonSerialized] internal Vector3 m_vOffset;
         internal PointDouble3D m_pnBoxSize;
 
@@ -156,16 +156,23 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
 
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/View3D/WallBase.cs FreeDrawData (no 017/018 piece holds it),
-        // under the name that 018 View3D.5 InvalidateRenderObjectsUsingWalls calls.
-        internal void FreeAllDrawData()
+        // Back from WallBase.Uncalled.cs (first commit; = 016 WallBase FreeDrawData, same statements); RenderAPIDriver.DisposeResource
+        // (declared nowhere) -> DriverResource.Dispose, as 008's built WallBase :160.
+        /// <summary>
+        /// Releasing the resources forces a rebuild on the next render pass.
+        /// </summary>
+        internal void Resources_Dispose()
         {
-            DrawData.DisposeAndNull(ref m_ddMajorGridDim1);
-            DrawData.DisposeAndNull(ref m_ddMajorGridDim2);
-            DrawData.DisposeAndNull(ref m_ddMinorGridDim1);
-            DrawData.DisposeAndNull(ref m_ddMinorGridDim2);
-            DrawData.DisposeAndNull(ref m_ddWall);
-
+            DriverResource.Dispose(m_drWallXMajorGrid);
+            DriverResource.Dispose(m_drWallXMinorGrid);
+            DriverResource.Dispose(m_drWallYMajorGrid);
+            DriverResource.Dispose(m_drWallYMinorGrid);
+            DriverResource.Dispose(m_drWallMesh);
+            m_drWallXMajorGrid = null;
+            m_drWallXMinorGrid = null;
+            m_drWallYMajorGrid = null;
+            m_drWallYMinorGrid = null;
+            m_drWallMesh = null;
             m_bRecalculateRequired = true;
         }
 
@@ -178,17 +185,17 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
 			{
 				// The old box is cleared first, so a wall that is not rebuilt reports no hit area.
 				m_wallBoundingBox = new BoundingBox();
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorGridDim1);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMajorGridDim2);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorGridDim1);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddMinorGridDim2);
-				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_ddWall);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drWallXMajorGrid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drWallYMajorGrid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drWallXMinorGrid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drWallYMinorGrid);
+				global::ElvaRo.RenderingEngine.DrawData.DisposeAndNull(ref m_drWallMesh);
 
-				m_ddMajorGridDim1 = null;
-				m_ddMajorGridDim2 = null;
-				m_ddMinorGridDim1 = null;
-				m_ddMinorGridDim2 = null;
-				m_ddWall = null;
+				m_drWallXMajorGrid = null;
+				m_drWallYMajorGrid = null;
+				m_drWallXMinorGrid = null;
+				m_drWallYMinorGrid = null;
+				m_drWallMesh = null;
 
 				//If not visible -> no need for work.
 				if(!m_bVisible || (m_chart == null))
@@ -352,7 +359,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     GetGridCatDimIndex(out aCatDimIndex1, out aCatDimIndex2, out aDim1MajorLineEnds, out aDim1MinorLineEnds, out aDim2MajorLineEnds, out aDim2MinorLineEnds);
                     // The wall is built from the unshifted major line ends, so the strip borders
                     // lie on the wall plane itself. Any line shift has to happen after this call.
-                    this.m_ddWall = this.CreateMesh(fSizeH, fSizeV, fSizeD, this.m_vOffset,
+                    this.m_drWallMesh = this.CreateMesh(fSizeH, fSizeV, fSizeD, this.m_vOffset,
 						m_material.m_material.m_diffuseColor,
                         aDim1MajorLineEnds, aDim2MajorLineEnds);
 
@@ -372,7 +379,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             // per line, two colours per line.
                             if (dim1Axis.m_bCustomTicksEnabled)
                             {
-                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
+                                this.m_drWallXMajorGrid = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim1Axis, aDim1MajorLineEnds, aCatDimIndex1), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, GetGridCatDimColors(dim1Axis),
@@ -380,7 +387,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
                             else
                             {
-                                this.m_ddMajorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(aDim1MajorLineEnds, true, 1f,
+                                this.m_drWallXMajorGrid = m_chart.m_rd.MakeLineDrawData3D(aDim1MajorLineEnds, true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_majorGrid.m_enumPattern, dim1Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim1Axis.m_majorGrid.m_color,
@@ -393,7 +400,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             (dim1Axis.m_majorGrid != null) && dim1Axis.m_majorGrid.m_bVisible && (aDim1MinorLineEnds != null))
                         {
                             aDim1MinorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim1MinorLineEnds, m_cfMinorGridShiftTowardsCamera);
-                            this.m_ddMinorGridDim1 = m_chart.m_rd.MakeLineDrawData3D(aDim1MinorLineEnds, true, 1f,
+                            this.m_drWallXMinorGrid = m_chart.m_rd.MakeLineDrawData3D(aDim1MinorLineEnds, true, 1f,
                                 ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                 (ElvaRo.RenderingDefinitions.LinePattern)dim1Axis.m_minorGrid.m_enumPattern, dim1Axis.m_minorGrid.m_iPatternScale,
                                 ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim1Axis.m_minorGrid.m_color,
@@ -408,7 +415,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             aDim2MajorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim2MajorLineEnds, m_cfMajorGridShiftTowardsCamera);
                             if (dim2Axis.m_bCustomTicksEnabled)
                             {
-                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
+                                this.m_drWallYMajorGrid = m_chart.m_rd.MakeLineDrawData3D(GetGridCatDimPositions(dim2Axis, aDim2MajorLineEnds, aCatDimIndex2), true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, GetGridCatDimColors(dim2Axis),
@@ -416,7 +423,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             }
                             else
                             {
-                                this.m_ddMajorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(aDim2MajorLineEnds, true, 1f,
+                                this.m_drWallYMajorGrid = m_chart.m_rd.MakeLineDrawData3D(aDim2MajorLineEnds, true, 1f,
                                     ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                     (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_majorGrid.m_enumPattern, dim2Axis.m_majorGrid.m_iPatternScale,
                                     ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim2Axis.m_majorGrid.m_color,
@@ -427,7 +434,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                             (dim2Axis.m_majorGrid != null) && dim2Axis.m_majorGrid.m_bVisible && (aDim2MinorLineEnds != null))
                         {
                             aDim2MinorLineEnds = view3D.ShiftTowardsCameraRemoveZFight(aDim2MinorLineEnds, m_cfMinorGridShiftTowardsCamera);
-                            this.m_ddMinorGridDim2 = m_chart.m_rd.MakeLineDrawData3D(aDim2MinorLineEnds, true, 1f,
+                            this.m_drWallYMinorGrid = m_chart.m_rd.MakeLineDrawData3D(aDim2MinorLineEnds, true, 1f,
                                 ElvaRo.RenderingDefinitions.LineOptimization.Hairline,
                                 (ElvaRo.RenderingDefinitions.LinePattern)dim2Axis.m_minorGrid.m_enumPattern, dim2Axis.m_minorGrid.m_iPatternScale,
                                 ElvaRo.RenderingDefinitions.LineAntialias.Normal, dim2Axis.m_minorGrid.m_color,
