@@ -1238,10 +1238,10 @@ namespace ElvaRo.WPF.ChartingMVVM
 						float fFirstLabel = 0;
 						float fLastLabel = 0;
 
-						if ( 0 < axisX.m_listLabelWidths.Count )
+						if ( 0 < axisX.mudde.Count )
 						{
-							fFirstLabel = axisX.m_listLabelWidths [ 0 ];
-							fLastLabel = axisX.m_listLabelWidths [ axisX.m_listLabelWidths.Count - 1 ];
+							fFirstLabel = axisX.mudde [ 0 ];
+							fLastLabel = axisX.mudde [ axisX.mudde.Count - 1 ];
 						}
 
 						if ( axisX.m_bReversed )

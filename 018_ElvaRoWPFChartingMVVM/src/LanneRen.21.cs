@@ -999,7 +999,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // and not for the Empty style.
                 if (xAxis.mudds(iPrintMode) && clip_params != null && 0 <= clip_params.ScaleBreakIndex)
                 {
-                    ScaleBreak scaleBreak = xAxis.m_listScaleBreaks[clip_params.ScaleBreakIndex];
+                    ScaleBreak scaleBreak = xAxis.muddg[clip_params.ScaleBreakIndex];
                     if (scaleBreak.m_style != ScaleBreakStyle.None)
                         Draw2DBreaks(xAxis, clip_params, scaleBreak);
                 }

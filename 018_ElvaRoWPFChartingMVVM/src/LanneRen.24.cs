@@ -125,7 +125,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			// On page 0, overlapping enabled scale breaks with a valid visible range force a full
 			// rebuild by marking the points as changed.
 			if (bOverlappingEnabledScaleBreaks && 
-				axisx.m_listScaleBreaks != null && 0 < axisx.m_listScaleBreaks.Count && 
+				axisx.muddg != null && 0 < axisx.muddg.Count && 
 				iDataSet == 0 && 0 <= axisx.mudcr)
 			{
 				series.m_aHasPointsChangedSinceLastDrawdataUpdate[iDataSet] = true;

@@ -920,7 +920,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 // that break has a visible style.
                 if (axisX.mudds(sweepPageIndex) && axisRange != null && 0 <= axisRange.ScaleBreakIndex)
                 {
-                    ScaleBreak scaleBreak = axisX.m_listScaleBreaks[axisRange.ScaleBreakIndex];
+                    ScaleBreak scaleBreak = axisX.muddg[axisRange.ScaleBreakIndex];
                     if (scaleBreak.m_style != ScaleBreakStyle.None)
                     {
                         Draw2DBreaks(axisX, axisRange, scaleBreak);

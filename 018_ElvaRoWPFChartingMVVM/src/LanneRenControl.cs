@@ -177,7 +177,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // gives X 92 and width 58.
                             if (highLowSeries.m_bContinuousOverScaleBreak && 0 <= visibleRange.ScaleBreakIndex)
                             { // Combine scale break area to rect for drawing...
-                                float fScaleBreakGap = (float)xAxis.m_listScaleBreaks[visibleRange.ScaleBreakIndex].m_dGap;
+                                float fScaleBreakGap = (float)xAxis.muddg[visibleRange.ScaleBreakIndex].m_dGap;
                                 rectVisRange.Width += fScaleBreakGap;
                                 if (xAxis.m_bReversed)
                                 {

@@ -93,13 +93,13 @@ namespace ElvaRo.WPF.ChartingMVVM
                         isLogScale |= x.m_scaleType == ScaleType.Logarithmic;
                     }
 
-                    if (x.m_listScaleBreaks != null)
+                    if (x.muddg != null)
                     {
-                        ExtensionsClass.DisposeAllAndClear(x.m_listScaleBreaks);
+                        ExtensionsClass.DisposeAllAndClear(x.muddg);
                     }
                     // Rebuilt over the full double range on every pass. The previous contents are
                     // disposed first.
-                    x.m_listScaleBreaks = x.mudeh(double.MinValue, double.MaxValue, out _, out _, true);
+                    x.muddg = x.mudeh(double.MinValue, double.MaxValue, out _, out _, true);
                 }
             }
 

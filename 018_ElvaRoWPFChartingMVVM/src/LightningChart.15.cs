@@ -255,7 +255,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 				bool reversed = axisX.m_bReversed;
 				if (0 <= axisX.m_activeAxisRange.ScaleBreakIndex)
 				{
-					gap = (float)axisX.m_listScaleBreaks[axisX.m_activeAxisRange.ScaleBreakIndex].m_dGap;
+					gap = (float)axisX.muddg[axisX.m_activeAxisRange.ScaleBreakIndex].m_dGap;
 				}
 				float left = ((areaIndex == 0) ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left);
 				float right = ((areaIndex == 0) ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right);

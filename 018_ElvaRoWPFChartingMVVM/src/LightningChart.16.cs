@@ -283,7 +283,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         // A negative ScaleBreakIndex means there is no entry in anfio, so the gap stays 0.
                         if (0 <= stackedInfo.ScaleBreakIndex)
                         {
-                          fGap = (float)axisX.m_listScaleBreaks[stackedInfo.ScaleBreakIndex].m_dGap;
+                          fGap = (float)axisX.muddg[stackedInfo.ScaleBreakIndex].m_dGap;
                         }
 
                         // With ancaa false on a stacked axis, the span runs from the edge kept in

@@ -121,7 +121,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // goes on the left instead. For a segment at X=100, W=200
                                         // with a 10 px gap, the clip is 100..310 normally and
                                         // 90..300 reversed.
-                                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.ScaleBreakIndex].m_dGap;
+                                        float gap = (float)axisX.muddg[scaleBreakSegment.ScaleBreakIndex].m_dGap;
                                         segmentArea.Width += gap;
                                         if (axisX.m_bReversed)
                                         {

@@ -167,7 +167,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     // X moves to 90, so the extra width is on the left.
                     if (series.m_bContinuousOverScaleBreak && 0 <= scaleBreakSegment.ScaleBreakIndex)
                     {
-                        float gap = (float)axisX.m_listScaleBreaks[scaleBreakSegment.ScaleBreakIndex].m_dGap;
+                        float gap = (float)axisX.muddg[scaleBreakSegment.ScaleBreakIndex].m_dGap;
                         segmentBounds.Width += gap;
                         if (axisX.m_bReversed)
                         {

@@ -47,7 +47,7 @@ namespace ElvaRo.WPF.ChartingMVVM {
 									float gap = -1f;
 									bool reversed = xAxis.m_bReversed;
 									if (0 <= xAxis.m_activeAxisRange.ScaleBreakIndex) {
-										gap = (float) xAxis.m_listScaleBreaks[xAxis.m_activeAxisRange.ScaleBreakIndex].m_dGap;
+										gap = (float) xAxis.muddg[xAxis.m_activeAxisRange.ScaleBreakIndex].m_dGap;
 									}
 									float left = partIndex == 0 ? line.m_axisX.mudcp.Left : line.m_axisX.mudcq.Left, right = partIndex == 0 ? line.m_axisX.mudcp.Right : line.m_axisX.mudcq.Right;
 									bool hasScaleBreak = xAxis.mudds(partIndex);

@@ -361,7 +361,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         //Find out which axis segment this stack segment is in
                                         if (stackSegment.ScaleBreakIndex >= 0)
                                         {
-                                            float gap = (float)(axisX.m_listScaleBreaks[stackSegment.ScaleBreakIndex].m_dGap);
+                                            float gap = (float)(axisX.muddg[stackSegment.ScaleBreakIndex].m_dGap);
                                             rdClipRect.Width += gap;
                                             if (axisX.m_bReversed)
                                             {

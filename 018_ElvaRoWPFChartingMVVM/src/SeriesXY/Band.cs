@@ -925,7 +925,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (m_axisX.m_scaleType == ScaleType.Linear)
                     {
                         double dDiffValue = 0.0;
-                        if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
+                        if (m_axisX.muddg != null && 0 < m_axisX.muddg.Count)
                         {
                             // With scale breaks, values are read at the press point and the
                             // current point and then subtracted, instead of converting a pixel
@@ -1132,7 +1132,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     if (m_axisX.m_scaleType == ScaleType.Linear)
                     {
                         double dBeginValueX = 0.0;
-                        if (m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
+                        if (m_axisX.muddg != null && 0 < m_axisX.muddg.Count)
                         {
                             // With scale breaks the edge follows the value under the cursor. A NaN
                             // result leaves the band unchanged.

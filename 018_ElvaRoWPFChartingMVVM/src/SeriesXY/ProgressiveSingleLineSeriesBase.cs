@@ -252,7 +252,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                                         bool isInScaleBreak = false;
                                         if (pointSeries != null || sampleSeries != null)
                                         {
-                                            foreach (ScaleBreak scaleBreak in m_axisX.m_listScaleBreaks)
+                                            foreach (ScaleBreak scaleBreak in m_axisX.muddg)
                                             {
                                                 // Bounds are exclusive, so a column that sits
                                                 // exactly on a break edge is still accepted.

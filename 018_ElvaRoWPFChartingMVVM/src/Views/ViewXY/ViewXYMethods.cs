@@ -802,9 +802,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     // only that axis's stored count. Other changed axes are detected on later
                     // calls.
                     if (m_listXAxes[i].m_listScaleBreaksFromUser != null &&
-                        m_listXAxes[i].m_iLastScaleBreakCount != m_listXAxes[i].m_listScaleBreaksFromUser.Count)
+                        m_listXAxes[i].muddh != m_listXAxes[i].m_listScaleBreaksFromUser.Count)
                     {
-                        m_listXAxes[i].m_iLastScaleBreakCount = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
+                        m_listXAxes[i].muddh = m_listXAxes[i].m_listScaleBreaksFromUser.Count;
                         return true;
                     }
                 }

@@ -31,9 +31,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 		internal string mudgh;
 		// Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/AxisX.cs: fields this class reads and never declared.
 		internal double m_dValuePerPixel;
-		internal int m_iLastScaleBreakCount;
-		internal List<float> m_listLabelWidths = new List<float>();
-		internal List<ScaleBreak> m_listScaleBreaks;
 		[NonSerialized]
 		internal bool mudct;
 

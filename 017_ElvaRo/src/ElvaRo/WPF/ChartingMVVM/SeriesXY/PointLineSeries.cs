@@ -2619,9 +2619,9 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                 // 40 with 2 breaks gives 100 - 40 + 1 + 4 = 65 slots. The buffer is trimmed to the
                 // real count after the loop.
                 int iArrayLen = m_iPointCount - iStartIndex + 1;
-                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.m_listScaleBreaks != null && 0 < m_axisX.m_listScaleBreaks.Count)
+                if (bScaleBreaksActive && m_bContinuousOverScaleBreak && m_axisX.muddg != null && 0 < m_axisX.muddg.Count)
                 {
-                    iArrayLen += m_axisX.m_listScaleBreaks.Count * 2;
+                    iArrayLen += m_axisX.muddg.Count * 2;
                 }
                 aPtFu = new PointFloat[iArrayLen];
                 pointColors = new int[iArrayLen];
