@@ -682,7 +682,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int iLeft = MathRoutines.RoundToInt(fCoord - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
                         // The rectangle stores the line's final position and size. The drawn
                         // line's X is taken from its left edge plus half the width.
-                        cursor.m_rectVerticalLine = new RectangleRD(iLeft, cursorTop, (float)(cursor.m_lineStyle.m_dWidth), cursorHeight);
+                        cursor.m_rectArea = new RectangleRD(iLeft, cursorTop, (float)(cursor.m_lineStyle.m_dWidth), cursorHeight);
                         // Simple highlight mixes the line colour 50 % with white at the same
                         // alpha. Blink mixes it with m_colorBlinkGradient and increments m_iActiveEffectCount on every draw of a
                         // highlighted cursor.
@@ -703,11 +703,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // own style is left unchanged, and the copy is disposed once the line
                             // entity has been created.
                             LineStyle highlightCursorLineStyle = new LineStyle(null) { m_color = highLightColor, m_enumAntiAliasing = cursor.m_lineStyle.m_enumAntiAliasing, m_enumJointMitering = cursor.m_lineStyle.m_enumJointMitering, m_enumPattern = cursor.m_lineStyle.m_enumPattern, m_dWidth = cursor.m_lineStyle.m_dWidth, m_iPatternScale = cursor.m_lineStyle.m_iPatternScale };
-                            float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
+                            float fLineXCoord = (float)(cursor.m_rectArea.Left + cursor.m_lineStyle.m_dWidth / 2);
                             RenderPrimitive drawLine = m_rdGDI.CreateLine(
                                 new PointFloat[] {
-                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
-                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
+                                new PointFloat(fLineXCoord, cursor.m_rectArea.Top),
+                                new PointFloat(fLineXCoord, cursor.m_rectArea.Bottom)
                                 }.ToRenderingType()
                                 , true, highlightCursorLineStyle, false);
                             m_rdGDI.DrawPrimitive(drawLine, true);
@@ -751,11 +751,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
                         else
                         {
-                            float fLineXCoord = (float)(cursor.m_rectVerticalLine.Left + cursor.m_lineStyle.m_dWidth / 2);
+                            float fLineXCoord = (float)(cursor.m_rectArea.Left + cursor.m_lineStyle.m_dWidth / 2);
                             RenderPrimitive drawLine = m_rdGDI.CreateLine(
                                 new PointFloat[] {
-                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Top),
-                                new PointFloat(fLineXCoord, cursor.m_rectVerticalLine.Bottom)
+                                new PointFloat(fLineXCoord, cursor.m_rectArea.Top),
+                                new PointFloat(fLineXCoord, cursor.m_rectArea.Bottom)
                                 }.ToRenderingType()
                                 , true, cursor.m_lineStyle, false);
                             m_rdGDI.DrawPrimitive(drawLine, true);

@@ -547,7 +547,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 foreach (LineSeriesCursor lsc in this.m_viewXY.m_listCursors)
                 {
                     // Cursor rectangles start each pass at (-1, -1, 0, 0).
-                    lsc.m_rectVerticalLine = new RectangleRD(-1, -1, 0, 0);
+                    lsc.m_rectArea = new RectangleRD(-1, -1, 0, 0);
                 }
             }
 

@@ -398,7 +398,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 							// of 100.2 with width 3 gives 100.2 - 1.5 + 0.5 = 99.2, which rounds
 							// to 99.
 							float x0 = MathRoutines.RoundToInt( xCoordForCursorLine - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5 );
-							cursor.m_rectVerticalLine = new RectangleRD ( x0, iTop, ( float ) cursor.m_lineStyle.m_dWidth, iHeight );
+							cursor.m_rectArea = new RectangleRD ( x0, iTop, ( float ) cursor.m_lineStyle.m_dWidth, iHeight );
 
 							if ( cursor.m_pointStyle.m_enumShape == Shape.Bitmap )
 							{
@@ -428,8 +428,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 									color = cursor.m_lineStyle.m_color.CalculateGradient( m_colorBlinkGradient, 50 );
 								}
 
-								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
-								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+								float xCenterForCursorLine = ( float ) ( cursor.m_rectArea.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectArea.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectArea.Bottom ) }).ToRenderingType(),
 													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
 								m_rd.DrawWithDrawData( cursor.m_dd );
 								// Mouse hovering highlight
@@ -493,8 +493,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 							else
 							{
 								// No mouse hover
-								float xCenterForCursorLine = ( float ) ( cursor.m_rectVerticalLine.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
-								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectVerticalLine.Bottom ) }).ToRenderingType(),
+								float xCenterForCursorLine = ( float ) ( cursor.m_rectArea.Left + ( cursor.m_lineStyle.m_dWidth / 2d ) );
+								m_rd.MakeLineDrawData( LineDrawDataType.Undefined, ref cursor.m_dd, (new PointFloat [] { new PointFloat ( xCenterForCursorLine, cursor.m_rectArea.Top ), new PointFloat ( xCenterForCursorLine, cursor.m_rectArea.Bottom ) }).ToRenderingType(),
 													   true, ( float ) cursor.m_lineStyle.m_dWidth, (( LinePattern ) cursor.m_lineStyle.m_enumPattern).ToRenderingType(), cursor.m_lineStyle.m_iPatternScale, (( LineAntialias ) cursor.m_lineStyle.m_enumAntiAliasing).ToRenderingType(), cursor.m_lineStyle.m_color.ToArgb(), cursor.m_lineStyle.m_enumJointMitering );
 								m_rd.DrawWithDrawData( cursor.m_dd );
 

@@ -710,8 +710,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_bDraggedByUser)
                 {
-                    iLegendBoxX = legendBox.m_iLeft;
-                    iLegendBoxY = legendBox.m_iTop;
+                    iLegendBoxX = legendBox.mtxgf;
+                    iLegendBoxY = legendBox.mtxge;
                 }
                 else
                 {
@@ -763,8 +763,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else
                 {
-                    iLegendBoxX = legendBox.m_iLeft;
-                    iLegendBoxY = legendBox.m_iTop;
+                    iLegendBoxX = legendBox.mtxgf;
+                    iLegendBoxY = legendBox.mtxge;
                 }
 
                 legendBox.m_offset.m_iX = iLegendBoxX;
@@ -801,15 +801,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                     }
                 }
             }
-            legendBox.m_iLeft = iLegendBoxX;
-            legendBox.m_iTop = iLegendBoxY;
+            legendBox.mtxgf = iLegendBoxX;
+            legendBox.mtxge = iLegendBoxY;
             // Margins are recalculated only when this box changed size since the last pass, which
             // avoids relayout work on every frame.
-            if (legendBox.m_layoutResult.Width != legendBox.m_iPreviousLegendBoxWidth || legendBox.m_layoutResult.Height != legendBox.m_iPreviousLegendBoxHeight)
+            if (legendBox.m_layoutResult.Width != legendBox.mtxgg || legendBox.m_layoutResult.Height != legendBox.mtxgh)
             {
                 this.m_viewXY.FreeAllLegendBoxIconData();
-                legendBox.m_iPreviousLegendBoxWidth = legendBox.m_layoutResult.Width;
-                legendBox.m_iPreviousLegendBoxHeight = legendBox.m_layoutResult.Height;
+                legendBox.mtxgg = legendBox.m_layoutResult.Width;
+                legendBox.mtxgh = legendBox.m_layoutResult.Height;
             }
 
             AxisX dockingXAxis = legendBox.m_axisX;

@@ -1282,8 +1282,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             {
                 if (legendBox.m_bDraggedByUser)
                 {
-                    iLegendBoxX = legendBox.m_iLeft;
-                    iLegendBoxY = legendBox.m_iTop;
+                    iLegendBoxX = legendBox.mtxgf;
+                    iLegendBoxY = legendBox.mtxge;
                 }
                 else
                 {
@@ -1320,8 +1320,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 }
                 else
                 {
-                    iLegendBoxX = legendBox.m_iLeft;
-                    iLegendBoxY = legendBox.m_iTop;
+                    iLegendBoxX = legendBox.mtxgf;
+                    iLegendBoxY = legendBox.mtxge;
                 }
 
                 legendBox.m_offset.X = iLegendBoxX;
@@ -1344,15 +1344,15 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
                 iLegendBoxX = ptOutput.X;
                 iLegendBoxY = ptOutput.Y;
             }
-            legendBox.m_iLeft = iLegendBoxX;
-            legendBox.m_iTop = iLegendBoxY;
+            legendBox.mtxgf = iLegendBoxX;
+            legendBox.mtxge = iLegendBoxY;
             // Size-change handlers run only when the width or height actually differs from the
             // last pass.
-            if (iLayoutWidth != legendBox.m_iPreviousLegendBoxWidth || iLayoutHeight != legendBox.m_iPreviousLegendBoxHeight)
+            if (iLayoutWidth != legendBox.mtxgg || iLayoutHeight != legendBox.mtxgh)
             {
                 legendBox.mtxgw();
-                legendBox.m_iPreviousLegendBoxWidth = iLayoutWidth;
-                legendBox.m_iPreviousLegendBoxHeight = iLayoutHeight;
+                legendBox.mtxgg = iLayoutWidth;
+                legendBox.mtxgh = iLayoutHeight;
             }
         }
 

@@ -20,7 +20,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/LineSeriesCursor.cs: fields this class reads and never declared.
         internal bool m_bPositionSetByDrag;
         internal List<RectangleRD> m_listTrackPointRectangles = new List<RectangleRD>();
-        internal RectangleRD m_rectVerticalLine;
         internal ElvaRo.RenderingEngine.DrawData m_dd;
         #region fields
 

@@ -23,9 +23,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
 	[Description("3D axis base class.")]
 	public class Axis3DBase : AxisBase
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Axes/Axis3DBase.cs: fields this class reads and never declared.
-        internal bool m_bSwitchGridFillOnAxisLast;
-        internal double m_dLastGridFillGridRange;
         #region Fields
 		[NonSerialized]
 		internal global::ElvaRo.RenderingEngine.DrawData m_drawObject1;

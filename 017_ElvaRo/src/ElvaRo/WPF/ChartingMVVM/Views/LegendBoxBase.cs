@@ -24,16 +24,12 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
         internal ColorRD m_colorHighlightSeriesTitle = ColorRD.Yellow;
         internal ColorRD m_colorSeriesTitle = ColorRD.White;
         internal ColorRD m_colorUnits = ColorRD.White;
-        internal int m_iLeft;
         internal int m_iLegendBoxCheckBoxBorderWidth = 1;
         internal int m_iLegendBoxCheckBoxSize = 15;
         // Legend icon size, read by the 018 layout (LegendBoxLayoutCalculator/Utils, first commit: m_iIconSizeWidth) and the chart;
         // declared in no 017/018 piece. 20 px as the WPF flavour's first-commit LegendBoxBase (015 m_iIconWidth = 20; 016 m_iLegendBoxIconWidth/Height).
         internal int m_iIconSizeWidth = 20;
         internal int m_iIconSizeHeight = 20;
-        internal int m_iPreviousLegendBoxHeight;
-        internal int m_iPreviousLegendBoxWidth;
-        internal int m_iTop;
         #region Enums
 
         /// <summary>Scroll bar visibility for LegendBox</summary>

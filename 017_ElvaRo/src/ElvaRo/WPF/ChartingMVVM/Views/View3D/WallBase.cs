@@ -1720,14 +1720,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // A count below one leaves the axis flag untouched and returns its current value.
             if (count < 1) // Gridcount should be at least one at this point.
             {
-                return axis.m_bSwitchGridFillOnAxisLast;
+                return axis.m_bStateFlag;
             }
             else if (count < 2)
             {
                 // Only one grid strip can exist on wall. 
                 // The m_bWallInvertedNormalsX/Y must be calculated using 
                 // one tick/grid strip settings.
-                position = axis.m_dLastGridFillGridRange;
+                position = axis.m_dStateValue;
 
                 double first = 0;
 
@@ -1782,7 +1782,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 }               
 
-                axis.m_bSwitchGridFillOnAxisLast = bRecalculateRequired;
+                axis.m_bStateFlag = bRecalculateRequired;
             
                 return bRecalculateRequired;
             }
@@ -1947,8 +1947,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // The axis flag is stored as the inverse of the returned value, so the axis is marked
             // for recalculation exactly when no strip shift is needed; the grid strip distance is
             // always overwritten with the spacing computed above.
-            axis.m_bSwitchGridFillOnAxisLast = !bRecalculateRequired;
-            axis.m_dLastGridFillGridRange = position;
+            axis.m_bStateFlag = !bRecalculateRequired;
+            axis.m_dStateValue = position;
             return bRecalculateRequired;
         }
 
