@@ -1456,7 +1456,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     }
                 default:
                     // An unknown mode leaves the up vector as it was and is only logged.
-                    Log.Exception("Camera orientation mode unrecognized.");
+                    ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteLineDebug("Camera orientation mode unrecognized.");
                     return;
             }
         }
@@ -1479,7 +1479,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         /// </summary>
         internal void SetHoriz_TargetCoordinate(Double2 newPointerLocation, uint tstamp)
         {
-            DebugLog.Write("Setop drag detected. Pointer relative coordinate is {0}, {1}.", new object[] { newPointerLocation.X, newPointerLocation.Y });
+            ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteFormatDebug("Setop drag detected. Pointer relative coordinate is {0}, {1}.", new object[] { newPointerLocation.X, newPointerLocation.Y });
 
             lastPointerLocation = newPointerLocation;
             originDragLocation = newPointerLocation;
@@ -1723,7 +1723,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
             // unchanged and an error is reported.
             if (perspX == 0)
             {
-                Log.Exception("x pers. projection divisor == zero. matric invalid. !!>");
+                ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteLineDebug("x pers. projection divisor == zero. matric invalid. !!>");
                 HandleChartMessage(MessageSeverity.RecoverableError, MessageType.DrawingOfImageFailed,
                     "There was there was an error causing that 3D View could not be computed. View will be of favor reset.",
                     null, false, null, null);

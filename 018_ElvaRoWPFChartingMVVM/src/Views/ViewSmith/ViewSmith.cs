@@ -200,7 +200,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewSmith
 		{
 			if (m_Axis == null)
 				return 0;
-			DebugTrace.Write(StringTable.Get(61537), m_fDiameterNaturalPx, CalcRadius(zoomFactor, m_Axis), zoomFactor);
+			ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteFormatDebug(StringTable.Get(61537), m_fDiameterNaturalPx, CalcRadius(zoomFactor, m_Axis), zoomFactor);
 			return CalcRadius(zoomFactor, m_Axis);
 		}
 

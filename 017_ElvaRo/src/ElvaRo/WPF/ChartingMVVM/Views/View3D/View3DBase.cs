@@ -1367,7 +1367,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                 ZoomToDataAndLabels();
             else
             {
-                DebugLog.Write(StringTable.Get(44579));
+                ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteZoomToFit3D(StringTable.Get(44579));
 
                 HandleChartMessage(
                     MessageSeverity.Warning,
@@ -1398,7 +1398,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
                     break;
                 default:
                     HandleChartMessage(MessageSeverity.Warning, MessageType.MissingImplementation, StringTable.Get(44725), null, false, null, null);
-                    DebugLog.Write(StringTable.Get(44725));
+                    ElvaRo.WPF.ChartingMVVM.Debug.DiagnosticOutputs.WriteZoomToFit3D(StringTable.Get(44725));
                     break;
             }
         }
