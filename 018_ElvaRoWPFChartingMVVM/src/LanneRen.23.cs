@@ -162,7 +162,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 xMax != series.m_dPointsXAxisMaxPreviousRound ||
                                 (true == isSeriesErrorBarable && null != lineseries && xMax != lineseries.m_dEBXAxisMaxPreviousRound &&
                                 series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 &&
-                                xAxis.m_bScrollingNow))
+                                xAxis.mudct))
                        {
                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling)
                                 {
@@ -259,7 +259,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // there is nothing to shift. Shifted data is merged into
                                         // one DrawData that replaces the list. The list is copied
                                         // first because it is cleared afterwards.
-                                        if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue)
+                                        if (xAxis.mudct && iPrevUpdateLastSampleValueX != Double.MinValue)
                                         {
                                                 if (null != lineseries) {
                                                         // A pixel shift from the previous axis maximum to
@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         series.m_dPointsXAxisMaxPreviousRound) -
                                                                   xAxis.mtyav(xMax);
                                         }
-                                        if (xAxis.m_bScrollingNow &&
+                                        if (xAxis.mudct &&
                                             iPrevUpdateLastSampleValueX != Double.MinValue) {
 
                                                 if (null != lineseries)
@@ -403,7 +403,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // coordinate moved since it was stored.
                                         if (modified2 || isDataDetectionEnabled && series.m_bAddedNaNPoints)
                                         {
-                                                if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue
+                                                if (xAxis.mudct && iPrevUpdateLastSampleValueX != Double.MinValue
                                                     && xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                                                         shiftSeries = xAxis.mtyav(iPrevUpdateLastSampleValueX) - prevUpdateLastSampleX;
 
@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         // sample.
                                                         if (!modified2 && (!hasOverlappingBreaksOnPage || 2 != lp.Length)) {
 
-                                                                if (xAxis.m_bScrollingNow) {
+                                                                if (xAxis.mudct) {
                                                                         series.m_fLinePreviousUpdateCoordX = prevUpdateLastSampleX;
                                                                         series.m_iLinePreviousUpdateLastSampleIndex = prevUpdateLastSampleIndex;
                                                                         series.m_dLinePreviousUpdateLastPointX = iPrevUpdateLastSampleValueX;
@@ -468,7 +468,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                                         if (isScrollingDataShifted) {
                                                                                 float fDrawOpShift = 0;
 
-                                                                                if (xAxis.m_bScrollingNow &&
+                                                                                if (xAxis.mudct &&
                                                                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                                                                                     iPrevUpdateLastSampleValueX != Double.MinValue) {
 
@@ -623,7 +623,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                         // data shifts, by the move of the visible minimum.
                                         // modified3 selects a pure shift instead of a combine
                                         // below.
-                                        if (xAxis.m_bScrollingNow) {
+                                        if (xAxis.mudct) {
                                                 if (xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                                                         shiftSeries = xAxis.mtyav(previousVisibleXMin) -
                                                                       xAxis.mtyav(xMin);
@@ -641,7 +641,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // maximum move. This overrides the earlier values, so all line
                                 // data shifts by the same amount as the error bars. The stored
                                 // coordinates move with it so that later join checks stay valid.
-                                if (createdErrBarDD && xAxis.m_bScrollingNow &&
+                                if (createdErrBarDD && xAxis.mudct &&
                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling &&
                                     iPrevUpdateLastSampleValueX != Double.MinValue) {
                                         shiftSeries = xAxis.mtyav(series.m_dLineXAxisMaxPreviousRound) -
@@ -812,7 +812,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                 optimize = (series.m_pointsOptimization == PointsRenderOptimization.LotsOfPixels);
                                         }
                                         if (modified2) {
-                                                if (xAxis.m_bScrollingNow && iPrevUpdateLastSampleValueX != Double.MinValue &&
+                                                if (xAxis.mudct && iPrevUpdateLastSampleValueX != Double.MinValue &&
                                                     !series.m_bLineVisible &&
                                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
 
@@ -939,14 +939,14 @@ namespace ElvaRo.WPF.ChartingMVVM
                                                         }
                                                 }
                                         }
-                                        else if (xAxis.m_bScrollingNow) {
+                                        else if (xAxis.mudct) {
                                                 // When nothing changed while scrolling, the
                                                 // coordinate of the earlier point is kept for the
                                                 // next round.
                                                 series.m_fPointsPreviousUpdateCoordX = prevUpdateLastSampleX;
                                         }
                                 }
-                                else if (xAxis.m_bScrollingNow) {
+                                else if (xAxis.mudct) {
                                         // When no point data was built, the points shift only if
                                         // there is no visible line. Otherwise the line's shift
                                         // value is reused.
@@ -966,7 +966,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 // The final point shift always comes from the axis maximum move
                                 // and is always rounded to whole pixels, unlike the line, where
                                 // rounding is optional.
-                                if (createdErrBarDD && xAxis.m_bScrollingNow &&
+                                if (createdErrBarDD && xAxis.mudct &&
                                     !series.m_bLineVisible &&
                                     xAxis.m_enumScrollMode == XAxisScrollMode.Scrolling) {
                                         shiftSeries = xAxis.mtyav(series.m_dPointsXAxisMaxPreviousRound) -

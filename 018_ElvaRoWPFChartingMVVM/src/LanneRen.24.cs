@@ -147,8 +147,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			}
 
 			// scrolling keeps changing scale so recalc must be always done
-			if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && axisx.m_bScrollingNow)
-				|| (series.m_dLineXAxisMaxPreviousRound != dXMax && axisx.m_bScrollingNow))
+			if ((series.m_iLinePreviousUpdateLastSampleIndex < series.m_iPointCount - 1 && axisx.mudct)
+				|| (series.m_dLineXAxisMaxPreviousRound != dXMax && axisx.mudct))
 			{
 				// Each new sample or each move of the visible maximum during scrolling shifts the
 				// scale, so the cached data is stale and must be rebuilt.
@@ -199,7 +199,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 				// add breaks to area and lines
 				bool dataBreakingEnabled = series.IsDataBreakingEnabled();
-				if (axisx.m_bScrollingNow
+				if (axisx.mudct
 					&& dLinePreviousUpdateLastPointXRestore != double.MinValue)
 				{
 						// Shift is the current pixel position of the previously last X minus its
@@ -425,7 +425,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							// updated nothing
-							if (axisx.m_bScrollingNow)
+							if (axisx.mudct)
 							{
 								// Nothing was rebuilt, so the stored coordinate goes back to its
 								// snapshot. The next shift is then measured from the same
@@ -474,7 +474,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						{
 							// The points pass computes its own shift only in Scrolling mode, and
 							// only when the line pass did not already compute one.
-							if (axisx.m_bScrollingNow && dLinePreviousUpdateLastPointXRestore != double.MinValue
+							if (axisx.mudct && dLinePreviousUpdateLastPointXRestore != double.MinValue
 								&& !bOldX && axisx.m_enumScrollMode == XAxisScrollMode.Scrolling)
 							{
 								fShiftX = axisx.mtyav(dPointsPreviousUpdateLastPointXRestore, false, null)
@@ -771,7 +771,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						else
 						{
 							// updated nothing
-							if (axisx.m_bScrollingNow)
+							if (axisx.mudct)
 							{
 								// Nothing was rebuilt, so the stored points coordinate is restored
 								// from its snapshot.
@@ -783,7 +783,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 			} // update needed for current page
 			else
 			{
-				if (axisx.m_bScrollingNow)
+				if (axisx.mudct)
 				{
 					if (axisx.m_enumScrollMode == XAxisScrollMode.Scrolling)
 					{

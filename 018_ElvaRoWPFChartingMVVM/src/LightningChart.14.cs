@@ -894,7 +894,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     fMove = amxyr(series, fMove);
                 }
-                // zeroMove is set whenever the axis has anfib and no rebuild happened, even
+                // zeroMove is set whenever the axis has mudct and no rebuild happened, even
                 // outside scrolling mode.
                 zeroMove = true;
             }

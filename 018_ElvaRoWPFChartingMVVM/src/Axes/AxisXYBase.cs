@@ -172,9 +172,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
         [NonSerialized]
         internal bool m_bDontUpdateOnPan;
 
-        [NonSerialized]
-        internal bool m_bScrollingNow;
-
         /// <summary>
         /// Range that a zoom revert returns to.
         /// </summary>

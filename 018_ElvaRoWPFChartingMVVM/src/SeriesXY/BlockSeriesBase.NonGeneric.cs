@@ -1090,7 +1090,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         {
                             // Outside sweeping mode, a newest bin that ends before the last
                             // visible sample also forces a rebuild.
-                            if (!m_axisX.m_bScrollingNow && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
+                            if (!m_axisX.mudct && !m_bPointsAddedSinceCursorResolverFullUpdate && m_axisX.m_enumScrollMode != XAxisScrollMode.Sweeping)
                             {
                                 int lastIndex = FindBlockForX(maxX, out blockIndex, out indexInBlock);
                                 double dLastX = GetSeriesXFromIndex(lastIndex);
