@@ -59,7 +59,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 // though no hit test claimed it.
                 if (m_mousedObject.Item == null && m_chart.ChartManager != null)
                 {
-                    SeriesBaseXY interactiveSeries = m_chart.ChartManager.m_seriesUnderDragging;
+                    SeriesBaseXY interactiveSeries = m_chart.ChartManager.seriesUnderDragging;
                     if (eventArguments.IsButtonPressed(UserInteractiveDeviceButton.Primary) && interactiveSeries != null)
                     {
                         m_mousedObject.Item = interactiveSeries;

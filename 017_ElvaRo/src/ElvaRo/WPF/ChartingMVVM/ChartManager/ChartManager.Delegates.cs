@@ -12,8 +12,6 @@ namespace ElvaRo.WPF.ChartingMVVM.ChartManager
 {
 	public partial class ChartManager
 	{
-		// Joined from 016_ElvaRo/src/WPF/BindableCharting/ChartManager/ChartManager.cs: fields this class reads and never declared.
-		internal SeriesBaseXY m_seriesUnderDragging;
 		#region Delegates
 		
 		#region Series dragging & dropping
