@@ -356,13 +356,13 @@ namespace ElvaRo.WPF.ChartingMVVM
             if (m_chartType == ActiveView.ViewXY && m_viewXY != null && m_viewXY.m_zoomPanOptions != null && m_viewXY.m_zoomPanOptions.m_autoYFit != null)
             {
                 bool bOldEn = m_viewXY.m_zoomPanOptions.m_autoYFit.m_bEnabled;
-                bool bOldTimerEn = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit.m_timerAutoFit);
+                bool bOldTimerEn = ChartTools.IsTimerEnabled(m_viewXY.m_zoomPanOptions.m_autoYFit._timer);
 
                 // Brings the timer in line with the flag: it is stopped when the flag is off, and
                 // restarted through the Enabled property when the flag is on.
                 if (!bOldEn && bOldTimerEn)
                 {
-                    m_viewXY.m_zoomPanOptions.m_autoYFit.m_timerAutoFit.Stop();
+                    m_viewXY.m_zoomPanOptions.m_autoYFit._timer.Stop();
                 }
                 else if (!bOldTimerEn && bOldEn)
                 {

@@ -10,8 +10,6 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
     /// </summary>
     public partial class AutoYFit
     {
-        // Joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/AutoYFit.cs: fields this class reads and never declared.
-        internal DispatcherTimer m_timerAutoFit;
         /// <summary>
         /// Creates the timer only once, so a repeated call never adds a second Tick handler.
         /// </summary>
