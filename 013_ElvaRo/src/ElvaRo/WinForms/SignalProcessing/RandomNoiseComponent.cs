@@ -66,9 +66,8 @@ namespace ElvaRo.WinForms.SignalProcessing
             set
             {
                 this.m_dAmplitude = value;
-                // This setter marks the component modified but raises no PropertyChanged event.
-                // The next Offset or Enabled change reports the new amplitude.
                 this.m_bIsModified = true;
+                OnChange();
             }
         }
 
@@ -135,8 +134,7 @@ namespace ElvaRo.WinForms.SignalProcessing
             return dValue;
         }
         /// <summary>
-        /// The event snapshot includes the current amplitude, even though amplitude changes alone
-        /// do not raise it.
+        /// The event snapshot includes the current amplitude.
         /// </summary>
         private void OnChange()
         {
