@@ -124,15 +124,17 @@ namespace TordeZo.Media
             }
             
 
-            // The output never claims more data than the source data chunk holds.
-            if (waveFile.DataLength < dataLength)
-                dataLength = waveFile.DataLength;
+            // The output never claims more data than the source data chunk holds after the start.
+            if (waveFile.DataLength - (sourceReader.BaseStream.Position - waveFile.DataPosition) < dataLength)
+                dataLength = waveFile.DataLength - (sourceReader.BaseStream.Position - waveFile.DataPosition);
 
             // Alter header         
             if (Encoding.ASCII.GetString(header, 0, 4) != "RIFF")
                 throw new ArgumentException("Not a wav file.");
             if (Encoding.ASCII.GetString(header, 8, 4) != "WAVE")
                 throw new ArgumentException("Not a wav file - RIFF format not 'WAVE'.");
+            // The RIFF size counts everything after its own 8 bytes: the header and the new data.
+            BitConverter.GetBytes((int)(header.Length + dataLength - 8)).CopyTo(header, 4);
 
             // The header copy is walked chunk by chunk after the 12-byte RIFF/WAVE preamble to
             // patch fields in place.

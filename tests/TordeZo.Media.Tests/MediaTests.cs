@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace TordeZo.Media.Tests
@@ -123,6 +124,20 @@ namespace TordeZo.Media.Tests
                 Assert.Equal(1000 / 8388608f, frame.Buffer[0]);
                 Assert.Equal(1999 / 8388608f, frame.Buffer[999]);
             }
+        }
+
+        [Fact]
+        public void ExportOfASliceRunningPastTheEndStopsThereAndSizesTheRiffChunk()
+        {
+            string input = WavBuilder.Write(WavBuilder.Build(1, 1, 1000, 3, 24, WavBuilder.Pcm24(Enumerable.Range(0, 3000).ToArray()), "slice", "2026-01-01", 0));
+            string output = Path.ChangeExtension(input, ".out.wav");
+            var start = new DateTime(2026, 1, 1, 0, 0, 2, 500);
+            Assert.True(Task.Run(() => new WaveExporter().Export(input, start, start.AddSeconds(1), 0, output, 0)).Wait(10000));
+
+            byte[] bytes = File.ReadAllBytes(output);
+            Assert.Equal(bytes.Length - 8, BitConverter.ToInt32(bytes, 4));
+            Assert.Equal(1500, BitConverter.ToInt32(bytes, bytes.Length - 1504));
+            Assert.Equal(WavBuilder.Pcm24(Enumerable.Range(2500, 500).ToArray()), bytes.Skip(bytes.Length - 1500));
         }
 
         [Fact]
