@@ -138,6 +138,8 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
                 Assert.True(Host.Until(() => stopped));
             }
             lock (blocks)
+                Assert.Equal(blocks.Count, blocks.Distinct().Count()); // each block is raised once
+            lock (blocks)
                 Assert.All(blocks, b =>
                 {
                     Assert.Equal(2, b.Samples.Length);

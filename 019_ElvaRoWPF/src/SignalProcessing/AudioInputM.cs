@@ -118,7 +118,6 @@ namespace ElvaRo.WPF.SignalProcessing
             // Registers for weak events that update m_iAlfErrorLevel.
             CustomWeakEventManager.AddListener(this);
             m_dataBuffer = new AudioInputDataBuffer();
-            m_dataBuffer.DataGenerated += m_dataBuffer_DataGenerated;
             DataGenerated = null;
             Started = null;
             Stopped = null;
@@ -262,8 +261,7 @@ namespace ElvaRo.WPF.SignalProcessing
                 int num2 = 0;
                 bool flag = false;
                 object lockObject = m_dataBuffer.m_lockObject;
-                // m_dataBuffer_DataGenerated is also subscribed in the constructor, so each run
-                // adds it a second time and it is removed again at the end of the run.
+                // Subscribed for the run only; removed again at its end.
                 m_dataBuffer.DataGenerated += m_dataBuffer_DataGenerated;
                 if (!m_dataBuffer.Start(m_captureBuffer.Capabilities.BufferBytes))
                 {

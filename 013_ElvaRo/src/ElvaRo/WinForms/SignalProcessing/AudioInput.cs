@@ -203,9 +203,6 @@ namespace ElvaRo.WinForms.SignalProcessing
             customDataReceiver = new Action<object, CustomDataEventArgs>(MethodsCustomDataEventReceiver);
             CustomWeakEventAggregator.Subscribe(customDataReceiver);
             saveDataForFFTp = new AudioSampleCollector();
-            // This subscription exists from construction on. OnCapturing adds and removes a
-            // further subscription of the same handler around each capture session.
-            saveDataForFFTp.DataGenerated += new DataGeneratedEventHandler(MethodsForStreamerEventHandlerOnDataGeneratedp);
             dataGenerated = null;
             started = null;
             stopped = null;
