@@ -55,11 +55,11 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
                 Assert.Equal(0.5 * 512, power[2 * 16 + 1], 6);
                 Assert.Equal(0, power[2 * 15 + 1], 6);
 
-                // windows of 1024 at half overlap: at 0 and 512, summed
+                // windows of 1024 at half overlap: at 0, 512 and 1024, summed
                 Assert.True(calculator.PowerSpectrumOverlapped(sine, 1024, 50, out double[] sum, out int processed));
                 Assert.Equal(1024, sum.Length);
                 Assert.Equal(2047, processed);
-                Assert.Equal(2 * 0.5 * 512, sum[2 * 16 + 1], 6);
+                Assert.Equal(3 * 0.5 * 512, sum[2 * 16 + 1], 6);
 
                 float[] single = sine.Select(v => (float)v).ToArray();
                 Assert.True(calculator.CalculateForward(single, out float[] forward));

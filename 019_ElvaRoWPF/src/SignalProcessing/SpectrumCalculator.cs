@@ -207,7 +207,7 @@ namespace ElvaRo.WPF.SignalProcessing
         // Magnitudes are added into fftData across windows, not averaged.
         m_oMKLObject.Math().VectorAdd(fftLen, sampleOut, fftData, fftData);
 
-        i += fftLen;
+        i = o + fftLen - 1;
         o += jump;
       }
 
@@ -284,7 +284,7 @@ namespace ElvaRo.WPF.SignalProcessing
         sampleOut = m_oMKLObject.Math().VectorAbs(fftLen, sampleOut);
         m_oMKLObject.Math().VectorAdd(fftLen, sampleOut, fftData, fftData);
 
-        i += fftLen;
+        i = o + fftLen - 1;
         o += jump;
       }
 

@@ -221,9 +221,9 @@ namespace ElvaRo.WinForms.SignalProcessing
             int sampleNum = -1;
             int lastSampleIndex = 0;
 
-            // The loop stops on sampleNum, which grows by a whole window per pass, not on the read
-            // position. Example: 2048 samples, order 1024, 50% gives two windows (at 0 and 512)
-            // and processedSampleCount 2047.
+            // The loop stops on sampleNum, the index of the last sample read. Example: 2048
+            // samples, order 1024, 50% gives three windows (at 0, 512 and 1024) and
+            // processedSampleCount 2047.
             while (sampleNum < (sampleCount - 1))
             {
                 if (lastSampleIndex > (sampleCount - order))
@@ -245,11 +245,11 @@ namespace ElvaRo.WinForms.SignalProcessing
                 // Adds in place into fftData, which starts as zeros of length order.
                 m_mkl.Math().VectorAdd(order, resFFTData, fftData, fftData);
 
-                sampleNum += order;
+                sampleNum = lastSampleIndex + order - 1;
                 lastSampleIndex += allSamplesCount;
             }
 
-            // After n windows this is n * order - 1, not the number of distinct samples read.
+            // The index of the last sample read.
             processedSampleCount = sampleNum;
 
 
@@ -340,7 +340,7 @@ namespace ElvaRo.WinForms.SignalProcessing
 
                 m_mkl.Math().VectorAdd(order, resFFTData, fftData, fftData);
 
-                sampleNum += order;
+                sampleNum = lastSampleIndex + order - 1;
                 lastSampleIndex += allSamplesCount;
             }
 
