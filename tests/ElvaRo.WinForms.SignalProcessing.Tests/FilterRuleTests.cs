@@ -50,6 +50,18 @@ namespace ElvaRo.WinForms.SignalProcessing.Tests
             Assert.Equal(new[] { 0.5, 0.25, 0.125 }, y);
         }
 
+        [Fact]
+        public void IirSetFactorsTakesNumeratorsThenDenominatorsInOneArray()
+        {
+            double[] b = { -0.010554729811666, 0.021109459623333, -0.010554729811666 };
+            double[] a = { 1, -1.981297826304409, 0.981743876282062 };
+            var iir = BehindGate.Filter(new IIRFilter());
+            iir.SetFactors(b.Concat(a).ToArray(), -10000, 10000);
+            double[] x = Enumerable.Range(0, 50).Select(i => i % 7 - 3.0).ToArray();
+            Assert.True(iir.FilterData(x, out double[] y));
+            Assert.Equal(Reference(b, a, x), y.Select(v => Math.Round(v, 12)));
+        }
+
         /// <summary>Matlab's filter(b, a, x) with a(1) = 1, rounded to 12 places.</summary>
         private static double[] Reference(double[] b, double[] a, double[] x)
         {

@@ -116,12 +116,15 @@ namespace ElvaRo.WinForms.SignalProcessing
                     this.factorsA = new double[this.countfactorsA];
                     for (int inx = 0; inx < this.countfactorsA; inx++)
                         this.factorsA[inx] = filterNumsAndDenoms[inx];
-                    // This path does not update numOrder, denOrder, gain or the taps. FilterSample
-                    // keeps using the orders from the field defaults or from an earlier
-                    // SetABFactors.
                     this.factorsB = new double[this.countfactorsA];
                     for (int inx = 0; inx < this.countfactorsA; inx++)
                         this.factorsB[inx] = filterNumsAndDenoms[inx + this.countfactorsA];
+                    // The gain is inside the numerators here; the orders and taps are set as
+                    // SetABFactors sets them.
+                    this.gain = 1;
+                    numOrder = this.factorsA.Length - 1;
+                    denOrder = this.factorsB.Length - 1;
+                    this.Reset();
                 }
             }
             else
@@ -316,8 +319,7 @@ namespace ElvaRo.WinForms.SignalProcessing
         private int countfactorsB;
 
         /// <summary>
-        /// These defaults fit order 4 with 5 taps. They only matter if FilterSample runs after
-        /// SetFactors, which does not resize them.
+        /// These defaults fit order 4 with 5 taps, until SetFactors or SetABFactors sets them.
         /// </summary>
         private double[] FilterXTap = new double[5];
         private double[] FilterYTap = new double[5];
