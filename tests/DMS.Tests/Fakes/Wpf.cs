@@ -1,5 +1,5 @@
-// Test fakes for the few WPF members that 003's ExportOfflineJobs names; WPF does not run under
-// Mono. The dispatcher runs each action at once on the calling thread.
+// Test fakes for the few WPF members that 003's ExportOfflineJobs and dmslib's DB name; WPF does
+// not run under Mono. The dispatcher runs each action at once on the calling thread.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -55,6 +55,17 @@ namespace dct
     public class LngDictionary
     {
         public string Translate(string key) => key;
+
+        public string ExcludeTranslation(string translations, string defaultText) => defaultText;
+    }
+}
+
+namespace dmslib
+{
+    /// <summary>Says no to the question of dmslib's DB.</summary>
+    public static class MyMessageBox
+    {
+        public static bool ShowWindow(System.Windows.Window owner, string text, string title) => false;
     }
 }
 
