@@ -1417,7 +1417,7 @@ namespace ElvaRo.WinForms.Trader
             this.CandleTypeMenuItem.Name = "CandleTypeMenuItem";
             this.CandleTypeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CandleTypeMenuItem.Size = new System.Drawing.Size(126, 22);
-            this.CandleTypeMenuItem.Text = "candle bars";
+            this.CandleTypeMenuItem.Text = "Candlesticks";
             this.CandleTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.CandleTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
@@ -1428,7 +1428,7 @@ namespace ElvaRo.WinForms.Trader
             this.BarTypeMenuItem.Name = "BarTypeMenuItem";
             this.BarTypeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.BarTypeMenuItem.Size = new System.Drawing.Size(126, 22);
-            this.BarTypeMenuItem.Text = "ohlc bars";
+            this.BarTypeMenuItem.Text = "Bar OHLC";
             this.BarTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.BarTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
@@ -1439,7 +1439,7 @@ namespace ElvaRo.WinForms.Trader
             this.LineTypeMenuItem.Name = "LineTypeMenuItem";
             this.LineTypeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.LineTypeMenuItem.Size = new System.Drawing.Size(126, 22);
-            this.LineTypeMenuItem.Text = "line bars";
+            this.LineTypeMenuItem.Text = "Filled line";
             this.LineTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.LineTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
@@ -1450,7 +1450,7 @@ namespace ElvaRo.WinForms.Trader
             this.MountainTypeMenuItem.Name = "MountainTypeMenuItem";
             this.MountainTypeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.MountainTypeMenuItem.Size = new System.Drawing.Size(126, 22);
-            this.MountainTypeMenuItem.Text = "mountain bars";
+            this.MountainTypeMenuItem.Text = "Mountain";
             this.MountainTypeMenuItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.MountainTypeMenuItem.Click += new System.EventHandler(this.ChartTypes_ItemClick);
             //
@@ -1512,7 +1512,7 @@ namespace ElvaRo.WinForms.Trader
             this.TurquoiseHexagonItem.Name = "TurquoiseHexagonItem";
             this.TurquoiseHexagonItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TurquoiseHexagonItem.Size = new System.Drawing.Size(174, 22);
-            this.TurquoiseHexagonItem.Text = "turquoise hexagon";
+            this.TurquoiseHexagonItem.Text = "Turquoise hexagon";
             this.TurquoiseHexagonItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.TurquoiseHexagonItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1525,7 +1525,7 @@ namespace ElvaRo.WinForms.Trader
             this.MagmaItem.Name = "MagmaItem";
             this.MagmaItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.MagmaItem.Size = new System.Drawing.Size(174, 22);
-            this.MagmaItem.Text = "magma";
+            this.MagmaItem.Text = "Magma";
             this.MagmaItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.MagmaItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1538,7 +1538,7 @@ namespace ElvaRo.WinForms.Trader
             this.AurorasItem.Name = "AurorasItem";
             this.AurorasItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.AurorasItem.Size = new System.Drawing.Size(174, 22);
-            this.AurorasItem.Text = "aurorasborialis";
+            this.AurorasItem.Text = "Auroras";
             this.AurorasItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.AurorasItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1551,7 +1551,7 @@ namespace ElvaRo.WinForms.Trader
             this.BrushedMetalItem.Name = "BrushedMetalItem";
             this.BrushedMetalItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.BrushedMetalItem.Size = new System.Drawing.Size(174, 22);
-            this.BrushedMetalItem.Text = "brushedmetal";
+            this.BrushedMetalItem.Text = "Brushed Metal";
             this.BrushedMetalItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.BrushedMetalItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1564,7 +1564,7 @@ namespace ElvaRo.WinForms.Trader
             this.RedCarbonItem.Name = "RedCarbonItem";
             this.RedCarbonItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.RedCarbonItem.Size = new System.Drawing.Size(174, 22);
-            this.RedCarbonItem.Text = "redcarbon";
+            this.RedCarbonItem.Text = "Red carbon";
             this.RedCarbonItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.RedCarbonItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1577,7 +1577,7 @@ namespace ElvaRo.WinForms.Trader
             this.PaperItem.Name = "PaperItem";
             this.PaperItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PaperItem.Size = new System.Drawing.Size(174, 22);
-            this.PaperItem.Text = "paper";
+            this.PaperItem.Text = "Paper";
             this.PaperItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.PaperItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1590,7 +1590,7 @@ namespace ElvaRo.WinForms.Trader
             this.CyberSpaceItem.Name = "CyberSpaceItem";
             this.CyberSpaceItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CyberSpaceItem.Size = new System.Drawing.Size(174, 22);
-            this.CyberSpaceItem.Text = "cyberspace";
+            this.CyberSpaceItem.Text = "CyberSpace";
             this.CyberSpaceItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.CyberSpaceItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1603,7 +1603,7 @@ namespace ElvaRo.WinForms.Trader
             this.WallItem.Name = "WallItem";
             this.WallItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.WallItem.Size = new System.Drawing.Size(174, 22);
-            this.WallItem.Text = "welcometothewall";
+            this.WallItem.Text = "Wall";
             this.WallItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.WallItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1616,7 +1616,7 @@ namespace ElvaRo.WinForms.Trader
             this.DarkItem.Name = "DarkItem";
             this.DarkItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.DarkItem.Size = new System.Drawing.Size(174, 22);
-            this.DarkItem.Text = "dark";
+            this.DarkItem.Text = "Dark";
             this.DarkItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.DarkItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1629,7 +1629,7 @@ namespace ElvaRo.WinForms.Trader
             this.WhiteItem.Name = "WhiteItem";
             this.WhiteItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.WhiteItem.Size = new System.Drawing.Size(174, 22);
-            this.WhiteItem.Text = "white plaster";
+            this.WhiteItem.Text = "White";
             this.WhiteItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.WhiteItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1642,7 +1642,7 @@ namespace ElvaRo.WinForms.Trader
             this.TurquoiseItem.Name = "TurquoiseItem";
             this.TurquoiseItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TurquoiseItem.Size = new System.Drawing.Size(174, 22);
-            this.TurquoiseItem.Text = "turquoise";
+            this.TurquoiseItem.Text = "Turquoise";
             this.TurquoiseItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.TurquoiseItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1655,7 +1655,7 @@ namespace ElvaRo.WinForms.Trader
             this.AcidGreenItem.Name = "AcidGreenItem";
             this.AcidGreenItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.AcidGreenItem.Size = new System.Drawing.Size(174, 22);
-            this.AcidGreenItem.Text = "acidgreen";
+            this.AcidGreenItem.Text = "Acid green";
             this.AcidGreenItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.AcidGreenItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1668,7 +1668,7 @@ namespace ElvaRo.WinForms.Trader
             this.RedItem.Name = "RedItem";
             this.RedItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.RedItem.Size = new System.Drawing.Size(174, 22);
-            this.RedItem.Text = "red";
+            this.RedItem.Text = "Red";
             this.RedItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.RedItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1681,7 +1681,7 @@ namespace ElvaRo.WinForms.Trader
             this.YellowItem.Name = "YellowItem";
             this.YellowItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.YellowItem.Size = new System.Drawing.Size(174, 22);
-            this.YellowItem.Text = "yellow";
+            this.YellowItem.Text = "Deep yellow";
             this.YellowItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.YellowItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1694,7 +1694,7 @@ namespace ElvaRo.WinForms.Trader
             this.BlueItem.Name = "BlueItem";
             this.BlueItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.BlueItem.Size = new System.Drawing.Size(174, 22);
-            this.BlueItem.Text = "blue matata";
+            this.BlueItem.Text = "Blue";
             this.BlueItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.BlueItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1707,7 +1707,7 @@ namespace ElvaRo.WinForms.Trader
             this.SilverItem.Name = "SilverItem";
             this.SilverItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.SilverItem.Size = new System.Drawing.Size(174, 22);
-            this.SilverItem.Text = "silver";
+            this.SilverItem.Text = "Silver";
             this.SilverItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.SilverItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1720,7 +1720,7 @@ namespace ElvaRo.WinForms.Trader
             this.EmeraldItem.Name = "EmeraldItem";
             this.EmeraldItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.EmeraldItem.Size = new System.Drawing.Size(174, 22);
-            this.EmeraldItem.Text = "emeraldcity";
+            this.EmeraldItem.Text = "Emerald";
             this.EmeraldItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.EmeraldItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1733,7 +1733,7 @@ namespace ElvaRo.WinForms.Trader
             this.PurpleItem.Name = "PurpleItem";
             this.PurpleItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PurpleItem.Size = new System.Drawing.Size(174, 22);
-            this.PurpleItem.Text = "purpleblueness";
+            this.PurpleItem.Text = "Purple";
             this.PurpleItem.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
             this.PurpleItem.Click += new System.EventHandler(this.ColorMenu_ItemClick);
             //
@@ -1801,7 +1801,7 @@ namespace ElvaRo.WinForms.Trader
             this.ArrowMenuItem.Name = "ArrowMenuItem";
             this.ArrowMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ArrowMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.ArrowMenuItem.Text = "Arrow Annotation";
+            this.ArrowMenuItem.Text = "Arrow";
             this.ArrowMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // CrossLineMenuItem
@@ -1810,7 +1810,7 @@ namespace ElvaRo.WinForms.Trader
             this.CrossLineMenuItem.Name = "CrossLineMenuItem";
             this.CrossLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CrossLineMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.CrossLineMenuItem.Text = "Cross Line";
+            this.CrossLineMenuItem.Text = "Cross line";
             this.CrossLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // CycleLinesMenuItem
@@ -1819,7 +1819,7 @@ namespace ElvaRo.WinForms.Trader
             this.CycleLinesMenuItem.Name = "CycleLinesMenuItem";
             this.CycleLinesMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.CycleLinesMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.CycleLinesMenuItem.Text = "Cycle Lines";
+            this.CycleLinesMenuItem.Text = "Cycle lines";
             this.CycleLinesMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // DateRangeMenuItem
@@ -1828,7 +1828,7 @@ namespace ElvaRo.WinForms.Trader
             this.DateRangeMenuItem.Name = "DateRangeMenuItem";
             this.DateRangeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.DateRangeMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.DateRangeMenuItem.Text = "Date Range";
+            this.DateRangeMenuItem.Text = "Date range";
             this.DateRangeMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // ElliotWaveMenuItem
@@ -1837,7 +1837,7 @@ namespace ElvaRo.WinForms.Trader
             this.ElliotWaveMenuItem.Name = "ElliotWaveMenuItem";
             this.ElliotWaveMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ElliotWaveMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.ElliotWaveMenuItem.Text = "Elliot Wave";
+            this.ElliotWaveMenuItem.Text = "Elliott wave";
             this.ElliotWaveMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // EllipseMenuItem
@@ -1846,7 +1846,7 @@ namespace ElvaRo.WinForms.Trader
             this.EllipseMenuItem.Name = "EllipseMenuItem";
             this.EllipseMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.EllipseMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.EllipseMenuItem.Text = "Ellipse Annotation";
+            this.EllipseMenuItem.Text = "Ellipse";
             this.EllipseMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboArcMenuItem
@@ -1856,7 +1856,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboArcMenuItem.Name = "FiboArcMenuItem";
             this.FiboArcMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboArcMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FiboArcMenuItem.Text = "Fibonacci Arc";
+            this.FiboArcMenuItem.Text = "Fibonacci arc";
             this.FiboArcMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboExtensionMenuItem
@@ -1865,7 +1865,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboExtensionMenuItem.Name = "FiboExtensionMenuItem";
             this.FiboExtensionMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboExtensionMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FiboExtensionMenuItem.Text = "Fibonacci Extension";
+            this.FiboExtensionMenuItem.Text = "Fibonacci extension";
             this.FiboExtensionMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboFanMenuItem
@@ -1875,7 +1875,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboFanMenuItem.Name = "FiboFanMenuItem";
             this.FiboFanMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboFanMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FiboFanMenuItem.Text = "Fibonacci Fan";
+            this.FiboFanMenuItem.Text = "Fibonacci fan";
             this.FiboFanMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboRetracementsMenuItem
@@ -1885,7 +1885,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboRetracementsMenuItem.Name = "FiboRetracementsMenuItem"; 
             this.FiboRetracementsMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboRetracementsMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FiboRetracementsMenuItem.Text = "Fibonacci Retracements";
+            this.FiboRetracementsMenuItem.Text = "Fibonacci retracement";
             this.FiboRetracementsMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FiboTimeZonesMenuItem
@@ -1894,7 +1894,7 @@ namespace ElvaRo.WinForms.Trader
             this.FiboTimeZonesMenuItem.Name = "FiboTimeZonesMenuItem";
             this.FiboTimeZonesMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FiboTimeZonesMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FiboTimeZonesMenuItem.Text = "Fibonacci Time Zones";
+            this.FiboTimeZonesMenuItem.Text = "Fibonacci time zones";
             this.FiboTimeZonesMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FlatTopBottomMenuItem
@@ -1903,7 +1903,7 @@ namespace ElvaRo.WinForms.Trader
             this.FlatTopBottomMenuItem.Name = "FlatTopBottomMenuItem";
             this.FlatTopBottomMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FlatTopBottomMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FlatTopBottomMenuItem.Text = "Flat Top Bottom";
+            this.FlatTopBottomMenuItem.Text = "Flat top bottom";
             this.FlatTopBottomMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // FreehandAnnoMenuItem
@@ -1913,7 +1913,7 @@ namespace ElvaRo.WinForms.Trader
             this.FreehandAnnoMenuItem.Name = "FreehandAnnoMenuItem";
             this.FreehandAnnoMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.FreehandAnnoMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.FreehandAnnoMenuItem.Text = "Freehand Annotation";
+            this.FreehandAnnoMenuItem.Text = "Freehand annotation";
             this.FreehandAnnoMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HeadAndShouldersMenuItem
@@ -1922,7 +1922,7 @@ namespace ElvaRo.WinForms.Trader
             this.HeadAndShouldersMenuItem.Name = "HeadAndShouldersMenuItem";
             this.HeadAndShouldersMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HeadAndShouldersMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.HeadAndShouldersMenuItem.Text = "Head and Shoulders";
+            this.HeadAndShouldersMenuItem.Text = "Head and shoulders";
             this.HeadAndShouldersMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HorizontalLineMenuItem
@@ -1931,7 +1931,7 @@ namespace ElvaRo.WinForms.Trader
             this.HorizontalLineMenuItem.Name = "HorizontalLineMenuItem";
             this.HorizontalLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HorizontalLineMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.HorizontalLineMenuItem.Text = "Horizontal Line";
+            this.HorizontalLineMenuItem.Text = "Horizontal line";
             this.HorizontalLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // HorizontalRayMenuItem
@@ -1940,7 +1940,7 @@ namespace ElvaRo.WinForms.Trader
             this.HorizontalRayMenuItem.Name = "HorizontalRayMenuItem";
             this.HorizontalRayMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.HorizontalRayMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.HorizontalRayMenuItem.Text = "Horizontal Ray";
+            this.HorizontalRayMenuItem.Text = "Horizontal ray";
             this.HorizontalRayMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // LinearRegressionMenuItem
@@ -1949,7 +1949,7 @@ namespace ElvaRo.WinForms.Trader
             this.LinearRegressionMenuItem.Name = "LinearRegressionMenuItem";
             this.LinearRegressionMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.LinearRegressionMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.LinearRegressionMenuItem.Text = "Linear Regression";
+            this.LinearRegressionMenuItem.Text = "Linear regression channel";
             this.LinearRegressionMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // ParallelChannelMenuItem
@@ -1958,7 +1958,7 @@ namespace ElvaRo.WinForms.Trader
             this.ParallelChannelMenuItem.Name = "ParallelChannelMenuItem";
             this.ParallelChannelMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.ParallelChannelMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.ParallelChannelMenuItem.Text = "Parallel Channel";
+            this.ParallelChannelMenuItem.Text = "Parallel channel";
             this.ParallelChannelMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // PitchforkMenuItem
@@ -1976,7 +1976,7 @@ namespace ElvaRo.WinForms.Trader
             this.PlainTextMenuItem.Name = "PlainTextMenuItem";
             this.PlainTextMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PlainTextMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.PlainTextMenuItem.Text = "Plain Text";
+            this.PlainTextMenuItem.Text = "Plain text";
             this.PlainTextMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // PriceRangeMenuItem
@@ -1985,7 +1985,7 @@ namespace ElvaRo.WinForms.Trader
             this.PriceRangeMenuItem.Name = "PriceRangeMenuItem";
             this.PriceRangeMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.PriceRangeMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.PriceRangeMenuItem.Text = "Price Range";
+            this.PriceRangeMenuItem.Text = "Price range";
             this.PriceRangeMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // RectangleMenuItem
@@ -1994,7 +1994,7 @@ namespace ElvaRo.WinForms.Trader
             this.RectangleMenuItem.Name = "RectangleMenuItem";
             this.RectangleMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.RectangleMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.RectangleMenuItem.Text = "Rectangle Annotation";
+            this.RectangleMenuItem.Text = "Rectangle";
             this.RectangleMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // SineWaveMenuItem
@@ -2003,7 +2003,7 @@ namespace ElvaRo.WinForms.Trader
             this.SineWaveMenuItem.Name = "SineWaveMenuItem";
             this.SineWaveMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.SineWaveMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.SineWaveMenuItem.Text = "Sine Wave";
+            this.SineWaveMenuItem.Text = "Sine wave";
             this.SineWaveMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TextBoxMenuItem
@@ -2012,7 +2012,7 @@ namespace ElvaRo.WinForms.Trader
             this.TextBoxMenuItem.Name = "TextBoxMenuItem";
             this.TextBoxMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TextBoxMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.TextBoxMenuItem.Text = "Text Box Annotation";
+            this.TextBoxMenuItem.Text = "Text box";
             this.TextBoxMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TrendLineMenuItem
@@ -2021,7 +2021,7 @@ namespace ElvaRo.WinForms.Trader
             this.TrendLineMenuItem.Name = "TrendLineMenuItem";
             this.TrendLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TrendLineMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.TrendLineMenuItem.Text = "Trend Line";
+            this.TrendLineMenuItem.Text = "Trend line";
             this.TrendLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TriangleMenuItem
@@ -2030,7 +2030,7 @@ namespace ElvaRo.WinForms.Trader
             this.TriangleMenuItem.Name = "TriangleMenuItem";
             this.TriangleMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.TriangleMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.TriangleMenuItem.Text = "Triangle Annotation";
+            this.TriangleMenuItem.Text = "Triangle";
             this.TriangleMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // VerticalLineMenuItem
@@ -2039,7 +2039,7 @@ namespace ElvaRo.WinForms.Trader
             this.VerticalLineMenuItem.Name = "VerticalLineMenuItem";
             this.VerticalLineMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.VerticalLineMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.VerticalLineMenuItem.Text = "Vertical Line";
+            this.VerticalLineMenuItem.Text = "Vertical line";
             this.VerticalLineMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // XABCDPatternMenuItem
@@ -2048,7 +2048,7 @@ namespace ElvaRo.WinForms.Trader
             this.XABCDPatternMenuItem.Name = "XABCDPatternMenuItem";
             this.XABCDPatternMenuItem.RightToLeft = System.Windows.Forms.RightToLeft.No;
             this.XABCDPatternMenuItem.Size = new System.Drawing.Size(200, 22);
-            this.XABCDPatternMenuItem.Text = "XABCD Pattern";
+            this.XABCDPatternMenuItem.Text = "XABCD pattern";
             this.XABCDPatternMenuItem.Click += new System.EventHandler(this.CreateDrawingTool);
             //
             // TradingChart

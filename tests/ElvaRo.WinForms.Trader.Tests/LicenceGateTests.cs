@@ -94,11 +94,31 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // Restrict keeps the items whose text is in the basic lists.
                 chart.DemoMenues(RestrictionLevel.Restrict);
                 Assert.Equal(new[] { "Bollinger Bands", "Awesome Oscillator" }, MenuItems(chart, "IndicatorMenuStrip", true).Where(i => i.Enabled).Select(i => i.Text));
-                Assert.Equal(new[] { "Horizontal Line", "Vertical Line" }, MenuItems(chart, "ToolMenuStrip", false).Where(i => i.Enabled).Select(i => i.Text));
+                Assert.Equal(new[] { "Arrow" }, MenuItems(chart, "ToolMenuStrip", false).Where(i => i.Enabled).Select(i => i.Text));
 
                 // RevokeFreeze disables every item.
                 chart.DemoMenues(RestrictionLevel.RevokeFreeze);
                 Assert.DoesNotContain(MenuItems(chart, "IndicatorMenuStrip", true).Concat(MenuItems(chart, "ToolMenuStrip", false)), i => i.Enabled);
+            }
+        }
+
+        [Fact]
+        public void EachChartTypeColourAndDrawingToolItemReachesItsHandler()
+        {
+            using (var chart = new TradingChart())
+            {
+                chart.SetData(Bars(30));
+                Assert.Equal(new[] { PriceChartType.CandleSticks, PriceChartType.Bars, PriceChartType.Line, PriceChartType.Mountain },
+                    MenuItems(chart, "ChartTypeMenuStrip", false).Select(i => { i.PerformClick(); return chart.PriceChartType; }).ToArray());
+
+                // Each colour item applies its own appearance in full.
+                Assert.Equal(Enum.GetValues(typeof(Trader.Appearance)).Cast<Trader.Appearance>().OrderBy(a => a),
+                    MenuItems(chart, "ColorMenuStrip", false).Select(i => { i.PerformClick(); return chart._appearance; }).OrderBy(a => a));
+
+                // Each drawing tool item starts its tool, which the gate refuses.
+                foreach (ToolStripItem item in MenuItems(chart, "ToolMenuStrip", false))
+                    Assert.Equal(new[] { "This feature is not supported by the current license." }, MessagesOf(item.PerformClick));
+                Assert.Empty(chart.DrawingTools);
             }
         }
     }
