@@ -1103,6 +1103,7 @@ namespace ElvaRo.WinForms.Charting
             // Recorded last, so it changes only once a theme has been applied in full. The early
             // return leaves the previous value in place.
             m_colorTheme = theme.Theme;
+            ThemeChanged = theme.Theme;
         }
 
         /// <summary>
