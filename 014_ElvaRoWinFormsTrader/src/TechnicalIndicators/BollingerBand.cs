@@ -217,9 +217,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] x = new double[averageLine.Length];
                 for (int vv = 0; vv < averageLine.Length; vv++)
                 {
-                    // Shifts each result by the calculation lag and the source offset. With a lag
-                    // of 19 and an offset of 0, result 0 lands at X = returnTimeStamps[0] + 19.
-                    x[vv] = returnTimeStamps[vv] + _bufferSize + _offset;
+                    // Each result takes the X of its bar, the calculation lag and the source offset
+                    // further on. With a lag of 19 and an offset of 0, result 0 lands at X = returnTimeStamps[19].
+                    x[vv] = returnTimeStamps[vv + _bufferSize + _offset];
                 }
                 _series.AddPoints(x, averageLine, false);
                 // The band is assumed to have as many values as the average line; a shorter upper

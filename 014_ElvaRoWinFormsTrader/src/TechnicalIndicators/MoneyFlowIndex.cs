@@ -212,8 +212,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Shifts each point right by buffer size plus offset so the first value sits at the bar
-        /// that completes its first period; e.g. time 0 with buffer 14 and offset 0 plots at 14.
+        /// Gives each point the X of the bar buffer size plus offset further on, so the first value
+        /// sits at the bar that completes its first period; e.g. buffer 14 and offset 0 plot value 0 at bar 14.
         /// </summary>
         internal void SetValues(double[] indicatorTimes, double[] indicatorValues)
         {
@@ -224,7 +224,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] times = new double[indicatorValues.Length];
 
                 for (int i = 0; i < indicatorValues.Length; i++)
-                    times[i] = indicatorTimes[i] + this._bufferSize + _offset;
+                    times[i] = indicatorTimes[i + this._bufferSize + _offset];
 
                 _series.AddPoints(times, indicatorValues, false);
                 // Takes the last element, so an empty non-null array would throw here. With no

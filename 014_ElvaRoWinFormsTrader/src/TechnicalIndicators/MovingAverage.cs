@@ -150,10 +150,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] times = new double[indicatorValues.Length];
 
-                // Same shift as in the panel indicators: buffer plus inherited offset. With period
-                // 10 and buffer 9, value 0 plots at bar 9.
+                // Each value takes the X of its bar: buffer plus inherited offset bars in. With
+                // period 10 and buffer 9, value 0 plots at bar 9.
                 for (int i = 0; i < indicatorValues.Length; i++)
-                    times[i] = indicatorTimes[i] + this._bufferSize + _offset;
+                    times[i] = indicatorTimes[i + this._bufferSize + _offset];
 
                 _series.AddPoints(times, indicatorValues, false);
                 _cursorLabel.SetValueLabelPositionAndText(indicatorValues[indicatorValues.Length - 1]);
