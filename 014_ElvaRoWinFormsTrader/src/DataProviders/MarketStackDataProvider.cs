@@ -194,7 +194,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             {
                 // The number after the pagination count marker gives the total rows. More than
                 // 1000 triggers further page requests.
-                double amountOfDataLines = double.Parse(data2.Substring(data2.IndexOf("\"pagination\":{\"limit\":0,\"offset\":0,\"count\":") + 7, data2.IndexOf(",\"total\"") - 2 - (data2.IndexOf("\"pagination\":{\"limit\":0,\"offset\":0,\"count\":") + 8)), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
+                double amountOfDataLines = double.Parse(data2.Substring(data2.IndexOf("\"pagination\":{\"limit\":0,\"offset\":0,\"count\":") + 43, data2.IndexOf(",\"total\"") - (data2.IndexOf("\"pagination\":{\"limit\":0,\"offset\":0,\"count\":") + 43)), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
                 if (amountOfDataLines > 1000)
                 {
                     // Example: 2500 rows give n = 3, so pages are requested at offsets 1000 and
@@ -302,7 +302,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
             }
 
             // Splits the text from just inside the data array into records at each "},".
-            string[] wholeResp = data.Substring(data.IndexOf("[{\"") + 8).Split(new string[] { "}," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] wholeResp = data.Substring(data.IndexOf("[{\"") + 1).Split(new string[] { "}," }, StringSplitOptions.RemoveEmptyEntries);
             
             if (wholeResp == null)
             {
@@ -323,18 +323,18 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                     for (int i = 0; i < wholeResp.Length; i++)
                     {
                         string tokens = wholeResp[i];
-                        string date = tokens.Substring(tokens.IndexOf("\",\"date\":\"") + 7, tokens.Length - 1 - (tokens.IndexOf("\",\"date\":\"") + 7));
-                        // Anything from just before the time marker onward is dropped, leaving
-                        // only the date part.
+                        string date = tokens.Substring(tokens.IndexOf("\",\"date\":\"") + 10, tokens.Length - (tokens.IndexOf("\",\"date\":\"") + 10));
+                        // Anything from the time marker onward is dropped, leaving only the date
+                        // part.
                         if (date.Contains("T"))
                         {
-                            date = date.Substring(0, date.IndexOf("T") - 1);
+                            date = date.Substring(0, date.IndexOf("T"));
                         }
-                        string open = tokens.Substring(tokens.IndexOf("[{\"open\":") + 10, tokens.IndexOf(",\"hig") - 2 - (tokens.IndexOf("[{\"open\":") + 10));
-                        string high = tokens.Substring(tokens.IndexOf(",\"high\":") + 10, tokens.IndexOf(",\"low\":") - 2 - (tokens.IndexOf(",\"high\":") + 10));
-                        string low = tokens.Substring(tokens.IndexOf(",\"low\":") + 9, tokens.IndexOf(",\"close\":") - 2 - (tokens.IndexOf(",\"low\":") + 9));
-                        string close = tokens.Substring(tokens.IndexOf(",\"close\":") + 11, tokens.IndexOf("[{\"open\":") - 2 - (tokens.IndexOf(",\"close\":") + 11));
-                        string adjustedClose = tokens.Substring(tokens.IndexOf(",\"adj_close\":") + 7, tokens.IndexOf(",\"v") - 2 - (tokens.IndexOf(",\"adj_close\":") + 7));
+                        string open = tokens.Substring(tokens.IndexOf("{\"open\":") + 8, tokens.IndexOf(",\"hig") - (tokens.IndexOf("{\"open\":") + 8));
+                        string high = tokens.Substring(tokens.IndexOf(",\"high\":") + 8, tokens.IndexOf(",\"low\":") - (tokens.IndexOf(",\"high\":") + 8));
+                        string low = tokens.Substring(tokens.IndexOf(",\"low\":") + 7, tokens.IndexOf(",\"close\":") - (tokens.IndexOf(",\"low\":") + 7));
+                        string close = tokens.Substring(tokens.IndexOf(",\"close\":") + 9, tokens.IndexOf(",\"v") - (tokens.IndexOf(",\"close\":") + 9));
+                        string adjustedClose = tokens.Substring(tokens.IndexOf(",\"adj_close\":") + 13, tokens.IndexOf(",\"adj_open\":") - (tokens.IndexOf(",\"adj_close\":") + 13));
                         // The ratio of close to adjusted close is used only to fill in open, high
                         // or low when that field reads "null".
                         double adjustedDoubleValue = double.Parse(close, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture) / double.Parse(adjustedClose, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Trader.DataProviders
                             High = Double.Parse(high, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture),
                             Low = Double.Parse(low, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture),
                             Close = Double.Parse(close, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture),
-                            Volume = UInt64.Parse(tokens.Substring(tokens.IndexOf(",\"v") + 8, tokens.IndexOf(",\"high\":") - 2 - (tokens.IndexOf(",\"v") + 8)), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture)
+                            Volume = UInt64.Parse(tokens.Substring(tokens.IndexOf(",\"v") + 10, tokens.IndexOf(",\"adj_high\":") - (tokens.IndexOf(",\"v") + 10)), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture)
                         });
                     }
                 }
