@@ -102,6 +102,8 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // SMA(5) of closes 11..40: one value per full window, the last being 38.
                 Assert.Equal(26, sma._series.PointCount);
                 Assert.Equal(38, sma._series.Points[25].Y, 6);
+                // Its first value sits at the bar that completes the first window.
+                Assert.Equal(chart.DateTimeToXValue(new DateTime(2020, 1, 5)), sma._series.Points[0].X);
                 Assert.Equal(29, swing._pointLineSeries.PointCount);
 
                 sma.RemoveIndicator();
@@ -156,6 +158,13 @@ namespace ElvaRo.WinForms.Trader.Tests
                 Assert.Same(dark, Definitions.AppearanceSettings);
                 Assert.Equal(dark.CandleUpColor, chart._stockSeries.ColorStickUp);
                 Assert.Equal(dark.BackgroundColor, chart.GetInternalChart().Background.Color);
+
+                // Paper sets the chart's theme, whose change event brings the full pass.
+                chart.SetAppearance(Appearance.Paper);
+                AppearanceSettings paper = chart._appearanceSettings[(int)Appearance.Paper];
+                Assert.Equal(ColorTheme.Paper, chart.GetInternalChart().ColorTheme);
+                Assert.Same(paper, Definitions.AppearanceSettings);
+                Assert.Equal(paper.CandleUpColor, chart._stockSeries.ColorStickUp);
             }
         }
 
@@ -215,8 +224,10 @@ namespace ElvaRo.WinForms.Trader.Tests
             }
         }
 
-        [Fact]
-        public void OpenSymbolShowsTheProvidersBarsForTheRange()
+        [Theory]
+        [InlineData(DataProvider.AlphaVantage)]
+        [InlineData(DataProvider.MarketStack)]
+        public void OpenSymbolShowsTheProvidersBarsForTheRange(DataProvider provider)
         {
             string folder = Path.Combine(Path.GetDirectoryName(typeof(TradingChartJobTests).Assembly.Location), "Data");
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -224,7 +235,7 @@ namespace ElvaRo.WinForms.Trader.Tests
             int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             DataRequestType savedRequestType = Definitions.dataRequestType;
-            string savedUrl = Definitions.AlphaVantageUrl;
+            string savedUrl = Definitions.AlphaVantageUrl, savedMarketStackUrl = Definitions.MarketStackUrl;
             try
             {
                 using (var server = new PriceDataServer.PriceDataServer(folder, port))
@@ -233,11 +244,12 @@ namespace ElvaRo.WinForms.Trader.Tests
                 {
                     server.Start();
                     Definitions.AlphaVantageUrl = server.Url;
+                    Definitions.MarketStackUrl = server.Url + "v1/";
                     Definitions.dataRequestType = DataRequestType.Csv;
                     // The fetched bars come back through Invoke, so the chart needs a window and a pump.
                     form.Controls.Add(chart);
                     form.Show();
-                    chart.DataProvider = DataProvider.AlphaVantage;
+                    chart.DataProvider = provider;
                     chart.Symbol = "MSFT";
 
                     chart.OpenSymbol(new DateTime(2020, 1, 1), new DateTime(2020, 3, 31));
@@ -250,13 +262,14 @@ namespace ElvaRo.WinForms.Trader.Tests
 
                     Assert.Equal(4, chart.GetOhlcData().Length);
                     Assert.Equal(4, chart._stockSeries.DataPoints.Length);
-                    Assert.Equal(10.8, chart._stockSeries.DataPoints[3].Close);
+                    Assert.Equal(10.8, Array.Find(chart._stockSeries.DataPoints, p => p.Date == new DateTime(2020, 3, 6)).Close);
                 }
             }
             finally
             {
                 Definitions.dataRequestType = savedRequestType;
                 Definitions.AlphaVantageUrl = savedUrl;
+                Definitions.MarketStackUrl = savedMarketStackUrl;
             }
         }
     }
