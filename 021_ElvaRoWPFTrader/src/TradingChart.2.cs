@@ -729,12 +729,12 @@ public sealed partial class TradingChart
             loadedData = new OhlcData[num];
             dataValues = new double[num];
             // Each index is written by exactly one iteration, so the parallel fill needs no
-            // locking; the X value of bar i is its index, not its time.
+            // locking; the X value of bar i is its date, in seconds from the date origin.
             System.Threading.Tasks.Parallel.For(0, num, delegate(int i)
             {
                 dataDates[i] = allData[i].DateTime;
                 loadedData[i] = allData[i];
-                dataValues[i] = i;
+                dataValues[i] = (allData[i].DateTime - historicalStartingDate).TotalSeconds;
             });
             SetChartData(data, false, zoomToFit);
         }

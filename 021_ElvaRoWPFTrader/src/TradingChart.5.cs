@@ -258,10 +258,10 @@ namespace ElvaRo.WPF.Trader
             Parallel.For(0, dataCount, (i)=> 
             {
                 dataDates[i] = data[i].DateTime;
-                // Only open, high, low and close are copied into new OhlcData instances. Time and
-                // volume are stored in their own parallel arrays.
-                loadedData[i] = new OhlcData { Open = data[i].Open, High = data[i].High, Low = data[i].Low, Close = data[i].Close };
-                dataValues[i] = data[i].Volume;
+                loadedData[i] = data[i];
+                // The bar's X: seconds from the date origin (historicalStartingDate, which SetData sets
+                // before this call and gives the X axis), where the stock series places the bar.
+                dataValues[i] = (data[i].DateTime - historicalStartingDate).TotalSeconds;
             }); 
         }
         private void buttonRange_Click(object sender, RoutedEventArgs e)
