@@ -278,9 +278,9 @@ namespace ElvaRo.WinForms.Trader
         {
           // apply offsets
           double[] xValuesOrdinal = new double[yValues.Length];
-          // Each point is shifted by the start index plus the inherited offset, so with x = 0,
+          // Each point takes the X the start index plus the inherited offset further on, so with
           // start index 1 and offset 0 the first point sits on bar 1.
-          for (int i = 0; i < yValues.Length; i++) xValuesOrdinal[i] = xValues[i] + _calculatedStartIndex + _offset;
+          for (int i = 0; i < yValues.Length; i++) xValuesOrdinal[i] = xValues[i + _calculatedStartIndex + _offset];
 
           _series.AddPoints(xValuesOrdinal, yValues, false);
           // Only the last value is shown, so an empty but non-null result would fail here.

@@ -105,6 +105,8 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // Its first value sits at the bar that completes the first window.
                 Assert.Equal(chart.DateTimeToXValue(new DateTime(2020, 1, 5)), sma._series.Points[0].X);
                 Assert.Equal(29, swing._pointLineSeries.PointCount);
+                // So does a panel indicator's: the swing index's first value is the second bar's.
+                Assert.Equal(chart.DateTimeToXValue(new DateTime(2020, 1, 2)), swing._pointLineSeries.Points[0].X);
 
                 sma.RemoveIndicator();
                 Assert.DoesNotContain(sma._series, chart._viewXY.PointLineSeries);

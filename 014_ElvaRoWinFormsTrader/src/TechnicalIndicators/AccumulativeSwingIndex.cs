@@ -319,9 +319,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var xValues = new double[values.Length];
                 for (var i = 0; i < values.Length; i++)
                 {
-                    // The x-shift is ohhra plus the source offset, which aligns each value with
-                    // the bar it belongs to.
-                    xValues[i] = timeValues[i] + ohhra + _offset;
+                    // timeValues starts ohhra (one) bar in, at the bar of the first value, so each
+                    // value takes the X at its own index plus the source offset.
+                    xValues[i] = timeValues[i + _offset];
                 }
                 // show data
                 ohhrf.AddPoints(xValues, values, false);

@@ -209,8 +209,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// The x position of each output is its index plus the dropped leading bars plus the source
-        /// shift, e.g. index 0 with 25 leading and offset 0 draws at x = xValues[0] + 25.
+        /// Each output takes the X of its bar: its index plus the dropped leading bars plus the
+        /// source shift, e.g. index 0 with 25 leading and offset 0 draws at x = xValues[25].
         /// </summary>
         internal void PerformDraw(double[] xValues, double[] aroonUp, double[] aroonDown)
         {
@@ -220,7 +220,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] x = new double[aroonUp.Length];
                 for (int i = 0; i < aroonUp.Length; i++)
-                    x[i] = xValues[i] + _leadingCount + _offset;
+                    x[i] = xValues[i + _leadingCount + _offset];
                 _up.AddPoints(x, aroonUp, false);
                 _down.AddPoints(x, aroonDown, false);
                 // The axis markers show the last, newest value of each line.

@@ -160,8 +160,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Each output is placed at its index plus the dropped leading bars plus the source shift,
-        /// keeping it under the bar it describes.
+        /// Each output takes the X of the bar at its index plus the dropped leading bars plus the
+        /// source shift, keeping it under the bar it describes.
         /// </summary>
         internal void PerformDraw(double[] xValues, double[] aroonOscillator)
         {
@@ -170,7 +170,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] x = new double[aroonOscillator.Length];
                 for (int i = 0; i < aroonOscillator.Length; i++)
-                    x[i] = xValues[i] + _leadingCount + _offset;
+                    x[i] = xValues[i + _leadingCount + _offset];
                 _points.AddPoints(x, aroonOscillator, false);
                 // The axis marker shows the newest oscillator value; with nothing to draw it is
                 // given double.MaxValue instead.

@@ -202,8 +202,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
         /// <summary>
-        /// Rebuilds all three series from freshly calculated arrays. The ADX x-values are shifted
-        /// by the segment index and the inherited offset. The DI lines are expected to be
+        /// Rebuilds all three series from freshly calculated arrays. The ADX x-values are those of
+        /// the bars the segment index and the inherited offset further on. The DI lines are expected to be
         /// PeriodCount - 1 values longer than the ADX line.
         /// </summary>
         internal void UpdateData(double[] lineSeriesXValues, double[] lineSeriesYValues, double[] minusDiYValues, double[] plusDiYValues)
@@ -221,9 +221,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xValues = new double[lineSeriesYValues.Length];
                 for (int i = 0; i < lineSeriesYValues.Length; i++)
                 {
-                    // Input x-values are indexed by output position, so lineSeriesXValues must
-                    // hold at least as many entries as lineSeriesYValues.
-                    xValues[i] = lineSeriesXValues[i] + this._segmentIndex + this._offset;
+                    // Each value takes the X of its bar, so lineSeriesXValues must hold the
+                    // segment index plus as many entries as lineSeriesYValues.
+                    xValues[i] = lineSeriesXValues[i + this._segmentIndex + this._offset];
                 }
 
                 // The DI arrays start PeriodCount - 1 bars before the ADX array. For example, with
@@ -234,10 +234,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     if (i < (PeriodCount - 1))
                     {
-                        // The leading DI x-values step back one bar at a time from the first ADX
-                        // x-value. For PeriodCount 14 and xValues[0] = 40, entries 0 to 12 run
-                        // from 27 to 39.
-                        diXValues[i] = xValues[0] - (PeriodCount - 1) + i;
+                        // The leading DI x-values are the bars before the first ADX value's bar.
+                        // For PeriodCount 14 and the first ADX value at bar 40, entries 0 to 12
+                        // take the X of bars 27 to 39.
+                        diXValues[i] = lineSeriesXValues[this._segmentIndex + this._offset - (PeriodCount - 1) + i];
                     }
                     else
                     {

@@ -159,9 +159,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] newXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted right past the warm-up bars and by the inherited
-                    // offset. xValues must be at least as long as yValues.
-                    newXValues[i] = xValues[i] + this._segmentIndex + this._offset;
+                    // Each point takes the X of its bar, past the warm-up bars and the inherited
+                    // offset. xValues must hold the warm-up plus yValues.Length entries.
+                    newXValues[i] = xValues[i + this._segmentIndex + this._offset];
                 }
                 this._lineSeries.AddPoints(newXValues, yValues, false);
                 // The label takes the last ATR value, so yValues must not be empty.

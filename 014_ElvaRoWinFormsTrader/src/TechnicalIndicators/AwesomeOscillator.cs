@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 			{
 				// The result is shorter than the input by the points the formula could not use.
 				// For example, 100 input points and 67 values give a start index of 33, and
-				// drawing shifts every X by that amount.
+				// drawing takes every X that many bars further on.
 				this._startIndex = totallCount - _values.Length;
 			}
 			else
@@ -262,10 +262,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				double[] valuesX = new double[colHighs.Length];
 				for (int i = 0; i < colHighs.Length; ++i)
 				{
-					// Each X is moved right by the skipped leading points plus any offset
-					// inherited from a source indicator. For example, with colX[0] = 0, a start
-					// index of 33 and an offset of 0, the first bar sits at 33.
-					valuesX[i] = colX[i] + _startIndex + _offset;
+					// Each X is that of the bar past the skipped leading points plus any offset
+					// inherited from a source indicator. For example, with a start index of 33
+					// and an offset of 0, the first bar sits at colX[33].
+					valuesX[i] = colX[i + _startIndex + _offset];
 				}
 
 				int pointCount = valuesX.Length;

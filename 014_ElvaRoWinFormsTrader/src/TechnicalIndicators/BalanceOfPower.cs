@@ -216,9 +216,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				double[] valuesX = new double[inputY.Length];
 				for (int i = 0; i < inputY.Length; ++i)
 				{
-					// The same shift as in the bar indicator: skipped leading points plus the
-					// inherited offset.
-					valuesX[i] = inputX[i] + _startIndex + _offset;
+					// The same bar as in the bar indicator: skipped leading points plus the
+					// inherited offset further on.
+					valuesX[i] = inputX[i + _startIndex + _offset];
 				}
 
 				_ownerSeries.AddPoints(valuesX, inputY, false);

@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] x = new double[cog.Length];
                 for (int vv = 0; vv < cog.Length; vv++)
                 {
-                    x[vv] = returnTimeStamps[vv] + m_totalLag + _offset;
+                    x[vv] = returnTimeStamps[vv + m_totalLag + _offset];
                 }
                 m_cog_series.AddPoints(x, cog, false);
                 if (signalLine != null)

@@ -229,9 +229,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xValues = new double[valuesResult.Length];
                 for (int n = 0; n < valuesResult.Length; n++)
                 {
-                    // Each X value is shifted by this indicator's warm-up offset plus any
-                    // inherited source offset, so the line starts where enough data exists.
-                    xValues[n] = datapoints[n] + _offsetCount + _offset;
+                    // Each X value is that of the bar this indicator's warm-up offset plus any
+                    // inherited source offset further on, so the line starts where enough data exists.
+                    xValues[n] = datapoints[n + _offsetCount + _offset];
                 }
                 _mainSeries.AddPoints(xValues, valuesResult, false);
                 // The label shows the last value; an empty but non-null result array would fail

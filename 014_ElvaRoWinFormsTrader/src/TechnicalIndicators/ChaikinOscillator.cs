@@ -236,8 +236,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xValues = new double[valuesResult.Length];
                 for (int n = 0; n < valuesResult.Length; n++)
                 {
-                    // The shift combines this indicator's warm-up length with the source's offset.
-                    xValues[n] = datapoints[n] + _offsetCount + _offset;
+                    // The bar is this indicator's warm-up length plus the source's offset further on.
+                    xValues[n] = datapoints[n + _offsetCount + _offset];
                 }
                 _mainSeries.AddPoints(xValues, valuesResult, false);
                 // The label takes the last value; an empty non-null result would fail here.

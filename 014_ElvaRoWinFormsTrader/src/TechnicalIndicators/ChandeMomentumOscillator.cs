@@ -206,13 +206,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _valueLine.Clear();
             if (dateTimes != null && cmoValues != null)
             {
-                // Each plotted point is shifted right by the number of leading bars the oscillator
+                // Each plotted point takes the X of the bar past the leading bars the oscillator
                 // could not compute plus the source indicator's own offset, so point 0 sits on the
                 // bar it belongs to. With 100 bars and 91 results the start is 9.
                 double[] csmOxAxisValues = new double[cmoValues.Length];
                 for (int i = 0; i < cmoValues.Length; i++)
                 {
-                    csmOxAxisValues[i] = dateTimes[i] + _calculatedValuesStart + _offset;
+                    csmOxAxisValues[i] = dateTimes[i + _calculatedValuesStart + _offset];
                 }
 
                 _valueLine.AddPoints(csmOxAxisValues, cmoValues, false);

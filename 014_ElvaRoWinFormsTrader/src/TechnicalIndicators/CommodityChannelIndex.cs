@@ -216,10 +216,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] cciOxAxisValues = new double[cciValues.Length];
                 for (int i = 0; i < cciValues.Length; i++)
                 {
-                    // Each plotted point is shifted right by the bars skipped during warm-up plus
-                    // the source indicator's offset. With 100 bars and period 20 giving 81
+                    // Each plotted point takes the X of the bar past those skipped during warm-up
+                    // plus the source indicator's offset. With 100 bars and period 20 giving 81
                     // results, the shift is 19.
-                    cciOxAxisValues[i] = dateTimes[i] + _calculatedValuesStart + _offset;
+                    cciOxAxisValues[i] = dateTimes[i + _calculatedValuesStart + _offset];
                 }
 
                 _valueLine.AddPoints(cciOxAxisValues, cciValues, false);

@@ -323,12 +323,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _curveSeries.Clear();
             if (timeValues != null && coppockCurveValues != null)
             {
-                // Only the first coppockCurveValues.Length time values are used; each is shifted
-                // by the calculation offset plus any offset taken from the source indicator.
+                // Each value takes the time value of its bar, the calculation offset plus any
+                // offset taken from the source indicator further on.
                 double[] timeWithOffset = new double[coppockCurveValues.Length];
                 for (int i = 0; i < coppockCurveValues.Length; i++)
                 {
-                    timeWithOffset[i] = timeValues[i] + _coppockOffset + _offset;
+                    timeWithOffset[i] = timeValues[i + _coppockOffset + _offset];
                 }
                 _curveSeries.AddPoints(timeWithOffset, coppockCurveValues, false);
                 _label.SetValueLabelPositionAndText(coppockCurveValues[coppockCurveValues.Length - 1]);

@@ -311,7 +311,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] timeWithOffset = new double[coefficientValues.Length];
                 for (int i = 0; i < coefficientValues.Length; i++)
                 {
-                    timeWithOffset[i] = timeValues[i] + _coppockOffset + _offset;
+                    timeWithOffset[i] = timeValues[i + _coppockOffset + _offset];
                 }
                 _curveSeries.AddPoints(timeWithOffset, coefficientValues, false);
                 

@@ -181,9 +181,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] times = new double[values.Length];
                 for (int i = 0; i < values.Length; i++) 
                 {
-                    // Each value lands at its source time plus the trim width plus the shift; with
-                    // a trim of 19 and a shift of -11, value 0 lands at timesData[0] + 8.
-                    times[i] = timesData[i] + _offsetForLabels + _offset;
+                    // Each value lands at the source time of its index plus the trim width plus the
+                    // shift; with a trim of 19 and a shift of -11, value 0 lands at timesData[8].
+                    times[i] = timesData[i + _offsetForLabels + _offset];
                 }
 
                 _indicatorSeries.AddPoints(times, values, false);

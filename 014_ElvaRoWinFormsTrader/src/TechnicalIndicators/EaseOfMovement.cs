@@ -168,11 +168,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xFinalValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted right by both this indicator's warm-up length and the
-                    // source's offset, so with offsetFromStart 13 and _offset 5 the first value
-                    // lands at xValues[0] + 18. xValues must hold at least as many entries as
+                    // Each point takes the X of its bar, both this indicator's warm-up length and the
+                    // source's offset further on, so with offsetFromStart 13 and _offset 5 the first value
+                    // lands at xValues[18]. xValues must hold 18 entries more than
                     // yValues.
-                    xFinalValues[i] = xValues[i] + this.offsetFromStart + _offset;
+                    xFinalValues[i] = xValues[i + this.offsetFromStart + _offset];
                 }
 
                 this.pointLineSeries.AddPoints(xFinalValues, yValues, false);

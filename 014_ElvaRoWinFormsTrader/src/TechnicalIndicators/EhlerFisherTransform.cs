@@ -195,9 +195,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xFinalValues = new double[yValuesIndicator.Length];
                 for (int i = 0; i < yValuesIndicator.Length; i++)
                 {
-                    // Each point is shifted by this indicator's warm-up length plus the source's
-                    // offset; xValues must hold at least yValuesIndicator.Length entries.
-                    xFinalValues[i] = xValues[i] + this.offsetFromStart + _offset;
+                    // Each point takes the X of the bar this indicator's warm-up length plus the source's
+                    // offset further on; xValues must hold that many more than yValuesIndicator.Length entries.
+                    xFinalValues[i] = xValues[i + this.offsetFromStart + _offset];
                 }
 
                 this.pointLineSeriesIndicator.AddPoints(xFinalValues, yValuesIndicator, false);

@@ -268,10 +268,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < bullValues.Length; i++)
                 {
-                    // Adds both the result's shift and the source indicator's shift to each date.
-                    // This assumes dates are evenly spaced index values, so adding 1 moves one
-                    // point.
-                    tempValues[i] = dates[i] + _correspondingDataOffset + _offset;
+                    // Takes the date of the bar both the result's shift and the source indicator's
+                    // shift further on.
+                    tempValues[i] = dates[i + _correspondingDataOffset + _offset];
                 }
 
                 _bullLine.AddPoints(tempValues, bullValues,false);

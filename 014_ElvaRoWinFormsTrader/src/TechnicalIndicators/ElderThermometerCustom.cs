@@ -207,10 +207,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 for (int i = 0; i < highs.Length; i++)
                 {
                     // Source values are one per input period while the series starts after the
-                    // lookback, so each timestamp is shifted right by the lookback count plus any
-                    // offset inherited from a source indicator to line the bars up with their
+                    // lookback, so each takes the timestamp the lookback count plus any
+                    // offset inherited from a source indicator further on, to line the bars up with their
                     // periods.
-                    updatedTimestamps[i] = t[i] + _lookbackPeriods + _offset;
+                    updatedTimestamps[i] = t[i + _lookbackPeriods + _offset];
                 }
 
                 int dataLength = updatedTimestamps.Length;

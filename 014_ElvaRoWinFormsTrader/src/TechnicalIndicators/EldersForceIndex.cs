@@ -249,9 +249,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < effectValues.Length; i++)
                 {
-                    // Places each value at its date plus both offsets, so it lines up with the
+                    // Places each value at the date both offsets further on, so it lines up with the
                     // input bar it comes from.
-                    tempDates[i] = dates[i] + _correspondingDataOffset + _offset;
+                    tempDates[i] = dates[i + _correspondingDataOffset + _offset];
                 }
 
                 _powerSeries.AddPoints(tempDates, effectValues,false);

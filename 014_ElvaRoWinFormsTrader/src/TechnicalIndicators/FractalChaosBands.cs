@@ -277,14 +277,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] newElement0 = new double[resultValuesHigh.Length];
                 for (int i = 0; i < resultValuesHigh.Length; ++i)
                 {
-                    // X positions are shifted by this band's padding plus the source indicator's
-                    // offset, so each value lines up with the bar it was computed from.
-                    newElement0[i] = sampleTimeStampsHigh[i] + _paddingBack + _offset;
+                    // X positions are those this band's padding plus the source indicator's
+                    // offset further on, so each value lines up with the bar it was computed from.
+                    newElement0[i] = sampleTimeStampsHigh[i + _paddingBack + _offset];
                 }
                 double[] newElement1 = new double[resultValuesLow.Length];
                 for (int i = 0; i < resultValuesLow.Length; ++i)
                 {
-                    newElement1[i] = sampleTimeStampsLow[i] + _paddingFront + _offset;
+                    newElement1[i] = sampleTimeStampsLow[i + _paddingFront + _offset];
                 }
                 _fractalChaosBandsH.AddPoints(newElement0, resultValuesHigh, false);
                 _fractalChaosBandsL.AddPoints(newElement1, resultValuesLow, false);

@@ -157,12 +157,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _pls.Clear();
             if (x != null && y != null)
             {
-                // X positions are shifted by both offsets so values land on their bars. Example:
-                // x[0]=0 with _offsetLine 4 and _offset 2 plots at 6.
+                // X positions are taken both offsets further on so values land on their bars. Example:
+                // value 0 with _offsetLine 4 and _offset 2 plots at x[6].
                 double[] actualXVals = new double[y.Length];
                 for (int i = 0; i < y.Length; i++)
                 {
-                    actualXVals[i] = x[i] + _offsetLine + _offset;
+                    actualXVals[i] = x[i + _offsetLine + _offset];
                 }
                 _pls.AddPoints(actualXVals, y, false);
                 // An empty but non-null y array would make this index -1.

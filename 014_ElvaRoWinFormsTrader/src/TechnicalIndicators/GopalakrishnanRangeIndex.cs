@@ -151,11 +151,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (x != null && y != null)
             {
                 double[] actualXVals = new double[y.Length];
-                // Each point is shifted by the line offset plus the inherited source offset.
-                // Example: x=10 with offsets 13 and 0 plots at 23.
+                // Each point takes the X the line offset plus the inherited source offset further on.
+                // Example: value 10 with offsets 13 and 0 plots at x[23].
                 for (int i = 0; i < y.Length; i++)
                 {
-                    actualXVals[i] = x[i] + _offsetLine + _offset;
+                    actualXVals[i] = x[i + _offsetLine + _offset];
                 }
                 _pls.AddPoints(actualXVals, y, false);
                 // An empty y array would index -1 here.

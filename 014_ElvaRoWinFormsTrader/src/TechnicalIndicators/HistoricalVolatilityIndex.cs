@@ -227,10 +227,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < _y.Length; ++i)
                 {
-                    // Each value is shifted right by the warm-up count of this indicator plus the
-                    // offset inherited from the source indicator, so the line lines up with the
+                    // Each value takes the X the warm-up count of this indicator plus the
+                    // offset inherited from the source indicator further on, so the line lines up with the
                     // bars its window ends on.
-                    newXValues[i] = _x[i] + _xOffset + _offset;
+                    newXValues[i] = _x[i + _xOffset + _offset];
                 }
 
                 _pls.AddPoints(newXValues, _y, false);

@@ -262,10 +262,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				double[] array = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// Shifts each point right by the leading bars without a value and by the
-					// source offset. For example, x 0 with 13 missing bars and an offset of 5 is
-					// drawn at 18.
-					array[i] = xValues[i] + (double)ohhra + (double)_offset;
+					// Each point takes the X past the leading bars without a value and the
+					// source offset. For example, value 0 with 13 missing bars and an offset of 5 is
+					// drawn at xValues[18].
+					array[i] = xValues[i + ohhra + _offset];
 				}
 				ohhwz.AddPoints(array, yValues, false);
 				// The label shows the newest value, which is the last element.

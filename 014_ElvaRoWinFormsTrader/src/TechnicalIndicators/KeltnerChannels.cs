@@ -571,9 +571,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         /// <summary>
         /// Writes the computed bands into the series. The three arrays are indexed together with
-        /// the same index, so upper and lower must be at least as long as middle. Each X is shifted
-        /// right by ohhra, the warm-up count, plus _offset. For example, 100 source points with 80
-        /// middle values gives ohhra 20, so the first band point is drawn at xValues[0] + 20.
+        /// the same index, so upper and lower must be at least as long as middle. Each X is taken
+        /// ohhra, the warm-up count, plus _offset further on. For example, 100 source points with 80
+        /// middle values gives ohhra 20, so the first band point is drawn at xValues[20].
         /// </summary>
         internal void tjsnv(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
@@ -585,7 +585,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] shiftedX = new double[middleValues.Length];
                 for (int i = 0; i < middleValues.Length; i++)
                 {
-                    shiftedX[i] = xValues[i] + ohhra + _offset;
+                    shiftedX[i] = xValues[i + ohhra + _offset];
                 }
 
                 this.ohhup.AddPoints(shiftedX, middleValues, false);

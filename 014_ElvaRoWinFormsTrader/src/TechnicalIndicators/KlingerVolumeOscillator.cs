@@ -329,7 +329,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
         /// <summary>
         /// Rebuilds the series and labels from computed values. The X values come from timecoords
-        /// indexed from the first data bar. Any null input clears the display and hides the labels.
+        /// at each value's bar. Any null input clears the display and hides the labels.
         /// </summary>
         internal void LoadAppearanceAndDisplayIndicator(double[] timecoords, double[] valuesKVO, double[] valuesSignal, double[] valuesHistogram, float resizedLineWidth)
         {
@@ -345,7 +345,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 var XvaluesKVO = new double[valuesKVO.Length];
                 for (int i = 0; i < valuesKVO.Length; i++)
-                    XvaluesKVO[i] = timecoords[i] + this.IndexOffsetVolumeOscillator + _offset;
+                    XvaluesKVO[i] = timecoords[i + this.IndexOffsetVolumeOscillator + _offset];
 
                 _pointLineSeriesVolumeOscillator.AddPoints(XvaluesKVO, valuesKVO, false);
 

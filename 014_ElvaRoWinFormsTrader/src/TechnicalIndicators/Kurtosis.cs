@@ -179,9 +179,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xPositions = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted by the warm-up length plus the source offset; with
-                    // index 0, warm-up 19 and offset 5, the point lands at x 24.
-                    xPositions[i] = xValues[i] + _firstValidIndex + _offset;
+                    // Each point takes the X the warm-up length plus the source offset further on; with
+                    // index 0, warm-up 19 and offset 5, the point lands at xValues[24].
+                    xPositions[i] = xValues[i + _firstValidIndex + _offset];
                 }
 
                 if (ShowAsExcessKurtosis)

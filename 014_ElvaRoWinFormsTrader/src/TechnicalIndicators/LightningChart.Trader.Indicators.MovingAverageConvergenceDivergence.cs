@@ -418,10 +418,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < macdRaw.Length; i++)
                 {
-                    // X positions come from the price X values shifted right by the MACD warm-up
-                    // gap plus any source gap. priceSource must hold at least macdRaw.Length
+                    // X positions are the price X values the MACD warm-up gap plus any source gap
+                    // further on. priceSource must hold that many more than macdRaw.Length
                     // values.
-                    indexArray1[i] = priceSource[i] + this._macdOffset + this._offset;
+                    indexArray1[i] = priceSource[i + this._macdOffset + this._offset];
                 }
 
                 this._histogramStrengths = histogram;

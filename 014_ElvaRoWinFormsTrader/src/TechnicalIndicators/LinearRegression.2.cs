@@ -140,7 +140,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] xValuesMod = new double[yValuesIntercept.Length];
                 for (int i = 0; i < yValuesIntercept.Length; i++)
-                    xValuesMod[i] = xValues[i] + _period + _offset;
+                    xValuesMod[i] = xValues[i + _period + _offset];
 
                 // Series with mod data
                 _LRInterceptSeries.AddPoints(xValuesMod, yValuesIntercept, false);
@@ -359,10 +359,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if (xValues != null && yValues != null)
             {
                 double[] xValuesMod = new double[yValues.Length];
-                // Same shift as the intercept lines: period plus offset, e.g. x 5, _period 10,
-                // _offset 0 gives 15. xValues must be at least as long as yValues.
+                // Same bars as the intercept lines: period plus offset on, e.g. value 5, _period 10,
+                // _offset 0 takes xValues[15]. xValues must hold that many more than yValues.
                 for (int i = 0; i < yValues.Length; i++)
-                    xValuesMod[i] = xValues[i] + _period + _offset;
+                    xValuesMod[i] = xValues[i + _period + _offset];
 
                 // Series with mod data
                 _LRSlopeSeries.AddPoints(xValuesMod, yValues, false);

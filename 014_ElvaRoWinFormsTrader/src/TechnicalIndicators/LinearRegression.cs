@@ -193,9 +193,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xPositions = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted by the warm-up length plus the source offset so it
+                    // Each point takes the X the warm-up length plus the source offset further on so it
                     // lines up with the bar its window ends on.
-                    xPositions[i] = xValues[i] + _firstValidIndex + _offset;
+                    xPositions[i] = xValues[i + _firstValidIndex + _offset];
                 }
                 _r2Series.AddPoints(xPositions, yValues, false);
                 // The label takes the newest R2 value; an empty result array would fail here.

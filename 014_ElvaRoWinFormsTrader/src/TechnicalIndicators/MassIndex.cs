@@ -155,10 +155,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             if(sourceDates != null && indicatorValue != null)
             {
                 var chartDates = new double[indicatorValue.Length];
-                // Reads only the first indicatorValue.Length dates, shifted by both offsets; an
+                // Reads indicatorValue.Length dates from both offsets on; an
                 // empty indicatorValue would fail when the last value is read.
                 for(var i = 0; i < indicatorValue.Length; i++)
-                    chartDates[i] = sourceDates[i] + _calculationOffset + _offset;
+                    chartDates[i] = sourceDates[i + _calculationOffset + _offset];
                 _pointLine.AddPoints(chartDates, indicatorValue, false);
                 _valueLabel.SetValueLabelPositionAndText(indicatorValue[indicatorValue.Length - 1]);
             }

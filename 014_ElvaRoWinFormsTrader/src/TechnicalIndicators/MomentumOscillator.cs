@@ -195,8 +195,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				for (int index = 0; index < rawValues.Length; index++)
 				{
 					// Changes a result index to a chart x. For example, index 0 with 10 leading
-					// points and an offset of 0 plots at x = 10.
-					range[index] = calculatedValues[index] + _drawStartIndex + _offset;
+					// points and an offset of 0 plots at the x of point 10.
+					range[index] = calculatedValues[index + _drawStartIndex + _offset];
 				}
 
 				_series.AddPoints(range, rawValues, false);

@@ -515,9 +515,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     for (int i = 0; i < resultMACD.Length; i++)
                     {
                         // Each MACD point is placed after the points it skipped, plus the source
-                        // indicator's own offset. For example, with x[i] = 0, a MACD offset of 25
-                        // and a source offset of 5, the first MACD point sits at 30.
-                        xOffsetMacd[i] = x[i] + this._offsetMacd + _offset;
+                        // indicator's own offset. For example, with a MACD offset of 25
+                        // and a source offset of 5, the first MACD point sits at x[30].
+                        xOffsetMacd[i] = x[i + this._offsetMacd + _offset];
                     }
 
                     // The histogram array is kept as the third entry returned by

@@ -271,7 +271,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		}
 
 		/// <summary>
-		/// Places each point at data[i] + _shift + _offset; data needs at least as many entries as
+		/// Places each point at data[i + _shift + _offset]; data needs _shift more entries than
 		/// values.
 		/// </summary>
 		internal void indicator_update(double[] data, double[] values)
@@ -284,7 +284,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// create x-values
 				double[] xval = new double[values.Length];
 				for (int i = 0; i < values.Length; i++)
-					xval[i] = data[i] + _shift + _offset;
+					xval[i] = data[i + _shift + _offset];
 				// update time
 				_parabolicSAR.AddPoints(xval, values, false);
 

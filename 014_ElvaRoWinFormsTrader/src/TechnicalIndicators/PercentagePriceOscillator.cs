@@ -277,11 +277,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var updatedSourceValues = new double[ppoValues.Length];
                 for (int i = 0; i < ppoValues.Length; i++)
                 {
-                    // Adds _ppoOutputOffset so each PPO value sits at the x of the source bar it
+                    // Goes _ppoOutputOffset on so each PPO value sits at the x of the source bar it
                     // was computed from. Example: 100 source points and 75 PPO values give an
-                    // offset of 25, so PPO[0] is drawn at x = sourceValues[0] + 25. _offset then
+                    // offset of 25, so PPO[0] is drawn at x = sourceValues[25]. _offset then
                     // adds the offset of any source indicator.
-                    updatedSourceValues[i] = sourceValues[i] + _ppoOutputOffset + _offset;
+                    updatedSourceValues[i] = sourceValues[i + _ppoOutputOffset + _offset];
                 }
 
                 _ppoLineSeries.AddPoints(updatedSourceValues, ppoValues, false);

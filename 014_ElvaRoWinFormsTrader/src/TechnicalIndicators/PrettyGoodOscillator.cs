@@ -345,9 +345,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] newXValues = new double[yValues.Length];
                 for (int h = 0; h < yValues.Length; h++)
                 {
-                    // Shifts each point by the warm-up and the inherited source offset, so it
+                    // Each point takes the X the warm-up and the inherited source offset further on, so it
                     // lines up with its bar.
-                    newXValues[h] = xValues[h] + indicatorStartIndex + _offset;
+                    newXValues[h] = xValues[h + indicatorStartIndex + _offset];
                 }
 
                 pointLine.AddPoints(newXValues, yValues, false);

@@ -172,8 +172,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Each result's X is moved right by _resultOffset plus the inherited _offset. xValues must
-        /// be at least as long as yValues.
+        /// Each result's X is that of the bar _resultOffset plus the inherited _offset further on. xValues must
+        /// hold that many more entries than yValues.
         /// </summary>
         internal void vxsxt(double[] xValues, double[] yValues)
         {
@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] array = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    array[i] = xValues[i] + (double)_resultOffset + (double)base._offset;
+                    array[i] = xValues[i + _resultOffset + base._offset];
                 }
                 _qstickSeries.AddPoints(array, yValues, false);
                 // Uses the last point for the label; an empty but non-null yValues array would

@@ -257,7 +257,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] xValues = new double[ro.Length];
                 for (int i = 0; i < ro.Length; i++)
-                    xValues[i] = x[i] + _dataOffset + _offset;
+                    xValues[i] = x[i + _dataOffset + _offset];
 
                 _ro = ro;
                 _rosh = rosh;

@@ -249,9 +249,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var xValues = new double[arrayHighRWI.Length];
                 for (int i = 0; i < arrayHighRWI.Length; i++)
                 {
-                    // Example: dates 0, 1, 2…, a data start offset of 14 and an offset of 0 put
-                    // the first RWI value at x = 14.
-                    xValues[i] = arrayDates[i] + _dataStartOffset + _offset;
+                    // Example: a data start offset of 14 and an offset of 0 put
+                    // the first RWI value at arrayDates[14].
+                    xValues[i] = arrayDates[i + _dataStartOffset + _offset];
                 }
                 
                 // The last argument stops the series from reporting its own update here.

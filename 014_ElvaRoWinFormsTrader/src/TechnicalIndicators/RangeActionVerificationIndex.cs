@@ -206,9 +206,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 var xValues = new double[arrayData.Length];
                 for (int i = 0; i < arrayData.Length; i++)
                 {
-                    // Each value is placed at the date of its last input point, shifted further by
+                    // Each value is placed at the date of its last input point, taken further on by
                     // the offset of the source indicator.
-                    xValues[i] = arrayDates[i] + _dataStartOffset + _offset;
+                    xValues[i] = arrayDates[i + _dataStartOffset + _offset];
                 }
                 _lineSeries.AddPoints(xValues, arrayData, false);
                 // An empty, non-null array makes this indexer throw. Only null input reaches the

@@ -215,9 +215,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted right by this indicator's warm-up gap plus the
-                    // source's offset. Example: x 0, _indexOffset 9 and _offset 25 plot at 34.
-                    array[i] = xValues[i] + _indexOffset + _offset;
+                    // Each point takes the X this indicator's warm-up gap plus the
+                    // source's offset further on. Example: value 0, _indexOffset 9 and _offset 25 plot at xValues[34].
+                    array[i] = xValues[i + _indexOffset + _offset];
                 }
 
                 _series.AddPoints(array, yValues, false);

@@ -327,13 +327,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             m_plsRelativeStrengthIndex.Clear();
             if (xValues != null && yValues != null)
             {           
-                // Each X value is moved right by the RSI warm-up offset plus the source
-                // indicator's own offset. This keeps values aligned when one indicator is chained
-                // onto another. xValues must be at least as long as yValues.
+                // Each X value is that of the bar the RSI warm-up offset plus the source
+                // indicator's own offset further on. This keeps values aligned when one indicator is chained
+                // onto another. xValues must hold that many more entries than yValues.
                 double[] shifted = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    shifted[i] = (xValues[i] + m_iStartPointOffset + _offset);
+                    shifted[i] = (xValues[i + m_iStartPointOffset + _offset]);
                 }
                 m_plsRelativeStrengthIndex.AddPoints(shifted, yValues, false);
                 // A non-null yValues must not be empty, or reading the last element throws.

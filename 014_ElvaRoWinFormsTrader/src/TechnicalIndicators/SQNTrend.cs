@@ -266,13 +266,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             mSerie.Clear();
 
-            // Assumes xValues is at least as long as yValues. Positions are shifted by both
-            // offsets so the line lines up with the bars it was computed from.
+            // Assumes xValues holds both offsets more entries than yValues. Positions are taken both
+            // offsets further on so the line lines up with the bars it was computed from.
             if (xValues != null && yValues != null)
             {
                 double[] newXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    newXValues[i] = xValues[i] + offset + _offset;
+                    newXValues[i] = xValues[i + offset + _offset];
 
                 mSerie.AddPoints(newXValues, yValues, false);
                 // An empty yValues array would index -1 here.

@@ -246,9 +246,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Output index i is plotted at the source x it belongs to: its own x plus the
+                    // Output index i is plotted at the source x it belongs to: the x of its own index plus the
                     // warm-up gap plus the source's offset.
-                    array[i] = xValues[i] + _indexOffset + _offset;
+                    array[i] = xValues[i + _indexOffset + _offset];
                 }
 
                 _series.AddPoints(array, yValues, false);

@@ -798,11 +798,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				var orderedXValues = new double[yValues.Length];
 				for (var n = 0; n < yValues.Length; n++)
 				{
-					// Each X is shifted by the calculation start index plus the source offset, so
+					// Each X is taken the calculation start index plus the source offset further on, so
 					// the first STC value lands on the bar it was computed for rather than at the
-					// first bar. With a start index of 50 and an offset of 10, x value 0 is drawn
-					// at 60.
-					orderedXValues[n] = xValues[n] + _indicatorStartIndex + _offset;
+					// first bar. With a start index of 50 and an offset of 10, value 0 is drawn
+					// at xValues[60].
+					orderedXValues[n] = xValues[n + _indicatorStartIndex + _offset];
 				}
 
 				//Add new calculation results to series.

@@ -206,8 +206,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// xValues is expected to hold at least as many entries as yValues. Each point is shifted
-        /// right by this indicator's warm-up plus the source's offset.
+        /// xValues is expected to hold the offsets plus as many entries as yValues. Each point takes the X
+        /// this indicator's warm-up plus the source's offset further on.
         /// </summary>
         internal void updateGraphic(double[] xValues, double[] yValues)
         {
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] newXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    newXValues[i] = xValues[i] + offset + _offset;
+                    newXValues[i] = xValues[i + offset + _offset];
 
                 mSerie.AddPoints(newXValues, yValues, false);
                 // With an empty yValues array this index is -1.

@@ -151,9 +151,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] points = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each x is shifted by both offsets, e.g. x 0 with _dataOffset 19 and _offset
-                    // 5 is plotted at 24.
-                    points[i] = xValues[i] + _dataOffset + _offset;
+                    // Each x is taken both offsets further on, e.g. value 0 with _dataOffset 19 and _offset
+                    // 5 is plotted at xValues[24].
+                    points[i] = xValues[i + _dataOffset + _offset];
                 }
                 _series.AddPoints(points, yValues, false);
                 // Expects a non-empty yValues and an xValues at least as long; the label shows the

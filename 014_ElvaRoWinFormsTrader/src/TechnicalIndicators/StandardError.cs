@@ -158,8 +158,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] points = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // For example, x 10 with _dataOffset 13 and _offset 0 is plotted at 23.
-                    points[i] = xValues[i] + _dataOffset + _offset;
+                    // For example, value 10 with _dataOffset 13 and _offset 0 is plotted at xValues[23].
+                    points[i] = xValues[i + _dataOffset + _offset];
                 }
                 _series.AddPoints(points, yValues, false);
                 // Requires at least one y value; the label shows the last one.

@@ -236,7 +236,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 double[] d = new double[osc.Length];
                 for (int i = 0; i < osc.Length; i++)
-                    d[i] = dateValues[i] + _oscillatorOffset + _offset;
+                    d[i] = dateValues[i + _oscillatorOffset + _offset];
                 _oscillatorSeries.AddPoints(d, osc, false);
                 if (ma != null)
                 {

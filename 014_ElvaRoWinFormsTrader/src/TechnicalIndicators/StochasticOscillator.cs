@@ -445,7 +445,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       {
         var xValuesWithOffset = new double[oscillatorValues.Length];
         for (var i = 0; i < oscillatorValues.Length; i++)
-          xValuesWithOffset[i] = xValues[i] + _calculationOffset + _offset;
+          xValuesWithOffset[i] = xValues[i + _calculationOffset + _offset];
 
         _dataSeriesOscillator.AddPoints(xValuesWithOffset, oscillatorValues, false);
         if (movingAverageValues != null)

@@ -338,12 +338,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             if (dateTimeTicks != null && oscillatorY != null)
             {
-                // The X of each %K point is a timestamp shifted by the warm-up offset plus the
-                // source indicator's own offset. With offset 16, the first %K value is placed 16
-                // steps to the right of dateTimeTicks[0].
+                // The X of each %K point is the timestamp the warm-up offset plus the
+                // source indicator's own offset further on. With offset 16, the first %K value is placed at
+                // dateTimeTicks[16].
                 double[] oscillatorX = new double[oscillatorY.Length];
                 for (int i = 0; i < oscillatorY.Length; i++)
-                    oscillatorX[i] = dateTimeTicks[i] + oscillatorDataOffset + _offset;
+                    oscillatorX[i] = dateTimeTicks[i + oscillatorDataOffset + _offset];
 
                 oscillatorLine.AddPoints(oscillatorX, oscillatorY, false);
 

@@ -207,8 +207,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Replaces the plotted points with y, shifted by both offsets. For example, x[0] = 0,
-        /// _dataOffset = 1 and _offset = 2 place the first point at x = 3.
+        /// Replaces the plotted points with y, at the X both offsets further on. For example,
+        /// _dataOffset = 1 and _offset = 2 place the first point at x[3].
         /// </summary>
         internal void UpdateData(double[] x, double[] y)
         {
@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Only y.Length entries of x are read, so x must be at least as long as y.
                 for (int i = 0; i < y.Length; i++)
                 {
-                    xVals[i] = x[i] + _dataOffset + _offset;
+                    xVals[i] = x[i + _dataOffset + _offset];
                 }
                 _pointLineSeries.AddPoints(xVals, y, false);
                 // The controller is given the last value. An empty y would fail at this point.

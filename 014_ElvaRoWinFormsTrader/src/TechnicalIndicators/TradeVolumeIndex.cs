@@ -206,8 +206,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Replaces the points with y, placed at x plus both offsets. For example, x[5] = 5,
-        /// _dataOffset = 1 and _offset = 0 give 6. x must have at least y.Length entries.
+        /// Replaces the points with y, placed at the x both offsets further on. For example, value 5,
+        /// _dataOffset = 1 and _offset = 0 give x[6]. x must have both offsets more entries than y.
         /// </summary>
         internal void UpdateData(double[] x, double[] y)
         {
@@ -217,7 +217,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 double[] xVals = new double[y.Length];
                 for (int i = 0; i < y.Length; i++)
                 {
-                    xVals[i] = x[i] + _dataOffset + _offset;
+                    xVals[i] = x[i + _dataOffset + _offset];
                 }
                 _pointLineSeries.AddPoints(xVals, y, false);
                 // The last value goes to the segment controller. An empty y would fail at this

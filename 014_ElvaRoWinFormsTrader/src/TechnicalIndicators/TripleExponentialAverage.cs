@@ -232,7 +232,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// Modify offset
 				double[] xo = new double[trixValues.Length];
 				for (int i = 0; i < trixValues.Length; i++)
-					xo[i] = xValues[i] + _valueOffset + _offset;
+					xo[i] = xValues[i + _valueOffset + _offset];
 				_mainSeries.AddPoints(xo, trixValues, false);
 
 				// Signal line

@@ -268,10 +268,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         double[] xValues = new double[lineValues.Length];
         for (int n = 0; n < lineValues.Length; n++)
         {
-          // Each point is moved right by the warmup and the source offset. For example, with
-          // sourceValues[0]=0, a warmup of 38 and an offset of 5, the first TSI point lands at
-          // x=43.
-          xValues[n] = sourceValues[n] + _lineSeriesWarmupLength + _offset;
+          // Each point takes the X the warmup and the source offset further on. For example, with
+          // a warmup of 38 and an offset of 5, the first TSI point lands at
+          // sourceValues[43].
+          xValues[n] = sourceValues[n + _lineSeriesWarmupLength + _offset];
         }
 
         _lineSeries.AddPoints(xValues, lineValues, false);

@@ -209,9 +209,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         double[] xValues = new double[resultValues.Length];
         for (int n = 0; n < resultValues.Length; n++)
         {
-          // Points shift right by the warmup and the inherited offset, so the first value sits
+          // Points take the X the warmup and the inherited offset further on, so the first value sits
           // under the bar that completes its first window.
-          xValues[n] = sourceValues[n] + _seriesWarmupLength + _offset;
+          xValues[n] = sourceValues[n + _seriesWarmupLength + _offset];
         }
 
         _series.AddPoints(xValues, resultValues, false);

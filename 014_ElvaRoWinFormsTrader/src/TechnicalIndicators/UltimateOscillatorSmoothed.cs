@@ -222,9 +222,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 for (int i = 0; i < dataValues.Length; i++)
                 {
-                    // Shifts each value by the warm-up and source offsets; timeValues must cover
-                    // at least dataValues.Length entries.
-                    xTimeValues[i] = timeValues[i] + _indexOffset + _offset;
+                    // Takes each value's X the warm-up and source offsets on; timeValues must cover
+                    // those plus dataValues.Length entries.
+                    xTimeValues[i] = timeValues[i + _indexOffset + _offset];
                 }
 
                 _lineSeries.AddPoints(xTimeValues, dataValues, false);

@@ -173,9 +173,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Callers are expected to pass xValues at least as long as vhfValues. Only the first
-        /// vhfValues.Length X values are used, each shifted right past the warm-up period and any
-        /// inherited source offset.
+        /// Callers are expected to pass xValues the offsets longer than vhfValues. The
+        /// vhfValues.Length X values past the warm-up period and any
+        /// inherited source offset are used.
         /// </summary>
         internal void setIndicatorValues(double[] xValues, double[] vhfValues)
         {
@@ -185,10 +185,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
             if (xValues != null && vhfValues != null)
             {
-                // Translate X-coordinates by certain amount of values so they start at right x position.
+                // Take X-coordinates a certain amount of values on so they start at right x position.
                 var xAdj = new double[vhfValues.Length];
                 for (int i = 0; i < vhfValues.Length; i++)
-                    xAdj[i] = xValues[i] + this.offsetInSeries + _offset;
+                    xAdj[i] = xValues[i + this.offsetInSeries + _offset];
 
                 this.pointLineSeries.AddPoints(xAdj, vhfValues, false);
 

@@ -300,7 +300,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 
                 double[] xVOValues = new double[VOValues.Length];
                 for (int index = 0; index < VOValues.Length; ++index)
-                    xVOValues[index] = xValues[index] + _VOFirstIndex + _offset;
+                    xVOValues[index] = xValues[index + _VOFirstIndex + _offset];
                 _voLine.AddPoints(xVOValues, VOValues, false);
 
                 int signalLength = signalValues.Length;

@@ -186,9 +186,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // xValues must hold at least yValues.Length entries.
                 double[] indicatorXValues = new double[yValues.Length];
 
-                // Translate values with offset
+                // Take values with offset
                 for (int i = 0; i < yValues.Length; i++)
-                    indicatorXValues[i] = xValues[i] + _indicatorOffset + _offset;
+                    indicatorXValues[i] = xValues[i + _indicatorOffset + _offset];
 
                 _volumeRateOfChangeSeries.AddPoints(indicatorXValues, yValues, false);
 

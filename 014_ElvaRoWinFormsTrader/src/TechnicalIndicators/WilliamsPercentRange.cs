@@ -242,14 +242,14 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.Clear();
             if ((xValues != null) && (yValues != null))
             {
-                // One X value is built per Y value, so xValues must hold at least yValues.Length
+                // One X value is built per Y value, so xValues must hold the offsets plus yValues.Length
                 // entries.
                 double[] array = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // The X shift adds two parts: the bars the period calculation consumed, and
+                    // The X is the bar two parts further on: the bars the period calculation consumed, and
                     // the shift inherited from a source indicator.
-                    array[i] = xValues[i] + _seriesOffset + _offset;
+                    array[i] = xValues[i + _seriesOffset + _offset];
                 }
                 _lineSeries.AddPoints(array, yValues, false);
                 // The last value drives the tick limits. An empty yValues array would fail here on

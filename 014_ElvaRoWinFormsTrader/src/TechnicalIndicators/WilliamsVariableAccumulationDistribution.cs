@@ -253,11 +253,11 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _lineSeries.Clear();
             if ((xValues != null) && (yValues != null))
             {
-                // xValues must be at least as long as yValues.
+                // xValues must hold the offsets plus yValues.Length entries.
                 double[] array = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    array[i] = xValues[i] + _seriesOffset + _offset;
+                    array[i] = xValues[i + _seriesOffset + _offset];
                 }
                 _lineSeries.AddPoints(array, yValues, false);
                 // The last Y value feeds the tick limits; an empty yValues array would fail here.

@@ -165,8 +165,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             return returnValues;
         }
         /// <summary>
-        /// Expects xValues to hold at least as many entries as calculatedValues; only the first
-        /// calculatedValues.Length are read.
+        /// Expects xValues to hold the offsets plus as many entries as calculatedValues; the
+        /// calculatedValues.Length past the offsets are read.
         /// </summary>
         internal void SetValues(double[] xValues, double[] calculatedValues)
         {
@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // Add points
                 double[] xAxisValues = new double[calculatedValues.Length];
                 for (int i = 0; i < calculatedValues.Length; i++)
-                    xAxisValues[i] = xValues[i] + _initialPointsSkipped + _offset;
+                    xAxisValues[i] = xValues[i + _initialPointsSkipped + _offset];
 
                 _line.AddPoints(xAxisValues, calculatedValues, false);
 

@@ -178,13 +178,13 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.pls.Clear();
       if (indVals != null && xVals != null)
       {
-        // move values to right  (because SMA is not calculated for first Values)
+        // take the values' bars  (because SMA is not calculated for first Values)
         double[] recalXVals = new double[xVals.Length];
         for (int i = 0; i < xVals.Length; i++)
         {
-          // The x array is rebuilt from the index values plus valuesBeginAt and the source offset.
-          // Example: index 0 with valuesBeginAt 19 and offset 5 lands at x 24.
-          recalXVals[i] = indVals[i] + this.valuesBeginAt + this._offset;
+          // The x array is rebuilt from the index values valuesBeginAt and the source offset on.
+          // Example: index 0 with valuesBeginAt 19 and offset 5 lands at indVals[24].
+          recalXVals[i] = indVals[i + this.valuesBeginAt + this._offset];
         }
         this.pls.AddPoints(recalXVals, xVals, false);
         // The name label tracks the last plotted y value.

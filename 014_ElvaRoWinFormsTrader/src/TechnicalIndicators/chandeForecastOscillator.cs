@@ -187,12 +187,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       this.pls.Clear();
       if (indVals != null && xVals != null)
       {
-        // move values to right  (because SMA is not calculated for first Values)
+        // take the values' bars  (because SMA is not calculated for first Values)
         double[] recalXVals = new double[xVals.Length];
         for (int i = 0; i < xVals.Length; i++)
         {
-          // Plotted x is the index value plus valuesBeginAt and the source offset.
-          recalXVals[i] = indVals[i] + this.valuesBeginAt + this._offset;
+          // Plotted x is the index value valuesBeginAt and the source offset on.
+          recalXVals[i] = indVals[i + this.valuesBeginAt + this._offset];
         }
         this.pls.AddPoints(recalXVals, xVals, false);
         this.ssnl.SetValueLabelPositionAndText(xVals[xVals.Length - 1]);
