@@ -273,11 +273,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // Take offset int to consideration
                 Double[] adjustedXArray = new Double[yArray.Length];
-                // xArray must be at least as long as yArray.
+                // xArray must hold the offsets plus yArray.Length entries.
                 for (int i = 0; i < yArray.Length; i++)
                 {
-                    // Example: x 10, base offset 1, override offset 0 puts the point at 11.
-                    adjustedXArray[i] = xArray[i] + m_currentDataBaseIndexOffset + indicatorOffset;
+                    // Example: value 10, base offset 1, override offset 0 puts the point at xArray[11].
+                    adjustedXArray[i] = xArray[i + m_currentDataBaseIndexOffset + indicatorOffset];
                 }
 
                 // Update the indicator

@@ -226,7 +226,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Clears and redraws both lines. Expects xValues to have at least as many entries as
+        /// Clears and redraws both lines. Expects xValues to have the offsets plus as many entries as
         /// aroonUpYValues.
         /// </summary>
         internal void Paint(double[] xValues, double[] aroonUpYValues, double[] aroonDownYValues)
@@ -240,9 +240,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < aroonUpYValues.Length; i++)
                 {
-                    // Shifts each point right by the warm-up length plus any inherited shift.
-                    // Example: xValues[0] = 0, indexOffset 24, timePeriodsOffset 0 gives X = 24.
-                    aroonUpXValues[i] = xValues[i] + indexOffset + indicatorOffset;
+                    // Each point takes the X the warm-up length plus any inherited shift further on.
+                    // Example: indexOffset 24, timePeriodsOffset 0 gives value 0 the X of xValues[24].
+                    aroonUpXValues[i] = xValues[i + indexOffset + indicatorOffset];
                 }
 
                 aroonUp.AddPoints(aroonUpXValues, aroonUpYValues, false);

@@ -197,9 +197,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] tempx = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Points are shifted by the warm-up gap plus inherited offset. Example:
-                    // xValues[0] = 0, indexOffset 25 gives X = 25.
-                    tempx[i] = xValues[i] + indexOffset + indicatorOffset;
+                    // Points take the X the warm-up gap plus inherited offset further on. Example:
+                    // indexOffset 25 gives value 0 the X of xValues[25].
+                    tempx[i] = xValues[i + indexOffset + indicatorOffset];
                 }
 
                 aroonOsc.AddPoints(tempx, yValues, false);

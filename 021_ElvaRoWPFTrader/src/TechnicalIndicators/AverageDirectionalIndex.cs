@@ -390,23 +390,23 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // create indicator x values
                 var adxXValues = new double[adxValues.Length];
-                // Each ADX point is shifted right by the leading points the calculation drops
+                // Each ADX point takes the X of the bar past the leading points the calculation drops
                 // (adxIndexOffset) plus the offset inherited from a source indicator, so the line
-                // lines up with the candles it belongs to. indexValues must hold at least
+                // lines up with the candles it belongs to. indexValues must hold those plus
                 // adxValues.Length entries.
                 for (var i = 0; i < adxValues.Length; ++i)
-                    adxXValues[i] = indexValues[i] + this.adxIndexOffset + this.indicatorOffset;
+                    adxXValues[i] = indexValues[i + this.adxIndexOffset + this.indicatorOffset];
                 // The -DI and +DI arrays are PeriodCount - 1 points longer than the ADX array, so
                 // their X values extend the ADX X values backwards. The first PeriodCount - 1
-                // entries are consecutive indexes ending just before adxXValues[0], and the rest
-                // copy adxXValues. For example, with PeriodCount 14 and adxXValues starting at 40,
-                // diXValues starts at 27 and runs 27..39 before joining 40, 41 and so on. If
+                // entries are the X values of the bars just before the first ADX bar, and the rest
+                // copy adxXValues. For example, with PeriodCount 14 and the ADX starting at bar 40,
+                // diXValues starts at bar 27 and runs 27..39 before joining 40, 41 and so on. If
                 // PeriodCount is changed between Calculate and Paint, the lengths no longer match
                 // the DI arrays.
                 var diXValues = new double[adxXValues.Length + this.PeriodCount - 1];
                 for (var i = 0; i < diXValues.Length; ++i)
                     diXValues[i] = i < this.PeriodCount - 1 ?
-                        adxXValues[0] - this.PeriodCount + 1 + i :
+                        indexValues[this.adxIndexOffset + this.indicatorOffset - this.PeriodCount + 1 + i] :
                         adxXValues[i - this.PeriodCount + 1];
 
                 // update series

@@ -359,9 +359,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValues = new double[values.Length];
                 for (int ind = 0; ind < values.Length; ind++)
                 {
-                    // The calculation offset and the inherited source offset are added so each
+                    // The X is taken the calculation offset and the inherited source offset on, so each
                     // value sits at its bar.
-                    xValues[ind] = indices[ind] + _offset + indicatorOffset;
+                    xValues[ind] = indices[ind + _offset + indicatorOffset];
                 }
 
                 _lineSeries.AddPoints(xValues, values, false);

@@ -414,7 +414,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // The offset is the number of leading bars the oscillator result does not cover.
                 // For example, 100 input bars and 67 results give an offset of 33, which SetData
-                // adds to each x value.
+                // goes on by for each x value.
                 _offset = originalCount - _values.Length;
             }
             else
@@ -449,9 +449,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValues = new double[values.Length];
                 for (int ind = 0; ind < values.Length; ind++)
                 {
-                    // Each x value is shifted by the calculation offset plus the inherited source
-                    // offset, so a result lines up with the bar it belongs to.
-                    xValues[ind] = indices[ind] + _offset + indicatorOffset;
+                    // Each x value is taken the calculation offset plus the inherited source
+                    // offset further on, so a result lines up with the bar it belongs to.
+                    xValues[ind] = indices[ind + _offset + indicatorOffset];
                 }
 
                 int n = xValues.Length;

@@ -314,8 +314,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // The calculation can return fewer values than there are bars, for instance while
                 // the first bars fill the smoothing period. The difference, such as 100 closes and
-                // 87 results giving 13, is the bar index of the first result and is added to every
-                // x value when the line is drawn.
+                // 87 results giving 13, is the bar index of the first result and each x value is
+                // taken that many bars on when the line is drawn.
                 startIndex = (closeValues.Length - retData.Length);
             }
             else
@@ -336,11 +336,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValuesWithOffset = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point moves right by startIndex plus the offset inherited from a source
-                    // indicator, so a series computed from another indicator's shorter output
-                    // still lines up with the bars it belongs to. xValues must hold at least as
+                    // Each point takes the X startIndex plus the offset inherited from a source
+                    // indicator further on, so a series computed from another indicator's shorter output
+                    // still lines up with the bars it belongs to. xValues must hold those plus as
                     // many items as yValues.
-                    xValuesWithOffset[i] = xValues[i] + startIndex + indicatorOffset;
+                    xValuesWithOffset[i] = xValues[i + startIndex + indicatorOffset];
                 }
 
                 bopSeries.AddPoints(xValuesWithOffset, yValues, false);

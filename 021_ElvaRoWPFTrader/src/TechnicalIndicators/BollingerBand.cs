@@ -270,13 +270,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 // Adjust values to LanneRen-format.
                 double[] xLC = new double[yValuesSMA.Length];
-                // The loop runs over yValuesSMA.Length, so xValues must be at least that long.
+                // The loop runs over yValuesSMA.Length, so xValues must be the offsets longer.
                 for (int i = 0; i < yValuesSMA.Length; i++)
                 {
-                    // This shifts each result's x by the leading points it lacks and by any shift
-                    // inherited from the source indicator. For example, xValues[0] = 0 with an
-                    // offset of 19 and a shift of 0 plots at 19.
-                    xLC[i] = xValues[i] + firstIndicatorPointIndex + indicatorOffset;
+                    // Each result takes the x past the leading points it lacks and any shift
+                    // inherited from the source indicator. For example, value 0 with an
+                    // offset of 19 and a shift of 0 plots at xValues[19].
+                    xLC[i] = xValues[i + firstIndicatorPointIndex + indicatorOffset];
                 }
 
                 _lineSeries.AddPoints(xLC, yValuesSMA, false);

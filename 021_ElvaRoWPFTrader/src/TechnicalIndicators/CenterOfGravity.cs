@@ -415,7 +415,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] shiftedX = new double[cogValues.Length];
                 for (int i = 0; i < cogValues.Length; i++)
-                    shiftedX[i] = xValues[i] + olrfi + indicatorOffset;
+                    shiftedX[i] = xValues[i + olrfi + indicatorOffset];
 
                 olrim.AddPoints(shiftedX, cogValues, false);
 

@@ -186,8 +186,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Replaces all plotted points. The x values are shifted by cmfStart plus parentStartIndex
-        /// to line up with the price bars. CmfXValues must be at least as long as CmfYValues.
+        /// Replaces all plotted points. The x values are taken cmfStart plus parentStartIndex on
+        /// to line up with the price bars. CmfXValues must be that much longer than CmfYValues.
         /// </summary>
         internal void UpdateIndicatorValues(double[] CmfXValues, double[] CmfYValues)
         {
@@ -197,7 +197,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var xVals = new double[CmfYValues.Length];
                 for (var i = 0; i < CmfYValues.Length; i++)
                 {
-                    xVals[i] = CmfXValues[i] + cmfStart + indicatorOffset;
+                    xVals[i] = CmfXValues[i + cmfStart + indicatorOffset];
                 }
                 cmf.AddPoints(xVals, CmfYValues, false);
                 // The label shows the most recent value. This assumes at least one value; an empty

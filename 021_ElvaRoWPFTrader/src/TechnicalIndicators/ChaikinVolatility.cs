@@ -234,10 +234,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValues = new double[_yValues.Length];
                 for (int i = 0; i < _yValues.Length; i++)
                 {
-                    // Shift each X right by the warm-up points plus the inherited offset. Example:
-                    // X 0, 19 invalid points and offset 5 give 24. The caller's X array must have
-                    // at least as many entries as the Y array.
-                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.indicatorOffset;
+                    // Take each X the warm-up points plus the inherited offset on. Example:
+                    // value 0, 19 invalid points and offset 5 give _xValues[24]. The caller's X array must have
+                    // that many more entries than the Y array.
+                    xValues[i] = _xValues[i + this.lastInvalidDatapointCount + this.indicatorOffset];
                 }
                 this.pointLineSeriesIndicator.AddPoints(xValues, _yValues, false);
                 // Label shows the newest value. An empty non-null Y array would index -1 here.

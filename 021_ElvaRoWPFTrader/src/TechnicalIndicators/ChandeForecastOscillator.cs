@@ -237,9 +237,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValues = new double[_yValues.Length];
                 for (int i = 0; i < _yValues.Length; i++)
                 {
-                    // X is shifted by the warm-up count plus the inherited offset. Example: X 3,
-                    // 13 invalid points and offset 0 give 16.
-                    xValues[i] = _xValues[i] + this.lastInvalidDatapointCount + this.indicatorOffset;
+                    // X is taken the warm-up count plus the inherited offset on. Example: value 3,
+                    // 13 invalid points and offset 0 give _xValues[16].
+                    xValues[i] = _xValues[i + this.lastInvalidDatapointCount + this.indicatorOffset];
                 }
                 this.pointLineSeriesIndicator.AddPoints(xValues, _yValues, false);
                 // Label takes the last value. It relies on a non-empty Y array.

@@ -364,15 +364,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (xValues != null && yValues != null)
             {
-                // The X values are taken only up to yValues.Length. This assumes xValues has at
-                // least that many entries.
+                // The X values are taken from the offsets on for yValues.Length. This assumes xValues has
+                // that many entries.
                 double[] arg_x_values = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted by the warm-up offset plus the inherited source
-                    // offset, so the point at index i sits under source bar i + first_value_index
+                    // Each point takes the X the warm-up offset plus the inherited source
+                    // offset on, so the point at index i sits under source bar i + first_value_index
                     // + source_length_diff.
-                    arg_x_values[i] = xValues[i] + first_value_index + indicatorOffset;
+                    arg_x_values[i] = xValues[i + first_value_index + indicatorOffset];
                 }
                 pointLineSeries.AddPoints(arg_x_values, yValues, false);
 

@@ -439,13 +439,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (xValues != null && yValues != null)
             {
-                // Only yValues.Length X entries are read, so xValues must be at least that long.
+                // yValues.Length X entries are read from the offsets on, so xValues must be that much longer.
                 double[] arg_x_values = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // Each point is shifted by the warm-up offset plus the source offset, so the
+                    // Each point takes the X the warm-up offset plus the source offset on, so the
                     // point at index i plots at bar i + first_value_index + source_length_diff.
-                    arg_x_values[i] = xValues[i] + first_value_index + indicatorOffset;
+                    arg_x_values[i] = xValues[i + first_value_index + indicatorOffset];
                 }
                 pointLineSeries.AddPoints(arg_x_values, yValues, false);
                 

@@ -346,11 +346,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] lineXValues = new double[results.Length];
                 for (int i = 0; i < results.Length; i++)
                 {
-                    // X is shifted right by indexOffset plus indicatorOffset so each result sits under the
+                    // X is taken indexOffset plus indicatorOffset on so each result sits under the
                     // bar it describes. For example, 100 input bars and 76 results give an offset
                     // of 24, so result 0 lands at bar 24 plus the source's own shift. The input is
-                    // read only up to results.Length, so it must hold at least that many entries.
-                    lineXValues[i] = (prices[i] + this.indexOffset + this.indicatorOffset);
+                    // read up to the offsets plus results.Length, so it must hold that many entries.
+                    lineXValues[i] = (prices[i + this.indexOffset + this.indicatorOffset]);
                 }
                 this.lineSeries.AddPoints(lineXValues, results, false);
                 // The label shows the latest value, which is the last element of results, so

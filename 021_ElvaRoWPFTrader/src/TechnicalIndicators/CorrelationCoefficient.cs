@@ -314,7 +314,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] timeWithOffset = new double[coefficientValues.Length];
                 for (int i = 0; i < coefficientValues.Length; i++)
                 {
-                    timeWithOffset[i] = timeValues[i] + _coppockOffset + indicatorOffset;
+                    timeWithOffset[i] = timeValues[i + _coppockOffset + indicatorOffset];
                 }
                 _curveSeries.AddPoints(timeWithOffset, coefficientValues, false);
                 

@@ -184,9 +184,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] times = new double[values.Length];
                 for (int i = 0; i < values.Length; i++) 
                 {
-                    // Each value lands at its source time plus the trim width plus the shift; with
-                    // a trim of 19 and a shift of -11, value 0 lands at timesData[0] + 8.
-                    times[i] = timesData[i] + _offsetForLabels + indicatorOffset;
+                    // Each value lands at the source time of its index plus the trim width plus the
+                    // shift; with a trim of 19 and a shift of -11, value 0 lands at timesData[8].
+                    times[i] = timesData[i + _offsetForLabels + indicatorOffset];
                 }
 
                 _indicatorSeries.AddPoints(times, values, false);

@@ -307,11 +307,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] pointX = new double[indicatorValues.Length];
                 for (int i = 0; i < indicatorValues.Length; i++)
                 {
-                    // X is shifted by the lookback so each output lands on the bar that completes
+                    // X is taken the lookback further on so each output lands on the bar that completes
                     // its window. Example: 100 inputs with a 20-period window give 81 values with
-                    // a lookback of 19, so value 0 is drawn at timestamp[0] + 19. indicatorOffset adds the
+                    // a lookback of 19, so value 0 is drawn at timestamp[19]. indicatorOffset adds the
                     // shift already applied to a source indicator.
-                    pointX[i] = currentTimeStamps[i] + _lookBack + indicatorOffset;
+                    pointX[i] = currentTimeStamps[i + _lookBack + indicatorOffset];
                 }
 
                 //Draw data.

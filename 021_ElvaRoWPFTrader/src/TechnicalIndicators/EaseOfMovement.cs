@@ -311,11 +311,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Calculate the right X values for the points by taking the new calculated offset into account
                 double[] pointsXValues = new double[valuesY.Length];
 
-                // Each output point moves right by the calculation offset plus the source's left
-                // margin, so the first value lines up with the bar it was computed from rather
-                // than with the first bar. The loop reads valuesX up to valuesY.Length, so valuesX
-                // must be at least as long as valuesY.
-                for (int i = 0; i < valuesY.Length; i++) pointsXValues[i] = valuesX[i] + EaseOfMovementOffset + indicatorOffset;
+                // Each output point takes the X the calculation offset plus the source's left
+                // margin on, so the first value lines up with the bar it was computed from rather
+                // than with the first bar. The loop reads valuesX up to the offsets plus valuesY.Length, so valuesX
+                // must be that long.
+                for (int i = 0; i < valuesY.Length; i++) pointsXValues[i] = valuesX[i + EaseOfMovementOffset + indicatorOffset];
 
                 // Add all points at once to the segment indicator
                 easeOfMovementLine.AddPoints(pointsXValues, valuesY, false);

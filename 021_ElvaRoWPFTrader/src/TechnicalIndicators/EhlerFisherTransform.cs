@@ -254,13 +254,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (xValues != null && fisherValues != null) 
             { 
-                // Only the first fisherValues.Length entries of xValues are read, so xValues must
-                // hold at least that many. Each x is shifted right by indexOffset plus DataOffset.
-                // With xValues[0] = 0, indexOffset 20 and DataOffset 5, the first Fisher point is
-                // drawn at x = 25.
+                // fisherValues.Length entries of xValues are read past the offsets, so xValues must
+                // hold that many more. Each x is taken indexOffset plus DataOffset on.
+                // With indexOffset 20 and DataOffset 5, the first Fisher point is
+                // drawn at xValues[25].
                 var shiftedX = new double[fisherValues.Length]; 
                 for (int i = 0; i < fisherValues.Length; i++) 
-                    shiftedX[i] = xValues[i] + indexOffset + indicatorOffset; 
+                    shiftedX[i] = xValues[i + indexOffset + indicatorOffset]; 
 
                 fisherSeries.AddPoints(shiftedX, fisherValues, false); 
 

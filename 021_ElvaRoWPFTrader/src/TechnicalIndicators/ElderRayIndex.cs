@@ -446,13 +446,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (xValues != null && bullPower != null && bearPower != null)
             {
-                // X positions are shifted by the moving average offset plus any chained
-                // indicator's shift. This lines up each bull/bear value with the bar it was
-                // computed for. Only the first bullPower.Length x values are read, so xValues must
-                // be at least that long.
+                // X positions are taken the moving average offset plus any chained
+                // indicator's shift on. This lines up each bull/bear value with the bar it was
+                // computed for. bullPower.Length x values are read past the offsets, so xValues must
+                // be that much longer.
                 var nxValues = new double[bullPower.Length];
                 for (var i = 0; i < bullPower.Length; i++)
-                    nxValues[i] = xValues[i] + dataOffset + indicatorOffset;
+                    nxValues[i] = xValues[i + dataOffset + indicatorOffset];
 
                 bullSeries.AddPoints(nxValues, bullPower, false);
                 bearSeries.AddPoints(nxValues, bearPower, false);

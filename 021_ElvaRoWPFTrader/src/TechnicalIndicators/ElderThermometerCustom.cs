@@ -306,9 +306,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xvalues2 = new double[yvalues.Length];
 				for (int i =0; i < yvalues.Length; i++)
 				{
-					// Shifts each bar right by the calculation lag plus any inherited parent lag,
+					// Takes each bar's X the calculation lag plus any inherited parent lag on,
 					// so bar i sits under the price bar it was computed from.
-					xvalues2[i] = xvalues[i] + offset + indicatorOffset;
+					xvalues2[i] = xvalues[i + offset + indicatorOffset];
 				}
 
 				int num2 = xvalues2.Length;

@@ -307,12 +307,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if (xValues != null && indicatorValues != null)
 			{
 				// The plotted series is shorter than the input by yOffset, so each point's x is
-				// shifted right by that gap plus the source's own shift. Example: 100 inputs and
-				// 87 results give yOffset 13, so result 0 lands on x[0] + 13. Only the first
-				// indicatorValues.Length entries of xValues are read.
+				// taken that gap plus the source's own shift on. Example: 100 inputs and
+				// 87 results give yOffset 13, so result 0 lands on x[13]. indicatorValues.Length
+				// entries of xValues are read past the offsets.
 				double[] offsettedXArray = new double[indicatorValues.Length];
 				for (int i = 0; i < indicatorValues.Length; i++)
-					offsettedXArray[i] = xValues[i] + yOffset + indicatorOffset;
+					offsettedXArray[i] = xValues[i + yOffset + indicatorOffset];
 
 				internalSeries.AddPoints(offsettedXArray, indicatorValues, false);
 

@@ -280,14 +280,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] newElement0 = new double[resultValuesHigh.Length];
                 for (int i = 0; i < resultValuesHigh.Length; ++i)
                 {
-                    // X positions are shifted by this band's padding plus the source indicator's
-                    // offset, so each value lines up with the bar it was computed from.
-                    newElement0[i] = sampleTimeStampsHigh[i] + _paddingBack + indicatorOffset;
+                    // X positions are taken this band's padding plus the source indicator's
+                    // offset on, so each value lines up with the bar it was computed from.
+                    newElement0[i] = sampleTimeStampsHigh[i + _paddingBack + indicatorOffset];
                 }
                 double[] newElement1 = new double[resultValuesLow.Length];
                 for (int i = 0; i < resultValuesLow.Length; ++i)
                 {
-                    newElement1[i] = sampleTimeStampsLow[i] + _paddingFront + indicatorOffset;
+                    newElement1[i] = sampleTimeStampsLow[i + _paddingFront + indicatorOffset];
                 }
                 _fractalChaosBandsH.AddPoints(newElement0, resultValuesHigh, false);
                 _fractalChaosBandsL.AddPoints(newElement1, resultValuesLow, false);

@@ -314,10 +314,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] updatedXValues = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// Example: xValues[i] = 10, resultOffset = 4 and valueOffset = 2 put the point
-					// at X = 16. The loop runs over yValues.Length, so xValues must hold at least
+					// Example: i = 10, resultOffset = 4 and valueOffset = 2 put the point
+					// at xValues[16]. The loop runs over yValues.Length, so xValues must hold the offsets plus
 					// that many items.
-					updatedXValues[i] = xValues[i] + resultOffset + indicatorOffset;
+					updatedXValues[i] = xValues[i + resultOffset + indicatorOffset];
 				}
 
 				pointLineSeries.AddPoints(updatedXValues, yValues, false);

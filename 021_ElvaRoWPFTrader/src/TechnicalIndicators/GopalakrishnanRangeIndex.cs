@@ -300,10 +300,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] updatedXValues = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// Example: xValues[i] = 20, resultOffset = 13 and valueOffset = 0 put the
-					// point at X = 33. The loop runs over yValues.Length, so xValues needs at
-					// least that many items.
-					updatedXValues[i] = xValues[i] + resultOffset + indicatorOffset;
+					// Example: i = 20, resultOffset = 13 and valueOffset = 0 put the
+					// point at xValues[33]. The loop runs over yValues.Length, so xValues needs the offsets plus
+					// that many items.
+					updatedXValues[i] = xValues[i + resultOffset + indicatorOffset];
 				}
 
 				pointLineSeries.AddPoints(updatedXValues, yValues, false);

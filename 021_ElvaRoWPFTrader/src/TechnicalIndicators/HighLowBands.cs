@@ -466,9 +466,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] array = new double[middleBand.Length];
                 for (int i = 0; i < middleBand.Length; i++)
                 {
-                    // X position = bar X + lag + offset, so a band value is drawn under the bar it
+                    // X position = X of the bar lag + offset on, so a band value is drawn under the bar it
                     // ends on rather than at the start of the chart.
-                    array[i] = xValues[i] + (double)this._firstValueIndex + this.indicatorOffset;
+                    array[i] = xValues[i + this._firstValueIndex + this.indicatorOffset];
                 }
                 this._middleLine.AddPoints(array, middleBand, false);
                 HighLowSeriesPoint[] array2 = new HighLowSeriesPoint[upperBand.Length];

@@ -196,12 +196,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var xValues = new double[values.Length];
                 for (var i = 0; i < values.Length; i++)
                 {
-                    // Points are shifted by the count of values the volatility calculation
+                    // Points take the X past the count of values the volatility calculation
                     // consumed, plus the source indicator's offset, so each value sits under the
                     // bar it belongs to. With PeriodCount 14 and 14 leading values dropped,
-                    // result[0] is drawn at xIndices[0] + 14. This assumes xIndices has at least
+                    // result[0] is drawn at xIndices[14]. This assumes xIndices has those plus
                     // values.Length entries.
-                    xValues[i] = xIndices[i] + leftOutValueCount + indicatorOffset;
+                    xValues[i] = xIndices[i + leftOutValueCount + indicatorOffset];
                 }
                 lineSeries.AddPoints(xValues, values, false);
 

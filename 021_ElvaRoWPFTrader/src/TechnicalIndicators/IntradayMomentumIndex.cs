@@ -503,11 +503,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] newXValues = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// X is shifted by OffsetDiff plus the source's offset so each value sits on
+					// X is taken OffsetDiff plus the source's offset on so each value sits on
 					// the bar it was computed for; the result holds fewer points than the input.
 					// Example: 100 inputs giving 87 values gives OffsetDiff 13, so value 0 is
-					// drawn at x[0]+13.
-					newXValues[i] = xValues[i] + OffsetDiff + indicatorOffset;
+					// drawn at x[13].
+					newXValues[i] = xValues[i + OffsetDiff + indicatorOffset];
 				}
 				_dataLine.AddPoints(newXValues, yValues, false);
 				// The label shows the newest value. A non-null but empty yValues would make this

@@ -574,9 +574,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
         /// <summary>
         /// Writes the computed bands into the series. The three arrays are indexed together with
-        /// the same index, so upper and lower must be at least as long as middle. Each X is shifted
-        /// right by ohhra, the warm-up count, plus indicatorOffset. For example, 100 source points with 80
-        /// middle values gives ohhra 20, so the first band point is drawn at xValues[0] + 20.
+        /// the same index, so upper and lower must be at least as long as middle. Each X is taken
+        /// ohhra, the warm-up count, plus indicatorOffset on. For example, 100 source points with 80
+        /// middle values gives ohhra 20, so the first band point is drawn at xValues[20].
         /// </summary>
         internal void SetKeltnerChannelsData(double[] xValues, double[] middleValues, double[] upperValues, double[] lowerValues)
         {
@@ -588,7 +588,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] shiftedX = new double[middleValues.Length];
                 for (int i = 0; i < middleValues.Length; i++)
                 {
-                    shiftedX[i] = xValues[i] + ohhra + indicatorOffset;
+                    shiftedX[i] = xValues[i + ohhra + indicatorOffset];
                 }
 
                 this.ohhup.AddPoints(shiftedX, middleValues, false);

@@ -382,11 +382,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 // Calculate LineSeries positions
                 for (int i = 0; i < klingerValues.Length; i++)
                 {
-                    // Each plotted X is the segment position plus the count of leading source bars
+                    // Each plotted X is the segment position past the count of leading source bars
                     // that produced no value, plus the source indicator's own offset. For example,
                     // 200 segment positions and 166 oscillator values give FOffValues 34, so the
-                    // first value is drawn at aSegmentPositions[0] + 34 (+ SourceDataOffset).
-                    positions[i] = aSegmentPositions[i] + FOffValues + indicatorOffset;
+                    // first value is drawn at aSegmentPositions[34] (+ SourceDataOffset).
+                    positions[i] = aSegmentPositions[i + FOffValues + indicatorOffset];
                 }
 
                 // Plot lines 

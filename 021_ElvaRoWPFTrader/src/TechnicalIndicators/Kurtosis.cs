@@ -211,8 +211,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// yValues must hold at least as many entries as xValues has positions used. Each point is
-        /// shifted right by startIndex plus the source offset, so that result 0 sits on the bar it
+        /// yValues must hold at least as many entries as xValues has positions used. Each point takes
+        /// the X startIndex plus the source offset on, so that result 0 sits on the bar it
         /// belongs to.
         /// </summary>
         internal void UpdateData(double[] xValues, double[] yValues)
@@ -227,7 +227,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] offsetXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    offsetXValues[i] = xValues[i] + startIndex + indicatorOffset;
+                    offsetXValues[i] = xValues[i + startIndex + indicatorOffset];
                 }
 
                 // Update.

@@ -229,8 +229,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// xValues must cover every index of yValues. x is shifted by startIndex plus the source
-        /// offset so each result is drawn on its own bar.
+        /// xValues must cover every index of yValues past the offsets. x is taken startIndex plus the source
+        /// offset on so each result is drawn on its own bar.
         /// </summary>
         internal void UpdateData(double[] xValues, double[] yValues)
         {
@@ -244,7 +244,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] offsetXValues = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    offsetXValues[i] = xValues[i] + startIndex + indicatorOffset;
+                    offsetXValues[i] = xValues[i + startIndex + indicatorOffset];
                 }
 
                 // Update.

@@ -289,10 +289,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var modTimes = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    // X values are shifted by both start corrections so each point sits at the
-                    // input element it came from. For example, times[0] = 0 with a value
-                    // correction of 24 puts the first point at 24.
-                    modTimes[i] = times[i] + _indicatorValuesStartCorrection + indicatorOffset;
+                    // X values are taken both start corrections on so each point sits at the
+                    // input element it came from. For example, a value
+                    // correction of 24 puts the first point at times[24].
+                    modTimes[i] = times[i + _indicatorValuesStartCorrection + indicatorOffset];
                 }
 
                 _pointLineSeries.AddPoints(modTimes, values, false);

@@ -199,8 +199,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				for (int index = 0; index < rawValues.Length; index++)
 				{
 					// Changes a result index to a chart x. For example, index 0 with 10 leading
-					// points and an offset of 0 plots at x = 10.
-					range[index] = calculatedValues[index] + _drawStartIndex + indicatorOffset;
+					// points and an offset of 0 plots at the x of point 10.
+					range[index] = calculatedValues[index + _drawStartIndex + indicatorOffset];
 				}
 
 				_series.AddPoints(range, rawValues, false);

@@ -360,16 +360,16 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
           
             if (dateValues != null && mfiValues != null)
             {
-                // dateValues must hold at least as many entries as mfiValues, and only its first
-                // mfiValues.Length entries are read.
+                // dateValues must hold the offsets plus as many entries as mfiValues, and
+                // mfiValues.Length entries past the offsets are read.
                 double[] dateValuesOffset = new double[mfiValues.Length];
                 
                 for (int i = 0; i < mfiValues.Length; i++)
                 {
-                    // Shifts each value past the bars the calculation consumed. For example,
-                    // dateValues[0] = 0, firstIndicatorPointIndex = 14 and indicatorOffset = 0
-                    // place the first value at X = 14.
-                    dateValuesOffset[i] = dateValues[i] + firstIndicatorPointIndex + indicatorOffset;
+                    // Takes each value's X past the bars the calculation consumed. For example,
+                    // firstIndicatorPointIndex = 14 and indicatorOffset = 0
+                    // place the first value at dateValues[14].
+                    dateValuesOffset[i] = dateValues[i + firstIndicatorPointIndex + indicatorOffset];
                 }
                                 
                 _mfiseries.AddPoints(dateValuesOffset, mfiValues, false);

@@ -72,7 +72,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Plots the averages, shifted by the warm-up length and the source's offset, moves the
+        /// Plots the averages at the bars past the warm-up length and the source's offset, moves the
         /// value label to the last value and tells the dependent indicators. Null clears the line.
         /// </summary>
         internal void SetMovingAverageData(double[] xValues, double[] values)
@@ -84,7 +84,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] times = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    times[i] = xValues[i] + firstIndicatorPointIndex + indicatorOffset;
+                    times[i] = xValues[i + firstIndicatorPointIndex + indicatorOffset];
                 }
 
                 _lineSeries.AddPoints(times, values, false);

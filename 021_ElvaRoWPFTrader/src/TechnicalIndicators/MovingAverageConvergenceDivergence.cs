@@ -341,11 +341,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (indX != null && macdValues != null && signalValues != null && histogramValues != null)
             {
-                // X positions are shifted by the bars the MACD consumed plus any offset inherited
+                // X positions are taken past the bars the MACD consumed plus any offset inherited
                 // from a source indicator.
                 double[] xValues = new double[macdValues.Length];
                 for (int i = 0; i < macdValues.Length; i++)
-                    xValues[i] = indX[i] + macdOffset + indicatorOffset;
+                    xValues[i] = indX[i + macdOffset + indicatorOffset];
 
                 // Kept so GetIndicatorValues can return the histogram, which is split across four
                 // collections and has no single series to read back.

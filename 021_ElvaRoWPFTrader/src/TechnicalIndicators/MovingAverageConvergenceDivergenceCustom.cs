@@ -494,12 +494,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // All four arrays are required. If any is null, only the checkbox values are reset.
             if (xValues != null && macd != null && signal != null && histogram != null)
             {
-                // MACD X equals the source X shifted by the MACD offset plus the parent's offset.
-                // For example, xValues[0] = 0 with offset 25 and parent offset 0 plots the first
-                // MACD value at X 25.
+                // MACD X equals the source X the MACD offset plus the parent's offset further on.
+                // For example, offset 25 and parent offset 0 plot the first
+                // MACD value at xValues[25].
                 var macdPoints = new double[macd.Length];
                 for (var i = 0; i < macd.Length; i++)
-                    macdPoints[i] = xValues[i] + FirstIndexInSeriesMacd + indicatorOffset;
+                    macdPoints[i] = xValues[i + FirstIndexInSeriesMacd + indicatorOffset];
 
                 // This is kept for GetIndicatorValues, which reads the histogram from this field
                 // rather than from a series.

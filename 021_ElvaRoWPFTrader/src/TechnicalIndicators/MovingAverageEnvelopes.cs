@@ -296,11 +296,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xs = new double[averages.Length];
                 for (int i = 0; i < averages.Length; i++)
                 {
-                    // Each result point is moved right by the phase shift plus the source's
-                    // offset. With a shift of 9 and an offset of 0, result 0 sits at the x of
-                    // input 9. This reads xValues up to averages.Length - 1, so xValues must hold
+                    // Each result point takes the x the phase shift plus the source's
+                    // offset further on. With a shift of 9 and an offset of 0, result 0 sits at the x of
+                    // input 9. This reads xValues up to the shift plus averages.Length - 1, so xValues must hold
                     // at least that many entries.
-                    xs[i] = xValues[i] + _phaseShift + indicatorOffset;
+                    xs[i] = xValues[i + _phaseShift + indicatorOffset];
                 }
                 _averageSeries.AddPoints(xs, averages, false);
                 HighLowSeriesPoint[] bandValues = new HighLowSeriesPoint[upperBand.Length];

@@ -273,7 +273,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		}
 
 		/// <summary>
-		/// Places each point at data[i] + _shift + indicatorOffset; data needs at least as many entries as
+		/// Places each point at data[i + _shift + indicatorOffset]; data needs _shift more entries than
 		/// values.
 		/// </summary>
 		internal void SetParabolicSARData(double[] data, double[] values)
@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				// create x-values
 				double[] xval = new double[values.Length];
 				for (int i = 0; i < values.Length; i++)
-					xval[i] = data[i] + _shift + indicatorOffset;
+					xval[i] = data[i + _shift + indicatorOffset];
 				// update time
 				_parabolicSAR.AddPoints(xval, values, false);
 

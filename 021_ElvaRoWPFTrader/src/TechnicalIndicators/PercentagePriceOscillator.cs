@@ -468,11 +468,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] fullWidthInputX = new double[outputPPO.Length];
                 for (int i = 0; i < outputPPO.Length; i++)
                 {
-                    // Each PPO x is the source x moved right by `xShift` and by
-                    // `sourceTypeInOperation`. This aligns the first output with the input sample
-                    // it belongs to. Only the first `outputPPO.Length` entries of `inputXArray`
-                    // are read, so it must be at least that long.
-                    fullWidthInputX[i] = inputXArray[i] + xShift + indicatorOffset;
+                    // Each PPO x is the source x `xShift` and
+                    // `sourceTypeInOperation` further on. This aligns the first output with the input sample
+                    // it belongs to. `outputPPO.Length` entries of `inputXArray` past the offsets
+                    // are read, so it must be that much longer.
+                    fullWidthInputX[i] = inputXArray[i + xShift + indicatorOffset];
                 }
                 ppoLine.AddPoints(fullWidthInputX, outputPPO, false);
 

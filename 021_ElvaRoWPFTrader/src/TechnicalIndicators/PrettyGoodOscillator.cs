@@ -242,8 +242,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// XValues must be at least as long as YValues, because only the first YValues.Length X
-        /// values are read. A non-null but empty YValues would fail when the last value is read for
+        /// XValues must be the offsets longer than YValues, because YValues.Length X
+        /// values past the offsets are read. A non-null but empty YValues would fail when the last value is read for
         /// the marker.
         /// </summary>
         internal void AddDataPoints(Double[] XValues, Double[] YValues)
@@ -255,9 +255,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 Double[] dXValues_ = new Double[YValues.Length];
                 for (Int32 i = 0; i < YValues.Length; i++)
                 {
-                    // Shifts each point right by the dropped warm-up bars plus the source's
-                    // offset. Example: X 0 with bar offset 13 and value offset 0 plots at bar 13.
-                    dXValues_[i] = XValues[i] + m_iBarOffset + indicatorOffset;
+                    // Takes each point's X past the dropped warm-up bars plus the source's
+                    // offset. Example: value 0 with bar offset 13 and value offset 0 plots at bar 13.
+                    dXValues_[i] = XValues[i + m_iBarOffset + indicatorOffset];
                 }
                 m_pglsPGO.AddPoints(dXValues_, YValues, false);
                 m_mrkValue.SetValue(YValues[YValues.Length - 1]);

@@ -384,9 +384,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] values = new double[qsYValues.Length];
                 for (int i = 0; i < qsYValues.Length; i++)
                 {
-                    // Shift by this indicator's offset plus the source indicator's offset so each
+                    // Go this indicator's offset plus the source indicator's offset on so each
                     // point sits on its bar.
-                    values[i] = qsXValues[i] + valueOffset + indicatorOffset;
+                    values[i] = qsXValues[i + valueOffset + indicatorOffset];
                 }
                 qStickSeries.AddPoints(values, qsYValues, false);
 

@@ -315,7 +315,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < closeA.Length; i++)
                 {
-                    myX[i] = closeCalcBasisData[i] + _valuesTickOffsetFromSourceBeginning + indicatorOffset;
+                    myX[i] = closeCalcBasisData[i + _valuesTickOffsetFromSourceBeginning + indicatorOffset];
                 }
 
                 #region Update stock chart

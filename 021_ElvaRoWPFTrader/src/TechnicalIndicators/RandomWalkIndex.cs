@@ -308,9 +308,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			if (xValues != null && yValues != null && yHVAlues != null)
 			{
 				double[] xMapping = new double[yValues.Length];
-				// Point i sits at bar xValues[i] plus the skipped lead-in and any inherited
-				// offset. xValues must hold at least as many entries as yValues.
-				for (int i = 0; i < yValues.Length; i++) xMapping[i] = xValues[i] + startIndex + indicatorOffset;
+				// Point i sits at the bar of xValues past i, the skipped lead-in and any inherited
+				// offset. xValues must hold those plus as many entries as yValues.
+				for (int i = 0; i < yValues.Length; i++) xMapping[i] = xValues[i + startIndex + indicatorOffset];
 				rwiHighSeries.AddPoints(xMapping, yValues, false);
 				rwiLowSeries.AddPoints(xMapping, yHVAlues, false);
 				rwiHighLabel.SetValue(yValues[yValues.Length - 1]);

@@ -340,15 +340,15 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             line.Clear();
             if (xValues != null && yValues != null)
             {
-                // New array so the caller's X values are not changed. Only yValues.Length entries
-                // are read, so xValues must hold at least that many.
+                // New array so the caller's X values are not changed. yValues.Length entries
+                // past the offsets are read, so xValues must hold that many more.
                 double[] xValuesCopy = new double[yValues.Length];
 
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    // The X shift is this indicator's warm-up plus the parent's offset when
+                    // The X is taken this indicator's warm-up plus the parent's offset on when
                     // stacked.
-                    xValuesCopy[i] = xValues[i] + pointOffsetX + indicatorOffset;
+                    xValuesCopy[i] = xValues[i + pointOffsetX + indicatorOffset];
                 }
 
                 line.AddPoints(xValuesCopy, yValues, false);

@@ -262,13 +262,13 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
             if (xValues != null && yValues != null)
             {
-                // Shifted X positions go in a new array; xValues must hold at least yValues.Length
+                // Shifted X positions go in a new array; xValues must hold the offsets plus yValues.Length
                 // entries.
                 double[] plotValues = new double[yValues.Length];
 
                 for (int i = 0; i < yValues.Length; i++)
                 {
-                    plotValues[i] = xValues[i] + pointOffsetX + indicatorOffset;
+                    plotValues[i] = xValues[i + pointOffsetX + indicatorOffset];
                 }
 
                 line.AddPoints(plotValues, yValues, false);

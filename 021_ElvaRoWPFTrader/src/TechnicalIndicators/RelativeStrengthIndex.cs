@@ -478,10 +478,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (xAxisValues != null && yAxisValues != null)
             {
                 double[] valuesX = new double[yAxisValues.Length];
-                // Each point is shifted by both offsets so it sits over the bar it was computed
-                // for. With a source value at x = 5, _dataOffset 14 and SourceOffset 0, the point
-                // is drawn at x = 19. xAxisValues must be at least as long as yAxisValues.
-                for (int i = 0; i < yAxisValues.Length; i++) valuesX[i] = xAxisValues[i] + _dataOffset + indicatorOffset;
+                // Each point takes the X both offsets on so it sits over the bar it was computed
+                // for. With value 5, _dataOffset 14 and SourceOffset 0, the point
+                // is drawn at xAxisValues[19]. xAxisValues must be the offsets longer than yAxisValues.
+                for (int i = 0; i < yAxisValues.Length; i++) valuesX[i] = xAxisValues[i + _dataOffset + indicatorOffset];
 
                 _lineSeries.AddPoints(valuesX, yAxisValues, false);
                 // The label shows the newest value, so an empty yAxisValues array would fail here.

@@ -354,9 +354,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xValuesCopy = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// Example: gap 19 and parent offset 5 place the first result, at xValues[0]=0,
-					// at X=24.
-					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + indicatorOffset;
+					// Example: gap 19 and parent offset 5 place the first result
+					// at xValues[24].
+					xValuesCopy[i] = xValues[i + _valuesAddedFromStart + indicatorOffset];
 				}
 				_sqn.AddPoints(xValuesCopy, yValues, false);
 				// An empty yValues array would make this index -1.

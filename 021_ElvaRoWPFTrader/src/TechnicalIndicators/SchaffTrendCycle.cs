@@ -801,10 +801,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // Add the new updated items
             if (xValues != null && yValues != null)
             {
-                // Move x values to right if needed
+                // Take x values further on if needed
                 double[] xValuesShifted = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    xValuesShifted[i] = xValues[i] + _indicatorValueStartIndex + indicatorOffset;
+                    xValuesShifted[i] = xValues[i + _indicatorValueStartIndex + indicatorOffset];
 
                 _pointLineSeries.AddPoints(xValuesShifted, yValues, false);
 				// The label shows the newest value, which is the last item. An empty but non-null

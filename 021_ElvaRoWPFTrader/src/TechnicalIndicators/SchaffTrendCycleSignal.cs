@@ -299,11 +299,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (var j = 0; j < firstValues.Length; j++)
                 {
-                    // Each x is the matching target x moved right by the warm-up gap and by the
-                    // offset of the source indicator. For example, targetValues[0] = 0, a step of
-                    // 50 and a source start index of 10 put the first point at x = 60.
-                    // targetValues must hold at least firstValues.Length entries.
-                    xValues[j] = targetValues[j] + IndexStepAfterFirstChartIndex + indicatorOffset;
+                    // Each x is the target x the warm-up gap and the
+                    // offset of the source indicator further on. For example, a step of
+                    // 50 and a source start index of 10 put the first point at targetValues[60].
+                    // targetValues must hold those plus firstValues.Length entries.
+                    xValues[j] = targetValues[j + IndexStepAfterFirstChartIndex + indicatorOffset];
                 }
 
                 _line.AddPoints(xValues, firstValues, false);

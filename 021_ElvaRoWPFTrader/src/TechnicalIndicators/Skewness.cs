@@ -297,8 +297,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Redraws the line; yValues[i] is placed at xValues[i] shifted by the leading gap and the
-        /// parent offset, so xValues needs at least yValues.Length items.
+        /// Redraws the line; yValues[i] is placed at the xValues entry the leading gap and the
+        /// parent offset past i, so xValues needs those plus yValues.Length items.
         /// </summary>
         internal void Refresh(double[] xValues, double[] yValues)
         {
@@ -308,9 +308,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValuesCopy = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
                 {
-					// Example: with 19 leading values skipped and offset 0, the first result at
-					// xValues[0]=0 is drawn at X=19, under the bar it was computed for.
-					xValuesCopy[i] = xValues[i] + _valuesAddedFromStart + indicatorOffset;
+					// Example: with 19 leading values skipped and offset 0, the first result
+					// is drawn at xValues[19], under the bar it was computed for.
+					xValuesCopy[i] = xValues[i + _valuesAddedFromStart + indicatorOffset];
                 }                
                 _skewness.AddPoints(xValuesCopy, yValues, false);
 				// The label shows the newest value; an empty yValues array would make this index

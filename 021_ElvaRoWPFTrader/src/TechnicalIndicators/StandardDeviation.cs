@@ -172,8 +172,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return newValues;
 		}
 		/// <summary>
-		/// Each X value is shifted by the period offset plus any skip inherited from a source
-		/// indicator. xValues must hold at least as many entries as yValues.
+		/// Each X value is taken the period offset plus any skip inherited from a source
+		/// indicator on. xValues must hold those plus as many entries as yValues.
 		/// </summary>
 		internal void SetCalculatedStandardDeviation( double[] xValues, double[] yValues )
 		{
@@ -183,9 +183,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] sdValuesXTime = new double[yValues.Length];
 				for ( int i = 0 ; i < yValues.Length ; i++ )
 				{
-					// For example, with x = 0, an offset of 19 and 5 skipped points, the point is
-					// drawn at 24.
-					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + indicatorOffset;
+					// For example, with i = 0, an offset of 19 and 5 skipped points, the point is
+					// drawn at xValues[24].
+					sdValuesXTime[i] = xValues[i + firstSourceValueIndex + indicatorOffset];
 				}
 				pls_StandardDev.AddPoints( sdValuesXTime, yValues, false );
 				// The label shows the most recent value. The array is assumed to be non-empty.

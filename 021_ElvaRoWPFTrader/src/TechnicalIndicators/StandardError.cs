@@ -167,8 +167,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			return newValues;
 		}
 		/// <summary>
-		/// xValues must be at least as long as yValues. Each X value is shifted by the period
-		/// offset and the inherited skip.
+		/// xValues must be the offsets longer than yValues. Each X value is taken the period
+		/// offset and the inherited skip on.
 		/// </summary>
 		internal void SetCalculatedStandardError( double[] xValues, double[] yValues )
 		{
@@ -178,9 +178,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] sdValuesXTime = new double[yValues.Length];
 				for ( int i = 0 ; i < yValues.Length ; i++ )
 				{
-					// For example, with x = 2, an offset of 13 and 0 skipped points, the point is
-					// drawn at 15.
-					sdValuesXTime[i] = xValues[i] + firstSourceValueIndex + indicatorOffset;
+					// For example, with i = 2, an offset of 13 and 0 skipped points, the point is
+					// drawn at xValues[15].
+					sdValuesXTime[i] = xValues[i + firstSourceValueIndex + indicatorOffset];
 				}
 				pls_StdErr.AddPoints( sdValuesXTime, yValues, false );
 				// The label takes the last value, which assumes a non-empty result.

@@ -532,10 +532,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xs = new double[middleLineValues.Length];
 				for (int i = 0; i < middleLineValues.Length; i++)
 				{
-					// Each computed value is shifted right by the number of leading bars it lacks
+					// Each computed value takes the X past the number of leading bars it lacks
 					// plus the source indicator's own offset, so a band point lines up with the
 					// last bar of its period.
-					xs[i] = xValues[i] + _trueDataSize + indicatorOffset;
+					xs[i] = xValues[i + _trueDataSize + indicatorOffset];
 				}
 				_middleLine.AddPoints(xs, middleLineValues, false);
 				HighLowSeriesPoint[] points = new HighLowSeriesPoint[upperLowerSource.Length];

@@ -519,7 +519,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] oscXData = new double[values.Length];
                 // Add offset necessary for indicators containing other indicators and clone
-                for (int i = 0; i < values.Length; i++) oscXData[i] = xindex[i] + this.oscStartIndex + this.indicatorOffset;
+                for (int i = 0; i < values.Length; i++) oscXData[i] = xindex[i + this.oscStartIndex + this.indicatorOffset];
 
                 this.oscPoints.AddPoints(oscXData, values, false);
                 if (values2 != null)

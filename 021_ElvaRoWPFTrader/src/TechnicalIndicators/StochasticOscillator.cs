@@ -260,8 +260,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The shift is OscStartIndex plus extraTimeElements. Example: 20 input bars,
                     // 14-period oscillator producing 7 values, OscStartIndex 13: the first
-                    // oscillator value lands at xData[0] + 13, the 14th bar.
-                    xValues[i] = xData[i] + OscStartIndex + indicatorOffset;
+                    // oscillator value lands at xData[13], the 14th bar.
+                    xValues[i] = xData[i + OscStartIndex + indicatorOffset];
                 }
                 pointLineSeriesOsc.AddPoints(xValues, value, false);
                 if (ma != null)

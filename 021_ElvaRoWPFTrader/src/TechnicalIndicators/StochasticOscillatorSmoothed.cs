@@ -232,10 +232,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < indicatorYValues.Length; i++)
                 {
-                    // Each X value is shifted by the leading gap and by the field inherited from
+                    // Each X value is taken the leading gap and the field inherited from
                     // an applied-price parent, which is 0 when there is none. The first %K value
                     // then lines up with the bar it belongs to.
-                    offsettedIndicatorXValues[i] = indicatorXValues[i] + oscillatorlineXOffset + indicatorOffset;
+                    offsettedIndicatorXValues[i] = indicatorXValues[i + oscillatorlineXOffset + indicatorOffset];
                 }
                 fastOscillatorLine.AddPoints(offsettedIndicatorXValues, indicatorYValues, false);
                 if (indicatorMaYValues != null)

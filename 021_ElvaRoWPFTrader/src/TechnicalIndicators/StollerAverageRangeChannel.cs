@@ -262,12 +262,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] x = new double[yMiddle.Length];
                 for (int i = 0; i < yMiddle.Length; i++)
                 {
-                    // Each computed value is shifted right by the warm-up count plus any offset
-                    // inherited from a source indicator. With ohhra 19 and indicatorOffset 0, value 0 sits
+                    // Each computed value takes the X the warm-up count plus any offset
+                    // inherited from a source indicator further on. With ohhra 19 and indicatorOffset 0, value 0 sits
                     // at xValues[19]. This needs xValues to hold at least ohhra + yMiddle.Length
-                    // entries... more precisely, it reads xValues[i] and adds ohhra, so xValues
-                    // must hold at least yMiddle.Length entries.
-                    x[i] = xValues[i] + ohhra + indicatorOffset; // The calculated values are aligned to the end of the data
+                    // entries.
+                    x[i] = xValues[i + ohhra + indicatorOffset]; // The calculated values are aligned to the end of the data
                 }
                 ohhup.AddPoints(x, yMiddle, false);
                 // The band arrays are indexed with the same x as the middle line, so yUpper and

@@ -222,11 +222,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int j = 0; j < allYValues.Length; j++)
                 {
-                    // Trend values start later than the price data, so each X is moved right by
-                    // segmentStartOffset plus the source indicator's own offset. Example: 100
+                    // Trend values start later than the price data, so each X is taken
+                    // segmentStartOffset plus the source indicator's own offset further on. Example: 100
                     // prices and 91 results give segmentStartOffset 9, so result 0 is drawn at
-                    // xValues[0] + 9.
-                    offsetXValues[j] = xValues[j] + segmentStartOffset + indicatorOffset;                    
+                    // xValues[9].
+                    offsetXValues[j] = xValues[j + segmentStartOffset + indicatorOffset];                    
                 }
 
                 //Add the indicator sourceValues0 to series.

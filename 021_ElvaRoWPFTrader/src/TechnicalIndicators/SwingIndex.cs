@@ -307,19 +307,19 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Shifts each X by s_endCorrection plus indicatorOffset. xAxisValues must have at
-        /// least values.Length items.
+        /// Takes each X s_endCorrection plus indicatorOffset on. xAxisValues must have those plus
+        /// values.Length items.
         /// </summary>
         internal void UpdateIndicatorSeries(double[] xAxisValues, double[] values)
         {
             s_dataSeries.Clear();
             if (xAxisValues != null && values != null)
             {
-                // Only the first values.Length X positions are used, each shifted right.
+                // values.Length X positions past the offsets are used.
                 double[] xAxisValuesWithEndCorrection = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + indicatorOffset;
+                    xAxisValuesWithEndCorrection[i] = xAxisValues[i + s_endCorrection + indicatorOffset];
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, false);
                 // An empty values array would fail here at index -1.

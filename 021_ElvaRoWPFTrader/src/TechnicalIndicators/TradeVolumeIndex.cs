@@ -309,7 +309,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Shifts X by s_endCorrection plus indicatorOffset. xAxisValues must have at least
+        /// Takes X s_endCorrection plus indicatorOffset on. xAxisValues must have those plus
         /// values.Length items.
         /// </summary>
         internal void UpdateIndicatorSeries(double[] xAxisValues, double[] values)
@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xAxisValuesWithEndCorrection = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    xAxisValuesWithEndCorrection[i] = xAxisValues[i] + s_endCorrection + indicatorOffset;
+                    xAxisValuesWithEndCorrection[i] = xAxisValues[i + s_endCorrection + indicatorOffset];
                 }
                 s_dataSeries.AddPoints(xAxisValuesWithEndCorrection, values, false);
                 // An empty values array would fail here at index -1.

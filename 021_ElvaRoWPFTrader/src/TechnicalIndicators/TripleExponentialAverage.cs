@@ -450,9 +450,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xValues = new double[values_1.Length];
 				for (int n = 0; n < values_1.Length; n++)
 				{
-					// The x position is the source offset plus the warm-up skip plus the seed's y
-					// offset. sourceOffsets needs at least values_1.Length entries.
-					xValues[n] = sourceOffsets[n] + _sourceValueOffset + indicatorOffset;
+					// The x position is the source offset the warm-up skip plus the seed's y
+					// offset further on. sourceOffsets needs those plus values_1.Length entries.
+					xValues[n] = sourceOffsets[n + _sourceValueOffset + indicatorOffset];
 				}
 
 				_sourceSeries.AddPoints(xValues, values_1, false);

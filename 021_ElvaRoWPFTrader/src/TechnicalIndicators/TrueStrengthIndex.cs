@@ -761,9 +761,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 for (int i = 0; i < trueStrengthIndexValues.Length; i++)
                 {
-                    // Each X value is shifted by this indicator's own offset plus the inherited
+                    // Each X value is taken this indicator's own offset plus the inherited
                     // pre-offset, so the first TSI point sits at the first bar that has a value.
-                    xValues[i] = inputArray[i] + this._trueStrengthIndexOffsetOnLogicAxisX + this.indicatorOffset;
+                    xValues[i] = inputArray[i + this._trueStrengthIndexOffsetOnLogicAxisX + this.indicatorOffset];
                 }
 
                 this._trueStrengthIndexLineSeries.AddPoints(xValues, trueStrengthIndexValues, false);

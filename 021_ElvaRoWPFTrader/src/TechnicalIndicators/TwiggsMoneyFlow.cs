@@ -365,11 +365,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] xV = new double[yValues.Length];
 				for (int n = 0; n < yValues.Length; n++)
 				{
-					// Maps each result back to its source bar: xValues[n] plus TmfOffset skips the
+					// Maps each result back to its source bar: n plus TmfOffset skips the
 					// warm-up bars, and ParentSlaveIndexOffset adds the chained parent's own
 					// shift. For example, with 100 bars and 80 results, result 0 plots at
-					// xValues[0] + 20. xValues must hold at least yValues.Length entries.
-					xV[n] = xValues[n] + TmfOffset + indicatorOffset;
+					// xValues[20]. xValues must hold those plus yValues.Length entries.
+					xV[n] = xValues[n + TmfOffset + indicatorOffset];
 				}
 				TmfSeries.AddPoints(xV, yValues, false);
 

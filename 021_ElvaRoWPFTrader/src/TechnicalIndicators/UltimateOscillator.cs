@@ -222,10 +222,10 @@ using System.Windows.Media;
 
                 for (int i = 0; i < dataValues.Length; i++)
                 {
-                    // timeValues[i] is the i-th bar; adding the warm-up and source offsets moves
-                    // each value to the bar it was computed for. timeValues must be at least as
-                    // long as dataValues.
-                    xTimeValues[i] = timeValues[i] + _indexOffset + indicatorOffset;
+                    // timeValues[i] is the i-th bar; going the warm-up and source offsets on moves
+                    // each value to the bar it was computed for. timeValues must be that much
+                    // longer than dataValues.
+                    xTimeValues[i] = timeValues[i + _indexOffset + indicatorOffset];
                 }
 
                 _lineSeries.AddPoints(xTimeValues, dataValues, false);

@@ -246,11 +246,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] calculatedXValues = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// Each result is shifted right by the empty leading periods plus any inherited
-					// offset. With xValues[0] = 0, 27 empty periods and offset 0, the first point
-					// lands at x = 27. This reads xValues by result index, so xValues must hold at
-					// least yValues.Length entries.
-					calculatedXValues[i] = xValues[i] + _emptyPeriodCount + indicatorOffset;
+					// Each result takes the X past the empty leading periods plus any inherited
+					// offset. With 27 empty periods and offset 0, the first point
+					// lands at xValues[27]. This reads xValues past the offsets, so xValues must hold those plus
+					// yValues.Length entries.
+					calculatedXValues[i] = xValues[i + _emptyPeriodCount + indicatorOffset];
 				}
 				// Add new values
 				_lineSeries.AddPoints(calculatedXValues, yValues, false);

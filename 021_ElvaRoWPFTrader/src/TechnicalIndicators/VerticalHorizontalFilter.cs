@@ -228,10 +228,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				double[] calculatedXValues = new double[yValues.Length];
 				for (int i = 0; i < yValues.Length; i++)
 				{
-					// The X position is the input X plus the empty periods plus the inherited
-					// offset. For x = 5 with 28 empty periods, the point is at 33. xValues must be
-					// at least as long as yValues.
-					calculatedXValues[i] = xValues[i] + _emptyPeriodCount + indicatorOffset;
+					// The X position is the input X past the empty periods plus the inherited
+					// offset. For i = 5 with 28 empty periods, the point is at xValues[33]. xValues must be
+					// that much longer than yValues.
+					calculatedXValues[i] = xValues[i + _emptyPeriodCount + indicatorOffset];
 				}
 				// Add new values
 				_lineSeries.AddPoints(calculatedXValues, yValues, false);

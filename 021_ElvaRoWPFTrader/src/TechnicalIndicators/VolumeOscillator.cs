@@ -608,11 +608,11 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] xValues = new double[volValues.Length];
                 for (int i = 0; i < volValues.Length; i++)
                 {
-                    // X values here are shifted by the number of leading inputs the oscillator
+                    // X values here are taken past the number of leading inputs the oscillator
                     // could not produce, plus the parent indicator's own prepended count, so each
-                    // output lands under the bar it belongs to. Only the first volValues.Length
-                    // entries of values are read, so values must hold at least that many.
-                    xValues[i] = values[i] + currentValueCount + indicatorOffset;
+                    // output lands under the bar it belongs to. volValues.Length
+                    // entries of values past those are read, so values must hold that many more.
+                    xValues[i] = values[i + currentValueCount + indicatorOffset];
                 }
                 pointLineSeriesVO.AddPoints(xValues, volValues, false);
 

@@ -164,7 +164,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Rebuilds the line from scratch on each calculation. xValues must have at least
+        /// Rebuilds the line from scratch on each calculation. xValues must have the offsets plus
         /// result.Length entries.
         /// </summary>
         internal void CalculateComplete(double[] xValues, double[] result)
@@ -175,9 +175,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var xX = new double[result.Length];
                 for (int i = 0; i < result.Length; i++)
                 {
-                    // Shifts each point right by the periods the calculation consumed plus any
+                    // Takes each point's X past the periods the calculation consumed plus any
                     // shift inherited from an input indicator.
-                    xX[i] = xValues[i] + offset + indicatorOffset;
+                    xX[i] = xValues[i + offset + indicatorOffset];
                 }
                 _lineSeries.AddPoints(xX, result, false);
                 // The axis label shows the newest value only. An empty result array would throw

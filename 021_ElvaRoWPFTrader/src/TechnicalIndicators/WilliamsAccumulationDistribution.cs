@@ -345,9 +345,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 var shiftedXValues = new double[xValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
-                    // The X position adds the padding and the leader offset, so the points start
+                    // The X position is taken the padding and the leader offset on, so the points start
                     // at the first bar that actually has a value.
-                    shiftedXValues[i] = valuesCalculated[i] + paddingIndex + indicatorOffset;
+                    shiftedXValues[i] = valuesCalculated[i + paddingIndex + indicatorOffset];
                 }
 
                 seriesOfLines.AddPoints(shiftedXValues, xValues, false);

@@ -388,7 +388,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 double[] x = new double[yValues.Length];
                 for (int i = 0; i < yValues.Length; i++)
-                    x[i] = xValues[i] + _startOffset + indicatorOffset;
+                    x[i] = xValues[i + _startOffset + indicatorOffset];
                 _indicator.AddPoints(x, yValues, false);
                 _valueLabel.SetValue(yValues[yValues.Length - 1]);
             }

@@ -393,10 +393,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] yIndexes = new double[result.Length];
                 for (int i = 0; i < result.Length; i++)
                 {
-                    // Each point is shifted right past the warm-up bars and by the source's shift.
-                    // For example, indexes[0] = 0 with a start index of 19 places the first value
-                    // at X = 19.
-                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + indicatorOffset;
+                    // Each point takes the X past the warm-up bars and the source's shift.
+                    // For example, a start index of 19 places the first value
+                    // at indexes[19].
+                    yIndexes[i] = indexes[i + m_firstCalculatedBarIndex + indicatorOffset];
                 }
                 m_lineSeries.AddPoints(yIndexes, result, false);
                 // Only the newest value is shown on the label. An empty result array would make

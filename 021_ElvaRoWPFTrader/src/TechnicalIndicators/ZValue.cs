@@ -361,9 +361,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 double[] yIndexes = new double[result.Length];
                 for (int i = 0; i < result.Length; i++)
                 {
-                    // Shifts each point past the warm-up bars and by the source's shift. For
-                    // example, indexes[0] = 0 with a start index of 19 gives X = 19.
-                    yIndexes[i] = indexes[i] + m_firstCalculatedBarIndex + indicatorOffset;
+                    // Takes each point's X past the warm-up bars and the source's shift. For
+                    // example, a start index of 19 gives indexes[19].
+                    yIndexes[i] = indexes[i + m_firstCalculatedBarIndex + indicatorOffset];
                 }
                 m_lineSeries.AddPoints(yIndexes, result, false);
                 m_valueLabel.SetValue(result[result.Length - 1]);
