@@ -10,9 +10,13 @@ namespace SharpDX.Direct3D9
 {
     public class Direct3D : DisposeBase
     {
+        /// <summary>
+        /// One plain adapter: adapter 0, on no particular monitor, of no known vendor.
+        /// </summary>
         public Direct3D()
         {
-            Adapters = new AdapterCollection();
+            Adapters = new AdapterCollection { new AdapterInformation { Adapter = 0 } };
+            Adapters[0].Details.Description = "Direct3D 9 stand-in adapter";
         }
 
         public AdapterCollection Adapters { get; private set; }
@@ -27,14 +31,30 @@ namespace SharpDX.Direct3D9
             return new DisplayMode { Format = Format.X8R8G8B8 };
         }
 
+        /// <summary>
+        /// The limits of a plain Direct3D 9 adapter without shaders or hardware vertex processing.
+        /// </summary>
         public Capabilities GetDeviceCaps(int adapter, DeviceType deviceType)
         {
-            return new Capabilities();
+            return new Capabilities
+            {
+                MaxPrimitiveCount = 0xFFFFF,
+                MaxVertexIndex = 0xFFFFFF,
+                MaxTextureWidth = 8192,
+                MaxTextureHeight = 8192,
+                MaxActiveLights = 8,
+                MaxSimultaneousTextures = 8,
+                MaxStreams = 16,
+                MaxUserClipPlanes = 6
+            };
         }
 
+        /// <summary>
+        /// The adapter takes every windowed back buffer format.
+        /// </summary>
         public bool CheckDeviceType(int adapter, DeviceType deviceType, Format adapterFormat, Format backBufferFormat, bool windowed)
         {
-            return false;
+            return true;
         }
 
         public bool CheckDeviceMultisampleType(int adapter, DeviceType deviceType, Format surfaceFormat, bool windowed, MultisampleType multisampleType, out int qualityLevels, out Result result)
@@ -58,9 +78,15 @@ namespace SharpDX.Direct3D9
         private readonly Dictionary<RenderState, int> renderStates = new Dictionary<RenderState, int>();
         private readonly Dictionary<long, int> samplerStates = new Dictionary<long, int>();
 
+        private readonly Dictionary<int, Surface> renderTargets = new Dictionary<int, Surface>();
+        private PresentParameters present;
+        private readonly IntPtr window;
+
         public Device(Direct3D direct3D, int adapter, DeviceType deviceType, IntPtr controlHandle, CreateFlags createFlags, params PresentParameters[] presentParameters)
         {
             Direct3D = direct3D;
+            window = controlHandle;
+            Reset(presentParameters);
         }
 
         public Direct3D Direct3D { get; private set; }
@@ -75,7 +101,19 @@ namespace SharpDX.Direct3D9
         public void BeginScene() { }
         public void EndScene() { }
         public void Present() { }
-        public void Reset(params PresentParameters[] presentParameters) { }
+        /// <summary>
+        /// Takes the back buffer size; a zero width or height is the window's client size, as in
+        /// Direct3D. The viewport covers the back buffer.
+        /// </summary>
+        public void Reset(params PresentParameters[] presentParameters)
+        {
+            present = presentParameters[0];
+            System.Windows.Forms.Control control = System.Windows.Forms.Control.FromHandle(window);
+            int width = present.BackBufferWidth != 0 || control == null ? present.BackBufferWidth : control.ClientSize.Width;
+            int height = present.BackBufferHeight != 0 || control == null ? present.BackBufferHeight : control.ClientSize.Height;
+            Viewport = new Viewport { Width = width, Height = height, MaxDepth = 1 };
+            renderTargets.Clear();
+        }
         public void Clear(ClearFlags flags, RawColorBGRA color, float z, int stencil) { }
         public void Clear(ClearFlags flags, RawColor4 color, float z, int stencil) { }
         public Result TestCooperativeLevel() { return ResultCode.Success.Result; }
@@ -101,9 +139,21 @@ namespace SharpDX.Direct3D9
         public void SetLight(int index, ref Light light) { }
         public void EnableLight(int index, bool enable) { }
         public void SetClipPlane(int index, RawVector4 plane) { }
-        public void SetRenderTarget(int index, Surface target) { }
-        public Surface GetRenderTarget(int index) { return null; }
-        public Surface GetBackBuffer(int swapChain, int backBuffer) { return null; }
+        public void SetRenderTarget(int index, Surface target) { renderTargets[index] = target; }
+
+        /// <summary>
+        /// The surface last set at the index; at index 0 the back buffer until one is set.
+        /// </summary>
+        public Surface GetRenderTarget(int index)
+        {
+            Surface target;
+            return renderTargets.TryGetValue(index, out target) && target != null ? target : index == 0 ? GetBackBuffer(0, 0) : null;
+        }
+
+        public Surface GetBackBuffer(int swapChain, int backBuffer)
+        {
+            return new Surface(this, new SurfaceDescription { Width = Viewport.Width, Height = Viewport.Height, Format = present.BackBufferFormat, MultiSampleType = present.MultiSampleType, Usage = Usage.RenderTarget });
+        }
         public void GetRenderTargetData(Surface renderTarget, Surface destination) { }
         public void StretchRectangle(Surface source, Surface destination, TextureFilter filter) { }
         public void StretchRectangle(Surface source, RawRectangle? sourceRectangle, Surface destination, RawRectangle? destinationRectangle, TextureFilter filter) { }
@@ -375,9 +425,13 @@ namespace SharpDX.Direct3D9
 
     public class Font : Resource
     {
+        private readonly System.Drawing.Font measureFont;
+
         public Font(Device device, int height, int width, FontWeight weight, int mipLevels, bool isItalic, FontCharacterSet characterSet, FontPrecision precision, FontQuality quality, FontPitchAndFamily pitchAndFamily, string faceName) : base(device)
         {
             Height = height;
+            System.Drawing.FontStyle style = (weight >= FontWeight.Bold ? System.Drawing.FontStyle.Bold : 0) | (isItalic ? System.Drawing.FontStyle.Italic : 0);
+            measureFont = new System.Drawing.Font(string.IsNullOrEmpty(faceName) ? System.Drawing.FontFamily.GenericSansSerif.Name : faceName, Math.Max(Math.Abs(height), 1), style, System.Drawing.GraphicsUnit.Pixel);
         }
 
         public int Height { get; private set; }
@@ -385,9 +439,19 @@ namespace SharpDX.Direct3D9
         public int DrawText(Sprite sprite, string text, RawRectangle rect, FontDrawFlags flags, RawColorBGRA color) { return 0; }
 
         /// <summary>
-        /// Measures nothing: with no font rasterizer the text takes no room.
+        /// The text's extent in the font's face and pixel height, as GDI measures it (nothing is drawn).
         /// </summary>
-        public RawRectangle MeasureText(Sprite sprite, string text, FontDrawFlags flags) { return new RawRectangle(); }
+        public RawRectangle MeasureText(Sprite sprite, string text, FontDrawFlags flags)
+        {
+            System.Drawing.Size size = System.Windows.Forms.TextRenderer.MeasureText(text ?? "", measureFont);
+            return new RawRectangle(0, 0, size.Width, size.Height);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                measureFont.Dispose();
+        }
     }
 }
 

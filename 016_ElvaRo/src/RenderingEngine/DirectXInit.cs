@@ -40,6 +40,13 @@ namespace ElvaRo
             }
             catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
+                // Without kernel32 (not Windows) there is no d3d9.dll to load: the Direct3D 9 runtime
+                // is the SharpDX.Direct3D9 assembly the engine calls (here its stand-in).
+                if (version == DxVersion.Version9)
+                {
+                    dllPathOrError = typeof(SharpDX.Direct3D9.Direct3D).Assembly.Location;
+                    return true;
+                }
                 dllPathOrError = dll + " is not available on this system: " + ex.Message;
                 return false;
             }

@@ -36,10 +36,9 @@ namespace ElvaRo.RenderingEngine
 		private const double C = 0.9951816816981194;
 
 		/// <summary>
-		/// Stays null until a derived engine fills it. Every reader must treat null the same as an
-		/// empty list.
+		/// Empty until a derived engine fills it.
 		/// </summary>
-		protected List<AdapterBlacklistInfo> m_listBlacklistedAdapters = null;
+		protected List<AdapterBlacklistInfo> m_listBlacklistedAdapters = new List<AdapterBlacklistInfo>();
 		/// <summary>
 		/// Service mode means no interactive desktop session. It stays false unless a derived
 		/// engine sets it.

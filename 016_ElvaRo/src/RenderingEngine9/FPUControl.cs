@@ -19,12 +19,28 @@ namespace ElvaRo.RenderingEngine9
         private static extern int _controlfp(int newControl, int newMask);
 
         /// <summary>
+        /// A C runtime without _controlfp (Mono's libc) keeps doubles at 53 bits and sets no
+        /// precision: it answers with that control word.
+        /// </summary>
+        private static int ControlFP(int newControl, int newMask)
+        {
+            try
+            {
+                return _controlfp(newControl, newMask);
+            }
+            catch (System.EntryPointNotFoundException)
+            {
+                return (int)FPUPrecision.Mantissa53;
+            }
+        }
+
+        /// <summary>
         /// The mask 0x30000 limits the change to the precision-control bits, leaving rounding and
         /// exception bits as they were.
         /// </summary>
         internal static void SetFPUPrecision(FPUPrecision precision)
         {
-            _controlfp((int)precision, 0x30000);
+            ControlFP((int)precision, 0x30000);
         }
 
         internal static int GetFPUPrecision()
@@ -32,7 +48,7 @@ namespace ElvaRo.RenderingEngine9
             //See http://msdn.microsoft.com/en-us/library/09ehd101.aspx
             int fpuControl = 0;
             // A mask of 0 changes nothing and just returns the current control word.
-            fpuControl = _controlfp(0, 0);
+            fpuControl = ControlFP(0, 0);
             // The remaining bit pattern, 0x30000, is not one of the three precisions and maps to
             // -1.
             if ((fpuControl & 0x30000) == 0x00000)

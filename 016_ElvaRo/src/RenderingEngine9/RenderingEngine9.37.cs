@@ -298,6 +298,31 @@ namespace ElvaRo.RenderingEngine9
 
         private int m_iEnabledPointLightCount;
 
+        public override bool Initialize(object parentControl, RenderingDefinitions.EngineInitSettings initSettings)
+        {
+            // The base class is set up before the engine's own fields, and the init exception list
+            // is created fresh on each initialization.
+            base.Initialize(parentControl, initSettings);
+
+            m_InitException = new List<Exception>();
+            m_uiFrameCount = 0;
+            m_fontsQuality = initSettings.fontQuality;
+
+            bool keepDisposed = false;
+            // Finalizers must not release native COM objects, because releasing them from the
+            // finalizer thread could happen after the device is gone. Disposal stays explicit.
+            SharpDX.Configuration.EnableReleaseOnFinalizer = false;
+
+            // Object tracking and tracking release on finalizer are both switched off through
+            // keepDisposed, which is always false here.
+            SharpDX.Configuration.EnableObjectTracking =
+            SharpDX.Configuration.EnableTrackingReleaseOnFinalizer = keepDisposed;
+
+            // Device creation is done last, so the frame counter and font quality are already set
+            // when it runs.
+            return CreateGraphicsDeviceCommon(parentControl, initSettings, false);
+        }
+
         /// <summary>
         /// This disposes the cached text textures and font buffers. Text is rebuilt the next time
         /// it is drawn and uses the current settings.

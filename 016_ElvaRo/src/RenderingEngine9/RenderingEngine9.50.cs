@@ -77,11 +77,35 @@ namespace ElvaRo.RenderingEngine9
         }
 
         /// <summary>
-        /// Replaces ddRef with a new single-color line; the engine picks no special line type.
+        /// Fills ddRef with a single-color line of colored vertices (the palette-valued form takes
+        /// a value a segment, which a single-color line has not): one-pixel lines thin, wider ones
+        /// with rounded joins, separate segments each on their own. The engine picks no special
+        /// line type.
         /// </summary>
         public override LineDrawDataType MakeLineDrawData(LineDrawDataType preferredDDType, ref DrawData ddRef, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int lineColor, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint)
         {
-            MakeLineDrawData(ref ddRef, points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, null);
+            if (points == null)
+                return LineDrawDataType.Undefined;
+            DrawDataDirectX drawData = ddRef as DrawDataDirectX ?? new DrawDataDirectX(this);
+            drawData.LineWidth = width;
+            drawData.LinePattern = linePattern;
+            drawData.LinePatternScale = patternScale;
+            drawData.LineColor = System.Drawing.Color.FromArgb(lineColor);
+            drawData.Type = DrawDataType.TriangleListPrimitives;
+            drawData.LineAntiAliasing = aa;
+            ddRef = drawData;
+
+            FastColored2DVertexDirectX[] vertices;
+            if (separateLines)
+                vertices = width == 1.0f ? TriangulateLineThinSeparated(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor)
+                    : TriangulateThickLineRoundedSeparated(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, null);
+            else
+                vertices = width == 1.0f ? TriangulatePolyLineThin(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor)
+                    : TriangulatePolyLineRounded(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, null);
+            if (m_bFastVerticesSupported)
+                drawData.FastPrimitiveVertices = vertices;
+            else
+                ConvertFastVerticesToVertices(vertices, ref drawData.PrimitiveVertices);
             return LineDrawDataType.Undefined;
         }
 

@@ -17,7 +17,14 @@ namespace ElvaRo.RenderingEngine9 {
 	internal partial class RenderingEngine9 : RenderingEngineBase {
 		bool CreateGraphicsDeviceCommon(object parentControl, RenderingDefinitions.EngineInitSettings initSettings, bool cloneEffects = false) {
 			m_parentControlWinForms = parentControl as System.Windows.Forms.UserControl;
-			m_parentControlWPF = parentControl as ContentControl;
+			// A WinForms parent renders into its own window handle; a WPF parent's steps name WPF
+			// types, which Mono (no PresentationCore) cannot load, so they stand in a method of their own.
+			if(m_parentControlWinForms != null) {
+				m_parentHandle = m_parentControlWinForms.Handle;
+			}
+			else {
+				SetParentControlWPF(parentControl);
+			}
 			m_bForceRecreateDeviceOnResize = initSettings.forceDeviceCreateOnResize;
 			m_bVSync = initSettings.waitForVSync;
 			m_uiAntiAliasFactor = initSettings.antiAliasFactor;
@@ -25,9 +32,6 @@ namespace ElvaRo.RenderingEngine9 {
 			m_bDesignMode = initSettings.designMode;
 			m_rendererDeviceType = (RenderingDefinitions.RendererDeviceType)m_deviceTypeRE;
 			m_bIsWPFControl = initSettings.wpfControl;
-			if(m_parentControlWPF != null && Window.GetWindow(m_parentControlWPF) != null) {
-				m_parentHandle = new WindowInteropHelper(Window.GetWindow(m_parentControlWPF)).Handle;
-			}
 			// m_bCreating guards against re-entrant or concurrent creation; a second caller gets
 			// false instead of waiting. Every return path after this point must clear the flag,
 			// yet the early returns inside the try below leave it set.
@@ -37,9 +41,9 @@ namespace ElvaRo.RenderingEngine9 {
 				}
 				m_bCreating = true;
 			}
-			// Only WPF parents can proceed; a WinForms-only parent is rejected here after the
-			// creating flag was taken, so the flag is released first.
-			if(m_parentControlWPF == null) {
+			// Without a WPF or WinForms parent there is nothing to render to; the creating flag
+			// was taken, so it is released first.
+			if(m_parentControlWPF == null && m_parentControlWinForms == null) {
 				lock(m_lockCreate) {
 					m_bCreating = false;
 				}
@@ -324,24 +328,7 @@ namespace ElvaRo.RenderingEngine9 {
 				}
 				// Create and set parent HWND.
 				if(m_bIsWPFControl) {
-					if(m_hWindowWPF != null && !m_hWindowWPF.IsDisposed) {
-						m_hWindowWPF.Dispose();
-					}
-					// With Direct3DEx the helper HWND has no parent and zero style; otherwise it
-					// becomes a child window (0x40000000) of the WPF window when that handle is
-					// known.
-					if(m_bDirect3DIsEx) {
-						m_hWindowWPF = new HwndSource(
-							0x0200, 0, 0, 0, 0, iWidth,
-							iHeight, "Renderer",
-							System.IntPtr.Zero);
-					}
-					else {
-						m_hWindowWPF = new HwndSource(
-							0x0200, (m_parentHandle != System.IntPtr.Zero ? 0x40000000 : 0), 0,
-							0, 0, iWidth, iHeight, "Renderer", m_parentHandle);
-					}
-					m_iPtrWnd = m_hWindowWPF.Handle;
+					CreateWindowWPF(iWidth, iHeight);
 				}
 				else {
 					m_iPtrWnd = m_parentHandle;
@@ -448,47 +435,7 @@ namespace ElvaRo.RenderingEngine9 {
 				}
 				bRet = true;
 				if(m_bIsWPFControl) {
-					// Tell layers to do initialization for this device..
-					this.OnDeviceCreated(EventArgs.Empty);
-					this.OnDeviceReset(EventArgs.Empty);
-					// The shared D3DImage is detached from the old surface, since that surface
-					// belonged to the disposed device.
-					if(m_d3dImageWPF != null) {
-						m_d3dImageWPF.Lock();
-						m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
-						m_d3dImageWPF.Unlock();
-					}
-					// The back buffer size now follows the control's actual size in device pixels
-					// rather than the viewport read above.
-					m_iBackBufferW = (int)(m_parentControlWPF.ActualWidth * m_sizeDpiFactor.Width);
-					m_iBackBufferH = (int)(m_parentControlWPF.ActualHeight * m_sizeDpiFactor.Height);
-					if(m_bUseAuxSurface) {
-						// Re-create auxiliary surface.
-						CreateAuxliaryRenderTargetSurface();
-						m_dxDevice.SetRenderTarget(0, m_surfaceAuxRenderTarget);
-						m_dxDevice.DepthStencilSurface = m_surfaceAuxDepthStencil;
-					}
-					else if(m_bUseSaveSurface) {
-						// Re-create save surface.
-						CreateSaveRenderTargetSurface();
-						m_dxDevice.SetRenderTarget(0, m_surfaceSaveRenderTarget);
-						m_dxDevice.DepthStencilSurface = m_surfaceSaveDepthStencil;
-					}
-					else {
-						if(m_backBufferSurface != null) {
-							m_backBufferSurface.Dispose();
-						}
-						int iRenderTargetToSelect = GetRenderTarget();
-						m_dxDevice.SetRenderTarget(0, m_backBufferSurface);
-						m_TextureUVContainer.DisposeItem(iRenderTargetToSelect);
-					}
-
-					if(m_imageNew == null) {
-						m_imageNew = new System.Windows.Controls.Image();
-						m_imageNew.MinWidth = 10; m_imageNew.MinHeight = 10;
-						m_imageNew.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-						m_imageNew.VerticalAlignment = System.Windows.VerticalAlignment.Top;
-					}
+					AttachDeviceWPF();
 				}
 			}
 			catch(Exception) {
@@ -508,6 +455,88 @@ namespace ElvaRo.RenderingEngine9 {
 			}
 
 			return bRet;
+		}
+		/// <summary>
+		/// CreateGraphicsDeviceCommon's WPF parent step, in a method of its own: it names WPF types
+		/// (ContentControl, Window, WindowInteropHelper), which Mono (no PresentationCore) cannot
+		/// load, and a WinForms parent never calls it.
+		/// </summary>
+		void SetParentControlWPF(object parentControl) {
+			m_parentControlWPF = parentControl as ContentControl;
+			if(m_parentControlWPF != null && Window.GetWindow(m_parentControlWPF) != null) {
+				m_parentHandle = new WindowInteropHelper(Window.GetWindow(m_parentControlWPF)).Handle;
+			}
+		}
+		/// <summary>
+		/// CreateGraphicsDeviceCommon's WPF helper window (HwndSource), in a method of its own for
+		/// the same reason.
+		/// </summary>
+		void CreateWindowWPF(int iWidth, int iHeight) {
+			if(m_hWindowWPF != null && !m_hWindowWPF.IsDisposed) {
+				m_hWindowWPF.Dispose();
+			}
+			// With Direct3DEx the helper HWND has no parent and zero style; otherwise it
+			// becomes a child window (0x40000000) of the WPF window when that handle is
+			// known.
+			if(m_bDirect3DIsEx) {
+				m_hWindowWPF = new HwndSource(
+					0x0200, 0, 0, 0, 0, iWidth,
+					iHeight, "Renderer",
+					System.IntPtr.Zero);
+			}
+			else {
+				m_hWindowWPF = new HwndSource(
+					0x0200, (m_parentHandle != System.IntPtr.Zero ? 0x40000000 : 0), 0,
+					0, 0, iWidth, iHeight, "Renderer", m_parentHandle);
+			}
+			m_iPtrWnd = m_hWindowWPF.Handle;
+		}
+		/// <summary>
+		/// CreateGraphicsDeviceCommon's last WPF steps (device events, D3DImage, image), in a method
+		/// of their own for the same reason.
+		/// </summary>
+		void AttachDeviceWPF() {
+			// Tell layers to do initialization for this device..
+			this.OnDeviceCreated(EventArgs.Empty);
+			this.OnDeviceReset(EventArgs.Empty);
+			// The shared D3DImage is detached from the old surface, since that surface
+			// belonged to the disposed device.
+			if(m_d3dImageWPF != null) {
+				m_d3dImageWPF.Lock();
+				m_d3dImageWPF.SetBackBuffer(D3DResourceType.IDirect3DSurface9, IntPtr.Zero);
+				m_d3dImageWPF.Unlock();
+			}
+			// The back buffer size now follows the control's actual size in device pixels
+			// rather than the viewport read above.
+			m_iBackBufferW = (int)(m_parentControlWPF.ActualWidth * m_sizeDpiFactor.Width);
+			m_iBackBufferH = (int)(m_parentControlWPF.ActualHeight * m_sizeDpiFactor.Height);
+			if(m_bUseAuxSurface) {
+				// Re-create auxiliary surface.
+				CreateAuxliaryRenderTargetSurface();
+				m_dxDevice.SetRenderTarget(0, m_surfaceAuxRenderTarget);
+				m_dxDevice.DepthStencilSurface = m_surfaceAuxDepthStencil;
+			}
+			else if(m_bUseSaveSurface) {
+				// Re-create save surface.
+				CreateSaveRenderTargetSurface();
+				m_dxDevice.SetRenderTarget(0, m_surfaceSaveRenderTarget);
+				m_dxDevice.DepthStencilSurface = m_surfaceSaveDepthStencil;
+			}
+			else {
+				if(m_backBufferSurface != null) {
+					m_backBufferSurface.Dispose();
+				}
+				int iRenderTargetToSelect = GetRenderTarget();
+				m_dxDevice.SetRenderTarget(0, m_backBufferSurface);
+				m_TextureUVContainer.DisposeItem(iRenderTargetToSelect);
+			}
+
+			if(m_imageNew == null) {
+				m_imageNew = new System.Windows.Controls.Image();
+				m_imageNew.MinWidth = 10; m_imageNew.MinHeight = 10;
+				m_imageNew.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+				m_imageNew.VerticalAlignment = System.Windows.VerticalAlignment.Top;
+			}
 		}
 		#region RenderingEngineBase Implementations
 		public override void BeginRenderWPF(int width, int height) {

@@ -286,12 +286,11 @@ namespace ElvaRo.WinForms.Charting
             }
 
             lmtge = false;
-            // This is the software or vector path. It runs only with a positive licence status and
-            // a state of 2 or lower. lmthp is dereferenced without a null check here, unlike at
-            // the dwLicensed line.
+            // This is the software or vector path. It runs only with a licence (lmthp, as at the
+            // dwLicensed line) of positive status and a state of 2 or lower.
             if (lastRenderWasGDI || m_bTriggerGDIRender) 
             {
-                if (lmthp.Status > 0)
+                if (lmthp != null && lmthp.Status > 0)
                 {
                     if (state <= 2)
                     {

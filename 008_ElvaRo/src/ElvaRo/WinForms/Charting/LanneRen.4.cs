@@ -332,7 +332,7 @@ namespace ElvaRo.WinForms.Charting
             _licensingNag._label.m_strText = strText;
             _licensingNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _licensingNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            ibjbv(_licensingNag._label);
+            ibivu(_licensingNag._label);
         }
 
         void AddMemoryUsageNoticeToCollection()
@@ -353,7 +353,7 @@ namespace ElvaRo.WinForms.Charting
                 _evaluationNag._label.m_fill.Bitmap.m_iImageWidth = _evaluationNag._label.m_fill.Bitmap.m_iImageWidth / 2;
             }
 
-            ibjbv(_evaluationNag._label);
+            ibivu(_evaluationNag._label);
         }
 
         void AddStatisticsOverlayToCollection(string strTextStatisticsHeader, bool bUsePerfChart)
@@ -368,7 +368,7 @@ namespace ElvaRo.WinForms.Charting
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dX = DpiHelper.DpiXFactor * DpiHelper.PxToDip((m_iChartWidth - lmtbt.m_iMarginRight - _trialTimeAllmostOverNag._label.m_size.m_dWidth / 2.0 - 10.0), true);
             _trialTimeAllmostOverNag._label.m_pnLocation.m_dY = DpiHelper.DpiYFactor * DpiHelper.PxToDip((m_iChartHeight - lmtbt.m_iMarginBottom - _trialTimeAllmostOverNag._label.m_size.m_dHeight / 2.0 - 10.0), true);
 
-            ibjbv(_trialTimeAllmostOverNag._label);
+            ibivu(_trialTimeAllmostOverNag._label);
         }
 
         void AddPrerelease3DSupportNoticeToCollection()
@@ -379,7 +379,7 @@ namespace ElvaRo.WinForms.Charting
             }
             _academicNag._label.m_pnLocation.m_dX = m_iChartWidth / 2d;
             _academicNag._label.m_pnLocation.m_dY = m_iChartHeight / 2d;
-            ibjbv(_academicNag._label);
+            ibivu(_academicNag._label);
         }
 
         private void AddLicenseNoticeToCollection()
@@ -391,7 +391,7 @@ namespace ElvaRo.WinForms.Charting
             // Anchored so the notice's bottom-right corner meets the chart's bottom-right corner.
             _subscriptionExpiredNag._label.m_pnLocation.m_dX = m_iChartWidth - _subscriptionExpiredNag._label.m_size.m_dWidth / 2d;
             _subscriptionExpiredNag._label.m_pnLocation.m_dY = m_iChartHeight - _subscriptionExpiredNag._label.m_size.m_dHeight / 2d;
-            ibjbv(_subscriptionExpiredNag._label);
+            ibivu(_subscriptionExpiredNag._label);
         }
 
         private void GetD2DDriverDescription()

@@ -395,7 +395,7 @@ namespace ElvaRo.WinForms.Charting
             switch (lic)
             {
                 case 0:
-                    ibiio(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
+                    AddPointValueTipToCollection(getFailStringFromAE(AlfErrorLevel.NoLicenseAvailable));
                     break;
                 case 1:
                     System.Text.StringBuilder strValue = null;
@@ -432,19 +432,19 @@ namespace ElvaRo.WinForms.Charting
                     // was composed, and an expired evaluation takes precedence.
                     if (strValue != null)
                     {
-                        ibiio(strValue.ToString());
+                        AddPointValueTipToCollection(strValue.ToString());
                     }
                     else
                     {
                         if (lmtgr)
                         {
-                            ibiir();
+                            AddLicenseNoticeToCollection();
                         }
                         else
                         {
                             if (isAcademicLmKey)
                             {
-                                ibiip();
+                                AddPrerelease3DSupportNoticeToCollection();
                             }
                         }
                     }
@@ -452,11 +452,11 @@ namespace ElvaRo.WinForms.Charting
                 case 2:
                     if (licfeat > 0)
                     {
-                        ibiio(getFailStringFromAE((AlfErrorLevel)licfeat));
+                        AddPointValueTipToCollection(getFailStringFromAE((AlfErrorLevel)licfeat));
                     }
                     else
                     {
-                        ibiin();
+                        AddMemoryUsageNoticeToCollection();
                         int nowmillis = ibihj();
 
                         // Remaining days are fetched at most once per 43,200,000 ms (12 hours). A
@@ -472,16 +472,16 @@ namespace ElvaRo.WinForms.Charting
                         // example, 5 remaining days gives "will expire in 5 days!".
                         if (lmtel <= 5)
                         {
-                            ibiiq(string.Format("Reminder: License will expire in {0} days!", lmtel), true);
+                            AddStatisticsOverlayToCollection(string.Format("Reminder: License will expire in {0} days!", lmtel), true);
                         }
                         else
                         {
-                            ibiiq(string.Format("This application is created using non-activated Trader Pro version and will expire in {0} days.", lmtel), false);
+                            AddStatisticsOverlayToCollection(string.Format("This application is created using non-activated Trader Pro version and will expire in {0} days.", lmtel), false);
                         }
                     }
                     break;
                 default:
-                ibiin();
+                AddMemoryUsageNoticeToCollection();
                 break;
             }
             // Runs for every lic value, after the message has been updated.

@@ -1759,8 +1759,8 @@ namespace ElvaRo.WinForms.Charting
                     // ColorRD.
                     for (int zz = 0; zz < lintDivPositionsColors.Length; zz++)
                     {
-                        tmppixcolors[zz * 2] = (ColorRD)lintDivPositionsColors[zz];
-                        tmppixcolors[zz * 2 + 1] = (ColorRD)lintDivPositionsColors[zz];
+                        tmppixcolors[zz * 2] = ColorRD.FromArgb(lintDivPositionsColors[zz]);
+                        tmppixcolors[zz * 2 + 1] = ColorRD.FromArgb(lintDivPositionsColors[zz]);
                     }
 
                     global::ElvaRo.RenderingEngine.DrawData tmppix = m_rd.MakeLineDrawData3D(ldrfDivPositionsLvl3, true,

@@ -206,8 +206,9 @@ namespace ElvaRo.WinForms.Charting
 		internal float m_fMultiTouch_FirstModValue;
 		internal float m_fMultiTouch_FirstModValueOldValue;
 		internal Fill m_fillBackground;
-		internal int m_iChartHeight;
-		internal int m_iChartWidth;
+		// The chart's size as the first-commit readers name it: the client size lmtcs/lmtct that the frame keeps.
+		internal int m_iChartHeight { get { return lmtcs; } }
+		internal int m_iChartWidth { get { return lmtct; } }
 		internal int m_iEnabledDirectionalLightCount;
 		internal int m_iEnabledPointLightCount;
 		internal int m_iLastError;

@@ -22,8 +22,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         // Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
         [NonSerialized] internal bool nauag; // m_bFirstRender
         [NonSerialized] internal float nauah = -1f; // m_fLastRenderRectEndX
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy; // m_rectBorderPage0
-        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz; // m_rectBorderPage1
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzy = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage0 (created with the band, as in 016)
+        [NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD> natzz = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.RectangleRD>(); // m_rectBorderPage1 (created with the band, as in 016)
         #region Constructors
 
         /// <summary>

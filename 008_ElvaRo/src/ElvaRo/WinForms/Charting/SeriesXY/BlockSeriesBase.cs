@@ -335,7 +335,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 y = (int)DpiHelper.DipToPx((float)y, false);
             }
             double dVal;
-            if (m_Chart != null && natkp != null && natkq != null && 0 < natwq)
+            // The X axis' active range (navbu) is set by the first drawn frame; before it the series is drawn nowhere.
+            if (m_Chart != null && natkp != null && natkq != null && 0 < natwq && natkp.navbu != null)
             {
                 if (natkp.CoordToValue(x, out dVal, false, useDIP))
                 {

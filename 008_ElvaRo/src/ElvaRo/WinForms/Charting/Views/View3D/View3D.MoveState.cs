@@ -136,7 +136,9 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                     }
                 }
             }
-            foreach (Series3D.SurfaceSeries3DBase surface in System.Linq.Enumerable.Concat<Series3D.SurfaceSeries3DBase>(m_listSurfaceGridSeries3D, m_listSurfaceMeshSeries3D))
+            // A disposed view has no lists (016 tests each list for null).
+            foreach (Series3D.SurfaceSeries3DBase surface in System.Linq.Enumerable.Concat(m_listSurfaceGridSeries3D ?? System.Linq.Enumerable.Empty<Series3D.SurfaceSeries3DBase>(),
+                m_listSurfaceMeshSeries3D ?? System.Linq.Enumerable.Empty<Series3D.SurfaceSeries3DBase>()))
             {
                 if (surface.m_bitmapFill != null)
                     surface.m_bitmapFill.ReleaseImage();

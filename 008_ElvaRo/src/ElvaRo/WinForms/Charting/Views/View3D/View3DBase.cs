@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 if (m_dimensions != null)
                     m_dimensions.Dispose();
                 if (m_listLights != null)
-                    ChartExtensions.DisposeEach(m_listLights);
+                    m_listLights.DisposeAllAndClear();
                 if (m_camera != null)
                     m_camera.Dispose();
             }
@@ -958,7 +958,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             if (m_listLights == null)
                 return;
 
-            ChartExtensions.DisposeEach(m_listLights); m_listLights.Clear(); // 016 m_listLights.DisposeAllAndClear()
+            m_listLights.DisposeAllAndClear(); // as 016: a disposed light leaves the list, so a snapshot is disposed
 
             // Lights made with no chart or while the chart's constructor runs (lmtfu, 016
             // m_bConstructorRunning) are marked constructor-created. Otherwise chart updates are
