@@ -1,4 +1,4 @@
-// Members of RenderingEngine9 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine9/RenderingEngine9.cs.
+// Members of RenderingEngine9 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine9/RenderingEngine9.cs (among them Initialize and IsValidDevice).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -297,6 +297,13 @@ namespace ElvaRo.RenderingEngine9
         private int m_iEnabledDirectionalLightCount;
 
         private int m_iEnabledPointLightCount;
+
+        public override bool IsValidDevice()
+        {
+            // A device is usable only if it exists, is not disposed and its cooperative level
+            // reports success. A lost device that still awaits a reset counts as invalid.
+            return (m_dxDevice != null && !m_dxDevice.IsDisposed && m_dxDevice.TestCooperativeLevel() == ResultCode.Success);
+        }
 
         public override bool Initialize(object parentControl, RenderingDefinitions.EngineInitSettings initSettings)
         {

@@ -873,7 +873,7 @@ namespace ElvaRo.WinForms.Charting {
 				#endregion
 
 				//Update display.
-				if(null != this.m_rd && this.m_rd.IsUsingHardwareRendering() && null != this.m_viewPolar
+				if(null != this.m_rd && this.m_rd.IsValidDevice() && null != this.m_viewPolar
 					&& null != this.m_viewPolar.m_dataCursor
 					&& this.m_viewPolar.m_dataCursor.m_bVisible && lmtjb)
 				{

@@ -413,7 +413,7 @@ namespace ElvaRo.WinForms.Charting
 			m_viewXY.natrb = bounds;
 			// The redraw-request flags are cleared only when the renderer and all map buffers
 			// exist; otherwise they stay set for the next frame.
-			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
+			if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null && m_viewXY.m_listYAxes != null && m_viewXY.m_listXAxes != null && m_viewXY.m_map != null && m_viewXY.m_map.natwa != null && m_viewXY.m_map.natwb != null && m_viewXY.m_map.naupq != null)
 			{
 				lmtjv = false;
 				m_viewXY.m_map.naupz = false;
@@ -434,7 +434,7 @@ namespace ElvaRo.WinForms.Charting
 			}
 			// The data cursor follows the last stored mouse position and only draws while lmtjb is
 			// set.
-			if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
+			if (m_rd != null && m_rd.IsValidDevice() && m_viewXY != null && m_viewXY.m_dataCursor != null && m_viewXY.m_dataCursor.m_bVisible && lmtjb)
 			{
 				ElvaRo.RenderingDefinitions.PointFloat mousePosition = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
 				m_viewXY.m_dataCursor.ChangeParentChartNode(m_viewXY);

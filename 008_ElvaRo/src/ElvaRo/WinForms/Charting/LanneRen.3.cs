@@ -656,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // A missing or unusable device resets the engine and ends the frame with the busy
                 // mark cleared and the completion callback called.
-                if (m_rd == null || m_rd.IsUsingHardwareRendering() == false)
+                if (m_rd == null || m_rd.IsValidDevice() == false)
                 {
                     RecreateRenderDeviceWithTimer();
 
@@ -820,7 +820,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The device may be lost inside the handler, so it is checked again before
                 // drawing.
-                if (!m_rd.IsUsingHardwareRendering())
+                if (!m_rd.IsValidDevice())
                 {
                     RecreateRenderDeviceWithTimer();
                     return true;
@@ -1086,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting
                 // loss and resets the engine. Otherwise it is reported as recoverable.
                 if (e is System.NullReferenceException)
                 {
-                    if (m_rd != null && m_rd.IsUsingHardwareRendering() == false)
+                    if (m_rd != null && m_rd.IsValidDevice() == false)
                     {
                         RecreateRenderDeviceWithTimer();
                     }

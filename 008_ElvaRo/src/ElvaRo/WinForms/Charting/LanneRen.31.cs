@@ -17,7 +17,7 @@ namespace ElvaRo.WinForms.Charting
 	{
 		internal void ibixo(PersistentSeriesRenderingLayerBase layer)
 		{
-			if (this.m_rd != null && this.m_rd.IsUsingHardwareRendering() && this.lmtfr == dgjsz.phltk)
+			if (this.m_rd != null && this.m_rd.IsValidDevice() && this.lmtfr == dgjsz.phltk)
 			{
 				if (layer is PersistentSeriesRenderingIntensityLayer)
 				{

@@ -1015,7 +1015,7 @@ namespace ElvaRo.WinForms.Charting
 		/// Returns whether hardware rendering (Device >= DX9) is being used currently.
 		/// </summary>
 		/// <returns></returns>
-		public bool IsUsingHardwareRendering() => m_rd is not null && m_rd.IsReadyForDrawing();
+		public bool IsUsingHardwareRendering() => m_rd is not null && m_rd.IsUsingHardwareRendering();
 
         /// <summary>
         /// Forcefully reinitialize the graphics device using the values in Chart Render options. Useful possibly if the machine has a low startup video memory due to which the initial rendering device was fallen back to.

@@ -682,7 +682,7 @@ namespace ElvaRo.WinForms.Charting
                 layer.RecreateTexture();
             }
             // Nothing is bound or cleared unless xwzfi holds.
-            if (m_rd.IsUsingHardwareRendering())
+            if (m_rd.IsValidDevice())
             {
                 if (layer.natpx < 0 || m_rd.IsTextureDisposed(layer.natpx))
                 {

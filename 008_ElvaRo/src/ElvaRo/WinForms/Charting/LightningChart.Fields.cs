@@ -178,7 +178,9 @@ namespace ElvaRo.WinForms.Charting
 		internal bool m_bIsRenderPending;
 		internal bool m_bIsUpdateForced;
 		internal bool m_bIsUpdateRenderLoggedForLater;
-		internal bool m_bIsUpdateRenderRequired;
+		// The first-commit resize step (BeforeTransformAnnotationPointCoordinates, 016 InitializeResize) names the resize
+		// state under these names; the frame reads it as lmtbw (pending), lmtcu/lmtcv (requested size) and lmtct/lmtcs (client size).
+		internal bool m_bIsUpdateRenderRequired { get { return lmtbw; } set { lmtbw = value; } }
 		internal bool m_bMapsChanged;
 		internal bool m_bRecreateRT;
 		internal bool m_bTimeredErrorPending;
@@ -192,8 +194,8 @@ namespace ElvaRo.WinForms.Charting
 		internal ChartManager.ChartManager m_chartManager;
 		internal ChartOptions m_chartOptions;
 		internal ActiveView m_chartType;
-		internal int m_clientHeight;
-		internal int m_clientWidth;
+		internal int m_clientHeight { get { return lmtcs; } set { lmtcs = value; } }
+		internal int m_clientWidth { get { return lmtct; } set { lmtct = value; } }
 		internal ColorTheme m_colorTheme;
 		internal ElvaRo.RenderingDefinitions.Double2 m_currentMouseDownPosition;
 		internal double m_dLastZoomFactor3DView;
@@ -217,8 +219,8 @@ namespace ElvaRo.WinForms.Charting
 		internal int m_iRenderTargetId;
 		internal int m_id;
 		internal int m_isStartDispose;
-		internal int m_lClientHeight;
-		internal int m_lClientWidth;
+		internal int m_lClientHeight { get { return lmtcv; } set { lmtcv = value; } }
+		internal int m_lClientWidth { get { return lmtcu; } set { lmtcu = value; } }
 		internal ushort m_lastArguments;
 		internal MessageType m_lastMessageType;
 		internal ElvaRo.WPF.BindableCharting.PixelFormat m_lastOutputStreamFormat;

@@ -291,7 +291,7 @@ namespace ElvaRo.WinForms.Charting
                 ibiqp(m_view3D.m_legendBox3D, m_view3D, 0, false);
             }
 
-            if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
+            if (m_rd != null && m_rd.IsValidDevice() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
                 RenderDataCursor(m_view3D.m_dataCursor, cursorPoint, false);
@@ -598,7 +598,7 @@ namespace ElvaRo.WinForms.Charting
                 RenderCachedView3D();
             }
 
-            if (m_rd != null && m_rd.IsUsingHardwareRendering() && m_view3D != null && lmtjb)
+            if (m_rd != null && m_rd.IsValidDevice() && m_view3D != null && lmtjb)
             {
                 ElvaRo.RenderingDefinitions.PointFloat cursorPoint = new ElvaRo.RenderingDefinitions.PointFloat((float)lmtfd.X, (float)lmtfd.Y);
                 m_view3D.m_dataCursor.SetColorValues(0, directionalLightCount, pointLightCount);

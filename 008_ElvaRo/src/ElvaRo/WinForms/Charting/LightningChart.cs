@@ -92,7 +92,7 @@ namespace ElvaRo.WinForms.Charting
 					// When xwzfi reports false, one reinitialization is tried through lmtfq and
 					// ibihh and then checked again. A second false ends the save with a warning,
 					// and there are no further retries.
-					if (!m_rd.IsUsingHardwareRendering())
+					if (!m_rd.IsValidDevice())
 					{
 						lmtfq = true;
 						ibihh();
@@ -107,7 +107,7 @@ namespace ElvaRo.WinForms.Charting
 							null
 						);
 
-						if (!m_rd.IsUsingHardwareRendering())
+						if (!m_rd.IsValidDevice())
 						{
 							ReportChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(46626)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 							return false;
@@ -390,7 +390,7 @@ namespace ElvaRo.WinForms.Charting
 
 			if (m_rd != null)
 			{
-				if (!m_rd.IsUsingHardwareRendering())
+				if (!m_rd.IsValidDevice())
 				{
 					lmtfq = true;
 					ibihh();
@@ -405,7 +405,7 @@ namespace ElvaRo.WinForms.Charting
 						null
 					);
 
-					if (!m_rd.IsUsingHardwareRendering())
+					if (!m_rd.IsValidDevice())
 					{
 						ReportChartMessage(MessageSeverity.Warning, MessageType.CantCompleteOperation, this, global::gtbbp.ljpln(47405)/* "Native engine is lost, can't complete operation." */, new System.Diagnostics.StackTrace().ToString(), false, null);
 						return false;

@@ -897,11 +897,11 @@ namespace ElvaRo.WinForms.Charting
 					case DrawDataGdi.DDType.Polygon:
 						if (useGraphics)
 						{
-							this.hjsyz.FillPolygon(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
+							this.hjsyz.FillPolygon(geometry.m_brush, geometry.m_points.ConvertAll(p => new PointF(p.X, p.Y)).ToArray());
 						}
 						else if (useExporter)
 						{
-							this.hjsza.FillPolygon(geometry.m_brush, ChartExtensions.ToTypedArray<PointF>(geometry.m_points));
+							this.hjsza.FillPolygon(geometry.m_brush, geometry.m_points.ConvertAll(p => new PointF(p.X, p.Y)).ToArray());
 						}
 						break;
 					case DrawDataGdi.DDType.PolygonListFixed:
@@ -911,7 +911,7 @@ namespace ElvaRo.WinForms.Charting
 						int polygonCount = geometry.m_points.Count / geometry.m_iFixedPolygonPointCountPerPolygon;
 						int offset = 0;
 						PointF[] polygon = new PointF[geometry.m_iFixedPolygonPointCountPerPolygon];
-						PointF[] allPoints = ChartExtensions.ToTypedArray<PointF>(geometry.m_points);
+						PointF[] allPoints = geometry.m_points.ConvertAll(p => new PointF(p.X, p.Y)).ToArray();
 						SolidBrush solidBrush = null;
 						Color color = Color.Black;
 						for (int i = 0; i < polygonCount; i++)

@@ -39,10 +39,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         internal int m_iPointsArrayUsedSizePoints;
         internal bool m_bDataRegisterSkipNextDrawdataUpdate;
         internal bool m_bHasPointsChangedSinceLastRegress;
-        internal double m_dLastProcessedX;
-        internal float m_fLastProcessedXCoord;
-        internal int m_iDrawDataStartIndex;
-        internal int m_iLastProcessedPointIndex;
+        // 017's copy keeps its line and points progress in the base's fields (m_iLinePreviousUpdateLastSampleIndex,
+        // m_iPointsPreviousUpdateLastSampleIndex, m_dPointsPreviousUpdateLastPointX, m_fPointsPreviousUpdateCoordX), which the
+        // chart's passes reset under this flavour's names nauci, nauii, nauif, nauiz; these names stand for them.
+        internal double m_dLastProcessedX { get { return nauif; } set { nauif = value; } }
+        internal float m_fLastProcessedXCoord { get { return nauiz; } set { nauiz = value; } }
+        internal int m_iDrawDataStartIndex { get { return nauci; } set { nauci = value; } }
+        internal int m_iLastProcessedPointIndex { get { return nauii; } set { nauii = value; } }
         internal int m_iLastRealIndexVisibleRangeStart;
         internal int m_iLastRealIndexVisibleRangeStart_XMinIndex;
         internal int m_iPendingFirstPointColor;
@@ -2290,6 +2293,35 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 dMax = dValue;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The line's coordinates (the chart's uqrxm). No copy of this series in any part converts its line (only the
+        /// freeform series overrides this); the line runs through the points, so it is GetRenderData's conversion on the
+        /// line's progress (nauci, nauiy, naucq) in place of the points' (nauii, nauif, nauiz), as one segment.
+        /// </summary>
+        internal override List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double beginView, double endView, int totalWidth, int marginLeft,
+            int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointIndices, bool storeIndices,
+            out List<int[]> lineIndices, out List<int[]> pointsIndices, bool fillIndices = true)
+        {
+            pointIndices = new int[0];
+            lineIndices = null;
+            pointsIndices = null;
+            int pointsIndex = nauii;
+            double pointsX = nauif;
+            float pointsCoord = nauiz;
+            nauii = nauci;
+            nauif = nauiy;
+            nauiz = naucq;
+            int[] pointColors;
+            ElvaRo.RenderingDefinitions.PointFloat[] line = GetRenderData(beginView, endView, totalWidth, marginLeft, marginRight, callId, drawFromX, pointsBefore, xOffset, out pointColors);
+            nauci = nauii;
+            nauiy = nauif;
+            naucq = nauiz;
+            nauii = pointsIndex;
+            nauif = pointsX;
+            nauiz = pointsCoord;
+            return line == null ? null : new List<ElvaRo.RenderingDefinitions.PointFloat[]> { line };
         }
 
         /// <summary>
