@@ -45,52 +45,83 @@ namespace ElvaRo.WinForms.Charting.Tests
 			}
 		}
 
-		[Fact]
-		public void XY_SaveToStream_StopsAtTheMissingDevice()
+		/// <summary>
+		/// The chart's licence result as a valid licence gives it (no key: the test sets it itself):
+		/// a licence of positive status, every feature number set, error level 0.
+		/// </summary>
+		internal static void SetLicensed(LightningChart chart)
 		{
-			// Direct3D is not on this machine: the chart's own check reports the missing device
-			// and the save gives false with nothing written.
+			ElvaRo.Licensing.CustomLicense license = (ElvaRo.Licensing.CustomLicense)Activator.CreateInstance(typeof(ElvaRo.Licensing.CustomLicense), true);
+			typeof(ElvaRo.Licensing.CustomLicense).GetProperty("Status").SetValue(license, 1);
+			chart.lmthp = license;
+			chart._featureNumbers = new byte[255 * 8];
+			for (int i = 0; i < chart._featureNumbers.Length; i++)
+				chart._featureNumbers[i] = 1;
+			chart.lmteb = 0;
+		}
+
+		[Fact]
+		public void XY_SaveToStream_Svg_DrawsTheLineAtItsPoints()
+		{
+			// Behind the licence gate the SVG export runs the chart's GDI frame on the Direct3D 9
+			// stand-in's device: the point-line series is a polyline through its points' pixels.
 			using (Form form = new Form { ClientSize = new Size(600, 400) })
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
 			{
+				SetLicensed(chart);
 				chart.Dock = DockStyle.Fill;
 				form.Controls.Add(chart);
 				ViewXY view = chart.ViewXY;
-				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = new[] { new SeriesPoint(0, 0), new SeriesPoint(10, 10) } });
-				List<MessageType> messages = new List<MessageType>();
-				chart.ChartMessage += info => messages.Add(info.MessageType);
+				view.XAxes[0].SetRange(0, 10);
+				view.YAxes[0].SetRange(0, 10);
+				SeriesPoint[] points = { new SeriesPoint(1, 1), new SeriesPoint(5, 9), new SeriesPoint(9, 2) };
+				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = points });
 				form.Show();
 				Application.DoEvents();
 
+				string svg;
 				using (MemoryStream stream = new MemoryStream())
 				{
-					Assert.False(chart.SaveToStream(stream, TargetImageFormat.Png));
-					Assert.Equal(0, stream.Length);
+					Assert.True(chart.SaveToStream(stream, TargetImageFormat.Svg));
+					svg = System.Text.Encoding.UTF8.GetString(stream.ToArray());
 				}
-				Assert.Contains(MessageType.MissingRenderDevice, messages);
+				System.Xml.Linq.XDocument document = System.Xml.Linq.XDocument.Parse(svg);
+				List<PointF[]> polylines = new List<PointF[]>();
+				foreach (System.Xml.Linq.XElement polyline in document.Descendants("{http://www.w3.org/2000/svg}polyline"))
+				{
+					polylines.Add(Array.ConvertAll(((string)polyline.Attribute("points")).Split(' '), pair =>
+						new PointF(float.Parse(pair.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(pair.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture))));
+				}
+				Assert.Contains(polylines, line => line.Length == points.Length && Array.TrueForAll(points, p =>
+				{
+					PointF drawn = line[Array.IndexOf(points, p)];
+					return Math.Abs(drawn.X - view.XAxes[0].ValueToCoord(p.X)) <= 1 && Math.Abs(drawn.Y - view.YAxes[0].ValueToCoord(p.Y)) <= 1;
+				}));
 			}
 		}
 
 		[Fact]
-		public void Print_And_PrintPreview_StopAtTheMissingDevice()
+		public void XY_SaveToStream_Png_CapturesTheChartSize()
 		{
-			// Direct3D is not on this machine: the chart's print members run its own device check,
-			// which reports the missing device once a call, and return without a dialog or a page.
-			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			// Without a key the chart draws its licence notice on the stand-in's device, which
+			// draws nothing: the capture is blank, at the chart's client size after a resize.
+			using (Form form = new Form { ClientSize = new Size(300, 200) })
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
 			{
 				chart.Dock = DockStyle.Fill;
 				form.Controls.Add(chart);
-				List<MessageType> messages = new List<MessageType>();
-				chart.ChartMessage += info => messages.Add(info.MessageType);
 				form.Show();
 				Application.DoEvents();
-				messages.Clear();
+				form.ClientSize = new Size(640, 480);
+				Application.DoEvents();
 
-				chart.PrintPreview();
-				chart.Print();
-
-				Assert.Equal(2, messages.FindAll(type => type == MessageType.MissingRenderDevice).Count);
+				using (MemoryStream stream = new MemoryStream())
+				{
+					Assert.True(chart.SaveToStream(stream, TargetImageFormat.Png));
+					stream.Position = 0;
+					using (Bitmap image = new Bitmap(stream))
+						Assert.Equal(new Size(640, 480), image.Size);
+				}
 			}
 		}
 

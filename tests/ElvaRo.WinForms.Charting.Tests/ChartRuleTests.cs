@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.Tests
 			chart.ViewXY.AxisLayout.AutoAdjustMargins = false;
 			chart.ViewXY.Margins = new Padding(50, 20, 50, 30);
 			// The frame's first step stores the client size (LanneRen.3: when none is stored yet);
-			// without a device no frame runs here, so the test takes that step itself.
+			// a chart on no form runs no frame, so the test takes that step itself.
 			chart.SetClientSize(600, 400);
 			return chart;
 		}
@@ -44,7 +44,7 @@ namespace ElvaRo.WinForms.Charting.Tests
 
 				Assert.Equal(coord, x.ValueToCoordD(value, false), 3);
 				// Back from the pixel: within one pixel of the value's coordinate (no range check: the
-				// graph's area rectangles are laid out by a frame, which needs the device).
+				// graph's area rectangles are laid out by a frame, which needs a shown, licensed chart).
 				Assert.True(x.CoordToValue((int)coord, out double back, false, false));
 				Assert.InRange(x.ValueToCoordD(back, false), coord - 1, coord + 1);
 			}
