@@ -1,7 +1,8 @@
 // Stand-in for SharpDX.Direct3D9 (not served here): the device, resources and helpers that
-// ElvaRo.Core's Direct3D 9 engine calls. Nothing reaches a GPU: the device records the state it
-// is given and draws nothing; buffers, textures and surfaces hold memory of their size, so a
-// lock hands back a stream the engine can write.
+// ElvaRo.Core's Direct3D 9 engine calls. Nothing reaches a GPU: Direct3D answers as one plain
+// adapter, the device records the state it is given and draws nothing; buffers, textures and
+// surfaces (the back buffer too) hold memory of their size, so a lock hands back a stream the
+// engine can write.
 using System;
 using System.Collections.Generic;
 using SharpDX.Mathematics.Interop;

@@ -336,7 +336,8 @@ namespace ElvaRo.RenderingEngine9
             // The flag is reset before any attempt and stays false if the control has no size or
             // device creation fails.
             m_bDirectXDLLsInitialized = false;
-            object controlParent = m_parentControlWPF;
+            // The parent the device was created on: a WinForms control, else the WPF control.
+            object controlParent = m_parentControlWinForms ?? m_parentControlWPF;
 
             if (m_bIsWPFControl)
             {
