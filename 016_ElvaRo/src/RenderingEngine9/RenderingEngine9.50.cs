@@ -77,12 +77,20 @@ namespace ElvaRo.RenderingEngine9
         }
 
         /// <summary>
-        /// Fills ddRef with a single-color line of colored vertices (the palette-valued form takes
-        /// a value a segment, which a single-color line has not): one-pixel lines thin, wider ones
-        /// with rounded joins, separate segments each on their own. The engine picks no special
-        /// line type.
+        /// Replaces ddRef with a new single-color line; the engine picks no special line type.
         /// </summary>
         public override LineDrawDataType MakeLineDrawData(LineDrawDataType preferredDDType, ref DrawData ddRef, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int lineColor, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint)
+        {
+            return MakeLineDrawData(preferredDDType, ref ddRef, points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, (int[])null);
+        }
+
+        /// <summary>
+        /// Fills ddRef with a line of colored vertices (the palette-valued form takes a value a
+        /// segment, which a colored line has not): one-pixel lines thin, wider ones with rounded
+        /// joins, separate segments each on their own. Each segment takes the color of its first
+        /// point when colors are given, else lineColor. The engine picks no special line type.
+        /// </summary>
+        public override LineDrawDataType MakeLineDrawData(LineDrawDataType preferredDDType, ref DrawData ddRef, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int lineColor, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint, int[] colors)
         {
             if (points == null)
                 return LineDrawDataType.Undefined;
@@ -97,23 +105,16 @@ namespace ElvaRo.RenderingEngine9
 
             FastColored2DVertexDirectX[] vertices;
             if (separateLines)
-                vertices = width == 1.0f ? TriangulateLineThinSeparated(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor)
-                    : TriangulateThickLineRoundedSeparated(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, null);
+                vertices = width == 1.0f ? TriangulateLineThinSeparated(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor, colors)
+                    : TriangulateThickLineRoundedSeparated(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, colors);
             else
-                vertices = width == 1.0f ? TriangulatePolyLineThin(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor)
-                    : TriangulatePolyLineRounded(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, null);
+                vertices = width == 1.0f ? TriangulatePolyLineThin(points, width, linePattern, patternScale, aa, lineJointMetering, lineColor, colors)
+                    : TriangulatePolyLineRounded(points, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint, colors);
             if (m_bFastVerticesSupported)
                 drawData.FastPrimitiveVertices = vertices;
             else
                 ConvertFastVerticesToVertices(vertices, ref drawData.PrimitiveVertices);
             return LineDrawDataType.Undefined;
-        }
-
-        public override LineDrawDataType MakeLineDrawData(LineDrawDataType preferredDDType, ref DrawData drawData, PointFloat[] points, bool separateLines, float width, LinePattern linePattern, int patternScale, LineAntialias aa, int lineColor, LineJointMitering lineJointMetering, bool allowEndJoint, bool forceBeginJoint, int[] colors)
-        {
-            if (colors != null)
-                throw new NotSupportedException("Lines with a color a point need the Direct3D 11 engine.");
-            return MakeLineDrawData(preferredDDType, ref drawData, points, separateLines, width, linePattern, patternScale, aa, lineColor, lineJointMetering, allowEndJoint, forceBeginJoint);
         }
 
         public override List<DrawData> MakeLineDrawData(DrawColumnForArea[] aCoords, bool drawMin, bool drawMax, bool dataBreaking, float widthLow, LinePattern linePatternLow, int patternScaleLow, LineAntialias aaLow, LineJointMitering joinMiteringLow, int colorLow, float widthHigh, LinePattern linePatternHigh, int patternScaleHigh, LineAntialias aaHigh, LineJointMitering joinMiteringHigh, int colorHigh, int coordsSkipCountFromBeginning)
