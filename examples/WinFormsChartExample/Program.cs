@@ -177,7 +177,8 @@ namespace WinFormsChartExample
             map.Fit();
         }
 
-        /// <summary>Writes the shown chart with SaveToStream, the format taken from the extension.</summary>
+        /// <summary>Writes the shown chart with SaveToStream, the format taken from the extension; false when the chart
+        /// writes nothing or refuses the format.</summary>
         public bool Save(string fileName)
         {
             TargetImageFormat format;
@@ -192,7 +193,18 @@ namespace WinFormsChartExample
                 default: format = TargetImageFormat.Bmp; break;
             }
             using (FileStream stream = File.Create(fileName))
-                return chart.SaveToStream(stream, format);
+            {
+                try
+                {
+                    return chart.SaveToStream(stream, format);
+                }
+                catch (ChartException ex)
+                {
+                    // The chart refuses a format its view has no export for (EMF and SVG outside the XY and round views).
+                    Console.Error.WriteLine(ex.Message);
+                    return false;
+                }
+            }
         }
     }
 
