@@ -1,4 +1,4 @@
-// Members of RenderingEngine9 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine9/RenderingEngine9.cs.
+// Members of RenderingEngine9 that the pieces here lack, taken as they stand from 015_ElvaRo/src/ElvaRo/RenderingEngine9/RenderingEngine9.cs (among them Initialize and IsValidDevice).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -297,6 +297,38 @@ namespace ElvaRo.RenderingEngine9
         private int m_iEnabledDirectionalLightCount;
 
         private int m_iEnabledPointLightCount;
+
+        public override bool IsValidDevice()
+        {
+            // A device is usable only if it exists, is not disposed and its cooperative level
+            // reports success. A lost device that still awaits a reset counts as invalid.
+            return (m_dxDevice != null && !m_dxDevice.IsDisposed && m_dxDevice.TestCooperativeLevel() == ResultCode.Success);
+        }
+
+        public override bool Initialize(object parentControl, RenderingDefinitions.EngineInitSettings initSettings)
+        {
+            // The base class is set up before the engine's own fields, and the init exception list
+            // is created fresh on each initialization.
+            base.Initialize(parentControl, initSettings);
+
+            m_InitException = new List<Exception>();
+            m_uiFrameCount = 0;
+            m_fontsQuality = initSettings.fontQuality;
+
+            bool keepDisposed = false;
+            // Finalizers must not release native COM objects, because releasing them from the
+            // finalizer thread could happen after the device is gone. Disposal stays explicit.
+            SharpDX.Configuration.EnableReleaseOnFinalizer = false;
+
+            // Object tracking and tracking release on finalizer are both switched off through
+            // keepDisposed, which is always false here.
+            SharpDX.Configuration.EnableObjectTracking =
+            SharpDX.Configuration.EnableTrackingReleaseOnFinalizer = keepDisposed;
+
+            // Device creation is done last, so the frame counter and font quality are already set
+            // when it runs.
+            return CreateGraphicsDeviceCommon(parentControl, initSettings, false);
+        }
 
         /// <summary>
         /// This disposes the cached text textures and font buffers. Text is rebuilt the next time

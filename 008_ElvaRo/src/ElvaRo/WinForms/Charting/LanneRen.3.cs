@@ -286,12 +286,11 @@ namespace ElvaRo.WinForms.Charting
             }
 
             lmtge = false;
-            // This is the software or vector path. It runs only with a positive licence status and
-            // a state of 2 or lower. lmthp is dereferenced without a null check here, unlike at
-            // the dwLicensed line.
+            // This is the software or vector path. It runs only with a licence (lmthp, as at the
+            // dwLicensed line) of positive status and a state of 2 or lower.
             if (lastRenderWasGDI || m_bTriggerGDIRender) 
             {
-                if (lmthp.Status > 0)
+                if (lmthp != null && lmthp.Status > 0)
                 {
                     if (state <= 2)
                     {
@@ -657,7 +656,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 // A missing or unusable device resets the engine and ends the frame with the busy
                 // mark cleared and the completion callback called.
-                if (m_rd == null || m_rd.IsUsingHardwareRendering() == false)
+                if (m_rd == null || m_rd.IsValidDevice() == false)
                 {
                     RecreateRenderDeviceWithTimer();
 
@@ -821,7 +820,7 @@ namespace ElvaRo.WinForms.Charting
                 }
                 // The device may be lost inside the handler, so it is checked again before
                 // drawing.
-                if (!m_rd.IsUsingHardwareRendering())
+                if (!m_rd.IsValidDevice())
                 {
                     RecreateRenderDeviceWithTimer();
                     return true;
@@ -1087,7 +1086,7 @@ namespace ElvaRo.WinForms.Charting
                 // loss and resets the engine. Otherwise it is reported as recoverable.
                 if (e is System.NullReferenceException)
                 {
-                    if (m_rd != null && m_rd.IsUsingHardwareRendering() == false)
+                    if (m_rd != null && m_rd.IsValidDevice() == false)
                     {
                         RecreateRenderDeviceWithTimer();
                     }
