@@ -212,17 +212,16 @@ namespace ElvaRo.WinForms.Trader.Tests
         }
 
         [Fact]
-        public void SaveToFileAndSaveToStreamStopAtTheMissingDevice()
+        public void SaveToStreamWritesAnImageOfTheAskedSize()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
             using (var chart = new TradingChart())
             using (var stream = new MemoryStream())
             {
                 chart.SetData(Bars(new DateTime(2020, 1, 1), 10));
-                Assert.False(chart.SaveToFile(file, 800, 600));
-                Assert.False(File.Exists(file));
-                Assert.False(chart.SaveToStream(stream, TargetImageFormat.Png, 800, 600));
-                Assert.Equal(0, stream.Length);
+                Assert.True(chart.SaveToStream(stream, TargetImageFormat.Png, 800, 600));
+                stream.Position = 0;
+                using (var image = System.Drawing.Image.FromStream(stream))
+                    Assert.Equal(new System.Drawing.Size(800, 600), image.Size);
             }
         }
 
