@@ -101,6 +101,33 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
+		public void XY_LineSeriesCursor_DrawnOnTheDirect3DFrameWithoutAnError()
+		{
+			// Behind the licence gate the Direct3D frame's page pass runs the cursor pass on the
+			// engine: the cursor's line becomes draw data, and the chart reports no error.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				SetLicensed(chart);
+				List<ChartMessageInfo> messages = new List<ChartMessageInfo>();
+				chart.ChartMessage += messages.Add;
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				ViewXY view = chart.ViewXY;
+				view.XAxes[0].SetRange(0, 10);
+				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = new[] { new SeriesPoint(1, 1), new SeriesPoint(9, 2) } });
+				LineSeriesCursor cursor = new LineSeriesCursor(view, view.XAxes[0]) { ValueAtXAxis = 5 };
+				view.LineSeriesCursors.Add(cursor);
+				form.Show();
+				Application.DoEvents();
+				chart.Refresh();
+
+				Assert.NotNull(cursor.m_persistentGraphics);
+				Assert.DoesNotContain(messages, m => m.MessageSeverity >= ElvaRo.WPF.BindableCharting.MessageSeverity.RecoverableError);
+			}
+		}
+
+		[Fact]
 		public void XY_SaveToStream_Png_CapturesTheChartSize()
 		{
 			// Without a key the chart draws its licence notice on the stand-in's device, which

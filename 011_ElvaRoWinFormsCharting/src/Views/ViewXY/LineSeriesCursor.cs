@@ -286,7 +286,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 		/// Queues the event for later delivery instead of raising it now; nothing is queued when
 		/// there are no subscribers.
 		/// </summary>
-		internal void _Events_Cursor_AddPositionChanged( Queue<ChartDataQueueItem> quData, double dXValue )
+		internal void _Events_Cursor_AddPositionChanged( Queue<DelegateListEntry> quData, double dXValue )
 		{
 			if( PositionChanged != null )
 			{
@@ -297,7 +297,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				dragdropArgs.NewValue = dXValue;
 				dragdropArgs.Cursor = this;
 
-				ChartDataQueueItem Event = new ChartDataQueueItem( PositionChanged, new object[] { this, dragdropArgs } );
+				DelegateListEntry Event = new DelegateListEntry( PositionChanged, new object[] { this, dragdropArgs } );
 				quData.Enqueue( Event );
 			}
 		}

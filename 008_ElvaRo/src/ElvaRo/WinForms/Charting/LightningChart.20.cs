@@ -234,6 +234,277 @@ namespace ElvaRo.WinForms.Charting
 
 
         /// <summary>
+        /// The Direct3D cursor pass: draws each cursor on this X axis within [axisMinimum, axisMaximum] whose
+        /// behind flag equals assignedCursorsAreRendered, with its series tracking, and stores its hit rectangles.
+        /// 016's DrawCursors (LanneRen_Rendering.cs) on this flavour's names; the first-commit body, on names
+        /// declared nowhere, stays in LightningChart.20.Uncalled.cs.
+        /// </summary>
+        private void RenderCursors(AxisX axis, double axisMinimum, double axisMaximum, bool assignedCursorsAreRendered, int cursorInsetPixels)
+        {
+            int cCount = (m_viewXY.m_listCursors != null ? m_viewXY.m_listCursors.Count : 0);
+            if (cCount < 1)
+            {
+                return;
+            }
+
+            m_rd.EnableAntiAlias(false);
+
+            LineSeriesCoordinateSolveResult noResults = new LineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+
+            // Cursors are walked from last to first, so the cursor at index 0 is drawn last, on top.
+            for (int cs = cCount - 1; cs >= 0; cs--)
+            {
+                LineSeriesCursor cursor = m_viewXY.m_listCursors[cs];
+                if (cursor.m_dXValue < axisMinimum || axisMaximum < cursor.m_dXValue || cursor.m_bBehind != assignedCursorsAreRendered)
+                {
+                    continue;
+                }
+
+                cursor.ChangeParentChartNode(m_viewXY);
+                if (cursor.m_axisX == null && cursor.m_iAssignXAxisIndex >= 0 && cursor.m_iAssignXAxisIndex < (m_viewXY.m_listXAxes != null ? m_viewXY.m_listXAxes.Count : 0))
+                {
+                    cursor.m_axisX = m_viewXY.m_listXAxes[cursor.m_iAssignXAxisIndex];
+                }
+
+                // Stays empty for hidden cursors, which clears their rectangles below.
+                List<RenderingDefinitions.PointInt> tmTrackingPoints = new List<RenderingDefinitions.PointInt>();
+
+                if (cursor.Visible && cursor.m_axisX == axis)
+                {
+                    // tmPosx keeps the unadjusted coordinate for the series solvers; tmLinePosx may move to a scale break edge.
+                    float tmLinePosx = cursor.m_bDraggedByUser ? cursor.m_axisX.xqrng(cursor.m_dXValue, axisMinimum, axisMaximum) : axis.xqrng(cursor.m_dXValue, axisMinimum, axisMaximum);
+                    float tmPosx = tmLinePosx;
+                    if (ChartTools.IsNaN(tmLinePosx) && cursor.m_axisX.IsBrokenScale(cursorInsetPixels))
+                    {
+                        ScaleBreak scaleBreak = cursor.m_axisX.GetScaleBreakByAxisValue(cursor.m_dXValue);
+                        if (scaleBreak != null)
+                        {
+                            tmLinePosx = cursor.m_axisX.xqrne(Math.Abs(scaleBreak.m_dBegin - cursor.m_dXValue) < Math.Abs(scaleBreak.m_dEnd - cursor.m_dXValue) ? scaleBreak.m_dBegin : scaleBreak.m_dEnd, false, null);
+                        }
+                    }
+                    if (ChartTools.IsNaN(tmLinePosx))
+                    {
+                        continue;
+                    }
+
+                    if (cursor.m_enumStyle == CursorStyle.HairCrossTracking || cursor.m_enumStyle == CursorStyle.PointTracking || cursor.m_bSnapToPoints)
+                    {
+                        RectangleRD recArea = m_rd.GetClipRect();
+                        m_rd.SetClipRect(m_viewXY.natrb);
+
+                        bool nearestFound = false;
+                        double nearestX = 0;
+                        double cursorX = cursor.m_dXValue;
+                        double nearestDistance = 0;
+                        bool trackingPointsFound = false;
+
+                        foreach (PointLineSeriesBase series in m_viewXY.GetAllLineSeries())
+                        {
+                            if (!series.m_bVisible || !series.m_bEnableCursorTracking || series.natkp != axis || !(cursor.TrackLineSeries?.Invoke(series as ITrackable) ?? true))
+                            {
+                                continue;
+                            }
+                            float tmSeriesPosx = tmLinePosx;
+                            LineSeriesCoordinateSolveResult solveResult = noResults;
+                            if ((cursor.SolveYValue?.Invoke(series as ITrackable)) is LineSeriesCoordinateSolveResult custom)
+                            {
+                                solveResult = custom;
+                                if (solveResult.SolveStatus == LineSeriesSolveStatus.OK)
+                                    tmSeriesPosx = solveResult.NearestX;
+                            }
+                            else if (series is HighLowSeriesBase || series is ProgressiveSingleLineSeriesBase)
+                            {
+                                solveResult = ((ISingleLineSeriesSolveResultReturningSeries)series).SolveYCoordAtXCoord(tmPosx, false);
+                            }
+
+                            if (!CursorOutsideDrawingArea(tmSeriesPosx))
+                            {
+                                trackingPointsFound = true;
+                                DigitalLineSeriesCoordinateSolveResult digitalSolveResult = new DigitalLineSeriesCoordinateSolveResult() { SolveStatus = LineSeriesSolveStatus.NoPointsFound };
+                                DrawSeriesCursorTrack(axis, axisMinimum, axisMaximum, cursor, tmTrackingPoints, ref nearestFound, ref nearestX, cursorX, ref nearestDistance, series, series.m_lineStyle.natja, ref tmSeriesPosx, ref solveResult, ref digitalSolveResult, true);
+                            }
+                        }
+
+                        // Sample data block, lite line and digital line series are walked as one list of block series.
+                        gtaxu blockSeries = new gtaxu((System.Collections.IList)m_viewXY.m_listSampleDataBlockSeries);
+                        blockSeries.bwlsj(m_viewXY.m_listLiteLineSeries);
+                        blockSeries.bwlsj(m_viewXY.m_listDigitalLineSeries);
+                        foreach (BlockSeriesBase series in blockSeries)
+                        {
+                            TrackSeriesCursor(axis, axisMinimum, axisMaximum, cursor, tmTrackingPoints, tmLinePosx, ref nearestFound, ref nearestX, cursorX, ref nearestDistance, series, true);
+                        }
+
+                        // A snap that moved the cursor updates its value and queues one PositionChanged for after the frame.
+                        if (nearestFound && nearestX != cursorX)
+                        {
+                            cursor._UI_SetCursorLocation(nearestX);
+                            if (m_qDelegateEventsAfterDraw != null)
+                            {
+                                lock (m_qDelegateEventsAfterDraw)
+                                {
+                                    cursor._Events_Cursor_AddPositionChanged(m_qDelegateEventsAfterDraw, nearestX);
+                                }
+                            }
+                        }
+
+                        foreach (HighLowSeriesBase series in m_viewXY.GetAllHighLowSeries())
+                        {
+                            if (!series.m_bVisible || !series.m_bEnableCursorTracking || series.natkp != axis)
+                            {
+                                continue;
+                            }
+                            float vc = tmLinePosx;
+                            LineSeriesCoordinateSolveResult solveResult;
+                            if ((cursor.SolveYValue?.Invoke(series as ITrackable)) is LineSeriesCoordinateSolveResult custom)
+                            {
+                                solveResult = custom;
+                                if (solveResult.SolveStatus == LineSeriesSolveStatus.OK)
+                                    vc = solveResult.NearestX;
+                            }
+                            else
+                            {
+                                solveResult = ((ISingleLineSeriesSolveResultReturningSeries)series).SolveYCoordAtXCoord(tmPosx, false);
+                            }
+                            if (solveResult.SolveStatus != LineSeriesSolveStatus.OK)
+                            {
+                                continue;
+                            }
+
+                            // With snapping off and a single point found, the top and centre coordinates replace CoordTop/CoordBottom.
+                            bool reduced = false;
+                            if (cursor.m_bSnapToPoints)
+                                vc = (float)solveResult.NearestX;
+                            else if (solveResult.PointCount == 1)
+                                reduced = true;
+                            if (CursorOutsideDrawingArea(vc))
+                            {
+                                continue;
+                            }
+                            trackingPointsFound = true;
+                            float yCenter = 0;
+                            float yTop = 0;
+                            series.SetUpSensibleCoordsForTransition(ref vc, solveResult, reduced, ref yCenter, ref yTop, axisMinimum, axisMaximum);
+
+                            if (cursor.m_enumStyle == CursorStyle.HairCrossTracking)
+                            {
+                                float lineWidth = cursor.m_bThinHairCross ? 1f : (float)cursor.m_lineStyle.m_dWidth;
+                                float halfWidth = cursor.m_bThinHairCross ? 0f : lineWidth / 2f;
+                                ColorRD crossColor = cursor.m_bHairCrossColorMixing ? cursor.m_lineStyle.natja.CalculateGradient(series.m_lineStyle.natja, 40.0) : cursor.m_lineStyle.natja;
+                                // The bar spans the plot width between the margins; area series get only the top bar.
+                                RectangleRD bar = new RectangleRD(m_viewXY.m_iMarginLeft, (reduced ? yTop : solveResult.CoordTop) - halfWidth, lmtct - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, lineWidth);
+                                m_rd.DrawRect(bar, crossColor);
+                                if (!(series is AreaSeries))
+                                {
+                                    bar.Y = (reduced ? yCenter : solveResult.CoordBottom) - halfWidth;
+                                    m_rd.DrawRect(bar, crossColor);
+                                }
+                            }
+                            else if (cursor.m_enumStyle == CursorStyle.PointTracking)
+                            {
+                                // High-low series add a bottom point too, so that both ends are visible.
+                                if (series is HighLowSeries)
+                                    tmTrackingPoints.Add(new RenderingDefinitions.PointInt((int)vc, (int)(reduced ? yCenter : solveResult.CoordBottom)));
+                                tmTrackingPoints.Add(new RenderingDefinitions.PointInt((int)vc, (int)(reduced ? yTop : solveResult.CoordTop)));
+                            }
+                        }
+
+                        // When nothing was tracked and the line is outside the view, the cursor is skipped.
+                        if (!trackingPointsFound && CursorOutsideDrawingArea(tmLinePosx))
+                        {
+                            continue;
+                        }
+                        m_rd.SetClipRect(recArea);
+                    }
+
+                    // A full-height cursor spans the whole control height; otherwise the graph area below the top margin.
+                    int top = 0;
+                    int height = lmtcs;
+                    if (!cursor.m_bFullHeight)
+                    {
+                        top = m_viewXY.m_iMarginTop;
+                        height = (int)m_viewXY.natrb.Height;
+                    }
+                    float x0 = MathRoutines.RoundToInt(tmLinePosx - cursor.m_lineStyle.m_dWidth / 2.0 + 0.5);
+                    cursor.m_recLinePath = new RectangleRD(x0, top, (float)cursor.m_lineStyle.m_dWidth, height);
+
+                    if (cursor.m_pointStyle.m_enumShape == Shape.Bitmap && (cursor.m_pointStyle.m_iTextureResourceImage < 0 || m_rd.IsTextureDisposed(cursor.m_pointStyle.m_iTextureResourceImage)))
+                    {
+                        cursor.m_pointStyle.m_iTextureResourceImage = m_rd.CreateTexture(cursor.m_pointStyle.m_bitmapImageRd, cursor.m_pointStyle.m_iBitmapAlphaLevel);
+                    }
+
+                    // A highlighted cursor draws its line and points lightened (Simple) or blinking.
+                    bool highlighted = cursor.IsHighlighted();
+                    ColorRD lineColor = cursor.m_lineStyle.natja;
+                    if (highlighted && cursor.m_mouseHighlight == Highlight.Simple)
+                    {
+                        lineColor = cursor.m_lineStyle.natja.CalculateGradient(ColorRD.FromArgb(cursor.m_lineStyle.natja.A, ColorRD.White), 50);
+                    }
+                    else if (highlighted && cursor.m_mouseHighlight == Highlight.Blink)
+                    {
+                        lmtcq++;
+                        lineColor = cursor.m_lineStyle.natja.CalculateGradient(lmtby, 50);
+                    }
+                    float xCenter = (float)(cursor.m_recLinePath.Left + cursor.m_lineStyle.m_dWidth / 2.0);
+                    m_rd.MakeLineDrawData(LineDrawDataType.Undefined, ref cursor.m_persistentGraphics, new RenderingDefinitions.PointFloat[] { new RenderingDefinitions.PointFloat(xCenter, cursor.m_recLinePath.Top), new RenderingDefinitions.PointFloat(xCenter, cursor.m_recLinePath.Bottom) },
+                        true, (float)cursor.m_lineStyle.m_dWidth, ChartExtensions.ToLineDash(cursor.m_lineStyle.m_enumPattern), cursor.m_lineStyle.m_iPatternScale, (RenderingDefinitions.LineAntialias)cursor.m_lineStyle.m_enumAntiAliasing, lineColor.ToArgb(), cursor.m_lineStyle.natjn);
+                    m_rd.DrawWithDrawData(cursor.m_persistentGraphics);
+
+                    if (cursor.m_enumStyle == CursorStyle.PointTracking)
+                    {
+                        RectangleRD recArea = m_rd.GetClipRect();
+                        m_rd.SetClipRect(m_viewXY.natrb);
+                        ColorRD org1 = cursor.m_pointStyle.m_color1, org2 = cursor.m_pointStyle.m_color2, org3 = cursor.m_pointStyle.m_color3, orgBorder = cursor.m_pointStyle.m_colorBorder, orgTint = cursor.m_pointStyle.m_colorBitmapImageTint;
+                        if (highlighted)
+                        {
+                            cursor.m_pointStyle.m_color1 = org1.CalculateGradient(ColorRD.FromArgb(org1.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_color2 = org2.CalculateGradient(ColorRD.FromArgb(org2.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_color3 = org3.CalculateGradient(ColorRD.FromArgb(org3.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_colorBorder = orgBorder.CalculateGradient(ColorRD.FromArgb(orgBorder.A, ColorRD.White), 50);
+                            cursor.m_pointStyle.m_colorBitmapImageTint = ColorRD.Gray;
+                        }
+                        bool wasAntialiased = m_rd.AntiAliasActive();
+                        if (wasAntialiased != cursor.m_pointStyle.m_bAntialiasing)
+                            m_rd.EnableAntiAlias(cursor.m_pointStyle.m_bAntialiasing);
+
+                        // One draw data serves all points; after the first only its position changes.
+                        DrawData dd = null;
+                        PointShapeData pointShapeData = cursor.m_pointStyle.ToShapeSettings();
+                        foreach (RenderingDefinitions.PointInt p in tmTrackingPoints)
+                        {
+                            m_rd.UpdatePointShapeDrawData(ref dd, p.X, p.Y, pointShapeData);
+                            m_rd.DrawWithDrawData(dd);
+                            pointShapeData.OnlyPositionChanged = true;
+                            pointShapeData.position2D.X = p.X;
+                            pointShapeData.position2D.Y = p.Y;
+                        }
+                        DrawData.Dispose(dd);
+
+                        if (wasAntialiased != cursor.m_pointStyle.m_bAntialiasing)
+                            m_rd.EnableAntiAlias(wasAntialiased);
+                        cursor.m_pointStyle.m_color1 = org1;
+                        cursor.m_pointStyle.m_color2 = org2;
+                        cursor.m_pointStyle.m_color3 = org3;
+                        cursor.m_pointStyle.m_colorBorder = orgBorder;
+                        cursor.m_pointStyle.m_colorBitmapImageTint = orgTint;
+                        m_rd.SetClipRect(recArea);
+                    }
+                }
+
+                // Hit rectangles of the tracking points: the shape grown by its border on every side; flags sit up and right of their anchor.
+                cursor.m_recMouseGrabAreas.Clear();
+                float tmBorder = (float)cursor.m_pointStyle.m_dBorderWidth;
+                foreach (RenderingDefinitions.PointInt p in tmTrackingPoints)
+                {
+                    bool flag = cursor.m_pointStyle.m_enumShape == Shape.Flag || cursor.m_pointStyle.m_enumShape == Shape.FlagLightning;
+                    float flagX = flag ? (float)(cursor.m_pointStyle.m_dWidth / 2 + cursor.m_pointStyle.m_dBodyThickness / 2) : 0f;
+                    float flagY = flag ? (float)(-(cursor.m_pointStyle.m_dHeight / 2)) : 0f;
+                    cursor.m_recMouseGrabAreas.Add(new RectangleRD((float)(p.X - cursor.m_pointStyle.m_dWidth / 2 - tmBorder + flagX), (float)(p.Y - cursor.m_pointStyle.m_dHeight / 2 - tmBorder + flagY), (float)(cursor.m_pointStyle.m_dWidth + 2 * tmBorder), (float)(cursor.m_pointStyle.m_dHeight + 2 * tmBorder)));
+                }
+            }
+        }
+
+
+        /// <summary>
         /// True when either control dimension, lmtct or lmtcs, is zero or negative.
         /// </summary>
         private bool m_iCtrlHeightTmpIsInvalid()

@@ -2853,7 +2853,7 @@ namespace ElvaRo.WinForms.Charting
         // in ViewXY.11's Dispose where 016 disposes the m_ddMultiSeries* fields, G38). RenderPage's passes, 016 → 008 (same
         // parameters): RenderAnnotations(9) = ibitu, ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters),
         // ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries = RenderHighLowSeriesOfAxis (LanneRen.34),
-        // DrawCursors = ibjae (LanneRen.37), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
+        // DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
         // (LanneRen.29), DrawMapPoints = ibivk, DrawPersistentLineSeriesLayers = ibixr, DrawStockSeries = ibixy (LanneRen.31),
         // DrawLineSeries = DrawLineSeriesOfAxisX (LanneRen.30, 5 parameters), DrawChartEventMarkers = RenderChartEventMarkers
         // (LightningChart.19), DrawLicensingNag = AddPointValueTipToCollection (LanneRen.4:185, same body); ToBlockSeriesList =
@@ -2978,7 +2978,7 @@ namespace ElvaRo.WinForms.Charting
 
                 m_rd.SetClipRect(rectClipPage);
 
-                ibjae(axisX, minimum, maximum, true, sweepPageIndex);
+                RenderCursors(axisX, minimum, maximum, true, sweepPageIndex);
 
                 //Cursors will reset our clip rect, set it again
                 m_rd.SetClipRect(rectClipPage);
@@ -3082,7 +3082,7 @@ namespace ElvaRo.WinForms.Charting
 
                     m_rd.SetClipRect(rectFullHeight);
 
-                    ibjae(axisX, minimum, maximum, false, sweepPageIndex);
+                    RenderCursors(axisX, minimum, maximum, false, sweepPageIndex);
 
                     ibitu(axisX, minimum, maximum, sweepPageIndex, sweepPageCount, rectClipPage, true, false, activeAxisRange);
             }
