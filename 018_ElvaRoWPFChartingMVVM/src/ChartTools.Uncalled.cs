@@ -1,5 +1,5 @@
 // Out of the build: members of ChartTools.cs that nothing calls under any name and whose bodies need types
-// declared nowhere (more than small mends); moved here verbatim (lead rule: uncalled members), as 015's
+// declared nowhere (more than small mends); moved here verbatim, as 015's
 // ChartTools.Uncalled.cs: AntiAliasBitmap(Bitmap, AntialiasOptions), MessageBox (MessageBoxResultMy/ButtonsMy/IconMy),
 // GetAntialiasModes (MultisampleModes) - no part declares those types and nothing calls the three.
 using System;

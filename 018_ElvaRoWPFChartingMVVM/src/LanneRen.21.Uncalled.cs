@@ -1,6 +1,6 @@
 // Out of the build: the first-commit body of fnDrawAxisX (LanneRen.21.cs), kept verbatim. It is a rewrite on
 // members declared nowhere (AxisX.m_scaleNib/AxisArea/ScaleValue, RenderObject, IRenderingEngine.CreateLines ...);
-// the built fnDrawAxisX takes 016's DrawXAxis body (same parameters), lead decision 01:35.
+// the built fnDrawAxisX takes 016's DrawXAxis body (same parameters).
 using System;
 using System.Collections.Generic;
 using ElvaRo.RenderingDefinitions;

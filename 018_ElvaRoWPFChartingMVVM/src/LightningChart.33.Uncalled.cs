@@ -1,6 +1,6 @@
 // Out of the build: LegendBox_RenderBox of LightningChart.33.cs, a repeat of the legend-box XY item
 // that the chart calls as amxzv (LanneRen.26); nothing calls this copy, and its body needs FontRD / LegendToolTip,
-// declared nowhere. Moved here verbatim (lead decision 01:35).
+// declared nowhere. Moved here verbatim.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Out of the build: LightningChartRenderer.cs's OnRE_IEMessage, moved here verbatim (lead rule: uncalled members), and the
+// Out of the build: LightningChartRenderer.cs's OnRE_IEMessage, moved here verbatim, and the
 // first-commit body of InitializeChart, replaced in the build by 016's Construct (method-level join; it is written on members
 // declared nowhere: m_tmrBackGroundUpdater, RenderScheduler, JobBridge, TemporaryLockingImmutableDictionary...), and
 // UpdateDataBoundaries (016 UpdateEngineDelegates, written on m_dataBoundaries/DataBoundaries/DeviceSize, declared nowhere): its two

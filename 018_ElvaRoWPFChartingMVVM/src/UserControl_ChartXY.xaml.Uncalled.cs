@@ -1,6 +1,6 @@
 // Out of the build: DoAxisDrawingX of UserControl_ChartXY.xaml.cs, a repeat of the X-axis drawing
 // that the chart calls as fnDrawAxisX (LanneRen.21); nothing calls this copy, and its body needs TextDisplayable /
-// ScaleBreakBins, declared nowhere. Moved here verbatim (lead decision 01:35).
+// ScaleBreakBins, declared nowhere. Moved here verbatim.
 
 namespace ElvaRo.WPF.ChartingMVVM
 {

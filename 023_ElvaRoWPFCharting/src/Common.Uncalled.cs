@@ -1,4 +1,4 @@
-// Common: a class that nothing uses (lead's session-8 decision): PersonalizationClass moved verbatim from Common.cs. No file in
+// Common: a class that nothing uses: PersonalizationClass moved verbatim from Common.cs. No file in
 // 015/023 (nor XAML) creates it, and the Customization store it writes (FullFeatureKey/WhiteLabelGUID) is declared in no part; it is a
 // licence/feature-key entry, so none is written. Kept out of the build (exclude.txt); the README names it.
 using System;

@@ -1,4 +1,4 @@
-// GridOptionsSmith: a member that nothing calls (lead's session-8 decision): GenerateGridlines moved verbatim from GridOptionsSmith.cs.
+// GridOptionsSmith: a member that nothing calls: GenerateGridlines moved verbatim from GridOptionsSmith.cs.
 // No file in any part calls it, and GridLineItem/GridSmith/AxisYInternal/CC are declared in no part. Kept out of the build
 // (exclude.txt); the README names it as an uncalled member on names no part declares.
 using System;

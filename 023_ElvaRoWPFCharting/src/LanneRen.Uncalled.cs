@@ -1,4 +1,4 @@
-// 023 LanneRen: a member that nothing calls (lead's session-8 decision): MatchesStoredPoint moved verbatim from LanneRen.cs.
+// 023 LanneRen: a member that nothing calls: MatchesStoredPoint moved verbatim from LanneRen.cs.
 // No file in any part calls it, and rjpgk (its point store) is declared in no part. Kept out of the build (exclude.txt).
 using ElvaRo.RenderingDefinitions;
 

@@ -1,5 +1,5 @@
 // Out of the build: members of ConversionExtensions.cs that nothing calls under any name and whose bodies need types
-// declared nowhere (more than small mends); moved here verbatim (lead rule: uncalled members).
+// declared nowhere (more than small mends); moved here verbatim.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Out of the build: the first-commit ChildPropertyChanged of MapBackground.cs, kept verbatim. It calls Map.ApplyBackgrounds, declared in
-// no part; MapBackground.cs holds 016's copy of the method (lead rule: method-level join, first-commit body moved here).
+// no part; MapBackground.cs holds 016's copy of the method (method-level join, first-commit body moved here).
 using System;
 
 namespace ElvaRo.WPF.ChartingMVVM.Maps

@@ -1,4 +1,4 @@
-// WizFormNew2: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Maps/WizFormNew2.cs (session-written there from its callers; declared in no first commit), with this flavour's namespace, for the same
+// WizFormNew2: joined from 008_ElvaRo/src/ElvaRo/WinForms/Charting/Maps/WizFormNew2.cs (written there from its callers; declared in no first commit), with this flavour's namespace, for the same
 // caller: 017 Maps/MapConverter (its shape-file conversion), which this flavour's Map.ImportNewLayer starts.
 // WizFormNew2: the shape-file selection dialog MapConverter shows (SelectFilesAndConvert, ConvertWithUserInterface, which Map.ImportNewLayer
 // calls); declared in no part, so written from those callers in its plainest working form: the shape files with a layer name and type each,

@@ -1,6 +1,6 @@
 // Out of the build: first-commit field declarations of SeriesBaseRound.cs (018 SeriesRound), kept verbatim. They repeat
 // RoundItemBase's fields (017 Views/ViewRound/RoundItemBase.cs :389-399) now that SeriesBaseRound derives RoundItemBase
-// (lead, session 12; 016 and 017 SeriesBaseRound derive it and declare none of these): the class's statements read the
+// (016 and 017 SeriesBaseRound derive it and declare none of these): the class's statements read the
 // base's fields, so readers through RoundItemBase (data cursor, legend, views) see the same title, palette and flags.
 namespace ElvaRo.WPF.ChartingMVVM.SeriesRound
 {

@@ -71,7 +71,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
 
 		#region Legend mouse handling
 		// Declared nowhere (no part's first commit holds the entry's hit tests; 016's are
-		// session-written): written from the views' callers, as 016's session copy behaves. The
+		// written from callers too): written from the views' callers, as 016's copy behaves. The
 		// chart fills m_rectLegendCheckBox/m_rectLegendBoxTitleText when it draws the entry; the
 		// legend box's mtxgb (visibility changed) and mtxgc (title state changed) tell the views
 		// what the event did.

@@ -2526,7 +2526,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				{
 					SeriesTitle newST = removeMe;
 
-					// Session 9 (G38): 016 AutoLabelLocator.UpdateItemProperties is this body. By the first commit's own reuse of the names (its
+					// 016 AutoLabelLocator.UpdateItemProperties is this body. By the first commit's own reuse of the names (its
 					// RenderProperty constructor and highlight line, mapped in this file to m_font, m_color), its AlignmentPoint here is the item's
 					// colour and its m_color the font: colour is always copied, and only a font or text change recalculates the candidates.
 					m_seriesTitleLocations[i].m_titleBorderedFilled.m_color = newST.m_color;

@@ -191,7 +191,7 @@ namespace ElvaRo.WPF.BindableCharting
         internal delegate void ImageDrawnHandler();
         /// <summary> Raised when a captured frame has been drawn; the save, copy and print paths take the image then. </summary>
         internal event ImageDrawnHandler ImageDrawnOnChart;
-            // Session 6: further fields that the partial files use and none declares (types from the
+            // Further fields that the partial files use and none declares (types from the
         // files' own assignments, the methods that take them by ref, and the values stored in them).
         /// <summary> Timer callback form that SetupTimer takes (sender, arguments). </summary>
         internal delegate void EventHandlerDelegate(object sender, System.EventArgs e);

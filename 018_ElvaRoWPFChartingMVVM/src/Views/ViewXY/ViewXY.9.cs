@@ -989,8 +989,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		}
 
 		// anapj (the Resize override's last step): joined from 016_ElvaRo/src/WPF/BindableCharting/Views/ViewXY/ViewXY.9.cs
-		// (first commit) FreeStaticXGridDrawData, the member before FreeAxisDrawData (= anapk) in 018's declaration order (F27's
-		// finding; 016 ViewXY.11 Resize ends with the same call); the Triggering grid fields are F29's join of 016's.
+		// (first commit) FreeStaticXGridDrawData, the member before FreeAxisDrawData (= anapk) in 018's declaration order;
+		// 016 ViewXY.11 Resize ends with the same call; the Triggering grid fields are joined from 016's.
 		internal void anapj()
 		{
 			if (m_listXAxes == null)
@@ -1011,7 +1011,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
 		// HandleAfterZoomChartUpdate is the first-commit UnlockChartIfLockedByThisView. 016 ViewXY.9's FreeAllBarSeriesDrawData /
 		// FreeAnnotationsDrawData / FreeSeriesDrawDataOfAxisY / FreeSeriesDrawDataOfAxisX are ViewXY.8's FreeBarSeriesDrawData /
 		// FreeAnnotationDrawData / FreeAxisDrawData(AxisY) / FreeAxisDrawData(AxisX, bool); 016 AdjustMouseCoordinatesInsideGraph and
-		// ZoomNoRefresh are ViewXY.4's SetupDrawAreaRestrictions and ViewXY.6's ZoomByMouse (session joins of these dropped).
+		// ZoomNoRefresh are ViewXY.4's SetupDrawAreaRestrictions and ViewXY.6's ZoomByMouse (joins of these dropped).
 
 		/// <summary>
 		/// Cancels the ongoing rectangle zooming.

@@ -1,4 +1,4 @@
-// LegendBoxXY: a member that nothing reads or writes (lead's session-8 decision): the category-data field, moved verbatim
+// LegendBoxXY: a member that nothing reads or writes: the category-data field, moved verbatim
 // from LegendBoxXY.cs. Its type DCategory is declared in no part and no file in any part names the field. Kept out of the
 // build (exclude.txt); the README names it as an uncalled member on names no part declares.
 using System;

@@ -1,4 +1,4 @@
-// ViewXY: members that nothing reads or writes (lead's session-8 decision): the four border-width fields, moved verbatim
+// ViewXY: members that nothing reads or writes: the four border-width fields, moved verbatim
 // from ViewXY.cs. Their type xtozs is declared in no part and no file in any part names the fields. Kept out of the build
 // (exclude.txt); the README names them as uncalled members on names no part declares.
 using System;

@@ -1,4 +1,4 @@
-// ChartTools' volume-slice loaders that VolumeModel (a session join of 018's) calls; declared in no 008/011 piece.
+// ChartTools' volume-slice loaders that VolumeModel (joined from 018) calls; declared in no 008/011 piece.
 // Joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.cs (GetBaseProviders(Bitmap[]) :178, GetBaseProvidersFromFolder :578,
 // CreateMapForBaseProvider :1024) and ChartTools.3.cs (LoadMap :113, there a WPF frame of the file; here the file read as a
 // System.Drawing bitmap, the WinForms flavour's image type). 018's SimpleProvider is the core's BitmapDataBase; the bitmaps are

@@ -1,4 +1,4 @@
-// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Its WPF colours are System.Drawing.Color here (lead decision), converted as 015 ChartTools' same methods do (ToArgb) or with ChartExtensions.ColorToRD/ToColor.
+// ChartTools: joined from 018_ElvaRoWPFChartingMVVM/src/ChartTools.2.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none. Its WPF colours are System.Drawing.Color here, converted as 015 ChartTools' same methods do (ToArgb) or with ChartExtensions.ColorToRD/ToColor.
 using Color = System.Drawing.Color;
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.RenderingEngine;

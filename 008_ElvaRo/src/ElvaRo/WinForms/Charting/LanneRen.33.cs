@@ -1,5 +1,5 @@
 // DrawBars: the kept signature of the first commit (its 4th parameter typed as the axis segment its caller, LightningChartNET4 ibiyo, passes;
-// the first commit named a session-written WindowXYAxisesMinMax there) with the body joined from 016 LightningChart.29.cs
+// the first commit named WindowXYAxisesMinMax there, declared nowhere) with the body joined from 016 LightningChart.29.cs
 // DrawBarSeriesHorizontal (016's parameters axisX/clipRect/hasOverlappingScaleBreak/axisRange = axis_x/paneR_inner/bPrepareCoords/
 // windowXYaxisesMinMax); the first-commit body is in LanneRen.33.Uncalled.cs. 016 names mapped to this flavour's as the vertical twin
 // ibiyp (LanneRen.32 = 016 DrawBarSeriesVertical) and the GDI twin ibjat (LanneRen.40 = 016 DrawBarSeriesHorizontalGDI) use them:

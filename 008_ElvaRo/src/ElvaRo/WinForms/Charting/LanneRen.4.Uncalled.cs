@@ -1,7 +1,7 @@
 // Uncalled members of LanneRen.4.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // they run on names no part declares (the background-rendering thread and disposal states BGRenderingThreadState/BGDisposalState, bg_lock, StopBGRenderingThread, WaitForBackgroundRenderingInactive, DisposeChartResources, CompleteDisposal, m_backgroundResource; for the
 // resize helpers: BaseControl, UpdateChartArea, m_overlayRenderer).
-// Added by G29 (session 8): Set_ChartSize_ProportionsToDataRatio, SetDpiValues (m_iDpiAwareness, dpi_x, DpiHelper.yhukn), both DrawGradient
+// Set_ChartSize_ProportionsToDataRatio, SetDpiValues (m_iDpiAwareness, dpi_x, DpiHelper.yhukn), both DrawGradient
 // overloads (m_overlayRenderer, FillStyle, m_opacity, MathRoutines.npnzb) and ClearSeriesData (the views' wsnvw): called in no part, no twin in any part.
 using System;
 using System.Collections.Generic;

@@ -166,7 +166,7 @@ namespace ElvaRo.WinForms.Charting
                 m_viewSmith.InvalidateDrawData(false);
         }
 
-        // Back from LanneRen.4.Uncalled.cs (session 10): the first commit's ibiia, = 016 LanneRen.4:285 FreeDeviceRecreateDirectXObjects step for
+        // The first commit's ibiia, = 016 LanneRen.4:285 FreeDeviceRecreateDirectXObjects step for
         // step. Names mapped: gtawy -> the core FreeDrawDataReason (jhwrh EngineChanged, jhwri Disposing), m_gpuDisposalState -> lmtds (the
         // enhanced-AA target), wsnvx -> InvalidateDrawData (016 FreeAllSeriesDrawData), ChartEventMarker.natpf -> m_drawPoints, View3D dgndg/dgndh
         // -> FreeAllVolumeModelBuffers/FreeAllMeshModelsData (016 FreeVolumeModelsDrawData/ResetMeshModels), pie wsnvs -> ResetAnnotationHitTest

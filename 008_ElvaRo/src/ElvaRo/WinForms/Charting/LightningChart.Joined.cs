@@ -2849,8 +2849,8 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LanneRen.14.cs (RenderSweepPages, RenderPage). Names as in RenderAnnotations below; FreeAllSeriesDrawData =
         // ClearMarkerData (LanneRen.4:99), ViewXY FreeAllBarSeriesDrawData = FreeDrawDataBarViewPortionsX (ViewXY.11:362, same body),
-        // UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body; G38/G25), m_ddMultiSeries* = natqk/natql/natqm (ViewXY.cs, disposed
-        // in ViewXY.11's Dispose where 016 disposes the m_ddMultiSeries* fields, G38). RenderPage's passes, 016 → 008 (same
+        // UpdateYAxisTopAndHeight = PreUpdateMargins (ViewXY.14, same body), m_ddMultiSeries* = natqk/natql/natqm (ViewXY.cs, disposed
+        // in ViewXY.11's Dispose where 016 disposes the m_ddMultiSeries* fields). RenderPage's passes, 016 → 008 (same
         // parameters): RenderAnnotations(9) = ibitu, ComposeLineSeriesDrawData = DrawLineSeriesOfAxisX (LanneRen.29, 7 parameters),
         // ComposeHighLowSeriesDrawData = RenderHighLowAndAreaSeries, DrawHighLowSeries = RenderHighLowSeriesOfAxis (LanneRen.34),
         // DrawCursors = RenderCursors (LightningChart.20), DrawBarSeries = ibiyo (LightningChartNET4), DrawIntensitySeries = DrawIntensitySeriesOfAxisX
@@ -4075,7 +4075,7 @@ namespace ElvaRo.WinForms.Charting
         // (008's GetRenderDeviceInfo asks the engine).
         // DrawPolygonSeries (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
         // a rewrite on names no part declares: ros_validGeomList, m_aFillPolygone, gtawf.SetScissorRectangle/FillStencil, DrawMethod) is replaced
-        // at method level by 016 LightningChart.19:353 DrawPolygonSeries (lead, session 7). 016 -> 008: PolygonSeries' page lists and page-1
+        // at method level by 016 LightningChart.19:353 DrawPolygonSeries. 016 -> 008: PolygonSeries' page lists and page-1
         // data pair alphabetically as in 016 (m_ddFillStencil0/1 = naujr/naujs "triangles", m_ddBorder0/1 = naujt/nauju "border",
         // m_ddBorder0FillWidth1/m_ddBorder1FillWidth1 = naujv/naujw, m_rectFill0/1 = naujx/naujy), m_iActualPointCount = natwq, m_bDataVisible =
         // naujz, m_pnCenterOfGravity = nauka, m_colorSimpleHighlight = naudu, RebuildDrawData = oswrq (same six parameters), GetActivePageIndex =
@@ -4412,7 +4412,7 @@ namespace ElvaRo.WinForms.Charting
 
         // DrawLineCollections (Joined RenderPage calls it at 016 LanneRen.14's two statements): the first-commit body (LightningChart.23.Uncalled.cs,
         // a rewrite on a device API no part declares: RenderPrimitive, SetScissorRectangle/CutStencil/DrawPrimitive, m_primitiveInternal) is
-        // replaced at method level by 016 LanneRen.17:136 DrawLineCollections (lead, session 7), same seven parameters. 016 -> 008 (LineCollection's
+        // replaced at method level by 016 LanneRen.17:136 DrawLineCollections, same seven parameters. 016 -> 008 (LineCollection's
         // fields follow 016's in the same order and types): m_ddLines0 / m_ddLines1 = muafu / m_bsMarkerData (the same dispose and hit-test
         // statements), m_bDrawDataDirty0/1 = muaga/muagb, RebuildDrawData = mtyqa, FreeDrawData(int) = mtuov, PagedDrawData = gtayy (Contains =
         // jdtso, ListDrawData = paodn), SetSubNodeOwners = ChangeParentChartNode, CheckAndUpdateSeriesX/YAxis = ContainsX/YAxisIndex,
@@ -6093,7 +6093,7 @@ namespace ElvaRo.WinForms.Charting
         // DrawMapToCurrentSurface / DrawMapPointsToCurrentSurface / DrawGraphBackground / DrawRegion = this flavour's ibivi / ibivh /
         // ibivl / ibivm / ibivj (LightningChart.12, same parameters and steps); m_iClientSizeW/H = lmtct/lmtcs; the view's
         // m_drawRoundGraphRect(Inside) = natrb/natrc; Map m_surfaceGeometry / m_aLayers / m_mouseOverMapItem / m_mouseOverLayer =
-        // naupo / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq (G39); Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount
+        // naupo / naupq / nvkjn / nvkjo, m_bLayerLineVisible = nvkjq; Line m_ddDrawData = naupl; m_fillBlinkOnMap / m_colorFillBlinkOnMap / m_iActiveEffectCount
         // = lmtcm / lmtca / lmtcq; DisposeTexture(ref id) = ChartExtensions.ReleaseRendererObject(ref id).
         private void DrawMapAsNonOptimized(Map map)
         {
@@ -6399,7 +6399,7 @@ namespace ElvaRo.WinForms.Charting
             return dd;
         }
 
-        // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it, G39)
+        // from 016 GCF.LanneRen.cs:86 (m_fTriangleEdgeInc; the joined IntensityGridSeries reads it)
         internal static float m_fTriangleEdgeInc = 1.0f;
 
         // from 016 LightningChart.Fields.cs:210 (the tile layers' copyright links, filled below), under the first commit's name (LanneRen.23's
@@ -7060,7 +7060,7 @@ namespace ElvaRo.WinForms.Charting
         // m_rdGDI = lmtlq with gtawf's member order (SetClipRect dycla, ExcludeDrawDataFromStencil dyckf, ApplyStencil dycke, DrawWithDrawData
         // dyckj, DisableStencil dyckg: 016 RenderDeviceGDIPlus' ClearStencil/ApplyStencil/ExcludeDrawDataFromStencil/DisableStencil = dyckd..dyckg),
         // GDIRectFEmpty = RectangleRD.Empty, m_dcGDI.m_destination = botgm, LineCollection FreeDrawData(int, bool) = mtuov, RebuildDrawDataGDI =
-        // muagh, m_ddLines0GDI/m_ddLines1GDI = muafx/muafy (G57's field map), m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
+        // muagh, m_ddLines0GDI/m_ddLines1GDI = muafx/muafy, m_iActiveEffectCount = lmtcq, MakeClipAreasDrawDataGDI = ibjbf.
         private void DrawLineCollectionsGDI(AxisX axisX, double xMinimum,
 			double xMaximum, int sweepPageIndex, ElvaRo.RenderingDefinitions.RectangleRD clipRect, 
 			bool behind, bool hasOverlappingScaleBreak)
@@ -8964,10 +8964,10 @@ namespace ElvaRo.WinForms.Charting
 
         // from 016 LanneRen.25.cs:277 (RenderPageGDI). GDI passes by their first-commit twins (device per body): DrawCursorsGDI = ibjae (LanneRen.37, GDI device only),
         // DrawBands(false, …) = ibiyc(false, …), DrawLineSeriesGDI / DrawStockSeriesGDI / DrawBlockSeriesGDI = LanneRen.38 DrawLineSeries / DrawStockSeries /
-        // DrawBlockSeries (GDI device only, G52), DrawDigitalLineSeries(…, true) = ibitr(…, true), DrawMapPointsGDI (joined), ToBlockSeriesList = the
+        // DrawBlockSeries (GDI device only), DrawDigitalLineSeries(…, true) = ibitr(…, true), DrawMapPointsGDI (joined), ToBlockSeriesList = the
         // ChartExtensions converters the engine page uses, DrawBarSeriesGDI = LanneRen.39 DrawBarSeries, DrawChartEventMarkersGDI = LanneRen.37 ibjaf,
         // DrawIntensitySeriesGDI = LanneRen.42 ibjbw; DrawPolygonSeriesGDI / DrawPolygonSeriesTitleGDI / DrawLineCollectionsGDI / DrawConstantLinesGDI
-        // as joined; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the first-commit GDI high-low pass, same 7 parameters; G64).
+        // as joined; DrawHighLowSeriesGDI = LanneRen.39 DrawHighLowSeries (the first-commit GDI high-low pass, same 7 parameters).
         private void RenderPageGDI(int sweepPageIndex, int sweepPageCount, bool drawIntensitySeries, bool drawAllXGridsInBackgroundOrFront, int xAxisIndex,
             double minimum, double maximum, double firstValueToDraw, RectangleRD rectClipPage, AxisX axisX, int rangeIndex)
         {
@@ -9066,7 +9066,7 @@ namespace ElvaRo.WinForms.Charting
     }
 }
 
-// G64 (session 11): DrawSeriesTitlesGDI, from 016 LightningChart.32.cs:41 (DrawSeriesTitlesGDI), the GDI series-title pass the joined
+// DrawSeriesTitlesGDI, from 016 LightningChart.32.cs:41 (DrawSeriesTitlesGDI), the GDI series-title pass the joined
 // DrawXYChartGDI calls. 008's first-commit twin is LanneRen.36 LocateSeriesTitles() (same three lists, same per-type branches, same
 // 90 % font, same stack-segment/graph-margin clipping and auto-label bookkeeping), but it is written on names no part declares
 // (GraphicElement, CachedFont, AutoLabelPlacementDegree, TwoDObstacle, lmtlq.GetRenderingBounds/SetRenderingBounds/RenderLocalNonStacked/
@@ -9080,7 +9080,7 @@ namespace ElvaRo.WinForms.Charting
 // MouseTitleHighlightColor = ibivs; MakeShadowBatchTextDrawItems = CreateShadowStackItems; AutoLabelItem = SeriesTitleLocation (m_drawItem /
 // m_locationFormAsValues / m_aAvailableLocations = m_titleBorderedFilled / m_pointfAnchorCoord / m_pfLocationCandidates), AddItem =
 // AddSeriesTitle, AddNonMovableTitle = AddNonMovableItems; the view's m_drawRoundGraphRect(Inside) = natrb (natrc).
-// CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition (G62: same steps; returns the engine point).
+// CalculateDraggedTitleLocationGDI = the first-commit LightningChart.24 CalculateTitlePosition (same steps; returns the engine point).
 // GDI device m_rdGDI = lmtlq (gtawf, 016 RenderDeviceGDIPlus order): GetClipRect dyckz, SetClipRect dycla, DrawRotatedStringBatch dyckv,
 // DrawRotatedString(text, location, anchor, font, color, angle, ref rect) dyckx; the title border style goes through ChartExtensions.ToBorderKind (as LanneRen.38/.40).
 namespace ElvaRo.WinForms.Charting

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Windows.Media;
 using System.Windows;
 using System;
-// The WinForms flavour's UI colour (lead decision, session 9).
+// The WinForms flavour's UI colour.
 using Color = System.Drawing.Color;
 
 namespace ElvaRo.WinForms.Charting

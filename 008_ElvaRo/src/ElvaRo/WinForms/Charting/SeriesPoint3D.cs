@@ -2,7 +2,7 @@
 using ElvaRo.RenderingDefinitions;
 using System.ComponentModel;
 using System.Diagnostics;
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour (lead decision: session-joined WPF colours become System.Drawing.Color)
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour (joined WPF colours become System.Drawing.Color)
 using System.Windows;
 using System;
 

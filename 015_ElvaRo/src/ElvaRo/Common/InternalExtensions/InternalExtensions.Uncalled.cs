@@ -1,4 +1,4 @@
-// InternalExtensions: a member that nothing calls (lead's session-8 decision): moved verbatim from InternalExtensions.cs
+// InternalExtensions: a member that nothing calls: moved verbatim from InternalExtensions.cs
 // (CenteredD). No file in 015/023 (nor XAML) calls it (016/018 hold only the RectangleRD Centered form), and the core's
 // PointDouble2D declares no '/' operator. Kept out of the build (exclude.txt); the README names it as an uncalled member on
 // names no part declares.

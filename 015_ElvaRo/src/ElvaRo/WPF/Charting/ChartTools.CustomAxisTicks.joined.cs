@@ -1,4 +1,4 @@
-// 015 join (Session 7, A round 3, D8 request): 016_ElvaRo/src/WPF/BindableCharting/ChartTools.CustomAxisTicks.cs (namespace and the class's
+// 015 join: 016_ElvaRo/src/WPF/BindableCharting/ChartTools.CustomAxisTicks.cs (namespace and the class's
 // modifiers as 015 ChartTools.cs declares it) + FixDoubleValueToRange (016 ChartTools.cs:469; AxisBase.CoerceMajorDiv calls it).
 // ChartTools' custom axis tick helpers: AxisBase.UpdateSortedCustomAxisTickList calls these three (as 015 AxisBase:3899 and
 // 018 AxisBase:3861 do); no flavour declares them, so they are written from that caller and the lists' readers

@@ -1,6 +1,6 @@
-// ChartTools: members that nothing calls (lead's session-8 decision): moved verbatim from ChartTools.cs (MessageBox,
+// ChartTools: members that nothing calls: moved verbatim from ChartTools.cs (MessageBox,
 // AntiAliasBitmap(Bitmap, AntialiasOptions), GetAntialiasModes: its only caller FreeformPointLineSeries.UpdateLinePen's writer line
-// is in the excluded FreeformPointLineSeries.Uncalled.cs (lead 22:18 (b)); MultisampleModes/LineStyle.AntiAliasType/AntialiasType
+// is in the excluded FreeformPointLineSeries.Uncalled.cs; MultisampleModes/LineStyle.AntiAliasType/AntialiasType
 // are declared in no part). No built file in 015/023 (nor XAML) calls any of them (MapConverter calls ShowMessageBox;
 // CaptureToBitmap calls the BitmapAntialiasOptions overload), and MessageBoxResultMy/MessageBoxButtonsMy/MessageBoxIconMy and
 // AntialiasOptions are declared in no part. Kept out of the build (exclude.txt); the README names them as uncalled members on

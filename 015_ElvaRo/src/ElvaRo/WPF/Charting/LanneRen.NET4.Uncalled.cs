@@ -1,4 +1,4 @@
-// LightningChart: members that nothing calls (lead's session-8 decision): moved verbatim from LanneRen.NET4.cs
+// LightningChart: members that nothing calls: moved verbatim from LanneRen.NET4.cs
 // (DrawMouseOverHighlight, DrawMouseDownHighlight). Private, no override/handler/event use; no file in 015/023 (nor XAML)
 // calls either name, and GraphicsPathRD, PolylineToRenderer, DrawGraphicsPathRD and AnnotationBase.FillDrawStyle/
 // LineDrawStyle are declared in no part. Kept out of the build (exclude.txt); the README names them as uncalled members

@@ -1,4 +1,4 @@
-// 015 join (Session 7, A round 3, D8 request): GetProcessorCountFromAffinity from 016_ElvaRo/src/WPF/BindableCharting/
+// 015 join: GetProcessorCountFromAffinity from 016_ElvaRo/src/WPF/BindableCharting/
 // LightningChart.ChartCounts.cs (the Bindable team's join of 018_ElvaRoWPFChartingMVVM/src/LanneRen.cs:651-720), the one member
 // 015's callers use (Maps/TileLayer.joined.cs:867, the tile loader count), and the flag m_bAllowBitmapSaveOnSVG (016
 // LightningChart.Fields.cs:115), read by Maps/TileLayer.joined.cs:2009 and RenderingEngines/Gdi/RenderDeviceGDIPlus.6.cs:292.

@@ -1,4 +1,4 @@
-// 015 join (Session 7, A round 3, D9 request): the chart's ChartManager link from 016 (GCF.LanneRen.cs:154 ChartManagerProperty,
+// 015 join: the chart's ChartManager link from 016 (GCF.LanneRen.cs:154 ChartManagerProperty,
 // :239 ChartManager property, LightningChart5NET.FileFormatVersion1.cs:933 ChartManagerChanged, LightningChart.Fields.cs:178
 // m_chartManager); the manager type written out in full (the property shares its name with the namespace). The manager's
 // AddChart/RemoveChart (015 ChartManager/ChartManager.cs:267/275) had no caller; 015 ViewXY and 023 ViewXY.3 read m_chartManager.

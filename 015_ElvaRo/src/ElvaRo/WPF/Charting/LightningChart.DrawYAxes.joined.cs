@@ -1,4 +1,4 @@
-// 015 join (Session 7, A round 3; lead's decision): copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.DrawYAxes.cs (as of 20:00 UTC)
+// 015 join: copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.DrawYAxes.cs
 // for the Direct3D Y-axis pass LightningChart.10 called as rbjwf(drawTicksAndAxis, drawGrid, true) (LC.10:501/574/577 now call DrawYAxes(a, b)). 016 names -> 015 names, each by a line
 // pair with 015's own X pass (LightningChart.17 rbjwp = 016 DrawXAxes; LightningChartDefinitions RenderAxisX = 016 DrawXAxis):
 // m_iClientSizeW/H = rbixd/rbixc, chart margins = m_viewXY.m_iMargin*, m_measureString = rbjbe, m_listVisibleYAxes/m_iVisibleYAxisCount/
@@ -23,7 +23,7 @@
 // pass and the view hit-tests), DrawMiniScale, DrawRectFillRotatedBordered(.., false), MakeGridLinesFromTickCoords; the
 // lines are made as the X pass (LightningChart.21) and 018 make them, into the axis' own draw data m_ddMinorGrid/
 // m_ddMajorGrid/m_ddMinorTicks/m_ddMajorTicks (AxisY.FreeDrawData releases them).
-// Session 9 (D): the axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
+// The axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
 using System;
 using System.Collections.Generic;
 
@@ -1150,7 +1150,7 @@ namespace ElvaRo.WPF.Charting
                     m_rd.DrawWithDrawData(drawItem.axisY.m_ddMajorTicks);
                   } // end of major ticks drawing
 
-                  // Scale nibs (016 DrawYAxes' nib pass, joined in Session 9; 015 names: m_color = m_colorRD, m_iActiveEffectCount =
+                  // Scale nibs (016 DrawYAxes' nib pass; 015 names: m_color = m_colorRD, m_iActiveEffectCount =
                   // rbixa, m_colorBlinkGradient = rbiwi): drawn at both segment ends while mouse scaling is allowed; the top one is
                   // the maximum unless the axis is reversed. Their rectangles are where the axis takes a press to scale that end.
                   if (drawItem.axisY.AllowMouseScaling(this.m_viewXY))

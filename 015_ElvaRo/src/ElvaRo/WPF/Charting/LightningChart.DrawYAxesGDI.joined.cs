@@ -1,13 +1,13 @@
-// 015 join (Session 7, J round 4): copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.40.cs DrawYAxesGDI (the GDI Y-axis pass,
-// 016's GDI twin of DrawYAxes) by a three-way merge onto A's LightningChart.DrawYAxes.joined.cs (base: 016 LightningChart.DrawYAxes.cs), so the
-// lines the two passes share carry A's 016 -> 015 names (see the header of LightningChart.DrawYAxes.joined.cs); the GDI-only lines
+// 015 join: copied from 016_ElvaRo/src/WPF/BindableCharting/LightningChart.40.cs DrawYAxesGDI (the GDI Y-axis pass,
+// 016's GDI twin of DrawYAxes) by a three-way merge onto LightningChart.DrawYAxes.joined.cs (base: 016 LightningChart.DrawYAxes.cs), so the
+// lines the two passes share carry its 016 -> 015 names (see the header of LightningChart.DrawYAxes.joined.cs); the GDI-only lines
 // (m_rdGDI draw data, LineStyle pens, the *GDI helpers) are 016's, in 015 names where noted. LanneRenNET called it as rbjwf(a, b, false).
 // 016 LightningChart.41 helpers -> 015: AddYAxisTitleToTextBatchGDI = rbkbo (LanneRen_2.cs:823: same signature with one list and the same three
 // locals pointY/pointX/alignment), DrawRectFillRotatedBorderedGDI = RenderBorderedFill (LanneRen_WPF_net40:426, same 10 parameters),
 // DrawMiniScaleGDI = RenderMiniScale (LanneRen_WPF_net40:184, same 6 parameters and opening line), GDIRectFEmpty = rbjgb (LanneRenNET:673 = 016
 // LightningChartWPFdotNET4:74, set to RectangleRD.Empty when the GDI device is made); MakeGridLinesFromTickCoordsGDI has no 015 copy and is
 // copied below. Call sites: LanneRenNET:879/926/929 = 016 LightningChartWPFdotNET4:334/382/386.
-// Session 9 (D): the axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
+// The axis active-area lines (m_rectAxisActiveArea X/Width/Y/Height) that 016 DrawYAxes gained later are joined in (ChartManager drops, data cursor labels, ViewXY zoom-over-axis and SeriesEventMarker read it); DrawYAxes.joined also takes 016's Y scale-nib pass.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// 015 join (Session 7, A round 3): 016 LightningChart.6.cs CheckDrawingReady (:177) under the name 015's callers use,
+// 015 join: 016 LightningChart.6.cs CheckDrawingReady (:177) under the name 015's callers use,
 // IsChartReadyForImageCapture (LanneRen.NET4:482/579/867: 015 SaveToStream's `false == IsChartReadyForImageCapture() || null ==
 // stream` = 016 LightningChart.4:329 `!CheckDrawingReady() || stream == null`), and 016 LightningChart.6.cs:394 MeasureText (D9
 // request; Maps/LanneRen.WPF.Charting.NET4, Nags/LanneRen_NAGS, 023 ViewXY.10 call it) with MeasureTextPX (:374, 021

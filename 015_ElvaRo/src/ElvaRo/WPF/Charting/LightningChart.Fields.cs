@@ -79,14 +79,14 @@ namespace ElvaRo.WPF.Charting
 		// LightningChart.Fields: the Win32 WM_PAINT value).
 		private const int WM_PAINT = 0x000F;
 		// The frame interval used while a licence problem is found (016 GCF.LanneRen.cs:94 m_iLicenseProblemFrameInterval; LanneRen.cs:351 =
-		// 016 LanneRen.3:407, LanneRen.NET4 = 016 LanneRen.5:782; E8r1 request). It only slows frames; the licence check stays as it is.
+		// 016 LanneRen.3:407, LanneRen.NET4 = 016 LanneRen.5:782). It only slows frames; the licence check stays as it is.
 		private static readonly int m_iRestrictedFrameInterval = 800;
 		// Frame pacing modes: 016 m_eFpsLimitType (set by nothing: Off) and m_iLicenseProblemLimitType (016 GCF.LanneRen.cs:96);
 		// engine-failure notice limit = 016 m_iEngineInitFailCountLimit (GCF.LanneRen.cs:51).
 		internal ElvaRo.Common.InternalEnums.FRLimitTypesInt m_frameWaitMode;
 		private static readonly ElvaRo.Common.InternalEnums.FRLimitTypesInt m_restrictedFrameWaitMode = ElvaRo.Common.InternalEnums.FRLimitTypesInt.AsyncTimer;
 		private static readonly int m_iEngineInitFailCountLimit = 10;
-		// Statistics auto-calculation level the point line series read (C8r2; 017/008 read it the same way, declared in no part): Off, no property sets it.
+		// Statistics auto-calculation level the point line series read (017/008 read it the same way, declared in no part): Off, no property sets it.
 		internal StatisticsAutoCalculationLevel m_enumStatAutoCalcLevel;
 		// Keyboard-shortcut help wanted in the debug overlay (LanneRen_Legacy DrawDebugInfo = 016 LanneRen.4:747 DrawDebugData's
 		// m_bDebugHelpReq): set by nothing in any part, so the overlay shows the render data, as 016.

@@ -156,7 +156,7 @@ namespace ElvaRo.WPF.Charting
             }
         }
 
-        // SizeChangedInt (016 LightningChart.5:450; E8r1 request): the pending-resize flag and the active view's size. LanneRen.2:133
+        // SizeChangedInt (016 LightningChart.5:450): the pending-resize flag and the active view's size. LanneRen.2:133
         // UpdateRenderingLayout and LanneRen.NET4's WPF_RenderEngineResizeInternal call it as rbjnb. m_bResizePending = m_bResized (LanneRen.cs:104
         // = 016 LanneRen.3:129), m_iResizeWidth/Height = rbixe/rbixf, m_activeView = rbiwd, ViewBase.SizeChanged = SetViewSize (same body).
         private void rbjnb()

@@ -1,4 +1,4 @@
-// 015 join (Session 9, D): 016 LightningChart.6.cs PRINTING (PrintPreview, Print, PrintWithPageSetup,
+// 015 join: 016 LightningChart.6.cs PRINTING (PrintPreview, Print, PrintWithPageSetup,
 // PrintWithPrinterSelection, ResetPageSettings, CurrentChartUpdateType, IsDrawTimerEnabled; no Print member stands in
 // 015/023) with the page and printer settings they keep (016 m_pageSettings, m_printerSettings = rbiwu, the name 015's
 // printer helper tawfc reads). 015 names: Printer = tawfc (Print = rbhwb), Preview = tawfb, CheckDrawingReady =

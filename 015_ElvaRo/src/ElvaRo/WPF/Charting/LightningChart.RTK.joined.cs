@@ -1,4 +1,4 @@
-// 015 join (Session 9, D): 016 LanneRen.cs RTK (the REST-API key query that 021's TradingChart calls; declared in no
+// 015 join: 016 LanneRen.cs RTK (the REST-API key query that 021's TradingChart calls; declared in no
 // 015/023 file; the WinForms and MVVM copies hold it too). 015 names: CheckLicense = StartLicenseCheck (same body: deployment
 // key lock, salt, LicenseChecker.Validate), its error level = the feature number it reports. The licence gate stays: any
 // result other than 0, or a check that could not run, returns an empty string and makes no request.

@@ -56,7 +56,7 @@ namespace ElvaRo.WPF.Charting
 			rbjfg = new System.Collections.Generic.List<AlignmentVertical>();
 			rbjfh = new System.Collections.Generic.List<Alignment>();
 			rbjfi = new System.Collections.Generic.List<Alignment>();
-			// The custom message options (J's field), parented as 008 parents them (008 LanneRen.2:101-102).
+			// The custom message options, parented as 008 parents them (008 LanneRen.2:101-102).
 			m_customMessageOptions.SetNewParent(this);
 			// The blink effect clock and its timer, created as 016's constructor creates them (016 LanneRen.cs:135-136/190).
 			m_effectStopWatch = new System.Diagnostics.Stopwatch();

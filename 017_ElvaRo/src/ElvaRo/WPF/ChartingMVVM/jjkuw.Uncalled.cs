@@ -1,5 +1,5 @@
 // Out of the build: the first-commit class PointShapeStyleData of jjkuw.cs, moved here verbatim. Nothing in 017/018 uses it
-// (008 holds its own copy), and it is written on TextureHolder and ColorTools, which no part declares (lead rule: uncalled members).
+// (008 holds its own copy), and it is written on TextureHolder and ColorTools, which no part declares.
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;

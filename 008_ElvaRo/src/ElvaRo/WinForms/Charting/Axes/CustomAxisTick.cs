@@ -5,7 +5,7 @@ using System;
 
 namespace ElvaRo.WinForms.Charting.Axes
 {
-	// The WinForms tick colour is a System.Drawing.Color, as in AxisTickStyle and this flavour's other styles (lead decision, session 9).
+	// The WinForms tick colour is a System.Drawing.Color, as in AxisTickStyle and this flavour's other styles.
 	using Color = System.Drawing.Color;
 	/// <summary>
 	/// Custom axis tick

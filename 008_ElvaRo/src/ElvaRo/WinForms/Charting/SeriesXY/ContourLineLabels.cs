@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting
         /// change.
         /// </summary>
         internal bool m_bVisible;
-        internal System.Drawing.Color m_colorUI; // the WinForms UI colour (lead decision, session 9)
+        internal System.Drawing.Color m_colorUI; // the WinForms UI colour
         [System.NonSerialized()]
         internal ElvaRo.RenderingDefinitions.SharedFont m_font;
         internal System.Drawing.Font m_fontRef;

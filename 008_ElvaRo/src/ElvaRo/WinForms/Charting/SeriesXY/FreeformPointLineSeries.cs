@@ -23,7 +23,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 	{
 		// Draw state that the chart reads under 008's names; 016's copy of this class names it as in the comments.
 		// The four error-bar draw-data lists start empty, as in 016 (the chart reads .Count and adds to them); naudp (m_ddErrorBarsY1) is
-		// declared here by Session 9 (G38): LanneRen.31 reads it beside naudo, as 016 has m_ddErrorBarsY1 after m_ddErrorBarsY0.
+		// declared here: LanneRen.31 reads it beside naudo, as 016 has m_ddErrorBarsY1 after m_ddErrorBarsY0.
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudm = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX0
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudn = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsX1
 		[NonSerialized] internal System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData> naudo = new System.Collections.Generic.List<ElvaRo.RenderingEngine.DrawData>(); // m_ddErrorBarsY0

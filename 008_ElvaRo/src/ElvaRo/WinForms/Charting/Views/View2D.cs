@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Views
 		// Hooks that the subclasses override; the base does nothing.
 		internal virtual void FreeAxisRecs(bool creatingDeviceOrDisposing = false) { }
 		// Frees the axes' draw data (016 ViewBase.FreeAxesDrawData; ViewPolar overrides it with 016 ViewPolar's body; called by
-		// View2D.FreeDrawData and ViewRoundBase; a session had declared it on ViewPolarBase).
+		// View2D.FreeDrawData and ViewRoundBase).
 		internal virtual void UnscreenAxes() { }
 		internal virtual void InvalidateAllGpuData() { }
 		internal virtual void HandleItemsLayoutChanged() { }

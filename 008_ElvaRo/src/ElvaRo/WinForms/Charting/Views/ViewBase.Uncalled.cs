@@ -109,7 +109,7 @@ namespace ElvaRo.WinForms.Charting.Views
         }
 
     
-        // First-commit field (lead decision, session 9): its dispose/reset sites now use m_listSeriesTitles, the same list (016 ViewBase.m_listSeriesTitles); UserInteractionInfoRequest is declared in no part.
+        // First-commit field: its dispose/reset sites now use m_listSeriesTitles, the same list (016 ViewBase.m_listSeriesTitles); UserInteractionInfoRequest is declared in no part.
         [NonSerialized]
         internal List<UserInteractionInfoRequest> m_listUserInteractionInfoRequests = new List<UserInteractionInfoRequest>(50);
     }

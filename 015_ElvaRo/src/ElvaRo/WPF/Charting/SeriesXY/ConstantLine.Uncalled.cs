@@ -1,4 +1,4 @@
-// ConstantLine: members that nothing calls or reads (lead's session-8 decision): moved verbatim from ConstantLine.cs. The
+// ConstantLine: members that nothing calls or reads: moved verbatim from ConstantLine.cs. The
 // title bitmaps were created by no file in 015/023 and BitmapResource is declared in no part; FreeCachedResources
 // overrides no base member and has no caller. The Dispose/FreeDrawData statements that released the bitmaps were replaced
 // by the 016 ConstantLine bodies (method-level join: Dispose disposes the line and legend-icon draw data). Kept out of the

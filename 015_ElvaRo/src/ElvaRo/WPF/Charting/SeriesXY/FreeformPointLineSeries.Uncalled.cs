@@ -1,4 +1,4 @@
-// FreeformPointLineSeries: members that nothing reads (lead's session-8 decision, 22:18 (b)): moved verbatim from
+// FreeformPointLineSeries: members that nothing reads: moved verbatim from
 // FreeformPointLineSeries.cs. m_linePen is read by no file in 015/023; its only writer, UpdateLinePen, calls
 // ChartTools.GetAntialiasModes, whose MultisampleModes / LineStyle.AntiAliasType / AntialiasType are declared in no part.
 // UpdateLinePen stays in FreeformPointLineSeries.cs with an empty body (SeriesBaseXY calls it on a LineStyle change).

@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal double m_dCursoredValue;
 		internal ColorRD m_colorCursored;
 		// Which values the data cursor lists for this series (DataCursorXY's result rows test its flags; 017/018 DataCursorXY the
-		// same). Declared and set in no part: an internal field with no public property, as the lead decided for the axes'
+		// same). Declared and set in no part: an internal field with no public property, as for the axes'
 		// m_colorGrid; it holds the enum's own Default (X, Y, value and colour). Serialized, so a loaded series keeps it.
 		internal IntensitySeriesCursorData m_IntensitySeriesCursorData = IntensitySeriesCursorData.Default;
 		internal bool m_bColorInterpolation;

@@ -1,4 +1,4 @@
-// ZoomPanOptionsBase: a member that nothing calls (lead's session-8 decision): HandleThemeChange, moved verbatim from
+// ZoomPanOptionsBase: a member that nothing calls: HandleThemeChange, moved verbatim from
 // ZoomPanOptionsBase.cs. No file in any part calls it (018's copy is uncalled too), and the Fill.HandleThemeChange it calls
 // is declared in no part. Kept out of the build (exclude.txt); the README names it as an uncalled member on names no part declares.
 namespace ElvaRo.WPF.Charting.Views

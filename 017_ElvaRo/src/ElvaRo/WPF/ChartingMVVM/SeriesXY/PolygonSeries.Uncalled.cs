@@ -29,7 +29,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             PrimitiveMdx.Free(ref m_legendBox_Polygon);
         }
 
-        // Moved here verbatim (session 12, F48) from PolygonSeries.cs: fields and methods written on an engine API no part declares
+        // Moved here verbatim from PolygonSeries.cs: fields and methods written on an engine API no part declares
         // (PrimitiveMdx, ViewportPrimitive, AllocateLineStripMdx/AllocatePolygonMdx, UIKeyAndMouseKeyState/HandleInput). Their 016 twins
         // are joined in PolygonSeries.joined.cs under these names.
         /// <summary>

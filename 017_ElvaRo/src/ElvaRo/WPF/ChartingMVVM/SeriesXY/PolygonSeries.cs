@@ -551,7 +551,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 
 
 
-        // Moved back from PolygonSeries.Uncalled.cs (F48): ChartManager.MoveSeries frees the bitmap fill texture through it
+        // Moved back from PolygonSeries.Uncalled.cs: ChartManager.MoveSeries frees the bitmap fill texture through it
         // (016 ChartManager frees it with PolygonSeries.FreeBitmapFillTexture, same body, at that step).
         /// <summary>
         /// Frees resources.

@@ -19,7 +19,7 @@ namespace ElvaRo.WinForms.Charting.Localization
         // The surface series' default titles (SurfaceGridSeries3D/SurfaceMeshSeries3D Init; 016 sets the same texts there).
         internal static string ov_StandardSurfaceGridSeriesName { get { return "Surface grid"; } }
         internal static string ov_StandardSurfaceMeshSeriesName { get { return "Surface mesh"; } }
-        // Polar and axis defaults (G37's callers; 016 sets the same texts there: IntensityGridSeriesPolar.Construct,
+        // Polar and axis defaults (016 sets the same texts there: IntensityGridSeriesPolar.Construct,
         // Sector:625/:1157, AxisXTitle:80).
         internal static string LegendItemDefaultTitleIntensityGridPolarSeries { get { return "Intensity grid"; } }
         internal static string PolarSector_DefaultTitle { get { return "Sector"; } }

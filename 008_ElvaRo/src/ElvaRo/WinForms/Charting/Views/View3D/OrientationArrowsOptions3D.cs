@@ -4,7 +4,7 @@ using ElvaRo.WinForms.Charting.TypeConverters;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Windows.Media;
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour (lead decision, session 9)
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour
 using System.Windows;
 using System;
 

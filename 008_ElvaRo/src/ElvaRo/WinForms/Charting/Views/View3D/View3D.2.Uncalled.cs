@@ -168,7 +168,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
             return coords;
         }
 
-        // FreezeAll: uncalled (it overrode a session-written View3DBase hook, dropped) and written on
+        // FreezeAll: uncalled (it overrode a View3DBase hook declared in no first commit, dropped) and written on
         // SeriesBase3D.IncludeTimesFreezed, declared nowhere; moved here verbatim.
         internal override void FreezeAll() {
 

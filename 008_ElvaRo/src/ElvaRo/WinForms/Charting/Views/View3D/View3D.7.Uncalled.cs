@@ -1,6 +1,6 @@
 // Uncalled members of View3D.7.cs, moved here verbatim (kept out of the build): nothing in any part calls them, and
 // SetParentViewSlotDataCursorPlottablesSeries calls a data-cursor member declared nowhere;
-// GetLegendBoxLayouts is a rewrite on a legend-layout type declared nowhere (LegendBoxLayout with m_Items/m_Location/m_strTitle, LegendBoxLayoutLocation; 008's LegendBoxLayout in Droplets.cs is another type) and overrode only a session-written hook. The README lists this file.
+// GetLegendBoxLayouts is a rewrite on a legend-layout type declared nowhere (LegendBoxLayout with m_Items/m_Location/m_strTitle, LegendBoxLayoutLocation; 008's LegendBoxLayout in Droplets.cs is another type) and overrode only a hook declared in no first commit. The README lists this file.
     using ElvaRo.WinForms.Charting;
     using ElvaRo.WinForms.Charting.Annotations;
     using ElvaRo.WinForms.Charting.Axes;
@@ -104,7 +104,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         }
 
     
-        // (session 9) also uncalled: it calls DataCursor3D.SetParentViewSlotDataCursorPlottablesSeries, declared nowhere.
+        // Also uncalled: it calls DataCursor3D.SetParentViewSlotDataCursorPlottablesSeries, declared nowhere.
         /// <summary>
         /// Passes the call on only when a data cursor exists, so a view without one skips this step
         /// silently.

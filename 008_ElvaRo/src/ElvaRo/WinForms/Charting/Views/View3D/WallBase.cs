@@ -1,5 +1,5 @@
 // WallBase: joined from 017_ElvaRo/src/ElvaRo/WPF/ChartingMVVM/Views/View3D/WallBase.cs (the 017_ElvaRo flavour's copy); 008 and 011 hold none.
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour (lead decision, session 9)
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using SharpDX;

@@ -1,5 +1,5 @@
 // WallYZ: joined from 018_ElvaRoWPFChartingMVVM/src/Views/View3D/WallYZ.cs (the 018_ElvaRoWPFChartingMVVM flavour's copy); 008 and 011 hold none.
-using Color = System.Drawing.Color; // the WinForms flavour's UI colour, as WallXY/WallXZ (lead colour rule; the DP defaults are DefaultColors' Drawing colours)
+using Color = System.Drawing.Color; // the WinForms flavour's UI colour, as WallXY/WallXZ (the DP defaults are DefaultColors' Drawing colours)
 using ElvaRo.RenderingDefinitions;
 using ElvaRo.WinForms.Charting.Axes;
 using ElvaRo.WinForms.Charting.TypeConverters;

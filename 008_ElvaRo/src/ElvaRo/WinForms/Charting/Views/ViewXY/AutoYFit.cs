@@ -307,7 +307,7 @@ public class AxisLayout: ChartNode, IChartNodeInt, IChartNode
 	internal			YAxisSegmentList			m_listYAxisSegments = new YAxisSegmentList();
 	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrev;
 	[NonSerialized]		internal RenderingDefinitions.RectangleRD	a_rectPrevLayout;
-	// Read and set by LanneRen.19, declared in no piece (G35's request): the previous frame's auto-adjust-margins state (015's twin: rblrm).
+	// Read and set by LanneRen.19, declared in no piece: the previous frame's auto-adjust-margins state (015's twin: rblrm).
 	[NonSerialized]		internal bool					natoy;
 
 #endregion

@@ -1,5 +1,5 @@
 // LegendBoxXY: a member that nothing in any part calls, on a name declared nowhere, moved verbatim from LegendBoxXY.cs (kept out of the build; the README lists this file).
-// Session 9 (G38): GetDXInitChartCategorization reads LegendBoxCategorization.COMMonitorConvertChartCategorizationToDirectXInited(), declared in no part; 016 has no such method. (LegendBoxXY is not partial: this file is a record, not a build piece.)
+// GetDXInitChartCategorization reads LegendBoxCategorization.COMMonitorConvertChartCategorizationToDirectXInited(), declared in no part; 016 has no such method. (LegendBoxXY is not partial: this file is a record, not a build piece.)
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

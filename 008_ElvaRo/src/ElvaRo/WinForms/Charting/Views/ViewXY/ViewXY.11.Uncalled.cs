@@ -75,7 +75,7 @@ public partial class ViewXY : View2D
 			if (m_autoLabelLocator != null)
 				m_autoLabelLocator.m_bRecalculate = true;
 		}
-// Session 9 (G38): GetSegmentBoundsFromDrawData overrides View2D's empty virtual, which nothing calls; SeriesBaseXY.UpdateLastMinMaxIndexes is declared in no part.
+// GetSegmentBoundsFromDrawData overrides View2D's empty virtual, which nothing calls; SeriesBaseXY.UpdateLastMinMaxIndexes is declared in no part.
 		internal override void GetSegmentBoundsFromDrawData()
 		{
 			base.GetSegmentBoundsFromDrawData();

@@ -14,7 +14,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 {
 public partial class ViewXY : View2D
 {
-// Session 9 (G38): PreUpdatedEvent and InvalidateAllGpuData override View2D's empty virtuals, which nothing calls (bodies on names declared
+// PreUpdatedEvent and InvalidateAllGpuData override View2D's empty virtuals, which nothing calls (bodies on names declared
 // nowhere); the two StartBuildingRectAnglesYOffsetsScaleFactors bodies below are the first commit's, replaced in ViewXY.14.cs by 016
 // ViewXY.12's CalculateXAxisHeights / CalculateYAxisWidths (method-level join; the chart calls them as nihrv/nihrw).
         internal override void PreUpdatedEvent()

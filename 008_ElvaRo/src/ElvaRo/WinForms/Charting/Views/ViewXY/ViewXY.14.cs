@@ -344,7 +344,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
             return new Padding();
         }
 
-        // Back from ViewXY.14.Uncalled.cs (session 9): the chart calls it as nihrx() (LanneRen.19:642) where 016 LanneRen.13:300 calls
+        // The chart calls it as nihrx() (LanneRen.19:642) where 016 LanneRen.13:300 calls
         // XAxisScaleBreakCountChanged(), which has this body.
         /// <summary>
         /// Inspect a change in scale breaks and exit as true if found.

@@ -36,7 +36,7 @@ public partial class ViewXY : View2D
             m_uCurrGraphColumnReverse = 0;
             m_uCurrGraphRowReverse = 0;
         }
-// Session 9 (G38): CreateLegendBoxData — called by nothing (its slot name nihrx is AxisXlistItemAdded, 016 XAxisScaleBreakCountChanged;
+// CreateLegendBoxData — called by nothing (its slot name nihrx is AxisXlistItemAdded, 016 XAxisScaleBreakCountChanged;
 // the legend layout builds its categories itself); reads LegendBoxSwatchTemplate, SeriesBaseXY.AttachedToYAxis and layer.m_bShowInLegendBox, declared nowhere.
         /// <summary>
         /// Returns null when the legend box list is null, when the index is out of range or its

@@ -892,7 +892,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				}
 			}
 		}
-		// Back from ViewXY.7.Uncalled.cs (session 9): = 016 ViewXY.6 CheckMouseMoveYAxis (same body); ViewXY.6 calls it (there as HandleMouseMoveEnlargeMap) where 016 ViewXY.4 calls CheckMouseMoveYAxis.
+		// Same body as 016 ViewXY.6 CheckMouseMoveYAxis; ViewXY.6 calls it (there as HandleMouseMoveEnlargeMap) where 016 ViewXY.4 calls CheckMouseMoveYAxis.
 		/// <summary>
 		/// Returns true when some Y axis is active or a dragged series can be dropped on one, and
 		/// returns false at once without natiy.

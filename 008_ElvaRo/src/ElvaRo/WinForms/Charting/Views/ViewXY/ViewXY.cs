@@ -156,7 +156,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
         // m_iChartEventMarkerCount, m_iCursorCount.
         internal int natrg;
         internal int natrh;
-        // natri (Session 9, G38): 015 ViewXY keeps a bool in this slot (rbluv, between the X-axis count and the pan flag rbluw = natrj): its
+        // natri: 015 ViewXY keeps a bool in this slot (rbluv, between the X-axis count and the pan flag rbluw = natrj): its
         // FreeAxesDrawData twin skips the Y axes while it is set, and 015 LanneRen.15 sets it only around a scale-break page refresh. 008's
         // renderer (joined from 016, which has no such flag) never sets it, so ClearAllPersistencyAreas frees the Y axes as 016 does.
         [NonSerialized] internal bool natri;
@@ -222,7 +222,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
         [NonSerialized]
         internal Maps.Line[][] natrn;
-        // natrw..natsa: read and set by LanneRen.19 and declared in no piece (G35's request); types and meaning from 016 ViewXY.cs
+        // natrw..natsa: read and set by LanneRen.19 and declared in no piece; types and meaning from 016 ViewXY.cs
         // (m_iLastXAxisLabelHeightMax, m_iLastYAxisLabelWidthMax, both int.MinValue) and 015's twin (rblvj/rblvk: the previous frame's
         // copies of the two; rblvl: the data cursor's visibility in the previous frame).
         [NonSerialized] internal int natrw = int.MinValue;

@@ -1,4 +1,4 @@
-// View3DBase: a member that nothing calls (lead's session-8 decision): the PointFloat3D overload of MoveTowardsCamera, moved
+// View3DBase: a member that nothing calls: the PointFloat3D overload of MoveTowardsCamera, moved
 // verbatim from View3DBase.cs (the 017 join). Every caller in any part passes a Vector3 or Vector3[] (the other two overloads),
 // and its converter Utils.ToPointFloat3D is declared in no part. Kept out of the build (exclude.txt); the README names it as an
 // uncalled member on names no part declares.

@@ -1,4 +1,4 @@
-// ViewRoundBase: a member that nothing uses (lead's session-8 decision): the static constructor, moved verbatim from
+// ViewRoundBase: a member that nothing uses: the static constructor, moved verbatim from
 // ViewRoundBase.cs (the 017 join). It overrides the metadata of ViewBase.MarginsProperty with the callbacks ViewBase.mtxnz/mtxoa;
 // no 015/023 file declares that dependency property or those callbacks (015 ViewBase.Margins is a CLR property), so it registers
 // nothing that any part reads. Kept out of the build (exclude.txt); the README names it as an uncalled member on names no part declares.

@@ -558,7 +558,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.View3D
         }
 
         // Back from View3DBase.Uncalled.cs (first commit): 017 PointLineSeries3D calls it for its points in world coordinates
-        // (F51); IsDataBreakingEnabled/ParallelSettings.Options mapped to DataBreakingEnabled (017 PointLineSeries3D :1024) and
+        // IsDataBreakingEnabled/ParallelSettings.Options mapped to DataBreakingEnabled (017 PointLineSeries3D :1024) and
         // ElvaRo.SM.DefaultParallelOptions (016 View3DBase :395 same Parallel.For).
         internal PointFloat3DWithIndex[] PointAxesValuesObjectToCoordW(PointLineSeries3D series)
         {
