@@ -139,7 +139,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							/// Hide cursor if on top of a fake break
-							if (IsXOutsideViewBounds(trackCoord) == true)
+							if (CursorOutsideDrawingArea(trackCoord) == true)
 								continue;
 
 							// This is set even when solving failed. It only records that some
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting
 							}
 
 							/// Hide cursor if on top of a fake break
-							if (IsXOutsideViewBounds(trackCoord) == true)
+							if (CursorOutsideDrawingArea(trackCoord) == true)
 								continue;
 
 							pointFound = true;
@@ -321,7 +321,7 @@ namespace ElvaRo.WinForms.Charting
 						}
 
 						/// Skip the cursor if it is on top of a fake break and no point was tracked
-						if (pointFound == false && IsXOutsideViewBounds(cursorCoord) == true)
+						if (pointFound == false && CursorOutsideDrawingArea(cursorCoord) == true)
 						{
 							this.lmtlq.dycla(savedClip);
 							continue;

@@ -780,14 +780,6 @@ namespace ElvaRo.WinForms.Charting
         // from 016 LightningChart.Fields.cs (m_iLicenseWaitStarted)
         internal int m_iLicenseWaitStarted;
 
-        // from 016 LightningChart.Markers.X.cs (IsXOutsideViewBounds)
-        private bool IsXOutsideViewBounds(float xValue)
-        {
-            // The bounds are inclusive: a value exactly on either margin counts as inside.
-            return xValue < m_viewXY.m_iMarginLeft ||
-                xValue > lmtct - m_viewXY.m_iMarginRight;
-        }
-
         // from 016 LightningChart.19.cs (UpdateAspectRatioAxisRanges)
         private bool UpdateAspectRatioAxisRanges()
         {
