@@ -292,6 +292,19 @@ namespace ElvaRo.WinForms.Charting.Maps
                         // The handler is removed before it is added so that re-queued tiles are
                         // subscribed exactly once.
                         tile.DownLoadCompleted -= new Tile.LoadComplete(t_LoadComplete);
+
+                        // A tile found in the disk cache is completed from it, without a request
+                        // and without being written to the cache again.
+                        if (ReadCacheAvailability(tile.m_timeStampFetch, tile))
+                        {
+                            m_tileLayer.m_iCacheFetchCount++;
+                            TileLoadEventArgs args = new TileLoadEventArgs();
+                            args.m_bSaveToCache = false;
+                            args.m_tile = tile;
+                            t_LoadComplete(this, args);
+                            continue;
+                        }
+
                         tile.DownLoadCompleted += new Tile.LoadComplete(t_LoadComplete);
                         // Load starts are staggered by 100 ms per queue position after a 500 ms
                         // base delay. The third tile (i = 2) starts after 700 ms.

@@ -192,7 +192,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return (int)GetValue(CacheFetchCountProperty);
+				return m_iCacheFetchCount;
 			}
 		}
 		
@@ -205,7 +205,7 @@ namespace ElvaRo.WinForms.Charting.Maps
 		{
 			get
 			{
-				return (int)GetValue(MapQuestServerCallCountProperty);
+				return m_iTilesQueried;
 			}
 		}
 
