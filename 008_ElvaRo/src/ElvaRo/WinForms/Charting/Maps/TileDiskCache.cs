@@ -181,8 +181,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                                 createdFolder = true;
                                             }
 
-                                            // Creates or truncates the file. No bitmap data is
-                                            // written here, so the cached file is left empty.
+                                            // Creates or truncates the file.
                                             fileStream = new FileStream(filenameFull, FileMode.Create, FileAccess.Write, FileShare.None);
                                             break;
                                         }
@@ -202,6 +201,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                                     if (fileStream == null)
                                         throw new FileNotFoundException("Cannot add tile to cache");
 
+                                    tile.m_bitmapData.Save(fileStream, BitmapSaveFormat.Png);
                                     fileStream.Flush();
                                     fileStream.Close();
                                     fileStream = null;
