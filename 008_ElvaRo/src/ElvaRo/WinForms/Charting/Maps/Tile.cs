@@ -449,6 +449,16 @@ namespace ElvaRo.WinForms.Charting.Maps
         }
 
 
+        /// <summary>
+        /// Address of a HERE tile server ({0} = server number), from the host program's .config
+        /// (appSettings under this name), which may point it at another server, such as the
+        /// stand-in of stubs/TileServer; without the setting, the HERE address.
+        /// </summary>
+        private static string TileServerUrl(string name, string defaultValue)
+        {
+            return System.Configuration.ConfigurationManager.AppSettings[name] ?? defaultValue;
+        }
+
         private string GetHereAPIURI(TileLayer.LayerType layerType, String strDrawOverMajorWaterBodies,
             String strAllowTransparentImages, String strInterpolateImages)
         {
@@ -456,12 +466,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             string URlstring;
             if (layerType == TileLayer.LayerType.Satellite)
             {
-                URlstring = String.Format("https://{0}.aerial.maps.ls.hereapi.com/maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                URlstring = String.Format(TileServerUrl("HEREAerialTileServerUrl", "https://{0}.aerial.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
                     server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
             else
             {
-                URlstring = String.Format("https://{0}.base.maps.ls.hereapi.com/maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                URlstring = String.Format(TileServerUrl("HEREBaseTileServerUrl", "https://{0}.base.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
                     server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
             return URlstring;
@@ -473,12 +483,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             int server = (cacheWriter.m_iServerNumber % 4) + 1;//alternating requests to the provider's servers,1,2,3,4
             if (layerType == TileLayer.LayerType.Background)
             {
-                strUri = String.Format("https://{0}.base.maps.ls.hereapi.com/maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                strUri = String.Format(TileServerUrl("HEREBaseTileServerUrl", "https://{0}.base.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
                     server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
             else if (layerType == TileLayer.LayerType.Satellite)
             {
-                strUri = String.Format("https://{0}.aerial.maps.ls.hereapi.com/maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
+                strUri = String.Format(TileServerUrl("HEREAerialTileServerUrl", "https://{0}.aerial.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
                     server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
             }
             return strUri;
