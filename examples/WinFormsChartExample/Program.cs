@@ -19,7 +19,7 @@ namespace WinFormsChartExample
 {
     /// <summary>
     /// A form holding one LightningChart. The job picks the view and its series:
-    /// xy (default), 3d, polar, smith, pie3d, map &lt;tile folder | shape file [configuration file]&gt;;
+    /// xy (default), 3d, polar, smith, pie3d, map &lt;tile folder [HERE key] | shape file [configuration file]&gt;;
     /// save &lt;file&gt; [job [argument]] shows the job's chart, writes it with SaveToStream in the
     /// format of the file's extension and exits (0 when the chart wrote the file).
     /// </summary>
@@ -161,19 +161,20 @@ namespace WinFormsChartExample
         }
 
         /// <summary>A folder gives a street tile layer read from that tile cache folder
-        /// (&lt;zoom&gt;\_tilecache_&lt;y&gt;_&lt;x&gt;.png); a file is imported as a shape file layer,
+        /// (&lt;zoom&gt;\_tilecache_&lt;y&gt;_&lt;x&gt;.png) and, with a HERE key, fetched from the tile
+        /// server (appSettings HEREBaseTileServerUrl) into it; a file is imported as a shape file layer,
         /// through the conversion wizard or, with a configuration file, without it.</summary>
-        private void ShowMap(string path, string configFile)
+        private void ShowMap(string path, string keyOrConfigFile)
         {
             chart.ActiveView = ActiveView.ViewXY;
             Map map = chart.ViewXY.Maps;
             if (Directory.Exists(path))
             {
                 map.TileCacheFolder = path;
-                map.TileLayers.Add(new TileLayer(map) { Type = TileLayer.LayerType.Street, CacheImages = true });
+                map.TileLayers.Add(new TileLayer(map) { Type = TileLayer.LayerType.Street, CacheImages = true, HEREApiKey = keyOrConfigFile ?? "" });
             }
             else if (path != null)
-                Console.WriteLine("Shape file import: " + (configFile == null ? map.ImportNewLayer(path, 0) : map.ImportNewLayer(path, 0, configFile)));
+                Console.WriteLine("Shape file import: " + (keyOrConfigFile == null ? map.ImportNewLayer(path, 0) : map.ImportNewLayer(path, 0, keyOrConfigFile)));
             map.Fit();
         }
 
@@ -222,7 +223,7 @@ namespace WinFormsChartExample
             }
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: WinFormsChartExample save <file> [xy|3d|polar|smith|pie3d|map <folder|shape file> [configuration]]");
+                Console.Error.WriteLine("usage: WinFormsChartExample save <file> [xy|3d|polar|smith|pie3d|map <folder [HERE key]|shape file [configuration]>]");
                 return 2;
             }
             MainForm form = new MainForm(args.Length > 2 ? args[2] : "xy", args.Length > 3 ? args[3] : null, args.Length > 4 ? args[4] : null);
