@@ -145,7 +145,8 @@ namespace ElvaRo.WinForms.Trader
 
             currentMin = _xAxis.Minimum;
             currentMax = _xAxis.Maximum;
-            double range = currentMax - currentMin;
+            // The span in bars: the X axis is in seconds, one bin's seconds a bar.
+            double range = (currentMax - currentMin) / GetNumberOfSecondsInBin();
             //Stop update if the drawn range is between the last update +- 10%
             bool update = forceUpdate;
             // Bins are rebuilt only when the visible span leaves the band of 90% to 110% of the
@@ -172,7 +173,7 @@ namespace ElvaRo.WinForms.Trader
 
             // All existing markers and custom ticks are disposed before the new set is built, so
             // every marker on the view must come from this method.
-            _viewXY.ChartEventMarkers.DisposeAllAndClear();
+            ChartRoutines.DisposeAllAndClear(_viewXY.ChartEventMarkers);
             ChartRoutines.DisposeAllAndClear(_xAxis.CustomTicks);
 
             List<CustomAxisTick> ticks = new List<CustomAxisTick>();
@@ -209,10 +210,13 @@ namespace ElvaRo.WinForms.Trader
                 chartTimeLabels.Add(GetEventMarker(lastWeekNum.ToString(), datesCoord[0], 0, false));
             }
             float minXStepDistance = 2;
+            // The bars' X are their dates in seconds, so the visible bars' indices are counted
+            // from them: the first at or after the visible minimum, and the end before the maximum.
+            int firstVisible = datesCoord.Count(x => x < currentMin), endVisible = datesCoord.Count(x => x < currentMax);
             // Starts at the first visible bar, but never below 1, because index 0 was labelled
             // above. Bars before the visible minimum are skipped, while bars past the visible
             // maximum are still walked.
-            for (int i = (int)currentMin > 1 ? (int)currentMin : 1; i < sizeX; i++)
+            for (int i = firstVisible > 1 ? firstVisible : 1; i < sizeX; i++)
             {
                 #region Labels
                 if (_showTimeLabels)
@@ -247,7 +251,7 @@ namespace ElvaRo.WinForms.Trader
                             if (lastLabelEndCoord < dayCoord)
                             {
                                 bool intersects = false;
-                                for (int en = (int)currentMin > 1 ? (int)currentMin : 1; en < ((int)currentMax < sizeX ? (int)currentMax : sizeX); en++)
+                                for (int en = firstVisible > 1 ? firstVisible : 1; en < endVisible; en++)
                                 {
                                     if (hasVisibleLabel[en] && dayCoord + labelWidth >= tickMinCoord[en] && dayCoord <= tickMaxCoord[en])
                                     {

@@ -126,6 +126,19 @@ namespace ElvaRo.WinForms.Trader
 		}
 
 		/// <summary>
+		/// The X of the bar at <paramref name="index"/>: its date on the time axis, and past either end
+		/// of the data (or with no data) one bin's seconds further for each bar.
+		/// </summary>
+		internal double BarIndexToXValue(int index)
+		{
+			double[] x = GetXValues();
+			if (x == null || x.Length == 0)
+				return index * (double)GetNumberOfSecondsInBin();
+			int nearest = Math.Min(Math.Max(index, 0), x.Length - 1);
+			return x[nearest] + (index - nearest) * (double)GetNumberOfSecondsInBin();
+		}
+
+		/// <summary>
 		/// The value of the last OHLC datapoint's close value.
 		/// </summary>
 		internal double LastDataPointY()
@@ -213,7 +226,7 @@ namespace ElvaRo.WinForms.Trader
 		private void AdjustCandleStickWidth()
 		{
 			// Item width is capped at 10 px, and items narrower than 5 px get a 1 px stick.
-			// Example: a 799 px margin rect over an X range of 200 gives 3 px, so the stick is 1.
+			// Example: a 799 px margin rect over 200 bars (an X range of 200 bins' seconds) gives 3 px, so the stick is 1.
 			var itemWidth = CalculateItemWidth();
 
 			if (itemWidth > 10)
@@ -235,7 +248,8 @@ namespace ElvaRo.WinForms.Trader
 		private int CalculateItemWidth()
 		{
 			// item width calc
-			var min = (int)Math.Ceiling(_xAxis.Maximum - _xAxis.Minimum);
+			// The X axis is in seconds; one bar spans a bin's seconds.
+			var min = (int)Math.Ceiling((_xAxis.Maximum - _xAxis.Minimum) / GetNumberOfSecondsInBin());
 			// The cast truncates, so the width rounds down and items never overlap.
 			var itesmSpace = (int)(double)(_viewXY.GetMarginsRect(true).Width / min);
 

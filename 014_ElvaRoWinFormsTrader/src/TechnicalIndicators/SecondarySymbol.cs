@@ -283,11 +283,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohibx.Clear();
             if ((ohlcValues != null) && (ohlcValues.Length > 0))
             {
-                // X values are bar indices 0..n-1, matching the main chart's index-based X axis.
+                // X values are the bars' own dates on the main chart's time axis, in seconds as the
+                // main stock series places its bars.
                 double[] xValues = new double[ohlcValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
-                    xValues[i] = i;
+                    xValues[i] = _xAxis.DateTimeToAxisValue(ohlcValues[i].DateTime);
                 }
                 double[] yValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcValues);
 
@@ -299,15 +300,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 ohibw.AddValues(asp);
 
-                // Stock points need times, so each index is converted back to the DateTime of the
-                // main X axis at that position.
+                // Stock points need times: each bar keeps its own date, where the stock series
+                // places it.
                 OhlcData[] ohlcValuesWithXAsTime = new OhlcData[ohlcValues.Length];
                 for (int i = 0; i < ohlcValuesWithXAsTime.Length; i++)
                 {
 
                     ohlcValuesWithXAsTime[i] = new OhlcData
                     {
-                        DateTime = _xAxis.AxisValueToDateTime(i),
+                        DateTime = ohlcValues[i].DateTime,
                         Open = ohlcValues[i].Open,
                         High = ohlcValues[i].High,
                         Low = ohlcValues[i].Low,
