@@ -212,6 +212,17 @@ namespace ElvaRo.WinForms.Trader.Tests
         }
 
         [Fact]
+        public void CandleWidthFollowsTheBarsInView()
+        {
+            using (var chart = new TradingChart())
+            {
+                // 30 daily bars at their dates on the time axis: the width is taken per bar, not per second.
+                chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
+                Assert.InRange(chart._stockSeries.ItemWidth, 5, 10);
+            }
+        }
+
+        [Fact]
         public void SaveToStreamWritesAnImageOfTheAskedSize()
         {
             using (var chart = new TradingChart())
