@@ -203,6 +203,19 @@ namespace ElvaRo.WPF.Trader
             return dataValues;
         }
 
+        /// <summary>
+        /// The X of the bar at <paramref name="index"/>: its date on the time axis, and past either end
+        /// of the data (or with no data) one bin's seconds further for each bar.
+        /// </summary>
+        internal double BarIndexToXValue(int index)
+        {
+            double[] x = GetXValues();
+            if (x == null || x.Length == 0)
+                return index * (double)GetIntervalSeconds();
+            int nearest = Math.Min(Math.Max(index, 0), x.Length - 1);
+            return x[nearest] + (index - nearest) * (double)GetIntervalSeconds();
+        }
+
         internal double GetLastClosePrice()
         {
             if (loadedData == null || loadedData.Length < 1)
@@ -296,9 +309,9 @@ namespace ElvaRo.WPF.Trader
 
         private int GetPixelsPerItem()
         {
-            // The X range is rounded up before dividing. For example, 800 px over a range of 99.2
-            // becomes 800 / 100 = 8 px per item.
-            int xRange = (int)Math.Ceiling(xAxisMain.Maximum - xAxisMain.Minimum);
+            // The X range, in seconds, is counted in bars (one bin's seconds each) and rounded up
+            // before dividing. For example, 800 px over 99.2 bars becomes 800 / 100 = 8 px per item.
+            int xRange = (int)Math.Ceiling((xAxisMain.Maximum - xAxisMain.Minimum) / GetIntervalSeconds());
             return (int)(ViewXY1.GetMarginsRect(true).Width / xRange);
         }
         #endregion

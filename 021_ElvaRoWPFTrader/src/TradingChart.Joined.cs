@@ -516,7 +516,8 @@ namespace ElvaRo.WPF.Trader
 
             selectedPointTemp = xAxisMain.Minimum;
             selectedPoint = xAxisMain.Maximum;
-            double range = selectedPoint - selectedPointTemp;
+            // The span in bars: the X axis is in seconds, one bin's seconds a bar.
+            double range = (selectedPoint - selectedPointTemp) / GetIntervalSeconds();
             //Stop update if the drawn range is between the last update +- 10%
             bool update = forceUpdate;
             // Bins are rebuilt only when the visible span leaves the band of 90% to 110% of the
@@ -582,10 +583,13 @@ namespace ElvaRo.WPF.Trader
                 chartTimeLabels.Add(GetEventMarker(lastWeekNum.ToString(), datesCoord[0], 0, false));
             }
             float minXStepDistance = 2;
+            // The bars' X are their dates in seconds, so the visible bars' indices are counted
+            // from them: the first at or after the visible minimum, and the end before the maximum.
+            int firstVisible = datesCoord.Count(x => x < selectedPointTemp), endVisible = datesCoord.Count(x => x < selectedPoint);
             // Starts at the first visible bar, but never below 1, because index 0 was labelled
             // above. Bars before the visible minimum are skipped, while bars past the visible
             // maximum are still walked.
-            for (int i = (int)selectedPointTemp > 1 ? (int)selectedPointTemp : 1; i < sizeX; i++)
+            for (int i = firstVisible > 1 ? firstVisible : 1; i < sizeX; i++)
             {
                 #region Labels
                 if (dragOnYAxis)
@@ -620,7 +624,7 @@ namespace ElvaRo.WPF.Trader
                             if (lastLabelEndCoord < dayCoord)
                             {
                                 bool intersects = false;
-                                for (int en = (int)selectedPointTemp > 1 ? (int)selectedPointTemp : 1; en < ((int)selectedPoint < sizeX ? (int)selectedPoint : sizeX); en++)
+                                for (int en = firstVisible > 1 ? firstVisible : 1; en < endVisible; en++)
                                 {
                                     if (hasVisibleLabel[en] && dayCoord + labelWidth >= tickMinCoord[en] && dayCoord <= tickMaxCoord[en])
                                     {

@@ -218,19 +218,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _lineSeries.Clear();
             // The data is stored so that a later change to Offset can redraw it.
             _indicatorData = dataValues;
-            double[] ohlcTime = OwnerChart.GetXValues();
-            double startDate = 0;
-            if (ohlcTime != null)
-            {
-                // Points are placed one time unit apart, starting at the first OHLC time. With no
-                // loaded data they start at 0. Example: a start of 500 and an Offset of 2 place
-                // points at 502, 503, and so on.
-                startDate = OwnerChart.GetXValues()[0];
-            }
+            // Points are placed one bar apart, starting at the first bar. Example: an Offset of 2
+            // places point 0 at bar 2's date, point 1 at bar 3's, and so on.
             double[] dates = new double[dataValues.Length];
             for (int i = 0; i < dataValues.Length; i++)
             {
-                dates[i] = startDate + i + Offset;
+                dates[i] = OwnerChart.BarIndexToXValue(i + Offset);
             }
             // An empty dataValues array reaches the last-value lookup below, because that check
             // only tests for null.

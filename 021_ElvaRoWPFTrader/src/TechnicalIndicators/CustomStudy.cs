@@ -198,20 +198,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // not after every step.
             OwnerChart.BeginUpdate();
 
-            var times = OwnerChart.GetXValues();
-            // With no timestamps available, the X positions start at zero.
-            double start = 0;
-            if (times != null)
-            {
-                start = OwnerChart.GetXValues()[0];
-            }
-            
             double[] xValues = new double[dataValues.Length];
             for (int i = 0; i < dataValues.Length; i++) 
             {
-                // One X unit per data value, shifted by Offset; for example start 100, Offset 2
-                // gives X positions 102, 103, 104 and so on.
-                xValues[i] = start + i + Offset;
+                // One bar per data value from the first bar, shifted by Offset; for example Offset 2
+                // gives the dates of bars 2, 3, 4 and so on.
+                xValues[i] = OwnerChart.BarIndexToXValue(i + Offset);
             }
 
             if (showAsHistogram) 
@@ -265,21 +257,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         }
 
         /// <summary>
-        /// Rebuilds X positions from the first current timestamp and the present Offset; Y values
+        /// Rebuilds X positions from the bars' dates and the present Offset; Y values
         /// are kept as they are.
         /// </summary>
         internal void UpdateCrossIndicatorOffset() 
         {
             OwnerChart.BeginUpdate();
-            double[] times = OwnerChart.GetXValues();
-            double start = 0;
-            if (times != null)
-            {
-                // The timestamps are fetched a second time, so both calls must return the same
-                // first value.
-                start = OwnerChart.GetXValues()[0];
-            }
-            
             //Update offset for plotted value series
             _customDataSeries.ForEach(delegate(PointLineSeries indSerie) 
             {
@@ -289,7 +272,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 {
                     // The series data is cleared and added again so the chart takes the new X
                     // values.
-                    existingTimestamps[i] = start + i + Offset;
+                    existingTimestamps[i] = OwnerChart.BarIndexToXValue(i + Offset);
                 }
                 
                 indSerie.Clear();
@@ -302,8 +285,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 for (int i = 0; i < histogram.Lines.Length; i++) 
                 {
                     // Both ends of a vertical bar share one X position.
-                    histogram.Lines[i].AX = start + i + Offset;
-                    histogram.Lines[i].BX = start + i + Offset;
+                    histogram.Lines[i].AX = OwnerChart.BarIndexToXValue(i + Offset);
+                    histogram.Lines[i].BX = OwnerChart.BarIndexToXValue(i + Offset);
                 }
                 // Bar lines are edited in place, so the collection is told its data changed.
                 histogram.InvalidateData();

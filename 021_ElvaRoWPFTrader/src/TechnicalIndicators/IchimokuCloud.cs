@@ -372,22 +372,22 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			var xvalues = new double[tenkanSen.Length];
 			for (int i = 0; i < tenkanSen.Length; i++)
-				xvalues[i] = i + TenkanSenPeriodCount - 1 + _dataLengthDifference + indicatorOffset;
+				xvalues[i] = OwnerChart.BarIndexToXValue(i + TenkanSenPeriodCount - 1 + _dataLengthDifference + indicatorOffset);
 			_tenkanSenSeries.AddPoints(xvalues, tenkanSen, false);
 
 			xvalues = new double[kijunSen.Length];
 			for (int i = 0; i < kijunSen.Length; i++)
-				xvalues[i] = i + KijunSenPeriodCount - 1 + _dataLengthDifference + indicatorOffset;
+				xvalues[i] = OwnerChart.BarIndexToXValue(i + KijunSenPeriodCount - 1 + _dataLengthDifference + indicatorOffset);
 			_kijunSenSeries.AddPoints(xvalues, kijunSen, false);
 
 			xvalues = new double[senkouSpanA.Length];
 			for (int i = 0; i < senkouSpanA.Length; i++)
-				xvalues[i] = i + KijunSenPeriodCount - 1 + 25 + _dataLengthDifference + indicatorOffset;
+				xvalues[i] = OwnerChart.BarIndexToXValue(i + KijunSenPeriodCount - 1 + 25 + _dataLengthDifference + indicatorOffset);
 			_senkouSpanASeries.AddPoints(xvalues, senkouSpanA, false);
 
 			xvalues = new double[senkouSpanB.Length];
 			for (int i = 0; i < senkouSpanB.Length; i++)
-				xvalues[i] = i + SenkouSpanBPeriodCount - 1 + 25 + _dataLengthDifference + indicatorOffset;
+				xvalues[i] = OwnerChart.BarIndexToXValue(i + SenkouSpanBPeriodCount - 1 + 25 + _dataLengthDifference + indicatorOffset);
 			_senkouSpanBSeries.AddPoints(xvalues, senkouSpanB, false);
 			// Keep B's X values here because xvalues is reassigned for the Chikou Span below, and
 			// the cloud needs B's positions.
@@ -395,7 +395,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
 			xvalues = new double[chikouSpan.Length];
 			for (int i = 0; i < chikouSpan.Length; i++)
-				xvalues[i] = i + ChikouSpanPeriodCount + _dataLengthDifference + indicatorOffset;
+				xvalues[i] = OwnerChart.BarIndexToXValue(i + ChikouSpanPeriodCount + _dataLengthDifference + indicatorOffset);
 			_chikouSpanSeries.AddPoints(xvalues, chikouSpan, false);
 
 			// The cloud spans only Senkou Span B's X range. B starts later than A whenever its
@@ -405,8 +405,8 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			{
 				highLowPoints[i] = new HighLowSeriesPoint { X = senkouSpanBXValues[i] };
 				// YHigh is read from Senkou Span A at a shifted index so both edges of the cloud
-				// share an X. With the defaults, B's first X is 52 - 1 + 25 = 76 and A's first X
-				// is 26 - 1 + 25 = 50, so A's point 26 (52 - 26) also sits at X 76. A must hold at
+				// share an X. With the defaults, B's first bar is 52 - 1 + 25 = 76 and A's first bar
+				// is 26 - 1 + 25 = 50, so A's point 26 (52 - 26) also sits at bar 76. A must hold at
 				// least the length of B plus (SenkouSpanBPeriodCount - KijunSenPeriodCount)
 				// values, or this index runs past its end.
 				highLowPoints[i].YHigh = senkouSpanA[i + SenkouSpanBPeriodCount - KijunSenPeriodCount];

@@ -614,12 +614,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // double.MaxValue instead of a price.
             if(ohlcValues != null && ohlcValues.Length != 0)
             {
-                // X values are bar indices 0..n-1, so this symbol lines up with the main data by
-                // position, not by date.
+                // X values are the bars' own dates on the main chart's time axis, in seconds as the
+                // main stock series places its bars.
                 double[] xValues = new double[ohlcValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
-                    xValues[i] = i;
+                    xValues[i] = _xAxis.DateTimeToAxisValue(ohlcValues[i].DateTime);
                 }
             
                 double[] closingValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcValues);
@@ -632,14 +632,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 _pieceWiseAreaSeries.AddValues(pieceWiseData);
 
-                // Time stamps are taken from the X axis at each index, so the candles and bars
-                // land on the same index positions as the line and the area.
+                // Each bar keeps its own date, so the candles and bars land at the same X as the
+                // line and the area.
                 OhlcData[] rebasedOhlcValues = new OhlcData[ohlcValues.Length];
                 for (int i = 0; i < rebasedOhlcValues.Length; i++)
                 {
                     rebasedOhlcValues[i] = new OhlcData
                     {
-                        DateTime = _xAxis.AxisValueToDateTime(i),
+                        DateTime = ohlcValues[i].DateTime,
                         Open = ohlcValues[i].Open,
                         High = ohlcValues[i].High,
                         Low = ohlcValues[i].Low,
