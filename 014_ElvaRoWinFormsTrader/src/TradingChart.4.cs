@@ -408,7 +408,9 @@ namespace ElvaRo.WinForms.Trader
                 if (_ohlcData.Length != 0)
                 {
                     double[] close = OhlcDataRoutines.GetCloseValuesFromOhlcData(_ohlcData);
-                    double visibleMin = _xAxis.Minimum;
+                    // The left edge as a bar index: the bars' X are their dates in seconds, so the
+                    // bars before the edge are counted.
+                    double visibleMin = GetXValues().Count(x => x < _xAxis.Minimum);
                     // The 100% reference is the close of the first bar at or after the left edge
                     // of the view. If the view starts past the data, the last close is used
                     // instead, and if it starts before bar 0, close[0] is used.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
@@ -236,7 +237,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // An empty close array leaves the previous range and ohiby unchanged.
                 if (_closeValues.Length > 0)
                 {
-                    double min = _xAxis.Minimum;
+                    // The left edge as an index of this symbol's bars, which stand at their dates:
+                    // the bars before the edge are counted.
+                    double min = ohibz.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
                     ohiby = _closeValues[0];
                     // A view starting past the last bar uses the last close, and one starting
                     // before bar 0 keeps the first close.
@@ -246,8 +249,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     }
                     else if (min > 0)
                     {
-                        // Ceiling picks the first whole bar at or after the left edge, so a
-                        // minimum of 3.2 reads index 4.
+                        // The first bar at or after the left edge.
                         ohiby = _closeValues[(int)Math.Ceiling(min)];
                     }
                     // Distances of the main Y axis bounds from edvwj, scaled by ohiby / edvwj so

@@ -558,8 +558,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (_closeValues.Length != 0)
                 {
-                    // Despite its name, this holds the X axis minimum, the left edge of the view.
-                    double xCurrentMaximum = _xAxis.Minimum;
+                    // Despite its name, this holds the left edge of the view as an index of this
+                    // symbol's bars, which stand at their dates: the bars before the edge are counted.
+                    double xCurrentMaximum = _ohlcValues.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
 
                     _trackingMultiple = _closeValues[0];
                     if (xCurrentMaximum > _closeValues.Length - 1)
