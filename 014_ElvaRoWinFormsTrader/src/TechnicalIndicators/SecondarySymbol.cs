@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using ElvaRo.WinForms.Charting;
@@ -236,7 +237,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 // An empty close array leaves the previous range and ohiby unchanged.
                 if (_closeValues.Length > 0)
                 {
-                    double min = _xAxis.Minimum;
+                    // The left edge as an index of this symbol's bars, which stand at their dates:
+                    // the bars before the edge are counted.
+                    double min = ohibz.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
                     ohiby = _closeValues[0];
                     // A view starting past the last bar uses the last close, and one starting
                     // before bar 0 keeps the first close.
@@ -246,8 +249,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     }
                     else if (min > 0)
                     {
-                        // Ceiling picks the first whole bar at or after the left edge, so a
-                        // minimum of 3.2 reads index 4.
+                        // The first bar at or after the left edge.
                         ohiby = _closeValues[(int)Math.Ceiling(min)];
                     }
                     // Distances of the main Y axis bounds from edvwj, scaled by ohiby / edvwj so
@@ -283,11 +285,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ohibx.Clear();
             if ((ohlcValues != null) && (ohlcValues.Length > 0))
             {
-                // X values are bar indices 0..n-1, matching the main chart's index-based X axis.
+                // X values are the bars' own dates on the main chart's time axis, in seconds as the
+                // main stock series places its bars.
                 double[] xValues = new double[ohlcValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
-                    xValues[i] = i;
+                    xValues[i] = _xAxis.DateTimeToAxisValue(ohlcValues[i].DateTime);
                 }
                 double[] yValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcValues);
 
@@ -299,15 +302,15 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 }
                 ohibw.AddValues(asp);
 
-                // Stock points need times, so each index is converted back to the DateTime of the
-                // main X axis at that position.
+                // Stock points need times: each bar keeps its own date, where the stock series
+                // places it.
                 OhlcData[] ohlcValuesWithXAsTime = new OhlcData[ohlcValues.Length];
                 for (int i = 0; i < ohlcValuesWithXAsTime.Length; i++)
                 {
 
                     ohlcValuesWithXAsTime[i] = new OhlcData
                     {
-                        DateTime = _xAxis.AxisValueToDateTime(i),
+                        DateTime = ohlcValues[i].DateTime,
                         Open = ohlcValues[i].Open,
                         High = ohlcValues[i].High,
                         Low = ohlcValues[i].Low,

@@ -558,8 +558,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 
                 if (_closeValues.Length != 0)
                 {
-                    // Despite its name, this holds the X axis minimum, the left edge of the view.
-                    double xCurrentMaximum = _xAxis.Minimum;
+                    // Despite its name, this holds the left edge of the view as an index of this
+                    // symbol's bars, which stand at their dates: the bars before the edge are counted.
+                    double xCurrentMaximum = _ohlcValues.Count(o => _xAxis.DateTimeToAxisValue(o.DateTime) < _xAxis.Minimum);
 
                     _trackingMultiple = _closeValues[0];
                     if (xCurrentMaximum > _closeValues.Length - 1)
@@ -614,12 +615,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             // double.MaxValue instead of a price.
             if(ohlcValues != null && ohlcValues.Length != 0)
             {
-                // X values are bar indices 0..n-1, so this symbol lines up with the main data by
-                // position, not by date.
+                // X values are the bars' own dates on the main chart's time axis, in seconds as the
+                // main stock series places its bars.
                 double[] xValues = new double[ohlcValues.Length];
                 for (int i = 0; i < xValues.Length; i++)
                 {
-                    xValues[i] = i;
+                    xValues[i] = _xAxis.DateTimeToAxisValue(ohlcValues[i].DateTime);
                 }
             
                 double[] closingValues = OhlcDataRoutines.GetCloseValuesFromOhlcData(ohlcValues);
@@ -632,14 +633,14 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
                 }
                 _pieceWiseAreaSeries.AddValues(pieceWiseData);
 
-                // Time stamps are taken from the X axis at each index, so the candles and bars
-                // land on the same index positions as the line and the area.
+                // Each bar keeps its own date, so the candles and bars land at the same X as the
+                // line and the area.
                 OhlcData[] rebasedOhlcValues = new OhlcData[ohlcValues.Length];
                 for (int i = 0; i < rebasedOhlcValues.Length; i++)
                 {
                     rebasedOhlcValues[i] = new OhlcData
                     {
-                        DateTime = _xAxis.AxisValueToDateTime(i),
+                        DateTime = ohlcValues[i].DateTime,
                         Open = ohlcValues[i].Open,
                         High = ohlcValues[i].High,
                         Low = ohlcValues[i].Low,
