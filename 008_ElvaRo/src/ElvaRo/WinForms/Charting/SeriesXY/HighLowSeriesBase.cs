@@ -781,7 +781,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // drawing.
                 if (nauii == -1)
                 {
-                    rangeStartX = Math.Max(rangeStartX, m_dLastDrawnX);
+                    rangeStartX = Math.Max(rangeStartX, nauif);
                     int searchStartIndex = m_iDrawStartIndex;
                     if (segmentIndex == 1)
                         searchStartIndex = m_iDrawStartIndexSecondary;
@@ -928,7 +928,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     if (i > 0 && m_points[i - 1].X >= maxX)
                     {
                         m_stat.VisibleXMax = m_points[i - 1].X;
-                        m_dLastDrawnX = m_points[i - 1].X;
+                        nauif = m_points[i - 1].X;
                         nauiz = prevCoordX;
                         nauii = i - 1;
                         stoppedAtMaxX = true;
@@ -961,7 +961,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                 // point.
                 if (m_iPointCount > 0 && !stoppedAtMaxX)
                 {
-                    m_dLastDrawnX = m_points[m_iPointCount - 1].X;
+                    nauif = m_points[m_iPointCount - 1].X;
                     nauiz = prevCoordX;
                     nauii = m_iPointCount - 1;
                 }

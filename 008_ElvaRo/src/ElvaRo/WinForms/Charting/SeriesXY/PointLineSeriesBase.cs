@@ -95,11 +95,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		/// <summary>Vertex buffer of the first line block for the sweeping gap, and its vertex size.</summary>
 		[NonSerialized] internal object naujd;
 		[NonSerialized] internal int naugr;
-		/// <summary>Index, X and pixel X up to which the line was built.</summary>
-		[NonSerialized] internal int nauci = -1;
+		/// <summary>Index, X and pixel X up to which the line was built: the first commit's m_iLastDrawnIndex and
+		/// m_dLastDrawnX (reset by FreeDrawData) under the chart's names.</summary>
+		internal int nauci { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }
 		/// <summary>Index of the point that the cursor resolver found last; -1 when none.</summary>
 		[NonSerialized] internal int m_iCursorPointIndex = -1;
-		[NonSerialized] internal double nauiy = double.MinValue;
+		internal double nauiy { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }
 		[NonSerialized] internal float naucq;
 		/// <summary>Index and X up to which the points were built.</summary>
 		[NonSerialized] internal int nauii = -1;
@@ -132,7 +133,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		[NonSerialized] internal int m_iRenderEndIndex;
 		[NonSerialized] internal int m_iDrawnStartIndex;
 		[NonSerialized] internal int m_iDrawnEndIndex;
-		[NonSerialized] internal double m_dLastDrawnX;
+		[NonSerialized] internal double m_dLastDrawnX = double.MinValue;
 		[NonSerialized] internal bool m_bScrollPositionValid;
 		[NonSerialized] internal int m_iEventMarkerCount;
 		[NonSerialized] internal float m_fCoordXMin = float.MaxValue;
