@@ -5,6 +5,7 @@
 // PointLineSeries and SampleDataBlockSeries: Y samples at even X steps of 1 / SamplingFrequency,
 // starting at FirstSampleTimeStamp, kept as double or float by SampleFormat.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using ElvaRo.WinForms.Charting.Axes;
@@ -536,6 +537,49 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             return result;
         }
 
+
+        /// <summary>
+        /// The line's coordinates (the chart's uqrxm), as PointLineSeries gives them: the samples from the line's progress
+        /// (nauci, nauiy, naucq) on, less pointsBefore, to the first one past endView, through the axes to pixels, as one
+        /// segment; the progress moves to the last sample converted.
+        /// </summary>
+        internal override List<ElvaRo.RenderingDefinitions.PointFloat[]> CreateContinuousSeriesRenderData(double beginView, double endView, int totalWidth, int marginLeft,
+            int marginRight, int callId, double drawFromX, int pointsBefore, double xOffset, out int[] pointIndices, bool storeIndices,
+            out List<int[]> lineIndices, out List<int[]> pointsIndices, bool fillIndices = true)
+        {
+            pointIndices = new int[0];
+            lineIndices = null;
+            pointsIndices = null;
+            if (m_axisX == null || m_axisY == null || m_Chart == null)
+            {
+                return null;
+            }
+            List<ElvaRo.RenderingDefinitions.PointFloat> line = new List<ElvaRo.RenderingDefinitions.PointFloat>();
+            lock (m_lockPointsChanged)
+            {
+                double dSeekFrom = Math.Max(beginView, drawFromX);
+                if (m_iSampleCount < 1 || GetSampleX(m_iSampleCount - 1) < dSeekFrom)
+                {
+                    return null;
+                }
+                int iStart = nauci < 0 ? GetSampleIndex(Math.Max(dSeekFrom, nauiy)) : nauci + 1;
+                iStart -= Math.Min(iStart, pointsBefore);
+                for (int i = iStart; i < m_iSampleCount; i++)
+                {
+                    double dX = GetSampleX(i);
+                    float fX = m_axisX.xqrne(dX);
+                    line.Add(new ElvaRo.RenderingDefinitions.PointFloat(fX + (float)xOffset, m_axisY.ValueToCoordPx(GetSampleY(i))));
+                    nauci = i;
+                    nauiy = dX;
+                    naucq = fX;
+                    if (dX >= endView)
+                    {
+                        break;
+                    }
+                }
+            }
+            return line.Count == 0 ? null : new List<ElvaRo.RenderingDefinitions.PointFloat[]> { line.ToArray() };
+        }
 
         /// <summary>
         /// Scans pairs of adjacent samples for a crossing of trigLevel, as PointLineSeries does: only
