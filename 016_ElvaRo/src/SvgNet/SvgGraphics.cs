@@ -267,15 +267,14 @@ namespace ElvaRo.SvgNet
 		}
 
 		/// <summary>
-		/// Draws the text with its layout box's top left corner at the point, as GDI+ does; the
-		/// SVG text is placed on its baseline, the font's ascent below that corner.
+		/// Draws the text with its baseline at the point, as SVG places text: the devices' SVG
+		/// calls add the font's ascent to the point themselves where the top is meant.
 		/// </summary>
 		public void DrawString(string text, Font font, Brush brush, PointF point, StringFormat format)
 		{
 			float size = FontPixels(font);
 			FontFamily family = font.FontFamily;
-			float ascent = size * family.GetCellAscent(font.Style) / family.GetEmHeight(font.Style);
-			var element = new SvgTextElement(text, point.X, point.Y + ascent);
+			var element = new SvgTextElement(text, point.X, point.Y);
 			var style = new StringBuilder();
 			style.Append("font-family:").Append(family.Name).Append(";font-size:").Append(Number(size)).Append("px");
 			if (font.Bold)
