@@ -444,13 +444,15 @@ namespace ElvaRo.SvgNet
 			{
 				element["stroke-opacity"] = Number(pen.Color.A / 255f);
 			}
-			element["stroke-width"] = pen.Width;
+			// GDI+ draws a pen of width 0 one pixel wide.
+			float width = pen.Width == 0 ? 1 : pen.Width;
+			element["stroke-width"] = width;
 			if (pen.DashStyle != DashStyle.Solid)
 			{
 				var dashes = new StringBuilder();
 				foreach (float dash in pen.DashPattern)
 				{
-					dashes.Append(dashes.Length > 0 ? " " : "").Append(Number(dash * pen.Width));
+					dashes.Append(dashes.Length > 0 ? " " : "").Append(Number(dash * width));
 				}
 				element["stroke-dasharray"] = dashes.ToString();
 			}
