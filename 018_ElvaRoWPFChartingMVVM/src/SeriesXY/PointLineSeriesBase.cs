@@ -31,13 +31,14 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		internal bool m_bCancelRendering;
 		internal float m_fScrollModeShiftError;
 		internal PointFloat m_pointTextureTopLeft;
-		internal double m_dLinePreviousUpdateLastPointX = double.MinValue;
+		// The line's resume state is the first commit's m_dLastDrawnX / m_iLastDrawnIndex, which FreeDrawData resets.
+		internal double m_dLinePreviousUpdateLastPointX { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }
 		internal double m_dPointsPreviousUpdateLastPointX = double.MinValue;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconLine;
 		internal global::ElvaRo.RenderingEngine.DrawData m_ddLegendIconPoint;
 		internal int m_iLineLastRangeSeekStartPointIndex0;
 		internal int m_iLineLastRangeSeekStartPointIndex1;
-		internal int m_iLinePreviousUpdateLastSampleIndex = -1;
+		internal int m_iLinePreviousUpdateLastSampleIndex { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }
 		internal int m_iPointsLastRangeSeekStartPointIndex0;
 		internal int m_iPointsLastRangeSeekStartPointIndex1;
 		internal int m_iPointsPreviousUpdateLastSampleIndex = -1;
@@ -117,7 +118,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
 		[NonSerialized]
 		internal int m_iDrawnPointCount;
 		[NonSerialized]
-		internal double m_dLastDrawnX;
+		internal double m_dLastDrawnX = double.MinValue;
 		[NonSerialized]
 		internal int m_iSeriesEventMarkerCount;
 		[NonSerialized]

@@ -31,7 +31,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		internal int m_iPreparedIndex;
 		internal bool m_isMouseHighlighted;
 		internal bool rbikn;
-		internal int rbneh;
+		internal int rbneh { get { return m_iLastDrawnIndex; } set { m_iLastDrawnIndex = value; } }	// the line's resume index: the first commit's m_iLastDrawnIndex, which FreeDrawData resets
 		internal bool rbneo;
 		internal double rbntv;
 		internal double rbntx;
@@ -57,7 +57,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnuj;	// m_ddPoints
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnek;	// m_ddLegendIconLine
 		[NonSerialized] internal global::ElvaRo.RenderingEngine.DrawData rbnum;	// m_ddLegendIconPoint
-		[NonSerialized] internal double rbnuo;	// m_dLinePreviousUpdateLastPointX
+		internal double rbnuo { get { return m_dLastDrawnX; } set { m_dLastDrawnX = value; } }	// m_dLinePreviousUpdateLastPointX: the first commit's m_dLastDrawnX, which FreeDrawData resets
 		[NonSerialized] internal double rbntw;	// m_dLineXAxisMaxPreviousRound
 		[NonSerialized] internal float rbnep;	// m_fLinePreviousUpdateCoordX
 		[NonSerialized] internal float rbnuq;	// m_fScrollModeShiftError
@@ -119,7 +119,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 		[NonSerialized]
 		internal int m_iDrawnPointCount;
 		[NonSerialized]
-		internal double m_dLastDrawnX;
+		internal double m_dLastDrawnX = double.MinValue;
 		[NonSerialized]
 		internal int m_iSeriesEventMarkerCount;
 		[NonSerialized]
