@@ -64,7 +64,7 @@ namespace ElvaRo.WinForms.Charting.Tests
 		public void XY_SaveToStream_Svg_DrawsTheLineAtItsPoints()
 		{
 			// Behind the licence gate the SVG export runs the chart's GDI frame on the Direct3D 9
-			// stand-in's device: the point-line series is a polyline through its points' pixels.
+			// stand-in's device: the point-line and the sample series are polylines through their points' pixels.
 			using (Form form = new Form { ClientSize = new Size(600, 400) })
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
 			{
@@ -76,6 +76,10 @@ namespace ElvaRo.WinForms.Charting.Tests
 				view.YAxes[0].SetRange(0, 10);
 				SeriesPoint[] points = { new SeriesPoint(1, 1), new SeriesPoint(5, 9), new SeriesPoint(9, 2) };
 				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = points });
+				SampleDataSeries sampled = new SampleDataSeries(view, view.XAxes[0], view.YAxes[0]) { SamplingFrequency = 1, FirstSampleTimeStamp = 2 };
+				sampled.AddSamples(new double[] { 3, 7, 4, 8 }, false);
+				view.SampleDataSeries.Add(sampled);
+				SeriesPoint[] samples = { new SeriesPoint(2, 3), new SeriesPoint(3, 7), new SeriesPoint(4, 4), new SeriesPoint(5, 8) };
 				form.Show();
 				Application.DoEvents();
 
@@ -92,11 +96,12 @@ namespace ElvaRo.WinForms.Charting.Tests
 					polylines.Add(Array.ConvertAll(((string)polyline.Attribute("points")).Split(' '), pair =>
 						new PointF(float.Parse(pair.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(pair.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture))));
 				}
-				Assert.Contains(polylines, line => line.Length == points.Length && Array.TrueForAll(points, p =>
-				{
-					PointF drawn = line[Array.IndexOf(points, p)];
-					return Math.Abs(drawn.X - view.XAxes[0].ValueToCoord(p.X)) <= 1 && Math.Abs(drawn.Y - view.YAxes[0].ValueToCoord(p.Y)) <= 1;
-				}));
+				foreach (SeriesPoint[] series in new[] { points, samples })
+					Assert.Contains(polylines, line => line.Length == series.Length && Array.TrueForAll(series, p =>
+					{
+						PointF drawn = line[Array.IndexOf(series, p)];
+						return Math.Abs(drawn.X - view.XAxes[0].ValueToCoord(p.X)) <= 1 && Math.Abs(drawn.Y - view.YAxes[0].ValueToCoord(p.Y)) <= 1;
+					}));
 			}
 		}
 
