@@ -267,15 +267,14 @@ namespace ElvaRo.SvgNet
 		}
 
 		/// <summary>
-		/// Draws the text with its layout box's top left corner at the point, as GDI+ does; the
-		/// SVG text is placed on its baseline, the font's ascent below that corner.
+		/// Draws the text with its baseline at the point, as SVG places text: the devices' SVG
+		/// calls add the font's ascent to the point themselves where the top is meant.
 		/// </summary>
 		public void DrawString(string text, Font font, Brush brush, PointF point, StringFormat format)
 		{
 			float size = FontPixels(font);
 			FontFamily family = font.FontFamily;
-			float ascent = size * family.GetCellAscent(font.Style) / family.GetEmHeight(font.Style);
-			var element = new SvgTextElement(text, point.X, point.Y + ascent);
+			var element = new SvgTextElement(text, point.X, point.Y);
 			var style = new StringBuilder();
 			style.Append("font-family:").Append(family.Name).Append(";font-size:").Append(Number(size)).Append("px");
 			if (font.Bold)
@@ -445,13 +444,15 @@ namespace ElvaRo.SvgNet
 			{
 				element["stroke-opacity"] = Number(pen.Color.A / 255f);
 			}
-			element["stroke-width"] = pen.Width;
+			// GDI+ draws a pen of width 0 one pixel wide.
+			float width = pen.Width == 0 ? 1 : pen.Width;
+			element["stroke-width"] = width;
 			if (pen.DashStyle != DashStyle.Solid)
 			{
 				var dashes = new StringBuilder();
 				foreach (float dash in pen.DashPattern)
 				{
-					dashes.Append(dashes.Length > 0 ? " " : "").Append(Number(dash * pen.Width));
+					dashes.Append(dashes.Length > 0 ? " " : "").Append(Number(dash * width));
 				}
 				element["stroke-dasharray"] = dashes.ToString();
 			}
