@@ -2308,12 +2308,28 @@ using LineJointMitering = ElvaRo.RenderingDefinitions.LineJointMitering;
 
         public RectangleRD MeasureStringTight(string text, SharedFont font)
         {
-            return m_Device.dyclq(text, font);
+            return MeasureString(text, font);
         }
 
         public RectangleRD MeasureString(string text, SharedFont font)
         {
-            return m_Device.dyclq(text, font);
+            // Measured on the device's graphics directly: the device's dyclq hands an SVG target to
+            // the chart's engine, which is this one once the round views have swapped to it.
+            if (text == null || text.Length <= 0)
+                return new RectangleRD(0, 0, 0, 0);
+            using (Font f = ElvaRo.WinForms.Charting.ChartExtensions.ToFont(font))
+            using (StringFormat format = (StringFormat)StringFormat.GenericTypographic.Clone())
+            {
+                format.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+                SizeF size;
+                if (m_Device.hjsyz != null)
+                    size = m_Device.hjsyz.MeasureString(text, f, new PointF(0, 0), format);
+                else if (m_Device.hjsza != null)
+                    size = m_Device.hjsza.MeasureString(text, f, new PointF(0, 0), format);
+                else
+                    return m_Device.dyclq(text, font);
+                return new RectangleRD(0, 0, size.Width, size.Height);
+            }
         }
 
         public bool MeshIntersects(object mesh, ref Ray ray, out float distance)
