@@ -40,10 +40,24 @@ namespace ElvaRo.WinForms.Charting
         internal int MessageSize;
 
         [DllImport("user32.dll", EntryPoint = "RegisterTouchWindow", SetLastError = true)]
-        private static extern bool ibiez(IntPtr hWnd, uint ulFlags);
+        private static extern bool RegisterTouchWindowNative(IntPtr hWnd, uint ulFlags);
 
         [DllImport("user32.dll", EntryPoint = "UnregisterTouchWindow", SetLastError = true)]
-        private static extern bool ibifa(IntPtr hWnd);
+        private static extern bool UnregisterTouchWindowNative(IntPtr hWnd);
+
+        // The view switch (LanneRen.2 ibign) calls these before it sizes the new view; a user32 without the touch calls (Mono's)
+        // leaves the window unregistered instead of throwing past that step.
+        private static bool ibiez(IntPtr hWnd, uint ulFlags)
+        {
+            try { return RegisterTouchWindowNative(hWnd, ulFlags); }
+            catch (TypeLoadException) { return false; }
+        }
+
+        private static bool ibifa(IntPtr hWnd)
+        {
+            try { return UnregisterTouchWindowNative(hWnd); }
+            catch (TypeLoadException) { return false; }
+        }
 
         [DllImport("user32.dll", EntryPoint = "GetTouchInputInfo", SetLastError = true)]
         private static extern bool ibifb(IntPtr hTouchInput, int cInputs, [In, Out] global::gtayp[] pInputs, int cbSize);
