@@ -133,9 +133,10 @@ namespace ElvaRo.WinForms.Charting.Axes
 		[NonSerialized]
 		internal double m_dAxisDiameter;
 		/// <summary>
-		/// Grid diameter in pixels (joined from 016's AxisRoundBase; the polar axis lays its grid and ticks out by it).
+		/// Grid diameter in pixels (016's AxisRoundBase name, where the views set it; the axis circle, grid and ticks read it as
+		/// m_dAxisDiameter, one state).
 		/// </summary>
-		internal double m_dGridDiameterMax;
+		internal double m_dGridDiameterMax { get { return m_dAxisDiameter; } set { m_dAxisDiameter = value; } }
 		internal int m_iMarginOuter = 5;		
 		internal AngularUnits m_angularUnitDisplay;
 		[NonSerialized]
