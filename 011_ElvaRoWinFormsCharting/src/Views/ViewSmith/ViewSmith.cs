@@ -138,12 +138,24 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 			{
 				m_Axis.FreeDrawData();
 			}
+			base.FreeDrawData();
 		}
 
-		/// <summary>Drops the draw data so that the next frame rebuilds it.</summary>
+		/// <summary>Drops the axis and series draw data so that the next frame rebuilds it (016 FreeAllSeriesDrawData; the base
+		/// FreeDrawData calls this).</summary>
 		internal override void InvalidateDrawData(bool bAll = false)
 		{
-			FreeDrawData();
+			if (m_Axis != null)
+			{
+				m_Axis.FreeDrawData();
+			}
+			if (m_listSmithLineSeries != null)
+			{
+				foreach (SeriesBaseRound series in m_listSmithLineSeries)
+				{
+					series.FreeDrawData();
+				}
+			}
 		}
 
 		/// <summary>Attaches this view and its child objects to the owner.</summary>
