@@ -1834,6 +1834,15 @@ namespace ElvaRo.WinForms.Charting
 							halfMaxWidth = halfWidth;
 						}
 					}
+					// The clip rectangle is in the frame's coordinates: it is set before the text's own rotation and offset.
+					if (this.m_clipRect.IsEmpty)
+					{
+						this.hjsza.ResetClip();
+					}
+					else
+					{
+						this.hjsza.SetClip(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
+					}
 					for (int k = 0; k < lines.Length; k++)
 					{
 						RectangleRD lineBounds = this.dyclq(lines[k], fontCopy);
@@ -1841,14 +1850,6 @@ namespace ElvaRo.WinForms.Charting
 						this.hjsza.RotateTransform((float)(-angle));
 						point.X = -halfMaxWidth;
 						this.hjsza.TranslateTransform(position.X + alignOffsetX, position.Y + alignOffsetY, MatrixOrder.Append);
-						if (this.m_clipRect.IsEmpty)
-						{
-							this.hjsza.ResetClip();
-						}
-						else
-						{
-							this.hjsza.SetClip(new RectangleF(this.m_clipRect.X, this.m_clipRect.Y, this.m_clipRect.Width, this.m_clipRect.Height));
-						}
 						this.hjsza.DrawString(lines[k], drawFont, brush, point, stringFormat);
 						point.Y += lineBounds.Height * 96f / 72f;
 					}
