@@ -251,5 +251,46 @@ namespace ElvaRo.WinForms.Charting.Tests
 				Assert.Equal(4, view.Values.Count);
 			}
 		}
+
+		[Fact]
+		public void Polar_SaveToStream_Svg_DrawsTheSeriesAtItsPoints()
+		{
+			// As the example's form: the polar view is picked once the chart is on the sized form; the SVG
+			// export swaps to the GDI engine, and the series is a polyline through its points' pixels.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				SetLicensed(chart);
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				chart.ActiveView = ActiveView.ViewPolar;
+				var view = chart.ViewPolar;
+				PolarSeriesPoint[] points = { new PolarSeriesPoint(0, 5), new PolarSeriesPoint(90, 8), new PolarSeriesPoint(200, 3) };
+				view.PointLineSeries.Add(new PointLineSeriesPolar(view, view.Axes[0]) { Points = points });
+				form.Show();
+				Application.DoEvents();
+
+				System.Xml.Linq.XDocument document;
+				using (MemoryStream stream = new MemoryStream())
+				{
+					Assert.True(chart.SaveToStream(stream, TargetImageFormat.Svg));
+					document = System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(stream.ToArray()));
+				}
+				// The view took the form's size: amplitude 5 at 0° and 8 at 90° lie far apart.
+				PointFloat first = view.Axes[0].ValueToCoord(points[0], false), second = view.Axes[0].ValueToCoord(points[1], false);
+				Assert.True(first.X - second.X > 50 && first.Y - second.Y > 50);
+				Assert.Contains(document.Descendants("{http://www.w3.org/2000/svg}polyline"), polyline =>
+				{
+					string[] pairs = ((string)polyline.Attribute("points")).Split(' ');
+					return pairs.Length == points.Length && Array.TrueForAll(points, p =>
+					{
+						string[] xy = pairs[Array.IndexOf(points, p)].Split(',');
+						PointFloat pixel = view.Axes[0].ValueToCoord(p, false);
+						return Math.Abs(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture) - pixel.X) <= 1
+							&& Math.Abs(float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture) - pixel.Y) <= 1;
+					});
+				});
+			}
+		}
 	}
 }
