@@ -138,6 +138,7 @@ namespace WinFormsChartExample
             PolarSeriesPoint[] points = new PolarSeriesPoint[73];
             for (int i = 0; i < points.Length; i++)
                 points[i] = new PolarSeriesPoint(i * 5, 50 + 40 * Math.Sin(i * 5 * Math.PI / 90));
+            view.Axes[0].MaxAmplitude = 100;
             view.PointLineSeries.Add(new PointLineSeriesPolar(view, view.Axes[0]) { Points = points });
         }
 
