@@ -297,11 +297,11 @@ namespace ElvaRo.WinForms.Charting.Maps
                         // and without being written to the cache again.
                         if (ReadCacheAvailability(tile.m_timeStampFetch, tile))
                         {
-                            m_tileLayer.m_iCacheFetchCount++;
                             TileLoadEventArgs args = new TileLoadEventArgs();
                             args.m_bSaveToCache = false;
                             args.m_tile = tile;
                             t_LoadComplete(this, args);
+                            m_tileLayer.m_iCacheFetchCount++;
                             continue;
                         }
 
