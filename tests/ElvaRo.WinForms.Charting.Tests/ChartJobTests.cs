@@ -49,7 +49,7 @@ namespace ElvaRo.WinForms.Charting.Tests
 		/// The chart's licence result as a valid licence gives it (no key: the test sets it itself):
 		/// a licence of positive status, every feature number set, error level 0.
 		/// </summary>
-		internal static void SetLicensed(LightningChart chart)
+		public static void SetLicensed(LightningChart chart)
 		{
 			ElvaRo.Licensing.CustomLicense license = (ElvaRo.Licensing.CustomLicense)Activator.CreateInstance(typeof(ElvaRo.Licensing.CustomLicense), true);
 			typeof(ElvaRo.Licensing.CustomLicense).GetProperty("Status").SetValue(license, 1);
@@ -64,7 +64,8 @@ namespace ElvaRo.WinForms.Charting.Tests
 		public void XY_SaveToStream_Svg_DrawsTheLineAtItsPoints()
 		{
 			// Behind the licence gate the SVG export runs the chart's GDI frame on the Direct3D 9
-			// stand-in's device: the point-line and the sample series are polylines through their points' pixels.
+			// stand-in's device, also after a second frame: the point-line and the sample series are
+			// polylines through their points' pixels.
 			using (Form form = new Form { ClientSize = new Size(600, 400) })
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
 			{
@@ -74,13 +75,20 @@ namespace ElvaRo.WinForms.Charting.Tests
 				ViewXY view = chart.ViewXY;
 				view.XAxes[0].SetRange(0, 10);
 				view.YAxes[0].SetRange(0, 10);
-				SeriesPoint[] points = { new SeriesPoint(1, 1), new SeriesPoint(5, 9), new SeriesPoint(9, 2) };
+				SeriesPoint[] points = new SeriesPoint[21];
+				for (int i = 0; i < points.Length; i++)
+					points[i] = new SeriesPoint(i / 2.0, 5 + 4 * Math.Sin(i / 3.0));
 				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = points });
 				SampleDataSeries sampled = new SampleDataSeries(view, view.XAxes[0], view.YAxes[0]) { SamplingFrequency = 1, FirstSampleTimeStamp = 2 };
 				sampled.AddSamples(new double[] { 3, 7, 4, 8 }, false);
 				view.SampleDataSeries.Add(sampled);
 				SeriesPoint[] samples = { new SeriesPoint(2, 3), new SeriesPoint(3, 7), new SeriesPoint(4, 4), new SeriesPoint(5, 8) };
 				form.Show();
+				Application.DoEvents();
+				// A resize and back: the Direct3D frame draws again before the export.
+				form.ClientSize = new Size(640, 400);
+				Application.DoEvents();
+				form.ClientSize = new Size(600, 400);
 				Application.DoEvents();
 
 				string svg;

@@ -64,5 +64,43 @@ namespace ElvaRo.WinForms.Charting.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void TileCacheWriter_WritesEachTileOfItsAreaUnderTheCacheNames()
+		{
+			// With its key, the writer asks the HERE aerial server (the test's App.config points it at
+			// the tile server stand-in on 127.0.0.1:8766) for the four zoom-1 tiles of the box and writes
+			// each to <folder>\HERE\Satellite\<zoom>\_tilecache_<y>_<x>.png, where the disk cache reads.
+			string tiles = Path.Combine(Path.GetTempPath(), "tileserver-" + Guid.NewGuid().ToString("N"));
+			string cache = Path.Combine(Path.GetTempPath(), "tilecache-" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				for (int x = 0; x < 2; x++)
+				{
+					Directory.CreateDirectory(Path.Combine(tiles, "satellite.day", "1", x.ToString()));
+					for (int y = 0; y < 2; y++)
+						using (Bitmap tile = new Bitmap(16, 16))
+							tile.Save(Path.Combine(tiles, "satellite.day", "1", x.ToString(), y + ".png"), ImageFormat.Png);
+				}
+				string[] written = { "_tilecache_0_0.png", "_tilecache_1_0.png", "_tilecache_0_1.png", "_tilecache_1_1.png" };
+				using (TileServer.TileServer server = new TileServer.TileServer(tiles, 8766))
+				{
+					server.Start();
+					TileCacheWriter writer = new TileCacheWriter(cache) { HEREApiKey = "key" };
+					Assert.True(writer.StartWriting(-10, 10, -10, 10, 1, 1, TileLayer.LayerType.Satellite));
+					DateTime end = DateTime.Now.AddSeconds(10);
+					while (!Array.TrueForAll(written, name => File.Exists(Path.Combine(cache, "HERE", "Satellite", "1", name))) && DateTime.Now < end)
+						System.Threading.Thread.Sleep(50);
+					writer.StopWriting();
+				}
+				Assert.All(written, name => Assert.True(File.Exists(Path.Combine(cache, "HERE", "Satellite", "1", name)), name));
+			}
+			finally
+			{
+				Directory.Delete(tiles, true);
+				if (Directory.Exists(cache))
+					Directory.Delete(cache, true);
+			}
+		}
 	}
 }

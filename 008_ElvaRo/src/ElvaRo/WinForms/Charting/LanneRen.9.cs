@@ -473,7 +473,7 @@ namespace ElvaRo.WinForms.Charting
                     barGroups[groupIndex].FirstIndex = MathRoutines.RoundToInt(axisY.faozf(barGroups[groupIndex].Position));
                 }
             }
-            else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndexFitWidth)
+            else if (m_viewXY.m_barViewOptions.m_enumGrouping == BarsGrouping.ByIndex)
             {
                 if (groupCount > 0)
                 {

@@ -466,7 +466,6 @@ namespace ElvaRo.WinForms.Charting
                 mPreview.Close();
                 mPreview = null;
             }
-            GC_Temp.Dispose();
             GC_Temp = null;
             m_chart.lmtch = null;
         }

@@ -484,12 +484,12 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (layerType == TileLayer.LayerType.Background)
             {
                 strUri = String.Format(TileServerUrl("HEREBaseTileServerUrl", "https://{0}.base.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/normal.day/{1}/{2}/{3}/512/png8?apiKey={4}",
-                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, cacheWriter.m_strHEREApiKey);
             }
             else if (layerType == TileLayer.LayerType.Satellite)
             {
                 strUri = String.Format(TileServerUrl("HEREAerialTileServerUrl", "https://{0}.aerial.maps.ls.hereapi.com/") + "maptile/2.1/maptile/newest/satellite.day/{1}/{2}/{3}/512/png8?apiKey={4}",
-                    server, m_iZoomLevel, m_iTileX, m_iTileY, m_tileLayer.m_strHEREApiKey);
+                    server, m_iZoomLevel, m_iTileX, m_iTileY, cacheWriter.m_strHEREApiKey);
             }
             return strUri;
         }

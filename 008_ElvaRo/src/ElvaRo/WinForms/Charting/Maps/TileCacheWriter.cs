@@ -33,6 +33,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             m_listRequestedTiles = new List<Tile>(1000);
             m_iTimeOut = 1000;
             m_iServerNumber = 1;
+            m_strHEREApiKey = "";
 
             m_dLonMin = -180;
             m_dLonMax = 180;
@@ -99,6 +100,9 @@ namespace ElvaRo.WinForms.Charting.Maps
         internal int m_iServerNumber = 1;
 
         [NonSerialized]
+        internal string m_strHEREApiKey = "";
+
+        [NonSerialized]
         private double m_dLonMin = -180;
 
         [NonSerialized]
@@ -132,6 +136,16 @@ namespace ElvaRo.WinForms.Charting.Maps
 
         [Description("The delegate to use for handlers that receive the TileFetchProgress event.")]
         public delegate void TileFetchProgressEventHandler(object sender, TileFetchProgressEventArgs e);
+
+        /// <summary>
+        /// Gets or sets ApiKey from HERE map provider.
+        /// </summary>
+        [Description("Gets or sets ApiKey from HERE map provider.")]
+        public string HEREApiKey
+        {
+            get { return m_strHEREApiKey; }
+            set { m_strHEREApiKey = value; }
+        }
 
         public TileCacheWriter()
         {

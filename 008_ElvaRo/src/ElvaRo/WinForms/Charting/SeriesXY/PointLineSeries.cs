@@ -1435,6 +1435,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             base.FreeDrawData(preserveCache);
             m_iShowFromPointIndex_XMinIndex = 0;
             m_iShowFromPointIndex_XMinIndexSecond = 0;
+            m_iVisibleRangeStartIndex = 0;
+            m_iVisibleRangeStartIndexSecond = 0;
             m_iShowFromPointIndex = -1;
             m_dDrawFromMinValue = 0;
             m_dDrawFromXMinSecondIndex = double.MinValue;
