@@ -388,9 +388,9 @@ namespace ElvaRo.WinForms.Trader
                 _secondaryAnnotation.TextStyle.Font = new Font(_secondaryAnnotation.TextStyle.Font.Name, 17);
                 _secondaryAnnotation.Text = "";
                 _viewXY.Annotations.Add(_secondaryAnnotation);
-                // With TopOnly placement both X axes stack at the top; titles are hidden on all of
-                // them.
-                _viewXY.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.TopOnly;
+                // Both X axes stack at the bottom, where the time scale rows are drawn below the
+                // graph; titles are hidden on all of them.
+                _viewXY.AxisLayout.XAxisAutoPlacement = XAxisAutoPlacement.AllBottom;
                 foreach (AxisX axis in _viewXY.XAxes)
                 {
                     axis.Title.Visible = false;

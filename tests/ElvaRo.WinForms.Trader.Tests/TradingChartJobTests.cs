@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ElvaRo.WinForms.Charting;
 using ElvaRo.WinForms.Trader;
 using ElvaRo.WinForms.Trader.DrawingTools;
@@ -219,6 +220,18 @@ namespace ElvaRo.WinForms.Trader.Tests
                 // 30 daily bars at their dates on the time axis: the width is taken per bar, not per second.
                 chart.SetData(Bars(new DateTime(2020, 1, 1), 30));
                 Assert.InRange(chart._stockSeries.ItemWidth, 5, 10);
+
+                // Behind the chart's licence gate, the SVG export draws the day labels below the price
+                // graph, inside the picture; each label's group places it with matrix(1 0 0 1 x y).
+                ElvaRo.WinForms.Charting.Tests.ChartJobTests.SetLicensed(chart.GetInternalChart());
+                using (var stream = new MemoryStream())
+                {
+                    Assert.True(chart.SaveToStream(stream, TargetImageFormat.Svg, 800, 500));
+                    var svg = System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(stream.ToArray()));
+                    var label = svg.Descendants("{http://www.w3.org/2000/svg}text").Single(t => t.Value == "15");
+                    string[] matrix = ((string)label.Parent.Attribute("transform")).TrimEnd(')').Split(' ');
+                    Assert.InRange(double.Parse(matrix[5], System.Globalization.CultureInfo.InvariantCulture), 250, 500);
+                }
             }
         }
 

@@ -21,7 +21,6 @@ namespace ElvaRo.WinForms.Charting
         AllTop,
         BottomThenTop,
         TopThenBottom,
-        Explicit,
-        TopOnly = AllTop
+        Explicit
     }
 }
