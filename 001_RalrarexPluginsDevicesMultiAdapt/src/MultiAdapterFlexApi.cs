@@ -391,6 +391,8 @@ public class MultiAdapterFlexApi : IFlexApi, ICanPowerCycleDevice, ICanRecoverDe
                     await DisposeAsync();
                     throw new InvalidOperationException("Error during initialization of " + product.Name);
                 }
+
+                throw;
             }
         });
     }
