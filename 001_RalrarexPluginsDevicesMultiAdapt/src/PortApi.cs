@@ -101,7 +101,7 @@ namespace Ralrarex.Plugins.Devices.MultiAdapter
                     if (_lastWrittenPdo == null || !data.SequenceEqual(_lastWrittenPdo))
                     {
                         _api.SMI_PDOut(0, true, data);
-                        _lastWrittenPdo = data;
+                        _lastWrittenPdo = data.ToArray();
                     }
                 }
                 catch (SmiException ex)
