@@ -57,6 +57,7 @@ namespace CyreNia.Behaviour
             numericUpDown.PreviewTextInput -= OnPreviewTextInput;
             numericUpDown.PreviewKeyDown -= OnPreviewKeyDown;
             numericUpDown.Unloaded -= OnUnloaded;
+            numericUpDown.Loaded -= OnLoaded;
 
             // Looked up before the enabled check so that disabling also removes the value
             // listener.
@@ -81,7 +82,27 @@ namespace CyreNia.Behaviour
             numericUpDown.PreviewTextInput += OnPreviewTextInput;
             numericUpDown.PreviewKeyDown += OnPreviewKeyDown;
             // Unloaded is hooked so the value listener is dropped when the editor leaves the tree;
-            // an editor that is loaded again is not hooked back up unless IsEnabled is set again.
+            // Loaded hooks an editor that is loaded again back up.
+            numericUpDown.Unloaded += OnUnloaded;
+            numericUpDown.Loaded += OnLoaded;
+            value.AddValueChanged(numericUpDown, OnValueChanged);
+        }
+
+        // The handlers are put back on when the editor is loaded again.
+        private static void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var numericUpDown = (Control)sender;
+            var value = ValueDescriptor(numericUpDown);
+
+            if (value == null) return;
+
+            numericUpDown.PreviewTextInput -= OnPreviewTextInput;
+            numericUpDown.PreviewKeyDown -= OnPreviewKeyDown;
+            numericUpDown.Unloaded -= OnUnloaded;
+            value.RemoveValueChanged(numericUpDown, OnValueChanged);
+
+            numericUpDown.PreviewTextInput += OnPreviewTextInput;
+            numericUpDown.PreviewKeyDown += OnPreviewKeyDown;
             numericUpDown.Unloaded += OnUnloaded;
             value.AddValueChanged(numericUpDown, OnValueChanged);
         }
