@@ -206,7 +206,7 @@ namespace CyreNia.Model {
         public double HomingSpeed {
             get => homingSpeed;
             set {
-                var multiple = Math.Abs(axisProperties.PositionMultiple);
+                var multiple = Multiple;
                 value = Math.Max(value, 2000.0 / multiple);
                 value = Math.Min(value, 500000.0 / multiple);
                 Set(ref homingSpeed, value);
