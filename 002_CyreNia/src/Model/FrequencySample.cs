@@ -36,8 +36,9 @@ namespace CyreNia.Model {
       this.frequency = frequency;
       interval = 1000.0 / frequency;
       // Picks the largest candidate i with 1000 / i >= 100, so i is at most 10. At 50 Hz the
-      // candidates are 1..10, giving 10.
-      markerInterval = MarkerIntervals(frequency).Last(i => 1000.0 / i >= 100);
+      // candidates are 1..10, giving 10. If no candidate fits, the smallest candidate is taken.
+      var intervals = MarkerIntervals(frequency);
+      markerInterval = intervals.Where(i => 1000.0 / i >= 100).DefaultIfEmpty(intervals.First()).Last();
     }
 
     public FrequencySample(FrequencySample fs) : base(fs) {
