@@ -62,7 +62,7 @@ namespace CyreNia.Model
 
             // Frequency must match exactly, while sample values are compared through
             // Utilities.AboutEqual.
-            if (!Frequency.Equals(other.Frequency))
+            if (!Frequency.Equals(other.Frequency) || YValues.Length != other.YValues.Length)
             {
                 return false;
             }
@@ -711,7 +711,7 @@ namespace CyreNia.Model
                 // Keeps every MarkerInterval-th imported value starting at index 0; with
                 // MarkerInterval 4 and 10 values, indices 0, 4 and 8 survive, giving 3 values.
                 this.RecordedSample.YValues = Fis.YValues.Where((x, i) => i % Fis.MarkerInterval == 0).ToList();
-                this.RecordedSample.Interval = Fis.MarkerInterval;
+                this.RecordedSample.Interval = 1000d * Fis.MarkerInterval / Fis.Frequency;
                 // The thinned series has proportionally fewer points per second; 100 Hz with
                 // MarkerInterval 4 gives 25 Hz.
                 this.RecordedSample.Frequency = Fis.Frequency / Fis.MarkerInterval;
