@@ -60,7 +60,7 @@ namespace CyreNia.Model
             }
 
             // Check if keys and values are equal
-            if (this.Profiles.Except(other.Profiles).Any())
+            if (this.Profiles.Except(other.Profiles).Any() || other.Profiles.Except(this.Profiles).Any())
             {
                 return false;
             }
