@@ -133,6 +133,13 @@ namespace CyreNia.Services
 
 			if (connection != null)
 			{
+				// An axis moving to another motor lets go of its old motor and connection first.
+				if (axis.HasConnectionInfo)
+				{
+					Disconnect(axis, broadcast: false);
+					GetConnection(axis.SerialNo)?.RemoveAxis();
+				}
+
 				connection.AddAxis(axis);
 				axis.SerialNo = serialNo;
 
