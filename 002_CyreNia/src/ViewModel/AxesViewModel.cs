@@ -45,8 +45,7 @@ namespace CyreNia.ViewModel
             if (cService is INotifyPropertyChanged notify)
                 notify.PropertyChanged += ConnectionService_PropertyChanged;
             Messenger.Default.Register<ConnectionsChangedMessage>(this, ConnectionsChanged);
-            // Load reads dataService.SelectedProject without a null check, so a project must
-            // already be selected when this view model is built.
+            // Load leaves the tree empty when no project is selected.
             Load();
         }
 
@@ -299,8 +298,10 @@ namespace CyreNia.ViewModel
         private void Load()
         {
             selectedProject = dataService.SelectedProject;
-            selectedProject.Axes.CollectionChanged += Axes_CollectionChanged;
             ati = new ObservableCollection<AxisTreeItem>();
+            if (selectedProject == null)
+                return;
+            selectedProject.Axes.CollectionChanged += Axes_CollectionChanged;
             foreach (Axis a in selectedProject.Axes)
             {
                 a.PropertyChanged += Axis_PropertyChanged;
