@@ -119,6 +119,14 @@ namespace CyreNia.ViewModel
         /// </summary>
         public void LoadShow(Show show)
         {
+            // detach from the motor of the previously loaded show
+            if (this.selectedShow != null && this.selectedShow.Profiles.Count > 0 && this.selectedShow.Profiles[0].Axis.Motor != null)
+            {
+                this.selectedShow.Profiles[0].Axis.Motor.receivedStream -= Motor_receivedStream;
+                this.selectedShow.Profiles[0].Axis.Motor.PropertyChanged -= Motor_PropertyChanged;
+            }
+            this.mSubscribed = false;
+
             // store show for messages
             this.selectedShow = show;
 
@@ -176,6 +184,7 @@ namespace CyreNia.ViewModel
                     // do not move the cursor.
                     show.Profiles[0].Axis.Motor.receivedStream += Motor_receivedStream;
                     show.Profiles[0].Axis.Motor.PropertyChanged += Motor_PropertyChanged;
+                    this.mSubscribed = true;
                 }
             }
             else
@@ -1312,6 +1321,7 @@ namespace CyreNia.ViewModel
                 this.selectedShow.Profiles[0].Axis.Motor.receivedStream -= Motor_receivedStream;
                 this.selectedShow.Profiles[0].Axis.Motor.PropertyChanged -= Motor_PropertyChanged;
             }
+            this.mSubscribed = false;
 
             // clear generic sds
             foreach (var sds in chart.ViewXY.SampleDataSeries)
