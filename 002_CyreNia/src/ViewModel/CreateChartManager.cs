@@ -242,8 +242,16 @@ namespace CyreNia.ViewModel
 
             //remove property changed handlers
             selectedProject = null;
-            // Shows are only ever unsubscribed in SelectedShowChanged; clearing the field here
-            // means the next show change skips that unsubscription for the old show's profiles.
+            // Handlers come off the old show's profiles here too, as the next show change will
+            // not see the old show once the field is cleared.
+            if (selectedShow != null)
+            {
+                foreach (Profile p in selectedShow.Profiles)
+                {
+                    p.PropertyChanged -= ProfilePropertyChanged;
+                    p.RecordedSample.PropertyChanged -= ProfilePropertyChanged;
+                }
+            }
             selectedShow = null;
             if (SelectedProfile != null)
             {
