@@ -174,7 +174,7 @@ namespace CyreNia.ViewModel
             {
                 // Maps a time in milliseconds to a sample index, e.g. 250 ms at 10 Hz gives index
                 // 2.
-                int index = (int)(point.X / 1000.0 * editSeries.SamplingFrequency);
+                int index = (int)Math.Round(point.X / 1000.0 * editSeries.SamplingFrequency);
                 if (index >= 0 && index < editSeries.SeriesEventMarkers.Count)
                 {
                     (editSeries.SeriesEventMarkers[index] as RecordedMarker).IsSelected = point.IsSelected;
