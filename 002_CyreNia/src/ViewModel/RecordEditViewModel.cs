@@ -646,7 +646,14 @@ namespace CyreNia.ViewModel
         /// </summary>
         private void Subtract()
         {
-            dataService.RecordedPoints.Subtract(AddSubtractValue);
+            // The shift is already in the points, so it is taken back as well: a shift of 5 leaves
+            // the points 5 below where they were before it.
+            dataService.RecordedPoints.Subtract(appliedShift + AddSubtractValue);
+            dataService.RecordedPoints.UnlockSelectionRange();
+            appliedShift = 0;
+            addSubtractValue = 0;
+            RaisePropertyChanged("AddSubtractValue");
+            RaiseEnabled();
         }
 
         /// <summary>
