@@ -484,7 +484,11 @@ namespace CyreNia.ViewModel
                 {
                     profile.Axis.Motor.CML.SwitchOffAnalogControl();
                     profile.Axis.Motor.CML.SwithOffJoystickControl();
+                    profile.Axis.Motor.receivedStream -= Motor_receivedStream;
                 }
+
+                profile.Fis.Show = show[0];
+                profile.Fis.ShowMarkers = show[1];
 
                 profile.Axis.AxisProperties.PropertyChanged -= AxisProperties_PropertyChanged;
             }
