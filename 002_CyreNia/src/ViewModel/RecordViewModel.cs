@@ -614,6 +614,17 @@ namespace CyreNia.ViewModel
         {
             // Stop does nothing unless a take is playing, so cleanup is harmless when idle.
             Stop();
+            if (isPaused && IsRunning)
+            {
+                mediaService.Stop();
+                foreach (RecordProfileViewModel p in Profiles.Where(x => x.IsSelected))
+                {
+                    p.Stop();
+                }
+                cm.CreateChart.StopRecording();
+                isPaused = false;
+                IsRunning = false;
+            }
             if (Profiles != null)
             {
                 foreach (RecordProfileViewModel p in Profiles)
