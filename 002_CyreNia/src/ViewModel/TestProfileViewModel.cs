@@ -133,6 +133,10 @@ namespace CyreNia.ViewModel
                         break;
                 }
 
+                if (interval == 0)
+                {
+                    return Object.Equals(Profile.SplineSource, SplineGenerationSource.FixedInterval) ? (1000.0 / (Profile.Fis.Interval * Profile.Fis.MarkerInterval)) : Profile.RecordedSample.Frequency;
+                }
                 return 1000.0 / interval;
             }
         }
