@@ -48,6 +48,8 @@ namespace DMS
     {
       bool internetConnection = InternetConnection.IsAvaillable();
       bool notAllJobsExported= false;
+      try
+      {
       if (internetConnection)
       {
         bool failed = false;
@@ -117,6 +119,13 @@ namespace DMS
       {
         dmslib.MyLog.Write(mainData, $"No internet connection!");
         ShowMessage($"{dictionary.Translate("noInternetAccess")}");
+      }
+      }
+      catch (Exception ex) when (!(ex is OperationCanceledException) && !token.IsCancellationRequested)
+      {
+        notAllJobsExported = true;
+        dmslib.MyLog.Write(mainData, $"Exporting jobs error: " + ex.Message);
+        ShowMessage($"{dictionary.Translate("error")}: {ex.Message}");
       }
       // The window closes after 10 s, or 60 s if any job failed. The label counts closeTime-1 down
       // to 0, so 10 shows 9 through 0.
