@@ -567,10 +567,12 @@ namespace BottomHole
             string connectionString = DB.GetConnectionString(ldData.channelList[0].serverIp, mainData);
             DB db = new DB(connectionString, mainData);
 
+            var oldJobList = dbList[selectedDbIndex].jobList;
             // Succeeds only if every selected channel also exists in the new job. Channels keep
             // their old identifier otherwise.
-            if (ReloadDbWithNewJob(ldData, identifier, dbList, selectedDbIndex, out selectedJobIndex))
+            if (ReloadDbWithNewJob(ldData, identifier, dbList, selectedDbIndex, out int newJobIndex))
             {
+                selectedJobIndex = newJobIndex;
                 // The reader thread reads channel fields, so the rename is done under the ldData
                 // lock.
                 lock (ldData)
@@ -586,6 +588,7 @@ namespace BottomHole
                 db.WriteWellParameters(dbList[selectedDbIndex].jobList[selectedJobIndex].identifier, wellParametersOrigin);
                 parametersChanged = true;
             }
+            else dbList[selectedDbIndex].jobList = oldJobList;
         }
         /// <summary>
         /// Reloads the job list and marks the selected channels in the named job. Returns true only
@@ -1022,11 +1025,12 @@ namespace BottomHole
                         if (i < 2)
                         {
                            ChannelType channelInDbList = FindChannelOriginInDbList(channels[i]);
+                           string unitOrigin = channelInDbList != null ? channelInDbList.unitOrigin : channels[i].channelUnitName;
 
                            ChannelListType channel = new ChannelListType
                            {
                                name = dictionary.Translate("BottomHole_Prefix") + " " + GetChannelNameUser(channels, i),
-                               unit = channelInDbList.unitOrigin,
+                               unit = unitOrigin,
 
                            };
                             
@@ -1043,8 +1047,8 @@ namespace BottomHole
                                 unitNameUser = channels[i].unitNameUser,
                                 channelName = channels[i].channelName,
                                 channelNameUser = channels[i].channelNameUser,
-                                channelUnitName = channelInDbList.unitOrigin,
-                                channelUnitNameUser = channelInDbList.unitOrigin,
+                                channelUnitName = unitOrigin,
+                                channelUnitNameUser = unitOrigin,
                                 A0 = 1,
                                 B0 = 0,
                                 A1 = 1,

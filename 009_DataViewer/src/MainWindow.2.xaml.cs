@@ -705,11 +705,12 @@ namespace DataViewer
 
             DB db = new DB(connectionString, mainData);
 
-            // currentJobIndex is overwritten by this call even when it returns false, so after a
-            // failed switch it may be -1 or point at a different job than the one the channels
-            // still name.
-            if (ReloadDbWithNewJob(ldData, identifier, databaseList, currentDbIndex, out currentJobIndex))
+            // After a failed switch the old job list and currentJobIndex are kept, so they still
+            // name the job of the channels.
+            var oldJobList = databaseList[currentDbIndex].jobList;
+            if (ReloadDbWithNewJob(ldData, identifier, databaseList, currentDbIndex, out int newJobIndex))
             {
+                currentJobIndex = newJobIndex;
                 // Channel identifiers and job names are rewritten together under the lock on
                 // ldData.
                 lock (ldData)
@@ -738,6 +739,7 @@ namespace DataViewer
                     }
                 }));
             }
+            else databaseList[currentDbIndex].jobList = oldJobList;
         }
 
         /// <summary>
