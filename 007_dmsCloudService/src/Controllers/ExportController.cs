@@ -118,8 +118,8 @@ namespace dmsCloudService.Controllers
 					{
 						if (exportMonitor.Jobs[identifier].IsCompleted)
 						{
-							// A completed job is removed here and is not added back to Jobs on
-							// this path, unlike a new identifier, which is added at once.
+							// A completed job is removed here and added back to Jobs below
+							// once it has channels to export again.
 							exportMonitor.Jobs.Remove(identifier, out _);
 							identifiersToExport.Add(identifier);
 						}
@@ -168,6 +168,7 @@ namespace dmsCloudService.Controllers
 			// job does not list the same channel twice in ExportChannels.
 			foreach (var channelToExport in channelsToExport)
 			{
+				exportMonitor.Jobs.TryAdd(channelToExport.JobIdentifier, new ExportJobResponse(false, false));
 				if (!exportMonitor.ExportChannels.Any(y => y.JobIdentifier == channelToExport.JobIdentifier
 				                                           && y.UnitConnection == channelToExport.UnitConnection
 				                                           && y.Channel.Name == channelToExport.Channel.Name))
