@@ -102,7 +102,7 @@ namespace dmsCloudService
             {
                 builder.AllowAnyHeader();
                 builder.AllowAnyMethod();
-                builder.AllowAnyOrigin();
+                builder.SetIsOriginAllowed(origin => Uri.TryCreate(origin, UriKind.Absolute, out var uri) && uri.IsLoopback);
             });
 
             // Hubs and controllers are mapped before UseSpa so API paths are not answered with the
