@@ -26,7 +26,7 @@ namespace Arction.WelveLio
         /// <summary>
         /// Get / Set normalized vertices.
         /// </summary>
-        public NormalizedRectCorners3D corners { get { return (NormalizedRectCorners3D)m_entries[StringTable.Get(50136)]; } set { m_entries[StringTable.Get(50138)] = value.ToString(); } }
+        public NormalizedRectCorners3D corners { get { return (NormalizedRectCorners3D)m_entries[StringTable.Get(50136)]; } set { m_entries[StringTable.Get(50138)] = value; } }
         /// <summary>
         /// Get / Set edges drawing style.
         /// </summary>
