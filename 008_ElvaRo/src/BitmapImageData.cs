@@ -45,7 +45,7 @@ internal class BitmapImageData : ImageData
 			Stride = bitmap.Width;
 			bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
 		}
-		int num = Stride * bitmap.Height;
+		int num = bitmapData.Stride * bitmap.Height;
 		byte[] array = new byte[num];
 		if (!forceArgb && bitmap.PixelFormat == PixelFormat.Format8bppIndexed && bitmap.Palette != null && bitmap.Palette.Entries.Length != 0)
 		{
@@ -55,8 +55,8 @@ internal class BitmapImageData : ImageData
 				Palette[i] = gtawl.cwndp(bitmap.Palette.Entries[i]);
 			}
 		}
-		// The locked stride can be wider than the assumed one. The copy length still comes from
-		// the assumed stride, so Stride now describes the row spacing of the copied bytes.
+		// The locked stride can be wider than the assumed one. The copy length comes from
+		// the locked stride, so Stride now describes the row spacing of the copied bytes.
 		Stride = bitmapData.Stride;
 		Marshal.Copy(bitmapData.Scan0, array, 0, num);
 		bitmap.UnlockBits(bitmapData);
@@ -97,14 +97,14 @@ internal class BitmapImageData : ImageData
 		Bitmap bitmap = new Bitmap((int)sizeFloat.Width, (int)sizeFloat.Height, pixelFormat);
 		BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, (int)sizeFloat.Width, (int)sizeFloat.Height), ImageLockMode.WriteOnly, pixelFormat);
 		int num2 = image.ldlhf();
-		// When the source and bitmap strides differ, rows are copied one at a time and each row is
-		// followed by the stride difference as padding.
-		if (num2 != bitmapData.Stride)
+		// When the source and bitmap strides differ, or the image is 16-bit grayscale, rows are
+		// copied one at a time and each row is followed by the stride difference as padding.
+		if (num2 != bitmapData.Stride || pixelFormat == PixelFormat.Format16bppGrayScale)
 		{
 			IntPtr destination = bitmapData.Scan0;
 			byte[] array = image.ldlhe();
 			int num3 = bitmapData.Stride - num2;
-			byte[] array2 = new byte[num3];
+			byte[] array2 = new byte[pixelFormat == PixelFormat.Format16bppGrayScale ? 2 : num3];
 			int num4 = 0;
 			for (int i = 0; i < bitmap.Height; i++)
 			{
@@ -121,8 +121,8 @@ internal class BitmapImageData : ImageData
 							short value = (short)(32000.0 * (double)Math.Sign(num5) * (Math.Pow(2.0, ((num5 & 0x7FFF) >> 10) - 15) * (double)(1f + (float)(num5 & 0x3FF) / 1024f)));
 							array2[0] = (byte)(value >> 8);
 							array2[1] = (byte)(value & 0xFF);
-							Marshal.Copy(array2, 0, destination, num3);
-							destination = new IntPtr(destination.ToInt64() + num3);
+							Marshal.Copy(array2, 0, destination, 2);
+							destination = new IntPtr(destination.ToInt64() + 2);
 							num4 += 2;
 						}
 					}

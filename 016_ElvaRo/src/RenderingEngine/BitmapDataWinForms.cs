@@ -61,9 +61,9 @@ namespace ElvaRo.RenderingEngine
                     data = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadOnly, bitmap.PixelFormat);
                 }
 
-                // The size is computed from the packed stride, before it is replaced by the locked
-                // stride.
-                int size = m_iStride * bitmap.Height;
+                // The size is computed from the locked stride, which can be wider than the packed
+                // one.
+                int size = data.Stride * bitmap.Height;
                 var bytes = new byte[size];
 
                 if (force32bImaging == false && bitmap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
@@ -77,11 +77,8 @@ namespace ElvaRo.RenderingEngine
                     }
                 }
 
-                // The stored stride becomes the GDI+ stride, which can differ from the packed
-                // stride used for the copy size.
+                // The stored stride becomes the GDI+ stride, the row spacing of the copied bytes.
                 m_iStride = data.Stride;
-                // Copies only width*bpp*height bytes, so with padded rows the tail rows are cut
-                // short.
                 Marshal.Copy(data.Scan0, bytes, 0, size);
                 bitmap.UnlockBits(data);
 
@@ -125,15 +122,15 @@ namespace ElvaRo.RenderingEngine
             int iStride = data.GetStride();
 
             // GDI+ rows are padded to 4 bytes, e.g. an 8bpp width of 10 has stride 12, so data is
-            // copied row by row.
-            if (iStride != bitmapData.Stride)
+            // copied row by row; 16-bit grey is always converted row by row.
+            if (iStride != bitmapData.Stride || format == PixelFormat.Format16bppGrayScale)
             { //Align pitch, first go trough not alignmented
                 IntPtr buff = bitmapData.Scan0;
                 byte[] aData = data.GetData(false);
 
                 // iOffset is the padding per row, e.g. 12 - 10 = 2.
                 int iOffset = bitmapData.Stride - iStride;
-                byte[] aOffset = new byte[iOffset];
+                byte[] aOffset = new byte[format == PixelFormat.Format16bppGrayScale ? 2 : iOffset];
                 int aOffsetpos = 0;
 
                 int ioffset = 0;
@@ -156,8 +153,8 @@ namespace ElvaRo.RenderingEngine
 
                                 aOffset[aOffsetpos++] = (byte)((short)fout >> 8);
                                 aOffset[aOffsetpos++] = (byte)((short)fout & 0xff);
-                                Marshal.Copy(aOffset, 0, buff, iOffset);
-                                buff = new IntPtr(buff.ToInt64() + iOffset);
+                                Marshal.Copy(aOffset, 0, buff, 2);
+                                buff = new IntPtr(buff.ToInt64() + 2);
 
                                 ioffset += 2;
                                 aOffsetpos = 0;                                
