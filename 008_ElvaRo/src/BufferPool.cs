@@ -54,7 +54,8 @@ class BufferPool<BufType> where BufType : PoolItem {
 	}
 	/// <summary>
 	/// Drops one reference from every item and disposes those reaching zero, or all of them when
-	/// force is set; the free list and lastIndex reset, so the next Add starts at slot 0.
+	/// force is set; the free list and lastIndex are rebuilt from the surviving items, so the next
+	/// Add takes an empty slot or one past the last surviving item.
 	/// </summary>
 	public int Clear(bool force = false) {
 		int removedCount = 0;
@@ -71,6 +72,14 @@ class BufferPool<BufType> where BufType : PoolItem {
 			}
 			freeIndices.Clear();
 			lastIndex = -1;
+			for (int ix = 0; ix < items.Length; ix++) {
+				if (items[ix] != null)
+					lastIndex = ix;
+			}
+			for (int ix = 0; ix < lastIndex; ix++) {
+				if (items[ix] == null)
+					freeIndices.Add(ix);
+			}
 			Unlock();
 			return removedCount;
 		}
@@ -180,8 +189,8 @@ class BufferPool<BufType> where BufType : PoolItem {
 			return;
 		if (items[ix] == null)
 			return;
-		// Proceeds when the lock is taken, or when it is not but no removal is flagged as running.
-		if (Lock(5) || !isRemoving) {
+		// Proceeds only when the lock is taken.
+		if (Lock(5)) {
 			isRemoving = true;
 			if (items[ix] != null) {
 				items[ix].entryCount--;
