@@ -450,7 +450,8 @@ class MeshNode {
 			foreach (Vector3 item in positions)
 				retTree.positions.Add(item);
 		}
-		retTree.UpdateLocalBuffers(retTree.data);
+		if (retTree.data != null)
+			retTree.UpdateLocalBuffers(retTree.data);
 		retTree.hasTransparency = false;
 		retTree.isModified = false;
 		retTree.isActive = isActive;
