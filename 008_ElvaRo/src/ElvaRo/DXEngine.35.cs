@@ -983,7 +983,7 @@ namespace ElvaRo
                 previousSampler = null;
             }
 
-            context.OutputMerger.SetRenderTargets(renderTargetView);
+            context.OutputMerger.SetRenderTargets(depthStencilView, renderTargetView);
         }
     }
 }

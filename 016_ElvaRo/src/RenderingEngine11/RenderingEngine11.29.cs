@@ -631,8 +631,8 @@ namespace ElvaRo.RenderingEngine11
 				m_context.PixelShader.SetSampler(0, null);
 				m_lastSamplerState = null;
 			}
-			// Only the main render view is bound again, with no depth-stencil view.
-			m_context.OutputMerger.SetRenderTargets(m_renderView);
+			// The main render view is bound again with the depth-stencil view, as in the non-OIT path.
+			m_context.OutputMerger.SetRenderTargets(m_stencilView, m_renderView);
 		}
 	}
 }
