@@ -449,9 +449,9 @@ namespace ElvaRo.RenderingDefinitions
 
 		public static ColorRD operator *(ColorRD c1, double m)
 		{
-			// Each channel is scaled and truncated toward zero; m in 0..1 keeps the result inside
-			// 0..255. For example, 200 * 0.5 gives 100.
-			return new ColorRD((byte)(c1.A * m), (byte)(c1.R * m), (byte)(c1.G * m), (byte)(c1.B * m));
+			// Each channel is scaled, truncated toward zero and kept inside 0..255. For example,
+			// 200 * 0.5 gives 100 and 200 * 2 gives 255.
+			return new ColorRD((byte)Math.Max(0.0, Math.Min(255.0, c1.A * m)), (byte)Math.Max(0.0, Math.Min(255.0, c1.R * m)), (byte)Math.Max(0.0, Math.Min(255.0, c1.G * m)), (byte)Math.Max(0.0, Math.Min(255.0, c1.B * m)));
 		}
 
 		public static ColorRD operator *(double m, ColorRD c1)
@@ -461,8 +461,8 @@ namespace ElvaRo.RenderingDefinitions
 
 		public static ColorRD operator +(ColorRD c1, ColorRD c2)
 		{
-			// The channel sums are not clamped: the byte cast wraps them, so 200 + 100 gives 44.
-			return new ColorRD((byte)(c1.A + c2.A), (byte)(c1.R + c2.R), (byte)(c1.G + c2.G), (byte)(c1.B + c2.B));
+			// The channel sums saturate at 255, so 200 + 100 gives 255.
+			return new ColorRD((byte)Math.Min(255, c1.A + c2.A), (byte)Math.Min(255, c1.R + c2.R), (byte)Math.Min(255, c1.G + c2.G), (byte)Math.Min(255, c1.B + c2.B));
 		}
 
 		#endregion

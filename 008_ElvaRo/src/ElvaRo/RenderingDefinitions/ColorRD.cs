@@ -297,7 +297,7 @@ namespace ElvaRo.RenderingDefinitions
 
 		public static ColorRD operator * (ColorRD c1, double m)
 		{
-			return ColorRD.FromArgb((Byte)((double)c1.A * m), (Byte)((double)c1.R * m), (Byte)((double)c1.G * m), (Byte)((double)c1.B * m));
+			return ColorRD.FromArgb((Byte)Math.Max(0.0, Math.Min(255.0, (double)c1.A * m)), (Byte)Math.Max(0.0, Math.Min(255.0, (double)c1.R * m)), (Byte)Math.Max(0.0, Math.Min(255.0, (double)c1.G * m)), (Byte)Math.Max(0.0, Math.Min(255.0, (double)c1.B * m)));
 		}
 
 		public static ColorRD operator * (double m, ColorRD c1)
@@ -307,7 +307,7 @@ namespace ElvaRo.RenderingDefinitions
 
 		public static ColorRD operator + (ColorRD c1, ColorRD c2)
 		{
-			return ColorRD.FromArgb((Byte)(c1.A + c2.A), (Byte)(c1.R + c2.R), (Byte)(c1.G + c2.G), (Byte)(c1.B + c2.B));
+			return ColorRD.FromArgb((Byte)Math.Min(255, c1.A + c2.A), (Byte)Math.Min(255, c1.R + c2.R), (Byte)Math.Min(255, c1.G + c2.G), (Byte)Math.Min(255, c1.B + c2.B));
 
 		}
 
