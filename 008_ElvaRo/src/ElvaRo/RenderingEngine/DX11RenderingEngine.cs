@@ -285,7 +285,7 @@ namespace ElvaRo.RenderingEngine
                 string hlslInFile;
                 try
                 {
-                    success = LoadShaderStringFromResources(hlslCode, out hlslInFile);
+                    success = LoadShaderStringFromResources(fileName, out hlslInFile);
                 }
                 catch (Exception ex)
                 {
@@ -747,7 +747,7 @@ namespace ElvaRo.RenderingEngine
             if (m != null)
             {
                 int bBufferLength = 0;
-                if (m.indexArray != null)
+                if (m.indexArray != null && m.vertexArrayp != null)
                 {
                     bBufferLength = m.indexArray.Length;
 
@@ -769,7 +769,7 @@ namespace ElvaRo.RenderingEngine
                                 Ray ray2 = new Ray(position, ray.Direction);
                                 if (ray2.Intersects(ref v0, ref v1, ref v2, out rHit))
                                 {
-                                    fHitDistance = Vector3.Distance(ray.Position, rHit);
+                                    fHitDistance = Vector3.Distance(ray2.Position, rHit);
                                     if (fHitDistance < dist)
                                     {
                                         SharpDX.Vector3 tt0 = v0;
@@ -818,7 +818,7 @@ namespace ElvaRo.RenderingEngine
                                 Ray ray2 = new Ray(position, ray.Direction);
                                 if (ray2.Intersects(ref v0, ref v1, ref v2, out rHit))
                                 {
-                                    fHitDistance = SharpDX.Vector3.Distance(ray.Position, rHit);
+                                    fHitDistance = SharpDX.Vector3.Distance(ray2.Position, rHit);
                                     if (fHitDistance < dist)
                                     {
                                         SharpDX.Vector3 tt0 = v0;
