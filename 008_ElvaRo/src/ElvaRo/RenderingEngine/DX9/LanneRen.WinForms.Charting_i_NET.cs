@@ -107,10 +107,10 @@ namespace ElvaRo.RenderingEngine.DX9
                                                     ref object attributeArray2,
                                                     ref RenderingOutputData renderInfo)
         {
-            // Room is reserved for (xCount + 1) * 6 vertices per row, while the loop writes six
-            // per cell for xCount cells. For xCount 3 and zCount 2, that is 24 slots per row and
-            // 48 in all.
-            int internalVertexCount = (xCount + 1) * 6;
+            // Room is reserved for xCount * 6 vertices per row, matching the six the loop writes
+            // per cell for xCount cells. For xCount 3 and zCount 2, that is 18 slots per row and
+            // 36 in all.
+            int internalVertexCount = xCount * 6;
             int surfaceVertexCount = zCount * internalVertexCount;
 
             VertexD3DArray vertexBase = null;
@@ -603,7 +603,11 @@ namespace ElvaRo.RenderingEngine.DX9
                 lightningTextureFormat += EncryptedStrings.Get(63374);
             }
             // The last character of the built string is dropped. If no flag matches, the string is
-            // empty and Substring throws ArgumentOutOfRangeException.
+            // empty and is returned as it is.
+            if (lightningTextureFormat.Length == 0)
+            {
+                return lightningTextureFormat;
+            }
             return lightningTextureFormat.Substring(0, lightningTextureFormat.Length - 1);
         }
 
