@@ -29,6 +29,7 @@ namespace ElvaRo.RenderingEngine.Dx3D
                 // GeometryBindedBase. Any other type is rejected with an exception.
                 if ( inst == null && !(geometries[0] is WpfDX.GeometryBindedWpf) )
                     throw new ArgumentException( Log.GetString( Log.stringID.str20537 ) );
+                if ( inst == null ) return this.MergeWpfGeometries( geometries, copyData, keepInputs, requireUniqueVertices );
                 
                 // With keepInputs the caller's list is emptied and the same instance is handed
                 // back, so the caller must not dispose it through the list afterwards.
@@ -125,7 +126,7 @@ namespace ElvaRo.RenderingEngine.Dx3D
                         AttributedGeometryBindedDx currD = current as AttributedGeometryBindedDx;
                         // Attributes are copied at the same offsets as the texture coordinates so
                         // the two arrays stay aligned element for element.
-                        if (currD != null) Array.Copy( currD.Attributes1, 0, mainD.Attributes1, texInd, count );
+                        if (currD != null && mainD != null) Array.Copy( currD.Attributes1, 0, mainD.Attributes1, texInd, count );
 
                         texInd += count;
                     }
@@ -314,6 +315,7 @@ namespace ElvaRo.RenderingEngine.Dx3D
             }
             catch (Exception)
             {
+                throw;
 
             }
 
