@@ -18,9 +18,9 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
         // a radius of 3 accepts endpoint distances whose square is below 9.
         var radiusSquared = radius * radius;
         // For a LineList (step 2) pairs (0,1), (2,3), … are tested. For a strip (step 1) each
-        // consecutive pair is tested. The bound i < Count - step stops before i + 1 runs past the
+        // consecutive pair is tested. The bound i < Count - 1 stops before i + 1 runs past the
         // list.
-        for (var i = 0; i < (points.Count - step); i += step)
+        for (var i = 0; i < (points.Count - 1); i += step)
         {
             start = points[i].Pos;
             end = points[i + 1].Pos;
@@ -806,9 +806,9 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                     // Such a hit still triggers the firstHitOnly return.
                     if ((worldPoint.X != 0.0f) && (worldPoint.Y != 0.0f) && (worldPoint.Z != 0.0f))
                     {
-                        distance = (float)System.Math.Sqrt((System.Math.Pow((worldPoint.X - fcvvu.X), 2)) +
+                        distance = System.Math.Min(distance, (float)System.Math.Sqrt((System.Math.Pow((worldPoint.X - fcvvu.X), 2)) +
                                                         (System.Math.Pow((worldPoint.Y - fcvvu.Y), 2)) +
-                                                        (System.Math.Pow((worldPoint.Z - fcvvu.Z), 2)));
+                                                        (System.Math.Pow((worldPoint.Z - fcvvu.Z), 2))));
                     }
 
                     if (firstHitOnly)
