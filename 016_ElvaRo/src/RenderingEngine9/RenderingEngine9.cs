@@ -33,8 +33,7 @@ namespace ElvaRo.RenderingEngine9 {
 			m_rendererDeviceType = (RenderingDefinitions.RendererDeviceType)m_deviceTypeRE;
 			m_bIsWPFControl = initSettings.wpfControl;
 			// m_bCreating guards against re-entrant or concurrent creation; a second caller gets
-			// false instead of waiting. Every return path after this point must clear the flag,
-			// yet the early returns inside the try below leave it set.
+			// false instead of waiting. Every return path after this point clears the flag.
 			lock(m_lockCreate) {
 				if(m_bCreating) {
 					return false;
@@ -146,7 +145,7 @@ namespace ElvaRo.RenderingEngine9 {
                             "Hardware device not supported and remote environment detected",
                              DateTime.Now, null));
 					d3d.Dispose();
-                    
+                    lock(m_lockCreate) { m_bCreating = false; }
                     return false;
 				}
 
@@ -157,6 +156,7 @@ namespace ElvaRo.RenderingEngine9 {
 				catch(Exception) {
 					m_InitException.Add(new EngineException(EngineMessageType.RenderDeviceCreateFailed,"Failed to determine device capabilities", DateTime.Now, null)); 
 					d3d.Dispose();
+					lock(m_lockCreate) { m_bCreating = false; }
 					return false;
 				}
 
@@ -184,6 +184,7 @@ namespace ElvaRo.RenderingEngine9 {
 						// A blacklisted GPU aborts creation before any device or window is made.
 						if(this.CheckGpuBlacklisted(a.Details.VendorId, a.Details.DeviceId, a.Details.Description)) {
 							d3d.Dispose();
+							lock(m_lockCreate) { m_bCreating = false; }
 							return false;
 						}
 					}
@@ -366,6 +367,7 @@ namespace ElvaRo.RenderingEngine9 {
 					catch(SharpDXException) {
 						m_InitException.Add(new EngineException(EngineMessageType.RenderDeviceCreateFailed,"Failed to create Hardware device DX9", DateTime.Now, null)); 
 						d3d.Dispose();
+						lock(m_lockCreate) { m_bCreating = false; }
 						return false;
 					}
 				}

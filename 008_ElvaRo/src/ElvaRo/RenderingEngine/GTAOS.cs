@@ -202,6 +202,7 @@ namespace ElvaRo.RenderingEngine
 				{
 					fcvvt.Add(new gtanw(EngineMessageType.RenderDeviceCreateFailed, "Could not set the display mode.", DateTime.Now));
 					sdxDirectDevice.Dispose();
+					lock (fcvvw) { fcvzj = false; }
 					return false;
 				}
 
@@ -216,6 +217,7 @@ namespace ElvaRo.RenderingEngine
 				{
 					fcvvt.Add(new gtanw(EngineMessageType.RenderDeviceCreateFailed, "Could not get device capabilities.", DateTime.Now));
 					sdxDirectDevice.Dispose();
+					lock (fcvvw) { fcvzj = false; }
 					return false;
 				}
 
@@ -255,6 +257,7 @@ namespace ElvaRo.RenderingEngine
 						if (hnqcp(sdxAdapterInfo.Details.VendorId, sdxAdapterInfo.Details.DeviceId, sdxAdapterInfo.Details.Description))
 						{
 							sdxDirectDevice.Dispose();
+							lock (fcvvw) { fcvzj = false; }
 							return false;
 						}
 
@@ -497,6 +500,7 @@ namespace ElvaRo.RenderingEngine
 					{
 						fcvvt.Add(new gtanw(EngineMessageType.RenderDeviceCreateFailed, "SharpDXException", DateTime.Now));
 						sdxDirectDevice.Dispose();
+						lock (fcvvw) { fcvzj = false; }
 						return false;
 					}
 				}
