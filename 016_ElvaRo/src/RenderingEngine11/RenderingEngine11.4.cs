@@ -886,17 +886,19 @@ namespace ElvaRo.RenderingEngine11
 		}
 
 		/// <summary>
-		/// The buffer is uploaded only when a value differs from the last upload. The slot bindings
-		/// are also made only then, so the code relies on the earlier bindings to slot 1 remaining
-		/// in place.
+		/// The buffer is uploaded only when a value differs from the last upload or the buffer was
+		/// just created. The slot bindings are also made only then, so the code relies on the
+		/// earlier bindings to slot 1 remaining in place.
 		/// </summary>
 		private void UpdateConstantBufferPerObject(float Alpha, PointFloat Offset, bool updateGS, int vertexCount,
 			float lineWidth = 1, bool specEnabled = true)
 		{
+			bool created = false;
 			if (m_constantBufferPerObject == null ||
 				m_constantBufferPerObject.IsDisposed)
 			{
 				CreateConstantBufferPerObject();
+				created = true;
 			}
 
 			// Without a geometry shader, the width is fixed at 1 so that the cache comparison
@@ -906,7 +908,7 @@ namespace ElvaRo.RenderingEngine11
 
 			// The buffer stores half the line width, so the comparison uses lineWidth / 2.
 			// Example: width 4 is stored as 2.
-			if (m_lastConstantBufferPerObjectData.alpha != Alpha ||
+			if (created || m_lastConstantBufferPerObjectData.alpha != Alpha ||
 				m_lastConstantBufferPerObjectData.LineWidth != (lineWidth / 2) ||
 				m_lastConstantBufferPerObjectData.offsetX != Offset.X ||
 				m_lastConstantBufferPerObjectData.offsetY != Offset.Y ||

@@ -28,9 +28,11 @@ namespace ElvaRo.RenderingEngine
         {
             // The buffer may be missing or disposed, for example after a device reset, so it is
             // rebuilt before fcwji is compared against it.
+            bool recreated = false;
             if (fcwbo is null || fcwbo.IsDisposed)
             {
                 CreateConstant1Buffer_Lines();
+                recreated = true;
             }
 
             // Only dashed lines use a thickness. Solid lines always store 1, so a stale thickness
@@ -45,7 +47,7 @@ namespace ElvaRo.RenderingEngine
             // Every field is compared in exactly the form it is stored: half thickness, and
             // booleans as 0 or 1. Comparing raw arguments instead would report a change on every
             // call.
-            if (fcwji.rjesc != act1 || fcwji.rjesf != thickness / 2f || fcwji.rjesd != act2.X || fcwji.rjese != act2.Y || fcwji.rjeso != (scale ? 1 : 0) || fcwji.rjesq != act3 || fcwji.rjess != start || fcwji.rjesr != strip || fcwji.rjesw != cend || fcwji.rjeta.X != cc.X || fcwji.rjeta.Y != cc.Y || fcwji.rjeta.Z != cc.Z || fcwji.rjeta.W != cc.W || fcwji.rjesv != act4 || fcwji.rjest != (act5 ? 1 : 0) || fcwji.rjesu != (act6 ? 1 : 0) || fcwji.rjesx != (act7 ? 1 : 0))
+            if (recreated || fcwji.rjesc != act1 || fcwji.rjesf != thickness / 2f || fcwji.rjesd != act2.X || fcwji.rjese != act2.Y || fcwji.rjeso != (scale ? 1 : 0) || fcwji.rjesq != act3 || fcwji.rjess != start || fcwji.rjesr != strip || fcwji.rjesw != cend || fcwji.rjeta.X != cc.X || fcwji.rjeta.Y != cc.Y || fcwji.rjeta.Z != cc.Z || fcwji.rjeta.W != cc.W || fcwji.rjesv != act4 || fcwji.rjest != (act5 ? 1 : 0) || fcwji.rjesu != (act6 ? 1 : 0) || fcwji.rjesx != (act7 ? 1 : 0))
             {
                 fcwji.rjesc = act1;
                 // The shader receives the half-width. A thickness of 3 is stored as 1.5.
@@ -83,14 +85,14 @@ namespace ElvaRo.RenderingEngine
         /// </summary>
         private bool RecalculateMarkerPoints(float Size, bool forced = false)
         {
-            if (fcwje == Size && fcwbr != null)
+            if (!forced && fcwje == Size && fcwbr != null)
             {
                 return false;
             }
 
-            // The cache key is Size even when forced is set. A later forced call with the same
-            // Size therefore reuses the existing points.
-            fcwje = Size;
+            // A forced build always runs and leaves no valid cache key, so the next normal call
+            // rebuilds the points for its Size.
+            fcwje = forced ? float.NaN : Size;
 
             float spanActual = Size / 2;
 
