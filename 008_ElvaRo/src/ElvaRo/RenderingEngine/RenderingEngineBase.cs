@@ -115,6 +115,7 @@ namespace ElvaRo.RenderingEngine
                         next = global::gtawl.cwnbw(aPoints[++iNext]);
                     }
                     iPrev = iNext++;
+                    prev = next;
                 }
                 else
                 {
@@ -207,6 +208,8 @@ namespace ElvaRo.RenderingEngine
                             {
                                 // A gap follows, so no joint is drawn; the next pass emits the
                                 // break vertices instead.
+                                prev = following;
+                                iPrev = iNext++;
                                 continue;
                             }
                             Vector2 d1 = next - prev;
