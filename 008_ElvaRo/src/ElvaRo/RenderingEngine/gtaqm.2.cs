@@ -456,7 +456,7 @@ namespace ElvaRo.RenderingEngine {
         }
 
         public override void xwzgg(ref gtanv layout, PointFloat[] points, float[] values, float width, gtarz pattern, int patternScale, gtasa smoothing, int color) {
-            xwzge(ref layout, points, true, width, pattern, patternScale, smoothing, color, gtasd.nkutr, false, false, true);
+            xwzge(ref layout, points, true, width, pattern, patternScale, smoothing, color, gtasd.nkutr, false, false, values);
         }
 
         private int ceicy(gtaqf layout, PointFloat[] points, int color) {
