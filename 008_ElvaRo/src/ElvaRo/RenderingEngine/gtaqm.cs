@@ -153,7 +153,7 @@ namespace ElvaRo.RenderingEngine
 				// The draw count follows the trimmed length in every branch of this vertex type.
 				component.apflo = component.apfmk.Length;
 			}
-			else if (component.apfmm != null)
+			else if (component.apfmm != null && (topology == PrimitiveTopology.PointList || topology == PrimitiveTopology.LineList || topology == PrimitiveTopology.LineStrip))
 			{
 				gtanh[] compVertices = component.apfmm;
 				// The logical count is taken from apfmg, not from the array length, because a
@@ -192,7 +192,7 @@ namespace ElvaRo.RenderingEngine
 					}
 				}
 			}
-			else if (topology == PrimitiveTopology.LineListWithAdjacency)
+			else if (component.apfmm != null && topology == PrimitiveTopology.LineListWithAdjacency)
 			{
 				gtanh[] compVertices = component.apfmm;
 				int vertexCount = component.apfmg;
@@ -218,7 +218,7 @@ namespace ElvaRo.RenderingEngine
 				component.apfmg = numRemPts;
 				component.apfmi = isArrayPoolUsed;
 			}
-			else if (topology == PrimitiveTopology.TriangleList)
+			else if (component.apfmm != null && topology == PrimitiveTopology.TriangleList)
 			{
 				gtanh[] compVertices = component.apfmm;
 				int total = compVertices.Length;
@@ -243,7 +243,7 @@ namespace ElvaRo.RenderingEngine
 				component.apfmg = numRemPts;
 				component.apfmi = isArrayPoolUsed;
 			}
-			else if (topology == PrimitiveTopology.TriangleStrip)
+			else if (component.apfmm != null && topology == PrimitiveTopology.TriangleStrip)
 			{   
 				gtanh[] compVertices = component.apfmm;
 				int firstCompIndexInFrustum = hnqfp<gtanh>(compVertices, limit);
@@ -325,7 +325,7 @@ namespace ElvaRo.RenderingEngine
 				int count = compVertices.Length;
 				if (component.apflr == PrimitiveTopology.PointList || component.apflr == PrimitiveTopology.LineList || component.apflr == PrimitiveTopology.LineStrip)
 				{
-					int firstCompIndexInFrustum = hnqfp<gtank>(compVertices, limit);
+					int firstCompIndexInFrustum = hnqfo<gtank>(compVertices, limit);
 					if (0 < firstCompIndexInFrustum)
 					{
 						if (component.apflr == PrimitiveTopology.LineList)
@@ -391,7 +391,8 @@ namespace ElvaRo.RenderingEngine
 						component.apfmg = numRemVert;
 						component.apfmi = isArrayPoolUsed;
 					}
-					else if (component.apflr == PrimitiveTopology.TriangleList)
+				}
+				else if (component.apflr == PrimitiveTopology.TriangleList)
 					{
 						int total = vertexCount / 3;
 						int compCount = 0;
@@ -454,7 +455,6 @@ namespace ElvaRo.RenderingEngine
 							component.apfmm = remainingCompVertices;
 						}
 					}
-				}
 			}
 			else if (component.apfmp != null)
 			{
