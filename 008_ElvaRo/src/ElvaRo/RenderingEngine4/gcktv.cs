@@ -566,7 +566,7 @@ namespace ElvaRo.RenderingEngine4
                         minDistanceSquared = distanceSquared;
                     }
                 }
-                return distanceSquared;
+                return count == 0 ? distanceSquared : minDistanceSquared;
             }
             // Geometry that is not a gcktr returns NaN and leaves minDistanceSquared unchanged.
             return float.NaN;
