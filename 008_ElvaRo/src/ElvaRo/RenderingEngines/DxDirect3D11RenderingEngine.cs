@@ -690,7 +690,7 @@ namespace ElvaRo.RenderingEngines
                 // The view is created again only when it was discarded above or disposed
                 // elsewhere.
                 if (m_renderView == null || m_renderView.IsDisposed)
-                    m_renderView = new RenderTargetView(m_Device, m_renderTargetsurface_MSAA);
+                    m_renderView = new RenderTargetView(m_Device, m_ActiveRenderTargetItem.Texture);
                 m_D3DDeviceContext.OutputMerger.SetRenderTargets(m_renderView);
             }
         }
