@@ -1249,8 +1249,11 @@ namespace ElvaRo.WinForms.Charting.Annotations
                     naujs = null;
                     naves = null;
                     navek = null;
+                    m_arrowLine = null;
                     navem = null;
+                    m_arrowBegin = null;
                     naveo = null;
+                    m_arrowEnd = null;
                     nauju = null;
                     naveq = null;
                     naveu = null;

@@ -270,8 +270,11 @@ namespace ElvaRo.WPF.Charting.Annotations
 					m_ddFillStencil1 = null;
 					m_ddShadowFillStencil1 = null;
 					m_ddArrowLineDrawData1 = null;
+					m_ddArrowLineTemp = null;
 					m_ddArrowBeginTip1 = null;
+					m_ddArrowBeginTipTemp = null;
 					m_ddArrowEndTip1 = null;
+					m_ddArrowEndTipTemp = null;
 					m_ddBorder1 = null;
 					m_ddBorderFill1 = null;
 					m_aSelectedStateResizeNibsDD1 = null;

@@ -1149,8 +1149,11 @@ namespace ElvaRo.WPF.ChartingMVVM.Annotations
                 m_shadowBuffer1 = null;
                 m_arrowBeginBuffer1 = null;
                 m_bodyBuffer1 = null;
+                m_auxBufferA = null;
                 m_borderBuffer1 = null;
+                m_auxBufferB = null;
                 m_arrowBuffer1 = null;
+                m_auxBufferC = null;
                 m_textBuffer1 = null;
                 m_nibBuffer1 = null;
                 m_rowBuffers1 = null;
