@@ -21,8 +21,8 @@ namespace ElvaRo.WPF.Charting
 		/// </summary>
 		internal BorderType m_style = BorderType.Inner;
 		internal double m_dWidth = 2;
-		internal Color m_color1UI;
-		internal Color m_color2UI;
+		internal Color m_color1UI = Colors.Gray;
+		internal Color m_color2UI = Colors.Black;
 		/// <summary>
 		/// Render colors are not serialized; OnDeserialized rebuilds them from the serialized UI
 		/// colors.

@@ -24,9 +24,9 @@ namespace ElvaRo.WPF.BindableCharting
         /// <summary>
         /// WPF form of the primary colour. SetColor1 converts it into the ColorRD held in m_color1.
         /// </summary>
-        internal Color m_color1UI;
+        internal Color m_color1UI = Colors.Gray;
         
-        internal Color m_color2UI;
+        internal Color m_color2UI = Colors.Black;
 
         /// <summary>
         /// Ownerless constructor, used by CreateInstanceCore.

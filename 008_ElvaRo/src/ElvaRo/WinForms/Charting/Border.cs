@@ -25,8 +25,8 @@ namespace ElvaRo.WinForms.Charting
 		/// The default is 2 pixels. The setter clamps negative widths to zero.
 		/// </summary>
 		internal double m_dWidth = 2d; 
-		internal Color m_color1UI; 
-		internal Color m_color2UI;
+		internal Color m_color1UI = Color.Gray; 
+		internal Color m_color2UI = Color.Black;
         // member variables
         [NonSerialized]
         internal ColorRD m_color1 = ColorRD.Gray;
