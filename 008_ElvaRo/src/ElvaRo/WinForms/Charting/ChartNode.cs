@@ -55,6 +55,8 @@ namespace ElvaRo.WinForms.Charting
 		/// <param name="disposing">Disposing results.</param>
 		protected override void Dispose(bool disposing)
 		{
+			if(disposing && m_iUiSettings != null)
+				m_iUiSettings.UnRegister(this);
 			m_iUiSettings = null;
 			base.Dispose(disposing);
 		}
