@@ -397,6 +397,21 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             this.savedViewMargins = chart.ViewXY.Margins;
             this.savedChartMargin = chart.Margin;
             this.savedAutoAdjustMargins = chart.ViewXY.AxisLayout.AutoAdjustMargins;
+            savedXAxesVisible.Clear();
+            foreach (var sx in chart.ViewXY.XAxes)
+            {
+                savedXAxesVisible.Add(sx.Visible);
+            }
+            savedYAxesVisible.Clear();
+            foreach (var sy in chart.ViewXY.YAxes)
+            {
+                savedYAxesVisible.Add(sy.Visible);
+            }
+            savedLegendsVisible.Clear();
+            foreach (var sl in chart.ViewXY.LegendBoxes)
+            {
+                savedLegendsVisible.Add(sl.Visible);
+            }
 
             // Set before the chart is altered so that re-entrant refresh or capture calls return
             // early.
@@ -647,21 +662,6 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             this.savedXMax = chart.ViewXY.XAxes[0].m_dMaximum;
             this.savedYMin = chart.ViewXY.YAxes[0].m_dMinimum;
             this.savedYMax = chart.ViewXY.YAxes[0].m_dMaximum;
-            savedXAxesVisible.Clear();
-            foreach (var axisX in chart.ViewXY.XAxes)
-            {
-                savedXAxesVisible.Add(axisX.Visible);
-            }
-            savedYAxesVisible.Clear();
-            foreach (var axisY in chart.ViewXY.YAxes)
-            {
-                savedYAxesVisible.Add(axisY.Visible);
-            }
-            savedLegendsVisible.Clear();
-            for (int i = 0; i < chart.ViewXY.LegendBoxes.Count; i++)
-            {
-                savedLegendsVisible.Add(chart.ViewXY.LegendBoxes[i].Visible);
-            }
 
             // Without force, when neither the panel nor the chart has changed by half a pixel or
             // more, only the frame is re-synced and no snapshot is taken.
@@ -728,6 +728,21 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             savedViewMargins = chart.ViewXY.Margins;
             savedChartMargin = chart.Margin;
             savedAutoAdjustMargins = chart.ViewXY.AxisLayout.AutoAdjustMargins;
+            savedXAxesVisible.Clear();
+            foreach (var axisX in chart.ViewXY.XAxes)
+            {
+                savedXAxesVisible.Add(axisX.Visible);
+            }
+            savedYAxesVisible.Clear();
+            foreach (var axisY in chart.ViewXY.YAxes)
+            {
+                savedYAxesVisible.Add(axisY.Visible);
+            }
+            savedLegendsVisible.Clear();
+            for (int i = 0; i < chart.ViewXY.LegendBoxes.Count; i++)
+            {
+                savedLegendsVisible.Add(chart.ViewXY.LegendBoxes[i].Visible);
+            }
             // Subscribed before EndUpdate so the render that follows is the one captured.
             chart.AfterRendering += this.OnSnapshotRendered;
             chart.BeginUpdate();
@@ -807,20 +822,26 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
                 chart.ViewXY.DataCursor.Visible = savedCursorVisible;
                 chart.ViewXY.XAxes[0].SetRange(savedXMin, savedXMax);
                 chart.ViewXY.YAxes[0].SetRange(savedYMin, savedYMax);
+                int xi = 0;
                 foreach (var axisX in chart.ViewXY.XAxes)
                 {
-                    // The first axis's saved visibility is applied to every axis, even though
-                    // per-axis values were recorded in savedXAxesVisible.
-                    axisX.Visible = savedXAxisVisible;
+                    // Each axis gets its own saved visibility; the first axis's value covers any
+                    // axis without a recorded value.
+                    axisX.Visible = xi < savedXAxesVisible.Count ? savedXAxesVisible[xi] : savedXAxisVisible;
+                    xi++;
                 }
+                int yi = 0;
                 foreach (var axisY in chart.ViewXY.YAxes)
                 {
-                    axisY.Visible = savedYAxisVisible;
+                    axisY.Visible = yi < savedYAxesVisible.Count ? savedYAxesVisible[yi] : savedYAxisVisible;
+                    yi++;
                 }
                 chart.Title.Visible = savedTitleVisible;
+                int li = 0;
                 foreach (var legend in chart.ViewXY.LegendBoxes)
                 {
-                    legend.Visible = savedLegendVisible;
+                    legend.Visible = li < savedLegendsVisible.Count ? savedLegendsVisible[li] : savedLegendVisible;
+                    li++;
                 }
                 chart.ViewXY.Margins = savedViewMargins;
                 chart.Margin = savedChartMargin;

@@ -130,6 +130,9 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
         private bool _rememberYVisibility = false;
         private bool _rememberTitleVisibility = false;
         private bool _rememberLegendVisibility = false;
+        private bool[] _rememberXVisibilities = new bool[0];
+        private bool[] _rememberYVisibilities = new bool[0];
+        private bool[] _rememberLegendVisibilities = new bool[0];
         private bool _rememberAutoMargin = false;
         private Thickness _rememberViewMargins;
         private Thickness _rememberChartMargin;
@@ -360,6 +363,9 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             _rememberYVisibility = _chart.ViewXY.YAxes[0].Visible;
             _rememberTitleVisibility = _chart.Title.Visible;
             _rememberLegendVisibility = _chart.ViewXY.LegendBoxes[0].Visible;
+            _rememberXVisibilities = _chart.ViewXY.XAxes.Select(axis => axis.Visible).ToArray();
+            _rememberYVisibilities = _chart.ViewXY.YAxes.Select(axis => axis.Visible).ToArray();
+            _rememberLegendVisibilities = _chart.ViewXY.LegendBoxes.Select(legend => legend.Visible).ToArray();
 
             _rememberViewMargins = _chart.ViewXY.Margins;
             _rememberChartMargin = _chart.Margin;
@@ -472,19 +478,30 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             {
 
                 _chart.BeginUpdate();
+                // Each axis and legend box gets its own remembered visibility; the first one's
+                // value covers any added since.
+                int index = 0;
                 foreach (AxisX axisReach in _chart.ViewXY.XAxes)
                 {
-                    axisReach.Visible = _rememberXVisibility;
+                    axisReach.Visible = index < _rememberXVisibilities.Length ? _rememberXVisibilities[index] : _rememberXVisibility;
+                    index++;
                 }
+                index = 0;
                 foreach (AxisY ax in _chart.ViewXY.YAxes)
                 {
-                    ax.Visible = _rememberYVisibility;
+                    ax.Visible = index < _rememberYVisibilities.Length ? _rememberYVisibilities[index] : _rememberYVisibility;
+                    index++;
                 }
 
                 _chart.Title.Visible = _options.ShowTitleInSnapshot;
                 _chart.Title.Visible = _rememberTitleVisibility;
 
-                _chart.ViewXY.LegendBoxes[0].Visible = _rememberLegendVisibility;
+                index = 0;
+                foreach (var legend in _chart.ViewXY.LegendBoxes)
+                {
+                    legend.Visible = index < _rememberLegendVisibilities.Length ? _rememberLegendVisibilities[index] : _rememberLegendVisibility;
+                    index++;
+                }
                 _chart.ViewXY.Margins = _rememberViewMargins;
                 _chart.Margin = _rememberChartMargin;
                 _chart.ViewXY.AxisLayout.AutoAdjustMargins = _rememberAutoMargin;
@@ -992,6 +1009,9 @@ namespace ElvaRo.WPF.Charting.CustomControls.LiteZoomBar
             _rememberYVisibility = _chart.ViewXY.YAxes[0].Visible;
             _rememberTitleVisibility = _chart.Title.Visible;
             _rememberLegendVisibility = _chart.ViewXY.LegendBoxes[0].Visible;
+            _rememberXVisibilities = _chart.ViewXY.XAxes.Select(axis => axis.Visible).ToArray();
+            _rememberYVisibilities = _chart.ViewXY.YAxes.Select(axis => axis.Visible).ToArray();
+            _rememberLegendVisibilities = _chart.ViewXY.LegendBoxes.Select(legend => legend.Visible).ToArray();
 
             _rememberViewMargins = _chart.ViewXY.Margins;
             _rememberChartMargin = _chart.Margin;
