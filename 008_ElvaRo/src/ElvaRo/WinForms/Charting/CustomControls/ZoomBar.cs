@@ -97,8 +97,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			HookUpEventHandlings();
 			InitializeComponent();
 			this.CreateControl();
-			InitializeVeryBeginningValues(innerChart1.ViewXY.XAxes[0].Minimum + (innerChart1.ViewXY.XAxes[0].Maximum - innerChart1.ViewXY.XAxes[0].Minimum),
-				innerChart1.ViewXY.XAxes[0].Maximum - (innerChart1.ViewXY.XAxes[0].Maximum - innerChart1.ViewXY.XAxes[0].Minimum));
+			InitializeVeryBeginningValues(innerChart1.ViewXY.XAxes[0].Minimum, innerChart1.ViewXY.XAxes[0].Maximum);
 		}
 
 		private void InitializeComponent()
@@ -1382,8 +1381,10 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			{
 				// The drag handlers are removed before the old markers are disposed.
 				// ChartEventMarkersToMarkers then creates new markers with fresh handlers.
-				markerBegin.DraggedByUser -= new MouseEventHandler(marker_DraggedByUser);
-				markerEnd.DraggedByUser -= new MouseEventHandler(marker_DraggedByUser);
+				if (markerBegin != null)
+					markerBegin.DraggedByUser -= new MouseEventHandler(marker_DraggedByUser);
+				if (markerEnd != null)
+					markerEnd.DraggedByUser -= new MouseEventHandler(marker_DraggedByUser);
 				innerChart2.m_viewXY.ChartEventMarkers.DisposeAllAndClear();
 				ChartEventMarkersToMarkers();
 			}
