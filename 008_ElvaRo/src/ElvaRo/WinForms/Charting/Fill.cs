@@ -147,11 +147,11 @@ namespace ElvaRo.WinForms.Charting
 		}
 
         /// <summary>
-        /// The old bitmap fill is disposed even if the value passed in is that same object.
+        /// The old bitmap fill is disposed unless the value passed in is that same object.
         /// </summary>
         private void InternalSetBitmapFill(BitmapFill value)
         {
-            if (this.m_bitmapFill != null)
+            if (this.m_bitmapFill != null && !object.ReferenceEquals(this.m_bitmapFill, value))
                 this.m_bitmapFill.Dispose();
             this.m_bitmapFill = value;
 			if (this.m_bitmapFill != null) 
