@@ -645,7 +645,7 @@ namespace ElvaRo.WinForms.Charting
             RectangleRD rctTextDims = lmtgu(text, gflTextFont);
 
             int ix = left + column * columnWidth - offsetX + spacing / 2;
-            int iy = top + row * rowHeight + (int)(rctTextDims.Height / 2f);
+            int iy = top + row * rowHeight - offsetY + (int)(rctTextDims.Height / 2f);
 
             RectangleRD rc = new RectangleRD(ix, iy - rctTextDims.Height / 2f, rctTextDims.Width, rctTextDims.Height);
             if (ibiqq(legendBox, ref rc, lmtlq != null))
