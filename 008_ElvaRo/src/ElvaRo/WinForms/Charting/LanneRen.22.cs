@@ -453,6 +453,8 @@ namespace ElvaRo.WinForms.Charting {
                 leftWidth = (-positions[minIndex] * graphWidth) + (anchors[minIndex] * widths[minIndex]);
                 if (leftWidth <= 0d) {
                     rightWidth = chartWidth - graphWidth;
+                } else {
+                    rightWidth = chartWidth - graphWidth - leftWidth;
                 }
                 this.lmtlk = (float)leftWidth;
                 rightExtent = (float)rightWidth;
