@@ -63,7 +63,24 @@ namespace ElvaRo.WinForms.Charting
             // A false result means a capture was saved or refused. In that case the monitor and
             // lmtfk were already handled inside, and the effect timer update and ibilf below are
             // skipped.
-            if (!RenderFrameCore())
+            bool frameCompleted;
+            try
+            {
+                frameCompleted = RenderFrameCore();
+            }
+            catch
+            {
+                if (lmtfk == dgjsy.exlvc)
+                {
+                    lmtfk = dgjsy.exluz;
+                }
+                if (lmtfm.IsHeld)
+                {
+                    lmtfm.Exit();
+                }
+                throw;
+            }
+            if (!frameCompleted)
             {
                 return;
             }
