@@ -160,8 +160,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axisX.mtyav((index + 1) / digiSeries.m_dSamplingFrequency +
                                             digiSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // Compares the pixel X of both neighbours to the solver's NearestX. Strict
-                        // less-than sends a tie to the right sample, index + 1.
-                        if (Math.Abs(leftX - digitalSolveResult.NearestX) < Math.Abs(rightX - digitalSolveResult.NearestX)) {
+                        // less-than sends a tie to the right sample, index + 1; the last sample is
+                        // kept, since index + 1 would equal the count.
+                        if (index + 1 >= digiSeries.m_lActualBitCount || Math.Abs(leftX - digitalSolveResult.NearestX) < Math.Abs(rightX - digitalSolveResult.NearestX)) {
                             digitalSolveResult.MinIndex = index;
                         }
                         else {
@@ -197,8 +198,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 axisX.mtyav((iIndex + 1) / fastSampleDataBlockSeries.m_dSamplingFrequency +
                                             fastSampleDataBlockSeries.m_dFirstSampleTimeStamp, dMinX, dMaxX));
                         // This is the same left/right choice as for digital series, so a tie picks
-                        // iIndex + 1.
-                        if (Math.Abs(leftX - solveResult.NearestX) < Math.Abs(rightX - solveResult.NearestX)) {
+                        // iIndex + 1, and the last sample is kept.
+                        if (iIndex + 1 >= fastSampleDataBlockSeries.m_iActualPointCount || Math.Abs(leftX - solveResult.NearestX) < Math.Abs(rightX - solveResult.NearestX)) {
                             solveResult.MinIndex = iIndex;
                         }
                         else {
@@ -385,8 +386,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                     float yCoordinate = yCoord;
 
                     if(cursor.m_bIndicateTrackYRange) {
-                        fLineWidth = solveResult.CoordBottom - solveResult.CoordTop;
-                        yCoordinate = solveResult.CoordTop;
+                        fLineWidth = isDigitalSeries ? digitalSolveResult.CoordBottom - digitalSolveResult.CoordTop : solveResult.CoordBottom - solveResult.CoordTop;
+                        yCoordinate = isDigitalSeries ? digitalSolveResult.CoordTop : solveResult.CoordTop;
 
                         if(fLineWidth < 1.0f) {
                             fLineWidth = 1f;

@@ -210,9 +210,9 @@ namespace ElvaRo.WPF.BindableCharting
                             (index + 1) / ds.m_dSamplingFrequency + ds.m_dFirstSampleTimeStamp, xAxisMin, xAxisMax));
 
                         // The choice is made in rounded pixel coordinates against the solved
-                        // NearestX. A tie goes to index + 1. Only index is range-checked above, so
-                        // MinIndex can become m_lActualBitCount.
-                        if (Math.Abs(f1 - lssrDigital.NearestX) < Math.Abs(f2 - lssrDigital.NearestX))
+                        // NearestX. A tie goes to index + 1, except at the last sample, which is
+                        // kept, since index + 1 would equal m_lActualBitCount.
+                        if (index + 1 >= ds.m_lActualBitCount || Math.Abs(f1 - lssrDigital.NearestX) < Math.Abs(f2 - lssrDigital.NearestX))
                         {
                             lssrDigital.MinIndex = index;
                         }
@@ -249,8 +249,7 @@ namespace ElvaRo.WPF.BindableCharting
                     SampleDataBlockSeries ds = seriesBaseXY as SampleDataBlockSeries;
 
                     // This truncates toward zero in the same way as the digital branch. The closer
-                    // of index and index + 1 is then chosen by screen X, so MinIndex can reach
-                    // m_iActualPointCount.
+                    // of index and index + 1 is then chosen by screen X; the last sample is kept.
                     int index = (int)((cursor.m_dXValue - ds.m_dFirstSampleTimeStamp) * ds.m_dSamplingFrequency);
 
                     if (0 <= index && index < ds.m_iActualPointCount)
@@ -260,7 +259,7 @@ namespace ElvaRo.WPF.BindableCharting
                         float f2 = (float)Math.Round(axisX.ValueToCoordNonDPI(
                             (index + 1) / ds.m_dSamplingFrequency + ds.m_dFirstSampleTimeStamp, xAxisMin, xAxisMax));
 
-                        if (Math.Abs(f1 - lssr.NearestX) < Math.Abs(f2 - lssr.NearestX))
+                        if (index + 1 >= ds.m_iActualPointCount || Math.Abs(f1 - lssr.NearestX) < Math.Abs(f2 - lssr.NearestX))
                         {
                             lssr.MinIndex = index;
                         }
@@ -520,10 +519,9 @@ namespace ElvaRo.WPF.BindableCharting
 
                     if (cursor.m_bIndicateTrackYRange)
                     {
-                        // This reads lssr even for digital series, whose solve result is held in
-                        // lssrDigital.
-                        hairCrossW = lssr.CoordBottom - lssr.CoordTop;
-                        coord = lssr.CoordTop;
+                        // The range comes from the solve result that matches the series type.
+                        hairCrossW = firstDigital ? lssrDigital.CoordBottom - lssrDigital.CoordTop : lssr.CoordBottom - lssr.CoordTop;
+                        coord = firstDigital ? lssrDigital.CoordTop : lssr.CoordTop;
 
                         if (hairCrossW < 1)
                         {

@@ -260,9 +260,9 @@ namespace ElvaRo.WinForms.Charting
 						float coordNext = (float)Math.Round(axisX.xqrng((sampleIndex + 1) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, minimum, maximum));
 						// The pick is made in screen pixels against the solved nearest X, not in
 						// data units. On a tie the later sample wins. If sampleIndex is the last
-						// sample, sampleIndex + 1 can equal thaxw, one past the bound checked
-						// above.
-						if (Math.Abs(coordCurrent - digitalSolveResult.NearestX) < Math.Abs(coordNext - digitalSolveResult.NearestX))
+						// sample, it is kept, since sampleIndex + 1 would equal m_lBitCount, one past
+						// the bound checked above.
+						if (sampleIndex + 1 >= digitalSeries.m_lBitCount || Math.Abs(coordCurrent - digitalSolveResult.NearestX) < Math.Abs(coordNext - digitalSolveResult.NearestX))
 						{
 							digitalSolveResult.MinIndex = sampleIndex;
 						}
@@ -292,7 +292,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						float coordCurrent = (float)Math.Round(axisX.xqrng(sampleIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, minimum, maximum));
 						float coordNext = (float)Math.Round(axisX.xqrng((sampleIndex + 1) / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, minimum, maximum));
-						if (Math.Abs(coordCurrent - solveResult.NearestX) < Math.Abs(coordNext - solveResult.NearestX))
+						if (sampleIndex + 1 >= blockSeries.natwq || Math.Abs(coordCurrent - solveResult.NearestX) < Math.Abs(coordNext - solveResult.NearestX))
 						{
 							solveResult.MinIndex = sampleIndex;
 						}
@@ -489,10 +489,10 @@ namespace ElvaRo.WinForms.Charting
 					float top = trackedCoord;
 					if (cursor.m_bIndicateTrackYRange)
 					{
-						// On the non-snapping path the Y range always comes from solveResult, even
-						// for a digital series.
-						height = solveResult.CoordBottom - solveResult.CoordTop;
-						top = solveResult.CoordTop;
+						// On the non-snapping path the Y range comes from the result that matches
+						// the series type.
+						height = isDigital ? digitalSolveResult.CoordBottom - digitalSolveResult.CoordTop : solveResult.CoordBottom - solveResult.CoordTop;
+						top = isDigital ? digitalSolveResult.CoordTop : solveResult.CoordTop;
 						if (height < 1)
 							height = 1;
 					}

@@ -164,15 +164,15 @@ namespace ElvaRo.WPF.Charting
                     // The long cast truncates, so this is the sample at or before the cursor. The
                     // next lines pick between it and the following sample by pixel distance.
                     long digitalIndex = (long)((cursor.m_dXValue - digitalSeries.m_dFirstSampleTimeStamp) * digitalSeries.m_dSamplingFrequency);
-                    // The check covers only digitalIndex. The next sample, digitalIndex + 1, can
-                    // equal the count and may still be chosen below.
+                    // The check covers digitalIndex; at the last sample it is kept below, since
+                    // digitalIndex + 1 would equal the count.
                     if (0L <= digitalIndex && digitalIndex < digitalSeries.m_nMMCount)
                     {
                         float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(digitalIndex / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((digitalIndex + 1L) / digitalSeries.m_dSamplingFrequency + digitalSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         // The choice compares the solved NearestX with the pixel positions of the
                         // two samples. On a tie it takes the later sample.
-                        if (Math.Abs(coordAtIndex - digitalResult.NearestX) < Math.Abs(coordAtNext - digitalResult.NearestX))
+                        if (digitalIndex + 1L >= digitalSeries.m_nMMCount || Math.Abs(coordAtIndex - digitalResult.NearestX) < Math.Abs(coordAtNext - digitalResult.NearestX))
                         {
                             digitalResult.MinIndex = digitalIndex;
                         }
@@ -201,13 +201,13 @@ namespace ElvaRo.WPF.Charting
                     // The same truncate-then-choose scheme as the digital series, but with an int
                     // index and lineResult.
                     int blockIndex = (int)((cursor.m_dXValue - blockSeries.m_dFirstSampleTimeStamp) * blockSeries.m_dSamplingFrequency);
-                    // Only blockIndex is checked against the count; blockIndex + 1 can be chosen
-                    // even when it equals the count.
+                    // blockIndex is checked against the count; at the last sample it is kept
+                    // below, since blockIndex + 1 would equal the count.
                     if (0 <= blockIndex && blockIndex < blockSeries.m_iPointCount)
                     {
                         float coordAtIndex = (float)Math.Round(axisX.ValueToCoordPx(blockIndex / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
                         float coordAtNext = (float)Math.Round(axisX.ValueToCoordPx((blockIndex + 1) / blockSeries.m_dSamplingFrequency + blockSeries.m_dFirstSampleTimeStamp, axisMin, axisMax));
-                        if (Math.Abs(coordAtIndex - lineResult.NearestX) < Math.Abs(coordAtNext - lineResult.NearestX))
+                        if (blockIndex + 1 >= blockSeries.m_iPointCount || Math.Abs(coordAtIndex - lineResult.NearestX) < Math.Abs(coordAtNext - lineResult.NearestX))
                         {
                             lineResult.MinIndex = blockIndex;
                         }
@@ -400,10 +400,10 @@ namespace ElvaRo.WPF.Charting
                     float lineTop = trackY;
                     if (cursor.m_bIndicateTrackYRange)
                     {
-                        // This branch reads lineResult even for digital series; the snapped branch
-                        // above uses digitalResult for those.
-                        lineWidth = lineResult.CoordBottom - lineResult.CoordTop;
-                        lineTop = lineResult.CoordTop;
+                        // The range comes from the result that matches the series type, as in the
+                        // snapped branch above.
+                        lineWidth = isDigital ? digitalResult.CoordBottom - digitalResult.CoordTop : lineResult.CoordBottom - lineResult.CoordTop;
+                        lineTop = isDigital ? digitalResult.CoordTop : lineResult.CoordTop;
                         if (lineWidth < 1f)
                         {
                             lineWidth = 1f;
