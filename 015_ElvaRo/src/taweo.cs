@@ -266,8 +266,8 @@ internal class taweo
     }
 
     /// <summary>
-    /// Maps a box to a graph-margin slot. In Stacked layout an index outside the Y-axis list falls
-    /// back to 0. In Segmented layout the index is returned as set.
+    /// Maps a box to a graph-margin slot. In Stacked and Segmented layout an index outside the
+    /// Y-axis or segment list falls back to 0.
     /// </summary>
     private int GetSegmentIndex(ElvaRo.WPF.Charting.YAxesLayout layout, ElvaRo.WPF.Charting.Views.ViewXY.LegendBoxXY legendBox)
     {
@@ -284,7 +284,10 @@ internal class taweo
         }
         else if (layout == ElvaRo.WPF.Charting.YAxesLayout.Segmented)
         {
-            return legendBox.m_iSegmentIndex;
+            if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < view.m_axisLayout.m_listYAxisSegments.Count)
+            {
+                return legendBox.m_iSegmentIndex;
+            }
         }
         return 0;
     }

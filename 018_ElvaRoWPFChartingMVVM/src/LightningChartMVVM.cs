@@ -523,9 +523,11 @@ namespace ElvaRo.WPF.ChartingMVVM
 			bool autoSpace = m_viewXY.m_bAutoSpaceLegendBoxes;
 			int segmentIndex = legendBox.m_iSegmentIndex;
 			YAxesLayout layout = m_viewXY.m_axisLayout.m_YAxesLayout;
-			// Layered views, and stacked views whose index passes the last Y axis, use segment 0.
-			// This keeps the SegmentTops/SegmentBottoms lookups in range.
-			if (layout == YAxesLayout.Layered || (layout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < segmentIndex))
+			// Layered views, a negative index, and stacked or segmented views whose index passes the
+			// last Y axis or segment, use segment 0. This keeps the SegmentTops/SegmentBottoms
+			// lookups in range.
+			if (layout == YAxesLayout.Layered || segmentIndex < 0 || (layout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < segmentIndex)
+				|| (layout == YAxesLayout.Segmented && m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1 < segmentIndex))
 			{
 				segmentIndex = 0;
 			}

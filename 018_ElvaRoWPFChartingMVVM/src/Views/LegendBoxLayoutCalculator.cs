@@ -247,8 +247,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
         }
         /// <summary>
-        /// Maps a legend box to its slot in the per-segment arrays. In the stacked layout an index
-        /// outside the Y axis list falls back to 0.
+        /// Maps a legend box to its slot in the per-segment arrays. In the stacked and segmented
+        /// layouts an index outside the Y axis or segment list falls back to 0.
         /// </summary>
         private int GetDim1Segment(YAxesLayout enumYAxesLayout, LegendBoxXY legendBox)
         {
@@ -265,7 +265,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             }
             else if (enumYAxesLayout == YAxesLayout.Segmented)
             {
-                return legendBox.m_iSegmentIndex;
+                if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < this.m_viewXY.m_axisLayout.m_listYAxisSegments.Count)
+                {
+                    return legendBox.m_iSegmentIndex;
+                }
             }
             return 0;
         }

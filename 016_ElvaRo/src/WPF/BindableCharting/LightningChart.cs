@@ -869,10 +869,11 @@ namespace ElvaRo.WPF.BindableCharting
                 bool bAutoSpaceLB = m_viewXY.m_bAutoSpaceLegendBoxes;
                 int iLBSegmentIndex = legendBox.m_iSegmentIndex;
                 YAxesLayout yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-                // In layered layout all axes share one segment. In stacked layout an index beyond
-                // the last Y axis falls back to segment 0, which prevents indexing past the
-                // segment arrays.
-                if (yAxesLayout == YAxesLayout.Layered || (yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < iLBSegmentIndex))
+                // In layered layout all axes share one segment. In stacked and segmented layout a
+                // negative index or one beyond the last Y axis or segment falls back to segment 0,
+                // which prevents indexing past the segment arrays.
+                if (yAxesLayout == YAxesLayout.Layered || iLBSegmentIndex < 0 || (yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < iLBSegmentIndex)
+                    || (yAxesLayout == YAxesLayout.Segmented && m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1 < iLBSegmentIndex))
                 {
                     iLBSegmentIndex = 0;
                 }

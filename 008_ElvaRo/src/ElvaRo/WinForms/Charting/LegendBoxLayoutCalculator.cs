@@ -234,8 +234,7 @@ namespace ElvaRo.WinForms.Charting
 
 		/// <summary>
 		/// Maps a legend box to the index of its graph margin slot. Layered always maps to 0.
-		/// Stacked falls back to 0 when the index is out of range. Segmented returns
-		/// m_iSegmentIndex without a range check.
+		/// Stacked and Segmented fall back to 0 when the index is out of range.
 		/// </summary>
 		private int GetSegmentIndex(YAxesLayout layout, LegendBoxXY legendBox, ViewXY view)
 		{
@@ -252,7 +251,10 @@ namespace ElvaRo.WinForms.Charting
 			}
 			else if (layout == YAxesLayout.Segmented)
 			{
-				return legendBox.m_iSegmentIndex;
+				if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < view.m_axisLayout.m_listYAxisSegments.Count)
+				{
+					return legendBox.m_iSegmentIndex;
+				}
 			}
 			return 0;
 		}

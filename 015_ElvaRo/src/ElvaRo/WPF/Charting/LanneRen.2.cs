@@ -625,9 +625,10 @@ namespace ElvaRo.WPF.Charting
 			bool autoSpace = m_viewXY.m_bAutoSpaceLegendBoxes;
 			int segmentIndex = lbxy.m_iSegmentIndex;
 			YAxesLayout yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-			// A Stacked index past the last Y axis, or any Layered layout, falls back to segment
-			// 0.
-			if ((yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < segmentIndex) || yAxesLayout == YAxesLayout.Layered)
+			// A negative index, a Stacked or Segmented index past the last Y axis or segment, or
+			// any Layered layout, falls back to segment 0.
+			if ((yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < segmentIndex) || yAxesLayout == YAxesLayout.Layered || segmentIndex < 0
+				|| (yAxesLayout == YAxesLayout.Segmented && m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1 < segmentIndex))
 			{
 				segmentIndex = 0;
 			}

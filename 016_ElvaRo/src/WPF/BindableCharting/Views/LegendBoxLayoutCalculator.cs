@@ -261,9 +261,9 @@ namespace ElvaRo.WPF.BindableCharting.Views
 			}
 			else if (yAxesLayout == YAxesLayout.Segmented)
 			{
-				// In the Segmented layout, the index is returned without a range check against the
-				// gap arrays.
-				return legendBox.m_iSegmentIndex;
+				// In the Segmented layout, an index outside the segment list falls back to 0.
+				if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < m_viewXY.m_axisLayout.m_listYAxisSegments.Count)
+					return legendBox.m_iSegmentIndex;
 			}
 
 			return 0;

@@ -353,10 +353,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				int segmentIndex = this.m_iSegmentIndex;
 				YAxesLayout yAxesLayout = viewXY.m_axisLayout.m_YAxesLayout;
 
-				// Layered axes share one segment, so segment 0 is used. In Stacked layout an index
-				// beyond the last Y axis also falls back to 0, which keeps the SegmentTops and
-				// SegmentBottoms lookups below in range.
-				if (yAxesLayout == YAxesLayout.Layered || (yAxesLayout == YAxesLayout.Stacked && viewXY.m_listYAxes.Count - 1 < segmentIndex))
+				// Layered axes share one segment, so segment 0 is used. In Stacked and Segmented
+				// layout a negative index or one beyond the last Y axis or segment also falls back
+				// to 0, which keeps the SegmentTops and SegmentBottoms lookups below in range.
+				if (yAxesLayout == YAxesLayout.Layered || segmentIndex < 0 || (yAxesLayout == YAxesLayout.Stacked && viewXY.m_listYAxes.Count - 1 < segmentIndex)
+					|| (yAxesLayout == YAxesLayout.Segmented && viewXY.m_axisLayout.m_listYAxisSegments.Count - 1 < segmentIndex))
 				{
 					segmentIndex = 0;
 				}
