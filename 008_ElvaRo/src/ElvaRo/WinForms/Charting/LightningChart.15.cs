@@ -652,7 +652,7 @@ namespace ElvaRo.WinForms.Charting
                     int pointInitMode = 0;
                     if (side == 0)
                     {
-                        if (series.nauiu.Count == 0)
+                        if (series.nauiu[bufferIndex].paodn.Count == 0)
                             pointInitMode = 1;
                     }
                     else
@@ -918,12 +918,12 @@ namespace ElvaRo.WinForms.Charting
                 return;
             if (series.natkq == null)
                 return;
-            // Unlike point-line series, a flag already set from a previous frame skips the update
-            // before opjyy is called.
-            if (series.nauip)
-                return;
+            // As with point-line series, the flag is cleared before opjyy may set it; when set,
+            // this frame's update is skipped.
             series.nauip = false;
             series.opjyy(ref series.nauip);
+            if (series.nauip)
+                return;
 
             this.ibixz(series, xMin, xMax, side, sweepX);
         }
