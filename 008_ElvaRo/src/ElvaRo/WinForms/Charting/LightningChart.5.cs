@@ -369,6 +369,10 @@ namespace ElvaRo.WinForms.Charting
 			// degrees. For example, with 6 steps each covers 60 degrees, and hue 330 gives from 5
 			// and to 0, which wraps to the first step.
 			int from = (int)Math.Floor((hue % 360) / (360 / length));
+			if (from >= length)
+			{
+				from = length - 1;
+			}
 			int to = from + 1;
 
 			if (to >= length)
