@@ -1005,7 +1005,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                 if (this.SaveToStream(stream, oFormat, antialiasOptions))
                 {
-                    System.Windows.Forms.Clipboard.SetImage(System.Drawing.Image.FromStream(stream));
+                    stream.Position = 0;
+                    using (var image = System.Drawing.Image.FromStream(stream))
+                        System.Windows.Forms.Clipboard.SetImage(image);
                     stream.Close();
                     return true;
                 }

@@ -82,6 +82,7 @@ namespace ElvaRo.WPF.BindableCharting
 				{
 					EndSaving(updateTypeHolder);
 					ThrowViewXYSaveFormatError();
+					return false;
 				}
 			try
 			{
@@ -675,7 +676,9 @@ namespace ElvaRo.WPF.BindableCharting
 					svformat = TargetImageFormat.Tif;
 				if (SaveToStream(str, svformat, antialiasOptions))
 				{
-					System.Windows.Forms.Clipboard.SetImage(System.Drawing.Image.FromStream(str));
+					str.Position = 0;
+					using (var image = System.Drawing.Image.FromStream(str))
+						System.Windows.Forms.Clipboard.SetImage(image);
 					str.Close();
 					return true;
 				}

@@ -82,6 +82,7 @@ namespace ElvaRo.WinForms.Charting
 				{
 					ibijl(previousUpdateType);
 					ibijg();
+					return false;
 				}
 			}
 
@@ -835,7 +836,9 @@ namespace ElvaRo.WinForms.Charting
 
 				if (SaveToStream(stream, targetFormat, antialiasOptions))
 				{
-					Clipboard.SetImage(System.Drawing.Image.FromStream(stream));
+					stream.Position = 0;
+					using (var image = System.Drawing.Image.FromStream(stream))
+						Clipboard.SetImage(image);
 					stream.Close();
 
 					return true;
@@ -914,6 +917,7 @@ namespace ElvaRo.WinForms.Charting
 
 			//Set rendering quality to high and update all
 			var updateType = ChartUpdateTypes.Sync;
+			var originalUpdateType = m_renderOptions.UpdateType;
 			var axesRenderingEnabled = lmtfn;
 
 			var originalPadding = ibija(width, height, originalWidth, originalHeight, AllowScreenCoordinateChanges, null, targetFormat, out triggerGdiRender, out updateType, out axesRenderingEnabled);
@@ -953,7 +957,7 @@ namespace ElvaRo.WinForms.Charting
 				m_viewXY.m_map.m_drawOptimization = drawOptimization;
 
 				//Restore original size.
-				ibiiy(originalWidth, originalHeight, originalPadding, updateType, axesRenderingEnabled);
+				ibiiy(originalWidth, originalHeight, originalPadding, originalUpdateType, axesRenderingEnabled);
 
 				return lmtit;
 			}

@@ -546,6 +546,7 @@ namespace ElvaRo.WPF.Charting
         {
           SaveToFileChartRenderUpdateBackToOrig(updateType);
           SaveToFileWarnAboutInvalidFormatForThisChartType();
+          return false;
         }
       }
 
@@ -1124,7 +1125,9 @@ namespace ElvaRo.WPF.Charting
             targetImageFormat = TargetImageFormat.Tif;
           if (SaveToStream(stream, targetImageFormat, antialiasOptions))
           {
-            System.Windows.Forms.Clipboard.SetImage(System.Drawing.Image.FromStream(stream));
+            stream.Position = 0;
+            using (var image = System.Drawing.Image.FromStream(stream))
+              System.Windows.Forms.Clipboard.SetImage(image);
             stream.Close();
             return true;
           }
