@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps {
 			// through this object again.
 			this.m_drawData = null;
 			this.m_lineStyle = null;
-			this.Dispose();
+			base.Dispose(disposing);
 		}
 		internal override void FreeDrawData() {
 			ElvaRo.RenderingDefinitions.InternalExtensions.Extensions.DisposeAll(this.m_drawData);

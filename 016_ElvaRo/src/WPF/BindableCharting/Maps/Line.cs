@@ -112,7 +112,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps {
 			// through this object again.
 			this.m_ddDrawData = null;
 			this.m_lineStyle = null;
-			this.Dispose();
+			base.Dispose(disposing);
 		}
 		internal override void FreeDrawData() {
 			global::ElvaRo.RenderingEngine.DrawData.Dispose(this.m_ddDrawData);

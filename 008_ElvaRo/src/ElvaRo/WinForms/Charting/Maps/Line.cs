@@ -78,7 +78,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
             naupl = null;
             m_lineStyle = null;
-            Dispose();
+            base.Dispose(disposing);
         }
 
         /// <summary>

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.Charting.Maps
 
 			this.rbmjj = null;
 			this.m_lineStyle = null;
-			this.Dispose();
+			base.Dispose(disposing);
 		}
 
 		/// <summary>
