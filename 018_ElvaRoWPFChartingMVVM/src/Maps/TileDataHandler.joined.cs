@@ -342,11 +342,14 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
 
                 // A change of layer type during the batch ends it, as the remaining tiles belong
                 // to the old layer.
-                TileLayer.LayerType currentLayerType = m_tpOwner.m_layerType;
+                TileLayer owner = m_tpOwner;
+                if (owner == null)
+                    break;
+                TileLayer.LayerType currentLayerType = owner.m_layerType;
 
                 for (int i = 0; i < tempListReqTiles.Count; i++)
                 {
-                    if (m_tpOwner.m_layerType != currentLayerType || !m_bRunning)
+                    if (!m_bRunning || owner.m_layerType != currentLayerType)
                         break; // Exit when layer type has been changed
 
                     Tile tile = tempListReqTiles[i];
@@ -357,7 +360,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
                     // Delays grow per tile: with the 500 ms base, tile 0 gets 500, tile 3 gets
                     // 800.
                     tile.GetMapAsync(iTimeOut + (i * 100));
-                    m_tpOwner.m_iServerFetchCount++;
+                    owner.m_iServerFetchCount++;
 
                 }
             }
@@ -411,7 +414,9 @@ namespace ElvaRo.WPF.ChartingMVVM.Maps
             if (!m_bRunning)
             {
                 e.m_tcMap.TileDataReady -= new Tile.TileDataReadyHandler(this.tile_TileReady);
-                m_tpOwner.ReleaseBitmap(e.m_tcMap.m_bitmapId);
+                TileLayer owner = m_tpOwner;
+                if (owner != null)
+                    owner.ReleaseBitmap(e.m_tcMap.m_bitmapId);
                 return;
             }
 

@@ -341,11 +341,14 @@ namespace ElvaRo.WPF.BindableCharting.Maps
 
                 // A change of layer type during the batch ends it, as the remaining tiles belong
                 // to the old layer.
-                TileLayer.LayerType currentLayerType = m_tpOwner.m_layerType;
+                TileLayer owner = m_tpOwner;
+                if (owner == null)
+                    break;
+                TileLayer.LayerType currentLayerType = owner.m_layerType;
 
                 for (int i = 0; i < tempListReqTiles.Count; i++)
                 {
-                    if (m_tpOwner.m_layerType != currentLayerType || !m_bRunning)
+                    if (!m_bRunning || owner.m_layerType != currentLayerType)
                         break; // Exit when layer type has been changed
 
                     Tile tile = tempListReqTiles[i];
@@ -356,7 +359,7 @@ namespace ElvaRo.WPF.BindableCharting.Maps
                     // Delays grow per tile: with the 500 ms base, tile 0 gets 500, tile 3 gets
                     // 800.
                     tile.Request(iTimeOut + (i * 100));
-                    m_tpOwner.m_iServerFetchCount++;
+                    owner.m_iServerFetchCount++;
 
                 }
             }
@@ -410,7 +413,9 @@ namespace ElvaRo.WPF.BindableCharting.Maps
             if (!m_bRunning)
             {
                 e.Tile.TileReady -= new Tile.TileDataReadyHandler(this.tile_TileReady);
-                m_tpOwner.AddTileTextureToToBeDisposedList(e.Tile.m_texture);
+                TileLayer owner = m_tpOwner;
+                if (owner != null)
+                    owner.AddTileTextureToToBeDisposedList(e.Tile.m_texture);
                 return;
             }
 

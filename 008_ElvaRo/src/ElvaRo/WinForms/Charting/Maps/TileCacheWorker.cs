@@ -275,14 +275,18 @@ namespace ElvaRo.WinForms.Charting.Maps
                         tilesToLoad.AddRange(m_listTiles);
                     }
 
-                    TileLayer.LayerType layerType = m_tileLayer.m_layerType;
+                    TileLayer layer = m_tileLayer;
+                    if (layer == null)
+                        break;
+
+                    TileLayer.LayerType layerType = layer.m_layerType;
 
                     int i = 0;
                     for (; i < tilesToLoad.Count; i++)
                     {
                         // A pass stops early if the layer type changes, so tiles of the old type
                         // are not requested.
-                        if (m_tileLayer.m_layerType != layerType || m_bContinue == false)
+                        if (m_bContinue == false || layer.m_layerType != layerType)
                         {
                             break;
                         }
@@ -301,7 +305,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             args.m_bSaveToCache = false;
                             args.m_tile = tile;
                             t_LoadComplete(this, args);
-                            m_tileLayer.m_iCacheFetchCount++;
+                            layer.m_iCacheFetchCount++;
                             continue;
                         }
 
@@ -309,7 +313,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                         // Load starts are staggered by 100 ms per queue position after a 500 ms
                         // base delay. The third tile (i = 2) starts after 700 ms.
                         tile.LoadTileAsync(c_iTilePriorityDelay + i * 100);
-                        m_tileLayer.m_iTilesQueried++;
+                        layer.m_iTilesQueried++;
                     }
                 }
                 #endregion
@@ -366,7 +370,9 @@ namespace ElvaRo.WinForms.Charting.Maps
             if (m_bContinue == false)
             {
                 args.m_tile.DownLoadCompleted -= new Tile.LoadComplete(t_LoadComplete);
-                m_tileLayer.ReleaseTileImage(args.m_tile.m_tileImage);
+                TileLayer layer = m_tileLayer;
+                if (layer != null)
+                    layer.ReleaseTileImage(args.m_tile.m_tileImage);
                 return;
             }
 

@@ -210,10 +210,12 @@ namespace ElvaRo.WPF.Charting.Maps
         lock (m_requestTileLock) {
           listCopy.AddRange(m_listRequestedTiles);
         }
-        TileLayer.LayerType expectedType = m_tpOwner.m_layerType;
+        TileLayer owner = m_tpOwner;
+        if (owner == null) return;
+        TileLayer.LayerType expectedType = owner.m_layerType;
         // request tiles with throttling
         for (int i = 0; i < listCopy.Count; i++) {
-          if (m_tpOwner.m_layerType != expectedType || !m_bRunning) {
+          if (!m_bRunning || owner.m_layerType != expectedType) {
             break; // data from new or stopped request, kill loop
           }
           Tile tile = listCopy[i];
@@ -221,7 +223,7 @@ namespace ElvaRo.WPF.Charting.Maps
           tile.TileReady -= new Tile.TileDataReadyHandler(tile_TileReady);
           tile.TileReady += new Tile.TileDataReadyHandler(tile_TileReady);
           tile.Request(m_iTimeOut + i * 100); // let some delay to smooth network traffic
-          m_tpOwner.m_iServerFetchCount++;
+          owner.m_iServerFetchCount++;
         }
         dtStarted = DateTime.Now;
       }
@@ -267,7 +269,8 @@ namespace ElvaRo.WPF.Charting.Maps
       if (!m_bRunning) // stop() called
       {
         e.Tile.TileReady -= new Tile.TileDataReadyHandler(tile_TileReady);
-        m_tpOwner.AddTileTextureToToBeDisposedList(e.Tile.m_texture);
+        TileLayer owner = m_tpOwner;
+        if (owner != null) owner.AddTileTextureToToBeDisposedList(e.Tile.m_texture);
       }
       else {
         if (e.Tile.m_fetchStatus != Tile.FetchStatus.DownloadFailed) e.Tile.m_fetchStatus = Tile.FetchStatus.Fetched;
