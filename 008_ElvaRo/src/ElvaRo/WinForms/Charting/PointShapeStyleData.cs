@@ -10,6 +10,7 @@ namespace ElvaRo.WinForms.Charting
   /// <summary>
   /// Point shape style data. Colors are serialized as System.Drawing colors.
   /// </summary>
+  [Serializable()]
   internal class PointShapeStyleData
   {
     #region Data.
