@@ -128,7 +128,7 @@ namespace ElvaRo.WinForms.Charting
         /// </summary>
         private void SetIcon(PointShapeStyle value)
         {
-            if (m_symbol != null)
+            if (m_symbol != null && m_symbol != value)
             {
                 m_symbol.Dispose();
             }
@@ -220,11 +220,12 @@ namespace ElvaRo.WinForms.Charting
 
                 if (m_buttonShape != null)
                 {
-                    // When auto-sizing, the shape width follows the owning bar's width and the
-                    // stored width is kept for when auto-size is turned off.
+                    // When auto-sizing, the shape width follows the owning bar's thickness (the
+                    // height of a horizontal bar, the width of a vertical one) and the stored
+                    // width is kept for when auto-size is turned off.
                     if (m_bAutoSize == true && ownerScrollBar != null)
                     {
-                        m_buttonShape.m_dWidth = ownerScrollBar.m_size.Width;
+                        m_buttonShape.m_dWidth = ownerScrollBar is VerticalScrollBar ? ownerScrollBar.m_size.Width : ownerScrollBar.m_size.Height;
                     }
                     else
                     {

@@ -81,11 +81,12 @@ namespace ElvaRo.WPF.Charting
 
         /// <summary>
         /// A null icon restores the default orange triangle, so m_symbol never stays null after the
-        /// Icon setter. The previous icon is disposed before the new one is stored.
+        /// Icon setter. The previous icon is disposed before the new one is stored; the same icon
+        /// set again is kept.
         /// </summary>
         private void SetSymbol(PointShapeStyle symbol)
         {
-            if (m_symbol != null)
+            if (m_symbol != null && m_symbol != symbol)
             {
                 m_symbol.Dispose();
             }
