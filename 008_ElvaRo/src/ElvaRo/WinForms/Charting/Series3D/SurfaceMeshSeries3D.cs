@@ -289,8 +289,8 @@ namespace ElvaRo.WinForms.Charting.Series3D
 
             val1 = pt1.Value;
             val2 = pt2.Value;
-            val3 = pt3.Value;
-            val4 = pt4.Value;
+            val3 = pt4.Value;
+            val4 = pt3.Value;
 
 
             x1 = pt1.X;
