@@ -192,6 +192,7 @@ namespace ElvaRo.WinForms.Charting.SeriesRound
 			// the legend box object are rebuilt here, and the legend bounds are flagged for
 			// recalculation.
 			sync = new object();
+			m_iAxisBinding = -1;
 			this.m_legendBoxObject = new LegendBoxObject(this);
 			m_bRenderDataDirty = true;
 		}
