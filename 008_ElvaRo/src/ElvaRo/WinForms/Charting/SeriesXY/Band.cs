@@ -1318,6 +1318,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         /// Moved by user.
         /// </summary>
         [DescriptionAttribute("Moved by user.")]
+        [field: NonSerializedAttribute()]
         public virtual event EventHandler<EventArgs> DraggedByUser;
 
         /// <summary>
