@@ -448,6 +448,8 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                             ptCoord = ptCoord2;
                         }
                         result = nResult;
+                        ptCoord = new PointFloat(m_axisX.ValueToCoord(pt.X, useDIP), m_axisY.ValueToCoord(pt.Y + m_dOffset, useDIP));
+                        dPrevDistance = float.MaxValue;
                         min = m_iStartBlockIndexForAllData;
                         nextmin = m_aSampleIndex[min];
                         while (result + 1 < m_iActualPointCount)

@@ -400,6 +400,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                             ptCoord = ptCoord2;
                         }
                         result = nResult;
+                        ptCoord = new PointFloat(natkp.ValueToCoord(pt.m_X, useDIP), natkq.ValueToCoord(pt.m_Y + m_dOffset, useDIP));
+                        dPrevDistance = float.MaxValue;
                         min = nauar;
                         nextmin = naucj[min];
                         while (result + 1 < natwq)
