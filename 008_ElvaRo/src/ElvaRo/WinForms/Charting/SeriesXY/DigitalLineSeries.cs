@@ -529,7 +529,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			if (max < min)
 			{
 				double fTs0 = this.m_dFirstSampleTimeStamp + (this.naucj[0] * 32d / m_dSamplingFrequency);
-				double fTs1 = this.m_dFirstSampleTimeStamp + (this.naucj[max] * 32d / m_dSamplingFrequency);
+				double fTs1 = this.m_dFirstSampleTimeStamp + ((this.naucj[max] * 32d + this.lockedBlocks[max].Length * 32d) / m_dSamplingFrequency);
 				if ((fTs0 <= x) && (x <= fTs1))
 				{
 					min = 0;
@@ -1035,7 +1035,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 					// Nothing new since the last call: the resume point already equals the end
 					// position.
-					if (endSegIndex == wantedEndSegIndex && wantedEndBitIndex == maxBitIndex)
+					if (endSegIndex == wantedEndSegIndex && endSampleIdx == wantedEndValueIndex && wantedEndBitIndex == maxBitIndex)
 					{
 						return;
 					}
