@@ -479,6 +479,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             float fNearestPointCoordYTop2 = m_axisY.ValueToCoordNonDPI(dYIndexPoint2);
 
             float fWidth = fNearestPointCoordX2 - fNearestPointCoordX;
+            if (fWidth == 0)
+            {
+              low = fNearestPointCoordYBottom;
+              high = fNearestPointCoordYTop;
+              return;
+            }
 
             float fHeight = fNearestPointCoordYBottom2 - fNearestPointCoordYBottom;
 
@@ -523,6 +529,12 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             float fNearestPointCoordYTop2 = m_axisY.ValueToCoordNonDPI(dYIndexPoint2);
 
             float fWidth = fNearestPointCoordX2 - fNearestPointCoordX;
+            if (fWidth == 0)
+            {
+              low = fNearestPointCoordYBottom;
+              high = fNearestPointCoordYTop;
+              return;
+            }
 
             float fHeight = fNearestPointCoordYBottom2 - fNearestPointCoordYBottom;
 
@@ -912,13 +924,15 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
     /// <returns></returns>
     public override bool GetMinMaxFromXRange(out double yMin, out double yMax, double xRangeMin, double xRangeMax, bool ignoreZeros)
     {
-      // A negative seek result, meaning empty or all points left of the range, starts the scan at
-      // 0. The loop then ends at once or finds nothing.
+      // A negative seek result means an empty series or all points left of the range: nothing
+      // lies in the range.
       int iStart = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
 
       if (iStart < 0)
       {
-        iStart = 0;
+        yMin = double.MaxValue;
+        yMax = double.MinValue;
+        return false;
       }
 
       double candidate = double.MaxValue;

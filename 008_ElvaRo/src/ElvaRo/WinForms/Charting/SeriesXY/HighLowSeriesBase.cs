@@ -367,6 +367,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         // Example: left X 100, right X 110, low coords 50 and 70, screenX 105 give
                         // rcbottom 60. Two neighbours with the same canvas X make xSpan zero.
                         float xSpan = nearestXRight - nearestXLeft;
+                        if (xSpan == 0)
+                        {
+                            rcbottom = lowLeft;
+                            rctop = highLeft;
+                            return;
+                        }
                         float ySpan = lowRight - lowLeft;
                         rcbottom = lowLeft + (screenX - nearestXLeft) / xSpan * ySpan;
                         ySpan = highRight - highLeft;
@@ -396,6 +402,12 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     float highRight = axisYRef.ValueToCoord(pyHigh);
 
                     float xSpan = nearestXRight - nearestXLeft;
+                    if (xSpan == 0)
+                    {
+                        rcbottom = lowLeft;
+                        rctop = highLeft;
+                        return;
+                    }
                     float ySpan = lowRight - lowLeft;
                     rcbottom = lowLeft + (screenX - nearestXLeft) / xSpan * ySpan;
                     ySpan = highRight - highLeft;
@@ -673,7 +685,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
         {
             int startOfRangeIdx = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
             if (startOfRangeIdx < 0)
-                startOfRangeIdx = 0;
+            {
+                yMin = double.MaxValue;
+                yMax = double.MinValue;
+                return false;
+            }
 
             // If no point lies in the range, false is returned and yMin and yMax keep the sentinel
             // values. With ignoreZeros, a point whose both values are zero still sets the result
@@ -2368,8 +2384,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     m_highPointSegments.Add(new SegmentPathGroup(axisXRef.m_currentSegmentRect));
                 if (m_bPointsVisibleLow)
                     m_lowPointSegments.Add(new SegmentPathGroup(axisXRef.m_currentSegmentRect));
+                return m_fillSegments.Count - 1;
             }
-            return m_fillSegments.Count - 1;
+            return foundIndex;
         }
 
 	    #endregion 

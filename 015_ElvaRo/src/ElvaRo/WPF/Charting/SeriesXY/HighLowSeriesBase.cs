@@ -597,6 +597,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 						float low2 = m_axisY.ValueToCoordNonDPI(lowValue2);
 						float high2 = m_axisY.ValueToCoordNonDPI(highValue2);
 						float dx = x2 - x1;
+						if (dx == 0)
+						{
+							coordLow = low1;
+							coordHigh = high1;
+							return;
+						}
 						float dy = low2 - low1;
 						coordLow = low1 + (coordX - x1) / dx * dy;
 						dy = high2 - high1;
@@ -620,6 +626,12 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 					float low4 = m_axisY.ValueToCoordNonDPI(lowValue4);
 					float high4 = m_axisY.ValueToCoordNonDPI(highValue4);
 					float dx2 = x2 - x1;
+					if (dx2 == 0)
+					{
+						coordLow = low3;
+						coordHigh = high3;
+						return;
+					}
 					float dy2 = low4 - low3;
 					coordLow = low3 + (coordX - x1) / dx2 * dy2;
 					dy2 = high4 - high3;
@@ -896,7 +908,9 @@ namespace ElvaRo.WPF.Charting.SeriesXY
 			var startIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
 			if (startIndex < 0)
 			{
-				startIndex = 0;
+				yMin = double.MaxValue;
+				yMax = double.MinValue;
+				return false;
 			}
 			var min = double.MaxValue;
 			var max = double.MinValue;

@@ -236,6 +236,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                         // 100, rightX 110 and x 104 give 0.4, so a low moving from 50 to 60 gives
                         // 54.
                         dx = rightX - leftX;
+                        if (dx == 0)
+                        {
+                            lowCoord = leftLow;
+                            highCoord = leftHigh;
+                            return;
+                        }
                         lowCoord = leftLow + (((x - leftX) / dx) * (rightLow - leftLow));
                         highCoord = leftHigh + (((x - leftX) / dx) * (rightHigh - leftHigh));
                         return;
@@ -261,6 +267,12 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     rightHigh = m_axisY.ValueToCoordNonDPI(pointHigh);
 
                     dx = rightX - leftX;
+                    if (dx == 0)
+                    {
+                        lowCoord = leftLow;
+                        highCoord = leftHigh;
+                        return;
+                    }
                     lowCoord = leftLow + (((x - leftX) / dx) * (rightLow - leftLow));
                     highCoord = leftHigh + (((x - leftX) / dx) * (rightHigh - leftHigh));
                     return;
@@ -608,7 +620,11 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
             // can add to the result. The scan stops at the first X past xRangeMax.
             int startIndex = SeekVisibleRangeStartPointIndex(xRangeMin, 0);
             if (startIndex < 0)
-                startIndex = 0;
+            {
+                yMin = double.MaxValue;
+                yMax = double.MinValue;
+                return false;
+            }
 
             double min = double.MaxValue;
             double max = double.MinValue;
