@@ -1222,7 +1222,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (_pointIndeces != null && (_segmentsPerIndex != null))
 				{
-					for (int j = pointStartIndex; j <= renderdataPointCount; j++)
+					for (int j = pointStartIndex; j < renderdataPointCount; j++)
 					{
 						// A zero entry means the slot has not been claimed yet. A slot already
 						// holding an index keeps it.
@@ -1728,13 +1728,13 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			int nTo = pData.Length - 1;
 
 			// On a reversed axis X decreases with the index, so the comparison is flipped and the
-			// search keeps the last column whose X is still left of dX.
+			// search keeps the last column whose X is not below dX.
 			if (m_xAxis.m_bReversed)
 			{
 				while (nFrom != nTo)
 				{
 					int nMiddle = (int)Math.Ceiling((nFrom + nTo) / 2.0);
-					if (pData[nMiddle].X < dX)
+					if (dX <= pData[nMiddle].X)
 					{
 						nFrom = nMiddle;
 					}
