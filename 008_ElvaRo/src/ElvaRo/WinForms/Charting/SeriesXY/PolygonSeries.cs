@@ -800,8 +800,11 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 		public override void Clear()
 		{
-			m_aPoints = new PointDouble2D[0];
-			natwq = 0;
+			lock (m_lockPointsChanged)
+			{
+				m_aPoints = new PointDouble2D[0];
+				natwq = 0;
+			}
 			FreeDrawData(false);
 		}
 
@@ -1473,6 +1476,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 			// The bounds are not serialized, so they are rebuilt empty; the list must exist before
 			// oswsa indexes it.
 			naujx = new List<RectangleRD>();
+			naujr = new List<global::gtayy>();
+			naujt = new List<global::gtayy>();
+			naujv = new List<global::gtayy>();
 			naujy = default(RectangleRD);
 		}
 		#endregion

@@ -243,8 +243,11 @@ namespace ElvaRo.WPF.Charting.SeriesXY
     {
       // The point count must be reset as well. rbmkd iterates up to m_iPointCount, not up to the array
       // length.
-      m_aPoints = new PointDouble2D[0];
-      this.m_iPointCount = 0;
+      lock (m_lockPointsChanged)
+      {
+        m_aPoints = new PointDouble2D[0];
+        this.m_iPointCount = 0;
+      }
 
       this.FreeDrawData(false);
     }

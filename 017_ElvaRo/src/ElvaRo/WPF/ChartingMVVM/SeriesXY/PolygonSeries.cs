@@ -518,10 +518,13 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         public override void Clear()
         {
             //- clear the points
-            m_aPoints = new PointDouble2D[0];
-            // A zero count makes RebuildDrawData and SolveNearestDataPoint return
-            // early. FreeDrawData drops the primitives already built.
-            lastNumberOfVertices = 0;
+            lock (m_lockDataPoints)
+            {
+                m_aPoints = new PointDouble2D[0];
+                // A zero count makes RebuildDrawData and SolveNearestDataPoint return
+                // early. FreeDrawData drops the primitives already built.
+                lastNumberOfVertices = 0;
+            }
 
             FreeDrawData(false);
         }
