@@ -925,13 +925,13 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
         }
         seriesColorPosition = seriesColorPosition % 360;
         var steps = theme.customPaletteSteps.Length;
-        var index = (int)Math.Floor((seriesColorPosition % 360) / (360 / steps));
+        var index = (int)Math.Floor((seriesColorPosition % 360) / (360.0 / steps));
         var index2 = index + 1;
         if (index2 >= steps)
         {
             index2 = 0;
         }
-        var blend = ((seriesColorPosition % (360 / steps)) / (360 / steps));
+        var blend = ((seriesColorPosition % (360.0 / steps)) / (360.0 / steps));
         var stepColor = amxid(theme.customPaletteSteps[index], theme.customPaletteSteps[index2], blend);
         return amxid(amxid(theme.masterColor, theme.darkLightBlendColor, 0.2), stepColor, 0.6);
     }

@@ -425,8 +425,8 @@ namespace ElvaRo.WPF.ChartingMVVM
                 BackgroundGradientColor = LightningChart.amxhy(0, 0, 0, 0.7058823529411765);
                 GraphBackgroundColor = LightningChart.amxhy(20, 20, 20, 0.8196078431372549);
                 GraphBackgroundGradientColor = LightningChart.amxhy(0, 0, 0, 0.8196078431372549);
-                LegendFillColor = LightningChart.amxhy(80, 80, 80, 130d);
-                LegendFillGradientColor = LightningChart.amxhy(30, 30, 30, 130d);
+                LegendFillColor = LightningChart.amxhy(80, 80, 80, 130d / 255);
+                LegendFillGradientColor = LightningChart.amxhy(30, 30, 30, 130d / 255);
 
                 CustomPalette = new ValueRangePalette();
                 // The steps are cleared before the defaults are added. MaxValue rises from 1 to
@@ -454,7 +454,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 ScrollBarBackgroundFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(45d, 1d, 1d, 1d), 0.5);
                 ScrollBarFrontFillColor = LightningChart.amxid(LightningChart.amxhy(0, 0, 0, 1d), ChartTools.ColorHSVA(330d, 1d, 1d, 1d), 0.5);
                 AnnotationTextColor = LightningChart.amxhy(255, 255, 255, 1d);
-                darkLightBlendColor = LightningChart.amxhy(255, 255, 255, 255d);
+                darkLightBlendColor = LightningChart.amxhy(255, 255, 255, 1d);
                 // The setter marks the steps as changed, so the flag is reset to false afterwards.
                 // That way the defaults do not count as a user change.
                 customPaletteSteps = new Color[]

@@ -135,8 +135,8 @@ namespace ElvaRo.WPF.BindableCharting
             this.BackgroundGradientColor = ColorRGBA(0, 0, 0, 0.7058823529411765);
             this.GraphBackgroundColor = ColorRGBA(20, 20, 20, 0.8196078431372549);
             this.GraphBackgroundGradientColor = ColorRGBA(0, 0, 0, 0.8196078431372549);
-            this.LegendFillColor = ColorRGBA(80, 80, 80, 130);
-            this.LegendFillGradientColor = ColorRGBA(30, 30, 30, 130);
+            this.LegendFillColor = ColorRGBA(80, 80, 80, 130d / 255);
+            this.LegendFillGradientColor = ColorRGBA(30, 30, 30, 130d / 255);
 
             #region custom palette reset
 			CustomPalette = new ValueRangePalette();
@@ -216,7 +216,7 @@ namespace ElvaRo.WPF.BindableCharting
             this.ScrollBarFrontFillColor = interpolateColor(ColorRGBA(0, 0, 0), ChartTools.ColorHSVA(330, 1, 1, 1), 0.5);
 
             this.AnnotationTextColor = ColorRGBA(255, 255, 255);
-            this.darkLightBlendColor = ColorRGBA(255, 255, 255, 255);
+            this.darkLightBlendColor = ColorRGBA(255, 255, 255, 1);
             // Assigning through the property sets customPaletteStepsActivated to true, so the next
             // line must come after it to keep these defaults inactive.
             this.customPaletteSteps = new ColorList(){ChartTools.ColorHSVA(-10, 1, 1, 1), ChartTools.ColorHSVA(45, 0, 1, 1), ChartTools.ColorHSVA(-45, 1, 1, 1) };
@@ -349,12 +349,12 @@ namespace ElvaRo.WPF.BindableCharting
 
 			// With an empty list, 360 / steps divides by zero and throws.
 			int steps = theme.customPaletteSteps.Count;
-			// 360 / steps is integer division, so each sector is a whole number of degrees wide.
-			int first = (int)System.Math.Floor((a % 360) / (360 / steps));
+			// Each sector is 360.0 / steps degrees wide.
+			int first = (int)System.Math.Floor((a % 360) / (360.0 / steps));
 			int second = first + 1;
 			// The last sector blends back into the first, which closes the ring.
 			if (second >= steps) second = 0;
-			double mod = (a % (360 / steps)) / (360 / steps);
+			double mod = (a % (360.0 / steps)) / (360.0 / steps);
 			var col = interpolateColor(theme.customPaletteSteps[first], theme.customPaletteSteps[second], mod);
             // Blends 20% of darkLightBlendColor into the master colour, then moves 60% of the way
             // from that result toward the palette colour.

@@ -760,10 +760,9 @@ namespace ElvaRo.WPF.BindableCharting
             }
             seriesColorPosition = seriesColorPosition % 360;
             var steps = theme.customPaletteSteps.Count;
-            // Each palette step covers an equal slice of the circle. 360 / steps is integer
-            // division, because steps is an int. With 4 steps each slice is 90, so a position of
-            // 135 falls in slice index 1.
-            var index = (int)Math.Floor((seriesColorPosition % 360) / (360 / steps));
+            // Each palette step covers an equal slice of the circle, 360.0 / steps wide. With 4
+            // steps each slice is 90, so a position of 135 falls in slice index 1.
+            var index = (int)Math.Floor((seriesColorPosition % 360) / (360.0 / steps));
             // The last slice blends back into the first step, so the palette wraps around the
             // circle without a jump.
             var index2 = index + 1;
@@ -773,7 +772,7 @@ namespace ElvaRo.WPF.BindableCharting
             }
             // This is the fraction of the way through the current slice. With 4 steps, a position
             // of 135 gives (135 % 90) / 90 = 0.5, an even mix of steps 1 and 2.
-            var blend = ((seriesColorPosition % (360 / steps)) / (360 / steps));
+            var blend = ((seriesColorPosition % (360.0 / steps)) / (360.0 / steps));
 
             var stepColor = interpolateColor(theme.customPaletteSteps[index], theme.customPaletteSteps[index2], blend);
 

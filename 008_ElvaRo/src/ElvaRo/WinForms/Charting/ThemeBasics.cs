@@ -46,8 +46,8 @@ namespace ElvaRo.WinForms.Charting
             this.BackgroundGradientColor = FromRgb(0, 0, 0, 180d / 255);
             this.GraphBackgroundColor = FromRgb(20, 20, 20, 209d / 255);
             this.GraphBackgroundGradientColor = FromRgb(0, 0, 0, 209d / 255);
-            this.LegendFillColor = FromRgb(80, 80, 80, 130);
-            this.LegendFillGradientColor = FromRgb(30, 30, 30, 130);
+            this.LegendFillColor = FromRgb(80, 80, 80, 130d / 255);
+            this.LegendFillGradientColor = FromRgb(30, 30, 30, 130d / 255);
 
             // Ten steps from MinValue 0 up to 100, each with its own hue at full saturation and
             // value.
@@ -77,7 +77,7 @@ namespace ElvaRo.WinForms.Charting
             this.AnnotationBorderColor = Blend(FromRgb(0, 0, 0), ChartTools.ColorHSVA(0, 1, 1, 1), 0.5);
             this.ScrollBarBackgroundFillColor = Blend(FromRgb(0, 0, 0), ChartTools.ColorHSVA(45, 1, 1, 1), 0.5);
             this.ScrollBarFrontFillColor = Blend(FromRgb(0, 0, 0), ChartTools.ColorHSVA(330, 1, 1, 1), 0.5);
-            this.AnnotationTextColor = FromRgb(255, 255, 255); darkLightBlendColor = FromRgb(255, 255, 255, 255);
+            this.AnnotationTextColor = FromRgb(255, 255, 255); darkLightBlendColor = FromRgb(255, 255, 255, 1d);
             // Three steps split the hue circle into 120-degree segments for GetPaletteColor.
             customPaletteSteps =
                 new ColorList { ChartTools.ColorHSVA(-10, 1, 1, 1), ChartTools.ColorHSVA(45, 0f, 1, 1), ChartTools.ColorHSVA(-45, 1, 1, 1) };
@@ -256,14 +256,14 @@ namespace ElvaRo.WinForms.Charting
             hue %= 360;
             int stepCount = theme.customPaletteSteps.Count;
             int lowerIndex = (int)Math.Floor(
-                (hue % 360) / (360 / stepCount)
+                (hue % 360) / (360.0 / stepCount)
             ),
                 upperIndex = lowerIndex + 1;
             // The last segment blends back into the first step, closing the hue circle.
             if (upperIndex >= stepCount) upperIndex = 0;
             // With the three default steps and hue 46 (index 2, step 23): segment width 120,
             // lowerIndex 0, upperIndex 1, fraction 46 / 120 ≈ 0.38.
-            double fraction = (hue % (360 / stepCount)) / (360 / stepCount);
+            double fraction = (hue % (360.0 / stepCount)) / (360.0 / stepCount);
             Color paletteColor = Blend(theme.customPaletteSteps[lowerIndex], theme.customPaletteSteps[upperIndex], fraction),
                 result = Blend(Blend(theme.masterColor, theme.darkLightBlendColor, 0.2), paletteColor, 0.6);
             return result;

@@ -754,10 +754,8 @@ namespace ElvaRo.WPF.Charting
 			hue %= 360d;
 
 			int N = themeTemp.customPaletteSteps.Count;
-			// Segment width uses integer division: with N = 7 each segment is 360 / 7 = 51
-			// degrees, so hues from 357 up to 360 give idx1 = 7, which equals N. N = 0 throws
-			// DivideByZeroException.
-			int idx1 = (int)(Math.Floor((hue % 360d) / (360 / N)));
+			// Each segment is 360.0 / N degrees wide, so idx1 stays below N.
+			int idx1 = (int)(Math.Floor((hue % 360d) / (360.0 / N)));
 			int idx2 = idx1 + 1;
 			// The last segment wraps around and blends with the first palette step, so the palette
 			// forms a closed hue circle.
@@ -768,7 +766,7 @@ namespace ElvaRo.WPF.Charting
 
 			// t is the position of the hue inside its segment, from 0 to 1. With N = 6 and hue 75,
 			// the segment is 60 wide, idx1 = 1 and t = 15 / 60 = 0.25.
-			double t = (hue % (360 / N)) / (360 / N);
+			double t = (hue % (360.0 / N)) / (360.0 / N);
 			var pal = BlendColors(themeTemp.customPaletteSteps[idx1], themeTemp.customPaletteSteps[idx2], t);
 			// The palette color is blended 60% toward the master color, which is itself first
 			// moved 20% toward the dark/light blend color.

@@ -125,8 +125,8 @@ namespace ElvaRo.WPF.Charting
 
             GraphBackgroundColor = ColorRGBA(20, 20, 20, 0.8196078431372549);
             GraphBackgroundGradientColor = ColorRGBA(0, 0, 0, 0.8196078431372549);
-            LegendFillColor = ColorRGBA(80, 80, 80, 130);
-            LegendFillGradientColor = ColorRGBA(30, 30, 30, 130);
+            LegendFillColor = ColorRGBA(80, 80, 80, 130d / 255);
+            LegendFillGradientColor = ColorRGBA(30, 30, 30, 130d / 255);
             CustomPalette = new ValueRangePalette { MinValue = 0, Steps = new PaletteStepList {
                                                     new PaletteStep { MaxValue = 1, Color = ChartTools.ColorHSVA(283, 1, 1, 1) },
                                                     new PaletteStep { MaxValue = 20, Color = ChartTools.ColorHSVA(253, 1, 1, 1) },
@@ -154,7 +154,7 @@ namespace ElvaRo.WPF.Charting
             AnnotationTextColor = ColorRGBA(255, 255, 255);
 
 
-            darkLightBlendColor = ColorRGBA(255, 255, 255, 255);
+            darkLightBlendColor = ColorRGBA(255, 255, 255, 1);
             // The setter marks the steps as changed, so the next line must stay after it to keep
             // the defaults from counting as a change.
             customPaletteSteps = new ColorList { ChartTools.ColorHSVA(-10, 1, 1, 1), ChartTools.ColorHSVA(45, 0, 1, 1), ChartTools.ColorHSVA(-45, 1, 1, 1) };

@@ -490,8 +490,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.BackgroundGradientColor = MakeColor(0, 0, 0, 0.70588235294117641);
             this.GraphBackgroundColor = MakeColor(20, 20, 20, 0.8196078431372549);
             this.GraphBackgroundGradientColor = MakeColor(0, 0, 0, 0.8196078431372549);
-            this.LegendFillColor = MakeColor(80, 80, 80, 130);
-            this.LegendFillGradientColor = MakeColor(30, 30, 30, 130);
+            this.LegendFillColor = MakeColor(80, 80, 80, 130d / 255);
+            this.LegendFillGradientColor = MakeColor(30, 30, 30, 130d / 255);
 
             this.CustomPalette = new ValueRangePalette();
             // The palette is cleared so that only the ten steps below remain. They are listed in
@@ -521,7 +521,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             this.ScrollBarBackgroundFillColor = BlendColors(MakeColor(0, 0, 0, 1), ChartTools.ColorHSVA(45, 1, 1, 1), 0.5);
             this.ScrollBarFrontFillColor = BlendColors(MakeColor(0, 0, 0, 1), ChartTools.ColorHSVA(330, 1, 1, 1), 0.5);
             this.AnnotationTextColor = MakeColor(255, 255, 255, 1);
-            this.darkLightBlendColor = MakeColor(255, 255, 255, 255);
+            this.darkLightBlendColor = MakeColor(255, 255, 255, 1);
             // Assigning through the setter raises _changesInColors. These three stops give
             // GetPaletteColor 120° segments.
             this.customPaletteSteps = new ColorList()
