@@ -473,7 +473,15 @@ namespace ElvaRo.WPF.BindableCharting.Views
                 {
                     continue;
                 }
-                Object value = info.GetValue(item, null);
+                Object value;
+                try
+                {
+                    value = info.GetValue(item, null);
+                }
+                catch
+                {
+                    continue;
+                }
                 if (value == null)
                 {
                     continue;

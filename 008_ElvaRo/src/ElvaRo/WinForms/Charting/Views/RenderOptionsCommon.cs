@@ -297,7 +297,15 @@ namespace ElvaRo.WinForms.Charting.Views
             {
                 if (propInfo.CanRead)
                 {
-                    object objValue = propInfo.GetValue(owner, null);
+                    object objValue;
+                    try
+                    {
+                        objValue = propInfo.GetValue(owner, null);
+                    }
+                    catch
+                    {
+                        continue;
+                    }
                     if (objValue != null)
                     {
                         // Property getters that throw are skipped, so one bad property does not

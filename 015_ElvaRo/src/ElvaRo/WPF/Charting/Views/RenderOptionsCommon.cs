@@ -280,7 +280,15 @@ namespace ElvaRo.WPF.Charting.Views
 				if (!property.CanRead)
 					continue;
 
-				object value = property.GetValue(node, null);
+				object value;
+				try
+				{
+					value = property.GetValue(node, null);
+				}
+				catch
+				{
+					continue;
+				}
 				if (value == null)
 					continue;
 
