@@ -422,6 +422,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
                 {
                     m_listAnnotations.DisposeAllAndClear();
                 }
+                if (m_listIntensityGridSeries != null)
+                {
+                    m_listIntensityGridSeries.DisposeAllAndClear();
+                }
 
                 if (m_zoomPanOptions != null)
                 {
@@ -436,6 +440,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
             m_listPolarLineSeries = null;
             m_listAreaSeriesPolar = null;
             m_listAnnotations = null;
+            m_listIntensityGridSeries = null;
             base.Dispose(disposing);
         }
 

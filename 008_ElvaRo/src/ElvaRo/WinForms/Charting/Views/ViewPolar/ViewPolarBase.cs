@@ -117,6 +117,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 				if (m_listAnnotations != null)
 					m_listAnnotations.DisposeAllAndClear();
 
+				if (m_listIntensityGridSeries != null)
+					m_listIntensityGridSeries.DisposeAllAndClear();
+
 				if (m_zoomPanOptions != null)
 					m_zoomPanOptions.Dispose();
 			}
@@ -126,6 +129,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
 			m_listPolarLineSeries		= null;
 			m_listAreaSeriesPolar		= null;
 			m_listAnnotations			= null;
+			m_listIntensityGridSeries	= null;
 
 			// Call base classes dispose function
 			base.Dispose (disposing);

@@ -1475,8 +1475,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
             {
                 return true;
             }
-            // Sectors are checked twice: back ones (front = false) before series and front ones
-            // after. Each layer competes in its own drawing depth.
+            // Sectors are checked twice: front ones before series and back ones after, as in the
+            // up, click and move passes. The down check takes the flag inverted
+            // (ViewPolarBase: m_bIsBehind != !front), so front = false comes first here.
             if (DeviceButtonDownCheck(View2D.ObjectType.Sectors, eventArguments, bIsOutsideGraphArea, false))
             {
                 return true;

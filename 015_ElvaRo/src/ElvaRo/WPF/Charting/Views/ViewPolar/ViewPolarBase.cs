@@ -117,6 +117,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
                 if (m_listEventMarkers != null) m_listEventMarkers.DisposeAllAndClear();
                 if (m_listSectors != null) m_listSectors.DisposeAllAndClear();
                 if (m_listAnnotations != null) m_listAnnotations.DisposeAllAndClear();
+                if (m_listIntensityGridSeries != null) m_listIntensityGridSeries.DisposeAllAndClear();
                 if (m_zoomPanOptions != null) m_zoomPanOptions.Dispose();
             }
             m_zoomPanOptions = null;
@@ -125,6 +126,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
             m_listPolarLineSeries = null;
             m_listAreaSeriesPolar = null;
             m_listAnnotations = null;
+            m_listIntensityGridSeries = null;
             base.Dispose(disposing);
         }
 
