@@ -181,9 +181,9 @@ public class AutoYFit: ChartNode
 		}
 		set
 		{
-			m_uiUpdateIntervalMs = value;
 			// Changing the interval takes effect on a running timer right away.
-			a_pTimerAutoYFit.Interval = (int)m_uiUpdateIntervalMs;
+			a_pTimerAutoYFit.Interval = (int)value;
+			m_uiUpdateIntervalMs = value;
 		}
 	}
 	/// <summary>
