@@ -634,7 +634,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
         public IEnumerator<SeriesBaseXY> Get2DSeriesEnumerator()
         {
             // Series are enumerated collection by collection in this fixed order, freeform point
-            // line first and lite freeform last.
+            // line first and digital line last.
             return new MultiListEnumerator<SeriesBaseXY>(new IList[]
             {
                 this.m_listFreeformPointLineSeries,
@@ -652,7 +652,8 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                 this.m_listPolygonSeries,
                 this.m_listSampleDataBlockSeries,
                 this.m_listLiteLineSeries,
-                this.m_listLiteFreeformLineSeries
+                this.m_listLiteFreeformLineSeries,
+                this.m_listDigitalLineSeries
             }, false);
         }
         #endregion

@@ -499,7 +499,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
         {
             // -this order affects to render order. Left ones are behind the right ones...
             return new MultiListEnumerator<SeriesBaseXY>(new System.Collections.IList[] { m_listFreeformPointLineSeries, m_listPointLineSeries, m_listSampleDataSeries, m_listLineCollections, m_listConstantLineSeries, m_listBarSeries, m_listBands, m_listStockStickSeries,
-            m_listHighLowSeries, m_listAreaSeries, m_listIntensityGridSeries, m_listIntensityMeshSeries, m_listPolygonSeries, m_listSampleDataBlockSeries, m_listLiteLineSeries, m_listLiteFreeformLineSeries, m_listImageLayers}, false);
+            m_listHighLowSeries, m_listAreaSeries, m_listIntensityGridSeries, m_listIntensityMeshSeries, m_listPolygonSeries, m_listSampleDataBlockSeries, m_listLiteLineSeries, m_listLiteFreeformLineSeries, m_listDigitalLineSeries, m_listImageLayers}, false);
         }
         #endregion
 

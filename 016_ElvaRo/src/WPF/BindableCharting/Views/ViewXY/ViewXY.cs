@@ -867,6 +867,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 					m_listSampleDataBlockSeries,            // --> SampleDataBlockSeriesXY[]
 					m_listLiteLineSeries,                   // --> LiteLineSeriesXY[]
                     m_listLiteFreeformLineSeries,           // --> LiteFreeformLineSeriesXY[]
+					m_listDigitalLineSeries,				// --> DigitalLineSeries[]
 					m_listImageLayers						// --> ImageLayerXY[]
 				},
 				false);

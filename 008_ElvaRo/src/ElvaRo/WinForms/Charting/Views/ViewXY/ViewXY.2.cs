@@ -259,6 +259,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 m_listSampleDataBlockSeries,
                 m_listLiteLineSeries,
                 m_listLiteFreeformLineSeries,
+                m_listDigitalLineSeries,
                 m_listImageLayers
             }, false);
         }
