@@ -106,7 +106,7 @@ namespace ElvaRo
             // swapped, so every triangle is written with the opposite winding to its input.
             if (count < 1000)
             {
-                for (int j = 0; j < count; j+=3 )
+                for (int j = 0; j + 2 < count; j+=3 )
                 {
                     vertices[start + j].dvaep = points[j].X;
                     vertices[start + j].dvaeq = points[j].Y;

@@ -97,7 +97,7 @@ namespace ElvaRo.RenderingEngine11
 				{
 					// The second and third points of each triangle are swapped, which reverses its
 					// winding.
-					for(int i = 0; i < n; i += 3)
+					for(int i = 0; i + 2 < n; i += 3)
 					{
 						aPrimitiveVertices[i].X = pf[i].X;
 						aPrimitiveVertices[i].Y = pf[i].Y;
