@@ -557,6 +557,10 @@ namespace ElvaRo
                         else
                         {
                             upperVertex.iyhnl.X = distance / patternLength;
+                            if (gap)
+                            {
+                                vertices.Add(upperVertex);
+                            }
                         }
                         // Both edges of the strip share the same pattern coordinate, so the
                         // pattern runs along the line and not across it.
@@ -565,6 +569,7 @@ namespace ElvaRo
                         vertices.Add(lowerVertex);
                         distance += length;
                     }
+                    gap = false;
                     if (separateSegments)
                     {
                         gtank upperVertex = new gtank(end.X + offsetX, end.Y + offsetY, vertexColor, 0f, 0f, 0f);
@@ -583,9 +588,9 @@ namespace ElvaRo
                         if (endIndex == points.Length)
                         {
                             gtank upperVertex = new gtank(end.X + offsetX, end.Y + offsetY, vertexColor, 0f, 0f, 0f);
-                            upperVertex.iyhnl.X = distance;
+                            upperVertex.iyhnl.X = distance / patternLength;
                             lowerVertex = new gtank(end.X - offsetX, end.Y - offsetY, vertexColor, 0f, 0f, 0f);
-                            lowerVertex.iyhnl.X = distance;
+                            lowerVertex.iyhnl.X = distance / patternLength;
                             vertices.Add(upperVertex);
                             vertices.Add(lowerVertex);
                         }
