@@ -615,8 +615,8 @@ internal partial class GTAQuantum2DXVisual : RenderingEngineBase, gtast
 			{
 				for (int j = 0; j < pQuantumListCleanUp.apfmq.Length; j++)
 				{
-					// TransformNormal ignores translation, as direction vectors require.
-					SharpDX.Vector3.TransformNormal(ref pQuantumListCleanUp.apfmq[j].tynub, ref Transformation, out pQuantumListCleanUp.apfmq[j].tynub);
+					// TransformCoordinate applies translation and the w divide to positions.
+					SharpDX.Vector3.TransformCoordinate(ref pQuantumListCleanUp.apfmq[j].tynub, ref Transformation, out pQuantumListCleanUp.apfmq[j].tynub);
 				}
 				if (pQuantumListCleanUp.apfmv != null && pQuantumListCleanUp.apfmv.Length != 0)
 				{
@@ -789,7 +789,7 @@ internal partial class GTAQuantum2DXVisual : RenderingEngineBase, gtast
 		result.ekipo = this.fcwcs;
 		result.ekipi = false;
 		result.ekipj = true;
-		result.ekipn = (int)Math.Pow(2.0, 32.0);
+		result.ekipn = int.MaxValue;
 		result.ekipm = true;
 		result.ekiph = this.fcwcn;
 		result.ekipl = true;

@@ -780,9 +780,8 @@ namespace ElvaRo.RenderingEngine11
             info.Description = m_strAdapter;
             info.FastVertexFormat = false;
             info.HardwareVertexProcessing = true;
-            // 2 to the power of 32 overflows int on this cast, so this does not hold the real
-            // count; IndexBufferMaxSize reports Int32.MaxValue instead.
-            info.IndexBufferMaxSize = (int)Math.Pow(2, 32);
+            // 32-bit indices: the largest count an int holds, as IndexBufferMaxSize() returns.
+            info.IndexBufferMaxSize = Int32.MaxValue;
             info.IndexBuffers32Bit = true;
             info.PureDevice = m_bHardwareDevice;
             info.ShaderModel3 = true;
