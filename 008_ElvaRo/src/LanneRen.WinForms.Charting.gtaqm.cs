@@ -94,9 +94,9 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			else
 			{
 				count = vertexCount - 1;
-				// With 2 or fewer segments, step stays 2. For example, 3 vertices give count 2,
-				// and only the segment from 0 to 1 is tested.
-				if (2 < count)
+				// A strip joins each vertex to the next. For example, 3 vertices give count 2,
+				// and both segments are tested.
+				if (0 < count)
 				{
 					step = 1;
 				}
@@ -163,13 +163,13 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			SharpDX.Vector2 point = default(SharpDX.Vector2);
 			if (isLineList)
 			{
-				count = vertices.Length;
+				count = vertices.Length - 1;
 				step = 2;
 			}
 			else
 			{
 				count = vertices.Length - 1;
-				if (2 < count)
+				if (0 < count)
 				{
 					step = 1;
 				}
@@ -211,25 +211,25 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 
 	/// <summary>
 	/// Returns true when point lies within halfWidth + margin across the segment and within margin
-	/// past either end. A cheap bounding-box test with halfWidth rejects far points before any
+	/// past either end. A cheap bounding-box test with halfWidth + margin rejects far points before any
 	/// trig. Example: a segment of length 10 with halfWidth 0.5 and margin 1 accepts a rotated
 	/// point (5, 1.2), since 1.2 &lt;= 1.5, and rejects (12, 0), since 12 &gt; 11.
 	/// </summary>
 	private static bool ceigu(float margin, ref SharpDX.Vector2 start, ref SharpDX.Vector2 end, ref SharpDX.Vector2 point, float halfWidth)
 	{
-		if (start.X + halfWidth < point.X && end.X + halfWidth < point.X)
+		if (start.X + halfWidth + margin < point.X && end.X + halfWidth + margin < point.X)
 		{
 			return false;
 		}
-		if (point.X < start.X - halfWidth && point.X < end.X - halfWidth)
+		if (point.X < start.X - halfWidth - margin && point.X < end.X - halfWidth - margin)
 		{
 			return false;
 		}
-		if (start.Y + halfWidth < point.Y && end.Y + halfWidth < point.Y)
+		if (start.Y + halfWidth + margin < point.Y && end.Y + halfWidth + margin < point.Y)
 		{
 			return false;
 		}
-		if (point.Y < start.Y - halfWidth && point.Y < end.Y - halfWidth)
+		if (point.Y < start.Y - halfWidth - margin && point.Y < end.Y - halfWidth - margin)
 		{
 			return false;
 		}
@@ -587,7 +587,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 				{
 					SharpDX.Vector4 position = SharpDX.Vector3.Transform(geometry.apfmp[i].npjhv, combined);
 					geometry.apfmp[i].npjhv = new SharpDX.Vector3(position.X, position.Y, position.Z);
-					SharpDX.Vector4 normal = SharpDX.Vector3.Transform(geometry.apfmp[i].npjhw, localTransform);
+					SharpDX.Vector3 normal = SharpDX.Vector3.TransformNormal(geometry.apfmp[i].npjhw, localTransform);
 					geometry.apfmp[i].npjhw = SharpDX.Vector3.Normalize(new SharpDX.Vector3(normal.X, normal.Y, normal.Z));
 				}
 			}
@@ -597,7 +597,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 				{
 					SharpDX.Vector4 position = SharpDX.Vector3.Transform(geometry.apfmq[j].tynub, combined);
 					geometry.apfmq[j].tynub = new SharpDX.Vector3(position.X, position.Y, position.Z);
-					SharpDX.Vector4 normal = SharpDX.Vector3.Transform(geometry.apfmq[j].tynuc, localTransform);
+					SharpDX.Vector3 normal = SharpDX.Vector3.TransformNormal(geometry.apfmq[j].tynuc, localTransform);
 					geometry.apfmq[j].tynuc = SharpDX.Vector3.Normalize(new SharpDX.Vector3(normal.X, normal.Y, normal.Z));
 				}
 			}
@@ -795,9 +795,10 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 				normalZ *= scale;
 			}
 			state.ahipu[row * columns + lastColumn].ydeus = new SharpDX.Vector3(normalX, normalY, normalZ);
-			// lastColumn now points at the second-to-last column, and the decrement carries into
-			// later rows.
+			// lastColumn and index now point at the second-to-last column; lastColumn is
+			// restored at the end of the row.
 			lastColumn--;
+			index--;
 			normalX = 0f;
 			normalY = 0f;
 			normalZ = 0f;
@@ -843,6 +844,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 				normalZ *= scale;
 			}
 			state.ahipu[row * columns + lastColumn].ydeus = new SharpDX.Vector3(normalX, normalY, normalZ);
+			lastColumn++;
 		}
 	}
 

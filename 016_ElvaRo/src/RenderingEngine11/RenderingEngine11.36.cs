@@ -115,9 +115,8 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // line list
                     iA1 = aVerts.Length;
-                    // The count is not rounded to even here, so an odd-length list relies on the
-                    // caller supplying pairs.
-                    a = iA1;
+                    // An unpaired last vertex is left out, so aVerts[i + 1] stays in range.
+                    a = iA1 - 1;
                     liststep = 2;
 
                 }
@@ -127,9 +126,9 @@ namespace ElvaRo.RenderingEngine11
 
                     iA1 = aVerts.Length;
                     a = iA1 - 1;
-                    // With 3 or fewer vertices the strip is stepped by 2. For 3 vertices only
-                    // segment 0-1 is tested.
-                    if (2 < a)
+                    // A strip joins each vertex to the next. For 3 vertices segments 0-1 and
+                    // 1-2 are tested.
+                    if (0 < a)
                         liststep = 1;
                     else
                         liststep = 2;
@@ -196,7 +195,7 @@ namespace ElvaRo.RenderingEngine11
                 {
                     // line list
                     iA1 = aVerts.Length;
-                    a = iA1;
+                    a = iA1 - 1;
                     liststep = 2;
 
                 }
@@ -206,9 +205,8 @@ namespace ElvaRo.RenderingEngine11
 
                     iA1 = aVerts.Length;
                     a = iA1 - 1;
-                    // As in the Vector2ColorInt overload, short strips of 3 or fewer vertices step
-                    // by 2.
-                    if (2 < a)
+                    // As in the Vector2ColorInt overload, every segment of the strip is tested.
+                    if (0 < a)
                         liststep = 1;
                     else
                         liststep = 2;

@@ -22,8 +22,7 @@ namespace ElvaRo.RenderingEngine11
     /// <summary>
     /// Sets averaged unit normals on column 0, the last column and the second-to-last column of a
     /// row-major grid (index = row * colCount + col). The second-to-last column is reached through
-    /// iTmp2, which is decremented once per row, so that column shifts one left on each following
-    /// row; column 0 and the last column do not shift.
+    /// iTmp2, which is decremented for it and restored at the end of each row.
     /// </summary>
     private void CalculateAvgNormalsForFirstColumnAndLastTwoColumns<T>(T[] vertices, int colCount, int rowCount, bool oppositeNormals) where T : RenderingEngine.IPositionContainer, INormalContainer
     {
@@ -100,10 +99,10 @@ namespace ElvaRo.RenderingEngine11
 
         vertices[k * colCount + iTmp2].Normal = new SharpDX.Vector3(x, y, z);
 
-        // After the decrement, iTmp2 indexes the next column to the left. iTmp is not updated, so
-        // the triangles below are still built around the last-column vertex, and the result is
-        // written to the column at iTmp2.
+        // After the decrement, iTmp2 and iTmp index the next column to the left, so the triangles
+        // below are built around that vertex and the result is written to it.
         iTmp2--;
+        iTmp--;
 
         x = 0.0f;
         y = 0.0f;
@@ -161,6 +160,7 @@ namespace ElvaRo.RenderingEngine11
         }
 
         vertices[k * colCount + iTmp2].Normal = new SharpDX.Vector3(x, y, z);
+        iTmp2++;
       }
     }
 
