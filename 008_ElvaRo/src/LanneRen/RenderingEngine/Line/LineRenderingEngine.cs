@@ -57,25 +57,26 @@ namespace LanneRen.RenderingEngine.Line
             int color = _color;
             // Set last added point
             PointFloat lastTargetPoint = new PointFloat(); float tresholdPixels = 1; // Ignore points that are too close
-            // A point within 1 pixel on both axes of the last kept point is skipped, so very short
-            // segments do not produce sliver quads. The first point is always kept.
+            // A segment whose end point lies within 1 pixel on both axes of the last kept point is skipped, so very short
+            // segments do not produce sliver quads. The first segment is always kept.
             for (int i = 0; i < numOfSegments; i++)
             {
+                bool skipSegment = false;
                 if (i == 0)
                 {
-                    lastTargetPoint = points[0];
+                    lastTargetPoint = points[1];
                 }
                 else
                 {
                     // Check if source and target points are too close and ignore
-                    if (points[i].X >= lastTargetPoint.X - tresholdPixels && points[i].X <= lastTargetPoint.X + tresholdPixels &&
-                        points[i].Y >= lastTargetPoint.Y - tresholdPixels && points[i].Y <= lastTargetPoint.Y + tresholdPixels)
+                    if (points[i + 1].X >= lastTargetPoint.X - tresholdPixels && points[i + 1].X <= lastTargetPoint.X + tresholdPixels &&
+                        points[i + 1].Y >= lastTargetPoint.Y - tresholdPixels && points[i + 1].Y <= lastTargetPoint.Y + tresholdPixels)
                     {
-                        continue;
+                        skipSegment = true;
                     }
                     else
                     {
-                        lastTargetPoint = points[i];
+                        lastTargetPoint = points[i + 1];
                     }
                 }
                 // Each iteration reuses the next segment's geometry computed in the previous pass
@@ -137,6 +138,11 @@ namespace LanneRen.RenderingEngine.Line
                     p1_2_p.X = p1_p.X + x; p1_2_p.Y = p1_p.Y + y; p2_2_p.X = p2_p.X + x; p2_2_p.Y = p2_p.Y + y;
                 }
             
+
+                if (skipSegment)
+                {
+                    continue;
+                }
 
                 // Generate triangle vertices for a line
                 if (_width <= 1)
@@ -238,19 +244,23 @@ namespace LanneRen.RenderingEngine.Line
             PointFloat lastTargetPoint = new PointFloat();
             for (int i = 0; i < numOfSegments; i++)
             {
+                bool skipSegment = false;
                 if (i == 0)
                 {
-                    lastTargetPoint = points[0];
+                    lastTargetPoint = points[1];
                 }
                 else
                 {
                     // Check if source and target points are too close and ignore
-                    if (points[i].X >= lastTargetPoint.X - tresholdPixels && points[i].X <= lastTargetPoint.X + tresholdPixels &&
-                        points[i].Y >= lastTargetPoint.Y - tresholdPixels && points[i].Y <= lastTargetPoint.Y + tresholdPixels)
+                    if (points[i + 1].X >= lastTargetPoint.X - tresholdPixels && points[i + 1].X <= lastTargetPoint.X + tresholdPixels &&
+                        points[i + 1].Y >= lastTargetPoint.Y - tresholdPixels && points[i + 1].Y <= lastTargetPoint.Y + tresholdPixels)
                     {
-                        continue;
+                        skipSegment = true;
                     }
-                    lastTargetPoint = points[i];
+                    else
+                    {
+                        lastTargetPoint = points[i + 1];
+                    }
                 }
                 bool lastIteration = (i == numOfSegments - 1);
                 // Generate points for the first line
@@ -304,6 +314,11 @@ namespace LanneRen.RenderingEngine.Line
 
                     x = halfWidth * (float)Math.Cos(angleP1 + cfPI_Per2); y = halfWidth * (float)Math.Sin(angleP1 + cfPI_Per2);
                     p1_2_p.X = p1_p.X + x; p1_2_p.Y = p1_p.Y + y; p2_2_p.X = p2_p.X + x; p2_2_p.Y = p2_p.Y + y;
+                }
+
+                if (skipSegment)
+                {
+                    continue;
                 }
 
                 // Generate first triangle
@@ -809,11 +824,15 @@ namespace LanneRen.RenderingEngine.Line
                         ptSourceDown.X = newSource.X + x2; ptSourceDown.Y = newSource.Y + y2;
                         ptTargetDown.X = newTarget.X + x2; ptTargetDown.Y = newTarget.Y + y2;
 
-                        // The out edge points describe the last drawn piece of this segment. The
+                        // The out source edge points describe the first piece of this segment and
+                        // the target edge points the last drawn piece. The
                         // caller uses them to fill the corner gap with the next segment. targetUp
                         // and targetDown are only set for wide lines.
-                        sourceUp = ptSourceUp;
-                        sourceDown = ptSourceDown;
+                        if (pos == remainLen)
+                        {
+                            sourceUp = ptSourceUp;
+                            sourceDown = ptSourceDown;
+                        }
 
                         // Lines of width 1 or less emit a two-vertex line segment. Wider lines
                         // emit two triangles, which is six vertices per drawn piece. Callers must
