@@ -2,7 +2,7 @@ using ElvaRo;
 using SharpDX;
 
 /// <summary>
-/// 2D position of 8 bytes, although SizeInBytes reports 12; the two must agree wherever this is
+/// 2D position of 8 bytes, as SizeInBytes reports; the two must agree wherever this is
 /// used as a vertex stride.
 /// </summary>
 internal struct VertexXY : IPositionXYContainer
@@ -11,7 +11,7 @@ internal struct VertexXY : IPositionXYContainer
 
 	public float Y;
 
-	public const int SizeInBytes = 12;
+	public const int SizeInBytes = 8;
 
 	public Vector2 Pos
 	{
