@@ -4,7 +4,7 @@ using SharpDX;
 using SharpDX.Mathematics.Interop;
 
 /// <summary>
-/// 2D position, color and texture coordinate: 8 + 4 + 8 = 24 bytes.
+/// 2D position, color and texture coordinate: 8 + 4 + 8 = 20 bytes.
 /// </summary>
 internal struct VertexXYColorTex : IPositionXYContainer
 {
@@ -16,7 +16,7 @@ internal struct VertexXYColorTex : IPositionXYContainer
 
 	public RawVector2 TexCoord;
 
-	public const int SizeInBytes = 24;
+	public const int SizeInBytes = 20;
 
 	public Vector2 Pos
 	{
