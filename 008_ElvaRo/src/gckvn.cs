@@ -501,7 +501,7 @@ internal partial class gckvn : RenderingEngineBase, gckxu
 				cqjni.xyhnj.pnuno = new gcksw[num];
 				uygil = cqjni.xyhnj;
 			}
-			else if (cqjni.xyhnj.pnuno != null && cqjni.xyhnj.pnuno.Length != num)
+			else if (cqjni.xyhnj.pnuno == null || cqjni.xyhnj.pnuno.Length != num)
 			{
 				cqjni.xyhnj.pnuno = new gcksw[num];
 			}
