@@ -417,10 +417,10 @@ internal class gtaoe
         if (mtlFileOrString != null)
         {
             string[] segments = mtlFileOrString.Split('\\');
-            string path = segments[0] + ".";
+            string path = segments[0] + "\\";
             for (int i = 1; i < segments.Length - 1; i++)
             {
-                path = path + segments[i] + ".";
+                path = path + segments[i] + "\\";
             }
             for (int j = 1; j < fields.Length; j++)
             {
