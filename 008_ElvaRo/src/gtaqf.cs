@@ -410,6 +410,7 @@ internal class gtaqf : gtaqd
 		apfmo = gtaql.dhdbm(source.apfmo);
 		apfmp = gtaql.dhdbm(source.apfmp);
 		apfmq = gtaql.dhdbm(source.apfmq);
+		apfmr = gtaql.dhdbm(source.apfmr);
 		apfmt = gtaql.dhdbm(source.apfmt);
 		apfky = gtaql.dhdbm(source.apfky);
 		apfkz = gtaql.dhdbm(source.apfkz);
@@ -455,6 +456,7 @@ internal class gtaqf : gtaqd
 		{
 			if (array.Length == size)
 			{
+				count = size;
 				return array;
 			}
 			// A plain array of the wrong size falls through and is replaced. It is not returned to
