@@ -40,7 +40,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
                 gtaafInstance.apfmo = new gtant[gtaafUpperIndex];
                 dxsxw = gtaafInstance;
             }
-            else if (gtaafInstance.apfmo != null && gtaafInstance.apfmo.Length != gtaafUpperIndex)
+            else if (gtaafInstance.apfmo == null || gtaafInstance.apfmo.Length != gtaafUpperIndex)
                 gtaafInstance.apfmo = new gtant[gtaafUpperIndex];
 
             gtaafInstance.apflr = PrimitiveTopology.PointList;

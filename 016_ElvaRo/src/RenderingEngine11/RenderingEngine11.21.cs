@@ -35,17 +35,16 @@ namespace ElvaRo.RenderingEngine11
             if (useGeometryShader || (psd.ShapeType == RenderingDefinitions.ShapeType.Shape2D && psd.shape == RenderingDefinitions.Shape.Rectangle && sizes2D == null))
             {
                 int length = coordsW.Length;
-                // Only a missing or wrong-length V3CI array is reallocated. If the existing
-                // DrawData11 has a null V3CI, it is kept as it is.
+                // A missing or wrong-length V3CI array is reallocated.
                 if (dd3 == null)
                 {
                     dd3 = new DrawData11(this);
                     dd3.V3CI = new ElvaRo.RenderingEngine.Vector3ColorInt[length];
                     drawdata = dd3;
                 }
-                else if (dd3.V3CI != null)
+                else
                 {
-                    if (dd3.V3CI.Length != length)
+                    if (dd3.V3CI == null || dd3.V3CI.Length != length)
                         dd3.V3CI = new ElvaRo.RenderingEngine.Vector3ColorInt[length];
                 }
                 dd3.PrimitiveTopology = SharpDX.Direct3D.PrimitiveTopology.PointList;
