@@ -354,7 +354,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			if (filter == TextureFilter.Linear)
 			{
-				return Filter.MinLinearMagMipPoint;
+				return Filter.MinLinearMagPointMipLinear;
 			}
 			if (filter == TextureFilter.PE_NONE)
 			{
@@ -443,7 +443,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			if (filter == TextureFilter.Point)
 			{
-				return Filter.MinMagMipPoint;
+				return Filter.MinMagPointMipLinear;
 			}
 			throw new Exception(gtbbp.ljpln(61780) + filter.ToString() + gtbbp.ljpln(61693));
 		}
@@ -463,7 +463,7 @@ internal partial class gtaqm : RenderingEngineBase, gtast
 			}
 			if (filter == TextureFilter.Point)
 			{
-				return Filter.MinMagMipPoint;
+				return Filter.MinPointMagLinearMipPoint;
 			}
 			throw new Exception(gtbbp.ljpln(61780) + filter.ToString() + gtbbp.ljpln(61693));
 		}

@@ -481,7 +481,7 @@ namespace ElvaRo.RenderingEngine11
                 if (value == TextureFilter.Anisotropic)
                     return SharpDX.Direct3D11.Filter.Anisotropic;
                 if (value == TextureFilter.Linear)
-                    return SharpDX.Direct3D11.Filter.MinLinearMagMipPoint;
+                    return SharpDX.Direct3D11.Filter.MinLinearMagPointMipLinear;
                 if (value == TextureFilter.None)
                     return SharpDX.Direct3D11.Filter.MinMagMipPoint;
                 if (value == TextureFilter.Point)
@@ -539,7 +539,7 @@ namespace ElvaRo.RenderingEngine11
                 if (value == TextureFilter.None)
                     return SharpDX.Direct3D11.Filter.MinMagMipPoint;
                 if (value == TextureFilter.Point)
-                    return SharpDX.Direct3D11.Filter.MinMagMipPoint;
+                    return SharpDX.Direct3D11.Filter.MinMagPointMipLinear;
                 throw new Exception("GetMinFilter(): value '" + value.ToString() +
                                     "' not supported");
             }
@@ -552,7 +552,7 @@ namespace ElvaRo.RenderingEngine11
                 if (value == TextureFilter.None)
                     return SharpDX.Direct3D11.Filter.MinMagMipPoint;
                 if (value == TextureFilter.Point)
-                    return SharpDX.Direct3D11.Filter.MinMagMipPoint;
+                    return SharpDX.Direct3D11.Filter.MinPointMagLinearMipPoint;
                 throw new Exception("GetMinFilter(): value '" + value.ToString() +
                                     "' not supported");
             }
