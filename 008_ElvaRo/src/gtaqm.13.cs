@@ -540,6 +540,7 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                         {
                             state.gsatp.apfml[vertexIndex].vqtem = this.ceidz(column, row, state.gsatr, state.gsatj, state.gsatk, state.gsatu);
                         }
+                        state.gsatp.apfml[vertexIndex].vqten = color.ivhfw();
                         if (!state.gsatv)
                         {
                             state.cnmau(column, row);
@@ -569,6 +570,7 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                         {
                             state.gsatp.apfml[vertexIndex].vqtem = this.ceidz(column, row, state.gsatr, state.gsatj, state.gsatk, state.gsatu);
                         }
+                        state.gsatp.apfml[vertexIndex].vqten = color.ivhfw();
                         if (!state.gsatv)
                         {
                             state.cnmau(column, row);
@@ -598,6 +600,7 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                         {
                             state.gsatp.apfml[vertexIndex].vqtem = this.ceidz(column, row, state.gsatr, state.gsatj, state.gsatk, state.gsatu);
                         }
+                        state.gsatp.apfml[vertexIndex].vqten = color.ivhfw();
                         if (!state.gsatv)
                         {
                             state.cnmau(column, row);
@@ -737,13 +740,13 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                 indexBuffer = this.xwzja(existingIndexBuffer, geometry, false);
                 state.gsatp.apfna = indexBuffer as Buffer;
             }
-            // Textured output takes priority. The strip mode is chosen only when strip indices
-            // were freshly built in this call.
+            // Textured output takes priority. The strip mode is chosen whenever strip indices
+            // are in use, freshly built or reused.
             if (textured)
             {
                 drawMode = gtary.epdqx;
             }
-            else if (!state.gsatv && state.gsatn)
+            else if (state.gsatn)
             {
                 drawMode = gtary.epdqu;
             }

@@ -794,8 +794,8 @@ namespace ElvaRo.RenderingEngine11
 
                 var	bFlipH = bitmapFlipH;
                 var	bFlipV = bitmapFlipV;
-                // Each flip branch mirrors U or V as 1 - value; only the branch with no flips also
-                // writes the base colour into the vertices.
+                // Each flip branch mirrors U or V as 1 - value; every branch writes the base
+                // colour into the vertices.
                 if (bFlipH && bFlipV)
                 {
                     for (var iRow = 0; iRow < vertexRows; iRow++)
@@ -818,6 +818,7 @@ namespace ElvaRo.RenderingEngine11
                             {
                                 state.dd.TV3[indexUV].Normal = CalculateAverageNormal(iCol, iRow, state.gridCoords, state.iCellCols, state.iCellRows, state.fDirection);
                             }
+                            state.dd.TV3[indexUV].Color	= baseColor.ToArgb();
                             if (!state.bUseExistingIndexBuffers)
                             {
                                 state.StoreIndexDataForSurface(iCol, iRow);
@@ -847,6 +848,7 @@ namespace ElvaRo.RenderingEngine11
                             {
                                 state.dd.TV3[indexUV].Normal = CalculateAverageNormal(iCol, iRow, state.gridCoords, state.iCellCols, state.iCellRows, state.fDirection);
                             }
+                            state.dd.TV3[indexUV].Color	= baseColor.ToArgb();
                             if (!state.bUseExistingIndexBuffers)
                             {
                                 state.StoreIndexDataForSurface(iCol, iRow);
@@ -876,6 +878,7 @@ namespace ElvaRo.RenderingEngine11
                             {
                                 state.dd.TV3[indexUV].Normal = CalculateAverageNormal(iCol, iRow, state.gridCoords, state.iCellCols, state.iCellRows, state.fDirection);
                             }
+                            state.dd.TV3[indexUV].Color	= baseColor.ToArgb();
                             if (!state.bUseExistingIndexBuffers)
                             {
                                 state.StoreIndexDataForSurface(iCol, iRow);
