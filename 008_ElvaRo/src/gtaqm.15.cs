@@ -363,12 +363,10 @@ internal partial class gtaqm:
 						float dx = end.X - start.X;
 						angle = (float)Math.Atan2((double)(end.Y - start.Y), (double)dx);
 					}
-					// These are truncated series for sin(angle) and cos(angle). The offset is
-					// therefore (halfWidth*sin, -halfWidth*cos), which is perpendicular to the
-					// direction. The series is most accurate for angles near 0, and the error
-					// grows toward ±π.
-					float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-					float offsetY = -halfWidth * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+					// The offset is (halfWidth*sin, -halfWidth*cos), which is perpendicular to the
+					// direction.
+					float offsetX = halfWidth * (float)Math.Sin((double)angle);
+					float offsetY = -halfWidth * (float)Math.Cos((double)angle);
 					startLeft.X = start.X + offsetX;
 					startLeft.Y = start.Y + offsetY;
 					endLeft.X = end.X + offsetX;
@@ -404,8 +402,8 @@ internal partial class gtaqm:
 						float nextDx = nextEnd.X - nextStart.X;
 						nextAngle = (float)Math.Atan2((double)(nextEnd.Y - nextStart.Y), (double)nextDx);
 					}
-					float nextOffsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-					float nextOffsetY = -halfWidth * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+					float nextOffsetX = halfWidth * (float)Math.Sin(nextAngle);
+					float nextOffsetY = -halfWidth * (float)Math.Cos(nextAngle);
 					nextStartLeft.X = nextStart.X + nextOffsetX;
 					nextStartLeft.Y = nextStart.Y + nextOffsetY;
 					nextEndLeft.X = nextEnd.X + nextOffsetX;
@@ -501,7 +499,7 @@ internal partial class gtaqm:
 			}
 			int segmentCount = pointCount - 1;
 			int triangleCount = segmentCount * 2 + (segmentCount - 1) * circleSegments;
-			if (roundJoints)
+			if (roundJoints || (points[0].X == points[pointCount - 1].X && points[0].Y == points[pointCount - 1].Y))
 				triangleCount = segmentCount * 2 + segmentCount * circleSegments;
 			if (roundStart)
 				triangleCount += circleSegments;
@@ -583,8 +581,8 @@ internal partial class gtaqm:
 						float dx = end.X - start.X;
 						angle = (float)Math.Atan2((double)(end.Y - start.Y), (double)dx);
 					}
-					float offsetX = halfWidth * (angle - angle * angle * angle / 6f + angle * angle * angle * angle * angle / 120f - angle * angle * angle * angle * angle * angle * angle / 5040f);
-					float offsetY = -halfWidth * (1f - angle * angle * 0.5f + angle * angle * angle * angle / 24f - angle * angle * angle * angle * angle * angle / 720f);
+					float offsetX = halfWidth * (float)Math.Sin(angle);
+					float offsetY = -halfWidth * (float)Math.Cos(angle);
 					startLeft.X = start.X + offsetX;
 					startLeft.Y = start.Y + offsetY;
 					endLeft.X = end.X + offsetX;
@@ -613,8 +611,8 @@ internal partial class gtaqm:
 						float nextDx = nextEnd.X - nextStart.X;
 						nextAngle = (float)Math.Atan2((double)(nextEnd.Y - nextStart.Y), (double)nextDx);
 					}
-					float nextOffsetX = halfWidth * (nextAngle - nextAngle * nextAngle * nextAngle / 6f + nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 120f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 5040f);
-					float nextOffsetY = -halfWidth * (1f - nextAngle * nextAngle * 0.5f + nextAngle * nextAngle * nextAngle * nextAngle / 24f - nextAngle * nextAngle * nextAngle * nextAngle * nextAngle * nextAngle / 720f);
+					float nextOffsetX = halfWidth * (float)Math.Sin(nextAngle);
+					float nextOffsetY = -halfWidth * (float)Math.Cos(nextAngle);
 					nextStartLeft.X = nextStart.X + nextOffsetX;
 					nextStartLeft.Y = nextStart.Y + nextOffsetY;
 					nextEndLeft.X = nextEnd.X + nextOffsetX;

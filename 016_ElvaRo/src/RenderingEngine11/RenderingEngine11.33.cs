@@ -495,17 +495,12 @@ namespace ElvaRo.RenderingEngine11
                         line1Angle = (float)Math.Atan2(line1EndPt.Y - line1StartPt.Y, dx);
                     }
 
-                    // Sign-flipped Taylor series: ddx ≈ hWidth·sin(angle), ddy ≈
-                    // -hWidth·cos(angle), so (ddx, ddy) is the unit normal at angle - π/2 scaled
-                    // by the half width. Example: angle 0 gives (0, -hWidth). The series runs only
-                    // to the 7th power, and Atan2 returns values up to ±π, so offsets grow less
-                    // exact as |angle| approaches π.
-                    float ddx = hWidth * 
-                        (line1Angle - line1Angle * line1Angle * line1Angle / 6f + line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 120f 
-                        - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 5040f);
+                    // ddx = hWidth·sin(angle), ddy = -hWidth·cos(angle), so (ddx, ddy) is the
+                    // unit normal at angle - π/2 scaled by the half width. Example: angle 0 gives
+                    // (0, -hWidth).
+                    float ddx = hWidth * (float)Math.Sin(line1Angle);
 
-                    float ddy = -hWidth * (1f - line1Angle * line1Angle * 0.5f + line1Angle * line1Angle * line1Angle * line1Angle / 24f 
-                        - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 720f);
+                    float ddy = -hWidth * (float)Math.Cos(line1Angle);
 
                     line1StartUpperPt.X = line1StartPt.X + ddx;
                     line1StartUpperPt.Y = line1StartPt.Y + ddy;
@@ -548,8 +543,8 @@ namespace ElvaRo.RenderingEngine11
                         line2Angle = (float)Math.Atan2(line2EndPt.Y - line2StartPt.Y, dx);
                     }
 
-                    float ddx = hWidth * (line2Angle - line2Angle * line2Angle * line2Angle / 6f + line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 120f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 5040f);
-                    float ddy = -hWidth * (1f - line2Angle * line2Angle * 0.5f + line2Angle * line2Angle * line2Angle * line2Angle / 24f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 720f);
+                    float ddx = hWidth * (float)Math.Sin(line2Angle);
+                    float ddy = -hWidth * (float)Math.Cos(line2Angle);
 
                     line2StartUpperPt.X = line2StartPt.X + ddx;
                     line2StartUpperPt.Y = line2StartPt.Y + ddy;
@@ -678,7 +673,7 @@ namespace ElvaRo.RenderingEngine11
             // separated or capped cases, and the buffer is trimmed afterwards.
             nTrianglePoints = nPrePolyTrPts * 2 + (nPrePolyTrPts - 1) * nCirclePoints;
 
-            if (allowEndJoint)
+            if (allowEndJoint || (polyLinePoints[0].X == polyLinePoints[nPolyLinePoints - 1].X && polyLinePoints[0].Y == polyLinePoints[nPolyLinePoints - 1].Y))
             {
                 nTrianglePoints = nPrePolyTrPts * 2 + nPrePolyTrPts * nCirclePoints;
             }
@@ -800,12 +795,9 @@ namespace ElvaRo.RenderingEngine11
                         line1Angle = (float)Math.Atan2(line1EndPt.Y - line1StartPt.Y, dx);
                     }
 
-                    float ddx = hWidth *
-                        (line1Angle - line1Angle * line1Angle * line1Angle / 6f + line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 120f
-                        - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 5040f);
+                    float ddx = hWidth * (float)Math.Sin(line1Angle);
 
-                    float ddy = -hWidth * (1f - line1Angle * line1Angle * 0.5f + line1Angle * line1Angle * line1Angle * line1Angle / 24f
-                        - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 720f);
+                    float ddy = -hWidth * (float)Math.Cos(line1Angle);
 
                     line1StartUpperPt.X = line1StartPt.X + ddx;
                     line1StartUpperPt.Y = line1StartPt.Y + ddy;
@@ -843,8 +835,8 @@ namespace ElvaRo.RenderingEngine11
                         line2Angle = (float)Math.Atan2(line2EndPt.Y - line2StartPt.Y, dx);
                     }
 
-                    float ddx = hWidth * (line2Angle - line2Angle * line2Angle * line2Angle / 6f + line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 120f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 5040f);
-                    float ddy = -hWidth * (1f - line2Angle * line2Angle * 0.5f + line2Angle * line2Angle * line2Angle * line2Angle / 24f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 720f);
+                    float ddx = hWidth * (float)Math.Sin(line2Angle);
+                    float ddy = -hWidth * (float)Math.Cos(line2Angle);
 
                     line2StartUpperPt.X = line2StartPt.X + ddx;
                     line2StartUpperPt.Y = line2StartPt.Y + ddy;

@@ -58,8 +58,8 @@ namespace ElvaRo.RenderingEngine9
             // Vertex numbers counts triangles: two per stick plus one fan of detail triangles per
             // inner joint. Example: N = 3 and detail = 12 give 2 * 2 + 1 * 12 = 16 triangles.
             int vertexNumbers = stickCount * 2 + (stickCount - 1) * detail;
-            // With end joints every stick gets a joint fan, including the last one.
-            if (allowEndJoint) vertexNumbers = stickCount * 2 + (stickCount) * detail;
+            // With end joints, or a closed line, every stick gets a joint fan, including the last one.
+            if (allowEndJoint || (polyLinePoints[0].X == polyLinePoints[N - 1].X && polyLinePoints[0].Y == polyLinePoints[N - 1].Y)) vertexNumbers = stickCount * 2 + (stickCount) * detail;
             // The optional dot at the first point adds one more fan.
             if (forceBeginJoint) vertexNumbers += detail;
 
@@ -180,16 +180,11 @@ namespace ElvaRo.RenderingEngine9
                             angle1 = (float)Math.Atan2(y2 - pointL1P1.Y, x2 - pointL1P1.X);
                         }
 
-                        // Series sums of sin and cos of the angle, up to the 7th and 6th power.
                         // The offset (w sin a, -w cos a) is perpendicular to the stick direction
                         // (cos a, sin a). Example: a = 0 gives (0, -w), a vertical offset for a
                         // horizontal stick.
-                        float xDelta = w * (angle1 - angle1 * angle1 * angle1 / 6 +
-                            angle1 * angle1 * angle1 * angle1 * angle1 / 120 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 5040);
-                        float yDelta = -w * (1.0f - angle1 * angle1 * 0.5f +
-                            angle1 * angle1 * angle1 * angle1 / 24 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 720);
+                        float xDelta = w * (float)Math.Sin(angle1);
+                        float yDelta = -w * (float)Math.Cos(angle1);
 
                         // The two P2 corners are the start-point side offsets and the two P1
                         // corners the end-point side offsets. The + side and the - side form the
@@ -236,17 +231,8 @@ namespace ElvaRo.RenderingEngine9
                             angle2 = (float)Math.Atan2(y2 - pointL2P1.Y, x2 - pointL2P1.X);
                         }
 
-                        // Powers are taken once and reused in the same series as for angle1.
-                        float angle2Cube = angle2 * angle2 * angle2;
-                        float angle2Pow5 = angle2Cube * angle2 * angle2;
-                        float angle2Pow7 = angle2Pow5 * angle2 * angle2;
-
-                        float angle2Square = angle2 * angle2;
-                        float angle2Pow4 = angle2Square * angle2 * angle2;
-                        float angle2Pow6 = angle2Pow4 * angle2 * angle2;
-
-                        float xDelta = w * (angle2 - angle2Cube / 6 + angle2Pow5 / 120 - angle2Pow7 / 5040);
-                        float yDelta = -w * (1.0f - angle2 * angle2 * 0.5f + angle2Pow4 / 24 - angle2Pow6 / 720);
+                        float xDelta = w * (float)Math.Sin(angle2);
+                        float yDelta = -w * (float)Math.Cos(angle2);
 
                         // These next-stick corners are read back as the current corners on the
                         // following pass.
