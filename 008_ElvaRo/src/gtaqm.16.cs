@@ -136,13 +136,12 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase,
                     float dx = (p1.X - p0.X);
                     angle = (float)Math.Atan2(p1.Y - p0.Y, dx);
                 }
-                // Degree-7 and degree-6 Taylor polynomials of sin and cos, so the offset is whalf
-                // * (sin a, -cos a), perpendicular to the direction (cos a, sin a). At a = 0:
-                // offsetX = 0 and dy = -whalf, so a horizontal segment is widened vertically. They
-                // track sin/cos closely only for small |a|. Replacing them with Math.Sin/Math.Cos
-                // shifts vertices on steep or leftward segments.
-                float offsetX = (whalf * (angle - angle * angle * angle / 6.0f + angle * angle * angle * angle * angle / 120.0f - angle * angle * angle * angle * angle * angle * angle / 5040.0f));
-                float dy = -(whalf * (1.0f - angle * angle * 0.5f + angle * angle * angle * angle / 24.0f - angle * angle * angle * angle * angle * angle / 720.0f));
+                // Sine and cosine of the angle, so the offset is whalf * (sin a, -cos a),
+                // perpendicular to the direction (cos a, sin a). At a = 0: offsetX = 0 and dy =
+                // -whalf, so a horizontal segment is widened vertically. The offset length is
+                // whalf for every direction, steep or leftward segments included.
+                float offsetX = (whalf * (float)Math.Sin(angle));
+                float dy = -(whalf * (float)Math.Cos(angle));
                 p0a.X = p0.X + offsetX;
                 p0a.Y = p0.Y + dy;
                 p1a.X = p1.X + offsetX;
@@ -178,8 +177,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase,
                         aPrev = (float)Math.Atan2(p1c.Y - p0c.Y, dx);
                     }
 
-                    float offsetX = (whalf * (aPrev - aPrev * aPrev * aPrev / 6.0f + aPrev * aPrev * aPrev * aPrev * aPrev / 120.0f - aPrev * aPrev * aPrev * aPrev * aPrev * aPrev * aPrev / 5040.0f));
-                    float dy = -(whalf * (1.0f - aPrev * aPrev * 0.5f + aPrev * aPrev * aPrev * aPrev / 24.0f - aPrev * aPrev * aPrev * aPrev * aPrev * aPrev / 720.0f));
+                    float offsetX = (whalf * (float)Math.Sin(aPrev));
+                    float dy = -(whalf * (float)Math.Cos(aPrev));
 
                     p0a2.X = p0c.X + offsetX;
                     p0a2.Y = p0c.Y + dy;
@@ -383,8 +382,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase,
                         float dx = (p1.X - p0.X);
                         angle = (float)Math.Atan2(p1.Y - p0.Y, dx);
                     }
-                    float offsetX = (whalf * (angle - angle * angle * angle / 6.0f + angle * angle * angle * angle * angle / 120.0f - angle * angle * angle * angle * angle * angle * angle / 5040.0f));
-                    float dy = -(whalf * (1.0f - angle * angle * 0.5f + angle * angle * angle * angle / 24.0f - angle * angle * angle * angle * angle * angle / 720.0f));
+                    float offsetX = (whalf * (float)Math.Sin(angle));
+                    float dy = -(whalf * (float)Math.Cos(angle));
                     p0a.X = p0.X + offsetX;
                     p0a.Y = p0.Y + dy;
                     p1a.X = p1.X + offsetX;
@@ -421,8 +420,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase,
                             aPrev = (float)Math.Atan2(p1c.Y - p0c.Y, dx);
                         }
 
-                        float offsetX = (whalf * (aPrev - aPrev * aPrev * aPrev / 6.0f + aPrev * aPrev * aPrev * aPrev * aPrev / 120.0f - aPrev * aPrev * aPrev * aPrev * aPrev * aPrev * aPrev / 5040.0f));
-                        float dy = -(whalf * (1.0f - aPrev * aPrev * 0.5f + aPrev * aPrev * aPrev * aPrev / 24.0f - aPrev * aPrev * aPrev * aPrev * aPrev * aPrev / 720.0f));
+                        float offsetX = (whalf * (float)Math.Sin(aPrev));
+                        float dy = -(whalf * (float)Math.Cos(aPrev));
 
                         p0a2.X = p0c.X + offsetX;
                         p0a2.Y = p0c.Y + dy;

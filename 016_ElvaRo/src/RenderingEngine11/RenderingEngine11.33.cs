@@ -1066,11 +1066,10 @@ namespace ElvaRo.RenderingEngine11
                         line1Angle = (float)Math.Atan2(ptLine1EndPt.Y - ptLine1StartPt.Y, diffX);
                     }
 
-                    // Same truncated sine/cosine series as the rounded variant: it offsets the
-                    // line by half the width along the normal at angle - π/2, with accuracy
-                    // falling off as |angle| nears π.
-                    float diffPerspX = hWidth * (line1Angle - line1Angle * line1Angle * line1Angle / 6f + line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 120f - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 5040f);
-                    float diffPerspY = -hWidth * (1f - line1Angle * line1Angle * 0.5f + line1Angle * line1Angle * line1Angle * line1Angle / 24f - line1Angle * line1Angle * line1Angle * line1Angle * line1Angle * line1Angle / 720f);
+                    // As in the rounded variant, the line is offset by half the width along the
+                    // normal at angle - π/2.
+                    float diffPerspX = hWidth * (float)Math.Sin(line1Angle);
+                    float diffPerspY = -hWidth * (float)Math.Cos(line1Angle);
 
                     ptLine1StartUpperPt.X = ptLine1StartPt.X + diffPerspX;
                     ptLine1StartUpperPt.Y = ptLine1StartPt.Y + diffPerspY;
@@ -1108,8 +1107,8 @@ namespace ElvaRo.RenderingEngine11
                         line2Angle = (float)Math.Atan2(ptLine2EndPt.Y - ptLine2StartPt.Y, diffX);
                     }
 
-                    float diffPerspX = hWidth * (line2Angle - line2Angle * line2Angle * line2Angle / 6f + line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 120f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 5040f);
-                    float diffPerspY = -hWidth * (1f - line2Angle * line2Angle * 0.5f + line2Angle * line2Angle * line2Angle * line2Angle / 24f - line2Angle * line2Angle * line2Angle * line2Angle * line2Angle * line2Angle / 720f);
+                    float diffPerspX = hWidth * (float)Math.Sin(line2Angle);
+                    float diffPerspY = -hWidth * (float)Math.Cos(line2Angle);
 
                     ptLine2StartUpperPt.X = ptLine2StartPt.X + diffPerspX;
                     ptLine2StartUpperPt.Y = ptLine2StartPt.Y + diffPerspY;

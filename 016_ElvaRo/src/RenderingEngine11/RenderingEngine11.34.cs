@@ -156,10 +156,9 @@ namespace ElvaRo.RenderingEngine11
 
                         anglePrev = (float)Math.Atan2(pointCurr2.Y - pointStart.Y, dx);
                     }
-                    // Taylored for Sin
-                    n1 = d * (anglePrev - anglePrev * anglePrev * anglePrev / 6 + anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 120 - anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 5040);
+                    n1 = d * (float)Math.Sin(anglePrev);
 
-                    n2 = -d * (1 - anglePrev * anglePrev * 0.5f + anglePrev * anglePrev * anglePrev * anglePrev / 24 - anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 720);
+                    n2 = -d * (float)Math.Cos(anglePrev);
 
                     bottomCorner.X = pointStart.X + n1;
                     bottomCorner.Y = pointStart.Y + n2;
@@ -205,10 +204,9 @@ namespace ElvaRo.RenderingEngine11
 
                         angleCurr = (float)Math.Atan2(pointEnd.Y - pointCurr1.Y, dx);
                     }
-                    // Taylored for Sin
-                    n1 = d * (angleCurr - angleCurr * angleCurr * angleCurr / 6 + angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 120 - angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 5040);
+                    n1 = d * (float)Math.Sin(angleCurr);
 
-                    n2 = -d * (1 - angleCurr * angleCurr * 0.5f + angleCurr * angleCurr * angleCurr * angleCurr / 24 - angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 720);
+                    n2 = -d * (float)Math.Cos(angleCurr);
 
                     bottomCornerNew.X = pointCurr1.X + n1;
                     bottomCornerNew.Y = pointCurr1.Y + n2;
@@ -415,10 +413,9 @@ namespace ElvaRo.RenderingEngine11
 
                         anglePrev = (float)Math.Atan2(pointCurr2.Y - pointStart.Y, dx);
                     }
-                    // Taylored for Sin
-                    n1 = d * (anglePrev - anglePrev * anglePrev * anglePrev / 6 + anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 120 - anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 5040);
+                    n1 = d * (float)Math.Sin(anglePrev);
 
-                    n2 = -d * (1 - anglePrev * anglePrev * 0.5f + anglePrev * anglePrev * anglePrev * anglePrev / 24 - anglePrev * anglePrev * anglePrev * anglePrev * anglePrev * anglePrev / 720);
+                    n2 = -d * (float)Math.Cos(anglePrev);
 
                     bottomCorner.X = pointStart.X + n1;
                     bottomCorner.Y = pointStart.Y + n2;
@@ -461,10 +458,9 @@ namespace ElvaRo.RenderingEngine11
 
                         angleCurr = (float)Math.Atan2(pointEnd.Y - pointCurr1.Y, dx);
                     }
-                    // Taylored for Sin
-                    n1 = d * (angleCurr - angleCurr * angleCurr * angleCurr / 6 + angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 120 - angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 5040);
+                    n1 = d * (float)Math.Sin(angleCurr);
 
-                    n2 = -d * (1 - angleCurr * angleCurr * 0.5f + angleCurr * angleCurr * angleCurr * angleCurr / 24 - angleCurr * angleCurr * angleCurr * angleCurr * angleCurr * angleCurr / 720);
+                    n2 = -d * (float)Math.Cos(angleCurr);
 
                     bottomCornerNew.X = pointCurr1.X + n1;
                     bottomCornerNew.Y = pointCurr1.Y + n2;

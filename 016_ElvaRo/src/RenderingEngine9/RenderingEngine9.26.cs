@@ -425,12 +425,8 @@ namespace ElvaRo.RenderingEngine9
                             angle1 = (float)Math.Atan2(y2 - pointL1P1.Y, x2 - pointL1P1.X);
                         }
 
-                        float cosy = (float)(w * (angle1 - angle1 * angle1 * angle1 / 6 +
-                            angle1 * angle1 * angle1 * angle1 * angle1 / 120 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 5040));
-                        float sinx = (float)(-w * (1.0f - angle1 * angle1 * 0.5f +
-                            angle1 * angle1 * angle1 * angle1 / 24 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 720));
+                        float cosy = (float)(w * (float)Math.Sin(angle1));
+                        float sinx = (float)(-w * (float)Math.Cos(angle1));
 
                         point3L1P2.X = pointL1P1.X + cosy;
                         point3L1P2.Y = pointL1P1.Y + sinx;
@@ -474,16 +470,8 @@ namespace ElvaRo.RenderingEngine9
                             angle2 = (float)Math.Atan2(y2 - pointL2P1.Y, x2 - pointL2P1.X);
                         }
 
-                        float angle2Cube = angle2 * angle2 * angle2;
-                        float angle2Pow5 = angle2Cube * angle2 * angle2;
-                        float angle2Pow7 = angle2Pow5 * angle2 * angle2;
-
-                        float angle2Square = angle2 * angle2;
-                        float angle2Pow4 = angle2Square * angle2 * angle2;
-                        float angle2Pow6 = angle2Pow4 * angle2 * angle2;
-
-                        float cosy = (float)(w * (angle2 - angle2Cube / 6 + angle2Pow5 / 120 - angle2Pow7 / 5040));
-                        float sinx = (float)(-w * (1.0f - angle2 * angle2 * 0.5f + angle2Pow4 / 24 - angle2Pow6 / 720));
+                        float cosy = (float)(w * (float)Math.Sin(angle2));
+                        float sinx = (float)(-w * (float)Math.Cos(angle2));
 
                         point3L1P1.X = pointL2P1.X + cosy;
                         point3L1P1.Y = pointL2P1.Y + sinx;
@@ -627,12 +615,8 @@ namespace ElvaRo.RenderingEngine9
                             angle1 = (float)Math.Atan2(y2 - pointL1P1.Y, x2 - pointL1P1.X);
                         }
 
-                        float cosy = (float)(w * (angle1 - angle1 * angle1 * angle1 / 6 +
-                            angle1 * angle1 * angle1 * angle1 * angle1 / 120 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 5040));
-                        float sinx = (float)(-w * (1.0f - angle1 * angle1 * 0.5f +
-                            angle1 * angle1 * angle1 * angle1 / 24 -
-                            angle1 * angle1 * angle1 * angle1 * angle1 * angle1 / 720));
+                        float cosy = (float)(w * (float)Math.Sin(angle1));
+                        float sinx = (float)(-w * (float)Math.Cos(angle1));
 
                         point3L1P2.X = pointL1P1.X + cosy;
                         point3L1P2.Y = pointL1P1.Y + sinx;
@@ -677,12 +661,8 @@ namespace ElvaRo.RenderingEngine9
                             angle2 = (float)Math.Atan2(y2 - pointL2P1.Y, x2 - pointL2P1.X);
                         }
 
-                        float cosy = (float)(w * (angle2 - angle2 * angle2 * angle2 / 6 +
-                            angle2 * angle2 * angle2 * angle2 * angle2 / 120 -
-                            angle2 * angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 5040));
-                        float sinx = (float)(-w * (1.0f - angle2 * angle2 * 0.5f +
-                            angle2 * angle2 * angle2 * angle2 / 24 -
-                            angle2 * angle2 * angle2 * angle2 * angle2 * angle2 / 720));
+                        float cosy = (float)(w * (float)Math.Sin(angle2));
+                        float sinx = (float)(-w * (float)Math.Cos(angle2));
 
                         point3L1P1.X = pointL2P1.X + cosy;
                         point3L1P1.Y = pointL2P1.Y + sinx;
