@@ -22,8 +22,9 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
 
         // The radius is fixed at 2 in both axes. Only the centre passes through ceiit, with true
         // for X and false for Y.
+        using (var qsobr = new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxx)))
         fcwky.FillEllipse(new SharpDX.Direct2D1.Ellipse(new SharpDX.Vector2(ceiit(dxsxw.X, true), ceiit(dxsxw.Y, false)), 2, 2),
-                         (SharpDX.Direct2D1.Brush) new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxx))
+                         (SharpDX.Direct2D1.Brush) qsobr
                          );
 
 
@@ -37,7 +38,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
 
         if (this.fcwmj == false) fcwky.BeginDraw();
 
-        fcwky.DrawLine(jmdtg, jmdth, (SharpDX.Direct2D1.Brush) new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxy)));
+        using (var qsobr = new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxy)))
+        fcwky.DrawLine(jmdtg, jmdth, (SharpDX.Direct2D1.Brush) qsobr);
 
         if (this.fcwmj == false) fcwky.EndDraw();
     }
@@ -48,7 +50,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
 
         if (this.fcwmj == false) fcwky.BeginDraw();
 
-        fcwky.DrawRectangle(kwwaw, (SharpDX.Direct2D1.Brush)new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxy)));
+        using (var qsobr = new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsxy)))
+        fcwky.DrawRectangle(kwwaw, (SharpDX.Direct2D1.Brush)qsobr);
 
         if (this.fcwmj == false) fcwky.EndDraw();
     }
@@ -65,7 +68,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
         // Rotating about the centre turns the ellipse in place. Matrix3x2.Rotation takes the angle
         // in radians.
         fcwky.Transform = SharpDX.Matrix3x2.Rotation(dxsxz, jmdtg);
-        fcwky.DrawEllipse(new SharpDX.Direct2D1.Ellipse(jmdtg, kwwax, kwway), (SharpDX.Direct2D1.Brush) new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsya)));
+        using (var qsobr = new SharpDX.Direct2D1.SolidColorBrush(fcwky, new SharpDX.Color4(dxsya)))
+        fcwky.DrawEllipse(new SharpDX.Direct2D1.Ellipse(jmdtg, kwwax, kwway), (SharpDX.Direct2D1.Brush) qsobr);
         // The transform is restored so later draws on the same target are not rotated.
         fcwky.Transform = SharpDX.Matrix3x2.Identity;
         if (this.fcwmj == false) fcwky.EndDraw();
@@ -582,10 +586,10 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
             xoajg.Width = gtaql.dhdau(xoaly.Metrics.Width, fcwlf.X);
             xoajg.Height = gtaql.dhdau(xoaly.Metrics.Height, fcwlf.Y);
 
-            ceiek(xoaly);
             // X and Y carry the overhang offsets scaled by fcwlf.
             xoajg.X = xoaly.OverhangMetrics.Left * fcwlf.X;
             xoajg.Y = xoaly.OverhangMetrics.Top * fcwlf.Y;
+            ceiek(xoaly);
 
             return xoajg;
         }
@@ -764,8 +768,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
         {
             Left = (int)dxsxy.X,
             Top = (int)dxsxy.Y,
-            Right = (int)dxsxx.Metrics.Width,
-            Bottom = (int)dxsxx.Metrics.Height
+            Right = (int)(dxsxy.X + dxsxx.Metrics.Width),
+            Bottom = (int)(dxsxy.Y + dxsxx.Metrics.Height)
         };
 
         var xoalb = ceikd(dxsya);
@@ -775,6 +779,7 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
 
         if (this.fcwmj == false) fcwky.BeginDraw();
         fcwky.DrawText(dxsxw, xojbe, qsojw, xoalb, SharpDX.Direct2D1.DrawTextOptions.None);
+        fcwky.Transform = SharpDX.Matrix3x2.Identity;
         if (this.fcwmj == false) fcwky.EndDraw();
     }
     ////////////////////////////////////////////////////////////////////////////////////////////////////
