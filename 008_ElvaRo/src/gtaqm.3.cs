@@ -507,6 +507,9 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
                         if (sortedVertices[i].Equals(vertex))
                             return (uint) i;
                     }
+
+                    // No entry with this X matches
+                    break;
                 }
                 // Look next from the right part of sorted list
                 else if (sortedVertices[middle].npjhv.X < vertex.npjhv.X)

@@ -1240,6 +1240,9 @@ internal partial class jjklj : ElvaRo.RenderingEngine.RenderingEngineBase, jjknq
                             return (uint)i;
                         }
                     }
+
+                    // No entry with this X matches
+                    break;
                 }
                 else if (vertices[middle].mtpzl.X < vertex.mtpzl.X)
                 {
