@@ -719,8 +719,8 @@ internal partial class gtaqm : ElvaRo.RenderingEngine.RenderingEngineBase, gtast
             this.fcwbs = new Buffer(this.fcwbx, size, ResourceUsage.Dynamic, BindFlags.ConstantBuffer, CpuAccessFlags.Write, ResourceOptionFlags.None, size);
         }
         this.ceibv(colors);
-        // The reported count is the largest list seen so far, never a shrinking value.
-        if (values.Length > this.fcwbu)
+        // The reported count is the length of the current value list.
+        if (values.Length != this.fcwbu)
         {
             this.fcwbu = values.Length;
         }
