@@ -71,17 +71,17 @@ internal partial class gtaqm : RenderingEngineBase, gtast
             outline[segmentCount].Y = outline[0].Y;
         }
 
-        // Rounds the segment count down to an even number by clearing the lowest bit, e.g. 7
-        // becomes 6. The outline array above was already sized from the unrounded count, so it
-        // keeps one point per original segment.
-        segmentCount = (int)(((uint)segmentCount) & 0xFFFFFFFE);
+        // Rounds the segment count down to an even number, but never below 2, by clearing the
+        // lowest bit, e.g. 7 becomes 6. The outline array above was already sized from the
+        // unrounded count, so it keeps one point per original segment.
+        segmentCount = Math.Max((int)(((uint)segmentCount) & 0xFFFFFFFE), 2);
 
         double innerStart = startAngle + innerAngleInset;
-        double innerEnd = endAngle - innerAngleInset;
+        double innerEnd = startAngle + sweep - innerAngleInset;
         double innerStep = (innerEnd - innerStart) / segmentCount;
 
         double outerStart = startAngle + outerAngleInset;
-        double outerEnd = endAngle - outerAngleInset;
+        double outerEnd = startAngle + sweep - outerAngleInset;
         double outerStep = (outerEnd - outerStart) / segmentCount;
 
         double outerRadius = radius;

@@ -398,18 +398,18 @@ namespace ElvaRo.RenderingEngine11 {
                 innerArc[segments].X = innerArc[0].X;
                 innerArc[segments].Y = innerArc[0].Y;
             }
-            // Clears the low bit to make the count even. The arc points above were already
-            // computed with the odd count; only the bounding-box pass uses the even one. For a
-            // single segment this gives zero and the box loop does not run.
-            segments = segments & 0x7FFFFFFE;
+            // Clears the low bit to make the count even, but never below 2. The arc points above
+            // were already computed with the odd count; only the bounding-box pass uses the even
+            // one.
+            segments = Math.Max(segments & 0x7FFFFFFE, 2);
 
             // The inner and outer edges can be shrunk by their own angle insets. Because each end
             // is trimmed by the inset, a positive inset narrows the sweep on both sides.
             double ba = beginAngle + angleIncInner;
-            double ea = endAngle - angleIncInner;
+            double ea = b + span - angleIncInner;
             double angInc = (ea - ba) / segments;
             double b2 = beginAngle + angleIncOuter;
-            double e2 = endAngle - angleIncOuter;
+            double e2 = b + span - angleIncOuter;
             double angInc2 = (e2 - b2) / segments;
 
             double roi = radius;
@@ -494,8 +494,6 @@ namespace ElvaRo.RenderingEngine11 {
                 innerY = iy2;
             }
 
-            // If the loop did not run, the extremes stay at MaxValue and MinValue and the
-            // rectangle comes out inverted.
             drawArea = new RectangleRD(bl, bt, br - bl, bb_ - bt);
 
             // An existing DrawData11 is reused unless it has been disposed. A DrawData from

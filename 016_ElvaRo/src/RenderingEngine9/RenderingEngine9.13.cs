@@ -372,16 +372,16 @@ namespace ElvaRo.RenderingEngine9
                 arcPoints[pointCount].Y = arcPoints[0].Y;
             }
 
-            // The count is rounded down to an even, non-negative value, so 31 becomes 30. Only the
-            // bounding-box pass below uses this count; arcPoints keeps its length.
-            pointCount &= 0x7FFFFFFE;
+            // The count is rounded down to an even value, but never below 2, so 31 becomes 30. Only
+            // the bounding-box pass below uses this count; arcPoints keeps its length.
+            pointCount = Math.Max(pointCount & 0x7FFFFFFE, 2);
             // The inner and outer edges are pulled in from both ends by their own angle
             // increments, so the bounding box follows the trimmed ends.
             double innerBeginAngle = beginAngle + angleIncInner;
-            double innerEndAngle = endAngle - angleIncInner;
+            double innerEndAngle = beginAngle + angleRange - angleIncInner;
             double innerAngleStep = (innerEndAngle - innerBeginAngle) / pointCount;
             double outerBeginAngle = beginAngle + angleIncOuter;
-            double outerEndAngle = endAngle - angleIncOuter;
+            double outerEndAngle = beginAngle + angleRange - angleIncOuter;
             double outerAngleStep = (outerEndAngle - outerBeginAngle) / pointCount;
             double outerRadius = radius;
             // The thickness is taken inward from radius. A thickness larger than radius clamps the
