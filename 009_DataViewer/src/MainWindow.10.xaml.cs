@@ -115,7 +115,7 @@ namespace DataViewer
             // When snapping is off, one cursor follows the mouse Y rather than the curve. The
             // CrossPointSymbols still hold the last X of each cursor, so a symbol whose XValue no
             // longer matches a cursor shows which cursor is being dragged.
-            if (config.cbSnapToLine.IsChecked == false)
+            if (config != null && config.cbSnapToLine.IsChecked == false)
             {
                 Point mousePosition = Mouse.GetPosition(canvas);
                 // Mouse-driven values are taken only while the pointer is over the graph area.
