@@ -811,6 +811,9 @@ namespace DataViewer
         {
             reloadWindow = false;
 
+            if (ldData.channelList == null || ldData.channelList.Count == 0)
+                return;
+
             string connectionString = DB.GetConnectionString(ldData.channelList[0].serverIp, mainData);
             DB db = new DB(connectionString, mainData);
 
