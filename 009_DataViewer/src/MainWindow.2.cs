@@ -58,10 +58,9 @@ namespace DataViewer
             {
                 if (isInitialChartView)
                 {
-                    // The loop variable is ldData.colorTheme itself, so the per-theme colour
-                    // arrays are indexed 0..3 and the theme is reset to the default right after
-                    // the loop; those arrays need at least four entries.
-                    for (ldData.colorTheme = 0; ldData.colorTheme < 4; ldData.colorTheme++)
+                    // The per-theme colour arrays are indexed by the window's colour theme, which
+                    // is kept; those arrays need an entry for each of the four themes.
+                    for (int theme = 0; theme < 4; theme++)
                     {
                         chartStyle.DigitalViewStyle = MyGlobals.defaultDigitalViewStyle;
 
@@ -109,9 +108,6 @@ namespace DataViewer
 
                     ldData.showTitle = MyGlobals.defaultShowTitle;
                     ldData.titleFontSize = MyGlobals.defaultTitleFontSize;
-                    // Must follow the loop, which leaves colorTheme at 4, an index past the colour
-                    // arrays.
-                    ldData.colorTheme = MyGlobals.DefaultColorTheme;
 
 
                     // A new axisX object replaces any stored X settings, so the job range below

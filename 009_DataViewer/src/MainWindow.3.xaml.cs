@@ -626,13 +626,12 @@ namespace DataViewer
             {
                 _ldData.digitalViewSettings = new DigitalViewSettingsType();
                 DigitalViewSettingsType settings = _ldData.digitalViewSettings;
-                for (_ldData.colorTheme = 0; _ldData.colorTheme < 4; _ldData.colorTheme++)
+                for (int theme = 0; theme < 4; theme++)
                 {
                     settings.showLabels = MyGlobals.defaultShowLabels;
-                    settings.labelsColor = MyGlobals.defaultLabelsColor[_ldData.colorTheme];
+                    if (theme == _ldData.colorTheme) settings.labelsColor = MyGlobals.defaultLabelsColor[theme];
                     settings.labelsFontSize = MyGlobals.defaultLabelsFontSize;
                 }
-                _ldData.colorTheme = MyGlobals.DefaultColorTheme;
                 settings.boxStyle = (int)DigitalViewSettingsType.BoxStyleEnum.ValueBoxes;
             }
 
