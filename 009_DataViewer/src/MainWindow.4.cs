@@ -52,10 +52,11 @@ namespace DataViewer
                 // cursor position is final.
                 ev.annotation.LocationAxisValues.X = ev.cursor.ValueAtXAxis;
                 double k = 1;
-                // The Y location is set only when CoordToValue returns false; when it returns
-                // true, the previous Y value is kept.
+                // The Y location is taken from CoordToValue; when it returns false, the Y value
+                // falls back to 1.
                 if (!chart.ViewXY.YAxes[0].CoordToValue(startYCoord, out k, true))
-                    ev.annotation.LocationAxisValues.Y = k;
+                    k = 1;
+                ev.annotation.LocationAxisValues.Y = k;
             }
         }
 
