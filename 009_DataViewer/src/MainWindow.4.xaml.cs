@@ -325,7 +325,7 @@ namespace DataViewer
                 // The first Y axis whose rectangle has positive position and size is used. Screen
                 // Y grows downward, so OldMax gives the top edge and OldMin minus OldMax gives the
                 // height.
-                while (!isReady && i < e.XRanges.Count)
+                while (!isReady && i < e.YRanges.Count)
                 {
                     top = chart.ViewXY.YAxes[i].ValueToCoord(e.YRanges[i].OldMax, true);
                     left = chart.ViewXY.XAxes[0].ValueToCoord(e.XRanges[0].NewMin, true);
@@ -372,7 +372,7 @@ namespace DataViewer
                 }
                 else
                 {
-                    ldData.chartViewSettings.axisX.startPointOffset = currentAxesState.XMin;
+                    ldData.chartViewSettings.axisX.startPointOffset = 0;
 
                     scaleRangeMax = e.XRanges[0].NewMax - currentAxesState.XMin;
                 }
@@ -406,7 +406,7 @@ namespace DataViewer
                 }
                 else
                 {
-                    ldData.chartViewSettings.axisX.startPointOffset = currentAxesState.XMin;
+                    ldData.chartViewSettings.axisX.startPointOffset = 0;
 
                     scaleRangeMax = e.XRanges[0].NewMax - currentAxesState.XMin;
                 }
