@@ -28,11 +28,12 @@ namespace DataViewer
         #region Annotation Mehtods
         private void AddGrowingOverTimeAnn(int serieIndex) 
         {           
-            // Tags for growing-over-time annotations are 2000 + serieIndex * 100 + the current
-            // annotation count. The range 13000 and up belongs to event annotations, so creation
-            // stops before a tag could reach it. For example, serieIndex 3 with 5 annotations
-            // gives tag 2305.
-            if (chart.ViewXY.Annotations.Count + 2000 + (serieIndex * 100) >= 13000) return;
+            // Tags for growing-over-time annotations start at 2000 + serieIndex * 100 + the current
+            // annotation count and are raised until no annotation uses them. The range 13000 and up
+            // belongs to event annotations, so creation stops before a tag could reach it. For
+            // example, serieIndex 3 with 5 annotations gives tag 2305 if it is free.
+            int gotTag = NextFreeTag(chart.ViewXY.Annotations.Count + 2000 + (serieIndex * 100));
+            if (gotTag >= 13000) return;
 
             PointLineSeries serie = chart.ViewXY.PointLineSeries[serieIndex];
             double valueMin = chart.ViewXY.XAxes[0].Minimum;
@@ -64,9 +65,8 @@ namespace DataViewer
             annotation.MouseDoubleClick += Annotation_MouseDoubleClick;
             annotation.MouseOverOn += annotation_MouseOverOn;
             annotation.MouseOverOff += annotation_MouseOverOff;
-            // This must use the same formula as the guard above. It is computed before the Add
-            // below, so the count does not yet include this annotation.
-            annotation.Tag = (chart.ViewXY.Annotations.Count + (2000) + (serieIndex*100));
+            // This uses the tag checked by the guard above, computed before the Add below.
+            annotation.Tag = gotTag;
             annotation.ClipInsideGraph = true;
             annotation.AllowResize = false;            
 
@@ -153,6 +153,19 @@ namespace DataViewer
             // Colore pruefen
             UpdateAnnotationAndCursorColors(chart, ldData);
             return;
+        }
+        private int NextFreeTag(int tag)
+        {
+            bool used = true;
+            while (used)
+            {
+                used = false;
+                foreach (AnnotationXY a in chart.ViewXY.Annotations)
+                {
+                    if (a.Tag is int && (int)a.Tag == tag) { tag++; used = true; break; }
+                }
+            }
+            return tag;
         }
         private void cps_MouseLeave(object sender, MouseEventArgs e)
         {

@@ -73,9 +73,10 @@ namespace DataViewer
             ann.MouseDoubleClick += Annotation_MouseDoubleClick;
             ann.MouseOverOn += annotation_MouseOverOn;
             ann.MouseOverOff += annotation_MouseOverOff;
-            // The tag is the annotation count before the add. The cursor and the options panel
-            // share this tag so they can be matched with the annotation later.
-            ann.Tag = chart.ViewXY.Annotations.Count;
+            // The tag is the annotation count before the add, raised until no annotation uses it.
+            // The cursor and the options panel share this tag so they can be matched with the
+            // annotation later.
+            ann.Tag = NextFreeTag(chart.ViewXY.Annotations.Count);
             ann.ClipInsideGraph = true;
             ann.AllowResize = false;
             ann.AllowRotate = false;
