@@ -125,7 +125,12 @@ namespace DataViewer
             {
                 insertIndex = tmpChannelList.FindIndex(x => (x.unitConnection + x.channelName) == elementBeforeTag);
                 if (insertIndex == -1)
+                {
+                    // A target that is not in the list (the moved box itself) puts the box first,
+                    // in the list and in the panels alike.
                     insertIndex = 0;
+                    elementBeforeTag = "null";
+                }
                 else
                     insertIndex++;
             }
@@ -185,11 +190,13 @@ namespace DataViewer
                                 current.Children.Insert(0, foundVB);
                                 return;
                             }
+                            bool appendHere = false;
                             for (int i = 0; i < current.Children.Count; i++)
                             {
                                 ucValueBox vb = current.Children[i] as ucValueBox;
                                 if (elementBeforeTag == (string)vb.Tag)
                                 {
+                                    appendHere = true;
                                     // When the target is the last box, nothing is inserted here
                                     // and the box is appended below instead.
                                     if (i < current.Children.Count - 1)
@@ -199,7 +206,11 @@ namespace DataViewer
                                     }
                                 }
                             }
-                            current.Children.Add(foundVB);
+                            if (appendHere)
+                            {
+                                current.Children.Add(foundVB);
+                                return;
+                            }
                         }
                     }
                 }
