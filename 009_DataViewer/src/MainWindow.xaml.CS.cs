@@ -91,7 +91,7 @@ namespace DataViewer
             // The left margin always reserves room for three axes. The right margin grows by 80 px
             // per axis beyond the third.
             leftMargin = 3 * yAxisWidth;
-            rightMargin = (chart.ViewXY.YAxes.Count - 3) * yAxisWidth;
+            rightMargin = Math.Max(0, chart.ViewXY.YAxes.Count - 3) * yAxisWidth;
 
             for (int i = 0; i < chart.ViewXY.YAxes.Count; i++)
             {
