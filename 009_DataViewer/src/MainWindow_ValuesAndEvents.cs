@@ -107,7 +107,7 @@ namespace DataViewer
                 bool first = true;
                 // The names are swapped: chartMaxXAxis collects the smallest first X and
                 // chartMinXAxis the largest last X, so together they give the data extent.
-                if (cursor.ValueAtXAxis < axMin)
+                if (hasPoint)
                 {
                     foreach (PointLineSeries serie in chart.ViewXY.PointLineSeries)
                     {
