@@ -618,12 +618,12 @@ namespace Arction.WinForms.Charting.Export.Svg
 		}
 
 		/// <summary>
-		/// The setter stores the enum as its ToString() name, while the getter casts the stored
-		/// value straight back to SvgBlendMode.
+		/// The setter stores the enum as its ToString() name, while the getter parses the stored
+		/// name back to SvgBlendMode.
 		/// </summary>
 		public SvgBlendMode Mode
 		{
-			get { return (SvgBlendMode)Attributes[SvgStrings.Get(1448)]; }
+			get { return (SvgBlendMode)System.Enum.Parse(typeof(SvgBlendMode), (string)Attributes[SvgStrings.Get(1448)]); }
 			set { Attributes[SvgStrings.Get(1454)] = value.ToString(); }
 		}
 
