@@ -508,34 +508,34 @@ namespace ElvaRo.WinForms.Charting.Axes
 				// they differ.
 				if ((nextValueString == tempNextValueString) || (tempLastValueString == tempLastValueMinusIncrementString))
 				{
-					defaultFormat = "0e0";
+					defaultFormat = "0.";
 
 					for (int i = 0; i < 12; i++)
 					{
-						String nextValueStringWithCustomFormat = nextValue.ToString(defaultFormat + ".".Substring(0, 1));
-						tempNextValueString = (nextValue + incrementStepSize).ToString(defaultFormat + ".");
-						tempLastValueString = tempLastValue.ToString(defaultFormat + ".");
+						String nextValueStringWithCustomFormat = nextValue.ToString(defaultFormat + "e0");
+						tempNextValueString = (nextValue + incrementStepSize).ToString(defaultFormat + "e0");
+						tempLastValueString = tempLastValue.ToString(defaultFormat + "e0");
 
-						tempLastValueMinusIncrementString = (tempLastValue - incrementStepSize).ToString(defaultFormat + ".");
+						tempLastValueMinusIncrementString = (tempLastValue - incrementStepSize).ToString(defaultFormat + "e0");
 						if ((nextValueStringWithCustomFormat != tempNextValueString) && (tempLastValueString != tempLastValueMinusIncrementString))
 						{
 							if (abs_Log_MinVal < 0.0)
 							{
 								defaultFormat = defaultFormat + "0"; //put additional 0  if data is negative
 							}
-							defaultFormat = defaultFormat + ".";
+							defaultFormat = defaultFormat + "e0";
 							return defaultFormat;
 						}
 						defaultFormat = defaultFormat + "0";
 					}
-					defaultFormat = defaultFormat + ".";
+					defaultFormat = defaultFormat + "e0";
 				}
 				return defaultFormat;
 			}
 
 			// Fixed-point output gets one decimal per unit of scale, for example "0.00" when scale
 			// is 2.
-			if (ExpFormat || valueRangeAtLabel < 0.5)
+			if (ExpFormat || valueRangeAtLabel < 1)
 			{
 				defaultFormat = defaultFormat + ".".Substring(0, 1);
 				for (int i = 0; i < scale; i++)

@@ -470,9 +470,9 @@ namespace ElvaRo.WPF.BindableCharting.Axes {
                 return divFormat;
             }
 
-            // Decimals are added only for divisions under 1 (digits is then at least 1) or under
-            // 0.5. For a division in [0.5, 1), digits is 1, giving "0.0".
-            if (useTrailingSigns || divSize < 0.5) {
+            // Decimals are added for divisions under 1 (digits is then at least 1). For a division
+            // in [0.5, 1), digits is 1, giving "0.0".
+            if (useTrailingSigns || divSize < 1.0) {
                 divFormat += ".";
                 for (int i = 0; i < digits; i++) {
                     divFormat += "0";

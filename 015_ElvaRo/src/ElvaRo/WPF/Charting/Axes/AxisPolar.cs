@@ -518,9 +518,9 @@ namespace ElvaRo.WPF.Charting.Axes
                 return format;
             }
             
-            // Steps with a negative order or below 0.5 get one decimal placeholder per order. For
+            // Steps with a negative order or below 1 get one decimal placeholder per order. For
             // a step of 0.05 that is two, so the labels read 0.05 apart.
-            if (isNegativeOrder || avwyh < 0.5)
+            if (isNegativeOrder || avwyh < 1)
             {
                 format += tawgm.rbqwg(74708);
                 for (int i = 0; i < order; i++)

@@ -369,7 +369,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Axes
                 return strs;
             }
             // Small steps get extra decimal places, one per order of magnitude below one.
-            if (isLessThanZero || amplitude < 0.5) {
+            if (isLessThanZero || amplitude < 1) {
                 strs += _prj._0x52b751114a704eha;
                 for (int drawCounter = 0; drawCounter < val; drawCounter++) {
                     strs += _prj._0x52b751114a7043Hz;
