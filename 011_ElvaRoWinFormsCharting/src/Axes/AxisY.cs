@@ -410,9 +410,12 @@ namespace ElvaRo.WinForms.Charting.Axes
             m_eLabelStyle = FontStyleFlags.Regular;
             m_enumAxisValueType = AxisValueType.DateTime;
             m_dLabelAngle = Double.MaxValue;
-            // The runtime colour is rebuilt from the serialized element colour. This assumes that
-            // the units object was deserialized along with the axis.
-            m_units.m_colorUI = m_units.m_uiElementColor.ToColorUI();
+            // The runtime colour is rebuilt from the serialized element colour, when a units
+            // object was deserialized along with the axis.
+            if (m_units != null)
+            {
+                m_units.m_colorUI = m_units.m_uiElementColor.ToColorUI();
+            }
         }
 
         /// <summary> Link-up of controller and axis </summary>
@@ -570,7 +573,7 @@ namespace ElvaRo.WinForms.Charting.Axes
             }
 
             // Calculate divs. Store the number format if autoformat is enabled.
-            double[] affTemp = GetDivisions(fSegmentHeight, ref fmtTemp, ref dateTimeFormat, ref numberFormat, m_attachedChartView.MeasureString);
+            double[] affTemp = GetDivisions(fSegmentHeight, ref numberFormat, ref dateTimeFormat, ref fmtTemp, m_attachedChartView.MeasureString);
             if (affTemp != null && affTemp.Length > 0)
             {
                 // The first and last divisions are treated as the extreme labels. Their names are
@@ -587,8 +590,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else
                     {
-                        max = FormatAxisValue(dMin, dateTimeFormat, fmtTemp, true);
-                        min = FormatAxisValue(dMax, dateTimeFormat, fmtTemp, true);
+                        max = FormatAxisValue(dMin, dateTimeFormat, numberFormat, true);
+                        min = FormatAxisValue(dMax, dateTimeFormat, numberFormat, true);
                     }
                 }
                 else if (
@@ -661,8 +664,8 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
                     else
                     {
-                        max = FormatAxisValue(dMin, dateTimeFormat, fmtTemp, true);
-                        min = FormatAxisValue(dMax, dateTimeFormat, fmtTemp, true);
+                        max = FormatAxisValue(dMin, dateTimeFormat, numberFormat, true);
+                        min = FormatAxisValue(dMax, dateTimeFormat, numberFormat, true);
                     }
                 }
             }
@@ -2526,7 +2529,7 @@ namespace ElvaRo.WinForms.Charting.Axes
                     }
 
                     this.m_dZoomNewMinimum = Math.Pow(this.m_dLogBase, relDifY);
-                    this.m_dZoomNewMaximum = Math.Pow(this.m_dLogBase, this.m_dSubscaleBegin + newDifY);
+                    this.m_dZoomNewMaximum = Math.Pow(this.m_dLogBase, relDifY + newDifY);
                 }
                 // A reversed or empty result is widened to at least cdMinRange.
                 if (this.m_dZoomNewMaximum <= m_dZoomNewMinimum)

@@ -333,8 +333,9 @@ namespace ElvaRo.WinForms.Charting.Axes
             lastGapMajorAxisAngle = double.MaxValue;
 
             // The units colour is rebuilt from its stored value, because it is not restored
-            // directly.
-            m_units.m_colorUI = ChartExtensions.ToColor(m_units.m_color);
+            // directly, when a units object was deserialized along with the axis.
+            if (m_units != null)
+                m_units.m_colorUI = ChartExtensions.ToColor(m_units.m_color);
         }
 
         // -------------------------------------------
@@ -2505,10 +2506,10 @@ namespace ElvaRo.WinForms.Charting.Axes
                         else
                             logMinimum = newRange * ((point1.Y - bottom + length * Math.Log(m_dTouchV1, m_dLogBase) / newRange) / length);
                     }
-                    // Both ends are converted back from exponent space. The maximum is based on
-                    // m_dLogMinimum, not on the solved minimum.
+                    // Both ends are converted back from exponent space. The maximum is the solved
+                    // minimum plus the new range, as in the linear case.
                     m_dBeforeZoomMin = Math.Pow(m_dLogBase, logMinimum);
-                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, m_dLogMinimum + newRange);
+                    m_dBeforeZoomMax = Math.Pow(m_dLogBase, logMinimum + newRange);
                 }
 
                 // A collapsed or inverted result is widened by cdMinRange. If the sum still rounds
