@@ -129,7 +129,7 @@ namespace ElvaRo.WinForms.Charting
                   xAxis.nvkua = segmentIndex;
                   if (useSegmentBounds)
                   {
-                     clipRect = new RectangleRD((int)segment.esqoo.X, (int)xAxis.nvktx.Y, (int)segment.esqoo.Width, (int)xAxis.nvktx.Height);
+                     clipRect = new RectangleRD((int)segment.esqoo.X, (int)xAxis.nvkty.Y, (int)segment.esqoo.Width, (int)xAxis.nvkty.Height);
                   }
                   else
                   {
@@ -831,7 +831,7 @@ namespace ElvaRo.WinForms.Charting
                         clipShapes.Add(null);
                      }
 
-                     if (renderImmediately && !clipFirst)
+                     if (renderImmediately && useRasterizer && !clipFirst)
                      {
                         this.oapkn.atqep(clipRect);
                      }
@@ -1025,7 +1025,7 @@ namespace ElvaRo.WinForms.Charting
 
             // Only annotations whose two flags match both requested flags are drawn here, so each
             // annotation is drawn by exactly one of the qbucz calls per segment.
-            if (annotation.m_bVisible && annotation.nvjfz == xAxis &&
+            if (annotation != null && annotation.m_bVisible && annotation.nvjfz == xAxis &&
                 annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
             {
                annotation.nvkzc.Clear();

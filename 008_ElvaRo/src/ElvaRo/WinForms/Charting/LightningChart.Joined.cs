@@ -8505,15 +8505,14 @@ namespace ElvaRo.WinForms.Charting
             List<BatchTextDrawItem> unifiedBatchDrawList = new List<BatchTextDrawItem>();
             foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
             {
-                // The owner is set only for a non-null entry, but the visibility check on the next
-                // line still reads the entry, so a null entry in the list is not tolerated.
+                // A null entry in the list is skipped.
                 if (annotation != null)
                 {
                     annotation.ChangeParentChartNode(m_viewXY);
                 }
                 // The parameter named behindSeries is compared with the behind flag, and
                 // behindAxes with the render-behind-axes flag.
-                if (annotation.m_bVisible && annotation.natkp == axisX && annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
+                if (annotation != null && annotation.m_bVisible && annotation.natkp == axisX && annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
                 {
                     // Batch texts are cleared before drawing so that only text from this pass is
                     // collected.
