@@ -67,7 +67,10 @@ namespace ElvaRo.WinForms.Charting.Collections
 			foreach (System.Collections.IList list in m_listListLists)
 			{
 				// Every registered list is emptied, not just the registry.
-				list.Clear();
+				if (list != null)
+				{
+					list.Clear();
+				}
 			}
 			m_listListLists.Clear();
 		}
