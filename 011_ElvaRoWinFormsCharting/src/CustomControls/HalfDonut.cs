@@ -481,8 +481,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// </summary>
         public void Dispose()
         {
-            // Disposes only the inner chart. It does not call the control's own Dispose.
+            // Disposes the inner chart, then the control itself.
             HD_Dispose();
+            base.Dispose();
         }
         #endregion
 
@@ -953,16 +954,15 @@ namespace ElvaRo.WinForms.Charting.CustomControls
                 int mIndex2 = 0;
                 // Any sector hit stops the scan. Index 0 is the marker and index 1 is the inner
                 // circle, and neither shows a tooltip.
-                Parallel.For(0, se.Count,
-                    (i, state) =>
+                for (int i = 0; i < se.Count; i++)
                     {
                         if (se[i].IsPositionOver(p1.X, p1.Y, true))
                         {
                             ChkIndex2 = true;
                             mIndex2 = i;
-                            state.Break();
+                            break;
                         }
-                    });
+                    }
 
                 //delivers the annotation to hover on top of sector - tooltip message
                 if (ChkIndex2 == true && mIndex2 >= 2 && HDShowToolTip == true)
@@ -1012,11 +1012,11 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// </summary>
         private void HD_AnglesChanged()
         {
-            // Steps run inside one drawing update. Slices are laid out first so the marker and
-            // needle are scaled over the new arc.
+            // Steps run inside one drawing update. The needle range is updated before the slices
+            // are laid out, so the marker and needle are scaled over the new arc.
             HD_ChartUpdate(true);
-            HD_StartAngleChanged(true);
             HD_NeedleRangeUpdate();
+            HD_StartAngleChanged(true);
             HD_InnerCircleUpdate();
             HD_ChartUpdate(false);
         }
@@ -1329,7 +1329,12 @@ namespace ElvaRo.WinForms.Charting.CustomControls
             // Maps the marker value onto the arc in the same ratio as the slices. With angles 0 to
             // 220, a visible total of 100 and a value of 50, the angle is 110. The marker then
             // spans 109.5 to 110 at the default width of 0.5.
-            if (HDStartAngle + ((HDEndAngle - HDStartAngle) * (Value / SliceValue)) > HDEndAngle)
+            if (SliceValue == 0 && Value == 0)
+            {
+                HDChart.ViewPolar.Sectors[0].BeginAngle = HDStartAngle;
+                HDChart.ViewPolar.Sectors[0].EndAngle = HDStartAngle + HDMarkerWidth;
+            }
+            else if (HDStartAngle + ((HDEndAngle - HDStartAngle) * (Value / SliceValue)) > HDEndAngle)
             {
                 // Values past the visible total are clamped so the marker sits against EndAngle at
                 // full width.
@@ -1383,7 +1388,11 @@ namespace ElvaRo.WinForms.Charting.CustomControls
             // The needle uses the same ratio as the marker, shifted by 180 degrees. With a start
             // of 0, an end of 220, a value of 25 and a visible total of 100, the target angle is
             // 180 + 220 × 0.25 = 235.
-            if (HD_SectorAnnotation1 + ((HD_SectorAnnotation2 - HD_SectorAnnotation1) * (Value / SliceValue)) > HD_SectorAnnotation2)
+            if (SliceValue == 0 && Value == 0)
+            {
+                HDChart.ViewPolar.Annotations[0].TargetAxisValues.Angle = HD_SectorAnnotation1;
+            }
+            else if (HD_SectorAnnotation1 + ((HD_SectorAnnotation2 - HD_SectorAnnotation1) * (Value / SliceValue)) > HD_SectorAnnotation2)
             {
                 HDChart.ViewPolar.Annotations[0].TargetAxisValues.Angle = HD_SectorAnnotation2;
             }
