@@ -68,7 +68,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
                 // The main-axis handlers are removed as well, so the main chart no longer calls
                 // into this control afterwards.
                 if(m_chartLC.ViewXY != null)
-                    m_chartLC.ViewXY.YAxes[0].RangeChanged -= (new RangeChangedEventHandler(MainChart_YRangeChanged));
+                    for (int i = 0; i < m_chartLC.ViewXY.YAxes.Count; i++)
+                        m_chartLC.ViewXY.YAxes[i].RangeChanged -= (new RangeChangedEventHandler(MainChart_YRangeChanged));
                 if(m_chartLC.ViewXY != null)
                     m_chartLC.ViewXY.XAxes[0].RangeChanged -= (new RangeChangedEventHandler(MainChart_XRangeChanged));
             }
@@ -168,6 +169,23 @@ namespace ElvaRo.WinForms.Charting.CustomControls
                 // ZoomBar_Init hooks only the option events. The overview chart is not rebuilt, so
                 // series visibility keeps its current state until the next options change event.
                 ZoomBar_Init();
+                if (m_chartZC != null)
+                {
+                    m_chartZC.ViewXY.Bands[0].ValuesChanged += new Band.ValuesChangedEventHandler(ZoombarMarginBand_ValuesChanged);
+                    m_chartZC.ViewXY.Bands[1].ValuesChanged += new Band.ValuesChangedEventHandler(ZoombarMarginBand_ValuesChanged);
+                    ((Control)m_chartZC).MouseWheel += new MouseEventHandler(ZoomBar_MouseWheel);
+                    m_chartZC.AfterRendering += new LightningChart.AfterRenderingEventHandler(ZoomBar_AfterRendering);
+                    m_chartZC.ViewXY.ChartEventMarkers[0].DraggedByUser += ZoomBar_ChartEventMarkerDragged;
+                    m_chartZC.ViewXY.ChartEventMarkers[1].DraggedByUser += ZoomBar_ChartEventMarkerDragged;
+                    for (int i = 0; i < m_chartZC.ViewXY.Annotations.Count; i++)
+                        m_chartZC.ViewXY.Annotations[i].DraggedByUser += ZoomBar_AnnotationDragged;
+                }
+                if (m_chartLC != null && m_chartLC.ViewXY != null && m_zoombarOptions != null && m_zoombarOptions.m_ShowYAxisMargin)
+                {
+                    for (int i = 0; i < m_chartLC.ViewXY.YAxes.Count; i++)
+                        m_chartLC.ViewXY.YAxes[i].RangeChanged += (new RangeChangedEventHandler(MainChart_YRangeChanged));
+                    m_chartLC.ViewXY.XAxes[0].RangeChanged += (new RangeChangedEventHandler(MainChart_XRangeChanged));
+                }
             }
         }
 
@@ -224,6 +242,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         private void ZoomBar_PropertyChangedHighLow(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
         {
             m_chartZC.BeginUpdate();
+            if (m_chartLC.ViewXY.HighLowSeries.Count != m_chartZC.ViewXY.HighLowSeries.Count)
+                HighLowSeriesCopyFromMain();
             // The loop runs over the main chart's series count and indexes the overview series in
             // step, so both lists must be the same length and in the same order.
             for (int i = 0; i < m_chartLC.ViewXY.HighLowSeries.Count; i++)
@@ -255,6 +275,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         private void ZoomBar_PropertyChangedAreaSeries(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
         {
             m_chartZC.BeginUpdate();
+            if (m_chartLC.ViewXY.AreaSeries.Count != m_chartZC.ViewXY.AreaSeries.Count)
+                AreaSeriesCopyFromMain();
             // The loop indexes both charts by the main chart's count, so both series lists must be
             // the same length.
             for (int i = 0; i < m_chartLC.ViewXY.AreaSeries.Count; i++)
@@ -282,6 +304,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         private void ZoomBar_PopertyChangedFreeformPointline(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
         {
             m_chartZC.BeginUpdate();
+            if (m_chartLC.ViewXY.FreeformPointLineSeries.Count != m_chartZC.ViewXY.FreeformPointLineSeries.Count)
+                FreeFormPointLineSeriesCopyFromMain();
             // This uses the same parallel-index rule: the main and overview lists must match in
             // length and order.
             for (int i = 0; i < m_chartLC.ViewXY.FreeformPointLineSeries.Count; i++)
@@ -301,6 +325,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         private void ZoomBar_PopertyChangedPointline(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
         {
             m_chartZC.BeginUpdate();
+            if (m_chartLC.ViewXY.PointLineSeries.Count != m_chartZC.ViewXY.PointLineSeries.Count)
+                PointLineSeriesCopyFromMain();
             // This uses the same parallel-index rule: the main and overview lists must match in
             // length and order.
             for (int i = 0; i < m_chartLC.ViewXY.PointLineSeries.Count; i++)
@@ -325,10 +351,15 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// </param>
         public void UpdateReference(ref LightningChart chart)
         {
+            DeInit();
+            if (m_chartZC != null)
+            {
+                m_chartZC.Dispose();
+                m_chartZC = null;
+            }
             m_chartLC = chart;
-            // Options are replaced with defaults, so the handlers on any earlier options object
-            // are not removed here. DeInit is only called from the ZoomBarOptions setter and
-            // Dispose.
+            // Options are replaced with defaults after the handlers on the earlier options object
+            // and charts were removed above.
             m_zoombarOptions = new ZoomBarOptions();
             ZoomBar_Init();
             ZoomBar_LCInit();
@@ -348,6 +379,12 @@ namespace ElvaRo.WinForms.Charting.CustomControls
         /// </param>
         public void UpdateReference(ref LightningChart chart, ZoomBarOptions options)
         {
+            DeInit();
+            if (m_chartZC != null)
+            {
+                m_chartZC.Dispose();
+                m_chartZC = null;
+            }
             m_chartLC = chart;
             m_zoombarOptions = options;
             ZoomBar_Init();
@@ -515,6 +552,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
             {
                 HighLowSeriesCopyFromMain();
             }
+            // The window markers are added before the marker copies. ChartEventMarkerCopyFromMain
+            // starts copying at index 2 and relies on the two window markers holding indexes 0 and 1.
+            SetChartEvents();
             if (m_zoombarOptions.SeriesToUse.ChartEventMarkers)
             {
                 ChartEventMarkerCopyFromMain();
@@ -564,9 +604,6 @@ namespace ElvaRo.WinForms.Charting.CustomControls
                 LiteLineSeriesCopyFromMain();
             }
 
-            // The markers are added after the series copies. ChartEventMarkerCopyFromMain starts
-            // copying at index 2 and relies on the two window markers holding indexes 0 and 1.
-            SetChartEvents();
             // The overview axes are fitted only after all series data exists. Otherwise ZoomToFit
             // would see an empty chart.
             SetChartAppearance();
@@ -832,10 +869,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void LineCollectionsCopyFromMain()
         {
-            if (m_chartLC.ViewXY.LineCollections.Count != m_chartZC.ViewXY.LineCollections.Count)
+            if (m_chartZC.ViewXY.LineCollections.Count > 0)
             {
-                // Existing copies are cleared only when the counts differ. If the counts already
-                // match, new copies are still appended after the old ones.
+                // Existing copies are cleared before the new ones are appended.
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.LineCollection>(m_chartZC.ViewXY.LineCollections);
             }
             for (int i = 0; i < m_chartLC.ViewXY.LineCollections.Count; i++)
@@ -895,7 +931,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void HighLowSeriesCopyFromMain()
         {
-            if (m_chartLC.ViewXY.HighLowSeries.Count != m_chartZC.ViewXY.HighLowSeries.Count)
+            if (m_chartZC.ViewXY.HighLowSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.HighLowSeries>(m_chartZC.ViewXY.HighLowSeries);
             }
@@ -948,7 +984,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void AreaSeriesCopyFromMain()
         {
-            if (m_chartLC.ViewXY.AreaSeries.Count != m_chartZC.ViewXY.AreaSeries.Count)
+            if (m_chartZC.ViewXY.AreaSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.AreaSeries>(m_chartZC.ViewXY.AreaSeries);
             }
@@ -983,7 +1019,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void FreeFormPointLineSeriesCopyFromMain()
         {
-            if (m_chartLC.ViewXY.FreeformPointLineSeries.Count != m_chartZC.ViewXY.FreeformPointLineSeries.Count)
+            if (m_chartZC.ViewXY.FreeformPointLineSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.FreeformPointLineSeries>(m_chartZC.ViewXY.FreeformPointLineSeries);
             }
@@ -1051,7 +1087,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void PointLineSeriesCopyFromMain()
         {
-            if (m_chartLC.ViewXY.PointLineSeries.Count != m_chartZC.ViewXY.PointLineSeries.Count)
+            if (m_chartZC.ViewXY.PointLineSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.PointLineSeries>(m_chartZC.ViewXY.PointLineSeries);
             }
@@ -1080,7 +1116,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void SampleDataBlockSeriesCopyFromMain()
         {
-            if (m_chartLC.ViewXY.SampleDataBlockSeries.Count != m_chartZC.ViewXY.SampleDataBlockSeries.Count)
+            if (m_chartZC.ViewXY.SampleDataBlockSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.SampleDataBlockSeries>(m_chartZC.ViewXY.SampleDataBlockSeries);
             }
@@ -1116,7 +1152,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 
         void DigitalLineSeriesCopyFromMain()
         {
-            if (m_chartZC.ViewXY.DigitalLineSeries.Count != m_chartLC.ViewXY.DigitalLineSeries.Count)
+            if (m_chartZC.ViewXY.DigitalLineSeries.Count > 0)
             {
                 ExtensionsClass.DisposeAllAndClear<ElvaRo.WinForms.Charting.SeriesXY.DigitalLineSeries>(m_chartZC.ViewXY.DigitalLineSeries);
             }

@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 			this.ResumeLayout(false);
 		}
         
-		private void ReverseEventHookings()
+		private void ReverseEventHookings(bool optionsOnly = false)
 		{
 			if (zoomBarOptions != null)
 			{
@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				zoomBarOptions.OptionsPropertyChanged -= ZoomBar_PropertyChanged;
 			}
 
-			if (innerChart2 != null)
+			if (innerChart2 != null && !optionsOnly)
 			{
 				if (rightBand != null)
 					rightBand.ValuesChanged -= bandRight_ValuesChanged;
@@ -339,8 +339,8 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 				if (value == null) throw new System.ArgumentNullException(@"ZoomBarOptions");
 
 				// Unhooks from the old options object before the new one is stored, so the old
-				// object stops driving this control.
-				ReverseEventHookings();
+				// object stops driving this control. The zoom bar's own chart handlers stay.
+				ReverseEventHookings(true);
 				zoomBarOptions = value;
 
 				HookUpEventHandlings();
@@ -408,6 +408,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 		private void HighLow_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			innerChart2.BeginUpdate();
+			// A kind whose options were off at start has no copies yet; they are made now.
+			if (innerChart1.m_viewXY.m_listHighLowSeries.Count != innerChart2.m_viewXY.m_listHighLowSeries.Count)
+				HighLowSeries();
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listHighLowSeries.Count; i++)
 			{
@@ -448,6 +451,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 		private void AreaSeries_PropertyChanged(object sender, ZoomBarOptions.AreaSeriesBased.PropertyChangedInOptions e)
 		{
 			innerChart2.BeginUpdate();
+			// A kind whose options were off at start has no copies yet; they are made now.
+			if (innerChart1.m_viewXY.m_listAreaSeries.Count != innerChart2.m_viewXY.m_listAreaSeries.Count)
+				AreaSeries();
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listAreaSeries.Count; i++)
 			{
@@ -475,6 +481,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 		private void FreeFormPointLine_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			innerChart2.BeginUpdate();
+			// A kind whose options were off at start has no copies yet; they are made now.
+			if (innerChart1.m_viewXY.m_listFreeformPointLineSeries.Count != innerChart2.m_viewXY.m_listFreeformPointLineSeries.Count)
+				FreeformPointsLinesSeries();
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listFreeformPointLineSeries.Count; i++)
 			{
@@ -494,6 +503,9 @@ namespace ElvaRo.WinForms.Charting.CustomControls
 		private void PointLineSeries_PropertyChanged(object sender, ZoomBarOptions.PointsAndLines.PropertyChangedInOptions e)
 		{
 			innerChart2.BeginUpdate();
+			// A kind whose options were off at start has no copies yet; they are made now.
+			if (innerChart1.m_viewXY.m_listPointLineSeries.Count != innerChart2.m_viewXY.m_listPointLineSeries.Count)
+				PointsLinesSeries();
 
 			for (int i = 0; i < innerChart1.m_viewXY.m_listPointLineSeries.Count; i++)
 			{
