@@ -303,7 +303,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
                 }
             }
             // Bitmaphandle not needed -> release if used previously
-            else if (m_trackingPointStyle.m_bmpHandleIndex > 0)
+            else if (m_trackingPointStyle.m_bmpHandleIndex >= 0)
             {
                 m_trackingPointStyle.ReleaseBmpHandle();
                 if (m_trackingPointValueIndicatorDL != null)
@@ -791,7 +791,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
         [OnDeserialized()]
         private void OnDeserialized(StreamingContext context)
         {
-            m_fontRD = m_labelFont.ToFontRD();
+            m_fontRD = m_labelFont != null ? m_labelFont.ToFontRD() : null;
         }
 
         public override string ToString()

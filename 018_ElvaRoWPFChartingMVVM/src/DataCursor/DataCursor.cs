@@ -344,7 +344,7 @@ namespace ElvaRo.WPF.ChartingMVVM.DataCursor {
                     m_trackingPointStyle.m_iBitmapResourceIndex = engine.CreateTexture(m_trackingPointStyle.m_renderingBitmap, m_trackingPointStyle.m_iBitmapAlphaLevel);
                 }
 
-            } else if(m_trackingPointStyle.m_iBitmapResourceIndex > 0) {
+            } else if(m_trackingPointStyle.m_iBitmapResourceIndex >= 0) {
 
                 m_trackingPointStyle.DeleteBitmaps();
                 m_trackingPointDrawData.NullSafeDispose();

@@ -320,7 +320,7 @@ namespace ElvaRo.WPF.BindableCharting.DataCursor {
       } else {
         // The shape is no longer Bitmap but a texture handle is still held. The texture and the
         // draw data built with it are released before new draw data is made.
-        if (0 < m_trackingPointStyle.m_texture) {
+        if (0 <= m_trackingPointStyle.m_texture) {
           m_trackingPointStyle.DisposeTextures();
           m_ddPoint.NullSafeDispose();
           m_ddPoint = null;

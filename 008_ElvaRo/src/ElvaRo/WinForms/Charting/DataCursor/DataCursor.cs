@@ -341,7 +341,7 @@ namespace ElvaRo.WinForms.Charting.DataCursor
 				{
 					// When the shape is not Bitmap, a leftover bitmap handle from an earlier
 					// Bitmap shape is freed.
-					if (m_trackingPointStyle.m_iTextureResourceImage > 0)
+					if (m_trackingPointStyle.m_iTextureResourceImage >= 0)
 					{
 						m_trackingPointStyle.ReleaseGraphicsResources();
 						ChartExtensions.SafeDispose(m_trackingPointImage);

@@ -249,7 +249,7 @@ namespace ElvaRo.WPF.Charting.DataCursor
             }
 			else
 			{
-				if (0 < m_trackingPointStyle.m_iBitmapResourceIndex)
+				if (0 <= m_trackingPointStyle.m_iBitmapResourceIndex)
 				{
 					m_trackingPointStyle.DeleteBitmaps();
 					ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(m_trackingPointDrawData);
