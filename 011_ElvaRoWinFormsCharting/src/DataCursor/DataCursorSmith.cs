@@ -380,7 +380,9 @@ namespace ElvaRo.WinForms.Charting.DataCursor
             double drawScale = 0.0f;
             ElvaRo.RenderingDefinitions.PointFloat drawOrigin = default;
             // This writes m_pImgLine again through its out parameter, replacing the circle created
-            // just above without freeing it first.
+            // just above, which is freed first.
+            m_pImgLine.NullSafeDispose();
+            m_pImgLine = null;
             axis.DrawMarkingImg(pt2.RealValue, AxisSmith.DrawGridLineType.Full, m_Configure.m_ImgLineStyle, QFont, ChartExtensions.ColorToRD(Color.FromArgb(255, 255, 255, 255)), boundingArea_2, rRadialSpan, out m_pImgLine, out rFnt, ref drawScale, out drawOrigin);
         }
 
