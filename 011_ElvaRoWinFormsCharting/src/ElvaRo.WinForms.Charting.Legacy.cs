@@ -341,7 +341,7 @@ public sealed partial class LightningChart : System.Windows.Forms.UserControl, I
 		/// </summary>
 		[System.Runtime.Serialization.OnDeserialized]
 		protected void OnDeserialized(StreamingContext context) {
-			m_bNaNValue = true;
+			m_bNaNValue = Double.IsNaN(m_dValue);
 		}
 
 		public DataBreakingOptions() { }

@@ -76,7 +76,7 @@ namespace ElvaRo.WinForms.Charting
 		/// </summary>
 		[System.Runtime.Serialization.OnDeserialized]
 		protected void OnDeserialized(StreamingContext context) {
-			m_bNaNValue = true;
+			m_bNaNValue = Double.IsNaN(m_dValue);
 		}
 
 		public DataBreakingOptions() { }
