@@ -685,7 +685,9 @@ namespace ElvaRo.WinForms.Charting
 
       if (series.m_bBorderVisible)
       {
-        if (series.m_legendIconBorder == null || legendBox.m_bIconsDirty)
+        if (series.m_legendIconBorder == null || legendBox.m_bIconsDirty
+            || (legendBox.m_horizontalScrollBar != null && legendBox.m_horizontalScrollBar.m_scrollState != default)
+            || (legendBox.m_verticalScrollBar != null && legendBox.m_verticalScrollBar.m_scrollState != default))
         {
           RenderObjectRD.DisposeObject(series.m_legendIconBorder);
           LineEndingRD savedEnding = series.m_lineStyle.m_lineEnding;
@@ -693,8 +695,8 @@ namespace ElvaRo.WinForms.Charting
           float savedWidth = (float)series.m_lineStyle.m_dWidth;
           if (savedWidth > 2f)
             series.m_lineStyle.m_dWidth = 2d;
-          // The outline returns to its first point to close the shape. It is rebuilt only when
-          // missing or dirty; the scroll state is not passed to this method.
+          // The outline returns to its first point to close the shape. It is rebuilt when
+          // missing, when dirty, or while either scroll bar is in a non-default state.
           series.m_legendIconBorder = m_rd.CreatePolyline(new PointFloat[]
             {
               new PointFloat(left, bottom), new PointFloat(left, upperQuarter), new PointFloat(middle, top),

@@ -1729,9 +1729,9 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 
 				if (m_bBorderVisible)
 				{
-					// The cached legend border is rebuilt only when it is missing or the legend
-					// box asks for it.
-					if (nauhk == null || lbbParent.m_bDraggedByUser)
+					// The cached legend border is rebuilt when it is missing or the legend box
+					// asks for it (dragged or scrolled).
+					if (nauhk == null || devDpiScaled)
 					{
 						global::ElvaRo.RenderingEngine.DrawData.Dispose(nauhk);
 						ElvaRo.RenderingDefinitions.LineJointMitering zod3 = m_lineStyle.natjn;
