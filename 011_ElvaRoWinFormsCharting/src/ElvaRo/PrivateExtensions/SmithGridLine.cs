@@ -505,6 +505,11 @@ namespace ElvaRo.PrivateExtensions
         {
             if (m_ParametersChanged)
             {
+                if (m_AxisHandler.m_Axis.m_View == null)
+                {
+                    return;
+                }
+
                 calcTransformParameters();
                 m_ParametersChanged = false;
                 m_PivotChanged = true;
