@@ -471,7 +471,7 @@ namespace ElvaRo.PrivateExtensions
                     }
                     else
                     {
-                        roundedVal = Round(m_gridLine_MaximumValue, (int)Floor(Abs(lg)) + 1);
+                        roundedVal = Round(elem1, (int)Floor(Abs(lg)) + 1);
                     }
                 }
 
