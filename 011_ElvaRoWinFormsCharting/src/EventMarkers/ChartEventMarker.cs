@@ -400,7 +400,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
 					m_offset.m_iY = m_iMouseY;
 				}
 				else if ( xAxis != null )
-					xAxis.CoordToValue( m_iLastMouseX + m_iDragCenterPointOffsetX + m_iDragCenterPointAdjupsment, out m_dXValue, m_bClipInsideGraph );
+					xAxis.CoordToValue( m_iLastMouseX + m_iDragCenterPointOffsetX + m_iDragCenterPointAdjupsment, out m_dXValue, m_bClipInsideGraph || m_bClipInsideXRange );
 			}
 
 			// Equals is used so a NaN value compared with NaN counts as unchanged and raises no

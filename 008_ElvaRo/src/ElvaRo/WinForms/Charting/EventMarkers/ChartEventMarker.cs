@@ -317,7 +317,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
                     m_offset.m_iY = m_iMouseY;
                 }
                 else if (m_axisX != null)
-                    m_axisX.CoordToValuePx(m_iMouseXClick + m_iDraggedOffsetStartX + m_iMouseXDiffer, out m_dXValue, m_bClipInsideGraph);
+                    m_axisX.CoordToValuePx(m_iMouseXClick + m_iDraggedOffsetStartX + m_iMouseXDiffer, out m_dXValue, m_bClipInsideGraph || m_bClipInsideXRange);
             }
 
             // Check if X value has been changed
