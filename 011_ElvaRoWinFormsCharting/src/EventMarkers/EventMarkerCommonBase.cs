@@ -499,6 +499,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
             // copied from the render colour.
             ChartTools.AssignColor(ref fill.m_colorGradientRD, ChartExtensions.ColorToRD(f.m_colorGradientUI), ref fill.m_colorGradientUI);
             fill.m_enumGradientFillType = f.m_enumGradientFillType;
+            fill.m_enumGradientDirection = f.m_enumGradientDirection;
             fill.m_enumStyle = f.m_enumStyle;
             return fill;
         }

@@ -253,8 +253,8 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 		}
 
 		/// <summary>
-		/// Returns null for a null source. The copy takes colours, style, fill type and bitmap; the
-		/// gradient direction keeps its default.
+		/// Returns null for a null source. The copy takes colours, style, fill type, gradient
+		/// direction and bitmap.
 		/// </summary>
 		internal static EventMarkerFill Clone(EventMarkerFill source, bool copyFlag)
 		{
@@ -273,6 +273,7 @@ namespace ElvaRo.WPF.BindableCharting.EventMarkers
 			// copied.
 			ChartTools.SetColorRD(ref evdFill.m_colorGradient, ElvaRo.Common.InternalExtensions.InternalExtensions.ToColorRD(source.m_colorGradientUI), ref evdFill.m_colorGradientUI);
 			evdFill.m_enumGradientFillType = source.m_enumGradientFillType;
+			evdFill.m_enumGradientDirection = source.m_enumGradientDirection;
 			evdFill.m_enumStyle = source.m_enumStyle;
 			return evdFill;
 		}
