@@ -422,7 +422,7 @@ namespace ElvaRo.WinForms.Charting.EventMarkers
         /// Drag coordinates have not yet been converted to the value.
         /// </summary>
         [NonSerialized]
-        bool m_bDragValueNeedsRefresh = true;
+        bool m_bDragValueNeedsRefresh = false;
         #endregion
     }
 
