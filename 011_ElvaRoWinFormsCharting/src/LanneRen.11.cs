@@ -393,6 +393,7 @@ namespace ElvaRo.WinForms.Charting
                 bool logarithmic = axis.m_scaleType == ScaleType.Logarithmic;
                 global::TextFont labelsFont = axis.LabelsFontValue;
                 int[] customTickColors = null;
+                int[] customTickIndices = null;
                 Vector3[] customTickVertices = null;
                 int tickCount = 0;
 
@@ -403,7 +404,7 @@ namespace ElvaRo.WinForms.Charting
                     axis.MajorTickValues = axis.CalcAutoDivTicks(screenStart, screenEnd, out autoFormat);
                     if (axis.m_bAutoFormatLabels)
                     {
-                        if (axis.m_valueType == AxisValueType.Time)
+                        if (axis.m_valueType == AxisValueType.Time || axis.m_valueType == AxisValueType.DateTime)
                         {
                             timeFormat = autoFormat;
                         }
@@ -438,6 +439,7 @@ namespace ElvaRo.WinForms.Charting
                         double[] values = new double[totalCount];
                         int visibleCount = 0;
                         customTickColors = new int[totalCount];
+                        customTickIndices = new int[totalCount];
                         // Room for two vertices per custom tick, counted before filtering. This
                         // array is not shrunk.
                         customTickVertices = new Vector3[totalCount * 2];
@@ -451,6 +453,7 @@ namespace ElvaRo.WinForms.Charting
                             if (axis.m_dMinimum <= tickValue && tickValue <= axis.m_dMaximum)
                             {
                                 customTickColors[visibleCount] = customTicks[i].ColorValue.ToArgbValue();
+                                customTickIndices[visibleCount] = i;
                                 values[visibleCount++] = tickValue;
                             }
                         }
@@ -519,7 +522,7 @@ namespace ElvaRo.WinForms.Charting
                 bool labelBeyondTickStart = true;
                 bool labelDirectionKnown = false;
                 Vector3 labelGap = default(Vector3);
-                int majorCount = axis.MajorTickValues.Length;
+                int majorCount = tickCount;
                 // Label angle converted from degrees to radians, e.g. 90 becomes about 1.5708.
                 float labelAngleRadians = (float)(axis.m_dLabelsAngle / 180d * Math.PI);
 
@@ -572,7 +575,7 @@ namespace ElvaRo.WinForms.Charting
                             totalCount = customTicks.Count;
                         }
 
-                        CustomAxisTick customTick = tickIndex < totalCount ? customTicks[tickIndex] : null;
+                        CustomAxisTick customTick = customTickIndices != null && tickIndex < customTickIndices.Length && customTickIndices[tickIndex] < totalCount ? customTicks[customTickIndices[tickIndex]] : null;
                         if (customTick != null
                             && (customTick.m_style == CustomTickStyle.TickAndGrid || customTick.m_style == CustomTickStyle.Tick || customTick.m_style == CustomTickStyle.Grid))
                         {

@@ -1358,13 +1358,14 @@ namespace ElvaRo.WinForms.Charting
                 SharedFont lfntLabelsFont = axis.nauzl;
 
                 int[] lintDivPositionsColors = null;
+                int[] lintDivPositionsTicks = null;
 
                 SharpDX.Vector3[] ldrfDivPositionsLvl3 = null;
                 int lintLength = 0;
 
                 // Automatic spacing applies only to linear axes without custom ticks. With auto
-                // formatting, the computed precision becomes the time format for Time axes and the
-                // number format otherwise.
+                // formatting, the computed precision becomes the time format for Time and DateTime
+                // axes and the number format otherwise.
                 if (axis.m_bAutoDivSpacing && !lbScaleTypeLogarithmic && !axis.m_bCustomTicksEnabled)
                 {
                     axis.nauya = axis.cakwf(lRDpntAxisStartCorner,
@@ -1372,7 +1373,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (axis.m_bAutoFormatLabels)
                     {
-                        if (axis.m_valueType == AxisValueType.Time)
+                        if (axis.m_valueType == AxisValueType.Time || axis.m_valueType == AxisValueType.DateTime)
                         {
                             lstrTimeFormat = lstrAutoPrecision;
                         }
@@ -1419,6 +1420,7 @@ namespace ElvaRo.WinForms.Charting
                         int lheintvisible = 0;
 
                         lintDivPositionsColors = new int[lheintvisibleline];
+                        lintDivPositionsTicks = new int[lheintvisibleline];
 
                         // Two vertices per tick, sized from the unfiltered count and never shrunk.
                         // Example: 5 ticks with 2 hidden and 1 out of range leave 2 values and 2
@@ -1434,6 +1436,7 @@ namespace ElvaRo.WinForms.Charting
                                 if (axis.m_dMinimum <= lheval && lheval <= axis.m_dMaximum)
                                 {
                                     lintDivPositionsColors[lheintvisible] = lheTick[lheintdx].natja.ToArgb();
+                                    lintDivPositionsTicks[lheintvisible] = lheintdx;
                                     ldblDivPositions[lheintvisible++] = lheval;
                                 }
                             }
@@ -1530,7 +1533,7 @@ namespace ElvaRo.WinForms.Charting
 
                 SharpDX.Vector3 btrans1 = new SharpDX.Vector3();
 
-                int lAxisCoordinateCount = axis.nauya.Length;
+                int lAxisCoordinateCount = lintLength;
 
                 // Degrees to radians; for example 90 becomes about 1.5708.
                 float larratan = (float)(axis.m_dLabelsAngle / 180.0
@@ -1594,9 +1597,9 @@ namespace ElvaRo.WinForms.Charting
 
                             CustomAxisTick lheltc = null;
 
-                            if (linti < lheintvisibleline)
+                            if (lintDivPositionsTicks != null && linti < lintDivPositionsTicks.Length && lintDivPositionsTicks[linti] < lheintvisibleline)
                             {
-                                lheltc = lheTick[linti];
+                                lheltc = lheTick[lintDivPositionsTicks[linti]];
                             }
 
                             if (lheltc != null && (lheltc.m_style == CustomTickStyle.TickAndGrid ||
