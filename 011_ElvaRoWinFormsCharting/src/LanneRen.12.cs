@@ -260,6 +260,8 @@ namespace ElvaRo.WinForms.Charting
 			
 				foreach (VolumeModel model in listVolumes)
 				{
+					if (!model.m_bVisible || model.m_pAssemblyMatrix == null)
+						continue;
 					m_rd.SetMatrix(RenderingMatrices.Model, model.m_mtxWorld);
 					m_rd.RenderMesh(model.m_pAssemblyMatrix, draw);
 				

@@ -219,7 +219,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				foreach (VolumeModel volumeModel2 in list)
 				{
-					if (volumeModel2.Visible)
+					if (volumeModel2.Visible && volumeModel2.m_shader != null)
 					{
 						bool rfyfg = volumeModel2.m_shader.m_bUseOITRendering = (volumeModel2.m_transparencyRenderMode == TransparencyRenderMode.ShaderApproximation);
 						// lmtcr is only OR-ed here and never cleared. Once it is true, every
