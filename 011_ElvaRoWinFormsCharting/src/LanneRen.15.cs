@@ -499,7 +499,7 @@ namespace ElvaRo.WinForms.Charting
             if (series is SurfaceGridSeries3D)
             {
                 SurfaceWireframeType3D wt = (series as SurfaceGridSeries3D).m_wireframeType;
-                if (wt == SurfaceWireframeType3D.Dots || wt == SurfaceWireframeType3D.DotsSourcePointColored || wt == SurfaceWireframeType3D.DotsPalettedByY)
+                if (wt == SurfaceWireframeType3D.Dots || wt == SurfaceWireframeType3D.DotsSourcePointColored || wt == SurfaceWireframeType3D.DotsPalettedByY || wt == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
@@ -507,7 +507,7 @@ namespace ElvaRo.WinForms.Charting
             else if (series is SurfaceMeshSeries3D)
             {
                 SurfaceWireframeType3D wt = (series as SurfaceMeshSeries3D).m_wireframeType;
-                if (wt == SurfaceWireframeType3D.Dots || wt == SurfaceWireframeType3D.DotsSourcePointColored || wt == SurfaceWireframeType3D.DotsPalettedByY)
+                if (wt == SurfaceWireframeType3D.Dots || wt == SurfaceWireframeType3D.DotsSourcePointColored || wt == SurfaceWireframeType3D.DotsPalettedByY || wt == SurfaceWireframeType3D.DotsPalettedByValue)
                 {
                     return true;
                 }
@@ -556,8 +556,8 @@ namespace ElvaRo.WinForms.Charting
         {
             m_rd.SetRenderState(global::RenderState.DepthTest, b);
             m_rd.SetRenderState(global::RenderState.DepthFunction, b);
-            // Depth writing is set to the opposite of the depth test state.
-            DepthWriteFunction(!b);
+            // Depth writing follows the depth test state.
+            DepthWriteFunction(b);
         }
         #endregion
 
