@@ -478,7 +478,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 
-                if (ChartTitleAlignment.TopLeft <= m_title.m_enumAlign && m_title.m_enumAlign <= ChartTitleAlignment.TopRight)
+                if (m_title != null && ChartTitleAlignment.TopLeft <= m_title.m_enumAlign && m_title.m_enumAlign <= ChartTitleAlignment.TopRight)
                 {
                     // With a top title the legend needs room for its own top space, the top axes
                     // and the title.
@@ -626,7 +626,6 @@ namespace ElvaRo.WinForms.Charting
                 paddingTop = m_viewXY.m_iMarginTop;
                 paddingBottom = m_viewXY.m_iMarginBottom;
 
-                topTitleHeight = paddingTop;
                 if (m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxMargins != null)
                 {
                     if (paddingTop < m_legendBoxMargins.axis_Top)
@@ -634,6 +633,7 @@ namespace ElvaRo.WinForms.Charting
                     if (paddingBottom < m_legendBoxMargins.axis_Bottom)
                         paddingBottom = (int)m_legendBoxMargins.axis_Bottom;
                 }
+                topTitleHeight = paddingTop;
 
             }
             // Y of the graph's bottom edge; bottom-side X axes stack downward from here.
@@ -1125,7 +1125,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // With auto margins the legend box widths are added on top of the computed
                 // padding. With manual margins they are only used as a lower bound.
-                if (m_viewXY.m_bAutoSpaceLegendBoxes)
+                if (m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxMargins != null)
                 {
                     paddingLeft += (int)m_legendBoxMargins.axis_Left;
                     paddingRight += (int)m_legendBoxMargins.axis_Right;
@@ -1137,7 +1137,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 paddingLeft = m_viewXY.m_margins.Left;
                 paddingRight = m_viewXY.m_margins.Right;
-                if (m_viewXY.m_bAutoSpaceLegendBoxes)
+                if (m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxMargins != null)
                 {
                     if (paddingLeft < (int)m_legendBoxMargins.axis_Left)
                     {

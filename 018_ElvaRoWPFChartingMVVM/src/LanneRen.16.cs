@@ -716,7 +716,6 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				newTop = m_viewXY.m_iMarginTop;
 				newBottom = m_viewXY.m_iMarginBottom;
-				fTop = newTop;
 
 				if ( m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null )
 				{
@@ -730,6 +729,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						newBottom = ( int )m_legendBoxLayoutCalculator.m_fMaxBottomLegendBoxHeight;
 					}
 				}
+				fTop = newTop;
 			}
 
 			fBottom = m_iClientSizeH - newBottom;

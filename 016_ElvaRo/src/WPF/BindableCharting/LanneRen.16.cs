@@ -689,7 +689,6 @@ namespace ElvaRo.WPF.BindableCharting
                 // Manual margins, raised only as far as the legend boxes need.
                 resultMarginTop = m_viewXY.m_iMarginTop;
                 resultMarginBottom = m_viewXY.m_iMarginBottom;
-                autoSpaceTop = resultMarginTop;
 
                 if (m_viewXY.m_bAutoSpaceLegendBoxes && m_legendBoxLayoutCalculator != null)
                 {
@@ -703,6 +702,7 @@ namespace ElvaRo.WPF.BindableCharting
                         resultMarginBottom = (int)m_legendBoxLayoutCalculator.m_fMarginBottom;
                     }
                 }
+                autoSpaceTop = resultMarginTop;
             }
 
             // Bottom axes stack downward starting from the bottom edge of the plot area.

@@ -249,7 +249,6 @@ namespace ElvaRo.WinForms.Charting {
             } else {
                 marginTop = m_viewXY.m_iMarginTop + m_viewXY.m_iPaddingTop;
                 marginBottom = m_viewXY.m_iMarginBottom + m_viewXY.m_iPaddingBottom;
-                graphTop = marginTop;
                 if (m_viewXY.m_bAutoSizeMargins && m_legendBoxLayoutCalculator != null) {
                     if (marginTop < m_legendBoxLayoutCalculator.LegendMarginTop) {
                         marginTop = (int)m_legendBoxLayoutCalculator.LegendMarginTop;
@@ -258,6 +257,7 @@ namespace ElvaRo.WinForms.Charting {
                         marginBottom = (int)m_legendBoxLayoutCalculator.LegendMarginBottom;
                     }
                 }
+                graphTop = marginTop;
             }
             // Axis positions are laid out from the final bottom margin, after scroll bars and
             // padding are in.

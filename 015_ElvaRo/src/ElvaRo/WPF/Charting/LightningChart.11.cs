@@ -865,7 +865,6 @@ namespace ElvaRo.WPF.Charting
 				// boxes.
 				iMarginTop = m_viewXY.m_iMarginTop;
 				iMarginBottom = m_viewXY.m_iMarginBottom;
-				fCurrMarginTop = iMarginTop;
 
 				// Also expand margins to make room for the saved and anchored legend boxes too!
 				if (m_viewXY.m_bAutoSpaceLegendBoxes && rbjct != null)
@@ -875,6 +874,7 @@ namespace ElvaRo.WPF.Charting
 					if (iMarginBottom < rbjct.rbllj)
 						iMarginBottom = (int)rbjct.rbllj;
 				}
+				fCurrMarginTop = iMarginTop;
 			} // else // !bAutoAdjustMargins
 
 			// Update with what we've got, both from title(s) and axis labels!
