@@ -294,9 +294,10 @@ namespace ElvaRo.WinForms.Charting
             }
             LineLayer lineLayer = map.m_map_layers[layerCounter] as LineLayer;
             RegionLayer regionLayer = map.m_map_layers[layerCounter] as RegionLayer;
+            Map.DrawStyle layerDrawStyle = (lineLayer != null) ? lineLayer.m_lineDrawStyle : regionLayer.m_lineDrawStyle;
             AxisX axis_X = map.m_xAxis;
             ViewAspectRatio mapAspectRatio = m_viewXY.m_zoomPanOptions.m_aspectRatio.m_aspectRatio;
-            if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Off)
+            if (layerDrawStyle == Map.DrawStyle.Off)
             {
                 return null;
             }
@@ -361,15 +362,15 @@ namespace ElvaRo.WinForms.Charting
                     bool titleVisible = true;
                     // Labels are rebuilt on every pass, even when the shapes are reused, because
                     // the label lists were cleared by the caller.
-                    if (lineLayer.m_layerType == MapLayer.LayerType.Other)
+                    if (map.m_map_layers[layerCounter].m_layerType == MapLayer.LayerType.Other)
                     {
                         titleObj = map.m_otherOptions.m_itemNameTextStyle;
                     }
-                    else if (lineLayer.m_layerType == MapLayer.LayerType.River)
+                    else if (map.m_map_layers[layerCounter].m_layerType == MapLayer.LayerType.River)
                     {
                         titleObj = map.m_riverOptions.m_itemNameTextStyle;
                     }
-                    else if (lineLayer.m_layerType == MapLayer.LayerType.Road)
+                    else if (map.m_map_layers[layerCounter].m_layerType == MapLayer.LayerType.Road)
                     {
                         titleObj = map.m_roadOptions.m_itemNameTextStyle;
                     }
@@ -480,8 +481,8 @@ namespace ElvaRo.WinForms.Charting
                             }
                             break;
                     }
-                    float loadtime_coeff = (float)lineLayer.m_dLineWidthCoeff;
-                    if (lineLayer.m_bAutoAdjustLineWidth)
+                    float loadtime_coeff = (lineLayer != null) ? (float)lineLayer.m_dLineWidthCoeff : 1f;
+                    if (lineLayer != null && lineLayer.m_bAutoAdjustLineWidth)
                     {
                         // Auto width is 18 divided by the larger axis span, kept between 0.5 and
                         // 10. Span 360 gives 0.05, raised to 0.5; span 9 gives 2; span 1 gives 18,
@@ -501,7 +502,7 @@ namespace ElvaRo.WinForms.Charting
                             loadtime_coeff = 10f;
                         }
                     }
-                    if (lineLayer.m_lineDrawStyle == Map.DrawStyle.Individual)
+                    if (layerDrawStyle == Map.DrawStyle.Individual)
                     {
                         ls = line.m_lineStyle;
                     }
