@@ -349,9 +349,13 @@ namespace ElvaRo.WinForms.Charting
 					// On reuse, the fill paths, title rectangles and draw bounds are all shifted
 					// by the same map data offset so they stay aligned with each other.
 					OffsetPaths(mapItem.m_hItemFillPath, map.m_iCDataOffsetX, map.m_iCDataOffsetY);
-					List<global::tcwpc> tmp = new List<global::tcwpc>(mapItem.m_hItemFillPath);
-					mapItem.m_hItemFillPathRect = m_rd.mcrgn(tmp, false, false);    // Set region and draw
-					tmp.Clear();
+					if (mapItem.m_hItemFillPath != null)
+					{
+						List<global::tcwpc> tmp = new List<global::tcwpc>(mapItem.m_hItemFillPath);
+						if (mapItem.m_hItemFillPathRect != null) global::tcwxo.hqdpt(mapItem.m_hItemFillPathRect);
+						mapItem.m_hItemFillPathRect = m_rd.mcrgn(tmp, false, false);    // Set region and draw
+						tmp.Clear();
+					}
 
 					if (mapItem.m_hItemTitleRectangles != null)
 					{
@@ -567,9 +571,9 @@ namespace ElvaRo.WinForms.Charting
 				return;
 			}
 
-			// The mode chosen from the Y reversal is reset to dpajl at the end, so later drawing
+			// The mode chosen from the X and Y reversal is reset to dpajl at the end, so later drawing
 			// starts from the default.
-			if (renderer.m_axisY.m_bReversed)
+			if (renderer.m_axisY.m_bReversed ^ renderer.m_axisX.m_bReversed)
 			{
 				m_rd.mcrom<global::tcwsg>(global::tcwse.ejare, global::tcwsg.dpajj);
 			}

@@ -405,9 +405,13 @@ namespace ElvaRo.WPF.BindableCharting
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
                 PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
-                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
-                region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
-                fillList.Clear();
+                if (region.m_ddDrawDataArea != null)
+                {
+                    System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.m_ddDrawDataAreaCombined);
+                    region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
+                    fillList.Clear();
+                }
                 if (region.m_rectVisualBoundingBox != null)
                 {
                     var boundsLength = region.m_rectVisualBoundingBox.Length;

@@ -376,9 +376,13 @@ namespace ElvaRo.WPF.Charting
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
                 rbjvg(region.rboxp, (global::System.Single)map.m_iPanningAmountX, (global::System.Single)map.m_iPanningAmountY);
-                global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
-                region.rboxr = m_rd.CombineDrawData(fillList, false, false);
-                fillList.Clear();
+                if (region.rboxp != null)
+                {
+                    global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new global::System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.rboxp);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.rboxr);
+                    region.rboxr = m_rd.CombineDrawData(fillList, false, false);
+                    fillList.Clear();
+                }
                 if (region.rboxt != null)
                 {
                     var boundsLength = region.rboxt.Length;
