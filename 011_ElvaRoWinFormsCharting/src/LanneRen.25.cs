@@ -110,7 +110,7 @@ namespace ElvaRo.WinForms.Charting
                 dataXYAddedWithScrolling = true;
             }
 
-            if ((i_series.m_dXMinBeforeScale != i_dVisibleYMin) &&
+            if ((i_series.m_dXMinBeforeScale != i_dVisibleXMin) &&
                 xAxis.m_bScrollModeActive)
             {
                 dataXYMerged = true; //full redraw		
