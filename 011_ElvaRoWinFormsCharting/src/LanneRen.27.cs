@@ -244,7 +244,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 					if (!borderVisible)
 					{
-						m_rd.mcrjl(!borderVisible);
+						m_rd.mcrjl(false);
 					}
 					ElvaRo.WinForms.Charting.Fill fill = annotation.m_fill;
 					ElvaRo.WinForms.Charting.RectFillStyle fillStyle = fill.m_enumStyle;

@@ -232,7 +232,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
 
                     if (!bUsePredefinedBorder) {
-                        m_rd.EnableAntiAlias(!bUsePredefinedBorder);
+                        m_rd.EnableAntiAlias(false);
                     }
 
                     // Rectangle area fill specification.

@@ -336,7 +336,7 @@ namespace ElvaRo.WPF.BindableCharting
                     }
 
                     if (bLimitToNoAA)
-                        m_rd.EnableAntiAlias(bLimitToNoAA);
+                        m_rd.EnableAntiAlias(false);
 
                     //      Fills
                     Fill fill = annotation.m_fill;

@@ -732,10 +732,10 @@ public sealed partial class LightningChart : UserControl, IChartNode, IChartNode
 				{
 					m_rd.DrawDataAsStencil(roundedRegion);
 				}
-				// drawBorder is false in this block, so the argument passed is true.
+				// The anti-aliasing turned on for the stencil above is turned off again.
 				if (!drawBorder)
 				{
-					m_rd.EnableAntiAlias(!drawBorder);
+					m_rd.EnableAntiAlias(false);
 				}
 				Fill m_fill = annotation.m_fill;
 				RectFillStyle enumStyle = m_fill.m_enumStyle;

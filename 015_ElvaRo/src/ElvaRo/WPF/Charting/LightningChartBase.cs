@@ -822,7 +822,7 @@ namespace ElvaRo.WPF.Charting
                     }
                     if (!borderVisible)
                     {
-                        m_rd.EnableAntiAlias(!borderVisible);
+                        m_rd.EnableAntiAlias(false);
                     }
 
                     var annotationFill = annotation.m_fill;
