@@ -535,8 +535,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // With range indication the band starts at CoordTop, and its height is
                         // clamped to at least one pixel.
-                        m_fLineWidth = solveResult.CoordBottom - solveResult.CoordTop;
-                        lineLocationY = solveResult.CoordTop;
+                        m_fLineWidth = isDigitalLineSeries ? solveResultDig.CoordBottom - solveResultDig.CoordTop : solveResult.CoordBottom - solveResult.CoordTop;
+                        lineLocationY = isDigitalLineSeries ? solveResultDig.CoordTop : solveResult.CoordTop;
 
                         if (m_fLineWidth < 1.0f)
                         {
