@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting
                     oapkn.atqep(clipRect);
                     clipSet = true;
                 }
-                if ((axis.nvkuc.vumsz != null) && (0 <= axis.nvkuc.vumsz.Count))
+                if ((axis.nvkuc.vumsz != null) && (0 < axis.nvkuc.vumsz.Count))
                 {
                     double rangeMin, rangeMax;
                     for (int rangeIndex = 0; rangeIndex < axis.nvkuc.vumsz.Count; rangeIndex++)
@@ -420,6 +420,7 @@ namespace ElvaRo.WinForms.Charting
                     oapkn.atqep(m_viewXY.nvjlz);
                     oapkn.atqfe(origin, center, size, fill, 0, 0);
                     fill.Dispose();
+                    image.Dispose();
                 }
             }
         }
