@@ -334,23 +334,15 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
                 {
-                    if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-                    {
-                        nX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
-                    }
-                    else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-                    {
-                        nX = (m_viewXY.m_iMarginLeft + oapci - m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - nSizeValueX / 2;
-                    }
-                    else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-                    {
-                        nX = oapci - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - nSizeValueX;
-                    }
-                    nX += nAxisXStartPos;
+                    nX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
                 }
-                else
+                else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
                 {
-                    nX = (int)axisXElem.GetAxisValuesPixelPositionFloat(axisY.m_miniScale.nottValueX, false, null);
+                    nX = (m_viewXY.m_iMarginLeft + oapci - m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - nSizeValueX / 2;
+                }
+                else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+                {
+                    nX = oapci - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - nSizeValueX;
                 }
                 nX += nAxisXStartPos;
             }
@@ -363,25 +355,16 @@ namespace ElvaRo.WinForms.Charting
             {
                 if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
                 {
-                    if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-                    {
-                        nY = nAxisYStartPos + axisY.m_miniScale.m_offset.Y;
-                    }
-                    else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-                    {
-                        nY = (nAxisYStartPos + nAxisYEndPos) / 2 + axisY.m_miniScale.m_offset.Y - nSizeValueY / 2;
-                    }
-                    else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-                    {
-                        nY = nAxisYEndPos + axisY.m_miniScale.m_offset.Y - nSizeValueY;
-                    }
-                    nY += nAxisXEndPos;
+                    nY = nAxisYStartPos + axisY.m_miniScale.m_offset.Y;
                 }
-                else
+                else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
                 {
-                    nY = axisY.GetAxisValuesPixelPosition(axisY.m_miniScale.nottValueY);
+                    nY = (nAxisYStartPos + nAxisYEndPos) / 2 + axisY.m_miniScale.m_offset.Y - nSizeValueY / 2;
                 }
-                nX += nAxisXStartPos;
+                else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+                {
+                    nY = nAxisYEndPos + axisY.m_miniScale.m_offset.Y - nSizeValueY;
+                }
                 nY += nAxisXEndPos;
             }
             else

@@ -295,24 +295,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						scaleX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-					{
-						scaleX = (m_viewXY.m_iMarginLeft+ m_iClientSizeW - m_viewXY.m_iMarginRight) / 2 
-						    + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-					{
-						scaleX = m_iClientSizeW - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
-					}
-					scaleX += offsetX;
+					scaleX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					scaleX = (int)axisX.mtyav(axisY.m_miniScale.m_dTopLeftX, false, null);
+					scaleX = (m_viewXY.m_iMarginLeft+ m_iClientSizeW - m_viewXY.m_iMarginRight) / 2 
+					    + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
+				}
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					scaleX = m_iClientSizeW - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
 				}
 				scaleX += offsetX;
 			}
@@ -324,25 +316,16 @@ namespace ElvaRo.WPF.ChartingMVVM
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						scaleY = graphTop + axisY.m_miniScale.m_offset.Y;
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-					{
-						scaleY = (graphTop + graphBottom) / 2 + axisY.m_miniScale.m_offset.Y - scaleHeight / 2;
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-					{
-						scaleY = graphBottom + axisY.m_miniScale.m_offset.Y - scaleHeight;
-					}
-					scaleY += offsetY;
+					scaleY = graphTop + axisY.m_miniScale.m_offset.Y;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_dTopLeftY);
+					scaleY = (graphTop + graphBottom) / 2 + axisY.m_miniScale.m_offset.Y - scaleHeight / 2;
 				}
-				scaleX += offsetX;
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					scaleY = graphBottom + axisY.m_miniScale.m_offset.Y - scaleHeight;
+				}
 				scaleY += offsetY;
 			}
 			else

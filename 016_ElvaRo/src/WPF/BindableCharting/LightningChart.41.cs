@@ -315,23 +315,15 @@ namespace ElvaRo.WPF.BindableCharting
 
 				if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						drawX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
-					}
-					else if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-					{
-						drawX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight)/2 + axisY.m_miniScale.m_offset.X - (int)(pixelSpanX/2);
-					}
-					else if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-					{
-						drawX = m_iClientSizeW - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - pixelSpanX;
-					}
-					drawX += sameAlignShiftX;
+					drawX = m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
 				}
-				else
+				else if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					drawX = (int)axisX.ValueToCoordNonDPI(axisY.m_miniScale.m_dTopLeftX);
+					drawX = (m_viewXY.m_iMarginLeft + m_iClientSizeW - m_viewXY.m_iMarginRight)/2 + axisY.m_miniScale.m_offset.X - (int)(pixelSpanX/2);
+				}
+				else if(axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					drawX = m_iClientSizeW - m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - pixelSpanX;
 				}
 
 				drawX += sameAlignShiftX;
@@ -343,26 +335,17 @@ namespace ElvaRo.WPF.BindableCharting
 			{
 				if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						drawY = lineYStart + axisY.m_miniScale.m_offset.Y;
-					}
-					else if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-					{
-						drawY = (lineYStart + lineYStop)/2 + axisY.m_miniScale.m_offset.Y - pixelSpanY/2;
-					}
-					else if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-					{
-						drawY = lineYStop + axisY.m_miniScale.m_offset.Y - pixelSpanY;
-					}
-					drawY += sameAlignShiftY;
+					drawY = lineYStart + axisY.m_miniScale.m_offset.Y;
 				}
-				else
+				else if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					drawY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_dTopLeftY);
+					drawY = (lineYStart + lineYStop)/2 + axisY.m_miniScale.m_offset.Y - pixelSpanY/2;
+				}
+				else if(axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					drawY = lineYStop + axisY.m_miniScale.m_offset.Y - pixelSpanY;
 				}
 
-				drawX += sameAlignShiftX;
 				drawY += sameAlignShiftY;
 			}
 			else

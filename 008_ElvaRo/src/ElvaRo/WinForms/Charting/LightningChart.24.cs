@@ -216,29 +216,15 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						x = this.m_viewXY.m_iMarginLeft + axis.m_miniScale.m_offset.X;
-					}
-					else
-					{
-						if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-						{
-							x = (this.m_viewXY.m_iMarginLeft + this.lmtct - this.m_viewXY.m_iMarginRight) / 2 + axis.m_miniScale.m_offset.X - scaleWidth / 2;
-						}
-						else
-						{
-							if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-							{
-								x = this.lmtct - this.m_viewXY.m_iMarginRight + axis.m_miniScale.m_offset.X - scaleWidth;
-							}
-						}
-					}
-					x += offsetX;
+					x = this.m_viewXY.m_iMarginLeft + axis.m_miniScale.m_offset.X;
 				}
-				else
+				else if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					x = (int)xAxis.xqrne(axis.m_miniScale.m_dOldCenterPixelCoordX, false, null);
+					x = (this.m_viewXY.m_iMarginLeft + this.lmtct - this.m_viewXY.m_iMarginRight) / 2 + axis.m_miniScale.m_offset.X - scaleWidth / 2;
+				}
+				else if (axis.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					x = this.lmtct - this.m_viewXY.m_iMarginRight + axis.m_miniScale.m_offset.X - scaleWidth;
 				}
 				x += offsetX;
 			}
@@ -250,31 +236,16 @@ namespace ElvaRo.WinForms.Charting
 			{
 				if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						y = top + (float)axis.m_miniScale.m_offset.Y;
-					}
-					else
-					{
-						if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-						{
-							y = (top + bottom) / 2f + (float)axis.m_miniScale.m_offset.Y - (float)(scaleHeight / 2);
-						}
-						else
-						{
-							if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-							{
-								y = bottom + (float)axis.m_miniScale.m_offset.Y - (float)scaleHeight;
-							}
-						}
-					}
-					y += (float)offsetY;
+					y = top + (float)axis.m_miniScale.m_offset.Y;
 				}
-				else
+				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					y = axis.faozf(axis.m_miniScale.m_dOldCenterPixelCoordY);
+					y = (top + bottom) / 2f + (float)axis.m_miniScale.m_offset.Y - (float)(scaleHeight / 2);
 				}
-				x += offsetX;
+				else if (axis.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					y = bottom + (float)axis.m_miniScale.m_offset.Y - (float)scaleHeight;
+				}
 				y += (float)offsetY;
 			}
 			else

@@ -223,25 +223,15 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
 				{
-					if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Left)
-					{
-						scaleX = this.m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
-					{
-						scaleX = (this.m_viewXY.m_iMarginLeft + this.rbixd - this.m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
-					}
-					else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
-					{
-						scaleX = this.rbixd - this.m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
-					}
-					// In this branch offsetX is added here and again after the if/else, and once
-					// more in the vertical block below.
-					scaleX += offsetX;
+					scaleX = this.m_viewXY.m_iMarginLeft + axisY.m_miniScale.m_offset.X;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Center)
 				{
-					scaleX = (int)axisX.ValueToCoordPx(axisY.m_miniScale.m_unitsXOnScreen);
+					scaleX = (this.m_viewXY.m_iMarginLeft + this.rbixd - this.m_viewXY.m_iMarginRight) / 2 + axisY.m_miniScale.m_offset.X - scaleWidth / 2;
+				}
+				else if (axisY.m_miniScale.m_enumHorizAlign == AlignmentHorizontal.Right)
+				{
+					scaleX = this.rbixd - this.m_viewXY.m_iMarginRight + axisY.m_miniScale.m_offset.X - scaleWidth;
 				}
 				scaleX += offsetX;
 			}
@@ -253,25 +243,16 @@ namespace ElvaRo.WPF.Charting
 			{
 				if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
 				{
-					if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Top)
-					{
-						scaleY = top + axisY.m_miniScale.m_offset.Y;
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
-					{
-						scaleY = (top + bottom) / 2f + axisY.m_miniScale.m_offset.Y - scaleHeight / 2;
-					}
-					else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
-					{
-						scaleY = bottom + axisY.m_miniScale.m_offset.Y - scaleHeight;
-					}
-					scaleY += offsetY;
+					scaleY = top + axisY.m_miniScale.m_offset.Y;
 				}
-				else
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Center)
 				{
-					scaleY = axisY.ValueToCoordNonDPI(axisY.m_miniScale.m_unitsYOnScreen);
+					scaleY = (top + bottom) / 2f + axisY.m_miniScale.m_offset.Y - scaleHeight / 2;
 				}
-				scaleX += offsetX;
+				else if (axisY.m_miniScale.m_enumVertAlign == AlignmentVertical.Bottom)
+				{
+					scaleY = bottom + axisY.m_miniScale.m_offset.Y - scaleHeight;
+				}
 				scaleY += offsetY;
 			}
 			else
