@@ -83,6 +83,7 @@ namespace ElvaRo.WinForms.Charting
                             m_renderer.Render(group, true);
                             m_renderer.SetClipping(renderingSettingsRestore);
                         }
+                        group.Dispose();
                     }
                     if (pls.m_bPointsVisible)
                     {
@@ -526,6 +527,7 @@ namespace ElvaRo.WinForms.Charting
 
                         RendererGroup g = m_renderer.CreateTriangles(pointsFill, series2.m_fill.m_color, false);
                         m_renderer.Render(g, true);
+                        g.Dispose();
 
                         // Low line.
                         if (series2.m_bLineVisibleLow && series2 is HighLowSeries)
@@ -552,6 +554,7 @@ namespace ElvaRo.WinForms.Charting
                             series2.m_lineStyleLow.m_pattern = enumStyleLowPrev;
                             series2.m_lineStyleLow.m_dWidth = fWidthLowPrev;
                             m_renderer.Render(lowLine, true);
+                            lowLine.Dispose();
                         }
 
                         // High line.
@@ -576,6 +579,7 @@ namespace ElvaRo.WinForms.Charting
                             series2.m_lineStyle.m_pattern = enumStylePrev;
                             series2.m_lineStyle.m_dWidth = fWidthPrev;
                             m_renderer.Render(line, true);
+                            line.Dispose();
                         }
 
                         // Low point.
@@ -629,6 +633,7 @@ namespace ElvaRo.WinForms.Charting
                             series2.m_pointStyleLow.m_dHeight = fHeightPrev;
                             series2.m_pointStyleLow.m_dBorderWidth = fBorderWidthPrev;
                             m_renderer.Render(pointsRenderer2D, true);
+                            pointsRenderer2D?.Dispose();
                         }
 
                         // High point.
@@ -680,6 +685,7 @@ namespace ElvaRo.WinForms.Charting
                             series2.m_pointStyleHigh.m_dHeight = fHeightPrev;
                             series2.m_pointStyleHigh.m_dBorderWidth = fBorderWidthPrev;
                             m_renderer.Render(pointsRenderer2D, true);
+                            pointsRenderer2D?.Dispose();
                         }
                         m_viewXY.m_rectangle = viewRect;
                     }
@@ -727,6 +733,7 @@ namespace ElvaRo.WinForms.Charting
 
                         RendererGroup polyFill = m_renderer.CreateTriangles(pointsFill, serie3.m_fill.m_color, false);
                         m_renderer.Render(polyFill, true);
+                        polyFill.Dispose();
 
                         // Border line.
                         if (serie3.m_bBorderVisible)
@@ -754,6 +761,7 @@ namespace ElvaRo.WinForms.Charting
                             serie3.m_lineStyle.m_pattern = enumStylePrev;
                             serie3.m_lineStyle.m_dWidth = fWidthPrev;
                             m_renderer.Render(border, true);
+                            border.Dispose();
                         }
                         m_viewXY.m_rectangle = viewRect;
                     }
