@@ -921,7 +921,7 @@ namespace ElvaRo.WinForms.Charting
             // Stores the plot rectangle from the current margins before the client size is changed
             // for export.
             m_exportPlotArea = new RectangleRD((float)m_viewXY.m_iMarginLeft, (float)m_viewXY.m_iMarginTop, (float)(m_iClientWidth - m_viewXY.m_iMarginLeft -
-                                                              m_viewXY.m_iMarginLeft), (float)(m_iClientHeight -
+                                                              m_viewXY.m_iMarginRight), (float)(m_iClientHeight -
                                                                                              m_viewXY.m_iMarginTop -
                                                                                              m_viewXY.m_iMarginBottom));
         }
@@ -930,13 +930,14 @@ namespace ElvaRo.WinForms.Charting
         {
             // If the export size differs from the live size, the next device frame resizes the
             // device.
+            SetClientSize(ClientSize.Width, ClientSize.Height);
             m_bSizeChanged |= m_iRenderedWidth != m_iClientWidth || m_iRenderedHeight != m_iClientHeight;
             m_iRenderedWidth = m_iClientWidth;
             m_iRenderedHeight = m_iClientHeight;
             m_viewXY.m_iMarginLeft = (int)m_exportPlotArea.Left;
             m_viewXY.m_iMarginTop = (int)m_exportPlotArea.Top;
-            m_viewXY.m_iMarginRight = (int)m_exportPlotArea.Right;
-            m_viewXY.m_iMarginBottom = (int)m_exportPlotArea.Bottom;
+            m_viewXY.m_iMarginRight = m_iClientWidth - (int)m_exportPlotArea.Right;
+            m_viewXY.m_iMarginBottom = m_iClientHeight - (int)m_exportPlotArea.Bottom;
             // The map renderer's transform and clip area are cleared after export.
             if (m_gdiMapRenderer != null)
             {

@@ -43,9 +43,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 
 		private void amxkw()
 		{
-			// The plot rectangle is the size minus the margins. For example, width 800 with left
-			// 60 and right 20 gives X 60 and width 720.
-			m_formPadding = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_iClientSizeW - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginRight, m_iClientSizeH - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+			// The four margins are kept as X, Y, Width and Height, because amxkx runs while the
+			// client size is still the print size.
+			m_formPadding = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 		}
 
 		private void amxkx()
@@ -57,8 +57,8 @@ namespace ElvaRo.WPF.ChartingMVVM
 			m_iResizeHeight = m_iClientSizeH;
 			m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
 			m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
-			m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
-			m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+			m_viewXY.m_iMarginRight = (int)m_formPadding.Width;
+			m_viewXY.m_iMarginBottom = (int)m_formPadding.Height;
 			if (m_rdGDI != null)
 			{
 				if (m_rdGDI.m_graphics != null)

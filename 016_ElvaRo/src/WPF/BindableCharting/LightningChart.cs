@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.BindableCharting
         {
             m_formPadding.X = m_viewXY.m_iMarginLeft;
             m_formPadding.Y = m_viewXY.m_iMarginTop;
-            m_formPadding.Width = m_iClientSizeW - (m_viewXY.m_iMarginLeft) - (m_viewXY.m_iMarginLeft);
-            m_formPadding.Height = m_iClientSizeH - (m_viewXY.m_iMarginTop) - (m_viewXY.m_iMarginBottom);
+            m_formPadding.Width = m_viewXY.m_iMarginRight;
+            m_formPadding.Height = m_viewXY.m_iMarginBottom;
         }
 
         private void RestoreRenderingProperties()
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.BindableCharting
 
             m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
             m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
-            m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
-            m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+            m_viewXY.m_iMarginRight = (int)m_formPadding.Width;
+            m_viewXY.m_iMarginBottom = (int)m_formPadding.Height;
             // Printing may leave a transform and a clip on the GDI graphics. Both are reset so the
             // next screen frame draws untransformed and unclipped.
             if (m_rdGDI != null)

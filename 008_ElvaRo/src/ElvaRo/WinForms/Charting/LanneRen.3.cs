@@ -1504,8 +1504,8 @@ namespace ElvaRo.WinForms.Charting
 
             m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
             m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
-            m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
-            m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+            m_viewXY.m_iMarginRight = (int)m_formPadding.Width;
+            m_viewXY.m_iMarginBottom = (int)m_formPadding.Height;
             if (lmtlq != null)
             {
                 if (lmtlq.hjsyz != null)

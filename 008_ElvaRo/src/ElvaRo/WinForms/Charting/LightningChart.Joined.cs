@@ -3955,8 +3955,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: X/Y/Width/Height written here,
-        // Left/Top/Right/Bottom read by RestoreRenderingProperties)
+        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: the left, top, right and bottom
+        // margins written here as X/Y/Width/Height, and read back so by RestoreRenderingProperties)
         internal RectangleRD m_formPadding;
 
         // from 016 LightningChart.cs (SaveRenderingProperties)
@@ -3968,8 +3968,8 @@ namespace ElvaRo.WinForms.Charting
         {
             m_formPadding.X = m_viewXY.m_iMarginLeft;
             m_formPadding.Y = m_viewXY.m_iMarginTop;
-            m_formPadding.Width = lmtct - (m_viewXY.m_iMarginLeft) - (m_viewXY.m_iMarginLeft);
-            m_formPadding.Height = lmtcs - (m_viewXY.m_iMarginTop) - (m_viewXY.m_iMarginBottom);
+            m_formPadding.Width = m_viewXY.m_iMarginRight;
+            m_formPadding.Height = m_viewXY.m_iMarginBottom;
         }
 
         // from 016 LightningChart.cs (SetPrintRenderingProperties)

@@ -115,7 +115,7 @@ namespace ElvaRo.WPF.Charting
 
 		private void UpdatePaintArea()
 		{
-			rbiwz = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, rbixd - m_viewXY.m_iMarginLeft - m_viewXY.m_iMarginLeft, rbixc - m_viewXY.m_iMarginTop - m_viewXY.m_iMarginBottom);
+			rbiwz = new RectangleRD(m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginTop, m_viewXY.m_iMarginRight, m_viewXY.m_iMarginBottom);
 		}
 
 		private void UpdateMarginsLayout()
@@ -127,8 +127,8 @@ namespace ElvaRo.WPF.Charting
             rbixf = rbixc;
 			m_viewXY.m_iMarginLeft = (int)rbiwz.Left;
 			m_viewXY.m_iMarginTop = (int)rbiwz.Top;
-			m_viewXY.m_iMarginRight = (int)rbiwz.Right;
-			m_viewXY.m_iMarginBottom = (int)rbiwz.Bottom;
+			m_viewXY.m_iMarginRight = (int)rbiwz.Width;
+			m_viewXY.m_iMarginBottom = (int)rbiwz.Height;
 			if (m_rdGDI != null)
 			{
 				if (m_rdGDI.m_graphics != null)
