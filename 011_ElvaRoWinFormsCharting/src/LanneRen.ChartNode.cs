@@ -809,7 +809,7 @@ namespace ElvaRo.WinForms.Charting
                             // cursor is skipped entirely.
                             if (isAnyValidLineSeriesIntersectionFound == false)
                             {
-                                if (qbuhu(drawCoordX) == true) { continue; }
+                                if (qbuhu(drawCoordX) == true) { oapkn.atqep(oldClip); continue; }
                             }
                             oapkn.atqep(oldClip);
                         }

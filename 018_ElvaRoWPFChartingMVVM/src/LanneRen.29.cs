@@ -660,6 +660,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             // line is not drawn for this cursor.
                             if (!bValidPoints && IsOutSideXMargins(fCoord))
                             {
+                                m_rdGDI.SetClipRect(prevRectangle);
                                 continue;
                             }
                             m_rdGDI.SetClipRect(prevRectangle);

@@ -378,6 +378,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 								}
 								else
 								{
+									m_rd.SetClipRect( rectTemp );
 									continue;
 								}
 							}

@@ -630,10 +630,10 @@ namespace ElvaRo.WPF.BindableCharting
                         }
 
                         // If no tracked series was in view and the cursor is outside the view, the
-                        // cursor is skipped. In that case the clip is not put back before
-                        // continue.
+                        // cursor is skipped after the clip is put back.
                         if (!seriesInView && IsXOutsideViewBounds(cursorX))
                         {
+                            m_rdGDI.SetClipRect(clipRect);
                             continue;
                         }
 

@@ -372,6 +372,7 @@ namespace ElvaRo.WPF.BindableCharting
 								}
 								else
 								{
+									m_rd.SetClipRect( rectTemp );
 									continue;
 								}
 							}

@@ -411,6 +411,7 @@ namespace ElvaRo.WinForms.Charting
                         // When nothing was tracked and the line is outside the view, the cursor is skipped.
                         if (!trackingPointsFound && CursorOutsideDrawingArea(tmLinePosx))
                         {
+                            m_rd.SetClipRect(recArea);
                             continue;
                         }
                         m_rd.SetClipRect(recArea);

@@ -98,10 +98,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             global::System.Collections.Generic.IList<ElvaRo.WPF.Charting.SeriesXY.PointLineSeriesBase> allLineSeries = this.m_viewXY.GetAllLineSeries();
                             ElvaRo.RenderingDefinitions.RectangleRD oldClip = this.m_rd.GetClipRect();
-                            // The clip is narrowed to the plot area while markers are collected.
-                            // The matching restore is skipped by the `continue` further down, so
-                            // in that case the narrowed clip stays in force for the cursors that
-                            // follow.
+                            // The clip is narrowed to the plot area while markers are collected,
+                            // and restored below, also before the `continue` that skips a cursor.
                             this.m_rd.SetClipRect(this.m_viewXY.rbluo);
                             bool snapped = false;
                             double snappedX = 0.0;
@@ -378,11 +376,12 @@ namespace ElvaRo.WPF.Charting
                                 }
                             }
                             // If no series was tracked and lineCoord fails rbjzk, the cursor is
-                            // skipped without restoring the clip or clearing its hit areas.
+                            // skipped without clearing its hit areas; the clip is restored first.
                             if (!anyTracked)
                             {
                                 if (this.rbjzk(lineCoord))
                                 {
+                                    this.m_rd.SetClipRect(oldClip);
                                     continue;
                                 }
                             }

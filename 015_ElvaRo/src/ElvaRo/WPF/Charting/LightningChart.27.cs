@@ -340,12 +340,12 @@ namespace ElvaRo.WPF.Charting
 										}
 									}
 								}
-								// The clip is put back only when something was tracked or the
-								// coordinate passes the check, so in some cases the graph clip
-								// from the search is left active.
-								if (anyTracked || !this.rbjzk(xCoord))
+								// The clip is put back; when nothing was tracked and the
+								// coordinate fails the check, the cursor is then skipped.
+								this.m_rdGDI.SetClipRect(previousClip);
+								if (!anyTracked && this.rbjzk(xCoord))
 								{
-									this.m_rdGDI.SetClipRect(previousClip);
+									continue;
 								}
 							}
 							int cursorTop = 0;
