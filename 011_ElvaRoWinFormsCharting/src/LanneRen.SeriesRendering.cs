@@ -179,7 +179,7 @@ namespace ElvaRo.WinForms.Charting
                     List<PointFloat[]> lineSegments = series.GetLinePointSegments(minimum, maximum, oapci, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, position, extraPoints, 0d, false, out colorIndices, true);
                     if (lineSegments == null)
                     {
-                        continue;
+                        lineSegments = new List<PointFloat[]>();
                     }
 
                     for (int segmentIndex = 0; segmentIndex < lineSegments.Count; segmentIndex++)
@@ -284,6 +284,7 @@ namespace ElvaRo.WinForms.Charting
                 oapkn.ResetClipping();
                 series.m_stat.VisibleXMin = minimum;
             }
+            RenderResource.DisposeIfNotNull(clipBackground);
         }
 
         /// <summary>
@@ -414,8 +415,9 @@ namespace ElvaRo.WinForms.Charting
                     continue;
                 }
 
-                AxisSegment segment = axisX.SegmentLayout.Segments[axisX.ActiveSegmentIndex];
                 int segmentCount = axisX.SegmentLayout.Segments.Count;
+                bool segmentInRange = 0 <= axisX.ActiveSegmentIndex && axisX.ActiveSegmentIndex < segmentCount;
+                AxisSegment segment = segmentInRange ? axisX.SegmentLayout.Segments[axisX.ActiveSegmentIndex] : default(AxisSegment);
                 RectangleRD seriesClipRect = axisClipRect;
                 // Fewer than two rendered points produce nothing to draw.
                 if (series.m_iRenderedPointCount <= 1)
@@ -427,12 +429,12 @@ namespace ElvaRo.WinForms.Charting
                 axisY.GetGraphSegmentTopAndHeight(out segmentTop, out segmentHeight);
 
                 // Clipping to the Y segment applies only in Stacked or Segmented layouts. The
-                // segment spans the full graph width unless the border renders behind the series;
-                // then it uses the active X segment's bounds.
+                // segment spans the full graph width unless the border renders behind the series
+                // and the active X segment is in range; then it uses that segment's bounds.
                 if (series.m_eLimitYToSegment == LimitYToSegment.Clip && (layout == YAxesLayout.Stacked || layout == YAxesLayout.Segmented))
                 {
                     RectangleRD segmentRect;
-                    if (!m_viewXY.Border.m_RenderBehindSeries)
+                    if (!m_viewXY.Border.m_RenderBehindSeries || !segmentInRange)
                     {
                         segmentRect = new RectangleRD(m_viewXY.GraphArea.Left, segmentTop, m_viewXY.GraphArea.Width, segmentHeight);
                     }

@@ -215,12 +215,11 @@ namespace ElvaRo.WPF.ChartingMVVM
                                     }
                                     System.Collections.Generic.List<int[]> segmentIndices = null;
                                     System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]> polylines = series.GetLineCoordinates(minX, maxX, m_iClientSizeW, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, pass, passStart, extraPoints, 0d, false, out segmentIndices, true)?.ConvertAll(p => p.ToRenderingType());
-                                    // continue goes straight to the next series. Points, event
-                                    // markers, mask release and the VisibleXMin update of this
-                                    // series are then skipped for this pass.
+                                    // No polylines draw no line; the points, event markers, mask
+                                    // release and the VisibleXMin update below still run.
                                     if (polylines == null)
                                     {
-                                        continue;
+                                        polylines = new System.Collections.Generic.List<ElvaRo.RenderingDefinitions.PointFloat[]>();
                                     }
                                     for (int polylineIndex = 0; polylineIndex < polylines.Count; polylineIndex++)
                                     {
@@ -352,6 +351,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                     }
                 }
             }
+            global::ElvaRo.RenderingEngine.DrawData.Dispose(clipGeometry);
         }
         /// <summary>
         /// Draws block-type series either one by one or as one batch, as chosen by anapt through

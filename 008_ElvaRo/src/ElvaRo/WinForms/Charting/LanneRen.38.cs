@@ -523,11 +523,11 @@ namespace ElvaRo.WinForms.Charting
                                 List<int[]> base2dOperationalIndexMapping = null;
                                 List<int[]> base2dColorIndexMapping = null;
 								List<ElvaRo.RenderingDefinitions.PointFloat[]> neLineSource = series.uqrxm( minimum, maximum, this.lmtct, this.m_viewXY.m_iMarginLeft, this.m_viewXY.m_iMarginRight, drawIndex, rangeOffset, dataIndexOffset, 0.0, optimizationWasApplied, out base2dOperationalIndexMapping, out base2dColorIndexMapping, true );
-                                // No line data skips the rest of this series (points included),
-                                // because continue moves to the next series.
+                                // No line data draws no line; the points, markers and clean-up
+                                // below still run.
                                 if ( neLineSource == null )
                                 {
-                                    continue;
+                                    neLineSource = new List<ElvaRo.RenderingDefinitions.PointFloat[]>();
                                 }
 
 								if(clipAfter)
@@ -696,6 +696,7 @@ namespace ElvaRo.WinForms.Charting
                     }
                 }
 			}
+			DrawData.Dispose(neClipGdiRegion);
 		}
 
         /// <summary>

@@ -208,11 +208,11 @@ namespace ElvaRo.WPF.Charting
 								List<int[]> listLineSegmentsIndexes;
 
 								var wer = ls.GetLineCoordinates(xAxisMin, xAxisMax, rbixd, m_viewXY.m_iMarginLeft, m_viewXY.m_iMarginRight, sweepPageIndex, firstValueToDraw, iStartIndex, 0, false, out listLineSegmentsIndexes, true);
-								// A null result means there is nothing to draw for this series.
-								// The loop skips it, including its markers and event markers.
+								// A null result draws no line; the points, event markers and
+								// clean-up below still run.
 								if (wer == null)
 								{
-									continue;
+									wer = new List<PointFloat[]>();
 								}
 
 								for (int i = 0; i < wer.Count; i++)
@@ -355,6 +355,7 @@ namespace ElvaRo.WPF.Charting
 					}
 				}
 			}
+			ElvaRo.RenderingEngine.DrawData.Dispose(fillChartDD);
 		}
 
 		void DrawBlockSeriesGDI(List<SeriesXY.BlockSeriesBase> listSeries, Axes.AxisX axisX, double minimum, double maximum, int sweepPageIndex, int sweepPageCount)
