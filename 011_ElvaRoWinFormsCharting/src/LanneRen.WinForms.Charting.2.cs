@@ -24,6 +24,7 @@ namespace ElvaRo.WinForms.Charting
             // targetList is only read for non-area titles. Every such branch assigns it first, so
             // the value left over from an earlier series never decides where a title is drawn.
             List<GlyphList> targetList = freeTitles;
+            var keptGlyphs = new HashSet<GlyphList>();
             // Glyphs kept from the previous pass are disposed before this pass rebuilds them.
             m_viewXY.nvjjn.DisposeAllAndClear();
             if (m_viewXY.m_listYAxes != null)
@@ -458,6 +459,7 @@ namespace ElvaRo.WinForms.Charting
                                         // nvjjn until the next call clears it at 25.
                                         m_viewXY.m_autoLabelLocator.ontgd(glyphs);
                                         m_viewXY.nvjjn.Add(glyphs);
+                                        keptGlyphs.Add(glyphs);
                                     }
                                 }
                             }
@@ -486,11 +488,11 @@ namespace ElvaRo.WinForms.Charting
             }
             // Free titles are drawn first and unclipped, then stacked titles each within their own
             // segment, then graph titles within the graph area. Each group is disposed after it is
-            // drawn.
+            // drawn, except the glyphs kept in nvjjn.
             if (freeTitles.Count > 0)
             {
                 m_rd.mcriv(freeTitles, false);
-                freeTitles.DisposeAllAndClear();
+                DisposeUnkeptAndClear(freeTitles, keptGlyphs);
             }
             if (segmentTitles.Count > 0)
             {
@@ -517,7 +519,7 @@ namespace ElvaRo.WinForms.Charting
                 // The clip saved at 410 is restored so that later drawing is not limited to the
                 // last segment.
                 m_rd.mcroc(savedClip);
-                segmentTitles.DisposeAllAndClear();
+                DisposeUnkeptAndClear(segmentTitles, keptGlyphs);
             }
             if (graphTitles.Count > 0)
             {
@@ -527,8 +529,18 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.mcroc(m_viewXY.nvjlz);
                 m_rd.mcriv(graphTitles, false);
                 m_rd.mcroc(savedClip);
-                graphTitles.DisposeAllAndClear();
+                DisposeUnkeptAndClear(graphTitles, keptGlyphs);
             }
+        }
+
+        private static void DisposeUnkeptAndClear(List<GlyphList> list, HashSet<GlyphList> kept)
+        {
+            foreach (GlyphList item in list)
+            {
+                if (item != null && !kept.Contains(item))
+                    ((IDisposable)item).Dispose();
+            }
+            list.Clear();
         }
     }
 }
