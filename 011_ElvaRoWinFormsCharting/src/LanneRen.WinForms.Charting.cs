@@ -482,7 +482,7 @@ namespace ElvaRo.WinForms.Charting {
 								seriesBasePolar.nvjfa = false;
 								highlightColor = originalColor;
 								// Modes other than Blink and Simple still count as highlighted,
-								// but they skip the palette blend and the colour restore below.
+								// but they skip the palette blend below.
 								applyHighlight = false;
 							}
 							// Area series are tinted through nvkfw instead of the line colour.
@@ -592,7 +592,7 @@ namespace ElvaRo.WinForms.Charting {
 						}
 						// Restores the colour tinted above, so blends never build up across
 						// passes.
-						if (applyHighlight) {
+						if (isHighlighted) {
 							if (seriesBasePolar is AreaSeriesPolar) {
 								((AreaSeriesPolar)seriesBasePolar).nvkfw = originalColor;
 							} else {

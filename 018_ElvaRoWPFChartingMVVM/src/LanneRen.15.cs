@@ -701,8 +701,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                         ColorRD currentdHighlightColor = currentColor;
                         // A highlighted series has its colour changed in place for this draw. The
-                        // original is kept in currentColor and written back in the bBlink block
-                        // after drawing.
+                        // original is kept in currentColor and written back after drawing.
                         if (bBlink)
                         {
                             bHighlighted = true;
@@ -711,8 +710,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             {
                                 m_iActiveEffectCount++;
                                 // amyys is true only for Blink and Simple highlighting. Any other
-                                // mode clears bBlink, so palette colours are not blended and the
-                                // colour is not written back.
+                                // mode clears bBlink, so palette colours are not blended.
                                 series.m_bLastTranslation = true;
                                 currentdHighlightColor = m_colorBlinkGradient;
                             }
@@ -907,7 +905,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         }
 
                         //return colors.
-                        if (bBlink)
+                        if (bHighlighted)
                         {
                             if (series is AreaSeriesPolar)
                             {

@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.BindableCharting
 
                     // The colour saved earlier is restored, so the temporary highlight tint never
                     // stays in the series settings.
-                    if ( axisHighlight && basePolarSeries != null )
+                    if ( mouseOver && basePolarSeries != null )
                     {
                         if ( ri is SeriesPolar.AreaSeriesPolar )
                         {

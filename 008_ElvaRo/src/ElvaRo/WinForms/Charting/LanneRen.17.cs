@@ -460,7 +460,7 @@ namespace ElvaRo.WinForms.Charting
 						this.DrawSeriesTitle(axPolar, item);
 					}
 					// Restore old fill color
-					if (bHighlight && seriesPolar != null)
+					if (item.IsHighlighted() && seriesPolar != null)
 					{
 						if (item is ElvaRo.WinForms.Charting.SeriesPolar.AreaSeriesPolar)
 						{

@@ -74,7 +74,8 @@ namespace ElvaRo.WPF.Charting
                             else
                             {
                                 // A highlight mode other than Blink or Simple draws in the normal
-                                // colour and counts as not highlighted for the rest of the frame.
+                                // colour and counts as not highlighted for the palette blend and
+                                // the geometry rebuild below.
                                 item.m_bIsDrawnHighlighted = false;
 
                                 highlightColor = savedColor;
@@ -249,7 +250,7 @@ namespace ElvaRo.WPF.Charting
                         // Restores the colour saved before drawing, so the blended highlight
                         // colour is never left on the series and cannot compound on the next
                         // frame.
-                        if (isHighlighted && series != null)
+                        if (highlighted)
                         {
                             if (item is AreaSeriesPolar)
                                 (item as AreaSeriesPolar).rbobc = savedColor;
