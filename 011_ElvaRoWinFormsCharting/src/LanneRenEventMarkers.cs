@@ -425,7 +425,7 @@ namespace ElvaRo.WinForms.Charting
 
                 // In a layered layout every series counts as being on the first Y axis, so a Y
                 // axis missing from the list still draws.
-                if( m_viewXY.m_axisLayout.m_YAxesLayout == YAxesLayout.Layered )
+                if( axesLayout == YAxesLayout.Layered )
                     iYAxis = 0;
 
                 if( 0 <= iYAxis )
