@@ -119,7 +119,7 @@ namespace ElvaRo.WinForms.Charting
                         m_view3D.m_listAnnotations[i].ysrit(m_view3D);
                     }
 
-                    if (m_view3D.m_listAnnotations[i].m_bVisible)
+                    if (m_view3D.m_listAnnotations[i] != null && m_view3D.m_listAnnotations[i].m_bVisible)
                     {
                         annotations.Add(m_view3D.m_listAnnotations[i]);
                     }
@@ -135,7 +135,7 @@ namespace ElvaRo.WinForms.Charting
                         m_viewPie3D.m_listAnnotations[i].ysrit(m_viewPie3D);
                     }
 
-                    if (m_viewPie3D.m_listAnnotations[i].m_bVisible)
+                    if (m_viewPie3D.m_listAnnotations[i] != null && m_viewPie3D.m_listAnnotations[i].m_bVisible)
                     {
                         annotations.Add(m_viewPie3D.m_listAnnotations[i]);
                     }

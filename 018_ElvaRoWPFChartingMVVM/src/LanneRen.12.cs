@@ -432,7 +432,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_view3D.m_listAnnotations[k].SetSubNodeOwners(m_view3D);
 					}
 
-					if (m_view3D.m_listAnnotations[k].Visible)
+					if (m_view3D.m_listAnnotations[k] != null && m_view3D.m_listAnnotations[k].Visible)
 						listAnnotations.Add(m_view3D.m_listAnnotations[k]);
 				}
 			}
@@ -446,7 +446,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						m_viewPie3D.m_listAnnotations[k].SetSubNodeOwners(m_viewPie3D);
 					}
 
-					if (m_viewPie3D.m_listAnnotations[k].Visible)
+					if (m_viewPie3D.m_listAnnotations[k] != null && m_viewPie3D.m_listAnnotations[k].Visible)
 						listAnnotations.Add(m_viewPie3D.m_listAnnotations[k]);
 				}
 			}

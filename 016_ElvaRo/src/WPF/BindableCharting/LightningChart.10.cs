@@ -28,13 +28,11 @@ namespace ElvaRo.WPF.BindableCharting
                 int numAnnotations = (m_view3D.m_listAnnotations != null ? m_view3D.m_listAnnotations.Count : 0);
                 for (int nIndex = 0; nIndex < numAnnotations; nIndex++)
                 {
-                    // The null check guards only the owner assignment; the visibility read on the
-                    // next statement still dereferences the item.
                     if (m_view3D.m_listAnnotations[nIndex] != null)
                     {
                         m_view3D.m_listAnnotations[nIndex].SetSubNodeOwners(m_view3D);
                     }
-                    if (m_view3D.m_listAnnotations[nIndex].m_bVisible)
+                    if (m_view3D.m_listAnnotations[nIndex] != null && m_view3D.m_listAnnotations[nIndex].m_bVisible)
                     {
                         listAnnotToDraw.Add(
                             (Annotation3DBase)m_view3D.m_listAnnotations[nIndex]);
@@ -50,7 +48,7 @@ namespace ElvaRo.WPF.BindableCharting
                     {
                         m_viewPie3D.m_listAnnotations[nIndex].SetSubNodeOwners(m_viewPie3D);
                     }
-                    if (m_viewPie3D.m_listAnnotations[nIndex].m_bVisible)
+                    if (m_viewPie3D.m_listAnnotations[nIndex] != null && m_viewPie3D.m_listAnnotations[nIndex].m_bVisible)
                     {
                         listAnnotToDraw.Add(
                             (Annotation3DBase)m_viewPie3D.m_listAnnotations[nIndex]);

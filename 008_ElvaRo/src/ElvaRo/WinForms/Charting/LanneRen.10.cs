@@ -607,7 +607,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						this.m_view3D.m_listAnnotations[i].ChangeParentChartNode(this.m_view3D);
 					}
-					if (this.m_view3D.m_listAnnotations[i].m_bVisible)
+					if (this.m_view3D.m_listAnnotations[i] != null && this.m_view3D.m_listAnnotations[i].m_bVisible)
 					{
 						annotations.Add(this.m_view3D.m_listAnnotations[i]);
 					}
@@ -622,7 +622,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						this.m_viewPie3D.m_listAnnotations[j].ChangeParentChartNode(this.m_viewPie3D);
 					}
-					if (this.m_viewPie3D.m_listAnnotations[j].m_bVisible)
+					if (this.m_viewPie3D.m_listAnnotations[j] != null && this.m_viewPie3D.m_listAnnotations[j].m_bVisible)
 					{
 						annotations.Add(this.m_viewPie3D.m_listAnnotations[j]);
 					}

@@ -619,8 +619,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_view3D.m_listAnnotations[index].SetNewParent(m_view3D);
                     }
-                    // A null entry passes the null check above but is then dereferenced here.
-                    if (m_view3D.m_listAnnotations[index].m_bVisible)
+                    if (m_view3D.m_listAnnotations[index] != null && m_view3D.m_listAnnotations[index].m_bVisible)
                     {
                         annotations.Add(m_view3D.m_listAnnotations[index]);
                     }
@@ -634,7 +633,7 @@ namespace ElvaRo.WPF.Charting
                     {
                         m_viewPie3D.m_listAnnotations[index].SetNewParent(m_viewPie3D);
                     }
-                    if (m_viewPie3D.m_listAnnotations[index].m_bVisible)
+                    if (m_viewPie3D.m_listAnnotations[index] != null && m_viewPie3D.m_listAnnotations[index].m_bVisible)
                     {
                         annotations.Add(m_viewPie3D.m_listAnnotations[index]);
                     }
