@@ -240,7 +240,7 @@ namespace ElvaRo.WinForms.Charting
           else
             lastLabelY -= lastLabelBounds.Height / 2f;
           lastLabelBounds.Location = new ElvaRo.RenderingDefinitions.PointFloat((int) labelX, (int) lastLabelY);
-          if (steps[stepCount - 1].m_bShowLegendLabel && !this.qbtte(labelRows, labelBounds) && !this.qbtte(new System.Collections.Generic.List<tcwzf>() { new tcwzf(labelText, labelBounds, false)}, lastLabelBounds))
+          if (steps[stepIndex - 1].m_bShowLegendLabel && !this.qbtte(labelRows, labelBounds) && !this.qbtte(new System.Collections.Generic.List<tcwzf>() { new tcwzf(labelText, labelBounds, false)}, lastLabelBounds))
           {
             labelRows.Add(new tcwzf(labelText, labelBounds, false));
             tcwui stepLabel = new tcwui(surfaceLegend, null, labelText, new ElvaRo.RenderingDefinitions.PointFloat(labelX, labelY), font, textColor, tcwsy.ucyjj, tcwsy.ucyji, 0.0, ref labelRows[labelRows.Count - 1].bepha);
