@@ -232,7 +232,7 @@ internal class LegendBoxXYLayout
 
 	/// <summary>
 	/// Layered layouts always use slot 0. For stacked layouts an index outside the Y axis list
-	/// falls back to 0. Segmented layouts return the stored index unchanged.
+	/// falls back to 0. For segmented layouts an index outside the segment list falls back to 0.
 	/// </summary>
 	private int GetSegmentIndex(YAxesLayout yAxesLayout, LegendBoxXY legendBox)
 	{
@@ -249,7 +249,10 @@ internal class LegendBoxXYLayout
 		}
 		else if (yAxesLayout == YAxesLayout.Segmented)
 		{
-			return legendBox.m_iSegmentIndex;
+			if (0 <= legendBox.m_iSegmentIndex && legendBox.m_iSegmentIndex < m_view.m_axisLayout.m_listYAxisSegments.Count)
+			{
+				return legendBox.m_iSegmentIndex;
+			}
 		}
 		return 0;
 	}
