@@ -658,7 +658,7 @@ namespace ElvaRo.WinForms.Charting
             }
             m_rd.mcriv(oapik, false);
 
-            oapij.DisposeAllAndClear();
+            oapij?.DisposeAllAndClear();
             m_view3D.kisok();
 
             m_rd.mcroc(RectangleRD.Empty);
