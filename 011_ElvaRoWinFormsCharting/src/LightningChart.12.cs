@@ -88,7 +88,8 @@ namespace ElvaRo.WinForms.Charting
 								}
 							}
 						}
-						if(layout.ShowBarCategory)
+					}
+					if(layout.ShowBarCategory)
 							legendBoxItemList.Add(new LegendBoxItem3D(legendBox3D.CustomBars, RectangleRD.Empty, true));
 
 						if(m_view3D.m_listBarSeries3D != null)
@@ -136,7 +137,6 @@ namespace ElvaRo.WinForms.Charting
 								seriesBase3DList.Add(surfaceMeshSeries3D);
 							}
 						}
-					}
 				}
 				else
 				{
@@ -625,6 +625,8 @@ namespace ElvaRo.WinForms.Charting
 						// show, because scrolling moves iconX and iconY.
 						if (isSeries3D.m_metaFileShape == null || legendBoxBase.m_bNeedsToUpdateShapes || hasScrollbars)
 						{
+							DisposeHelper.DisposeObject(isSeries3D.m_metaFileShape);
+
 							isSeries3D.m_metaFileShape = m_rd.MetaFileCreateQuad(new PointFloat(iconX + iconWidth / 2f, iconY), new SizeFloat(iconWidth, iconHeight), (BarShapeRD)(series as ElvaRo.WinForms.Charting.Series3D.BarSeries3D).m_shape, isSeries3D.m_material.m_diffuse.Color);
 						}
 
