@@ -31,10 +31,11 @@ namespace ElvaRo.WinForms.Charting
             IList<Sector> sectors = m_viewPolar.m_listSectors;
             foreach (Sector sector in sectors ?? Array.Empty<Sector>())
           {
-            if( sector != null )
+            if( sector == null )
             {
-              sector.ysrit( m_viewPolar );
+              continue;
             }
+            sector.ysrit( m_viewPolar );
             // An axis is resolved from the index only when none is assigned yet and the index is
             // in range.
             if( sector.nvjgb == null && 0 <= sector.m_iAssignPolarAxisIndex && sector.m_iAssignPolarAxisIndex < m_viewPolar.m_listAxesPolar.Count )

@@ -607,8 +607,9 @@ namespace ElvaRo.WPF.BindableCharting
 		        foreach( SeriesPolar.Sector sectorItem in ( m_viewPolar.m_listSectors ?? EmptyList<SeriesPolar.Sector>.Value ) )
 		        {
                     // Fix amplitude axis
-                    if ( sectorItem != null )
-                    	sectorItem.SetSubNodeOwners( this.m_viewPolar );
+                    if ( sectorItem == null )
+                    	continue;
+                    sectorItem.SetSubNodeOwners( this.m_viewPolar );
                     
 		            // test also axis index
 		            if ( sectorItem.m_axisPolar == null && 0 <= sectorItem.m_iAssignPolarAxisIndex && sectorItem.m_iAssignPolarAxisIndex < m_viewPolar.m_listAxesPolar.Count )

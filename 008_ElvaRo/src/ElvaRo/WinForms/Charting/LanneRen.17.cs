@@ -518,10 +518,11 @@ namespace ElvaRo.WinForms.Charting
 				}
 				foreach (ElvaRo.WinForms.Charting.SeriesPolar.Sector sector in this.m_viewPolar.m_listSectors)
 				{
-					if (sector != null)
+					if (sector == null)
 					{
-						sector.ChangeParentChartNode(this.m_viewPolar);
+						continue;
 					}
+					sector.ChangeParentChartNode(this.m_viewPolar);
 					// A sector without an axis gets one from its index; an index out of range
 					// leaves it null and the sector is skipped.
 					if (sector.m_axisPolar == null && sector.m_iAssignPolarAxisIndex >= 0 && sector.m_iAssignPolarAxisIndex < this.m_viewPolar.m_listAxesPolar.Count)

@@ -301,8 +301,9 @@ namespace ElvaRo.WPF.Charting
                 {
                     foreach (Sector sector in this.m_viewPolar.m_listSectors)
                     {
-                        if (sector != null)
-                            sector.SetNewParent(this.m_viewPolar);
+                        if (sector == null)
+                            continue;
+                        sector.SetNewParent(this.m_viewPolar);
 
 
                         // A sector without an axis is bound lazily to the axis at
