@@ -121,7 +121,7 @@ namespace ElvaRo.WinForms.Charting
 
                     if (serie.m_bPointsVisible)
                     {
-                        if (serie.m_pointStyle.m_enumShape == Shape.Bitmap && (serie.m_pointStyle.m_pointBitmap < 0 || m_rd.IsBitmapStorageValidForProductionFrame(serie.m_pointStyle.m_pointBitmap)))
+                        if (serie.m_pointStyle.m_enumShape == Shape.Bitmap && (serie.m_pointStyle.m_pointBitmap < 0 || !m_rd.IsBitmapStorageValidForProductionFrame(serie.m_pointStyle.m_pointBitmap)))
                         {
                             serie.m_pointStyle.m_pointBitmap = m_rd.CreateRenderingBitmap(serie.m_pointStyle.m_pointBitmapPath, serie.m_pointStyle.m_iBitmapAlphaLevel);
                         }
