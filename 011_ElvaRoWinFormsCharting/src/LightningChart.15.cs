@@ -587,7 +587,7 @@ namespace ElvaRo.WinForms.Charting
 								// is drawn.
 								m_rd.resetClipRegion();
 
-								if (series.m_bDrawPossible && series.m_title.m_bVisible)
+								if (series.m_bDrawPossible && series.m_title.m_bVisible && (iSegmentIndex == 1 || 0 <= separatedIndex))
 								{
 									bool bAutoPlacement = series.m_title.m_bAutoPlacement && m_viewXY.m_autoLabelLocator.m_bEnableSeriesTitleAutoPlacement;
 									PolygonSeriesTitle title = series.m_title;
@@ -605,9 +605,9 @@ namespace ElvaRo.WinForms.Charting
 										title.m_rectText = oapfv(title.m_strTitleText, useFont);
 									
 									float anchorPointX = 0, anchorPointY = 0;
-									RectangleRD rect = series.m_listSeparatedSegments[separatedIndex];
-									if (iSegmentIndex == 1)
-										rect = series.m_rectLightningSegment;
+									RectangleRD rect = series.m_rectLightningSegment;
+									if (iSegmentIndex != 1)
+										rect = series.m_listSeparatedSegments[separatedIndex];
 
 									if (title.m_enumHorizAlign == PolygonTitleAlignmentHorizontal.Left)
 									{
@@ -764,7 +764,7 @@ namespace ElvaRo.WinForms.Charting
 				RectangleRD rectDummy = new RectangleRD();
 				list.Add(new TitleDrawItem(series, title, title.m_strTitleText, shadowPoint,
 					wutFont,
-					title.m_shadow.m_color, verticalAlignment, horizontalAlignment,
+					title.m_shadow.m_color, horizontalAlignment, verticalAlignment,
 					title.m_dAngle, ref rectDummy));
 			}
 			else if (title.m_shadow.m_style == TextShadowStyle.HighContrast)
@@ -778,7 +778,7 @@ namespace ElvaRo.WinForms.Charting
 					PointFloat shadowPoint = new PointFloat(px + iXA[i], py + iYA[i]);
 					list.Add(new TitleDrawItem(series, title, title.m_strTitleText, shadowPoint,
 						wutFont,
-						title.m_shadow.m_color2, verticalAlignment, horizontalAlignment,
+						title.m_shadow.m_color2, horizontalAlignment, verticalAlignment,
 						title.m_dAngle, ref rectDummy));
 				}
 			}
