@@ -54,7 +54,7 @@ namespace ElvaRo.WinForms.Charting
 			// at the highest index and is drawn last, on top. Example: priorities 2, 0, 2 for
 			// layers 0, 1, 2 give drawOrder 2, 0, 1.
 			int orderIndex = layerCount - 1;
-			int[] drawOrder = new int[layerCount];
+			int[] drawOrder = Enumerable.Repeat(-1, layerCount).ToArray();
 			// Each pass takes the smallest remaining priority, places every layer with that
 			// priority, and keeps only larger priorities for the next pass. The loop ends when no
 			// larger priority is left. Duplicate values in the list are harmless because only the
@@ -95,7 +95,7 @@ namespace ElvaRo.WinForms.Charting
 				// firstLayer and lastLayer are positions in the priority draw order, not layer
 				// indices. lastLayer must stay below the layer count.
 				int layerIndex = drawOrder[drawIndex];
-				if (map.nvkix[layerIndex] != null && map.nvkix[layerIndex].m_bVisible)
+				if (layerIndex >= 0 && map.nvkix[layerIndex] != null && map.nvkix[layerIndex].m_bVisible)
 				{
 					ElvaRo.WinForms.Charting.Maps.MapLayer layer = map.nvkix[layerIndex];
 					bool fillVisible = false, lineVisible = false;
@@ -395,8 +395,8 @@ namespace ElvaRo.WinForms.Charting
 				if (!fillVisible)
 				{
 					oapcb.nvjes = savedColor;
-					oapcb.m_enumGradientFillType = savedGradient;
 				}
+				oapcb.m_enumGradientFillType = savedGradient;
 				m_rd.mcrid();
 			}
 			// nvkko must not be null here, because its Length is read whenever lineVisible is

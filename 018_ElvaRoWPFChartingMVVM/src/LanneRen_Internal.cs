@@ -476,7 +476,8 @@ namespace ElvaRo.WPF.ChartingMVVM
             for (int i = iFirst; i <= iLast; i++)
             {
                 int iIx = orderedIndexes[i];
-                if (map.m_aLayers[iIx] != null && map.m_aLayers[iIx].m_bVisible)
+                // Slots up to iIndex belong to no layer (a null layer takes no slot).
+                if (iIndex < i && map.m_aLayers[iIx] != null && map.m_aLayers[iIx].m_bVisible)
                 {
                     ElvaRo.WPF.ChartingMVVM.Maps.MapLayer layer = map.m_aLayers[iIx];
                     bool bFilled = false;

@@ -78,7 +78,8 @@ public sealed partial class LightningChart : ContentControl, IWeakEventListener,
         for (int l = firstIndex; l <= lastIndex; l++)
         {
             int num4 = array[l];
-            if (map.m_aLayers[num4] == null || !map.m_aLayers[num4].m_bVisible)
+            // Slots up to num2 belong to no layer (a null layer takes no slot).
+            if (l <= num2 || map.m_aLayers[num4] == null || !map.m_aLayers[num4].m_bVisible)
             {
                 continue;
             }

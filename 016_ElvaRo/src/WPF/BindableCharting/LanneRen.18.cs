@@ -589,8 +589,8 @@ namespace ElvaRo.WPF.BindableCharting
             // the lowest. With priorities {2, 0, 1} on layers 0,1,2 the order becomes [0, 2, 1],
             // and layer 1 is drawn last, on top.
             int orderIndex = layers - 1;
-            // If some layers are null, fewer slots are filled and the untouched low slots keep
-            // index 0; the visibility check below still reads map.m_aLayers at that index.
+            // If some layers are null, fewer slots are filled; the untouched low slots up to
+            // orderIndex are skipped below.
             int[] layerOrder = new int[layers];
 
             // Each pass takes the smallest remaining priority, places every layer that has it, and
@@ -631,7 +631,7 @@ namespace ElvaRo.WPF.BindableCharting
             {
                 int layerIndex = layerOrder[i];
 
-                if (map.m_aLayers[layerIndex] != null
+                if (orderIndex < i && map.m_aLayers[layerIndex] != null
                     && map.m_aLayers[layerIndex].m_bVisible)
                 {
                     MapLayer currentLayer = map.m_aLayers[layerIndex];

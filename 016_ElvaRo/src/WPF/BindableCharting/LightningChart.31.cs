@@ -100,7 +100,8 @@ namespace ElvaRo.WPF.BindableCharting
 				{
 				int iLayer = aLayersSortedByPriority[iIteratedLayer];
 
-				if (map.m_aLayers[iLayer] != null && map.m_aLayers[iLayer].m_bVisible)
+				// Slots up to iArrayIndex belong to no layer (a null layer takes no slot).
+				if (iArrayIndex < iIteratedLayer && map.m_aLayers[iLayer] != null && map.m_aLayers[iLayer].m_bVisible)
 					{
 					MapLayer layer = map.m_aLayers[iLayer];
 

@@ -25,8 +25,8 @@ namespace ElvaRo.WinForms.Charting
             // to low priority. For example, priorities 2, 0, 2 for layers 0, 1, 2 give the order
             // [2, 0, 1].
             int ind = mapLayers - 1;
-            // Null layers take no slot. If any layer is null, the leading slots are never written
-            // and keep the default 0.
+            // Null layers take no slot. If any layer is null, the leading slots up to ind are never
+            // written and are skipped below.
             int[] priorityOrder_MapLayerInd = new int[mapLayers];
             // Each pass places every layer at the current minimum and keeps only the larger
             // priorities, so the list shrinks on every pass and the loop ends. Equal priorities
@@ -63,7 +63,7 @@ namespace ElvaRo.WinForms.Charting
             {
                 //Draw layers
                 int tMapLayer = priorityOrder_MapLayerInd[tt];//map layer index
-                if ((map.naupq[tMapLayer] != null) && (map.naupq[tMapLayer].m_bVisible))
+                if (ind < tt && (map.naupq[tMapLayer] != null) && (map.naupq[tMapLayer].m_bVisible))
                 {
                     ElvaRo.WinForms.Charting.Maps.MapLayer mapLyr = map.naupq[tMapLayer];
                     bool bFill = false;

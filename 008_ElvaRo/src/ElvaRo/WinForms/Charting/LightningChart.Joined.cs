@@ -1612,7 +1612,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 				int iLayer = aLayersSortedByPriority[iIteratedLayer];
 
-				if (map.naupq[iLayer] != null && map.naupq[iLayer].m_bVisible)
+				// Slots up to iArrayIndex belong to no layer (a null layer takes no slot).
+				if (iArrayIndex < iIteratedLayer && map.naupq[iLayer] != null && map.naupq[iLayer].m_bVisible)
 					{
 					MapLayer layer = map.naupq[iLayer];
 

@@ -44,8 +44,8 @@ namespace ElvaRo.WPF.Charting
 			}
 			//
 			int j = len - 1;
-			// Null layers get no slot; their entries stay 0 at the front, so positions below the
-			// null-layer count point at layer 0.
+			// Null layers get no slot; the entries up to j at the front stay unwritten and are
+			// skipped below.
 			int[] indexes = new int[len];
 			// Orders layer indexes by m_iPriority: each pass takes the smallest remaining priority
 			// and writes its layers from the end of indexes, so the lowest priority lands last and
@@ -88,7 +88,7 @@ namespace ElvaRo.WPF.Charting
 				int fillLayer = indexes[i];
 
 				// assert that this layer is not null..
-				if (map.m_aLayers[fillLayer] != null && map.m_aLayers[fillLayer].m_bVisible)
+				if (j < i && map.m_aLayers[fillLayer] != null && map.m_aLayers[fillLayer].m_bVisible)
 				{
 
 					MapLayer mapLayer = map.m_aLayers[fillLayer];

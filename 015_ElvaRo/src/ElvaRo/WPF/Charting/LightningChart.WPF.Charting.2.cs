@@ -82,7 +82,8 @@ namespace ElvaRo.WPF.Charting
             for (int i = start; i <= end; i++)
             {
                 int n = Layers[i];
-                if (map.m_aLayers[n] == null)
+                // Slots up to nImages belong to no layer (a null layer takes no slot).
+                if (i <= nImages || map.m_aLayers[n] == null)
                 {
                     continue;
                 }
