@@ -63,6 +63,20 @@ namespace CyreNia.Tests
         }
 
         [Fact]
+        public void AShorterFixedIntervalCurveDiffersFromTheSavedMemento()
+        {
+            Project project = Data.SelectedProject;
+            Profile profile = project.Shows[0].Profiles[0];
+            profile.Fis.YValues = new List<double> { 1, 2, 3 };
+            Data.ProjectSave(services.PathOf("show.cnp"));
+            var saved = Caretaker.Instance.GetMemento(project.Id);
+
+            profile.Fis.YValues = new List<double> { 1, 2 };
+
+            Assert.NotEqual(saved, project.CreateMemento());
+        }
+
+        [Fact]
         public void UnreadableProjectKeepsTheOpenOne()
         {
             string file = services.PathOf("broken.cnp");

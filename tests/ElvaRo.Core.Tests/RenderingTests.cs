@@ -187,5 +187,22 @@ namespace ElvaRo.Core.Tests
                 }
             }
         }
+
+        [Fact]
+        public void BitmapData_KeepsEveryRowOfAnIndexedBitmapWithPaddedRows()
+        {
+            using (var bmp = new Bitmap(5, 3, System.Drawing.Imaging.PixelFormat.Format8bppIndexed))
+            {
+                var locked = bmp.LockBits(new System.Drawing.Rectangle(0, 0, 5, 3), System.Drawing.Imaging.ImageLockMode.WriteOnly, bmp.PixelFormat);
+                System.Runtime.InteropServices.Marshal.WriteByte(locked.Scan0, 2 * locked.Stride + 4, 7);
+                bmp.UnlockBits(locked);
+
+                var data = new BitmapDataWinForms(bmp);
+                byte[] bytes = data.GetData(false);
+
+                Assert.Equal(data.GetStride() * 3, bytes.Length);
+                Assert.Equal(7, bytes[2 * data.GetStride() + 4]);
+            }
+        }
     }
 }

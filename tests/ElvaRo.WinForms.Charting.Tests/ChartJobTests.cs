@@ -45,6 +45,28 @@ namespace ElvaRo.WinForms.Charting.Tests
 			}
 		}
 
+		[Fact]
+		public void ZoomBar_SeriesKindTurnedOnLater_IsCopiedIntoTheBar()
+		{
+			// The options start with the point-line series off, so the bar copies none of them;
+			// turning their line on afterwards copies the main chart's series into the bar.
+			LightningChart chart = NewChart(ActiveView.ViewXY);
+			using (chart)
+			{
+				ViewXY view = chart.ViewXY;
+				view.PointLineSeries.Add(new PointLineSeries(view, view.XAxes[0], view.YAxes[0]) { Points = new[] { new SeriesPoint(0, 1), new SeriesPoint(10, 5) } });
+				CustomControls.ZoomBarOptions options = new CustomControls.ZoomBarOptions();
+				options.SeriesToUse.PointlineSeries.LineVisible = false;
+				using (CustomControls.ZoomBar bar = new CustomControls.ZoomBar(ref chart, options))
+				{
+					options.SeriesToUse.PointlineSeries.LineVisible = true;
+					LightningChart barChart = (LightningChart)bar.Controls[0];
+					Assert.Single(barChart.ViewXY.PointLineSeries);
+					Assert.True(barChart.ViewXY.PointLineSeries[0].LineVisible);
+				}
+			}
+		}
+
 		/// <summary>
 		/// The chart's licence result as a valid licence gives it (no key: the test sets it itself):
 		/// a licence of positive status, every feature number set, error level 0.
@@ -166,6 +188,24 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
+		public void ZoomBar_WithOptions_SelectsTheMainChartsXRange()
+		{
+			// Both constructors start with the main chart's X range selected: the side bands end
+			// at its minimum and begin at its maximum.
+			using (Form form = new Form { ClientSize = new Size(600, 500) })
+			{
+				LightningChart chart = NewChart(ActiveView.ViewXY);
+				chart.ViewXY.XAxes[0].SetRange(10, 70);
+				form.Controls.Add(chart);
+				var zoomBar = new ElvaRo.WinForms.Charting.CustomControls.ZoomBar(ref chart, new ElvaRo.WinForms.Charting.CustomControls.ZoomBarOptions());
+				form.Controls.Add(zoomBar);
+
+				Assert.Equal(10, zoomBar.rightBand.ValueEnd);
+				Assert.Equal(70, zoomBar.leftBand.ValueBegin);
+			}
+		}
+
+		[Fact]
 		public void Theme_Dark_GivesTheLineSeriesThePaletteForABlackBackground()
 		{
 			using (LightningChart chart = NewChart(ActiveView.ViewXY))
@@ -182,6 +222,49 @@ namespace ElvaRo.WinForms.Charting.Tests
 				// One palette entry a series, in the order the series stand.
 				Assert.Equal(DefaultColors.SeriesForBlackBackground[0].ToArgb(), first.LineStyle.Color.ToArgb());
 				Assert.Equal(DefaultColors.SeriesForBlackBackground[1].ToArgb(), second.LineStyle.Color.ToArgb());
+			}
+		}
+
+		[Fact]
+		public void Theme_PaletteColors_OpaqueAndAroundTheWholeHueCircle()
+		{
+			// The palette blends the master colour with the opaque white blend colour, then with the
+			// palette steps; seven steps do not divide the 360° circle into whole degrees.
+			ThemeBasics theme = new ThemeBasics { SliceHueStep = 1 };
+			Assert.All(theme.CreatePaletteColors(theme, 3), color => Assert.Equal(255, color.A));
+			theme.customPaletteSteps = new ColorList { Color.Red, Color.Orange, Color.Yellow, Color.Green, Color.Cyan, Color.Blue, Color.Violet };
+			Assert.Equal(360, theme.CreatePaletteColors(theme, 360).Length);
+		}
+
+		[Fact]
+		public void StockSeries_RenderingCancelledOnce_IsOfferedAgainOnLaterFrames()
+		{
+			// A BeforeSeriesRendering handler cancels the first frame only; the later frames ask
+			// it again and draw the series.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				SetLicensed(chart);
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				ViewXY view = chart.ViewXY;
+				DateTime day = new DateTime(2020, 1, 1);
+				StockSeries stock = new StockSeries(view, view.XAxes[0], view.YAxes[0]);
+				stock.DataPoints = new[] { new StockSeriesData(day, 10, 12, 13, 9, 100, 0), new StockSeriesData(day.AddDays(1), 12, 11, 14, 10, 100, 0), new StockSeriesData(day.AddDays(2), 11, 15, 16, 10, 100, 0) };
+				view.StockSeries.Add(stock);
+				view.XAxes[0].ValueType = AxisValueType.DateTime;
+				view.XAxes[0].SetRange(view.XAxes[0].DateTimeToAxisValue(day.AddDays(-1)), view.XAxes[0].DateTimeToAxisValue(day.AddDays(3)));
+				int calls = 0;
+				stock.BeforeSeriesRendering += (sender, e) => { calls++; if (calls == 1) e.CancelSeriesRendering = true; };
+				form.Show();
+				for (int i = 0; i < 3; i++)
+				{
+					view.YAxes[0].SetRange(0, 20 + i);
+					chart.Refresh();
+					Application.DoEvents();
+				}
+
+				Assert.True(calls > 1);
 			}
 		}
 
@@ -220,6 +303,38 @@ namespace ElvaRo.WinForms.Charting.Tests
 				Assert.Equal(20, min);
 				Assert.Equal(30, max);
 				Assert.False(series.GetMinMaxFromAngleRange(out min, out max, 300, 359));
+			}
+		}
+
+		[Fact]
+		public void Polar_SaveToStream_Svg_AmplitudeLabelsKeepADecimalForStepsBelowOne()
+		{
+			// Amplitude 0 to 2.4 in steps of 0.6: the automatic label format keeps one decimal, so no
+			// two neighbouring labels read the same.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				SetLicensed(chart);
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				chart.ActiveView = ActiveView.ViewPolar;
+				AxisPolar axis = chart.ViewPolar.Axes[0];
+				axis.MinAmplitude = 0;
+				axis.MaxAmplitude = 2.4;
+				axis.MajorDiv = 0.6;
+				form.Show();
+				Application.DoEvents();
+
+				List<string> texts = new List<string>();
+				using (MemoryStream stream = new MemoryStream())
+				{
+					Assert.True(chart.SaveToStream(stream, TargetImageFormat.Svg));
+					foreach (System.Xml.Linq.XElement text in System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(stream.ToArray())).Descendants("{http://www.w3.org/2000/svg}text"))
+						texts.Add(text.Value);
+				}
+				Assert.Contains("0.6", texts);
+				Assert.Contains("1.2", texts);
+				Assert.Contains("1.8", texts);
 			}
 		}
 
@@ -266,6 +381,35 @@ namespace ElvaRo.WinForms.Charting.Tests
 		}
 
 		[Fact]
+		public void Polar_HighlightedAreaWithoutHighlightStyle_KeepsItsFillColour()
+		{
+			// An area series highlighted from code with the highlight style None is tinted for the
+			// frame only: after the frames its fill has the colour it was given.
+			using (Form form = new Form { ClientSize = new Size(600, 400) })
+			using (LightningChart chart = NewChart(ActiveView.ViewXY))
+			{
+				SetLicensed(chart);
+				chart.Dock = DockStyle.Fill;
+				form.Controls.Add(chart);
+				chart.ActiveView = ActiveView.ViewPolar;
+				var view = chart.ViewPolar;
+				Color fill = Color.FromArgb(200, 0, 0, 255);
+				AreaSeriesPolar area = new AreaSeriesPolar(view, view.Axes[0]) { FillColor = fill, Highlight = Highlight.None };
+				area.Points = new[] { new PolarSeriesPoint(0, 5), new PolarSeriesPoint(90, 8), new PolarSeriesPoint(200, 3) };
+				view.AreaSeries.Add(area);
+				area.SetHighlight();
+				form.Show();
+				for (int i = 0; i < 3; i++)
+				{
+					Application.DoEvents();
+					chart.Refresh();
+				}
+
+				Assert.Equal(fill.ToArgb(), ChartExtensions.ToColor(area.m_fillColorRD).ToArgb());
+			}
+		}
+
+		[Fact]
 		public void Polar_SaveToStream_Svg_DrawsTheSeriesAtItsPoints()
 		{
 			// As the example's form: the polar view is picked once the chart is on the sized form; the SVG
@@ -304,6 +448,39 @@ namespace ElvaRo.WinForms.Charting.Tests
 					});
 				});
 			}
+		}
+
+		[Fact]
+		public void HalfDonut_WithoutSlices_MarkerAndNeedleStartAtTheArcStart()
+		{
+			// No slice yet, so the visible total is 0: the marker and the needle (value 0) sit at the
+			// start of the arc, 0 degrees, the needle 180 degrees on.
+			using (CustomControls.HalfDonut donut = new CustomControls.HalfDonut())
+			{
+				Assert.Equal(0, donut.GetMarker().BeginAngle);
+				Assert.Equal(0.5, donut.GetMarker().EndAngle);
+				Assert.Equal(180, donut.GetNeedle().TargetAxisValues.Angle);
+			}
+		}
+
+		[Fact]
+		public void HalfDonut_StartAngle_NeedleMovesToTheNewArcStart()
+		{
+			// Still no slice: moving the arc's start to 20 degrees takes the needle (value 0) along,
+			// to 180 + 20 degrees.
+			using (CustomControls.HalfDonut donut = new CustomControls.HalfDonut())
+			{
+				donut.StartAngle = 20;
+				Assert.Equal(200, donut.GetNeedle().TargetAxisValues.Angle);
+			}
+		}
+
+		[Fact]
+		public void HalfDonut_Dispose_DisposesTheControl()
+		{
+			CustomControls.HalfDonut donut = new CustomControls.HalfDonut();
+			donut.Dispose();
+			Assert.True(donut.IsDisposed);
 		}
 	}
 }

@@ -101,6 +101,23 @@ namespace ElvaRo.WinForms.Charting.Tests
 			}
 		}
 
+		[Fact]
+		public void HighLowSeries_MinMaxFromXRange_NothingRightOfTheData()
+		{
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				HighLowSeries series = new HighLowSeries(view, view.XAxes[0], view.YAxes[0]);
+				series.Points = new[] { new HighLowSeriesPoint(0, 5, 1), new HighLowSeriesPoint(1, 8, -2) };
+
+				Assert.True(series.GetMinMaxFromXRange(out double yMin, out double yMax, 0, 1, false));
+				Assert.Equal(-2, yMin);
+				Assert.Equal(8, yMax);
+				// A range right of every point holds none of them.
+				Assert.False(series.GetMinMaxFromXRange(out yMin, out yMax, 2, 3, false));
+			}
+		}
+
 		// Legend layout as the chart's GDI frame runs it (DrawXYChartGDI → CalculateLegendBoxesLayoutsGDI):
 		// the chart's GDI device measures the texts (gtawf.dyclq, the measurer ibigr hands on), the box
 		// gets its layout record as LanneRen.13 ibiqo makes it, and the calculator sizes the box, places
@@ -174,6 +191,27 @@ namespace ElvaRo.WinForms.Charting.Tests
 					position == LegendBoxPositionXY.RightCenter ? new[] { 600 - w, 200 - h / 2, 0, w, 0, 0 } :
 					new[] { 0, 0, 0, 0, 0, 0 };
 				Assert.Equal(expected, new[] { box.natnk.MarginLeft, box.natnk.MarginTop, (int)calculator.LegendMarginTop, (int)calculator.LegendMarginRight, (int)calculator.LegendMarginBottom, (int)calculator.LegendMarginLeft });
+			}
+		}
+
+		[Fact]
+		public void Legend_SegmentDockedBox_IndexPastTheSegments_ReservesTheFirstSegmentsMargin()
+		{
+			// Segmented Y axes, the default segment and one more, a box docked over segment index
+			// 2: like the Stacked layout, the index falls back to the first segment's graph margin.
+			using (LightningChart chart = NewXYChart())
+			{
+				ViewXY view = chart.ViewXY;
+				view.AutoSpaceLegendBoxes = true;
+				view.AxisLayout.YAxesLayout = YAxesLayout.Segmented;
+				view.AxisLayout.Segments.Add(new YAxisSegment(view.AxisLayout));
+				LegendBoxXY box = MeasureLegend(chart, LegendBoxLayout.Vertical, 40);
+				box.Position = LegendBoxPositionXY.SegmentTopLeft;
+				box.SegmentIndex = 2;
+				var calculator = chart.m_legendBoxLayoutCalculator;
+				calculator.UpdateLegendMargins(view);
+
+				Assert.Equal(new float[] { box.Height + 2 * box.BorderWidth, 0 }, calculator.GraphTopMargins);
 			}
 		}
 
