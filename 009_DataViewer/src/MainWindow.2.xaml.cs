@@ -705,11 +705,12 @@ namespace DataViewer
 
             DB db = new DB(connectionString, mainData);
 
-            // currentJobIndex is overwritten by this call even when it returns false, so after a
-            // failed switch it may be -1 or point at a different job than the one the channels
-            // still name.
-            if (ReloadDbWithNewJob(ldData, identifier, databaseList, currentDbIndex, out currentJobIndex))
+            // After a failed switch the old job list and currentJobIndex are kept, so they still
+            // name the job of the channels.
+            var oldJobList = databaseList[currentDbIndex].jobList;
+            if (ReloadDbWithNewJob(ldData, identifier, databaseList, currentDbIndex, out int newJobIndex))
             {
+                currentJobIndex = newJobIndex;
                 // Channel identifiers and job names are rewritten together under the lock on
                 // ldData.
                 lock (ldData)
@@ -738,6 +739,7 @@ namespace DataViewer
                     }
                 }));
             }
+            else databaseList[currentDbIndex].jobList = oldJobList;
         }
 
         /// <summary>
@@ -808,6 +810,9 @@ namespace DataViewer
         private void ReloadChannelTranslations(LDData lddata, List<DatabaseType> dbList, int selectedDbIndex, int selectedJobIndex, out bool reloadWindow)
         {
             reloadWindow = false;
+
+            if (ldData.channelList == null || ldData.channelList.Count == 0)
+                return;
 
             string connectionString = DB.GetConnectionString(ldData.channelList[0].serverIp, mainData);
             DB db = new DB(connectionString, mainData);

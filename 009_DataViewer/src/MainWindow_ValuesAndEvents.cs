@@ -73,9 +73,10 @@ namespace DataViewer
             ann.MouseDoubleClick += Annotation_MouseDoubleClick;
             ann.MouseOverOn += annotation_MouseOverOn;
             ann.MouseOverOff += annotation_MouseOverOff;
-            // The tag is the annotation count before the add. The cursor and the options panel
-            // share this tag so they can be matched with the annotation later.
-            ann.Tag = chart.ViewXY.Annotations.Count;
+            // The tag is the annotation count before the add, raised until no annotation uses it.
+            // The cursor and the options panel share this tag so they can be matched with the
+            // annotation later.
+            ann.Tag = NextFreeTag(chart.ViewXY.Annotations.Count);
             ann.ClipInsideGraph = true;
             ann.AllowResize = false;
             ann.AllowRotate = false;
@@ -106,7 +107,7 @@ namespace DataViewer
                 bool first = true;
                 // The names are swapped: chartMaxXAxis collects the smallest first X and
                 // chartMinXAxis the largest last X, so together they give the data extent.
-                if (cursor.ValueAtXAxis < axMin)
+                if (hasPoint)
                 {
                     foreach (PointLineSeries serie in chart.ViewXY.PointLineSeries)
                     {

@@ -252,8 +252,8 @@ namespace ElvaRo.WPF.BindableCharting
         {
             m_formPadding.X = m_viewXY.m_iMarginLeft;
             m_formPadding.Y = m_viewXY.m_iMarginTop;
-            m_formPadding.Width = m_iClientSizeW - (m_viewXY.m_iMarginLeft) - (m_viewXY.m_iMarginLeft);
-            m_formPadding.Height = m_iClientSizeH - (m_viewXY.m_iMarginTop) - (m_viewXY.m_iMarginBottom);
+            m_formPadding.Width = m_viewXY.m_iMarginRight;
+            m_formPadding.Height = m_viewXY.m_iMarginBottom;
         }
 
         private void RestoreRenderingProperties()
@@ -268,8 +268,8 @@ namespace ElvaRo.WPF.BindableCharting
 
             m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
             m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
-            m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
-            m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+            m_viewXY.m_iMarginRight = (int)m_formPadding.Width;
+            m_viewXY.m_iMarginBottom = (int)m_formPadding.Height;
             // Printing may leave a transform and a clip on the GDI graphics. Both are reset so the
             // next screen frame draws untransformed and unclipped.
             if (m_rdGDI != null)
@@ -869,10 +869,11 @@ namespace ElvaRo.WPF.BindableCharting
                 bool bAutoSpaceLB = m_viewXY.m_bAutoSpaceLegendBoxes;
                 int iLBSegmentIndex = legendBox.m_iSegmentIndex;
                 YAxesLayout yAxesLayout = m_viewXY.m_axisLayout.m_YAxesLayout;
-                // In layered layout all axes share one segment. In stacked layout an index beyond
-                // the last Y axis falls back to segment 0, which prevents indexing past the
-                // segment arrays.
-                if (yAxesLayout == YAxesLayout.Layered || (yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < iLBSegmentIndex))
+                // In layered layout all axes share one segment. In stacked and segmented layout a
+                // negative index or one beyond the last Y axis or segment falls back to segment 0,
+                // which prevents indexing past the segment arrays.
+                if (yAxesLayout == YAxesLayout.Layered || iLBSegmentIndex < 0 || (yAxesLayout == YAxesLayout.Stacked && m_viewXY.m_listYAxes.Count - 1 < iLBSegmentIndex)
+                    || (yAxesLayout == YAxesLayout.Segmented && m_viewXY.m_axisLayout.m_listYAxisSegments.Count - 1 < iLBSegmentIndex))
                 {
                     iLBSegmentIndex = 0;
                 }

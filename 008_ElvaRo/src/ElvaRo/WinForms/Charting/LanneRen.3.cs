@@ -63,7 +63,24 @@ namespace ElvaRo.WinForms.Charting
             // A false result means a capture was saved or refused. In that case the monitor and
             // lmtfk were already handled inside, and the effect timer update and ibilf below are
             // skipped.
-            if (!RenderFrameCore())
+            bool frameCompleted;
+            try
+            {
+                frameCompleted = RenderFrameCore();
+            }
+            catch
+            {
+                if (lmtfk == dgjsy.exlvc)
+                {
+                    lmtfk = dgjsy.exluz;
+                }
+                if (lmtfm.IsHeld)
+                {
+                    lmtfm.Exit();
+                }
+                throw;
+            }
+            if (!frameCompleted)
             {
                 return;
             }
@@ -1487,8 +1504,8 @@ namespace ElvaRo.WinForms.Charting
 
             m_viewXY.m_iMarginLeft = (int)m_formPadding.Left;
             m_viewXY.m_iMarginTop = (int)m_formPadding.Top;
-            m_viewXY.m_iMarginRight = (int)m_formPadding.Right;
-            m_viewXY.m_iMarginBottom = (int)m_formPadding.Bottom;
+            m_viewXY.m_iMarginRight = (int)m_formPadding.Width;
+            m_viewXY.m_iMarginBottom = (int)m_formPadding.Height;
             if (lmtlq != null)
             {
                 if (lmtlq.hjsyz != null)

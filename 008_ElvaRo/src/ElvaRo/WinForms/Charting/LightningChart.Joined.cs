@@ -1612,7 +1612,8 @@ namespace ElvaRo.WinForms.Charting
 				{
 				int iLayer = aLayersSortedByPriority[iIteratedLayer];
 
-				if (map.naupq[iLayer] != null && map.naupq[iLayer].m_bVisible)
+				// Slots up to iArrayIndex belong to no layer (a null layer takes no slot).
+				if (iArrayIndex < iIteratedLayer && map.naupq[iLayer] != null && map.naupq[iLayer].m_bVisible)
 					{
 					MapLayer layer = map.naupq[iLayer];
 
@@ -2519,9 +2520,13 @@ namespace ElvaRo.WinForms.Charting
                 // the same offset. The combined fill is rebuilt from the moved fills, and the
                 // region is always reported as drawn.
                 PanMapDrawData(region.m_ddDrawDataArea, (global::System.Single)map.nvkjv, (global::System.Single)map.nvkjw);
-                System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
-                region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
-                fillList.Clear();
+                if (region.m_ddDrawDataArea != null)
+                {
+                    System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData> fillList = new System.Collections.Generic.List<global::ElvaRo.RenderingEngine.DrawData>(region.m_ddDrawDataArea);
+                    global::ElvaRo.Common.InternalExtensions.InternalExtensions.NullSafeDispose(region.m_ddDrawDataAreaCombined);
+                    region.m_ddDrawDataAreaCombined = m_rd.CombineDrawData(fillList, false, false);
+                    fillList.Clear();
+                }
                 if (region.m_rectVisualBoundingBox != null)
                 {
                     var boundsLength = region.m_rectVisualBoundingBox.Length;
@@ -3951,8 +3956,8 @@ namespace ElvaRo.WinForms.Charting
             }
         }
 
-        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: X/Y/Width/Height written here,
-        // Left/Top/Right/Bottom read by RestoreRenderingProperties)
+        // from 016 LightningChart.Fields.cs (m_formPadding; 016's System.Windows.Rect as the core rectangle: the left, top, right and bottom
+        // margins written here as X/Y/Width/Height, and read back so by RestoreRenderingProperties)
         internal RectangleRD m_formPadding;
 
         // from 016 LightningChart.cs (SaveRenderingProperties)
@@ -3964,8 +3969,8 @@ namespace ElvaRo.WinForms.Charting
         {
             m_formPadding.X = m_viewXY.m_iMarginLeft;
             m_formPadding.Y = m_viewXY.m_iMarginTop;
-            m_formPadding.Width = lmtct - (m_viewXY.m_iMarginLeft) - (m_viewXY.m_iMarginLeft);
-            m_formPadding.Height = lmtcs - (m_viewXY.m_iMarginTop) - (m_viewXY.m_iMarginBottom);
+            m_formPadding.Width = m_viewXY.m_iMarginRight;
+            m_formPadding.Height = m_viewXY.m_iMarginBottom;
         }
 
         // from 016 LightningChart.cs (SetPrintRenderingProperties)
@@ -8505,15 +8510,14 @@ namespace ElvaRo.WinForms.Charting
             List<BatchTextDrawItem> unifiedBatchDrawList = new List<BatchTextDrawItem>();
             foreach (AnnotationXY annotation in m_viewXY.m_listAnnotations)
             {
-                // The owner is set only for a non-null entry, but the visibility check on the next
-                // line still reads the entry, so a null entry in the list is not tolerated.
+                // A null entry in the list is skipped.
                 if (annotation != null)
                 {
                     annotation.ChangeParentChartNode(m_viewXY);
                 }
                 // The parameter named behindSeries is compared with the behind flag, and
                 // behindAxes with the render-behind-axes flag.
-                if (annotation.m_bVisible && annotation.natkp == axisX && annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
+                if (annotation != null && annotation.m_bVisible && annotation.natkp == axisX && annotation.m_bBehind == behindSeries && annotation.m_bRenderBehindAxes == behindAxes)
                 {
                     // Batch texts are cleared before drawing so that only text from this pass is
                     // collected.
