@@ -616,11 +616,9 @@ namespace CyreNia.ViewModel
             Stop();
             if (isPaused && IsRunning)
             {
+                // The profiles stopped capturing at Pause; their stream handlers come off in
+                // UnLoad below.
                 mediaService.Stop();
-                foreach (RecordProfileViewModel p in Profiles.Where(x => x.IsSelected))
-                {
-                    p.Stop();
-                }
                 cm.CreateChart.StopRecording();
                 isPaused = false;
                 IsRunning = false;

@@ -397,21 +397,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             this.savedViewMargins = chart.ViewXY.Margins;
             this.savedChartMargin = chart.Margin;
             this.savedAutoAdjustMargins = chart.ViewXY.AxisLayout.AutoAdjustMargins;
-            savedXAxesVisible.Clear();
-            foreach (var sx in chart.ViewXY.XAxes)
-            {
-                savedXAxesVisible.Add(sx.Visible);
-            }
-            savedYAxesVisible.Clear();
-            foreach (var sy in chart.ViewXY.YAxes)
-            {
-                savedYAxesVisible.Add(sy.Visible);
-            }
-            savedLegendsVisible.Clear();
-            foreach (var sl in chart.ViewXY.LegendBoxes)
-            {
-                savedLegendsVisible.Add(sl.Visible);
-            }
+            SaveAxesAndLegendsVisible();
 
             // Set before the chart is altered so that re-entrant refresh or capture calls return
             // early.
@@ -728,21 +714,7 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
             savedViewMargins = chart.ViewXY.Margins;
             savedChartMargin = chart.Margin;
             savedAutoAdjustMargins = chart.ViewXY.AxisLayout.AutoAdjustMargins;
-            savedXAxesVisible.Clear();
-            foreach (var axisX in chart.ViewXY.XAxes)
-            {
-                savedXAxesVisible.Add(axisX.Visible);
-            }
-            savedYAxesVisible.Clear();
-            foreach (var axisY in chart.ViewXY.YAxes)
-            {
-                savedYAxesVisible.Add(axisY.Visible);
-            }
-            savedLegendsVisible.Clear();
-            for (int i = 0; i < chart.ViewXY.LegendBoxes.Count; i++)
-            {
-                savedLegendsVisible.Add(chart.ViewXY.LegendBoxes[i].Visible);
-            }
+            SaveAxesAndLegendsVisible();
             // Subscribed before EndUpdate so the render that follows is the one captured.
             chart.AfterRendering += this.OnSnapshotRendered;
             chart.BeginUpdate();
@@ -769,6 +741,26 @@ namespace ElvaRo.WinForms.Charting.CustomControls.LiteZoomBar
 
             chart.ViewXY.ZoomToFit();
             chart.EndUpdate();
+        }
+
+        // Records each X axis', Y axis' and legend box's visibility for ApplySnapshot.
+        private void SaveAxesAndLegendsVisible()
+        {
+            savedXAxesVisible.Clear();
+            foreach (var axisX in chart.ViewXY.XAxes)
+            {
+                savedXAxesVisible.Add(axisX.Visible);
+            }
+            savedYAxesVisible.Clear();
+            foreach (var axisY in chart.ViewXY.YAxes)
+            {
+                savedYAxesVisible.Add(axisY.Visible);
+            }
+            savedLegendsVisible.Clear();
+            for (int i = 0; i < chart.ViewXY.LegendBoxes.Count; i++)
+            {
+                savedLegendsVisible.Add(chart.ViewXY.LegendBoxes[i].Visible);
+            }
         }
 
         private void OnSnapshotRendered(object sender, AfterRenderingEventArgs e)
