@@ -96,10 +96,8 @@ namespace CyreNia.Behaviour
 
             if (value == null) return;
 
-            numericUpDown.PreviewTextInput -= OnPreviewTextInput;
-            numericUpDown.PreviewKeyDown -= OnPreviewKeyDown;
-            numericUpDown.Unloaded -= OnUnloaded;
-            value.RemoveValueChanged(numericUpDown, OnValueChanged);
+            // Taken off first, so that a Loaded with no Unloaded before it doesn't hook twice.
+            OnUnloaded(sender, e);
 
             numericUpDown.PreviewTextInput += OnPreviewTextInput;
             numericUpDown.PreviewKeyDown += OnPreviewKeyDown;
