@@ -160,7 +160,7 @@ namespace ElvaRo.WinForms.Charting
                                 global::tcwsy.ucyjj,
                                 global::tcwsy.ucyjj,
                                 0.0,
-                                ref legendBoxTitles[ii].bepha
+                                ref legendBoxTitles[legendBoxTitles.Count - 1].bepha
                             )
                         );
                         // Box height grows per shown line, and width tracks the widest text after
@@ -206,7 +206,7 @@ namespace ElvaRo.WinForms.Charting
                             global::tcwsy.ucyjj,
                             global::tcwsy.ucyjh,
                             90.0,
-                            ref legendBoxTitles[ii].bepha
+                            ref legendBoxTitles[legendBoxTitles.Count - 1].bepha
                         )
                     );
                     RectangleRD textSize = oapfv(strTitleLine, titleFont);
@@ -396,7 +396,7 @@ namespace ElvaRo.WinForms.Charting
                                 global::tcwsy.ucyjj,
                                 global::tcwsy.ucyjj,
                                 0.0,
-                                ref legendBoxTitles[ii].bepha
+                                ref legendBoxTitles[legendBoxTitles.Count - 1].bepha
                                 )
                         );
                         // Width uses the visible rectangle's width rather than re-measuring the
@@ -435,7 +435,7 @@ namespace ElvaRo.WinForms.Charting
                             global::tcwsy.ucyjj,
                             global::tcwsy.ucyjh,
                             90.0,
-                            ref legendBoxTitles[ii].bepha
+                            ref legendBoxTitles[legendBoxTitles.Count - 1].bepha
                         )
                     );
                     RectangleRD sizeF = oapfv(strTitleLine, titleSampleFont);
