@@ -384,7 +384,8 @@ namespace ElvaRo.WinForms.Charting
                     {
                         var stackRect = new global::ElvaRo.RenderingDefinitions.RectangleRD();
 
-                        if (!m_viewXY.Border.m_RenderBehindSeries)
+                        if (!m_viewXY.Border.m_RenderBehindSeries ||
+                            axisX.nvktz < 0 || axisX.nvktz >= axisX.nvkuc.vumsz.Count)
                         {
                             stackRect = new global::ElvaRo.RenderingDefinitions.RectangleRD(
                                 m_viewXY.nvjlz.Left, segmentTop, m_viewXY.nvjlz.Width, segmentHeight);

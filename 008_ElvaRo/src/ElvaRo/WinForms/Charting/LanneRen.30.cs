@@ -322,7 +322,7 @@ namespace ElvaRo.WinForms.Charting
                 // otherwise.
                 if (series.m_bLimitYToStackSegment && (yAxesLayout == YAxesLayout.Stacked || yAxesLayout == YAxesLayout.Segmented))
                 {
-                    RectangleRD segmentRect = (m_viewXY.Border.m_RenderBehindSeries ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight));
+                    RectangleRD segmentRect = ((m_viewXY.Border.m_RenderBehindSeries && 0 <= axisX.navbn && axisX.navbn < axisX.navbq.yxkhn.Count) ? new RectangleRD(axisX.navbq.yxkhn[axisX.navbn].oqoit.X, segmentTop, axisX.navbq.yxkhn[axisX.navbn].oqoit.Width, segmentHeight) : new RectangleRD(m_viewXY.natrc.Left, segmentTop, m_viewXY.natrc.Width, segmentHeight));
                     segmentRect.Intersect(areaRect);
                     clipRect = segmentRect;
                 }
