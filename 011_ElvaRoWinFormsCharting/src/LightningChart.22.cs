@@ -894,12 +894,14 @@ namespace ElvaRo.WinForms.Charting {
             if (iYAxisIndex < 0) {
                 return;
             }
-            // Unlike the XY path, a raised nvkcm returns here before being cleared, and this
-            // method does not clear it. The result of fofqd below is not checked before qbugq.
-            if (!series.m_bVisible || series.nvjga == null || series.nvkcm)
+            // As in the XY path, nvkcm is cleared first, and a flag raised by fofqd skips qbugq
+            // for this call.
+            if (!series.m_bVisible || series.nvjga == null)
                 return;
             series.nvkcm = false;
             series.fofqd(ref series.nvkcm);
+            if (series.nvkcm)
+                return;
 
             qbugq(series, minX, maxX, drawDataIndex, auxValue);
         }
