@@ -151,11 +151,10 @@ namespace ElvaRo.WinForms.Charting
 											breakRect.Width -= 0.5f;
 									}
 									breakRect.jowis(plotRect);
-									// This returns from the whole method. Later series are not
-									// drawn, and the antialias and clip resets at the end do not
-									// run.
+									// This skips the series. Later series are still drawn, and
+									// the antialias and clip resets at the end still run.
 									if (breakRect.Width < 1)
-										return;
+										continue;
 									clipRect = breakRect;
 								}
 							}
@@ -624,7 +623,8 @@ namespace ElvaRo.WinForms.Charting
 									if (buffer != null)
 									{
 										series.nvjyj.Add( buffer );
-										m_rd.mcrjl( series.m_pointStyleLow.m_bAntialiasing );
+										if (series.m_pointStyleLow != null)
+											m_rd.mcrjl( series.m_pointStyleLow.m_bAntialiasing );
 										m_rd.mcrje(buffer);
 									}
 
@@ -633,7 +633,10 @@ namespace ElvaRo.WinForms.Charting
 									if (highPointsBuffer != null)
 									{
 										series.nvjyl.Add(highPointsBuffer);
-										m_rd.mcrjl( series.m_pointStyleHigh.m_bAntialiasing );
+										if (series.m_pointStyleHigh != null)
+											m_rd.mcrjl( series.m_pointStyleHigh.m_bAntialiasing );
+										else if (series.m_pointStyle != null)
+											m_rd.mcrjl( series.m_pointStyle.m_bAntialiasing );
 										m_rd.mcrje(highPointsBuffer);
 									}
 

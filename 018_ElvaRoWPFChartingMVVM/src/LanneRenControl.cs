@@ -763,16 +763,18 @@ namespace ElvaRo.WPF.ChartingMVVM
                         if (dd != null)
                         {
                             highLowSeries.mtzyt.Add(dd);
-                            // The point styles are dereferenced here without the null checks that
-                            // page 0 uses.
-                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
+                            if (highLowSeries.m_pointStyleLow != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
                             m_rd.DrawWithDrawData(dd);
                         }
                         dd = m_rd.CombineDrawData(highLowSeries.mtzyv, false, true);
                         if (dd != null)
                         {
                             highLowSeries.mtzyv.Add(dd);
-                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                            if (highLowSeries.m_pointStyleHigh != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                            else if (highLowSeries.m_pointStyle != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyle.m_bAntialiasing);
                             m_rd.DrawWithDrawData(dd);
                         }
 

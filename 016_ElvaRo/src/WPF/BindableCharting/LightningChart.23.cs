@@ -818,16 +818,18 @@ namespace ElvaRo.WPF.BindableCharting
                         if (dd != null)
                         {
                             highLowSeries.m_ddPointsListLow1.Add(dd);
-                            // The point styles are dereferenced here without the null checks that
-                            // page 0 uses.
-                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
+                            if (highLowSeries.m_pointStyleLow != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyleLow.m_bAntialiasing);
                             m_rd.DrawWithDrawData(dd);
                         }
                         dd = m_rd.CombineDrawData(highLowSeries.m_ddPointsListHigh1, false, true);
                         if (dd != null)
                         {
                             highLowSeries.m_ddPointsListHigh1.Add(dd);
-                            m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                            if (highLowSeries.m_pointStyleHigh != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyleHigh.m_bAntialiasing);
+                            else if (highLowSeries.m_pointStyle != null)
+                                m_rd.EnableAntiAlias(highLowSeries.m_pointStyle.m_bAntialiasing);
                             m_rd.DrawWithDrawData(dd);
                         }
 

@@ -173,11 +173,9 @@ namespace ElvaRo.WinForms.Charting
                                         rect.Intersect(graphRect);
                                         if (rect.Width < 1)
                                         {
-                                            // A scale-break interval narrower than one pixel ends
-                                            // the whole method here, so later series in the list
-                                            // are not drawn and the antialias and clip restore at
-                                            // the end is skipped for this call.
-                                            return;
+                                            // A scale-break interval narrower than one pixel skips
+                                            // this series only.
+                                            continue;
                                         }
                                         clipRect = rect;
                                     }
@@ -726,10 +724,8 @@ namespace ElvaRo.WinForms.Charting
                                     if (geometry != null)
                                     {
                                         series.nauem.Add(geometry);
-                                        // These read the low and high point styles without a null
-                                        // check, unlike pass 0, so both styles must be set when
-                                        // points are visible.
-                                        m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
+                                        if (series.m_pointStyleLow != null)
+                                            m_rd.EnableAntiAlias(series.m_pointStyleLow.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(geometry);
                                     }
 
@@ -737,7 +733,10 @@ namespace ElvaRo.WinForms.Charting
                                     if (geometry != null)
                                     {
                                         series.naueo.Add(geometry);
-                                        m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
+                                        if (series.m_pointStyleHigh != null)
+                                            m_rd.EnableAntiAlias(series.m_pointStyleHigh.m_bAntialiasing);
+                                        else if (series.m_pointStyle != null)
+                                            m_rd.EnableAntiAlias(series.m_pointStyle.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(geometry);
                                     }
 

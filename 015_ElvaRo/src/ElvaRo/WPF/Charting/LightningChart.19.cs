@@ -708,16 +708,18 @@ namespace ElvaRo.WPF.Charting
                                     if (repositoryX2 != null)
                                     {
                                         highLow.rbnkl.Add(repositoryX2);
-                                        // Unlike the main path, these two lines read the low and
-                                        // high point styles without a null check.
-                                        m_rd.EnableAntiAlias(highLow.m_pointStyleLow.m_bAntialiasing);
+                                        if (highLow.m_pointStyleLow != null)
+                                            m_rd.EnableAntiAlias(highLow.m_pointStyleLow.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(repositoryX2);
                                     }
                                     global::ElvaRo.RenderingEngine.DrawData highPointsX2 = m_rd.CombineDrawData(highLow.rbnkn, false, true);
                                     if (highPointsX2 != null)
                                     {
                                         highLow.rbnkn.Add(highPointsX2);
-                                        m_rd.EnableAntiAlias(highLow.m_pointStyleHigh.m_bAntialiasing);
+                                        if (highLow.m_pointStyleHigh != null)
+                                            m_rd.EnableAntiAlias(highLow.m_pointStyleHigh.m_bAntialiasing);
+                                        else if (highLow.m_pointStyle != null)
+                                            m_rd.EnableAntiAlias(highLow.m_pointStyle.m_bAntialiasing);
                                         m_rd.DrawWithDrawData(highPointsX2);
                                     }
                                     if (clipRepositoryX2 != null)
