@@ -685,6 +685,8 @@ namespace ElvaRo.WinForms.Charting
 
             if (errorBarSettings == null)
             {
+                if (backupDepthBufferValue)
+                    m_rd.mcrjl(true);
                 return;
             }
 

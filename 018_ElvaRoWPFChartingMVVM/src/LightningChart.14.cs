@@ -558,7 +558,12 @@ namespace ElvaRo.WPF.ChartingMVVM
                 error_bar_settings = fplSerie.m_errorBarSettings;
             }
 
-            if ((null == error_bar_settings)) return;
+            if ((null == error_bar_settings))
+            {
+                if (isSkipDeferEndAllowed)
+                    m_rd.EnableAntiAlias(true);
+                return;
+            }
 
             // Needs at least one existing surface, because the new one is derived from the list's
             // current contents.

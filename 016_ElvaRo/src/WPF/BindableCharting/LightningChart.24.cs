@@ -833,6 +833,8 @@ namespace ElvaRo.WPF.BindableCharting
             }
             if (errorBarSetting == null)
             {
+                if (bAntiAliasSaved)
+                    m_rd.EnableAntiAlias(true);
                 return;
             }
             if (errorBarSetting.m_bShowXError && ddErrorBarsX != null && 0 < ddErrorBarsX.Count)

@@ -562,6 +562,8 @@ namespace ElvaRo.WinForms.Charting
 			}
 			if (errorBarSettings == null)
 			{
+				if (useAntiAliasing)
+					this.m_rd.EnableAntiAlias(true);
 				return;
 			}
 			if (errorBarSettings.m_bShowXError && xErrorGeometries != null && 0 < xErrorGeometries.Count)
