@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
 						primitiveB = m_rd.mcroy(series.nvkes[index].mvwjx, shift);
 						primitiveC = m_rd.mcroy(series.nvket[index].mvwjx, shift);
 						coordinates = series.nvkex[index][0];
-						series.nvkex.Clear();
+						series.nvkex[index].Clear();
 						series.dlkmj(ref coordinates, shift);
                     }
                     else

@@ -919,7 +919,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         toSend2 = m_rd.ShiftDataX(series.m_ddLineDown0[arIndex].ListDrawData, fMove);
                         toSend3 = m_rd.ShiftDataX(series.m_ddOptimizedFill0[arIndex].ListDrawData, fMove);
                         positions = series.m_aCandleStickCoords0[arIndex][0];
-                        series.m_aCandleStickCoords0.Clear();
+                        series.m_aCandleStickCoords0[arIndex].Clear();
                         series.ShiftXData(ref positions, fMove);
                     }
                     else

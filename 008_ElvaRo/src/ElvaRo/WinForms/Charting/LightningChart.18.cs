@@ -124,7 +124,7 @@ public sealed partial class LightningChart : UserControl
 					secondGeometry = m_rd.ShiftDataX(series.nauky[bufferIndex].paodn, scrollOffset);
 					bodyGeometry = m_rd.ShiftDataX(series.naukz[bufferIndex].paodn, scrollOffset);
 					newCoordinates = series.nauld[bufferIndex][0];
-					series.nauld.Clear();
+					series.nauld[bufferIndex].Clear();
 					series.evlxm(ref newCoordinates, scrollOffset);
 				}
 				else

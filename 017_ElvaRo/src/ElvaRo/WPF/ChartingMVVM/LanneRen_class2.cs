@@ -111,7 +111,7 @@ namespace ElvaRo.WPF.ChartingMVVM
             highGeometry = this.m_rd.mudyb(series.muapm[layer].mtwzb, scrollOffset);
             bodyGeometry = this.m_rd.mudyb(series.muapn[layer].mtwzb, scrollOffset);
             p = series.muapr[layer][0];
-            series.muapr.Clear();
+            series.muapr[layer].Clear();
             series.muaqx(ref p, scrollOffset);
           }
           else
