@@ -268,7 +268,7 @@ namespace ElvaRo.WinForms.Charting {
                         series.m_shadowElement = null;
 
                     // Closes the stencil opened for the value gradient.
-                    if (bUseGradients)
+                    if (bUseGradients && series.m_shadow.m_bVisible)
                         m_rd.endStencil();
                     // The gradient is released per series and built again for the bar pass.
                     ElementGradientRD.release(gredienRd);
@@ -459,7 +459,8 @@ namespace ElvaRo.WinForms.Charting {
                             {
                                 series.m_barRenderData.BarFills[i].m_colorRD = mergeColor;
                                 series.m_barRenderData.BarFills[i].m_gradientColorRD = secondColor;
-                                series.m_barRenderData.BarFills[i].m_bitmapFill.m_colorForImage = colorForImage;
+                                if (series.m_barRenderData.BarFills[i].m_bitmapFill != null)
+                                    series.m_barRenderData.BarFills[i].m_bitmapFill.m_colorForImage = colorForImage;
                             }
                         }
                     }
