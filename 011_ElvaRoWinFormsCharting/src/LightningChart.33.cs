@@ -522,12 +522,12 @@ namespace ElvaRo.WinForms.Charting
                         // text size before it is passed by ref to the primitive.
                         RectangleRD tmpRect = barSeries.m_labelStyle.nvjtv;
 
-                        barSeries.m_labelStyle.nvjtv = this.oapfv(barSeries.m_aValues[iBar].Text, tmpTextStyle);
-                        Primitive tmpPrimitive = new Primitive(barSeries, null, barSeries.m_aValues[iBar].Text,
+                        barSeries.m_labelStyle.nvjtv = this.oapfv(barSeries.m_aValues[iValue].Text, tmpTextStyle);
+                        Primitive tmpPrimitive = new Primitive(barSeries, null, barSeries.m_aValues[iValue].Text,
                             new PointFloat(xLabel, yLabel), tmpTextStyle, barSeries.m_labelStyle.nvjes, (Span)tmpEnum1, (Span)tmpEnum2,
                             barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.nvjtv);
 
-                        tmpPrimitive.fppvw = this.oapfv(barSeries.m_aValues[iBar].Text, tmpTextStyle);
+                        tmpPrimitive.fppvw = this.oapfv(barSeries.m_aValues[iValue].Text, tmpTextStyle);
                         PointFloat labelPos = qbtxw(tmpPrimitive, oapfv);
                         // The label rectangle is centred on the position from qbtxw. A 50 × 20
                         // label at (100, 60) gives (75, 50, 50, 20).

@@ -638,12 +638,12 @@ namespace ElvaRo.WPF.BindableCharting
                             // while the bounds are computed, then put back once the label has been
                             // queued or drawn.
                             RectangleRD dummyR = barSeries.m_labelStyle.m_rectTextMeasured;
-                            barSeries.m_labelStyle.m_rectTextMeasured = m_measureString(barSeries.m_aValues[rectangleIndex].Text, smallerLabelFont);
-                            BatchTextDrawItem bti0 = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[rectangleIndex].Text, (new PointFloat(textPointX, textPointY)).ToRenderingType(), smallerLabelFont,
+                            barSeries.m_labelStyle.m_rectTextMeasured = m_measureString(barSeries.m_aValues[pointIndex].Text, smallerLabelFont);
+                            BatchTextDrawItem bti0 = new BatchTextDrawItem(barSeries, null, barSeries.m_aValues[pointIndex].Text, (new PointFloat(textPointX, textPointY)).ToRenderingType(), smallerLabelFont,
                                 barSeries.m_labelStyle.m_color, (RenderingDefinitions.Alignment)titleHorizAlign, (RenderingDefinitions.Alignment)titleVertAlign,
                                 barSeries.m_labelStyle.m_dAngle, ref barSeries.m_labelStyle.m_rectTextMeasured);
 
-                            bti0.m_rectFTextMeasured = m_measureString(barSeries.m_aValues[rectangleIndex].Text, smallerLabelFont);
+                            bti0.m_rectFTextMeasured = m_measureString(barSeries.m_aValues[pointIndex].Text, smallerLabelFont);
                             PointFloat p = CalcCenterPointOfBatchTextDrawItem(bti0, m_measureString).ToChartType();
 
                             // Bounds are centred on the rotated text's centre point, with the
