@@ -227,8 +227,10 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					// Pop only when a transform was pushed, matching the atqdv..atqdw block above.
-					if (hasShadowTransform)
+					if (hasShadowTransform && shadowSeries.m_shadow.m_bVisible)
 						oapkn.atqdy();
+					if (shadowTransform != null)
+						shadowTransform.Dispose();
 				}
 
 
@@ -454,7 +456,7 @@ namespace ElvaRo.WinForms.Charting
 							valueIndex = labelIndex;
 						}
 
-						if (series.m_labelStyle.m_bVisible && series.m_aValues[labelIndex].Text != null && series.m_aValues[labelIndex].Text.Length > 0)
+						if (series.m_labelStyle.m_bVisible && series.m_aValues[valueIndex].Text != null && series.m_aValues[valueIndex].Text.Length > 0)
 						{
 							global::tcwut labelFont = series.m_labelStyle.nvjet;
 							// The cached text size is re-measured when it is empty or was measured

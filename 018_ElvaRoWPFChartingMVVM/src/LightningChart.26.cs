@@ -332,7 +332,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int valueIndex = barSeries.m_barRenderingData.m_dataIndexs[barIndex];
                         if (valueIndex < 0)
                             valueIndex = barIndex;
-                        if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[barIndex].Text != null && (barSeries.m_aValues[barIndex].Text.Length > 0))
+                        if (barSeries.m_labelStyle.m_bVisible && barSeries.m_aValues[valueIndex].Text != null && (barSeries.m_aValues[valueIndex].Text.Length > 0))
                         {
                             global::ElvaRo.RenderingDefinitions.SharedFont labelFont = barSeries.m_labelStyle.m_font;
                             // The text is re-measured only when no size is cached yet or the font

@@ -473,12 +473,10 @@ namespace ElvaRo.WinForms.Charting
 
 						if (barSeries.m_labelStyle.m_bVisible)
 						{
-							// The null and empty text checks use index j, while everything after
-							// them uses iDataPointIndex.
-							if (barSeries.m_aValues[j].Text != null)
+							if (barSeries.m_aValues[iDataPointIndex].Text != null)
 							{
 
-								if (barSeries.m_aValues[j].Text.Length > 0)
+								if (barSeries.m_aValues[iDataPointIndex].Text.Length > 0)
 								{
 
 									SharedFont fontFont = barSeries.m_labelStyle.m_font;

@@ -503,8 +503,8 @@ namespace ElvaRo.WPF.Charting
                         {
                             valueIndex = rectIndex;
                         }
-                        if (seriesBar.m_labelStyle.m_bVisible && seriesBar.m_aValues[rectIndex].Text != null
-                            && 0 < seriesBar.m_aValues[rectIndex].Text.Length)
+                        if (seriesBar.m_labelStyle.m_bVisible && seriesBar.m_aValues[valueIndex].Text != null
+                            && 0 < seriesBar.m_aValues[valueIndex].Text.Length)
                         {
                             global::ElvaRo.RenderingDefinitions.SharedFont style = seriesBar.m_labelStyle.m_font;
                             // The measured text size is cached on the value. It is measured again

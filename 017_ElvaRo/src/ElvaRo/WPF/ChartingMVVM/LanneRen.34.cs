@@ -410,7 +410,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                         int valueIndex = series.mtzpf.mtwyv[rectIndex];
                         if (valueIndex < 0)
                             valueIndex = rectIndex;
-                        if (series.m_labelStyle.m_bVisible && series.m_aValues[rectIndex].Text != null && 0 < series.m_aValues[rectIndex].Text.Length)
+                        if (series.m_labelStyle.m_bVisible && series.m_aValues[valueIndex].Text != null && 0 < series.m_aValues[valueIndex].Text.Length)
                         {
                             jjkol labelFont = series.m_labelStyle.mtsaa;
                             // The measured text size is cached on the value, keyed by the font's
