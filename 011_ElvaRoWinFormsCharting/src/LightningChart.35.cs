@@ -89,7 +89,7 @@ namespace ElvaRo.WinForms.Charting
 
                             if (textAnnotation.m_bLayerGrouping)
                             {
-                                textSegment = new global::tcwui(textAnnotation, null, text, position, textFormat, textAnnotation.m_textStyle.nvjes, global::tcwsy.ucyji, global::tcwsy.ucyji, textAnnotation.m_dAngle, ref shadowBounds);
+                                textSegment = new global::tcwui(textAnnotation, null, text, position, textFormat, textAnnotation.m_textStyle.m_shadow.nvjes, global::tcwsy.ucyji, global::tcwsy.ucyji, textAnnotation.m_dAngle, ref shadowBounds);
                                 textSegment.fppvz = pivotPosition;
                                 textAnnotation.nvkzc.Add(textSegment);
                             }
@@ -133,7 +133,7 @@ namespace ElvaRo.WinForms.Charting
 
                                 if (textAnnotation.m_bLayerGrouping)
                                 {
-                                    textSegment = new global::tcwui(textAnnotation, null, text, position, textFormat, textAnnotation.m_textStyle.nvjes, global::tcwsy.ucyji, global::tcwsy.ucyji, textAnnotation.m_dAngle, ref shadowBounds);
+                                    textSegment = new global::tcwui(textAnnotation, null, text, position, textFormat, textAnnotation.m_textStyle.m_shadow.nvjhe, global::tcwsy.ucyji, global::tcwsy.ucyji, textAnnotation.m_dAngle, ref shadowBounds);
                                     textSegment.fppvz = pivotPosition;
                                     textAnnotation.nvkzc.Add(textSegment);
                                 }

@@ -78,7 +78,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPoint, font, annotation.m_textStyle.m_shadow.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                 textItem.m_pnAnchor = pivot;
                                 annotation.m_listBatchTexts.Add(textItem);
                             }
@@ -100,7 +100,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 ElvaRo.RenderingDefinitions.PointFloat contrastPoint = new ElvaRo.RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[k], rowPoint.Y + offsetsY[k]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_colorRD, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                    textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPoint, font, annotation.m_textStyle.m_shadow.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                     textItem.m_pnAnchor = pivot;
                                     annotation.m_listBatchTexts.Add(textItem);
                                 }

@@ -412,7 +412,7 @@ namespace ElvaRo.WPF.BindableCharting
                             RectangleRD rectRow2 = new RectangleRD(rectRow.Location, rectRow.Size);
                             if (annotation.m_bLayerGrouping)
                             {
-                                batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRow2);
+                                batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_shadow.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRow2);
                                 batch.m_pnAnchor = pnAnchor_RotatedTextAnchor.ToRenderingType();
                                 annotation.m_listBatchTexts.Add(batch);
                             }
@@ -433,7 +433,7 @@ namespace ElvaRo.WPF.BindableCharting
                                 PointFloat pnTL2 = new PointFloat(pnTL.X + pnBlurX[i], pnTL.Y + pnBlurY[i]);
                                 if (annotation.m_bLayerGrouping)
                                 {
-                                    batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_color, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRowNew);
+                                    batch = new BatchTextDrawItem(annotation, null, sRow, pnTL2.ToRenderingType(), font, annotation.m_textStyle.m_shadow.m_contrastColor, Alignment.Center.ToRenderingType(), Alignment.Center.ToRenderingType(), annotation.m_dAngle, ref rectRowNew);
                                     batch.m_pnAnchor = pnAnchor_RotatedTextAnchor.ToRenderingType();
                                     annotation.m_listBatchTexts.Add(batch);
                                 }

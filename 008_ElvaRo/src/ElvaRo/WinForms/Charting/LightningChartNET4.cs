@@ -198,7 +198,7 @@ namespace ElvaRo.WinForms.Charting {
                                 // of drawn now, so it can be drawn later with the rest of that
                                 // annotation's layer.
                                 if (annotation.m_bLayerGrouping) {
-                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                    BatchTextDrawItem shadowText = new BatchTextDrawItem(annotation, null, text, shadowPoint, textFormat, annotation.m_textStyle.m_shadow.m_color, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                     shadowText.m_pnAnchor = textOrigin;
                                     annotation.navgu.Add(shadowText);
                                 } else {
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting {
                                     RectangleRD contrastRect = new RectangleRD(rect.X, rect.Y, rect.Width, rect.Height);
                                     RenderingDefinitions.PointFloat contrastPoint = new RenderingDefinitions.PointFloat(rowPoint.X + offsetsX[j], rowPoint.Y + offsetsY[j]);
                                     if (annotation.m_bLayerGrouping) {
-                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_colorRD, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                        BatchTextDrawItem contrastText = new BatchTextDrawItem(annotation, null, text, contrastPoint, textFormat, annotation.m_textStyle.m_shadow.m_contrastColor, ElvaRo.RenderingDefinitions.Alignment.Center, ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                         contrastText.m_pnAnchor = textOrigin;
                                         annotation.navgu.Add(contrastText);
                                     } else {

@@ -177,10 +177,9 @@ namespace ElvaRo.WPF.Charting {
                                     ElvaRo.RenderingDefinitions.PointFloat shadowPosition = new ElvaRo.RenderingDefinitions.PointFloat(rowPosition.X + shadow.m_offset.m_iX, rowPosition.Y + shadow.m_offset.m_iY);
                                     ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.X, rowRect.Y, rowRect.Width, rowRect.Height);
                                     if (annotation.m_bLayerGrouping) {
-                                        // In layer grouping the queued shadow item carries the
-                                        // text colour, while direct drawing uses the shadow
-                                        // colour.
-                                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                                        // The queued shadow item carries the shadow colour, as
+                                        // direct drawing does.
+                                        textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, font, annotation.m_textStyle.m_shadow.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                                         textItem.m_pnAnchor = center;
                                         annotation.m_listBatchTexts.Add(textItem);
                                     } else {
@@ -196,10 +195,9 @@ namespace ElvaRo.WPF.Charting {
                                         ElvaRo.RenderingDefinitions.RectangleRD contrastRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.X, rowRect.Y, rowRect.Width, rowRect.Height);
                                         ElvaRo.RenderingDefinitions.PointFloat contrastPosition = new ElvaRo.RenderingDefinitions.PointFloat(rowPosition.X + offsetsX[k], rowPosition.Y + offsetsY[k]);
                                         if (annotation.m_bLayerGrouping) {
-                                            // In layer grouping the outline items carry the text
-                                            // colour, while direct drawing uses the shadow's contrast
-                                            // colour.
-                                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                            // The queued outline items carry the contrast colour,
+                                            // as direct drawing does.
+                                            textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, font, annotation.m_textStyle.m_shadow.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                             textItem.m_pnAnchor = center;
                                             annotation.m_listBatchTexts.Add(textItem);
                                         } else {

@@ -567,7 +567,7 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                         ElvaRo.RenderingDefinitions.RectangleRD shadowRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                         if (annotation.m_bLayerGrouping) {
                             textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, shadowPosition, 
-                            font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
+                            font, annotation.m_textStyle.m_shadow.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref shadowRect);
                             textItem.m_pnAnchor = textZoomCenter;
                             annotation.m_listBatchTexts.Add(textItem);
                         }
@@ -585,10 +585,10 @@ public sealed partial class LightningChart : System.Windows.Controls.ContentCont
                             ElvaRo.RenderingDefinitions.RectangleRD contrastRect = new ElvaRo.RenderingDefinitions.RectangleRD(rowRect.Location, rowRect.Size);
                             ElvaRo.RenderingDefinitions.PointFloat contrastPosition = new ElvaRo.RenderingDefinitions.PointFloat(rowPosition.X + offsetsX[direction], rowPosition.Y + offsetsY[direction]);
                             if (annotation.m_bLayerGrouping) {
-                                // In grouped mode, the contrast copies are queued with the text
-                                // colour rather than the contrast colour.
+                                // In grouped mode, the contrast copies are queued with the
+                                // contrast colour too.
                                 textItem = new global::ElvaRo.RenderingDefinitions.BatchTextDrawItem(annotation, null, rowText, contrastPosition, 
-                                font, annotation.m_textStyle.m_color, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
+                                font, annotation.m_textStyle.m_shadow.m_contrastColor, global::ElvaRo.RenderingDefinitions.Alignment.Center, global::ElvaRo.RenderingDefinitions.Alignment.Center, annotation.m_dAngle, ref contrastRect);
                                 textItem.m_pnAnchor = textZoomCenter;
                                 annotation.m_listBatchTexts.Add(textItem);
                             }
