@@ -861,7 +861,10 @@ namespace ElvaRo.WinForms.Charting
         else
         {
           if (resultIndex == 0 || 0 < resultIndex && ((double) pointFloatList[resultIndex - 1].X != (double) point.X || (double) pointFloatList[resultIndex - 1].Y != (double) point.Y))
+          {
             pointFloatList.Add(point);
+            ++resultIndex;
+          }
           first = false;
           continue;
         }
@@ -870,9 +873,15 @@ namespace ElvaRo.WinForms.Charting
         if (index != next)
         {
           if (resultIndex == 0 || 0 < resultIndex && ((double) pointFloatList[resultIndex - 1].X != (double) point.X || (double) pointFloatList[resultIndex - 1].Y != (double) point.Y))
+          {
             pointFloatList.Add(point);
+            ++resultIndex;
+          }
           if (0 < resultIndex && ((double) pointFloatList[resultIndex - 1].X != (double) points[next].X || (double) pointFloatList[resultIndex - 1].Y != (double) points[next].Y))
+          {
             pointFloatList.Add(points[next]);
+            ++resultIndex;
+          }
           index = next - 1;
         }
       }

@@ -365,6 +365,7 @@ namespace ElvaRo.WPF.BindableCharting
                         ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
                     {
                         points2.Add(point);
+                        iAddedPointCount++;
                     }
                     previousXisValid = false;
                     continue;
@@ -383,10 +384,12 @@ namespace ElvaRo.WPF.BindableCharting
                     if ((iAddedPointCount == 0) || ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
                     {
                         points2.Add(point);
+                        iAddedPointCount++;
                     }
                     if ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != points[jj].X) || (points2[iAddedPointCount - 1].Y != points[jj].Y)))
                     {
                         points2.Add(points[jj]);
+                        iAddedPointCount++;
                     }
                     // Set ii so that the loop increment continues from jj.
                     ii = jj - 1;

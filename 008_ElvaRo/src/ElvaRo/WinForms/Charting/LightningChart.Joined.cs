@@ -2104,6 +2104,7 @@ namespace ElvaRo.WinForms.Charting
                         ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
                     {
                         points2.Add(point);
+                        iAddedPointCount++;
                     }
                     previousXisValid = false;
                     continue;
@@ -2122,10 +2123,12 @@ namespace ElvaRo.WinForms.Charting
                     if ((iAddedPointCount == 0) || ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != point.X) || (points2[iAddedPointCount - 1].Y != point.Y))))
                     {
                         points2.Add(point);
+                        iAddedPointCount++;
                     }
                     if ((0 < iAddedPointCount) && ((points2[iAddedPointCount - 1].X != points[jj].X) || (points2[iAddedPointCount - 1].Y != points[jj].Y)))
                     {
                         points2.Add(points[jj]);
+                        iAddedPointCount++;
                     }
                     // Set ii so that the loop increment continues from jj.
                     ii = jj - 1;
