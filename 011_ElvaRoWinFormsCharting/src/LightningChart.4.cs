@@ -276,7 +276,7 @@ namespace ElvaRo.WinForms.Charting
                     for (float offsetX = 0f; offsetX < width; offsetX += stepX)
                     {
                         colors[pointIndex] = color;
-                        points[pointIndex++] = new PointFloat(x + offsetX + stepX / 2f, y + offsetY - stepY / 2f);
+                        points[pointIndex++] = new PointFloat(x + offsetX + stepX / 2f, y + offsetY + stepY / 2f);
                     }
                 }
             }

@@ -614,7 +614,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 						for (float dotX = 0f; dotX < width; dotX += stepX)
 						{
 							colors[index] = currentColor;
-							points[index++] = new PointFloat(x + dotX + stepX / 2f, y + dotY - stepY / 2f);
+							points[index++] = new PointFloat(x + dotX + stepX / 2f, y + dotY + stepY / 2f);
 						}
 					}
 				}

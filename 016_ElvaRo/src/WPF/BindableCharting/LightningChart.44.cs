@@ -476,7 +476,7 @@ namespace ElvaRo.WPF.BindableCharting
             else
             {
                 // In reversed mode rows go from top to bottom, and dot centres sit half a step
-                // above each y.
+                // below each y.
                 if (reversed)
                 {
                     for (float y = 0; y < fScaleHeight; y += fYStep)
@@ -491,7 +491,7 @@ namespace ElvaRo.WPF.BindableCharting
                         for (float x = 0; x < fScaleWidth; x += fXStep)
                         {
                             colorsForPoints[iStep] = colorWireframeTemp;
-                            points[iStep++] = new PointFloat(fLeft + x + fXStep / 2f, fTop + y - fYStep / 2f);
+                            points[iStep++] = new PointFloat(fLeft + x + fXStep / 2f, fTop + y + fYStep / 2f);
                         }
                     }
                 }

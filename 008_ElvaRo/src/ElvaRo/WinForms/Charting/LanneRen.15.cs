@@ -361,7 +361,7 @@ namespace ElvaRo.WinForms.Charting
                     for (float x = 0; x < width; x += wfStepX)
                     {
                         colors[n] = currentColor;
-                        points[n++] = new ElvaRo.RenderingDefinitions.PointFloat(left + x + wfStepX / 2, bottom + z - wfStepY / 2);
+                        points[n++] = new ElvaRo.RenderingDefinitions.PointFloat(left + x + wfStepX / 2, bottom + z + wfStepY / 2);
                     }
                 }
             }

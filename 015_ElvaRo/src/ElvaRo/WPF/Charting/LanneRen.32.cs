@@ -644,7 +644,7 @@ namespace ElvaRo.WPF.Charting
                     for (float dotX = 0; dotX < width; dotX += stepX)
                     {
                         dotColors[dotIndex] = dotColor;
-                        dotPoints[dotIndex++] = new PointFloat(x + dotX + stepX / 2, y + dotY - stepY / 2);
+                        dotPoints[dotIndex++] = new PointFloat(x + dotX + stepX / 2, y + dotY + stepY / 2);
                     }
                 }
             }

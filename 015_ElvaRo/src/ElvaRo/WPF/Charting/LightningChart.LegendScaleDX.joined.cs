@@ -278,7 +278,7 @@ namespace ElvaRo.WPF.Charting
 					}
 					for (float num9 = 0f; num9 < fScaleWidth; num9 += fXStep) {
 						array2[num5] = color2;
-						array[num5++] = new PointFloat(fLeft + num9 + fXStep / 2f, fTop + num8 - fYStep / 2f);
+						array[num5++] = new PointFloat(fLeft + num9 + fXStep / 2f, fTop + num8 + fYStep / 2f);
 					}
 				}
 			} else {

@@ -483,7 +483,7 @@ namespace ElvaRo.WPF.Charting
                         for (float x = 0; x < fScaleWidth; x += fXStep)
                         {
                             colorsForPoints[iStep] = colorWireframeTemp;
-                            points[iStep++] = new PointFloat(fLeft + x + fXStep / 2f, fTop + y - fYStep / 2f);
+                            points[iStep++] = new PointFloat(fLeft + x + fXStep / 2f, fTop + y + fYStep / 2f);
                         }
                     }
                 }

@@ -729,7 +729,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 					for(float x = 0f; x < width; x += stepX)
 					{
 						colors[index] = color;
-						points[index++] = new ElvaRo.RenderingDefinitions.PointFloat(iX + x + stepX / 2f, iY + y - stepY / 2f);
+						points[index++] = new ElvaRo.RenderingDefinitions.PointFloat(iX + x + stepX / 2f, iY + y + stepY / 2f);
 					}
 				}
 			}
