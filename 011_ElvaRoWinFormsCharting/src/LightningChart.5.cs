@@ -993,7 +993,7 @@ namespace ElvaRo.WinForms.Charting
                     else
                     {
                         SetGlobalChartUpdate(updateType);
-                        return true;
+                        return false;
                     }
                 }
                 else if(format == TargetImageFormat.Emf

@@ -703,7 +703,7 @@ namespace ElvaRo.WPF.ChartingMVVM
 
                     // Restore graphics rendering with old update type.
                     restoreRenderOptions(updateType);
-                    return true;
+                    return image != null;
                 }
                 else if (format == TargetImageFormat.Emf || format == TargetImageFormat.Svg || format == TargetImageFormat.Wmf)
                 {

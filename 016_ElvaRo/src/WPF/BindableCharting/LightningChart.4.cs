@@ -363,14 +363,14 @@ namespace ElvaRo.WPF.BindableCharting
 							ResolutionDivider = antialiasOptions.ResolutionDivider
 						};
 					}
-					// A null capture still returns true, and nothing is written to the stream.
+					// A null capture writes nothing to the stream and returns false.
 					bitmap = m_rd.CaptureToBitmap(antialias);
 					if (bitmap != null)
 					{
 						new BitmapDataWpf(bitmap).Save(stream, format.ToBitmapSaveFormat());
 					}
 					EndSaving(updateTypeHolder);
-					return true;
+					return bitmap != null;
 				}
 				else if (format == TargetImageFormat.Emf || format == TargetImageFormat.Svg || format == TargetImageFormat.Wmf)
 				{

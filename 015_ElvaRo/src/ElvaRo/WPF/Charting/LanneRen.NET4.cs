@@ -852,7 +852,7 @@ namespace ElvaRo.WPF.Charting
             eutil.Save( stream, ElvaRo.Common.InternalExtensions.InternalExtensions.ToBitmapSaveFormat( format ) );
           }
           SaveToFileChartRenderUpdateBackToOrig( updateType );
-          return true;
+          return bmpOptionsRD != null;
         }
         else if( format == TargetImageFormat.Emf || format == TargetImageFormat.Svg )
         {
