@@ -924,13 +924,13 @@ namespace ElvaRo.WinForms.Charting
             oapdg.Stop();
             qbtwj(false);
             lock (oapen) {
-                // Both resize states collapse to ResizeHandled here. Because of that, the NoErrors
-                // check below does not pass for a tick that just handled one of them.
+                // Both resize states collapse to ResizeHandled here, and the check below then
+                // queues the update for them.
                 if (oapem == ChartRendersOccurredEnum.ChartResizeOccurred || oapem == ChartRendersOccurredEnum.ChartFirstRenderOccurred) {
                     oapem = ChartRendersOccurredEnum.ResizeHandled;
                 }
             }
-            if (oapem == ChartRendersOccurredEnum.NoErrors) {
+            if (oapem == ChartRendersOccurredEnum.NoErrors || oapem == ChartRendersOccurredEnum.ResizeHandled) {
                 QueueUpdate(ClientSize.Width, ClientSize.Height);
                 // A full repaint runs only when the last resized chart size fits inside the
                 // current client area.
@@ -977,10 +977,10 @@ namespace ElvaRo.WinForms.Charting
 
             bool bResizing  = false;
 
-            // True only when the stored chart size is larger than the request, in either
-            // dimension. For example, with 800x600 stored, a request for 640x600 counts, but
-            // 1024x600 does not.
-            bool bChartSizeChanged  = oapch > oapck || oapci > oapcj;
+            // True when the stored chart size differs from the request, in either
+            // dimension. For example, with 800x600 stored, requests for 640x600 and
+            // 1024x600 both count.
+            bool bChartSizeChanged  = oapch != oapck || oapci != oapcj;
             if (!oaper || oapbj || oapfc) {
                 if (bChartSizeChanged || oapbj) {
                     if (oapbj) {
