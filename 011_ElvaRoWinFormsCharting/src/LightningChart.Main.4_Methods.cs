@@ -107,6 +107,9 @@ namespace ElvaRo.WinForms.Charting {
 
             //Usual=====================================================================================================
 
+            width = rect.Width;
+            height = rect.Height;
+
             float gradientWidth = rect.Width;
             float gradientHeight = rect.Height;
 

@@ -133,6 +133,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 				m_rd.ClearStencil(m_colorStencilClear, 0);
 				m_rd.DrawDataAsStencil(fill.m_ddStencil);
 			}
+			// The mask step may have enlarged width and height for RadialStretched.
+			width = rect.Width;
+			height = rect.Height;
 			float fillWidth = rect.Width;
 			float fillHeight = rect.Height;
 			PointFloat center = new PointFloat(rect.X + fillWidth / 2f, rect.Y + fillHeight / 2f);

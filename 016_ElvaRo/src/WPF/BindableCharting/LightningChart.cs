@@ -371,6 +371,9 @@ namespace ElvaRo.WPF.BindableCharting
                 m_rd.ClearStencil(m_colorStencilClear, 0);
                 m_rd.DrawDataAsStencil(fill.m_ddStencil);
             }
+            // The stencil step may have enlarged w and h for RadialStretched.
+            w = rect.Width;
+            h = rect.Height;
             // The fill centre starts at the rectangle centre. Gradient types then shift it by the
             // anchor, just as the stencil was shifted.
             ElvaRo.RenderingDefinitions.PointFloat ctr =

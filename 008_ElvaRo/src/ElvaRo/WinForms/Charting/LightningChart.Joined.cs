@@ -3575,7 +3575,7 @@ namespace ElvaRo.WinForms.Charting
                     {
                         // Scaling both axes by √2 makes the ellipse pass through the rectangle's
                         // corners, so the stretched radial shape covers it. For example, w = 100
-                        // gives 142. These enlarged w and h also carry into the fill step below.
+                        // gives 142.
                         w = (float)(w * Math.Sqrt(2)) + 1;
                         h = (float)(h * Math.Sqrt(2)) + 1;
                         m_rd.MakeEllipseSectorDrawData(ctrStencil, 0, Math.PI * 2, MathRoutines.DegreesAsRadians(objectAngle),
@@ -3596,6 +3596,9 @@ namespace ElvaRo.WinForms.Charting
                 m_rd.ClearStencil(lmtfs, 0);
                 m_rd.DrawDataAsStencil(fill.m_brushGradient);
             }
+            // The stencil step may have enlarged w and h for RadialStretched.
+            w = rect.Width;
+            h = rect.Height;
             // The fill centre starts at the rectangle centre. Gradient types then shift it by the
             // anchor, just as the stencil was shifted.
             ElvaRo.RenderingDefinitions.PointFloat ctr =

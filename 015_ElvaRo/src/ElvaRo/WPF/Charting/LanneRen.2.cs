@@ -204,6 +204,9 @@ namespace ElvaRo.WPF.Charting
                 m_rd.ClearStencil(rbjad, 0);
                 m_rd.DrawDataAsStencil(fill.m_ddStencil);
             }
+            // The white fill step may have enlarged w and h for RadialStretched.
+            w = bounds.Width;
+            h = bounds.Height;
             float a, b;
             a = bounds.Width;
             b = bounds.Height;
