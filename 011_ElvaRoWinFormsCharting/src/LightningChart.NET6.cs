@@ -876,6 +876,7 @@ namespace ElvaRo.WinForms.Charting
 					}
 
 					m_renderer.DrawGeometry(gpathMajor, true);
+					ResourceTools.SafeDispose(gpathMajor);
 					if (r_scaleBreak != null)
 					{
 						m_renderer.ReleaseStencil();
