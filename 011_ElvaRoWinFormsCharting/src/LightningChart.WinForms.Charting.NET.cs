@@ -65,6 +65,7 @@ namespace ElvaRo.WinForms.Charting
 					{
 						foreach (AxisY axisY in this.m_viewXY.m_listYAxes)
 						{
+							if (legendBox.nvjjy.ixmvh != null)
 							foreach (SeriesBaseXY series in legendBox.nvjjy.ixmvh)
 							{
 								if (axisIndex == series.m_iAssignYAxisIndex && series.m_bShowInLegendBox && series.m_iLegendBoxIndex == legendBoxIndex)
@@ -102,6 +103,7 @@ namespace ElvaRo.WinForms.Charting
 				}
 				else
 				{
+					if (legendBox.nvjjy.ixmvh != null)
 					foreach (SeriesBaseXY series in legendBox.nvjjy.ixmvh)
 					{
 						if (series.ycjir(out seriesTitle))
@@ -228,9 +230,8 @@ namespace ElvaRo.WinForms.Charting
 						{
 							break;
 						}
-						// In the column layout an item counts as a heading only if it also has
-						// non-empty text.
-						if (items[itemIndex].bepgz != null && items[itemIndex].bepgz.Length > 0 && items[itemIndex].bephb)
+						// A heading item consumes no object, even when its text is empty.
+						if (items[itemIndex].bephb)
 						{
 							advanceObject = false;
 							string text = "";

@@ -286,7 +286,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                             }
 
                             bool advanceSource;
-                            if ( items[ itemIndex ].m_strText != null && items[ itemIndex ].m_strText.Length > 0 && items[ itemIndex ].m_bCategoryTitle )
+                            if ( items[ itemIndex ].m_bCategoryTitle )
                             {
                                 //TITLE ITEM
                                 advanceSource = false;

@@ -502,9 +502,8 @@ namespace ElvaRo.WPF.BindableCharting
 								// used up.
 								if(iCellCollectionTextIndex >= colTitleItems.Count || iCellCollectionSeriesIndex >= colTitleItemsAssociatedSeries.Count) break;
 
-								// In the vertical layout a category title with empty text is drawn
-								// as a series item, unlike in the horizontal layout.
-								if(colTitleItems[iCellCollectionTextIndex].m_strText != null && colTitleItems[iCellCollectionTextIndex].m_strText.Length > 0 && colTitleItems[iCellCollectionTextIndex].m_bCategoryTitle)
+								// A category title consumes no series, even when its text is empty.
+								if(colTitleItems[iCellCollectionTextIndex].m_bCategoryTitle)
 								{
 									string strToDraw = "";
 									if(colTitleItems[iCellCollectionTextIndex].m_strText != null)

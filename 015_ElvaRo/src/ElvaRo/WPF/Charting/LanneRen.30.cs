@@ -287,7 +287,7 @@ namespace ElvaRo.WPF.Charting
                             if (textIndex >= texts.Count || seriesIndex >= items.Count) break;
 
                             // Legend Box Item is a Title
-                            if (texts[textIndex].m_strText != null && texts[textIndex].m_strText.Length > 0 && texts[textIndex].m_bCategoryTitle)
+                            if (texts[textIndex].m_bCategoryTitle)
                             {
                                 // A title does not own an item, so the item index must stay put
                                 // while the text index moves on.
