@@ -234,18 +234,18 @@ namespace ElvaRo.WinForms.Charting
                         axisX.ysrit(this.m_viewXY);
                     // On each 35 ms tick, every visible axis whose m_scalingContinuation is not
                     // Default advances its scaling through svnfw.
-                    if (axisX.m_bVisible && (axisX.m_scalingContinuation != AxisScaling.Default))
+                    if (axisX != null && axisX.m_bVisible && (axisX.m_scalingContinuation != AxisScaling.Default))
                         axisX.svnfw();
                 }
             }
-            if (m_viewXY.m_listYAxes != null)
+            if (m_viewXY != null && m_viewXY.m_listYAxes != null)
             {
                 IList<Axes.AxisY> yAxes = m_viewXY.m_listYAxes;
                 foreach (Axes.AxisY axisY in yAxes ?? Array.Empty<Axes.AxisY>())
                 {
                     if (axisY != null)
                         axisY.ysrit(this.m_viewXY);
-                    if (axisY.m_bVisible && (axisY.m_scalingContinuation != AxisScaling.Default))
+                    if (axisY != null && axisY.m_bVisible && (axisY.m_scalingContinuation != AxisScaling.Default))
                         axisY.svnfw();
                 }
             }
