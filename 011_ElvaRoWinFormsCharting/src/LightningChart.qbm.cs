@@ -103,7 +103,7 @@ namespace ElvaRo.WinForms.Charting
         {
           string seriesName = seriesNames[i];
           textItems.Add(new global::tcwzf(seriesName, RectangleRD.Empty, false));
-          renderItems.Add(new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + ((i + (titleRowCount - seriesNames.Length))) * nTitleMaxHeight + titleOffset.X - nTitleMaxHeight / 2, top + titleOffset.Y), titleFont, titleColor, global::tcwsy.ucyjj, global::tcwsy.ucyjh, 90.0, ref textItems[i].bepha));
+          renderItems.Add(new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + ((i + (titleRowCount - seriesNames.Length))) * nTitleMaxHeight + titleOffset.X - nTitleMaxHeight / 2, top + titleOffset.Y), titleFont, titleColor, global::tcwsy.ucyjj, global::tcwsy.ucyjh, 90.0, ref textItems[textItems.Count - 1].bepha));
           RectangleRD rect = this.oapfv(seriesName, titleFont);
           // For a rotated title, each line's height adds to the area's width, and the longest line
           // sets the area's height.
@@ -212,7 +212,7 @@ namespace ElvaRo.WinForms.Charting
         {
           string seriesName = seriesNames[i];
           textItems.Add(new global::tcwzf(seriesName, RectangleRD.Empty, false));
-          global::tcwui item = new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + titleOffset.X, top + ((i + y)) * nTitleMaxHeight + titleOffset.Y), titleFont, colPointFloat, global::tcwsy.ucyjj, global::tcwsy.ucyjj, 0.0, ref textItems[i].bepha);
+          global::tcwui item = new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + titleOffset.X, top + ((i + y)) * nTitleMaxHeight + titleOffset.Y), titleFont, colPointFloat, global::tcwsy.ucyjj, global::tcwsy.ucyjj, 0.0, ref textItems[textItems.Count - 1].bepha);
           item.fppvw = this.oapfv(seriesName, titleFont);
           renderItems.Add(item);
         }
@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting
         {
           string seriesName = seriesNames[i];
           textItems.Add(new global::tcwzf(seriesName, RectangleRD.Empty, false));
-          renderItems.Add(new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + ((i + y)) * nTitleMaxHeight + titleOffset.X, top + titleOffset.Y), titleFont, colPointFloat, global::tcwsy.ucyjj, global::tcwsy.ucyjh, 90.0, ref textItems[i].bepha));
+          renderItems.Add(new global::tcwui(lbSurfaces, null, seriesName, new PointFloat(left + ((i + y)) * nTitleMaxHeight + titleOffset.X, top + titleOffset.Y), titleFont, colPointFloat, global::tcwsy.ucyjj, global::tcwsy.ucyjh, 90.0, ref textItems[textItems.Count - 1].bepha));
         }
       }
 
@@ -368,9 +368,9 @@ namespace ElvaRo.WinForms.Charting
                           actualpartwidth += 1;
                           ractualdimsize -= 1;
                         }
-                        if ((i == vstepcount - 1) && boundsOfScale.Right < (left + voffsetx + actualpartwidth))
+                        if ((i == vstepcount - 1) && r2.Right < (left + voffsetx + actualpartwidth))
                         {
-                          actualpartwidth = boundsOfScale.Right - left - voffsetx;
+                          actualpartwidth = r2.Right - left - voffsetx;
                         }
                         // Steps rounded to zero width are skipped, but the gap is still advanced.
                         if (0 < actualpartwidth)

@@ -332,9 +332,9 @@ namespace ElvaRo.WPF.ChartingMVVM
                                 remainder -= 1;
                             }
                             // The last step is clamped so it ends no further right than
-                            // stepRect.Right.
-                            if ((step == stepCount - 1) && (stepRect.Right < x + offsetX + stepWidth))
-                                stepWidth = stepRect.Right - x - offsetX;
+                            // gradientRect.Right.
+                            if ((step == stepCount - 1) && (gradientRect.Right < x + offsetX + stepWidth))
+                                stepWidth = gradientRect.Right - x - offsetX;
                             if (0 < stepWidth)
                                 amydk(series, x + offsetX, y + offsetY, gridWidth, gridHeight, stepWidth, scaleThickness, steps, step);
                             offsetX += stepWidth + separatorWidth;

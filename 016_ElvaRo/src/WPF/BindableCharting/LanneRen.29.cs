@@ -190,10 +190,10 @@ namespace ElvaRo.WPF.BindableCharting
                                 rSumArcLength--;
                             }
 
-                            // The last step is limited so it does not go past rect1's right edge.
-                            if ((idx == (cPalettes - 1)) && (rect1.Right < (iX + fLeft + rStepWidth)))
+                            // The last step is limited so it does not go past the bar's right edge.
+                            if ((idx == (cPalettes - 1)) && (bar.Right < (iX + fLeft + rStepWidth)))
                             {
-                                rStepWidth = (rect1.Right - (iX + fLeft));
+                                rStepWidth = (bar.Right - (iX + fLeft));
                             }
 
                             if (0 < rStepWidth)
