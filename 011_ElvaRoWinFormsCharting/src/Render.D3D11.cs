@@ -26,9 +26,9 @@ namespace ElvaRo.WinForms.Charting
         public override bool Initialize(object parentControl, InitializeParameters parameters)
         {
             base.Initialize(parentControl, parameters);
-            // Only the Default rendering method maps to a hardware graphics device type. Every
-            // other method is recorded as WARP.
-            m_rendererDeviceType = parameters.RenderingMethod == RenderingMethod.Default ? RendererDeviceType.Directx11Graphics : RendererDeviceType.Directx11Warp;
+            // Only the GDI-compatibility rendering method maps to a hardware graphics device type.
+            // Every other method is recorded as WARP.
+            m_rendererDeviceType = parameters.RenderingMethod == RenderingMethod.GDICompatibility ? RendererDeviceType.Directx11Graphics : RendererDeviceType.Directx11Warp;
             m_preferedGPU = parameters.PreferedGPU;
             // Bumped on each initialization so frame tracking can tell this device generation from
             // the one before.
