@@ -217,7 +217,6 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			// The non-serialized geometry fields come back as default values. They are reset to
 			// the same sentinels the field initializers use: -1 for radii, and (-1, -1) for the
 			// centre.
-			m_bClipInsideGraph = true;
 			m_bForceReloadDD = true;
 			m_centerPoint = new PointFloat(-1, -1);
 			m_outerRect = new RectangleRD();
@@ -956,7 +955,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
 			// Shifting by half the text size along the bisector pushes the text outward so it does
 			// not overlap the anchor.
 			iTextPositionX += (int)(Math.Cos(angle) * sizeUI.Width / 2.0);
-			iTextPositionY += (int)(Math.Sin(angle) * sizeUI.Height / 2.0);
+			iTextPositionY -= (int)(Math.Sin(angle) * sizeUI.Height / 2.0);
 
 			this.m_textPoint = new PointFloat((float)iTextPositionX, (float)iTextPositionY);
 

@@ -1102,7 +1102,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesPolar
 			}
 
 			x += (int)(Math.Cos(dTitleAngle) * rectTitle.Width / 2);
-			y += (int)(Math.Sin(dTitleAngle) * rectTitle.Height / 2);
+			y -= (int)(Math.Sin(dTitleAngle) * rectTitle.Height / 2);
 
 			m_titleStartLocation = new PointFloat(x, y);
 			m_titleStartLocation.X += m_title.m_pointOffset.X;

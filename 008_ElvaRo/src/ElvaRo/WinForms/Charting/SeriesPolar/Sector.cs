@@ -203,7 +203,6 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
         [OnDeserialized]
         void OnDeserialized(StreamingContext ctx)
         {
-            m_bClipInsideGraph = true;
             m_bNeedDrawData = true;
             m_pointFloatCenter = new RenderingDefinitions.PointFloat(-1, -1);
             m_rectangleRD = new RectangleRD();
@@ -851,7 +850,7 @@ namespace ElvaRo.WinForms.Charting.SeriesPolar
             if (a1 < 0)
                 a1 += 2 * Math.PI;
             addX += (int)(Math.Cos(a1) * rec.Width / 2);
-            addY += (int)(Math.Sin(a1) * rec.Height / 2);
+            addY -= (int)(Math.Sin(a1) * rec.Height / 2);
             m_pointFloatTitleCorner = new PointFloat(addX, addY);
             m_pointFloatTitleCorner.X += m_title.m_pointOffset.X;
             m_pointFloatTitleCorner.Y += m_title.m_pointOffset.Y;

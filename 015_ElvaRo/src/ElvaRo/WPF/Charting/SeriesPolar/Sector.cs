@@ -146,13 +146,10 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 		/// <summary>
 		/// Fields not serialised are reset to their "not yet computed" values, with -1 for the
 		/// radii and the centre. The rendering colours are rebuilt from the serialised UI colours.
-		/// Clipping always comes back on after loading.
 		/// </summary>
 		[OnDeserialized]
 		private void Deserialized(StreamingContext context)
 		{
-            m_bClipInsideGraph = true;
-
 			m_bAxisAngleXformChanged = true;
 			m_pointOldCenter = new PointFloat(-1, -1);
 			m_rectBoundingBox = default(RectangleRD);
@@ -747,7 +744,7 @@ namespace ElvaRo.WPF.Charting.SeriesPolar
 			// Moves the title outward by half its measured size along the mid-angle direction, so
 			// the text sits beside the anchor point instead of centred on it.
 			x += (int)(Math.Cos(dPositionAngle) * rectTitle.Width / 2);
-			y += (int)(Math.Sin(dPositionAngle) * rectTitle.Height / 2);
+			y -= (int)(Math.Sin(dPositionAngle) * rectTitle.Height / 2);
 
 			m_pointTitle = new PointFloat(x, y);
 

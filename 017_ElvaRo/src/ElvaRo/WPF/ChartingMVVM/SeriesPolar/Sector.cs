@@ -1375,7 +1375,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesPolar
             float pointTitleY = m_pointCenter.Y - (int)(m_dOuterRadius * m_title.m_iRadialOffsetPercentage / 100.0 * Math.Sin(angleText));
             if (angleText < 0) angleText += 2 * Math.PI;
             pointTitleX += (int)(Math.Cos(angleText) * titleSize.Width / 2.0);
-            pointTitleY += (int)(Math.Sin(angleText) * titleSize.Height / 2.0);
+            pointTitleY -= (int)(Math.Sin(angleText) * titleSize.Height / 2.0);
             muasz = new PointFloat(pointTitleX, pointTitleY);
             // The title's own point offset is applied last, on top of the computed position.
             muasz.X += m_title.m_pointOffset.X;
