@@ -153,6 +153,8 @@ namespace ElvaRo.WinForms.Charting.SeriesSmith
 
                 m_PreCalculatedPF[i].X = coords[i].X;
                 m_PreCalculatedPF[i].Y = coords[i].Y;
+                xMin += coords[i].X;
+                yMin += coords[i].Y;
                 i++;
             }
 

@@ -118,14 +118,15 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesSmith
 
                 m_PreCalculatedPF[i].X = aPointFCoords[i].X;
                 m_PreCalculatedPF[i].Y = aPointFCoords[i].Y;
-                
+                centerx += aPointFCoords[i].X;
+                centery += aPointFCoords[i].Y;
                 i++;
             }
 
             if (m_title.m_bVisible)
             {
-                // The centre totals are never accumulated, so the title goes to 0,0; with zero
-                // points the division gives NaN.
+                // The title goes to the mean of the point positions; with zero points the
+                // division gives NaN.
                 this.m_lastPointFloat = new RenderingDefinitions.PointFloat(centerx / this.m_iPointCount,
                 centery / this.m_iPointCount);
             }

@@ -139,6 +139,8 @@ namespace ElvaRo.WPF.Charting.SeriesSmith
                 rbkqh.ValueToCoord(pt.RealValue, pt.ImgValue, out points[iPointIndex].X, out points[iPointIndex].Y, false);
                 m_PreCalculatedPF[iPointIndex].X = points[iPointIndex].X;
                 m_PreCalculatedPF[iPointIndex].Y = points[iPointIndex].Y;
+                fTitlePointX += points[iPointIndex].X;
+                fTitlePointY += points[iPointIndex].Y;
                 iPointIndex++;
             }
 
