@@ -278,6 +278,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                     Points = points.ToArray();
                     return true;
                 }
+                ret = false;
             }
             catch
             {

@@ -282,6 +282,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
                     Points = points.ToArray();
                     return true;
                 }
+                ret = false;
             }
             catch
             {

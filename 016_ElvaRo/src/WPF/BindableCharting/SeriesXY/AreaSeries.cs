@@ -256,6 +256,7 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
                     Points = points.ToArray();
                     return true;
                 }
+                ret = false;
             }
             catch
             {

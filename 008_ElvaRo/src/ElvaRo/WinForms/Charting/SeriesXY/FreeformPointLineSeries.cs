@@ -2979,6 +2979,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return true;
                     }).Item1;
 
+                    retVal = !failed;
                     if (!failed)
                     {
                         // Assigning through the property applies the point limit and broadcasts
@@ -3010,6 +3011,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
                         return true;
                     }).Item1;
 
+                    retVal = !failed;
                     if (!failed)
                     {
                         this.PointsWithErrors = pointList.ToArray();

@@ -283,6 +283,7 @@ namespace ElvaRo.WPF.Charting.SeriesXY
                     Points = points.ToArray();
                     return true;
                 }
+                ret = false;
             }
             catch
             {
