@@ -794,7 +794,7 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
 		{
 			cursorScreenLocation = new PointFloat(float.NaN, float.NaN);
 			distance = float.MaxValue;
-			int l = m_aValues.Length;
+			int l = (m_aValues == null) ? 0 : m_aValues.Length;
 			int index = this.m_axisX.GetLowerIndexXValues(mouseLocation.X);
 			PointDouble2D ret = new PointDouble2D(double.NaN, double.NaN);
 			// Returns a NaN point when tracking is off, the series is hidden, there are no values,

@@ -61,9 +61,8 @@ namespace ElvaRo.WPF.BindableCharting.SeriesXY
             highlightPoint = new PointFloat(float.NaN, float.NaN);
             distSquared = float.MaxValue;
 
-            // Read before the null check below, so a null value array throws here before tracking
-            // is ever tested.
-            var pointCount = m_aValues.Length;
+            // A null value array counts as no values; the check below then returns the NaN point.
+            var pointCount = (m_aValues == null) ? 0 : m_aValues.Length;
             var segmentIndex = m_axisX.GetSweepPageIndexFromCoordinate(point.X);
             var pointOut = new PointDouble2D(double.NaN, double.NaN);
 

@@ -1052,9 +1052,8 @@ namespace ElvaRo.WinForms.Charting.SeriesXY
             // Setup default output as empty/max result
             graphXYCoord = new ElvaRo.WinForms.Charting.PointFloat(float.NaN, float.NaN);
             distanceSquared = float.MaxValue;
-            // m_aValues is read before the null check below, so a null array throws here rather
-            // than returning the empty result.
-            int valueCount = m_aValues.Length;
+            // A null m_aValues counts as no values; the check below then returns the empty result.
+            int valueCount = (m_aValues == null) ? 0 : m_aValues.Length;
             int valueIndex = m_axisX.GetAreaIndexOfCoordF(pt.X);
             PointDouble2D retResult = new PointDouble2D(double.NaN, double.NaN);
             // Check if series visible and we actually have values to test

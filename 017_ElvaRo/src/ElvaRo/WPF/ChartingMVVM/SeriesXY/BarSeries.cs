@@ -1034,7 +1034,7 @@ namespace ElvaRo.WPF.ChartingMVVM.SeriesXY
         {
             nearestPoint = new PointFloat(float.NaN, float.NaN);
             distance = float.MaxValue;
-            int count = m_aValues.Length;
+            int count = (m_aValues == null) ? 0 : m_aValues.Length;
             int locx = m_axisX.muddq(position.X);
             PointDouble2D retval = new PointDouble2D(double.NaN, double.NaN);
             // The method returns NaN for both coordinates when tracking is disabled, the series is
