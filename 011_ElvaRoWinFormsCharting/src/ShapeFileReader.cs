@@ -197,7 +197,7 @@ namespace ElvaRo.WinForms.Charting
 									// Values are compared after decoding with the chosen encoding
 									// and without trimming. Matching cells are set to null, not
 									// removed, so column positions stay the same.
-									if (encoding.GetString(record.ColumnContents[charIndex]) == str1) {
+									if (record.ColumnContents[charIndex] != null && encoding.GetString(record.ColumnContents[charIndex]) == str1) {
 										record.ColumnContents[charIndex] = null;
 									}
 								}
@@ -473,6 +473,9 @@ namespace ElvaRo.WinForms.Charting
 			multiPolygons = new List<PolygonRecord>();
 			for (int r = 0; r < columnsVisible.Count; r++) {
 				int li = columnsVisible[r];
+				if (polygons.Count <= li) {
+					continue;
+				}
 				List<byte[]> contents = new List<byte[]>();
 				string key;
 				PolygonRecord multiPolygon;
@@ -562,7 +565,9 @@ namespace ElvaRo.WinForms.Charting
 			count = recordsAll.Count;
 			// Pairs point shapes and DBF rows by position, limited to the shorter of the two
 			// lists. The point records are reused and get the full row contents.
-			if (pointRecords.Length < count) {
+			if (pointRecords == null) {
+				count = 0;
+			} else if (pointRecords.Length < count) {
 				count = pointRecords.Length;
 			}
 			List<PointRecord> points = new List<PointRecord>(count);
@@ -921,7 +926,7 @@ namespace ElvaRo.WinForms.Charting
 				// Stops at the first record that is not a point or null. Null records still read
 				// two doubles and add a point.
 				if (shapeType != 1 && shapeType != 0) {
-					return;
+					break;
 				}
 				float x = (float)ReadDouble();
 				float y = (float)ReadDouble();
@@ -955,7 +960,9 @@ namespace ElvaRo.WinForms.Charting
 				} else {
 					// Polygon records with no parts are dropped. Under a debugger, execution
 					// breaks here.
-					Debugger.Break();
+					if (Debugger.IsAttached) {
+						Debugger.Break();
+					}
 				}
 			}
 		}
@@ -973,7 +980,7 @@ namespace ElvaRo.WinForms.Charting
 			// A null shape is returned with Parts 0, and ReadPolygons leaves it out. This keeps
 			// polygon indexes off by one relative to DBF rows whenever nulls occur, since
 			// ReadPolygonRecords indexes polygons by row.
-			if (shapeType == 0 && polygon.ContentHeader.RecordLength == 0) {
+			if (shapeType == 0 && polygon.ContentHeader.RecordLength == 2) {
 				return polygon;
 			}
 			if (shapeType != 5) {
@@ -1243,10 +1250,13 @@ namespace ElvaRo.WinForms.Charting
 			for (int li = polygonRecords.Length, ip = 0; ip < li; ip++) {
 				PolygonShape polygonInPolygons = polygonRecords[ip].Polygon;
 				for (int pp = 0; pp < polyline.Points.Length; pp++) {
+					if (polyline.Points[pp] == null) {
+						continue;
+					}
 					foreach (PointDouble2D pozisyon in polyline.Points[pp]) {
 						// Each vertex is tested first against the filter polygon's bounding box,
 						// so the ray cast runs only for candidate points. Null polyline parts are
-						// not allowed here.
+						// skipped above.
 						if (IsInBounds(polygonInPolygons.BoundingBox, pozisyon)) {
 							// see if a point is containted in any of a polygon.
 							for (int i = 0; i < polygonInPolygons.Points.Length; i++) {
@@ -1270,6 +1280,9 @@ namespace ElvaRo.WinForms.Charting
 			for (int li = polygonRecords.Length, ip = 0; ip < li; ip++) {
 				PolygonShape polygonInPolygons = polygonRecords[ip].Polygon;
 				for (int p = 0; p < polygon.Points.Length; p++) {
+					if (polygon.Points[p] == null) {
+						continue;
+					}
 					foreach (PointDouble2D pozisyon in polygon.Points[p]) {
 						if (IsInBounds(polygonInPolygons.BoundingBox, pozisyon)) {
 							// see if a point is containted in any of a polygon.

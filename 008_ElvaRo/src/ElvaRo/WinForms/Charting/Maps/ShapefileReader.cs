@@ -223,7 +223,7 @@ namespace ElvaRo.WinForms.Charting.Maps
                             {
                                 foreach (ISHPRecord record in listRecords)
                                 {
-                                    if (this.m_enc.GetString(record.ValuesRaw[iDBFNameField]) == strDeletedItemName)
+                                    if (record.ValuesRaw[iDBFNameField] != null && this.m_enc.GetString(record.ValuesRaw[iDBFNameField]) == strDeletedItemName)
                                     {
                                         record.ValuesRaw[iDBFNameField] = null;
                                     }
@@ -568,6 +568,10 @@ namespace ElvaRo.WinForms.Charting.Maps
             for (int i = 0; i < listExcludedIndices.Count; i++)
             {
                 int iRecordIndex = listExcludedIndices[i];
+                if (this.m_listPolygonsSHP.Count <= iRecordIndex)
+                {
+                    continue;
+                }
                 List<byte[]> listValuesRaw = new List<byte[]>();
                 for (int j = 0; j < listSelectedFields.Count; j++)
                 {
@@ -675,7 +679,11 @@ namespace ElvaRo.WinForms.Charting.Maps
             }
 
             iFieldCount = listRecords.Count;
-            if (this.m_aSHPPoints.Length < iFieldCount)
+            if (this.m_aSHPPoints == null)
+            {
+                iFieldCount = 0;
+            }
+            else if (this.m_aSHPPoints.Length < iFieldCount)
             {
                 iFieldCount = this.m_aSHPPoints.Length;
             }
@@ -888,6 +896,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 Polygon polygon = areaRecords[i].Polygon;
                 for (int j = 0; j < polyLine.Parts.Length; j++)
                 {
+                    if (polyLine.Parts[j] == null)
+                        continue;
                     foreach (var pathPoint in polyLine.Parts[j])
                     {
                         if (PointInsideBox(polygon.BoundingBox, pathPoint))
@@ -918,6 +928,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 Polygon areaPolygon = areaRecords[i].Polygon;
                 for (int j = 0; j < polygon.Parts.Length; j++)
                 {
+                    if (polygon.Parts[j] == null)
+                        continue;
                     foreach (var pathPoint in polygon.Parts[j])
                     {
                         if (PointInsideBox(areaPolygon.BoundingBox, pathPoint))
@@ -1256,7 +1268,8 @@ namespace ElvaRo.WinForms.Charting.Maps
                 }
                 else
                 {
-                     System.Diagnostics.Debugger.Break();
+                    if (System.Diagnostics.Debugger.IsAttached)
+                        System.Diagnostics.Debugger.Break();
                 }
             }
         }
@@ -1273,7 +1286,7 @@ namespace ElvaRo.WinForms.Charting.Maps
             polygon.BoundingBox = new double[4];
             int shapeType = this.ReadInt32();
             // A null-shape record returns with NumParts 0 and an unfilled bounding box of zeros.
-            if (shapeType == 0 && polygon.RecordHeader.ContentLength == 0)
+            if (shapeType == 0 && polygon.RecordHeader.ContentLength == 2)
             {
                 return polygon;
             }
