@@ -176,7 +176,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 	{
 		/// <summary>
 		/// These initializers are overwritten by InitAxisXTitle, which sets vertical alignment to
-		/// Bottom. The runtime default therefore differs from the Center named in DefaultValue.
+		/// Bottom. The runtime default is therefore Bottom, as named in DefaultValue.
 		/// </summary>
 		internal XAxisTitleAlignmentVertical m_enumVertAlign = XAxisTitleAlignmentVertical.Center;
 		internal XAxisTitleAlignmentHorizontal m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Center;
@@ -230,7 +230,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Vertical alignment. Value is ignored, if XAxisTitleAutoPlacement is enabled.
 		/// </summary>
 		[DescriptionAttribute("Vertical alignment. Value is ignored, if XAxisTitleAutoPlacement is enabled.")]
-		[DefaultValue(XAxisTitleAlignmentVertical.Center)]
+		[DefaultValue(XAxisTitleAlignmentVertical.Bottom)]
 		public XAxisTitleAlignmentVertical VerticalAlign
 		{
 			get {return m_enumVertAlign;}
@@ -319,7 +319,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Horizontal alignment. Value is ignored, if YAxisTitleAutoPlacement is enabled.
 		/// </summary>
 		[DescriptionAttribute("Horizontal alignment. Value is ignored, if YAxisTitleAutoPlacement is enabled.")]
-		[DefaultValue(YAxisTitleAlignmentHorizontal.Center)]
+		[DefaultValue(YAxisTitleAlignmentHorizontal.Left)]
 		public YAxisTitleAlignmentHorizontal HorizontalAlign
 		{
 			get {return m_enumHorizAlign;}

@@ -18,7 +18,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 	{
 		/// <summary>
 		/// These initializers are overwritten by InitAxisXTitle, which sets vertical alignment to
-		/// Bottom. The runtime default therefore differs from the Center named in DefaultValue.
+		/// Bottom. The runtime default is therefore Bottom, as named in DefaultValue.
 		/// </summary>
 		internal XAxisTitleAlignmentVertical m_enumVertAlign = XAxisTitleAlignmentVertical.Center;
 		internal XAxisTitleAlignmentHorizontal m_enumHorizAlign = XAxisTitleAlignmentHorizontal.Center;
@@ -72,7 +72,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Vertical alignment. Value is ignored, if XAxisTitleAutoPlacement is enabled.
 		/// </summary>
 		[DescriptionAttribute("Vertical alignment. Value is ignored, if XAxisTitleAutoPlacement is enabled.")]
-		[DefaultValue(XAxisTitleAlignmentVertical.Center)]
+		[DefaultValue(XAxisTitleAlignmentVertical.Bottom)]
 		public XAxisTitleAlignmentVertical VerticalAlign
 		{
 			get {return m_enumVertAlign;}
