@@ -110,6 +110,18 @@ namespace ElvaRo.WinForms.Charting.Titles
 				Construct();
 				bUpdate = true;
 			}
+			else if(nvjtw == null)
+			{
+				// After deserialization only the mirror title is missing; the restored font and color are kept.
+				nvjtw = new BorderedFilledTitle(this);
+				nvjtw.m_strTitleText = m_strTitleText;
+				nvjtw.m_font = nvjet;
+				if((object)nvjtw.m_fontRef != null)
+					nvjtw.m_fontRef.Dispose();
+				nvjtw.m_fontRef = ChartExtensions.ToFont(nvjet, nvjtw);
+				ChartTools.AssignColor(ref nvjtw.m_color, natja, ref nvjtw.m_colorUI);
+				bUpdate = true;
+			}
 			return bUpdate;
 		}
 
