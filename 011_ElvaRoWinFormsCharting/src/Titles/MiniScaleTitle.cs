@@ -17,8 +17,8 @@ namespace ElvaRo.WinForms.Charting.Titles
 	public class MiniScaleTitle : BorderedFilledTitle
 	{
 		/// <summary>
-		/// The Far initializer is overwritten to Center in Init, so the runtime default differs
-		/// from DefaultValue.
+		/// The Far initializer is overwritten to Center in Init, so the runtime default is
+		/// Center, matching DefaultValue.
 		/// </summary>
 		internal Alignment m_enumAlign = Alignment.Far;
 		/// <summary>
@@ -51,7 +51,7 @@ namespace ElvaRo.WinForms.Charting.Titles
 		/// Alignment.
 		/// </summary>
 		[DescriptionAttribute("Alignment.")]
-		[DefaultValue(Alignment.Far)]
+		[DefaultValue(Alignment.Center)]
 		public Alignment Align
 		{
 			get {return m_enumAlign;}
