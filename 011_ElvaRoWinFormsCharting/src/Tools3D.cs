@@ -109,9 +109,9 @@ internal class Tools3D
     }
     internal static double AngleBetween(Vector3 a, Vector3 b)
     {
-        // Rounding can push the cosine just past 1 or -1, and zero-length vectors give NaN; both
-        // cases return 0 radians.
-        double ret = Math.Acos(Vector3.Dot(a, b) / (a.Length() * b.Length()));
+        // Rounding can push the cosine just past 1 or -1, so it is clamped; zero-length vectors
+        // give NaN and return 0 radians.
+        double ret = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (double)(Vector3.Dot(a, b) / (a.Length() * b.Length())))));
         if (double.IsNaN(ret))
         {
             return 0;

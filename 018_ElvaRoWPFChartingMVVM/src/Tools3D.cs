@@ -36,9 +36,9 @@ namespace ElvaRo.WPF.ChartingMVVM {
         }
 
         internal static double CalcAngleBetweenVectors(SharpDX.Vector3 v1, SharpDX.Vector3 v2) {
-            // Returns the angle in radians in the range 0 to pi. A zero-length vector, or rounding
-            // that pushes the cosine just outside -1 to 1, gives NaN, which is reported as 0.
-            double angle = System.Math.Acos(SharpDX.Vector3.Dot(v1, v2) / (v1.Length() * v2.Length()));
+            // Returns the angle in radians in the range 0 to pi. The cosine is clamped to -1..1
+            // against rounding; a zero-length vector gives NaN, which is reported as 0.
+            double angle = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, (double)(SharpDX.Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
             if (double.IsNaN(angle))
                 return 0;
 

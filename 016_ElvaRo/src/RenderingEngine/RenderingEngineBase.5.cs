@@ -366,9 +366,9 @@ namespace ElvaRo.RenderingEngine
         /// <exclude />
         public static double CalcAngleBetweenVectors(Vector3 v1, Vector3 v2)
         {
-            // The result is in radians, from 0 to π. Any NaN from Acos returns 0. That covers both
-            // a zero-length vector and a float cosine rounded just outside [-1, 1].
-            var angle = Math.Acos((Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())));
+            // The result is in radians, from 0 to π. The cosine is clamped to [-1, 1] against
+            // rounding; a zero-length vector gives NaN, which returns 0.
+            var angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (double)(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
 
             if (double.IsNaN(angle))
                 return 0; //division by 0

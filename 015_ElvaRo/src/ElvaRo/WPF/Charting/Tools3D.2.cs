@@ -116,9 +116,9 @@ namespace ElvaRo.WPF.Charting
         internal static double CalcAngleBetweenVectors(Vector3 v1, Vector3 v2)
         {
             //https://en.wikipedia.org/wiki/Vector_projection#Vector_projection_2
-            double angleBetweenV1V2 = Math.Acos((double)(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())));
-            // Rounding can push the cosine just beyond ±1, and a zero-length vector divides by
-            // zero; both make Acos return NaN, which is reported as 0.
+            double angleBetweenV1V2 = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (double)(Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
+            // The cosine is clamped against rounding just beyond ±1; a zero-length vector divides
+            // by zero and makes Acos return NaN, which is reported as 0.
             return double.IsNaN(angleBetweenV1V2) ? 0 : angleBetweenV1V2;
         }
     }

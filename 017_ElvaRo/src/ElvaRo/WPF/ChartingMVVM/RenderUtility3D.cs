@@ -130,9 +130,9 @@ namespace ElvaRo.WPF.ChartingMVVM
 		/// <returns>Angle between lines in radians.</returns>
 		internal static double LineAngle(SharpDX.Vector3 v1, SharpDX.Vector3 v2)
 		{
-			// A zero-length vector divides by zero, and rounding can push the cosine past 1; both
-			// give NaN, which is reported as 0.
-			double d = System.Math.Acos(SharpDX.Vector3.Dot(v1, v2) / (v1.Length() * v2.Length()));
+			// The cosine is clamped against rounding past ±1; a zero-length vector divides by zero
+			// and gives NaN, which is reported as 0.
+			double d = System.Math.Acos(System.Math.Max(-1.0, System.Math.Min(1.0, (double)(SharpDX.Vector3.Dot(v1, v2) / (v1.Length() * v2.Length())))));
 
 			// Guard against NaN.
 			if (Double.IsNaN(d))
