@@ -412,9 +412,10 @@ namespace ElvaRo.WinForms.Charting
 			get{ return m_enumTriggerSeriesType; }
 			set
 			{
+				int iIndex = TriggerLineSeriesIndex;
 				m_enumTriggerSeriesType = value;
 				// reset index
-				TriggerLineSeriesIndex = TriggerLineSeriesIndex;
+				TriggerLineSeriesIndex = iIndex;
 			}
 		}
 

@@ -801,13 +801,13 @@ namespace ElvaRo.WPF.ChartingMVVM
 				if (this.m_enumTriggerSeriesType == TriggeringSeriesType.PointLineSeries)
 				{
 					return ((ViewXY)this.m_oAxisX.m_owner).m_listPointLineSeries.IndexOf(
-						(PointLineSeries)this.m_oTriggerLineSeries);
+						this.m_oTriggerLineSeries as PointLineSeries);
 				}
 				ViewXY viewXY = this.m_oAxisX.m_owner as ViewXY;
 				if (viewXY.m_listSampleDataSeries == null)
 					return -1;
 				return viewXY.m_listSampleDataSeries.IndexOf(
-					(SampleDataSeries)this.m_oTriggerLineSeries);
+					this.m_oTriggerLineSeries as SampleDataSeries);
 			}
 			else
 				return -1;

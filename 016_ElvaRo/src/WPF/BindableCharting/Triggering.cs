@@ -508,10 +508,10 @@ namespace ElvaRo.WPF.BindableCharting
             if (m_XAxis != null && m_XAxis.m_owner != null && m_triggerSeries != null)
             {
                 if (m_enumTriggerSeriesType == TriggeringSeriesType.PointLineSeries)
-                    return ((ViewXY)(m_XAxis.m_owner)).m_listPointLineSeries.IndexOf((PointLineSeries)m_triggerSeries);
+                    return ((ViewXY)(m_XAxis.m_owner)).m_listPointLineSeries.IndexOf(m_triggerSeries as PointLineSeries);
                 ViewXY view = (ViewXY)(m_XAxis.m_owner as ViewXY);
                 if (view.m_listSampleDataSeries == null) return -1;
-                return view.m_listSampleDataSeries.IndexOf((SampleDataSeries)m_triggerSeries);
+                return view.m_listSampleDataSeries.IndexOf(m_triggerSeries as SampleDataSeries);
             }
             return -1;
         }
