@@ -490,9 +490,10 @@ namespace ElvaRo.WinForms.Charting
 			get{ return m_listSteps; }
 			set
 			{
-				// Any previously held steps are disposed and cleared first, so a list that is
-				// assigned must not be the one already held.
-				ResetToDefaultSteps();
+				// Any previously held steps are disposed and cleared first, unless the list
+				// assigned is the one already held.
+				if( !object.ReferenceEquals( value, m_listSteps ) )
+					ResetToDefaultSteps();
 
 				m_listSteps = value;
 
