@@ -1384,8 +1384,8 @@ namespace ElvaRo.WinForms.Charting.Views
             nvjhu = 20;
             nvjhv = 20;
             nvjht = 3;
-            // The checkbox size base goes back to 15 after load, whatever value was saved.
-            m_iLegendBoxCheckBoxSizeBase = 15;
+            // The working checkbox size is taken from the saved base size.
+            nvjij = m_iLegendBoxCheckBoxSizeBase;
             // The rendered rectangle is cleared. Hit tests use an empty rectangle until the next
             // layout.
             nvjhs = default(ElvaRo.RenderingDefinitions.RectangleRD);

@@ -1516,8 +1516,8 @@ internal void SetRenderedRect(int x, int y, int width, int height) {
 
   /// <summary>
   /// Transient fields are rebuilt after deserialization: fonts from their serialized references,
-  /// render colors from the UI colors, and sizes from their defaults. The base checkbox size is
-  /// reset to 15, so a saved custom size is not restored.
+  /// render colors from the UI colors, and sizes from their defaults. The working checkbox size
+  /// is taken from the saved base size.
   /// </summary>
   [System.Runtime.Serialization.OnDeserialized]
 private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingContext context) {
@@ -1530,7 +1530,7 @@ private void OnLegendBoxDeserialized(System.Runtime.Serialization.StreamingConte
 	m_iIconWidth= 20;
   m_iIconHeight= 20;
 	m_iCheckBoxBorderWidth= 3;
-	m_iLegendBoxCheckBoxSizeBase = 15;
+	m_iCheckBoxSize = m_iLegendBoxCheckBoxSizeBase;
   m_rectLegendBox= new RectangleRD();
 
   m_colorHighlightSeriesTitle= m_colorHighlightSeriesTitleUI.ToColorRD();

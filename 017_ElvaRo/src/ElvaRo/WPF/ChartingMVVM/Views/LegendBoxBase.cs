@@ -1480,7 +1480,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views
             mtxfz = 20;
             mtxga = 20;
             mtxfy = 3;
-            m_iLegendBoxCheckBoxSizeBase = 15;
+            mtxgo = m_iLegendBoxCheckBoxSizeBase;
             mtxfx = default(RectangleRD);
 
             // Render colours are rebuilt from the serialized WPF colours, the reverse of the step
