@@ -289,7 +289,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 Vector3 screenCoord;
 
                 //Break Lines feature
-                if (useDataBreaking && dataBreakingValue > xx)
+                if (useDataBreaking && (xx == dataBreakingValue || yy == dataBreakingValue || zz == dataBreakingValue))
                 {
                     screenCoord = Vector3.TransformCoordinate(new Vector3(float.NaN, float.NaN, float.NaN), wvMatrix);
                 }
