@@ -1051,7 +1051,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                             {
                                 // The primary and secondary axes of the same dimension move
                                 // together. Either may be null, and MoveAxisViewOnMouseWheel
-                                // dereferences its axis without a null check.
+                                // skips a null axis.
                                 this.MoveAxisViewOnMouseWheel(Scroll_Forward, m_XAxisPrimary3D);
                                 this.MoveAxisViewOnMouseWheel(Scroll_Forward, m_XAxisSecondary3D);
                             }
@@ -1159,7 +1159,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
         /// <param name="selectedAxis">The axis to scroll.</param>
         private void MoveAxisViewOnMouseWheel(bool flag, Axis3DBase selectedAxis)
         {
-            if (selectedAxis.m_bUserInteraction && selectedAxis.m_bAllowMouseScrolling)
+            if (selectedAxis != null && selectedAxis.m_bUserInteraction && selectedAxis.m_bAllowMouseScrolling)
             {
                 // Forward scrolling moves the view toward lower values. Each step shifts the
                 // window by 1% of its span and keeps the span the same. For example, with range
