@@ -55,8 +55,8 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 double valueAtCoordinate = axis.CoordToValue(coordinate, axisLength);
                 if (axis.m_bReversed)
                 {
-                    newMinimum = valueAtCoordinate + newRange * (1.0 - relativePosition);
-                    newMaximum = valueAtCoordinate - newRange * relativePosition;
+                    newMaximum = valueAtCoordinate + newRange * (1.0 - relativePosition);
+                    newMinimum = valueAtCoordinate - newRange * relativePosition;
                 }
                 else
                 {
