@@ -31,7 +31,7 @@ namespace ElvaRo.WinForms.Charting.Views.View3D
                 new Vector3(-1, 0, 0));
 
             double cos = ElvaRo.WinForms.Charting.Utils.VectorMath.dot(-this.m_rayMouse.Direction, planeLeft.Normal);
-            if ((Math.PI * 0.5) < cos)
+            if (cos < 0)
             {
                 // Switches to the right wall at x = +width/2, facing +X.
                 planeLeft = new Plane(
