@@ -112,17 +112,16 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         }
 
         /// <summary>
-        /// After deserialization all four colours and the power are reset to the Init defaults, so
-        /// saved material values are not restored; the struct is filled in again either way.
+        /// After deserialization the struct is filled in again from the restored colours and power;
+        /// diffuse is set back to white as in Init.
         /// </summary>
         [OnDeserialized]
         protected void OnDeserialized(StreamingContext context)
         {
             m_materialStruct.m_diffuseColor = ColorRD.White;
-            m_materialStruct.m_ambientColor = m_ambientColor = ColorRD.Black;
-            m_materialStruct.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            m_materialStruct.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5;
+            m_materialStruct.m_ambientColor = m_ambientColor;
+            m_materialStruct.m_emissiveColor = m_emissiveColor;
+            m_materialStruct.m_specularColor = m_specularColor;
             m_materialStruct.m_power = (float)m_power;
         }
 

@@ -161,13 +161,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPie3D
         {
             // Init the diffuse
             mt_rcpie3d.m_diffuseColor = ColorRD.White;
-            // mt_rcpie3d is not serialized, so it is rebuilt here. Every material value, including
-            // any serialized colour or power, is set back to the defaults used in
-            // Init_ChartPie3DMaterial.
-            mt_rcpie3d.m_ambientColor = m_ambientColor = ColorRD.Black;
-            mt_rcpie3d.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            mt_rcpie3d.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5f;
+            // mt_rcpie3d is not serialized, so it is rebuilt here from the restored colours and
+            // power.
+            mt_rcpie3d.m_ambientColor = m_ambientColor;
+            mt_rcpie3d.m_emissiveColor = m_emissiveColor;
+            mt_rcpie3d.m_specularColor = m_specularColor;
             mt_rcpie3d.m_fSpecularPower = (float)m_power;
         }
 

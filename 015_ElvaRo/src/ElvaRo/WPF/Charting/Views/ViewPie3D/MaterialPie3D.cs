@@ -93,14 +93,12 @@ namespace ElvaRo.WPF.Charting.Views.ViewPie3D
         [OnDeserialized]
         private void OnDeserializedMethod(StreamingContext context)
         {
-            // m_materialRD is NonSerialized, so it must be rebuilt after load. This method writes
-            // the defaults into both the fields and the mirror, so deserialized colour and power
-            // values are replaced.
+            // m_materialRD is NonSerialized, so it must be rebuilt after load from the restored
+            // colour and power fields.
             m_materialRD.m_diffuseColor = ColorRD.White;
-            m_materialRD.m_ambientColor = m_ambientColor = ColorRD.Black;
-            m_materialRD.m_emissiveColor = m_emissiveColor = ColorRD.Black;
-            m_materialRD.m_specularColor = m_specularColor = ColorRD.LightGray;
-            m_power = 5;
+            m_materialRD.m_ambientColor = m_ambientColor;
+            m_materialRD.m_emissiveColor = m_emissiveColor;
+            m_materialRD.m_specularColor = m_specularColor;
             m_materialRD.m_fSpecularPower = (float)m_power;
         }
 
