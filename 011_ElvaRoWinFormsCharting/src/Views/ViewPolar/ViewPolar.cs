@@ -1408,14 +1408,17 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
             {
                 // The old axes are disposed and their list is emptied, so any outside reference to
                 // the old list is left empty.
-                foreach (AxisPolar axis in m_listAxesPolar)
+                if (value != this.m_listAxesPolar)
                 {
-                    if (axis != null)
+                    foreach (AxisPolar axis in m_listAxesPolar)
                     {
-                        axis.Dispose();
+                        if (axis != null)
+                        {
+                            axis.Dispose();
+                        }
                     }
+                    this.m_listAxesPolar.Clear();
                 }
-                this.m_listAxesPolar.Clear();
                 this.m_listAxesPolar = value;
                 if (this.m_listAxesPolar != null)
                 {
@@ -1429,6 +1432,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         axis.HandleChildChanged(this);
                     }
+                    SetAxisAngularExtents();
                 }
                 else
                 {

@@ -50,6 +50,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewPolar
 
                     foreach (ElvaRo.WPF.ChartingMVVM.Axes.AxisPolar axisPolar in newValue)
                         axisPolar.SetSubNodeOwners(view);
+                    view.PolarAxisAutoPlacement();
                 }
 
                 // Axis geometry depends on the axis set, so cached axis and sector draw data is

@@ -1493,6 +1493,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewPolar
                     {
                         axisPolar.SetSubNodeOwners(view);
                     }
+                    view.CalculateAxisStartAngles();
                 }
 
                 view.FreeAxesDrawData();

@@ -1084,6 +1084,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewPolar
                     {
                         pa.ChangeParentChartNode(this);
                     }
+                    SetAxisPlacements();
                 }
                 else if (isDeserializing)
                 {

@@ -1321,15 +1321,17 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
       }
       set
       {
-        // The old axes are disposed and the list is cleared before the new list is taken. If the
-        // caller passes the same list instance back, it ends up empty and gets one fresh default
-        // axis.
-        foreach (AxisPolar _axis in m_listAxesPolar)
+        // The old axes are disposed and the list is cleared before the new list is taken, unless
+        // the caller passes the same list instance back.
+        if (value != m_listAxesPolar)
         {
-          if (_axis != null)
-            _axis.Dispose();
+          foreach (AxisPolar _axis in m_listAxesPolar)
+          {
+            if (_axis != null)
+              _axis.Dispose();
+          }
+          m_listAxesPolar.Clear();
         }
-        m_listAxesPolar.Clear();
         m_listAxesPolar = value;
         if (m_listAxesPolar != null)
         {
@@ -1340,6 +1342,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewPolar
 
           foreach (AxisPolar axis in m_listAxesPolar)
             axis.SetNewParent(this);
+          UpdateAxesPlacements();
         }
         else
         {
