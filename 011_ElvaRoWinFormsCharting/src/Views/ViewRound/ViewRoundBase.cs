@@ -690,11 +690,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 		/// <returns>True if the center was applied.</returns>
 		protected virtual bool SetZoomCenter (PointUnitCircle newCenter, bool emitEvents = true)
 		{
-			PointUnitCircle oldCenter = m_pucZoomCenter;
+			PointUnitCircle oldCenter = CopyCenter (m_pucZoomCenter);
 
 			// The check is on reference identity only. An equal but separate point still fires the
 			// events and is copied in through SetValues.
-			if (ReferenceEquals (oldCenter, newCenter))
+			if (ReferenceEquals (m_pucZoomCenter, newCenter))
 			{
 				return false;
 			}
@@ -1036,8 +1036,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			double magn = m_fPixelsPerUnit;
 			// This is the counterpart of CoordsToUCValue: it scales by pixels per unit, adds the
 			// current center, and divides by the DPI scale only when the result should be in DIPs.
-			coords.X = (float)(coords.X * magn / (useDip ? m_owner.DpiScaleX : 1) + oCurrCenter.X);
-			coords.Y = (float)(-coords.Y * magn / (useDip ? m_owner.DpiScaleY : 1) + oCurrCenter.Y);
+			coords.X = (float)((coords.X * magn + oCurrCenter.X) / (useDip ? m_owner.DpiScaleX : 1));
+			coords.Y = (float)((-coords.Y * magn + oCurrCenter.Y) / (useDip ? m_owner.DpiScaleY : 1));
 		}
 
 		internal void UCValueToCoordInternal (ref PointFloatRD point, bool useDip = true)
@@ -1045,8 +1045,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			PointFloatRD base_p = CurrentCenter;
 			double dOffset = m_fPixelsPerUnit;
 
-			point.X = (float)(point.X * dOffset / (useDip ? m_owner.DpiScaleX : 1) + base_p.X);
-			point.Y = (float)(-point.Y * dOffset / (useDip ? m_owner.DpiScaleY : 1) + base_p.Y);
+			point.X = (float)((point.X * dOffset + base_p.X) / (useDip ? m_owner.DpiScaleX : 1));
+			point.Y = (float)((-point.Y * dOffset + base_p.Y) / (useDip ? m_owner.DpiScaleY : 1));
 		}
 
 		/// <summary>
@@ -1429,7 +1429,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				{
 					if (m_viewSetCache[i].Source is TitleBase)
 					{
-						TitleBase o = (m_viewSetCache[i].Target as TitleBase);
+						TitleBase o = (m_viewSetCache[i].Source as TitleBase);
 
 						if (HandleDeviceButtonDownAction (eventArguments, bIsOutsideGraphArea, o))
 						{
@@ -2883,7 +2883,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 						{
 							bool popStack = true;
 							ZoomState state = m_stackZoomStates.Pop ();
-							if (ReferenceEquals (state.m_pucActualCenter, m_pucZoomCenter) && state.m_dZoomScale == m_dZoomScale)
+							if (state.m_pucActualCenter.X == m_pucZoomCenter.X && state.m_pucActualCenter.Y == m_pucZoomCenter.Y && state.m_dZoomScale == m_dZoomScale)
 							{
 								// if we haven't zoomed in and out. do it again
 								if (m_stackZoomStates.Count > 0)
@@ -2958,7 +2958,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				if (addPreviousCenterAndZoomToStack)
 				{
 					// Save center and zoom scale states.
-					m_stackZoomStates.Push (new ZoomState () { m_pucActualCenter = m_pucZoomCenter, m_dZoomScale = (float)m_dZoomScale });
+					m_stackZoomStates.Push (new ZoomState () { m_pucActualCenter = CopyCenter (m_pucZoomCenter), m_dZoomScale = (float)m_dZoomScale });
 				}
 			}
 		}
@@ -3113,7 +3113,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				{
 					Cancel = false,
 					NewValue = NewCenter,
-					OldValue = CoordsToUCValue (InternalExtensions.ToChartPoint (CurrentCenter), false)
+					OldValue = CopyCenter (m_pucZoomCenter)
 				};
 
 				this.BeforePanning (this, eventArgs);
@@ -3134,7 +3134,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 				PannedRoundEventArgs eventArgs = new PannedRoundEventArgs ()
 				{
 					CancelRendering = false,
-					NewValue = CoordsToUCValue (InternalExtensions.ToChartPoint (CurrentCenter), false),
+					NewValue = CopyCenter (m_pucZoomCenter),
 					OldValue = OldCenter
 				};
 
@@ -3247,6 +3247,13 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
 			}
 		}
 
+
+		private static PointUnitCircle CopyCenter (PointUnitCircle source)
+		{
+			PointUnitCircle copy = new PointUnitCircle (0, 0, null);
+			copy.SetValues (source);
+			return copy;
+		}
 
 		private struct ZoomState
 		{

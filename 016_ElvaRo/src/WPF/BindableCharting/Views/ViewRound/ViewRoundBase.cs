@@ -845,8 +845,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 
 			// tässä oletetaan että x suuntaisten arvojen jakamisessa voidaan käyttää vain x skaalakerrointa
 			// ja y suuntaisten vain y skaalakerrointa
-			coords.X = (float)(coords.X * radius / (useDip ? m_chart.m_fDPIXCoeff : 1.0) + centerPF.X);
-			coords.Y = (float)(-coords.Y * radius / (useDip ? m_chart.m_fDPIYCoeff : 1.0) + centerPF.Y);
+			coords.X = (float)((coords.X * radius + centerPF.X) / (useDip ? m_chart.m_fDPIXCoeff : 1.0));
+			coords.Y = (float)((-coords.Y * radius + centerPF.Y) / (useDip ? m_chart.m_fDPIYCoeff : 1.0));
 		}
 		internal void UCValueToCoord(ref ElvaRo.RenderingDefinitions.PointFloat coords, bool useDip = true) {
 			ElvaRo.RenderingDefinitions.PointFloat centerPF = DrawingCenter;
@@ -854,8 +854,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewRound {
 
 			// tässä oletetaan että x suuntaisten arvojen jakamisessa voidaan käyttää vain x skaalakerrointa
 			// ja y suuntaisten vain y skaalakerrointa
-			coords.X = (float)(coords.X * radius / (useDip ? m_chart.m_fDPIXCoeff : 1.0) + centerPF.X);
-			coords.Y = (float)(-coords.Y * radius / (useDip ? m_chart.m_fDPIYCoeff : 1.0) + centerPF.Y);
+			coords.X = (float)((coords.X * radius + centerPF.X) / (useDip ? m_chart.m_fDPIXCoeff : 1.0));
+			coords.Y = (float)((-coords.Y * radius + centerPF.Y) / (useDip ? m_chart.m_fDPIYCoeff : 1.0));
 		}
 
 		/// <summary>

@@ -1214,17 +1214,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewRound
         {
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            // Inverse of CoordsToUCValue. The DIP factor divides here to return device pixels.
-            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.m_fDPIXCoeff : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.m_fDPIYCoeff : 1.0) + t1.Y);
+            // Inverse of CoordsToUCValue: the device-pixel position is divided by the DIP factor
+            // when the result should be in DIPs.
+            coords.X = (float)((coords.X * t2 + t1.X) / (useDip ? m_Chart.m_fDPIXCoeff : 1.0));
+            coords.Y = (float)((-coords.Y * t2 + t1.Y) / (useDip ? m_Chart.m_fDPIYCoeff : 1.0));
         }
 
         internal void UCValueToCoordInternal(ref RDPointFloat coords, bool useDip = true)
         {
             RDPointFloat t1 = CenterPoint;
             double t2 = m_fScreenToUnitCircle;
-            coords.X = (float)(coords.X * t2 / (useDip ? m_Chart.m_fDPIXCoeff : 1.0) + t1.X);
-            coords.Y = (float)(-coords.Y * t2 / (useDip ? m_Chart.m_fDPIYCoeff : 1.0) + t1.Y);
+            coords.X = (float)((coords.X * t2 + t1.X) / (useDip ? m_Chart.m_fDPIXCoeff : 1.0));
+            coords.Y = (float)((-coords.Y * t2 + t1.Y) / (useDip ? m_Chart.m_fDPIYCoeff : 1.0));
         }
 
 		/// <summary>

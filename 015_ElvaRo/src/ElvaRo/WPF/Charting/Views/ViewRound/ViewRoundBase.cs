@@ -856,24 +856,24 @@ namespace ElvaRo.WPF.Charting.Views.ViewRound
 		}
 
 		/// <summary>
-		/// This is the inverse of CoordsToUCValue: scale by mtyiw, divide by the DIP factors, then
-		/// add the center. Unlike the forward conversion it does not check for a chart, so it needs
+		/// This is the inverse of CoordsToUCValue: scale by mtyiw, add the center, then divide by
+		/// the DIP factors. Unlike the forward conversion it does not check for a chart, so it needs
 		/// one to be attached.
 		/// </summary>
 		public void UCValueToCoord(ref PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
+			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
+			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_Chart.rbjaj : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_Chart.rbjak : (double)1) + (double)center.Y);
+			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_Chart.rbjaj : (double)1));
+			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_Chart.rbjak : (double)1));
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)

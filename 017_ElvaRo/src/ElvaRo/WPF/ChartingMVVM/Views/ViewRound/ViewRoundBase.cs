@@ -874,16 +874,16 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewRound
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.amxbu : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) + (double)center.Y);
+			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_chart.amxbu : (double)1));
+			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1));
 		}
 
 		internal void UCValueToCoord(ref RD_DX::PointFloat coords, bool useDip=true)
 		{
 			RD_DX::PointFloat center=this.DrawingCenter;
 			double num=(double)this.mtyiw;
-			coords.X=(float)((double)coords.X * num / (useDip ? this.m_chart.amxbu : (double)1) + (double)center.X);
-			coords.Y=(float)(-(double)coords.Y * num / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1) + (double)center.Y);
+			coords.X=(float)(((double)coords.X * num + (double)center.X) / (useDip ? this.m_chart.amxbu : (double)1));
+			coords.Y=(float)((-(double)coords.Y * num + (double)center.Y) / (useDip ? this.m_chart.m_fDPIYCoeff : (double)1));
 		}
 
 		public PointFloat UCValueToCoord(PointFloat ucValue, bool useDip=true)
