@@ -472,16 +472,18 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             get { return m_listSmithLineSeries; }
             set
             {
-                // Setting the list disposes every old series, so a series moved from the old list
-                // into the new one is disposed as well.
+                // Setting the list disposes every old series that is not also in the new list.
                 foreach(SeriesBaseRound ser in m_listSmithLineSeries)
                 {
-                    if(ser != null)
+                    if(ser != null && (value == null || !value.Contains(ser as PointLineSeriesSmith)))
                     {
                         ser.Dispose();
                     }
                 }
-                m_listSmithLineSeries.Clear();
+                if(value != m_listSmithLineSeries)
+                {
+                    m_listSmithLineSeries.Clear();
+                }
                 m_listSmithLineSeries = value;
                 if(m_listSmithLineSeries != null)
                 {
@@ -515,7 +517,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             get { return m_listEventMarkers; }
             set
             {
-                if(m_listEventMarkers != null)
+                if(m_listEventMarkers != null && m_listEventMarkers != value)
                 {
                     // The old markers are disposed, as the view owns them.
                     m_listEventMarkers.DisposeAllAndClear();
@@ -551,7 +553,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             get { return m_listAnnotations; }
             set
             {
-                if(m_listAnnotations != null)
+                if(m_listAnnotations != null && m_listAnnotations != value)
                 {
                     m_listAnnotations.DisposeAllAndClear();
                 }

@@ -465,18 +465,21 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
         public PointLineSeriesSmithList PointLineSeries
         {
             get { return m_listSmithLineSeries; }
-            // Old series are disposed before the list is replaced; assigning the same list
-            // instance would dispose its own items, then clear it.
+            // Old series that are not also in the new list are disposed before the list is
+            // replaced; the same list instance assigned again is kept.
             set
             {
                 foreach (SeriesBaseRound item in m_listSmithLineSeries)
                 {
-                    if (item != null)
+                    if (item != null && (value == null || !value.Contains(item as PointLineSeriesSmith)))
                     {
                         item.Dispose();
                     }
                 }
-                m_listSmithLineSeries.Clear();
+                if (value != m_listSmithLineSeries)
+                {
+                    m_listSmithLineSeries.Clear();
+                }
 
                 m_listSmithLineSeries = value;
                 if (m_listSmithLineSeries != null)
@@ -514,9 +517,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
 
             set
             {
-                // Existing markers are disposed even when the same list is assigned again, so
-                // assign a new list.
-                if (m_listEventMarkers != null) m_listEventMarkers.DisposeAllAndClear();
+                // Existing markers are disposed unless the same list is assigned again.
+                if (m_listEventMarkers != null && m_listEventMarkers != value) m_listEventMarkers.DisposeAllAndClear();
 
                 m_listEventMarkers = value;
                 if (m_listEventMarkers != null)
@@ -548,9 +550,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewSmith
             get { return m_listAnnotations; }
             set
             {
-                // The old annotations are disposed first, so the same list assigned again ends up
-                // empty.
-                if (m_listAnnotations != null) m_listAnnotations.DisposeAllAndClear();
+                // The old annotations are disposed first, unless the same list is assigned again.
+                if (m_listAnnotations != null && m_listAnnotations != value) m_listAnnotations.DisposeAllAndClear();
                 m_listAnnotations = value;
                 if (m_listAnnotations != null)
                 {
