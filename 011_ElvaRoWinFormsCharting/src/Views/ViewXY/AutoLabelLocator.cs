@@ -86,6 +86,8 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 			m_seriesTitleLocations = new List<SeriesTitleLocation>(50);
 			m_listNonMovableItems = new List<RenderProperty>(0);
 			m_series2geometries = new Dictionary<SeriesBaseXY, PointFloat[]>(20);
+			m_iCountListItems = 0;
+			m_iCountNonMovableItems = 0;
 		}
 
 
@@ -879,7 +881,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 				AxisY yAxis = stl.m_yAxis;
 				AxisX xAxis = stl.m_xAxis;
 				if (yAxis == null || xAxis == null)
+				{
 					stl.UpdateAxes();
+					yAxis = stl.m_yAxis;
+					xAxis = stl.m_xAxis;
+				}
 
 				if (yAxis == null || xAxis == null)
 					return;
@@ -2734,9 +2740,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     if (maxi == -1) { break; }
                     tmpArray[k] = candidatesArray[maxi];
                     tmpValueArray[k] = candidatesValueArray[maxi];
-                    // Once k reaches 1, only the final slot is left. The last candidate is read
-                    // through startIndex, so the ring does not need unlinking any more.
-                    if (1 < k)
+                    // The chosen candidate is unlinked on every pass, also when k reaches 1, so
+                    // the last candidate left is the only linked node, read through startIndex.
+                    if (0 < k)
                     {
                         int l = next[maxi];
                         int u = prev[maxi];

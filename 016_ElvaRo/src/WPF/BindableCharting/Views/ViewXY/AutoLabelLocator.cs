@@ -101,6 +101,8 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 			m_listItems = new List<AutoLabelItem>(50);
 			m_listNonMovableItems = new List<BatchTextDrawItem>(0);
 			m_dictionarySeriesPoints = new Dictionary<SeriesBaseXY, PointFloat[]>(20);
+			m_iCountListItems = 0;
+			m_iCountNonMovableItems = 0;
 		}
 
 		/// <summary>
@@ -540,9 +542,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 								{
 									aPoints[nCurr] = aPointsOrig[nlastBest];
 									aPointsAsValues[nCurr] = aPointsAsValuesOrig[nlastBest];
-									// On the final pass the chosen candidate is not unlinked,
-									// because the ring is no longer walked after this.
-									if (1 < nCurr)
+									// The chosen candidate is unlinked on every pass, also the
+									// final one, so slot 0 gets the one candidate left linked.
+									if (0 < nCurr)
 									{
 										int iNN = aNext[nlastBest];
 										int iPP = aPrev[nlastBest];
@@ -910,7 +912,11 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
 					var ay = item.m_axisY;
 					var ax = item.m_axisX;
 					if (ay == null || ax == null)
+					{
 						item.SetAxes();
+						ay = item.m_axisY;
+						ax = item.m_axisX;
+					}
 
 					AxisY iYAxis = ay;
 					AxisX iXAxis = ax;
