@@ -99,9 +99,12 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
       }
       set
       {
+        // Clamped to 1...int.MaxValue, the range the timer accepts, so the cast stays positive.
+        if( value < 1 )
+          value = 1;
+        if( value > int.MaxValue )
+          value = int.MaxValue;
         m_uiUpdateIntervalMs = value;
-        // A zero interval is passed to the timer unchanged, and values above int.MaxValue wrap
-        // negative in this cast.
         m_tmrUpdate.Interval = (int)m_uiUpdateIntervalMs;
       }
     }

@@ -181,7 +181,12 @@ public class AutoYFit: ChartNode
 		}
 		set
 		{
-			// Changing the interval takes effect on a running timer right away.
+			// Changing the interval takes effect on a running timer right away. It is clamped to
+			// 1...int.MaxValue, the range the timer accepts, so the cast stays positive.
+			if (value < 1)
+				value = 1;
+			if (value > int.MaxValue)
+				value = int.MaxValue;
 			a_pTimerAutoYFit.Interval = (int)value;
 			m_uiUpdateIntervalMs = value;
 		}
