@@ -183,7 +183,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     foreach (PointLineSeriesBase currentSeries in seriesList)
                     {
                         // Series on another x-axis are skipped and the result is marked
-                        // InvalidXAxis. However, the method then returns Ok once rendering
+                        // InvalidXAxis. That result is returned once rendering
                         // finishes.
                         if (currentSeries.m_xAxis == m_xAxis)
                         {
@@ -203,7 +203,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                     m_ownerView.m_owner.RenderSeriesToPersistentLayer(seriesListTemp, m_xAxis);
                     m_ownerView.m_owner.EndPersistentLayerRendering(this);
                     Refresh();
-                    return PersistentRenderingResult.Ok;
+                    return result;
                 }
                 result = PersistentRenderingResult.InvalidOwnerView;
                 return result;

@@ -236,7 +236,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     m_ownerView.m_chart.PersistentLayerUpdateEnd(this);
                     UpdateView();
 
-                    return PersistentRenderingResult.Ok;
+                    return result;
                 }
                 else
                 {
