@@ -967,7 +967,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 // Only a different instance is disposed. Assigning the map already held keeps it
                 // alive. The old map is disposed before the new value is stored, so any other
                 // holder of the old map is left with a disposed object.
-                if(m_map != value)
+                if(m_map != value && m_map != null)
                 {
                     m_map.Dispose();
                 }

@@ -685,7 +685,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
             // the same map again keeps it alive and passes it this view again.
             get { return m_map; }
             set {
-                if (m_map != value) {
+                if (m_map != value && m_map != null) {
                     m_map.Dispose();
                 }
                 m_map = value;
