@@ -416,9 +416,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             axis.ProcessDeviceButtonAction(eventArguments, eventType, UserInteractiveActionType.Edit, true, bAllObjectsIdle, false);
                             if (axis.m_dragDropState == AxisXYBase.DragDropState.Dropped && axis.m_bAllowSeriesDragDrop)
                             {
-                                // i indexes the combined Y-then-X list, so a drop on an X axis
-                                // passes an index past the Y axes to AssignYAxisIndex.
-                                if (nvjkz.m_iAssignYAxisIndex != i)
+                                // i indexes the combined Y-then-X list, so only a drop on a Y axis
+                                // reassigns the series' Y axis.
+                                if (i < iYCount && nvjkz.m_iAssignYAxisIndex != i)
                                 {
                                     nvjkz.AssignYAxisIndex = i;
 

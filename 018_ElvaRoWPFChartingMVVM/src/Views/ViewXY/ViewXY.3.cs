@@ -530,7 +530,7 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                                 // reassigned and the Y scales are widened only when the index
                                 // changes. The chart manager below is told about the drop even
                                 // when the index stays the same.
-                                if (m_seriesDragged.m_iAssignYAxisIndex != i)
+                                if (i < m_listYAxes.Count && m_seriesDragged.m_iAssignYAxisIndex != i)
                                 {
                                     m_seriesDragged.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData();

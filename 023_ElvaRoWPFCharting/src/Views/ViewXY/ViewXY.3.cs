@@ -295,7 +295,7 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY {
 								// FreeAllLegendBoxIconData and the OnPropertyChanged notification run only when the target index
 								// differs; the manager call and the reset below run even when it
 								// is unchanged.
-								if(m_seriesDragged.m_iAssignYAxisIndex != i) {
+								if(i < m_listYAxes.Count && m_seriesDragged.m_iAssignYAxisIndex != i) {
 									m_seriesDragged.AssignYAxisIndex = i;
 									FreeAllLegendBoxIconData();
 									m_seriesDragged.m_interactionState = UserInteractiveObject.InteractionState.Idle;

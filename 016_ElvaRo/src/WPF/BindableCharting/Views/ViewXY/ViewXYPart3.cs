@@ -546,7 +546,7 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                                 // The series is reassigned and change notifications are raised
                                 // only when it actually moves to a different axis. Dropping on its
                                 // own axis still finishes the drag.
-                                if (m_seriesDragged.m_iAssignYAxisIndex != i)
+                                if (i < m_listYAxes.Count && m_seriesDragged.m_iAssignYAxisIndex != i)
                                 {
                                     m_seriesDragged.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData(); // Refresh needed. Otherwise line icon doesn't update.

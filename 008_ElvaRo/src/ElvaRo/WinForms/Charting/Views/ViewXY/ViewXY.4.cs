@@ -314,7 +314,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                             if (axis.m_eOverlapState == AxisXYBase.OverlapState.RectLine && axis.m_bAllowSeriesDragDrop)
                             {
                                 // assign the y axis
-                                if (natqa.m_iAssignYAxisIndex != i)
+                                if (i < m_listYAxes.Count && natqa.m_iAssignYAxisIndex != i)
                                 {
                                     natqa.AssignYAxisIndex = i;
                                     FreeAllLegendBoxIconData();
