@@ -870,11 +870,11 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 
                 // Hits other than the primary series are returned to idle, except the series named
                 // overedSeries. Only one series shows hover at a time.
-                foreach (var overSeries in overKulu)
+                foreach (var kuluSeries in overKulu)
                 {
-                    if (!ReferenceEquals(overSeries, overedSeries))
+                    if (!ReferenceEquals(kuluSeries, overedSeries))
                     {
-                        ViewBase.SetInteractiveObjectToIdle(overSeries);
+                        ViewBase.SetInteractiveObjectToIdle(kuluSeries);
                     }                        
                 }
 
