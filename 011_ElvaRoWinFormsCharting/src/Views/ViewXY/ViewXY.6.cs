@@ -79,11 +79,10 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY {
 					AxisX xAxisForReference = nvjln.ZoomReference_AxisX;
 					float zoomOriginCoordinate = xAxisForReference.ValueToCoordinate(xAxisForReference.m_dZoomOrigin, false, null);
 					// The sign becomes negative-minus-X when the start and end points lie on
-					// different sides of the zoom origin coordinate. ZoomReference_End still holds
-					// the value from the previous call here, because it is only updated further
-					// down.
+					// different sides of the zoom origin coordinate. The stop point of this call is
+					// used, because ZoomReference_End is only updated further down.
 					bool leftDiff = nvjln.ZoomReference_Start.X < zoomOriginCoordinate;
-					bool rightDiff = nvjln.ZoomReference_End.X < zoomOriginCoordinate;
+					bool rightDiff = stopX < zoomOriginCoordinate;
 					nvjln.RectangleZoom_Sign = (leftDiff != rightDiff) ? RectangleZoomSign.NegativeMinusX : RectangleZoomSign.NegativeMinusY;
 				}
 			} else if (rectangleZoomMode == RectangleZoomMode.Vertical) {

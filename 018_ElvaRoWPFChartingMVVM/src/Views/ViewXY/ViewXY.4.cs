@@ -88,11 +88,10 @@ namespace ElvaRo.WPF.ChartingMVVM.Views.ViewXY
                     AxisX xAxis1 = analn.amysn;
                     float zeroCoord = xAxis1.mtyav(xAxis1.m_dZoomOrigin, false); // relative to the graph
                     bool bDownIsBeforeOrigin = analn.anaru.X < zeroCoord;
-                    // m_ZoomMouseUpLocation is overwritten with stopX further down, so here it
-                    // still holds the stop point from the previous call. The rectangle is marked
-                    // right only when that point and the mouse-down point lie on opposite sides of
-                    // the X zoom origin's coordinate.
-                    bool bUpIsBeforeOrigin = analn.anarv.X < zeroCoord;
+                    // m_ZoomMouseUpLocation is overwritten with stopX only further down, so stopX
+                    // itself is tested. The rectangle is marked right only when it and the
+                    // mouse-down point lie on opposite sides of the X zoom origin's coordinate.
+                    bool bUpIsBeforeOrigin = stopX < zeroCoord;
                     analn.anarx = bDownIsBeforeOrigin != bUpIsBeforeOrigin ? luxvq.anarr : luxvq.anarq;
                 }
             }

@@ -77,10 +77,9 @@ namespace ElvaRo.WPF.Charting.Views.ViewXY
                     AxisX originXAxis = m_zoomingInfo.XAxis;
                     float originCoord = originXAxis.ValueToCoordPx(originXAxis.m_dZoomOrigin, false, null);
                     bool startBeforeOrigin = m_zoomingInfo.ZoomStart.X < originCoord;
-                    // m_zoomingInfo.ZoomCurrent still holds the point stored on the previous call at this step.
-                    // It is set to the current point only after the state is chosen, so this side
-                    // test uses the previous current point.
-                    bool endBeforeOrigin = m_zoomingInfo.ZoomCurrent.X < originCoord;
+                    // m_zoomingInfo.ZoomCurrent is set to the current point only after the state is
+                    // chosen, so the current point itself is tested here.
+                    bool endBeforeOrigin = currentX < originCoord;
                     if (startBeforeOrigin != endBeforeOrigin)
                     {
 						m_zoomingInfo.ZoomState=ZoomState.ZoomingIn;

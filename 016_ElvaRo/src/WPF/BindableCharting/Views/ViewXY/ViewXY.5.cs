@@ -87,9 +87,9 @@ namespace ElvaRo.WPF.BindableCharting.Views.ViewXY
                     AxisX xAxis = m_zoomingInfo.XAxis;
                     float graphZeroX = xAxis.ValueToCoordNonDPI(xAxis.m_dZoomOrigin, false);
                     bool initialAtLeft = m_zoomingInfo.ZoomStart.X < graphZeroX;
-                    // ZoomCurrent still holds the previous call's pointer here, because it is only
-                    // updated further down. The direction therefore lags one move behind.
-                    bool currentAtLeft = m_zoomingInfo.ZoomCurrent.X < graphZeroX;
+                    // ZoomCurrent is only updated further down, so the current pointer itself is
+                    // compared with the origin.
+                    bool currentAtLeft = currentX < graphZeroX;
                     // The enum is built from an int: crossing the zoom origin gives 2, staying on
                     // the same side gives 1. This relies on the numeric values of ZoomState.
                     m_zoomingInfo.ZoomState = (ZoomState)(Convert.ToInt32(initialAtLeft != currentAtLeft) + 1);

@@ -71,10 +71,9 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
 					AxisX axisX = m_zoomingInfo.XAxis;
 					float num5 = axisX.xqrne(axisX.m_dZoomOrigin);
 					bool flag = m_zoomingInfo.StartPoint.X < num5;
-					// wkgmy still holds the point from the previous call here; it is overwritten
-					// with the current point only further down, so this compares the last
-					// position, not currentX, with the origin.
-					bool flag2 = m_zoomingInfo.EndPoint.X < num5;
+					// EndPoint is overwritten with the current point only further down, so the
+					// current point itself is compared with the origin.
+					bool flag2 = currentX < num5;
 					m_zoomingInfo.Operation = ((flag ^ flag2) ? ZoomState.ZoomingOut : ZoomState.ZoomingIn);
 				}
 			}
