@@ -545,7 +545,7 @@ namespace ElvaRo.WinForms.Charting.Views.ViewXY
                 if (xAxisMax - xAxisMin != 0)
                     xScaleCoeff = (double)(m_graphSegmentInfo.m_width - 1 - m_iMarginLeft - m_iMarginRight) / (double)(xAxisMax - xAxisMin);
                 if (yAxis.m_dMaximum - yAxis.m_dMinimum != 0)
-                    yScaleCoeff = (double)(graphBottom - 1) / (double)(yAxis.m_dMinimum - yAxis.m_dMaximum);
+                    yScaleCoeff = (double)(graphBottom - 1) / (double)(yAxis.m_dMaximum - yAxis.m_dMinimum);
                 float xStart = m_iMarginLeft;
                 float xEndVal = m_graphSegmentInfo.m_width - m_iMarginRight;
 
