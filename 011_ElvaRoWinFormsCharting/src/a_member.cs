@@ -388,6 +388,9 @@ namespace ElvaRo.WinForms.Charting
         {
             m_imageTintColorUI = color;
             m_imageColorRd = ColorTools.ToColorRD(m_imageTintColorUI);
+            if (this.m_chart != null)
+                if (0 <= m_imageColorHandle)
+                    ColorTools.FreeIlluminationCache(m_chart, ref m_imageColorHandle);
         }
         private void SetImageAlpha(int alpha)
         {
@@ -436,10 +439,10 @@ namespace ElvaRo.WinForms.Charting
             clone.m_iImageAlpha = src.m_iImageAlpha;
             if (cloneImage)
             {
-                // When cloneImage is true, the clone shares the source's image and cache handle.
-                // Both objects then refer to the same cache.
+                // When cloneImage is true, the clone shares the source's image but builds its own
+                // cache.
                 clone.m_image = src.m_image;
-                clone.m_imageColorHandle = src.m_imageColorHandle;
+                clone.m_imageColorHandle = -1;
             }
             else if (null != src.m_image)
                 clone.m_image = (System.Drawing.Image)src.m_image.Clone();
