@@ -41,6 +41,7 @@ using System.Runtime.InteropServices;
             }
             else if (1 < refCount) {
                 System.Runtime.InteropServices.Marshal.Release(gefug.NativePointer);
+                gefug = null;
             }
         }
 

@@ -98,6 +98,7 @@ namespace ElvaRo.WPF.ChartingMVVM
                 if (1 >= num)
                     return;
                 Marshal.Release(this.NativeTexture.NativePointer);
+                this.NativeTexture = (Texture2D)null;
             }
         }
         #endregion
