@@ -163,6 +163,7 @@ using System.Windows.Forms;
                     }
                     else if (!handled) {
                         child = dxpuk(f.GetValue(item));
+                        child.ItemType = ivbtz.epdbu; child.ItemName = f.Name;
                         child.Skipped = false; handled = true;
                     }
                 }
@@ -190,6 +191,7 @@ using System.Windows.Forms;
                 try {
                     child.ItemName = f.Name;
                     child = dxpuk(f.GetValue(item, null));
+                    child.ItemType = ivbtz.epdbt; child.ItemName = f.Name;
                     child.Skipped = false;
                 }
                 catch (Exception) {
