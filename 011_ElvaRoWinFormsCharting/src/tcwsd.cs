@@ -55,6 +55,9 @@ using ElvaRo.RenderingDefinitions;
             }
 
             string text = value as string;
+            if (culture == null) {
+                culture = CultureInfo.CurrentCulture;
+            }
             TypeConverter intConverter = TypeDescriptor.GetConverter(typeof(int));
             char separator = culture.TextInfo.ListSeparator[0];
             if (text.IndexOf(separator) == -1) {
