@@ -1013,11 +1013,13 @@ namespace ElvaRo.WPF.SignalProcessing
         /// </summary>
         public SignalReader.OpenResult ReadAllData(string fileName, out int channelCount, out int samplingFrequency, out double[][] samples, out SignalReader.Marker[] markers)
         {
-            CloseFile();    //Releases the m_binaryReader for external use.
             samples = null;
             channelCount = 0;
             samplingFrequency = 0;
             markers = null;
+            if (m_generatingTimerOrThread != null)
+                return SignalReader.OpenResult.SignalReaderRunning;
+            CloseFile();    //Releases the m_binaryReader for external use.
 
             m_strFileName = fileName;
 

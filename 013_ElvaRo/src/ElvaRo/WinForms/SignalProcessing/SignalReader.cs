@@ -849,11 +849,14 @@ namespace ElvaRo.WinForms.SignalProcessing {
         /// marker in order. It fails early with LicenseError when the license check does not pass.
         /// </summary>
         public OpenResult ReadAllData(string fileName, out int channelCount, out int samplingFrequency, out double[][] samples, out Marker[] markers) {
-            this.CloseFile();
             samples = null;
             channelCount = 0;
             samplingFrequency = 0;
             markers = null;
+            if (this.m_thread != null) {
+                return OpenResult.SignalReaderRunning;
+            }
+            this.CloseFile();
             this.m_strFileName = fileName;
             this.LicenseIsOK(this, out int num);
             if (!this.m_bIsValid || ((num > 0) || (this.m_pcAuthenticationData[7] == 0))) {
