@@ -71,10 +71,8 @@ namespace ElvaRo.WinForms.Trader
                 }
                 else
                 {
-                    // A fresh instance of the same type is created, not the one passed in, so
-                    // state set on the argument is lost. The type needs a public parameterless
-                    // constructor, or Activator throws here.
-                    this.dataProvider = (TradingDataProvider)Activator.CreateInstance(customProvider.GetType());
+                    // The instance passed in is used as is, so state set on the argument is kept.
+                    this.dataProvider = customProvider;
                     securityApiIsSet = true;
                 }
             }
@@ -100,7 +98,14 @@ namespace ElvaRo.WinForms.Trader
             SecurityInfo[] siArray = null;
             if (securityApiIsSet)
             {
-                siArray = await SearchSecurityTask(query);
+                try
+                {
+                    siArray = await SearchSecurityTask(query);
+                }
+                catch (Exception)
+                {
+                    siArray = null;
+                }
             }
             OnComplete(siArray);
             return;

@@ -78,10 +78,8 @@ namespace ElvaRo.WPF.Trader
                     isDataProviderAbleToProvideData = false;
                     return;
                 }
-                // Creates a fresh instance of the custom provider's runtime type, so that type
-                // needs a public parameterless constructor. The passed object itself is not kept,
-                // and any state set on it is lost.
-                this.dataProvider = (TradingDataProvider)Activator.CreateInstance(customProvider.GetType());
+                // The instance passed in is used as is, so state set on it is kept.
+                this.dataProvider = customProvider;
                 isDataProviderAbleToProvideData = true;
             }
         }
@@ -104,7 +102,14 @@ namespace ElvaRo.WPF.Trader
             SecurityInfo[] result = null;
             if (isDataProviderAbleToProvideData)
             {
-                result = await GetSymbols(search);
+                try
+                {
+                    result = await GetSymbols(search);
+                }
+                catch (Exception)
+                {
+                    result = null;
+                }
             }
             onSymbolsFetchedCallback(result);
         }
