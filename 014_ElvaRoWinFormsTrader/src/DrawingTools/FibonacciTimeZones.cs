@@ -42,6 +42,10 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
         private void CreateInternals()
         {
+            if (_timeZoneLineSeriesList == null)
+            {
+                _timeZoneLineSeriesList = new List<FreeformPointLineSeries>();
+            }
             _leftControlLineSeries = new FreeformPointLineSeries(_view, _xAxis, _yAxis);
             _leftControlLineSeries.Tag = this;
             _leftControlLineSeries.AllowUserInteraction = false;
