@@ -266,16 +266,15 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
 
             if (closeValues != null)
             {
-                // The bounds are checked on _x1, but the index is taken from the handle's rounded
-                // X. Both are set to the same value in refresh, so the check covers the index as
-                // long as the two stay equal.
+                // The bounds are checked on _x1 and _x2, and the index is taken from the same
+                // stored X, rounded to the nearest bar.
                 if ((_x1 >= 0) && (_x1 <= (closeValues.Length - 1)))
                 {
-                    yValue1 = closeValues[(int)Math.Round(cp1.X)];
+                    yValue1 = closeValues[(int)Math.Round(_x1)];
                 }
                 if ((_x2 >= 0) && (_x2 <= (closeValues.Length - 1)))
                 {
-                    yValue2 = closeValues[(int)Math.Round(cp2.X)];
+                    yValue2 = closeValues[(int)Math.Round(_x2)];
                 }
             }
 

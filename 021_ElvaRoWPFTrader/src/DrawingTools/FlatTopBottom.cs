@@ -478,15 +478,14 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             double y2 = cp2.Y;
             if (values != null)
             {
-                // The range check uses the stored start X, while the index comes from the handle's
-                // X; these are the same value when SetDisplayPoints ran first.
+                // The range check and the index both use the stored X, rounded to the nearest bar.
                 if (olsix >= 0 && olsix <= values.Length - 1)
                 {
-                    y1 = values[(int)Math.Round(cp1.X)];
+                    y1 = values[(int)Math.Round(olsix)];
                 }
                 if (olsiy >= 0 && olsiy <= values.Length - 1)
                 {
-                    y2 = values[(int)Math.Round(cp2.X)];
+                    y2 = values[(int)Math.Round(olsiy)];
                 }
             }
             // The lower level is not snapped; it stays at the stored level.
