@@ -310,11 +310,11 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 // current Y.
                 if (oldX1 >= 0 && oldX1 <= chartClosePrices.Length - 1)
                 {
-                    y1 = chartClosePrices[(int)Math.Round(controlPoint1.X)];
+                    y1 = chartClosePrices[(int)Math.Round(oldX1)];
                 }
                 if (oldX2 >= 0 && oldX2 <= chartClosePrices.Length - 1)
                 {
-                    y2 = chartClosePrices[(int)Math.Round(controlPoint2.X)];
+                    y2 = chartClosePrices[(int)Math.Round(oldX2)];
                 }
             }
 
@@ -517,6 +517,9 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 controlPoint2.Visible = true;
                 controlPoint3.Visible = true;
                 controlPoint4.Visible = true;
+                line1.Visible = true;
+                center_line.Visible = true;
+                line2.Visible = true;
             }
 
             // Nothing is recalculated while both upper handles coincide, since the line has no

@@ -349,11 +349,11 @@ namespace ElvaRo.WPF.Trader.DrawingTools
             {
                 if (olsix >= 0 && olsix <= values.Length - 1)
                 {
-                    lowOhlcY = values[(int) Math.Round(item.X)];
+                    lowOhlcY = values[(int) Math.Round(olsix)];
                 }
                 if (olsiy >= 0 && olsiy <= values.Length - 1)
                 {
-                    highOhlcY = values[(int) Math.Round(item1.X)];
+                    highOhlcY = values[(int) Math.Round(olsiy)];
                 }
             }
             // Width is measured from the snapped upper end to the current lower end handle, so the
