@@ -61,8 +61,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             _annotationText.TextStyle.Font = new Font("Tahoma", (float)FontSize);
             _annotationText.Sizing = AnnotationXYSizing.Automatic;
             _annotationText.AutoSizePadding = 2;
-            _annotationText.Text = "LightningChartTrader";
-            _annotationText.LocationCoordinateSystem = CoordinateSystem.ScreenCoordinates;
+            _annotationText.Text = TextContent;
+            _annotationText.LocationCoordinateSystem = CoordinateSystem.AxisValues;
             // Hidden until the creation state leaves point selection (see UpdateVisibility).
             _annotationText.Visible = false;
             _view.Annotations.Add(_annotationText);

@@ -136,7 +136,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			textAnnotation.TextStyle.Font.Size = defaultAnnotationTextFontSize;
 			textAnnotation.Sizing = AnnotationXYSizing.Automatic;
 			textAnnotation.AutoSizePadding = 2;
-			textAnnotation.Text = "Text";
+			textAnnotation.Text = TextContent;
 			// The location is held in axis values, so the label stays at its data point while the
 			// axes change.
 			textAnnotation.LocationCoordinateSystem = CoordinateSystem.AxisValues;
