@@ -179,6 +179,7 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
             em.Label.Text = "";
             em.Label.Font = new Font(em.Label.Font.Name, 12);
             em.Label.Color = LabelColor;
+            em.Label.Visible = ShowRatios;
             em.HorizontalPosition = SeriesEventMarkerHorizontalPosition.Center;
             em.VerticalPosition = SeriesEventMarkerVerticalPosition.Above;
             em.Label.Distance = 10;
@@ -321,8 +322,8 @@ namespace ElvaRo.WinForms.Trader.DrawingTools
                 _bcdArea.Points = new PointDouble2D[3] { new PointDouble2D(B, Y1), new PointDouble2D(C, Y2), new PointDouble2D(D, Y3) };
                 _xdRatioMarker.XValue = (X + D) / 2;
                 _xdRatioMarker.YValue = (Y + Y3) / 2;
-                // XD label = |CD| / |XA|, placed midway along the dotted X-D guide.
-                _xdRatioMarker.Label.Text = (Math.Abs(Y3 - Y2) / Math.Abs(Y0 - Y)).ToString(xwjxh.xbuyj(10118));
+                // XD label = |AD| / |XA|, placed midway along the dotted X-D guide.
+                _xdRatioMarker.Label.Text = (Math.Abs(Y3 - Y0) / Math.Abs(Y0 - Y)).ToString(xwjxh.xbuyj(10118));
                 _bdRatioMarker.XValue = (B + D) / 2;
                 _bdRatioMarker.YValue = (Y1 + Y3) / 2;
                 // BD label = |CD| / |BC|.

@@ -165,6 +165,7 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 			marker.Label.Text = "";
 			marker.Label.Font.Size = 16;
 			marker.Label.Color = LabelColor;
+			marker.Label.Visible = ShowRatios;
 			marker.HorizontalPosition = SeriesEventMarkerHorizontalPosition.AtXValue;
 			marker.VerticalPosition = SeriesEventMarkerVerticalPosition.AtYValue;
 			marker.Label.Distance = 10;
@@ -314,9 +315,9 @@ namespace ElvaRo.WPF.Trader.DrawingTools
 
 				label_XD.XValue = (XValue + DValue) / 2.0;
 				label_XD.YValue = (XPriceValue + DPriceValue) / 2.0;
-				// Shows the ratio |D-C| / |A-X|, e.g. X=100, A=110, C=108, D=101 gives 7/10 =
-				// "0.700".
-				label_XD.Label.Text = (Math.Abs(DPriceValue - CPriceValue) / Math.Abs(APriceValue - XPriceValue)).ToString("f3");
+				// Shows the ratio |D-A| / |A-X|, e.g. X=100, A=110, D=101 gives 9/10 =
+				// "0.900".
+				label_XD.Label.Text = (Math.Abs(DPriceValue - APriceValue) / Math.Abs(APriceValue - XPriceValue)).ToString("f3");
 
 				label_XC.XValue = (BValue + DValue) / 2.0;
 				label_XC.YValue = (BPriceValue + DPriceValue) / 2.0;
