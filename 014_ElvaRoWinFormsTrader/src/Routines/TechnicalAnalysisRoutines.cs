@@ -727,6 +727,8 @@ namespace ElvaRo.WinForms.Trader.Routines
             // The high minus low range is smoothed first. The volatility is then the percent
             // change of that smoothed range over periodCount steps.
             double[] maValues = CalculateTechnicalIndicator(CalculateHighMinusLow(highValues, lowValues), periodCountMA, maType);
+            if (maValues == null || maValues.Length < periodCount)
+                return null;
             // Each output compares the value periodCount steps later, so the last periodCount
             // smoothed values have no partner.
             double[] result = new double[maValues.Length - periodCount];
@@ -1474,9 +1476,9 @@ namespace ElvaRo.WinForms.Trader.Routines
             int ind = Math.Abs(upFract.Length - downFract.Length);
             double[] result = new double[count];
 
-            // The first element has no predecessor, so it is 0. This index throws when both band
-            // lists are empty.
-            result[0] = 0;
+            // The first element has no predecessor, so it is 0.
+            if (count > 0)
+                result[0] = 0;
 
             if (upFract.Length < downFract.Length)
                 for (int i = 1; i < count; i++)
@@ -2069,8 +2071,8 @@ namespace ElvaRo.WinForms.Trader.Routines
                 // Intercept = (sum y - slope * sum x) / n, with x measured in absolute bar
                 // indices.
                 lrInterceptValues[i] = (tempB - lrSlopeValues[i] * tempA) / periodCount;
-                // The forecast evaluates slope * periodCount + intercept.
-                lrForecastValues[i] = lrSlopeValues[i] * periodCount + lrInterceptValues[i];
+                // The forecast evaluates the line at the bar after the window, i + periodCount.
+                lrForecastValues[i] = lrSlopeValues[i] * (i + periodCount) + lrInterceptValues[i];
                 lrR2Values[i] = rValues[i] * rValues[i];
             }
         }
@@ -2234,6 +2236,9 @@ namespace ElvaRo.WinForms.Trader.Routines
             for (int i = 0; i < EMA9EMA9.Length; i++)
                 EMARatio[i] = EMA9EMA9[i] == 0 ? 0 : EMA9[i + EMA9.Length - EMA9EMA9.Length] / EMA9EMA9[i];
 
+            if (n > EMARatio.Length)
+                return null;
+
             // Sums n consecutive ratios. A flat market gives ratios near 1, so the sum is close to
             // n.
             double[] result = new double[EMARatio.Length - n + 1];
@@ -2307,7 +2312,10 @@ namespace ElvaRo.WinForms.Trader.Routines
                 highValues.Length != lowValues.Length || highValues.Length != volumes.Length)
                 return null;
 
-            // The first n bars only fill the window. n is not checked against the length here.
+            if (n > closeValues.Length)
+                return null;
+
+            // The first n bars only fill the window.
             int tempResultCount = closeValues.Length - n;
             // Offset that lines close[i] up with the tail of high, low and volume.
             int ind = highValues.Length - closeValues.Length;
@@ -2338,8 +2346,9 @@ namespace ElvaRo.WinForms.Trader.Routines
                         positiveMoneyFlow += rawMoneyFlow[i - j];
                 }
 
-                // No negative flow gives a ratio of 0 and hence an MFI of 0.
-                double moneyFlowRatio = negativeMoneyFlow == 0 ? 0 : positiveMoneyFlow / negativeMoneyFlow;
+                // Positive flow with no negative flow gives an infinite ratio and hence an MFI of
+                // 100. No flow at all gives a ratio of 0 and an MFI of 0.
+                double moneyFlowRatio = negativeMoneyFlow == 0 ? (positiveMoneyFlow == 0 ? 0 : double.PositiveInfinity) : positiveMoneyFlow / negativeMoneyFlow;
                 // MFI = 100 - 100 / (1 + ratio). For example, a ratio of 3 gives 75.
                 result[resultIndex++] = 100 - (100 / (1 + moneyFlowRatio));
             }
@@ -3048,9 +3057,9 @@ namespace ElvaRo.WinForms.Trader.Routines
                 for (int j = 0; j < n; j++)
                 {
                     // Each distance is divided by ATR * sqrt(j + 1), the expected range of a j + 1
-                    // step random walk. The ATR is read at the fixed index n - j.
-                    temp0[j] = (highValues[i + n + ind] - lowValues[i + n - 1 - j + ind]) / (atrValues[j][n - j] * Math.Sqrt(j + 1));
-                    temp1[j] = (lowValues[i + n + ind] - highValues[i + n - 1 - j + ind]) / (atrValues[j][n - j] * Math.Sqrt(j + 1));
+                    // step random walk. The ATR is read at the current bar, index i + n - j.
+                    temp0[j] = (highValues[i + n + ind] - lowValues[i + n - 1 - j + ind]) / (atrValues[j][i + n - j] * Math.Sqrt(j + 1));
+                    temp1[j] = (lowValues[i + n + ind] - highValues[i + n - 1 - j + ind]) / (atrValues[j][i + n - j] * Math.Sqrt(j + 1));
                 }
                 // The output keeps the strongest reading over all look-back lengths.
                 rwiHighValues[i] = temp0.Max();
@@ -4278,7 +4287,7 @@ namespace ElvaRo.WinForms.Trader.Routines
             double[] accumulationOrDististribution = new double[trueHigh.Length];
 
             for (int i = 0; i < trueHigh.Length; i++)
-                accumulationOrDististribution[i] = (closeValues[i + 1] - trueLow[i] - trueHigh[i] + closeValues[i + 1]) / (trueHigh[i] - trueLow[i]) * volumes[i + 1 + ind];
+                accumulationOrDististribution[i] = (trueHigh[i] - trueLow[i]) == 0 ? 0 : (closeValues[i + 1] - trueLow[i] - trueHigh[i] + closeValues[i + 1]) / (trueHigh[i] - trueLow[i]) * volumes[i + 1 + ind];
 
             double[] accumulationOrDististributionEMA = CalculateExponentialMovingAverage(accumulationOrDististribution, n);
             // The volume EMA covers the full volume array, so it is ind entries longer than the
