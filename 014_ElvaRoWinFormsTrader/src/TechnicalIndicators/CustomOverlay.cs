@@ -222,10 +222,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 dates[i] = _owner.BarIndexToXValue(i + Offset);
             }
-            // An empty dataValues array reaches the last-value lookup below, because that check
-            // only tests for null.
+            // An empty dataValues array skips the last-value lookup below, because that check
+            // also tests the length.
             _lineSeries.AddPoints(dates, dataValues, true);
-            if (dates != null && dataValues != null)
+            if (dates != null && dataValues != null && dataValues.Length > 0)
             {
                 _label.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
             }

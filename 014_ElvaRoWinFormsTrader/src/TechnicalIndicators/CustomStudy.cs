@@ -237,9 +237,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             ValueLabel vLabel = new ValueLabel(_owner, _xAxisBound, _segmentYAxis);
             vLabel.SetValueLabelColor(seriesColor);
             vLabel.SetVisibilityOfYOutofBoundsValue(LimitYToStackSegment);
-            // The label shows the last value; an empty dataValues array throws here, after the
-            // series has already been added to the view.
-            vLabel.SetValueLabelPositionAndText(dataValues[dataValues.Length - 1]);
+            // The label shows the last value; an empty dataValues array gives no value, as in
+            // CustomOverlay.
+            vLabel.SetValueLabelPositionAndText(dataValues.Length > 0 ? dataValues[dataValues.Length - 1] : Double.MaxValue);
             _indicatorPanes.Add(vLabel);
             _owner._indicatorPanes.Add(vLabel);
 

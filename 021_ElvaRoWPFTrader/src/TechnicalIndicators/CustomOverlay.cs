@@ -225,10 +225,10 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             {
                 dates[i] = OwnerChart.BarIndexToXValue(i + Offset);
             }
-            // An empty dataValues array reaches the last-value lookup below, because that check
-            // only tests for null.
+            // An empty dataValues array skips the last-value lookup below, because that check
+            // also tests the length.
             _lineSeries.AddPoints(dates, dataValues, true);
-            if (dates != null && dataValues != null)
+            if (dates != null && dataValues != null && dataValues.Length > 0)
             {
                 _label.SetValue(dataValues[dataValues.Length - 1]);
             }

@@ -239,9 +239,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             ValueLabelLine vLabel = new ValueLabelLine(OwnerChart, _xAxisBound, yAxisSeg);
             vLabel.SetValueLabelStyle(seriesColor);
             vLabel.SetHidden(LimitYToStackSegment);
-            // The label shows the last value; an empty dataValues array throws here, after the
-            // series has already been added to the view.
-            vLabel.SetValue(dataValues[dataValues.Length - 1]);
+            // The label shows the last value; an empty dataValues array gives no value, as in
+            // CustomOverlay.
+            vLabel.SetValue(dataValues.Length > 0 ? dataValues[dataValues.Length - 1] : Double.MaxValue);
             volumeGridLines.Add(vLabel);
             OwnerChart.volumeGridLines.Add(vLabel);
 
