@@ -34,7 +34,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         protected AxisX _xAxis;
         protected AxisY _yAxis;
         internal bool _fillEnabled = false;
-        internal bool _limitYToStackSegment;
+        internal bool _limitYToStackSegment = true;
         internal int _periodCount = 2;
         internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;
         internal Color _upperLineColor = Definitions.AppearanceSettings.UpperLine;
