@@ -233,7 +233,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _sourceField = null;
             _sourceIndex = seriesIndex;
 
-            _owner.UpdateIndicators(new List<Indicator> { this }, IndicatorUpdateFlags.Data);
+            Update(IndicatorUpdateFlags.Data);
         }
         /// <summary>
         /// Sets the source OHLC field.
@@ -254,7 +254,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             // A field source has only one series, so the index is reset to 0.
             _sourceIndex = 0; // ignored
 
-            _owner.UpdateIndicators(new List<Indicator> { this }, IndicatorUpdateFlags.Data);
+            Update(IndicatorUpdateFlags.Data);
         }
         /// <summary>
         /// Gets the indicator values.

@@ -280,7 +280,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _seriesIndex = seriesIndex;
 
             // Recalculated even when the source was rejected.
-            OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
+            Update(IndicatorUpdateFlags.Data);
         }
                 
         /// <summary>
@@ -301,7 +301,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             _ohlcField = ohlcField;
             _seriesIndex = 0;
 
-            OwnerChart.AddIndicatorsAndCommitChanges(new List<Indicator>() { this }, IndicatorUpdateFlags.Data);
+            Update(IndicatorUpdateFlags.Data);
         }
 
         /// <summary>
