@@ -315,7 +315,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhre;
+        internal bool ohhre = true;
 
 
 

@@ -318,7 +318,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             }
         }
 
-        internal bool ohhre;
+        internal bool ohhre = true;
 
 
 
