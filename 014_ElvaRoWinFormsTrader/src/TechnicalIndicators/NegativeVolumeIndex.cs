@@ -185,7 +185,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal void UpdateSeries(double[] xValues, double[] values)
         {
             _nviSeries.Clear();
-            if (xValues != null && values != null)
+            if (xValues != null && values != null && values.Length > 0)
             {
                 double[] xs = new double[values.Length];
                 for (int i = 0; i < values.Length; i++)
@@ -195,7 +195,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                     xs[i] = xValues[i] + _phaseShift + _offset;
                 }
                 _nviSeries.AddPoints(xs, values, false);
-                // The value label shows the last NVI value. An empty array would throw here.
+                // The value label shows the last NVI value.
                 _crosshair.SetValueLabelPositionAndText(values[values.Length - 1]);
             }
             else

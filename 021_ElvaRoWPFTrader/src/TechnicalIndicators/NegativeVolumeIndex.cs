@@ -155,7 +155,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		internal void UpdateSeries(double[] indexValues, double[] indicatorValues)
 		{
 			lineSeries.Clear();
-			if(indexValues != null && indicatorValues != null)
+			if(indexValues != null && indicatorValues != null && indicatorValues.Length > 0)
 			{
 				double[] xValues = new double[indicatorValues.Length];
 				for (int n = 0; n < indicatorValues.Length; n++)
@@ -166,7 +166,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 				}
 				lineSeries.AddPoints(xValues, indicatorValues, false);
 
-				// The label shows the newest value. An empty, non-null array would throw here.
+				// The label shows the newest value.
 				valueLabel.SetValue(indicatorValues[indicatorValues.Length - 1]);
 			}
 			else
