@@ -28,7 +28,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal Color _lineColor = Definitions.AppearanceSettings.MacdHistogramPositiveWeak;
         internal double _lineWidth = DefaultLineWidth;
         internal bool _trackCursor = true;
-        internal bool _limitYToStackSegment;
+        internal bool _limitYToStackSegment = true;
 
         /// <summary>
         /// Constructor.
