@@ -153,8 +153,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         /// <returns>Returns the number of loaded points.</returns>
         internal override int GetBufferSize(SeriesBaseXY series = null)
         {
-            // This is the count of leading input points that produce no RWI value, not the count
-            // of plotted points. Example: 100 input values and 86 RWI values give 14.
+            // This is the count of leading input points that produce no RWI value, which
+            // GetDataBinRangeByDataIndex adds to a point index to find its bar. Example: 100 input
+            // values and 86 RWI values give 14.
             return _dataStartOffset;
         }
 
@@ -244,7 +245,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             _rwiHighLimitSeries.Clear();
             _rwiLowLimitSeries.Clear();
 
-            if (arrayDates != null && arrayHighRWI != null && arrayLowRWI != null)
+            if (arrayDates != null && arrayHighRWI != null && arrayLowRWI != null && arrayHighRWI.Length > 0 && arrayLowRWI.Length > 0)
             {
                 var xValues = new double[arrayHighRWI.Length];
                 for (int i = 0; i < arrayHighRWI.Length; i++)
@@ -259,8 +260,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 _rwiHighLimitSeries.AddPoints(xValues, arrayHighRWI, false);
                 _rwiLowLimitSeries.AddPoints(xValues, arrayLowRWI, false);
 
-                // An empty result array makes these indexers throw. Only null arrays are handled,
-                // in the else branch.
+                // Null and empty result arrays are handled in the else branch.
                 _rwiHighSeriesTextMarker.SetValueLabelPositionAndText(arrayHighRWI[arrayHighRWI.Length - 1]);
                 _rwiLowSeriesTextMarker.SetValueLabelPositionAndText(arrayLowRWI[arrayLowRWI.Length - 1]);
             }

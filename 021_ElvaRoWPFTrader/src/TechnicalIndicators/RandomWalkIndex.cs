@@ -305,7 +305,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 			rwiHighSeries.Clear();
 			rwiLowSeries.Clear();
 
-			if (xValues != null && yValues != null && yHVAlues != null)
+			if (xValues != null && yValues != null && yHVAlues != null && yValues.Length > 0 && yHVAlues.Length > 0)
 			{
 				double[] xMapping = new double[yValues.Length];
 				// Point i sits at the bar of xValues past i, the skipped lead-in and any inherited
