@@ -456,7 +456,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             {
                 // The label colour is changed before ohiaw is overwritten, because the comparison
                 // needs the old colour to tell whether the label currently shows it.
-                if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
+                if ((ohhqz != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
                 {
                     if (_owner.LastCandleColor() == ohiaw)
                     {
@@ -485,7 +485,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             set
             {
                 // Same order as PositiveColor: compare with the old ohiax first, then store.
-                if ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars))
+                if ((ohhqz != null) && ((SeriesType == PriceChartType.CandleStick) || (SeriesType == PriceChartType.Bars)))
                 {
                     if (_owner.LastCandleColor() == ohiax)
                     {
