@@ -162,10 +162,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             if (e.Button == MouseButtons.Left)
             {
-                // Only a left press arms resizing; the title switches to the reset text, so the
-                // next ValueChanged sees a title that no longer matches the change text.
+                // Only a left press arms resizing; the title is set to the change text, so the
+                // next ValueChanged treats the move as a resize.
                 _sizeLinePressed = true;
-                (sender as ConstantLine).Title.Text = Definitions.SizeResetLine;
+                (sender as ConstantLine).Title.Text = Definitions.SizeChangeLine;
             }
         }
 
