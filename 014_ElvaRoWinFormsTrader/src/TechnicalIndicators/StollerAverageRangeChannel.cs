@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         internal int ohhra;
         protected AxisX _xAxis;
         protected AxisY _yAxis;
-        internal bool ohhur, ohhre = false;
+        internal bool ohhur, ohhre = true;
         #endregion
         #region Constructors.
         /// <summary>

@@ -36,7 +36,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         internal int ohhra;
         protected AxisX _xAxis;
         protected AxisY _yAxis;
-        internal bool ohhur, ohhre = false;
+        internal bool ohhur, ohhre = true;
         #endregion
         #region Constructors.
         /// <summary>
