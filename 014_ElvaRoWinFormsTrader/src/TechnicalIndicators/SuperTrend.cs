@@ -124,13 +124,12 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         {
             /// Data
             _view.HighLowSeries.Remove(highLowSeries);
-            // The line series are removed from the view but not disposed here, unlike
-            // highLowSeries and the label.
             highLowSeries.Dispose();
 
             for (int i = 0; i < pointLineSeries.Count; i++)
             {
                 _view.PointLineSeries.Remove(pointLineSeries[i]);
+                pointLineSeries[i].Dispose();
             }
             pointLineSeries.Clear();
 
@@ -202,6 +201,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
             for (int i = 0; i < pointLineSeries.Count; i++)
             {
                 _view.PointLineSeries.Remove(pointLineSeries[i]);
+                pointLineSeries[i].Dispose();
             }
             pointLineSeries.Clear();
 

@@ -127,13 +127,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
         {
             /// Data
             OwnerView.HighLowSeries.Remove(highLowSeries);
-            // The line series are removed from the view but not disposed here, unlike
-            // highLowSeries and the label.
             highLowSeries.Dispose();
 
             for (int i = 0; i < pointLineSeries.Count; i++)
             {
                 OwnerView.PointLineSeries.Remove(pointLineSeries[i]);
+                pointLineSeries[i].Dispose();
             }
             pointLineSeries.Clear();
 
@@ -205,6 +204,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             for (int i = 0; i < pointLineSeries.Count; i++)
             {
                 OwnerView.PointLineSeries.Remove(pointLineSeries[i]);
+                pointLineSeries[i].Dispose();
             }
             pointLineSeries.Clear();
 
