@@ -662,7 +662,10 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 				// The setter does nothing before the objects are constructed. The stored flag is
 				// used once bars are added.
 				if (histogramValues1 != null && histogramValues2 != null)
+                {
+                    UpdateHistogramStackingStatus(true);
                     UpdateHistogramStackingStatus();
+                }
             }
         }
 
