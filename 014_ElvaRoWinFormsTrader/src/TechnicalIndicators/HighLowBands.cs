@@ -33,7 +33,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
         protected AxisX _xAxis;
         protected AxisY _yAxis;
         internal bool _fillEnabled;
-        internal bool _limitYToStackSegment;
+        internal bool _limitYToStackSegment = true;
         internal int _periodCount = 10;
         internal double _percentage = 5d;
         internal Color _fillColor = Definitions.AppearanceSettings.BollingerBandFillColor;

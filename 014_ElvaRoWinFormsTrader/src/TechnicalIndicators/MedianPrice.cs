@@ -47,10 +47,9 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
 		/// </summary>
 		internal bool _trackIndicator = true;
 		/// <summary>
-		/// Defaults to false here, although the LimitYToStackSegment property declares a
-		/// DefaultValue of true.
+		/// Starts at true, the DefaultValue the LimitYToStackSegment property declares.
 		/// </summary>
-		internal bool _limitYToStackSegment;
+		internal bool _limitYToStackSegment = true;
 		#endregion
 
 		#region MedianPrice()

@@ -93,7 +93,7 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
       }
     }
 
-    internal bool _limitYToStackSegment;
+    internal bool _limitYToStackSegment = true;
     /// <summary>
     /// Typical Price line is clipped outside the main segment, and not shown on segment indicators.
     /// </summary>

@@ -50,10 +50,9 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
 		/// </summary>
 		internal bool _trackIndicator = true;
 		/// <summary>
-		/// Defaults to false here, although the LimitYToStackSegment property declares a
-		/// DefaultValue of true.
+		/// Starts at true, the DefaultValue the LimitYToStackSegment property declares.
 		/// </summary>
-		internal bool _limitYToStackSegment;
+		internal bool _limitYToStackSegment = true;
 		#endregion
 
 		#region MedianPrice()

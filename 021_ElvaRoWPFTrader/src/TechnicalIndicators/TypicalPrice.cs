@@ -98,7 +98,7 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
       }
     }
 
-    internal bool _limitYToStackSegment;
+    internal bool _limitYToStackSegment = true;
     /// <summary>
     /// Typical Price line is clipped outside the main segment, and not shown on segment indicators.
     /// </summary>
