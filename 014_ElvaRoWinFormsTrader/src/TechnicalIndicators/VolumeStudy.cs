@@ -334,7 +334,8 @@ namespace ElvaRo.WinForms.Trader.TechnicalIndicators
                 {
                     ApplyIfConstructed(() =>
                     {
-                        _volumeUpSeries.LineStyle.Color = value;
+                        if (!TwoColors)
+                            _volumeUpSeries.LineStyle.Color = value;
                         // The value label follows Color only in single-colour mode. In two-colour
                         // mode setData colours it by the last bar.
                         if (!TwoColors)

@@ -360,12 +360,12 @@ namespace ElvaRo.WPF.Trader.TechnicalIndicators
             if (indicator._barSeries == null) return;
             indicator.Begin_InternalChange(() =>
             {
-                // The colour is applied to the up collection even in two-colour mode. The value
-                // label is recoloured only in single-colour mode, where CalculateComplete does not
-                // set the label colour per bar.
-                indicator._barSeries.LineStyle.Color = (Color)e.NewValue;
+                // The up collection and the value label follow Color only in single-colour mode. In
+                // two-colour mode the up collection keeps the candle-up colour and
+                // CalculateComplete sets the label colour per bar.
                 if (indicator.TwoColors == false)
                 {
+                    indicator._barSeries.LineStyle.Color = (Color)e.NewValue;
                     indicator._valueLabel.SetValueLabelStyle((Color)e.NewValue);
                 }
                 indicator.Update(IndicatorUpdateFlags.Appearance);
