@@ -29,7 +29,7 @@ namespace ElvaRo.WinForms.Trader
             _chart.BeginUpdate();
             foreach (DrawingTools.DrawingTool tool in tools)
             {
-                if (flags == DrawingToolsUpdateFlags.Calculations)
+                if ((flags & DrawingToolsUpdateFlags.Calculations) != 0)
                 {
                     #region Update calculated values
                     if (tool is DrawingTools.CrossLine crossLine)
