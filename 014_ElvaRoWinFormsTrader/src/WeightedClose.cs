@@ -34,7 +34,7 @@ namespace ElvaRo.WinForms.Trader
       protected AxisY _yAxis;
 
       // custom property members
-      internal bool _limitYToStackSegment;
+      internal bool _limitYToStackSegment = true;
       internal Color _lineColor = Definitions.AppearanceSettings.OverlayPale;
       internal double _lineWidth = _defaultLineWidth;
       internal bool _trackIndicator = true;
