@@ -35,7 +35,8 @@ namespace Arction.Wpf.SemibindableCharting.Internal
         {
             this.durationMs = durationMs;
             this.startVal = endVal;
-            this.endVal = framerate;
+            this.framerate = framerate;
+            this.endVal = endVal;
             this.val = endVal;
             Reset();
         }
